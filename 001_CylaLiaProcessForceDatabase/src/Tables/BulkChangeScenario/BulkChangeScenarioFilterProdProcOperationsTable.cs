@@ -1,0 +1,52 @@
+using CylaLia.Core.Connection;
+using CylaLia.Core.DI.Setup.Attributes;
+using CylaLia.Core.DI.Setup.UDO.Model;
+using SAPbobsCOM;
+using System.Collections.Generic;
+
+namespace CylaLia.ProcessForce.Database.Tables.BulkChangeScenario
+{
+    /// <summary>
+    /// Operation filter lines, stored as "DORBEFEN_BCS13".
+    /// </summary>
+    [TableInstall]
+    public class BulkChangeScenarioFilterProdProcOperationsTable : UDOManager
+    {
+        public BulkChangeScenarioFilterProdProcOperationsTable(IUIDIConnection connection) : base(connection)
+        {           
+        }
+
+        protected override IUDOTable CreateUDOTable()
+        {
+            List<IUDOField> fields = CreateFieldsForTable();
+            // Name, registered name and registered code must stay identical.
+            IUDOTable table = new UDOTable(fields, "DORBEFEN_BCS13", TableDescription, BoUTBTableType.bott_MasterDataLines);
+            table.RegisteredUDOName = "DORBEFEN_BCS13";
+            table.RegisteredUDOCode = "DORBEFEN_BCS13";
+            // Archiving uses the same shared archive table as the other bulk change tables.
+            table.CanArchive = BoYesNoEnum.tYES;
+            table.ArchiveTableName = ARCHIVE_TABLE_NAME;
+            return table;
+        }
+
+        protected override void SetChildTables()
+        {
+        }
+
+        private List<IUDOField> CreateFieldsForTable()
+        {
+            List<IUDOField> fieldList = new List<IUDOField>();
+            IUDOField field;
+
+            field = new UDOTableField();
+            field.SetName("OprCode");
+            field.SetDescription("Operation Code");
+            field.SetType(BoFieldTypes.db_Alpha);
+            // Operation codes longer than 20 characters will not fit.
+            field.SetEditSize(20);
+            fieldList.Add(field);
+
+            return fieldList;
+        }
+    }
+}

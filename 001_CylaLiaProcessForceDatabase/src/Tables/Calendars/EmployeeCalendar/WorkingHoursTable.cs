@@ -1,0 +1,86 @@
+using CylaLia.Core.Connection;
+using CylaLia.Core.DI.Setup.Attributes;
+using CylaLia.Core.DI.Setup.UDO.Model;
+using System;
+using System.Collections.Generic;
+
+namespace CylaLia.ProcessForce.Database.Tables.Calendars.EmployeeCalendar
+{
+    /// <summary>
+    /// Child lines table of recurring weekly working intervals for an employee calendar.
+    /// </summary>
+    [TableInstall]
+    public class WorkingHoursTable : UDOManager
+    {
+        public WorkingHoursTable(IUIDIConnection connection) : base(connection)
+        {
+        }
+
+        protected override IUDOTable CreateUDOTable()
+        {
+            // Registered as master data lines under the employee calendar header.
+            var table = new UDOTable(GetChildFields(), TableName, "Emp. Cal.: Work. Hours", SAPbobsCOM.BoUTBTableType.bott_MasterDataLines, GetIndexes());
+            table.RegisteredUDOCode = UdoCode;
+            table.RegisteredUDOName = TableName;
+            table.ArchiveTableName = ArchiveTableName;
+            table.CanLog = SAPbobsCOM.BoYesNoEnum.tYES;
+            return table;
+        }
+
+        protected override void SetChildTables()
+        {
+        }
+
+        private List<IUDOField> GetChildFields()
+        {
+            var fields = new List<IUDOField>();
+            {
+                IUDOField field = new UDOTableField();
+                field.SetName("Day");
+                field.SetDescription("Day");
+                field.SetType(SAPbobsCOM.BoFieldTypes.db_Alpha);
+                // Day is limited to 3 characters, so whatever day codes are stored must fit that
+                // width.
+                field.SetEditSize(3);
+                fields.Add(field);
+            }
+            {
+                IUDOField field = new UDOTableField();
+                field.SetName("FromTime");
+                field.SetDescription("From Time");
+                // Time of day held in a date field with the time subtype.
+                field.SetType(SAPbobsCOM.BoFieldTypes.db_Date);
+                field.SetSubType(SAPbobsCOM.BoFldSubTypes.st_Time);
+                fields.Add(field);
+            }
+            {
+                IUDOField field = new UDOTableField();
+                field.SetName("ToTime");
+                field.SetDescription("To Time");
+                field.SetType(SAPbobsCOM.BoFieldTypes.db_Date);
+                field.SetSubType(SAPbobsCOM.BoFldSubTypes.st_Time);
+                fields.Add(field);
+            }
+            {
+                IUDOField f = new UDOTableField();
+                f.SetName("ParentCode");
+                f.SetDescription("Parent Code");
+                f.SetType(SAPbobsCOM.BoFieldTypes.db_Alpha);
+                f.SetEditSize(8);
+                fields.Add(f);
+            }
+            return fields;
+        }
+
+        private List<IUDOTableKey> GetIndexes()
+        {
+            var indexes = new List<IUDOTableKey>();
+            // Unique over day, both times and parent, which permits several intervals per weekday
+            // but no exact duplicates within one calendar.
+            var primaryIndex = new UDOTableKey($"Index", TableName, new string[] { "Day", "FromTime", "ToTime", "ParentCode" });
+            primaryIndex.Unique = SAPbobsCOM.BoYesNoEnum.tYES;
+            indexes.Add(primaryIndex);
+            return indexes;
+        }
+    }
+}

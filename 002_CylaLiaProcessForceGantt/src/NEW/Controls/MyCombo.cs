@@ -1,0 +1,19 @@
+using System.Windows.Controls;
+
+namespace CylaLia.ProcessForce.Gantt.NEW.Controls
+{
+    public class MyCombo : ComboBox
+    {
+        public MyCombo() : base()
+        {
+            this.SelectionChanged += MyCombo_SelectionChanged;
+        }
+
+        private void MyCombo_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            // Handled keeps ordinary handlers on ancestors, such as a containing grid, from
+            // reacting to this combo's selection changes.
+            e.Handled = true;
+        }
+    }
+}

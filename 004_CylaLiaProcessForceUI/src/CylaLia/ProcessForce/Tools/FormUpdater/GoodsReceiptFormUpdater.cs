@@ -1,0 +1,15 @@
+using CylaLia.ProcessForce.Tools.FormUpdater.Engine;
+using SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tools.FormUpdater
+{
+    class GoodsReceiptFormUpdater : IFormUpdater
+    {
+        public bool UpdateForm(SAPbouiCOM.Form form, string formTypeEx)
+        {
+            // Uses the plain goods receipt layout, not the PO one; swapping paths mixes screens.
+            var success = Engine.FormUpdater.UpdateForm(form, formTypeEx, @"UI/Forms/SAP/GoodsReceipt/DORBEFEN_GoodsReceiptForm.xml");
+            return success;
+        }
+    }
+}

@@ -1,0 +1,47 @@
+using CylaLia.Core.UI.Attributes;
+using CylaLia.Core.UI.Events;
+using CylaLia.ProcessForce.Gantt.NEW.Controls.WinForms;
+using SAPbouiCOM;
+using System;
+using System.Threading.Tasks;
+
+namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
+{
+    [EnableEvent("DORBEFEN_GanttChart")]
+    internal partial class GanttChartEventHandler : ApplicationItemEvent
+    {
+        public override void OnFormResizeAfter(string FormUID, ref PItemEvent itemEvent)
+        {
+            try
+            {
+                var form = itemEvent.CurrentForm;
+                // Hidden forms are not laid out or redrawn.
+                if (form.Visible == false)
+                    return;
+                formresizer.Resize(ref form);
+
+                var item = form.Items.Item("gantt");
+                ActiveX axItem = item.Specific;
+                GantXControl gantControl = axItem.Object;
+                var resizeAction = (Action)(() =>
+                {
+                    // Gives the form and chart layout a short head start, so the redraw runs
+                    // against the control's new size rather than the old one.
+                    System.Threading.Thread.Sleep(50);
+                    gantControl.Refresh();
+                });
+                // The redraw runs on a background task, so the resize handler returns at once.
+                Task task = new Task(resizeAction);
+                task.Start();
+            }
+            catch { }
+        }
+
+        public override bool HandleEvent(ref PItemEvent itemEvent)
+        {
+            // Claims only events whose form type matches this handler's form type.
+            bool val = itemEvent.FormTypeEx == FormType;
+            return val;
+        }
+    }
+}

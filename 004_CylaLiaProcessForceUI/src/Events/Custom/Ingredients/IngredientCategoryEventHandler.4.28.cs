@@ -1,0 +1,37 @@
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Attributes;
+
+namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients
+{
+    /// <summary>
+    /// Binds this handler to the form type "DORBEFEN_IdgCategory"; events from other forms never reach
+    /// it.
+    /// </summary>
+    [EnableEvent("DORBEFEN_IdgCategory")]
+    class IngredientCategoryEventHandler : ApplicationItemEvent
+    {
+        /// <summary>
+        /// Empty overrides: unload, activate, deactivate, close and resize of this form take no
+        /// extra action here.
+        /// </summary>
+        public override void OnFormUnLoadBefore(string FormUID, ref PItemEvent itemEvent)
+        {
+        }
+
+        public override void OnFormActivateBefore(string FormUID, ref PItemEvent itemEvent)
+        {
+        }
+
+        public override void OnFormDeactivateBefore(string FormUID, ref PItemEvent itemEvent)
+        {
+        }
+
+        public override void OnFormCloseBefore(string FormUID, ref PItemEvent itemEvent)
+        {
+        }
+
+        public override void OnFormResizeBefore(string FormUID, ref PItemEvent itemEvent)
+        {
+        }
+    }
+}

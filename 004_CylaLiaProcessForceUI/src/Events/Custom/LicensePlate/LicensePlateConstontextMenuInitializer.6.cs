@@ -1,0 +1,41 @@
+using System.Collections.Generic;
+using CylaLia.Core.SystemKeys;
+using CylaLia.Core.UI;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
+using SAPbouiCOM;
+using PostSharp.Patterns.Diagnostics;
+using IForm = CylaLia.Core.UI.Forms.IForm;
+
+namespace CylaLia.ProcessForce.UI.Events.Custom.LicensePlate
+{
+    [Log]
+    internal partial class LicensePlateConstontextMenuInitializer : ApplicationRightClickEvent
+    {
+        static LicensePlateConstontextMenuInitializer()
+        {
+            LicensePlateFormUid = string.Empty;
+        }
+
+        public override void OnRightClickBefore(ref PContextMenuInfo eventInfo, bool BubbleEvent, string formTypeEx)
+        {
+            // Only handles right-clicks whose event reports exactly two form types; any other
+            // count returns before the menu is touched.
+            if (eventInfo.FormTypeCount != 2) return;
+            // Convert.ToInt32 throws on a non-numeric FormTypeEx, so this relies on the second
+            // check only running for numeric form types.
+            if (System.Convert.ToInt32(eventInfo.FormTypeEx) != CustomForms.PPL.TradingActivity.Production) return;
+
+            Dictionary<string, IMenuItem> toAdd;
+
+            // Runs first because it fills toAdd, which the production-order step reads next.
+            InitializeLicensePlatePopupMenu(ref eventInfo, out toAdd);
+
+            InitializeProductionOrderPopupMenu(ref eventInfo, toAdd);
+        }
+
+        public override void OnRightClickAfter(ref PContextMenuInfo eventInfo, bool BubbleEvent, string formTypeEx)
+        {
+        }
+    }
+}

@@ -1,0 +1,136 @@
+using System.Drawing;
+using CylaLia.Core.UI.Attributes;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Tools;
+using CylaLia.ProcessForce.API.Documents.ManufacturingOrder;
+using CylaLia.ProcessForce.Tools.Schedule;
+using SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
+{
+    [EnableEvent("DORBEFEN_MORSEMRESH")]
+    class MORScheduleResultsEventHandler : ApplicationItemEvent
+    {
+        #region Handlers
+
+        /// <summary>
+        /// Restores the cell's font colour by copying it from the cell one column to the left, so
+        /// it assumes that neighbour was never marked and that colNumber is at least 1.
+        /// </summary>
+        private void UnmarkOriginalDeliveryDateTimeOnRed(Grid grd, int row, int colNumber)
+        {
+            var originalColor = grd.CommonSetting.GetCellFontColor(row, colNumber - 1);
+            grd.CommonSetting.SetCellFontColor(row, colNumber, originalColor);
+            grd.CommonSetting.SetCellFontStyle(row, colNumber, BoFontStyle.fs_Plain);
+        }
+
+        private void MarkOriginalDeliveryDateTimeOnRed(Grid grd, int row, int colNumber)
+        {
+            Color color = Color.FromArgb(255, 0, 0);
+            // The grid takes colour as a packed integer with red in the low byte and blue in the
+            // high byte, the reverse of ARGB; pure red (255,0,0) packs to 255.
+            var red = color.R | (color.G << 8) | (color.B << 16);
+            grd.CommonSetting.SetCellFontColor(row, colNumber, red);
+            grd.CommonSetting.SetCellFontStyle(row, colNumber, BoFontStyle.fs_Bold);
+        }
+
+        [PostSharp.Patterns.Diagnostics.LogAttribute]
+        public override void OnChooseFromListAfter(string FormUID, ref PItemEvent itemEvent)
+        {
+            // Each lookup list is told apart by its UID, so these strings must match the UIDs
+            // defined on the form.
+            if (itemEvent.CFL_Event.ChooseFromListUID == "RtgCodeCFL")
+            {
+                DataTable selectedRow = itemEvent.CFL_Event.SelectedObjects;
+                // A cancelled pick gives no selection, in which case neither the model nor the
+                // grid is touched.
+                if (selectedRow != null)
+                {
+                    ScheduleResultModel scheduleResultModel = (ScheduleResultModel)FormDataHolder.GetResource(FormUID, "Model");
+                    var gridDataTable = itemEvent.CurrentForm.DataSources.DataTables.Item("Data");
+                    // The grid may be sorted, so the visible row is mapped to its data-table row
+                    // before indexing the model's results, which must stay in the same order as
+                    // the "Data" table.
+                    int row = (itemEvent.CurrentForm.Items.Item("9").Specific as Grid).GetDataTableRowIndex(itemEvent.Row);
+                    IManufacturingOrder order = scheduleResultModel.Results.Results[row];
+                    order.U_RtgCode = selectedRow.GetValue("U_RtgCode", 0);
+                    // The grid is written at the visible row itself, not the mapped index, so both
+                    // the model order and the grid cell are updated to keep them in step.
+                    gridDataTable.SetValue("Routing", itemEvent.Row, selectedRow.GetValue("U_RtgCode", 0));
+                }
+            }
+            else if (itemEvent.CFL_Event.ChooseFromListUID == "WarehouseCFL")
+            {
+                DataTable selectedRow = itemEvent.CFL_Event.SelectedObjects;
+                if (selectedRow != null)
+                {
+                    ScheduleResultModel scheduleResultModel = (ScheduleResultModel)FormDataHolder.GetResource(FormUID, "Model");
+                    var gridDataTable = itemEvent.CurrentForm.DataSources.DataTables.Item("Data");
+                    int row = (itemEvent.CurrentForm.Items.Item("9").Specific as Grid).GetDataTableRowIndex(itemEvent.Row);
+                    IManufacturingOrder order = scheduleResultModel.Results.Results[row];
+                    order.U_Warehouse = selectedRow.GetValue("WhsCode", 0);
+                    gridDataTable.SetValue("Warehouse", itemEvent.Row, selectedRow.GetValue("WhsCode", 0));
+                }
+            }
+            else if (itemEvent.CFL_Event.ChooseFromListUID == "DORBEFEN_ManufacOrd_From")
+            {
+                // Only the first selected row is used; with no rows the filter keeps its previous
+                // value.
+                if (itemEvent.CFL_Event.SelectedObjects.Rows.Count > 0)
+                {
+                    // The order's DocNum is read as an int and stored as text in the user data
+                    // source that feeds the "from" filter.
+                    int morNumber = itemEvent.CFL_Event.SelectedObjects.GetValue("DocNum", 0);
+
+                    itemEvent.CurrentForm.DataSources.UserDataSources.Item("morNo_f").Value = morNumber.ToString();
+                }
+            }
+            else if (itemEvent.CFL_Event.ChooseFromListUID == "DORBEFEN_ManufacOrd_To")
+            {
+                if (itemEvent.CFL_Event.SelectedObjects.Rows.Count > 0)
+                {
+                    int morNumber = itemEvent.CFL_Event.SelectedObjects.GetValue("DocNum", 0);
+
+                    itemEvent.CurrentForm.DataSources.UserDataSources.Item("morNo_t").Value = morNumber.ToString();
+                }
+            }
+            else if (itemEvent.CFL_Event.ChooseFromListUID == "DORBEFEN_ItemCode_From")
+            {
+                if (itemEvent.CFL_Event.SelectedObjects.Rows.Count > 0)
+                {
+                    string itemCode = itemEvent.CFL_Event.SelectedObjects.GetValue("ItemCode", 0);
+
+                    itemEvent.CurrentForm.DataSources.UserDataSources.Item("item_f").Value = itemCode;
+                }
+            }
+            else if (itemEvent.CFL_Event.ChooseFromListUID == "DORBEFEN_ItemCode_To")
+            {
+                if (itemEvent.CFL_Event.SelectedObjects.Rows.Count > 0)
+                {
+                    string itemCode = itemEvent.CFL_Event.SelectedObjects.GetValue("ItemCode", 0);
+
+                    itemEvent.CurrentForm.DataSources.UserDataSources.Item("item_t").Value = itemCode;
+                }
+            }
+            else if(itemEvent.CFL_Event.ChooseFromListUID == "DORBEFEN_ResourceCode_From")
+            {
+                if (itemEvent.CFL_Event.SelectedObjects.Rows.Count > 0)
+                {
+                    string rescode = itemEvent.CFL_Event.SelectedObjects.GetValue("U_RscCode", 0);
+
+                    itemEvent.CurrentForm.DataSources.UserDataSources.Item("rscNo_f").Value = rescode;
+                }
+            }
+            else if (itemEvent.CFL_Event.ChooseFromListUID == "DORBEFEN_ResourceCode_To")
+            {
+                if (itemEvent.CFL_Event.SelectedObjects.Rows.Count > 0)
+                {
+                    string rescode = itemEvent.CFL_Event.SelectedObjects.GetValue("U_RscCode", 0);
+
+                    itemEvent.CurrentForm.DataSources.UserDataSources.Item("rscNo_t").Value = rescode;
+                }
+            }
+        }
+        #endregion Handlers
+    }
+}

@@ -1,0 +1,410 @@
+using System;
+using System.IO;
+using System.Linq;
+using CylaLia.Core.DI.Database;
+using CylaLia.Core.UI.Attributes;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
+using CylaLia.ProcessForce.API.Core;
+using CylaLia.ProcessForce.API.Core.Factory;
+using CylaLia.ProcessForce.API.Documents.ObjectData;
+using CylaLia.ProcessForce.API.Documents.ObjectData.ChildTables;
+using CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem;
+using CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder;
+using CylaLia.ProcessForce.API.Enumerators;
+using CylaLia.ProcessForce.UI.Forms.Custom.BasicInitialization;
+using CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintainableItem;
+
+
+namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableItem
+{
+    [EnableEvent("DORBEFEN_MainItem")]
+    internal class MaintainableItemEventHandler : ApplicationItemEvent
+    {
+        public override void OnComboSelectAfter(string FormUID, ref PItemEvent itemEvent)
+        {
+            SAPbouiCOM.Form form = itemEvent.CurrentForm;
+            SAPbouiCOM.Items Items = form.Items;
+            try
+            {
+                // The meter controls are only rebuilt when the combo value actually changed.
+                if (!itemEvent.ItemChanged) return;
+                if (itemEvent.ItemUID == "ItmTypeCmb")
+                {
+                    IMaintainableItem maintainableItem = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OPMI);
+                    maintainableItem.LoadFromForm(form);
+
+                    // Meter controls are set between load and write-back, so any values the helper
+                    // changes on the document reach the form.
+                    MaintainableItemUITools.SetMeterCharacteristicControls(form, maintainableItem);
+                    maintainableItem.LoadToForm(form);
+                }
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(Items);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
+            }
+        }
+
+        public override void OnItemPressedAfter(string FormUID, ref PItemEvent itemEvent)
+        {
+            SAPbouiCOM.Form form = itemEvent.CurrentForm;
+            try
+            {
+                switch (itemEvent.ItemUID)
+                {
+                    case "CrMtOrdBtn"://prepare data for maintenance order
+                        IMaintainableItem maintainableItem1 = UdoFactoryClass.CreateDocument("",ObjectTypes.DORBEFEN_OPMI);
+                        maintainableItem1.LoadFromForm(form);
+
+                        // The order form opens unfilled. It is frozen while it is loaded, filled
+                        // from the item and written back, and always unfrozen and released, even
+                        // if copying fails.
+                        SAPbouiCOM.Form order = CylaLia.Core.UI.Forms.FormDispatcher.Dispatch("DORBEFEN_MainOrd").LoadForm();
+                        try
+                        {
+                            order.Freeze(true);
+                            IMaintenanceOrder maintenanceOrder = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OPMO);
+                            maintenanceOrder.LoadFromForm(order);
+
+                            // Code, description, class, category and assignment fields are copied
+                            // from the item on screen. Nothing is copied from the saved record, so
+                            // unsaved edits are carried over.
+                            maintenanceOrder.U_MICode = maintainableItem1.Code;
+                            maintenanceOrder.U_MIName = maintainableItem1.U_Description;
+                            maintenanceOrder.U_MIClassCode = maintainableItem1.U_MIClass;
+                            maintenanceOrder.U_MICategoryCode = maintainableItem1.U_MICategory;
+                            maintenanceOrder.U_AssignedBy = maintainableItem1.U_AssignedBy;
+                            maintenanceOrder.U_AssignedTo = maintainableItem1.U_AssignedTo;
+                            maintenanceOrder.LoadToForm(order);
+                        }
+                        finally
+                        {
+                            order.Freeze(false);
+                            CylaLia.Core.DI.Tools.Memory.ReleaseComObject(order);
+                        }
+                        break;
+
+                    case "AssgndOCbx":
+                        IMaintainableItem maintainableItem3 = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OPMI);
+                        maintainableItem3.LoadFromForm(form);
+
+                        // Unchecking "assigned objects" clears the dependent fields before they
+                        // are written back. Control access is then updated in both cases.
+                        if (maintainableItem3.U_AssignedObjects == YesNoType.ynNo)
+                        {
+                            MaintainableItemUITools.ClearAssignedObjectsFields(maintainableItem3);
+                            maintainableItem3.LoadToForm(form);
+                        }
+
+                        MaintainableItemUITools.SetAssignedObjectsControlsAccess(form, maintainableItem3);
+                        break;
+                    case "ParFzdCbx":
+                        IMaintainableItem maintainableItem4 = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OPMI);
+                        maintainableItem4.LoadFromForm(form);
+
+                        MaintainableItemUITools.SetMeterCharacteristicControls(form, maintainableItem4);
+
+                        maintainableItem4.LoadToForm(form);
+                        break;
+                    default:
+                        // Any other pressed item is passed on as a possible tab click. Unknown IDs
+                        // match no case and only unfreeze the form and release the settings.
+                        ChangeFolder(form, itemEvent.ItemUID);
+                        break;
+                }
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
+            }
+        }
+
+        public override void OnDoubleClickBefore(string FormUID, ref PItemEvent itemEvent)
+        {
+            if (itemEvent.ItemUID == "DORBEFEN_MIT2" && itemEvent.ColUID == "Path")
+            {
+                SAPbouiCOM.Form form = itemEvent.CurrentForm;
+                try
+                {
+                    form.Freeze(true);
+                    IMaintainableItem maintainableItem = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OPMI);
+                    maintainableItem.LoadFromForm(form);
+                    // Event rows are 1-based and attachment lines are 0-based, so row 1 maps to
+                    // line 0.
+                    maintainableItem.Attachments.SetCurrentLine(itemEvent.Row - 1);
+                    if (!String.IsNullOrEmpty(maintainableItem.Attachments.U_Path))
+                    {
+                        // A filled path is joined with the file name before the dialog opens, so a
+                        // folder "C:\docs" and file "a.pdf" become "C:\docs\a.pdf". The
+                        // after-handler splits this back into folder and name. An empty path only
+                        // sets the flag that the after-handler reads.
+                        maintainableItem.Attachments.U_Path = Path.Combine(maintainableItem.Attachments.U_Path, maintainableItem.Attachments.U_FileName);
+                        maintainableItem.LoadToForm(form);
+                    }
+                    else
+                    {
+                        MaintainableItemForm.IsFileDialogDisplayed = true;
+                         }
+                }
+                finally
+                {
+                    form.Freeze(false);
+                }
+            }
+        }
+
+
+        public override void OnDoubleClickAfter(string FormUID, ref PItemEvent itemEvent)
+        {
+            if (itemEvent.ItemUID == "DORBEFEN_MIT2" && itemEvent.ColUID == "Path")
+            {
+                SAPbouiCOM.Form form = itemEvent.CurrentForm;
+                try
+                {
+                    form.Freeze(true);
+                    IMaintainableItem maintainableItem = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OPMI);
+                    maintainableItem.LoadFromForm(form);
+
+                    // The flag set before the double click means the path cell was empty and a
+                    // file dialog was expected. It is reset first, so a later double click does
+                    // not reuse it.
+                    if (MaintainableItemForm.IsFileDialogDisplayed)
+                    {
+                        MaintainableItemForm.IsFileDialogDisplayed = false;
+                        maintainableItem.Attachments.SetCurrentLine(itemEvent.Row - 1);
+                        if (!String.IsNullOrEmpty(maintainableItem.Attachments.U_Path))
+                        {
+                            var path = maintainableItem.Attachments.U_Path;
+                            // The full path chosen in the dialog is split into folder and file
+                            // name, and the attachment date is set to today.
+                            maintainableItem.Attachments.U_Path = System.IO.Path.GetDirectoryName(path);
+                            maintainableItem.Attachments.U_AttDate = DateTime.Today;
+                            maintainableItem.Attachments.U_FileName = System.IO.Path.GetFileName(path);
+                            // Add mode is left as it is. Any other mode is switched to update so
+                            // the changed attachment line is saved.
+                            if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
+                            {
+                                form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
+                            }
+                        }
+                    }
+                    else // user clicked cancel
+                    {
+                        maintainableItem.Attachments.SetCurrentLine(itemEvent.Row - 1);
+                        maintainableItem.Attachments.U_Path = System.IO.Path.GetDirectoryName(maintainableItem.Attachments.U_Path);
+                    }
+                    maintainableItem.LoadToForm(form);
+                }
+                finally
+                {
+                    form.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Control access for assigned objects follows each form status change, such as switching
+        /// to add or find mode.
+        /// </summary>
+        public override void OnFormStatusChanged(ref PMenuEvent menuEvent)
+        {
+            SAPbouiCOM.Form form = menuEvent.CurrentForm;
+            IMaintainableItem maintainableItem = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OPMI);
+            maintainableItem.LoadFromForm(form);
+
+            MaintainableItemUITools.SetAssignedObjectsControlsAccess(form, maintainableItem);
+        }
+    
+
+        //Validating
+        public override void OnValidateBefore(string FormUID, ref PItemEvent itemEvent)
+        {
+            if (itemEvent.ItemChanged)
+            { }
+
+        }
+        public override void OnValidateAfter(string FormUID, ref PItemEvent itemEvent)
+        {
+            if (itemEvent.ItemChanged)
+            {
+                if (ItemsToValidate.Contains(itemEvent.ItemUID))
+                {
+                    SAPbouiCOM.Form form = itemEvent.CurrentForm;
+                    try
+                    {
+                        form.Freeze(true);
+                        IMaintainableItem maintainableItem = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OPMI);
+                        maintainableItem.LoadFromForm(form);
+
+                        // SAP Business One stores an empty date as 1899-12-30, so that value, like
+                        // MinValue and MaxValue, is treated as unset and replaced with today. The
+                        // Substring(0, 10) check only matches when the current culture formats
+                        // dates year-first, and Substring throws if ToString yields fewer than 10
+                        // characters.
+                        if (maintainableItem.U_CommissionDate == DateTime.MinValue ||
+                            maintainableItem.U_CommissionDate == DateTime.MaxValue ||
+                            maintainableItem.U_CommissionDate.ToString().Substring(0, 10) == "1899-12-30")
+
+                            maintainableItem.U_CommissionDate = System.DateTime.Today;
+
+                        // Dependent name and type fields are cleared when their key field is
+                        // empty, so a removed code leaves no stale description behind.
+                        if (String.IsNullOrEmpty(maintainableItem.U_ParentMICode))
+                        {
+                            maintainableItem.U_ParentMIName = "";
+                            maintainableItem.U_ParentMIType = MaintainableItemType.mitNA;
+                        }
+                        if (String.IsNullOrEmpty(maintainableItem.U_ItemCode))
+                        {
+                            maintainableItem.U_ItemName = "";
+                            maintainableItem.U_RevisionCode = "";
+                            maintainableItem.U_EquipmentCard = "";
+                        }
+                        if (string.IsNullOrEmpty(maintainableItem.U_MIClass))
+                        {
+                            maintainableItem.U_MICategory = "";
+                        }
+                        if (string.IsNullOrEmpty(maintainableItem.U_FixedAssetNo))
+                        {
+                            maintainableItem.U_FixedAssetName = "";
+                        }
+                        maintainableItem.LoadToForm(form);
+                    }
+                    finally
+                    {
+                        form.Freeze(false);
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
+                    }
+                }
+            }
+        }
+
+        public override bool HandleEvent(ref PItemEvent itemEvent)
+        {
+            // Only events from forms of this type are handled.
+            return itemEvent.FormTypeEx == "DORBEFEN_MainItem";
+        }
+
+        private void SetTextBoxValue(SAPbouiCOM.Form form, string itemId, string value)
+        {
+            var Items = form.Items;
+            var item = Items.Item(itemId);
+            var editText = item.Specific as SAPbouiCOM.EditText;
+            try
+            {
+                editText.Value = value;
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(editText);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(item);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(Items);
+            }
+        }
+
+        /// <summary>
+        /// Matrix-bearing tabs enable form settings for their matrix. Tabs with no matrix disable
+        /// them. The form is frozen on every known tab, and the finally block always unfreezes it.
+        /// </summary>
+        private void ChangeFolder(SAPbouiCOM.Form form, string itemId)
+        {
+            var settings = form.Settings;
+            try
+            {
+                switch (itemId)
+                {
+                    case "MiDetTab":
+                        form.Freeze(true);
+                        settings.Enabled = false;
+                        break;
+                    case "EffMetTab":
+                        form.Freeze(true);
+                        settings.Enabled = true;
+                        settings.MatrixUID = "DORBEFEN_MIT1";
+                        break;
+                    case "FinTab":
+                        form.Freeze(true);
+                        settings.Enabled = false;
+                        break;
+                    case "RmkTab":
+                        form.Freeze(true);
+                        settings.Enabled = false;
+                        break;
+                    case "ActTab":
+                        form.Freeze(true);
+                        settings.Enabled = true;
+                        settings.MatrixUID = "DORBEFEN_MIT3";
+                        break;
+                    case "AttTab":
+                        form.Freeze(true);
+                        settings.Enabled = true;
+                        settings.MatrixUID = "DORBEFEN_MIT2";
+                        break;
+                    case "PointsTab":
+                        form.Freeze(true);
+                        settings.Enabled = true;
+                        settings.MatrixUID = "DORBEFEN_MIT4";
+                        break;
+                    case "AspectsTab":
+                        form.Freeze(true);
+                        settings.Enabled = true;
+                        settings.MatrixUID = "DORBEFEN_MIT5";
+                        break;
+                    case "AspPonsTab":
+                        form.Freeze(true);
+                        settings.Enabled = true;
+                        settings.MatrixUID = "DORBEFEN_MIT6";
+                        break;
+                    case "CondsTab":
+                        form.Freeze(true);
+                        settings.Enabled = true;
+                        settings.MatrixUID = "DORBEFEN_MIT7";
+                        break;
+                    // This tab has no matrix of its own. It disables settings and then selects the
+                    // points tab, which raises that tab's own press event.
+                    case "InsPntTab":
+                        form.Freeze(true);
+
+                        settings.Enabled = false;
+                        var Items = form.Items;
+                        var item = Items.Item("PointsTab");
+                        var folder = item.Specific as SAPbouiCOM.Folder;
+                        try
+                        {
+                            folder.Select();
+                        }
+                        finally
+                        {
+                            CylaLia.Core.DI.Tools.Memory.ReleaseComObject(folder);
+                            CylaLia.Core.DI.Tools.Memory.ReleaseComObject(item);
+                            CylaLia.Core.DI.Tools.Memory.ReleaseComObject(Items);
+                        }
+                        break;
+                }
+            }
+            finally
+            {
+                form.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(settings);
+            }
+        }
+
+        private static string GetEffectiveMeterUnitType(string emType)
+        {
+            CylaLia.Core.DI.Database.QueryManager manager = new CylaLia.Core.DI.Database.QueryManager();
+            manager.SimpleTableName = "@DORBEFEN_OEMT";
+            manager.SetSimpleResultFields("U_MeterUnit");
+            manager.SetSimpleWhereFields("Code");
+            using (CylaLia.Core.DI.Database.CTRecordset rs = manager.ExecuteSimpleParameters("", emType))
+            {
+                // An empty string is returned when no meter type row has this code.
+                if (rs.RecordCount > 0)
+                    return rs.Fields.Item("U_MeterUnit").Value;
+                return "";
+            }
+        }
+    }
+}

@@ -1,0 +1,314 @@
+using CylaLia.Core.Connection;
+using CylaLia.Core.DI.Tools;
+using CylaLia.Core.Exceptions;
+using CylaLia.Core.UI.Attributes;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Tools;
+using CylaLia.Core.UI.Tools.DataSelector;
+using CylaLia.ProcessForce.API.Core;
+using CylaLia.ProcessForce.API.Core.Factory;
+using CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule;
+using CylaLia.ProcessForce.Tools;
+using CylaLia.ProcessForce.UI.Forms.Custom.DataSelector;
+using SAPbouiCOM;
+using System;
+using System.Collections.Generic;
+
+namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
+{
+    [EnableEvent("DORBEFEN_PMSchedule")]
+    partial class ScheduleEventHandler : ApplicationItemEvent
+    {
+        public ScheduleEventHandler() : base()
+        {
+            CurrentTemplateRowNo = -1;
+            ItemsToValidate = new List<string>(1);
+            ItemsToValidate.Add("CodeTbx");
+            ItemsToValidate.Add("MiCodeTbx");
+            ItemsToValidate.Add("MetTypeTbx");
+            ItemsToValidate.Add("DORBEFEN_PMS1");
+            ItemsToValidate.Add("DORBEFEN_PMS2");
+            ItemsToValidate.Add("DORBEFEN_PMS3");
+            ItemsToValidate.Add("DORBEFEN_PMS4");
+            ItemsToValidate.Add("DORBEFEN_PMS5");
+            ItemsToValidate.Add("DORBEFEN_PMS6");
+            ItemsToValidate.Add("DORBEFEN_PMS7");
+            ItemsToValidate.Add("DORBEFEN_PMS8");
+            ItemsToValidate.Add("DORBEFEN_PMS9");
+            ItemsToValidate.Add("CT_PFPMS10");
+            ItemsToValidate.Add("CT_PFPMS11");
+            CurrentTemplateRowNo = -1;
+            formresizer = new FormResizeInfo(Environment.CurrentDirectory + "\\UI/Forms/Custom/PlantMaintenance/Schedule/ScheduleForm.xml");
+            formRestoreAdjHelper = new FormRestoreAdjustHelper();
+        }
+
+
+        public override void OnMatrixLoadBefore(string FormUID, ref PItemEvent itemEvent)
+        {
+            var form = itemEvent.CurrentForm;
+            var ds = form.DataSources;
+            var userDataSources = ds.UserDataSources;
+            var loadUds = userDataSources.Item("Load");
+            try
+            {
+                // Each pending load swallows one matrix load event: the event is cancelled and the
+                // "Load" counter is decreased by one. A value of 2 cancels the next two loads. An
+                // empty or non-numeric value throws, and the empty catch then lets the event go
+                // through.
+                var load = Convert.ToInt32(loadUds.ValueEx);
+                if (load > 0)
+                {
+                    base.SetBubbleEvent(false);
+                    loadUds.ValueEx = (load - 1).ToString();
+                }
+            }
+            catch
+            {
+
+            }
+            finally
+            {
+                // COM references are released in reverse order of acquisition, including on the
+                // exception path.
+                Memory.ReleaseComObject(loadUds);
+                Memory.ReleaseComObject(userDataSources);
+                Memory.ReleaseComObject(ds);
+                Memory.ReleaseComObject(form);
+            }
+        }
+
+        internal static void ClearMaterialListData(Form form)
+        {
+            var ds = form.DataSources;
+            var userDataSources = ds.UserDataSources;
+            var rTempMO = userDataSources.Item("RTempMO");
+            var rMLCode = userDataSources.Item("RMLCode");
+            var rMLDesc = userDataSources.Item("RMLDesc");
+            var rMLClass = userDataSources.Item("RMLClass");
+
+            try
+            {
+                rTempMO.ValueEx = "";
+                rMLCode.ValueEx = "";
+                rMLDesc.ValueEx = "";
+                rMLClass.ValueEx = "";
+            }
+            finally
+            {
+                Memory.ReleaseComObject(rMLClass);
+                Memory.ReleaseComObject(rMLDesc);
+                Memory.ReleaseComObject(rMLCode);
+                Memory.ReleaseComObject(rTempMO);
+                Memory.ReleaseComObject(userDataSources);
+                Memory.ReleaseComObject(ds);
+            }
+        }
+
+
+        internal static void LoadMaterialTemplates(Form form, ISchedule udo)
+        {
+            var items = form.Items;
+            var item = items.Item("RTempMoCmb");
+            var combo = item.Specific as ComboBox;
+            var validities = combo.ValidValues;
+            try
+            {
+                // Removes entries from the last index down to 0, so the indices still to be
+                // removed stay valid as the list shrinks.
+                for (int i = (validities.Count - 1); i >= 0; i--)
+                {
+                    validities.Remove(i, BoSearchKey.psk_Index);
+                }
+
+                foreach (IRouteTemplate rt in udo.RouteTemplates)
+                {
+                    // Routing templates without a template code get no combo entry. The entry's
+                    // value is the template line number and its description is the template code.
+                    if (!String.IsNullOrEmpty(rt.U_TemplateCode))
+                    {
+                        // GetCurrentTemplateLineNo later parses this value back to an int through
+                        // "RTempMO".
+                        validities.Add(rt.U_LineNum.ToString(), rt.U_TemplateCode);
+                    }
+                }
+
+            }
+            finally
+            {
+                Memory.ReleaseComObject(validities);
+                Memory.ReleaseComObject(combo);
+                Memory.ReleaseComObject(item);
+                Memory.ReleaseComObject(items);
+            }
+        }
+
+        int GetCurrentTemplateLineNo(Form form)
+        {
+            var ds = form.DataSources;
+            var userDataSources = ds.UserDataSources;
+            var rTempMO = userDataSources.Item("RTempMO");
+            try
+            {
+                // An empty selection returns -1, which means no material template is chosen.
+                if (String.IsNullOrEmpty(rTempMO.ValueEx))
+                {
+                    return -1;
+                }
+
+                return Convert.ToInt32(rTempMO.ValueEx);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(rTempMO);
+                Memory.ReleaseComObject(userDataSources);
+                Memory.ReleaseComObject(ds);
+            }
+        }
+
+
+        public override void OnComboSelectAfter(string FormUID, ref PItemEvent itemEvent)
+        {
+            var form = itemEvent.CurrentForm;
+            try
+            {
+                if (itemEvent.ItemChanged)
+                {
+                    switch (itemEvent.ItemUID)
+                    {
+                        case "RTempMoCmb":
+                            try
+                            {
+                                // The form stays frozen while the materials and tools matrices are
+                                // reloaded, and the finally block always unfreezes it.
+                                form.Freeze(true);
+                                // ltNumber is -1 when the combo selection is cleared, and it is
+                                // still passed on to both loaders.
+                                var ltNumber = GetCurrentTemplateLineNo(form);
+                                LoadMaterial(form, ltNumber);
+                                LoadTools(form, ltNumber);
+                            }
+                            finally
+                            {
+                                form.Freeze(false);
+                            }
+                            break;
+                        case "DORBEFEN_PMS1":
+                            switch (itemEvent.ColUID)
+                            {
+                                case "PeEveryTyp":
+                                case "FreqWarTyp":
+                                    form.Freeze(true);
+                                    try
+                                    {
+                                        ISchedule udo = UdoFactoryClass.CreateDocument("", ObjectTypes.Schedule);
+                                        (udo as UIUDOBean).LoadFromForm(form);
+                                        // The matrix row is 1-based and the current line index is
+                                        // 0-based, so row 1 maps to line 0.
+                                        udo.ServicedMIs.SetCurrentLine(itemEvent.Row - 1);
+                                        // The constraint check runs before the recalculation. If
+                                        // it throws, the dates are not recalculated and nothing is
+                                        // written back, so the form keeps the values the user
+                                        // entered.
+                                        udo.ServicedMIs.CheckFrequencyWarningConstraints();
+                                        udo.ServicedMIs.CalculateTriggerAndRequredDate(false);
+                                        (udo as UIUDOBean).LoadToForm(form);
+                                    }
+                                    catch (Exception e)
+                                    {
+                                        // Validation failures reach the user only as a short
+                                        // status bar error.
+                                        ConnectionHolder.Application.StatusBar.SetText(e.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                                        base.SetBubbleEvent(false);
+                                    }
+                                    finally
+                                    {
+                                        form.Freeze(false);
+                                    }
+                                    break;
+
+                            }
+                            break;
+                        case "PEveryTCmb":
+                        case "FWarnTCmb":
+                            form.Freeze(true);
+                            try
+                            {
+                                ISchedule udo = UdoFactoryClass.CreateDocument("", ObjectTypes.Schedule);
+                                (udo as UIUDOBean).LoadFromForm(form);
+                                // This checks the header frequency and warning types only. The
+                                // document is never loaded back into the form, so no values change
+                                // here.
+                                udo.CheckFrequencyWarningConstraints();
+                            }
+                            catch (Exception e)
+                            {
+                                ConnectionHolder.Application.StatusBar.SetText(e.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                                base.SetBubbleEvent(false);
+                            }
+                            finally
+                            {
+                                form.Freeze(false);
+                            }
+                            break;
+
+                    }
+                }
+            }
+            finally
+            {
+                Memory.ReleaseComObject(form);
+            }
+        }
+
+        public override void OnDataSelectionAfter(string FormUid, SortedList<int, Dictionary<string, object>> data)
+        {
+            // Reacts only when a data selector is open and the selection came back to a schedule
+            // form, so selections made for other forms are ignored.
+            if (String.IsNullOrEmpty(DataSelectorHolder.FormUid) || ConnectionHolder.Application.Forms.Item(FormUid).TypeEx != "DORBEFEN_PMSchedule")
+                return;
+            var form = ConnectionHolder.Application.Forms.Item(FormUid);
+            try
+            {
+                form.Freeze(true);
+                // Acts only when at least one row with fields was selected and a template row is
+                // set. Only the first selected row is used.
+                if (data.Count > 0 && data[data.Keys[0]].Count > 0 && CurrentTemplateRowNo >= 0)
+                {
+                    ISchedule udo = UdoFactoryClass.CreateDocument("", ObjectTypes.Schedule);
+                    (udo as UIUDOBean).LoadFromForm(form);
+                    // The "Code" field of the selected row identifies the template whose data is
+                    // copied into line CurrentTemplateRowNo.
+                    string Code = data[data.Keys[0]]["Code"].ToString();
+                    GetTemplateData(Code, udo, CurrentTemplateRowNo);
+                    // The material list selection is cleared before the combo is rebuilt, so a
+                    // line number from before the template was replaced is not left selected.
+                    ClearMaterialListData(form);
+                    LoadMaterialTemplates(form, udo);
+                    (udo as UIUDOBean).LoadToForm(form);
+                    // Copying template data is a change, so a saved record moves to update mode
+                    // and the user has to save it again.
+                    if (form.Mode == BoFormMode.fm_OK_MODE)
+                        form.Mode = BoFormMode.fm_UPDATE_MODE;
+                }
+            }
+            catch (Exception err)
+            {
+                // Errors are registered instead of rethrown. The finally block still closes the
+                // selector and resets the row.
+                ExceptionHandler.RegisterError(err.Message, true, err);
+            }
+            finally
+            {
+                form.Freeze(false);
+                // The selector and its holder are disposed on every exit path, so a later
+                // selection cannot reach this form through a stale FormUid.
+                DataSelectorForm.Dispose();
+                DataSelectorHolder.Dispose();
+                Memory.ReleaseComObject(form);
+                // The template row resets to -1 after every selection, so the next selection
+                // copies nothing until a row is set again.
+                CurrentTemplateRowNo = -1;
+            }
+        }
+    }
+}

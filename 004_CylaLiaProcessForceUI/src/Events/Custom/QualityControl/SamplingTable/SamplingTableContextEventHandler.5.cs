@@ -1,0 +1,30 @@
+using CylaLia.Core.UI.Attributes;
+using CylaLia.Core.UI.Events;
+using CylaLia.ProcessForce.API.UI.Tools;
+
+namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.SamplingTable
+{
+    [EnableEvent("DORBEFEN_SamplingTbl")]
+    internal class SamplingTableContextEventHandler : ApplicationContextMenuEvent
+    {
+        public override void OnMenuClickBefore(ref PMenuEvent menuEvent, bool BubbleEvent)
+        {
+            if (menuEvent.MenuUID == "1281" || menuEvent.MenuUID == "1282")
+            {
+                // The form is stored before the menu action runs so the after handler can focus a
+                // field on it.
+                mForm = menuEvent.CurrentForm;
+            }
+        }
+
+        public override void OnMenuClickAfter(ref PMenuEvent menuEvent, bool BubbleEvent)
+        {
+            // Must match the same menu IDs as the before handler, or the stored form could be
+            // unset or stale.
+            if (menuEvent.MenuUID == "1281" || menuEvent.MenuUID == "1282")
+            {
+                FormTools.SetFocusOnEditTextItem(mForm, "sampCodTbx");
+            }
+        }
+    }
+}

@@ -1,0 +1,55 @@
+using CylaLia.Core.UI.Events;
+using CylaLia.ProcessForce.API.Core;
+using CylaLia.Core.UI.Attributes;
+using CylaLia.ProcessForce.API.Documents.ReasonCode;
+using SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.UI.Events.Custom.ReasonCodes
+{
+	[EnableEvent("DORBEFEN_ReasonCodes")]
+	class ReasonCodesEventHandler : ApplicationItemEvent
+    {
+        #region Constructors
+
+        public ReasonCodesEventHandler() : base() { }
+		#endregion
+		#region Methods
+
+		public override void OnChooseFromListAfter(string FormUID, ref PItemEvent itemEvent)
+		{
+            Form frm = itemEvent.CurrentForm;
+            // Freezing stops the form from repainting during the reload; the finally block always
+            // unfreezes it, even after an error.
+            frm.Freeze(true);
+            try
+            {
+                ChooseFromListEvent cflEvent = itemEvent.CFL_Event;
+                if (cflEvent == null) { frm.Freeze(false); throw new System.NullReferenceException(); }
+                DataTable objects = cflEvent.SelectedObjects;
+                // Only the first selected row is used, so a multi-selection keeps the first group
+                // code.
+                string code = (string)objects.GetValue("U_ReasonGrpCode", 0);
+                if (string.IsNullOrEmpty(code)) { throw new System.NullReferenceException(); }
+                var rc = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.typeReasonCodes) as IReasonCode;
+                if (rc == null) { throw new System.NullReferenceException(); }
+                (rc as UIUDOBean).LoadFromForm(frm);
+                rc.U_ReasonGroup = code;
+                (rc as UIUDOBean).LoadToForm(frm);
+                // Writing the group through code does not mark the form as changed, so OK mode is
+                // moved to update mode to enable saving.
+                if (frm.Mode == BoFormMode.fm_OK_MODE) { frm.Mode = BoFormMode.fm_UPDATE_MODE; }
+            }
+            catch (UDOException) { }
+            catch (System.Exception) { }
+            finally { frm.Freeze(false); }
+
+        }
+
+		public override bool HandleEvent(ref PItemEvent itemEvent)
+		{
+			return itemEvent.FormTypeEx.Equals("DORBEFEN_ReasonCodes");
+		}
+
+		#endregion
+	}
+}

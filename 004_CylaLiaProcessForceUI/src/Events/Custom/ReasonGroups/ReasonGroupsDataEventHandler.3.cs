@@ -1,0 +1,70 @@
+using System;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Attributes;
+using CylaLia.Core.UI.Events;
+using CylaLia.ProcessForce.API.Core;
+using CylaLia.ProcessForce.API.Core.Factory;
+using SAPbouiCOM;
+using UDOException = CylaLia.ProcessForce.API.Core.UDOException;
+
+namespace CylaLia.ProcessForce.UI.Events.Custom.ReasonGroups
+{
+    /// <summary>
+    /// Registers this handler for the reason groups form type, so it acts only on that form.
+    /// </summary>
+    [EnableEvent("DORBEFEN_ReasonGroups")]
+    internal class ReasonGroupsDataEventHandler : ApplicationDataEvent
+    {
+        public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
+        {
+            try
+            {
+                // Uses the form that is active when the add fires, not one looked up from
+                // businessObjectInfo.
+                Form activeForm = ConnectionHolder.Application.Forms.ActiveForm;
+                // An empty formUID is passed because the document is filled from activeForm below.
+                API.Documents.ReasonGroup.IReasonGroup document =
+                    UdoFactoryClass.CreateDocument(formUID: string.Empty, objectType: ObjectTypes.ReasonGroup) as
+                        API.Documents.ReasonGroup.IReasonGroup;
+                if (document == null)
+                {
+                    SetBubbleEvent(false);
+                }
+
+                try
+                {
+                    ((document as UIUDOBean)).LoadFromForm(activeForm);
+                    SetBubbleEvent(((document as UIUDOBean)).LoadToFormBeforeAdd(activeForm));
+                }
+                catch (UDOException exception)
+                {
+                    // Any failure cancels the add and shows the exception text instead of letting
+                    // it propagate.
+                    SetBubbleEvent(false, exception.Message);
+                }
+                catch (Exception exception)
+                {
+                    SetBubbleEvent(false, exception.Message);
+                }
+            }
+            catch (Exception exception)
+            {
+                throw;
+            }
+        }
+
+        public override bool HandleEvent(ref PBusinessObjectInfo businessObjectInfo)
+        {
+            try
+            {
+                // The match is exact and case-sensitive, so other form types are ignored.
+                return businessObjectInfo.FormTypeEx.Equals("DORBEFEN_ReasonGroups") || false;
+
+            }
+            catch (Exception exception)
+            {
+                throw;
+            }
+        }
+    }
+}

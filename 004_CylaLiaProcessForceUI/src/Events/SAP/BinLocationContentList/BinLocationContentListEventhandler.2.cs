@@ -1,0 +1,27 @@
+using CylaLia.Core.UI.Attributes;
+using CylaLia.Core.UI.Events;
+using CylaLia.ProcessForce.UI.Events.SAP.BinLocationContentListSelection;
+
+
+namespace CylaLia.ProcessForce.UI.Events.SAP.BinLocationContentList
+{
+    [EnableEvent("1470000164")]
+    class BinLocationContentListEventhandler : ApplicationItemEvent
+    {
+        public override void OnFormLoadBefore(string FormUID, ref PItemEvent itemEvent)
+        {
+            // One-shot flag: it is reset before hiding so only the next list opened after the
+            // selection screen loses its back button.
+            if (BinLocationContentListSelectionEventhandler.DisableBack)
+            {
+                BinLocationContentListSelectionEventhandler.DisableBack = false;
+                itemEvent.CurrentForm.Items.Item("1470000007").Visible = false;
+            }
+        }
+
+        public override bool HandleEvent(ref PItemEvent itemEvent)
+        {
+            return 1470000164 == itemEvent.FormType;
+        }
+    }
+}

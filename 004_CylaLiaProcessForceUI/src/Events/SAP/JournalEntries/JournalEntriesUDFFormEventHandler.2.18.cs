@@ -1,0 +1,41 @@
+using CylaLia.Core.UI.Attributes;
+using CylaLia.Core.UI.Events;
+
+namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
+{
+    /// <summary>
+    /// The attribute ties this handler to form type "-392"; the handler receives events only for
+    /// that form type.
+    /// </summary>
+    [EnableEvent("-392")]
+    internal class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
+    {
+        /// <summary>
+        /// Each override only forwards to the base class with the same ref event, so behaviour
+        /// matches not overriding at all.
+        /// </summary>
+        public override void OnDragBefore(string FormUID, ref PItemEvent itemEvent)
+        {
+            base.OnDragBefore(FormUID, ref itemEvent);
+        }
+        public override void OnDragAfter(string FormUID, ref PItemEvent itemEvent)
+        {
+            base.OnDragAfter(FormUID, ref itemEvent);
+        }
+
+        public override void OnComboSelectAfter(string FormUID, ref PItemEvent itemEvent)
+        {
+            base.OnComboSelectAfter(FormUID, ref itemEvent);
+        }
+
+        public override void OnComboSelectBefore(string FormUID, ref PItemEvent itemEvent)
+        {
+            base.OnComboSelectBefore(FormUID, ref itemEvent);
+        }
+
+        public override void OnDataSourceLoadAfter(string FormUID, ref PItemEvent itemEvent)
+        {
+            base.OnDataSourceLoadAfter(FormUID, ref itemEvent);
+        }
+    }
+}

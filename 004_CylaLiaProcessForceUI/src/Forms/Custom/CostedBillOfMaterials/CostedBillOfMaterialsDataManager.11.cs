@@ -1,0 +1,6 @@
+namespace CylaLia.ProcessForce.UI.Forms.Custom.CostedBillOfMaterials
+{
+    public partial class CostedBillOfMaterialsDataManager
+    {
+    }
+}

@@ -1,0 +1,58 @@
+namespace CylaLia.ProcessForce.UI.Forms.Custom.ItemGroup
+{
+    using CylaLia.Core.UI.Attributes;
+    using CylaLia.ProcessForce.API;
+
+    using SAPbouiCOM;
+
+    using Application = SAPbouiCOM.Application;
+
+    /// <summary>
+    /// Registers form type "DORBEFEN_OIGroup" under menu "DORBEFEN_37" for the Lite or Advanced licence.
+    /// </summary>
+    [LoadForm("DORBEFEN_OIGroup", @"UI/Forms/Custom/ItemGroup/DORBEFEN_ItemGroupForm.xml", new[] { "DORBEFEN_37" }, RequiredLicenceType.ProcessForceLite,
+        RequiredLicenceType.ProcessForceAdvanced)]
+
+    // ReSharper disable once InconsistentNaming
+    internal class ItemGroupForm : CylaLia.Core.UI.Forms.AbstractFormInitializer
+    {
+        public ItemGroupForm(Application application)
+            : base(application)
+        {
+        }
+
+        public override void InitializeForm(Form form)
+        {
+            // Freeze and unfreeze bracket setup so the form paints once, fully configured.
+            form.Freeze(true);
+            // Restricts the form to find, add and OK modes.
+            form.SupportedModes = (int)BoFormMode.fm_FIND_MODE | (int)BoFormMode.fm_ADD_MODE | (int)BoFormMode.fm_OK_MODE;
+
+            form.Visible = true;
+            form.Freeze(false);
+        }
+
+        internal class Controls
+        {
+        }
+
+        internal class DataSources
+        {
+            internal class DataTables
+            {
+            }
+
+            internal class DbDataSources
+            {
+            }
+
+            internal class UserDataSources
+            {
+            }
+        }
+
+        internal class ChooseFromLists
+        {
+        }
+    }
+}

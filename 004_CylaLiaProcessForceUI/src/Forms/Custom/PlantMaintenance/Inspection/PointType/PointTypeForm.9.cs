@@ -1,0 +1,96 @@
+namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.Inspection.PointType
+{
+    using System;
+    using CylaLia.Core.DI.Database;
+    using CylaLia.Core.Exceptions;
+    using CylaLia.Core.UI.Attributes;
+    using CylaLia.Core.UI.Forms;
+    using CylaLia.ProcessForce.API.Core.Records.PLanMaintenance.Inspection;
+    using SAPbobsCOM;
+    using SAPbouiCOM;
+    /// <summary>
+    /// Loaded for the DORBEFEN_InsPntType object and only when both ProcessForce and PlantMaintenance
+    /// licences are present.
+    /// </summary>
+    [LoadForm("UI/Forms/Custom/PlantMaintenance/Inspection/PointType/PointTypeForm.xml", new string[] {"DORBEFEN_InsPntType"}, RequiredLicenceType.ProcessForce, RequiredLicenceType.PlantMaintenance)]
+    class PointTypeForm : AbstractFormInitializer
+    {
+        public PointTypeForm(SAPbouiCOM.Application application)
+            : base(application)
+        { }
+        public override void InitializeForm(SAPbouiCOM.Form form)
+        {
+            try
+            {
+                // Freezing stops the grid from redrawing on every loaded row; the finally block
+                // always unfreezes, even when loading throws.
+                form.Freeze(true);
+                var data = PointTypeManager.GetDatabaseData();
+                PointTypeManager.LoadData(form, data);
+
+                // The empty row comes after the stored records, so a new entry is always typed at
+                // the bottom of the grid.
+                PointTypeManager.AddEmptyRow(form);
+
+            }
+            catch (Exception e)
+            {
+                ExceptionHandler.RegisterErrorAndDisplay(e.Message, true, e);
+            }
+            finally
+            {
+                // The form is shown even after an error, so a failed load still leaves a usable
+                // screen.
+                form.VisibleEx = true;
+                form.Freeze(false);
+            }
+        }
+        internal class Controls
+        {
+
+            internal class Data
+            {
+
+                internal class Columns
+                {
+                }
+            }
+        }
+
+        internal class DataSources
+        {
+
+            internal class UserDataSources
+            {
+            }
+
+            internal class DataTables
+            {
+
+                internal class Data
+                {
+
+                    internal class Columns
+                    {
+                    }
+                }
+
+                internal class DeletedData
+                {
+
+                    internal class Columns
+                    {
+                    }
+                }
+            }
+        }
+
+        internal class ChooseFromLists
+        {
+        }
+
+        internal class ContextMenu
+        {
+        }
+    }
+}

@@ -1,0 +1,32 @@
+namespace CylaLia.ProcessForce.UI.Forms.Custom.PreferredVendors
+{
+    using SAPbouiCOM;
+
+    internal partial class PreferredVendorsForm
+    {
+        internal sealed partial class Controls
+        {
+            /// <summary>
+            /// Header ids: the item code field and its label.
+            /// </summary>
+            internal class Header
+            {
+                public const string ItemCodeId = "ItemCode";
+                public const string ItemCodeLabelId = "ItemCodeLbl";
+            }
+
+            internal class Rows
+            {
+                /// <summary>
+                /// Grid holding one vendor per row; BPCode is its business partner column.
+                /// </summary>
+                public const string VendorRowsId = "Grid0";
+
+                internal class Columns
+                {
+                    public const string BPCode = "BPCode";
+                }
+            }
+        }
+    }
+}

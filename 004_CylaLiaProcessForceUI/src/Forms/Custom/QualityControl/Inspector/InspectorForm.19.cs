@@ -1,0 +1,72 @@
+using CylaLia.Core.Attributes;
+using CylaLia.Core.Exceptions;
+using CylaLia.Core.UI;
+using CylaLia.Core.UI.Attributes;
+using CylaLia.Core.UI.Forms;
+using CylaLia.Core.UI.Tools;
+using SAPbouiCOM;
+using System;
+
+namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.Inspector
+{
+    /// <summary>
+    /// Loads this layout file under the form type name; the screen is only offered when both the
+    /// QualityControl and Standard licences are present.
+    /// </summary>
+    [LoadForm("DORBEFEN_Inspector", "UI/Forms/Custom/QualityControl/Inspector/DORBEFEN_InspectorForm.xml", new[] { "DORBEFEN_46" }, RequiredLicenceType.QualityControl, RequiredLicenceType.Standard)]
+    internal class InspectorForm : AbstractFormInitializer
+    {
+        public InspectorForm(Application application) : base(application) { }
+
+        public override void InitializeForm(Form form)
+        {
+            try
+            {
+                form.Freeze(true);
+            }
+            catch (System.Exception e)
+            {
+                // A start-up failure is both shown on the status bar and logged, and is not
+                // rethrown, so the form still opens.
+                StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_FormInitError", new object[] { e.Message });
+                ExceptionHandler.RegisterError(e.Message, true, e);
+            }
+            finally
+            {
+                // Runs whether or not the freeze call failed, so the form is always shown and
+                // unfrozen; without this a failure could leave it hidden or frozen.
+                form.Visible = true;
+                form.Freeze(false);
+            }
+        }
+
+        internal class Controls
+        {
+            public Controls()
+            {
+            }
+        }
+
+        internal class DataSources
+        {
+            public DataSources()
+            {
+            }
+
+            internal class UserDataSources
+            {
+                public UserDataSources()
+                {
+                }
+            }
+        }
+
+        // Empty grouping for this form's choose-from-list references.
+        internal class ChooseFromLists
+        {
+            public ChooseFromLists()
+            {
+            }
+        }
+    }
+}

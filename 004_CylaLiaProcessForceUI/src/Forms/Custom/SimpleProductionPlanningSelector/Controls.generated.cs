@@ -1,0 +1,22 @@
+namespace CylaLia.ProcessForce.UI.Forms.Custom.SimpleProductionPlanningSelector {
+    using CylaLia.Core.UI.Forms.Interfaces;
+    using SAPbouiCOM;
+    
+    
+    internal partial class SimpleProductionPlanningSelectorForm {
+        
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("CylaLia.Core.Generator", "2.0.19.1")]
+        internal partial class Controls {
+            
+            public Controls() {
+            }
+        }
+        
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("CylaLia.Core.Generator", "2.0.19.1")]
+        internal partial class DataSources {
+            
+            public DataSources() {
+            }
+        }
+    }
+}
