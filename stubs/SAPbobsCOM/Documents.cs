@@ -1,0 +1,327 @@
+// Stand-in for the ERP's DI API (SAPbobsCOM): marketing and inventory documents (Documents) and
+// stock transfers (StockTransfer) over the client's document tables (OIGE/IGE1, OPDN/PDN1,
+// OPCH/PCH1, OWTR/WTR1, ODRF/DRF1 ...). Add numbers the document (series in NNM1) and writes
+// header and lines; GetByKey reads them; Update writes them back; Cancel/Close set the status.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using System.Xml;
+
+namespace SAPbobsCOM
+{
+    internal static class DocumentTables
+    {
+        internal static readonly Dictionary<BoObjectTypes, string> Header = new Dictionary<BoObjectTypes, string>
+        {
+            { BoObjectTypes.oInvoices, "OINV" }, { BoObjectTypes.oCreditNotes, "ORIN" }, { BoObjectTypes.oDeliveryNotes, "ODLN" },
+            { BoObjectTypes.oReturns, "ORDN" }, { BoObjectTypes.oOrders, "ORDR" }, { BoObjectTypes.oQuotations, "OQUT" },
+            { BoObjectTypes.oPurchaseInvoices, "OPCH" }, { BoObjectTypes.oPurchaseCreditNotes, "ORPC" },
+            { BoObjectTypes.oPurchaseDeliveryNotes, "OPDN" }, { BoObjectTypes.oPurchaseReturns, "ORPD" },
+            { BoObjectTypes.oPurchaseOrders, "OPOR" }, { BoObjectTypes.oPurchaseQuotations, "OPQT" },
+            { BoObjectTypes.oPurchaseRequest, "OPRQ" }, { BoObjectTypes.oInventoryGenEntry, "OIGN" },
+            { BoObjectTypes.oInventoryGenExit, "OIGE" }, { BoObjectTypes.oDrafts, "ODRF" }, { BoObjectTypes.oStockTransferDraft, "ODRF" },
+            { BoObjectTypes.oCorrectionPurchaseInvoice, "OCPI" }, { BoObjectTypes.oCorrectionPurchaseInvoiceReversal, "OCPV" },
+            { BoObjectTypes.oCorrectionInvoice, "OCSI" }, { BoObjectTypes.oCorrectionInvoiceReversal, "OCSV" },
+            { BoObjectTypes.oStockTransfer, "OWTR" }, { BoObjectTypes.oInventoryTransferRequest, "OWTQ" },
+        };
+
+        internal static string Lines(string header)
+        {
+            return header.Substring(1) + "1";
+        }
+
+        /// <summary>The document number: the next number of the given series, else of the object's
+        /// default series (ONNM), else one more than the highest.</summary>
+        internal static int NextDocNum(NpgsqlCommandFactory f, string table, string objType, int series)
+        {
+            if (series <= 0)
+            {
+                series = Sql.Int(f.Scalar("SELECT \"DfltSeries\" FROM \"ONNM\" WHERE \"ObjectCode\" = @p0", objType));
+            }
+            if (series > 0)
+            {
+                object next = f.Scalar("UPDATE \"NNM1\" SET \"NextNumber\" = \"NextNumber\" + 1 WHERE \"Series\" = @p0 RETURNING \"NextNumber\" - 1", series);
+                if (next != null)
+                {
+                    return Convert.ToInt32(next);
+                }
+            }
+            return DiRecord.NextKey(f, table, "DocNum");
+        }
+    }
+
+    /// <summary>A document with header and lines (Documents and StockTransfer).</summary>
+    public abstract partial class DocumentBase<TLines> : DiRecord where TLines : DocumentLinesBase, new()
+    {
+        private readonly BoObjectTypes type;
+        private readonly TLines lines = new TLines();
+
+        internal DocumentBase(Company company, BoObjectTypes type) : base(company)
+        {
+            this.type = type;
+            lines.SetTable(DocumentTables.Lines(DocumentTables.Header[type]));
+            if (type == BoObjectTypes.oStockTransferDraft)
+            {
+                S("ObjType", ((int)BoObjectTypes.oStockTransfer).ToString(CultureInfo.InvariantCulture));
+            }
+            else if (type != BoObjectTypes.oDrafts)
+            {
+                S("ObjType", ((int)type).ToString(CultureInfo.InvariantCulture));
+            }
+        }
+
+        internal override string HeaderTable { get { return DocumentTables.Header[type]; } }
+        internal override string KeyColumn { get { return "DocEntry"; } }
+        internal override IEnumerable<DiRowLines> LineSets { get { yield return lines; } }
+        internal override string ObjectCode { get { return G("ObjType", string.Empty); } }
+
+        public TLines Lines { get { return lines; } }
+
+        public int DocEntry { get { return G("DocEntry", 0); } }
+        public int DocNum { get { return G("DocNum", 0); } set { S("DocNum", value); } }
+        public int Series { get { return G("Series", 0); } set { S("Series", value); } }
+        public DateTime DocDate { get { return G("DocDate", new DateTime(1899, 12, 30)); } set { S("DocDate", value); } }
+        public DateTime DocDueDate { get { return G("DocDueDate", new DateTime(1899, 12, 30)); } set { S("DocDueDate", value); } }
+        public DateTime TaxDate { get { return G("TaxDate", new DateTime(1899, 12, 30)); } set { S("TaxDate", value); } }
+        public string CardCode { get { return G("CardCode", string.Empty); } set { S("CardCode", value); } }
+        public string CardName { get { return G("CardName", string.Empty); } set { S("CardName", value); } }
+        public string Comments { get { return G("Comments", string.Empty); } set { S("Comments", value); } }
+        public string JournalMemo { get { return G("JrnlMemo", string.Empty); } set { S("JrnlMemo", value); } }
+        public string Requester { get { return G("Requester", string.Empty); } set { S("Requester", value); } }
+        public DateTime RequriedDate { get { return G("ReqDate", new DateTime(1899, 12, 30)); } set { S("ReqDate", value); } }
+        public int BPL_IDAssignedToInvoice { get { return G("BPLId", 0); } set { S("BPLId", value); } }
+
+        /// <summary>The object type of the document (for drafts: of the document it stands for).</summary>
+        public BoObjectTypes DocObjectCode
+        {
+            get { return (BoObjectTypes)int.Parse(G("ObjType", "0"), CultureInfo.InvariantCulture); }
+            set { S("ObjType", ((int)value).ToString(CultureInfo.InvariantCulture)); }
+        }
+
+        public bool GetByKey(int DocEntry)
+        {
+            return Load(DocEntry);
+        }
+
+        internal override object BeforeAdd(NpgsqlCommandFactory f)
+        {
+            if (!lines.Rows.Any())
+            {
+                throw new DiException(-5002, "The document has no lines");
+            }
+            if (G("ObjType", string.Empty).Length == 0)
+            {
+                throw new DiException(-5002, "The draft's document type (DocObjectCode) is missing");
+            }
+            int entry = NextKey(f, HeaderTable, "DocEntry");
+            var now = DateTime.Now;
+            S("DocEntry", entry);
+            if (G("DocNum", 0) <= 0)
+            {
+                S("DocNum", DocumentTables.NextDocNum(f, HeaderTable, G("ObjType", string.Empty), G("Series", 0)));
+            }
+            if (!Row.ContainsKey("DocDate")) S("DocDate", now.Date);
+            if (!Row.ContainsKey("DocDueDate")) S("DocDueDate", G("DocDate", now.Date));
+            if (!Row.ContainsKey("TaxDate")) S("TaxDate", G("DocDate", now.Date));
+            S("DocStatus", "O");
+            S("CANCELED", "N");
+            S("UserSign", Company.UserSignature);
+            S("CreateDate", now.Date);
+            return entry;
+        }
+
+        internal override void Check(NpgsqlCommandFactory f)
+        {
+            string card = G("CardCode", string.Empty);
+            if (card.Length > 0)
+            {
+                object name = f.Scalar("SELECT \"CardName\" FROM \"OCRD\" WHERE \"CardCode\" = @p0", card);
+                if (name == null)
+                {
+                    throw new DiException(-5002, "Invalid BP code: " + card);
+                }
+                if (!Row.ContainsKey("CardName")) S("CardName", name);
+            }
+            foreach (var row in lines.Rows)
+            {
+                object item;
+                if (row.TryGetValue("ItemCode", out item) && item is string code && code.Length > 0
+                    && f.Scalar("SELECT 1 FROM \"OITM\" WHERE \"ItemCode\" = @p0", code) == null)
+                {
+                    throw new DiException(-5002, "Invalid item code: " + code);
+                }
+            }
+        }
+
+        public int Cancel()
+        {
+            return SetStatus("\"CANCELED\" = 'Y', \"DocStatus\" = 'C'");
+        }
+
+        public int Close()
+        {
+            return SetStatus("\"DocStatus\" = 'C'");
+        }
+
+        private int SetStatus(string set)
+        {
+            return Company.Run(f =>
+            {
+                if (f.Execute("UPDATE " + Sql.Q(HeaderTable) + " SET " + set + " WHERE \"DocEntry\" = @p0 AND \"DocStatus\" = 'O'", DocEntry) == 0)
+                {
+                    throw new DiException(-5006, "The document " + DocEntry + " is not open");
+                }
+            });
+        }
+
+        /// <summary>The document as XML: BOM/BO with the header row and the lines' rows.</summary>
+        public string GetAsXML()
+        {
+            var sb = new StringBuilder();
+            using (var w = XmlWriter.Create(sb))
+            {
+                w.WriteStartElement("BOM");
+                w.WriteStartElement("BO");
+                w.WriteStartElement("AdmInfo");
+                w.WriteElementString("Object", G("ObjType", string.Empty));
+                w.WriteEndElement();
+                WriteRows(w, HeaderTable, new[] { Row });
+                WriteRows(w, lines.Table, lines.Rows);
+                w.WriteEndElement();
+                w.WriteEndElement();
+            }
+            return sb.ToString();
+        }
+
+        private static void WriteRows(XmlWriter w, string table, IEnumerable<Dictionary<string, object>> rows)
+        {
+            w.WriteStartElement(table);
+            foreach (var r in rows)
+            {
+                w.WriteStartElement("row");
+                foreach (var p in r.Where(p => !p.Key.StartsWith("\u0001")))
+                {
+                    w.WriteElementString(XmlConvert.EncodeLocalName(p.Key), Recordset.Text(p.Value));
+                }
+                w.WriteEndElement();
+            }
+            w.WriteEndElement();
+        }
+    }
+
+    public abstract partial class DocumentLinesBase : DiRowLines
+    {
+        private string table;
+
+        internal void SetTable(string table)
+        {
+            this.table = table;
+        }
+
+        internal override string Table { get { return table; } }
+        internal override string KeyColumn { get { return "DocEntry"; } }
+        internal override string OrderColumn { get { return "LineNum"; } }
+
+        internal override void Prepare(Dictionary<string, object> row, int n)
+        {
+            row["LineNum"] = n;
+            row["VisOrder"] = n;
+            row["LineStatus"] = row.TryGetValue("LineStatus", out var s) && s != null ? s : "O";
+        }
+
+        public int LineNum { get { return G("LineNum", CurrentIndex); } }
+        public string ItemCode { get { return G("ItemCode", string.Empty); } set { S("ItemCode", value); } }
+        public string ItemDescription { get { return G("Dscription", string.Empty); } set { S("Dscription", value); } }
+        public double Quantity { get { return G("Quantity", 0d); } set { S("Quantity", value); } }
+        public string WarehouseCode { get { return G("WhsCode", string.Empty); } set { S("WhsCode", value); } }
+        public string FromWarehouseCode { get { return G("FromWhsCod", string.Empty); } set { S("FromWhsCod", value); } }
+        public double UnitPrice { get { return G("PriceBefDi", 0d); } set { S("PriceBefDi", value); S("Price", value); } }
+        public double Price { get { return G("Price", 0d); } set { S("Price", value); } }
+        public string Currency { get { return G("Currency", string.Empty); } set { S("Currency", value); } }
+        public double DiscountPercent { get { return G("DiscPrcnt", 0d); } set { S("DiscPrcnt", value); } }
+        public int UoMEntry { get { return G("UomEntry", 0); } set { S("UomEntry", value); } }
+        public string MeasureUnit { get { return G("unitMsr", string.Empty); } set { S("unitMsr", value); } }
+        public double UnitsOfMeasurment { get { return G("NumPerMsr", 0d); } set { S("NumPerMsr", value); } }
+        public BoYesNoEnum UseBaseUnits { get { return G("UseBaseUn", BoYesNoEnum.tNO); } set { S("UseBaseUn", value); } }
+        public DateTime RequiredDate { get { return G("PQTReqDate", new DateTime(1899, 12, 30)); } set { S("PQTReqDate", value); } }
+        public double RequiredQuantity { get { return G("PQTReqQty", 0d); } set { S("PQTReqQty", value); } }
+        public DateTime ShipDate { get { return G("ShipDate", new DateTime(1899, 12, 30)); } set { S("ShipDate", value); } }
+        public string LineVendor { get { return G("LineVendor", string.Empty); } set { S("LineVendor", value); } }
+        public int AgreementNo { get { return G("AgrNo", 0); } set { S("AgrNo", value); } }
+        public string AccountCode { get { return G("AcctCode", string.Empty); } set { S("AcctCode", value); } }
+        public string CostingCode { get { return G("OcrCode", string.Empty); } set { S("OcrCode", value); } }
+        public string ProjectCode { get { return G("Project", string.Empty); } set { S("Project", value); } }
+        public int BaseType { get { return G("BaseType", -1); } set { S("BaseType", value); } }
+        public int BaseEntry { get { return G("BaseEntry", 0); } set { S("BaseEntry", value); } }
+        public int BaseLine { get { return G("BaseLine", 0); } set { S("BaseLine", value); } }
+        public double LineTotal { get { return G("LineTotal", 0d); } set { S("LineTotal", value); } }
+        public BatchNumbers BatchNumbers { get { return Nested<BatchNumbers>("BatchNumbers"); } }
+        public SerialNumbers SerialNumbers { get { return Nested<SerialNumbers>("SerialNumbers"); } }
+    }
+
+    /// <summary>The batch numbers given for a document line.</summary>
+    public partial class BatchNumbers : DiLines
+    {
+        public string BatchNumber { get { return Get("BatchNumber", string.Empty); } set { Set("BatchNumber", value); } }
+        public double Quantity { get { return Get("Quantity", 0d); } set { Set("Quantity", value); } }
+        public DateTime ExpiryDate { get { return Get("ExpiryDate", new DateTime(1899, 12, 30)); } set { Set("ExpiryDate", value); } }
+        public DateTime ManufacturingDate { get { return Get("ManufacturingDate", new DateTime(1899, 12, 30)); } set { Set("ManufacturingDate", value); } }
+        public DateTime AddmisionDate { get { return Get("AddmisionDate", new DateTime(1899, 12, 30)); } set { Set("AddmisionDate", value); } }
+        public string Location { get { return Get("Location", string.Empty); } set { Set("Location", value); } }
+        public string Notes { get { return Get("Notes", string.Empty); } set { Set("Notes", value); } }
+        public string ManufacturerSerialNumber { get { return Get("ManufacturerSerialNumber", string.Empty); } set { Set("ManufacturerSerialNumber", value); } }
+        public string InternalSerialNumber { get { return Get("InternalSerialNumber", string.Empty); } set { Set("InternalSerialNumber", value); } }
+        public int BaseLineNumber { get { return Get("BaseLineNumber", 0); } set { Set("BaseLineNumber", value); } }
+    }
+
+    /// <summary>The serial numbers given for a document line.</summary>
+    public partial class SerialNumbers : DiLines
+    {
+        public string InternalSerialNumber { get { return Get("InternalSerialNumber", string.Empty); } set { Set("InternalSerialNumber", value); } }
+        public string ManufacturerSerialNumber { get { return Get("ManufacturerSerialNumber", string.Empty); } set { Set("ManufacturerSerialNumber", value); } }
+        public int SystemSerialNumber { get { return Get("SystemSerialNumber", 0); } set { Set("SystemSerialNumber", value); } }
+        public string BatchID { get { return Get("BatchID", string.Empty); } set { Set("BatchID", value); } }
+        public double Quantity { get { return Get("Quantity", 0d); } set { Set("Quantity", value); } }
+        public DateTime ExpiryDate { get { return Get("ExpiryDate", new DateTime(1899, 12, 30)); } set { Set("ExpiryDate", value); } }
+        public DateTime ManufactureDate { get { return Get("ManufactureDate", new DateTime(1899, 12, 30)); } set { Set("ManufactureDate", value); } }
+        public DateTime ReceptionDate { get { return Get("ReceptionDate", new DateTime(1899, 12, 30)); } set { Set("ReceptionDate", value); } }
+        public DateTime WarrantyStart { get { return Get("WarrantyStart", new DateTime(1899, 12, 30)); } set { Set("WarrantyStart", value); } }
+        public DateTime WarrantyEnd { get { return Get("WarrantyEnd", new DateTime(1899, 12, 30)); } set { Set("WarrantyEnd", value); } }
+        public string Location { get { return Get("Location", string.Empty); } set { Set("Location", value); } }
+        public string Notes { get { return Get("Notes", string.Empty); } set { Set("Notes", value); } }
+        public int BaseLineNumber { get { return Get("BaseLineNumber", 0); } set { Set("BaseLineNumber", value); } }
+    }
+
+    public partial class Document_Lines : DocumentLinesBase
+    {
+    }
+
+    public partial class Documents : DocumentBase<Document_Lines>
+    {
+        internal Documents(Company company, BoObjectTypes type) : base(company, type)
+        {
+        }
+
+        public string NumAtCard { get { return G("NumAtCard", string.Empty); } set { S("NumAtCard", value); } }
+        public double DiscountPercent { get { return G("DiscPrcnt", 0d); } set { S("DiscPrcnt", value); } }
+        public double DocTotal { get { return G("DocTotal", 0d); } set { S("DocTotal", value); } }
+        public string DocCurrency { get { return G("DocCur", string.Empty); } set { S("DocCur", value); } }
+    }
+
+    public partial class StockTransfer_Lines : DocumentLinesBase
+    {
+    }
+
+    public partial class StockTransfer : DocumentBase<StockTransfer_Lines>
+    {
+        internal StockTransfer(Company company, BoObjectTypes type) : base(company, type)
+        {
+        }
+
+        public string FromWarehouse { get { return G("Filler", string.Empty); } set { S("Filler", value); } }
+        public string ToWarehouse { get { return G("ToWhsCode", string.Empty); } set { S("ToWhsCode", value); } }
+        public DateTime DueDate { get { return G("DocDueDate", new DateTime(1899, 12, 30)); } set { S("DocDueDate", value); } }
+    }
+}
