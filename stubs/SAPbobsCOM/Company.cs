@@ -11,6 +11,7 @@ namespace SAPbobsCOM
     {
         internal NpgsqlConnection Connection;
         internal NpgsqlTransaction Transaction;
+        private NpgsqlTransaction stepTransaction;
         private int lastErrorCode;
         private string lastErrorDescription = string.Empty;
         private string newObjectKey = string.Empty;
@@ -36,7 +37,7 @@ namespace SAPbobsCOM
 
         public bool Connected
         {
-            get { return Connection != null && Connection.State == System.Data.ConnectionState.Open; }
+            get { return Connection != null && Connection.State == global::System.Data.ConnectionState.Open; }
         }
 
         public string CompanyName
@@ -262,9 +263,15 @@ namespace SAPbobsCOM
         internal T Step<T>(Func<NpgsqlCommandFactory, T> action)
         {
             RequireConnection();
+            if (stepTransaction != null)
+            {
+                // A step within a step runs as part of it.
+                return action(new NpgsqlCommandFactory(Connection, stepTransaction));
+            }
             if (Transaction != null)
             {
                 using (var sp = new NpgsqlCommand("SAVEPOINT di_step", Connection, Transaction)) sp.ExecuteNonQuery();
+                stepTransaction = Transaction;
                 try
                 {
                     T r = action(new NpgsqlCommandFactory(Connection, Transaction));
@@ -276,12 +283,24 @@ namespace SAPbobsCOM
                     using (var rb = new NpgsqlCommand("ROLLBACK TO SAVEPOINT di_step", Connection, Transaction)) rb.ExecuteNonQuery();
                     throw;
                 }
+                finally
+                {
+                    stepTransaction = null;
+                }
             }
             using (var tx = Connection.BeginTransaction())
             {
-                T r = action(new NpgsqlCommandFactory(Connection, tx));
-                tx.Commit();
-                return r;
+                stepTransaction = tx;
+                try
+                {
+                    T r = action(new NpgsqlCommandFactory(Connection, tx));
+                    tx.Commit();
+                    return r;
+                }
+                finally
+                {
+                    stepTransaction = null;
+                }
             }
         }
 
