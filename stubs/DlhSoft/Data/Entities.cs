@@ -1,0 +1,170 @@
+// Stand-in for the DlhSoft WPF Gantt data library (DlhSoft.Windows.Data): the managed entities a
+// chart shows (an entity wraps one item of the add-on: a task or a resource) and the managers that
+// build them from the add-on's item collections.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Linq;
+using System.Windows.Threading;
+
+namespace DlhSoft.Windows.Data
+{
+    public partial class Entity : INotifyPropertyChanged
+    {
+        private bool isVisible = true;
+
+        public object Item { get; set; }
+
+        public bool IsVisible
+        {
+            get { return isVisible; }
+            set { isVisible = value; OnPropertyChanged("IsVisible"); }
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        protected void OnPropertyChanged(string name)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
+        }
+    }
+
+    public partial class Node : Entity
+    {
+        private bool isExpanded = true;
+
+        public Node Parent { get; internal set; }
+
+        public IList<Node> Children { get; } = new List<Node>();
+
+        public bool IsExpanded
+        {
+            get { return isExpanded; }
+            set { isExpanded = value; OnPropertyChanged("IsExpanded"); }
+        }
+
+        public bool CanExpand
+        {
+            get { return Children.Count > 0 && !IsExpanded; }
+        }
+
+        public bool CanCollapse
+        {
+            get { return Children.Count > 0 && IsExpanded; }
+        }
+    }
+
+    /// <summary>A managed task: wraps an ITaskItem; its times are the item's.</summary>
+    public partial class Task : Node
+    {
+        public ITaskItem TaskItem
+        {
+            get { return Item as ITaskItem; }
+        }
+
+        public new Task Parent
+        {
+            get { return base.Parent as Task; }
+        }
+
+        public DateTime Start
+        {
+            get { return TaskItem != null ? TaskItem.Start : default(DateTime); }
+            set { if (TaskItem != null) TaskItem.Start = value; }
+        }
+
+        public DateTime Finish
+        {
+            get { return TaskItem != null ? TaskItem.Finish : default(DateTime); }
+            set { if (TaskItem != null) TaskItem.Finish = value; }
+        }
+
+        public TimeSpan Effort
+        {
+            get { return TaskItem != null ? TaskItem.Effort : TimeSpan.Zero; }
+            set { if (TaskItem != null) TaskItem.Effort = value; }
+        }
+
+        /// <summary>The task's own schedule, else the manager's.</summary>
+        public Schedule Schedule
+        {
+            get { return (TaskItem != null ? TaskItem.Schedule : null) ?? ParentManager?.Schedule ?? Schedule.Continuous; }
+        }
+
+        public TaskManager ParentManager { get; internal set; }
+    }
+
+    /// <summary>A managed resource: wraps an IResourceItem.</summary>
+    public partial class Resource : Entity
+    {
+        public Schedule Schedule { get; set; }
+    }
+
+    public partial class ResourceManager
+    {
+        public ResourceManager(IEnumerable<IResourceItem> items)
+        {
+            Dispatcher = Dispatcher.CurrentDispatcher;
+            Resources = new ObservableCollection<Resource>();
+            if (items != null)
+                foreach (var item in items)
+                    Resources.Add(new Resource { Item = item });
+        }
+
+        public Dispatcher Dispatcher { get; private set; }
+
+        public ObservableCollection<Resource> Resources { get; private set; }
+
+        /// <summary>Decides which resources are shown; null shows every one.</summary>
+        public Predicate<object> VisibilityFilter { get; set; }
+
+        public Resource GetResource(IResourceItem item)
+        {
+            return Resources.FirstOrDefault(r => r.Item == item);
+        }
+    }
+
+    public partial class TaskManager
+    {
+        public TaskManager(IEnumerable<ITaskItem> items, ResourceManager assignableResourceManager, Schedule schedule, bool scheduleTasks)
+        {
+            Dispatcher = Dispatcher.CurrentDispatcher;
+            AssignableResourceManager = assignableResourceManager;
+            Schedule = schedule;
+            Tasks = new ObservableCollection<Task>();
+            var parents = new List<Task>();
+            if (items != null)
+            {
+                // Indentation makes the hierarchy: an item is the child of the nearest item above it
+                // with a smaller indentation.
+                foreach (var item in items)
+                {
+                    var task = new Task { Item = item, ParentManager = this };
+                    while (parents.Count > 0 && (parents[parents.Count - 1].TaskItem.Indentation >= item.Indentation))
+                        parents.RemoveAt(parents.Count - 1);
+                    if (parents.Count > 0)
+                    {
+                        ((Node)task).Parent = parents[parents.Count - 1];
+                        task.Parent.Children.Add(task);
+                    }
+                    parents.Add(task);
+                    Tasks.Add(task);
+                }
+            }
+        }
+
+        public Dispatcher Dispatcher { get; private set; }
+
+        public ObservableCollection<Task> Tasks { get; private set; }
+
+        public ResourceManager AssignableResourceManager { get; private set; }
+
+        public Schedule Schedule { get; set; }
+
+        public Task GetTask(ITaskItem item)
+        {
+            return Tasks.FirstOrDefault(t => t.Item == item);
+        }
+    }
+}
