@@ -1,0 +1,217 @@
+// Stand-in for the ERP client's UI API (SAPbouiCOM): the client application an add-on is attached to.
+// It raises the client's events (item, menu, form data, right click, application) and prints what the
+// user would see (status bar, message boxes) on standard output.
+using System;
+using System.Collections.Generic;
+
+namespace SAPbouiCOM
+{
+    public delegate void ItemEventHandler(string FormUID, ref ItemEvent pVal, out bool BubbleEvent);
+    public delegate void MenuEventHandler(ref MenuEvent pVal, out bool BubbleEvent);
+    public delegate void FormDataEventHandler(ref BusinessObjectInfo BusinessObjectInfo, out bool BubbleEvent);
+    public delegate void RightClickEventHandler(ref ContextMenuInfo eventInfo, out bool BubbleEvent);
+    public delegate void AppEventHandler(BoAppEventTypes EventType);
+    public delegate void LayoutKeyEventHandler(ref LayoutKeyInfo eventInfo, out bool BubbleEvent);
+    public delegate void StatusBarEventHandler(string Text, BoStatusBarMessageType MessageType);
+
+    public partial class Application : IApplication
+    {
+        private readonly StatusBar statusBar = new StatusBar();
+        private readonly Menus menus;
+        private readonly Forms forms;
+        private readonly Company company;
+
+        internal Application(string connectionString)
+        {
+            ConnectionString = connectionString;
+            menus = new Menus(this);
+            forms = new Forms(this);
+            company = new Company();
+            Language = BoLanguages.ln_English;
+            ClientType = BoClientType.ct_Desktop;
+            FontHeight = 10;
+            MetadataAutoRefresh = true;
+            statusBar.Application = this;
+            ClientMenus.Build(this);
+        }
+
+        internal string ConnectionString { get; }
+
+        public event ItemEventHandler ItemEvent;
+        public event MenuEventHandler MenuEvent;
+        public event FormDataEventHandler FormDataEvent;
+        public event RightClickEventHandler RightClickEvent;
+        public event AppEventHandler AppEvent;
+        public event LayoutKeyEventHandler LayoutKeyEvent;
+        public event StatusBarEventHandler StatusBarEvent;
+
+        public StatusBar StatusBar => statusBar;
+        public Menus Menus => menus;
+        public Forms Forms => forms;
+        public Company Company => company;
+        public BoLanguages Language { get; set; }
+        public BoClientType ClientType { get; set; }
+        public int FontHeight { get; set; }
+        public bool MetadataAutoRefresh { get; set; }
+
+        /// <summary>Prints the message box and waits for the user's answer (see the stand-in's <c>answer</c> command); returns the button number, 1 to 3.</summary>
+        public int MessageBox(string Text, int DefaultBtn = 1, string Btn1Caption = "Ok", string Btn2Caption = "", string Btn3Caption = "")
+        {
+            return Client.MessageBox(Text ?? string.Empty, DefaultBtn, Btn1Caption, Btn2Caption, Btn3Caption);
+        }
+
+        public void SetStatusBarMessage(string Text, BoMessageTime Seconds = BoMessageTime.bmt_Short, bool IsError = true)
+        {
+            statusBar.SetText(Text, Seconds, IsError ? BoStatusBarMessageType.smt_Error : BoStatusBarMessageType.smt_Warning);
+        }
+
+        public object CreateObject(BoCreatableObjectType Object)
+        {
+            switch (Object)
+            {
+                case BoCreatableObjectType.cot_FormCreationParams: return new FormCreationParams();
+                case BoCreatableObjectType.cot_MenuCreationParams: return new MenuCreationParams();
+                case BoCreatableObjectType.cot_ChooseFromListCreationParams: return new ChooseFromListCreationParams();
+                case BoCreatableObjectType.cot_Conditions: return new Conditions();
+            }
+            throw new ArgumentOutOfRangeException(nameof(Object));
+        }
+
+        /// <summary>Runs a batch of actions in the client's XML form: forms, items, valid values, menus.</summary>
+        public void LoadBatchActions(ref string XmlStr)
+        {
+            FormXml.LoadBatch(this, XmlStr);
+        }
+
+        /// <summary>Clicks a menu entry as the user would: menu events before and after, with the client's own action between.</summary>
+        public void ActivateMenuItem(string MenuUID)
+        {
+            if (!Client.ClickMenu(this, MenuUID))
+                throw new ComException("Menu - Not found: " + MenuUID);
+        }
+
+        /// <summary>Opens a client screen for a business object; the stand-in has no client screens, so it prints what would open.</summary>
+        public void OpenForm(BoFormObjectEnum FormType, string ObjectKey, string Value)
+        {
+            Client.Print("OPEN " + FormType + " " + Value);
+        }
+
+        public void SendKeys(string Keys)
+        {
+        }
+
+        public void RemoveWindowsMessage(BoWindowsMessageType Msg, bool All)
+        {
+        }
+
+        internal bool RaiseItemEvent(string formUid, ItemEvent pVal)
+        {
+            var handlers = ItemEvent;
+            if (handlers == null) return true;
+            bool bubbleAll = true;
+            foreach (ItemEventHandler handler in handlers.GetInvocationList())
+            {
+                bool bubble = true;
+                Client.Guard(() => handler(formUid, ref pVal, out bubble), "item event");
+                bubbleAll &= bubble;
+            }
+            return bubbleAll;
+        }
+
+        internal bool RaiseMenuEvent(MenuEvent pVal)
+        {
+            var handlers = MenuEvent;
+            if (handlers == null) return true;
+            bool bubbleAll = true;
+            foreach (MenuEventHandler handler in handlers.GetInvocationList())
+            {
+                bool bubble = true;
+                Client.Guard(() => handler(ref pVal, out bubble), "menu event");
+                bubbleAll &= bubble;
+            }
+            return bubbleAll;
+        }
+
+        internal bool RaiseFormDataEvent(BusinessObjectInfo info)
+        {
+            var handlers = FormDataEvent;
+            if (handlers == null) return true;
+            bool bubbleAll = true;
+            foreach (FormDataEventHandler handler in handlers.GetInvocationList())
+            {
+                bool bubble = true;
+                Client.Guard(() => handler(ref info, out bubble), "form data event");
+                bubbleAll &= bubble;
+            }
+            return bubbleAll;
+        }
+
+        internal bool RaiseRightClickEvent(ContextMenuInfo info)
+        {
+            var handlers = RightClickEvent;
+            if (handlers == null) return true;
+            bool bubbleAll = true;
+            foreach (RightClickEventHandler handler in handlers.GetInvocationList())
+            {
+                bool bubble = true;
+                Client.Guard(() => handler(ref info, out bubble), "right click event");
+                bubbleAll &= bubble;
+            }
+            return bubbleAll;
+        }
+
+        internal bool RaiseLayoutKeyEvent(LayoutKeyInfo info)
+        {
+            var handlers = LayoutKeyEvent;
+            if (handlers == null) return true;
+            bool bubbleAll = true;
+            foreach (LayoutKeyEventHandler handler in handlers.GetInvocationList())
+            {
+                bool bubble = true;
+                Client.Guard(() => handler(ref info, out bubble), "layout key event");
+                bubbleAll &= bubble;
+            }
+            return bubbleAll;
+        }
+
+        internal void RaiseAppEvent(BoAppEventTypes type)
+        {
+            var handlers = AppEvent;
+            if (handlers == null) return;
+            foreach (AppEventHandler handler in handlers.GetInvocationList())
+                Client.Guard(() => handler(type), "application event");
+        }
+
+        internal void RaiseStatusBarEvent(string text, BoStatusBarMessageType type)
+        {
+            StatusBarEvent?.Invoke(text, type);
+        }
+    }
+
+    /// <summary>The members of the client application that callers reach through the interface.</summary>
+    public partial interface IApplication
+    {
+        int MessageBox(string Text, int DefaultBtn = 1, string Btn1Caption = "Ok", string Btn2Caption = "", string Btn3Caption = "");
+    }
+
+    /// <summary>The client's company: hands out the DI API's company, connected to the same database.</summary>
+    public partial class Company
+    {
+        private SAPbobsCOM.Company diCompany;
+
+        public object GetDICompany()
+        {
+            if (diCompany == null)
+                diCompany = Client.ConnectDiCompany();
+            return diCompany;
+        }
+    }
+
+    /// <summary>The error the client's objects throw (the COM error of the real client).</summary>
+    internal partial class ComException : System.Runtime.InteropServices.COMException
+    {
+        public ComException(string message) : base(message, -7000)
+        {
+        }
+    }
+}

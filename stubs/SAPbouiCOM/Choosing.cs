@@ -1,0 +1,79 @@
+// Stand-in for the ERP client's UI API (SAPbouiCOM): the user picking a record in a choose-from-list.
+using System;
+using System.Linq;
+
+namespace SAPbouiCOM
+{
+    internal static class Choosing
+    {
+        /// <summary>Choose-from-list before; unless stopped, the record with that key (within the list's conditions)
+        /// is looked up; after, with the chosen rows in SelectedObjects; the item takes the chosen value.</summary>
+        internal static void Choose(Form form, Item item, string col, int row, string value)
+        {
+            string cflUid = ListOf(item, col);
+            if (string.IsNullOrEmpty(cflUid))
+            {
+                Client.Error("item " + item.UniqueID + (col.Length > 0 ? " column " + col : string.Empty) + " has no choose-from-list");
+                return;
+            }
+            var cfl = form.ChooseFromLists.Find(cflUid);
+            if (cfl == null)
+            {
+                Client.Error("no choose-from-list " + cflUid + " on form " + form.UniqueID);
+                return;
+            }
+            var before = (ChooseFromListEvent)ItemEvent.For(form, BoEventTypes.et_CHOOSE_FROM_LIST, true, item.UniqueID, col, row);
+            before.ChooseFromListUID = cflUid;
+            if (!form.App.RaiseItemEvent(form.UniqueID, before))
+            {
+                Client.Print("REFUSED: CHOOSE_FROM_LIST " + form.UniqueID + " " + item.UniqueID);
+                return;
+            }
+            var chosen = ObjectLists.Lookup(cfl, value);
+            if (chosen == null || chosen.Rows.Count == 0)
+            {
+                Client.Error("no record " + value + " in list " + cflUid + " (object " + cfl.ObjectType + ")");
+                return;
+            }
+            var after = (ChooseFromListEvent)ItemEvent.For(form, BoEventTypes.et_CHOOSE_FROM_LIST, false, item.UniqueID, col, row);
+            after.ChooseFromListUID = cflUid;
+            after.SelectedObjects = chosen;
+            after.ItemChanged = true;
+            form.App.RaiseItemEvent(form.UniqueID, after);
+            Fill(form, item, col, row, chosen);
+        }
+
+        private static string ListOf(Item item, string col)
+        {
+            switch (item.Specific)
+            {
+                case EditText e: return e.ChooseFromListUID;
+                case Button b: return b.ChooseFromListUID;
+                case Matrix m: return m.Columns.Find(col)?.ChooseFromListUID;
+                case Grid g: return (g.Columns.All.FirstOrDefault(c => c.UniqueID == col) as EditTextColumn)?.ChooseFromListUID;
+            }
+            return null;
+        }
+
+        /// <summary>With a ChooseFromListAlias, the client writes the chosen record's field into the edit text or cell.</summary>
+        private static void Fill(Form form, Item item, string col, int row, DataTable chosen)
+        {
+            string alias = null;
+            if (item.Specific is EditText e) alias = e.ChooseFromListAlias;
+            else if (item.Specific is Matrix m) alias = m.Columns.Find(col)?.ChooseFromListAlias;
+            if (string.IsNullOrEmpty(alias)) return;
+            string v;
+            try
+            {
+                v = Values.ToText(chosen.GetValue(alias, 0));
+            }
+            catch (Exception)
+            {
+                return;
+            }
+            if (item.Specific is EditText edit) edit.Value = v;
+            else if (item.Specific is Matrix mx && row >= 1 && row <= mx.RowCount) mx.SetCellValue(col, row, v);
+            UserActions.Changed(form, item.AffectsFormMode);
+        }
+    }
+}

@@ -1,0 +1,104 @@
+// Stand-in for the ERP client's UI API (SAPbouiCOM): the client's own menus (the main menu, the Data menu
+// with find/add/browse/rows, and the entries of client screens the add-on names) and what clicking them does.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace SAPbouiCOM
+{
+    internal static class ClientMenus
+    {
+        internal const string Modules = "43520";
+        internal const string Data = "1280";
+        internal const string Find = "1281";
+        internal const string Add = "1282";
+        internal const string Remove = "1283";
+        internal const string Cancel = "1284";
+        internal const string Restore = "1285";
+        internal const string Close = "1286";
+        internal const string Duplicate = "1287";
+        internal const string Next = "1288";
+        internal const string Previous = "1289";
+        internal const string First = "1290";
+        internal const string Last = "1291";
+        internal const string AddRow = "1292";
+        internal const string DeleteRow = "1293";
+        internal const string Refresh = "1304";
+
+        /// <summary>The client's menus an add-on finds when it attaches.</summary>
+        internal static void Build(Application app)
+        {
+            var root = app.Menus;
+            var modules = root.AddEx(new MenuCreationParams { UniqueID = Modules, String = "Modules", Type = BoMenuType.mt_POPUP });
+            var data = root.AddEx(new MenuCreationParams { UniqueID = Data, String = "Data", Type = BoMenuType.mt_POPUP });
+            foreach (var (uid, text) in new[]
+            {
+                (Find, "Find"), (Add, "Add"), (Remove, "Remove"), (Cancel, "Cancel"), (Restore, "Restore"), (Close, "Close"),
+                (Duplicate, "Duplicate"), (Next, "Next Record"), (Previous, "Previous Record"), (First, "First Record"),
+                (Last, "Last Record"), (AddRow, "Add Row"), (DeleteRow, "Delete Row"), (Refresh, "Refresh"),
+            })
+                data.SubMenus.AddEx(new MenuCreationParams { UniqueID = uid, String = text });
+            // Client screens and module menus the add-on names by number (it opens them or hangs its entries there).
+            foreach (var uid in new[] { "1300", "1611", "1763", "2563", "3073", "4353", "4358", "4369", "4370", "4371", "43542",
+                "4876", "5377", "5890", "5896", "5907", "8578", "12034", "12290", "15883" })
+                if (!root.Exists(uid))
+                    modules.SubMenus.AddEx(new MenuCreationParams { UniqueID = uid, String = "Client menu " + uid, Type = BoMenuType.mt_STRING });
+        }
+
+        /// <summary>The entries a right click offers: the form's own, and what the add-on hung under the Data menu.</summary>
+        internal static IEnumerable<MenuItem> ContextEntries(Application app, Form form)
+        {
+            var standard = new HashSet<string> { Find, Add, Remove, Cancel, Restore, Close, Duplicate, Next, Previous, First, Last, AddRow, DeleteRow, Refresh };
+            foreach (var m in form.Menu.List) yield return m;
+            foreach (var m in app.Menus.Item(Data).SubMenus.List.Where(m => !standard.Contains(m.UID) && m.Type != BoMenuType.mt_SEPERATOR))
+                yield return m;
+        }
+
+        /// <summary>Clicks a menu entry: menu event before; unless stopped, the client's own action; menu event after.
+        /// False when there is no such entry.</summary>
+        internal static bool Click(Application app, string uid)
+        {
+            if (!app.MenuRegistry.TryGetValue(uid, out var entry)) return false;
+            if (entry.Type == BoMenuType.mt_POPUP)
+            {
+                Client.Print("MENU " + uid + ": " + string.Join(" | ", entry.SubMenus.List.Select(m => m.UID + " " + UserActions.Quote(m.String))));
+                return true;
+            }
+            var form = app.Forms.Active;
+            if (!entry.Enabled || (form != null && !form.IsMenuEnabled(uid)))
+            {
+                Client.Error("menu " + uid + " is disabled");
+                return true;
+            }
+            var before = new MenuEvent { MenuUID = uid, BeforeAction = true };
+            if (!app.RaiseMenuEvent(before))
+            {
+                Client.Print("REFUSED: MENU " + uid);
+                return true;
+            }
+            if (form != null) Act(form, uid);
+            app.RaiseMenuEvent(new MenuEvent { MenuUID = uid, BeforeAction = false });
+            return true;
+        }
+
+        /// <summary>The client's own action for its Data menu entries on the active form.</summary>
+        private static void Act(Form form, string uid)
+        {
+            switch (uid)
+            {
+                case Find: form.Mode = BoFormMode.fm_FIND_MODE; break;
+                case Add: form.Mode = BoFormMode.fm_ADD_MODE; break;
+                case Close: FormModes.CloseForm(form, raiseBefore: true); break;
+                case Next:
+                case Previous:
+                case First:
+                case Last: FormData.Browse(form, uid); break;
+                case Refresh: FormData.Reload(form); break;
+            }
+        }
+    }
+
+    internal static partial class Client
+    {
+        internal static bool ClickMenu(Application app, string uid) => ClientMenus.Click(app, uid);
+    }
+}

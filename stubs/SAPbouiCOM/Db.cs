@@ -1,0 +1,105 @@
+// Stand-in for the ERP client's UI API (SAPbouiCOM): how the stand-in client reads the company database
+// (data tables, DB data sources, choose-from-lists), through the DI stand-in's connection.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+
+namespace SAPbouiCOM
+{
+    internal sealed class DbColumn
+    {
+        internal string Name;
+        internal BoFieldsType Type;
+        internal int Size;
+    }
+
+    internal sealed class DbResult
+    {
+        internal List<DbColumn> Columns = new List<DbColumn>();
+        internal List<object[]> Rows = new List<object[]>();
+    }
+
+    internal static partial class Db
+    {
+        /// <summary>Runs SQL as the add-on wrote it.</summary>
+        internal static DbResult Run(string sql) => Query(sql);
+
+        /// <summary>The columns of a table.</summary>
+        internal static List<DbColumn> Columns(string table)
+        {
+            return Query("SELECT * FROM " + Quote(table) + " WHERE 1 = 0").Columns;
+        }
+
+        /// <summary>The records of a table that meet the conditions, in key order; the values go as parameters.</summary>
+        internal static DbResult Select(string table, Conditions conditions, string orderBy = null)
+        {
+            var args = new List<object>();
+            var where = Where(conditions, args);
+            var sql = "SELECT * FROM " + Quote(table) + (where.Length > 0 ? " WHERE " + where : string.Empty);
+            if (!string.IsNullOrEmpty(orderBy)) sql += " ORDER BY " + Quote(orderBy);
+            return Query(sql, args.ToArray());
+        }
+
+        internal static string Quote(string name) => "\"" + name.Replace("\"", "\"\"") + "\"";
+
+        /// <summary>The SQL of conditions as the client's list of conditions reads them: brackets, relationships, operations.</summary>
+        internal static string Where(Conditions conditions, List<object> args)
+        {
+            if (conditions == null || conditions.Count == 0) return string.Empty;
+            var sb = new StringBuilder();
+            for (int i = 0; i < conditions.Count; i++)
+            {
+                var c = conditions.Item(i);
+                sb.Append(new string('(', Math.Max(0, c.BracketOpenNum)));
+                sb.Append(Test(c, args));
+                sb.Append(new string(')', Math.Max(0, c.BracketCloseNum)));
+                if (i < conditions.Count - 1)
+                    sb.Append(c.Relationship == BoConditionRelationship.cr_OR ? " OR " : " AND ");
+            }
+            return sb.ToString();
+        }
+
+        private static string Test(Condition c, List<object> args)
+        {
+            string field = Quote(c.Alias);
+            string P(string v)
+            {
+                args.Add(v ?? string.Empty);
+                return "@p" + (args.Count - 1);
+            }
+            string other = c.CompareFields ? Quote(c.ComparedAlias) : null;
+            string text = "CAST(" + field + " AS VARCHAR)";
+            switch (c.Operation)
+            {
+                case BoConditionOperation.co_EQUAL: return text + " = " + (other ?? P(c.CondVal));
+                case BoConditionOperation.co_NOT_EQUAL: return "(" + text + " <> " + (other ?? P(c.CondVal)) + " OR " + field + " IS NULL)";
+                case BoConditionOperation.co_GRATER_THAN: return Compare(field, ">", c, P, other);
+                case BoConditionOperation.co_LESS_THAN: return Compare(field, "<", c, P, other);
+                case BoConditionOperation.co_GRATER_EQUAL:
+                case BoConditionOperation.co_NOT_LESS_THAN: return Compare(field, ">=", c, P, other);
+                case BoConditionOperation.co_LESS_EQUAL:
+                case BoConditionOperation.co_NOT_GRATER_THAN: return Compare(field, "<=", c, P, other);
+                case BoConditionOperation.co_CONTAIN: return text + " LIKE '%' || " + P(c.CondVal) + " || '%'";
+                case BoConditionOperation.co_NOT_CONTAIN: return text + " NOT LIKE '%' || " + P(c.CondVal) + " || '%'";
+                case BoConditionOperation.co_START: return text + " LIKE " + P(c.CondVal) + " || '%'";
+                case BoConditionOperation.co_END: return text + " LIKE '%' || " + P(c.CondVal);
+                case BoConditionOperation.co_BETWEEN: return "(" + Compare(field, ">=", c, P, null) + " AND " + Compare(field, "<=", new Condition { CondVal = c.CondEndVal }, P, null) + ")";
+                case BoConditionOperation.co_NOT_BETWEEN: return "NOT (" + Compare(field, ">=", c, P, null) + " AND " + Compare(field, "<=", new Condition { CondVal = c.CondEndVal }, P, null) + ")";
+                case BoConditionOperation.co_IS_NULL: return "(" + field + " IS NULL OR " + text + " = '')";
+                case BoConditionOperation.co_NOT_NULL: return "(" + field + " IS NOT NULL AND " + text + " <> '')";
+            }
+            return "1 = 1";
+        }
+
+        /// <summary>An ordering comparison: numeric when the value is a number, else as text.</summary>
+        private static string Compare(string field, string op, Condition c, Func<string, string> p, string other)
+        {
+            if (other != null) return field + " " + op + " " + other;
+            var v = c.CondVal ?? string.Empty;
+            if (double.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out _))
+                return "CAST(" + field + " AS DOUBLE PRECISION) " + op + " CAST(" + p(v) + " AS DOUBLE PRECISION)";
+            return "CAST(" + field + " AS VARCHAR) " + op + " " + p(v);
+        }
+    }
+}

@@ -1,0 +1,182 @@
+// Stand-in for the ERP client's UI API (SAPbouiCOM): the client's data work on a form bound to a business
+// object (a UDO): add, update, find and browse its records through the DI stand-in's general service,
+// with the form data events before and after.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace SAPbouiCOM
+{
+    internal static partial class FormData
+    {
+        /// <summary>Button 1 ("OK"/"Add"/"Update"/"Find") by mode; false when the action failed or was stopped.</summary>
+        internal static bool Ok(Form form)
+        {
+            var bo = form.BusinessObject;
+            switch (form.Mode)
+            {
+                case BoFormMode.fm_ADD_MODE:
+                    if (bo == null) return true;
+                    return Save(form, BoEventTypes.et_FORM_DATA_ADD);
+                case BoFormMode.fm_UPDATE_MODE:
+                    if (bo == null)
+                    {
+                        form.SetModeQuietly(BoFormMode.fm_OK_MODE);
+                        return true;
+                    }
+                    return Save(form, BoEventTypes.et_FORM_DATA_UPDATE);
+                case BoFormMode.fm_FIND_MODE:
+                    if (bo == null) return true;
+                    return Find(form);
+            }
+            return true;
+        }
+
+        /// <summary>Button 1 in OK mode closes the form, as in the client.</summary>
+        internal static bool ClosesOnOk(Form form) => form.Mode == BoFormMode.fm_OK_MODE && !okPressedInOtherMode;
+
+        [ThreadStatic] private static bool okPressedInOtherMode;
+
+        /// <summary>An empty record for add or find mode: DB data sources hold one empty record, matrices none.</summary>
+        internal static void NewRecord(Form form)
+        {
+            foreach (var db in form.DataSources.DBDataSources.All)
+            {
+                db.Clear();
+                if (db == MainSource(form)) db.InsertRecord(0);
+            }
+            foreach (var m in form.Items.All.Select(i => i.Specific).OfType<Matrix>())
+                if (m.Columns.All.Any(c => c.DataBind.DataBound && !c.DataBind.ToDataTable && !string.IsNullOrEmpty(c.DataBind.TableName)))
+                    m.Clear();
+            if (form.BusinessObject != null) form.BusinessObject.Key = null;
+        }
+
+        /// <summary>The data source of the object's main table: the first DB data source of the form.</summary>
+        internal static DBDataSource MainSource(Form form) => form.DataSources.DBDataSources.All.FirstOrDefault();
+
+        private static bool Save(Form form, BoEventTypes type)
+        {
+            okPressedInOtherMode = true;
+            try
+            {
+                var before = Info(form, type, true, form.BusinessObject.Key);
+                if (!form.App.RaiseFormDataEvent(before))
+                {
+                    Client.Print("REFUSED: " + UserActions.Name(type) + " " + form.UniqueID);
+                    return false;
+                }
+                foreach (var m in form.Items.All.Select(i => i.Specific).OfType<Matrix>()) m.FlushToDataSource();
+                string key;
+                string error = null;
+                try
+                {
+                    key = type == BoEventTypes.et_FORM_DATA_ADD ? Udo.Add(form) : Udo.Update(form);
+                }
+                catch (Exception e)
+                {
+                    key = null;
+                    error = e.Message;
+                }
+                bool ok = error == null;
+                if (ok) form.BusinessObject.Key = key;
+                form.App.RaiseFormDataEvent(Info(form, type, false, key, ok));
+                if (!ok)
+                {
+                    form.App.StatusBar.Show(error, BoStatusBarMessageType.smt_Error);
+                    return false;
+                }
+                form.App.StatusBar.Show("Operation completed successfully", BoStatusBarMessageType.smt_Success);
+                if (type == BoEventTypes.et_FORM_DATA_ADD)
+                {
+                    form.SetModeQuietly(BoFormMode.fm_OK_MODE);
+                    form.Mode = BoFormMode.fm_ADD_MODE;
+                }
+                else form.SetModeQuietly(BoFormMode.fm_OK_MODE);
+                return true;
+            }
+            finally
+            {
+                okPressedInOtherMode = false;
+            }
+        }
+
+        /// <summary>Find mode: the records whose fields match what the user typed; the first one is loaded.</summary>
+        private static bool Find(Form form)
+        {
+            okPressedInOtherMode = true;
+            try
+            {
+                var keys = Udo.FindKeys(form);
+                if (keys.Count == 0)
+                {
+                    form.App.StatusBar.Show("No matching records found", BoStatusBarMessageType.smt_Warning);
+                    return false;
+                }
+                form.FoundKeys = keys;
+                return Load(form, keys[0]);
+            }
+            finally
+            {
+                okPressedInOtherMode = false;
+            }
+        }
+
+        /// <summary>Loads a record: form data load before, the record into the data sources and matrices, load after.</summary>
+        internal static bool Load(Form form, string key)
+        {
+            var before = Info(form, BoEventTypes.et_FORM_DATA_LOAD, true, key);
+            if (!form.App.RaiseFormDataEvent(before))
+            {
+                Client.Print("REFUSED: FORM_DATA_LOAD " + form.UniqueID);
+                return false;
+            }
+            Udo.Read(form, key);
+            form.BusinessObject.Key = key;
+            form.SetModeQuietly(BoFormMode.fm_OK_MODE);
+            foreach (var item in form.Items.All) item.ApplyAutoManaged(BoFormMode.fm_OK_MODE);
+            foreach (var m in form.Items.All.Select(i => i.Specific).OfType<Matrix>()) m.LoadFromDataSource();
+            form.App.RaiseFormDataEvent(Info(form, BoEventTypes.et_FORM_DATA_LOAD, false, key, true));
+            return true;
+        }
+
+        /// <summary>Next, previous, first, last record of the object.</summary>
+        internal static void Browse(Form form, string menu)
+        {
+            if (form.BusinessObject == null) return;
+            var keys = Udo.AllKeys(form);
+            if (keys.Count == 0)
+            {
+                form.App.StatusBar.Show("No records", BoStatusBarMessageType.smt_Warning);
+                return;
+            }
+            int at = keys.IndexOf(form.BusinessObject.Key ?? string.Empty);
+            switch (menu)
+            {
+                case ClientMenus.First: at = 0; break;
+                case ClientMenus.Last: at = keys.Count - 1; break;
+                case ClientMenus.Next: at = at < 0 || at + 1 >= keys.Count ? 0 : at + 1; break;
+                case ClientMenus.Previous: at = at <= 0 ? keys.Count - 1 : at - 1; break;
+            }
+            Load(form, keys[at]);
+        }
+
+        internal static void Reload(Form form)
+        {
+            if (form.BusinessObject?.Key != null && form.Mode == BoFormMode.fm_OK_MODE) Load(form, form.BusinessObject.Key);
+        }
+
+        private static BusinessObjectInfo Info(Form form, BoEventTypes type, bool before, string key, bool success = false)
+        {
+            return new BusinessObjectInfo
+            {
+                FormUID = form.UniqueID, FormTypeEx = form.TypeEx, EventType = type, BeforeAction = before,
+                ActionSuccess = !before && success, Type = form.BusinessObject.Type, ObjectKey = Udo.ObjectKeyXml(form, key),
+            };
+        }
+    }
+
+    public partial class Form
+    {
+        internal List<string> FoundKeys { get; set; }
+    }
+}

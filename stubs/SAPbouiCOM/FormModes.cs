@@ -1,0 +1,31 @@
+// Stand-in for the ERP client's UI API (SAPbouiCOM): what the client does when a form changes mode or closes.
+using System.Linq;
+
+namespace SAPbouiCOM
+{
+    internal static class FormModes
+    {
+        /// <summary>A mode set by the add-on or the user: add and find start from an empty record; items follow their
+        /// auto-managed attributes.</summary>
+        internal static void OnModeSet(Form form, BoFormMode mode)
+        {
+            if (mode == BoFormMode.fm_ADD_MODE || mode == BoFormMode.fm_FIND_MODE)
+                FormData.NewRecord(form);
+            foreach (var item in form.Items.All)
+                item.ApplyAutoManaged(mode);
+        }
+
+        /// <summary>Closes a form: close before (unless the add-on itself closes it), unload before and after, close after.</summary>
+        internal static void CloseForm(Form form, bool raiseBefore)
+        {
+            if (form.Closed) return;
+            if (raiseBefore && !UserActions.Raise(form, BoEventTypes.et_FORM_CLOSE, true)) return;
+            if (!UserActions.Raise(form, BoEventTypes.et_FORM_UNLOAD, true)) return;
+            form.MarkClosed();
+            form.App.Forms.Remove(form);
+            UserActions.Raise(form, BoEventTypes.et_FORM_UNLOAD, false);
+            UserActions.Raise(form, BoEventTypes.et_FORM_CLOSE, false);
+            foreach (var m in form.Menu.List.ToList()) m.Detach();
+        }
+    }
+}
