@@ -1,0 +1,26 @@
+// Replacement of the maker's framework (CylaLia.Core), written from its callers: the database kind
+// behind the company. The callers spell the two kinds in many ways; each spelling they use is a
+// name of the same value.
+namespace CylaLia.Core.Connection
+{
+    public enum DatabaseType
+    {
+        MSSQL = 0,
+        MsSql = MSSQL, MsSQL = MSSQL, Mssql = MSSQL, mssql = MSSQL, MSQL = MSSQL, MS_SQL = MSSQL,
+        SQL = MSSQL, SqlServer = MSSQL, SQLServer = MSSQL, dt_MSSQL = MSSQL, dtMSSQL = MSSQL,
+        dst_MSSQL = MSSQL, odbcdt_SqlServer = MSSQL,
+
+        HANA = 1,
+        Hana = HANA, hana = HANA, SAPHANA = HANA, SAP_HANA = HANA, HANADB = HANA, HANA_DB = HANA,
+        HDB = HANA, hdbDataBase = HANA, dt_HANADB = HANA, dst_HANADB = HANA, DST_HANADB = HANA,
+        DST_HANA = HANA, DatabaseType_HANADB = HANA, psdt_HANA = HANA, db_Hanadb = HANA,
+
+        MySQL = 2,
+    }
+
+    public enum ConnectionType
+    {
+        DIAPI = 0,
+        DIRECT = 1,
+    }
+}

@@ -1,0 +1,163 @@
+// Replacement of the maker's framework (CylaLia.Core), written from its callers: the framework's
+// record set. It runs the SQL over the direct connection (values as parameters) and keeps the rows
+// for reading the way the DI record set is read (Fields.Item(..).Value, MoveNext, EoF).
+using System;
+using System.Collections.Generic;
+using System.Data;
+using Npgsql;
+
+namespace CylaLia.Core.DI.Database
+{
+    public partial class CTRecordset : IDisposable
+    {
+        private DataTable table = new DataTable();
+        private int position;
+
+        public CTRecordset(string token = "")
+        {
+            Token = token;
+            Fields = new CTFields(this);
+        }
+
+        public string Token { get; private set; }
+
+        public CTFields Fields { get; private set; }
+
+        public int RecordCount
+        {
+            get { return table.Rows.Count; }
+        }
+
+        public bool EoF
+        {
+            get { return position >= table.Rows.Count; }
+        }
+
+        public bool BoF
+        {
+            get { return position <= 0; }
+        }
+
+        public void DoQuery(string query)
+        {
+            DoQuery(query, new object[0]);
+        }
+
+        /// <summary>Runs the SQL; each value is passed as the parameter @p0, @p1, ... in order.</summary>
+        public void DoQuery(string query, params object[] values)
+        {
+            var names = new List<string>();
+            for (int i = 0; i < (values == null ? 0 : values.Length); i++)
+                names.Add("p" + i);
+            Execute(query, names.ToArray(), values ?? new object[0]);
+        }
+
+        internal void Execute(string query, string[] names, object[] values)
+        {
+            using (NpgsqlConnection connection = DirectConnection.Open())
+            using (var command = new NpgsqlCommand(query, connection))
+            {
+                for (int i = 0; i < names.Length; i++)
+                    command.Parameters.AddWithValue(names[i], values[i] ?? DBNull.Value);
+                var result = new DataTable();
+                using (NpgsqlDataReader reader = command.ExecuteReader())
+                {
+                    if (reader.FieldCount > 0)
+                        result.Load(reader);
+                }
+                table = result;
+                position = 0;
+            }
+        }
+
+        public void MoveFirst()
+        {
+            position = 0;
+        }
+
+        public void MoveNext()
+        {
+            if (position < table.Rows.Count)
+                position++;
+        }
+
+        public void MoveLast()
+        {
+            position = Math.Max(0, table.Rows.Count - 1);
+        }
+
+        internal object ValueAt(object index)
+        {
+            if (EoF)
+                return null;
+            DataColumn column = index is string name ? table.Columns[name] : table.Columns[Convert.ToInt32(index)];
+            if (column == null)
+                throw new ArgumentException("No column " + index + " in the record set.");
+            object value = table.Rows[position][column];
+            return value == DBNull.Value ? null : value;
+        }
+
+        internal int ColumnCount
+        {
+            get { return table.Columns.Count; }
+        }
+
+        internal string ColumnName(int index)
+        {
+            return table.Columns[index].ColumnName;
+        }
+
+        public void ReleaseComObject()
+        {
+            Dispose();
+        }
+
+        public void Dispose()
+        {
+            table = new DataTable();
+            position = 0;
+        }
+    }
+
+    public partial class CTFields
+    {
+        private readonly CTRecordset recordset;
+
+        internal CTFields(CTRecordset recordset)
+        {
+            this.recordset = recordset;
+        }
+
+        public int Count
+        {
+            get { return recordset.ColumnCount; }
+        }
+
+        public CTField Item(object index)
+        {
+            return new CTField(recordset, index);
+        }
+    }
+
+    public partial class CTField
+    {
+        private readonly CTRecordset recordset;
+        private readonly object index;
+
+        internal CTField(CTRecordset recordset, object index)
+        {
+            this.recordset = recordset;
+            this.index = index;
+        }
+
+        public string Name
+        {
+            get { return index is string s ? s : recordset.ColumnName(Convert.ToInt32(index)); }
+        }
+
+        public object Value
+        {
+            get { return recordset.ValueAt(index); }
+        }
+    }
+}

@@ -1,0 +1,98 @@
+// Replacement of the maker's framework (CylaLia.Core), written from its callers: simple queries
+// (one table, result fields, equality conditions) built here with their values as parameters.
+using System;
+using System.Globalization;
+using System.Linq;
+using CylaLia.Core.Connection;
+
+namespace CylaLia.Core.DI.Database
+{
+    public partial class QueryManager
+    {
+        private string[] resultFields = new string[0];
+        private string[] whereFields = new string[0];
+
+        public string SimpleTableName { get; set; }
+
+        public void SetSimpleResultFields(params string[] fields)
+        {
+            resultFields = fields ?? new string[0];
+        }
+
+        public void SetSimpleWhereFields(params string[] fields)
+        {
+            whereFields = fields ?? new string[0];
+        }
+
+        /// <summary>Reads the result fields of the rows whose where fields equal the values given.</summary>
+        public CTRecordset ExecuteSimpleParameters(string token, params object[] values)
+        {
+            values = values ?? new object[0];
+            if (values.Length != whereFields.Length)
+                throw new ArgumentException("Expected " + whereFields.Length + " values for the where fields, got " + values.Length + ".");
+            string select = resultFields.Length == 0 ? "*" : string.Join(", ", resultFields.Select(Quote));
+            string sql = "SELECT " + select + " FROM " + Quote(SimpleTableName);
+            if (whereFields.Length > 0)
+                sql += " WHERE " + string.Join(" AND ", whereFields.Select((f, i) => Quote(f) + " = @p" + i));
+            var rs = new CTRecordset(token);
+            rs.DoQuery(sql, values.Select(Normalize).ToArray());
+            return rs;
+        }
+
+        public static CTRecordset CreateRecordset(string token)
+        {
+            return new CTRecordset(token);
+        }
+
+        public static SAPbobsCOM.Recordset CreateSAPRecordset(string token)
+        {
+            return (SAPbobsCOM.Recordset)ConnectionHolder.GetCompany(token).GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
+        }
+
+        public static T ExecuteSimpleQuery<T>(string token, string table, string resultField)
+        {
+            return ExecuteSimpleQuery<T>(token, table, resultField, new string[0], new object[0]);
+        }
+
+        public static T ExecuteSimpleQuery<T>(string token, string table, string resultField, string whereField, object whereValue)
+        {
+            return ExecuteSimpleQuery<T>(token, table, resultField, new[] { whereField }, new[] { whereValue });
+        }
+
+        /// <summary>The result field of the first row found, or the type's default when none is.</summary>
+        public static T ExecuteSimpleQuery<T>(string token, string table, string resultField, string[] whereFields, object[] whereValues)
+        {
+            var qm = new QueryManager { SimpleTableName = table };
+            qm.SetSimpleResultFields(resultField);
+            qm.SetSimpleWhereFields(whereFields);
+            using (CTRecordset rs = qm.ExecuteSimpleParameters(token, whereValues))
+            {
+                if (rs.RecordCount == 0)
+                    return default(T);
+                return ConvertValue<T>(rs.Fields.Item(0).Value);
+            }
+        }
+
+        internal static T ConvertValue<T>(object value)
+        {
+            if (value == null)
+                return default(T);
+            if (value is T t)
+                return t;
+            Type target = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
+            if (target == typeof(string))
+                return (T)(object)Convert.ToString(value, CultureInfo.InvariantCulture);
+            return (T)Convert.ChangeType(value, target, CultureInfo.InvariantCulture);
+        }
+
+        private static object Normalize(object value)
+        {
+            return value is Enum ? value.ToString() : value;
+        }
+
+        internal static string Quote(string name)
+        {
+            return "\"" + name.Replace("\"", "\"\"") + "\"";
+        }
+    }
+}

@@ -1,0 +1,57 @@
+// Replacement of the maker's framework (CylaLia.Core), written from its callers: entries of the
+// add-on's permission tree (user authorizations).
+using System.Collections.Generic;
+using SAPbobsCOM;
+
+namespace CylaLia.Core.DI.Setup.UDO.Model
+{
+    /// <summary>One entry: its ID, name, parent, options, level and the forms it governs.</summary>
+    public partial class DocumentAuthorizationInfo
+    {
+        public DocumentAuthorizationInfo(string permissionId, string name, string parentId = "",
+            BoUPTOptions option = BoUPTOptions.bou_FullReadNone, int level = 1, string[] formTypes = null)
+        {
+            PermissionID = permissionId;
+            Name = name;
+            ParentID = parentId;
+            Option = option;
+            Level = level;
+            FormTypes = formTypes ?? new string[0];
+        }
+
+        public string PermissionID { get; set; }
+        public string Name { get; set; }
+        public string ParentID { get; set; }
+        public BoUPTOptions Option { get; set; }
+        public int Level { get; set; }
+        public string[] FormTypes { get; set; }
+    }
+
+    /// <summary>The group entry of a user object and the entries under it.</summary>
+    public partial class AuthorizationUDO
+    {
+        public AuthorizationUDO(string permissionId, string name = null, BoUPTOptions option = BoUPTOptions.bou_FullReadNone,
+            List<DocumentAuthorizationInfo> documentAuthorizations = null)
+        {
+            PermissionID = permissionId;
+            Name = name ?? permissionId;
+            Option = option;
+            DocumentAuthorizations = documentAuthorizations ?? new List<DocumentAuthorizationInfo>();
+        }
+
+        public string PermissionID { get; set; }
+        public string Name { get; set; }
+        public BoUPTOptions Option { get; set; }
+        public List<DocumentAuthorizationInfo> DocumentAuthorizations { get; set; }
+    }
+
+    /// <summary>The add-on's permission tree, installed from the [AuthorizationInstall] class.</summary>
+    public abstract partial class AuthorizationInfo
+    {
+        public string PermissionID { get; set; }
+        public string Name { get; set; }
+        public BoUPTOptions Option { get; set; }
+        public int Level { get; set; }
+        public List<DocumentAuthorizationInfo> DocumentAuthorizations { get; set; } = new List<DocumentAuthorizationInfo>();
+    }
+}

@@ -1,0 +1,67 @@
+// Replacement of the maker's framework (CylaLia.Core), written from its callers: the base of every
+// user table the add-on declares. The subclass describes the table (fields, find columns, keys,
+// user object, authorizations) and its child tables; the setup installs it.
+using System.Collections.Generic;
+using CylaLia.Core.Connection;
+using SAPbobsCOM;
+
+namespace CylaLia.Core.DI.Setup.UDO.Model
+{
+    public abstract partial class UDOManager
+    {
+        protected UDOManager(IUIDIConnection connection)
+        {
+            Connection = connection;
+        }
+
+        public IUIDIConnection Connection { get; private set; }
+
+        /// <summary>The connection token the setup runs under.</summary>
+        public string Token { get; set; } = string.Empty;
+
+        /// <summary>Class names (of the same namespace) of the tables that are this object's children.</summary>
+        public List<string> ChildTablesClasses { get; } = new List<string>();
+
+        protected virtual string TableName { get { return null; } }
+        protected virtual string TableDescription { get { return TableName; } }
+        protected virtual string ObjectCode { get { return TableName; } }
+        protected virtual string ArchiveTableName { get { return null; } }
+        protected virtual BoUTBTableType BoUtbTableType { get { return BoUTBTableType.bott_NoObject; } }
+
+        protected abstract IUDOTable CreateUDOTable();
+
+        protected abstract void SetChildTables();
+
+        protected virtual List<IUDOTableKey> CreateKeys()
+        {
+            return new List<IUDOTableKey>();
+        }
+
+        /// <summary>Runs after the table was created for the first time.</summary>
+        public virtual void AfterInstall(double current_version, double Final_Version, object Obj) { }
+
+        /// <summary>Runs after an existing table got the fields it lacked.</summary>
+        public virtual void AfterUpdateTable(double current_version, double Final_Version, object Obj) { }
+
+        /// <summary>Runs before the keys of an existing table are brought up to date; its result goes to AfterUpdateTableKeys.</summary>
+        public virtual object BeforeUpdateTableKeys(double current_version, double Final_Version) { return null; }
+
+        public virtual void AfterUpdateTableKeys(double current_version, double Final_Version, object Obj) { }
+
+        /// <summary>Runs before the user object of an existing table is brought up to date; its result goes to AfterUpdateUDO.</summary>
+        public virtual object BeforeUpdateUdo(double current_version, double Final_Version) { return null; }
+
+        public virtual void AfterUpdateUDO(double current_version, double Final_Version, object Obj) { }
+
+        internal IUDOTable BuildTable()
+        {
+            return CreateUDOTable();
+        }
+
+        internal void BuildChildTables()
+        {
+            ChildTablesClasses.Clear();
+            SetChildTables();
+        }
+    }
+}

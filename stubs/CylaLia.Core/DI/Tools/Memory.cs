@@ -1,0 +1,15 @@
+// Replacement of the maker's framework (CylaLia.Core), written from its callers: releases the
+// objects the DI API hands out (the stand-in's objects are plain .NET objects: nothing to free
+// beyond what they hold).
+using System;
+
+namespace CylaLia.Core.DI.Tools
+{
+    public static partial class Memory
+    {
+        public static void ReleaseComObject(object obj)
+        {
+            (obj as IDisposable)?.Dispose();
+        }
+    }
+}
