@@ -1,0 +1,114 @@
+// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
+// Translated texts by key, read from the add-on's own translation files (XML) as the add-on hands
+// them out through CoreConfiguration.Translations.TranslationPathInvoker. A key with no
+// translation stands for itself.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml;
+
+namespace CylaLia.Core.Translations
+{
+    public static partial class Translation
+    {
+        private static readonly object sync = new object();
+
+        private static readonly Dictionary<TranslationsTypes, Dictionary<string, string>> texts = new Dictionary<TranslationsTypes, Dictionary<string, string>>();
+
+        private static string language = "ln_English";
+
+        public static void LoadMessageTranslations(string lang)
+        {
+            Load(TranslationsTypes.Message, lang);
+        }
+
+        public static void LoadCFLTranslations(string lang)
+        {
+            Load(TranslationsTypes.Cfl, lang);
+        }
+
+        public static void LoadSAPTranslations(string lang)
+        {
+            Load(TranslationsTypes.SapForm, lang);
+        }
+
+        public static string GetTranslatedMessage(string key, params object[] args)
+        {
+            return Format(Lookup(TranslationsTypes.Message, key), args);
+        }
+
+        public static string GetTranslatedSAPMessage(string key)
+        {
+            return Lookup(TranslationsTypes.SapForm, key);
+        }
+
+        public static string GetTranslatedColumnName(string key)
+        {
+            return Lookup(TranslationsTypes.FormColumnName, key);
+        }
+
+        public static string GetTranslatedCFLMessage(string key)
+        {
+            return Lookup(TranslationsTypes.Cfl, key);
+        }
+
+        private static string Format(string text, object[] args)
+        {
+            if (args == null || args.Length == 0) return text;
+            try
+            {
+                return string.Format(text, args);
+            }
+            catch (FormatException)
+            {
+                return text + " " + string.Join(" ", args);
+            }
+        }
+
+        private static string Lookup(TranslationsTypes type, string key)
+        {
+            if (key == null) return string.Empty;
+            Dictionary<string, string> table;
+            lock (sync)
+            {
+                if (!texts.TryGetValue(type, out table)) table = Load(type, language);
+            }
+            return table.TryGetValue(key, out string text) ? text : key;
+        }
+
+        /// <summary>
+        /// Reads a translation file: each element with a key attribute ("key", "id" or "name")
+        /// holds its text for the language as an attribute or a child element named after the
+        /// language, or else as its own text.
+        /// </summary>
+        private static Dictionary<string, string> Load(TranslationsTypes type, string lang)
+        {
+            Dictionary<string, string> table = new Dictionary<string, string>();
+            lock (sync)
+            {
+                language = string.IsNullOrEmpty(lang) ? language : lang;
+                texts[type] = table;
+                TranslationStreamDelegate invoker = CoreConfiguration.Translations.TranslationPathInvoker;
+                if (invoker == null) return table;
+                using (Stream stream = invoker(type))
+                {
+                    if (stream == null) return table;
+                    XmlDocument document = new XmlDocument();
+                    document.Load(stream);
+                    foreach (XmlElement element in document.SelectNodes("//*").OfType<XmlElement>())
+                    {
+                        string key = new[] { "key", "id", "name" }.Select(element.GetAttribute).FirstOrDefault(k => !string.IsNullOrEmpty(k));
+                        if (key == null) continue;
+                        string text = element.HasAttribute(language) ? element.GetAttribute(language)
+                            : element.SelectSingleNode(language) is XmlElement child ? child.InnerText
+                            : element.HasChildNodes && element.ChildNodes.OfType<XmlNode>().All(n => n is XmlText || n is XmlCDataSection) ? element.InnerText
+                            : null;
+                        if (text != null) table[key] = text;
+                    }
+                }
+            }
+            return table;
+        }
+    }
+}

@@ -1,0 +1,22 @@
+// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
+// Base of the handlers of menu entries clicked while a form of the handler's type is active
+// (the entries that the right-click handlers add to the context menu).
+using SAPbouiCOM;
+
+namespace CylaLia.Core.UI.Events
+{
+    public abstract partial class ApplicationContextMenuEvent : ApplicationEventBase
+    {
+        protected ApplicationContextMenuEvent()
+        {
+        }
+
+        protected ApplicationContextMenuEvent(Application application) : base(application)
+        {
+        }
+
+        public virtual void OnMenuClickBefore(ref PMenuEvent menuEvent, bool BubbleEvent) { }
+
+        public virtual void OnMenuClickAfter(ref PMenuEvent menuEvent, bool BubbleEvent) { }
+    }
+}

@@ -1,0 +1,48 @@
+// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
+// Base of the form data event handlers (add, update, delete, load of a business object's form).
+using SAPbouiCOM;
+
+namespace CylaLia.Core.UI.Events
+{
+    public abstract partial class ApplicationDataEvent : ApplicationEventBase
+    {
+        /// <summary>What a Before phase keeps for its After phase.</summary>
+        protected Form TemporaryForm;
+
+        protected object TemporaryData;
+
+        protected ApplicationDataEvent()
+        {
+        }
+
+        protected ApplicationDataEvent(Application application) : base(application)
+        {
+        }
+
+        public virtual bool HandleEvent(ref PBusinessObjectInfo businessObjectInfo)
+        {
+            return true;
+        }
+
+        public virtual void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo) { }
+        public virtual void OnFormDataAddAfter(ref PBusinessObjectInfo businessObjectInfo) { }
+        public virtual void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo) { }
+        public virtual void OnFormDataUpdateAfter(ref PBusinessObjectInfo businessObjectInfo) { }
+        public virtual void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo) { }
+        public virtual void OnFormDataDeleteAfter(ref PBusinessObjectInfo businessObjectInfo) { }
+        public virtual void OnFormDataLoadBefore(ref PBusinessObjectInfo businessObjectInfo) { }
+        public virtual void OnFormDataLoadAfter(ref PBusinessObjectInfo businessObjectInfo) { }
+
+        internal void Dispatch(ref PBusinessObjectInfo info)
+        {
+            bool before = info.BeforeAction;
+            switch (info.EventType)
+            {
+                case BoEventTypes.et_FORM_DATA_ADD: if (before) OnFormDataAddBefore(ref info); else OnFormDataAddAfter(ref info); break;
+                case BoEventTypes.et_FORM_DATA_UPDATE: if (before) OnFormDataUpdateBefore(ref info); else OnFormDataUpdateAfter(ref info); break;
+                case BoEventTypes.et_FORM_DATA_DELETE: if (before) OnFormDataDeleteBefore(ref info); else OnFormDataDeleteAfter(ref info); break;
+                case BoEventTypes.et_FORM_DATA_LOAD: if (before) OnFormDataLoadBefore(ref info); else OnFormDataLoadAfter(ref info); break;
+            }
+        }
+    }
+}

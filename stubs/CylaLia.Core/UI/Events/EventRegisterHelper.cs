@@ -1,0 +1,254 @@
+// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
+// The event framework: finds the handler classes marked [EnableEvent] in the add-on's assemblies,
+// hooks the client's events and calls, for each event on a form of a handler's type, the
+// handler's method for that event and phase, handing BubbleEvent back to the client.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Attributes;
+using CylaLia.Core.UI.Menu;
+using SAPbouiCOM;
+
+namespace CylaLia.Core.UI.Events
+{
+    public static partial class EventRegisterHelper
+    {
+        internal sealed class Registration
+        {
+            internal ApplicationEventBase Handler;
+            internal string[] FormTypes;
+
+            internal bool Matches(string formTypeEx)
+            {
+                return FormTypes.Length == 0 || (formTypeEx != null && FormTypes.Contains(formTypeEx));
+            }
+        }
+
+        private static readonly List<Registration> registrations = new List<Registration>();
+
+        private static Application hooked;
+
+        internal static IEnumerable<Registration> Registrations => registrations;
+
+        /// <summary>Registers every [EnableEvent] handler class of the loaded assemblies and hooks the client's events.</summary>
+        public static void Register()
+        {
+            Application application = ConnectionHolder.Application;
+            registrations.Clear();
+            foreach (Type type in HandlerTypes())
+            {
+                string[] formTypes = type.GetCustomAttributes(typeof(EnableEventAttribute), false)
+                    .Cast<EnableEventAttribute>().SelectMany(a => a.FormTypes).Where(t => t != null).Distinct().ToArray();
+                ApplicationEventBase handler = Create(type, application);
+                registrations.Add(new Registration { Handler = handler, FormTypes = formTypes });
+            }
+            Hook(application);
+        }
+
+        /// <summary>The handler classes in the add-on's assemblies (those that reference this one).</summary>
+        internal static IEnumerable<Type> HandlerTypes()
+        {
+            return AddOnTypes().Where(t => typeof(ApplicationEventBase).IsAssignableFrom(t) && !t.IsAbstract
+                && !typeof(ApplicationGlobalEvent).IsAssignableFrom(t)
+                && t.IsDefined(typeof(EnableEventAttribute), false));
+        }
+
+        internal static IEnumerable<Type> AddOnTypes()
+        {
+            string core = typeof(EventRegisterHelper).Assembly.GetName().Name;
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                if (assembly.IsDynamic) continue;
+                if (assembly != typeof(EventRegisterHelper).Assembly
+                    && !assembly.GetReferencedAssemblies().Any(r => r.Name == core)) continue;
+                Type[] types;
+                try
+                {
+                    types = assembly.GetTypes();
+                }
+                catch (ReflectionTypeLoadException ex)
+                {
+                    types = ex.Types.Where(t => t != null).ToArray();
+                }
+                foreach (Type type in types) yield return type;
+            }
+        }
+
+        private static ApplicationEventBase Create(Type type, Application application)
+        {
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            ConstructorInfo withApplication = type.GetConstructor(flags, null, new[] { typeof(Application) }, null);
+            if (withApplication != null) return (ApplicationEventBase)withApplication.Invoke(new object[] { application });
+            return (ApplicationEventBase)Activator.CreateInstance(type, true);
+        }
+
+        private static void Hook(Application application)
+        {
+            if (application == null || hooked == application) return;
+            hooked = application;
+            application.ItemEvent += OnItemEvent;
+            application.FormDataEvent += OnFormDataEvent;
+            application.MenuEvent += OnMenuEvent;
+            application.RightClickEvent += OnRightClickEvent;
+            application.LayoutKeyEvent += OnLayoutKeyEvent;
+        }
+
+        private static IEnumerable<T> HandlersFor<T>(string formTypeEx) where T : ApplicationEventBase
+        {
+            return registrations.Where(r => r.Handler is T && r.Matches(formTypeEx)).Select(r => (T)r.Handler).ToList();
+        }
+
+        /// <summary>Calls one handler, turning a failure into an error on the status bar and, before the action, a stopped event.</summary>
+        private static bool Call(ApplicationEventBase handler, bool before, Action call)
+        {
+            handler.ResetBubbleEvent();
+            try
+            {
+                call();
+            }
+            catch (Exception ex)
+            {
+                Exception inner = ex is TargetInvocationException && ex.InnerException != null ? ex.InnerException : ex;
+                StatusBarMessages.Error(handler.GetApplication(), inner.Message);
+                if (before) return false;
+            }
+            return !before || handler.GetBubbleEvent();
+        }
+
+        internal static void OnItemEvent(string FormUID, ref ItemEvent pVal, out bool BubbleEvent)
+        {
+            BubbleEvent = true;
+            string formUid = FormUID;
+            foreach (ApplicationItemEvent handler in HandlersFor<ApplicationItemEvent>(pVal.FormTypeEx))
+            {
+                PItemEvent itemEvent = new PItemEvent(formUid, pVal);
+                bool ok = Call(handler, pVal.BeforeAction, () =>
+                {
+                    if (!handler.HandleEvent(ref itemEvent)) return;
+                    handler.OnEveryEvent(formUid, ref itemEvent);
+                    handler.Dispatch(formUid, ref itemEvent);
+                });
+                if (!itemEvent.BubbleEvent && pVal.BeforeAction) ok = false;
+                if (!ok)
+                {
+                    BubbleEvent = false;
+                    return;
+                }
+            }
+        }
+
+        internal static void OnFormDataEvent(ref BusinessObjectInfo BusinessObjectInfo, out bool BubbleEvent)
+        {
+            BubbleEvent = true;
+            foreach (ApplicationDataEvent handler in HandlersFor<ApplicationDataEvent>(BusinessObjectInfo.FormTypeEx))
+            {
+                PBusinessObjectInfo info = new PBusinessObjectInfo(BusinessObjectInfo);
+                if (!Call(handler, BusinessObjectInfo.BeforeAction, () =>
+                {
+                    if (handler.HandleEvent(ref info)) handler.Dispatch(ref info);
+                }))
+                {
+                    BubbleEvent = false;
+                    return;
+                }
+            }
+        }
+
+        internal static void OnMenuEvent(ref MenuEvent pVal, out bool BubbleEvent)
+        {
+            BubbleEvent = true;
+            if (!MenuEvents.Instance.Raise(ref pVal))
+            {
+                BubbleEvent = false;
+                return;
+            }
+            if (!UIInitializator.ItemEventRegister.OnMenuEvent(pVal))
+            {
+                BubbleEvent = false;
+                return;
+            }
+            Form form = ActiveForm();
+            string formTypeEx = form?.TypeEx;
+            bool before = pVal.BeforeAction;
+            foreach (ApplicationContextMenuEvent handler in HandlersFor<ApplicationContextMenuEvent>(formTypeEx))
+            {
+                PMenuEvent menuEvent = new PMenuEvent(pVal, form);
+                if (!Call(handler, before, () =>
+                {
+                    if (before) handler.OnMenuClickBefore(ref menuEvent, true);
+                    else handler.OnMenuClickAfter(ref menuEvent, true);
+                }))
+                {
+                    BubbleEvent = false;
+                    return;
+                }
+            }
+            if (!before && form != null && FormStatusMenus.Contains(pVal.MenuUID))
+            {
+                foreach (ApplicationItemEvent handler in HandlersFor<ApplicationItemEvent>(formTypeEx))
+                {
+                    PMenuEvent menuEvent = new PMenuEvent(pVal, form);
+                    Call(handler, false, () => handler.OnFormStatusChanged(ref menuEvent));
+                }
+            }
+        }
+
+        /// <summary>Find, add and the four record browsing entries: the menus that change a form's mode or record.</summary>
+        private static readonly string[] FormStatusMenus = { "1281", "1282", "1288", "1289", "1290", "1291" };
+
+        private static Form ActiveForm()
+        {
+            try
+            {
+                return ConnectionHolder.Application.Forms.ActiveForm;
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        internal static void OnRightClickEvent(ref ContextMenuInfo eventInfo, out bool BubbleEvent)
+        {
+            BubbleEvent = true;
+            PContextMenuInfo probe = new PContextMenuInfo(eventInfo);
+            string formTypeEx = probe.FormTypeEx;
+            bool before = eventInfo.BeforeAction;
+            foreach (ApplicationRightClickEvent handler in HandlersFor<ApplicationRightClickEvent>(formTypeEx))
+            {
+                PContextMenuInfo info = new PContextMenuInfo(eventInfo);
+                if (!Call(handler, before, () =>
+                {
+                    if (before) handler.OnRightClickBefore(ref info, true, formTypeEx);
+                    else handler.OnRightClickAfter(ref info, true, formTypeEx);
+                }))
+                {
+                    BubbleEvent = false;
+                    return;
+                }
+            }
+        }
+
+        internal static void OnLayoutKeyEvent(ref LayoutKeyInfo eventInfo, out bool BubbleEvent)
+        {
+            BubbleEvent = true;
+            string formTypeEx = EventForms.Get(eventInfo.FormUID)?.TypeEx;
+            LayoutKeyInfo info = eventInfo;
+            foreach (ApplicationLayoutEvent handler in HandlersFor<ApplicationLayoutEvent>(formTypeEx))
+            {
+                if (!Call(handler, info.BeforeAction, () =>
+                {
+                    if (!handler.HandleEvent(ref info)) return;
+                    if (info.BeforeAction) handler.OnBeforeLayoutKeyPressed(ref info);
+                    else handler.OnAfterLayoutKeyPressed(ref info);
+                }))
+                {
+                    BubbleEvent = false;
+                    return;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,92 @@
+// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
+// Base of the form initializers: a class marked [LoadForm] that loads its form from the form XML
+// and sets it up (InitializeForm) when one of its menu entries is clicked.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Xml;
+using CylaLia.Core.UI.Attributes;
+using SAPbouiCOM;
+
+namespace CylaLia.Core.UI.Forms
+{
+    public abstract partial class AbstractFormInitializer
+    {
+        private static int formCounter;
+
+        protected Application application;
+
+        protected AbstractFormInitializer(Application application)
+        {
+            this.application = application ?? CylaLia.Core.Connection.ConnectionHolder.Application;
+            LoadFormAttribute attribute = GetType().GetCustomAttribute<LoadFormAttribute>(false);
+            if (attribute != null)
+            {
+                FormTypeEx = attribute.FormType;
+                XmlPath = attribute.XmlPath;
+            }
+        }
+
+        /// <summary>The form type that [LoadForm] gives this initializer.</summary>
+        public string FormTypeEx { get; protected set; }
+
+        /// <summary>The form XML that [LoadForm] gives, relative to the program's folder.</summary>
+        public string XmlPath { get; protected set; }
+
+        /// <summary>Sets up a form loaded from the XML.</summary>
+        public abstract void InitializeForm(Form form);
+
+        /// <summary>The items that move or grow with the form when it is resized (none by default).</summary>
+        public virtual List<CylaLia.Core.UI.Resizing.Control> GetScalingData()
+        {
+            return null;
+        }
+
+        /// <summary>Lets the initializer change the form XML before the client loads it.</summary>
+        public virtual void ReplacePartOfXml(ref XmlDocument xmlDocument)
+        {
+        }
+
+        /// <summary>Loads the form from the XML file (a path relative to the program's folder) and initializes it.</summary>
+        public virtual Form LoadForm(string xmlFile)
+        {
+            XmlDocument document = new XmlDocument();
+            document.Load(FullPath(xmlFile));
+            ReplacePartOfXml(ref document);
+
+            string uid = null;
+            foreach (XmlElement formElement in document.GetElementsByTagName("form").OfType<XmlElement>())
+            {
+                if (string.IsNullOrEmpty(FormTypeEx))
+                {
+                    FormTypeEx = formElement.GetAttribute("FormType");
+                }
+                uid = FormTypeEx + "_" + Interlocked.Increment(ref formCounter);
+                formElement.SetAttribute("uid", uid);
+                break;
+            }
+            string xml = document.OuterXml;
+            application.LoadBatchActions(ref xml);
+            Form form = application.Forms.Item(uid);
+            InitializeForm(form);
+            form.Visible = true;
+            return form;
+        }
+
+        public Form LoadForm()
+        {
+            return LoadForm(XmlPath);
+        }
+
+        /// <summary>A path under the program's folder; both slash kinds are accepted.</summary>
+        public static string FullPath(string relativePath)
+        {
+            string path = relativePath.Replace('\\', Path.DirectorySeparatorChar).Replace('/', Path.DirectorySeparatorChar);
+            if (Path.IsPathRooted(path)) return path;
+            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, path);
+        }
+    }
+}
