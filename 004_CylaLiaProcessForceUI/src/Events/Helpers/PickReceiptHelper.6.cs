@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace CylaLia.ProcessForce.UI.Events.Helpers
 {
-    class PickReceiptHelper
+    partial class PickReceiptHelper
     {
         /// <summary>
         /// Copies the additional attributes in row 0 of dtAdditionalAttr onto row pos of dtBatches.

@@ -18,7 +18,7 @@ using CylaLia.ProcessForce.API.Documents.ManufacturingOrder;
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
 {
     [EnableEvent("DORBEFEN_OBOMCode")]
-    internal class BillOfMaterialsEventHandler : ApplicationItemEvent
+    internal partial class BillOfMaterialsEventHandler : ApplicationItemEvent
     {
         public override void OnChooseFromListAfter(string FormUID, ref PItemEvent itemEvent)
         {

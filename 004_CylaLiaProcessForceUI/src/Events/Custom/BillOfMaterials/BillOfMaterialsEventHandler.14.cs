@@ -10,7 +10,7 @@ using System.Linq;
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
 {
     [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_OBOMCode")]
-    internal class BillOfMaterialsEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
+    internal partial class BillOfMaterialsEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
     {
         public BillOfMaterialsEventHandler()
         {

@@ -8,7 +8,7 @@ using CylaLia.Core.UI.Attributes;
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
 {
     [EnableEvent("DORBEFEN_OBOMCode")]
-    class BillOfMaterialsEventHandler : ApplicationItemEvent
+    partial class BillOfMaterialsEventHandler : ApplicationItemEvent
     {
         void SetItemsSequence(SAPbouiCOM.Form form)
         {

@@ -13,7 +13,7 @@ using CylaLia.ProcessForce.API.Documents.BillOfMaterials;
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
 {
 	[EnableEvent("DORBEFEN_OBOMCode")]
-	class BillOfMaterialsEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
+	partial class BillOfMaterialsEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
 	{
         /// <summary>
         /// Gives the last co-product line the next sequence, ten above the highest. For example,

@@ -26,7 +26,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
     /// materials from the form and can cancel the event with SetBubbleEvent(false).
     /// </summary>
     [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_OBOMCode")]
-    internal class BillOfMaterialsEventHandler : ApplicationItemEvent
+    internal partial class BillOfMaterialsEventHandler : ApplicationItemEvent
     {
         public override void OnItemPressedBefore(string FormUID, ref CylaLia.Core.UI.Events.PItemEvent itemEvent)
         {

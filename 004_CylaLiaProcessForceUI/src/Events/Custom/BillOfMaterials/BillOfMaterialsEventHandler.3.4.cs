@@ -7,7 +7,7 @@ using ObjectData = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass;
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
 {
     [EnableEvent("DORBEFEN_OBOMCode")]
-    internal class BillOfMaterialsEventHandler : ApplicationItemEvent
+    internal partial class BillOfMaterialsEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Failures are ignored so form handling continues.

@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
     /// only for that form.
     /// </summary>
     [EnableEvent("DORBEFEN_OBOMCode")]
-    internal class BillOfMaterialsEventHandler : ApplicationItemEvent
+    internal partial class BillOfMaterialsEventHandler : ApplicationItemEvent
     {
         public override void OnChooseFromListBefore(string FormUID, ref PItemEvent itemEvent)
         {

@@ -32,7 +32,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
     /// to forms of type DORBEFEN_OBOMCode.
     /// </summary>
     [EnableEvent("DORBEFEN_OBOMCode")]
-    internal class BillOfMaterialsEventHandler : ApplicationItemEvent
+    internal partial class BillOfMaterialsEventHandler : ApplicationItemEvent
     {
       
         /// <summary>

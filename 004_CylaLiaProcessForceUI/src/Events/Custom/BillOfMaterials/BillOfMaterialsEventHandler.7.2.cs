@@ -19,7 +19,7 @@ using CylaLia.Core.Misc;
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
 {
     [EnableEvent("DORBEFEN_OBOMCode")]
-    class BillOfMaterialsEventHandler : ApplicationItemEvent
+    partial class BillOfMaterialsEventHandler : ApplicationItemEvent
     {
 
         public override void OnDataSelectionAfter(string FormUID, CylaLia.Core.UI.Tools.DataSelector.DataSelectotEventArgs evargs)

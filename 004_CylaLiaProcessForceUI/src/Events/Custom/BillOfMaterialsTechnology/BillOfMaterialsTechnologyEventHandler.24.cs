@@ -4,7 +4,7 @@ using CylaLia.Core.UI.Events;
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 {
     [EnableEvent("DORBEFEN_OBOMTech")]
-    public class BillOfMaterialsTechnologyEventHandler : ApplicationItemEvent
+    public partial class BillOfMaterialsTechnologyEventHandler : ApplicationItemEvent
     {
         #region Trigger
         /// <summary>

@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
     /// This attribute binds the handler's events to the form type with this identifier.
     /// </summary>
     [EnableEvent("DORBEFEN_OBOMTech")]
-    public class BillOfMaterialsTechnologyEventHandler : ApplicationItemEvent
+    public partial class BillOfMaterialsTechnologyEventHandler : ApplicationItemEvent
     {
         public override void OnItemPressedBefore(string FormUID, ref PItemEvent itemEvent)
         {

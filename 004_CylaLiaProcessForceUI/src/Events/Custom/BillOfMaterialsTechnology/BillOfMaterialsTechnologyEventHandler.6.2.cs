@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
     using Helpers;
 
     [EnableEvent("DORBEFEN_OBOMTech")]
-    public class BillOfMaterialsTechnologyEventHandler : ApplicationItemEvent
+    public partial class BillOfMaterialsTechnologyEventHandler : ApplicationItemEvent
     {
         public override void OnMatrixLinkPressedBefore(string FormUID, ref PItemEvent itemEvent)
         {

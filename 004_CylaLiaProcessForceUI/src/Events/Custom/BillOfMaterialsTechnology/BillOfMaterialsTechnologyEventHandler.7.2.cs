@@ -7,7 +7,7 @@ using SAPbouiCOM;
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 {
 	[EnableEvent("DORBEFEN_OBOMTech")]
-	public class BillOfMaterialsTechnologyEventHandler : ApplicationItemEvent
+	public partial class BillOfMaterialsTechnologyEventHandler : ApplicationItemEvent
 	{
 		public override void OnItemPressedAfter(string FormUID, ref PItemEvent itemEvent)
 		{

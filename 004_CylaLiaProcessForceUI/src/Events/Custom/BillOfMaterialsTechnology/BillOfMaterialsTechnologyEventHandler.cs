@@ -9,7 +9,7 @@ using System.Collections.Generic;
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 {
     [EnableEvent("DORBEFEN_OBOMTech")]
-    public class BillOfMaterialsTechnologyEventHandler : ApplicationItemEvent
+    public partial class BillOfMaterialsTechnologyEventHandler : ApplicationItemEvent
     {
         #region Constructor
 

@@ -21,7 +21,7 @@ using System.Threading.Tasks;
 namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
 {
     [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_GanttChart")]
-    class GanttChartEventHandler : ApplicationItemEvent
+    partial class GanttChartEventHandler : ApplicationItemEvent
     {
 
         /// <summary>

@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
     /// MORTransactionGantt.
     /// </summary>
     [EnableEvent("DORBEFEN_GanttChart")]
-    internal class GanttChartEventHandler : ApplicationItemEvent
+    internal partial class GanttChartEventHandler : ApplicationItemEvent
     {
         #region Gantt Chart
 

@@ -11,7 +11,7 @@ using System;
 namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
 {
     [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_ItemDetails")]
-    class ItemDetailsEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
+    partial class ItemDetailsEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
     {
         public override void OnChooseFromListAfter(string FormUID, ref PItemEvent itemEvent)
         {

@@ -25,7 +25,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
     /// check on each event.
     /// </summary>
     [EnableEvent("DORBEFEN_ItemDetails")]
-    class ItemDetailsEventHandler : ApplicationItemEvent
+    partial class ItemDetailsEventHandler : ApplicationItemEvent
     {
         public override bool HandleEvent(ref PItemEvent itemEvent)
         {

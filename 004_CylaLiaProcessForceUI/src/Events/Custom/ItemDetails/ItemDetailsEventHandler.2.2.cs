@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
     using SAPbouiCOM;
 
     [EnableEvent("DORBEFEN_ItemDetails")]
-    internal class ItemDetailsEventHandler : ApplicationItemEvent
+    internal partial class ItemDetailsEventHandler : ApplicationItemEvent
     {
         public override void OnDataSelectionAfter(string FormUID, DataSelectotEventArgs evargs)
         {

@@ -19,7 +19,7 @@ using System;
 namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
 {
     [EnableEvent("DORBEFEN_ItemDetails")]
-    internal class ItemDetailsEventHandler : ApplicationItemEvent
+    internal partial class ItemDetailsEventHandler : ApplicationItemEvent
     {
         private void SynchronizePanningDataTab(Form form)
         {

@@ -15,7 +15,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
     /// form.
     /// </summary>
     [EnableEvent("DORBEFEN_ItemDetails")]
-    class ItemDetailsEventHandler : ApplicationItemEvent
+    partial class ItemDetailsEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// A double-click on the path column of the attachments matrix makes that row the current

@@ -20,7 +20,7 @@ using System.Linq;
 namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
 {
 	[EnableEvent("DORBEFEN_ADDMORROWS")]
-	internal class AddRowsEventHandler : ApplicationItemEvent
+	internal partial class AddRowsEventHandler : ApplicationItemEvent
 	{
 		private static void AddRowsToParentForm(SAPbouiCOM.Form form)
 		{

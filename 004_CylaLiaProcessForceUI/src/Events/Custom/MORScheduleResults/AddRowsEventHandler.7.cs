@@ -29,7 +29,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
     /// semi-products, to an open scheduling results screen.
     /// </summary>
     [EnableEvent("DORBEFEN_ADDMORROWS")]
-    class AddRowsEventHandler : ApplicationItemEvent
+    partial class AddRowsEventHandler : ApplicationItemEvent
     {
         public override void OnChooseFromListAfter(string FormUID, ref PItemEvent itemEvent)
         {

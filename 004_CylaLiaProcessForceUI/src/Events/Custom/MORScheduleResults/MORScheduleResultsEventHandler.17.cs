@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
     /// given in the attribute.
     /// </summary>
     [EnableEvent("DORBEFEN_MORSEMRESH")]
-    internal class MORScheduleResultsEventHandler : ApplicationItemEvent
+    internal partial class MORScheduleResultsEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Validates time entries before the change is committed: the header start time "psdt", the

@@ -9,7 +9,7 @@ using SAPbouiCOM;
 namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
 {
     [EnableEvent("DORBEFEN_MORSEMRESH")]
-    class MORScheduleResultsEventHandler : ApplicationItemEvent
+    partial class MORScheduleResultsEventHandler : ApplicationItemEvent
     {
         #region Handlers
 

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
     /// Binds this handler to item events of the form type registered under this UID.
     /// </summary>
     [EnableEvent("DORBEFEN_MORSEMRESH")]
-    internal class MORScheduleResultsEventHandler : ApplicationItemEvent
+    internal partial class MORScheduleResultsEventHandler : ApplicationItemEvent
     {
         public override void OnChooseFromListBefore(string FormUID, ref PItemEvent itemEvent)
         {

@@ -10,7 +10,7 @@ using CylaLia.ProcessForce.API.Documents.ManufacturingRelations;
 namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
 {
     [EnableEvent("DORBEFEN_MORSEMRESH")]
-    class MORScheduleResultsEventHandler : ApplicationItemEvent
+    partial class MORScheduleResultsEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Adds to allRelatedRelations and never clears it, so existing entries also count as

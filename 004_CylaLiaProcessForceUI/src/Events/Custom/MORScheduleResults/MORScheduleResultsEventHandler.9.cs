@@ -14,7 +14,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
     /// Handles item events only for the form type checked again in FillColumnRows.
     /// </summary>
     [Core.UI.Attributes.EnableEvent("DORBEFEN_MORSEMRESH")]
-    internal class MORScheduleResultsEventHandler : Core.UI.Events.ApplicationItemEvent
+    internal partial class MORScheduleResultsEventHandler : Core.UI.Events.ApplicationItemEvent
     {
         private void FillColumnRows(string columnUid, string value)
         {

@@ -14,7 +14,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
     [EnableEvent("DORBEFEN_MORSEMRESH")]
 
     [ExtremeLogging()]
-    internal class MORScheduleResultsEventHandler : ApplicationItemEvent
+    internal partial class MORScheduleResultsEventHandler : ApplicationItemEvent
     {
         public override void OnMatrixLinkPressedBefore(string FormUID, ref PItemEvent itemEvent)
         {

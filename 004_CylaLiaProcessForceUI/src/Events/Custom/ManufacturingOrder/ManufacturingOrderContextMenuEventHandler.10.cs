@@ -28,7 +28,7 @@ using CylaLia.ProcessForce.UI.Forms.Custom.ProductionOrders;
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
     [global::CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_ManufacOrd")]
-    class ManufacturingOrderContextMenuEventHandler : ApplicationContextMenuEvent
+    partial class ManufacturingOrderContextMenuEventHandler : ApplicationContextMenuEvent
     {
         /// <summary>
         /// Opens a multi-select grid of the orders' operations that still await a manual receipt,

@@ -12,7 +12,7 @@ using System.Linq;
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
     [EnableEvent("DORBEFEN_ManufacOrd")]
-    internal class ManufacturingOrderContextMenuEventHandler : ApplicationContextMenuEvent
+    internal partial class ManufacturingOrderContextMenuEventHandler : ApplicationContextMenuEvent
     {
         private void CreateTimeRecordingOper(global::SAPbouiCOM.Form frm)
         {

@@ -26,7 +26,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
     /// This handler is bound to the manufacturing order form type named in the attribute.
     /// </summary>
     [EnableEvent("DORBEFEN_ManufacOrd")]
-    internal class ManufacturingOrderContextMenuEventHandler : ApplicationContextMenuEvent
+    internal partial class ManufacturingOrderContextMenuEventHandler : ApplicationContextMenuEvent
     {
 
         /// <summary>

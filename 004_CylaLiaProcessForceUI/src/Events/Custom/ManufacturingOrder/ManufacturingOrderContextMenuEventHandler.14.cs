@@ -29,7 +29,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
     /// menu action against the order currently loaded in the form.
     /// </summary>
     [EnableEvent("DORBEFEN_ManufacOrd")]
-    class ManufacturingOrderContextMenuEventHandler : ApplicationContextMenuEvent
+    partial class ManufacturingOrderContextMenuEventHandler : ApplicationContextMenuEvent
     {
         private void CreateInventoryGenAntryAll(Form form)
         {

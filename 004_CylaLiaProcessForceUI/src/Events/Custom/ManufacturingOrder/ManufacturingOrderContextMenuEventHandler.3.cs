@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
     using ItemUtils = CylaLia.ProcessForce.API.Tools.ItemUtils;
 
     [EnableEvent("DORBEFEN_ManufacOrd")]
-    internal class ManufacturingOrderContextMenuEventHandler : ApplicationContextMenuEvent
+    internal partial class ManufacturingOrderContextMenuEventHandler : ApplicationContextMenuEvent
     {
         /// <summary>
         /// Returns true only when a row with this code is found in the substitute table and its

@@ -21,7 +21,7 @@ using ItemUtils = CylaLia.Core.DI.Tools.ItemUtils;
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
     [EnableEvent("DORBEFEN_ManufacOrd")]
-    class ManufacturingOrderContextMenuEventHandler : ApplicationContextMenuEvent
+    partial class ManufacturingOrderContextMenuEventHandler : ApplicationContextMenuEvent
     {
         internal static void DeleteTemporaryDrafts(bool request = false)
         {

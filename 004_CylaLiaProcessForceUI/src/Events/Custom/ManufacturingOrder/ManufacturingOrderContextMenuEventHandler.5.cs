@@ -16,7 +16,7 @@ using Microsoft.CSharp.RuntimeBinder;
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
     [EnableEvent("DORBEFEN_ManufacOrd")]
-    internal class ManufacturingOrderContextMenuEventHandler : ApplicationContextMenuEvent
+    internal partial class ManufacturingOrderContextMenuEventHandler : ApplicationContextMenuEvent
     {
         private void ProperiesForResourceOpen(PMenuEvent menuEvent)
         {

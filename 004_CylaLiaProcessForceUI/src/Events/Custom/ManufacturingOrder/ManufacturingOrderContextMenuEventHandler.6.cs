@@ -11,7 +11,7 @@ using System.Collections.Generic;
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
     [Core.UI.Attributes.EnableEvent("DORBEFEN_ManufacOrd")]
-    class ManufacturingOrderContextMenuEventHandler : Core.UI.Events.ApplicationContextMenuEvent
+    partial class ManufacturingOrderContextMenuEventHandler : Core.UI.Events.ApplicationContextMenuEvent
     {
         /// <summary>
         /// Inserts a resource-property line above the clicked one, then reloads the property grid

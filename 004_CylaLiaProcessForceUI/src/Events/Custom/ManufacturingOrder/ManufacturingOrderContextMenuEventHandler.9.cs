@@ -33,7 +33,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
     /// Handles context-menu actions on the manufacturing order form.
     /// </summary>
     [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_ManufacOrd")]
-    class ManufacturingOrderContextMenuEventHandler : CylaLia.Core.UI.Events.ApplicationContextMenuEvent
+    partial class ManufacturingOrderContextMenuEventHandler : CylaLia.Core.UI.Events.ApplicationContextMenuEvent
     {
         private bool ValidateResourceBalancing(API.Documents.ManufacturingOrder.IManufacturingOrder udo)
         {

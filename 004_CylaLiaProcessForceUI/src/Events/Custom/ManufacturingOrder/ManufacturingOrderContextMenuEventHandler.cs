@@ -8,7 +8,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
     /// Binds this handler to the manufacturing order form type only.
     /// </summary>
     [EnableEvent("DORBEFEN_ManufacOrd")]
-    internal class ManufacturingOrderContextMenuEventHandler : ApplicationContextMenuEvent
+    internal partial class ManufacturingOrderContextMenuEventHandler : ApplicationContextMenuEvent
     {
         private readonly string inventoryGenEntryCode;
         private readonly string inventoryGenExitCode;

@@ -4,7 +4,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
     using CylaLia.Core.UI.Events;
 
     [EnableEvent("DORBEFEN_ManufacOrd")]
-    class ManufacturingOrderEventHandler : ApplicationItemEvent
+    partial class ManufacturingOrderEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Only string, int and double values can count as filled in; any other type, including

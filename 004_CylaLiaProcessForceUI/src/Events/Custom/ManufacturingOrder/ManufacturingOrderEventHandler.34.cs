@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
     using System.Collections.Generic;
     using System.Linq;
     [EnableEvent("DORBEFEN_ManufacOrd")]
-    internal class ManufacturingOrderEventHandler : ApplicationItemEvent
+    internal partial class ManufacturingOrderEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Builds one pick receipt for the chosen operation lines of a manufacturing order, opens

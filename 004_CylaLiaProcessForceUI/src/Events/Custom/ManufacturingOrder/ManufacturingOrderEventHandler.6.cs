@@ -17,7 +17,7 @@ using CylaLia.Core.UI.Tools;
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
     [EnableEvent("DORBEFEN_ManufacOrd")]
-    class ManufacturingOrderEventHandler : ApplicationItemEvent
+    partial class ManufacturingOrderEventHandler : ApplicationItemEvent
     {
 
 

@@ -26,7 +26,7 @@ using CylaLia.ProcessForce.Planner;
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
     [EnableEvent("DORBEFEN_ManufacOrd")]
-    internal class ManufacturingOrderEventHandler : ApplicationItemEvent
+    internal partial class ManufacturingOrderEventHandler : ApplicationItemEvent
     {
         internal static void FillDynamiclyResourceGrid(ref XDocument dt)
         {

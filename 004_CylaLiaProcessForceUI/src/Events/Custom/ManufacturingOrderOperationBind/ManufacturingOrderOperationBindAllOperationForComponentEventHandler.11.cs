@@ -24,7 +24,7 @@ using UniqueIDType = CylaLia.Core.UI.Attributes.UniqueIDType;
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
 {
     [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_MOOBREP")]
-    class ManufacturingOrderOperationBindAllOperationForComponentEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
+    partial class ManufacturingOrderOperationBindAllOperationForComponentEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
     {
         /// <summary>
         /// Copies the quantity and ratio of the edited UDO line back into the selection grid row

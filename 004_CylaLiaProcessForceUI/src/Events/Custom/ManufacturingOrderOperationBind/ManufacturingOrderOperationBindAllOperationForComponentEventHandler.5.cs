@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
     /// Handles item events only for forms of type DORBEFEN_MOOBREP.
     /// </summary>
     [EnableEvent("DORBEFEN_MOOBREP")]
-    internal class ManufacturingOrderOperationBindAllOperationForComponentEventHandler : ApplicationItemEvent
+    internal partial class ManufacturingOrderOperationBindAllOperationForComponentEventHandler : ApplicationItemEvent
     {
         private void SetUdoToFormDataHolder(Form currentForm, dynamic udo)
         {

@@ -10,7 +10,7 @@ using SAPbouiCOM;
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
 {
     [EnableEvent("DORBEFEN_MOOBREP")]
-    internal class ManufacturingOrderOperationBindAllOperationForComponentEventHandler : ApplicationItemEvent
+    internal partial class ManufacturingOrderOperationBindAllOperationForComponentEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Returns the first routing operation input/output line matching all four keys, or null

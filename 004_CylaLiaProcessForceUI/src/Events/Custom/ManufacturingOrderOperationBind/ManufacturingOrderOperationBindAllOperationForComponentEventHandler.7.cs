@@ -14,7 +14,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
     /// form-type check at dispatch time.
     /// </summary>
     [EnableEvent("DORBEFEN_MOOBREP")]
-    internal class ManufacturingOrderOperationBindAllOperationForComponentEventHandler : ApplicationItemEvent
+    internal partial class ManufacturingOrderOperationBindAllOperationForComponentEventHandler : ApplicationItemEvent
     {
         public override void OnMatrixLinkPressedBefore(String FormUID, ref PItemEvent itemEvent)
         {

@@ -6,7 +6,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
     /// Handler only runs for the form type registered here.
     /// </summary>
     [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_MOOBREP")]
-    internal class ManufacturingOrderOperationBindAllOperationForComponentEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
+    internal partial class ManufacturingOrderOperationBindAllOperationForComponentEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
     {
         private sealed class OperationFilter
         {

@@ -7,7 +7,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
 {  
 
     [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_MOOBREP")]
-    class ManufacturingOrderOperationBindAllOperationForComponentEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
+    partial class ManufacturingOrderOperationBindAllOperationForComponentEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
     {
         /// <summary>
         /// Runs only for the confirm button, item "1", while the dialog is in update mode. Other

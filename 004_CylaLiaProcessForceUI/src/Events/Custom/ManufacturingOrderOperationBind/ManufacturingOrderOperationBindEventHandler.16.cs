@@ -33,7 +33,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
     /// Binds this handler to the item events of the DORBEFEN_MOROpBind form type.
     /// </summary>
     [EnableEvent("DORBEFEN_MOROpBind")]
-    internal class ManufacturingOrderOperationBindEventHandler : ApplicationItemEvent
+    internal partial class ManufacturingOrderOperationBindEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Lets the user pick scrap lines, then co-product lines, as inputs for one operation.

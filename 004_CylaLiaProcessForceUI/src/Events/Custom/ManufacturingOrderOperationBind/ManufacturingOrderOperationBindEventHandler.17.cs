@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
 {
     [EnableEvent("DORBEFEN_MOROpBind")]
     [Log(AttributeExclude = true)]
-    internal class ManufacturingOrderOperationBindEventHandler : ApplicationItemEvent
+    internal partial class ManufacturingOrderOperationBindEventHandler : ApplicationItemEvent
     {
 	    /// <summary>
 	    /// Shared state for the whole handler. Every method reads the manufacturing order from

@@ -30,7 +30,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
     /// operation, a direction and an item and edits the property conditions of that item.
     /// </summary>
     [EnableEvent("DORBEFEN_MOROpBind")]
-    class ManufacturingOrderOperationBindEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
+    partial class ManufacturingOrderOperationBindEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
     {
         /// <summary>
         /// Writes the grid rows back to the manufacturing order kept in FormDataHolder under "udo";

@@ -14,7 +14,7 @@ using System.Linq;
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
 {
     [EnableEvent("DORBEFEN_MOROpBind")]
-    class ManufacturingOrderOperationBindEventHandler : ApplicationItemEvent
+    partial class ManufacturingOrderOperationBindEventHandler : ApplicationItemEvent
     {
 
         public override void OnChooseFromListAfter(string FormUID, ref PItemEvent itemEvent)

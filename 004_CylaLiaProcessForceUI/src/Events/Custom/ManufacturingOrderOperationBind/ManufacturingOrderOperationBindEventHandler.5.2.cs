@@ -17,7 +17,7 @@ using Item = SAPbouiCOM.Item;
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
 {
     [EnableEvent("DORBEFEN_MOROpBind")]
-    class ManufacturingOrderOperationBindEventHandler : ApplicationItemEvent
+    partial class ManufacturingOrderOperationBindEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Maps a short code to a component kind. The return value, not the out value, tells

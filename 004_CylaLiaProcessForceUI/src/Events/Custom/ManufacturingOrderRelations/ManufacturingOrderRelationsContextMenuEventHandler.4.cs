@@ -11,7 +11,7 @@ using System.Windows.Forms;
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderRelations
 {
     [EnableEvent("DORBEFEN_MORRel")]
-    class ManufacturingOrderRelationsContextMenuEventHandler : ApplicationContextMenuEvent
+    partial class ManufacturingOrderRelationsContextMenuEventHandler : ApplicationContextMenuEvent
     {
         /// <summary>
         /// Returns true only when the stored relation found for this row's child line matches the

@@ -4,7 +4,7 @@ using CylaLia.Core.UI.Events;
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderRelations
 {
     [EnableEvent("DORBEFEN_MORRel")]
-    internal class ManufacturingOrderRelationsContextMenuEventHandler : ApplicationContextMenuEvent
+    internal partial class ManufacturingOrderRelationsContextMenuEventHandler : ApplicationContextMenuEvent
     {
         public ManufacturingOrderRelationsContextMenuEventHandler()
         {

@@ -10,7 +10,7 @@ using System.Collections.Generic;
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderRelations
 {
     [EnableEvent("DORBEFEN_MORRel")]
-    class ManufacturingOrderRelationsEventHandler : ApplicationItemEvent
+    partial class ManufacturingOrderRelationsEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Copies the pending rows of the relations grid into models; rows of any other type are

@@ -4,7 +4,7 @@ using CylaLia.Core.UI.Attributes;
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderRelations
 {
     [EnableEvent("DORBEFEN_MORRel")]
-    class ManufacturingOrderRelationsEventHandler : Core.UI.Events.ApplicationItemEvent
+    partial class ManufacturingOrderRelationsEventHandler : Core.UI.Events.ApplicationItemEvent
     {
         /// <summary>
         /// Matches one grid row against a stored relation; data and rowIndex must be set before

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderRelations
     /// from the screen's registered type, events raised there are not routed here.
     /// </summary>
     [EnableEvent("DORBEFEN_MORRel")]
-    internal class ManufacturingOrderRelationsEventHandler : ApplicationItemEvent
+    internal partial class ManufacturingOrderRelationsEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// The parameterless constructor lets the event framework create the handler itself.

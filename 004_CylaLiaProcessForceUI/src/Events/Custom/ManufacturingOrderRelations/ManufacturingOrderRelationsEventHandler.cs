@@ -9,7 +9,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderRelations
 {
     [EnableEvent("DORBEFEN_MORRel")]
     
-    class ManufacturingOrderRelationsEventHandler : ApplicationItemEvent
+    partial class ManufacturingOrderRelationsEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Fills allRelatedRelations with every link reachable from docEntryMOR. The caller owns

@@ -43,7 +43,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
     /// completes.
     /// </summary>
     [EnableEvent("DORBEFEN_PickOrder")]
-    internal class PickOrderEventHandler : ApplicationItemEvent
+    internal partial class PickOrderEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Remembers, per form UniqueID, the zero-based required-item row that opened the

@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
     /// only when the event reports success.
     /// </summary>
     [EnableEvent("DORBEFEN_PickReceipt")]
-    internal class PickReceiptEventHandler : ApplicationItemEvent
+    internal partial class PickReceiptEventHandler : ApplicationItemEvent
     {
         #region Methods
 

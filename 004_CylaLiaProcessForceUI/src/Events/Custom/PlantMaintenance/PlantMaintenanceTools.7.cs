@@ -11,7 +11,7 @@ using System.Collections.Generic;
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance
 {
     [Log(AttributeExclude = true)]
-    internal class PlantMaintenanceTools
+    internal partial class PlantMaintenanceTools
     {
         [ExtremelyVerbose()]
         private static void CreateMeterReading(MeterReadingData meterReadingData)

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance
     /// Static entry points for maintainable item context menu actions, each keyed by the calling
     /// form and menu.
     /// </summary>
-    class PlantMaintenanceTools
+    partial class PlantMaintenanceTools
     {
         /// <summary>
         /// Records a physical meter disconnection as a new meter reading, clears the physical meter

@@ -23,7 +23,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
 {
     [EnableEvent("DORBEFEN_Resource")]
 
-    internal class ResourceEventHandler : ApplicationItemEvent
+    internal partial class ResourceEventHandler : ApplicationItemEvent
     {
         public ResourceEventHandler()
         {

@@ -13,7 +13,7 @@ using CylaLia.ProcessForce.API.Documents.Resource;
 namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
 {
 	[EnableEvent("DORBEFEN_Resource")]
-	internal class ResourceEventHandler : ApplicationItemEvent
+	internal partial class ResourceEventHandler : ApplicationItemEvent
 	{
 		public override void OnDoubleClickBefore(string FormUID, ref PItemEvent itemEvent)
 		{

@@ -25,7 +25,7 @@ using CylaLia.ProcessForce.API.Core.Services.DataSource;
 namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
 {
     [EnableEvent("DORBEFEN_Resource")]
-    class ResourceEventHandler : ApplicationItemEvent
+    partial class ResourceEventHandler : ApplicationItemEvent
     {
         public override void OnComboSelectAfter(string FormUID, ref PItemEvent itemEvent)
         {

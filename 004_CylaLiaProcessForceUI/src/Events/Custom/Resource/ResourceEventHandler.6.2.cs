@@ -9,7 +9,7 @@ using System.Collections.Generic;
 namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
 {
     [EnableEvent(ProcessForceItems.DORBEFEN_Resource.Name)]
-    class ResourceEventHandler : ApplicationItemEvent
+    partial class ResourceEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Builds the resize rules for the resource form from its layout file and the listed items.

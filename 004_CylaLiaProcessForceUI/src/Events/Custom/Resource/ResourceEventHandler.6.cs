@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
     /// Binds this handler to item events of the resource master-data form type "DORBEFEN_Resource".
     /// </summary>
     [EnableEvent("DORBEFEN_Resource")]
-    class ResourceEventHandler : ApplicationItemEvent
+    partial class ResourceEventHandler : ApplicationItemEvent
     {
 
         /// <summary>

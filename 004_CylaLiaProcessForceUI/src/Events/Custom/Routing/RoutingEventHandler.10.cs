@@ -9,7 +9,7 @@ using System.Linq;
 namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
 {
     [EnableEvent("DORBEFEN_Routing")]
-    internal class RoutingEventHandler : ApplicationItemEvent
+    internal partial class RoutingEventHandler : ApplicationItemEvent
     {
         private Dictionary<string, string> GetRoutingOperationNames(IEnumerable<IRoutingOperations> routingOperations)
         {

@@ -20,7 +20,7 @@ using CylaLia.ProcessForce.API.Documents;
 namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
 {
     [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_Routing")]
-    class RoutingEventHandler : ApplicationItemEvent
+    partial class RoutingEventHandler : ApplicationItemEvent
     {
         private string getOcrFieldName (string CFLUID)
         {

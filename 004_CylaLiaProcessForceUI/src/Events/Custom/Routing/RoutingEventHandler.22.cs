@@ -14,7 +14,7 @@ using CylaLia.Core.DI;
 using CylaLia.ProcessForce.API.Tools;
 
 [EnableEvent("DORBEFEN_Routing")]
-internal class RoutingEventHandler : ApplicationItemEvent 
+internal partial class RoutingEventHandler : ApplicationItemEvent 
 {
     public RoutingEventHandler()
     {

@@ -22,7 +22,7 @@ using CylaLia.ProcessForce.Native.Extensions;
 namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
 {
     [EnableEvent("DORBEFEN_Routing")]
-    class RoutingEventHandler : ApplicationItemEvent
+    partial class RoutingEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Joins U_OcrCode to U_OcrCode5 per row in column order, separated by "; ", skipping empty

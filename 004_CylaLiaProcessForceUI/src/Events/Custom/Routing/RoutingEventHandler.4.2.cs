@@ -14,7 +14,7 @@ using CylaLia.Core.Translations;
 namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
 {
     [EnableEvent("DORBEFEN_Routing")]
-    class RoutingEventHandler : ApplicationItemEvent
+    partial class RoutingEventHandler : ApplicationItemEvent
     {
         public override void OnDataSelectionAfter(string FormUID, DataSelectotEventArgs evargs)
         {

@@ -4,7 +4,7 @@ using CylaLia.Core.UI.Events;
 namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
 {
     [EnableEvent(FormTypeEx: "DORBEFEN_Routing")]
-    class RoutingEventHandler : ApplicationItemEvent
+    partial class RoutingEventHandler : ApplicationItemEvent
     {
         #region Validation
 

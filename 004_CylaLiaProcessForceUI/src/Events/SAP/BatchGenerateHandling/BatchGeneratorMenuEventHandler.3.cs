@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Tools;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.BatchGenerateHandling {
     [EnableEvent]
-    public class BatchGeneratorMenuEventHandler : ApplicationContextMenuEvent {
+    public partial class BatchGeneratorMenuEventHandler : ApplicationContextMenuEvent {
         /// <summary>
         /// Looks up the item's default revision; returns its code and sets name to its description,
         /// or returns empty strings for both when the lookup throws.

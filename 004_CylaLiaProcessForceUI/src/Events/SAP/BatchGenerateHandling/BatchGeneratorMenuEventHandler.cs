@@ -5,7 +5,7 @@ using PostSharp.Patterns.Diagnostics;
 namespace CylaLia.ProcessForce.UI.Events.SAP.BatchGenerateHandling
 {
     [EnableEvent]
-    public class BatchGeneratorMenuEventHandler : ApplicationContextMenuEvent
+    public partial class BatchGeneratorMenuEventHandler : ApplicationContextMenuEvent
     {
 
         public override void OnMenuClickBefore(ref PMenuEvent menuEvent, bool BubbleEvent)

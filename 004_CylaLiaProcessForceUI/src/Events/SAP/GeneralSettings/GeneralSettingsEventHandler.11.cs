@@ -29,7 +29,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
     /// Handles events for form type 138.
     /// </summary>
     [EnableEvent("138")]
-    internal class GeneralSettingsEventHandler : ApplicationItemEvent
+    internal partial class GeneralSettingsEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Fills the price list combo from OPLN; this should be called once per form, because

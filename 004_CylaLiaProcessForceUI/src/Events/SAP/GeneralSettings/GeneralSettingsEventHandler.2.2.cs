@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
     /// changes any layout.
     /// </summary>
     [EnableEvent("138")]
-    internal class GeneralSettingsEventHandler : ApplicationItemEvent
+    internal partial class GeneralSettingsEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Reads record "1" of the DORBEFEN_Config general service. GetByParams throws if that record

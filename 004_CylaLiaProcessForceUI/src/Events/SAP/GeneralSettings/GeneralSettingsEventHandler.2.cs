@@ -14,7 +14,7 @@ using BranchesHelper = CylaLia.ProcessForce.UI.Events.Custom.CommonMasterData.Br
 namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
 {
     [EnableEvent(MenuUID: "138")]
-    class GeneralSettingsEventHandler : ApplicationItemEvent
+    partial class GeneralSettingsEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Asks for confirmation only when branches are enabled and at least one branch has no

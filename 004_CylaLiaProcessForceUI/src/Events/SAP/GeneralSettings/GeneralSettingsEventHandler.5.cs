@@ -7,7 +7,7 @@ using SAPbouiCOM;
 namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
 {
     [EnableEvent("138")]
-    internal class GeneralSettingsEventHandler : ApplicationItemEvent
+    internal partial class GeneralSettingsEventHandler : ApplicationItemEvent
     {
         public override void OnChooseFromListAfter(string FormUID, ref PItemEvent itemEvent)
         {

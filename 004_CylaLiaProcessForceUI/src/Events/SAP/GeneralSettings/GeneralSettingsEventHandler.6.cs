@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
     /// that form.
     /// </summary>
     [EnableEvent("138")]
-    class GeneralSettingsEventHandler : ApplicationItemEvent
+    partial class GeneralSettingsEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Maps a clicked tab's item ID to the pane level whose items it shows. The subtab panes

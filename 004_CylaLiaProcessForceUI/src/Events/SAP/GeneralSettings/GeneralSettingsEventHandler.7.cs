@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
     /// The handler is bound to the item events of form type 138.
     /// </summary>
     [EnableEvent("138")]
-    class GeneralSettingsEventHandler : ApplicationItemEvent
+    partial class GeneralSettingsEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Every key in these tables must name an item on the form with the matching control type.

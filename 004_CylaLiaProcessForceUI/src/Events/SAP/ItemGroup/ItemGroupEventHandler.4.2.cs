@@ -9,7 +9,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemGroup
   /// form type.
   /// </summary>
   [EnableEvent("63")]
-  internal class ItemGroupEventHandler : ApplicationItemEvent
+  internal partial class ItemGroupEventHandler : ApplicationItemEvent
   {
     /// <summary>
     /// Each override has an empty body, so the event passes through unchanged.

@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.UI.DataForms.SAP;
 namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
 {
     [EnableEvent("-392")]
-    internal class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
+    internal partial class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
     {
         public override void OnMatrixCollapsePressedBefore(string FormUID, ref PItemEvent itemEvent)
         {

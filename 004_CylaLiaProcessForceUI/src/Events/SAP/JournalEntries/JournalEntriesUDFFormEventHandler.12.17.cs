@@ -14,7 +14,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
     /// for journal entries; each event on it is forwarded to the parent journal entry form.
     /// </summary>
     [EnableEvent("-392")]
-    internal class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
+    internal partial class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
     {
         public override void OnMenuClickAfter(string FormUID, ref PItemEvent itemEvent)
         {

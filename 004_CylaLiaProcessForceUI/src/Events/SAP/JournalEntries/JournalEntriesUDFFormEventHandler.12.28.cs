@@ -8,7 +8,7 @@ using CylaLia.Core.UI.Tools;
 namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
 {
     [EnableEvent("-392")]
-    internal class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
+    internal partial class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
     {
         public override void OnRightClickBefore(string FormUID, ref PItemEvent itemEvent)
         {

@@ -6,7 +6,7 @@ using SAPbouiCOM;
 namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
 {
     [EnableEvent("-392")]
-    class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
+    partial class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// These overrides only pass the event on to the base handler.

@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
     /// Attaches this handler to the forms of type "-392".
     /// </summary>
     [EnableEvent("-392")]
-    class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
+    partial class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
     {
         public JournalEntriesUDFFormEventHandler() : base() { }
         public override void OnEveryEvent(string FormUID, ref PItemEvent itemEvent)

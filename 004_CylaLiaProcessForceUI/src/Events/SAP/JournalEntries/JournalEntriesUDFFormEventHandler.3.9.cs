@@ -5,7 +5,7 @@ using CylaLia.Core.UI.Events;
 namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
 {
     [EnableEvent("-392")]
-    class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
+    partial class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Runs before the extra-fields form loads its data and refreshes the field linked to the

@@ -5,7 +5,7 @@ using CylaLia.Core.UI.Events;
 namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
 {
     [EnableEvent("-392")]
-    class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
+    partial class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
     {
         public override void OnFormActivateAfter(string FormUID, ref CylaLia.Core.UI.Events.PItemEvent itemEvent)
         {

@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
         /// events never runs on this form.
         /// </summary>
         [EnableEvent("-392")]
-        class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
+        partial class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
         {
               /// <summary>
               /// Returning without touching itemEvent leaves it as passed in, so this handler adds

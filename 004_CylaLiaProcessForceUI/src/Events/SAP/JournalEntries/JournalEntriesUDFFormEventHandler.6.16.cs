@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
     /// string stops these overrides from being called for this screen.
     /// </summary>
     [EnableEvent("-392")]
-    class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
+    partial class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Occures after action Data Load/Add/Find/Update/Delete on SAP form

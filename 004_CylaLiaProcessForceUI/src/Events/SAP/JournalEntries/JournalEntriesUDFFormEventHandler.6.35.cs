@@ -14,7 +14,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
     /// only run for that form.
     /// </summary>
     [EnableEvent("-392")]
-    internal class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
+    internal partial class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
     {
         #region ApplicationItemEvent events
 

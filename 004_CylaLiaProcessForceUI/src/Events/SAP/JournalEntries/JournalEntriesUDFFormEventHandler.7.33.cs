@@ -7,7 +7,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
     ///     The -392 form event handler.
     /// </summary>
     [EnableEvent("-392")]
-    internal class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
+    internal partial class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
     {
         #region Public Methods and Operators
 

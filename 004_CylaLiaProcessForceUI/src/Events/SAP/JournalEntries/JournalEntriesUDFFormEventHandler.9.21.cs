@@ -6,7 +6,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
     /// Events handler for UDF form.
     /// </summary>
     [EnableEvent("-392")]
-    class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
+    partial class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
     {
         #region Key Down
 

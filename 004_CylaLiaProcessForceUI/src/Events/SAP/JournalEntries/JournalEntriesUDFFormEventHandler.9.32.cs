@@ -7,7 +7,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
     /// Registers this handler only for form type -392.
     /// </summary>
     [EnableEvent("-392")]
-    class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
+    partial class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
     {
         public override void OnGotFocusBefore(string FormUID, ref CylaLia.Core.UI.Events.PItemEvent itemEvent)
         {

@@ -17,7 +17,7 @@ using CylaLia.Core.UI;
 namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
 {
     [EnableEvent("139")]
-    class SalesOrderEventHandler : ApplicationItemEvent
+    partial class SalesOrderEventHandler : ApplicationItemEvent
     {
         public override void OnChooseFromListAfter(string FormUID, ref PItemEvent itemEvent)
         {

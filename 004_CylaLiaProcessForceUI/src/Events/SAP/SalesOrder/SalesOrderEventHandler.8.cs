@@ -27,7 +27,7 @@ using SAPbouiCOM;
 namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
 {
     [EnableEvent("139")] // Order
-    internal class SalesOrderEventHandler : ApplicationItemEvent
+    internal partial class SalesOrderEventHandler : ApplicationItemEvent
     {
         #region ItemVisibility For Activity/Warehouse
 

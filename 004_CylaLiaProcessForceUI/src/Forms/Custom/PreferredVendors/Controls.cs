@@ -9,20 +9,20 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PreferredVendors
             /// <summary>
             /// Header ids: the item code field and its label.
             /// </summary>
-            internal class Header
+            internal partial class Header
             {
                 public const string ItemCodeId = "ItemCode";
                 public const string ItemCodeLabelId = "ItemCodeLbl";
             }
 
-            internal class Rows
+            internal partial class Rows
             {
                 /// <summary>
                 /// Grid holding one vendor per row; BPCode is its business partner column.
                 /// </summary>
                 public const string VendorRowsId = "Grid0";
 
-                internal class Columns
+                internal partial class Columns
                 {
                     public const string BPCode = "BPCode";
                 }

@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PreferredVendors {
         }
         
         [System.CodeDom.Compiler.GeneratedCodeAttribute("CylaLia.Core.Generator", "2.0.19.1")]
-        internal class ChooseFromLists {
+        internal partial class ChooseFromLists {
             
             public ChooseFromLists() {
             }

@@ -18,7 +18,7 @@ using Column = SAPbouiCOM.Column;
 namespace CylaLia.ProcessForce.UI.Forms.Custom.PreferredVendors
 {
     [LoadForm("PreferredVendorsForm", "UI/Forms/Custom/PreferredVendors/PreferredVendorsForm.xml", new[] { "PreferredVendors" })]
-    internal class PreferredVendorsForm : AbstractFormInitializer
+    internal partial class PreferredVendorsForm : AbstractFormInitializer
     {
         public PreferredVendorsForm(Application application) : base(application)
         {
@@ -71,21 +71,21 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PreferredVendors
             }
         }
 
-        internal class Controls
+        internal partial class Controls
         {
-            internal class Header
+            internal partial class Header
             {
             }
 
-            internal class Rows
+            internal partial class Rows
             {
-                internal class Columns
+                internal partial class Columns
                 {
                 }
             }
         }
 
-        internal class DataSources
+        internal partial class DataSources
         {
             internal class UserDataSources
             {
@@ -99,7 +99,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PreferredVendors
             }
         }
 
-        internal class ChooseFromLists
+        internal partial class ChooseFromLists
         {
         }
     }

@@ -7,19 +7,19 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.SerialTemplate
             /// <summary>
             /// Item ids of the three format sections: distribution, manufacturing and lot.
             /// </summary>
-            internal class Dist
+            internal partial class Dist
             {
                 public const string DistributionFormatId = "Dst";
 
             }
 
-            internal class Manufacturing
+            internal partial class Manufacturing
             {
                 public const string ManufacturingFormatId = "Mnf";
 
             }
 
-            internal class Lot
+            internal partial class Lot
             {
                 public const string LotFormatId = "Lot";
 

@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.SerialTemplate
     /// Bound to form type DORBEFEN_69 and gated on both Quality Management and base licences.
     /// </summary>
     [LoadForm("UI/Forms/Custom/SerialTemplate/DORBEFEN_SerialTemplate.xml", new string[] { "DORBEFEN_69" }, RequiredLicenceType.QualityManagement, RequiredLicenceType.BaseProcessForce)]
-    internal class SerialTemplateForm : AbstractFormInitializer
+    internal partial class SerialTemplateForm : AbstractFormInitializer
     {
         public SerialTemplateForm(SAPbouiCOM.Application application)
             : base(application)
@@ -58,22 +58,22 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.SerialTemplate
             }
         }
 
-        internal class Controls
+        internal partial class Controls
         {
-            internal class Dist
+            internal partial class Dist
             {
             }
 
-            internal class Manufacturing
+            internal partial class Manufacturing
             {
             }
 
-            internal class Lot
+            internal partial class Lot
             {
             }
         }
 
-        internal class DataSources
+        internal partial class DataSources
         {
             internal class DataTables
             {

@@ -6,7 +6,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Shift {
     internal partial class ShiftForm {
         
         [System.CodeDom.Compiler.GeneratedCodeAttribute("CylaLia.Core.Generator", "2.0.19.1")]
-        internal class Controls {
+        internal partial class Controls {
             
             public Controls() {
             }

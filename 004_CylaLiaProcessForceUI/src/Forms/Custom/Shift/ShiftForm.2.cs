@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Shift
     /// form's items come entirely from the XML.
     /// </summary>
     [LoadForm("UI/Forms/Custom/Shift/DORBEFEN_ShiftForm.xml", new string[] { "DORBEFEN_21" }, RequiredLicenceType.ProductionManagementMRP, RequiredLicenceType.BaseProcessForce)]
-    internal class ShiftForm : AbstractFormInitializer
+    internal partial class ShiftForm : AbstractFormInitializer
     {
         public ShiftForm(SAPbouiCOM.Application application)
             : base(application)
@@ -22,7 +22,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Shift
         {
         }
 
-        internal class Controls
+        internal partial class Controls
         {
         }
     }

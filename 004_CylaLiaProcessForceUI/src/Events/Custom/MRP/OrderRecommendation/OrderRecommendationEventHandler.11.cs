@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
     /// handler but then rejected.
     /// </summary>
     [EnableEvent("DORBEFEN_OrdRec")]
-    class OrderRecommendationEventHandler : ApplicationItemEvent
+    partial class OrderRecommendationEventHandler : ApplicationItemEvent
     {
 
         public override bool HandleEvent(ref PItemEvent itemEvent)

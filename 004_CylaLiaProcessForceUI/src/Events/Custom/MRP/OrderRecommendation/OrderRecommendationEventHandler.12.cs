@@ -10,7 +10,7 @@ using CylaLia.ProcessForce.Tools.DataTransferers;
 namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
 {
     [EnableEvent("DORBEFEN_OrdRec")]
-    internal class OrderRecommendationEventHandler : ApplicationItemEvent
+    internal partial class OrderRecommendationEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Returns true only when every row of the column holds a value other than "N". An empty

@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
     /// Handles item events only for the form type "DORBEFEN_OrdRec".
     /// </summary>
     [EnableEvent("DORBEFEN_OrdRec")]
-    internal class OrderRecommendationEventHandler : ApplicationItemEvent
+    internal partial class OrderRecommendationEventHandler : ApplicationItemEvent
     {
         [Log(AttributePriority = 2)]
         public static OrderType GetOrderType(DataTable dataTable, int rowNo)

@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
     using SAPbouiCOM;
 
     [EnableEvent("DORBEFEN_OrdRec")]
-    internal class OrderRecommendationEventHandler : ApplicationItemEvent
+    internal partial class OrderRecommendationEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Fills one recommendation row's prices for purchase documents, with the first applicable

@@ -18,7 +18,7 @@ using CylaLia.Core;
 namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
 {
     [EnableEvent("DORBEFEN_OrdRec")]
-    class OrderRecommendationEventHandler : ApplicationItemEvent
+    partial class OrderRecommendationEventHandler : ApplicationItemEvent
     {
         private void SetUnitPriceForProductionOrder(DataTable dataTable, int rowNo)
         {

@@ -6,7 +6,7 @@ using CylaLia.Core.UI.Tools;
 namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
 {
     [EnableEvent("DORBEFEN_OrdRec")]
-    internal class OrderRecommendationEventHandler : ApplicationItemEvent
+    internal partial class OrderRecommendationEventHandler : ApplicationItemEvent
     {
         public void InitializeFormResizeInfo()
         {

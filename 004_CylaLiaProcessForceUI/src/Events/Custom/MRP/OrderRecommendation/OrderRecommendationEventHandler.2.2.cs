@@ -14,7 +14,7 @@ using SAPbobsCOM;
 namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
 {
     [EnableEvent(FORM_TYPE: "DORBEFEN_OrdRec")]
-    internal class OrderRecommendationEventHandler : ApplicationItemEvent
+    internal partial class OrderRecommendationEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Fills the unit code, name, quantity and conversion factor of one row of the "OrdRecDT"

@@ -24,7 +24,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
     /// Only events from forms of type DORBEFEN_OrdRec reach this handler.
     /// </summary>
     [EnableEvent("DORBEFEN_OrdRec")]
-    internal class OrderRecommendationEventHandler : ApplicationItemEvent
+    internal partial class OrderRecommendationEventHandler : ApplicationItemEvent
     {
         private OrderType GetOrderType(Form form, int rowNo)
         {

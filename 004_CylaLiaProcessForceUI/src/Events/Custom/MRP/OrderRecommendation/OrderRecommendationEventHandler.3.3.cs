@@ -13,7 +13,7 @@ using System;
 namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
 {
     [EnableEvent("DORBEFEN_OrdRec")]
-    class OrderRecommendationEventHandler : ApplicationItemEvent
+    partial class OrderRecommendationEventHandler : ApplicationItemEvent
     {
         public override void OnValidateBefore(string FormUID, ref PItemEvent itemEvent)
         {

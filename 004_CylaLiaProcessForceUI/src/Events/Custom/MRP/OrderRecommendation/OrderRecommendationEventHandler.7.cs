@@ -25,7 +25,7 @@ using PostSharp.Patterns.Diagnostics;
 namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
 {
     [EnableEvent("DORBEFEN_OrdRec")]
-    class OrderRecommendationEventHandler : ApplicationItemEvent
+    partial class OrderRecommendationEventHandler : ApplicationItemEvent
     {
         public override void OnValidateAfter(string FormUID, ref PItemEvent itemEvent)
         {

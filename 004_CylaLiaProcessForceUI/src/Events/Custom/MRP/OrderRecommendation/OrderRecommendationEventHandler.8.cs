@@ -16,7 +16,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
     /// this class.
     /// </summary>
     [EnableEvent("DORBEFEN_OrdRec")]
-    class OrderRecommendationEventHandler : ApplicationItemEvent
+    partial class OrderRecommendationEventHandler : ApplicationItemEvent
     {
         public override void OnFormLoadAfter(string FormUID, ref PItemEvent itemEvent)
         {

@@ -16,7 +16,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
 {
     [EnableEvent("DORBEFEN_MainItem")]
     [ExtremeLoggingAspect]
-    internal class MaintainableItemEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
+    internal partial class MaintainableItemEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
     {
         public override void OnDataSelectionAfter(string FormUid, SortedList<int, Dictionary<string, object>> data)
         {

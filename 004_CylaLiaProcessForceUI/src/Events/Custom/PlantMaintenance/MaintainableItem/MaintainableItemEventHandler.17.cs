@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
     // ReSharper disable once CheckNamespace
     [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_MainItem")]
 
-    class MaintainableItemEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
+    partial class MaintainableItemEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
     {
 
         /// <summary>

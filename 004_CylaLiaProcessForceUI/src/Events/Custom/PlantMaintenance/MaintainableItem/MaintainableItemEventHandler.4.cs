@@ -20,7 +20,7 @@ using CylaLia.ProcessForce.API.Documents.PlantMaintenance;
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableItem
 {
     [EnableEvent("DORBEFEN_MainItem")]
-    class MaintainableItemEventHandler: CylaLia.Core.UI.Events.ApplicationItemEvent
+    partial class MaintainableItemEventHandler: CylaLia.Core.UI.Events.ApplicationItemEvent
     {
 
         /// <summary>

@@ -19,7 +19,7 @@ using CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintainableItem;
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableItem
 {
     [EnableEvent("DORBEFEN_MainItem")]
-    internal class MaintainableItemEventHandler : ApplicationItemEvent
+    internal partial class MaintainableItemEventHandler : ApplicationItemEvent
     {
         public override void OnComboSelectAfter(string FormUID, ref PItemEvent itemEvent)
         {

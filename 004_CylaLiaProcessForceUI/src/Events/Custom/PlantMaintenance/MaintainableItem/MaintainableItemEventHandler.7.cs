@@ -16,7 +16,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
     /// IDs below are only matched on that form.
     /// </summary>
     [EnableEvent("DORBEFEN_MainItem")]
-    class MaintainableItemEventHandler : ApplicationItemEvent
+    partial class MaintainableItemEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// This runs before the link-pressed event for any matrix on the maintainable item form.

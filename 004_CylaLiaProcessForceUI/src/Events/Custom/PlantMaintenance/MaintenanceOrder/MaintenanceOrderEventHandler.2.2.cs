@@ -16,7 +16,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
     /// form.
     /// </summary>
     [EnableEvent("DORBEFEN_MainOrd")]
-    internal class MaintenanceOrderEventHandler : ApplicationItemEvent
+    internal partial class MaintenanceOrderEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Runs before the client acts on a link click in any grid of the maintenance order form.

@@ -8,7 +8,7 @@ using CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintenanceOrder;
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrder
 {
     [EnableEvent("DORBEFEN_MainOrd")]
-    internal class MaintenanceOrderEventHandler : ApplicationItemEvent
+    internal partial class MaintenanceOrderEventHandler : ApplicationItemEvent
     {
         public override void OnItemPressedAfter(string FormUID, ref PItemEvent itemEvent)
         {

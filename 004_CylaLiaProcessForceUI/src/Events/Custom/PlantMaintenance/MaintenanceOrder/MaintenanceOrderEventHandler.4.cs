@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
     /// Handles item events only for the maintenance order form type.
     /// </summary>
     [EnableEvent("DORBEFEN_MainOrd")]
-    class MaintenanceOrderEventHandler : ApplicationItemEvent
+    partial class MaintenanceOrderEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Runs before the UI commits a field edit; calling SetBubbleEvent(false) keeps the entered

@@ -10,7 +10,7 @@ using MaintenanceOrderDocument = CylaLia.ProcessForce.API.Documents.PlantMainten
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrder
 {
     [EnableEvent("DORBEFEN_MainOrd")]
-    internal class MaintenanceOrderEventHandler : ApplicationItemEvent
+    internal partial class MaintenanceOrderEventHandler : ApplicationItemEvent
     {
         public override void OnValidateAfter(string FormUID, ref PItemEvent itemEvent)
         {

@@ -14,7 +14,7 @@ using System.Linq;
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrder
 {
     [EnableEvent("DORBEFEN_MainOrd")]
-    internal class MaintenanceOrderEventHandler : ApplicationItemEvent
+    internal partial class MaintenanceOrderEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Copies one maintenance template into the route: a route line, its tasks with their

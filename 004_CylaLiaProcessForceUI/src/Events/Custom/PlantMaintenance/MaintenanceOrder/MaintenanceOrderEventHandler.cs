@@ -37,7 +37,7 @@ using PostSharp.Patterns.Diagnostics;
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrder
 {
     [EnableEvent("DORBEFEN_MainOrd")]
-    class MaintenanceOrderEventHandler : ApplicationItemEvent
+    partial class MaintenanceOrderEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Runs before a choose-from-list opens on the maintenance order form. Each case either

@@ -23,7 +23,7 @@ using System.Xml.XPath;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrder
 {
-    internal class MaintenanceOrderUITools
+    internal partial class MaintenanceOrderUITools
     {
         /// <summary>
         /// Rebuilds the "Checklist" data table and the "CheckMtx" grid for one task row. The order

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
     /// below runs only on the maintenance order template screen.
     /// </summary>
     [Core.UI.Attributes.EnableEvent("DORBEFEN_MainOrdTmp")]
-    class MaintenanceOrderTemplateEventHandler : Core.UI.Events.ApplicationItemEvent
+    partial class MaintenanceOrderTemplateEventHandler : Core.UI.Events.ApplicationItemEvent
     {
         /// <summary>
         /// Runs before the link arrow's default action. Each branch loads the form into a fresh

@@ -12,7 +12,7 @@ using System;
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
 {
     [EnableEvent("DORBEFEN_PMSchedule")]
-    internal class ScheduleEventHandler : ApplicationItemEvent
+    internal partial class ScheduleEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Fills the "Checklist" grid with the checklist lines belonging to the schedule task at

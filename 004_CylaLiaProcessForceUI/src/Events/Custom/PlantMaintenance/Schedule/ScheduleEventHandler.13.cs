@@ -13,7 +13,7 @@ using CylaLia.Core.DI.Tools;
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
 {
     [EnableEvent("DORBEFEN_PMSchedule")]
-    class ScheduleEventHandler : ApplicationItemEvent
+    partial class ScheduleEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Returns one entry per stored material line.

@@ -16,7 +16,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
     /// The handler runs only for forms of the UDO type named here.
     /// </summary>
     [EnableEvent("DORBEFEN_PMSchedule")]
-    internal class ScheduleEventHandler : ApplicationItemEvent
+    internal partial class ScheduleEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Runs after the user confirms a choice-from-list selection on the maintenance schedule

@@ -21,7 +21,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
     /// This handler runs only for events raised on the maintenance schedule form.
     /// </summary>
     [EnableEvent("DORBEFEN_PMSchedule")]
-    class ScheduleEventHandler : ApplicationItemEvent
+    partial class ScheduleEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// This runs before the link-pressed event is handled, so each branch opens the linked

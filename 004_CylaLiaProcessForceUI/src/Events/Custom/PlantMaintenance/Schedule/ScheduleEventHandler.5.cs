@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
     /// schedule.
     /// </summary>
     [EnableEvent("DORBEFEN_PMSchedule")]
-    internal class ScheduleEventHandler : ApplicationItemEvent
+    internal partial class ScheduleEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Returns the UomEntry for a UomCode as a string, or an empty string when the code is

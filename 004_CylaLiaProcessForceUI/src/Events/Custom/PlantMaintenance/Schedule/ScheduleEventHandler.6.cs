@@ -25,7 +25,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
     /// cases.
     /// </summary>
     [EnableEvent("DORBEFEN_PMSchedule")]
-    class ScheduleEventHandler : ApplicationItemEvent
+    partial class ScheduleEventHandler : ApplicationItemEvent
     {
 
         /// <summary>

@@ -10,7 +10,7 @@ using System;
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
 {
     [EnableEvent("DORBEFEN_PMSchedule")]
-    internal class ScheduleEventHandler : ApplicationItemEvent
+    internal partial class ScheduleEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Runs before SAP Business One accepts an edited value. SetBubbleEvent(false) rejects the

@@ -13,7 +13,7 @@ using System.Linq;
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
 {
     [EnableEvent("DORBEFEN_PMSchedule")]
-    internal class ScheduleEventHandler : ApplicationItemEvent
+    internal partial class ScheduleEventHandler : ApplicationItemEvent
     {
         private void GetTemplateData(string templateCode, ISchedule udo, int templateRowNo)
         {

@@ -17,7 +17,7 @@ using System.IO;
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest
 {
     [EnableEvent(QualityControlTestForm.FormUID)]
-    internal class QualityControlTestEventHandler : ApplicationItemEvent
+    internal partial class QualityControlTestEventHandler : ApplicationItemEvent
     {
         public override void OnDoubleClickBefore(string FormUID, ref PItemEvent itemEvent)
         {

@@ -25,7 +25,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
     /// forms never reach it.
     /// </summary>
     [EnableEvent("DORBEFEN_QCTest")]
-    internal class QualityControlTestEventHandler : ApplicationItemEvent
+    internal partial class QualityControlTestEventHandler : ApplicationItemEvent
     {
         #region ItemEvents
         /// <summary>

@@ -23,7 +23,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
     /// Handles item, menu and data-selection events only for forms of type DORBEFEN_QCTest.
     /// </summary>
     [EnableEvent("DORBEFEN_QCTest")]
-    class QualityControlTestEventHandler : ApplicationItemEvent
+    partial class QualityControlTestEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Clears the helper user data sources whenever the form status changes, so values picked

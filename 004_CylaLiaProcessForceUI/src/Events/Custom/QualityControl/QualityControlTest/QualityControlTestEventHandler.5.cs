@@ -28,7 +28,7 @@ using BoFormMode = SAPbouiCOM.BoFormMode;
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest
 {
     [EnableEvent("DORBEFEN_QCTest")]
-    class QualityControlTestEventHandler : ApplicationItemEvent
+    partial class QualityControlTestEventHandler : ApplicationItemEvent
     {
         private void OpenDataSelectorForSerials(string FormUID, PItemEvent itemEvent, ChooseFromListEvent cflEvent, IQualityControlTest2 udo, string initValue)
         {

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
 {
     [Log(AttributePriority = 2)]
 
-    internal class QualityControlTestTools
+    internal partial class QualityControlTestTools
     {
         /// <summary>
         /// Returns true when at least one QC test is linked to this item, document and transaction

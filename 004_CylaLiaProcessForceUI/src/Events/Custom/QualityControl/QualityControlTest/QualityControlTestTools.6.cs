@@ -6,7 +6,7 @@ using CylaLia.ProcessForce.API.Queries.TechnologyQueries;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest
 {
-    internal class QualityControlTestTools
+    internal partial class QualityControlTestTools
     {
         /// <summary>
         /// Returns the list of Manufacturing Order Operation DocEntries used by the specified Series and Item Code combination.

@@ -8,7 +8,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
   /// Lookups that feed document selection for quality-control tests, keyed by the item on the
   /// document lines.
   /// </summary>
-  internal class QualityControlTestTools
+  internal partial class QualityControlTestTools
   {
     /// <summary>
     /// headerTable and childTable are placed into the SQL unescaped and must be valid table names;

@@ -27,7 +27,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
     /// not reach these overrides.
     /// </summary>
     [EnableEvent("DORBEFEN_TestPrcl")]
-    internal class TestProtocolEventHandler : ApplicationItemEvent
+    internal partial class TestProtocolEventHandler : ApplicationItemEvent
     {
         public TestProtocolEventHandler()
         {

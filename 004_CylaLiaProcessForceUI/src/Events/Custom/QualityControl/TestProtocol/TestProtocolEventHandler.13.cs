@@ -20,7 +20,7 @@ using System.Linq;
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
 {
     [EnableEvent("DORBEFEN_TestPrcl")]
-    class TestProtocolEventHandler : ApplicationItemEvent
+    partial class TestProtocolEventHandler : ApplicationItemEvent
     {
         public override void OnMatrixLinkPressedBefore(string FormUID, ref PItemEvent itemEvent)
         {

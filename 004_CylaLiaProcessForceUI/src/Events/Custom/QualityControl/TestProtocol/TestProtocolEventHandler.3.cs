@@ -15,7 +15,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
     /// it.
     /// </summary>
     [EnableEvent("DORBEFEN_TestPrcl")]
-    internal class TestProtocolEventHandler : ApplicationItemEvent
+    internal partial class TestProtocolEventHandler : ApplicationItemEvent
     {
         public override void OnItemPressedAfter(string FormUID, ref PItemEvent itemEvent)
         {

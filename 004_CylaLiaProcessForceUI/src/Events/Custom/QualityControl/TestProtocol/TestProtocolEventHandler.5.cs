@@ -21,7 +21,7 @@ using System.Linq;
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
 {
     [EnableEvent("DORBEFEN_TestPrcl")]
-    class TestProtocolEventHandler : ApplicationItemEvent
+    partial class TestProtocolEventHandler : ApplicationItemEvent
     {
         #region OnValidateBefore
         /// <summary>

@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
     /// Binds this handler to the test protocol form type, so only events from that form reach it.
     /// </summary>
     [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_TestPrcl")]
-    class TestProtocolEventHandler : ApplicationItemEvent
+    partial class TestProtocolEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Copies the chosen lookup record into the test protocol on the form. Every case follows

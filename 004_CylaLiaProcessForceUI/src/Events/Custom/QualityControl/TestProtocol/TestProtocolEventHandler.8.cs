@@ -20,7 +20,7 @@ using CylaLia.ProcessForce.API.Core.Factory;
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
 {
     [EnableEvent("DORBEFEN_TestPrcl")]
-    class TestProtocolEventHandler : ApplicationItemEvent
+    partial class TestProtocolEventHandler : ApplicationItemEvent
     {
         #region Operation class
         internal class Operation

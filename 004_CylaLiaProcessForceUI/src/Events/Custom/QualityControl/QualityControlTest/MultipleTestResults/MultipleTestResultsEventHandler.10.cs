@@ -5,7 +5,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
     using System;
 
     [EnableEvent("DORBEFEN_QCTMulTsRs")]
-    internal class MultipleTestResultsEventHandler : ApplicationItemEvent
+    internal partial class MultipleTestResultsEventHandler : ApplicationItemEvent
     {
         private static string GetDataTableValue(SAPbouiCOM.Form form, string columnId, int rowNo)
         {

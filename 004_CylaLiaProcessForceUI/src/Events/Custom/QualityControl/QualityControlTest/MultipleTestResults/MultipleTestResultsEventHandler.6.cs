@@ -8,7 +8,7 @@ using SAPbouiCOM;
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest.MultipleTestResults
 {
     [EnableEvent("DORBEFEN_QCTMulTsRs")]
-    internal class MultipleTestResultsEventHandler : ApplicationItemEvent
+    internal partial class MultipleTestResultsEventHandler : ApplicationItemEvent
     {
         internal static Statistics GetStatistics(Form form, Matrix matrix, DataTable dataTable)
         {

@@ -8,7 +8,7 @@ using CylaLia.ProcessForce.API.Queries.QualityControl;
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest.MultipleTestResults
 {
     [EnableEvent("DORBEFEN_QCTMulTsRs")]
-    internal class MultipleTestResultsEventHandler : ApplicationItemEvent
+    internal partial class MultipleTestResultsEventHandler : ApplicationItemEvent
     {
         #region EvCFL
         //EvTestPropertyList

@@ -48,7 +48,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
     /// forms.
     /// </summary>
     [EnableEvent("DORBEFEN_QCTMulTsRs")]
-    class MultipleTestResultsEventHandler : ApplicationItemEvent
+    partial class MultipleTestResultsEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Appends one numbered row only when the last row is complete, so the matrix always keeps

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
     /// runs only on that form.
     /// </summary>
     [EnableEvent("DORBEFEN_QCTMulTsRs")]
-    class MultipleTestResultsEventHandler : ApplicationItemEvent
+    partial class MultipleTestResultsEventHandler : ApplicationItemEvent
     {
         public MultipleTestResultsEventHandler()
         {

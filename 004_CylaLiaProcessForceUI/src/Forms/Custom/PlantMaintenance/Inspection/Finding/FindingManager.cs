@@ -8,7 +8,7 @@ using CylaLia.Core.DI.Database;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.Inspection.Finding
 {
-    class FindingManager
+    partial class FindingManager
     {
         public static List<FindingEntry> GetDatabaseData()
         {
