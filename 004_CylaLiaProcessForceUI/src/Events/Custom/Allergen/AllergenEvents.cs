@@ -171,6 +171,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Allergen
         {
             return businessObjectInfo.FormTypeEx == "DORBEFEN_Allergen";
         }
+
+        /// <summary>
+        /// Set by OnFormDataUpdateBefore and read by OnFormDataUpdateAfter. The After handler
+        /// assumes Before ran first on the same form, so these stay null until an update has
+        /// started.
+        /// </summary>
+        private CylaLia.ProcessForce.API.Documents.Ingredients.IAllergen tempUdo;
+
+        private SAPbouiCOM.Form tempForm;
     }
 
     [EnableEvent("DORBEFEN_Allergen")]

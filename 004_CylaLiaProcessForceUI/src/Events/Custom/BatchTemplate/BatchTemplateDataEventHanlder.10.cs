@@ -4,6 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.Documents.BatchTemplate;
 using System;
+using CylaLia.Core.UI.Forms;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.BatchTemplate
 {
@@ -206,5 +207,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BatchTemplate
                 throw;
             }
         }
+
+        /// <summary>
+        /// Only OnFormDataUpdateBefore assigns this field; the add, delete and load handlers work
+        /// on locals of the same name, so OnFormDataUpdateAfter relies on the object built for the
+        /// preceding update on this instance.
+        /// </summary>
+        private CylaLia.ProcessForce.API.Documents.BatchTemplate.IBatchTemplate udo;
     }
 }

@@ -434,5 +434,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 
             }
         }
+
+        private bool IsStringValueNotEmpty(dynamic value)
+        {
+            return !string.IsNullOrEmpty(value);
+        }
     }
 }

@@ -261,5 +261,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
             formresizer.Resize(ref frm);
         }
         #endregion
+
+        FormResize formresizer = new FormResize();
     }
 }

@@ -1847,5 +1847,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DocumentStatusChangeWizard
         }
 
         #endregion
+
+        public DocumentStatusChangeWizzardEventHandler()
+        {
+            // This also resets the static selectAll for any form already open.
+            selectAll = true;
+        }
     }
 }

@@ -15,6 +15,8 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using SAPbobsCOM;
+using CylaLia.Core.UI.Tools.DataSelector;
+using CylaLia.Core.UI;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
 {
@@ -292,6 +294,50 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
                         }
                         break;
                     }
+            }
+        }
+
+        public override void OnDataSelectionAfter(string FormUID, DataSelectotEventArgs evargs)
+        {
+            try
+            {
+                // Reacts only to the resource choose-from-list ("RscCFL"); the cast throws if
+                // Values is not a SortedList of row dictionaries.
+                if (evargs.Type == "RscCFL" && ((System.Collections.Generic.SortedList<int, System.Collections.Generic.Dictionary<string, object>>)(evargs.Values)) != null)
+                {
+                    // Without a stored item event there is no form to reach the chart control, so
+                    // the selection is ignored.
+                    if(_itemEvent != null)
+                    {
+                        var package = new CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData.SchedulingDataPackage();
+                        package.Resources = new List<CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData.EResource>();
+                        // Each selected row must carry U_RscCode; a missing key throws and the
+                        // whole selection is dropped.
+                        foreach (var row in (System.Collections.Generic.SortedList<int, System.Collections.Generic.Dictionary<string, object>>)evargs.Values)
+                        {
+                            package.Resources.Add(UI.Forms.Custom.GanttChart.GantDataPreparer.GetRessourceExcchangeByRscCode((string)row.Value["U_RscCode"]) );
+                        }
+                        // The chart is an ActiveX item with the uid "gantt" on the current form;
+                        // its Object is the WinForms chart control.
+                        SAPbouiCOM.ActiveX GanttView = _itemEvent.CurrentForm.Items.Item("gantt").Specific;
+                        GantXControl control = GanttView.Object;
+                        // The package is serialized inside the task, off the UI thread; the task
+                        // is not awaited, so an exception in it never reaches the catch below.
+                        Task task = new Task(() =>
+                        {
+                            control.AddAlternativeResources(package.Serialize());
+                        });
+                        task.Start();
+                    }
+
+                }
+
+
+            }
+            catch (Exception)
+            {
+                throw;
+
             }
         }
     }

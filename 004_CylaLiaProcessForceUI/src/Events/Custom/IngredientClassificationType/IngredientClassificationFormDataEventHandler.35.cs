@@ -7,6 +7,7 @@ using CylaLia.ProcessForce.API.Documents.Ingredients;
 using CylaLia.Core.Exceptions;
 using SAP = SAPbouiCOM;
 using CylaLia.ProcessForce.API;
+using System;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.IngredientClassificationType
 {
@@ -198,5 +199,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.IngredientClassificationType
         {
             return businessObjectInfo.FormTypeEx == ObjectType;
         }
+
+        /// <summary>
+        /// Handles data events only for forms whose FormTypeEx is "DORBEFEN_IgdClTp" (see
+        /// HandleEvent); each before-handler rebuilds the record from the form and vetoes the
+        /// action through SetBubbleEvent(false) when a check fails.
+        /// </summary>
+        public IngredientClassificationFormDataEventHandler() {}
     }
 }

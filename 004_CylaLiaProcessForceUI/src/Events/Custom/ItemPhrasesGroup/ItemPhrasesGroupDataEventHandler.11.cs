@@ -206,5 +206,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPhrasesGroup
             // must match the EnableEvent attribute.
             return businessObjectInfo.FormTypeEx.Equals("DORBEFEN_ItemPhGrp");
         }
+
+        private const string FormTypeEx = "DORBEFEN_ItemPhGrp";
     }
 }

@@ -401,5 +401,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemProperty
         }
 
         #endregion
+
+        private List<string> controlsToValidate;
     }
 }

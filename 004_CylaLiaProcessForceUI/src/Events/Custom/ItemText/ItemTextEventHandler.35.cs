@@ -356,5 +356,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemText
             }
         }
         #endregion
+
+        private CylaLia.ProcessForce.UI.Events.Helpers.RectangleResizer rectangleResizer;
     }
 }

@@ -71,5 +71,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.LicensePlate
 
         }
 
+        public LicensePlateConstontextMenuInitializer()
+        {
+        }
+
+        /// <summary>
+        /// The form UID starts empty rather than null, so string comparisons on it never see null
+        /// before a plate form has been opened.
+        /// </summary>
+        static LicensePlateConstontextMenuInitializer()
+        {
+            LicensePlateConstontextMenuInitializer.LicensePlateFormUid = string.Empty;
+        }
     }
 }

@@ -5,6 +5,13 @@ using CylaLia.Core.UI.Tools;
 using CylaLia.ProcessForce.API.Documents.ManufacturingOrder;
 using CylaLia.ProcessForce.Tools.Schedule;
 using SAPbouiCOM;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using CylaLia.Core.UI;
+using CylaLia.Core.DI.Database;
+using CylaLia.Core.UI.Forms;
+using CylaLia.Core;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
 {
@@ -132,5 +139,75 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
             }
         }
         #endregion Handlers
+
+        /// <summary>
+        /// Recursively rescales a manufacturing order and every result-row order that lists it as a
+        /// parent. coeff is newQty over the old quantity, e.g. 100 to 150 gives 1.5; an old
+        /// quantity of zero makes coeff infinite or NaN for children without a matching item line.
+        /// </summary>
+        void UpdateQtyForModel(double newQty, IManufacturingOrder ParentMor, ScheduleResultModel model, SAPbouiCOM.DataTable datatable)
+        {
+            // Must be taken before U_Quantity is overwritten below, since children not found in
+            // the parent's item lines are scaled by this ratio.
+            double coeff = (newQty / ParentMor.U_Quantity);
+            var SumSemiFG = QueryManager.ExecuteSimpleQuery<string>(String.Empty, "@DORBEFEN_CONFIG", "U_MrpInSemiCr")
+                .Equals("Y", StringComparison.InvariantCultureIgnoreCase);
+
+
+            // The stored order quantity comes from GetSubChildQty, while the grid cell below shows
+            // newQty as entered, so the two may differ.
+            ParentMor.U_Quantity = ItemUtils.Technology.GetSubChildQty(String.Empty, ParentMor.U_ItemCode, newQty, SumSemiFG,false).First();
+
+            // Formulas are recalculated before the children are visited, because child quantities
+            // are read from the parent's recalculated item U_Result values.
+            if (((IExtendedUDO)ParentMor).RecalcRequired())
+            {
+                ((IExtendedUDO)ParentMor).RecalcFormulasNew();
+            }
+            // Grid rows are assumed to line up one to one with model.Results.Results; IndexOf
+            // returns -1 if the order is not in the list.
+            var index = model.Results.Results.IndexOf(ParentMor);
+            datatable.SetValue("Quantity", index, newQty);
+            // Unlike U_MrpInSemiCr above, this flag is read with the parent's token and decides
+            // whether matching item lines are summed or only the first is used.
+            var SumSemiFG2 = QueryManager.ExecuteSimpleQuery<string>(ParentMor.Token, "@DORBEFEN_CONFIG", "U_SumSemiFG")
+              .Equals("Y", StringComparison.InvariantCultureIgnoreCase);
+
+            // Each child is recursed into, so a whole sub-order tree is rescaled; a child listing
+            // the same parent twice is still visited once per list entry here.
+            foreach (var item in model.Results.Results.Where(p => (p as global::CylaLia.ProcessForce.API.Documents.ManufacturingOrder.ManufacturingOrder).Parents.Any(r => r == ParentMor)))
+            {
+                if (SumSemiFG2)
+                {
+                    if (ParentMor.Items.Any(p => p.U_ItemCode == item.U_ItemCode && p.U_Revision == item.U_Revision))
+                    {
+                        // With summing on, all item lines of the same item code and revision add
+                        // up to the child's quantity, e.g. two lines of 10 and 5 give 15.
+                        UpdateQtyForModel(ParentMor.Items.Where(p => p.U_ItemCode == item.U_ItemCode && p.U_Revision == item.U_Revision).Sum(p => p.U_Result), item, model, datatable);
+                    }
+                    else
+                    {
+                        UpdateQtyForModel(item.U_Quantity * coeff, item, model, datatable);
+                    }
+                }
+                else
+                {
+                    if (ParentMor.Items.Any(p => p.U_ItemCode == item.U_ItemCode && p.U_Revision == item.U_Revision))
+                    {
+                        // Only the first matching line counts when summing is off; later
+                        // duplicates of the item and revision are ignored.
+                        var i = ParentMor.Items.First(p => p.U_ItemCode == item.U_ItemCode && p.U_Revision == item.U_Revision);
+                        if (i != null)
+                        {
+                            UpdateQtyForModel(i.U_Result, item, model, datatable);
+                        }
+                    }
+                    else
+                    {
+                        UpdateQtyForModel(item.U_Quantity * coeff, item, model, datatable);
+                    }
+                }
+            }
+        }
     }
 }

@@ -7,6 +7,9 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Linq;
+using CylaLia.Core.UI.Attributes;
+using CylaLia.Core.UI.ProgressBars;
+using CylaLia.Core.UI.Tools;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
 {
@@ -147,6 +150,40 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                 enableFilt.Enabled = true;
                 btnSearch.Enabled = true;
                 Core.DI.Tools.Memory.ReleaseComObject(new object[] { btnSearch, enableFilt, btnaddRow, visual, btnCancel, btnOk, TransactC, Link, LockQty, rscLoadTab, schTab, items });
+            }
+        }
+
+        private static void Reschedule(string FormUID, PItemEvent itemEvent)
+        {
+            // The bar has five steps, and the calls below advance it five times in all, the first
+            // two together.
+            ProgressBarManager progressBar = new ProgressBarManager(CylaLia.Core.Connection.ConnectionHolder.Application, Translation.GetTranslatedMessage("DORBEFEN_Resheduling"), 5);
+            try
+            {
+                ScheduleResultModel sr = FormDataHolder.GetResource(FormUID, "Model");
+                progressBar.NextPosition();
+                progressBar.NextPosition();
+                sr.LoadFromForm(itemEvent.CurrentForm);
+                progressBar.NextPosition();
+                // An order whose status no longer allows re-planning is left as it is, and the
+                // form is still reloaded and the success message still shown.
+                try
+                {
+                    sr.Reschedule(itemEvent.CurrentForm);
+                }
+                catch (CannotRescheduleManufacturingOrderNotCorrectStatusesException)
+                {
+                    //no need for more interaction with the user - MOR status changed and this info it visible on the schedule form
+                }
+
+                progressBar.NextPosition();
+                sr.LoadToForm(itemEvent.CurrentForm);
+                progressBar.Stop();
+                ConnectionHolder.Application.StatusBar.SetText(Translation.GetTranslatedMessage("DORBEFEN_MORSchRescheduled"), BoMessageTime.bmt_Medium, BoStatusBarMessageType.smt_Success);
+            }
+            finally
+            {
+                progressBar.Dispose();
             }
         }
     }

@@ -16,6 +16,10 @@ using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Tools;
 using CylaLia.Core.DI.Database.Functions;
 using CylaLia.Core.Language;
+using CylaLia.Core;
+using CylaLia.Core.UI;
+using CylaLia.Core.UI.Menu;
+using CylaLia.Core.UI.MessageBoxes;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
@@ -283,6 +287,49 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
             // usn_None is the reset state, so settings read from the last run do not carry over to
             // the next one.
             uniqueSerialNo = BoUniqueSerialNumber.usn_None;
+        }
+
+        private CTRecordset GetJournalData_CostsByTypeJE(DocumentsRecord record)
+        {
+            try
+            {
+                return SystemQueries.GetFifoLayersForCorrection(string.Empty, record.DocEntry, record.OperationType, record.OperationEntry, record.OperationLine);
+            }
+            catch (System.Runtime.InteropServices.COMException)
+            {
+                throw;
+            }
+            catch (Exception)
+            {
+                throw;
+            }
+        }
+
+        private CTRecordset GetJournalData_OperTypes(DocumentsRecord record)
+        {
+            return SystemQueries.GetFifoLayersForCorrection(string.Empty, record.DocEntry, record.OperationType, record.OperationEntry, record.OperationLine);
+        }
+
+        /// <summary>
+        /// Types "60" and "59" raise both production series flags, "30" raises the journal entry
+        /// flag, and other types change nothing. Flags are only set here, never cleared.
+        /// </summary>
+        private void SetSeriesFlagForAdjustment(string documentType)
+        {
+            if (documentType == "60")
+            {
+                AdjustDocumentDetails.seriesForIssueForProduction = true;
+                AdjustDocumentDetails.seriesForReceiptFromProduction = true;
+            }
+            else if (documentType == "59")
+            {
+                AdjustDocumentDetails.seriesForIssueForProduction = true;
+                AdjustDocumentDetails.seriesForReceiptFromProduction = true;
+            }
+            else if (documentType == "30")
+            {
+                AdjustDocumentDetails.seriesForJournalEntries = true;
+            }
         }
     }
 }

@@ -16,6 +16,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
     using System;
     using System.Collections.Generic;
     using System.Linq;
+    using System.Runtime.InteropServices;
+    using CylaLia.Core.UI.Events.MenuEvents;
+    using CylaLia.Core.UI.Events.SAPEvents;
+    using CylaLia.Core.UI.Tools.DataSelector;
+    using CylaLia.Core.DataBinding;
     [EnableEvent("DORBEFEN_ManufacOrd")]
     internal partial class ManufacturingOrderEventHandler : ApplicationItemEvent
     {
@@ -301,6 +306,81 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
             {
 
             }
+        }
+
+        /// <summary>
+        /// Copies the selected sales order lines into the order's sales-order rows, starting at
+        /// the row the selector was opened from.
+        /// </summary>
+        private void LoadSalesOrdersToMor(IManufacturingOrder udo, DataSelectotEventArgs salesOrders)
+        {
+           if (!salesOrders.Values.Any()) return;
+           // The selector row is 1-based and the line index is 0-based.
+           var currentRow = salesOrders.Row - 1;
+           udo.SalesOrders.SetCurrentLine(currentRow);
+           var selectedOrdersCount = salesOrders.Values.Count;
+           int i = 1;
+           foreach (KeyValuePair<int, Dictionary<string, object>> rs in salesOrders.Values)
+           {
+               var soDocEntry = (int)rs.Value["DocEntry"];
+               var soDocNum = rs.Value["DocNum"].ToString();
+               var soLineNum = (int)rs.Value["LineNum"];
+
+               // A line already on the order, with the same DocEntry, DocNum and LineNum, is
+               // reported and skipped. The row position does not advance, so the next selected
+               // line fills the same row.
+               if (udo.SalesOrders.Any(x =>
+                   x.IsRowFilled() && x.U_DocEntry == soDocEntry && x.U_DocNo == soDocNum &&
+                   x.U_LineNo == soLineNum))
+               {
+                   CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText(
+                       Translation.GetTranslatedMessage("DORBEFEN_SalesOrderSelector_EntryIsAlreadyAssignedError") +
+                       " DocNum " + soDocNum, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Warning);
+                   continue;
+               }
+
+               udo.SalesOrders.U_DocEntry = soDocEntry;
+               udo.SalesOrders.U_DocNo = soDocNum;
+               udo.SalesOrders.U_LineNo = soLineNum;
+               udo.SalesOrders.U_ItemCode = rs.Value["ItemCode"].ToString();
+               udo.SalesOrders.U_ItemName = rs.Value["Dscription"].ToString();
+               udo.SalesOrders.U_Quantity = (Double)rs.Value["InvQty"];
+               udo.SalesOrders.U_WhsCode = rs.Value["WhsCode"].ToString();
+               udo.SalesOrders["LineNum2"] = (int)rs.Value["Line"];
+               // The inventory quantity and MRP-link fields are set through the concrete type
+               // because the interface does not expose them.
+               var sourceSaleOrder = udo.SalesOrders as ManufacturingOrderSalesOrders;
+                   sourceSaleOrder.InventoryQuantityUDS = (double)rs.Value["Quantity"];
+               sourceSaleOrder.LinkedFromMRPUDS = Translation.GetTranslatedMessage("No");
+               currentRow++;
+               // New rows are inserted only between selected lines, so existing rows after the
+               // insertion point are pushed down rather than overwritten.
+               if (i < selectedOrdersCount)
+               {
+                   udo.SalesOrders.AddRowAtPos(currentRow);
+                   udo.SalesOrders.SetCurrentLine(currentRow);
+               }
+               i++;
+           }
+           // After the loop, a blank row is kept at the end when the last row is filled.
+           udo.SalesOrders.SetCurrentLine(udo.SalesOrders.Count - 1);
+           if (udo.SalesOrders.IsRowFilled()) udo.SalesOrders.Add();
+        }
+
+        /// <summary>
+        /// Runs once per AppDomain before any static member is used, so these defaults hold for
+        /// every form instance until something changes them.
+        /// </summary>
+        static ManufacturingOrderEventHandler()
+        {
+            _resourceColumnsIndexes = null;
+            formUid = string.Empty;
+            // -1 means no sales order line is selected yet; any real row number is zero or
+            // greater.
+            SalesOrderCFLRowNo = -1;
+            // Changes to any of these item UIDs are treated as rescheduling the order, so they
+            // trigger the rescheduling warning; a UID missing here changes the order silently.
+            itemsthatThrowsTReschedulingMsgBox = new string[] { "RtgCodeET", "Factor", "Quantity", "OprRscGrd", "23", "23_t", "24", "24_t", "Operation" };
         }
     }
 }

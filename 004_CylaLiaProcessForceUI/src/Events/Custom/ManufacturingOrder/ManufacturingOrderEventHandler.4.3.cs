@@ -27,6 +27,11 @@ using CylaLia.ProcessForce.API.Documents.ReceiptFromProduction;
 using CylaLia.Core.Translations;
 using CylaLia.Core.UI;
 using Microsoft.Win32;
+using System.Linq;
+using CylaLia.Core;
+using CylaLia.Core.Messages;
+using CylaLia.Core.Logging;
+using CylaLia.ProcessForce.UI.Forms.Custom.DataSelector;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
@@ -315,6 +320,106 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 
                 }
 
+            }
+        }
+
+        /// <summary>
+        /// Returns the codes of test protocol templates used for a retest of the item, evaluated at
+        /// the company date; an empty item code gives an empty list without querying.
+        /// </summary>
+        private List<string> GetTestProtocols(string itemCode, string revCode)
+        {
+            List<string> retValue = new List<string>();
+            if (string.IsNullOrEmpty(itemCode)) return retValue;
+            DateTime CompanyDate = ConnectionHolder.GetCompanyDate();
+            // With no revision given, the item's default revision is looked up so the template
+            // query always receives a revision.
+            if (string.IsNullOrEmpty(revCode))
+            {
+                revCode = ItemDetailsQueries.GetDefaultRevision(string.Empty,itemCode).Fields.Item(0).Value;
+            }
+            using (var dr = QualityControlQueries.GetTestProtocolTemplatesCodesItemCodeForRetestForMOR(string.Empty, CompanyDate, itemCode, revCode))
+            {
+                while (!dr.EoF)
+                {
+                    retValue.Add(dr.Fields.Item("Code").Value);
+                    dr.MoveNext();
+                }
+            }
+            return retValue;
+        }
+
+        private void OpenOperationOverlayCFL(CylaLia.Core.UI.Events.PItemEvent itemEvent)
+        {
+            var form = itemEvent.CurrentForm;
+            try
+            {
+                // The form stays frozen while the order is read and the table is rebuilt; the
+                // finally block unfreezes it even if loading or a query throws.
+                form.Freeze(true);
+                var mor =
+                    (IManufacturingOrder) UdoFactoryClass.CreateDocument(string.Empty,
+                        ObjectTypes.ManufacturingOrder);
+                (mor as UIUDOBean).LoadFromForm(form, "Operation");
+                var cfldataTable = form.DataSources.DataTables.Item("OperOverlay");
+                cfldataTable.Rows.Clear();
+                // itemEvent.Row is 1-based on the matrix while RoutingOperations lines are
+                // 0-based, so grid row 3 selects line index 2.
+                mor.RoutingOperations.SetCurrentLine(itemEvent.Row - 1);
+                var curseq = mor.RoutingOperations.U_OprSequence;
+                // The first row is a blank entry (line 0, empty code, sequence 0), so the picker
+                // always offers a way to select no overlapped operation.
+                cfldataTable.Rows.Add();
+                cfldataTable.SetValue("U_LineNum", cfldataTable.Rows.Count - 1, 0);
+                cfldataTable.SetValue("U_OprCode", cfldataTable.Rows.Count - 1, "");
+                cfldataTable.SetValue("U_OprSequence", cfldataTable.Rows.Count - 1, 0);
+                cfldataTable.SetValue("U_OprName", cfldataTable.Rows.Count - 1, "");
+
+                // Only operations with a strictly lower sequence than the current one are offered,
+                // so an operation can never overlap itself or a later or same-sequence step; lines
+                // without an operation code are skipped.
+                foreach (var oper in mor.RoutingOperations.Where(p =>p.U_OprSequence<curseq && !string.IsNullOrEmpty(p.U_OprCode)))
+                {
+                    cfldataTable.Rows.Add();
+                    cfldataTable.SetValue("U_LineNum", cfldataTable.Rows.Count - 1, oper.U_LineNum);
+                    cfldataTable.SetValue("U_OprCode", cfldataTable.Rows.Count - 1, oper.U_OprCode);
+                    cfldataTable.SetValue("U_OprSequence", cfldataTable.Rows.Count - 1, oper.U_OprSequence);
+                    // The operation name is read from the operations table by code, one query per
+                    // listed operation.
+                    cfldataTable.SetValue("U_OprName", cfldataTable.Rows.Count - 1, QueryManager.ExecuteSimpleQuery<string>(string.Empty,"@DORBEFEN_OOPR","U_OprName","U_OprCode",oper.U_OprCode));
+                }
+                // The blank row added above means this count is at least one, so the picker opens
+                // even when no earlier operation qualifies.
+                if (cfldataTable.Rows.Count > 0)
+                {
+                    DataSelectorForm.FormUid = itemEvent.FormUID;
+                    DataSelectorForm.DataTable = cfldataTable;
+                    DataSelectorForm.MultipleSelection = false;
+                    DataSelectorForm.Title = Translation.GetTranslatedMessage("DORBEFEN_OPEROVERLAY_CFL_Title");
+                    // Visibility and captions are positional and must match the column order set
+                    // above: code, name, sequence shown, line number hidden but kept so the
+                    // selection can be mapped back to a routing line.
+                    DataSelectorForm.GridVisibles = new bool[]
+                    {
+                        true,
+                        true,
+                        true,
+                        false
+                    };
+                    DataSelectorForm.GridCaptions = new string[]
+                    {
+                        Translation.GetTranslatedMessage("DORBEFEN_OPEROVERLAY_OPRC"),
+                        Translation.GetTranslatedMessage("DORBEFEN_OPEROVERLAY_OPRN"),
+                        Translation.GetTranslatedMessage("DORBEFEN_OPEROVERLAY_OPRS"),
+                        "U_LineNum"
+                    };
+                    DataSelectorForm.OpenForm("OperOverlay",
+                        itemEvent, true);
+                }
+            }
+            finally
+            {
+                form.Freeze(false);
             }
         }
     }

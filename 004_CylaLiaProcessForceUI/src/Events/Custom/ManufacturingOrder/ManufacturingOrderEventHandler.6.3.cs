@@ -59,6 +59,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
     using Newtonsoft.Json;
     using UI.Forms.Custom.MRP;
     using UI.Forms.Custom.PurchaseOrderProcess;
+    using CylaLia.Core.UI;
+    using CylaLia.Core.UI.Menu;
+    using CylaLia.Core.Helpers;
+    using CylaLia.Core.Common;
+    using CylaLia.Core.Translations;
 
     /// <summary>
     /// Enables event <c>Manufacturing Order</c>
@@ -570,5 +575,43 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
             return 0;
         }
 
+        private Dictionary<string, string> GetResourceNames(IManufacturingOrder mor)
+        {
+            Dictionary<string,string> rscDict = new Dictionary<string, string>();
+
+            // With no resource codes the query is not run and an empty dictionary is returned, so
+            // an empty IN list is never built.
+            if(mor.RoutingOperationResources.Any(p=>!string.IsNullOrEmpty(p.U_RscCode)))
+            {
+                QueryManager qm = new QueryManager();
+
+                qm.SimpleTableName = "@DORBEFEN_ORSC";
+                qm.SetSimpleResultFields("U_RscCode", "U_RscName");
+                qm.SetSimpleWhereFields("U_RscCode");
+
+                // Only non-empty resource codes go into the IN list, so blank lines add no empty
+                // value to the filter.
+                using (var rs = qm.ExecuteSimpleParameters(String.Empty, QueryManager.GenerateSqlInStatment(mor.RoutingOperationResources.Where(p => !string.IsNullOrEmpty(p.U_RscCode)).Select(p => p.U_RscCode))))
+                {
+                    for (int i = 0; i < rs.RecordCount; i++)
+                    {
+                        var code = rs.Fields.Item(0).Value;
+                        var name = rs.Fields.Item(1).Value;
+
+                        // Add throws if the query returns the same resource code twice, so codes
+                        // in the resource table are expected to be unique.
+                        rscDict.Add(code, name);
+
+                        rs.MoveNext();
+                    }
+                }
+
+                return rscDict;
+            }
+            else
+            {
+                return rscDict;
+            }
+        }
     }
 }

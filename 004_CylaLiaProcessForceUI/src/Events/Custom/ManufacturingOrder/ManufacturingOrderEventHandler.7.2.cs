@@ -386,5 +386,89 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                 form.Freeze(false);
             }
         }
+
+        /// <summary>
+        /// Rebuilds the status combo of the clicked operation row. Rows at or below zero are header
+        /// or invalid clicks and are ignored.
+        /// </summary>
+        private void FillValedValuesToOperationBefore(Form form, PItemEvent itemEvent)
+        {
+            if (itemEvent.Row <= 0)
+                return;
+            form.Freeze(true);
+            var comboBox = (ComboBox)(form.Items.Item("Operation").Specific as Matrix).GetCellSpecific("U_Status", itemEvent.Row);
+            ClearComboBox(comboBox);
+            // In add mode nothing is stored yet, so every operation status is allowed.
+            if (form.Mode == BoFormMode.fm_ADD_MODE)
+            {
+                comboBox.ValidValues.Add("NS", Translation.GetTranslatedMessage("DORBEFEN_MOR_OprStatusNS"));
+                comboBox.ValidValues.Add("ST", Translation.GetTranslatedMessage("DORBEFEN_MOR_OprStatusST"));
+                comboBox.ValidValues.Add("HO", Translation.GetTranslatedMessage("DORBEFEN_MOR_OprStatusHO"));
+                comboBox.ValidValues.Add("FI", Translation.GetTranslatedMessage("DORBEFEN_MOR_OprStatusFI"));
+                return;
+            }
+
+            var operationDBDataSource = form.DataSources.DBDataSources.Item("@DORBEFEN_MOR12");
+
+            // Matrix rows are numbered from 1 while DBDataSource offsets start at 0, so matrix row
+            // 3 reads offset 2. The early return on row 0 or less keeps this offset from going
+            // negative.
+            var mor = (string)operationDBDataSource.GetValue("DocEntry", itemEvent.Row - 1).Trim();
+            // A line with no DocEntry has not been saved yet, so nothing can be looked up and
+            // every operation status is offered, the same as in add mode.
+            if (string.IsNullOrEmpty(mor))
+            {
+                comboBox.ValidValues.Add("NS", Translation.GetTranslatedMessage("DORBEFEN_MOR_OprStatusNS"));
+                comboBox.ValidValues.Add("ST", Translation.GetTranslatedMessage("DORBEFEN_MOR_OprStatusST"));
+                comboBox.ValidValues.Add("HO", Translation.GetTranslatedMessage("DORBEFEN_MOR_OprStatusHO"));
+                comboBox.ValidValues.Add("FI", Translation.GetTranslatedMessage("DORBEFEN_MOR_OprStatusFI"));
+                return;
+            }
+            var lineNum = (string)operationDBDataSource.GetValue("U_LineNum", itemEvent.Row - 1).Trim();
+            var operFromCode = (string)operationDBDataSource.GetValue("U_OprCode", itemEvent.Row - 1).Trim();
+            var queryManager = new QueryManager();
+            queryManager.SimpleTableName = "@DORBEFEN_MOR12";
+            queryManager.SetSimpleResultFields("U_Status");
+            queryManager.SetSimpleWhereFields("DocEntry", "U_LineNum", "U_OprCode");
+            String status = null;
+            // The operation line is found by document, line number and operation code together.
+            // The stored status, not the one being edited on screen, decides which choices are
+            // allowed.
+            using (var recordset = queryManager.ExecuteSimpleParameters("", mor, lineNum, operFromCode))
+            {
+                status = recordset.Fields.Item("U_Status").Value;
+            }
+            switch (status)
+            {
+                case "NS":
+                    comboBox.ValidValues.Add("NS", Translation.GetTranslatedMessage("DORBEFEN_MOR_OprStatusNS"));
+                    comboBox.ValidValues.Add("ST", Translation.GetTranslatedMessage("DORBEFEN_MOR_OprStatusST"));
+                    comboBox.ValidValues.Add("HO", Translation.GetTranslatedMessage("DORBEFEN_MOR_OprStatusHO"));
+                    comboBox.ValidValues.Add("FI", Translation.GetTranslatedMessage("DORBEFEN_MOR_OprStatusFI"));
+                    break;
+
+                // Started and on-hold operations can move between each other or on to finished,
+                // but cannot go back to not started.
+                case "ST":
+                case "HO":
+                    comboBox.ValidValues.Add("ST", Translation.GetTranslatedMessage("DORBEFEN_MOR_OprStatusST"));
+                    comboBox.ValidValues.Add("HO", Translation.GetTranslatedMessage("DORBEFEN_MOR_OprStatusHO"));
+                    comboBox.ValidValues.Add("FI", Translation.GetTranslatedMessage("DORBEFEN_MOR_OprStatusFI"));
+                    break;
+                // A finished operation offers only itself, so it cannot be reopened from this
+                // list.
+                case "FI":
+                    comboBox.ValidValues.Add("FI", Translation.GetTranslatedMessage("DORBEFEN_MOR_OprStatusFI"));
+                    break;
+                // A status that matches no case, including none returned, is treated like a new
+                // operation and offers every choice.
+                default:
+                    comboBox.ValidValues.Add("NS", Translation.GetTranslatedMessage("DORBEFEN_MOR_OprStatusNS"));
+                    comboBox.ValidValues.Add("ST", Translation.GetTranslatedMessage("DORBEFEN_MOR_OprStatusST"));
+                    comboBox.ValidValues.Add("HO", Translation.GetTranslatedMessage("DORBEFEN_MOR_OprStatusHO"));
+                    comboBox.ValidValues.Add("FI", Translation.GetTranslatedMessage("DORBEFEN_MOR_OprStatusFI"));
+                    break;
+            }
+        }
     }
 }

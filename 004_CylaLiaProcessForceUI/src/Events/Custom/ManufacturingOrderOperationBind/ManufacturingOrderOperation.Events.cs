@@ -21,6 +21,9 @@ using System.Linq;
 using CylaLia.Core.Translations;
 using MessageBox = System.Windows.Forms.MessageBox;
 using DataType = CylaLia.ProcessForce.API.Documents.ManufacturingOrder.IManufacturingOrderRoutingOperationInputOutput;
+using CylaLia.Core;
+using CylaLia.Core.DI.Tools;
+using CylaLia.Core.UI.Attributes;
 
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
@@ -348,6 +351,81 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                 // The conditions are joined by OR, so the list shows only rows whose word code
                 // equals one of the codes found for the row's property.
                 form.ChooseFromLists.Item(oCFLEvento.ChooseFromListUID).SetConditions(ChooseFromListConditionTools.AddConditions(CodesToShow.ToArray(), "U_WordCode", BoConditionOperation.co_EQUAL, BoConditionRelationship.cr_OR));
+            }
+        }
+
+        /// <summary>
+        /// Splits each component's full quantity evenly across the operations it is bound to. A
+        /// component is identified by routing code, item type and base line. Does nothing when
+        /// ItemUtils.CanAutoCalcRatio rejects the method.
+        /// </summary>
+        private void CalculateRatioAuto(IManufacturingOrder mor, List<Tuple<string, ManufacturingComponentType, int>> ratiosToCalculate)
+        {
+            string currentMethod = string.Empty;
+
+            if (!ItemUtils.CanAutoCalcRatio(currentMethod))
+            {
+                return;
+            }
+
+
+            foreach (Tuple<string, ManufacturingComponentType, int> ratioToCalculate in ratiosToCalculate)
+            {
+                List<IManufacturingOrderRoutingOperationInputOutput> elementsWithProperties =
+                    mor.RoutingOperationInputOutput
+                    .Where(q => (q as ManufacturingOrderRoutingOperationInputOutput).IsRowFilled()
+                    && q.U_RtgCode == ratioToCalculate.Item1
+                    && q.U_ItemType == ratioToCalculate.Item2
+                    && q.U_BaseLine == ratioToCalculate.Item3)
+                    .ToList();
+
+                int count = elementsWithProperties.Count();
+
+                // A group with no filled rows is skipped, so it never reaches the division by
+                // count below.
+                if (count == 0)
+                {
+                    continue;
+                }
+
+                IManufacturingOrderRoutingOperationInputOutput element = elementsWithProperties.FirstOrDefault();
+
+                if (element == null)
+                {
+                    continue;
+                }
+
+                int prec = ItemUtils.GetQuantity_Precision(currentMethod);
+
+                decimal fullQuantity = (decimal)mor.GetFullQuantityOfMOComponent((element.U_ItemType).ToString(), element.U_BaseLine);
+                // Each share is 1/count floored to the quantity precision, so the first rows can
+                // come out slightly short. For example, with count 3 and precision 2 each share is
+                // 0.33.
+                decimal ratio_New = ItemUtils.FloorValueToPrecision((decimal)(1d / count), prec);
+                decimal quantity_New = ItemUtils.FloorValueToPrecision(fullQuantity * ratio_New, prec);
+
+                // Running remainders start at the totals. Each row subtracts its share, and the
+                // last row adds back whatever is left over, so the ratios sum to exactly 1 and the
+                // quantities to exactly fullQuantity.
+                decimal ratioSum = 1M, qtySum = fullQuantity;
+                int i = 0;
+
+                // Rows are processed in operation-code order, so the row with the highest
+                // U_RtgOprCode always takes the rounding remainder. For example, with 3 rows at
+                // 0.33 each, the last gets 0.33 + 0.01 = 0.34.
+                foreach (IManufacturingOrderRoutingOperationInputOutput moro in elementsWithProperties.OrderBy(x => x.U_RtgOprCode))
+                {
+                    i++;
+                    bool isLast = i == count;
+
+                    ratioSum -= ratio_New;
+                    moro.U_Ratio = (double)(ratio_New + (isLast ? ratioSum : 0M));
+
+                    qtySum -= quantity_New;
+                    // Rounding again keeps the last row's quantity at the configured precision
+                    // after the remainder is added.
+                    moro.U_Quantity = (double)(Math.Round(quantity_New + (isLast ? qtySum : 0M), prec));
+                }
             }
         }
     }

@@ -1,4 +1,6 @@
 using CylaLia.ProcessForce.API.Documents.BillOfMaterials;
+using CylaLia.Core.UI.Attributes;
+using CylaLia.Core.UI.Events;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
 {
@@ -23,6 +25,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                 // All four must hold; each field is dynamic, so these comparisons bind at run time
                 // and a value of an unexpected type fails then, not at compile time.
                 return x.U_RtgCode == rtgcode && x.U_RtgOprCode.ToString().Equals(rtgoprcode) && x.U_Direction == ManufacturingOrderOperationBindEventHandler.GetItemDirectionFormString(direction) && x.U_IOOprCode.ToString().Equals(iOOPRcode);
+            }
+
+            internal bool MatchesOperation(IManufacturingOrderRoutingOperationInputOutput p)
+            {
+                // Fields are dynamic, so these comparisons bind at run time; the Equals calls
+                // compare string forms of the codes against the chosen values.
+                return p.U_RtgCode == rtgcode
+                    && p.U_RtgOprCode.ToString().Equals(rtgoprcode)
+                    && p.U_Direction == ManufacturingOrderOperationBindEventHandler.GetItemDirectionFormString(direction)
+                    && p.U_IOOprCode.ToString().Equals(iOOPRcode);
             }
         }
     }

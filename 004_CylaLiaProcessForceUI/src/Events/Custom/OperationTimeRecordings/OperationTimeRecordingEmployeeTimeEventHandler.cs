@@ -16,6 +16,7 @@ using SAPbouiCOM;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using CylaLia.Core.DI.Tools;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
 {
@@ -418,6 +419,27 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
             // The layout path is relative to the process working directory, so it depends on where
             // the add-on is started from.
             formresizer = new FormResizeInfo(System.IO.Path.Combine(Environment.CurrentDirectory, "UI/Forms/Custom/OperationTimeRecordings/DORBEFEN_OperationTimeRecordingEmployeeTimeForm.xml"));
+        }
+
+        /// <summary>
+        /// This writes one employee row at the current line with the company date as both start and
+        /// end date and no times, then calls Add(). The start and end values are reset to MinValue
+        /// afterwards, so the next empty row does not inherit the company date.
+        /// </summary>
+        private static void SetEmployeeData(IOperationTimeRecording udo, int emplId, int parentBaseLine, string teamCode)
+        {
+            udo.EmployeeTimeRecords.U_EmplID = emplId;
+            udo.EmployeeTimeRecords.U_BaseLine = parentBaseLine;
+            udo.EmployeeTimeRecords.U_DateFrom = ConnectionHolder.GetCompanyDate("");
+            udo.EmployeeTimeRecords.U_TimeFrom = DateTime.MinValue;
+            udo.EmployeeTimeRecords.U_DateTo = ConnectionHolder.GetCompanyDate("");
+            udo.EmployeeTimeRecords.U_TimeTo = DateTime.MinValue;
+            udo.EmployeeTimeRecords.U_TeamCode = teamCode;
+            udo.EmployeeTimeRecords.Add();
+            udo.EmployeeTimeRecords.U_DateFrom = DateTime.MinValue;
+            udo.EmployeeTimeRecords.U_TimeFrom = DateTime.MinValue;
+            udo.EmployeeTimeRecords.U_DateTo = DateTime.MinValue;
+            udo.EmployeeTimeRecords.U_TimeTo = DateTime.MinValue;
         }
     }
 }

@@ -104,5 +104,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderPickedItems
         {
             isFormResizedForInitialization = true;
         }
+
+        private const string closeBtn = "closeBtn";
     }
 }

@@ -38,6 +38,7 @@ using CylaLia.ProcessForce.UI.Tools;
 using CylaLia.ProcessForce.API.Enumerators;
 using CylaLia.Core.DI.Database.DataTable;
 using CylaLia.ProcessForce.API.Tools;
+using CylaLia.Core;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
 {
@@ -1974,5 +1975,7 @@ group by t1.""DocNum"",t0.""DocEntry"",t0.""U_LineNum"", t0.""U_OprCode"",t2.""U
 
             return true;
         }
+
+        private static Dictionary<string, int> SubstituteRowNo = new Dictionary<string, int>(1);
     }
 }

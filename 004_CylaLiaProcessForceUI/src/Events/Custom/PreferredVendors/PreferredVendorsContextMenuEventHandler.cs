@@ -57,6 +57,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                 (document as API.Core.UIUDOBean).LoadToForm(menuEvent.CurrentForm);
             }
         }
+
+        /// <summary>
+        /// Menu 1283 is always cancelled for this form, so it never runs here.
+        /// </summary>
+        public override void OnMenuClickBefore(ref PMenuEvent menuEvent, bool BubbleEvent)
+        {
+            if (menuEvent.MenuUID == "1283")
+            {
+                SetBubbleEvent(false);
+                return;
+            }
+        }
     }
 
     [EnableEvent("PreferredVendorsForm")]

@@ -17,6 +17,8 @@ using CylaLia.Core.UI.Tools;
 using CylaLia.ProcessForce.UI.Events.Custom.LogDiff;
 
 using SAPbouiCOM;
+using CylaLia.ProcessForce.Tools;
+using CylaLia.Core.UI.Events.Custom;
 #endregion
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
@@ -228,6 +230,22 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
             // adjusted form size.
             formRestoreAdjHelper.OnFormResize(form, ref itemEvent);
             formresizer.Resize(ref form);
+        }
+
+        internal static void SetUpdateFormModeHelper(Form form)
+        {
+            // Find mode is left alone because switching it would turn a search into an edit.
+            if (form.Mode != BoFormMode.fm_FIND_MODE)
+                try
+                {
+                    // Ticking the hidden checkbox marks the form as changed through a normal UI
+                    // action; if the click throws, the mode is set to update directly instead.
+                    FormTools.ClickOnCheckBox(form, "dataChdChx");
+                }
+                catch
+                {
+                    form.Mode = BoFormMode.fm_UPDATE_MODE;
+                }
         }
     }
 }

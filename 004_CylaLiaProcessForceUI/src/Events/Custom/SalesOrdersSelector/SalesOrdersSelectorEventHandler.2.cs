@@ -247,5 +247,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SalesOrdersSelector
             }
             return true;
         }
+
+        public static string ManufacturingOrderFormUid = string.Empty;
+
+        private string morFormUid;
     }
 }

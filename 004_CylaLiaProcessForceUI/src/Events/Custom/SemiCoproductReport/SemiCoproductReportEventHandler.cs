@@ -61,5 +61,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SemiCoproductReport
         /// </summary>
         /// <param name="itemEvent">Item event object.</param>
         public override bool HandleEvent(ref PItemEvent itemEvent) => itemEvent.FormTypeEx == FormType;
+
+        public SemiCoproductReportEventHandler() { }
     }
 }

@@ -10,6 +10,7 @@ using PostSharp.Patterns.Diagnostics;
 using PostSharp.Patterns.Diagnostics.Custom;
 using SAPbouiCOM;
 using System.Collections.Generic;
+using System;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
 {
@@ -160,6 +161,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                 BomConfigurationRowsToDelete[formId] = rowNo;
             else
                 BomConfigurationRowsToDelete.Add(formId, rowNo);
+        }
+
+        /// <summary>
+        /// The pending delete map is shared by all instances and keyed by form unique ID, one row
+        /// index per form.
+        /// </summary>
+        static SubstitutesContextMenuInitializer()
+        {
+            BomConfigurationRowsToDelete = new Dictionary<string, int>(1);
         }
     }
 }

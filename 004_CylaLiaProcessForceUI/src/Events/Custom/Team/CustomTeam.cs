@@ -192,5 +192,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Team
         {
             return businessObjectInfo.FormTypeEx == "DORBEFEN_Team";
         }
+
+        public TeamDataEventHandler()
+        {
+        }
     }
 }

@@ -239,5 +239,51 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BatchTraceability.SelectionCrite
         {
             return itemEvent.FormTypeEx.Equals("DORBEFEN_BTCr");
         }
+
+        public override void OnDataSelectionAfter(string FormUid, System.Collections.Generic.SortedList<int, System.Collections.Generic.Dictionary<string, object>> data)
+        {
+            try
+            {
+                if (!string.IsNullOrEmpty(DataSelectorHolder.FormUid))
+                {
+                    var form = ConnectionHolder.Application.Forms.Item(FormUid);
+                    if (form.TypeEx == "DORBEFEN_BTCr")
+                    {
+                        try
+                        {
+                            // The freeze is always lifted in the finally block, and both selector
+                            // holders are always disposed, even when filling the fields throws.
+                            form.Freeze(true);
+                            // Only the first selected row is used, taken by its lowest sorted key.
+                            // If nothing was picked the batch fields keep their old values, but
+                            // the selector is still disposed.
+                            if (data.Count > 0 && data[data.Keys[0]].Count > 0)
+                            {
+                                form.DataSources.UserDataSources.Item("Batch").ValueEx = (string)data[data.Keys[0]]["DistNumber"];
+                                // DistNumber is cast to string, while SysNumber is converted with
+                                // ToString because it may come back as a non-string value.
+                                form.DataSources.UserDataSources.Item("SysNumber").ValueEx = data[data.Keys[0]]["SysNumber"].ToString();
+                            }
+
+                            form.Mode = BoFormMode.fm_OK_MODE;
+                        }
+                        catch (Exception ex)
+                        {
+                            ExceptionHandler.RegisterErrorAndDisplay(ex.Message, showException: true, exception: ex);
+                        }
+                        finally
+                        {
+                            form.Freeze(false);
+                            DataSelectorForm.Dispose();
+                            DataSelectorHolder.Dispose();
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.RegisterErrorAndDisplay(ex.Message, showException: true, exception: ex);
+            }
+        }
     }
 }

@@ -466,5 +466,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
             }
         }
 		#endregion
+
+		private const string FormUID = "DORBEFEN_RscCalendar";
 	}
 }

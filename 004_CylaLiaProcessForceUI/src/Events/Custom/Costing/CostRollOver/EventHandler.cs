@@ -17,6 +17,9 @@ using PostSharp.Patterns.Diagnostics;
 using SAPbouiCOM;
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using CylaLia.Core.Translations;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostRollOver
 {
@@ -456,5 +459,44 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostRollOver
 			// assembly location.
 			formresizer = new FormResizeInfo(Environment.CurrentDirectory + "\\UI/Forms/Custom/Costing/CostRollOver/DORBEFEN_CostRollOverForm.xml");
 		}
+
+        private string GetWarehousesSqlStatement(List<string> warehouses)
+        {
+            string nvarQuoteSign = ConnectionHolder.DbType == CylaLia.Core.Connection.DatabaseType.MSSQL ? "N" : "n";
+
+            // When item cost is not managed by warehouses, the stored list is the single entry
+            // N''ALL'', which is stored as N'ALL'.
+            if (ItemCostingRestorationManager.IsItemCostManagedByWarehouses==false)
+            {
+                return string.Format("{0}''ALL''",nvarQuoteSign);
+            }
+
+            // Empty warehouse codes are skipped and only entries after the first get a leading
+            // comma. An empty or all-blank list gives an empty string.
+            bool isFirst = true;
+            StringBuilder warehousesBuilder = new StringBuilder();
+            foreach (string warehouse in warehouses)
+            {
+                if (!string.IsNullOrEmpty(warehouse))
+                {
+                    if (isFirst)
+                    {
+                        // The warehouse code is escaped twice because the result is stored inside
+                        // a string literal as a ready-made SQL list. For example, O'K becomes
+                        // O''''K and is wrapped as N''O''''K''. Once the UPDATE runs, the column
+                        // holds N'O''K', a literal another query can use directly. Each list entry
+                        // follows the same rule.
+                        warehousesBuilder.Append(string.Format("{0}''{1}''", nvarQuoteSign, EscapeSqlValue(EscapeSqlValue(warehouse))));
+                        isFirst = false;
+                    }
+                    else
+                    {
+                        warehousesBuilder.Append(string.Format(", {0}''{1}''", nvarQuoteSign, EscapeSqlValue(EscapeSqlValue(warehouse))));
+                    }
+                }
+            }
+
+            return warehousesBuilder.ToString();
+        }
     }
 }

@@ -11,6 +11,8 @@ using CylaLia.ProcessForce.API.Queries.CostedBillOfMaterials;
 using CylaLia.ProcessForce.API.DynamicCosting.RollUp;
 using CylaLia.ProcessForce.Tools.CostedBillOfMaterials.Gui;
 using CylaLia.Core.Exceptions;
+using CylaLia.Core.DI;
+using CylaLia.Core.UI.Forms;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterialsSelectionCriteria
 {
@@ -316,5 +318,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterialsSel
             }
         }
         #endregion
+
+        private string GetBomCode(string itemCode, string revisionCode)
+        {
+            // Both codes are needed to look up a BOM; if either is null or empty the result is an
+            // empty string, which the caller reports as a missing BOM structure.
+            if (string.IsNullOrEmpty(itemCode) || string.IsNullOrEmpty(revisionCode)) { return string.Empty; }
+            return ItemUtils.Technology.GetBomCode(string.Empty, itemCode, revisionCode);
+        }
     }
 }

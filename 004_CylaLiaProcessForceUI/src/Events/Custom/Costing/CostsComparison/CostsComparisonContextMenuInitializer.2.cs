@@ -98,5 +98,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                 CylaLia.Core.DI.Tools.Memory.ReleaseComObject(openedFormMenu);
             }
         }
+
+        /// <summary>
+        /// These static values are shared with the menu-click handler. Defaults are empty codes and
+        /// a batch size of 1.
+        /// </summary>
+        static CostsComparisonContextMenuInitializer()
+        {
+            CurrentBomCode = "";
+            CurrentCostCategory = "";
+            CurrentRoutingCode = "";
+            CurrentBatchSize = 1;
+        }
     }
 }

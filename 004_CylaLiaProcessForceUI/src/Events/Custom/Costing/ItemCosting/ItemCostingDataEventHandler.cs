@@ -15,6 +15,12 @@ using CylaLia.Core.DI.Tools;
 using CylaLia.ProcessForce.API.Tools;
 using CylaLia.ProcessForce.API.Documents.Costing.Util;
 using System.Collections.Concurrent;
+using System.Collections;
+using System.Linq;
+using CylaLia.Core;
+using CylaLia.Core.Translations;
+using CylaLia.Core.Connection;
+using CylaLia.ProcessForce.UI.Forms.Custom.Costing.ItemCosting;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
 {
@@ -428,6 +434,144 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
                 // only for a stored value of "Y".
                 if (rs.RecordCount == 0) return false;
                 else return rs.Fields.Item("U_IsCostingDefault").Value.ToString() == "Y";
+            }
+        }
+
+        /// <summary>
+        /// Disposes the form saved by the update-before handler, not the event's form, so tempForm
+        /// must still be set when this runs.
+        /// </summary>
+        public override void OnFormDataUpdateAfter(ref PBusinessObjectInfo businessObjectInfo)
+        {
+            using (DisposableForm form = tempForm)
+            {
+                // Revaluation runs only when the save succeeded, totals were captured for this
+                // form, the category is "000" and the revision is the item's costing default. The
+                // last check queries the database, so it is evaluated last.
+                if (businessObjectInfo.ActionSuccess && ItemCostingForm.TotalCostHolder.ContainsKey(businessObjectInfo.FormUID) && tempUdo.U_CostCategoryCode == "000" && IsCostingDefaultRevision(tempUdo.U_ItemCode, tempUdo.U_RevCode))
+                {
+                    try
+                    {
+                        if (tempUdo.DS_IsBom)
+                        {
+                            // For BOM items only rolled-cost rows whose routing is the BOM's
+                            // default routing are candidates for revaluation.
+                            IEnumerable<IItemCostingRolledCostPrecision> warehouseRolledCostPrecisions = tempUdo.RolledCostPrecision
+                                .Where(x => (x.DS_IsUsed && CostingTools.CheckBomDefaultRouting(string.Empty, tempUdo.DS_BomTableCode, x.U_RtgCode)));
+                            if (CostingTools.GetIsItemCostManagedPerWarehouse(string.Empty))
+                            {
+                                foreach (IItemCostingRolledCostPrecision warehouse in warehouseRolledCostPrecisions)
+                                {
+                                    // Only warehouses with a captured total are compared, and
+                                    // revaluation runs only when the new total differs from it.
+                                    // For example, captured 10.00 and saved 12.50 revalues to
+                                    // 12.50; an unchanged total is skipped.
+                                    if (ItemCostingForm.TotalCostHolder[businessObjectInfo.FormUID].ContainsKey(warehouse.U_WhsCode) && warehouse.DS_TCTotal != ItemCostingForm.TotalCostHolder[businessObjectInfo.FormUID][warehouse.U_WhsCode])
+                                    {
+                                        Result res_rollOver = new RollOverRevaluator(string.Empty, tempUdo.U_ItemCode, warehouse.DS_TCTotal, warehouse.U_WhsCode).Revaluate();
+                                        if (!res_rollOver.Success)
+                                        {
+                                            res_rollOver.Register(Translation.GetTranslatedMessage("DORBEFEN_ItemCosting_ItemRevaluationError", tempUdo.U_ItemCode, warehouse.U_WhsCode));
+                                            StatusBarTools.DisplayErrorMessage("DORBEFEN_ItemCosting_ItemRevaluationError", new object[2] { tempUdo.U_ItemCode, warehouse.U_WhsCode });
+                                        }
+                                    }
+                                }
+                            }
+                            else
+                            {
+                                foreach (IItemCostingRolledCostPrecision warehouse in warehouseRolledCostPrecisions)
+                                {
+                                    if (ItemCostingForm.TotalCostHolder[businessObjectInfo.FormUID].ContainsKey(warehouse.U_WhsCode) && warehouse.DS_TCTotal != ItemCostingForm.TotalCostHolder[businessObjectInfo.FormUID][warehouse.U_WhsCode])
+                                    {
+                                        // Without per-warehouse cost management the warehouse
+                                        // argument is empty, so each changed row revalues the item
+                                        // as a whole. The warehouse code is still used in the
+                                        // error message.
+                                        Result res_rollOver = new RollOverRevaluator(string.Empty, tempUdo.U_ItemCode, warehouse.DS_TCTotal, string.Empty).Revaluate();
+                                        if (!res_rollOver.Success)
+                                        {
+                                            res_rollOver.Register(Translation.GetTranslatedMessage("DORBEFEN_ItemCosting_ItemRevaluationError", tempUdo.U_ItemCode, warehouse.U_WhsCode));
+                                            StatusBarTools.DisplayErrorMessage("DORBEFEN_ItemCosting_ItemRevaluationError", new object[2] { tempUdo.U_ItemCode, warehouse.U_WhsCode });
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                        else
+                        {
+                            IEnumerable<IItemCostingRolledCostPrecision> warehouseRolledCostPrecisions = tempUdo.RolledCostPrecision.Where(x => x.DS_IsUsed);
+                            if (CostingTools.GetIsItemCostManagedPerWarehouse(string.Empty))
+                            {
+                                foreach (IItemCostingRolledCostPrecision warehouse in warehouseRolledCostPrecisions)
+                                {
+                                    if (ItemCostingForm.TotalCostHolder[businessObjectInfo.FormUID].ContainsKey(warehouse.U_WhsCode) && warehouse.DS_TCTotal != ItemCostingForm.TotalCostHolder[businessObjectInfo.FormUID][warehouse.U_WhsCode])
+                                    {
+                                        Result res_rollOver = new RollOverRevaluator(string.Empty, tempUdo.U_ItemCode, warehouse.DS_TCTotal, warehouse.U_WhsCode).Revaluate();
+                                        if (!res_rollOver.Success)
+                                        {
+                                            res_rollOver.Register(Translation.GetTranslatedMessage("DORBEFEN_ItemCosting_ItemRevaluationError", tempUdo.U_ItemCode, warehouse.U_WhsCode));
+                                            StatusBarTools.DisplayErrorMessage("DORBEFEN_ItemCosting_ItemRevaluationError", new object[2] { tempUdo.U_ItemCode, warehouse.U_WhsCode });
+                                        }
+                                    }
+                                }
+                            }
+                            else
+                            {
+                                foreach (IItemCostingRolledCostPrecision warehouse in warehouseRolledCostPrecisions)
+                                {
+                                    if (ItemCostingForm.TotalCostHolder[businessObjectInfo.FormUID].ContainsKey(warehouse.U_WhsCode) && warehouse.DS_TCTotal != ItemCostingForm.TotalCostHolder[businessObjectInfo.FormUID][warehouse.U_WhsCode])
+                                    {
+                                        Result res_rollOver = new RollOverRevaluator(string.Empty, tempUdo.U_ItemCode, warehouse.DS_TCTotal, string.Empty).Revaluate();
+                                        if (!res_rollOver.Success)
+                                        {
+                                            res_rollOver.Register(Translation.GetTranslatedMessage("DORBEFEN_ItemCosting_ItemRevaluationError", tempUdo.U_ItemCode, warehouse.U_WhsCode));
+                                            StatusBarTools.DisplayErrorMessage("DORBEFEN_ItemCosting_ItemRevaluationError", new object[2] { tempUdo.U_ItemCode, warehouse.U_WhsCode });
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        // A revaluation exception stops the remaining rows but not the reload
+                        // below, and it does not undo the save that already happened.
+                        ExceptionHandler.RegisterError(ex.Message, true, ex);
+                        ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    }
+
+                    // Captures the saved totals as the new baseline, so a later update compares
+                    // against this save rather than the load.
+                    ItemCostingTools.InitializeTotalCostHolder(businessObjectInfo.FormUID, tempUdo);
+                }
+
+                try
+                {
+                    // Creating "Load" fails if it already exists; the empty catch makes this only
+                    // ensure the source is present.
+                    tempForm.DataSources.UserDataSources.Add("Load", BoDataType.dt_SHORT_NUMBER, 1);
+                }
+                catch { }
+
+                try
+                {
+                    ((UIUDOBean)tempUdo).LoadToForm(tempForm);
+                    tempForm.Freeze(false);
+                }
+                catch (Exception ex)
+                {
+                    StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", new object[1] { ex.Message });
+                    ExceptionHandler.RegisterError(ex.Message, true, ex);
+                    tempForm.Freeze(false);
+                }
+
+                try
+                {
+                    // "Load" is set to "7" after the reload, while load-before sets "0". The value
+                    // is left in place for other handlers to read.
+                    tempForm.DataSources.UserDataSources.Item("Load").ValueEx = "7";
+                }
+                catch { }
             }
         }
     }

@@ -20,6 +20,8 @@ using CylaLia.Core.DI.Tools;
 using PostSharp.Patterns.Diagnostics;
 using CylaLia.Core.UI.Tools;           
 using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.Translations;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
 {
@@ -453,5 +455,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                 return String.Format(
 @"SELECT RscCost.""Code"", RscCost.""U_RscCode"", Rsc.""U_RscName"", RscCost.""U_CostCategoryCode"", CostCat.""U_CostName"" FROM ""@DORBEFEN_ORCT"" RscCost INNER JOIN ""@DORBEFEN_ORSC"" Rsc ON RscCost.""U_RscCode"" = Rsc.""U_RscCode"" INNER JOIN ""@DORBEFEN_OCCT"" CostCat ON RscCost.""U_CostCategoryCode"" = CostCat.""U_CostCode"" WHERE RscCost.""U_RscCode"" LIKE '{0}%'", code);
         }
+
+        FormResizeInfo formresizer = null;
     }
 }

@@ -7,6 +7,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
     using CylaLia.ProcessForce.API.Core.Lib;
     using CylaLia.ProcessForce.UI.Forms.Custom.Ingredients.ItemIngredientData;
     using System;
+    using System.Runtime.InteropServices;
 
     [EnableEvent("DORBEFEN_ItmIgdData")]
     class ItemIngredientDataContextMenuEventHandler : ApplicationContextMenuEvent
@@ -353,6 +354,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
         {
             base.OnFormDataDeleteAfter(ref businessObjectInfo);
             ClearUserDataSources(businessObjectInfo);
+        }
+
+        /// <summary>
+        /// Default constructor.
+        /// </summary>
+        public ItemIngredientDataDataEventHandler()
+        {
+
         }
     }
 }

@@ -310,5 +310,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Master_data
                 businessObjectInfo.CurrentForm.DataSources.UserDataSources.Item("Load").Value = "0";
             }
         }
+
+        [Log(AttributeExclude = true)]
+        public IngredientMasterDataDataEventHandler()
+        {
+        }
     }
 }

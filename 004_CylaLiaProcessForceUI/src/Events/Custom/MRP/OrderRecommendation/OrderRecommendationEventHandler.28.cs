@@ -23,6 +23,7 @@ using System.Linq;
 using CylaLia.Core;
 using CylaLia.ProcessForce.UI.Forms.Custom.MRP.OrderRecommendationErrors;
 using CylaLia;
+using CylaLia.Core.SAP;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
 {
@@ -546,5 +547,94 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
             }
         }
         #endregion
+
+		/// <summary>
+		/// Numeric form object type used to open the blanket agreement form, since no named enum
+		/// member is used for it.
+		/// </summary>
+		private const BoFormObjectEnum BlanketAgreementFormObject = (BoFormObjectEnum)1250000025;
+
+		/// <summary>
+		/// Link presses on the grid are handled here and bubbling is cancelled, so the UI's own
+		/// link action never runs for these columns.
+		/// </summary>
+		public override void OnMatrixLinkPressedBefore(string FormUID, ref PItemEvent itemEvent)
+		{
+			if (itemEvent.ItemUID == "3")
+			{
+				Form form = itemEvent.CurrentForm;
+				var dataSource = form.DataSources;
+				var dataTable = dataSource.DataTables.Item("OrdRecDT");
+
+				// The revision link opens item details for the item code taken from column "7",
+				// not for the revision value.
+				if (itemEvent.ColUID == "RevCodeCol") //revision
+				{
+					var documentType = GetMatrixValue(form, "7", itemEvent.Row);
+					var docEntry = ((string)documentType);
+
+					if (!string.IsNullOrEmpty(docEntry))
+					{
+						FormOpener.OpenItemDetails(docEntry);
+					}
+
+					SetBubbleEvent(false);
+				}
+				else if (itemEvent.ColUID == "7")
+				{
+					// Column "7" holds the item code. With no revision the default BOM is looked
+					// up, otherwise the BOM for that revision; if none is found, the item master
+					// data form opens instead.
+					var routingCode = ((string)GetMatrixValue(form, "7", itemEvent.Row));
+					if (!string.IsNullOrEmpty(routingCode))
+					{
+						var revisionNo = ((string)GetMatrixValue(form, "RevCodeCol", itemEvent.Row));
+						string itemUid = string.Empty;
+						if (string.IsNullOrEmpty(revisionNo))
+						{
+							itemUid = OrderRecommendationValidator.GetBomDefaultCode(routingCode);
+						}
+						else
+						{
+							itemUid = OrderRecommendationValidator.GetBomCode(routingCode, revisionNo);
+						}
+						if (!string.IsNullOrEmpty(itemUid))
+						{
+							FormOpener.OpenMasterDataForm("DORBEFEN_2", itemUid, ProcessForce.API.Core.ObjectTypes.BillOfMaterial, false);
+						}
+						else
+						{
+							ConnectionHolder.Application.OpenForm(BoFormObjectEnum.fo_Items, "", routingCode);
+						}
+					}
+					SetBubbleEvent(false);
+				}
+
+				else if (itemEvent.ColUID == "1980002022") //blanket agreement id
+				{
+					try
+					{
+						var blanketId = ((string)GetMatrixValue(form, "1980002022", itemEvent.Row));
+						// "0" is treated like an empty value, meaning no blanket agreement;
+						// Convert.ToInt32 throws on non-numeric text, and the finally still
+						// cancels bubbling.
+						if (!string.IsNullOrEmpty(blanketId) && blanketId != "0")
+						{
+							// The grid shows an agreement number that is mapped to the document
+							// key before the form is opened.
+							var blanketAgrDocEntry = OrderRecommendationValidator.GetBlanketAgreementId(Convert.ToInt32(blanketId));
+							if (!string.IsNullOrEmpty(blanketAgrDocEntry))
+							{
+								ConnectionHolder.Application.OpenForm(BlanketAgreementFormObject, "", blanketAgrDocEntry);
+							}
+						}
+					}
+					finally
+					{
+						SetBubbleEvent(false);
+					}
+				}
+			}
+		}
     }
 }

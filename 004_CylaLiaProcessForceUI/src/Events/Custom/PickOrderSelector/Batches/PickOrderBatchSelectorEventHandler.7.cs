@@ -16,6 +16,7 @@ using CylaLia.ProcessForce.UI.Forms.UDT.BatchAttribute;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using CylaLia.Core.DI;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Batches
 {
@@ -374,5 +375,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Batches
                 SetBubbleEvent(false);
             }
         }
+
+        /// <summary>
+        /// Last clicked row of the item grid, stored per form UID. Handlers that read it throw
+        /// KeyNotFoundException until a row of "grdItms" has been clicked in that form.
+        /// </summary>
+        private Dictionary<string, int> _lastItemsSelectedRowids;
     }
 }

@@ -75,5 +75,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptSelectors.Batches
             }
            
         }
+
+        /// <summary>
+        /// -1 marks that no grid row has been captured yet.
+        /// </summary>
+        static PrBatchSelCMInit()
+        {
+            delMenuUid = "DelRow";
+            mxtMenuPosition = -1;
+        }
     }
 }

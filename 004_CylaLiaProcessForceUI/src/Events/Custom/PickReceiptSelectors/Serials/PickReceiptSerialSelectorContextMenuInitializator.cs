@@ -88,5 +88,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptSelectors.Serials
         throw;
       }
     }
+
+    /// <summary>
+    /// -1 marks that no row has been captured yet.
+    /// </summary>
+    static PickReceiptSerialSelectorContextMenuInitializator()
+    {
+        delMenuUid = "DelRow";
+        mxtMenuPosition = -1;
+    }
   }
 }

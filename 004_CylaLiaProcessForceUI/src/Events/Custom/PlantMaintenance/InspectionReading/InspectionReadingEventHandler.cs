@@ -23,6 +23,8 @@ using InspectionReadingDocument = CylaLia.ProcessForce.API.Documents.PlantMainte
 #endregion
 using CylaLia.ProcessForce.API.UI;
 using CylaLia.ProcessForce.API.Core;
+using System.Linq;
+using CylaLia.Core.DI.Database;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReading
 {
@@ -734,6 +736,91 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             {
                 form.Freeze(false);
                 Memory.ReleaseComObject(cmdExist);
+                Memory.ReleaseComObject(items);
+            }
+        }
+
+        private Dictionary<string, string> GetFindings(string code)
+        {
+            var retVal = new Dictionary<string, string>();
+
+            QueryManager qm = new QueryManager();
+
+            qm.SimpleTableName = "@DORBEFEN_TCH1";
+            qm.SetSimpleResultFields("U_FindCode",
+                "U_Description");
+
+            qm.SetSimpleWhereFields("Code",
+                "U_Select");
+
+            // The first empty argument stands for the query prefix; the checkpoint code and "Y"
+            // fill the Code and U_Select where fields in that order, so only selected findings are
+            // read.
+            using (CTRecordset recordSet = qm.ExecuteSimpleParameters(string.Empty, code, "Y"))
+            {
+                int recordCount = recordSet.RecordCount;
+                // With no matching rows the empty dictionary is returned, which leaves the
+                // findings combo box empty.
+                if (recordCount == 0)
+                    return retVal;
+
+                for (int i = 0; i < recordCount; i++)
+                {
+                    string key = recordSet.Fields.Item("U_FindCode").Value;
+                    string value = recordSet.Fields.Item("U_Description").Value;
+
+                    // The same finding code can appear on several selected rows; only the first
+                    // description is kept, so later duplicates never reach the combo box.
+                    if (!retVal.Keys.Contains(key))
+                    {
+                        retVal.Add(key, value);
+                    }
+                    recordSet.MoveNext();
+                }
+
+                return retVal;
+            }
+        }
+
+        private void FillFindingsComboBox(Form form)
+        {
+            form.Freeze(true);
+            Items items = form.Items;
+            Item findingItem = items.Item("FindingCmb");
+            var comboBox = findingItem.Specific as ComboBox;
+            ValidValues validValues = comboBox.ValidValues;
+
+            try
+            {
+                int count = validValues.Count;
+                if (count > 0)
+                {
+                    for (int counter = 0; counter < count; counter++)
+                    {
+                        // Removing index 0 count times empties the list, because each removal
+                        // shifts the remaining entries down; removing by the loop counter would
+                        // skip every other entry.
+                        validValues.Remove(0, BoSearchKey.psk_Index);
+                    }
+                }
+                IInspectionReading udo = (IInspectionReading) UdoFactoryClass
+                    .CreateDocument("", ObjectTypes.DORBEFEN_UCO_InspectionReading);
+                ((UIUDOBean) udo).LoadFromForm(form);
+                // Without a checkpoint the findings list stays empty.
+                if (string.IsNullOrWhiteSpace(udo.U_CheckCode))
+                    return;
+
+                foreach (var find in GetFindings(udo.U_CheckCode))
+                {
+                    validValues.Add(find.Key.ToString(), find.Value);
+                }
+            }
+            finally
+            {
+                form.Freeze(false);
+                Memory.ReleaseComObject(validValues);
+                Memory.ReleaseComObject(comboBox);
+                Memory.ReleaseComObject(findingItem);
                 Memory.ReleaseComObject(items);
             }
         }

@@ -11,6 +11,9 @@ using CylaLia.ProcessForce.UI.UserDataSources.Forms.Custom.PlantMaintenance.Main
 using CylaLia.Core.Translations;
 using CylaLia.Core.DI.Database.Command;
 using System.Data;
+using CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableItem;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableItem
 {
@@ -175,6 +178,99 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             }
             finally
             {
+                SetBubbleEvent(false);
+            }
+        }
+
+        /// <summary>
+        /// Opens the data selector over the item's own aspects for the aspect point on the given
+        /// row.
+        /// </summary>
+        private void OpenAspectsDataSelector(Form form, IMaintainableItem udo, string cflUid, int rowNo, string initialValue)
+        {
+            try
+            {
+                DataSelectorType = cflUid;
+                DataSelectorRowNo = rowNo;
+
+                // If the typed value matches exactly one filled aspect row, the whole aspect list
+                // is offered instead of filtering by that value.
+                var existingSingletonAspect = udo.Aspects.Count(x=>x.IsRowFilled() && x.U_Aspect.Equals(initialValue)) == 1;
+                if (existingSingletonAspect)
+                {
+                    initialValue = "";
+                }
+
+                // The current line must be set before reading U_Aspect and U_PointId, which come
+                // from that line.
+                udo.AspectPoints.SetCurrentLine(rowNo);
+                var currentAspect = udo.AspectPoints.U_Aspect;
+                var currentPointId = udo.AspectPoints.U_PointId;
+
+                // Aspects already used by other filled lines with the same point id are excluded,
+                // but the current line's own aspect stays selectable so re-picking it is allowed.
+                IEnumerable<string> aspectsForPointId = udo.AspectPoints
+                    .Where(x => x.IsRowFilled() && x.U_Aspect != currentAspect && x.U_PointId == currentPointId)
+                    .Select(x=>x.U_Aspect)
+                    ;
+
+                DataTable dt = form.DataSources.DataTables.Item("tempDataTable");
+                DataRows dataRows = dt.Rows;
+                DataColumns columns = dt.Columns;
+                // The query is run only to give the data table the aspect columns; its rows are
+                // cleared at once and refilled from the in-memory aspect lines.
+                dt.ExecuteQuery(String.Format(MaintainableItemQueries.GetCurrentMIAspects, ""));
+                dataRows.Clear();
+
+                // With an empty initial value StartsWith matches every aspect, so all filled rows
+                // are candidates.
+                foreach (var aspect in udo.Aspects.Where(x => x.IsRowFilled() && x.U_Aspect.StartsWith(initialValue)))
+                {
+                    if (!aspectsForPointId.Contains(aspect.U_Aspect))
+                    {
+                        dataRows.Add();
+                        // The new row is always the last one, so its index is the count minus one.
+                        var rowIndexToEdit = dataRows.Count - 1;
+                        var row = ((ChildBeans)aspect).FieldDictionary;
+                        foreach (DataColumn column in columns)
+                        {
+                            // Every column of the data table must exist in the aspect row's field
+                            // dictionary, keyed by the same name.
+                            dt.SetValue(column.Name, rowIndexToEdit, row[column.Name].Value);
+                        }
+                    }
+                }
+                Forms.Custom.DataSelector.DataSelectorForm.FormUid = form.UniqueID;
+                Forms.Custom.DataSelector.DataSelectorForm.FindByColumnName = "U_Aspect";
+                Forms.Custom.DataSelector.DataSelectorForm.InitSearchPhrase = initialValue;
+                Forms.Custom.DataSelector.DataSelectorForm.DataTable = dt;
+                Forms.Custom.DataSelector.DataSelectorForm.Title = Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_Aspects_Title");
+                Forms.Custom.DataSelector.DataSelectorForm.GridCaptions = new string[]
+                {
+                    Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_Aspects_AspectColumn"),
+                    Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_Aspects_AspectDescriptionColumn"),
+                    Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_Aspects_MethodCodeColumn"),
+                    Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_Aspects_NominalValueColumn"),
+                    Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_Aspects_UoMColumn"),
+                    Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_Aspects_MinExtremeColumn"),
+                    Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_Aspects_MinCriticalColumn"),
+                    Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_Aspects_MinToleranceColumn"),
+                    Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_Aspects_MinStdWOColumn"),
+                    Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_Aspects_MinPrevWOColumn"),
+                    Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_Aspects_MinExtremeWOColumn"),
+                    Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_Aspects_MaxExtremeColumn"),
+                    Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_Aspects_MaxCriticalColumn"),
+                    Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_Aspects_MaxToleranceColumn"),
+                    Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_Aspects_MaxStdWOColumn"),
+                    Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_Aspects_MaxPrevWOColumn"),
+                    Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_Aspects_MaxExtremeWOColumn"),
+                };
+
+                FormDispatcher.Dispatch("DataSelector").LoadForm(null);
+            }
+            finally
+            {
+                // The default handling is always suppressed here, also after an error.
                 SetBubbleEvent(false);
             }
         }

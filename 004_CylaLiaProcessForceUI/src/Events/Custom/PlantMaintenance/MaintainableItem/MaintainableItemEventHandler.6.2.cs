@@ -14,6 +14,12 @@ using CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder;
 using CylaLia.ProcessForce.API.Enumerators;
 using CylaLia.ProcessForce.UI.Forms.Custom.BasicInitialization;
 using CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintainableItem;
+using System.Collections.Generic;
+using CylaLia.Core.DI.Tools;
+using CylaLia.Core.Common;
+using CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableItem;
+using CylaLia.Core.Translations;
+using CylaLia.ProcessForce.UI.Forms.Custom.DataSelector;
 
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableItem
@@ -405,6 +411,79 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                     return rs.Fields.Item("U_MeterUnit").Value;
                 return "";
             }
+        }
+
+        private List<string> GetEquipmentCards(string itemCode)
+        {
+            var qm = new CylaLia.Core.DI.Database.QueryManager();
+            // Single quotes are doubled before the code is formatted into the SQL text, so a quote
+            // in an item code stays part of the literal. A null code formats as empty text.
+            qm.CommandText = string.Format(MaintainableItemQueries.GetEquipmentCards, itemCode?.Replace("'", "''"));
+            List<string> result = new List<string>();
+            using (var rs = qm.Execute())
+            {
+                // When the query returns no rows, an empty list comes back, never null. Callers
+                // can iterate the result without a check.
+                var total = rs.RecordCount;
+                if (total == 0)
+                    return result;
+                for (int i = 0; i < total; i++)
+                {
+                    string value = rs.Fields.Item("insID").Value.ToString();
+                    if (!string.IsNullOrWhiteSpace(value))
+                    {
+                        result.Add(value);
+                    }
+
+                    // The cursor moves on every pass, including rows skipped for a blank insID.
+                    // Putting this inside the if would read the same row again and again.
+                    rs.MoveNext();
+                }
+                return result;
+            }
+        }
+
+        /// <summary>
+        /// These statics hold the state of the one open selector. A later call overwrites them, so
+        /// only the most recent selector's type and row are kept.
+        /// </summary>
+        public static string DataSelectorType = "";
+
+        /// <summary>
+        /// -1 means no row has been chosen. It is replaced by the row number on each call.
+        /// </summary>
+        public static int DataSelectorRowNo = -1;
+
+        public static void ShowPhysicalMetrsMiCodes(Form form, int rowNumber)
+        {
+            DataSelectorType = "PhysicalMeterConnection";
+            DataSelectorRowNo = rowNumber;
+            var docEx = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument(ObjectTypes.eMaintainableItem);
+            (docEx as UIUDOBean).LoadFromForm(form);
+            // The current line must be set before U_EMType is read below, because the meter type
+            // for the query comes from this row.
+            docEx.EffectiveMeters.SetCurrentLine(rowNumber);
+
+            DataSelectorForm.FormUid = form.UniqueID;
+            DataSelectorForm.DataTable = string.Format(MaintainableItemQueries.GetPhysicalMICodes, docEx.EffectiveMeters.U_EMType);
+            DataSelectorForm.Title = Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelectorTitle");
+            DataSelectorForm.GridCaptions = new string[] { Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_CodeColumn"),
+                                                           Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_NameColumn"),
+                                                           Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_TypeColumn"),
+                                                           Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_TypeColumn"),
+                                                           Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_StatusColumn"),
+                                                           Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_StatusColumn"),
+                                                           Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_ResourceCodeColumn"),
+                                                           Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_ItemCodeColumn"),
+                                                           Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_EquipmentCardColumn"),
+                                                           Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_FixedAssetNoColumn"),
+                                                           Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_EntryType")};
+            // There is one flag for each caption, in the same order, so both arrays must stay 11
+            // long. Positions 2 and 4 are hidden, which leaves one visible type column and one
+            // visible status column.
+            DataSelectorForm.GridVisibles = new bool[] { true, true, false, true, false, true, true, true, true, true, true };
+            // The selector is loaded last, after every static on DataSelectorForm has been set.
+            Core.UI.Forms.FormDispatcher.Dispatch("DataSelector").LoadForm();
         }
     }
 }

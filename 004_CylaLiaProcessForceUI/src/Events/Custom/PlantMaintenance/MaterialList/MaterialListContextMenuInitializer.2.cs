@@ -106,5 +106,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 throw;
             }
         }
+
+        protected ContextMenuManager _contextMenuManager;
     }
 }

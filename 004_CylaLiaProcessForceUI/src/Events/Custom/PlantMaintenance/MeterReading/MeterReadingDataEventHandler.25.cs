@@ -223,5 +223,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
             return businessObjectInfo.FormTypeEx == MeterReadFormType;
         }
 
+        /// <summary>
+        /// Created in each Before handler and reused by the matching After handler, so a Before/After
+        /// pair must not interleave with another pair on this instance.
+        /// </summary>
+        dynamic TemporaryUdo;
+
+        Form TemporaryForm;
     }
 }

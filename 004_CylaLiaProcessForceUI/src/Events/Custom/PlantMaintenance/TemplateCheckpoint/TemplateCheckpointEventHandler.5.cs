@@ -14,6 +14,8 @@ using CylaLia.Core.DI.Database;
 using CylaLia.Core.DI.Tools;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading;
+using CylaLia.Core.UI;
+using System;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpoint
 {
@@ -643,6 +645,24 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(CategoryCode);
                 hashCode = hashCode * -1521134295 + General.GetHashCode();
                 return hashCode;
+            }
+
+            /// <summary>
+            /// By default a finding has status O, empty strings for order template, priority and
+            /// memo, and is not selected.
+            /// </summary>
+            public Finding(string code, string description, string classCode, string categoryCode, bool general, string templateMO = "", MaintenanceOrderStatus moStatus = MaintenanceOrderStatus.O, string moPriority = "", string memoFolluwUp = "", bool selected = false)
+            {
+                Code = code;
+                Description = description;
+                ClassCode = classCode;
+                CategoryCode = categoryCode;
+                TemplateMO = templateMO;
+                MOStatus = moStatus;
+                MOPriority = moPriority;
+                MemoFolluwUp = memoFolluwUp;
+                General = general;
+                Selected = selected;
             }
         }
 

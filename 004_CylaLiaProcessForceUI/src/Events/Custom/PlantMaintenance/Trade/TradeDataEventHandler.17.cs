@@ -219,5 +219,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
         {
             return businessObjectInfo.FormTypeEx == "DORBEFEN_Trade";
         }
+
+        /// <summary>
+        /// State is carried in TemporaryForm and TemporaryUdo between the Before and After events
+        /// rather than set up here.
+        /// </summary>
+        public TradeDataEventHandler()
+        {
+        }
     }
 }

@@ -20,5 +20,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
             var bubbleEvent = itemEvent.FormTypeEx == "DORBEFEN_ComplaintGrp";
             return bubbleEvent;
         }
+
+        private const string FormTypeEx = "DORBEFEN_ComplaintGrp";
     }
 }

@@ -28,6 +28,7 @@ using CylaLia.ProcessForce.API.UI.Tools;
 using CylaLia.ProcessForce.API.Enumerators;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.Core.UI.Tools;
+using CylaLia.Core.UI.Menu;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTestPool
 {
@@ -1250,6 +1251,67 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
             // The layout file path is built from the current working directory, so the add-on must
             // run with its install folder as the working directory.
             formresizer = new FormResizeInfo(System.Environment.CurrentDirectory + @"\UI\Forms\Custom\QualityControl\QualityControlTestPool\DORBEFEN_QualityControlTestPoolForm.xml");
+        }
+
+        internal static void TransactionTypeComboBoxSelectedAfter(Form form, bool itemChanged = true)
+        {
+            try
+            {
+                form.Freeze(true);
+                IQualityControlTestPool qualityControlTestPool =
+                    UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OQCPOL);
+                ((ProcessForce.API.Core.UIUDOBean) qualityControlTestPool).LoadFromForm(form);
+                form.Items.Item("MnfSerCmb").Enabled = true;
+                form.Items.Item("MnfDcNTbx").Enabled = true;
+                // The operation code is editable only for the "MO" transaction type.
+                form.Items.Item("MnfOCdTbx").Enabled =
+                    qualityControlTestPool.U_TransType == "MO";
+                // When called with itemChanged false (restoring an existing document), the
+                // manufacturing link and derived fields are kept and only the series, links and
+                // pick lists below are refreshed.
+                if (itemChanged)
+                {
+                    // A new transaction type invalidates the previously chosen manufacturing
+                    // order, operation and business partner, so every value and display field tied
+                    // to them is cleared before parameters are recalculated.
+                    qualityControlTestPool.U_MnfOrder = 0;
+                    qualityControlTestPool.U_MnfOprCode = "";
+                    qualityControlTestPool.U_BpCode = "";
+                    qualityControlTestPool.DS_ManufacturingDocNum = "";
+                    qualityControlTestPool.DS_ManufacturingOperationName = "";
+                    qualityControlTestPool.DS_ManufacturingOperationStatus = "";
+                    qualityControlTestPool.DS_ManufacturingOperationTableCode = "";
+                    qualityControlTestPool.DS_ManufacturingSeries = "";
+                    ((ProcessForce.API.Documents.QualityControl.QualityControlTestPool.QualityControlTestPool) qualityControlTestPool)
+                        .CalculateParametersFromQualityPlan();
+                    ((ProcessForce.API.Core.UIUDOBean) qualityControlTestPool).LoadToForm(form);
+                    // Control states from the quality plan are applied only when parameters come
+                    // from the plan, after LoadToForm so the form already shows the recalculated
+                    // values.
+                    if (qualityControlTestPool.U_ParamsFromQPlan == YesNoType.Yes)
+                    {
+                        FormTools.SetControlsOnQCTestPoolForm(form, qualityControlTestPool);
+                    }
+                }
+
+                // These four refreshes run on every call, even when nothing changed, so the series
+                // list, default series, link arrow and pick list always match the current
+                // transaction type; the series list is rebuilt before the default is chosen from
+                // it.
+                QualityControlTestTools.RefreshDocumentSeriesComboBox(form, qualityControlTestPool.U_TransType);
+                QualityControlTestTools.SetDefaultSeriesForTransactionDocument(form,
+                    qualityControlTestPool.U_TransType);
+                QualityControlTestTools.SetLinkObjectTransactionDocument(form, qualityControlTestPool.U_TransType);
+                QualityControlTestTools.SetChooseFromListTransactionDocument(form, qualityControlTestPool.U_TransType);
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                form.Freeze(false);
+            }
         }
     }
 }

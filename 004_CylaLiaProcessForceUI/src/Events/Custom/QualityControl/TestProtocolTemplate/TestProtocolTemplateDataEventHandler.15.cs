@@ -235,5 +235,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
         {
             return businessObjectInfo.FormTypeEx == "DORBEFEN_TestTempl";
         }
+
+        public TestProtocolTemplateDataEventHandler() : base() { }
     }
 }

@@ -9,6 +9,7 @@ using CylaLia.ProcessForce.API.UI.Tools;
 using SAPbouiCOM;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTemplate
 {
@@ -343,6 +344,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
         }
 
         #endregion
+
+        private FormRestoreAdjustHelper formRestoreAdjHelper;
     }
 
 }

@@ -4,6 +4,7 @@ using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Forms;
 using CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.Inspection.Aspect;
 using System.Collections.Generic;
+using System;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Inspection.Aspect {
 
@@ -258,6 +259,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Inspection.Aspe
                 }
                 return recordset.Fields.Item("UomName").Value;
             }
+        }
+
+        public AspectEventHandler()
+        {
+
         }
     }
 }

@@ -112,5 +112,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
         {
             RowNo = -1;
         }
+
+        /// <summary>
+        /// Shared with the menu handler; -1 means no row is selected for deletion.
+        /// </summary>
+        public static int RowNo = -1;
     }
 }
