@@ -822,5 +822,41 @@ namespace CylaLia.ProcessForce.UI.Events
                 Memory.ReleaseComObject(items);
             }
         }
+
+        /// <summary>
+        /// Returns the U_Revision values of every bill of materials for the item, including
+        /// duplicates. isBomAtAll is false only when none exist.
+        /// </summary>
+        private List<string> GetExistingBillOfMaterials(string itemCode, out bool isBomAtAll)
+        {
+            var billOfMaterials = new List<string>();
+            var queryManager = new Core.DI.Database.QueryManager();
+            queryManager.SimpleTableName = "@DORBEFEN_OBOM";
+            queryManager.SetSimpleResultFields(new[] {"U_Revision"});
+            queryManager.SetSimpleWhereFields(new[] {"U_ItemCode"});
+
+            using (var rs = queryManager.ExecuteSimpleParameters(string.Empty, itemCode))
+            {
+                var rCount = rs.RecordCount;
+
+                // With no rows, an empty list is returned and the flag tells the caller that whole
+                // columns should be editable rather than single cells.
+                if (rCount == 0)
+                {
+                    isBomAtAll = false;
+                    return billOfMaterials;
+                }
+
+                for (int i = 0; i < rCount; i++)
+                {
+                    billOfMaterials.Add(rs.Fields.Item("U_Revision").Value);
+                    rs.MoveNext();
+                }
+
+                isBomAtAll = true;
+
+                return billOfMaterials;
+            }
+        }
     }
 }

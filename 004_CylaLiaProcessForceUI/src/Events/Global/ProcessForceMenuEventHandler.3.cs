@@ -36,6 +36,12 @@ using CylaLia.ProcessForce.UI.Forms.SAP.EmployeeMasterData;
 using System.Reflection;
 using CylaLia.Core.DI.Common;
 using CylaLia.ProcessForce.API.Exceptions;
+using CylaLia.Core.DI.Tools;
+using CylaLia.Core.Licencing;
+using CylaLia.Core.UI.Attributes;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.UIInitializator;
+using System.Diagnostics;
 // ReSharper disable RedundantAssignment
 
 namespace CylaLia.ProcessForce.UI.Events.Global
@@ -51,6 +57,9 @@ namespace CylaLia.ProcessForce.UI.Events.Global
         private bool isAddButtonPressedOnLicensePlate;
         internal class MenuIds
         {
+            public MenuIds()
+            {
+            }
         }
         /// <summary>
         /// Maps accounting row indexes 0 to 23 to translated titles: first the twelve base

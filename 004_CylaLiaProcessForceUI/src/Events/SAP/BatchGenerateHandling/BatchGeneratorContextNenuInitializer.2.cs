@@ -6,6 +6,8 @@ using SAPbouiCOM;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using CylaLia.Core.DI.Tools;
+using CylaLia.Core.UI.Events.EventArgs;
 
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.BatchGenerateHandling
@@ -145,6 +147,10 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchGenerateHandling
         }
         
 
+        static BatchGeneratorContextNenuInitializer()
+        {
+            FormInformation = new Dictionary<string, Tuple<string, string, string, string, int, string>>();
+        }
     }
 
 

@@ -10,6 +10,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Runtime.InteropServices;
 using BranchesHelper = CylaLia.ProcessForce.UI.Events.Custom.CommonMasterData.BranchComponents.BranchComponentsEventHandler;
+using CylaLia.Core.DI.Database;
+using CylaLia.Core.DI.Tools;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
 {
@@ -272,6 +274,58 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
                 DI.Tools.Memory.ReleaseComObject(uds);
                 DI.Tools.Memory.ReleaseComObject(ds);
             }
+        }
+
+        /// <summary>
+        /// Returns true only when every branch with an id has both the default component and the
+        /// default final component filled in.
+        /// </summary>
+        bool AreComponentsForAllBranchesDefined() {
+                QueryManager qm = new QueryManager();
+                qm.SimpleTableName = "OBPL";
+                qm.SetSimpleResultFields("BPLId", "U_DefaultComp", "U_DefaultFinalComp");
+
+                // An empty parameter string runs the simple query without a filter, so every
+                // branch row is returned.
+                using (CTRecordset res = qm.ExecuteSimpleParameters(string.Empty)) {
+                    int resultCount = res.RecordCount;
+                    if (resultCount != 0) {
+                        for (int i = 0; i < resultCount; i++) {
+                            var branchIdStr = res.Fields.Item("BPLId").Value.ToString();
+                            var defaultComp = res.Fields.Item("U_DefaultComp").Value.ToString();
+                            var defaultFinalComp = res.Fields.Item("U_DefaultFinalComp").Value.ToString();
+
+                            // A row with an empty branch id is skipped; only a branch missing
+                            // either default component makes the check fail.
+                            if (!String.IsNullOrEmpty(branchIdStr) &&
+                                (String.IsNullOrEmpty(defaultComp) ||
+                                 String.IsNullOrEmpty(defaultFinalComp))) {
+                                return false;
+                            }
+                            // Without this the loop would read the first row again on every pass
+                            // and never reach the later branches.
+                            res.MoveNext();
+                        }
+                    }
+                }
+                // With no branch rows at all, the check passes.
+                return true;
+        }
+
+        bool AreBranchesEnabled() {
+                QueryManager qm = new QueryManager();
+                qm.SimpleTableName = "OADM";
+                qm.SetSimpleResultFields("MltpBrnchs");
+
+                using (CTRecordset res = qm.ExecuteSimpleParameters(string.Empty)) {
+                    int resultCount = res.RecordCount;
+                    // When the company row cannot be read, branches are treated as off and the
+                    // global default fields are shown.
+                    if (resultCount == 0)
+                        return false;
+                    // Only the exact value "Y" counts as on; any other value counts as off.
+                    return res.Fields.Item("MltpBrnchs").Value.ToString() == "Y";
+                }
         }
     }
 }

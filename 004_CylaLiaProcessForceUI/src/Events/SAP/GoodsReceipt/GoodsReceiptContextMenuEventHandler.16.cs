@@ -226,5 +226,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GoodsReceipt
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
             }
         }
+
+        public GoodsReceiptContextMenuEventHandler()
+        {
+        }
     }
 }

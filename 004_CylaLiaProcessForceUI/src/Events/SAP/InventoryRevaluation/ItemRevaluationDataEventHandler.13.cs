@@ -9,6 +9,9 @@ using SAPbouiCOM;
 using System;
 using System.Linq;
 using System.Xml.Linq;
+using CylaLia.Core.DI.Database;
+using CylaLia.Core.UI.Tools;
+using CylaLia.Core.UI;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.InventoryRevaluation
 {
@@ -136,6 +139,42 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.InventoryRevaluation
             }
 
             return inventoryRevaluationDocEntry;
+        }
+
+        public ItemRevaluationDataEventHandler()
+            : base()
+        {
+
+        }
+
+        /// <summary>
+        /// For each revalued item, sets the new cost on every revision's costing record in the
+        /// given category. A failed update is reported and the loop goes on, so other items and
+        /// revisions are still written.
+        /// </summary>
+        private void Revaluate(string formUid, string costCategory)
+        {
+            foreach (var data in RevaluationData[formUid])
+            {
+                foreach (var revisionNo in API.Documents.Costing.CostingTools.GetItemRevisions(string.Empty, data.ItemCode))
+                {
+                    // A fresh costing document for each revision, so no state from one Get carries
+                    // into the next.
+                    IItemCosting itemCosting = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemCosting);
+                    // A revision with no costing record in this category is skipped without a
+                    // message.
+                    if (itemCosting.Get(data.ItemCode, revisionNo, costCategory))
+                    {
+                        itemCosting.Revaluate(data.NewCost, data.Warehouse);
+                        // A nonzero result means the update failed. It does not throw, so only the
+                        // status bar reports it.
+                        if (itemCosting.Update() != 0)
+                        {
+                            StatusBarTools.DisplayErrorMessage("DORBEFEN_InventoryRevaluation_ItemCostingDataUpdateFailure", data.ItemCode, revisionNo, costCategory);
+                        }
+                    }
+                }
+            }
         }
     }
 }

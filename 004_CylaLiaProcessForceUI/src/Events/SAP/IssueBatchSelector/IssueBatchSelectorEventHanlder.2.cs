@@ -9,6 +9,9 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
 using System.Linq;
+using CylaLia.Core.DI.Tools;
+using System.Xml.Linq;
+using CylaLia.Core.DI.Company;
 namespace CylaLia.ProcessForce.UI.Events.SAP.IssueBatchSelector
 {
     [EnableEvent("42")]
@@ -457,6 +460,75 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.IssueBatchSelector
             if (!(itemEvent.FormTypeEx == "42"))
                 return false;
             return true;
+        }
+
+        private  void ObtainAvilbleColors(Matrix mtx, string type, string mode, out bool isGray, out bool isRed, out bool isGreen, int rowNo, int statusId, int expDateId, int wCoDate, int wExDate, DateTime companyDate)
+        {
+            isGray = isRed = isGreen = false;
+            // The status is only checked when the visibility mode is "D" and the issue type is not
+            // "N". Gray then means the batch status is not allowed for the configured type.
+            if (mode == "D" && type != "N")
+            {
+                object s = mtx.GetCellSpecific(statusId, rowNo);
+                // The status column can be shown as a text field or as a combo, depending on the
+                // form, so both are read.
+                var sValue = ((s is EditText) ? (s as EditText).Value : (s as ComboBox).Selected.Value).Trim();
+
+                switch (type)
+                {
+                    case "B":
+                        if (!(sValue == "1" || sValue == "2"))
+                        {
+                            isGray = true;
+                        }
+                        break;
+                    case "L":
+                        if (sValue == "2")
+                        {
+                            isGray = true;
+                        }
+                        break;
+                    case "A":
+                        if (!(sValue == "1"))
+                        {
+                            isGray = true;
+                        }
+                        break;
+                    default:
+                        isGray = false;
+                        break;
+                }
+
+            }
+            if (isGray)
+                return;
+
+            string expDateString = (mtx.GetCellSpecific(expDateId, rowNo) as EditText).Value;
+            // An empty expiry date becomes DateTime.MinValue, which is always <= companyDate, so a
+            // batch with no expiry date is coloured red.
+            DateTime expDate = string.IsNullOrEmpty(expDateString) ? DateTime.MinValue : DateTime.ParseExact(expDateString, "yyyyMMdd", CultureInfo.InvariantCulture);
+            if (expDate <= companyDate)
+            {
+                isRed = true;
+            }
+            if (!isRed)
+            {
+                string wCoDateString = (mtx.GetCellSpecific(wCoDate, rowNo) as EditText).Value;
+                DateTime wCoDate2 = string.IsNullOrEmpty(wCoDateString) ? DateTime.MinValue : DateTime.ParseExact(wCoDateString, "yyyyMMdd", CultureInfo.InvariantCulture);
+
+                string wExDateString = (mtx.GetCellSpecific(wExDate, rowNo) as EditText).Value;
+                DateTime wExDate2 = string.IsNullOrEmpty(wExDateString) ? DateTime.MinValue : DateTime.ParseExact(wExDateString, "yyyyMMdd", CultureInfo.InvariantCulture);
+
+                // A waiting-for-completion or waiting-for-expiry date after the company date
+                // leaves the row not green. The caller still colours it green, because it is
+                // neither gray nor red.
+                if ((wCoDate2 != DateTime.MinValue && wCoDate2 > companyDate) || wExDate2 != DateTime.MinValue && wExDate2 > companyDate)
+                {
+                    isGreen = false;
+                    return;
+                }
+                isGreen = true;
+            }
         }
     }
 }

@@ -25,6 +25,8 @@ using DataSource = SAPbouiCOM.DataSource;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.ItemGroup {
     using Tools = CylaLia.Core.DI.Tools;
+    using CylaLia.Core.UI.Attributes;
+    using CylaLia.Core.DI.Tools;
 
     /// <summary>
     /// Events are enabled for form type "63", the item group form, matching the HandleEvent filter.
@@ -1066,6 +1068,38 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemGroup {
         }
 
         public override void OnEveryEvent(string FormUID, ref PItemEvent itemEvent) {
+        }
+
+        private static List<string> formulaControls = new List<string>()
+        {
+           "FItemsEdt", "FCoProdEdt", "FScrapEdt", "FPhanEdt",
+           "FYdEdt", "FCoPrYdEdt", "FByPrYdEdt", "FScYdEdt"
+        };
+
+        /// <summary>
+        /// Formula fields take the form width minus 350, with at least 100. For example, a width of
+        /// 1200 gives 850 and a width of 400 gives 100. Failures are ignored so that resizing never
+        /// throws.
+        /// </summary>
+        private void SetFormulasEditTextsWidth(SAPbouiCOM.Form form)
+        {
+           int width = form.Width - 350;
+           if (width < 100) width = 100;
+           SAPbouiCOM.Items items = form.Items;
+           try
+           {
+              foreach (string itemID in formulaControls)
+              {
+                 SAPbouiCOM.Item sapItem = items.Item(itemID);
+                 try { sapItem.Width = width; }
+                 finally { Memory.ReleaseComObject(sapItem); }
+              }
+           }
+           catch (Exception) { }
+           finally
+           {
+              Memory.ReleaseComObject(items);
+           }
         }
     }
 }

@@ -139,5 +139,10 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
                 }
             }
         }
+
+        static ItemMasterDataContextMenuInitializer()
+        {
+            FormUid = "";
+        }
     }
 }

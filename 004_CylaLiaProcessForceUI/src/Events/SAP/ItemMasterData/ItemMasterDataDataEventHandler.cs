@@ -1412,5 +1412,11 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
                 Memory.ReleaseComObject(dsOitm, dbds, dss);
             }
         }
+
+        private string costingItemCode;
+
+        private void Synchronize()
+        {
+        }
     }
 }

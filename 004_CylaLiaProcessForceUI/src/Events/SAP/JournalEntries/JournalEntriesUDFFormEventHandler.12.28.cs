@@ -4,6 +4,7 @@ using CylaLia.Core.UI;
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Tools;
+using CylaLia.Core.UI.Menu;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
 {
@@ -38,6 +39,74 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
             // Throws if the panel has no item with this UID; setting Enabled to false makes the
             // field read-only.
             form.Items.Item(itemUID).Enabled = enable;
+        }
+
+        public override void OnPrintBefore(string FormUID, ref PItemEvent itemEvent)
+        {
+            try
+            {
+                base.OnPrintBefore(FormUID, ref itemEvent);
+
+
+                // Clicking "PF_LID_3" on the current form runs only after the base handling, so
+                // base logic sees the form before the click changes it. If the item is absent,
+                // Item throws and the catch reports it.
+                CylaLia.Core.DI.Database.SBODatabaseMenager.CurrentForm.Items.Item("PF_LID_3").Click();
+            }
+            catch (Exception ex)
+            {
+                // Exceptions are reported here and not rethrown, so a failure never stops the
+                // event chain.
+                MenuEventHandler.HandleException(ex);
+            }
+        }
+
+        /// <summary>
+        /// Pass-through only; kept so every print and right-click event goes through the same
+        /// exception handling.
+        /// </summary>
+        public override void OnPrintDataAfter(string FormUID, ref PItemEvent itemEvent)
+        {
+            try
+            {
+                base.OnPrintDataAfter(FormUID, ref itemEvent);
+
+
+
+            }
+            catch (Exception ex)
+            {
+                MenuEventHandler.HandleException(ex);
+            }
+        }
+
+        public override void OnPrintDataBefore(string FormUID, ref PItemEvent itemEvent)
+        {
+            try
+            {
+                base.OnPrintDataBefore(FormUID, ref itemEvent);
+
+
+
+            }
+            catch (Exception ex)
+            {
+                MenuEventHandler.HandleException(ex);
+            }
+        }
+
+        public override void OnRightClickAfter(string FormUID, ref PItemEvent itemEvent)
+        {
+            try
+            {
+                base.OnRightClickAfter(FormUID, ref itemEvent);
+
+
+            }
+            catch (Exception ex)
+            {
+                MenuEventHandler.HandleException(ex);
+            }
         }
     }
 }

@@ -17,6 +17,10 @@ using ChooseFromListEvent = SAPbouiCOM.ChooseFromListEvent;
 using Form = SAPbouiCOM.Form;
 using Matrix = SAPbouiCOM.Matrix;
 using ObjectTypes = CylaLia.ProcessForce.API.Core.ObjectTypes;
+using CylaLia.Core.Connection;
+using CylaLia.Core.Translations;
+using CylaLia.Core.UI.Tools.DataSelector;
+using CylaLia.Core.UI;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.RevisionCodeOnSapDocuments
 {
@@ -557,6 +561,15 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.RevisionCodeOnSapDocuments
             public string ItemUID { get; set; }
             public string FormTypeEx { get; set; }
             public int Size { get; set; }
+
+            public InnerItemEventDetails(Form form, string formTypeEx, string itemUID, int firstRow, int rowsCount)
+            {
+                CurrentForm = form;
+                FormTypeEx = formTypeEx;
+                ItemUID = itemUID;
+                Row = firstRow;
+                Size = rowsCount;
+            }
         }
 
         // Worker started by OnChooseFromListAfter. It returns without doing anything when Size is
@@ -668,6 +681,154 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.RevisionCodeOnSapDocuments
             catch (Exception err)
             {
                 ExceptionHandler.RegisterErrorAndDisplay(err.Message, true, err);
+            }
+        }
+
+        /// <summary>
+        /// Returns the first valid revision as (code, description). It returns ("", "") when there
+        /// are no rows or when the query fails.
+        /// </summary>
+        private Tuple<string, string> GetDefaultRevision(string itemCode)
+        {
+            try
+            {
+                using (CTRecordset rs = new ItemDetailsBaseQuerties().GetValidItemRevisions("",itemCode))
+                {
+                    // Only the first returned row is used, so the query's row order decides which
+                    // revision is the default.
+                    return rs.RecordCount == 0 ? Tuple.Create<string, string>("", "") : Tuple.Create(rs.Fields.Item("Code").Value, rs.Fields.Item("Description").Value);
+                }
+            }
+            catch (Exception)
+            {
+            }
+            return Tuple.Create<string, string>("", "");
+
+        }
+
+        public override void OnKeyDownAfter(string FormUID, ref PItemEvent itemEvent)
+        {
+        }
+
+        /// <summary>
+        /// Result of the revision chooser opened in OnValidateAfter. Only the first chosen row is
+        /// used. If the form has been closed in the meantime, nothing happens.
+        /// </summary>
+        public override void OnDataSelectionAfter(string FormUID, DataSelectotEventArgs evargs)
+        {
+            if (FormsWithRevision.Contains(evargs.MasterFormTypeEx) && evargs.Values != null && evargs.Type == Revision_CFL)
+            {
+                var values = (SortedList<int, Dictionary<string, object>>)evargs.Values;
+                if (values.Count == 0)
+                    return;
+                SAPbouiCOM.Form form = null;
+                try
+                {
+                    form = ConnectionHolder.Application.Forms.Item(FormUID);
+                }
+                catch
+                {
+                    return;
+                }
+                try
+                {
+                    form.Select();
+                    form.Freeze(true);
+                    // Writing cells without validation does not switch the form into update mode,
+                    // so it is set here. Otherwise the chosen revision could not be saved.
+                    if (form.Mode == SAPbouiCOM.BoFormMode.fm_OK_MODE)
+                        form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
+                    var mat = form.Items.Item(evargs.ItemUID).Specific as SAPbouiCOM.Matrix;
+                    mat.SetCellWithoutValidation(evargs.Row, "U_Revision", values.First().Value["U_Code"].ToString());
+                    mat.SetCellWithoutValidation(evargs.Row, "U_RevisionName", values.First().Value["U_Description"].ToString());
+                }
+                catch (System.Exception ex) { ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex); }
+                finally
+                {
+                    form.Freeze(false);
+                }
+            }
+        }
+
+        static RevisionCodeOnSAPDocumentsEventHandler()
+        {
+        }
+
+        /// <summary>
+        /// Each instance starts with an empty list, so the null checks only matter before
+        /// construction.
+        /// </summary>
+        public RevisionCodeOnSAPDocumentsEventHandler()
+        {
+            tempRevisions = new List<ItemRevisionInfo>();
+        }
+
+        /// <summary>
+        /// Writes the default revision for a single row. Column 1250000001 holds the item on forms
+        /// 1250000100 and 1250000102, and column 1 holds it on the others.
+        /// </summary>
+        private void SetDefaultRevisionValues(PItemEvent itemEvent)
+        {
+            var form = itemEvent.CurrentForm;
+
+            try
+            {
+                form.Freeze(true);
+                var mat = form.Items.Item(itemEvent.ItemUID).Specific as SAPbouiCOM.Matrix;
+                var itemCode = (mat.GetCellSpecific((itemEvent.FormTypeEx == "1250000100" || itemEvent.FormTypeEx == "1250000102") ? "1250000001" : "1", itemEvent.Row) as SAPbouiCOM.EditText).Value;
+                if (!string.IsNullOrEmpty(itemCode))
+                {
+                    string name = "";
+                    string revision = GetDefaultRevision(itemCode, out name);
+                    SAPbouiCOM.CellPosition cellpos = mat.GetCellFocus();
+                    if (mat.Columns.Item("U_Revision").Visible)
+                        mat.SetCellWithoutValidation(itemEvent.Row, "U_Revision", revision);
+                    if (mat.Columns.Item("U_RevisionName").Visible)
+                        mat.SetCellWithoutValidation(itemEvent.Row, "U_RevisionName", name);
+                    try
+                    {
+                        mat.SetCellFocus(cellpos.rowIndex, cellpos.ColumnIndex);
+                    }
+                    catch (Exception)
+                    {
+
+                    }
+                }
+            }
+            catch (System.Exception ex) { ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex); }
+            finally
+            {
+                form.Freeze(false);
+            }
+        }
+
+        /// <summary>
+        /// Returns the first row of the valid revisions of the item as the default. When there are
+        /// no rows, or the query fails, both the code and the name are empty strings.
+        /// </summary>
+        private string GetDefaultRevision(string itemCode, out string name)
+        {
+            try
+            {
+                var query = new ItemDetailsBaseQuerties();
+                using (var rs = query.GetValidItemRevisions("", itemCode))
+                {
+                    if (rs.RecordCount == 0)
+                    {
+                        name = "";
+                        return "";
+                    }
+                    var revision = rs.Fields.Item("Code").Value;
+                    var desc = rs.Fields.Item("Description").Value;
+
+                    name = desc;
+                    return revision;
+                }
+            }
+            catch (System.Exception)
+            {
+                name = "";
+                return "";
             }
         }
     }

@@ -13,6 +13,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
 {
     using BaseForms = Core.UI.Forms;
     using Documents = API.Documents;
+    using System.Globalization;
+    using System.Runtime.InteropServices;
+    using System.Threading.Tasks;
 
     [EnableEvent(UIAPI.Forms.FormsInfo.SalesOrderTypeEx)]
     [Log]
@@ -1079,5 +1082,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                 return rs.Fields.Item("DocEntry").Value;
             }
         }
+
+        object _lock = new object();
     }
 }

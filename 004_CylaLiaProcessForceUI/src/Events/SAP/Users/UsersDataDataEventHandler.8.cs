@@ -106,5 +106,11 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.Users
         /// the after-delete call.
         /// </summary>
         static List<CylaLia.License.Client.Models.UserLicenseAssignment> userLicenses = null;
+
+        static UsersDataDataEventHandler()
+        {
+            _UpdateUserCode = "";
+            userLicenses = null;
+        }
     }
 }

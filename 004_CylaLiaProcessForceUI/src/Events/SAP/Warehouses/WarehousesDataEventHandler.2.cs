@@ -7,6 +7,7 @@ using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Tools;
 using SAPbouiCOM;
 using CylaLia.Core.AppEngine.Jobs;
+using System;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.Warehouses
 {
@@ -154,6 +155,11 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.Warehouses
                 Memory.ReleaseComObject(dataSource);
                 Memory.ReleaseComObject(form);
             }
+        }
+
+        public WarehousesDataEventHandler()
+               : base()
+        {
         }
     }
 }

@@ -14,6 +14,12 @@ using CylaLia.ProcessForce.Tools.ColumnConfiguration;
 using CylaLia.ProcessForce.Tools.DataTransferers;
 using System.Linq.Expressions;
 using CylaLia.ProcessForce.Database.Tools.Comparsion;
+using CylaLia.Core.Connection;
+using CylaLia.Core.Exceptions;
+using CylaLia.Core.Translations;
+using CylaLia.Core.UI.Attributes;
+using CylaLia.Core.UI.Forms;
+using CylaLia.ProcessForce.Tools.Validators;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.MRP.OrderRecommendation
 {
@@ -678,6 +684,91 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.MRP.OrderRecommendation
             catch (Exception)
             {
                 throw;
+            }
+        }
+
+        [Log(SkipArgumentsRecording = false)]
+        public static void EnableDisableCells(SAPbouiCOM.Form form, int rowNo = -1)
+        {
+            SAPbouiCOM.DataSource dataSources =
+              form.DataSources;
+            SAPbouiCOM.DataTables dataTables =
+            dataSources.DataTables;
+            SAPbouiCOM.DataTable dataTable =
+              dataTables.Item("OrdRecDT");
+            SAPbouiCOM.DataRows dataRows =
+              dataTable.Rows;
+            SAPbouiCOM.Items items =
+              form.Items;
+            SAPbouiCOM.Item item =
+              items.Item("3");
+            SAPbouiCOM.Matrix matrix =
+              item.Specific as SAPbouiCOM.Matrix;
+            SAPbouiCOM.CommonSetting commonSetting =
+              matrix.CommonSetting;
+            try
+            {
+                int whsColumnIndex = OrderRecommendationDataTransferer.GetColumnIndex("1250002012", matrix);
+                int itemCodeColumnIndex = OrderRecommendationDataTransferer.GetColumnIndex("12", matrix);
+                int planningQtyColumnIndex = OrderRecommendationDataTransferer.GetColumnIndex("1470002016", matrix);
+                int unitMsrColumnIndex = OrderRecommendationDataTransferer.GetColumnIndex("4", matrix);
+                int consumeFromWHColumnIndex = OrderRecommendationDataTransferer.GetColumnIndex("18", matrix);
+
+
+                // A row number of -1 means every data table row; any other value updates only that
+                // row, so from 3 the range is [3, 4).
+                bool whole = rowNo == -1;
+                int from = rowNo == -1 ? 0 : rowNo;
+                int to = whole ? dataRows.Count : rowNo + 1;
+
+
+                for (int i = from; i < to; i++)
+                {
+                    var orderType = Custom.MRP.OrderRecommendation.OrderRecommendationEventHandler.GetOrderType(dataTable, i);
+
+                    // Matrix rows are numbered from 1 while data table rows start at 0, so cell
+                    // row i + 1 shows data row i.
+                    commonSetting.SetCellEditable(i + 1, whsColumnIndex, orderType == OrderType.InventoryTransferRequest);
+                    commonSetting.SetCellEditable(i + 1, itemCodeColumnIndex, orderType != OrderType.ManufacturingOrder);
+
+                    // Manufacturing orders and inventory transfer requests get quantity, unit and
+                    // consume-from-warehouse cells locked; only inventory transfer requests get
+                    // the warehouse column "1250002012" open, and manufacturing orders alone have
+                    // column "12" locked.
+                    if (orderType == OrderType.ManufacturingOrder || orderType == OrderType.InventoryTransferRequest)
+                    {
+                        commonSetting.SetCellEditable(i + 1, planningQtyColumnIndex, false);
+                        commonSetting.SetCellEditable(i + 1, unitMsrColumnIndex, false);
+                        commonSetting.SetCellEditable(i + 1, consumeFromWHColumnIndex, false);
+                    }
+                    else
+                    {
+                        var defineUnitGroups = dataTable.GetValue("DefUnitGrp", i).ToString();
+                        // With no unit group (empty or "-1") the planning quantity is locked while
+                        // unit and consume-from-warehouse are editable; with a unit group it is
+                        // the other way round.
+                        if (string.IsNullOrEmpty(defineUnitGroups) || defineUnitGroups == "-1")
+                        {
+                            commonSetting.SetCellEditable(i + 1, planningQtyColumnIndex, false);
+                            commonSetting.SetCellEditable(i + 1, unitMsrColumnIndex, true);
+                            commonSetting.SetCellEditable(i + 1, consumeFromWHColumnIndex, true);
+                        }
+                        else
+                        {
+                            commonSetting.SetCellEditable(i + 1, planningQtyColumnIndex, true);
+                            commonSetting.SetCellEditable(i + 1, unitMsrColumnIndex, false);
+                            commonSetting.SetCellEditable(i + 1, consumeFromWHColumnIndex, false);
+                        }
+                    }
+                }
+            }
+            catch
+            {
+                //Ignore
+            }
+            finally
+            {
+                Memory.ReleaseComObject(commonSetting, matrix, item, items, dataRows, dataTable, dataTables, dataSources);
             }
         }
     }
