@@ -85,5 +85,10 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ActivityReport
                     form.Close();
             }
         }
+
+        static ActivityReportForm() {
+            DocEntry = "";
+            DocType = "";
+        }
     }
 }

@@ -9,6 +9,12 @@ using CylaLia.ProcessForce.API.Documents.AdditionalBatchDetails;
 using CylaLia.ProcessForce.API.UI.Tools;
 using CylaLia.ProcessForce.Tools;
 using SAPbouiCOM;
+using CylaLia.Core.UI.Resizing;
+using System.Threading;
+using CylaLia.Core.Attributes;
+using CylaLia.Core.Messaging;
+using CylaLia.Core.DI.Database;
+using CylaLia.Core.Helpers;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.AdditionalBatchDetails
 {
@@ -65,6 +71,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.AdditionalBatchDetails
                 public static string RemarkControlUid { get; }
                 public static string LocationCodeControlUid { get; }
                 public static string LocationNameControlUid { get; }
+
+                public Header() { }
             }
 
             internal class DateDetails
@@ -91,6 +99,10 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.AdditionalBatchDetails
                 public static string EndDateUid { get; }
                 public static string EndTimeUid { get; }
                 public static string PlannedEndDateUid { get; }
+
+                public DateDetails()
+                {
+                }
             }
 
             internal class Properties
@@ -107,6 +119,13 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.AdditionalBatchDetails
                 public static string DeletePropertyButtonUid { get; }
 
                 internal class Columns
+                {
+                    public Columns()
+                    {
+                    }
+                }
+
+                public Properties()
                 {
                 }
             }
@@ -125,6 +144,13 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.AdditionalBatchDetails
                 public static string DeleteAttachmentButtonUid { get; }
 
                 internal class Columns
+                {
+                    public Columns()
+                    {
+                    }
+                }
+
+                public Attachments()
                 {
                 }
             }
@@ -158,6 +184,13 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.AdditionalBatchDetails
 
                 internal class Columns
                 {
+                    public Columns()
+                    {
+                    }
+                }
+
+                public QualityControl()
+                {
                 }
             }
 
@@ -174,6 +207,13 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.AdditionalBatchDetails
 
                 internal class Columns
                 {
+                    public Columns()
+                    {
+                    }
+                }
+
+                public Complaints()
+                {
                 }
             }
 
@@ -189,6 +229,13 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.AdditionalBatchDetails
                 public static string ReturnsGridUid { get; }
 
                 internal class Columns
+                {
+                    public Columns()
+                    {
+                    }
+                }
+
+                public Returns()
                 {
                 }
             }
@@ -208,12 +255,26 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.AdditionalBatchDetails
 
                 internal class Columns
                 {
+                    public Columns()
+                    {
+                    }
                 }
+
+                public Inventory()
+                {
+                }
+            }
+
+            public Controls()
+            {
             }
         }
 
         public class ChooseFromLists
         {
+            public ChooseFromLists()
+            {
+            }
         }
 
         public class DataSources
@@ -224,7 +285,18 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.AdditionalBatchDetails
                 {
                     internal class Columns
                     {
+                        public Columns()
+                        {
+                        }
                     }
+
+                    public Complaints()
+                    {
+                    }
+                }
+
+                public DataTables()
+                {
                 }
             }
 
@@ -248,11 +320,20 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.AdditionalBatchDetails
                 public static string QcCriteriaCfl { get; }
                 public static string ServiceCallCfl { get; }
                 public static string ReturnCfl { get; }
+
+                public UserDataSources()
+                {
+                }
+            }
+
+            public DataSources()
+            {
             }
         }
 
         internal class ContextMenu
         {
+            public ContextMenu() { }
         }
 
         public AddtitionalBatchDetailsForm(Application application) : base(application)
@@ -309,6 +390,21 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.AdditionalBatchDetails
             // These column UIDs belong to the "morOrdrs" item rather than to the form, hence the
             // separate overload.
             FormTools.SetExpandType(form, BoExpandType.et_DescriptionOnly, "morOrdrs", generalStatusComboBoxNames, true);
+        }
+
+        // Shared across every open instance of this form, keyed by string; entries live for the
+        // whole add-on session unless removed elsewhere.
+        internal static Dictionary<string, CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest.QualityControlTestTools.QcData> QualityControlData;
+
+        // Static flag, so it is one value for all instances of the form, not one per window.
+        internal static bool IsFileDialogDisplayed;
+
+        // Static state is shared by every instance of this form, so the quality control dictionary
+        // and the file dialog flag are reset once per process rather than per opened form.
+        static AddtitionalBatchDetailsForm()
+        {
+            QualityControlData = new Dictionary<string, QcData>();
+            IsFileDialogDisplayed = false;
         }
     }
 }

@@ -12,6 +12,8 @@ using CylaLia.Core.UI.Resizing;
 using CylaLia.Core.UI.Tools.DataSelector;
 using CylaLia.ProcessForce.UI.Events.Custom.DataSelector;
 using CylaLia.Core.DI.Tools;
+using System.Collections;
+using CylaLia.Core.UI.Forms.FormRemarks;
 namespace CylaLia.ProcessForce.UI.Forms.Custom.DataSelector
 {
     [LoadForm("", "UI/Forms/Custom/DataSelector/DORBEFEN_DataSelectorForm.xml", new string[] { "DataSelector" }, RequiredLicenceType.ProcessForce, RequiredLicenceType.ProcessForce)]
@@ -631,5 +633,14 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.DataSelector
             return true;
         }
         #endregion
+
+        static DataSelectorForm()
+        {
+            MultipleSelection = true;
+            _expandType = ExpandTypeEnum.noExpand;
+            _AllowCollapsed = false;
+            AutoCallWhenOneResult = true;
+            dataCollection = null;
+        }
     }
 }

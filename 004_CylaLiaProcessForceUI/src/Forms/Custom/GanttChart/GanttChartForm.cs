@@ -23,6 +23,8 @@ using Newtonsoft.Json.Linq;
 using PostSharp.Patterns.Diagnostics;
 using SAPbouiCOM;
 using Panel = CylaLia.Core.UI.Controls.Panel;
+using CylaLia.Core.Translations;
+using System.Threading.Tasks;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.GanttChart
 {
@@ -339,6 +341,22 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GanttChart
             public string SLDServer { get; set; }
 
             public SchedulingDataPackage SchedulingDataPackage { get; set; }
+        }
+
+        // Reads the three values from the first record of @DORBEFEN_CONFIG.
+        private void InitGanttParameters(GanttInitialParameters gantInitialParameters)
+        {
+            QueryManager queryManager = new QueryManager();
+            queryManager.SimpleTableName = "@DORBEFEN_CONFIG";
+            queryManager.SetSimpleResultFields(new[] { "U_LPLBGant", "U_DflGanttPeriod", "U_HdRioRPB" });
+            using (var CTRecordset = queryManager.ExecuteSimpleParameters(string.Empty))
+            {
+                gantInitialParameters.InitializePlanningBoardFirst = CTRecordset.Fields.Item("U_LPLBGant").Value.Equals("Y", StringComparison.InvariantCultureIgnoreCase);
+                gantInitialParameters.TimePeriod = CTRecordset.Fields.Item("U_DflGanttPeriod").Value;
+                // Resource information is hidden only when U_HdRioRPB is "Y"; any other value
+                // shows it.
+                gantInitialParameters.IsResourceInformationVisible = !CTRecordset.Fields.Item("U_HdRioRPB").Value.Equals("Y", StringComparison.InvariantCultureIgnoreCase);
+            }
         }
     }
 }

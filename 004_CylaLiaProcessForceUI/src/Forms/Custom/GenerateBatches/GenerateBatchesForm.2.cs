@@ -26,6 +26,7 @@ using System.Globalization;
 using CylaLia.Core.DI;
 using SystemInformation = CylaLia.Core.DI.SystemInformation;
 using CylaLia.ProcessForce.API.Resources.PickAndPack;
+using CylaLia.Core.UI;
 
 #endregion Using directives
 
@@ -304,6 +305,89 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GenerateBatches
                     public const string Details = "Details";
                 }
             }
+        }
+
+        private static void FinalInitializeUDFs(DataTable dt, Matrix mtx,
+                List<Tuple<string, string, string, string, string, List<Tuple<string, string>>, string>> finalAddList)
+        {
+            // Each field adds a DataTable column and a matrix column under the same FieldID, bound
+            // together through "AdditAttr".
+            foreach (var item in finalAddList)
+            {
+                string typeId = item.Item2;
+                string editType = item.Item5;
+                string fieldId = item.Item3;
+                string description = item.Item4;
+                List<Tuple<string, string>> validValues = item.Item6;
+                var dflt = item.Item7;
+                BoFieldsType columnType = ConvertDbType(typeId, editType);
+                // The size 254 is passed for every column, whatever its type.
+                dt.Columns.Add(fieldId, columnType, 254);
+                // Fields with valid values become combo boxes listing each value with its
+                // description. All other fields become free edit cells.
+                if (validValues.Count == 0)
+                {
+                    mtx.Columns.Add(fieldId, BoFormItemTypes.it_EDIT);
+                    mtx.Columns.Item(fieldId).TitleObject.Caption = description;
+                    mtx.Columns.Item(fieldId).DataBind.Bind("AdditAttr", fieldId);
+                }
+                else
+                {
+                    mtx.Columns.Add(fieldId, BoFormItemTypes.it_COMBO_BOX);
+                    mtx.Columns.Item(fieldId).TitleObject.Caption = description;
+                    mtx.Columns.Item(fieldId).DataBind.Bind("AdditAttr", fieldId);
+                    foreach (var value in validValues)
+                    {
+                        mtx.Columns.Item(fieldId).ValidValues.Add(value.Item1, value.Item2);
+                    }
+                }
+
+            }
+        }
+
+        // Keeps only the common fields whose alias, after dropping "U_", is also a field of
+        // @DORBEFEN_OABT with the same TypeID in CUFD. For example, U_Color is kept only if the
+        // common list has alias Color with the same type.
+        private static List<Tuple<string, string, string, string, string, List<Tuple<string, string>>, string>> FilterForPfOABT(string FormUID, List<Tuple<string, string, string, string, string, List<Tuple<string, string>>, string>> UDFlst)
+        {
+            AdditionalBatchDetails additionalBatchDetails = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.AdditionalBatchDetails);
+            var uniqueUDF = new List<Tuple<string, string, string, string, string, List<Tuple<string, string>>, string>>();
+            var validValues = new List<Tuple<string, string>>();
+            foreach (var item in additionalBatchDetails.UDFItems.getUDFNames())
+            {
+                string itemFormatted = null;
+
+                // Names without the "U_" prefix leave itemFormatted null and are skipped.
+                if (item.Substring(0, 2) == "U_")
+                    itemFormatted = item.Substring(2);
+
+                if (itemFormatted != null)
+                {
+                    var type = "";
+                    type = Core.DI.Database.QueryManager.ExecuteSimpleQuery<string>(string.Empty, "CUFD", "TypeID", new string[] { "TableID", "AliasID" }, new object[] { "@DORBEFEN_OABT", itemFormatted });
+
+                    if (type != null)
+                    {
+                        // Matching needs both alias and type, so a same-named field with a
+                        // different type in @DORBEFEN_OABT gets no column.
+                        var t = (UDFlst.FirstOrDefault(p => p.Item1 == itemFormatted && p.Item2 == type));
+
+                        if (t != null)
+                        {
+                            // Pairs the full "U_" name with the FieldID. The FieldID is the column
+                            // and DataTable column name used in the grid.
+                            validValues.Add(Tuple.Create(item, t.Item3));
+                            uniqueUDF.Add(t);
+                        }
+                    }
+
+
+                }
+            }
+            // The name/FieldID pairs are saved per form under "UDFGenBatch" so later code can map
+            // grid columns back to batch detail fields.
+            FormDataHolder.SetResource(FormUID, "UDFGenBatch", validValues);
+            return uniqueUDF;
         }
     }
 }

@@ -33,6 +33,17 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ItemPhrases
             /// the layout file. The field is static but not readonly, so any code can reassign it.
             /// </summary>
             public static string GroupCFL = "CFL_1";
+
+            /// <summary>
+            /// The static constructor gives values to members declared in the other part of this
+            /// partial struct.
+            /// </summary>
+            static ChooseFromLists()
+            {
+                // The id of the choose-from-list on the form layout for picking the group. It must
+                // match that layout, or lookups by this name find nothing.
+                GroupCFL = "CFL_1";
+            }
         }
         public ItemPhrasesForm(SAPbouiCOM.Application application)
             : base(application)
@@ -56,6 +67,17 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ItemPhrases
             /// </summary>
             public static string Rectangle = "ClassRect";
             public static string PhCodeETB = "CodBox";
+
+            /// <summary>
+            /// The static constructor gives values to members declared in the other part of this
+            /// partial class, before first use.
+            /// </summary>
+            static Controls()
+            {
+                // These strings must match the item ids in the layout file of this form.
+                Rectangle = "ClassRect";
+                PhCodeETB = "CodBox";
+            }
         }
 
         internal class DataSources

@@ -6,6 +6,10 @@ using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Forms;
 using CylaLia.Core.UI.Resizing;
 using CylaLia.ProcessForce.API.Utills;
+using CylaLia.Core;
+using CylaLia.Core.Exceptions;
+using CylaLia.Core.UI.Exceptions;
+using CylaLia.Core.UI.Tools;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.ItemPropertiesSelector
 {
@@ -131,8 +135,28 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ItemPropertiesSelector
                     internal const string RowNo = "0";
                     internal const string Name = "1";
                     internal const string IsChecked = "2";
+
+                    public Columns()
+                    {
+                    }
+
+                    internal const string Id = "0";
+
+                    internal const string Selected = "2";
                 }
+
+                public Properties()
+                {
+                }
+
+                internal const string Uid = "5";
             }
+
+            public Controls()
+            {
+            }
+
+            internal const string OkButton = "9";
         }
         internal class DataSources
         {
@@ -147,7 +171,25 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ItemPropertiesSelector
                         internal const string RowNo = "RowNo";
                         internal const string Name = "Name";
                         internal const string IsChecked = "IsChecked";
+
+                        public Columns()
+                        {
+                        }
+
+                        internal const string Id = "RowNo";
+
+                        internal const string IsSelected = "IsChecked";
                     }
+
+                    public Properties()
+                    {
+                    }
+
+                    internal const string Uid = "Prps";
+                }
+
+                public DataTables()
+                {
                 }
             }
             internal class UserDataSources
@@ -155,6 +197,14 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ItemPropertiesSelector
                 internal const string Ignore = "Ignore";
                 internal const string And = "AND";
                 internal const string Exactly = "Exactly";
+
+                public UserDataSources()
+                {
+                }
+            }
+
+            public DataSources()
+            {
             }
         }
         #endregion

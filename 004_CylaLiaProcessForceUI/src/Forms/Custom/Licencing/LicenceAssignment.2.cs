@@ -5,6 +5,8 @@ using CylaLia.Core.UI.Forms;
 using CylaLia.ProcessForce.API.Configuration;
 using CylaLia.ProcessForce.UI.Events.Helpers.Licencing;
 using System;
+using CylaLia.Core.UI.Attributes;
+using CylaLia.Core.Translations;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.Licencing
 {
@@ -196,6 +198,25 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Licencing
             public ChooseFromLists()
             {
             }
+        }
+
+        // Reuses the first open instance of this form type so only one assignment form is shown.
+        public override Form LoadForm(string xmlString = null)
+        {
+            Form form = null;
+            try
+            {
+                // A lookup that finds no open form throws, so the exception is swallowed and a new
+                // form is loaded instead.
+                form = ConnectionHolder.Application.Forms.GetForm(FormTypeEx, 1);
+            }
+            catch
+            {
+            }
+            if (form == null)
+                form = base.LoadForm();
+            form.Visible = true;
+            return form;
         }
     }
 }

@@ -100,6 +100,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.MORScheduleResults
 
             return BoFieldsType.ft_AlphaNumeric;
         }
+
+        public const string Code = "DORBEFEN_ADDMORROWS";
     }
 
 }

@@ -23,5 +23,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.MORScheduleResults
         public override void InitializeForm(SAPbouiCOM.Form form)
         {
         }
+
+        public const string Code = "DORBEFEN_SchBoaStaCha";
     }
 }

@@ -68,5 +68,15 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingTimeQuantityRegistra
 
 			}
 		}
+
+        // These static fields start empty and are shared by every instance of this form.
+        static ManufacturingTimeQuantityRegistrationForm()
+        {
+            DocEntry = 0;
+            LineNum = 0;
+            OperationCode = "";
+            ResourceCode = "";
+
+        }
     }
 }

@@ -6,6 +6,12 @@ using CylaLia.Core.UI.Forms;
 using CylaLia.Core.UI.Tools;
 using CylaLia.Core.UDO;
 using SAPbouiCOM;
+using CylaLia.Core.DI.Database;
+using CylaLia.Core.DI.Tools;
+using CylaLia.Core.Exceptions;
+using CylaLia.Core.Menu;
+using CylaLia.Core.Resources;
+using System;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.PickOrderMessanger
 {
@@ -156,6 +162,19 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickOrderMessanger
             ScalerCreatedForm.UpdateFormByScale(form);
             form.Visible = true;
             return form;
+        }
+
+        public PickOrderMessanger(Application application) : base(application)
+        {
+
+        }
+
+        /// <summary>
+        /// No extra setup is needed here, because the whole layout is built in OpenForm.
+        /// </summary>
+        public override void InitializeForm(Form form)
+        {
+
         }
     }
 }

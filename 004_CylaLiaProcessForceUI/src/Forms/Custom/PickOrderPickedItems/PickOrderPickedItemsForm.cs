@@ -13,6 +13,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using Translation = CylaLia.Core.Translations.Translation;
+using CylaLia.Core.Translations;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.PickOrderPickedItems
 {
@@ -261,6 +262,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickOrderPickedItems
 
                 [MatrixColumnAttribute(UniqueId = "srBtNoCol", ColumnType = nameof(BoFormItemTypes.it_EDIT))]
                 public static string pitMSrBtNoColId;
+
+                public PickedItemsMatrixColumns() { }
             }
         }
 

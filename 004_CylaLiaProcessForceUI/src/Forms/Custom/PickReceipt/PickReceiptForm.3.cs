@@ -14,6 +14,18 @@ using static CylaLia.ProcessForce.UI.Forms.Custom.PickReceipt.PickReceiptForm.Co
 using static CylaLia.ProcessForce.UI.Forms.Custom.PickReceipt.PickReceiptForm.Controls.RequiredItemsMatrix.Columns;
 using static CylaLia.ProcessForce.UI.Forms.Custom.PickReceipt.PickReceiptForm.DataSources;
 using static CylaLia.ProcessForce.UI.Forms.Custom.PickReceipt.PickReceiptForm.DataSources.DataTables.Substitutes;
+using System.Threading;
+using CylaLia.Core;
+using CylaLia.Core.Connection;
+using CylaLia.Core.DI.Database;
+using CylaLia.Core.DI.Tools;
+using CylaLia.Core.DI.UDT;
+using CylaLia.Core.Exceptions;
+using CylaLia.Core.Helpers;
+using CylaLia.Core.UI;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Events.Args;
+using CylaLia.Core.UI.Tools;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.PickReceipt
 {
@@ -287,5 +299,13 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickReceipt
         #endregion
         #endregion
         #endregion
+
+        // These dictionaries are static, so all instances of the form share them. They are created
+        // once per application domain.
+        static PickReceiptForm()
+        {
+            FirstSwitchOfAddModeState = new Dictionary<string, bool>();
+            QualityControlData = new Dictionary<string, QcData>();
+        }
     }
 }

@@ -7,6 +7,9 @@ using CylaLia.Core.UI.Forms;
 using CylaLia.Core.UI.Attributes;
 using CylaLia.ProcessForce.API.Core;
 using SAPbouiCOM;
+using CylaLia.Core;
+using CylaLia.Core.DI;
+using CylaLia.Core.DI.Tools;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.ResourcePlanningInfo
 {
@@ -241,6 +244,18 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ResourcePlanningInfo
                 || TextToCheck.ToUpper().Trim().StartsWith("CALL")
                 || TextToCheck.ToUpper().Trim().StartsWith("EXEC")
                 || TextToCheck.ToUpper().Trim().StartsWith("EXECUTE");
+        }
+
+        static ResourcePlanningInfoForm()
+        {
+            // Matches "@TABLE.Field": "@" once, a table name of three or four word characters plus
+            // up to two digits, a dot, then the field name. For "@OMOR.U_Code" the groups are
+            // Table "OMOR" and Field "U_Code"; trailing spaces or punctuation are consumed but not
+            // captured.
+            regex = "[@]{1}(?<Table>\\w{3,4}\\d{0,2})[.](?<Field>\\w+)[\\s|\\W]*";
+            // Cache of dropdown values per table type, filled lazily by GetValues and shared by
+            // every instance of the form for the life of the process.
+            ValidValues = new Dictionary<string, Dictionary<string, string>>();
         }
     }
 }

@@ -5,6 +5,7 @@ using CylaLia.ProcessForce.API.UI.Tools;
 using SAPbouiCOM;
 using System.Linq;
 using System.Threading;
+using System;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.WorkRegistration
 {
@@ -101,5 +102,9 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.WorkRegistration
             public ChooseFromLists() { }
         }
 
+        static WorkRegistrationForm()
+        {
+            morRowNo = -1;
+        }
     }
 }

@@ -96,6 +96,16 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Costing.CostCategory
         internal class ContextMenuItems
         {
         }
+
+        // The static state is shared by every open cost category form and is keyed by form
+        // UniqueID where keyed.
+        static CostCategoryForm()
+        {
+            DeletionStates = new Dictionary<string, bool>();
+            CurrentFormUniqueId = "";
+            // -1 means no row is marked as deleted.
+            DeletedRowNo = -1;
+        }
     }
     #endregion CostCategoryForm.cs
 }

@@ -211,6 +211,24 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Costing.CostedBillOfMaterials
                 {
                     public Columns() { }
                 }
+
+                internal const string UseRealLbl = "UseRealLbl";
+
+                internal const string UseRealCbx = "UseRealCbx";
+
+                internal const string UseFGBSLbl = "UseFGBSLbl";
+
+                internal const string UseFGBSCbx = "UseFGBSCbx";
+
+                internal const string UseOCPCLbl = "UseOCPCLbl";
+
+                internal const string UseOCPCCbx = "UseOCPCCbx";
+
+                internal const string UseOSCCLbl = "UseOSCCLbl";
+
+                internal const string UseOSCCCbx = "UseOSCCCbx";
+
+                internal const string BatSizeTbx = "BatSizeTbx";
             }
         }
         internal partial class DataSources
@@ -233,6 +251,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Costing.CostedBillOfMaterials
                     public const string CalculationType = "CalcType";
 
                     public Header() { }
+
+                    internal const string CalcType = "CalcType";
                 }
             }
             internal partial class DataTables

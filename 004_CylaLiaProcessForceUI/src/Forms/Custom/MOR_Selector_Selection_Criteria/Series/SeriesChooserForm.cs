@@ -130,5 +130,13 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.MOR_Selector_Selection_Criteria.S
 				{ "series", "SeriesChooserSeriesColumn" }
 			};
 		}
+
+		private static readonly Dictionary<string, string> columnNameToTranslationMessageMapping = new Dictionary<string, string>()
+		{
+			{"number","SeriesChooserNumberColumn"},
+			{"choose","SeriesChooserChooseColumn"},
+			{"code","SeriesChooserCodeColumn" },
+			{"series","SeriesChooserSeriesColumn" }
+		};
 	}
 }

@@ -13,6 +13,9 @@ using Item = SAPbouiCOM.Item;
 namespace CylaLia.ProcessForce.UI.Forms.Custom.MRP.OrderRecommendationErrors
 {
     using Core.DI.Tools;
+    using System.Text;
+    using CylaLia.Core;
+    using CylaLia.Core.DI.Tools;
 
     [LoadForm("DORBEFEN_OrdRcmErr", "UI/Forms/Custom/MRP/OrderRecommendationErrors/OrderRecommendationErrorsForm.xml", new[] { "DORBEFEN_OrdRecErrors" }, RequiredLicenceType.MRP, RequiredLicenceType.GUI)]
     internal class OrderRecommendationErrorsForm : AbstractFormInitializer
@@ -111,6 +114,13 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.MRP.OrderRecommendationErrors
         public static void AddError(string error)
         {
             Errors.Add(error);
+        }
+
+        // The list is static, so every instance of the form shows the same errors. They accumulate
+        // across calls to AddError until ClearErrors runs.
+        static OrderRecommendationErrorsForm()
+        {
+            Errors = new List<string>(1);
         }
     }
 }

@@ -204,5 +204,13 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintainableItem
             {
             }
         }
+
+        // The pending external values are shared across all instances and start empty, so a form
+        // opened directly shows no prefilled item.
+        static MaintainableItemsStructureReportForm()
+        {
+            ExternalMiCode = "";
+            ExternalMiName = "";
+        }
     }
 }

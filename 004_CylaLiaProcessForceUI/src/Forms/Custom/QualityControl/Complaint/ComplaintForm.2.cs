@@ -241,6 +241,12 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.Complaint
                 {
                     public Columns() { }
                 }
+
+                static Attachments()
+                {
+                    // The attachments tab is identified by this item id.
+                    tabDash = "tabDash";
+                }
             }
             #endregion
         }

@@ -6,6 +6,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using CylaLia.Core.DI.Database;
+using CylaLia.Core.Exceptions;
+using CylaLia.Core.UI;
+using CylaLia.Core.UI.Events;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.ItemsTestProtocolsForm
 {
@@ -450,6 +454,47 @@ whereConditionList.Count == 0 ? "" : $"where {string.Join(" and ", whereConditio
         {
             public ChooseFromLists()
             { }
+        }
+
+        static ItemsTestProtocolsForm()
+        {
+            // Keys are grid column IDs, which are the database field names from the query, and
+            // values are translation message keys.
+            columnNameToTranslationMessageMapping = new Dictionary<string, string>()
+            {
+                {"U_ItemCode", "ItemsTestProtocolsItemCodeColumn"},
+                {"U_RevCode", "ItemsTestProtocolsRevisionCodeColumn"},
+                {"U_TestPrclCode", "ItemsTestProtocolsTestProtocolCodeColumn"},
+                {"U_TestPrclName", "ItemsTestProtocolsTestProtocolNameColumn"},
+                {"U_FrqInputQuantityFrom", "ItemsTestProtocolsInputQuantityFromColumn"},
+                {"U_FrqInputQuantityTo", "ItemsTestProtocolsInputQuantityToColumn"},
+                {"U_FrqQuantity", "ItemsTestProtocolsQuantityColumn"},
+                {"U_FrqNumberOfSamples", "ItemsTestProtocolsNumberOfSamplesColumn"},
+                {"U_FrqAutoCreate", "ItemsTestProtocolsAutoCreateColumn"},
+                {"U_FrqRefersTo", "ItemsTestProtocolsRefersToColumn"},
+                {"U_TrsOprCode", "ItemsTestProtocolsOperationCodeColumn"},
+                {"U_WhsCode", "ItemsTestProtocolsWarehouseCodeColumn"},
+                {"U_BinCode", "ItemsTestProtocolsBinLocationCodeColumn"},
+                {"U_FrqAcceptanceNumber", "ItemsTestProtocolsAcceptanceNumberColumn"},
+                {"U_FrqRejectionNumber", "ItemsTestProtocolsRejectionNumberColumn"},
+                {"U_FrqARObligatory", "ItemsTestProtocolsARObligatoryColumn"},
+                {"U_FrqCreatePool", "ItemsTestProtocolsCreatePoolColumn"},
+            };
+
+            // Keys are checkbox item IDs on the form, and values are the boolean fields that each
+            // one filters.
+            transactionsFieldsDictionary = new Dictionary<string, string>()
+            {
+                {"trsGRPOChk", "U_TrsPurGdsRcptPo"},
+                {"trsApIChk", "U_TrsPurApInv"},
+                {"trsCplChk", "U_TrsCpl"},
+                {"trsPRcChk", "U_TrsMnfPickRcpt"},
+                {"trsMGRChk", "U_TrsMnfGdsRcpt"},
+                {"trsMOrChk", "U_TrsMnfOrder"},
+                {"trsBRTChk", "U_TrsInvBtchReTest"},
+                {"trsSRTChk", "U_TrsInvSnReTest"},
+                {"stTranChk", "U_StockTrans"},
+            };
         }
     }
 }

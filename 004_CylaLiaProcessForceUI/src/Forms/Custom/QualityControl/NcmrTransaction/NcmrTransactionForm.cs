@@ -10,6 +10,19 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.NcmrTransaction
 {
     using CylaLia.Core.UI.Forms;
     using SAPbouiCOM;
+    using CylaLia.Core.Connection;
+    using CylaLia.Core.UI.Events;
+    using CylaLia.Core.DI.Database;
+    using CylaLia.Core.DI.Tools;
+    using CylaLia.Core.Exceptions;
+    using CylaLia.Core.UI;
+    using CylaLia.Core.UI.Attributes;
+    using CylaLia.Core.UI.Tools;
+    using CylaLia.Core.UI.Events.Helpers;
+    using CylaLia.Core.UI.Events.EventProperties;
+    using CylaLia.Core.UI.Translations;
+    using System.Linq;
+    using CylaLia.Core.Helpers;
 
     [CylaLia.Core.UI.Attributes.LoadForm("DORBEFEN_NcmrTrans", "UI/Forms/Custom/QualityControl/NcmrTransaction/DORBEFEN_NcmrTransactionForm.xml", new[] { "DORBEFEN_ONTR" }, RequiredLicenceType.QualityControl | RequiredLicenceType.Professional | RequiredLicenceType.Enterprise, RequiredLicenceType.Professional)]
     internal partial class NcmrTransactionForm : AbstractFormInitializer
@@ -249,5 +262,11 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.NcmrTransaction
                  (form.Items.Item("ManItmCmb").Specific as ComboBox).ExpandType = BoExpandType.et_DescriptionOnly;
               }
         }
+
+        // Maps a report form's unique ID to the ID of the quality test form that opened it; shared
+        // across all instances.
+        static System.Collections.Generic.Dictionary<string, string> qcTestFormUids = new System.Collections.Generic.Dictionary<string, string>();
+
+        private static bool isFileDialogDisplayed = false;
     }
 }

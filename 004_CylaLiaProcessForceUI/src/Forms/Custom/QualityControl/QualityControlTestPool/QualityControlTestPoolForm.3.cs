@@ -10,6 +10,14 @@ using SAPbouiCOM;
 using CylaLia.Core.Translations;
 using CylaLia.Core.UI.Forms;
 using CylaLia.Core.UI.Attributes;
+using CylaLia.Core.UI;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Resizing;
+using CylaLia.Core.UI.Tools;
+using CylaLia.Core.UI.WinForms;
+using System.Linq;
+using CylaLia.Core.Messaging;
+using CylaLia.Core.UI.Collections;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.QualityControlTestPool
 {
@@ -285,6 +293,32 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.QualityControlTest
 																																													 "U_Closed",
 																																													 "U_PassFailDate" });
 				}
+
+				/// <summary>
+				/// The samples grid column identifiers, in display order. The static constructor
+				/// creates the list once, and it cannot be changed afterwards.
+				/// </summary>
+				public static readonly ReadOnlyCollection<string> ColumnList;
+
+				/// <summary>
+				/// Fixed order of the samples grid columns; it contains the same twelve IDs that
+				/// the translation mapping uses as keys.
+				/// </summary>
+				static public ReadOnlyCollection<string> ColumnList { get; } =
+					new ReadOnlyCollection<string>(new List<string>() {
+						"U_SampleId",
+						"DocNum",
+						"U_QcTestNo",
+						"U_TestProtocolNo",
+						"U_Description",
+						"Series",
+						"U_TestStatus",
+						"U_InsCode",
+						"U_Created",
+						"U_Start",
+						"U_Closed",
+						"U_PassFailDate"
+					});
 			}
 		}
 
@@ -328,5 +362,26 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.QualityControlTest
 		}
         #endregion
         #endregion
+
+        static QualityControlTestPoolForm()
+        {
+            // Both "DocNum" and "U_QcTestNo" map to the same message, so those two columns receive
+            // the same heading.
+            ColumnNameToTranslationMessageMapping = new Dictionary<string, string>()
+            {
+                { "DocNum"         ,    "QualityControlTestPoolU_QcTestNoColumn"},
+                { "U_QcTestNo"     ,    "QualityControlTestPoolU_QcTestNoColumn"},
+                { "U_TestProtocolNo"  , "QualityControlTestPoolU_TestProtocolNoColumn"},
+                { "U_SampleId"       ,  "QualityControlTestPoolU_SampleIdColumn"},
+                { "U_Description"    ,  "QualityControlTestPoolU_DescriptionColumn"},
+                { "Series"           ,  "QualityControlTestPoolU_SeriesColumn"},
+                { "U_TestStatus"     ,  "QualityControlTestPoolU_TestStatusColumn"},
+                { "U_InsCode"        ,  "QualityControlTestPoolU_InsCodeColumn"},
+                { "U_Created"        ,  "QualityControlTestPoolU_CreatedColumn"},
+                { "U_Start"        ,  "QualityControlTestPoolU_StartColumn"},
+                { "U_Closed"       ,  "QualityControlTestPoolU_ClosedColumn"},
+                { "U_PassFailDate"   ,  "QualityControlTestPoolU_PassFailDateColumn"}
+            };
+        }
 	}
 }

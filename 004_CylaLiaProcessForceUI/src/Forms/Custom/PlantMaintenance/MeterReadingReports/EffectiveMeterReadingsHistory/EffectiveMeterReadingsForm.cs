@@ -15,6 +15,7 @@ using SAPbouiCOM;
 using CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading;
 using PostSharp.Patterns.Diagnostics;
 using CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintainableItem;
+using System.Collections.Generic;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MeterReadingReports.EffectiveMeterReadingsHistory
 {
@@ -324,6 +325,12 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MeterReadingRepo
             internal class Header
             {
             }
+        }
+
+        static EffectiveMeterReadingsForm()
+        {
+            ExternalMiCode = "";
+            ExternalMeterType = "";
         }
     }
 }

@@ -32,6 +32,14 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MeterReadingRepo
                     public const string ItemMeterType = "MeterType";
                     public const string ItemMeterUnit = "MeterUnit";
                     public const string ItemPhysicalMiCode = "PhMetCode";
+
+                    public const string MiCode    = "MiCode";
+
+                    public const string MeterType = "MeterType";
+
+                    public const string MeterUnit = "MeterUnit";
+
+                    public const string PhMetCode = "PhMetCode";
                 }
             }
 
@@ -64,6 +72,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MeterReadingRepo
                         public const string Remarks = "Remarks";
                         public const string NumberTurnsOver = "NumberTurnsOver";
                     }
+
+                    public const string Identifier = "ReadHisDt";
                 }
             }
         }
@@ -85,6 +95,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MeterReadingRepo
                     public const string MeterUnit = "MeterUnit";
                     public const string EntryType = "EntryType";
                 }
+
+                public const string Identifier = "ReadHisMtx";
             }
         }
 
