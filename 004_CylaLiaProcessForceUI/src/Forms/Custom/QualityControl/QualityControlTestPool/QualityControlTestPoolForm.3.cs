@@ -299,26 +299,6 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.QualityControlTest
 				/// creates the list once, and it cannot be changed afterwards.
 				/// </summary>
 				public static readonly ReadOnlyCollection<string> ColumnList;
-
-				/// <summary>
-				/// Fixed order of the samples grid columns; it contains the same twelve IDs that
-				/// the translation mapping uses as keys.
-				/// </summary>
-				static public ReadOnlyCollection<string> ColumnList { get; } =
-					new ReadOnlyCollection<string>(new List<string>() {
-						"U_SampleId",
-						"DocNum",
-						"U_QcTestNo",
-						"U_TestProtocolNo",
-						"U_Description",
-						"Series",
-						"U_TestStatus",
-						"U_InsCode",
-						"U_Created",
-						"U_Start",
-						"U_Closed",
-						"U_PassFailDate"
-					});
 			}
 		}
 
