@@ -10,7 +10,7 @@ using System.Collections.Generic;
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Qualification
 {
     [EnableEvent("DORBEFEN_Qualifctn")]
-    partial class QualificationEventHandler : ApplicationItemEvent
+    class QualificationEventHandler : ApplicationItemEvent
     {
         public QualificationEventHandler()
         {

@@ -28,7 +28,7 @@ using System.Collections.Generic;
 using CylaLia.Core.UI.Forms;
 
 [EnableEvent("DORBEFEN_Qualifctn")]
-partial class QualificationEventHandler : ApplicationItemEvent
+class QualificationEventHandler : ApplicationItemEvent
 {
     /// <summary>
     /// On the confirm button in update mode, queued deletions are applied before adds and updates;
