@@ -37,7 +37,7 @@ namespace SAPbobsCOM
 
         public bool Connected
         {
-            get { return Connection != null && Connection.State == global::System.Data.ConnectionState.Open; }
+            get { return Connection != null && Connection.State == System.Data.ConnectionState.Open; }
         }
 
         public string CompanyName

@@ -751,7 +751,7 @@ namespace SAPbobsCOM
             return Rows.GetEnumerator();
         }
 
-        global::System.Collections.IEnumerator global::System.Collections.IEnumerable.GetEnumerator()
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
         {
             return Rows.GetEnumerator();
         }

@@ -33,7 +33,7 @@ namespace SAPbobsCOM
         {
             if (LineNum < 0 || LineNum >= AllRows.Count)
             {
-                throw new global::System.Runtime.InteropServices.COMException("Line number out of range: " + LineNum, -2147024809);
+                throw new System.Runtime.InteropServices.COMException("Line number out of range: " + LineNum, -2147024809);
             }
             current = LineNum;
         }

@@ -27,7 +27,7 @@ namespace SAPbobsCOM
 
         internal static string Str(object v)
         {
-            return v == null || v is DBNull ? string.Empty : Convert.ToString(v, global::System.Globalization.CultureInfo.InvariantCulture);
+            return v == null || v is DBNull ? string.Empty : Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         internal static int Int(object v)

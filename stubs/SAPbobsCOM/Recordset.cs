@@ -112,12 +112,12 @@ namespace SAPbobsCOM
                 {
                     return 0;
                 }
-                long l = global::System.Convert.ToInt64(value);
+                long l = System.Convert.ToInt64(value);
                 return l >= int.MinValue && l <= int.MaxValue ? (object)(int)l : l;
             }
             if (type == typeof(decimal) || type == typeof(double) || type == typeof(float))
             {
-                return value == null ? 0d : global::System.Convert.ToDouble(value);
+                return value == null ? 0d : System.Convert.ToDouble(value);
             }
             if (type == typeof(DateTime))
             {
@@ -249,9 +249,9 @@ namespace SAPbobsCOM
             }
             if (value is double x)
             {
-                return x.ToString(global::System.Globalization.CultureInfo.InvariantCulture);
+                return x.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
-            return value == null ? string.Empty : global::System.Convert.ToString(value, global::System.Globalization.CultureInfo.InvariantCulture);
+            return value == null ? string.Empty : System.Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 
@@ -284,7 +284,7 @@ namespace SAPbobsCOM
             }
             else
             {
-                i = global::System.Convert.ToInt32(Index);
+                i = System.Convert.ToInt32(Index);
                 if (i < 0 || i >= recordset.FieldCount)
                 {
                     throw new COMException("Field index out of range: " + i, -2147024809);
