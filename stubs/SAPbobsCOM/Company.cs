@@ -141,6 +141,10 @@ namespace SAPbobsCOM
                 case BoObjectTypes.oMaterialRevaluation: return new MaterialRevaluation(this);
                 case BoObjectTypes.oJournalEntries: return new JournalEntries(this);
                 case BoObjectTypes.oChooseFromList: return new ChooseFromList(this);
+                case BoObjectTypes.oUserPermissionTree: return new UserPermissionTree(this);
+                case BoObjectTypes.oQueryCategories: return new QueryCategories(this);
+                case BoObjectTypes.oUserQueries: return new UserQueries(this);
+                case BoObjectTypes.oFormattedSearches: return new FormattedSearches(this);
                 case BoObjectTypes.oInvoices:
                 case BoObjectTypes.oCreditNotes:
                 case BoObjectTypes.oDeliveryNotes:

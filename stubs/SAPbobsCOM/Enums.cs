@@ -27,7 +27,10 @@ namespace SAPbobsCOM
         oProductTrees = 66,
         oStockTransfer = 67,
         oDrafts = 112,
+        oQueryCategories = 134,
         oUserFields = 152,
+        oUserQueries = 160,
+        oFormattedSearches = 170,
         oUserTables = 153,
         oMaterialRevaluation = 162,
         oCorrectionPurchaseInvoice = 163,
@@ -38,6 +41,7 @@ namespace SAPbobsCOM
         oUserObjectsMD = 206,
         oUserKeys = 211,
         oChooseFromList = 260,
+        oUserPermissionTree = 269,
         BoRecordset = 300,
         BoBridge = 305,
         oPurchaseQuotations = 540000006,
@@ -160,6 +164,20 @@ namespace SAPbobsCOM
     public enum ServiceTypes
     {
         SeriesService = 1,
+        AlertManagementService = 2,
+        ReportTypesService = 3,
+    }
+
+    public enum AlertManagementServiceDataInterfaces
+    {
+        atsdiAlertManagement = 0,
+        atsdiAlertManagementParams = 1,
+    }
+
+    public enum ReportTypesServiceDataInterfaces
+    {
+        rtsReportType = 0,
+        rtsReportTypeParams = 1,
     }
 
     public enum SeriesServiceDataInterfaces

@@ -40,6 +40,8 @@ namespace SAPbobsCOM
             switch (serviceCode)
             {
                 case ServiceTypes.SeriesService: return new SeriesService(company);
+                case ServiceTypes.AlertManagementService: return new AlertManagementService(company);
+                case ServiceTypes.ReportTypesService: return new ReportTypesService(company);
             }
             throw new COMException("Service not supported by the DI stand-in: " + serviceCode, -5002);
         }
@@ -221,7 +223,8 @@ namespace SAPbobsCOM
                     return Convert.ToDateTime(value, inv);
                 default:
                     if (value is DateTime dt) return dt.ToString("yyyyMMdd", inv);
-                    if (value is Enum e && e.GetType() == typeof(BoYesNoEnum)) return (BoYesNoEnum)value == BoYesNoEnum.tYES ? "Y" : "N";
+                    if (value is BoYesNoEnum yn) return yn == BoYesNoEnum.tYES ? "Y" : "N";
+                    if (value is Enum) return Convert.ToInt32(value).ToString(inv);
                     return Convert.ToString(value, inv);
             }
         }

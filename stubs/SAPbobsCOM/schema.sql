@@ -67,7 +67,8 @@ CREATE TABLE IF NOT EXISTS "HLD1" ("HldCode" varchar(20) NOT NULL, "StrDate" tim
 CREATE TABLE IF NOT EXISTS "OUSR" ("USERID" integer PRIMARY KEY, "USER_CODE" varchar(25) UNIQUE NOT NULL, "U_NAME" varchar(155), "SUPERUSER" char(1) DEFAULT 'N',
   "E_Mail" varchar(100), "Branch" smallint, "Department" smallint, "Locked" char(1) DEFAULT 'N', "Groups" smallint, "Language" integer DEFAULT 3, "DfltsGroup" varchar(20));
 INSERT INTO "OUSR" ("USERID", "USER_CODE", "U_NAME", "SUPERUSER") SELECT 1, 'manager', 'manager', 'Y' WHERE NOT EXISTS (SELECT 1 FROM "OUSR");
-CREATE TABLE IF NOT EXISTS "OUPT" ("AbsId" integer PRIMARY KEY, "Name" varchar(100), "PermId" varchar(20), "FatherId" varchar(20), "Options" varchar(20), "Levels" integer);
+CREATE TABLE IF NOT EXISTS "OUPT" ("AbsId" integer PRIMARY KEY, "Name" varchar(100), "PermId" varchar(20) UNIQUE, "FatherId" varchar(20), "Options" varchar(20), "Levels" integer);
+CREATE TABLE IF NOT EXISTS "UPT1" ("PermId" varchar(20) NOT NULL, "LineNum" integer NOT NULL, "FormType" varchar(20), PRIMARY KEY ("PermId", "LineNum"));
 CREATE TABLE IF NOT EXISTS "USR3" ("UserLink" integer NOT NULL, "PermId" varchar(20) NOT NULL, "Permission" char(1), PRIMARY KEY ("UserLink", "PermId"));
 CREATE TABLE IF NOT EXISTS "OHEM" ("empID" integer PRIMARY KEY, "firstName" varchar(50), "lastName" varchar(50), "middleName" varchar(50), "userId" integer,
   "dept" smallint, "position" integer, "branch" smallint, "Active" char(1) DEFAULT 'Y', "email" varchar(100), "Code" varchar(50));
@@ -150,6 +151,9 @@ CREATE TABLE IF NOT EXISTS "CSHS" ("IndexID" integer PRIMARY KEY, "FormID" varch
   "Refresh" char(1) DEFAULT 'N', "FieldID" varchar(50), "FrceRfrsh" char(1) DEFAULT 'N', "ByField" char(1) DEFAULT 'N');
 CREATE TABLE IF NOT EXISTS "OUQR" ("IntrnalKey" integer PRIMARY KEY, "QCategory" integer, "QName" varchar(100), "QString" text, "QType" char(1) DEFAULT 'W');
 CREATE TABLE IF NOT EXISTS "OQCN" ("CategoryId" integer PRIMARY KEY, "CatName" varchar(100), "PermMask" varchar(20));
+CREATE TABLE IF NOT EXISTS "OALT" ("Code" integer PRIMARY KEY, "Name" varchar(100), "Type" char(1), "Priority" varchar(1), "Active" char(1), "QueryId" integer, "Param" varchar(254),
+  "ExecDaY" integer, "FrqncyIntr" integer, "FrqncyType" varchar(1), "ExecTime" integer, "History" char(1), "UserSign" integer);
+CREATE TABLE IF NOT EXISTS "RTYP" ("AbsEntry" integer PRIMARY KEY, "CODE" varchar(20), "NAME" varchar(100), "ADD_NAME" varchar(100), "FRM_TYPE" varchar(20), "MNU_ID" varchar(50), "DEFLT_REP" varchar(20));
 
 -- Journal entries --------------------------------------------------------------------------------
 CREATE TABLE IF NOT EXISTS "OJDT" ("TransId" integer PRIMARY KEY, "Number" integer, "Series" integer, "TransType" varchar(20), "BaseRef" varchar(11), "CreatedBy" integer,
