@@ -155,6 +155,11 @@ namespace SAPbobsCOM
             }
         }
 
+        internal override void AfterAdd(NpgsqlCommandFactory f, object key)
+        {
+            Stock.Post(f, Company, HeaderTable, Row, lines);
+        }
+
         public int Cancel()
         {
             return SetStatus("\"CANCELED\" = 'Y', \"DocStatus\" = 'C'");

@@ -124,6 +124,11 @@ namespace SAPbobsCOM
         {
         }
 
+        /// <summary>What adding the object does besides writing its rows (stock, batches, serials).</summary>
+        internal virtual void AfterAdd(NpgsqlCommandFactory f, object key)
+        {
+        }
+
         internal virtual string ObjectCode
         {
             get { return string.Empty; }
@@ -146,6 +151,7 @@ namespace SAPbobsCOM
                 Insert(f, HeaderTable, Row);
                 WriteLines(f, key);
                 AfterWrite(f, key);
+                AfterAdd(f, key);
                 Company.SetNewObject(ObjectCode, Convert.ToString(key, CultureInfo.InvariantCulture));
             });
         }

@@ -144,7 +144,7 @@ INSERT INTO "ODIM" ("DimCode", "DimName", "DimActive", "DimDesc") SELECT d, 'Dim
   WHERE NOT EXISTS (SELECT 1 FROM "ODIM");
 CREATE TABLE IF NOT EXISTS "OPRC" ("PrcCode" varchar(8) PRIMARY KEY, "PrcName" varchar(30), "DimCode" smallint DEFAULT 1, "Active" char(1) DEFAULT 'Y', "ValidFrom" timestamp, "ValidTo" timestamp, "CCTypeCode" varchar(8));
 CREATE TABLE IF NOT EXISTS "OOCR" ("OcrCode" varchar(8) PRIMARY KEY, "OcrName" varchar(30), "DimCode" smallint DEFAULT 1, "Active" char(1) DEFAULT 'Y', "OcrTotal" numeric(21,6));
-CREATE TABLE IF NOT EXISTS "OCR1" ("OcrCode" varchar(8) NOT NULL, "PrcCode" varchar(8) NOT NULL, "PrcAmount" numeric(21,6), "ValidFrom" timestamp NOT NULL DEFAULT '1900-01-01', "ValidTo" timestamp, PRIMARY KEY ("OcrCode", "PrcCode", "ValidFrom"));
+CREATE TABLE IF NOT EXISTS "OCR1" ("OcrCode" varchar(8) NOT NULL, "PrcCode" varchar(8) NOT NULL, "PrcAmount" numeric(21,6), "OcrTotal" numeric(21,6), "ValidFrom" timestamp NOT NULL DEFAULT '1900-01-01', "ValidTo" timestamp, PRIMARY KEY ("OcrCode", "PrcCode", "ValidFrom"));
 CREATE TABLE IF NOT EXISTS "OPRJ" ("PrjCode" varchar(20) PRIMARY KEY, "PrjName" varchar(100), "Active" char(1) DEFAULT 'Y', "ValidFrom" timestamp, "ValidTo" timestamp);
 CREATE TABLE IF NOT EXISTS "OMPF" ("AbsEntry" integer PRIMARY KEY, "Name" varchar(100));
 CREATE TABLE IF NOT EXISTS "CSHS" ("IndexID" integer PRIMARY KEY, "FormID" varchar(20), "ItemID" varchar(50), "ColID" varchar(50), "ActionT" smallint, "QueryId" integer,
@@ -239,6 +239,9 @@ BEGIN
       || '"DocDate" timestamp, "TreeType" char(1) DEFAULT ''N'', "SerialNum" varchar(17), PRIMARY KEY ("DocEntry", "LineNum"))', substr(t, 2) || '1', objtype);
   END LOOP;
 END $$;
+
+-- Columns added after a table's first version (a database made earlier gets them here) ----------
+ALTER TABLE "OCR1" ADD COLUMN IF NOT EXISTS "OcrTotal" numeric(21,6);
 
 -- Lower-case views: an unquoted name of a system table (folded to lower case) finds the table. Only
 -- for tables that get no user fields (a view would hold their columns fixed).
