@@ -43,6 +43,17 @@ namespace SAPbouiCOM
             Fill(form, item, col, row, chosen);
         }
 
+        /// <summary>The picker of an edit text: choose-from-list before; the list stays open for the user's choose.</summary>
+        internal static void Open(Form form, Item item)
+        {
+            string cflUid = ListOf(item, string.Empty);
+            if (string.IsNullOrEmpty(cflUid)) return;
+            var before = (ChooseFromListEvent)ItemEvent.For(form, BoEventTypes.et_CHOOSE_FROM_LIST, true, item.UniqueID);
+            before.ChooseFromListUID = cflUid;
+            if (form.App.RaiseItemEvent(form.UniqueID, before))
+                Client.Print("LIST " + cflUid + " open: choose " + form.UniqueID + " " + item.UniqueID + " <value>");
+        }
+
         private static string ListOf(Item item, string col)
         {
             switch (item.Specific)
@@ -65,7 +76,7 @@ namespace SAPbouiCOM
             string v;
             try
             {
-                v = Values.ToText(chosen.GetValue(alias, 0));
+                v = Values.ToText((object)chosen.GetValue(alias, 0));
             }
             catch (Exception)
             {

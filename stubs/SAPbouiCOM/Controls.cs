@@ -79,7 +79,7 @@ namespace SAPbouiCOM
             {
                 var dt = form.DataSources.DataTables.Find(TableName);
                 if (dt == null || row < 0 || row >= dt.Rows.Count) return string.Empty;
-                return Values.ToText(dt.GetValue(Alias, row));
+                return Values.ToText((object)dt.GetValue(Alias, row));
             }
             if (string.IsNullOrEmpty(TableName))
             {
@@ -171,6 +171,14 @@ namespace SAPbouiCOM
         public string ChooseFromListUID { get; set; } = string.Empty;
         public string ChooseFromListAlias { get; set; } = string.Empty;
         public bool IsPassword { get; set; }
+        public int BackColor { get; set; } = -1;
+        public int ForeColor { get; set; } = -1;
+
+        /// <summary>Opens the edit text's choose-from-list as the picker button does: choose-from-list before and after, nothing chosen.</summary>
+        public void ClickPicker()
+        {
+            Choosing.Open(Item.Form, Item);
+        }
         public bool SuppressZeros { get; set; }
         public int TabOrder { get; set; }
 
@@ -229,6 +237,15 @@ namespace SAPbouiCOM
         }
 
         internal void Clear() => values.Clear();
+
+        /// <summary>Replaces the values by the numbering series of a business object (series number, series name).</summary>
+        public void LoadSeries(string ObjectCode, BoSeriesMode Mode)
+        {
+            var result = Db.Query("SELECT \"Series\", \"SeriesName\" FROM \"NNM1\" WHERE \"ObjectCode\" = @p0 ORDER BY \"Series\"", ObjectCode ?? string.Empty);
+            values.Clear();
+            foreach (var row in result.Rows)
+                values.Add(new ValidValue(Values.ToText(row[0]), Values.ToText(row[1])));
+        }
     }
 
     public partial class ValidValue
@@ -269,6 +286,15 @@ namespace SAPbouiCOM
             var vv = ValidValues.Find(Convert.ToString(Index), SearchKey);
             if (vv == null) throw new ComException("Combo box - Value not found: " + Index);
             RawValue = vv.Value;
+        }
+
+        /// <summary>Selects the value without the combo-select events.</summary>
+        public void SelectExclusive(object Index, BoSearchKey SearchKey = BoSearchKey.psk_Index) => Select(Index, SearchKey);
+
+        public bool Active
+        {
+            get => Item.Form.ActiveItem == Item.UniqueID;
+            set { if (value) Item.Form.ActiveItem = Item.UniqueID; }
         }
     }
 
@@ -360,6 +386,7 @@ namespace SAPbouiCOM
 
         public string Caption { get; set; } = string.Empty;
         public int Pane { get; set; }
+        public bool AutoPaneSelection { get; set; }
         public string ValOn { get; set; } = "Y";
         public string ValOff { get; set; } = "N";
 

@@ -42,7 +42,7 @@ namespace SAPbouiCOM
                 rows.Add(columns.Select((c, i) => c.Coerce(r[i])).ToArray());
         }
 
-        public object GetValue(object Column, int rowIndex)
+        public dynamic GetValue(object Column, int rowIndex)
         {
             int c = ColumnIndex(Column);
             CheckRow(rowIndex);
@@ -284,7 +284,7 @@ namespace SAPbouiCOM
             this.row = row;
         }
 
-        public object Value
+        public dynamic Value
         {
             get => table.GetValue(column, row);
             set => table.SetValue(column, row, value);

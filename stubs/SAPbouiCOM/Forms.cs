@@ -193,6 +193,21 @@ namespace SAPbouiCOM
         public FormSettings Settings { get; }
         public BusinessObject BusinessObject { get; private set; }
         public bool Visible { get; set; }
+
+        /// <summary>Whether the form shows (the same as Visible here).</summary>
+        public bool VisibleEx
+        {
+            get => Visible;
+            set => Visible = value;
+        }
+
+        /// <summary>The report type the form prints with.</summary>
+        public string ReportType { get; set; } = string.Empty;
+
+        /// <summary>Lets the user's formatted searches run on the form's fields.</summary>
+        public void EnableFormatSearch()
+        {
+        }
         public bool Selected => application.Forms.Active == this;
         public int PaneLevel { get; set; }
         public int Left { get; set; }
@@ -225,9 +240,9 @@ namespace SAPbouiCOM
         /// <summary>Sets the mode without the client's own work for it (clearing, record loading).</summary>
         internal void SetModeQuietly(BoFormMode value) => mode = value;
 
-        public void Freeze(bool newVal)
+        public void Freeze(bool freeze)
         {
-            if (newVal) freezeCount++;
+            if (freeze) freezeCount++;
             else if (freezeCount > 0) freezeCount--;
         }
 
@@ -292,7 +307,7 @@ namespace SAPbouiCOM
         Items Items { get; }
         void Select();
         void Close();
-        void Freeze(bool newVal);
+        void Freeze(bool freeze);
     }
 
     /// <summary>The business object (UDO or client object) a form is bound to.</summary>

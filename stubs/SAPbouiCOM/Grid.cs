@@ -40,6 +40,20 @@ namespace SAPbouiCOM
             }
         }
 
+        private CellPosition focus;
+
+        public void SetCellFocus(int rowIndex, int ColumnIndex)
+        {
+            focus = new CellPosition(rowIndex, ColumnIndex);
+            Item.Form.ActiveItem = Item.UniqueID;
+        }
+
+        public CellPosition GetCellFocus()
+        {
+            if (focus == null) throw new ComException("Grid - No cell has the focus");
+            return focus;
+        }
+
         /// <summary>The data table row of a grid row (rows are not grouped, so they are the same).</summary>
         public int GetDataTableRowIndex(int RowIndex) => RowIndex;
 
@@ -179,7 +193,13 @@ namespace SAPbouiCOM
             RightJustified = from.RightJustified;
         }
 
-        internal string Text(int row) => Values.ToText(grid.DataTable.GetValue(UniqueID, row));
+        /// <summary>Clicks a cell of the column: click events before and after; the row gets selected.</summary>
+        public void Click(int RowIndex, bool DoubleClick = false, int Modifiers = 0)
+        {
+            UserActions.ClickCell(grid.Item, UniqueID, RowIndex, DoubleClick ? BoCellClickType.ct_Double : BoCellClickType.ct_Regular);
+        }
+
+        internal string Text(int row) => Values.ToText((object)grid.DataTable.GetValue(UniqueID, row));
 
         internal void SetText(int row, string value) => grid.DataTable.SetValue(UniqueID, row, value);
     }
@@ -193,11 +213,15 @@ namespace SAPbouiCOM
         public string LinkedObjectType { get; set; } = string.Empty;
         public string ChooseFromListUID { get; set; } = string.Empty;
         public string ChooseFromListAlias { get; set; } = string.Empty;
-        public BoColumnSumType ColumnSetting { get; set; }
+        public ColumnSetting ColumnSetting => columnSetting ?? (columnSetting = new ColumnSetting(() =>
+            Enumerable.Range(0, grid.Rows.Count).Select(Text)));
 
-        public void Click(int RowIndex, bool DoubleClick = false, int Modifiers = 0)
+        private ColumnSetting columnSetting;
+
+        /// <summary>Presses the golden arrow of a cell: link pressed before and after.</summary>
+        public void PressLink(int RowIndex)
         {
-            UserActions.ClickCell(grid.Item, UniqueID, RowIndex, DoubleClick ? BoCellClickType.ct_Double : BoCellClickType.ct_Regular);
+            UserActions.ClickCell(grid.Item, UniqueID, RowIndex, BoCellClickType.ct_Linked);
         }
     }
 

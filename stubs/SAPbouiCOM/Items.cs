@@ -65,7 +65,7 @@ namespace SAPbouiCOM
             this.form = form;
             UniqueID = uid;
             Type = type;
-            Specific = Controls.Create(this);
+            specific = Controls.Create(this);
             Visible = true;
             Enabled = true;
             AffectsFormMode = true;
@@ -79,7 +79,8 @@ namespace SAPbouiCOM
 
         public string UniqueID { get; }
         public BoFormItemTypes Type { get; }
-        public object Specific { get; }
+        public dynamic Specific => specific;
+        private readonly object specific;
         public bool Visible { get; set; }
         public bool Enabled { get; set; }
         public int Left { get; set; }
@@ -112,6 +113,14 @@ namespace SAPbouiCOM
                 autoManaged[AttribID] = byMode = new Dictionary<int, BoModeVisualBehavior>();
             byMode[Modes] = Value;
             ApplyAutoManaged(form.Mode);
+        }
+
+        /// <summary>How the item behaves in the given modes: the last setting made for those modes.</summary>
+        public BoModeVisualBehavior GetAutoManagedAttribute(BoAutoManagedAttr AttribID, BoAutoFormMode Mode)
+        {
+            if (!autoManaged.TryGetValue(AttribID, out var byMode)) return BoModeVisualBehavior.mvb_Default;
+            var hit = byMode.LastOrDefault(r => (r.Key & (int)Mode) != 0);
+            return hit.Key == 0 ? BoModeVisualBehavior.mvb_Default : hit.Value;
         }
 
         /// <summary>Applies the auto-managed attributes for a form mode (called when the mode changes).</summary>
@@ -151,7 +160,8 @@ namespace SAPbouiCOM
     public partial interface IItem
     {
         string UniqueID { get; }
-        object Specific { get; }
+        BoFormItemTypes Type { get; }
+        dynamic Specific { get; }
         bool Visible { get; set; }
         bool Enabled { get; set; }
         void Click(BoCellClickType ClickType = BoCellClickType.ct_Regular);

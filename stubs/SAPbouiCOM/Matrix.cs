@@ -13,7 +13,8 @@ namespace SAPbouiCOM
         int RowCount { get; }
         Columns Columns { get; }
         void LoadFromDataSource();
-        void LoadFromDataSourceEx(bool ClearAll = true);
+        void LoadFromDataSourceEx(bool flg = true);
+        void AddRow(int RowCount = 1, int Position = -1);
         void FlushToDataSource();
     }
 
@@ -72,7 +73,7 @@ namespace SAPbouiCOM
         /// <summary>Reads all rows from the data sources the columns are bound to.</summary>
         public void LoadFromDataSource() => LoadFromDataSourceEx(true);
 
-        public void LoadFromDataSourceEx(bool ClearAll = true)
+        public void LoadFromDataSourceEx(bool flg = true)
         {
             rows.Clear();
             selected.Clear();
@@ -120,7 +121,7 @@ namespace SAPbouiCOM
                 rows[lRow - 1][col.UniqueID] = col.DataBind.Read() ?? string.Empty;
         }
 
-        public object GetCellSpecific(object ColumnUID, int lRow)
+        public dynamic GetCellSpecific(object ColumnUID, int lRow)
         {
             var col = Columns.Item(ColumnUID);
             CheckRow(lRow);
@@ -172,6 +173,17 @@ namespace SAPbouiCOM
         {
         }
 
+        /// <summary>The matrix in XML: Matrix/ColumnsInfo/ColumnInfo(UniqueID) and Matrix/Rows/Row/Columns/Column(ID, Value).</summary>
+        public string SerializeAsXML(BoMatrixXmlSelect XmlSelect)
+        {
+            var cols = Columns.All.Where(c => XmlSelect == BoMatrixXmlSelect.mxs_All || c.Visible).ToList();
+            return new XElement("Matrix", new XElement("UniqueID", Item.UniqueID),
+                new XElement("ColumnsInfo", cols.Select(c => new XElement("ColumnInfo", new XElement("UniqueID", c.UniqueID), new XElement("Title", c.TitleObject.Caption)))),
+                new XElement("Rows", rows.Select(r => new XElement("Row", new XElement("Columns",
+                    cols.Select(c => new XElement("Column", new XElement("ID", c.UniqueID), new XElement("Value", r[c.UniqueID]))))))))
+                .ToString(SaveOptions.DisableFormatting);
+        }
+
         internal Dictionary<string, string> NewRow()
         {
             var row = new Dictionary<string, string>();
@@ -212,6 +224,38 @@ namespace SAPbouiCOM
         private IEnumerable<DataTable> BoundDataTables() =>
             Columns.All.Where(c => c.DataBind.DataBound && c.DataBind.ToDataTable)
                 .Select(c => Form.DataSources.DataTables.Find(c.DataBind.TableName)).Where(d => d != null).Distinct();
+    }
+
+    public partial interface IColumnSetting
+    {
+        BoColumnSumType SumType { get; set; }
+        string SumValue { get; set; }
+    }
+
+    /// <summary>The footer of a matrix or grid column: how it sums, and the sum.</summary>
+    public partial class ColumnSetting : IColumnSetting
+    {
+        private readonly Func<IEnumerable<string>> values;
+        private string manual = string.Empty;
+
+        internal ColumnSetting(Func<IEnumerable<string>> values)
+        {
+            this.values = values;
+        }
+
+        public BoColumnSumType SumType { get; set; } = BoColumnSumType.bst_None;
+
+        /// <summary>The sum: the column's values added up when automatic, what was set when manual.</summary>
+        public string SumValue
+        {
+            get
+            {
+                if (SumType == BoColumnSumType.bst_Auto)
+                    return values().Sum(v => Values.ParseDouble(v)).ToString("0.######", System.Globalization.CultureInfo.InvariantCulture);
+                return SumType == BoColumnSumType.bst_Manual ? manual : string.Empty;
+            }
+            set => manual = value ?? string.Empty;
+        }
     }
 
     public partial class CellPosition
@@ -304,7 +348,17 @@ namespace SAPbouiCOM
         public string ChooseFromListAlias { get; set; } = string.Empty;
         public string ValOn { get; set; } = "Y";
         public string ValOff { get; set; } = "N";
-        public BoColumnSumType ColumnSumType { get; set; }
+        public string Title
+        {
+            get => TitleObject.Caption;
+            set => TitleObject.Caption = value;
+        }
+
+        /// <summary>The column's sum in the matrix footer.</summary>
+        public ColumnSetting ColumnSetting => columnSetting ?? (columnSetting = new ColumnSetting(() =>
+            Enumerable.Range(1, matrix.RowCount).Select(r => matrix.CellValue(UniqueID, r))));
+
+        private ColumnSetting columnSetting;
         public bool AffectsFormMode { get; set; } = true;
 
         internal string EmptyValue => Type == BoFormItemTypes.it_CHECK_BOX ? ValOff : string.Empty;
@@ -339,6 +393,12 @@ namespace SAPbouiCOM
         public string Caption { get; set; } = string.Empty;
         public bool Sortable { get; set; }
 
+        /// <summary>Clicks the column title: a sortable column sorts (a double click sorts descending).</summary>
+        public void Click(BoCellClickType ClickType = BoCellClickType.ct_Regular, int Modifiers = 0)
+        {
+            if (Sortable) Sort(ClickType == BoCellClickType.ct_Double ? BoGridSortType.gst_Descending : BoGridSortType.gst_Ascending);
+        }
+
         public void Sort(BoGridSortType SortType)
         {
             SortedBy = SortType;
@@ -349,8 +409,12 @@ namespace SAPbouiCOM
 
     public partial class RowHeaders
     {
+        private readonly Dictionary<int, string> texts = new Dictionary<int, string>();
+
         public ColumnTitle TitleObject { get; } = new ColumnTitle();
         public int Width { get; set; }
+
+        public void SetText(int Row, string Text) => texts[Row] = Text ?? string.Empty;
     }
 
     public partial class Cells
@@ -373,7 +437,7 @@ namespace SAPbouiCOM
 
     public partial interface ICell
     {
-        object Specific { get; }
+        dynamic Specific { get; }
         void Click(BoCellClickType ClickType = BoCellClickType.ct_Regular, int Modifiers = 0);
     }
 
@@ -388,7 +452,7 @@ namespace SAPbouiCOM
             this.row = row;
         }
 
-        public object Specific => column.CellControl(row);
+        public dynamic Specific => column.CellControl(row);
 
         public string Value => column.Matrix.CellValue(column.UniqueID, row);
 
