@@ -194,7 +194,7 @@ namespace SAPbouiCOM
         }
 
         /// <summary>Clicks a cell of the column: click events before and after; the row gets selected.</summary>
-        public void Click(int RowIndex, bool DoubleClick = false, int Modifiers = 0)
+        public void Click(int RowIndex = 0, bool DoubleClick = false, int Modifiers = 0)
         {
             UserActions.ClickCell(grid.Item, UniqueID, RowIndex, DoubleClick ? BoCellClickType.ct_Double : BoCellClickType.ct_Regular);
         }

@@ -506,6 +506,11 @@ namespace SAPbouiCOM
 
         public void SetCellFontStyle(int Row, int Column, BoFontStyle newVal) => fontStyle[(Row, Column)] = newVal;
 
+        public void SetRowFontStyle(int Row, BoFontStyle newVal)
+        {
+            for (int c = 1; c <= columnCount(); c++) fontStyle[(Row, c)] = newVal;
+        }
+
         /// <summary>Applies cell settings in XML: CommonSetting/Rows/Row[@rowNum]/Cells/Cell[@colNum, @editable, @backColor, @fontColor].</summary>
         public void UpdateFromXML(string XmlData)
         {
