@@ -53,7 +53,7 @@ namespace SAPbouiCOM
                         {
                             var form = AddForm(app, x, creation);
                             loaded.Add(form);
-                            if (form.Visible) toShow.Add(form);
+                            toShow.Add(form);
                         }
                         else
                         {

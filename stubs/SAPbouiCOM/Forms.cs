@@ -102,16 +102,17 @@ namespace SAPbouiCOM
             return form;
         }
 
-        /// <summary>Shows a created form: the load event (after), then it becomes the active form.</summary>
+        /// <summary>A created form is loaded: the load event (after); when it shows, it becomes the active form.</summary>
         internal void Show(Form form)
         {
+            form.Loaded = true;
             application.RaiseItemEvent(form.UniqueID, ItemEvent.For(form, BoEventTypes.et_FORM_LOAD, false));
-            Activate(form);
+            if (form.Visible) Activate(form);
         }
 
         internal void Activate(Form form)
         {
-            if (Active == form || !open.Contains(form)) return;
+            if (Active == form || !open.Contains(form) || !form.Visible) return;
             var previous = Active;
             Active = form;
             if (previous != null && open.Contains(previous))
@@ -192,7 +193,22 @@ namespace SAPbouiCOM
         public Menus Menu { get; }
         public FormSettings Settings { get; }
         public BusinessObject BusinessObject { get; private set; }
-        public bool Visible { get; set; }
+        /// <summary>Whether the form shows; a form that comes to show becomes the active form.</summary>
+        public bool Visible
+        {
+            get => visible;
+            set
+            {
+                bool shows = value && !visible;
+                visible = value;
+                if (shows && Loaded && !Closed) application.Forms.Activate(this);
+            }
+        }
+
+        private bool visible;
+
+        /// <summary>Whether the client has loaded the form (its load event is raised).</summary>
+        internal bool Loaded { get; set; }
 
         /// <summary>Whether the form shows (the same as Visible here).</summary>
         public bool VisibleEx
