@@ -163,7 +163,7 @@ namespace SAPbouiCOM
         /// <summary>The form's record as general data: the main data source's current record and the child data sources' records.</summary>
         private static dynamic Data(Form form, UdoTables u, dynamic service, bool withKey)
         {
-            dynamic data = service.GetDataInterface(DiEnum("GeneralServiceDataInterfaces", "gsGeneralData"));
+            dynamic data = service.GetDataInterface((dynamic)DiEnum("GeneralServiceDataInterfaces", "gsGeneralData"));
             var main = Source(form, u.Table) ?? FormData.MainSource(form);
             if (main != null && main.Size > 0)
             {
@@ -214,8 +214,8 @@ namespace SAPbouiCOM
         {
             var u = Tables(form);
             dynamic service = Service(u);
-            dynamic p = service.GetDataInterface(DiEnum("GeneralServiceDataInterfaces", "gsGeneralDataParams"));
-            p.SetProperty(u.Key, u.IsDocument ? (object)int.Parse(key, CultureInfo.InvariantCulture) : key);
+            dynamic p = service.GetDataInterface((dynamic)DiEnum("GeneralServiceDataInterfaces", "gsGeneralDataParams"));
+            p.SetProperty(u.Key, u.IsDocument ? (dynamic)int.Parse(key, CultureInfo.InvariantCulture) : key);
             dynamic data = service.GetByParams(p);
             var main = Source(form, u.Table);
             if (main != null)

@@ -32,11 +32,6 @@ namespace SAPbouiCOM
             return true;
         }
 
-        /// <summary>Button 1 in OK mode closes the form, as in the client.</summary>
-        internal static bool ClosesOnOk(Form form) => form.Mode == BoFormMode.fm_OK_MODE && !okPressedInOtherMode;
-
-        [ThreadStatic] private static bool okPressedInOtherMode;
-
         /// <summary>An empty record for add or find mode: DB data sources hold one empty record, matrices none.</summary>
         internal static void NewRecord(Form form)
         {
@@ -56,69 +51,53 @@ namespace SAPbouiCOM
 
         private static bool Save(Form form, BoEventTypes type)
         {
-            okPressedInOtherMode = true;
+            var before = Info(form, type, true, form.BusinessObject.Key);
+            if (!form.App.RaiseFormDataEvent(before))
+            {
+                Client.Print("REFUSED: " + UserActions.Name(type) + " " + form.UniqueID);
+                return false;
+            }
+            foreach (var m in form.Items.All.Select(i => i.Specific).OfType<Matrix>()) m.FlushToDataSource();
+            string key;
+            string error = null;
             try
             {
-                var before = Info(form, type, true, form.BusinessObject.Key);
-                if (!form.App.RaiseFormDataEvent(before))
-                {
-                    Client.Print("REFUSED: " + UserActions.Name(type) + " " + form.UniqueID);
-                    return false;
-                }
-                foreach (var m in form.Items.All.Select(i => i.Specific).OfType<Matrix>()) m.FlushToDataSource();
-                string key;
-                string error = null;
-                try
-                {
-                    key = type == BoEventTypes.et_FORM_DATA_ADD ? Udo.Add(form) : Udo.Update(form);
-                }
-                catch (Exception e)
-                {
-                    key = null;
-                    error = e.Message;
-                }
-                bool ok = error == null;
-                if (ok) form.BusinessObject.Key = key;
-                form.App.RaiseFormDataEvent(Info(form, type, false, key, ok));
-                if (!ok)
-                {
-                    form.App.StatusBar.Show(error, BoStatusBarMessageType.smt_Error);
-                    return false;
-                }
-                form.App.StatusBar.Show("Operation completed successfully", BoStatusBarMessageType.smt_Success);
-                if (type == BoEventTypes.et_FORM_DATA_ADD)
-                {
-                    form.SetModeQuietly(BoFormMode.fm_OK_MODE);
-                    form.Mode = BoFormMode.fm_ADD_MODE;
-                }
-                else form.SetModeQuietly(BoFormMode.fm_OK_MODE);
-                return true;
+                key = type == BoEventTypes.et_FORM_DATA_ADD ? Udo.Add(form) : Udo.Update(form);
             }
-            finally
+            catch (Exception e)
             {
-                okPressedInOtherMode = false;
+                key = null;
+                error = e.Message;
             }
+            bool ok = error == null;
+            if (ok) form.BusinessObject.Key = key;
+            form.App.RaiseFormDataEvent(Info(form, type, false, key, ok));
+            if (!ok)
+            {
+                form.App.StatusBar.Show(error, BoStatusBarMessageType.smt_Error);
+                return false;
+            }
+            form.App.StatusBar.Show("Operation completed successfully", BoStatusBarMessageType.smt_Success);
+            if (type == BoEventTypes.et_FORM_DATA_ADD)
+            {
+                form.SetModeQuietly(BoFormMode.fm_OK_MODE);
+                form.Mode = BoFormMode.fm_ADD_MODE;
+            }
+            else form.SetModeQuietly(BoFormMode.fm_OK_MODE);
+            return true;
         }
 
         /// <summary>Find mode: the records whose fields match what the user typed; the first one is loaded.</summary>
         private static bool Find(Form form)
         {
-            okPressedInOtherMode = true;
-            try
+            var keys = Udo.FindKeys(form);
+            if (keys.Count == 0)
             {
-                var keys = Udo.FindKeys(form);
-                if (keys.Count == 0)
-                {
-                    form.App.StatusBar.Show("No matching records found", BoStatusBarMessageType.smt_Warning);
-                    return false;
-                }
-                form.FoundKeys = keys;
-                return Load(form, keys[0]);
+                form.App.StatusBar.Show("No matching records found", BoStatusBarMessageType.smt_Warning);
+                return false;
             }
-            finally
-            {
-                okPressedInOtherMode = false;
-            }
+            form.FoundKeys = keys;
+            return Load(form, keys[0]);
         }
 
         /// <summary>Loads a record: form data load before, the record into the data sources and matrices, load after.</summary>

@@ -26,6 +26,7 @@ namespace SAPbouiCOM
             UserActions.Raise(form, BoEventTypes.et_FORM_UNLOAD, false);
             UserActions.Raise(form, BoEventTypes.et_FORM_CLOSE, false);
             foreach (var m in form.Menu.List.ToList()) m.Detach();
+            form.App.Forms.ActivateNext();
         }
     }
 }

@@ -123,12 +123,15 @@ namespace SAPbouiCOM
         internal void Remove(Form form)
         {
             open.Remove(form);
-            if (Active == form)
-            {
-                Active = null;
-                var next = open.LastOrDefault(f => f.Visible) ?? open.LastOrDefault();
-                if (next != null) Activate(next);
-            }
+            if (Active == form) Active = null;
+        }
+
+        /// <summary>After a form closed, the newest form that shows becomes active.</summary>
+        internal void ActivateNext()
+        {
+            if (Active != null) return;
+            var next = open.LastOrDefault(f => f.Visible);
+            if (next != null) Activate(next);
         }
 
         /// <summary>A form by UID, or the newest open form of that type; null when none.</summary>

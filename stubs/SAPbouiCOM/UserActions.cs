@@ -125,6 +125,7 @@ namespace SAPbouiCOM
                 return;
             if (!Raise(form, BoEventTypes.et_ITEM_PRESSED, true, uid)) return;
             bool success = true;
+            var modeBefore = form.Mode;
             switch (item.Specific)
             {
                 case Folder f:
@@ -150,7 +151,7 @@ namespace SAPbouiCOM
             Raise(form, BoEventTypes.et_ITEM_PRESSED, false, uid, success: success);
             if (uid == "2" && item.Specific is Button && !form.Closed)
                 FormModes.CloseForm(form, raiseBefore: true);
-            else if (uid == "1" && item.Specific is Button && success && FormData.ClosesOnOk(form))
+            else if (uid == "1" && item.Specific is Button && success && modeBefore == BoFormMode.fm_OK_MODE)
                 FormModes.CloseForm(form, raiseBefore: true);
         }
 
