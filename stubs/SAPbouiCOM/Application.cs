@@ -205,6 +205,17 @@ namespace SAPbouiCOM
                 diCompany = Client.ConnectDiCompany();
             return diCompany;
         }
+
+        /// <summary>The company database the client is logged on to.</summary>
+        public string DatabaseName => (string)((dynamic)GetDICompany()).CompanyDB;
+
+        public string UserName => (string)((dynamic)GetDICompany()).UserName;
+
+        /// <summary>The installation number of the client: the stand-in client has no licensed installation.</summary>
+        public string InstallationId => "STANDIN";
+
+        /// <summary>The localization of the client installation (the stand-in's is international).</summary>
+        public string Localization => "INT";
     }
 
     /// <summary>The error the client's objects throw (the COM error of the real client).</summary>

@@ -299,7 +299,13 @@ namespace SAPbouiCOM
         void Clear();
     }
 
-    public partial class DataRows : IDataRows
+    /// <summary>Rows of a data table or grid, as counted.</summary>
+    public partial interface Rows
+    {
+        int Count { get; }
+    }
+
+    public partial class DataRows : IDataRows, Rows
     {
         private readonly DataTable table;
 

@@ -244,7 +244,7 @@ namespace SAPbouiCOM
     }
 
     /// <summary>The rows of a grid and the rows the user selected.</summary>
-    public partial class GridRows
+    public partial class GridRows : Rows
     {
         private readonly Grid grid;
 
