@@ -3,6 +3,7 @@
 // user would see (status bar, message boxes) on standard output.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace SAPbouiCOM
 {
@@ -90,17 +91,28 @@ namespace SAPbouiCOM
                 throw new ComException("Menu - Not found: " + MenuUID);
         }
 
-        /// <summary>Opens a client screen for a business object; the stand-in has no client screens, so it prints what would open.</summary>
-        public void OpenForm(BoFormObjectEnum FormType, string ObjectKey, string Value)
+        /// <summary>Opens a client screen for a business object. The stand-in has none of the client's screens: it prints
+        /// what would open and opens an empty form of that object, the active form.</summary>
+        public Form OpenForm(BoFormObjectEnum FormType, string ObjectKey = "", string Value = "")
         {
-            Client.Print("OPEN " + FormType + " " + Value);
+            Client.Print("OPEN " + FormType + " " + Value + " (a client screen: the stand-in shows it empty)");
+            var form = forms.Create(null, ((int)FormType).ToString());
+            form.Title = FormType.ToString().Substring(3) + (string.IsNullOrEmpty(Value) ? string.Empty : " " + Value);
+            forms.Show(form);
+            return form;
         }
+
+        /// <summary>Whether the client runs hosted (in a browser session): the stand-in runs on the desktop.</summary>
+        public bool IsHostedEnvironment => false;
+
+        /// <summary>The client's resources (screen titles).</summary>
+        public ResourceData ResourceData { get; } = new ResourceData();
 
         public void SendKeys(string Keys)
         {
         }
 
-        public void RemoveWindowsMessage(BoWindowsMessageType Msg, bool All)
+        public void RemoveWindowsMessage(BoWindowsMessageType Msg, bool All = true)
         {
         }
 
@@ -186,6 +198,22 @@ namespace SAPbouiCOM
         {
             StatusBarEvent?.Invoke(text, type);
         }
+    }
+
+    /// <summary>The client's resources: what it knows of its screens.</summary>
+    public partial class ResourceData
+    {
+        /// <summary>A screen by form type: its title is that of an open form of the type, else the type.</summary>
+        public FormInfo GetFormInfo(string FormType)
+        {
+            var open = Client.App?.Forms.All.LastOrDefault(f => f.TypeEx == FormType);
+            return new FormInfo { Title = open?.Title ?? FormType };
+        }
+    }
+
+    public partial class FormInfo
+    {
+        public string Title { get; internal set; }
     }
 
     /// <summary>The members of the client application that callers reach through the interface.</summary>
