@@ -23,12 +23,16 @@ namespace SAPbouiCOM
         internal const string AddRow = "1292";
         internal const string DeleteRow = "1293";
         internal const string Refresh = "1304";
+        internal const string PrintPreview = "519";
+        internal const string Print = "520";
 
         /// <summary>The client's menus an add-on finds when it attaches.</summary>
         internal static void Build(Application app)
         {
             var root = app.Menus;
             var modules = root.AddEx(new MenuCreationParams { UniqueID = Modules, String = "Modules", Type = BoMenuType.mt_POPUP });
+            root.AddEx(new MenuCreationParams { UniqueID = PrintPreview, String = "Print Preview" });
+            root.AddEx(new MenuCreationParams { UniqueID = Print, String = "Print" });
             var data = root.AddEx(new MenuCreationParams { UniqueID = Data, String = "Data", Type = BoMenuType.mt_POPUP });
             foreach (var (uid, text) in new[]
             {
@@ -37,6 +41,8 @@ namespace SAPbouiCOM
                 (Last, "Last Record"), (AddRow, "Add Row"), (DeleteRow, "Delete Row"), (Refresh, "Refresh"),
             })
                 data.SubMenus.AddEx(new MenuCreationParams { UniqueID = uid, String = text });
+            // The module the add-on's own menu file hangs its entries under.
+            modules.SubMenus.AddEx(new MenuCreationParams { UniqueID = "4352", String = "Production", Type = BoMenuType.mt_POPUP });
             // Client screens and module menus the add-on names by number (it opens them or hangs its entries there).
             foreach (var uid in new[] { "1300", "1611", "1763", "2563", "3073", "4353", "4358", "4369", "4370", "4371", "43542",
                 "4876", "5377", "5890", "5896", "5907", "8578", "12034", "12290", "15883" })
@@ -80,6 +86,19 @@ namespace SAPbouiCOM
             return true;
         }
 
+        /// <summary>Printing a form asks the add-on for the layout key (the record to print), before and after.</summary>
+        private static void PrintForm(Form form, bool preview)
+        {
+            var info = new LayoutKeyInfo { FormUID = form.UniqueID, ReportTypeCode = form.ReportType, BeforeAction = true, LayoutKey = form.BusinessObject?.Key ?? string.Empty };
+            if (!form.App.RaiseLayoutKeyEvent(info))
+            {
+                Client.Print("REFUSED: PRINT_LAYOUT_KEY " + form.UniqueID);
+                return;
+            }
+            Client.Print((preview ? "PRINT PREVIEW " : "PRINT ") + form.UniqueID + " report=" + UserActions.Quote(form.ReportType) + " key=" + UserActions.Quote(info.LayoutKey));
+            form.App.RaiseLayoutKeyEvent(new LayoutKeyInfo { FormUID = form.UniqueID, ReportTypeCode = form.ReportType, BeforeAction = false, LayoutKey = info.LayoutKey });
+        }
+
         /// <summary>The client's own action for its Data menu entries on the active form.</summary>
         private static void Act(Form form, string uid)
         {
@@ -93,6 +112,9 @@ namespace SAPbouiCOM
                 case First:
                 case Last: FormData.Browse(form, uid); break;
                 case Refresh: FormData.Reload(form); break;
+                case Remove: FormData.Remove(form); break;
+                case Print:
+                case PrintPreview: PrintForm(form, uid == PrintPreview); break;
             }
         }
     }

@@ -237,6 +237,15 @@ namespace SAPbouiCOM
             }
         }
 
+        internal static void Delete(Form form, string key)
+        {
+            var u = Tables(form);
+            dynamic service = Service(u);
+            dynamic p = service.GetDataInterface((dynamic)DiEnum("GeneralServiceDataInterfaces", "gsGeneralDataParams"));
+            p.SetProperty(u.Key, u.IsDocument ? (dynamic)int.Parse(key, CultureInfo.InvariantCulture) : key);
+            service.Delete(p);
+        }
+
         private static string Text(object v)
         {
             if (v is DateTime d && d.Year <= 1900) return string.Empty;

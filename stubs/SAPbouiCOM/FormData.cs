@@ -139,6 +139,35 @@ namespace SAPbouiCOM
             Load(form, keys[at]);
         }
 
+        /// <summary>Removes the shown record (a UDO's, through the general service): form data delete before and after.</summary>
+        internal static void Remove(Form form)
+        {
+            var key = form.BusinessObject?.Key;
+            if (key == null || form.Mode != BoFormMode.fm_OK_MODE) return;
+            if (!form.App.RaiseFormDataEvent(Info(form, BoEventTypes.et_FORM_DATA_DELETE, true, key)))
+            {
+                Client.Print("REFUSED: FORM_DATA_DELETE " + form.UniqueID);
+                return;
+            }
+            string error = null;
+            try
+            {
+                Udo.Delete(form, key);
+            }
+            catch (Exception e)
+            {
+                error = e.Message;
+            }
+            form.App.RaiseFormDataEvent(Info(form, BoEventTypes.et_FORM_DATA_DELETE, false, key, error == null));
+            if (error != null)
+            {
+                form.App.StatusBar.Show(error, BoStatusBarMessageType.smt_Error);
+                return;
+            }
+            form.App.StatusBar.Show("Operation completed successfully", BoStatusBarMessageType.smt_Success);
+            form.Mode = BoFormMode.fm_FIND_MODE;
+        }
+
         internal static void Reload(Form form)
         {
             if (form.BusinessObject?.Key != null && form.Mode == BoFormMode.fm_OK_MODE) Load(form, form.BusinessObject.Key);
