@@ -34,6 +34,11 @@ namespace SAPbouiCOM
             MetadataAutoRefresh = true;
             statusBar.Application = this;
             ClientMenus.Build(this);
+            // The client's main window: the active form when no other form is open.
+            var main = forms.Create(Forms.MainMenuUid, Forms.MainMenuUid);
+            main.Title = "Main Menu";
+            main.Loaded = true;
+            forms.Active = main;
         }
 
         internal string ConnectionString { get; }

@@ -81,7 +81,7 @@ namespace SAPbouiCOM
                 Client.Print("REFUSED: MENU " + uid);
                 return true;
             }
-            if (form != null) Act(form, uid);
+            if (form != null && form.UniqueID != Forms.MainMenuUid) Act(form, uid);
             app.RaiseMenuEvent(new MenuEvent { MenuUID = uid, BeforeAction = false });
             return true;
         }

@@ -18,7 +18,7 @@ namespace SAPbouiCOM
         /// <summary>Closes a form: close before (unless the add-on itself closes it), unload before and after, close after.</summary>
         internal static void CloseForm(Form form, bool raiseBefore)
         {
-            if (form.Closed) return;
+            if (form.Closed || form.UniqueID == Forms.MainMenuUid) return;
             if (raiseBefore && !UserActions.Raise(form, BoEventTypes.et_FORM_CLOSE, true)) return;
             if (!UserActions.Raise(form, BoEventTypes.et_FORM_UNLOAD, true)) return;
             form.MarkClosed();

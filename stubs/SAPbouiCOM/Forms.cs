@@ -34,6 +34,8 @@ namespace SAPbouiCOM
 
         internal Form Active { get; set; }
 
+        internal const string MainMenuUid = "MainMenu";
+
         /// <summary>A form by its UID (string) or position (int).</summary>
         public Form Item(object Index)
         {
