@@ -1,7 +1,21 @@
-// Stand-in for the ERP client's UI API (SAPbouiCOM): the client's batch XML for forms and menus, as the
-// add-on's code writes and reads it: Application/forms/action[@type]/form[@uid, @FormType, ...] with
-// datasources, ChooseFromListCollection, items/action/item[@uid, @type, ...]/specific (databind,
-// ValidValues/action/ValidValue, columns/action/column), and Application/Menus/action/Menu[@UniqueID, @FatherUID, ...].
+// Stand-in for the ERP client's UI API (SAPbouiCOM): the client's batch XML for forms and menus, in the shape the
+// add-on's code writes and reads:
+//   Application/forms/action[@type add|update|remove]/form[@uid @FormType @title @mode @pane @visible @ObjectType
+//     @left @top @width @height @client_width @client_height]
+//     datasources/dbdatasources/action/datasource[@tablename]
+//     datasources/userdatasources/action/datasource[@uid @type (BoDataType) @size]
+//     datasources/DataTables/DataTable[@Uid] with Query text, or Columns/Column[@Uid @Type @MaxLength]
+//     ChooseFromListCollection/action/ChooseFromList[@UniqueID @ObjectType @MultiSelection] (conditions/Condition)
+//     items/action[@type]/item[@uid @type (BoFormItemTypes) @left @top @width @height @visible @enabled
+//       @from_pane @to_pane @linkto @description @AffectsFormMode]
+//       specific[@caption @ChooseFromListUID @ChooseFromListAlias @val_on @val_off @pane @linkedObject @DataTable]
+//         databind[@databound @table @alias] (no table: a user data source named by alias)
+//         ValidValues/action[@type]/ValidValue[@value @description]
+//         columns/action[@type]/column[@uid @type @title @editable @visible @width @val_on @val_off
+//           @ChooseFromListUID @ChooseFromListAlias] with databind, ValidValues, ExtendedObject[@linkedObject]
+//     DataBrowser[@BrowseBy], Settings[@Enabled @MatrixUID]
+//   Application/Menus/action[@type add|update|remove]/Menu[@UniqueID @FatherUID @String @Type @Position @Enabled @Checked @Image]
+// Element and attribute names are matched without regard to case.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
