@@ -142,7 +142,16 @@ namespace SAPbouiCOM
             if (verb == "answer")
             {
                 if (words.Count < 2 || !int.TryParse(words[1], out var n)) Error("answer <button number>");
-                else lock (boxLock) answers.Enqueue(n);
+                else lock (boxLock)
+                {
+                    // A box open now (raised outside a user action, e.g. by a timer) takes it; else the next box does.
+                    if (boxWaiting && boxAnswer == null)
+                    {
+                        boxAnswer = n;
+                        Monitor.PulseAll(boxLock);
+                    }
+                    else answers.Enqueue(n);
+                }
                 return true;
             }
             var done = new ManualResetEventSlim();
