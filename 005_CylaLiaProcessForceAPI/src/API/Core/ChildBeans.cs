@@ -1,0 +1,227 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+
+namespace CylaLia.ProcessForce.API.Core
+{
+    /// <summary>
+    /// One child table of a UDO. The instance a bean exposes (e.g. itemDetails.Revisions) is the
+    /// collection: its row properties read and write the current line (SetCurrentLine, Add). Each
+    /// line is an instance of the same class (Childs[i]) with fields of its own.
+    /// Derived classes need a constructor taking the master bean.
+    /// </summary>
+    public abstract class ChildBeans : IUDOChildBean
+    {
+        private readonly ChildBeans owner;
+        private readonly List<ChildBeans> rows;
+        private readonly List<int> deletedOriginalPositions;
+        private FieldDictionary rowFields;
+        private FieldDictionary emptyRow;
+        private List<Tuple<string, string, Type>> definitions;
+        private UDFItems udfItems;
+        private int current;
+
+        protected ChildBeans(UDOBean masterBean)
+        {
+            MasterBean = masterBean;
+            rows = new List<ChildBeans>();
+            deletedOriginalPositions = new List<int>();
+            OriginalPosition = -1;
+        }
+
+        /// <summary>The child table, without the leading @.</summary>
+        public abstract string TableName { get; }
+
+        public UDOBean MasterBean { get; private set; }
+
+        private bool IsRow
+        {
+            get { return rowOwner != null; }
+        }
+
+        private ChildBeans rowOwner;
+
+        internal int OriginalPosition { get; private set; }
+
+        internal IEnumerable<ChildBeans> Rows
+        {
+            get { return rows; }
+        }
+
+        internal IEnumerable<int> DeletedOriginalPositions
+        {
+            get { return deletedOriginalPositions; }
+        }
+
+        /// <summary>The lines of the table.</summary>
+        public IList<ChildBeans> Childs
+        {
+            get { return (IsRow ? rowOwner : this).rows.AsReadOnly(); }
+        }
+
+        public int Count
+        {
+            get { return (IsRow ? rowOwner : this).rows.Count; }
+        }
+
+        /// <summary>The position of this line, or for the collection the current line.</summary>
+        public int CurrentPos
+        {
+            get { return IsRow ? rowOwner.rows.IndexOf(this) : current; }
+        }
+
+        /// <summary>The fields of this line, or for the collection those of the current line.</summary>
+        public FieldDictionary FieldDictionary
+        {
+            get
+            {
+                if (IsRow)
+                {
+                    return rowFields;
+                }
+                if (current >= 0 && current < rows.Count)
+                {
+                    return rows[current].rowFields;
+                }
+                if (emptyRow == null)
+                {
+                    emptyRow = NewFields();
+                }
+                return emptyRow;
+            }
+        }
+
+        public UDFItems UDFItems
+        {
+            get
+            {
+                if (udfItems == null)
+                {
+                    udfItems = new UDFItems(() => FieldDictionary, new HashSet<string>(BeanFields.Declared(GetType()).Select(p => p.Name)));
+                }
+                return udfItems;
+            }
+        }
+
+        public void SetCurrentLine(int line)
+        {
+            if (IsRow)
+            {
+                rowOwner.SetCurrentLine(line);
+                return;
+            }
+            if (line < 0 || line >= rows.Count)
+            {
+                throw new ArgumentOutOfRangeException("line", line, string.Format("{0} has {1} lines.", TableName, rows.Count));
+            }
+            current = line;
+        }
+
+        /// <summary>Adds an empty line and makes it the current one.</summary>
+        public void Add()
+        {
+            if (IsRow)
+            {
+                rowOwner.Add();
+                return;
+            }
+            AppendRow(-1);
+            current = rows.Count - 1;
+        }
+
+        public void DelRowAtPos(int position)
+        {
+            if (IsRow)
+            {
+                rowOwner.DelRowAtPos(position);
+                return;
+            }
+            ChildBeans row = rows[position];
+            if (row.OriginalPosition >= 0)
+            {
+                deletedOriginalPositions.Add(row.OriginalPosition);
+            }
+            rows.RemoveAt(position);
+            if (current >= rows.Count)
+            {
+                current = Math.Max(0, rows.Count - 1);
+            }
+        }
+
+        /// <summary>A line is filled when one of its U_ fields holds a value.</summary>
+        public bool IsRowFilled()
+        {
+            return FieldDictionary.GetFieldInformations.Any(p => p.DatabasePropertyName.StartsWith("U_") && p.Value != null && !(p.Value is string && ((string)p.Value).Length == 0));
+        }
+
+        protected T Get<T>([CallerMemberName] string field = null)
+        {
+            object value = FieldDictionary[field].Value;
+            return value == null ? default(T) : (T)value;
+        }
+
+        /// <summary>Sets a field of the current line; on a table without lines the first line is added.</summary>
+        protected void Set(object value, [CallerMemberName] string field = null)
+        {
+            if (!IsRow && rows.Count == 0)
+            {
+                Add();
+            }
+            FieldDictionary[field].Value = value;
+        }
+
+        internal ChildBeans AppendRow(int originalPosition)
+        {
+            var row = (ChildBeans)Activator.CreateInstance(GetType(), MasterBean);
+            row.rowOwner = this;
+            row.OriginalPosition = originalPosition;
+            row.rowFields = NewFields();
+            row.definitions = definitions;
+            rows.Add(row);
+            return row;
+        }
+
+        internal void Clear()
+        {
+            rows.Clear();
+            deletedOriginalPositions.Clear();
+            current = 0;
+        }
+
+        internal void ResetCurrentLine()
+        {
+            current = 0;
+        }
+
+        private FieldDictionary NewFields()
+        {
+            if (definitions == null)
+            {
+                definitions = BeanFields.Definitions(GetType(), TableName, MasterBean.Token);
+            }
+            var fields = BeanFields.Create(definitions, MasterBean.NotifyFieldChanged);
+            fields.Ensure("LineId", "LineId", typeof(int));
+            return fields;
+        }
+    }
+
+    /// <summary>A child table whose lines are seen through the row interface T.</summary>
+    public abstract class ChildBeans<T> : ChildBeans, IEnumerable<T> where T : class
+    {
+        protected ChildBeans(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public IEnumerator<T> GetEnumerator()
+        {
+            return Childs.Cast<T>().ToList().GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace CylaLia.ProcessForce.API.Core
+{
+    /// <summary>
+    /// A UDO whose computed fields (formulas) follow the fields they are computed from.
+    /// </summary>
+    public interface IExtendedUDO
+    {
+        bool RecalcRequired();
+        void RecalcFormulasNew();
+    }
+}

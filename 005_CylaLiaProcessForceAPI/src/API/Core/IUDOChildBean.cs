@@ -1,0 +1,15 @@
+namespace CylaLia.ProcessForce.API.Core
+{
+    /// <summary>
+    /// The rows of one child table of a UDO. The row properties of the collection read and write
+    /// the current line.
+    /// </summary>
+    public interface IUDOChildBean
+    {
+        int Count { get; }
+        void SetCurrentLine(int line);
+        void Add();
+        void DelRowAtPos(int position);
+        UDFItems UDFItems { get; }
+    }
+}

@@ -1,0 +1,74 @@
+using CylaLia.Core.DI.Database;
+using CylaLia.ProcessForce.API.Core;
+using CylaLia.ProcessForce.API.Enumerators;
+
+namespace CylaLia.ProcessForce.API.Documents.ItemDetails
+{
+    [UDOObject(ObjectTypes.ItemDetails, ObjectTypes.PF_ITEMDETAILS_UDO_API, ObjectTypes.ITEM_DETAILS, ObjectTypes.em_ItemDetail)]
+    public class ItemDetails : UDOBean, IItemDetails
+    {
+        private readonly ItemDetailsRevisions revisions;
+
+        public ItemDetails(string token) : base(token)
+        {
+            revisions = RegisterChild(new ItemDetailsRevisions(this));
+        }
+
+        public override string UDOCode
+        {
+            get { return "DORBEFEN_ItemDetails"; }
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_OIDT"; }
+        }
+
+        public string Code { get { return Get<string>(); } set { Set(value); } }
+        public string Name { get { return Get<string>(); } set { Set(value); } }
+        public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
+
+        public IItemDetailsRevisions Revisions
+        {
+            get { return revisions; }
+        }
+
+        public int GetByItemCode(string itemCode)
+        {
+            var qm = new QueryManager();
+            qm.SimpleTableName = "@" + TableName;
+            qm.SetSimpleResultFields(new string[] { "Code" });
+            qm.SetSimpleWhereFields(new string[] { "U_ItemCode" });
+            string code;
+            using (CTRecordset rs = qm.ExecuteSimpleParameters(Token, itemCode))
+            {
+                if (rs.RecordCount == 0)
+                {
+                    ErrorDescription = string.Format("The item {0} has no item details.", itemCode);
+                    return -1;
+                }
+                code = System.Convert.ToString(rs.Fields.Item("Code").Value);
+            }
+            return GetByKey(code);
+        }
+    }
+
+    public class ItemDetailsRevisions : ChildBeans<IItemDetailsRevisions>, IItemDetailsRevisions
+    {
+        public ItemDetailsRevisions(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_IDT1"; }
+        }
+
+        public string U_Code { get { return Get<string>(); } set { Set(value); } }
+        public string U_Description { get { return Get<string>(); } set { Set(value); } }
+        public string U_ParentItemCode { get { return Get<string>(); } set { Set(value); } }
+        public RevisionStatus U_Status { get { return Get<RevisionStatus>(); } set { Set(value); } }
+        public YesNoType U_Default { get { return Get<YesNoType>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+    }
+}

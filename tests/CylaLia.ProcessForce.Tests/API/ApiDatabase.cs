@@ -1,0 +1,128 @@
+using System;
+using CylaLia.Core.Connection;
+using Npgsql;
+using SAPbobsCOM;
+
+namespace CylaLia.ProcessForce.Tests.API
+{
+    /// <summary>
+    /// The API tests' own company database (sbo_test_api): made when missing, connected through the
+    /// DI stand-in and handed to the framework, with the item details UDO (header DORBEFEN_OIDT,
+    /// revisions DORBEFEN_IDT1) set up through the DI metadata objects.
+    /// </summary>
+    internal static class ApiDatabase
+    {
+        private const string ConnectionString = "Host=127.0.0.1;Username=postgres;Database=sbo_test_api";
+        private static readonly object Gate = new object();
+        private static Company company;
+
+        public static Company Prepare()
+        {
+            lock (Gate)
+            {
+                if (company != null)
+                {
+                    return company;
+                }
+                Environment.SetEnvironmentVariable("SBO_DI_CONNECTION", ConnectionString);
+                CreateDatabase();
+                var connected = new Company();
+                if (connected.Connect() != 0)
+                {
+                    throw new InvalidOperationException("DI connect failed: " + connected.GetLastErrorDescription());
+                }
+                ConnectionHolder.Initialize(null, connected);
+                company = connected;
+                try
+                {
+                    InstallItemDetails();
+                }
+                catch
+                {
+                    company = null;
+                    throw;
+                }
+                return connected;
+            }
+        }
+
+        private static void CreateDatabase()
+        {
+            using (var connection = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=postgres"))
+            {
+                connection.Open();
+                using (var exists = new NpgsqlCommand("SELECT 1 FROM pg_database WHERE datname = @name", connection))
+                {
+                    exists.Parameters.AddWithValue("name", "sbo_test_api");
+                    if (exists.ExecuteScalar() != null)
+                    {
+                        return;
+                    }
+                }
+                using (var create = new NpgsqlCommand("CREATE DATABASE sbo_test_api", connection))
+                {
+                    create.ExecuteNonQuery();
+                }
+            }
+        }
+
+        private static void InstallItemDetails()
+        {
+            UserObjectsMD udo = company.GetBusinessObject(BoObjectTypes.oUserObjectsMD) as UserObjectsMD;
+            if (udo.GetByKey("DORBEFEN_ItemDetails"))
+            {
+                return;
+            }
+            AddTable("DORBEFEN_OIDT", "Item Details", BoUTBTableType.bott_MasterData);
+            AddField("@DORBEFEN_OIDT", "ItemCode", 50);
+            AddTable("DORBEFEN_IDT1", "Item Details Revisions", BoUTBTableType.bott_MasterDataLines);
+            AddField("@DORBEFEN_IDT1", "Code", 50);
+            AddField("@DORBEFEN_IDT1", "Description", 100);
+            AddField("@DORBEFEN_IDT1", "ParentItemCode", 50);
+            AddField("@DORBEFEN_IDT1", "Status", 3);
+            AddField("@DORBEFEN_IDT1", "Default", 1);
+            AddField("@DORBEFEN_IDT1", "Remarks", 254);
+
+            udo = company.GetBusinessObject(BoObjectTypes.oUserObjectsMD) as UserObjectsMD;
+            udo.Code = "DORBEFEN_ItemDetails";
+            udo.Name = "DORBEFEN_OIDT";
+            udo.TableName = "DORBEFEN_OIDT";
+            udo.ObjectType = BoUDOObjType.boud_MasterData;
+            udo.CanDelete = BoYesNoEnum.tYES;
+            udo.ChildTables.TableName = "DORBEFEN_IDT1";
+            Check(udo.Add(), "UDO DORBEFEN_ItemDetails");
+        }
+
+        private static void AddTable(string name, string description, BoUTBTableType type)
+        {
+            UserTablesMD table = company.GetBusinessObject(BoObjectTypes.oUserTables) as UserTablesMD;
+            if (table.GetByKey(name))
+            {
+                return;
+            }
+            table.TableName = name;
+            table.TableDescription = description;
+            table.TableType = type;
+            Check(table.Add(), "table " + name);
+        }
+
+        private static void AddField(string table, string name, int size)
+        {
+            UserFieldsMD field = company.GetBusinessObject(BoObjectTypes.oUserFields) as UserFieldsMD;
+            field.TableName = table;
+            field.Name = name;
+            field.Description = name;
+            field.Type = BoFieldTypes.db_Alpha;
+            field.EditSize = size;
+            Check(field.Add(), "field " + table + "." + name);
+        }
+
+        private static void Check(int result, string what)
+        {
+            if (result != 0)
+            {
+                throw new InvalidOperationException(what + ": " + company.GetLastErrorDescription());
+            }
+        }
+    }
+}
