@@ -116,8 +116,14 @@ namespace DlhSoft.Windows.Data
 
         public ObservableCollection<Resource> Resources { get; private set; }
 
-        /// <summary>Decides which resources are shown; null shows every one.</summary>
-        public Predicate<object> VisibilityFilter { get; set; }
+        private Predicate<object> visibilityFilter;
+
+        /// <summary>Decides from its item whether a resource is shown; null shows every one.</summary>
+        public Predicate<object> VisibilityFilter
+        {
+            get { return visibilityFilter; }
+            set { visibilityFilter = value; EntityFilter.Apply(Resources, value); }
+        }
 
         public Resource GetResource(IResourceItem item)
         {
@@ -162,9 +168,32 @@ namespace DlhSoft.Windows.Data
 
         public Schedule Schedule { get; set; }
 
+        private Predicate<object> visibilityFilter;
+
+        /// <summary>Decides from its item whether a task is shown; null shows every one.</summary>
+        public Predicate<object> VisibilityFilter
+        {
+            get { return visibilityFilter; }
+            set { visibilityFilter = value; EntityFilter.Apply(Tasks, value); }
+        }
+
+        /// <summary>Whether efforts are kept within their items' constraints. The stand-in changes
+        /// no effort on its own; the add-on turns this off.</summary>
+        public bool AreEffortValueConstraintsEnabled { get; set; } = true;
+
         public Task GetTask(ITaskItem item)
         {
             return Tasks.FirstOrDefault(t => t.Item == item);
+        }
+    }
+
+    internal static class EntityFilter
+    {
+        /// <summary>Shows each entity whose item passes the filter (every one when there is none).</summary>
+        internal static void Apply(IEnumerable<Entity> entities, Predicate<object> filter)
+        {
+            foreach (var entity in entities)
+                entity.IsVisible = filter == null || filter(entity.Item);
         }
     }
 }
