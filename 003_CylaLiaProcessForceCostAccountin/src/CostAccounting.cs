@@ -237,7 +237,6 @@ namespace CylaLia.ProcessForce.CostAccounting
                 var centre = centres[i];
                 double share = i == centres.Count - 1 ? left : Math.Round(line.Amount * centre.Percent / 100, 2);
                 left -= share;
-                centre.Total = share;
                 entry.Add(new JournalLine { Account = centre.AcctCode, Amount = share, LineNumRef = line.LineId });
                 entry.Add(new JournalLine { Account = centre.ContrAcct, Amount = -share, LineNumRef = line.LineId });
             }
@@ -246,9 +245,10 @@ namespace CylaLia.ProcessForce.CostAccounting
         List<CostCentres> GetCostCentres(string rule)
         {
             var centres = new List<CostCentres>();
+            double total = QueryManager.ExecuteSimpleQuery<double>(token, "OOCR", "OcrTotal", "OcrCode", rule);
             var rules = new QueryManager();
             rules.SimpleTableName = "OCR1";
-            rules.SetSimpleResultFields(new string[] { "PrcCode", "PrcAmount", "OcrTotal" });
+            rules.SetSimpleResultFields(new string[] { "PrcCode", "PrcAmount" });
             rules.SetSimpleWhereFields(new string[] { "OcrCode" });
             var rs = rules.ExecuteSimpleParameters(token, rule);
             try
@@ -260,7 +260,7 @@ namespace CylaLia.ProcessForce.CostAccounting
                     {
                         PrcCode = Convert.ToString(rs.Fields.Item("PrcCode").Value).Trim(),
                         PrcValue = Convert.ToDouble(rs.Fields.Item("PrcAmount").Value),
-                        Total = Convert.ToDouble(rs.Fields.Item("OcrTotal").Value)
+                        Total = total
                     });
                     rs.MoveNext();
                 }
