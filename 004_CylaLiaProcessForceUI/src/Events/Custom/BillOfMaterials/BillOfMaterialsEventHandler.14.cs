@@ -9,7 +9,6 @@ using System.Linq;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
 {
-    [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_OBOMCode")]
     internal partial class BillOfMaterialsEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
     {
         public BillOfMaterialsEventHandler()

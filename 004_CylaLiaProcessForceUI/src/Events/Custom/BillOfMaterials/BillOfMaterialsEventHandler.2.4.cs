@@ -12,7 +12,6 @@ using CylaLia.Core.UI;
 using CylaLia.ProcessForce.API.Documents.BillOfMaterials;
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
 {
-	[EnableEvent("DORBEFEN_OBOMCode")]
 	partial class BillOfMaterialsEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
 	{
         /// <summary>

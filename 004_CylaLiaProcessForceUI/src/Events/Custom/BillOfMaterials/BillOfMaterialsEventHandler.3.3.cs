@@ -25,7 +25,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
     /// Handles item events for forms of type DORBEFEN_OBOMCode. Each handler rebuilds the bill of
     /// materials from the form and can cancel the event with SetBubbleEvent(false).
     /// </summary>
-    [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_OBOMCode")]
     internal partial class BillOfMaterialsEventHandler : ApplicationItemEvent
     {
         public override void OnItemPressedBefore(string FormUID, ref CylaLia.Core.UI.Events.PItemEvent itemEvent)

@@ -6,7 +6,6 @@ using ObjectData = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
 {
-    [EnableEvent("DORBEFEN_OBOMCode")]
     internal partial class BillOfMaterialsEventHandler : ApplicationItemEvent
     {
         /// <summary>

@@ -18,7 +18,6 @@ using IBillOfMaterial = CylaLia.ProcessForce.UI.Events.Utils.IBillOfMaterial;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
 {
-    [EnableEvent("DORBEFEN_OBOMCode")]
     partial class BillOfMaterialsEventHandler : ApplicationItemEvent
     {
         private sealed partial class RevisionFilter

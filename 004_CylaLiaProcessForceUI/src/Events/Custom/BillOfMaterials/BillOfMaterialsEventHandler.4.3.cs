@@ -19,7 +19,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
     /// Binds this handler to the bill-of-materials form type, so every event override below runs
     /// only for that form.
     /// </summary>
-    [EnableEvent("DORBEFEN_OBOMCode")]
     internal partial class BillOfMaterialsEventHandler : ApplicationItemEvent
     {
         public override void OnChooseFromListBefore(string FormUID, ref PItemEvent itemEvent)

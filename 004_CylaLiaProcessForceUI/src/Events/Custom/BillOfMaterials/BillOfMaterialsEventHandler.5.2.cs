@@ -23,7 +23,6 @@ using CylaLia.Core.Exceptions;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
 {
-    [EnableEvent("DORBEFEN_OBOMCode")]
     partial class BillOfMaterialsEventHandler : ApplicationItemEvent
     {
         public override void OnClickAfter(string FormUID, ref PItemEvent itemEvent)

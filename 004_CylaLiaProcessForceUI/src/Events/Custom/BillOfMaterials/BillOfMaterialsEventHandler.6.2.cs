@@ -31,7 +31,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
     /// Handles item, form and menu events for the bill-of-materials form. HandleEvent restricts it
     /// to forms of type DORBEFEN_OBOMCode.
     /// </summary>
-    [EnableEvent("DORBEFEN_OBOMCode")]
     internal partial class BillOfMaterialsEventHandler : ApplicationItemEvent
     {
       

@@ -18,7 +18,6 @@ using CylaLia.Core.Misc;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
 {
-    [EnableEvent("DORBEFEN_OBOMCode")]
     partial class BillOfMaterialsEventHandler : ApplicationItemEvent
     {
 

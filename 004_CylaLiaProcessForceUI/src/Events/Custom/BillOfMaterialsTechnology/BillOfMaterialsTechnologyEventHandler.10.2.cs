@@ -39,7 +39,6 @@ using CylaLia.Core.UI;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 {
-    [EnableEvent("DORBEFEN_OBOMTech")]
     public partial class BillOfMaterialsTechnologyEventHandler : ApplicationItemEvent
     {
         private void SwitchPanel(ref PItemEvent itemEvent)

@@ -11,7 +11,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
     using System.Xml.Linq;
     using static CylaLia.Core.UI.Tools.DataTableDbDataSourceTools;
 
-    [EnableEvent("DORBEFEN_OBOMTech")]
     public partial class BillOfMaterialsTechnologyEventHandler : ApplicationItemEvent
     {
         private static void SaveCopyRoutingOperations(int selectedRow, int oldValue, Form frm)

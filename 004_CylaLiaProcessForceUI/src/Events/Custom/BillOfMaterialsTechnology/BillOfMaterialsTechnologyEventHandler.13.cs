@@ -16,7 +16,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
     using PostSharp.Patterns.Diagnostics;
     using SAPbouiCOM;
 
-    [EnableEvent("DORBEFEN_OBOMTech")]
     public partial class BillOfMaterialsTechnologyEventHandler : ApplicationItemEvent
     {
         /// <summary>

@@ -29,7 +29,6 @@ using CylaLia.ProcessForce.UI.Events.Helpers;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 {
-    [EnableEvent("DORBEFEN_OBOMTech")]
     public partial class BillOfMaterialsTechnologyEventHandler : ApplicationItemEvent
     {
         private void CFLResource(PItemEvent itemEvent, SAPbouiCOM.DataTable dt)

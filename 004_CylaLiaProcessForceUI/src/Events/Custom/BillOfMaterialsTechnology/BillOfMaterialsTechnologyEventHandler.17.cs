@@ -12,7 +12,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
     using System;
     using System.Collections.Generic;
 
-    [EnableEvent("DORBEFEN_OBOMTech")]
     public partial class BillOfMaterialsTechnologyEventHandler : ApplicationItemEvent
     {
         private void CFLOperations(PItemEvent itemEvent, DataTable dt)

@@ -13,7 +13,6 @@ using SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 {
-	[EnableEvent("DORBEFEN_OBOMTech")]
 	public partial class BillOfMaterialsTechnologyEventHandler : ApplicationItemEvent
 	{
 		private Dictionary<string, string> GetOperationNames(IBillOfMaterial bom)

@@ -12,7 +12,6 @@ using SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 {
-    [EnableEvent("DORBEFEN_OBOMTech")]
     public partial class BillOfMaterialsTechnologyEventHandler : ApplicationItemEvent
     {
         /// <summary>

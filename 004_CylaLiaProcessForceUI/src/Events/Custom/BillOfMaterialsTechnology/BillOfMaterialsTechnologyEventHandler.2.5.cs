@@ -16,7 +16,6 @@ using CylaLia.ProcessForce.API.Documents.BillOfMaterials;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 {
-    [EnableEvent("DORBEFEN_OBOMTech")]
     public partial class BillOfMaterialsTechnologyEventHandler : ApplicationItemEvent
     {
         public override void OnValidateBefore(string FormUID, ref PItemEvent itemEvent)

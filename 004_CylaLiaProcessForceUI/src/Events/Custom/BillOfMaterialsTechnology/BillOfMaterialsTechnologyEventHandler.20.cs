@@ -18,7 +18,6 @@ using CylaLia.Core.UI.Events.Args;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 {
-    [EnableEvent("DORBEFEN_OBOMTech")]
     public partial class BillOfMaterialsTechnologyEventHandler : ApplicationItemEvent
     {
         private void ClarSelectedInItems(Form form)

@@ -13,7 +13,6 @@ using CylaLia.Core.Translations;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 {
-    [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_OBOMTech")]
     public partial class BillOfMaterialsTechnologyEventHandler : ApplicationItemEvent
     {
         /// <summary>

@@ -7,7 +7,6 @@ using CylaLia.ProcessForce.API.Tools;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 {
-    [EnableEvent("DORBEFEN_OBOMTech")]
     public partial class BillOfMaterialsTechnologyEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
     {
         public static string GetResourceName(string resourceCode)

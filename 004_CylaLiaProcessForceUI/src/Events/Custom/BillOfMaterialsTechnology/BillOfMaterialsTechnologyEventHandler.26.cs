@@ -13,7 +13,6 @@ using System.Windows;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 {
-    [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_OBOMTech")]
     public partial class BillOfMaterialsTechnologyEventHandler : ApplicationItemEvent
     {
         private bool IsValueNotEmpty(dynamic value)

@@ -16,7 +16,6 @@ using CylaLia.Core.UI.Tools;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 {
-    [EnableEvent("DORBEFEN_OBOMTech")]
     public partial class BillOfMaterialsTechnologyEventHandler : ApplicationItemEvent
     {
         #region Methods

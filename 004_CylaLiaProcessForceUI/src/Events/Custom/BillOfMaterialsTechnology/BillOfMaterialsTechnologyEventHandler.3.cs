@@ -15,7 +15,6 @@ using System.Linq;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 {
-    [EnableEvent("DORBEFEN_OBOMTech")]
     public partial class BillOfMaterialsTechnologyEventHandler : ApplicationItemEvent
     {
         private static void OpenAllOperationsForComponentReport(string parentFormId, decimal fullQuantity, string gridId, int dtrow, IBillOfMaterial udo, int ioOprCode, int baseLine, ManufacturingComponentType manufacturingComponentType, string routingCode)

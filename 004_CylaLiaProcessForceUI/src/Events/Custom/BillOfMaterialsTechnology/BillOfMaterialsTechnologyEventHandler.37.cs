@@ -5,7 +5,6 @@ using SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 {
-    [EnableEvent("DORBEFEN_OBOMTech")]
     public partial class BillOfMaterialsTechnologyEventHandler : ApplicationItemEvent
     {
 

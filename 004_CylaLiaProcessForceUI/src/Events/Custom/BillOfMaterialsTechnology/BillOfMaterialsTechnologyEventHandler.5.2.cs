@@ -16,7 +16,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
     /// <summary>
     /// This attribute binds the handler's events to the form type with this identifier.
     /// </summary>
-    [EnableEvent("DORBEFEN_OBOMTech")]
     public partial class BillOfMaterialsTechnologyEventHandler : ApplicationItemEvent
     {
         public override void OnItemPressedBefore(string FormUID, ref PItemEvent itemEvent)

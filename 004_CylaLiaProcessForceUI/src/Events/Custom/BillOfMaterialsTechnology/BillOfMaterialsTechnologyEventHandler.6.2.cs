@@ -18,7 +18,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
     using CylaLia.ProcessForce.Models;
     using Helpers;
 
-    [EnableEvent("DORBEFEN_OBOMTech")]
     public partial class BillOfMaterialsTechnologyEventHandler : ApplicationItemEvent
     {
         public override void OnMatrixLinkPressedBefore(string FormUID, ref PItemEvent itemEvent)

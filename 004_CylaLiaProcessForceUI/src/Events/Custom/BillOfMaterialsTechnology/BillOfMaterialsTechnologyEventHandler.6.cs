@@ -9,7 +9,6 @@ using CylaLia.ProcessForce.UI.Menu;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 {
-    [EnableEvent("DORBEFEN_OBOMTech")]
     public partial class BillOfMaterialsTechnologyEventHandler : Core.UI.Events.ApplicationItemEvent
     {
         /// <summary>

@@ -6,7 +6,6 @@ using SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 {
-	[EnableEvent("DORBEFEN_OBOMTech")]
 	public partial class BillOfMaterialsTechnologyEventHandler : ApplicationItemEvent
 	{
 		public override void OnItemPressedAfter(string FormUID, ref PItemEvent itemEvent)

@@ -15,7 +15,6 @@ using CylaLia.ProcessForce.API.MD.RoutingOperations;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 {
-    [EnableEvent("DORBEFEN_OBOMTech")]
     public partial class BillOfMaterialsTechnologyEventHandler : ApplicationItemEvent
     {
         #region Before

@@ -19,7 +19,6 @@ using CylaLia.Core;
 using CylaLia.Core.Logging;
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 {
-    [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_OBOMTech")]
     public partial class BillOfMaterialsTechnologyEventHandler:
         CylaLia.Core.UI.Events.ApplicationItemEvent
     {

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
 {
-    [EnableEvent("DORBEFEN_GanttChart")]
     internal partial class GanttChartEventHandler : ApplicationItemEvent
     {
         public override void OnFormResizeAfter(string FormUID, ref PItemEvent itemEvent)

@@ -20,7 +20,6 @@ using System.Threading.Tasks;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
 {
-    [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_GanttChart")]
     partial class GanttChartEventHandler : ApplicationItemEvent
     {
 

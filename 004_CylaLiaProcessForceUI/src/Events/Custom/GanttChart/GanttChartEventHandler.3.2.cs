@@ -20,7 +20,6 @@ using CylaLia.Core.UI;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
 {
-    [EnableEvent("DORBEFEN_GanttChart")]
     partial class GanttChartEventHandler : ApplicationItemEvent
     {
         public override void OnFormActivateAfter(string FormUID, ref PItemEvent itemEvent)

@@ -19,7 +19,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
     /// Fills the planning chart on the production order form from the shared planning data held by
     /// MORTransactionGantt.
     /// </summary>
-    [EnableEvent("DORBEFEN_GanttChart")]
     internal partial class GanttChartEventHandler : ApplicationItemEvent
     {
         #region Gantt Chart

@@ -37,7 +37,6 @@ using ResourceAssignment = CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.Excha
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
 {
-    [EnableEvent("DORBEFEN_GanttChart")]
     internal partial class GanttChartEventHandler : ApplicationItemEvent
     {
         #region Save mos

@@ -15,7 +15,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
     using CylaLia.ProcessForce.API.Enumerators;
     using CylaLia.ProcessForce.Scheduling.Task;
 
-    [EnableEvent("DORBEFEN_GanttChart")]
     internal partial class GanttChartEventHandler : ApplicationItemEvent
     {
         /// <summary>

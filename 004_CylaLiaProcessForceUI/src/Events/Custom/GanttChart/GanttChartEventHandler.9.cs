@@ -26,7 +26,6 @@ using CylaLia.ProcessForce.API.Tools.ItemUtils;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
 {
-    [EnableEvent("DORBEFEN_GanttChart")]
     partial class GanttChartEventHandler : ApplicationItemEvent
     {
         private void SaveManufacturingOrders(SchedulingDataPackage package, string FormUID)

@@ -24,7 +24,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
     /// Enables the handler's events only for forms of this type, and HandleEvent repeats the same
     /// check on each event.
     /// </summary>
-    [EnableEvent("DORBEFEN_ItemDetails")]
     partial class ItemDetailsEventHandler : ApplicationItemEvent
     {
         public override bool HandleEvent(ref PItemEvent itemEvent)

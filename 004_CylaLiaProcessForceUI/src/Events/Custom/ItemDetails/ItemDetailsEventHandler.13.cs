@@ -30,7 +30,6 @@ using Recordset = SAPbobsCOM.Recordset;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
 {
-    [Core.UI.Attributes.EnableEvent("DORBEFEN_ItemDetails")]
     partial class ItemDetailsEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
     {
         public ItemDetailsEventHandler()

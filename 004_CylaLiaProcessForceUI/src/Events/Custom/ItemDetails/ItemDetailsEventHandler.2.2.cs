@@ -12,7 +12,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
     using CylaLia.ProcessForce.API.Queries.DTO;
     using SAPbouiCOM;
 
-    [EnableEvent("DORBEFEN_ItemDetails")]
     internal partial class ItemDetailsEventHandler : ApplicationItemEvent
     {
         public override void OnDataSelectionAfter(string FormUID, DataSelectotEventArgs evargs)

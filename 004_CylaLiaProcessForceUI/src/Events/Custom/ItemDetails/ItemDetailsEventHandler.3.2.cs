@@ -17,7 +17,6 @@ using CylaLia.ProcessForce.API.Documents.ItemDetails;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
 {
-    [EnableEvent("DORBEFEN_ItemDetails")]
     partial class ItemDetailsEventHandler : ApplicationItemEvent
     {
         public override void OnItemPressedAfter(string FormUID, ref PItemEvent itemEvent)

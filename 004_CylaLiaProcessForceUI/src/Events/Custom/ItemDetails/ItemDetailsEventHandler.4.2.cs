@@ -18,7 +18,6 @@ using System;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
 {
-    [EnableEvent("DORBEFEN_ItemDetails")]
     internal partial class ItemDetailsEventHandler : ApplicationItemEvent
     {
         private void SynchronizePanningDataTab(Form form)

@@ -14,7 +14,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
     /// Every handler is bound to the form type named here; the item UIDs below are controls on that
     /// form.
     /// </summary>
-    [EnableEvent("DORBEFEN_ItemDetails")]
     partial class ItemDetailsEventHandler : ApplicationItemEvent
     {
         /// <summary>

@@ -28,7 +28,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
     /// Handles the dialog that adds planned manufacturing orders, and orders for their
     /// semi-products, to an open scheduling results screen.
     /// </summary>
-    [EnableEvent("DORBEFEN_ADDMORROWS")]
     partial class AddRowsEventHandler : ApplicationItemEvent
     {
         public override void OnChooseFromListAfter(string FormUID, ref PItemEvent itemEvent)

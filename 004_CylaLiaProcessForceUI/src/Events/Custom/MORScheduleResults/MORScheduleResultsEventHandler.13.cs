@@ -16,7 +16,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
 
     using SAPbouiCOM;
 
-    [EnableEvent("DORBEFEN_MORSEMRESH")]
     internal partial class MORScheduleResultsEventHandler : ApplicationItemEvent
     {
         public override void OnComboSelectAfter(string FormUID, ref PItemEvent itemEvent)

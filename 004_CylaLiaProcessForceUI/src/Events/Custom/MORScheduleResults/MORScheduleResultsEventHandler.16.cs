@@ -6,7 +6,6 @@ using SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
 {
-    [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_MORSEMRESH")]
     internal partial class MORScheduleResultsEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
     {
         /// <summary>

@@ -11,7 +11,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
     /// Handles item events only for the production order scheduling results form, whose type is
     /// given in the attribute.
     /// </summary>
-    [EnableEvent("DORBEFEN_MORSEMRESH")]
     internal partial class MORScheduleResultsEventHandler : ApplicationItemEvent
     {
         /// <summary>

@@ -15,7 +15,6 @@ using CylaLia.Core;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
 {
-    [EnableEvent("DORBEFEN_MORSEMRESH")]
     partial class MORScheduleResultsEventHandler : ApplicationItemEvent
     {
         #region Handlers

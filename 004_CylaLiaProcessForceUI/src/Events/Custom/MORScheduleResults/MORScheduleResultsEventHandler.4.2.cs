@@ -44,7 +44,6 @@ using CylaLia.ProcessForce.API;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
 {
-    [EnableEvent("DORBEFEN_MORSEMRESH")]
     partial class MORScheduleResultsEventHandler : ApplicationItemEvent
     {
         /// <summary>

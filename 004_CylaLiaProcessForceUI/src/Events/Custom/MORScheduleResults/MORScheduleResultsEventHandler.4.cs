@@ -17,7 +17,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
     /// <summary>
     /// Binds this handler to item events of the form type registered under this UID.
     /// </summary>
-    [EnableEvent("DORBEFEN_MORSEMRESH")]
     internal partial class MORScheduleResultsEventHandler : ApplicationItemEvent
     {
         public override void OnChooseFromListBefore(string FormUID, ref PItemEvent itemEvent)

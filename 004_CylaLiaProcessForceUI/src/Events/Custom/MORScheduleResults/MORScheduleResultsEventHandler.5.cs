@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
 {
-    [EnableEvent("DORBEFEN_MORSEMRESH")]
     internal partial class MORScheduleResultsEventHandler : ApplicationItemEvent
     {
         /// <summary>

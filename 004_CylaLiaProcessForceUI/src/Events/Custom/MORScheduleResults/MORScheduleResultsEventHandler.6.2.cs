@@ -18,7 +18,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
     using System.Threading.Tasks;
     using CylaLia.Core.DI.Database;
 
-    [EnableEvent("DORBEFEN_MORSEMRESH")]
     internal partial class MORScheduleResultsEventHandler : ApplicationItemEvent
     {
         public override void OnClickBefore(string FormUID, ref PItemEvent itemEvent)

@@ -9,7 +9,6 @@ using CylaLia.ProcessForce.API.Documents.ManufacturingRelations;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
 {
-    [EnableEvent("DORBEFEN_MORSEMRESH")]
     partial class MORScheduleResultsEventHandler : ApplicationItemEvent
     {
         /// <summary>

@@ -16,7 +16,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
     /// <summary>
     /// Handles item events only for the form type checked again in FillColumnRows.
     /// </summary>
-    [Core.UI.Attributes.EnableEvent("DORBEFEN_MORSEMRESH")]
     internal partial class MORScheduleResultsEventHandler : Core.UI.Events.ApplicationItemEvent
     {
         private void FillColumnRows(string columnUid, string value)

@@ -25,7 +25,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
     /// <summary>
     /// This handler is bound to the manufacturing order form type named in the attribute.
     /// </summary>
-    [EnableEvent("DORBEFEN_ManufacOrd")]
     internal partial class ManufacturingOrderContextMenuEventHandler : ApplicationContextMenuEvent
     {
 

@@ -21,7 +21,6 @@ using SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
-    [EnableEvent("DORBEFEN_ManufacOrd")]
     partial class ManufacturingOrderContextMenuEventHandler : ApplicationContextMenuEvent
     {
         /// <summary>

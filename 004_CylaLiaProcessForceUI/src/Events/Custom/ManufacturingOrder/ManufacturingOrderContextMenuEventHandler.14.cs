@@ -28,7 +28,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
     /// Context menu handler bound to the manufacturing order form; each private method runs one
     /// menu action against the order currently loaded in the form.
     /// </summary>
-    [EnableEvent("DORBEFEN_ManufacOrd")]
     partial class ManufacturingOrderContextMenuEventHandler : ApplicationContextMenuEvent
     {
         private void CreateInventoryGenAntryAll(Form form)

@@ -26,7 +26,6 @@ using CylaLia.ProcessForce.UI.Forms.Transfer;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
-    [EnableEvent("DORBEFEN_ManufacOrd")]
     partial class ManufacturingOrderContextMenuEventHandler : ApplicationContextMenuEvent
     {
         /// <summary>

@@ -2,7 +2,6 @@ using System.Linq;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
-    [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_ManufacOrd")]
     partial class ManufacturingOrderContextMenuEventHandler : global::CylaLia.Core.UI.Events.ApplicationContextMenuEvent
     {
         /// <summary>

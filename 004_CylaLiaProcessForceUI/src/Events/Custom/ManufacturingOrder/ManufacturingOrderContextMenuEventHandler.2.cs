@@ -32,7 +32,6 @@ using CylaLia.ProcessForce.API.Queries;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
-    [EnableEvent("DORBEFEN_ManufacOrd")]
     internal partial class ManufacturingOrderContextMenuEventHandler : ApplicationContextMenuEvent
     {
         public override void OnMenuClickBefore(ref PMenuEvent menuEvent, bool BubbleEvent)

@@ -44,7 +44,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
     using ManufacturingOrder = CylaLia.ProcessForce.API.Documents.ManufacturingOrder.ManufacturingOrder;
 
-    [EnableEvent("DORBEFEN_ManufacOrd")]
     partial class ManufacturingOrderContextMenuEventHandler : ApplicationContextMenuEvent
     {       
         public override void OnMenuClickAfter(ref PMenuEvent menuEvent, bool BubbleEvent)

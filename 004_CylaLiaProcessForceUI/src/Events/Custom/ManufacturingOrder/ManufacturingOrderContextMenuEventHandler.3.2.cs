@@ -23,7 +23,6 @@ using CylaLia.Core.UI.MessageBoxes;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
-    [EnableEvent("DORBEFEN_ManufacOrd")]
 
     partial class ManufacturingOrderContextMenuEventHandler : ApplicationContextMenuEvent
     {

@@ -19,7 +19,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
     using Form = SAPbouiCOM.Form;
     using ItemUtils = CylaLia.ProcessForce.API.Tools.ItemUtils;
 
-    [EnableEvent("DORBEFEN_ManufacOrd")]
     internal partial class ManufacturingOrderContextMenuEventHandler : ApplicationContextMenuEvent
     {
         /// <summary>

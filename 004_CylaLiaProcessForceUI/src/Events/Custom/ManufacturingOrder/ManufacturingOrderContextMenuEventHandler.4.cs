@@ -20,7 +20,6 @@ using ItemUtils = CylaLia.Core.DI.Tools.ItemUtils;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
-    [EnableEvent("DORBEFEN_ManufacOrd")]
     partial class ManufacturingOrderContextMenuEventHandler : ApplicationContextMenuEvent
     {
         internal static void DeleteTemporaryDrafts(bool request = false)

@@ -15,7 +15,6 @@ using Microsoft.CSharp.RuntimeBinder;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
-    [EnableEvent("DORBEFEN_ManufacOrd")]
     internal partial class ManufacturingOrderContextMenuEventHandler : ApplicationContextMenuEvent
     {
         private void ProperiesForResourceOpen(PMenuEvent menuEvent)

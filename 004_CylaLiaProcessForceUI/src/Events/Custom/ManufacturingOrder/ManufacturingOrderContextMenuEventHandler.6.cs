@@ -10,7 +10,6 @@ using System.Collections.Generic;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
-    [Core.UI.Attributes.EnableEvent("DORBEFEN_ManufacOrd")]
     partial class ManufacturingOrderContextMenuEventHandler : Core.UI.Events.ApplicationContextMenuEvent
     {
         /// <summary>

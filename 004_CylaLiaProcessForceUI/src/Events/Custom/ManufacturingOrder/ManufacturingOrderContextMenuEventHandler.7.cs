@@ -36,7 +36,6 @@ using CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder.Helpers.Forms;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
-    [EnableEvent("DORBEFEN_ManufacOrd")]
     internal partial class ManufacturingOrderContextMenuEventHandler : ApplicationContextMenuEvent
     {
         private void DelRowOnResourcePropertiesGrid(PMenuEvent menuEvent)

@@ -32,7 +32,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
     /// <summary>
     /// Handles context-menu actions on the manufacturing order form.
     /// </summary>
-    [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_ManufacOrd")]
     partial class ManufacturingOrderContextMenuEventHandler : CylaLia.Core.UI.Events.ApplicationContextMenuEvent
     {
         private bool ValidateResourceBalancing(API.Documents.ManufacturingOrder.IManufacturingOrder udo)

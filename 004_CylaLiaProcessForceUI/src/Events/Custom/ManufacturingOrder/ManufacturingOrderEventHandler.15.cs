@@ -39,7 +39,6 @@ using CylaLia.ProcessForce.UI.Events.Custom.ItemMaster;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
-    [EnableEvent("DORBEFEN_ManufacOrd")]
     partial class ManufacturingOrderEventHandler : ApplicationItemEvent
     {
         /// <summary>

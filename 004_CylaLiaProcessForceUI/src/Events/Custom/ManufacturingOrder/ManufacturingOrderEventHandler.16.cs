@@ -31,7 +31,6 @@ using CylaLia.ProcessForce.API.Queries.Query;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
-    [EnableEvent("DORBEFEN_ManufacOrd")]
     internal partial class ManufacturingOrderEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
     {
         private static void VisualisationResourceGrid(Form frm, Grid grd, XDocument mor)

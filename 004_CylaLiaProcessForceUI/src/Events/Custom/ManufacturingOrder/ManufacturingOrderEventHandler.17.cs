@@ -3,7 +3,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
     using CylaLia.Core.UI.Attributes;
     using CylaLia.Core.UI.Events;
 
-    [EnableEvent("DORBEFEN_ManufacOrd")]
     partial class ManufacturingOrderEventHandler : ApplicationItemEvent
     {
         /// <summary>

@@ -18,7 +18,6 @@ using System.Linq;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
-    [EnableEvent("DORBEFEN_ManufacOrd")]
     internal partial class ManufacturingOrderEventHandler : ApplicationItemEvent
     {
         public override void OnClickBefore(string FormUID, ref PItemEvent itemEvent)

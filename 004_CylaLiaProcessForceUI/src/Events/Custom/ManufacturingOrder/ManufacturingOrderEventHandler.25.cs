@@ -14,7 +14,6 @@ using CylaLia.Core.Connection;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
-    [EnableEvent("DORBEFEN_ManufacOrd")]
     partial class ManufacturingOrderEventHandler : ApplicationItemEvent
     {
         /// <summary>

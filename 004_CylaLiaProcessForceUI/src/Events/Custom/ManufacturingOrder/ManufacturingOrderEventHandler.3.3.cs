@@ -27,7 +27,6 @@ using CylaLia.ProcessForce.UI.Events.Custom.ReceiptFromProduction.EventHandlers;
 using CylaLia.Core.ValueTable;
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
-    [EnableEvent("DORBEFEN_ManufacOrd")]
     partial class ManufacturingOrderEventHandler : ApplicationItemEvent
     {
         /// <summary>

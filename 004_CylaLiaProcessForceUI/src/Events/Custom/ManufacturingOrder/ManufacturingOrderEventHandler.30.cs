@@ -57,7 +57,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
     /// <summary>
     /// Events are raised for this handler only for the manufacturing order form type named here.
     /// </summary>
-    [EnableEvent("DORBEFEN_ManufacOrd")]
     internal partial class ManufacturingOrderEventHandler : ApplicationItemEvent
     {
         public override void OnMatrixLinkPressedBefore(string FormUID, ref PItemEvent itemEvent)

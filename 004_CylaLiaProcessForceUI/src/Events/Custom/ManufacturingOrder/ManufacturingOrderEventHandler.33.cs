@@ -15,7 +15,6 @@ using SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
-    [EnableEvent("DORBEFEN_ManufacOrd")]
     internal partial class ManufacturingOrderEventHandler : ApplicationItemEvent
     {
         public static Dictionary<string, int> ResourceColumnsIndexes

@@ -21,7 +21,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
     using CylaLia.Core.UI.Events.SAPEvents;
     using CylaLia.Core.UI.Tools.DataSelector;
     using CylaLia.Core.DataBinding;
-    [EnableEvent("DORBEFEN_ManufacOrd")]
     internal partial class ManufacturingOrderEventHandler : ApplicationItemEvent
     {
         /// <summary>

@@ -35,7 +35,6 @@ using CylaLia.ProcessForce.UI.Forms.Custom.DataSelector;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
-    [EnableEvent(ManufacturingOrderTypes.ObjectId)]
     partial class ManufacturingOrderEventHandler : ApplicationItemEvent
     {
         public override void OnFormDataLoadBefore(string FormUID, ref PItemEvent itemEvent)

@@ -43,7 +43,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
     /// <summary>
     /// This handler receives item events only for the manufacturing order object.
     /// </summary>
-    [EnableEvent(UDOName.ManufactureOrder)]
     internal partial class ManufacturingOrderEventHandler : ApplicationItemEvent
     {
         private void OpenSelectDistributionRuleForm(string cflUID, int row, string ParentForm, ref PItemEvent itemEvent)

@@ -18,7 +18,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                                     For example: UDO Form Close menu Event FIRES. However DI Objects Close Event DOES NOT. Document Close Events Is UDO hence PF.UDO should fire. However DI Objects will not. 
                                      Another distiction is DI Event fires which creates problems as you require additional handling of DI.
                                     */
-    [EnableEvent("DORBEFEN_ManufacOrd")]
     internal partial class ManufacturingOrderEventHandler : ApplicationItemEvent
     {
         internal static void OperationMatrixSelectionChanging(SAPbouiCOM.Form form, bool SaveCurentValues = true)

@@ -68,7 +68,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
     /// <summary>
     /// Enables event <c>Manufacturing Order</c>
     /// </summary>
-    [EnableEvent("DORBEFEN_ManufacOrd")]
     internal partial class ManufacturingOrderEventHandler : ApplicationItemEvent
     {
 

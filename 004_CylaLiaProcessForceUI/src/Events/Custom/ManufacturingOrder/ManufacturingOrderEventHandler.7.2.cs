@@ -25,7 +25,6 @@ using CylaLia.ProcessForce.Planner;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
-    [EnableEvent("DORBEFEN_ManufacOrd")]
     internal partial class ManufacturingOrderEventHandler : ApplicationItemEvent
     {
         internal static void FillDynamiclyResourceGrid(ref XDocument dt)

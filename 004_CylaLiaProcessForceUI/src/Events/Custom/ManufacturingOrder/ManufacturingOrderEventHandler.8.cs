@@ -12,7 +12,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
     using CylaLia.ProcessForce.UI.Forms.QualityControlPath;
     using CylaLia.ProcessForce.API.Queries;
     
-    [EnableEvent("DORBEFEN_ManufacOrd")]
     partial class ManufacturingOrderEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
     {
         /// <summary>

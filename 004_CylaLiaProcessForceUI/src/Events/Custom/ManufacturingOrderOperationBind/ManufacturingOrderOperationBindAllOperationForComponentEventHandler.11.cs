@@ -23,7 +23,6 @@ using UniqueIDType = CylaLia.Core.UI.Attributes.UniqueIDType;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
 {
-    [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_MOOBREP")]
     partial class ManufacturingOrderOperationBindAllOperationForComponentEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
     {
         /// <summary>

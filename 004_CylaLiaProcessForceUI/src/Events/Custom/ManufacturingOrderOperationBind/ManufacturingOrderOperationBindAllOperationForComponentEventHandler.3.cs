@@ -19,7 +19,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
     using CylaLia.Core.UI.Events.Enumerators;
     using SAPbouiCOM;
 
-    [EnableEvent("DORBEFEN_MOOBREP")]
     internal partial class ManufacturingOrderOperationBindAllOperationForComponentEventHandler : ApplicationItemEvent
     {
         public override void OnValidateBefore(string FormUID, ref PItemEvent itemEvent)

@@ -8,7 +8,6 @@ using DataTable = SAPbouiCOM.DataTable;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
 {
-    [EnableEvent("DORBEFEN_MOOBREP")]
     partial class ManufacturingOrderOperationBindAllOperationForComponentEventHandler : ApplicationItemEvent
     {
         /// <summary>

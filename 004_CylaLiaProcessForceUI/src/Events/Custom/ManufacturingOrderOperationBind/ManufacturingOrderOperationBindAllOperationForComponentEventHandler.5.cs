@@ -12,7 +12,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
     /// <summary>
     /// Handles item events only for forms of type DORBEFEN_MOOBREP.
     /// </summary>
-    [EnableEvent("DORBEFEN_MOOBREP")]
     internal partial class ManufacturingOrderOperationBindAllOperationForComponentEventHandler : ApplicationItemEvent
     {
         private void SetUdoToFormDataHolder(Form currentForm, dynamic udo)

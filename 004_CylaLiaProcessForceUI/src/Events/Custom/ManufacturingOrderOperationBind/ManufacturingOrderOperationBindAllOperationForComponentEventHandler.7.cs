@@ -13,7 +13,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
     /// Registers this handler for the operation-bind report form type; HandleEvent repeats the same
     /// form-type check at dispatch time.
     /// </summary>
-    [EnableEvent("DORBEFEN_MOOBREP")]
     internal partial class ManufacturingOrderOperationBindAllOperationForComponentEventHandler : ApplicationItemEvent
     {
         public override void OnMatrixLinkPressedBefore(String FormUID, ref PItemEvent itemEvent)

@@ -7,7 +7,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
     /// <summary>
     /// Handler only runs for the form type registered here.
     /// </summary>
-    [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_MOOBREP")]
     internal partial class ManufacturingOrderOperationBindAllOperationForComponentEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
     {
         private sealed class OperationFilter

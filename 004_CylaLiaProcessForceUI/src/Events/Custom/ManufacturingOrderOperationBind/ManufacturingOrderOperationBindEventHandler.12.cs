@@ -8,7 +8,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind 
   using CylaLia.ProcessForce.UI;
   
 
-  [EnableEvent("DORBEFEN_MOROpBind")]
   internal partial class ManufacturingOrderOperationBindEventHandler : ApplicationItemEvent {
     /// <summary>
     /// Updates the time-calculation flag of the matching input/output row in the order held for

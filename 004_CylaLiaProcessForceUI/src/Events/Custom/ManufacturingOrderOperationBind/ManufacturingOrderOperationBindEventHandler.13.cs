@@ -19,7 +19,6 @@ using CylaLia.Core.Translations;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
 {
-    [EnableEvent("DORBEFEN_MOROpBind")]
     partial class ManufacturingOrderOperationBindEventHandler : ApplicationItemEvent
     {
         private void ClarSelectedOutItems(Form form)

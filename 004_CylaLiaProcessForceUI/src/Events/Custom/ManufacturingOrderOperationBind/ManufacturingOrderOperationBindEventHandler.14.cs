@@ -12,7 +12,6 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
 {
-    [EnableEvent("DORBEFEN_MOROpBind")]
     partial class ManufacturingOrderOperationBindEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
     {
         /// <summary>

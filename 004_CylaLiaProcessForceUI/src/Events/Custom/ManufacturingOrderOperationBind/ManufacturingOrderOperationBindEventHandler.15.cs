@@ -15,7 +15,6 @@ using CylaLia.ProcessForce.API.Enumerators;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
 {
-    [EnableEvent("DORBEFEN_MOROpBind")]
     partial class ManufacturingOrderOperationBindEventHandler : ApplicationItemEvent
     {
         /// <summary>

@@ -32,7 +32,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
     /// <summary>
     /// Binds this handler to the item events of the DORBEFEN_MOROpBind form type.
     /// </summary>
-    [EnableEvent("DORBEFEN_MOROpBind")]
     internal partial class ManufacturingOrderOperationBindEventHandler : ApplicationItemEvent
     {
         /// <summary>

@@ -11,7 +11,6 @@ using System.Linq;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
 {
-    [EnableEvent("DORBEFEN_MOROpBind")]
     [Log(AttributeExclude = true)]
     internal partial class ManufacturingOrderOperationBindEventHandler : ApplicationItemEvent
     {

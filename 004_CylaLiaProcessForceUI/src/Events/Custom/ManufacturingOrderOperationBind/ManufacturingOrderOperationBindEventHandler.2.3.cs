@@ -29,7 +29,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
     /// Handles item events only for forms of type "DORBEFEN_MOROpBind", where the user picks an
     /// operation, a direction and an item and edits the property conditions of that item.
     /// </summary>
-    [EnableEvent("DORBEFEN_MOROpBind")]
     partial class ManufacturingOrderOperationBindEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
     {
         /// <summary>

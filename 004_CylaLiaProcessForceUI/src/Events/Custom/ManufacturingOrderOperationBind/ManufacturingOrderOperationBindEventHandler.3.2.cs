@@ -22,7 +22,6 @@ using XmlHelper = CylaLia.ProcessForce.API.UI.XmlHelper;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
 {
-    [EnableEvent("DORBEFEN_MOROpBind")]
     partial class ManufacturingOrderOperationBindEventHandler : ApplicationItemEvent
     {
         private void OperationGridSelectionChanged(Form frm)

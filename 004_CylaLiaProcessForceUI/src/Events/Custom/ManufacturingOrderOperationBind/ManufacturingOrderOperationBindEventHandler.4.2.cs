@@ -13,7 +13,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
     using SAPbouiCOM;
     using System.Linq;
 
-    [EnableEvent("DORBEFEN_MOROpBind")]
     internal partial class ManufacturingOrderOperationBindEventHandler : ApplicationItemEvent
     {
         /// <summary>

@@ -13,7 +13,6 @@ using System.Linq;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
 {
-    [EnableEvent("DORBEFEN_MOROpBind")]
     partial class ManufacturingOrderOperationBindEventHandler : ApplicationItemEvent
     {
 

@@ -17,7 +17,6 @@ using System.Linq;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderRelations
 {
-    [EnableEvent("DORBEFEN_MORRel")]
     internal partial class ManufacturingOrderRelationsContextMenuEventHandler : ApplicationContextMenuEvent
     {
         public override void OnMenuClickBefore(ref PMenuEvent menuEvent, bool BubbleEvent)

@@ -3,7 +3,6 @@ using CylaLia.Core.UI.Events;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderRelations
 {
-    [EnableEvent("DORBEFEN_MORRel")]
     internal partial class ManufacturingOrderRelationsContextMenuEventHandler : ApplicationContextMenuEvent
     {
         public ManufacturingOrderRelationsContextMenuEventHandler()

@@ -9,7 +9,6 @@ using System.Collections.Generic;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderRelations
 {
-    [EnableEvent("DORBEFEN_MORRel")]
     partial class ManufacturingOrderRelationsEventHandler : ApplicationItemEvent
     {
         /// <summary>

@@ -3,7 +3,6 @@ using CylaLia.Core.UI.Attributes;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderRelations
 {
-    [EnableEvent("DORBEFEN_MORRel")]
     partial class ManufacturingOrderRelationsEventHandler : Core.UI.Events.ApplicationItemEvent
     {
         /// <summary>

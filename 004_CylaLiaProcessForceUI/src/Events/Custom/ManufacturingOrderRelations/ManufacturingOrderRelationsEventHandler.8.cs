@@ -17,7 +17,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderRelations
     /// The screen type string passed to EnableEvent ties this handler to that screen; if it differs
     /// from the screen's registered type, events raised there are not routed here.
     /// </summary>
-    [EnableEvent("DORBEFEN_MORRel")]
     internal partial class ManufacturingOrderRelationsEventHandler : ApplicationItemEvent
     {
         /// <summary>

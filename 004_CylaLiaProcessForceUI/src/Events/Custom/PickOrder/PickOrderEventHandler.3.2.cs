@@ -8,7 +8,6 @@ using CylaLia.ProcessForce.UI.Tools.Item.BarcodeScanner;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
 {
-    [EnableEvent("DORBEFEN_PickOrder")]
     internal partial class PickOrderEventHandler : ApplicationItemEvent
     {
         #region OnBeforeAddEvent

@@ -42,7 +42,6 @@ using CylaLia.Core;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
 {
-    [EnableEvent("DORBEFEN_PickReceipt")]
     internal partial class PickReceiptEventHandler : ApplicationItemEvent
     {
         #region ctor

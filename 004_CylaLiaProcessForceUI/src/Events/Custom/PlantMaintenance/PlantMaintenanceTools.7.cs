@@ -10,7 +10,6 @@ using System.Collections.Generic;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance
 {
-    [Log(AttributeExclude = true)]
     internal partial class PlantMaintenanceTools
     {
         [ExtremelyVerbose()]

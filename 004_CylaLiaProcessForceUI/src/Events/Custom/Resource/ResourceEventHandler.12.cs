@@ -21,7 +21,6 @@ using System.Linq;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
 {
-    [EnableEvent("DORBEFEN_Resource")]
 
     internal partial class ResourceEventHandler : ApplicationItemEvent
     {

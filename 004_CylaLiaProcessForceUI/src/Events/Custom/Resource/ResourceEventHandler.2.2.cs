@@ -19,7 +19,6 @@ using SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
 {
-    [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_Resource")]
     partial class ResourceEventHandler : ApplicationItemEvent
     {
         /// <summary>

@@ -12,7 +12,6 @@ using CylaLia.ProcessForce.UI.Queries;
 using CylaLia.ProcessForce.API.Documents.Resource;
 namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
 {
-	[EnableEvent("DORBEFEN_Resource")]
 	internal partial class ResourceEventHandler : ApplicationItemEvent
 	{
 		public override void OnDoubleClickBefore(string FormUID, ref PItemEvent itemEvent)

@@ -24,7 +24,6 @@ using CylaLia.ProcessForce.API.Core.Services.DataSource;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
 {
-    [EnableEvent("DORBEFEN_Resource")]
     partial class ResourceEventHandler : ApplicationItemEvent
     {
         public override void OnComboSelectAfter(string FormUID, ref PItemEvent itemEvent)

@@ -8,7 +8,6 @@ using System.Collections.Generic;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
 {
-    [EnableEvent(ProcessForceItems.DORBEFEN_Resource.Name)]
     partial class ResourceEventHandler : ApplicationItemEvent
     {
         /// <summary>

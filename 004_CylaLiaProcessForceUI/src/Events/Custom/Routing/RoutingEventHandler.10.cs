@@ -8,7 +8,6 @@ using System.Linq;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
 {
-    [EnableEvent("DORBEFEN_Routing")]
     internal partial class RoutingEventHandler : ApplicationItemEvent
     {
         private Dictionary<string, string> GetRoutingOperationNames(IEnumerable<IRoutingOperations> routingOperations)

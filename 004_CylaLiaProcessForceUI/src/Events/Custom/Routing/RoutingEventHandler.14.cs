@@ -30,7 +30,6 @@ using RoutingDocument = CylaLia.ProcessForce.API.Documents.Routing.Routing;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
 {
-    [EnableEvent("DORBEFEN_Routing")]
     partial class RoutingEventHandler : ApplicationItemEvent
     {
 

@@ -19,7 +19,6 @@ using CylaLia.ProcessForce.API.Documents;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
 {
-    [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_Routing")]
     partial class RoutingEventHandler : ApplicationItemEvent
     {
         private string getOcrFieldName (string CFLUID)

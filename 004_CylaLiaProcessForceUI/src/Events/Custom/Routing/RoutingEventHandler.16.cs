@@ -5,7 +5,6 @@ using CylaLia.Core.UI.Tools;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
 {
-    [EnableEvent("DORBEFEN_Routing")]
     internal partial class RoutingEventHandler : ApplicationItemEvent
     {
         static RoutingEventHandler()

@@ -10,7 +10,6 @@ using CylaLia.Core.DI.Database;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
 {
-    [EnableEvent("DORBEFEN_Routing")]
     partial class RoutingEventHandler: ApplicationItemEvent
     {
         /// <summary>

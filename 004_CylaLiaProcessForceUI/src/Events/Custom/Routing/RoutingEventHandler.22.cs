@@ -13,7 +13,6 @@ using CylaLia.Core.DI.Database;
 using CylaLia.Core.DI;
 using CylaLia.ProcessForce.API.Tools;
 
-[EnableEvent("DORBEFEN_Routing")]
 internal partial class RoutingEventHandler : ApplicationItemEvent 
 {
     public RoutingEventHandler()

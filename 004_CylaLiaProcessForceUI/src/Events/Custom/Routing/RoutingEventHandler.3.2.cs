@@ -14,7 +14,6 @@ using CylaLia.ProcessForce.API.Variables;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
 {
-	[CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_Routing")]
 	partial class RoutingEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
 	{
 		public static void ResourcesRowChanged(SAPbouiCOM.Form frm, int rownum, bool freeze = true)

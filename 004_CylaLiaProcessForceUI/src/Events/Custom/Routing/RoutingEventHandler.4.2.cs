@@ -13,7 +13,6 @@ using CylaLia.Core.Translations;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
 {
-    [EnableEvent("DORBEFEN_Routing")]
     partial class RoutingEventHandler : ApplicationItemEvent
     {
         public override void OnDataSelectionAfter(string FormUID, DataSelectotEventArgs evargs)

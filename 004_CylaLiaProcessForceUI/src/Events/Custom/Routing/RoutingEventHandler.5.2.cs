@@ -15,7 +15,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
     using SAPbouiCOM;
     using System.Collections.Generic;
 
-    [EnableEvent("DORBEFEN_Routing")]
     internal partial class RoutingEventHandler : ApplicationItemEvent
     {
         /// <summary>

@@ -23,7 +23,6 @@ using CylaLia.Core.UI.Events.Custom;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
 {
-    [EnableEvent("DORBEFEN_Routing")]
     partial class RoutingEventHandler : ApplicationItemEvent
     {
         /// <summary>

@@ -3,7 +3,6 @@ using CylaLia.Core.UI.Events;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
 {
-    [EnableEvent(FormTypeEx: "DORBEFEN_Routing")]
     partial class RoutingEventHandler : ApplicationItemEvent
     {
         #region Validation

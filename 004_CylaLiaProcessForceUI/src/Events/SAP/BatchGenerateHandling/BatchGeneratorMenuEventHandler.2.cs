@@ -9,7 +9,6 @@ using CylaLia.Core.UI.Tools.Converters;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.BatchGenerateHandling
 {
-    [EnableEvent]
     public partial class BatchGeneratorMenuEventHandler : ApplicationContextMenuEvent
     {
         internal static void ObtainBatchInformations(Form frm)

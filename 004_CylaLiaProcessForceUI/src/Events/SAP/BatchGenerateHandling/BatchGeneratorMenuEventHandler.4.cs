@@ -8,7 +8,6 @@ using SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.BatchGenerateHandling
 {
-    [EnableEvent]
     public partial class BatchGeneratorMenuEventHandler : ApplicationContextMenuEvent
     {
         List<BatchGenerateItem> GeneateDocumentBatchInformation(Form frm)

@@ -7,7 +7,6 @@ using System;
 using System.Collections.Generic;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.BatchGenerateHandling {
-    [EnableEvent]
     public partial class BatchGeneratorMenuEventHandler : ApplicationContextMenuEvent {
         /// <summary>
         /// Builds one entry per matrix row whose item is serial-managed; rows with an empty item

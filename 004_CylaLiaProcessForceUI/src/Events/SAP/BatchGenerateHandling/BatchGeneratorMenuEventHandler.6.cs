@@ -27,7 +27,6 @@ using System.IO;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.BatchGenerateHandling
 {
-    [EnableEvent(EventsEnum.MenuEventsAfter)]
     public partial class BatchGeneratorMenuEventHandler : ApplicationContextMenuEvent
     {
         private Form OpenBatchForm(Form frm, int firstBatNum)

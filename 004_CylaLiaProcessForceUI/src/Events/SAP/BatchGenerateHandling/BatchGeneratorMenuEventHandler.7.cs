@@ -21,7 +21,6 @@ using CylaLia.Core.DI.Forms;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.BatchGenerateHandling
 {
-    [EnableEvent]
     public partial class BatchGeneratorMenuEventHandler : ApplicationContextMenuEvent
     {
         /// <summary>

@@ -22,7 +22,6 @@ using CylaLia.Core.Components;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.BatchGenerateHandling
 {
-    [EnableEvent]
     public partial class BatchGeneratorMenuEventHandler : ApplicationContextMenuEvent
     {
 

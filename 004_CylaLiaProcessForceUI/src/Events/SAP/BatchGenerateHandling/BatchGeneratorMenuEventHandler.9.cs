@@ -31,7 +31,6 @@ using System.Net.Http;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.BatchGenerateHandling
 {
-    [EnableEvent]
     public partial class BatchGeneratorMenuEventHandler : ApplicationContextMenuEvent
     {
         /// <summary>

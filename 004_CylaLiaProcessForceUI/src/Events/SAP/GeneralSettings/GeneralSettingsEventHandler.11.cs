@@ -28,7 +28,6 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
     /// <summary>
     /// Handles events for form type 138.
     /// </summary>
-    [EnableEvent("138")]
     internal partial class GeneralSettingsEventHandler : ApplicationItemEvent
     {
         /// <summary>

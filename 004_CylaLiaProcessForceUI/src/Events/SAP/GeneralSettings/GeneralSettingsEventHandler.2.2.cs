@@ -12,7 +12,6 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
     /// The handler applies only to form type "138", and SetControls checks TypeEx again before it
     /// changes any layout.
     /// </summary>
-    [EnableEvent("138")]
     internal partial class GeneralSettingsEventHandler : ApplicationItemEvent
     {
         /// <summary>

@@ -15,7 +15,6 @@ using CylaLia.Core.DI.Tools;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
 {
-    [EnableEvent(MenuUID: "138")]
     partial class GeneralSettingsEventHandler : ApplicationItemEvent
     {
         /// <summary>

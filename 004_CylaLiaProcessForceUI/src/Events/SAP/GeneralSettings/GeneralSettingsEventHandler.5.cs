@@ -6,7 +6,6 @@ using SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
 {
-    [EnableEvent("138")]
     internal partial class GeneralSettingsEventHandler : ApplicationItemEvent
     {
         public override void OnChooseFromListAfter(string FormUID, ref PItemEvent itemEvent)

@@ -18,7 +18,6 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
     /// The handler is registered for form type "138" only, so every item ID below must exist on
     /// that form.
     /// </summary>
-    [EnableEvent("138")]
     partial class GeneralSettingsEventHandler : ApplicationItemEvent
     {
         /// <summary>

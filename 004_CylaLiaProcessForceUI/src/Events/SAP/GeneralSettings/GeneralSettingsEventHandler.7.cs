@@ -12,7 +12,6 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
     /// <summary>
     /// The handler is bound to the item events of form type 138.
     /// </summary>
-    [EnableEvent("138")]
     partial class GeneralSettingsEventHandler : ApplicationItemEvent
     {
         /// <summary>

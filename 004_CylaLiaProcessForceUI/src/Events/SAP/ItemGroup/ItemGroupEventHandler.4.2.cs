@@ -8,7 +8,6 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemGroup
   /// Subscribes this handler to the form type "63"; the overrides below are invoked only for that
   /// form type.
   /// </summary>
-  [EnableEvent("63")]
   internal partial class ItemGroupEventHandler : ApplicationItemEvent
   {
     /// <summary>

@@ -4,7 +4,6 @@ using CylaLia.ProcessForce.UI.DataForms.SAP;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
 {
-    [EnableEvent("-392")]
     internal partial class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
     {
         public override void OnMatrixCollapsePressedBefore(string FormUID, ref PItemEvent itemEvent)

@@ -13,7 +13,6 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
     /// Binds this handler to the system form type "-392", the side form holding user-defined fields
     /// for journal entries; each event on it is forwarded to the parent journal entry form.
     /// </summary>
-    [EnableEvent("-392")]
     internal partial class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
     {
         public override void OnMenuClickAfter(string FormUID, ref PItemEvent itemEvent)

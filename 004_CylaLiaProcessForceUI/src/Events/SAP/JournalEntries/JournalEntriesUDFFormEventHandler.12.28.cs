@@ -8,7 +8,6 @@ using CylaLia.Core.UI.Menu;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
 {
-    [EnableEvent("-392")]
     internal partial class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
     {
         public override void OnRightClickBefore(string FormUID, ref PItemEvent itemEvent)

@@ -5,7 +5,6 @@ using SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
 {
-    [EnableEvent("-392")]
     partial class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
     {
         /// <summary>

@@ -4,7 +4,6 @@ using CylaLia.Core.UI.Events;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
 {
-    [EnableEvent("-392")]
     partial class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
     {
         /// <summary>

@@ -18,7 +18,6 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
         /// Each override below is empty, so the base ApplicationItemEvent handling for these data
         /// events never runs on this form.
         /// </summary>
-        [EnableEvent("-392")]
         partial class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
         {
               /// <summary>

@@ -12,7 +12,6 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
     /// The handler receives events only for the form type named in this attribute; changing the
     /// string stops these overrides from being called for this screen.
     /// </summary>
-    [EnableEvent("-392")]
     partial class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
     {
         /// <summary>

@@ -13,7 +13,6 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
     /// The attribute ties this handler to the form type given as its argument, so these overrides
     /// only run for that form.
     /// </summary>
-    [EnableEvent("-392")]
     internal partial class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
     {
         #region ApplicationItemEvent events

@@ -6,7 +6,6 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
     /// <summary>
     ///     The -392 form event handler.
     /// </summary>
-    [EnableEvent("-392")]
     internal partial class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
     {
         #region Public Methods and Operators

@@ -5,7 +5,6 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
     /// <summary>
     /// Events handler for UDF form.
     /// </summary>
-    [EnableEvent("-392")]
     partial class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
     {
         #region Key Down

@@ -6,7 +6,6 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
     /// <summary>
     /// Registers this handler only for form type -392.
     /// </summary>
-    [EnableEvent("-392")]
     partial class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
     {
         public override void OnGotFocusBefore(string FormUID, ref CylaLia.Core.UI.Events.PItemEvent itemEvent)

@@ -9,7 +9,6 @@ using System.Collections.Generic;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
 {
-    [EnableEvent("139")]
     internal partial class SalesOrderEventHandler : ApplicationItemEvent
     {
         /// <summary>

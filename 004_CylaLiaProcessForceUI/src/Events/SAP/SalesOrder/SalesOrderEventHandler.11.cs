@@ -17,7 +17,6 @@ using win = System.Windows;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
 {
-    [EnableEvent("139")]
     internal partial class SalesOrderEventHandler : ApplicationItemEvent
     {
 

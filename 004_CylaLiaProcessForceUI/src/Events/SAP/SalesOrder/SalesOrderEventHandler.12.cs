@@ -13,7 +13,6 @@ using PostSharp.Patterns.Diagnostics;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
 {
-    [EnableEvent("139")]
    [LogException]
     partial class SalesOrderEventHandler : ApplicationItemEvent
     {

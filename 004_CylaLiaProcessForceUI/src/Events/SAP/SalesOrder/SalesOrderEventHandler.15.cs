@@ -24,7 +24,6 @@ using CylaLia.ProcessForce.API;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
 {
-    [EnableEvent("139")]
     internal partial class SalesOrderEventHandler : ApplicationItemEvent
     {
         public SalesOrderEventHandler()

@@ -14,7 +14,6 @@ using CylaLia.ProcessForce.UI.Forms.SAP.SalesOrder;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
 {
-    [EnableEvent("139")]
     internal partial class SalesOrderEventHandler : ApplicationItemEvent
     {
         /// <summary>

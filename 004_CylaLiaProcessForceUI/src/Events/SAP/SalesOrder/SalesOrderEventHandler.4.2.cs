@@ -16,7 +16,6 @@ using CylaLia.Core.DI.Documents.UDO.Infrastructure;
 using CylaLia.Core.UI;
 namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
 {
-    [EnableEvent("139")]
     partial class SalesOrderEventHandler : ApplicationItemEvent
     {
         public override void OnChooseFromListAfter(string FormUID, ref PItemEvent itemEvent)

@@ -26,7 +26,6 @@ using SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
 {
-    [EnableEvent("139")] // Order
     internal partial class SalesOrderEventHandler : ApplicationItemEvent
     {
         #region ItemVisibility For Activity/Warehouse

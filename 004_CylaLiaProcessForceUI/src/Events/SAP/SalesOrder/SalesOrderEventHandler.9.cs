@@ -14,7 +14,6 @@ using CylaLia.ProcessForce.MRP;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
 {
-    [CylaLia.Core.UI.Attributes.EnableEvent("139")]
     internal partial class SalesOrderEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
     {
         public static List<ManufacturingOrderDataTransferer> GetAssignedManufacturingOrders(int salesOrderDocEntry)

@@ -17,7 +17,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
     /// The form type here must match the one checked in HandleEvent, or events are routed to this
     /// handler but then rejected.
     /// </summary>
-    [EnableEvent("DORBEFEN_OrdRec")]
     partial class OrderRecommendationEventHandler : ApplicationItemEvent
     {
 

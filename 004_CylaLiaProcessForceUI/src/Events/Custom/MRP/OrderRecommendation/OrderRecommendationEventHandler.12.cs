@@ -9,7 +9,6 @@ using CylaLia.ProcessForce.Tools.DataTransferers;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
 {
-    [EnableEvent("DORBEFEN_OrdRec")]
     internal partial class OrderRecommendationEventHandler : ApplicationItemEvent
     {
         /// <summary>

@@ -11,7 +11,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
     /// <summary>
     /// Handles item events only for the form type "DORBEFEN_OrdRec".
     /// </summary>
-    [EnableEvent("DORBEFEN_OrdRec")]
     internal partial class OrderRecommendationEventHandler : ApplicationItemEvent
     {
         [Log(AttributePriority = 2)]

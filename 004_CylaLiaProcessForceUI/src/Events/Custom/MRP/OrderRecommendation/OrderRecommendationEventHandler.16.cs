@@ -9,7 +9,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
     using CylaLia.ProcessForce.Tools.DataTransferers;
     using SAPbouiCOM;
 
-    [EnableEvent("DORBEFEN_OrdRec")]
     internal partial class OrderRecommendationEventHandler : ApplicationItemEvent
     {
         /// <summary>

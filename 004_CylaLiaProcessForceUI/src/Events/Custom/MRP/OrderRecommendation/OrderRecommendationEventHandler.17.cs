@@ -17,7 +17,6 @@ using CylaLia.Core;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
 {
-    [EnableEvent("DORBEFEN_OrdRec")]
     partial class OrderRecommendationEventHandler : ApplicationItemEvent
     {
         private void SetUnitPriceForProductionOrder(DataTable dataTable, int rowNo)

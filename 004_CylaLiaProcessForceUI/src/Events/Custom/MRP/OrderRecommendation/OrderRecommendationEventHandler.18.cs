@@ -5,7 +5,6 @@ using CylaLia.Core.UI.Tools;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
 {
-    [EnableEvent("DORBEFEN_OrdRec")]
     internal partial class OrderRecommendationEventHandler : ApplicationItemEvent
     {
         public void InitializeFormResizeInfo()

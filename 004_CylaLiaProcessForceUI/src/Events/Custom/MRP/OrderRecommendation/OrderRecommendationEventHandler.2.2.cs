@@ -15,7 +15,6 @@ using CylaLia.ProcessForce.Tools.Validators;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
 {
-    [EnableEvent(FORM_TYPE: "DORBEFEN_OrdRec")]
     internal partial class OrderRecommendationEventHandler : ApplicationItemEvent
     {
         /// <summary>

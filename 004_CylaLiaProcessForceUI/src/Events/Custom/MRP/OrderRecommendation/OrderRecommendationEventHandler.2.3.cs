@@ -13,7 +13,6 @@ using CylaLia.Core.DI;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
 {
-    [EnableEvent("DORBEFEN_OrdRec")]
     internal partial class OrderRecommendationEventHandler : ApplicationItemEvent
     {
         /// <summary>

@@ -27,7 +27,6 @@ using CylaLia.Core.SAP;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
 {
-	[EnableEvent("DORBEFEN_OrdRec")]
 	internal partial class OrderRecommendationEventHandler : ApplicationItemEvent
 	{
 		

@@ -13,7 +13,6 @@ using SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
 {
-    [EnableEvent("DORBEFEN_OrdRec")]
     internal partial class OrderRecommendationEventHandler : ApplicationItemEvent
     {
         /// <summary>

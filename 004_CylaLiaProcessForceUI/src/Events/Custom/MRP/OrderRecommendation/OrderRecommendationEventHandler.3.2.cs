@@ -23,7 +23,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
     /// <summary>
     /// Only events from forms of type DORBEFEN_OrdRec reach this handler.
     /// </summary>
-    [EnableEvent("DORBEFEN_OrdRec")]
     internal partial class OrderRecommendationEventHandler : ApplicationItemEvent
     {
         private OrderType GetOrderType(Form form, int rowNo)

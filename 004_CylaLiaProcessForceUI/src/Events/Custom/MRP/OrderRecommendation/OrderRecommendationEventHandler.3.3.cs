@@ -12,7 +12,6 @@ using System;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
 {
-    [EnableEvent("DORBEFEN_OrdRec")]
     partial class OrderRecommendationEventHandler : ApplicationItemEvent
     {
         public override void OnValidateBefore(string FormUID, ref PItemEvent itemEvent)

@@ -17,7 +17,6 @@ using CylaLia.ProcessForce.API.Documents.Work;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableItem
 {
-    [EnableEvent("DORBEFEN_MainItem")]
     partial class MaintainableItemEventHandler : ApplicationItemEvent
     {
         private sealed partial class AspectFilters

@@ -17,7 +17,6 @@ using System.Linq;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableItem
 {
-    [EnableEvent("DORBEFEN_MainItem")]
     internal partial class MaintainableItemEventHandler : ApplicationItemEvent
     {
         /// <summary>

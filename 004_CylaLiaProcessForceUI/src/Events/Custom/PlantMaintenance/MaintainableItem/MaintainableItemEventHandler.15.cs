@@ -14,7 +14,6 @@ using CylaLia.Core.UI;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableItem
 {
-    [EnableEvent("DORBEFEN_MainItem")]
     [ExtremeLoggingAspect]
     internal partial class MaintainableItemEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
     {

@@ -18,7 +18,6 @@ using CylaLia.ProcessForce.Tools;
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableItem
 {
     // ReSharper disable once CheckNamespace
-    [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_MainItem")]
 
     partial class MaintainableItemEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
     {

@@ -22,7 +22,6 @@ using CylaLia.Core.DI.Tools;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableItem
 {
-    [EnableEvent("DORBEFEN_MainItem")]
     partial class MaintainableItemEventHandler : ApplicationItemEvent
     {
         [Log]

@@ -20,7 +20,6 @@ using PMT = CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.PlantMaintena
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableItem
 {
-    [EnableEvent("DORBEFEN_MainItem")]
     internal partial class MaintainableItemEventHandler : ApplicationItemEvent
     {
         public override void OnChooseFromListBefore(string FormUID, ref PItemEvent itemEvent)

@@ -24,7 +24,6 @@ using CylaLia.ProcessForce.UI.Forms.Custom.DataSelector;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableItem
 {
-    [EnableEvent("DORBEFEN_MainItem")]
     internal partial class MaintainableItemEventHandler : ApplicationItemEvent
     {
         public override void OnComboSelectAfter(string FormUID, ref PItemEvent itemEvent)

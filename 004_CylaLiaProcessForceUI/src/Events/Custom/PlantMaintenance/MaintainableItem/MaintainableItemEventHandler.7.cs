@@ -15,7 +15,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
     /// The attribute ties this handler to the maintainable item form type, so the matrix and column
     /// IDs below are only matched on that form.
     /// </summary>
-    [EnableEvent("DORBEFEN_MainItem")]
     partial class MaintainableItemEventHandler : ApplicationItemEvent
     {
         /// <summary>

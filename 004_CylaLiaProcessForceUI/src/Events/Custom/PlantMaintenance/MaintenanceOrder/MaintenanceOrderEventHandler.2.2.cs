@@ -15,7 +15,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
     /// The handler is registered only for forms of type "DORBEFEN_MainOrd", the maintenance order
     /// form.
     /// </summary>
-    [EnableEvent("DORBEFEN_MainOrd")]
     internal partial class MaintenanceOrderEventHandler : ApplicationItemEvent
     {
         /// <summary>

@@ -7,7 +7,6 @@ using CylaLia.ProcessForce.UI.Events.Helpers;
 using CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintenanceOrder;
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrder
 {
-    [EnableEvent("DORBEFEN_MainOrd")]
     internal partial class MaintenanceOrderEventHandler : ApplicationItemEvent
     {
         public override void OnItemPressedAfter(string FormUID, ref PItemEvent itemEvent)

@@ -12,7 +12,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
     /// <summary>
     /// Handles item events only for the maintenance order form type.
     /// </summary>
-    [EnableEvent("DORBEFEN_MainOrd")]
     partial class MaintenanceOrderEventHandler : ApplicationItemEvent
     {
         /// <summary>

@@ -13,7 +13,6 @@ using System.Linq;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrder
 {
-    [EnableEvent("DORBEFEN_MainOrd")]
     internal partial class MaintenanceOrderEventHandler : ApplicationItemEvent
     {
         /// <summary>

@@ -30,7 +30,6 @@ using CylaLia.ProcessForce.API.Extensions;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrderTemplate
 {
-    [EnableEvent("DORBEFEN_MainOrdTmp")]  //EnableEvent(<Form_Type>)
     internal partial class MaintenanceOrderTemplateEventHandler : ApplicationItemEvent
     {
         private void OpenMOTemplatesDataSelector(string formUID, string cflUid, int rowNo, string initialValue)

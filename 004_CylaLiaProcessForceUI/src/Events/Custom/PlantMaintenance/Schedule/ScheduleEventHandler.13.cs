@@ -12,7 +12,6 @@ using CylaLia.Core.DI.Tools;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
 {
-    [EnableEvent("DORBEFEN_PMSchedule")]
     partial class ScheduleEventHandler : ApplicationItemEvent
     {
         /// <summary>

@@ -16,7 +16,6 @@ using System.Collections.Generic;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
 {
-    [EnableEvent("DORBEFEN_PMSchedule")]
     partial class ScheduleEventHandler : ApplicationItemEvent
     {
         public ScheduleEventHandler() : base()

@@ -12,7 +12,6 @@ using System;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
 {
-    [EnableEvent("DORBEFEN_PMSchedule")]
     partial class ScheduleEventHandler : Core.UI.Events.ApplicationItemEvent
     {
 

@@ -15,7 +15,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
     /// <summary>
     /// The handler runs only for forms of the UDO type named here.
     /// </summary>
-    [EnableEvent("DORBEFEN_PMSchedule")]
     internal partial class ScheduleEventHandler : ApplicationItemEvent
     {
         /// <summary>

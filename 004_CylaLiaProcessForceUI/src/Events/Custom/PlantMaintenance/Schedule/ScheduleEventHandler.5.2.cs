@@ -20,7 +20,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
     /// <summary>
     /// This handler runs only for events raised on the maintenance schedule form.
     /// </summary>
-    [EnableEvent("DORBEFEN_PMSchedule")]
     partial class ScheduleEventHandler : ApplicationItemEvent
     {
         /// <summary>

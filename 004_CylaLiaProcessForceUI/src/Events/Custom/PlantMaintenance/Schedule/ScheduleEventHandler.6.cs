@@ -24,7 +24,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
     /// The handler is registered only for the schedule form type, so other forms never reach these
     /// cases.
     /// </summary>
-    [EnableEvent("DORBEFEN_PMSchedule")]
     partial class ScheduleEventHandler : ApplicationItemEvent
     {
 

@@ -9,7 +9,6 @@ using System;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
 {
-    [EnableEvent("DORBEFEN_PMSchedule")]
     internal partial class ScheduleEventHandler : ApplicationItemEvent
     {
         /// <summary>

@@ -15,7 +15,6 @@ using SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest
 {
-    [EnableEvent("DORBEFEN_QCTest")]
     internal partial class QualityControlTestEventHandler : ApplicationItemEvent
     {
 

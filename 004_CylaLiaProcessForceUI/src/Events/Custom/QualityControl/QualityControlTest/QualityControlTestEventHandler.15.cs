@@ -22,7 +22,6 @@ using System.Linq;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest
 {
-    [EnableEvent(QualityControlTestForm.FormUID)]
     internal partial class QualityControlTestEventHandler : ApplicationItemEvent
     {
         public override void OnDoubleClickBefore(string FormUID, ref PItemEvent itemEvent)

@@ -24,7 +24,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
     /// Binds this handler to the form type for the quality control test document; events from other
     /// forms never reach it.
     /// </summary>
-    [EnableEvent("DORBEFEN_QCTest")]
     internal partial class QualityControlTestEventHandler : ApplicationItemEvent
     {
         #region ItemEvents

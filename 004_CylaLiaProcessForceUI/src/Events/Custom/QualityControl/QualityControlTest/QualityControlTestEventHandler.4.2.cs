@@ -18,7 +18,6 @@ using CylaLia.ProcessForce.UI.Events.Helpers;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest
 {
-    [EnableEvent("DORBEFEN_QCTest")]
     partial class QualityControlTestEventHandler : ApplicationItemEvent
     {
         private void CreateTransfer(

@@ -22,7 +22,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
     /// <summary>
     /// Handles item, menu and data-selection events only for forms of type DORBEFEN_QCTest.
     /// </summary>
-    [EnableEvent("DORBEFEN_QCTest")]
     partial class QualityControlTestEventHandler : ApplicationItemEvent
     {
         /// <summary>

@@ -27,7 +27,6 @@ using BoFormMode = SAPbouiCOM.BoFormMode;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest
 {
-    [EnableEvent("DORBEFEN_QCTest")]
     partial class QualityControlTestEventHandler : ApplicationItemEvent
     {
         private void OpenDataSelectorForSerials(string FormUID, PItemEvent itemEvent, ChooseFromListEvent cflEvent, IQualityControlTest2 udo, string initValue)

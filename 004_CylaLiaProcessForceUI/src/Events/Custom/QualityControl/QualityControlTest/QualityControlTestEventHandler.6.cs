@@ -14,7 +14,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
     /// <summary>
     /// The handler is attached only to forms of type "DORBEFEN_QCTest".
     /// </summary>
-    [EnableEvent("DORBEFEN_QCTest")]
     partial class QualityControlTestEventHandler : ApplicationItemEvent {
         public override void OnKeyDownBefore(string FormUID, ref PItemEvent itemEvent) {
             // Character 9 is Tab, so the handler only reacts to Ctrl+Tab; a plain Tab keeps moving

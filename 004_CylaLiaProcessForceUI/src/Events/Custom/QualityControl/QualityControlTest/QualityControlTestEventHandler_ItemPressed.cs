@@ -13,7 +13,6 @@ using CylaLia.Core.DI.Database;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest
 {
-    [EnableEvent("DORBEFEN_QCTest")]
     internal partial class QualityControlTestEventHandler : ApplicationItemEvent
     {
         /// <summary>

@@ -26,7 +26,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
     /// Registers this handler for forms of type DORBEFEN_TestPrcl; the other forms in the add-on do
     /// not reach these overrides.
     /// </summary>
-    [EnableEvent("DORBEFEN_TestPrcl")]
     internal partial class TestProtocolEventHandler : ApplicationItemEvent
     {
         public TestProtocolEventHandler()

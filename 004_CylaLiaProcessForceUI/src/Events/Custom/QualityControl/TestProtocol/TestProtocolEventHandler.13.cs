@@ -19,7 +19,6 @@ using System.Linq;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
 {
-    [EnableEvent("DORBEFEN_TestPrcl")]
     partial class TestProtocolEventHandler : ApplicationItemEvent
     {
         public override void OnMatrixLinkPressedBefore(string FormUID, ref PItemEvent itemEvent)

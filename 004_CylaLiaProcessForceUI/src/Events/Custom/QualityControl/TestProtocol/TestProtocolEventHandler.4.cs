@@ -14,7 +14,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
     using CylaLia.Core.UI.Events;
     using PostSharp.Patterns.Diagnostics;
 
-    [EnableEvent("DORBEFEN_TestPrcl")]
     [Log]
     internal partial class TestProtocolEventHandler : ApplicationItemEvent
     {

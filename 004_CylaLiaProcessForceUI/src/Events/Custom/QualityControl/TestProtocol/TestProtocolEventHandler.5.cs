@@ -20,7 +20,6 @@ using System.Linq;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
 {
-    [EnableEvent("DORBEFEN_TestPrcl")]
     partial class TestProtocolEventHandler : ApplicationItemEvent
     {
         #region OnValidateBefore

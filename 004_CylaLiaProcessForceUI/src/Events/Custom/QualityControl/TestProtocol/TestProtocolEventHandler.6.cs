@@ -19,7 +19,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
     /// <summary>
     /// Binds this handler to the test protocol form type, so only events from that form reach it.
     /// </summary>
-    [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_TestPrcl")]
     partial class TestProtocolEventHandler : ApplicationItemEvent
     {
         /// <summary>

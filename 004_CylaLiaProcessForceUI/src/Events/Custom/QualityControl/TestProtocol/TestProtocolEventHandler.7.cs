@@ -13,7 +13,6 @@ using System.Collections.Generic;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
 {
-    [EnableEvent("DORBEFEN_TestPrcl")]
     internal partial class TestProtocolEventHandler : ApplicationItemEvent
     {
         #region OnDataSelectionAfter

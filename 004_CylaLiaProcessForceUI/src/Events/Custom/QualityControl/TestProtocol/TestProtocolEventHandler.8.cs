@@ -19,7 +19,6 @@ using CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
 {
-    [EnableEvent("DORBEFEN_TestPrcl")]
     partial class TestProtocolEventHandler : ApplicationItemEvent
     {
         #region Operation class

@@ -4,7 +4,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
     using Core.UI.Events;
     using System;
 
-    [EnableEvent("DORBEFEN_QCTMulTsRs")]
     internal partial class MultipleTestResultsEventHandler : ApplicationItemEvent
     {
         private static string GetDataTableValue(SAPbouiCOM.Form form, string columnId, int rowNo)

@@ -9,7 +9,6 @@ using CylaLia.Core.UI.Events;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest.MultipleTestResults
 {
-    [EnableEvent("DORBEFEN_QCTMulTsRs")]
     internal partial class MultipleTestResultsEventHandler : ApplicationItemEvent
     {
         /// <summary>

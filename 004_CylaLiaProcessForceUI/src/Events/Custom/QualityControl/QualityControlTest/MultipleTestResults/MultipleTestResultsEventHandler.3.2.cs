@@ -13,7 +13,6 @@ using System.Text.RegularExpressions;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest.MultipleTestResults
 {
-    [EnableEvent("DORBEFEN_QCTMulTsRs")]
     internal partial class MultipleTestResultsEventHandler : ApplicationItemEvent
     {
         public override void OnClickBefore(string FormUID, ref PItemEvent itemEvent)

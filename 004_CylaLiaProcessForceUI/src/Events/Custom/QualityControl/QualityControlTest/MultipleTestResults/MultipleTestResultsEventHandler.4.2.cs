@@ -9,7 +9,6 @@ using System.Globalization;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest.MultipleTestResults
 {
-    [EnableEvent("DORBEFEN_QCTMulTsRs")]
     internal partial class MultipleTestResultsEventHandler : ApplicationItemEvent
     {
         internal static void SetStatistics(Form form, Matrix matrix, DataTable dataTable)

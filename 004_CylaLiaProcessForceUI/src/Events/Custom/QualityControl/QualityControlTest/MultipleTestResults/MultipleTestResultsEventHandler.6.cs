@@ -7,7 +7,6 @@ using SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest.MultipleTestResults
 {
-    [EnableEvent("DORBEFEN_QCTMulTsRs")]
     internal partial class MultipleTestResultsEventHandler : ApplicationItemEvent
     {
         internal static Statistics GetStatistics(Form form, Matrix matrix, DataTable dataTable)

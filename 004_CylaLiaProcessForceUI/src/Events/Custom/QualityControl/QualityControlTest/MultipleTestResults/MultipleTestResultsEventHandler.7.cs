@@ -13,7 +13,6 @@ using Conditions = SAPbouiCOM.Conditions;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest.MultipleTestResults
 {
-  [EnableEvent("DORBEFEN_QCTMulTsRs")]
   internal partial class MultipleTestResultsEventHandler : ApplicationItemEvent
   {
     private static void SetTransferCheckBox(Form form, bool isEqual)

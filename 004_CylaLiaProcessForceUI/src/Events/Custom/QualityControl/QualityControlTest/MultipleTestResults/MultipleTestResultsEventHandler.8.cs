@@ -7,7 +7,6 @@ using CylaLia.ProcessForce.API.Queries.QualityControl;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest.MultipleTestResults
 {
-    [EnableEvent("DORBEFEN_QCTMulTsRs")]
     internal partial class MultipleTestResultsEventHandler : ApplicationItemEvent
     {
         #region EvCFL

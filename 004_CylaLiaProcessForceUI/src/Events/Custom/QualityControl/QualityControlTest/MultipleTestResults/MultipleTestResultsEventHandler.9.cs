@@ -47,7 +47,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
     /// Binds this handler to the form type "DORBEFEN_QCTMulTsRs"; the handler has no effect on other
     /// forms.
     /// </summary>
-    [EnableEvent("DORBEFEN_QCTMulTsRs")]
     partial class MultipleTestResultsEventHandler : ApplicationItemEvent
     {
         /// <summary>
