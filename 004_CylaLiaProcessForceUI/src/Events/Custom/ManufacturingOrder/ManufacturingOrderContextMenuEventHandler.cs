@@ -29,5 +29,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
             rand = new Random();
             documentNumbers = new List<int>();
         }
+
+        internal sealed class SerialNumber
+        {
+        }
+
+        internal sealed class BatchNumber
+        {
+        }
     }
 }

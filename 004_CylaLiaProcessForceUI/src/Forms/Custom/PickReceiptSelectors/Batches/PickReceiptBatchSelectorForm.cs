@@ -137,6 +137,11 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickReceiptSelectors.Batches
                     }
                 }
             }
+
+            public class grdItems
+            { public grdItems() { } }
+            public class grdBatch
+            { public grdBatch() { } }
         }
 
         public class DataSources

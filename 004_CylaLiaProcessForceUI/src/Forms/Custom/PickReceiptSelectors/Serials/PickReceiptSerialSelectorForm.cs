@@ -139,6 +139,9 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickReceiptSelectors.Serials
                     }
                 }
             }
+
+            public class grdItems
+            { public grdItems() { } }
         }
 
         public class DataSources

@@ -652,6 +652,17 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.TemplateCheckpoi
             }
 
             #endregion
+
+            internal class Values
+            {
+                internal class Columns
+                {
+                }
+            }
+
+            internal class Remarks
+            {
+            }
         }
 
         internal class DataSources
@@ -689,6 +700,10 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.TemplateCheckpoi
             }
 
             #endregion
+
+            internal class Values
+            {
+            }
         }
 
         internal class ContextMenu
