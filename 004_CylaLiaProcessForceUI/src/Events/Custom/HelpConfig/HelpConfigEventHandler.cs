@@ -11,7 +11,6 @@ using CylaLia.Core.UI.Tools.DataSelector;
 using CylaLia.ProcessForce.UI.Events.Helpers;
 using CylaLia.ProcessForce.UI.Forms.Custom.DataSelector;
 using SAPbouiCOM;
-using CylaLia.Core.UI.Events.EventArguments;
 namespace CylaLia.ProcessForce.UI.Events.Custom.HelpConfig
 {
     [EnableEvent("DORBEFEN_HelpConfig")]
@@ -480,57 +479,5 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.HelpConfig
             }
         }
 
-        /// <summary>
-        /// Forms.Item throws when the form is no longer open, so a missing form simply ends the
-        /// handler.
-        /// </summary>
-        public override void OnDataSelectionAfter(string FormUid, SortedList<int, Dictionary<string, object>> data)
-        {
-            if (!string.IsNullOrEmpty(DataSelectorHolder.FormUid))
-            {
-                Form formData;
-                try
-                {
-                    formData = Connection.ConnectionHolder.Application.Forms.Item(FormUid);
-                }
-                catch
-                {
-                    return;
-                }
-                if (Connection.ConnectionHolder.Application.Forms.Item(FormUid).TypeEx != "DORBEFEN_HelpConfig")
-                    return;
-                try
-                {
-                    var itemsUniqueIdsDt = formData.DataSources.DataTables.Item("helpCfgDt");
-                    var itemsUniqueIdsMtx = formData.Items.Item("hlpFlsMtx").Specific as Matrix;
-                    itemsUniqueIdsMtx.FlushToDataSource();
-
-                    // Only the first selected row is used; an empty selection changes nothing but
-                    // still disposes the selector state.
-                    if (data.Count > 0 && data[data.Keys[0]].Count > 0)
-                    {
-
-                        // rowNo holds the 1-based row saved when the selector was opened, so
-                        // subtracting 1 gives the data table index.
-                        itemsUniqueIdsDt.SetValue("itmUIdCol", rowNo - 1, data[data.Keys[0]]["itmUidCol"]);
-
-                        itemsUniqueIdsMtx.LoadFromDataSource();
-
-                        AddNewRow(FormUid, rowNo);
-                    }
-                }
-                catch (Exception e)
-                {
-                    StatusBarTools.DisplayErrorMessage("DORBEFEN_HelpConfig_DataSelectorSelectionError", new object[] { e });
-                }
-                finally
-                {
-                    // Disposing both in finally clears the selector state even after an error, so
-                    // a stale selection cannot reach a later call.
-                    DataSelectorForm.Dispose();
-                    DataSelectorHolder.Dispose();
-                }
-            }
-        }
     }
 }

@@ -32,7 +32,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemGroup {
     /// Events are enabled for form type "63", the item group form, matching the HandleEvent filter.
     /// </summary>
     [CylaLia.Core.UI.Attributes.EnableEvent("63")]
-    internal partial class ItemGroupEventHandler : ApplicationItemEvent {
+    internal class ItemGroupEventHandler : ApplicationItemEvent {
         public ItemGroupEventHandler() {
             ItemsToValidate = new List<string>();
         }

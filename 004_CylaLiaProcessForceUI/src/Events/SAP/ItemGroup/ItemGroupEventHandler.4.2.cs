@@ -8,7 +8,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemGroup
   /// Subscribes this handler to the form type "63"; the overrides below are invoked only for that
   /// form type.
   /// </summary>
-  internal partial class ItemGroupEventHandler : ApplicationItemEvent
+  [EnableEvent("63")]
+  internal class ItemGroupEventHandler : ApplicationItemEvent
   {
     /// <summary>
     /// Each override has an empty body, so the event passes through unchanged.
