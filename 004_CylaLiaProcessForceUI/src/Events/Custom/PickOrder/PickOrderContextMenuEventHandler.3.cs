@@ -17,8 +17,6 @@ using CylaLia.ProcessForce.API.Tools;
 using CylaLia.ProcessForce.API.Queries;
 using CylaLia.ProcessForce.UI.Forms.Custom.PickOrderMessanger;
 using CylaLia.ProcessForce.UI.Forms.Custom.DataSelector;
-using CylaLia.Core.DI.Documents;
-using CylaLia.Core.UI.Tools;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
 {
@@ -703,24 +701,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                                                            Translation.GetTranslatedMessage("DORBEFEN_DataSelectorSubstitutes_SubstituteReqQty") };
 
             DataSelectorForm.OpenForm(itemEvent.CurrentForm.UniqueID, itemEvent.CurrentForm.TypeEx, cflId, true, "",0);
-        }
-
-        /// <summary>
-        /// Returns the id from the helper as a string. The date passed in is forwarded to the
-        /// helper for the series lookup.
-        /// </summary>
-        public string getDefSeries(string docType, int branch = 0, DateTime? specificDateTime = null)
-        {
-            try
-            {
-                int defaultSeries = 0;
-                int defSerId = DocumentsHelper.GetDefaultSeriesForDocument(ConnectionHolder.GetCompany(String.Empty), docType, ref defaultSeries, specificDateTime);
-                return defSerId.ToString();
-            }
-            catch
-            {
-                throw;
-            }
         }
     }
 }
