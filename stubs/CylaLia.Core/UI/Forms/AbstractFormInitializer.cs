@@ -13,7 +13,7 @@ using SAPbouiCOM;
 
 namespace CylaLia.Core.UI.Forms
 {
-    public abstract partial class AbstractFormInitializer
+    public abstract partial class AbstractFormInitializer : IFormInitializer
     {
         private static int formCounter;
 
@@ -50,11 +50,12 @@ namespace CylaLia.Core.UI.Forms
         {
         }
 
-        /// <summary>Loads the form from the XML file (a path relative to the program's folder) and initializes it.</summary>
-        public virtual Form LoadForm(string xmlFile)
+        /// <summary>Loads the form from the given form XML, or from the initializer's XML file when none is given, and initializes it.</summary>
+        public virtual Form LoadForm(string xmlString = null)
         {
             XmlDocument document = new XmlDocument();
-            document.Load(FullPath(xmlFile));
+            if (xmlString == null) document.Load(FullPath(XmlPath));
+            else document.LoadXml(xmlString);
             ReplacePartOfXml(ref document);
 
             string uid = null;
@@ -76,9 +77,10 @@ namespace CylaLia.Core.UI.Forms
             return form;
         }
 
-        public Form LoadForm()
+        /// <summary>Loads the form as LoadForm does, for a caller that closes it when done.</summary>
+        public Form LoadFormDisposable()
         {
-            return LoadForm(XmlPath);
+            return LoadForm();
         }
 
         /// <summary>A path under the program's folder; both slash kinds are accepted.</summary>

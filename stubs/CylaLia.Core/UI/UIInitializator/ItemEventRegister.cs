@@ -4,7 +4,9 @@
 // each form type.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Xml;
 using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.Licencing;
@@ -63,12 +65,12 @@ namespace CylaLia.Core.UI.UIInitializator
         /// <summary>A click on a [LoadForm] menu entry: after the licence check, the form opens. False stops the client's own action.</summary>
         internal static bool OnMenuEvent(MenuEvent pVal)
         {
-            if (!pVal.BeforeAction || !byMenu.TryGetValue(pVal.MenuUID, out FormRegistration registration)) return true;
+            if (!pVal.BeforeAction || !byMenu.ContainsKey(pVal.MenuUID)) return true;
             Application application = ConnectionHolder.Application;
             try
             {
-                LicenceManager.CheckLicence(registration.Attribute.Licences);
-                OpenForm(registration.Initializer, application);
+                FormDispatcher.ValidateLicence(pVal.MenuUID);
+                FormDispatcher.Dispatch(pVal.MenuUID).LoadForm();
             }
             catch (Exception ex)
             {
@@ -78,11 +80,31 @@ namespace CylaLia.Core.UI.UIInitializator
             return false;
         }
 
-        /// <summary>Creates the initializer and loads its form; what a menu click does once the licence check has passed.</summary>
-        public static Form OpenForm(Type initializerType, Application application)
+        /// <summary>The initializer that a menu entry opens, else the one of that form type.</summary>
+        internal static Type FindInitializer(string menuOrFormType)
         {
-            AbstractFormInitializer initializer = (AbstractFormInitializer)Activator.CreateInstance(initializerType, application);
-            return initializer.LoadForm(initializer.XmlPath);
+            if (menuOrFormType != null && byMenu.TryGetValue(menuOrFormType, out FormRegistration registration)) return registration.Initializer;
+            return forms.FirstOrDefault(f => f.Attribute.FormType == menuOrFormType)?.Initializer;
+        }
+
+        internal static RequiredLicenceType[] FindLicences(string menuOrFormType)
+        {
+            if (menuOrFormType != null && byMenu.TryGetValue(menuOrFormType, out FormRegistration registration)) return registration.Attribute.Licences;
+            return forms.FirstOrDefault(f => f.Attribute.FormType == menuOrFormType)?.Attribute.Licences ?? new RequiredLicenceType[0];
+        }
+
+        /// <summary>The initializers whose form XML binds the form to the object type (its ObjectType attribute).</summary>
+        internal static IEnumerable<Type> FindInitializersOfObject(string objectType)
+        {
+            foreach (FormRegistration registration in forms)
+            {
+                string path = AbstractFormInitializer.FullPath(registration.Attribute.XmlPath ?? string.Empty);
+                if (!File.Exists(path)) continue;
+                XmlDocument document = new XmlDocument();
+                document.Load(path);
+                XmlElement form = document.GetElementsByTagName("form").OfType<XmlElement>().FirstOrDefault();
+                if (form != null && form.GetAttribute("ObjectType") == objectType) yield return registration.Initializer;
+            }
         }
     }
 }

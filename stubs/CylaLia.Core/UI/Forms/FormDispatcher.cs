@@ -1,0 +1,39 @@
+// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
+// Hands out the form initializer ([LoadForm]) that a menu entry opens, and checks the licences
+// that the entry needs.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using CylaLia.Core.Connection;
+using CylaLia.Core.Licencing;
+using CylaLia.Core.UI.UIInitializator;
+
+namespace CylaLia.Core.UI.Forms
+{
+    public static partial class FormDispatcher
+    {
+        /// <summary>A new initializer of the form that the menu entry (or form type) opens.</summary>
+        public static AbstractFormInitializer Dispatch(string menuUID)
+        {
+            Type type = ItemEventRegister.FindInitializer(menuUID);
+            if (type == null)
+            {
+                throw new ArgumentException("No form is registered for the menu entry " + menuUID + ".");
+            }
+            return (AbstractFormInitializer)Activator.CreateInstance(type, ConnectionHolder.Application);
+        }
+
+        /// <summary>Throws NoLicenceException unless the licence server grants the licences of the menu entry's form.</summary>
+        public static void ValidateLicence(string menuUID)
+        {
+            LicenceManager.CheckLicence(ItemEventRegister.FindLicences(menuUID));
+        }
+
+        /// <summary>The initializers of the forms of a UDO (object type).</summary>
+        public static List<IFormInitializer> GetFormInitializers(string objectType)
+        {
+            return ItemEventRegister.FindInitializersOfObject(objectType)
+                .Select(t => (IFormInitializer)Activator.CreateInstance(t, ConnectionHolder.Application)).ToList();
+        }
+    }
+}

@@ -1,0 +1,28 @@
+// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
+// Messages on the client's status bar, the text looked up as a translation key first.
+using System;
+using CylaLia.Core.Connection;
+using CylaLia.Core.Translations;
+using CylaLia.Core.UI.Events;
+
+namespace CylaLia.Core.UI.Tools
+{
+    public static partial class StatusBarTools
+    {
+        public static void DisplayErrorMessage(string message, params object[] args)
+        {
+            StatusBarMessages.Show(ConnectionHolder.Application, Translation.GetTranslatedMessage(message, args), StatusBarMessages.Error_);
+        }
+
+        public static void DisplayMessage(string message, params object[] args)
+        {
+            StatusBarMessages.Show(ConnectionHolder.Application, Translation.GetTranslatedMessage(message, args), StatusBarMessages.Success);
+        }
+
+        /// <summary>As DisplayMessage; the caller names itself.</summary>
+        public static void DisplayMessage(Type caller, string message, params object[] args)
+        {
+            DisplayMessage(message, args);
+        }
+    }
+}
