@@ -93,6 +93,7 @@ namespace CylaLia.Core.UI.Events
             application.MenuEvent += OnMenuEvent;
             application.RightClickEvent += OnRightClickEvent;
             application.LayoutKeyEvent += OnLayoutKeyEvent;
+            application.StatusBarEvent += OnStatusBarEvent;
         }
 
         private static IEnumerable<T> HandlersFor<T>(string formTypeEx) where T : ApplicationEventBase
@@ -228,6 +229,14 @@ namespace CylaLia.Core.UI.Events
                     BubbleEvent = false;
                     return;
                 }
+            }
+        }
+
+        internal static void OnStatusBarEvent(string text, BoStatusBarMessageType messageType)
+        {
+            foreach (ApplicationStatusBarEvent handler in HandlersFor<ApplicationStatusBarEvent>(null))
+            {
+                Call(handler, false, () => handler.OnStatusBarDisplayed(text, messageType));
             }
         }
 

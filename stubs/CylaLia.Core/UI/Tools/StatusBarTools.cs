@@ -4,6 +4,7 @@ using System;
 using CylaLia.Core.Connection;
 using CylaLia.Core.Translations;
 using CylaLia.Core.UI.Events;
+using SAPbouiCOM;
 
 namespace CylaLia.Core.UI.Tools
 {
@@ -11,12 +12,12 @@ namespace CylaLia.Core.UI.Tools
     {
         public static void DisplayErrorMessage(string message, params object[] args)
         {
-            StatusBarMessages.Show(ConnectionHolder.Application, Translation.GetTranslatedMessage(message, args), StatusBarMessages.Error_);
+            StatusBarMessages.Show(ConnectionHolder.Application, Translation.GetTranslatedMessage(message, args), BoStatusBarMessageType.smt_Error);
         }
 
         public static void DisplayMessage(string message, params object[] args)
         {
-            StatusBarMessages.Show(ConnectionHolder.Application, Translation.GetTranslatedMessage(message, args), StatusBarMessages.Success);
+            StatusBarMessages.Show(ConnectionHolder.Application, Translation.GetTranslatedMessage(message, args), BoStatusBarMessageType.smt_Success);
         }
 
         /// <summary>As DisplayMessage; the caller names itself.</summary>
