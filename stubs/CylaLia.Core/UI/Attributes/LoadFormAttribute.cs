@@ -16,6 +16,12 @@ namespace CylaLia.Core.UI.Attributes
             Licences = licences ?? new RequiredLicenceType[0];
         }
 
+        /// <summary>The form type comes from the form XML.</summary>
+        public LoadFormAttribute(string xmlPath, string[] menuUIDs, params RequiredLicenceType[] licences)
+            : this(null, xmlPath, menuUIDs, licences)
+        {
+        }
+
         public string FormType { get; private set; }
 
         public string XmlPath { get; private set; }
