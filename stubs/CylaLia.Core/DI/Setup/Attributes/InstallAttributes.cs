@@ -60,7 +60,17 @@ namespace CylaLia.Core.DI.Setup.Attributes
         public ExecuteInstallActionAttribute(double version)
         {
             Version = version;
+            OnNewInstall = true;
         }
+
+        /// <summary>With onNewInstall false the action is skipped on a new database (no version yet).</summary>
+        public ExecuteInstallActionAttribute(double version, bool onNewInstall)
+        {
+            Version = version;
+            OnNewInstall = onNewInstall;
+        }
+
+        public bool OnNewInstall { get; private set; }
 
         public bool Always { get; private set; }
 

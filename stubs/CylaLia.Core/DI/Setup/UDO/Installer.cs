@@ -59,7 +59,8 @@ namespace CylaLia.Core.DI.Setup.UDO
 
         internal bool TableExists(string tableName)
         {
-            return Exists("SELECT 1 FROM \"OUTB\" WHERE \"TableName\" = @p0", tableName);
+            dynamic md = Create("oUserTables");
+            return md.GetByKey(tableName);
         }
 
         private bool FieldExists(string tableId, string name)

@@ -110,7 +110,7 @@ namespace CylaLia.Core.DI.Setup.UDO
                 var actions = types
                     .Select(t => new { Type = t, Attribute = t.GetCustomAttribute<ExecuteInstallActionAttribute>(false) })
                     .Where(a => a.Attribute != null && typeof(SetupCustomAction).IsAssignableFrom(a.Type) && !a.Type.IsAbstract)
-                    .Where(a => a.Attribute.Always || current < a.Attribute.Version)
+                    .Where(a => a.Attribute.Always || current < a.Attribute.Version && (current > 0 || a.Attribute.OnNewInstall))
                     .OrderBy(a => a.Attribute.Always ? double.MaxValue : a.Attribute.Version).ThenBy(a => a.Type.FullName);
                 foreach (var a in actions)
                 {
