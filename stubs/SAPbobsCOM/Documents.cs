@@ -8,6 +8,7 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Xml;
+using System.Xml.Linq;
 
 namespace SAPbobsCOM
 {
@@ -53,7 +54,7 @@ namespace SAPbobsCOM
     }
 
     /// <summary>A document with header and lines (Documents and StockTransfer).</summary>
-    public abstract partial class DocumentBase<TLines> : DiRecord where TLines : DocumentLinesBase, new()
+    public abstract partial class DocumentBase<TLines> : DiRecord, IXmlReadable where TLines : DocumentLinesBase, new()
     {
         private readonly BoObjectTypes type;
         private readonly TLines lines = new TLines();
@@ -181,38 +182,167 @@ namespace SAPbobsCOM
             });
         }
 
-        /// <summary>The document as XML: BOM/BO with the header row and the lines' rows.</summary>
+        /// <summary>The document as XML: BOM/BO with AdmInfo, the header table's row, the lines'
+        /// rows and the serial (SRNT) and batch (BTNT) numbers given on the lines.</summary>
         public string GetAsXML()
         {
-            var sb = new StringBuilder();
-            using (var w = XmlWriter.Create(sb))
+            var bo = new XElement("BO", new XElement("AdmInfo", new XElement("Object", G("ObjType", string.Empty))));
+            bo.Add(Rows(HeaderTable, new[] { Row }));
+            bo.Add(Rows(lines.Table, lines.Rows));
+            var serials = new List<Dictionary<string, object>>();
+            var batches = new List<Dictionary<string, object>>();
+            int n = 0;
+            foreach (var line in lines.Rows)
             {
-                w.WriteStartElement("BOM");
-                w.WriteStartElement("BO");
-                w.WriteStartElement("AdmInfo");
-                w.WriteElementString("Object", G("ObjType", string.Empty));
-                w.WriteEndElement();
-                WriteRows(w, HeaderTable, new[] { Row });
-                WriteRows(w, lines.Table, lines.Rows);
-                w.WriteEndElement();
-                w.WriteEndElement();
+                foreach (var s in Nested<SerialNumbers>(line, "SerialNumbers"))
+                {
+                    serials.Add(new Dictionary<string, object>
+                    {
+                        { "DocLineNum", n }, { "SysNumber", RowValues.Get(s, "SystemSerialNumber", 0) }, { "DistNumber", RowValues.Get(s, "InternalSerialNumber", string.Empty) },
+                        { "MnfSerial", RowValues.Get(s, "ManufacturerSerialNumber", string.Empty) }, { "LotNumber", RowValues.Get(s, "BatchID", string.Empty) },
+                        { "Quantity", RowValues.Get(s, "Quantity", 1d) }, { "ExpDate", RowValues.Get<object>(s, "ExpiryDate", null) },
+                        { "MnfDate", RowValues.Get<object>(s, "ManufactureDate", null) }, { "InDate", RowValues.Get<object>(s, "ReceptionDate", null) },
+                        { "GrntStart", RowValues.Get<object>(s, "WarrantyStart", null) }, { "GrntExp", RowValues.Get<object>(s, "WarrantyEnd", null) },
+                        { "Location", RowValues.Get(s, "Location", string.Empty) }, { "Notes", RowValues.Get(s, "Notes", string.Empty) },
+                    });
+                }
+                foreach (var b in Nested<BatchNumbers>(line, "BatchNumbers"))
+                {
+                    batches.Add(new Dictionary<string, object>
+                    {
+                        { "DocLineNum", n }, { "DistNumber", RowValues.Get(b, "BatchNumber", string.Empty) }, { "Quantity", RowValues.Get(b, "Quantity", 0d) },
+                        { "MnfSerial", RowValues.Get(b, "ManufacturerSerialNumber", string.Empty) }, { "LotNumber", RowValues.Get(b, "InternalSerialNumber", string.Empty) },
+                        { "ExpDate", RowValues.Get<object>(b, "ExpiryDate", null) }, { "MnfDate", RowValues.Get<object>(b, "ManufacturingDate", null) },
+                        { "InDate", RowValues.Get<object>(b, "AddmisionDate", null) }, { "Location", RowValues.Get(b, "Location", string.Empty) },
+                        { "Notes", RowValues.Get(b, "Notes", string.Empty) },
+                    });
+                }
+                n++;
             }
-            return sb.ToString();
+            bo.Add(Rows("SRNT", serials));
+            bo.Add(Rows("BTNT", batches));
+            return new XDocument(new XElement("BOM", bo)).ToString();
         }
 
-        private static void WriteRows(XmlWriter w, string table, IEnumerable<Dictionary<string, object>> rows)
+        private static IEnumerable<Dictionary<string, object>> Nested<T>(Dictionary<string, object> row, string name) where T : DiLines
         {
-            w.WriteStartElement(table);
+            object v;
+            return row.TryGetValue("\u0001" + name, out v) && v is T t ? t.Rows : Enumerable.Empty<Dictionary<string, object>>();
+        }
+
+        private static XElement Rows(string table, IEnumerable<Dictionary<string, object>> rows)
+        {
+            var e = new XElement(table);
             foreach (var r in rows)
             {
-                w.WriteStartElement("row");
-                foreach (var p in r.Where(p => !p.Key.StartsWith("\u0001")))
-                {
-                    w.WriteElementString(XmlConvert.EncodeLocalName(p.Key), Recordset.Text(p.Value));
-                }
-                w.WriteEndElement();
+                e.Add(new XElement("row", r.Where(p => !p.Key.StartsWith("\u0001")).Select(p => new XElement(XmlConvert.EncodeLocalName(p.Key), Text(p.Value)))));
             }
-            w.WriteEndElement();
+            return e;
+        }
+
+        private static string Text(object value)
+        {
+            return value is DateTime d ? d.ToString("yyyyMMdd", CultureInfo.InvariantCulture) : Recordset.Text(value);
+        }
+
+        /// <summary>Reads the document back from XML in the form GetAsXML gives.</summary>
+        public DocumentBrowser Browser
+        {
+            get { return new DocumentBrowser(this); }
+        }
+
+        void IXmlReadable.ReadXml(XDocument xml)
+        {
+            var bo = xml.Root.Name.LocalName == "BO" ? xml.Root : xml.Root.Element("BO");
+            var headerCols = new TableColumns(Company, HeaderTable);
+            var lineCols = new TableColumns(Company, lines.Table);
+            var header = bo.Element(HeaderTable)?.Element("row");
+            if (header != null)
+            {
+                Row = Values(header, headerCols);
+            }
+            var lineRows = (bo.Element(lines.Table)?.Elements("row") ?? Enumerable.Empty<XElement>()).Select(r => Values(r, lineCols)).ToList();
+            foreach (var s in bo.Element("SRNT")?.Elements("row") ?? Enumerable.Empty<XElement>())
+            {
+                var serials = NestedOf<SerialNumbers>(lineRows, s, "SerialNumbers");
+                if (serials.Rows.Any()) serials.Add();
+                serials.Set("SystemSerialNumber", int.Parse(Value(s, "SysNumber", "0"), CultureInfo.InvariantCulture));
+                serials.Set("InternalSerialNumber", Value(s, "DistNumber", string.Empty));
+                serials.Set("ManufacturerSerialNumber", Value(s, "MnfSerial", string.Empty));
+                serials.Set("BatchID", Value(s, "LotNumber", string.Empty));
+                serials.Set("Quantity", double.Parse(Value(s, "Quantity", "1"), CultureInfo.InvariantCulture));
+                serials.Set("Location", Value(s, "Location", string.Empty));
+                serials.Set("Notes", Value(s, "Notes", string.Empty));
+            }
+            foreach (var b in bo.Element("BTNT")?.Elements("row") ?? Enumerable.Empty<XElement>())
+            {
+                var batches = NestedOf<BatchNumbers>(lineRows, b, "BatchNumbers");
+                if (batches.Rows.Any()) batches.Add();
+                batches.Set("BatchNumber", Value(b, "DistNumber", string.Empty));
+                batches.Set("Quantity", double.Parse(Value(b, "Quantity", "0"), CultureInfo.InvariantCulture));
+                batches.Set("ManufacturerSerialNumber", Value(b, "MnfSerial", string.Empty));
+                batches.Set("InternalSerialNumber", Value(b, "LotNumber", string.Empty));
+                batches.Set("Location", Value(b, "Location", string.Empty));
+                batches.Set("Notes", Value(b, "Notes", string.Empty));
+            }
+            lines.Load(lineRows);
+        }
+
+        private static string Value(XElement row, string name, string empty)
+        {
+            var e = row.Element(name);
+            return e == null || e.Value.Length == 0 ? empty : e.Value;
+        }
+
+        private static T NestedOf<T>(List<Dictionary<string, object>> lineRows, XElement row, string name) where T : DiLines, new()
+        {
+            int n = int.Parse(Value(row, "DocLineNum", "0"), CultureInfo.InvariantCulture);
+            if (n < 0 || n >= lineRows.Count)
+            {
+                throw new System.Runtime.InteropServices.COMException("No document line " + n + " for " + name, -5002);
+            }
+            object v;
+            if (!lineRows[n].TryGetValue("\u0001" + name, out v))
+            {
+                v = new T();
+                lineRows[n]["\u0001" + name] = v;
+            }
+            return (T)v;
+        }
+
+        private static Dictionary<string, object> Values(XElement row, TableColumns cols)
+        {
+            var values = NewRow();
+            foreach (var e in row.Elements())
+            {
+                string column = cols.Exact(XmlConvert.DecodeName(e.Name.LocalName));
+                if (column != null)
+                {
+                    values[column] = cols.ToDb(column, e.Value);
+                }
+            }
+            return values;
+        }
+    }
+
+    internal interface IXmlReadable
+    {
+        void ReadXml(XDocument xml);
+    }
+
+    /// <summary>Reads a document's XML (as GetAsXML gives it) from a file into the document.</summary>
+    public partial class DocumentBrowser
+    {
+        private readonly IXmlReadable document;
+
+        internal DocumentBrowser(IXmlReadable document)
+        {
+            this.document = document;
+        }
+
+        public void ReadXml(string FileName, int Index)
+        {
+            document.ReadXml(XDocument.Load(FileName));
         }
     }
 
