@@ -266,6 +266,17 @@ namespace SAPbobsCOM
         /// transaction of its own.</summary>
         internal T Step<T>(Func<NpgsqlCommandFactory, T> action)
         {
+            // One connection serves the company: calls from other threads wait their turn.
+            lock (stepLock)
+            {
+                return StepLocked(action);
+            }
+        }
+
+        private readonly object stepLock = new object();
+
+        private T StepLocked<T>(Func<NpgsqlCommandFactory, T> action)
+        {
             RequireConnection();
             if (stepTransaction != null)
             {

@@ -44,7 +44,7 @@ namespace SAPbobsCOM
 
         public void DoQuery(string QueryStr)
         {
-            Execute(QueryStr, new object[0]);
+            Execute(Dialect.Translate(QueryStr), new object[0]);
         }
 
         private void Execute(string QueryStr, object[] values)

@@ -40,6 +40,11 @@ CREATE OR REPLACE FUNCTION current_utctimestamp() RETURNS timestamp LANGUAGE sql
 CREATE OR REPLACE FUNCTION ucase(a text) RETURNS text LANGUAGE sql IMMUTABLE AS 'SELECT upper(a)';
 CREATE OR REPLACE FUNCTION lcase(a text) RETURNS text LANGUAGE sql IMMUTABLE AS 'SELECT lower(a)';
 
+-- HANA's catalogue view of the tables (SCHEMA_NAME = CURRENT_SCHEMA finds this database's ones)
+CREATE OR REPLACE VIEW "TABLES" AS SELECT CAST(table_schema AS varchar(256)) AS "SCHEMA_NAME", CAST(table_name AS varchar(256)) AS "TABLE_NAME"
+  FROM information_schema.tables WHERE table_type = 'BASE TABLE';
+CREATE OR REPLACE VIEW tables AS SELECT * FROM "TABLES";
+
 -- HANA's one-row table
 CREATE TABLE IF NOT EXISTS "DUMMY" ("DUMMY" char(1));
 INSERT INTO "DUMMY" SELECT 'X' WHERE NOT EXISTS (SELECT 1 FROM "DUMMY");
