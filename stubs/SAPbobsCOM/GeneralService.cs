@@ -143,6 +143,7 @@ namespace SAPbobsCOM
 
         internal string ChildTable(string name)
         {
+            name = name.TrimStart('@');
             foreach (var c in Children)
             {
                 if (string.Equals(c.Key, name, StringComparison.OrdinalIgnoreCase) || string.Equals(c.Value, name, StringComparison.OrdinalIgnoreCase))
