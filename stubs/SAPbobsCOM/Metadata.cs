@@ -45,6 +45,23 @@ namespace SAPbobsCOM
             return f.Scalar("SELECT 1 FROM information_schema.columns WHERE table_schema = current_schema() AND table_name = @p0 AND column_name = @p1", table, column) != null;
         }
 
+        /// <summary>Changes a table's columns; a lower-case view of the table (see schema.sql) is
+        /// made again around the change, so that it shows the table's columns as they are.</summary>
+        internal static void AlterColumns(NpgsqlCommandFactory f, string table, Action alter)
+        {
+            string view = table.ToLowerInvariant();
+            bool hasView = view != table && f.Scalar("SELECT 1 FROM information_schema.views WHERE table_schema = current_schema() AND table_name = @p0", view) != null;
+            if (hasView)
+            {
+                f.Execute("DROP VIEW " + Q(view));
+            }
+            alter();
+            if (hasView)
+            {
+                f.Execute("CREATE VIEW " + Q(view) + " AS SELECT * FROM " + Q(table));
+            }
+        }
+
         internal static List<Dictionary<string, object>> Rows(NpgsqlCommandFactory f, string sql, params object[] values)
         {
             var list = new List<Dictionary<string, object>>();
@@ -323,9 +340,9 @@ namespace SAPbobsCOM
                 string dflt = DefaultLiteral(f);
                 if (!Sql.ColumnExists(f, PhysicalTable(), "U_" + Name))
                 {
-                    f.Execute("ALTER TABLE " + Sql.Q(PhysicalTable()) + " ADD COLUMN " + column + " " + ColumnType()
+                    Sql.AlterColumns(f, PhysicalTable(), () => f.Execute("ALTER TABLE " + Sql.Q(PhysicalTable()) + " ADD COLUMN " + column + " " + ColumnType()
                         + (dflt != null ? " DEFAULT " + dflt : string.Empty)
-                        + (Mandatory == BoYesNoEnum.tYES ? " NOT NULL" : string.Empty));
+                        + (Mandatory == BoYesNoEnum.tYES ? " NOT NULL" : string.Empty)));
                 }
                 int id = Sql.Int(f.Scalar("SELECT COALESCE(MAX(\"FieldID\") + 1, 0) FROM \"CUFD\" WHERE \"TableID\" = @p0", TableName));
                 f.Execute("INSERT INTO \"CUFD\" (\"TableID\", \"FieldID\", \"AliasID\", \"Descr\", \"TypeID\", \"EditType\", \"SizeID\", \"EditSize\", \"Dflt\", \"NotNull\", \"RTable\", \"RelUDO\") "
@@ -369,7 +386,7 @@ namespace SAPbobsCOM
                 string column = Sql.Q("U_" + Name);
                 if (Type == BoFieldTypes.db_Alpha)
                 {
-                    f.Execute("ALTER TABLE " + table + " ALTER COLUMN " + column + " TYPE " + ColumnType());
+                    Sql.AlterColumns(f, PhysicalTable(), () => f.Execute("ALTER TABLE " + table + " ALTER COLUMN " + column + " TYPE " + ColumnType()));
                 }
                 string dflt = DefaultLiteral(f);
                 f.Execute("ALTER TABLE " + table + " ALTER COLUMN " + column + (dflt != null ? " SET DEFAULT " + dflt : " DROP DEFAULT"));
@@ -390,7 +407,7 @@ namespace SAPbobsCOM
                 {
                     throw new DiException(-2028, "No matching records found (user field " + TableName + ".U_" + Name + ")");
                 }
-                f.Execute("ALTER TABLE " + Sql.Q(PhysicalTable()) + " DROP COLUMN IF EXISTS " + Sql.Q("U_" + Name));
+                Sql.AlterColumns(f, PhysicalTable(), () => f.Execute("ALTER TABLE " + Sql.Q(PhysicalTable()) + " DROP COLUMN IF EXISTS " + Sql.Q("U_" + Name)));
                 f.Execute("DELETE FROM \"UFD1\" WHERE \"TableID\" = @p0 AND \"FieldID\" = @p1", TableName, fieldId);
                 f.Execute("DELETE FROM \"CUFD\" WHERE \"TableID\" = @p0 AND \"FieldID\" = @p1", TableName, fieldId);
                 fieldId = -1;

@@ -248,15 +248,15 @@ END $$;
 -- Columns added after a table's first version (a database made earlier gets them here) ----------
 ALTER TABLE "OCR1" ADD COLUMN IF NOT EXISTS "OcrTotal" numeric(21,6);
 
--- Lower-case views: an unquoted name of a system table (folded to lower case) finds the table. Only
--- for tables that get no user fields (a view would hold their columns fixed).
+-- Lower-case views: a client table named without quotes (PostgreSQL folds the name to lower case)
+-- finds the table. The stand-in's UserFieldsMD makes such a view again when it changes the table's
+-- columns, so the view shows the user fields too.
 DO $$
 DECLARE
   r record;
 BEGIN
   FOR r IN SELECT table_name FROM information_schema.tables
-           WHERE table_schema = current_schema() AND table_type = 'BASE TABLE'
-             AND table_name IN ('DUMMY', 'OUTB', 'CUFD', 'UFD1', 'OUKD', 'UKD1', 'OUDO', 'UDO1', 'UDO2', 'UDO3', 'ONNM', 'NNM1', 'NNM2', 'CINF')
+           WHERE table_schema = current_schema() AND table_type = 'BASE TABLE' AND table_name ~ '^[A-Z][A-Z0-9]+$'
   LOOP
     IF NOT EXISTS (SELECT 1 FROM information_schema.tables WHERE table_schema = current_schema() AND table_name = lower(r.table_name)) THEN
       EXECUTE format('CREATE VIEW %I AS SELECT * FROM %I', lower(r.table_name), r.table_name);
