@@ -57,7 +57,7 @@ CREATE TABLE IF NOT EXISTS "OADM" (
   "QtyDec" smallint DEFAULT 2, "PriceDec" smallint DEFAULT 2, "SumDec" smallint DEFAULT 2, "RateDec" smallint DEFAULT 4,
   "PercentDec" smallint DEFAULT 2, "MeasureDec" smallint DEFAULT 2, "DecSep" varchar(1) DEFAULT '.', "ThousSep" varchar(1) DEFAULT ',',
   "DateFormat" varchar(1) DEFAULT '3', "DateSep" varchar(1) DEFAULT '/', "TimeFormat" varchar(1) DEFAULT '0', "SriUniqFld" varchar(1) DEFAULT 'N',
-  "DfltWhs" varchar(8), "MltpBrnchs" char(1) DEFAULT 'N', "InvntSystm" char(1) DEFAULT 'A', "CompnyAddr" varchar(254), "Country" varchar(3));
+  "DfltWhs" varchar(8), "MltpBrnchs" char(1) DEFAULT 'N', "AutoITW" char(1) DEFAULT 'Y', "EnAutoRsz" char(1) DEFAULT 'N', "InstFixAst" char(1) DEFAULT 'N', "InvntSystm" char(1) DEFAULT 'A', "CompnyAddr" varchar(254), "Country" varchar(3));
 INSERT INTO "OADM" ("Code", "CompnyName", "MainCurncy", "SysCurrncy") SELECT 1, current_database(), 'USD', 'USD' WHERE NOT EXISTS (SELECT 1 FROM "OADM");
 CREATE TABLE IF NOT EXISTS "OADP" ("PrintId" integer PRIMARY KEY, "AttachPath" varchar(254), "ExcelPath" varchar(254), "WordPath" varchar(254), "BitmapPath" varchar(254));
 INSERT INTO "OADP" ("PrintId", "AttachPath", "ExcelPath") SELECT 1, '/tmp/sbo/attachments/', '/tmp/sbo/excel/' WHERE NOT EXISTS (SELECT 1 FROM "OADP");
@@ -80,9 +80,12 @@ CREATE TABLE IF NOT EXISTS "OHEM" ("empID" integer PRIMARY KEY, "firstName" varc
 CREATE TABLE IF NOT EXISTS "OUDP" ("Code" smallint PRIMARY KEY, "Name" varchar(20), "Remarks" varchar(100));
 CREATE TABLE IF NOT EXISTS "OUBR" ("Code" smallint PRIMARY KEY, "Name" varchar(20), "Remarks" varchar(100));
 CREATE TABLE IF NOT EXISTS "OUDG" ("Code" varchar(20) PRIMARY KEY, "Name" varchar(100), "Warehouse" varchar(8));
-CREATE TABLE IF NOT EXISTS "OCLT" ("CntctCode" integer PRIMARY KEY, "Name" varchar(100));
-CREATE TABLE IF NOT EXISTS "OCLS" ("ClgCode" integer PRIMARY KEY, "Name" varchar(100));
-CREATE TABLE IF NOT EXISTS "OOAT" ("AbsID" integer PRIMARY KEY, "Number" varchar(30), "BpCode" varchar(15), "Status" char(1), "StartDate" timestamp, "EndDate" timestamp);
+CREATE TABLE IF NOT EXISTS "OCLT" ("Code" integer PRIMARY KEY, "Name" varchar(100));
+CREATE TABLE IF NOT EXISTS "OCLS" ("Code" integer PRIMARY KEY, "Name" varchar(100), "Type" integer);
+CREATE TABLE IF NOT EXISTS "OCLG" ("ClgCode" integer PRIMARY KEY, "CardCode" varchar(15), "Action" char(1), "CntctType" integer, "CntctSbjct" integer, "Details" varchar(100),
+  "Notes" text, "Priority" char(1), "Recontact" timestamp, "BeginTime" integer, "endDate" timestamp, "ENDTime" integer, "AttendUser" integer, "Closed" char(1) DEFAULT 'N',
+  "DocType" varchar(20), "DocEntry" varchar(11), "UserSign" integer);
+CREATE TABLE IF NOT EXISTS "OOAT" ("AbsID" integer PRIMARY KEY, "Number" varchar(30), "Series" integer, "BpCode" varchar(15), "Status" char(1), "StartDate" timestamp, "EndDate" timestamp);
 
 -- Items, warehouses, batches and serials ---------------------------------------------------------
 CREATE TABLE IF NOT EXISTS "OITB" ("ItmsGrpCod" integer PRIMARY KEY, "ItmsGrpNam" varchar(100), "Locked" char(1) DEFAULT 'N', "BalInvntAc" varchar(15), "ExpensesAc" varchar(15));
@@ -93,7 +96,7 @@ CREATE TABLE IF NOT EXISTS "OITM" (
   "InvntItem" char(1) DEFAULT 'Y', "SellItem" char(1) DEFAULT 'Y', "PrchseItem" char(1) DEFAULT 'Y', "AssetItem" char(1) DEFAULT 'N',
   "ManBtchNum" char(1) DEFAULT 'N', "ManSerNum" char(1) DEFAULT 'N', "MngMethod" char(1) DEFAULT 'A', "Phantom" char(1) DEFAULT 'N',
   "IssueMthd" char(1) DEFAULT 'B', "EvalSystem" char(1) DEFAULT 'A', "TreeType" char(1) DEFAULT 'N', "PrcrmntMtd" char(1) DEFAULT 'B',
-  "InvntryUom" varchar(100), "BuyUnitMsr" varchar(100), "SalUnitMsr" varchar(100), "UgpEntry" integer DEFAULT -1, "IUoMEntry" integer, "PUoMEntry" integer, "SUoMEntry" integer,
+  "InvntryUom" varchar(100), "BuyUnitMsr" varchar(100), "NumInBuy" numeric(21,6) DEFAULT 1, "NumInSale" numeric(21,6) DEFAULT 1, "SalUnitMsr" varchar(100), "UgpEntry" integer DEFAULT -1, "IUoMEntry" integer, "PUoMEntry" integer, "SUoMEntry" integer,
   "DfltWH" varchar(8), "CardCode" varchar(15), "OnHand" numeric(21,6) DEFAULT 0, "IsCommited" numeric(21,6) DEFAULT 0, "OnOrder" numeric(21,6) DEFAULT 0,
   "AvgPrice" numeric(21,6) DEFAULT 0, "LastPurPrc" numeric(21,6) DEFAULT 0, "LastPurCur" varchar(3), "MinLevel" numeric(21,6) DEFAULT 0, "MaxLevel" numeric(21,6) DEFAULT 0,
   "LeadTime" integer, "ToleranDay" integer, "PlaningSys" char(1) DEFAULT 'N', "OrdrMulti" numeric(21,6), "MinOrdrQty" numeric(21,6),
@@ -110,7 +113,7 @@ CREATE TABLE IF NOT EXISTS "OWHS" ("WhsCode" varchar(8) PRIMARY KEY, "WhsName" v
 CREATE TABLE IF NOT EXISTS "OITW" ("ItemCode" varchar(50) NOT NULL, "WhsCode" varchar(8) NOT NULL, "OnHand" numeric(21,6) DEFAULT 0, "IsCommited" numeric(21,6) DEFAULT 0,
   "OnOrder" numeric(21,6) DEFAULT 0, "AvgPrice" numeric(21,6) DEFAULT 0, "MinStock" numeric(21,6) DEFAULT 0, "MaxStock" numeric(21,6) DEFAULT 0, "Locked" char(1) DEFAULT 'N',
   "DftBinAbs" integer, "DftBinEnfd" char(1) DEFAULT 'N', PRIMARY KEY ("ItemCode", "WhsCode"));
-CREATE TABLE IF NOT EXISTS "OBIN" ("AbsEntry" integer PRIMARY KEY, "BinCode" varchar(228), "WhsCode" varchar(8), "Disabled" char(1) DEFAULT 'N', "SysBin" char(1) DEFAULT 'N', "Descr" varchar(50));
+CREATE TABLE IF NOT EXISTS "OBIN" ("AbsEntry" integer PRIMARY KEY, "BinCode" varchar(228), "AltSortCod" varchar(50), "WhsCode" varchar(8), "Disabled" char(1) DEFAULT 'N', "SysBin" char(1) DEFAULT 'N', "Descr" varchar(50));
 CREATE TABLE IF NOT EXISTS "OIBQ" ("AbsEntry" integer PRIMARY KEY, "ItemCode" varchar(50), "BinAbs" integer, "OnHandQty" numeric(21,6), "WhsCode" varchar(8));
 CREATE TABLE IF NOT EXISTS "OUOM" ("UomEntry" integer PRIMARY KEY, "UomCode" varchar(20), "UomName" varchar(100), "Locked" char(1) DEFAULT 'N');
 CREATE TABLE IF NOT EXISTS "OUGP" ("UgpEntry" integer PRIMARY KEY, "UgpCode" varchar(20), "UgpName" varchar(100), "BaseUom" integer);
@@ -181,6 +184,10 @@ CREATE TABLE IF NOT EXISTS "WOR1" ("DocEntry" integer NOT NULL, "LineNum" intege
 CREATE TABLE IF NOT EXISTS "OMRV" ("DocEntry" integer PRIMARY KEY, "DocNum" integer, "DocDate" timestamp, "Comments" text, "RevalType" char(1), "ObjType" varchar(20) DEFAULT '162', "TransId" integer);
 CREATE TABLE IF NOT EXISTS "MRV1" ("DocEntry" integer NOT NULL, "LineNum" integer NOT NULL, "ItemCode" varchar(50), "Price" numeric(21,6), "WhsCode" varchar(8), PRIMARY KEY ("DocEntry", "LineNum"));
 
+-- MRP recommendations
+CREATE TABLE IF NOT EXISTS "ORCM" ("DocEntry" integer PRIMARY KEY, "ItemCode" varchar(50), "Quantity" numeric(21,6), "DueDate" timestamp, "Warehouse" varchar(8),
+  "OrderType" char(1), "Status" char(1) DEFAULT 'O', "ObjAbs" integer, "DocType" integer);
+
 -- Numbering series -----------------------------------------------------------------------------------
 CREATE TABLE IF NOT EXISTS "ONNM" ("ObjectCode" varchar(20) PRIMARY KEY, "AutoKey" integer DEFAULT 1, "DfltSeries" integer, "DocSubType" varchar(2) DEFAULT '--');
 CREATE TABLE IF NOT EXISTS "NNM1" ("Series" integer PRIMARY KEY, "SeriesName" varchar(8), "ObjectCode" varchar(20), "DocSubType" varchar(2) DEFAULT '--', "Indicator" varchar(10) DEFAULT 'Default',
@@ -232,7 +239,7 @@ BEGIN
       || '"CardCode" varchar(15), "CardName" varchar(100), "NumAtCard" varchar(100), "Comments" text, "JrnlMemo" varchar(50), "DocCur" varchar(3), "DocRate" numeric(21,6) DEFAULT 1, '
       || '"DocTotal" numeric(21,6) DEFAULT 0, "DiscPrcnt" numeric(21,6) DEFAULT 0, "TransId" integer, "ReqDate" timestamp, "Requester" varchar(25), "ReqType" integer, '
       || '"Filler" varchar(8), "ToWhsCode" varchar(8), "BPLId" integer, "Project" varchar(20), "UserSign" integer, "CreateDate" timestamp, "UpdateDate" timestamp, '
-      || '"WddStatus" char(1) DEFAULT ''-'', "Ref1" varchar(11), "Ref2" varchar(11), "OwnerCode" integer, "SlpCode" integer DEFAULT -1)', t, objtype);
+      || '"WddStatus" char(1) DEFAULT ''-'', "DataSource" char(1), "Confirmed" char(1) DEFAULT ''Y'', "Ref1" varchar(11), "Ref2" varchar(11), "OwnerCode" integer, "SlpCode" integer DEFAULT -1)', t, objtype);
     EXECUTE format('CREATE TABLE IF NOT EXISTS %I ("DocEntry" integer NOT NULL, "LineNum" integer NOT NULL, "VisOrder" integer, "ObjType" varchar(20) DEFAULT %L, '
       || '"LineStatus" char(1) DEFAULT ''O'', "ItemCode" varchar(50), "Dscription" varchar(200), "Quantity" numeric(21,6) DEFAULT 0, "OpenQty" numeric(21,6) DEFAULT 0, '
       || '"InvQty" numeric(21,6) DEFAULT 0, "Price" numeric(21,6) DEFAULT 0, "PriceBefDi" numeric(21,6) DEFAULT 0, "Currency" varchar(3), "Rate" numeric(21,6) DEFAULT 0, '
@@ -247,6 +254,25 @@ END $$;
 
 -- Columns added after a table's first version (a database made earlier gets them here) ----------
 ALTER TABLE "OCR1" ADD COLUMN IF NOT EXISTS "OcrTotal" numeric(21,6);
+ALTER TABLE "OCLT" ADD COLUMN IF NOT EXISTS "Code" integer;
+ALTER TABLE "OCLS" ADD COLUMN IF NOT EXISTS "Code" integer;
+ALTER TABLE "OCLS" ADD COLUMN IF NOT EXISTS "Type" integer;
+ALTER TABLE "OADM" ADD COLUMN IF NOT EXISTS "AutoITW" char(1) DEFAULT 'Y';
+ALTER TABLE "OADM" ADD COLUMN IF NOT EXISTS "EnAutoRsz" char(1) DEFAULT 'N';
+ALTER TABLE "OADM" ADD COLUMN IF NOT EXISTS "InstFixAst" char(1) DEFAULT 'N';
+ALTER TABLE "OBIN" ADD COLUMN IF NOT EXISTS "AltSortCod" varchar(50);
+ALTER TABLE "OITM" ADD COLUMN IF NOT EXISTS "NumInBuy" numeric(21,6) DEFAULT 1;
+ALTER TABLE "OITM" ADD COLUMN IF NOT EXISTS "NumInSale" numeric(21,6) DEFAULT 1;
+ALTER TABLE "OOAT" ADD COLUMN IF NOT EXISTS "Series" integer;
+DO $$
+DECLARE
+  t text;
+BEGIN
+  FOREACH t IN ARRAY ARRAY['OINV','ORIN','ODLN','ORDN','ORDR','OQUT','OPCH','ORPC','OPDN','ORPD','OPOR','OPQT','OPRQ','OIGN','OIGE','ODRF','OCPI','OCPV','OCSI','OCSV','OWTR','OWTQ'] LOOP
+    EXECUTE format('ALTER TABLE %I ADD COLUMN IF NOT EXISTS "DataSource" char(1)', t);
+    EXECUTE format('ALTER TABLE %I ADD COLUMN IF NOT EXISTS "Confirmed" char(1) DEFAULT ''Y''', t);
+  END LOOP;
+END $$;
 
 -- Lower-case views: a client table named without quotes (PostgreSQL folds the name to lower case)
 -- finds the table. The stand-in's UserFieldsMD makes such a view again when it changes the table's
