@@ -45,6 +45,10 @@ CREATE OR REPLACE VIEW "TABLES" AS SELECT CAST(table_schema AS varchar(256)) AS 
   FROM information_schema.tables WHERE table_type = 'BASE TABLE';
 CREATE OR REPLACE VIEW tables AS SELECT * FROM "TABLES";
 
+-- The landscape's register of installed extensions (what the about screen reads); empty here
+CREATE SCHEMA IF NOT EXISTS "SLDDATA";
+CREATE TABLE IF NOT EXISTS "SLDDATA".extensions ("NAME" varchar(100) PRIMARY KEY, "Version" varchar(30));
+
 -- HANA's one-row table
 CREATE TABLE IF NOT EXISTS "DUMMY" ("DUMMY" char(1));
 INSERT INTO "DUMMY" SELECT 'X' WHERE NOT EXISTS (SELECT 1 FROM "DUMMY");
