@@ -336,9 +336,14 @@ namespace SAPbobsCOM
                 {
                     key = docEntry;
                     header["DocEntry"] = docEntry;
+                    if (!header.ContainsKey("Series") || header["Series"] == null)
+                    {
+                        object series = f.Scalar("SELECT \"DfltSeries\" FROM \"ONNM\" WHERE \"ObjectCode\" = @p0", udo.Code);
+                        if (series != null) header["Series"] = Convert.ToInt32(series);
+                    }
                     if (!header.ContainsKey("DocNum") || header["DocNum"] == null)
                     {
-                        header["DocNum"] = NextNumber(f, header, docEntry);
+                        header["DocNum"] = DocumentTables.NextDocNum(f, "@" + udo.Table, udo.Code, header.ContainsKey("Series") && header["Series"] != null ? Convert.ToInt32(header["Series"]) : 0);
                     }
                     if (!header.ContainsKey("Status") || header["Status"] == null) header["Status"] = "O";
                 }
@@ -369,21 +374,6 @@ namespace SAPbobsCOM
                 company.SetNewObject(udo.Code, Convert.ToString(key, CultureInfo.InvariantCulture));
                 return result;
             });
-        }
-
-        /// <summary>The next number of the object's series (NNM1) when it has one, else the DocEntry.</summary>
-        private static int NextNumber(NpgsqlCommandFactory f, Dictionary<string, object> header, int docEntry)
-        {
-            object series;
-            if (header.TryGetValue("Series", out series) && series != null)
-            {
-                object next = f.Scalar("UPDATE \"NNM1\" SET \"NextNumber\" = \"NextNumber\" + 1 WHERE \"Series\" = @p0 RETURNING \"NextNumber\" - 1", Convert.ToInt32(series));
-                if (next != null)
-                {
-                    return Convert.ToInt32(next);
-                }
-            }
-            return docEntry;
         }
 
         private static void Insert(NpgsqlCommandFactory f, TableColumns cols, Dictionary<string, object> values)
