@@ -315,6 +315,27 @@ namespace SAPbobsCOM
             return TableName;
         }
 
+        /// <summary>ODRF for a document's header table, DRF1 for its lines table, else none.</summary>
+        private static string DraftTable(string table)
+        {
+            foreach (var header in DocumentTables.Header.Values)
+            {
+                if (header == "ODRF")
+                {
+                    continue;
+                }
+                if (table == header)
+                {
+                    return "ODRF";
+                }
+                if (table == DocumentTables.Lines(header))
+                {
+                    return "DRF1";
+                }
+            }
+            return null;
+        }
+
         /// <summary>Adds the column "U_Name" to the table and records the field and its valid values.</summary>
         public int Add()
         {
@@ -343,6 +364,13 @@ namespace SAPbobsCOM
                     Sql.AlterColumns(f, PhysicalTable(), () => f.Execute("ALTER TABLE " + Sql.Q(PhysicalTable()) + " ADD COLUMN " + column + " " + ColumnType()
                         + (dflt != null ? " DEFAULT " + dflt : string.Empty)
                         + (Mandatory == BoYesNoEnum.tYES ? " NOT NULL" : string.Empty)));
+                }
+                // Drafts hold any document: a document's user field is a column of the draft tables too.
+                string draft = DraftTable(TableName);
+                if (draft != null && !Sql.ColumnExists(f, draft, "U_" + Name))
+                {
+                    Sql.AlterColumns(f, draft, () => f.Execute("ALTER TABLE " + Sql.Q(draft) + " ADD COLUMN " + column + " " + ColumnType()
+                        + (dflt != null ? " DEFAULT " + dflt : string.Empty)));
                 }
                 int id = Sql.Int(f.Scalar("SELECT COALESCE(MAX(\"FieldID\") + 1, 0) FROM \"CUFD\" WHERE \"TableID\" = @p0", TableName));
                 f.Execute("INSERT INTO \"CUFD\" (\"TableID\", \"FieldID\", \"AliasID\", \"Descr\", \"TypeID\", \"EditType\", \"SizeID\", \"EditSize\", \"Dflt\", \"NotNull\", \"RTable\", \"RelUDO\") "

@@ -89,6 +89,8 @@ CREATE TABLE IF NOT EXISTS "OCLS" ("Code" integer PRIMARY KEY, "Name" varchar(10
 CREATE TABLE IF NOT EXISTS "OCLG" ("ClgCode" integer PRIMARY KEY, "CardCode" varchar(15), "Action" char(1), "CntctType" integer, "CntctSbjct" integer, "Details" varchar(100),
   "Notes" text, "Priority" char(1), "Recontact" timestamp, "BeginTime" integer, "endDate" timestamp, "ENDTime" integer, "AttendUser" integer, "Closed" char(1) DEFAULT 'N',
   "DocType" varchar(20), "DocEntry" varchar(11), "UserSign" integer);
+CREATE TABLE IF NOT EXISTS "OAT1" ("AgrNo" integer NOT NULL, "AgrLineNum" integer NOT NULL, "ItemCode" varchar(50), "PlanQty" numeric(21,6), "UnitPrice" numeric(21,6),
+  "Currency" varchar(3), PRIMARY KEY ("AgrNo", "AgrLineNum"));
 CREATE TABLE IF NOT EXISTS "OOAT" ("AbsID" integer PRIMARY KEY, "Number" varchar(30), "Series" integer, "BpCode" varchar(15), "Status" char(1), "StartDate" timestamp, "EndDate" timestamp);
 
 -- Items, warehouses, batches and serials ---------------------------------------------------------
@@ -148,6 +150,8 @@ CREATE TABLE IF NOT EXISTS "OCRG" ("GroupCode" smallint PRIMARY KEY, "GroupName"
 CREATE TABLE IF NOT EXISTS "OCRD" ("CardCode" varchar(15) PRIMARY KEY, "CardName" varchar(100), "CardType" char(1) DEFAULT 'C', "GroupCode" smallint, "Currency" varchar(3),
   "ListNum" smallint DEFAULT 1, "validFor" char(1) DEFAULT 'Y', "frozenFor" char(1) DEFAULT 'N', "Phone1" varchar(20), "E_Mail" varchar(100), "Address" varchar(100),
   "Country" varchar(3), "LicTradNum" varchar(32), "Balance" numeric(21,6) DEFAULT 0, "CreateDate" timestamp);
+CREATE TABLE IF NOT EXISTS "CRD1" ("CardCode" varchar(15) NOT NULL, "Address" varchar(50) NOT NULL, "AdresType" char(1) NOT NULL, "Street" varchar(100), "City" varchar(100),
+  "ZipCode" varchar(20), "Country" varchar(3), "LineNum" integer, PRIMARY KEY ("CardCode", "Address", "AdresType"));
 CREATE TABLE IF NOT EXISTS "OCPR" ("CntctCode" integer PRIMARY KEY, "CardCode" varchar(15), "Name" varchar(50), "FirstName" varchar(50), "LastName" varchar(50), "E_MailL" varchar(100), "Tel1" varchar(20));
 CREATE TABLE IF NOT EXISTS "OACT" ("AcctCode" varchar(15) PRIMARY KEY, "AcctName" varchar(100), "FormatCode" varchar(210), "Postable" char(1) DEFAULT 'Y', "ActType" char(1) DEFAULT 'N',
   "Levels" smallint, "FatherNum" varchar(15), "GroupMask" smallint, "ActCurr" varchar(3), "CurrTotal" numeric(21,6) DEFAULT 0, "LocManTran" char(1) DEFAULT 'N', "Finanse" char(1) DEFAULT 'N');
@@ -187,6 +191,14 @@ CREATE TABLE IF NOT EXISTS "WOR1" ("DocEntry" integer NOT NULL, "LineNum" intege
   "IssuedQty" numeric(21,6) DEFAULT 0, "IssueType" char(1) DEFAULT 'B', "wareHouse" varchar(8), "ItemType" integer DEFAULT 4, "UomEntry" integer, PRIMARY KEY ("DocEntry", "LineNum"));
 CREATE TABLE IF NOT EXISTS "OMRV" ("DocEntry" integer PRIMARY KEY, "DocNum" integer, "DocDate" timestamp, "Comments" text, "RevalType" char(1), "ObjType" varchar(20) DEFAULT '162', "TransId" integer);
 CREATE TABLE IF NOT EXISTS "MRV1" ("DocEntry" integer NOT NULL, "LineNum" integer NOT NULL, "ItemCode" varchar(50), "Price" numeric(21,6), "WhsCode" varchar(8), PRIMARY KEY ("DocEntry", "LineNum"));
+
+-- Inventory counting and posting
+CREATE TABLE IF NOT EXISTS "OINC" ("DocEntry" integer PRIMARY KEY, "DocNum" integer, "Series" integer, "CountDate" timestamp, "Status" char(1) DEFAULT 'O', "Remarks" text, "UserSign" integer);
+CREATE TABLE IF NOT EXISTS "INC1" ("DocEntry" integer NOT NULL, "LineNum" integer NOT NULL, "ItemCode" varchar(50), "WhsCode" varchar(8), "InWhsQty" numeric(21,6),
+  "CountQty" numeric(21,6), "Counted" char(1) DEFAULT 'N', "BinEntry" integer, PRIMARY KEY ("DocEntry", "LineNum"));
+CREATE TABLE IF NOT EXISTS "OIQR" ("DocEntry" integer PRIMARY KEY, "DocNum" integer, "Series" integer, "DocDate" timestamp, "Remarks" text, "UserSign" integer);
+CREATE TABLE IF NOT EXISTS "IQR1" ("DocEntry" integer NOT NULL, "LineNum" integer NOT NULL, "ItemCode" varchar(50), "WhsCode" varchar(8), "InWhsQty" numeric(21,6),
+  "CountQty" numeric(21,6), "Quantity" numeric(21,6), "Price" numeric(21,6), "BaseType" integer, "BaseEntry" integer, "BaseLine" integer, PRIMARY KEY ("DocEntry", "LineNum"));
 
 -- MRP recommendations
 CREATE TABLE IF NOT EXISTS "ORCM" ("DocEntry" integer PRIMARY KEY, "ItemCode" varchar(50), "Quantity" numeric(21,6), "DueDate" timestamp, "Warehouse" varchar(8),
