@@ -1,6 +1,7 @@
-// Stand-in for the ERP's DI API (SAPbobsCOM): the one form of the HANA dialect in the add-on's SQL
-// that PostgreSQL has no function or view for: SELECT TOP n. Recordset.DoQuery runs the SQL as
-// written, but with TOP n moved to a LIMIT n at the end of its SELECT (statement or subquery).
+// Stand-in for the ERP's DI API (SAPbobsCOM): the forms of the HANA dialect in the add-on's SQL
+// that PostgreSQL has no function or view for. Recordset.DoQuery runs the SQL as written, but with
+// SELECT TOP n moved to a LIMIT n at the end of its SELECT (statement or subquery), and the types
+// NVARCHAR/NCHAR/NCLOB (outside quotes) read as VARCHAR/CHAR/TEXT.
 using System;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -11,8 +12,15 @@ namespace SAPbobsCOM
     {
         private static readonly Regex Top = new Regex(@"\bSELECT\s+(DISTINCT\s+)?TOP\s+(\d+)\s+", RegexOptions.IgnoreCase);
 
+        private static readonly Regex NationalTypes = new Regex(@"\b(NVARCHAR|NCHAR|NCLOB)\b", RegexOptions.IgnoreCase);
+
         internal static string Translate(string sql)
         {
+            if (NationalTypes.IsMatch(sql))
+            {
+                sql = NationalTypes.Replace(sql, m => InLiteral(sql, m.Index) ? m.Value
+                    : m.Value.Equals("NCLOB", StringComparison.OrdinalIgnoreCase) ? "TEXT" : m.Value.Substring(1));
+            }
             if (sql.IndexOf("TOP", StringComparison.OrdinalIgnoreCase) < 0)
             {
                 return sql;
