@@ -6,7 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Text;
-using System.Xml;
+using System.Xml.Linq;
 using Npgsql;
 
 namespace SAPbobsCOM
@@ -204,41 +204,22 @@ namespace SAPbobsCOM
             return -1;
         }
 
-        /// <summary>The rows as XML: BOM/BO/&lt;table&gt;/row/&lt;column&gt;value.</summary>
+        /// <summary>The rows as XML: Recordset (namespace of the DI API) / Rows / Row / Fields / Field
+        /// with the column's Alias first and its Value last.</summary>
         public string GetFixedXML(RecordsetXMLModeEnum mode)
         {
-            return GetAsXML();
-        }
-
-        public string GetAsXML()
-        {
-            var sb = new StringBuilder();
-            var settings = new XmlWriterSettings { OmitXmlDeclaration = false, Encoding = Encoding.UTF8 };
-            using (var w = XmlWriter.Create(sb, settings))
+            XNamespace ns = "http://www.sap.com/SBO/SDK/DI";
+            var rowsElement = new XElement(ns + "Rows");
+            foreach (var row in rows)
             {
-                w.WriteStartElement("BOM");
-                w.WriteStartElement("BO");
-                w.WriteStartElement("AdmInfo");
-                w.WriteElementString("Object", "300");
-                w.WriteEndElement();
-                w.WriteStartElement("Rows");
-                foreach (var row in rows)
+                var fields = new XElement(ns + "Fields");
+                for (int i = 0; i < names.Length; i++)
                 {
-                    w.WriteStartElement("Row");
-                    for (int i = 0; i < names.Length; i++)
-                    {
-                        w.WriteStartElement("Field");
-                        w.WriteElementString("Alias", names[i]);
-                        w.WriteElementString("Value", Text(row[i]));
-                        w.WriteEndElement();
-                    }
-                    w.WriteEndElement();
+                    fields.Add(new XElement(ns + "Field", new XElement(ns + "Alias", names[i]), new XElement(ns + "Value", Text(row[i]))));
                 }
-                w.WriteEndElement();
-                w.WriteEndElement();
-                w.WriteEndElement();
+                rowsElement.Add(new XElement(ns + "Row", fields));
             }
-            return sb.ToString();
+            return new XElement(ns + "Recordset", rowsElement).ToString(SaveOptions.DisableFormatting);
         }
 
         internal static string Text(object value)
