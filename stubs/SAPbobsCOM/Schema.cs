@@ -23,20 +23,26 @@ namespace SAPbobsCOM
             {
                 hash = BitConverter.ToString(sha.ComputeHash(Encoding.UTF8.GetBytes(sql))).Replace("-", "");
             }
-            using (var cmd = new NpgsqlCommand("CREATE TABLE IF NOT EXISTS \"DI_SCHEMA\" (\"Hash\" varchar(64) PRIMARY KEY)", connection))
-            {
-                cmd.ExecuteNonQuery();
-            }
-            using (var cmd = new NpgsqlCommand("SELECT COUNT(*) FROM \"DI_SCHEMA\" WHERE \"Hash\" = @h", connection))
-            {
-                cmd.Parameters.AddWithValue("h", hash);
-                if (Convert.ToInt64(cmd.ExecuteScalar()) > 0)
-                {
-                    return;
-                }
-            }
+            // One connection at a time applies it (others wait, then find it applied).
             using (var tx = connection.BeginTransaction())
             {
+                using (var cmd = new NpgsqlCommand("SELECT pg_advisory_xact_lock(727274)", connection, tx))
+                {
+                    cmd.ExecuteNonQuery();
+                }
+                using (var cmd = new NpgsqlCommand("CREATE TABLE IF NOT EXISTS \"DI_SCHEMA\" (\"Hash\" varchar(64) PRIMARY KEY)", connection, tx))
+                {
+                    cmd.ExecuteNonQuery();
+                }
+                using (var cmd = new NpgsqlCommand("SELECT COUNT(*) FROM \"DI_SCHEMA\" WHERE \"Hash\" = @h", connection, tx))
+                {
+                    cmd.Parameters.AddWithValue("h", hash);
+                    if (Convert.ToInt64(cmd.ExecuteScalar()) > 0)
+                    {
+                        tx.Commit();
+                        return;
+                    }
+                }
                 using (var cmd = new NpgsqlCommand(sql, connection, tx))
                 {
                     cmd.ExecuteNonQuery();
