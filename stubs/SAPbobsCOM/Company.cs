@@ -21,11 +21,7 @@ namespace SAPbobsCOM
         public string CompanyDB { get; set; } = string.Empty;
         public string UserName { get; set; } = string.Empty;
         public string Password { get; set; } = string.Empty;
-        public string DbUserName { get; set; } = string.Empty;
-        public string DbPassword { get; set; } = string.Empty;
-        public string LicenseServer { get; set; } = string.Empty;
         public string SLDServer { get; set; } = string.Empty;
-        public bool UseTrusted { get; set; }
         public int language { get; set; }
 
         /// <summary>Always HANA: the database behind this stand-in takes the HANA form of the SQL.</summary>
@@ -100,20 +96,6 @@ namespace SAPbobsCOM
             }
         }
 
-        public void Disconnect()
-        {
-            if (Connection != null)
-            {
-                if (Transaction != null)
-                {
-                    Transaction.Rollback();
-                    Transaction = null;
-                }
-                Connection.Close();
-                Connection = null;
-            }
-        }
-
         internal static string ConnectionString()
         {
             string s = Environment.GetEnvironmentVariable("SBO_DI_CONNECTION");
@@ -145,12 +127,9 @@ namespace SAPbobsCOM
                 case BoObjectTypes.oQueryCategories: return new QueryCategories(this);
                 case BoObjectTypes.oUserQueries: return new UserQueries(this);
                 case BoObjectTypes.oFormattedSearches: return new FormattedSearches(this);
-                case BoObjectTypes.oInvoices:
                 case BoObjectTypes.oCreditNotes:
-                case BoObjectTypes.oDeliveryNotes:
                 case BoObjectTypes.oReturns:
                 case BoObjectTypes.oOrders:
-                case BoObjectTypes.oQuotations:
                 case BoObjectTypes.oPurchaseInvoices:
                 case BoObjectTypes.oPurchaseCreditNotes:
                 case BoObjectTypes.oPurchaseDeliveryNotes:
@@ -227,11 +206,6 @@ namespace SAPbobsCOM
         public string GetNewObjectKey()
         {
             return newObjectKey;
-        }
-
-        public string GetNewObjectType()
-        {
-            return newObjectType;
         }
 
         internal void SetNewObject(string type, string key)

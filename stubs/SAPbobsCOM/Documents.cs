@@ -16,8 +16,8 @@ namespace SAPbobsCOM
     {
         internal static readonly Dictionary<BoObjectTypes, string> Header = new Dictionary<BoObjectTypes, string>
         {
-            { BoObjectTypes.oInvoices, "OINV" }, { BoObjectTypes.oCreditNotes, "ORIN" }, { BoObjectTypes.oDeliveryNotes, "ODLN" },
-            { BoObjectTypes.oReturns, "ORDN" }, { BoObjectTypes.oOrders, "ORDR" }, { BoObjectTypes.oQuotations, "OQUT" },
+            { BoObjectTypes.oCreditNotes, "ORIN" },
+            { BoObjectTypes.oReturns, "ORDN" }, { BoObjectTypes.oOrders, "ORDR" },
             { BoObjectTypes.oPurchaseInvoices, "OPCH" }, { BoObjectTypes.oPurchaseCreditNotes, "ORPC" },
             { BoObjectTypes.oPurchaseDeliveryNotes, "OPDN" }, { BoObjectTypes.oPurchaseReturns, "ORPD" },
             { BoObjectTypes.oPurchaseOrders, "OPOR" }, { BoObjectTypes.oPurchaseQuotations, "OPQT" },
@@ -89,7 +89,6 @@ namespace SAPbobsCOM
         public string CardCode { get { return G("CardCode", string.Empty); } set { S("CardCode", value); } }
         public string CardName { get { return G("CardName", string.Empty); } set { S("CardName", value); } }
         public string Comments { get { return G("Comments", string.Empty); } set { S("Comments", value); } }
-        public string JournalMemo { get { return G("JrnlMemo", string.Empty); } set { S("JrnlMemo", value); } }
         public string Requester { get { return G("Requester", string.Empty); } set { S("Requester", value); } }
         public DateTime RequriedDate { get { return G("ReqDate", new DateTime(1899, 12, 30)); } set { S("ReqDate", value); } }
         public int BPL_IDAssignedToInvoice { get { return G("BPLId", 0); } set { S("BPLId", value); } }
@@ -386,12 +385,10 @@ namespace SAPbobsCOM
         public string LineVendor { get { return G("LineVendor", string.Empty); } set { S("LineVendor", value); } }
         public int AgreementNo { get { return G("AgrNo", 0); } set { S("AgrNo", value); } }
         public string AccountCode { get { return G("AcctCode", string.Empty); } set { S("AcctCode", value); } }
-        public string CostingCode { get { return G("OcrCode", string.Empty); } set { S("OcrCode", value); } }
         public string ProjectCode { get { return G("Project", string.Empty); } set { S("Project", value); } }
         public int BaseType { get { return G("BaseType", -1); } set { S("BaseType", value); } }
         public int BaseEntry { get { return G("BaseEntry", 0); } set { S("BaseEntry", value); } }
         public int BaseLine { get { return G("BaseLine", 0); } set { S("BaseLine", value); } }
-        public double LineTotal { get { return G("LineTotal", 0d); } set { S("LineTotal", value); } }
         public BatchNumbers BatchNumbers { get { return Nested<BatchNumbers>("BatchNumbers"); } }
         public SerialNumbers SerialNumbers { get { return Nested<SerialNumbers>("SerialNumbers"); } }
     }
@@ -439,10 +436,7 @@ namespace SAPbobsCOM
         {
         }
 
-        public string NumAtCard { get { return G("NumAtCard", string.Empty); } set { S("NumAtCard", value); } }
         public double DiscountPercent { get { return G("DiscPrcnt", 0d); } set { S("DiscPrcnt", value); } }
-        public double DocTotal { get { return G("DocTotal", 0d); } set { S("DocTotal", value); } }
-        public string DocCurrency { get { return G("DocCur", string.Empty); } set { S("DocCur", value); } }
     }
 
     public partial class StockTransfer_Lines : DocumentLinesBase

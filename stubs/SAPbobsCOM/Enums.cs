@@ -5,12 +5,8 @@ namespace SAPbobsCOM
 {
     public enum BoObjectTypes
     {
-        oChartOfAccounts = 1,
-        oBusinessPartners = 2,
         oItems = 4,
-        oInvoices = 13,
         oCreditNotes = 14,
-        oDeliveryNotes = 15,
         oReturns = 16,
         oOrders = 17,
         oPurchaseInvoices = 18,
@@ -18,7 +14,6 @@ namespace SAPbobsCOM
         oPurchaseDeliveryNotes = 20,
         oPurchaseReturns = 21,
         oPurchaseOrders = 22,
-        oQuotations = 23,
         oJournalEntries = 30,
         oItemGroups = 52,
         oInventoryGenEntry = 59,
@@ -53,17 +48,13 @@ namespace SAPbobsCOM
     public enum BoDataServerTypes
     {
         dst_MSSQL = 1,
-        dst_DB_2 = 2,
-        dst_SYBASE = 3,
         dst_MSSQL2005 = 4,
-        dst_MAXDB = 5,
         dst_MSSQL2008 = 6,
         dst_MSSQL2012 = 7,
         dst_MSSQL2014 = 8,
         dst_HANADB = 9,
         dst_MSSQL2016 = 10,
         dst_MSSQL2017 = 11,
-        dst_MSSQL2019 = 15,
     }
 
     public enum BoFldSubTypes
@@ -91,7 +82,6 @@ namespace SAPbobsCOM
     public enum SortOrderEnum
     {
         soAscending = 0,
-        soDescending = 1,
     }
 
     public enum BoIssueMethod
@@ -111,7 +101,6 @@ namespace SAPbobsCOM
     public enum BoGLMethods
     {
         glm_WH = 0,
-        glm_ItemClass = 1,
         glm_ItemLevel = 2,
     }
 
@@ -158,7 +147,6 @@ namespace SAPbobsCOM
     public enum RecordsetXMLModeEnum
     {
         rxmData = 0,
-        rxmMetaData = 1,
     }
 
     public enum ServiceTypes
@@ -171,13 +159,11 @@ namespace SAPbobsCOM
     public enum AlertManagementServiceDataInterfaces
     {
         atsdiAlertManagement = 0,
-        atsdiAlertManagementParams = 1,
     }
 
     public enum ReportTypesServiceDataInterfaces
     {
         rtsReportType = 0,
-        rtsReportTypeParams = 1,
     }
 
     public enum SeriesServiceDataInterfaces
@@ -185,7 +171,6 @@ namespace SAPbobsCOM
         ssdiSeries = 0,
         ssdiSeriesCollection = 1,
         ssdiDocumentTypeParams = 2,
-        ssdiSeriesParams = 3,
     }
 
     public enum CompanyServiceDataInterfaces

@@ -77,13 +77,9 @@ namespace SAPbobsCOM
         public int AccuracyofQuantities { get { return Int("QtyDec"); } }
         public int PriceAccuracy { get { return Int("PriceDec"); } }
         public int TotalsAccuracy { get { return Int("SumDec"); } }
-        public int RateAccuracy { get { return Int("RateDec"); } }
-        public int PercentageAccuracy { get { return Int("PercentDec"); } }
-        public int MeasuringAccuracy { get { return Int("MeasureDec"); } }
         public string DecimalSeparator { get { return Str("DecSep"); } }
         public string ThousandsSeparator { get { return Str("ThousSep"); } }
         public string LocalCurrency { get { return Str("MainCurncy"); } }
-        public string SystemCurrency { get { return Str("SysCurrncy"); } }
         public string CompanyName { get { return Str("CompnyName"); } }
         public BoUniqueSerialNumber UniqueSerialNo
         {

@@ -42,7 +42,6 @@ namespace SAPbobsCOM
 
         public string ItemCode { get { return G("ItemCode", string.Empty); } set { S("ItemCode", value); } }
         public string ItemName { get { return G("ItemName", string.Empty); } set { S("ItemName", value); } }
-        public string ForeignName { get { return G("FrgnName", string.Empty); } set { S("FrgnName", value); } }
         public int ItemsGroupCode { get { return G("ItmsGrpCod", 0); } set { S("ItmsGrpCod", value); } }
         public string InventoryUOM { get { return G("InvntryUom", string.Empty); } set { S("InvntryUom", value); } }
         public string DefaultWarehouse { get { return G("DfltWH", string.Empty); } set { S("DfltWH", value); } }
@@ -104,7 +103,6 @@ namespace SAPbobsCOM
         public string WarehouseCode { get { return G("WhsCode", string.Empty); } set { S("WhsCode", value); } }
         public int DefaultBin { get { return G("DftBinAbs", 0); } set { S("DftBinAbs", value); } }
         public double InStock { get { return G("OnHand", 0d); } }
-        public double Committed { get { return G("IsCommited", 0d); } }
         public double Ordered { get { return G("OnOrder", 0d); } }
     }
 
@@ -289,8 +287,6 @@ namespace SAPbobsCOM
             return Load(AbsoluteEntry);
         }
 
-        public int AbsoluteEntry { get { return G("DocEntry", 0); } }
-        public int DocumentNumber { get { return G("DocNum", 0); } set { S("DocNum", value); } }
         public int Series { get { return G("Series", 0); } set { S("Series", value); } }
         public string ItemNo { get { return G("ItemCode", string.Empty); } set { S("ItemCode", value); } }
         public double PlannedQuantity { get { return G("PlannedQty", 0d); } set { S("PlannedQty", value); } }
@@ -312,13 +308,6 @@ namespace SAPbobsCOM
         {
             get { string s = G("Status", "P"); return s == "R" ? BoProductionOrderStatusEnum.boposReleased : s == "L" ? BoProductionOrderStatusEnum.boposClosed : s == "C" ? BoProductionOrderStatusEnum.boposCancelled : BoProductionOrderStatusEnum.boposPlanned; }
             set { S("Status", value == BoProductionOrderStatusEnum.boposReleased ? "R" : value == BoProductionOrderStatusEnum.boposClosed ? "L" : value == BoProductionOrderStatusEnum.boposCancelled ? "C" : "P"); }
-        }
-
-        /// <summary>OriginType: M manual, R MRP, S sales order.</summary>
-        public BoProductionOrderOriginEnum ProductionOrderOrigin
-        {
-            get { string o = G("OriginType", "M"); return o == "R" ? BoProductionOrderOriginEnum.bopooMRP : o == "S" ? BoProductionOrderOriginEnum.bopooSalesOrder : BoProductionOrderOriginEnum.bopooManual; }
-            set { S("OriginType", value == BoProductionOrderOriginEnum.bopooMRP ? "R" : value == BoProductionOrderOriginEnum.bopooSalesOrder ? "S" : "M"); }
         }
 
         internal override object BeforeAdd(NpgsqlCommandFactory f)
@@ -417,17 +406,12 @@ namespace SAPbobsCOM
             return Load(JdtNum);
         }
 
-        public int JdtNum { get { return G("TransId", 0); } }
         public int Number { get { return G("Number", 0); } }
         public int Series { get { return G("Series", 0); } set { S("Series", value); } }
-        public DateTime ReferenceDate { get { return G("RefDate", new DateTime(1899, 12, 30)); } set { S("RefDate", value); } }
         public DateTime DueDate { get { return G("DueDate", new DateTime(1899, 12, 30)); } set { S("DueDate", value); } }
         public DateTime TaxDate { get { return G("TaxDate", new DateTime(1899, 12, 30)); } set { S("TaxDate", value); } }
         public string Memo { get { return G("Memo", string.Empty); } set { S("Memo", value); } }
         public string Reference { get { return G("Ref1", string.Empty); } set { S("Ref1", value); } }
-        public string Reference2 { get { return G("Ref2", string.Empty); } set { S("Ref2", value); } }
-        public string Reference3 { get { return G("Ref3", string.Empty); } set { S("Ref3", value); } }
-        public string TransactionCode { get { return G("TransCode", string.Empty); } set { S("TransCode", value); } }
         public string ProjectCode { get { return G("Project", string.Empty); } set { S("Project", value); } }
         public JournalEntries_Lines Lines { get { return lines; } }
 
@@ -484,16 +468,7 @@ namespace SAPbobsCOM
         public string ShortName { get { return G("ShortName", string.Empty); } set { S("ShortName", value); } }
         public double Debit { get { return G("Debit", 0d); } set { S("Debit", value); } }
         public double Credit { get { return G("Credit", 0d); } set { S("Credit", value); } }
-        public string LineMemo { get { return G("LineMemo", string.Empty); } set { S("LineMemo", value); } }
-        public string Reference1 { get { return G("Ref1", string.Empty); } set { S("Ref1", value); } }
-        public string Reference2 { get { return G("Ref2", string.Empty); } set { S("Ref2", value); } }
-        public string CostingCode { get { return G("ProfitCode", string.Empty); } set { S("ProfitCode", value); } }
-        public string CostingCode2 { get { return G("OcrCode2", string.Empty); } set { S("OcrCode2", value); } }
-        public string CostingCode3 { get { return G("OcrCode3", string.Empty); } set { S("OcrCode3", value); } }
-        public string CostingCode4 { get { return G("OcrCode4", string.Empty); } set { S("OcrCode4", value); } }
-        public string CostingCode5 { get { return G("OcrCode5", string.Empty); } set { S("OcrCode5", value); } }
         public string ProjectCode { get { return G("Project", string.Empty); } set { S("Project", value); } }
-        public DateTime ReferenceDate1 { get { return G("RefDate", new DateTime(1899, 12, 30)); } set { S("RefDate", value); } }
         public DateTime DueDate { get { return G("DueDate", new DateTime(1899, 12, 30)); } set { S("DueDate", value); } }
     }
 }

@@ -95,7 +95,6 @@ namespace SAPbobsCOM
         public string TableName { get; set; } = string.Empty;
         public string TableDescription { get; set; } = string.Empty;
         public BoUTBTableType TableType { get; set; } = BoUTBTableType.bott_NoObject;
-        public BoYesNoEnum Archivable { get; set; } = BoYesNoEnum.tNO;
 
         public bool GetByKey(string TableName)
         {
@@ -108,7 +107,6 @@ namespace SAPbobsCOM
             this.TableName = Sql.Str(rows[0]["TableName"]);
             TableDescription = Sql.Str(rows[0]["Descr"]);
             TableType = (BoUTBTableType)Sql.Int(rows[0]["ObjectType"]);
-            Archivable = Sql.YesNo(rows[0]["Archivable"]);
             loaded = true;
             return true;
         }
@@ -131,8 +129,8 @@ namespace SAPbobsCOM
                 {
                     f.Execute("CREATE TABLE " + table + " (" + StandardColumns(TableType) + ")");
                 }
-                f.Execute("INSERT INTO \"OUTB\" (\"TableName\", \"Descr\", \"ObjectType\", \"Archivable\") VALUES (@p0, @p1, @p2, @p3)",
-                    TableName, TableDescription ?? string.Empty, (int)TableType, Sql.YesNo(Archivable));
+                f.Execute("INSERT INTO \"OUTB\" (\"TableName\", \"Descr\", \"ObjectType\") VALUES (@p0, @p1, @p2)",
+                    TableName, TableDescription ?? string.Empty, (int)TableType);
             });
         }
 
@@ -162,8 +160,8 @@ namespace SAPbobsCOM
         {
             return company.Run(f =>
             {
-                if (f.Execute("UPDATE \"OUTB\" SET \"Descr\" = @p1, \"Archivable\" = @p2 WHERE \"TableName\" = @p0",
-                    TableName, TableDescription ?? string.Empty, Sql.YesNo(Archivable)) == 0)
+                if (f.Execute("UPDATE \"OUTB\" SET \"Descr\" = @p1 WHERE \"TableName\" = @p0",
+                    TableName, TableDescription ?? string.Empty) == 0)
                 {
                     throw new DiException(-2028, "No matching records found (user table " + TableName + ")");
                 }
@@ -210,9 +208,7 @@ namespace SAPbobsCOM
         public int EditSize { get; set; } = 10;
         public int Size { get { return EditSize; } set { EditSize = value; } }
         public string DefaultValue { get; set; } = string.Empty;
-        public BoYesNoEnum Mandatory { get; set; } = BoYesNoEnum.tNO;
         public string LinkedTable { get; set; } = string.Empty;
-        public string LinkedUDO { get; set; } = string.Empty;
         public ValidValuesMD ValidValues { get; }
 
         public int FieldID
@@ -243,9 +239,7 @@ namespace SAPbobsCOM
                 : BoFieldTypes.db_Alpha;
             EditSize = Sql.Int(r["EditSize"]);
             DefaultValue = Sql.Str(r["Dflt"]);
-            Mandatory = Sql.YesNo(r["NotNull"]);
             LinkedTable = Sql.Str(r["RTable"]);
-            LinkedUDO = Sql.Str(r["RelUDO"]);
             ValidValues.Load(company.Step(f => Sql.Rows(f,
                 "SELECT \"FldValue\" AS \"Value\", \"Descr\" AS \"Description\" FROM \"UFD1\" WHERE \"TableID\" = @p0 AND \"FieldID\" = @p1 ORDER BY \"IndexID\"",
                 TableName, FieldID)));
@@ -353,17 +347,12 @@ namespace SAPbobsCOM
                 {
                     throw new DiException(-2035, "This entry already exists in the following tables: User Fields (CUFD) " + TableName + ".U_" + Name);
                 }
-                if (Mandatory == BoYesNoEnum.tYES && string.IsNullOrEmpty(DefaultValue))
-                {
-                    throw new DiException(-5002, "A mandatory field needs a default value: U_" + Name);
-                }
                 string column = Sql.Q("U_" + Name);
                 string dflt = DefaultLiteral(f);
                 if (!Sql.ColumnExists(f, PhysicalTable(), "U_" + Name))
                 {
                     Sql.AlterColumns(f, PhysicalTable(), () => f.Execute("ALTER TABLE " + Sql.Q(PhysicalTable()) + " ADD COLUMN " + column + " " + ColumnType()
-                        + (dflt != null ? " DEFAULT " + dflt : string.Empty)
-                        + (Mandatory == BoYesNoEnum.tYES ? " NOT NULL" : string.Empty)));
+                        + (dflt != null ? " DEFAULT " + dflt : string.Empty)));
                 }
                 // Drafts hold any document: a document's user field is a column of the draft tables too.
                 string draft = DraftTable(TableName);
@@ -373,10 +362,10 @@ namespace SAPbobsCOM
                         + (dflt != null ? " DEFAULT " + dflt : string.Empty)));
                 }
                 int id = Sql.Int(f.Scalar("SELECT COALESCE(MAX(\"FieldID\") + 1, 0) FROM \"CUFD\" WHERE \"TableID\" = @p0", TableName));
-                f.Execute("INSERT INTO \"CUFD\" (\"TableID\", \"FieldID\", \"AliasID\", \"Descr\", \"TypeID\", \"EditType\", \"SizeID\", \"EditSize\", \"Dflt\", \"NotNull\", \"RTable\", \"RelUDO\") "
-                    + "VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p6, @p7, @p8, @p9, @p10)",
+                f.Execute("INSERT INTO \"CUFD\" (\"TableID\", \"FieldID\", \"AliasID\", \"Descr\", \"TypeID\", \"EditType\", \"SizeID\", \"EditSize\", \"Dflt\", \"RTable\") "
+                    + "VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p6, @p7, @p8)",
                     TableName, id, Name, Description ?? string.Empty, TypeId(), SubTypeCodes[SubType], EditSize, DefaultValue ?? string.Empty,
-                    Sql.YesNo(Mandatory), LinkedTable ?? string.Empty, LinkedUDO ?? string.Empty);
+                    LinkedTable ?? string.Empty);
                 SaveValidValues(f, id);
                 fieldId = id;
             });
@@ -418,10 +407,9 @@ namespace SAPbobsCOM
                 }
                 string dflt = DefaultLiteral(f);
                 f.Execute("ALTER TABLE " + table + " ALTER COLUMN " + column + (dflt != null ? " SET DEFAULT " + dflt : " DROP DEFAULT"));
-                f.Execute("UPDATE \"CUFD\" SET \"Descr\" = @p2, \"EditSize\" = @p3, \"SizeID\" = @p3, \"Dflt\" = @p4, \"NotNull\" = @p5, \"RTable\" = @p6, \"RelUDO\" = @p7 "
+                f.Execute("UPDATE \"CUFD\" SET \"Descr\" = @p2, \"EditSize\" = @p3, \"SizeID\" = @p3, \"Dflt\" = @p4, \"RTable\" = @p5 "
                     + "WHERE \"TableID\" = @p0 AND \"FieldID\" = @p1",
-                    TableName, fieldId, Description ?? string.Empty, EditSize, DefaultValue ?? string.Empty, Sql.YesNo(Mandatory),
-                    LinkedTable ?? string.Empty, LinkedUDO ?? string.Empty);
+                    TableName, fieldId, Description ?? string.Empty, EditSize, DefaultValue ?? string.Empty, LinkedTable ?? string.Empty);
                 SaveValidValues(f, fieldId);
             });
         }
@@ -466,11 +454,6 @@ namespace SAPbobsCOM
         public string KeyName { get; set; } = string.Empty;
         public BoYesNoEnum Unique { get; set; } = BoYesNoEnum.tNO;
         public UserKeysMD_Elements Elements { get; }
-
-        public int KeyIndex
-        {
-            get { return keyId; }
-        }
 
         private string Table()
         {

@@ -37,11 +37,6 @@ namespace SAPbobsCOM
             get { return position >= rows.Count; }
         }
 
-        public bool BoF
-        {
-            get { return position <= 0; }
-        }
-
         public void DoQuery(string QueryStr)
         {
             Execute(Dialect.Translate(QueryStr), new object[0]);
@@ -139,24 +134,11 @@ namespace SAPbobsCOM
             position = 0;
         }
 
-        public void MoveLast()
-        {
-            position = rows.Count == 0 ? 0 : rows.Count - 1;
-        }
-
         public void MoveNext()
         {
             if (position < rows.Count)
             {
                 position++;
-            }
-        }
-
-        public void MovePrevious()
-        {
-            if (position > 0)
-            {
-                position--;
             }
         }
 

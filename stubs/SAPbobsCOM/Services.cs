@@ -80,15 +80,6 @@ namespace SAPbobsCOM
     public enum BoSeriesGroupEnum
     {
         sg_Group1 = 1,
-        sg_Group2 = 2,
-        sg_Group3 = 3,
-        sg_Group4 = 4,
-        sg_Group5 = 5,
-        sg_Group6 = 6,
-        sg_Group7 = 7,
-        sg_Group8 = 8,
-        sg_Group9 = 9,
-        sg_Group10 = 10,
     }
 
     public partial class SeriesService
@@ -107,7 +98,6 @@ namespace SAPbobsCOM
                 case SeriesServiceDataInterfaces.ssdiSeries: return new SeriesData();
                 case SeriesServiceDataInterfaces.ssdiSeriesCollection: return new SeriesCollection();
                 case SeriesServiceDataInterfaces.ssdiDocumentTypeParams: return new DocumentTypeParams();
-                case SeriesServiceDataInterfaces.ssdiSeriesParams: return new SeriesParams();
             }
             throw new COMException("Data interface not supported by the DI stand-in: " + Interface, -5002);
         }
@@ -118,8 +108,7 @@ namespace SAPbobsCOM
         /// <summary>The series of a document type (NNM1), in series order.</summary>
         public SeriesCollection GetDocumentSeries(DocumentTypeParams Params)
         {
-            var rows = company.Step(f => Sql.Rows(f, Select + "WHERE \"ObjectCode\" = @p0 AND (@p1 = '' OR \"DocSubType\" = @p1) ORDER BY \"Series\"",
-                Params.Document, Params.DocumentSubType ?? string.Empty));
+            var rows = company.Step(f => Sql.Rows(f, Select + "WHERE \"ObjectCode\" = @p0 ORDER BY \"Series\"", Params.Document));
             var c = new SeriesCollection();
             c.Items.AddRange(rows.Select(SeriesData.From));
             return c;
@@ -158,8 +147,8 @@ namespace SAPbobsCOM
                     int initial = Data.InitialNumber > 0 ? Data.InitialNumber : 1;
                     f.Execute("INSERT INTO \"NNM1\" (\"Series\", \"SeriesName\", \"ObjectCode\", \"DocSubType\", \"Indicator\", \"GroupCode\", \"InitialNum\", \"NextNumber\", "
                         + "\"LastNum\", \"BeginStr\", \"EndStr\", \"Remark\", \"Locked\") VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p6, @p7, @p8, @p9, @p10, @p11)",
-                        s, Data.Name, Data.Document, Data.DocumentSubType ?? "--", Data.PeriodIndicator ?? "Default", ((int)Data.GroupCode).ToString(CultureInfo.InvariantCulture),
-                        initial, Data.LastNumber > 0 ? (object)Data.LastNumber : null, Data.Prefix ?? string.Empty, Data.Suffix ?? string.Empty, Data.Remarks ?? string.Empty,
+                        s, Data.Name, Data.Document, "--", Data.PeriodIndicator ?? "Default", ((int)Data.GroupCode).ToString(CultureInfo.InvariantCulture),
+                        initial, Data.LastNumber > 0 ? (object)Data.LastNumber : null, string.Empty, string.Empty, Data.Remarks ?? string.Empty,
                         Sql.YesNo(Data.Locked));
                     f.Execute("INSERT INTO \"ONNM\" (\"ObjectCode\", \"DfltSeries\", \"AutoKey\") SELECT @p0, @p1, 1 WHERE NOT EXISTS (SELECT 1 FROM \"ONNM\" WHERE \"ObjectCode\" = @p0)",
                         Data.Document, s);
@@ -179,7 +168,6 @@ namespace SAPbobsCOM
     public partial class DocumentTypeParams
     {
         public string Document { get; set; } = string.Empty;
-        public string DocumentSubType { get; set; } = string.Empty;
     }
 
     public partial class SeriesParams
@@ -193,17 +181,13 @@ namespace SAPbobsCOM
         int Series { get; set; }
         string Name { get; set; }
         string Document { get; set; }
-        string DocumentSubType { get; set; }
         string PeriodIndicator { get; set; }
         BoSeriesGroupEnum GroupCode { get; set; }
         int InitialNumber { get; set; }
         int NextNumber { get; set; }
         int LastNumber { get; set; }
-        string Prefix { get; set; }
-        string Suffix { get; set; }
         string Remarks { get; set; }
         BoYesNoEnum Locked { get; set; }
-        int BPLID { get; set; }
     }
 
     public sealed partial class SeriesData : Series
@@ -211,17 +195,13 @@ namespace SAPbobsCOM
         public int Series { get; set; }
         public string Name { get; set; } = string.Empty;
         public string Document { get; set; } = string.Empty;
-        public string DocumentSubType { get; set; } = string.Empty;
         public string PeriodIndicator { get; set; } = "Default";
         public BoSeriesGroupEnum GroupCode { get; set; } = BoSeriesGroupEnum.sg_Group1;
         public int InitialNumber { get; set; }
         public int NextNumber { get; set; }
         public int LastNumber { get; set; }
-        public string Prefix { get; set; } = string.Empty;
-        public string Suffix { get; set; } = string.Empty;
         public string Remarks { get; set; } = string.Empty;
         public BoYesNoEnum Locked { get; set; } = BoYesNoEnum.tNO;
-        public int BPLID { get; set; }
 
         internal static Series From(Dictionary<string, object> r)
         {
@@ -232,17 +212,13 @@ namespace SAPbobsCOM
                 Series = Sql.Int(r["Series"]),
                 Name = Sql.Str(r["SeriesName"]),
                 Document = Sql.Str(r["ObjectCode"]),
-                DocumentSubType = Sql.Str(r["DocSubType"]),
                 PeriodIndicator = Sql.Str(r["Indicator"]),
                 GroupCode = group > 0 ? (BoSeriesGroupEnum)group : BoSeriesGroupEnum.sg_Group1,
                 InitialNumber = Sql.Int(r["InitialNum"]),
                 NextNumber = Sql.Int(r["NextNumber"]),
                 LastNumber = Sql.Int(r["LastNum"]),
-                Prefix = Sql.Str(r["BeginStr"]),
-                Suffix = Sql.Str(r["EndStr"]),
                 Remarks = Sql.Str(r["Remark"]),
                 Locked = Sql.YesNo(r["Locked"]),
-                BPLID = Sql.Int(r["BPLId"]),
             };
         }
     }

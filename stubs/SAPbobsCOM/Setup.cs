@@ -110,7 +110,6 @@ namespace SAPbobsCOM
             return Load(InternalKey) && G("QCategory", 0) == QueryCategory;
         }
 
-        public int InternalKey { get { return G("IntrnalKey", 0); } }
         public int QueryCategory { get { return G("QCategory", 0); } set { S("QCategory", value); } }
         public string QueryDescription { get { return G("QName", string.Empty); } set { S("QName", value); } }
         public string Query { get { return G("QString", string.Empty); } set { S("QString", value); } }
@@ -182,7 +181,6 @@ namespace SAPbobsCOM
             switch (Interface)
             {
                 case AlertManagementServiceDataInterfaces.atsdiAlertManagement: return new AlertManagement();
-                case AlertManagementServiceDataInterfaces.atsdiAlertManagementParams: return new AlertManagementParams();
             }
             throw new COMException("Data interface not supported by the DI stand-in: " + Interface, -5002);
         }
@@ -259,7 +257,6 @@ namespace SAPbobsCOM
             switch (Interface)
             {
                 case ReportTypesServiceDataInterfaces.rtsReportType: return new ReportType();
-                case ReportTypesServiceDataInterfaces.rtsReportTypeParams: return new ReportTypeParams();
             }
             throw new COMException("Data interface not supported by the DI stand-in: " + Interface, -5002);
         }
@@ -283,8 +280,7 @@ namespace SAPbobsCOM
                     int abs = DiRecord.NextKey(f, "RTYP", "AbsEntry");
                     string c = "RT" + abs.ToString(CultureInfo.InvariantCulture);
                     f.Execute("INSERT INTO \"RTYP\" (\"AbsEntry\", \"CODE\", \"NAME\", \"ADD_NAME\", \"FRM_TYPE\", \"MNU_ID\", \"DEFLT_REP\") VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6)",
-                        abs, c, t.TypeName, t.AddonName ?? string.Empty, t.AddonFormType ?? string.Empty, t.MenuID ?? string.Empty,
-                        t.DefaultReportLayout ?? string.Empty);
+                        abs, c, t.TypeName, t.AddonName ?? string.Empty, string.Empty, t.MenuID ?? string.Empty, string.Empty);
                     return c;
                 });
                 company.ClearError();
@@ -300,12 +296,9 @@ namespace SAPbobsCOM
 
     public partial class ReportType
     {
-        public string TypeCode { get; set; } = string.Empty;
         public string TypeName { get; set; } = string.Empty;
         public string AddonName { get; set; } = string.Empty;
-        public string AddonFormType { get; set; } = string.Empty;
         public string MenuID { get; set; } = string.Empty;
-        public string DefaultReportLayout { get; set; } = string.Empty;
     }
 
     public partial class ReportTypeParams

@@ -1,6 +1,6 @@
 // Stand-in for the ERP's DI API (SAPbobsCOM): registration of user-defined objects (UDOs). Add
-// records the UDO in OUDO, its child tables in UDO1, find columns in UDO2 and form columns in
-// UDO3 (the client's system tables), where the general service and the add-on's queries read it.
+// records the UDO in OUDO, its child tables in UDO1 and its find columns in UDO2 (the client's
+// system tables), where the general service and the add-on's queries read it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,8 +16,6 @@ namespace SAPbobsCOM
             this.company = company;
             ChildTables = new UserObjectMD_ChildTables();
             FindColumns = new UserObjectMD_FindColumns();
-            FormColumns = new UserObjectMD_FormColumns();
-            EnhancedFormColumns = new UserObjectMD_EnhancedFormColumns();
         }
 
         public string Code { get; set; } = string.Empty;
@@ -36,22 +34,8 @@ namespace SAPbobsCOM
         public BoYesNoEnum CanCreateDefaultForm { get; set; } = BoYesNoEnum.tNO;
         public BoYesNoEnum CanLog { get; set; } = BoYesNoEnum.tNO;
         public BoYesNoEnum CanArchive { get; set; } = BoYesNoEnum.tNO;
-        public BoYesNoEnum CanApprove { get; set; } = BoYesNoEnum.tNO;
-        public BoYesNoEnum OverwriteDllfile { get; set; } = BoYesNoEnum.tNO;
-        public BoYesNoEnum UseUniqueFormType { get; set; } = BoYesNoEnum.tNO;
-        public BoYesNoEnum EnableEnhancedForm { get; set; } = BoYesNoEnum.tNO;
-        public BoYesNoEnum RebuildEnhancedForm { get; set; } = BoYesNoEnum.tNO;
-        public BoYesNoEnum MenuItem { get; set; } = BoYesNoEnum.tNO;
-        public string ExtensionName { get; set; } = string.Empty;
-        public string FormSRF { get; set; } = string.Empty;
-        public string MenuCaption { get; set; } = string.Empty;
-        public int FatherMenuID { get; set; }
-        public int Position { get; set; }
-        public string MenuUID { get; set; } = string.Empty;
         public UserObjectMD_ChildTables ChildTables { get; }
         public UserObjectMD_FindColumns FindColumns { get; }
-        public UserObjectMD_FormColumns FormColumns { get; }
-        public UserObjectMD_EnhancedFormColumns EnhancedFormColumns { get; }
 
         public bool GetByKey(string Code)
         {
@@ -77,30 +61,17 @@ namespace SAPbobsCOM
             CanCreateDefaultForm = Sql.YesNo(r["CanDefForm"]);
             CanLog = Sql.YesNo(r["CanLog"]);
             CanArchive = Sql.YesNo(r["CanArchive"]);
-            CanApprove = Sql.YesNo(r["CanApprov"]);
-            OverwriteDllfile = Sql.YesNo(r["OvrWrtDll"]);
-            UseUniqueFormType = Sql.YesNo(r["UseUniqueK"]);
-            EnableEnhancedForm = Sql.YesNo(r["NewForm"]);
-            MenuItem = Sql.YesNo(r["MenuItem"]);
-            ExtensionName = Sql.Str(r["ExtName"]);
-            MenuCaption = Sql.Str(r["MenuCapt"]);
-            FatherMenuID = Sql.Int(r["FatherMenu"]);
-            Position = Sql.Int(r["Position"]);
-            MenuUID = Sql.Str(r["MenuUid"]);
             ChildTables.Load(company.Step(f => Sql.Rows(f,
-                "SELECT \"TableName\", \"ObjName\" AS \"ObjectName\", \"LogName\" AS \"LogTableName\" FROM \"UDO1\" WHERE \"Code\" = @p0 ORDER BY \"SonNum\"", Code)));
+                "SELECT \"TableName\" FROM \"UDO1\" WHERE \"Code\" = @p0 ORDER BY \"SonNum\"", Code)));
             FindColumns.Load(company.Step(f => Sql.Rows(f,
                 "SELECT \"ColAlias\" AS \"ColumnAlias\", \"ColumDesc\" AS \"ColumnDescription\" FROM \"UDO2\" WHERE \"Code\" = @p0 ORDER BY \"ColumnNum\"", Code)));
-            FormColumns.Load(company.Step(f => Sql.Rows(f,
-                "SELECT \"ColAlias\" AS \"FormColumnAlias\", \"ColumDesc\" AS \"FormColumnDescription\", \"Editable\", \"SonNum\" AS \"SonNumber\" FROM \"UDO3\" WHERE \"Code\" = @p0 ORDER BY \"ColumnNum\"", Code)));
             return true;
         }
 
         private static readonly string[] Columns =
         {
             "Code", "Name", "TableName", "LogTable", "ArchvTable", "TYPE", "MngSeries", "CanDelete", "CanClose", "CanCancel", "CanFind",
-            "CanYrTrnsf", "CanDefForm", "CanLog", "CanArchive", "CanApprov", "OvrWrtDll", "UseUniqueK", "NewForm", "MenuItem", "ExtName",
-            "MenuCapt", "FatherMenu", "Position", "MenuUid",
+            "CanYrTrnsf", "CanDefForm", "CanLog", "CanArchive",
         };
 
         private object[] Values()
@@ -110,9 +81,7 @@ namespace SAPbobsCOM
                 Code, string.IsNullOrEmpty(Name) ? Code : Name, TableName, LogTableName ?? string.Empty, ArchiveTableName ?? string.Empty,
                 ObjectType == BoUDOObjType.boud_Document ? "3" : "1", Sql.YesNo(ManageSeries), Sql.YesNo(CanDelete), Sql.YesNo(CanClose),
                 Sql.YesNo(CanCancel), Sql.YesNo(CanFind), Sql.YesNo(CanYearTransfer), Sql.YesNo(CanCreateDefaultForm), Sql.YesNo(CanLog),
-                Sql.YesNo(CanArchive), Sql.YesNo(CanApprove), Sql.YesNo(OverwriteDllfile), Sql.YesNo(UseUniqueFormType),
-                Sql.YesNo(EnableEnhancedForm), Sql.YesNo(MenuItem), ExtensionName ?? string.Empty, MenuCaption ?? string.Empty,
-                FatherMenuID, Position, MenuUID ?? string.Empty,
+                Sql.YesNo(CanArchive),
             };
         }
 
@@ -164,8 +133,7 @@ namespace SAPbobsCOM
         {
             f.Execute("DELETE FROM \"UDO1\" WHERE \"Code\" = @p0", Code);
             f.Execute("DELETE FROM \"UDO2\" WHERE \"Code\" = @p0", Code);
-            f.Execute("DELETE FROM \"UDO3\" WHERE \"Code\" = @p0", Code);
-            int son = 1;
+                        int son = 1;
             foreach (var r in ChildTables.Rows)
             {
                 string table = r.TryGetValue("TableName", out var t) ? t as string : null;
@@ -173,9 +141,7 @@ namespace SAPbobsCOM
                 {
                     continue;
                 }
-                string objName = r.TryGetValue("ObjectName", out var o) && !string.IsNullOrEmpty(o as string) ? (string)o : table;
-                f.Execute("INSERT INTO \"UDO1\" (\"Code\", \"SonNum\", \"TableName\", \"ObjName\", \"LogName\") VALUES (@p0, @p1, @p2, @p3, @p4)",
-                    Code, son++, table, objName, r.TryGetValue("LogTableName", out var l) ? l as string ?? string.Empty : string.Empty);
+                f.Execute("INSERT INTO \"UDO1\" (\"Code\", \"SonNum\", \"TableName\", \"ObjName\") VALUES (@p0, @p1, @p2, @p2)", Code, son++, table);
             }
             int n = 1;
             foreach (var r in FindColumns.Rows)
@@ -187,19 +153,6 @@ namespace SAPbobsCOM
                 }
                 f.Execute("INSERT INTO \"UDO2\" (\"Code\", \"ColumnNum\", \"ColAlias\", \"ColumDesc\") VALUES (@p0, @p1, @p2, @p3)",
                     Code, n++, alias, r.TryGetValue("ColumnDescription", out var d) ? d as string ?? string.Empty : string.Empty);
-            }
-            n = 1;
-            foreach (var r in FormColumns.Rows)
-            {
-                string alias = r.TryGetValue("FormColumnAlias", out var a) ? a as string : null;
-                if (string.IsNullOrEmpty(alias))
-                {
-                    continue;
-                }
-                f.Execute("INSERT INTO \"UDO3\" (\"Code\", \"ColumnNum\", \"ColAlias\", \"ColumDesc\", \"Editable\", \"SonNum\") VALUES (@p0, @p1, @p2, @p3, @p4, @p5)",
-                    Code, n++, alias, r.TryGetValue("FormColumnDescription", out var d) ? d as string ?? string.Empty : string.Empty,
-                    r.TryGetValue("Editable", out var e) && e is BoYesNoEnum y ? Sql.YesNo(y) : "N",
-                    r.TryGetValue("SonNumber", out var s) && s != null ? Convert.ToInt32(s) : 0);
             }
         }
 
@@ -233,8 +186,7 @@ namespace SAPbobsCOM
                 f.Execute("UPDATE \"OUTB\" SET \"UsedInObj\" = NULL WHERE \"UsedInObj\" = @p0", Code);
                 f.Execute("DELETE FROM \"UDO1\" WHERE \"Code\" = @p0", Code);
                 f.Execute("DELETE FROM \"UDO2\" WHERE \"Code\" = @p0", Code);
-                f.Execute("DELETE FROM \"UDO3\" WHERE \"Code\" = @p0", Code);
-                f.Execute("DELETE FROM \"OUDO\" WHERE \"Code\" = @p0", Code);
+                                f.Execute("DELETE FROM \"OUDO\" WHERE \"Code\" = @p0", Code);
             });
         }
     }
@@ -243,8 +195,6 @@ namespace SAPbobsCOM
     {
         /// <summary>The child table, without the leading @.</summary>
         public string TableName { get { return Get("TableName", string.Empty); } set { Set("TableName", value); } }
-        public string ObjectName { get { return Get("ObjectName", string.Empty); } set { Set("ObjectName", value); } }
-        public string LogTableName { get { return Get("LogTableName", string.Empty); } set { Set("LogTableName", value); } }
     }
 
     public partial class UserObjectMD_FindColumns : DiLines
@@ -253,21 +203,5 @@ namespace SAPbobsCOM
         public string ColumnDescription { get { return Get("ColumnDescription", string.Empty); } set { Set("ColumnDescription", value); } }
     }
 
-    public partial class UserObjectMD_FormColumns : DiLines
-    {
-        public string FormColumnAlias { get { return Get("FormColumnAlias", string.Empty); } set { Set("FormColumnAlias", value); } }
-        public string FormColumnDescription { get { return Get("FormColumnDescription", string.Empty); } set { Set("FormColumnDescription", value); } }
-        public BoYesNoEnum Editable { get { return Get("Editable", BoYesNoEnum.tNO); } set { Set("Editable", value); } }
-        public int SonNumber { get { return Get("SonNumber", 0); } set { Set("SonNumber", value); } }
-    }
 
-    public partial class UserObjectMD_EnhancedFormColumns : DiLines
-    {
-        public string ColumnAlias { get { return Get("ColumnAlias", string.Empty); } set { Set("ColumnAlias", value); } }
-        public string ColumnDescription { get { return Get("ColumnDescription", string.Empty); } set { Set("ColumnDescription", value); } }
-        public BoYesNoEnum ColumnIsUsed { get { return Get("ColumnIsUsed", BoYesNoEnum.tNO); } set { Set("ColumnIsUsed", value); } }
-        public BoYesNoEnum Editable { get { return Get("Editable", BoYesNoEnum.tNO); } set { Set("Editable", value); } }
-        public int ColumnNumber { get { return Get("ColumnNumber", 0); } set { Set("ColumnNumber", value); } }
-        public int ChildNumber { get { return Get("ChildNumber", 0); } set { Set("ChildNumber", value); } }
-    }
 }

@@ -228,7 +228,6 @@ CREATE TABLE IF NOT EXISTS "OUDO" ("Code" varchar(50) PRIMARY KEY, "Name" varcha
   "MenuCapt" varchar(254), "FatherMenu" integer, "Position" integer, "MenuUid" varchar(50));
 CREATE TABLE IF NOT EXISTS "UDO1" ("Code" varchar(50) NOT NULL, "SonNum" integer NOT NULL, "TableName" varchar(20), "ObjName" varchar(50), "LogName" varchar(20), PRIMARY KEY ("Code", "SonNum"));
 CREATE TABLE IF NOT EXISTS "UDO2" ("Code" varchar(50) NOT NULL, "ColumnNum" integer NOT NULL, "ColAlias" varchar(50), "ColumDesc" varchar(100), PRIMARY KEY ("Code", "ColumnNum"));
-CREATE TABLE IF NOT EXISTS "UDO3" ("Code" varchar(50) NOT NULL, "ColumnNum" integer NOT NULL, "ColAlias" varchar(50), "ColumDesc" varchar(100), "Editable" char(1) DEFAULT 'N', "SonNum" integer DEFAULT 0, PRIMARY KEY ("Code", "ColumnNum"));
 CREATE TABLE IF NOT EXISTS "OCFL" ("ObjName" varchar(50) PRIMARY KEY);
 CREATE TABLE IF NOT EXISTS "CFL1" ("ObjName" varchar(50) NOT NULL, "LineNum" integer NOT NULL, "FieldNo" varchar(50), "DispName" varchar(100), "GroupBy" char(1), "Visible" char(1),
   "ShowType" char(1), "SortOrder" integer, "VisIndex" integer, PRIMARY KEY ("ObjName", "LineNum"));
