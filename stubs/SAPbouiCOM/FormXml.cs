@@ -266,7 +266,8 @@ namespace SAPbouiCOM
                     break;
                 case Grid grid:
                     if (Int(s, "SelectionMode") is int gsm) grid.SelectionMode = (BoMatrixSelect)gsm;
-                    if (Attr(s, "DataTable") is string dtu)
+                    var dtu = Attr(s, "DataTable") ?? Children(s, "DataTable").Select(d => Attr(d, "Uid")).FirstOrDefault();
+                    if (!string.IsNullOrEmpty(dtu))
                         grid.DataTable = item.Form.DataSources.DataTables.Find(dtu) ?? item.Form.DataSources.DataTables.Add(dtu);
                     break;
             }
