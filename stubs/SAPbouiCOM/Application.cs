@@ -240,9 +240,9 @@ namespace SAPbouiCOM
         }
 
         /// <summary>The company database the client is logged on to.</summary>
-        public string DatabaseName => (string)((dynamic)GetDICompany()).CompanyDB;
+        public string DatabaseName => ((SAPbobsCOM.Company)GetDICompany()).CompanyDB;
 
-        public string UserName => (string)((dynamic)GetDICompany()).UserName;
+        public string UserName => ((SAPbobsCOM.Company)GetDICompany()).UserName;
 
         /// <summary>The installation number of the client: the stand-in client has no licensed installation.</summary>
         public string InstallationId => "STANDIN";

@@ -14,13 +14,9 @@ namespace SAPbouiCOM
         /// <summary>Connects the DI stand-in's company (it opens the database named by SBO_DI_CONNECTION and signs in).</summary>
         internal static void DiConnect(SAPbobsCOM.Company company)
         {
-            dynamic di = company;
-            int rc = di.Connect();
+            int rc = company.Connect();
             if (rc != 0)
-            {
-                string message = di.GetLastErrorDescription();
-                throw new ComException("The company database did not connect: " + rc + " " + message);
-            }
+                throw new ComException("The company database did not connect: " + rc + " " + company.GetLastErrorDescription());
         }
     }
 
@@ -150,20 +146,19 @@ namespace SAPbouiCOM
 
         private static DBDataSource Source(Form form, string table) => form.DataSources.DBDataSources.Find("@" + table);
 
-        /// <summary>A value of a DI API enumeration, by name.</summary>
-        private static object DiEnum(string type, string name) =>
-            Enum.Parse(typeof(SAPbobsCOM.Company).Assembly.GetType("SAPbobsCOM." + type, true), name);
+        private static SAPbobsCOM.GeneralService Service(UdoTables u) => Db.Company.GetCompanyService().GetGeneralService(u.Code);
 
-        private static dynamic Service(UdoTables u)
+        private static SAPbobsCOM.GeneralDataParams Params(SAPbobsCOM.GeneralService service, UdoTables u, string key)
         {
-            dynamic company = Db.Company;
-            return company.GetCompanyService().GetGeneralService(u.Code);
+            var p = (SAPbobsCOM.GeneralDataParams)service.GetDataInterface(SAPbobsCOM.GeneralServiceDataInterfaces.gsGeneralDataParams);
+            p.SetProperty(u.Key, u.IsDocument ? (object)int.Parse(key, CultureInfo.InvariantCulture) : key);
+            return p;
         }
 
         /// <summary>The form's record as general data: the main data source's current record and the child data sources' records.</summary>
-        private static dynamic Data(Form form, UdoTables u, dynamic service, bool withKey)
+        private static SAPbobsCOM.GeneralData Data(Form form, UdoTables u, SAPbobsCOM.GeneralService service, bool withKey)
         {
-            dynamic data = service.GetDataInterface((dynamic)DiEnum("GeneralServiceDataInterfaces", "gsGeneralData"));
+            var data = (SAPbobsCOM.GeneralData)service.GetDataInterface(SAPbobsCOM.GeneralServiceDataInterfaces.gsGeneralData);
             var main = Source(form, u.Table) ?? FormData.MainSource(form);
             if (main != null && main.Size > 0)
             {
@@ -178,11 +173,11 @@ namespace SAPbouiCOM
             {
                 var ds = Source(form, child);
                 if (ds == null) continue;
-                dynamic lines = data.Child(child);
+                var lines = data.Child(child);
                 foreach (var rec in ds.Records)
                 {
                     if (rec.Where(p => p.Key != "LineId" && p.Key != "DocEntry" && p.Key != "Code" && !System.Contains(p.Key)).All(p => p.Value.Length == 0)) continue;
-                    dynamic line = lines.Add();
+                    var line = lines.Add();
                     foreach (var p in rec)
                         if (!System.Contains(p.Key) && p.Key != "DocEntry" && p.Key != "Code" && p.Value.Length > 0) line.SetProperty(p.Key, p.Value);
                 }
@@ -193,8 +188,8 @@ namespace SAPbouiCOM
         internal static string Add(Form form)
         {
             var u = Tables(form);
-            dynamic service = Service(u);
-            dynamic added = service.Add(Data(form, u, service, false));
+            var service = Service(u);
+            var added = service.Add(Data(form, u, service, false));
             object key = added.GetProperty(u.Key);
             return Values.ToText(key);
         }
@@ -202,9 +197,8 @@ namespace SAPbouiCOM
         internal static string Update(Form form)
         {
             var u = Tables(form);
-            dynamic service = Service(u);
-            dynamic data = Data(form, u, service, true);
-            service.Update(data);
+            var service = Service(u);
+            service.Update(Data(form, u, service, true));
             var main = Source(form, u.Table) ?? FormData.MainSource(form);
             return main == null || main.Size == 0 ? form.BusinessObject.Key : main.GetValue(u.Key, Math.Min(main.Offset, main.Size - 1));
         }
@@ -213,26 +207,24 @@ namespace SAPbouiCOM
         internal static void Read(Form form, string key)
         {
             var u = Tables(form);
-            dynamic service = Service(u);
-            dynamic p = service.GetDataInterface((dynamic)DiEnum("GeneralServiceDataInterfaces", "gsGeneralDataParams"));
-            p.SetProperty(u.Key, u.IsDocument ? (dynamic)int.Parse(key, CultureInfo.InvariantCulture) : key);
-            dynamic data = service.GetByParams(p);
+            var service = Service(u);
+            var data = service.GetByParams(Params(service, u, key));
             var main = Source(form, u.Table);
             if (main != null)
             {
                 main.Clear();
                 main.InsertRecord(0);
-                foreach (var f in main.FieldNames) main.SetValue(f, 0, Text(data.GetProperty(f)));
+                foreach (var f in main.FieldNames) main.SetValue(f, 0, Text((object)data.GetProperty(f)));
             }
             foreach (var child in u.Children)
             {
                 var ds = Source(form, child);
                 if (ds == null) continue;
                 ds.Clear();
-                foreach (dynamic line in data.Child(child))
+                foreach (var line in data.Child(child))
                 {
                     ds.InsertRecord(ds.Size);
-                    foreach (var f in ds.FieldNames) ds.SetValue(f, ds.Size - 1, Text(line.GetProperty(f)));
+                    foreach (var f in ds.FieldNames) ds.SetValue(f, ds.Size - 1, Text((object)line.GetProperty(f)));
                 }
             }
         }
@@ -240,10 +232,8 @@ namespace SAPbouiCOM
         internal static void Delete(Form form, string key)
         {
             var u = Tables(form);
-            dynamic service = Service(u);
-            dynamic p = service.GetDataInterface((dynamic)DiEnum("GeneralServiceDataInterfaces", "gsGeneralDataParams"));
-            p.SetProperty(u.Key, u.IsDocument ? (dynamic)int.Parse(key, CultureInfo.InvariantCulture) : key);
-            service.Delete(p);
+            var service = Service(u);
+            service.Delete(Params(service, u, key));
         }
 
         private static string Text(object v)
