@@ -9,6 +9,13 @@ namespace SAPbouiCOM.Framework
     }
 }
 
+namespace SAPbouiCOM.Framework.Forms
+{
+    internal static class Namespace
+    {
+    }
+}
+
 namespace SAPbouiCOM.Extensions
 {
     internal static class Namespace

@@ -236,6 +236,14 @@ namespace SAPbouiCOM
         public BoExpandType ExpandType { get; set; }
     }
 
+    /// <summary>A grid column of buttons (named by the add-on's files; no member is called).</summary>
+    public partial class ButtonColumn : GridColumn
+    {
+        internal ButtonColumn(Grid grid, string uid) : base(grid, uid, BoGridColumnType.gct_EditText)
+        {
+        }
+    }
+
     public partial class CheckBoxColumn : GridColumn
     {
         internal CheckBoxColumn(Grid grid, string uid) : base(grid, uid, BoGridColumnType.gct_CheckBox)
