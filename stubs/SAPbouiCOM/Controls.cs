@@ -172,6 +172,7 @@ namespace SAPbouiCOM
         public string ChooseFromListAlias { get; set; } = string.Empty;
         public bool IsPassword { get; set; }
         public int BackColor { get; set; } = -1;
+        public BoPickerType PickerType => !string.IsNullOrEmpty(ChooseFromListUID) ? BoPickerType.pt_Search : BoPickerType.pt_None;
         public int ForeColor { get; set; } = -1;
 
         /// <summary>Opens the edit text's choose-from-list as the picker button does: choose-from-list before and after, nothing chosen.</summary>

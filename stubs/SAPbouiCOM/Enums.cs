@@ -298,6 +298,13 @@ namespace SAPbouiCOM
         mt_ALT = 4,
     }
 
+    public enum BoPickerType
+    {
+        pt_None = 0,
+        pt_Search = 1,
+        pt_Calendar = 2,
+    }
+
     public enum BoButtonTypes
     {
         bt_Caption = 0,
@@ -423,7 +430,9 @@ namespace SAPbouiCOM
         fo_ProjectCodes = 63,
         fo_InventorySNs = 94,
         fo_SerialNumbersDetails = 10000045,
+        fo_SerialNumberDetails = 10000045,
         fo_UnitOfMeasurement = 10000199,
+        fo_UnitOfMeasure = 10000199,
         fo_PurchaseRequest = 1470000113,
         fo_PurchaseQuotation = 540000006,
         fo_StockTransfersRequest = 1250000001,

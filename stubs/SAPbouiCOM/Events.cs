@@ -60,6 +60,7 @@ namespace SAPbouiCOM
         int Row { get; }
         string ColUID { get; }
         string FormUID { get; }
+        int FormMode { get; }
         bool ActionSuccess { get; }
     }
 

@@ -20,14 +20,14 @@ namespace SAPbouiCOM
         public int Count => items.Count;
 
         /// <summary>An item by UID (string) or position (int).</summary>
-        public Item Item(object Index)
+        public Item Item(object name)
         {
-            if (Index is int i)
+            if (name is int i)
             {
                 if (i < 0 || i >= items.Count) throw new ComException("Item - Invalid index: " + i);
                 return items[i];
             }
-            var uid = Convert.ToString(Index);
+            var uid = Convert.ToString(name);
             var item = Find(uid);
             if (item == null) throw new ComException("Item - Invalid item: " + uid + " (form " + form.TypeEx + ")");
             return item;

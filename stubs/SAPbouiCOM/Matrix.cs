@@ -70,6 +70,13 @@ namespace SAPbouiCOM
             selected.Clear();
         }
 
+        /// <summary>Empties the cells of a row.</summary>
+        public void ClearRowData(int lRow)
+        {
+            CheckRow(lRow);
+            rows[lRow - 1] = NewRow();
+        }
+
         /// <summary>Reads all rows from the data sources the columns are bound to.</summary>
         public void LoadFromDataSource() => LoadFromDataSourceEx(true);
 
