@@ -8,7 +8,7 @@ namespace SAPbouiCOM
     internal static class Commands
     {
         internal const string Help =
-            "menu <menuUID> | set <form> <item> <value> | cell <form> <item> <column> <row> <value> | press <form> <item> | " +
+            "menu <menuUID> [<form>] | set <form> <item> <value> | cell <form> <item> <column> <row> <value> | press <form> <item> | " +
             "choose <form> <item> [<column> <row>] <value> | rclick <form> <item> [<column> <row>] | link <form> <item> [<column> <row>] | " +
             "show <form> | forms | answer <n> | quit";
 
@@ -20,7 +20,14 @@ namespace SAPbouiCOM
                     Forms(app);
                     return;
                 case "menu":
-                    if (!Need(args, 1, "menu <menuUID>")) return;
+                    if (!Need(args, 1, "menu <menuUID> [<form>]")) return;
+                    if (args.Count > 1)
+                    {
+                        // The entry is clicked while that form is the active one.
+                        var on = FindForm(app, args[1]);
+                        if (on == null) return;
+                        app.Forms.Activate(on);
+                    }
                     if (!ClientMenus.Click(app, args[0])) Client.Error("no menu " + args[0]);
                     return;
                 case "show":
