@@ -295,6 +295,9 @@ namespace SAPbouiCOM
     /// <summary>Conversions between the typed values of the stand-in and the client's text form.</summary>
     internal static class Values
     {
+        /// <summary>The date of an empty date value, as the client (and the DI API) give it.</summary>
+        internal static readonly DateTime NoDate = new DateTime(1899, 12, 30);
+
         internal static string ToText(object v)
         {
             switch (v)
@@ -302,7 +305,7 @@ namespace SAPbouiCOM
                 case null: return string.Empty;
                 case DBNull _: return string.Empty;
                 case string s: return s;
-                case DateTime d: return d == DateTime.MinValue ? string.Empty : d.ToString("yyyyMMdd", CultureInfo.InvariantCulture);
+                case DateTime d: return d <= NoDate ? string.Empty : d.ToString("yyyyMMdd", CultureInfo.InvariantCulture);
                 case double dbl: return dbl.ToString("0.######", CultureInfo.InvariantCulture);
                 case decimal dec: return dec.ToString("0.######", CultureInfo.InvariantCulture);
                 case float f: return f.ToString("0.######", CultureInfo.InvariantCulture);
@@ -329,7 +332,7 @@ namespace SAPbouiCOM
             s = ToDateText(s);
             if (s.Length == 8 && DateTime.TryParseExact(s, "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var d))
                 return d;
-            return DateTime.MinValue;
+            return NoDate;
         }
 
         internal static double ParseDouble(string s)

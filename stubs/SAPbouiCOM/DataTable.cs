@@ -202,7 +202,7 @@ namespace SAPbouiCOM
             {
                 case 'i': return 0;
                 case 'd': return 0.0;
-                case 't': return DateTime.MinValue;
+                case 't': return Values.NoDate;
             }
             return string.Empty;
         }
@@ -250,7 +250,6 @@ namespace SAPbouiCOM
 
         internal string ToXmlText(object v)
         {
-            if (v is DateTime d) return d == DateTime.MinValue ? string.Empty : d.ToString("yyyyMMdd", CultureInfo.InvariantCulture);
             return Values.ToText(v);
         }
     }
