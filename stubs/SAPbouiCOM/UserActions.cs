@@ -46,6 +46,11 @@ namespace SAPbouiCOM
                 Client.Error("item " + item.UniqueID + " is " + (item.Visible ? "disabled" : "hidden"));
                 return false;
             }
+            if (!item.OnPane(item.Form.PaneLevel))
+            {
+                Client.Error("item " + item.UniqueID + " is on panes " + item.FromPane + "-" + item.ToPane + "; the form shows pane " + item.Form.PaneLevel);
+                return false;
+            }
             return true;
         }
 
