@@ -46,6 +46,8 @@ namespace SAPbouiCOM
         /// <summary>The picker of an edit text: choose-from-list before; the list stays open for the user's choose.</summary>
         internal static void Open(Form form, Item item)
         {
+            if (!UserActions.Raise(form, BoEventTypes.et_PICKER_CLICKED, true, item.UniqueID)) return;
+            UserActions.Raise(form, BoEventTypes.et_PICKER_CLICKED, false, item.UniqueID);
             string cflUid = ListOf(item, string.Empty);
             if (string.IsNullOrEmpty(cflUid)) return;
             var before = (ChooseFromListEvent)ItemEvent.For(form, BoEventTypes.et_CHOOSE_FROM_LIST, true, item.UniqueID);

@@ -113,7 +113,12 @@ namespace SAPbouiCOM
             form.BusinessObject.Key = key;
             form.SetModeQuietly(BoFormMode.fm_OK_MODE);
             foreach (var item in form.Items.All) item.ApplyAutoManaged(BoFormMode.fm_OK_MODE);
-            foreach (var m in form.Items.All.Select(i => i.Specific).OfType<Matrix>()) m.LoadFromDataSource();
+            foreach (var item in form.Items.All.Where(i => i.Type == BoFormItemTypes.it_MATRIX).ToList())
+            {
+                if (!UserActions.Raise(form, BoEventTypes.et_MATRIX_LOAD, true, item.UniqueID)) continue;
+                ((Matrix)item.Specific).LoadFromDataSource();
+                UserActions.Raise(form, BoEventTypes.et_MATRIX_LOAD, false, item.UniqueID);
+            }
             form.App.RaiseFormDataEvent(Info(form, BoEventTypes.et_FORM_DATA_LOAD, false, key, true));
             return true;
         }

@@ -104,11 +104,20 @@ namespace SAPbouiCOM
             return form;
         }
 
-        /// <summary>A created form is loaded: the load event (after); when it shows, it becomes the active form.</summary>
+        /// <summary>A created form is loaded: the load event before (a handler can stop the load) and after, the form
+        /// is drawn (resize after); when it shows, it becomes the active form.</summary>
         internal void Show(Form form)
         {
+            if (!application.RaiseItemEvent(form.UniqueID, ItemEvent.For(form, BoEventTypes.et_FORM_LOAD, true)))
+            {
+                Client.Print("REFUSED: FORM_LOAD " + form.UniqueID);
+                form.MarkClosed();
+                open.Remove(form);
+                return;
+            }
             form.Loaded = true;
             application.RaiseItemEvent(form.UniqueID, ItemEvent.For(form, BoEventTypes.et_FORM_LOAD, false));
+            application.RaiseItemEvent(form.UniqueID, ItemEvent.For(form, BoEventTypes.et_FORM_RESIZE, false));
             if (form.Visible) Activate(form);
         }
 
