@@ -8,7 +8,7 @@ namespace SAPbouiCOM
     internal static class Commands
     {
         internal const string Help =
-            "menu <menuUID> [<form>] | set <form> <item> <value> | cell <form> <item> <column> <row> <value> | press <form> <item> | " +
+            "menu <menuUID> [<form>] | set <form> <item> <value> | cell <form> <item> <column> <row> <value> | press <form> <item> [<row>] | " +
             "choose <form> <item> [<column> <row>] <value> | rclick <form> <item> [<column> <row>] | link <form> <item> [<column> <row>] | " +
             "show <form> | forms | answer <n> | quit";
 
@@ -44,8 +44,11 @@ namespace SAPbouiCOM
                     OnItem(app, args, (f, i) => UserActions.SetCell(f, i, args[2], row, Rest(args, 4)));
                     return;
                 case "press":
-                    if (!Need(args, 2, "press <form> <item>")) return;
-                    OnItem(app, args, (f, i) => UserActions.Press(f, i, BoCellClickType.ct_Regular));
+                    if (!Need(args, 2, "press <form> <item> [<row>]")) return;
+                    if (args.Count > 2 && int.TryParse(args[2], out var prow))
+                        OnItem(app, args, (f, i) => UserActions.SelectRow(i, prow));
+                    else
+                        OnItem(app, args, (f, i) => UserActions.Press(f, i, BoCellClickType.ct_Regular));
                     return;
                 case "choose":
                     if (!Need(args, 3, "choose <form> <item> [<column> <row>] <value>")) return;

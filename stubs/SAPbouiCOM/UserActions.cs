@@ -228,6 +228,31 @@ namespace SAPbouiCOM
                 Raise(form, BoEventTypes.et_VALIDATE, false, uid, col, row, true);
         }
 
+        /// <summary>The row header of a matrix or grid pressed: click before and after, and the row is selected.</summary>
+        internal static void SelectRow(Item item, int row)
+        {
+            var form = item.Form;
+            if (!Usable(item)) return;
+            if (item.Specific is Matrix m)
+            {
+                if (row < 1 || row > m.RowCount) { Client.Error("no row " + row + " in matrix " + item.UniqueID + " (rows 1 to " + m.RowCount + ")"); return; }
+                if (!Raise(form, BoEventTypes.et_CLICK, true, item.UniqueID, string.Empty, row)) return;
+                m.SelectRow(row, true, false);
+                Raise(form, BoEventTypes.et_CLICK, false, item.UniqueID, string.Empty, row);
+                return;
+            }
+            if (item.Specific is Grid g)
+            {
+                if (row < 0 || row >= g.Rows.Count) { Client.Error("no row " + row + " in grid " + item.UniqueID + " (rows 0 to " + (g.Rows.Count - 1) + ")"); return; }
+                if (!Raise(form, BoEventTypes.et_CLICK, true, item.UniqueID, "RowsHeader", row)) return;
+                g.Rows.SelectedRows.Clear();
+                g.Rows.SelectedRows.Add(row);
+                Raise(form, BoEventTypes.et_CLICK, false, item.UniqueID, "RowsHeader", row);
+                return;
+            }
+            Client.Error("item " + item.UniqueID + " has no rows");
+        }
+
         /// <summary>Clicks a matrix or grid cell: click events before and after; a matrix row gets selected.</summary>
         internal static void ClickCell(Item item, string col, int row, BoCellClickType type)
         {
