@@ -367,7 +367,7 @@ namespace SAPbouiCOM
                 new XAttribute("left", i.Left), new XAttribute("top", i.Top), new XAttribute("width", i.Width), new XAttribute("height", i.Height),
                 new XAttribute("visible", i.Visible ? 1 : 0), new XAttribute("enabled", i.Enabled ? 1 : 0),
                 new XAttribute("from_pane", i.FromPane), new XAttribute("to_pane", i.ToPane), new XAttribute("linkto", i.LinkTo),
-                new XAttribute("description", i.Description)));
+                new XAttribute("description", i.Description), Specific(i)));
             var x = new XElement("Application", new XElement("forms", new XElement("action", new XAttribute("type", "add"),
                 new XElement("form",
                     new XAttribute("uid", form.UniqueID), new XAttribute("FormType", form.TypeEx), new XAttribute("type", form.Type),
@@ -379,6 +379,31 @@ namespace SAPbouiCOM
                     new XElement("items", new XElement("action", new XAttribute("type", "add"), items))))));
             return x.ToString(SaveOptions.DisableFormatting);
         }
+
+        /// <summary>An item's specific element as the client writes it: caption, binding, valid values, columns.</summary>
+        private static XElement Specific(Item item)
+        {
+            var s = new XElement("specific");
+            object spec = item.Specific;
+            string caption = spec is StaticText st ? st.Caption : spec is Button b ? b.Caption : spec is CheckBox c ? c.Caption
+                : spec is Folder f ? f.Caption : spec is OptionBtn o ? o.Caption : spec is ButtonCombo bc ? bc.Caption : null;
+            if (caption != null) s.Add(new XAttribute("caption", caption));
+            if (spec is ValueControl vc) s.Add(Bind(vc.DataBind));
+            var values = spec is ComboBox cb ? cb.ValidValues : spec is ButtonCombo bcv ? bcv.ValidValues : null;
+            if (values != null) s.Add(ValidValuesXml(values));
+            if (spec is Matrix m)
+                s.Add(new XElement("columns", new XElement("action", new XAttribute("type", "add"), m.Columns.All.Select(col => new XElement("column",
+                    new XAttribute("uid", col.UniqueID), new XAttribute("type", (int)col.Type), new XAttribute("title", col.TitleObject.Caption),
+                    new XAttribute("editable", col.Editable ? 1 : 0), new XAttribute("visible", col.Visible ? 1 : 0), new XAttribute("width", col.Width),
+                    Bind(col.DataBind), ValidValuesXml(col.ValidValues))))));
+            return s;
+        }
+
+        private static XElement Bind(DataBind b) => new XElement("databind", new XAttribute("databound", b.DataBound ? 1 : 0),
+            new XAttribute("table", b.TableName ?? string.Empty), new XAttribute("alias", b.Alias ?? string.Empty));
+
+        private static XElement ValidValuesXml(ValidValues values) => new XElement("ValidValues", new XElement("action", new XAttribute("type", "add"),
+            values.Cast<ValidValue>().Select(v => new XElement("ValidValue", new XAttribute("value", v.Value), new XAttribute("description", v.Description)))));
 
         private static bool Is(XElement e, string name) => string.Equals(e.Name.LocalName, name, StringComparison.OrdinalIgnoreCase);
 
