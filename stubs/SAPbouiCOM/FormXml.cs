@@ -101,14 +101,14 @@ namespace SAPbouiCOM
             try
             {
                 Fill(form, x);
+                // The form of a business object holds one (empty) record from the start.
+                if (form.BusinessObject != null && FormData.MainSource(form) is DBDataSource main && main.Size == 0) main.InsertRecord(0);
             }
             catch
             {
                 app.Forms.Remove(form);
                 throw;
             }
-            // The form of a business object holds one (empty) record from the start.
-            if (form.BusinessObject != null && FormData.MainSource(form) is DBDataSource main && main.Size == 0) main.InsertRecord(0);
             if (Int(x, "mode") is int mode) form.Mode = (BoFormMode)mode;
             form.Visible = Bool(x, "visible") ?? true;
             return form;
