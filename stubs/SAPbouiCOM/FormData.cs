@@ -46,8 +46,18 @@ namespace SAPbouiCOM
             if (form.BusinessObject != null) form.BusinessObject.Key = null;
         }
 
-        /// <summary>The data source of the object's main table: the first DB data source of the form.</summary>
-        internal static DBDataSource MainSource(Form form) => form.DataSources.DBDataSources.All.FirstOrDefault();
+        /// <summary>The data source of the object's main table (the UDO's header table), else the first DB data source of the form.</summary>
+        internal static DBDataSource MainSource(Form form)
+        {
+            var bo = form.BusinessObject;
+            if (bo != null)
+            {
+                if (bo.MainTable == null) bo.MainTable = UdoTables.Of(bo.Type)?.Table ?? string.Empty;
+                var main = bo.MainTable.Length > 0 ? form.DataSources.DBDataSources.Find("@" + bo.MainTable) : null;
+                if (main != null) return main;
+            }
+            return form.DataSources.DBDataSources.All.FirstOrDefault();
+        }
 
         private static bool Save(Form form, BoEventTypes type)
         {

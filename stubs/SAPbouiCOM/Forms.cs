@@ -355,6 +355,9 @@ namespace SAPbouiCOM
 
         /// <summary>The key of the record the form shows, as the client writes it in XML.</summary>
         public string Key { get; internal set; }
+
+        /// <summary>The object's header table (without @), once looked up.</summary>
+        internal string MainTable { get; set; }
     }
 
     /// <summary>The form settings (the form's column settings dialog).</summary>
