@@ -46,8 +46,18 @@ namespace SAPbouiCOM
             if (form.BusinessObject != null) form.BusinessObject.Key = null;
         }
 
-        /// <summary>The data source of the object's main table: the first DB data source of the form.</summary>
-        internal static DBDataSource MainSource(Form form) => form.DataSources.DBDataSources.All.FirstOrDefault();
+        /// <summary>The data source of the object's main table (the UDO's header table), else the first DB data source of the form.</summary>
+        internal static DBDataSource MainSource(Form form)
+        {
+            var bo = form.BusinessObject;
+            if (bo != null)
+            {
+                if (bo.MainTable == null) bo.MainTable = UdoTables.Of(bo.Type)?.Table ?? string.Empty;
+                var main = bo.MainTable.Length > 0 ? form.DataSources.DBDataSources.Find("@" + bo.MainTable) : null;
+                if (main != null) return main;
+            }
+            return form.DataSources.DBDataSources.All.FirstOrDefault();
+        }
 
         private static bool Save(Form form, BoEventTypes type)
         {
@@ -113,7 +123,12 @@ namespace SAPbouiCOM
             form.BusinessObject.Key = key;
             form.SetModeQuietly(BoFormMode.fm_OK_MODE);
             foreach (var item in form.Items.All) item.ApplyAutoManaged(BoFormMode.fm_OK_MODE);
-            foreach (var m in form.Items.All.Select(i => i.Specific).OfType<Matrix>()) m.LoadFromDataSource();
+            foreach (var item in form.Items.All.Where(i => i.Type == BoFormItemTypes.it_MATRIX).ToList())
+            {
+                if (!UserActions.Raise(form, BoEventTypes.et_MATRIX_LOAD, true, item.UniqueID)) continue;
+                ((Matrix)item.Specific).LoadFromDataSource();
+                UserActions.Raise(form, BoEventTypes.et_MATRIX_LOAD, false, item.UniqueID);
+            }
             form.App.RaiseFormDataEvent(Info(form, BoEventTypes.et_FORM_DATA_LOAD, false, key, true));
             return true;
         }
