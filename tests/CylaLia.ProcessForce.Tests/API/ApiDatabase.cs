@@ -36,6 +36,7 @@ namespace CylaLia.ProcessForce.Tests.API
                 try
                 {
                     InstallItemDetails();
+                    InstallManufacturingOrder();
                 }
                 catch
                 {
@@ -91,6 +92,36 @@ namespace CylaLia.ProcessForce.Tests.API
             udo.CanDelete = BoYesNoEnum.tYES;
             udo.ChildTables.TableName = "DORBEFEN_IDT1";
             Check(udo.Add(), "UDO DORBEFEN_ItemDetails");
+        }
+
+        private static void InstallManufacturingOrder()
+        {
+            UserObjectsMD udo = company.GetBusinessObject(BoObjectTypes.oUserObjectsMD) as UserObjectsMD;
+            if (udo.GetByKey("DORBEFEN_ManufacOrd"))
+            {
+                return;
+            }
+            AddTable("DORBEFEN_OMOR", "Manufacturing Order", BoUTBTableType.bott_Document);
+            AddField("@DORBEFEN_OMOR", "ItemCode", 50);
+            AddField("@DORBEFEN_OMOR", "Revision", 20);
+            foreach (string child in new[] { "DORBEFEN_MOR1", "DORBEFEN_MOR3", "DORBEFEN_MOR4" })
+            {
+                AddTable(child, child, BoUTBTableType.bott_DocumentLines);
+                AddField("@" + child, "ItemCode", 50);
+                AddField("@" + child, "Revision", 20);
+            }
+
+            udo = company.GetBusinessObject(BoObjectTypes.oUserObjectsMD) as UserObjectsMD;
+            udo.Code = "DORBEFEN_ManufacOrd";
+            udo.Name = "DORBEFEN_OMOR";
+            udo.TableName = "DORBEFEN_OMOR";
+            udo.ObjectType = BoUDOObjType.boud_Document;
+            udo.ChildTables.TableName = "DORBEFEN_MOR1";
+            udo.ChildTables.Add();
+            udo.ChildTables.TableName = "DORBEFEN_MOR3";
+            udo.ChildTables.Add();
+            udo.ChildTables.TableName = "DORBEFEN_MOR4";
+            Check(udo.Add(), "UDO DORBEFEN_ManufacOrd");
         }
 
         private static void AddTable(string name, string description, BoUTBTableType type)

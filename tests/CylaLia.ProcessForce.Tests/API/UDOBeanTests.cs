@@ -3,6 +3,7 @@ using CylaLia.Core.DI.Database;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.Documents.ItemDetails;
+using CylaLia.ProcessForce.API.Documents.ManufacturingOrder;
 using CylaLia.ProcessForce.API.Enumerators;
 using Xunit;
 
@@ -76,6 +77,22 @@ namespace CylaLia.ProcessForce.Tests.API
             Assert.Equal(new[] { "R2", "R3", "R4" }, System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(read.Revisions, p => p.U_Code)));
             read.Revisions.SetCurrentLine(1);
             Assert.Equal("third", read.Revisions.U_Description);
+        }
+    
+        [Fact]
+        public void ADocumentIsKeyedByTheDocEntryTheServiceGives()
+        {
+            var order = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ManufacturingOrder) as IManufacturingOrder;
+            order.U_ItemCode = "FG1";
+            order.Items.U_ItemCode = "RM1";
+            Assert.True(order.Add() == 0, order.ErrorDescription);
+            Assert.True(order.DocEntry > 0);
+
+            var read = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ManufacturingOrder) as IManufacturingOrder;
+            Assert.True(read.GetByKey(order.DocEntry.ToString()) == 0, read.ErrorDescription);
+            Assert.Equal("FG1", read.U_ItemCode);
+            Assert.Equal("RM1", read.Items.U_ItemCode);
+            Assert.Equal(0, read.Scraps.Count);
         }
     }
 }
