@@ -42,7 +42,7 @@ namespace SAPbouiCOM
                 rows.Add(columns.Select((c, i) => c.Coerce(r[i])).ToArray());
         }
 
-        public object GetValue(object Column, int rowIndex)
+        public dynamic GetValue(object Column, int rowIndex)
         {
             int c = ColumnIndex(Column);
             CheckRow(rowIndex);
@@ -284,7 +284,7 @@ namespace SAPbouiCOM
             this.row = row;
         }
 
-        public object Value
+        public dynamic Value
         {
             get => table.GetValue(column, row);
             set => table.SetValue(column, row, value);
@@ -299,7 +299,13 @@ namespace SAPbouiCOM
         void Clear();
     }
 
-    public partial class DataRows : IDataRows
+    /// <summary>Rows of a data table or grid, as counted.</summary>
+    public partial interface Rows
+    {
+        int Count { get; }
+    }
+
+    public partial class DataRows : IDataRows, Rows
     {
         private readonly DataTable table;
 

@@ -34,6 +34,8 @@ namespace SAPbouiCOM
 
         internal Form Active { get; set; }
 
+        internal const string MainMenuUid = "MainMenu";
+
         /// <summary>A form by its UID (string) or position (int).</summary>
         public Form Item(object Index)
         {
@@ -102,16 +104,17 @@ namespace SAPbouiCOM
             return form;
         }
 
-        /// <summary>Shows a created form: the load event (after), then it becomes the active form.</summary>
+        /// <summary>A created form is loaded: the load event (after); when it shows, it becomes the active form.</summary>
         internal void Show(Form form)
         {
+            form.Loaded = true;
             application.RaiseItemEvent(form.UniqueID, ItemEvent.For(form, BoEventTypes.et_FORM_LOAD, false));
-            Activate(form);
+            if (form.Visible) Activate(form);
         }
 
         internal void Activate(Form form)
         {
-            if (Active == form || !open.Contains(form)) return;
+            if (Active == form || !open.Contains(form) || !form.Visible) return;
             var previous = Active;
             Active = form;
             if (previous != null && open.Contains(previous))
@@ -122,12 +125,15 @@ namespace SAPbouiCOM
         internal void Remove(Form form)
         {
             open.Remove(form);
-            if (Active == form)
-            {
-                Active = null;
-                var next = open.LastOrDefault(f => f.Visible) ?? open.LastOrDefault();
-                if (next != null) Activate(next);
-            }
+            if (Active == form) Active = null;
+        }
+
+        /// <summary>After a form closed, the newest form that shows becomes active.</summary>
+        internal void ActivateNext()
+        {
+            if (Active != null) return;
+            var next = open.LastOrDefault(f => f.Visible);
+            if (next != null) Activate(next);
         }
 
         /// <summary>A form by UID, or the newest open form of that type; null when none.</summary>
@@ -192,7 +198,37 @@ namespace SAPbouiCOM
         public Menus Menu { get; }
         public FormSettings Settings { get; }
         public BusinessObject BusinessObject { get; private set; }
-        public bool Visible { get; set; }
+        /// <summary>Whether the form shows; a form that comes to show becomes the active form.</summary>
+        public bool Visible
+        {
+            get => visible;
+            set
+            {
+                bool shows = value && !visible;
+                visible = value;
+                if (shows && Loaded && !Closed) application.Forms.Activate(this);
+            }
+        }
+
+        private bool visible;
+
+        /// <summary>Whether the client has loaded the form (its load event is raised).</summary>
+        internal bool Loaded { get; set; }
+
+        /// <summary>Whether the form shows (the same as Visible here).</summary>
+        public bool VisibleEx
+        {
+            get => Visible;
+            set => Visible = value;
+        }
+
+        /// <summary>The report type the form prints with.</summary>
+        public string ReportType { get; set; } = string.Empty;
+
+        /// <summary>Lets the user's formatted searches run on the form's fields.</summary>
+        public void EnableFormatSearch()
+        {
+        }
         public bool Selected => application.Forms.Active == this;
         public int PaneLevel { get; set; }
         public int Left { get; set; }
@@ -225,9 +261,9 @@ namespace SAPbouiCOM
         /// <summary>Sets the mode without the client's own work for it (clearing, record loading).</summary>
         internal void SetModeQuietly(BoFormMode value) => mode = value;
 
-        public void Freeze(bool newVal)
+        public void Freeze(bool freeze)
         {
-            if (newVal) freezeCount++;
+            if (freeze) freezeCount++;
             else if (freezeCount > 0) freezeCount--;
         }
 
@@ -292,7 +328,7 @@ namespace SAPbouiCOM
         Items Items { get; }
         void Select();
         void Close();
-        void Freeze(bool newVal);
+        void Freeze(bool freeze);
     }
 
     /// <summary>The business object (UDO or client object) a form is bound to.</summary>
