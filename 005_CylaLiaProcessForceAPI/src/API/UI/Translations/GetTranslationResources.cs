@@ -1,6 +1,6 @@
-// The product's own API (rewritten from its callers in this repo). Requested by the Gantt part (002),
-// whose hosts hand this resolver to the framework for translations, and used by the UI part (004)
-// as the fallback for messages.
+// The product's own API (rewritten from its callers in this repo): the translation files of the
+// API, handed to the framework as its translation resolver by the Gantt hosts (002) and used by the
+// UI part (004) as the fallback for messages.
 using System.IO;
 using CylaLia.Core.Translations;
 
