@@ -1,9 +1,9 @@
-using CylaLia.ProcessForce.API.Core;
+using System;
 
 namespace CylaLia.ProcessForce.API.Documents.Resource
 {
     /// <summary>The times of a resource do not fit together; the resource form refuses the save with the message.</summary>
-    public class ResourceTimesNotValidException : UDOException
+    public class ResourceTimesNotValidException : Exception
     {
         public ResourceTimesNotValidException(string message) : base(message)
         {
