@@ -95,10 +95,21 @@ namespace DlhSoft.Windows.Data
         public TaskManager ParentManager { get; internal set; }
     }
 
-    /// <summary>A managed resource: wraps an IResourceItem.</summary>
+    /// <summary>A managed resource: wraps an IResourceItem; its assignments are the tasks of a
+    /// task manager assigned to it.</summary>
     public partial class Resource : Entity
     {
         public Schedule Schedule { get; set; }
+
+        public List<Assignment> Assignments { get; } = new List<Assignment>();
+    }
+
+    /// <summary>A managed assignment: wraps an IAssignmentItem of a task (its ParentTask).</summary>
+    public partial class Assignment : Entity
+    {
+        public Task ParentTask { get; internal set; }
+
+        public Resource Resource { get; internal set; }
     }
 
     public partial class ResourceManager
@@ -156,6 +167,7 @@ namespace DlhSoft.Windows.Data
                     }
                     parents.Add(task);
                     Tasks.Add(task);
+                    AddAssignments(task);
                 }
             }
         }
@@ -180,6 +192,19 @@ namespace DlhSoft.Windows.Data
         /// <summary>Whether efforts are kept within their items' constraints. The stand-in changes
         /// no effort on its own; the add-on turns this off.</summary>
         public bool AreEffortValueConstraintsEnabled { get; set; } = true;
+
+        /// <summary>Adds the task to the assignments of each resource its item is assigned to.</summary>
+        private void AddAssignments(Task task)
+        {
+            if (AssignableResourceManager == null || task.TaskItem.Assignments == null)
+                return;
+            foreach (var assignmentItem in task.TaskItem.Assignments)
+            {
+                var resource = AssignableResourceManager.GetResource(assignmentItem.ResourceItem);
+                if (resource != null)
+                    resource.Assignments.Add(new Assignment { Item = assignmentItem, ParentTask = task, Resource = resource });
+            }
+        }
 
         public Task GetTask(ITaskItem item)
         {

@@ -8,7 +8,7 @@ using System.Runtime.Remoting.Channels.Tcp;
 using System.Runtime.Serialization.Formatters;
 using System.Text;
 using System.Windows.Forms;
-using CylaLia.Core.CoreConfiguration;
+using static CylaLia.Core.CoreConfiguration;
 using CylaLia.Core.Exceptions;
 using CylaLia.Core.Translations;
 using CylaLia.ProcessForce.API.UI.Translations;

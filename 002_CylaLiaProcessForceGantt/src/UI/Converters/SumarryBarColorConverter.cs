@@ -16,7 +16,7 @@ namespace CylaLia.ProcessForce.Gantt.UI.Converters
             {
                 TaskItem task = value as TaskItem;
                 // Only manufacturing orders get status colours; every other task type is black.
-                if (task.Type == TaskTypes.ManufacturingOrder)
+                if (task.Type == TaskType.ManufacturingOrder)
                 {
                     switch (task.ManufacturingOrderStatus)
                     {

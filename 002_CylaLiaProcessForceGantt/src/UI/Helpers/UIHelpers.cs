@@ -7,7 +7,7 @@ using System.Windows.Controls;
 
 namespace CylaLia.ProcessForce.Gantt.UI.Helpers
 {
-    public class UIHelpers
+    public static class UIHelpers
     {
         /// <summary>
         /// Depth-first walk that yields obj itself and any descendant whose runtime type is exactly
@@ -39,7 +39,7 @@ namespace CylaLia.ProcessForce.Gantt.UI.Helpers
         /// level by level at the top but depth-first below. A node can be yielded again from a
         /// deeper level only if it is also a descendant, which the visual tree does not allow.
         /// </summary>
-        public static IEnumerable<T> FindVisualChildren<T>(DependencyObject depObj) where T : DependencyObject
+        public static IEnumerable<T> FindVisualChildren<T>(this DependencyObject depObj) where T : DependencyObject
         {
             if (depObj != null)
             {
@@ -67,7 +67,7 @@ namespace CylaLia.ProcessForce.Gantt.UI.Helpers
         /// Walks up from obj itself through visual parents and returns the first object assignable
         /// to type, or null when the root is passed with no match.
         /// </summary>
-        public static object FindObject(DependencyObject obj, Type type)
+        public static object FindObject(this DependencyObject obj, Type type)
         {
 
             while (obj != null)

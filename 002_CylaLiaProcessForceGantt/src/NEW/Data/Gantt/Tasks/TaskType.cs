@@ -10,5 +10,11 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks
         Resource = 2,
         Milestone = 3,
         MaintenanceOrder = 4,
+        // Other names under which the code reads the manufacturing order (summary) row it sets as MOR.
+        ManufacturingOrder = MOR,
+        MO_Summary = MOR,
+        // Kinds the code reads (shown on the chart) but no code of this part creates.
+        Order = 5,
+        ManufacturingOrderFake = 6,
     }
 }
