@@ -9,7 +9,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemGroup
   /// form type.
   /// </summary>
   [EnableEvent("63")]
-  internal partial class ItemGroupEventHandler : ApplicationItemEvent
+  internal class ItemGroupEventHandler : ApplicationItemEvent
   {
     /// <summary>
     /// Each override has an empty body, so the event passes through unchanged.
