@@ -112,7 +112,7 @@ namespace CylaLia.ProcessForce.CostAccounting
         /// </summary>
         public bool UpdatePaymentDocumentAdditionalJournalEntries(int objType, int docEntry)
         {
-            var document = new Documents((BoObjectTypes)objType).Document;
+            var document = new Settings.Documents((BoObjectTypes)objType).Document;
             if (document == null || !document.Active)
                 return false;
             foreach (var header in SourceEntries(document, docEntry))
@@ -125,7 +125,7 @@ namespace CylaLia.ProcessForce.CostAccounting
             int type;
             if (!int.TryParse(objType, out type))
                 return;
-            var document = new Documents((BoObjectTypes)type).Document;
+            var document = new Settings.Documents((BoObjectTypes)type).Document;
             if (document == null || !document.Active)
                 return;
             foreach (var header in SourceEntries(document, docEntry))
@@ -153,10 +153,10 @@ namespace CylaLia.ProcessForce.CostAccounting
             }
             finally
             {
-                rs.CleanMemory();
+                rs.Dispose();
             }
             int type;
-            if (!int.TryParse(header.TransType, out type) || new Documents((BoObjectTypes)type).Document == null)
+            if (!int.TryParse(header.TransType, out type) || new Settings.Documents((BoObjectTypes)type).Document == null)
                 return;
             Sync(header, changedLines.ContainsKey, true);
         }
@@ -183,7 +183,7 @@ namespace CylaLia.ProcessForce.CostAccounting
             }
             finally
             {
-                rs.CleanMemory();
+                rs.Dispose();
             }
             return headers;
         }
@@ -267,7 +267,7 @@ namespace CylaLia.ProcessForce.CostAccounting
             }
             finally
             {
-                rs.CleanMemory();
+                rs.Dispose();
             }
 
             if (centres.Count == 0)
@@ -309,7 +309,7 @@ namespace CylaLia.ProcessForce.CostAccounting
             }
             finally
             {
-                rs.CleanMemory();
+                rs.Dispose();
             }
             return ids;
         }
@@ -347,7 +347,7 @@ namespace CylaLia.ProcessForce.CostAccounting
             }
             finally
             {
-                rs.CleanMemory();
+                rs.Dispose();
             }
             return lines;
         }
