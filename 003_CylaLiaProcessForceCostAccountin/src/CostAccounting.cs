@@ -136,7 +136,7 @@ namespace CylaLia.ProcessForce.CostAccounting
         {
             var source = new QueryManager();
             source.SimpleTableName = "OJDT";
-            source.SetSimpleResultFields(new string[] { "TransType", "CreatedBy" });
+            source.SetSimpleResultFields(new string[] { "TransType", "CreatedBy", "RefDate" });
             source.SetSimpleWhereFields(new string[] { "TransId" });
             var rs = source.ExecuteSimpleParameters(token, transId);
             Header header;
@@ -148,7 +148,8 @@ namespace CylaLia.ProcessForce.CostAccounting
                 {
                     TransType = Convert.ToString(rs.Fields.Item("TransType").Value).Trim(),
                     BaseRef = Convert.ToInt32(rs.Fields.Item("CreatedBy").Value),
-                    TransId = transId
+                    TransId = transId,
+                    RefDate = rs.Fields.Item("RefDate").Value as DateTime?
                 };
             }
             finally
@@ -169,7 +170,7 @@ namespace CylaLia.ProcessForce.CostAccounting
             var headers = new List<Header>();
             var source = new QueryManager();
             source.SimpleTableName = "OJDT";
-            source.SetSimpleResultFields(new string[] { "TransId" });
+            source.SetSimpleResultFields(new string[] { "TransId", "RefDate" });
             source.SetSimpleWhereFields(new string[] { "TransType", "CreatedBy" });
             var rs = source.ExecuteSimpleParameters(token, document.ObjectTypeNumber, docEntry);
             try
@@ -177,7 +178,7 @@ namespace CylaLia.ProcessForce.CostAccounting
                 rs.MoveFirst();
                 while (!rs.EoF)
                 {
-                    headers.Add(new Header { TransType = document.ObjectTypeNumber, BaseRef = docEntry, TransId = Convert.ToInt32(rs.Fields.Item("TransId").Value) });
+                    headers.Add(new Header { TransType = document.ObjectTypeNumber, BaseRef = docEntry, TransId = Convert.ToInt32(rs.Fields.Item("TransId").Value), RefDate = rs.Fields.Item("RefDate").Value as DateTime? });
                     rs.MoveNext();
                 }
             }
@@ -360,6 +361,8 @@ namespace CylaLia.ProcessForce.CostAccounting
         {
             Company company = ConnectionHolder.GetCompany(token);
             JournalEntries entry = (JournalEntries)company.GetBusinessObject(BoObjectTypes.oJournalEntries);
+            if (header.RefDate.HasValue)
+                entry.ReferenceDate = header.RefDate.Value;
             entry.UserFields.Fields.Item(Constants.JournalEntries.UserFields.Header.TransactionType).Value = header.TransType;
             entry.UserFields.Fields.Item(Constants.JournalEntries.UserFields.Header.BaseReference).Value = header.BaseRef;
             entry.UserFields.Fields.Item(Constants.JournalEntries.UserFields.Header.BaseJEReference).Value = header.TransId.ToString(CultureInfo.InvariantCulture);
@@ -398,6 +401,7 @@ namespace CylaLia.ProcessForce.CostAccounting
             public string TransType;
             public int BaseRef;
             public int TransId;
+            public DateTime? RefDate;
         }
 
         class JournalLine

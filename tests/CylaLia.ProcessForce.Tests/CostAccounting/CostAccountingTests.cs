@@ -55,7 +55,7 @@ namespace CylaLia.ProcessForce.Tests.CostAccounting
                 INSERT INTO ""OOCR"" (""OcrCode"", ""OcrTotal"") VALUES ('CA1', 100), ('CA2', 100), ('BAD', 100);
                 INSERT INTO ""OCR1"" (""OcrCode"", ""PrcCode"", ""PrcAmount"") VALUES
                     ('CA1', 'P1', 60), ('CA1', 'P2', 40), ('CA2', 'P2', 100), ('BAD', 'P1', 90);
-                INSERT INTO ""OJDT"" (""TransId"", ""TransType"", ""CreatedBy"", ""U_IsCA"") VALUES (1, '60', 7, 'N');
+                INSERT INTO ""OJDT"" (""TransId"", ""TransType"", ""CreatedBy"", ""RefDate"", ""U_IsCA"") VALUES (1, '60', 7, '2026-03-31', 'N');
                 INSERT INTO ""JDT1"" (""TransId"", ""Line_ID"", ""Account"", ""Debit"", ""Credit"", ""ProfitCode"") VALUES
                     (1, 0, '5000', 250, 0, 'CA1'), (1, 1, '1400', 0, 250, '');");
         }
@@ -72,8 +72,8 @@ namespace CylaLia.ProcessForce.Tests.CostAccounting
             new CA.CostAccounting(string.Empty, 7, "60", ref inPF);
 
             Assert.True(inPF);
-            var header = Rows(@"SELECT ""TransId"", concat_ws(' ', ""U_TransType"", ""U_BaseRef"", ""U_BaseJERef"", ""U_IsCA"") FROM ""OJDT"" WHERE ""TransId"" <> 1").Single();
-            Assert.Equal("60 7 1 Y", header[1]);
+            var header = Rows(@"SELECT ""TransId"", concat_ws(' ', ""U_TransType"", ""U_BaseRef"", ""U_BaseJERef"", ""U_IsCA"", ""RefDate""::date) FROM ""OJDT"" WHERE ""TransId"" <> 1").Single();
+            Assert.Equal("60 7 1 Y 2026-03-31", header[1]);
             Assert.Equal(new[] { "4900 0.00 250.00 0", "5100 150.00 0.00 0", "5200 100.00 0.00 0" }, Lines(header[0]));
         }
 
