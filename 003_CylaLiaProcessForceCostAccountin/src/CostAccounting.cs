@@ -47,7 +47,7 @@ namespace CylaLia.ProcessForce.CostAccounting
         public CostAccounting(PBusinessObjectInfo businessObjectInfo, ref bool inPF)
             : this(string.Empty, CallTypes.UIAPI, ref inPF)
         {
-            if (inPF)
+            if (inPF && HandledDocument(businessObjectInfo.Type) != null)
                 Run(() => PostDocument(GetDocEntryFromXML(businessObjectInfo.ObjectKey), businessObjectInfo.Type));
         }
 
@@ -62,9 +62,9 @@ namespace CylaLia.ProcessForce.CostAccounting
         }
 
         /// <summary>
-        /// After the distribution rules of journal entry transId were changed: for each line in
-        /// changedLines (Line_ID, rule before the change) whose rule differs now, what cost
-        /// accounting posted for the line is reversed and the line is split by its new rule.
+        /// After the distribution rules of journal entry transId were changed: what cost accounting
+        /// posted for each line in changedLines (Line_ID, rule before the change) is brought to the
+        /// split by the line's rule now.
         /// </summary>
         public CostAccounting(string token, int transId, Dictionary<int, string> changedLines, ref bool usingDP)
             : this(token, CallTypes.DIAPI, ref usingDP)
@@ -112,21 +112,30 @@ namespace CylaLia.ProcessForce.CostAccounting
         /// </summary>
         public bool UpdatePaymentDocumentAdditionalJournalEntries(int objType, int docEntry)
         {
-            var document = new Settings.Documents((BoObjectTypes)objType).Document;
-            if (document == null || !document.Active)
+            var document = HandledDocument(objType.ToString(CultureInfo.InvariantCulture));
+            if (document == null)
                 return false;
             foreach (var header in SourceEntries(document, docEntry))
                 Sync(header, lineId => true, false);
             return true;
         }
 
-        void PostDocument(int docEntry, string objType)
+        /// <summary>
+        /// The settings of a document type cost accounting handles, else null.
+        /// </summary>
+        static IDocument HandledDocument(string objType)
         {
             int type;
             if (!int.TryParse(objType, out type))
-                return;
+                return null;
             var document = new Settings.Documents((BoObjectTypes)type).Document;
-            if (document == null || !document.Active)
+            return document != null && document.Active ? document : null;
+        }
+
+        void PostDocument(int docEntry, string objType)
+        {
+            var document = HandledDocument(objType);
+            if (document == null)
                 return;
             foreach (var header in SourceEntries(document, docEntry))
                 Sync(header, lineId => true, true);
@@ -156,8 +165,7 @@ namespace CylaLia.ProcessForce.CostAccounting
             {
                 rs.Dispose();
             }
-            int type;
-            if (!int.TryParse(header.TransType, out type) || new Settings.Documents((BoObjectTypes)type).Document == null)
+            if (HandledDocument(header.TransType) == null)
                 return;
             Sync(header, changedLines.ContainsKey, true);
         }
