@@ -41,7 +41,17 @@ namespace CylaLia.Core.UI.Events
             {
                 string[] formTypes = type.GetCustomAttributes(typeof(EnableEventAttribute), false)
                     .Cast<EnableEventAttribute>().SelectMany(a => a.FormTypes).Where(t => t != null).Distinct().ToArray();
-                ApplicationEventBase handler = Create(type, application);
+                ApplicationEventBase handler;
+                try
+                {
+                    handler = Create(type, application);
+                }
+                catch (Exception ex)
+                {
+                    Exception inner = ex is TargetInvocationException && ex.InnerException != null ? ex.InnerException : ex;
+                    StatusBarMessages.Error(application, type.FullName + ": " + inner.Message);
+                    continue;
+                }
                 registrations.Add(new Registration { Handler = handler, FormTypes = formTypes });
             }
             Hook(application);

@@ -1,0 +1,45 @@
+// The event framework as the add-on's start runs it: Register finds the add-on's [EnableEvent]
+// handler classes and the client's events on a form reach the handler of that form type.
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.UIInitializator;
+using SAPbouiCOM;
+using Xunit;
+
+namespace CylaLia.ProcessForce.Tests.CoreUI
+{
+    public class EventRegistrationTests
+    {
+        private const string FilterWindowXml =
+            "<Application><forms><action type=\"add\">" +
+            "<form uid=\"F60268\" FormType=\"60268\" title=\"Filter Table\" mode=\"2\">" +
+            "<items><action type=\"add\">" +
+            "<item uid=\"2\" type=\"4\" left=\"5\" top=\"100\" width=\"65\" height=\"19\"><specific caption=\"Filter\"/></item>" +
+            "</action></items></form></action></forms></Application>";
+
+        [Fact]
+        public void ThePressOfFilterOnTheFilterWindowReachesItsHandler()
+        {
+            SboGuiApi api = new SboGuiApi();
+            api.Connect("0");
+            Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+
+            EventRegisterHelper.Register();
+
+            object handler = ItemEventRegister.GetProperEvent("60268");
+            Assert.NotNull(handler);
+            Assert.Equal("CylaLia.ProcessForce.UI.Events.SAP.FilterTableWindow.FilterTableWindowEventHandler", handler.GetType().FullName);
+
+            string xml = FilterWindowXml;
+            application.LoadBatchActions(ref xml);
+            Form form = application.Forms.Item("F60268");
+            form.Mode = BoFormMode.fm_UPDATE_MODE;
+            form.Items.Item("2").Click();
+
+            Assert.True((bool)handler.GetType().GetProperty("FilteringDone").GetValue(handler));
+        }
+    }
+}
