@@ -11,5 +11,13 @@ namespace CylaLia.Core
             /// <summary>Hands out the add-on's own translation file of a kind (the add-on owns the stream).</summary>
             public static TranslationStreamDelegate TranslationPathInvoker { get; set; }
         }
+
+        /// <summary>The event log name and source under which the add-on's hosts register their errors.</summary>
+        public static partial class ExceptaionHandler
+        {
+            public static string LogName { get; set; }
+
+            public static string SourceName { get; set; }
+        }
     }
 }
