@@ -46,6 +46,38 @@ namespace CylaLia.Core.UI.Events
         {
         }
 
+        /// <summary>Item presses and focus on any form, whatever form types the handler names.</summary>
+        public virtual void OnAnyFormItemPressedBefore(string FormUID, ref PItemEvent itemEvent)
+        {
+        }
+
+        public virtual void OnAnyFormItemPressedAfter(string FormUID, ref PItemEvent itemEvent)
+        {
+        }
+
+        public virtual void OnAnyFormItemGotFocusAfter(string FormUID, ref PItemEvent itemEvent)
+        {
+        }
+
+        /// <summary>A form data load on a form of the handler's type, after the client loaded the record.</summary>
+        public virtual void OnFormDataLoadAfter(string FormUID, ref PBusinessObjectInfo businessObjectInfo)
+        {
+        }
+
+        internal void DispatchAnyForm(string formUID, ref PItemEvent itemEvent)
+        {
+            bool before = itemEvent.BeforeAction;
+            if (itemEvent.EventType == BoEventTypes.et_ITEM_PRESSED)
+            {
+                if (before) OnAnyFormItemPressedBefore(formUID, ref itemEvent);
+                else OnAnyFormItemPressedAfter(formUID, ref itemEvent);
+            }
+            else if (itemEvent.EventType == BoEventTypes.et_GOT_FOCUS && !before)
+            {
+                OnAnyFormItemGotFocusAfter(formUID, ref itemEvent);
+            }
+        }
+
         /// <summary>Called after a menu (find, add, browse) changed the mode of a form of this handler's type.</summary>
         public virtual void OnFormStatusChanged(ref PMenuEvent menuEvent)
         {

@@ -132,6 +132,18 @@ namespace CylaLia.Core.UI.Events
         {
             BubbleEvent = true;
             string formUid = FormUID;
+            if (pVal.EventType == BoEventTypes.et_ITEM_PRESSED || pVal.EventType == BoEventTypes.et_GOT_FOCUS)
+            {
+                foreach (ApplicationItemEvent handler in registrations.Select(r => r.Handler).OfType<ApplicationItemEvent>().ToList())
+                {
+                    PItemEvent anyFormEvent = new PItemEvent(formUid, pVal);
+                    if (!Call(handler, pVal.BeforeAction, () => handler.DispatchAnyForm(formUid, ref anyFormEvent)))
+                    {
+                        BubbleEvent = false;
+                        return;
+                    }
+                }
+            }
             foreach (ApplicationItemEvent handler in HandlersFor<ApplicationItemEvent>(pVal.FormTypeEx))
             {
                 PItemEvent itemEvent = new PItemEvent(formUid, pVal);
@@ -163,6 +175,15 @@ namespace CylaLia.Core.UI.Events
                 {
                     BubbleEvent = false;
                     return;
+                }
+            }
+            if (!BusinessObjectInfo.BeforeAction && BusinessObjectInfo.EventType == BoEventTypes.et_FORM_DATA_LOAD)
+            {
+                string formUid = BusinessObjectInfo.FormUID;
+                foreach (ApplicationItemEvent handler in HandlersFor<ApplicationItemEvent>(BusinessObjectInfo.FormTypeEx))
+                {
+                    PBusinessObjectInfo info = new PBusinessObjectInfo(BusinessObjectInfo);
+                    Call(handler, false, () => handler.OnFormDataLoadAfter(formUid, ref info));
                 }
             }
         }

@@ -50,8 +50,32 @@ namespace CylaLia.Core.UI.Forms
         {
         }
 
+        private bool loading;
+
+        /// <summary>Loads the form from the initializer's XML file and initializes it.</summary>
+        public virtual Form LoadForm()
+        {
+            // An initializer that overrides LoadForm(string) and calls base.LoadForm() from there
+            // gets the loading itself, not its own override again.
+            if (loading) return Load(null);
+            loading = true;
+            try
+            {
+                return LoadForm((string)null);
+            }
+            finally
+            {
+                loading = false;
+            }
+        }
+
         /// <summary>Loads the form from the given form XML, or from the initializer's XML file when none is given, and initializes it.</summary>
         public virtual Form LoadForm(string xmlString = null)
+        {
+            return Load(xmlString);
+        }
+
+        private Form Load(string xmlString)
         {
             XmlDocument document = new XmlDocument();
             if (xmlString == null) document.Load(FullPath(XmlPath));
