@@ -1,5 +1,4 @@
 using CylaLia.Core.DI.Database;
-using CylaLia.Core.DI.Database.DBQueryExecutor;
 using CylaLia.Core.DI.Setup;
 using CylaLia.Core.DI.Setup.Actions;
 using CylaLia.Core.DI.Setup.Attributes;

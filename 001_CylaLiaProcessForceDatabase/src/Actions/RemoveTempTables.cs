@@ -1,7 +1,6 @@
 using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Setup;
 using CylaLia.Core.DI.Setup.Attributes;
-using CylaLia.Core.DI.Setup.Helpers;
 using CylaLia.Core.Exceptions;
 using CylaLia.Core.UI.ProgressBars;
 

@@ -7,7 +7,6 @@ using System;
 using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Tools;
 using CylaLia.Core.DI.Database;
-using CylaLia.Core.DI.Data;
 
 namespace CylaLia.ProcessForce.Database.Actions
 {

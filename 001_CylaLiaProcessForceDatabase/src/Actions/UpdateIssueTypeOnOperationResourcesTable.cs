@@ -1,5 +1,4 @@
 using CylaLia.Core.Connection;
-using CylaLia.Core.DI.Data;
 using CylaLia.Core.DI.Database;
 using CylaLia.Core.DI.Setup.Actions;
 using CylaLia.Core.DI.Setup.Attributes;

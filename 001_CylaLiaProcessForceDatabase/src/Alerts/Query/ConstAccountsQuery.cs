@@ -1,6 +1,5 @@
 using CylaLia.Core.DI.Database;
 using CylaLia.Core.DI.Setup.Attributes;
-using CylaLia.Core.DI.Setup.UDO.Model.Queries;
 using CylaLia.ProcessForce.API.Queries.SystemQueries;
 
 namespace CylaLia.ProcessForce.Database.Alerts.Query

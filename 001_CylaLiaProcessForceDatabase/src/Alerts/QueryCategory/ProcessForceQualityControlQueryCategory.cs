@@ -1,8 +1,4 @@
-using CylaLia.Core.DI.Database.Tables;
 using CylaLia.Core.DI.Setup.Attributes;
-using CylaLia.Core.DI.Setup.CustomTable;
-using CylaLia.Core.DI.Setup.Search;
-using CylaLia.Core.DI.Setup.Tables;
 using CylaLia.Core.DI.Setup.UDO;
 
 namespace CylaLia.ProcessForce.Database.Alerts.QueryCategory

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Setup.Attributes;
-using CylaLia.Core.DI.Setup.Fields;
 using CylaLia.Core.DI.Setup.UDO.Model;
 using SAPbobsCOM;
 

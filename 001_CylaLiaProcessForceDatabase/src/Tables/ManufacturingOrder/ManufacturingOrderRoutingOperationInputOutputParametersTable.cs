@@ -1,6 +1,5 @@
 using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Setup.Attributes;
-using CylaLia.Core.DI.Setup.Commons.Model;
 using CylaLia.Core.DI.Setup.UDO.Model;
 
 using SAPbobsCOM;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Setup.Attributes;
-using CylaLia.Core.DI.Setup.Commons.Model;
 using CylaLia.Core.DI.Setup.UDO.Model;
 
 using SAPbobsCOM;

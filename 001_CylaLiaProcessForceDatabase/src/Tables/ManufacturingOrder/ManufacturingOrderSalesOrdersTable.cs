@@ -1,9 +1,6 @@
 using CylaLia.Core.Connection;
-using CylaLia.Core.DI.Database.FieldRegister;
 using CylaLia.Core.DI.Setup.Attributes;
-using CylaLia.Core.DI.Setup.Services;
 using CylaLia.Core.DI.Setup.UDO.Model;
-using CylaLia.Core.Helpers.Messages;
 using SAPbobsCOM;
 using System;
 using System.Collections.Generic;

@@ -8,8 +8,6 @@ using SAPbouiCOM;
 using System;
 using System.Collections.Generic;
 using CylaLia.Core.DI.Setup.UDO;
-using CylaLia.Core.DI.Database.Updates.Model;
-using CylaLia.Core.DI.Setup.UDOStructures;
 
 namespace CylaLia.ProcessForce.Database.Tables.ManufacturingOrder
 {

@@ -1,5 +1,4 @@
 using CylaLia.Core.Connection;
-using CylaLia.Core.DI.Database.UDO;
 using CylaLia.Core.DI.Setup.Attributes;
 using CylaLia.Core.DI.Setup.UDO.Model;
 using CylaLia.ProcessForce.API.UserObjects;

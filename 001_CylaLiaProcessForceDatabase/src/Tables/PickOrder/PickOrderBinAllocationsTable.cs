@@ -2,7 +2,6 @@ using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Setup;
 using CylaLia.Core.DI.Setup.Attributes;
 using CylaLia.Core.DI.Setup.UDO.Model;
-using CylaLia.Core.DI.Setup.UDO.Model.Enums;
 using SAPbobsCOM;
 using System.Collections.Generic;
 

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using CylaLia.Core.DI.Database.Information.Column;
-using CylaLia.Core.DI.Database.Information.Index.IndexBuilder;
 using CylaLia.Core.DI.Setup.Attributes;
 using CylaLia.Core.DI.Setup.UDO.Model;
 using CylaLia.Core.Connection;

@@ -3,7 +3,6 @@ using CylaLia.Core.DI.Setup.Attributes;
 using CylaLia.Core.DI.Setup.UDO.Model;
 using CylaLia.Core.Connection;
 using SAPbobsCOM;
-using CylaLia.Core.DI.Database.Information.Column;
 
 namespace CylaLia.ProcessForce.Database.Tables.PickReceipt
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Setup.Attributes;
-using CylaLia.Core.DI.Setup.Exceptions;
 using CylaLia.Core.DI.Setup.UDO.Model;
 using CylaLia.Core.DI.Tools;
 using SAPbobsCOM;

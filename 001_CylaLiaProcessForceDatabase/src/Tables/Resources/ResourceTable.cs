@@ -1,4 +1,3 @@
-using CylaLia.Core.DI.Database.Accessors;
 using CylaLia.Core.DI.Setup.Attributes;
 using CylaLia.Core.DI.Setup.UDO.Model;
 using CylaLia.Core.Locale;

@@ -2,7 +2,6 @@ using CylaLia.Core.DI.Setup.Attributes;
 using CylaLia.Core.DI.Setup.UDO.Model;
 using CylaLia.Core.Connection;
 using System.Collections.Generic;
-using CylaLia.Core.DI.Setup.Installer.Exceptions;
 using SAPbobsCOM;
 
 namespace CylaLia.ProcessForce.Database.Tables.ResourcesProperty

@@ -1,7 +1,6 @@
 using CylaLia.Core.DI.Setup.Attributes;
 using CylaLia.Core.DI.Setup.UDO;
 using CylaLia.Core.DI.Setup.UDO.Model;
-using CylaLia.Core.DI.Setup.UDO.Utilities;
 using CylaLia.Core.Connection;
 using SAPbobsCOM;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using CylaLia.Core.DI.Database.MasterData;
 using CylaLia.Core.DI.Setup.Attributes;
 using CylaLia.Core.DI.Setup.UDO.Model;
 using CylaLia.Core.Connection;

@@ -1,5 +1,4 @@
 using System;
-using CylaLia.Core.DI.Attributes;
 using CylaLia.Core.DI.Database;
 using CylaLia.Core.Exceptions;
 using SAPbobsCOM;

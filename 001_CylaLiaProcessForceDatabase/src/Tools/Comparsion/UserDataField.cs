@@ -1,7 +1,6 @@
 using System;
 using CylaLia.Core.Authorization.DTO;
 using CylaLia.Core.DI.Setup.UDO.Model;
-using CylaLia.Core.DI.Setup.UDO.Model.Menus;
 
 namespace CylaLia.ProcessForce.Database.Tools.Comparsion
 {

@@ -14,6 +14,16 @@ namespace CylaLia.Core.DI.Database
 
         public string SimpleTableName { get; set; }
 
+        /// <summary>The SQL that Execute runs.</summary>
+        public string CommandText { get; set; }
+
+        public CTRecordset Execute(string token = "")
+        {
+            var rs = new CTRecordset(token);
+            rs.DoQuery(CommandText);
+            return rs;
+        }
+
         public void SetSimpleResultFields(params string[] fields)
         {
             resultFields = fields ?? new string[0];

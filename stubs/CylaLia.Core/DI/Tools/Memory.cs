@@ -12,4 +12,13 @@ namespace CylaLia.Core.DI.Tools
             (obj as IDisposable)?.Dispose();
         }
     }
+
+    public static partial class MemoryExtensions
+    {
+        /// <summary>Releases the DI API object the method is called on.</summary>
+        public static void ReleaseComObject(this object obj)
+        {
+            Memory.ReleaseComObject(obj);
+        }
+    }
 }

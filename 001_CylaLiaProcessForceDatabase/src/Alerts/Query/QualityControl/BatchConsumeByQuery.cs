@@ -1,7 +1,6 @@
 using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Database;
 using CylaLia.Core.DI.Setup.Attributes;
-using CylaLia.Core.DI.Setup.UDO.Model.Queries;
 
 namespace CylaLia.ProcessForce.Database.Alerts.Query.QualityControl
 {

@@ -1,11 +1,7 @@
 using CylaLia.Core.DI;
 using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Database;
-using CylaLia.Core.DI.Database.Tables;
 using CylaLia.Core.DI.Setup;
-using CylaLia.Core.DI.UoM;
-using CylaLia.Core.DI.WMS;
-using CylaLia.Core.Helpers;
 using CylaLia.Core.Language;
 using CylaLia.Core.UI;
 using CylaLia.Core.UI.WinForms.Controls.Exceptions;

@@ -1,6 +1,5 @@
 using CylaLia.Core.DI.Setup.Attributes;
 using CylaLia.Core.DI.Setup.UDO.Model;
-using CylaLia.Core.Helpers;
 using CylaLia.Core.Connection;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using CylaLia.Core.DI.Setup;
 using CylaLia.Core.DI.Setup.Attributes;
 using CylaLia.Core.DI.Setup.UDO.Model;
-using CylaLia.Core.DI.Setup.UDT.Model;
 using CylaLia.Core.Connection;
 using SAPbobsCOM;
 using System.Collections.Generic;

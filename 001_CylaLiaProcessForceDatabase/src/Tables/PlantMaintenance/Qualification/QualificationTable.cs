@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using CylaLia.Core.Connection;
-using CylaLia.Core.DI.Setup.JsonRoles;
 using CylaLia.Core.DI.Setup.UDO.Model;
 using CylaLia.Core.DI.Setup.Attributes;
 using SAPbobsCOM;

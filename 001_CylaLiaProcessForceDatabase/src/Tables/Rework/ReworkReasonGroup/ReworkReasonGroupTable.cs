@@ -1,10 +1,6 @@
 using CylaLia.Core.DI.Database;
 using CylaLia.Core.DI.Setup.Attributes;
 using CylaLia.Core.DI.Setup.UDO.Model;
-using CylaLia.Core.DI.Setup.UDO.Model.Forms;
-using CylaLia.Core.DI.Setup.UDO.Model.Links;
-using CylaLia.Core.DI.Setup.UDO.Model.MenuItems;
-using CylaLia.Core.DI.Setup.UDO.Model.Queries;
 using CylaLia.Core.Translations;
  using SAPbobsCOM;
 

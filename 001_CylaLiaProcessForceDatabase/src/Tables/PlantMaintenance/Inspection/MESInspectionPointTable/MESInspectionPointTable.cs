@@ -1,7 +1,6 @@
 using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Setup.Attributes;
 using CylaLia.Core.DI.Setup.UDO.Model;
-using CylaLia.Core.Helpers;
 using SAPbobsCOM;
 using System;
 using System.Collections.Generic;

@@ -8,15 +8,15 @@ namespace CylaLia.Core.DI.Setup.UDO.Model
     /// <summary>One entry: its ID, name, parent, options, level and the forms it governs.</summary>
     public partial class DocumentAuthorizationInfo
     {
-        public DocumentAuthorizationInfo(string permissionId, string name, string parentId = "",
-            BoUPTOptions option = BoUPTOptions.bou_FullReadNone, int level = 1, string[] formTypes = null)
+        public DocumentAuthorizationInfo(string tableName, string tableDescription = null, string addonAlias = "",
+            BoUPTOptions defaultPermission = BoUPTOptions.bou_FullReadNone, int addonPermissionBit = 1, string[] permissionCodes = null)
         {
-            PermissionID = permissionId;
-            Name = name;
-            ParentID = parentId;
-            Option = option;
-            Level = level;
-            FormTypes = formTypes ?? new string[0];
+            PermissionID = tableName;
+            Name = tableDescription ?? tableName;
+            ParentID = addonAlias;
+            Option = defaultPermission;
+            Level = addonPermissionBit;
+            FormTypes = permissionCodes ?? new string[0];
         }
 
         public string PermissionID { get; set; }

@@ -28,6 +28,20 @@ namespace CylaLia.Core.DI.Setup.UDO.Model
         protected virtual string ArchiveTableName { get { return null; } }
         protected virtual BoUTBTableType BoUtbTableType { get { return BoUTBTableType.bott_NoObject; } }
 
+        // The other names under which the subclasses read the same four values.
+        protected virtual string UdoCode { get { return ObjectCode; } }
+        protected virtual string UdoDescription { get { return TableDescription; } }
+        protected virtual string ObjectDescription { get { return TableDescription; } }
+        protected virtual string TableArchiveName { get { return ArchiveTableName; } }
+        protected virtual string HEADER_TABLE_NAME { get { return TableName; } }
+        protected virtual string HEADER_TABLE_DESCRIPTION { get { return TableDescription; } }
+        protected virtual string ROW_TABLE_NAME { get { return TableName; } }
+        protected virtual string ROW_TABLE_DESCRIPTION { get { return TableDescription; } }
+        protected virtual string ROW_TABLE_DEFAULT_CODE { get { return ObjectCode; } }
+        protected virtual string OBJECT_CODE { get { return ObjectCode; } }
+        protected virtual string OBJECT_NAME { get { return TableName; } }
+        protected virtual string ARCHIVE_TABLE_NAME { get { return ArchiveTableName; } }
+
         protected abstract IUDOTable CreateUDOTable();
 
         protected abstract void SetChildTables();

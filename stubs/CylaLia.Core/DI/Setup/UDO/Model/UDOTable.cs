@@ -11,7 +11,7 @@ namespace CylaLia.Core.DI.Setup.UDO.Model
         string TableDescription { get; }
         BoUTBTableType TableType { get; }
         List<IUDOField> UDOFields { get; }
-        List<IUDOFindColumn> UDOFindColumns { get; }
+        List<IUDOFindColumn> UDOFindColumns { get; set; }
         List<IUDOTableKey> Keys { get; }
         string RegisteredUDOName { get; set; }
         string RegisteredUDOCode { get; set; }
@@ -40,13 +40,13 @@ namespace CylaLia.Core.DI.Setup.UDO.Model
         public UDOTable(List<IUDOField> fields, List<IUDOFindColumn> findColumns, string tableName, string tableDescription, BoUTBTableType tableType)
             : this(fields, findColumns, tableName, tableDescription, tableType, null) { }
 
-        public UDOTable(List<IUDOField> fields, List<IUDOFindColumn> findColumns, string tableName, string tableDescription,
+        public UDOTable(List<IUDOField> fields, List<IUDOFindColumn> findColumnsList, string name, string description,
             BoUTBTableType tableType, List<IUDOTableKey> keys)
         {
             UDOFields = fields ?? new List<IUDOField>();
-            UDOFindColumns = findColumns ?? new List<IUDOFindColumn>();
-            TableName = tableName;
-            TableDescription = tableDescription;
+            UDOFindColumns = findColumnsList ?? new List<IUDOFindColumn>();
+            TableName = name;
+            TableDescription = description;
             TableType = tableType;
             Keys = keys ?? new List<IUDOTableKey>();
         }
@@ -55,7 +55,7 @@ namespace CylaLia.Core.DI.Setup.UDO.Model
         public string TableDescription { get; private set; }
         public BoUTBTableType TableType { get; private set; }
         public List<IUDOField> UDOFields { get; private set; }
-        public List<IUDOFindColumn> UDOFindColumns { get; private set; }
+        public List<IUDOFindColumn> UDOFindColumns { get; set; }
         public List<IUDOTableKey> Keys { get; private set; }
         public string RegisteredUDOName { get; set; }
         public string RegisteredUDOCode { get; set; }

@@ -17,12 +17,15 @@ namespace CylaLia.Core.DI.Setup.UDO.Model
         public UDOTableKey() { }
 
         /// <summary>A key named keyName on the fields given (without the U_ prefix).</summary>
-        public UDOTableKey(string keyName, string tableName, string[] columns)
+        public UDOTableKey(string keyName, string tableName, params string[] columns)
         {
             KeyName = keyName;
             TableName = tableName;
             Columns = columns;
         }
+
+        /// <summary>A key named "Index" on the fields given.</summary>
+        public UDOTableKey(string tableName, string[] columns) : this("Index", tableName, columns) { }
 
         public UDOTableKey(string keyName, string tableName, string[] columns, BoYesNoEnum unique)
             : this(keyName, tableName, columns)
