@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.BillOfMaterials
     /// materials, with one archive table.
     /// </summary>
     [TableInstall]
-    public class BillOfManufacturingRoutingOperationProperiesTable : UDOManager
+    public partial class BillOfManufacturingRoutingOperationProperiesTable : UDOManager
     {
         #region Protected Methods
 

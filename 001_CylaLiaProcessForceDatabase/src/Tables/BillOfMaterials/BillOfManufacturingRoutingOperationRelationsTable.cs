@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.BillOfMaterials
     /// items.
     /// </summary>
     [TableInstall]
-    public class BillOfManufacturingRoutingOperationRelationsTable : UDOManager
+    public partial class BillOfManufacturingRoutingOperationRelationsTable : UDOManager
     {
         #region Public Constructors
 

@@ -9,7 +9,7 @@ using CylaLia.Core.Translations;
 namespace CylaLia.ProcessForce.Database.Tables.BillOfMaterials
 {
     [TableInstall]
-    public class BillOfManufacturingTable : UDOManager
+    public partial class BillOfManufacturingTable : UDOManager
     {
         public BillOfManufacturingTable(CylaLia.Core.Connection.IUIDIConnection connection) : base(connection) { }
 

@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.BillOfMaterials
     /// with one archive table.
     /// </summary>
     [TableInstall]
-    public class BillOfmanufacturingRoutingOperationResourcePropertiesTable : UDOManager
+    public partial class BillOfmanufacturingRoutingOperationResourcePropertiesTable : UDOManager
     {
         #region Public Constructors
 

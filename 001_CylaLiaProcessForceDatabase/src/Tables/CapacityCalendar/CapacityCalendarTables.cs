@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.CapacityCalendar
     /// presumably so that the tables these lines depend on already exist.
     /// </summary>
     [TableInstall(2)]
-    public class CapacityCalendarPeriodsTable : UDOManager
+    public partial class CapacityCalendarPeriodsTable : UDOManager
     {
         public CapacityCalendarPeriodsTable(IUIDIConnection connection) : base(connection) { }
 

@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.DownTimeReason
     /// remarks.
     /// </summary>
     [TableInstall]
-    public class DownTimeReasonTable : UDOManager
+    public partial class DownTimeReasonTable : UDOManager
     {
         public DownTimeReasonTable(IUIDIConnection connection) : base(connection)
         {

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.DraftDocumentAuthorization
      /// held in a child table.
      /// </summary>
      [TableInstall]
-     public class DraftDocumentAuthorizationTable : UDOManager
+     public partial class DraftDocumentAuthorizationTable : UDOManager
      {
 		public DraftDocumentAuthorizationTable(IUIDIConnection connection) : base(connection) { }    
 		

@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.InputOutputCheckListTable {
     /// there are no child tables.
     /// </summary>
     [TableInstall]
-    public class InputOutputCheckListTable : UDOManager {
+    public partial class InputOutputCheckListTable : UDOManager {
         public InputOutputCheckListTable(IUIDIConnection connection) : base(connection) { }
 
         protected override IUDOTable CreateUDOTable() {

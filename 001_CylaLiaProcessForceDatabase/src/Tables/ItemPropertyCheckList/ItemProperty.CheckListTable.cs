@@ -15,7 +15,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ItemPropertyCheckList
     /// line through MorEntry and RscLine.
     /// </summary>
     [TableInstall]
-    public class ItemPropertyCheckListTable : UDOManager
+    public partial class ItemPropertyCheckListTable : UDOManager
     {
         public ItemPropertyCheckListTable(IUIDIConnection connection) : base(connection)
         {

@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ManufacturingOrder
     /// of its own.
     /// </summary>
     [TableInstall()]
-    public class ManufacturingOrderAttachmentsTable : UDOManager
+    public partial class ManufacturingOrderAttachmentsTable : UDOManager
     {
 
         public ManufacturingOrderAttachmentsTable(IUIDIConnection connection) : base(connection) {   }

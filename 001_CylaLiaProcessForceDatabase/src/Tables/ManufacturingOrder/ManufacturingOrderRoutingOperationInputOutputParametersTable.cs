@@ -14,7 +14,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ManufacturingOrder
     /// operation; it has no child tables.
     /// </summary>
     [TableInstall()]
-    public class ManufacturingOrderRoutingOperationInputOutputParametersTable : UDOManager
+    public partial class ManufacturingOrderRoutingOperationInputOutputParametersTable : UDOManager
     {
         public ManufacturingOrderRoutingOperationInputOutputParametersTable(IUIDIConnection con) : base(con)
         {

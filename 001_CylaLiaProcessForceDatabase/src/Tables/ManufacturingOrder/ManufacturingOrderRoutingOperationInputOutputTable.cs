@@ -14,7 +14,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ManufacturingOrder
     /// child tables of its own.
     /// </summary>
     [TableInstall()]
-    public class ManufacturingOrderRoutingOperationInputOutputTable : UDOManager
+    public partial class ManufacturingOrderRoutingOperationInputOutputTable : UDOManager
     {
         public ManufacturingOrderRoutingOperationInputOutputTable(IUIDIConnection con) : base(con)
         {

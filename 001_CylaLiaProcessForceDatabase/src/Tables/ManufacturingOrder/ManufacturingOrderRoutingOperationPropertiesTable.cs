@@ -14,7 +14,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ManufacturingOrder
     /// no child tables.
     /// </summary>
     [TableInstall()]
-    public class ManufacturingOrderRoutingOperationPropertiesTable : UDOManager
+    public partial class ManufacturingOrderRoutingOperationPropertiesTable : UDOManager
     {
         /// <summary>
         /// Left empty because this table has no child tables to register.

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ManufacturingOrder
     /// Document lines table relating routing operations to one another within a production order.
     /// </summary>
     [TableInstall()]
-    public class ManufacturingOrderRoutingOperationRelationsTable : UDOManager
+    public partial class ManufacturingOrderRoutingOperationRelationsTable : UDOManager
     {
 
         public ManufacturingOrderRoutingOperationRelationsTable(IUIDIConnection connection) : base(connection) { }

@@ -14,7 +14,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ManufacturingOrder
     /// operation; it has no child tables.
     /// </summary>
     [TableInstall()]
-    public class ManufacturingOrderRoutingOperationResourcePropertiesTable : UDOManager
+    public partial class ManufacturingOrderRoutingOperationResourcePropertiesTable : UDOManager
     {
         public ManufacturingOrderRoutingOperationResourcePropertiesTable(IUIDIConnection con) : base(con)
         {

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ManufacturingOrder
     /// operation, along with dimension, project and code references.
     /// </summary>
     [TableInstall()]
-    public class ManufacturingOrderRoutingOperationTimesTable : UDOManager
+    public partial class ManufacturingOrderRoutingOperationTimesTable : UDOManager
     {
         protected override void SetChildTables(){}
 

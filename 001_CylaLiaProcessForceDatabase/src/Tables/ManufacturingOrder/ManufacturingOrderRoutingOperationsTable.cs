@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ManufacturingOrder
     /// carries no such attribute in this file.
     /// </summary>
     [TableInstall]
-    public class ManufacturingOrderRoutingOperationsTable : UDOManager
+    public partial class ManufacturingOrderRoutingOperationsTable : UDOManager
     {
         /// <summary>
         /// The connection is passed straight to UDOManager, which uses it to create the table and

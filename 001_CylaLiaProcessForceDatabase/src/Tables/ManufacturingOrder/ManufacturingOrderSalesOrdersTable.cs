@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ManufacturingOrder
     /// Marked for the installer in the same way as the operations table.
     /// </summary>
     [TableInstall]
-    public class ManufacturingOrderSalesOrdersTable : UDOManager
+    public partial class ManufacturingOrderSalesOrdersTable : UDOManager
     {
         /// <summary>
         /// The connection is passed to UDOManager, which does the install work.

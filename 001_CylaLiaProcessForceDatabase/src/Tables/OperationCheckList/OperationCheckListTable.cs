@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.OperationCheckList
     /// key and no authorization entry.
     /// </summary>
     [TableInstall]
-    public class OperationCheckListTable : UDOManager
+    public partial class OperationCheckListTable : UDOManager
     {
         public OperationCheckListTable(IUIDIConnection connection) : base(connection)
         {

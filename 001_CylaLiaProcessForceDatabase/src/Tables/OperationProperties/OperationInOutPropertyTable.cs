@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.OperationProperties
     /// table but with its own archive table and child words table.
     /// </summary>
     [TableInstall]
-    public class OperationInOutPropertyTable : UDOManager
+    public partial class OperationInOutPropertyTable : UDOManager
     {
         public OperationInOutPropertyTable(IUIDIConnection con) : base(con)
         {

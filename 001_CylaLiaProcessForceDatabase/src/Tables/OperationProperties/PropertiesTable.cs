@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.OperationProperties
     /// words table and an archive table.
     /// </summary>
     [TableInstall]
-    public class PropertiesTable : UDOManager
+    public partial class PropertiesTable : UDOManager
     {
         public PropertiesTable(IUIDIConnection connection) : base(connection)
         {

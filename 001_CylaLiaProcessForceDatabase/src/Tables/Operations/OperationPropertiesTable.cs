@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Operations
     /// Holds property conditions per operation, one row per operation and property.
     /// </summary>
     [TableInstall]
-    public class OperationPropertiesTable : UDOManager
+    public partial class OperationPropertiesTable : UDOManager
     {
         public OperationPropertiesTable(IUIDIConnection connection) : base(connection)
         {

@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Operations
     /// with the link code added.
     /// </summary>
     [TableInstall]
-    public class OperationResourcesPropertiesTable : UDOManager
+    public partial class OperationResourcesPropertiesTable : UDOManager
     {
         public OperationResourcesPropertiesTable(IUIDIConnection connection) : base(connection)
         {

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Operations
     /// Links resources to operations and carries per-link times, rates, defaults and cost centers.
     /// </summary>
     [TableInstall]
-    public class OperationResourcesTable : UDOManager
+    public partial class OperationResourcesTable : UDOManager
     {
         public OperationResourcesTable(IUIDIConnection connection) : base(connection)
         {

@@ -9,7 +9,7 @@ using SAPbobsCOM;
 namespace CylaLia.ProcessForce.Database.Tables.OrderlessProductionDocument
 {
     [TableInstall]
-    public class OrderlessproductionDocumentLinesTable : UDOManager
+    public partial class OrderlessproductionDocumentLinesTable : UDOManager
     {
         public OrderlessproductionDocumentLinesTable(IUIDIConnection connection)
             : base(connection)

@@ -8,7 +8,7 @@ using SAPbobsCOM;
 namespace CylaLia.ProcessForce.Database.Tables.OrderlessProductionDocument
 {
     [TableInstall]
-    public class OrderlessproductionDocumentTable : UDOManager
+    public partial class OrderlessproductionDocumentTable : UDOManager
     {
         public OrderlessproductionDocumentTable(IUIDIConnection connection)
             : base(connection)

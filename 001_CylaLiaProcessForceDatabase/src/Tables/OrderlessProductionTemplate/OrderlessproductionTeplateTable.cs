@@ -7,7 +7,7 @@ using SAPbobsCOM;
 namespace CylaLia.ProcessForce.Database.Tables.OrderlessProductionTemplate
 {
     [TableInstall]
-    public class OrderlessproductionTeplateTable : UDOManager
+    public partial class OrderlessproductionTeplateTable : UDOManager
     {
         public OrderlessproductionTeplateTable(IUIDIConnection connection)
             : base(connection)

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PickOrder
     /// serial picked against a required item line.
     /// </summary>
     [TableInstall]
-    public class PickOrderPickedItemsTable : UDOManager
+    public partial class PickOrderPickedItemsTable : UDOManager
     {
         public PickOrderPickedItemsTable(IUIDIConnection connection) : base(connection)
         {

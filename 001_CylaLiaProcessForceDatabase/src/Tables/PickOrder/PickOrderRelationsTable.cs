@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PickOrder
     /// several picked lines and the reverse.
     /// </summary>
     [TableInstall]
-    public class PickOrderRelationsTable : UDOManager
+    public partial class PickOrderRelationsTable : UDOManager
     {
         public PickOrderRelationsTable(IUIDIConnection connection) : base(connection)
         {

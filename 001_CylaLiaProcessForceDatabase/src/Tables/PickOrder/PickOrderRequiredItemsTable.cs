@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PickOrder
     /// and the source document line it came from.
     /// </summary>
     [TableInstall]
-    public class PickOrderRequiredItemsTable : UDOManager
+    public partial class PickOrderRequiredItemsTable : UDOManager
     {
         public PickOrderRequiredItemsTable(IUIDIConnection connection) : base(connection)
         {

@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PickReceipt
     /// Picked items of a pick receipt, with serial, batch and license plate details for each line.
     /// </summary>
     [TableInstall]
-    public class PickReceiptPickedItemsTable : UDOManager
+    public partial class PickReceiptPickedItemsTable : UDOManager
     {
         public PickReceiptPickedItemsTable(IUIDIConnection connection) : base(connection)
         {

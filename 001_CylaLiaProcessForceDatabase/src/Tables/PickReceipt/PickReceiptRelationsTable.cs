@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PickReceipt
     /// several picks and the reverse.
     /// </summary>
     [TableInstall]
-    public class PickReceiptRelationsTable : UDOManager
+    public partial class PickReceiptRelationsTable : UDOManager
     {
         public PickReceiptRelationsTable(IUIDIConnection connection) : base(connection)
         {

@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PickReceipt
     /// registered under the receipt's own object code as document lines.
     /// </summary>
     [TableInstall]
-    public class PickReceiptRequiredItemsTable : UDOManager
+    public partial class PickReceiptRequiredItemsTable : UDOManager
     {
         public PickReceiptRequiredItemsTable(IUIDIConnection connection) : base(connection) { }
 

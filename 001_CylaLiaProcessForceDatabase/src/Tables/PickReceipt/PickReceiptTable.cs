@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PickReceipt
     /// allocation child tables.
     /// </summary>
     [TableInstall]
-    public class PickReceiptTable : UDOManager
+    public partial class PickReceiptTable : UDOManager
     {
         public PickReceiptTable(IUIDIConnection connection) : base(connection) { }
 

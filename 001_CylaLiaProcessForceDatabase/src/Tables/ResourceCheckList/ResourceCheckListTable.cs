@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ResourceCheckList
     /// setup and calls CreateUDOTable and SetChildTables.
     /// </summary>
     [TableInstall]
-    public class ResourceCheckListTable : UDOManager
+    public partial class ResourceCheckListTable : UDOManager
     {
         public ResourceCheckListTable(IUIDIConnection connection) : base(connection)
         {

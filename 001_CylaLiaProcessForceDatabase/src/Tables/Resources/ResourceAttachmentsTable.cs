@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Resources
     /// can be attached to a resource more than once.
     /// </summary>
     [TableInstall(2)]
-    public class ResourceAttachmentsTable : UDOManager
+    public partial class ResourceAttachmentsTable : UDOManager
     {
         public ResourceAttachmentsTable(IUIDIConnection connection) : base(connection)
         {

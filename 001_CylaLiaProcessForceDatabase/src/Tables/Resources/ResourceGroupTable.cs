@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Resources
     /// columns and an authorization entry.
     /// </summary>
     [TableInstall(2)]
-    public class ResourceGroupTable : UDOManager
+    public partial class ResourceGroupTable : UDOManager
     {
         public ResourceGroupTable(IUIDIConnection connection) : base(connection)
         {

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Resources
     /// first.
     /// </summary>
     [TableInstall(installLevel: 2)]
-    public class ResourceLinkedToolsTable:UDOManager
+    public partial class ResourceLinkedToolsTable:UDOManager
     {
         public ResourceLinkedToolsTable(IUIDIConnection connection) : base(connection)
         {

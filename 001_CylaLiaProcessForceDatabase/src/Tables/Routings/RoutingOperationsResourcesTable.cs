@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Routings
     /// with the same logging and archive settings as the operations table.
     /// </summary>
     [TableInstall]
-    public class RoutingOperationsResourcesTable : UDOManager
+    public partial class RoutingOperationsResourcesTable : UDOManager
     {
         public RoutingOperationsResourcesTable(IUIDIConnection connection) : base(connection)
         {

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Routings
     /// as its own master-data lines object with logging and archiving.
     /// </summary>
     [TableInstall]
-    public class RoutingOperationsTable : UDOManager
+    public partial class RoutingOperationsTable : UDOManager
     {
         public RoutingOperationsTable(IUIDIConnection connection) : base(connection)
         {

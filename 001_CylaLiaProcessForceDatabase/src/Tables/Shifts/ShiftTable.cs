@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Shifts
     /// with one header table and no child tables.
     /// </summary>
     [TableInstall]
-    public class ShiftTable : UDOManager
+    public partial class ShiftTable : UDOManager
     {
         public ShiftTable(IUIDIConnection connection) : base(connection)
         {

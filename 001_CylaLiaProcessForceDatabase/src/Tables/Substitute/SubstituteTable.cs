@@ -6,7 +6,7 @@ using SAPbobsCOM;
 
 namespace CylaLia.ProcessForce.Database.Tables.Substitute {
     [TableInstall]
-    internal class SubstituteTable : UDOManager {
+    internal partial class SubstituteTable : UDOManager {
         public SubstituteTable(IUIDIConnection connection) : base(connection) { }
 
         protected override IUDOTable CreateUDOTable()

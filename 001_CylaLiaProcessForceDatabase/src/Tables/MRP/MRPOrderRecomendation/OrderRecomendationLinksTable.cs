@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.MRP.MRPOrderRecomendation
     /// carry order two so that they come after their header.
     /// </summary>
     [TableInstall(1)]
-    public class OrderRecomendationLinksTable : UDOManager
+    public partial class OrderRecomendationLinksTable : UDOManager
     {
         public OrderRecomendationLinksTable(IUIDIConnection connection) : base(connection)
         {

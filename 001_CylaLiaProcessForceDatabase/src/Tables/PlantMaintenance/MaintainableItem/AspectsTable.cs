@@ -14,7 +14,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintainableItem
     /// is passed to TableInstall as it stands.
     /// </summary>
     [TableInstall(2)]
-    public class AspectsTable : UDOManager
+    public partial class AspectsTable : UDOManager
     {
         #region Constructors
 

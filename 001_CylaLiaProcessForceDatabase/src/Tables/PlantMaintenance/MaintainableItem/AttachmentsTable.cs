@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintainableItem
     /// Shares its install level with the aspects and conditions tables.
     /// </summary>
     [TableInstall(2)]
-    public class AttachmentsTable : UDOManager
+    public partial class AttachmentsTable : UDOManager
     {
         #region Constructors
 

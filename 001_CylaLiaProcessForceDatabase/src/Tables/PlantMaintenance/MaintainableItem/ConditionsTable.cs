@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintainableItem
     /// Same install level as the other maintainable-item line tables.
     /// </summary>
     [TableInstall(2)]
-    public class ConditionsTable : UDOManager
+    public partial class ConditionsTable : UDOManager
     {
         #region Constructors
 

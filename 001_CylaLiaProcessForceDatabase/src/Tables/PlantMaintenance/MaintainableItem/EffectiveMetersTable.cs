@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintainableItem
     /// InspectionPointsTable.
     /// </summary>
     [TableInstall(2)]
-    public class EffectiveMetersTable : UDOManager
+    public partial class EffectiveMetersTable : UDOManager
     {
         public EffectiveMetersTable(CylaLia.Core.Connection.IUIDIConnection connection)
             : base(connection) { }

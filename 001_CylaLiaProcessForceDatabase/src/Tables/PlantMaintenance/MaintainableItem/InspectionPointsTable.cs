@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintainableItem
     /// their fields and archive table.
     /// </summary>
     [TableInstall(2)]
-    public class InspectionPointsTable : UDOManager
+    public partial class InspectionPointsTable : UDOManager
     {
         public InspectionPointsTable(CylaLia.Core.Connection.IUIDIConnection connection)
             : base(connection) { }

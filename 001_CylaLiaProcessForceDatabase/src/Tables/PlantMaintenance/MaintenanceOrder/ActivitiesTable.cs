@@ -9,7 +9,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrder
     /// Uses the same TableInstall(2) as the other lines tables.
     /// </summary>
     [TableInstall(2)]
-    public class ActivitiesTable : UDOManager
+    public partial class ActivitiesTable : UDOManager
     {
         public ActivitiesTable(IUIDIConnection connection)
             : base(connection)

@@ -9,7 +9,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrder
     /// Uses the same TableInstall(2) as the other lines tables.
     /// </summary>
     [TableInstall(2)]
-    public class AttachmentsTable : UDOManager
+    public partial class AttachmentsTable : UDOManager
     {
         public AttachmentsTable(IUIDIConnection connection)
             : base(connection)

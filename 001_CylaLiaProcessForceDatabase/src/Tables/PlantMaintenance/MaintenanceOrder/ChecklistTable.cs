@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrder
     /// table needs its header to exist first.
     /// </summary>
     [TableInstall(TableInstallOrder.AfterAMTR)] 
-    public class ChecklistTable : UDOManager
+    public partial class ChecklistTable : UDOManager
     {
         public ChecklistTable(IUIDIConnection connection) : base(connection)
         {

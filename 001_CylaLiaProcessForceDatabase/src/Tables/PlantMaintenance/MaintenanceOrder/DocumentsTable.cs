@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrder
     /// Also installed after AMTR, for the same header-before-lines reason as the checklist table.
     /// </summary>
     [TableInstall(TableInstallOrder.AfterAMTR)]
-    public class DocumentsTable : UDOManager
+    public partial class DocumentsTable : UDOManager
     {
         public DocumentsTable(IUIDIConnection connection) : base(connection)
         {

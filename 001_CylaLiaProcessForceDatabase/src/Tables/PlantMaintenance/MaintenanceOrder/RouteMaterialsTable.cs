@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrder
     /// is read by the installer, so keep it the same as the header and sibling line tables use.
     /// </summary>
     [TableInstall(2)]
-    public class RouteMaterialsTable : UDOManager
+    public partial class RouteMaterialsTable : UDOManager
     {
         public RouteMaterialsTable(Core.Connection.IUIDIConnection connection) : base(connection)
         {

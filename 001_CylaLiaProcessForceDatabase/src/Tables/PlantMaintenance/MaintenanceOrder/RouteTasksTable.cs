@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrder
     /// and fields differ.
     /// </summary>
     [TableInstall(2)]
-    public class RouteTasksTable : UDOManager
+    public partial class RouteTasksTable : UDOManager
     {
         public RouteTasksTable(Core.Connection.IUIDIConnection connection) : base(connection)
         {

@@ -9,7 +9,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrder
     /// Same install order and UDO settings as the materials and tasks line tables.
     /// </summary>
     [TableInstall(2)]
-    public class RouteToolsTable : UDOManager
+    public partial class RouteToolsTable : UDOManager
     {
         public RouteToolsTable(Core.Connection.IUIDIConnection connection) : base(connection)
         {

@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrder
     /// RouteToolsTable.
     /// </summary>
     [TableInstall(2)]
-    public class ToolsTable : UDOManager
+    public partial class ToolsTable : UDOManager
     {
         public ToolsTable(IUIDIConnection connection)
             : base(connection)

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrder
     /// templates and materials line tables.
     /// </summary>
     [TableInstall(2)]
-    public class AttachmentsTable : UDOManager
+    public partial class AttachmentsTable : UDOManager
     {
         public AttachmentsTable(IUIDIConnection connection)
             :base(connection)

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrder
     /// the other template line tables.
     /// </summary>
     [TableInstall(2)]
-    public class MaterialsTable : UDOManager
+    public partial class MaterialsTable : UDOManager
     {
         public MaterialsTable(IUIDIConnection connection)
             :base(connection)

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrder
     /// TableInstall is kept as given, and the fields mirror ToolsTable plus TemplateLineNo.
     /// </summary>
     [TableInstall(2)]
-    public class RouteToolsTable : UDOManager
+    public partial class RouteToolsTable : UDOManager
     {
         public RouteToolsTable(IUIDIConnection connection)
             : base(connection)

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrder
     /// ties it to the same table family as the attachments and materials tables.
     /// </summary>
     [TableInstall(2)]
-    public class TemplatesTable : UDOManager
+    public partial class TemplatesTable : UDOManager
     {
         public TemplatesTable(IUIDIConnection connection)
             :base(connection)

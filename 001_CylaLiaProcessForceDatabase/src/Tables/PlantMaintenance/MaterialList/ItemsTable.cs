@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaterialList
     /// MaterialListTable carries none.
     /// </summary>
     [TableInstall(2)]
-    public class ItemsTable : UDOManager
+    public partial class ItemsTable : UDOManager
     {
         public ItemsTable(IUIDIConnection connection)
             : base(connection)

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MeterReading
     /// table, so its header object must already exist when this runs.
     /// </summary>
     [TableInstall(2)]
-    public class InheritencesTable:UDOManager
+    public partial class InheritencesTable:UDOManager
     {
         public InheritencesTable(IUIDIConnection connection)
             : base(connection)

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Schedule
     /// to.
     /// </summary>
     [TableInstall(2)]
-    public class AttachmentsTable : UDOManager
+    public partial class AttachmentsTable : UDOManager
     {
         #region .ctor
 

@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Schedule
 {
     [TableInstall(2)]
-    public class ChecklistsTable : UDOManager
+    public partial class ChecklistsTable : UDOManager
     {
         public ChecklistsTable(IUIDIConnection connection)
             : base(connection)

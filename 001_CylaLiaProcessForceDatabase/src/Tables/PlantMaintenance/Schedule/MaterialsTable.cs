@@ -8,7 +8,7 @@ using System.Collections.Generic;
 namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Schedule
 {
     [TableInstall(2)]
-    public class MaterialsTable : UDOManager
+    public partial class MaterialsTable : UDOManager
     {
         public MaterialsTable(IUIDIConnection connection)
             : base(connection)

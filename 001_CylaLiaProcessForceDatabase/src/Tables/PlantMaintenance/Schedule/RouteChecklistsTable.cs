@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Schedule
 {
     [TableInstall(2)]
-    public class RouteChecklistsTable : UDOManager
+    public partial class RouteChecklistsTable : UDOManager
     {
         public RouteChecklistsTable(IUIDIConnection connection)
             : base(connection)

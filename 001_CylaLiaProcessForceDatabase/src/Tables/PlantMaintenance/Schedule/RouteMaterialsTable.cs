@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Schedule
     /// this table among all table installs.
     /// </summary>
     [TableInstall(2)]
-    public class RouteMaterialsTable : UDOManager
+    public partial class RouteMaterialsTable : UDOManager
     {
         public RouteMaterialsTable(IUIDIConnection connection)
             : base(connection)

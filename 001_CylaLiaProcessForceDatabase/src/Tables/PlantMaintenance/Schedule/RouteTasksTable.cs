@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Schedule
     /// Shares install level 2 with the other route line tables.
     /// </summary>
     [TableInstall(2)]
-    public class RouteTasksTable : UDOManager
+    public partial class RouteTasksTable : UDOManager
     {
         public RouteTasksTable(IUIDIConnection connection)
             : base(connection)

@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Schedule
     /// Installed at level 2 together with the other route line tables.
     /// </summary>
     [TableInstall(2)]
-    public class RouteTemplatesTable : UDOManager
+    public partial class RouteTemplatesTable : UDOManager
     {
         public RouteTemplatesTable(IUIDIConnection connection)
             : base(connection)

@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Schedule
     /// Install level 2, the same as the other route line tables.
     /// </summary>
     [TableInstall(2)]
-    public class RouteToolsTable : UDOManager
+    public partial class RouteToolsTable : UDOManager
     {
         public RouteToolsTable(IUIDIConnection connection)
             : base(connection)

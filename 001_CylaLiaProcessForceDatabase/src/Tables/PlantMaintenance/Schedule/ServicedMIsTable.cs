@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Schedule
     /// only exist as lines under it.
     /// </summary>
     [TableInstall(2)]
-    public class ServicedMIsTable : UDOManager
+    public partial class ServicedMIsTable : UDOManager
     {
         /// <summary>
         /// All connection handling and the table and object names used below come from the base

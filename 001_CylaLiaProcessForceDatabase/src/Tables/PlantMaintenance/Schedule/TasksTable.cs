@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Schedule
     /// schedule.
     /// </summary>
     [TableInstall(2)]
-    public class TasksTable : UDOManager
+    public partial class TasksTable : UDOManager
     {
         public TasksTable(IUIDIConnection connection) : base(connection)
         {

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Schedule
     /// default.
     /// </summary>
     [TableInstall(2)]
-    public class ToolsTable : UDOManager
+    public partial class ToolsTable : UDOManager
     {
         public ToolsTable(IUIDIConnection connection) : base(connection)
         { }

@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Task
     /// the parent table this line table belongs to.
     /// </summary>
     [TableInstall(2)]
-    public class AttachmentsTable : UDOManager
+    public partial class AttachmentsTable : UDOManager
     {
 
         public AttachmentsTable(IUIDIConnection connection) : base(connection)

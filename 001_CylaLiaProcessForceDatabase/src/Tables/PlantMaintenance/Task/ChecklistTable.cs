@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Task
     /// after the task header that lists it as a child.
     /// </summary>
     [TableInstall(2)]
-    public class ChecklistTable : UDOManager
+    public partial class ChecklistTable : UDOManager
     {
         #region .ctor
         public ChecklistTable(IUIDIConnection connection)

@@ -11,7 +11,7 @@
         /// standing alone.
         /// </summary>
         [TableInstall]
-        public class TestProtocolFrequencyRulesTable : UDOManager
+        public partial class TestProtocolFrequencyRulesTable : UDOManager
         {
             public TestProtocolFrequencyRulesTable(IUIDIConnection connection) : base(connection)
             {

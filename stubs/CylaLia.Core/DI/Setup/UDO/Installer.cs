@@ -149,13 +149,13 @@ namespace CylaLia.Core.DI.Setup.UDO
                             step.Manager.AfterUpdateUDO(current, required, state);
                         }
                     }
-                    if (table.Authorizations != null)
-                        InstallAuthorizationUdo(table.Authorizations);
                     if (step.Created)
                         step.Manager.AfterInstall(current, required, table);
                     else if (step.FieldsAdded)
                         step.Manager.AfterUpdateTable(current, required, table);
                 });
+                if (step.Table.Authorizations != null)
+                    Run(step, "authorizations", () => InstallAuthorizationUdo(step.Table.Authorizations));
             }
         }
 

@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Inspection.Findi
     /// Install order 2 puts this lines table after the findings header that lists it as a child.
     /// </summary>
     [TableInstall(2)]
-    public class ClassesTable : UDOManager
+    public partial class ClassesTable : UDOManager
     {
         public ClassesTable(IUIDIConnection connection)
             : base(connection)
