@@ -1,7 +1,6 @@
 using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Setup.Attributes;
 using CylaLia.Core.DI.Setup.UDO.Model;
-using CylaLia.Core.Helpers;
 using SAPbobsCOM;
 using System.Collections.Generic;
 
@@ -11,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Inspection.Findi
     /// Install order 2 puts this lines table after the findings header that lists it as a child.
     /// </summary>
     [TableInstall(2)]
-    public class ClassesTable : UDOManager
+    public partial class ClassesTable : UDOManager
     {
         public ClassesTable(IUIDIConnection connection)
             : base(connection)
