@@ -8,6 +8,7 @@ namespace CylaLia.ProcessForce.API.Documents.ItemDetails
         string Code { get; set; }
         string Name { get; set; }
         string U_ItemCode { get; set; }
+        string U_Remarks { get; set; }
         IItemDetailsRevisions Revisions { get; }
 
         /// <summary>Reads the item details of an item; 0 when found.</summary>

@@ -27,6 +27,7 @@ namespace CylaLia.ProcessForce.API.Documents.ItemDetails
         public string Code { get { return Get<string>(); } set { Set(value); } }
         public string Name { get { return Get<string>(); } set { Set(value); } }
         public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
 
         public IItemDetailsRevisions Revisions
         {
