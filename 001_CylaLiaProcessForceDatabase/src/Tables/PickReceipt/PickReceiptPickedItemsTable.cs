@@ -3,7 +3,6 @@ using CylaLia.Core.DI.Setup.Attributes;
 using CylaLia.Core.DI.Setup.UDO.Model;
 using CylaLia.Core.Connection;
 using SAPbobsCOM;
-using CylaLia.Core.DI.Database.Information.Column;
 
 namespace CylaLia.ProcessForce.Database.Tables.PickReceipt
 {
@@ -11,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PickReceipt
     /// Picked items of a pick receipt, with serial, batch and license plate details for each line.
     /// </summary>
     [TableInstall]
-    public class PickReceiptPickedItemsTable : UDOManager
+    public partial class PickReceiptPickedItemsTable : UDOManager
     {
         public PickReceiptPickedItemsTable(IUIDIConnection connection) : base(connection)
         {
