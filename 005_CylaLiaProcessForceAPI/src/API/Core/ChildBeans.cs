@@ -14,7 +14,6 @@ namespace CylaLia.ProcessForce.API.Core
     /// </summary>
     public abstract class ChildBeans : IUDOChildBean
     {
-        private readonly ChildBeans owner;
         private readonly List<ChildBeans> rows;
         private readonly List<int> deletedOriginalPositions;
         private FieldDictionary rowFields;
@@ -36,12 +35,13 @@ namespace CylaLia.ProcessForce.API.Core
 
         public UDOBean MasterBean { get; private set; }
 
+        /// <summary>Set on a line: the collection it belongs to.</summary>
+        private ChildBeans rowOwner;
+
         private bool IsRow
         {
             get { return rowOwner != null; }
         }
-
-        private ChildBeans rowOwner;
 
         internal int OriginalPosition { get; private set; }
 
@@ -178,7 +178,6 @@ namespace CylaLia.ProcessForce.API.Core
             row.rowOwner = this;
             row.OriginalPosition = originalPosition;
             row.rowFields = NewFields();
-            row.definitions = definitions;
             rows.Add(row);
             return row;
         }
