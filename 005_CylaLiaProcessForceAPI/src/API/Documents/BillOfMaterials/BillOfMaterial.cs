@@ -3,7 +3,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
 {
-    [UDOObject(ObjectTypes.BoM)]
+    [UDOObject(ObjectTypes.BoM, ObjectTypes.BillOfMaterials, ObjectTypes.BillOfMaterial, ObjectTypes.otBillOfMaterials, ObjectTypes.otBillOfMaterial, ObjectTypes.CT_OBOM, ObjectTypes.ptBillOfMaterials, ObjectTypes.DorbeFenBom, ObjectTypes.PF_OBOM, ObjectTypes.BillOfMaterials_ObjectType, ObjectTypes.protoBillOfMaterial, ObjectTypes.btBillOfMaterials, ObjectTypes.OBillOfMaterials)]
     public class BillOfMaterial : UDOBean, IBillOfMaterial
     {
         private readonly BillOfMaterialItems items;
