@@ -2,13 +2,15 @@
 // Each is a plain WPF ListView that shows a manager's entities (tasks, or resources) as rows and
 // holds the chart view drawn beside them: GanttChartTaskListView for a task manager (Gantt chart),
 // ScheduleChartResourceListView for the resources of a task manager (schedule chart) and
-// LoadChartResourceListView likewise (load chart).
+// LoadChartResourceListView likewise (load chart). The rows are on the left, the chart on the right.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using DlhSoft.Windows.Data;
 
 namespace DlhSoft.Windows.Controls
@@ -25,6 +27,22 @@ namespace DlhSoft.Windows.Controls
         public ChartListViewBase()
         {
             View = new GridView();
+            Template = CreateTemplate();
+        }
+
+        /// <summary>The rows (with the grid view's headers) on the left, the chart on the right.</summary>
+        private static ControlTemplate CreateTemplate()
+        {
+            var panel = new FrameworkElementFactory(typeof(UniformGrid));
+            panel.SetValue(UniformGrid.ColumnsProperty, 2);
+            var rows = new FrameworkElementFactory(typeof(ScrollViewer));
+            rows.SetResourceReference(FrameworkElement.StyleProperty, GridView.GridViewScrollViewerStyleKey);
+            rows.AppendChild(new FrameworkElementFactory(typeof(ItemsPresenter)));
+            panel.AppendChild(rows);
+            var chartHost = new FrameworkElementFactory(typeof(ContentControl));
+            chartHost.SetBinding(ContentControl.ContentProperty, new Binding("Chart") { RelativeSource = RelativeSource.TemplatedParent });
+            panel.AppendChild(chartHost);
+            return new ControlTemplate(typeof(ChartListViewBase<TChart>)) { VisualTree = panel };
         }
 
         /// <summary>The chart drawn beside the rows.</summary>
