@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Setup.Attributes;
-using CylaLia.Core.DI.Setup.Commons.Model;
 using CylaLia.Core.DI.Setup.UDO.Model;
 
 using SAPbobsCOM;
@@ -15,7 +14,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ManufacturingOrder
     /// child tables of its own.
     /// </summary>
     [TableInstall()]
-    public class ManufacturingOrderRoutingOperationInputOutputTable : UDOManager
+    public partial class ManufacturingOrderRoutingOperationInputOutputTable : UDOManager
     {
         public ManufacturingOrderRoutingOperationInputOutputTable(IUIDIConnection con) : base(con)
         {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Setup.Attributes;
-using CylaLia.Core.DI.Setup.Commons.Model;
 using CylaLia.Core.DI.Setup.UDO.Model;
 
 using SAPbobsCOM;
@@ -15,7 +14,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ManufacturingOrder
     /// no child tables.
     /// </summary>
     [TableInstall()]
-    public class ManufacturingOrderRoutingOperationPropertiesTable : UDOManager
+    public partial class ManufacturingOrderRoutingOperationPropertiesTable : UDOManager
     {
         /// <summary>
         /// Left empty because this table has no child tables to register.

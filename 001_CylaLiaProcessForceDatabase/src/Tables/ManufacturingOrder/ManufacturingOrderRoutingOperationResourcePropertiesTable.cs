@@ -1,6 +1,5 @@
 using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Setup.Attributes;
-using CylaLia.Core.DI.Setup.Commons.Model;
 using CylaLia.Core.DI.Setup.UDO.Model;
 
 using SAPbobsCOM;
@@ -15,7 +14,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ManufacturingOrder
     /// operation; it has no child tables.
     /// </summary>
     [TableInstall()]
-    public class ManufacturingOrderRoutingOperationResourcePropertiesTable : UDOManager
+    public partial class ManufacturingOrderRoutingOperationResourcePropertiesTable : UDOManager
     {
         public ManufacturingOrderRoutingOperationResourcePropertiesTable(IUIDIConnection con) : base(con)
         {
