@@ -213,3 +213,15 @@ namespace DlhSoft.Windows.Data
         }
     }
 }
+
+namespace DlhSoft.Windows.Data
+{
+    /// <summary>Date bounds of the library: MinValue stands for "no date".</summary>
+    public static partial class Date
+    {
+        public static DateTime MinValue
+        {
+            get { return DateTime.MinValue; }
+        }
+    }
+}
