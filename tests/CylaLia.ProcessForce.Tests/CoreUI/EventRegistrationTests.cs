@@ -1,5 +1,7 @@
 // The event framework as the add-on's start runs it: Register finds the add-on's [EnableEvent]
 // handler classes and the client's events on a form reach the handler of that form type.
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
@@ -18,16 +20,22 @@ namespace CylaLia.ProcessForce.Tests.CoreUI
             "<item uid=\"2\" type=\"4\" left=\"5\" top=\"100\" width=\"65\" height=\"19\"><specific caption=\"Filter\"/></item>" +
             "</action></items></form></action></forms></Application>";
 
-        [Fact]
-        public void ThePressOfFilterOnTheFilterWindowReachesItsHandler()
+        private static Application Start()
         {
             SboGuiApi api = new SboGuiApi();
             api.Connect("0");
             Application application = api.GetApplication();
             ConnectionHolder.Application = application;
             Assembly.Load("CylaLia.ProcessForce.UI");
-
             EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+            return application;
+        }
+
+        [Fact]
+        public void ThePressOfFilterOnTheFilterWindowReachesItsHandler()
+        {
+            Application application = Start();
 
             object handler = ItemEventRegister.GetProperEvent("60268");
             Assert.NotNull(handler);
@@ -40,6 +48,24 @@ namespace CylaLia.ProcessForce.Tests.CoreUI
             form.Items.Item("2").Click();
 
             Assert.True((bool)handler.GetType().GetProperty("FilteringDone").GetValue(handler));
+        }
+    
+        [Fact]
+        public void TheCapacityCalendarMenuOpensNoFormWithoutALicence()
+        {
+            Application application = Start();
+            string menus = "<Application><Menus><action type=\"add\">" +
+                "<Menu UniqueID=\"DORBEFEN_22\" FatherUID=\"4352\" String=\"Capacity Calendar\"/>" +
+                "</action></Menus></Application>";
+            application.LoadBatchActions(ref menus);
+            List<string> messages = new List<string>();
+            application.StatusBarEvent += (text, type) => messages.Add(text);
+            int openForms = application.Forms.Count;
+
+            application.ActivateMenuItem("DORBEFEN_22");
+
+            Assert.Equal(openForms, application.Forms.Count);
+            Assert.Contains(messages, m => m.Contains("licence"));
         }
     }
 }
