@@ -40,6 +40,15 @@ CREATE OR REPLACE FUNCTION current_utctimestamp() RETURNS timestamp LANGUAGE sql
 CREATE OR REPLACE FUNCTION ucase(a text) RETURNS text LANGUAGE sql IMMUTABLE AS 'SELECT upper(a)';
 CREATE OR REPLACE FUNCTION lcase(a text) RETURNS text LANGUAGE sql IMMUTABLE AS 'SELECT lower(a)';
 
+-- HANA's catalogue view of the tables (SCHEMA_NAME = CURRENT_SCHEMA finds this database's ones)
+CREATE OR REPLACE VIEW "TABLES" AS SELECT CAST(table_schema AS varchar(256)) AS "SCHEMA_NAME", CAST(table_name AS varchar(256)) AS "TABLE_NAME"
+  FROM information_schema.tables WHERE table_type = 'BASE TABLE';
+CREATE OR REPLACE VIEW tables AS SELECT * FROM "TABLES";
+
+-- The landscape's register of installed extensions (what the about screen reads); empty here
+CREATE SCHEMA IF NOT EXISTS "SLDDATA";
+CREATE TABLE IF NOT EXISTS "SLDDATA".extensions ("NAME" varchar(100) PRIMARY KEY, "Version" varchar(30));
+
 -- HANA's one-row table
 CREATE TABLE IF NOT EXISTS "DUMMY" ("DUMMY" char(1));
 INSERT INTO "DUMMY" SELECT 'X' WHERE NOT EXISTS (SELECT 1 FROM "DUMMY");
@@ -52,7 +61,7 @@ CREATE TABLE IF NOT EXISTS "OADM" (
   "QtyDec" smallint DEFAULT 2, "PriceDec" smallint DEFAULT 2, "SumDec" smallint DEFAULT 2, "RateDec" smallint DEFAULT 4,
   "PercentDec" smallint DEFAULT 2, "MeasureDec" smallint DEFAULT 2, "DecSep" varchar(1) DEFAULT '.', "ThousSep" varchar(1) DEFAULT ',',
   "DateFormat" varchar(1) DEFAULT '3', "DateSep" varchar(1) DEFAULT '/', "TimeFormat" varchar(1) DEFAULT '0', "SriUniqFld" varchar(1) DEFAULT 'N',
-  "DfltWhs" varchar(8), "MltpBrnchs" char(1) DEFAULT 'N', "InvntSystm" char(1) DEFAULT 'A', "CompnyAddr" varchar(254), "Country" varchar(3));
+  "DfltWhs" varchar(8), "MltpBrnchs" char(1) DEFAULT 'N', "AutoITW" char(1) DEFAULT 'Y', "EnAutoRsz" char(1) DEFAULT 'N', "InstFixAst" char(1) DEFAULT 'N', "InvntSystm" char(1) DEFAULT 'A', "CompnyAddr" varchar(254), "Country" varchar(3));
 INSERT INTO "OADM" ("Code", "CompnyName", "MainCurncy", "SysCurrncy") SELECT 1, current_database(), 'USD', 'USD' WHERE NOT EXISTS (SELECT 1 FROM "OADM");
 CREATE TABLE IF NOT EXISTS "OADP" ("PrintId" integer PRIMARY KEY, "AttachPath" varchar(254), "ExcelPath" varchar(254), "WordPath" varchar(254), "BitmapPath" varchar(254));
 INSERT INTO "OADP" ("PrintId", "AttachPath", "ExcelPath") SELECT 1, '/tmp/sbo/attachments/', '/tmp/sbo/excel/' WHERE NOT EXISTS (SELECT 1 FROM "OADP");
@@ -75,9 +84,14 @@ CREATE TABLE IF NOT EXISTS "OHEM" ("empID" integer PRIMARY KEY, "firstName" varc
 CREATE TABLE IF NOT EXISTS "OUDP" ("Code" smallint PRIMARY KEY, "Name" varchar(20), "Remarks" varchar(100));
 CREATE TABLE IF NOT EXISTS "OUBR" ("Code" smallint PRIMARY KEY, "Name" varchar(20), "Remarks" varchar(100));
 CREATE TABLE IF NOT EXISTS "OUDG" ("Code" varchar(20) PRIMARY KEY, "Name" varchar(100), "Warehouse" varchar(8));
-CREATE TABLE IF NOT EXISTS "OCLT" ("CntctCode" integer PRIMARY KEY, "Name" varchar(100));
-CREATE TABLE IF NOT EXISTS "OCLS" ("ClgCode" integer PRIMARY KEY, "Name" varchar(100));
-CREATE TABLE IF NOT EXISTS "OOAT" ("AbsID" integer PRIMARY KEY, "Number" varchar(30), "BpCode" varchar(15), "Status" char(1), "StartDate" timestamp, "EndDate" timestamp);
+CREATE TABLE IF NOT EXISTS "OCLT" ("Code" integer PRIMARY KEY, "Name" varchar(100));
+CREATE TABLE IF NOT EXISTS "OCLS" ("Code" integer PRIMARY KEY, "Name" varchar(100), "Type" integer);
+CREATE TABLE IF NOT EXISTS "OCLG" ("ClgCode" integer PRIMARY KEY, "CardCode" varchar(15), "Action" char(1), "CntctType" integer, "CntctSbjct" integer, "Details" varchar(100),
+  "Notes" text, "Priority" char(1), "Recontact" timestamp, "BeginTime" integer, "endDate" timestamp, "ENDTime" integer, "AttendUser" integer, "Closed" char(1) DEFAULT 'N',
+  "DocType" varchar(20), "DocEntry" varchar(11), "UserSign" integer);
+CREATE TABLE IF NOT EXISTS "OAT1" ("AgrNo" integer NOT NULL, "AgrLineNum" integer NOT NULL, "ItemCode" varchar(50), "PlanQty" numeric(21,6), "UnitPrice" numeric(21,6),
+  "Currency" varchar(3), PRIMARY KEY ("AgrNo", "AgrLineNum"));
+CREATE TABLE IF NOT EXISTS "OOAT" ("AbsID" integer PRIMARY KEY, "Number" varchar(30), "Series" integer, "BpCode" varchar(15), "Status" char(1), "StartDate" timestamp, "EndDate" timestamp);
 
 -- Items, warehouses, batches and serials ---------------------------------------------------------
 CREATE TABLE IF NOT EXISTS "OITB" ("ItmsGrpCod" integer PRIMARY KEY, "ItmsGrpNam" varchar(100), "Locked" char(1) DEFAULT 'N', "BalInvntAc" varchar(15), "ExpensesAc" varchar(15));
@@ -88,7 +102,7 @@ CREATE TABLE IF NOT EXISTS "OITM" (
   "InvntItem" char(1) DEFAULT 'Y', "SellItem" char(1) DEFAULT 'Y', "PrchseItem" char(1) DEFAULT 'Y', "AssetItem" char(1) DEFAULT 'N',
   "ManBtchNum" char(1) DEFAULT 'N', "ManSerNum" char(1) DEFAULT 'N', "MngMethod" char(1) DEFAULT 'A', "Phantom" char(1) DEFAULT 'N',
   "IssueMthd" char(1) DEFAULT 'B', "EvalSystem" char(1) DEFAULT 'A', "TreeType" char(1) DEFAULT 'N', "PrcrmntMtd" char(1) DEFAULT 'B',
-  "InvntryUom" varchar(100), "BuyUnitMsr" varchar(100), "SalUnitMsr" varchar(100), "UgpEntry" integer DEFAULT -1, "IUoMEntry" integer, "PUoMEntry" integer, "SUoMEntry" integer,
+  "InvntryUom" varchar(100), "BuyUnitMsr" varchar(100), "NumInBuy" numeric(21,6) DEFAULT 1, "NumInSale" numeric(21,6) DEFAULT 1, "SalUnitMsr" varchar(100), "UgpEntry" integer DEFAULT -1, "IUoMEntry" integer, "PUoMEntry" integer, "SUoMEntry" integer,
   "DfltWH" varchar(8), "CardCode" varchar(15), "OnHand" numeric(21,6) DEFAULT 0, "IsCommited" numeric(21,6) DEFAULT 0, "OnOrder" numeric(21,6) DEFAULT 0,
   "AvgPrice" numeric(21,6) DEFAULT 0, "LastPurPrc" numeric(21,6) DEFAULT 0, "LastPurCur" varchar(3), "MinLevel" numeric(21,6) DEFAULT 0, "MaxLevel" numeric(21,6) DEFAULT 0,
   "LeadTime" integer, "ToleranDay" integer, "PlaningSys" char(1) DEFAULT 'N', "OrdrMulti" numeric(21,6), "MinOrdrQty" numeric(21,6),
@@ -105,7 +119,7 @@ CREATE TABLE IF NOT EXISTS "OWHS" ("WhsCode" varchar(8) PRIMARY KEY, "WhsName" v
 CREATE TABLE IF NOT EXISTS "OITW" ("ItemCode" varchar(50) NOT NULL, "WhsCode" varchar(8) NOT NULL, "OnHand" numeric(21,6) DEFAULT 0, "IsCommited" numeric(21,6) DEFAULT 0,
   "OnOrder" numeric(21,6) DEFAULT 0, "AvgPrice" numeric(21,6) DEFAULT 0, "MinStock" numeric(21,6) DEFAULT 0, "MaxStock" numeric(21,6) DEFAULT 0, "Locked" char(1) DEFAULT 'N',
   "DftBinAbs" integer, "DftBinEnfd" char(1) DEFAULT 'N', PRIMARY KEY ("ItemCode", "WhsCode"));
-CREATE TABLE IF NOT EXISTS "OBIN" ("AbsEntry" integer PRIMARY KEY, "BinCode" varchar(228), "WhsCode" varchar(8), "Disabled" char(1) DEFAULT 'N', "SysBin" char(1) DEFAULT 'N', "Descr" varchar(50));
+CREATE TABLE IF NOT EXISTS "OBIN" ("AbsEntry" integer PRIMARY KEY, "BinCode" varchar(228), "AltSortCod" varchar(50), "WhsCode" varchar(8), "Disabled" char(1) DEFAULT 'N', "SysBin" char(1) DEFAULT 'N', "Descr" varchar(50));
 CREATE TABLE IF NOT EXISTS "OIBQ" ("AbsEntry" integer PRIMARY KEY, "ItemCode" varchar(50), "BinAbs" integer, "OnHandQty" numeric(21,6), "WhsCode" varchar(8));
 CREATE TABLE IF NOT EXISTS "OUOM" ("UomEntry" integer PRIMARY KEY, "UomCode" varchar(20), "UomName" varchar(100), "Locked" char(1) DEFAULT 'N');
 CREATE TABLE IF NOT EXISTS "OUGP" ("UgpEntry" integer PRIMARY KEY, "UgpCode" varchar(20), "UgpName" varchar(100), "BaseUom" integer);
@@ -136,6 +150,8 @@ CREATE TABLE IF NOT EXISTS "OCRG" ("GroupCode" smallint PRIMARY KEY, "GroupName"
 CREATE TABLE IF NOT EXISTS "OCRD" ("CardCode" varchar(15) PRIMARY KEY, "CardName" varchar(100), "CardType" char(1) DEFAULT 'C', "GroupCode" smallint, "Currency" varchar(3),
   "ListNum" smallint DEFAULT 1, "validFor" char(1) DEFAULT 'Y', "frozenFor" char(1) DEFAULT 'N', "Phone1" varchar(20), "E_Mail" varchar(100), "Address" varchar(100),
   "Country" varchar(3), "LicTradNum" varchar(32), "Balance" numeric(21,6) DEFAULT 0, "CreateDate" timestamp);
+CREATE TABLE IF NOT EXISTS "CRD1" ("CardCode" varchar(15) NOT NULL, "Address" varchar(50) NOT NULL, "AdresType" char(1) NOT NULL, "Street" varchar(100), "City" varchar(100),
+  "ZipCode" varchar(20), "Country" varchar(3), "LineNum" integer, PRIMARY KEY ("CardCode", "Address", "AdresType"));
 CREATE TABLE IF NOT EXISTS "OCPR" ("CntctCode" integer PRIMARY KEY, "CardCode" varchar(15), "Name" varchar(50), "FirstName" varchar(50), "LastName" varchar(50), "E_MailL" varchar(100), "Tel1" varchar(20));
 CREATE TABLE IF NOT EXISTS "OACT" ("AcctCode" varchar(15) PRIMARY KEY, "AcctName" varchar(100), "FormatCode" varchar(210), "Postable" char(1) DEFAULT 'Y', "ActType" char(1) DEFAULT 'N',
   "Levels" smallint, "FatherNum" varchar(15), "GroupMask" smallint, "ActCurr" varchar(3), "CurrTotal" numeric(21,6) DEFAULT 0, "LocManTran" char(1) DEFAULT 'N', "Finanse" char(1) DEFAULT 'N');
@@ -144,7 +160,7 @@ INSERT INTO "ODIM" ("DimCode", "DimName", "DimActive", "DimDesc") SELECT d, 'Dim
   WHERE NOT EXISTS (SELECT 1 FROM "ODIM");
 CREATE TABLE IF NOT EXISTS "OPRC" ("PrcCode" varchar(8) PRIMARY KEY, "PrcName" varchar(30), "DimCode" smallint DEFAULT 1, "Active" char(1) DEFAULT 'Y', "ValidFrom" timestamp, "ValidTo" timestamp, "CCTypeCode" varchar(8));
 CREATE TABLE IF NOT EXISTS "OOCR" ("OcrCode" varchar(8) PRIMARY KEY, "OcrName" varchar(30), "DimCode" smallint DEFAULT 1, "Active" char(1) DEFAULT 'Y', "OcrTotal" numeric(21,6));
-CREATE TABLE IF NOT EXISTS "OCR1" ("OcrCode" varchar(8) NOT NULL, "PrcCode" varchar(8) NOT NULL, "PrcAmount" numeric(21,6), "ValidFrom" timestamp NOT NULL DEFAULT '1900-01-01', "ValidTo" timestamp, PRIMARY KEY ("OcrCode", "PrcCode", "ValidFrom"));
+CREATE TABLE IF NOT EXISTS "OCR1" ("OcrCode" varchar(8) NOT NULL, "PrcCode" varchar(8) NOT NULL, "PrcAmount" numeric(21,6), "OcrTotal" numeric(21,6), "ValidFrom" timestamp NOT NULL DEFAULT '1900-01-01', "ValidTo" timestamp, PRIMARY KEY ("OcrCode", "PrcCode", "ValidFrom"));
 CREATE TABLE IF NOT EXISTS "OPRJ" ("PrjCode" varchar(20) PRIMARY KEY, "PrjName" varchar(100), "Active" char(1) DEFAULT 'Y', "ValidFrom" timestamp, "ValidTo" timestamp);
 CREATE TABLE IF NOT EXISTS "OMPF" ("AbsEntry" integer PRIMARY KEY, "Name" varchar(100));
 CREATE TABLE IF NOT EXISTS "CSHS" ("IndexID" integer PRIMARY KEY, "FormID" varchar(20), "ItemID" varchar(50), "ColID" varchar(50), "ActionT" smallint, "QueryId" integer,
@@ -175,6 +191,18 @@ CREATE TABLE IF NOT EXISTS "WOR1" ("DocEntry" integer NOT NULL, "LineNum" intege
   "IssuedQty" numeric(21,6) DEFAULT 0, "IssueType" char(1) DEFAULT 'B', "wareHouse" varchar(8), "ItemType" integer DEFAULT 4, "UomEntry" integer, PRIMARY KEY ("DocEntry", "LineNum"));
 CREATE TABLE IF NOT EXISTS "OMRV" ("DocEntry" integer PRIMARY KEY, "DocNum" integer, "DocDate" timestamp, "Comments" text, "RevalType" char(1), "ObjType" varchar(20) DEFAULT '162', "TransId" integer);
 CREATE TABLE IF NOT EXISTS "MRV1" ("DocEntry" integer NOT NULL, "LineNum" integer NOT NULL, "ItemCode" varchar(50), "Price" numeric(21,6), "WhsCode" varchar(8), PRIMARY KEY ("DocEntry", "LineNum"));
+
+-- Inventory counting and posting
+CREATE TABLE IF NOT EXISTS "OINC" ("DocEntry" integer PRIMARY KEY, "DocNum" integer, "Series" integer, "CountDate" timestamp, "Status" char(1) DEFAULT 'O', "Remarks" text, "UserSign" integer);
+CREATE TABLE IF NOT EXISTS "INC1" ("DocEntry" integer NOT NULL, "LineNum" integer NOT NULL, "ItemCode" varchar(50), "WhsCode" varchar(8), "InWhsQty" numeric(21,6),
+  "CountQty" numeric(21,6), "Counted" char(1) DEFAULT 'N', "BinEntry" integer, PRIMARY KEY ("DocEntry", "LineNum"));
+CREATE TABLE IF NOT EXISTS "OIQR" ("DocEntry" integer PRIMARY KEY, "DocNum" integer, "Series" integer, "DocDate" timestamp, "Remarks" text, "UserSign" integer);
+CREATE TABLE IF NOT EXISTS "IQR1" ("DocEntry" integer NOT NULL, "LineNum" integer NOT NULL, "ItemCode" varchar(50), "WhsCode" varchar(8), "InWhsQty" numeric(21,6),
+  "CountQty" numeric(21,6), "Quantity" numeric(21,6), "Price" numeric(21,6), "BaseType" integer, "BaseEntry" integer, "BaseLine" integer, PRIMARY KEY ("DocEntry", "LineNum"));
+
+-- MRP recommendations
+CREATE TABLE IF NOT EXISTS "ORCM" ("DocEntry" integer PRIMARY KEY, "ItemCode" varchar(50), "Quantity" numeric(21,6), "DueDate" timestamp, "Warehouse" varchar(8),
+  "OrderType" char(1), "Status" char(1) DEFAULT 'O', "ObjAbs" integer, "DocType" integer);
 
 -- Numbering series -----------------------------------------------------------------------------------
 CREATE TABLE IF NOT EXISTS "ONNM" ("ObjectCode" varchar(20) PRIMARY KEY, "AutoKey" integer DEFAULT 1, "DfltSeries" integer, "DocSubType" varchar(2) DEFAULT '--');
@@ -227,7 +255,7 @@ BEGIN
       || '"CardCode" varchar(15), "CardName" varchar(100), "NumAtCard" varchar(100), "Comments" text, "JrnlMemo" varchar(50), "DocCur" varchar(3), "DocRate" numeric(21,6) DEFAULT 1, '
       || '"DocTotal" numeric(21,6) DEFAULT 0, "DiscPrcnt" numeric(21,6) DEFAULT 0, "TransId" integer, "ReqDate" timestamp, "Requester" varchar(25), "ReqType" integer, '
       || '"Filler" varchar(8), "ToWhsCode" varchar(8), "BPLId" integer, "Project" varchar(20), "UserSign" integer, "CreateDate" timestamp, "UpdateDate" timestamp, '
-      || '"WddStatus" char(1) DEFAULT ''-'', "Ref1" varchar(11), "Ref2" varchar(11), "OwnerCode" integer, "SlpCode" integer DEFAULT -1)', t, objtype);
+      || '"WddStatus" char(1) DEFAULT ''-'', "DataSource" char(1), "Confirmed" char(1) DEFAULT ''Y'', "Ref1" varchar(11), "Ref2" varchar(11), "OwnerCode" integer, "SlpCode" integer DEFAULT -1)', t, objtype);
     EXECUTE format('CREATE TABLE IF NOT EXISTS %I ("DocEntry" integer NOT NULL, "LineNum" integer NOT NULL, "VisOrder" integer, "ObjType" varchar(20) DEFAULT %L, '
       || '"LineStatus" char(1) DEFAULT ''O'', "ItemCode" varchar(50), "Dscription" varchar(200), "Quantity" numeric(21,6) DEFAULT 0, "OpenQty" numeric(21,6) DEFAULT 0, '
       || '"InvQty" numeric(21,6) DEFAULT 0, "Price" numeric(21,6) DEFAULT 0, "PriceBefDi" numeric(21,6) DEFAULT 0, "Currency" varchar(3), "Rate" numeric(21,6) DEFAULT 0, '
@@ -240,15 +268,37 @@ BEGIN
   END LOOP;
 END $$;
 
--- Lower-case views: an unquoted name of a system table (folded to lower case) finds the table. Only
--- for tables that get no user fields (a view would hold their columns fixed).
+-- Columns added after a table's first version (a database made earlier gets them here) ----------
+ALTER TABLE "OCR1" ADD COLUMN IF NOT EXISTS "OcrTotal" numeric(21,6);
+ALTER TABLE "OCLT" ADD COLUMN IF NOT EXISTS "Code" integer;
+ALTER TABLE "OCLS" ADD COLUMN IF NOT EXISTS "Code" integer;
+ALTER TABLE "OCLS" ADD COLUMN IF NOT EXISTS "Type" integer;
+ALTER TABLE "OADM" ADD COLUMN IF NOT EXISTS "AutoITW" char(1) DEFAULT 'Y';
+ALTER TABLE "OADM" ADD COLUMN IF NOT EXISTS "EnAutoRsz" char(1) DEFAULT 'N';
+ALTER TABLE "OADM" ADD COLUMN IF NOT EXISTS "InstFixAst" char(1) DEFAULT 'N';
+ALTER TABLE "OBIN" ADD COLUMN IF NOT EXISTS "AltSortCod" varchar(50);
+ALTER TABLE "OITM" ADD COLUMN IF NOT EXISTS "NumInBuy" numeric(21,6) DEFAULT 1;
+ALTER TABLE "OITM" ADD COLUMN IF NOT EXISTS "NumInSale" numeric(21,6) DEFAULT 1;
+ALTER TABLE "OOAT" ADD COLUMN IF NOT EXISTS "Series" integer;
+DO $$
+DECLARE
+  t text;
+BEGIN
+  FOREACH t IN ARRAY ARRAY['OINV','ORIN','ODLN','ORDN','ORDR','OQUT','OPCH','ORPC','OPDN','ORPD','OPOR','OPQT','OPRQ','OIGN','OIGE','ODRF','OCPI','OCPV','OCSI','OCSV','OWTR','OWTQ'] LOOP
+    EXECUTE format('ALTER TABLE %I ADD COLUMN IF NOT EXISTS "DataSource" char(1)', t);
+    EXECUTE format('ALTER TABLE %I ADD COLUMN IF NOT EXISTS "Confirmed" char(1) DEFAULT ''Y''', t);
+  END LOOP;
+END $$;
+
+-- Lower-case views: a client table named without quotes (PostgreSQL folds the name to lower case)
+-- finds the table. The stand-in's UserFieldsMD makes such a view again when it changes the table's
+-- columns, so the view shows the user fields too.
 DO $$
 DECLARE
   r record;
 BEGIN
   FOR r IN SELECT table_name FROM information_schema.tables
-           WHERE table_schema = current_schema() AND table_type = 'BASE TABLE'
-             AND table_name IN ('DUMMY', 'OUTB', 'CUFD', 'UFD1', 'OUKD', 'UKD1', 'OUDO', 'UDO1', 'UDO2', 'UDO3', 'ONNM', 'NNM1', 'NNM2', 'CINF')
+           WHERE table_schema = current_schema() AND table_type = 'BASE TABLE' AND table_name ~ '^[A-Z][A-Z0-9]+$'
   LOOP
     IF NOT EXISTS (SELECT 1 FROM information_schema.tables WHERE table_schema = current_schema() AND table_name = lower(r.table_name)) THEN
       EXECUTE format('CREATE VIEW %I AS SELECT * FROM %I', lower(r.table_name), r.table_name);

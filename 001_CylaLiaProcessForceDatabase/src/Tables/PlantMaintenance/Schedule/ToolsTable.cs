@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using CylaLia.Core.Connection;
-using CylaLia.Core.DI.Setup.JsonRoles;
 using CylaLia.Core.DI.Setup.UDO.Model;
 using CylaLia.Core.DI.Setup.Attributes;
 using SAPbobsCOM;
@@ -12,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Schedule
     /// default.
     /// </summary>
     [TableInstall(2)]
-    public class ToolsTable : UDOManager
+    public partial class ToolsTable : UDOManager
     {
         public ToolsTable(IUIDIConnection connection) : base(connection)
         { }
