@@ -11,6 +11,9 @@ namespace CylaLia.Core.UI.Events
 
         protected object TemporaryData;
 
+        /// <summary>Why the last check of the form's data failed (shown when the handler stops the event).</summary>
+        protected string LastValidationError;
+
         /// <summary>The business object a Before phase builds from the form (of whatever type the handler's form shows).</summary>
         protected dynamic TemporaryUdo;
 

@@ -21,6 +21,9 @@ namespace CylaLia.Core.UI.Events
             this.application = application ?? CylaLia.Core.Connection.ConnectionHolder.Application;
         }
 
+        /// <summary>The company (DI API) of the connection.</summary>
+        protected SAPbobsCOM.Company DICompany => CylaLia.Core.Connection.ConnectionHolder.Company;
+
         public Application GetApplication()
         {
             return application ?? CylaLia.Core.Connection.ConnectionHolder.Application;

@@ -36,6 +36,11 @@ namespace CylaLia.Core.UI.Forms
         /// <summary>The form XML that [LoadForm] gives, relative to the program's folder.</summary>
         public string XmlPath { get; protected set; }
 
+        /// <summary>The form's size as its XML gives it (set when the form is loaded).</summary>
+        protected int originalXmlHeight;
+
+        protected int originalXmlWidth;
+
         /// <summary>Sets up a form loaded from the XML.</summary>
         public abstract void InitializeForm(Form form);
 
@@ -89,6 +94,8 @@ namespace CylaLia.Core.UI.Forms
                 {
                     FormTypeEx = formElement.GetAttribute("FormType");
                 }
+                int.TryParse(formElement.GetAttribute("height"), out originalXmlHeight);
+                int.TryParse(formElement.GetAttribute("width"), out originalXmlWidth);
                 uid = FormTypeEx + "_" + Interlocked.Increment(ref formCounter);
                 formElement.SetAttribute("uid", uid);
                 break;
