@@ -32,15 +32,16 @@ namespace CylaLia.Core.UI.Events
 
         internal static IEnumerable<Registration> Registrations => registrations;
 
-        /// <summary>Registers every [EnableEvent] handler class of the loaded assemblies and hooks the client's events.</summary>
+        /// <summary>Registers every [EnableEvent] (or [ApplyFilter]) handler class of the loaded assemblies and hooks the client's events.</summary>
         public static void Register()
         {
             Application application = ConnectionHolder.Application;
             registrations.Clear();
             foreach (Type type in HandlerTypes())
             {
-                string[] formTypes = type.GetCustomAttributes(typeof(EnableEventAttribute), false)
-                    .Cast<EnableEventAttribute>().SelectMany(a => a.FormTypes).Where(t => t != null).Distinct().ToArray();
+                string[] formTypes = type.GetCustomAttributes(typeof(EnableEventAttribute), false).Cast<EnableEventAttribute>().SelectMany(a => a.FormTypes)
+                    .Concat(type.GetCustomAttributes(typeof(ApplyFilterAttribute), false).Cast<ApplyFilterAttribute>().SelectMany(a => a.FormTypes))
+                    .Where(t => t != null).Distinct().ToArray();
                 ApplicationEventBase handler;
                 try
                 {
@@ -62,7 +63,7 @@ namespace CylaLia.Core.UI.Events
         {
             return AddOnTypes().Where(t => typeof(ApplicationEventBase).IsAssignableFrom(t) && !t.IsAbstract
                 && !typeof(ApplicationGlobalEvent).IsAssignableFrom(t)
-                && t.IsDefined(typeof(EnableEventAttribute), false));
+                && (t.IsDefined(typeof(EnableEventAttribute), false) || t.IsDefined(typeof(ApplyFilterAttribute), false)));
         }
 
         internal static IEnumerable<Type> AddOnTypes()
