@@ -246,6 +246,7 @@ namespace CylaLia.Core.UI.Events
         internal static void OnRightClickEvent(ref ContextMenuInfo eventInfo, out bool BubbleEvent)
         {
             BubbleEvent = true;
+            if (eventInfo.BeforeAction) Helpers.RightClickMenuInfo.Instance.Note(eventInfo);
             PContextMenuInfo probe = new PContextMenuInfo(eventInfo);
             string formTypeEx = probe.FormTypeEx;
             bool before = eventInfo.BeforeAction;

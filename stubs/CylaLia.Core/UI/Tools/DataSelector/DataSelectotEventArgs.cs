@@ -28,6 +28,8 @@ namespace CylaLia.Core.UI.Tools.DataSelector
 
         public string ColUID { get; set; }
 
+        public string ColumnUID => ColUID;
+
         public string MasterFormUID { get; set; }
 
         public string MasterFormTypeEx { get; set; }
