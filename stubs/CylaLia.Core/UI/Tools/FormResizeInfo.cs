@@ -23,6 +23,17 @@ namespace CylaLia.Core.UI.Tools
 
         private int baseHeight;
 
+        private readonly Dictionary<string, IItemResizeInfo> rules = new Dictionary<string, IItemResizeInfo>();
+
+        public FormResizeInfo(string xmlFile, List<IItemResizeInfo> itemsResizeInfo)
+            : this(xmlFile)
+        {
+            foreach (IItemResizeInfo rule in itemsResizeInfo ?? new List<IItemResizeInfo>())
+            {
+                rules[rule.UniqueID] = rule;
+            }
+        }
+
         public FormResizeInfo(string xmlFile)
         {
             XmlDocument document = new XmlDocument();
@@ -36,6 +47,21 @@ namespace CylaLia.Core.UI.Tools
                 string uid = item.GetAttribute("uid");
                 if (string.IsNullOrEmpty(uid)) continue;
                 items[uid] = new Box { Left = Number(item, "left"), Top = Number(item, "top"), Width = Number(item, "width"), Height = Number(item, "height") };
+            }
+        }
+
+        private static int Size(int size, double factor, ResizeType type)
+        {
+            return type == ResizeType.RelativeSize ? (int)Math.Round(size * factor) : size;
+        }
+
+        private static int Place(int place, double factor, int growth, LocationType type)
+        {
+            switch (type)
+            {
+                case LocationType.Fix: return place;
+                case LocationType.Move: return place + growth;
+                default: return (int)Math.Round(place * factor);
             }
         }
 
@@ -69,10 +95,12 @@ namespace CylaLia.Core.UI.Tools
                 {
                     continue;
                 }
-                item.Left = (int)Math.Round(pair.Value.Left * x);
-                item.Top = (int)Math.Round(pair.Value.Top * y);
-                item.Width = (int)Math.Round(pair.Value.Width * x);
-                item.Height = (int)Math.Round(pair.Value.Height * y);
+                Box box = pair.Value;
+                rules.TryGetValue(pair.Key, out IItemResizeInfo rule);
+                item.Width = Size(box.Width, x, rule?.WidthResize ?? ResizeType.RelativeSize);
+                item.Height = Size(box.Height, y, rule?.HeightResize ?? ResizeType.RelativeSize);
+                item.Left = Place(box.Left, x, form.Width - baseWidth, rule?.LeftLocation ?? LocationType.RelativeLocation);
+                item.Top = Place(box.Top, y, form.Height - baseHeight, rule?.TopLocation ?? LocationType.RelativeLocation);
             }
         }
     }
