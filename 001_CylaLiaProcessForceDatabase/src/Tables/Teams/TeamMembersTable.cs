@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Teams
 	/// Line table for team members, attached through TeamTable.SetChildTables.
 	/// </summary>
 	[TableInstall]
-	public class TeamMembersTable : UDOManager
+	public partial class TeamMembersTable : UDOManager
 	{
 		public TeamMembersTable(IUIDIConnection connection) : base(connection)
 		{

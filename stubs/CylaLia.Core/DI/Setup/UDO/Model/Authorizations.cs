@@ -9,7 +9,7 @@ namespace CylaLia.Core.DI.Setup.UDO.Model
     public partial class DocumentAuthorizationInfo
     {
         public DocumentAuthorizationInfo(string tableName, string tableDescription = null, string addonAlias = "",
-            BoUPTOptions defaultPermission = BoUPTOptions.bou_FullReadNone, int addonPermissionBit = 1, string[] permissionCodes = null)
+            BoUPTOptions defaultPermission = BoUPTOptions.bou_FullReadNone, int addonPermissionBit = 1, params string[] permissionCodes)
         {
             PermissionID = tableName;
             Name = tableDescription ?? tableName;
