@@ -16,7 +16,7 @@ using System;
 namespace CylaLia.ProcessForce.Database.Tables.Configuration {
 
 	[TableInstall]
-	public class ConfigurationTable : UDOManager {
+	public partial class ConfigurationTable : UDOManager {
 
 		public ConfigurationTable(IUIDIConnection conn) : base(conn) {
 		}
