@@ -47,7 +47,7 @@ namespace CylaLia.ProcessForce.CostAccounting
         public CostAccounting(PBusinessObjectInfo businessObjectInfo, ref bool inPF)
             : this(string.Empty, CallTypes.UIAPI, ref inPF)
         {
-            if (inPF)
+            if (inPF && HandledDocument(businessObjectInfo.Type) != null)
                 Run(() => PostDocument(GetDocEntryFromXML(businessObjectInfo.ObjectKey), businessObjectInfo.Type));
         }
 
@@ -62,9 +62,9 @@ namespace CylaLia.ProcessForce.CostAccounting
         }
 
         /// <summary>
-        /// After the distribution rules of journal entry transId were changed: for each line in
-        /// changedLines (Line_ID, rule before the change) whose rule differs now, what cost
-        /// accounting posted for the line is reversed and the line is split by its new rule.
+        /// After the distribution rules of journal entry transId were changed: what cost accounting
+        /// posted for each line in changedLines (Line_ID, rule before the change) is brought to the
+        /// split by the line's rule now.
         /// </summary>
         public CostAccounting(string token, int transId, Dictionary<int, string> changedLines, ref bool usingDP)
             : this(token, CallTypes.DIAPI, ref usingDP)
@@ -112,21 +112,30 @@ namespace CylaLia.ProcessForce.CostAccounting
         /// </summary>
         public bool UpdatePaymentDocumentAdditionalJournalEntries(int objType, int docEntry)
         {
-            var document = new Documents((BoObjectTypes)objType).Document;
-            if (document == null || !document.Active)
+            var document = HandledDocument(objType.ToString(CultureInfo.InvariantCulture));
+            if (document == null)
                 return false;
             foreach (var header in SourceEntries(document, docEntry))
                 Sync(header, lineId => true, false);
             return true;
         }
 
-        void PostDocument(int docEntry, string objType)
+        /// <summary>
+        /// The settings of a document type cost accounting handles, else null.
+        /// </summary>
+        static IDocument HandledDocument(string objType)
         {
             int type;
             if (!int.TryParse(objType, out type))
-                return;
-            var document = new Documents((BoObjectTypes)type).Document;
-            if (document == null || !document.Active)
+                return null;
+            var document = new Settings.Documents((BoObjectTypes)type).Document;
+            return document != null && document.Active ? document : null;
+        }
+
+        void PostDocument(int docEntry, string objType)
+        {
+            var document = HandledDocument(objType);
+            if (document == null)
                 return;
             foreach (var header in SourceEntries(document, docEntry))
                 Sync(header, lineId => true, true);
@@ -136,7 +145,7 @@ namespace CylaLia.ProcessForce.CostAccounting
         {
             var source = new QueryManager();
             source.SimpleTableName = "OJDT";
-            source.SetSimpleResultFields(new string[] { "TransType", "CreatedBy" });
+            source.SetSimpleResultFields(new string[] { "TransType", "CreatedBy", "RefDate" });
             source.SetSimpleWhereFields(new string[] { "TransId" });
             var rs = source.ExecuteSimpleParameters(token, transId);
             Header header;
@@ -148,15 +157,15 @@ namespace CylaLia.ProcessForce.CostAccounting
                 {
                     TransType = Convert.ToString(rs.Fields.Item("TransType").Value).Trim(),
                     BaseRef = Convert.ToInt32(rs.Fields.Item("CreatedBy").Value),
-                    TransId = transId
+                    TransId = transId,
+                    RefDate = rs.Fields.Item("RefDate").Value as DateTime?
                 };
             }
             finally
             {
-                rs.CleanMemory();
+                rs.Dispose();
             }
-            int type;
-            if (!int.TryParse(header.TransType, out type) || new Documents((BoObjectTypes)type).Document == null)
+            if (HandledDocument(header.TransType) == null)
                 return;
             Sync(header, changedLines.ContainsKey, true);
         }
@@ -169,7 +178,7 @@ namespace CylaLia.ProcessForce.CostAccounting
             var headers = new List<Header>();
             var source = new QueryManager();
             source.SimpleTableName = "OJDT";
-            source.SetSimpleResultFields(new string[] { "TransId" });
+            source.SetSimpleResultFields(new string[] { "TransId", "RefDate" });
             source.SetSimpleWhereFields(new string[] { "TransType", "CreatedBy" });
             var rs = source.ExecuteSimpleParameters(token, document.ObjectTypeNumber, docEntry);
             try
@@ -177,13 +186,13 @@ namespace CylaLia.ProcessForce.CostAccounting
                 rs.MoveFirst();
                 while (!rs.EoF)
                 {
-                    headers.Add(new Header { TransType = document.ObjectTypeNumber, BaseRef = docEntry, TransId = Convert.ToInt32(rs.Fields.Item("TransId").Value) });
+                    headers.Add(new Header { TransType = document.ObjectTypeNumber, BaseRef = docEntry, TransId = Convert.ToInt32(rs.Fields.Item("TransId").Value), RefDate = rs.Fields.Item("RefDate").Value as DateTime? });
                     rs.MoveNext();
                 }
             }
             finally
             {
-                rs.CleanMemory();
+                rs.Dispose();
             }
             return headers;
         }
@@ -237,7 +246,6 @@ namespace CylaLia.ProcessForce.CostAccounting
                 var centre = centres[i];
                 double share = i == centres.Count - 1 ? left : Math.Round(line.Amount * centre.Percent / 100, 2);
                 left -= share;
-                centre.Total = share;
                 entry.Add(new JournalLine { Account = centre.AcctCode, Amount = share, LineNumRef = line.LineId });
                 entry.Add(new JournalLine { Account = centre.ContrAcct, Amount = -share, LineNumRef = line.LineId });
             }
@@ -246,9 +254,10 @@ namespace CylaLia.ProcessForce.CostAccounting
         List<CostCentres> GetCostCentres(string rule)
         {
             var centres = new List<CostCentres>();
+            double total = QueryManager.ExecuteSimpleQuery<double>(token, "OOCR", "OcrTotal", "OcrCode", rule);
             var rules = new QueryManager();
             rules.SimpleTableName = "OCR1";
-            rules.SetSimpleResultFields(new string[] { "PrcCode", "PrcAmount", "OcrTotal" });
+            rules.SetSimpleResultFields(new string[] { "PrcCode", "PrcAmount" });
             rules.SetSimpleWhereFields(new string[] { "OcrCode" });
             var rs = rules.ExecuteSimpleParameters(token, rule);
             try
@@ -260,14 +269,14 @@ namespace CylaLia.ProcessForce.CostAccounting
                     {
                         PrcCode = Convert.ToString(rs.Fields.Item("PrcCode").Value).Trim(),
                         PrcValue = Convert.ToDouble(rs.Fields.Item("PrcAmount").Value),
-                        Total = Convert.ToDouble(rs.Fields.Item("OcrTotal").Value)
+                        Total = total
                     });
                     rs.MoveNext();
                 }
             }
             finally
             {
-                rs.CleanMemory();
+                rs.Dispose();
             }
 
             if (centres.Count == 0)
@@ -309,7 +318,7 @@ namespace CylaLia.ProcessForce.CostAccounting
             }
             finally
             {
-                rs.CleanMemory();
+                rs.Dispose();
             }
             return ids;
         }
@@ -347,7 +356,7 @@ namespace CylaLia.ProcessForce.CostAccounting
             }
             finally
             {
-                rs.CleanMemory();
+                rs.Dispose();
             }
             return lines;
         }
@@ -360,6 +369,8 @@ namespace CylaLia.ProcessForce.CostAccounting
         {
             Company company = ConnectionHolder.GetCompany(token);
             JournalEntries entry = (JournalEntries)company.GetBusinessObject(BoObjectTypes.oJournalEntries);
+            if (header.RefDate.HasValue)
+                entry.ReferenceDate = header.RefDate.Value;
             entry.UserFields.Fields.Item(Constants.JournalEntries.UserFields.Header.TransactionType).Value = header.TransType;
             entry.UserFields.Fields.Item(Constants.JournalEntries.UserFields.Header.BaseReference).Value = header.BaseRef;
             entry.UserFields.Fields.Item(Constants.JournalEntries.UserFields.Header.BaseJEReference).Value = header.TransId.ToString(CultureInfo.InvariantCulture);
@@ -398,6 +409,7 @@ namespace CylaLia.ProcessForce.CostAccounting
             public string TransType;
             public int BaseRef;
             public int TransId;
+            public DateTime? RefDate;
         }
 
         class JournalLine

@@ -37,7 +37,7 @@ namespace SAPbobsCOM
 
         public bool Connected
         {
-            get { return Connection != null && Connection.State == global::System.Data.ConnectionState.Open; }
+            get { return Connection != null && Connection.State == System.Data.ConnectionState.Open; }
         }
 
         public string CompanyName
@@ -141,6 +141,10 @@ namespace SAPbobsCOM
                 case BoObjectTypes.oMaterialRevaluation: return new MaterialRevaluation(this);
                 case BoObjectTypes.oJournalEntries: return new JournalEntries(this);
                 case BoObjectTypes.oChooseFromList: return new ChooseFromList(this);
+                case BoObjectTypes.oUserPermissionTree: return new UserPermissionTree(this);
+                case BoObjectTypes.oQueryCategories: return new QueryCategories(this);
+                case BoObjectTypes.oUserQueries: return new UserQueries(this);
+                case BoObjectTypes.oFormattedSearches: return new FormattedSearches(this);
                 case BoObjectTypes.oInvoices:
                 case BoObjectTypes.oCreditNotes:
                 case BoObjectTypes.oDeliveryNotes:
@@ -261,6 +265,17 @@ namespace SAPbobsCOM
         /// savepoint (a failed step leaves the transaction usable, as on the ERP's server), else in a
         /// transaction of its own.</summary>
         internal T Step<T>(Func<NpgsqlCommandFactory, T> action)
+        {
+            // One connection serves the company: calls from other threads wait their turn.
+            lock (stepLock)
+            {
+                return StepLocked(action);
+            }
+        }
+
+        private readonly object stepLock = new object();
+
+        private T StepLocked<T>(Func<NpgsqlCommandFactory, T> action)
         {
             RequireConnection();
             if (stepTransaction != null)

@@ -40,6 +40,8 @@ namespace SAPbobsCOM
             switch (serviceCode)
             {
                 case ServiceTypes.SeriesService: return new SeriesService(company);
+                case ServiceTypes.AlertManagementService: return new AlertManagementService(company);
+                case ServiceTypes.ReportTypesService: return new ReportTypesService(company);
             }
             throw new COMException("Service not supported by the DI stand-in: " + serviceCode, -5002);
         }
@@ -141,6 +143,7 @@ namespace SAPbobsCOM
 
         internal string ChildTable(string name)
         {
+            name = name.TrimStart('@');
             foreach (var c in Children)
             {
                 if (string.Equals(c.Key, name, StringComparison.OrdinalIgnoreCase) || string.Equals(c.Value, name, StringComparison.OrdinalIgnoreCase))
@@ -221,7 +224,8 @@ namespace SAPbobsCOM
                     return Convert.ToDateTime(value, inv);
                 default:
                     if (value is DateTime dt) return dt.ToString("yyyyMMdd", inv);
-                    if (value is Enum e && e.GetType() == typeof(BoYesNoEnum)) return (BoYesNoEnum)value == BoYesNoEnum.tYES ? "Y" : "N";
+                    if (value is BoYesNoEnum yn) return yn == BoYesNoEnum.tYES ? "Y" : "N";
+                    if (value is Enum) return Convert.ToInt32(value).ToString(inv);
                     return Convert.ToString(value, inv);
             }
         }
@@ -332,9 +336,14 @@ namespace SAPbobsCOM
                 {
                     key = docEntry;
                     header["DocEntry"] = docEntry;
+                    if (!header.ContainsKey("Series") || header["Series"] == null)
+                    {
+                        object series = f.Scalar("SELECT \"DfltSeries\" FROM \"ONNM\" WHERE \"ObjectCode\" = @p0", udo.Code);
+                        if (series != null) header["Series"] = Convert.ToInt32(series);
+                    }
                     if (!header.ContainsKey("DocNum") || header["DocNum"] == null)
                     {
-                        header["DocNum"] = NextNumber(f, header, docEntry);
+                        header["DocNum"] = DocumentTables.NextDocNum(f, "@" + udo.Table, udo.Code, header.ContainsKey("Series") && header["Series"] != null ? Convert.ToInt32(header["Series"]) : 0);
                     }
                     if (!header.ContainsKey("Status") || header["Status"] == null) header["Status"] = "O";
                 }
@@ -365,21 +374,6 @@ namespace SAPbobsCOM
                 company.SetNewObject(udo.Code, Convert.ToString(key, CultureInfo.InvariantCulture));
                 return result;
             });
-        }
-
-        /// <summary>The next number of the object's series (NNM1) when it has one, else the DocEntry.</summary>
-        private static int NextNumber(NpgsqlCommandFactory f, Dictionary<string, object> header, int docEntry)
-        {
-            object series;
-            if (header.TryGetValue("Series", out series) && series != null)
-            {
-                object next = f.Scalar("UPDATE \"NNM1\" SET \"NextNumber\" = \"NextNumber\" + 1 WHERE \"Series\" = @p0 RETURNING \"NextNumber\" - 1", Convert.ToInt32(series));
-                if (next != null)
-                {
-                    return Convert.ToInt32(next);
-                }
-            }
-            return docEntry;
         }
 
         private static void Insert(NpgsqlCommandFactory f, TableColumns cols, Dictionary<string, object> values)
@@ -751,7 +745,7 @@ namespace SAPbobsCOM
             return Rows.GetEnumerator();
         }
 
-        global::System.Collections.IEnumerator global::System.Collections.IEnumerable.GetEnumerator()
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
         {
             return Rows.GetEnumerator();
         }

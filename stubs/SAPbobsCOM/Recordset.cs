@@ -6,7 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Text;
-using System.Xml;
+using System.Xml.Linq;
 using Npgsql;
 
 namespace SAPbobsCOM
@@ -44,7 +44,7 @@ namespace SAPbobsCOM
 
         public void DoQuery(string QueryStr)
         {
-            Execute(QueryStr, new object[0]);
+            Execute(Dialect.Translate(QueryStr), new object[0]);
         }
 
         private void Execute(string QueryStr, object[] values)
@@ -112,12 +112,12 @@ namespace SAPbobsCOM
                 {
                     return 0;
                 }
-                long l = global::System.Convert.ToInt64(value);
+                long l = System.Convert.ToInt64(value);
                 return l >= int.MinValue && l <= int.MaxValue ? (object)(int)l : l;
             }
             if (type == typeof(decimal) || type == typeof(double) || type == typeof(float))
             {
-                return value == null ? 0d : global::System.Convert.ToDouble(value);
+                return value == null ? 0d : System.Convert.ToDouble(value);
             }
             if (type == typeof(DateTime))
             {
@@ -204,41 +204,22 @@ namespace SAPbobsCOM
             return -1;
         }
 
-        /// <summary>The rows as XML: BOM/BO/&lt;table&gt;/row/&lt;column&gt;value.</summary>
+        /// <summary>The rows as XML: Recordset (namespace of the DI API) / Rows / Row / Fields / Field
+        /// with the column's Alias first and its Value last.</summary>
         public string GetFixedXML(RecordsetXMLModeEnum mode)
         {
-            return GetAsXML();
-        }
-
-        public string GetAsXML()
-        {
-            var sb = new StringBuilder();
-            var settings = new XmlWriterSettings { OmitXmlDeclaration = false, Encoding = Encoding.UTF8 };
-            using (var w = XmlWriter.Create(sb, settings))
+            XNamespace ns = "http://www.sap.com/SBO/SDK/DI";
+            var rowsElement = new XElement(ns + "Rows");
+            foreach (var row in rows)
             {
-                w.WriteStartElement("BOM");
-                w.WriteStartElement("BO");
-                w.WriteStartElement("AdmInfo");
-                w.WriteElementString("Object", "300");
-                w.WriteEndElement();
-                w.WriteStartElement("Rows");
-                foreach (var row in rows)
+                var fields = new XElement(ns + "Fields");
+                for (int i = 0; i < names.Length; i++)
                 {
-                    w.WriteStartElement("Row");
-                    for (int i = 0; i < names.Length; i++)
-                    {
-                        w.WriteStartElement("Field");
-                        w.WriteElementString("Alias", names[i]);
-                        w.WriteElementString("Value", Text(row[i]));
-                        w.WriteEndElement();
-                    }
-                    w.WriteEndElement();
+                    fields.Add(new XElement(ns + "Field", new XElement(ns + "Alias", names[i]), new XElement(ns + "Value", Text(row[i]))));
                 }
-                w.WriteEndElement();
-                w.WriteEndElement();
-                w.WriteEndElement();
+                rowsElement.Add(new XElement(ns + "Row", fields));
             }
-            return sb.ToString();
+            return new XElement(ns + "Recordset", rowsElement).ToString(SaveOptions.DisableFormatting);
         }
 
         internal static string Text(object value)
@@ -249,9 +230,9 @@ namespace SAPbobsCOM
             }
             if (value is double x)
             {
-                return x.ToString(global::System.Globalization.CultureInfo.InvariantCulture);
+                return x.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
-            return value == null ? string.Empty : global::System.Convert.ToString(value, global::System.Globalization.CultureInfo.InvariantCulture);
+            return value == null ? string.Empty : System.Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 
@@ -284,7 +265,7 @@ namespace SAPbobsCOM
             }
             else
             {
-                i = global::System.Convert.ToInt32(Index);
+                i = System.Convert.ToInt32(Index);
                 if (i < 0 || i >= recordset.FieldCount)
                 {
                     throw new COMException("Field index out of range: " + i, -2147024809);

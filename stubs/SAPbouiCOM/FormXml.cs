@@ -1,7 +1,21 @@
-// Stand-in for the ERP client's UI API (SAPbouiCOM): the client's batch XML for forms and menus, as the
-// add-on's code writes and reads it: Application/forms/action[@type]/form[@uid, @FormType, ...] with
-// datasources, ChooseFromListCollection, items/action/item[@uid, @type, ...]/specific (databind,
-// ValidValues/action/ValidValue, columns/action/column), and Application/Menus/action/Menu[@UniqueID, @FatherUID, ...].
+// Stand-in for the ERP client's UI API (SAPbouiCOM): the client's batch XML for forms and menus, in the shape the
+// add-on's code writes and reads:
+//   Application/forms/action[@type add|update|remove]/form[@uid @FormType @title @mode @pane @visible @ObjectType
+//     @left @top @width @height @client_width @client_height]
+//     datasources/dbdatasources/action/datasource[@tablename]
+//     datasources/userdatasources/action/datasource[@uid @type (BoDataType) @size]
+//     datasources/DataTables/DataTable[@Uid] with Query text, or Columns/Column[@Uid @Type @MaxLength]
+//     ChooseFromListCollection/action/ChooseFromList[@UniqueID @ObjectType @MultiSelection] (conditions/Condition)
+//     items/action[@type]/item[@uid @type (BoFormItemTypes) @left @top @width @height @visible @enabled
+//       @from_pane @to_pane @linkto @description @AffectsFormMode]
+//       specific[@caption @ChooseFromListUID @ChooseFromListAlias @val_on @val_off @pane @linkedObject @DataTable]
+//         databind[@databound @table @alias] (no table: a user data source named by alias)
+//         ValidValues/action[@type]/ValidValue[@value @description]
+//         columns/action[@type]/column[@uid @type @title @editable @visible @width @val_on @val_off
+//           @ChooseFromListUID @ChooseFromListAlias] with databind, ValidValues, ExtendedObject[@linkedObject]
+//     DataBrowser[@BrowseBy], Settings[@Enabled @MatrixUID]
+//   Application/Menus/action[@type add|update|remove]/Menu[@UniqueID @FatherUID @String @Type @Position @Enabled @Checked @Image]
+// Element and attribute names are matched without regard to case.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -53,7 +67,7 @@ namespace SAPbouiCOM
                         {
                             var form = AddForm(app, x, creation);
                             loaded.Add(form);
-                            if (form.Visible) toShow.Add(form);
+                            toShow.Add(form);
                         }
                         else
                         {
@@ -87,6 +101,8 @@ namespace SAPbouiCOM
             try
             {
                 Fill(form, x);
+                // The form of a business object holds one (empty) record from the start.
+                if (form.BusinessObject != null && FormData.MainSource(form) is DBDataSource main && main.Size == 0) main.InsertRecord(0);
             }
             catch
             {
@@ -252,7 +268,8 @@ namespace SAPbouiCOM
                     break;
                 case Grid grid:
                     if (Int(s, "SelectionMode") is int gsm) grid.SelectionMode = (BoMatrixSelect)gsm;
-                    if (Attr(s, "DataTable") is string dtu)
+                    var dtu = Attr(s, "DataTable") ?? Children(s, "DataTable").Select(d => Attr(d, "Uid")).FirstOrDefault();
+                    if (!string.IsNullOrEmpty(dtu))
                         grid.DataTable = item.Form.DataSources.DataTables.Find(dtu) ?? item.Form.DataSources.DataTables.Add(dtu);
                     break;
             }
@@ -352,7 +369,7 @@ namespace SAPbouiCOM
                 new XAttribute("left", i.Left), new XAttribute("top", i.Top), new XAttribute("width", i.Width), new XAttribute("height", i.Height),
                 new XAttribute("visible", i.Visible ? 1 : 0), new XAttribute("enabled", i.Enabled ? 1 : 0),
                 new XAttribute("from_pane", i.FromPane), new XAttribute("to_pane", i.ToPane), new XAttribute("linkto", i.LinkTo),
-                new XAttribute("description", i.Description)));
+                new XAttribute("description", i.Description), Specific(i)));
             var x = new XElement("Application", new XElement("forms", new XElement("action", new XAttribute("type", "add"),
                 new XElement("form",
                     new XAttribute("uid", form.UniqueID), new XAttribute("FormType", form.TypeEx), new XAttribute("type", form.Type),
@@ -364,6 +381,31 @@ namespace SAPbouiCOM
                     new XElement("items", new XElement("action", new XAttribute("type", "add"), items))))));
             return x.ToString(SaveOptions.DisableFormatting);
         }
+
+        /// <summary>An item's specific element as the client writes it: caption, binding, valid values, columns.</summary>
+        private static XElement Specific(Item item)
+        {
+            var s = new XElement("specific");
+            object spec = item.Specific;
+            string caption = spec is StaticText st ? st.Caption : spec is Button b ? b.Caption : spec is CheckBox c ? c.Caption
+                : spec is Folder f ? f.Caption : spec is OptionBtn o ? o.Caption : spec is ButtonCombo bc ? bc.Caption : null;
+            if (caption != null) s.Add(new XAttribute("caption", caption));
+            if (spec is ValueControl vc) s.Add(Bind(vc.DataBind));
+            var values = spec is ComboBox cb ? cb.ValidValues : spec is ButtonCombo bcv ? bcv.ValidValues : null;
+            if (values != null) s.Add(ValidValuesXml(values));
+            if (spec is Matrix m)
+                s.Add(new XElement("columns", new XElement("action", new XAttribute("type", "add"), m.Columns.All.Select(col => new XElement("column",
+                    new XAttribute("uid", col.UniqueID), new XAttribute("type", (int)col.Type), new XAttribute("title", col.TitleObject.Caption),
+                    new XAttribute("editable", col.Editable ? 1 : 0), new XAttribute("visible", col.Visible ? 1 : 0), new XAttribute("width", col.Width),
+                    Bind(col.DataBind), ValidValuesXml(col.ValidValues))))));
+            return s;
+        }
+
+        private static XElement Bind(DataBind b) => new XElement("databind", new XAttribute("databound", b.DataBound ? 1 : 0),
+            new XAttribute("table", b.TableName ?? string.Empty), new XAttribute("alias", b.Alias ?? string.Empty));
+
+        private static XElement ValidValuesXml(ValidValues values) => new XElement("ValidValues", new XElement("action", new XAttribute("type", "add"),
+            values.Cast<ValidValue>().Select(v => new XElement("ValidValue", new XAttribute("value", v.Value), new XAttribute("description", v.Description)))));
 
         private static bool Is(XElement e, string name) => string.Equals(e.Name.LocalName, name, StringComparison.OrdinalIgnoreCase);
 

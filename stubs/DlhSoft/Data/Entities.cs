@@ -95,10 +95,21 @@ namespace DlhSoft.Windows.Data
         public TaskManager ParentManager { get; internal set; }
     }
 
-    /// <summary>A managed resource: wraps an IResourceItem.</summary>
+    /// <summary>A managed resource: wraps an IResourceItem; its assignments are the tasks of a
+    /// task manager assigned to it.</summary>
     public partial class Resource : Entity
     {
         public Schedule Schedule { get; set; }
+
+        public List<Assignment> Assignments { get; } = new List<Assignment>();
+    }
+
+    /// <summary>A managed assignment: wraps an IAssignmentItem of a task (its ParentTask).</summary>
+    public partial class Assignment : Entity
+    {
+        public Task ParentTask { get; internal set; }
+
+        public Resource Resource { get; internal set; }
     }
 
     public partial class ResourceManager
@@ -116,8 +127,14 @@ namespace DlhSoft.Windows.Data
 
         public ObservableCollection<Resource> Resources { get; private set; }
 
-        /// <summary>Decides which resources are shown; null shows every one.</summary>
-        public Predicate<object> VisibilityFilter { get; set; }
+        private Predicate<object> visibilityFilter;
+
+        /// <summary>Decides from its item whether a resource is shown; null shows every one.</summary>
+        public Predicate<object> VisibilityFilter
+        {
+            get { return visibilityFilter; }
+            set { visibilityFilter = value; EntityFilter.Apply(Resources, value); }
+        }
 
         public Resource GetResource(IResourceItem item)
         {
@@ -150,6 +167,7 @@ namespace DlhSoft.Windows.Data
                     }
                     parents.Add(task);
                     Tasks.Add(task);
+                    AddAssignments(task);
                 }
             }
         }
@@ -162,9 +180,45 @@ namespace DlhSoft.Windows.Data
 
         public Schedule Schedule { get; set; }
 
+        private Predicate<object> visibilityFilter;
+
+        /// <summary>Decides from its item whether a task is shown; null shows every one.</summary>
+        public Predicate<object> VisibilityFilter
+        {
+            get { return visibilityFilter; }
+            set { visibilityFilter = value; EntityFilter.Apply(Tasks, value); }
+        }
+
+        /// <summary>Whether efforts are kept within their items' constraints. The stand-in changes
+        /// no effort on its own; the add-on turns this off.</summary>
+        public bool AreEffortValueConstraintsEnabled { get; set; } = true;
+
+        /// <summary>Adds the task to the assignments of each resource its item is assigned to.</summary>
+        private void AddAssignments(Task task)
+        {
+            if (AssignableResourceManager == null || task.TaskItem.Assignments == null)
+                return;
+            foreach (var assignmentItem in task.TaskItem.Assignments)
+            {
+                var resource = AssignableResourceManager.GetResource(assignmentItem.ResourceItem);
+                if (resource != null)
+                    resource.Assignments.Add(new Assignment { Item = assignmentItem, ParentTask = task, Resource = resource });
+            }
+        }
+
         public Task GetTask(ITaskItem item)
         {
             return Tasks.FirstOrDefault(t => t.Item == item);
+        }
+    }
+
+    internal static class EntityFilter
+    {
+        /// <summary>Shows each entity whose item passes the filter (every one when there is none).</summary>
+        internal static void Apply(IEnumerable<Entity> entities, Predicate<object> filter)
+        {
+            foreach (var entity in entities)
+                entity.IsVisible = filter == null || filter(entity.Item);
         }
     }
 }

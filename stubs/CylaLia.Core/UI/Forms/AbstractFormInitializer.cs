@@ -13,7 +13,7 @@ using SAPbouiCOM;
 
 namespace CylaLia.Core.UI.Forms
 {
-    public abstract partial class AbstractFormInitializer
+    public abstract partial class AbstractFormInitializer : IFormInitializer
     {
         private static int formCounter;
 
@@ -50,11 +50,36 @@ namespace CylaLia.Core.UI.Forms
         {
         }
 
-        /// <summary>Loads the form from the XML file (a path relative to the program's folder) and initializes it.</summary>
-        public virtual Form LoadForm(string xmlFile)
+        private bool loading;
+
+        /// <summary>Loads the form from the initializer's XML file and initializes it.</summary>
+        public virtual Form LoadForm()
+        {
+            // An initializer that overrides LoadForm(string) and calls base.LoadForm() from there
+            // gets the loading itself, not its own override again.
+            if (loading) return Load(null);
+            loading = true;
+            try
+            {
+                return LoadForm((string)null);
+            }
+            finally
+            {
+                loading = false;
+            }
+        }
+
+        /// <summary>Loads the form from the given form XML, or from the initializer's XML file when none is given, and initializes it.</summary>
+        public virtual Form LoadForm(string xmlString = null)
+        {
+            return Load(xmlString);
+        }
+
+        private Form Load(string xmlString)
         {
             XmlDocument document = new XmlDocument();
-            document.Load(FullPath(xmlFile));
+            if (xmlString == null) document.Load(FullPath(XmlPath));
+            else document.LoadXml(xmlString);
             ReplacePartOfXml(ref document);
 
             string uid = null;
@@ -76,9 +101,10 @@ namespace CylaLia.Core.UI.Forms
             return form;
         }
 
-        public Form LoadForm()
+        /// <summary>Loads the form as LoadForm does, for a caller that closes it when done.</summary>
+        public Form LoadFormDisposable()
         {
-            return LoadForm(XmlPath);
+            return LoadForm();
         }
 
         /// <summary>A path under the program's folder; both slash kinds are accepted.</summary>

@@ -33,7 +33,7 @@ namespace CylaLia.ProcessForce.Tests.CostAccounting
 
             company = new Company();
             Assert.Equal(0, company.Connect());
-            ConnectionHolder.Company = company;
+            ConnectionHolder.Initialize(null, company);
 
             // What the database install leaves (the user fields of journal entries, cost centres and
             // the configuration), then the goods issue 7's journal entry 1: 250 of expense on 5000 by
@@ -48,12 +48,14 @@ namespace CylaLia.ProcessForce.Tests.CostAccounting
                 CREATE TABLE IF NOT EXISTS ""@DORBEFEN_CONFIG"" (""Code"" varchar(50) PRIMARY KEY, ""Name"" varchar(100));
                 ALTER TABLE ""@DORBEFEN_CONFIG"" ADD COLUMN IF NOT EXISTS ""U_CADimId"" integer;
                 DELETE FROM ""@DORBEFEN_CONFIG""; DELETE FROM ""JDT1""; DELETE FROM ""OJDT"";
-                DELETE FROM ""OCR1""; DELETE FROM ""OPRC"";
+                DELETE FROM ""OCR1""; DELETE FROM ""OOCR""; DELETE FROM ""OPRC""; DELETE FROM ""OACT"";
+                INSERT INTO ""OACT"" (""AcctCode"") VALUES ('5000'), ('1400'), ('5100'), ('5200'), ('4900');
                 INSERT INTO ""@DORBEFEN_CONFIG"" (""Code"", ""Name"", ""U_CADimId"") VALUES ('1', '1', 1);
                 INSERT INTO ""OPRC"" (""PrcCode"", ""U_CT_Acct5"", ""U_CT_ContrAcct"") VALUES ('P1', '5100', '4900'), ('P2', '5200', '4900');
-                INSERT INTO ""OCR1"" (""OcrCode"", ""PrcCode"", ""PrcAmount"", ""OcrTotal"") VALUES
-                    ('CA1', 'P1', 60, 100), ('CA1', 'P2', 40, 100), ('CA2', 'P2', 100, 100), ('BAD', 'P1', 90, 100);
-                INSERT INTO ""OJDT"" (""TransId"", ""TransType"", ""CreatedBy"", ""U_IsCA"") VALUES (1, '60', 7, 'N');
+                INSERT INTO ""OOCR"" (""OcrCode"", ""OcrTotal"") VALUES ('CA1', 100), ('CA2', 100), ('BAD', 100);
+                INSERT INTO ""OCR1"" (""OcrCode"", ""PrcCode"", ""PrcAmount"") VALUES
+                    ('CA1', 'P1', 60), ('CA1', 'P2', 40), ('CA2', 'P2', 100), ('BAD', 'P1', 90);
+                INSERT INTO ""OJDT"" (""TransId"", ""TransType"", ""CreatedBy"", ""RefDate"", ""U_IsCA"") VALUES (1, '60', 7, '2026-03-31', 'N');
                 INSERT INTO ""JDT1"" (""TransId"", ""Line_ID"", ""Account"", ""Debit"", ""Credit"", ""ProfitCode"") VALUES
                     (1, 0, '5000', 250, 0, 'CA1'), (1, 1, '1400', 0, 250, '');");
         }
@@ -70,8 +72,8 @@ namespace CylaLia.ProcessForce.Tests.CostAccounting
             new CA.CostAccounting(string.Empty, 7, "60", ref inPF);
 
             Assert.True(inPF);
-            var header = Rows(@"SELECT ""TransId"", concat_ws(' ', ""U_TransType"", ""U_BaseRef"", ""U_BaseJERef"", ""U_IsCA"") FROM ""OJDT"" WHERE ""TransId"" <> 1").Single();
-            Assert.Equal("60 7 1 Y", header[1]);
+            var header = Rows(@"SELECT ""TransId"", concat_ws(' ', ""U_TransType"", ""U_BaseRef"", ""U_BaseJERef"", ""U_IsCA"", ""RefDate""::date) FROM ""OJDT"" WHERE ""TransId"" <> 1").Single();
+            Assert.Equal("60 7 1 Y 2026-03-31", header[1]);
             Assert.Equal(new[] { "4900 0.00 250.00 0", "5100 150.00 0.00 0", "5200 100.00 0.00 0" }, Lines(header[0]));
         }
 
