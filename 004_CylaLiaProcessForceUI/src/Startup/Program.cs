@@ -1,4 +1,5 @@
 using System;
+using CylaLia.Core.Connection;
 
 namespace CylaLia.ProcessForce.UI.Startup
 {
@@ -7,9 +8,28 @@ namespace CylaLia.ProcessForce.UI.Startup
     /// </summary>
     internal static class Program
     {
+        /// <summary>
+        /// The connection string used when the client passes none (a start from the development
+        /// environment); the client in this repo (the stand-in) takes any string.
+        /// </summary>
+        private const string DevelopmentConnectionString = "development";
+
         [STAThread]
         private static int Main(string[] args)
         {
+            string connectionString = args.Length > 0 ? args[0] : DevelopmentConnectionString;
+
+            SAPbouiCOM.SboGuiApi guiApi = new SAPbouiCOM.SboGuiApi();
+            guiApi.Connect(connectionString);
+            SAPbouiCOM.Application application = guiApi.GetApplication(-1);
+            SAPbobsCOM.Company company = (SAPbobsCOM.Company)application.Company.GetDICompany();
+            ConnectionHolder.Initialize(application, company);
+
+            new ProcessForceUIInitializer().Initialize();
+
+            // The client's events reach the add-on through this thread's message loop until the
+            // client quits (the shutdown event ends the loop).
+            System.Windows.Forms.Application.Run();
             return 0;
         }
     }

@@ -1,0 +1,20 @@
+// Requested by the add-on's start (004 src/Startup: the global event handler it hooks calls these):
+// the app engine's state as the general settings hold it (@DORBEFEN_CONFIG, U_EnableAE, default "N").
+using CylaLia.Core.DI.Database;
+
+namespace CylaLia.ProcessForce.API.Tools.AppEngine
+{
+    public static partial class AppEngineManagerUI
+    {
+        public static bool IsAEEnabled()
+        {
+            return QueryManager.ExecuteSimpleQuery<string>(string.Empty, "@DORBEFEN_CONFIG", "U_EnableAE", "Code", "1") == "Y";
+        }
+
+        /// <summary>Sets the app engine's menu entries after the add-on's menus are built again. The add-on's
+        /// menu file holds none of them, so there is nothing to set yet.</summary>
+        public static void SetAEMenu()
+        {
+        }
+    }
+}
