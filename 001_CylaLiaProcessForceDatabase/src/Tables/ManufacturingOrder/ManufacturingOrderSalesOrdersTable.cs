@@ -1,9 +1,6 @@
 using CylaLia.Core.Connection;
-using CylaLia.Core.DI.Database.FieldRegister;
 using CylaLia.Core.DI.Setup.Attributes;
-using CylaLia.Core.DI.Setup.Services;
 using CylaLia.Core.DI.Setup.UDO.Model;
-using CylaLia.Core.Helpers.Messages;
 using SAPbobsCOM;
 using System;
 using System.Collections.Generic;
@@ -14,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ManufacturingOrder
     /// Marked for the installer in the same way as the operations table.
     /// </summary>
     [TableInstall]
-    public class ManufacturingOrderSalesOrdersTable : UDOManager
+    public partial class ManufacturingOrderSalesOrdersTable : UDOManager
     {
         /// <summary>
         /// The connection is passed to UDOManager, which does the install work.
