@@ -7,7 +7,6 @@ using SAPbouiCOM;
 using CylaLia.Core.UI.Events.CustomGrid;
 using CylaLia.ProcessForce.UI.Events.ItemEvents;
 using CylaLia.Core.UI.Startup;
-using CylaLia.ProcessForce.Core.Models.BaseUIObjects;
 using CylaLia.ProcessForce.API.Menus;
 using CylaLia.ProcessForce.API.Menus.Forms.Processes;
 using CylaLia.ProcessForce.API.Menus.Items;

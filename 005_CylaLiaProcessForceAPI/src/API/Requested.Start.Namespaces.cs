@@ -2,4 +2,3 @@
 // nothing in; each holds one internal marker so that its `using` compiles (requested by the start).
 namespace CylaLia.ProcessForce.API.Menus.Forms.Processes { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Menus.Items { internal static class NamespaceMarker { } }
-namespace CylaLia.ProcessForce.API.Models.BaseUIObjects { internal static class NamespaceMarker { } }

@@ -155,7 +155,7 @@ namespace CylaLia.Core.DI.Database
             get { return index is string s ? s : recordset.ColumnName(Convert.ToInt32(index)); }
         }
 
-        public object Value
+        public dynamic Value
         {
             get { return recordset.ValueAt(index); }
         }

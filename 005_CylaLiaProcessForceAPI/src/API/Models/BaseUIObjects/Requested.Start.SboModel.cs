@@ -1,6 +1,8 @@
+// Requested by the add-on's start (004 src/Startup: ProcessForceUIInitializer reads SboModel.SboApp and
+// SboModel.SboUser.UserCode): the client the add-on is attached to and the user logged on to it.
 using CylaLia.Core.Connection;
 
-namespace CylaLia.ProcessForce.Core.Models.BaseUIObjects
+namespace CylaLia.ProcessForce.API.Models.BaseUIObjects
 {
     /// <summary>
     /// The client the add-on is attached to and the user logged on to it.
