@@ -1,0 +1,12 @@
+#!/usr/bin/env bash
+# Starts the add-on on the stand-ins: builds it, makes the database (PostgreSQL, the DI stand-in's
+# schema on connect), then runs the add-on exe under Mono (WinForms under Xvfb) attached to the
+# stand-in client, which reads user actions from standard input (see the README), e.g.
+#   printf 'forms\nmenu DORBEFEN_MENU\nquit\n' | tools/start.sh
+# Arguments go to the exe (the first one is the client's connection string).
+set -euo pipefail
+cd "$(dirname "$0")/.."
+dotnet build 004_CylaLiaProcessForceUI/004_CylaLiaProcessForceUI.csproj -nologo -v:q -clp:NoSummary >&2
+tools/pg-start.sh >&2
+cd 004_CylaLiaProcessForceUI/bin/Debug/net48
+MONO_IOMAP=all exec xvfb-run -a mono CylaLia.ProcessForce.UI.exe "$@"
