@@ -96,6 +96,21 @@ namespace SAPbobsCOM
             }
         }
 
+        /// <summary>Closes the connection; an open transaction is rolled back.</summary>
+        public void Disconnect()
+        {
+            if (Connection != null)
+            {
+                if (Transaction != null)
+                {
+                    Transaction.Rollback();
+                    Transaction = null;
+                }
+                Connection.Close();
+                Connection = null;
+            }
+        }
+
         internal static string ConnectionString()
         {
             string s = Environment.GetEnvironmentVariable("SBO_DI_CONNECTION");

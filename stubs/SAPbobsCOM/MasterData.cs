@@ -408,6 +408,7 @@ namespace SAPbobsCOM
 
         public int Number { get { return G("Number", 0); } }
         public int Series { get { return G("Series", 0); } set { S("Series", value); } }
+        public DateTime ReferenceDate { get { return G("RefDate", new DateTime(1899, 12, 30)); } set { S("RefDate", value); } }
         public DateTime DueDate { get { return G("DueDate", new DateTime(1899, 12, 30)); } set { S("DueDate", value); } }
         public DateTime TaxDate { get { return G("TaxDate", new DateTime(1899, 12, 30)); } set { S("TaxDate", value); } }
         public string Memo { get { return G("Memo", string.Empty); } set { S("Memo", value); } }
