@@ -33,10 +33,10 @@ namespace SAPbobsCOM
         {
             if (FieldName.StartsWith("U_"))
             {
-                return Query("SELECT v.\"FldValue\", v.\"Descr\" FROM \"UFD1\" v JOIN \"CUFD\" f ON f.\"TableID\" = v.\"TableID\" AND f.\"FieldID\" = v.\"FieldID\" "
+                return Query("SELECT v.\"FldValue\" AS \"Value\", v.\"Descr\" AS \"Description\" FROM \"UFD1\" v JOIN \"CUFD\" f ON f.\"TableID\" = v.\"TableID\" AND f.\"FieldID\" = v.\"FieldID\" "
                     + "WHERE v.\"TableID\" = @p0 AND f.\"AliasID\" = @p1 ORDER BY v.\"IndexID\"", TableName, FieldName.Substring(2));
             }
-            return Query("SELECT \"FldValue\", \"Descr\" FROM \"DI_FIELD_VALUES\" WHERE \"TableName\" = @p0 AND \"FieldName\" = @p1 ORDER BY \"IndexID\"", TableName, FieldName);
+            return Query("SELECT \"FldValue\" AS \"Value\", \"Descr\" AS \"Description\" FROM \"DI_FIELD_VALUES\" WHERE \"TableName\" = @p0 AND \"FieldName\" = @p1 ORDER BY \"IndexID\"", TableName, FieldName);
         }
 
         /// <summary>The date as text in the company's date format (OADM.DateFormat, DateSep).</summary>

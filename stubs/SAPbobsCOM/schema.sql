@@ -235,6 +235,16 @@ CREATE TABLE IF NOT EXISTS "CFL1" ("ObjName" varchar(50) NOT NULL, "LineNum" int
 CREATE TABLE IF NOT EXISTS "DI_FIELD_VALUES" ("TableName" varchar(20) NOT NULL, "FieldName" varchar(50) NOT NULL, "IndexID" integer NOT NULL, "FldValue" varchar(254), "Descr" varchar(254),
   PRIMARY KEY ("TableName", "FieldName", "IndexID"));
 
+INSERT INTO "DI_FIELD_VALUES" SELECT 'OBTN', 'Status', v.i, v.val, v.descr FROM (VALUES (0, '0', 'Released'), (1, '1', 'Not Accessible'), (2, '2', 'Locked')) v(i, val, descr)
+  WHERE NOT EXISTS (SELECT 1 FROM "DI_FIELD_VALUES" WHERE "TableName" = 'OBTN' AND "FieldName" = 'Status');
+INSERT INTO "DI_FIELD_VALUES" SELECT t.tab, t.fld, v.i, v.val, v.descr
+  FROM (VALUES ('OITL', 'BaseType'), ('OITL', 'DocType'), ('OJDT', 'TransType')) t(tab, fld),
+       (VALUES (0, '13', 'A/R Invoice'), (1, '14', 'A/R Credit Memo'), (2, '15', 'Delivery'), (3, '16', 'Return'), (4, '17', 'Sales Order'),
+               (5, '18', 'A/P Invoice'), (6, '19', 'A/P Credit Memo'), (7, '20', 'Goods Receipt PO'), (8, '21', 'Goods Return'), (9, '22', 'Purchase Order'),
+               (10, '30', 'Journal Entry'), (11, '59', 'Goods Receipt'), (12, '60', 'Goods Issue'), (13, '67', 'Inventory Transfer'),
+               (14, '162', 'Inventory Revaluation'), (15, '202', 'Production Order')) v(i, val, descr)
+  WHERE NOT EXISTS (SELECT 1 FROM "DI_FIELD_VALUES" x WHERE x."TableName" = t.tab AND x."FieldName" = t.fld);
+
 -- Marketing and inventory documents: one header and one lines table per document type --------------
 DO $$
 DECLARE
