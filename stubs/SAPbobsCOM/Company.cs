@@ -58,7 +58,7 @@ namespace SAPbobsCOM
             get { return Scalar("SELECT \"ExcelPath\" FROM \"OADP\" LIMIT 1") as string ?? string.Empty; }
         }
 
-        /// <summary>Opens the database of SBO_DI_CONNECTION (CompanyDB, when set, names the database),
+        /// <summary>Opens the database of SBO_DI_CONNECTION (CompanyDB, when empty, takes its name),
         /// applies the stand-in's schema when not yet applied and signs the user in.</summary>
         public int Connect()
         {
