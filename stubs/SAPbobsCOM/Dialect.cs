@@ -1,7 +1,8 @@
 // Stand-in for the ERP's DI API (SAPbobsCOM): the forms of the HANA dialect in the add-on's SQL
 // that PostgreSQL has no function or view for. Recordset.DoQuery runs the SQL as written, but with
-// SELECT TOP n moved to a LIMIT n at the end of its SELECT (statement or subquery), and the types
-// NVARCHAR/NCHAR/NCLOB (outside quotes) read as VARCHAR/CHAR/TEXT.
+// SELECT TOP n moved to a LIMIT n at the end of its SELECT (statement or subquery), the types
+// NVARCHAR/NCHAR/NCLOB (outside quotes) read as VARCHAR/CHAR/TEXT, and a sequence's
+// "NAME".NEXTVAL / CURRVAL as nextval('"NAME"') / currval('"NAME"').
 using System;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -14,8 +15,15 @@ namespace SAPbobsCOM
 
         private static readonly Regex NationalTypes = new Regex(@"\b(NVARCHAR|NCHAR|NCLOB)\b", RegexOptions.IgnoreCase);
 
+        private static readonly Regex SequenceValue = new Regex("(\"[^\"]+\")\\.(NEXTVAL|CURRVAL)\\b", RegexOptions.IgnoreCase);
+
         internal static string Translate(string sql)
         {
+            if (SequenceValue.IsMatch(sql))
+            {
+                sql = SequenceValue.Replace(sql, m => InLiteral(sql, m.Index) ? m.Value
+                    : m.Groups[2].Value.ToLowerInvariant() + "('" + m.Groups[1].Value.Replace("'", "''") + "')");
+            }
             if (NationalTypes.IsMatch(sql))
             {
                 sql = NationalTypes.Replace(sql, m => InLiteral(sql, m.Index) ? m.Value

@@ -125,16 +125,21 @@ namespace SAPbobsCOM
                     throw new DiException(-2035, "This entry already exists in the following tables: User Tables (OUTB) " + TableName);
                 }
                 string table = Sql.Q("@" + TableName);
+                if (TableType == BoUTBTableType.bott_NoObjectAutoIncrement)
+                {
+                    // The codes come from the table's sequence "@NAME_S", as on the ERP's HANA server.
+                    f.Execute("CREATE SEQUENCE IF NOT EXISTS " + Sql.Q("@" + TableName + "_S"));
+                }
                 if (!Sql.TableExists(f, "@" + TableName))
                 {
-                    f.Execute("CREATE TABLE " + table + " (" + StandardColumns(TableType) + ")");
+                    f.Execute("CREATE TABLE " + table + " (" + StandardColumns(TableType, TableName) + ")");
                 }
                 f.Execute("INSERT INTO \"OUTB\" (\"TableName\", \"Descr\", \"ObjectType\") VALUES (@p0, @p1, @p2)",
                     TableName, TableDescription ?? string.Empty, (int)TableType);
             });
         }
 
-        internal static string StandardColumns(BoUTBTableType type)
+        internal static string StandardColumns(BoUTBTableType type, string tableName)
         {
             const string log = "\"Object\" varchar(20), \"LogInst\" integer";
             const string stamps = "\"UserSign\" integer, \"Transfered\" char(1) DEFAULT 'N', \"CreateDate\" timestamp, \"CreateTime\" smallint, \"UpdateDate\" timestamp, \"UpdateTime\" smallint, \"DataSource\" char(1)";
@@ -151,6 +156,8 @@ namespace SAPbobsCOM
                         + ", \"Status\" char(1) DEFAULT 'O', \"RequestStatus\" char(1), \"Creator\" varchar(8), \"Remark\" text";
                 case BoUTBTableType.bott_DocumentLines:
                     return "\"DocEntry\" integer NOT NULL, \"LineId\" integer NOT NULL, \"VisOrder\" integer, " + log + ", PRIMARY KEY (\"DocEntry\", \"LineId\")";
+                case BoUTBTableType.bott_NoObjectAutoIncrement:
+                    return "\"Code\" varchar(50) NOT NULL PRIMARY KEY DEFAULT CAST(nextval('" + Sql.Q("@" + tableName + "_S").Replace("'", "''") + "') AS varchar(50)), \"Name\" varchar(100)";
                 default:
                     return "\"Code\" varchar(50) NOT NULL PRIMARY KEY, \"Name\" varchar(100)";
             }
@@ -178,6 +185,7 @@ namespace SAPbobsCOM
                     throw new DiException(-2028, "No matching records found (user table " + TableName + ")");
                 }
                 f.Execute("DROP TABLE IF EXISTS " + Sql.Q("@" + TableName));
+                f.Execute("DROP SEQUENCE IF EXISTS " + Sql.Q("@" + TableName + "_S"));
                 f.Execute("DELETE FROM \"UFD1\" WHERE \"TableID\" = @p0", "@" + TableName);
                 f.Execute("DELETE FROM \"CUFD\" WHERE \"TableID\" = @p0", "@" + TableName);
                 f.Execute("DELETE FROM \"UKD1\" WHERE \"TableName\" = @p0", "@" + TableName);
