@@ -39,18 +39,36 @@ namespace SAPbobsCOM
             return Query("SELECT \"FldValue\" AS \"Value\", \"Descr\" AS \"Description\" FROM \"DI_FIELD_VALUES\" WHERE \"TableName\" = @p0 AND \"FieldName\" = @p1 ORDER BY \"IndexID\"", TableName, FieldName);
         }
 
-        /// <summary>The date as text in the company's date format (OADM.DateFormat, DateSep).</summary>
+        /// <summary>The company's date format (OADM.DateFormat and DateSep) as a .NET format.</summary>
+        private string DateFormat()
+        {
+            var row = company.Step(f => Sql.Rows(f, "SELECT \"DateFormat\", \"DateSep\" FROM \"OADM\" ORDER BY \"Code\" LIMIT 1")).FirstOrDefault();
+            string format;
+            switch (row == null ? "3" : Sql.Str(row["DateFormat"]))
+            {
+                case "0": format = "dd/MM/yy"; break;
+                case "1": format = "dd/MM/yyyy"; break;
+                case "2": format = "MM/dd/yy"; break;
+                case "4": format = "yyyy/MM/dd"; break;
+                case "5": format = "dd/MMMM/yyyy"; break;
+                case "6": format = "yy/MM/dd"; break;
+                default: format = "MM/dd/yyyy"; break;
+            }
+            string separator = row == null ? "/" : Sql.Str(row["DateSep"]);
+            return format.Replace("/", "'" + (separator.Length > 0 ? separator : "/") + "'");
+        }
+
+        /// <summary>The date as text in the company's date format.</summary>
         public Recordset Format_DateToString(DateTime Date)
         {
-            return Query("SELECT TO_CHAR(@p0::date, CASE a.\"DateFormat\" WHEN '0' THEN 'DD/MM/YY' WHEN '1' THEN 'DD/MM/YYYY' WHEN '2' THEN 'MM/DD/YY' "
-                + "WHEN '3' THEN 'MM/DD/YYYY' WHEN '4' THEN 'YYYY/MM/DD' WHEN '5' THEN 'DD/Month/YYYY' ELSE 'YY/MM/DD' END) AS \"Date\" FROM (SELECT REPLACE(\"DateFormat\", '', '') AS \"DateFormat\" FROM \"OADM\" LIMIT 1) a", Date.Date);
+            return Query("SELECT CAST(@p0 AS varchar(30)) AS \"Date\"", Date.ToString(DateFormat(), CultureInfo.InvariantCulture));
         }
 
         /// <summary>The date read from text in the company's date format.</summary>
         public Recordset Format_StringToDate(string Date)
         {
-            return Query("SELECT TO_DATE(@p0, CASE a.\"DateFormat\" WHEN '0' THEN 'DD/MM/YY' WHEN '1' THEN 'DD/MM/YYYY' WHEN '2' THEN 'MM/DD/YY' "
-                + "WHEN '3' THEN 'MM/DD/YYYY' WHEN '4' THEN 'YYYY/MM/DD' WHEN '5' THEN 'DD/Month/YYYY' ELSE 'YY/MM/DD' END)::timestamp AS \"Date\" FROM (SELECT \"DateFormat\" FROM \"OADM\" LIMIT 1) a", Date);
+            DateTime date = DateTime.ParseExact(Date, DateFormat(), CultureInfo.InvariantCulture);
+            return Query("SELECT CAST(@p0 AS timestamp) AS \"Date\"", date);
         }
 
         /// <summary>The exchange rate of the currency on the date (ORTT); none for a missing rate.</summary>
