@@ -11,12 +11,14 @@ namespace SAPbobsCOM
     internal static class Stock
     {
         /// <summary>+1: the document brings stock in, -1: takes it out; 0: no stock effect. A stock
-        /// transfer takes out of the line's from-warehouse and brings into its warehouse.</summary>
+        /// transfer takes out of the line's from-warehouse and brings into its warehouse. An invoice
+        /// or credit memo line based on the delivery, receipt or return that moved the stock does
+        /// not move it again.</summary>
         private static int Direction(string objType)
         {
             switch (objType)
             {
-                case "59": case "20": case "16": case "14": return 1;
+                case "59": case "20": case "16": case "14": case "18": return 1;
                 case "60": case "15": case "21": case "13": case "19": return -1;
                 default: return 0;
             }
@@ -41,7 +43,7 @@ namespace SAPbobsCOM
             foreach (var row in lines.Rows)
             {
                 string item = RowValues.Get(row, "ItemCode", string.Empty);
-                if (item.Length == 0)
+                if (item.Length == 0 || MovedByBase(objType, RowValues.Get(row, "BaseType", -1)))
                 {
                     continue;
                 }
@@ -87,6 +89,12 @@ namespace SAPbobsCOM
                     Move(f, company, objType, docEntry, docNum, docDate, line, item, whs, direction, qty, batches, serials);
                 }
             }
+        }
+
+        private static bool MovedByBase(string objType, int baseType)
+        {
+            return (objType == "13" && baseType == 15) || (objType == "14" && baseType == 16)
+                || (objType == "18" && baseType == 20) || (objType == "19" && baseType == 21);
         }
 
         private static T Nested<T>(Dictionary<string, object> row, string name) where T : DiLines
