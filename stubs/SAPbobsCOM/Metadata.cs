@@ -320,7 +320,7 @@ namespace SAPbobsCOM
         /// <summary>ODRF for a document's header table, DRF1 for its lines table, else none.</summary>
         private static string DraftTable(string table)
         {
-            foreach (var header in DocumentTables.Header.Values)
+            foreach (var header in DocumentTables.Header.Values.Concat(new[] { "OINV", "ODLN", "OQUT" }))
             {
                 if (header == "ODRF")
                 {
