@@ -197,11 +197,7 @@ namespace CylaLia.Core.UI.Events
                 BubbleEvent = false;
                 return;
             }
-            if (!UIInitializator.ItemEventRegister.OnMenuEvent(pVal))
-            {
-                BubbleEvent = false;
-                return;
-            }
+            UIInitializator.ItemEventRegister.OnMenuEvent(pVal);
             Form form = ActiveForm();
             string formTypeEx = form?.TypeEx;
             bool before = pVal.BeforeAction;

@@ -62,10 +62,10 @@ namespace CylaLia.Core.UI.UIInitializator
                 .SelectMany(r => r.FormTypes).Distinct().ToList();
         }
 
-        /// <summary>A click on a [LoadForm] menu entry: after the licence check, the form opens. False stops the client's own action.</summary>
-        internal static bool OnMenuEvent(MenuEvent pVal)
+        /// <summary>A click on a [LoadForm] menu entry (before the client acts): after the licence check, the form opens.</summary>
+        internal static void OnMenuEvent(MenuEvent pVal)
         {
-            if (!pVal.BeforeAction || !byMenu.ContainsKey(pVal.MenuUID)) return true;
+            if (!pVal.BeforeAction || !byMenu.ContainsKey(pVal.MenuUID)) return;
             Application application = ConnectionHolder.Application;
             try
             {
@@ -77,7 +77,6 @@ namespace CylaLia.Core.UI.UIInitializator
                 Exception inner = ex is TargetInvocationException && ex.InnerException != null ? ex.InnerException : ex;
                 StatusBarMessages.Error(application, inner.Message);
             }
-            return false;
         }
 
         /// <summary>The initializer that a menu entry opens, else the one of that form type.</summary>
