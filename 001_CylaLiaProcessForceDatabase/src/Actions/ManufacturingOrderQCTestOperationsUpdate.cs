@@ -5,7 +5,6 @@ using CylaLia.Core.DI.Setup.Actions;
 using CylaLia.Core.DI.Setup.Attributes;
 using CylaLia.Core.DI.Tools;
 using CylaLia.Core.Exceptions;
-using CylaLia.Core.Logging;
 using CylaLia.ProcessForce.API.AddOnInfo;
 using CylaLia.ProcessForce.Database.WeSetupUninstall;
 

@@ -1,4 +1,3 @@
-using CylaLia.Core.Application;
 using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Database;
 using CylaLia.Core.DI.Setup.Actions;
@@ -8,7 +7,6 @@ using CylaLia.Core.UI.ProgressBars;
 using SAPbobsCOM;
 using System;
 using CylaLia.Core.DI.Setup.Attributes;
-using CylaLia.Core.Data;
 
 namespace CylaLia.ProcessForce.Database.Actions
 {

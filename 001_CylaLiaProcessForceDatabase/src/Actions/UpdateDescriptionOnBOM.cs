@@ -1,4 +1,3 @@
-using CylaLia.Core.Application;
 using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Database;
 using CylaLia.Core.DI.Setup.Actions;

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Authorizations
     /// deeper than that parent, so a new entry must be added with a matching parent and level.
     /// </summary>
     [AuthorizationInstall]
-    public class Authorizations : AuthorizationInfo
+    public partial class Authorizations : AuthorizationInfo
     {
         //Option : BoUPTOptions.bou_FullNone; BoUPTOptions.bou_FullReadNone; BoUPTOptions.bou_FullReadAdd;BoUPTOptions.bou_FullReadAddUpdate;BoUPTOptions.bou_FullReadUpdate
         public Authorizations()

@@ -1,6 +1,5 @@
 using CylaLia.Core.DI.Setup.Attributes;
 using CylaLia.Core.DI.Setup.UDO.Model;
-using CylaLia.Core.Locale;
 using System;
 using System.Collections.Generic;
 

@@ -1,11 +1,8 @@
 using System.Collections.Generic;
-using CylaLia.Core.Attributes.Table;
 using CylaLia.Core.Connection;
-using CylaLia.Core.DataBase;
 using CylaLia.Core.DI.Database;
 using CylaLia.Core.DI.Setup.Attributes;
 using CylaLia.Core.DI.Setup.UDO.Model;
-using CylaLia.Core.Views;
 using SAPbobsCOM;
 
 namespace CylaLia.ProcessForce.Database.Tables.SerialTemplate

@@ -1,5 +1,4 @@
 using System;
-using CylaLia.Core.Authorization.DTO;
 using CylaLia.Core.DI.Setup.UDO.Model;
 
 namespace CylaLia.ProcessForce.Database.Tools.Comparsion

@@ -2,9 +2,7 @@ using CylaLia.Core.DI;
 using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Database;
 using CylaLia.Core.DI.Setup;
-using CylaLia.Core.Language;
 using CylaLia.Core.UI;
-using CylaLia.Core.UI.WinForms.Controls.Exceptions;
 using CylaLia.Core.DI.Setup.Attributes;
 namespace CylaLia.ProcessForce.Database.Alerts.Query.QualityControl
 {

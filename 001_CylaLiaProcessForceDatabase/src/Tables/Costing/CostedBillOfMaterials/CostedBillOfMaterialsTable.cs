@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using CylaLia.Core.Attributes.DocumentLayouts;
 using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Setup.Attributes;
 using CylaLia.Core.DI.Setup.UDO.Model;

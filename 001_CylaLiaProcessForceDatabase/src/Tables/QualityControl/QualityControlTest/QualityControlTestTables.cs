@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Setup.UDO.Model;
 using CylaLia.Core.DI.Setup.Attributes;
-using CylaLia.Core.MetaModel.UDO.UDFManager.Models;
-using CylaLia.Core.MetaModel.UDO.UDFManager.Models.RawModels;
 using SAPbobsCOM;
 
 namespace CylaLia.ProcessForce.Database.Tables.QualityControl.QualityControlTest

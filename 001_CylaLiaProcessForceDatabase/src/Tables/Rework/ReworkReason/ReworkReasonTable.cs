@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Setup.Attributes;
 using CylaLia.Core.DI.Setup.UDO.Model;
-using CylaLia.Core.Providers;
 using SAPbobsCOM;
 namespace CylaLia.ProcessForce.Database.Tables.Rework.ReworkReason
 {
