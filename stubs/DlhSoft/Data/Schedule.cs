@@ -69,7 +69,7 @@ namespace DlhSoft.Windows.Data
 
         /// <summary>Every hour of every day works.</summary>
         public static Schedule Continuous { get; } = new Schedule("Continuous",
-            d => new[] { new TimeInterval(d.Date, d.Date.AddDays(1)) });
+            d => new[] { new TimeInterval(d.Date, NextDay(d)) });
 
         /// <summary>Monday to Friday, 08:00 to 16:00.</summary>
         public static Schedule Standard { get; } = new Schedule("Standard",
@@ -77,11 +77,18 @@ namespace DlhSoft.Windows.Data
                 ? new TimeInterval[0]
                 : new[] { new TimeInterval(d.Date.AddHours(8), d.Date.AddHours(16)) });
 
+        /// <summary>Midnight after the date (DateTime.MaxValue for the last day).</summary>
+        private static DateTime NextDay(DateTime date)
+        {
+            return date.Date == DateTime.MaxValue.Date ? DateTime.MaxValue : date.Date.AddDays(1);
+        }
+
         private IEnumerable<TimeInterval> Day(DateTime date)
         {
             var day = date.Date;
+            var next = NextDay(day);
             return (DayProvider(day) ?? Enumerable.Empty<TimeInterval>())
-                .Select(i => new TimeInterval(i.Start < day ? day : i.Start, i.Finish > day.AddDays(1) ? day.AddDays(1) : i.Finish))
+                .Select(i => new TimeInterval(i.Start < day ? day : i.Start, i.Finish > next ? next : i.Finish))
                 .Where(i => i.Finish > i.Start)
                 .OrderBy(i => i.Start);
         }
@@ -108,7 +115,7 @@ namespace DlhSoft.Windows.Data
                 return result;
             }
             var date = start.Date;
-            for (int d = 0; d < MaxDaysSearched && left > TimeSpan.Zero; d++, date = date.AddDays(1))
+            for (int d = 0; d < MaxDaysSearched && left > TimeSpan.Zero && date < DateTime.MaxValue; d++, date = NextDay(date))
             {
                 foreach (var interval in Day(date))
                 {
@@ -135,7 +142,7 @@ namespace DlhSoft.Windows.Data
             var result = new List<TimeInterval>();
             var left = effort;
             var date = finish.Date;
-            for (int d = 0; d < MaxDaysSearched && left > TimeSpan.Zero; d++, date = date.AddDays(-1))
+            for (int d = 0; d < MaxDaysSearched && left > TimeSpan.Zero; d++, date = date == DateTime.MinValue ? date : date.AddDays(-1))
             {
                 foreach (var interval in Day(date).Reverse())
                 {
@@ -160,7 +167,7 @@ namespace DlhSoft.Windows.Data
         public DateTime GetNextWorkTime(DateTime dateTime)
         {
             var date = dateTime.Date;
-            for (int d = 0; d < MaxDaysSearched; d++, date = date.AddDays(1))
+            for (int d = 0; d < MaxDaysSearched && date < DateTime.MaxValue; d++, date = NextDay(date))
             {
                 foreach (var interval in Day(date))
                 {
@@ -199,7 +206,8 @@ namespace DlhSoft.Windows.Data
             if (finish <= start)
                 return TimeSpan.Zero;
             var effort = TimeSpan.Zero;
-            for (var date = start.Date; date < finish; date = date.AddDays(1))
+            var lastDay = finish.Date;
+            for (var date = start.Date; date <= lastDay; date = date.AddDays(1))
             {
                 foreach (var interval in Day(date))
                 {
@@ -208,6 +216,8 @@ namespace DlhSoft.Windows.Data
                     if (f > s)
                         effort += f - s;
                 }
+                if (date == DateTime.MaxValue.Date)
+                    break;
             }
             return effort;
         }
