@@ -1,0 +1,128 @@
+using CylaLia.ProcessForce.API.Enumerators;
+
+namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
+{
+    /// <summary>
+    /// The type of a checkpoint (U_Type of the checklist lines; the tables' values CI, QS, QN, QL, IN, MR).
+    /// The callers name further kinds of points; those are stored under their names.
+    /// </summary>
+    public enum CheckpointType
+    {
+        None,
+        [DatabaseValue("CI")]
+        Activity,
+        [DatabaseValue("QS")]
+        Question,
+        [DatabaseValue("QN")]
+        Measurement,
+        [DatabaseValue("QL")]
+        Observation,
+        [DatabaseValue("IN")]
+        Inspection,
+        [DatabaseValue("MR")]
+        MeterReading,
+        Acceptance,
+        Aspect,
+        AspectInspection,
+        Characteristic,
+        Choice,
+        Condition,
+        Counter,
+        CounterReadingContaining,
+        Defect,
+        EmStands,
+        EquipmentMeter,
+        FloatValueIndicationContaining,
+        Informative,
+        Insert,
+        InspectionReading,
+        Instruction,
+        Meter,
+        Metering,
+        NonRecurrentPoint,
+        Number,
+        ParameterMeasurementCounter,
+        ParameterMeasurementManual,
+        Percent,
+        PhysicalMeterReading,
+        PointMetrical,
+        PointMetricalPhoto,
+        PointPhoto,
+        PointTextual,
+        PointTextualPhoto,
+        Points,
+        QuantitativeEngineeringContaining,
+        Quantity,
+        RecurrentPoint,
+        Signals,
+        Subtitle,
+        Tooling,
+        ValueIndicationContaining,
+        chckpType_MeterMeasurement,
+    }
+
+    /// <summary>The status of a maintenance order (U_MOStatus, U_MainOrderStatus).</summary>
+    public enum MaintenanceOrderStatus
+    {
+        [DatabaseValue("O")]
+        Open,
+        [DatabaseValue("ST")]
+        InProgress,
+        [DatabaseValue("CL")]
+        Closed,
+        Cancelled,
+        Defined,
+        Done,
+        NotPlanned,
+        OnHold,
+        Planned,
+        ReleasedForExecution,
+        moStatus_Service_Execution,
+        no,
+    }
+
+    /// <summary>How an aspect depends on time.</summary>
+    public enum TimeDependencyType
+    {
+        Independent,
+        LifeTimeLimit,
+        TimeInterval,
+    }
+
+    /// <summary>Where a follow-up of a checkpoint comes from (U_SourceFollowUp).</summary>
+    public enum FollowUpSource
+    {
+        None,
+        General,
+        Inspection,
+        MeterReading,
+        PointResult,
+    }
+
+    /// <summary>The status of an inspection reading.</summary>
+    public enum InspectionReadingStatus
+    {
+        Open,
+        Rejected,
+        Required,
+    }
+
+    /// <summary>The confidence in a reading.</summary>
+    public enum ConfidenceRating
+    {
+        Ok,
+    }
+
+    /// <summary>A material line of a maintenance template or order as the schedule hands it on.</summary>
+    public class MaterialData
+    {
+        public string ItemCode { get; set; }
+        public string ItemName { get; set; }
+        public string RevisionCode { get; set; }
+        public double Quantity { get; set; }
+        public string UnitOfMeasure { get; set; }
+        public string WarehouseCode { get; set; }
+        public string IssueType { get; set; }
+        public bool Specific { get; set; }
+    }
+}

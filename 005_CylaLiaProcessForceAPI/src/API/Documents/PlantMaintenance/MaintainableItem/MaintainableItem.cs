@@ -1,0 +1,224 @@
+using System;
+using System.Collections.Generic;
+using CylaLia.ProcessForce.API.Core;
+
+namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
+{
+    [UDOObject(ObjectTypes.MaintainableItem, ObjectTypes.otMaintenanceItem, ObjectTypes.eMaintainableItem, ObjectTypes.otMaintanceItem, ObjectTypes.OT_MAINTENANCE_ITEM, ObjectTypes.DORBEFEN_MAINTAINABLE_ITEM, ObjectTypes.PlantMaintenanceItem, ObjectTypes.AssetMaintenanceItem, ObjectTypes.TemplateMaintenaceItem)]
+    public class MaintainableItem : UDOBean, IMaintainableItem
+    {
+        private readonly MaintainableItemEffectiveMeters effectiveMeters;
+        private readonly MaintainableItemAttachments attachments;
+        private readonly MaintainableItemActivities activities;
+        private readonly MaintainableItemPoints points;
+        private readonly MaintainableItemAspects aspects;
+        private readonly MaintainableItemAspectPoints aspectPoints;
+        private readonly MaintainableItemConditions conditions;
+
+        public MaintainableItem(string token) : base(token)
+        {
+            effectiveMeters = RegisterChild(new MaintainableItemEffectiveMeters(this), "EffectiveMeters");
+            attachments = RegisterChild(new MaintainableItemAttachments(this), "Attachments");
+            activities = RegisterChild(new MaintainableItemActivities(this), "Activities");
+            points = RegisterChild(new MaintainableItemPoints(this), "Points");
+            aspects = RegisterChild(new MaintainableItemAspects(this), "Aspects");
+            aspectPoints = RegisterChild(new MaintainableItemAspectPoints(this), "AspectPoints");
+            conditions = RegisterChild(new MaintainableItemConditions(this), "Conditions");
+        }
+
+        public override string UDOCode
+        {
+            get { return "DORBEFEN_MainItem"; }
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_OMIT"; }
+        }
+
+        public string Code { get { return Get<string>(); } set { Set(value); } }
+        public string Name { get { return Get<string>(); } set { Set(value); } }
+
+        public IMaintainableItemEffectiveMeters EffectiveMeters
+        {
+            get { return effectiveMeters; }
+        }
+
+        public IMaintainableItemAttachments Attachments
+        {
+            get { return attachments; }
+        }
+
+        public IMaintainableItemActivities Activities
+        {
+            get { return activities; }
+        }
+
+        public IMaintainableItemPoints Points
+        {
+            get { return points; }
+        }
+
+        public IMaintainableItemAspects Aspects
+        {
+            get { return aspects; }
+        }
+
+        public IMaintainableItemAspectPoints AspectPoints
+        {
+            get { return aspectPoints; }
+        }
+
+        public IMaintainableItemConditions Conditions
+        {
+            get { return conditions; }
+        }
+    }
+
+    public class MaintainableItemEffectiveMeters : ChildBeans<IMaintainableItemEffectiveMeters>, IMaintainableItemEffectiveMeters
+    {
+        public MaintainableItemEffectiveMeters(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_MIT1"; }
+        }
+
+        public string U_EMType { get { return Get<string>(); } set { Set(value); } }
+        public string U_TypeName { get { return Get<string>(); } set { Set(value); } }
+        public string U_MeterUnit { get { return Get<string>(); } set { Set(value); } }
+        public string U_Inherited { get { return Get<string>(); } set { Set(value); } }
+        public string U_PhysicalMICode { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading.EntryType U_EntryType { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading.EntryType>(); } set { Set(value); } }
+        public string U_AspectPointId { get { return Get<string>(); } set { Set(value); } }
+        public string U_AspectPointDescription { get { return Get<string>(); } set { Set(value); } }
+        public string U_ReadingDocNo { get { return Get<string>(); } set { Set(value); } }
+        public string U_MaintenanceOrder { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public class MaintainableItemAttachments : ChildBeans<IMaintainableItemAttachments>, IMaintainableItemAttachments
+    {
+        public MaintainableItemAttachments(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_MIT2"; }
+        }
+
+        public string U_FullPath { get { return Get<string>(); } set { Set(value); } }
+        public string U_Path { get { return Get<string>(); } set { Set(value); } }
+        public string U_FileName { get { return Get<string>(); } set { Set(value); } }
+        public DateTime U_AttDate { get { return Get<DateTime>(); } set { Set(value); } }
+    }
+
+    public class MaintainableItemActivities : ChildBeans<IMaintainableItemActivities>, IMaintainableItemActivities
+    {
+        public MaintainableItemActivities(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_MIT3"; }
+        }
+
+    }
+
+    public class MaintainableItemPoints : ChildBeans<IMaintainableItemPoints>, IMaintainableItemPoints
+    {
+        public MaintainableItemPoints(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_MIT4"; }
+        }
+
+        public string U_PointId { get { return Get<string>(); } set { Set(value); } }
+        public string U_PointDescription { get { return Get<string>(); } set { Set(value); } }
+        public string U_PointType { get { return Get<string>(); } set { Set(value); } }
+        public string U_PointTypeDescription { get { return Get<string>(); } set { Set(value); } }
+        public string U_ClassCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_ClassDescription { get { return Get<string>(); } set { Set(value); } }
+        public string U_MESIPCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MESIPDescription { get { return Get<string>(); } set { Set(value); } }
+        public string U_MESIPCategory { get { return Get<string>(); } set { Set(value); } }
+        public string U_TechnologicalSetUp { get { return Get<string>(); } set { Set(value); } }
+        public string U_LinkedMICode { get { return Get<string>(); } set { Set(value); } }
+        public string U_LinkedMIClassCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_LinkedMICategory { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public class MaintainableItemAspects : ChildBeans<IMaintainableItemAspects>, IMaintainableItemAspects
+    {
+        public MaintainableItemAspects(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_MIT5"; }
+        }
+
+        public string U_Aspect { get { return Get<string>(); } set { Set(value); } }
+        public string U_AspectDescription { get { return Get<string>(); } set { Set(value); } }
+        public string U_AspectClassCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_AspectClassDescription { get { return Get<string>(); } set { Set(value); } }
+        public string U_MethodCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MethodDescription { get { return Get<string>(); } set { Set(value); } }
+        public string U_MethodClassCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MethodClassDescription { get { return Get<string>(); } set { Set(value); } }
+        public double U_NominalValue { get { return Get<double>(); } set { Set(value); } }
+        public string U_Uom { get { return Get<string>(); } set { Set(value); } }
+        public double U_MinExtreme { get { return Get<double>(); } set { Set(value); } }
+        public double U_MinCritical { get { return Get<double>(); } set { Set(value); } }
+        public double U_MinPreventive { get { return Get<double>(); } set { Set(value); } }
+        public string U_MinStdWO { get { return Get<string>(); } set { Set(value); } }
+        public string U_MinPrevWO { get { return Get<string>(); } set { Set(value); } }
+        public string U_MinExtremeWO { get { return Get<string>(); } set { Set(value); } }
+        public double U_MaxExtreme { get { return Get<double>(); } set { Set(value); } }
+        public double U_MaxCritical { get { return Get<double>(); } set { Set(value); } }
+        public double U_MaxPreventive { get { return Get<double>(); } set { Set(value); } }
+        public string U_MaxStdWO { get { return Get<string>(); } set { Set(value); } }
+        public string U_MaxPrevWO { get { return Get<string>(); } set { Set(value); } }
+        public string U_MaxExtremeWO { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public class MaintainableItemAspectPoints : ChildBeans<IMaintainableItemAspectPoints>, IMaintainableItemAspectPoints
+    {
+        public MaintainableItemAspectPoints(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_MIT6"; }
+        }
+
+    }
+
+    public class MaintainableItemConditions : ChildBeans<IMaintainableItemConditions>, IMaintainableItemConditions
+    {
+        public MaintainableItemConditions(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_MIT7"; }
+        }
+
+        public string U_PointType { get { return Get<string>(); } set { Set(value); } }
+        public string U_PointTypeDescription { get { return Get<string>(); } set { Set(value); } }
+        public string U_Aspect { get { return Get<string>(); } set { Set(value); } }
+        public string U_AspectDescription { get { return Get<string>(); } set { Set(value); } }
+        public string U_Condition { get { return Get<string>(); } set { Set(value); } }
+        public string U_ConditionDescription { get { return Get<string>(); } set { Set(value); } }
+        public string U_ConditionClass { get { return Get<string>(); } set { Set(value); } }
+    }
+}

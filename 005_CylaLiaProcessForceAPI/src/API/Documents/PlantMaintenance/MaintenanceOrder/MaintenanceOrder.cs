@@ -1,0 +1,381 @@
+using System;
+using System.Collections.Generic;
+using CylaLia.ProcessForce.API.Core;
+
+namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
+{
+    [UDOObject(ObjectTypes.MaintenanceOrder, ObjectTypes.otProdMaintenanceOrder, ObjectTypes.ptk_MaintenanceOrder, ObjectTypes.maintenanceOrder, ObjectTypes.MaintOrder, ObjectTypes.U_PMMaintenanceOrder, ObjectTypes.AssetMaintenanceOrder)]
+    public class MaintenanceOrder : UDOBean, IMaintenanceOrder
+    {
+        private readonly MaintenanceOrderTasks tasks;
+        private readonly MaintenanceOrderChecklists checklists;
+        private readonly MaintenanceOrderMaterials materials;
+        private readonly MaintenanceOrderTools tools;
+        private readonly MaintenanceOrderAttachments attachments;
+        private readonly MaintenanceOrderActivities activities;
+        private readonly MaintenanceOrderDocuments documents;
+        private readonly MaintenanceOrderRouteMaintenanceOrders routeMaintenanceOrders;
+        private readonly MaintenanceOrderRouteTasks routeTasks;
+        private readonly MaintenanceOrderRouteChecklists routeChecklists;
+        private readonly MaintenanceOrderRouteMaterials routeMaterials;
+        private readonly MaintenanceOrderRouteTools routeTools;
+
+        public MaintenanceOrder(string token) : base(token)
+        {
+            tasks = RegisterChild(new MaintenanceOrderTasks(this), "Tasks");
+            checklists = RegisterChild(new MaintenanceOrderChecklists(this), "Checklists");
+            materials = RegisterChild(new MaintenanceOrderMaterials(this), "Materials");
+            tools = RegisterChild(new MaintenanceOrderTools(this), "Tools");
+            attachments = RegisterChild(new MaintenanceOrderAttachments(this), "Attachments");
+            activities = RegisterChild(new MaintenanceOrderActivities(this), "Activities");
+            documents = RegisterChild(new MaintenanceOrderDocuments(this), "Documents");
+            routeMaintenanceOrders = RegisterChild(new MaintenanceOrderRouteMaintenanceOrders(this), "RouteMaintenanceOrders");
+            routeTasks = RegisterChild(new MaintenanceOrderRouteTasks(this), "RouteTasks");
+            routeChecklists = RegisterChild(new MaintenanceOrderRouteChecklists(this), "RouteChecklists");
+            routeMaterials = RegisterChild(new MaintenanceOrderRouteMaterials(this), "RouteMaterials");
+            routeTools = RegisterChild(new MaintenanceOrderRouteTools(this), "RouteTools");
+        }
+
+        public override string UDOCode
+        {
+            get { return "DORBEFEN_MainOrd"; }
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_OMTR"; }
+        }
+
+        public override string KeyName
+        {
+            get { return "DocEntry"; }
+        }
+
+        public int DocEntry { get { return Get<int>(); } set { Set(value); } }
+        public int DocNum { get { return Get<int>(); } set { Set(value); } }
+        public int Series { get { return Get<int>(); } set { Set(value); } }
+
+        public IMaintenanceOrderTasks Tasks
+        {
+            get { return tasks; }
+        }
+
+        public IMaintenanceOrderChecklists Checklists
+        {
+            get { return checklists; }
+        }
+
+        public IMaintenanceOrderMaterials Materials
+        {
+            get { return materials; }
+        }
+
+        public IMaintenanceOrderTools Tools
+        {
+            get { return tools; }
+        }
+
+        public IMaintenanceOrderAttachments Attachments
+        {
+            get { return attachments; }
+        }
+
+        public IMaintenanceOrderActivities Activities
+        {
+            get { return activities; }
+        }
+
+        public IMaintenanceOrderDocuments Documents
+        {
+            get { return documents; }
+        }
+
+        public IMaintenanceOrderRouteMaintenanceOrders RouteMaintenanceOrders
+        {
+            get { return routeMaintenanceOrders; }
+        }
+
+        public IMaintenanceOrderRouteTasks RouteTasks
+        {
+            get { return routeTasks; }
+        }
+
+        public IMaintenanceOrderRouteChecklists RouteChecklists
+        {
+            get { return routeChecklists; }
+        }
+
+        public IMaintenanceOrderRouteMaterials RouteMaterials
+        {
+            get { return routeMaterials; }
+        }
+
+        public IMaintenanceOrderRouteTools RouteTools
+        {
+            get { return routeTools; }
+        }
+    }
+
+    public class MaintenanceOrderTasks : ChildBeans<IMaintenanceOrderTasks>, IMaintenanceOrderTasks
+    {
+        public MaintenanceOrderTasks(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_MTR1"; }
+        }
+
+    }
+
+    public class MaintenanceOrderChecklists : ChildBeans<IMaintenanceOrderChecklists>, IMaintenanceOrderChecklists
+    {
+        public MaintenanceOrderChecklists(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_MTR2"; }
+        }
+
+    }
+
+    public class MaintenanceOrderMaterials : ChildBeans<IMaintenanceOrderMaterials>, IMaintenanceOrderMaterials
+    {
+        public MaintenanceOrderMaterials(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_MTR3"; }
+        }
+
+        public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_ItemName { get { return Get<string>(); } set { Set(value); } }
+        public string U_RevisionCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MICode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MIName { get { return Get<string>(); } set { Set(value); } }
+        public string U_SerialNo { get { return Get<string>(); } set { Set(value); } }
+        public string U_EquipmentCard { get { return Get<string>(); } set { Set(value); } }
+        public double U_Quantity { get { return Get<double>(); } set { Set(value); } }
+        public double U_ActualQty { get { return Get<double>(); } set { Set(value); } }
+        public string U_UoM { get { return Get<string>(); } set { Set(value); } }
+        public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_IssueType { get { return Get<string>(); } set { Set(value); } }
+        public double U_Hours { get { return Get<double>(); } set { Set(value); } }
+        public double U_TotalHours { get { return Get<double>(); } set { Set(value); } }
+        public string U_Safety { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public class MaintenanceOrderTools : ChildBeans<IMaintenanceOrderTools>, IMaintenanceOrderTools
+    {
+        public MaintenanceOrderTools(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_MTR4"; }
+        }
+
+        public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_ItemName { get { return Get<string>(); } set { Set(value); } }
+        public string U_RevisionCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MICode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MIName { get { return Get<string>(); } set { Set(value); } }
+        public string U_SerialNo { get { return Get<string>(); } set { Set(value); } }
+        public string U_EquipmentCard { get { return Get<string>(); } set { Set(value); } }
+        public string U_Description { get { return Get<string>(); } set { Set(value); } }
+        public double U_Quantity { get { return Get<double>(); } set { Set(value); } }
+        public string U_UoM { get { return Get<string>(); } set { Set(value); } }
+        public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_IssueType { get { return Get<string>(); } set { Set(value); } }
+        public double U_Hours { get { return Get<double>(); } set { Set(value); } }
+        public double U_TotalHours { get { return Get<double>(); } set { Set(value); } }
+        public string U_MO { get { return Get<string>(); } set { Set(value); } }
+        public int U_Duration { get { return Get<int>(); } set { Set(value); } }
+        public string U_Safety { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public class MaintenanceOrderAttachments : ChildBeans<IMaintenanceOrderAttachments>, IMaintenanceOrderAttachments
+    {
+        public MaintenanceOrderAttachments(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_MTR5"; }
+        }
+
+        public string U_FullPath { get { return Get<string>(); } set { Set(value); } }
+        public string U_Path { get { return Get<string>(); } set { Set(value); } }
+        public string U_FileName { get { return Get<string>(); } set { Set(value); } }
+        public DateTime U_AttDate { get { return Get<DateTime>(); } set { Set(value); } }
+    }
+
+    public class MaintenanceOrderActivities : ChildBeans<IMaintenanceOrderActivities>, IMaintenanceOrderActivities
+    {
+        public MaintenanceOrderActivities(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_MTR6"; }
+        }
+
+        public string U_CardCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_Priority { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public class MaintenanceOrderDocuments : ChildBeans<IMaintenanceOrderDocuments>, IMaintenanceOrderDocuments
+    {
+        public MaintenanceOrderDocuments(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_MTR7"; }
+        }
+
+    }
+
+    public class MaintenanceOrderRouteMaintenanceOrders : ChildBeans<IMaintenanceOrderRouteMaintenanceOrders>, IMaintenanceOrderRouteMaintenanceOrders
+    {
+        public MaintenanceOrderRouteMaintenanceOrders(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_MTR8"; }
+        }
+
+    }
+
+    public class MaintenanceOrderRouteTasks : ChildBeans<IMaintenanceOrderRouteTasks>, IMaintenanceOrderRouteTasks
+    {
+        public MaintenanceOrderRouteTasks(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_MTR9"; }
+        }
+
+        public int U_MainOrderLineNo { get { return Get<int>(); } set { Set(value); } }
+        public int U_Sequence { get { return Get<int>(); } set { Set(value); } }
+        public string U_TaskCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_TaskName { get { return Get<string>(); } set { Set(value); } }
+        public string U_Trade { get { return Get<string>(); } set { Set(value); } }
+        public int U_EstimatedDuration { get { return Get<int>(); } set { Set(value); } }
+        public int U_PeopleRequired { get { return Get<int>(); } set { Set(value); } }
+        public string U_Done { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public class MaintenanceOrderRouteChecklists : ChildBeans<IMaintenanceOrderRouteChecklists>, IMaintenanceOrderRouteChecklists
+    {
+        public MaintenanceOrderRouteChecklists(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_MTR10"; }
+        }
+
+        public int U_RouteTaskLineNum { get { return Get<int>(); } set { Set(value); } }
+        public int U_Sequence { get { return Get<int>(); } set { Set(value); } }
+        public string U_CheckCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_CheckScope { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType U_Type { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType>(); } set { Set(value); } }
+        public string U_RequiredEntry { get { return Get<string>(); } set { Set(value); } }
+        public string U_Done { get { return Get<string>(); } set { Set(value); } }
+        public string U_MeterType { get { return Get<string>(); } set { Set(value); } }
+        public string U_ReadingDocNo { get { return Get<string>(); } set { Set(value); } }
+        public string U_Findings { get { return Get<string>(); } set { Set(value); } }
+        public string U_MICode { get { return Get<string>(); } set { Set(value); } }
+        public string U_FollowUp { get { return Get<string>(); } set { Set(value); } }
+        public string U_MemoFollowUp { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource U_SourceFollowUp { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+        public string U_Aspect { get { return Get<string>(); } set { Set(value); } }
+        public string U_AspectDescription { get { return Get<string>(); } set { Set(value); } }
+        public string U_PointType { get { return Get<string>(); } set { Set(value); } }
+        public string U_PointTypeDescription { get { return Get<string>(); } set { Set(value); } }
+        public string U_MethodCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_Condition { get { return Get<string>(); } set { Set(value); } }
+        public string U_TemplateMO { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus U_MainOrderStatus { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus>(); } set { Set(value); } }
+        public string U_MainOrderPriority { get { return Get<string>(); } set { Set(value); } }
+        public string U_MainOrderDocument { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public class MaintenanceOrderRouteMaterials : ChildBeans<IMaintenanceOrderRouteMaterials>, IMaintenanceOrderRouteMaterials
+    {
+        public MaintenanceOrderRouteMaterials(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_MTR11"; }
+        }
+
+        public int U_MainOrderLineNo { get { return Get<int>(); } set { Set(value); } }
+        public string U_MaterialListCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MaterialListDesc { get { return Get<string>(); } set { Set(value); } }
+        public string U_MaterialListClass { get { return Get<string>(); } set { Set(value); } }
+        public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_ItemName { get { return Get<string>(); } set { Set(value); } }
+        public string U_RevisionCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MICode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MIName { get { return Get<string>(); } set { Set(value); } }
+        public string U_SerialNo { get { return Get<string>(); } set { Set(value); } }
+        public string U_EquipmentCard { get { return Get<string>(); } set { Set(value); } }
+        public double U_Quantity { get { return Get<double>(); } set { Set(value); } }
+        public string U_UoM { get { return Get<string>(); } set { Set(value); } }
+        public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_IssueType { get { return Get<string>(); } set { Set(value); } }
+        public double U_Hours { get { return Get<double>(); } set { Set(value); } }
+        public double U_TotalHours { get { return Get<double>(); } set { Set(value); } }
+        public string U_Safety { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public class MaintenanceOrderRouteTools : ChildBeans<IMaintenanceOrderRouteTools>, IMaintenanceOrderRouteTools
+    {
+        public MaintenanceOrderRouteTools(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_MTR12"; }
+        }
+
+        public int U_MainOrderLineNo { get { return Get<int>(); } set { Set(value); } }
+        public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_ItemName { get { return Get<string>(); } set { Set(value); } }
+        public string U_RevisionCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MICode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MIName { get { return Get<string>(); } set { Set(value); } }
+        public string U_SerialNo { get { return Get<string>(); } set { Set(value); } }
+        public string U_EquipmentCard { get { return Get<string>(); } set { Set(value); } }
+        public string U_Description { get { return Get<string>(); } set { Set(value); } }
+        public double U_Quantity { get { return Get<double>(); } set { Set(value); } }
+        public string U_UoM { get { return Get<string>(); } set { Set(value); } }
+        public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_IssueType { get { return Get<string>(); } set { Set(value); } }
+        public double U_Hours { get { return Get<double>(); } set { Set(value); } }
+        public double U_TotalHours { get { return Get<double>(); } set { Set(value); } }
+        public string U_MO { get { return Get<string>(); } set { Set(value); } }
+        public int U_Duration { get { return Get<int>(); } set { Set(value); } }
+        public string U_Safety { get { return Get<string>(); } set { Set(value); } }
+    }
+}

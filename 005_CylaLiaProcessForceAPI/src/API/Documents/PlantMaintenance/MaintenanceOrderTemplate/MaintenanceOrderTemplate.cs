@@ -1,0 +1,346 @@
+using System;
+using System.Collections.Generic;
+using CylaLia.ProcessForce.API.Core;
+
+namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTemplate
+{
+    [UDOObject(ObjectTypes.MaintenanceOrderTemplate, ObjectTypes.Document_MaintenanceOrderTemplate, ObjectTypes.ODN_TemplateMO, ObjectTypes.otMaintenanceOrderTemplate, ObjectTypes.PF_MaintenanceOrderTemplate, ObjectTypes.TemplateMaintenanceOrder, ObjectTypes.AssetMaintenanceOrderTemplate)]
+    public class MaintenanceOrderTemplate : UDOBean, IMaintenanceOrderTemplate
+    {
+        private readonly MaintenanceOrderTemplateTasks tasks;
+        private readonly MaintenanceOrderTemplateChecklists checklists;
+        private readonly MaintenanceOrderTemplateMaterials materials;
+        private readonly MaintenanceOrderTemplateTools tools;
+        private readonly MaintenanceOrderTemplateAttachments attachments;
+        private readonly MaintenanceOrderTemplateRouteTemplates routeTemplates;
+        private readonly MaintenanceOrderTemplateRouteTasks routeTasks;
+        private readonly MaintenanceOrderTemplateRouteChecklists routeChecklists;
+        private readonly MaintenanceOrderTemplateRouteMaterials routeMaterials;
+        private readonly MaintenanceOrderTemplateRouteTools routeTools;
+
+        public MaintenanceOrderTemplate(string token) : base(token)
+        {
+            tasks = RegisterChild(new MaintenanceOrderTemplateTasks(this), "Tasks");
+            checklists = RegisterChild(new MaintenanceOrderTemplateChecklists(this), "Checklists");
+            materials = RegisterChild(new MaintenanceOrderTemplateMaterials(this), "Materials");
+            tools = RegisterChild(new MaintenanceOrderTemplateTools(this), "Tools");
+            attachments = RegisterChild(new MaintenanceOrderTemplateAttachments(this), "Attachments");
+            routeTemplates = RegisterChild(new MaintenanceOrderTemplateRouteTemplates(this), "RouteTemplates");
+            routeTasks = RegisterChild(new MaintenanceOrderTemplateRouteTasks(this), "RouteTasks");
+            routeChecklists = RegisterChild(new MaintenanceOrderTemplateRouteChecklists(this), "RouteChecklists");
+            routeMaterials = RegisterChild(new MaintenanceOrderTemplateRouteMaterials(this), "RouteMaterials");
+            routeTools = RegisterChild(new MaintenanceOrderTemplateRouteTools(this), "RouteTools");
+        }
+
+        public override string UDOCode
+        {
+            get { return "DORBEFEN_MainOrdTmp"; }
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_OMOT"; }
+        }
+
+        public string Code { get { return Get<string>(); } set { Set(value); } }
+        public string Name { get { return Get<string>(); } set { Set(value); } }
+
+        public IMaintenanceOrderTemplateTasks Tasks
+        {
+            get { return tasks; }
+        }
+
+        public IMaintenanceOrderTemplateChecklists Checklists
+        {
+            get { return checklists; }
+        }
+
+        public IMaintenanceOrderTemplateMaterials Materials
+        {
+            get { return materials; }
+        }
+
+        public IMaintenanceOrderTemplateTools Tools
+        {
+            get { return tools; }
+        }
+
+        public IMaintenanceOrderTemplateAttachments Attachments
+        {
+            get { return attachments; }
+        }
+
+        public IMaintenanceOrderTemplateRouteTemplates RouteTemplates
+        {
+            get { return routeTemplates; }
+        }
+
+        public IMaintenanceOrderTemplateRouteTasks RouteTasks
+        {
+            get { return routeTasks; }
+        }
+
+        public IMaintenanceOrderTemplateRouteChecklists RouteChecklists
+        {
+            get { return routeChecklists; }
+        }
+
+        public IMaintenanceOrderTemplateRouteMaterials RouteMaterials
+        {
+            get { return routeMaterials; }
+        }
+
+        public IMaintenanceOrderTemplateRouteTools RouteTools
+        {
+            get { return routeTools; }
+        }
+    }
+
+    public class MaintenanceOrderTemplateTasks : ChildBeans<IMaintenanceOrderTemplateTasks>, IMaintenanceOrderTemplateTasks
+    {
+        public MaintenanceOrderTemplateTasks(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_MOT1"; }
+        }
+
+    }
+
+    public class MaintenanceOrderTemplateChecklists : ChildBeans<IMaintenanceOrderTemplateChecklists>, IMaintenanceOrderTemplateChecklists
+    {
+        public MaintenanceOrderTemplateChecklists(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_MOT2"; }
+        }
+
+    }
+
+    public class MaintenanceOrderTemplateMaterials : ChildBeans<IMaintenanceOrderTemplateMaterials>, IMaintenanceOrderTemplateMaterials
+    {
+        public MaintenanceOrderTemplateMaterials(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_MOT3"; }
+        }
+
+        public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_ItemName { get { return Get<string>(); } set { Set(value); } }
+        public string U_RevisionCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MICode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MIName { get { return Get<string>(); } set { Set(value); } }
+        public string U_SerialNo { get { return Get<string>(); } set { Set(value); } }
+        public string U_EquipmentCard { get { return Get<string>(); } set { Set(value); } }
+        public double U_Quantity { get { return Get<double>(); } set { Set(value); } }
+        public string U_UoM { get { return Get<string>(); } set { Set(value); } }
+        public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_IssueType { get { return Get<string>(); } set { Set(value); } }
+        public double U_Hours { get { return Get<double>(); } set { Set(value); } }
+        public double U_TotalHours { get { return Get<double>(); } set { Set(value); } }
+        public string U_Safety { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public class MaintenanceOrderTemplateTools : ChildBeans<IMaintenanceOrderTemplateTools>, IMaintenanceOrderTemplateTools
+    {
+        public MaintenanceOrderTemplateTools(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_MOT4"; }
+        }
+
+        public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_ItemName { get { return Get<string>(); } set { Set(value); } }
+        public string U_RevisionCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MICode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MIName { get { return Get<string>(); } set { Set(value); } }
+        public string U_SerialNo { get { return Get<string>(); } set { Set(value); } }
+        public string U_EquipmentCard { get { return Get<string>(); } set { Set(value); } }
+        public string U_Description { get { return Get<string>(); } set { Set(value); } }
+        public double U_Quantity { get { return Get<double>(); } set { Set(value); } }
+        public string U_UoM { get { return Get<string>(); } set { Set(value); } }
+        public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_IssueType { get { return Get<string>(); } set { Set(value); } }
+        public double U_Hours { get { return Get<double>(); } set { Set(value); } }
+        public double U_TotalHours { get { return Get<double>(); } set { Set(value); } }
+        public string U_MO { get { return Get<string>(); } set { Set(value); } }
+        public int U_Duration { get { return Get<int>(); } set { Set(value); } }
+        public string U_Safety { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public class MaintenanceOrderTemplateAttachments : ChildBeans<IMaintenanceOrderTemplateAttachments>, IMaintenanceOrderTemplateAttachments
+    {
+        public MaintenanceOrderTemplateAttachments(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_MOT5"; }
+        }
+
+        public string U_Path { get { return Get<string>(); } set { Set(value); } }
+        public string U_FileName { get { return Get<string>(); } set { Set(value); } }
+        public DateTime U_AttDate { get { return Get<DateTime>(); } set { Set(value); } }
+    }
+
+    public class MaintenanceOrderTemplateRouteTemplates : ChildBeans<IMaintenanceOrderTemplateRouteTemplates>, IMaintenanceOrderTemplateRouteTemplates
+    {
+        public MaintenanceOrderTemplateRouteTemplates(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_MOT6"; }
+        }
+
+        public int U_Sequence { get { return Get<int>(); } set { Set(value); } }
+        public string U_TemplateCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_JobScope { get { return Get<string>(); } set { Set(value); } }
+        public string U_MOType { get { return Get<string>(); } set { Set(value); } }
+        public string U_MICode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MIName { get { return Get<string>(); } set { Set(value); } }
+        public string U_ProblemCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MIClassCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MICategoryCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_Description { get { return Get<string>(); } set { Set(value); } }
+        public string U_MIExclude { get { return Get<string>(); } set { Set(value); } }
+        public string U_Dependent { get { return Get<string>(); } set { Set(value); } }
+        public string U_HasAdvRelation { get { return Get<string>(); } set { Set(value); } }
+        public string U_AdvRelationType { get { return Get<string>(); } set { Set(value); } }
+        public int U_Duration { get { return Get<int>(); } set { Set(value); } }
+        public int U_HoursPerDay { get { return Get<int>(); } set { Set(value); } }
+        public string U_MOPriority { get { return Get<string>(); } set { Set(value); } }
+        public string U_MOClassCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MOCategoryCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_ParentMO { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public class MaintenanceOrderTemplateRouteTasks : ChildBeans<IMaintenanceOrderTemplateRouteTasks>, IMaintenanceOrderTemplateRouteTasks
+    {
+        public MaintenanceOrderTemplateRouteTasks(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_MOT7"; }
+        }
+
+        public int U_Sequence { get { return Get<int>(); } set { Set(value); } }
+        public int U_TemplateLineNo { get { return Get<int>(); } set { Set(value); } }
+        public string U_TaskCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_TaskName { get { return Get<string>(); } set { Set(value); } }
+        public string U_Trade { get { return Get<string>(); } set { Set(value); } }
+        public int U_EstimatedDuration { get { return Get<int>(); } set { Set(value); } }
+        public int U_PeopleRequired { get { return Get<int>(); } set { Set(value); } }
+    }
+
+    public class MaintenanceOrderTemplateRouteChecklists : ChildBeans<IMaintenanceOrderTemplateRouteChecklists>, IMaintenanceOrderTemplateRouteChecklists
+    {
+        public MaintenanceOrderTemplateRouteChecklists(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_MOT8"; }
+        }
+
+        public int U_Sequence { get { return Get<int>(); } set { Set(value); } }
+        public int U_RouteTaskLineNum { get { return Get<int>(); } set { Set(value); } }
+        public string U_CheckCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_CheckScope { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType U_Type { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType>(); } set { Set(value); } }
+        public string U_RequiredEntry { get { return Get<string>(); } set { Set(value); } }
+        public string U_Done { get { return Get<string>(); } set { Set(value); } }
+        public string U_MeterType { get { return Get<string>(); } set { Set(value); } }
+        public string U_Findings { get { return Get<string>(); } set { Set(value); } }
+        public string U_MICode { get { return Get<string>(); } set { Set(value); } }
+        public string U_FollowUp { get { return Get<string>(); } set { Set(value); } }
+        public string U_MemoFollowUp { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource U_SourceFollowUp { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+        public string U_Aspect { get { return Get<string>(); } set { Set(value); } }
+        public string U_AspectDescription { get { return Get<string>(); } set { Set(value); } }
+        public string U_PointType { get { return Get<string>(); } set { Set(value); } }
+        public string U_PointTypeDescription { get { return Get<string>(); } set { Set(value); } }
+        public string U_TemplateMO { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus U_MainOrderStatus { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus>(); } set { Set(value); } }
+        public string U_MainOrderPriority { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public class MaintenanceOrderTemplateRouteMaterials : ChildBeans<IMaintenanceOrderTemplateRouteMaterials>, IMaintenanceOrderTemplateRouteMaterials
+    {
+        public MaintenanceOrderTemplateRouteMaterials(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_MOT9"; }
+        }
+
+        public int U_TemplateLineNo { get { return Get<int>(); } set { Set(value); } }
+        public string U_MaterialListCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MaterialListDesc { get { return Get<string>(); } set { Set(value); } }
+        public string U_MaterialListClass { get { return Get<string>(); } set { Set(value); } }
+        public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_ItemName { get { return Get<string>(); } set { Set(value); } }
+        public string U_RevisionCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MICode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MIName { get { return Get<string>(); } set { Set(value); } }
+        public string U_SerialNo { get { return Get<string>(); } set { Set(value); } }
+        public string U_EquipmentCard { get { return Get<string>(); } set { Set(value); } }
+        public double U_Quantity { get { return Get<double>(); } set { Set(value); } }
+        public string U_UoM { get { return Get<string>(); } set { Set(value); } }
+        public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_IssueType { get { return Get<string>(); } set { Set(value); } }
+        public double U_Hours { get { return Get<double>(); } set { Set(value); } }
+        public double U_TotalHours { get { return Get<double>(); } set { Set(value); } }
+        public string U_Safety { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public class MaintenanceOrderTemplateRouteTools : ChildBeans<IMaintenanceOrderTemplateRouteTools>, IMaintenanceOrderTemplateRouteTools
+    {
+        public MaintenanceOrderTemplateRouteTools(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_MOT10"; }
+        }
+
+        public int U_TemplateLineNo { get { return Get<int>(); } set { Set(value); } }
+        public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_ItemName { get { return Get<string>(); } set { Set(value); } }
+        public string U_RevisionCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MICode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MIName { get { return Get<string>(); } set { Set(value); } }
+        public string U_SerialNo { get { return Get<string>(); } set { Set(value); } }
+        public string U_EquipmentCard { get { return Get<string>(); } set { Set(value); } }
+        public string U_Description { get { return Get<string>(); } set { Set(value); } }
+        public double U_Quantity { get { return Get<double>(); } set { Set(value); } }
+        public string U_UoM { get { return Get<string>(); } set { Set(value); } }
+        public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_IssueType { get { return Get<string>(); } set { Set(value); } }
+        public double U_Hours { get { return Get<double>(); } set { Set(value); } }
+        public double U_TotalHours { get { return Get<double>(); } set { Set(value); } }
+        public string U_MO { get { return Get<string>(); } set { Set(value); } }
+        public int U_Duration { get { return Get<int>(); } set { Set(value); } }
+        public string U_Safety { get { return Get<string>(); } set { Set(value); } }
+    }
+}

@@ -1,0 +1,52 @@
+using CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common;
+using CylaLia.ProcessForce.API.Enumerators;
+
+namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading
+{
+    /// <summary>How a meter reading is entered (U_EntryType).</summary>
+    public enum EntryType
+    {
+        Reading,
+        Diff,
+        Manual,
+        Physical,
+        PhysicalMeterDisconnection,
+        AC,
+        Kilometers,
+    }
+
+    /// <summary>The screen a meter reading was created from (U_CreatedFromType).</summary>
+    public enum CreatedFromType
+    {
+        MaintainableItem,
+        MaintainableItem2,
+        MaintainableItemEffMeterConnection,
+        ReadingDocument_MOChecklist,
+        PrintWorkOrder,
+    }
+
+    /// <summary>What a new meter reading is opened with.</summary>
+    public class MeterReadingData
+    {
+        public string MiCode { get; set; }
+        public string MeterType { get; set; }
+        public string PhysicalMICode { get; set; }
+        public string MeterUnit { get; set; }
+        public CreatedFromType CreatedFrom { get; set; }
+        public EntryType EntryType { get; set; }
+        public YesNoType IsCorrection { get; set; }
+        public string Remarks { get; set; }
+        public bool IsOk { get; set; }
+        public int RowNumber { get; set; }
+        public bool IsConnectionDisconnection { get; set; }
+        public int MoDocEntry { get; set; }
+        public int ChecklistLineNum { get; set; }
+        public string CheckpointCode { get; set; }
+        public string CheckScope { get; set; }
+        public string Done { get; set; }
+        public string RequiredEntry { get; set; }
+        public string FollowUp { get; set; }
+        public FollowUpSource SourceFollowUp { get; set; }
+        public int ReadingDocEntry { get; set; }
+    }
+}

@@ -1,0 +1,104 @@
+using System;
+using System.Collections.Generic;
+using CylaLia.ProcessForce.API.Core;
+
+namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Task
+{
+    [UDOObject(ObjectTypes.Task, ObjectTypes.UDO_F_DORBEFEN_Task_D)]
+    public class Task : UDOBean, ITask
+    {
+        private readonly TaskChecklists checklists;
+        private readonly TaskAttachments attachments;
+
+        public Task(string token) : base(token)
+        {
+            checklists = RegisterChild(new TaskChecklists(this), "Checklists");
+            attachments = RegisterChild(new TaskAttachments(this), "Attachments");
+        }
+
+        public override string UDOCode
+        {
+            get { return "DORBEFEN_Task"; }
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_OTSK"; }
+        }
+
+        public string Code { get { return Get<string>(); } set { Set(value); } }
+        public string Name { get { return Get<string>(); } set { Set(value); } }
+        public string U_Description { get { return Get<string>(); } set { Set(value); } }
+        public string U_Class { get { return Get<string>(); } set { Set(value); } }
+        public string U_Trade { get { return Get<string>(); } set { Set(value); } }
+        public int U_EstimatedDuration { get { return Get<int>(); } set { Set(value); } }
+        public int U_PeopleRequired { get { return Get<int>(); } set { Set(value); } }
+        public string U_OutOfService { get { return Get<string>(); } set { Set(value); } }
+        public string U_Language { get { return Get<string>(); } set { Set(value); } }
+        public string U_PrintWithDocument { get { return Get<string>(); } set { Set(value); } }
+        public string U_Instructions { get { return Get<string>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+
+        public ITaskChecklists Checklists
+        {
+            get { return checklists; }
+        }
+
+        public ITaskAttachments Attachments
+        {
+            get { return attachments; }
+        }
+    }
+
+    public class TaskChecklists : ChildBeans<ITaskChecklists>, ITaskChecklists
+    {
+        public TaskChecklists(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_TSK1"; }
+        }
+
+        public int U_Sequence { get { return Get<int>(); } set { Set(value); } }
+        public string U_CheckCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_CheckScope { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType U_Type { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType>(); } set { Set(value); } }
+        public string U_RequiredEntry { get { return Get<string>(); } set { Set(value); } }
+        public string U_Done { get { return Get<string>(); } set { Set(value); } }
+        public string U_MeterType { get { return Get<string>(); } set { Set(value); } }
+        public string U_Findings { get { return Get<string>(); } set { Set(value); } }
+        public string U_MICode { get { return Get<string>(); } set { Set(value); } }
+        public string U_FollowUp { get { return Get<string>(); } set { Set(value); } }
+        public string U_MemoFollowUp { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource U_SourceFollowUp { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+        public string U_Aspect { get { return Get<string>(); } set { Set(value); } }
+        public string U_AspectDescription { get { return Get<string>(); } set { Set(value); } }
+        public string U_PointType { get { return Get<string>(); } set { Set(value); } }
+        public string U_PointTypeDescription { get { return Get<string>(); } set { Set(value); } }
+        public string U_TemplateMainOrder { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus U_MainOrderStatus { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus>(); } set { Set(value); } }
+        public string U_MainOrderPriority { get { return Get<string>(); } set { Set(value); } }
+        public string U_UpdatedBy { get { return Get<string>(); } set { Set(value); } }
+        public DateTime U_UpdateDate { get { return Get<DateTime>(); } set { Set(value); } }
+    }
+
+    public class TaskAttachments : ChildBeans<ITaskAttachments>, ITaskAttachments
+    {
+        public TaskAttachments(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_TSK4"; }
+        }
+
+        public string U_FullPath { get { return Get<string>(); } set { Set(value); } }
+        public string U_Path { get { return Get<string>(); } set { Set(value); } }
+        public string U_FileName { get { return Get<string>(); } set { Set(value); } }
+        public DateTime U_AttDate { get { return Get<DateTime>(); } set { Set(value); } }
+    }
+}

@@ -1,0 +1,49 @@
+using System;
+using System.Collections.Generic;
+using CylaLia.ProcessForce.API.Core;
+
+namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.TemplateCheckpoint
+{
+    [UDOObject(ObjectTypes.TemplateCheckpoint)]
+    public class TemplateCheckpoint : UDOBean, ITemplateCheckpoint
+    {
+
+        public TemplateCheckpoint(string token) : base(token)
+        {
+        }
+
+        public override string UDOCode
+        {
+            get { return "DORBEFEN_TempCheck"; }
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_OTCH"; }
+        }
+
+        public string Code { get { return Get<string>(); } set { Set(value); } }
+        public string Name { get { return Get<string>(); } set { Set(value); } }
+        public string U_CheckScope { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType U_Type { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType>(); } set { Set(value); } }
+        public string U_MIClass { get { return Get<string>(); } set { Set(value); } }
+        public string U_MICategory { get { return Get<string>(); } set { Set(value); } }
+        public string U_MICode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MIName { get { return Get<string>(); } set { Set(value); } }
+        public string U_MeterType { get { return Get<string>(); } set { Set(value); } }
+        public string U_Aspect { get { return Get<string>(); } set { Set(value); } }
+        public string U_AspectDescription { get { return Get<string>(); } set { Set(value); } }
+        public string U_PointType { get { return Get<string>(); } set { Set(value); } }
+        public string U_PointTypeDescription { get { return Get<string>(); } set { Set(value); } }
+        public string U_UoM { get { return Get<string>(); } set { Set(value); } }
+        public string U_RequiredEntry { get { return Get<string>(); } set { Set(value); } }
+        public string U_Done { get { return Get<string>(); } set { Set(value); } }
+        public string U_FollowUp { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource U_SourceFollowUp { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource>(); } set { Set(value); } }
+        public string U_TemplateMainOrder { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus U_MainOrderStatus { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus>(); } set { Set(value); } }
+        public string U_MainOrderPriority { get { return Get<string>(); } set { Set(value); } }
+        public string U_Memo { get { return Get<string>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+    }
+}
