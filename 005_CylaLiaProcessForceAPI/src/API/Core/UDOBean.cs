@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.API.Core
     /// classes named like their columns (U_xxx, Code, DocEntry ...) read and write the dictionary
     /// through Get/Set.
     /// </summary>
-    public abstract class UDOBean : IUDOBean
+    public abstract partial class UDOBean : IUDOBean
     {
         private FieldDictionary fieldDictionary;
         private UDFItems udfItems;

@@ -1,0 +1,221 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.API.Core
+{
+    /// <summary>The object's binding to its form (see UIUDOBean).</summary>
+    public abstract partial class UDOBean : UIUDOBean
+    {
+        public void LoadFromForm(Form form)
+        {
+            DBDataSource header = Source(form, TableName);
+            if (header != null && header.Size > 0)
+            {
+                ReadRecord(header, header.Offset, FieldDictionary);
+            }
+            foreach (ChildBeans child in childOrder)
+            {
+                ReadChild(form, child);
+            }
+        }
+
+        public void LoadFromForm(Form form, string childName)
+        {
+            ReadChild(form, Child(childName));
+        }
+
+        public void LoadToForm(Form form)
+        {
+            DBDataSource header = Source(form, TableName);
+            if (header != null)
+            {
+                if (header.Size == 0)
+                {
+                    header.InsertRecord(0);
+                }
+                WriteRecord(header, header.Offset, FieldDictionary);
+            }
+            foreach (ChildBeans child in childOrder)
+            {
+                WriteChild(form, child);
+            }
+        }
+
+        public void LoadToForm(Form form, string childName)
+        {
+            WriteChild(form, Child(childName));
+        }
+
+        public bool LoadToFormBeforeAdd(Form form)
+        {
+            return CheckAndShow(form);
+        }
+
+        public bool LoadToFormBeforeUpdate(Form form)
+        {
+            return CheckAndShow(form);
+        }
+
+        public virtual void LoadToFormAfterLoad(Form form)
+        {
+        }
+
+        public void LoadToFormWithDuplicate(Form form)
+        {
+            foreach (string numbering in new[] { KeyName, "DocEntry", "DocNum" })
+            {
+                if (FieldDictionary.ContainsKey(numbering))
+                {
+                    FieldDictionary[numbering].Load(null);
+                }
+            }
+            LoadToForm(form);
+        }
+
+        public virtual void AfterAdd(Form form)
+        {
+        }
+
+        public virtual void AfterUpdate(Form form)
+        {
+        }
+
+        public virtual void AfterDelete(Form form)
+        {
+        }
+
+        /// <summary>
+        /// The object's rules for a save; true when it may be saved. On false, ErrorDescription
+        /// says why. An object without rules of its own is always valid.
+        /// </summary>
+        protected virtual bool Validate()
+        {
+            return true;
+        }
+
+        private bool CheckAndShow(Form form)
+        {
+            ErrorDescription = null;
+            if (!Validate())
+            {
+                return false;
+            }
+            LoadToForm(form);
+            return true;
+        }
+
+        private ChildBeans Child(string childName)
+        {
+            ChildBeans child;
+            if (!childs.TryGetValue(childName, out child))
+            {
+                throw new ArgumentException(string.Format("{0} has no child table {1}.", UDOCode, childName), "childName");
+            }
+            return child;
+        }
+
+        private static DBDataSource Source(Form form, string tableName)
+        {
+            foreach (DBDataSource source in form.DataSources.DBDataSources)
+            {
+                if (string.Equals(source.TableName, "@" + tableName, StringComparison.OrdinalIgnoreCase))
+                {
+                    return source;
+                }
+            }
+            return null;
+        }
+
+        private static void ReadChild(Form form, ChildBeans child)
+        {
+            DBDataSource source = Source(form, child.TableName);
+            if (source == null)
+            {
+                return;
+            }
+            child.Clear();
+            for (int record = 0; record < source.Size; record++)
+            {
+                ChildBeans row = child.AppendRow(record);
+                ReadRecord(source, record, row.FieldDictionary);
+            }
+            child.ResetCurrentLine();
+        }
+
+        private static void WriteChild(Form form, ChildBeans child)
+        {
+            DBDataSource source = Source(form, child.TableName);
+            if (source == null)
+            {
+                return;
+            }
+            source.Clear();
+            int record = 0;
+            foreach (ChildBeans row in child.Rows)
+            {
+                source.InsertRecord(record);
+                WriteRecord(source, record, row.FieldDictionary);
+                record++;
+            }
+        }
+
+        private static void ReadRecord(DBDataSource source, int record, FieldDictionary fields)
+        {
+            var columns = Columns(source);
+            foreach (FieldInformation field in fields.GetFieldInformations.Where(p => columns.Contains(p.DatabasePropertyName)))
+            {
+                field.Value = FromText(source.GetValue(field.DatabasePropertyName, record), field.FieldType);
+            }
+        }
+
+        private static void WriteRecord(DBDataSource source, int record, FieldDictionary fields)
+        {
+            var columns = Columns(source);
+            foreach (FieldInformation field in fields.GetFieldInformations.Where(p => columns.Contains(p.DatabasePropertyName)))
+            {
+                source.SetValue(field.DatabasePropertyName, record, ToText(field.Value));
+            }
+        }
+
+        private static System.Collections.Generic.HashSet<string> Columns(DBDataSource source)
+        {
+            var columns = new System.Collections.Generic.HashSet<string>(StringComparer.OrdinalIgnoreCase);
+            for (int i = 0; i < source.Fields.Count; i++)
+            {
+                columns.Add(source.Fields.Item(i).Name);
+            }
+            return columns;
+        }
+
+        /// <summary>A data source value (dates as yyyyMMdd, numbers in invariant form) as the field's type.</summary>
+        private static object FromText(string text, Type fieldType)
+        {
+            Type target = Nullable.GetUnderlyingType(fieldType) ?? fieldType;
+            if (string.IsNullOrEmpty(text))
+            {
+                return target == typeof(string) || target == typeof(object) ? text : null;
+            }
+            if (target == typeof(DateTime))
+            {
+                return DateTime.ParseExact(text, "yyyyMMdd", CultureInfo.InvariantCulture);
+            }
+            return FieldValueConverter.ToFieldType(text, fieldType);
+        }
+
+        private static string ToText(object value)
+        {
+            value = FieldValueConverter.ToDatabase(value);
+            if (value == null)
+            {
+                return string.Empty;
+            }
+            if (value is DateTime)
+            {
+                return ((DateTime)value).ToString("yyyyMMdd", CultureInfo.InvariantCulture);
+            }
+            return Convert.ToString(value, CultureInfo.InvariantCulture);
+        }
+    }
+}

@@ -1,0 +1,39 @@
+using SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.API.Core
+{
+    /// <summary>
+    /// A UDO object bound to its form: read from and written to the form's DB data sources (the
+    /// header table and the child tables, named with their '@'), with the steps the form's data
+    /// events call around add, update, load and delete.
+    /// </summary>
+    public interface UIUDOBean
+    {
+        void LoadFromForm(Form form);
+
+        /// <summary>Reads only the named child table (its child name or table name) from the form.</summary>
+        void LoadFromForm(Form form, string childName);
+
+        void LoadToForm(Form form);
+
+        /// <summary>Writes only the named child table (its child name or table name) to the form.</summary>
+        void LoadToForm(Form form, string childName);
+
+        /// <summary>Checks the object before the form adds it; false (with ErrorDescription) cancels the add.</summary>
+        bool LoadToFormBeforeAdd(Form form);
+
+        /// <summary>Checks the object before the form updates it; false (with ErrorDescription) cancels the update.</summary>
+        bool LoadToFormBeforeUpdate(Form form);
+
+        void LoadToFormAfterLoad(Form form);
+
+        /// <summary>Writes the object to the form as a new one: without its key and numbering.</summary>
+        void LoadToFormWithDuplicate(Form form);
+
+        void AfterAdd(Form form);
+
+        void AfterUpdate(Form form);
+
+        void AfterDelete(Form form);
+    }
+}
