@@ -1,5 +1,5 @@
-// Requested by the add-on's start (004 src/Startup: the global event handler it hooks calls these):
-// the app engine's state as the general settings hold it (@DORBEFEN_CONFIG, U_EnableAE, default "N").
+// The app engine as the add-on's start and its global event handler use it: its state as the
+// general settings hold it (@DORBEFEN_CONFIG, U_EnableAE, default "N"), and its menu entries.
 using CylaLia.Core.DI.Database;
 
 namespace CylaLia.ProcessForce.API.Tools.AppEngine
