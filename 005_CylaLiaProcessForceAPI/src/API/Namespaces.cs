@@ -6,6 +6,8 @@ namespace CylaLia.ProcessForce.API.Core.Exceptions { internal static class Names
 namespace CylaLia.ProcessForce.API.Database { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Exceptions { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Menus { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.API.Menus.Forms.Processes { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.API.Menus.Items { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Models.BaseUIObjects { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Queries.SystemQueries { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Resource { internal static class NamespaceMarker { } }
