@@ -21,6 +21,22 @@ namespace CylaLia.ProcessForce.API.Core
             }
         }
 
+        public void LoadFromForm(Form form, bool flushMatrices)
+        {
+            if (flushMatrices)
+            {
+                for (int i = 0; i < form.Items.Count; i++)
+                {
+                    Item item = form.Items.Item(i);
+                    if (item.Type == BoFormItemTypes.it_MATRIX)
+                    {
+                        ((Matrix)item.Specific).FlushToDataSource();
+                    }
+                }
+            }
+            LoadFromForm(form);
+        }
+
         public void LoadFromForm(Form form, string childName)
         {
             ReadChild(form, Child(childName));
