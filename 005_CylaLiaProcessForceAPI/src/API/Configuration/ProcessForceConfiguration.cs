@@ -46,5 +46,57 @@ namespace CylaLia.ProcessForce.API.Configuration
         public string Dflt_ItemYieldFormula { get { return Text("U_Dflt_IYieldFormula"); } }
         public string Dflt_CoproductYieldFormula { get { return Text("U_Dflt_CYieldFormula"); } }
         public string Dflt_ScrapYieldFormula { get { return Text("U_Dflt_SYieldFormula"); } }
+
+        /// <summary>The company's time format (OADM.TimeFormat: 0 = 24 hours, 1 = 12 hours) as a .NET format.</summary>
+        public string TimeFormat
+        {
+            get { return CompanyFormats()[1]; }
+        }
+
+        /// <summary>The company's date format (OADM.DateFormat, DateSep) and time format, as one .NET format.</summary>
+        public string DateTimeFomrat
+        {
+            get
+            {
+                string[] formats = CompanyFormats();
+                return formats[0] + " " + formats[1];
+            }
+        }
+
+        private string[] companyFormats;
+
+        /// <summary>Date and time formats of the company's settings, read once per connection.</summary>
+        private string[] CompanyFormats()
+        {
+            if (companyFormats != null)
+            {
+                return companyFormats;
+            }
+            string dateFormat = "3", separator = "/", timeFormat = "0";
+            using (var rs = new CylaLia.Core.DI.Database.CTRecordset(token))
+            {
+                rs.DoQuery("SELECT \"DateFormat\", \"DateSep\", \"TimeFormat\" FROM \"OADM\"");
+                if (rs.RecordCount > 0)
+                {
+                    dateFormat = System.Convert.ToString(rs.Fields.Item("DateFormat").Value);
+                    separator = System.Convert.ToString(rs.Fields.Item("DateSep").Value);
+                    timeFormat = System.Convert.ToString(rs.Fields.Item("TimeFormat").Value);
+                }
+            }
+            string date;
+            switch (dateFormat)
+            {
+                case "0": date = "dd/MM/yy"; break;
+                case "1": date = "dd/MM/yyyy"; break;
+                case "2": date = "MM/dd/yy"; break;
+                case "4": date = "yyyy/MM/dd"; break;
+                case "5": date = "dd/MMMM/yyyy"; break;
+                case "6": date = "yy/MM/dd"; break;
+                default: date = "MM/dd/yyyy"; break;
+            }
+            date = date.Replace("/", "'" + (string.IsNullOrEmpty(separator) ? "/" : separator) + "'");
+            companyFormats = new[] { date, timeFormat == "1" ? "hh:mm tt" : "HH:mm" };
+            return companyFormats;
+        }
     }
 }

@@ -55,6 +55,28 @@ namespace CylaLia.ProcessForce.API.Tools.ItemUtils
         {
             return QueryManager.ExecuteSimpleQuery<string>(token, "@DORBEFEN_ORSC", "U_RscName", "U_RscCode", rscCode);
         }
+
+        /// <summary>The key (Code) of the routing with the routing code given.</summary>
+        public static string GetRoutingCode(string token, string rtgCode)
+        {
+            return QueryManager.ExecuteSimpleQuery<string>(token, "@DORBEFEN_ORTG", "Code", "U_RtgCode", rtgCode);
+        }
+
+        /// <summary>The key (Code) of the resource group with the group code given.</summary>
+        public static string GetResourceGroupCode(string token, string rscGrpCode)
+        {
+            return QueryManager.ExecuteSimpleQuery<string>(token, "@DORBEFEN_ORGR", "Code", "U_RscGrpCode", rscGrpCode);
+        }
+
+        public static string GetOperationPropertyName(string token, string prpCode)
+        {
+            return QueryManager.ExecuteSimpleQuery<string>(token, "@DORBEFEN_OPRO", "U_OprPrpName", "U_OprPrpCode", prpCode);
+        }
+
+        public static string GetResourcePropertyName(string token, string prpCode)
+        {
+            return QueryManager.ExecuteSimpleQuery<string>(token, "@DORBEFEN_OPRR", "U_RscPrpName", "U_RscPrpCode", prpCode);
+        }
     }
 
     /// <summary>Look-ups of an item's item details: its revisions.</summary>
