@@ -13,6 +13,8 @@ namespace CylaLia.ProcessForce.UI.Events.Global
 
         public static string CloseManufacturingOrderFormSettingsInitalizingErrorMessage = string.Empty;
 
+        private int counter;
+
         public ProcessForceStatusBarEventHandler(Application application)
             : base(application)
         {
