@@ -1,0 +1,76 @@
+using System;
+using System.Globalization;
+using CylaLia.Core.Connection;
+using CylaLia.ProcessForce.API.Core;
+using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.API.UI
+{
+    /// <summary>
+    /// Opens the add-on's master data screens (through their menu entries, as the user would) and
+    /// shows a record on them.
+    /// </summary>
+    public static partial class FormOpener
+    {
+        /// <summary>Opens the screen of the menu entry, empty.</summary>
+        public static Form OpenMasterDataForm(string menuUid)
+        {
+            ConnectionHolder.Application.ActivateMenuItem(menuUid);
+            return ConnectionHolder.Application.Forms.ActiveForm;
+        }
+
+        /// <summary>Opens the screen of the menu entry and finds the record with the key (Code or DocEntry) given.</summary>
+        public static Form OpenMasterDataForm(string menuUid, object key)
+        {
+            Form form = OpenMasterDataForm(menuUid);
+            string text = key == null ? string.Empty : Convert.ToString(key, CultureInfo.InvariantCulture).Trim();
+            if (text.Length == 0)
+            {
+                return form;
+            }
+            DBDataSource main = form.DataSources.DBDataSources.Item(0);
+            string keyField = HasField(main, "Code") ? "Code" : "DocEntry";
+            form.Mode = BoFormMode.fm_FIND_MODE;
+            main.SetValue(keyField, main.Offset, text);
+            form.Items.Item("1").Click();
+            return form;
+        }
+
+        // The flag the callers pass (false with an object type, true without) does not change how
+        // the record is found; what it meant is not known from the callers.
+        public static Form OpenMasterDataForm(string menuUid, object key, bool flag)
+        {
+            return OpenMasterDataForm(menuUid, key);
+        }
+
+        public static Form OpenMasterDataForm(string menuUid, object key, ObjectTypes objectType, bool flag = false)
+        {
+            return OpenMasterDataForm(menuUid, key);
+        }
+
+        /// <summary>Opens the bill of materials of the item's revision (its default revision when none is given).</summary>
+        public static Form OpenBillOfMaterials(string itemCode, string revision, bool flag = false)
+        {
+            return OpenMasterDataForm("DORBEFEN_2", Technology.GetBomCode(string.Empty, itemCode, revision));
+        }
+
+        /// <summary>Opens the item details of the item.</summary>
+        public static Form OpenItemDetails(string itemCode)
+        {
+            return OpenMasterDataForm("DORBEFEN_1", ItemDetails.GetItemDetailCode(string.Empty, itemCode));
+        }
+
+        private static bool HasField(DBDataSource source, string name)
+        {
+            for (int i = 0; i < source.Fields.Count; i++)
+            {
+                if (string.Equals(source.Fields.Item(i).Name, name, StringComparison.OrdinalIgnoreCase))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+    }
+}
