@@ -23,6 +23,7 @@ namespace SAPbouiCOM
     internal static partial class Db
     {
         private static NpgsqlConnection connection;
+        private static string connectionString;
 
         /// <summary>The company the client hands out (connected once; it also prepares the database).</summary>
         internal static SAPbobsCOM.Company Company => (SAPbobsCOM.Company)Client.App.Company.GetDICompany();
@@ -31,10 +32,13 @@ namespace SAPbouiCOM
         {
             get
             {
-                if (connection != null && connection.State == System.Data.ConnectionState.Open) return connection;
-                if (Client.App != null) { var unused = Company; }
                 var s = Environment.GetEnvironmentVariable("SBO_DI_CONNECTION");
-                connection = new NpgsqlConnection(string.IsNullOrEmpty(s) ? "Host=127.0.0.1;Username=postgres;Database=sbo" : s);
+                s = string.IsNullOrEmpty(s) ? "Host=127.0.0.1;Username=postgres;Database=sbo" : s;
+                if (connection != null && connection.State == System.Data.ConnectionState.Open && s == connectionString) return connection;
+                connection?.Dispose();
+                if (Client.App != null) { var unused = Company; }
+                connectionString = s;
+                connection = new NpgsqlConnection(s);
                 connection.Open();
                 return connection;
             }

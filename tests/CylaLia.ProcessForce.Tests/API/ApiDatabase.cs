@@ -20,11 +20,13 @@ namespace CylaLia.ProcessForce.Tests.API
         {
             lock (Gate)
             {
+                // Other test classes point the process at their own databases: point it back here.
+                Environment.SetEnvironmentVariable("SBO_DI_CONNECTION", ConnectionString);
                 if (company != null)
                 {
+                    ConnectionHolder.Initialize(null, company);
                     return company;
                 }
-                Environment.SetEnvironmentVariable("SBO_DI_CONNECTION", ConnectionString);
                 CreateDatabase();
                 var connected = new Company();
                 if (connected.Connect() != 0)
