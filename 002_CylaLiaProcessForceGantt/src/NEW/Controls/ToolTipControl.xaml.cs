@@ -1,4 +1,3 @@
-using CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.WrappedObjectModel;
 using DlhSoft.Windows.Controls;
 using System.Windows;
 using System.Windows.Controls;
