@@ -7,7 +7,6 @@ using System.Windows.Media;
 using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Media.Media3D;
-using CylaLia.ProcessForce.Gantt.Models.FT;
 
 namespace CylaLia.ProcessForce.Gantt.NEW.Controls
 {

@@ -1,5 +1,4 @@
 using CylaLia.Core.Translations;
-using CylaLia.ProcessForce.Gantt.Utils;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

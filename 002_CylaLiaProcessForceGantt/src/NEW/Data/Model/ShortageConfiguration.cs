@@ -1,5 +1,4 @@
 using CylaLia.Core.Connection;
-using CylaLia.ProcessForce.Gantt.NEW.UI.GanttTab.Model.Settings;
 using CylaLia.ProcessForce.Gantt.UI.Base;
 
 namespace CylaLia.ProcessForce.Gantt.NEW.Data.Model
