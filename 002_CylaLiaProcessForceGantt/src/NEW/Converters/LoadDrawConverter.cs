@@ -7,6 +7,7 @@ using System.Windows.Media;
 using DlhSoft.Windows.Controls;
 using DlhSoft.Windows.Data;
 
+using CylaLia.ProcessForce.Gantt.NEW.Validators;
 
 namespace CylaLia.ProcessForce.Gantt.NEW.Converters
 {
