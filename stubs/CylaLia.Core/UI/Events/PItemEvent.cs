@@ -45,7 +45,7 @@ namespace CylaLia.Core.UI.Events
         public BoModifiersEnum Modifiers => OriginalEvent.Modifiers;
 
         /// <summary>The choose-from-list part of the event (null for other events).</summary>
-        public IChooseFromListEvent CFL_Event => OriginalEvent as IChooseFromListEvent;
+        public ChooseFromListEvent CFL_Event => OriginalEvent as ChooseFromListEvent;
 
         /// <summary>What the handler leaves on the event for later handlers of the same event.</summary>
         public object CustomData { get; set; }
