@@ -49,6 +49,12 @@ namespace CylaLia.ProcessForce.API.UI
             return OpenMasterDataForm(menuUid, key);
         }
 
+        /// <summary>Opens the document screen of the menu entry and finds the document with the DocEntry given.</summary>
+        public static Form OpenDocumentForm(string menuUid, object docEntry, ObjectTypes objectType)
+        {
+            return OpenMasterDataForm(menuUid, docEntry);
+        }
+
         /// <summary>Opens the bill of materials of the item's revision (its default revision when none is given).</summary>
         public static Form OpenBillOfMaterials(string itemCode, string revision, bool flag = false)
         {
