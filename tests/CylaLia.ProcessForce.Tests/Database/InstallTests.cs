@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using CylaLia.Core.Connection;
+using CylaLia.Core.DI.Database;
 using CylaLia.Core.DI.Setup.UDO;
 using CylaLia.Core.DI.Setup.UDO.Model;
 using Npgsql;
@@ -9,8 +11,9 @@ using Xunit;
 namespace CylaLia.ProcessForce.Tests.Database
 {
     /// <summary>
-    /// The database install as 001's own update action calls it (the tables of the Database
-    /// assembly), on a new database of its own, then a second time.
+    /// The database install as 001's own nested update builds it (the Database assembly's tables,
+    /// reports, authorizations, actions and alerts; the version read from U_DbVer), on a new
+    /// database of its own, then a second time.
     /// </summary>
     public class InstallTests
     {
@@ -42,28 +45,45 @@ namespace CylaLia.ProcessForce.Tests.Database
 
         private static Setup Setup()
         {
-            // As ChangeRemarksFieldsIntoMemo builds it, less the actions.
-            return new Setup(string.Empty, new List<ICustomField>(), true, "CylaLia.ProcessForce.Database.dll",
-                "CylaLia.ProcessForce.Database.Tables") { OmmitActions = true, CreateProgressBar = false };
+            return new Setup(string.Empty, new List<ICustomField>(), true,
+                "CylaLia.ProcessForce.Database.dll",
+                "CylaLia.ProcessForce.Database.Tables",
+                "CylaLia.ProcessForce.Database.Reports",
+                "CylaLia.ProcessForce.Database.Authorizations",
+                "CylaLia.ProcessForce.Database.Actions",
+                "CylaLia.ProcessForce.Database.Alerts")
+            {
+                GetCurrentDbNumber = () =>
+                {
+                    double version;
+                    double.TryParse(QueryManager.ExecuteSimpleQuery<string>(string.Empty, "@DORBEFEN_CONFIG", "U_DbVer"),
+                        NumberStyles.Any, CultureInfo.InvariantCulture, out version);
+                    return version;
+                },
+                GetRequiredDbNumber = () => 1.0,
+                CreateProgressBar = false,
+            };
         }
 
         [Fact]
-        public void InstallCreatesTheTablesAndASecondRunChangesNothing()
+        public void InstallCreatesTablesFieldsAndObjectsAndASecondRunChangesNothing()
         {
             NewDatabase();
             var company = new SAPbobsCOM.Company();
             Assert.True(company.Connect() == 0, company.GetLastErrorDescription());
             ConnectionHolder.Initialize(null, company);
-            GC.KeepAlive(typeof(CylaLia.ProcessForce.Database.Tables.Costing.ItemCosting.CostingDetailsTable));
+            GC.KeepAlive(typeof(CylaLia.ProcessForce.Database.Tables.Shifts.ShiftTable));
 
             Setup first = Setup();
+            Assert.True(first.IsUpdateRequired(true));
             first.Update();
 
-            Assert.True(first.Log.Added.Contains("table DORBEFEN_ITC1"), string.Join("\n", first.Log.Errors));
-            Assert.NotNull(Scalar("SELECT 1 FROM information_schema.columns WHERE table_name = '@DORBEFEN_ITC1' AND column_name = 'U_Use'"));
-            Assert.NotNull(Scalar("SELECT 1 FROM information_schema.tables WHERE table_name = '@DORBEFEN_IPR2'"));
+            Assert.NotNull(Scalar("SELECT 1 FROM information_schema.columns WHERE table_name = '@DORBEFEN_OSHF' AND column_name = 'U_ShfCode'"));
+            Assert.NotNull(Scalar("SELECT 1 FROM \"OUDO\" WHERE \"Code\" = 'DORBEFEN_CONFIG'"));
+            Assert.Equal("1", Convert.ToString(Scalar("SELECT \"U_DbVer\" FROM \"@DORBEFEN_CONFIG\" WHERE \"Code\" = '1'"), CultureInfo.InvariantCulture));
 
             Setup second = Setup();
+            Assert.False(second.IsUpdateRequired(true));
             second.Update();
             Assert.Empty(second.Log.Added);
         }

@@ -286,7 +286,16 @@ namespace CylaLia.Core.DI.Setup.UDO
         {
             InstallPermission(info.PermissionID, info.Name, null, info.Option, null);
             foreach (DocumentAuthorizationInfo entry in info.DocumentAuthorizations)
-                InstallPermission(entry.PermissionID, entry.Name, entry.ParentID, entry.Option, entry.FormTypes);
+            {
+                try
+                {
+                    InstallPermission(entry.PermissionID, entry.Name, entry.ParentID, entry.Option, entry.FormTypes);
+                }
+                catch (Exception e)
+                {
+                    log.Errors.Add("permission " + entry.PermissionID + ": " + e.Message);
+                }
+            }
         }
 
         private void InstallAuthorizationUdo(AuthorizationUDO authorization)
@@ -432,7 +441,7 @@ namespace CylaLia.Core.DI.Setup.UDO
             if (Exists("SELECT 1 FROM \"OALT\" WHERE \"Name\" = @p0", alert.AlertName))
                 return;
             dynamic service = Company.GetCompanyService().GetBusinessService((ServiceTypes)Value("ServiceTypes", "AlertManagementService"));
-            dynamic md = service.GetDataInterface(Value("AlertManagementServiceDataInterfaces", "atsdiAlertManagement"));
+            dynamic md = service.GetDataInterface((dynamic)Value("AlertManagementServiceDataInterfaces", "atsdiAlertManagement"));
             md.Name = alert.AlertName;
             md.Active = alert.Active ? BoYesNoEnum.tYES : BoYesNoEnum.tNO;
             md.Priority = alert.Priority;
@@ -452,7 +461,7 @@ namespace CylaLia.Core.DI.Setup.UDO
             if (Exists("SELECT 1 FROM \"RTYP\" WHERE \"NAME\" = @p0", report.ReportTypeName))
                 return;
             dynamic service = Company.GetCompanyService().GetBusinessService((ServiceTypes)Value("ServiceTypes", "ReportTypesService"));
-            dynamic type = service.GetDataInterface(Value("ReportTypesServiceDataInterfaces", "rtsReportType"));
+            dynamic type = service.GetDataInterface((dynamic)Value("ReportTypesServiceDataInterfaces", "rtsReportType"));
             type.TypeName = report.ReportTypeName;
             type.AddonName = "Process Force";
             type.MenuID = report.MenuUID;

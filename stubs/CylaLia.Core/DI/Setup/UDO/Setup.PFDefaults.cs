@@ -19,7 +19,8 @@ namespace CylaLia.Core.DI.Setup.UDO
                 rs.DoQuery("SELECT 1 FROM \"" + ConfigTable + "\" WHERE \"Code\" = @p0", ConfigCode);
                 if (rs.RecordCount > 0)
                     return;
-                rs.DoQuery("INSERT INTO \"" + ConfigTable + "\" (\"Code\", \"Name\") VALUES (@p0, @p1)", ConfigCode, ConfigCode);
+                rs.DoQuery("INSERT INTO \"" + ConfigTable + "\" (\"Code\", \"Name\", \"DocEntry\") SELECT @p0, @p1, COALESCE(MAX(\"DocEntry\"), 0) + 1 FROM \"" + ConfigTable + "\"",
+                    ConfigCode, ConfigCode);
             }
         }
 
