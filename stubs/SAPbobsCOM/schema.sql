@@ -228,13 +228,22 @@ CREATE TABLE IF NOT EXISTS "OUDO" ("Code" varchar(50) PRIMARY KEY, "Name" varcha
   "MenuCapt" varchar(254), "FatherMenu" integer, "Position" integer, "MenuUid" varchar(50));
 CREATE TABLE IF NOT EXISTS "UDO1" ("Code" varchar(50) NOT NULL, "SonNum" integer NOT NULL, "TableName" varchar(20), "ObjName" varchar(50), "LogName" varchar(20), PRIMARY KEY ("Code", "SonNum"));
 CREATE TABLE IF NOT EXISTS "UDO2" ("Code" varchar(50) NOT NULL, "ColumnNum" integer NOT NULL, "ColAlias" varchar(50), "ColumDesc" varchar(100), PRIMARY KEY ("Code", "ColumnNum"));
-CREATE TABLE IF NOT EXISTS "UDO3" ("Code" varchar(50) NOT NULL, "ColumnNum" integer NOT NULL, "ColAlias" varchar(50), "ColumDesc" varchar(100), "Editable" char(1) DEFAULT 'N', "SonNum" integer DEFAULT 0, PRIMARY KEY ("Code", "ColumnNum"));
 CREATE TABLE IF NOT EXISTS "OCFL" ("ObjName" varchar(50) PRIMARY KEY);
 CREATE TABLE IF NOT EXISTS "CFL1" ("ObjName" varchar(50) NOT NULL, "LineNum" integer NOT NULL, "FieldNo" varchar(50), "DispName" varchar(100), "GroupBy" char(1), "Visible" char(1),
   "ShowType" char(1), "SortOrder" integer, "VisIndex" integer, PRIMARY KEY ("ObjName", "LineNum"));
 -- Valid values of the client's own fields (what SBObob.GetFieldValidValues answers for them).
 CREATE TABLE IF NOT EXISTS "DI_FIELD_VALUES" ("TableName" varchar(20) NOT NULL, "FieldName" varchar(50) NOT NULL, "IndexID" integer NOT NULL, "FldValue" varchar(254), "Descr" varchar(254),
   PRIMARY KEY ("TableName", "FieldName", "IndexID"));
+
+INSERT INTO "DI_FIELD_VALUES" SELECT 'OBTN', 'Status', v.i, v.val, v.descr FROM (VALUES (0, '0', 'Released'), (1, '1', 'Not Accessible'), (2, '2', 'Locked')) v(i, val, descr)
+  WHERE NOT EXISTS (SELECT 1 FROM "DI_FIELD_VALUES" WHERE "TableName" = 'OBTN' AND "FieldName" = 'Status');
+INSERT INTO "DI_FIELD_VALUES" SELECT t.tab, t.fld, v.i, v.val, v.descr
+  FROM (VALUES ('OITL', 'BaseType'), ('OITL', 'DocType'), ('OJDT', 'TransType')) t(tab, fld),
+       (VALUES (0, '13', 'A/R Invoice'), (1, '14', 'A/R Credit Memo'), (2, '15', 'Delivery'), (3, '16', 'Return'), (4, '17', 'Sales Order'),
+               (5, '18', 'A/P Invoice'), (6, '19', 'A/P Credit Memo'), (7, '20', 'Goods Receipt PO'), (8, '21', 'Goods Return'), (9, '22', 'Purchase Order'),
+               (10, '30', 'Journal Entry'), (11, '59', 'Goods Receipt'), (12, '60', 'Goods Issue'), (13, '67', 'Inventory Transfer'),
+               (14, '162', 'Inventory Revaluation'), (15, '202', 'Production Order')) v(i, val, descr)
+  WHERE NOT EXISTS (SELECT 1 FROM "DI_FIELD_VALUES" x WHERE x."TableName" = t.tab AND x."FieldName" = t.fld);
 
 -- Marketing and inventory documents: one header and one lines table per document type --------------
 DO $$
