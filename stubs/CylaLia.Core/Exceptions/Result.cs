@@ -13,6 +13,12 @@ namespace CylaLia.Core.Exceptions
             get { return Errors.Count == 0; }
         }
 
+        /// <summary>Another name of OK, as some callers read it.</summary>
+        public bool Success
+        {
+            get { return OK; }
+        }
+
         public void Add(Error error)
         {
             Errors.Add(error);

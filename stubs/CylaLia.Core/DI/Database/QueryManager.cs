@@ -54,9 +54,9 @@ namespace CylaLia.Core.DI.Database
             return new CTRecordset(token);
         }
 
-        public static SAPbobsCOM.Recordset CreateSAPRecordset(string token)
+        public static global::SAPbobsCOM.Recordset CreateSAPRecordset(string token)
         {
-            return (SAPbobsCOM.Recordset)ConnectionHolder.GetCompany(token).GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
+            return (global::SAPbobsCOM.Recordset)ConnectionHolder.GetCompany(token).GetBusinessObject(global::SAPbobsCOM.BoObjectTypes.BoRecordset);
         }
 
         public static T ExecuteSimpleQuery<T>(string token, string table, string resultField)

@@ -32,6 +32,22 @@ namespace CylaLia.Core.DI.Setup.UDO.Model
         public AlertManagementFrequencyType FrequencyType { get; set; }
         public DateTime ExecutionTime { get; set; }
         public BoYesNoEnum SaveHistory { get; set; }
+
+        /// <summary>Installs the alert (its query must be installed) unless it is there.</summary>
+        public CylaLia.Core.Exceptions.Result Install()
+        {
+            var result = new CylaLia.Core.Exceptions.Result();
+            var log = new SetupLog();
+            try
+            {
+                new Installer(string.Empty, log).InstallAlert(this);
+            }
+            catch (Exception e)
+            {
+                result.Add(new CylaLia.Core.Exceptions.Error(AlertName + ": " + e.Message));
+            }
+            return result;
+        }
     }
 
     public partial class FormattedSearch

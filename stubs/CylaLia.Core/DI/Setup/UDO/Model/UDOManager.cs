@@ -14,6 +14,9 @@ namespace CylaLia.Core.DI.Setup.UDO.Model
             Connection = connection;
         }
 
+        /// <summary>On the connection the add-on handed to the framework.</summary>
+        protected UDOManager() : this(ConnectionHolder.UIDIConnection) { }
+
         public IUIDIConnection Connection { get; private set; }
 
         /// <summary>The connection token the setup runs under.</summary>

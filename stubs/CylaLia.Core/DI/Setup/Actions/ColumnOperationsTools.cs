@@ -4,7 +4,7 @@ using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Database;
 using SAPbobsCOM;
 
-namespace CylaLia.Core.DI.Tools
+namespace CylaLia.Core.DI.Setup.Actions
 {
     public static partial class ColumnOperationsTools
     {
