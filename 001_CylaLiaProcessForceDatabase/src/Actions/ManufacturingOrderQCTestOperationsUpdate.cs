@@ -6,7 +6,6 @@ using CylaLia.Core.DI.Setup.Attributes;
 using CylaLia.Core.DI.Tools;
 using CylaLia.Core.Exceptions;
 using CylaLia.ProcessForce.API.AddOnInfo;
-using CylaLia.ProcessForce.Database.WeSetupUninstall;
 
 using SAPbobsCOM;
 

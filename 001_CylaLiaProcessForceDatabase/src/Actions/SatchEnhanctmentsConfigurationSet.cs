@@ -4,7 +4,6 @@ namespace CylaLia.ProcessForce.Database.Actions
     using CylaLia.Core.DI.Setup.Attributes;
     using CylaLia.Core.Exceptions;
     using CylaLia.Core.UI.ProgressBars;
-    using CylaLia.ProcessForce.DocumentSetup.Setup;
     using CylaLia.ProcessForce.API;
     using CylaLia.Core.DI;
     using CylaLia.Core.Connection;

@@ -5,7 +5,6 @@ namespace CylaLia.ProcessForce.Database.Actions
     using CylaLia.Core.Exceptions;
     using CylaLia.Core.UI.ProgressBars;
     using CylaLia.Core.Connection;
-    using CylaLia.ProcessForce.DocumentSetup.Setup;
     using System;
 
     /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CylaLia.ProcessForce.Database.Tables.Core;
 using SAPbobsCOM;
 using CylaLia.Core.DI.Setup.UDO.Model;
 using CylaLia.Core.DI.Setup.Attributes;

@@ -3,7 +3,6 @@ using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Setup.Attributes;
 using CylaLia.Core.DI.Setup.UDO;
 using CylaLia.Core.DI.Setup.UDO.Model;
-using CylaLia.ProcessForce.Database.Enums;
 using SAPbobsCOM;
 
 namespace CylaLia.ProcessForce.Database.Tables.Routings

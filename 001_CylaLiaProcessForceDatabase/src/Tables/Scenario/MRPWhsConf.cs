@@ -4,7 +4,6 @@ using CylaLia.Core.DI.Setup.UDO.Model;
 using CylaLia.Core.Connection;
 using SAPbobsCOM;
 using System.Collections.Generic;
-using CylaLia.ProcessForce.Database.Enums;
 
 namespace CylaLia.ProcessForce.Database.Tables.Scenario
 {

@@ -1,7 +1,6 @@
 using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Setup.UDO.Model;
 using CylaLia.Core.DI.Setup.Attributes;
-using CylaLia.ProcessForce.Database.Constants;
 using SAPbobsCOM;
 using System.Collections.Generic;
 

@@ -1,7 +1,6 @@
 using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Setup.Attributes;
 using CylaLia.Core.DI.Setup.UDO.Model;
-using CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MachineMaintenance;
 using CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrder;
 using SAPbobsCOM;
 using System.Collections.Generic;
