@@ -74,6 +74,7 @@ namespace SAPbouiCOM
             string alias = null;
             if (item.Specific is EditText e) alias = e.ChooseFromListAlias;
             else if (item.Specific is Matrix m) alias = m.Columns.Find(col)?.ChooseFromListAlias;
+            else if (item.Specific is Grid g) alias = (g.Columns.All.FirstOrDefault(c => c.UniqueID == col) as EditTextColumn)?.ChooseFromListAlias;
             if (string.IsNullOrEmpty(alias)) return;
             string v;
             try
@@ -86,6 +87,7 @@ namespace SAPbouiCOM
             }
             if (item.Specific is EditText edit) edit.Value = v;
             else if (item.Specific is Matrix mx && row >= 1 && row <= mx.RowCount) mx.SetCellValue(col, row, v);
+            else if (item.Specific is Grid gr && row >= 0 && row < gr.Rows.Count) gr.DataTable.SetValue(col, row, v);
             UserActions.Changed(form, item.AffectsFormMode);
         }
     }
