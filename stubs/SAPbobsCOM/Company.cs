@@ -21,11 +21,7 @@ namespace SAPbobsCOM
         public string CompanyDB { get; set; } = string.Empty;
         public string UserName { get; set; } = string.Empty;
         public string Password { get; set; } = string.Empty;
-        public string DbUserName { get; set; } = string.Empty;
-        public string DbPassword { get; set; } = string.Empty;
-        public string LicenseServer { get; set; } = string.Empty;
         public string SLDServer { get; set; } = string.Empty;
-        public bool UseTrusted { get; set; }
         public int language { get; set; }
 
         /// <summary>Always HANA: the database behind this stand-in takes the HANA form of the SQL.</summary>
@@ -62,7 +58,7 @@ namespace SAPbobsCOM
             get { return Scalar("SELECT \"ExcelPath\" FROM \"OADP\" LIMIT 1") as string ?? string.Empty; }
         }
 
-        /// <summary>Opens the database of SBO_DI_CONNECTION (CompanyDB, when set, names the database),
+        /// <summary>Opens the database of SBO_DI_CONNECTION (CompanyDB, when empty, takes its name),
         /// applies the stand-in's schema when not yet applied and signs the user in.</summary>
         public int Connect()
         {
@@ -100,6 +96,7 @@ namespace SAPbobsCOM
             }
         }
 
+        /// <summary>Closes the connection; an open transaction is rolled back.</summary>
         public void Disconnect()
         {
             if (Connection != null)
@@ -145,12 +142,9 @@ namespace SAPbobsCOM
                 case BoObjectTypes.oQueryCategories: return new QueryCategories(this);
                 case BoObjectTypes.oUserQueries: return new UserQueries(this);
                 case BoObjectTypes.oFormattedSearches: return new FormattedSearches(this);
-                case BoObjectTypes.oInvoices:
                 case BoObjectTypes.oCreditNotes:
-                case BoObjectTypes.oDeliveryNotes:
                 case BoObjectTypes.oReturns:
                 case BoObjectTypes.oOrders:
-                case BoObjectTypes.oQuotations:
                 case BoObjectTypes.oPurchaseInvoices:
                 case BoObjectTypes.oPurchaseCreditNotes:
                 case BoObjectTypes.oPurchaseDeliveryNotes:
@@ -227,11 +221,6 @@ namespace SAPbobsCOM
         public string GetNewObjectKey()
         {
             return newObjectKey;
-        }
-
-        public string GetNewObjectType()
-        {
-            return newObjectType;
         }
 
         internal void SetNewObject(string type, string key)
