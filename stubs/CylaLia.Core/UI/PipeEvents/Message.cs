@@ -1,56 +1,56 @@
 // Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
-// A message that the add-on's hosted views (Gantt, PERT, traceability) send to the add-on over a
-// named pipe: who sends it, what happened, and its parameters. On the pipe each message is
-// written with BinaryWriter: sender, type, text, whether a response is awaited, then the
-// parameters as name/value text pairs (values in the invariant culture).
+// The messages the add-on's hosted views (Gantt, PERT, traceability) send to the add-on's event
+// server over a named pipe, and the server's response. Each is written to the pipe as one
+// serialized object, so several can follow each other on the same stream.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
-using System.Text;
+using System.Runtime.Serialization.Formatters.Binary;
 
 namespace CylaLia.Core.UI.PipeEvents
 {
+    [Serializable]
     public partial class Message
     {
-        public string EventSender { get; set; } = string.Empty;
+        /// <summary>Who sends (e.g. "GanttXControl", "batchTraceabilityControl").</summary>
+        public string EventSender { get; set; }
 
-        public string EventType { get; set; } = string.Empty;
+        /// <summary>What happened or what is asked (e.g. "rightClick", "RefreshData").</summary>
+        public string EventType { get; set; }
 
-        /// <summary>Free text; the first message on a connection carries the server's password.</summary>
-        public string MessageText { get; set; } = string.Empty;
+        public Dictionary<string, object> Parameters { get; set; }
 
+        /// <summary>Free text; the first message of a connection carries the server's password here.</summary>
+        public string MessageText { get; set; }
+
+        /// <summary>True when the sender waits for a Response after this message.</summary>
         public bool WaitForResponse { get; set; }
-
-        public Dictionary<string, object> Parameters { get; set; } = new Dictionary<string, object>();
 
         public void Serialize(Stream stream)
         {
-            BinaryWriter writer = new BinaryWriter(stream, Encoding.UTF8, true);
-            writer.Write(EventSender ?? string.Empty);
-            writer.Write(EventType ?? string.Empty);
-            writer.Write(MessageText ?? string.Empty);
-            writer.Write(WaitForResponse);
-            Dictionary<string, object> parameters = Parameters ?? new Dictionary<string, object>();
-            writer.Write(parameters.Count);
-            foreach (KeyValuePair<string, object> parameter in parameters)
-            {
-                writer.Write(parameter.Key);
-                writer.Write(Convert.ToString(parameter.Value, CultureInfo.InvariantCulture) ?? string.Empty);
-            }
-            writer.Flush();
+            new BinaryFormatter().Serialize(stream, this);
+        }
+
+        public static Message Deserialize(Stream stream)
+        {
+            return (Message)new BinaryFormatter().Deserialize(stream);
         }
     }
 
-    /// <summary>The add-on's answer to a message that awaits one (its object as JSON text).</summary>
+    [Serializable]
     public partial class Response
     {
-        public string ResponseObject { get; set; } = string.Empty;
+        /// <summary>The answer, as text (the callers send serialized XML or JSON).</summary>
+        public string ResponseObject { get; set; }
+
+        public void Serialize(Stream stream)
+        {
+            new BinaryFormatter().Serialize(stream, this);
+        }
 
         public static Response Deserialize(Stream stream)
         {
-            BinaryReader reader = new BinaryReader(stream, Encoding.UTF8, true);
-            return new Response { ResponseObject = reader.ReadString() };
+            return (Response)new BinaryFormatter().Deserialize(stream);
         }
     }
 }

@@ -1,6 +1,8 @@
 // Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
-// Sends a message to the add-on's pipe server: a first message with the server's password, then
-// the message itself, and reads the answer where one is awaited.
+// Sends one message to the add-on's event server. The server is a
+// named pipe on this machine named by the server name the add-on handed to the host; a connection
+// first sends a message carrying the server's password, then the message itself, and, when the
+// message waits for one, reads the server's response.
 using System;
 using System.IO.Pipes;
 using System.Security.Principal;
@@ -9,29 +11,32 @@ namespace CylaLia.Core.UI.PipeEvents.Client
 {
     public static partial class EventClient
     {
-        private const int ConnectTimeout = 2000;
+        // How long a connection to the server may take.
+        private const int ConnectTimeoutMilliseconds = 2000;
 
         public static void SendMessage(string serverName, string password, Message message)
         {
-            Send(serverName, password, message, false);
+            message.WaitForResponse = false;
+            Send(serverName, password, message);
         }
 
         public static void SendMessage(string serverName, string password, Message message, out Response response)
         {
-            response = Send(serverName, password, message, true);
+            message.WaitForResponse = true;
+            response = Send(serverName, password, message);
         }
 
-        private static Response Send(string serverName, string password, Message message, bool awaitResponse)
+        private static Response Send(string serverName, string password, Message message)
         {
             try
             {
-                using (NamedPipeClientStream pipe = new NamedPipeClientStream(".", serverName, PipeDirection.InOut, PipeOptions.None, TokenImpersonationLevel.Identification))
+                using (var pipe = new NamedPipeClientStream(".", serverName, PipeDirection.InOut, PipeOptions.None, TokenImpersonationLevel.Identification))
                 {
-                    pipe.Connect(ConnectTimeout);
+                    pipe.Connect(ConnectTimeoutMilliseconds);
                     new Message { MessageText = password }.Serialize(pipe);
-                    message.WaitForResponse = message.WaitForResponse || awaitResponse;
+                    pipe.WaitForPipeDrain();
                     message.Serialize(pipe);
-                    pipe.Flush();
+                    pipe.WaitForPipeDrain();
                     return message.WaitForResponse ? Response.Deserialize(pipe) : null;
                 }
             }

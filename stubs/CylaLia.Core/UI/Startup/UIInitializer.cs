@@ -1,5 +1,5 @@
-// Replacement of the maker's framework (CylaLia.Core), written from its callers (requested by the
-// add-on's start, 004 src/Startup): the base of an add-on's initializer, and the namespaces the
+// Replacement of the maker's framework (CylaLia.Core), written from its callers (the add-on's start,
+// 004 src/Startup): the base of an add-on's initializer, and the namespaces the
 // initializer imports but calls nothing in (one internal marker each, so that its `using` compiles).
 using System;
 using CylaLia.Core.Connection;

@@ -1,5 +1,5 @@
-// Replacement of the maker's framework (CylaLia.Core), written from its callers (requested by the
-// add-on's start: its status bar handler, 004 src/Events/Global): a status bar message held back to
+// Replacement of the maker's framework (CylaLia.Core), written from its callers (the add-on's status
+// bar handler, 004 src/Events/Global): a status bar message held back to
 // be shown later (text, time, type), and cleared once shown.
 using SAPbouiCOM;
 
