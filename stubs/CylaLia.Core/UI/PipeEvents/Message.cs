@@ -1,6 +1,6 @@
 // Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
-// Requested by the Gantt part (002): the messages its chart and diagram hosts send to the add-on's
-// event server over a named pipe, and the server's response. Each is written to the pipe as one
+// The messages the add-on's hosted views (Gantt, PERT, traceability) send to the add-on's event
+// server over a named pipe, and the server's response. Each is written to the pipe as one
 // serialized object, so several can follow each other on the same stream.
 using System;
 using System.Collections.Generic;
