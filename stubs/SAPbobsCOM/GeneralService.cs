@@ -157,19 +157,29 @@ namespace SAPbobsCOM
         internal readonly string Table;
         internal readonly List<string> Names = new List<string>();
         internal readonly Dictionary<string, string> Types = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        private readonly HashSet<string> Defaults = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
         internal TableColumns(Company company, string table)
         {
             Table = table;
             company.Step(f =>
             {
-                foreach (var r in Sql.Rows(f, "SELECT column_name, data_type FROM information_schema.columns WHERE table_schema = current_schema() AND table_name = @p0 ORDER BY ordinal_position", table))
+                foreach (var r in Sql.Rows(f, "SELECT column_name, data_type, column_default FROM information_schema.columns WHERE table_schema = current_schema() AND table_name = @p0 ORDER BY ordinal_position", table))
                 {
                     Names.Add((string)r["column_name"]);
                     Types[(string)r["column_name"]] = (string)r["data_type"];
+                    if (r["column_default"] != null)
+                    {
+                        Defaults.Add((string)r["column_name"]);
+                    }
                 }
                 return 0;
             });
+        }
+
+        internal bool HasDefault(string column)
+        {
+            return Defaults.Contains(column);
         }
 
         internal string Exact(string name)
@@ -355,7 +365,10 @@ namespace SAPbobsCOM
                         throw new DiException(-2035, "This entry already exists in the following tables: " + udo.Code + " (@" + udo.Table + ") " + code);
                     }
                     key = code;
-                    header["DocEntry"] = docEntry;
+                    if (!cols.HasDefault("DocEntry"))
+                    {
+                        header["DocEntry"] = docEntry;
+                    }
                 }
                 header["Object"] = udo.Code;
                 header["UserSign"] = company.UserSignature;

@@ -125,9 +125,10 @@ namespace SAPbobsCOM
                     throw new DiException(-2035, "This entry already exists in the following tables: User Tables (OUTB) " + TableName);
                 }
                 string table = Sql.Q("@" + TableName);
-                if (TableType == BoUTBTableType.bott_NoObjectAutoIncrement)
+                if (TableType == BoUTBTableType.bott_NoObjectAutoIncrement || TableType == BoUTBTableType.bott_MasterData)
                 {
-                    // The codes come from the table's sequence "@NAME_S", as on the ERP's HANA server.
+                    // The codes of an auto-increment table, the DocEntry of a master data table, come
+                    // from the table's sequence "@NAME_S", also for rows that SQL inserts.
                     f.Execute("CREATE SEQUENCE IF NOT EXISTS " + Sql.Q("@" + TableName + "_S"));
                 }
                 if (!Sql.TableExists(f, "@" + TableName))
@@ -146,7 +147,7 @@ namespace SAPbobsCOM
             switch (type)
             {
                 case BoUTBTableType.bott_MasterData:
-                    return "\"Code\" varchar(50) NOT NULL PRIMARY KEY, \"Name\" varchar(100), \"DocEntry\" integer NOT NULL, \"Canceled\" char(1) DEFAULT 'N', "
+                    return "\"Code\" varchar(50) NOT NULL PRIMARY KEY, \"Name\" varchar(100), \"DocEntry\" integer NOT NULL DEFAULT nextval('" + Sql.Q("@" + tableName + "_S").Replace("'", "''") + "'), \"Canceled\" char(1) DEFAULT 'N', "
                         + log + ", " + stamps;
                 case BoUTBTableType.bott_MasterDataLines:
                     return "\"Code\" varchar(50) NOT NULL, \"LineId\" integer NOT NULL, " + log + ", PRIMARY KEY (\"Code\", \"LineId\")";
