@@ -19,6 +19,8 @@ namespace CylaLia.ProcessForce.Tests.Start
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,
             };
+            // The add-on's company database as tools/pg-start.sh makes it.
+            info.EnvironmentVariables["SBO_DI_CONNECTION"] = "Host=127.0.0.1;Username=postgres;Database=sbo";
             using (Process process = Process.Start(info))
             {
                 process.StandardInput.Write("menu DORBEFEN_MENU\nmenu DORBEFEN_NONE\nquit\n");
