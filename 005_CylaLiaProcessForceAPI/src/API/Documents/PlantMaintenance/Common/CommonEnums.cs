@@ -79,6 +79,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
         ReleasedForExecution,
         moStatus_Service_Execution,
         no,
+        O,
     }
 
     /// <summary>How an aspect depends on time.</summary>

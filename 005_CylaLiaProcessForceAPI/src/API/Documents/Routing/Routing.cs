@@ -1,0 +1,189 @@
+using System;
+using System.Collections.Generic;
+using CylaLia.ProcessForce.API.Core;
+
+namespace CylaLia.ProcessForce.API.Documents.Routing
+{
+    [UDOObject(ObjectTypes.Routing, ObjectTypes.DORBEFEN_Routing, ObjectTypes.OperationRouting, ObjectTypes.RoutingHeader)]
+    public class Routing : UDOBean, IRouting
+    {
+        private readonly RoutingOperations operations;
+        private readonly RoutingOperationProperties operationProperties;
+        private readonly RoutingOperationResources operationResources;
+        private readonly RoutingOperationResourceProperties operationResourceProperties;
+        private readonly RoutingRelations relations;
+
+        public Routing(string token) : base(token)
+        {
+            operations = RegisterChild(new RoutingOperations(this), "Operations");
+            operationProperties = RegisterChild(new RoutingOperationProperties(this), "OperationProperties");
+            operationResources = RegisterChild(new RoutingOperationResources(this), "OperationResources");
+            operationResourceProperties = RegisterChild(new RoutingOperationResourceProperties(this), "OperationResourceProperties");
+            relations = RegisterChild(new RoutingRelations(this), "Relations");
+        }
+
+        public override string UDOCode
+        {
+            get { return "DORBEFEN_Routing"; }
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_ORTG"; }
+        }
+
+        public string Code { get { return Get<string>(); } set { Set(value); } }
+        public string Name { get { return Get<string>(); } set { Set(value); } }
+        public string U_RtgCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_Active { get { return Get<string>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+
+        public IRoutingOperations Operations
+        {
+            get { return operations; }
+        }
+
+        public IRoutingOperationProperties OperationProperties
+        {
+            get { return operationProperties; }
+        }
+
+        public IRoutingOperationResources OperationResources
+        {
+            get { return operationResources; }
+        }
+
+        public IRoutingOperationResourceProperties OperationResourceProperties
+        {
+            get { return operationResourceProperties; }
+        }
+
+        public IRoutingRelations Relations
+        {
+            get { return relations; }
+        }
+    }
+
+    public class RoutingOperations : ChildBeans<IRoutingOperations>, IRoutingOperations
+    {
+        public RoutingOperations(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_RTG1"; }
+        }
+
+        public string U_RtgCode { get { return Get<string>(); } set { Set(value); } }
+        public int U_RtgOprCode { get { return Get<int>(); } set { Set(value); } }
+        public string U_OprCode { get { return Get<string>(); } set { Set(value); } }
+        public int U_OprSequence { get { return Get<int>(); } set { Set(value); } }
+        public int U_OprOverlayId { get { return Get<int>(); } set { Set(value); } }
+        public string U_OprOverlayCode { get { return Get<string>(); } set { Set(value); } }
+        public double U_OprOverlayQty { get { return Get<double>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+        public string U_IgnoreYield { get { return Get<string>(); } set { Set(value); } }
+        public string U_HasRelations { get { return Get<string>(); } set { Set(value); } }
+        public string U_RelationType { get { return Get<string>(); } set { Set(value); } }
+        public string U_TestProtocolNo { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public class RoutingOperationProperties : ChildBeans<IRoutingOperationProperties>, IRoutingOperationProperties
+    {
+        public RoutingOperationProperties(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_RTG2"; }
+        }
+
+        public string U_RtgCode { get { return Get<string>(); } set { Set(value); } }
+        public int U_RtgOprCode { get { return Get<int>(); } set { Set(value); } }
+        public string U_PrpCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_PrpConType { get { return Get<string>(); } set { Set(value); } }
+        public double U_PrpConValue { get { return Get<double>(); } set { Set(value); } }
+        public double U_PrpConValueTo { get { return Get<double>(); } set { Set(value); } }
+        public string U_UnitOfMeasure { get { return Get<string>(); } set { Set(value); } }
+        public string U_WordCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public class RoutingOperationResources : ChildBeans<IRoutingOperationResources>, IRoutingOperationResources
+    {
+        public RoutingOperationResources(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_RTG3"; }
+        }
+
+        public string U_RtgCode { get { return Get<string>(); } set { Set(value); } }
+        public int U_RtgOprCode { get { return Get<int>(); } set { Set(value); } }
+        public int U_RtgOprRscCode { get { return Get<int>(); } set { Set(value); } }
+        public string U_RscCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_IsDefault { get { return Get<string>(); } set { Set(value); } }
+        public double U_QueueTime { get { return Get<double>(); } set { Set(value); } }
+        public double U_SetupTime { get { return Get<double>(); } set { Set(value); } }
+        public double U_RunTime { get { return Get<double>(); } set { Set(value); } }
+        public double U_StockTime { get { return Get<double>(); } set { Set(value); } }
+        public string U_QueueRate { get { return Get<string>(); } set { Set(value); } }
+        public string U_SetupRate { get { return Get<string>(); } set { Set(value); } }
+        public string U_RunRate { get { return Get<string>(); } set { Set(value); } }
+        public string U_StockRate { get { return Get<string>(); } set { Set(value); } }
+        public string U_HasCycles { get { return Get<string>(); } set { Set(value); } }
+        public double U_CycleCap { get { return Get<double>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+        public string U_MachineCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_RscType { get { return Get<string>(); } set { Set(value); } }
+        public string U_IssueType { get { return Get<string>(); } set { Set(value); } }
+        public string U_Project { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode2 { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode3 { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode4 { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode5 { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public class RoutingOperationResourceProperties : ChildBeans<IRoutingOperationResourceProperties>, IRoutingOperationResourceProperties
+    {
+        public RoutingOperationResourceProperties(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_RTG4"; }
+        }
+
+        public string U_RtgCode { get { return Get<string>(); } set { Set(value); } }
+        public int U_RtgOprCode { get { return Get<int>(); } set { Set(value); } }
+        public int U_RtgOprRscCode { get { return Get<int>(); } set { Set(value); } }
+        public string U_PrpCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_PrpConType { get { return Get<string>(); } set { Set(value); } }
+        public double U_PrpConValue { get { return Get<double>(); } set { Set(value); } }
+        public double U_PrpConValueTo { get { return Get<double>(); } set { Set(value); } }
+        public string U_UnitOfMeasure { get { return Get<string>(); } set { Set(value); } }
+        public string U_WordCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public class RoutingRelations : ChildBeans<IRoutingRelations>, IRoutingRelations
+    {
+        public RoutingRelations(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_RTG5"; }
+        }
+
+        public int U_BaseLine { get { return Get<int>(); } set { Set(value); } }
+        public string U_POprLine { get { return Get<string>(); } set { Set(value); } }
+    }
+}
