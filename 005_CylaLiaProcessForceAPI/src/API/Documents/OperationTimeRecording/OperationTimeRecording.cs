@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecording
 {
-    [UDOObject(ObjectTypes.OperationTimeRecording, ObjectTypes.OT_OperationTimeRecording, ObjectTypes.OperationTimeRecordingObject)]
+    [UDOObject(ObjectTypes.OperationTimeRecording, ObjectTypes.OT_OperationTimeRecording, ObjectTypes.OperationTimeRecordingObject, ObjectTypes.trORTDocument)]
     public class OperationTimeRecording : UDOBean, IOperationTimeRecording
     {
         private readonly OperationTimeRecordingLines lines;

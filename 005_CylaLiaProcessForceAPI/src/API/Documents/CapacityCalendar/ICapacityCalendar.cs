@@ -1,0 +1,34 @@
+using System;
+using System.Collections.Generic;
+using CylaLia.ProcessForce.API.Core;
+
+namespace CylaLia.ProcessForce.API.Documents.CapacityCalendar
+{
+    /// <summary>Capacity calendar (UDO DORBEFEN_CapCalendar, header DORBEFEN_OCAL).</summary>
+    public interface ICapacityCalendar : IUDOBean
+    {
+        string Code { get; set; }
+        string Name { get; set; }
+        string U_CalCode { get; set; }
+        ICapacityCalendarResources Resources { get; }
+        ICapacityCalendarPeriods Periods { get; }
+    }
+
+    /// <summary>Resources lines (table DORBEFEN_CAL1); as a collection, the current line.</summary>
+    public interface ICapacityCalendarResources : IUDOChildBean, IEnumerable<ICapacityCalendarResources>
+    {
+        string U_CalCode { get; set; }
+        string U_RscCode { get; set; }
+    }
+
+    /// <summary>Periods lines (table DORBEFEN_CAL2); as a collection, the current line.</summary>
+    public interface ICapacityCalendarPeriods : IUDOChildBean, IEnumerable<ICapacityCalendarPeriods>
+    {
+        string U_CalCode { get; set; }
+        DateTime U_StartDate { get; set; }
+        int U_StartTime { get; set; }
+        DateTime U_EndDate { get; set; }
+        int U_EndTime { get; set; }
+        double U_Availability { get; set; }
+    }
+}

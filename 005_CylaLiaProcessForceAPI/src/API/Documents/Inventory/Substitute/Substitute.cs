@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using CylaLia.ProcessForce.API.Core;
+
+namespace CylaLia.ProcessForce.API.Documents.Inventory.Substitute
+{
+    [UDOObject(ObjectTypes.Substitute)]
+    public class Substitute : UDOBean, ISubstitute
+    {
+        private readonly SubstituteRevision revisions;
+        private readonly SubstituteBomConfiguration bomConfigurations;
+
+        public Substitute(string token) : base(token)
+        {
+            revisions = RegisterChild(new SubstituteRevision(this), "Revisions");
+            bomConfigurations = RegisterChild(new SubstituteBomConfiguration(this), "BomConfigurations");
+        }
+
+        public override string UDOCode
+        {
+            get { return "DORBEFEN_Substitute"; }
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_OSIT"; }
+        }
+
+        public string Code { get { return Get<string>(); } set { Set(value); } }
+        public string Name { get { return Get<string>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+
+        public ISubstituteRevision Revisions
+        {
+            get { return revisions; }
+        }
+
+        public ISubstituteBomConfiguration BomConfigurations
+        {
+            get { return bomConfigurations; }
+        }
+    }
+
+    public class SubstituteRevision : ChildBeans<ISubstituteRevision>, ISubstituteRevision
+    {
+        public SubstituteRevision(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_SIT1"; }
+        }
+
+        public string U_Revision { get { return Get<string>(); } set { Set(value); } }
+        public string U_SItemCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_SRevision { get { return Get<string>(); } set { Set(value); } }
+        public string U_IsDefault { get { return Get<string>(); } set { Set(value); } }
+        public DateTime U_ValidFrom { get { return Get<DateTime>(); } set { Set(value); } }
+        public DateTime U_ValidTo { get { return Get<DateTime>(); } set { Set(value); } }
+        public double U_Ratio { get { return Get<double>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public class SubstituteBomConfiguration : ChildBeans<ISubstituteBomConfiguration>, ISubstituteBomConfiguration
+    {
+        public SubstituteBomConfiguration(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_SIT2"; }
+        }
+
+        public string U_ParentLineNo { get { return Get<string>(); } set { Set(value); } }
+        public string U_ParentRevCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_BomCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_BomRevCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_DisableSubs { get { return Get<string>(); } set { Set(value); } }
+        public DateTime U_ValidFrom { get { return Get<DateTime>(); } set { Set(value); } }
+        public DateTime U_ValidTo { get { return Get<DateTime>(); } set { Set(value); } }
+        public double U_Ratio { get { return Get<double>(); } set { Set(value); } }
+        public string U_BomRemarks { get { return Get<string>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+    }
+}
