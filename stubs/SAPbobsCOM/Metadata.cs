@@ -95,7 +95,6 @@ namespace SAPbobsCOM
         public string TableName { get; set; } = string.Empty;
         public string TableDescription { get; set; } = string.Empty;
         public BoUTBTableType TableType { get; set; } = BoUTBTableType.bott_NoObject;
-        public BoYesNoEnum Archivable { get; set; } = BoYesNoEnum.tNO;
 
         public bool GetByKey(string TableName)
         {
@@ -108,7 +107,6 @@ namespace SAPbobsCOM
             this.TableName = Sql.Str(rows[0]["TableName"]);
             TableDescription = Sql.Str(rows[0]["Descr"]);
             TableType = (BoUTBTableType)Sql.Int(rows[0]["ObjectType"]);
-            Archivable = Sql.YesNo(rows[0]["Archivable"]);
             loaded = true;
             return true;
         }
@@ -127,16 +125,21 @@ namespace SAPbobsCOM
                     throw new DiException(-2035, "This entry already exists in the following tables: User Tables (OUTB) " + TableName);
                 }
                 string table = Sql.Q("@" + TableName);
+                if (TableType == BoUTBTableType.bott_NoObjectAutoIncrement)
+                {
+                    // The codes come from the table's sequence "@NAME_S", as on the ERP's HANA server.
+                    f.Execute("CREATE SEQUENCE IF NOT EXISTS " + Sql.Q("@" + TableName + "_S"));
+                }
                 if (!Sql.TableExists(f, "@" + TableName))
                 {
-                    f.Execute("CREATE TABLE " + table + " (" + StandardColumns(TableType) + ")");
+                    f.Execute("CREATE TABLE " + table + " (" + StandardColumns(TableType, TableName) + ")");
                 }
-                f.Execute("INSERT INTO \"OUTB\" (\"TableName\", \"Descr\", \"ObjectType\", \"Archivable\") VALUES (@p0, @p1, @p2, @p3)",
-                    TableName, TableDescription ?? string.Empty, (int)TableType, Sql.YesNo(Archivable));
+                f.Execute("INSERT INTO \"OUTB\" (\"TableName\", \"Descr\", \"ObjectType\") VALUES (@p0, @p1, @p2)",
+                    TableName, TableDescription ?? string.Empty, (int)TableType);
             });
         }
 
-        internal static string StandardColumns(BoUTBTableType type)
+        internal static string StandardColumns(BoUTBTableType type, string tableName)
         {
             const string log = "\"Object\" varchar(20), \"LogInst\" integer";
             const string stamps = "\"UserSign\" integer, \"Transfered\" char(1) DEFAULT 'N', \"CreateDate\" timestamp, \"CreateTime\" smallint, \"UpdateDate\" timestamp, \"UpdateTime\" smallint, \"DataSource\" char(1)";
@@ -153,6 +156,8 @@ namespace SAPbobsCOM
                         + ", \"Status\" char(1) DEFAULT 'O', \"RequestStatus\" char(1), \"Creator\" varchar(8), \"Remark\" text";
                 case BoUTBTableType.bott_DocumentLines:
                     return "\"DocEntry\" integer NOT NULL, \"LineId\" integer NOT NULL, \"VisOrder\" integer, " + log + ", PRIMARY KEY (\"DocEntry\", \"LineId\")";
+                case BoUTBTableType.bott_NoObjectAutoIncrement:
+                    return "\"Code\" varchar(50) NOT NULL PRIMARY KEY DEFAULT CAST(nextval('" + Sql.Q("@" + tableName + "_S").Replace("'", "''") + "') AS varchar(50)), \"Name\" varchar(100)";
                 default:
                     return "\"Code\" varchar(50) NOT NULL PRIMARY KEY, \"Name\" varchar(100)";
             }
@@ -162,8 +167,8 @@ namespace SAPbobsCOM
         {
             return company.Run(f =>
             {
-                if (f.Execute("UPDATE \"OUTB\" SET \"Descr\" = @p1, \"Archivable\" = @p2 WHERE \"TableName\" = @p0",
-                    TableName, TableDescription ?? string.Empty, Sql.YesNo(Archivable)) == 0)
+                if (f.Execute("UPDATE \"OUTB\" SET \"Descr\" = @p1 WHERE \"TableName\" = @p0",
+                    TableName, TableDescription ?? string.Empty) == 0)
                 {
                     throw new DiException(-2028, "No matching records found (user table " + TableName + ")");
                 }
@@ -180,6 +185,7 @@ namespace SAPbobsCOM
                     throw new DiException(-2028, "No matching records found (user table " + TableName + ")");
                 }
                 f.Execute("DROP TABLE IF EXISTS " + Sql.Q("@" + TableName));
+                f.Execute("DROP SEQUENCE IF EXISTS " + Sql.Q("@" + TableName + "_S"));
                 f.Execute("DELETE FROM \"UFD1\" WHERE \"TableID\" = @p0", "@" + TableName);
                 f.Execute("DELETE FROM \"CUFD\" WHERE \"TableID\" = @p0", "@" + TableName);
                 f.Execute("DELETE FROM \"UKD1\" WHERE \"TableName\" = @p0", "@" + TableName);
@@ -210,9 +216,7 @@ namespace SAPbobsCOM
         public int EditSize { get; set; } = 10;
         public int Size { get { return EditSize; } set { EditSize = value; } }
         public string DefaultValue { get; set; } = string.Empty;
-        public BoYesNoEnum Mandatory { get; set; } = BoYesNoEnum.tNO;
         public string LinkedTable { get; set; } = string.Empty;
-        public string LinkedUDO { get; set; } = string.Empty;
         public ValidValuesMD ValidValues { get; }
 
         public int FieldID
@@ -243,9 +247,7 @@ namespace SAPbobsCOM
                 : BoFieldTypes.db_Alpha;
             EditSize = Sql.Int(r["EditSize"]);
             DefaultValue = Sql.Str(r["Dflt"]);
-            Mandatory = Sql.YesNo(r["NotNull"]);
             LinkedTable = Sql.Str(r["RTable"]);
-            LinkedUDO = Sql.Str(r["RelUDO"]);
             ValidValues.Load(company.Step(f => Sql.Rows(f,
                 "SELECT \"FldValue\" AS \"Value\", \"Descr\" AS \"Description\" FROM \"UFD1\" WHERE \"TableID\" = @p0 AND \"FieldID\" = @p1 ORDER BY \"IndexID\"",
                 TableName, FieldID)));
@@ -318,7 +320,7 @@ namespace SAPbobsCOM
         /// <summary>ODRF for a document's header table, DRF1 for its lines table, else none.</summary>
         private static string DraftTable(string table)
         {
-            foreach (var header in DocumentTables.Header.Values)
+            foreach (var header in DocumentTables.Header.Values.Concat(new[] { "OINV", "ODLN", "OQUT" }))
             {
                 if (header == "ODRF")
                 {
@@ -353,17 +355,12 @@ namespace SAPbobsCOM
                 {
                     throw new DiException(-2035, "This entry already exists in the following tables: User Fields (CUFD) " + TableName + ".U_" + Name);
                 }
-                if (Mandatory == BoYesNoEnum.tYES && string.IsNullOrEmpty(DefaultValue))
-                {
-                    throw new DiException(-5002, "A mandatory field needs a default value: U_" + Name);
-                }
                 string column = Sql.Q("U_" + Name);
                 string dflt = DefaultLiteral(f);
                 if (!Sql.ColumnExists(f, PhysicalTable(), "U_" + Name))
                 {
                     Sql.AlterColumns(f, PhysicalTable(), () => f.Execute("ALTER TABLE " + Sql.Q(PhysicalTable()) + " ADD COLUMN " + column + " " + ColumnType()
-                        + (dflt != null ? " DEFAULT " + dflt : string.Empty)
-                        + (Mandatory == BoYesNoEnum.tYES ? " NOT NULL" : string.Empty)));
+                        + (dflt != null ? " DEFAULT " + dflt : string.Empty)));
                 }
                 // Drafts hold any document: a document's user field is a column of the draft tables too.
                 string draft = DraftTable(TableName);
@@ -373,10 +370,10 @@ namespace SAPbobsCOM
                         + (dflt != null ? " DEFAULT " + dflt : string.Empty)));
                 }
                 int id = Sql.Int(f.Scalar("SELECT COALESCE(MAX(\"FieldID\") + 1, 0) FROM \"CUFD\" WHERE \"TableID\" = @p0", TableName));
-                f.Execute("INSERT INTO \"CUFD\" (\"TableID\", \"FieldID\", \"AliasID\", \"Descr\", \"TypeID\", \"EditType\", \"SizeID\", \"EditSize\", \"Dflt\", \"NotNull\", \"RTable\", \"RelUDO\") "
-                    + "VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p6, @p7, @p8, @p9, @p10)",
+                f.Execute("INSERT INTO \"CUFD\" (\"TableID\", \"FieldID\", \"AliasID\", \"Descr\", \"TypeID\", \"EditType\", \"SizeID\", \"EditSize\", \"Dflt\", \"RTable\") "
+                    + "VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p6, @p7, @p8)",
                     TableName, id, Name, Description ?? string.Empty, TypeId(), SubTypeCodes[SubType], EditSize, DefaultValue ?? string.Empty,
-                    Sql.YesNo(Mandatory), LinkedTable ?? string.Empty, LinkedUDO ?? string.Empty);
+                    LinkedTable ?? string.Empty);
                 SaveValidValues(f, id);
                 fieldId = id;
             });
@@ -418,10 +415,9 @@ namespace SAPbobsCOM
                 }
                 string dflt = DefaultLiteral(f);
                 f.Execute("ALTER TABLE " + table + " ALTER COLUMN " + column + (dflt != null ? " SET DEFAULT " + dflt : " DROP DEFAULT"));
-                f.Execute("UPDATE \"CUFD\" SET \"Descr\" = @p2, \"EditSize\" = @p3, \"SizeID\" = @p3, \"Dflt\" = @p4, \"NotNull\" = @p5, \"RTable\" = @p6, \"RelUDO\" = @p7 "
+                f.Execute("UPDATE \"CUFD\" SET \"Descr\" = @p2, \"EditSize\" = @p3, \"SizeID\" = @p3, \"Dflt\" = @p4, \"RTable\" = @p5 "
                     + "WHERE \"TableID\" = @p0 AND \"FieldID\" = @p1",
-                    TableName, fieldId, Description ?? string.Empty, EditSize, DefaultValue ?? string.Empty, Sql.YesNo(Mandatory),
-                    LinkedTable ?? string.Empty, LinkedUDO ?? string.Empty);
+                    TableName, fieldId, Description ?? string.Empty, EditSize, DefaultValue ?? string.Empty, LinkedTable ?? string.Empty);
                 SaveValidValues(f, fieldId);
             });
         }
@@ -466,11 +462,6 @@ namespace SAPbobsCOM
         public string KeyName { get; set; } = string.Empty;
         public BoYesNoEnum Unique { get; set; } = BoYesNoEnum.tNO;
         public UserKeysMD_Elements Elements { get; }
-
-        public int KeyIndex
-        {
-            get { return keyId; }
-        }
 
         private string Table()
         {
