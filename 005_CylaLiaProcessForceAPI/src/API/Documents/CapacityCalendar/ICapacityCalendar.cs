@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.CapacityCalendar
 {
     /// <summary>Capacity calendar (UDO DORBEFEN_CapCalendar, header DORBEFEN_OCAL).</summary>
-    public interface ICapacityCalendar : IUDOBean
+    public interface ICapacityCalendar : IUDOBean, UIUDOBean
     {
         string Code { get; set; }
         string Name { get; set; }

@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.LicencePlate
 {
     /// <summary>Licence plate (UDO DORBEFEN_LicPlate, header DORBEFEN_OLPL).</summary>
-    public interface ILicencePlate : IUDOBean
+    public interface ILicencePlate : IUDOBean, UIUDOBean
     {
         string Code { get; set; }
         string Name { get; set; }

@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.Operation
 {
     /// <summary>Operation (UDO DORBEFEN_Operation, header DORBEFEN_OOPR).</summary>
-    public interface IOperation : IUDOBean
+    public interface IOperation : IUDOBean, UIUDOBean
     {
         string Code { get; set; }
         string Name { get; set; }

@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.OrderlessProductionTemplate
 {
     /// <summary>Orderless production template (UDO DORBEFEN_OlProdTepl, header DORBEFEN_OPRT).</summary>
-    public interface IOrderlessProductionTemplate : IUDOBean
+    public interface IOrderlessProductionTemplate : IUDOBean, UIUDOBean
     {
         string Code { get; set; }
         string Name { get; set; }

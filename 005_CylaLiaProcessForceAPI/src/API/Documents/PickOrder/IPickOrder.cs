@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.PickOrder
 {
     /// <summary>Pick order (UDO DORBEFEN_PickOrder, header DORBEFEN_OPOR).</summary>
-    public interface IPickOrder : IUDOBean
+    public interface IPickOrder : IUDOBean, UIUDOBean
     {
         int DocEntry { get; set; }
         int DocNum { get; set; }

@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.PickReceipt
 {
     /// <summary>Pick receipt (UDO DORBEFEN_PickReceipt, header DORBEFEN_OPRE).</summary>
-    public interface IPickReceipt : IUDOBean
+    public interface IPickReceipt : IUDOBean, UIUDOBean
     {
         int DocEntry { get; set; }
         int DocNum { get; set; }

@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.Routing
 {
     /// <summary>Routing (UDO DORBEFEN_Routing, header DORBEFEN_ORTG).</summary>
-    public interface IRouting : IUDOBean
+    public interface IRouting : IUDOBean, UIUDOBean
     {
         string Code { get; set; }
         string Name { get; set; }

@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.Team
 {
     /// <summary>Team (UDO DORBEFEN_Team, header DORBEFEN_OTEM).</summary>
-    public interface ITeam : IUDOBean
+    public interface ITeam : IUDOBean, UIUDOBean
     {
         string Code { get; set; }
         string Name { get; set; }

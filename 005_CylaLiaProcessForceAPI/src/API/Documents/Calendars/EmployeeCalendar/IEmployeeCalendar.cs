@@ -6,7 +6,7 @@ using CylaLia.ProcessForce.API.Documents.Calendars;
 namespace CylaLia.ProcessForce.API.Documents.Calendars.EmployeeCalendar
 {
     /// <summary>Employee calendar (UDO DORBEFEN_EmpCalendar, header DORBEFEN_OECL).</summary>
-    public interface IEmployeeCalendar : IUDOBean
+    public interface IEmployeeCalendar : IUDOBean, UIUDOBean
     {
         string Code { get; set; }
         string Name { get; set; }

@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.Costing.CostsComparison
 {
     /// <summary>Costs comparison (UDO DORBEFEN_CostsComp, header DORBEFEN_OCMP).</summary>
-    public interface ICostsComparison : IUDOBean
+    public interface ICostsComparison : IUDOBean, UIUDOBean
     {
         string Code { get; set; }
         string Name { get; set; }

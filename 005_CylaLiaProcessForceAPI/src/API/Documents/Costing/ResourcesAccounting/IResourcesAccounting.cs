@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.Costing.ResourcesAccounting
 {
     /// <summary>Resources accounting (UDO DORBEFEN_ORAC, header DORBEFEN_ORAC).</summary>
-    public interface IResourcesAccounting : IUDOBean
+    public interface IResourcesAccounting : IUDOBean, UIUDOBean
     {
         string Code { get; set; }
         string Name { get; set; }

@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.Inventory.Substitute
 {
     /// <summary>Substitute items (UDO DORBEFEN_Substitute, header DORBEFEN_OSIT).</summary>
-    public interface ISubstitute : IUDOBean
+    public interface ISubstitute : IUDOBean, UIUDOBean
     {
         string Code { get; set; }
         string Name { get; set; }

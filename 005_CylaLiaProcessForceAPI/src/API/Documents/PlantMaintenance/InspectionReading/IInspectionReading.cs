@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.InspectionReading
 {
     /// <summary>Inspection reading (UDO DORBEFEN_InspRead, header DORBEFEN_OIRD).</summary>
-    public interface IInspectionReading : IUDOBean
+    public interface IInspectionReading : IUDOBean, UIUDOBean
     {
         int DocEntry { get; set; }
         int DocNum { get; set; }

@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
 {
     /// <summary>Maintainable item (UDO DORBEFEN_MainItem, header DORBEFEN_OMIT).</summary>
-    public interface IMaintainableItem : IUDOBean
+    public interface IMaintainableItem : IUDOBean, UIUDOBean
     {
         string Code { get; set; }
         string Name { get; set; }

@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
 {
     /// <summary>Maintenance order (UDO DORBEFEN_MainOrd, header DORBEFEN_OMTR).</summary>
-    public interface IMaintenanceOrder : IUDOBean
+    public interface IMaintenanceOrder : IUDOBean, UIUDOBean
     {
         int DocEntry { get; set; }
         int DocNum { get; set; }

@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTemplate
 {
     /// <summary>Maintenance order template (UDO DORBEFEN_MainOrdTmp, header DORBEFEN_OMOT).</summary>
-    public interface IMaintenanceOrderTemplate : IUDOBean
+    public interface IMaintenanceOrderTemplate : IUDOBean, UIUDOBean
     {
         string Code { get; set; }
         string Name { get; set; }

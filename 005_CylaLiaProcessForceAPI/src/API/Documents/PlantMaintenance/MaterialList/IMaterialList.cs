@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaterialList
 {
     /// <summary>Material list (UDO DORBEFEN_MatList, header DORBEFEN_OMLT).</summary>
-    public interface IMaterialList : IUDOBean
+    public interface IMaterialList : IUDOBean, UIUDOBean
     {
         string Code { get; set; }
         string Name { get; set; }

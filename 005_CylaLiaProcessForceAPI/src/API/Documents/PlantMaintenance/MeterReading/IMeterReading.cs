@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading
 {
     /// <summary>Meter reading (UDO DORBEFEN_MeterRead, header DORBEFEN_OMRD).</summary>
-    public interface IMeterReading : IUDOBean
+    public interface IMeterReading : IUDOBean, UIUDOBean
     {
         int DocEntry { get; set; }
         int DocNum { get; set; }

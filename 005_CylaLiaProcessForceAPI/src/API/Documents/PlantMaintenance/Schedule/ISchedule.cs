@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
 {
     /// <summary>Preventive maintenance schedule (UDO DORBEFEN_PMSchedule, header DORBEFEN_OPMS).</summary>
-    public interface ISchedule : IUDOBean
+    public interface ISchedule : IUDOBean, UIUDOBean
     {
         string Code { get; set; }
         string Name { get; set; }

@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Task
 {
     /// <summary>Maintenance task (UDO DORBEFEN_Task, header DORBEFEN_OTSK).</summary>
-    public interface ITask : IUDOBean
+    public interface ITask : IUDOBean, UIUDOBean
     {
         string Code { get; set; }
         string Name { get; set; }
