@@ -9,6 +9,42 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
     {
         string Code { get; set; }
         string Name { get; set; }
+        string U_Description { get; set; }
+        string U_MIType { get; set; }
+        string U_MIClass { get; set; }
+        string U_MICategory { get; set; }
+        DateTime U_CommissionDate { get; set; }
+        string U_ParentMICode { get; set; }
+        string U_ParentMIName { get; set; }
+        string U_ParentMIType { get; set; }
+        string U_Dependent { get; set; }
+        string U_AssignedObjects { get; set; }
+        string U_ResourceCode { get; set; }
+        string U_ResourceName { get; set; }
+        string U_ResourceType { get; set; }
+        string U_ItemCode { get; set; }
+        string U_RevisionCode { get; set; }
+        string U_ItemName { get; set; }
+        string U_ItemType { get; set; }
+        string U_EquipmentCard { get; set; }
+        string U_FixedAssetNo { get; set; }
+        string U_FixedAssetName { get; set; }
+        string U_Branch { get; set; }
+        string U_Department { get; set; }
+        string U_AssignedBy { get; set; }
+        string U_AssignedTo { get; set; }
+        string U_DetailsFixAsset { get; set; }
+        string U_MeterUnit { get; set; }
+        double U_MaxValue { get; set; }
+        string U_ReadingDocNo { get; set; }
+        string U_ParametersFreezed { get; set; }
+        string U_FinancialProject { get; set; }
+        string U_Dimension1 { get; set; }
+        string U_Dimension2 { get; set; }
+        string U_Dimension3 { get; set; }
+        string U_Dimension4 { get; set; }
+        string U_Dimension5 { get; set; }
+        string U_Remarks { get; set; }
         IMaintainableItemEffectiveMeters EffectiveMeters { get; }
         IMaintainableItemAttachments Attachments { get; }
         IMaintainableItemActivities Activities { get; }
@@ -45,6 +81,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
     /// <summary>Activities lines (table DORBEFEN_MIT3); as a collection, the current line.</summary>
     public interface IMaintainableItemActivities : IUDOChildBean, IEnumerable<IMaintainableItemActivities>
     {
+        string U_CardCode { get; set; }
+        string U_Priority { get; set; }
     }
 
     /// <summary>Points lines (table DORBEFEN_MIT4); as a collection, the current line.</summary>
@@ -95,6 +133,32 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
     /// <summary>AspectPoints lines (table DORBEFEN_MIT6); as a collection, the current line.</summary>
     public interface IMaintainableItemAspectPoints : IUDOChildBean, IEnumerable<IMaintainableItemAspectPoints>
     {
+        string U_AspectPointId { get; set; }
+        string U_Description { get; set; }
+        DateTime U_Date { get; set; }
+        string U_Aspect { get; set; }
+        string U_AspectDescription { get; set; }
+        string U_MethodCode { get; set; }
+        string U_MethodClassCode { get; set; }
+        double U_NominalValue { get; set; }
+        string U_Uom { get; set; }
+        double U_MinExtreme { get; set; }
+        double U_MinCritical { get; set; }
+        double U_MinPreventive { get; set; }
+        string U_MinStdWO { get; set; }
+        string U_MinPrevWO { get; set; }
+        string U_MinExtremeWO { get; set; }
+        double U_MaxExtreme { get; set; }
+        double U_MaxCritical { get; set; }
+        double U_MaxPreventive { get; set; }
+        string U_MaxStdWO { get; set; }
+        string U_MaxPrevWO { get; set; }
+        string U_MaxExtremeWO { get; set; }
+        string U_PointId { get; set; }
+        string U_PointDescription { get; set; }
+        string U_PointType { get; set; }
+        string U_PointTypeDescription { get; set; }
+        string U_MESRWID { get; set; }
     }
 
     /// <summary>Conditions lines (table DORBEFEN_MIT7); as a collection, the current line.</summary>

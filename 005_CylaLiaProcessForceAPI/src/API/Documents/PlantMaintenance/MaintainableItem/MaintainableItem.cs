@@ -38,6 +38,42 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
 
         public string Code { get { return Get<string>(); } set { Set(value); } }
         public string Name { get { return Get<string>(); } set { Set(value); } }
+        public string U_Description { get { return Get<string>(); } set { Set(value); } }
+        public string U_MIType { get { return Get<string>(); } set { Set(value); } }
+        public string U_MIClass { get { return Get<string>(); } set { Set(value); } }
+        public string U_MICategory { get { return Get<string>(); } set { Set(value); } }
+        public DateTime U_CommissionDate { get { return Get<DateTime>(); } set { Set(value); } }
+        public string U_ParentMICode { get { return Get<string>(); } set { Set(value); } }
+        public string U_ParentMIName { get { return Get<string>(); } set { Set(value); } }
+        public string U_ParentMIType { get { return Get<string>(); } set { Set(value); } }
+        public string U_Dependent { get { return Get<string>(); } set { Set(value); } }
+        public string U_AssignedObjects { get { return Get<string>(); } set { Set(value); } }
+        public string U_ResourceCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_ResourceName { get { return Get<string>(); } set { Set(value); } }
+        public string U_ResourceType { get { return Get<string>(); } set { Set(value); } }
+        public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_RevisionCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_ItemName { get { return Get<string>(); } set { Set(value); } }
+        public string U_ItemType { get { return Get<string>(); } set { Set(value); } }
+        public string U_EquipmentCard { get { return Get<string>(); } set { Set(value); } }
+        public string U_FixedAssetNo { get { return Get<string>(); } set { Set(value); } }
+        public string U_FixedAssetName { get { return Get<string>(); } set { Set(value); } }
+        public string U_Branch { get { return Get<string>(); } set { Set(value); } }
+        public string U_Department { get { return Get<string>(); } set { Set(value); } }
+        public string U_AssignedBy { get { return Get<string>(); } set { Set(value); } }
+        public string U_AssignedTo { get { return Get<string>(); } set { Set(value); } }
+        public string U_DetailsFixAsset { get { return Get<string>(); } set { Set(value); } }
+        public string U_MeterUnit { get { return Get<string>(); } set { Set(value); } }
+        public double U_MaxValue { get { return Get<double>(); } set { Set(value); } }
+        public string U_ReadingDocNo { get { return Get<string>(); } set { Set(value); } }
+        public string U_ParametersFreezed { get { return Get<string>(); } set { Set(value); } }
+        public string U_FinancialProject { get { return Get<string>(); } set { Set(value); } }
+        public string U_Dimension1 { get { return Get<string>(); } set { Set(value); } }
+        public string U_Dimension2 { get { return Get<string>(); } set { Set(value); } }
+        public string U_Dimension3 { get { return Get<string>(); } set { Set(value); } }
+        public string U_Dimension4 { get { return Get<string>(); } set { Set(value); } }
+        public string U_Dimension5 { get { return Get<string>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
 
         public IMaintainableItemEffectiveMeters EffectiveMeters
         {
@@ -126,6 +162,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
             get { return "DORBEFEN_MIT3"; }
         }
 
+        public string U_CardCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_Priority { get { return Get<string>(); } set { Set(value); } }
     }
 
     public class MaintainableItemPoints : ChildBeans<IMaintainableItemPoints>, IMaintainableItemPoints
@@ -200,6 +238,32 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
             get { return "DORBEFEN_MIT6"; }
         }
 
+        public string U_AspectPointId { get { return Get<string>(); } set { Set(value); } }
+        public string U_Description { get { return Get<string>(); } set { Set(value); } }
+        public DateTime U_Date { get { return Get<DateTime>(); } set { Set(value); } }
+        public string U_Aspect { get { return Get<string>(); } set { Set(value); } }
+        public string U_AspectDescription { get { return Get<string>(); } set { Set(value); } }
+        public string U_MethodCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MethodClassCode { get { return Get<string>(); } set { Set(value); } }
+        public double U_NominalValue { get { return Get<double>(); } set { Set(value); } }
+        public string U_Uom { get { return Get<string>(); } set { Set(value); } }
+        public double U_MinExtreme { get { return Get<double>(); } set { Set(value); } }
+        public double U_MinCritical { get { return Get<double>(); } set { Set(value); } }
+        public double U_MinPreventive { get { return Get<double>(); } set { Set(value); } }
+        public string U_MinStdWO { get { return Get<string>(); } set { Set(value); } }
+        public string U_MinPrevWO { get { return Get<string>(); } set { Set(value); } }
+        public string U_MinExtremeWO { get { return Get<string>(); } set { Set(value); } }
+        public double U_MaxExtreme { get { return Get<double>(); } set { Set(value); } }
+        public double U_MaxCritical { get { return Get<double>(); } set { Set(value); } }
+        public double U_MaxPreventive { get { return Get<double>(); } set { Set(value); } }
+        public string U_MaxStdWO { get { return Get<string>(); } set { Set(value); } }
+        public string U_MaxPrevWO { get { return Get<string>(); } set { Set(value); } }
+        public string U_MaxExtremeWO { get { return Get<string>(); } set { Set(value); } }
+        public string U_PointId { get { return Get<string>(); } set { Set(value); } }
+        public string U_PointDescription { get { return Get<string>(); } set { Set(value); } }
+        public string U_PointType { get { return Get<string>(); } set { Set(value); } }
+        public string U_PointTypeDescription { get { return Get<string>(); } set { Set(value); } }
+        public string U_MESRWID { get { return Get<string>(); } set { Set(value); } }
     }
 
     public class MaintainableItemConditions : ChildBeans<IMaintainableItemConditions>, IMaintainableItemConditions

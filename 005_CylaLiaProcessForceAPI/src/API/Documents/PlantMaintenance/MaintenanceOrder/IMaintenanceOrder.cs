@@ -10,6 +10,47 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         int DocEntry { get; set; }
         int DocNum { get; set; }
         int Series { get; set; }
+        string U_MICode { get; set; }
+        string U_MIName { get; set; }
+        string U_ProblemCode { get; set; }
+        string U_MIClassCode { get; set; }
+        string U_MICategoryCode { get; set; }
+        string U_TemplateMO { get; set; }
+        string U_MIExclude { get; set; }
+        string U_MODependent { get; set; }
+        string U_JobScope { get; set; }
+        string U_MOType { get; set; }
+        CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus U_MOStatus { get; set; }
+        string U_MOPriority { get; set; }
+        string U_MOClassCode { get; set; }
+        string U_MOCategoryCode { get; set; }
+        int U_Duration { get; set; }
+        int U_HoursPerDay { get; set; }
+        DateTime U_SchStartDate { get; set; }
+        DateTime U_SchEndDate { get; set; }
+        int U_SchStartTime { get; set; }
+        int U_SchEndTime { get; set; }
+        string U_MILocation { get; set; }
+        string U_Dependence { get; set; }
+        string U_Warranty { get; set; }
+        string U_AssignedBy { get; set; }
+        string U_AssignedTo { get; set; }
+        string U_Memo { get; set; }
+        string U_MaterialListCode { get; set; }
+        string U_MaterialListName { get; set; }
+        string U_MaterialListClass { get; set; }
+        string U_Remarks { get; set; }
+        string U_ClosingProblemCode { get; set; }
+        string U_FailureCode { get; set; }
+        string U_CauseCode { get; set; }
+        string U_ActionCode { get; set; }
+        DateTime U_CloseDate { get; set; }
+        string U_FinancialProject { get; set; }
+        string U_Dimension1 { get; set; }
+        string U_Dimension2 { get; set; }
+        string U_Dimension3 { get; set; }
+        string U_Dimension4 { get; set; }
+        string U_Dimension5 { get; set; }
         IMaintenanceOrderTasks Tasks { get; }
         IMaintenanceOrderChecklists Checklists { get; }
         IMaintenanceOrderMaterials Materials { get; }
@@ -27,11 +68,48 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
     /// <summary>Tasks lines (table DORBEFEN_MTR1); as a collection, the current line.</summary>
     public interface IMaintenanceOrderTasks : IUDOChildBean, IEnumerable<IMaintenanceOrderTasks>
     {
+        int U_Sequence { get; set; }
+        string U_TaskCode { get; set; }
+        string U_TaskName { get; set; }
+        string U_Trade { get; set; }
+        int U_EstimatedDuration { get; set; }
+        int U_PeopleRequired { get; set; }
+        string U_Done { get; set; }
     }
 
     /// <summary>Checklists lines (table DORBEFEN_MTR2); as a collection, the current line.</summary>
     public interface IMaintenanceOrderChecklists : IUDOChildBean, IEnumerable<IMaintenanceOrderChecklists>
     {
+        int U_TaskLineNum { get; set; }
+        int U_Sequence { get; set; }
+        string U_CheckCode { get; set; }
+        string U_CheckScope { get; set; }
+        CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType U_Type { get; set; }
+        string U_RequiredEntry { get; set; }
+        string U_Done { get; set; }
+        string U_MeterType { get; set; }
+        string U_ReadingDocNo { get; set; }
+        string U_Findings { get; set; }
+        string U_MICode { get; set; }
+        string U_FollowUp { get; set; }
+        string U_MemoFollowUp { get; set; }
+        CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource U_SourceFollowUp { get; set; }
+        string U_Remarks { get; set; }
+        string U_AspectPointId { get; set; }
+        string U_AspectPointDescription { get; set; }
+        string U_MethodCode { get; set; }
+        string U_Condition { get; set; }
+        double U_EMReading { get; set; }
+        string U_MRStatus { get; set; }
+        string U_InspectionDocNo { get; set; }
+        double U_InspectionValue { get; set; }
+        string U_InspStatus { get; set; }
+        string U_TemplateMO { get; set; }
+        CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus U_MainOrderStatus { get; set; }
+        string U_MainOrderPriority { get; set; }
+        string U_MainOrderDocument { get; set; }
+        string U_ConfidenceRating { get; set; }
+        string U_Completed { get; set; }
     }
 
     /// <summary>Materials lines (table DORBEFEN_MTR3); as a collection, the current line.</summary>
@@ -95,11 +173,62 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
     /// <summary>Documents lines (table DORBEFEN_MTR7); as a collection, the current line.</summary>
     public interface IMaintenanceOrderDocuments : IUDOChildBean, IEnumerable<IMaintenanceOrderDocuments>
     {
+        int U_OperEntry { get; set; }
+        int U_OperDocNum { get; set; }
+        string U_OperType { get; set; }
+        int U_OperLine { get; set; }
+        int U_BaseEntry { get; set; }
+        string U_BaseType { get; set; }
+        int U_BaseLine { get; set; }
+        string U_ItemCode { get; set; }
+        string U_ItemType { get; set; }
+        int U_ItemLine { get; set; }
+        double U_Quantity { get; set; }
+        string U_WhsCode { get; set; }
+        int U_AdjustEntry { get; set; }
+        string U_AdjustType { get; set; }
+        int U_AdjustLine { get; set; }
+        double U_ResidualQty { get; set; }
+        int U_TimeEntry { get; set; }
     }
 
     /// <summary>RouteMaintenanceOrders lines (table DORBEFEN_MTR8); as a collection, the current line.</summary>
     public interface IMaintenanceOrderRouteMaintenanceOrders : IUDOChildBean, IEnumerable<IMaintenanceOrderRouteMaintenanceOrders>
     {
+        int U_Sequence { get; set; }
+        string U_Code { get; set; }
+        string U_MICode { get; set; }
+        string U_MIName { get; set; }
+        string U_ProblemCode { get; set; }
+        string U_MIClassCode { get; set; }
+        string U_MICategoryCode { get; set; }
+        string U_MI { get; set; }
+        string U_MODoc { get; set; }
+        string U_MIExclude { get; set; }
+        string U_MODependent { get; set; }
+        string U_JobScope { get; set; }
+        string U_MOType { get; set; }
+        string U_HasAdvRelation { get; set; }
+        string U_AdvRelationType { get; set; }
+        string U_MOPriority { get; set; }
+        string U_MOClassCode { get; set; }
+        string U_MOCategoryCode { get; set; }
+        int U_Duration { get; set; }
+        int U_HoursPerDay { get; set; }
+        string U_Remaining { get; set; }
+        string U_Warranty { get; set; }
+        string U_Complete { get; set; }
+        DateTime U_StartDate { get; set; }
+        int U_StartTime { get; set; }
+        DateTime U_EndDate { get; set; }
+        int U_EndTime { get; set; }
+        double U_Percent { get; set; }
+        string U_Dependent { get; set; }
+        string U_Source { get; set; }
+        string U_Dependence { get; set; }
+        string U_Branch { get; set; }
+        string U_MO { get; set; }
+        string U_Print { get; set; }
     }
 
     /// <summary>RouteTasks lines (table DORBEFEN_MTR9); as a collection, the current line.</summary>

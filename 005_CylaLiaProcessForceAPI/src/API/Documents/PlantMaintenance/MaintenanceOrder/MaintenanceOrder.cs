@@ -54,6 +54,47 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         public int DocEntry { get { return Get<int>(); } set { Set(value); } }
         public int DocNum { get { return Get<int>(); } set { Set(value); } }
         public int Series { get { return Get<int>(); } set { Set(value); } }
+        public string U_MICode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MIName { get { return Get<string>(); } set { Set(value); } }
+        public string U_ProblemCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MIClassCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MICategoryCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_TemplateMO { get { return Get<string>(); } set { Set(value); } }
+        public string U_MIExclude { get { return Get<string>(); } set { Set(value); } }
+        public string U_MODependent { get { return Get<string>(); } set { Set(value); } }
+        public string U_JobScope { get { return Get<string>(); } set { Set(value); } }
+        public string U_MOType { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus U_MOStatus { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus>(); } set { Set(value); } }
+        public string U_MOPriority { get { return Get<string>(); } set { Set(value); } }
+        public string U_MOClassCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MOCategoryCode { get { return Get<string>(); } set { Set(value); } }
+        public int U_Duration { get { return Get<int>(); } set { Set(value); } }
+        public int U_HoursPerDay { get { return Get<int>(); } set { Set(value); } }
+        public DateTime U_SchStartDate { get { return Get<DateTime>(); } set { Set(value); } }
+        public DateTime U_SchEndDate { get { return Get<DateTime>(); } set { Set(value); } }
+        public int U_SchStartTime { get { return Get<int>(); } set { Set(value); } }
+        public int U_SchEndTime { get { return Get<int>(); } set { Set(value); } }
+        public string U_MILocation { get { return Get<string>(); } set { Set(value); } }
+        public string U_Dependence { get { return Get<string>(); } set { Set(value); } }
+        public string U_Warranty { get { return Get<string>(); } set { Set(value); } }
+        public string U_AssignedBy { get { return Get<string>(); } set { Set(value); } }
+        public string U_AssignedTo { get { return Get<string>(); } set { Set(value); } }
+        public string U_Memo { get { return Get<string>(); } set { Set(value); } }
+        public string U_MaterialListCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MaterialListName { get { return Get<string>(); } set { Set(value); } }
+        public string U_MaterialListClass { get { return Get<string>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+        public string U_ClosingProblemCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_FailureCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_CauseCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_ActionCode { get { return Get<string>(); } set { Set(value); } }
+        public DateTime U_CloseDate { get { return Get<DateTime>(); } set { Set(value); } }
+        public string U_FinancialProject { get { return Get<string>(); } set { Set(value); } }
+        public string U_Dimension1 { get { return Get<string>(); } set { Set(value); } }
+        public string U_Dimension2 { get { return Get<string>(); } set { Set(value); } }
+        public string U_Dimension3 { get { return Get<string>(); } set { Set(value); } }
+        public string U_Dimension4 { get { return Get<string>(); } set { Set(value); } }
+        public string U_Dimension5 { get { return Get<string>(); } set { Set(value); } }
 
         public IMaintenanceOrderTasks Tasks
         {
@@ -127,6 +168,13 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
             get { return "DORBEFEN_MTR1"; }
         }
 
+        public int U_Sequence { get { return Get<int>(); } set { Set(value); } }
+        public string U_TaskCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_TaskName { get { return Get<string>(); } set { Set(value); } }
+        public string U_Trade { get { return Get<string>(); } set { Set(value); } }
+        public int U_EstimatedDuration { get { return Get<int>(); } set { Set(value); } }
+        public int U_PeopleRequired { get { return Get<int>(); } set { Set(value); } }
+        public string U_Done { get { return Get<string>(); } set { Set(value); } }
     }
 
     public class MaintenanceOrderChecklists : ChildBeans<IMaintenanceOrderChecklists>, IMaintenanceOrderChecklists
@@ -140,6 +188,36 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
             get { return "DORBEFEN_MTR2"; }
         }
 
+        public int U_TaskLineNum { get { return Get<int>(); } set { Set(value); } }
+        public int U_Sequence { get { return Get<int>(); } set { Set(value); } }
+        public string U_CheckCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_CheckScope { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType U_Type { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType>(); } set { Set(value); } }
+        public string U_RequiredEntry { get { return Get<string>(); } set { Set(value); } }
+        public string U_Done { get { return Get<string>(); } set { Set(value); } }
+        public string U_MeterType { get { return Get<string>(); } set { Set(value); } }
+        public string U_ReadingDocNo { get { return Get<string>(); } set { Set(value); } }
+        public string U_Findings { get { return Get<string>(); } set { Set(value); } }
+        public string U_MICode { get { return Get<string>(); } set { Set(value); } }
+        public string U_FollowUp { get { return Get<string>(); } set { Set(value); } }
+        public string U_MemoFollowUp { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource U_SourceFollowUp { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+        public string U_AspectPointId { get { return Get<string>(); } set { Set(value); } }
+        public string U_AspectPointDescription { get { return Get<string>(); } set { Set(value); } }
+        public string U_MethodCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_Condition { get { return Get<string>(); } set { Set(value); } }
+        public double U_EMReading { get { return Get<double>(); } set { Set(value); } }
+        public string U_MRStatus { get { return Get<string>(); } set { Set(value); } }
+        public string U_InspectionDocNo { get { return Get<string>(); } set { Set(value); } }
+        public double U_InspectionValue { get { return Get<double>(); } set { Set(value); } }
+        public string U_InspStatus { get { return Get<string>(); } set { Set(value); } }
+        public string U_TemplateMO { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus U_MainOrderStatus { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus>(); } set { Set(value); } }
+        public string U_MainOrderPriority { get { return Get<string>(); } set { Set(value); } }
+        public string U_MainOrderDocument { get { return Get<string>(); } set { Set(value); } }
+        public string U_ConfidenceRating { get { return Get<string>(); } set { Set(value); } }
+        public string U_Completed { get { return Get<string>(); } set { Set(value); } }
     }
 
     public class MaintenanceOrderMaterials : ChildBeans<IMaintenanceOrderMaterials>, IMaintenanceOrderMaterials
@@ -243,6 +321,23 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
             get { return "DORBEFEN_MTR7"; }
         }
 
+        public int U_OperEntry { get { return Get<int>(); } set { Set(value); } }
+        public int U_OperDocNum { get { return Get<int>(); } set { Set(value); } }
+        public string U_OperType { get { return Get<string>(); } set { Set(value); } }
+        public int U_OperLine { get { return Get<int>(); } set { Set(value); } }
+        public int U_BaseEntry { get { return Get<int>(); } set { Set(value); } }
+        public string U_BaseType { get { return Get<string>(); } set { Set(value); } }
+        public int U_BaseLine { get { return Get<int>(); } set { Set(value); } }
+        public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_ItemType { get { return Get<string>(); } set { Set(value); } }
+        public int U_ItemLine { get { return Get<int>(); } set { Set(value); } }
+        public double U_Quantity { get { return Get<double>(); } set { Set(value); } }
+        public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
+        public int U_AdjustEntry { get { return Get<int>(); } set { Set(value); } }
+        public string U_AdjustType { get { return Get<string>(); } set { Set(value); } }
+        public int U_AdjustLine { get { return Get<int>(); } set { Set(value); } }
+        public double U_ResidualQty { get { return Get<double>(); } set { Set(value); } }
+        public int U_TimeEntry { get { return Get<int>(); } set { Set(value); } }
     }
 
     public class MaintenanceOrderRouteMaintenanceOrders : ChildBeans<IMaintenanceOrderRouteMaintenanceOrders>, IMaintenanceOrderRouteMaintenanceOrders
@@ -256,6 +351,40 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
             get { return "DORBEFEN_MTR8"; }
         }
 
+        public int U_Sequence { get { return Get<int>(); } set { Set(value); } }
+        public string U_Code { get { return Get<string>(); } set { Set(value); } }
+        public string U_MICode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MIName { get { return Get<string>(); } set { Set(value); } }
+        public string U_ProblemCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MIClassCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MICategoryCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MI { get { return Get<string>(); } set { Set(value); } }
+        public string U_MODoc { get { return Get<string>(); } set { Set(value); } }
+        public string U_MIExclude { get { return Get<string>(); } set { Set(value); } }
+        public string U_MODependent { get { return Get<string>(); } set { Set(value); } }
+        public string U_JobScope { get { return Get<string>(); } set { Set(value); } }
+        public string U_MOType { get { return Get<string>(); } set { Set(value); } }
+        public string U_HasAdvRelation { get { return Get<string>(); } set { Set(value); } }
+        public string U_AdvRelationType { get { return Get<string>(); } set { Set(value); } }
+        public string U_MOPriority { get { return Get<string>(); } set { Set(value); } }
+        public string U_MOClassCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MOCategoryCode { get { return Get<string>(); } set { Set(value); } }
+        public int U_Duration { get { return Get<int>(); } set { Set(value); } }
+        public int U_HoursPerDay { get { return Get<int>(); } set { Set(value); } }
+        public string U_Remaining { get { return Get<string>(); } set { Set(value); } }
+        public string U_Warranty { get { return Get<string>(); } set { Set(value); } }
+        public string U_Complete { get { return Get<string>(); } set { Set(value); } }
+        public DateTime U_StartDate { get { return Get<DateTime>(); } set { Set(value); } }
+        public int U_StartTime { get { return Get<int>(); } set { Set(value); } }
+        public DateTime U_EndDate { get { return Get<DateTime>(); } set { Set(value); } }
+        public int U_EndTime { get { return Get<int>(); } set { Set(value); } }
+        public double U_Percent { get { return Get<double>(); } set { Set(value); } }
+        public string U_Dependent { get { return Get<string>(); } set { Set(value); } }
+        public string U_Source { get { return Get<string>(); } set { Set(value); } }
+        public string U_Dependence { get { return Get<string>(); } set { Set(value); } }
+        public string U_Branch { get { return Get<string>(); } set { Set(value); } }
+        public string U_MO { get { return Get<string>(); } set { Set(value); } }
+        public string U_Print { get { return Get<string>(); } set { Set(value); } }
     }
 
     public class MaintenanceOrderRouteTasks : ChildBeans<IMaintenanceOrderRouteTasks>, IMaintenanceOrderRouteTasks

@@ -24,11 +24,48 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
     /// <summary>Tasks lines (table DORBEFEN_MOT1); as a collection, the current line.</summary>
     public interface IMaintenanceOrderTemplateTasks : IUDOChildBean, IEnumerable<IMaintenanceOrderTemplateTasks>
     {
+        int U_Sequence { get; set; }
+        string U_TaskCode { get; set; }
+        string U_TaskName { get; set; }
+        string U_Trade { get; set; }
+        int U_EstimatedDuration { get; set; }
+        int U_PeopleRequired { get; set; }
+        string U_Done { get; set; }
     }
 
     /// <summary>Checklists lines (table DORBEFEN_MOT2); as a collection, the current line.</summary>
     public interface IMaintenanceOrderTemplateChecklists : IUDOChildBean, IEnumerable<IMaintenanceOrderTemplateChecklists>
     {
+        int U_TaskLineNum { get; set; }
+        int U_Sequence { get; set; }
+        string U_CheckCode { get; set; }
+        string U_CheckScope { get; set; }
+        CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType U_Type { get; set; }
+        string U_RequiredEntry { get; set; }
+        string U_Done { get; set; }
+        string U_MeterType { get; set; }
+        string U_ReadingDocNo { get; set; }
+        string U_Findings { get; set; }
+        string U_MICode { get; set; }
+        string U_FollowUp { get; set; }
+        string U_MemoFollowUp { get; set; }
+        CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource U_SourceFollowUp { get; set; }
+        string U_Remarks { get; set; }
+        string U_AspectPointId { get; set; }
+        string U_AspectPointDescription { get; set; }
+        string U_MethodCode { get; set; }
+        string U_Condition { get; set; }
+        double U_EMReading { get; set; }
+        string U_MRStatus { get; set; }
+        string U_InspectionDocNo { get; set; }
+        double U_InspectionValue { get; set; }
+        string U_InspStatus { get; set; }
+        string U_TemplateMO { get; set; }
+        CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus U_MainOrderStatus { get; set; }
+        string U_MainOrderPriority { get; set; }
+        string U_MainOrderDocument { get; set; }
+        string U_ConfidenceRating { get; set; }
+        string U_Completed { get; set; }
     }
 
     /// <summary>Materials lines (table DORBEFEN_MOT3); as a collection, the current line.</summary>

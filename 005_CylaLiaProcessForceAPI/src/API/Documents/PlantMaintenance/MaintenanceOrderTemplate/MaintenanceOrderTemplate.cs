@@ -107,6 +107,13 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
             get { return "DORBEFEN_MOT1"; }
         }
 
+        public int U_Sequence { get { return Get<int>(); } set { Set(value); } }
+        public string U_TaskCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_TaskName { get { return Get<string>(); } set { Set(value); } }
+        public string U_Trade { get { return Get<string>(); } set { Set(value); } }
+        public int U_EstimatedDuration { get { return Get<int>(); } set { Set(value); } }
+        public int U_PeopleRequired { get { return Get<int>(); } set { Set(value); } }
+        public string U_Done { get { return Get<string>(); } set { Set(value); } }
     }
 
     public class MaintenanceOrderTemplateChecklists : ChildBeans<IMaintenanceOrderTemplateChecklists>, IMaintenanceOrderTemplateChecklists
@@ -120,6 +127,36 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
             get { return "DORBEFEN_MOT2"; }
         }
 
+        public int U_TaskLineNum { get { return Get<int>(); } set { Set(value); } }
+        public int U_Sequence { get { return Get<int>(); } set { Set(value); } }
+        public string U_CheckCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_CheckScope { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType U_Type { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType>(); } set { Set(value); } }
+        public string U_RequiredEntry { get { return Get<string>(); } set { Set(value); } }
+        public string U_Done { get { return Get<string>(); } set { Set(value); } }
+        public string U_MeterType { get { return Get<string>(); } set { Set(value); } }
+        public string U_ReadingDocNo { get { return Get<string>(); } set { Set(value); } }
+        public string U_Findings { get { return Get<string>(); } set { Set(value); } }
+        public string U_MICode { get { return Get<string>(); } set { Set(value); } }
+        public string U_FollowUp { get { return Get<string>(); } set { Set(value); } }
+        public string U_MemoFollowUp { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource U_SourceFollowUp { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+        public string U_AspectPointId { get { return Get<string>(); } set { Set(value); } }
+        public string U_AspectPointDescription { get { return Get<string>(); } set { Set(value); } }
+        public string U_MethodCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_Condition { get { return Get<string>(); } set { Set(value); } }
+        public double U_EMReading { get { return Get<double>(); } set { Set(value); } }
+        public string U_MRStatus { get { return Get<string>(); } set { Set(value); } }
+        public string U_InspectionDocNo { get { return Get<string>(); } set { Set(value); } }
+        public double U_InspectionValue { get { return Get<double>(); } set { Set(value); } }
+        public string U_InspStatus { get { return Get<string>(); } set { Set(value); } }
+        public string U_TemplateMO { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus U_MainOrderStatus { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus>(); } set { Set(value); } }
+        public string U_MainOrderPriority { get { return Get<string>(); } set { Set(value); } }
+        public string U_MainOrderDocument { get { return Get<string>(); } set { Set(value); } }
+        public string U_ConfidenceRating { get { return Get<string>(); } set { Set(value); } }
+        public string U_Completed { get { return Get<string>(); } set { Set(value); } }
     }
 
     public class MaintenanceOrderTemplateMaterials : ChildBeans<IMaintenanceOrderTemplateMaterials>, IMaintenanceOrderTemplateMaterials

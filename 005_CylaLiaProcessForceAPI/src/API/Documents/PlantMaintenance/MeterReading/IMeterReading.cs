@@ -10,6 +10,35 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading
         int DocEntry { get; set; }
         int DocNum { get; set; }
         int Series { get; set; }
+        string U_MICode { get; set; }
+        CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading.EntryType U_EntryType { get; set; }
+        string U_MaintenanceOrder { get; set; }
+        string U_LastReadingDocument { get; set; }
+        int U_MaintenanceOrderCheckpointLineNum { get; set; }
+        string U_FollowUpMaintenanceOrder { get; set; }
+        DateTime U_Date { get; set; }
+        int U_Time { get; set; }
+        string U_PhysicalMICode { get; set; }
+        string U_Meter { get; set; }
+        string U_MeterType { get; set; }
+        string U_MeterUnit { get; set; }
+        string U_Status { get; set; }
+        string U_CheckCode { get; set; }
+        string U_CheckScope { get; set; }
+        CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType U_CheckpointType { get; set; }
+        string U_FindCode { get; set; }
+        string U_RequiredEntry { get; set; }
+        string U_Done { get; set; }
+        string U_FollowUp { get; set; }
+        CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource U_SourceFollowUp { get; set; }
+        string U_TemplateMainOrder { get; set; }
+        CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus U_MainOrderStatus { get; set; }
+        string U_MainOrderPriority { get; set; }
+        string U_Memo { get; set; }
+        CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading.CreatedFromType U_CreatedFromType { get; set; }
+        double U_MaxValue { get; set; }
+        string U_IsCorrection { get; set; }
+        string U_Remarks { get; set; }
         IMeterReadingInheritences Inheritences { get; }
     }
 

@@ -1,3 +1,4 @@
+using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common;
 using CylaLia.ProcessForce.API.Enumerators;
 
@@ -6,13 +7,31 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading
     /// <summary>How a meter reading is entered (U_EntryType).</summary>
     public enum EntryType
     {
+        [DatabaseValue("R")]
         Reading,
+        [DatabaseValue("D")]
         Diff,
         Manual,
         Physical,
         PhysicalMeterDisconnection,
         AC,
         Kilometers,
+    }
+
+    /// <summary>Converts an entry type to and from its database value (R, D).</summary>
+    public static class EntryTypeConverter
+    {
+        /// <summary>The entry type of a database value; an empty value is the tables' default, D.</summary>
+        public static EntryType Convert(string value)
+        {
+            object type = FieldValueConverter.ToFieldType(value ?? string.Empty, typeof(EntryType));
+            return type == null ? EntryType.Diff : (EntryType)type;
+        }
+
+        public static string Convert(EntryType value)
+        {
+            return (string)FieldValueConverter.ToDatabase(value);
+        }
     }
 
     /// <summary>The screen a meter reading was created from (U_CreatedFromType).</summary>

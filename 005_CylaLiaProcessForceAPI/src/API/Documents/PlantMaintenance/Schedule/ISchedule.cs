@@ -55,11 +55,54 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
     /// <summary>ServicedMIs lines (table DORBEFEN_PMS1); as a collection, the current line.</summary>
     public interface IScheduleServicedMIs : IUDOChildBean, IEnumerable<IScheduleServicedMIs>
     {
+        string U_LineCode { get; set; }
+        string U_PMType { get; set; }
+        string U_MICode { get; set; }
+        string U_Description { get; set; }
+        string U_MIClassCode { get; set; }
+        string U_MICategoryCode { get; set; }
+        string U_EMType { get; set; }
+        string U_MeterUnit { get; set; }
+        string U_MOTemplate { get; set; }
+        string U_MOClassCode { get; set; }
+        string U_MOCategoryCode { get; set; }
+        string U_MOType { get; set; }
+        CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus U_MOStatus { get; set; }
+        string U_MOPriority { get; set; }
+        int U_MODuration { get; set; }
+        int U_HoursPerDay { get; set; }
+        string U_TimeBased { get; set; }
+        DateTime U_RequiredDate { get; set; }
+        int U_RequiredTime { get; set; }
+        DateTime U_StartingDate { get; set; }
+        int U_StartingTime { get; set; }
+        int U_PerformEvery { get; set; }
+        string U_PerformEveryType { get; set; }
+        int U_FreqWarning { get; set; }
+        string U_FreqWarningType { get; set; }
+        string U_MeterBased { get; set; }
+        string U_Extluding { get; set; }
+        double U_StartingValue { get; set; }
+        double U_RequiredMeterValue { get; set; }
+        double U_CurrentTriggerValue { get; set; }
+        int U_MeterReading { get; set; }
+        int U_LastServiceEndMeterReading { get; set; }
+        double U_MeterInterval { get; set; }
+        double U_MeterWarning { get; set; }
+        string U_AssignedTo { get; set; }
+        int U_LastMODocEntry { get; set; }
+        DateTime U_DeactivatedDate { get; set; }
+        string U_OutOfService { get; set; }
     }
 
     /// <summary>Tasks lines (table DORBEFEN_PMS2); as a collection, the current line.</summary>
     public interface IScheduleTasks : IUDOChildBean, IEnumerable<IScheduleTasks>
     {
+        string U_TaskCode { get; set; }
+        string U_TaskName { get; set; }
+        string U_Trade { get; set; }
+        int U_EstimatedDuration { get; set; }
+        int U_PeopleRequired { get; set; }
     }
 
     /// <summary>Checklists lines (table DORBEFEN_PMS3); as a collection, the current line.</summary>

@@ -144,6 +144,44 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
             get { return "DORBEFEN_PMS1"; }
         }
 
+        public string U_LineCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_PMType { get { return Get<string>(); } set { Set(value); } }
+        public string U_MICode { get { return Get<string>(); } set { Set(value); } }
+        public string U_Description { get { return Get<string>(); } set { Set(value); } }
+        public string U_MIClassCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MICategoryCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_EMType { get { return Get<string>(); } set { Set(value); } }
+        public string U_MeterUnit { get { return Get<string>(); } set { Set(value); } }
+        public string U_MOTemplate { get { return Get<string>(); } set { Set(value); } }
+        public string U_MOClassCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MOCategoryCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MOType { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus U_MOStatus { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus>(); } set { Set(value); } }
+        public string U_MOPriority { get { return Get<string>(); } set { Set(value); } }
+        public int U_MODuration { get { return Get<int>(); } set { Set(value); } }
+        public int U_HoursPerDay { get { return Get<int>(); } set { Set(value); } }
+        public string U_TimeBased { get { return Get<string>(); } set { Set(value); } }
+        public DateTime U_RequiredDate { get { return Get<DateTime>(); } set { Set(value); } }
+        public int U_RequiredTime { get { return Get<int>(); } set { Set(value); } }
+        public DateTime U_StartingDate { get { return Get<DateTime>(); } set { Set(value); } }
+        public int U_StartingTime { get { return Get<int>(); } set { Set(value); } }
+        public int U_PerformEvery { get { return Get<int>(); } set { Set(value); } }
+        public string U_PerformEveryType { get { return Get<string>(); } set { Set(value); } }
+        public int U_FreqWarning { get { return Get<int>(); } set { Set(value); } }
+        public string U_FreqWarningType { get { return Get<string>(); } set { Set(value); } }
+        public string U_MeterBased { get { return Get<string>(); } set { Set(value); } }
+        public string U_Extluding { get { return Get<string>(); } set { Set(value); } }
+        public double U_StartingValue { get { return Get<double>(); } set { Set(value); } }
+        public double U_RequiredMeterValue { get { return Get<double>(); } set { Set(value); } }
+        public double U_CurrentTriggerValue { get { return Get<double>(); } set { Set(value); } }
+        public int U_MeterReading { get { return Get<int>(); } set { Set(value); } }
+        public int U_LastServiceEndMeterReading { get { return Get<int>(); } set { Set(value); } }
+        public double U_MeterInterval { get { return Get<double>(); } set { Set(value); } }
+        public double U_MeterWarning { get { return Get<double>(); } set { Set(value); } }
+        public string U_AssignedTo { get { return Get<string>(); } set { Set(value); } }
+        public int U_LastMODocEntry { get { return Get<int>(); } set { Set(value); } }
+        public DateTime U_DeactivatedDate { get { return Get<DateTime>(); } set { Set(value); } }
+        public string U_OutOfService { get { return Get<string>(); } set { Set(value); } }
     }
 
     public class ScheduleTasks : ChildBeans<IScheduleTasks>, IScheduleTasks
@@ -157,6 +195,11 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
             get { return "DORBEFEN_PMS2"; }
         }
 
+        public string U_TaskCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_TaskName { get { return Get<string>(); } set { Set(value); } }
+        public string U_Trade { get { return Get<string>(); } set { Set(value); } }
+        public int U_EstimatedDuration { get { return Get<int>(); } set { Set(value); } }
+        public int U_PeopleRequired { get { return Get<int>(); } set { Set(value); } }
     }
 
     public class ScheduleChecklists : ChildBeans<IScheduleChecklists>, IScheduleChecklists

@@ -1,0 +1,30 @@
+using System;
+using System.Collections.Generic;
+using CylaLia.ProcessForce.API.Core;
+
+namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Inspection.Condition
+{
+    [UDOObject(ObjectTypes.Condition)]
+    public class Condition : UDOBean, ICondition
+    {
+
+        public Condition(string token) : base(token)
+        {
+        }
+
+        public override string UDOCode
+        {
+            get { return "DORBEFEN_InsCond"; }
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_OICN"; }
+        }
+
+        public string Code { get { return Get<string>(); } set { Set(value); } }
+        public string Name { get { return Get<string>(); } set { Set(value); } }
+        public string U_Description { get { return Get<string>(); } set { Set(value); } }
+        public string U_ClassCode { get { return Get<string>(); } set { Set(value); } }
+    }
+}

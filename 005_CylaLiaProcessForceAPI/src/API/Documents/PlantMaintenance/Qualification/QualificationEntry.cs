@@ -1,0 +1,13 @@
+namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Qualification
+{
+    /// <summary>One qualification row of its screen; OriginalCode is the code it was read under.</summary>
+    public class QualificationEntry
+    {
+        public string Code { get; set; }
+        public string Name { get; set; }
+        public string Class { get; set; }
+        public bool IsActive { get; set; }
+        public bool IsTrainingRecord { get; set; }
+        public string OriginalCode { get; set; }
+    }
+}
