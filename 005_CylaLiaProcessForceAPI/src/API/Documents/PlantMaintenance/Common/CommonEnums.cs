@@ -79,7 +79,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
         ReleasedForExecution,
         moStatus_Service_Execution,
         no,
-        O,
+        [DatabaseValue("O")]
+        O = Open,
     }
 
     /// <summary>How an aspect depends on time.</summary>
