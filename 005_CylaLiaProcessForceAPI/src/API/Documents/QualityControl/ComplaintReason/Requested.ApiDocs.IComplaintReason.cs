@@ -1,0 +1,19 @@
+using System;
+using System.Collections.Generic;
+using CylaLia.ProcessForce.API.Core;
+
+namespace CylaLia.ProcessForce.API.Documents.QualityControl.ComplaintReason
+{
+    /// <summary>Complaint reason (UDO DORBEFEN_ComplaintRsn, header DORBEFEN_OCRS).</summary>
+    public interface IComplaintReason : IUDOBean, UIUDOBean
+    {
+        string Code { get; set; }
+        string Name { get; set; }
+        string U_RsnCode { get; set; }
+        string U_GrpCode { get; set; }
+        string U_Customer { get; set; }
+        string U_Supplier { get; set; }
+        string U_Internal { get; set; }
+        string U_Remarks { get; set; }
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+using System.Collections.Generic;
+using CylaLia.ProcessForce.API.Core;
+
+namespace CylaLia.ProcessForce.API.Documents.QualityControl.Inspector
+{
+    /// <summary>Inspector (UDO DORBEFEN_Inspector, header DORBEFEN_OINS).</summary>
+    public interface IInspector : IUDOBean, UIUDOBean
+    {
+        string Code { get; set; }
+        string Name { get; set; }
+        string U_InsCode { get; set; }
+        string U_EmployeeId { get; set; }
+        string U_InsGrpCode { get; set; }
+        string U_WhsCode { get; set; }
+    }
+}
