@@ -1,0 +1,13 @@
+using System;
+using System.Collections.Generic;
+using CylaLia.ProcessForce.API.Core;
+
+namespace CylaLia.ProcessForce.API.Documents.LicencePlateGroup
+{
+    /// <summary>Licence plate group (UDO DORBEFEN_LicPlateGroup, header DORBEFEN_OLPG).</summary>
+    public interface ILicencePlateGroup : IUDOBean, UIUDOBean
+    {
+        string Code { get; set; }
+        string Name { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+using System.Collections.Generic;
+using CylaLia.ProcessForce.API.Core;
+
+namespace CylaLia.ProcessForce.API.Documents.OperationProperty
+{
+    /// <summary>Operation property (UDO DORBEFEN_OperationProp, header DORBEFEN_OPRO).</summary>
+    public interface IOperationProperty : IUDOBean, UIUDOBean
+    {
+        string Code { get; set; }
+        string Name { get; set; }
+    }
+}
