@@ -1,7 +1,8 @@
 // The add-on's own logging aspect attributes (not PostSharp's), written from their callers in 004.
 // Nothing weaves them here: each only carries the settings its callers pass (constructor arguments
 // and named properties), and the marked code runs as written. Declared in CylaLia.ProcessForce so
-// that the callers (all in CylaLia.ProcessForce.* namespaces) see them without a using.
+// that the callers (all in CylaLia.ProcessForce.* namespaces) see them without a using; [ExtremeLogging]
+// joins the class already declared in CylaLia.ProcessForce.UI, [ExtremeLogger] goes where its file looks.
 using System;
 using PostSharp.Extensibility;
 using PostSharp.Patterns.Diagnostics;
@@ -112,27 +113,6 @@ namespace CylaLia.ProcessForce
         public string ParameterName { get; private set; }
     }
 
-    // [ExtremeLogging], [ExtremeLogging(LogIncludeFilter = "...", CaptureParameters = true, ...)]
-    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Method | AttributeTargets.Constructor)]
-    public class ExtremeLoggingAttribute : Attribute
-    {
-        public string LogIncludeFilter { get; set; }
-
-        public bool CaptureControlFlowAnomalies { get; set; }
-
-        public bool CaptureParameters { get; set; }
-
-        public bool IsCurrentTimestampEnabled { get; set; }
-
-        public bool IsExecutionTimeEnabled { get; set; }
-
-        public ExtremeLoggingInputMode IsInputLoggingEnabled { get; set; }
-
-        public int MaximumOutputSize { get; set; }
-
-        public LogKind LogKind { get; set; }
-    }
-
     // [ExtremelyVerbose], [ExtremelyVerbose(ExcludeByNamePattern = ".*Min")],
     // [ExtremelyVerbose(Verbosity = LogVerbosity.Debug)]
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Method | AttributeTargets.Constructor)]
@@ -153,18 +133,6 @@ namespace CylaLia.ProcessForce
         }
 
         public MethodPart Part { get; private set; }
-    }
-
-    // [assembly: ExtremeLogger(typeof(...))]: the type whose code is logged.
-    [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
-    public class ExtremeLoggerAttribute : Attribute
-    {
-        public ExtremeLoggerAttribute(Type targetType)
-        {
-            TargetType = targetType;
-        }
-
-        public Type TargetType { get; private set; }
     }
 
     // [LogExecution(Priority = 1)]
@@ -312,4 +280,45 @@ namespace CylaLia.ProcessForce
 
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Method | AttributeTargets.Constructor)]
     public class ExtremeTraceLoggingAspectAttribute : Attribute { }
+}
+
+namespace CylaLia.ProcessForce.UI
+{
+    // [ExtremeLogging], [ExtremeLogging(LogIncludeFilter = "...", CaptureParameters = true, ...)]
+    // The class is declared (with its AttributeUsage) in src/Requested.Start.ExtremeLoggingAttribute.cs;
+    // these are the settings its callers pass.
+    public partial class ExtremeLoggingAttribute
+    {
+        public string LogIncludeFilter { get; set; }
+
+        public bool CaptureControlFlowAnomalies { get; set; }
+
+        public bool CaptureParameters { get; set; }
+
+        public bool IsCurrentTimestampEnabled { get; set; }
+
+        public bool IsExecutionTimeEnabled { get; set; }
+
+        public CylaLia.ProcessForce.ExtremeLoggingInputMode IsInputLoggingEnabled { get; set; }
+
+        public int MaximumOutputSize { get; set; }
+
+        public CylaLia.ProcessForce.LogKind LogKind { get; set; }
+    }
+}
+
+// [assembly: ExtremeLogger(typeof(...))] stands before any namespace, so it is found through the
+// file's `using CylaLia.ProcessForce.Diagnostics`.
+namespace CylaLia.ProcessForce.Diagnostics
+{
+    [System.AttributeUsage(System.AttributeTargets.Assembly, AllowMultiple = true)]
+    public class ExtremeLoggerAttribute : System.Attribute
+    {
+        public ExtremeLoggerAttribute(System.Type targetType)
+        {
+            TargetType = targetType;
+        }
+
+        public System.Type TargetType { get; private set; }
+    }
 }
