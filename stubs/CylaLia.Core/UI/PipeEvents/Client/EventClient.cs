@@ -1,5 +1,5 @@
 // Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
-// Requested by the Gantt part (002): sends one message to the add-on's event server. The server is a
+// Sends one message to the add-on's event server. The server is a
 // named pipe on this machine named by the server name the add-on handed to the host; a connection
 // first sends a message carrying the server's password, then the message itself, and, when the
 // message waits for one, reads the server's response.
