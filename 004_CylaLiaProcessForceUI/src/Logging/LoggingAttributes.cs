@@ -285,7 +285,7 @@ namespace CylaLia.ProcessForce
 namespace CylaLia.ProcessForce.UI
 {
     // [ExtremeLogging], [ExtremeLogging(LogIncludeFilter = "...", CaptureParameters = true, ...)]
-    // The class is declared (with its AttributeUsage) in src/Requested.Start.ExtremeLoggingAttribute.cs;
+    // The class is declared (with its AttributeUsage) in src/Logging/ExtremeLoggingAttribute.cs;
     // these are the settings its callers pass.
     public partial class ExtremeLoggingAttribute
     {

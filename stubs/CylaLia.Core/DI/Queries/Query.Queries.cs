@@ -1,4 +1,4 @@
-// Replacement of the maker's framework (CylaLia.Core), written from its callers (requested by the
+// Replacement of the maker's framework (CylaLia.Core), written from its callers (for the
 // add-on's start: its menu initializer, 004 src/Events/Helpers/SapMenuInitializer.cs): whether the
 // client's standard production is on for a user. The setting stands on three levels: the user
 // (OUSR.U_StdProd), the user's defaults group (OUDG.U_StdProd), the company (@DORBEFEN_CONFIG.U_DfltProd);

@@ -1,4 +1,4 @@
-// Requested by the add-on's start (004 src/Startup: ProcessForceUIInitializer reads SboModel.SboApp and
+// Used by the add-on's start (004 src/Startup: ProcessForceUIInitializer reads SboModel.SboApp and
 // SboModel.SboUser.UserCode): the client the add-on is attached to and the user logged on to it.
 using CylaLia.Core.Connection;
 
