@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace SAPbouiCOM
 {
-    internal static class ClientMenus
+    internal static partial class ClientMenus
     {
         internal const string Modules = "43520";
         internal const string Data = "1280";
@@ -48,6 +48,7 @@ namespace SAPbouiCOM
                 "4876", "5377", "5890", "5896", "5907", "8578", "12034", "12290", "15883" })
                 if (!root.Exists(uid))
                     modules.SubMenus.AddEx(new MenuCreationParams { UniqueID = uid, String = "Client menu " + uid, Type = BoMenuType.mt_STRING });
+            BuildClientScreens(app, modules);
         }
 
         /// <summary>The entries a right click offers: the form's own, and what the add-on hung under the Data menu.</summary>
@@ -82,6 +83,7 @@ namespace SAPbouiCOM
                 return true;
             }
             if (form != null && form.UniqueID != Forms.MainMenuUid) Act(form, uid);
+            OpenClientScreen(app, uid);
             app.RaiseMenuEvent(new MenuEvent { MenuUID = uid, BeforeAction = false });
             return true;
         }
