@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.AdditionalBatchDetails
     /// details master-data object.
     /// </summary>
     [TableInstall]
-    internal class AdditionalBatchDetailsAttachmentsTable : UDOManager
+    internal partial class AdditionalBatchDetailsAttachmentsTable : UDOManager
     {
         public AdditionalBatchDetailsAttachmentsTable(IUIDIConnection connection) : base(connection)
         {

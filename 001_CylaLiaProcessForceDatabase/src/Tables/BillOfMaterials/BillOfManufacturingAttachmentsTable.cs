@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.BillOfMaterials
     /// and archivable.
     /// </summary>
     [TableInstall]
-    public class BillOfManufacturingAttachmentsTable : UDOManager
+    public partial class BillOfManufacturingAttachmentsTable : UDOManager
     {
 
         public BillOfManufacturingAttachmentsTable(IUIDIConnection connection)

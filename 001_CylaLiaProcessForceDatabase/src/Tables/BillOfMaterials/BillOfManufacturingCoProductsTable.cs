@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.BillOfMaterials
     /// Co-product lines of a bill of materials, archived under their own archive table name.
     /// </summary>
     [TableInstall]
-    public class BillOfManufacturingCoProductsTable : UDOManager
+    public partial class BillOfManufacturingCoProductsTable : UDOManager
     {
         public BillOfManufacturingCoProductsTable(IUIDIConnection connection)
             : base(connection)

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.BillOfMaterials
     /// type, warehouse, costing code, project, yield and cost fields.
     /// </summary>
     [TableInstall]
-    public class BillOfManufacturingFantomyTable : UDOManager
+    public partial class BillOfManufacturingFantomyTable : UDOManager
     {
         public BillOfManufacturingFantomyTable(IUIDIConnection connection) : base(connection)
         {

@@ -16,7 +16,7 @@ namespace CylaLia.ProcessForce.Database.Tables.BillOfMaterials
     /// RtgCode, RtgOprCode and OprCode.
     /// </summary>
     [TableInstall]
-    public class BillOfManufacturingRoutingOperationResourcesTable : UDOManager
+    public partial class BillOfManufacturingRoutingOperationResourcesTable : UDOManager
     {
         /// <summary>
         /// The connection is handed straight to the base class, which uses it to install the table.

@@ -15,7 +15,7 @@ namespace CylaLia.ProcessForce.Database.Tables.BillOfMaterials
     /// table refers to these rows by the same five code fields.
     /// </summary>
     [TableInstall]
-    public class BillOfManufacturingRoutingOperationsTable : UDOManager
+    public partial class BillOfManufacturingRoutingOperationsTable : UDOManager
     {
         public BillOfManufacturingRoutingOperationsTable(IUIDIConnection connection) : base(connection)
         {

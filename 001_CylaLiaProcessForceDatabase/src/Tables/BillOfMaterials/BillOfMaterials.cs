@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.Database.Tables.BillOfMaterials
     /// of a bill of materials: quantities, costing dimensions, warehouse and bin.
     /// </summary>
     [TableInstall]
-    public class BillOfManufacturingItemsTable : UDOManager
+    public partial class BillOfManufacturingItemsTable : UDOManager
     {
         public BillOfManufacturingItemsTable(IUIDIConnection connection) : base(connection) { }
 
@@ -280,7 +280,7 @@ namespace CylaLia.ProcessForce.Database.Tables.BillOfMaterials
     /// This manager registers the operation-binding lines table, which archives to DORBEFEN_ABOM6. It
     /// adds no fields of its own beyond those the table type provides.
     /// </summary>
-    public class BillOfManufacturingOperationBind : UDOManager
+    public partial class BillOfManufacturingOperationBind : UDOManager
     {
         public BillOfManufacturingOperationBind(IUIDIConnection connection) : base(connection) { }
 

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ItemDetails
     /// user-defined object that can be archived.
     /// </summary>
     [TableInstall]
-    public class ItemDetailsAttachmentsTable : UDOManager
+    public partial class ItemDetailsAttachmentsTable : UDOManager
     {
         public ItemDetailsAttachmentsTable(IUIDIConnection connection)
             : base(connection)

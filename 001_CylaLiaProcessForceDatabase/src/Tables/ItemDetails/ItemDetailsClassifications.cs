@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ItemDetails
     /// that its code field is named ClsCode.
     /// </summary>
     [TableInstall]
-    public class ItemDetailsClassifications : UDOManager
+    public partial class ItemDetailsClassifications : UDOManager
     {
         public ItemDetailsClassifications(IUIDIConnection connection)
             : base(connection)

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ItemDetails
     /// field is named GrpCode.
     /// </summary>
     [TableInstall]
-    public class ItemDetailsGroupsTable : UDOManager
+    public partial class ItemDetailsGroupsTable : UDOManager
     {
         public ItemDetailsGroupsTable(IUIDIConnection connection)
             : base(connection)

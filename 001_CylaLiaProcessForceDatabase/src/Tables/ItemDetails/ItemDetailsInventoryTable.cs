@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ItemDetails
     /// parent item and revision.
     /// </summary>
     [TableInstall]
-    public class ItemDetailsInventoryTable : UDOManager
+    public partial class ItemDetailsInventoryTable : UDOManager
     {
         public ItemDetailsInventoryTable(IUIDIConnection connection)
             : base(connection)

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ItemDetails
   /// on neither archiving nor logging.
   /// </summary>
   [TableInstall]
-    class ItemDetailsOriginsTable : UDOManager
+    partial class ItemDetailsOriginsTable : UDOManager
     {
         public ItemDetailsOriginsTable(IUIDIConnection connection)
             : base(connection)

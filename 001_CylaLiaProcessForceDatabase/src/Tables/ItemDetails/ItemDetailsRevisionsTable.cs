@@ -16,7 +16,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ItemDetails
     /// parent item details object.
     /// </summary>
     [TableInstall]
-    public class ItemDetailsRevisionsTable : UDOManager
+    public partial class ItemDetailsRevisionsTable : UDOManager
     {
         public ItemDetailsRevisionsTable(IUIDIConnection connection) : base(connection)
         {

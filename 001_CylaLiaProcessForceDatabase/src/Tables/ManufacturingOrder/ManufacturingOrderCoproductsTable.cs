@@ -8,7 +8,7 @@ using System.Collections.Generic;
 namespace CylaLia.ProcessForce.Database.Tables.ManufacturingOrder
 {
     [TableInstall]
-    public class ManufacturingOrderCoproductsTable : UDOManager
+    public partial class ManufacturingOrderCoproductsTable : UDOManager
     {
         public ManufacturingOrderCoproductsTable(IUIDIConnection connection) : base(connection) { }
         /// <summary>

@@ -348,6 +348,8 @@ namespace CylaLia.Core.DI.Setup.UDO
                 Check(md.Add(), "table " + dictionary.TableName);
                 log.Added.Add("table " + dictionary.TableName);
             }
+            foreach (IUDOField field in dictionary.ExtraFields)
+                InstallField("@" + dictionary.TableName, field);
             if (!string.IsNullOrEmpty(dictionary.UdoCode) && !UdoExists(dictionary.UdoCode))
             {
                 var table = new UDOTable(new List<IUDOField>(), new List<IUDOFindColumn>

@@ -69,6 +69,15 @@ namespace CylaLia.Core.DI.Setup.UDO.Model
 
         public bool PrimaryKey { get; set; }
 
+        // The other names under which some callers set the same values in an object initializer.
+        public string name { get { return Name; } set { Name = value; } }
+        public string description { get { return Description; } set { Description = value; } }
+        public BoFieldTypes type { get { return Type; } set { Type = value; } }
+        public BoFldSubTypes subtype { get { return SubType; } set { SubType = value; } }
+        public int editsize { get { return EditSize; } set { EditSize = value; } }
+        public string defaultValue { get { return DefaultValue; } set { DefaultValue = value; } }
+        public Dictionary<string, string> valuesValidValues { get { return ValidValuesMD; } }
+
         public IUDOField SetName(string name) { Name = name; return this; }
         public IUDOField SetDescription(string description) { Description = description; return this; }
         public IUDOField SetType(BoFieldTypes type) { Type = type; return this; }
@@ -96,8 +105,8 @@ namespace CylaLia.Core.DI.Setup.UDO.Model
     {
         string ColumnAlias { get; set; }
         string ColumnDescription { get; set; }
-        void SetColumnAlias(string alias);
-        void SetColumnDescription(string description);
+        IUDOFindColumn SetColumnAlias(string alias);
+        IUDOFindColumn SetColumnDescription(string description);
     }
 
     public partial class UDOFindColumn : IUDOFindColumn
@@ -112,7 +121,7 @@ namespace CylaLia.Core.DI.Setup.UDO.Model
 
         public string ColumnAlias { get; set; }
         public string ColumnDescription { get; set; }
-        public void SetColumnAlias(string alias) { ColumnAlias = alias; }
-        public void SetColumnDescription(string description) { ColumnDescription = description; }
+        public IUDOFindColumn SetColumnAlias(string alias) { ColumnAlias = alias; return this; }
+        public IUDOFindColumn SetColumnDescription(string description) { ColumnDescription = description; return this; }
     }
 }

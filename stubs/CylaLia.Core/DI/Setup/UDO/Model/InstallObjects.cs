@@ -105,5 +105,8 @@ namespace CylaLia.Core.DI.Setup.UDO.Model
         public string UdoDescription { get; set; }
         public string CodeDescription { get; set; }
         public string NameDescription { get; set; }
+
+        /// <summary>The dictionary's user fields besides Code and Name.</summary>
+        public List<IUDOField> ExtraFields { get; } = new List<IUDOField>();
     }
 }

@@ -25,6 +25,12 @@ namespace CylaLia.Core.DI.Setup.UDO.Model
         /// <summary>Class names (of the same namespace) of the tables that are this object's children.</summary>
         public List<string> ChildTablesClasses { get; } = new List<string>();
 
+        /// <summary>Another name of ChildTablesClasses, as some subclasses hand it to their table.</summary>
+        protected List<string> childTables { get { return ChildTablesClasses; } }
+
+        /// <summary>The company the setup runs on.</summary>
+        protected Company company { get { return ConnectionHolder.GetCompany(Token); } }
+
         protected virtual string TableName { get { return null; } }
         protected virtual string TableDescription { get { return TableName; } }
         protected virtual string ObjectCode { get { return TableName; } }

@@ -37,6 +37,10 @@ namespace CylaLia.Core.DI.Setup.UDO.Model
         public UDOTable(List<IUDOField> fields, string tableName, string tableDescription, BoUTBTableType tableType, List<IUDOTableKey> keys)
             : this(fields, null, tableName, tableDescription, tableType, keys) { }
 
+        /// <summary>With the child table classes of its manager, which the setup reads from the manager itself.</summary>
+        public UDOTable(List<IUDOField> fields, string tableName, string tableDescription, BoUTBTableType tableType, List<string> childTables, List<IUDOTableKey> keys)
+            : this(fields, null, tableName, tableDescription, tableType, keys) { }
+
         public UDOTable(List<IUDOField> fields, List<IUDOFindColumn> findColumns, string tableName, string tableDescription, BoUTBTableType tableType)
             : this(fields, findColumns, tableName, tableDescription, tableType, null) { }
 
