@@ -319,7 +319,7 @@ namespace CylaLia.ProcessForce.Database.Tables.BillOfMaterials
     /// or range with its unit.
     /// </summary>
     [TableInstall]
-    public class BillOfManufacturingRoutingOperationInputOutputParametersTable : UDOManager
+    public partial class BillOfManufacturingRoutingOperationInputOutputParametersTable : UDOManager
     { 
         public BillOfManufacturingRoutingOperationInputOutputParametersTable(IUIDIConnection con) : base(con)
         {
@@ -476,7 +476,7 @@ namespace CylaLia.ProcessForce.Database.Tables.BillOfMaterials
     /// routing operation consumes or produces, with quantity, ratio and time-calculation flag.
     /// </summary>
     [TableInstall]
-    public class BillOfManufacturingRoutingOperationInputOutputTable : UDOManager
+    public partial class BillOfManufacturingRoutingOperationInputOutputTable : UDOManager
     {
         public BillOfManufacturingRoutingOperationInputOutputTable(IUIDIConnection con) : base(con)
         {

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.CapacityCalendar
     /// by class in SetChildTables.
     /// </summary>
     [TableInstall(1)]
-    public class CapacityCalendarTable : UDOManager
+    public partial class CapacityCalendarTable : UDOManager
     {
         public CapacityCalendarTable(IUIDIConnection connection) : base(connection)
         {

@@ -120,7 +120,7 @@ namespace CylaLia.ProcessForce.Database.Tables.CapacityCalendar
     /// Installed in the same later pass as the periods table.
     /// </summary>
     [TableInstall(2)]
-    public class CapacityCalendarResourcesTable : UDOManager
+    public partial class CapacityCalendarResourcesTable : UDOManager
     {
         public CapacityCalendarResourcesTable(IUIDIConnection connection) : base(connection) { }
 

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.DraftDocumentAuthorization
      /// DraftDocumentAuthorizationTable through this class name.
      /// </summary>
      [TableInstall]
-     public class DraftDocumentAuthorizationItemCodesTable : UDOManager
+     public partial class DraftDocumentAuthorizationItemCodesTable : UDOManager
      {
 		public DraftDocumentAuthorizationItemCodesTable(IUIDIConnection connection) : base(connection) { }    
 		

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ItemDetails
   using System.Collections.Generic;
 
   [TableInstall]
-  public class ItemDetailsTable : UDOManager
+  public partial class ItemDetailsTable : UDOManager
   {
 
     public ItemDetailsTable(IUIDIConnection connection) : base(connection) { }

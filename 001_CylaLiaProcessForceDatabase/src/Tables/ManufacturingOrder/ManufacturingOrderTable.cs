@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ManufacturingOrder
     /// that are registered with it.
     /// </summary>
     [TableInstall]
-    public class ManufacturingOrderTable : UDOManager
+    public partial class ManufacturingOrderTable : UDOManager
     {
         public ManufacturingOrderTable(IUIDIConnection connection) : base(connection) { }
 

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.OperationTimeRecordings
     /// that each row belongs to one time recording document.
     /// </summary>
     [TableInstall]
-    public class OperationTimeRecordingEmplyeeTimeRecords : UDOManager
+    public partial class OperationTimeRecordingEmplyeeTimeRecords : UDOManager
     {
         public OperationTimeRecordingEmplyeeTimeRecords(Core.Connection.IUIDIConnection connection) : base(connection)
         {

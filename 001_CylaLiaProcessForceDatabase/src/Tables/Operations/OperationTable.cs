@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Operations
     /// to it.
     /// </summary>
     [TableInstall]
-    public class OperationTable : UDOManager
+    public partial class OperationTable : UDOManager
     {
         public OperationTable(IUIDIConnection connection) : base(connection)
         {

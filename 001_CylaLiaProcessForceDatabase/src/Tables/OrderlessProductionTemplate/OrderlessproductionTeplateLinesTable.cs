@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.OrderlessProductionTemplate
     /// the header's SetChildTables, which names this class by string.
     /// </summary>
     [TableInstall]
-    public class OrderlessproductionTeplateLinesTable : UDOManager
+    public partial class OrderlessproductionTeplateLinesTable : UDOManager
     {
         public OrderlessproductionTeplateLinesTable(IUIDIConnection connection)
             : base(connection)

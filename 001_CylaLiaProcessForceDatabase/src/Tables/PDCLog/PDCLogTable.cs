@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PDCLog {
     /// argument, unlike the settings table, which passes 1.
     /// </summary>
     [TableInstall]
-    public class PDCLogTable : UDOManager {
+    public partial class PDCLogTable : UDOManager {
         public PDCLogTable(IUIDIConnection connection) : base(connection) {}
 
         /// <summary>

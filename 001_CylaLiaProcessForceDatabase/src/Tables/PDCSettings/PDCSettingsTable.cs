@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PDCSettings {
     /// the log table's attribute omits.
     /// </summary>
     [TableInstall(1)]
-    public class PDCSettingsTable : UDOManager {
+    public partial class PDCSettingsTable : UDOManager {
         public PDCSettingsTable(IUIDIConnection connection) : base(connection) {}
 
         /// <summary>

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ReasonGroups
     /// Reason groups are master data, with search enabled on the group code only.
     /// </summary>
     [TableInstall]
-    public class ReasonGroupsTable : UDOManager
+    public partial class ReasonGroupsTable : UDOManager
     {
         public ReasonGroupsTable(IUIDIConnection connection)
             : base(connection)

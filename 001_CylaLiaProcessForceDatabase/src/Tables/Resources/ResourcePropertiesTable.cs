@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Resources
     /// table, so it carries no find columns and no default form.
     /// </summary>
     [TableInstall(2)]
-    public class ResourcePropertiesTable : UDOManager
+    public partial class ResourcePropertiesTable : UDOManager
     {
         public ResourcePropertiesTable(IUIDIConnection connection) : base(connection)
         {

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Resources
     /// own search columns, unique key, child tables, archive table and access rights.
     /// </summary>
     [TableInstall(1)]
-    public class ResourceTable : UDOManager
+    public partial class ResourceTable : UDOManager
     {
         public ResourceTable(CylaLia.Core.Connection.IUIDIConnection connection)
             : base(connection)

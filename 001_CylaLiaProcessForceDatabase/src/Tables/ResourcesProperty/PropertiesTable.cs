@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ResourcesProperty
     /// lines table.
     /// </summary>
     [TableInstall]
-    public class PropertiesTable : UDOManager
+    public partial class PropertiesTable : UDOManager
     {
         public PropertiesTable(IUIDIConnection connection): base(connection) {}
 

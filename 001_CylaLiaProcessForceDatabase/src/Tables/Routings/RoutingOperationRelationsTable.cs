@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Routings
     /// come from the inherited TableName and ObjectCode.
     /// </summary>
     [TableInstall]
-    public class RoutingOperationRelationsTable : UDOManager
+    public partial class RoutingOperationRelationsTable : UDOManager
     {
         public RoutingOperationRelationsTable(IUIDIConnection connection) : base(connection) { }
 

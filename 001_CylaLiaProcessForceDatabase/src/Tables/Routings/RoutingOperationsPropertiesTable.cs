@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Routings
     /// archived to DORBEFEN_ARTG2.
     /// </summary>
     [TableInstall]
-    public class RoutingOperationsPropertiesTable : UDOManager
+    public partial class RoutingOperationsPropertiesTable : UDOManager
     {
         public RoutingOperationsPropertiesTable(IUIDIConnection connection) : base(connection) { }
 

@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Routings
     /// the resource line, and is archived to DORBEFEN_ARTG4.
     /// </summary>
     [TableInstall]
-    public class RoutingOperationsResourcesPropertiesTable : UDOManager
+    public partial class RoutingOperationsResourcesPropertiesTable : UDOManager
     {
         public RoutingOperationsResourcesPropertiesTable(IUIDIConnection connection) : base(connection) { }
 

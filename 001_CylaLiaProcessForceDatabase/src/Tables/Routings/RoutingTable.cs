@@ -14,7 +14,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Routings
     /// TableDescription, ObjectCode and the upgrade hooks overridden below.
     /// </summary>
     [TableInstall]
-    public class RoutingTable : UDOManager
+    public partial class RoutingTable : UDOManager
     {
         public RoutingTable(IUIDIConnection connection) : base(connection)
         {

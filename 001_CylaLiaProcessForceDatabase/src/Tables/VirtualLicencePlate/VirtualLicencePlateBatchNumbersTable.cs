@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.VirtualLicencePlate
     /// TableInstall marks this table for setup; the licence plate tables above do not carry it.
     /// </summary>
     [TableInstall]
-    public class VirtualLicencePlateBatchNumbersTable : UDOManager
+    public partial class VirtualLicencePlateBatchNumbersTable : UDOManager
     {
         public VirtualLicencePlateBatchNumbersTable(IUIDIConnection connection) : base(connection) { }
 

@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.Database.Tables.VirtualLicencePlate
     /// VirtualLicencePlateTable by class name.
     /// </summary>
     [TableInstall]
-    public class VirtualLicencePlateItemsTable : UDOManager
+    public partial class VirtualLicencePlateItemsTable : UDOManager
     {
         public VirtualLicencePlateItemsTable(IUIDIConnection connection) : base(connection)
         {

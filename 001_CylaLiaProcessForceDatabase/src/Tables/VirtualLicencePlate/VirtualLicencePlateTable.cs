@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.VirtualLicencePlate
     /// own document series, logging and archiving.
     /// </summary>
     [TableInstall]
-    public class VirtualLicencePlateTable : UDOManager
+    public partial class VirtualLicencePlateTable : UDOManager
     {
         public VirtualLicencePlateTable(IUIDIConnection connection) : base(connection)
         {

@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.VirtualLicencePlate
     /// TableInstall marks this table for setup.
     /// </summary>
     [TableInstall]
-    public class VirtualLicensePlateSerialNumbersTable : UDOManager
+    public partial class VirtualLicensePlateSerialNumbersTable : UDOManager
     {
         public VirtualLicensePlateSerialNumbersTable(IUIDIConnection connection)
         : base(connection) { }

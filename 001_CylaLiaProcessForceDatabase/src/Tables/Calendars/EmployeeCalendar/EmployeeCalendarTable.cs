@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Calendars.EmployeeCalendar
     /// three child tables listed in SetChildTables.
     /// </summary>
     [TableInstall]
-    public class EmployeeCalendarTable : UDOManager
+    public partial class EmployeeCalendarTable : UDOManager
     {
         public EmployeeCalendarTable(IUIDIConnection connection) : base(connection)
         {

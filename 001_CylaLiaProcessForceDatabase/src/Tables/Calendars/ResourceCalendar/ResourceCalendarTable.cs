@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Calendars.ResourceCalendar
     /// installed in pass 2, can attach to it.
     /// </summary>
     [TableInstall(1)]
-    public class ResourceCalendarTable : UDOManager
+    public partial class ResourceCalendarTable : UDOManager
     {
         public ResourceCalendarTable(IUIDIConnection connection) : base(connection)
         {

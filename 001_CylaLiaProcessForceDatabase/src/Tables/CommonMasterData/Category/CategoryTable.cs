@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.CommonMasterData.Category
     /// Same shape as ClassTable plus a ClassCode column, so a category is tied to a class by code.
     /// </summary>
     [CylaLia.Core.DI.Setup.Attributes.TableInstall]
-    public class CategoryTable : UDOManager
+    public partial class CategoryTable : UDOManager
     {
         public CategoryTable(IUIDIConnection connection) : base(connection) { }
 

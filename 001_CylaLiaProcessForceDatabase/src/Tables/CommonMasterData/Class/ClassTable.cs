@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.CommonMasterData.Class
     /// No install order argument, unlike the capacity calendar tables, which pass 2.
     /// </summary>
     [CylaLia.Core.DI.Setup.Attributes.TableInstall]
-    public class ClassTable : UDOManager
+    public partial class ClassTable : UDOManager
     {
         public ClassTable(IUIDIConnection connection) : base(connection) { }
 

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.MRP.Forecast
     /// child of this header.
     /// </summary>
     [TableInstall(1)]
-    public class ForecastTable : UDOManager
+    public partial class ForecastTable : UDOManager
     {
         public ForecastTable(IUIDIConnection connection) : base(connection)
         {

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.MRP.Forecast
     /// to it as a child.
     /// </summary>
     [TableInstall(2)]
-    public class RowsTable : UDOManager
+    public partial class RowsTable : UDOManager
     {
         public RowsTable(IUIDIConnection connection) : base(connection)
         {

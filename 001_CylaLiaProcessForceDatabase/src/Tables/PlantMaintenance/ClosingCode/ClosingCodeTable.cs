@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.ClosingCode
     /// Marked for installation as a master-data object with one header table and no child tables.
     /// </summary>
     [TableInstall]
-    public class ClosingCodeTable : UDOManager
+    public partial class ClosingCodeTable : UDOManager
     {
         public ClosingCodeTable(IUIDIConnection connection) : base(connection)
         {

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.EffectiveMeterTy
     /// user-defined object with no child tables.
     /// </summary>
     [TableInstall]
-    public class EffectiveMeterTypeTable : UDOManager
+    public partial class EffectiveMeterTypeTable : UDOManager
     {
         public EffectiveMeterTypeTable(IUIDIConnection connection) : base(connection)
         {

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.InspectionReading
 {
     [TableInstall]
-    public class InspectionReadingTable : UDOManager
+    public partial class InspectionReadingTable : UDOManager
     {
         public InspectionReadingTable(IUIDIConnection connection) : base(connection)
         {

@@ -14,7 +14,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintainableItem
     /// carry no ordering between each other.
     /// </summary>
     [TableInstall(tableInstallorder: 2)]
-    public class ActivitiesTable : UDOManager
+    public partial class ActivitiesTable : UDOManager
     {
         public ActivitiesTable(IUIDIConnection connection)
             : base(connection)

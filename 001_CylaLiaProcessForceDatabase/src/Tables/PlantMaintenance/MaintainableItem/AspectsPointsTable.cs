@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintainableItem
     /// Shares install order 2 with the activities table, so no order is implied between the two.
     /// </summary>
     [TableInstall(tableInstallorder: 2)]
-    public class AspectsPointsTable : UDOManager
+    public partial class AspectsPointsTable : UDOManager
     {
         public AspectsPointsTable(IUIDIConnection connection)
             : base(connection)

@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrder
     /// through the same setup path.
     /// </summary>
     [TableInstall(2)]
-    public class MaterialsTable : UDOManager
+    public partial class MaterialsTable : UDOManager
     {
         public MaterialsTable(IUIDIConnection connection)
             : base(connection)

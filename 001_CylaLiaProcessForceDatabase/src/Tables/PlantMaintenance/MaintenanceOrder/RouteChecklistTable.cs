@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrder
     /// pass.
     /// </summary>
     [TableInstall(2)]
-    public class RouteChecklistTable : UDOManager
+    public partial class RouteChecklistTable : UDOManager
     {
         public RouteChecklistTable(IUIDIConnection connection)
             : base(connection)

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrder
     /// earlier.
     /// </summary>
     [TableInstall(2)]
-    public class RouteMaintenanceOrdersTable:UDOManager
+    public partial class RouteMaintenanceOrdersTable:UDOManager
     {
         public RouteMaintenanceOrdersTable(IUIDIConnection connection) : base(connection)
         {

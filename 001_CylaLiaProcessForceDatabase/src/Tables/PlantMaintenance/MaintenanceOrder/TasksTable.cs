@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrder
     /// header they belong to must already exist.
     /// </summary>
     [TableInstall(2)]
-    public class TasksTable:UDOManager
+    public partial class TasksTable:UDOManager
     {
         public TasksTable(IUIDIConnection connection) : base(connection)
         {

@@ -55,7 +55,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrder
     /// in step.
     /// </summary>
     [TableInstall(2)]
-    public class TasksTable : UDOManager
+    public partial class TasksTable : UDOManager
     {
         public TasksTable(IUIDIConnection connection) : base(connection) { }
 
@@ -123,7 +123,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrder
     }
 
     [TableInstall(2)]
-    public class ToolsTable : UDOManager
+    public partial class ToolsTable : UDOManager
     {
         public ToolsTable(IUIDIConnection connection) : base(connection) { }
 
@@ -195,7 +195,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrder
     }
 
     [TableInstall(2)]
-    public class ChecklistTable : UDOManager
+    public partial class ChecklistTable : UDOManager
     {
         public ChecklistTable(IUIDIConnection connection) : base(connection) { }
 

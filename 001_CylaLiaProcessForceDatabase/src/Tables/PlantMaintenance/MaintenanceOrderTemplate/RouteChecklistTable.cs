@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrder
     /// Same install group as the other maintenance order template line tables.
     /// </summary>
     [TableInstall(2)]
-    public class RouteChecklistTable : UDOManager
+    public partial class RouteChecklistTable : UDOManager
     {
         public RouteChecklistTable(IUIDIConnection connection) : base(connection)
         {

@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrder
     /// three are line tables of the same maintenance order template.
     /// </summary>
     [TableInstall(2)]
-    public class RouteMaterialsTable : UDOManager
+    public partial class RouteMaterialsTable : UDOManager
     {
         public RouteMaterialsTable(IUIDIConnection connection) : base(connection)
         {

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrder
     /// Installed with the checklist and material tables of the same template.
     /// </summary>
     [TableInstall(2)]
-    public class RouteTasksTable : UDOManager
+    public partial class RouteTasksTable : UDOManager
     {
         public RouteTasksTable(IUIDIConnection connection) : base(connection)
         {

@@ -9,7 +9,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaterialList
     /// Carries no install argument, unlike its ItemsTable child, which uses TableInstall(2).
     /// </summary>
     [TableInstall]
-    public class MaterialListTable : UDOManager
+    public partial class MaterialListTable : UDOManager
     {
         public MaterialListTable(IUIDIConnection connection)
             : base(connection)

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Task
     /// header.
     /// </summary>
     [TableInstall()]
-    public class TaskTable : UDOManager
+    public partial class TaskTable : UDOManager
     {
         #region .ctor
 

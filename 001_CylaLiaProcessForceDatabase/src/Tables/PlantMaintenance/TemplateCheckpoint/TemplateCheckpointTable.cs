@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.TemplateCheckpoi
     /// exist for this object to register, so those classes have to be installed too.
     /// </summary>
     [TableInstall()]
-    public class TemplateCheckpointTable : UDOManager
+    public partial class TemplateCheckpointTable : UDOManager
     {
         public TemplateCheckpointTable(IUIDIConnection connection) : base(connection) { }
 

@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Rework.ReworkReason
     /// them apart.
     /// </summary>
     [TableInstall]
-    public class ReworkReasonTable : UDOManager
+    public partial class ReworkReasonTable : UDOManager
     {
         public ReworkReasonTable(IUIDIConnection connection) : base(connection)
         {

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Rework.ScrapReason
     /// them apart.
     /// </summary>
     [TableInstall]
-    public class ScrapReasonTable : UDOManager
+    public partial class ScrapReasonTable : UDOManager
     {
         public ScrapReasonTable(IUIDIConnection connection) : base(connection)
         {

@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Inspection.Aspec
     /// permission parent as the conditions table.
     /// </summary>
     [TableInstall]
-    public class AspectsTable : UDOManager
+    public partial class AspectsTable : UDOManager
     {
         public AspectsTable(IUIDIConnection connection) : base(connection)
         {

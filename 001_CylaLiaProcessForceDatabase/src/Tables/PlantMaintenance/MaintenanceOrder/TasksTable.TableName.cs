@@ -1,0 +1,9 @@
+namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrder
+{
+    // The table's name, which the first commit does not give: read from the archive table this
+    // class names (DORBEFEN_AMTR1: the archive is "A" before the name).
+    partial class TasksTable
+    {
+        protected override string TableName => "DORBEFEN_MTR1";
+    }
+}

@@ -1,0 +1,9 @@
+namespace CylaLia.ProcessForce.Database.Tables.Rework.ReworkReason
+{
+    // The table's name, which the first commit does not give: read from the archive table this
+    // class names (DORBEFEN_ARWRS: the archive is "A" and the name without its leading "O").
+    partial class ReworkReasonTable
+    {
+        protected override string TableName => "DORBEFEN_ORWRS";
+    }
+}

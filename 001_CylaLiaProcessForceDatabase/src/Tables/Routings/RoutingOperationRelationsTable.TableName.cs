@@ -1,0 +1,9 @@
+namespace CylaLia.ProcessForce.Database.Tables.Routings
+{
+    // The table's name, which the first commit does not give: read from the archive table this
+    // class names (DORBEFEN_ARTG5: the archive is "A" before the name).
+    partial class RoutingOperationRelationsTable
+    {
+        protected override string TableName => "DORBEFEN_RTG5";
+    }
+}

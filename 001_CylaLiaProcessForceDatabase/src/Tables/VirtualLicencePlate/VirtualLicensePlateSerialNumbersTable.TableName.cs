@@ -1,0 +1,9 @@
+namespace CylaLia.ProcessForce.Database.Tables.VirtualLicencePlate
+{
+    // The table's name, which the first commit does not give: read from the archive table this
+    // class names (DORBEFEN_AVLPL3: the archive is "A" before the name).
+    partial class VirtualLicensePlateSerialNumbersTable
+    {
+        protected override string TableName => "DORBEFEN_VLPL3";
+    }
+}
