@@ -7,7 +7,7 @@ using SAPbobsCOM;
 namespace CylaLia.ProcessForce.Database.Tables.ItemDetails
 {
     [TableInstall]
-    public class ItemDetailsAllergensTable:UDOManager
+    public partial class ItemDetailsAllergensTable:UDOManager
     {
         public ItemDetailsAllergensTable(IUIDIConnection connection) : base(connection)
         {

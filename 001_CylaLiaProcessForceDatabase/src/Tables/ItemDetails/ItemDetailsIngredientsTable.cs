@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ItemDetails
     /// which turn on archiving.
     /// </summary>
     [TableInstall]
-    public class ItemDetailsIngredientsTable : UDOManager
+    public partial class ItemDetailsIngredientsTable : UDOManager
     {
         public ItemDetailsIngredientsTable(IUIDIConnection connection) : base(connection)
         {

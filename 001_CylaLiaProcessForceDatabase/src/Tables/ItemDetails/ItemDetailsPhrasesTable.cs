@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ItemDetails
     /// its validity window and per-document display flags.
     /// </summary>
     [TableInstall]
-    public class ItemDetailsPhrasesTable : UDOManager
+    public partial class ItemDetailsPhrasesTable : UDOManager
     {
         public ItemDetailsPhrasesTable(Core.Connection.IUIDIConnection connection)
             : base(connection)

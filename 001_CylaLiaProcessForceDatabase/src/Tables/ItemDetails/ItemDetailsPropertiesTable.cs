@@ -9,7 +9,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ItemDetails
     /// and its comparison or value data.
     /// </summary>
     [TableInstall]
-    public class ItemDetailsPropertiesTable : UDOManager
+    public partial class ItemDetailsPropertiesTable : UDOManager
     {
         public ItemDetailsPropertiesTable(Core.Connection.IUIDIConnection connection)
             : base(connection)

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ItemDetails
     /// belongs to a parent master-data record rather than standing alone.
     /// </summary>
     [TableInstall]
-    public class ItemDetailsTextTable : UDOManager
+    public partial class ItemDetailsTextTable : UDOManager
     {
         public ItemDetailsTextTable(IUIDIConnection connection) : base(connection)
         {

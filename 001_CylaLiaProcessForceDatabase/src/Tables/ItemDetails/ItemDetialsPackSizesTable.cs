@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ItemDetails
     /// optional alternative quantity and unit and a serving size.
     /// </summary>
     [TableInstall]
-    public class ItemDetialsPackSizesTable : UDOManager
+    public partial class ItemDetialsPackSizesTable : UDOManager
     {
         public ItemDetialsPackSizesTable(IUIDIConnection connection) : base(connection)
         {
