@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.DownTime
      /// Document-lines table attached to DownTimeTable, which names it by class name as its child.
      /// </summary>
      [TableInstall]
-     public class DownTimeReasonsTable : UDOManager
+     public partial class DownTimeReasonsTable : UDOManager
      {
          public DownTimeReasonsTable(IUIDIConnection connection) : base(connection) { }
 

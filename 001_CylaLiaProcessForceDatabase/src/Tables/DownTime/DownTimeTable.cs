@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.DownTime
      /// Document object for machine downtime reports, with reason lines in DownTimeReasonsTable.
      /// </summary>
      [TableInstall]
-     public class DownTimeTable : UDOManager
+     public partial class DownTimeTable : UDOManager
      {
 		public DownTimeTable(IUIDIConnection connection) : base(connection) { }    
 		

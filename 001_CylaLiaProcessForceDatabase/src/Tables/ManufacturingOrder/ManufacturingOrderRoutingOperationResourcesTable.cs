@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ManufacturingOrder
     /// CreateUDOTable below.
     /// </summary>
     [TableInstall()]
-    public class ManufacturingOrderRoutingOperationResourcesTable : global::CylaLia.Core.DI.Setup.UDO.Model.UDOManager
+    public partial class ManufacturingOrderRoutingOperationResourcesTable : global::CylaLia.Core.DI.Setup.UDO.Model.UDOManager
     {
         public ManufacturingOrderRoutingOperationResourcesTable(IUIDIConnection con) : base(con) { }
 

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.OperationTimeRecordings
     /// time rows.
     /// </summary>
     [TableInstall]
-    public class OperationTimeRecordingReasonsTable : UDOManager
+    public partial class OperationTimeRecordingReasonsTable : UDOManager
     {
         public OperationTimeRecordingReasonsTable(Core.Connection.IUIDIConnection connection) : base(connection)
         {

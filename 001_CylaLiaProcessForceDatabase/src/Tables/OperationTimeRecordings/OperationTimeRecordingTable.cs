@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.OperationTimeRecordings
     /// columns, the authorization and the list of child line tables.
     /// </summary>
     [TableInstall]
-    public class OperationTimeRecordingTable : UDOManager
+    public partial class OperationTimeRecordingTable : UDOManager
     {
         public OperationTimeRecordingTable(Core.Connection.IUIDIConnection connection) : base(connection)
         {

@@ -14,7 +14,7 @@ namespace CylaLia.ProcessForce.Database.Tables.OperationTimeRecordings
     /// line, stored as document lines with its own archive table and no child tables.
     /// </summary>
     [TableInstall()]
-    public class OperationTimeRecordingTimesTable: UDOManager
+    public partial class OperationTimeRecordingTimesTable: UDOManager
     {
         public OperationTimeRecordingTimesTable(IUIDIConnection connection) : base(connection)
         {

@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Calendars.EmployeeCalendar
     /// Child lines table of recurring weekly working intervals for an employee calendar.
     /// </summary>
     [TableInstall]
-    public class WorkingHoursTable : UDOManager
+    public partial class WorkingHoursTable : UDOManager
     {
         public WorkingHoursTable(IUIDIConnection connection) : base(connection)
         {

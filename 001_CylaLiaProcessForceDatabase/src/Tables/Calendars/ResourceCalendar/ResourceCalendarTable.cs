@@ -116,7 +116,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Calendars.ResourceCalendar
     /// Installed in pass 2, after the resource calendar header it belongs to.
     /// </summary>
     [TableInstall(2)]
-    public class HolidaysTable : UDOManager
+    public partial class HolidaysTable : UDOManager
     {
         public HolidaysTable(IUIDIConnection connection) : base(connection)
         {
@@ -195,7 +195,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Calendars.ResourceCalendar
     /// Installed in pass 2 as lines of the resource calendar.
     /// </summary>
     [TableInstall(2)]
-    public class WorkingHoursExceptionsTable : UDOManager
+    public partial class WorkingHoursExceptionsTable : UDOManager
     {
         public WorkingHoursExceptionsTable(IUIDIConnection connection) : base(connection)
         {
@@ -291,7 +291,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Calendars.ResourceCalendar
     /// Installed in pass 2 as the weekly working-hours lines of a resource calendar.
     /// </summary>
     [TableInstall(2)]
-    public class WorkingHoursTable : UDOManager
+    public partial class WorkingHoursTable : UDOManager
     {
         public WorkingHoursTable(IUIDIConnection connection) : base(connection)
         {

@@ -9,7 +9,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Costing.ResourceCosting
 {
     //resource costing
     [TableInstall(2)]
-    public class CostsTable: UDOManager
+    public partial class CostsTable: UDOManager
     {
         /// <summary>
         /// Lines table of the resource costing object; installed after the header because of

@@ -9,7 +9,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Costing.ResourceCosting
 {
     //resource costing
     [TableInstall(1)]
-    public class ResourceCostingTable : UDOManager
+    public partial class ResourceCostingTable : UDOManager
     {
         /// <summary>
         /// Header of the resource costing object; TableInstall(1) makes it install before its

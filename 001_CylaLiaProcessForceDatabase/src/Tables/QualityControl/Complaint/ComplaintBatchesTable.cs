@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.Complaint
     /// Line table for the batches linked to a complaint.
     /// </summary>
     [TableInstall]
-    public class ComplaintBatchesTable : UDOManager
+    public partial class ComplaintBatchesTable : UDOManager
     {
         public ComplaintBatchesTable(IUIDIConnection connection) : base(connection)
         {

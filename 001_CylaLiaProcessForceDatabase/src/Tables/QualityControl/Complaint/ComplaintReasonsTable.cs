@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.Complaint
     /// logged on change.
     /// </summary>
     [TableInstall]
-    public class ComplaintReasonsTable : UDOManager
+    public partial class ComplaintReasonsTable : UDOManager
     {
         public ComplaintReasonsTable(IUIDIConnection connection) : base(connection)
         {

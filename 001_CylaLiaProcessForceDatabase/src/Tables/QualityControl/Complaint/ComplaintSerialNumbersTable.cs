@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.Complaint
     /// Serial number lines of a complaint, keyed by complaint number and system number.
     /// </summary>
     [TableInstall]
-    public class ComplaintSerialNumbersTable : UDOManager
+    public partial class ComplaintSerialNumbersTable : UDOManager
     {
         public ComplaintSerialNumbersTable(IUIDIConnection connection) : base(connection)
         {

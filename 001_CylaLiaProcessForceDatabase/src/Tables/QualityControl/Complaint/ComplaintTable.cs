@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.Complaint
     /// SetChildTables.
     /// </summary>
     [TableInstall]
-    public class ComplaintTable : UDOManager
+    public partial class ComplaintTable : UDOManager
     {
         public ComplaintTable(IUIDIConnection connection) : base(connection)
         {

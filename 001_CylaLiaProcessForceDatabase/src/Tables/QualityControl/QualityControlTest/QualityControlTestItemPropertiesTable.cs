@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.QualityControlTest
     /// validity date window.
     /// </summary>
     [TableInstall]
-    public class QualityControlTestItemPropertiesTable : UDOManager
+    public partial class QualityControlTestItemPropertiesTable : UDOManager
     {
         public QualityControlTestItemPropertiesTable(IUIDIConnection connection) : base(connection)
         {

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.QualityControlTest
     /// than standing alone.
     /// </summary>
     [TableInstall]
-    public class QualityControlTestItemsTable : UDOManager
+    public partial class QualityControlTestItemsTable : UDOManager
     {
         public QualityControlTestItemsTable(IUIDIConnection connection) : base(connection)
         {

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.QualityControlTest
     /// resource code.
     /// </summary>
     [TableInstall]
-    public class QualityControlTestResourcesTable : UDOManager
+    public partial class QualityControlTestResourcesTable : UDOManager
     {
         public QualityControlTestResourcesTable(IUIDIConnection connection) : base(connection)
         {

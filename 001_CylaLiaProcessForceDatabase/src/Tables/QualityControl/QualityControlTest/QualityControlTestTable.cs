@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.QualityControlTest
     /// The attribute marks this class for discovery by the table installation process.
     /// </summary>
     [TableInstall]
-    public class QualityControlTestTable : UDOManager
+    public partial class QualityControlTestTable : UDOManager
     {
         public QualityControlTestTable(IUIDIConnection connection) : base(connection)
         {

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.QualityControlTest
     /// Lines table for a QC test that holds several recorded results per test line.
     /// </summary>
     [TableInstall]
-    public class QualityControlTestMultipleTestResultsTable : UDOManager
+    public partial class QualityControlTestMultipleTestResultsTable : UDOManager
     {
         public QualityControlTestMultipleTestResultsTable(IUIDIConnection connection) : base(connection)
         {
@@ -106,7 +106,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.QualityControlTest
     /// Lines table of the defects found in a QC test.
     /// </summary>
     [TableInstall]
-    public class QualityControlTestDefectsTable : UDOManager
+    public partial class QualityControlTestDefectsTable : UDOManager
     {
         public QualityControlTestDefectsTable(IUIDIConnection connection) : base(connection)
         {
@@ -239,7 +239,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.QualityControlTest
     /// Lines table of the batches checked by a QC test.
     /// </summary>
     [TableInstall]
-    public class QualityControlTestBatchesTable : UDOManager
+    public partial class QualityControlTestBatchesTable : UDOManager
     {
         public QualityControlTestBatchesTable(IUIDIConnection connection) : base(connection)
         {
@@ -300,7 +300,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.QualityControlTest
     /// Lines table of the serial numbers checked by a QC test.
     /// </summary>
     [TableInstall]
-    public class QualityControlTestSerialNumbersTable : UDOManager
+    public partial class QualityControlTestSerialNumbersTable : UDOManager
     {
         public QualityControlTestSerialNumbersTable(IUIDIConnection connection) : base(connection)
         {

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.QualityControlTest
     /// its expected range and measured outcome.
     /// </summary>
     [TableInstall]
-    public class QualityControlTestTestResultsTable : UDOManager
+    public partial class QualityControlTestTestResultsTable : UDOManager
     {
         public QualityControlTestTestResultsTable(IUIDIConnection connection) : base(connection)
         {

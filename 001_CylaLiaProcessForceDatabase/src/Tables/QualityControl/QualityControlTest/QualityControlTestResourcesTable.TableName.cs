@@ -1,0 +1,9 @@
+namespace CylaLia.ProcessForce.Database.Tables.QualityControl.QualityControlTest
+{
+    // The table's name, which the first commit does not give: QualityControlTestTable's child tables are numbered
+    // in the order it lists them (DORBEFEN_QCT2 batches and QCT3 serial numbers, as the add-on reads them with U_SysNumber, and QCT7 attachments, as its own class names it).
+    partial class QualityControlTestResourcesTable
+    {
+        protected override string TableName => "DORBEFEN_QCT5";
+    }
+}
