@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.AdditionalBatchDetails
     /// authorizations.
     /// </summary>
     [TableInstall]
-    public class AdditionalBatchDetailsTable : UDOManager
+    public partial class AdditionalBatchDetailsTable : UDOManager
     {
         public AdditionalBatchDetailsTable(IUIDIConnection connection)
             : base(connection)

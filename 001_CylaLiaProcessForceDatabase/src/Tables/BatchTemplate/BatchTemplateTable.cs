@@ -7,7 +7,7 @@ using CylaLia.Core.DI.Setup.UDO.Model;
 namespace CylaLia.ProcessForce.Database.Tables.BatchTemplate
 {
     [TableInstall]
-    public class BatchTemplateTable : UDOManager
+    public partial class BatchTemplateTable : UDOManager
     {
         public BatchTemplateTable(CylaLia.Core.Connection.IUIDIConnection connection) : base(connection) { }
 

@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PickOrder
     /// batch line it belongs to.
     /// </summary>
     [TableInstall]
-    public class PickOrderBinAllocationsTable : UDOManager
+    public partial class PickOrderBinAllocationsTable : UDOManager
     {
         public PickOrderBinAllocationsTable(IUIDIConnection connection) : base(connection) { }
 

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PickReceipt
     /// receives how much of it.
     /// </summary>
     [TableInstall]
-    public class PickReceiptBinAllocationsTable : UDOManager
+    public partial class PickReceiptBinAllocationsTable : UDOManager
     {
         public PickReceiptBinAllocationsTable(IUIDIConnection connection)
             : base(connection)

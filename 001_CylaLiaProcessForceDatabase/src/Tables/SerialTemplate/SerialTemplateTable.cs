@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.SerialTemplate
     /// SetChildTables adds nothing.
     /// </summary>
     [TableInstall]
-    public class SerialTemplateTable : UDOManager
+    public partial class SerialTemplateTable : UDOManager
     {
         #region properties
         #endregion

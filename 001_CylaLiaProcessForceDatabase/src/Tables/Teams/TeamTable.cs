@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Teams
 	/// Team master data object; owns the members table and registers an authorization entry.
 	/// </summary>
 	[TableInstall]
-	public class TeamTable : UDOManager
+	public partial class TeamTable : UDOManager
 	{
 		#region Constructors
 

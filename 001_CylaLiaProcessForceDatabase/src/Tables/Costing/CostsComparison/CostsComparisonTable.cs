@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Costing.CostsComparison
     /// of materials table below uses the attribute with no argument.
     /// </summary>
     [TableInstall(1)]
-    public class CostsComparisonTable : UDOManager
+    public partial class CostsComparisonTable : UDOManager
     {
         public CostsComparisonTable(IUIDIConnection connection)
               : base(connection) { }

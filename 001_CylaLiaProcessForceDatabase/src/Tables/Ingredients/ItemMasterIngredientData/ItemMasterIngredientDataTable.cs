@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Ingredients.ItemMasterIngredientD
     /// lines.
     /// </summary>
     [TableInstall]
-    public class ItemMasterIngredientDataTable : UDOManager
+    public partial class ItemMasterIngredientDataTable : UDOManager
     {
         public ItemMasterIngredientDataTable(IUIDIConnection connection) : base(connection)
         {

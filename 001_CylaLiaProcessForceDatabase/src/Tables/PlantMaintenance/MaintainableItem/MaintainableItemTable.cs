@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintainableItem
     /// report and permissions it builds together define one master-data UDO.
     /// </summary>
     [TableInstall]
-    public class MaintainableItemTable : UDOManager
+    public partial class MaintainableItemTable : UDOManager
     {
         public MaintainableItemTable(IUIDIConnection connection)
             : base(connection)

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrder
     /// and its registration are created at install time rather than on first use.
     /// </summary>
     [TableInstall]
-    public class MaintenanceOrderTable : UDOManager
+    public partial class MaintenanceOrderTable : UDOManager
     {
         /// <summary>
         /// The connection is handed to the base manager, which performs the creation through it.

@@ -8,7 +8,7 @@ using SAPbobsCOM;
 namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MeterReading
 {
     [TableInstall]
-    public class MeterReadingTable : UDOManager
+    public partial class MeterReadingTable : UDOManager
     {
         public MeterReadingTable(IUIDIConnection connection) : base(connection)
         {

@@ -8,7 +8,7 @@ using System.Collections.Generic;
 namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Schedule
 {
     [TableInstall]
-    public class ScheduleTable : UDOManager
+    public partial class ScheduleTable : UDOManager
     {
         /// <summary>
         /// The connection is passed straight to UDOManager, which uses it for every installation

@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.ComplaintGroup
     /// the DORBEFEN_CMSET authorization group.
     /// </summary>
     [TableInstall]
-    public class ComplaintGroupTable : UDOManager
+    public partial class ComplaintGroupTable : UDOManager
     {
         public ComplaintGroupTable(IUIDIConnection connection) : base(connection)
         { }

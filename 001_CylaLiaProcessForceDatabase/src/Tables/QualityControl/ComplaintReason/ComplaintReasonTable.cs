@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.ComplaintReason
     /// and picked up for installation through the TableInstall attribute.
     /// </summary>
     [TableInstall]
-    public class ComplaintReasonTable : UDOManager
+    public partial class ComplaintReasonTable : UDOManager
     {
         public ComplaintReasonTable(IUIDIConnection connection) : base(connection)
         { }

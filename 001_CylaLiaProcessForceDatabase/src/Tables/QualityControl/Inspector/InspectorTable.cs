@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.Inspector
     /// employee, a group and a warehouse code.
     /// </summary>
     [TableInstall]
-    public class InspectorTable : UDOManager
+    public partial class InspectorTable : UDOManager
     {
         public InspectorTable(Core.Connection.IUIDIConnection connection) : base(connection)
         {

@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.Reason
     /// reason group.
     /// </summary>
     [TableInstall]
-    public class ReasonTable : UDOManager
+    public partial class ReasonTable : UDOManager
     {
         public ReasonTable(Core.Connection.IUIDIConnection connection) : base(connection)
         {

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Inspection.Condi
     /// object with logging, find and delete enabled.
     /// </summary>
     [TableInstall]
-    public class ConditionsTable : UDOManager
+    public partial class ConditionsTable : UDOManager
     {
         public ConditionsTable(IUIDIConnection connection) : base(connection)
         {

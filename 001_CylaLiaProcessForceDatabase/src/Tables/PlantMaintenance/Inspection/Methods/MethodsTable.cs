@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Inspection.Metho
     /// names they register.
     /// </summary>
     [TableInstall()]
-    public class MethodsTable : UDOManager
+    public partial class MethodsTable : UDOManager
     {
         public MethodsTable(IUIDIConnection connection)
             : base(connection)

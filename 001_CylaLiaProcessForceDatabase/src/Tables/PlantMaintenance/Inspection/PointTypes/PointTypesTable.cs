@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Inspection.Point
     /// table is set up before the lines table that depends on it.
     /// </summary>
     [TableInstall()]
-    public class PointTypesTable : UDOManager
+    public partial class PointTypesTable : UDOManager
     {
         public PointTypesTable(IUIDIConnection connection)
             : base(connection)
