@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.HelpConfig
     /// file.
     /// </summary>
     [TableInstall]
-    public class HelpConfigTable : UDOManager
+    public partial class HelpConfigTable : UDOManager
     {
         public HelpConfigTable(IUIDIConnection company) : base(company) { }
 

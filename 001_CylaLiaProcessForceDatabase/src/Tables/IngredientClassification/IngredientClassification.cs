@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.IngredientClassification
     /// has two child table classes.
     /// </summary>
     [TableInstall]
-    public class IngredientClassification : UDOManager
+    public partial class IngredientClassification : UDOManager
     {
         public IngredientClassification(IUIDIConnection connection) : base(connection)
         {

@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Ingredients
     /// line tables all hang off it.
     /// </summary>
     [TableInstall]
-    public class IngredientMasterDataTable : UDOManager
+    public partial class IngredientMasterDataTable : UDOManager
     {
         public IngredientMasterDataTable(IUIDIConnection connection) : base(connection)
         {

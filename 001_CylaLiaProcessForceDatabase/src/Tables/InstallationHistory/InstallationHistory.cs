@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.InstallationHistory {
     /// business object behaviour.
     /// </summary>
     [TableInstall]
-    public class InstallationHistory : UDOManager {
+    public partial class InstallationHistory : UDOManager {
         public InstallationHistory(IUIDIConnection connection) : base(connection) { }
 
         protected override IUDOTable CreateUDOTable() {

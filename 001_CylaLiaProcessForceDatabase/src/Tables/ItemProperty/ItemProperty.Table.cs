@@ -16,7 +16,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ItemProperty
     /// index.
     /// </summary>
     [TableInstall]
-    public class ItemPropertyTable : UDOManager
+    public partial class ItemPropertyTable : UDOManager
     {
         public ItemPropertyTable(IUIDIConnection connection) : base(connection)
         {

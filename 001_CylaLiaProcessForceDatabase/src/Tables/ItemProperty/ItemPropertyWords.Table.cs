@@ -15,7 +15,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ItemProperty
     /// lists it among its children.
     /// </summary>
     [TableInstall]
-    public class ItemPropertyWordsTable : UDOManager
+    public partial class ItemPropertyWordsTable : UDOManager
     {
         public ItemPropertyWordsTable(IUIDIConnection connection) : base(connection)
         {

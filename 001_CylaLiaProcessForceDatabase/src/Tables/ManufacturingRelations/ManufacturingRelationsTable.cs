@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ManufacturingRelations
     /// that links a parent production document line to a child document line.
     /// </summary>
     [TableInstall()]
-    public class ManufacturingRelationsTable : UDOManager
+    public partial class ManufacturingRelationsTable : UDOManager
     {
 
         public ManufacturingRelationsTable(IUIDIConnection connection) : base(connection) { }

@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.NutrientMasterData
     /// Registers nutrient master data with a unique nutrient code. It has no child tables.
     /// </summary>
     [TableInstall]
-    public class NutrientMasterDataTable : UDOManager
+    public partial class NutrientMasterDataTable : UDOManager
     {
         public NutrientMasterDataTable(IUIDIConnection connection) : base(connection)
         {

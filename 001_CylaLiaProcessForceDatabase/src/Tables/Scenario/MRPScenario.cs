@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Scenario
     /// are created when the add-on sets up its database.
     /// </summary>
     [TableInstall]
-    public class MRPScenario : UDOManager
+    public partial class MRPScenario : UDOManager
     {
         /// <summary>
         /// The connection is handed straight to the base manager, which performs the installation

@@ -14,7 +14,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Wordbook
     /// under the Process Force group.
     /// </summary>
     [TableInstall]
-    public class WordbookTable : UDOManager
+    public partial class WordbookTable : UDOManager
     {
         #region Constructors
 

@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Calendars.ResourceCalendar
     /// Installed in the first pass with the other header tables; it has no child tables.
     /// </summary>
     [TableInstall(1)]
-    public class ResourceCalendarStandardHoursTable : UDOManager
+    public partial class ResourceCalendarStandardHoursTable : UDOManager
     {
         public ResourceCalendarStandardHoursTable(IUIDIConnection connection) : base(connection)
         { }

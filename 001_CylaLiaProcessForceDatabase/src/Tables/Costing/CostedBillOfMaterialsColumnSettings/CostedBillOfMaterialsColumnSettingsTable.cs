@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Costing.CostedBillOfMaterialsColu
     /// width and whether it is shown.
     /// </summary>
     [TableInstall]
-    public class CostedBillOfMaterialsColumnSettingsTable : UDOManager
+    public partial class CostedBillOfMaterialsColumnSettingsTable : UDOManager
     {
         public CostedBillOfMaterialsColumnSettingsTable(IUIDIConnection connection) : base(connection)
         {

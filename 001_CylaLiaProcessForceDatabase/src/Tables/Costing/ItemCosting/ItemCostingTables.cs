@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Costing.ItemCosting
 	/// header.
 	/// </summary>
 	[TableInstall(1)]
-    public class ItemCostingTable : UDOManager
+    public partial class ItemCostingTable : UDOManager
     {
 
         public ItemCostingTable(IUIDIConnection connection) : base(connection)

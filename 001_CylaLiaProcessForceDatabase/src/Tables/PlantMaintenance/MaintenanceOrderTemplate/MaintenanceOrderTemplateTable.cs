@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrder
 	/// template object unregistered.
 	/// </summary>
 	[TableInstall]
-	public class MaintenanceOrderTemplateTable : UDOManager
+	public partial class MaintenanceOrderTemplateTable : UDOManager
 	{
 		public MaintenanceOrderTemplateTable(IUIDIConnection connection) : base(connection) { }
 

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.NcmrTransaction
     /// duplicate files are allowed.
     /// </summary>
     [TableInstall]
-    public class NcmrTransactionAttachmentsTable : UDOManager
+    public partial class NcmrTransactionAttachmentsTable : UDOManager
     {
         public NcmrTransactionAttachmentsTable(IUIDIConnection connection) : base(connection)
         {

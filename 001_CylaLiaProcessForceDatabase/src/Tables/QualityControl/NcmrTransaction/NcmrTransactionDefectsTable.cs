@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.NcmrTransaction
     /// Defect lines of the NCMR document, one row per defect code.
     /// </summary>
     [TableInstall]
-    public class NcmrTransactionDefectsTable : UDOManager
+    public partial class NcmrTransactionDefectsTable : UDOManager
     {
         public NcmrTransactionDefectsTable(IUIDIConnection connection) : base(connection)
         {

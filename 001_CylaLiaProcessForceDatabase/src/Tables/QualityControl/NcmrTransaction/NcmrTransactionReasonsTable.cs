@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.NcmrTransaction
     /// Reason lines recorded on a non-conformance report, one row per report and reason pair.
     /// </summary>
     [TableInstall]
-    public class NcmrTransactionReasonsTable : UDOManager
+    public partial class NcmrTransactionReasonsTable : UDOManager
     {
         public NcmrTransactionReasonsTable(IUIDIConnection connection) : base(connection)
         {

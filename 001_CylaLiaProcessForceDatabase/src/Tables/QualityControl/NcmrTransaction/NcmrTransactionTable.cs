@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.NcmrTransaction
     /// layout.
     /// </summary>
     [TableInstall]
-    public class NcmrTransactionTable : UDOManager
+    public partial class NcmrTransactionTable : UDOManager
     {
         public NcmrTransactionTable(IUIDIConnection connection) : base(connection)
         {

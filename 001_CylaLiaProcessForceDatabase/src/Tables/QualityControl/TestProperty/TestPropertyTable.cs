@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.TestProperty
     /// </summary>
     [TableInstall]
 
-    public class TestPropertyTable : UDOManager
+    public partial class TestPropertyTable : UDOManager
     {
         public TestPropertyTable(IUIDIConnection connection) : base(connection)
         {

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.TestProperty
     /// </summary>
     [TableInstall]
 
-    public class TestPropertyWordsTable : UDOManager
+    public partial class TestPropertyWordsTable : UDOManager
     {
         public TestPropertyWordsTable(IUIDIConnection connection) : base(connection)
         {

@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.TestProtocol
     /// UDO.
     /// </summary>
     [TableInstall]
-    public class TestProtocolAttachmentsTable : UDOManager
+    public partial class TestProtocolAttachmentsTable : UDOManager
     {
 
         public TestProtocolAttachmentsTable(IUIDIConnection connection) : base(connection)

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.TestProtocol
     /// TableInstall attribute and registered as a UDO with logging and archiving.
     /// </summary>
     [TableInstall]
-    public class TestProtocolItemPropertiesTable : UDOManager
+    public partial class TestProtocolItemPropertiesTable : UDOManager
     {
         public TestProtocolItemPropertiesTable(IUIDIConnection connection) : base(connection)
         {

@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.TestProtocol
     /// Line table of items linked to a test protocol, registered as a logged and archived UDO.
     /// </summary>
     [TableInstall]
-    public class TestProtocolItemsTable : UDOManager
+    public partial class TestProtocolItemsTable : UDOManager
     {
         public TestProtocolItemsTable(IUIDIConnection connection):base(connection)
         {

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.TestProtocol
     /// registered as a logged and archived UDO.
     /// </summary>
     [TableInstall]
-    public class TestProtocolPropertiesTable : UDOManager
+    public partial class TestProtocolPropertiesTable : UDOManager
     {
         public TestProtocolPropertiesTable(IUIDIConnection connection) : base(connection)
         {

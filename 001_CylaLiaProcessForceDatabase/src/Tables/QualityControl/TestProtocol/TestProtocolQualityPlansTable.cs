@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.TestProtocol
     /// and archiving.
     /// </summary>
     [TableInstall]
-    public class TestProtocolQualityPlansTable: UDOManager
+    public partial class TestProtocolQualityPlansTable: UDOManager
     {
         public TestProtocolQualityPlansTable(IUIDIConnection connection):base(connection)
         {

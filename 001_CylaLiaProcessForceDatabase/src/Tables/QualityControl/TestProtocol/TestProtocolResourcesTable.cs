@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.TestProtocol
     /// Line table of resources tied to a test protocol, registered as a logged and archived UDO.
     /// </summary>
     [TableInstall]
-    public class TestProtocolResourcesTable: UDOManager
+    public partial class TestProtocolResourcesTable: UDOManager
     {
         public TestProtocolResourcesTable(IUIDIConnection connection):base(connection)
         {

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.TestProtocol
     /// TableDescription and ArchiveTableName are not overridden here, so they come from UDOManager.
     /// </summary>
     [TableInstall]
-    public class TestProtocolTable : UDOManager
+    public partial class TestProtocolTable : UDOManager
     {
         public TestProtocolTable(IUIDIConnection connection)
             : base(connection)
