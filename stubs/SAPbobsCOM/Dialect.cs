@@ -1,8 +1,9 @@
 // Stand-in for the ERP's DI API (SAPbobsCOM): the forms of the HANA dialect in the add-on's SQL
 // that PostgreSQL has no function or view for. Recordset.DoQuery runs the SQL as written, but with
 // SELECT TOP n moved to a LIMIT n at the end of its SELECT (statement or subquery), the types
-// NVARCHAR/NCHAR/NCLOB (outside quotes) read as VARCHAR/CHAR/TEXT, and a sequence's
-// "NAME".NEXTVAL / CURRVAL as nextval('"NAME"') / currval('"NAME"').
+// NVARCHAR/NCHAR/NCLOB (outside quotes) read as VARCHAR/CHAR/TEXT, a sequence's
+// "NAME".NEXTVAL / CURRVAL as nextval('"NAME"') / currval('"NAME"'), and an anonymous SQLScript
+// block DO BEGIN ... END as PostgreSQL's DO $$ BEGIN ... END $$ (its statements run as PL/pgSQL).
 using System;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -17,8 +18,15 @@ namespace SAPbobsCOM
 
         private static readonly Regex SequenceValue = new Regex("(\"[^\"]+\")\\.(NEXTVAL|CURRVAL)\\b", RegexOptions.IgnoreCase);
 
+        private static readonly Regex Block = new Regex(@"^\s*DO\s+BEGIN\b(.*)\bEND\s*;?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+
         internal static string Translate(string sql)
         {
+            Match block = Block.Match(sql);
+            if (block.Success)
+            {
+                sql = "DO $sqlscript$ BEGIN" + block.Groups[1].Value + "END $sqlscript$";
+            }
             if (SequenceValue.IsMatch(sql))
             {
                 sql = SequenceValue.Replace(sql, m => InLiteral(sql, m.Index) ? m.Value

@@ -1,6 +1,7 @@
 // Stand-in for the ERP's DI API (SAPbobsCOM): the company service and the general service of a
 // user-defined object. GeneralService adds, updates, reads (by params), deletes, closes and
-// cancels real rows of the UDO's header table and child tables, as registered in OUDO/UDO1.
+// cancels real rows of the UDO's header table and child tables, as registered in OUDO/UDO1 (and
+// writes each change to the UDO's log table, if it keeps one).
 // As in the DI API, a general service's failure throws (COMException) and sets the last error.
 using System;
 using System.Collections.Generic;
@@ -378,6 +379,7 @@ namespace SAPbobsCOM
                 if (!header.ContainsKey("Canceled") || header["Canceled"] == null) header["Canceled"] = "N";
                 Insert(f, cols, header);
                 InsertChildren(f, Data, key);
+                LogTables.Write(f, udo, key);
                 var result = new GeneralDataParams();
                 result.SetProperty(udo.Key, key);
                 company.SetNewObject(udo.Code, Convert.ToString(key, CultureInfo.InvariantCulture));
@@ -457,6 +459,7 @@ namespace SAPbobsCOM
                     f.Execute("DELETE FROM " + Sql.Q(child.Value.Columns.Table) + " WHERE " + Sql.Q(udo.Key) + " = @p0", key);
                 }
                 InsertChildren(f, Data, key);
+                LogTables.Write(f, udo, key);
                 return 0;
             });
         }
@@ -534,6 +537,7 @@ namespace SAPbobsCOM
                 {
                     throw new DiException(-5006, "The record " + key + " of " + udo.Code + " is already closed or canceled");
                 }
+                LogTables.Write(f, udo, key);
                 return 0;
             });
         }

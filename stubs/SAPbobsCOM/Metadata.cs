@@ -370,6 +370,7 @@ namespace SAPbobsCOM
                     Sql.AlterColumns(f, draft, () => f.Execute("ALTER TABLE " + Sql.Q(draft) + " ADD COLUMN " + column + " " + ColumnType()
                         + (dflt != null ? " DEFAULT " + dflt : string.Empty)));
                 }
+                LogTables.SyncFor(f, TableName);
                 int id = Sql.Int(f.Scalar("SELECT COALESCE(MAX(\"FieldID\") + 1, 0) FROM \"CUFD\" WHERE \"TableID\" = @p0", TableName));
                 f.Execute("INSERT INTO \"CUFD\" (\"TableID\", \"FieldID\", \"AliasID\", \"Descr\", \"TypeID\", \"EditType\", \"SizeID\", \"EditSize\", \"Dflt\", \"RTable\") "
                     + "VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p6, @p7, @p8)",

@@ -1,6 +1,7 @@
 // Stand-in for the ERP's DI API (SAPbobsCOM): registration of user-defined objects (UDOs). Add
 // records the UDO in OUDO, its child tables in UDO1 and its find columns in UDO2 (the client's
-// system tables), where the general service and the add-on's queries read it.
+// system tables), where the general service and the add-on's queries read it; a UDO that keeps a
+// log gets its log table (LogTables.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -108,7 +109,16 @@ namespace SAPbobsCOM
                     + string.Join(", ", Columns.Select((c, i) => "@p" + i)) + ")", Values());
                 SaveLines(f);
                 f.Execute("UPDATE \"OUTB\" SET \"UsedInObj\" = @p1 WHERE \"TableName\" = @p0", TableName, Code);
+                SyncLog(f);
             });
+        }
+
+        private void SyncLog(NpgsqlCommandFactory f)
+        {
+            if (CanLog == BoYesNoEnum.tYES && !string.IsNullOrEmpty(LogTableName))
+            {
+                LogTables.Sync(f, TableName, LogTableName, ObjectType == BoUDOObjType.boud_Document ? "DocEntry" : "Code");
+            }
         }
 
         private IEnumerable<string> ChildTableNames()
@@ -172,6 +182,7 @@ namespace SAPbobsCOM
                 f.Execute("UPDATE \"OUDO\" SET " + string.Join(", ", Columns.Skip(1).Select((c, i) => Sql.Q(c) + " = @p" + (i + 1)))
                     + " WHERE \"Code\" = @p0", values);
                 SaveLines(f);
+                SyncLog(f);
             });
         }
 
