@@ -2,9 +2,13 @@
 // that PostgreSQL has no function or view for. Recordset.DoQuery runs the SQL as written, but with
 // SELECT TOP n moved to a LIMIT n at the end of its SELECT (statement or subquery), the types
 // NVARCHAR/NCHAR/NCLOB (outside quotes) read as VARCHAR/CHAR/TEXT, a sequence's
-// "NAME".NEXTVAL / CURRVAL as nextval('"NAME"') / currval('"NAME"'), and an anonymous SQLScript
-// block DO BEGIN ... END as PostgreSQL's DO $$ BEGIN ... END $$ (its statements run as PL/pgSQL).
+// "NAME".NEXTVAL / CURRVAL as nextval('"NAME"') / currval('"NAME"'), an anonymous SQLScript
+// block DO BEGIN ... END as PostgreSQL's DO $$ BEGIN ... END $$ (its statements run as PL/pgSQL),
+// and an UPDATE of an alias that its FROM clause names (UPDATE T0 SET T0."A" = .. FROM "TAB" T0
+// JOIN ..) as an UPDATE of the table joined to that FROM clause row by row (on ctid).
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 
@@ -26,6 +30,10 @@ namespace SAPbobsCOM
             if (block.Success)
             {
                 sql = "DO $sqlscript$ BEGIN" + block.Groups[1].Value + "END $sqlscript$";
+            }
+            if (UpdateOfAlias.IsMatch(sql))
+            {
+                sql = string.Join(";", SplitStatements(sql).Select(UpdateAlias));
             }
             if (SequenceValue.IsMatch(sql))
             {
@@ -53,6 +61,111 @@ namespace SAPbobsCOM
                 string body = sql.Substring(m.Index + m.Length, end - (m.Index + m.Length));
                 sql = head + body.TrimEnd() + " LIMIT " + m.Groups[2].Value + (end < sql.Length ? " " : string.Empty) + sql.Substring(end);
             }
+        }
+
+        private static readonly Regex UpdateOfAlias = new Regex(@"\bUPDATE\s+[A-Za-z_][A-Za-z0-9_]*\s+SET\b", RegexOptions.IgnoreCase);
+
+        private static readonly Regex UpdateHead = new Regex(@"^(\s*)UPDATE\s+([A-Za-z_][A-Za-z0-9_]*)\s+SET\s", RegexOptions.IgnoreCase);
+
+        /// <summary>UPDATE alias SET alias."A" = .. FROM .. "TAB" alias .. [WHERE ..] as
+        /// UPDATE "TAB" AS "upd_" SET "A" = .. FROM .. "TAB" alias .. WHERE "upd_".ctid = alias.ctid [AND (..)].</summary>
+        private static string UpdateAlias(string statement)
+        {
+            Match head = UpdateHead.Match(statement);
+            if (!head.Success)
+            {
+                return statement;
+            }
+            string alias = head.Groups[2].Value;
+            int set = head.Index + head.Length;
+            int from = TopLevel(statement, "FROM", set);
+            if (from < 0)
+            {
+                return statement;
+            }
+            int where = TopLevel(statement, "WHERE", from);
+            string fromClause = statement.Substring(from + 4, (where < 0 ? statement.Length : where) - from - 4);
+            Match table = null;
+            foreach (Match m in new Regex("(\"[^\"]+\"|\\b(?!(?:ON|AND|OR|NOT|JOIN|WHERE|SELECT|BY|IN|IS|WHEN|THEN|ELSE|CASE)\\b)[A-Za-z_][A-Za-z0-9_]*)\\s+(?:AS\\s+)?" + alias + "\\b", RegexOptions.IgnoreCase).Matches(fromClause))
+            {
+                if (Depth(fromClause, m.Index) == 0 && !InLiteral(fromClause, m.Index))
+                {
+                    table = m;
+                    break;
+                }
+            }
+            if (table == null)
+            {
+                return statement;
+            }
+            var qualifier = new Regex("^(\\s*)" + alias + "\\s*\\.\\s*", RegexOptions.IgnoreCase);
+            string assignments = string.Join(",", SplitTopLevel(statement.Substring(set, from - set), ',').Select(a => qualifier.Replace(a, "$1")));
+            string condition = "\"upd_\".ctid = " + alias + ".ctid";
+            string tail = where < 0 ? " WHERE " + condition : " WHERE " + condition + " AND (" + statement.Substring(where + 5) + "\n)";
+            return head.Groups[1].Value + "UPDATE " + table.Groups[1].Value + " AS \"upd_\" SET " + assignments + "FROM" + fromClause + tail;
+        }
+
+        /// <summary>The statements of the text, split at the semicolons outside quotes and parentheses.</summary>
+        private static List<string> SplitStatements(string sql)
+        {
+            return SplitTopLevel(sql, ';');
+        }
+
+        private static List<string> SplitTopLevel(string sql, char separator)
+        {
+            var parts = new List<string>();
+            int start = 0;
+            for (int i = 0; i < sql.Length; i++)
+            {
+                if (sql[i] == separator && Depth(sql, i) == 0 && !InLiteral(sql, i))
+                {
+                    parts.Add(sql.Substring(start, i - start));
+                    start = i + 1;
+                }
+            }
+            parts.Add(sql.Substring(start));
+            return parts;
+        }
+
+        /// <summary>Where the keyword first stands after <paramref name="start"/> outside quotes and parentheses, or -1.</summary>
+        private static int TopLevel(string sql, string keyword, int start)
+        {
+            foreach (Match m in new Regex("\\b" + keyword + "\\b", RegexOptions.IgnoreCase).Matches(sql, start))
+            {
+                if (Depth(sql, m.Index) == 0 && !InLiteral(sql, m.Index))
+                {
+                    return m.Index;
+                }
+            }
+            return -1;
+        }
+
+        /// <summary>How deep in parentheses (outside quotes) the position lies.</summary>
+        private static int Depth(string sql, int index)
+        {
+            int depth = 0;
+            char quote = '\0';
+            for (int i = 0; i < index; i++)
+            {
+                char c = sql[i];
+                if (quote != '\0')
+                {
+                    if (c == quote) quote = '\0';
+                }
+                else if (c == '\'' || c == '"')
+                {
+                    quote = c;
+                }
+                else if (c == '(')
+                {
+                    depth++;
+                }
+                else if (c == ')')
+                {
+                    depth--;
+                }
+            }
+            return depth;
         }
 
         /// <summary>The first SELECT TOP outside quotes and comments.</summary>
