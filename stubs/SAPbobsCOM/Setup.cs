@@ -51,7 +51,8 @@ namespace SAPbobsCOM
                 }
                 level = Sql.Int(parentLevel) + 1;
             }
-            S("AbsId", NextKey(f, "OUPT", "AbsId"));
+            // The add-on's SQL finds a permission by its ID in AbsId.
+            S("AbsId", PermissionID);
             S("Levels", level);
             return PermissionID;
         }

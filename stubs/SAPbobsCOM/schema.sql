@@ -76,7 +76,7 @@ CREATE TABLE IF NOT EXISTS "HLD1" ("HldCode" varchar(20) NOT NULL, "StrDate" tim
 CREATE TABLE IF NOT EXISTS "OUSR" ("USERID" integer PRIMARY KEY, "USER_CODE" varchar(25) UNIQUE NOT NULL, "U_NAME" varchar(155), "SUPERUSER" char(1) DEFAULT 'N',
   "E_Mail" varchar(100), "Branch" smallint, "Department" smallint, "Locked" char(1) DEFAULT 'N', "Groups" smallint, "Language" integer DEFAULT 3, "DfltsGroup" varchar(20));
 INSERT INTO "OUSR" ("USERID", "USER_CODE", "U_NAME", "SUPERUSER") SELECT 1, 'manager', 'manager', 'Y' WHERE NOT EXISTS (SELECT 1 FROM "OUSR");
-CREATE TABLE IF NOT EXISTS "OUPT" ("AbsId" integer PRIMARY KEY, "Name" varchar(100), "PermId" varchar(50) UNIQUE, "FatherId" varchar(50), "Options" varchar(20), "Levels" integer);
+CREATE TABLE IF NOT EXISTS "OUPT" ("AbsId" varchar(50) PRIMARY KEY, "Name" varchar(100), "PermId" varchar(50) UNIQUE, "FatherId" varchar(50), "Options" varchar(20), "Levels" integer);
 CREATE TABLE IF NOT EXISTS "UPT1" ("PermId" varchar(50) NOT NULL, "LineNum" integer NOT NULL, "FormType" varchar(50), PRIMARY KEY ("PermId", "LineNum"));
 CREATE TABLE IF NOT EXISTS "USR3" ("UserLink" integer NOT NULL, "PermId" varchar(50) NOT NULL, "Permission" char(1), PRIMARY KEY ("UserLink", "PermId"));
 CREATE TABLE IF NOT EXISTS "OHEM" ("empID" integer PRIMARY KEY, "firstName" varchar(50), "lastName" varchar(50), "middleName" varchar(50), "userId" integer,
