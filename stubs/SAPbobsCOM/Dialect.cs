@@ -63,9 +63,9 @@ namespace SAPbobsCOM
             }
         }
 
-        private static readonly Regex UpdateOfAlias = new Regex(@"\bUPDATE\s+[A-Za-z_][A-Za-z0-9_]*\s+SET\b", RegexOptions.IgnoreCase);
+        private static readonly Regex UpdateOfAlias = new Regex(@"\bUPDATE\s+([A-Za-z_][A-Za-z0-9_]*|""[^""]+"")\s+SET\b", RegexOptions.IgnoreCase);
 
-        private static readonly Regex UpdateHead = new Regex(@"^(\s*)UPDATE\s+([A-Za-z_][A-Za-z0-9_]*)\s+SET\s", RegexOptions.IgnoreCase);
+        private static readonly Regex UpdateHead = new Regex(@"^(\s*)UPDATE\s+([A-Za-z_][A-Za-z0-9_]*|""[^""]+"")\s+SET\s", RegexOptions.IgnoreCase);
 
         /// <summary>UPDATE alias SET alias."A" = .. FROM .. "TAB" alias .. [WHERE ..] as
         /// UPDATE "TAB" AS "upd_" SET "A" = .. FROM .. "TAB" alias .. WHERE "upd_".ctid = alias.ctid [AND (..)].</summary>
@@ -86,7 +86,7 @@ namespace SAPbobsCOM
             int where = TopLevel(statement, "WHERE", from);
             string fromClause = statement.Substring(from + 4, (where < 0 ? statement.Length : where) - from - 4);
             Match table = null;
-            foreach (Match m in new Regex("(\"[^\"]+\"|\\b(?!(?:ON|AND|OR|NOT|JOIN|WHERE|SELECT|BY|IN|IS|WHEN|THEN|ELSE|CASE)\\b)[A-Za-z_][A-Za-z0-9_]*)\\s+(?:AS\\s+)?" + alias + "\\b", RegexOptions.IgnoreCase).Matches(fromClause))
+            foreach (Match m in new Regex("(\"[^\"]+\"|\\b(?!(?:ON|AND|OR|NOT|JOIN|WHERE|SELECT|BY|IN|IS|WHEN|THEN|ELSE|CASE)\\b)[A-Za-z_][A-Za-z0-9_]*)\\s+(?:AS\\s+)?" + Regex.Escape(alias) + "(?![A-Za-z0-9_])", RegexOptions.IgnoreCase).Matches(fromClause))
             {
                 if (Depth(fromClause, m.Index) == 0 && !InLiteral(fromClause, m.Index))
                 {
@@ -98,7 +98,7 @@ namespace SAPbobsCOM
             {
                 return statement;
             }
-            var qualifier = new Regex("^(\\s*)" + alias + "\\s*\\.\\s*", RegexOptions.IgnoreCase);
+            var qualifier = new Regex("^(\\s*)" + Regex.Escape(alias) + "\\s*\\.\\s*", RegexOptions.IgnoreCase);
             string assignments = string.Join(",", SplitTopLevel(statement.Substring(set, from - set), ',').Select(a => qualifier.Replace(a, "$1")));
             string condition = "\"upd_\".ctid = " + alias + ".ctid";
             string tail = where < 0 ? " WHERE " + condition : " WHERE " + condition + " AND (" + statement.Substring(where + 5) + "\n)";
