@@ -5,7 +5,8 @@
 // "NAME".NEXTVAL / CURRVAL as nextval('"NAME"') / currval('"NAME"'), an anonymous SQLScript
 // block DO BEGIN ... END as PostgreSQL's DO $$ BEGIN ... END $$ (its statements run as PL/pgSQL),
 // and an UPDATE of an alias that its FROM clause names (UPDATE T0 SET T0."A" = .. FROM "TAB" T0
-// JOIN ..) as an UPDATE of the table joined to that FROM clause row by row (on ctid).
+// JOIN ..), or of a table that its FROM clause names again, as an UPDATE of the table joined to
+// that FROM clause row by row (on ctid).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -85,16 +86,29 @@ namespace SAPbobsCOM
             }
             int where = TopLevel(statement, "WHERE", from);
             string fromClause = statement.Substring(from + 4, (where < 0 ? statement.Length : where) - from - 4);
-            Match table = null;
+            // The target is an alias that the FROM clause gives a table, or a table that the FROM
+            // clause names again on its own.
+            string tableName = null;
             foreach (Match m in new Regex("(\"[^\"]+\"|\\b(?!(?:ON|AND|OR|NOT|JOIN|WHERE|SELECT|BY|IN|IS|WHEN|THEN|ELSE|CASE)\\b)[A-Za-z_][A-Za-z0-9_]*)\\s+(?:AS\\s+)?" + Regex.Escape(alias) + "(?![A-Za-z0-9_])", RegexOptions.IgnoreCase).Matches(fromClause))
             {
                 if (Depth(fromClause, m.Index) == 0 && !InLiteral(fromClause, m.Index))
                 {
-                    table = m;
+                    tableName = m.Groups[1].Value;
                     break;
                 }
             }
-            if (table == null)
+            if (tableName == null)
+            {
+                foreach (Match m in new Regex("(?:^|,|\\bJOIN)\\s*" + Regex.Escape(alias) + "\\s*(?:,|$|\\b(?:INNER|LEFT|RIGHT|FULL|CROSS|JOIN)\\b)", RegexOptions.IgnoreCase).Matches(fromClause))
+                {
+                    if (Depth(fromClause, m.Index) == 0 && !InLiteral(fromClause, m.Index))
+                    {
+                        tableName = alias;
+                        break;
+                    }
+                }
+            }
+            if (tableName == null)
             {
                 return statement;
             }
@@ -102,7 +116,7 @@ namespace SAPbobsCOM
             string assignments = string.Join(",", SplitTopLevel(statement.Substring(set, from - set), ',').Select(a => qualifier.Replace(a, "$1")));
             string condition = "\"upd_\".ctid = " + alias + ".ctid";
             string tail = where < 0 ? " WHERE " + condition : " WHERE " + condition + " AND (" + statement.Substring(where + 5) + "\n)";
-            return head.Groups[1].Value + "UPDATE " + table.Groups[1].Value + " AS \"upd_\" SET " + assignments + "FROM" + fromClause + tail;
+            return head.Groups[1].Value + "UPDATE " + tableName + " AS \"upd_\" SET " + assignments + "FROM" + fromClause + tail;
         }
 
         /// <summary>The statements of the text, split at the semicolons outside quotes and parentheses.</summary>
