@@ -117,10 +117,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalJournalEntries
             }
         }
 
-        // Returns false for every event.
+        // The filter above already names the forms whose data events this handler takes.
         public override bool HandleEvent(ref PBusinessObjectInfo businessObjectInfo)
         {
-            return false;
+            return true;
         }
     }
 }

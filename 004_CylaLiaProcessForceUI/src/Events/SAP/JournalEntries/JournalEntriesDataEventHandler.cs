@@ -1,6 +1,5 @@
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Events;
-using CylaLia.ProcessForce.Core;
 using SAPbouiCOM;
 using System;
 
@@ -13,6 +12,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
     [EnableEvent("392")]
     internal class JournalEntriesDataEventHandler : ApplicationDataEvent
     {
+        private CylaLia.Core.DI.Database.CTRecordset rsOnJDT1TableBefore;
+        private CylaLia.Core.DI.Database.CTRecordset rsOnJDT1TableAfter;
+
         public JournalEntriesDataEventHandler()
         {
         }
