@@ -13,6 +13,13 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
     [CylaLia.Core.UI.Attributes.EnableEvent("392")]
     internal class JournalEntriesEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
     {
+        private Form form;
+        private bool UpdateNeeded;
+        private string FormUIDToUpdate = "";
+        private List<CylaLia.Core.UI.Tools.ChooseFromListValue> cfltoUpdate;
+
+        private bool Bubble => GetBubbleEvent();
+
         public JournalEntriesEventHandler()
         {
         }
