@@ -88,7 +88,8 @@ namespace CylaLia.ProcessForce.Tests.CostAccounting
             Assembly.Load("CylaLia.ProcessForce.UI");
             EventRegisterHelper.Register();
 
-            // What the client raises after it added goods issue 7 on the goods issue form (720).
+            // What the client raises after it added goods issue 7 on the goods issue form (720); the
+            // stand-in client adds no client documents, so the issue's journal entry 1 is the fixture's.
             ClientRaisesAfterAdd(ConnectionHolder.Application, "720", "60", "<?xml version=\"1.0\" encoding=\"UTF-16\" ?><DocumentParams><DocEntry>7</DocEntry></DocumentParams>");
 
             var header = Rows(@"SELECT ""TransId"", concat_ws(' ', ""U_TransType"", ""U_BaseRef"", ""U_BaseJERef"", ""U_IsCA"") FROM ""OJDT"" WHERE ""TransId"" <> 1").Single();
