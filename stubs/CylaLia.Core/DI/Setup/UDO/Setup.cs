@@ -216,7 +216,7 @@ namespace CylaLia.Core.DI.Setup.UDO
                 {
                     all = e.Types.Where(t => t != null).ToArray();
                 }
-                types.AddRange(all.Where(t => t.IsClass && InNamespaces(t)));
+                types.AddRange(all.Where(t => t.IsClass && InNamespaces(t) && CylaLia.Core.UI.Events.EventRegisterHelper.Loads(t)));
             }
             return types;
         }
