@@ -103,7 +103,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData {
             // OperationID. The exception message lists the operations as "Code (Sequence)".
             var operationsWithoutResources = OperationsData.Where(p => !Resources.Any(k=>k.OperationID == p.OperationID)).Select(p => p.TextInfo).ToArray();
             if (operationsWithoutResources.Any())
-                throw new Exception(string.Format("Operations without resoruces {0}", operationsWithoutResources.GenerateSqlInStatment().Value));
+                throw new Exception(string.Format("Operations without resoruces {0}", QueryManager.GenerateSqlInStatment(operationsWithoutResources).Value));
             
         }
 

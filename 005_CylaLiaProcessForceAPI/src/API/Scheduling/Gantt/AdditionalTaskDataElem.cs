@@ -1,0 +1,18 @@
+using System;
+
+namespace CylaLia.ProcessForce.API.Scheduling.Gantt
+{
+    /// <summary>
+    /// An additional (planning information) value of an allocation: its name, the field it is read
+    /// from ("@Dyn.#..." for values the chart fills in itself) and its value.
+    /// </summary>
+    [Serializable]
+    public class AdditionalTaskDataElem
+    {
+        public string Name { get; set; }
+
+        public string Field { get; set; }
+
+        public string Value { get; set; }
+    }
+}
