@@ -31,7 +31,6 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.ExtendedClasses { internal s
 namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Helpers { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model.API { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.ProcessForce { internal static class NamespaceMarker { } }
-namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.ResourceManager { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.Planning { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.output { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.TimeIntervals { internal static class NamespaceMarker { } }
@@ -40,7 +39,6 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.View { internal static class
 namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.WrappedObjectModel { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Gantt.NEW.Data.Kernel { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Gantt.NEW.Data.Paths { internal static class NamespaceMarker { } }
-namespace CylaLia.ProcessForce.Gantt.NEW.Data.Presentation { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Gantt.NEW.Helpers { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Gantt.NEW.LiveChart { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Gantt.NEW.Properties { internal static class NamespaceMarker { } }

@@ -12,7 +12,6 @@ using System.Windows.Media;
 using CylaLia.ProcessForce.Gantt.NEW.CustomNotifications;
 using CylaLia.ProcessForce.Gantt.NEW.Data.Factories;
 using CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model;
-using CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.ResourceManager;
 using CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks;
 using CylaLia.ProcessForce.Gantt.NEW.Data.Presentation;
 using CylaLia.ProcessForce.Gantt.NEW.UseFulClasses.Filesystem;

@@ -18,7 +18,6 @@ using DlhSoft.ProjectData;
 using DlhSoft.ProjectData.GanttChart.Controls;
 using DlhSoft.Windows.Controls;
 using DlhSoft.Windows.Data;
-using ProcessForce.API.CustomObjects.V10.General.ProductionGroups;
 
 namespace CylaLia.ProcessForce.Gantt.NEW.Controls.Thumbs
 {

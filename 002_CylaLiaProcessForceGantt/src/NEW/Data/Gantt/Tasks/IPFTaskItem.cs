@@ -49,7 +49,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks
 
         ResourceType ResourceType { get; set; }
 
-        Presentation Presentation { get; set; }
+        CylaLia.ProcessForce.Gantt.NEW.Data.Presentation.Presentation Presentation { get; set; }
 
         int ID { get; set; }
 

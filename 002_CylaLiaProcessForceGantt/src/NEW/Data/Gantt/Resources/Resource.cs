@@ -1,0 +1,61 @@
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model;
+using CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData;
+using DlhSoft.Windows.Data;
+
+namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources
+{
+    /// <summary>
+    /// A resource row of the planning board, made from the package's resource: code, name, group,
+    /// type, calendar, info fields and their labels, additional columns and its sort settings.
+    /// </summary>
+    public class Resource : IResourceItem, INotifyPropertyChanged
+    {
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        protected void OnPropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        public string ResourceCode { get; set; }
+        public string ResourceName { get; set; }
+        public string GroupCode { get; set; }
+        public string GroupName { get; set; }
+        /// <summary>The type as the package gives it.</summary>
+        public ResourceType RscType { get; set; }
+        /// <summary>The type's translated name.</summary>
+        public string ResourceType { get; set; }
+        public bool InfiniteResource { get; set; }
+        public int AvailableResources { get; set; }
+        public Callendar ResourceCallendar { get; set; }
+        public TaskSortManager SortManager { get; set; }
+        public ObservableCollection<AdditionalResourceData> AdditionalData { get; set; }
+
+        public string Linfo1 { get; set; }
+        public string Linfo2 { get; set; }
+        public string Linfo3 { get; set; }
+        public string Linfo4 { get; set; }
+        public string Linfo5 { get; set; }
+        public string Linfo6 { get; set; }
+        public string Linfo7 { get; set; }
+        public string Linfo8 { get; set; }
+        public string Info1 { get; set; }
+        public string Info2 { get; set; }
+        public string Info3 { get; set; }
+        public string Info4 { get; set; }
+        public string Info5 { get; set; }
+        public string Info6 { get; set; }
+        public string Info7 { get; set; }
+        public string Info8 { get; set; }
+        public bool InfoActive1 { get; set; }
+        public bool InfoActive2 { get; set; }
+        public bool InfoActive3 { get; set; }
+        public bool InfoActive4 { get; set; }
+        public bool InfoActive5 { get; set; }
+        public bool InfoActive6 { get; set; }
+        public bool InfoActive7 { get; set; }
+        public bool InfoActive8 { get; set; }
+    }
+}
