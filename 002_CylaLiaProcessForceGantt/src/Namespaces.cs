@@ -1,7 +1,6 @@
 // Namespaces of the Gantt part that its files import but call nothing in; each holds one internal
 // marker so that its `using` compiles. No public member is declared here.
 namespace CylaLia.ProcessForce.Gantt.CalendarHelper { internal static class NamespaceMarker { } }
-namespace CylaLia.ProcessForce.Gantt.DAL.impl { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Gantt.DAL.impl.Helpers { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Gantt.DAL.impl.qtySplitWindow { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Gantt.Local { internal static class NamespaceMarker { } }
@@ -56,3 +55,4 @@ namespace CylaLia.ProcessForce.Gantt.ui.Controls { internal static class Namespa
 namespace CylaLia.ProcessForce.Gantt.ui.Settings { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Gantt.ui.Tools { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Gantt.ui.UserControls.PF { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.Gantt.DAL.impl.DTO.VirtualPF { internal static class NamespaceMarker { } }

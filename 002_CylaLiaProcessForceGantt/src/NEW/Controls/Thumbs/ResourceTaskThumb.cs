@@ -17,6 +17,7 @@ using CylaLia.ProcessForce.Gantt.NEW.View;
 using CylaLia.ProcessForce.Gantt.ui.Helpers;
 using CylaLia.ProcessForce.Gantt.UI.Helpers;
 using DlhSoft.Windows.Data;
+using Resource = CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources.Resource;
 
 namespace CylaLia.ProcessForce.Gantt.NEW.Controls.Thumbs
 {

@@ -19,6 +19,7 @@ using CylaLia.ProcessForce.Gantt.ui.Settings;
 using CylaLia.ProcessForce.Scheduling.Gantt;
 using DlhSoft.Windows.Controls;
 using DlhSoft.Windows.Data;
+using Resource = CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources.Resource;
 using Xceed.Wpf.Toolkit;
 using Xceed.Wpf.Toolkit.PropertyGrid;
 

@@ -15,7 +15,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
 {
     public partial class GantModel
     {
-        internal IPFTaskItem LoadManufacturingOrder(ExchangeData.ManufacturingOrder item)
+        internal IPFTaskItem LoadManufacturingOrder(Tasks.ExchangeData.ManufacturingOrder item)
         {
             try
             {

@@ -1,0 +1,6 @@
+namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
+{
+    public partial class ResourceChartModel
+    {
+    }
+}
