@@ -125,7 +125,17 @@ namespace DlhSoft.Windows.Controls
         }
     }
 
-    public partial class GanttChartTaskListView : ChartListViewBase<GanttChartView>
+    /// <summary>A task chart list: its selected task is its selected row.</summary>
+    public partial class TaskGanttChart : ChartListViewBase<GanttChartView>
+    {
+        public Task SelectedTask
+        {
+            get { return SelectedItem as Task; }
+            set { ScrollTo(value); }
+        }
+    }
+
+    public partial class GanttChartTaskListView : TaskGanttChart
     {
         public static readonly DependencyProperty TaskManagerProperty = DependencyProperty.Register(
             "TaskManager", typeof(TaskManager), typeof(GanttChartTaskListView),

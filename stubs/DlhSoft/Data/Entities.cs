@@ -93,6 +93,68 @@ namespace DlhSoft.Windows.Data
         }
 
         public TaskManager ParentManager { get; internal set; }
+
+        /// <summary>The dispatcher of the manager's thread.</summary>
+        public Dispatcher Dispatcher
+        {
+            get { return ParentManager != null ? ParentManager.Dispatcher : Dispatcher.CurrentDispatcher; }
+        }
+
+        /// <summary>The item's content (its name).</summary>
+        public object Content
+        {
+            get { return TaskItem != null ? TaskItem.Content : null; }
+        }
+
+        /// <summary>The schedule the task's times run on.</summary>
+        public Schedule ActualSchedule
+        {
+            get { return Schedule; }
+        }
+
+        private readonly List<Assignment> assignments = new List<Assignment>();
+
+        /// <summary>The task's assignments as managed entities.</summary>
+        public ReadOnlyAssignmentCollection Assignments
+        {
+            get { return new ReadOnlyAssignmentCollection(assignments); }
+        }
+
+        internal void AddAssignment(Assignment assignment)
+        {
+            assignments.Add(assignment);
+        }
+
+        /// <summary>The earliest start allowed (none when null).</summary>
+        public DateTime? MinStart { get; set; }
+
+        /// <summary>The task's predecessors as managed entities (made by the manager from the item's).</summary>
+        public List<Predecessor> Predecessors { get; } = new List<Predecessor>();
+
+        public DateTime GetNextWorkTime(DateTime dateTime)
+        {
+            return ActualSchedule.GetNextWorkTime(dateTime);
+        }
+
+        public DateTime GetPreviousWorkTime(DateTime dateTime)
+        {
+            return ActualSchedule.GetPreviousWorkTime(dateTime);
+        }
+    }
+
+    /// <summary>The assignments of a task, read only.</summary>
+    public partial class ReadOnlyAssignmentCollection : ReadOnlyCollection<Assignment>
+    {
+        public ReadOnlyAssignmentCollection(IList<Assignment> list)
+            : base(list)
+        {
+        }
+    }
+
+    /// <summary>A managed predecessor: wraps an IPredecessorItem; Task is the predecessor's task.</summary>
+    public partial class Predecessor : Entity
+    {
+        public Task Task { get; internal set; }
     }
 
     /// <summary>A managed resource: wraps an IResourceItem; its assignments are the tasks of a
@@ -110,6 +172,12 @@ namespace DlhSoft.Windows.Data
         public Task ParentTask { get; internal set; }
 
         public Resource Resource { get; internal set; }
+
+        /// <summary>The entity the assignment belongs to (its task).</summary>
+        public Entity ParentEntity
+        {
+            get { return ParentTask; }
+        }
     }
 
     public partial class ResourceManager
@@ -169,6 +237,21 @@ namespace DlhSoft.Windows.Data
                     Tasks.Add(task);
                     AddAssignments(task);
                 }
+                foreach (var task in Tasks)
+                    AddPredecessors(task);
+            }
+        }
+
+        /// <summary>Links the task to the managed tasks of its item's predecessors.</summary>
+        private void AddPredecessors(Task task)
+        {
+            if (task.TaskItem.Predecessors == null)
+                return;
+            foreach (var predecessorItem in task.TaskItem.Predecessors)
+            {
+                var predecessor = GetTask(predecessorItem.TaskItem);
+                if (predecessor != null)
+                    task.Predecessors.Add(new Predecessor { Item = predecessorItem, Task = predecessor });
             }
         }
 
@@ -202,7 +285,11 @@ namespace DlhSoft.Windows.Data
             {
                 var resource = AssignableResourceManager.GetResource(assignmentItem.ResourceItem);
                 if (resource != null)
-                    resource.Assignments.Add(new Assignment { Item = assignmentItem, ParentTask = task, Resource = resource });
+                {
+                    var assignment = new Assignment { Item = assignmentItem, ParentTask = task, Resource = resource };
+                    resource.Assignments.Add(assignment);
+                    task.AddAssignment(assignment);
+                }
             }
         }
 

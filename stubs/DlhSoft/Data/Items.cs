@@ -5,12 +5,18 @@ using System.Collections.Generic;
 
 namespace DlhSoft.Windows.Data
 {
+    /// <summary>How a task depends on its predecessor (the add-on names each kind two ways).</summary>
     public enum DependencyType
     {
         FinishToStart,
         StartToStart,
         FinishToFinish,
         StartToFinish,
+        FinishStart = FinishToStart,
+        EndToStart = FinishToStart,
+        StartStart = StartToStart,
+        FinishFinish = FinishToFinish,
+        StartFinish = StartToFinish,
     }
 
     public partial interface ITaskItem
@@ -22,7 +28,7 @@ namespace DlhSoft.Windows.Data
         TimeSpan Effort { get; set; }
         TimeSpan CompletedEffort { get; set; }
         bool IsMilestone { get; set; }
-        IEnumerable<IAssignmentItem> Assignments { get; set; }
+        IList<IAssignmentItem> Assignments { get; set; }
         IEnumerable<IPredecessorItem> Predecessors { get; set; }
         Schedule Schedule { get; set; }
     }

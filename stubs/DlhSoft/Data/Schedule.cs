@@ -36,6 +36,18 @@ namespace DlhSoft.Windows.Data
         {
         }
 
+        /// <summary>The intervals by start, earliest first.</summary>
+        public IEnumerable<TimeInterval> Ascending
+        {
+            get { return this.OrderBy(i => i.Start); }
+        }
+
+        /// <summary>The intervals by finish, latest first.</summary>
+        public IEnumerable<TimeInterval> Descending
+        {
+            get { return this.OrderByDescending(i => i.Finish); }
+        }
+
         /// <summary>The earliest start (DateTime.MinValue when empty).</summary>
         public DateTime Start
         {
@@ -174,6 +186,23 @@ namespace DlhSoft.Windows.Data
                     if (interval.Finish > dateTime)
                         return interval.Start > dateTime ? interval.Start : dateTime;
                 }
+            }
+            return dateTime;
+        }
+
+        /// <summary>The last working moment at or before the given time.</summary>
+        public DateTime GetPreviousWorkTime(DateTime dateTime)
+        {
+            var date = dateTime.Date;
+            for (int d = 0; d < MaxDaysSearched; d++, date = date == DateTime.MinValue ? date : date.AddDays(-1))
+            {
+                foreach (var interval in Day(date).Reverse())
+                {
+                    if (interval.Start < dateTime)
+                        return interval.Finish < dateTime ? interval.Finish : dateTime;
+                }
+                if (date == DateTime.MinValue)
+                    break;
             }
             return dateTime;
         }

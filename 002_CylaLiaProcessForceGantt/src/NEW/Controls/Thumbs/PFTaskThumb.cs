@@ -20,6 +20,7 @@ using CylaLia.ProcessForce.Gantt.ui.UserControls.PF;
 using CylaLia.ProcessForce.Scheduling;
 using DlhSoft.Windows.Controls;
 using DlhSoft.Windows.Data;
+using Resource = CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources.Resource;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -22,6 +22,7 @@ using CylaLia.ProcessForce.Gantt.UI.Base;
 using CylaLia.ProcessForce.Scheduling;
 using CylaLia.ProcessForce.Scheduling.Task;
 using DlhSoft.Windows.Data;
+using Resource = CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources.Resource;
 using DtosPF = CylaLia.ProcessForce.Gantt.DAL.impl.DTO.VirtualPF;
 using System;
 using System.Collections.Generic;

@@ -5,6 +5,7 @@ using CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources;
 using CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks;
 using CylaLia.ProcessForce.Scheduling.Task;
 using DlhSoft.Windows.Data;
+using Resource = CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources.Resource;
 
 using System;
 using System.Collections.Generic;

@@ -156,5 +156,25 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks
         bool WasMoved { get; set; }
 
         bool HasAdditionalDynamicFields { get; set; }
+
+        bool IsMachine { get; set; }
+
+        int Position { get; set; }
+
+        bool HasCycles { get; set; }
+
+        double CycleCap { get; set; }
+
+        bool LockWholeMO { get; set; }
+
+        int NumberOfResources { get; set; }
+
+        double ReceiptedQuantity { get; set; }
+
+        TimeSpan RunCompleatedEffort { get; set; }
+
+        RateType RunRate { get; set; }
+
+        double RunValue { get; set; }
     }
 }

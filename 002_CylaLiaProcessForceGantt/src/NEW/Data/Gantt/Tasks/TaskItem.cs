@@ -1108,7 +1108,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks
         private DateTime _MinFinish = DateTime.MinValue;
         private DateTime _MaxFinish = DateTime.MaxValue;
         private int _NumberOfResources = 1;
-        private IEnumerable<IAssignmentItem> _assigments = new List<IAssignmentItem>();
+        private IList<IAssignmentItem> _assigments = new List<IAssignmentItem>();
         private IList<IPredecessorItem> _predecessors = new List<IPredecessorItem>();
         private Schedule _schedule = Schedule.Continuous;
         private TimeSpan _effort = TimeSpan.Zero;
@@ -2941,7 +2941,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks
 
         public int Position { get; set; }
 
-        public IEnumerable<IAssignmentItem> Assignments
+        public IList<IAssignmentItem> Assignments
         {
             get
             {
