@@ -114,9 +114,16 @@ namespace DlhSoft.Windows.Controls
             IsLoadingEntities = false;
         }
 
-        /// <summary>Selects the entity's row and brings it and its start into view.</summary>
-        public void ScrollTo(Entity entity)
+        /// <summary>Brings the time into view on the chart.</summary>
+        public void ScrollTo(DateTime dateTime)
         {
+            chart.ScrollTo(dateTime);
+        }
+
+        /// <summary>Selects the entity's row and brings it and its start into view (a row that is no entity is ignored).</summary>
+        public void ScrollTo(object row)
+        {
+            var entity = row as Entity;
             if (entity == null)
                 return;
             SelectedItem = entity;

@@ -68,6 +68,12 @@ namespace DlhSoft.Windows.Data
             get { return base.Parent as Task; }
         }
 
+        /// <summary>The child tasks.</summary>
+        public new IList<Task> Children
+        {
+            get { return base.Children.OfType<Task>().ToList(); }
+        }
+
         public DateTime Start
         {
             get { return TaskItem != null ? TaskItem.Start : default(DateTime); }
@@ -231,7 +237,7 @@ namespace DlhSoft.Windows.Data
                     if (parents.Count > 0)
                     {
                         ((Node)task).Parent = parents[parents.Count - 1];
-                        task.Parent.Children.Add(task);
+                        ((Node)task.Parent).Children.Add(task);
                     }
                     parents.Add(task);
                     Tasks.Add(task);

@@ -106,16 +106,16 @@ namespace DlhSoft.Windows.Data
         }
 
         /// <summary>Working intervals from start on, cut where their effort sums to the given effort.</summary>
-        public IEnumerable<TimeInterval> GetNextWorkTimeIntervals(DateTime start, TimeSpan effort)
+        public TimeIntervalCollection GetNextWorkTimeIntervals(DateTime start, TimeSpan effort)
         {
             return GetNextWorkTimeIntervals(start, effort, true);
         }
 
         /// <summary>Working intervals from start on, cut where their effort sums to the given effort;
         /// with includeEmpty and no effort left, the working time at start is given as an empty interval.</summary>
-        public IEnumerable<TimeInterval> GetNextWorkTimeIntervals(DateTime start, TimeSpan effort, bool includeEmpty)
+        public TimeIntervalCollection GetNextWorkTimeIntervals(DateTime start, TimeSpan effort, bool includeEmpty)
         {
-            var result = new List<TimeInterval>();
+            var result = new TimeIntervalCollection();
             var left = effort;
             if (left <= TimeSpan.Zero)
             {

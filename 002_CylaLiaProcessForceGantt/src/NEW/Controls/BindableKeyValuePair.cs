@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model;
 
 namespace CylaLia.ProcessForce.Gantt.NEW.Controls
 {
@@ -7,10 +8,19 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls
     {
         private TValue _value;
 
+        private readonly GantModel _model;
+
         public BindableKeyValuePair(TKey key, TValue value)
         {
             Key = key;
             _value = value;
+        }
+
+        /// <summary>A filter entry of the model's resource list: changing its mark filters the resources again.</summary>
+        public BindableKeyValuePair(TKey key, TValue value, GantModel model)
+            : this(key, value)
+        {
+            _model = model;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
@@ -24,6 +34,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls
             {
                 _value = value;
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Value"));
+                _model?.RefreshResourceFilter();
             }
         }
     }

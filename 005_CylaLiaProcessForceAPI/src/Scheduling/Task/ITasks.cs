@@ -50,6 +50,8 @@ namespace CylaLia.ProcessForce.Scheduling.Task
     public interface IResourceTask : IBaseTask, ITaskSettings, ITimes
     {
         TaskStatus Status { get; set; }
+        string ResourceCode { get; set; }
+        bool Freeze { get; set; }
         ITaskInformations Information { get; set; }
     }
 

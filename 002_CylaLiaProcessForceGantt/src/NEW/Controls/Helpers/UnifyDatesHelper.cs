@@ -22,7 +22,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls.Helpers
             return dateTime.ToString(dateFormat.Replace("-", dateSeparator) + " " + timeFormat, System.Globalization.CultureInfo.InvariantCulture);
         }
 
-        public static string Conversion(DateTime dateTime, bool considerTime = false)
+        public static string Conversion(this DateTime dateTime, bool considerTime = false)
 
         {
             // Uses the shared format settings held on DateConverter.

@@ -27,7 +27,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Presentation
 
         public List<PresentationHeaderItem> Header { get; set; } = new List<PresentationHeaderItem>();
 
-        public List<PresentationRow> Rows { get; } = new List<PresentationRow>();
+        public List<PresentationRow> Rows { get; set; } = new List<PresentationRow>();
     }
 
     /// <summary>A column header of a panel.</summary>
@@ -83,6 +83,9 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Presentation
         }
 
         public string ToolTipText { get; set; }
+
+        /// <summary>The document key of a cell that shows a document number.</summary>
+        public string DocEntry { get; set; }
 
         /// <summary>Reads the text again when the task's bound property changed.</summary>
         public void ExternalPropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -14,5 +14,15 @@ namespace CylaLia.ProcessForce.API.Scheduling.Gantt
         public string Field { get; set; }
 
         public string Value { get; set; }
+
+        /// <summary>Whether the chart lets the user edit the value.</summary>
+        public EditingMode IsEditable { get; set; }
+    }
+
+    /// <summary>How an additional value may be edited on the chart.</summary>
+    public enum EditingMode
+    {
+        None,
+        Editable,
     }
 }

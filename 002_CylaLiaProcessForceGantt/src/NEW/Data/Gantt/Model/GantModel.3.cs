@@ -53,7 +53,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
             List<IPFTaskItem> secondlevel = new List<IPFTaskItem>();
             int operationPosInMo = 1;
             List<IPFTaskItem> sisters2 = new List<IPFTaskItem>();
-            foreach (var hitOper in item.OperationsData.Where(x => x.Type == OperationType.Historical))
+            foreach (var hitOper in item.OperationsData.Where(x => x.HistoricalData))
             {
                 var tdhis = CreateHistoricalOperation(hitOper, operationPosInMo);
                 tdhis.Presentation = BulidPresentation(item, hitOper, tdhis);
@@ -66,7 +66,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
                 // The earliest historical resource by QueueStartTime moves the start of every
                 // historical operation. It is not chosen per operation, so all historical
                 // operations get the same start.
-                var firsthres = item.Resources.Where(x => x.Type == OperationType.Historical)
+                var firsthres = item.Resources.Where(x => x.HistoricalData)
                     .OrderBy(x => x.QueueStartTime).FirstOrDefault();
 
                 if (firsthres != null)
@@ -100,7 +100,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
                 // This takes every historical resource of the order, not only those of tdhis. With
                 // several historical operations, each one gets its own copies of the same
                 // resources.
-                foreach (var item2 in item.Resources.Where(x => x.Type == OperationType.Historical))
+                foreach (var item2 in item.Resources.Where(x => x.HistoricalData))
                 {
                     var td2 = CreateNewResource(item2, resPosInOper);
                     td2.Parent = tdhis;
@@ -135,14 +135,14 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
                 }
 
                 // Machines are taken by distinct code here. Only the first row with that code
-                // joins the shared schedule, together with the rows whose ConnectedMachine names
+                // joins the shared schedule, together with the rows whose MachineCode names
                 // it.
                 var machines = secondlevel.Where(x => (x.ExchangeData as ManufacturingOrderResources).RscType == ResourceType.Machine).Select(x => x.ResourceCode).Distinct();
                 foreach (var machine in machines)
                 {
                     var list = new List<IPFTaskItem>();
                     list.Add(secondlevel.FirstOrDefault(x => x.ResourceCode == machine));
-                    list.AddRange(secondlevel.Where(x => (x.ExchangeData as ManufacturingOrderResources).ConnectedMachine == machine));
+                    list.AddRange(secondlevel.Where(x => (x.ExchangeData as ManufacturingOrderResources).MachineCode == machine));
                     var cals = new List<Callendar>();
                     foreach (var v in list)
                     {
@@ -211,7 +211,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
                 task_second_level_subtask = new List<IPFTaskItem>();
                 int resPosInOper2 = 1;
 
-                foreach (var item2 in item.Resources.Where(x => x.OperationLineID == operation.LineNum))
+                foreach (var item2 in item.Resources.Where(x => x.OperationID == operation.OperationID))
                 {
                     var td3 = new TaskItem();
                     td3.HistoricalData = false;
@@ -252,9 +252,9 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
                             // This mutates the source resource. The milestone is pinned to the
                             // earliest SetupStartTime among the planned resources, if there are
                             // any.
-                            if (item.Resources.Count(x => x.Type == OperationType.Planned) > 0)
+                            if (item.Resources.Count(x => !x.HistoricalData) > 0)
                             {
-                                item2.SetupStartTime = item.Resources.Where(x => x.Type == OperationType.Planned).Min(y => y.SetupStartTime);
+                                item2.SetupStartTime = item.Resources.Where(x => !x.HistoricalData).Min(y => y.SetupStartTime);
                             }
                             td3.ResourceType = item2.RscType;
                             td3.Effort = TimeSpan.Zero;
@@ -281,8 +281,8 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
                             else
                             {
                                 List<int> lst = this.GetPredacessor(item, item2.OperationID);
-                                if (lst.Count > 0 && item.Resources.Any(x => lst.Contains(x.OperationLineID)))
-                                    td3.Start = item.Resources.Where(x => lst.Contains(x.OperationLineID)).Max(y => y.QueueStartTime);
+                                if (lst.Count > 0 && item.Resources.Any(x => lst.Contains(x.OperationID)))
+                                    td3.Start = item.Resources.Where(x => lst.Contains(x.OperationID)).Max(y => y.QueueStartTime);
                                 else
                                 if (item.Resources.Any(x => x.Start == item.Start))
                                     td3.Start = item.Resources.Where(x => x.Start == item.Start).Min(y => y.QueueStartTime);
@@ -359,7 +359,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
                 {
                     var list = new List<IPFTaskItem>();
                     list.Add(machine);
-                    list.AddRange(task_second_level_subtask.Where(x => (x.ExchangeData as ManufacturingOrderResources).ConnectedMachine == machine.ResourceCode));
+                    list.AddRange(task_second_level_subtask.Where(x => (x.ExchangeData as ManufacturingOrderResources).MachineCode == machine.ResourceCode));
                     var cals = new List<Callendar>();
                     foreach (var v in list)
                     {
@@ -403,7 +403,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
             // Finish-to-start links with zero lag are built in line-number order. A predecessor
             // that is not among this order's current operations throws, which stops the whole
             // load.
-            foreach (var operrow in secondlevel2.OrderBy(x => x.ExchangeData.LineNum))
+            foreach (var operrow in secondlevel2.OrderBy(x => (x.ExchangeData as ManufacturingOrderOperation).LineNum))
             {
                 var tdd = new List<IPredecessorItem>();
                 foreach (var predacessor in (operrow.ExchangeData as Scheduling.Task.IOperationTask).Predacessors)

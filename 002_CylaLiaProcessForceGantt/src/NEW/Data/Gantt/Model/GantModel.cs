@@ -53,7 +53,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
                 // shared running morPos counter.
                 var operProsition = 1;
                 List<IPFTaskItem> opChilds = new List<IPFTaskItem>();
-                foreach (var hitOper in item.OperationsData.Where(b => b.OperationType == ExchangeData.OperationType.HIST))
+                foreach (var hitOper in item.OperationsData.Where(b => b.HistoricalData))
                 {
                     var oper = new TaskItem();
                     oper.HistoricalData = true;
@@ -68,7 +68,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
 
                     // The historical operation starts at the earliest queue start among its active
                     // resource lines; with none, Start keeps its default.
-                    var starttime = (from b in item.Resources where b.Operation == hitOper.OperationID && b.Active orderby b.QueueStartTime select b).FirstOrDefault();
+                    var starttime = (from b in item.Resources where b.OperationID == hitOper.OperationID && b.Active orderby b.QueueStartTime select b).FirstOrDefault();
                     if (starttime != null)
                         oper.Start = starttime.QueueStartTime;
 
@@ -89,7 +89,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
 
                     var childs = new List<IPFTaskItem>();
                     var resprosition = 1;
-                    foreach (var item1 in item.Resources.Where(b => b.Operation == hitOper.OperationID))
+                    foreach (var item1 in item.Resources.Where(b => b.OperationID == hitOper.OperationID))
                     {
                         var resource = new TaskItem();
                         resource.Position = resprosition;
@@ -146,9 +146,9 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
                             // completed run effort is zero rather than computed from a zero
                             // quantity. Every other case goes through ComputeRunTimeSpan.
                             if (item1.ReceiptedQuantity == 0 && item1.HasCycles == false
-                                && (item1.RunRateType == ExchangeData.RateType.FixedHours
-                                    || item1.RunRateType == ExchangeData.RateType.FixedMinutes
-                                    || item1.RunRateType == ExchangeData.RateType.FixedSeconds))
+                                && (item1.RunRateType == CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData.RateType.FixedHours
+                                    || item1.RunRateType == CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData.RateType.FixedMinutes
+                                    || item1.RunRateType == CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData.RateType.FixedSeconds))
                             {
                                 resource.RunCompleatedEffort = TimeSpan.Zero;
                             }
@@ -212,7 +212,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
                 // Reassigned per planned operation below; each operation's rows get their own
                 // sister list.
                 var taskresources = new List<IPFTaskItem>();
-                foreach (var operation in item.OperationsData.Where(b => b.OperationType == ExchangeData.OperationType.NOT_HIST))
+                foreach (var operation in item.OperationsData.Where(b => !b.HistoricalData))
                 {
 
 
@@ -243,7 +243,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
 
                     taskresources = new List<IPFTaskItem>();
                     int resprosition = 1;
-                    foreach (var item1 in item.Resources.Where(b => b.Operation == operation.OperationID))
+                    foreach (var item1 in item.Resources.Where(b => b.OperationID == operation.OperationID))
                     {
                         var resource = new TaskItem();
 
@@ -263,7 +263,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
                             resource.Name = item1.ResourceName;
                             // IsMachine is set from the looked-up resource type, which the
                             // grouping pass after this loop depends on.
-                            resource.IsMachine = resources[item1.ResourceCode].RscType == ExchangeData.ResourceType.Machine;
+                            resource.IsMachine = resources[item1.ResourceCode].RscType == CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData.ResourceType.Machine;
                             resource.QuantityPerResource = item1.Quantity;
                             resource.Start = item1.SetupStartTime;
                             resource.Effort = item1.SetupTime + item1.RunTime;
@@ -367,9 +367,9 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
                     List<DlhSoft.Windows.Data.IPredecessorItem> predecessors = new List<DlhSoft.Windows.Data.IPredecessorItem>();
                     foreach (var predacessor in (t.ExchangeData as IOperationTask).Predacessors)
                     {
-                        // Predecessors are matched by Reference, not by ID; the first planned
-                        // operation with that reference is taken.
-                        IPFTaskItem pCandindate = (from b in docChilds where (b.ExchangeData as IOperationTask).Reference == predacessor.Reference select b).FirstOrDefault();
+                        // Predecessors are matched by reference (the same operation object), not by
+                        // ID; the first planned operation that is it is taken.
+                        IPFTaskItem pCandindate = (from b in docChilds where b.ExchangeData == predacessor select b).FirstOrDefault();
                         // An unmatched predecessor reference throws, and the outer catch turns the
                         // whole order load into a logged error and a null result.
                         if (pCandindate == null)
@@ -386,7 +386,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
                 morTask.ManufacturingOrderStatus = item.Status;
                 // A started order's status can no longer be edited in the chart; every other
                 // status stays editable.
-                morTask.ManufacturingOrderStatusisEditable = !(item.Status == ExchangeData.ManufacturingOrderStatus.Started);
+                morTask.ManufacturingOrderStatusisEditable = !(item.Status == CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData.ManufacturingOrderStatus.Started);
                 morTask.ManufacturingOrderPriority = item.Prority;
                 // The change handler is attached last, so the setters above do not raise
                 // TaskItemPropertyChanged during loading.

@@ -6,6 +6,8 @@ using System.Text;
 using DlhSoft.Windows.Data;
 using CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData;
 using TaskStatus = CylaLia.ProcessForce.Scheduling.Task.TaskStatus;
+using Entity = DlhSoft.Windows.Data.Entity;
+
 namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources
 {
     /// <summary>
