@@ -11,6 +11,7 @@ using CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.ExtendedClasses;
 using CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks;
 using CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData;
 using CylaLia.ProcessForce.Gantt.NEW.Data.Model;
+using ResourcePlanning = CylaLia.ProcessForce.Gantt.NEW.Data.Model.ResourcePlanning;
 using CylaLia.ProcessForce.Gantt.NEW.Data.Model.Internals;
 using CylaLia.ProcessForce.Gantt.NEW.Data.Model.ResourcePlanning;
 using CylaLia.ProcessForce.Gantt.Service;
