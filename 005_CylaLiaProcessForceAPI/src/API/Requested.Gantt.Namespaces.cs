@@ -3,7 +3,6 @@
 namespace CylaLia.ProcessForce.API.Constants.Tables { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.DLHPS { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Dialogs { internal static class NamespaceMarker { } }
-namespace CylaLia.ProcessForce.API.Items { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Shortages { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Tools.Engine { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Tools.GanttAPI { internal static class NamespaceMarker { } }
