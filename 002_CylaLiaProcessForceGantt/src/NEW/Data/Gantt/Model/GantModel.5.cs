@@ -22,6 +22,7 @@ using CylaLia.ProcessForce.Gantt.UI.Base;
 using CylaLia.ProcessForce.Scheduling;
 using CylaLia.ProcessForce.Scheduling.Task;
 using DlhSoft.Windows.Data;
+using Resource = CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources.Resource;
 using DtosPF = CylaLia.ProcessForce.Gantt.DAL.impl.DTO.VirtualPF;
 using System;
 using System.Collections.Generic;
@@ -212,7 +213,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
         /// rows are updated in place; when there is none it is rebuilt from the exchange data of
         /// the task and its order ancestor. Errors are logged and shown, never thrown.
         /// </summary>
-        public void RefreshPresentation(TaskItem task)
+        public void RefreshPresentation(IPFTaskItem task)
         {
             try
             {
