@@ -54,9 +54,11 @@ namespace SAPbobsCOM
             }
             Sync(f, udo.Table, logTable, udo.Key);
             string header = Sql.Q("@" + udo.Table);
-            f.Execute("UPDATE " + header + " SET \"LogInst\" = COALESCE(\"LogInst\", 0) + 1 WHERE " + Sql.Q(udo.Key) + " = @p0", key);
+            string log = Sql.Q("@" + logTable.TrimStart('@'));
+            f.Execute("UPDATE " + header + " SET \"LogInst\" = (SELECT COALESCE(MAX(\"LogInst\"), 0) + 1 FROM " + log + " WHERE " + Sql.Q(udo.Key) + " = @p0) WHERE "
+                + Sql.Q(udo.Key) + " = @p0", key);
             string columns = string.Join(", ", Columns(f, "@" + udo.Table).Select(c => Sql.Q(c.Key)));
-            f.Execute("INSERT INTO " + Sql.Q("@" + logTable.TrimStart('@')) + " (" + columns + ") SELECT " + columns + " FROM " + header
+            f.Execute("INSERT INTO " + log + " (" + columns + ") SELECT " + columns + " FROM " + header
                 + " WHERE " + Sql.Q(udo.Key) + " = @p0", key);
         }
 
