@@ -299,6 +299,25 @@ BEGIN
   END LOOP;
 END $$;
 
+-- A database made before: the permission tree's IDs and form types as long as the add-on's, and
+-- OUPT's AbsId holding the permission ID (the lower-case views are made again below).
+DO $$
+DECLARE
+  r record;
+BEGIN
+  FOR r IN SELECT table_name, column_name FROM information_schema.columns
+           WHERE table_schema = current_schema() AND character_maximum_length < 50
+             AND (table_name, column_name) IN (('OUPT', 'PermId'), ('OUPT', 'FatherId'), ('UPT1', 'PermId'), ('UPT1', 'FormType'), ('USR3', 'PermId'))
+  LOOP
+    EXECUTE format('DROP VIEW IF EXISTS %I', lower(r.table_name));
+    EXECUTE format('ALTER TABLE %I ALTER COLUMN %I TYPE varchar(50)', r.table_name, r.column_name);
+  END LOOP;
+  IF EXISTS (SELECT 1 FROM information_schema.columns WHERE table_schema = current_schema() AND table_name = 'OUPT' AND column_name = 'AbsId' AND data_type = 'integer') THEN
+    DROP VIEW IF EXISTS oupt;
+    ALTER TABLE "OUPT" ALTER COLUMN "AbsId" TYPE varchar(50) USING "PermId";
+  END IF;
+END $$;
+
 -- Lower-case views: a client table named without quotes (PostgreSQL folds the name to lower case)
 -- finds the table. The stand-in's UserFieldsMD makes such a view again when it changes the table's
 -- columns, so the view shows the user fields too.
