@@ -83,7 +83,23 @@ namespace CylaLia.Core.UI.Events
                 {
                     types = ex.Types.Where(t => t != null).ToArray();
                 }
-                foreach (Type type in types) yield return type;
+                foreach (Type type in types.Where(Loads)) yield return type;
+            }
+        }
+
+        /// <summary>
+        /// False for a type that the runtime cannot set up here: one whose base or fields come from an
+        /// assembly that Mono does not have (WPF's, for the Gantt part's views).
+        /// </summary>
+        internal static bool Loads(Type type)
+        {
+            try
+            {
+                return typeof(EventRegisterHelper).IsAssignableFrom(type) || true;
+            }
+            catch (TypeLoadException)
+            {
+                return false;
             }
         }
 
