@@ -18,7 +18,8 @@ namespace CylaLia.ProcessForce.Tests.Database
     public class InstallTests
     {
         private const string Server = "Host=127.0.0.1;Username=postgres";
-        private const string DatabaseName = "sbo_test_install";
+        // Of its own per test run: other checkouts run the same test on the same server.
+        private static readonly string DatabaseName = "sbo_test_install_" + System.Diagnostics.Process.GetCurrentProcess().Id;
 
         private static void NewDatabase()
         {

@@ -12,7 +12,8 @@ namespace CylaLia.ProcessForce.Tests.Database
     public class StartInstallTests
     {
         private const string Server = "Host=127.0.0.1;Username=postgres";
-        private const string DatabaseName = "sbo_test_start_install";
+        // Of its own per test run: other checkouts run the same test on the same server.
+        private static readonly string DatabaseName = "sbo_test_start_install_" + Process.GetCurrentProcess().Id;
 
         [Fact]
         public void ConfirmingTheUserDefinedFieldsScreenInstallsTheDatabase()

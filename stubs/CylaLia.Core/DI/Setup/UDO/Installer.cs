@@ -177,9 +177,12 @@ namespace CylaLia.Core.DI.Setup.UDO
             foreach (string className in step.Manager.ChildTablesClasses)
             {
                 List<TableStep> candidates;
-                if (!byClass.TryGetValue(className, out candidates))
+                // A child may be named by its full name (namespace and class) or by its class name.
+                string shortName = className.Substring(className.LastIndexOf('.') + 1);
+                if (!byClass.TryGetValue(shortName, out candidates))
                     throw new InvalidOperationException("child table class " + className + " is not installed.");
-                TableStep child = candidates.FirstOrDefault(c => c.Manager.GetType().Namespace == step.Manager.GetType().Namespace)
+                TableStep child = candidates.FirstOrDefault(c => c.Manager.GetType().FullName == className)
+                    ?? candidates.FirstOrDefault(c => c.Manager.GetType().Namespace == step.Manager.GetType().Namespace)
                     ?? candidates[0];
                 children.Add(child.Table.TableName);
             }
