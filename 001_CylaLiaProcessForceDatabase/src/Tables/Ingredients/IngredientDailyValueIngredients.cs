@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Ingredients
     /// Line table for the daily value header; the header registers it by this exact class name.
     /// </summary>
     [TableInstall]
-    public class IngredientDailyValueIngredients : UDOManager
+    public partial class IngredientDailyValueIngredients : UDOManager
     {
         public IngredientDailyValueIngredients(IUIDIConnection connection) : base(connection)
         {

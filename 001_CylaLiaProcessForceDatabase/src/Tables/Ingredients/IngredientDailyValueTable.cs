@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Ingredients
     /// Header table for daily values; its lines come from IngredientDailyValueIngredients.
     /// </summary>
     [TableInstall]
-    public class IngredientDailyValueTable : UDOManager
+    public partial class IngredientDailyValueTable : UDOManager
     {
         public IngredientDailyValueTable(IUIDIConnection connection) : base(connection)
         {

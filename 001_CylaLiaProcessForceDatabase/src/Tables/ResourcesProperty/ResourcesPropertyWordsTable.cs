@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ResourcesProperty
     /// a master-data lines table under its own name and object code.
     /// </summary>
     [TableInstall]
-    public class ResourcesPropertyWordsTable:UDOManager
+    public partial class ResourcesPropertyWordsTable:UDOManager
     {
         public ResourcesPropertyWordsTable(IUIDIConnection connection): base(connection) {}
 

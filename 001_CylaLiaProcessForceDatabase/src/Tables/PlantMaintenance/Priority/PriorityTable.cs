@@ -9,7 +9,7 @@ using CylaLia.Core.Translations;
 namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Priority
 {
     [TableInstall]
-    public class PriorityTable : UDOManager
+    public partial class PriorityTable : UDOManager
     {
         public PriorityTable(IUIDIConnection connection) : base(connection)
         { }

@@ -7,7 +7,7 @@ using SAPbobsCOM;
 namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Qualification
 {
     [TableInstall]
-    public class QualificationTable : UDOManager
+    public partial class QualificationTable : UDOManager
     {
         public QualificationTable(IUIDIConnection connection) : base(connection)
         { }

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.TestProtocolTempla
     /// table's child tables, so renaming this class breaks that link.
     /// </summary>
     [TableInstall]
-    public class TestProtocolTemplatePropertiesTable : UDOManager
+    public partial class TestProtocolTemplatePropertiesTable : UDOManager
     {
         public TestProtocolTemplatePropertiesTable(IUIDIConnection connection) : base(connection)
         {

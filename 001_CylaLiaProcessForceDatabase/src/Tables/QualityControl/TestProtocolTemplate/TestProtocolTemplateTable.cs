@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.TestProtocolTempla
     /// named in SetChildTables.
     /// </summary>
     [TableInstall]
-    public class TestProtocolTemplateTable : UDOManager
+    public partial class TestProtocolTemplateTable : UDOManager
     {
         public TestProtocolTemplateTable(IUIDIConnection connection) : base(connection)
         {
