@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Allergens
     /// created at install time.
     /// </summary>
     [TableInstall]
-    public class AllergenTable:UDOManager
+    public partial class AllergenTable:UDOManager
     {
         public AllergenTable(IUIDIConnection connection):base(connection)
         {

@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Configuration
     /// logging or authorization of its own.
     /// </summary>
     [CylaLia.Core.DI.Setup.Attributes.TableInstall]
-    public class ColumnConfigurationTable : UDOManager
+    public partial class ColumnConfigurationTable : UDOManager
     {
         public ColumnConfigurationTable(IUIDIConnection connection) : base(connection) { }
 

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.IngredientClassificationType
     /// Marked for installation. Types are plain master data with no child tables.
     /// </summary>
     [TableInstall]
-    public class IngredientClassificationType : UDOManager
+    public partial class IngredientClassificationType : UDOManager
     {
         public IngredientClassificationType(IUIDIConnection connection) : base(connection)
         {

@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PreferredVendors
     /// Header object with one record per item, whose lines carry its preferred vendors.
     /// </summary>
     [TableInstall]
-    public class PreferredVendorsHeaderTable : UDOManager
+    public partial class PreferredVendorsHeaderTable : UDOManager
     {
         public PreferredVendorsHeaderTable(IUIDIConnection connection) : base(connection)
         {

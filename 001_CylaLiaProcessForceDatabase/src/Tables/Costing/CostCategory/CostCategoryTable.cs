@@ -5,7 +5,7 @@ using CylaLia.Core.DI.Setup.UDO.Model;
 namespace CylaLia.ProcessForce.Database.Tables.Costing.CostCategory
 {
     [TableInstall(1)]
-    public class CostCategoryTable : UDOManager
+    public partial class CostCategoryTable : UDOManager
     {
         public CostCategoryTable(CylaLia.Core.Connection.IUIDIConnection connection)
             : base(connection)

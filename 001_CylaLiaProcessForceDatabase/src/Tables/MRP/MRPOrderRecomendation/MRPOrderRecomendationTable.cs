@@ -8,7 +8,7 @@ namespace CylaLia.ProcessForce.Database.Tables.MRP.MRPOrderRecomendation
 {
 
     [TableInstall]
-    public class MRPOrderRecomendationTable : UDOManager
+    public partial class MRPOrderRecomendationTable : UDOManager
     {
         public MRPOrderRecomendationTable(IUIDIConnection connection) : base(connection)
         {

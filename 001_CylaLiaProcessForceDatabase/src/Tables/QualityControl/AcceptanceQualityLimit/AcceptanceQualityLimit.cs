@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.AcceptanceQualityL
     /// group rather than the complaint group.
     /// </summary>
     [TableInstall]
-    public class AcceptanceQualityLimit : UDOManager
+    public partial class AcceptanceQualityLimit : UDOManager
     {
         public AcceptanceQualityLimit(IUIDIConnection connection) : base(connection) { }
         protected override IUDOTable CreateUDOTable()

@@ -11,7 +11,7 @@
         /// group by code.
         /// </summary>
         [TableInstall]
-        public class DefectTable : UDOManager
+        public partial class DefectTable : UDOManager
         {
             public DefectTable(IUIDIConnection connection) : base(connection)
             {

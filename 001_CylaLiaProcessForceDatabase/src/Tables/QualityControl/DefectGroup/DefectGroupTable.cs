@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.DefectGroup
     /// Installed as a master-data UDO for defect groups, referenced by code from defects.
     /// </summary>
     [TableInstall]
-    public class DefectGroupTable : UDOManager
+    public partial class DefectGroupTable : UDOManager
     {
         public DefectGroupTable(IUIDIConnection connection) : base(connection)
         {

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.InspectionLevel
     /// by Code.
     /// </summary>
     [TableInstall]
-    public class InspectionLevel : UDOManager
+    public partial class InspectionLevel : UDOManager
     {
         public InspectionLevel(IUIDIConnection connection) : base(connection)
         {

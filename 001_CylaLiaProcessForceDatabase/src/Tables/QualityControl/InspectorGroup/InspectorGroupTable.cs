@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.InspectorGroup
     /// tables.
     /// </summary>
     [TableInstall]
-    public class InspectorGroupTable : UDOManager
+    public partial class InspectorGroupTable : UDOManager
     {
         public InspectorGroupTable(IUIDIConnection connection) : base(connection)
         {

@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.InspectorNcmr
     /// inspector table would not be created.
     /// </summary>
     [TableInstall]
-    public class InspectorNcmrTable : UDOManager
+    public partial class InspectorNcmrTable : UDOManager
     {
         public InspectorNcmrTable(IUIDIConnection connection) : base(connection)
         {

@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.QualityPlan
     /// and no unique keys.
     /// </summary>
     [TableInstall]
-    internal class QualityPlanTable : UDOManager
+    internal partial class QualityPlanTable : UDOManager
     {
         public QualityPlanTable(IUIDIConnection connection) : base(connection)
         {

@@ -9,7 +9,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.ReasonGroup
     /// Master data object for reason groups, with no child tables.
     /// </summary>
     [TableInstall]
-    public class ReasonGroupTable : UDOManager
+    public partial class ReasonGroupTable : UDOManager
     {
         public ReasonGroupTable(Core.Connection.IUIDIConnection connection) : base(connection)
         {

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.ReasonNcmr
     /// Marked for table setup like the other quality control tables.
     /// </summary>
     [TableInstall]
-    public class ReasonNcmrTable : UDOManager
+    public partial class ReasonNcmrTable : UDOManager
     {
         public ReasonNcmrTable(IUIDIConnection connection) : base(connection)
         {

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.SamplingTable
     /// </summary>
     [TableInstall]
 
-    public class SamplingTable : UDOManager
+    public partial class SamplingTable : UDOManager
     {
         public SamplingTable(IUIDIConnection connection) : base(connection)
         {

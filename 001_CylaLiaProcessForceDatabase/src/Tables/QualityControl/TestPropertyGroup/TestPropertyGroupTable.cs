@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.TestPropertyGroup
     /// ObjectCode and guarded by the DORBEFEN_QCSET permission.
     /// </summary>
     [TableInstall]
-    public class TestPropertyGroupTable : UDOManager
+    public partial class TestPropertyGroupTable : UDOManager
     {
         public TestPropertyGroupTable(Core.Connection.IUIDIConnection connection) : base(connection)
         {

@@ -1,0 +1,9 @@
+namespace CylaLia.ProcessForce.Database.Tables.QualityControl.AcceptanceQualityLimit
+{
+    // The table's name, which the first commit does not give: the add-on's queries read DORBEFEN_OAQL
+    // with U_AcceptanceQualityLimit, the acceptance quality limits this class holds.
+    partial class AcceptanceQualityLimit
+    {
+        protected override string TableName => "DORBEFEN_OAQL";
+    }
+}

@@ -1,0 +1,9 @@
+namespace CylaLia.ProcessForce.Database.Tables.QualityControl.Defect
+{
+    // The table's name, which the first commit does not give: the add-on's queries read DORBEFEN_ODEF
+    // with U_DefCode, this class's defect code.
+    partial class DefectTable
+    {
+        protected override string TableName => "DORBEFEN_ODEF";
+    }
+}

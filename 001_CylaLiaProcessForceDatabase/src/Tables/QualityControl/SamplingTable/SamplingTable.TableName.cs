@@ -1,0 +1,9 @@
+namespace CylaLia.ProcessForce.Database.Tables.QualityControl.SamplingTable
+{
+    // The table's name, which the first commit does not give: the add-on's queries read DORBEFEN_OSTB
+    // with U_SamplingTable, the sampling tables this class holds.
+    partial class SamplingTable
+    {
+        protected override string TableName => "DORBEFEN_OSTB";
+    }
+}

@@ -1,0 +1,9 @@
+namespace CylaLia.ProcessForce.Database.Tables.QualityControl.TestPropertyGroup
+{
+    // The table's name, which the first commit does not give: the add-on's queries read DORBEFEN_OTPG
+    // with U_TestPrpGrpCode, this class's test property group code.
+    partial class TestPropertyGroupTable
+    {
+        protected override string TableName => "DORBEFEN_OTPG";
+    }
+}
