@@ -114,6 +114,12 @@ namespace DlhSoft.Windows.Controls
             IsLoadingEntities = false;
         }
 
+        /// <summary>The time at a horizontal position of the chart.</summary>
+        public DateTime GetDateTime(double position)
+        {
+            return chart.GetDateTime(position);
+        }
+
         /// <summary>Brings the time into view on the chart.</summary>
         public void ScrollTo(DateTime dateTime)
         {

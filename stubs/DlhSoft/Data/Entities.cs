@@ -169,6 +169,9 @@ namespace DlhSoft.Windows.Data
     {
         public Schedule Schedule { get; set; }
 
+        /// <summary>The dispatcher of the thread the resource was made on.</summary>
+        public Dispatcher Dispatcher { get; } = Dispatcher.CurrentDispatcher;
+
         public List<Assignment> Assignments { get; } = new List<Assignment>();
     }
 

@@ -467,7 +467,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls
             {
                 ShortageManager manager = model.ShortageManager;
                 // Already connected: OK does nothing, and the login fields are left as they are.
-                if (manager.ConnectionStatus != ConnectionStatus.Conected)
+                if (manager.ConnectionStatus != ConnectionStatus.Connected)
                 {
                     // The text boxes live inside the thumb's ControlTemplate, so they are found by
                     // name in the visual tree, not through generated fields.

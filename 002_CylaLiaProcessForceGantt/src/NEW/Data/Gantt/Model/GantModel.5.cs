@@ -213,7 +213,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
         /// rows are updated in place; when there is none it is rebuilt from the exchange data of
         /// the task and its order ancestor. Errors are logged and shown, never thrown.
         /// </summary>
-        public void RefreshPresentation(IPFTaskItem task)
+        public void RefreshPresentation(TaskItem task)
         {
             try
             {

@@ -7,6 +7,7 @@ using CylaLia.ProcessForce.Gantt.NEW.Data.Collections;
 using CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model.Commands;
 using CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks;
 using CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData;
+using CylaLia.ProcessForce.Gantt.NEW.Data.Model;
 using CylaLia.ProcessForce.Gantt.NEW.Data.Model.Internals;
 using CylaLia.ProcessForce.Gantt.UI.Base;
 using DlhSoft.Windows.Data;
@@ -183,7 +184,13 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
         public bool ShowResourceChart { get; set; }
 
         /// <summary>The resource load chart of the loaded tasks.</summary>
-        public ResourceChartModel ResourceChart { get; set; } = new ResourceChartModel();
+        public ResourceChartModel ResourceChart
+        {
+            get { return _resourceChart ?? (_resourceChart = new ResourceChartModel { Model = this }); }
+            set { _resourceChart = value; }
+        }
+
+        private ResourceChartModel _resourceChart;
 
         /// <summary>The fields the tasks can be sorted and searched by.</summary>
         public List<ITaskFieldSerchType> SerchPossibilities { get; set; } = new List<ITaskFieldSerchType>();

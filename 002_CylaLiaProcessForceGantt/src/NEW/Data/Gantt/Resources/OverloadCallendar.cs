@@ -6,10 +6,10 @@ using System.Text;
 using DlhSoft.Windows.Data;
 using CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData;
 using TaskStatus = CylaLia.ProcessForce.Scheduling.Task.TaskStatus;
-using Entity = DlhSoft.Windows.Data.Entity;
-
 namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources
 {
+    using Entity = DlhSoft.Windows.Data.Entity;
+
     /// <summary>
     /// Busy-time calendar for one resource, or for a group of resources treated as one, used to
     /// search for gaps where a task can be placed.

@@ -1,4 +1,8 @@
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
+using CylaLia.ProcessForce.Gantt.NEW.Data.Model;
+using CylaLia.ProcessForce.Gantt.NEW.Data.Model.ResourcePlanning;
 using System.ComponentModel;
 using CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model;
 using CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData;
@@ -8,7 +12,9 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources
 {
     /// <summary>
     /// A resource row of the planning board, made from the package's resource: code, name, group,
-    /// type, calendar, info fields and their labels, additional columns and its sort settings.
+    /// type, calendar, info fields and their labels, additional columns and its sort settings; the
+    /// bookings a rescheduling run makes on it before they are applied, and the order of its
+    /// allocations set on the resource planning board.
     /// </summary>
     public class Resource : IResourceItem, INotifyPropertyChanged
     {
@@ -57,5 +63,39 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources
         public bool InfoActive6 { get; set; }
         public bool InfoActive7 { get; set; }
         public bool InfoActive8 { get; set; }
+
+        /// <summary>The columns of the resource's allocation list (order, visibility).</summary>
+        public ObservableCollection<ResourceColumnElem> ColumnsCollection { get; set; }
+
+        /// <summary>The resource's working time (from its calendar; none without one).</summary>
+        public Schedule Schedule
+        {
+            get { return ResourceCallendar == null ? null : new Schedule(ResourceCode, ResourceCallendar.DayProvider); }
+        }
+
+        /// <summary>Times booked by a rescheduling run in progress (not yet allocations).</summary>
+        public List<TimeInterval> TemporaryAssignedItems { get; } = new List<TimeInterval>();
+
+        public void AddTemporaryAssignment(TimeInterval interval)
+        {
+            TemporaryAssignedItems.Add(interval);
+        }
+
+        public void ClearTemporaryAssignedItems()
+        {
+            TemporaryAssignedItems.Clear();
+        }
+
+        /// <summary>Whether the user set the order of the resource's allocations on the planning board.</summary>
+        public bool PlanningOrderApplied { get; private set; }
+
+        /// <summary>The resource's allocations (and gaps) in the order set on the planning board.</summary>
+        public List<PlannedItem> PlanningItems { get; private set; } = new List<PlannedItem>();
+
+        public void SetPlanningItemsOrder(IEnumerable<PlannedItem> items)
+        {
+            PlanningItems = items.Where(p => p != null).ToList();
+            PlanningOrderApplied = true;
+        }
     }
 }

@@ -42,10 +42,10 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks
                     return;
 
                 TargerObject.ChangeAllocation(ResourceFrom, ResourceInfoFrom);
-                Model.RefreshPresentation(TargerObject);
+                Model.RefreshPresentation(TargerObject as TaskItem);
                 // The parent is refreshed as well because the operation's change of resource is
                 // shown on its parent row too.
-                Model.RefreshPresentation(TargerObject.Parent);
+                Model.RefreshPresentation(TargerObject.Parent as TaskItem);
             }
             catch (Exception ex)
             {
@@ -63,8 +63,8 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks
                 if (AddNewResource)
                     return;
                 TargerObject.ChangeAllocation(ResourceTo, ResourceInfoTo);
-                Model.RefreshPresentation(TargerObject);
-                Model.RefreshPresentation(TargerObject.Parent);
+                Model.RefreshPresentation(TargerObject as TaskItem);
+                Model.RefreshPresentation(TargerObject.Parent as TaskItem);
             }
             catch (Exception ex)
             {

@@ -205,16 +205,16 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks
                 normalizationData.BaseEntry = this.ManufacturingOrderDocEntry;
                 normalizationData.BaseLine = (ExchangeData as ManufacturingOrderResources).LineNum;
 
-                normalizationData.RunStart = opData.RunStart.MergeDateAndTimeObjectsIntoOne(opData.RunStartTime);
-                normalizationData.QueueStart = opData.QueueStart.MergeDateAndTimeObjectsIntoOne(opData.QueueStartTime);
+                normalizationData.RunStart = DateAndTimeConversionsToolClass.MergeDateAndTimeObjectsIntoOne(opData.RunStart, opData.RunStartTime);
+                normalizationData.QueueStart = DateAndTimeConversionsToolClass.MergeDateAndTimeObjectsIntoOne(opData.QueueStart, opData.QueueStartTime);
 
-                normalizationData.SetupStart = opData.SetupStart.MergeDateAndTimeObjectsIntoOne(opData.StockStartTime);
-                normalizationData.StockStart = opData.StockStart.MergeDateAndTimeObjectsIntoOne(opData.SetupStartTime);
+                normalizationData.SetupStart = DateAndTimeConversionsToolClass.MergeDateAndTimeObjectsIntoOne(opData.SetupStart, opData.SetupStartTime);
+                normalizationData.StockStart = DateAndTimeConversionsToolClass.MergeDateAndTimeObjectsIntoOne(opData.StockStart, opData.StockStartTime);
 
-                normalizationData.RunEnd = opData.RunEnd.MergeDateAndTimeObjectsIntoOne(opData.RunEndTime);
-                normalizationData.QueueEnd = opData.QueueEnd.MergeDateAndTimeObjectsIntoOne(opData.QueueEndTime);
-                normalizationData.SetupEnd = opData.SetupEnd.MergeDateAndTimeObjectsIntoOne(opData.StockEndTime);
-                normalizationData.StockEnd = opData.StockEnd.MergeDateAndTimeObjectsIntoOne(opData.SetupEndTime);
+                normalizationData.RunEnd = DateAndTimeConversionsToolClass.MergeDateAndTimeObjectsIntoOne(opData.RunEnd, opData.RunEndTime);
+                normalizationData.QueueEnd = DateAndTimeConversionsToolClass.MergeDateAndTimeObjectsIntoOne(opData.QueueEnd, opData.QueueEndTime);
+                normalizationData.SetupEnd = DateAndTimeConversionsToolClass.MergeDateAndTimeObjectsIntoOne(opData.SetupEnd, opData.SetupEndTime);
+                normalizationData.StockEnd = DateAndTimeConversionsToolClass.MergeDateAndTimeObjectsIntoOne(opData.StockEnd, opData.StockEndTime);
 
                 // Tool groups move together, so every related tool gets the original start, not
                 // just this row.
