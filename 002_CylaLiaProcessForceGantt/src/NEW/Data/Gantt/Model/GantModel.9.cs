@@ -168,6 +168,12 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
         /// <summary>Column order of the orders grid (column indexes).</summary>
         public List<int> ManOrdersGridColumnOrders { get; set; } = new List<int>();
 
+        /// <summary>The saved column settings of each resource's allocation list (by resource code).</summary>
+        public Dictionary<string, List<ResourceColumnElem>> ColumnSettingsDictionary { get; set; } = new Dictionary<string, List<ResourceColumnElem>>();
+
+        /// <summary>The search text of the board (the planning board starts with it).</summary>
+        public string SerchPhase { get; set; }
+
         /// <summary>The resource field shown in a machine's tool tip.</summary>
         public string MachineExtraFieldType { get; set; }
 
@@ -359,6 +365,53 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
             if (order == null)
                 return;
             TaskMovingManager.OrderTask(new List<DlhSoft.Windows.Data.Task> { order }, DateTime.Now, new Resources.OverloadManager(ResourceManager), Tasks, TaskManager);
+        }
+
+        /// <summary>Schedules the tasks in the given order from the date (the order set on the planning board).</summary>
+        public void OrderTask(List<DlhSoft.Windows.Data.Task> tasks, DlhSoft.Windows.Data.Resource resource, DateTime date, TaskManager taskManager)
+        {
+            if (tasks == null || !tasks.Any())
+                return;
+            TaskMovingManager.OrderTask(tasks, date, new Resources.OverloadManager(ResourceManager), Tasks, taskManager ?? TaskManager);
+        }
+
+        /// <summary>
+        /// Starts dividing an allocation's quantity over resources: the split holds the
+        /// allocation and the resources that already share its quantity, and the add-on is asked
+        /// for the resources that may take a share (they join the split when it answers).
+        /// </summary>
+        public void ExecDevideResources(object param)
+        {
+            var task = param as TaskItem;
+            if (task == null || !CanDevideResources(task))
+                return;
+            var split = new SplitModel { Quantity = task.OperationQuantity };
+            foreach (var sister in (task.Sisters ?? new List<IPFTaskItem> { task }).DefaultIfEmpty(task))
+            {
+                split.Resources.Add(new SplitItem
+                {
+                    Task = sister,
+                    ResourceCode = sister.ResourceCode,
+                    NumberOfResources = sister.NumberOfResources,
+                    HasCycles = sister.HasCycles,
+                    CycleCapacity = sister.CycleCap,
+                    RunTime = sister.RunValue,
+                    RunRate = sister.RunRate,
+                    OrgValue = sister.QuantityPerResource,
+                    CurrentValue = sister.QuantityPerResource,
+                });
+            }
+            SplitModel = split;
+            SetAlternativeResources(task);
+        }
+
+        /// <summary>Asks the add-on for the resources the allocation may move to.</summary>
+        public void ExecAlternateResources(object param)
+        {
+            var task = param as TaskItem;
+            if (task == null || !task.CanMove(Controls.Thumbs.ProcessForceDragRole.UpdateStart))
+                return;
+            SetAlternativeResources(task);
         }
 
         /// <summary>A change on an order row while changes are followed marks the form as updated.</summary>
