@@ -414,6 +414,12 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
             SetAlternativeResources(task);
         }
 
+        /// <summary>The row position the next loaded order takes.</summary>
+        public void SetOrderPosition(int position)
+        {
+            morPos = position;
+        }
+
         /// <summary>A change on an order row while changes are followed marks the form as updated.</summary>
         private void TaskItemPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
