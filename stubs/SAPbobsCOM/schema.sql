@@ -76,8 +76,8 @@ CREATE TABLE IF NOT EXISTS "HLD1" ("HldCode" varchar(20) NOT NULL, "StrDate" tim
 CREATE TABLE IF NOT EXISTS "OUSR" ("USERID" integer PRIMARY KEY, "USER_CODE" varchar(25) UNIQUE NOT NULL, "U_NAME" varchar(155), "SUPERUSER" char(1) DEFAULT 'N',
   "E_Mail" varchar(100), "Branch" smallint, "Department" smallint, "Locked" char(1) DEFAULT 'N', "Groups" smallint, "Language" integer DEFAULT 3, "DfltsGroup" varchar(20));
 INSERT INTO "OUSR" ("USERID", "USER_CODE", "U_NAME", "SUPERUSER") SELECT 1, 'manager', 'manager', 'Y' WHERE NOT EXISTS (SELECT 1 FROM "OUSR");
-CREATE TABLE IF NOT EXISTS "OUPT" ("AbsId" integer PRIMARY KEY, "Name" varchar(100), "PermId" varchar(50) UNIQUE, "FatherId" varchar(50), "Options" varchar(20), "Levels" integer);
-CREATE TABLE IF NOT EXISTS "UPT1" ("PermId" varchar(50) NOT NULL, "LineNum" integer NOT NULL, "FormType" varchar(20), PRIMARY KEY ("PermId", "LineNum"));
+CREATE TABLE IF NOT EXISTS "OUPT" ("AbsId" varchar(50) PRIMARY KEY, "Name" varchar(100), "PermId" varchar(50) UNIQUE, "FatherId" varchar(50), "Options" varchar(20), "Levels" integer);
+CREATE TABLE IF NOT EXISTS "UPT1" ("PermId" varchar(50) NOT NULL, "LineNum" integer NOT NULL, "FormType" varchar(50), PRIMARY KEY ("PermId", "LineNum"));
 CREATE TABLE IF NOT EXISTS "USR3" ("UserLink" integer NOT NULL, "PermId" varchar(50) NOT NULL, "Permission" char(1), PRIMARY KEY ("UserLink", "PermId"));
 CREATE TABLE IF NOT EXISTS "OHEM" ("empID" integer PRIMARY KEY, "firstName" varchar(50), "lastName" varchar(50), "middleName" varchar(50), "userId" integer,
   "dept" smallint, "position" integer, "branch" smallint, "Active" char(1) DEFAULT 'Y', "email" varchar(100), "Code" varchar(50));
@@ -297,6 +297,25 @@ BEGIN
     EXECUTE format('ALTER TABLE %I ADD COLUMN IF NOT EXISTS "DataSource" char(1)', t);
     EXECUTE format('ALTER TABLE %I ADD COLUMN IF NOT EXISTS "Confirmed" char(1) DEFAULT ''Y''', t);
   END LOOP;
+END $$;
+
+-- A database made before: the permission tree's IDs and form types as long as the add-on's, and
+-- OUPT's AbsId holding the permission ID (the lower-case views are made again below).
+DO $$
+DECLARE
+  r record;
+BEGIN
+  FOR r IN SELECT table_name, column_name FROM information_schema.columns
+           WHERE table_schema = current_schema() AND character_maximum_length < 50
+             AND (table_name, column_name) IN (('OUPT', 'PermId'), ('OUPT', 'FatherId'), ('UPT1', 'PermId'), ('UPT1', 'FormType'), ('USR3', 'PermId'))
+  LOOP
+    EXECUTE format('DROP VIEW IF EXISTS %I', lower(r.table_name));
+    EXECUTE format('ALTER TABLE %I ALTER COLUMN %I TYPE varchar(50)', r.table_name, r.column_name);
+  END LOOP;
+  IF EXISTS (SELECT 1 FROM information_schema.columns WHERE table_schema = current_schema() AND table_name = 'OUPT' AND column_name = 'AbsId' AND data_type = 'integer') THEN
+    DROP VIEW IF EXISTS oupt;
+    ALTER TABLE "OUPT" ALTER COLUMN "AbsId" TYPE varchar(50) USING "PermId";
+  END IF;
 END $$;
 
 -- Lower-case views: a client table named without quotes (PostgreSQL folds the name to lower case)

@@ -468,7 +468,6 @@ namespace CylaLia.ProcessForce.API.Queries.PlantMaintenance { internal static cl
 namespace CylaLia.ProcessForce.API.Queries.PriceLists { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Queries.QualityControl { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Queries.Queries { internal static class NamespaceMarker { } }
-namespace CylaLia.ProcessForce.API.Queries.Query { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Queries.QueryFilters.TechnologyQueryFilters { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Queries.Scheduling { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Queries.SchedulingQueries { internal static class NamespaceMarker { } }
