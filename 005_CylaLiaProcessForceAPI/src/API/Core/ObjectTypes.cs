@@ -730,5 +730,14 @@ namespace CylaLia.ProcessForce.API.Core
         udoResourceGroup,
         udoVehicleInspection,
         udtItemGroup,
+        IDefectGroup,
+        QC_TestPrpGrp_UDO,
+        otDORBEFEN_TestProtocolGroup,
+        doSamplingTbl,
+        L_ReasonNcmrCode,
+        InspectorNcmr,
+        IpInspectionNCMR,
+        IpInspectionTableMD,
+        DORBEFEN_OVIG,
     }
 }

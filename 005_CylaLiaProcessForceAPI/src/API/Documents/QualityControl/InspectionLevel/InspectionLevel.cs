@@ -1,0 +1,27 @@
+using System.Collections.Generic;
+using CylaLia.ProcessForce.API.Core;
+
+namespace CylaLia.ProcessForce.API.Documents.QualityControl.InspectionLevel
+{
+    [UDOObject(ObjectTypes.InspectionLevel)]
+    public class InspectionLevel : UDOBean, IInspectionLevel
+    {
+        public InspectionLevel(string token) : base(token)
+        {
+        }
+
+        public override string UDOCode
+        {
+            get { return "DORBEFEN_InspectionLvl"; }
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_OILV"; }
+        }
+
+        public string Code { get { return Get<string>(); } set { Set(value); } }
+        public string Name { get { return Get<string>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+    }
+}

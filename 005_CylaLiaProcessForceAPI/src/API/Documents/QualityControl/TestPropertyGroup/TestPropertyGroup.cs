@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+using CylaLia.ProcessForce.API.Core;
+
+namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestPropertyGroup
+{
+    [UDOObject(ObjectTypes.TestPropertyGroup, ObjectTypes.QC_TestPrpGrp_UDO)]
+    public class TestPropertyGroup : UDOBean, ITestPropertyGroup
+    {
+        public TestPropertyGroup(string token) : base(token)
+        {
+        }
+
+        public override string UDOCode
+        {
+            get { return "DORBEFEN_TestPrpGrp"; }
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_OTPG"; }
+        }
+
+        public string Code { get { return Get<string>(); } set { Set(value); } }
+        public string Name { get { return Get<string>(); } set { Set(value); } }
+        public string U_TestPrpGrpCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_TestPrpGrpName { get { return Get<string>(); } set { Set(value); } }
+        public string U_TestPrpGrpRemarks { get { return Get<string>(); } set { Set(value); } }
+    }
+}
