@@ -21,7 +21,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.Priority
             Code = "";
             Name = "";
             Order = 0;
-            IsDefault = API.Enumerators.YesNoType.N;
+            IsDefault = API.Enumerators.YesNoType.No;
             OriginalCode = "";
         }
     }

@@ -1,6 +1,6 @@
 using CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading;
 
-namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.EffectiveMeterType
+namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.EffectiveMeterType
 {
     /// <summary>One effective meter type row of its screen; OriginalCode is the code it was read under.</summary>
     public class EffectiveMeterTypeEntry

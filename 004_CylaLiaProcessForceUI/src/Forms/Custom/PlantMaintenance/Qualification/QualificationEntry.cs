@@ -1,4 +1,4 @@
-namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Qualification
+namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.Qualification
 {
     /// <summary>One qualification row of its screen; OriginalCode is the code it was read under.</summary>
     public class QualificationEntry

@@ -1,4 +1,4 @@
-namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Inspection.Condition
+namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.Inspection.Condition
 {
     /// <summary>One inspection condition row of its screen; OriginalCode is the code it was read under.</summary>
     public class ConditionEntry
