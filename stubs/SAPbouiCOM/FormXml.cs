@@ -9,7 +9,7 @@
 //     items/action[@type]/item[@uid @type (BoFormItemTypes) @left @top @width @height @visible @enabled
 //       @from_pane @to_pane @linkto @description @AffectsFormMode]
 //       specific[@caption @ChooseFromListUID @ChooseFromListAlias @val_on @val_off @pane @linkedObject @DataTable]
-//         databind[@databound @table @alias] (no table: a user data source named by alias)
+//         databind[@databound @table @alias] (no table: a user data source named by alias; @DataTable: that data table's column alias)
 //         ValidValues/action[@type]/ValidValue[@value @description]
 //         columns/action[@type]/column[@uid @type @title @editable @visible @width @val_on @val_off
 //           @ChooseFromListUID @ChooseFromListAlias] with databind, ValidValues, ExtendedObject[@linkedObject]
@@ -311,6 +311,7 @@ namespace SAPbouiCOM
             var b = Children(owner, "databind").FirstOrDefault();
             if (b == null) return;
             bool bound = Bool(b, "databound") ?? true;
+            if (bound && Attr(b, "DataTable") is string dt && dt.Length > 0) { bind.Bind(dt, Attr(b, "alias") ?? string.Empty); return; }
             bind.SetBound(bound, Attr(b, "table") ?? string.Empty, Attr(b, "alias") ?? string.Empty);
         }
 
