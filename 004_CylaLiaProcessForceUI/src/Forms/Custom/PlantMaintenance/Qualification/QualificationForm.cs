@@ -3,6 +3,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.Qualification
     using CylaLia.ProcessForce.API.Core;
     using CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common;
     using CylaLia.ProcessForce.Code;
+    using CylaLia.Core.UI.Attributes;
     using SAPbouiCOM;
 
     using System;
