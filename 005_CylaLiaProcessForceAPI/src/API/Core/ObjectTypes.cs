@@ -730,5 +730,10 @@ namespace CylaLia.ProcessForce.API.Core
         udoResourceGroup,
         udoVehicleInspection,
         udtItemGroup,
+        DORBEFEN_BatchTemplate,
+        DORBEFEN_UDO_SerialTmpl,
+        tSerialTemplate,
+        DORBEFEN_OShift,
+        DORBEFEN_Shift,
     }
 }

@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.BatchTemplate
 {
-    [UDOObject(ObjectTypes.BatchTemplate, ObjectTypes.BtcTemplate)]
+    [UDOObject(ObjectTypes.BatchTemplate, ObjectTypes.BtcTemplate, ObjectTypes.DORBEFEN_BatchTemplate)]
     public class BatchTemplate : UDOBean, IBatchTemplate
     {
 

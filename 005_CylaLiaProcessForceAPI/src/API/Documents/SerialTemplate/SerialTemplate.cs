@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.SerialTemplate
 {
-    [UDOObject(ObjectTypes.SerialTemplate)]
+    [UDOObject(ObjectTypes.SerialTemplate, ObjectTypes.DORBEFEN_UDO_SerialTmpl, ObjectTypes.tSerialTemplate)]
     public class SerialTemplate : UDOBean, ISerialTemplate
     {
 
