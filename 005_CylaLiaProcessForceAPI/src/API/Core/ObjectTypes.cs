@@ -739,5 +739,10 @@ namespace CylaLia.ProcessForce.API.Core
         IpInspectionNCMR,
         IpInspectionTableMD,
         DORBEFEN_OVIG,
+        DORBEFEN_BatchTemplate,
+        DORBEFEN_UDO_SerialTmpl,
+        tSerialTemplate,
+        DORBEFEN_OShift,
+        DORBEFEN_Shift,
     }
 }
