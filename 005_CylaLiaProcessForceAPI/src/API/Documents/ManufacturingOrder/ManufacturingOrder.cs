@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
 {
     [UDOObject(ObjectTypes.ManufacturingOrder, ObjectTypes.pf_ManufacturingOrder, ObjectTypes.MO, ObjectTypes.MANUFACTURING_ORDER, ObjectTypes.MfgOrd, ObjectTypes.otMOR, ObjectTypes.ManufacturingOrders, ObjectTypes.pf_MO, ObjectTypes.otManufacturingOrder, ObjectTypes.manufacturingOrder, ObjectTypes.oManufacturingOrder, ObjectTypes.omt_ManufacturingOrder, ObjectTypes.ProcessForceManufacturingOrder, ObjectTypes.MOR)]
-    public class ManufacturingOrder : UDOBean, IManufacturingOrder
+    public partial class ManufacturingOrder : UDOBean, IManufacturingOrder
     {
         private readonly ManufacturingOrderItems items;
         private readonly ManufacturingOrderCoproducts coproducts;

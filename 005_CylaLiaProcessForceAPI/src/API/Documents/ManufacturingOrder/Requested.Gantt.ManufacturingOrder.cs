@@ -1,0 +1,22 @@
+using CylaLia.ProcessForce.API.Enumerators;
+using CylaLia.ProcessForce.API.Tools.MRP.Obj;
+
+namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
+{
+    /// <summary>Members the Gantt's shortage view reads (status and priority), and the order as an MRP document header.</summary>
+    public partial class ManufacturingOrder : IDocHeader
+    {
+        public ManufacturingOrderStatus U_Status { get; set; }
+        public int Priority { get; set; }
+
+        string IDocHeader.DocType
+        {
+            get { return "ManufacturingOrder"; }
+        }
+
+        string IDocHeader.Key
+        {
+            get { return DocEntry.ToString(); }
+        }
+    }
+}
