@@ -58,7 +58,14 @@ namespace CylaLia.Core.DI.Database
             using (var command = new NpgsqlCommand(query, connection))
             {
                 for (int i = 0; i < names.Length; i++)
-                    command.Parameters.AddWithValue(names[i], values[i] ?? DBNull.Value);
+                {
+                    // Text goes in untyped, so that the database reads it as the column it meets
+                    // (a document number passed as text compared with an integer column).
+                    if (values[i] is string text)
+                        command.Parameters.Add(new NpgsqlParameter(names[i], NpgsqlTypes.NpgsqlDbType.Unknown) { Value = text });
+                    else
+                        command.Parameters.AddWithValue(names[i], values[i] ?? DBNull.Value);
+                }
                 var result = new DataTable();
                 using (NpgsqlDataReader reader = command.ExecuteReader())
                 {
