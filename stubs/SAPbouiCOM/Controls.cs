@@ -448,8 +448,6 @@ namespace SAPbouiCOM
         }
 
         public Item Item { get; }
-        public string ClassID { get; set; }
-        public object Object { get; set; }
     }
 
     public partial class WebBrowser
