@@ -12,7 +12,7 @@ namespace SAPbouiCOM
     public partial class ActiveX
     {
         private string classID;
-        private object control;
+        private dynamic control;
 
         public string ClassID
         {
@@ -28,7 +28,7 @@ namespace SAPbouiCOM
         }
 
         /// <summary>The control of the ClassID, created the first time it is asked for.</summary>
-        public object Object
+        public dynamic Object
         {
             get
             {

@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
 {
     /// <summary>Manufacturing order (UDO DORBEFEN_ManufacOrd, header DORBEFEN_OMOR).</summary>
-    public interface IManufacturingOrder : IUDOBean
+    public partial interface IManufacturingOrder : IUDOBean
     {
         int DocEntry { get; set; }
         int DocNum { get; set; }
