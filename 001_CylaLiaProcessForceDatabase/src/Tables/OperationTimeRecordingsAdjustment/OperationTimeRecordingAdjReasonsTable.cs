@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.Database.Tables.OperationTimeRecordingsAdjustment
     /// quantity to one resource line of the adjustment.
     /// </summary>
     [TableInstall()]
-    public class OperationTimeRecordingAdjReasonsTable: UDOManager
+    public partial class OperationTimeRecordingAdjReasonsTable: UDOManager
     {
         public OperationTimeRecordingAdjReasonsTable(IUIDIConnection connection) : base(connection)
         {

@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.Database.Tables.OperationTimeRecordingsAdjustment
     /// recordings and reasons as its child tables.
     /// </summary>
     [TableInstall()]
-    public class OperationTimeRecordingAdjustmentTable: UDOManager
+    public partial class OperationTimeRecordingAdjustmentTable: UDOManager
     {
         public OperationTimeRecordingAdjustmentTable(IUIDIConnection connection) : base(connection)
         {

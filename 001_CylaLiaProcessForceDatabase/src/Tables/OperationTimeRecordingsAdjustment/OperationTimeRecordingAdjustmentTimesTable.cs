@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.OperationTimeRecordingsAdjustment
     /// so it only holds rows that hang off a parent document header.
     /// </summary>
     [TableInstall]
-    public class OperationTimeRecordingAdjustmentTimesTable : UDOManager
+    public partial class OperationTimeRecordingAdjustmentTimesTable : UDOManager
     {
         public OperationTimeRecordingAdjustmentTimesTable(IUIDIConnection connection)
             : base(connection)

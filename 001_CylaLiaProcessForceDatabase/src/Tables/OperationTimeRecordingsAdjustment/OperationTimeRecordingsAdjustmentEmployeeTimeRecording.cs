@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.OperationTimeRecordingsAdjustment
     /// logging on.
     /// </summary>
     [TableInstall]
-    public class OperationTimeRecordingsAdjustmentEmployeeTimeRecording : UDOManager
+    public partial class OperationTimeRecordingsAdjustmentEmployeeTimeRecording : UDOManager
     {
         public OperationTimeRecordingsAdjustmentEmployeeTimeRecording(IUIDIConnection connection) : base(connection)
         {
