@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.OperationProperties
     /// Installs the word code lines of operation in/out properties as master data lines.
     /// </summary>
     [TableInstall]
-    public class OperationInOutPropertyWordsTable:UDOManager
+    public partial class OperationInOutPropertyWordsTable:UDOManager
     {
         public OperationInOutPropertyWordsTable(IUIDIConnection connection) : base(connection)
         {

@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.OperationProperties
     /// property words table.
     /// </summary>
     [TableInstall]
-    public class OperationPropertiesWordsTable : UDOManager
+    public partial class OperationPropertiesWordsTable : UDOManager
     {
         public OperationPropertiesWordsTable(IUIDIConnection connection) : base(connection)
         {

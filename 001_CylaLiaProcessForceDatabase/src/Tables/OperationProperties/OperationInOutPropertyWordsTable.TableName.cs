@@ -1,0 +1,9 @@
+namespace CylaLia.ProcessForce.Database.Tables.OperationProperties
+{
+    // The table's name, which the first commit does not give: the one child of OperationInOutPropertyTable (DORBEFEN_OIOP),
+    // numbered as the words of the item, test and resource properties (IPR1, TPR1, PRR1).
+    partial class OperationInOutPropertyWordsTable
+    {
+        protected override string TableName => "DORBEFEN_IOP1";
+    }
+}
