@@ -9,7 +9,7 @@ using SAPbobsCOM;
 namespace CylaLia.ProcessForce.Database.Tables.OrderRecommendation
 {
     [TableInstall]
-    public class OrderRecommendationTable : UDOManager
+    public partial class OrderRecommendationTable : UDOManager
     {
         public OrderRecommendationTable(IUIDIConnection company) : base(company)
         {

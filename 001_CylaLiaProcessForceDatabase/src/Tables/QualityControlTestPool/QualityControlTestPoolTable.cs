@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControlTestPool
     /// object.
     /// </summary>
     [TableInstall]
-    public class QualityControlTestPoolTable : UDOManager
+    public partial class QualityControlTestPoolTable : UDOManager
     {
         public QualityControlTestPoolTable(IUIDIConnection connection) : base(connection)
         {

@@ -12,7 +12,7 @@ namespace CylaLia.GarveLio.Database.Tables.TaskQuantityRegistration
     /// manufacturing document and line it applies to.
     /// </summary>
     [TableInstall]
-    public class TaskQuantityRegistration : UDOManager
+    public partial class TaskQuantityRegistration : UDOManager
     {
         public TaskQuantityRegistration(IUIDIConnection connection) : base(connection)
         {

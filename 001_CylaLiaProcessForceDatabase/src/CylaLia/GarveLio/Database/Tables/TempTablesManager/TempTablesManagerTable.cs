@@ -11,7 +11,7 @@ namespace CylaLia.GarveLio.Database.Tables.TempTablesManager
     /// and name, together with their creation and deletion dates.
     /// </summary>
     [TableInstall]
-    public class TempTablesManagerTable : UDOManager
+    public partial class TempTablesManagerTable : UDOManager
     {
         public TempTablesManagerTable(IUIDIConnection connection) : base(connection)
         {
