@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Ingredients
     /// table's child list, so renaming this class breaks that link.
     /// </summary>
     [TableInstall]
-    public class IngredientAllergenTable : UDOManager
+    public partial class IngredientAllergenTable : UDOManager
     {
         public IngredientAllergenTable(IUIDIConnection connection) : base(connection)
         {

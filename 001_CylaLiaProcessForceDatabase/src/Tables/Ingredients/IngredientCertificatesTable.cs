@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Ingredients
     /// Certificate lines for an ingredient, attached through the master data table's child list.
     /// </summary>
     [TableInstall]
-    public class IngredientCertificatesTable : UDOManager
+    public partial class IngredientCertificatesTable : UDOManager
     {
         public IngredientCertificatesTable(IUIDIConnection connection) : base(connection)
         {

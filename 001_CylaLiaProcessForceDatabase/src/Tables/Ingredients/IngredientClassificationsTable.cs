@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Ingredients
     /// name.
     /// </summary>
     [TableInstall]
-    public class IngredientClassificationsTable : UDOManager
+    public partial class IngredientClassificationsTable : UDOManager
     {
         public IngredientClassificationsTable(IUIDIConnection connection) : base(connection)
         {

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Ingredients
     /// classification code.
     /// </summary>
     [TableInstall]
-    public class IngredientSpecificationsTable : UDOManager
+    public partial class IngredientSpecificationsTable : UDOManager
     {
         public IngredientSpecificationsTable(IUIDIConnection connection) : base(connection)
         {

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.QualityPlan
     /// Marked for table setup; this table holds sampling plan lines instead of a standalone object.
     /// </summary>
     [TableInstall]
-    public class QualityPlanLinesTable : UDOManager
+    public partial class QualityPlanLinesTable : UDOManager
     {
         public QualityPlanLinesTable(IUIDIConnection connection) : base(connection)
         {
