@@ -18,5 +18,13 @@ namespace CylaLia.Core.Exceptions
             if (show && ConnectionHolder.Application != null)
                 ConnectionHolder.Application.StatusBar.SetText(message, SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
         }
+
+        /// <summary>Records the error as RegisterError does and, when asked to, shows it to the user in a message box.</summary>
+        public static void RegisterErrorAndDisplay(string message, bool show = false, Exception exception = null)
+        {
+            RegisterError(message, false, exception);
+            if (show && ConnectionHolder.Application != null)
+                ConnectionHolder.Application.MessageBox(message);
+        }
     }
 }

@@ -408,6 +408,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
         public enum ContextMenuEventType
         {
             Add,
+            AddRow = Add,
             Delete,
             NotApplicable
         }

@@ -131,6 +131,21 @@ namespace CylaLia.ProcessForce.API.Core
             current = rows.Count - 1;
         }
 
+        /// <summary>Inserts an empty line at the position (at the end when past it) and makes it the current one.</summary>
+        public void AddRowAtPos(int position)
+        {
+            if (IsRow)
+            {
+                rowOwner.AddRowAtPos(position);
+                return;
+            }
+            ChildBeans row = AppendRow(-1);
+            rows.RemoveAt(rows.Count - 1);
+            position = Math.Max(0, Math.Min(position, rows.Count));
+            rows.Insert(position, row);
+            current = position;
+        }
+
         public void DelRowAtPos(int position)
         {
             if (IsRow)

@@ -90,15 +90,15 @@ namespace CylaLia.ProcessForce.API.Core
             LoadToForm(form);
         }
 
-        public virtual void AfterAdd(Form form)
+        public virtual void AfterAdd(bool actionSuccess)
         {
         }
 
-        public virtual void AfterUpdate(Form form)
+        public virtual void AfterUpdate(bool actionSuccess)
         {
         }
 
-        public virtual void AfterDelete(Form form)
+        public virtual void AfterDelete(bool actionSuccess)
         {
         }
 

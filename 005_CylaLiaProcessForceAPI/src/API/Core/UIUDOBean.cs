@@ -36,10 +36,10 @@ namespace CylaLia.ProcessForce.API.Core
         /// <summary>Writes the object to the form as a new one: without its key and numbering.</summary>
         void LoadToFormWithDuplicate(Form form);
 
-        void AfterAdd(Form form);
+        void AfterAdd(bool actionSuccess);
 
-        void AfterUpdate(Form form);
+        void AfterUpdate(bool actionSuccess);
 
-        void AfterDelete(Form form);
+        void AfterDelete(bool actionSuccess);
     }
 }

@@ -11,6 +11,12 @@ namespace CylaLia.Core.DI.Tools
         {
             (obj as IDisposable)?.Dispose();
         }
+
+        public static void ReleaseComObject(params object[] objects)
+        {
+            foreach (object obj in objects ?? new object[0])
+                ReleaseComObject(obj);
+        }
     }
 
     public static partial class MemoryExtensions

@@ -8,6 +8,14 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers.ContextMenu
 {
     public partial class ContextMenuItem
     {
+        public delegate bool IsEnabledDelegate(Form form, ref IUDOBean udo, PContextMenuInfo eventInfo);
+
+        public delegate string GetMenuItemUidDelegate(Form form, PContextMenuInfo eventInfo);
+
+        public IsEnabledDelegate IsEnabled { get; private set; }
+
+        public GetMenuItemUidDelegate MenuItemUid { get; private set; }
+
         public ContextMenuItem(string uid
             , string translationUid
             , ContextMenuType contextMenuType

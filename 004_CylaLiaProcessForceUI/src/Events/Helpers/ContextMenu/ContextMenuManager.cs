@@ -18,6 +18,8 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers.ContextMenu
         private List<ContextMenuItem> _menuUids;
         private bool _isStandardContextMenuEnabled = false;
 
+        public ContextMenuManagerCreation CreationManager { get; private set; }
+
         /// <summary>
         /// This constructor leaves the item dictionary and uid list null, so Add and the
         /// right-click handlers fail until the other constructor is used.

@@ -1,0 +1,35 @@
+// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
+// A client form held for a using block: it stands for the form it wraps (converts both ways) and
+// releases the form's COM reference when disposed.
+using System;
+using CylaLia.Core.DI.Tools;
+
+namespace CylaLia.Core.UI.Disposable.Form
+{
+    public partial class DisposableForm : IDisposable
+    {
+        public DisposableForm(global::SAPbouiCOM.Form form)
+        {
+            SapForm = form;
+        }
+
+        public global::SAPbouiCOM.Form SapForm { get; private set; }
+
+        public int Height { get => SapForm.Height; set => SapForm.Height = value; }
+
+        public int Width { get => SapForm.Width; set => SapForm.Width = value; }
+
+        public global::SAPbouiCOM.Items Items => SapForm.Items;
+
+        public static implicit operator DisposableForm(global::SAPbouiCOM.Form form) => form == null ? null : new DisposableForm(form);
+
+        public static implicit operator global::SAPbouiCOM.Form(DisposableForm form) => form?.SapForm;
+
+        public void Dispose()
+        {
+            if (SapForm == null) return;
+            Memory.ReleaseComObject(SapForm);
+            SapForm = null;
+        }
+    }
+}
