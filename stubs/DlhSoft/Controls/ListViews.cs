@@ -114,9 +114,22 @@ namespace DlhSoft.Windows.Controls
             IsLoadingEntities = false;
         }
 
-        /// <summary>Selects the entity's row and brings it and its start into view.</summary>
-        public void ScrollTo(Entity entity)
+        /// <summary>The time at a horizontal position of the chart.</summary>
+        public DateTime GetDateTime(double position)
         {
+            return chart.GetDateTime(position);
+        }
+
+        /// <summary>Brings the time into view on the chart.</summary>
+        public void ScrollTo(DateTime dateTime)
+        {
+            chart.ScrollTo(dateTime);
+        }
+
+        /// <summary>Selects the entity's row and brings it and its start into view (a row that is no entity is ignored).</summary>
+        public void ScrollTo(object row)
+        {
+            var entity = row as Entity;
             if (entity == null)
                 return;
             SelectedItem = entity;
@@ -125,7 +138,17 @@ namespace DlhSoft.Windows.Controls
         }
     }
 
-    public partial class GanttChartTaskListView : ChartListViewBase<GanttChartView>
+    /// <summary>A task chart list: its selected task is its selected row.</summary>
+    public partial class TaskGanttChart : ChartListViewBase<GanttChartView>
+    {
+        public Task SelectedTask
+        {
+            get { return SelectedItem as Task; }
+            set { ScrollTo(value); }
+        }
+    }
+
+    public partial class GanttChartTaskListView : TaskGanttChart
     {
         public static readonly DependencyProperty TaskManagerProperty = DependencyProperty.Register(
             "TaskManager", typeof(TaskManager), typeof(GanttChartTaskListView),

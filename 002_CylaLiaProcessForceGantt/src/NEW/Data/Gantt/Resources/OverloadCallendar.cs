@@ -8,6 +8,8 @@ using CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData;
 using TaskStatus = CylaLia.ProcessForce.Scheduling.Task.TaskStatus;
 namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources
 {
+    using Entity = DlhSoft.Windows.Data.Entity;
+
     /// <summary>
     /// Busy-time calendar for one resource, or for a group of resources treated as one, used to
     /// search for gaps where a task can be placed.
