@@ -19,12 +19,10 @@ namespace CylaLia.Core.Exceptions
                 ConnectionHolder.Application.StatusBar.SetText(message, SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
         }
 
-        /// <summary>Records the error as RegisterError does and, when asked to, shows it to the user in a message box.</summary>
+        /// <summary>The form of RegisterError that the screens call from their catch blocks (message, show it, the exception).</summary>
         public static void RegisterErrorAndDisplay(string message, bool show = false, Exception exception = null)
         {
-            RegisterError(message, false, exception);
-            if (show && ConnectionHolder.Application != null)
-                ConnectionHolder.Application.MessageBox(message);
+            RegisterError(message, show, exception);
         }
     }
 }

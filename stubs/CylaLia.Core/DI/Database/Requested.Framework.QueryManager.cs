@@ -1,5 +1,5 @@
 // Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo:
-// named parameters of a query (@Name in the SQL) and IN lists built from a list of values.
+// named parameters of a query (@Name in the SQL); an IN list (SqlInStatement) is written in as it is.
 // GetPreparedSQL gives the SQL text with the values written in as SQL literals (for the client's
 // grids and data tables, which take SQL text only); Execute passes them as real parameters.
 using System;
@@ -11,22 +11,6 @@ using System.Text.RegularExpressions;
 
 namespace CylaLia.Core.DI.Database
 {
-    /// <summary>An IN list of SQL literals ("'a', 'b'" or "1, 2"), as QueryManager.GenerateSqlInStatment makes it.</summary>
-    public partial class SqlInStatment
-    {
-        public SqlInStatment(string value)
-        {
-            Value = value;
-        }
-
-        public string Value { get; private set; }
-
-        public override string ToString()
-        {
-            return Value;
-        }
-    }
-
     public partial class QueryManager
     {
         private readonly List<KeyValuePair<string, object>> parameters = new List<KeyValuePair<string, object>>();
@@ -45,15 +29,6 @@ namespace CylaLia.Core.DI.Database
             return Substitute(CommandText, p => ToSqlLiteral(p.Value));
         }
 
-        /// <summary>An IN list of the values: strings quoted, numbers as they are.</summary>
-        public static SqlInStatment GenerateSqlInStatment<T>(IEnumerable<T> values)
-        {
-            var items = (values ?? Enumerable.Empty<T>()).Select(v => ToSqlLiteral(v)).Distinct().ToList();
-            if (items.Count == 0)
-                return new SqlInStatment(IsNumeric(typeof(T)) ? "NULL" : "''");
-            return new SqlInStatment(string.Join(", ", items));
-        }
-
         /// <summary>Runs CommandText with the parameters added (IN lists written in, other values as parameters).</summary>
         internal CTRecordset ExecuteWithParameters(string token)
         {
@@ -61,7 +36,7 @@ namespace CylaLia.Core.DI.Database
             var values = new List<object>();
             string sql = Substitute(CommandText, p =>
             {
-                if (p.Value is SqlInStatment inList) return inList.Value;
+                if (p.Value is SqlInStatement inList) return inList.Value;
                 string name = "p_" + p.Key;
                 if (!names.Contains(name))
                 {
@@ -93,7 +68,7 @@ namespace CylaLia.Core.DI.Database
             {
                 case null:
                     return "NULL";
-                case SqlInStatment inList:
+                case SqlInStatement inList:
                     return inList.Value;
                 case string s:
                     return "'" + s.Replace("'", "''") + "'";
@@ -128,7 +103,7 @@ namespace CylaLia.Core.DI.Database
     public static partial class QueryManagerExtensions
     {
         /// <summary>An IN list of the values (see QueryManager.GenerateSqlInStatment).</summary>
-        public static SqlInStatment GenerateSqlInStatment<T>(this IEnumerable<T> values)
+        public static SqlInStatement GenerateSqlInStatment<T>(this IEnumerable<T> values)
         {
             return QueryManager.GenerateSqlInStatment(values);
         }
