@@ -739,5 +739,6 @@ namespace CylaLia.ProcessForce.API.Core
         IpInspectionNCMR,
         IpInspectionTableMD,
         DORBEFEN_OVIG,
+        ProcessForceDocument_ComplaintReason,
     }
 }

@@ -6,6 +6,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
     [CylaLia.Core.UI.Attributes.EnableEvent(FormTypeEx)]
     class InspectionLevelContextEventHandler : ApplicationContextMenuEvent
     {
+        private SAPbouiCOM.Form mForm;
+
         private const string FormTypeEx = "DORBEFEN_AccQualLmt";
         /// <summary>
         /// Menu identifiers for find and add mode; both paths share the same focus behaviour.

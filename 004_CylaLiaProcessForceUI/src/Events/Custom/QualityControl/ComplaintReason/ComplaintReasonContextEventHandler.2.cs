@@ -21,6 +21,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
     [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_ComplaintRsn")]
     internal class ComplaintReasonContextEventHandler : ApplicationContextMenuEvent
     {
+        private SAPbouiCOM.Form mForm;
+
         /// <summary>
         /// Remembers the form on the before-event so the after-event can set focus on the same
         /// form.

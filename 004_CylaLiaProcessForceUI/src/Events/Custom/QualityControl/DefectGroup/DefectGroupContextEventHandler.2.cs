@@ -8,6 +8,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.DefectGroup
     [EnableEvent("DORBEFEN_DefectGrp")]
     class DefectGroupContextEventHandler : ApplicationContextMenuEvent
     {
+        private SAPbouiCOM.Form mForm;
+
         public override void OnMenuClickBefore(ref PMenuEvent menuEvent, bool BubbleEvent)
         {
             try

@@ -9,6 +9,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
     [EnableEvent(FormID)]
     class InspectionLevelContextEventHandler : ApplicationContextMenuEvent
     {
+        private SAPbouiCOM.Form mForm;
+
         private const string FormID = "DORBEFEN_InspectionLvl";
 
         [Log]

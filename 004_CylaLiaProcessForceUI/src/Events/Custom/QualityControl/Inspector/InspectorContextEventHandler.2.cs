@@ -10,6 +10,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
     [EnableEvent("DORBEFEN_Inspector")]
     class InspectorContextEventHandler : ApplicationContextMenuEvent
     {
+        private SAPbouiCOM.Form mForm;
+
         public override void OnMenuClickBefore(ref PMenuEvent menuEvent, bool BubbleEvent)
         {
             try

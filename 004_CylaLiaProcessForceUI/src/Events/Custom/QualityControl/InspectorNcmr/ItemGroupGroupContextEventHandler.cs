@@ -10,6 +10,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorNcmr
     [EnableEvent("DORBEFEN_InsNcmr")]
     class ItemGroupGroupContextEventHandler : ApplicationContextMenuEvent
     {
+        private SAPbouiCOM.Form mForm;
+
         public override void OnMenuClickBefore(ref PMenuEvent menuEvent, bool BubbleEvent)
         {
             try

@@ -3,6 +3,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonGroup
     [global::CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_ReasonGrp")]
     internal class ItemGroupGroupContextEventHandler : global::CylaLia.Core.UI.Events.ApplicationContextMenuEvent
     {
+        private SAPbouiCOM.Form mForm;
+
         /// <summary>
         /// The active form is captured before the mode switch, so the after-handler can focus a
         /// field on it; menus 1281 and 1282 are the find and add modes.

@@ -9,6 +9,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestPropertyGroup
     [EnableEvent("DORBEFEN_TestPrpGrp")]
     class TestPropertyGroupContextEventHandler : ApplicationContextMenuEvent
     {
+        private SAPbouiCOM.Form mForm;
+
         public override void OnMenuClickBefore(ref PMenuEvent menuEvent, bool BubbleEvent)
         {
             if(menuEvent.MenuUID == "1281" || menuEvent.MenuUID == "1282"){

@@ -10,6 +10,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolGroup
     [EnableEvent("DORBEFEN_TestPrclGrp")]
     class TestProtocolGroupContextEventHandler : ApplicationContextMenuEvent
     {
+        private SAPbouiCOM.Form mForm;
+
         /// <summary>
         /// Stores the form before the menu action runs, because the after-handler reads mForm and
         /// has no other source for it.

@@ -1,10 +1,8 @@
-using System;
-using System.Collections.Generic;
 using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.ComplaintReason
 {
-    /// <summary>Complaint reason (UDO DORBEFEN_ComplaintRsn, header DORBEFEN_OCRS).</summary>
+    /// <summary>Complaint reason (UDO DORBEFEN_ComplaintRsn, table DORBEFEN_OCRS).</summary>
     public interface IComplaintReason : IUDOBean, UIUDOBean
     {
         string Code { get; set; }
@@ -15,5 +13,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.ComplaintReason
         string U_Supplier { get; set; }
         string U_Internal { get; set; }
         string U_Remarks { get; set; }
+        string DS_GroupTableCode { get; set; }
+        string DS_GroupName { get; set; }
     }
 }

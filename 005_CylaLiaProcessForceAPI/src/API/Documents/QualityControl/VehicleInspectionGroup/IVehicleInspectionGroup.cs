@@ -2,7 +2,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.VehicleInspectionGroup
 {
-    /// <summary>Vehicle inspection group (UDO DORBEFEN_VehInspGrp, table DORBEFEN_OVIG).</summary>
+    /// <summary>Vehicle inspection group (UDO DORBEFEN_VehInspGrp, table DORBEFEN_OCVR).</summary>
     public interface IVehicleInspectionGroup : IUDOBean, UIUDOBean
     {
         string Code { get; set; }

@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.VehicleInspectionGro
 
         public override string TableName
         {
-            get { return "DORBEFEN_OVIG"; }
+            get { return "DORBEFEN_OCVR"; }
         }
 
         public string Code { get { return Get<string>(); } set { Set(value); } }

@@ -49,7 +49,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.VehicleInspections.V
 
         protected override void LookUpFormValues()
         {
-            LookUp("@DORBEFEN_OVIG", "U_VGrpCode", U_VGrpCode, new Dictionary<string, string> { { "Code", "DS_GroupTableCode" }, { "U_VGrpName", "DS_GroupName" } });
+            LookUp("@DORBEFEN_OCVR", "U_VGrpCode", U_VGrpCode, new Dictionary<string, string> { { "Code", "DS_GroupTableCode" }, { "U_VGrpName", "DS_GroupName" } });
         }
     }
 }
