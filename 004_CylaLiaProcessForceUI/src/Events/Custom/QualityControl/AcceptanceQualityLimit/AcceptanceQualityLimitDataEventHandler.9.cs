@@ -20,6 +20,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
 	[EnableEvent("DORBEFEN_AccQualLmt")]
 	class AcceptanceQualityLimitDataEventHandler : ApplicationDataEvent
 	{
+        private SAPbouiCOM.Form tempForm;
+        private IAcceptanceQualityLimit tempUdo;
+
 		public AcceptanceQualityLimitDataEventHandler ()
 		{
 		}

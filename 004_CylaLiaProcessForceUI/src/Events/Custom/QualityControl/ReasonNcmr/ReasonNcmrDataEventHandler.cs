@@ -16,6 +16,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonNcmr
     [EnableEvent("DORBEFEN_ReasonNcmr")]
     internal partial class ReasonNcmrDataEventHandler : ApplicationDataEvent
     {
+        private SAPbouiCOM.Form tempForm;
+        private IReasonNcmr tempUdo;
+
         public ReasonNcmrDataEventHandler() : base()
         {
         }

@@ -12,6 +12,9 @@ using CylaLia.ProcessForce.API.Documents.QualityControl.SamplingTable;
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.SamplingTable {
     [EnableEvent("DORBEFEN_SamplingTbl")]
     partial class SamplingTableDataEventHandler : ApplicationDataEvent {
+        private SAPbouiCOM.Form tempForm;
+        private ISamplingTable tempUdo;
+
         public SamplingTableDataEventHandler() {
         }
 

@@ -13,6 +13,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolGroup
     [EnableEvent("DORBEFEN_TestPrclGrp")]
     partial class TestProtocolGroupDataEventHandler : ApplicationDataEvent
     {
+        private SAPbouiCOM.Form tempForm;
+        private ITestProtocolGroup tempUdo;
+
         /// <summary>
         /// Builds the test protocol group object from the form and validates it before the add. A
         /// failed check or any exception cancels the add with a translated message.

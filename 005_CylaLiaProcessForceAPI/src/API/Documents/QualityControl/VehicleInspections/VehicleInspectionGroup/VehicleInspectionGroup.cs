@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using CylaLia.ProcessForce.API.Core;
 
-namespace CylaLia.ProcessForce.API.Documents.QualityControl.VehicleInspectionGroup
+namespace CylaLia.ProcessForce.API.Documents.QualityControl.VehicleInspections.VehicleInspectionGroup
 {
     [UDOObject(ObjectTypes.VehicleInspectionGroup, ObjectTypes.DORBEFEN_OVIG)]
     public class VehicleInspectionGroup : QualityControlUDOBean, IVehicleInspectionGroup

@@ -1,6 +1,6 @@
 using CylaLia.ProcessForce.API.Core;
 
-namespace CylaLia.ProcessForce.API.Documents.QualityControl.VehicleInspectionGroup
+namespace CylaLia.ProcessForce.API.Documents.QualityControl.VehicleInspections.VehicleInspectionGroup
 {
     /// <summary>Vehicle inspection group (UDO DORBEFEN_VehInspGrp, table DORBEFEN_OCVR).</summary>
     public interface IVehicleInspectionGroup : IUDOBean, UIUDOBean
