@@ -745,5 +745,8 @@ namespace CylaLia.ProcessForce.API.Core
         DORBEFEN_OShift,
         DORBEFEN_Shift,
         ProcessForceDocument_ComplaintReason,
+        UD_QualityPlan,
+        OT_QUALITY_PLAN,
+        DORBEFEN_OQUALITYPLAN,
     }
 }

@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.AcceptanceQualityLimit
 {
     [UDOObject(ObjectTypes.AcceptanceQualityLimit)]
-    public class AcceptanceQualityLimit : UDOBean, IAcceptanceQualityLimit
+    public class AcceptanceQualityLimit : QualityControlUDOBean, IAcceptanceQualityLimit
     {
         public AcceptanceQualityLimit(string token) : base(token)
         {
@@ -22,6 +22,14 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.AcceptanceQualityLim
 
         public string Code { get { return Get<string>(); } set { Set(value); } }
         public string Name { get { return Get<string>(); } set { Set(value); } }
+        public string U_Code { get { return Get<string>(); } set { Set(value); } }
+        public string U_Name { get { return Get<string>(); } set { Set(value); } }
         public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+
+        /// <summary>Only a saved record that nothing points at can be deleted.</summary>
+        public override bool CanDelete()
+        {
+            return base.CanDelete() && !(IsUsed("@DORBEFEN_OQPL", "U_AcceptanceQualityLimit", U_Code));
+        }
     }
 }

@@ -7,6 +7,8 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.InspectionLevel
     {
         string Code { get; set; }
         string Name { get; set; }
+        string U_Code { get; set; }
+        string U_Name { get; set; }
         string U_Remarks { get; set; }
     }
 }

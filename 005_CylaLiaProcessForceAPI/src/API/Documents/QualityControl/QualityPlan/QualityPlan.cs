@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+using CylaLia.ProcessForce.API.Core;
+
+namespace CylaLia.ProcessForce.API.Documents.QualityControl.QualityPlan
+{
+    [UDOObject(ObjectTypes.QualityPlan, ObjectTypes.UD_QualityPlan, ObjectTypes.OT_QUALITY_PLAN, ObjectTypes.DORBEFEN_OQUALITYPLAN, ObjectTypes.OQPL)]
+    public class QualityPlan : UDOBean, IQualityPlan
+    {
+        public QualityPlan(string token) : base(token)
+        {
+        }
+
+        public override string UDOCode
+        {
+            get { return "DORBEFEN_QualityPlan"; }
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_OQPL"; }
+        }
+
+        public string Code { get { return Get<string>(); } set { Set(value); } }
+        public string Name { get { return Get<string>(); } set { Set(value); } }
+        public string U_Type { get { return Get<string>(); } set { Set(value); } }
+        public string U_SeverityType { get { return Get<string>(); } set { Set(value); } }
+        public string U_SamplingTable { get { return Get<string>(); } set { Set(value); } }
+        public string U_InspectionLevel { get { return Get<string>(); } set { Set(value); } }
+        public string U_AcceptanceQualityLimit { get { return Get<string>(); } set { Set(value); } }
+        public string U_AcReObligatory { get { return Get<string>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+    }
+}
