@@ -68,6 +68,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
     /// <summary>Tasks lines (table DORBEFEN_MTR1); as a collection, the current line.</summary>
     public interface IMaintenanceOrderTasks : IUDOChildBean, IEnumerable<IMaintenanceOrderTasks>
     {
+        /// <summary>The line's number in its table (LineId), read only.</summary>
+        int U_LineNum { get; }
         int U_Sequence { get; set; }
         string U_TaskCode { get; set; }
         string U_TaskName { get; set; }
@@ -80,6 +82,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
     /// <summary>Checklists lines (table DORBEFEN_MTR2); as a collection, the current line.</summary>
     public interface IMaintenanceOrderChecklists : IUDOChildBean, IEnumerable<IMaintenanceOrderChecklists>
     {
+        /// <summary>The line's number in its table (LineId), read only.</summary>
+        int U_LineNum { get; }
         int U_TaskLineNum { get; set; }
         int U_Sequence { get; set; }
         string U_CheckCode { get; set; }
@@ -115,6 +119,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
     /// <summary>Materials lines (table DORBEFEN_MTR3); as a collection, the current line.</summary>
     public interface IMaintenanceOrderMaterials : IUDOChildBean, IEnumerable<IMaintenanceOrderMaterials>
     {
+        /// <summary>The line's number in its table (LineId), read only.</summary>
+        int U_LineNum { get; }
         string U_ItemCode { get; set; }
         string U_ItemName { get; set; }
         string U_RevisionCode { get; set; }
@@ -135,6 +141,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
     /// <summary>Tools lines (table DORBEFEN_MTR4); as a collection, the current line.</summary>
     public interface IMaintenanceOrderTools : IUDOChildBean, IEnumerable<IMaintenanceOrderTools>
     {
+        /// <summary>The line's number in its table (LineId), read only.</summary>
+        int U_LineNum { get; }
         string U_ItemCode { get; set; }
         string U_ItemName { get; set; }
         string U_RevisionCode { get; set; }
@@ -195,6 +203,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
     /// <summary>RouteMaintenanceOrders lines (table DORBEFEN_MTR8); as a collection, the current line.</summary>
     public interface IMaintenanceOrderRouteMaintenanceOrders : IUDOChildBean, IEnumerable<IMaintenanceOrderRouteMaintenanceOrders>
     {
+        /// <summary>The line's number in its table (LineId), read only.</summary>
+        int U_LineNum { get; }
         int U_Sequence { get; set; }
         string U_Code { get; set; }
         string U_MICode { get; set; }
@@ -234,6 +244,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
     /// <summary>RouteTasks lines (table DORBEFEN_MTR9); as a collection, the current line.</summary>
     public interface IMaintenanceOrderRouteTasks : IUDOChildBean, IEnumerable<IMaintenanceOrderRouteTasks>
     {
+        /// <summary>The line's number in its table (LineId), read only.</summary>
+        int U_LineNum { get; }
         int U_MainOrderLineNo { get; set; }
         int U_Sequence { get; set; }
         string U_TaskCode { get; set; }
@@ -247,6 +259,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
     /// <summary>RouteChecklists lines (table DORBEFEN_MTR10); as a collection, the current line.</summary>
     public interface IMaintenanceOrderRouteChecklists : IUDOChildBean, IEnumerable<IMaintenanceOrderRouteChecklists>
     {
+        /// <summary>The line's number in its table (LineId), read only.</summary>
+        int U_LineNum { get; }
         int U_RouteTaskLineNum { get; set; }
         int U_Sequence { get; set; }
         string U_CheckCode { get; set; }
@@ -277,6 +291,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
     /// <summary>RouteMaterials lines (table DORBEFEN_MTR11); as a collection, the current line.</summary>
     public interface IMaintenanceOrderRouteMaterials : IUDOChildBean, IEnumerable<IMaintenanceOrderRouteMaterials>
     {
+        /// <summary>The line's number in its table (LineId), read only.</summary>
+        int U_LineNum { get; }
         int U_MainOrderLineNo { get; set; }
         string U_MaterialListCode { get; set; }
         string U_MaterialListDesc { get; set; }
@@ -300,6 +316,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
     /// <summary>RouteTools lines (table DORBEFEN_MTR12); as a collection, the current line.</summary>
     public interface IMaintenanceOrderRouteTools : IUDOChildBean, IEnumerable<IMaintenanceOrderRouteTools>
     {
+        /// <summary>The line's number in its table (LineId), read only.</summary>
+        int U_LineNum { get; }
         int U_MainOrderLineNo { get; set; }
         string U_ItemCode { get; set; }
         string U_ItemName { get; set; }

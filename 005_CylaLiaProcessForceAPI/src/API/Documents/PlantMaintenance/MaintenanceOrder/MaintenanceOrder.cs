@@ -159,6 +159,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
 
     public class MaintenanceOrderTasks : ChildBeans<IMaintenanceOrderTasks>, IMaintenanceOrderTasks
     {
+        public int U_LineNum { get { return Get<int>("LineId"); } }
         public MaintenanceOrderTasks(UDOBean masterBean) : base(masterBean)
         {
         }
@@ -179,6 +180,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
 
     public class MaintenanceOrderChecklists : ChildBeans<IMaintenanceOrderChecklists>, IMaintenanceOrderChecklists
     {
+        public int U_LineNum { get { return Get<int>("LineId"); } }
         public MaintenanceOrderChecklists(UDOBean masterBean) : base(masterBean)
         {
         }
@@ -222,6 +224,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
 
     public class MaintenanceOrderMaterials : ChildBeans<IMaintenanceOrderMaterials>, IMaintenanceOrderMaterials
     {
+        public int U_LineNum { get { return Get<int>("LineId"); } }
         public MaintenanceOrderMaterials(UDOBean masterBean) : base(masterBean)
         {
         }
@@ -250,6 +253,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
 
     public class MaintenanceOrderTools : ChildBeans<IMaintenanceOrderTools>, IMaintenanceOrderTools
     {
+        public int U_LineNum { get { return Get<int>("LineId"); } }
         public MaintenanceOrderTools(UDOBean masterBean) : base(masterBean)
         {
         }
@@ -342,6 +346,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
 
     public class MaintenanceOrderRouteMaintenanceOrders : ChildBeans<IMaintenanceOrderRouteMaintenanceOrders>, IMaintenanceOrderRouteMaintenanceOrders
     {
+        public int U_LineNum { get { return Get<int>("LineId"); } }
         public MaintenanceOrderRouteMaintenanceOrders(UDOBean masterBean) : base(masterBean)
         {
         }
@@ -389,6 +394,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
 
     public class MaintenanceOrderRouteTasks : ChildBeans<IMaintenanceOrderRouteTasks>, IMaintenanceOrderRouteTasks
     {
+        public int U_LineNum { get { return Get<int>("LineId"); } }
         public MaintenanceOrderRouteTasks(UDOBean masterBean) : base(masterBean)
         {
         }
@@ -410,6 +416,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
 
     public class MaintenanceOrderRouteChecklists : ChildBeans<IMaintenanceOrderRouteChecklists>, IMaintenanceOrderRouteChecklists
     {
+        public int U_LineNum { get { return Get<int>("LineId"); } }
         public MaintenanceOrderRouteChecklists(UDOBean masterBean) : base(masterBean)
         {
         }
@@ -448,6 +455,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
 
     public class MaintenanceOrderRouteMaterials : ChildBeans<IMaintenanceOrderRouteMaterials>, IMaintenanceOrderRouteMaterials
     {
+        public int U_LineNum { get { return Get<int>("LineId"); } }
         public MaintenanceOrderRouteMaterials(UDOBean masterBean) : base(masterBean)
         {
         }
@@ -479,6 +487,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
 
     public class MaintenanceOrderRouteTools : ChildBeans<IMaintenanceOrderRouteTools>, IMaintenanceOrderRouteTools
     {
+        public int U_LineNum { get { return Get<int>("LineId"); } }
         public MaintenanceOrderRouteTools(UDOBean masterBean) : base(masterBean)
         {
         }

@@ -7,6 +7,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
     /// <summary>Maintenance order template (UDO DORBEFEN_MainOrdTmp, header DORBEFEN_OMOT).</summary>
     public interface IMaintenanceOrderTemplate : IUDOBean, UIUDOBean
     {
+        int DocEntry { get; set; }
         string Code { get; set; }
         string Name { get; set; }
         IMaintenanceOrderTemplateTasks Tasks { get; }
@@ -24,6 +25,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
     /// <summary>Tasks lines (table DORBEFEN_MOT1); as a collection, the current line.</summary>
     public interface IMaintenanceOrderTemplateTasks : IUDOChildBean, IEnumerable<IMaintenanceOrderTemplateTasks>
     {
+        /// <summary>The line's number in its table (LineId), read only.</summary>
+        int U_LineNum { get; }
         int U_Sequence { get; set; }
         string U_TaskCode { get; set; }
         string U_TaskName { get; set; }
@@ -36,6 +39,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
     /// <summary>Checklists lines (table DORBEFEN_MOT2); as a collection, the current line.</summary>
     public interface IMaintenanceOrderTemplateChecklists : IUDOChildBean, IEnumerable<IMaintenanceOrderTemplateChecklists>
     {
+        /// <summary>The line's number in its table (LineId), read only.</summary>
+        int U_LineNum { get; }
         int U_TaskLineNum { get; set; }
         int U_Sequence { get; set; }
         string U_CheckCode { get; set; }
@@ -120,6 +125,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
     /// <summary>RouteTemplates lines (table DORBEFEN_MOT6); as a collection, the current line.</summary>
     public interface IMaintenanceOrderTemplateRouteTemplates : IUDOChildBean, IEnumerable<IMaintenanceOrderTemplateRouteTemplates>
     {
+        /// <summary>The line's number in its table (LineId), read only.</summary>
+        int U_LineNum { get; }
         int U_Sequence { get; set; }
         string U_TemplateCode { get; set; }
         string U_JobScope { get; set; }
@@ -145,6 +152,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
     /// <summary>RouteTasks lines (table DORBEFEN_MOT7); as a collection, the current line.</summary>
     public interface IMaintenanceOrderTemplateRouteTasks : IUDOChildBean, IEnumerable<IMaintenanceOrderTemplateRouteTasks>
     {
+        /// <summary>The line's number in its table (LineId), read only.</summary>
+        int U_LineNum { get; }
         int U_Sequence { get; set; }
         int U_TemplateLineNo { get; set; }
         string U_TaskCode { get; set; }
@@ -157,6 +166,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
     /// <summary>RouteChecklists lines (table DORBEFEN_MOT8); as a collection, the current line.</summary>
     public interface IMaintenanceOrderTemplateRouteChecklists : IUDOChildBean, IEnumerable<IMaintenanceOrderTemplateRouteChecklists>
     {
+        /// <summary>The line's number in its table (LineId), read only.</summary>
+        int U_LineNum { get; }
         int U_Sequence { get; set; }
         int U_RouteTaskLineNum { get; set; }
         string U_CheckCode { get; set; }
@@ -183,6 +194,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
     /// <summary>RouteMaterials lines (table DORBEFEN_MOT9); as a collection, the current line.</summary>
     public interface IMaintenanceOrderTemplateRouteMaterials : IUDOChildBean, IEnumerable<IMaintenanceOrderTemplateRouteMaterials>
     {
+        /// <summary>The line's number in its table (LineId), read only.</summary>
+        int U_LineNum { get; }
         int U_TemplateLineNo { get; set; }
         string U_MaterialListCode { get; set; }
         string U_MaterialListDesc { get; set; }
@@ -206,6 +219,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
     /// <summary>RouteTools lines (table DORBEFEN_MOT10); as a collection, the current line.</summary>
     public interface IMaintenanceOrderTemplateRouteTools : IUDOChildBean, IEnumerable<IMaintenanceOrderTemplateRouteTools>
     {
+        /// <summary>The line's number in its table (LineId), read only.</summary>
+        int U_LineNum { get; }
         int U_TemplateLineNo { get; set; }
         string U_ItemCode { get; set; }
         string U_ItemName { get; set; }

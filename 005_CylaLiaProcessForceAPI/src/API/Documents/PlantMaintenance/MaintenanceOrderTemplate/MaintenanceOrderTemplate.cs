@@ -42,6 +42,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
             get { return "DORBEFEN_OMOT"; }
         }
 
+        public int DocEntry { get { return Get<int>(); } set { Set(value); } }
         public string Code { get { return Get<string>(); } set { Set(value); } }
         public string Name { get { return Get<string>(); } set { Set(value); } }
 
@@ -98,6 +99,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
 
     public class MaintenanceOrderTemplateTasks : ChildBeans<IMaintenanceOrderTemplateTasks>, IMaintenanceOrderTemplateTasks
     {
+        public int U_LineNum { get { return Get<int>("LineId"); } }
         public MaintenanceOrderTemplateTasks(UDOBean masterBean) : base(masterBean)
         {
         }
@@ -118,6 +120,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
 
     public class MaintenanceOrderTemplateChecklists : ChildBeans<IMaintenanceOrderTemplateChecklists>, IMaintenanceOrderTemplateChecklists
     {
+        public int U_LineNum { get { return Get<int>("LineId"); } }
         public MaintenanceOrderTemplateChecklists(UDOBean masterBean) : base(masterBean)
         {
         }
@@ -234,6 +237,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
 
     public class MaintenanceOrderTemplateRouteTemplates : ChildBeans<IMaintenanceOrderTemplateRouteTemplates>, IMaintenanceOrderTemplateRouteTemplates
     {
+        public int U_LineNum { get { return Get<int>("LineId"); } }
         public MaintenanceOrderTemplateRouteTemplates(UDOBean masterBean) : base(masterBean)
         {
         }
@@ -267,6 +271,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
 
     public class MaintenanceOrderTemplateRouteTasks : ChildBeans<IMaintenanceOrderTemplateRouteTasks>, IMaintenanceOrderTemplateRouteTasks
     {
+        public int U_LineNum { get { return Get<int>("LineId"); } }
         public MaintenanceOrderTemplateRouteTasks(UDOBean masterBean) : base(masterBean)
         {
         }
@@ -287,6 +292,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
 
     public class MaintenanceOrderTemplateRouteChecklists : ChildBeans<IMaintenanceOrderTemplateRouteChecklists>, IMaintenanceOrderTemplateRouteChecklists
     {
+        public int U_LineNum { get { return Get<int>("LineId"); } }
         public MaintenanceOrderTemplateRouteChecklists(UDOBean masterBean) : base(masterBean)
         {
         }
@@ -321,6 +327,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
 
     public class MaintenanceOrderTemplateRouteMaterials : ChildBeans<IMaintenanceOrderTemplateRouteMaterials>, IMaintenanceOrderTemplateRouteMaterials
     {
+        public int U_LineNum { get { return Get<int>("LineId"); } }
         public MaintenanceOrderTemplateRouteMaterials(UDOBean masterBean) : base(masterBean)
         {
         }
@@ -352,6 +359,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
 
     public class MaintenanceOrderTemplateRouteTools : ChildBeans<IMaintenanceOrderTemplateRouteTools>, IMaintenanceOrderTemplateRouteTools
     {
+        public int U_LineNum { get { return Get<int>("LineId"); } }
         public MaintenanceOrderTemplateRouteTools(UDOBean masterBean) : base(masterBean)
         {
         }

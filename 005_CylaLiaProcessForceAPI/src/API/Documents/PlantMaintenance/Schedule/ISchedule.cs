@@ -98,6 +98,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
     /// <summary>Tasks lines (table DORBEFEN_PMS2); as a collection, the current line.</summary>
     public interface IScheduleTasks : IUDOChildBean, IEnumerable<IScheduleTasks>
     {
+        /// <summary>The line's number in its table (LineId), read only.</summary>
+        int U_LineNum { get; }
         string U_TaskCode { get; set; }
         string U_TaskName { get; set; }
         string U_Trade { get; set; }
@@ -127,6 +129,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
     /// <summary>RouteTemplates lines (table DORBEFEN_PMS4); as a collection, the current line.</summary>
     public interface IScheduleRouteTemplates : IUDOChildBean, IEnumerable<IScheduleRouteTemplates>
     {
+        /// <summary>The line's number in its table (LineId), read only.</summary>
+        int U_LineNum { get; }
         int U_Sequence { get; set; }
         string U_TemplateCode { get; set; }
         string U_JobScope { get; set; }
@@ -145,6 +149,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
     /// <summary>RouteTasks lines (table DORBEFEN_PMS5); as a collection, the current line.</summary>
     public interface IScheduleRouteTasks : IUDOChildBean, IEnumerable<IScheduleRouteTasks>
     {
+        /// <summary>The line's number in its table (LineId), read only.</summary>
+        int U_LineNum { get; }
         int U_TemplateLineNo { get; set; }
         string U_TaskCode { get; set; }
         string U_TaskName { get; set; }

@@ -186,6 +186,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
 
     public class ScheduleTasks : ChildBeans<IScheduleTasks>, IScheduleTasks
     {
+        public int U_LineNum { get { return Get<int>("LineId"); } }
         public ScheduleTasks(UDOBean masterBean) : base(masterBean)
         {
         }
@@ -231,6 +232,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
 
     public class ScheduleRouteTemplates : ChildBeans<IScheduleRouteTemplates>, IScheduleRouteTemplates
     {
+        public int U_LineNum { get { return Get<int>("LineId"); } }
         public ScheduleRouteTemplates(UDOBean masterBean) : base(masterBean)
         {
         }
@@ -257,6 +259,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
 
     public class ScheduleRouteTasks : ChildBeans<IScheduleRouteTasks>, IScheduleRouteTasks
     {
+        public int U_LineNum { get { return Get<int>("LineId"); } }
         public ScheduleRouteTasks(UDOBean masterBean) : base(masterBean)
         {
         }
