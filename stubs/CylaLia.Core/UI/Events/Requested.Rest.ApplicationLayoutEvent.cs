@@ -1,5 +1,5 @@
-// Replacement of the maker's framework (CylaLia.Core), written from its callers: the print (layout
-// key) handlers read and set their BubbleEvent as a property; false stops the client's printing.
+// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
+// The print handlers set BubbleEvent by name: it is the value handed back to the client.
 namespace CylaLia.Core.UI.Events
 {
     public abstract partial class ApplicationLayoutEvent
