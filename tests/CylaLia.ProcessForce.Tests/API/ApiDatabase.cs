@@ -106,7 +106,8 @@ namespace CylaLia.ProcessForce.Tests.API
             AddTable("DORBEFEN_OMOR", "Manufacturing Order", BoUTBTableType.bott_Document);
             AddField("@DORBEFEN_OMOR", "ItemCode", 50);
             AddField("@DORBEFEN_OMOR", "Revision", 20);
-            foreach (string child in new[] { "DORBEFEN_MOR1", "DORBEFEN_MOR3", "DORBEFEN_MOR4" })
+            string[] children = { "DORBEFEN_MOR1", "DORBEFEN_MOR2", "DORBEFEN_MOR3", "DORBEFEN_MOR4", "DORBEFEN_MOR6", "DORBEFEN_MOR11", "DORBEFEN_MOR12", "DORBEFEN_MOR13", "DORBEFEN_MOR14", "DORBEFEN_MOR15", "DORBEFEN_MOR16", "DORBEFEN_MOR19" };
+            foreach (string child in children)
             {
                 AddTable(child, child, BoUTBTableType.bott_DocumentLines);
                 AddField("@" + child, "ItemCode", 50);
@@ -118,11 +119,14 @@ namespace CylaLia.ProcessForce.Tests.API
             udo.Name = "DORBEFEN_OMOR";
             udo.TableName = "DORBEFEN_OMOR";
             udo.ObjectType = BoUDOObjType.boud_Document;
-            udo.ChildTables.TableName = "DORBEFEN_MOR1";
-            udo.ChildTables.Add();
-            udo.ChildTables.TableName = "DORBEFEN_MOR3";
-            udo.ChildTables.Add();
-            udo.ChildTables.TableName = "DORBEFEN_MOR4";
+            for (int i = 0; i < children.Length; i++)
+            {
+                if (i > 0)
+                {
+                    udo.ChildTables.Add();
+                }
+                udo.ChildTables.TableName = children[i];
+            }
             Check(udo.Add(), "UDO DORBEFEN_ManufacOrd");
         }
 

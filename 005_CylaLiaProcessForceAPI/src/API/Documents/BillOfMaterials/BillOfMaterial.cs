@@ -1,5 +1,6 @@
 using CylaLia.Core.DI.Database;
 using CylaLia.ProcessForce.API.Core;
+using CylaLia.ProcessForce.API.Enumerators;
 
 namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
 {
@@ -9,12 +10,30 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         private readonly BillOfMaterialItems items;
         private readonly BillOfMaterialCoProducts coProducts;
         private readonly BillOfMaterialScraps scraps;
+        private readonly BillOfMaterialPhantoms phantoms;
+        private readonly BillOfMaterialRoutings routings;
+        private readonly BillOfMaterialRoutingOperations routingOperations;
+        private readonly BillOfMaterialRoutingOperationProperties routingOperationProperties;
+        private readonly BillOfMaterialRoutingOperationInputOutput routingsOperationInputOutput;
+        private readonly BillOfMaterialRoutingOperationInputOutputProperties routingsOperationInputOutputProperties;
+        private readonly BillOfMaterialRoutingOperationResources routingOperationResources;
+        private readonly BillOfMaterialRoutingOperationResourceProperties routingsOperationResourceProperties;
+        private readonly BillOfMaterialRoutingOperationRelations routingsOperationRelation;
 
         public BillOfMaterial(string token) : base(token)
         {
             items = RegisterChild(new BillOfMaterialItems(this));
             coProducts = RegisterChild(new BillOfMaterialCoProducts(this));
             scraps = RegisterChild(new BillOfMaterialScraps(this));
+            phantoms = RegisterChild(new BillOfMaterialPhantoms(this));
+            routings = RegisterChild(new BillOfMaterialRoutings(this));
+            routingOperations = RegisterChild(new BillOfMaterialRoutingOperations(this));
+            routingOperationProperties = RegisterChild(new BillOfMaterialRoutingOperationProperties(this));
+            routingsOperationInputOutput = RegisterChild(new BillOfMaterialRoutingOperationInputOutput(this));
+            routingsOperationInputOutputProperties = RegisterChild(new BillOfMaterialRoutingOperationInputOutputProperties(this));
+            routingOperationResources = RegisterChild(new BillOfMaterialRoutingOperationResources(this));
+            routingsOperationResourceProperties = RegisterChild(new BillOfMaterialRoutingOperationResourceProperties(this));
+            routingsOperationRelation = RegisterChild(new BillOfMaterialRoutingOperationRelations(this));
         }
 
         public override string UDOCode
@@ -29,8 +48,12 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
 
         public string Code { get { return Get<string>(); } set { Set(value); } }
         public string Name { get { return Get<string>(); } set { Set(value); } }
+        public int DocEntry { get { return Get<int>(); } set { Set(value); } }
         public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
         public string U_Revision { get { return Get<string>(); } set { Set(value); } }
+        public double U_Quantity { get { return Get<double>(); } set { Set(value); } }
+        public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
+        public double U_BatchSize { get { return Get<double>(); } set { Set(value); } }
 
         public IBillOfMaterialItems Items
         {
@@ -45,6 +68,51 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         public IBillOfMaterialScraps Scraps
         {
             get { return scraps; }
+        }
+
+        public IBillOfMaterialPhantoms Phantoms
+        {
+            get { return phantoms; }
+        }
+
+        public IBillOfMaterialRoutings Routings
+        {
+            get { return routings; }
+        }
+
+        public IBillOfMaterialRoutingOperations RoutingOperations
+        {
+            get { return routingOperations; }
+        }
+
+        public IBillOfMaterialRoutingOperationProperties RoutingOperationProperties
+        {
+            get { return routingOperationProperties; }
+        }
+
+        public IBillOfMaterialRoutingOperationInputOutput RoutingsOperationInputOutput
+        {
+            get { return routingsOperationInputOutput; }
+        }
+
+        public IBillOfMaterialRoutingOperationInputOutputProperties RoutingsOperationInputOutputProperties
+        {
+            get { return routingsOperationInputOutputProperties; }
+        }
+
+        public IBillOfMaterialRoutingOperationResources RoutingOperationResources
+        {
+            get { return routingOperationResources; }
+        }
+
+        public IBillOfMaterialRoutingOperationResourceProperties RoutingsOperationResourceProperties
+        {
+            get { return routingsOperationResourceProperties; }
+        }
+
+        public IBillOfMaterialRoutingOperationRelations RoutingsOperationRelation
+        {
+            get { return routingsOperationRelation; }
         }
 
         public int GetByItemCodeAndRevision(string itemCode, string revision)
@@ -78,8 +146,17 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
             get { return "DORBEFEN_BOM1"; }
         }
 
+        public int U_LineNum { get { return Get<int>(); } set { Set(value); } }
+        public int U_Sequence { get { return Get<int>(); } set { Set(value); } }
         public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
         public string U_Revision { get { return Get<string>(); } set { Set(value); } }
+        public string U_Description { get { return Get<string>(); } set { Set(value); } }
+        public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_BinCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_IssueType { get { return Get<string>(); } set { Set(value); } }
+        public string U_Formula { get { return Get<string>(); } set { Set(value); } }
+        public double U_Quantity { get { return Get<double>(); } set { Set(value); } }
+        public double U_Result { get { return Get<double>(); } set { Set(value); } }
     }
 
     public class BillOfMaterialCoProducts : ChildBeans<IBillOfMaterialCoProducts>, IBillOfMaterialCoProducts
@@ -93,8 +170,17 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
             get { return "DORBEFEN_BOM3"; }
         }
 
+        public int U_LineNum { get { return Get<int>(); } set { Set(value); } }
+        public int U_Sequence { get { return Get<int>(); } set { Set(value); } }
         public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
         public string U_Revision { get { return Get<string>(); } set { Set(value); } }
+        public string U_Description { get { return Get<string>(); } set { Set(value); } }
+        public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_BinCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_IssueType { get { return Get<string>(); } set { Set(value); } }
+        public string U_Formula { get { return Get<string>(); } set { Set(value); } }
+        public double U_Quantity { get { return Get<double>(); } set { Set(value); } }
+        public double U_Result { get { return Get<double>(); } set { Set(value); } }
     }
 
     public class BillOfMaterialScraps : ChildBeans<IBillOfMaterialScraps>, IBillOfMaterialScraps
@@ -108,7 +194,191 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
             get { return "DORBEFEN_BOM4"; }
         }
 
+        public int U_LineNum { get { return Get<int>(); } set { Set(value); } }
+        public int U_Sequence { get { return Get<int>(); } set { Set(value); } }
         public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
         public string U_Revision { get { return Get<string>(); } set { Set(value); } }
+        public string U_Description { get { return Get<string>(); } set { Set(value); } }
+        public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_BinCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_IssueType { get { return Get<string>(); } set { Set(value); } }
+        public string U_Formula { get { return Get<string>(); } set { Set(value); } }
+        public double U_Quantity { get { return Get<double>(); } set { Set(value); } }
+        public double U_Result { get { return Get<double>(); } set { Set(value); } }
+    }
+
+    public class BillOfMaterialPhantoms : ChildBeans<IBillOfMaterialPhantoms>, IBillOfMaterialPhantoms
+    {
+        public BillOfMaterialPhantoms(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_BOM5"; }
+        }
+
+        public int U_LineNum { get { return Get<int>(); } set { Set(value); } }
+        public int U_Sequence { get { return Get<int>(); } set { Set(value); } }
+        public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_Revision { get { return Get<string>(); } set { Set(value); } }
+        public string U_Description { get { return Get<string>(); } set { Set(value); } }
+        public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_BinCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_IssueType { get { return Get<string>(); } set { Set(value); } }
+        public string U_Formula { get { return Get<string>(); } set { Set(value); } }
+        public double U_Quantity { get { return Get<double>(); } set { Set(value); } }
+        public double U_Result { get { return Get<double>(); } set { Set(value); } }
+    }
+
+    public class BillOfMaterialRoutings : ChildBeans<IBillOfMaterialRoutings>, IBillOfMaterialRoutings
+    {
+        public BillOfMaterialRoutings(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_BOM11"; }
+        }
+
+        public string U_RtgCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_IsDefault { get { return Get<string>(); } set { Set(value); } }
+        public string U_IsRollUpDefault { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public class BillOfMaterialRoutingOperations : ChildBeans<IBillOfMaterialRoutingOperations>, IBillOfMaterialRoutingOperations
+    {
+        public BillOfMaterialRoutingOperations(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_BOM12"; }
+        }
+
+        public int U_LineNum { get { return Get<int>(); } set { Set(value); } }
+        public string U_RtgCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_OprCode { get { return Get<string>(); } set { Set(value); } }
+        public int U_RtgOprCode { get { return Get<int>(); } set { Set(value); } }
+        public int U_OprSequence { get { return Get<int>(); } set { Set(value); } }
+        public int U_OprOverlayCode { get { return Get<int>(); } set { Set(value); } }
+    }
+
+    public class BillOfMaterialRoutingOperationProperties : ChildBeans<IBillOfMaterialRoutingOperationProperties>, IBillOfMaterialRoutingOperationProperties
+    {
+        public BillOfMaterialRoutingOperationProperties(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_BOM13"; }
+        }
+
+        public int U_LineNum { get { return Get<int>(); } set { Set(value); } }
+        public string U_RtgCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_OprCode { get { return Get<string>(); } set { Set(value); } }
+        public int U_RtgOprCode { get { return Get<int>(); } set { Set(value); } }
+        public string U_PrpCode { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public class BillOfMaterialRoutingOperationInputOutput : ChildBeans<IBillOfMaterialRoutingOperationInputOutput>, IBillOfMaterialRoutingOperationInputOutput
+    {
+        public BillOfMaterialRoutingOperationInputOutput(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_BOM14"; }
+        }
+
+        public int U_LineNum { get { return Get<int>(); } set { Set(value); } }
+        public string U_BomCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_RevCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_RtgCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_OprCode { get { return Get<string>(); } set { Set(value); } }
+        public int U_RtgOprCode { get { return Get<int>(); } set { Set(value); } }
+        public int U_IOOprCode { get { return Get<int>(); } set { Set(value); } }
+        public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
+        public ManufacturingComponentType U_ItemType { get { return Get<ManufacturingComponentType>(); } set { Set(value); } }
+        public ItemDirection U_Direction { get { return Get<ItemDirection>(); } set { Set(value); } }
+        public int U_BaseLine { get { return Get<int>(); } set { Set(value); } }
+        public double U_Ratio { get { return Get<double>(); } set { Set(value); } }
+        public double U_Quantity { get { return Get<double>(); } set { Set(value); } }
+    }
+
+    public class BillOfMaterialRoutingOperationInputOutputProperties : ChildBeans<IBillOfMaterialRoutingOperationInputOutputProperties>, IBillOfMaterialRoutingOperationInputOutputProperties
+    {
+        public BillOfMaterialRoutingOperationInputOutputProperties(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_BOM15"; }
+        }
+
+        public int U_LineNum { get { return Get<int>(); } set { Set(value); } }
+        public string U_RtgCode { get { return Get<string>(); } set { Set(value); } }
+        public int U_RtgOprCode { get { return Get<int>(); } set { Set(value); } }
+        public int U_IOOprCode { get { return Get<int>(); } set { Set(value); } }
+        public string U_PrpCode { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public class BillOfMaterialRoutingOperationResources : ChildBeans<IBillOfMaterialRoutingOperationResources>, IBillOfMaterialRoutingOperationResources
+    {
+        public BillOfMaterialRoutingOperationResources(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_BOM16"; }
+        }
+
+        public int U_LineNum { get { return Get<int>(); } set { Set(value); } }
+        public string U_RtgCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_OprCode { get { return Get<string>(); } set { Set(value); } }
+        public int U_RtgOprCode { get { return Get<int>(); } set { Set(value); } }
+        public int U_RtgOprRscCode { get { return Get<int>(); } set { Set(value); } }
+        public string U_RscCode { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public class BillOfMaterialRoutingOperationResourceProperties : ChildBeans<IBillOfMaterialRoutingOperationResourceProperties>, IBillOfMaterialRoutingOperationResourceProperties
+    {
+        public BillOfMaterialRoutingOperationResourceProperties(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_BOM17"; }
+        }
+
+        public int U_LineNum { get { return Get<int>(); } set { Set(value); } }
+        public string U_RtgCode { get { return Get<string>(); } set { Set(value); } }
+        public int U_RtgOprCode { get { return Get<int>(); } set { Set(value); } }
+        public int U_RtgOprRscCode { get { return Get<int>(); } set { Set(value); } }
+        public string U_RscCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_PrpCode { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public class BillOfMaterialRoutingOperationRelations : ChildBeans<IBillOfMaterialRoutingOperationRelations>, IBillOfMaterialRoutingOperationRelations
+    {
+        public BillOfMaterialRoutingOperationRelations(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_BOM20"; }
+        }
+
+        public int U_LineNum { get { return Get<int>(); } set { Set(value); } }
+        public string U_RtgCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_PhantomItemCode { get { return Get<string>(); } set { Set(value); } }
     }
 }

@@ -1,0 +1,11 @@
+namespace CylaLia.ProcessForce.API.Enumerators
+{
+    /// <summary>Direction of an operation input/output row (U_Direction: I or O).</summary>
+    public enum ItemDirection
+    {
+        [DatabaseValue("I")]
+        Input,
+        [DatabaseValue("O")]
+        Output,
+    }
+}

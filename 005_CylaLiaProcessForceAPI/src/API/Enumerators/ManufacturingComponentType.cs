@@ -1,0 +1,22 @@
+namespace CylaLia.ProcessForce.API.Enumerators
+{
+    /// <summary>
+    /// Kind of a component line of a bill of materials or manufacturing order, as the operation
+    /// input/output rows store it in U_ItemType (IT, CP, SC, PH; RS for a resource).
+    /// </summary>
+    public enum ManufacturingComponentType
+    {
+        [DatabaseValue("IT")]
+        Item,
+        [DatabaseValue("CP")]
+        CoProduct,
+        [DatabaseValue("SC")]
+        Scrap,
+        [DatabaseValue("PH")]
+        Phantom,
+        [DatabaseValue("RS")]
+        Resource,
+        [DatabaseValue("")]
+        None,
+    }
+}
