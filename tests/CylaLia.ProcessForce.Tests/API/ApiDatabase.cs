@@ -98,15 +98,20 @@ namespace CylaLia.ProcessForce.Tests.API
 
         private static void InstallManufacturingOrder()
         {
+            string[] children = { "DORBEFEN_MOR1", "DORBEFEN_MOR2", "DORBEFEN_MOR3", "DORBEFEN_MOR4", "DORBEFEN_MOR6", "DORBEFEN_MOR11", "DORBEFEN_MOR12", "DORBEFEN_MOR13", "DORBEFEN_MOR14", "DORBEFEN_MOR15", "DORBEFEN_MOR16", "DORBEFEN_MOR19" };
             UserObjectsMD udo = company.GetBusinessObject(BoObjectTypes.oUserObjectsMD) as UserObjectsMD;
             if (udo.GetByKey("DORBEFEN_ManufacOrd"))
             {
-                return;
+                if (udo.ChildTables.Count == children.Length)
+                {
+                    return;
+                }
+                // Made by an earlier version with fewer child tables: made again.
+                Check(udo.Remove(), "UDO DORBEFEN_ManufacOrd removed");
             }
             AddTable("DORBEFEN_OMOR", "Manufacturing Order", BoUTBTableType.bott_Document);
             AddField("@DORBEFEN_OMOR", "ItemCode", 50);
             AddField("@DORBEFEN_OMOR", "Revision", 20);
-            string[] children = { "DORBEFEN_MOR1", "DORBEFEN_MOR2", "DORBEFEN_MOR3", "DORBEFEN_MOR4", "DORBEFEN_MOR6", "DORBEFEN_MOR11", "DORBEFEN_MOR12", "DORBEFEN_MOR13", "DORBEFEN_MOR14", "DORBEFEN_MOR15", "DORBEFEN_MOR16", "DORBEFEN_MOR19" };
             foreach (string child in children)
             {
                 AddTable(child, child, BoUTBTableType.bott_DocumentLines);
