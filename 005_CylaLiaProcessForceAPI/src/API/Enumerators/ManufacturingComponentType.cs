@@ -18,5 +18,7 @@ namespace CylaLia.ProcessForce.API.Enumerators
         Resource,
         [DatabaseValue("")]
         None,
+        [DatabaseValue("CP")]
+        Cooproduct = CoProduct,
     }
 }

@@ -36,3 +36,16 @@ namespace CylaLia.ProcessForce.API.Tools.ItemUtils
         }
     }
 }
+
+namespace CylaLia.ProcessForce.API.Tools.ItemUtils
+{
+    // Look-up the production screens call (requested by the production area).
+    public static partial class ItemDetails
+    {
+        /// <summary>The key (Code) of the wordbook entry with the word code given.</summary>
+        public static string GetWordCode(string token, string wordCode)
+        {
+            return CylaLia.Core.DI.Database.QueryManager.ExecuteSimpleQuery<string>(token, "@DORBEFEN_OWRD", "Code", "U_WordCode", wordCode);
+        }
+    }
+}
