@@ -10,6 +10,13 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.APReserveInvoices
     [EnableEvent("60092")]
     public partial class APReserveInvoiceContextMenuInitializer : ApplicationRightClickEvent
     {
+        // The client's form type, its item matrix, the menu entry the click handler answers, and the
+        // row of the last right-click (read by the click handler).
+        private const string FormType = "60092";
+        private const string ItemsMatrixUID = "38";
+        public const string ShowMRPRelationMap = "shwMRLM";
+        public static int RowNo;
+
         public override void OnRightClickBefore(ref PContextMenuInfo eventInfo, bool BubbleEvent, string formTypeEx)
         {
             // The entry is offered only in OK mode, when the document is saved and its DocEntry

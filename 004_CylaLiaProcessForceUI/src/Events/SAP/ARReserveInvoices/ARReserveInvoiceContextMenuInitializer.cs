@@ -10,6 +10,13 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ARReserveInvoices
     [EnableEvent("60091")]
     public class ARReserveInvoiceContextMenuInitializer : ApplicationRightClickEvent
     {
+        // The client's form type, its item matrix, the menu entry the click handler answers, and the
+        // row of the last right-click (read by the click handler).
+        private const string FormType = "60091";
+        private const string ItemsMatrixUID = "38";
+        public const string ShowMRPRelationMap = "shwMRLM";
+        public static int RowNo;
+
         public override void OnRightClickBefore(ref PContextMenuInfo eventInfo, bool BubbleEvent, string formTypeEx)
         {
             base.OnRightClickBefore(ref eventInfo, BubbleEvent, formTypeEx);

@@ -10,6 +10,13 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.InventoryTransferRequest
     [EnableEvent("1250000940")]
     public partial class InventoryTransferRequestContextMenuInitializer : ApplicationRightClickEvent
     {
+        // The client's form type, its item matrix, the menu entry the click handler answers, and the
+        // row of the last right-click (read by the click handler).
+        private const string FormType = "1250000940";
+        private const string ItemsMatrixUID = "23";
+        public const string ShowMRPRelationMap = "shwMRLM";
+        public static int RowNo;
+
         /// <summary>
         /// Adds the relation-map entry only when a form of this type is in OK mode and an item row
         /// is clicked.

@@ -11,6 +11,13 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.PurchaseBlanketAgreement
     [EnableEvent("1250000102")]
     public class PurchaseBlanketAgreementContextMenuInitializer : ApplicationRightClickEvent
     {
+        // The client's form type, its item matrix, the menu entry the click handler answers, and the
+        // row of the last right-click (read by the click handler).
+        private const string FormType = "1250000102";
+        private const string ItemsMatrixUID = "38";
+        public const string ShowMRPRelationMap = "shwMRLM";
+        public static int RowNo;
+
         public override void OnRightClickBefore(ref PContextMenuInfo eventInfo, bool BubbleEvent, string formTypeEx)
         {
             if (formTypeEx == FormType && eventInfo.CurrentForm.Mode == SAPbouiCOM.BoFormMode.fm_OK_MODE)

@@ -9,6 +9,13 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.PurchaseQuotation
     [EnableEvent("540000988")]
     public partial class PurchaseQuotationContextMenuInitializer : ApplicationRightClickEvent
     {
+        // The client's form type, its item matrix, the menu entry the click handler answers, and the
+        // row of the last right-click (read by the click handler).
+        private const string FormType = "540000988";
+        private const string ItemsMatrixUID = "38";
+        public const string ShowMRPRelationMap = "shwMRLM";
+        public static int RowNo;
+
         public override void OnRightClickBefore(ref PContextMenuInfo eventInfo, bool BubbleEvent, string formTypeEx)
         {
             // Only saved, unchanged documents (OK mode) get the entry, so the document key already

@@ -12,6 +12,13 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesBlanketAgreement
     [EnableEvent("1250000100")]
     public class SalesBlanketAgreementContextMenuInitializer : ApplicationRightClickEvent
     {
+        // The client's form type, its item matrix, the menu entry the click handler answers, and the
+        // row of the last right-click (read by the click handler).
+        private const string FormType = "1250000100";
+        private const string ItemsMatrixUID = "38";
+        public const string ShowMRPRelationMap = "shwMRLM";
+        public static int RowNo;
+
         public SalesBlanketAgreementContextMenuInitializer() : base()
         {
         }

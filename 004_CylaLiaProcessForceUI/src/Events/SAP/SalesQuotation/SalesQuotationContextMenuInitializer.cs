@@ -10,6 +10,13 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesQuotation
     [CylaLia.Core.UI.Attributes.EnableEvent("149")]
     public partial class SalesQuotationContextMenuInitializer : CylaLia.Core.UI.Events.ApplicationRightClickEvent
     {
+        // The client's form type, its item matrix, the menu entry the click handler answers, and the
+        // row of the last right-click (read by the click handler).
+        private const string FormType = "149";
+        private const string ItemsMatrixUID = "38";
+        public const string ShowMRPRelationMap = "shwMRLM";
+        public static int RowNo;
+
         [Log]
         public override void OnRightClickBefore(ref CylaLia.Core.UI.Events.PContextMenuInfo eventInfo, bool BubbleEvent, string formTypeEx)
         {
