@@ -7,6 +7,7 @@ using CylaLia.ProcessForce.Gantt.NEW.Data.Collections;
 using CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model.Commands;
 using CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks;
 using CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData;
+using CylaLia.ProcessForce.Gantt.NEW.Data.Model;
 using CylaLia.ProcessForce.Gantt.NEW.Data.Model.Internals;
 using CylaLia.ProcessForce.Gantt.UI.Base;
 using DlhSoft.Windows.Data;
@@ -167,6 +168,12 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
         /// <summary>Column order of the orders grid (column indexes).</summary>
         public List<int> ManOrdersGridColumnOrders { get; set; } = new List<int>();
 
+        /// <summary>The saved column settings of each resource's allocation list (by resource code).</summary>
+        public Dictionary<string, List<ResourceColumnElem>> ColumnSettingsDictionary { get; set; } = new Dictionary<string, List<ResourceColumnElem>>();
+
+        /// <summary>The search text of the board (the planning board starts with it).</summary>
+        public string SerchPhase { get; set; }
+
         /// <summary>The resource field shown in a machine's tool tip.</summary>
         public string MachineExtraFieldType { get; set; }
 
@@ -183,7 +190,13 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
         public bool ShowResourceChart { get; set; }
 
         /// <summary>The resource load chart of the loaded tasks.</summary>
-        public ResourceChartModel ResourceChart { get; set; } = new ResourceChartModel();
+        public ResourceChartModel ResourceChart
+        {
+            get { return _resourceChart ?? (_resourceChart = new ResourceChartModel { Model = this }); }
+            set { _resourceChart = value; }
+        }
+
+        private ResourceChartModel _resourceChart;
 
         /// <summary>The fields the tasks can be sorted and searched by.</summary>
         public List<ITaskFieldSerchType> SerchPossibilities { get; set; } = new List<ITaskFieldSerchType>();
@@ -352,6 +365,59 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
             if (order == null)
                 return;
             TaskMovingManager.OrderTask(new List<DlhSoft.Windows.Data.Task> { order }, DateTime.Now, new Resources.OverloadManager(ResourceManager), Tasks, TaskManager);
+        }
+
+        /// <summary>Schedules the tasks in the given order from the date (the order set on the planning board).</summary>
+        public void OrderTask(List<DlhSoft.Windows.Data.Task> tasks, DlhSoft.Windows.Data.Resource resource, DateTime date, TaskManager taskManager)
+        {
+            if (tasks == null || !tasks.Any())
+                return;
+            TaskMovingManager.OrderTask(tasks, date, new Resources.OverloadManager(ResourceManager), Tasks, taskManager ?? TaskManager);
+        }
+
+        /// <summary>
+        /// Starts dividing an allocation's quantity over resources: the split holds the
+        /// allocation and the resources that already share its quantity, and the add-on is asked
+        /// for the resources that may take a share (they join the split when it answers).
+        /// </summary>
+        public void ExecDevideResources(object param)
+        {
+            var task = param as TaskItem;
+            if (task == null || !CanDevideResources(task))
+                return;
+            var split = new SplitModel { Quantity = task.OperationQuantity };
+            foreach (var sister in (task.Sisters ?? new List<IPFTaskItem> { task }).DefaultIfEmpty(task))
+            {
+                split.Resources.Add(new SplitItem
+                {
+                    Task = sister,
+                    ResourceCode = sister.ResourceCode,
+                    NumberOfResources = sister.NumberOfResources,
+                    HasCycles = sister.HasCycles,
+                    CycleCapacity = sister.CycleCap,
+                    RunTime = sister.RunValue,
+                    RunRate = sister.RunRate,
+                    OrgValue = sister.QuantityPerResource,
+                    CurrentValue = sister.QuantityPerResource,
+                });
+            }
+            SplitModel = split;
+            SetAlternativeResources(task);
+        }
+
+        /// <summary>Asks the add-on for the resources the allocation may move to.</summary>
+        public void ExecAlternateResources(object param)
+        {
+            var task = param as TaskItem;
+            if (task == null || !task.CanMove(Controls.Thumbs.ProcessForceDragRole.UpdateStart))
+                return;
+            SetAlternativeResources(task);
+        }
+
+        /// <summary>The row position the next loaded order takes.</summary>
+        public void SetOrderPosition(int position)
+        {
+            morPos = position;
         }
 
         /// <summary>A change on an order row while changes are followed marks the form as updated.</summary>
