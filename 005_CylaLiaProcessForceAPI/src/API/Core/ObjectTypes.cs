@@ -744,5 +744,6 @@ namespace CylaLia.ProcessForce.API.Core
         tSerialTemplate,
         DORBEFEN_OShift,
         DORBEFEN_Shift,
+        SCReasonCodes,
     }
 }

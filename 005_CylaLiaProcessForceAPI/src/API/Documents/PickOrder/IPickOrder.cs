@@ -23,6 +23,8 @@ namespace CylaLia.ProcessForce.API.Documents.PickOrder
     /// <summary>RequiredItems lines (table DORBEFEN_POR1); as a collection, the current line.</summary>
     public interface IPickOrderRequiredItems : IUDOChildBean, IEnumerable<IPickOrderRequiredItems>
     {
+        /// <summary>The line's number in the document (its LineId), which picked lines name in U_ReqItmLn.</summary>
+        int U_LineNum { get; }
         string U_DocType { get; set; }
         string U_BPCode { get; set; }
         string U_ItemCode { get; set; }

@@ -72,6 +72,9 @@ namespace CylaLia.ProcessForce.API.Documents.PickOrder
 
     public class PickOrderRequiredItems : ChildBeans<IPickOrderRequiredItems>, IPickOrderRequiredItems
     {
+        // Not a column of its own: the line number is the line's LineId (kept out of the field list).
+        int IPickOrderRequiredItems.U_LineNum { get { return Get<int>("LineId"); } }
+
         public PickOrderRequiredItems(UDOBean masterBean) : base(masterBean)
         {
         }
