@@ -18,5 +18,11 @@ namespace CylaLia.Core.Exceptions
             if (show && ConnectionHolder.Application != null)
                 ConnectionHolder.Application.StatusBar.SetText(message, SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
         }
+
+        /// <summary>The form of RegisterError that the screens call from their catch blocks (message, show it, the exception).</summary>
+        public static void RegisterErrorAndDisplay(string message, bool show = false, Exception exception = null)
+        {
+            RegisterError(message, show, exception);
+        }
     }
 }
