@@ -206,6 +206,13 @@ namespace SAPbouiCOM
             return vv;
         }
 
+        /// <summary>A value and description of another type (a record set field read through dynamic), turned into text as the client does.</summary>
+        public ValidValue Add(object Value, object Description)
+        {
+            return Add(Convert.ToString(Value, System.Globalization.CultureInfo.InvariantCulture),
+                Convert.ToString(Description, System.Globalization.CultureInfo.InvariantCulture));
+        }
+
         public ValidValue Item(object Index)
         {
             if (Index is int i)
