@@ -53,7 +53,7 @@ namespace CylaLia.ProcessForce.Scheduling.ScheduleManager
     /// operations of the orders an order waits for come before its first operations). Paths are in
     /// an order where every operation comes after its predecessors.
     /// </summary>
-    public class PathRetriver
+    public partial class PathRetriver
     {
         /// <summary>The operations the operation waits for.</summary>
         public IEnumerable<IOperationTask> GetPredacessorsForTasks(IOperationTask operation, SchedulingContainer container)

@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+using System.Linq;
+using CylaLia.ProcessForce.Scheduling.Task;
+
+namespace CylaLia.ProcessForce.Scheduling.ScheduleManager
+{
+    /// <summary>The order in which a scheduling run takes an order's operations (the PERT views number them by it).</summary>
+    public interface IPathRetriver
+    {
+        /// <summary>Forward scheduling: every operation after its predecessors.</summary>
+        List<IOperationTask> GetForwardCalculationPathExternal(IManufacturingOrderTask order, SchedulingContainer container);
+
+        /// <summary>Backward scheduling: every operation after those that wait for it.</summary>
+        List<IOperationTask> GetBackwardCalculationPathExternal(IManufacturingOrderTask order, SchedulingContainer container);
+    }
+
+    public partial class PathRetriver : IPathRetriver
+    {
+        public List<IOperationTask> GetForwardCalculationPathExternal(IManufacturingOrderTask order, SchedulingContainer container)
+        {
+            if (order == null)
+                return new List<IOperationTask>();
+            return Ordered(Operations(order).ToList(), container);
+        }
+
+        public List<IOperationTask> GetBackwardCalculationPathExternal(IManufacturingOrderTask order, SchedulingContainer container)
+        {
+            var path = GetForwardCalculationPathExternal(order, container);
+            path.Reverse();
+            return path;
+        }
+    }
+}
