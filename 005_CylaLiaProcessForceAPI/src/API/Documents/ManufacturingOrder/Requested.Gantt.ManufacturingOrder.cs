@@ -3,11 +3,10 @@ using CylaLia.ProcessForce.API.Tools.MRP.Obj;
 
 namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
 {
-    /// <summary>Members the Gantt's shortage view reads (status and priority), and the order as an MRP document header.</summary>
+    /// <summary>Members the Gantt's shortage view reads (its priority), and the order as an MRP document header.</summary>
     public partial class ManufacturingOrder : IDocHeader
     {
-        public ManufacturingOrderStatus U_Status { get; set; }
-        public int Priority { get; set; }
+        public int Priority { get { return U_Priority; } set { U_Priority = value; } }
 
         string IDocHeader.DocType
         {
