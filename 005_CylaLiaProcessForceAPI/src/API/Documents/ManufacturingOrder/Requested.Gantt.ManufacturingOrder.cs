@@ -1,15 +1,12 @@
+using CylaLia.ProcessForce.API.Enumerators;
 using CylaLia.ProcessForce.API.Tools.MRP.Obj;
 
 namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
 {
-    /// <summary>The order as an MRP document header; the shortage view reads its priority as Priority.</summary>
+    /// <summary>Members the Gantt's shortage view reads (its priority), and the order as an MRP document header.</summary>
     public partial class ManufacturingOrder : IDocHeader
     {
-        public int Priority
-        {
-            get { return U_Priority; }
-            set { U_Priority = value; }
-        }
+        public int Priority { get { return U_Priority; } set { U_Priority = value; } }
 
         string IDocHeader.DocType
         {
