@@ -25,6 +25,11 @@ namespace CylaLia.ProcessForce.UI.Startup
             SAPbobsCOM.Company company = (SAPbobsCOM.Company)application.Company.GetDICompany();
             ConnectionHolder.Initialize(application, company);
 
+            // The hosted views (Gantt, diagrams) talk back to the add-on over this server's pipe.
+            ConnectionHolder.EventServer = new CylaLia.Core.UI.PipeEvents.Server.EventServer(
+                "ProcessForce_" + System.Diagnostics.Process.GetCurrentProcess().Id, Guid.NewGuid().ToString("N"));
+            ConnectionHolder.EventServer.Start();
+
             new ProcessForceUIInitializer().Initialize();
 
             // The client's events reach the add-on through this thread's message loop until the

@@ -20,7 +20,7 @@ namespace CylaLia.Core.UI.Forms
             {
                 throw new ArgumentException("No form is registered for the menu entry " + menuUID + ".");
             }
-            return (AbstractFormInitializer)Activator.CreateInstance(type, ConnectionHolder.Application);
+            return (AbstractFormInitializer)Create(type);
         }
 
         /// <summary>Throws NoLicenceException unless the licence server grants the licences of the menu entry's form.</summary>
@@ -33,7 +33,16 @@ namespace CylaLia.Core.UI.Forms
         public static List<IFormInitializer> GetFormInitializers(string objectType)
         {
             return ItemEventRegister.FindInitializersOfObject(objectType)
-                .Select(t => (IFormInitializer)Activator.CreateInstance(t, ConnectionHolder.Application)).ToList();
+                .Select(t => (IFormInitializer)Create(t)).ToList();
+        }
+
+        /// <summary>An initializer built with the client's application, or with no argument where it takes none.</summary>
+        private static object Create(Type type)
+        {
+            const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+            if (type.GetConstructor(flags, null, new[] { typeof(SAPbouiCOM.Application) }, null) == null)
+                return Activator.CreateInstance(type, true);
+            return Activator.CreateInstance(type, flags, null, new object[] { ConnectionHolder.Application }, null);
         }
     }
 }
