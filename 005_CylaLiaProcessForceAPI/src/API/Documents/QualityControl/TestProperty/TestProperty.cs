@@ -1,0 +1,72 @@
+using System.Collections.Generic;
+using CylaLia.ProcessForce.API.Core;
+
+namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProperty
+{
+    [UDOObject(ObjectTypes.TestProperty, ObjectTypes.PF_CS_TESTPROPERTY, ObjectTypes.QCTestProperty, ObjectTypes.QualityControl_TestProperty)]
+    public class TestProperty : QualityControlUDOBean, ITestProperty
+    {
+        private static readonly IDictionary<string, string> formDataSources = new Dictionary<string, string>
+        {
+            { "DS_TestPropertyGroupTableCode", "TsGrCodDs" },
+            { "DS_TestPropertyGroupName", "TsGrNamDs" },
+            { "DS_TestPropertyGroupRemarks", "TsGrRmkDs" },
+        };
+
+        private readonly TestPropertyWords words;
+
+        public TestProperty(string token) : base(token)
+        {
+            words = RegisterChild(new TestPropertyWords(this), "Words");
+        }
+
+        public override string UDOCode
+        {
+            get { return "DORBEFEN_TestPrp"; }
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_OTPR"; }
+        }
+
+        public string Code { get { return Get<string>(); } set { Set(value); } }
+        public string Name { get { return Get<string>(); } set { Set(value); } }
+        public string U_TestPrpCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_TestPrpName { get { return Get<string>(); } set { Set(value); } }
+        public string U_TestPrpRemarks { get { return Get<string>(); } set { Set(value); } }
+        public string U_TestPrpGrpCode { get { return Get<string>(); } set { Set(value); } }
+        public string DS_TestPropertyGroupTableCode { get { return GetFormValue(); } set { SetFormValue(value); } }
+        public string DS_TestPropertyGroupName { get { return GetFormValue(); } set { SetFormValue(value); } }
+        public string DS_TestPropertyGroupRemarks { get { return GetFormValue(); } set { SetFormValue(value); } }
+
+        public ITestPropertyWords Words
+        {
+            get { return words; }
+        }
+
+        protected override IDictionary<string, string> FormDataSources
+        {
+            get { return formDataSources; }
+        }
+
+        protected override void LookUpFormValues()
+        {
+            LookUp("@DORBEFEN_OTPG", "U_TestPrpGrpCode", U_TestPrpGrpCode, new Dictionary<string, string> { { "Code", "DS_TestPropertyGroupTableCode" }, { "U_TestPrpGrpName", "DS_TestPropertyGroupName" }, { "U_TestPrpGrpRemarks", "DS_TestPropertyGroupRemarks" } });
+        }
+    }
+
+    public class TestPropertyWords : ChildBeans<ITestPropertyWords>, ITestPropertyWords
+    {
+        public TestPropertyWords(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_TPR1"; }
+        }
+
+        public string U_WordCode { get { return Get<string>(); } set { Set(value); } }
+    }
+}
