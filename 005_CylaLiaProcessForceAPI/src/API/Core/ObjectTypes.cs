@@ -748,5 +748,6 @@ namespace CylaLia.ProcessForce.API.Core
         UD_QualityPlan,
         OT_QUALITY_PLAN,
         DORBEFEN_OQUALITYPLAN,
+        TestProtocolTemplate,
     }
 }
