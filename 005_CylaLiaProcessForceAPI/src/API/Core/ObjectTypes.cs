@@ -846,5 +846,6 @@ namespace CylaLia.ProcessForce.API.Core
         OT_QUALITY_PLAN,
         DORBEFEN_OQUALITYPLAN,
         SCReasonCodes,
+        TestProtocolTemplate,
     }
 }
