@@ -12,6 +12,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.LicensePlate
     [LogDetails]
     internal class LicensePlateEventHandler : ApplicationItemEvent
     {
+        private RectangleResizer rectangleResizer;
+        private bool isFormResizedForInitialization;
+
         private void Application_LayoutKeyEvent(ref SAPbouiCOM.LayoutKeyInfo eventInfo, out bool BubbleEvent)
         {
             BubbleEvent = true;
