@@ -13,6 +13,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchNumberTransactionReportSelecti
     [global::CylaLia.Core.UI.Attributes.EnableEvent("46")]
     internal class BatchNumberTransactionReportSelectionCryteriaEventHandler : ApplicationItemEvent
     {
+        // Raised when the selection screen was opened hidden: the report then hides its Back button once.
+        internal static bool DisableBack;
+
         public override void OnFormLoadAfter(string FormUID, ref PItemEvent itemEvent)
         {
             try
