@@ -109,14 +109,18 @@ namespace CylaLia.ProcessForce.Tests.API
                 // Made by an earlier version with fewer child tables: made again.
                 Check(udo.Remove(), "UDO DORBEFEN_ManufacOrd removed");
             }
-            AddTable("DORBEFEN_OMOR", "Manufacturing Order", BoUTBTableType.bott_Document);
-            AddField("@DORBEFEN_OMOR", "ItemCode", 50);
-            AddField("@DORBEFEN_OMOR", "Revision", 20);
+            if (AddTable("DORBEFEN_OMOR", "Manufacturing Order", BoUTBTableType.bott_Document))
+            {
+                AddField("@DORBEFEN_OMOR", "ItemCode", 50);
+                AddField("@DORBEFEN_OMOR", "Revision", 20);
+            }
             foreach (string child in children)
             {
-                AddTable(child, child, BoUTBTableType.bott_DocumentLines);
-                AddField("@" + child, "ItemCode", 50);
-                AddField("@" + child, "Revision", 20);
+                if (AddTable(child, child, BoUTBTableType.bott_DocumentLines))
+                {
+                    AddField("@" + child, "ItemCode", 50);
+                    AddField("@" + child, "Revision", 20);
+                }
             }
 
             udo = company.GetBusinessObject(BoObjectTypes.oUserObjectsMD) as UserObjectsMD;
@@ -135,17 +139,18 @@ namespace CylaLia.ProcessForce.Tests.API
             Check(udo.Add(), "UDO DORBEFEN_ManufacOrd");
         }
 
-        private static void AddTable(string name, string description, BoUTBTableType type)
+        private static bool AddTable(string name, string description, BoUTBTableType type)
         {
             UserTablesMD table = company.GetBusinessObject(BoObjectTypes.oUserTables) as UserTablesMD;
             if (table.GetByKey(name))
             {
-                return;
+                return false;
             }
             table.TableName = name;
             table.TableDescription = description;
             table.TableType = type;
             Check(table.Add(), "table " + name);
+            return true;
         }
 
         private static void AddField(string table, string name, int size)
