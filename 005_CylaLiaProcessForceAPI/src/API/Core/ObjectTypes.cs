@@ -841,5 +841,10 @@ namespace CylaLia.ProcessForce.API.Core
         tSerialTemplate,
         DORBEFEN_OShift,
         DORBEFEN_Shift,
+        ProcessForceDocument_ComplaintReason,
+        UD_QualityPlan,
+        OT_QUALITY_PLAN,
+        DORBEFEN_OQUALITYPLAN,
+        SCReasonCodes,
     }
 }

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using CylaLia.ProcessForce.API.Core;
 
-namespace CylaLia.ProcessForce.API.Documents.QualityControl.VehicleInspectionGroup
+namespace CylaLia.ProcessForce.API.Documents.QualityControl.VehicleInspections.VehicleInspectionGroup
 {
     [UDOObject(ObjectTypes.VehicleInspectionGroup, ObjectTypes.DORBEFEN_OVIG)]
     public class VehicleInspectionGroup : QualityControlUDOBean, IVehicleInspectionGroup
@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.VehicleInspectionGro
 
         public override string TableName
         {
-            get { return "DORBEFEN_OVIG"; }
+            get { return "DORBEFEN_OCVR"; }
         }
 
         public string Code { get { return Get<string>(); } set { Set(value); } }
