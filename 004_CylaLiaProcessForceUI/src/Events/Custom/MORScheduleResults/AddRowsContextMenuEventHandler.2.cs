@@ -47,6 +47,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
     [EnableEvent("DORBEFEN_ADDMORROWS")]
     partial class AddRowsContextMenuInitializer : CylaLia.Core.UI.Events.ApplicationRightClickEvent
     {
+        private CylaLia.ProcessForce.UI.Events.Helpers.ContextMenu.ContextMenuManager _contextMenuManager;
         public AddRowsContextMenuInitializer()
         {
             _contextMenuManager = new Helpers.ContextMenu.ContextMenuManager(false);

@@ -21,6 +21,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
     [EnableEvent("DORBEFEN_MORSEMRESH")]
     class MORScheduleResultsContextMenuInitializer : ApplicationRightClickEvent
     {
+        private CylaLia.ProcessForce.UI.Events.Helpers.ContextMenu.ContextMenuManager _contextMenuManager;
         public MORScheduleResultsContextMenuInitializer()
 		{
 			// Items are added with positions 0 to 4, which sets their order in the menu: copy row,

@@ -5,6 +5,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Operation;
 [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_Operation")]
 class OperationContextMenuInitializer:CylaLia.Core.UI.Events.ApplicationRightClickEvent
 {
+    private CylaLia.ProcessForce.UI.Events.Helpers.ContextMenu.ContextMenuManager _contextMenuManager;
     public OperationContextMenuInitializer()
     {
         _contextMenuManager = new(false);

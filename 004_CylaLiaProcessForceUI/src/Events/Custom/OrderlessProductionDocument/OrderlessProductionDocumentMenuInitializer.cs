@@ -12,6 +12,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OrderlessProductionDocument
  
     class OrderlessProductionDocumentMenuInitializer : ApplicationRightClickEvent
     {
+        private CylaLia.ProcessForce.UI.Events.Helpers.ContextMenu.ContextMenuManager _contextMenuManager;
         public OrderlessProductionDocumentMenuInitializer() : base()
         {
             _contextMenuManager = new ContextMenuManager(false);

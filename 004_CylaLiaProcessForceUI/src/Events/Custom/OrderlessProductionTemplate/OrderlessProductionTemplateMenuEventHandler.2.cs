@@ -66,6 +66,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OrderlessProductionTemplate
     [EnableEvent("DORBEFEN_OlProdTepl")]
     internal class OrderlessProductionTemplateMenuInitializer : ApplicationRightClickEvent
     {
+        private CylaLia.ProcessForce.UI.Events.Helpers.ContextMenu.ContextMenuManager _contextMenuManager;
         public OrderlessProductionTemplateMenuInitializer()
         {
             // One context menu manager per initializer instance is reused across right clicks on

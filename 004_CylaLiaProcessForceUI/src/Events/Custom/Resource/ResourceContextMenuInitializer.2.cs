@@ -16,6 +16,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
     [EnableEvent("DORBEFEN_Resource")]
     internal class ResourceContextMenuInitializer : ApplicationRightClickEvent
     {
+        private CylaLia.ProcessForce.UI.Events.Helpers.ContextMenu.ContextMenuManager _contextMenuManager;
         public ResourceContextMenuInitializer()
         {
             _contextMenuManager = new ContextMenuManager(false);

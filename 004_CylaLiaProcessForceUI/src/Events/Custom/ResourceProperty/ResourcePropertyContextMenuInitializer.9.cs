@@ -14,6 +14,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
     [Log]
     internal class ResourcePropertyContextMenuInitializer : ApplicationRightClickEvent
     {
+        private CylaLia.ProcessForce.UI.Events.Helpers.ContextMenu.ContextMenuManager _contextMenuManager;
         public ResourcePropertyContextMenuInitializer()
             : base()
         {

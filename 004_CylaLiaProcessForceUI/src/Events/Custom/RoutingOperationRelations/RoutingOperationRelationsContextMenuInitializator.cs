@@ -11,6 +11,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.RoutingOperationRelations
     [ExtremeLoggingAspect]
     internal class RoutingOperationRelationsContextMenuInitializator : ApplicationRightClickEvent
     {
+        private CylaLia.ProcessForce.UI.Events.Helpers.ContextMenu.ContextMenuManager _contextMenuManager;
         public RoutingOperationRelationsContextMenuInitializator() : base()
         {
             _contextMenuManager = new ContextMenuManager(false);

@@ -2,11 +2,12 @@ using System;
 using CylaLia.Core.DI.Database;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Enumerators;
+using CylaLia.ProcessForce.API.Tools.MRP.Obj;
 
 namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
 {
     [UDOObject(ObjectTypes.ManufacturingOrder, ObjectTypes.pf_ManufacturingOrder, ObjectTypes.MO, ObjectTypes.MANUFACTURING_ORDER, ObjectTypes.MfgOrd, ObjectTypes.otMOR, ObjectTypes.ManufacturingOrders, ObjectTypes.pf_MO, ObjectTypes.otManufacturingOrder, ObjectTypes.manufacturingOrder, ObjectTypes.oManufacturingOrder, ObjectTypes.omt_ManufacturingOrder, ObjectTypes.ProcessForceManufacturingOrder, ObjectTypes.MOR)]
-    public partial class ManufacturingOrder : UDOBean, IManufacturingOrder
+    public partial class ManufacturingOrder : UDOBean, IManufacturingOrder, IDocHeader
     {
         private readonly ManufacturingOrderItems items;
         private readonly ManufacturingOrderCoproducts coproducts;
@@ -76,6 +77,20 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
         public DateTime U_CloseDate { get { return Get<DateTime>(); } set { Set(value); } }
         public DateTime U_RecommendationStartDate { get { return Get<DateTime>(); } set { Set(value); } }
         public DateTime U_RecommendationEndDate { get { return Get<DateTime>(); } set { Set(value); } }
+
+        /// <summary>Priority the Gantt's shortage view reads; not stored.</summary>
+        public int Priority { get; set; }
+
+        // The order as an MRP document header.
+        string IDocHeader.DocType
+        {
+            get { return "ManufacturingOrder"; }
+        }
+
+        string IDocHeader.Key
+        {
+            get { return DocEntry.ToString(); }
+        }
 
         // The time fields hold HHmm in an integer column; the order shows them as times of day.
         DateTime IManufacturingOrder.U_PlannedEndTime { get { return TimeField("U_PlannedEndTime"); } set { SetTimeField("U_PlannedEndTime", value); } }
