@@ -78,8 +78,8 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
         public DateTime U_RecommendationStartDate { get { return Get<DateTime>(); } set { Set(value); } }
         public DateTime U_RecommendationEndDate { get { return Get<DateTime>(); } set { Set(value); } }
 
-        /// <summary>Priority the Gantt's shortage view reads; not stored.</summary>
-        public int Priority { get; set; }
+        /// <summary>The priority (U_Priority) as the Gantt's shortage view reads it.</summary>
+        public int Priority { get { return U_Priority; } set { U_Priority = value; } }
 
         // The order as an MRP document header.
         string IDocHeader.DocType
