@@ -16,6 +16,7 @@ using CylaLia.Core.UI.Tools;
 using CylaLia.ProcessForce.API.Tools;
 using CylaLia.ProcessForce.API.Enumerators;
 using Memory = CylaLia.Core.DI.Tools.Memory;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events
 {

@@ -61,6 +61,12 @@ namespace CylaLia.ProcessForce.API.UI
             return OpenMasterDataForm("DORBEFEN_2", Technology.GetBomCode(string.Empty, itemCode, revision));
         }
 
+        /// <summary>Opens the technology screen of the bill of materials of the item's revision (its default revision when none is given).</summary>
+        public static Form OpenBillOfMaterialsTechnology(string itemCode, string revision)
+        {
+            return OpenMasterDataForm("DORBEFEN_81", Technology.GetBomCode(string.Empty, itemCode, revision));
+        }
+
         /// <summary>Opens the item details of the item.</summary>
         public static Form OpenItemDetails(string itemCode)
         {

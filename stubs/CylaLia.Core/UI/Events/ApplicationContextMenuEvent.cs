@@ -7,6 +7,9 @@ namespace CylaLia.Core.UI.Events
 {
     public abstract partial class ApplicationContextMenuEvent : ApplicationEventBase
     {
+        /// <summary>The form a handler keeps between the before and after phase of the same menu click.</summary>
+        protected Form mForm;
+
         protected ApplicationContextMenuEvent()
         {
         }

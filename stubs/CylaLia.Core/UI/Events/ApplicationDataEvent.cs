@@ -17,6 +17,11 @@ namespace CylaLia.Core.UI.Events
         /// <summary>The business object a Before phase builds from the form (of whatever type the handler's form shows).</summary>
         protected dynamic TemporaryUdo;
 
+        /// <summary>The form and business object a Before phase keeps for its After phase (the other handlers' names).</summary>
+        protected Form tempForm;
+
+        protected dynamic tempUdo;
+
         protected ApplicationDataEvent()
         {
         }

@@ -18,6 +18,19 @@ namespace CylaLia.Core.UI.Events
         /// <summary>The form's size and item layout as its XML gives them, for resizing.</summary>
         public FormResizeInfo formresizer;
 
+        /// <summary>The items whose changed value the handler checks when the user leaves them.</summary>
+        protected List<string> ItemsToValidate;
+
+        protected List<string> validatingControls;
+
+        protected List<string> controlsToValidate;
+
+        /// <summary>Restores the form's layout after the client resizes it.</summary>
+        protected FormRestoreAdjustHelper formRestoreAdjHelper;
+
+        /// <summary>Whether the handler has laid out its form for its first showing.</summary>
+        protected bool isFormResizedForInitialization;
+
         protected ApplicationItemEvent()
         {
         }

@@ -6,6 +6,13 @@ namespace CylaLia.Core.UI.Events
 {
     public abstract partial class ApplicationLayoutEvent : ApplicationEventBase
     {
+        /// <summary>The value handed back to the client (the print handlers set it by name).</summary>
+        protected bool BubbleEvent
+        {
+            get { return GetBubbleEvent(); }
+            set { SetBubbleEvent(value); }
+        }
+
         protected ApplicationLayoutEvent()
         {
         }

@@ -15,6 +15,7 @@ using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI;
 using CylaLia.Core.Misc;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
 {

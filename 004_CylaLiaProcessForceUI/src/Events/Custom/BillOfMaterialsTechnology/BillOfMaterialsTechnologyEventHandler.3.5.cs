@@ -13,6 +13,7 @@ using CylaLia.Core.Translations;
 using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.Enumerators;
 using CylaLia.Core.UI.Tools;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 {

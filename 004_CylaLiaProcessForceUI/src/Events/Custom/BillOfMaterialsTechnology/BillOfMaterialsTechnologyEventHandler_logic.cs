@@ -17,6 +17,7 @@ using System.Xml.Linq;
 using CylaLia.ProcessForce.API.Systems;
 using CylaLia.Core;
 using CylaLia.Core.Logging;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 {
     public partial class BillOfMaterialsTechnologyEventHandler:

@@ -20,6 +20,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DataSelector
     [EnableEvent("DORBEFEN_DataSelector")]
     internal class DataSelectorEventHandler : ApplicationItemEvent
     {
+        private List<int> selectedRows;
+
         public DataSelectorEventHandler()
         {
             selectedRows = new List<int>();

@@ -24,6 +24,7 @@ using CylaLia.Core.UI.Disposable.Form;
 using CylaLia.Core.UI.Disposable.Form.Item;
 using System.Data;
 using CylaLia.ProcessForce.API.Documents.ExpiryDateEvalTemplate;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ExpiryDateEvalTemplate
 { 

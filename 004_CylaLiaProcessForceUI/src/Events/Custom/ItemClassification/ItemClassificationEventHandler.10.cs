@@ -28,6 +28,7 @@ using CylaLia.ProcessForce.UI.Events.Helpers;
 using CylaLia.Core.Connection;
 using CylaLia.ProcessForce.API.Documents.ItemClassification;
 using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ItemClassification

@@ -14,6 +14,7 @@ using CylaLia.ProcessForce.API;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.UI.BatchTreacebility;
 using CylaLia.ProcessForce.API.Documents.ItemDetails;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
 {

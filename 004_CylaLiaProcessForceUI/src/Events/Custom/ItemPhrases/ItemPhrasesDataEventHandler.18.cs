@@ -8,6 +8,7 @@ using CylaLia.ProcessForce.API.Documents.ItemPhrase;
 using SAPbouiCOM;
 using System;
 using PostSharp.Patterns.Diagnostics;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPhrases
 {

@@ -7,6 +7,7 @@ using CylaLia.ProcessForce.API.Documents.LicencePlate;
 using CylaLia.ProcessForce.UI.Events.Helpers;
 using PostSharp.Patterns.Diagnostics;
 using SAPbouiCOM;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.LicesnePlate
 {

@@ -25,6 +25,7 @@ using CylaLia.Core.Connection;
 using CylaLia.ProcessForce.UI.Forms.Custom.DistributionRules;
 using CylaLia.ProcessForce.UI.Events.Custom.ReceiptFromProduction.EventHandlers;
 using CylaLia.Core.ValueTable;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
     partial class ManufacturingOrderEventHandler : ApplicationItemEvent

@@ -12,6 +12,7 @@ using CylaLia.ProcessForce.API.UI.Tools;
 using CylaLia.ProcessForce.Tools;
 using CylaLia.ProcessForce.UI.Events.Custom.SelectDistributionRule;
 using SAPbouiCOM;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {

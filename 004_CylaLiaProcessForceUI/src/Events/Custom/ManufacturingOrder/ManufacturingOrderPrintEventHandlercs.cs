@@ -12,6 +12,7 @@ using CylaLia.ProcessForce.UI.Events.Helpers;
 using CylaLia.Core.UI.Attributes.Extension;
 using CylaLia.Core.UI.CrystalReports;
 using CylaLia.ProcessForce.API.Documents.ManufacturingOrder;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 
 

@@ -17,6 +17,7 @@ using CylaLia.Core.Translations;
 using System.Reflection;
 using CylaLia.Core.DI.Database;
 using CylaLia.Core.UI.Tools.DataSelector;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PrintLabelDefinition
 {

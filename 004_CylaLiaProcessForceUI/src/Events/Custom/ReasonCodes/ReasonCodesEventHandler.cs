@@ -3,6 +3,7 @@ using CylaLia.ProcessForce.API.Core;
 using CylaLia.Core.UI.Attributes;
 using CylaLia.ProcessForce.API.Documents.ReasonCode;
 using SAPbouiCOM;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ReasonCodes
 {

@@ -7,6 +7,7 @@ using CylaLia.ProcessForce.API.Documents.ResourceProperty;
 using PostSharp.Patterns.Diagnostics;
 using CylaLia.Core.DI.Database;
 using CylaLia.Core.Translations;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
 {

@@ -9,6 +9,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SelectDistributionRule
     using CylaLia.Core.UI.Forms;
     using CylaLia.ProcessForce.API.Core;
     using SAPbouiCOM;
+    using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
     /// <summary>
     /// UDO event handler.

@@ -25,6 +25,7 @@ using ButtonColumn = SAPbouiCOM.ButtonColumn;
 using Column = SAPbouiCOM.Column;
 using Matrix = SAPbouiCOM.Matrix;
 using Translation = CylaLia.Core.Translations.Translation;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.WorkRegistration
 {

@@ -24,6 +24,7 @@ using CylaLia.ProcessForce.Tools.MORSelector;
 using CylaLia.ProcessForce.UI.Events.Custom.CloseManufacturingOrdersSelectionCriteria;
 using SAPbobsCOM;
 using SAPbouiCOM;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.CloseManufacturingOrders
 {

@@ -20,6 +20,7 @@ using PostSharp.Patterns.Diagnostics;
 using SAPbouiCOM;
 using CylaLia.ProcessForce.Database;
 using CylaLia.Core.DI.Database;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.MORScheduleResults
 {

@@ -5,6 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Documents.MetalsheetHeader;
 using CylaLia.ProcessForce.API.UI.Tools;
 using SAPbouiCOM;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.PrintLabelDefinition
 {

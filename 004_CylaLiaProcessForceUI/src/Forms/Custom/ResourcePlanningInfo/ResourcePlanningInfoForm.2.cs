@@ -10,6 +10,7 @@ using SAPbouiCOM;
 using CylaLia.Core;
 using CylaLia.Core.DI;
 using CylaLia.Core.DI.Tools;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.ResourcePlanningInfo
 {

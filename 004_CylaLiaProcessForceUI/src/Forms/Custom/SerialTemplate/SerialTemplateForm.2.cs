@@ -6,6 +6,7 @@ using CylaLia.ProcessForce.API.Documents.SerialTemplate;
 using CylaLia.ProcessForce.API.UI.Tools;
 using SAPbouiCOM;
 using SAPbouiCOM.Framework;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.SerialTemplate
 {

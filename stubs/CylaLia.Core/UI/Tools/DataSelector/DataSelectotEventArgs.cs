@@ -49,6 +49,13 @@ namespace CylaLia.Core.UI.Tools.DataSelector
         /// <summary>The chosen rows: row number, then column name and value.</summary>
         public SortedList<int, Dictionary<string, object>> Values { get; set; }
 
-        public int rowsCount => Values == null ? 0 : Values.Count;
+        private int? rowsCountSet;
+
+        /// <summary>The number of rows the selector listed when it opened (as set), else the number chosen.</summary>
+        public int rowsCount
+        {
+            get { return rowsCountSet ?? (Values == null ? 0 : Values.Count); }
+            set { rowsCountSet = value; }
+        }
     }
 }

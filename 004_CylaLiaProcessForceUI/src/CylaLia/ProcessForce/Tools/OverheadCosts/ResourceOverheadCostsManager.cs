@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Form = SAPbouiCOM.Form;
 using UIUDOBean = CylaLia.ProcessForce.API.Core.UIUDOBean;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.Tools.OverheadCosts
 {

@@ -6,6 +6,7 @@ using CylaLia.ProcessForce.API.Tables;
 using PostSharp.Patterns.Diagnostics;
 using SAPbouiCOM;
 using System;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
 {

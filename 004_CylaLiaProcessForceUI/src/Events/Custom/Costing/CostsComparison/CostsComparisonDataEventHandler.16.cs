@@ -7,6 +7,7 @@ using CylaLia.ProcessForce.API.Documents.Costing.CostsComparison;
 using SAPbouiCOM;
 using System;
 using Form = SAPbouiCOM.Form;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
 {

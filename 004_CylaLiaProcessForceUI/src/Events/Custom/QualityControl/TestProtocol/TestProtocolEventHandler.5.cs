@@ -17,6 +17,7 @@ using CylaLia.Core.ProcessForce;
 using CylaLia.ProcessForce.UI;
 using CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocol;
 using System.Linq;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
 {

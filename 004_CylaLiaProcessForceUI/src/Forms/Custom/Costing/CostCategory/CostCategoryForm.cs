@@ -9,6 +9,7 @@ using CylaLia.ProcessForce.API.Documents.Costing.CostCategory;
 using CylaLia.ProcessForce.API.UI.Tools;
 using CylaLia.ProcessForce.UI.Events.Custom.Costing.CostCategory;
 using SAPbouiCOM;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.Costing.CostCategory
 {

@@ -8,6 +8,7 @@ using CylaLia.Core.Mtx.Helpers;
 using CylaLia.ProcessForce.UI.Mtx.Resizing;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Documents.Costing.CostsComparison;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.Costing.CostsComparison
 {

@@ -8,6 +8,7 @@ using CylaLia.Core.UI.Forms;
 using CylaLia.Core.UI.Resizing;
 using CylaLia.ProcessForce.API;
 using CylaLia.ProcessForce.UI.Tools;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.Costing.ResourceCosting
 {

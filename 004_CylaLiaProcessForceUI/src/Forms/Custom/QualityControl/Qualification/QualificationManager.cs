@@ -2,6 +2,7 @@ using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Documents.QualityControl.Qualification;
 using System;
 using System.Collections.Generic;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.Qualification
 {

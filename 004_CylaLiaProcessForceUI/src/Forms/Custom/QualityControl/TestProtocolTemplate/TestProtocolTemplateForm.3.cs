@@ -10,6 +10,7 @@ using CylaLia.ProcessForce.API.UI.Tools;
 using SAPbouiCOM;
 using Application = SAPbouiCOM.Application;
 using Resizing = CylaLia.Core.UI.Resizing;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.TestProtocolTemplate
 {

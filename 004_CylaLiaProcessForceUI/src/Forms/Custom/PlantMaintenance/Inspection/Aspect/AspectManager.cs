@@ -9,6 +9,7 @@ using CylaLia.ProcessForce.API.Documents.PlantMaintenance.Inspection.Aspect;
 using CylaLia.ProcessForce.API.Enumerators;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.Core.DI.Tools;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.Inspection.Aspect
 {
