@@ -6,7 +6,7 @@ using CylaLia.ProcessForce.API.Enumerators;
 namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
 {
     /// <summary>Manufacturing order (UDO DORBEFEN_ManufacOrd, header DORBEFEN_OMOR).</summary>
-    public interface IManufacturingOrder : IUDOBean
+    public partial interface IManufacturingOrder : IUDOBean
     {
         string Token { get; }
         UDFItems UDFItems { get; }
