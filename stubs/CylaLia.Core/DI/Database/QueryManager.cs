@@ -19,6 +19,8 @@ namespace CylaLia.Core.DI.Database
 
         public CTRecordset Execute(string token = "")
         {
+            if (parameters.Count > 0)
+                return ExecuteWithParameters(token);
             var rs = new CTRecordset(token);
             rs.DoQuery(CommandText);
             return rs;
