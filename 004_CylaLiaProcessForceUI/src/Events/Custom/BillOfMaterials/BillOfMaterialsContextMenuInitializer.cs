@@ -15,6 +15,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
     [EnableEvent("DORBEFEN_OBOMCode")]
     internal class BillOfMaterialsContextMenuInitializer : ApplicationRightClickEvent
     {
+        private ContextMenuManager _contextMenuManager;
         /// <summary>
         /// Menu IDs used both to register the substitutes submenu and to attach its children to it.
         /// </summary>

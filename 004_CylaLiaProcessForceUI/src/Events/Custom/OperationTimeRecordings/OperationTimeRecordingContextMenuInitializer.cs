@@ -16,6 +16,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
     [EnableEvent("DORBEFEN_OperTimeRec")]
     internal class OperationTimeRecordingContextMenuInitializer : ApplicationRightClickEvent
     {
+        private ContextMenuManager _contextMenuManager;
 
         public OperationTimeRecordingContextMenuInitializer()
             : base()

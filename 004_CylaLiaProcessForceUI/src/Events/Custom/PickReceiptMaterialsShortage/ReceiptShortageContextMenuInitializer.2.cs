@@ -17,6 +17,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptMaterialsShortage
     [EnableEvent("DORBEFEN_ReceiptShortage")]
     class ReceiptShortageContextMenuInitializer : ApplicationRightClickEvent
     {
+        private ContextMenuManager _contextMenuManager;
         private const string formType = "DORBEFEN_ReceiptShortage";
         /// <summary>
         /// Key shared with the menu click handler, which reads the stored row back under the same

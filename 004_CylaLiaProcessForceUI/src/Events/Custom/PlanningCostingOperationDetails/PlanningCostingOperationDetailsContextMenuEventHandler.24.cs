@@ -29,6 +29,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlanningCostingOperationDetails
     [EnableEvent("DORBEFEN_PLCOPERDTLS")]
     public partial class PlanningCostingOperationDetailsContextMenuInitializer : ApplicationRightClickEvent
     {
+        private ContextMenuManager _contextMenuManager;
         public PlanningCostingOperationDetailsContextMenuInitializer() : base()
         {
             // A single manager instance serves every right-click on this form type.

@@ -7,6 +7,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
     [EnableEvent("DORBEFEN_Routing")]
     internal partial class RoutingContextMenuInitializer : ApplicationRightClickEvent
     {
+        private ContextMenuManager _contextMenuManager;
         /// <summary>
         /// Registers two right-click entries on the routing form: a static duplicate entry and a
         /// per-row entry for operation relations on the operations matrix.

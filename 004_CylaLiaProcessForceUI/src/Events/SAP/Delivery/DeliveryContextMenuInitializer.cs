@@ -14,6 +14,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.Delivery
     [EnableEvent("140")]
     internal partial class DeliveryContextMenuInitializer : ApplicationRightClickEvent
     {
+        private ContextMenuManager _contextMenuManager;
         /// <summary>
         /// The vehicle inspection entry is added at position 0 and shown only when
         /// VehicalInspectionGuard returns true.

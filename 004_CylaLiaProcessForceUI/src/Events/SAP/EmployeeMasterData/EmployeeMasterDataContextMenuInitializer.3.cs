@@ -15,6 +15,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.EmployeeMasterData
     [EnableEvent("60100")]
     class EmployeeMasterDataContextMenuInitializer : ApplicationRightClickEvent
     {
+        private CylaLia.ProcessForce.UI.Events.Helpers.ContextMenu.ContextMenuManager _contextMenuManager;
         public EmployeeMasterDataContextMenuInitializer()
         {
             // "EmpCal" goes in position 1 and "EmpCalVw" in position 2. Both use IsEnabled, so

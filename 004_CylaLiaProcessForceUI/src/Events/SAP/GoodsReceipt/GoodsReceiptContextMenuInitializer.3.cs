@@ -18,6 +18,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GoodsReceipt {
 
   [EnableEvent("721")]
   partial class GoodsReceiptContextMenuInitializer : ApplicationRightClickEvent {
+      private ContextMenuManager _contextMenuManager;
     /// <summary>
     /// Registers both quality-control entries under the add-new group; HasData always offers
     /// creation, while the open entry shows only when a test already exists for the line.

@@ -15,6 +15,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GoodsReceiptPo
     [EnableEvent("143")]
     class GoodsReceiptPoContextMenuInitializer : ApplicationRightClickEvent
     {
+        private ContextMenuManager _contextMenuManager;
         public GoodsReceiptPoContextMenuInitializer()
         {
             _contextMenuManager = new ContextMenuManager(false);

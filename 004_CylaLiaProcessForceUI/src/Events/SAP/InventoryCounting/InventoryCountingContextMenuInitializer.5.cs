@@ -15,6 +15,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.InventoryCounting
     [EnableEvent("1474000001")]
     class InventoryCountingContextMenuInitializer : ApplicationRightClickEvent
     {
+        private ContextMenuManager _contextMenuManager;
         public InventoryCountingContextMenuInitializer() : base()
         {
             _contextMenuManager = new ContextMenuManager(false);

@@ -14,6 +14,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.InventoryPosting
     [EnableEvent("1474000006")]
     class InventoryPostingContextMenuInitializer : ApplicationRightClickEvent
     {
+        private ContextMenuManager _contextMenuManager;
         public InventoryPostingContextMenuInitializer()
             : base()
         {

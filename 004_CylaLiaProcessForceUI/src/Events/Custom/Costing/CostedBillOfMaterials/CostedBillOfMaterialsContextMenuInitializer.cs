@@ -21,6 +21,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterials
     [EnableEvent("DORBEFEN_CstdBlMts")]
     class CostedBillOfMaterialsContextMenuInitializer : ApplicationRightClickEvent
     {
+        private ContextMenuManager _contextMenuManager;
         public CostedBillOfMaterialsContextMenuInitializer()
         {
             // The entry is placed at the top level of the context menu, at position 1, rather than

@@ -14,6 +14,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Batches
     [EnableEvent("DORBEFEN_POrdBtchSel")]
     class PickOrderBatchSelectorContextMenuInitializer : ApplicationRightClickEvent
     {
+        private Helpers.ContextMenu.ContextMenuManager _contextMenuManager;
         public PickOrderBatchSelectorContextMenuInitializer()
         {
 

@@ -18,6 +18,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptSelectors.BinAllocati
     [EnableEvent("CT_BinAllocReceipt")]
     class PRBinAllocCtxMenuInit : ApplicationRightClickEvent
     {
+        private ContextMenuManager _contextMenuManager;
 
         public PRBinAllocCtxMenuInit() : base()
         {

@@ -9,6 +9,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
     [global::CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_TempCheck")]
     class TemplateCheckpointContextMenuInitializer : global::CylaLia.Core.UI.Events.ApplicationRightClickEvent
     {
+        private ContextMenuManager _contextMenuManager;
         public TemplateCheckpointContextMenuInitializer()
             : base()
         {

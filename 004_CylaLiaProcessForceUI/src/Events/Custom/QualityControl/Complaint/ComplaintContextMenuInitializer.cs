@@ -15,6 +15,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
     [EnableEvent("DORBEFEN_Complaint")]
     partial class ComplaintContextMenuInitializer : ApplicationRightClickEvent
     {
+        private ContextMenuManager _contextMenuManager;
         /// <summary>
         /// Shared by every complaint form. Holds the batch grid row last right-clicked, so a second
         /// open complaint form overwrites the row of the first; -1 until the batch grid has been

@@ -12,6 +12,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
     [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_QCTest")]
     class QualityControlTestContextMenuInitializer : CylaLia.Core.UI.Events.ApplicationRightClickEvent
     {
+        private ContextMenuManager _contextMenuManager;
         public QualityControlTestContextMenuInitializer()
         {
             _contextMenuManager = new ContextMenuManager(false);

@@ -18,6 +18,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
     [EnableEvent("DORBEFEN_QCPool")]
     partial class QualityControlTestPoolContextMenuInitializer : ApplicationRightClickEvent
     {
+        private CylaLia.ProcessForce.UI.Events.Helpers.ContextMenu.ContextMenuManager _contextMenuManager;
         public QualityControlTestPoolContextMenuInitializer() : base()
         {
             // Menu items are added with the form check on, so they show only for the right form

@@ -14,6 +14,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
     internal class QualityPlanContextMenuInitializer : ApplicationRightClickEvent
 
     {
+        private ContextMenuManager _contextMenuManager;
         public QualityPlanContextMenuInitializer()
 
         {
