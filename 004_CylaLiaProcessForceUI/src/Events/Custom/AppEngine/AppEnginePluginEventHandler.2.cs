@@ -13,6 +13,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AppEngine
     [EnableEvent("CT_AEPlugin")]
     public class AppEnginePluginEventHandler : ApplicationItemEvent
     {
+        private Form form;
+
         public AppEnginePluginEventHandler() : base()
         {
             // The layout definition is located relative to the process's current directory, not

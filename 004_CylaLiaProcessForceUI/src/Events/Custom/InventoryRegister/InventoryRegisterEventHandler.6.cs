@@ -12,6 +12,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.InventoryRegister
     [EnableEvent("DORBEFEN_InvReg")]
     internal class InventoryRegisterEventHandler : ApplicationItemEvent
     {
+        private RectangleResizer resizer;
+        private bool isInitResizing;
+
         public InventoryRegisterEventHandler()
         {
             isInitResizing = true;
