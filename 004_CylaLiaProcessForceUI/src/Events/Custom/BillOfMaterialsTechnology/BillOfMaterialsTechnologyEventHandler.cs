@@ -11,6 +11,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
     [EnableEvent("DORBEFEN_OBOMTech")]
     public partial class BillOfMaterialsTechnologyEventHandler : ApplicationItemEvent
     {
+        private List<ItemResizeInfo> resizeinformation;
         #region Constructor
 
         public BillOfMaterialsTechnologyEventHandler()

@@ -11,6 +11,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CostCategory
     [EnableEvent(CostCategoryEventHandler.FormUID)]
     internal class CostCategoryEventHandler : ApplicationItemEvent
     {
+        private SAPbouiCOM.Form oForm;
+
         internal const string FormUID = "CT_PC_OCCT";
         private const string FormAddButtonUID = "4";
 

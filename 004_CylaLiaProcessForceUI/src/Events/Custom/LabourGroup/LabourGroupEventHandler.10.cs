@@ -10,6 +10,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.LabourGroup
     [EnableEvent("CT_PC_OLGR")]
     class LabourGroupEventHandler : ApplicationItemEvent
     {
+        private SAPbouiCOM.Form oForm;
+
         public override void OnFormLoadBefore(string FormUID, ref PItemEvent itemEvent)
         {
             try

@@ -20,6 +20,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
 
     internal partial class MORScheduleResultsEventHandler : ApplicationItemEvent
     {
+        private List<int> highLightedRows;
+        private bool selectAll;
+
         public override void OnClickBefore(string FormUID, ref PItemEvent itemEvent)
         {
             // Row highlights are cleared on any click before it is handled, so a click anywhere on

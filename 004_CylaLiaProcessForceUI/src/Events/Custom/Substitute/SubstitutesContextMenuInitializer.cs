@@ -17,6 +17,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
     [EnableEvent("DORBEFEN_Substitute")]
     class SubstitutesContextMenuInitializer : ApplicationRightClickEvent
     {
+        private ContextMenuManager contextMenuManager;
         #region Variables
         /// <summary>
         /// Keyed by form UniqueID so each open substitute form keeps only its latest chosen row;

@@ -13,6 +13,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSelectorSelectionCriteria.Ser
 
     class SeriesChooserEventHandler : ApplicationItemEvent
     {
+        private DataTable _dataTable;
+        private Form _parentForm;
+
         public override void OnClickAfter(string FormUID, ref PItemEvent itemEvent)
         {
             // Only the confirm button (item "1") copies the ticked rows; clicks on any other item

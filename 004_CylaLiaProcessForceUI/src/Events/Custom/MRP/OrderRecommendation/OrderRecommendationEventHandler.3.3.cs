@@ -14,6 +14,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
 {
     partial class OrderRecommendationEventHandler : ApplicationItemEvent
     {
+        // Set as the constructor of the class's other copy sets it.
+        private bool guardIfAlreadyCheckingTheCell = true;
+
         public override void OnValidateBefore(string FormUID, ref PItemEvent itemEvent)
         {
             if (itemEvent.ItemUID == "3" && itemEvent.ColUID == "DueTime" && guardIfAlreadyCheckingTheCell)
