@@ -12,6 +12,8 @@ namespace CylaLia.ProcessForce.Tools.DataTransferers
 {
     partial class OrderRecommendationDataTransferer
     {
+        SAPbouiCOM.DataTable destination;
+
         /// <summary>
         /// Adds one column per returned field to destination and returns the same list, so callers
         /// know which columns were added.
