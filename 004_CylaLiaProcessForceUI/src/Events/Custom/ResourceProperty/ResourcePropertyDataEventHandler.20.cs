@@ -15,6 +15,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
     [EnableEvent("DORBEFEN_ResourceProp")]
     partial class ResourcePropertyDataEventHandler : ApplicationDataEvent
     {
+        private IResourceProperty resourcePropUdo;
+
         public ResourcePropertyDataEventHandler()
         {
 
