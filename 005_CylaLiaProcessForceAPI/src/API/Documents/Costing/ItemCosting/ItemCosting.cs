@@ -1,0 +1,262 @@
+using CylaLia.ProcessForce.API.Core;
+
+namespace CylaLia.ProcessForce.API.Documents.Costing.ItemCosting
+{
+    [UDOObject(ObjectTypes.ItemCosting, ObjectTypes.ctItemCosting, ObjectTypes.pf_ItemCosting)]
+    public class ItemCosting : UDOBean, IItemCosting
+    {
+        private readonly ItemCostingCostingDetails costingDetails;
+        private readonly ItemCostingCoproducts coproducts;
+        private readonly ItemCostingScrap scrap;
+        private readonly ItemCostingRolledCostPrecision rolledCostPrecision;
+        private readonly ItemCostingOverheadCosts overheadCosts;
+        private readonly ItemCostingCostedBomLines costedBomLines;
+
+        public ItemCosting(string token) : base(token)
+        {
+            costingDetails = RegisterChild(new ItemCostingCostingDetails(this), "CostingDetails");
+            coproducts = RegisterChild(new ItemCostingCoproducts(this), "Coproducts");
+            scrap = RegisterChild(new ItemCostingScrap(this), "Scrap");
+            rolledCostPrecision = RegisterChild(new ItemCostingRolledCostPrecision(this), "RolledCostPrecision");
+            overheadCosts = RegisterChild(new ItemCostingOverheadCosts(this), "OverheadCosts");
+            costedBomLines = RegisterChild(new ItemCostingCostedBomLines(this), "CostedBomLines");
+        }
+
+        public override string UDOCode
+        {
+            get { return "DORBEFEN_OITC"; }
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_OITC"; }
+        }
+
+        public string Code { get { return Get<string>(); } set { Set(value); } }
+        public string Name { get { return Get<string>(); } set { Set(value); } }
+        public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_RevCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_CostCategoryCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_Sorting { get { return Get<string>(); } set { Set(value); } }
+        public double U_OptCostBatchSize { get { return Get<double>(); } set { Set(value); } }
+        public string U_SavedCostedBomConf { get { return Get<string>(); } set { Set(value); } }
+
+        public IItemCostingCostingDetails CostingDetails { get { return costingDetails; } }
+        public IItemCostingCoproducts Coproducts { get { return coproducts; } }
+        public IItemCostingScrap Scrap { get { return scrap; } }
+        public IItemCostingRolledCostPrecision RolledCostPrecision { get { return rolledCostPrecision; } }
+        public IItemCostingOverheadCosts OverheadCosts { get { return overheadCosts; } }
+        public IItemCostingCostedBomLines CostedBomLines { get { return costedBomLines; } }
+    }
+
+    public class ItemCostingCostingDetails : ChildBeans<IItemCostingCostingDetails>, IItemCostingCostingDetails
+    {
+        public ItemCostingCostingDetails(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_ITC1"; }
+        }
+
+        public string U_Use { get { return Get<string>(); } set { Set(value); } }
+        public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_Type { get { return Get<string>(); } set { Set(value); } }
+        public string U_PriceList { get { return Get<string>(); } set { Set(value); } }
+        public double U_WhenZero { get { return Get<double>(); } set { Set(value); } }
+        public double U_ItemCost { get { return Get<double>(); } set { Set(value); } }
+        public double U_FixOH { get { return Get<double>(); } set { Set(value); } }
+        public double U_FixOHPrct { get { return Get<double>(); } set { Set(value); } }
+        public double U_FixOHPrctCost { get { return Get<double>(); } set { Set(value); } }
+        public double U_FixOHOther { get { return Get<double>(); } set { Set(value); } }
+        public double U_FixOHSubTotal { get { return Get<double>(); } set { Set(value); } }
+        public double U_VarOH { get { return Get<double>(); } set { Set(value); } }
+        public double U_VarOHPrct { get { return Get<double>(); } set { Set(value); } }
+        public double U_VarOHPrctCost { get { return Get<double>(); } set { Set(value); } }
+        public double U_VarOHOther { get { return Get<double>(); } set { Set(value); } }
+        public double U_VarOHSubTotal { get { return Get<double>(); } set { Set(value); } }
+        public double U_Total { get { return Get<double>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public class ItemCostingCoproducts : ChildBeans<IItemCostingCoproducts>, IItemCostingCoproducts
+    {
+        public ItemCostingCoproducts(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_ITC2"; }
+        }
+
+        public string U_Use { get { return Get<string>(); } set { Set(value); } }
+        public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
+        public int U_SequenceNo { get { return Get<int>(); } set { Set(value); } }
+        public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_Type { get { return Get<string>(); } set { Set(value); } }
+        public string U_PriceList { get { return Get<string>(); } set { Set(value); } }
+        public double U_WhenZero { get { return Get<double>(); } set { Set(value); } }
+        public double U_ItemCost { get { return Get<double>(); } set { Set(value); } }
+        public double U_ItemCostPrct { get { return Get<double>(); } set { Set(value); } }
+        public double U_ItemCostPrctValue { get { return Get<double>(); } set { Set(value); } }
+        public double U_RscCost { get { return Get<double>(); } set { Set(value); } }
+        public double U_RscCostPrct { get { return Get<double>(); } set { Set(value); } }
+        public double U_RscCostPrctValue { get { return Get<double>(); } set { Set(value); } }
+        public double U_FixOH { get { return Get<double>(); } set { Set(value); } }
+        public double U_FixOHPrct { get { return Get<double>(); } set { Set(value); } }
+        public double U_FixOHPrctValue { get { return Get<double>(); } set { Set(value); } }
+        public double U_VarOH { get { return Get<double>(); } set { Set(value); } }
+        public double U_VarOHPrct { get { return Get<double>(); } set { Set(value); } }
+        public double U_VarOHPrctValue { get { return Get<double>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public class ItemCostingScrap : ChildBeans<IItemCostingScrap>, IItemCostingScrap
+    {
+        public ItemCostingScrap(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_ITC3"; }
+        }
+
+        public string U_Use { get { return Get<string>(); } set { Set(value); } }
+        public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
+        public int U_SequenceNo { get { return Get<int>(); } set { Set(value); } }
+        public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_Type { get { return Get<string>(); } set { Set(value); } }
+        public string U_PriceList { get { return Get<string>(); } set { Set(value); } }
+        public double U_WhenZero { get { return Get<double>(); } set { Set(value); } }
+        public double U_ItemCost { get { return Get<double>(); } set { Set(value); } }
+        public double U_ItemCostPrct { get { return Get<double>(); } set { Set(value); } }
+        public double U_ItemCostPrctValue { get { return Get<double>(); } set { Set(value); } }
+        public double U_RscCost { get { return Get<double>(); } set { Set(value); } }
+        public double U_RscCostPrct { get { return Get<double>(); } set { Set(value); } }
+        public double U_RscCostPrctValue { get { return Get<double>(); } set { Set(value); } }
+        public double U_FixOH { get { return Get<double>(); } set { Set(value); } }
+        public double U_FixOHPrct { get { return Get<double>(); } set { Set(value); } }
+        public double U_FixOHPrctValue { get { return Get<double>(); } set { Set(value); } }
+        public double U_VarOH { get { return Get<double>(); } set { Set(value); } }
+        public double U_VarOHPrct { get { return Get<double>(); } set { Set(value); } }
+        public double U_VarOHPrctValue { get { return Get<double>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public class ItemCostingRolledCostPrecision : ChildBeans<IItemCostingRolledCostPrecision>, IItemCostingRolledCostPrecision
+    {
+        public ItemCostingRolledCostPrecision(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_ITC5"; }
+        }
+
+        public string U_Use { get { return Get<string>(); } set { Set(value); } }
+        public string U_RtgCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_ATLMaterial { get { return Get<string>(); } set { Set(value); } }
+        public string U_ATLResources { get { return Get<string>(); } set { Set(value); } }
+        public string U_ATLFixOH { get { return Get<string>(); } set { Set(value); } }
+        public string U_ATLVarOH { get { return Get<string>(); } set { Set(value); } }
+        public string U_ATLTotal { get { return Get<string>(); } set { Set(value); } }
+        public string U_LLMaterial { get { return Get<string>(); } set { Set(value); } }
+        public string U_LLResources { get { return Get<string>(); } set { Set(value); } }
+        public string U_LLFixOH { get { return Get<string>(); } set { Set(value); } }
+        public string U_LLVarOH { get { return Get<string>(); } set { Set(value); } }
+        public string U_LLTotal { get { return Get<string>(); } set { Set(value); } }
+        public string U_CAMaterial { get { return Get<string>(); } set { Set(value); } }
+        public string U_CAResources { get { return Get<string>(); } set { Set(value); } }
+        public string U_CAFixOH { get { return Get<string>(); } set { Set(value); } }
+        public string U_CAVarOH { get { return Get<string>(); } set { Set(value); } }
+        public string U_CATotal { get { return Get<string>(); } set { Set(value); } }
+        public string U_TCMaterial { get { return Get<string>(); } set { Set(value); } }
+        public string U_TCResources { get { return Get<string>(); } set { Set(value); } }
+        public string U_TCFixOH { get { return Get<string>(); } set { Set(value); } }
+        public string U_TCVarOH { get { return Get<string>(); } set { Set(value); } }
+        public string U_TCTotal { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public class ItemCostingOverheadCosts : ChildBeans<IItemCostingOverheadCosts>, IItemCostingOverheadCosts
+    {
+        public ItemCostingOverheadCosts(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_ITC6"; }
+        }
+
+        public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_OverheadTypeCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_OverheadTypeName { get { return Get<string>(); } set { Set(value); } }
+        public OverheadType U_OverheadType { get { return Get<OverheadType>(); } set { Set(value); } }
+        public OverheadSubtype U_OverheadSubtype { get { return Get<OverheadSubtype>(); } set { Set(value); } }
+        public double U_Value { get { return Get<double>(); } set { Set(value); } }
+    }
+
+    public class ItemCostingCostedBomLines : ChildBeans<IItemCostingCostedBomLines>, IItemCostingCostedBomLines
+    {
+        public ItemCostingCostedBomLines(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_ITC7"; }
+        }
+
+        public int U_LineLevel { get { return Get<int>(); } set { Set(value); } }
+        public string U_LineType { get { return Get<string>(); } set { Set(value); } }
+        public string U_Guid { get { return Get<string>(); } set { Set(value); } }
+        public string U_ParentGuid { get { return Get<string>(); } set { Set(value); } }
+        public string U_ParentBomGuid { get { return Get<string>(); } set { Set(value); } }
+        public string U_BomCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_ParentBomCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_BomItemType { get { return Get<string>(); } set { Set(value); } }
+        public string U_BomLineNo { get { return Get<string>(); } set { Set(value); } }
+        public string U_RtgLineNo { get { return Get<string>(); } set { Set(value); } }
+        public string U_OprLineNo { get { return Get<string>(); } set { Set(value); } }
+        public string U_SequenceNo { get { return Get<string>(); } set { Set(value); } }
+        public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_RtgCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_OprCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_RscCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_RevCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
+        public double U_QuantityEx { get { return Get<double>(); } set { Set(value); } }
+        public string U_InventoryUoM { get { return Get<string>(); } set { Set(value); } }
+        public string U_RscTime { get { return Get<string>(); } set { Set(value); } }
+        public string U_RscTimeInSec { get { return Get<string>(); } set { Set(value); } }
+        public double U_RscTimeQty { get { return Get<double>(); } set { Set(value); } }
+        public string U_RscTimeRate { get { return Get<string>(); } set { Set(value); } }
+        public string U_CostingType { get { return Get<string>(); } set { Set(value); } }
+        public string U_CostingPriceListId { get { return Get<string>(); } set { Set(value); } }
+        public double U_ATLMaterialEx { get { return Get<double>(); } set { Set(value); } }
+        public double U_ATLResourcesEx { get { return Get<double>(); } set { Set(value); } }
+        public double U_ATLFixOHEx { get { return Get<double>(); } set { Set(value); } }
+        public double U_ATLVarOHEx { get { return Get<double>(); } set { Set(value); } }
+        public double U_ATLTotalEx { get { return Get<double>(); } set { Set(value); } }
+        public double U_LLMaterialEx { get { return Get<double>(); } set { Set(value); } }
+        public double U_LLResourcesEx { get { return Get<double>(); } set { Set(value); } }
+        public double U_LLFixOHEx { get { return Get<double>(); } set { Set(value); } }
+        public double U_LLVarOHEx { get { return Get<double>(); } set { Set(value); } }
+        public double U_LLTotalEx { get { return Get<double>(); } set { Set(value); } }
+        public double U_CAMaterialEx { get { return Get<double>(); } set { Set(value); } }
+        public double U_CAResourcesEx { get { return Get<double>(); } set { Set(value); } }
+        public double U_CAFixOHEx { get { return Get<double>(); } set { Set(value); } }
+        public double U_CAVarOHEx { get { return Get<double>(); } set { Set(value); } }
+        public double U_CATotalEx { get { return Get<double>(); } set { Set(value); } }
+        public double U_TCMaterialEx { get { return Get<double>(); } set { Set(value); } }
+        public double U_TCResourcesEx { get { return Get<double>(); } set { Set(value); } }
+        public double U_TCFixOHEx { get { return Get<double>(); } set { Set(value); } }
+        public double U_TCVarOHEx { get { return Get<double>(); } set { Set(value); } }
+        public double U_TCTotalEx { get { return Get<double>(); } set { Set(value); } }
+    }
+}
