@@ -1,0 +1,344 @@
+using System;
+using System.Collections.Generic;
+using CylaLia.Core.Connection;
+using CylaLia.Core.DI.Tools;
+using CylaLia.ProcessForce.API.Core;
+
+namespace CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlTest2
+{
+    [UDOObject(ObjectTypes.QualityControlTest, ObjectTypes.DORBEFEN_QCTest, ObjectTypes.DORBEFEN_QCTest2)]
+    public class QualityControlTest2 : QualityControlUDOBean, IQualityControlTest2
+    {
+        private readonly QualityControlTest2TestResults testResults;
+        private readonly QualityControlTest2Batches batches;
+        private readonly QualityControlTest2SerialNumbers serialNumbers;
+        private readonly QualityControlTest2Defects defects;
+        private readonly QualityControlTest2Resources resources;
+        private readonly QualityControlTest2Items items;
+        private readonly QualityControlTest2Attachments attachments;
+        private readonly QualityControlTest2ItemProperties itemProperties;
+
+        public QualityControlTest2(string token) : base(token)
+        {
+            testResults = RegisterChild(new QualityControlTest2TestResults(this), "TestResults");
+            batches = RegisterChild(new QualityControlTest2Batches(this), "Batches");
+            serialNumbers = RegisterChild(new QualityControlTest2SerialNumbers(this), "SerialNumbers");
+            defects = RegisterChild(new QualityControlTest2Defects(this), "Defects");
+            resources = RegisterChild(new QualityControlTest2Resources(this), "Resources");
+            items = RegisterChild(new QualityControlTest2Items(this), "Items");
+            attachments = RegisterChild(new QualityControlTest2Attachments(this), "Attachments");
+            itemProperties = RegisterChild(new QualityControlTest2ItemProperties(this), "ItemProperties");
+        }
+
+        public override string UDOCode
+        {
+            get { return "DORBEFEN_QCTest"; }
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_OQCT"; }
+        }
+
+        public override string KeyName
+        {
+            get { return "DocEntry"; }
+        }
+
+        public int DocEntry { get { return Get<int>(); } set { Set(value); } }
+        public int DocNum { get { return Get<int>(); } set { Set(value); } }
+        public int Series { get { return Get<int>(); } set { Set(value); } }
+        public string U_TestProtocolNo { get { return Get<string>(); } set { Set(value); } }
+        public int U_QcTestNo { get { return Get<int>(); } set { Set(value); } }
+        public string U_Description { get { return Get<string>(); } set { Set(value); } }
+        public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_ItemName { get { return Get<string>(); } set { Set(value); } }
+        public string U_ItemUoM { get { return Get<string>(); } set { Set(value); } }
+        public string U_RevCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_BinCode { get { return Get<string>(); } set { Set(value); } }
+        public int U_ComplaintNo { get { return Get<int>(); } set { Set(value); } }
+        public string U_PrjCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_InsCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_ElectronicSign { get { return Get<string>(); } set { Set(value); } }
+        public string U_Status { get { return Get<string>(); } set { Set(value); } }
+        public DateTime? U_Created { get { return Get<DateTime?>(); } set { Set(value); } }
+        public DateTime? U_Start { get { return Get<DateTime?>(); } set { Set(value); } }
+        public DateTime? U_OnHold { get { return Get<DateTime?>(); } set { Set(value); } }
+        public DateTime? U_WaitingNcmr { get { return Get<DateTime?>(); } set { Set(value); } }
+        public DateTime? U_Closed { get { return Get<DateTime?>(); } set { Set(value); } }
+        public string U_TestStatus { get { return Get<string>(); } set { Set(value); } }
+        public DateTime? U_PassFailDate { get { return Get<DateTime?>(); } set { Set(value); } }
+        public string U_TransType { get { return Get<string>(); } set { Set(value); } }
+        public string U_BpCode { get { return Get<string>(); } set { Set(value); } }
+        public int U_MnfOrder { get { return Get<int>(); } set { Set(value); } }
+        public string U_MnfOprCode { get { return Get<string>(); } set { Set(value); } }
+        public double U_SampleSize { get { return Get<double>(); } set { Set(value); } }
+        public int U_SampleId { get { return Get<int>(); } set { Set(value); } }
+        public string U_UoM { get { return Get<string>(); } set { Set(value); } }
+        public double U_PassedQty { get { return Get<double>(); } set { Set(value); } }
+        public double U_DefectQty { get { return Get<double>(); } set { Set(value); } }
+        public string U_InvMove { get { return Get<string>(); } set { Set(value); } }
+        public string U_Ncmr { get { return Get<string>(); } set { Set(value); } }
+        public string U_NcmrInsCode { get { return Get<string>(); } set { Set(value); } }
+        public int U_NcmrNo { get { return Get<int>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+        public string U_Header { get { return Get<string>(); } set { Set(value); } }
+        public string U_Footer { get { return Get<string>(); } set { Set(value); } }
+        public string U_Origin { get { return Get<string>(); } set { Set(value); } }
+        public string U_Instructions { get { return Get<string>(); } set { Set(value); } }
+        public int U_NumberOfSamples { get { return Get<int>(); } set { Set(value); } }
+        public int U_AcceptanceNumber { get { return Get<int>(); } set { Set(value); } }
+        public int U_RejectionNumber { get { return Get<int>(); } set { Set(value); } }
+        public string U_RefersTo { get { return Get<string>(); } set { Set(value); } }
+        public string U_AutoCreate { get { return Get<string>(); } set { Set(value); } }
+        public string U_CreateQCTestPool { get { return Get<string>(); } set { Set(value); } }
+        public string U_ParamsFromQPlan { get { return Get<string>(); } set { Set(value); } }
+        public string U_AcReObligatory { get { return Get<string>(); } set { Set(value); } }
+        public int U_QcPoolNo { get { return Get<int>(); } set { Set(value); } }
+        public string U_LinkSNsBatchesAuto { get { return Get<string>(); } set { Set(value); } }
+        public string DS_ManufacturingSeries { get { return GetFormValue(); } set { SetFormValue(value); } }
+        public string DS_ManufacturingDocNum { get { return GetFormValue(); } set { SetFormValue(value); } }
+        public string DS_ManufacturingOperationName { get { return GetFormValue(); } set { SetFormValue(value); } }
+        public string DS_ManufacturingOperationTableCode { get { return GetFormValue(); } set { SetFormValue(value); } }
+        public string DS_ManufacturingOperationStatus { get { return GetFormValue(); } set { SetFormValue(value); } }
+        public string DS_InspectorTableCode { get { return GetFormValue(); } set { SetFormValue(value); } }
+        public string DS_NcmrInspectorTableCode { get { return GetFormValue(); } set { SetFormValue(value); } }
+        public string DS_ComplaintSeries { get { return GetFormValue(); } set { SetFormValue(value); } }
+        public string DS_ComplaintNo { get { return GetFormValue(); } set { SetFormValue(value); } }
+        public string DS_ComplaintDocNo { get { return GetFormValue(); } set { SetFormValue(value); } }
+        public string DS_ComplaintDocEntry { get { return GetFormValue(); } set { SetFormValue(value); } }
+
+        public IQualityControlTest2TestResults TestResults
+        {
+            get { return testResults; }
+        }
+
+        public IQualityControlTest2Batches Batches
+        {
+            get { return batches; }
+        }
+
+        public IQualityControlTest2SerialNumbers SerialNumbers
+        {
+            get { return serialNumbers; }
+        }
+
+        public IQualityControlTest2Defects Defects
+        {
+            get { return defects; }
+        }
+
+        public IQualityControlTest2Resources Resources
+        {
+            get { return resources; }
+        }
+
+        public IQualityControlTest2Items Items
+        {
+            get { return items; }
+        }
+
+        public IQualityControlTest2Attachments Attachments
+        {
+            get { return attachments; }
+        }
+
+        public IQualityControlTest2ItemProperties ItemProperties
+        {
+            get { return itemProperties; }
+        }
+
+        public void SetDefaultSeries()
+        {
+            int nextNumber = 0;
+            Series = DocumentsHelper.GetDefaultSeriesForDocument(ConnectionHolder.GetCompany(Token), UDOCode, ref nextNumber);
+        }
+    }
+
+    public class QualityControlTest2TestResults : ChildBeans<IQualityControlTest2TestResults>, IQualityControlTest2TestResults
+    {
+        public QualityControlTest2TestResults(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_QCT1"; }
+        }
+
+        public int LineId { get { return Get<int>(); } set { Set(value); } }
+        public int U_Sequence { get { return Get<int>(); } set { Set(value); } }
+        public string U_PrpCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_Expression { get { return Get<string>(); } set { Set(value); } }
+        public double U_RangeValueFrom { get { return Get<double>(); } set { Set(value); } }
+        public double U_RangeValueTo { get { return Get<double>(); } set { Set(value); } }
+        public string U_UnitOfMeasure { get { return Get<string>(); } set { Set(value); } }
+        public string U_RefCode { get { return Get<string>(); } set { Set(value); } }
+        public double U_TestedValue { get { return Get<double>(); } set { Set(value); } }
+        public string U_TestedRefCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_PassFail { get { return Get<string>(); } set { Set(value); } }
+        public string U_RsnCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+        public string DS_PrpName { get; set; }
+        public string DS_PrpTableCode { get; set; }
+        public string DS_RefName { get; set; }
+        public string DS_RefTableCode { get; set; }
+        public string DS_WrdName { get; set; }
+        public string DS_WrdTableCode { get; set; }
+        public string DS_RsnName { get; set; }
+        public string DS_RsnTableCode { get; set; }
+    }
+
+    public class QualityControlTest2Batches : ChildBeans<IQualityControlTest2Batches>, IQualityControlTest2Batches
+    {
+        public QualityControlTest2Batches(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_QCT2"; }
+        }
+
+        public int LineId { get { return Get<int>(); } set { Set(value); } }
+        public int U_QcTestNo { get { return Get<int>(); } set { Set(value); } }
+        public string U_Batch { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public class QualityControlTest2SerialNumbers : ChildBeans<IQualityControlTest2SerialNumbers>, IQualityControlTest2SerialNumbers
+    {
+        public QualityControlTest2SerialNumbers(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_QCT3"; }
+        }
+
+        public int LineId { get { return Get<int>(); } set { Set(value); } }
+        public int U_QcTestNo { get { return Get<int>(); } set { Set(value); } }
+        public string U_SuppSerial { get { return Get<string>(); } set { Set(value); } }
+        public string U_IntrSerial { get { return Get<string>(); } set { Set(value); } }
+        public string U_BatchId { get { return Get<string>(); } set { Set(value); } }
+        public int U_SysNumber { get { return Get<int>(); } set { Set(value); } }
+        public string U_IsSample { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public class QualityControlTest2Defects : ChildBeans<IQualityControlTest2Defects>, IQualityControlTest2Defects
+    {
+        public QualityControlTest2Defects(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_QCT4"; }
+        }
+
+        public int LineId { get { return Get<int>(); } set { Set(value); } }
+        public int U_QcTestNo { get { return Get<int>(); } set { Set(value); } }
+        public string U_DefCode { get { return Get<string>(); } set { Set(value); } }
+        public string DS_DefName { get; set; }
+        public string DS_DefTableCode { get; set; }
+    }
+
+    public class QualityControlTest2Resources : ChildBeans<IQualityControlTest2Resources>, IQualityControlTest2Resources
+    {
+        public QualityControlTest2Resources(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_QCT5"; }
+        }
+
+        public int LineId { get { return Get<int>(); } set { Set(value); } }
+        public string U_RscCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
+        public double U_PlannedQty { get { return Get<double>(); } set { Set(value); } }
+        public double U_ActualQty { get { return Get<double>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+        public string DS_RscName { get; set; }
+        public string DS_RscUoM { get; set; }
+    }
+
+    public class QualityControlTest2Items : ChildBeans<IQualityControlTest2Items>, IQualityControlTest2Items
+    {
+        public QualityControlTest2Items(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_QCT6"; }
+        }
+
+        public int LineId { get { return Get<int>(); } set { Set(value); } }
+        public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
+        public double U_PlannedQty { get { return Get<double>(); } set { Set(value); } }
+        public double U_ActualQty { get { return Get<double>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+        public string DS_ItemName { get; set; }
+        public string DS_ItemUoM { get; set; }
+    }
+
+    public class QualityControlTest2Attachments : ChildBeans<IQualityControlTest2Attachments>, IQualityControlTest2Attachments
+    {
+        public QualityControlTest2Attachments(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_QCT7"; }
+        }
+
+        public int LineId { get { return Get<int>(); } set { Set(value); } }
+        public string U_FullPath { get { return Get<string>(); } set { Set(value); } }
+        public string U_Path { get { return Get<string>(); } set { Set(value); } }
+        public string U_FileName { get { return Get<string>(); } set { Set(value); } }
+        public DateTime? U_AttDate { get { return Get<DateTime?>(); } set { Set(value); } }
+    }
+
+    public class QualityControlTest2ItemProperties : ChildBeans<IQualityControlTest2ItemProperties>, IQualityControlTest2ItemProperties
+    {
+        public QualityControlTest2ItemProperties(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_QCT8"; }
+        }
+
+        public int LineId { get { return Get<int>(); } set { Set(value); } }
+        public int U_Sequence { get { return Get<int>(); } set { Set(value); } }
+        public string U_PrpCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_Expression { get { return Get<string>(); } set { Set(value); } }
+        public double U_RangeValueFrom { get { return Get<double>(); } set { Set(value); } }
+        public double U_RangeValueTo { get { return Get<double>(); } set { Set(value); } }
+        public DateTime? U_ValidFromDate { get { return Get<DateTime?>(); } set { Set(value); } }
+        public DateTime? U_ValidToDate { get { return Get<DateTime?>(); } set { Set(value); } }
+        public string U_RefCode { get { return Get<string>(); } set { Set(value); } }
+        public double U_TestedValue { get { return Get<double>(); } set { Set(value); } }
+        public string U_TestedRefCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_PassFail { get { return Get<string>(); } set { Set(value); } }
+        public string U_RsnCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+        public string DS_PropertyName { get; set; }
+        public string DS_PropertyTableCode { get; set; }
+        public string DS_UnitOfMeasure { get; set; }
+        public string DS_ReferenceName { get; set; }
+        public string DS_ReferenceTableCode { get; set; }
+        public string DS_WrdName { get; set; }
+        public string DS_WrdTableCode { get; set; }
+        public string DS_RsnName { get; set; }
+        public string DS_RsnTableCode { get; set; }
+        public string DS_CreateDate { get; set; }
+        public string DS_UpdateDate { get; set; }
+    }
+}
