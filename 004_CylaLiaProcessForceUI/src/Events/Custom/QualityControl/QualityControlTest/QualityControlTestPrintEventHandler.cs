@@ -1,6 +1,7 @@
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Events;
+using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlTest2;
 using PostSharp.Patterns.Diagnostics;
