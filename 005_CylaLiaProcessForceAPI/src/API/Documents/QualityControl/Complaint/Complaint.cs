@@ -1,0 +1,190 @@
+using System;
+using System.Collections.Generic;
+using CylaLia.Core.Connection;
+using CylaLia.Core.DI.Database;
+using CylaLia.Core.DI.Tools;
+using CylaLia.ProcessForce.API.Core;
+
+namespace CylaLia.ProcessForce.API.Documents.QualityControl.Complaint
+{
+    [UDOObject(ObjectTypes.Complaint, ObjectTypes.DORBEFEN_Complaint, ObjectTypes.DORBEFEN_OComplaint, ObjectTypes.DORBEFEN_TComplaint, ObjectTypes.QualityControlComplaint, ObjectTypes._Complaint, ObjectTypes.oComplaint, ObjectTypes.pfuoComplaint)]
+    public class Complaint : QualityControlUDOBean, IComplaint
+    {
+        private readonly ComplaintReasons reasons;
+        private readonly ComplaintBatches batches;
+        private readonly ComplaintSerialNumbers serialNumbers;
+        private readonly ComplaintAttachments attachments;
+
+        public Complaint(string token) : base(token)
+        {
+            reasons = RegisterChild(new ComplaintReasons(this), "Reasons");
+            batches = RegisterChild(new ComplaintBatches(this), "Batches");
+            serialNumbers = RegisterChild(new ComplaintSerialNumbers(this), "SerialNumbers");
+            attachments = RegisterChild(new ComplaintAttachments(this), "Attachments");
+        }
+
+        public override string UDOCode
+        {
+            get { return "DORBEFEN_Complaint"; }
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_OCPL"; }
+        }
+
+        public override string KeyName
+        {
+            get { return "DocEntry"; }
+        }
+
+        public int DocEntry { get { return Get<int>(); } set { Set(value); } }
+        public int DocNum { get { return Get<int>(); } set { Set(value); } }
+        public int Series { get { return Get<int>(); } set { Set(value); } }
+        public int U_ComplaintNo { get { return Get<int>(); } set { Set(value); } }
+        public string U_ComplaintType { get { return Get<string>(); } set { Set(value); } }
+        public string U_BpCode { get { return Get<string>(); } set { Set(value); } }
+        public int U_BpContactCode { get { return Get<int>(); } set { Set(value); } }
+        public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_PrjCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_Status { get { return Get<string>(); } set { Set(value); } }
+        public DateTime? U_Created { get { return Get<DateTime?>(); } set { Set(value); } }
+        public DateTime? U_Started { get { return Get<DateTime?>(); } set { Set(value); } }
+        public DateTime? U_OnHold { get { return Get<DateTime?>(); } set { Set(value); } }
+        public DateTime? U_Closed { get { return Get<DateTime?>(); } set { Set(value); } }
+        public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_RevCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_TransType { get { return Get<string>(); } set { Set(value); } }
+        public string U_DocNo { get { return Get<string>(); } set { Set(value); } }
+        public string U_TransRemarks { get { return Get<string>(); } set { Set(value); } }
+        public double U_Quantity { get { return Get<double>(); } set { Set(value); } }
+        public DateTime? U_Request { get { return Get<DateTime?>(); } set { Set(value); } }
+        public DateTime? U_Delivery { get { return Get<DateTime?>(); } set { Set(value); } }
+        public DateTime? U_Received { get { return Get<DateTime?>(); } set { Set(value); } }
+        public DateTime? U_Inspection { get { return Get<DateTime?>(); } set { Set(value); } }
+        public string U_ActionWhsCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_QualityTest { get { return Get<string>(); } set { Set(value); } }
+        public string U_QcTest { get { return Get<string>(); } set { Set(value); } }
+        public string U_ProdRecall { get { return Get<string>(); } set { Set(value); } }
+        public string U_ActionRemarks { get { return Get<string>(); } set { Set(value); } }
+        public string U_Notes { get { return Get<string>(); } set { Set(value); } }
+        public int U_Originator { get { return Get<int>(); } set { Set(value); } }
+        public int U_Owner { get { return Get<int>(); } set { Set(value); } }
+        public string U_OwnerNam { get { return Get<string>(); } set { Set(value); } }
+        public string U_OriginNam { get { return Get<string>(); } set { Set(value); } }
+        public string U_ConPerNam { get { return Get<string>(); } set { Set(value); } }
+        public string U_Header { get { return Get<string>(); } set { Set(value); } }
+        public string U_Footer { get { return Get<string>(); } set { Set(value); } }
+        public string DS_OwnerFirstName { get { return GetFormValue(); } set { SetFormValue(value); } }
+        public string DS_OwnerLastName { get { return GetFormValue(); } set { SetFormValue(value); } }
+        public string DS_OriginatorFirstName { get { return GetFormValue(); } set { SetFormValue(value); } }
+        public string DS_OriginatorLastName { get { return GetFormValue(); } set { SetFormValue(value); } }
+
+        public IComplaintReasons Reasons
+        {
+            get { return reasons; }
+        }
+
+        public IComplaintBatches Batches
+        {
+            get { return batches; }
+        }
+
+        public IComplaintSerialNumbers SerialNumbers
+        {
+            get { return serialNumbers; }
+        }
+
+        public IComplaintAttachments Attachments
+        {
+            get { return attachments; }
+        }
+
+        public void SetDefaultSeries()
+        {
+            int nextNumber = 0;
+            Series = DocumentsHelper.GetDefaultSeriesForDocument(ConnectionHolder.GetCompany(Token), UDOCode, ref nextNumber);
+        }
+
+        public int GetNextComplaintNo()
+        {
+            using (var rs = new CTRecordset(Token))
+            {
+                rs.DoQuery("SELECT MAX(\"U_ComplaintNo\") AS \"MaxNo\" FROM \"@DORBEFEN_OCPL\"");
+                object max = rs.RecordCount == 0 ? null : rs.Fields.Item("MaxNo").Value;
+                return (max == null || max is DBNull ? 0 : Convert.ToInt32(max)) + 1;
+            }
+        }
+    }
+
+    public class ComplaintReasons : ChildBeans<IComplaintReasons>, IComplaintReasons
+    {
+        public ComplaintReasons(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_CPL1"; }
+        }
+
+        public int LineId { get { return Get<int>(); } set { Set(value); } }
+        public int U_ComplaintNo { get { return Get<int>(); } set { Set(value); } }
+        public string U_RsnCode { get { return Get<string>(); } set { Set(value); } }
+        public string DS_RsnName { get; set; }
+        public string DS_ReasonTableCode { get; set; }
+    }
+
+    public class ComplaintBatches : ChildBeans<IComplaintBatches>, IComplaintBatches
+    {
+        public ComplaintBatches(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_CPL2"; }
+        }
+
+        public int LineId { get { return Get<int>(); } set { Set(value); } }
+        public int U_ComplaintNo { get { return Get<int>(); } set { Set(value); } }
+        public string U_Batch { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public class ComplaintSerialNumbers : ChildBeans<IComplaintSerialNumbers>, IComplaintSerialNumbers
+    {
+        public ComplaintSerialNumbers(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_CPL3"; }
+        }
+
+        public int LineId { get { return Get<int>(); } set { Set(value); } }
+        public int U_ComplaintNo { get { return Get<int>(); } set { Set(value); } }
+        public int U_SysNumber { get { return Get<int>(); } set { Set(value); } }
+        public string DS_ManufacturerSerialNumber { get; set; }
+        public string DS_InternalSerialNumber { get; set; }
+        public string DS_BatchNumber { get; set; }
+    }
+
+    public class ComplaintAttachments : ChildBeans<IComplaintAttachments>, IComplaintAttachments
+    {
+        public ComplaintAttachments(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_CPL4"; }
+        }
+
+        public int LineId { get { return Get<int>(); } set { Set(value); } }
+        public string U_FullPath { get { return Get<string>(); } set { Set(value); } }
+        public string U_Path { get { return Get<string>(); } set { Set(value); } }
+        public string U_FileName { get { return Get<string>(); } set { Set(value); } }
+        public DateTime? U_AttDate { get { return Get<DateTime?>(); } set { Set(value); } }
+    }
+}
