@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         private readonly MaintenanceOrderTasks tasks;
         private readonly MaintenanceOrderChecklists checklists;
         private readonly MaintenanceOrderMaterials materials;
-        private readonly MaintenanceOrderTools tools;
+        private readonly MaintenanceOrderToolLines tools;
         private readonly MaintenanceOrderAttachments attachments;
         private readonly MaintenanceOrderActivities activities;
         private readonly MaintenanceOrderDocuments documents;
@@ -25,7 +25,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
             tasks = RegisterChild(new MaintenanceOrderTasks(this), "Tasks");
             checklists = RegisterChild(new MaintenanceOrderChecklists(this), "Checklists");
             materials = RegisterChild(new MaintenanceOrderMaterials(this), "Materials");
-            tools = RegisterChild(new MaintenanceOrderTools(this), "Tools");
+            tools = RegisterChild(new MaintenanceOrderToolLines(this), "Tools");
             attachments = RegisterChild(new MaintenanceOrderAttachments(this), "Attachments");
             activities = RegisterChild(new MaintenanceOrderActivities(this), "Activities");
             documents = RegisterChild(new MaintenanceOrderDocuments(this), "Documents");
@@ -251,10 +251,10 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         public string U_Safety { get { return Get<string>(); } set { Set(value); } }
     }
 
-    public class MaintenanceOrderTools : ChildBeans<IMaintenanceOrderTools>, IMaintenanceOrderTools
+    public class MaintenanceOrderToolLines : ChildBeans<IMaintenanceOrderTools>, IMaintenanceOrderTools
     {
         public int U_LineNum { get { return Get<int>("LineId"); } }
-        public MaintenanceOrderTools(UDOBean masterBean) : base(masterBean)
+        public MaintenanceOrderToolLines(UDOBean masterBean) : base(masterBean)
         {
         }
 

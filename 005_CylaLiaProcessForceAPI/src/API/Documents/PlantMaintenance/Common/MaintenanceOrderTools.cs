@@ -1,0 +1,158 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using CylaLia.Core.DI.Database;
+using SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
+{
+    /// <summary>
+    /// Shared helpers of the plant maintenance screens: the lists their combo boxes show, filling and
+    /// showing those combo boxes, and durations entered as text ("h:mm").
+    /// </summary>
+    public static partial class MaintenanceOrderTools
+    {
+        /// <summary>Priorities of maintenance orders (Code, Name of the priority table).</summary>
+        public static Dictionary<string, string> GetMOPriorities(string token = "")
+        {
+            return ReadPairs(token, "SELECT \"Code\", \"Name\" FROM \"@DORBEFEN_OPRI\" ORDER BY \"Code\"", false);
+        }
+
+        /// <summary>Employees (empID, first and last name); an empty entry first unless addEmpty is false.</summary>
+        public static Dictionary<string, string> GetEmployees(bool addEmpty = true)
+        {
+            return ReadPairs("", "SELECT \"empID\", COALESCE(\"firstName\", '') || ' ' || COALESCE(\"lastName\", '') FROM \"OHEM\" ORDER BY \"empID\"", addEmpty);
+        }
+
+        /// <summary>Users (USER_CODE, U_NAME).</summary>
+        public static Dictionary<string, string> GetUsers()
+        {
+            return ReadPairs("", "SELECT \"USER_CODE\", \"U_NAME\" FROM \"OUSR\" ORDER BY \"USER_CODE\"", false);
+        }
+
+        private static Dictionary<string, string> ReadPairs(string token, string sql, bool addEmpty)
+        {
+            var result = new Dictionary<string, string>();
+            if (addEmpty)
+                result.Add(string.Empty, string.Empty);
+            using (CTRecordset rs = new CTRecordset(token))
+            {
+                rs.DoQuery(sql);
+                while (!rs.EoF)
+                {
+                    string code = Convert.ToString(rs.Fields.Item(0).Value);
+                    if (!result.ContainsKey(code))
+                        result.Add(code, Convert.ToString(rs.Fields.Item(1).Value));
+                    rs.MoveNext();
+                }
+            }
+            return result;
+        }
+
+        /// <summary>Replaces the valid values of the combo box itemId with values (value, description) and selects selectedValue if given.</summary>
+        public static void LoadValidValues(SAPbouiCOM.Items items, string itemId, IDictionary<string, string> values, string selectedValue = null)
+        {
+            ComboBox comboBox = (ComboBox)items.Item(itemId).Specific;
+            Fill(comboBox.ValidValues, values);
+            if (selectedValue != null)
+                comboBox.Select(selectedValue, BoSearchKey.psk_ByValue);
+        }
+
+        /// <summary>As above, each value its own description.</summary>
+        public static void LoadValidValues(SAPbouiCOM.Items items, string itemId, IEnumerable<string> values, string selectedValue = null)
+        {
+            LoadValidValues(items, itemId, AsPairs(values), selectedValue);
+        }
+
+        /// <summary>Replaces the valid values of the combo box column columnId of the matrix matrixId.</summary>
+        public static void LoadValidValuesToColumnComboBox(Form form, string matrixId, string columnId, IDictionary<string, string> values)
+        {
+            Matrix matrix = (Matrix)form.Items.Item(matrixId).Specific;
+            Fill(matrix.Columns.Item(columnId).ValidValues, values);
+        }
+
+        public static void LoadValidValuesToColumnComboBox(Form form, string matrixId, string columnId, IEnumerable<string> values)
+        {
+            LoadValidValuesToColumnComboBox(form, matrixId, columnId, AsPairs(values));
+        }
+
+        public static void SetComboBoxExpandType(SAPbouiCOM.Items items, string itemId, BoExpandType expandType)
+        {
+            ((ComboBox)items.Item(itemId).Specific).ExpandType = expandType;
+        }
+
+        public static void SetComboBoxExpandTypeToColumn(Form form, string matrixId, string columnId, BoExpandType expandType)
+        {
+            Matrix matrix = (Matrix)form.Items.Item(matrixId).Specific;
+            matrix.Columns.Item(columnId).ExpandType = expandType;
+        }
+
+        private static void Fill(ValidValues validValues, IDictionary<string, string> values)
+        {
+            while (validValues.Count > 0)
+                validValues.Remove(0, BoSearchKey.psk_Index);
+            foreach (var pair in values)
+                validValues.Add(pair.Key, pair.Value);
+        }
+
+        private static Dictionary<string, string> AsPairs(IEnumerable<string> values)
+        {
+            var pairs = new Dictionary<string, string>();
+            foreach (string value in values)
+                if (!pairs.ContainsKey(value))
+                    pairs.Add(value, value);
+            return pairs;
+        }
+
+        /// <summary>Hours per day are valid when above zero and at most a day.</summary>
+        public static bool CheckHoursPerDayValue(TimeSpan hoursPerDay)
+        {
+            return hoursPerDay > TimeSpan.Zero && hoursPerDay <= TimeSpan.FromHours(24);
+        }
+
+        /// <summary>Reads a duration written "h:mm" (hours may pass 24) or as a number of hours.</summary>
+        public static bool ConvertStringAsTimeSpan(string text, out TimeSpan value)
+        {
+            value = TimeSpan.Zero;
+            if (string.IsNullOrWhiteSpace(text))
+                return false;
+            string[] parts = text.Trim().Split(':');
+            if (parts.Length == 1)
+            {
+                double hours;
+                if (!double.TryParse(parts[0], NumberStyles.Float, CultureInfo.CurrentCulture, out hours) || hours < 0)
+                    return false;
+                value = TimeSpan.FromHours(hours);
+                return true;
+            }
+            int h, m;
+            if (parts.Length != 2 || !int.TryParse(parts[0], out h) || !int.TryParse(parts[1], out m) || h < 0 || m < 0 || m > 59)
+                return false;
+            value = new TimeSpan(h, m, 0);
+            return true;
+        }
+
+        public static bool ConvertStringAsTimeSpan(string text, ref TimeSpan? value)
+        {
+            TimeSpan parsed;
+            if (!ConvertStringAsTimeSpan(text, out parsed))
+                return false;
+            value = parsed;
+            return true;
+        }
+
+        /// <summary>A duration from a data table cell; zero when it can't be read.</summary>
+        public static TimeSpan ConvertStringAsTimeSpan(object text)
+        {
+            TimeSpan value;
+            ConvertStringAsTimeSpan(Convert.ToString(text), out value);
+            return value;
+        }
+
+        /// <summary>A duration written "h:mm" (whole hours, hours may pass 24).</summary>
+        public static string ConvertTimeSpanAsString(TimeSpan value)
+        {
+            return string.Format(CultureInfo.InvariantCulture, "{0}:{1:00}", (int)value.TotalHours, Math.Abs(value.Minutes));
+        }
+    }
+}
