@@ -30,6 +30,78 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
             return ReadPairs("", "SELECT \"USER_CODE\", \"U_NAME\" FROM \"OUSR\" ORDER BY \"USER_CODE\"", false);
         }
 
+        /// <summary>Codes of the classes of an entity (MI, MO, MP, ...) that are in service.</summary>
+        public static List<string> GetClasses(string token, string entity)
+        {
+            return ReadCodes(token, "SELECT \"Code\" FROM \"@DORBEFEN_OCLS\" T0 WHERE COALESCE(\"U_OutOfService\", 'N') <> 'Y'",
+                new[] { "U_Entity" }, new[] { entity }, false);
+        }
+
+        /// <summary>Codes of the categories of an entity in service, of the class when one is given.</summary>
+        public static List<string> GetCategories(string token, string classCode, string entity)
+        {
+            return ReadCodes(token, "SELECT \"Code\" FROM \"@DORBEFEN_OCTG\" T0 WHERE COALESCE(\"U_OutOfService\", 'N') <> 'Y'",
+                new[] { "U_Entity", "U_ClassCode" }, new[] { entity, classCode }, false);
+        }
+
+        /// <summary>Codes of the maintainable items of the class, category, effective meter type and code given (each filter only when set).</summary>
+        public static List<string> GetMaintainableItems(string token, bool addEmpty, string classCode, string categoryCode, string emType = "", string miCode = "")
+        {
+            string sql = "SELECT T0.\"Code\" FROM \"@DORBEFEN_OMIT\" T0 WHERE 1 = 1";
+            if (!string.IsNullOrWhiteSpace(emType))
+                sql += " AND EXISTS (SELECT 1 FROM \"@DORBEFEN_MIT1\" T1 WHERE T1.\"Code\" = T0.\"Code\" AND T1.\"U_EMType\" = @emType)";
+            return ReadCodes(token, sql, new[] { "U_MIClass", "U_MICategory", "Code", "emType" }, new[] { classCode, categoryCode, miCode, emType }, addEmpty);
+        }
+
+        /// <summary>Effective meter types of the maintainable items of the class, category and code given.</summary>
+        public static List<string> GetEMTypes(string token, string miClassCode, string miCategoryCode, string miCode)
+        {
+            return ReadCodes(token, "SELECT DISTINCT T1.\"U_EMType\" FROM \"@DORBEFEN_OMIT\" T0 JOIN \"@DORBEFEN_MIT1\" T1 ON T1.\"Code\" = T0.\"Code\" WHERE T1.\"U_EMType\" IS NOT NULL",
+                new[] { "U_MIClass", "U_MICategory", "Code" }, new[] { miClassCode, miCategoryCode, miCode }, false);
+        }
+
+        /// <summary>Codes of the material lists of the class (all when no class is given).</summary>
+        public static List<string> GetMaterialsList(string token, string classCode)
+        {
+            return ReadCodes(token, "SELECT \"Code\" FROM \"@DORBEFEN_OMLT\" T0 WHERE 1 = 1", new[] { "U_Class" }, new[] { classCode }, false);
+        }
+
+        /// <summary>Codes of the maintenance order templates of the order class, category and code given.</summary>
+        public static List<string> GetMaintenanceOrderTemplates(string token, string classCode, string categoryCode, string templateCode = "")
+        {
+            return ReadCodes(token, "SELECT \"Code\" FROM \"@DORBEFEN_OMOT\" T0 WHERE 1 = 1",
+                new[] { "U_MOClassCode", "U_MOCategoryCode", "Code" }, new[] { classCode, categoryCode, templateCode }, false);
+        }
+
+        /// <summary>Runs sql with one "AND T0.field = @field" per filled filter (a name without "U_"/"Code" is a parameter the sql uses itself) and returns the first column.</summary>
+        private static List<string> ReadCodes(string token, string sql, string[] fields, string[] values, bool addEmpty)
+        {
+            var qm = new QueryManager();
+            for (int i = 0; i < fields.Length; i++)
+            {
+                if (string.IsNullOrWhiteSpace(values[i]))
+                    continue;
+                if (fields[i].StartsWith("U_") || fields[i] == "Code")
+                    sql += " AND T0.\"" + fields[i] + "\" = @" + fields[i];
+                qm.AddParameter(fields[i], values[i]);
+            }
+            qm.CommandText = sql;
+            var result = new List<string>();
+            if (addEmpty)
+                result.Add(string.Empty);
+            using (CTRecordset rs = qm.Execute(token))
+            {
+                while (!rs.EoF)
+                {
+                    string code = Convert.ToString(rs.Fields.Item(0).Value);
+                    if (!result.Contains(code))
+                        result.Add(code);
+                    rs.MoveNext();
+                }
+            }
+            return result;
+        }
+
         private static Dictionary<string, string> ReadPairs(string token, string sql, bool addEmpty)
         {
             var result = new Dictionary<string, string>();
