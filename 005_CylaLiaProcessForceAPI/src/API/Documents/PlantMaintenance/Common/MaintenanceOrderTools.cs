@@ -44,6 +44,12 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
                 new[] { "U_Entity", "U_ClassCode" }, new[] { entity, classCode }, false);
         }
 
+        /// <summary>The class of the point type (the point types' U_ClassCode).</summary>
+        public static List<string> GetPointTypeClasses(string token, string pointType)
+        {
+            return ReadCodes(token, "SELECT T0.\"U_ClassCode\" FROM \"@DORBEFEN_OIPT\" T0 WHERE T0.\"U_ClassCode\" IS NOT NULL", new[] { "Code" }, new[] { pointType }, false);
+        }
+
         /// <summary>Codes of the maintainable items of the class, category, effective meter type and code given (each filter only when set).</summary>
         public static List<string> GetMaintainableItems(string token, bool addEmpty, string classCode, string categoryCode, string emType = "", string miCode = "")
         {
