@@ -127,6 +127,18 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
             return result;
         }
 
+        /// <summary>Removes the order's route material lines of the route order line mainOrderLineNo; the other lines stay.</summary>
+        public static void DeleteRouteMaterialsFromUdo(CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder.IMaintenanceOrder maintenanceOrder, int mainOrderLineNo)
+        {
+            var routeMaterials = maintenanceOrder.RouteMaterials;
+            for (int line = routeMaterials.Count - 1; line >= 0; line--)
+            {
+                routeMaterials.SetCurrentLine(line);
+                if (routeMaterials.U_MainOrderLineNo == mainOrderLineNo)
+                    routeMaterials.DelRowAtPos(line);
+            }
+        }
+
         /// <summary>Replaces the valid values of the combo box itemId with values (value, description) and selects selectedValue if given.</summary>
         public static void LoadValidValues(SAPbouiCOM.Items items, string itemId, IDictionary<string, string> values, string selectedValue = null)
         {
