@@ -1,5 +1,5 @@
 // Members of the data selector that its code (DataSelectorForm.cs) and its callers use but that no
-// copy of the class declares (requested by the framework helper; the owner of Forms/Custom absorbs it).
+// copy of the class declares.
 using System.Collections.Generic;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.DataSelector
