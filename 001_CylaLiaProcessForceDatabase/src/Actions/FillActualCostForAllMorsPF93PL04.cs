@@ -3,7 +3,7 @@ using CylaLia.Core.DI.Setup.Actions;
 using CylaLia.Core.DI.Setup.Attributes;
 using CylaLia.Core.Exceptions;
 using CylaLia.Core.UI.ProgressBars;
-using CylaLia.ProcessForce.API.Queries.Query;
+using static CylaLia.ProcessForce.API.Queries.Query;
 
 namespace CylaLia.ProcessForce.Database.Actions
 {

@@ -1,5 +1,5 @@
 using CylaLia.ProcessForce.API.Utils;
-using CylaLia.ProcessForce.API.Queries.Query;
+using static CylaLia.ProcessForce.API.Queries.Query;
 using CylaLia.Core.UI.ProgressBars;
 using CylaLia.Core.Exceptions;
 using CylaLia.Core.DI.Setup.Attributes;

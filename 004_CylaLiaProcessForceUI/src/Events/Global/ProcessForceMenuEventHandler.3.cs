@@ -16,7 +16,7 @@ using System.Linq;
 using System.Text;
 using System.Xml.Linq;
 using CylaLia.Core.DI.Database;
-using CylaLia.ProcessForce.API.Queries.Query;
+using static CylaLia.ProcessForce.API.Queries.Query;
 using CylaLia.ProcessForce.API.Documents.ItemDetails;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Core.Factory;

@@ -2,6 +2,7 @@ using CylaLia.Core.UI.Events;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Helpers
 {

@@ -11,7 +11,7 @@ using SAPbouiCOM;
 
 using CylaLia.ProcessForce.API.Documents.PickOrder;
 using PostSharp.Patterns.Diagnostics;
-using CylaLia.ProcessForce.API.Queries.Query;
+using static CylaLia.ProcessForce.API.Queries.Query;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Queries.PickAndPack;
 

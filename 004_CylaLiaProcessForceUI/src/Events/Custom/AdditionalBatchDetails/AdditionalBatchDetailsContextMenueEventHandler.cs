@@ -7,6 +7,7 @@ using CylaLia.ProcessForce.UI.Events.SAP.Activity;
 using CylaLia.ProcessForce.UI.Forms.Custom.ActivityReport;
 using CylaLia.ProcessForce.UI.Forms.Custom.AdditionalBatchDetails;
 using System;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
 {

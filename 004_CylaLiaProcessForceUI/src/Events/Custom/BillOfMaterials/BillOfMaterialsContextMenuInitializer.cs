@@ -9,6 +9,7 @@ using CylaLia.ProcessForce.UI.Events.Helpers.ContextMenu;
 using System;
 using System.Collections.Generic;
 using SAPbouiCOM;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
 {

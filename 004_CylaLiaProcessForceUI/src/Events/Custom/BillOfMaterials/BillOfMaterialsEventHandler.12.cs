@@ -14,6 +14,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CylaLia.ProcessForce.API.Tools;
 using CylaLia.ProcessForce.API.Documents.ManufacturingOrder;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
 {

@@ -6,6 +6,7 @@ using CylaLia.ProcessForce.API.UI.Tools;
 using SAPbouiCOM;
 using System;
 using System.Linq;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
 {

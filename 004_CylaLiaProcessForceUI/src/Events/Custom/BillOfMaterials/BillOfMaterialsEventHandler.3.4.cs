@@ -3,6 +3,7 @@ using CylaLia.Core.UI.Events;
 using SAPbouiCOM;
 using BillOfMaterialData = CylaLia.ProcessForce.API.Documents.BillOfMaterials.IUIBillOfMaterial;
 using ObjectData = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
 {

@@ -15,6 +15,7 @@ using CylaLia.ProcessForce.API.Core;
 using CylaLia.Core.Exceptions;
 using CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingOrderOperationBind;
 using PostSharp.Patterns.Diagnostics;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 {

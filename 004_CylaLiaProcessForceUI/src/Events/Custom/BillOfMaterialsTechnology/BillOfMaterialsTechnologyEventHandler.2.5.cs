@@ -13,6 +13,7 @@ using System;
 using System.Linq;
 using CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind;
 using CylaLia.ProcessForce.API.Documents.BillOfMaterials;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 {

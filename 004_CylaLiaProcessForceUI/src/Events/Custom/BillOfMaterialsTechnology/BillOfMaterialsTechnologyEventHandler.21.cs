@@ -10,6 +10,7 @@ using CylaLia.Core.UI.Tools;
 using CylaLia.Core.Connection;
 using SAPbouiCOM;
 using CylaLia.Core.Translations;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 {

@@ -9,7 +9,7 @@ using CylaLia.Core.UI.Forms;
 using CylaLia.Core.UI.Tools;
 using CylaLia.ProcessForce.API;
 using CylaLia.ProcessForce.API.Documents.DistributionRules;
-using CylaLia.ProcessForce.API.Queries.Query;
+using static CylaLia.ProcessForce.API.Queries.Query;
 using CylaLia.ProcessForce.UI.Menu.Events;
 using SAPbobsCOM;
 using SAPbouiCOM;

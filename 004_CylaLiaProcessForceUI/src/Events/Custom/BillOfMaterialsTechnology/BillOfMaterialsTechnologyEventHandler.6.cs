@@ -6,6 +6,7 @@ using CylaLia.ProcessForce.API.Documents.BillOfMaterials;
 using CylaLia.ProcessForce.API.Documents.ProductionOrders;
 using CylaLia.ProcessForce.UI.Forms.Custom.DataSelector;
 using CylaLia.ProcessForce.UI.Menu;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 {

@@ -12,6 +12,7 @@ using CylaLia.ProcessForce.API.Items;
 using CylaLia.ProcessForce.API.Forms;
 using CylaLia.ProcessForce.Gantt.Forms;
 using CylaLia.ProcessForce.API.MD.RoutingOperations;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 {

@@ -5,6 +5,7 @@ using CylaLia.ProcessForce.Forms.BasicForms.BOM;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
 {

@@ -12,6 +12,7 @@ using CylaLia.ProcessForce.API.Documents.CapacityPlanning;
 using CylaLia.ProcessForce.API.Enumerators;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Documents.Calendars.ResourceCalendar;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
 {

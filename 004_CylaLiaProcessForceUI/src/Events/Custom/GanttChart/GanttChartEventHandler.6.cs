@@ -52,6 +52,7 @@ using CylaLia.ProcessForce.Gantt.NEW.UI.Gantt.Helpers.DocumentOperatons;
 using CylaLia.ProcessForce.Gantt.NEW.UI.Gantt.ConfirmationControls;
 using System.Data.SqlClient;
 using CylaLia.ProcessForce.Gantt.NEW.UI.Gantt.LargeWindows;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
 {

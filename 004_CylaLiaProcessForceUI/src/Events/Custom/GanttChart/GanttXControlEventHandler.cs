@@ -34,6 +34,7 @@ using CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData.CreationActiv
 using CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData.LinkActivities;
 using CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData.RequestedProductsActivities;
 using CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData.UpdateWhiteListActivites;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
 {

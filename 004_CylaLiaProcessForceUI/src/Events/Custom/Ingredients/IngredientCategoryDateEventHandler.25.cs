@@ -2,6 +2,7 @@ using CylaLia.Core.Exceptions;
 using PostSharp.Patterns.Diagnostics;
 using SAPbouiCOM;
 using System;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients
 {

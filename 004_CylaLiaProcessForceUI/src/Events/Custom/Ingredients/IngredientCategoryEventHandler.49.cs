@@ -10,6 +10,7 @@ using CylaLia.ProcessForce.API.Core;
 using CylaLia.Core.Exceptions;
 using CylaLia.ProcessForce.UI.Events.Helpers;
 using System.IO;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients
 {

@@ -3,6 +3,7 @@ using CylaLia.Core.UI.Events;
 using PostSharp.Patterns.Diagnostics;
 using SAPbouiCOM;
 using System;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.InventoryRegister
 {

@@ -17,6 +17,7 @@ using CylaLia.Core.DI;
 using CylaLia.Core.UI.Tools;
 using SAPbobsCOM;
 using CylaLia.ProcessForce.UI.Forms.Custom.BusinessPartnerRelations;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
 {

@@ -1,5 +1,6 @@
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Events;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ItemGroup
 {

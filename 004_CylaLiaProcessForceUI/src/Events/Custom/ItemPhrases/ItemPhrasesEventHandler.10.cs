@@ -9,6 +9,7 @@ using PostSharp.Patterns.Diagnostics;
 using SAPbouiCOM;
 using System;
 using System.Collections.Generic;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPhrases
 {

@@ -3,6 +3,7 @@ using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Events;
 using PostSharp.Patterns.Diagnostics;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPhrasesGroup
 {

@@ -1,5 +1,6 @@
 using PostSharp.Patterns.Diagnostics;
 using System;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ItemText
 {

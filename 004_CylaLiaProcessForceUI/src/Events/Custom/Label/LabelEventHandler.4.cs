@@ -9,6 +9,7 @@ using CylaLia.ProcessForce.API.Documents.Label;
 using CylaLia.ProcessForce.Tools.WindowsDialog;
 using System;
 using System.Collections.Generic;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Label
 {

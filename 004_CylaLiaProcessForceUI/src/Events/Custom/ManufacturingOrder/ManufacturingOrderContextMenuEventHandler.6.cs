@@ -7,6 +7,7 @@ using CylaLia.ProcessForce.API.Tools;
 using SAPbouiCOM;
 using System;
 using System.Collections.Generic;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {

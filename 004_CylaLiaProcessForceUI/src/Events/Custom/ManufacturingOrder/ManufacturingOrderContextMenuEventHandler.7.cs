@@ -33,6 +33,7 @@ using CylaLia.Scheduling.CustomizedEventsArgs;
 using CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder.Helpers;
 using static CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder.ManufacturingOrderEventHandler;
 using CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder.Helpers.Forms;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {

@@ -10,7 +10,7 @@ using CylaLia.Core.UI.ProgressBars;
 using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.Documents.ManufacturingOrder;
 using CylaLia.ProcessForce.API.Enumerators;
-using CylaLia.ProcessForce.API.Queries.Query;
+using static CylaLia.ProcessForce.API.Queries.Query;
 using CylaLia.ProcessForce.API.Scheduling;
 using CylaLia.ProcessForce.API.Tools;
 using CylaLia.ProcessForce.Tools.Schedule;

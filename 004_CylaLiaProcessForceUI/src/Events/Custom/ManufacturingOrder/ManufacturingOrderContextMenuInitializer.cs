@@ -15,7 +15,7 @@ using CylaLia.ProcessForce.API.Documents.ManufacturingOrder;
 using CylaLia.ProcessForce.API.Documents.ManufacturingOrder.Helpers;
 using CylaLia.ProcessForce.API.Enumerators;
 using CylaLia.ProcessForce.API.Queries;
-using CylaLia.ProcessForce.API.Queries.Query;
+using static CylaLia.ProcessForce.API.Queries.Query;
 using CylaLia.ProcessForce.API.Tools;
 using CylaLia.ProcessForce.API.Tools.ItemUtils;
 using CylaLia.ProcessForce.API.Tools.ManufacturingOrderTools;
@@ -30,6 +30,7 @@ using DataTable = SAPbouiCOM.DataTable;
 using Exception = System.Exception;
 using Form = SAPbouiCOM.Form;
 using Grid = SAPbouiCOM.Grid;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {

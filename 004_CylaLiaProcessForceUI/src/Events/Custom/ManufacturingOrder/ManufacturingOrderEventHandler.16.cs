@@ -27,7 +27,7 @@ using CylaLia.ProcessForce.API.Models;
 using CylaLia.ProcessForce.API.Models.UDO;
 using CylaLia.Core.QueryManager;
 using SAPbobsCOM;
-using CylaLia.ProcessForce.API.Queries.Query;
+using static CylaLia.ProcessForce.API.Queries.Query;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {

@@ -51,6 +51,7 @@ using System.Net.Http;
 using Column = SAPbouiCOM.Column;
 using Job = CylaLia.ProcessForce.Models.Job;
 using Localization = CylaLia.ProcessForce.Globalization.Localization;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {

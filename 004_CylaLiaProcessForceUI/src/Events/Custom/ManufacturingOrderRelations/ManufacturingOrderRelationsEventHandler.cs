@@ -4,6 +4,7 @@ using CylaLia.ProcessForce.API;
 using CylaLia.ProcessForce.API.Queries;
 using System.Collections.Generic;
 using System.Linq;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderRelations
 {

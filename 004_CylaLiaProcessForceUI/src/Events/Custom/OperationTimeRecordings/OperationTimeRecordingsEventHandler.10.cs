@@ -17,6 +17,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CT=CylaLia.Core;
 using System.Linq.Expressions;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
 {

@@ -6,6 +6,7 @@ using CylaLia.ProcessForce.API.UI;
 using CylaLia.ProcessForce.UI.Forms.Custom.OperationTimeRecordingsAdjustment;
 using System;
 using SAPbouiCOM;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustment
 {

@@ -28,6 +28,7 @@ using CylaLia.ProcessForce.API.Configuration;
 using CylaLia.ProcessForce.UI.Events.Custom.Events;
 using CylaLia.Core.UI;
 using CylaLia.ProcessForce.API.Files;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustment
 {

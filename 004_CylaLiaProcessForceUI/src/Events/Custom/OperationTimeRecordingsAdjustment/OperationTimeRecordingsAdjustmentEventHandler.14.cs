@@ -21,7 +21,7 @@ using CylaLia.Core.DI.Tools;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Documents.DistributionRules;
 using CylaLia.ProcessForce.API.Documents.OperationTimeRecording;
-using CylaLia.ProcessForce.API.Queries.Query;
+using static CylaLia.ProcessForce.API.Queries.Query;
 using CylaLia.ProcessForce.API.UI;
 using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.Documents.SelectDistributionRule;

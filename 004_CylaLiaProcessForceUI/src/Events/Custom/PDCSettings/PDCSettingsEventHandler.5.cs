@@ -4,6 +4,7 @@ using CylaLia.Core.UI.Tools;
 using CylaLia.ProcessForce.API.Core;
 using System;
 using System.Linq;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PDCSettings
 {

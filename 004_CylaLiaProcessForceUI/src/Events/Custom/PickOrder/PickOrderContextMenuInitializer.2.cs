@@ -9,6 +9,7 @@ using CylaLia.ProcessForce.UI.Events.Helpers.ContextMenu;
 using CylaLia.ProcessForce.UI.Forms.Custom.PickOrder;
 using CylaLia.ProcessForce.UI.Forms.Custom.PickOrderPickedItems;
 using SAPbouiCOM;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
 {

@@ -16,6 +16,7 @@ using CylaLia.Core.DI.Database.Settings;
 using CylaLia.Core.Messaging.Helpers;
 using CylaLia.Core;
 using CylaLia.Core.Exceptions.Helpers;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
 {

@@ -29,10 +29,11 @@ using SubstituteTools = CylaLia.ProcessForce.API.Tools.SubstituteTools;
 using static CylaLia.ProcessForce.API.Tools.SubstituteTools;
 using static CylaLia.ProcessForce.UI.Events.Custom.SelectDistributionRule.SelectDistributionRuleEventHandler;
 using CylaLia.Core.Translations;
-using CylaLia.ProcessForce.API.Queries.Query;
+using static CylaLia.ProcessForce.API.Queries.Query;
 using CylaLia.ProcessForce.API.Documents.PickOrder.Assigner;
 using CylaLia.ProcessForce.API.Actions.CreatePickOrderForProductionIssue;
 using CylaLia.ProcessForce.API.Resources.ItemDetails;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
 {

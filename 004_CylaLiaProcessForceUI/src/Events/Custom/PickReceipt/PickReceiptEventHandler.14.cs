@@ -15,7 +15,7 @@ using CylaLia.ProcessForce.API.Documents.Materials;
 using CylaLia.ProcessForce.API.Documents.PickReceipt;
 using CylaLia.ProcessForce.API.Documents.SelectDistributionRule;
 using CylaLia.ProcessForce.API.Generators;
-using CylaLia.ProcessForce.API.Queries.Query;
+using static CylaLia.ProcessForce.API.Queries.Query;
 using CylaLia.ProcessForce.API.Resources.ItemDetails;
 using CylaLia.ProcessForce.API.Resources.System;
 using CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest;

@@ -16,6 +16,7 @@ using CylaLia.ProcessForce.API.Enumerators;
 using CylaLia.ProcessForce.UI.Forms.Custom.Resource;
 using CylaLia.Core.UI.Tools;
 using CylaLia.ProcessForce.API.Documents.BillOfMaterials;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
 {

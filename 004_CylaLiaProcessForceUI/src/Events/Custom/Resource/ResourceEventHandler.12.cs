@@ -10,7 +10,7 @@ using CylaLia.ProcessForce.API;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.Documents.Resource;
-using CylaLia.ProcessForce.API.Queries.Query;
+using static CylaLia.ProcessForce.API.Queries.Query;
 using CylaLia.ProcessForce.UI.Forms.Custom.DataSelector;
 using CylaLia.ProcessForce.UI.Forms.Custom.Resource;
 using CylaLia.ProcessForce.UI.Helpers;

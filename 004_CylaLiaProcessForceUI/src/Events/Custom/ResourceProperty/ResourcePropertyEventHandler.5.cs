@@ -14,6 +14,7 @@ using Microsoft.CSharp.RuntimeBinder;
 using System;
 
 using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
 {

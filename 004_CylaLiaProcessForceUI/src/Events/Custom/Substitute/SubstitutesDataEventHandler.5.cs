@@ -1,4 +1,5 @@
 using System.Windows.Forms;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
 {

@@ -7,6 +7,7 @@ using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Documents.QualityControl.VehicleInspections.VehicleInspection;
 
 using SAPbouiCOM;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.Delivery
 {

@@ -2,6 +2,7 @@ using System;
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Tools.Extensions;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.EmployeeMasterData
 {

@@ -13,6 +13,7 @@ using CylaLia.Core.Connection;
 using System.Collections.Generic;
 using System.Linq;
 using CylaLia.ProcessForce.UI.Forms.SAP.GoodsReceipt;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.GoodsReceipt {
   using SAP = global::SAPbouiCOM;

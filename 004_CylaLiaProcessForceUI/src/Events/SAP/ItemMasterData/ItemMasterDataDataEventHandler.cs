@@ -21,7 +21,7 @@ using CylaLia.ProcessForce.API.Queries.Costing;
 using CylaLia.ProcessForce.API.Queries.ItemDetails;
 using CylaLia.ProcessForce.API.Queries.MRP;
 using CylaLia.ProcessForce.API.Queries.PriceLists;
-using CylaLia.ProcessForce.API.Queries.Query;
+using static CylaLia.ProcessForce.API.Queries.Query;
 using CylaLia.ProcessForce.API.Queries.SystemQueries;
 using CylaLia.ProcessForce.API.Services;
 using CylaLia.ProcessForce.API.Tools;

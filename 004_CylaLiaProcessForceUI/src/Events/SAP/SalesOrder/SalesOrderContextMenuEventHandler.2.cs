@@ -8,6 +8,7 @@ using CylaLia.Core.UI.ProgressBars;
 using System.Collections.Generic;
 using System.Linq;
 using PostSharp.Patterns.Diagnostics;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
 {

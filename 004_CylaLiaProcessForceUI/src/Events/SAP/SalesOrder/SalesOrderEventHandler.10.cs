@@ -2,7 +2,7 @@ using CylaLia.Core.DI.Database;
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Tools;
-using CylaLia.ProcessForce.API.Queries.Query;
+using static CylaLia.ProcessForce.API.Queries.Query;
 using SAPbouiCOM;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 using CylaLia.ProcessForce.API.DynamicCosting.Synchronization;
-using CylaLia.ProcessForce.API.Queries.Query;
+using static CylaLia.ProcessForce.API.Queries.Query;
 using CylaLia.Core.DI.Database;
 using CylaLia.Core.DI.Tools;
 using CylaLia.Core.UI.Attributes;

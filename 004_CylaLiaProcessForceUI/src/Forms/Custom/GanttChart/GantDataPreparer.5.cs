@@ -14,6 +14,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using static CylaLia.ProcessForce.UI.Forms.Custom.GanttChart.PfConstant;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 namespace CylaLia.ProcessForce.UI.Forms.Custom.GanttChart
 {
     internal partial class GantDataPreparer

@@ -7,7 +7,7 @@ using CylaLia.Core.UI.ProgressBars;
 using CylaLia.Core.UI.Tools;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Documents.ManufacturingOrder;
-using CylaLia.ProcessForce.API.Queries.Query;
+using static CylaLia.ProcessForce.API.Queries.Query;
 using CylaLia.ProcessForce.API.Resources;
 using CylaLia.ProcessForce.API.Scheduling.Gantt;
 using CylaLia.ProcessForce.API.Scheduling.Helpers;

@@ -7,6 +7,7 @@ using CylaLia.ProcessForce.API.Documents.ManufacturingOrder;
 using CylaLia.ProcessForce.API.UI.Tools;
 using CylaLia.ProcessForce.Tools;
 using SAPbouiCOM;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 
 

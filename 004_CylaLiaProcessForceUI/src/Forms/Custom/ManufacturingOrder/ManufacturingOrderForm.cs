@@ -50,6 +50,7 @@ using CylaLia.ProcessForce.UI.Menu;
 using SAPbouiCOM;
 
 using PostSharp.Patterns.Diagnostics;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingOrder
 {

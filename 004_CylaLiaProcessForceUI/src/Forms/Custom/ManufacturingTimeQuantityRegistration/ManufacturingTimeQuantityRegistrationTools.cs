@@ -5,7 +5,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingTimeQuantityRegistra
     using CylaLia.ProcessForce.API.Core;
     using CylaLia.ProcessForce.API.Core.Factory;
     using CylaLia.ProcessForce.API.Documents.Production_Planing.Manufacturing_Order.TimeQuantityRegistration;
-    using CylaLia.ProcessForce.API.Queries.Query;
+    using static CylaLia.ProcessForce.API.Queries.Query;
     using CylaLia.ProcessForce.UI.Forms.Custom.DataSelector;
     using SAPbouiCOM;
     using System;

@@ -14,6 +14,7 @@ using System.Collections.Generic;
 using System.Threading;
 using Translation = CylaLia.Core.Translations.Translation;
 using CylaLia.Core.Translations;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.PickOrderPickedItems
 {

@@ -18,6 +18,7 @@ using CylaLia.Core.UI.UIFactory;
 using CylaLia.ProcessForce.API;
 using CylaLia.ProcessForce.API.Utility;
 using System.Data.Common;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.SupplierScoreCard
 {

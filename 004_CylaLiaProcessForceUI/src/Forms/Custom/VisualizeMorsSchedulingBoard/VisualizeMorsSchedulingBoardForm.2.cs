@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CylaLia.ProcessForce.API.Utils;
 using CylaLia.ProcessForce.UI.Forms.Base;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.VisualizeMorsSchedulingBoard
 {

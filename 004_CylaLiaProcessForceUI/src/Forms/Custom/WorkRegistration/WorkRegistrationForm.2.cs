@@ -6,6 +6,7 @@ using SAPbouiCOM;
 using System.Linq;
 using System.Threading;
 using System;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.WorkRegistration
 {

@@ -4,7 +4,7 @@ using CylaLia.Core.Exceptions;
 using CylaLia.Core.UI.Tools;
 using CylaLia.Core.UI.Tools.Converters;
 using CylaLia.Core.Translations;
-using CylaLia.ProcessForce.API.Queries.Query;
+using static CylaLia.ProcessForce.API.Queries.Query;
 using CylaLia.ProcessForce.API.Tools.Converters;
 using CylaLia.ProcessForce.Tools.MRP;
 using PostSharp.Patterns.Diagnostics;

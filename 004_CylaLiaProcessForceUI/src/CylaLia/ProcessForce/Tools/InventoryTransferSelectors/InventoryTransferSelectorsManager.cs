@@ -10,7 +10,7 @@ using CylaLia.Core.UI.Tools;
 using CylaLia.Core.UI.Tools.Converters;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlTest2;
-using CylaLia.ProcessForce.API.Queries.Query;
+using static CylaLia.ProcessForce.API.Queries.Query;
 using CylaLia.ProcessForce.API.Tools.ItemUtils;
 using String = System.String;
 

@@ -14,6 +14,7 @@ using CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlTest2
 using CylaLia.ProcessForce.API.Enumerators;
 using CylaLia.ProcessForce.API.UI.Tools;
 using CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.Tools.MultipleTestResults
 {

@@ -4,7 +4,7 @@ using CylaLia.Core.Translations;
 using CylaLia.ProcessForce.API;
 using CylaLia.ProcessForce.API.DatabaseTables;
 using CylaLia.ProcessForce.API.Enumerators.Scheduling;
-using CylaLia.ProcessForce.API.Queries.Query;
+using static CylaLia.ProcessForce.API.Queries.Query;
 using CylaLia.ProcessForce.API.Queries.Scheduling;
 using CylaLia.ProcessForce.API.Requests;
 using CylaLia.ProcessForce.API.Scheduling;

@@ -5,6 +5,7 @@ using CylaLia.ProcessForce.API.Enumerators;
 using CylaLia.ProcessForce.API.Queries.MRP;
 using System;
 using System.Collections.Generic;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.Tools.Validators
 {

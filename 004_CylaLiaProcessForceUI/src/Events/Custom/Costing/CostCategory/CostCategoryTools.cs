@@ -7,6 +7,7 @@ using CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting;
 using PostSharp.Patterns.Diagnostics;
 using System;
 using System.Collections.Generic;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostCategory
 {

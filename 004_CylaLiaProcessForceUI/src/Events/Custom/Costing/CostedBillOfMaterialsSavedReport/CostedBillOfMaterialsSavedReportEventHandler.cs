@@ -8,6 +8,7 @@ using CylaLia.Core.Attributes;
 using CylaLia.Core.ChooseFromList;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Attributes;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterialsSavedReport
 {

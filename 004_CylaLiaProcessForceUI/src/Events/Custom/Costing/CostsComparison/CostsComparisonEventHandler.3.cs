@@ -8,6 +8,7 @@ using CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison;
 using SAPbouiCOM;
 using System;
 using System.Collections.Generic;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
 {

@@ -11,6 +11,7 @@ using CylaLia.ProcessForce.Tools.OverheadCosts;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
 {

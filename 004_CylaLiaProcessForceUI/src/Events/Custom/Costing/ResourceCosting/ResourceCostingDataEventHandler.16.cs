@@ -15,6 +15,7 @@ using CylaLia.ProcessForce.API.Documents.Costing.ResourceCosting;
 using CylaLia.ProcessForce.API.Utils;
 using SAPbouiCOM;
 using System;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
 {

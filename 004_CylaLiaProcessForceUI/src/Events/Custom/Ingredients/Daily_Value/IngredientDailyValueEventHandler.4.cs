@@ -15,6 +15,7 @@ using SapEvents = SAPbouiCOM;
 using CylaLia.ProcessForce.UI.Events.Helpers;
 using CylaLia.ProcessForce.API.Documents.LaborTimes;
 using CylaLia.ProcessForce.API.UI;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Daily_Value
 {

@@ -3,6 +3,7 @@ using CylaLia.ProcessForce.API.Documents.Ingredients;
 using CylaLia.Core.DB;
 using CylaLia.Core.UI.Events;
 using SAPbouiCOM;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.IngredientClassification
 {
     using System;

@@ -22,6 +22,7 @@ using CylaLia.ProcessForce.UI.Events.Helpers;
 using CylaLia.ProcessForce.UI.Forms.Custom.Ingredients;
 using DISqlConnection = CylaLia.Core.DI.Database.TypedCommands.SqlConnection;
 using Pane = CylaLia.ProcessForce.Forms.Custom.Pane;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 //Disable warning of variable naming cause PF is using own naming convention
 #pragma warning disable S116 // Field names should not contain underscores

@@ -24,6 +24,7 @@ using CylaLia.Core;
 using CylaLia.ProcessForce.UI.Forms.Custom.MRP.OrderRecommendationErrors;
 using CylaLia;
 using CylaLia.Core.SAP;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
 {

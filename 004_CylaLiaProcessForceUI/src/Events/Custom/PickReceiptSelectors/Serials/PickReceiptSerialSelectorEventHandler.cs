@@ -8,7 +8,7 @@ using SAPbouiCOM;
 using CylaLia.Core.UI.Tools.DataSelector;
 using CylaLia.ProcessForce.UI.Forms.Custom.PickReceiptSelectors.BinAllocations;
 using CylaLia.ProcessForce.UI.Events.Helpers;
-using CylaLia.ProcessForce.API.Queries.Query;
+using static CylaLia.ProcessForce.API.Queries.Query;
 using CylaLia.Core.UI.Tools;
 using CylaLia.ProcessForce.API.Resources.PickAndPack;
 using CylaLia.ProcessForce.API.UI;

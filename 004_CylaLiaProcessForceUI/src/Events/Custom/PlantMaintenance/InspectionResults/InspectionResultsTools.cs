@@ -5,7 +5,7 @@ using CylaLia.Core.UpdateManager.Operations.FormType.Services.Contracts;
 using CylaLia.ProcessForce.API;
 using CylaLia.ProcessForce.API.Documents.PlantMaintenance;
 using CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common;
-using CylaLia.ProcessForce.API.Queries.Query;
+using static CylaLia.ProcessForce.API.Queries.Query;
 using CylaLia.ProcessForce.API.Validation;
 using CylaLia.ProcessForce.Database;
 using CylaLia.ProcessForce.UI.Events.Common.PlantMaintenance;

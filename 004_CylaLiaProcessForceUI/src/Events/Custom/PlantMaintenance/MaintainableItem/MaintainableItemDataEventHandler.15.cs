@@ -10,6 +10,7 @@ using CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem;
 using CylaLia.ProcessForce.API.Items;
 using CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintainableItem;
 using System;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableItem
 {

@@ -11,6 +11,7 @@ using PostSharp.Patterns.Diagnostics;
 using SAPbouiCOM;
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableItem
 {

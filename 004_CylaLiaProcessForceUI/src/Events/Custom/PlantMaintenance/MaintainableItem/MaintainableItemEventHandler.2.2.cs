@@ -17,6 +17,7 @@ using SAPbouiCOM;
 using DF = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass;
 using ML = CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableItem.MaintainableItemQueries;
 using PMT = CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.PlantMaintenanceTools;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableItem
 {

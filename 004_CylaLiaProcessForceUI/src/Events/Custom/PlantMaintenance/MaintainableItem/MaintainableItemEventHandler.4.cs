@@ -15,6 +15,7 @@ using CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common;
 using CylaLia.Core.DI.Events;
 using PostSharp.Patterns.Diagnostics;
 using CylaLia.ProcessForce.API.Documents.PlantMaintenance;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableItem

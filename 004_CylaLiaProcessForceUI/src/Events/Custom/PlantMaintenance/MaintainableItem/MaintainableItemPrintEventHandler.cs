@@ -4,6 +4,7 @@ using CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem;
 using PostSharp.Patterns.Diagnostics;
 using SAPbouiCOM;
 using System.Windows.Forms;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableItem
 {

@@ -18,7 +18,7 @@ using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.Documents.ManufacturingOrder.Helpers;
 using CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common;
 using CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder;
-using CylaLia.ProcessForce.API.Queries.Query;
+using static CylaLia.ProcessForce.API.Queries.Query;
 using CylaLia.ProcessForce.API.UI;
 using CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance;
 using CylaLia.ProcessForce.UI.Events.Helpers;

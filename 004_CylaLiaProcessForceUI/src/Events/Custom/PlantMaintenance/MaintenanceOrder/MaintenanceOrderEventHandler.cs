@@ -32,6 +32,7 @@ using CylaLia.ProcessForce.API.DataTables.PlantMaintenance;
 using CylaLia.Core.DI.Database;
 using CylaLia.Core.DI.Tools;
 using PostSharp.Patterns.Diagnostics;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrder

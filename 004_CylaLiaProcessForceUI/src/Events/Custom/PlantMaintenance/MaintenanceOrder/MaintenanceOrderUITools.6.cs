@@ -8,6 +8,7 @@ using System.Globalization;
 using CylaLia.Core.DI.Tools;
 using SapFactory = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass;
 using SapObjectType = CylaLia.ProcessForce.API.Core.ObjectTypes;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrder
 {

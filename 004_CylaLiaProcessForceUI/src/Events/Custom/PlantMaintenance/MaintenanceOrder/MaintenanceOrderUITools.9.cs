@@ -15,6 +15,7 @@ using CylaLia.ProcessForce.Gantt;
 using CylaLia.ProcessForce.API.Documents.PlantMaintenance.InspectionReading.Inspection;
 using static CylaLia.ProcessForce.Gantt.AppTools;
 using PostSharp.Patterns.Diagnostics;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrder
 {

@@ -6,6 +6,7 @@ using PF = CylaLia.ProcessForce.API;
 using SAP = SAPbouiCOM;
 using CylaLia.ProcessForce.API.Core;
 using PostSharp.Patterns.Diagnostics;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrder
 {
     internal partial class MaintenanceOrderUITools

@@ -5,6 +5,7 @@ using CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTempla
 using CylaLia.ProcessForce.API.Enumerators;
 using System;
 using System.Collections.Generic;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrderTemplate
 {

@@ -9,6 +9,7 @@ using CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule;
 using SAPbouiCOM;
 using System;
 using System.Linq;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
 {

@@ -6,6 +6,7 @@ using CylaLia.ProcessForce.Tools;
 using CylaLia.ProcessForce.UI.Events.Helpers;
 using CylaLia.ProcessForce.UI.Events.Helpers.ContextMenu;
 using System;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest
 {

@@ -2,7 +2,7 @@ using CylaLia.Core.DI.Database;
 using CylaLia.Core.DI.Tools;
 using CylaLia.Core.UI.Events;
 using CylaLia.ProcessForce.API.Queries;
-using CylaLia.ProcessForce.API.Queries.Query;
+using static CylaLia.ProcessForce.API.Queries.Query;
 using CylaLia.ProcessForce.API.Queries.QualityControl;
 using CylaLia.ProcessForce.UI.Forms.Custom.DataSelector;
 using SAPbouiCOM;

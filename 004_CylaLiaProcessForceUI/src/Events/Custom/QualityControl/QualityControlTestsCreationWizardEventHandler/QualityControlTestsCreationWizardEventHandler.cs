@@ -8,7 +8,7 @@ using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.ProgressBars;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Generators.QCTestDocumentsGenerator;
-using CylaLia.ProcessForce.API.Queries.Query;
+using static CylaLia.ProcessForce.API.Queries.Query;
 using CylaLia.ProcessForce.API.Tools.ItemUtils;
 using CylaLia.ProcessForce.API.UI;
 using CylaLia.ProcessForce.UI.Forms.Custom.MORSelectorSelectionCriteria;

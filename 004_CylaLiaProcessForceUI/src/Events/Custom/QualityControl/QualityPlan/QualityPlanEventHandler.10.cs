@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using PostSharp.Patterns.Diagnostics;
 using CylaLia.ProcessForce.Tools;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
 {

@@ -10,6 +10,7 @@ using SAPbouiCOM;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTemplate
 {

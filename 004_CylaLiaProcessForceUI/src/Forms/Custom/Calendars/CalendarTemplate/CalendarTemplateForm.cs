@@ -16,6 +16,7 @@ using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.UI.Tools;
 
 using SAPbouiCOM;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.Calendars.CalendarTemplate {
     /// <summary>

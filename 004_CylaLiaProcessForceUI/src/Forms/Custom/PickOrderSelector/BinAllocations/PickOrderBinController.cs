@@ -5,7 +5,7 @@ using CylaLia.Core.UI.Tools;
 using CylaLia.Core.UI.Tools.Converters;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Documents.PickOrder;
-using CylaLia.ProcessForce.API.Queries.Query;
+using static CylaLia.ProcessForce.API.Queries.Query;
 using CylaLia.ProcessForce.UI.Forms.Custom.PickOrderSelector.BinAllocations.Controllers;
 using CylaLia.ProcessForce.UI.Forms.Custom.PickOrderSelector.BinAllocations.Model;
 using CylaLia.ProcessForce.UI.Tools.Converters.Core;

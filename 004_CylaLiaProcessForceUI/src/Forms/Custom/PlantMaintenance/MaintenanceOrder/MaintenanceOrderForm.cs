@@ -26,6 +26,7 @@ using System.Linq;
 using CylaLia.ProcessForce.API.Logging;
 using PostSharp.Patterns.Diagnostics;
 using IForm = SAPbouiCOM.IForm;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintenanceOrder
 {

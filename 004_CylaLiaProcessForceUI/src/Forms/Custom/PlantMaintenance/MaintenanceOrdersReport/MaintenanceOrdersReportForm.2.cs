@@ -11,7 +11,7 @@ using CylaLia.ProcessForce.API.Utils;
 using SAPbouiCOM;
 using System.Xml.Linq;
 using CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintainableItem;
-using CylaLia.ProcessForce.API.Queries.Query;
+using static CylaLia.ProcessForce.API.Queries.Query;
 namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintenanceOrdersReport {
     /// <summary>
     /// The form is loaded from its XML definition and opened from the DORBEFEN_MOReport menu; the form

@@ -16,6 +16,7 @@ using SAPbouiCOM;
 using System;
 using System.Data;
 using System.Linq;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MeterReading
 {

@@ -4,6 +4,7 @@ using CylaLia.Core.UI.Resizing;
 using System;
 using System.Collections.Generic;
 using PostSharp.Patterns.Diagnostics;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.NcmrTransaction

@@ -18,6 +18,7 @@ using CylaLia.Core.UI.WinForms;
 using System.Linq;
 using CylaLia.Core.Messaging;
 using CylaLia.Core.UI.Collections;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.QualityControlTestPool
 {

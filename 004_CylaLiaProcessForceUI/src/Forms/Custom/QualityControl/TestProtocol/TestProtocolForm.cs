@@ -12,6 +12,7 @@ using CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest;
 using SAPbouiCOM;
 using System;
 using System.Collections.Generic;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.TestProtocol
 {

@@ -12,6 +12,7 @@ using SAPbobsCOM;
 using CylaLia.Core;
 using CylaLia.Core.DI.Database;
 using CylaLia.ProcessForce.Tools.Forms.DocumentInformation;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.Tools.CostedBillOfMaterials.Gui
 {

@@ -1,6 +1,7 @@
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Events;
 using PostSharp.Patterns.Diagnostics;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Inspection.MESInspectionPoint
 {

@@ -5,6 +5,7 @@ using CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance;
 using SAPbouiCOM;
 
 using System;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Inspection.MESInspectionPoint
 {
