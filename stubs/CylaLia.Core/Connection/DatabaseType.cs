@@ -9,6 +9,7 @@ namespace CylaLia.Core.Connection
         MsSql = MSSQL, MsSQL = MSSQL, Mssql = MSSQL, mssql = MSSQL, MSQL = MSSQL, MS_SQL = MSSQL,
         SQL = MSSQL, SqlServer = MSSQL, SQLServer = MSSQL, dt_MSSQL = MSSQL, dtMSSQL = MSSQL,
         dst_MSSQL = MSSQL, odbcdt_SqlServer = MSSQL, MSSQL2005 = MSSQL,
+        MsSql2005 = MSSQL, MsSql2008 = MSSQL, dst_MSSQL2005 = MSSQL,
 
         HANA = 1,
         Hana = HANA, hana = HANA, SAPHANA = HANA, SAP_HANA = HANA, HANADB = HANA, HANA_DB = HANA,

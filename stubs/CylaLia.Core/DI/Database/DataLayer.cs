@@ -1,0 +1,30 @@
+// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
+// The data layer of the new costing: a direct connection whose settings the licence server hands out
+// (the callers tell the user to configure the licence server connection when it is not there). The
+// licence server stand-in hands out nothing, so the layer stays out and gives no connection.
+using System.Data;
+
+namespace CylaLia.Core.DI.Database
+{
+    /// <summary>The data layer's state; the callers name the working state in several ways.</summary>
+    public enum DataLayerState
+    {
+        Out = 0,
+        Initialized = 1,
+        Default = Initialized, Correct = Initialized, Ready = Initialized, Ok = Initialized, Connected = Initialized,
+    }
+
+    public static partial class DataLayer
+    {
+        public static DataLayerState GetLayerState(string token = "")
+        {
+            return GetConnection() == null ? DataLayerState.Out : DataLayerState.Initialized;
+        }
+
+        /// <summary>A connection to the data layer's database, or null when the licence server gave none.</summary>
+        public static IDbConnection GetConnection()
+        {
+            return null;
+        }
+    }
+}
