@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables
     /// marks it for installation at setup.
     /// </summary>
     [TableInstall]
-    public class IngredientsCategoryTable : UDOManager
+    public partial class IngredientsCategoryTable : UDOManager
     {
         public IngredientsCategoryTable(IUIDIConnection connection) : base(connection)
         {

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Ingredients;
 /// IngredientTempleteTable, which lists this class name among its child tables.
 /// </summary>
 [TableInstall]
-public class IngredientTemplateIngredients : UDOManager
+public partial class IngredientTemplateIngredients : UDOManager
 {
     public IngredientTemplateIngredients(IUIDIConnection connection) : base(connection)
     {

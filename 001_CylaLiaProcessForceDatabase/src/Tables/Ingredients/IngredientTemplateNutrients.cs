@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Ingredients;
 /// by class name.
 /// </summary>
 [TableInstall]
-public class IngredientTemplateNutrients: UDOManager
+public partial class IngredientTemplateNutrients: UDOManager
 {
     public IngredientTemplateNutrients(IUIDIConnection connection) : base(connection)
     {

@@ -9,7 +9,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Ingredients;
 /// Header of the ingredient template UDO; it owns the ingredient and nutrient line tables.
 /// </summary>
 [TableInstall]
-public class IngredientTempleteTable: UDOManager
+public partial class IngredientTempleteTable: UDOManager
 {
     public IngredientTempleteTable(IUIDIConnection connection) : base(connection)
     {

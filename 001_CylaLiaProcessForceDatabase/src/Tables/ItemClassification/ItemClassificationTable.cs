@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ItemClassification
     /// and the same per-document flags as the item text table.
     /// </summary>
     [TableInstall]
-    public class ItemClassificationTable : UDOManager
+    public partial class ItemClassificationTable : UDOManager
     {
         public ItemClassificationTable(IUIDIConnection connection) : base(connection)
         {

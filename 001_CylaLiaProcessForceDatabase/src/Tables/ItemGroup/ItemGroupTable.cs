@@ -7,7 +7,7 @@ using SAPbobsCOM;
 namespace CylaLia.ProcessForce.Database.Tables.ItemGroup
 {
     [TableInstall]
-    public class ItemGroupTable : UDOManager
+    public partial class ItemGroupTable : UDOManager
     {
         public ItemGroupTable(IUIDIConnection connection) : base(connection)
         {

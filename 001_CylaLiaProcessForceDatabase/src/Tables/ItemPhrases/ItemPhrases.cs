@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ItemPhrases
     /// types it applies to, plus free-text remarks.
     /// </summary>
     [TableInstall,]
-    public class ItemPhrases : UDOManager
+    public partial class ItemPhrases : UDOManager
     {
         public ItemPhrases(IUIDIConnection connection) : base(connection)
         {

@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PickOrder
     /// permissions and the list of line tables registered under the same object.
     /// </summary>
     [TableInstall]
-    public class PickOrderTable : UDOManager
+    public partial class PickOrderTable : UDOManager
     {
         public PickOrderTable(IUIDIConnection connection) : base(connection)
         {

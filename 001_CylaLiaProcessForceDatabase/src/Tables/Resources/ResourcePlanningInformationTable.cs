@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Resources
     /// first.
     /// </summary>
     [TableInstall(installLevel: 2)]
-    public class ResourcePlanningInformationTable : UDOManager
+    public partial class ResourcePlanningInformationTable : UDOManager
     {
         public ResourcePlanningInformationTable(IUIDIConnection connection) : base(connection)
         {

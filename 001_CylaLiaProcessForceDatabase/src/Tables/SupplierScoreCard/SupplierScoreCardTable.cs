@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.SupplierScoreCard {
 	/// series-managed number, and its attachment lines come from a child table class.
 	/// </summary>
 	[TableInstall]
-    public class SupplierScoreCardTable : UDOManager {
+    public partial class SupplierScoreCardTable : UDOManager {
 	    public SupplierScoreCardTable(IUIDIConnection connection) : base(connection) { }
 
 	    protected override IUDOTable CreateUDOTable() {

@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.TimeRecordingTempEntry
     /// rather than being set here.
     /// </summary>
     [TableInstall]
-    public class TimeEntryLogTable : UDOManager
+    public partial class TimeEntryLogTable : UDOManager
     {
         public TimeEntryLogTable(IUIDIConnection connection) : base(connection)
         {

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.TimeRecordingTempEntry
     /// Child line table linking a time entry to the material documents created for it.
     /// </summary>
     [TableInstall]
-    public class TimeEntryMaterialsTable : UDOManager
+    public partial class TimeEntryMaterialsTable : UDOManager
     {
         public TimeEntryMaterialsTable(IUIDIConnection connection) : base(connection)
         {

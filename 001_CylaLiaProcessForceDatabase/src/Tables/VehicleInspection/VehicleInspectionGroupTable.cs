@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.VehicleInspection
     /// VGrpCode field.
     /// </summary>
     [TableInstall]
-    public class VehicleInspectionGroupTable : UDOManager
+    public partial class VehicleInspectionGroupTable : UDOManager
     {
         public VehicleInspectionGroupTable(IUIDIConnection connection) : base(connection)
         {

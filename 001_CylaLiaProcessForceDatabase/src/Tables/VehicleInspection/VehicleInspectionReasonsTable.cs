@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.VehicleInspection
     /// flags.
     /// </summary>
     [TableInstall]
-    public class VehicleInspectionReasonsTable : UDOManager
+    public partial class VehicleInspectionReasonsTable : UDOManager
     {
         public VehicleInspectionReasonsTable(IUIDIConnection connection) : base(connection)
         {

@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.VehicleInspection
     /// and its object unregistered.
     /// </summary>
     [TableInstall]
-    public class VehicleInspectionTable : UDOManager
+    public partial class VehicleInspectionTable : UDOManager
     {
         /// <summary>
         /// The connection goes straight to the base class, which uses it to reach the company

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.WorkRegistration
     /// employee may appear on several lines.
     /// </summary>
     [TableInstall]
-    public class WorkRegistrationEmployeesTable : UDOManager
+    public partial class WorkRegistrationEmployeesTable : UDOManager
     {
         public WorkRegistrationEmployeesTable(IUIDIConnection connection) : base(connection)
         {

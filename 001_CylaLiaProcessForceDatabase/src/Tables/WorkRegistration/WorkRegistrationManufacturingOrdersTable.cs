@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.WorkRegistration
     /// Lines table linking a work registration to manufacturing order routing operations.
     /// </summary>
     [TableInstall]
-    public class WorkRegistrationManufacturingOrdersTable : UDOManager
+    public partial class WorkRegistrationManufacturingOrdersTable : UDOManager
     {
         public WorkRegistrationManufacturingOrdersTable(IUIDIConnection connection) : base(connection)
         {

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.WorkRegistration
     /// user fields, with the line data kept in two child tables.
     /// </summary>
     [TableInstall]
-    public class WorkRegistrationTable : UDOManager
+    public partial class WorkRegistrationTable : UDOManager
     {
         #region Constructors
 

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Calendars.CalendarTemplate
     /// employee calendar.
     /// </summary>
     [TableInstall]
-    public class CalendarTemplateTable : UDOManager
+    public partial class CalendarTemplateTable : UDOManager
     {
         public CalendarTemplateTable(IUIDIConnection connection) : base(connection)
         {

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Calendars.CalendarTemplate
     /// template rather than a standalone record.
     /// </summary>
     [TableInstall]
-    public class HolidaysTable : UDOManager
+    public partial class HolidaysTable : UDOManager
     {
         public HolidaysTable(IUIDIConnection connection) : base(connection)
         {

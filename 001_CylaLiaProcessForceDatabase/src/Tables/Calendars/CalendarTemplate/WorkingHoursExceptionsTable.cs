@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Calendars.CalendarTemplate
     /// date.
     /// </summary>
     [TableInstall]
-    public class WorkingHoursExceptionsTable : UDOManager
+    public partial class WorkingHoursExceptionsTable : UDOManager
     {
         public WorkingHoursExceptionsTable(IUIDIConnection connection) : base(connection)
         {

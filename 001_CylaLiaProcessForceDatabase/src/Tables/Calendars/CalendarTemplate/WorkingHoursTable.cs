@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Calendars.CalendarTemplate
     /// version, but linked by TemplateCode rather than ParentCode.
     /// </summary>
     [TableInstall]
-    public class WorkingHoursTable : UDOManager
+    public partial class WorkingHoursTable : UDOManager
     {
         public WorkingHoursTable(IUIDIConnection connection) : base(connection)
         {

@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.Counter
     /// authorization entry under the add-on's permission tree.
     /// </summary>
     [TableInstall]
-    internal class CounterSchemeTable : UDOManager
+    internal partial class CounterSchemeTable : UDOManager
     {
         public CounterSchemeTable(IUIDIConnection connection)
             : base(connection)

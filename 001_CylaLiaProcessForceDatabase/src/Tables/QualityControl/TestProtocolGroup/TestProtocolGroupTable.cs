@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.TestProtocolGroup
     /// column.
     /// </summary>
     [TableInstall]
-    public class TestProtocolGroupTable : UDOManager
+    public partial class TestProtocolGroupTable : UDOManager
     {
         public TestProtocolGroupTable(IUIDIConnection connection) : base(connection)
         {

@@ -2,6 +2,7 @@
 // user table the add-on declares. The subclass describes the table (fields, find columns, keys,
 // user object, authorizations) and its child tables; the setup installs it.
 using System.Collections.Generic;
+using System.Reflection;
 using CylaLia.Core.Connection;
 using SAPbobsCOM;
 
@@ -31,7 +32,15 @@ namespace CylaLia.Core.DI.Setup.UDO.Model
         /// <summary>The company the setup runs on.</summary>
         protected Company company { get { return ConnectionHolder.GetCompany(Token); } }
 
-        protected virtual string TableName { get { return null; } }
+        /// <summary>The name the subclass declares (also what a subclass's base.TableName reads).</summary>
+        protected virtual string TableName
+        {
+            get
+            {
+                MethodInfo getter = GetType().GetProperty("TableName", BindingFlags.Instance | BindingFlags.NonPublic).GetGetMethod(true);
+                return getter.DeclaringType == typeof(UDOManager) ? null : (string)getter.Invoke(this, null);
+            }
+        }
         protected virtual string TableDescription { get { return TableName; } }
         protected virtual string ObjectCode { get { return TableName; } }
         protected virtual string ArchiveTableName { get { return null; } }

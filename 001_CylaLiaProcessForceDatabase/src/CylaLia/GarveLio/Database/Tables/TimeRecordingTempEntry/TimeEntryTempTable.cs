@@ -14,7 +14,7 @@ namespace CylaLia.GarveLio.Database.Tables.TimeRecordingTempEntry
     /// deleted through the object.
     /// </summary>
     [TableInstall]
-    public class TimeEntryTempTable : UDOManager
+    public partial class TimeEntryTempTable : UDOManager
     {
         public TimeEntryTempTable(IUIDIConnection connection) : base(connection)
         {
