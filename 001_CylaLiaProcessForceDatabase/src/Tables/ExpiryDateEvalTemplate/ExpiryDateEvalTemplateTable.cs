@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ExpiryDateEvalTemplate
      /// and no upgrade steps.
      /// </summary>
      [TableInstall]
-     public class ExpiryDateEvalTemplateTable : UDOManager
+     public partial class ExpiryDateEvalTemplateTable : UDOManager
      {
 		public ExpiryDateEvalTemplateTable(IUIDIConnection connection) : base(connection) { }    
 		

@@ -19,6 +19,12 @@ namespace CylaLia.Core.DI.Setup.UDO.Model
             FormTypes = permissionCodes ?? new string[0];
         }
 
+        /// <summary>The same entry, as the callers that name its arguments FORM_UID, BOUPT, PermissionIndex and ObjectCodes give it.</summary>
+        public DocumentAuthorizationInfo(string tableName, string tableDescription, string FORM_UID, BoUPTOptions BOUPT, int PermissionIndex, IEnumerable<string> ObjectCodes)
+            : this(tableName, tableDescription, FORM_UID, BOUPT, PermissionIndex, ObjectCodes == null ? null : new List<string>(ObjectCodes).ToArray())
+        {
+        }
+
         public string PermissionID { get; set; }
         public string Name { get; set; }
         public string ParentID { get; set; }
