@@ -180,7 +180,12 @@ namespace CylaLia.Core.DI.Setup.UDO
                 // A child may be named by its full name (namespace and class) or by its class name.
                 string shortName = className.Substring(className.LastIndexOf('.') + 1);
                 if (!byClass.TryGetValue(shortName, out candidates))
+                {
+                    // A name that no class of the add-on bears any more (its table was dropped by an upgrade) is passed over.
+                    if (!step.Manager.GetType().Assembly.GetTypes().Any(t => t.Name == shortName))
+                        continue;
                     throw new InvalidOperationException("child table class " + className + " is not installed.");
+                }
                 TableStep child = candidates.FirstOrDefault(c => c.Manager.GetType().FullName == className)
                     ?? candidates.FirstOrDefault(c => c.Manager.GetType().Namespace == step.Manager.GetType().Namespace)
                     ?? candidates[0];
