@@ -1,3 +1,4 @@
+using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Forms;
 using SAPbouiCOM;
 using System.Collections.Generic;

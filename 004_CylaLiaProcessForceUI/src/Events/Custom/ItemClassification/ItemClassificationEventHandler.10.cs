@@ -36,6 +36,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemClassification
     [EnableEvent("DORBEFEN_ItemClass")]
     class ItemClassificationEventHandler:ApplicationItemEvent
         {
+        // Set when the form loads; rescales the frame rectangle on resize.
+        private RectangleResizer rectangleResizer;
         #region Init
         public ItemClassificationEventHandler()
         {

@@ -19,6 +19,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemClassificationGroup
     [EnableEvent("DORBEFEN_ItemClasGrp")]
     internal class ItemClassificationGroupEventHandler : ApplicationItemEvent
     {
+        // Set when the form loads; rescales the frame rectangle on resize.
+        private RectangleResizer rectangleResizer;
         #region Constructors
 
         public ItemClassificationGroupEventHandler()

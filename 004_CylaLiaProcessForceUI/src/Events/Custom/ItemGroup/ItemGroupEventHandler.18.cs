@@ -17,6 +17,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemGroup
     [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_OIGroup")]
     class ItemGroupEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
     {
+        // Set when the form loads; rescales the frame rectangle on resize.
+        private RectangleResizer rectangleResizer;
 
 
 

@@ -15,6 +15,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPhrases
     [EnableEvent("DORBEFEN_OIPhra")]
     internal class itemPhrasesEventHandler : ApplicationItemEvent
     {
+        // Set when the form loads; rescales the frame rectangle on resize.
+        private RectangleResizer rectangleResizer;
         public itemPhrasesEventHandler():base()
         {
             // Starts true so the first resize event skips repositioning.

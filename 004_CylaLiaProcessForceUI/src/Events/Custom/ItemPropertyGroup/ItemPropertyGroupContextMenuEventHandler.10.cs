@@ -184,6 +184,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPropertyGroup {
 
     [EnableEvent("DORBEFEN_ItemPrpGrp")]
     partial class ItemPropertyGroupEventHandler : ApplicationItemEvent {
+        // Set when the form loads; rescales the frame rectangle on resize.
+        private RectangleResizer rectangleResizer;
 
         /// <summary>
         /// Starting with the flag set makes the first resize, which happens during form creation,

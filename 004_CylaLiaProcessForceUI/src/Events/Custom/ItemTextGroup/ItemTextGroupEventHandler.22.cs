@@ -16,6 +16,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemTextGroup
     [Log]
     internal class ItemTextGroupEventHandler : ApplicationItemEvent
     {
+        // Set when the form loads; rescales the frame rectangle on resize.
+        private RectangleResizer rectangleResizer;
         public ItemTextGroupEventHandler() : base()
         {
             this.isFormResizedForInitialization = true;

@@ -1,4 +1,5 @@
 using System;
+using CylaLia.Core.UI.Attributes;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.AboutScreen
 {

@@ -1,7 +1,7 @@
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Forms;
 using SAPbouiCOM;
-using RequiredLicenceType = Core.Model.RequiredLicenceType;
+using RequiredLicenceType = CylaLia.Core.UI.Attributes.RequiredLicenceType;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.Details
 {

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ItemPhrasesGroup
     /// The layout file, the screen id and the two licence types are tied together here; changing
     /// one without the others registers the screen against the wrong layout or licence.
     /// </summary>
-    [LoadForm(@"UI\Forms\Custom\ItemPhrasesGroup\DORBEFEN_ItemPhrasesGroupForm.xml", new string[] { "DORBEFEN_36" }, Licence.RequiredLicenceType.UDO_LICENCE, Licence.RequiredLicenceType.REGULAR)]
+    [LoadForm(@"UI\Forms\Custom\ItemPhrasesGroup\DORBEFEN_ItemPhrasesGroupForm.xml", new string[] { "DORBEFEN_36" }, RequiredLicenceType.UDO_LICENCE, RequiredLicenceType.REGULAR)]
     class ItemPhraseGroupForm : AbstractFormInitializer
     {
         public ItemPhraseGroupForm(SAPbouiCOM.Application appl) : base(appl)

@@ -2,7 +2,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ItemProperty
 {
     using System;
     [global::CylaLia.Core.UI.Attributes.LoadForm("DORBEFEN_ItemPrp", "UI/Forms/Custom/ItemProperty/DORBEFEN_ItemPropertyForm.xml", new string[] {
-        "DORBEFEN_33"}, ((global::RequiredLicenceType)(4)), ((global::RequiredLicenceType)(1)))]
+        "DORBEFEN_33"}, ((global::CylaLia.Core.UI.Attributes.RequiredLicenceType)(4)), ((global::CylaLia.Core.UI.Attributes.RequiredLicenceType)(1)))]
     internal class ItemPropertyForm : global::CylaLia.Core.UI.Forms.AbstractFormInitializer
     {
         

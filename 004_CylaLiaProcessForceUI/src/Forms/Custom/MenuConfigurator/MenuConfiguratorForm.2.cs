@@ -11,7 +11,7 @@ using System.Collections.Generic;
 namespace CylaLia.ProcessForce.UI.Forms.Custom.MenuConfigurator
 {
     [LoadForm("UI/Forms/Custom/MenuConfigurator/DORBEFEN_MenuConfiguratorForm.xml", new[] { "DORBEFEN_25" },
-        ProcessForceRequiredLicenceType.PickOrderManagement, RequiredLicenceType.PROCESSFORCE)]
+        RequiredLicenceType.PickOrderManagement, RequiredLicenceType.PROCESSFORCE)]
     internal class MenuConfiguratorForm : AbstractFormInitializer
     {
         public MenuConfiguratorForm(Application application)

@@ -7,7 +7,7 @@ using CylaLia.ProcessForce.API.UI.Tools;
 namespace CylaLia.ProcessForce.UI.Forms.Custom.OperationProperty
 {
     [LoadForm("UI/Forms/Custom/OperationProperty/DORBEFEN_OperationPropertyForm.xml", new[] { "DORBEFEN_16" },
-        ProcessForceRequiredLicenceType.ProductionControl, RequiredLicenceType.PROCESSFORCE)]
+        RequiredLicenceType.ProductionControl, RequiredLicenceType.PROCESSFORCE)]
     internal class OperationPropertyForm : AbstractFormInitializer
     {
         public OperationPropertyForm(SAPbouiCOM.Application application)

@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.OrderlessProductionTemplate
     /// <summary>
     /// Needs both the scheduler licence and the basis module licence.
     /// </summary>
-    [LoadForm(@"UI\Forms\Custom\OrderlessProductionTemplate\OrderlessProductionTemplateForm.xml", "DORBEFEN_OlProdTepl", CylaLia.Core2.RequiredLicenceType.AdvancedManufacturingScheduler, CylaLia.Core2.RequiredLicenceType.ProBasisModule)]
+    [LoadForm(@"UI\Forms\Custom\OrderlessProductionTemplate\OrderlessProductionTemplateForm.xml", "DORBEFEN_OlProdTepl", RequiredLicenceType.AdvancedManufacturingScheduler, RequiredLicenceType.ProBasisModule)]
     public class OrderlessProductionTemplateForm : AbstractFormInitializer
     {
 

@@ -4,7 +4,7 @@ using CylaLia.Core.Translations;
 using CylaLia.Core.UI.Forms;
 using CylaLia.Core.UI.Attributes;
 using SAPbouiCOM;
-using RequiredLicenceType = CylaLia.Core.Engine.RequiredLicenceType;
+using RequiredLicenceType = CylaLia.Core.UI.Attributes.RequiredLicenceType;
 using CylaLia.Core.UI.Tools;
 using System;
 using System.Text;

@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.SubcontractingProcurmentReport
     /// <summary>
     /// Registered for two form types; the second type ID is passed as the string "3".
     /// </summary>
-    [CylaLia.Core.UI.Attributes.LoadForm("UI/Forms/Custom/SubcontractingProcurmentReport/SubcontractingProcurmentReportForm.xml", new string[] { "DORBEFEN_SUBCRpt", "3" }, API.RequiredLicenceType.SubContracting, global::CylaLia.ProcessForce.API.RequiredLicenceType.Base)]
+    [CylaLia.Core.UI.Attributes.LoadForm("UI/Forms/Custom/SubcontractingProcurmentReport/SubcontractingProcurmentReportForm.xml", new string[] { "DORBEFEN_SUBCRpt", "3" }, CylaLia.Core.UI.Attributes.RequiredLicenceType.SubContracting, CylaLia.Core.UI.Attributes.RequiredLicenceType.Base)]
 
     internal class SubcontractingProcurmentReportForm : AbstractFormInitializer {
         // The query lists every document linked to one production order, taken from @DocEntry. It

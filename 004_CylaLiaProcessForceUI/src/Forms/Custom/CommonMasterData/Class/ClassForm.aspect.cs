@@ -4,11 +4,11 @@ using CylaLia.Core.DI.Tools;
 using CylaLia.Core.Exceptions;
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Forms;
-using RequiredLicenceType = CylaLia.ProcessForce.UI.RequiredLicenceType;
+using RequiredLicenceType = CylaLia.Core.UI.Attributes.RequiredLicenceType;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.CommonMasterData.Class
 {
-    [LoadForm("DORBEFEN_Class", "UI/Forms/Custom/CommonMasterData/Class/ClassForm.xml", new string[] { "DORBEFEN_Class" }, (CylaLia.Core.UI.RequiredLicenceType)RequiredLicenceType.CommonMasterData, (CylaLia.Core.UI.RequiredLicenceType)RequiredLicenceType.Base)]
+    [LoadForm("DORBEFEN_Class", "UI/Forms/Custom/CommonMasterData/Class/ClassForm.xml", new string[] { "DORBEFEN_Class" }, RequiredLicenceType.CommonMasterData, RequiredLicenceType.Base)]
     internal class ClassForm : AbstractFormInitializer
     {
         public ClassForm(SAPbouiCOM.Application application) : base(application)
