@@ -6,6 +6,7 @@ using PostSharp.Patterns.Diagnostics;
 using SAPbouiCOM;
 using System;
 using CylaLia.Core.DI.Database;
+using Connection = CylaLia.Core.Connection;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
 {

@@ -23,9 +23,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ReasonCodes
                 // Uses the form that is active when the add fires, not one looked up from
                 // businessObjectInfo.
                 Form activeForm = ConnectionHolder.Application.Forms.ActiveForm;
-                // An empty formUID is passed because the document is filled from activeForm below.
+                // An empty token is passed because the document is filled from activeForm below.
                 IReasonCode document =
-                    UdoFactoryClass.CreateDocument(formUID: string.Empty, objectType: ObjectTypes.ReasonCode) as
+                    UdoFactoryClass.CreateDocument(token: string.Empty, objectType: ObjectTypes.ReasonCode) as
                         IReasonCode;
                 if (document == null)
                 {

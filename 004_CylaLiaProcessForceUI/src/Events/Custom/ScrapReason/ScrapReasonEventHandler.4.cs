@@ -3,6 +3,7 @@ using CylaLia.Core.UI.Events;
 using CylaLia.ProcessForce.API;
 using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.Documents;
+using Documents = CylaLia.ProcessForce.API.Documents;
 using SAPbouiCOM;
 using System;
 using CylaLia.Core;

@@ -1,4 +1,5 @@
 using CylaLia.Core.Connection;
+using Connection = CylaLia.Core.Connection;
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Events;
 using CylaLia.ProcessForce.UI.Resources;

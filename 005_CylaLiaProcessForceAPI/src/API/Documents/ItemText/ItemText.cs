@@ -2,11 +2,12 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.ItemText
 {
-    /// <summary>Item text (UDO DORBEFEN_IText, header DORBEFEN_OITX; fields as the database part declares them).</summary>
+    /// <summary>Item text (UDO DORBEFEN_IText, header DORBEFEN_OITX; its group code as the screen sets it).</summary>
     public interface IItemText : IUDOBean, UIUDOBean
     {
         string Code { get; set; }
         string Name { get; set; }
+        string U_GrpCode { get; set; }
     }
 
     [UDOObject(ObjectTypes.ItemText)]
@@ -28,6 +29,6 @@ namespace CylaLia.ProcessForce.API.Documents.ItemText
 
         public string Code { get { return Get<string>(); } set { Set(value); } }
         public string Name { get { return Get<string>(); } set { Set(value); } }
-
+        public string U_GrpCode { get { return Get<string>(); } set { Set(value); } }
     }
 }
