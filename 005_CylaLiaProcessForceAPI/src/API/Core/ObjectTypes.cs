@@ -850,5 +850,7 @@ namespace CylaLia.ProcessForce.API.Core
         ItemPhraseUDO,
         otItemPhrase,
         DORBEFEN_TItemClassification,
+        bo_PDCSettings,
+        PrinterMasterData,
     }
 }

@@ -17,6 +17,7 @@ using CylaLia.ProcessForce.UI.Events.CommunityMenu;
 using SAPbouiCOM;
 using System;
 using Enumerators = CylaLia.ProcessForce.API.Enumerators;
+using UIInitializator = CylaLia.Core.UI.UIInitializator;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.PDCSettings
 {

@@ -7,6 +7,7 @@ using CylaLia.ProcessForce.API.UI.Tools;
 using SAPbouiCOM;
 using SAPbouiCOM.Framework;
 using Factory = CylaLia.ProcessForce.API.Core.Factory;
+using UIInitializator = CylaLia.Core.UI.UIInitializator;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.ResourceProperty
 {
