@@ -852,5 +852,7 @@ namespace CylaLia.ProcessForce.API.Core
         DORBEFEN_TItemClassification,
         bo_PDCSettings,
         PrinterMasterData,
+        DORBEFEN_Allergen,
+        PF_Wordbook,
     }
 }

@@ -185,6 +185,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Allergen
     [EnableEvent("DORBEFEN_Allergen")]
     internal partial class AllergenEventHandler : ApplicationItemEvent
     {
+        // Set when the form loads from the size its XML gives (or a fixed fallback).
+        private RectangleResizer resizer;
+
         public AllergenEventHandler()
         {
             isInitResizing = true;
