@@ -661,3 +661,7 @@ namespace CylaLia.ProcessForce.Validation { internal static class NamespaceMarke
 namespace CylaLia.ProcessForce.Validators { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.WarehouseSimulationController { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.common { internal static class NamespaceMarker { } }
+// The framework has a class CylaLia.Core.Diagnostics.DebugSession (the Gantt part's session derives from
+// it); a file of this part imports a namespace of the same name. Declared here, in this part's source,
+// the namespace is the one this part sees (the compiler prefers source over the imported class).
+namespace CylaLia.Core.Diagnostics.DebugSession { internal static class NamespaceMarker { } }

@@ -122,7 +122,6 @@ namespace CylaLia.Core.Definitions { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.DependencyInjection { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.Design { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.Diagnostics { internal static class NamespaceMarker { } }
-namespace CylaLia.Core.Diagnostics.DebugSession { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.Diagnostics.Log { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.Diagnostics.Logger { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.DocumentFormat { internal static class NamespaceMarker { } }
