@@ -8,3 +8,4 @@ namespace DlhSoft.Data.Controls.ComponentModel { internal static class Namespace
 namespace DlhSoft.Windows.Controls.Primitives { internal static class NamespaceMarker { } }
 namespace DlhSoft.Windows.Input { internal static class NamespaceMarker { } }
 namespace DlhSoft.Windows.Data.Controls { internal static class NamespaceMarker { } }
+namespace DlhSoft.ProjectData.GanttChart.WPF { internal static class NamespaceMarker { } }

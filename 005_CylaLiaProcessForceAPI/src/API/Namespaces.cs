@@ -168,7 +168,6 @@ namespace CylaLia.ProcessForce.API.Documents.General { internal static class Nam
 namespace CylaLia.ProcessForce.API.Documents.General.Machines { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.GeneralDataParameters { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.Goods { internal static class NamespaceMarker { } }
-namespace CylaLia.ProcessForce.API.Documents.HelpConfig { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.IntegratedInventory { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.IntegratedInventory.IssueNotice { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.Inventory.ItemGroups { internal static class NamespaceMarker { } }

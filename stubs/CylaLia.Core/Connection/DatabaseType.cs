@@ -22,5 +22,6 @@ namespace CylaLia.Core.Connection
     {
         DIAPI = 0,
         DIRECT = 1,
+        Addon = 2,
     }
 }

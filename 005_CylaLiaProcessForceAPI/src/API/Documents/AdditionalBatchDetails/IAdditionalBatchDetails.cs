@@ -7,6 +7,7 @@ namespace CylaLia.ProcessForce.API.Documents.AdditionalBatchDetails
     /// <summary>Additional batch details (UDO DORBEFEN_AdtBtch, header DORBEFEN_OABT).</summary>
     public interface IAdditionalBatchDetails : IUDOBean, UIUDOBean
     {
+        UDFItems UDFItems { get; }
         string Code { get; set; }
         string Name { get; set; }
         string U_ItemCode { get; set; }

@@ -40,9 +40,8 @@ namespace CylaLia.ProcessForce.Tools.HealthCheck.Tests
                         if (rc == 0)
                         {
                             TestData.Passed = false;
-                            TestData.AdditionalInformation =
-                                Translation.GetTranslatedMessage(
-                                    "DORBEFEN_BranchComponentsTest_NoCoproductNoHeaderDefinedForAnyBranch");
+                            TestData.AdditionalInformation.Add(Translation.GetTranslatedMessage(
+                                    "DORBEFEN_BranchComponentsTest_NoCoproductNoHeaderDefinedForAnyBranch"));
                             return TestData;
                         }
 
@@ -62,20 +61,18 @@ namespace CylaLia.ProcessForce.Tools.HealthCheck.Tests
                                 if (string.IsNullOrEmpty(defaultComponent))
                                 {
                                     TestData.Passed = false;
-                                    TestData.AdditionalInformation =
-                                        Translation.GetTranslatedMessage(
+                                    TestData.AdditionalInformation.Add(Translation.GetTranslatedMessage(
                                             "DORBEFEN_BranchComponentsTest_NoCoproductDefinedBranch",
-                                            string.Format("{0} - {1}", branchId, branchName));
+                                            string.Format("{0} - {1}", branchId, branchName)));
                                     return TestData;
                                 }
 
                                 if (string.IsNullOrEmpty(defaultFinalComponent))
                                 {
                                     TestData.Passed = false;
-                                    TestData.AdditionalInformation =
-                                        Translation.GetTranslatedMessage(
+                                    TestData.AdditionalInformation.Add(Translation.GetTranslatedMessage(
                                             "DORBEFEN_BranchComponentsTest_NoFinalDefinedBranch",
-                                            string.Format("{0} - {1}", branchId, branchName));
+                                            string.Format("{0} - {1}", branchId, branchName)));
                                     return TestData;
                                 }
                             }
@@ -110,9 +107,8 @@ namespace CylaLia.ProcessForce.Tools.HealthCheck.Tests
                         if (qm2.RecordCount == 0)
                         {
                             TestData.Passed = false;
-                            TestData.AdditionalInformation =
-                                Translation.GetTranslatedMessage(
-                                    "DORBEFEN_BranchComponentsTest_NoCoproductNoHeaderDefined");
+                            TestData.AdditionalInformation.Add(Translation.GetTranslatedMessage(
+                                    "DORBEFEN_BranchComponentsTest_NoCoproductNoHeaderDefined"));
                             return TestData;
                         }
 
@@ -126,25 +122,22 @@ namespace CylaLia.ProcessForce.Tools.HealthCheck.Tests
                         if (string.IsNullOrEmpty(mrpCoProduct) && string.IsNullOrEmpty(mrpHeader))
                         {
                             TestData.Passed = false;
-                            TestData.AdditionalInformation =
-                                Translation.GetTranslatedMessage(
-                                    "DORBEFEN_BranchComponentsTest_NoCoproductNoHeaderDefined");
+                            TestData.AdditionalInformation.Add(Translation.GetTranslatedMessage(
+                                    "DORBEFEN_BranchComponentsTest_NoCoproductNoHeaderDefined"));
                             return TestData;
                         }
 
                         if (string.IsNullOrEmpty(mrpCoProduct))
                         {
                             TestData.Passed = false;
-                            TestData.AdditionalInformation =
-                                Translation.GetTranslatedMessage("DORBEFEN_BranchComponentsTest_NoCoproductDefined");
+                            TestData.AdditionalInformation.Add(Translation.GetTranslatedMessage("DORBEFEN_BranchComponentsTest_NoCoproductDefined"));
                             return TestData;
                         }
 
                         if (string.IsNullOrEmpty(mrpHeader))
                         {
                             TestData.Passed = false;
-                            TestData.AdditionalInformation =
-                                Translation.GetTranslatedMessage("DORBEFEN_BranchComponentsTest_NoFinalDefined");
+                            TestData.AdditionalInformation.Add(Translation.GetTranslatedMessage("DORBEFEN_BranchComponentsTest_NoFinalDefined"));
                             return TestData;
                         }
                     }

@@ -48,7 +48,7 @@ namespace CylaLia.ProcessForce.Tools.HealthCheck.Tests {
 								this.TestData.Passed = true;
 								return this.TestData;
 							}
-							this.TestData.AdditionalInformation = Translation.GetTranslatedMessage("DORBEFEN_MORSyncComponentSettingsFailed");
+							this.TestData.AdditionalInformation.Add(Translation.GetTranslatedMessage("DORBEFEN_MORSyncComponentSettingsFailed"));
 							this.TestData.Passed = false;
 							return this.TestData;
 

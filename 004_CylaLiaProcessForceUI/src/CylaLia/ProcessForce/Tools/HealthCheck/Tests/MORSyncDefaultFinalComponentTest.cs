@@ -67,7 +67,7 @@ namespace CylaLia.ProcessForce.Tools.HealthCheck.Tests
                         {
                             // Failure gives one combined message and does not say which setting is
                             // wrong.
-                            this.TestData.AdditionalInformation = Translation.GetTranslatedMessage("DORBEFEN_MORSyncFinalComponentSettingsFailed");
+                            this.TestData.AdditionalInformation.Add(Translation.GetTranslatedMessage("DORBEFEN_MORSyncFinalComponentSettingsFailed"));
                             this.TestData.Passed = false;
                         }
                     }
