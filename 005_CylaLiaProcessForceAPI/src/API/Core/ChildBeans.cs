@@ -165,6 +165,9 @@ namespace CylaLia.ProcessForce.API.Core
             }
         }
 
+        /// <summary>Whether the current line is filled (see IsRowFilled).</summary>
+        public bool DS_IsRowFilled => IsRowFilled();
+
         /// <summary>A line is filled when one of its U_ fields holds a value.</summary>
         public bool IsRowFilled()
         {
