@@ -409,6 +409,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
         {
             Add,
             AddRow = Add,
+            Create = Add,
             Delete,
             NotApplicable
         }
