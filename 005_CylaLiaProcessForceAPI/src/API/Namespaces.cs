@@ -457,7 +457,6 @@ namespace CylaLia.ProcessForce.API.Queries.Documents.Filters { internal static c
 namespace CylaLia.ProcessForce.API.Queries.Documents.QualityControl { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Queries.FastQueries { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Queries.ItemDetails { internal static class NamespaceMarker { } }
-namespace CylaLia.ProcessForce.API.Queries.MRP { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Queries.ManufacturingOrder { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Queries.MasterDataQueries { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Queries.OrderRecommendation { internal static class NamespaceMarker { } }
