@@ -101,7 +101,17 @@ namespace CylaLia.Core.DI.Database
             if (column == null)
                 throw new ArgumentException("No column " + index + " in the record set.");
             object value = table.Rows[position][column];
-            return value == DBNull.Value ? null : value;
+            return value == DBNull.Value ? EmptyValue(column.DataType) : value;
+        }
+
+        /// <summary>What the DI record set answers for a database NULL: the empty value of the column's type.</summary>
+        private static object EmptyValue(Type type)
+        {
+            if (type == typeof(string) || type == typeof(char)) return string.Empty;
+            if (type == typeof(short) || type == typeof(int) || type == typeof(long) || type == typeof(byte)) return 0;
+            if (type == typeof(decimal) || type == typeof(double) || type == typeof(float)) return 0d;
+            if (type == typeof(DateTime)) return new DateTime(1899, 12, 30);
+            return null;
         }
 
         internal int ColumnCount
