@@ -270,7 +270,6 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.Pool { internal stat
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.Qualification { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlCategory { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTestPool { internal static class NamespaceMarker { } }
-namespace CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTools { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.QualityPlan { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.ReasonGroup { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.ReasonNcmr { internal static class NamespaceMarker { } }

@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 using CylaLia.Core.UI.Events;
 using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.Core;
-using CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTools;
+using static CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTools;
 using CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlTest2;
 using CylaLia.ProcessForce.API.Enumerators;
 using CylaLia.ProcessForce.API.UI.Tools;

@@ -15,6 +15,7 @@ using CylaLia.Core.Translations;
 using CylaLia.Core.UI.Tools;
 using CylaLia.ProcessForce.Tools.InventoryTransferSelectors;
 using CylaLia.ProcessForce.UI.Events.Helpers;
+using QualityControlTools = CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTools;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest
 {

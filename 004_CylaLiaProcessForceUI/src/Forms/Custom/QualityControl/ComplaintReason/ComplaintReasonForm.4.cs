@@ -1,4 +1,5 @@
 using CylaLia.Core.Exceptions;
+using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Forms;
 using CylaLia.Core.UI.Tools;
 using SAPbouiCOM;

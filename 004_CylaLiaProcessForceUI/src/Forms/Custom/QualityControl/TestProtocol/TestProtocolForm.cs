@@ -7,7 +7,7 @@ using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Documents.QualityControl;
 using CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocol;
 using CylaLia.ProcessForce.API.UI.Tools;
-using CylaLia.ProcessForce.API.UI.Tools.FormTools;
+using static CylaLia.ProcessForce.API.UI.Tools.FormTools;
 using CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest;
 using SAPbouiCOM;
 using System;

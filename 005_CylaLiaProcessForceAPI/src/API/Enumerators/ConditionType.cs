@@ -1,0 +1,36 @@
+namespace CylaLia.ProcessForce.API.Enumerators
+{
+    /// <summary>
+    /// The condition a quality test result or property value is checked with (codes as stored in
+    /// the tests' expression fields).
+    /// </summary>
+    public enum ConditionType
+    {
+        [DatabaseValue("EQ")]
+        ctEqual,
+        [DatabaseValue("NE")]
+        ctNotEqual,
+        [DatabaseValue("GT")]
+        ctGreaterThan,
+        [DatabaseValue("GE")]
+        ctGreaterThanOrEqual,
+        [DatabaseValue("LT")]
+        ctLessThan,
+        [DatabaseValue("LE")]
+        ctLessThanOrEqual,
+        [DatabaseValue("BT")]
+        ctBetween,
+        /// <summary>The value is one of the property's reference codes.</summary>
+        [DatabaseValue("IN")]
+        CTIN,
+        /// <summary>Any value passes.</summary>
+        [DatabaseValue("AV")]
+        AnyValue,
+        /// <summary>The value is typed in by the tester.</summary>
+        [DatabaseValue("EM")]
+        isEnteredManually,
+        Equal = ctEqual,
+        Between = ctBetween,
+        ValueExactly = ctEqual,
+    }
+}
