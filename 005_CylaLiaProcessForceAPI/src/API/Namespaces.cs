@@ -329,7 +329,6 @@ namespace CylaLia.ProcessForce.API.Documents._BatchCard { internal static class 
 namespace CylaLia.ProcessForce.API.Documents._Bill_Of_Materials_.BillOfMaterials.Synchronization { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents._Costing_.Synchronization { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents._Other_.AdditionalBatchDetails { internal static class NamespaceMarker { } }
-namespace CylaLia.ProcessForce.API.Documents._Quality_Control_._VehicleInspections_.VehicleInspectionReason { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.DocumentsFactory { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.DynamicCosting { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.DynamicCosting.Common { internal static class NamespaceMarker { } }
