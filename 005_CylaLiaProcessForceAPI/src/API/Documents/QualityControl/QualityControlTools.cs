@@ -1,3 +1,6 @@
+using System;
+using CylaLia.Core.DI.Database;
+
 namespace CylaLia.ProcessForce.API.Documents.QualityControl
 {
     /// <summary>
@@ -7,6 +10,19 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl
     /// </summary>
     public static partial class QualityControlTools
     {
+        /// <summary>
+        /// The code of the additional batch details record of the item's batch (the batch number
+        /// as the user sees it); null when the batch has none.
+        /// </summary>
+        public static string GetAdditionalBatchDetailsCode(string token, string itemCode, string batch)
+        {
+            using (var rs = new CTRecordset(token))
+            {
+                rs.DoQuery("SELECT \"Code\" FROM \"@DORBEFEN_OABT\" WHERE \"U_ItemCode\" = @p0 AND \"U_DistNumber\" = @p1", itemCode, batch);
+                return rs.RecordCount == 0 ? null : Convert.ToString(rs.Fields.Item("Code").Value);
+            }
+        }
+
         /// <summary>The document a transfer of tested stock makes.</summary>
         public enum DocumentType
         {
