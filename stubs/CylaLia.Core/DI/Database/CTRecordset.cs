@@ -101,6 +101,9 @@ namespace CylaLia.Core.DI.Database
             if (column == null)
                 throw new ArgumentException("No column " + index + " in the record set.");
             object value = table.Rows[position][column];
+            // Whole numbers as the DI record set gives them: int when they fit.
+            if (value is long l && l >= int.MinValue && l <= int.MaxValue)
+                return (int)l;
             return value == DBNull.Value ? null : value;
         }
 
