@@ -8,7 +8,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
     using CylaLia.Core.UI.Events;
 
     [EnableEvent("DORBEFEN_QCTMulTsRs")]
-    internal class MultipleTestResultsEventHandler : ApplicationItemEvent
+    internal partial class MultipleTestResultsEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Appends a numbered, dated row only when the last row is complete; reference-based tests
