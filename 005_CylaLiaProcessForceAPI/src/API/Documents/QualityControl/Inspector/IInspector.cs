@@ -13,5 +13,12 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.Inspector
         string U_EmployeeId { get; set; }
         string U_InsGrpCode { get; set; }
         string U_WhsCode { get; set; }
+        string DS_InspectorGroupTableCode { get; set; }
+        string DS_InspectorGroupName { get; set; }
+        string DS_InspectorGroupRemarks { get; set; }
+        string DS_EmployeeFirstName { get; set; }
+        string DS_EmployeeSecondName { get; set; }
+        string DS_EmployeeLastName { get; set; }
+        string DS_WarehouseName { get; set; }
     }
 }
