@@ -269,7 +269,6 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.Pool { internal stat
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.Qualification { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlCategory { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTestPool { internal static class NamespaceMarker { } }
-namespace CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTools { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.QualityPlan { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.ReasonGroup { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.ReasonNcmr { internal static class NamespaceMarker { } }
@@ -329,7 +328,6 @@ namespace CylaLia.ProcessForce.API.Documents._BatchCard { internal static class 
 namespace CylaLia.ProcessForce.API.Documents._Bill_Of_Materials_.BillOfMaterials.Synchronization { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents._Costing_.Synchronization { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents._Other_.AdditionalBatchDetails { internal static class NamespaceMarker { } }
-namespace CylaLia.ProcessForce.API.Documents._Quality_Control_._VehicleInspections_.VehicleInspectionReason { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.DocumentsFactory { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.DynamicCosting { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.DynamicCosting.Common { internal static class NamespaceMarker { } }

@@ -854,5 +854,6 @@ namespace CylaLia.ProcessForce.API.Core
         PrinterMasterData,
         DORBEFEN_Allergen,
         PF_Wordbook,
+        QualityControlProtocolTemplate,
     }
 }
