@@ -16,5 +16,7 @@ namespace PostSharp.Extensibility
         Instance = 1 << 5,
         Virtual = 1 << 6,
         InheritedFromInstanceConstructor = 1 << 7,
+        NonAbstract = 1 << 8,
+        Managed = 1 << 9,
     }
 }

@@ -24,6 +24,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BinLocationContentListSelection
     [EnableEvent("1470000169")]
     class BinLocationContentListSelectionEventhandler : ApplicationItemEvent
     {
+        public static bool DisableBack;
+
         public override void OnFormLoadAfter(string FormUID, ref PItemEvent itemEvent)
         {
             try

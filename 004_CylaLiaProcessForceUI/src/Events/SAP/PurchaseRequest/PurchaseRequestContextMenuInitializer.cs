@@ -8,6 +8,13 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.PurchaseRequest
     [EnableEvent("1470000200")]
     public partial class PurchaseRequestContextMenuInitializer : ApplicationRightClickEvent
     {
+        // The client's form type, its item matrix, the menu entry the click handler answers, and the
+        // row of the last right-click (read by the click handler).
+        private const string FormType = "1470000200";
+        private const string ItemsMatrixUID = "38";
+        public const string ShowMRPRelationMap = "shwMRLM";
+        public static int RowNo;
+
         public override void OnRightClickBefore(ref PContextMenuInfo eventInfo, bool BubbleEvent, string formTypeEx)
         {
             MenuItem extensionMenuItem;

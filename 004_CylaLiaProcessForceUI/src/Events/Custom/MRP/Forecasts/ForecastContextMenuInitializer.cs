@@ -12,6 +12,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
     [EnableEvent("DORBEFEN_Forecast")]
     class ForecastContextMenuInitializer : ApplicationRightClickEvent
     {
+        public const string ShowMRPRelationMap = "shwMRLM";
+
         public override void OnRightClickBefore(ref PContextMenuInfo eventInfo, bool BubbleEvent, string formTypeEx)
         {
             try

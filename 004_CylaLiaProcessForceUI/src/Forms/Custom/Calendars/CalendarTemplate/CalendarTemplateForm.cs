@@ -21,7 +21,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Calendars.CalendarTemplate {
     /// <summary>
     /// SAP B1 Form Class
     /// </summary>
-    [LoadForm("DORBEFEN_CalTemplate", "UI/Forms/Custom/Calendars/CalendarTemplate/DORBEFEN_CalendarTemplateForm.xml", new[] { "DORBEFEN_CLTMP" }, CylaLia.ProcessForce.API.RequiredLicenceType.CalendarTemplate, CylaLia.ProcessForce.API.RequiredLicenceType.ResourceCalendar)]
+    [LoadForm("DORBEFEN_CalTemplate", "UI/Forms/Custom/Calendars/CalendarTemplate/DORBEFEN_CalendarTemplateForm.xml", new[] { "DORBEFEN_CLTMP" }, RequiredLicenceType.CalendarTemplate, RequiredLicenceType.ResourceCalendar)]
     class CalendarTemplateForm : Core.UI.Forms.AbstractFormInitializer {
         #region ctor
         public CalendarTemplateForm(SAPbouiCOM.Application application) : base(application) { }

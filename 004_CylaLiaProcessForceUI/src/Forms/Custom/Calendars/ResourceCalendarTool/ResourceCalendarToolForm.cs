@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Calendars.ResourceCalendarTool {
     /// <summary>
     /// SAP B1 Form Class
     /// </summary>
-    [LoadForm("DORBEFEN_RscCalTool", "UI/Forms/Custom/Calendars/ResourceCalendarTool/DORBEFEN_ResourceCalendarToolForm.xml", new[] { "DORBEFEN_RSCLT" }, CylaLia.ProcessForce.API.RequiredLicenceType.Resource_Calendar_Tool, CylaLia.ProcessForce.API.RequiredLicenceType.ResourceCalendar)]
+    [LoadForm("DORBEFEN_RscCalTool", "UI/Forms/Custom/Calendars/ResourceCalendarTool/DORBEFEN_ResourceCalendarToolForm.xml", new[] { "DORBEFEN_RSCLT" }, RequiredLicenceType.Resource_Calendar_Tool, RequiredLicenceType.ResourceCalendar)]
     class ResourceCalendarToolForm : Core.UI.Forms.AbstractFormInitializer {
         #region ctor
         public ResourceCalendarToolForm(SAPbouiCOM.Application application) : base(application) { }

@@ -12,8 +12,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.MRP.GenerateForecast
     [LoadForm("DORBEFEN_GenForcst",
       @"UI/Forms/Custom/MRP/GenerateForecast/GenerateForecastForm.xml",
                 new string[] { "DORBEFEN_GenForcst" },
-               CylaLia.Core.DI.Database.RequiredLicenceType.PF_CustomFunctionality,
-               CylaLia.Core.DI.Database.RequiredLicenceType.PF_License)]
+               RequiredLicenceType.PF_CustomFunctionality,
+               RequiredLicenceType.PF_License)]
 
     class GenerateForecastForm : AbstractFormInitializer
     {
