@@ -6,7 +6,7 @@ using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Events.ModalEventsInterface;
 using CylaLia.Core.UI.SapUi;
-using CylaLia.Core.UI.Tools.Converters.DoubleConverter;
+using static CylaLia.Core.UI.Tools.Converters.DoubleConverter;
 using CylaLia.ProcessForce.API.Generators;
 using CylaLia.ProcessForce.Models.Extensions;
 using SAPbouiCOM;

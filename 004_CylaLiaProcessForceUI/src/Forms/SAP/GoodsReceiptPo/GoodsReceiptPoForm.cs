@@ -1,4 +1,4 @@
-using CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest.QualityControlTestTools;
+using static CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest.QualityControlTestTools;
 using System.Collections.Generic;
 
 namespace CylaLia.ProcessForce.UI.Forms.SAP.GoodsReceiptPo
