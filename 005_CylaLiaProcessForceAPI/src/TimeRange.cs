@@ -1,0 +1,23 @@
+using System;
+
+namespace CylaLia.ProcessForce
+{
+    /// <summary>
+    /// A span of the day, from a start time to an end time: the working hours the calendars copy into
+    /// dated exceptions, and the half-hour rows of the calendar views. Its callers (the calendar
+    /// layout managers and the working days replicator) live in different CylaLia.ProcessForce
+    /// namespaces and name it without a using.
+    /// </summary>
+    public class TimeRange
+    {
+        public TimeRange(TimeSpan startTime, TimeSpan endTime)
+        {
+            StartTime = startTime;
+            EndTime = endTime;
+        }
+
+        public TimeSpan StartTime { get; private set; }
+
+        public TimeSpan EndTime { get; private set; }
+    }
+}
