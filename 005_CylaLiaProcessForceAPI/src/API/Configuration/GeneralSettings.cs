@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace CylaLia.ProcessForce.API.Configuration
@@ -12,7 +13,14 @@ namespace CylaLia.ProcessForce.API.Configuration
 
         public static void Refresh(string token)
         {
-            values = ConfigurationRow.Read(token, "U_DfltProd", "U_MrpCoProdItemCode", "U_MrpCoProdSeries", "U_MrpMorSeries");
+            try
+            {
+                values = ConfigurationRow.Read(token, "U_DfltProd", "U_MrpCoProdItemCode", "U_MrpCoProdSeries", "U_MrpMorSeries");
+            }
+            catch (Exception ex)
+            {
+                throw new ConfigurationReadException("The general settings could not be read: " + ex.Message, ex);
+            }
         }
 
         private static Dictionary<string, object> Values

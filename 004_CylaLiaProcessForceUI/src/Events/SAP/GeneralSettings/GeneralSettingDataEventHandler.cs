@@ -31,6 +31,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
     [EnableEvent("138")]
     class GeneralSettingDataEventHandler : ApplicationDataEvent
     {
+        // Set while OnFormDataUpdateAfter runs (see there).
+        private bool guard;
+
         public GeneralSettingDataEventHandler()
         {
 
