@@ -847,5 +847,6 @@ namespace CylaLia.ProcessForce.API.Core
         DORBEFEN_OQUALITYPLAN,
         SCReasonCodes,
         TestProtocolTemplate,
+        Items,
     }
 }
