@@ -855,5 +855,6 @@ namespace CylaLia.ProcessForce.API.Core
         DORBEFEN_Allergen,
         PF_Wordbook,
         QualityControlProtocolTemplate,
+        Items,
     }
 }
