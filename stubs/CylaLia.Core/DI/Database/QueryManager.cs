@@ -51,7 +51,7 @@ namespace CylaLia.Core.DI.Database
             return rs;
         }
 
-        public static CTRecordset CreateRecordset(string token)
+        public static CTRecordset CreateRecordset(string token = "")
         {
             return new CTRecordset(token);
         }

@@ -51,6 +51,8 @@ namespace CylaLia.ProcessForce.API.Documents.PickOrder
     /// <summary>PickedItems lines (table DORBEFEN_POR2); as a collection, the current line.</summary>
     public interface IPickOrderPickedItems : IUDOChildBean, IEnumerable<IPickOrderPickedItems>
     {
+        /// <summary>The line's number in the document (its LineId).</summary>
+        int U_LineNum { get; }
         string U_ItemCode { get; set; }
         int U_LicPlateItemCode { get; set; }
         string U_Revision { get; set; }

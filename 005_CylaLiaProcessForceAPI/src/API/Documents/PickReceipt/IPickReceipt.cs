@@ -52,6 +52,8 @@ namespace CylaLia.ProcessForce.API.Documents.PickReceipt
     /// <summary>PickedItems lines (table DORBEFEN_PRE2); as a collection, the current line.</summary>
     public interface IPickReceiptPickedItems : IUDOChildBean, IEnumerable<IPickReceiptPickedItems>
     {
+        /// <summary>The line's number in the document (its LineId).</summary>
+        int U_LineNum { get; }
         string U_ItemCode { get; set; }
         int U_LicPlateItemCode { get; set; }
         string U_Revision { get; set; }

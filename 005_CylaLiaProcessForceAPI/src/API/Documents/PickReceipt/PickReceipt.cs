@@ -104,6 +104,9 @@ namespace CylaLia.ProcessForce.API.Documents.PickReceipt
 
     public class PickReceiptPickedItems : ChildBeans<IPickReceiptPickedItems>, IPickReceiptPickedItems
     {
+        // Not a column of its own: the line number is the line's LineId (kept out of the field list).
+        int IPickReceiptPickedItems.U_LineNum { get { return Get<int>("LineId"); } }
+
         public PickReceiptPickedItems(UDOBean masterBean) : base(masterBean)
         {
         }

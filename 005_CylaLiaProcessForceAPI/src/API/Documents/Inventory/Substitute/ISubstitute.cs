@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using CylaLia.ProcessForce.API.Core;
+using CylaLia.ProcessForce.API.Enumerators;
 
 namespace CylaLia.ProcessForce.API.Documents.Inventory.Substitute
 {
@@ -17,6 +18,8 @@ namespace CylaLia.ProcessForce.API.Documents.Inventory.Substitute
     /// <summary>Revisions lines (table DORBEFEN_SIT1); as a collection, the current line.</summary>
     public interface ISubstituteRevision : IUDOChildBean, IEnumerable<ISubstituteRevision>
     {
+        /// <summary>The line's number in the document (its LineId).</summary>
+        int U_LineNum { get; }
         string U_Revision { get; set; }
         string U_SItemCode { get; set; }
         string U_SRevision { get; set; }
@@ -34,7 +37,7 @@ namespace CylaLia.ProcessForce.API.Documents.Inventory.Substitute
         string U_ParentRevCode { get; set; }
         string U_BomCode { get; set; }
         string U_BomRevCode { get; set; }
-        string U_DisableSubs { get; set; }
+        YesNoType U_DisableSubs { get; set; }
         DateTime U_ValidFrom { get; set; }
         DateTime U_ValidTo { get; set; }
         double U_Ratio { get; set; }

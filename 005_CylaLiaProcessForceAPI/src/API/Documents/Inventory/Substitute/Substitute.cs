@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using CylaLia.ProcessForce.API.Core;
+using CylaLia.ProcessForce.API.Enumerators;
 
 namespace CylaLia.ProcessForce.API.Documents.Inventory.Substitute
 {
@@ -43,6 +44,9 @@ namespace CylaLia.ProcessForce.API.Documents.Inventory.Substitute
 
     public class SubstituteRevision : ChildBeans<ISubstituteRevision>, ISubstituteRevision
     {
+        // Not a column of its own: the line number is the line's LineId (kept out of the field list).
+        int ISubstituteRevision.U_LineNum { get { return Get<int>("LineId"); } }
+
         public SubstituteRevision(UDOBean masterBean) : base(masterBean)
         {
         }
@@ -77,7 +81,7 @@ namespace CylaLia.ProcessForce.API.Documents.Inventory.Substitute
         public string U_ParentRevCode { get { return Get<string>(); } set { Set(value); } }
         public string U_BomCode { get { return Get<string>(); } set { Set(value); } }
         public string U_BomRevCode { get { return Get<string>(); } set { Set(value); } }
-        public string U_DisableSubs { get { return Get<string>(); } set { Set(value); } }
+        public YesNoType U_DisableSubs { get { return Get<YesNoType>(); } set { Set(value); } }
         public DateTime U_ValidFrom { get { return Get<DateTime>(); } set { Set(value); } }
         public DateTime U_ValidTo { get { return Get<DateTime>(); } set { Set(value); } }
         public double U_Ratio { get { return Get<double>(); } set { Set(value); } }
