@@ -24,6 +24,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptMaterialsShortage
         /// form type and key.
         /// </summary>
         private const string rowNumberKey = "rowNumber";
+        private const string ReceiptShortageDetailsMenuUID = "DORBEFEN_ReceiptShortageDetails";
 
         public ReceiptShortageContextMenuInitializer()
         {

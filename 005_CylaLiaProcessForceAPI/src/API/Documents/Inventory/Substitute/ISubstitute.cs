@@ -23,7 +23,7 @@ namespace CylaLia.ProcessForce.API.Documents.Inventory.Substitute
         string U_Revision { get; set; }
         string U_SItemCode { get; set; }
         string U_SRevision { get; set; }
-        string U_IsDefault { get; set; }
+        YesNoType U_IsDefault { get; set; }
         DateTime U_ValidFrom { get; set; }
         DateTime U_ValidTo { get; set; }
         double U_Ratio { get; set; }

@@ -59,7 +59,7 @@ namespace CylaLia.ProcessForce.API.Documents.Inventory.Substitute
         public string U_Revision { get { return Get<string>(); } set { Set(value); } }
         public string U_SItemCode { get { return Get<string>(); } set { Set(value); } }
         public string U_SRevision { get { return Get<string>(); } set { Set(value); } }
-        public string U_IsDefault { get { return Get<string>(); } set { Set(value); } }
+        public YesNoType U_IsDefault { get { return Get<YesNoType>(); } set { Set(value); } }
         public DateTime U_ValidFrom { get { return Get<DateTime>(); } set { Set(value); } }
         public DateTime U_ValidTo { get { return Get<DateTime>(); } set { Set(value); } }
         public double U_Ratio { get { return Get<double>(); } set { Set(value); } }
