@@ -46,6 +46,8 @@ namespace CylaLia.ProcessForce.API.Documents.PickOrder
         int U_BaseLineNo { get; set; }
         string U_BaseRef { get; set; }
         string U_OprCode { get; set; }
+        /// <summary>The name of the line's item (item master data; shown, not stored with the line).</summary>
+        string DS_ItemName { get; }
     }
 
     /// <summary>PickedItems lines (table DORBEFEN_POR2); as a collection, the current line.</summary>

@@ -105,6 +105,31 @@ namespace CylaLia.ProcessForce.API.Documents.PickOrder
         public int U_BaseLineNo { get { return Get<int>(); } set { Set(value); } }
         public string U_BaseRef { get { return Get<string>(); } set { Set(value); } }
         public string U_OprCode { get { return Get<string>(); } set { Set(value); } }
+
+        public string DS_ItemName
+        {
+            get { return string.IsNullOrEmpty(U_ItemCode) ? string.Empty : CylaLia.Core.DI.Tools.ItemUtils.GetItemName(string.Empty, U_ItemCode); }
+        }
+
+        /// <summary>
+        /// The line numbers (LineId) of the picked lines that the pick order saved for the required
+        /// line given, in their order.
+        /// </summary>
+        public List<int> GetPickedItemsLineNumbers(int requiredItemLineNo, int docEntry)
+        {
+            var lineNumbers = new List<int>();
+            using (var rs = new CylaLia.Core.DI.Database.CTRecordset(string.Empty))
+            {
+                rs.DoQuery("SELECT T0.\"LineId\" FROM \"@DORBEFEN_POR2\" T0 WHERE T0.\"DocEntry\" = @p0 AND T0.\"U_ReqItmLn\" = @p1 ORDER BY T0.\"LineId\"",
+                    docEntry, requiredItemLineNo);
+                while (!rs.EoF)
+                {
+                    lineNumbers.Add(System.Convert.ToInt32(rs.Fields.Item(0).Value));
+                    rs.MoveNext();
+                }
+            }
+            return lineNumbers;
+        }
     }
 
     public class PickOrderPickedItems : ChildBeans<IPickOrderPickedItems>, IPickOrderPickedItems
