@@ -10,5 +10,19 @@ namespace CylaLia.Core.UI.Tools
         {
             ((EditTextColumn)grid.Columns.Item(columnUID)).LinkedObjectType = linkedObjectType;
         }
+
+        /// <summary>Double-clicks the matrix cell (rows counted from 1), with the events the client raises for it.</summary>
+        public static void DoubleClickOnCell(Form form, string matrixUID, string columnUID, int row)
+        {
+            Matrix matrix = (Matrix)form.Items.Item(matrixUID).Specific;
+            matrix.Columns.Item(columnUID).Cells.Item(row).Click(BoCellClickType.ct_Double);
+        }
+
+        /// <summary>The first selected row of the matrix (counted from 1), or -1 when no row is selected.</summary>
+        public static int GetSelectedRow(Form form, string matrixUID)
+        {
+            Matrix matrix = (Matrix)form.Items.Item(matrixUID).Specific;
+            return matrix.GetNextSelectedRow(0, BoOrderType.ot_RowOrder);
+        }
     }
 }
