@@ -9,6 +9,12 @@ namespace CylaLia.Core.UI.Forms
             get { return FormTypeEx; }
         }
 
+        /// <summary>Points the initializer at the form XML to load (relative to the program's folder).</summary>
+        public void SetPathToFormXML(string xmlPath)
+        {
+            XmlPath = xmlPath;
+        }
+
         /// <summary>The same form type, under the name some initializers read it by.</summary>
         protected string formTypeEx
         {

@@ -15,6 +15,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Batches
     class PickOrderBatchSelectorContextMenuInitializer : ApplicationRightClickEvent
     {
         private Helpers.ContextMenu.ContextMenuManager _contextMenuManager;
+        private const string OpenPickOrdersReportForBatch = "DORBEFEN_OpenPickOrderBatchReport";
         public PickOrderBatchSelectorContextMenuInitializer()
         {
 
