@@ -51,7 +51,7 @@ namespace CylaLia.Core.UI.Forms
         }
 
         /// <summary>Lets the initializer change the form XML before the client loads it.</summary>
-        public virtual void ReplacePartOfXml(ref XmlDocument xmlDocument)
+        protected virtual void ReplacePartOfXml(ref XmlDocument xmlDocument)
         {
         }
 

@@ -4,7 +4,6 @@ using SAPbouiCOM;
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Tools;
-using CylaLia.Core.UI.Form.Tools;
 using CylaLia.ProcessForce.API.Documents.Ingredients;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.Core.Exceptions;

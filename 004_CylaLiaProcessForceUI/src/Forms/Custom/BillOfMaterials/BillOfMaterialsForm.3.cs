@@ -14,7 +14,6 @@ using CylaLia.ProcessForce.API.Documents.ManufacturingOrder;
 using CylaLia.ProcessForce.API.Documents.DistributionRules;
 using CylaLia.ProcessForce.API.UDOInterfaces;
 using CylaLia.ProcessForce.API.UI.Tools;
-using CylaLia.ProcessForce.Application;
 using SAPbouiCOM;
 using System;
 using System.Collections.Generic;

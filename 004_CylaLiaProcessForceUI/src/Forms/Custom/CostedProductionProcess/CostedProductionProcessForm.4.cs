@@ -1,3 +1,4 @@
+using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Forms;
 using CylaLia.Core.UI.Resizing;
 using CylaLia.ProcessForce.API.Documents.Costing;

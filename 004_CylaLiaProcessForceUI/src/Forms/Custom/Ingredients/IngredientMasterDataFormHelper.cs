@@ -6,7 +6,6 @@ using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.Documents.Ingredients;
 using CylaLia.ProcessForce.UI.Helpers;
 using SAPbouiCOM;
-using CylaLia.ProcessForce.UI.Application;
 using CylaLia.ProcessForce.UI.Forms.Base;
 using CylaLia.ProcessForce.UI.Reporting;
 using System.Drawing.Printing;

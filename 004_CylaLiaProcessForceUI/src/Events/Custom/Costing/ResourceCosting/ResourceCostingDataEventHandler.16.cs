@@ -7,7 +7,6 @@ using CylaLia.Core.UI;
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Events.Custom;
-using CylaLia.Core.UI.Form;
 using CylaLia.Core.UI.Tools;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Documents.ActualResource;

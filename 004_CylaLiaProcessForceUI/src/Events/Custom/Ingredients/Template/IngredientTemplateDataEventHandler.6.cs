@@ -3,7 +3,6 @@ using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.Documents.Ingredients;
 using System;
 
-using CylaLia.ProcessForce.UI.Log;
 using SAPbouiCOM;
 using SAPForms = CylaLia.Core.UI.Events;
 

@@ -29,7 +29,6 @@ using CylaLia.ProcessForce.UI.Calendar;
 using CylaLia.ProcessForce.UI.Forms.Controls;
 using CylaLia.ProcessForce.UI.MyCustomForms.Links;
 using CylaLia.ProcessForce.UI.Tool.Scheduling;
-using CylaLia.ProcessForce.UI.UI;
 using Newtonsoft.Json;
 using SAPbouiCOM;
 using System.Collections.Concurrent;

@@ -1,3 +1,4 @@
+using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.Translations;
 using CylaLia.Core.UI.Disposable.Controls;
 using CylaLia.Core.UI.Disposable.Form;
