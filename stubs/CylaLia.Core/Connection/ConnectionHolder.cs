@@ -42,9 +42,9 @@ namespace CylaLia.Core.Connection
             return Company;
         }
 
-        public static bool InTransaction
+        public static bool InTransaction(string token = "")
         {
-            get { return Company != null && Company.InTransaction; }
+            return Company != null && Company.InTransaction;
         }
 
         public static void StartTransaction(string token = "")

@@ -10,6 +10,9 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.CostedRoute
                       new string[] { "DORBEFEN_CostedRoute" }, RequiredLicenceType.Standard, RequiredLicenceType.Any)]
     public class CostedRouteForm : AbstractFormInitializer
     {
+        // The form type its item event handler ([EnableEvent("DORBEFEN_CostedRoute")]) checks for.
+        internal const string FormType = "DORBEFEN_CostedRoute";
+
         public CostedRouteForm(SAPbouiCOM.Application application) : base(application)
         {
         }

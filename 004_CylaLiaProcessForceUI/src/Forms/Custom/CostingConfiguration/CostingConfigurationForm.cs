@@ -24,6 +24,9 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.CostingConfiguration
     [LoadForm("CT_PC_OCCF", "UI/Forms/Custom/CostingConfiguration/DORBEFEN_CostingConfigurationForm.xml", new[] { "DORBEFEN_71" }, RequiredLicenceType.Standard, RequiredLicenceType.ProcessForce)]
     class CostingConfigurationForm : AbstractFormInitializer
     {
+        // The data source of the costing settings table (UDO CT_PC_OCCF), as its event handler reads it.
+        private const string TableName = "@CT_PC_OCCF";
+
         public CostingConfigurationForm(Application application) : base(application)
         {
         }

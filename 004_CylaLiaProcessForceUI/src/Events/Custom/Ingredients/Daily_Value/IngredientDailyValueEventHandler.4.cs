@@ -22,6 +22,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Daily_Value
     [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_IdgDV")]
     class IngredientDailyValueEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
     {
+        // Resizes the form's areas from its base size; armed again for each form loaded.
+        private RectangleResizer resizer;
+        private bool isInitResizing;
+
         public IngredientDailyValueEventHandler()
         {
             isInitResizing = true;

@@ -1,3 +1,4 @@
+using PostSharp.Patterns.Diagnostics;
 using CylaLia.Core.Connection;
 using CylaLia.Core.Exceptions;
 using CylaLia.Core.UI.Attributes;
@@ -6,6 +7,7 @@ using CylaLia.Core.UI.Tools;
 using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.Documents.Ingredients;
 using CylaLia.ProcessForce.UI.Events.Helpers;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 using System;
 
 

@@ -17,6 +17,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
         private const string EnabledForm = "DORBEFEN_IgdTmpl";
         private const string ItemRowMatrixUID = "mtxIgd";
         private const string NutRowMatrixUID = "mtxNut";
+        // Prefix of the "Find Item Details" entry's UID; the menu event handler looks for it.
+        private const string ItemDetailsMenuId = "IngredientTmplItmDtlMenuID";
 
         public override void OnRightClickBefore(ref PContextMenuInfo eventInfo, bool BubbleEvent,
             string formTypeEx)

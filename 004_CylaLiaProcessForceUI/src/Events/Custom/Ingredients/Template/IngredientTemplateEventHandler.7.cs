@@ -1,4 +1,3 @@
-using CylaLia.Core.Application.Services.UICreation;
 using CylaLia.Core.DI.Database;
 using CylaLia.Core.DI.Database.TypedCommands;
 using CylaLia.Core.DI.Tools;
@@ -20,8 +19,6 @@ using System.IO;
 
 using CylaLia.ProcessForce.UI.Events.Helpers;
 using CylaLia.ProcessForce.UI.Forms.Custom.Ingredients;
-using DISqlConnection = CylaLia.Core.DI.Database.TypedCommands.SqlConnection;
-using Pane = CylaLia.ProcessForce.Forms.Custom.Pane;
 using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 //Disable warning of variable naming cause PF is using own naming convention

@@ -1,0 +1,130 @@
+using System;
+using CylaLia.ProcessForce.API.Core;
+
+namespace CylaLia.ProcessForce.API.Documents.Ingredients
+{
+    [UDOObject(ObjectTypes.IngredientMasterData, ObjectTypes.ocIngredientMasterData, ObjectTypes.otIngredientMasterData)]
+    public class IngredientMasterData : UDOBean, IIngredientMasterData
+    {
+        private readonly IngredientMasterDataAllergens allergens;
+        private readonly IngredientMasterDataClassifications classifications;
+        private readonly IngredientMasterDataCertificates certificates;
+        private readonly IngredientMasterDataSpecifications specifications;
+
+        public IngredientMasterData(string token) : base(token)
+        {
+            allergens = RegisterChild(new IngredientMasterDataAllergens(this), "Allergens");
+            classifications = RegisterChild(new IngredientMasterDataClassifications(this), "Classifications");
+            certificates = RegisterChild(new IngredientMasterDataCertificates(this), "Certificates");
+            specifications = RegisterChild(new IngredientMasterDataSpecifications(this), "Specifications");
+        }
+
+        public override string UDOCode
+        {
+            get { return "DORBEFEN_OIMD"; }
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_OIMD"; }
+        }
+
+        public string Code { get { return Get<string>(); } set { Set(value); } }
+        public string Name { get { return Get<string>(); } set { Set(value); } }
+        public string U_Code { get { return Get<string>(); } set { Set(value); } }
+        public string U_AltCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_Desc { get { return Get<string>(); } set { Set(value); } }
+        public string U_Category { get { return Get<string>(); } set { Set(value); } }
+        public string U_UoM { get { return Get<string>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+
+        public IIngredientMasterDataAllergens Allergens
+        {
+            get { return allergens; }
+        }
+
+        public IIngredientMasterDataClassifications Classifications
+        {
+            get { return classifications; }
+        }
+
+        public IIngredientMasterDataCertificates Certificates
+        {
+            get { return certificates; }
+        }
+
+        public IIngredientMasterDataSpecifications Specifications
+        {
+            get { return specifications; }
+        }
+    }
+
+    public class IngredientMasterDataAllergens : ChildBeans<IIngredientMasterDataAllergens>, IIngredientMasterDataAllergens
+    {
+        public IngredientMasterDataAllergens(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_IMD1"; }
+        }
+
+        public string U_AlgCode { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public class IngredientMasterDataClassifications : ChildBeans<IIngredientMasterDataClassifications>, IIngredientMasterDataClassifications
+    {
+        public IngredientMasterDataClassifications(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_IMD2"; }
+        }
+
+        public string U_ClassCode { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public class IngredientMasterDataCertificates : ChildBeans<IIngredientMasterDataCertificates>, IIngredientMasterDataCertificates
+    {
+        public IngredientMasterDataCertificates(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_IMD3"; }
+        }
+
+        public string U_BPCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_CertNum { get { return Get<string>(); } set { Set(value); } }
+        public DateTime U_CertDate { get { return Get<DateTime>(); } set { Set(value); } }
+        public string U_Status { get { return Get<string>(); } set { Set(value); } }
+        public DateTime U_StatDate { get { return Get<DateTime>(); } set { Set(value); } }
+        public string U_Attachment { get { return Get<string>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+        public string U_ClassCode { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public class IngredientMasterDataSpecifications : ChildBeans<IIngredientMasterDataSpecifications>, IIngredientMasterDataSpecifications
+    {
+        public IngredientMasterDataSpecifications(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_IMD4"; }
+        }
+
+        public string U_BPCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_SpecNum { get { return Get<string>(); } set { Set(value); } }
+        public DateTime U_SpecDate { get { return Get<DateTime>(); } set { Set(value); } }
+        public string U_Status { get { return Get<string>(); } set { Set(value); } }
+        public DateTime U_StatDate { get { return Get<DateTime>(); } set { Set(value); } }
+        public string U_Attachment { get { return Get<string>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+    }
+}
