@@ -8,7 +8,6 @@ using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.DataBinding;
 using CylaLia.Core.UI;
-using CylaLia.Core.UI.Conditions;
 using CylaLia.Core.UI.Menu;
 
 using CylaLia.Core.General;

@@ -3,7 +3,6 @@ using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Events.Interfaces;
 using CylaLia.Core.UI.Events.ItemEvents;
-using CylaLia.Core.UI.Events.MenuEvents;
 using CylaLia.Core.UI.Tools;
 using CylaLia.ProcessForce.API.Documents.BillOfMaterials;
 using CylaLia.ProcessForce.API.Documents.DistributionRules;

@@ -6,15 +6,12 @@ using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Attributes;
 using CylaLia.ProcessForce.API.UI;
 using SAPbouiCOM;
-using CylaLia.ProcessForce.UI.API;
 using CylaLia.ProcessForce.API;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Exceptions;
 using CylaLia.ProcessForce.UI.Events.Utils;
-using PropertyChanged;
 using CylaLia.ProcessForce.UI.FormEntities.BillOfMaterials;
 using CylaLia.ProcessForce.UI.MenuItems.BillOfMaterials;
-using IBillOfMaterial = CylaLia.ProcessForce.UI.Events.Utils.IBillOfMaterial;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
 {

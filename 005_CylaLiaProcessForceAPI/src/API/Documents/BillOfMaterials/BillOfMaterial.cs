@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Enumerators;
 namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
 {
     [UDOObject(ObjectTypes.BoM, ObjectTypes.BillOfMaterials, ObjectTypes.BillOfMaterial, ObjectTypes.otBillOfMaterials, ObjectTypes.otBillOfMaterial, ObjectTypes.CT_OBOM, ObjectTypes.ptBillOfMaterials, ObjectTypes.DorbeFenBom, ObjectTypes.PF_OBOM, ObjectTypes.BillOfMaterials_ObjectType, ObjectTypes.protoBillOfMaterial, ObjectTypes.btBillOfMaterials, ObjectTypes.OBillOfMaterials)]
-    public class BillOfMaterial : UDOBean, IBillOfMaterial
+    public class BillOfMaterial : UDOBean, IBillOfMaterial, IUIBillOfMaterial
     {
         private readonly BillOfMaterialItems items;
         private readonly BillOfMaterialCoProducts coProducts;
@@ -22,10 +22,10 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
 
         public BillOfMaterial(string token) : base(token)
         {
-            items = RegisterChild(new BillOfMaterialItems(this));
-            coProducts = RegisterChild(new BillOfMaterialCoProducts(this));
-            scraps = RegisterChild(new BillOfMaterialScraps(this));
-            phantoms = RegisterChild(new BillOfMaterialPhantoms(this));
+            items = RegisterChild(new BillOfMaterialItems(this), "Items");
+            coProducts = RegisterChild(new BillOfMaterialCoProducts(this), "CoProducts");
+            scraps = RegisterChild(new BillOfMaterialScraps(this), "Scraps");
+            phantoms = RegisterChild(new BillOfMaterialPhantoms(this), "Phantoms");
             routings = RegisterChild(new BillOfMaterialRoutings(this));
             routingOperations = RegisterChild(new BillOfMaterialRoutingOperations(this));
             routingOperationProperties = RegisterChild(new BillOfMaterialRoutingOperationProperties(this));
@@ -44,6 +44,16 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         public override string TableName
         {
             get { return "DORBEFEN_OBOM"; }
+        }
+
+        public void LoadToFormWithourRefreshingComboBoxes(SAPbouiCOM.Form form)
+        {
+            LoadToForm(form);
+        }
+
+        public void LoadToFormWithoutUIOperations(SAPbouiCOM.Form form, params string[] parts)
+        {
+            LoadPartsToForm(form, parts);
         }
 
         public string Code { get { return Get<string>(); } set { Set(value); } }
