@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.Costing.CostsComparison
 {
-    [UDOObject(ObjectTypes.CostsComparison)]
+    [UDOObject(ObjectTypes.CostsComparison, ObjectTypes.CostComparison, ObjectTypes.Cost_Comparison, ObjectTypes.DORBEFEN_CostsComp, ObjectTypes.DORBEFEN_CostsComparison, ObjectTypes.DocumentCostsComparison)]
     public class CostsComparison : UDOBean, ICostsComparison
     {
         private readonly CostsComparisonExampleBatchSizes exampleBatchSizes;
@@ -31,6 +31,16 @@ namespace CylaLia.ProcessForce.API.Documents.Costing.CostsComparison
         public string U_CostCategoryCode { get { return Get<string>(); } set { Set(value); } }
         public string U_RoutingCode { get { return Get<string>(); } set { Set(value); } }
         public string U_UseFGBatchSize { get { return Get<string>(); } set { Set(value); } }
+
+        /// <summary>The key (Code) of the bill of materials of the compared item and revision; empty when it has none.</summary>
+        public string DS_BillOfMaterialsCode
+        {
+            get
+            {
+                return CylaLia.Core.DI.Database.QueryManager.ExecuteSimpleQuery<string>(Token, "@DORBEFEN_OBOM", "Code",
+                    new[] { "U_ItemCode", "U_Revision" }, new object[] { U_ItemCode, U_RevisionCode }) ?? string.Empty;
+            }
+        }
 
         public ICostsComparisonExampleBatchSizes ExampleBatchSizes
         {

@@ -14,6 +14,7 @@ namespace CylaLia.ProcessForce.API.Documents.Costing.CostsComparison
         string U_CostCategoryCode { get; set; }
         string U_RoutingCode { get; set; }
         string U_UseFGBatchSize { get; set; }
+        string DS_BillOfMaterialsCode { get; }
         ICostsComparisonExampleBatchSizes ExampleBatchSizes { get; }
     }
 
