@@ -8,6 +8,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
     internal partial class RoutingContextMenuInitializer : ApplicationRightClickEvent
     {
         private ContextMenuManager _contextMenuManager;
+        // Translation key of the per-row operation relations entry.
+        private const string OpenOperationRelations = "DORBEFEN_OpenOperationRelations";
         /// <summary>
         /// Registers two right-click entries on the routing form: a static duplicate entry and a
         /// per-row entry for operation relations on the operations matrix.

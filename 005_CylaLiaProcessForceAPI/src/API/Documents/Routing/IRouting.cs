@@ -34,6 +34,10 @@ namespace CylaLia.ProcessForce.API.Documents.Routing
         string U_HasRelations { get; set; }
         string U_RelationType { get; set; }
         string U_TestProtocolNo { get; set; }
+        /// <summary>The line's number (LineId).</summary>
+        int U_LineNum { get; set; }
+        /// <summary>The name of the line's operation.</summary>
+        string DS_OprName { get; }
     }
 
     /// <summary>OperationProperties lines (table DORBEFEN_RTG2); as a collection, the current line.</summary>
@@ -78,6 +82,8 @@ namespace CylaLia.ProcessForce.API.Documents.Routing
         string U_OcrCode3 { get; set; }
         string U_OcrCode4 { get; set; }
         string U_OcrCode5 { get; set; }
+        /// <summary>The line's number (LineId).</summary>
+        int U_LineNum { get; set; }
     }
 
     /// <summary>OperationResourceProperties lines (table DORBEFEN_RTG4); as a collection, the current line.</summary>

@@ -87,6 +87,8 @@ namespace CylaLia.ProcessForce.API.Documents.Routing
         public string U_HasRelations { get { return Get<string>(); } set { Set(value); } }
         public string U_RelationType { get { return Get<string>(); } set { Set(value); } }
         public string U_TestProtocolNo { get { return Get<string>(); } set { Set(value); } }
+        int IRoutingOperations.U_LineNum { get { return Get<int>("LineId"); } set { Set(value, "LineId"); } }
+        string IRoutingOperations.DS_OprName { get { return Tools.ItemUtils.Technology.GetOperationName(MasterBean.Token, U_OprCode); } }
     }
 
     public class RoutingOperationProperties : ChildBeans<IRoutingOperationProperties>, IRoutingOperationProperties
@@ -147,6 +149,7 @@ namespace CylaLia.ProcessForce.API.Documents.Routing
         public string U_OcrCode3 { get { return Get<string>(); } set { Set(value); } }
         public string U_OcrCode4 { get { return Get<string>(); } set { Set(value); } }
         public string U_OcrCode5 { get { return Get<string>(); } set { Set(value); } }
+        int IRoutingOperationResources.U_LineNum { get { return Get<int>("LineId"); } set { Set(value, "LineId"); } }
     }
 
     public class RoutingOperationResourceProperties : ChildBeans<IRoutingOperationResourceProperties>, IRoutingOperationResourceProperties
