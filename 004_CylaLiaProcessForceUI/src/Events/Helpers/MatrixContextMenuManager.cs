@@ -409,8 +409,10 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
         {
             Add,
             AddRow = Add,
+            Copy = Add,
             Delete,
-            NotApplicable
+            NotApplicable,
+            None = NotApplicable
         }
 
         public static ContextMenuEventType GetContextMenuEventType(PMenuEvent menuEvent)

@@ -10,9 +10,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderRelations
     [EnableEvent("DORBEFEN_MORRel")]
     internal partial class ManufacturingOrderRelationsContextMenuInitializer : ApplicationRightClickEvent
     {
+        private ContextMenuManager _contextMenuManager;
+
         /// <summary>
-        /// Builds the single "delete" entry; the class is partial and _contextMenuManager is not
-        /// declared here.
+        /// Builds the single "delete" entry.
         /// </summary>
         public ManufacturingOrderRelationsContextMenuInitializer()
         {

@@ -50,6 +50,9 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.CloseManufacturingOrdersSummary
             return columnNameToTranslationMessageMapping.ContainsKey(id);
         }
 
+        // The closing results (order number, closed, message) the closing sets before it opens the summary.
+        internal static List<Tuple<int, bool, string>> _data = new List<Tuple<int, bool, string>>();
+
         private static readonly Dictionary<string, string> columnNameToTranslationMessageMapping = new Dictionary<string, string>
         {
             { "MorNum", "CloseManufacturingOrderSummaryManufacturingOrderNumberColumn" },

@@ -70,5 +70,7 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecording
         string U_ReasonCode { get; set; }
         double U_Qty { get; set; }
         string U_Remarks { get; set; }
+        /// <summary>The line's number (LineId).</summary>
+        int U_LineNum { get; set; }
     }
 }

@@ -132,5 +132,6 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecording
         public string U_ReasonCode { get { return Get<string>(); } set { Set(value); } }
         public double U_Qty { get { return Get<double>(); } set { Set(value); } }
         public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+        int IOperationTimeRecordingReasons.U_LineNum { get { return Get<int>("LineId"); } set { Set(value, "LineId"); } }
     }
 }
