@@ -847,5 +847,8 @@ namespace CylaLia.ProcessForce.API.Core
         DORBEFEN_OQUALITYPLAN,
         SCReasonCodes,
         TestProtocolTemplate,
+        OperationTemplate,
+        BookingOperations,
+        AdjustmentOperations,
     }
 }
