@@ -856,5 +856,8 @@ namespace CylaLia.ProcessForce.API.Core
         PF_Wordbook,
         QualityControlProtocolTemplate,
         Items,
+        OperationTemplate,
+        BookingOperations,
+        AdjustmentOperations,
     }
 }
