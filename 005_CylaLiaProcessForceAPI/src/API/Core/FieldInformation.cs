@@ -37,6 +37,9 @@ namespace CylaLia.ProcessForce.API.Core
             }
         }
 
+        /// <summary>Sets the value as any other (this API checks no field on its own).</summary>
+        public void SetValueWithoutValidation(object newValue) { Value = newValue; }
+
         /// <summary>Sets the value as read from the database: converted, not marked changed.</summary>
         internal void Load(object raw)
         {

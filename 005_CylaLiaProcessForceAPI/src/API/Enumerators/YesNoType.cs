@@ -6,5 +6,28 @@ namespace CylaLia.ProcessForce.API.Enumerators
         Yes,
         [DatabaseValue("N")]
         No,
+        // Other spellings the plant maintenance screens use for the same two values.
+        [DatabaseValue("Y")]
+        YES = Yes,
+        [DatabaseValue("N")]
+        NO = No,
+        [DatabaseValue("Y")]
+        ntYes = Yes,
+        [DatabaseValue("N")]
+        ntNo = No,
+        [DatabaseValue("Y")]
+        tYES = Yes,
+        [DatabaseValue("N")]
+        tNO = No,
+        [DatabaseValue("Y")]
+        ynYes = Yes,
+        [DatabaseValue("N")]
+        ynNo = No,
+        [DatabaseValue("Y")]
+        ynt_Yes = Yes,
+        [DatabaseValue("N")]
+        ynt_No = No,
+        [DatabaseValue("N")]
+        ytNo = No,
     }
 }

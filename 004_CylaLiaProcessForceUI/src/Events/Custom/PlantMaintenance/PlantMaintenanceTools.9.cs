@@ -3,8 +3,6 @@ using CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common;
 using CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrder;
 using System;
 using System.Collections.Generic;
-using DIs = CylaLia.ProcessForce.UI.Events.Custom.DocumentForms.DocumentsInheritFormsService;
-using DA = CylaLia.Core.DataAccess;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance
 {

@@ -24,6 +24,7 @@ using InspectionReadingDocument = CylaLia.ProcessForce.API.Documents.PlantMainte
 using CylaLia.ProcessForce.API.UI;
 using CylaLia.ProcessForce.API.Core;
 using System.Linq;
+using SAPbouiCOM;
 using CylaLia.Core.DI.Database;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReading

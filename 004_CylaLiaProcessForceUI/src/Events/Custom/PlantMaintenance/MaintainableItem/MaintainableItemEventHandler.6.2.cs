@@ -453,7 +453,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
         /// </summary>
         public static int DataSelectorRowNo = -1;
 
-        public static void ShowPhysicalMetrsMiCodes(Form form, int rowNumber)
+        public static void ShowPhysicalMetrsMiCodes(SAPbouiCOM.Form form, int rowNumber)
         {
             DataSelectorType = "PhysicalMeterConnection";
             DataSelectorRowNo = rowNumber;

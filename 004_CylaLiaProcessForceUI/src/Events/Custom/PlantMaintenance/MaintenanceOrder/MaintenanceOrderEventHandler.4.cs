@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
         /// </summary>
         public override void OnValidateBefore(string FormUID, ref PItemEvent itemEvent)
         {
-            TimeSpan? timeSpanValue;
+            TimeSpan? timeSpanValue = null;
             switch (itemEvent.ItemUID)
             {
                 case "DORBEFEN_MTR1":
@@ -38,7 +38,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                         EditText editText = cell.Specific as EditText;
                         try
                         {
-                            if (MaintenanceOrderTools.ConvertStringAsTimeSpan(editText.Value, out timeSpanValue))
+                            if (MaintenanceOrderTools.ConvertStringAsTimeSpan(editText.Value, ref timeSpanValue))
                             {
                                 // The whole order is loaded from the form, one field changed, and
                                 // written back, so the form shows any values the document
@@ -96,7 +96,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                             EditText editText1 = cell1.Specific as EditText;
                             try
                             {
-                                if (MaintenanceOrderTools.ConvertStringAsTimeSpan(editText1.Value, out timeSpanValue))
+                                if (MaintenanceOrderTools.ConvertStringAsTimeSpan(editText1.Value, ref timeSpanValue))
                                 {
                                     IMaintenanceOrder maintenanceOrder = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_CMOR) as IMaintenanceOrder;
                                     (maintenanceOrder as UIUDOBean).LoadFromForm(form1);
@@ -138,7 +138,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                                 // Hours per day must both parse and pass the range check; the
                                 // check runs only after a successful parse because it reads the
                                 // parsed value.
-                                if (MaintenanceOrderTools.ConvertStringAsTimeSpan(editText2.Value, out timeSpanValue) && MaintenanceOrderTools.CheckHoursPerDayValue(timeSpanValue))
+                                if (MaintenanceOrderTools.ConvertStringAsTimeSpan(editText2.Value, ref timeSpanValue) && MaintenanceOrderTools.CheckHoursPerDayValue(timeSpanValue))
                                 {
                                     IMaintenanceOrder maintenanceOrder = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_CMOR) as IMaintenanceOrder;
                                     (maintenanceOrder as UIUDOBean).LoadFromForm(form2);
@@ -178,7 +178,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     EditText editText3 = item3.Specific as EditText;
                     try
                     {
-                        if (MaintenanceOrderTools.ConvertStringAsTimeSpan(editText3.Value, out timeSpanValue))
+                        if (MaintenanceOrderTools.ConvertStringAsTimeSpan(editText3.Value, ref timeSpanValue))
                         {
                             IMaintenanceOrder maintenanceOrder = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_CMOR) as IMaintenanceOrder;
                             (maintenanceOrder as UIUDOBean).LoadFromForm(form3);
@@ -209,7 +209,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     EditText editText4 = item4.Specific as EditText;
                     try
                     {
-                        if (MaintenanceOrderTools.ConvertStringAsTimeSpan(editText4.Value, out timeSpanValue) && MaintenanceOrderTools.CheckHoursPerDayValue(timeSpanValue))
+                        if (MaintenanceOrderTools.ConvertStringAsTimeSpan(editText4.Value, ref timeSpanValue) && MaintenanceOrderTools.CheckHoursPerDayValue(timeSpanValue))
                         {
                             IMaintenanceOrder maintenanceOrder = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_CMOR) as IMaintenanceOrder;
                             (maintenanceOrder as UIUDOBean).LoadFromForm(form4);

@@ -15,7 +15,6 @@ using CylaLia.Core.UI.DataBinders.Tools;
 using CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableItem;
 using CylaLia.ProcessForce.UI.Forms.Custom.DataSelector;
 using CylaLia.Core;
-using CylaLia.ProcessForce.UI.Events.Custom.Message;
 using CylaLia.ProcessForce.UI.Forms.Custom.Message;
 using CylaLia.ProcessForce.UI.Forms.PlantMaintenance.GroupComponents.ResourcesCategories;
 using CylaLia.Core.UI.Events.Helpers;

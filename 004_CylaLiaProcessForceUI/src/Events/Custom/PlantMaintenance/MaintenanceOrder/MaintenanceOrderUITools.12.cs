@@ -9,7 +9,7 @@ using CylaLia.Core.Exceptions;
 using System.Xml.Linq;
 using CylaLia.Core.UI.Tools;
 using CylaLia.Core.DI.Tools;
-using CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintenanceOrder.MaintenanceOrderForm.Controls.TasksChecklist;
+using static CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintenanceOrder.MaintenanceOrderForm.Controls.TasksChecklist;
 using CylaLia.ProcessForce.API.Documents.PlantMaintenance;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrder

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using SAPbouiCOM;
-using static CylaLia.ProcessForce.API.Core.Factory;
+using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.Core.DI.Database;

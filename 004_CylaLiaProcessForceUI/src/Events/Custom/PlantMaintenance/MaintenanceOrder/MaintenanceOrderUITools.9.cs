@@ -13,7 +13,6 @@ using System.Security.AccessControl;
 using SAPbobsCOM;
 using CylaLia.ProcessForce.Gantt;
 using CylaLia.ProcessForce.API.Documents.PlantMaintenance.InspectionReading.Inspection;
-using static CylaLia.ProcessForce.Gantt.AppTools;
 using PostSharp.Patterns.Diagnostics;
 using Factory = CylaLia.ProcessForce.API.Core.Factory;
 

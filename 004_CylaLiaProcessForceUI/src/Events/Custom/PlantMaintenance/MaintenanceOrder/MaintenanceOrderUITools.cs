@@ -3,12 +3,12 @@ using System.Linq;
 using CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder;
 using DI = CylaLia.Core.DI;
 using PF = CylaLia.ProcessForce.API;
-using SAP = SAPbouiCOM;
 using CylaLia.ProcessForce.API.Core;
 using PostSharp.Patterns.Diagnostics;
 using Factory = CylaLia.ProcessForce.API.Core.Factory;
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrder
 {
+    using SAP = SAPbouiCOM;
     internal partial class MaintenanceOrderUITools
     {
         /// <summary>

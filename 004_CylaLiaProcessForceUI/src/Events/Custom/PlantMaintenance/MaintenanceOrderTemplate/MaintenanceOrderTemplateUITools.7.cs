@@ -6,7 +6,7 @@ using CylaLia.Core.DI.Database;
 using CylaLia.Core.DI.Tools;
 using CylaLia.Core.UI;
 using SAPbouiCOM;
-using CylaLia.Core.DI.Database.QueryManager;
+using static CylaLia.Core.DI.Database.QueryManager;
 using CylaLia.ProcessForce.API;
 using CylaLia.ProcessForce.API.Enumerators;
 using CylaLia.ProcessForce.API.Core;

@@ -12,7 +12,6 @@ using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.UdoObjects.Definitions.PlantMaintenance;
 using CylaLia.ProcessForce.API.Documents.PlantMaintenance.Task;
 using CylaLia.ProcessForce.UI.Events.Helpers;
-using ConfigurationManager = CylaLia.ProcessForce.API.ConfigurationManager;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task {
     /// <summary>

@@ -3,7 +3,6 @@ using CylaLia.Core.DI;
 using CylaLia.Core.DI.Database;
 using CylaLia.Core.Exceptions;
 using CylaLia.Core.Translations;
-using CylaLia.Core.Type;
 using CylaLia.Core.UI;
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Forms;

@@ -24,7 +24,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MeterReading
     /// Opens the form only under the maintenance or standard licence types, and binds it to the XML
     /// layout and the DORBEFEN_MeterRead object listed here.
     /// </summary>
-    [LoadForm("DORBEFEN_MeterRead", "UI/Forms/Custom/PlantMaintenance/MeterReading/MeterReadingForm.xml", new string[] { "DORBEFEN_MeterRead" }, CylaLia.ProcessForce.API.Core.RequiredLicenceType.Maintenace, CylaLia.ProcessForce.API.Core.RequiredLicenceType.Standard)]
+    [LoadForm("DORBEFEN_MeterRead", "UI/Forms/Custom/PlantMaintenance/MeterReading/MeterReadingForm.xml", new string[] { "DORBEFEN_MeterRead" }, RequiredLicenceType.Maintenace, RequiredLicenceType.Standard)]
     internal class MeterReadingForm : AbstractFormInitializer
     {
         public MeterReadingForm(SAPbouiCOM.Application application) : base(application)

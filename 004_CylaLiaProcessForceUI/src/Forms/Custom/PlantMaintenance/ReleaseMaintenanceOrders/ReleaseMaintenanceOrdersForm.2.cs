@@ -1,6 +1,7 @@
 using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Database;
 using CylaLia.Core.UI.Forms;
+using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Tools.Converters;
 
 using CylaLia.ProcessForce.API.Documents.PlantMaintenance;

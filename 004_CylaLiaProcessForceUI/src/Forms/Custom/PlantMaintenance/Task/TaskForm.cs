@@ -29,7 +29,6 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.Task
     using PostSharp.Patterns.Diagnostics;
     using System.Linq;
     using System.Xml.Linq;
-    using IChecklist = CylaLia.ProcessForce.API.Documents.PlantMaintenance.Checklist.IChecklist;
 
     [LoadForm("DORBEFEN_Task", "UI/Forms/Custom/PlantMaintenance/Task/TaskForm.xml", new string[] { "DORBEFEN_Task" }, RequiredLicenceType.PlantMaintenance, RequiredLicenceType.ProcessForce)]
     internal partial class TaskForm : AbstractFormInitializer

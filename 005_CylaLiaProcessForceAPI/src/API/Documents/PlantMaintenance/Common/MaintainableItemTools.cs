@@ -8,5 +8,23 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
         {
             return CylaLia.ProcessForce.API.Tools.ItemUtils.ItemDetails.GetDefaultRevision(token, itemCode).Code;
         }
+
+        /// <summary>The item's default warehouse (element 0) and inventory unit of measure code (element 1); empty when not set.</summary>
+        public static string[] GetItemDefaultWarehouseAndUoM(string token, string itemCode)
+        {
+            var result = new[] { string.Empty, string.Empty };
+            var qm = new CylaLia.Core.DI.Database.QueryManager();
+            qm.CommandText = "SELECT T0.\"DfltWH\", COALESCE(T1.\"UomCode\", T0.\"InvntryUom\") FROM \"OITM\" T0 LEFT JOIN \"OUOM\" T1 ON T1.\"UomEntry\" = T0.\"IUoMEntry\" WHERE T0.\"ItemCode\" = @itemCode";
+            qm.AddParameter("itemCode", itemCode);
+            using (var rs = qm.Execute(token))
+            {
+                if (!rs.EoF)
+                {
+                    result[0] = System.Convert.ToString(rs.Fields.Item(0).Value) ?? string.Empty;
+                    result[1] = System.Convert.ToString(rs.Fields.Item(1).Value) ?? string.Empty;
+                }
+            }
+            return result;
+        }
     }
 }

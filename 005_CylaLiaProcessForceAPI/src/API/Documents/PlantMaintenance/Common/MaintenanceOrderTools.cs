@@ -79,6 +79,52 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
                 new[] { "U_MOClassCode", "U_MOCategoryCode", "Code" }, new[] { classCode, categoryCode, templateCode }, false);
         }
 
+        /// <summary>Statuses of maintenance orders (the valid values of the orders' U_MOStatus).</summary>
+        public static Dictionary<string, string> GetMOStatuses(string token = "")
+        {
+            return GetFieldValidValues(token, "@DORBEFEN_OMTR", "MOStatus");
+        }
+
+        /// <summary>Types of maintenance orders (the valid values of the orders' U_MOType).</summary>
+        public static Dictionary<string, string> GetMOTypes(string token = "")
+        {
+            return GetFieldValidValues(token, "@DORBEFEN_OMTR", "MOType");
+        }
+
+        /// <summary>Types of PM schedules (the valid values of the schedules' U_PMType), as the orders' U_PmSchType holds them.</summary>
+        public static Dictionary<string, string> GetPMScheduleTypes(string token = "")
+        {
+            return GetFieldValidValues(token, "@DORBEFEN_OPMS", "PMType");
+        }
+
+        /// <summary>How material lines are issued: the items' issue methods (B backflush, M manual).</summary>
+        public static Dictionary<string, string> GetIssueTypes()
+        {
+            return new Dictionary<string, string> { { "B", "Backflush" }, { "M", "Manual" } };
+        }
+
+        /// <summary>The valid values (value, description) of the user field of the table, as installed.</summary>
+        private static Dictionary<string, string> GetFieldValidValues(string token, string table, string field)
+        {
+            var qm = new QueryManager();
+            qm.CommandText = "SELECT T1.\"FldValue\", T1.\"Descr\" FROM \"CUFD\" T0 JOIN \"UFD1\" T1 ON T1.\"TableID\" = T0.\"TableID\" AND T1.\"FieldID\" = T0.\"FieldID\" "
+                + "WHERE T0.\"TableID\" = @table AND T0.\"AliasID\" = @field ORDER BY T1.\"IndexID\"";
+            qm.AddParameter("table", table);
+            qm.AddParameter("field", field);
+            var result = new Dictionary<string, string>();
+            using (CTRecordset rs = qm.Execute(token))
+            {
+                while (!rs.EoF)
+                {
+                    string code = Convert.ToString(rs.Fields.Item(0).Value);
+                    if (!result.ContainsKey(code))
+                        result.Add(code, Convert.ToString(rs.Fields.Item(1).Value));
+                    rs.MoveNext();
+                }
+            }
+            return result;
+        }
+
         /// <summary>Runs sql with one "AND T0.field = @field" per filled filter (a name without "U_"/"Code" is a parameter the sql uses itself) and returns the first column.</summary>
         private static List<string> ReadCodes(string token, string sql, string[] fields, string[] values, bool addEmpty)
         {
@@ -198,6 +244,11 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
         public static bool CheckHoursPerDayValue(TimeSpan hoursPerDay)
         {
             return hoursPerDay > TimeSpan.Zero && hoursPerDay <= TimeSpan.FromHours(24);
+        }
+
+        public static bool CheckHoursPerDayValue(TimeSpan? hoursPerDay)
+        {
+            return hoursPerDay.HasValue && CheckHoursPerDayValue(hoursPerDay.Value);
         }
 
         /// <summary>Reads a duration written "h:mm" (hours may pass 24) or as a number of hours.</summary>

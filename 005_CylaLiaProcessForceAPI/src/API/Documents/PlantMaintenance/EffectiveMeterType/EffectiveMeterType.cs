@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.EffectiveMeterType
 {
-    [UDOObject(ObjectTypes.EffectiveMeterType)]
+    [UDOObject(ObjectTypes.EffectiveMeterType, ObjectTypes.otEffectiveMeterType)]
     public class EffectiveMeterType : UDOBean, IEffectiveMeterType
     {
 

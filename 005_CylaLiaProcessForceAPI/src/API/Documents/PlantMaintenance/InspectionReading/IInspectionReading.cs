@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.InspectionReading
         int Series { get; set; }
         string U_MICode { get; set; }
         double U_Value { get; set; }
-        string U_ConfirmZero { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_ConfirmZero { get; set; }
         string U_MaintenanceOrder { get; set; }
         string U_MESIPCode { get; set; }
         int U_MaintenanceOrderCheckpointLineNum { get; set; }
@@ -26,9 +26,9 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.InspectionReading
         string U_CheckScope { get; set; }
         CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType U_CheckpointType { get; set; }
         string U_FindCode { get; set; }
-        string U_RequiredEntry { get; set; }
-        string U_Done { get; set; }
-        string U_FollowUp { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_RequiredEntry { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Done { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_FollowUp { get; set; }
         CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource U_SourceFollowUp { get; set; }
         string U_Critical { get; set; }
         string U_TemplateMainOrder { get; set; }

@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.InspectionReading
 {
-    [UDOObject(ObjectTypes.InspectionReading, ObjectTypes.DORBEFEN_InspectionReading, ObjectTypes.DORBEFEN_InspectionRead)]
+    [UDOObject(ObjectTypes.InspectionReading, ObjectTypes.DORBEFEN_InspectionReading, ObjectTypes.DORBEFEN_InspectionRead, ObjectTypes.DORBEFEN_UCO_InspectionReading, ObjectTypes.PFBInspectionReading, ObjectTypes.UDO_D_InspectionRead, ObjectTypes.otInspection)]
     public class InspectionReading : UDOBean, IInspectionReading
     {
 
@@ -32,7 +32,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.InspectionReading
         public int Series { get { return Get<int>(); } set { Set(value); } }
         public string U_MICode { get { return Get<string>(); } set { Set(value); } }
         public double U_Value { get { return Get<double>(); } set { Set(value); } }
-        public string U_ConfirmZero { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_ConfirmZero { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public string U_MaintenanceOrder { get { return Get<string>(); } set { Set(value); } }
         public string U_MESIPCode { get { return Get<string>(); } set { Set(value); } }
         public int U_MaintenanceOrderCheckpointLineNum { get { return Get<int>(); } set { Set(value); } }
@@ -46,9 +46,9 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.InspectionReading
         public string U_CheckScope { get { return Get<string>(); } set { Set(value); } }
         public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType U_CheckpointType { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType>(); } set { Set(value); } }
         public string U_FindCode { get { return Get<string>(); } set { Set(value); } }
-        public string U_RequiredEntry { get { return Get<string>(); } set { Set(value); } }
-        public string U_Done { get { return Get<string>(); } set { Set(value); } }
-        public string U_FollowUp { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_RequiredEntry { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Done { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_FollowUp { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource U_SourceFollowUp { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource>(); } set { Set(value); } }
         public string U_Critical { get { return Get<string>(); } set { Set(value); } }
         public string U_TemplateMainOrder { get { return Get<string>(); } set { Set(value); } }

@@ -17,8 +17,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
         string U_ParentMICode { get; set; }
         string U_ParentMIName { get; set; }
         string U_ParentMIType { get; set; }
-        string U_Dependent { get; set; }
-        string U_AssignedObjects { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Dependent { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_AssignedObjects { get; set; }
         string U_ResourceCode { get; set; }
         string U_ResourceName { get; set; }
         string U_ResourceType { get; set; }
@@ -37,7 +37,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
         string U_MeterUnit { get; set; }
         double U_MaxValue { get; set; }
         string U_ReadingDocNo { get; set; }
-        string U_ParametersFreezed { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_ParametersFreezed { get; set; }
         string U_FinancialProject { get; set; }
         string U_Dimension1 { get; set; }
         string U_Dimension2 { get; set; }
@@ -60,7 +60,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
         string U_EMType { get; set; }
         string U_TypeName { get; set; }
         string U_MeterUnit { get; set; }
-        string U_Inherited { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Inherited { get; set; }
         string U_PhysicalMICode { get; set; }
         CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading.EntryType U_EntryType { get; set; }
         string U_AspectPointId { get; set; }

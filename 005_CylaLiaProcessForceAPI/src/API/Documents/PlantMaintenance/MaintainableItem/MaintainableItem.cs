@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
 {
-    [UDOObject(ObjectTypes.MaintainableItem, ObjectTypes.otMaintenanceItem, ObjectTypes.eMaintainableItem, ObjectTypes.otMaintanceItem, ObjectTypes.OT_MAINTENANCE_ITEM, ObjectTypes.DORBEFEN_MAINTAINABLE_ITEM, ObjectTypes.PlantMaintenanceItem, ObjectTypes.AssetMaintenanceItem, ObjectTypes.TemplateMaintenaceItem)]
+    [UDOObject(ObjectTypes.MaintainableItem, ObjectTypes.otMaintenanceItem, ObjectTypes.eMaintainableItem, ObjectTypes.otMaintanceItem, ObjectTypes.OT_MAINTENANCE_ITEM, ObjectTypes.DORBEFEN_MAINTAINABLE_ITEM, ObjectTypes.PlantMaintenanceItem, ObjectTypes.AssetMaintenanceItem, ObjectTypes.TemplateMaintenaceItem, ObjectTypes.DORBEFEN_OPMI, ObjectTypes.DORBEFEN_OMIT, ObjectTypes.UDO_M_MainItem, ObjectTypes.otMaintainableItem, ObjectTypes.assetMI, ObjectTypes.pf_MachineDefinition)]
     public class MaintainableItem : UDOBean, IMaintainableItem
     {
         private readonly MaintainableItemEffectiveMeters effectiveMeters;
@@ -46,8 +46,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
         public string U_ParentMICode { get { return Get<string>(); } set { Set(value); } }
         public string U_ParentMIName { get { return Get<string>(); } set { Set(value); } }
         public string U_ParentMIType { get { return Get<string>(); } set { Set(value); } }
-        public string U_Dependent { get { return Get<string>(); } set { Set(value); } }
-        public string U_AssignedObjects { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Dependent { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_AssignedObjects { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public string U_ResourceCode { get { return Get<string>(); } set { Set(value); } }
         public string U_ResourceName { get { return Get<string>(); } set { Set(value); } }
         public string U_ResourceType { get { return Get<string>(); } set { Set(value); } }
@@ -66,7 +66,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
         public string U_MeterUnit { get { return Get<string>(); } set { Set(value); } }
         public double U_MaxValue { get { return Get<double>(); } set { Set(value); } }
         public string U_ReadingDocNo { get { return Get<string>(); } set { Set(value); } }
-        public string U_ParametersFreezed { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_ParametersFreezed { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public string U_FinancialProject { get { return Get<string>(); } set { Set(value); } }
         public string U_Dimension1 { get { return Get<string>(); } set { Set(value); } }
         public string U_Dimension2 { get { return Get<string>(); } set { Set(value); } }
@@ -125,7 +125,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
         public string U_EMType { get { return Get<string>(); } set { Set(value); } }
         public string U_TypeName { get { return Get<string>(); } set { Set(value); } }
         public string U_MeterUnit { get { return Get<string>(); } set { Set(value); } }
-        public string U_Inherited { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Inherited { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public string U_PhysicalMICode { get { return Get<string>(); } set { Set(value); } }
         public CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading.EntryType U_EntryType { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading.EntryType>(); } set { Set(value); } }
         public string U_AspectPointId { get { return Get<string>(); } set { Set(value); } }

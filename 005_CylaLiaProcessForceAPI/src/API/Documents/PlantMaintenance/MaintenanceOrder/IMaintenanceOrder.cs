@@ -24,15 +24,15 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         string U_MOPriority { get; set; }
         string U_MOClassCode { get; set; }
         string U_MOCategoryCode { get; set; }
-        int U_Duration { get; set; }
-        int U_HoursPerDay { get; set; }
+        TimeSpan U_Duration { get; set; }
+        TimeSpan U_HoursPerDay { get; set; }
         DateTime U_SchStartDate { get; set; }
         DateTime U_SchEndDate { get; set; }
         int U_SchStartTime { get; set; }
         int U_SchEndTime { get; set; }
         string U_MILocation { get; set; }
         string U_Dependence { get; set; }
-        string U_Warranty { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Warranty { get; set; }
         string U_AssignedBy { get; set; }
         string U_AssignedTo { get; set; }
         string U_Memo { get; set; }
@@ -74,9 +74,9 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         string U_TaskCode { get; set; }
         string U_TaskName { get; set; }
         string U_Trade { get; set; }
-        int U_EstimatedDuration { get; set; }
+        TimeSpan U_EstimatedDuration { get; set; }
         int U_PeopleRequired { get; set; }
-        string U_Done { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Done { get; set; }
     }
 
     /// <summary>Checklists lines (table DORBEFEN_MTR2); as a collection, the current line.</summary>
@@ -89,13 +89,13 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         string U_CheckCode { get; set; }
         string U_CheckScope { get; set; }
         CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType U_Type { get; set; }
-        string U_RequiredEntry { get; set; }
-        string U_Done { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_RequiredEntry { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Done { get; set; }
         string U_MeterType { get; set; }
         string U_ReadingDocNo { get; set; }
         string U_Findings { get; set; }
         string U_MICode { get; set; }
-        string U_FollowUp { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_FollowUp { get; set; }
         string U_MemoFollowUp { get; set; }
         CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource U_SourceFollowUp { get; set; }
         string U_Remarks { get; set; }
@@ -113,7 +113,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         string U_MainOrderPriority { get; set; }
         string U_MainOrderDocument { get; set; }
         string U_ConfidenceRating { get; set; }
-        string U_Completed { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Completed { get; set; }
     }
 
     /// <summary>Materials lines (table DORBEFEN_MTR3); as a collection, the current line.</summary>
@@ -135,7 +135,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         string U_IssueType { get; set; }
         double U_Hours { get; set; }
         double U_TotalHours { get; set; }
-        string U_Safety { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Safety { get; set; }
     }
 
     /// <summary>Tools lines (table DORBEFEN_MTR4); as a collection, the current line.</summary>
@@ -158,8 +158,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         double U_Hours { get; set; }
         double U_TotalHours { get; set; }
         string U_MO { get; set; }
-        int U_Duration { get; set; }
-        string U_Safety { get; set; }
+        TimeSpan U_Duration { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Safety { get; set; }
     }
 
     /// <summary>Attachments lines (table DORBEFEN_MTR5); as a collection, the current line.</summary>
@@ -212,33 +212,33 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         string U_ProblemCode { get; set; }
         string U_MIClassCode { get; set; }
         string U_MICategoryCode { get; set; }
-        string U_MI { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_MI { get; set; }
         string U_MODoc { get; set; }
         string U_MIExclude { get; set; }
         string U_MODependent { get; set; }
         string U_JobScope { get; set; }
         string U_MOType { get; set; }
-        string U_HasAdvRelation { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_HasAdvRelation { get; set; }
         string U_AdvRelationType { get; set; }
         string U_MOPriority { get; set; }
         string U_MOClassCode { get; set; }
         string U_MOCategoryCode { get; set; }
-        int U_Duration { get; set; }
-        int U_HoursPerDay { get; set; }
+        TimeSpan U_Duration { get; set; }
+        TimeSpan U_HoursPerDay { get; set; }
         string U_Remaining { get; set; }
-        string U_Warranty { get; set; }
-        string U_Complete { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Warranty { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Complete { get; set; }
         DateTime U_StartDate { get; set; }
         int U_StartTime { get; set; }
         DateTime U_EndDate { get; set; }
         int U_EndTime { get; set; }
         double U_Percent { get; set; }
-        string U_Dependent { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Dependent { get; set; }
         string U_Source { get; set; }
         string U_Dependence { get; set; }
         string U_Branch { get; set; }
         string U_MO { get; set; }
-        string U_Print { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Print { get; set; }
     }
 
     /// <summary>RouteTasks lines (table DORBEFEN_MTR9); as a collection, the current line.</summary>
@@ -251,9 +251,9 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         string U_TaskCode { get; set; }
         string U_TaskName { get; set; }
         string U_Trade { get; set; }
-        int U_EstimatedDuration { get; set; }
+        TimeSpan U_EstimatedDuration { get; set; }
         int U_PeopleRequired { get; set; }
-        string U_Done { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Done { get; set; }
     }
 
     /// <summary>RouteChecklists lines (table DORBEFEN_MTR10); as a collection, the current line.</summary>
@@ -266,13 +266,13 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         string U_CheckCode { get; set; }
         string U_CheckScope { get; set; }
         CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType U_Type { get; set; }
-        string U_RequiredEntry { get; set; }
-        string U_Done { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_RequiredEntry { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Done { get; set; }
         string U_MeterType { get; set; }
         string U_ReadingDocNo { get; set; }
         string U_Findings { get; set; }
         string U_MICode { get; set; }
-        string U_FollowUp { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_FollowUp { get; set; }
         string U_MemoFollowUp { get; set; }
         CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource U_SourceFollowUp { get; set; }
         string U_Remarks { get; set; }
@@ -310,7 +310,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         string U_IssueType { get; set; }
         double U_Hours { get; set; }
         double U_TotalHours { get; set; }
-        string U_Safety { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Safety { get; set; }
     }
 
     /// <summary>RouteTools lines (table DORBEFEN_MTR12); as a collection, the current line.</summary>
@@ -334,7 +334,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         double U_Hours { get; set; }
         double U_TotalHours { get; set; }
         string U_MO { get; set; }
-        int U_Duration { get; set; }
-        string U_Safety { get; set; }
+        TimeSpan U_Duration { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Safety { get; set; }
     }
 }

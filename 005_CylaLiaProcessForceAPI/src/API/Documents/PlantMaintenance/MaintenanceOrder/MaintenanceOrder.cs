@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
 {
-    [UDOObject(ObjectTypes.MaintenanceOrder, ObjectTypes.otProdMaintenanceOrder, ObjectTypes.ptk_MaintenanceOrder, ObjectTypes.maintenanceOrder, ObjectTypes.MaintOrder, ObjectTypes.U_PMMaintenanceOrder, ObjectTypes.AssetMaintenanceOrder)]
+    [UDOObject(ObjectTypes.MaintenanceOrder, ObjectTypes.otProdMaintenanceOrder, ObjectTypes.ptk_MaintenanceOrder, ObjectTypes.maintenanceOrder, ObjectTypes.MaintOrder, ObjectTypes.U_PMMaintenanceOrder, ObjectTypes.AssetMaintenanceOrder, ObjectTypes.DORBEFEN_OPMO, ObjectTypes.UDO_D_MaintenanceOrder, ObjectTypes.otMaintenanceAction)]
     public class MaintenanceOrder : UDOBean, IMaintenanceOrder
     {
         private readonly MaintenanceOrderTasks tasks;
@@ -68,15 +68,15 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         public string U_MOPriority { get { return Get<string>(); } set { Set(value); } }
         public string U_MOClassCode { get { return Get<string>(); } set { Set(value); } }
         public string U_MOCategoryCode { get { return Get<string>(); } set { Set(value); } }
-        public int U_Duration { get { return Get<int>(); } set { Set(value); } }
-        public int U_HoursPerDay { get { return Get<int>(); } set { Set(value); } }
+        public TimeSpan U_Duration { get { return Common.DurationField.Get(FieldDictionary); } set { Common.DurationField.Set(FieldDictionary, value); } }
+        public TimeSpan U_HoursPerDay { get { return Common.DurationField.Get(FieldDictionary); } set { Common.DurationField.Set(FieldDictionary, value); } }
         public DateTime U_SchStartDate { get { return Get<DateTime>(); } set { Set(value); } }
         public DateTime U_SchEndDate { get { return Get<DateTime>(); } set { Set(value); } }
         public int U_SchStartTime { get { return Get<int>(); } set { Set(value); } }
         public int U_SchEndTime { get { return Get<int>(); } set { Set(value); } }
         public string U_MILocation { get { return Get<string>(); } set { Set(value); } }
         public string U_Dependence { get { return Get<string>(); } set { Set(value); } }
-        public string U_Warranty { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Warranty { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public string U_AssignedBy { get { return Get<string>(); } set { Set(value); } }
         public string U_AssignedTo { get { return Get<string>(); } set { Set(value); } }
         public string U_Memo { get { return Get<string>(); } set { Set(value); } }
@@ -173,9 +173,9 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         public string U_TaskCode { get { return Get<string>(); } set { Set(value); } }
         public string U_TaskName { get { return Get<string>(); } set { Set(value); } }
         public string U_Trade { get { return Get<string>(); } set { Set(value); } }
-        public int U_EstimatedDuration { get { return Get<int>(); } set { Set(value); } }
+        public TimeSpan U_EstimatedDuration { get { return Common.DurationField.Get(FieldDictionary); } set { Common.DurationField.Set(FieldDictionary, value); } }
         public int U_PeopleRequired { get { return Get<int>(); } set { Set(value); } }
-        public string U_Done { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Done { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
     }
 
     public class MaintenanceOrderChecklists : ChildBeans<IMaintenanceOrderChecklists>, IMaintenanceOrderChecklists
@@ -195,13 +195,13 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         public string U_CheckCode { get { return Get<string>(); } set { Set(value); } }
         public string U_CheckScope { get { return Get<string>(); } set { Set(value); } }
         public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType U_Type { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType>(); } set { Set(value); } }
-        public string U_RequiredEntry { get { return Get<string>(); } set { Set(value); } }
-        public string U_Done { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_RequiredEntry { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Done { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public string U_MeterType { get { return Get<string>(); } set { Set(value); } }
         public string U_ReadingDocNo { get { return Get<string>(); } set { Set(value); } }
         public string U_Findings { get { return Get<string>(); } set { Set(value); } }
         public string U_MICode { get { return Get<string>(); } set { Set(value); } }
-        public string U_FollowUp { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_FollowUp { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public string U_MemoFollowUp { get { return Get<string>(); } set { Set(value); } }
         public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource U_SourceFollowUp { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource>(); } set { Set(value); } }
         public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
@@ -219,7 +219,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         public string U_MainOrderPriority { get { return Get<string>(); } set { Set(value); } }
         public string U_MainOrderDocument { get { return Get<string>(); } set { Set(value); } }
         public string U_ConfidenceRating { get { return Get<string>(); } set { Set(value); } }
-        public string U_Completed { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Completed { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
     }
 
     public class MaintenanceOrderMaterials : ChildBeans<IMaintenanceOrderMaterials>, IMaintenanceOrderMaterials
@@ -248,7 +248,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         public string U_IssueType { get { return Get<string>(); } set { Set(value); } }
         public double U_Hours { get { return Get<double>(); } set { Set(value); } }
         public double U_TotalHours { get { return Get<double>(); } set { Set(value); } }
-        public string U_Safety { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Safety { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
     }
 
     public class MaintenanceOrderToolLines : ChildBeans<IMaintenanceOrderTools>, IMaintenanceOrderTools
@@ -278,8 +278,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         public double U_Hours { get { return Get<double>(); } set { Set(value); } }
         public double U_TotalHours { get { return Get<double>(); } set { Set(value); } }
         public string U_MO { get { return Get<string>(); } set { Set(value); } }
-        public int U_Duration { get { return Get<int>(); } set { Set(value); } }
-        public string U_Safety { get { return Get<string>(); } set { Set(value); } }
+        public TimeSpan U_Duration { get { return Common.DurationField.Get(FieldDictionary); } set { Common.DurationField.Set(FieldDictionary, value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Safety { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
     }
 
     public class MaintenanceOrderAttachments : ChildBeans<IMaintenanceOrderAttachments>, IMaintenanceOrderAttachments
@@ -363,33 +363,33 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         public string U_ProblemCode { get { return Get<string>(); } set { Set(value); } }
         public string U_MIClassCode { get { return Get<string>(); } set { Set(value); } }
         public string U_MICategoryCode { get { return Get<string>(); } set { Set(value); } }
-        public string U_MI { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_MI { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public string U_MODoc { get { return Get<string>(); } set { Set(value); } }
         public string U_MIExclude { get { return Get<string>(); } set { Set(value); } }
         public string U_MODependent { get { return Get<string>(); } set { Set(value); } }
         public string U_JobScope { get { return Get<string>(); } set { Set(value); } }
         public string U_MOType { get { return Get<string>(); } set { Set(value); } }
-        public string U_HasAdvRelation { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_HasAdvRelation { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public string U_AdvRelationType { get { return Get<string>(); } set { Set(value); } }
         public string U_MOPriority { get { return Get<string>(); } set { Set(value); } }
         public string U_MOClassCode { get { return Get<string>(); } set { Set(value); } }
         public string U_MOCategoryCode { get { return Get<string>(); } set { Set(value); } }
-        public int U_Duration { get { return Get<int>(); } set { Set(value); } }
-        public int U_HoursPerDay { get { return Get<int>(); } set { Set(value); } }
+        public TimeSpan U_Duration { get { return Common.DurationField.Get(FieldDictionary); } set { Common.DurationField.Set(FieldDictionary, value); } }
+        public TimeSpan U_HoursPerDay { get { return Common.DurationField.Get(FieldDictionary); } set { Common.DurationField.Set(FieldDictionary, value); } }
         public string U_Remaining { get { return Get<string>(); } set { Set(value); } }
-        public string U_Warranty { get { return Get<string>(); } set { Set(value); } }
-        public string U_Complete { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Warranty { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Complete { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public DateTime U_StartDate { get { return Get<DateTime>(); } set { Set(value); } }
         public int U_StartTime { get { return Get<int>(); } set { Set(value); } }
         public DateTime U_EndDate { get { return Get<DateTime>(); } set { Set(value); } }
         public int U_EndTime { get { return Get<int>(); } set { Set(value); } }
         public double U_Percent { get { return Get<double>(); } set { Set(value); } }
-        public string U_Dependent { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Dependent { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public string U_Source { get { return Get<string>(); } set { Set(value); } }
         public string U_Dependence { get { return Get<string>(); } set { Set(value); } }
         public string U_Branch { get { return Get<string>(); } set { Set(value); } }
         public string U_MO { get { return Get<string>(); } set { Set(value); } }
-        public string U_Print { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Print { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
     }
 
     public class MaintenanceOrderRouteTasks : ChildBeans<IMaintenanceOrderRouteTasks>, IMaintenanceOrderRouteTasks
@@ -409,9 +409,9 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         public string U_TaskCode { get { return Get<string>(); } set { Set(value); } }
         public string U_TaskName { get { return Get<string>(); } set { Set(value); } }
         public string U_Trade { get { return Get<string>(); } set { Set(value); } }
-        public int U_EstimatedDuration { get { return Get<int>(); } set { Set(value); } }
+        public TimeSpan U_EstimatedDuration { get { return Common.DurationField.Get(FieldDictionary); } set { Common.DurationField.Set(FieldDictionary, value); } }
         public int U_PeopleRequired { get { return Get<int>(); } set { Set(value); } }
-        public string U_Done { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Done { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
     }
 
     public class MaintenanceOrderRouteChecklists : ChildBeans<IMaintenanceOrderRouteChecklists>, IMaintenanceOrderRouteChecklists
@@ -431,13 +431,13 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         public string U_CheckCode { get { return Get<string>(); } set { Set(value); } }
         public string U_CheckScope { get { return Get<string>(); } set { Set(value); } }
         public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType U_Type { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType>(); } set { Set(value); } }
-        public string U_RequiredEntry { get { return Get<string>(); } set { Set(value); } }
-        public string U_Done { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_RequiredEntry { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Done { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public string U_MeterType { get { return Get<string>(); } set { Set(value); } }
         public string U_ReadingDocNo { get { return Get<string>(); } set { Set(value); } }
         public string U_Findings { get { return Get<string>(); } set { Set(value); } }
         public string U_MICode { get { return Get<string>(); } set { Set(value); } }
-        public string U_FollowUp { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_FollowUp { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public string U_MemoFollowUp { get { return Get<string>(); } set { Set(value); } }
         public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource U_SourceFollowUp { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource>(); } set { Set(value); } }
         public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
@@ -482,7 +482,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         public string U_IssueType { get { return Get<string>(); } set { Set(value); } }
         public double U_Hours { get { return Get<double>(); } set { Set(value); } }
         public double U_TotalHours { get { return Get<double>(); } set { Set(value); } }
-        public string U_Safety { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Safety { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
     }
 
     public class MaintenanceOrderRouteTools : ChildBeans<IMaintenanceOrderRouteTools>, IMaintenanceOrderRouteTools
@@ -513,7 +513,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         public double U_Hours { get { return Get<double>(); } set { Set(value); } }
         public double U_TotalHours { get { return Get<double>(); } set { Set(value); } }
         public string U_MO { get { return Get<string>(); } set { Set(value); } }
-        public int U_Duration { get { return Get<int>(); } set { Set(value); } }
-        public string U_Safety { get { return Get<string>(); } set { Set(value); } }
+        public TimeSpan U_Duration { get { return Common.DurationField.Get(FieldDictionary); } set { Common.DurationField.Set(FieldDictionary, value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Safety { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
     }
 }

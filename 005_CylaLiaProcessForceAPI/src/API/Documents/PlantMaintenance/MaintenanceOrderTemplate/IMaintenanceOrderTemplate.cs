@@ -31,9 +31,9 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         string U_TaskCode { get; set; }
         string U_TaskName { get; set; }
         string U_Trade { get; set; }
-        int U_EstimatedDuration { get; set; }
+        TimeSpan U_EstimatedDuration { get; set; }
         int U_PeopleRequired { get; set; }
-        string U_Done { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Done { get; set; }
     }
 
     /// <summary>Checklists lines (table DORBEFEN_MOT2); as a collection, the current line.</summary>
@@ -46,13 +46,13 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         string U_CheckCode { get; set; }
         string U_CheckScope { get; set; }
         CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType U_Type { get; set; }
-        string U_RequiredEntry { get; set; }
-        string U_Done { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_RequiredEntry { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Done { get; set; }
         string U_MeterType { get; set; }
         string U_ReadingDocNo { get; set; }
         string U_Findings { get; set; }
         string U_MICode { get; set; }
-        string U_FollowUp { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_FollowUp { get; set; }
         string U_MemoFollowUp { get; set; }
         CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource U_SourceFollowUp { get; set; }
         string U_Remarks { get; set; }
@@ -70,7 +70,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         string U_MainOrderPriority { get; set; }
         string U_MainOrderDocument { get; set; }
         string U_ConfidenceRating { get; set; }
-        string U_Completed { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Completed { get; set; }
     }
 
     /// <summary>Materials lines (table DORBEFEN_MOT3); as a collection, the current line.</summary>
@@ -89,7 +89,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         string U_IssueType { get; set; }
         double U_Hours { get; set; }
         double U_TotalHours { get; set; }
-        string U_Safety { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Safety { get; set; }
     }
 
     /// <summary>Tools lines (table DORBEFEN_MOT4); as a collection, the current line.</summary>
@@ -110,8 +110,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         double U_Hours { get; set; }
         double U_TotalHours { get; set; }
         string U_MO { get; set; }
-        int U_Duration { get; set; }
-        string U_Safety { get; set; }
+        TimeSpan U_Duration { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Safety { get; set; }
     }
 
     /// <summary>Attachments lines (table DORBEFEN_MOT5); as a collection, the current line.</summary>
@@ -138,11 +138,11 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         string U_MICategoryCode { get; set; }
         string U_Description { get; set; }
         string U_MIExclude { get; set; }
-        string U_Dependent { get; set; }
-        string U_HasAdvRelation { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Dependent { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_HasAdvRelation { get; set; }
         string U_AdvRelationType { get; set; }
-        int U_Duration { get; set; }
-        int U_HoursPerDay { get; set; }
+        TimeSpan U_Duration { get; set; }
+        TimeSpan U_HoursPerDay { get; set; }
         string U_MOPriority { get; set; }
         string U_MOClassCode { get; set; }
         string U_MOCategoryCode { get; set; }
@@ -159,7 +159,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         string U_TaskCode { get; set; }
         string U_TaskName { get; set; }
         string U_Trade { get; set; }
-        int U_EstimatedDuration { get; set; }
+        TimeSpan U_EstimatedDuration { get; set; }
         int U_PeopleRequired { get; set; }
     }
 
@@ -173,12 +173,12 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         string U_CheckCode { get; set; }
         string U_CheckScope { get; set; }
         CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType U_Type { get; set; }
-        string U_RequiredEntry { get; set; }
-        string U_Done { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_RequiredEntry { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Done { get; set; }
         string U_MeterType { get; set; }
         string U_Findings { get; set; }
         string U_MICode { get; set; }
-        string U_FollowUp { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_FollowUp { get; set; }
         string U_MemoFollowUp { get; set; }
         CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource U_SourceFollowUp { get; set; }
         string U_Remarks { get; set; }
@@ -213,7 +213,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         string U_IssueType { get; set; }
         double U_Hours { get; set; }
         double U_TotalHours { get; set; }
-        string U_Safety { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Safety { get; set; }
     }
 
     /// <summary>RouteTools lines (table DORBEFEN_MOT10); as a collection, the current line.</summary>
@@ -237,7 +237,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         double U_Hours { get; set; }
         double U_TotalHours { get; set; }
         string U_MO { get; set; }
-        int U_Duration { get; set; }
-        string U_Safety { get; set; }
+        TimeSpan U_Duration { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Safety { get; set; }
     }
 }

@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTemplate
 {
-    [UDOObject(ObjectTypes.MaintenanceOrderTemplate, ObjectTypes.Document_MaintenanceOrderTemplate, ObjectTypes.ODN_TemplateMO, ObjectTypes.otMaintenanceOrderTemplate, ObjectTypes.PF_MaintenanceOrderTemplate, ObjectTypes.TemplateMaintenanceOrder, ObjectTypes.AssetMaintenanceOrderTemplate)]
+    [UDOObject(ObjectTypes.MaintenanceOrderTemplate, ObjectTypes.Document_MaintenanceOrderTemplate, ObjectTypes.ODN_TemplateMO, ObjectTypes.otMaintenanceOrderTemplate, ObjectTypes.PF_MaintenanceOrderTemplate, ObjectTypes.TemplateMaintenanceOrder, ObjectTypes.AssetMaintenanceOrderTemplate, ObjectTypes.DORBEFEN_OTMO, ObjectTypes.UDO_M_MaintenanceOrderTemplate, ObjectTypes.maintenanceOrderTemplates, ObjectTypes.pf_ManufacturingOrderTemplate)]
     public class MaintenanceOrderTemplate : UDOBean, IMaintenanceOrderTemplate
     {
         private readonly MaintenanceOrderTemplateTasks tasks;
@@ -113,9 +113,9 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         public string U_TaskCode { get { return Get<string>(); } set { Set(value); } }
         public string U_TaskName { get { return Get<string>(); } set { Set(value); } }
         public string U_Trade { get { return Get<string>(); } set { Set(value); } }
-        public int U_EstimatedDuration { get { return Get<int>(); } set { Set(value); } }
+        public TimeSpan U_EstimatedDuration { get { return Common.DurationField.Get(FieldDictionary); } set { Common.DurationField.Set(FieldDictionary, value); } }
         public int U_PeopleRequired { get { return Get<int>(); } set { Set(value); } }
-        public string U_Done { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Done { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
     }
 
     public class MaintenanceOrderTemplateChecklists : ChildBeans<IMaintenanceOrderTemplateChecklists>, IMaintenanceOrderTemplateChecklists
@@ -135,13 +135,13 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         public string U_CheckCode { get { return Get<string>(); } set { Set(value); } }
         public string U_CheckScope { get { return Get<string>(); } set { Set(value); } }
         public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType U_Type { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType>(); } set { Set(value); } }
-        public string U_RequiredEntry { get { return Get<string>(); } set { Set(value); } }
-        public string U_Done { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_RequiredEntry { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Done { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public string U_MeterType { get { return Get<string>(); } set { Set(value); } }
         public string U_ReadingDocNo { get { return Get<string>(); } set { Set(value); } }
         public string U_Findings { get { return Get<string>(); } set { Set(value); } }
         public string U_MICode { get { return Get<string>(); } set { Set(value); } }
-        public string U_FollowUp { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_FollowUp { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public string U_MemoFollowUp { get { return Get<string>(); } set { Set(value); } }
         public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource U_SourceFollowUp { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource>(); } set { Set(value); } }
         public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
@@ -159,7 +159,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         public string U_MainOrderPriority { get { return Get<string>(); } set { Set(value); } }
         public string U_MainOrderDocument { get { return Get<string>(); } set { Set(value); } }
         public string U_ConfidenceRating { get { return Get<string>(); } set { Set(value); } }
-        public string U_Completed { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Completed { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
     }
 
     public class MaintenanceOrderTemplateMaterials : ChildBeans<IMaintenanceOrderTemplateMaterials>, IMaintenanceOrderTemplateMaterials
@@ -186,7 +186,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         public string U_IssueType { get { return Get<string>(); } set { Set(value); } }
         public double U_Hours { get { return Get<double>(); } set { Set(value); } }
         public double U_TotalHours { get { return Get<double>(); } set { Set(value); } }
-        public string U_Safety { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Safety { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
     }
 
     public class MaintenanceOrderTemplateTools : ChildBeans<IMaintenanceOrderTemplateTools>, IMaintenanceOrderTemplateTools
@@ -215,8 +215,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         public double U_Hours { get { return Get<double>(); } set { Set(value); } }
         public double U_TotalHours { get { return Get<double>(); } set { Set(value); } }
         public string U_MO { get { return Get<string>(); } set { Set(value); } }
-        public int U_Duration { get { return Get<int>(); } set { Set(value); } }
-        public string U_Safety { get { return Get<string>(); } set { Set(value); } }
+        public TimeSpan U_Duration { get { return Common.DurationField.Get(FieldDictionary); } set { Common.DurationField.Set(FieldDictionary, value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Safety { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
     }
 
     public class MaintenanceOrderTemplateAttachments : ChildBeans<IMaintenanceOrderTemplateAttachments>, IMaintenanceOrderTemplateAttachments
@@ -258,11 +258,11 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         public string U_MICategoryCode { get { return Get<string>(); } set { Set(value); } }
         public string U_Description { get { return Get<string>(); } set { Set(value); } }
         public string U_MIExclude { get { return Get<string>(); } set { Set(value); } }
-        public string U_Dependent { get { return Get<string>(); } set { Set(value); } }
-        public string U_HasAdvRelation { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Dependent { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_HasAdvRelation { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public string U_AdvRelationType { get { return Get<string>(); } set { Set(value); } }
-        public int U_Duration { get { return Get<int>(); } set { Set(value); } }
-        public int U_HoursPerDay { get { return Get<int>(); } set { Set(value); } }
+        public TimeSpan U_Duration { get { return Common.DurationField.Get(FieldDictionary); } set { Common.DurationField.Set(FieldDictionary, value); } }
+        public TimeSpan U_HoursPerDay { get { return Common.DurationField.Get(FieldDictionary); } set { Common.DurationField.Set(FieldDictionary, value); } }
         public string U_MOPriority { get { return Get<string>(); } set { Set(value); } }
         public string U_MOClassCode { get { return Get<string>(); } set { Set(value); } }
         public string U_MOCategoryCode { get { return Get<string>(); } set { Set(value); } }
@@ -286,7 +286,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         public string U_TaskCode { get { return Get<string>(); } set { Set(value); } }
         public string U_TaskName { get { return Get<string>(); } set { Set(value); } }
         public string U_Trade { get { return Get<string>(); } set { Set(value); } }
-        public int U_EstimatedDuration { get { return Get<int>(); } set { Set(value); } }
+        public TimeSpan U_EstimatedDuration { get { return Common.DurationField.Get(FieldDictionary); } set { Common.DurationField.Set(FieldDictionary, value); } }
         public int U_PeopleRequired { get { return Get<int>(); } set { Set(value); } }
     }
 
@@ -307,12 +307,12 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         public string U_CheckCode { get { return Get<string>(); } set { Set(value); } }
         public string U_CheckScope { get { return Get<string>(); } set { Set(value); } }
         public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType U_Type { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType>(); } set { Set(value); } }
-        public string U_RequiredEntry { get { return Get<string>(); } set { Set(value); } }
-        public string U_Done { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_RequiredEntry { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Done { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public string U_MeterType { get { return Get<string>(); } set { Set(value); } }
         public string U_Findings { get { return Get<string>(); } set { Set(value); } }
         public string U_MICode { get { return Get<string>(); } set { Set(value); } }
-        public string U_FollowUp { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_FollowUp { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public string U_MemoFollowUp { get { return Get<string>(); } set { Set(value); } }
         public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource U_SourceFollowUp { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource>(); } set { Set(value); } }
         public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
@@ -354,7 +354,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         public string U_IssueType { get { return Get<string>(); } set { Set(value); } }
         public double U_Hours { get { return Get<double>(); } set { Set(value); } }
         public double U_TotalHours { get { return Get<double>(); } set { Set(value); } }
-        public string U_Safety { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Safety { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
     }
 
     public class MaintenanceOrderTemplateRouteTools : ChildBeans<IMaintenanceOrderTemplateRouteTools>, IMaintenanceOrderTemplateRouteTools
@@ -385,7 +385,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         public double U_Hours { get { return Get<double>(); } set { Set(value); } }
         public double U_TotalHours { get { return Get<double>(); } set { Set(value); } }
         public string U_MO { get { return Get<string>(); } set { Set(value); } }
-        public int U_Duration { get { return Get<int>(); } set { Set(value); } }
-        public string U_Safety { get { return Get<string>(); } set { Set(value); } }
+        public TimeSpan U_Duration { get { return Common.DurationField.Get(FieldDictionary); } set { Common.DurationField.Set(FieldDictionary, value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Safety { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
     }
 }

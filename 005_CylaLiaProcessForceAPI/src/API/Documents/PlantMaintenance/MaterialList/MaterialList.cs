@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaterialList
 {
-    [UDOObject(ObjectTypes.MaterialList, ObjectTypes.otMaterialList)]
+    [UDOObject(ObjectTypes.MaterialList, ObjectTypes.otMaterialList, ObjectTypes.mtPlantMaintenanceMaterialList)]
     public class MaterialList : UDOBean, IMaterialList
     {
         private readonly MaterialListItems items;

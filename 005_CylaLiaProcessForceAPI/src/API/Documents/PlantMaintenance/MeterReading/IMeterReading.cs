@@ -27,9 +27,9 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading
         string U_CheckScope { get; set; }
         CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType U_CheckpointType { get; set; }
         string U_FindCode { get; set; }
-        string U_RequiredEntry { get; set; }
-        string U_Done { get; set; }
-        string U_FollowUp { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_RequiredEntry { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Done { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_FollowUp { get; set; }
         CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource U_SourceFollowUp { get; set; }
         string U_TemplateMainOrder { get; set; }
         CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus U_MainOrderStatus { get; set; }
@@ -37,7 +37,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading
         string U_Memo { get; set; }
         CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading.CreatedFromType U_CreatedFromType { get; set; }
         double U_MaxValue { get; set; }
-        string U_IsCorrection { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_IsCorrection { get; set; }
         string U_Remarks { get; set; }
         IMeterReadingInheritences Inheritences { get; }
     }
@@ -48,6 +48,6 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading
         string U_MICode { get; set; }
         string U_MeterType { get; set; }
         string U_MeterUnit { get; set; }
-        string U_Inherited { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Inherited { get; set; }
     }
 }

@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading
 {
-    [UDOObject(ObjectTypes.MeterReading, ObjectTypes.MeterReadings, ObjectTypes.MeterRead, ObjectTypes.MaintenanceMeterReading, ObjectTypes.OT_METER_READING, ObjectTypes.PhysicalMeterReading)]
+    [UDOObject(ObjectTypes.MeterReading, ObjectTypes.MeterReadings, ObjectTypes.MeterRead, ObjectTypes.MaintenanceMeterReading, ObjectTypes.OT_METER_READING, ObjectTypes.PhysicalMeterReading, ObjectTypes.UDO_D_MeterRead)]
     public class MeterReading : UDOBean, IMeterReading
     {
         private readonly MeterReadingInheritences inheritences;
@@ -49,9 +49,9 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading
         public string U_CheckScope { get { return Get<string>(); } set { Set(value); } }
         public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType U_CheckpointType { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType>(); } set { Set(value); } }
         public string U_FindCode { get { return Get<string>(); } set { Set(value); } }
-        public string U_RequiredEntry { get { return Get<string>(); } set { Set(value); } }
-        public string U_Done { get { return Get<string>(); } set { Set(value); } }
-        public string U_FollowUp { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_RequiredEntry { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Done { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_FollowUp { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource U_SourceFollowUp { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource>(); } set { Set(value); } }
         public string U_TemplateMainOrder { get { return Get<string>(); } set { Set(value); } }
         public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus U_MainOrderStatus { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus>(); } set { Set(value); } }
@@ -59,7 +59,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading
         public string U_Memo { get { return Get<string>(); } set { Set(value); } }
         public CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading.CreatedFromType U_CreatedFromType { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading.CreatedFromType>(); } set { Set(value); } }
         public double U_MaxValue { get { return Get<double>(); } set { Set(value); } }
-        public string U_IsCorrection { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_IsCorrection { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
 
         public IMeterReadingInheritences Inheritences
@@ -82,6 +82,6 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading
         public string U_MICode { get { return Get<string>(); } set { Set(value); } }
         public string U_MeterType { get { return Get<string>(); } set { Set(value); } }
         public string U_MeterUnit { get { return Get<string>(); } set { Set(value); } }
-        public string U_Inherited { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Inherited { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
     }
 }

@@ -62,9 +62,9 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading
         public int ChecklistLineNum { get; set; }
         public string CheckpointCode { get; set; }
         public string CheckScope { get; set; }
-        public string Done { get; set; }
-        public string RequiredEntry { get; set; }
-        public string FollowUp { get; set; }
+        public YesNoType Done { get; set; }
+        public YesNoType RequiredEntry { get; set; }
+        public YesNoType FollowUp { get; set; }
         public FollowUpSource SourceFollowUp { get; set; }
         public int ReadingDocEntry { get; set; }
     }

@@ -70,7 +70,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
         CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus U_MOStatus { get; set; }
         string U_MOPriority { get; set; }
         int U_MODuration { get; set; }
-        int U_HoursPerDay { get; set; }
+        TimeSpan U_HoursPerDay { get; set; }
         string U_TimeBased { get; set; }
         DateTime U_RequiredDate { get; set; }
         int U_RequiredTime { get; set; }
@@ -103,7 +103,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
         string U_TaskCode { get; set; }
         string U_TaskName { get; set; }
         string U_Trade { get; set; }
-        int U_EstimatedDuration { get; set; }
+        TimeSpan U_EstimatedDuration { get; set; }
         int U_PeopleRequired { get; set; }
     }
 
@@ -115,12 +115,12 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
         string U_CheckCode { get; set; }
         string U_CheckScope { get; set; }
         CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType U_Type { get; set; }
-        string U_RequiredEntry { get; set; }
-        string U_Done { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_RequiredEntry { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Done { get; set; }
         string U_MeterType { get; set; }
         string U_Findings { get; set; }
         string U_MICode { get; set; }
-        string U_FollowUp { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_FollowUp { get; set; }
         string U_MemoFollowUp { get; set; }
         CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource U_SourceFollowUp { get; set; }
         string U_Remarks { get; set; }
@@ -137,11 +137,11 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
         string U_MICode { get; set; }
         string U_Description { get; set; }
         string U_MIExclude { get; set; }
-        string U_Dependent { get; set; }
-        string U_HasAdvRelation { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Dependent { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_HasAdvRelation { get; set; }
         string U_AdvRelationType { get; set; }
-        int U_Duration { get; set; }
-        int U_HoursPerDay { get; set; }
+        TimeSpan U_Duration { get; set; }
+        TimeSpan U_HoursPerDay { get; set; }
         string U_MOPriority { get; set; }
         string U_ParentMO { get; set; }
     }
@@ -155,7 +155,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
         string U_TaskCode { get; set; }
         string U_TaskName { get; set; }
         string U_Trade { get; set; }
-        int U_EstimatedDuration { get; set; }
+        TimeSpan U_EstimatedDuration { get; set; }
         int U_PeopleRequired { get; set; }
     }
 
@@ -166,12 +166,12 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
         string U_CheckCode { get; set; }
         string U_CheckScope { get; set; }
         CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType U_Type { get; set; }
-        string U_RequiredEntry { get; set; }
-        string U_Done { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_RequiredEntry { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Done { get; set; }
         string U_MeterType { get; set; }
         string U_Findings { get; set; }
         string U_MICode { get; set; }
-        string U_FollowUp { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_FollowUp { get; set; }
         string U_MemoFollowUp { get; set; }
         CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource U_SourceFollowUp { get; set; }
         string U_Remarks { get; set; }

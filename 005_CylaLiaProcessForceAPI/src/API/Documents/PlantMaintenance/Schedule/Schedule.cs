@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
 {
-    [UDOObject(ObjectTypes.Schedule, ObjectTypes.otMaintenanceSchedule, ObjectTypes.PMSchedule, ObjectTypes.PF_PMSchedule, ObjectTypes.PFM_ScheduleSetup, ObjectTypes.PlantMaintenanceSchedule)]
+    [UDOObject(ObjectTypes.Schedule, ObjectTypes.otMaintenanceSchedule, ObjectTypes.PMSchedule, ObjectTypes.PF_PMSchedule, ObjectTypes.PFM_ScheduleSetup, ObjectTypes.PlantMaintenanceSchedule, ObjectTypes.pf_PMSchedule)]
     public class Schedule : UDOBean, ISchedule
     {
         private readonly ScheduleServicedMIs servicedMIs;
@@ -159,7 +159,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
         public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus U_MOStatus { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus>(); } set { Set(value); } }
         public string U_MOPriority { get { return Get<string>(); } set { Set(value); } }
         public int U_MODuration { get { return Get<int>(); } set { Set(value); } }
-        public int U_HoursPerDay { get { return Get<int>(); } set { Set(value); } }
+        public TimeSpan U_HoursPerDay { get { return Common.DurationField.Get(FieldDictionary); } set { Common.DurationField.Set(FieldDictionary, value); } }
         public string U_TimeBased { get { return Get<string>(); } set { Set(value); } }
         public DateTime U_RequiredDate { get { return Get<DateTime>(); } set { Set(value); } }
         public int U_RequiredTime { get { return Get<int>(); } set { Set(value); } }
@@ -199,7 +199,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
         public string U_TaskCode { get { return Get<string>(); } set { Set(value); } }
         public string U_TaskName { get { return Get<string>(); } set { Set(value); } }
         public string U_Trade { get { return Get<string>(); } set { Set(value); } }
-        public int U_EstimatedDuration { get { return Get<int>(); } set { Set(value); } }
+        public TimeSpan U_EstimatedDuration { get { return Common.DurationField.Get(FieldDictionary); } set { Common.DurationField.Set(FieldDictionary, value); } }
         public int U_PeopleRequired { get { return Get<int>(); } set { Set(value); } }
     }
 
@@ -219,12 +219,12 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
         public string U_CheckCode { get { return Get<string>(); } set { Set(value); } }
         public string U_CheckScope { get { return Get<string>(); } set { Set(value); } }
         public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType U_Type { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType>(); } set { Set(value); } }
-        public string U_RequiredEntry { get { return Get<string>(); } set { Set(value); } }
-        public string U_Done { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_RequiredEntry { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Done { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public string U_MeterType { get { return Get<string>(); } set { Set(value); } }
         public string U_Findings { get { return Get<string>(); } set { Set(value); } }
         public string U_MICode { get { return Get<string>(); } set { Set(value); } }
-        public string U_FollowUp { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_FollowUp { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public string U_MemoFollowUp { get { return Get<string>(); } set { Set(value); } }
         public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource U_SourceFollowUp { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource>(); } set { Set(value); } }
         public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
@@ -248,11 +248,11 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
         public string U_MICode { get { return Get<string>(); } set { Set(value); } }
         public string U_Description { get { return Get<string>(); } set { Set(value); } }
         public string U_MIExclude { get { return Get<string>(); } set { Set(value); } }
-        public string U_Dependent { get { return Get<string>(); } set { Set(value); } }
-        public string U_HasAdvRelation { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Dependent { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_HasAdvRelation { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public string U_AdvRelationType { get { return Get<string>(); } set { Set(value); } }
-        public int U_Duration { get { return Get<int>(); } set { Set(value); } }
-        public int U_HoursPerDay { get { return Get<int>(); } set { Set(value); } }
+        public TimeSpan U_Duration { get { return Common.DurationField.Get(FieldDictionary); } set { Common.DurationField.Set(FieldDictionary, value); } }
+        public TimeSpan U_HoursPerDay { get { return Common.DurationField.Get(FieldDictionary); } set { Common.DurationField.Set(FieldDictionary, value); } }
         public string U_MOPriority { get { return Get<string>(); } set { Set(value); } }
         public string U_ParentMO { get { return Get<string>(); } set { Set(value); } }
     }
@@ -273,7 +273,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
         public string U_TaskCode { get { return Get<string>(); } set { Set(value); } }
         public string U_TaskName { get { return Get<string>(); } set { Set(value); } }
         public string U_Trade { get { return Get<string>(); } set { Set(value); } }
-        public int U_EstimatedDuration { get { return Get<int>(); } set { Set(value); } }
+        public TimeSpan U_EstimatedDuration { get { return Common.DurationField.Get(FieldDictionary); } set { Common.DurationField.Set(FieldDictionary, value); } }
         public int U_PeopleRequired { get { return Get<int>(); } set { Set(value); } }
     }
 
@@ -292,12 +292,12 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
         public string U_CheckCode { get { return Get<string>(); } set { Set(value); } }
         public string U_CheckScope { get { return Get<string>(); } set { Set(value); } }
         public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType U_Type { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType>(); } set { Set(value); } }
-        public string U_RequiredEntry { get { return Get<string>(); } set { Set(value); } }
-        public string U_Done { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_RequiredEntry { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Done { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public string U_MeterType { get { return Get<string>(); } set { Set(value); } }
         public string U_Findings { get { return Get<string>(); } set { Set(value); } }
         public string U_MICode { get { return Get<string>(); } set { Set(value); } }
-        public string U_FollowUp { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_FollowUp { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public string U_MemoFollowUp { get { return Get<string>(); } set { Set(value); } }
         public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource U_SourceFollowUp { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource>(); } set { Set(value); } }
         public string U_Remarks { get { return Get<string>(); } set { Set(value); } }

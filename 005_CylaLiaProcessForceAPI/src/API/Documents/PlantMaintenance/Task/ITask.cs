@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Task
         string U_Description { get; set; }
         string U_Class { get; set; }
         string U_Trade { get; set; }
-        int U_EstimatedDuration { get; set; }
+        TimeSpan U_EstimatedDuration { get; set; }
         int U_PeopleRequired { get; set; }
         string U_OutOfService { get; set; }
         string U_Language { get; set; }
@@ -30,12 +30,12 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Task
         string U_CheckCode { get; set; }
         string U_CheckScope { get; set; }
         CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType U_Type { get; set; }
-        string U_RequiredEntry { get; set; }
-        string U_Done { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_RequiredEntry { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Done { get; set; }
         string U_MeterType { get; set; }
         string U_Findings { get; set; }
         string U_MICode { get; set; }
-        string U_FollowUp { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_FollowUp { get; set; }
         string U_MemoFollowUp { get; set; }
         CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource U_SourceFollowUp { get; set; }
         string U_Remarks { get; set; }

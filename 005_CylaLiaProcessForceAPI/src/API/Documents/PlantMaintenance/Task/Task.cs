@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Task
 {
-    [UDOObject(ObjectTypes.Task, ObjectTypes.UDO_F_DORBEFEN_Task_D)]
+    [UDOObject(ObjectTypes.Task, ObjectTypes.UDO_F_DORBEFEN_Task_D, ObjectTypes.tasks, ObjectTypes.UDO_M_Task)]
     public class Task : UDOBean, ITask
     {
         private readonly TaskChecklists checklists;
@@ -31,7 +31,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Task
         public string U_Description { get { return Get<string>(); } set { Set(value); } }
         public string U_Class { get { return Get<string>(); } set { Set(value); } }
         public string U_Trade { get { return Get<string>(); } set { Set(value); } }
-        public int U_EstimatedDuration { get { return Get<int>(); } set { Set(value); } }
+        public TimeSpan U_EstimatedDuration { get { return Common.DurationField.Get(FieldDictionary); } set { Common.DurationField.Set(FieldDictionary, value); } }
         public int U_PeopleRequired { get { return Get<int>(); } set { Set(value); } }
         public string U_OutOfService { get { return Get<string>(); } set { Set(value); } }
         public string U_Language { get { return Get<string>(); } set { Set(value); } }
@@ -65,12 +65,12 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Task
         public string U_CheckCode { get { return Get<string>(); } set { Set(value); } }
         public string U_CheckScope { get { return Get<string>(); } set { Set(value); } }
         public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType U_Type { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType>(); } set { Set(value); } }
-        public string U_RequiredEntry { get { return Get<string>(); } set { Set(value); } }
-        public string U_Done { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_RequiredEntry { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Done { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public string U_MeterType { get { return Get<string>(); } set { Set(value); } }
         public string U_Findings { get { return Get<string>(); } set { Set(value); } }
         public string U_MICode { get { return Get<string>(); } set { Set(value); } }
-        public string U_FollowUp { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_FollowUp { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public string U_MemoFollowUp { get { return Get<string>(); } set { Set(value); } }
         public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource U_SourceFollowUp { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource>(); } set { Set(value); } }
         public string U_Remarks { get { return Get<string>(); } set { Set(value); } }

@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.TemplateCheckpoint
 {
-    [UDOObject(ObjectTypes.TemplateCheckpoint)]
+    [UDOObject(ObjectTypes.TemplateCheckpoint, ObjectTypes.uPMTemplateCheckpoint, ObjectTypes.DORBEFEN_OTCH, ObjectTypes.UDO_M_TemplateCheck, ObjectTypes.taskTempCheckpoints)]
     public class TemplateCheckpoint : UDOBean, ITemplateCheckpoint
     {
 
@@ -36,9 +36,9 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.TemplateCheckpoint
         public string U_PointType { get { return Get<string>(); } set { Set(value); } }
         public string U_PointTypeDescription { get { return Get<string>(); } set { Set(value); } }
         public string U_UoM { get { return Get<string>(); } set { Set(value); } }
-        public string U_RequiredEntry { get { return Get<string>(); } set { Set(value); } }
-        public string U_Done { get { return Get<string>(); } set { Set(value); } }
-        public string U_FollowUp { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_RequiredEntry { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Done { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_FollowUp { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource U_SourceFollowUp { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource>(); } set { Set(value); } }
         public string U_TemplateMainOrder { get { return Get<string>(); } set { Set(value); } }
         public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus U_MainOrderStatus { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus>(); } set { Set(value); } }
