@@ -8,6 +8,7 @@ using CylaLia.ProcessForce.UI.Events.Helpers.ContextMenu;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
 {
+    using DI = CylaLia.Core.DI;
     /// <summary>
     /// Builds the right-click menu for the task form, adding matrix row menus only for the two task
     /// tables.

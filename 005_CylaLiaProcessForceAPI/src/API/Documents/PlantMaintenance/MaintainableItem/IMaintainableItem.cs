@@ -7,6 +7,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
     /// <summary>Maintainable item (UDO DORBEFEN_MainItem, header DORBEFEN_OMIT).</summary>
     public interface IMaintainableItem : IUDOBean, UIUDOBean
     {
+        int DocEntry { get; set; }
         string Code { get; set; }
         string Name { get; set; }
         string U_Description { get; set; }

@@ -36,6 +36,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
             get { return "DORBEFEN_OMIT"; }
         }
 
+        public int DocEntry { get { return Get<int>(); } set { Set(value); } }
         public string Code { get { return Get<string>(); } set { Set(value); } }
         public string Name { get { return Get<string>(); } set { Set(value); } }
         public string U_Description { get { return Get<string>(); } set { Set(value); } }

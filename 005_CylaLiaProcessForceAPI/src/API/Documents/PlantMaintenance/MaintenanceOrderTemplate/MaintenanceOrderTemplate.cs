@@ -15,8 +15,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         private readonly MaintenanceOrderTemplateRouteTemplates routeTemplates;
         private readonly MaintenanceOrderTemplateRouteTasks routeTasks;
         private readonly MaintenanceOrderTemplateRouteChecklists routeChecklists;
-        private readonly MaintenanceOrderTemplateRouteMaterials routeMaterials;
-        private readonly MaintenanceOrderTemplateRouteTools routeTools;
+        private readonly RouteMaterial routeMaterials;
+        private readonly RouteTool routeTools;
 
         public MaintenanceOrderTemplate(string token) : base(token)
         {
@@ -28,8 +28,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
             routeTemplates = RegisterChild(new MaintenanceOrderTemplateRouteTemplates(this), "RouteTemplates");
             routeTasks = RegisterChild(new MaintenanceOrderTemplateRouteTasks(this), "RouteTasks");
             routeChecklists = RegisterChild(new MaintenanceOrderTemplateRouteChecklists(this), "RouteChecklists");
-            routeMaterials = RegisterChild(new MaintenanceOrderTemplateRouteMaterials(this), "RouteMaterials");
-            routeTools = RegisterChild(new MaintenanceOrderTemplateRouteTools(this), "RouteTools");
+            routeMaterials = RegisterChild(new RouteMaterial(this), "RouteMaterials");
+            routeTools = RegisterChild(new RouteTool(this), "RouteTools");
         }
 
         public override string UDOCode
@@ -325,10 +325,10 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         public string U_MainOrderPriority { get { return Get<string>(); } set { Set(value); } }
     }
 
-    public class MaintenanceOrderTemplateRouteMaterials : ChildBeans<IMaintenanceOrderTemplateRouteMaterials>, IMaintenanceOrderTemplateRouteMaterials
+    public class RouteMaterial : ChildBeans<IMaintenanceOrderTemplateRouteMaterials>, IMaintenanceOrderTemplateRouteMaterials
     {
         public int U_LineNum { get { return Get<int>("LineId"); } }
-        public MaintenanceOrderTemplateRouteMaterials(UDOBean masterBean) : base(masterBean)
+        public RouteMaterial(UDOBean masterBean) : base(masterBean)
         {
         }
 
@@ -357,10 +357,10 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Safety { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
     }
 
-    public class MaintenanceOrderTemplateRouteTools : ChildBeans<IMaintenanceOrderTemplateRouteTools>, IMaintenanceOrderTemplateRouteTools
+    public class RouteTool : ChildBeans<IMaintenanceOrderTemplateRouteTools>, IMaintenanceOrderTemplateRouteTools
     {
         public int U_LineNum { get { return Get<int>("LineId"); } }
-        public MaintenanceOrderTemplateRouteTools(UDOBean masterBean) : base(masterBean)
+        public RouteTool(UDOBean masterBean) : base(masterBean)
         {
         }
 
