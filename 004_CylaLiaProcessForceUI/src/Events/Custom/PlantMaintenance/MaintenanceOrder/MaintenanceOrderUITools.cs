@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder;
-using DI = CylaLia.Core.DI;
 using PF = CylaLia.ProcessForce.API;
 using CylaLia.ProcessForce.API.Core;
 using PostSharp.Patterns.Diagnostics;
@@ -9,6 +8,7 @@ using Factory = CylaLia.ProcessForce.API.Core.Factory;
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrder
 {
     using SAP = SAPbouiCOM;
+    using DI = CylaLia.Core.DI;
     internal partial class MaintenanceOrderUITools
     {
         /// <summary>

@@ -44,6 +44,23 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading
         PrintWorkOrder,
     }
 
+    /// <summary>The status of a meter reading (U_Status: ST, CA, PR, CL, CN).</summary>
+    public enum MeterReadingStatus
+    {
+        [DatabaseValue("ST")]
+        Started,
+        [DatabaseValue("CA")]
+        Calculated,
+        [DatabaseValue("PR")]
+        Propagated,
+        [DatabaseValue("CL")]
+        Closed,
+        [DatabaseValue("CN")]
+        Canceled,
+        [DatabaseValue("CN")]
+        Cancelled = Canceled,
+    }
+
     /// <summary>What a new meter reading is opened with.</summary>
     public class MeterReadingData
     {
@@ -66,6 +83,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading
         public YesNoType RequiredEntry { get; set; }
         public YesNoType FollowUp { get; set; }
         public FollowUpSource SourceFollowUp { get; set; }
-        public int ReadingDocEntry { get; set; }
+        public string ReadingDocEntry { get; set; }
+        public MeterReadingStatus MeterReadingStatus { get; set; }
     }
 }
