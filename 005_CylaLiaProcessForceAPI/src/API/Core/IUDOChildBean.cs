@@ -11,5 +11,6 @@ namespace CylaLia.ProcessForce.API.Core
         void Add();
         void DelRowAtPos(int position);
         UDFItems UDFItems { get; }
+        bool IsRowFilled();
     }
 }

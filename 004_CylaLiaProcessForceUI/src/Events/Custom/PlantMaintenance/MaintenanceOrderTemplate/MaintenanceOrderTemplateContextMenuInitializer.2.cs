@@ -13,6 +13,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
     [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_MainOrdTmp")]
     internal class MaintenanceOrderTemplateContextMenuInitializer : ApplicationRightClickEvent
     {
+        private ContextMenuManager _contextMenuManager;
+
         public MaintenanceOrderTemplateContextMenuInitializer()
         {
             // One manager instance serves every right-click on this form, so menu state set in the

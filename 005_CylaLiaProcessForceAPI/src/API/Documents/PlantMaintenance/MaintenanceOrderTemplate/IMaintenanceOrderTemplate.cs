@@ -10,6 +10,26 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         int DocEntry { get; set; }
         string Code { get; set; }
         string Name { get; set; }
+        string U_ProblemCode { get; set; }
+        string U_MIClassCode { get; set; }
+        string U_MICategoryCode { get; set; }
+        string U_MICode { get; set; }
+        string U_MIName { get; set; }
+        string U_MIDefaultsMO { get; set; }
+        string U_MIExclude { get; set; }
+        string U_JobScope { get; set; }
+        string U_MOClassCode { get; set; }
+        string U_MOCategoryCode { get; set; }
+        string U_MODependent { get; set; }
+        string U_MOType { get; set; }
+        TimeSpan U_Duration { get; set; }
+        TimeSpan U_HoursPerDay { get; set; }
+        CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus U_MOStatus { get; set; }
+        string U_MOPriority { get; set; }
+        string U_MaterialListCode { get; set; }
+        string U_MaterialListName { get; set; }
+        string U_MaterialListClass { get; set; }
+        string U_Remarks { get; set; }
         IMaintenanceOrderTemplateTasks Tasks { get; }
         IMaintenanceOrderTemplateChecklists Checklists { get; }
         IMaintenanceOrderTemplateMaterials Materials { get; }
@@ -68,6 +88,10 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         string U_TemplateMO { get; set; }
         CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus U_MainOrderStatus { get; set; }
         string U_MainOrderPriority { get; set; }
+        string U_Aspect { get; set; }
+        string U_AspectDescription { get; set; }
+        string U_PointType { get; set; }
+        string U_PointTypeDescription { get; set; }
         string U_MainOrderDocument { get; set; }
         string U_ConfidenceRating { get; set; }
         CylaLia.ProcessForce.API.Enumerators.YesNoType U_Completed { get; set; }

@@ -45,6 +45,26 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         public int DocEntry { get { return Get<int>(); } set { Set(value); } }
         public string Code { get { return Get<string>(); } set { Set(value); } }
         public string Name { get { return Get<string>(); } set { Set(value); } }
+        public string U_ProblemCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MIClassCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MICategoryCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MICode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MIName { get { return Get<string>(); } set { Set(value); } }
+        public string U_MIDefaultsMO { get { return Get<string>(); } set { Set(value); } }
+        public string U_MIExclude { get { return Get<string>(); } set { Set(value); } }
+        public string U_JobScope { get { return Get<string>(); } set { Set(value); } }
+        public string U_MOClassCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MOCategoryCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MODependent { get { return Get<string>(); } set { Set(value); } }
+        public string U_MOType { get { return Get<string>(); } set { Set(value); } }
+        public TimeSpan U_Duration { get { return Common.DurationField.Get(FieldDictionary); } set { Common.DurationField.Set(FieldDictionary, value); } }
+        public TimeSpan U_HoursPerDay { get { return Common.DurationField.Get(FieldDictionary); } set { Common.DurationField.Set(FieldDictionary, value); } }
+        public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus U_MOStatus { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus>(); } set { Set(value); } }
+        public string U_MOPriority { get { return Get<string>(); } set { Set(value); } }
+        public string U_MaterialListCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_MaterialListName { get { return Get<string>(); } set { Set(value); } }
+        public string U_MaterialListClass { get { return Get<string>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
 
         public IMaintenanceOrderTemplateTasks Tasks
         {
@@ -157,6 +177,10 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         public string U_TemplateMO { get { return Get<string>(); } set { Set(value); } }
         public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus U_MainOrderStatus { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus>(); } set { Set(value); } }
         public string U_MainOrderPriority { get { return Get<string>(); } set { Set(value); } }
+        public string U_Aspect { get { return Get<string>(); } set { Set(value); } }
+        public string U_AspectDescription { get { return Get<string>(); } set { Set(value); } }
+        public string U_PointType { get { return Get<string>(); } set { Set(value); } }
+        public string U_PointTypeDescription { get { return Get<string>(); } set { Set(value); } }
         public string U_MainOrderDocument { get { return Get<string>(); } set { Set(value); } }
         public string U_ConfidenceRating { get { return Get<string>(); } set { Set(value); } }
         public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Completed { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
