@@ -13,5 +13,6 @@ namespace CylaLia.ProcessForce.API.Core
         void DelRowAtPos(int position);
         UDFItems UDFItems { get; }
         bool DS_IsRowFilled { get; }
+        bool IsRowFilled();
     }
 }

@@ -10,6 +10,26 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         int DocEntry { get; set; }
         string Code { get; set; }
         string Name { get; set; }
+        string U_ProblemCode { get; set; }
+        string U_MIClassCode { get; set; }
+        string U_MICategoryCode { get; set; }
+        string U_MICode { get; set; }
+        string U_MIName { get; set; }
+        string U_MIDefaultsMO { get; set; }
+        string U_MIExclude { get; set; }
+        string U_JobScope { get; set; }
+        string U_MOClassCode { get; set; }
+        string U_MOCategoryCode { get; set; }
+        string U_MODependent { get; set; }
+        string U_MOType { get; set; }
+        TimeSpan U_Duration { get; set; }
+        TimeSpan U_HoursPerDay { get; set; }
+        CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus U_MOStatus { get; set; }
+        string U_MOPriority { get; set; }
+        string U_MaterialListCode { get; set; }
+        string U_MaterialListName { get; set; }
+        string U_MaterialListClass { get; set; }
+        string U_Remarks { get; set; }
         IMaintenanceOrderTemplateTasks Tasks { get; }
         IMaintenanceOrderTemplateChecklists Checklists { get; }
         IMaintenanceOrderTemplateMaterials Materials { get; }
@@ -31,9 +51,9 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         string U_TaskCode { get; set; }
         string U_TaskName { get; set; }
         string U_Trade { get; set; }
-        int U_EstimatedDuration { get; set; }
+        TimeSpan U_EstimatedDuration { get; set; }
         int U_PeopleRequired { get; set; }
-        string U_Done { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Done { get; set; }
     }
 
     /// <summary>Checklists lines (table DORBEFEN_MOT2); as a collection, the current line.</summary>
@@ -46,13 +66,13 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         string U_CheckCode { get; set; }
         string U_CheckScope { get; set; }
         CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType U_Type { get; set; }
-        string U_RequiredEntry { get; set; }
-        string U_Done { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_RequiredEntry { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Done { get; set; }
         string U_MeterType { get; set; }
         string U_ReadingDocNo { get; set; }
         string U_Findings { get; set; }
         string U_MICode { get; set; }
-        string U_FollowUp { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_FollowUp { get; set; }
         string U_MemoFollowUp { get; set; }
         CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource U_SourceFollowUp { get; set; }
         string U_Remarks { get; set; }
@@ -68,9 +88,13 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         string U_TemplateMO { get; set; }
         CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus U_MainOrderStatus { get; set; }
         string U_MainOrderPriority { get; set; }
+        string U_Aspect { get; set; }
+        string U_AspectDescription { get; set; }
+        string U_PointType { get; set; }
+        string U_PointTypeDescription { get; set; }
         string U_MainOrderDocument { get; set; }
         string U_ConfidenceRating { get; set; }
-        string U_Completed { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Completed { get; set; }
     }
 
     /// <summary>Materials lines (table DORBEFEN_MOT3); as a collection, the current line.</summary>
@@ -89,7 +113,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         string U_IssueType { get; set; }
         double U_Hours { get; set; }
         double U_TotalHours { get; set; }
-        string U_Safety { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Safety { get; set; }
     }
 
     /// <summary>Tools lines (table DORBEFEN_MOT4); as a collection, the current line.</summary>
@@ -110,8 +134,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         double U_Hours { get; set; }
         double U_TotalHours { get; set; }
         string U_MO { get; set; }
-        int U_Duration { get; set; }
-        string U_Safety { get; set; }
+        TimeSpan U_Duration { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Safety { get; set; }
     }
 
     /// <summary>Attachments lines (table DORBEFEN_MOT5); as a collection, the current line.</summary>
@@ -138,11 +162,11 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         string U_MICategoryCode { get; set; }
         string U_Description { get; set; }
         string U_MIExclude { get; set; }
-        string U_Dependent { get; set; }
-        string U_HasAdvRelation { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Dependent { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_HasAdvRelation { get; set; }
         string U_AdvRelationType { get; set; }
-        int U_Duration { get; set; }
-        int U_HoursPerDay { get; set; }
+        TimeSpan U_Duration { get; set; }
+        TimeSpan U_HoursPerDay { get; set; }
         string U_MOPriority { get; set; }
         string U_MOClassCode { get; set; }
         string U_MOCategoryCode { get; set; }
@@ -159,7 +183,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         string U_TaskCode { get; set; }
         string U_TaskName { get; set; }
         string U_Trade { get; set; }
-        int U_EstimatedDuration { get; set; }
+        TimeSpan U_EstimatedDuration { get; set; }
         int U_PeopleRequired { get; set; }
     }
 
@@ -173,12 +197,12 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         string U_CheckCode { get; set; }
         string U_CheckScope { get; set; }
         CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType U_Type { get; set; }
-        string U_RequiredEntry { get; set; }
-        string U_Done { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_RequiredEntry { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Done { get; set; }
         string U_MeterType { get; set; }
         string U_Findings { get; set; }
         string U_MICode { get; set; }
-        string U_FollowUp { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_FollowUp { get; set; }
         string U_MemoFollowUp { get; set; }
         CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource U_SourceFollowUp { get; set; }
         string U_Remarks { get; set; }
@@ -213,7 +237,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         string U_IssueType { get; set; }
         double U_Hours { get; set; }
         double U_TotalHours { get; set; }
-        string U_Safety { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Safety { get; set; }
     }
 
     /// <summary>RouteTools lines (table DORBEFEN_MOT10); as a collection, the current line.</summary>
@@ -237,7 +261,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         double U_Hours { get; set; }
         double U_TotalHours { get; set; }
         string U_MO { get; set; }
-        int U_Duration { get; set; }
-        string U_Safety { get; set; }
+        TimeSpan U_Duration { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Safety { get; set; }
     }
 }
