@@ -1,5 +1,5 @@
 // Stand-in for the ERP client's UI API (SAPbouiCOM): the names under which the plant maintenance
-// screens hold a form's data sources (DataSources) and its user data sources (IUserDataSources).
+// screens hold a form's data sources (DataSources).
 namespace SAPbouiCOM
 {
     public interface DataSources
@@ -10,15 +10,6 @@ namespace SAPbouiCOM
     }
 
     public partial class DataSource : DataSources
-    {
-    }
-
-    public interface IUserDataSources
-    {
-        UserDataSource Add(string uid, BoDataType dataType, int length);
-    }
-
-    public partial class UserDataSources : IUserDataSources
     {
     }
 }
