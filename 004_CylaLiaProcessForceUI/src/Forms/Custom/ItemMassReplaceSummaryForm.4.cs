@@ -12,6 +12,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom
         // Write-only hand-off: the caller stores the replacement results here before the form
         // loads. Tuple fields are BOM code, revision, success flag and result text.
         public static List<System.Tuple<string, string, bool, string>> SummaryData { set => _summaryData = value; }
+        private static List<System.Tuple<string, string, bool, string>> _summaryData;
 
         public ItemMassReplaceSummaryForm(SAPbouiCOM.Application app) : base(app)
         {
