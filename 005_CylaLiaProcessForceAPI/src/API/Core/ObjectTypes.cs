@@ -854,5 +854,7 @@ namespace CylaLia.ProcessForce.API.Core
         PrinterMasterData,
         DORBEFEN_Allergen,
         PF_Wordbook,
+        QualityControlProtocolTemplate,
+        Items,
     }
 }
