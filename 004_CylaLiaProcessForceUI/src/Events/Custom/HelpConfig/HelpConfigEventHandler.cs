@@ -16,6 +16,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.HelpConfig
     [EnableEvent("DORBEFEN_HelpConfig")]
     partial class HelpConfigEventHandler : ApplicationItemEvent
     {
+        // The matrix row (1-based) whose item the data selector is choosing for.
+        private int rowNo;
+
         #region Constructors
 
         public HelpConfigEventHandler()
