@@ -12,6 +12,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
     [EnableEvent("DORBEFEN_ResourceGroup")]
     internal class ResourceGroupContextHandler : ApplicationContextMenuEvent
     {
+        private static readonly NLog.Logger logger = NLog.LogManager.GetCurrentClassLogger();
+
         public override void OnMenuClickBefore(ref PMenuEvent menuEvent, bool BubbleEvent)
         {
             try
