@@ -3,7 +3,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.HelpConfig
 {
-    [UDOObject(ObjectTypes.HelpConfigType)]
+    [UDOObject(ObjectTypes.HelpConfigType, ObjectTypes.ptHelpConfig)]
     public class HelpConfig : UDOBean, IHelpConfig
     {
         public HelpConfig(string token) : base(token)
