@@ -847,5 +847,13 @@ namespace CylaLia.ProcessForce.API.Core
         DORBEFEN_OQUALITYPLAN,
         SCReasonCodes,
         TestProtocolTemplate,
+        ItemPhraseUDO,
+        otItemPhrase,
+        DORBEFEN_TItemClassification,
+        bo_PDCSettings,
+        PrinterMasterData,
+        DORBEFEN_Allergen,
+        PF_Wordbook,
+        QualityControlProtocolTemplate,
     }
 }
