@@ -8,6 +8,7 @@ using SAPbobsCOM;
 using SAPbouiCOM;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.Scheduling;
+using ItemUtils = CylaLia.ProcessForce.API.Tools.ItemUtils;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
 {
