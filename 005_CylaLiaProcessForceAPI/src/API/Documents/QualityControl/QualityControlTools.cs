@@ -4,9 +4,10 @@ using CylaLia.Core.DI.Database;
 namespace CylaLia.ProcessForce.API.Documents.QualityControl
 {
     /// <summary>
-    /// What the quality control screens share about moving a tested item's stock: the kind of
-    /// document a transfer makes, its direction, whether the whole tested quantity or a part moves,
-    /// and how the item's stock is managed (batches, serial numbers or neither).
+    /// What the quality control screens share about a tested item's stock: the look-up of a tested
+    /// batch's details, and for moving the stock the kind of document a transfer makes, its
+    /// direction, whether the whole tested quantity or a part moves, and how the item's stock is
+    /// managed (batches, serial numbers or neither).
     /// </summary>
     public static partial class QualityControlTools
     {

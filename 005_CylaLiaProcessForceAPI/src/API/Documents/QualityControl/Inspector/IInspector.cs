@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.Inspector
 {
-    /// <summary>Inspector (UDO DORBEFEN_Inspector, header DORBEFEN_OINS).</summary>
+    /// <summary>Inspector (UDO DORBEFEN_Inspector, header DORBEFEN_OINS); DS_ values: the group, employee and warehouse it points at, as its screen shows them.</summary>
     public interface IInspector : IUDOBean, UIUDOBean
     {
         string Code { get; set; }
