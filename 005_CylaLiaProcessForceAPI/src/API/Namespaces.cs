@@ -168,7 +168,6 @@ namespace CylaLia.ProcessForce.API.Documents.General { internal static class Nam
 namespace CylaLia.ProcessForce.API.Documents.General.Machines { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.GeneralDataParameters { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.Goods { internal static class NamespaceMarker { } }
-namespace CylaLia.ProcessForce.API.Documents.HelpConfig { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.IntegratedInventory { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.IntegratedInventory.IssueNotice { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.Inventory.ItemGroups { internal static class NamespaceMarker { } }
@@ -456,7 +455,6 @@ namespace CylaLia.ProcessForce.API.Queries.Documents.Filters { internal static c
 namespace CylaLia.ProcessForce.API.Queries.Documents.QualityControl { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Queries.FastQueries { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Queries.ItemDetails { internal static class NamespaceMarker { } }
-namespace CylaLia.ProcessForce.API.Queries.MRP { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Queries.ManufacturingOrder { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Queries.MasterDataQueries { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Queries.OrderRecommendation { internal static class NamespaceMarker { } }
