@@ -16,6 +16,11 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchGenerateHandling
 
     public class BatchGeneratorContextNenuInitializer : ApplicationRightClickEvent
     {
+        // The context menu entries this initializer adds, as the batch generator's menu handler
+        // answers them.
+        public const string StartGenratingMenuItem = "DORBEFEN_GenerateBatches";
+        public const string StartGeneratingSerialsMenuItem = "DORBEFEN_GenerateSerials";
+
         /// <summary>
         /// Keyed by form type. Item1 is a table name, Item2 the matrix item UID, Item3 the column
         /// UID read as the item code; Item4–Item6 are not read in this class. The dictionary is

@@ -15,6 +15,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.Delivery
     internal partial class DeliveryContextMenuInitializer : ApplicationRightClickEvent
     {
         private ContextMenuManager _contextMenuManager;
+        // The entry the delivery's context menu handler answers.
+        public const string CreateVehicleInspectionMenuUID = "DORBEFEN_Delivery_CreateVehicleInspectionMenu";
         /// <summary>
         /// The vehicle inspection entry is added at position 0 and shown only when
         /// VehicalInspectionGuard returns true.

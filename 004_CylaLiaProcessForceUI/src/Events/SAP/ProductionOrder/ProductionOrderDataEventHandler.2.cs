@@ -17,6 +17,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ProductionOrder
     [EnableEvent("65211")]
     class ProductionOrderDataEventHandler : ApplicationDataEvent
     {
+        // The client's production order form, as the attribute above names it.
+        private const string ProductionOrderFormTypeEx = "65211";
+
         public ProductionOrderDataEventHandler()
         {
             
