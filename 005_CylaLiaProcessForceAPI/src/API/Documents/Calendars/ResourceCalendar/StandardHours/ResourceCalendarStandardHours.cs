@@ -21,7 +21,7 @@ namespace CylaLia.ProcessForce.API.Documents.Calendars.ResourceCalendar.Standard
         DateTime U_FridayEnd { get; set; }
     }
 
-    [UDOObject(ObjectTypes.ResourceCalendarStandardHours)]
+    [UDOObject(ObjectTypes.ResourceCalendarStandardHours, ObjectTypes.DORBEFEN_OTO001)]
     public class ResourceCalendarStandardHours : UDOBean, IResourceCalendarStandardHours
     {
         public ResourceCalendarStandardHours(string token) : base(token)
