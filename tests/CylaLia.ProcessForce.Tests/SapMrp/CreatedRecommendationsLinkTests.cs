@@ -1,0 +1,60 @@
+// The list of documents an MRP run created (form type DORBEFEN_CrOrders): the golden arrow on a
+// line opens the client's screen of that line's document, chosen by the line's type code (R: a
+// purchase request).
+using System.Collections.Generic;
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.UIInitializator;
+using SAPbouiCOM;
+using Xunit;
+
+namespace CylaLia.ProcessForce.Tests.SapMrp
+{
+    public class CreatedRecommendationsLinkTests
+    {
+        private const string CreatedOrdersXml =
+            "<Application><forms><action type=\"add\">" +
+            "<form uid=\"CRO1\" FormType=\"DORBEFEN_CrOrders\" title=\"Created Orders\">" +
+            "<datasources><DataTables><DataTable Uid=\"Data\"><Columns>" +
+            "<Column Uid=\"DocId\" Type=\"1\" MaxLength=\"20\"/><Column Uid=\"DocType\" Type=\"1\" MaxLength=\"1\"/>" +
+            "</Columns></DataTable></DataTables></datasources>" +
+            "<items><action type=\"add\">" +
+            "<item uid=\"Mtx\" type=\"127\" left=\"5\" top=\"10\" width=\"400\" height=\"100\">" +
+            "<specific><columns><action type=\"add\">" +
+            "<column uid=\"DocId\" type=\"116\" title=\"Document\" editable=\"0\"><databind databound=\"1\" DataTable=\"Data\" alias=\"DocId\"/></column>" +
+            "</action></columns></specific></item>" +
+            "</action></items></form></action></forms></Application>";
+
+        [Fact]
+        public void TheArrowOnAPurchaseRequestLineOpensThatPurchaseRequest()
+        {
+            SboGuiApi api = new SboGuiApi();
+            api.Connect("0");
+            Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            string xml = CreatedOrdersXml;
+            application.LoadBatchActions(ref xml);
+            Form form = application.Forms.Item("CRO1");
+            DataTable data = form.DataSources.DataTables.Item("Data");
+            data.Rows.Add(2);
+            data.SetValue("DocId", 0, "17");
+            data.SetValue("DocType", 0, "P");
+            data.SetValue("DocId", 1, "42");
+            data.SetValue("DocType", 1, "R");
+
+            // The user's click on the golden arrow of line 2 ("link CRO1 Mtx DocId 2").
+            typeof(Application).Assembly.GetType("SAPbouiCOM.Commands")
+                .GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { application, "link", new List<string> { "CRO1", "Mtx", "DocId", "2" } });
+
+            Form opened = application.Forms.ActiveForm;
+            Assert.Equal("1470000113", opened.TypeEx);
+            Assert.EndsWith(" 42", opened.Title);
+        }
+    }
+}
