@@ -1,8 +1,13 @@
 // Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
+using System.Collections.Generic;
+
 namespace CylaLia.Core.UI.Forms
 {
     public abstract partial class AbstractFormInitializer
     {
+        /// <summary>Per form type, the items that take the cursor when the form goes to add or find mode.</summary>
+        public static Dictionary<string, FormVisualBehaviour> VisualBehaviour = new Dictionary<string, FormVisualBehaviour>();
+
         /// <summary>The form type of this initializer (its [LoadForm] form type), as the initializers read it.</summary>
         public string FormType
         {
@@ -20,5 +25,13 @@ namespace CylaLia.Core.UI.Forms
         {
             get { return FormTypeEx; }
         }
+    }
+
+    /// <summary>The items of a form type that take the cursor in add mode and in find mode.</summary>
+    public partial class FormVisualBehaviour
+    {
+        public string GoToAddModeItemUID { get; set; }
+
+        public string GoToFindModeItemUID { get; set; }
     }
 }
