@@ -8,7 +8,7 @@ namespace CylaLia.Core.UI.Tools
     {
         private static readonly Dictionary<string, Dictionary<string, object>> resources = new Dictionary<string, Dictionary<string, object>>();
 
-        public static object GetResource(string formUID, string name)
+        public static dynamic GetResource(string formUID, string name)
         {
             lock (resources)
             {
