@@ -410,8 +410,10 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
             Add,
             AddRow = Add,
             Create = Add,
+            Copy = Add,
             Delete,
-            NotApplicable
+            NotApplicable,
+            None = NotApplicable
         }
 
         public static ContextMenuEventType GetContextMenuEventType(PMenuEvent menuEvent)

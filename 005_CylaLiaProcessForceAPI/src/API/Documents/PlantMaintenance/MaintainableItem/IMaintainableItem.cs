@@ -7,6 +7,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
     /// <summary>Maintainable item (UDO DORBEFEN_MainItem, header DORBEFEN_OMIT).</summary>
     public interface IMaintainableItem : IUDOBean, UIUDOBean
     {
+        int DocEntry { get; set; }
         string Code { get; set; }
         string Name { get; set; }
         string U_Description { get; set; }
@@ -17,8 +18,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
         string U_ParentMICode { get; set; }
         string U_ParentMIName { get; set; }
         string U_ParentMIType { get; set; }
-        string U_Dependent { get; set; }
-        string U_AssignedObjects { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Dependent { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_AssignedObjects { get; set; }
         string U_ResourceCode { get; set; }
         string U_ResourceName { get; set; }
         string U_ResourceType { get; set; }
@@ -37,7 +38,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
         string U_MeterUnit { get; set; }
         double U_MaxValue { get; set; }
         string U_ReadingDocNo { get; set; }
-        string U_ParametersFreezed { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_ParametersFreezed { get; set; }
         string U_FinancialProject { get; set; }
         string U_Dimension1 { get; set; }
         string U_Dimension2 { get; set; }
@@ -60,7 +61,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
         string U_EMType { get; set; }
         string U_TypeName { get; set; }
         string U_MeterUnit { get; set; }
-        string U_Inherited { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_Inherited { get; set; }
         string U_PhysicalMICode { get; set; }
         CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading.EntryType U_EntryType { get; set; }
         string U_AspectPointId { get; set; }
