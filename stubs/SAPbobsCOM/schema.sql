@@ -333,3 +333,5 @@ BEGIN
     END IF;
   END LOOP;
 END $$;
+-- The company setting that keeps an item's cost per warehouse (Y) or for the company (N).
+ALTER TABLE "OADM" ADD COLUMN IF NOT EXISTS "PriceSys" char(1) DEFAULT 'N';

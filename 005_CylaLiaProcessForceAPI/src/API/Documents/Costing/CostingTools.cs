@@ -26,6 +26,20 @@ namespace CylaLia.ProcessForce.API.Documents.Costing
             return categories;
         }
 
+        /// <summary>Whether the company keeps an item's cost per warehouse (its PriceSys setting "Y").</summary>
+        public static bool GetIsItemCostManagedPerWarehouse(string token = "")
+        {
+            return QueryManager.ExecuteSimpleQuery<string>(token, "OADM", "PriceSys") == "Y";
+        }
+
+        /// <summary>Whether the routing is the default routing of the bill of materials (its routing line
+        /// marked U_IsDefault "Y").</summary>
+        public static bool CheckBomDefaultRouting(string token, string bomCode, string routingCode)
+        {
+            return QueryManager.ExecuteSimpleQuery<string>(token, "@DORBEFEN_BOM11", "U_IsDefault",
+                new[] { "Code", "U_RtgCode" }, new object[] { bomCode, routingCode }) == "Y";
+        }
+
         /// <summary>The keys (Code) of every cost category stored.</summary>
         public static List<string> GetCostCategoryTableCodes(string token = "")
         {

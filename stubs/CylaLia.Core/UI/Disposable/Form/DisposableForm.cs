@@ -1,6 +1,6 @@
 // Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
 // A client form held for a using block: it stands for the form it wraps (converts both ways) and
-// releases the form's COM reference when disposed.
+// releases the form's COM reference when disposed; its items come wrapped (see DisposableItems).
 using System;
 using CylaLia.Core.DI.Tools;
 
@@ -19,7 +19,7 @@ namespace CylaLia.Core.UI.Disposable.Form
 
         public int Width { get => SapForm.Width; set => SapForm.Width = value; }
 
-        public global::SAPbouiCOM.Items Items => SapForm.Items;
+        public CylaLia.Core.UI.Disposable.Controls.DisposableItems Items => new CylaLia.Core.UI.Disposable.Controls.DisposableItems(SapForm.Items);
 
         public static implicit operator DisposableForm(global::SAPbouiCOM.Form form) => form == null ? null : new DisposableForm(form);
 

@@ -14,6 +14,9 @@ namespace CylaLia.ProcessForce.API.Documents.Costing.ItemCosting
         string U_Sorting { get; set; }
         double U_OptCostBatchSize { get; set; }
         string U_SavedCostedBomConf { get; set; }
+        string DS_ItemValuationMethod { get; }
+        string DS_BomTableCode { get; }
+        bool DS_IsBom { get; }
         IItemCostingCostingDetails CostingDetails { get; }
         IItemCostingCoproducts Coproducts { get; }
         IItemCostingScrap Scrap { get; }
@@ -26,6 +29,8 @@ namespace CylaLia.ProcessForce.API.Documents.Costing.ItemCosting
     {
         string U_Use { get; set; }
         string U_WhsCode { get; set; }
+        bool DS_IsUsed { get; }
+        bool DS_IsItemOnStock { get; }
         string U_Type { get; set; }
         string U_PriceList { get; set; }
         double U_WhenZero { get; set; }
@@ -48,6 +53,7 @@ namespace CylaLia.ProcessForce.API.Documents.Costing.ItemCosting
     {
         string U_Use { get; set; }
         string U_WhsCode { get; set; }
+        bool DS_IsUsed { get; }
         int U_SequenceNo { get; set; }
         string U_ItemCode { get; set; }
         string U_Type { get; set; }
@@ -72,6 +78,7 @@ namespace CylaLia.ProcessForce.API.Documents.Costing.ItemCosting
     {
         string U_Use { get; set; }
         string U_WhsCode { get; set; }
+        bool DS_IsUsed { get; }
         int U_SequenceNo { get; set; }
         string U_ItemCode { get; set; }
         string U_Type { get; set; }
@@ -97,6 +104,8 @@ namespace CylaLia.ProcessForce.API.Documents.Costing.ItemCosting
         string U_Use { get; set; }
         string U_RtgCode { get; set; }
         string U_WhsCode { get; set; }
+        bool DS_IsUsed { get; }
+        string DS_RoutingTableCode { get; }
         string U_ATLMaterial { get; set; }
         string U_ATLResources { get; set; }
         string U_ATLFixOH { get; set; }
@@ -117,6 +126,7 @@ namespace CylaLia.ProcessForce.API.Documents.Costing.ItemCosting
         string U_TCFixOH { get; set; }
         string U_TCVarOH { get; set; }
         string U_TCTotal { get; set; }
+        double DS_TCTotal { get; }
     }
 
     public interface IItemCostingOverheadCosts : IUDOChildBean, IEnumerable<IItemCostingOverheadCosts>

@@ -1,3 +1,5 @@
+using System;
+using CylaLia.Core.DI.Database;
 using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.Costing.ItemCosting
@@ -36,6 +38,28 @@ namespace CylaLia.ProcessForce.API.Documents.Costing.ItemCosting
         public string Name { get { return Get<string>(); } set { Set(value); } }
         public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
         public string U_RevCode { get { return Get<string>(); } set { Set(value); } }
+
+        /// <summary>The item's valuation method as the item master holds it (S standard, A moving average, F FIFO).</summary>
+        public string DS_ItemValuationMethod
+        {
+            get { return QueryManager.ExecuteSimpleQuery<string>(Token, "OITM", "EvalSystem", "ItemCode", U_ItemCode) ?? string.Empty; }
+        }
+
+        /// <summary>The key (Code) of the bill of materials of the item and revision; empty when it has none.</summary>
+        public string DS_BomTableCode
+        {
+            get
+            {
+                return QueryManager.ExecuteSimpleQuery<string>(Token, "@DORBEFEN_OBOM", "Code",
+                    new[] { "U_ItemCode", "U_Revision" }, new object[] { U_ItemCode, U_RevCode }) ?? string.Empty;
+            }
+        }
+
+        /// <summary>Whether the item and revision have a bill of materials.</summary>
+        public bool DS_IsBom
+        {
+            get { return !string.IsNullOrEmpty(DS_BomTableCode); }
+        }
         public string U_CostCategoryCode { get { return Get<string>(); } set { Set(value); } }
         public string U_Sorting { get { return Get<string>(); } set { Set(value); } }
         public double U_OptCostBatchSize { get { return Get<double>(); } set { Set(value); } }
@@ -62,6 +86,31 @@ namespace CylaLia.ProcessForce.API.Documents.Costing.ItemCosting
 
         public string U_Use { get { return Get<string>(); } set { Set(value); } }
         public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
+
+        /// <summary>Whether the line is used (U_Use "Y").</summary>
+        public bool DS_IsUsed
+        {
+            get { return U_Use == "Y"; }
+        }
+
+        /// <summary>Whether the item is on stock in the line's warehouse; in all warehouses together when the
+        /// line stands for all of them ("ALL" or none).</summary>
+        public bool DS_IsItemOnStock
+        {
+            get
+            {
+                string itemCode = ((ItemCosting)MasterBean).U_ItemCode;
+                string warehouse = U_WhsCode;
+                using (var recordset = new CTRecordset(MasterBean.Token))
+                {
+                    if (string.IsNullOrEmpty(warehouse) || warehouse == "ALL")
+                        recordset.DoQuery("SELECT COALESCE(SUM(\"OnHand\"), 0) FROM \"OITW\" WHERE \"ItemCode\" = @p0", itemCode);
+                    else
+                        recordset.DoQuery("SELECT COALESCE(SUM(\"OnHand\"), 0) FROM \"OITW\" WHERE \"ItemCode\" = @p0 AND \"WhsCode\" = @p1", itemCode, warehouse);
+                    return Convert.ToDouble(recordset.Fields.Item(0).Value, System.Globalization.CultureInfo.InvariantCulture) > 0;
+                }
+            }
+        }
         public string U_Type { get { return Get<string>(); } set { Set(value); } }
         public string U_PriceList { get { return Get<string>(); } set { Set(value); } }
         public double U_WhenZero { get { return Get<double>(); } set { Set(value); } }
@@ -93,6 +142,12 @@ namespace CylaLia.ProcessForce.API.Documents.Costing.ItemCosting
 
         public string U_Use { get { return Get<string>(); } set { Set(value); } }
         public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
+
+        /// <summary>Whether the line is used (U_Use "Y").</summary>
+        public bool DS_IsUsed
+        {
+            get { return U_Use == "Y"; }
+        }
         public int U_SequenceNo { get { return Get<int>(); } set { Set(value); } }
         public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
         public string U_Type { get { return Get<string>(); } set { Set(value); } }
@@ -126,6 +181,12 @@ namespace CylaLia.ProcessForce.API.Documents.Costing.ItemCosting
 
         public string U_Use { get { return Get<string>(); } set { Set(value); } }
         public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
+
+        /// <summary>Whether the line is used (U_Use "Y").</summary>
+        public bool DS_IsUsed
+        {
+            get { return U_Use == "Y"; }
+        }
         public int U_SequenceNo { get { return Get<int>(); } set { Set(value); } }
         public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
         public string U_Type { get { return Get<string>(); } set { Set(value); } }
@@ -160,6 +221,23 @@ namespace CylaLia.ProcessForce.API.Documents.Costing.ItemCosting
         public string U_Use { get { return Get<string>(); } set { Set(value); } }
         public string U_RtgCode { get { return Get<string>(); } set { Set(value); } }
         public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
+
+        /// <summary>Whether the line is used (U_Use "Y").</summary>
+        public bool DS_IsUsed
+        {
+            get { return U_Use == "Y"; }
+        }
+
+        /// <summary>The key (Code) of the line's routing; empty when the line has none.</summary>
+        public string DS_RoutingTableCode
+        {
+            get
+            {
+                if (string.IsNullOrEmpty(U_RtgCode))
+                    return string.Empty;
+                return QueryManager.ExecuteSimpleQuery<string>(MasterBean.Token, "@DORBEFEN_ORTG", "Code", "U_RtgCode", U_RtgCode) ?? string.Empty;
+            }
+        }
         public string U_ATLMaterial { get { return Get<string>(); } set { Set(value); } }
         public string U_ATLResources { get { return Get<string>(); } set { Set(value); } }
         public string U_ATLFixOH { get { return Get<string>(); } set { Set(value); } }
@@ -180,6 +258,12 @@ namespace CylaLia.ProcessForce.API.Documents.Costing.ItemCosting
         public string U_TCFixOH { get { return Get<string>(); } set { Set(value); } }
         public string U_TCVarOH { get { return Get<string>(); } set { Set(value); } }
         public string U_TCTotal { get { return Get<string>(); } set { Set(value); } }
+
+        /// <summary>The line's total cost (U_TCTotal, kept as text) as a number; 0 when empty.</summary>
+        public double DS_TCTotal
+        {
+            get { return string.IsNullOrEmpty(U_TCTotal) ? 0 : Convert.ToDouble(U_TCTotal, System.Globalization.CultureInfo.InvariantCulture); }
+        }
     }
 
     public class ItemCostingOverheadCosts : ChildBeans<IItemCostingOverheadCosts>, IItemCostingOverheadCosts
