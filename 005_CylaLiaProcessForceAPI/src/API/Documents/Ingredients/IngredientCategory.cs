@@ -2,6 +2,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.Ingredients
 {
+    // UDO code as the database part registers it (IngredientsCategoryTable).
     [UDOObject(ObjectTypes.IngredientCategory, ObjectTypes.otIngredientCategory)]
     public class IngredientCategory : UDOBean, IIngredientCategory
     {
@@ -11,7 +12,7 @@ namespace CylaLia.ProcessForce.API.Documents.Ingredients
 
         public override string UDOCode
         {
-            get { return "DORBEFEN_OIGC"; }
+            get { return "DORBEFEN_IdgCategory"; }
         }
 
         public override string TableName
