@@ -410,6 +410,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
             Add,
             AddRow = Add,
             Copy = Add,
+            Create = Add,
             Delete,
             NotApplicable,
             None = NotApplicable

@@ -12,5 +12,6 @@ namespace CylaLia.ProcessForce.API.Core
         void AddRowAtPos(int position);
         void DelRowAtPos(int position);
         UDFItems UDFItems { get; }
+        bool DS_IsRowFilled { get; }
     }
 }

@@ -46,11 +46,15 @@ namespace CylaLia.ProcessForce.API.Documents.PickOrder
         int U_BaseLineNo { get; set; }
         string U_BaseRef { get; set; }
         string U_OprCode { get; set; }
+        /// <summary>The name of the line's item (item master data; shown, not stored with the line).</summary>
+        string DS_ItemName { get; }
     }
 
     /// <summary>PickedItems lines (table DORBEFEN_POR2); as a collection, the current line.</summary>
     public interface IPickOrderPickedItems : IUDOChildBean, IEnumerable<IPickOrderPickedItems>
     {
+        /// <summary>The line's number in the document (its LineId).</summary>
+        int U_LineNum { get; }
         string U_ItemCode { get; set; }
         int U_LicPlateItemCode { get; set; }
         string U_Revision { get; set; }
