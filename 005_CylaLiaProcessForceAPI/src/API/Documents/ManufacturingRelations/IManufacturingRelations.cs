@@ -8,5 +8,10 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingRelations
         int U_ParentDocEntry { get; set; }
         int U_ChildDocEntry { get; set; }
         double U_Quantity { get; set; }
+        string U_ItemCode { get; set; }
+        string U_Revision { get; set; }
+        int U_ParentLineNum { get; set; }
+        int U_ChildLineNum { get; set; }
+        string U_ChildType { get; set; }
     }
 }

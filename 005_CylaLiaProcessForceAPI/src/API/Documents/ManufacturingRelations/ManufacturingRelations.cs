@@ -22,5 +22,10 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingRelations
         public int U_ParentDocEntry { get { return Get<int>(); } set { Set(value); } }
         public int U_ChildDocEntry { get { return Get<int>(); } set { Set(value); } }
         public double U_Quantity { get { return Get<double>(); } set { Set(value); } }
+        public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_Revision { get { return Get<string>(); } set { Set(value); } }
+        public int U_ParentLineNum { get { return Get<int>(); } set { Set(value); } }
+        public int U_ChildLineNum { get { return Get<int>(); } set { Set(value); } }
+        public string U_ChildType { get { return Get<string>(); } set { Set(value); } }
     }
 }
