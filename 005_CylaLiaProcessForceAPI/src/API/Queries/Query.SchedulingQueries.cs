@@ -15,7 +15,7 @@ namespace CylaLia.ProcessForce.API.Queries
             {
                 var rs = new CTRecordset(token);
                 rs.DoQuery(
-                    "SELECT T0.\"U_ItemCode\", T0.\"U_Revision\", T0.\"U_Quantity\", T0.\"U_ParentDocEntry\", T0.\"U_ParentLineNum\", " +
+                    "SELECT T0.\"U_ItemCode\", T0.\"U_Revision\", CAST(T0.\"U_Quantity\" AS FLOAT) AS \"U_Quantity\", T0.\"U_ParentDocEntry\", T0.\"U_ParentLineNum\", " +
                     "T0.\"U_ChildDocEntry\", T0.\"U_ChildLineNum\", T0.\"U_ChildType\" FROM \"@DORBEFEN_OMAR\" T0 " +
                     "WHERE T0.\"U_ParentDocEntry\" = @p0 OR T0.\"U_ChildDocEntry\" = @p0 ORDER BY T0.\"Code\"",
                     docEntry);
