@@ -11,6 +11,7 @@ namespace CylaLia.ProcessForce.API.Core
         void Add();
         void DelRowAtPos(int position);
         UDFItems UDFItems { get; }
+        bool DS_IsRowFilled { get; }
         bool IsRowFilled();
     }
 }

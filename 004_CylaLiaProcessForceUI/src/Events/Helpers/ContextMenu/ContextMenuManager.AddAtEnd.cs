@@ -1,9 +1,11 @@
 namespace CylaLia.ProcessForce.UI.Events.Helpers.ContextMenu
 {
-    // Requested by the plant maintenance screens: their context menu initializers register entries
-    // without a position; each such entry takes the next position, after those registered before it.
     public partial class ContextMenuManager
     {
+        /// <summary>
+        /// Adds the entry after those added so far (the position is the number of entries already
+        /// registered), as the initializers that give no position expect.
+        /// </summary>
         public void Add(ContextMenuItem contextMenuItem)
         {
             Add(contextMenuItem, _contextMenuItems.Count);
