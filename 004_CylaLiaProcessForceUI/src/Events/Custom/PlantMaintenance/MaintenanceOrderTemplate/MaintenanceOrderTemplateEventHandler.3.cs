@@ -37,8 +37,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
             try
             {
                 // The type and row are stored on the handler before the selector opens.
-                this.DataSelectorType = cflUid;
-                this.DataSelectorRowNo = rowNo;
+                DataSelectorType = cflUid;
+                DataSelectorRowNo = rowNo;
                 string ColumnName = "Code";
                 // Single quotes are doubled because the value is spliced into SQL string literals
                 // below; a null value stays null.

@@ -185,6 +185,18 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
             }
         }
 
+        /// <summary>Removes the template's route material lines of the route template line templateLineNo (U_TemplateLineNo); the other lines stay.</summary>
+        public static void DeleteRouteMaterialsFromUdo(CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTemplate.IMaintenanceOrderTemplate template, int templateLineNo)
+        {
+            var routeMaterials = template.RouteMaterials;
+            for (int line = routeMaterials.Count - 1; line >= 0; line--)
+            {
+                routeMaterials.SetCurrentLine(line);
+                if (routeMaterials.U_TemplateLineNo == templateLineNo)
+                    routeMaterials.DelRowAtPos(line);
+            }
+        }
+
         /// <summary>Replaces the valid values of the combo box itemId with values (value, description) and selects selectedValue if given.</summary>
         public static void LoadValidValues(SAPbouiCOM.Items items, string itemId, IDictionary<string, string> values, string selectedValue = null)
         {

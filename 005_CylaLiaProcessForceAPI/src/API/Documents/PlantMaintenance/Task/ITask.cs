@@ -19,12 +19,12 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Task
         string U_PrintWithDocument { get; set; }
         string U_Instructions { get; set; }
         string U_Remarks { get; set; }
-        ITaskChecklists Checklists { get; }
+        IChecklist Checklists { get; }
         ITaskAttachments Attachments { get; }
     }
 
     /// <summary>Checklists lines (table DORBEFEN_TSK1); as a collection, the current line.</summary>
-    public interface ITaskChecklists : IUDOChildBean, IEnumerable<ITaskChecklists>
+    public interface IChecklist : IUDOChildBean, IEnumerable<IChecklist>
     {
         int U_Sequence { get; set; }
         string U_CheckCode { get; set; }

@@ -7,12 +7,12 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Task
     [UDOObject(ObjectTypes.Task, ObjectTypes.UDO_F_DORBEFEN_Task_D, ObjectTypes.tasks, ObjectTypes.UDO_M_Task)]
     public class Task : UDOBean, ITask
     {
-        private readonly TaskChecklists checklists;
+        private readonly Checklist checklists;
         private readonly TaskAttachments attachments;
 
         public Task(string token) : base(token)
         {
-            checklists = RegisterChild(new TaskChecklists(this), "Checklists");
+            checklists = RegisterChild(new Checklist(this), "Checklists");
             attachments = RegisterChild(new TaskAttachments(this), "Attachments");
         }
 
@@ -39,7 +39,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Task
         public string U_Instructions { get { return Get<string>(); } set { Set(value); } }
         public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
 
-        public ITaskChecklists Checklists
+        public IChecklist Checklists
         {
             get { return checklists; }
         }
@@ -50,9 +50,9 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Task
         }
     }
 
-    public class TaskChecklists : ChildBeans<ITaskChecklists>, ITaskChecklists
+    public class Checklist : ChildBeans<IChecklist>, IChecklist
     {
-        public TaskChecklists(UDOBean masterBean) : base(masterBean)
+        public Checklist(UDOBean masterBean) : base(masterBean)
         {
         }
 
