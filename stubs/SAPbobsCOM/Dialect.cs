@@ -6,12 +6,15 @@
 // block DO BEGIN ... END as PostgreSQL's DO $$ BEGIN ... END $$ (its statements run as PL/pgSQL),
 // and an UPDATE of an alias that its FROM clause names (UPDATE T0 SET T0."A" = .. FROM "TAB" T0
 // JOIN ..), or of a table that its FROM clause names again, as an UPDATE of the table joined to
-// that FROM clause row by row (on ctid).
+// that FROM clause row by row (on ctid). The framework's direct record set (CylaLia.Core's CTRecordset),
+// which runs the add-on's SQL on the same database, reads it the same way.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("CylaLia.Core")]
 
 namespace SAPbobsCOM
 {

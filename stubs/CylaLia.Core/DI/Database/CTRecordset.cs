@@ -55,7 +55,7 @@ namespace CylaLia.Core.DI.Database
         internal void Execute(string query, string[] names, object[] values)
         {
             using (NpgsqlConnection connection = DirectConnection.Open())
-            using (var command = new NpgsqlCommand(query, connection))
+            using (var command = new NpgsqlCommand(global::SAPbobsCOM.Dialect.Translate(query), connection))
             {
                 for (int i = 0; i < names.Length; i++)
                 {
