@@ -1,5 +1,5 @@
-// Stand-in for the ERP client's UI API (SAPbouiCOM): the data sources of a form under the other name
-// the add-on's code declares them with (DataSources dataSources = form.DataSources).
+// Stand-in for the ERP client's UI API (SAPbouiCOM): the names under which the plant maintenance
+// screens hold a form's data sources (DataSources).
 namespace SAPbouiCOM
 {
     public interface DataSources
