@@ -72,6 +72,7 @@ namespace SAPbouiCOM
     {
         private readonly Grid grid;
         private readonly List<GridColumn> columns = new List<GridColumn>();
+        private GridColumn rowsHeader;
 
         internal GridColumns(Grid grid)
         {
@@ -96,6 +97,8 @@ namespace SAPbouiCOM
                 return columns[i];
             }
             var col = columns.FirstOrDefault(c => c.UniqueID == Convert.ToString(Index));
+            // The row header column is the grid's own, not one of the data table's.
+            if (col == null && Convert.ToString(Index) == "RowsHeader") return rowsHeader ?? (rowsHeader = new EditTextColumn(grid, "RowsHeader"));
             if (col == null) throw new ComException("Grid column - Invalid column: " + Index + " (" + grid.Item.UniqueID + ")");
             return col;
         }
