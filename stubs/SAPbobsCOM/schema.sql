@@ -147,6 +147,7 @@ CREATE TABLE IF NOT EXISTS "ITT1" ("Father" varchar(50) NOT NULL, "ChildNum" int
 
 -- Business partners, accounts, dimensions ---------------------------------------------------------
 CREATE TABLE IF NOT EXISTS "OCRG" ("GroupCode" smallint PRIMARY KEY, "GroupName" varchar(20), "GroupType" char(1));
+ALTER TABLE "OCRG" ADD COLUMN IF NOT EXISTS "Locked" char(1) DEFAULT 'N';
 CREATE TABLE IF NOT EXISTS "OCRD" ("CardCode" varchar(15) PRIMARY KEY, "CardName" varchar(100), "CardType" char(1) DEFAULT 'C', "GroupCode" smallint, "Currency" varchar(3),
   "ListNum" smallint DEFAULT 1, "validFor" char(1) DEFAULT 'Y', "frozenFor" char(1) DEFAULT 'N', "Phone1" varchar(20), "E_Mail" varchar(100), "Address" varchar(100),
   "Country" varchar(3), "LicTradNum" varchar(32), "Balance" numeric(21,6) DEFAULT 0, "CreateDate" timestamp);
