@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.API.Documents.ResourceGroup
         string U_RscGrpName { get; set; }
     }
 
-    [UDOObject(ObjectTypes.ResourceGroup, ObjectTypes.btResourceGroup, ObjectTypes.udoResourceGroup)]
+    [UDOObject(ObjectTypes.ResourceGroup, ObjectTypes.btResourceGroup, ObjectTypes.udoResourceGroup, ObjectTypes.DORBEFEN_OROG)]
     public class ResourceGroup : UDOBean, IResourceGroup
     {
         public ResourceGroup(string token) : base(token)
