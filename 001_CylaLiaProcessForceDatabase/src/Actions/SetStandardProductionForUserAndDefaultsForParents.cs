@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Database.Actions
             {
                 // Reconnects DI first when the data layer isn't connected, so the updates below
                 // have a live company connection to run against.
-                if (CylaLia.Core.DI.Database.DataLayer.GetLayerState("") != CylaLia.Core.DI.Database.ConnectionState.Connected)
+                if (CylaLia.Core.DI.Database.DataLayer.GetLayerState("") != CylaLia.Core.DI.Database.DataLayerState.Connected)
                     Core.Connection.ConnectionHolder.UIDIConnection.ReconnectDI();
                 // Only null values get the 'P' default, so a value that is already set is never
                 // overwritten and running this again changes nothing.

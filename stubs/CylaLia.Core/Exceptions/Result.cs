@@ -8,15 +8,15 @@ namespace CylaLia.Core.Exceptions
     {
         public List<Error> Errors { get; } = new List<Error>();
 
-        public bool OK
+        /// <summary>A result without errors, as an action returns it when all went well.</summary>
+        public static Result OK
         {
-            get { return Errors.Count == 0; }
+            get { return new Result(); }
         }
 
-        /// <summary>Another name of OK, as some callers read it.</summary>
         public bool Success
         {
-            get { return OK; }
+            get { return Errors.Count == 0; }
         }
 
         public void Add(Error error)
