@@ -6,7 +6,8 @@
 // block DO BEGIN ... END as PostgreSQL's DO $$ BEGIN ... END $$ (its statements run as PL/pgSQL),
 // and an UPDATE of an alias that its FROM clause names (UPDATE T0 SET T0."A" = .. FROM "TAB" T0
 // JOIN ..), or of a table that its FROM clause names again, as an UPDATE of the table joined to
-// that FROM clause row by row (on ctid). The framework's direct record set (CylaLia.Core's CTRecordset),
+// that FROM clause row by row (on ctid), and HANA's aggregate FIRST_VALUE(x ORDER BY y) (without
+// OVER) as (ARRAY_AGG(x ORDER BY y))[1]. The framework's direct record set (CylaLia.Core's CTRecordset),
 // which runs the add-on's SQL on the same database, reads it the same way.
 using System;
 using System.Collections.Generic;
@@ -28,8 +29,11 @@ namespace SAPbobsCOM
 
         private static readonly Regex Block = new Regex(@"^\s*DO\s+BEGIN\b(.*)\bEND\s*;?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
+        private static readonly Regex FirstValue = new Regex(@"\bFIRST_VALUE\s*\(([^()]*?\bORDER\s+BY\b[^()]*)\)(?!\s*OVER\b)", RegexOptions.IgnoreCase);
+
         internal static string Translate(string sql)
         {
+            sql = FirstValue.Replace(sql, m => InLiteral(sql, m.Index) ? m.Value : "(ARRAY_AGG(" + m.Groups[1].Value + "))[1]");
             Match block = Block.Match(sql);
             if (block.Success)
             {

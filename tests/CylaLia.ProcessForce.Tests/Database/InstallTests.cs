@@ -5,6 +5,9 @@ using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Database;
 using CylaLia.Core.DI.Setup.UDO;
 using CylaLia.Core.DI.Setup.UDO.Model;
+using CylaLia.ProcessForce.API.Core;
+using CylaLia.ProcessForce.API.Core.Factory;
+using CylaLia.ProcessForce.API.Documents.ItemDetails;
 using Npgsql;
 using Xunit;
 
@@ -84,6 +87,22 @@ namespace CylaLia.ProcessForce.Tests.Database
             Assert.Equal("1", Convert.ToString(Scalar("SELECT \"U_DbVer\" FROM \"@DORBEFEN_CONFIG\" WHERE \"Code\" = '1'"), CultureInfo.InvariantCulture));
             // The manufacturing order's object holds its scrap lines; the dropped documents table it still lists is passed over.
             Assert.NotNull(Scalar("SELECT 1 FROM \"UDO1\" WHERE \"Code\" = 'DORBEFEN_ManufacOrd' AND \"TableName\" = 'DORBEFEN_MOR4'"));
+
+            // Every lines table carries the line number the add-on reads; a saved line keeps its number
+            // and a new one takes the next, after a deleted line too.
+            var details = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemDetails) as IItemDetails;
+            details.Code = details.Name = details.U_ItemCode = "RM1";
+            foreach (string revision in new[] { "R1", "R2" })
+            {
+                details.Revisions.Add();
+                details.Revisions.U_Code = revision;
+            }
+            Assert.True(details.Add() == 0, details.ErrorDescription);
+            details.Revisions.DelRowAtPos(0);
+            details.Revisions.Add();
+            details.Revisions.U_Code = "R3";
+            Assert.True(details.Update() == 0, details.ErrorDescription);
+            Assert.Equal("R2:2,R3:3", Scalar("SELECT string_agg(\"U_Code\" || ':' || \"U_LineNum\", ',' ORDER BY \"U_LineNum\") FROM \"@DORBEFEN_IDT1\" WHERE \"Code\" = 'RM1'"));
 
             Setup second = Setup();
             Assert.False(second.IsUpdateRequired(true));

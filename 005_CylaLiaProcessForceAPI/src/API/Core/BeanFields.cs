@@ -68,6 +68,12 @@ namespace CylaLia.ProcessForce.API.Core
             return dictionary;
         }
 
+        /// <summary>Whether the company defines the user field (U_ name) on the table.</summary>
+        internal static bool HasUserField(string tableName, string token, string name)
+        {
+            return UserFields(tableName, token).Any(p => p.Key == name);
+        }
+
         /// <summary>The user fields of the table (U_ name, description) as the company defines them.</summary>
         private static List<KeyValuePair<string, string>> UserFields(string tableName, string token)
         {

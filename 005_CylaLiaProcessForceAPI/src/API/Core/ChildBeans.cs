@@ -212,6 +212,25 @@ namespace CylaLia.ProcessForce.API.Core
             current = 0;
         }
 
+        /// <summary>
+        /// Gives each line to be saved that has no line number (U_LineNum, which the setup gives every
+        /// lines table) the next one of its table, so that a line keeps its number as others come and go.
+        /// </summary>
+        internal void NumberLines()
+        {
+            if (!BeanFields.HasUserField(TableName, MasterBean.Token, "U_LineNum"))
+            {
+                return;
+            }
+            List<FieldDictionary> saved = rows.Where(r => r.OriginalPosition >= 0 || r.IsRowFilled())
+                .Select(r => r.rowFields).ToList();
+            int last = saved.Select(f => Convert.ToInt32((object)f["U_LineNum"].Value ?? 0)).DefaultIfEmpty(0).Max();
+            foreach (FieldDictionary fields in saved.Where(f => Convert.ToInt32((object)f["U_LineNum"].Value ?? 0) == 0))
+            {
+                fields["U_LineNum"].Value = ++last;
+            }
+        }
+
         private FieldDictionary NewFields()
         {
             if (definitions == null)

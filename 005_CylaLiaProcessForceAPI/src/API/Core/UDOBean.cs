@@ -147,6 +147,7 @@ namespace CylaLia.ProcessForce.API.Core
                 foreach (ChildBeans child in childOrder)
                 {
                     GeneralDataCollection rows = data.Child(child.TableName);
+                    child.NumberLines();
                     foreach (ChildBeans row in child.Rows.Where(p => p.IsRowFilled()))
                     {
                         Write(row.FieldDictionary, rows.Add(), false);
@@ -168,6 +169,7 @@ namespace CylaLia.ProcessForce.API.Core
                 {
                     GeneralDataCollection rows = data.Child(child.TableName);
                     List<int> deleted = child.DeletedOriginalPositions.OrderByDescending(p => p).ToList();
+                    child.NumberLines();
                     foreach (int position in deleted)
                     {
                         rows.Remove(position);

@@ -109,6 +109,11 @@ namespace CylaLia.Core.DI.Setup.UDO
                     }
                     foreach (IUDOField field in table.UDOFields)
                         step.FieldsAdded |= InstallField("@" + table.TableName, field);
+                    // Every lines table gets the line number (U_LineNum) that the add-on's queries and
+                    // objects read to tell a line; no table class declares it.
+                    bool lines = table.TableType == BoUTBTableType.bott_DocumentLines || table.TableType == BoUTBTableType.bott_MasterDataLines;
+                    if (lines && !table.UDOFields.Any(f => f.Name == "LineNum"))
+                        step.FieldsAdded |= InstallField("@" + table.TableName, new UDOTableField().SetName("LineNum").SetDescription("Line Number").SetType(BoFieldTypes.db_Numeric).SetEditSize(11));
                     steps.Add(step);
                 }
                 catch (Exception e)
