@@ -208,6 +208,8 @@ namespace SAPbobsCOM
                         return type == "bigint" ? (object)long.Parse(si, inv) : int.Parse(si, inv);
                     }
                     if (value is Enum) value = Convert.ToInt32(value);
+                    // A time field takes a time as hours and minutes in one number (8:00 as 800).
+                    if (value is DateTime t) return t.Hour * 100 + t.Minute;
                     return type == "bigint" ? (object)Convert.ToInt64(value, inv) : Convert.ToInt32(value, inv);
                 case "numeric":
                 case "double precision":

@@ -7,7 +7,9 @@ using CylaLia.Core.DI.Setup.UDO;
 using CylaLia.Core.DI.Setup.UDO.Model;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Core.Factory;
+using CylaLia.ProcessForce.API.Documents.Calendars.ResourceCalendar.StandardHours;
 using CylaLia.ProcessForce.API.Documents.ItemDetails;
+using System.Reflection;
 using Npgsql;
 using Xunit;
 
@@ -103,6 +105,15 @@ namespace CylaLia.ProcessForce.Tests.Database
             details.Revisions.U_Code = "R3";
             Assert.True(details.Update() == 0, details.ErrorDescription);
             Assert.Equal("R2:2,R3:3", Scalar("SELECT string_agg(\"U_Code\" || ':' || \"U_LineNum\", ',' ORDER BY \"U_LineNum\") FROM \"@DORBEFEN_IDT1\" WHERE \"Code\" = 'RM1'"));
+
+            // The standard hours screen's default configuration (8:00 to 17:00) is stored as the time
+            // fields hold times (800) and read back as times.
+            Type standardHoursForm = Type.GetType("CylaLia.ProcessForce.UI.Forms.Custom.Calendars.ResourceCalendarStandardHours.ResourceCalendarStandardHoursForm, CylaLia.ProcessForce.UI");
+            standardHoursForm.GetMethod("CreateConfiguration", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            Assert.Equal(800, Convert.ToInt32(Scalar("SELECT \"U_MondayStart\" FROM \"@DORBEFEN_ORSH\" WHERE \"Code\" = '00000001'")));
+            var hours = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OTO001) as IResourceCalendarStandardHours;
+            Assert.True(hours.GetByKey("00000001") == 0, hours.ErrorDescription);
+            Assert.Equal(new TimeSpan(17, 0, 0), hours.U_FridayEnd.TimeOfDay);
 
             Setup second = Setup();
             Assert.False(second.IsUpdateRequired(true));

@@ -47,6 +47,11 @@ namespace CylaLia.ProcessForce.API.Core
             {
                 return null;
             }
+            if (target == typeof(DateTime) && raw is int)
+            {
+                // A time field holds hours and minutes as one number (800 for 8:00).
+                return new DateTime(1899, 12, 30, (int)raw / 100, (int)raw % 100, 0);
+            }
             return Convert.ChangeType(raw, target, CultureInfo.InvariantCulture);
         }
 
