@@ -9,6 +9,7 @@ using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.Documents.Calendars.ResourceCalendar.StandardHours;
 using CylaLia.ProcessForce.API.Documents.ItemDetails;
+using CylaLia.ProcessForce.API.Documents.ManufacturingOrder;
 using System.Reflection;
 using Npgsql;
 using Xunit;
@@ -105,6 +106,12 @@ namespace CylaLia.ProcessForce.Tests.Database
             details.Revisions.U_Code = "R3";
             Assert.True(details.Update() == 0, details.ErrorDescription);
             Assert.Equal("R2:2,R3:3", Scalar("SELECT string_agg(\"U_Code\" || ':' || \"U_LineNum\", ',' ORDER BY \"U_LineNum\") FROM \"@DORBEFEN_IDT1\" WHERE \"Code\" = 'RM1'"));
+
+            // The API's manufacturing order has the child tables of the object the install made.
+            var order = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ManufacturingOrder) as IManufacturingOrder;
+            order.U_ItemCode = "FG1";
+            order.Items.U_ItemCode = "RM1";
+            Assert.True(order.Add() == 0, order.ErrorDescription);
 
             // The standard hours screen's default configuration (8:00 to 17:00) is stored as the time
             // fields hold times (800) and read back as times.

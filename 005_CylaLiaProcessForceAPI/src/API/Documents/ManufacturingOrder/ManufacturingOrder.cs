@@ -29,7 +29,8 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
             scraps = RegisterChild(new ManufacturingOrderScraps(this));
             phantoms = RegisterChild(new ManufacturingOrderPhantoms(this));
             salesOrders = RegisterChild(new ManufacturingOrderSalesOrders(this));
-            routings = RegisterChild(new ManufacturingOrderRoutings(this));
+            // Not a child table of the order's object (001 lists none for DORBEFEN_MOR11): not read or saved with it.
+            routings = new ManufacturingOrderRoutings(this);
             routingOperations = RegisterChild(new ManufacturingOrderRoutingOperations(this));
             routingOperationProperties = RegisterChild(new ManufacturingOrderRoutingOperationProperties(this));
             routingOperationInputOutput = RegisterChild(new ManufacturingOrderRoutingOperationInputOutput(this));
