@@ -5,5 +5,8 @@ namespace CylaLia.ProcessForce.Database.Tables.BillOfMaterials
     partial class BillOfManufacturingTable
     {
         protected override string TableName => "DORBEFEN_OBOM";
+        // The object's code, which the first commit does not give either: the one ChangeRemarksFieldsIntoMemo
+        // names for this table, the type of the screen that edits it.
+        protected override string ObjectCode => "DORBEFEN_OBOMCode";
     }
 }

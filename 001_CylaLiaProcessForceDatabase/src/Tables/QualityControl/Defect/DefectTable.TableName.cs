@@ -5,5 +5,8 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.Defect
     partial class DefectTable
     {
         protected override string TableName => "DORBEFEN_ODEF";
+        // The object's code, which the first commit does not give either: the one ChangeRemarksFieldsIntoMemo
+        // names for this table, the type of the screen that edits it.
+        protected override string ObjectCode => "DORBEFEN_Defect";
     }
 }

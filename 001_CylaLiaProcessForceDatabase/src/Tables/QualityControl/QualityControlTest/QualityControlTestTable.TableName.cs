@@ -5,5 +5,8 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.QualityControlTest
     partial class QualityControlTestTable
     {
         protected override string TableName => "DORBEFEN_OQCT";
+        // The object's code, which the first commit does not give either: the one ChangeRemarksFieldsIntoMemo
+        // names for this table, the type of the screen that edits it.
+        protected override string ObjectCode => "DORBEFEN_QCTest";
     }
 }
