@@ -5,5 +5,8 @@ namespace CylaLia.ProcessForce.Database.Tables.IngredientClassification
     partial class IngredientClassification
     {
         protected override string TableName => "DORBEFEN_OICS";
+        // The object's code, which the first commit does not give either: the one ChangeRemarksFieldsIntoMemo
+        // names for this table.
+        protected override string ObjectCode => "DORBEFEN_IgdClass";
     }
 }

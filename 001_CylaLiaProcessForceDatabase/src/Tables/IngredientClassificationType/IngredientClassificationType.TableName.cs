@@ -5,5 +5,8 @@ namespace CylaLia.ProcessForce.Database.Tables.IngredientClassificationType
     partial class IngredientClassificationType
     {
         protected override string TableName => "DORBEFEN_OICT";
+        // The object's code, which the first commit does not give either: the one ChangeRemarksFieldsIntoMemo
+        // names for this table.
+        protected override string ObjectCode => "DORBEFEN_IgdClassType";
     }
 }

@@ -5,5 +5,8 @@ namespace CylaLia.ProcessForce.Database.Tables.Ingredients
     partial class IngredientMasterDataTable
     {
         protected override string TableName => "DORBEFEN_OIMD";
+        // The object's code, which the first commit does not give either: the one ChangeRemarksFieldsIntoMemo
+        // names for this table.
+        protected override string ObjectCode => "DORBEFEN_IngredientMD";
     }
 }

@@ -5,5 +5,8 @@ namespace CylaLia.ProcessForce.Database.Tables.Label
     partial class LabelTable
     {
         protected override string TableName => "DORBEFEN_OLAB";
+        // The object's code, which the first commit does not give either: the one ChangeRemarksFieldsIntoMemo
+        // names for this table.
+        protected override string ObjectCode => "DORBEFEN_Label";
     }
 }

@@ -5,5 +5,8 @@ namespace CylaLia.ProcessForce.Database.Tables.NutrientMasterData
     partial class NutrientMasterDataTable
     {
         protected override string TableName => "DORBEFEN_ONUT";
+        // The object's code, which the first commit does not give either: the one ChangeRemarksFieldsIntoMemo
+        // names for this table.
+        protected override string ObjectCode => "DORBEFEN_Nutrient";
     }
 }

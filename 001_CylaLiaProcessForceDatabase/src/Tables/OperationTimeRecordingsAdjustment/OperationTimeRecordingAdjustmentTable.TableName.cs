@@ -5,5 +5,8 @@ namespace CylaLia.ProcessForce.Database.Tables.OperationTimeRecordingsAdjustment
     partial class OperationTimeRecordingAdjustmentTable
     {
         protected override string TableName => "DORBEFEN_OATR";
+        // The object's code, which the first commit does not give either: the one ChangeRemarksFieldsIntoMemo
+        // names for this table.
+        protected override string ObjectCode => "DORBEFEN_OperTRecAdj";
     }
 }

@@ -5,5 +5,8 @@ namespace CylaLia.ProcessForce.Database.Tables.OrderlessProductionDocument
     partial class OrderlessproductionDocumentTable
     {
         protected override string TableName => "DORBEFEN_OPRD";
+        // The object's code, which the first commit does not give either: the one ChangeRemarksFieldsIntoMemo
+        // names for this table.
+        protected override string ObjectCode => "DORBEFEN_OlProd";
     }
 }

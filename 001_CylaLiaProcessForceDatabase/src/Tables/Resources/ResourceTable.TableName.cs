@@ -5,5 +5,8 @@ namespace CylaLia.ProcessForce.Database.Tables.Resources
     partial class ResourceTable
     {
         protected override string TableName => "DORBEFEN_ORSC";
+        // The object's code, which the first commit does not give either: the one ChangeRemarksFieldsIntoMemo
+        // names for this table.
+        protected override string ObjectCode => "DORBEFEN_Resource";
     }
 }

@@ -5,5 +5,8 @@ namespace CylaLia.ProcessForce.Database.Tables.Shifts
     partial class ShiftTable
     {
         protected override string TableName => "DORBEFEN_OSHF";
+        // The object's code, which the first commit does not give either: the one ChangeRemarksFieldsIntoMemo
+        // names for this table.
+        protected override string ObjectCode => "DORBEFEN_Shift";
     }
 }

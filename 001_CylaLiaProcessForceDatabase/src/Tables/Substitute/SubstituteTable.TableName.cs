@@ -5,8 +5,8 @@ namespace CylaLia.ProcessForce.Database.Tables.Substitute
     partial class SubstituteTable
     {
         protected override string TableName => "DORBEFEN_OSIT";
-        // The object's code, which the first commit does not give either: the type of the screen that edits
-        // it, as the objects whose code ChangeRemarksFieldsIntoMemo names are called.
-        protected override string ObjectCode => "DORBEFEN_Substitute";
+        // The object's code, which the first commit does not give either: the one ChangeRemarksFieldsIntoMemo
+        // names for this table.
+        protected override string ObjectCode => "DORBEFEN_Substitutes";
     }
 }

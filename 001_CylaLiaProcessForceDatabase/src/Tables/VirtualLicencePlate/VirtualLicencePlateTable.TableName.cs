@@ -5,5 +5,8 @@ namespace CylaLia.ProcessForce.Database.Tables.VirtualLicencePlate
     partial class VirtualLicencePlateTable
     {
         protected override string TableName => "DORBEFEN_OVLPL";
+        // The object's code, which the first commit does not give either: the one ChangeRemarksFieldsIntoMemo
+        // names for this table.
+        protected override string ObjectCode => "DORBEFEN_VirtLPL";
     }
 }

@@ -5,8 +5,8 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.AcceptanceQualityL
     partial class AcceptanceQualityLimit
     {
         protected override string TableName => "DORBEFEN_OAQL";
-        // The object's code, which the first commit does not give either: the type of the screen that edits
-        // it, as the objects whose code ChangeRemarksFieldsIntoMemo names are called.
+        // The object's code, which the first commit does not give either: the type of the screen that edits it,
+        // under which the add-on's API opens it (as most objects that ChangeRemarksFieldsIntoMemo names are called).
         protected override string ObjectCode => "DORBEFEN_AccQualLmt";
     }
 }

@@ -5,5 +5,8 @@ namespace CylaLia.ProcessForce.Database.Tables.Rework.ReworkReason
     partial class ReworkReasonTable
     {
         protected override string TableName => "DORBEFEN_ORWRS";
+        // The object's code, which the first commit does not give either: the one ChangeRemarksFieldsIntoMemo
+        // names for this table.
+        protected override string ObjectCode => "DORBEFEN_RWReasonCodes";
     }
 }

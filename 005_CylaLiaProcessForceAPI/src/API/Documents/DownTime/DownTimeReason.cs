@@ -24,7 +24,7 @@ namespace CylaLia.ProcessForce.API.Documents
 
         public override string UDOCode
         {
-            get { return "DORBEFEN_ODTRS"; }
+            get { return "DORBEFEN_DTReasonCodes"; }
         }
 
         public override string TableName

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.API.Documents.Ingredients
 
         public override string UDOCode
         {
-            get { return "DORBEFEN_OICS"; }
+            get { return "DORBEFEN_IgdClass"; }
         }
 
         public override string TableName

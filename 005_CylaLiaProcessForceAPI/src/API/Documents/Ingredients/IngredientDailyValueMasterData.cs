@@ -15,7 +15,7 @@ namespace CylaLia.ProcessForce.API.Documents.Ingredients
 
         public override string UDOCode
         {
-            get { return "DORBEFEN_OIDV"; }
+            get { return "DORBEFEN_IgdDailyValue"; }
         }
 
         public override string TableName

@@ -21,7 +21,7 @@ namespace CylaLia.ProcessForce.API.Documents.Ingredients
 
         public override string UDOCode
         {
-            get { return "DORBEFEN_OIMD"; }
+            get { return "DORBEFEN_IngredientMD"; }
         }
 
         public override string TableName

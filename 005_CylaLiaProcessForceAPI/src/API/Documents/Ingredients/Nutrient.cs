@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.API.Documents.Ingredients
 
         public override string UDOCode
         {
-            get { return "DORBEFEN_ONUT"; }
+            get { return "DORBEFEN_Nutrient"; }
         }
 
         public override string TableName

@@ -31,7 +31,7 @@ namespace CylaLia.ProcessForce.API.Documents.OperationInOutProperty
 
         public override string UDOCode
         {
-            get { return "DORBEFEN_OIOP"; }
+            get { return "DORBEFEN_OIOP_CODE"; }
         }
 
         public override string TableName

@@ -48,7 +48,7 @@ namespace CylaLia.ProcessForce.API.Documents.OrderlessProductionDocument
 
         public override string UDOCode
         {
-            get { return "DORBEFEN_OPRD"; }
+            get { return "DORBEFEN_OlProd"; }
         }
 
         public override string TableName

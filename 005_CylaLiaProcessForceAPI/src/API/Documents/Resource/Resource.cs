@@ -27,7 +27,7 @@ namespace CylaLia.ProcessForce.API.Documents.Resource
 
         public override string UDOCode
         {
-            get { return "DORBEFEN_ORSC"; }
+            get { return "DORBEFEN_Resource"; }
         }
 
         public override string TableName

@@ -31,7 +31,7 @@ namespace CylaLia.ProcessForce.API.Documents.ResourceProperty
 
         public override string UDOCode
         {
-            get { return "DORBEFEN_OPRR"; }
+            get { return "DORBEFEN_ResourceProp"; }
         }
 
         public override string TableName

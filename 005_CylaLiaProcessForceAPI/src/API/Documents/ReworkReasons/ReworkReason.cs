@@ -15,7 +15,7 @@ namespace CylaLia.ProcessForce.API.Documents
 
         public override string UDOCode
         {
-            get { return "DORBEFEN_ORWRS"; }
+            get { return "DORBEFEN_RWReasonCodes"; }
         }
 
         public override string TableName

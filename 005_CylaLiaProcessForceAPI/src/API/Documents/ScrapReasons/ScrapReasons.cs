@@ -15,7 +15,7 @@ namespace CylaLia.ProcessForce.API.Documents
 
         public override string UDOCode
         {
-            get { return "DORBEFEN_OSCRS"; }
+            get { return "DORBEFEN_SCReasonCodes"; }
         }
 
         public override string TableName

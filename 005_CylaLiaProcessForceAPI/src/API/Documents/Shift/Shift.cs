@@ -14,7 +14,7 @@ namespace CylaLia.ProcessForce.API.Documents.Shift
 
         public override string UDOCode
         {
-            get { return "DORBEFEN_OSHF"; }
+            get { return "DORBEFEN_Shift"; }
         }
 
         public override string TableName

@@ -27,7 +27,7 @@ namespace CylaLia.ProcessForce.API.Documents.Wordbook
 
         public override string UDOCode
         {
-            get { return "DORBEFEN_OWRD"; }
+            get { return "DORBEFEN_Wordbook"; }
         }
 
         public override string TableName

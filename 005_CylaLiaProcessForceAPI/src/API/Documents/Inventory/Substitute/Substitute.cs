@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.API.Documents.Inventory.Substitute
 
         public override string UDOCode
         {
-            get { return "DORBEFEN_Substitute"; }
+            get { return "DORBEFEN_Substitutes"; }
         }
 
         public override string TableName
