@@ -5,7 +5,7 @@
 // "NAME".NEXTVAL / CURRVAL as nextval('"NAME"') / currval('"NAME"'), an anonymous SQLScript
 // block DO BEGIN ... END as PostgreSQL's DO $$ BEGIN ... END $$ (its statements run as PL/pgSQL),
 // and an UPDATE of an alias that its FROM clause names (UPDATE T0 SET T0."A" = .. FROM "TAB" T0
-// JOIN ..), or of a table that its FROM clause names again, as an UPDATE of the table joined to
+// JOIN ..; UPDATE "TAB" T0 SET .. as UPDATE T0 SET ..), or of a table that its FROM clause names again, as an UPDATE of the table joined to
 // that FROM clause row by row (on ctid), and HANA's aggregate FIRST_VALUE(x ORDER BY y) (without
 // OVER) as (ARRAY_AGG(x ORDER BY y))[1]. The framework's direct record set (CylaLia.Core's CTRecordset),
 // which runs the add-on's SQL on the same database, reads it the same way.
@@ -39,6 +39,10 @@ namespace SAPbobsCOM
             {
                 sql = "DO $sqlscript$ BEGIN" + block.Groups[1].Value + "END $sqlscript$";
             }
+            // HANA's UPDATE "TAB" T0 SET .. FROM "TAB" T0, ..: the update of the alias that its FROM clause names.
+            sql = UpdateTableAlias.Replace(sql, m => InLiteral(sql, m.Index)
+                || !Regex.IsMatch(sql.Substring(m.Index + m.Length), @"\bFROM\b[^;]*\s" + Regex.Escape(m.Groups[2].Value) + @"\b", RegexOptions.IgnoreCase)
+                ? m.Value : "UPDATE " + m.Groups[2].Value + " SET");
             if (UpdateOfAlias.IsMatch(sql))
             {
                 sql = string.Join(";", SplitStatements(sql).Select(UpdateAlias));
@@ -70,6 +74,8 @@ namespace SAPbobsCOM
                 sql = head + body.TrimEnd() + " LIMIT " + m.Groups[2].Value + (end < sql.Length ? " " : string.Empty) + sql.Substring(end);
             }
         }
+
+        private static readonly Regex UpdateTableAlias = new Regex(@"\bUPDATE\s+(""[^""]+""|[A-Za-z_][A-Za-z0-9_]*)\s+(?!SET\b)([A-Za-z_][A-Za-z0-9_]*)\s+SET\b", RegexOptions.IgnoreCase);
 
         private static readonly Regex UpdateOfAlias = new Regex(@"\bUPDATE\s+([A-Za-z_][A-Za-z0-9_]*|""[^""]+"")\s+SET\b", RegexOptions.IgnoreCase);
 
