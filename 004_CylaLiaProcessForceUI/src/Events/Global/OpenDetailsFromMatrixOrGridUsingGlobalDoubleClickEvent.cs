@@ -40,7 +40,7 @@ namespace CylaLia.ProcessForce.UI.Events.Global
                                 // On these forms the path, file name and date columns belong to
                                 // attachment lists, so they are skipped the same way as the
                                 // generic path columns.
-                                goto case "col_path";
+                                return;
                         }
                     }
 

@@ -18,7 +18,7 @@ using System.Runtime.InteropServices;
 namespace CylaLia.ProcessForce.UI.Events.Custom.DashboardConfiguration
 {
     [EnableEvent("DashConf")]
-    class DashboardConfigurationFormEventHandler : ApplicationItemEvent
+    partial class DashboardConfigurationFormEventHandler : ApplicationItemEvent
     {
         bool _saveData;
 
