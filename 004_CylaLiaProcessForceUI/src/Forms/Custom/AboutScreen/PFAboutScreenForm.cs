@@ -8,7 +8,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.AboutScreen
     /// Department licence.
     /// </summary>
     [CylaLia.Core.UI.Attributes.LoadForm("AboutScreen", "UI/Forms/Custom/AboutScreen/PFAboutScreenForm.xml", new string[] { "DORBEFEN_AboutScreen"}, RequiredLicenceType.Department, RequiredLicenceType.Department)]
-    class PFAboutScreenForm : CylaLia.Core.UI.Forms.AbstractFormInitializer
+    partial class PFAboutScreenForm : CylaLia.Core.UI.Forms.AbstractFormInitializer
     {
         public PFAboutScreenForm(SAPbouiCOM.Application application) : base(application)
         {

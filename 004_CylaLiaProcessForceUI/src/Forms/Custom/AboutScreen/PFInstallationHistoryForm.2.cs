@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.AboutScreen
     using CylaLia.Core.DataBinding.Filter;
     using CylaLia.Core.DI;
     using CylaLia.Core.DI.Database;
-    using CylaLia.Core.DI.Database.QueryManager;
+    using CylaLia.Core.UI.Attributes;
     using CylaLia.Core.DI.PersistentQueryProvider;
     using CylaLia.Core.Exceptions;
     using CylaLia.Core.Translations;
