@@ -7,6 +7,11 @@ namespace CylaLia.Core.Connection
         SAPbobsCOM.Company GetCompany();
     }
 
+    public partial interface IUIDIConnection
+    {
+        SAPbobsCOM.Company GetCompany();
+    }
+
     public partial class UIDIConnection : IDIConnection
     {
         public SAPbobsCOM.Company GetCompany()

@@ -6,7 +6,7 @@ namespace CylaLia.ProcessForce.API.Configuration
     /// The configuration record of one connection, read on first use and again on
     /// UpdateConfiguration (after it is saved).
     /// </summary>
-    public class ProcessForceConfiguration
+    public partial class ProcessForceConfiguration
     {
         private static readonly string[] Fields =
         {
@@ -36,8 +36,8 @@ namespace CylaLia.ProcessForce.API.Configuration
             return ConfigurationRow.Text(values, field);
         }
 
-        public string LicenseServerAddress { get { return Text("U_LicServer"); } }
-        public string LicenseServerPort { get { return Text("U_LicSerPort"); } }
+        public string LicenseServerAddress { get { return Text("U_LicServer"); } set { Write("U_LicServer", value); } }
+        public string LicenseServerPort { get { return Text("U_LicSerPort"); } set { Write("U_LicSerPort", value); } }
         public string ItemsFormula { get { return Text("U_DflMatExpr"); } }
         public string CoproductsFormula { get { return Text("U_DflCoPExpr"); } }
         public string ScrapFormula { get { return Text("U_DflScrExpr"); } }

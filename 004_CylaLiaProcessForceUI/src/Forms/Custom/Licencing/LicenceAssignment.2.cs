@@ -7,6 +7,7 @@ using CylaLia.ProcessForce.UI.Events.Helpers.Licencing;
 using System;
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.Translations;
+using Form = SAPbouiCOM.Form;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.Licencing
 {
