@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Enumerators;
 namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
 {
     [UDOObject(ObjectTypes.BoM, ObjectTypes.BillOfMaterials, ObjectTypes.BillOfMaterial, ObjectTypes.otBillOfMaterials, ObjectTypes.otBillOfMaterial, ObjectTypes.CT_OBOM, ObjectTypes.ptBillOfMaterials, ObjectTypes.DorbeFenBom, ObjectTypes.PF_OBOM, ObjectTypes.BillOfMaterials_ObjectType, ObjectTypes.protoBillOfMaterial, ObjectTypes.btBillOfMaterials, ObjectTypes.OBillOfMaterials)]
-    public class BillOfMaterial : UDOBean, IBillOfMaterial, IUIBillOfMaterial
+    public partial class BillOfMaterial : UDOBean, IBillOfMaterial, IUIBillOfMaterial
     {
         private readonly BillOfMaterialItems items;
         private readonly BillOfMaterialCoProducts coProducts;
@@ -145,7 +145,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         }
     }
 
-    public class BillOfMaterialItems : ChildBeans<IBillOfMaterialItems>, IBillOfMaterialItems
+    public partial class BillOfMaterialItems : ChildBeans<IBillOfMaterialItems>, IBillOfMaterialItems
     {
         public BillOfMaterialItems(UDOBean masterBean) : base(masterBean)
         {
@@ -169,7 +169,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         public double U_Result { get { return Get<double>(); } set { Set(value); } }
     }
 
-    public class BillOfMaterialCoProducts : ChildBeans<IBillOfMaterialCoProducts>, IBillOfMaterialCoProducts
+    public partial class BillOfMaterialCoProducts : ChildBeans<IBillOfMaterialCoProducts>, IBillOfMaterialCoProducts
     {
         public BillOfMaterialCoProducts(UDOBean masterBean) : base(masterBean)
         {
@@ -193,7 +193,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         public double U_Result { get { return Get<double>(); } set { Set(value); } }
     }
 
-    public class BillOfMaterialScraps : ChildBeans<IBillOfMaterialScraps>, IBillOfMaterialScraps
+    public partial class BillOfMaterialScraps : ChildBeans<IBillOfMaterialScraps>, IBillOfMaterialScraps
     {
         public BillOfMaterialScraps(UDOBean masterBean) : base(masterBean)
         {

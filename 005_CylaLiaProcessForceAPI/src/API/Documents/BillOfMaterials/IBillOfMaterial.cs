@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Enumerators;
 namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
 {
     /// <summary>Bill of materials (UDO DORBEFEN_OBOMCode, header DORBEFEN_OBOM).</summary>
-    public interface IBillOfMaterial : IUDOBean
+    public partial interface IBillOfMaterial : IUDOBean
     {
         string Token { get; }
         UDFItems UDFItems { get; }
@@ -35,7 +35,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
     }
 
     /// <summary>Bill of materials items (table DORBEFEN_BOM1); as a collection, the current line.</summary>
-    public interface IBillOfMaterialItems : IUDOChildBean, IEnumerable<IBillOfMaterialItems>
+    public partial interface IBillOfMaterialItems : IUDOChildBean, IEnumerable<IBillOfMaterialItems>
     {
         int U_LineNum { get; set; }
         int U_Sequence { get; set; }
@@ -52,7 +52,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
     }
 
     /// <summary>Co-products (table DORBEFEN_BOM3); as a collection, the current line.</summary>
-    public interface IBillOfMaterialCoProducts : IUDOChildBean, IEnumerable<IBillOfMaterialCoProducts>
+    public partial interface IBillOfMaterialCoProducts : IUDOChildBean, IEnumerable<IBillOfMaterialCoProducts>
     {
         int U_LineNum { get; set; }
         int U_Sequence { get; set; }
@@ -69,7 +69,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
     }
 
     /// <summary>Scraps (table DORBEFEN_BOM4); as a collection, the current line.</summary>
-    public interface IBillOfMaterialScraps : IUDOChildBean, IEnumerable<IBillOfMaterialScraps>
+    public partial interface IBillOfMaterialScraps : IUDOChildBean, IEnumerable<IBillOfMaterialScraps>
     {
         int U_LineNum { get; set; }
         int U_Sequence { get; set; }
