@@ -5,6 +5,7 @@
 using System;
 using System.Linq;
 using CylaLia.Core.UI.Attributes;
+using CylaLia.License.Client.Models;
 
 namespace CylaLia.Core.Licencing
 {
@@ -71,20 +72,6 @@ namespace CylaLia.Core.Licencing
         {
             return 0;
         }
-    }
-
-    /// <summary>A licence as the licence server describes it.</summary>
-    public partial class LicenseInfo
-    {
-        public string LicenseUid { get; set; } = string.Empty;
-
-        public string InstallationNumber { get; set; } = string.Empty;
-
-        public string LocalizationCode { get; set; } = string.Empty;
-
-        public string LocalizationDesc { get; set; } = string.Empty;
-
-        public string SAPVersion { get; set; } = string.Empty;
     }
 
     public enum MissingLicenseType

@@ -10,7 +10,7 @@ namespace CylaLia.Core.Licencing
     public static partial class LicenceManager
     {
         /// <summary>The licence issued for an installation number: none.</summary>
-        public static LicenseInfo GetLicenseInfoByInstallationNumber(string installationNumber)
+        public static LicenceModels.LicenseInfo GetLicenseInfoByInstallationNumber(string installationNumber)
         {
             return null;
         }

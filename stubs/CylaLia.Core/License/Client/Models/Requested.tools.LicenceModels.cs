@@ -14,12 +14,15 @@ namespace CylaLia.License.Client.Models
         public int Available { get; set; }
     }
 
-    /// <summary>A licence of the licence file as the licence server describes it.</summary>
+    /// <summary>A licence as the licence server describes it (moved here from CylaLia.Core.Licencing, where the
+    /// framework stand-in first had it: the licence screens name it in this namespace).</summary>
     public partial class LicenseInfo
     {
         public string LicenseUid { get; set; } = string.Empty;
 
         public string InstallationNumber { get; set; } = string.Empty;
+
+        public string LocalizationCode { get; set; } = string.Empty;
 
         public string LocalizationDesc { get; set; } = string.Empty;
 
