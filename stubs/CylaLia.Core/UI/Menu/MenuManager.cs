@@ -1,6 +1,7 @@
 // Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
 // The add-on's menu entries, from its menu XML (the client's batch XML for menus, a path under the
-// program's folder): creating a MenuManager (re)builds them under the root entry.
+// program's folder; the user's own when the menu configurator wrote one): creating a MenuManager
+// (re)builds them under the root entry.
 using System.IO;
 using System.Xml;
 using CylaLia.Core.UI.Forms;
@@ -17,8 +18,13 @@ namespace CylaLia.Core.UI.Menu
             {
                 application.Menus.RemoveEx(rootMenuUID);
             }
+            string file = AbstractFormInitializer.FullPath(menuXmlFile);
+            // The add-on's menu as the logged-on user arranged it in the menu configurator, when he did.
+            string userFile = MenuConfigurator.ProcessForceMenuExtractor.GetXmlFilePath(Connection.ConnectionHolder.Company?.UserName);
+            if (menuXmlFile == MenuConfigurator.ProcessForceMenuExtractor.DefaultMenuXmlFile && File.Exists(userFile))
+                file = userFile;
             XmlDocument document = new XmlDocument();
-            document.Load(AbstractFormInitializer.FullPath(menuXmlFile));
+            document.Load(file);
             string xml = document.OuterXml;
             application.LoadBatchActions(ref xml);
         }

@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.UI.Events.CustomEvents.MenuConfigurator
 {
     [EnableEvent(FormTypeStrings.MENU_CONFIGURATOR_FORM_UID)]
     [Log]
-    class MenuConfiguratorEventHandler : ApplicationItemEvent
+    partial class MenuConfiguratorEventHandler : ApplicationItemEvent
     {
         public MenuConfiguratorEventHandler() 
         { 
