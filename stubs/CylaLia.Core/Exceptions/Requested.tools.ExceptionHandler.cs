@@ -10,5 +10,17 @@ namespace CylaLia.Core.Exceptions
         {
             Console.Error.WriteLine("Event log: " + message);
         }
+
+        /// <summary>RegisterErrorAndDisplay as the about screen calls it (showDialog: ..., ex: ...).</summary>
+        public static void RegisterErrorAndDisplay(string message, bool? showDialog, Exception ex)
+        {
+            RegisterErrorAndDisplay(message, showDialog == true, ex);
+        }
+
+        /// <summary>Logs an error the code goes on from, without adding it to the errors list (Errors).</summary>
+        public static void RegisterErrorWithoutIncludeItIntoErrorsList(string message, Exception exception = null)
+        {
+            Console.Error.WriteLine("Error: " + (exception == null ? message : message + " (" + exception.Message + ")"));
+        }
     }
 }
