@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ScrapReasonGroup
     /// Has no EnableEvent attribute; events are filtered only by comparing the form type with
     /// UdoCode.
     /// </summary>
-    class ScrapReasonGroupEventHandler : ApplicationItemEvent
+    partial class ScrapReasonGroupEventHandler : ApplicationItemEvent
     {
         [PostSharp.Patterns.Diagnostics.Log()]
         public override void OnFormLoadBefore(string FormUID, ref PItemEvent itemEvent)

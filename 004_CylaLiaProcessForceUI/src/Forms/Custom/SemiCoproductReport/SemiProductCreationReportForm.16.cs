@@ -9,7 +9,7 @@ using CylaLia.CostAccounting;
 namespace CylaLia.ProcessForce.UI.Forms.Custom.SemiCoproductReport
 {
     [LoadForm("DORBEFEN_SemiRpt", "UI/Forms/Custom/SemiCoproductReport/DORBEFEN_SemiCoproductCreationReport.xml", new string[] { "DORBEFEN_SEMI_CREA_RPT", "3" }, RequiredLicenceType.Professional, RequiredLicenceType.Core)]
-    internal class SemiProductCreationReportForm : AbstractFormInitializer
+    internal partial class SemiProductCreationReportForm : AbstractFormInitializer
     {
         // Inner joins drop any order whose item has no item master row or whose revision has no
         // matching row for that parent item. @List is replaced with the generated IN list before
@@ -36,9 +36,9 @@ t0.""DocEntry"",t0.""DocNum"",t0.""U_ItemCode"",t1.""ItemName"",t0.""U_Revision"
                 {
                     CommandText = query
                 };
-                // The document entries come from the base initializer. The generated IN statement
+                // The document entries are the ones the caller set. The generated IN statement
                 // replaces the @List placeholder.
-                queryManager.AddParameter("List", QueryManager.GenerateSqlInStatment(this.ListOfDocEntrys));
+                queryManager.AddParameter("List", QueryManager.GenerateSqlInStatment(ListOfDocEntrys));
                 string preparedSQL = queryManager.GetPreparedSQL();
                 #region data
                 // The query runs into the scratch table "Query". A data-only copy is then loaded
