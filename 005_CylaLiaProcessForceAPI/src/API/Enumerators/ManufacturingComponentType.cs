@@ -20,5 +20,8 @@ namespace CylaLia.ProcessForce.API.Enumerators
         None,
         [DatabaseValue("CP")]
         Cooproduct = CoProduct,
+        // The placeholder an out parameter takes when a type string is not recognised.
+        [DatabaseValue("")]
+        Input = None,
     }
 }

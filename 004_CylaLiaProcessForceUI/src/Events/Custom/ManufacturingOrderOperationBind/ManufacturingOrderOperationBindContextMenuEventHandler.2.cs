@@ -197,7 +197,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                             // A zero quantity stops here with a status-bar message, so the report
                             // form is never opened for a component with nothing to produce or
                             // consume.
-                            var compQty = (decimal)mo.GetFullQuantityOfMOComponent(cType, BaseLineID);
+                            var compQty = (decimal)GetFullQuantityOfMOComponent(mo, cType, BaseLineID);
                             if (compQty == 0)
                             {
                                 ConnectionHolder.Application.SetStatusBarMessage(Translation.GetTranslatedMessage("DORBEFEN_OperationBindAllOperationForComponent_ComponentQuantityIsZero"), BoMessageTime.bmt_Short, false);
