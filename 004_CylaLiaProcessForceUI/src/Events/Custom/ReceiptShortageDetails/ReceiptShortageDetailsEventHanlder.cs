@@ -4,7 +4,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ReceiptShortageDetails
 {
 
     [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_ReceiptShortageDetails")]
-    [PostSharp.Patterns.Diagnostics.Log(AttributeTargetTypeAttributes = PostSharp.Aspects.Configuration.MulticastAttributes.Public, AttributeExclude = true)]
+    [PostSharp.Patterns.Diagnostics.Log(AttributeTargetTypeAttributes = PostSharp.Extensibility.MulticastAttributes.Public, AttributeExclude = true)]
     class ReceiptShortageDetailsEventHanlder : CylaLia.Core.UI.Events.ApplicationItemEvent
     {
         public override void OnMatrixLinkPressedBefore(string FormUID, ref CylaLia.Core.UI.Events.PItemEvent itemEvent)
