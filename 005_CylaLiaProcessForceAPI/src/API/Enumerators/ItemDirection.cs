@@ -7,5 +7,10 @@ namespace CylaLia.ProcessForce.API.Enumerators
         Input,
         [DatabaseValue("O")]
         Output,
+        // The short names the operation binding screens use for the same two values.
+        [DatabaseValue("I")]
+        In = Input,
+        [DatabaseValue("O")]
+        Out = Output,
     }
 }
