@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.API.Core
     /// line is an instance of the same class (Childs[i]) with fields of its own.
     /// Derived classes need a constructor taking the master bean.
     /// </summary>
-    public abstract class ChildBeans : IUDOChildBean
+    public abstract partial class ChildBeans : IUDOChildBean
     {
         private readonly List<ChildBeans> rows;
         private readonly List<int> deletedOriginalPositions;

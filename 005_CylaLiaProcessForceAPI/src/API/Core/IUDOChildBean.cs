@@ -4,7 +4,7 @@ namespace CylaLia.ProcessForce.API.Core
     /// The rows of one child table of a UDO. The row properties of the collection read and write
     /// the current line.
     /// </summary>
-    public interface IUDOChildBean
+    public partial interface IUDOChildBean
     {
         int Count { get; }
         void SetCurrentLine(int line);

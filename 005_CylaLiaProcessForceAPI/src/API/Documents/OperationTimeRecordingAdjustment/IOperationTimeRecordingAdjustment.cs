@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+using CylaLia.ProcessForce.API.Core;
+
+namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecordingAdjustment
+{
+    /// <summary>Operation time recording adjustment (UDO DORBEFEN_OATR, header DORBEFEN_OATR): corrections of recorded operation times.</summary>
+    public interface IOperationTimeRecordingAdjustment : IUDOBean, UIUDOBean
+    {
+        int DocEntry { get; set; }
+        int DocNum { get; set; }
+        IOperationTimeRecordingAdjustmentLines Lines { get; }
+        IOperationTimeRecordingAdjustmentReasons Reasons { get; }
+    }
+
+    /// <summary>The adjusted times (table DORBEFEN_ATR1); as a collection, the current line.</summary>
+    public interface IOperationTimeRecordingAdjustmentLines : IUDOChildBean, IEnumerable<IOperationTimeRecordingAdjustmentLines>
+    {
+        string U_RscCode { get; set; }
+    }
+
+    /// <summary>The scrap and rework reasons of the adjusted times (table DORBEFEN_ATR3); as a collection, the current line.</summary>
+    public interface IOperationTimeRecordingAdjustmentReasons : IUDOChildBean, IEnumerable<IOperationTimeRecordingAdjustmentReasons>
+    {
+        int U_BaseLine { get; set; }
+        string U_ReasonType { get; set; }
+        string U_ReasonCode { get; set; }
+        double U_Qty { get; set; }
+        string U_Remarks { get; set; }
+    }
+}

@@ -1,0 +1,69 @@
+using CylaLia.ProcessForce.API.Core;
+
+namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecordingAdjustment
+{
+    [UDOObject(ObjectTypes.OperationTimeRecordingAdjustment, ObjectTypes.OperTRecAdj, ObjectTypes.OT_OperationTimeRecordingAdjustment, ObjectTypes.oPF_OperationTimeRecordingAdjustment, ObjectTypes.OperationTimeRecordingsAdjustment)]
+    public class OperationTimeRecordingAdjustment : UDOBean, IOperationTimeRecordingAdjustment
+    {
+        private readonly OperationTimeRecordingAdjustmentLines lines;
+        private readonly OperationTimeRecordingAdjustmentReasons reasons;
+
+        public OperationTimeRecordingAdjustment(string token) : base(token)
+        {
+            lines = RegisterChild(new OperationTimeRecordingAdjustmentLines(this));
+            reasons = RegisterChild(new OperationTimeRecordingAdjustmentReasons(this));
+        }
+
+        public override string UDOCode
+        {
+            get { return "DORBEFEN_OATR"; }
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_OATR"; }
+        }
+
+        public override string KeyName
+        {
+            get { return "DocEntry"; }
+        }
+
+        public int DocEntry { get { return Get<int>(); } set { Set(value); } }
+        public int DocNum { get { return Get<int>(); } set { Set(value); } }
+        public IOperationTimeRecordingAdjustmentLines Lines { get { return lines; } }
+        public IOperationTimeRecordingAdjustmentReasons Reasons { get { return reasons; } }
+    }
+
+    public class OperationTimeRecordingAdjustmentLines : ChildBeans<IOperationTimeRecordingAdjustmentLines>, IOperationTimeRecordingAdjustmentLines
+    {
+        public OperationTimeRecordingAdjustmentLines(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_ATR1"; }
+        }
+
+        public string U_RscCode { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public class OperationTimeRecordingAdjustmentReasons : ChildBeans<IOperationTimeRecordingAdjustmentReasons>, IOperationTimeRecordingAdjustmentReasons
+    {
+        public OperationTimeRecordingAdjustmentReasons(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_ATR3"; }
+        }
+
+        public int U_BaseLine { get { return Get<int>(); } set { Set(value); } }
+        public string U_ReasonType { get { return Get<string>(); } set { Set(value); } }
+        public string U_ReasonCode { get { return Get<string>(); } set { Set(value); } }
+        public double U_Qty { get { return Get<double>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+    }
+}
