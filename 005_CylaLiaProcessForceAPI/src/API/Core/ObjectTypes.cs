@@ -896,5 +896,6 @@ namespace CylaLia.ProcessForce.API.Core
         tasks,
         trades,
         uPMTemplateCheckpoint,
+        ItemPreferredVendors,
     }
 }

@@ -11,6 +11,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
     [EnableEvent("PreferredVendorsForm")]
     public class PreferredVendorsDataEventHandler : ApplicationDataEvent
     {
+        private IPreferredVendors tempUdo;
+
         public PreferredVendorsDataEventHandler()
         { }
 

@@ -20,6 +20,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
     [EnableEvent("PreferredVendorsForm")]
     class PreferredVendorsEventHandler : ApplicationItemEvent
     {
+        private List<string> controlsToValidate;
+
         public PreferredVendorsEventHandler()
         {
             // Three controls are added, so the initial capacity of 1 only affects allocation, not

@@ -61,7 +61,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PreferredVendors
             {
                 // The exception is registered and displayed here instead of being rethrown, so the
                 // finally block still runs.
-                Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(e.Message, handleException: true, innerException: e);
+                Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(e.Message, true, e);
             }
             finally
             {

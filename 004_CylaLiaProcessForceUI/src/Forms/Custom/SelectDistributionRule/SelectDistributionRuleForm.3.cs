@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Forms;
-using CylaLia.ProcessForce.UI.Documents;
 using SAPbouiCOM;
 using CylaLia.Core.UI.Tools;
-using CylaLia.Core.UI.Form;
 using CylaLia.ProcessForce.UI.Forms.Custom.WorkRecord;
 using CylaLia.ProcessForce.API.Documents.DistributionRules;
 using CylaLia.Core;
