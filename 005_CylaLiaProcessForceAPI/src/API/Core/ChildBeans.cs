@@ -112,6 +112,12 @@ namespace CylaLia.ProcessForce.API.Core
                 rowOwner.SetCurrentLine(line);
                 return;
             }
+            // An empty table has one line to come (the last, Count - 1): setting a field adds it.
+            if (rows.Count == 0 && line == -1)
+            {
+                current = 0;
+                return;
+            }
             if (line < 0 || line >= rows.Count)
             {
                 throw new ArgumentOutOfRangeException("line", line, string.Format("{0} has {1} lines.", TableName, rows.Count));
