@@ -175,6 +175,7 @@ namespace CylaLia.ProcessForce.API.Core
                 WriteRecord(source, record, row.FieldDictionary);
                 record++;
             }
+            ShowInMatrices(form, source);
         }
 
         private static void ReadRecord(DBDataSource source, int record, FieldDictionary fields)
