@@ -12,6 +12,9 @@ using System.Xml.Linq;
 using CylaLia.Core.DI.Database;
 using CylaLia.Core.UI.Tools;
 using CylaLia.Core.UI;
+using CylaLia.ProcessForce.API.Core;
+using CylaLia.ProcessForce.API.Core.Factory;
+using CylaLia.ProcessForce.API.Documents.Costing.ItemCosting;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.InventoryRevaluation
 {
@@ -22,6 +25,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.InventoryRevaluation
     [EnableEvent("70001")]
     internal class ItemRevaluationDataEventHandler : ApplicationDataEvent
     {
+        private bool status;
+
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
             this.ExtractRevaluationData(businessObjectInfo);
@@ -154,7 +159,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.InventoryRevaluation
         /// </summary>
         private void Revaluate(string formUid, string costCategory)
         {
-            foreach (var data in RevaluationData[formUid])
+            foreach (var data in ItemRevaluationDataExtractor.RevaluationData[formUid])
             {
                 foreach (var revisionNo in API.Documents.Costing.CostingTools.GetItemRevisions(string.Empty, data.ItemCode))
                 {

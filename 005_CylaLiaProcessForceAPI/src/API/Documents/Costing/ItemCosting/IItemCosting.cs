@@ -23,6 +23,13 @@ namespace CylaLia.ProcessForce.API.Documents.Costing.ItemCosting
         IItemCostingRolledCostPrecision RolledCostPrecision { get; }
         IItemCostingOverheadCosts OverheadCosts { get; }
         IItemCostingCostedBomLines CostedBomLines { get; }
+
+        /// <summary>Reads the costing of the item's revision in the cost category; false when there is none.</summary>
+        bool Get(string itemCode, string revision, string costCategory);
+
+        /// <summary>Sets the item cost of the used costing lines of the warehouse (of every used line when
+        /// none is given) to the new cost; each line's total moves by the same amount.</summary>
+        void Revaluate(double newCost, string warehouse);
     }
 
     public interface IItemCostingCostingDetails : IUDOChildBean, IEnumerable<IItemCostingCostingDetails>

@@ -39,6 +39,25 @@ namespace CylaLia.ProcessForce.API.Documents.Costing.ItemCosting
         public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
         public string U_RevCode { get { return Get<string>(); } set { Set(value); } }
 
+        public bool Get(string itemCode, string revision, string costCategory)
+        {
+            string code = QueryManager.ExecuteSimpleQuery<string>(Token, "@" + TableName, "Code",
+                new[] { "U_ItemCode", "U_RevCode", "U_CostCategoryCode" }, new object[] { itemCode, revision ?? string.Empty, costCategory });
+            return !string.IsNullOrEmpty(code) && GetByKey(code) == 0;
+        }
+
+        public void Revaluate(double newCost, string warehouse)
+        {
+            foreach (IItemCostingCostingDetails line in costingDetails)
+            {
+                if (line.DS_IsUsed && (string.IsNullOrEmpty(warehouse) || line.U_WhsCode == warehouse))
+                {
+                    line.U_Total += newCost - line.U_ItemCost;
+                    line.U_ItemCost = newCost;
+                }
+            }
+        }
+
         /// <summary>The item's valuation method as the item master holds it (S standard, A moving average, F FIFO).</summary>
         public string DS_ItemValuationMethod
         {
