@@ -9,7 +9,7 @@ namespace CylaLia.Core.UI.Events
         /// <summary>What a Before phase keeps for its After phase.</summary>
         protected Form TemporaryForm;
 
-        protected object TemporaryData;
+        protected dynamic TemporaryData;
 
         /// <summary>Why the last check of the form's data failed (shown when the handler stops the event).</summary>
         protected string LastValidationError;

@@ -8,6 +8,12 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
     {
         private SAPbouiCOM.Form form;
 
+        private void EnableDisableUDFFormItem(string itemUID, bool enable)
+        {
+            // Throws if the form has no item with this UID.
+            form.Items.Item(itemUID).Enabled = enable;
+        }
+
         public override void OnFormActivateAfter(string FormUID, ref CylaLia.Core.UI.Events.PItemEvent itemEvent)
         {
             try
