@@ -35,7 +35,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterialsSta
 
                         // The stored code is the routing's U_RtgCode value; the form needs the
                         // record's Code key, so it is looked up in @DORBEFEN_ORTG first.
-                        routeCode = QueryManager.ExecuteSimpleQuery<String>(Constants.RouteQuery, "@DORBEFEN_ORTG", "Code", "U_RtgCode", objectCode);
+                        routeCode = QueryManager.ExecuteSimpleQuery<String>(API.UI.Constants.RouteQuery, "@DORBEFEN_ORTG", "Code", "U_RtgCode", objectCode);
                         if (String.IsNullOrEmpty(routeCode)) return;
                         FormOpener.OpenMasterDataForm("DORBEFEN_13", routeCode, ObjectTypes.Routing, false);
                     }
