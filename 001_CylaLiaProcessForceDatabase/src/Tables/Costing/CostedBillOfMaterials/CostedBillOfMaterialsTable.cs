@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Costing.CostedBillOfMaterials
     /// CostsComparisonTable.
     /// </summary>
     [TableInstall]
-    internal class CostedBillOfMaterialsTable : UDOManager
+    internal partial class CostedBillOfMaterialsTable : UDOManager
     {
         public CostedBillOfMaterialsTable(IUIDIConnection connection)
            : base(connection) { }

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.API.Core.Factory
     /// (the class carrying UDOActionAttribute for it). Objects are created for the connection of
     /// the token.
     /// </summary>
-    public static class UdoFactoryClass
+    public static partial class UdoFactoryClass
     {
         private static Dictionary<ObjectTypes, Type> documents;
         private static Dictionary<ActionType, Type> actions;

@@ -7,7 +7,7 @@ using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.Documents.Costing.CostedBillOfMaterials;
 using CylaLia.ProcessForce.API.UI.Tools;
-using RequiredLicenceType = CylaLia.ProcessForce.UI.RequiredLicenceType;
+using RequiredLicenceType = CylaLia.Core.UI.Attributes.RequiredLicenceType;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.Costing.CostedBillOfMaterialsSavedReport
 {
@@ -15,7 +15,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Costing.CostedBillOfMaterialsSave
     /// The first licence value combines ProcessForce and ValueAccounting with a bitwise OR, so both
     /// flags are passed to LoadForm in one value.
     /// </summary>
-    [LoadForm("DORBEFEN_CBMRep", "UI/Forms/Custom/Costing/CostedBillOfMaterialsSavedReport/CostedBillOfMaterialsSavedReportForm.xml", new string[] { "DORBEFEN_CBMSR" }, (CylaLia.Core.UI.RequiredLicenceType)(RequiredLicenceType.ProcessForce | RequiredLicenceType.ValueAccounting), (CylaLia.Core.UI.RequiredLicenceType)RequiredLicenceType.ValueAccounting)]
+    [LoadForm("DORBEFEN_CBMRep", "UI/Forms/Custom/Costing/CostedBillOfMaterialsSavedReport/CostedBillOfMaterialsSavedReportForm.xml", new string[] { "DORBEFEN_CBMSR" }, (CylaLia.Core.UI.Attributes.RequiredLicenceType)(RequiredLicenceType.ProcessForce | RequiredLicenceType.ValueAccounting), (CylaLia.Core.UI.Attributes.RequiredLicenceType)RequiredLicenceType.ValueAccounting)]
     internal class CostedBillOfMaterialsSavedReportForm : AbstractFormInitializer
     {
         public CostedBillOfMaterialsSavedReportForm(SAPbouiCOM.Application application) : base(application)
