@@ -896,5 +896,9 @@ namespace CylaLia.ProcessForce.API.Core
         tasks,
         trades,
         uPMTemplateCheckpoint,
+        DORBEFEN_OEET,
+        otSerialTemplate,
+        QualityControl_Inspector,
+        QualityControl_InspectorGroup,
     }
 }

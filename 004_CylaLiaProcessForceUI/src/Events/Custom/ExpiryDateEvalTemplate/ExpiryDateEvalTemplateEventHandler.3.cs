@@ -33,7 +33,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ExpiryDateEvalTemplate
     /// restores the form state afterwards.
     /// </summary>
     [EnableEvent("DORBEFEN_EvalTemplate")]
-    internal class ExpiryDateEvalTemplateDataEventHandler : ApplicationDataEvent
+    internal partial class ExpiryDateEvalTemplateDataEventHandler : ApplicationDataEvent
     {
         public ExpiryDateEvalTemplateDataEventHandler() : base()
         { }

@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.ExpiryDateEvalTemplate
 {
-    [UDOObject(ObjectTypes.BoExpiryDateEvalTemplate)]
+    [UDOObject(ObjectTypes.BoExpiryDateEvalTemplate, ObjectTypes.DORBEFEN_OEET)]
     public class ExpiryDateEvalTemplate : UDOBean, IExpiryDateEvalTemplate
     {
 

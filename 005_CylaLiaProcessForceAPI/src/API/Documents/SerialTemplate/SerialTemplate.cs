@@ -4,8 +4,8 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.SerialTemplate
 {
-    [UDOObject(ObjectTypes.SerialTemplate, ObjectTypes.DORBEFEN_UDO_SerialTmpl, ObjectTypes.tSerialTemplate)]
-    public class SerialTemplate : UDOBean, ISerialTemplate
+    [UDOObject(ObjectTypes.SerialTemplate, ObjectTypes.DORBEFEN_UDO_SerialTmpl, ObjectTypes.tSerialTemplate, ObjectTypes.otSerialTemplate)]
+    public partial class SerialTemplate : UDOBean, ISerialTemplate
     {
 
         public SerialTemplate(string token) : base(token)

@@ -3,7 +3,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.InspectorGroup
 {
-    [UDOObject(ObjectTypes.InspectorGroup, ObjectTypes.IpInspectionTableMD)]
+    [UDOObject(ObjectTypes.InspectorGroup, ObjectTypes.IpInspectionTableMD, ObjectTypes.QualityControl_InspectorGroup)]
     public class InspectorGroup : QualityControlUDOBean, IInspectorGroup
     {
         public InspectorGroup(string token) : base(token)
