@@ -900,5 +900,8 @@ namespace CylaLia.ProcessForce.API.Core
         otSerialTemplate,
         QualityControl_Inspector,
         QualityControl_InspectorGroup,
+        OT_SAMPLING_TABLE,
+        OT_INSPECTION_LEVEL,
+        OT_ACCEPTANCE_QUALITY_LIMIT,
     }
 }

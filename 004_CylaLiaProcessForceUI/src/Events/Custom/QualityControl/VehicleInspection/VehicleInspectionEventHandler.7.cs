@@ -8,11 +8,12 @@ using CylaLia.ProcessForce.UI.Events.Helpers;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using ChooseFromListEvent = SAPbouiCOM.ChooseFromListEvent;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
 {
     [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_VehInsp")]
-    class VehicleInspectionEventHandler : ApplicationItemEvent
+    partial class VehicleInspectionEventHandler : ApplicationItemEvent
     {
         public VehicleInspectionEventHandler()
         {

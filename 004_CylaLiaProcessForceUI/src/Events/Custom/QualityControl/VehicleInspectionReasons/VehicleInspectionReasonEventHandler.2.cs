@@ -33,7 +33,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                     (vehicleInspectionReason as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(currentForm);
                     // The default action is suppressed before the lookup runs, so it stays
                     // suppressed even if the lookup throws.
-                    SetBubbleEvent(bubbleEvent: false);
+                    SetBubbleEvent(false);
                     // Looks up the group table's Code by the reason's group code, because the
                     // master-data form is opened by Code.
                     string text = CylaLia.Core.DI.Database.QueryManager.ExecuteSimpleQuery<string>("", "@DORBEFEN_OCVR", "Code", "U_VGrpCode", vehicleInspectionReason.U_VGrpCode);
@@ -45,7 +45,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                 }
                 catch (Exception exception)
                 {
-                    ExceptionHandler.RegisterError(exception.Message, readMore: true, innerException: exception);
+                    ExceptionHandler.RegisterError(exception.Message, true, exception);
                 }
                 finally
                 {
@@ -104,7 +104,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             }
             catch (Exception exception)
             {
-                ExceptionHandler.RegisterError(exception.Message, readMore: true, innerException: exception);
+                ExceptionHandler.RegisterError(exception.Message, true, exception);
             }
             finally
             {

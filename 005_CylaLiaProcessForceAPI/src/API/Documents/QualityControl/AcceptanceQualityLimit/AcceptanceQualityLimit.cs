@@ -3,7 +3,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.AcceptanceQualityLimit
 {
-    [UDOObject(ObjectTypes.AcceptanceQualityLimit)]
+    [UDOObject(ObjectTypes.AcceptanceQualityLimit, ObjectTypes.OT_ACCEPTANCE_QUALITY_LIMIT)]
     public class AcceptanceQualityLimit : QualityControlUDOBean, IAcceptanceQualityLimit
     {
         public AcceptanceQualityLimit(string token) : base(token)

@@ -3,7 +3,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.InspectionLevel
 {
-    [UDOObject(ObjectTypes.InspectionLevel)]
+    [UDOObject(ObjectTypes.InspectionLevel, ObjectTypes.OT_INSPECTION_LEVEL)]
     public class InspectionLevel : QualityControlUDOBean, IInspectionLevel
     {
         public InspectionLevel(string token) : base(token)

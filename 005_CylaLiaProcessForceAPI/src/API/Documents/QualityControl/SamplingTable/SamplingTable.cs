@@ -3,7 +3,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.SamplingTable
 {
-    [UDOObject(ObjectTypes.SamplingTable, ObjectTypes.doSamplingTbl)]
+    [UDOObject(ObjectTypes.SamplingTable, ObjectTypes.doSamplingTbl, ObjectTypes.OT_SAMPLING_TABLE)]
     public class SamplingTable : QualityControlUDOBean, ISamplingTable
     {
         public SamplingTable(string token) : base(token)
