@@ -269,7 +269,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BatchTraceability.SelectionCrite
                         }
                         catch (Exception ex)
                         {
-                            ExceptionHandler.RegisterErrorAndDisplay(ex.Message, showException: true, exception: ex);
+                            ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                         }
                         finally
                         {
@@ -282,7 +282,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BatchTraceability.SelectionCrite
             }
             catch (Exception ex)
             {
-                ExceptionHandler.RegisterErrorAndDisplay(ex.Message, showException: true, exception: ex);
+                ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
             }
         }
     }
