@@ -14,3 +14,4 @@ namespace PostSharp.Patterns.Diagnostics.Custom { internal static class Namespac
 namespace PostSharp.Patterns.Diagnostics.RecordBuilders { internal static class NamespaceMarker { } }
 namespace PostSharp.Reflection { internal static class NamespaceMarker { } }
 namespace PostSharp.Serialization { internal static class NamespaceMarker { } }
+namespace PostSharp.Patterns.Formatters { internal static class NamespaceMarker { } }
