@@ -71,7 +71,8 @@ namespace SAPbouiCOM
             statusBar.SetText(Text, Seconds, IsError ? BoStatusBarMessageType.smt_Error : BoStatusBarMessageType.smt_Warning);
         }
 
-        public object CreateObject(BoCreatableObjectType Object)
+        // dynamic, as the client's interop types give a VARIANT to the add-on (it assigns the result without a cast).
+        public dynamic CreateObject(BoCreatableObjectType Object)
         {
             switch (Object)
             {

@@ -343,7 +343,8 @@ namespace SAPbouiCOM
         public ColumnTitle TitleObject { get; }
         public Cells Cells { get; }
         public ValidValues ValidValues { get; } = new ValidValues();
-        public object ExtendedObject { get; }
+        // dynamic, as the client's interop types give a VARIANT to the add-on (it assigns it without a cast).
+        public dynamic ExtendedObject { get; }
         public string Description { get; set; } = string.Empty;
         public bool Editable { get; set; } = true;
         public bool Visible { get; set; } = true;
