@@ -241,7 +241,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.QualityControlTest
             {
                 public partial class Properties
                 {
-                    public class Columns
+                    public partial class Columns
                     {
                         #region Columns definition
 
@@ -278,7 +278,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.QualityControlTest
             {
                 public partial class Properties
                 {
-                    internal class Columns
+                    internal partial class Columns
                     {
                         #region Columns definition
 
