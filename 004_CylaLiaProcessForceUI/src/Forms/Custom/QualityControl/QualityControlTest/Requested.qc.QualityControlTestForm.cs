@@ -7,6 +7,14 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.QualityControlTest
         // Set while the attachment file dialog is open (IsFileDialogDisplayed).
         private static bool isFileDialogDisplayed;
 
+        // The test's context handed to the NCMR transaction form that the test opens: set just
+        // before that form loads, read and cleared by it.
+        public static bool IsTriggeredFromQcTest { get; set; }
+        public static int QcTestDocumentEntry { get; set; }
+        public static string Series { get; set; }
+        public static string NcmrInspectorCode { get; set; }
+        public static string FormUid { get; set; }
+
         internal partial class Controls
         {
             public partial class TestResults
