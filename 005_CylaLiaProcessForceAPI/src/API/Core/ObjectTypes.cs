@@ -897,5 +897,12 @@ namespace CylaLia.ProcessForce.API.Core
         trades,
         uPMTemplateCheckpoint,
         ItemPreferredVendors,
+        DORBEFEN_OEET,
+        otSerialTemplate,
+        QualityControl_Inspector,
+        QualityControl_InspectorGroup,
+        OT_SAMPLING_TABLE,
+        OT_INSPECTION_LEVEL,
+        OT_ACCEPTANCE_QUALITY_LIMIT,
     }
 }
