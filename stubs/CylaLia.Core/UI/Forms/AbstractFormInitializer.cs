@@ -42,7 +42,9 @@ namespace CylaLia.Core.UI.Forms
         protected int originalXmlWidth;
 
         /// <summary>Sets up a form loaded from the XML.</summary>
-        public abstract void InitializeForm(Form form);
+        public virtual void InitializeForm(Form form)
+        {
+        }
 
         /// <summary>The items that move or grow with the form when it is resized (none by default).</summary>
         public virtual List<CylaLia.Core.UI.Resizing.Control> GetScalingData()

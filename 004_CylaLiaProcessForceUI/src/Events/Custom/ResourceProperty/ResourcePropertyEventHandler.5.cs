@@ -100,7 +100,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
                     // below.
                     if (!String.IsNullOrEmpty(wordCode))
                     {
-                        FormOpener.OpenMasterDataForm("DORBEFEN_34", ItemDetails.GetWordCode("", wordCode), API.Core.ObjectTypes.WorkCenter, false);
+                        FormOpener.OpenMasterDataForm("DORBEFEN_34", API.Tools.ItemUtils.ItemDetails.GetWordCode("", wordCode), API.Core.ObjectTypes.WorkCenter, false);
                     }
                     // Cancels the built-in link action so only the master data form opened above
                     // is shown.

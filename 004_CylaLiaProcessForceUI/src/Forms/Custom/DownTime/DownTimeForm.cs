@@ -23,7 +23,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.DownTime
     /// it needs one of the two licence types listed.
     /// </summary>
     [LoadForm("DORBEFEN_DownTime", @"UI\Forms\Custom\DownTime\DORBEFEN_DownTimeForm.xml", new string[] { "DORBEFEN_DownTime" }, RequiredLicenceType.Factory, RequiredLicenceType.Pro)]
-    public class DownTimeForm : AbstractFormInitializer
+    public partial class DownTimeForm : AbstractFormInitializer
     {
         
 

@@ -18,7 +18,7 @@ using SAPbouiCOM.Framework;
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using static CylaLia.ProcessForce.API.Core.Factory;
+using CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.Resource
 {

@@ -17,7 +17,7 @@ using CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.PMSchedulesReport
 {
-    [SAP_Attributes.LoadForm(@"UI/Forms/Custom/PlantMaintenance/PMSchedulesReport/PMSchedulesReportForm.xml", new string[] { @"DORBEFEN_PMSchedReport" }, RequiredLicenceType.PlantMaintenance, RequiredLicenceType.Standard)]
+    [SAP_Attributes.LoadForm(@"UI/Forms/Custom/PlantMaintenance/PMSchedulesReport/PMSchedulesReportForm.xml", new string[] { @"DORBEFEN_PMSchedReport" }, SAP_Attributes.RequiredLicenceType.PlantMaintenance, SAP_Attributes.RequiredLicenceType.Standard)]
     internal class PMSchedulesReportForm : CylaLia.Core.UI.Forms.AbstractFormInitializer
     {
         // Set by another screen just before opening this form; read and reset once in

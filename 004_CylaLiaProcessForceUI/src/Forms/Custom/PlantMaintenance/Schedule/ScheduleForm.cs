@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.Schedule
     /// file and bound to the "DORBEFEN_OPMS" object; it requires both the PlantMaintenance and
     /// Standard licence types.
     /// </summary>
-    [CylaLia.Core.UI.Attributes.LoadForm("DORBEFEN_PMSchedule", "UI/Forms/Custom/PlantMaintenance/Schedule/ScheduleForm.xml", new[] { "DORBEFEN_OPMS" }, RequiredLicenceType.PlantMaintenance, RequiredLicenceType.Standard)]
+    [CylaLia.Core.UI.Attributes.LoadForm("DORBEFEN_PMSchedule", "UI/Forms/Custom/PlantMaintenance/Schedule/ScheduleForm.xml", new[] { "DORBEFEN_OPMS" }, CylaLia.Core.UI.Attributes.RequiredLicenceType.PlantMaintenance, CylaLia.Core.UI.Attributes.RequiredLicenceType.Standard)]
     class ScheduleForm : CylaLia.Core.UI.Forms.AbstractFormInitializer
     {
         public ScheduleForm(SAPbouiCOM.Application application)
