@@ -50,6 +50,32 @@ namespace CylaLia.ProcessForce.API.Queries
                     miCode);
                 return rs;
             }
+
+            /// <summary>
+            /// The maintenance orders of the maintainable item, with what their PM schedule gave
+            /// them: when a schedule code is given only that schedule's orders, and when a schedule
+            /// line id is given (not 0) only that line's. Each row has the order's fields, the
+            /// DocNum of its source order (SourceMODocNum, 0 without one), the schedule line's code
+            /// and the last order the line produced (U_LastMODocEntry); by DocEntry.
+            /// </summary>
+            public static CTRecordset GetMaintenanceOrdersForReport(string token, string miCode, string pmScheduleCode, int pmScheduleLineId)
+            {
+                var rs = new CTRecordset(token);
+                rs.DoQuery(
+                    "SELECT T0.\"DocEntry\", T0.\"DocNum\", T0.\"U_TemplateMO\", T0.\"U_MICode\", T0.\"U_MIName\", T0.\"U_MIClassCode\", " +
+                    "T0.\"U_MICategoryCode\", T0.\"U_SourceMO\", COALESCE(T2.\"DocNum\", 0) AS \"SourceMODocNum\", T0.\"U_MIExclude\", " +
+                    "T0.\"U_MOType\", T0.\"U_MOStatus\", T0.\"U_MOPriority\", T0.\"U_MOClassCode\", T0.\"U_MOCategoryCode\", " +
+                    "T0.\"U_PMSchedule\", T0.\"U_PmSchType\", T1.\"U_LineCode\", COALESCE(T1.\"U_LastMODocEntry\", 0) AS \"U_LastMODocEntry\", " +
+                    "T0.\"U_PmSchTriggerDate\", T0.\"U_PmSchTriggerTime\", T0.\"U_PmSchEMType\", T0.\"U_PmSchMeterUnit\", " +
+                    "T0.\"U_PmSchTimeBased\", T0.\"U_PmSchMeterBased\", T0.\"U_PmSchTriggeredBy\" " +
+                    "FROM \"@DORBEFEN_OMTR\" T0 " +
+                    "LEFT JOIN \"@DORBEFEN_PMS1\" T1 ON T1.\"Code\" = T0.\"U_PMSchedule\" AND T1.\"LineId\" = T0.\"U_PmSchLineId\" " +
+                    "LEFT JOIN \"@DORBEFEN_OMTR\" T2 ON CAST(T2.\"DocEntry\" AS VARCHAR(100)) = T0.\"U_SourceMO\" " +
+                    "WHERE T0.\"U_MICode\" = @p0 AND (@p1 = '' OR T0.\"U_PMSchedule\" = @p1) AND (@p2 = 0 OR T0.\"U_PmSchLineId\" = @p2) " +
+                    "ORDER BY T0.\"DocEntry\"",
+                    miCode, pmScheduleCode ?? string.Empty, pmScheduleLineId);
+                return rs;
+            }
         }
     }
 }

@@ -27,7 +27,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintainableItem
     /// The form loads only under the plant-maintenance licence.
     /// </summary>
     [LoadForm("DORBEFEN_MainItem", "UI/Forms/Custom/PlantMaintenance/MaintainableItem/MaintainableItemForm.xml", new string[] { "DORBEFEN_MainItem" }, RequiredLicenceType.PlantMaintenance, RequiredLicenceType.PlantMaintenance)]
-    class MaintainableItemForm : AbstractFormInitializer
+    partial class MaintainableItemForm : AbstractFormInitializer
     {
         
         public MaintainableItemForm(SAPbouiCOM.Application application)
