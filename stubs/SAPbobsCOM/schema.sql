@@ -337,3 +337,8 @@ BEGIN
 END $$;
 -- The company setting that keeps an item's cost per warehouse (Y) or for the company (N).
 ALTER TABLE "OADM" ADD COLUMN IF NOT EXISTS "PriceSys" char(1) DEFAULT 'N';
+-- An activity's contact person, duration (and its unit), recurrence pattern.
+ALTER TABLE "OCLG" ADD COLUMN IF NOT EXISTS "CntctCode" integer;
+ALTER TABLE "OCLG" ADD COLUMN IF NOT EXISTS "Duration" numeric(19,6);
+ALTER TABLE "OCLG" ADD COLUMN IF NOT EXISTS "DurType" char(1) DEFAULT 'M';
+ALTER TABLE "OCLG" ADD COLUMN IF NOT EXISTS "RecurPat" char(1) DEFAULT 'N';

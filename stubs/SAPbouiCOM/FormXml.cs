@@ -13,6 +13,7 @@
 //         ValidValues/action[@type]/ValidValue[@value @description]
 //         columns/action[@type]/column[@uid @type @title @editable @visible @width @val_on @val_off
 //           @ChooseFromListUID @ChooseFromListAlias] with databind, ValidValues, ExtendedObject[@linkedObject]
+//       (a grid: specific[@DataTable]/columns/action/column[@uid @type (BoGridColumnType) @editable] for its data table's columns)
 //     DataBrowser[@BrowseBy], Settings[@Enabled @MatrixUID]
 //   Application/Menus/action[@type add|update|remove]/Menu[@UniqueID @FatherUID @String @Type @Position @Enabled @Checked @Image]
 // Element and attribute names are matched without regard to case.
@@ -271,8 +272,27 @@ namespace SAPbouiCOM
                     var dtu = Attr(s, "DataTable") ?? Children(s, "DataTable").Select(d => Attr(d, "Uid")).FirstOrDefault();
                     if (!string.IsNullOrEmpty(dtu))
                         grid.DataTable = item.Form.DataSources.DataTables.Find(dtu) ?? item.Form.DataSources.DataTables.Add(dtu);
+                    GridColumnTypes(grid, s);
                     break;
             }
+        }
+
+        /// <summary>A grid's columns (those of its data table) given a type (BoGridColumnType) or editable flag.</summary>
+        private static void GridColumnTypes(Grid grid, XElement s)
+        {
+            foreach (var cols in Children(s, "columns"))
+                foreach (var action in Children(cols, "action"))
+                    foreach (var c in Children(action, "column"))
+                    {
+                        var col = grid.Columns.All.FirstOrDefault(g => g.UniqueID == Attr(c, "uid"));
+                        if (col == null) continue;
+                        if (Int(c, "type") is int t && (BoGridColumnType)t != col.Type)
+                        {
+                            col.Type = (BoGridColumnType)t;
+                            col = grid.Columns.Item(col.UniqueID);
+                        }
+                        if (Bool(c, "editable") is bool e) col.Editable = e;
+                    }
         }
 
         private static void Columns(Matrix matrix, XElement s)

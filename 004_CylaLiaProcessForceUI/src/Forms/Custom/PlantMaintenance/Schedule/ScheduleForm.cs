@@ -19,14 +19,14 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.Schedule
     /// Standard licence types.
     /// </summary>
     [CylaLia.Core.UI.Attributes.LoadForm("DORBEFEN_PMSchedule", "UI/Forms/Custom/PlantMaintenance/Schedule/ScheduleForm.xml", new[] { "DORBEFEN_OPMS" }, CylaLia.Core.UI.Attributes.RequiredLicenceType.PlantMaintenance, CylaLia.Core.UI.Attributes.RequiredLicenceType.Standard)]
-    class ScheduleForm : CylaLia.Core.UI.Forms.AbstractFormInitializer
+    partial class ScheduleForm : CylaLia.Core.UI.Forms.AbstractFormInitializer
     {
         public ScheduleForm(SAPbouiCOM.Application application)
             : base(application)
         {
             // This form never shows the file dialog, so the flag is cleared as soon as the
             // initializer is built.
-            this.IsFileDialogDisplayed = false;
+            IsFileDialogDisplayed = false;
         }
         // Sets up a newly opened schedule form. Every step runs inside one freeze, so the user
         // sees the screen only once it is complete.
