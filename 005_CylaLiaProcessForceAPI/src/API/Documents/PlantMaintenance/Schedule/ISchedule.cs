@@ -53,7 +53,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
     }
 
     /// <summary>ServicedMIs lines (table DORBEFEN_PMS1); as a collection, the current line.</summary>
-    public interface IScheduleServicedMIs : IUDOChildBean, IEnumerable<IScheduleServicedMIs>
+    public partial interface IScheduleServicedMIs : IUDOChildBean, IEnumerable<IScheduleServicedMIs>
     {
         string U_LineCode { get; set; }
         string U_PMType { get; set; }

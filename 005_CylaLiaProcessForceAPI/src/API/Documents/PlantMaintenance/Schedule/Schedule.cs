@@ -133,7 +133,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
         }
     }
 
-    public class ScheduleServicedMIs : ChildBeans<IScheduleServicedMIs>, IScheduleServicedMIs
+    public partial class ScheduleServicedMIs : ChildBeans<IScheduleServicedMIs>, IScheduleServicedMIs
     {
         public ScheduleServicedMIs(UDOBean masterBean) : base(masterBean)
         {
