@@ -10,12 +10,12 @@ using Factory = CylaLia.ProcessForce.API.Core.Factory;
 namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
 {
     [EnableEvent("DORBEFEN_DownTime")]
-    public class DownTimeEventHandler : ApplicationItemEvent
+    public partial class DownTimeEventHandler : ApplicationItemEvent
     {
         public DownTimeEventHandler()
         {
             InitializeFormResizeInfo();
-            formRestoreAdjHelper = new Tools.FormRestoreAdjustHelper();
+            formRestoreAdjHelper = new FormRestoreAdjustHelper();
         }
         public void InitializeFormResizeInfo()
         {

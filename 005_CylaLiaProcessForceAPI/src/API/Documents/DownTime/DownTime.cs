@@ -4,12 +4,14 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.DownTime
 {
-    [UDOObject(ObjectTypes.DownTime)]
-    public class DownTime : UDOBean, IDownTime
+    [UDOObject(ObjectTypes.DownTime, ObjectTypes.Document_DownTime)]
+    public partial class DownTime : CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlUDOBean, IDownTime
     {
+        private readonly DownTimeLines reasons;
 
         public DownTime(string token) : base(token)
         {
+            reasons = RegisterChild(new DownTimeLines(this), "Reasons");
         }
 
         public override string UDOCode

@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.DownTime
 {
     /// <summary>Down time (UDO DORBEFEN_DownTime, header DORBEFEN_ODTM).</summary>
-    public interface IDownTime : IUDOBean, UIUDOBean
+    public partial interface IDownTime : IUDOBean, UIUDOBean
     {
         int DocEntry { get; set; }
         int DocNum { get; set; }
