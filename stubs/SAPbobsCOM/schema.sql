@@ -339,3 +339,8 @@ END $$;
 ALTER TABLE "OADM" ADD COLUMN IF NOT EXISTS "PriceSys" char(1) DEFAULT 'N';
 -- The client's saved grid filters: one row a rule (user, form, grid, 1-based grid column, rule number, values).
 CREATE TABLE IF NOT EXISTS "GFL1" ("UserCode" integer, "FormID" varchar(50), "GridID" varchar(50), "GridColumn" integer, "FilterRule" integer, "Value" varchar(254), "ValueTo" varchar(254));
+-- An activity's contact person, duration (and its unit), recurrence pattern.
+ALTER TABLE "OCLG" ADD COLUMN IF NOT EXISTS "CntctCode" integer;
+ALTER TABLE "OCLG" ADD COLUMN IF NOT EXISTS "Duration" numeric(19,6);
+ALTER TABLE "OCLG" ADD COLUMN IF NOT EXISTS "DurType" char(1) DEFAULT 'M';
+ALTER TABLE "OCLG" ADD COLUMN IF NOT EXISTS "RecurPat" char(1) DEFAULT 'N';
