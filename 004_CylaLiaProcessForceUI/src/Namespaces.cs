@@ -665,3 +665,7 @@ namespace CylaLia.ProcessForce.common { internal static class NamespaceMarker { 
 // it); a file of this part imports a namespace of the same name. Declared here, in this part's source,
 // the namespace is the one this part sees (the compiler prefers source over the imported class).
 namespace CylaLia.Core.Diagnostics.DebugSession { internal static class NamespaceMarker { } }
+// Imported by the matrix configuration selector's handler and the routing helper; declared in this part
+// (no file of it lies under CylaLia.Core.UI, so the framework's own `System` lookups are not hidden).
+namespace CylaLia.Core.UI.System { internal static class NamespaceMarker { } }
+namespace CylaLiaProcessForce.UI.Activities { internal static class NamespaceMarker { } }

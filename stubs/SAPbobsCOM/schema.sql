@@ -337,3 +337,5 @@ BEGIN
 END $$;
 -- The company setting that keeps an item's cost per warehouse (Y) or for the company (N).
 ALTER TABLE "OADM" ADD COLUMN IF NOT EXISTS "PriceSys" char(1) DEFAULT 'N';
+-- The items' properties (the client's 64 item property names), read by the item properties selector.
+CREATE TABLE IF NOT EXISTS "OITG" ("ItmsTypCod" integer PRIMARY KEY, "ItmsGrpNam" varchar(20));

@@ -33,7 +33,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom
                 case "bomCode":
                     // Looks up the routing for this bill code and revision; when none is found,
                     // nothing opens.
-                    var tech = SAP.Technology.GetBomCode("", bomCode, bomRev);
+                    var tech = global::CylaLia.ProcessForce.API.Tools.ItemUtils.Technology.GetBomCode("", bomCode, bomRev);
                     if (!string.IsNullOrEmpty(tech))
                         API.UI.FormOpener.OpenMasterDataForm("DORBEFEN_2", tech, API.Core.ObjectTypes.ppBillOfOperations);
                     break;
@@ -41,7 +41,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom
                 case "bomRev":
                     // Only the bill code is passed, so the revision in this row does not affect
                     // which detail record opens.
-                    string masterDataCode = SAP.ItemDetails.GetItemDetailCode("", bomCode);
+                    string masterDataCode = global::CylaLia.ProcessForce.API.Tools.ItemUtils.ItemDetails.GetItemDetailCode("", bomCode);
                     if (!string.IsNullOrEmpty(masterDataCode))
                         API.UI.FormOpener.OpenMasterDataForm("DORBEFEN_1", masterDataCode, API.Core.ObjectTypes.ppItemDetail, false);
                     break;

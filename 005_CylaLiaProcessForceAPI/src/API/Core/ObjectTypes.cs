@@ -896,5 +896,7 @@ namespace CylaLia.ProcessForce.API.Core
         tasks,
         trades,
         uPMTemplateCheckpoint,
+        DORBEFEN_TItemClassificationGroup,
+        PF_ItemPhraseGroup,
     }
 }

@@ -44,7 +44,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.IngredientClassificationType
             catch (System.Exception ex)
             {
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", new[] { ex.Message });
-                ExceptionHandler.RegisterError(ex.Message, showMessage: true, ex: ex);
+                ExceptionHandler.RegisterError(ex.Message, show: true, exception: ex);
                 SetBubbleEvent(false);
             }
             finally
@@ -61,7 +61,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.IngredientClassificationType
         /// Shared between UpdateBefore and UpdateAfter, so UpdateAfter relies on UpdateBefore
         /// having run first for the same update.
         /// </summary>
-        SAP.Form tempForm;
+        SAPbouiCOM.Form tempForm;
         IIngredientClassificationType tempUdo;
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
@@ -86,7 +86,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.IngredientClassificationType
             catch (System.Exception ex)
             {
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", new[] { ex.Message });
-                ExceptionHandler.RegisterError(ex.Message, showMessage: true, ex: ex);
+                ExceptionHandler.RegisterError(ex.Message, show: true, exception: ex);
                 SetBubbleEvent(false);
             }
 
@@ -100,7 +100,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.IngredientClassificationType
         {
             try
             {
-                tempForm.DataSources.UserDataSources.Add("Load", SAP.BoDataType.dt_SHORT_NUMBER, 1);
+                tempForm.DataSources.UserDataSources.Add("Load", SAPbouiCOM.BoDataType.dt_SHORT_NUMBER, 1);
             }
             catch (System.Exception) { }
             // The form is unfrozen whether or not the write-back succeeds, so a failure here does
@@ -114,7 +114,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.IngredientClassificationType
             {
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", new[] { ex.Message });
-                ExceptionHandler.RegisterError(ex.Message, true, ex: ex);
+                ExceptionHandler.RegisterError(ex.Message, true, exception: ex);
             }
             try
             {
@@ -146,7 +146,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.IngredientClassificationType
             catch (System.Exception ex)
             {
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_DeleteError", new[] { ex.Message });
-                ExceptionHandler.RegisterError(ex.Message, showMessage: true, ex: ex);
+                ExceptionHandler.RegisterError(ex.Message, show: true, exception: ex);
                 SetBubbleEvent(false);
             }
             finally
@@ -179,15 +179,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.IngredientClassificationType
                 (udo as global::CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(oForm);
                 // The form is returned to OK mode after the refresh, except in view mode, which is
                 // kept.
-                if (oForm.Mode != SAP.BoFormMode.fm_VIEW_MODE)
+                if (oForm.Mode != SAPbouiCOM.BoFormMode.fm_VIEW_MODE)
                 {
-                    oForm.Mode = SAP.BoFormMode.fm_OK_MODE;
+                    oForm.Mode = SAPbouiCOM.BoFormMode.fm_OK_MODE;
                 }
             }
             catch (System.Exception ex)
             {
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_LoadError", new[] { ex.Message });
-                ExceptionHandler.RegisterError(ex.Message, showMessage: true, ex: ex);
+                ExceptionHandler.RegisterError(ex.Message, show: true, exception: ex);
             }
             finally
             {

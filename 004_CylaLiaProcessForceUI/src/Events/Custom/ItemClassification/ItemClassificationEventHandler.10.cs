@@ -93,7 +93,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemClassification
 
         private string GetGroupCode(string grpCode)
         {
-            return ItemDetails.GetItemClassificationGroupTableCode("", grpCode);
+            return global::CylaLia.ProcessForce.API.Tools.ItemUtils.ItemDetails.GetItemClassificationGroupTableCode("", grpCode);
         }
 
         /// <summary>

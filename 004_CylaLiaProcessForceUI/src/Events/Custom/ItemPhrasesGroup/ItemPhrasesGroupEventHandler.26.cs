@@ -8,7 +8,7 @@ using PostSharp.Patterns.Diagnostics;
 using SAPbouiCOM;
 using System;
 using System.Collections.Generic;
-using EventAttribute = CylaLia.Core.UI.Attributes.EnableEvent;
+using EventAttribute = CylaLia.Core.UI.Attributes.EnableEventAttribute;
 using TAIL = CylaLia.Core.Tracing;
 using UDO = CylaLia.ProcessForce.API.Core;
 

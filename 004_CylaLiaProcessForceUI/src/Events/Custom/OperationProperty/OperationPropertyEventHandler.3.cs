@@ -75,7 +75,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
                             {
                                 // The word code is resolved to its work instruction key before the
                                 // master data form opens.
-                                FormOpener.OpenMasterDataForm("DORBEFEN_34", ItemDetails.GetWordCode(string.Empty, opr2WordCode),
+                                FormOpener.OpenMasterDataForm("DORBEFEN_34", global::CylaLia.ProcessForce.API.Tools.ItemUtils.ItemDetails.GetWordCode(string.Empty, opr2WordCode),
                                    ObjectTypes.PF_WorkInstructions_UDO, false);
                             }
                             // Cancelling the event stops the default link action, even when the

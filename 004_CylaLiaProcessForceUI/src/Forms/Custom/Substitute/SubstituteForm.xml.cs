@@ -14,7 +14,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Substitute
     [CylaLia.Core.UI.Attributes.LoadForm("UI/Forms/Custom/Substitute/SubstituteForm.xml", new string[1]
     {
       "DORBEFEN_Substitute"
-    }, RequiredLicenceType.ProcessForce)]
+    }, CylaLia.Core.UI.Attributes.RequiredLicenceType.ProcessForce)]
     public class SubstituteForm : CylaLia.Core.UI.Forms.AbstractFormInitializer
     {
         public SubstituteForm(Application application)

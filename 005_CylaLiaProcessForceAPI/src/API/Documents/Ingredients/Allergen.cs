@@ -3,7 +3,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.Ingredients
 {
     /// <summary>Allergen (UDO DORBEFEN_Allergen, header DORBEFEN_OALG; fields as the database part declares them).</summary>
-    public interface IAllergen : IUDOBean, UIUDOBean
+    public partial interface IAllergen : IUDOBean, UIUDOBean
     {
         string Code { get; set; }
         string Name { get; set; }
@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.API.Documents.Ingredients
     }
 
     [UDOObject(ObjectTypes.DORBEFEN_Allergen, ObjectTypes.Allergen, ObjectTypes.otAllergen)]
-    public class Allergen : UDOBean, IAllergen
+    public partial class Allergen : UDOBean, IAllergen
     {
         public Allergen(string token) : base(token)
         {

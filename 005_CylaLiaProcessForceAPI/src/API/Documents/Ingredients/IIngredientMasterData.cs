@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.Ingredients
 {
     /// <summary>Ingredient master data (UDO and table DORBEFEN_OIMD).</summary>
-    public interface IIngredientMasterData : IUDOBean, UIUDOBean
+    public partial interface IIngredientMasterData : IUDOBean, UIUDOBean
     {
         string Code { get; set; }
         string Name { get; set; }

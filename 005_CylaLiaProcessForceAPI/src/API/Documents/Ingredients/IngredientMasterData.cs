@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.Ingredients
 {
     [UDOObject(ObjectTypes.IngredientMasterData, ObjectTypes.ocIngredientMasterData, ObjectTypes.otIngredientMasterData, ObjectTypes.DORBEFEN_IDTIMD)]
-    public class IngredientMasterData : UDOBean, IIngredientMasterData
+    public partial class IngredientMasterData : UDOBean, IIngredientMasterData
     {
         private readonly IngredientMasterDataAllergens allergens;
         private readonly IngredientMasterDataClassifications classifications;

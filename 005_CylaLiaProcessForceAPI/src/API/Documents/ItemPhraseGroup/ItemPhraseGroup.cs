@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.API.Documents.ItemPhraseGroup
         string U_GrpDescription { get; set; }
     }
 
-    [UDOObject(ObjectTypes.ItemPhraseGroup)]
+    [UDOObject(ObjectTypes.ItemPhraseGroup, ObjectTypes.PF_ItemPhraseGroup)]
     public class ItemPhraseGroup : UDOBean, IItemPhraseGroup
     {
         public ItemPhraseGroup(string token) : base(token)

@@ -9,5 +9,12 @@ namespace CylaLia.ProcessForce.API.Documents.OperationProperty
     {
         string Code { get; set; }
         string Name { get; set; }
+        IOperationPropertyWords Words { get; }
+    }
+
+    /// <summary>Words an operation property may take (table DORBEFEN_PRO1); as a collection, the current line.</summary>
+    public interface IOperationPropertyWords : IUDOChildBean, IEnumerable<IOperationPropertyWords>
+    {
+        string U_WordCode { get; set; }
     }
 }
