@@ -339,3 +339,4 @@ END $$;
 ALTER TABLE "OADM" ADD COLUMN IF NOT EXISTS "PriceSys" char(1) DEFAULT 'N';
 -- The items' properties (the client's 64 item property names), read by the item properties selector.
 CREATE TABLE IF NOT EXISTS "OITG" ("ItmsTypCod" integer PRIMARY KEY, "ItmsGrpNam" varchar(20));
+INSERT INTO "OITG" ("ItmsTypCod", "ItmsGrpNam") SELECT g, 'Items Property ' || g FROM generate_series(1, 64) g ON CONFLICT DO NOTHING;

@@ -61,7 +61,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                         this.SetBubbleEvent(true);
                     return;
                 }
-                catch (ResourceTimesNotValidException ex)
+                catch (API.Documents.Resource.ResourceTimesNotValidException ex)
                 {
                     SetBubbleEvent(false, ex.Message);
                     return;
@@ -168,7 +168,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
 					return;
 
                 }
-                catch (ResourceTimesNotValidException ex)
+                catch (API.Documents.Resource.ResourceTimesNotValidException ex)
                 {
                     SetBubbleEvent(false, ex.Message);
                     return;

@@ -101,11 +101,13 @@ namespace CylaLia.ProcessForce.API.Documents.Ingredients
         public string U_BPCode { get { return Get<string>(); } set { Set(value); } }
         public string U_CertNum { get { return Get<string>(); } set { Set(value); } }
         public DateTime U_CertDate { get { return Get<DateTime>(); } set { Set(value); } }
-        public string U_Status { get { return Get<string>(); } set { Set(value); } }
+        public IngredientClasificationStatus U_Status { get { return Get<IngredientClasificationStatus>(); } set { Set(value); } }
         public DateTime U_StatDate { get { return Get<DateTime>(); } set { Set(value); } }
         public string U_Attachment { get { return Get<string>(); } set { Set(value); } }
         public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
         public string U_ClassCode { get { return Get<string>(); } set { Set(value); } }
+        int IIngredientMasterDataCertificates.U_LineNum { get { return Get<int>("LineId"); } }
+        public string BusinessPartnerName { get { return CylaLia.Core.DI.Tools.MasterDataHelper.GetMasterDataSingleValue(MasterBean.Token, "OCRD", "CardName", "CardCode", U_BPCode); } }
     }
 
     public class IngredientMasterDataSpecifications : ChildBeans<IIngredientMasterDataSpecifications>, IIngredientMasterDataSpecifications

@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.Routing
 {
     [UDOObject(ObjectTypes.Routing, ObjectTypes.DORBEFEN_Routing, ObjectTypes.OperationRouting, ObjectTypes.RoutingHeader, ObjectTypes.DORBEFEN_ORTG)]
-    public class Routing : UDOBean, IRouting
+    public partial class Routing : UDOBean, IRouting
     {
         private readonly RoutingOperations operations;
         private readonly RoutingOperationProperties operationProperties;

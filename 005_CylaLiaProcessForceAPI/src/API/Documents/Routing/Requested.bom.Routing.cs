@@ -1,0 +1,17 @@
+using SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.API.Documents.Routing
+{
+    public partial class Routing
+    {
+        /// <summary>
+        /// Writes the routing to the form, as LoadToForm, leaving the form's combo boxes (their valid
+        /// values) as they are; this bean's LoadToForm writes only the data sources and touches no combo
+        /// box, so the two do the same.
+        /// </summary>
+        public void LoadToFormVithoutComboboxes(Form form)
+        {
+            LoadToForm(form);
+        }
+    }
+}
