@@ -57,11 +57,13 @@ namespace CylaLia.ProcessForce.API.Documents.Ingredients
         string U_BPCode { get; set; }
         string U_CertNum { get; set; }
         DateTime U_CertDate { get; set; }
-        string U_Status { get; set; }
+        IngredientClasificationStatus U_Status { get; set; }
         DateTime U_StatDate { get; set; }
         string U_Attachment { get; set; }
         string U_Remarks { get; set; }
         string U_ClassCode { get; set; }
+        /// <summary>The line's number in the document (its LineId).</summary>
+        int U_LineNum { get; }
     }
 
     /// <summary>Specifications lines (table DORBEFEN_IID6); as a collection, the current line.</summary>

@@ -148,11 +148,12 @@ namespace CylaLia.ProcessForce.API.Documents.Ingredients
         public string U_BPCode { get { return Get<string>(); } set { Set(value); } }
         public string U_CertNum { get { return Get<string>(); } set { Set(value); } }
         public DateTime U_CertDate { get { return Get<DateTime>(); } set { Set(value); } }
-        public string U_Status { get { return Get<string>(); } set { Set(value); } }
+        public IngredientClasificationStatus U_Status { get { return Get<IngredientClasificationStatus>(); } set { Set(value); } }
         public DateTime U_StatDate { get { return Get<DateTime>(); } set { Set(value); } }
         public string U_Attachment { get { return Get<string>(); } set { Set(value); } }
         public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
         public string U_ClassCode { get { return Get<string>(); } set { Set(value); } }
+        int IItemIngredientDataCertificates.U_LineNum { get { return Get<int>("LineId"); } }
     }
 
     public class ItemIngredientDataSpecifications : ChildBeans<IItemIngredientDataSpecifications>, IItemIngredientDataSpecifications
