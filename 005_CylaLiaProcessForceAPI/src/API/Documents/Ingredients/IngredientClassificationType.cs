@@ -20,9 +20,10 @@ namespace CylaLia.ProcessForce.API.Documents.Ingredients
         {
         }
 
+        // The object code the database part gives the table (the one ChangeRemarksFieldsIntoMemo names).
         public override string UDOCode
         {
-            get { return "DORBEFEN_OICT"; }
+            get { return "DORBEFEN_IgdClassType"; }
         }
 
         public override string TableName
