@@ -904,5 +904,7 @@ namespace CylaLia.ProcessForce.API.Core
         OT_SAMPLING_TABLE,
         OT_INSPECTION_LEVEL,
         OT_ACCEPTANCE_QUALITY_LIMIT,
+        DORBEFEN_TItemClassificationGroup,
+        PF_ItemPhraseGroup,
     }
 }
