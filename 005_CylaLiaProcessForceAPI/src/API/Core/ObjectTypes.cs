@@ -896,5 +896,11 @@ namespace CylaLia.ProcessForce.API.Core
         tasks,
         trades,
         uPMTemplateCheckpoint,
+        MaterialRequirement,
+        ItemCode,
+        ceQualityControl,
+        ceBillOfMaterials,
+        otDocumentPickReceipt,
+        uotVehicleInspection,
     }
 }

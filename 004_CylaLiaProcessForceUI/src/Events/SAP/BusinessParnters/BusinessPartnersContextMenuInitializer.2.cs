@@ -44,7 +44,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BusinessParnters
                     createParams.UniqueID = SSCcmUID;
                     createParams.Enabled = true;
                     // Count + 1 places the entry after every existing item in menu 1280.
-                    createParams.position = editMenu.SubMenus.Count + 1;
+                    createParams.Position = editMenu.SubMenus.Count + 1;
                     editMenu.SubMenus.AddEx(createParams);
                 }
             }

@@ -11,6 +11,7 @@ using CylaLia.ProcessForce.API.Resources.PickAndPack;
 using CylaLia.ProcessForce.Tools.FormUpdater.Engine;
 using SAPbobsCOM;
 using SAPbouiCOM;
+using ChooseFromList = SAPbouiCOM.ChooseFromList;
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.Identifier;
 using CylaLia.Core.UI;

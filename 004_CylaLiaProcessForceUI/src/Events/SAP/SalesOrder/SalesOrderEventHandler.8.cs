@@ -23,6 +23,7 @@ using CylaLia.ProcessForce.UI.Forms.SAP.SalesOrder;
 using SAPbobsCOM;
 
 using SAPbouiCOM;
+using ChooseFromList = SAPbouiCOM.ChooseFromList;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
 {

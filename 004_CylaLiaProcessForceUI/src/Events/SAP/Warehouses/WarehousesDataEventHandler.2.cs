@@ -12,7 +12,7 @@ using System;
 namespace CylaLia.ProcessForce.UI.Events.SAP.Warehouses
 {
     [EnableEvent("62")]
-    public class WarehousesDataEventHandler : ApplicationDataEvent
+    public partial class WarehousesDataEventHandler : ApplicationDataEvent
     {
         public override void OnFormDataAddAfter(ref PBusinessObjectInfo businessObjectInfo)
         {

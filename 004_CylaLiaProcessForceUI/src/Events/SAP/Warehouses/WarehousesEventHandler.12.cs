@@ -44,7 +44,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.Warehouses
                             SapMenuInitializer.SetProductionMenu();
                             SapMenuInitializer.SetResourcesMenu();
                             SapMenuInitializer.SetMrpMenu();
-                            API.Tools.AppEngine.AppEngineManager.SetAEMenu();
+                            API.Tools.AppEngine.AppEngineManagerUI.SetAEMenu();
                         }
                         catch { }
                         finally
