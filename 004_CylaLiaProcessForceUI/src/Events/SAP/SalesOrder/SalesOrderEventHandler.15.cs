@@ -54,7 +54,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                     // A result of -1 means no sales order was resolved from this document entry
                     // and object type; the grid is then emptied rather than left with another
                     // order's rows.
-                    var salesOrderDocEntry = this.GetSalesOrderDocEntry(docEntry, docObjectCode);
+                    var salesOrderDocEntry = GetSalesOrderDocEntry(docEntry, docObjectCode);
 
                     // Reading the matrix Specific is kept only for its side effect on the UI
                     // object; the value is discarded.
@@ -62,7 +62,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
 
                     if (salesOrderDocEntry != -1)
                     {
-                        var assigendManufacturingOrders = this.GetAssignedManufacturingOrders((int)salesOrderDocEntry);
+                        var assigendManufacturingOrders = GetAssignedManufacturingOrders((int)salesOrderDocEntry);
                         if (assigendManufacturingOrders.Count > 0)
                         {
                             //Get the target datatable
