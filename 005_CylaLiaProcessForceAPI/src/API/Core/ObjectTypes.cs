@@ -898,9 +898,5 @@ namespace CylaLia.ProcessForce.API.Core
         uPMTemplateCheckpoint,
         MaterialRequirement,
         ItemCode,
-        ceQualityControl,
-        ceBillOfMaterials,
-        otDocumentPickReceipt,
-        uotVehicleInspection,
     }
 }
