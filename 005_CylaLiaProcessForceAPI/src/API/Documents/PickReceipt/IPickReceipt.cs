@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.API.Documents.PickReceipt
     }
 
     /// <summary>RequiredItems lines (table DORBEFEN_PRE1); as a collection, the current line.</summary>
-    public interface IPickReceiptRequiredItems : IUDOChildBean, IEnumerable<IPickReceiptRequiredItems>
+    public partial interface IPickReceiptRequiredItems : IUDOChildBean, IEnumerable<IPickReceiptRequiredItems>
     {
         /// <summary>The line's number in the document (its LineId), which picked lines name in U_ReqItmLn.</summary>
         int U_LineNum { get; }

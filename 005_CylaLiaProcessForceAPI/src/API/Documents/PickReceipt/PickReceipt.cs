@@ -63,7 +63,7 @@ namespace CylaLia.ProcessForce.API.Documents.PickReceipt
         }
     }
 
-    public class PickReceiptRequiredItems : ChildBeans<IPickReceiptRequiredItems>, IPickReceiptRequiredItems
+    public partial class PickReceiptRequiredItems : ChildBeans<IPickReceiptRequiredItems>, IPickReceiptRequiredItems
     {
         // Not a column of its own: the line number is the line's LineId (kept out of the field list).
         int IPickReceiptRequiredItems.U_LineNum { get { return Get<int>("LineId"); } }

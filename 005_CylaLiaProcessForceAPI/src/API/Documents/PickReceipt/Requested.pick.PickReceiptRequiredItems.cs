@@ -1,0 +1,53 @@
+using System.Linq;
+using CylaLia.Core.DI.Tools;
+
+namespace CylaLia.ProcessForce.API.Documents.PickReceipt
+{
+    public partial interface IPickReceiptRequiredItems
+    {
+        /// <summary>Allocates the line's picked lines that have no bin allocation yet to the default bin (see PickReceiptRequiredItems).</summary>
+        void CreateDefaultBinAllocation();
+    }
+
+    public partial class PickReceiptRequiredItems
+    {
+        /// <summary>
+        /// For the line (the current one of the collection): each of its picked lines (U_ReqItmLn)
+        /// that has no bin allocation yet (U_SnAndBnLine naming the picked line) gets one
+        /// allocation of its whole quantity to the item's default bin in the line's destination
+        /// warehouse (the item's own there, else the warehouse's). Nothing when the warehouse
+        /// manages no bin locations or no default bin is set.
+        /// </summary>
+        public void CreateDefaultBinAllocation()
+        {
+            var receipt = (IPickReceipt)MasterBean;
+            string token = MasterBean.Token;
+            string itemCode = U_ItemCode;
+            string whsCode = U_DstWhsCode;
+            int lineNum = ((IPickReceiptRequiredItems)this).U_LineNum;
+            if (string.IsNullOrEmpty(itemCode) || string.IsNullOrEmpty(whsCode) || !ItemUtils.CkeckBinEbabledWarehouse(token, whsCode))
+                return;
+            int bin = ItemUtils.GetDefaultItemBinLocationForWarehouse(token, whsCode, itemCode);
+            if (bin <= 0)
+                return;
+
+            IPickReceiptBinAllocations allocations = receipt.BinAllocations;
+            foreach (IPickReceiptPickedItems picked in receipt.PickedItems.Where(p => p.U_ReqItmLn == lineNum && ((PickReceiptPickedItems)p).IsRowFilled()).ToList())
+            {
+                int pickedLine = picked.U_LineNum;
+                if (allocations.Any(a => a.U_BinAbsEntry != 0 && a.U_SnAndBnLine == pickedLine))
+                    continue;
+                // A trailing empty allocation line is filled; after a filled one a line is added.
+                if (allocations.Count > 0)
+                {
+                    allocations.SetCurrentLine(allocations.Count - 1);
+                    if (allocations.U_BinAbsEntry != 0)
+                        allocations.Add();
+                }
+                allocations.U_BinAbsEntry = bin;
+                allocations.U_SnAndBnLine = pickedLine;
+                allocations.U_Quantity = picked.U_Quantity;
+            }
+        }
+    }
+}
