@@ -1,4 +1,5 @@
 using System.Linq;
+using CylaLia.Core.DI.Database;
 using CylaLia.Core.DI.Tools;
 
 namespace CylaLia.ProcessForce.API.Documents.PickReceipt
@@ -15,7 +16,7 @@ namespace CylaLia.ProcessForce.API.Documents.PickReceipt
         /// For the line (the current one of the collection): each of its picked lines (U_ReqItmLn)
         /// that has no bin allocation yet (U_SnAndBnLine naming the picked line) gets one
         /// allocation of its whole quantity to the item's default bin in the line's destination
-        /// warehouse (the item's own there, else the warehouse's). Nothing when the warehouse
+        /// warehouse (the item's own there, else its item group's, else the warehouse's). Nothing when the warehouse
         /// manages no bin locations or no default bin is set.
         /// </summary>
         public void CreateDefaultBinAllocation()
@@ -27,7 +28,7 @@ namespace CylaLia.ProcessForce.API.Documents.PickReceipt
             int lineNum = ((IPickReceiptRequiredItems)this).U_LineNum;
             if (string.IsNullOrEmpty(itemCode) || string.IsNullOrEmpty(whsCode) || !ItemUtils.CkeckBinEbabledWarehouse(token, whsCode))
                 return;
-            int bin = ItemUtils.GetDefaultItemBinLocationForWarehouse(token, whsCode, itemCode);
+            int bin = DefaultBin(token, itemCode, whsCode);
             if (bin <= 0)
                 return;
 
@@ -48,6 +49,21 @@ namespace CylaLia.ProcessForce.API.Documents.PickReceipt
                 allocations.U_SnAndBnLine = pickedLine;
                 allocations.U_Quantity = picked.U_Quantity;
             }
+        }
+
+        /// <summary>The item's default bin in the warehouse: its own there, else its item group's there, else the warehouse's.</summary>
+        private static int DefaultBin(string token, string itemCode, string whsCode)
+        {
+            int bin = QueryManager.ExecuteSimpleQuery<int?>(token, "OITW", "DftBinAbs", new[] { "ItemCode", "WhsCode" }, new object[] { itemCode, whsCode }) ?? 0;
+            if (bin <= 0)
+            {
+                int? group = QueryManager.ExecuteSimpleQuery<int?>(token, "OITM", "ItmsGrpCod", "ItemCode", itemCode);
+                if (group.HasValue)
+                    bin = QueryManager.ExecuteSimpleQuery<int?>(token, "OIGW", "DftBinAbs", new[] { "ItmsGrpCod", "WhsCode" }, new object[] { group.Value, whsCode }) ?? 0;
+            }
+            if (bin <= 0)
+                bin = QueryManager.ExecuteSimpleQuery<int?>(token, "OWHS", "DftBinAbs", "WhsCode", whsCode) ?? 0;
+            return bin;
         }
     }
 }
