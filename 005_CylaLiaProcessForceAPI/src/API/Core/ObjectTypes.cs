@@ -906,5 +906,7 @@ namespace CylaLia.ProcessForce.API.Core
         OT_ACCEPTANCE_QUALITY_LIMIT,
         DORBEFEN_TItemClassificationGroup,
         PF_ItemPhraseGroup,
+        MaterialRequirement,
+        ItemCode,
     }
 }
