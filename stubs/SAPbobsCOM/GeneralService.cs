@@ -208,6 +208,7 @@ namespace SAPbobsCOM
                         return type == "bigint" ? (object)long.Parse(si, inv) : int.Parse(si, inv);
                     }
                     if (value is Enum) value = Convert.ToInt32(value);
+                    if (value is DateTime tt) return tt.Hour * 100 + tt.Minute;
                     return type == "bigint" ? (object)Convert.ToInt64(value, inv) : Convert.ToInt32(value, inv);
                 case "numeric":
                 case "double precision":

@@ -71,7 +71,8 @@ namespace SAPbouiCOM
             statusBar.SetText(Text, Seconds, IsError ? BoStatusBarMessageType.smt_Error : BoStatusBarMessageType.smt_Warning);
         }
 
-        public object CreateObject(BoCreatableObjectType Object)
+        // dynamic, as the interop with embedded types gives a VARIANT result: the callers assign it without a cast
+        public dynamic CreateObject(BoCreatableObjectType Object)
         {
             switch (Object)
             {

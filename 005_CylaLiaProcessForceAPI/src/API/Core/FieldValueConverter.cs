@@ -47,6 +47,12 @@ namespace CylaLia.ProcessForce.API.Core
             {
                 return null;
             }
+            if (target == typeof(DateTime) && (raw is int || raw is short))
+            {
+                // a time field (HHMM) read into a DateTime property: the time of day on the client's empty date
+                int hhmm = Convert.ToInt32(raw);
+                return new DateTime(1899, 12, 30, hhmm / 100, hhmm % 100, 0);
+            }
             return Convert.ChangeType(raw, target, CultureInfo.InvariantCulture);
         }
 

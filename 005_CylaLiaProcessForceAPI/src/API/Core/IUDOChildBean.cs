@@ -8,7 +8,7 @@ namespace CylaLia.ProcessForce.API.Core
     {
         int Count { get; }
         void SetCurrentLine(int line);
-        void Add();
+        int Add();
         void AddRowAtPos(int position);
         void DelRowAtPos(int position);
         UDFItems UDFItems { get; }

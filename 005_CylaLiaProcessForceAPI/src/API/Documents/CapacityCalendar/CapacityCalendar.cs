@@ -69,9 +69,9 @@ namespace CylaLia.ProcessForce.API.Documents.CapacityCalendar
 
         public string U_CalCode { get { return Get<string>(); } set { Set(value); } }
         public DateTime U_StartDate { get { return Get<DateTime>(); } set { Set(value); } }
-        public int U_StartTime { get { return Get<int>(); } set { Set(value); } }
+        public DateTime U_StartTime { get { return Get<DateTime>(); } set { Set(value); } }
         public DateTime U_EndDate { get { return Get<DateTime>(); } set { Set(value); } }
-        public int U_EndTime { get { return Get<int>(); } set { Set(value); } }
+        public DateTime U_EndTime { get { return Get<DateTime>(); } set { Set(value); } }
         public double U_Availability { get { return Get<double>(); } set { Set(value); } }
     }
 }

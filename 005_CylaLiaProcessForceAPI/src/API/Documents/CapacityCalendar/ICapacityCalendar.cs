@@ -26,9 +26,9 @@ namespace CylaLia.ProcessForce.API.Documents.CapacityCalendar
     {
         string U_CalCode { get; set; }
         DateTime U_StartDate { get; set; }
-        int U_StartTime { get; set; }
+        DateTime U_StartTime { get; set; }
         DateTime U_EndDate { get; set; }
-        int U_EndTime { get; set; }
+        DateTime U_EndTime { get; set; }
         double U_Availability { get; set; }
     }
 }

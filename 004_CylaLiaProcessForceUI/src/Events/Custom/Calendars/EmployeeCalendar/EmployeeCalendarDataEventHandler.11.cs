@@ -8,6 +8,7 @@ using CylaLia.Core.UI.Tools;
 using CylaLia.ProcessForce.API;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Core.Factory;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.Core.FormEx;
 using CylaLia.ProcessForce.API.Documents.Calendars.EmployeeCalendar;
 using SAPbouiCOM;

@@ -73,8 +73,8 @@ namespace CylaLia.ProcessForce.API.Documents.Calendars.EmployeeCalendar
         }
 
         public string U_Day { get { return Get<string>(); } set { Set(value); } }
-        public int U_FromTime { get { return Get<int>(); } set { Set(value); } }
-        public int U_ToTime { get { return Get<int>(); } set { Set(value); } }
+        public DateTime U_FromTime { get { return Get<DateTime>(); } set { Set(value); } }
+        public DateTime U_ToTime { get { return Get<DateTime>(); } set { Set(value); } }
     }
 
     public class EmployeeCalendarWorkingHoursExceptions : ChildBeans<IEmployeeCalendarWorkingHoursExceptions>, IEmployeeCalendarWorkingHoursExceptions
@@ -89,8 +89,8 @@ namespace CylaLia.ProcessForce.API.Documents.Calendars.EmployeeCalendar
         }
 
         public DateTime U_Date { get { return Get<DateTime>(); } set { Set(value); } }
-        public int U_FromTime { get { return Get<int>(); } set { Set(value); } }
-        public int U_ToTime { get { return Get<int>(); } set { Set(value); } }
+        public DateTime U_FromTime { get { return Get<DateTime>(); } set { Set(value); } }
+        public DateTime U_ToTime { get { return Get<DateTime>(); } set { Set(value); } }
         public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
     }
 

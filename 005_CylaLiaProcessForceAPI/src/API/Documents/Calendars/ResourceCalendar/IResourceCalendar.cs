@@ -23,16 +23,16 @@ namespace CylaLia.ProcessForce.API.Documents.Calendars.ResourceCalendar
     public interface IResourceCalendarWorkingHours : IUDOChildBean, IEnumerable<IResourceCalendarWorkingHours>
     {
         string U_Day { get; set; }
-        int U_FromTime { get; set; }
-        int U_ToTime { get; set; }
+        DateTime U_FromTime { get; set; }
+        DateTime U_ToTime { get; set; }
     }
 
     /// <summary>WorkingHoursExceptions lines (table DORBEFEN_RCL2); as a collection, the current line.</summary>
     public interface IResourceCalendarWorkingHoursExceptions : IUDOChildBean, IEnumerable<IResourceCalendarWorkingHoursExceptions>
     {
         DateTime U_Date { get; set; }
-        int U_FromTime { get; set; }
-        int U_ToTime { get; set; }
+        DateTime U_FromTime { get; set; }
+        DateTime U_ToTime { get; set; }
         string U_Remarks { get; set; }
     }
 
