@@ -8,7 +8,7 @@ namespace CylaLia.ProcessForce
     /// layout managers and the working days replicator) live in different CylaLia.ProcessForce
     /// namespaces and name it without a using.
     /// </summary>
-    public class TimeRange
+    public partial class TimeRange
     {
         public TimeRange(TimeSpan startTime, TimeSpan endTime)
         {

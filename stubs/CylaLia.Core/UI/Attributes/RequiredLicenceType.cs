@@ -533,5 +533,6 @@ namespace CylaLia.Core.UI.Attributes
         psenBasic,
         ptenProductionScheduling,
         scrap,
+        PF_EMPLOYEE_CALENDAR,
     }
 }
