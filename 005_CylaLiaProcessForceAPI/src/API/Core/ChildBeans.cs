@@ -112,6 +112,12 @@ namespace CylaLia.ProcessForce.API.Core
                 rowOwner.SetCurrentLine(line);
                 return;
             }
+            if (rows.Count == 0 && (line == 0 || line == -1))
+            {
+                // a table without lines: the first line (Count - 1 of an empty table), which the first Set adds
+                current = 0;
+                return;
+            }
             if (line < 0 || line >= rows.Count)
             {
                 throw new ArgumentOutOfRangeException("line", line, string.Format("{0} has {1} lines.", TableName, rows.Count));
