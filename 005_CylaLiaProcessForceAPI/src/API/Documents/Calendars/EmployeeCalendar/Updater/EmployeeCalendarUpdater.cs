@@ -9,8 +9,8 @@ namespace CylaLia.ProcessForce.API.Documents.Calendars.EmployeeCalendar.Updater
 {
     /// <summary>
     /// The employee calendar tool's update: the working hours, their exceptions and the holidays of
-    /// a calendar template replace those of each given employee's calendar (a calendar is made for
-    /// an employee who has none). Update stops at the first calendar that fails, with ErrorMessage.
+    /// a calendar template replace those of each given employee's calendar. Update stops at the
+    /// first employee without a calendar or whose calendar fails to update, with ErrorMessage.
     /// </summary>
     public class EmployeeCalendarUpdater
     {
@@ -39,11 +39,11 @@ namespace CylaLia.ProcessForce.API.Documents.Calendars.EmployeeCalendar.Updater
             foreach (int employeeId in employees)
             {
                 var calendar = UdoFactoryClass.CreateDocument(token, ObjectTypes.EmployeeCalendar) as IEmployeeCalendar;
-                bool exists = calendar.GetByEmployeeId(employeeId);
-                if (!exists)
+                if (!calendar.GetByEmployeeId(employeeId))
                 {
-                    calendar = UdoFactoryClass.CreateDocument(token, ObjectTypes.EmployeeCalendar) as IEmployeeCalendar;
-                    calendar.U_EmployeeId = employeeId;
+                    // the employee's calendar is made with the employee (employee master data)
+                    ErrorMessage = calendar.ErrorDescription;
+                    return false;
                 }
                 Clear(calendar.WorkingHours);
                 Clear(calendar.WorkingHoursExceptions);
@@ -69,7 +69,7 @@ namespace CylaLia.ProcessForce.API.Documents.Calendars.EmployeeCalendar.Updater
                     calendar.Holidays.U_Date = line.U_Date;
                     calendar.Holidays.U_Remarks = line.U_Remarks;
                 }
-                if ((exists ? calendar.Update() : calendar.Add()) != 0)
+                if (calendar.Update() != 0)
                 {
                     ErrorMessage = string.Format("{0}: {1}", employeeId, calendar.ErrorDescription);
                     return false;
