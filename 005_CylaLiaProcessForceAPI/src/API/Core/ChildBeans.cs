@@ -112,8 +112,8 @@ namespace CylaLia.ProcessForce.API.Core
                 rowOwner.SetCurrentLine(line);
                 return;
             }
-            // An empty table has one line to come (the last, Count - 1): setting a field adds it.
-            if (rows.Count == 0 && line == -1)
+            // An empty table has one line to come (the first, and the last, Count - 1): setting a field adds it.
+            if (rows.Count == 0 && (line == 0 || line == -1))
             {
                 current = 0;
                 return;
