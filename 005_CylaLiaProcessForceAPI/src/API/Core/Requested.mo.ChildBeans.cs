@@ -8,6 +8,10 @@ namespace CylaLia.ProcessForce.API.Core
 
     public abstract partial class ChildBeans
     {
-        int IUDOChildBean.U_LineNum { get { return Get<int>("LineId"); } set { Set(value, "LineId"); } }
+        int IUDOChildBean.U_LineNum
+        {
+            get { return Get<int>(FieldDictionary.ContainsKey("U_LineNum") ? "U_LineNum" : "LineId"); }
+            set { Set(value, FieldDictionary.ContainsKey("U_LineNum") ? "U_LineNum" : "LineId"); }
+        }
     }
 }
