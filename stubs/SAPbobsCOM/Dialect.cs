@@ -5,8 +5,8 @@
 // "NAME".NEXTVAL / CURRVAL as nextval('"NAME"') / currval('"NAME"'), an anonymous SQLScript
 // block DO BEGIN ... END as PostgreSQL's DO $$ BEGIN ... END $$ (its statements run as PL/pgSQL),
 // and an UPDATE of an alias that its FROM clause names (UPDATE T0 SET T0."A" = .. FROM "TAB" T0
-// JOIN ..; UPDATE "TAB" T0 SET .. as UPDATE T0 SET ..), or of a table that its FROM clause names again, as an UPDATE of the table joined to
-// that FROM clause row by row (on ctid), and HANA's aggregate FIRST_VALUE(x ORDER BY y) (without
+// JOIN ..; UPDATE "TAB" T0 SET .. as UPDATE T0 SET ..), or of a table that its FROM clause names again, as an UPDATE
+// of the table from a SELECT of the values over that FROM clause, row by row (on ctid), and HANA's aggregate FIRST_VALUE(x ORDER BY y) (without
 // OVER) as (ARRAY_AGG(x ORDER BY y))[1]. The framework's direct record set (CylaLia.Core's CTRecordset),
 // which runs the add-on's SQL on the same database, reads it the same way.
 using System;
@@ -79,10 +79,13 @@ namespace SAPbobsCOM
 
         private static readonly Regex UpdateOfAlias = new Regex(@"\bUPDATE\s+([A-Za-z_][A-Za-z0-9_]*|""[^""]+"")\s+SET\b", RegexOptions.IgnoreCase);
 
+        private static readonly Regex Constant = new Regex(@"^(?:'(?:[^']|'')*'|-?\d+(?:\.\d+)?|NULL)$", RegexOptions.IgnoreCase);
+
         private static readonly Regex UpdateHead = new Regex(@"^(\s*)UPDATE\s+([A-Za-z_][A-Za-z0-9_]*|""[^""]+"")\s+SET\s", RegexOptions.IgnoreCase);
 
-        /// <summary>UPDATE alias SET alias."A" = .. FROM .. "TAB" alias .. [WHERE ..] as
-        /// UPDATE "TAB" AS "upd_" SET "A" = .. FROM .. "TAB" alias .. WHERE "upd_".ctid = alias.ctid [AND (..)].</summary>
+        /// <summary>UPDATE alias SET alias."A" = x .. FROM .. "TAB" alias .. [WHERE ..] as UPDATE "TAB" AS "upd_"
+        /// SET "A" = "s_"."v0" .. FROM (SELECT alias.ctid AS "ctid_", x AS "v0" .. FROM .. [WHERE ..]) "s_"
+        /// WHERE "upd_".ctid = "s_"."ctid_".</summary>
         private static string UpdateAlias(string statement)
         {
             Match head = UpdateHead.Match(statement);
@@ -125,11 +128,30 @@ namespace SAPbobsCOM
             {
                 return statement;
             }
-            var qualifier = new Regex("^(\\s*)" + Regex.Escape(alias) + "\\s*\\.\\s*", RegexOptions.IgnoreCase);
-            string assignments = string.Join(",", SplitTopLevel(statement.Substring(set, from - set), ',').Select(a => qualifier.Replace(a, "$1")));
-            string condition = "\"upd_\".ctid = " + alias + ".ctid";
-            string tail = where < 0 ? " WHERE " + condition : " WHERE " + condition + " AND (" + statement.Substring(where + 5) + "\n)";
-            return head.Groups[1].Value + "UPDATE " + tableName + " AS \"upd_\" SET " + assignments + "FROM" + fromClause + tail;
+            // The values are worked out by a SELECT over the FROM clause as written (there the target
+            // stands once, so unqualified names read as they do in HANA) and set row by row (on ctid).
+            var qualifier = new Regex("^\\s*" + Regex.Escape(alias) + "\\s*\\.\\s*", RegexOptions.IgnoreCase);
+            List<string> assignments = SplitTopLevel(statement.Substring(set, from - set), ',');
+            var columns = new List<string>();
+            var values = new List<string>();
+            for (int i = 0; i < assignments.Count; i++)
+            {
+                int equals = assignments[i].IndexOf('=');
+                string column = qualifier.Replace(assignments[i].Substring(0, equals), string.Empty).Trim();
+                string value = assignments[i].Substring(equals + 1).Trim();
+                // A constant is set as it is (a quoted literal takes the column's type there).
+                if (Constant.IsMatch(value))
+                {
+                    columns.Add(column + " = " + value);
+                    continue;
+                }
+                columns.Add(column + " = \"s_\".\"v" + i + "\"");
+                values.Add(value + " AS \"v" + i + "\"");
+            }
+            string select = "SELECT " + string.Join(", ", new[] { alias + ".ctid AS \"ctid_\"" }.Concat(values)) + " FROM" + fromClause
+                + (where < 0 ? string.Empty : statement.Substring(where) + "\n");
+            return head.Groups[1].Value + "UPDATE " + tableName + " AS \"upd_\" SET " + string.Join(", ", columns)
+                + " FROM (" + select + ") \"s_\" WHERE \"upd_\".ctid = \"s_\".\"ctid_\"";
         }
 
         /// <summary>The statements of the text, split at the semicolons outside quotes and parentheses.</summary>
