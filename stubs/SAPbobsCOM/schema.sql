@@ -337,3 +337,13 @@ BEGIN
 END $$;
 -- The company setting that keeps an item's cost per warehouse (Y) or for the company (N).
 ALTER TABLE "OADM" ADD COLUMN IF NOT EXISTS "PriceSys" char(1) DEFAULT 'N';
+-- The client's saved grid filters: one row a rule (user, form, grid, 1-based grid column, rule number, values).
+CREATE TABLE IF NOT EXISTS "GFL1" ("UserCode" integer, "FormID" varchar(50), "GridID" varchar(50), "GridColumn" integer, "FilterRule" integer, "Value" varchar(254), "ValueTo" varchar(254));
+-- An activity's contact person, duration (and its unit), recurrence pattern.
+ALTER TABLE "OCLG" ADD COLUMN IF NOT EXISTS "CntctCode" integer;
+ALTER TABLE "OCLG" ADD COLUMN IF NOT EXISTS "Duration" numeric(19,6);
+ALTER TABLE "OCLG" ADD COLUMN IF NOT EXISTS "DurType" char(1) DEFAULT 'M';
+ALTER TABLE "OCLG" ADD COLUMN IF NOT EXISTS "RecurPat" char(1) DEFAULT 'N';
+-- The items' properties (the client's 64 item property names), read by the item properties selector.
+CREATE TABLE IF NOT EXISTS "OITG" ("ItmsTypCod" integer PRIMARY KEY, "ItmsGrpNam" varchar(20));
+INSERT INTO "OITG" ("ItmsTypCod", "ItmsGrpNam") SELECT g, 'Items Property ' || g FROM generate_series(1, 64) g ON CONFLICT DO NOTHING;

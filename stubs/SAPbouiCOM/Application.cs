@@ -71,7 +71,7 @@ namespace SAPbouiCOM
             statusBar.SetText(Text, Seconds, IsError ? BoStatusBarMessageType.smt_Error : BoStatusBarMessageType.smt_Warning);
         }
 
-        // dynamic, as the interop with embedded types gives a VARIANT result: the callers assign it without a cast
+        // dynamic, as the client's interop types give a VARIANT to the add-on (it assigns the result without a cast).
         public dynamic CreateObject(BoCreatableObjectType Object)
         {
             switch (Object)

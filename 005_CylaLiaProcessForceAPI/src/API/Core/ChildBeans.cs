@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.API.Core
     /// line is an instance of the same class (Childs[i]) with fields of its own.
     /// Derived classes need a constructor taking the master bean.
     /// </summary>
-    public abstract class ChildBeans : IUDOChildBean
+    public abstract partial class ChildBeans : IUDOChildBean
     {
         private readonly List<ChildBeans> rows;
         private readonly List<int> deletedOriginalPositions;
@@ -112,9 +112,9 @@ namespace CylaLia.ProcessForce.API.Core
                 rowOwner.SetCurrentLine(line);
                 return;
             }
+            // An empty table has one line to come (the first, and the last, Count - 1): setting a field adds it.
             if (rows.Count == 0 && (line == 0 || line == -1))
             {
-                // a table without lines: the first line (Count - 1 of an empty table), which the first Set adds
                 current = 0;
                 return;
             }
@@ -125,16 +125,16 @@ namespace CylaLia.ProcessForce.API.Core
             current = line;
         }
 
-        /// <summary>Adds an empty line and makes it the current one; returns 1, the lines added.</summary>
-        public int Add()
+        /// <summary>Adds an empty line and makes it the current one.</summary>
+        public void Add()
         {
             if (IsRow)
             {
-                return rowOwner.Add();
+                rowOwner.Add();
+                return;
             }
             AppendRow(-1);
             current = rows.Count - 1;
-            return 1;
         }
 
         /// <summary>Inserts an empty line at the position (at the end when past it) and makes it the current one.</summary>
@@ -216,6 +216,25 @@ namespace CylaLia.ProcessForce.API.Core
         internal void ResetCurrentLine()
         {
             current = 0;
+        }
+
+        /// <summary>
+        /// Gives each line to be saved that has no line number (U_LineNum, which the setup gives every
+        /// lines table) the next one of its table, so that a line keeps its number as others come and go.
+        /// </summary>
+        internal void NumberLines()
+        {
+            if (!BeanFields.HasUserField(TableName, MasterBean.Token, "U_LineNum"))
+            {
+                return;
+            }
+            List<FieldDictionary> saved = rows.Where(r => r.OriginalPosition >= 0 || r.IsRowFilled())
+                .Select(r => r.rowFields).ToList();
+            int last = saved.Select(f => Convert.ToInt32((object)f["U_LineNum"].Value ?? 0)).DefaultIfEmpty(0).Max();
+            foreach (FieldDictionary fields in saved.Where(f => Convert.ToInt32((object)f["U_LineNum"].Value ?? 0) == 0))
+            {
+                fields["U_LineNum"].Value = ++last;
+            }
         }
 
         private FieldDictionary NewFields()

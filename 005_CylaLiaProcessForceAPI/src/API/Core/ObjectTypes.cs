@@ -896,5 +896,17 @@ namespace CylaLia.ProcessForce.API.Core
         tasks,
         trades,
         uPMTemplateCheckpoint,
+        ItemPreferredVendors,
+        DORBEFEN_OEET,
+        otSerialTemplate,
+        QualityControl_Inspector,
+        QualityControl_InspectorGroup,
+        OT_SAMPLING_TABLE,
+        OT_INSPECTION_LEVEL,
+        OT_ACCEPTANCE_QUALITY_LIMIT,
+        DORBEFEN_TItemClassificationGroup,
+        PF_ItemPhraseGroup,
+        MaterialRequirement,
+        ItemCode,
     }
 }

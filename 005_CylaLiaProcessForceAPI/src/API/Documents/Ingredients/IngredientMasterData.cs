@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.Ingredients
 {
     [UDOObject(ObjectTypes.IngredientMasterData, ObjectTypes.ocIngredientMasterData, ObjectTypes.otIngredientMasterData, ObjectTypes.DORBEFEN_IDTIMD)]
-    public class IngredientMasterData : UDOBean, IIngredientMasterData
+    public partial class IngredientMasterData : UDOBean, IIngredientMasterData
     {
         private readonly IngredientMasterDataAllergens allergens;
         private readonly IngredientMasterDataClassifications classifications;
@@ -21,7 +21,7 @@ namespace CylaLia.ProcessForce.API.Documents.Ingredients
 
         public override string UDOCode
         {
-            get { return "DORBEFEN_OIMD"; }
+            get { return "DORBEFEN_IngredientMD"; }
         }
 
         public override string TableName
@@ -101,11 +101,13 @@ namespace CylaLia.ProcessForce.API.Documents.Ingredients
         public string U_BPCode { get { return Get<string>(); } set { Set(value); } }
         public string U_CertNum { get { return Get<string>(); } set { Set(value); } }
         public DateTime U_CertDate { get { return Get<DateTime>(); } set { Set(value); } }
-        public string U_Status { get { return Get<string>(); } set { Set(value); } }
+        public IngredientClasificationStatus U_Status { get { return Get<IngredientClasificationStatus>(); } set { Set(value); } }
         public DateTime U_StatDate { get { return Get<DateTime>(); } set { Set(value); } }
         public string U_Attachment { get { return Get<string>(); } set { Set(value); } }
         public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
         public string U_ClassCode { get { return Get<string>(); } set { Set(value); } }
+        int IIngredientMasterDataCertificates.U_LineNum { get { return Get<int>("LineId"); } }
+        public string BusinessPartnerName { get { return CylaLia.Core.DI.Tools.MasterDataHelper.GetMasterDataSingleValue(MasterBean.Token, "OCRD", "CardName", "CardCode", U_BPCode); } }
     }
 
     public class IngredientMasterDataSpecifications : ChildBeans<IIngredientMasterDataSpecifications>, IIngredientMasterDataSpecifications
