@@ -125,16 +125,16 @@ namespace CylaLia.ProcessForce.API.Core
             current = line;
         }
 
-        /// <summary>Adds an empty line and makes it the current one.</summary>
-        public void Add()
+        /// <summary>Adds an empty line and makes it the current one; returns 1, the lines added.</summary>
+        public int Add()
         {
             if (IsRow)
             {
-                rowOwner.Add();
-                return;
+                return rowOwner.Add();
             }
             AppendRow(-1);
             current = rows.Count - 1;
+            return 1;
         }
 
         /// <summary>Inserts an empty line at the position (at the end when past it) and makes it the current one.</summary>
