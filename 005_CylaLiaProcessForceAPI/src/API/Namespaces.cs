@@ -202,7 +202,6 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder.Flows.Informatio
 namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder.Helpers { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder.Helpers.Operations { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder.Helpers.Operations.DatesManagement { internal static class NamespaceMarker { } }
-namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder.ManufacturingAdvancedRelationsModel { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder.ManufacturingOperation { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder.Synchronization { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.ManufacturingRelations { internal static class NamespaceMarker { } }
