@@ -95,7 +95,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingOrderRelations
 
                 using (var recordSet = CylaLia.ProcessForce.API.Queries.Query.SchedulingQueries.GetAllExtendedRelationsForSpecificMor("", strDocEntry))
                 {
-                    for (int i = 0; i < recordSet.RecordCount; i++)
+                    for (int record = 0, i = 0; record < recordSet.RecordCount; record++)
                     {
                         // Links whose Code is in the model's deletion list are not shown, so
                         // removals appear before they are saved.
@@ -137,6 +137,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingOrderRelations
                                 resultDatatable.SetValue("AssignmentQuantity", i, relationModel.relationsToBeUpdated[recordSet.Fields.Item("Code").Value.ToString()]);
 
                             }
+                            i++;
                         }
                         // MoveNext is called on every pass, including skipped rows, so the record
                         // set stays in step with the loop counter.
