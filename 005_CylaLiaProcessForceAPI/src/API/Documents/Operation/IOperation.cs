@@ -48,7 +48,7 @@ namespace CylaLia.ProcessForce.API.Documents.Operation
         string U_RunRate { get; set; }
         string U_StockRate { get; set; }
         string U_Remarks { get; set; }
-        string U_HasCycles { get; set; }
+        API.Enumerators.YesNoType U_HasCycles { get; set; }
         double U_CycleCap { get; set; }
         string U_RscType { get; set; }
         string U_IssueType { get; set; }

@@ -97,7 +97,7 @@ namespace CylaLia.ProcessForce.API.Documents.Operation
         public string U_RunRate { get { return Get<string>(); } set { Set(value); } }
         public string U_StockRate { get { return Get<string>(); } set { Set(value); } }
         public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
-        public string U_HasCycles { get { return Get<string>(); } set { Set(value); } }
+        public API.Enumerators.YesNoType U_HasCycles { get { return Get<API.Enumerators.YesNoType>(); } set { Set(value); } }
         public double U_CycleCap { get { return Get<double>(); } set { Set(value); } }
         public string U_RscType { get { return Get<string>(); } set { Set(value); } }
         public string U_IssueType { get { return Get<string>(); } set { Set(value); } }
