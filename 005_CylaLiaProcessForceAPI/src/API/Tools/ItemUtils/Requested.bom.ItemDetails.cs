@@ -2,12 +2,6 @@ namespace CylaLia.ProcessForce.API.Tools.ItemUtils
 {
     public static partial class ItemDetails
     {
-        /// <summary>The code of the item's default revision; empty when it has none.</summary>
-        public static string GetItemDefaultRevisionCode(string token, string itemCode)
-        {
-            return GetDefaultRevision(token, itemCode).Code;
-        }
-
         /// <summary>The key (Code) of the item classification group with the group code given.</summary>
         public static string GetItemClassificationGroupTableCode(string token, string grpCode)
         {
