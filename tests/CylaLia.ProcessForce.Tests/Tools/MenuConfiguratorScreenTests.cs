@@ -62,7 +62,7 @@ namespace CylaLia.ProcessForce.Tests.Tools
             var matrix = (Gui.Matrix)form.Items.Item("menuCfgMtx").Specific;
             int row = 0;
             for (int i = 1; i <= matrix.RowCount; i++)
-                if (matrix.Columns.Item("pfmUidCol").Cells.Item(i).Specific.Value == "DORBEFEN_61")
+                if (matrix.Columns.Item("pfmUidCol").Cells.Item(i).Specific.Value == "DORBEFEN_CLTMP")
                     row = i;
             Assert.NotEqual(0, row);
             ((Gui.CheckBox)matrix.Columns.Item("pfmDspCol").Cells.Item(row).Specific).Checked = false;
@@ -70,7 +70,7 @@ namespace CylaLia.ProcessForce.Tests.Tools
 
             company.UserName = "manager";
             new MenuManager("UI/Menu/menu.xml", ConnectionHolder.Application, "DORBEFEN_MENU");
-            Assert.False(ConnectionHolder.Application.Menus.Exists("DORBEFEN_61"));
+            Assert.False(ConnectionHolder.Application.Menus.Exists("DORBEFEN_CLTMP"));
             Assert.True(ConnectionHolder.Application.Menus.Exists("DORBEFEN_22"));
         }
     }
