@@ -71,7 +71,7 @@ namespace CylaLia.ProcessForce.Tests.Tools
             company.UserName = "manager";
             new MenuManager("UI/Menu/menu.xml", ConnectionHolder.Application, "DORBEFEN_MENU");
             Assert.False(ConnectionHolder.Application.Menus.Exists("DORBEFEN_CLTMP"));
-            Assert.True(ConnectionHolder.Application.Menus.Exists("DORBEFEN_22"));
+            Assert.True(ConnectionHolder.Application.Menus.Exists("DORBEFEN_81"));
         }
     }
 }
