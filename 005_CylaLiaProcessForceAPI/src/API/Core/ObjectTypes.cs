@@ -903,5 +903,6 @@ namespace CylaLia.ProcessForce.API.Core
         OT_SAMPLING_TABLE,
         OT_INSPECTION_LEVEL,
         OT_ACCEPTANCE_QUALITY_LIMIT,
+        enQualityControlTestPool,
     }
 }

@@ -1,0 +1,117 @@
+using System;
+using CylaLia.ProcessForce.API.Core;
+
+namespace CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTestPool
+{
+    /// <summary>
+    /// Quality control test pool (UDO DORBEFEN_OQCP, document table DORBEFEN_OQCP): the header of
+    /// a pool of samples tested together under one test protocol.
+    /// </summary>
+    public interface IQualityControlTestPool : IUDOBean, UIUDOBean
+    {
+        int DocEntry { get; set; }
+        int DocNum { get; set; }
+        int Series { get; set; }
+        string U_TestProtocolNo { get; set; }
+        int U_QcTestPoolNo { get; set; }
+        string U_Description { get; set; }
+        string U_ItemCode { get; set; }
+        string U_RevCode { get; set; }
+        string U_WhsCode { get; set; }
+        string U_BinCode { get; set; }
+        int U_ComplaintNo { get; set; }
+        string U_PrjCode { get; set; }
+        string U_InsCode { get; set; }
+        string U_ElectronicSign { get; set; }
+        string U_Status { get; set; }
+        DateTime? U_Created { get; set; }
+        DateTime? U_Start { get; set; }
+        DateTime? U_OnHold { get; set; }
+        DateTime? U_WaitingNcmr { get; set; }
+        DateTime? U_Closed { get; set; }
+        string U_TestStatus { get; set; }
+        DateTime? U_PassFailDate { get; set; }
+        string U_TransType { get; set; }
+        string U_BpCode { get; set; }
+        int U_MnfOrder { get; set; }
+        string U_MnfOprCode { get; set; }
+        double U_SampleSize { get; set; }
+        string U_BatchNumber { get; set; }
+        string U_LotNumber { get; set; }
+        string U_ParamsFromQPlan { get; set; }
+        string U_QualityPlanCode { get; set; }
+        string U_LetterCode { get; set; }
+        int U_NumberOfSamples { get; set; }
+        string U_AcReObligatory { get; set; }
+        int U_AcceptanceNumberReq { get; set; }
+        int U_RejectionNumberReq { get; set; }
+        string U_RefersTo { get; set; }
+        string U_Header { get; set; }
+        string U_Footer { get; set; }
+        string U_Origin { get; set; }
+    }
+
+    [UDOObject(ObjectTypes.enQualityControlTestPool)]
+    public class QualityControlTestPool : UDOBean, IQualityControlTestPool
+    {
+        public QualityControlTestPool(string token) : base(token)
+        {
+        }
+
+        public override string UDOCode
+        {
+            get { return "DORBEFEN_OQCP"; }
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_OQCP"; }
+        }
+
+        public override string KeyName
+        {
+            get { return "DocEntry"; }
+        }
+
+        public int DocEntry { get { return Get<int>(); } set { Set(value); } }
+        public int DocNum { get { return Get<int>(); } set { Set(value); } }
+        public int Series { get { return Get<int>(); } set { Set(value); } }
+        public string U_TestProtocolNo { get { return Get<string>(); } set { Set(value); } }
+        public int U_QcTestPoolNo { get { return Get<int>(); } set { Set(value); } }
+        public string U_Description { get { return Get<string>(); } set { Set(value); } }
+        public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_RevCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_BinCode { get { return Get<string>(); } set { Set(value); } }
+        public int U_ComplaintNo { get { return Get<int>(); } set { Set(value); } }
+        public string U_PrjCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_InsCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_ElectronicSign { get { return Get<string>(); } set { Set(value); } }
+        public string U_Status { get { return Get<string>(); } set { Set(value); } }
+        public DateTime? U_Created { get { return Get<DateTime?>(); } set { Set(value); } }
+        public DateTime? U_Start { get { return Get<DateTime?>(); } set { Set(value); } }
+        public DateTime? U_OnHold { get { return Get<DateTime?>(); } set { Set(value); } }
+        public DateTime? U_WaitingNcmr { get { return Get<DateTime?>(); } set { Set(value); } }
+        public DateTime? U_Closed { get { return Get<DateTime?>(); } set { Set(value); } }
+        public string U_TestStatus { get { return Get<string>(); } set { Set(value); } }
+        public DateTime? U_PassFailDate { get { return Get<DateTime?>(); } set { Set(value); } }
+        public string U_TransType { get { return Get<string>(); } set { Set(value); } }
+        public string U_BpCode { get { return Get<string>(); } set { Set(value); } }
+        public int U_MnfOrder { get { return Get<int>(); } set { Set(value); } }
+        public string U_MnfOprCode { get { return Get<string>(); } set { Set(value); } }
+        public double U_SampleSize { get { return Get<double>(); } set { Set(value); } }
+        public string U_BatchNumber { get { return Get<string>(); } set { Set(value); } }
+        public string U_LotNumber { get { return Get<string>(); } set { Set(value); } }
+        public string U_ParamsFromQPlan { get { return Get<string>(); } set { Set(value); } }
+        public string U_QualityPlanCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_LetterCode { get { return Get<string>(); } set { Set(value); } }
+        public int U_NumberOfSamples { get { return Get<int>(); } set { Set(value); } }
+        public string U_AcReObligatory { get { return Get<string>(); } set { Set(value); } }
+        public int U_AcceptanceNumberReq { get { return Get<int>(); } set { Set(value); } }
+        public int U_RejectionNumberReq { get { return Get<int>(); } set { Set(value); } }
+        public string U_RefersTo { get { return Get<string>(); } set { Set(value); } }
+        public string U_Header { get { return Get<string>(); } set { Set(value); } }
+        public string U_Footer { get { return Get<string>(); } set { Set(value); } }
+        public string U_Origin { get { return Get<string>(); } set { Set(value); } }
+    }
+}
