@@ -72,7 +72,7 @@ namespace CylaLia.Core.DI.Database
         }
 
         /// <summary>The result field of the first row found, or the type's default when none is.</summary>
-        public static T ExecuteSimpleQuery<T>(string token, string table, string resultField, string[] whereFields, object[] whereValues)
+        public static T ExecuteSimpleQuery<T>(string token, string table, string resultField, string[] whereFields, params object[] whereValues)
         {
             var qm = new QueryManager { SimpleTableName = table };
             qm.SetSimpleResultFields(resultField);
