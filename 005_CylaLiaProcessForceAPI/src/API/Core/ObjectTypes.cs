@@ -904,5 +904,6 @@ namespace CylaLia.ProcessForce.API.Core
         OT_INSPECTION_LEVEL,
         OT_ACCEPTANCE_QUALITY_LIMIT,
         enQualityControlTestPool,
+        ComplaintCustomer,
     }
 }

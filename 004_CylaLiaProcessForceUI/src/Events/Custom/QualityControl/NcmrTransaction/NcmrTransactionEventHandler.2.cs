@@ -17,7 +17,7 @@ using CylaLia.Core.Exceptions;
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
 {
     [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_NcmrTrans")]
-    class NcmrTransactionEventHandler : ApplicationItemEvent
+    partial class NcmrTransactionEventHandler : ApplicationItemEvent
     {
         public NcmrTransactionEventHandler()
         {

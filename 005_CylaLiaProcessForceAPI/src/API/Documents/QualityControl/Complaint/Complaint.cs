@@ -7,7 +7,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.Complaint
 {
-    [UDOObject(ObjectTypes.Complaint, ObjectTypes.DORBEFEN_Complaint, ObjectTypes.DORBEFEN_OComplaint, ObjectTypes.DORBEFEN_TComplaint, ObjectTypes.QualityControlComplaint, ObjectTypes._Complaint, ObjectTypes.oComplaint, ObjectTypes.pfuoComplaint)]
+    [UDOObject(ObjectTypes.Complaint, ObjectTypes.DORBEFEN_Complaint, ObjectTypes.DORBEFEN_OComplaint, ObjectTypes.DORBEFEN_TComplaint, ObjectTypes.QualityControlComplaint, ObjectTypes._Complaint, ObjectTypes.oComplaint, ObjectTypes.pfuoComplaint, ObjectTypes.ComplaintCustomer)]
     public class Complaint : QualityControlUDOBean, IComplaint
     {
         private readonly ComplaintReasons reasons;

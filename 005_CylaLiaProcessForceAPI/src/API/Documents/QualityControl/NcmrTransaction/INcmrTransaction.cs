@@ -7,7 +7,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.NcmrTransaction
     /// Non-conforming material report (UDO DORBEFEN_NcmrTrans, document table DORBEFEN_ONTR): the
     /// quality control test it comes from, its status dates and the actions taken.
     /// </summary>
-    public interface INcmrTransaction : IUDOBean, UIUDOBean
+    public partial interface INcmrTransaction : IUDOBean, UIUDOBean
     {
         int DocEntry { get; set; }
         int DocNum { get; set; }

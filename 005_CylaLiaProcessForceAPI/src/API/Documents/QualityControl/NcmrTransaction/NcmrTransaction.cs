@@ -4,10 +4,11 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.NcmrTransaction
 {
     [UDOObject(ObjectTypes.NcmrTransaction, ObjectTypes.DORBEFEN_TQualityNCMR, ObjectTypes.DORBEFEN_NcmrTrans, ObjectTypes.ReasonNcmrTransaction)]
-    public class NcmrTransaction : UDOBean, INcmrTransaction
+    public partial class NcmrTransaction : UDOBean, INcmrTransaction
     {
         public NcmrTransaction(string token) : base(token)
         {
+            RegisterChildren();
         }
 
         public override string UDOCode
