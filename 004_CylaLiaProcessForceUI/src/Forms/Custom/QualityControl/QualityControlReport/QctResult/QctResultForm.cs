@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.QualityControlRepo
     /// and the Basic licence types.
     /// </summary>
     [LoadForm("DORBEFEN_QCTR", "UI/Forms/Custom/QualityControl/QualityControlReport/QctResult/DORBEFEN_QctResultForm.xml", new string[] { "DORBEFEN_QCTR" }, RequiredLicenceType.QualityControl, RequiredLicenceType.Basic)]
-    class QctResultForm : AbstractFormInitializer
+    partial class QctResultForm : AbstractFormInitializer
     {
         static QctResultForm()
         {
