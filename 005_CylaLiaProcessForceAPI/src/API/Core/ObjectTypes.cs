@@ -908,5 +908,7 @@ namespace CylaLia.ProcessForce.API.Core
         PF_ItemPhraseGroup,
         MaterialRequirement,
         ItemCode,
+        enQualityControlTestPool,
+        ComplaintCustomer,
     }
 }
