@@ -83,7 +83,8 @@ namespace SAPbouiCOM
             if (XmlSelect != BoDataTableXmlSelect.dxs_MetaData)
                 root.Add(new XElement("Rows", rows.Select(r => new XElement("Row", new XElement("Cells",
                     columns.Select((c, i) => new XElement("Cell", new XElement("ColumnUid", c.Name), new XElement("Value", c.ToXmlText(r[i])))))))));
-            return root.ToString(SaveOptions.DisableFormatting);
+            // An empty element is written as the client writes it (<Rows/>), which callers look for.
+            return System.Text.RegularExpressions.Regex.Replace(root.ToString(SaveOptions.DisableFormatting), @"<(\w+) />", "<$1/>");
         }
 
         public void LoadFromXML(string XML) => LoadSerializedXML(BoDataTableXmlSelect.dxs_All, XML);
