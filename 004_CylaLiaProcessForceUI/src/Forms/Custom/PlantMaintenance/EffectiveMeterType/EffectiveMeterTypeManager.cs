@@ -166,12 +166,11 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.EffectiveMeterTy
                     // no add, while rowsCount 0 adds row 0, and one loaded row adds row 1.
                     if (rowsCount == 1 && !string.IsNullOrEmpty(dataTable.GetValue("OrgCode", rowsCount - 1)))
                         dataRows.Add();
-                    else if (rowsCount > 1)
+                    else if (rowsCount != 1)
                         dataRows.Add();
 
                     // RowNo is one-based, so data table row 2 shows as 3. When no row was added,
-                    // this rewrites the RowNo of the last existing row instead; on an empty table
-                    // nothing is added and this index is -1.
+                    // this rewrites the RowNo of the last existing row instead.
                     int addedRow = dataRows.Count - 1;
                     dataTable.SetValue("RowNo", addedRow, addedRow + 1);
 

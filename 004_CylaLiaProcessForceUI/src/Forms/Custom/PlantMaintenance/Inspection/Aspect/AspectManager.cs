@@ -123,13 +123,12 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.Inspection.Aspec
                 int count = rows.Count;
                 // The data table seems to keep one row even when the grid is empty, so that row is
                 // reused unless it already holds a saved record (a non-empty OrgCode). From two
-                // rows up a new row is always appended. With zero rows nothing is added, and idx
-                // becomes -1.
+                // rows up, and with zero rows, a new row is appended.
                 if (count == 1 && !string.IsNullOrEmpty(dt.GetValue("OrgCode", count - 1)))
                 {
                     rows.Add(1);
                 }
-                else if (count > 1)
+                else if (count != 1)
                 {
                     rows.Add(1);
                 }
