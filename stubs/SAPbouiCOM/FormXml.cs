@@ -225,6 +225,7 @@ namespace SAPbouiCOM
                 case ComboBox combo:
                     Bind(combo.DataBind, s);
                     ValidValues(combo.ValidValues, s);
+                    Db.LoadFieldValidValues(combo);
                     break;
                 case CheckBox check:
                     if (caption != null) check.Caption = caption;
