@@ -5,6 +5,12 @@ using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Database;
 using CylaLia.Core.DI.Setup.UDO;
 using CylaLia.Core.DI.Setup.UDO.Model;
+using CylaLia.ProcessForce.API.Core;
+using CylaLia.ProcessForce.API.Core.Factory;
+using CylaLia.ProcessForce.API.Documents.Calendars.ResourceCalendar.StandardHours;
+using CylaLia.ProcessForce.API.Documents.ItemDetails;
+using CylaLia.ProcessForce.API.Documents.ManufacturingOrder;
+using System.Reflection;
 using Npgsql;
 using Xunit;
 
@@ -84,6 +90,37 @@ namespace CylaLia.ProcessForce.Tests.Database
             Assert.Equal("1", Convert.ToString(Scalar("SELECT \"U_DbVer\" FROM \"@DORBEFEN_CONFIG\" WHERE \"Code\" = '1'"), CultureInfo.InvariantCulture));
             // The manufacturing order's object holds its scrap lines; the dropped documents table it still lists is passed over.
             Assert.NotNull(Scalar("SELECT 1 FROM \"UDO1\" WHERE \"Code\" = 'DORBEFEN_ManufacOrd' AND \"TableName\" = 'DORBEFEN_MOR4'"));
+
+            // Every lines table carries the line number the add-on reads; a saved line keeps its number
+            // and a new one takes the next, after a deleted line too.
+            var details = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemDetails) as IItemDetails;
+            details.Code = details.Name = details.U_ItemCode = "RM1";
+            foreach (string revision in new[] { "R1", "R2" })
+            {
+                details.Revisions.Add();
+                details.Revisions.U_Code = revision;
+            }
+            Assert.True(details.Add() == 0, details.ErrorDescription);
+            details.Revisions.DelRowAtPos(0);
+            details.Revisions.Add();
+            details.Revisions.U_Code = "R3";
+            Assert.True(details.Update() == 0, details.ErrorDescription);
+            Assert.Equal("R2:2,R3:3", Scalar("SELECT string_agg(\"U_Code\" || ':' || \"U_LineNum\", ',' ORDER BY \"U_LineNum\") FROM \"@DORBEFEN_IDT1\" WHERE \"Code\" = 'RM1'"));
+
+            // The API's manufacturing order has the child tables of the object the install made.
+            var order = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ManufacturingOrder) as IManufacturingOrder;
+            order.U_ItemCode = "FG1";
+            order.Items.U_ItemCode = "RM1";
+            Assert.True(order.Add() == 0, order.ErrorDescription);
+
+            // The standard hours screen's default configuration (8:00 to 17:00) is stored as the time
+            // fields hold times (800) and read back as times.
+            Type standardHoursForm = Type.GetType("CylaLia.ProcessForce.UI.Forms.Custom.Calendars.ResourceCalendarStandardHours.ResourceCalendarStandardHoursForm, CylaLia.ProcessForce.UI");
+            standardHoursForm.GetMethod("CreateConfiguration", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            Assert.Equal(800, Convert.ToInt32(Scalar("SELECT \"U_MondayStart\" FROM \"@DORBEFEN_ORSH\" WHERE \"Code\" = '00000001'")));
+            var hours = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OTO001) as IResourceCalendarStandardHours;
+            Assert.True(hours.GetByKey("00000001") == 0, hours.ErrorDescription);
+            Assert.Equal(new TimeSpan(17, 0, 0), hours.U_FridayEnd.TimeOfDay);
 
             Setup second = Setup();
             Assert.False(second.IsUpdateRequired(true));

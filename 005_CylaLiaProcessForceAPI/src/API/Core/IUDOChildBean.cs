@@ -4,11 +4,11 @@ namespace CylaLia.ProcessForce.API.Core
     /// The rows of one child table of a UDO. The row properties of the collection read and write
     /// the current line.
     /// </summary>
-    public interface IUDOChildBean
+    public partial interface IUDOChildBean
     {
         int Count { get; }
         void SetCurrentLine(int line);
-        void Add();
+        int Add();
         void AddRowAtPos(int position);
         void DelRowAtPos(int position);
         UDFItems UDFItems { get; }
