@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.TemplateCheckpoint
 {
     /// <summary>Template checkpoint (UDO DORBEFEN_TempCheck, header DORBEFEN_OTCH).</summary>
-    public interface ITemplateCheckpoint : IUDOBean, UIUDOBean
+    public partial interface ITemplateCheckpoint : IUDOBean, UIUDOBean
     {
         string Code { get; set; }
         string Name { get; set; }

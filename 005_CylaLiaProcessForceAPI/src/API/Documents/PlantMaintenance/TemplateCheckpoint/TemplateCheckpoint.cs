@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.TemplateCheckpoint
 {
     [UDOObject(ObjectTypes.TemplateCheckpoint, ObjectTypes.uPMTemplateCheckpoint, ObjectTypes.DORBEFEN_OTCH, ObjectTypes.UDO_M_TemplateCheck, ObjectTypes.taskTempCheckpoints)]
-    public class TemplateCheckpoint : UDOBean, ITemplateCheckpoint
+    public partial class TemplateCheckpoint : CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlUDOBean, ITemplateCheckpoint
     {
 
         public TemplateCheckpoint(string token) : base(token)
