@@ -347,3 +347,5 @@ ALTER TABLE "OCLG" ADD COLUMN IF NOT EXISTS "RecurPat" char(1) DEFAULT 'N';
 -- The items' properties (the client's 64 item property names), read by the item properties selector.
 CREATE TABLE IF NOT EXISTS "OITG" ("ItmsTypCod" integer PRIMARY KEY, "ItmsGrpNam" varchar(20));
 INSERT INTO "OITG" ("ItmsTypCod", "ItmsGrpNam") SELECT g, 'Items Property ' || g FROM generate_series(1, 64) g ON CONFLICT DO NOTHING;
+-- A branch's foreign name (the maintainable item screen lists branches as "name (foreign name)").
+ALTER TABLE "OBPL" ADD COLUMN IF NOT EXISTS "BPLFrName" varchar(100);

@@ -7,7 +7,7 @@ using SAPbobsCOM;
 namespace CylaLia.ProcessForce.Database.Tables.ItemGroupGroup
 {
     [TableInstall]
-    public class ItemGroupGroupTable: UDOManager
+    public partial class ItemGroupGroupTable: UDOManager
     {
         public ItemGroupGroupTable(IUIDIConnection connection) : base(connection)
         {

@@ -1,6 +1,8 @@
 // Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
 // Hands out the form initializer ([LoadForm]) that a menu entry opens, and checks the licences
-// that the entry needs.
+// that the entry needs. One initializer a form type serves every opening on the client it was
+// built for (a caller may set an initializer's static settings, which its constructor resets,
+// before it dispatches).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,7 +14,10 @@ namespace CylaLia.Core.UI.Forms
 {
     public static partial class FormDispatcher
     {
-        /// <summary>A new initializer of the form that the menu entry (or form type) opens.</summary>
+        private static readonly Dictionary<Type, Tuple<SAPbouiCOM.Application, AbstractFormInitializer>> initializers =
+            new Dictionary<Type, Tuple<SAPbouiCOM.Application, AbstractFormInitializer>>();
+
+        /// <summary>The initializer of the form that the menu entry (or form type) opens, built on its first opening on the client.</summary>
         public static AbstractFormInitializer Dispatch(string menuUID)
         {
             Type type = ItemEventRegister.FindInitializer(menuUID);
@@ -20,7 +25,16 @@ namespace CylaLia.Core.UI.Forms
             {
                 throw new ArgumentException("No form is registered for the menu entry " + menuUID + ".");
             }
-            return (AbstractFormInitializer)Create(type);
+            lock (initializers)
+            {
+                Tuple<SAPbouiCOM.Application, AbstractFormInitializer> built;
+                if (!initializers.TryGetValue(type, out built) || built.Item1 != ConnectionHolder.Application)
+                {
+                    built = Tuple.Create(ConnectionHolder.Application, (AbstractFormInitializer)Create(type));
+                    initializers[type] = built;
+                }
+                return built.Item2;
+            }
         }
 
         /// <summary>Throws NoLicenceException unless the licence server grants the licences of the menu entry's form.</summary>
