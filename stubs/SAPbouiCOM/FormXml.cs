@@ -225,6 +225,7 @@ namespace SAPbouiCOM
                 case ComboBox combo:
                     Bind(combo.DataBind, s);
                     ValidValues(combo.ValidValues, s);
+                    FieldValidValues(combo.ValidValues, combo.DataBind);
                     break;
                 case CheckBox check:
                     if (caption != null) check.Caption = caption;
@@ -333,6 +334,16 @@ namespace SAPbouiCOM
             bool bound = Bool(b, "databound") ?? true;
             if (bound && Attr(b, "DataTable") is string dt && dt.Length > 0) { bind.Bind(dt, Attr(b, "alias") ?? string.Empty); return; }
             bind.SetBound(bound, Attr(b, "table") ?? string.Empty, Attr(b, "alias") ?? string.Empty);
+        }
+
+        /// <summary>A combo box bound to a user-defined field that has valid values offers them (when its XML gives none).</summary>
+        private static void FieldValidValues(ValidValues values, DataBind bind)
+        {
+            if (values.Count > 0 || !bind.DataBound || string.IsNullOrEmpty(bind.TableName) || bind.Alias == null || !bind.Alias.StartsWith("U_")) return;
+            var result = Db.Query(@"SELECT v.""FldValue"", v.""Descr"" FROM ""UFD1"" v JOIN ""CUFD"" f ON f.""TableID"" = v.""TableID"" AND f.""FieldID"" = v.""FieldID""
+                WHERE f.""TableID"" = @p0 AND f.""AliasID"" = @p1 ORDER BY v.""IndexID""", bind.TableName, bind.Alias.Substring(2));
+            foreach (var row in result.Rows)
+                values.Add(Convert.ToString(row[0], CultureInfo.InvariantCulture), Convert.ToString(row[1], CultureInfo.InvariantCulture));
         }
 
         private static void ValidValues(ValidValues values, XElement owner)

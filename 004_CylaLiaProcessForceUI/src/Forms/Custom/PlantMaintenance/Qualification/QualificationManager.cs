@@ -111,12 +111,12 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.Qualification
                 var rowCount = rows.Count;
                 // A single row whose OrgCode is empty is taken to be the blank row the grid
                 // already shows, so it is reused rather than a second blank being added; with zero
-                // rows nothing is added, and currentRow below becomes -1.
+                // rows, or two or more, a new row is appended.
                 if (rowCount == 1 && !string.IsNullOrEmpty(dataTable.GetValue("OrgCode", rowCount - 1)))
                 {
                     rows.Add();
                 }
-                else if (rowCount > 1)
+                else if (rowCount != 1)
                 {
                     rows.Add();
                 }

@@ -134,7 +134,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.Inspection.Metho
                 {
                     rows.Add();
                 }
-                else if (count > 1)
+                else if (count != 1)
                     rows.Add();
                 int i = rows.Count - 1;
                 // RowNo is 1-based, so the data table index 2 shows as row 3.

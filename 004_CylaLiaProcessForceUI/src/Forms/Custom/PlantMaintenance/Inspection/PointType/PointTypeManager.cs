@@ -138,7 +138,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.Inspection.Point
                 }
                 else
                 {
-                    if (cnt > 1)
+                    if (cnt != 1)
                     {
                         rows.Add();
                     }
