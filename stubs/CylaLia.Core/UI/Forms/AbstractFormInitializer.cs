@@ -120,7 +120,14 @@ namespace CylaLia.Core.UI.Forms
         public static string FullPath(string relativePath)
         {
             string path = relativePath.Replace('\\', Path.DirectorySeparatorChar).Replace('/', Path.DirectorySeparatorChar);
-            if (Path.IsPathRooted(path)) return path;
+            if (Path.IsPathRooted(path))
+            {
+                // Under Mono the process's main module is the runtime, so a path that a caller builds
+                // from its folder ("next to the running executable") is read from the program's folder.
+                string host = Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName) + Path.DirectorySeparatorChar;
+                return !File.Exists(path) && path.StartsWith(host)
+                    ? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, path.Substring(host.Length)) : path;
+            }
             return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, path);
         }
     }
