@@ -73,7 +73,7 @@ namespace CylaLia.ProcessForce.Tests.API
             Assert.True(details.Update() == 0, details.ErrorDescription);
 
             var read = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemDetails) as IItemDetails;
-            Assert.True(read.GetByItemCode("I" + code) == 0, read.ErrorDescription);
+            Assert.True(read.GetByItemCode("I" + code), read.ErrorDescription);
             Assert.Equal(new[] { "R2", "R3", "R4" }, System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(read.Revisions, p => p.U_Code)));
             read.Revisions.SetCurrentLine(1);
             Assert.Equal("third", read.Revisions.U_Description);

@@ -12,6 +12,6 @@ namespace CylaLia.ProcessForce.API.Documents.ItemDetails
         IItemDetailsRevisions Revisions { get; }
 
         /// <summary>Reads the item details of an item; 0 when found.</summary>
-        int GetByItemCode(string itemCode);
+        bool GetByItemCode(string itemCode);
     }
 }

@@ -34,7 +34,8 @@ namespace CylaLia.ProcessForce.API.Documents.ItemDetails
             get { return revisions; }
         }
 
-        public int GetByItemCode(string itemCode)
+        /// <summary>Reads the item's item details; false when it has none (ErrorDescription says why).</summary>
+        public bool GetByItemCode(string itemCode)
         {
             var qm = new QueryManager();
             qm.SimpleTableName = "@" + TableName;
@@ -46,11 +47,11 @@ namespace CylaLia.ProcessForce.API.Documents.ItemDetails
                 if (rs.RecordCount == 0)
                 {
                     ErrorDescription = string.Format("The item {0} has no item details.", itemCode);
-                    return -1;
+                    return false;
                 }
                 code = System.Convert.ToString(rs.Fields.Item("Code").Value);
             }
-            return GetByKey(code);
+            return GetByKey(code) == 0;
         }
     }
 
