@@ -6,7 +6,7 @@ namespace CylaLia.ProcessForce.API.Core
     /// One field (column) of a UDO row: its database name, description, .NET type and value.
     /// Setting Value marks the field changed, so that Add and Update write it.
     /// </summary>
-    public class FieldInformation
+    public partial class FieldInformation
     {
         private object value;
 

@@ -9,7 +9,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlT
     /// the screen shows beside the document's own fields (series and numbers of the documents it points
     /// at, names and keys); they are not stored.
     /// </summary>
-    public interface IQualityControlTest2 : IUDOBean, UIUDOBean
+    public partial interface IQualityControlTest2 : IUDOBean, UIUDOBean
     {
         int DocEntry { get; set; }
         int DocNum { get; set; }

@@ -7,7 +7,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlTest2
 {
     [UDOObject(ObjectTypes.QualityControlTest, ObjectTypes.DORBEFEN_QCTest, ObjectTypes.DORBEFEN_QCTest2, ObjectTypes.DORBEFEN_OQCT)]
-    public class QualityControlTest2 : QualityControlUDOBean, IQualityControlTest2
+    public partial class QualityControlTest2 : QualityControlUDOBean, IQualityControlTest2
     {
         private readonly QualityControlTest2TestResults testResults;
         private readonly QualityControlTest2Batches batches;
@@ -28,6 +28,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlT
             items = RegisterChild(new QualityControlTest2Items(this), "Items");
             attachments = RegisterChild(new QualityControlTest2Attachments(this), "Attachments");
             itemProperties = RegisterChild(new QualityControlTest2ItemProperties(this), "ItemProperties");
+            multipleTestResults = RegisterChild(new QualityControlTest2MultipleTestResults(this), "MultipleTestResults");
         }
 
         public override string UDOCode
