@@ -29,8 +29,11 @@ namespace CylaLia.ProcessForce.API.Enumerators
         /// <summary>The value is typed in by the tester.</summary>
         [DatabaseValue("EM")]
         isEnteredManually,
+        [DatabaseValue("EQ")]
         Equal = ctEqual,
+        [DatabaseValue("BT")]
         Between = ctBetween,
+        [DatabaseValue("EQ")]
         ValueExactly = ctEqual,
     }
 }
