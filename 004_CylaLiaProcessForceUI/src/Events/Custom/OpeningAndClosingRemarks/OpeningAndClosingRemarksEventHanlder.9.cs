@@ -216,7 +216,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OpeningAndClosingRemarks
             }
         }
 
-        FormResizeInfo formresizer;
         public void InitializeFormResizeInfo()
         {
             try
