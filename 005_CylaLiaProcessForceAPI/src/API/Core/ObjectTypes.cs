@@ -910,5 +910,6 @@ namespace CylaLia.ProcessForce.API.Core
         ItemCode,
         enQualityControlTestPool,
         ComplaintCustomer,
+        otQualityControlTestPool,
     }
 }

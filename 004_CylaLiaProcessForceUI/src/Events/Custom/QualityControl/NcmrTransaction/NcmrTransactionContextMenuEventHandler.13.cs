@@ -56,7 +56,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
     /// </summary>
     [EnableEvent("DORBEFEN_NcmrTrans")]
     [Log(AttributeExclude = false)]
-    internal class NcmrTransactionContextMenuInitializer : CylaLia.Core.UI.Events.ApplicationRightClickEvent
+    internal partial class NcmrTransactionContextMenuInitializer : CylaLia.Core.UI.Events.ApplicationRightClickEvent
     {
         public NcmrTransactionContextMenuInitializer()
         {

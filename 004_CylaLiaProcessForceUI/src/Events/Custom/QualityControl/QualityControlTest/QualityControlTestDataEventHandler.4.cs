@@ -13,6 +13,7 @@ using CylaLia.ProcessForce.API.UI.Tools;
 using CylaLia.Core;
 using CylaLia.Core.Connection;
 using Factory = CylaLia.ProcessForce.API.Core.Factory;
+using FormTools = CylaLia.ProcessForce.API.UI.Tools.FormTools;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest
 {
