@@ -910,6 +910,5 @@ namespace CylaLia.ProcessForce.API.Core
         ItemCode,
         enQualityControlTestPool,
         ComplaintCustomer,
-        otQualityControlTestPool,
     }
 }

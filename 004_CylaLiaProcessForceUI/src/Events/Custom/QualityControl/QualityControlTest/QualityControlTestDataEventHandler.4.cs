@@ -13,7 +13,6 @@ using CylaLia.ProcessForce.API.UI.Tools;
 using CylaLia.Core;
 using CylaLia.Core.Connection;
 using Factory = CylaLia.ProcessForce.API.Core.Factory;
-using FormTools = CylaLia.ProcessForce.API.UI.Tools.FormTools;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest
 {

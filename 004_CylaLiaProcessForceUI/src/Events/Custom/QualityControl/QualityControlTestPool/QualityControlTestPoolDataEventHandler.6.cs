@@ -10,7 +10,6 @@ using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.UI.Tools;
 using System;
 using Factory = CylaLia.ProcessForce.API.Core.Factory;
-using FormTools = CylaLia.ProcessForce.API.UI.Tools.FormTools;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTestPool
 {

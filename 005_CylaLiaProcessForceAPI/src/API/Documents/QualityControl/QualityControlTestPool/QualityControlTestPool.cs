@@ -51,7 +51,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTestPo
         string U_Origin { get; set; }
     }
 
-    [UDOObject(ObjectTypes.enQualityControlTestPool, ObjectTypes.QualityControlTestPool, ObjectTypes.DORBEFEN_QCPool, ObjectTypes.DORBEFEN_OQCPOL, ObjectTypes.otQualityControlTestPool, ObjectTypes.TestCodeset)]
+    [UDOObject(ObjectTypes.enQualityControlTestPool)]
     public class QualityControlTestPool : UDOBean, IQualityControlTestPool
     {
         public QualityControlTestPool(string token) : base(token)
