@@ -910,5 +910,8 @@ namespace CylaLia.ProcessForce.API.Core
         ItemCode,
         enQualityControlTestPool,
         ComplaintCustomer,
+        ItemBatch,
+        CostingPostedList,
+        MaterialReceipt,
     }
 }
