@@ -913,5 +913,6 @@ namespace CylaLia.ProcessForce.API.Core
         ItemBatch,
         CostingPostedList,
         MaterialReceipt,
+        obj_SupplierScoreCard,
     }
 }

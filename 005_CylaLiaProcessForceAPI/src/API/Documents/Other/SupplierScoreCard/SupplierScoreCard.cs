@@ -1,0 +1,22 @@
+using CylaLia.ProcessForce.API.Core;
+
+namespace CylaLia.ProcessForce.API.Documents.Other.SupplierScoreCard
+{
+    [UDOObject(ObjectTypes._Scorecard, ObjectTypes.obj_SupplierScoreCard)]
+    public class SupplierScoreCard : UDOBean, ISupplierScoreCard
+    {
+        public SupplierScoreCard(string token) : base(token)
+        {
+        }
+
+        public override string UDOCode
+        {
+            get { return "DORBEFEN_OSSC"; }
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_OSSC"; }
+        }
+    }
+}
