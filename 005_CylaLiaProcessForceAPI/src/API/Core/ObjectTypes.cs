@@ -913,6 +913,5 @@ namespace CylaLia.ProcessForce.API.Core
         ItemBatch,
         CostingPostedList,
         MaterialReceipt,
-        obj_SupplierScoreCard,
     }
 }
