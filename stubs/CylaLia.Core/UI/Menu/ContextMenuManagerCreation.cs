@@ -49,6 +49,8 @@ namespace CylaLia.Core.UI.Menu
         /// <param name="position">Order among the collected entries (lowest first); -1 keeps the order they come in.</param>
         public void AddNewMenu(string uid, string translationUid, MenuType type = MenuType.Menu, string parentUid = "", int position = -1)
         {
+            // A separator comes without a UID from its callers; the client needs one, so it gets its own.
+            if (type == MenuType.Separator && string.IsNullOrEmpty(uid)) uid = FormUniqueID + "_Sep" + entries.Count;
             if (entries.Any(e => e.Uid == uid)) return;
             entries.Add(new Entry { Uid = uid, TranslationUid = translationUid, Type = type, ParentUid = parentUid ?? string.Empty, Position = position });
         }
