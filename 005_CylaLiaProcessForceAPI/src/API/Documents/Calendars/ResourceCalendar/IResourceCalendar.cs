@@ -6,7 +6,7 @@ using CylaLia.ProcessForce.API.Documents.Calendars;
 namespace CylaLia.ProcessForce.API.Documents.Calendars.ResourceCalendar
 {
     /// <summary>Resource calendar (UDO DORBEFEN_RscCalendar, header DORBEFEN_ORCL).</summary>
-    public interface IResourceCalendar : IUDOBean, UIUDOBean
+    public partial interface IResourceCalendar : IUDOBean, UIUDOBean
     {
         string Code { get; set; }
         string Name { get; set; }

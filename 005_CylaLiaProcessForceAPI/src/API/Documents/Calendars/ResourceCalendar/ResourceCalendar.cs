@@ -6,7 +6,7 @@ using CylaLia.ProcessForce.API.Documents.Calendars;
 namespace CylaLia.ProcessForce.API.Documents.Calendars.ResourceCalendar
 {
     [UDOObject(ObjectTypes.ResourceCalendar, ObjectTypes.RscCalendar, ObjectTypes.udoResourceCalendar, ObjectTypes.moResourceCalendar, ObjectTypes.ResourceCalendarDocument)]
-    public class ResourceCalendar : UDOBean, IResourceCalendar
+    public partial class ResourceCalendar : UDOBean, IResourceCalendar
     {
         private readonly ResourceCalendarWorkingHours workingHours;
         private readonly ResourceCalendarWorkingHoursExceptions workingHoursExceptions;
