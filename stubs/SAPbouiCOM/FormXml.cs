@@ -14,7 +14,7 @@
 //         columns/action[@type]/column[@uid @type @title @editable @visible @width @val_on @val_off
 //           @ChooseFromListUID @ChooseFromListAlias] with databind, ValidValues, ExtendedObject[@linkedObject]
 //       (a grid: specific[@DataTable]/columns/action/column[@uid @type (BoGridColumnType) @editable] for its data table's columns)
-//     DataBrowser[@BrowseBy], Settings[@Enabled @MatrixUID]
+//     DataBrowser[@BrowseBy], Settings[@Enabled @MatrixUID], Menus/action[@type add]/Menu[@UniqueID @String] (the form's right-click entries)
 //   Application/Menus/action[@type add|update|remove]/Menu[@UniqueID @FatherUID @String @Type @Position @Enabled @Checked @Image]
 // Element and attribute names are matched without regard to case.
 using System;
@@ -189,6 +189,16 @@ namespace SAPbouiCOM
                 }
             foreach (var browser in Children(x, "DataBrowser"))
                 form.BrowseBy = Attr(browser, "BrowseBy");
+            // The form's own right-click menu entries (one entry per UID, shared by the forms that name it).
+            foreach (var menus in Children(x, "Menus"))
+                foreach (var action in Children(menus, "action").Where(a => (Attr(a, "type") ?? "add").ToLowerInvariant() == "add"))
+                    foreach (var m in Children(action, "Menu"))
+                    {
+                        var uid = Attr(m, "UniqueID");
+                        if (string.IsNullOrEmpty(uid) || form.Menu.Exists(uid)) continue;
+                        if (form.App.MenuRegistry.TryGetValue(uid, out var shared)) form.Menu.List.Add(shared);
+                        else form.Menu.AddEx(new MenuCreationParams { UniqueID = uid, String = Attr(m, "String") ?? string.Empty });
+                    }
             foreach (var settings in Children(x, "Settings"))
             {
                 if (Bool(settings, "Enabled") is bool en) form.Settings.Enabled = en;
