@@ -242,7 +242,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Inspection.Find
                 // for any list length of one or more.
                 for (int count = categories.Count, i = 0; i < count; i++)
                 {
-                    Condition condition = conditions.Add();
+                    var condition = conditions.Add();
 
                     if (i == 0)
                     {
