@@ -15,6 +15,7 @@ using SAPbouiCOM;
 using System;
 using System.Collections.Generic;
 using System.Data;
+using DataTable = SAPbouiCOM.DataTable;
 using System.Linq;
 using System.Xml.Linq;
 using CylaLia.Core.DI;
