@@ -4,5 +4,3 @@ namespace CylaLia.ProcessForce.API.Events.Args { internal static class Namespace
 namespace CylaLia.ProcessForce.ProductionOrders { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Database.DBDataSource { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.BinAllocation { internal static class NamespaceMarker { } }
-// The operation binding handler imports this one too; it holds none of the add-on's classes.
-namespace CylaLia.ProcessForce.UI.Events.ManufacturingOrder { internal static class NamespaceMarker { } }

@@ -29,9 +29,5 @@ namespace CylaLia.ProcessForce.API.Enumerators
         ynt_No = No,
         [DatabaseValue("N")]
         ytNo = No,
-        [DatabaseValue("Y")]
-        yntYes = Yes,
-        [DatabaseValue("N")]
-        yntNo = No,
     }
 }

@@ -10,7 +10,7 @@ using CylaLia.ProcessForce.API.Documents.ManufacturingOrder;
 using CylaLia.ProcessForce.API.Queries;
 using CylaLia.ProcessForce.API.UI;
 using CylaLia.ProcessForce.Database;
-using CylaLia.ProcessForce.API.Enumerators;
+using CylaLia.ProcessForce.UI.Core;
 using CylaLia.ProcessForce.UI.Events.AddonEvent;
 using CylaLia.ProcessForce.UI.Events.ManufacturingOrder;
 using SAPbouiCOM;

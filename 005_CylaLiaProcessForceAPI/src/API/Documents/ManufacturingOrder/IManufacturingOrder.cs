@@ -138,7 +138,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
     }
 
     /// <summary>Input/output components of the routing operations (table DORBEFEN_MOR14).</summary>
-    public partial interface IManufacturingOrderRoutingOperationInputOutput : IUDOChildBean, IEnumerable<IManufacturingOrderRoutingOperationInputOutput>
+    public interface IManufacturingOrderRoutingOperationInputOutput : IUDOChildBean, IEnumerable<IManufacturingOrderRoutingOperationInputOutput>
     {
         int U_LineNum { get; set; }
         string U_RtgCode { get; set; }

@@ -354,7 +354,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
         public string U_PrpCode { get { return Get<string>(); } set { Set(value); } }
     }
 
-    public partial class ManufacturingOrderRoutingOperationInputOutput : ChildBeans<IManufacturingOrderRoutingOperationInputOutput>, IManufacturingOrderRoutingOperationInputOutput
+    public class ManufacturingOrderRoutingOperationInputOutput : ChildBeans<IManufacturingOrderRoutingOperationInputOutput>, IManufacturingOrderRoutingOperationInputOutput
     {
         public ManufacturingOrderRoutingOperationInputOutput(UDOBean masterBean) : base(masterBean)
         {
