@@ -394,7 +394,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Common { internal static class N
 namespace CylaLia.ProcessForce.UI.Events.Custom.CostingOptionsManager { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events.Custom.CustomFunctionalities { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events.Custom.Document { internal static class NamespaceMarker { } }
-namespace CylaLia.ProcessForce.UI.Events.Custom.Events { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events.Custom.Genealogy { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events.Custom.ItemMaster { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events.Custom.LogDiff { internal static class NamespaceMarker { } }
