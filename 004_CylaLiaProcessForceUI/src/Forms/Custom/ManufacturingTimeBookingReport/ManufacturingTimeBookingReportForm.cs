@@ -8,7 +8,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingTimeBookingReport
 {
     [LoadForm("DORBEFEN_MorTrRpt", "UI/Forms/Custom/ManufacturingTimeBookingReport/DORBEFEN_ManufacturingTimeBookingReportForm.xml", new[] { "DORBEFEN_MORTimeRep", "3" },
         RequiredLicenceType.Production, RequiredLicenceType.Standard)]
-    public class ManufacturingTimeBookingReportForm : AbstractFormInitializer
+    public partial class ManufacturingTimeBookingReportForm : AbstractFormInitializer
     {
         public ManufacturingTimeBookingReportForm(SAPbouiCOM.Application application) : base(application)
         {
