@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.MORSplit
     /// </summary>
     [LoadForm(XmlPath: @"UI/Forms/Custom/MORSPlit/DORBEFEN_MORSplitForm.xml", FormTypes: new[] {"DORBEFEN_DORBEFEN_MORSPLIT"},RequiredLicensePlatform: RequiredLicenceType.SAPB1, RequiredLicensePackage: RequiredLicenceType.StandardPlus)]
 
-    public class MORSplitForm : AbstractFormInitializer
+    public partial class MORSplitForm : AbstractFormInitializer
     {
         public static string Title = string.Empty;
       
