@@ -9,7 +9,7 @@ using PostSharp.Patterns.Diagnostics.RecordBuilders;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ReworkReasonGroup
 {
-    class ReworkReasonGroupEventHandler : ApplicationItemEvent
+    partial class ReworkReasonGroupEventHandler : ApplicationItemEvent
     {
         [Log]
         public override void OnFormLoadBefore(string FormUID, ref PItemEvent itemEvent)
