@@ -669,3 +669,4 @@ namespace CylaLia.Core.Diagnostics.DebugSession { internal static class Namespac
 namespace CylaLia.Core.UI.System { internal static class NamespaceMarker { } }
 namespace CylaLiaProcessForce.UI.Activities { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.UI.Application { internal static class NamespaceMarker { } }
+namespace CylaLia.Core.UI.Form { internal static class NamespaceMarker { } }
