@@ -1,4 +1,5 @@
 using CylaLia.Core.DI.Database;
+using CylaLia.Core.DI.Tools;
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Events;
 using CylaLia.ProcessForce.API.Core;

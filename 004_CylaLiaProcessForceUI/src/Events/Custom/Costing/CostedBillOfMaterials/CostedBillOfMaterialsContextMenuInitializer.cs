@@ -26,12 +26,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterials
         {
             // The entry is placed at the top level of the context menu, at position 1, rather than
             // in a submenu.
-            _contextMenuManager = new ContextMenuManager(secondLevel: false);
+            _contextMenuManager = new ContextMenuManager(isStandardContextMenuEnabled: false);
             _contextMenuManager.Add(
                 new ContextMenuItem("ShowStatic",
                     "DORBEFEN_CostedBillOfMaterials_ShowStaticInformationContextMenu",
                     ContextMenuType.String, ContextMenuItemType.Static,
-                    isEnabled: this.CanStaticCalculationInformationFormBeDisplayed),
+                    isEnabledDelegate: this.CanStaticCalculationInformationFormBeDisplayed),
                 1);
         }
 

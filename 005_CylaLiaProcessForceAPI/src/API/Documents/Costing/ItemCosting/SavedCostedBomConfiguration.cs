@@ -2,7 +2,7 @@ namespace CylaLia.ProcessForce.API.Documents.Costing.ItemCosting
 {
     /// <summary>The settings a costed bill of materials was calculated with when it was saved to the
     /// item costing (its static information).</summary>
-    public class SavedCostedBomConfiguration
+    public partial class SavedCostedBomConfiguration
     {
         public string WarehouseCode { get; set; }
         public string RoutingCode { get; set; }
