@@ -32,7 +32,7 @@ namespace CylaLia.ProcessForce.API.Documents.Costing.ItemCosting
         void Revaluate(double newCost, string warehouse);
     }
 
-    public interface IItemCostingCostingDetails : IUDOChildBean, IEnumerable<IItemCostingCostingDetails>
+    public partial interface IItemCostingCostingDetails : IUDOChildBean, IEnumerable<IItemCostingCostingDetails>
     {
         string U_Use { get; set; }
         string U_WhsCode { get; set; }
@@ -106,7 +106,7 @@ namespace CylaLia.ProcessForce.API.Documents.Costing.ItemCosting
         string U_Remarks { get; set; }
     }
 
-    public interface IItemCostingRolledCostPrecision : IUDOChildBean, IEnumerable<IItemCostingRolledCostPrecision>
+    public partial interface IItemCostingRolledCostPrecision : IUDOChildBean, IEnumerable<IItemCostingRolledCostPrecision>
     {
         string U_Use { get; set; }
         string U_RtgCode { get; set; }

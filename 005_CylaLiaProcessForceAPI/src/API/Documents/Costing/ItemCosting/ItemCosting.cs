@@ -92,7 +92,7 @@ namespace CylaLia.ProcessForce.API.Documents.Costing.ItemCosting
         public IItemCostingCostedBomLines CostedBomLines { get { return costedBomLines; } }
     }
 
-    public class ItemCostingCostingDetails : ChildBeans<IItemCostingCostingDetails>, IItemCostingCostingDetails
+    public partial class ItemCostingCostingDetails : ChildBeans<IItemCostingCostingDetails>, IItemCostingCostingDetails
     {
         public ItemCostingCostingDetails(UDOBean masterBean) : base(masterBean)
         {
@@ -226,7 +226,7 @@ namespace CylaLia.ProcessForce.API.Documents.Costing.ItemCosting
         public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
     }
 
-    public class ItemCostingRolledCostPrecision : ChildBeans<IItemCostingRolledCostPrecision>, IItemCostingRolledCostPrecision
+    public partial class ItemCostingRolledCostPrecision : ChildBeans<IItemCostingRolledCostPrecision>, IItemCostingRolledCostPrecision
     {
         public ItemCostingRolledCostPrecision(UDOBean masterBean) : base(masterBean)
         {
