@@ -1,5 +1,9 @@
 using System;
+using System.Globalization;
+using System.IO;
 using System.Reflection;
+using System.Xml.Serialization;
+using CylaLia.ProcessForce.API.Documents.Costing.ItemCosting;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Forms;
@@ -79,6 +83,53 @@ namespace CylaLia.ProcessForce.Tests.Costing
             Assert.True(form.Items.Item("UseRealCbx").Visible);
             Assert.True(form.Items.Item("ClcTypeCmb").Visible);
             Assert.True(form.Items.Item("BatSizeTbx").Enabled);
+        }
+
+        [Fact]
+        public void StaticInformationMenuShowsTheConfigurationSavedWithTheItemCosting()
+        {
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            ConnectionHolder.Application = api.GetApplication();
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            var saved = new SavedCostedBomConfiguration { WarehouseCode = "W1", RoutingCode = "R1", Quantity = 2.5, BatchSize = 10, Yield = 95, WereOwnScrapCostsUsed = true };
+            var xml = new StringWriter();
+            new XmlSerializer(typeof(SavedCostedBomConfiguration)).Serialize(xml, saved);
+            using (var db = new NpgsqlConnection(Connection))
+            {
+                db.Open();
+                foreach (var sql in new[]
+                {
+                    @"CREATE TABLE IF NOT EXISTS ""@DORBEFEN_OITC"" (""Code"" varchar(50) PRIMARY KEY, ""Name"" varchar(100), ""U_ItemCode"" varchar(50), ""U_RevCode"" varchar(50), ""U_CostCategoryCode"" varchar(3), ""U_SavedCostedBomConf"" text)",
+                    @"DELETE FROM ""@DORBEFEN_OITC""",
+                })
+                    using (var command = new NpgsqlCommand(sql, db))
+                        command.ExecuteNonQuery();
+                using (var insert = new NpgsqlCommand(@"INSERT INTO ""@DORBEFEN_OITC"" VALUES ('1', '1', 'FG', 'R01', '000', @conf)", db))
+                {
+                    insert.Parameters.AddWithValue("conf", xml.ToString());
+                    insert.ExecuteNonQuery();
+                }
+            }
+
+            Gui.Form costed = FormDispatcher.Dispatch("CostedBom").LoadForm();
+            costed.DataSources.UserDataSources.Item("ItemCode").ValueEx = "FG";
+            costed.DataSources.UserDataSources.Item("RevCode").ValueEx = "R01";
+            costed.DataSources.UserDataSources.Item("CstCatCode").ValueEx = "000";
+            string menus = "<Application><Menus><action type=\"add\"><Menu FatherUID=\"1280\" UniqueID=\"ShowStatic\" String=\"Static Information\" Type=\"0\" Position=\"1\"/></action></Menus></Application>";
+            ConnectionHolder.Application.LoadBatchActions(ref menus);
+            ConnectionHolder.Application.ActivateMenuItem("ShowStatic");
+
+            Gui.Form info = ConnectionHolder.Application.Forms.ActiveForm;
+            Assert.Equal("DORBEFEN_CstBOMStc", info.TypeEx);
+            Assert.Equal("W1", info.DataSources.UserDataSources.Item("WhsCode").ValueEx);
+            Assert.Equal("R1", info.DataSources.UserDataSources.Item("RtgCode").ValueEx);
+            Assert.Equal(2.5, double.Parse(info.DataSources.UserDataSources.Item("Quantity").ValueEx, CultureInfo.InvariantCulture));
+            Assert.Equal("Y", info.DataSources.UserDataSources.Item("WereSCCost").ValueEx);
+            Assert.Equal("N", info.DataSources.UserDataSources.Item("WereRMCost").ValueEx);
         }
     }
 }
