@@ -6,6 +6,7 @@ using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Forms;
 using CylaLia.Core.UI.Tools;
 using CylaLia.ProcessForce.API.Tools;
+using ItemUtils = CylaLia.ProcessForce.API.Tools.ItemUtils;
 using CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting;
 using PostSharp.Patterns.Diagnostics;
 using System;
