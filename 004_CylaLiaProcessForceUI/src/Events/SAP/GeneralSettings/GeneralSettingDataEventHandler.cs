@@ -167,7 +167,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
                         var DummyItemCode = ((EditText)DummyItemScTbx.Specific).Value;
                         if (!string.IsNullOrEmpty(DummyItemCode))
                         {
-                            var ItemMaster = ConnectionHolder.Company.GetBusinessObject(BoObjectTypes.oItems) as IItems;
+                            var ItemMaster = ConnectionHolder.Company.GetBusinessObject(BoObjectTypes.oItems) as SAPbobsCOM.IItems;
                             // The result of GetByKey is not checked. An unknown code leaves the
                             // item object unloaded, and the rules below then test that unloaded
                             // object.
