@@ -132,12 +132,11 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.CommonMasterData.Class
 
                 int c = rows.Count;
 
-                // The grid is taken to keep one row even when empty; a lone row with no original
-                // code is that blank row and gets reused instead of a second one being added. With
-                // zero rows nothing is added, so n below is -1.
+                // A lone row with no original code is the blank row and gets reused instead of a
+                // second one being added. With zero rows, or two or more, a row is added.
                 if (c == 1 && !string.IsNullOrEmpty(dt.GetValue("OrgCode", c - 1)))
                     rows.Add(1);
-                else if (c > 1)
+                else if (c != 1)
                     rows.Add(1);
 
                 int n = rows.Count - 1;
