@@ -19,6 +19,7 @@ namespace CylaLia.Core.UI.Menu
             String = Menu,
             STRING = Menu,
             SubMenu = Popup,
+            Default = Menu,
         }
 
         private sealed class Entry

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using CylaLia.Core.DI.Database;
 using CylaLia.Core.DI.Database.Recordset;
-using CylaLia.ProcessForce.API.CylaLia;
+using CylaLia.ProcessForce.API;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.Documents.ItemPropertyGroup;

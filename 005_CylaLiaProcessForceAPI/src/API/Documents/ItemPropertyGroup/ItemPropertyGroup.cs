@@ -3,7 +3,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.ItemPropertyGroup
 {
     /// <summary>Item property group (UDO DORBEFEN_ItemPrpGrp, header DORBEFEN_OIPG; fields as the database part declares them).</summary>
-    public interface IItemPropertyGroup : IUDOBean, UIUDOBean
+    public partial interface IItemPropertyGroup : IUDOBean, UIUDOBean
     {
         string Code { get; set; }
         string Name { get; set; }
@@ -13,10 +13,11 @@ namespace CylaLia.ProcessForce.API.Documents.ItemPropertyGroup
     }
 
     [UDOObject(ObjectTypes.ItemPropertyGroup)]
-    public class ItemPropertyGroup : UDOBean, IItemPropertyGroup
+    public partial class ItemPropertyGroup : UDOBean, IItemPropertyGroup
     {
         public ItemPropertyGroup(string token) : base(token)
         {
+            subgroups = RegisterChild(new ItemPropertyGroupSubgroups(this), "Subgroups");
         }
 
         public override string UDOCode
