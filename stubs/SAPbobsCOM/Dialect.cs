@@ -1,7 +1,7 @@
 // Stand-in for the ERP's DI API (SAPbobsCOM): the forms of the HANA dialect in the add-on's SQL
 // that PostgreSQL has no function or view for. Recordset.DoQuery runs the SQL as written, but with
 // SELECT TOP n moved to a LIMIT n at the end of its SELECT (statement or subquery), the types
-// NVARCHAR/NCHAR/NCLOB (outside quotes) read as VARCHAR/CHAR/TEXT, a sequence's
+// NVARCHAR/NCHAR/NCLOB (outside quotes) read as VARCHAR/CHAR/TEXT, a national literal N'..' as '..', a sequence's
 // "NAME".NEXTVAL / CURRVAL as nextval('"NAME"') / currval('"NAME"'), an anonymous SQLScript
 // block DO BEGIN ... END as PostgreSQL's DO $$ BEGIN ... END $$ (its statements run as PL/pgSQL),
 // and an UPDATE of an alias that its FROM clause names (UPDATE T0 SET T0."A" = .. FROM "TAB" T0
@@ -24,6 +24,8 @@ namespace SAPbobsCOM
         private static readonly Regex Top = new Regex(@"\bSELECT\s+(DISTINCT\s+)?TOP\s+(\d+)\s+", RegexOptions.IgnoreCase);
 
         private static readonly Regex NationalTypes = new Regex(@"\b(NVARCHAR|NCHAR|NCLOB)\b", RegexOptions.IgnoreCase);
+
+        private static readonly Regex NationalLiteral = new Regex(@"(?<![A-Za-z0-9_""'])N'");
 
         private static readonly Regex SequenceValue = new Regex("(\"[^\"]+\")\\.(NEXTVAL|CURRVAL)\\b", RegexOptions.IgnoreCase);
 
@@ -51,6 +53,11 @@ namespace SAPbobsCOM
             {
                 sql = SequenceValue.Replace(sql, m => InLiteral(sql, m.Index) ? m.Value
                     : m.Groups[2].Value.ToLowerInvariant() + "('" + m.Groups[1].Value.Replace("'", "''") + "')");
+            }
+            if (NationalLiteral.IsMatch(sql))
+            {
+                // A national literal N'..' as a plain literal, which (as in HANA) compares with a column of any type.
+                sql = NationalLiteral.Replace(sql, m => InLiteral(sql, m.Index) ? m.Value : "'");
             }
             if (NationalTypes.IsMatch(sql))
             {
