@@ -350,3 +350,9 @@ INSERT INTO "OITG" ("ItmsTypCod", "ItmsGrpNam") SELECT g, 'Items Property ' || g
 -- A branch's foreign name.
 -- A branch's foreign name (the maintainable item screen lists branches as "name (foreign name)").
 ALTER TABLE "OBPL" ADD COLUMN IF NOT EXISTS "BPLFrName" varchar(100);
+-- An inventory transfer line's manufacturing order reference (the transfers made from a manufacturing
+-- order fill them; a purchase document copied from a transfer reads them).
+ALTER TABLE "WTR1" ADD COLUMN IF NOT EXISTS "U_DocEntry" varchar(11);
+ALTER TABLE "WTR1" ADD COLUMN IF NOT EXISTS "U_DocNum" varchar(11);
+ALTER TABLE "WTR1" ADD COLUMN IF NOT EXISTS "U_ItemType" varchar(2);
+ALTER TABLE "WTR1" ADD COLUMN IF NOT EXISTS "U_LineNum" integer;

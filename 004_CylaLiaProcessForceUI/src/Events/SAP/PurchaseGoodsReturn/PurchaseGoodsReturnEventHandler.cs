@@ -20,7 +20,7 @@ using CylaLia.Core.DI.Tools;
 namespace CylaLia.ProcessForce.UI.Events.SAP.PurchaseGoodsReturn
 {
     [EnableEvent("182")]
-    internal class PurchaseGoodsReturnEventHandler : ApplicationItemEvent
+    internal partial class PurchaseGoodsReturnEventHandler : ApplicationItemEvent
     {
         public PurchaseGoodsReturnEventHandler()
         {

@@ -1,0 +1,40 @@
+using System;
+using System.Collections.Generic;
+
+namespace CylaLia.ProcessForce.API.Resources.PickAndPack
+{
+    /// <summary>
+    /// The SQL of the pick and pack jobs, by name (HANA form; values go in as named parameters
+    /// added to the query manager that runs them).
+    /// </summary>
+    public static class PickAndPackResourceManager
+    {
+        /// <summary>The newest draft of a goods return (object type 21): DocEntry.</summary>
+        public const string GetLastGoodsReturnDraft =
+            "SELECT TOP 1 T0.\"DocEntry\" FROM \"ODRF\" T0 WHERE T0.\"ObjType\" = '21' ORDER BY T0.\"DocEntry\" DESC";
+
+        /// <summary>
+        /// The lines of the inventory transfer @InvTransferDocEntry, as a purchase document's lines
+        /// copied from it read them.
+        /// </summary>
+        public const string GetInvTransferLines =
+            "SELECT T0.\"DocEntry\", T0.\"LineNum\", T0.\"ItemCode\", T0.\"Quantity\", T0.\"ShipDate\", T0.\"UomEntry\", T0.\"Currency\", T0.\"WhsCode\", " +
+            "T0.\"U_DocEntry\", T0.\"U_DocNum\", T0.\"U_ItemType\", T0.\"U_LineNum\" " +
+            "FROM \"WTR1\" T0 WHERE T0.\"DocEntry\" = @InvTransferDocEntry ORDER BY T0.\"LineNum\"";
+
+        private static readonly Dictionary<string, string> resources = new Dictionary<string, string>
+        {
+            { nameof(GetLastGoodsReturnDraft), GetLastGoodsReturnDraft },
+            { nameof(GetInvTransferLines), GetInvTransferLines },
+        };
+
+        /// <summary>The SQL named <paramref name="name"/>.</summary>
+        public static string GetResurce(string name)
+        {
+            string sql;
+            if (!resources.TryGetValue(name, out sql))
+                throw new ArgumentException("No pick and pack query is named " + name + ".", "name");
+            return sql;
+        }
+    }
+}
