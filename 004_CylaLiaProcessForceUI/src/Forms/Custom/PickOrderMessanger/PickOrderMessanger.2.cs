@@ -15,7 +15,7 @@ using System;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.PickOrderMessanger
 {
-    class PickOrderMessanger
+    class PickOrderMessanger : AbstractFormInitializer
     {
         public const string FormType = "DORBEFEN_DCF";
 
