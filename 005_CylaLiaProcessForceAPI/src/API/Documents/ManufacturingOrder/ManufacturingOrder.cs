@@ -281,7 +281,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
         public double U_VariableCost { get { return Get<double>(); } set { Set(value); } }
     }
 
-    public class ManufacturingOrderSalesOrders : ChildBeans<IManufacturingOrderSalesOrders>, IManufacturingOrderSalesOrders
+    public partial class ManufacturingOrderSalesOrders : ChildBeans<IManufacturingOrderSalesOrders>, IManufacturingOrderSalesOrders
     {
         public ManufacturingOrderSalesOrders(UDOBean masterBean) : base(masterBean)
         {
