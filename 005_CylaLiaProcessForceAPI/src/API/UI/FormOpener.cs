@@ -44,7 +44,9 @@ namespace CylaLia.ProcessForce.API.UI
             return OpenMasterDataForm(menuUid, key);
         }
 
-        public static Form OpenMasterDataForm(string menuUid, object key, ObjectTypes objectType, bool flag = false)
+        // A caller names the flag: whether the screen opens in its new-object mode; the callers pass
+        // false, the record is found.
+        public static Form OpenMasterDataForm(string menuUid, object key, ObjectTypes objectType, bool inNewObjectMode = false)
         {
             return OpenMasterDataForm(menuUid, key);
         }

@@ -382,7 +382,7 @@ namespace CylaLia.Core.UI.Events
                 case BoEventTypes.et_FORM_ACTIVATE: if (before) OnFormActivateBefore(formUID, ref itemEvent); else OnFormActivateAfter(formUID, ref itemEvent); break;
                 case BoEventTypes.et_FORM_DEACTIVATE: if (before) OnFormDeactivateBefore(formUID, ref itemEvent); else OnFormDeactivateAfter(formUID, ref itemEvent); break;
                 case BoEventTypes.et_FORM_CLOSE: if (before) OnFormCloseBefore(formUID, ref itemEvent); else OnFormCloseAfter(formUID, ref itemEvent); break;
-                case BoEventTypes.et_FORM_RESIZE: if (before) OnFormResizeBefore(formUID, ref itemEvent); else OnFormResizeAfter(formUID, ref itemEvent); break;
+                case BoEventTypes.et_FORM_RESIZE: if (before) OnFormResizeBefore(formUID, ref itemEvent); else { OnFormResizeAfter(formUID, ref itemEvent); CylaLia.Core.UI.Resizing.FormResizer.Scale(itemEvent.CurrentForm); } break;
                 case BoEventTypes.et_FORM_KEY_DOWN: if (before) OnFormKeyDownBefore(formUID, ref itemEvent); else OnFormKeyDownAfter(formUID, ref itemEvent); break;
                 case BoEventTypes.et_FORM_MENU_HILIGHT: if (before) OnFormMenuHighLightBefore(formUID, ref itemEvent); else OnFormMenuHighLightAfter(formUID, ref itemEvent); break;
                 case BoEventTypes.et_PRINT: if (before) OnPrintBefore(formUID, ref itemEvent); else OnPrintAfter(formUID, ref itemEvent); break;

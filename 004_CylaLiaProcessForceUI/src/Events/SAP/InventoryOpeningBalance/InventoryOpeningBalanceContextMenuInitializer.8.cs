@@ -15,10 +15,10 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.InventoryOpeningBalance
     /// Handles right-click events for form type "1474000005" only. The context menu manager is
     /// built once per instance and reused on every right-click.
     /// </summary>
-    [log("T3", "More Detailed")]
-    [log("T4", "More Detailed")]
+    [Log("T3", "More Detailed")]
+    [Log("T4", "More Detailed")]
     [EnableEvent("1474000005")]
-    class InventoryOpeningBalanceContextMenuInitializer : ApplicationRightClickEvent
+    partial class InventoryOpeningBalanceContextMenuInitializer : ApplicationRightClickEvent
     {
         /// <summary>
         /// Class used for handling context menu
