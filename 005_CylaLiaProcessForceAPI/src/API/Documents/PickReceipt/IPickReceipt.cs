@@ -94,7 +94,7 @@ namespace CylaLia.ProcessForce.API.Documents.PickReceipt
     }
 
     /// <summary>BinAllocations lines (table DORBEFEN_PRE4); as a collection, the current line.</summary>
-    public interface IPickReceiptBinAllocations : IUDOChildBean, IEnumerable<IPickReceiptBinAllocations>
+    public partial interface IPickReceiptBinAllocations : IUDOChildBean, IEnumerable<IPickReceiptBinAllocations>
     {
         int U_BinAbsEntry { get; set; }
         double U_Quantity { get; set; }

@@ -163,7 +163,7 @@ namespace CylaLia.ProcessForce.API.Documents.PickReceipt
 
     }
 
-    public class PickReceiptBinAllocations : ChildBeans<IPickReceiptBinAllocations>, IPickReceiptBinAllocations
+    public partial class PickReceiptBinAllocations : ChildBeans<IPickReceiptBinAllocations>, IPickReceiptBinAllocations
     {
         public PickReceiptBinAllocations(UDOBean masterBean) : base(masterBean)
         {

@@ -1,0 +1,18 @@
+using CylaLia.Core.DI.Database;
+
+namespace CylaLia.ProcessForce.API.Documents.PickReceipt
+{
+    public partial interface IPickReceiptBinAllocations
+    {
+        /// <summary>The code of the allocation's bin (OBIN of U_BinAbsEntry).</summary>
+        string BinCode { get; }
+    }
+
+    public partial class PickReceiptBinAllocations
+    {
+        public string BinCode
+        {
+            get { return QueryManager.ExecuteSimpleQuery<string>(MasterBean.Token, "OBIN", "BinCode", "AbsEntry", U_BinAbsEntry); }
+        }
+    }
+}
