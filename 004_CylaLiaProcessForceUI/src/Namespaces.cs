@@ -669,3 +669,4 @@ namespace CylaLia.Core.Diagnostics.DebugSession { internal static class Namespac
 // (no file of it lies under CylaLia.Core.UI, so the framework's own `System` lookups are not hidden).
 namespace CylaLia.Core.UI.System { internal static class NamespaceMarker { } }
 namespace CylaLiaProcessForce.UI.Activities { internal static class NamespaceMarker { } }
+namespace ProcessForce.Utils { internal static class NamespaceMarker { } }

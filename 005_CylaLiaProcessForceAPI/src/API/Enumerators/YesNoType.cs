@@ -29,5 +29,7 @@ namespace CylaLia.ProcessForce.API.Enumerators
         ynt_No = No,
         [DatabaseValue("N")]
         ytNo = No,
+        [DatabaseValue("Y")]
+        ytYes = Yes,
     }
 }

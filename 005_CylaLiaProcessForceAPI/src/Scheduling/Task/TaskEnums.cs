@@ -51,5 +51,6 @@ namespace CylaLia.ProcessForce.Scheduling.Task.Realtions
         EndStart,
         SequenceOnSameResource,
         OperationOverlay,
+        Finish_Finish = FinishFinish,
     }
 }

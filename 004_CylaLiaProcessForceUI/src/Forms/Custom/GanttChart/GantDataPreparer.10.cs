@@ -126,22 +126,22 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GanttChart
 
             internal bool MatchesTimeTypeS(BookedTimes k)
             {
-                return k.LineNum == ((ChildBeans)Resource).U_LineNum && k.RscCode == Resource.U_RscCode && k.TimeType == "S";
+                return k.LineNum == ((IUDOChildBean)Resource).U_LineNum && k.RscCode == Resource.U_RscCode && k.TimeType == "S";
             }
 
             internal bool MatchesTimeTypeL(BookedTimes k)
             {
-                return k.LineNum == ((ChildBeans)Resource).U_LineNum && k.RscCode == Resource.U_RscCode && k.TimeType == "L";
+                return k.LineNum == ((IUDOChildBean)Resource).U_LineNum && k.RscCode == Resource.U_RscCode && k.TimeType == "L";
             }
 
             internal bool MatchesTimeTypeR(BookedTimes k)
             {
-                return k.LineNum == ((ChildBeans)Resource).U_LineNum && k.RscCode == Resource.U_RscCode && k.TimeType == "R";
+                return k.LineNum == ((IUDOChildBean)Resource).U_LineNum && k.RscCode == Resource.U_RscCode && k.TimeType == "R";
             }
 
             internal bool MatchesTimeTypeQ(BookedTimes k)
             {
-                return k.LineNum == ((ChildBeans)Resource).U_LineNum && k.RscCode == Resource.U_RscCode && k.TimeType == "Q";
+                return k.LineNum == ((IUDOChildBean)Resource).U_LineNum && k.RscCode == Resource.U_RscCode && k.TimeType == "Q";
             }
         }
 

@@ -29,6 +29,8 @@ using System.Configuration;
 using CylaLia.Core.ProcessForceScripts.Updater.Infrastructure.Database;
 using CylaLia.ProcessForce.API.Scheduling.Helpers;
 using CylaLia.ProcessForce.API.Scheduling.Helpers.DocumentLoader;
+using ManufacturingOrder = CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData.ManufacturingOrder;
+using ResourceType = CylaLia.ProcessForce.API.Enumerators.ResourceType;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.GanttChart
 {

@@ -121,7 +121,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GanttChart
                         var from = wh.U_FromTime;
                         var to = wh.U_ToTime;
                         ETimeInterval interval = new ETimeInterval();
-                        interval.Day = (int)wh.U_Day;
+                        interval.Day = wh.U_Day;
                         //check if 24 to is set then substract milisecond to avoid going on next day
                         if (to.Minute == 0 && to.Hour == 0)
                         {

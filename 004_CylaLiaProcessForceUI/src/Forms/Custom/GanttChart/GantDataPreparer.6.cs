@@ -29,7 +29,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GanttChart
             FillPlanningInformation(rsrc, rsc);
             rsrc.ResourceCode = rsc.U_RscCode;
             rsrc.ResourceName = rsc.U_RscName;
-            rsrc.ResourceType = rsc.U_RscType;
+            rsrc.ResourceType = (ResourceType)rsc.U_RscType;
             rsrc.ResourceGroupCode = rsc.U_RscGrpCode;
             rsrc.ResourceGroupName = rsc.DS_RscGrpName;
             // Empty or null labels fall back to a numbered default label, so the chart never shows
@@ -187,7 +187,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GanttChart
                     FillPlanningInformation(rsrc, rsc);
                     rsrc.ResourceCode = rsc.U_RscCode;
                     rsrc.ResourceName = rsc.U_RscName;
-                    rsrc.ResourceType = rsc.U_RscType;
+                    rsrc.ResourceType = (ResourceType)rsc.U_RscType;
                     rsrc.ResourceGroupCode = rsc.U_RscGrpCode;
                     rsrc.ResourceGroupName = rsc.DS_RscGrpName;
                     rsrc.Callendar = new ECallendar();

@@ -18,6 +18,7 @@ using System.Linq;
 using ManufacturingOrder = CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData.ManufacturingOrder;
 using ManufacturingOrderSalesOrders = CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData.ManufacturingOrderSalesOrders;
 using ApiManufacturingOrder = CylaLia.ProcessForce.API.Documents.ManufacturingOrder.ManufacturingOrder;
+using ResourceType = CylaLia.ProcessForce.API.Enumerators.ResourceType;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.GanttChart
 {
@@ -73,7 +74,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GanttChart
                 // Only hours and minutes of the required time are added, so seconds are dropped;
                 // for example a date of midnight with 14:30:45 becomes 14:30.
                 inst.RequiredDate = mor.U_RequiredDate.AddHours(mor.U_RequiredTime.Hour).AddMinutes(mor.U_RequiredTime.Minute);
-                inst.Status = mor.U_Status;
+                inst.Status = (CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData.ManufacturingOrderStatus)mor.U_Status;
                 inst.Freeze = mor.U_Freeze == YesNoType.Yes;
                 // Each filled sales order line must have a matching entry in salesReference,
                 // because First throws when none exists and the whole order is then reported as a
@@ -165,12 +166,12 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GanttChart
                             OriginalStartDateTime = i.OriginalMinStartTime,
                             OperationID = i.U_RtgOprCode,
                             QueueEndTime = GetDateTime(i.U_QueueEndDate, i.U_QueueEndTime),
-                            QueueRateType = i.U_QueueRate,
+                            QueueRateType = (CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData.RateType)i.U_QueueRate,
                             QueueStartTime = GetDateTime(i.U_QueueStartDate, i.U_QueueStartTime),
                             QueueTime = i.U_QueueTotal,
                             QueueValue = i.U_QueueTime,
                             SetupEndTime = GetDateTime(i.U_SetupEndDate, i.U_SetupEndTime),
-                            SetupRateType = i.U_SetupRate,
+                            SetupRateType = (CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData.RateType)i.U_SetupRate,
                             SetupStartTime = GetDateTime(i.U_SetupStartDate, i.U_SetupStartTime),
                             SetupTime = i.U_SetupTotal,
                             SetupValue = i.U_SetupTime,
@@ -181,12 +182,12 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GanttChart
                             StockCompleated = stkTime == null ? TimeSpan.Zero : stkTime.Time,
 
                             RunEndTime = GetDateTime(i.U_RunEndDate, i.U_RunEndTime),
-                            RunRateType = i.U_RunRate,
+                            RunRateType = (CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData.RateType)i.U_RunRate,
                             RunStartTime = GetDateTime(i.U_RunStartDate, i.U_RunStartTime),
                             RunTime = i.U_RunTotal,
                             RunValue = i.U_RunTime,
                             StockEndTime = GetDateTime(i.U_StockEndDate, i.U_StockEndTime),
-                            StockRateType = i.U_StockRate,
+                            StockRateType = (CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData.RateType)i.U_StockRate,
                             StockStartTime = GetDateTime(i.U_StockStartDate, i.U_StockStartTime),
                             StockTime = i.U_StockTotal,
                             StockValue = i.U_StockTime,
@@ -196,7 +197,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GanttChart
                             Freeze = i.U_Freeze == YesNoType.Yes,
                             ResourceQuantity = i.U_Qty,
                             ResourceName = GetResourceName(i.U_RscCode),
-                            RscType = i.U_RscType,
+                            RscType = (CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData.ResourceType)i.U_RscType,
                             NumberOfResources = i.U_NrOfResources,
 
                             HasCycles = i.U_HasCycles == YesNoType.Yes,

@@ -8,6 +8,7 @@ using CylaLia.Core.UI.Tools;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Documents.ManufacturingOrder;
 using static CylaLia.ProcessForce.API.Queries.Query;
+using CylaLia.ProcessForce.API.Queries;
 using CylaLia.ProcessForce.API.Resources;
 using CylaLia.ProcessForce.API.Scheduling.Gantt;
 using CylaLia.ProcessForce.API.Scheduling.Helpers;

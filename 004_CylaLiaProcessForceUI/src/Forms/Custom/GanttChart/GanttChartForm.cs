@@ -16,6 +16,8 @@ using CylaLia.Core.UI.Tools;
 using CylaLia.ProcessForce.API.UI.Tools;
 using CylaLia.ProcessForce.Gantt.NEW.Controls.WinForms;
 using CylaLia.ProcessForce.Gantt.NEW.Data.Model;
+using CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData;
+using FormTools = CylaLia.ProcessForce.API.UI.Tools.FormTools;
 using CylaLia.ProcessForce.Gantt.NEW.Serialize;
 using CylaLia.ProcessForce.ServiceClients;
 using Newtonsoft.Json;

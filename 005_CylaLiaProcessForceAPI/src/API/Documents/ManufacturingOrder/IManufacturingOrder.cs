@@ -115,7 +115,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
     }
 
     /// <summary>Operations of the order's routing (table DORBEFEN_MOR12).</summary>
-    public interface IManufacturingOrderRoutingOperations : IUDOChildBean, IEnumerable<IManufacturingOrderRoutingOperations>
+    public partial interface IManufacturingOrderRoutingOperations : IUDOChildBean, IEnumerable<IManufacturingOrderRoutingOperations>
     {
         int U_LineNum { get; set; }
         string U_RtgCode { get; set; }
@@ -166,7 +166,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
     }
 
     /// <summary>Resources of the routing operations (table DORBEFEN_MOR16).</summary>
-    public interface IManufacturingOrderRoutingOperationResources : IUDOChildBean, IEnumerable<IManufacturingOrderRoutingOperationResources>
+    public partial interface IManufacturingOrderRoutingOperationResources : IUDOChildBean, IEnumerable<IManufacturingOrderRoutingOperationResources>
     {
         int U_LineNum { get; set; }
         string U_RtgCode { get; set; }

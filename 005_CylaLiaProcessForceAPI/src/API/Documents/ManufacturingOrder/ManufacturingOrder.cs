@@ -37,6 +37,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
             routingOperationInputOutputProperties = RegisterChild(new ManufacturingOrderRoutingOperationInputOutputProperties(this));
             routingOperationResources = RegisterChild(new ManufacturingOrderRoutingOperationResources(this));
             attachments = RegisterChild(new ManufacturingOrderAttachments(this));
+            routingOperationRelations = RegisterChild(new ManufacturingOrderRoutingOperationRelations(this));
         }
 
         public override string UDOCode
@@ -317,7 +318,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
         public string U_IsDefault { get { return Get<string>(); } set { Set(value); } }
     }
 
-    public class ManufacturingOrderRoutingOperations : ChildBeans<IManufacturingOrderRoutingOperations>, IManufacturingOrderRoutingOperations
+    public partial class ManufacturingOrderRoutingOperations : ChildBeans<IManufacturingOrderRoutingOperations>, IManufacturingOrderRoutingOperations
     {
         public ManufacturingOrderRoutingOperations(UDOBean masterBean) : base(masterBean)
         {
@@ -396,7 +397,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
         public string U_PrpCode { get { return Get<string>(); } set { Set(value); } }
     }
 
-    public class ManufacturingOrderRoutingOperationResources : ChildBeans<IManufacturingOrderRoutingOperationResources>, IManufacturingOrderRoutingOperationResources
+    public partial class ManufacturingOrderRoutingOperationResources : ChildBeans<IManufacturingOrderRoutingOperationResources>, IManufacturingOrderRoutingOperationResources
     {
         public ManufacturingOrderRoutingOperationResources(UDOBean masterBean) : base(masterBean)
         {

@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Enumerators;
 namespace CylaLia.ProcessForce.API.Documents.Resource
 {
     /// <summary>Resource master data (UDO DORBEFEN_ORSC, table DORBEFEN_ORSC and its lines).</summary>
-    public interface IResource : IUDOBean, UIUDOBean
+    public partial interface IResource : IUDOBean, UIUDOBean
     {
         string Code { get; set; }
         string Name { get; set; }

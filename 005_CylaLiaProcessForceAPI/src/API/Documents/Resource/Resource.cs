@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.API.Documents.Resource
     /// the resource's calendar, the item's and the vendor's names (DS_ values, looked up after a load).
     /// </summary>
     [UDOObject(ObjectTypes.Resource, ObjectTypes.IdResource, ObjectTypes.ResourceDocument, ObjectTypes.otResource, ObjectTypes.oResource, ObjectTypes.MD_Resource, ObjectTypes.ProductionResource, ObjectTypes.oCT_Resource)]
-    public class Resource : QualityControlUDOBean, IResource
+    public partial class Resource : QualityControlUDOBean, IResource
     {
         private readonly ResourceProperties properties;
         private readonly ResourceLinkedTools linkedTools;

@@ -9,6 +9,8 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData
         Labour = 2,
         Tool = 3,
         Subcontractor = 4,
+        PartsInfinite = 5,
+        Warehouse = 6,
     }
 
     /// <summary>

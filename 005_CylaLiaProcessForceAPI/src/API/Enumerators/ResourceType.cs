@@ -1,0 +1,26 @@
+namespace CylaLia.ProcessForce.API.Enumerators
+{
+    /// <summary>
+    /// Type of a resource (U_RscType of the resources and of the routing operation resources: M, L,
+    /// T, S). The numbers are those of the chart's resource type, which the chart casts to.
+    /// </summary>
+    public enum ResourceType
+    {
+        [DatabaseValue("M")]
+        Machine = 1,
+        [DatabaseValue("L")]
+        Labour = 2,
+        [DatabaseValue("T")]
+        Tool = 3,
+        [DatabaseValue("S")]
+        Subcontractor = 4,
+        /// <summary>A maintenance order's booking of a resource.</summary>
+        [DatabaseValue("O")]
+        MaintenanceOrder = 10,
+        /// <summary>An input line (no resource time of its own).</summary>
+        [DatabaseValue("I")]
+        Input = 11,
+        [DatabaseValue("S")]
+        Subcontracting = Subcontractor,
+    }
+}

@@ -1,0 +1,27 @@
+using CylaLia.Core.Connection;
+using SAPbobsCOM;
+
+namespace CylaLia.ProcessForce.API.UI.Tools
+{
+    public static partial class FormTools
+    {
+        /// <summary>
+        /// Disables the items unless the logged-on user has full authorization for the user
+        /// permission (a superuser has it always).
+        /// </summary>
+        public static void DisableControlsIfHaventPermission(SAPbouiCOM.Form form, string[] itemUids, string permissionId)
+        {
+            SBObob bridge = ConnectionHolder.Company.GetBusinessObject(BoObjectTypes.BoBridge);
+            Recordset rs = bridge.GetSystemPermission(ConnectionHolder.Company.UserName, permissionId);
+            bool full = rs.RecordCount > 0 && System.Convert.ToString(rs.Fields.Item(0).Value) == "1";
+            if (full)
+            {
+                return;
+            }
+            foreach (string itemUid in itemUids)
+            {
+                form.Items.Item(itemUid).Enabled = false;
+            }
+        }
+    }
+}
