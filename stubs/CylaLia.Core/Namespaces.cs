@@ -503,3 +503,7 @@ namespace CylaLia.Scheduling.CustomizedEventsArgs { internal static class Namesp
 namespace CylaLia.Threading { internal static class NamespaceMarker { } }
 namespace CylaLia.UI.BrowseEvents { internal static class NamespaceMarker { } }
 namespace CylaLia.UI.Tools { internal static class NamespaceMarker { } }
+namespace CylaLia.Core.Connector { internal static class NamespaceMarker { } }
+namespace CylaLia.Core.Errors { internal static class NamespaceMarker { } }
+namespace CylaLia.Core.Forms.Schedule { internal static class NamespaceMarker { } }
+namespace CylaLia.Core.SAP.UI.Localization { internal static class NamespaceMarker { } }

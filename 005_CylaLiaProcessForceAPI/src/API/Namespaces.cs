@@ -581,3 +581,7 @@ namespace CylaLia.ProcessForce.API.WorkingHours { internal static class Namespac
 namespace CylaLia.ProcessForce.API.Wrapper { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.XmlMessages { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Models { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.API.Diagnostic { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.API.LicenseHandling { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.API.Realization { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.API.ValidationErrorsHandling { internal static class NamespaceMarker { } }

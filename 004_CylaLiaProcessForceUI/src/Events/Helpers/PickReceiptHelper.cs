@@ -8,7 +8,7 @@ using CylaLia.Core.DI.SBO;
 using CylaLia.Core.Helpers;
 using System.Windows;
 using CylaLia.Core.UI.WinForms;
-using CylaLia.ProcessForce.Core.Helpers;
+using CylaLia.Core.Helpers;
 using CylaLia.Core.DI.Tools;
 using Grid = SAPbouiCOM.Grid;
 

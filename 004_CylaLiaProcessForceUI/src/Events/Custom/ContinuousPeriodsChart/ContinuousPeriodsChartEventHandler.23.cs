@@ -2,7 +2,7 @@ using System;
 using CylaLia.ProcessForce.UI.Events.Helpers;
 using CylaLia.Core.UI.Attributes;
 using SAPbouiCOM;
-using CylaLia.ProcessForce.Core;
+using CylaLia.Core;
 using CylaLia.Core.UI.Events;
 using CylaLia.ProcessForce.UI.Forms.Custom.ContinuousPeriodsChart;
 using PostSharp.Patterns.Diagnostics;

@@ -11,7 +11,7 @@ using CylaLia.ProcessForce.API.DataProvider;
 using CylaLia.ProcessForce.API.Documents.ManufacturingOrder;
 using CylaLia.ProcessForce.API.Enumerators;
 using CylaLia.ProcessForce.API.Scheduling.QueueDocument;
-using CylaLia.ProcessForce.Application.Diagnostic;
+using CylaLia.ProcessForce.API.Diagnostic;
 using CylaLia.ProcessForce.Database.Exceptions;
 using CylaLia.ProcessForce.Gantt.NEW.Data.Exceptions;
 using CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData;

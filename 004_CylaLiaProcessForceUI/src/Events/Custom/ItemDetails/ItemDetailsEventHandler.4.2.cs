@@ -11,7 +11,7 @@ using CylaLia.ProcessForce.API.Enumerators;
 using CylaLia.ProcessForce.API.Exceptions;
 using CylaLia.ProcessForce.API.SystemForms;
 using CylaLia.ProcessForce.API.Tools;
-using CylaLia.ProcessForce.Application;
+using CylaLia.ProcessForce.API;
 using CylaLia.ProcessForce.UI.Events.Base;
 using SAPbouiCOM;
 using System;

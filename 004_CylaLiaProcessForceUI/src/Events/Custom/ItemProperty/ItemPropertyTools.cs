@@ -6,7 +6,7 @@ using CylaLia.ProcessForce.API.CylaLia;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.Documents.ItemPropertyGroup;
-using CylaLia.ProcessForce.Application;
+using CylaLia.ProcessForce.API;
 using CylaLia.ProcessForce.UI.Forms;
 using CylaLia.ProcessForce.Utilities.ExportTools.Classes;
 using SAPbouiCOM;

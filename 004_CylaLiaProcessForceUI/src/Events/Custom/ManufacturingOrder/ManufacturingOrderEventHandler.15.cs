@@ -7,7 +7,7 @@ using FormSource = GeneratorSource.View.Forms.ManufacturingOrderForm;
 using SAPItemEvent = SAPbouiCOM.ItemEvent;
 using CylaLia.Core;
 using System.Linq;
-using CylaLia.ProcessForce.Core;
+using CylaLia.Core;
 using CylaLia.ProcessForce.UI.Matrix;
 using CylaLia.Core.Service;
 using CylaLia.ProcessForce.UI.EventFilters;

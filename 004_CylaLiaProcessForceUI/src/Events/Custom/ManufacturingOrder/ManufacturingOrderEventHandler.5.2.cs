@@ -18,7 +18,7 @@ using CylaLia.ProcessForce.API.Documents.ManufacturingOrder;
 using CylaLia.ProcessForce.API.Documents.ProductionOrder;
 using CylaLia.ProcessForce.API.Documents.SelectDistributionRule;
 using CylaLia.ProcessForce.API.Enumerators;
-using CylaLia.ProcessForce.Core.Database;
+using CylaLia.Core.Database;
 using CylaLia.ProcessForce.Gantt.Schedulings;
 using CylaLia.ProcessForce.Models.Prediction;
 using CylaLia.ProcessForce.Reporting;

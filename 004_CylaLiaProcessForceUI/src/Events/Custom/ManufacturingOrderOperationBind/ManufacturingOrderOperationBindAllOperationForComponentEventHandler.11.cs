@@ -9,7 +9,7 @@ using CylaLia.Core.UI.UiObjects;
 using CylaLia.Core.UI.UiObjects.FormColumns;
 using CylaLia.ProcessForce.API.Documents.BillOfMaterials;
 using CylaLia.ProcessForce.API.Documents.ManufacturingOrder;
-using CylaLia.ProcessForce.Application;
+using CylaLia.ProcessForce.API;
 using CylaLia.ProcessForce.Database.QueryManager.Queries.Misc;
 using CylaLia.ProcessForce.UI.Events.BaseEvents;
 using CylaLia.ProcessForce.UI.Tools;

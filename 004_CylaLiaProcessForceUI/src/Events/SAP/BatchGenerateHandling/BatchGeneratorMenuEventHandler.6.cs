@@ -12,7 +12,7 @@ using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Generators;
 using CylaLia.ProcessForce.API.Items;
 using CylaLia.ProcessForce.API.Items.MachineTimes;
-using CylaLia.ProcessForce.Application;
+using CylaLia.ProcessForce.API;
 using CylaLia.ProcessForce.BatchStructureLibrary;
 using CylaLia.ProcessForce.Models;
 using CylaLia.ProcessForce.Tools;

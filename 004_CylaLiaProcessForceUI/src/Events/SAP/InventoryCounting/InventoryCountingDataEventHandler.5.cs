@@ -5,8 +5,8 @@ using CylaLia.Core.UI.Attributes;
 using System.Collections.Concurrent;
 using CylaLia.ProcessForce.UI.Forms.SAP.QualityControl;
 using CylaLia.ProcessForce.UI.Forms.SAP.InventoryCounting;
-using CylaLia.ProcessForce.Core.Connector;
-using CylaLia.ProcessForce.Core.Database;
+using CylaLia.Core.Connector;
+using CylaLia.Core.Database;
 using CylaLia.ProcessForce.UI.Forms.SAP.QualityControl.TestProtocol;
 using PostSharp.Patterns.Diagnostics;
 

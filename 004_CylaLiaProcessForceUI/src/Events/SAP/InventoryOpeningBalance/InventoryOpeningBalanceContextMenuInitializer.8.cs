@@ -5,7 +5,7 @@ using SAPbouiCOM;
 using CylaLia.ProcessForce.UI.Events.Helpers;
 using CylaLia.ProcessForce.UI.Events.Helpers.Contracts;
 using CylaLia.ProcessForce.UI.Events.Helpers.ContextMenu;
-using CylaLia.ProcessForce.Core.Diagnostics;
+using CylaLia.Core.Diagnostics;
 using PostSharp.Patterns.Diagnostics;
 using PostSharp.Patterns.Diagnostics.Backends.CylaLia;
 

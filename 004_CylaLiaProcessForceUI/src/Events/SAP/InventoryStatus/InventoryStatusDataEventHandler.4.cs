@@ -5,7 +5,7 @@ using CylaLia.Core.DI.Database;
 using SAPbouiCOM;
 using CylaLia.ProcessForce.UI.Events.SAP.InventoryStatus.Tools;
 using CylaLia.Core.DI.Tools;
-using CylaLia.ProcessForce.Core.SAP.UI.Localization;
+using CylaLia.Core.SAP.UI.Localization;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.InventoryStatus
 {

@@ -5,7 +5,7 @@ using CylaLia.Core.UI.Events.Arguments;
 using CylaLia.Core.UI.Menu;
 using CylaLia.Core.UI.Menu.Abstract;
 using CylaLia.ProcessForce.API.Items;
-using CylaLia.ProcessForce.Application;
+using CylaLia.ProcessForce.API;
 using CylaLia.ProcessForce.UI.Menu;
 using CylaLia.ProcessForce.UI.Menu.EventArguments;
 using SAPbouiCOM;

@@ -1,7 +1,7 @@
 using CylaLia.Core.Translations;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Tools;
-using CylaLia.ProcessForce.Core.Errors;
+using CylaLia.Core.Errors;
 using CylaLia.ProcessForce.UI.Events.helpers;
 using System;
 using System.Resources;

@@ -1,6 +1,6 @@
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Forms;
-using CylaLia.ProcessForce.Application;
+using CylaLia.ProcessForce.API;
 using NLog;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.MORScheduleResults

@@ -1,7 +1,7 @@
 using System;
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Forms;
-using CylaLia.ProcessForce.Application;
+using CylaLia.ProcessForce.API;
 using PostSharp.Patterns.Diagnostics;
 using PostSharp.Patterns.Diagnostics.ExecutionTime;
 using RequiredLicence = CylaLia.ProcessForce.Application.RequiredLicence;

@@ -7,7 +7,7 @@ using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.Documents.OperationTimeRecording;
 using CylaLia.ProcessForce.API.UI.Tools;
-using CylaLia.ProcessForce.Application;
+using CylaLia.ProcessForce.API;
 using CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings;
 using PostSharp.Patterns.Diagnostics;
 using PostSharp.Patterns.Diagnostics.ExecutionTime;

@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.OperationTimeRecordingsAdjustment
 
     using CylaLia.ProcessForce.API.UI.Tools;
 
-    using CylaLia.ProcessForce.Core.Forms;
+    using CylaLia.Core.Forms;
 
     using CylaLia.ProcessForce.Reports;
     using CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustment;

@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.OperationTimeRecordingsAdjustment
 
     using CylaLia.ProcessForce.API.UI.Binders;
 
-    using CylaLia.ProcessForce.Core.Forms;
+    using CylaLia.Core.Forms;
 
     using CylaLia.ProcessForce.Reports;
     using CylaLia.ProcessForce.API.UI.Tools;

@@ -10,7 +10,7 @@ using CylaLia.Core.UI.Menu;
 using CylaLia.Core.UI.Resizing;
 using CylaLia.Core.UI.Tools;
 using CylaLia.ProcessForce.API.Core.Factory;
-using CylaLia.ProcessForce.Application;
+using CylaLia.ProcessForce.API;
 using CylaLia.ProcessForce.API.Documents.ManufacturingOrder;
 using CylaLia.ProcessForce.API.Documents.Teams;
 using CylaLia.ProcessForce.UI.Forms.Helpers;

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Threading;
 using CylaLia.ProcessForce.API.UI.Tools;
-using CylaLia.ProcessForce.Core.Logging;
+using CylaLia.Core.Logging;
 using SAPbouiCOM;
 using CylaLia.Core.DI.Tools;
 using CylaLia.Core.Common;

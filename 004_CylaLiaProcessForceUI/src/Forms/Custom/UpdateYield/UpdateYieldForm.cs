@@ -8,7 +8,7 @@ using CylaLia.Core.UI.Menus;
 using CylaLia.Core.UI.Tools;
 using CylaLia.ProcessForce.API.ExtendedTransactions;
 using CylaLia.ProcessForce.API.UI.Tools;
-using CylaLia.ProcessForce.Core.Logging;
+using CylaLia.Core.Logging;
 using SAPbouiCOM;
 using DataTable = System.Data.DataTable;
 using Menu = CylaLia.Core.UI.Menus.Menu;

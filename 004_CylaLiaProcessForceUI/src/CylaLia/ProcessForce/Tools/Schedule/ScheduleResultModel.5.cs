@@ -9,7 +9,7 @@ using SAPbobsCOM;
 namespace CylaLia.ProcessForce.Tools.Schedule
 {
     using CylaLia.Core.Helpers;
-    using CylaLia.ProcessForce.Core.Forms.Schedule;
+    using CylaLia.Core.Forms.Schedule;
     using CylaLia.ProcessForce.DAL;
     using CylaLia.ProcessForce.DAL.Documents.Manufacturing.ManufacturingOrder;
     using CylaLia.ProcessForce.Scheduling;

@@ -7,7 +7,7 @@ using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.Documents.ManufacturingOrder;
 using CylaLia.ProcessForce.API.Enumerators;
 using CylaLia.ProcessForce.API.Documents;
-using CylaLia.ProcessForce.Application;
+using CylaLia.ProcessForce.API;
 using SAPbobsCOM;
 using SAPbouiCOM;
 using System;

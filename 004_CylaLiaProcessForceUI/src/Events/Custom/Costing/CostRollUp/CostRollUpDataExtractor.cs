@@ -11,7 +11,7 @@ using CylaLia.ProcessForce.API.Exceptions;
 using CylaLia.ProcessForce.API.Mapping;
 using CylaLia.ProcessForce.API.Queries;
 using CylaLia.ProcessForce.API.WorkCenters;
-using CylaLia.ProcessForce.Application.Costing;
+using CylaLia.ProcessForce.API.Costing;
 using CylaLia.ProcessForce.Costing.Data;
 using CylaLia.ProcessForce.UI.Costing;
 using PostSharp.Patterns.Diagnostics;

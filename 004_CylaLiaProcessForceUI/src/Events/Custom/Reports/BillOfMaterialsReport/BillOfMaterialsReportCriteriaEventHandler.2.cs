@@ -4,7 +4,7 @@ using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Forms;
 using CylaLia.Core.UI.Tools;
-using CylaLia.ProcessForce.Core.Menu;
+using CylaLia.Core.Menu;
 using CylaLia.ProcessForce.Tools.DataTransferers;
 using CylaLia.ProcessForce.UI.Events.Custom.ItemPropertiesSelector;
 using CylaLia.ProcessForce.UI.Forms.Custom.Reports.BillOfMaterials;

@@ -1,6 +1,6 @@
 using CylaLia.Core2.UI.Events;
-using CylaLia.ProcessForce.Core.UI.Events;
-using CylaLia.ProcessForce.Core.UI.Forms;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
 using SAPbouiCOM;
 using CylaLia.ProcessForce.Tools.FormUpdater.Engine;
 using CylaLia.ProcessForce.Tools.Attributes.UI;
