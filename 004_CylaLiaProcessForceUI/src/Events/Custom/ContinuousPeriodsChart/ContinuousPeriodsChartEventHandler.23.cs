@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ContinuousPeriodsChart
     {
         [EnableEvent("DORBEFEN_ConPerChart")]
         [ExtremeLogging]
-        class ContinuousPeriodsChartEventHandler : ApplicationItemEvent
+        partial class ContinuousPeriodsChartEventHandler : ApplicationItemEvent
         {
             public ContinuousPeriodsChartEventHandler() : base()
             {
