@@ -670,3 +670,4 @@ namespace CylaLia.Core.Diagnostics.DebugSession { internal static class Namespac
 namespace CylaLia.Core.UI.System { internal static class NamespaceMarker { } }
 namespace CylaLiaProcessForce.UI.Activities { internal static class NamespaceMarker { } }
 namespace ProcessForce.Utils { internal static class NamespaceMarker { } }
+namespace ProcessForce.Data.Factories { internal static class NamespaceMarker { } }

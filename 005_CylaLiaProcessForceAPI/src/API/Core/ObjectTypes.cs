@@ -910,5 +910,7 @@ namespace CylaLia.ProcessForce.API.Core
         ItemCode,
         enQualityControlTestPool,
         ComplaintCustomer,
+        udo_Label,
+        Label,
     }
 }

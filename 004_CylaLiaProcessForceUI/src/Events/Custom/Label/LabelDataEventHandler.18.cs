@@ -16,6 +16,7 @@ using CylaLia.ProcessForce.API.Documents.Label;
 using CylaLia.Core;
 using CylaLia.Core.UI;
 using CylaLia.ProcessForce.Models;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Label
 {
