@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.UI.Events.Helpers;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.CompanyDetails
 {
-    [EnableEvent(BusinessObjects.CompanyDetails)]
+    [EnableEvent(CylaLia.ProcessForce.Database.Relations.BusinessObjects.CompanyDetails)]
     class CompanyDetailsEventHandler : ApplicationItemEvent
     {
         public override void OnItemPressedAfter(string FormUID, ref PItemEvent itemEvent)
