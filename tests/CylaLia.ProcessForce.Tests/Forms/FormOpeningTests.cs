@@ -4,6 +4,7 @@ using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.UIInitializator;
+using CylaLia.ProcessForce.Tests.API;
 using SAPbouiCOM;
 using Xunit;
 
@@ -14,6 +15,7 @@ namespace CylaLia.ProcessForce.Tests.Forms
         [Fact]
         public void TheLabelsMenuOpensTheLabelFormFromItsXml()
         {
+            InstallLabelTable(ApiDatabase.Prepare());
             SboGuiApi api = new SboGuiApi();
             api.Connect("0");
             Application application = api.GetApplication();
@@ -35,6 +37,30 @@ namespace CylaLia.ProcessForce.Tests.Forms
             Assert.True(form.Visible);
             Assert.Equal(BoFormItemTypes.it_BUTTON, form.Items.Item("1").Type);
             Assert.Equal(BoFormItemTypes.it_BUTTON, form.Items.Item("2").Type);
+        }
+
+        /// <summary>The labels' table (DORBEFEN_OLAB) the form's data source reads, as the database install leaves it.</summary>
+        static void InstallLabelTable(SAPbobsCOM.Company company)
+        {
+            var table = company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oUserTables) as SAPbobsCOM.UserTablesMD;
+            if (table.GetByKey("DORBEFEN_OLAB"))
+            {
+                return;
+            }
+            table.TableName = "DORBEFEN_OLAB";
+            table.TableDescription = "Labels";
+            table.TableType = SAPbobsCOM.BoUTBTableType.bott_MasterData;
+            Assert.Equal(0, table.Add());
+            foreach (string name in new[] { "LabelCode", "LabelName", "Remarks" })
+            {
+                var field = company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oUserFields) as SAPbobsCOM.UserFieldsMD;
+                field.TableName = "@DORBEFEN_OLAB";
+                field.Name = name;
+                field.Description = name;
+                field.Type = SAPbobsCOM.BoFieldTypes.db_Alpha;
+                field.EditSize = 100;
+                Assert.Equal(0, field.Add());
+            }
         }
     }
 }
