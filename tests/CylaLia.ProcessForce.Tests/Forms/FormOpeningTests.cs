@@ -3,8 +3,7 @@
 using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
-using CylaLia.Core.UI.UIInitializator;
-using CylaLia.ProcessForce.Tests.API;
+using static CylaLia.Core.UI.UIInitializator;
 using SAPbouiCOM;
 using Xunit;
 
@@ -15,7 +14,7 @@ namespace CylaLia.ProcessForce.Tests.Forms
         [Fact]
         public void TheLabelsMenuOpensTheLabelFormFromItsXml()
         {
-            InstallLabelTable(ApiDatabase.Prepare());
+            InstallLabelTable(CylaLia.ProcessForce.Tests.API.ApiDatabase.Prepare());
             SboGuiApi api = new SboGuiApi();
             api.Connect("0");
             Application application = api.GetApplication();

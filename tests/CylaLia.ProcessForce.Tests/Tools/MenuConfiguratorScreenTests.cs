@@ -6,7 +6,7 @@ using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Forms;
 using CylaLia.Core.UI.Menu;
 using CylaLia.Core.UI.Menu.MenuConfigurator;
-using CylaLia.Core.UI.UIInitializator;
+using static CylaLia.Core.UI.UIInitializator;
 using Npgsql;
 using SAPbobsCOM;
 using Xunit;

@@ -40,7 +40,7 @@ using CylaLia.Core.DI.Tools;
 using CylaLia.Core.Licencing;
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Events;
-using CylaLia.Core.UI.UIInitializator;
+using static CylaLia.Core.UI.UIInitializator;
 using System.Diagnostics;
 // ReSharper disable RedundantAssignment
 

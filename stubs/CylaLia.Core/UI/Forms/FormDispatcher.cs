@@ -8,7 +8,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CylaLia.Core.Connection;
 using CylaLia.Core.Licencing;
-using CylaLia.Core.UI.UIInitializator;
+using static CylaLia.Core.UI.UIInitializator;
 
 namespace CylaLia.Core.UI.Forms
 {

@@ -15,94 +15,97 @@ using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Forms;
 using SAPbouiCOM;
 
-namespace CylaLia.Core.UI.UIInitializator
+namespace CylaLia.Core.UI
 {
-    public static partial class ItemEventRegister
+    public static partial class UIInitializator
     {
-        internal sealed class FormRegistration
+        public static partial class ItemEventRegister
         {
-            internal Type Initializer;
-            internal LoadFormAttribute Attribute;
-        }
-
-        private static readonly Dictionary<string, FormRegistration> byMenu = new Dictionary<string, FormRegistration>();
-
-        private static readonly List<FormRegistration> forms = new List<FormRegistration>();
-
-        /// <summary>Registers the menu entries of every [LoadForm] initializer.</summary>
-        public static void RegisterAllEvents()
-        {
-            byMenu.Clear();
-            forms.Clear();
-            foreach (Type type in EventRegisterHelper.AddOnTypes())
+            internal sealed class FormRegistration
             {
-                if (type.IsAbstract || !typeof(AbstractFormInitializer).IsAssignableFrom(type)) continue;
-                LoadFormAttribute attribute = type.GetCustomAttribute<LoadFormAttribute>(false);
-                if (attribute == null) continue;
-                FormRegistration registration = new FormRegistration { Initializer = type, Attribute = attribute };
-                forms.Add(registration);
-                foreach (string menu in attribute.MenuUIDs)
+                internal Type Initializer;
+                internal LoadFormAttribute Attribute;
+            }
+
+            private static readonly Dictionary<string, FormRegistration> byMenu = new Dictionary<string, FormRegistration>();
+
+            private static readonly List<FormRegistration> forms = new List<FormRegistration>();
+
+            /// <summary>Registers the menu entries of every [LoadForm] initializer.</summary>
+            public static void RegisterAllEvents()
+            {
+                byMenu.Clear();
+                forms.Clear();
+                foreach (Type type in EventRegisterHelper.AddOnTypes())
                 {
-                    if (!string.IsNullOrEmpty(menu)) byMenu[menu] = registration;
+                    if (type.IsAbstract || !typeof(AbstractFormInitializer).IsAssignableFrom(type)) continue;
+                    LoadFormAttribute attribute = type.GetCustomAttribute<LoadFormAttribute>(false);
+                    if (attribute == null) continue;
+                    FormRegistration registration = new FormRegistration { Initializer = type, Attribute = attribute };
+                    forms.Add(registration);
+                    foreach (string menu in attribute.MenuUIDs)
+                    {
+                        if (!string.IsNullOrEmpty(menu)) byMenu[menu] = registration;
+                    }
                 }
             }
-        }
 
-        /// <summary>The item event handler registered for the form type (the first one), or null.</summary>
-        public static object GetProperEvent(string formTypeEx)
-        {
-            return EventRegisterHelper.Registrations
-                .FirstOrDefault(r => r.Handler is ApplicationItemEvent && r.FormTypes.Contains(formTypeEx))?.Handler;
-        }
-
-        /// <summary>The form types that have an item event handler.</summary>
-        public static List<string> GetProperEventFormTypes()
-        {
-            return EventRegisterHelper.Registrations.Where(r => r.Handler is ApplicationItemEvent)
-                .SelectMany(r => r.FormTypes).Distinct().ToList();
-        }
-
-        /// <summary>A click on a [LoadForm] menu entry (before the client acts): after the licence check, the form opens.</summary>
-        internal static void OnMenuEvent(MenuEvent pVal)
-        {
-            if (!pVal.BeforeAction || !byMenu.ContainsKey(pVal.MenuUID)) return;
-            Application application = ConnectionHolder.Application;
-            try
+            /// <summary>The item event handler registered for the form type (the first one), or null.</summary>
+            public static object GetProperEvent(string formTypeEx)
             {
-                FormDispatcher.ValidateLicence(pVal.MenuUID);
-                FormDispatcher.Dispatch(pVal.MenuUID).LoadForm();
+                return EventRegisterHelper.Registrations
+                    .FirstOrDefault(r => r.Handler is ApplicationItemEvent && r.FormTypes.Contains(formTypeEx))?.Handler;
             }
-            catch (Exception ex)
+
+            /// <summary>The form types that have an item event handler.</summary>
+            public static List<string> GetProperEventFormTypes()
             {
-                Exception inner = ex is TargetInvocationException && ex.InnerException != null ? ex.InnerException : ex;
-                StatusBarMessages.Error(application, inner.Message);
+                return EventRegisterHelper.Registrations.Where(r => r.Handler is ApplicationItemEvent)
+                    .SelectMany(r => r.FormTypes).Distinct().ToList();
             }
-        }
 
-        /// <summary>The initializer that a menu entry opens, else the one of that form type.</summary>
-        internal static Type FindInitializer(string menuOrFormType)
-        {
-            if (menuOrFormType != null && byMenu.TryGetValue(menuOrFormType, out FormRegistration registration)) return registration.Initializer;
-            return forms.FirstOrDefault(f => f.Attribute.FormType == menuOrFormType)?.Initializer;
-        }
-
-        internal static RequiredLicenceType[] FindLicences(string menuOrFormType)
-        {
-            if (menuOrFormType != null && byMenu.TryGetValue(menuOrFormType, out FormRegistration registration)) return registration.Attribute.Licences;
-            return forms.FirstOrDefault(f => f.Attribute.FormType == menuOrFormType)?.Attribute.Licences ?? new RequiredLicenceType[0];
-        }
-
-        /// <summary>The initializers whose form XML binds the form to the object type (its ObjectType attribute).</summary>
-        internal static IEnumerable<Type> FindInitializersOfObject(string objectType)
-        {
-            foreach (FormRegistration registration in forms)
+            /// <summary>A click on a [LoadForm] menu entry (before the client acts): after the licence check, the form opens.</summary>
+            internal static void OnMenuEvent(MenuEvent pVal)
             {
-                string path = AbstractFormInitializer.FullPath(registration.Attribute.XmlPath ?? string.Empty);
-                if (!File.Exists(path)) continue;
-                XmlDocument document = new XmlDocument();
-                document.Load(path);
-                XmlElement form = document.GetElementsByTagName("form").OfType<XmlElement>().FirstOrDefault();
-                if (form != null && form.GetAttribute("ObjectType") == objectType) yield return registration.Initializer;
+                if (!pVal.BeforeAction || !byMenu.ContainsKey(pVal.MenuUID)) return;
+                Application application = ConnectionHolder.Application;
+                try
+                {
+                    FormDispatcher.ValidateLicence(pVal.MenuUID);
+                    FormDispatcher.Dispatch(pVal.MenuUID).LoadForm();
+                }
+                catch (Exception ex)
+                {
+                    Exception inner = ex is TargetInvocationException && ex.InnerException != null ? ex.InnerException : ex;
+                    StatusBarMessages.Error(application, inner.Message);
+                }
+            }
+
+            /// <summary>The initializer that a menu entry opens, else the one of that form type.</summary>
+            internal static Type FindInitializer(string menuOrFormType)
+            {
+                if (menuOrFormType != null && byMenu.TryGetValue(menuOrFormType, out FormRegistration registration)) return registration.Initializer;
+                return forms.FirstOrDefault(f => f.Attribute.FormType == menuOrFormType)?.Initializer;
+            }
+
+            internal static RequiredLicenceType[] FindLicences(string menuOrFormType)
+            {
+                if (menuOrFormType != null && byMenu.TryGetValue(menuOrFormType, out FormRegistration registration)) return registration.Attribute.Licences;
+                return forms.FirstOrDefault(f => f.Attribute.FormType == menuOrFormType)?.Attribute.Licences ?? new RequiredLicenceType[0];
+            }
+
+            /// <summary>The initializers whose form XML binds the form to the object type (its ObjectType attribute).</summary>
+            internal static IEnumerable<Type> FindInitializersOfObject(string objectType)
+            {
+                foreach (FormRegistration registration in forms)
+                {
+                    string path = AbstractFormInitializer.FullPath(registration.Attribute.XmlPath ?? string.Empty);
+                    if (!File.Exists(path)) continue;
+                    XmlDocument document = new XmlDocument();
+                    document.Load(path);
+                    XmlElement form = document.GetElementsByTagName("form").OfType<XmlElement>().FirstOrDefault();
+                    if (form != null && form.GetAttribute("ObjectType") == objectType) yield return registration.Initializer;
+                }
             }
         }
     }

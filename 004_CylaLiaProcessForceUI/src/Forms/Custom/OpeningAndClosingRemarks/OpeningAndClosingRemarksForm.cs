@@ -2,7 +2,7 @@ using CylaLia.Core.DI.Database;
 using CylaLia.Core.UI;
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Forms;
-using CylaLia.Core.UI.UIInitializator;
+using static CylaLia.Core.UI.UIInitializator;
 using SAPbouiCOM;
 using System.Threading;
 

@@ -5,7 +5,7 @@ using CylaLia.Core.Exceptions;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Forms;
 using CylaLia.Core.UI.Tools;
-using CylaLia.Core.UI.UIInitializator;
+using static CylaLia.Core.UI.UIInitializator;
 using CylaLia.ProcessForce.UI.Events.Helpers;
 using PostSharp.Patterns.Diagnostics;
 using SAPbouiCOM;

@@ -5,7 +5,7 @@ using CylaLia.Core.Translations;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Forms;
 using CylaLia.Core.UI.Tools;
-using CylaLia.Core.UI.UIInitializator;
+using static CylaLia.Core.UI.UIInitializator;
 using PostSharp.Patterns.Diagnostics;
 using SAPbouiCOM;
 
