@@ -7,7 +7,7 @@ using CylaLia.Core.UI.WPF.Filters;
 using CylaLia.ProcessForce.API.Core.Interfaces;
 using CylaLia.ProcessForce.API.Core.RoutingOperations;
 using CylaLia.ProcessForce.API.Core.RoutingOperations.Interfaces;
-using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 using CylaLia.ProcessForce.CostAccounting;
 using CylaLia.ProcessForce.Scheduling;
 using CylaLia.ProcessForce.Scheduling.Config;

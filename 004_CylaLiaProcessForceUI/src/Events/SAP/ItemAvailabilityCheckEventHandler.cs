@@ -7,7 +7,7 @@ using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Tools;
 using CylaLia.ProcessForce.API;
 using CylaLia.ProcessForce.API.Queries;
-using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 using CylaLia.ProcessForce.API.UI;
 using NLog;
 using PostSharp.Patterns.Diagnostics;

@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using CylaLia.Core.Connection;
 using CylaLia.ProcessForce.API.Core;
-using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 using SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.API.UI

@@ -7,7 +7,7 @@ namespace CylaLia.ProcessForce.Tools
     using System.Linq;
     using System.Text;
     using System.Xml;
-    using CylaLia.ProcessForce.API.Tools.ItemUtils;
+    using static CylaLia.ProcessForce.API.Tools.ItemUtils;
     using CylaLia.ProcessForce.API.Core.Factory;
     using CylaLia.ProcessForce.API.Documents.BillOfMaterials;
     using CylaLia.ProcessForce.API.Core;

@@ -16,7 +16,7 @@ using CylaLia.ProcessForce.API.UI;
 using CylaLia.ProcessForce.UI.Forms.Custom.DataSelector;
 using CylaLia.ProcessForce.API;
 using CylaLia.Core.UI.Tools.DataSelector;
-using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 using CylaLia.ProcessForce.UI.Events;
 using CylaLia.Core.UI.Tools.DataSelector.QueryColumns;
 using CylaLia.Core.Exceptions;

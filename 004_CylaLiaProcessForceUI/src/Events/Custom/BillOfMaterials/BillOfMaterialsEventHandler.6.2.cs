@@ -7,7 +7,7 @@ using CylaLia.ProcessForce.API.Documents.BillOfMaterials;
 using CylaLia.ProcessForce.API.Documents.ProductionOrder;
 using CylaLia.ProcessForce.API.Documents.SelectDistributionRule;
 using CylaLia.ProcessForce.API.Tools;
-using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 using CylaLia.ProcessForce.UI.Events.Custom.SelectDistributionRule;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Tools.DBTools;

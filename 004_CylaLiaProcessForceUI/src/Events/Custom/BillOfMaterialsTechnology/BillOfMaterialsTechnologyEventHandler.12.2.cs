@@ -3,7 +3,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
     using CylaLia.Core.UI.Attributes;
     using CylaLia.Core.UI.Events;
     using CylaLia.Core.UI.Tools;
-    using CylaLia.ProcessForce.API.Tools.ItemUtils;
+    using static CylaLia.ProcessForce.API.Tools.ItemUtils;
     using SAPbouiCOM;
     using System;
     using System.Collections.Generic;

@@ -2,7 +2,7 @@ using CylaLia.Core.DI.Database;
 using CylaLia.Core.UI.Events;
 using CylaLia.ProcessForce.API.Documents.BillOfMaterials;
 using CylaLia.ProcessForce.API.Enumerators;
-using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -5,7 +5,7 @@ using CylaLia.Core.UI.Forms;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.Documents.CapacityCalendar;
-using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 using CylaLia.ProcessForce.UI.Events.Helpers;
 using CylaLia.ProcessForce.UI.Forms.Custom.ContinuousPeriodsChart;
 using SAPbouiCOM;

@@ -11,7 +11,7 @@ using CylaLia.ProcessForce.API.Session;
 using System.Data;
 using CylaLia.ProcessForce.Gantt.NEW.Data.User.Preferences;
 using Newtonsoft.Json;
-using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 using PostSharp.Patterns.Diagnostics;
 using CylaLia.ProcessForce.Filters.Shared;
 using CylaLia.ProcessForce.QueryFilters.Shared.Filters;

@@ -22,7 +22,7 @@ using CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData;
 using CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources;
 using CylaLia.ProcessForce.Gantt.NEW.GanttChartApp.Data;
 using CylaLia.Core.Exceptions;
-using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
 {

@@ -27,7 +27,7 @@ using System.Linq;
 using CylaLia.ProcessForce.UI.Events.Helpers;
 using CylaLia.Core.Connection;
 using CylaLia.ProcessForce.API.Documents.ItemClassification;
-using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 

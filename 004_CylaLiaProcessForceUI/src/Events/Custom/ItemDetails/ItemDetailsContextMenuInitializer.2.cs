@@ -9,7 +9,7 @@ using SAPbouiCOM.Framework;
 using CylaLia.Core.Events;
 using CylaLia.ProcessForce.API.Documents.ItemDetails;
 using CylaLia.ProcessForce.API.Core.Factory;
-using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 using CylaLia.ProcessForce.UI.Events.Helpers.Matrix;
 using CylaLia.Core.Exceptions;
 using CylaLia.ProcessForce.API.Core;

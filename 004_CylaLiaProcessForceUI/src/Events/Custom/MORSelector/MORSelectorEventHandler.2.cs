@@ -21,7 +21,7 @@ using CylaLia.ProcessForce.Tools.Schedule;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.Tools.DataLayerObjects;
-using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 using CylaLia.ProcessForce.API.UI;
 using CylaLia.ProcessForce.Tools.StaticClasses;
 

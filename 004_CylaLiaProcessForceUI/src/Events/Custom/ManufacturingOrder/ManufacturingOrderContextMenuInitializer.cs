@@ -17,7 +17,7 @@ using CylaLia.ProcessForce.API.Enumerators;
 using CylaLia.ProcessForce.API.Queries;
 using static CylaLia.ProcessForce.API.Queries.Query;
 using CylaLia.ProcessForce.API.Tools;
-using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 using CylaLia.ProcessForce.API.Tools.ManufacturingOrderTools;
 using CylaLia.ProcessForce.UI.Events.Helpers;
 using CylaLia.ProcessForce.UI.Events.Helpers.ContextMenu;

@@ -31,7 +31,7 @@ using CylaLia.ProcessForce.API.Exceptions;
 using CylaLia.ProcessForce.API.Models;
 using CylaLia.ProcessForce.API.Scheduling.Basic.Interfaces;
 using CylaLia.ProcessForce.API.Tools;
-using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 using CylaLia.ProcessForce.API.Tools.OperationUtils;
 using CylaLia.ProcessForce.API.UI;
 using CylaLia.ProcessForce.API.UserDefinedFields;

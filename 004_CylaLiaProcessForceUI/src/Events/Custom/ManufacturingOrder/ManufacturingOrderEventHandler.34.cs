@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
     using CylaLia.ProcessForce.API.Documents.ManufacturingOrder;
     using CylaLia.ProcessForce.API.Queries;
     using CylaLia.ProcessForce.API.Tools;
-    using CylaLia.ProcessForce.API.Tools.ItemUtils;
+    using static CylaLia.ProcessForce.API.Tools.ItemUtils;
     using CylaLia.ProcessForce.API.UI;
     using SAPbouiCOM;
     using System;

@@ -7,7 +7,7 @@ using CylaLia.ProcessForce.API.Documents.Routing;
 using CylaLia.ProcessForce.API.Documents.Routing.RoutingOperation;
 using CylaLia.ProcessForce.API.Documents.Routing.RoutingOperationResource;
 using CylaLia.ProcessForce.API.Enumerators;
-using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 using CylaLia.ProcessForce.UI.Forms;
 using CylaLia.ProcessForce.UI.Forms.Behaviors;
 using CylaLia.ProcessForce.UI.Forms.Custom.DataSelector;

@@ -1,7 +1,7 @@
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Documents.ManufacturingOrder;
 using CylaLia.ProcessForce.API.Enumerators;
-using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 using CylaLia.ProcessForce.Database.Upgrade.UpgradeScripts;
 using CylaLia.ProcessForce.UI.Events.Base;
 using SAPbouiCOM;
@@ -11,7 +11,7 @@ using System.Linq;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
 {
-    using CylaLia.ProcessForce.API.Tools.ItemUtils;
+    using static CylaLia.ProcessForce.API.Tools.ItemUtils;
     using SAPbouiCOM=SAPbouiCOM;
     using CylaLia.Core.Connection;
     using CylaLia.Core.DI.Tools;

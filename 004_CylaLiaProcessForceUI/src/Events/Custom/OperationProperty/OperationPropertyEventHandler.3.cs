@@ -11,7 +11,7 @@ using CylaLia.ProcessForce.API.Documents.Operation_Cost;
 using CylaLia.ProcessForce.API.Documents.OperationCost;
 using CylaLia.ProcessForce.API.Documents.OperationProperty;
 using CylaLia.ProcessForce.API.Tools;
-using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 using CylaLia.ProcessForce.API.UI;
 using CylaLia.ProcessForce.UI.Events.Custom.OperationCosting;
 using CylaLia.ProcessForce.UI.UserDefinedMenu;

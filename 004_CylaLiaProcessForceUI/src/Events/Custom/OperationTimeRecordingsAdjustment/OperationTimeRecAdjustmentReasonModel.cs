@@ -1,5 +1,5 @@
 using CylaLia.ProcessForce.API.Documents.OperationTimeRecordingAdjustment;
-using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 using SAPbouiCOM;
 using System;
 using System.Linq;

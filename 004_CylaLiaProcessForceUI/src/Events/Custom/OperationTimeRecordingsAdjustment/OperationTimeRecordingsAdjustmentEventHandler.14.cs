@@ -26,7 +26,7 @@ using CylaLia.ProcessForce.API.UI;
 using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.Documents.SelectDistributionRule;
 using CylaLia.ProcessForce.Tools;
-using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustment
 {

@@ -17,7 +17,7 @@ using CylaLia.Core.UI.Forms;
 using CylaLia.Core.Databases.Helpers;
 using CylaLia.Core.UI;
 using CylaLia.Core.UI.SystemForms.MessageBoxEx;
-using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 using CylaLia.ProcessForce.Tools.Batches;
 using CylaLia.ProcessForce.UI.Controls;
 using CylaLia.Core.UI.Tools;

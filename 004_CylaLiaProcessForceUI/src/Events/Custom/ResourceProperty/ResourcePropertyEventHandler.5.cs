@@ -13,7 +13,7 @@ using CylaLia.ProcessForce.API.UI;
 using Microsoft.CSharp.RuntimeBinder;
 using System;
 
-using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty

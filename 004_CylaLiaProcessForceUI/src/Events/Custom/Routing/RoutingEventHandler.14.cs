@@ -20,7 +20,7 @@ using CylaLia.Core.DI.Database;
 using CylaLia.ProcessForce.API.Tools;
 using CylaLia.Core;
 using System.Linq;
-using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 using CylaLia.Core.DI.Attributes;
 using CylaLia.ProcessForce.API.Enumerators;
 using CylaLia.ProcessForce.UI.HelperFunctions;

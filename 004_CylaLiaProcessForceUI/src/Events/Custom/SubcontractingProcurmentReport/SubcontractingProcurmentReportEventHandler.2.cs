@@ -6,7 +6,7 @@ using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Reports;
 using CylaLia.ProcessForce.API.Core.Connection;
 using CylaLia.ProcessForce.API.UI;
-using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 using Inventory = CylaLia.ProcessForce.API.Tools.ItemUtils.Inventory;
 using ObjectTypes = CylaLia.ProcessForce.API.Core.ObjectTypes;
 using System;

@@ -7,7 +7,7 @@ using CylaLia.ProcessForce.API.Enumerators;
 
 using CylaLia.Core.Resource;
 using CylaLia.Core.UI.Tools;
-using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 using CylaLia.ProcessForce.API.UI;
 using CylaLia.ProcessForce.UI.Events.Custom.Substitute.Data;
 using CylaLia.ProcessForce.UI.Forms.Custom.DataSelector;

@@ -1,7 +1,7 @@
 using CylaLia.Core.UI.Attributes;
 using CylaLia.ProcessForce.API.UI;
 using CylaLia.Core.UI.Events;
-using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 using SAPbouiCOM;
 using Item = SAPbouiCOM.Item;
 namespace CylaLia.ProcessForce.UI.Events.SAP.Forecast

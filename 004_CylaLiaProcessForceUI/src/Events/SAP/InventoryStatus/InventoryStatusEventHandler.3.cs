@@ -15,7 +15,7 @@ using CylaLia.ProcessForce.API.UI;
 using CylaLia.ProcessForce.UI.Events.SAP.InventoryStatus.Tools;
 using Matrix = SAPbouiCOM.Matrix;
 using PostSharp.Patterns.Diagnostics;
-using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.InventoryStatus
 {

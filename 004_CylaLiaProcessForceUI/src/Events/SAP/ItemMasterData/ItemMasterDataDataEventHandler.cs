@@ -25,7 +25,7 @@ using static CylaLia.ProcessForce.API.Queries.Query;
 using CylaLia.ProcessForce.API.Queries.SystemQueries;
 using CylaLia.ProcessForce.API.Services;
 using CylaLia.ProcessForce.API.Tools;
-using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 using CylaLia.ProcessForce.API.Tools.MRP;
 using CylaLia.ProcessForce.Extensions;
 using CylaLia.ProcessForce.UI.Forms.SAP.ItemMasterData;

@@ -1,11 +1,14 @@
-namespace CylaLia.ProcessForce.API.Tools.ItemUtils
+namespace CylaLia.ProcessForce.API.Tools
 {
-    public static partial class ItemDetails
+    public static partial class ItemUtils
     {
-        /// <summary>The key (Code) of the item classification group with the group code given.</summary>
-        public static string GetItemClassificationGroupTableCode(string token, string grpCode)
+        public static partial class ItemDetails
         {
-            return CylaLia.Core.DI.Database.QueryManager.ExecuteSimpleQuery<string>(token, "@DORBEFEN_ItemClasGrp", "Code", "U_GrpCode", grpCode);
+            /// <summary>The key (Code) of the item classification group with the group code given.</summary>
+            public static string GetItemClassificationGroupTableCode(string token, string grpCode)
+            {
+                return CylaLia.Core.DI.Database.QueryManager.ExecuteSimpleQuery<string>(token, "@DORBEFEN_ItemClasGrp", "Code", "U_GrpCode", grpCode);
+            }
         }
     }
 }

@@ -11,7 +11,7 @@ using CylaLia.Core.UI.Tools.Converters;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlTest2;
 using static CylaLia.ProcessForce.API.Queries.Query;
-using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 using String = System.String;
 
 using SAPbobsCOM;

@@ -3,7 +3,7 @@ using CylaLia.Core.DI.Tools;
 using CylaLia.Core.UI.Events;
 using CylaLia.ProcessForce.API;
 using CylaLia.ProcessForce.API.Core;
-using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -27,7 +27,7 @@ using CylaLia.ProcessForce.UI.Forms.Custom.Ingredients.ItemIngredientData;
 using CylaLia.ProcessForce.API.Documents.Sales.Contracts;
 using System.IO;
 using System.Threading;
-using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 using CylaLia.ProcessForce.API.UI;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData

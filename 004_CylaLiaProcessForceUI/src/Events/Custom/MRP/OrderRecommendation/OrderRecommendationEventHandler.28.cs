@@ -17,7 +17,7 @@ using CylaLia.ProcessForce.UI.Forms.Custom.MRP.CreatedRecommendations;
 using CylaLia.Core.UI.Tools;
 using CylaLia.Core.DI.Tools;
 using CylaLia.ProcessForce.API.Core.Formula;
-using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 using CylaLia.ProcessForce.UI.Forms.Models;
 using System.Linq;
 using CylaLia.Core;

@@ -9,7 +9,7 @@ using CylaLia.Core.UI.Tools;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.Documents.ItemDetails;
-using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 using CylaLia.ProcessForce.API.UI;
 using CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.ItemsTestProtocolsForm;
 using SAPbouiCOM;

@@ -11,7 +11,7 @@ using SAPbouiCOM;
 using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Database;
 using CylaLia.ProcessForce.API.Core.Factory;
-using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 using CylaLia.Core.Exceptions;
 using CylaLia.Core.UI.Events;
 using CylaLia.ProcessForce.API.Generators;

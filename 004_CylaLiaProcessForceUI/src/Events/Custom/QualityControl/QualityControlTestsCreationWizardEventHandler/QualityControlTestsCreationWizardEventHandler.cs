@@ -9,7 +9,7 @@ using CylaLia.Core.UI.ProgressBars;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Generators.QCTestDocumentsGenerator;
 using static CylaLia.ProcessForce.API.Queries.Query;
-using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 using CylaLia.ProcessForce.API.UI;
 using CylaLia.ProcessForce.UI.Forms.Custom.MORSelectorSelectionCriteria;
 using SAPbouiCOM;

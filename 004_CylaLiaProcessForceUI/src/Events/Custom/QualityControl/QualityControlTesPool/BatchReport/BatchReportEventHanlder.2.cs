@@ -1,7 +1,7 @@
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTesPool.BatchReport
 {
     using CylaLia.ProcessForce.API.Documents.QualityControl;
-    using CylaLia.ProcessForce.API.Tools.ItemUtils;
+    using static CylaLia.ProcessForce.API.Tools.ItemUtils;
     using CylaLia.ProcessForce.API.UI;
     using CylaLia.Core.UI.Attributes;
     using CylaLia.Core.UI.Events;
