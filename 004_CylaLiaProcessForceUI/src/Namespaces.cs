@@ -670,3 +670,5 @@ namespace CylaLia.Core.UI.System { internal static class NamespaceMarker { } }
 namespace CylaLiaProcessForce.UI.Activities { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.UI.Application { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.UI.Form { internal static class NamespaceMarker { } }
+namespace ProcessForce.Utils { internal static class NamespaceMarker { } }
+namespace ProcessForce.Data.Factories { internal static class NamespaceMarker { } }

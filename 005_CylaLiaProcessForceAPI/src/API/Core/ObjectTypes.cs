@@ -913,5 +913,7 @@ namespace CylaLia.ProcessForce.API.Core
         ItemBatch,
         CostingPostedList,
         MaterialReceipt,
+        udo_Label,
+        Label,
     }
 }
