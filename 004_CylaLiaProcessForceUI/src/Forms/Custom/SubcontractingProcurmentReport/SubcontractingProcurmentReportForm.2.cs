@@ -14,7 +14,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.SubcontractingProcurmentReport
     /// </summary>
     [CylaLia.Core.UI.Attributes.LoadForm("UI/Forms/Custom/SubcontractingProcurmentReport/SubcontractingProcurmentReportForm.xml", new string[] { "DORBEFEN_SUBCRpt", "3" }, CylaLia.Core.UI.Attributes.RequiredLicenceType.SubContracting, CylaLia.Core.UI.Attributes.RequiredLicenceType.Base)]
 
-    internal class SubcontractingProcurmentReportForm : AbstractFormInitializer {
+    internal partial class SubcontractingProcurmentReportForm : AbstractFormInitializer {
         // The query lists every document linked to one production order, taken from @DocEntry. It
         // combines six parts with union all. The first two are purchase order and request lines of
         // type 'RS', joined to their resource and routing operation. The next two are lines of

@@ -15,5 +15,14 @@ namespace CylaLia.ProcessForce.API.Tools
         {
             return QueryManager.ExecuteSimpleQuery<string>(token, "@DORBEFEN_ORWRS", "Name", "Code", reasonCode);
         }
+
+        public static class SubContracting
+        {
+            /// <summary>The procurement document type of the general settings (@DORBEFEN_CONFIG.U_ProDocType, e.g. "PR").</summary>
+            public static string GetProcurmentDocumentType(string token)
+            {
+                return QueryManager.ExecuteSimpleQuery<string>(token, "@DORBEFEN_CONFIG", "U_ProDocType");
+            }
+        }
     }
 }
