@@ -8,9 +8,9 @@ namespace CylaLia.ProcessForce.API.UI.Tools
     public static partial class UDFInitializator
     {
         /// <summary>
-        /// For each grid (key) and child table of the UDO (value), adds to the grid's data table a
-        /// column, titled with the field's description, for each user-defined field of the child
-        /// table that the data table does not hold yet.
+        /// For each grid given (grid item to child table name), adds a column, titled with the
+        /// field's description, to the grid's data table for each user-defined field of that child
+        /// table of the UDO that the data table does not hold yet.
         /// </summary>
         public static void InitializeDataTableUserFields(IUDOBean udo, ref Form form, Dictionary<string, string> gridTables)
         {
