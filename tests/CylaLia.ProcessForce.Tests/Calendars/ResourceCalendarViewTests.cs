@@ -6,7 +6,7 @@ using CylaLia.Core.DI.Setup.UDO;
 using CylaLia.Core.DI.Setup.UDO.Model;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Forms;
-using CylaLia.Core.UI.UIInitializator;
+using static CylaLia.Core.UI.UIInitializator;
 using CylaLia.ProcessForce.API.Documents.Calendars.ResourceCalendar;
 using Npgsql;
 using Xunit;

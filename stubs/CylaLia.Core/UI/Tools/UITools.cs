@@ -15,13 +15,13 @@ namespace CylaLia.Core.UI.Tools
         }
 
         /// <summary>Shows the combo box's descriptions instead of its values.</summary>
-        public static void SetExpandTypeToCombobox(Form form, string comboBoxUID)
+        public static void SetExpandTypeToCombobox(this Form form, string comboBoxUID)
         {
             ((ComboBox)form.Items.Item(comboBoxUID).Specific).ExpandType = BoExpandType.et_DescriptionOnly;
         }
 
         /// <summary>Sets how the combo box columns of a matrix or grid show their values.</summary>
-        public static void SetExpandTypeToCombobox(Form form, string itemUID, string[] columnUIDs, BoExpandType expandType)
+        public static void SetExpandTypeToCombobox(this Form form, string itemUID, string[] columnUIDs, BoExpandType expandType)
         {
             object specific = form.Items.Item(itemUID).Specific;
             foreach (string columnUID in columnUIDs)
