@@ -394,7 +394,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Common { internal static class N
 namespace CylaLia.ProcessForce.UI.Events.Custom.CostingOptionsManager { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events.Custom.CustomFunctionalities { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events.Custom.Document { internal static class NamespaceMarker { } }
-namespace CylaLia.ProcessForce.UI.Events.Custom.Events { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events.Custom.Genealogy { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events.Custom.ItemMaster { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events.Custom.LogDiff { internal static class NamespaceMarker { } }
@@ -669,3 +668,5 @@ namespace CylaLia.Core.Diagnostics.DebugSession { internal static class Namespac
 // (no file of it lies under CylaLia.Core.UI, so the framework's own `System` lookups are not hidden).
 namespace CylaLia.Core.UI.System { internal static class NamespaceMarker { } }
 namespace CylaLiaProcessForce.UI.Activities { internal static class NamespaceMarker { } }
+namespace CylaLia.Core.UI.Application { internal static class NamespaceMarker { } }
+namespace CylaLia.Core.UI.Form { internal static class NamespaceMarker { } }
