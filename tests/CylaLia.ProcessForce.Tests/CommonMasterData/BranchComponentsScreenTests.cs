@@ -3,7 +3,7 @@ using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Forms;
-using CylaLia.Core.UI.UIInitializator;
+using static CylaLia.Core.UI.UIInitializator;
 using Npgsql;
 using SAPbobsCOM;
 using Xunit;
