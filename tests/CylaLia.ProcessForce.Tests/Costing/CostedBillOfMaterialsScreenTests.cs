@@ -7,7 +7,7 @@ using CylaLia.ProcessForce.API.Documents.Costing.ItemCosting;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Forms;
-using CylaLia.Core.UI.UIInitializator;
+using static CylaLia.Core.UI.UIInitializator;
 using Npgsql;
 using SAPbobsCOM;
 using Xunit;
