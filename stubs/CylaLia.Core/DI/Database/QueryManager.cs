@@ -36,12 +36,14 @@ namespace CylaLia.Core.DI.Database
             whereFields = fields ?? new string[0];
         }
 
-        /// <summary>Reads the result fields of the rows whose where fields equal the values given.</summary>
+        /// <summary>Reads the result fields of the rows whose where fields equal the values given (values beyond the
+        /// where fields, which callers pass to a query without where fields, are not used).</summary>
         public CTRecordset ExecuteSimpleParameters(string token, params object[] values)
         {
             values = values ?? new object[0];
-            if (values.Length != whereFields.Length)
+            if (values.Length < whereFields.Length)
                 throw new ArgumentException("Expected " + whereFields.Length + " values for the where fields, got " + values.Length + ".");
+            values = values.Take(whereFields.Length).ToArray();
             string select = resultFields.Length == 0 ? "*" : string.Join(", ", resultFields.Select(Quote));
             string sql = "SELECT " + select + " FROM " + Quote(SimpleTableName);
             if (whereFields.Length > 0)
