@@ -2,21 +2,17 @@ namespace CylaLia.ProcessForce.API.Enumerators
 {
     /// <summary>
     /// How a routing operation is tied to the operations before it (U_RelationType of the routing
-    /// operations, two characters, "NO" when none).
+    /// operations, two characters, "NO" when none;
+    /// the codes of the others are given nowhere, so they are stored under their names).
     /// </summary>
     public enum OperationRelationType
     {
         [DatabaseValue("NO")]
         None,
-        [DatabaseValue("FS")]
         finishstart,
-        [DatabaseValue("SF")]
         startfinish,
-        [DatabaseValue("SS")]
         startstart,
-        [DatabaseValue("FF")]
         finishfinish,
-        [DatabaseValue("SQ")]
         Sequence,
     }
 }

@@ -14,11 +14,9 @@ namespace CylaLia.ProcessForce.API.Enumerators
         Tool = 3,
         [DatabaseValue("S")]
         Subcontractor = 4,
-        /// <summary>A maintenance order's booking of a resource.</summary>
-        [DatabaseValue("O")]
+        /// <summary>A maintenance order's booking of a resource (no code in the database's values).</summary>
         MaintenanceOrder = 10,
-        /// <summary>An input line (no resource time of its own).</summary>
-        [DatabaseValue("I")]
+        /// <summary>An input line (no resource time of its own; no code in the database's values).</summary>
         Input = 11,
         [DatabaseValue("S")]
         Subcontracting = Subcontractor,

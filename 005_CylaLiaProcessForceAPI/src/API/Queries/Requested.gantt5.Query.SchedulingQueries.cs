@@ -83,17 +83,18 @@ namespace CylaLia.ProcessForce.API.Queries
             }
 
             /// <summary>
-            /// The tasks being worked on at the shop floor (the open time recording entries,
-            /// DORBEFEN_OTRT): U_BaseEntry, U_RscCode, U_RscLine, U_EmplID, Started (Y), U_StartDate
-            /// (the entry's date), U_StartTime.
+            /// The tasks at the shop floor (the time recording entries, DORBEFEN_OTRT): U_BaseEntry,
+            /// U_RscCode, U_RscLine, U_EmplID, Started (Y while the entry has a log line with no end,
+            /// DORBEFEN_TRT1, else N), and that log line's U_StartDate and U_StartTime.
             /// </summary>
             public static CTRecordset GetPDCTasks(string token)
             {
                 var rs = new CTRecordset(token);
                 rs.DoQuery(
-                    "SELECT T0.\"U_BaseEntry\", T0.\"U_RscCode\", T0.\"U_RscLine\", T0.\"U_EmplID\", @p0 AS \"Started\", " +
-                    "T0.\"U_DocDate\" AS \"U_StartDate\", 0 AS \"U_StartTime\" FROM \"@DORBEFEN_OTRT\" T0",
-                    "Y");
+                    "SELECT T0.\"U_BaseEntry\", T0.\"U_RscCode\", T0.\"U_RscLine\", T0.\"U_EmplID\", " +
+                    "CASE WHEN T1.\"Code\" IS NULL THEN @p0 ELSE @p1 END AS \"Started\", T1.\"U_StartDate\", T1.\"U_StartTime\" " +
+                    "FROM \"@DORBEFEN_OTRT\" T0 LEFT JOIN \"@DORBEFEN_TRT1\" T1 ON T1.\"Code\" = T0.\"Code\" AND T1.\"U_EndDate\" IS NULL",
+                    "N", "Y");
                 return rs;
             }
         }
