@@ -35,6 +35,14 @@ namespace CylaLia.ProcessForce.Tests.Label
                 "<Menu UniqueID=\"DORBEFEN_61\" FatherUID=\"4352\" String=\"Labels\"/>" +
                 "</action></Menus></Application>";
             application.LoadBatchActions(ref menus);
+            for (int i = application.Forms.Count - 1; i >= 0; i--)
+            {
+                // a labels form another test left open (the form's UID is fixed) is closed first
+                if (application.Forms.Item(i).TypeEx == "DORBEFEN_Label")
+                {
+                    application.Forms.Item(i).Close();
+                }
+            }
             application.ActivateMenuItem("DORBEFEN_61");
             SAPbouiCOM.Form form = application.Forms.ActiveForm;
             form.Mode = BoFormMode.fm_ADD_MODE;
