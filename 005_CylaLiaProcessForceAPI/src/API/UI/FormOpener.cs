@@ -44,8 +44,8 @@ namespace CylaLia.ProcessForce.API.UI
             return OpenMasterDataForm(menuUid, key);
         }
 
-        // A caller names the flag: whether the screen opens in its new-object mode; the callers pass
-        // false, the record is found.
+        // A caller names the flag inNewObjectMode; the callers pass true and false, each with the key of
+        // a record to show, so what it changes is not known from them: the record is found either way.
         public static Form OpenMasterDataForm(string menuUid, object key, ObjectTypes objectType, bool inNewObjectMode = false)
         {
             return OpenMasterDataForm(menuUid, key);
