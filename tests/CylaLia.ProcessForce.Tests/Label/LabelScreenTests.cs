@@ -28,6 +28,9 @@ namespace CylaLia.ProcessForce.Tests.Label
             api.Connect("0");
             SAPbouiCOM.Application application = api.GetApplication();
             ConnectionHolder.Application = application;
+            // the client stores forms' objects in the database it signed on to first (another test's
+            // when one ran before): the labels' object stands there too
+            Install((SAPbobsCOM.Company)application.Company.GetDICompany());
             Assembly.Load("CylaLia.ProcessForce.UI");
             EventRegisterHelper.Register();
             ItemEventRegister.RegisterAllEvents();
@@ -56,6 +59,7 @@ namespace CylaLia.ProcessForce.Tests.Label
             actions.GetMethod("Press", BindingFlags.NonPublic | BindingFlags.Static)
                 .Invoke(null, new object[] { form, form.Items.Item("1"), BoCellClickType.ct_Regular });
 
+            Environment.SetEnvironmentVariable("SBO_DI_CONNECTION", "Host=127.0.0.1;Username=postgres;Database=" + application.Company.DatabaseName);
             using (var rs = new CTRecordset(string.Empty))
             {
                 rs.DoQuery("SELECT \"U_LabelName\" FROM \"@DORBEFEN_OLAB\" WHERE \"Code\" = @p0", code);
