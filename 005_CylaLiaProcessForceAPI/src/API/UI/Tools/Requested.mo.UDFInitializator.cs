@@ -19,6 +19,15 @@ namespace CylaLia.ProcessForce.API.UI.Tools
             {
                 return;
             }
+            AddMissingUserFieldColumns(form, gridUid, bean.UDFItems);
+        }
+
+        /// <summary>
+        /// Adds to the data table of the grid a column, titled with the field's description, for each
+        /// of the user-defined fields that the data table does not hold yet.
+        /// </summary>
+        private static void AddMissingUserFieldColumns(Form form, string gridUid, UDFItems udfItems)
+        {
             var grid = (SAPbouiCOM.Grid)form.Items.Item(gridUid).Specific;
             DataTable dataTable = grid.DataTable;
             if (dataTable == null)
@@ -26,9 +35,9 @@ namespace CylaLia.ProcessForce.API.UI.Tools
                 return;
             }
             var existing = dataTable.Columns.Cast<DataColumn>().Select(p => p.Name).ToList();
-            foreach (string name in bean.UDFItems.getUDFNames().Where(p => !existing.Contains(p)))
+            foreach (string name in udfItems.getUDFNames().Where(p => !existing.Contains(p)))
             {
-                FieldInformation field = bean.UDFItems.Item(name);
+                FieldInformation field = udfItems.Item(name);
                 dataTable.Columns.Add(name, ColumnType(field.FieldType));
                 grid.Columns.Item(name).TitleObject.Caption = string.IsNullOrEmpty(field.FieldDescription) ? name : field.FieldDescription;
             }

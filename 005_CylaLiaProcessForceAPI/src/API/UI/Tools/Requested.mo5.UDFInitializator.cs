@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using CylaLia.ProcessForce.API.Core;
 using SAPbouiCOM;
 
@@ -26,19 +25,7 @@ namespace CylaLia.ProcessForce.API.UI.Tools
                 {
                     continue;
                 }
-                var grid = (SAPbouiCOM.Grid)form.Items.Item(gridTable.Key).Specific;
-                DataTable dataTable = grid.DataTable;
-                if (dataTable == null)
-                {
-                    continue;
-                }
-                var existing = dataTable.Columns.Cast<DataColumn>().Select(p => p.Name).ToList();
-                foreach (string name in child.UDFItems.getUDFNames().Where(p => !existing.Contains(p)))
-                {
-                    FieldInformation field = child.UDFItems.Item(name);
-                    dataTable.Columns.Add(name, ColumnType(field.FieldType));
-                    grid.Columns.Item(name).TitleObject.Caption = string.IsNullOrEmpty(field.FieldDescription) ? name : field.FieldDescription;
-                }
+                AddMissingUserFieldColumns(form, gridTable.Key, child.UDFItems);
             }
         }
     }
