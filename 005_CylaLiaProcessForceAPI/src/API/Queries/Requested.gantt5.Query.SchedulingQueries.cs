@@ -10,19 +10,11 @@ namespace CylaLia.ProcessForce.API.Queries
         {
             /// <summary>
             /// The relations (DORBEFEN_OMAR rows) in which one of the manufacturing orders is the
-            /// parent or the child: U_ChildDocEntry, U_ParentDocEntry.
+            /// parent or the child, as <see cref="GetAllRelationsBulk"/> reads them (U_ChildDocEntry, U_ParentDocEntry among others).
             /// </summary>
             public static CTRecordset GetAllExtendedRelationsBetweenListOfMors(string token, List<string> docEntries)
             {
-                var rs = new CTRecordset(token);
-                if (docEntries == null || docEntries.Count == 0)
-                    return rs;
-                string parameters = string.Join(", ", docEntries.Select((d, i) => "@p" + i));
-                rs.DoQuery(
-                    "SELECT T0.\"U_ChildDocEntry\", T0.\"U_ParentDocEntry\" FROM \"@DORBEFEN_OMAR\" T0 " +
-                    "WHERE T0.\"U_ParentDocEntry\" IN (" + parameters + ") OR T0.\"U_ChildDocEntry\" IN (" + parameters + ") ORDER BY T0.\"Code\"",
-                    docEntries.Select(d => (object)System.Convert.ToInt32(d)).ToArray());
-                return rs;
+                return GetAllRelationsBulk(token, docEntries == null ? null : docEntries.Select(d => System.Convert.ToInt32(d)).ToList());
             }
 
             /// <summary>
