@@ -9,7 +9,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
 {
     public partial interface IManufacturingOrder
     {
-        /// <summary>The name of the order's revision (U_Revision of the item's revisions).</summary>
+        /// <summary>The name (description) of the order's revision of its item; empty when none is found.</summary>
         string RevisionName { get; }
 
         double U_TotalQty { get; set; }
@@ -32,7 +32,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
         {
             get
             {
-                return CylaLia.Core.DI.Database.QueryManager.ExecuteSimpleQuery<string>(Token, "@DORBEFEN_IDT1", "U_Description", new[] { "U_ParentItemCode", "U_Code" }, new object[] { U_ItemCode, U_Revision });
+                return CylaLia.ProcessForce.API.Tools.ItemUtils.ItemDetails.GetRevisionName(Token, U_ItemCode, U_Revision);
             }
         }
 
