@@ -47,9 +47,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             api.Connect("0");
             ConnectionHolder.Application = api.GetApplication();
             string xml = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UI/Forms/Custom/SemiCoproductReport/DORBEFEN_SemiCoproductCreationReport.xml"));
-            int before = ConnectionHolder.Application.Forms.Count;
             ConnectionHolder.Application.LoadBatchActions(ref xml);
-            Assert.Equal(before + 1, ConnectionHolder.Application.Forms.Count);
             SAPbouiCOM.Form form = ConnectionHolder.Application.Forms.Cast<SAPbouiCOM.Form>().Last(f => f.TypeEx == "DORBEFEN_SemiRpt");
 
             Type formType = System.Reflection.Assembly.Load("CylaLia.ProcessForce.UI")

@@ -43,17 +43,7 @@ namespace CylaLia.ProcessForce.API.Documents.Costing
         /// <summary>The revision codes of the item (its item details' revisions).</summary>
         public static List<string> GetItemRevisions(string token, string itemCode)
         {
-            var revisions = new List<string>();
-            using (var recordset = new CTRecordset(token))
-            {
-                recordset.DoQuery("SELECT T1.\"U_Code\" FROM \"@DORBEFEN_OIDT\" T0 INNER JOIN \"@DORBEFEN_IDT1\" T1 ON T1.\"Code\" = T0.\"Code\" WHERE T0.\"U_ItemCode\" = @p0 ORDER BY T1.\"LineId\"", itemCode);
-                while (!recordset.EoF)
-                {
-                    revisions.Add(Convert.ToString(recordset.Fields.Item("U_Code").Value));
-                    recordset.MoveNext();
-                }
-            }
-            return revisions;
+            return new List<string>(CylaLia.ProcessForce.API.Tools.ItemUtils.ItemDetails.GetListOfRevisonsForItem(token, itemCode).Keys);
         }
 
         /// <summary>The keys (Code) of every cost category stored.</summary>

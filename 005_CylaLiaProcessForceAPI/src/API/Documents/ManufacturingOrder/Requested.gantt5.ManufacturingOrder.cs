@@ -86,7 +86,6 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
         public double GetCalucationQuantity()
         {
             var order = (IManufacturingOrder)MasterBean;
-            int line = ((IUDOChildBean)this).U_LineNum;
             var resource = order.RoutingOperationResources.Cast<ManufacturingOrderRoutingOperationResources>()
                 .FirstOrDefault(p => p.IsRowFilled() && p.U_RtgOprCode == U_RtgOprCode
                     && (p.U_RscType == ResourceType.Machine || p.U_RscType == ResourceType.Subcontractor));

@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.API.Documents.PickReceipt
     {
         public string BinCode
         {
-            get { return QueryManager.ExecuteSimpleQuery<string>(MasterBean.Token, "OBIN", "BinCode", "AbsEntry", U_BinAbsEntry); }
+            get { return CylaLia.Core.DI.Tools.ItemUtils.GetBinCode(MasterBean.Token, U_BinAbsEntry); }
         }
     }
 }

@@ -35,7 +35,7 @@ namespace CylaLia.ProcessForce.API.Tools
         /// <summary>Whether the item has a default warehouse.</summary>
         public static bool CheckDefaultWarehouse(string token, string itemCode)
         {
-            return !string.IsNullOrEmpty(QueryManager.ExecuteSimpleQuery<string>(token, "OITM", "DfltWH", "ItemCode", itemCode));
+            return !string.IsNullOrEmpty(CylaLia.Core.DI.Tools.ItemUtils.GetDefaultWarehouseForItem(token, itemCode));
         }
 
         /// <summary>The branch of the manufacturing order's warehouse.</summary>
