@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ItemPropertyGroup
     /// own.
     /// </summary>
     [TableInstall]
-    public class ItemPropertyGroupSubgroupsTable : UDOManager
+    public partial class ItemPropertyGroupSubgroupsTable : UDOManager
     {
         public ItemPropertyGroupSubgroupsTable(IUIDIConnection connection) : base(connection)
         {

@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ItemPropertyGroup
     /// Header master-data table for item property groups. Subgroups hang under it as line rows.
     /// </summary>
     [TableInstall]
-    public class ItemPropertyGroupTable : UDOManager
+    public partial class ItemPropertyGroupTable : UDOManager
     {
         public ItemPropertyGroupTable(IUIDIConnection connection) : base(connection)
         {

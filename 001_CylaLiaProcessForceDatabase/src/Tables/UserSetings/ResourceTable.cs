@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.UserSetings
     /// number and a long value.
     /// </summary>
     [TableInstall]
-    public class ResourceTable : UDOManager
+    public partial class ResourceTable : UDOManager
     {
         public ResourceTable(IUIDIConnection connection) : base(connection)
         {

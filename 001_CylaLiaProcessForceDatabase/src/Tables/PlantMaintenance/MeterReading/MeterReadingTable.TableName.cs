@@ -7,5 +7,9 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MeterReading
         protected override string TableName => "DORBEFEN_OMRD";
 
         protected override string ObjectCode => "DORBEFEN_MeterRead";
+
+        // The log table, which the first commit does not name either: the upgrade action
+        // UpdatePM_MetReading_ReadingsOrder orders the readings by this object's log, "@DORBEFEN_AMRD".
+        protected override string ArchiveTableName => "DORBEFEN_AMRD";
     }
 }

@@ -162,7 +162,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocol
         string DS_UpdateDate { get; set; }
     }
 
-    /// <summary>The protocol's frequency rules (table DORBEFEN_TCL8); as a collection, the current line.</summary>
+    /// <summary>The protocol's frequency rules (table DORBEFEN_TCL9); as a collection, the current line.</summary>
     public interface ITestProtocolFrequencyRules : IUDOChildBean, IEnumerable<ITestProtocolFrequencyRules>
     {
         int LineId { get; set; }

@@ -263,7 +263,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocol
 
         public override string TableName
         {
-            get { return "DORBEFEN_TCL8"; }
+            get { return "DORBEFEN_TCL9"; }
         }
 
         public int LineId { get { return Get<int>(); } set { Set(value); } }
