@@ -53,7 +53,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlanningCostingOperationDetails
             }
             else if (itemEvent.ItemUID.Equals("revLnkBtn"))
             {
-                var itemDetail = ItemDetails.GetItemDetailCode("", source.U_ItemCode);
+                var itemDetail = API.Tools.ItemUtils.ItemDetails.GetItemDetailCode("", source.U_ItemCode);
                 FormOpener.OpenMasterDataForm("DORBEFEN_1", itemDetail, ObjectTypes.otItemRevision, false);
                 this.SetBubbleEvent(false);
             }
@@ -120,7 +120,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlanningCostingOperationDetails
                         {
                             // The bill of materials opens on the item's default revision, not on a
                             // revision chosen in the grid.
-                            string itemDetails = ItemDetails.GetDefaultRevision("", itemCode);
+                            string itemDetails = API.Tools.ItemUtils.ItemDetails.GetDefaultRevision("", itemCode).Code;
                             FormOpener.OpenBillOfMaterials(itemCode, itemDetails);
                             this.SetBubbleEvent(false);
                         }
