@@ -1,7 +1,9 @@
 // Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
-// The event framework: finds the handler classes marked [EnableEvent] in the add-on's assemblies,
-// hooks the client's events and calls, for each event on a form of a handler's type, the
-// handler's method for that event and phase, handing BubbleEvent back to the client.
+// The event framework: finds the handler classes in the add-on's assemblies, hooks the client's
+// events and calls, for each event on a form of a handler's type ([EnableEvent] / [ApplyFilter];
+// a class without them takes every form and chooses in its HandleEvent, as the status bar handler,
+// the report links handler and the license plate handler do), the handler's method for that event
+// and phase, handing BubbleEvent back to the client.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,7 +34,7 @@ namespace CylaLia.Core.UI.Events
 
         internal static IEnumerable<Registration> Registrations => registrations;
 
-        /// <summary>Registers every [EnableEvent] (or [ApplyFilter]) handler class of the loaded assemblies and hooks the client's events.</summary>
+        /// <summary>Registers every handler class of the loaded assemblies and hooks the client's events.</summary>
         public static void Register()
         {
             Application application = ConnectionHolder.Application;
@@ -62,8 +64,7 @@ namespace CylaLia.Core.UI.Events
         internal static IEnumerable<Type> HandlerTypes()
         {
             return AddOnTypes().Where(t => typeof(ApplicationEventBase).IsAssignableFrom(t) && !t.IsAbstract
-                && !typeof(ApplicationGlobalEvent).IsAssignableFrom(t)
-                && (t.IsDefined(typeof(EnableEventAttribute), false) || t.IsDefined(typeof(ApplyFilterAttribute), false)));
+                && !typeof(ApplicationGlobalEvent).IsAssignableFrom(t));
         }
 
         internal static IEnumerable<Type> AddOnTypes()

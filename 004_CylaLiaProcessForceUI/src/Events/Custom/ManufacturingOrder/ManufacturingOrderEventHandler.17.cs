@@ -3,6 +3,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
     using CylaLia.Core.UI.Attributes;
     using CylaLia.Core.UI.Events;
 
+    [EnableEvent("DORBEFEN_ManufacOrd")]
     partial class ManufacturingOrderEventHandler : ApplicationItemEvent
     {
         /// <summary>

@@ -9,6 +9,7 @@ using SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
 {
+    [EnableEvent("DORBEFEN_MOOBREP")]
     internal partial class ManufacturingOrderOperationBindAllOperationForComponentEventHandler : ApplicationItemEvent
     {
         /// <summary>

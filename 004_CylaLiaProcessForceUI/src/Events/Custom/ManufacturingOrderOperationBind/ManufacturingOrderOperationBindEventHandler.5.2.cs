@@ -16,6 +16,7 @@ using Item = SAPbouiCOM.Item;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
 {
+    [EnableEvent("DORBEFEN_MOROpBind")]
     partial class ManufacturingOrderOperationBindEventHandler : ApplicationItemEvent
     {
         /// <summary>

@@ -17,6 +17,7 @@ using System.Linq;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderRelations
 {
+    [EnableEvent("DORBEFEN_MORRel")]
     internal partial class ManufacturingOrderRelationsContextMenuEventHandler : ApplicationContextMenuEvent
     {
         public override void OnMenuClickBefore(ref PMenuEvent menuEvent, bool BubbleEvent)

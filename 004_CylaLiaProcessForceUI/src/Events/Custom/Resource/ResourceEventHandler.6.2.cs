@@ -8,6 +8,7 @@ using System.Collections.Generic;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
 {
+    [EnableEvent("DORBEFEN_Resource")]
     partial class ResourceEventHandler : ApplicationItemEvent
     {
         /// <summary>

@@ -3,6 +3,7 @@ using CylaLia.Core.UI.Events;
 using CylaLia.ProcessForce.API.Tools;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.BatchGenerateHandling {
+    [EnableEvent]
     public partial class BatchGeneratorMenuEventHandler : ApplicationContextMenuEvent {
         /// <summary>
         /// Looks up the item's default revision; returns its code and sets name to its description,

@@ -15,6 +15,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
     /// Binds these handlers to the form type "DORBEFEN_OrdRec"; events from other forms never reach
     /// this class.
     /// </summary>
+    [EnableEvent("DORBEFEN_OrdRec")]
     partial class OrderRecommendationEventHandler : ApplicationItemEvent
     {
         public override void OnFormLoadAfter(string FormUID, ref PItemEvent itemEvent)

@@ -19,6 +19,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
 {
     // ReSharper disable once CheckNamespace
 
+    [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_MainItem")]
     partial class MaintainableItemEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
     {
 

@@ -9,6 +9,7 @@ using MaintenanceOrderDocument = CylaLia.ProcessForce.API.Documents.PlantMainten
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrder
 {
+    [EnableEvent("DORBEFEN_MainOrd")]
     internal partial class MaintenanceOrderEventHandler : ApplicationItemEvent
     {
         public override void OnValidateAfter(string FormUID, ref PItemEvent itemEvent)

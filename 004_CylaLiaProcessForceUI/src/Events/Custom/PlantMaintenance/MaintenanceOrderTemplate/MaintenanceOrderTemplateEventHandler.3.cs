@@ -30,6 +30,7 @@ using CylaLia.ProcessForce.API.Extensions;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrderTemplate
 {
+    [EnableEvent("DORBEFEN_MainOrdTmp")]
     internal partial class MaintenanceOrderTemplateEventHandler : ApplicationItemEvent
     {
         private void OpenMOTemplatesDataSelector(string formUID, string cflUid, int rowNo, string initialValue)

@@ -9,6 +9,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
     /// Subscribes this handler to item events of the form with this type id, the plant maintenance
     /// schedule.
     /// </summary>
+    [EnableEvent("DORBEFEN_PMSchedule")]
     internal partial class ScheduleEventHandler : ApplicationItemEvent
     {
         /// <summary>

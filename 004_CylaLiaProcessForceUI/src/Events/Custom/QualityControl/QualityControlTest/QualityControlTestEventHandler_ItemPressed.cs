@@ -13,6 +13,7 @@ using CylaLia.Core.DI.Database;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest
 {
+    [EnableEvent("DORBEFEN_QCTest")]
     internal partial class QualityControlTestEventHandler : ApplicationItemEvent
     {
         /// <summary>

@@ -21,6 +21,7 @@ using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
 {
+    [EnableEvent("DORBEFEN_TestPrcl")]
     partial class TestProtocolEventHandler : ApplicationItemEvent
     {
         #region OnValidateBefore
