@@ -12,10 +12,10 @@ namespace CylaLia.ProcessForce.API.Core
         void LoadFromForm(Form form);
 
         /// <summary>
-        /// Reads the object from the form; with flushMatrices, what the user typed into the form's
+        /// Reads the object from the form; with full, what the user typed into the form's
         /// matrices is first written to their data sources (as the client does only on save).
         /// </summary>
-        void LoadFromForm(Form form, bool flushMatrices);
+        void LoadFromForm(Form form, bool full);
 
         /// <summary>Reads only the named child table (its child name or table name) from the form.</summary>
         void LoadFromForm(Form form, string childName);

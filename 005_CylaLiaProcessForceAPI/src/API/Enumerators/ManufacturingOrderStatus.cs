@@ -17,6 +17,10 @@ namespace CylaLia.ProcessForce.API.Enumerators
         [DatabaseValue("FI")]
         Finished,
         [DatabaseValue("CL")]
-        Closed
+        Closed,
+        /// <summary>The status a copied order starts with (the form's copy clears its dates and
+        /// links): a new order's status, not scheduled.</summary>
+        [DatabaseValue("NS")]
+        ModificationOrder = NotScheduled
     }
 }
