@@ -1,4 +1,3 @@
-using CylaLia.ProcessForce.Company;
 using CylaLia.ProcessForce.Models;
 using CylaLia.ProcessForce.UI.Events_Common;
 using CylaLia.ProcessForce.UI.Events_SAP;
