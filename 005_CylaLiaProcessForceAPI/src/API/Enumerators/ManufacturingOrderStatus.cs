@@ -18,9 +18,9 @@ namespace CylaLia.ProcessForce.API.Enumerators
         Finished,
         [DatabaseValue("CL")]
         Closed,
-        /// <summary>The status a copied order starts with (the form's copy clears its dates and
-        /// links): a new order's status, not scheduled.</summary>
+        /// <summary>The status the form's copy of an order gives the copy (it clears its dates and
+        /// links): stored as a new order's status, not scheduled (read back as NotScheduled).</summary>
         [DatabaseValue("NS")]
-        ModificationOrder = NotScheduled
+        ModificationOrder
     }
 }
