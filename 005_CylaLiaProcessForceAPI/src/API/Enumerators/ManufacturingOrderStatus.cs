@@ -17,6 +17,10 @@ namespace CylaLia.ProcessForce.API.Enumerators
         [DatabaseValue("FI")]
         Finished,
         [DatabaseValue("CL")]
-        Closed
+        Closed,
+        /// <summary>The status the form's copy of an order gives the copy (it clears its dates and
+        /// links): stored as a new order's status, not scheduled (read back as NotScheduled).</summary>
+        [DatabaseValue("NS")]
+        ModificationOrder
     }
 }
