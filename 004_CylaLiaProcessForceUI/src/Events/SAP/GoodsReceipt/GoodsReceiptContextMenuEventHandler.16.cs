@@ -22,7 +22,6 @@ using CylaLia.ProcessForce.UI.Forms.SAP.Settings;
 using CylaLia.ProcessForce.UI.Forms.UserMenu.Reports.Standard;
 using SAPbouiCOM;
 using System;
-using Document = CylaLia.ProcessForce.API.Documents.Document;
 using CylaLia.Core.Tools.Forms;
 using System.Windows.Forms;
 using CylaLia.ProcessForce.API.UI.Utilities;

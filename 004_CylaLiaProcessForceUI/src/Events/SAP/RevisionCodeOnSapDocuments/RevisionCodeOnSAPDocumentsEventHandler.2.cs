@@ -26,7 +26,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.RevisionCodeOnSapDocuments
 {
     [EnableEvent]
     [ApplyFilter(new[] { "721", "720", "1250000940", "940", "1470000200", "1250000102", "540000988", "142", "143", "234234568", "182", "141", "181", "60092", "1250000100", "149", "139", "140", "234234567", "180", "65308", "65300", "133", "60090", "179", "60091", "1474000006", "1474000001" })]
-    class RevisionCodeOnSAPDocumentsEventHandler : ApplicationItemEvent
+    partial class RevisionCodeOnSAPDocumentsEventHandler : ApplicationItemEvent
     {
         // This static state is shared by every form and with other handlers. Only one item CFL or
         // focus restore can be pending at a time.
@@ -402,7 +402,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.RevisionCodeOnSapDocuments
             {
                 form.Freeze(true);
 
-                bool DoWeReactOnCFLEvent = SalesOrderEventHandler.DoWeReactOnItemCFL(itemEvent);
+                bool DoWeReactOnCFLEvent = SalesOrderEventHandler.ShouldHandleItemCFL(itemEvent);
                 NewLineAddedHelpingParameters fillingColumnsHelpParam = null;
                 if (DoWeReactOnCFLEvent)
                 { fillingColumnsHelpParam = new NewLineAddedHelpingParameters(itemEvent); }

@@ -25,9 +25,5 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
         // filling the tab's grid can put it back in OK mode.
         private bool _restoreOkMode;
 
-        // The line of each open sales order form (by form UID) that a manufacturing order is being
-        // assigned to; dropped when the form closes. (SalesOrderEventHandler.12.cs, out of the build,
-        // declares it too: this one goes when that file is built.)
-        internal static readonly System.Collections.Generic.Dictionary<string, int> MatrixRows = new System.Collections.Generic.Dictionary<string, int>();
     }
 }
