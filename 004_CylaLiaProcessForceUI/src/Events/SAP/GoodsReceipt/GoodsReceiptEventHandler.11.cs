@@ -41,7 +41,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GoodsReceipt {
 
       String _ToBomCode = ItemUtils.Technology.GetBomCode("", _ItemCode, _OilRevisionCode);
 
-      API.UI.FormOpener.OpenMasterDataForm("DORBEFEN_2", _ToBomCode, API.Core.ObjectTypes.ceBillOfMaterials, false);
+      API.UI.FormOpener.OpenMasterDataForm("DORBEFEN_2", _ToBomCode, API.Core.ObjectTypes.BillOfMaterials, false);
       // Stops the default link handling so only the bill of materials form opens.
       SetBubbleEvent(false);
 
@@ -71,7 +71,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GoodsReceipt {
             // The form stays frozen while the test is filled and is always unfrozen in the finally
             // block.
             _sapForm.Freeze(true);
-            IQualityControlTest2 _QualityControl = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.ceQualityControl) as IQualityControlTest2;
+            IQualityControlTest2 _QualityControl = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.QualityControlTest) as IQualityControlTest2;
             (_QualityControl as API.Core.UIUDOBean).LoadFromForm(_sapForm);
             _QualityControl.U_TestProtocolNo = protocolNo;
             _QualityControl.U_TransType = "GR";
@@ -122,7 +122,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GoodsReceipt {
       if (evargs.Type == "DORBEFEN_OpenQCT") {
         if (evargs.Values.Count > 0) {
           // Opens only the first selected test.
-          API.UI.FormOpener.OpenDocumentForm("DORBEFEN_OQCT", evargs.Values.First().Value["DocEntry"].ToString(), API.Core.ObjectTypes.ceQualityControl);
+          API.UI.FormOpener.OpenDocumentForm("DORBEFEN_OQCT", evargs.Values.First().Value["DocEntry"].ToString(), API.Core.ObjectTypes.QualityControlTest);
         }
       }
     }

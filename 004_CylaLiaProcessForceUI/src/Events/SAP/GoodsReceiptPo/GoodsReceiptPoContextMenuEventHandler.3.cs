@@ -194,7 +194,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GoodsReceiptPo
             }
 
             Form createForm = FormDispatcher.Dispatch("DORBEFEN_VIC").LoadForm();
-            CylaLia.ProcessForce.API.Documents.QualityControl.VehicleInspections.VehicleInspection.IVehicleInspection vehicle = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.uotVehicleInspection);
+            CylaLia.ProcessForce.API.Documents.QualityControl.VehicleInspections.VehicleInspection.IVehicleInspection vehicle = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.VehicleInspection);
             var udo = (object)vehicle as CylaLia.ProcessForce.API.Core.UIUDOBean;
             udo.LoadFromForm(createForm);
             vehicle.U_GRCode = number;

@@ -32,5 +32,40 @@ namespace CylaLia.ProcessForce.API.Queries.ItemDetails
                 "ORDER BY CASE WHEN T1.\"U_Default\" = 'Y' THEN 0 ELSE 1 END, T1.\"LineId\"", values.ToArray());
             return rs;
         }
+
+        /// <summary>The batch numbers (DistNumber) of the item received in the goods receipt (OIGN, object 59).</summary>
+        public CTRecordset GetBatchDataGoodsReceipt(string token, string itemCode, int docEntry)
+        {
+            return GetDocumentNumbers(token, "OBTN", "DistNumber", 59, itemCode, docEntry);
+        }
+
+        /// <summary>The serial numbers (SysNumber) of the item received in the goods receipt (OIGN, object 59).</summary>
+        public CTRecordset GetSerialDataGoodsReceipt(string token, string itemCode, int docEntry)
+        {
+            return GetDocumentNumbers(token, "OSRN", "SysNumber", 59, itemCode, docEntry);
+        }
+
+        /// <summary>The batch numbers (DistNumber) of the item received in the goods receipt PO (OPDN, object 20).</summary>
+        public CTRecordset GetBatchData(string token, string itemCode, int docEntry)
+        {
+            return GetDocumentNumbers(token, "OBTN", "DistNumber", 20, itemCode, docEntry);
+        }
+
+        /// <summary>The serial numbers (SysNumber) of the item received in the goods receipt PO (OPDN, object 20).</summary>
+        public CTRecordset GetSerialData(string token, string itemCode, int docEntry)
+        {
+            return GetDocumentNumbers(token, "OSRN", "SysNumber", 20, itemCode, docEntry);
+        }
+
+        // The batches (OBTN) or serials (OSRN) of the item that the document's inventory
+        // transactions (OITL/ITL1) moved: one column, one row each.
+        private static CTRecordset GetDocumentNumbers(string token, string numbersTable, string column, int docType, string itemCode, int docEntry)
+        {
+            var rs = new CTRecordset(token);
+            rs.DoQuery("SELECT DISTINCT T2.\"" + column + "\" FROM \"OITL\" T0 INNER JOIN \"ITL1\" T1 ON T1.\"LogEntry\" = T0.\"LogEntry\" " +
+                "INNER JOIN \"" + numbersTable + "\" T2 ON T2.\"ItemCode\" = T1.\"ItemCode\" AND T2.\"SysNumber\" = T1.\"SysNumber\" " +
+                "WHERE T0.\"DocType\" = @p0 AND T0.\"DocEntry\" = @p1 AND T0.\"ItemCode\" = @p2", docType, docEntry, itemCode);
+            return rs;
+        }
     }
 }
