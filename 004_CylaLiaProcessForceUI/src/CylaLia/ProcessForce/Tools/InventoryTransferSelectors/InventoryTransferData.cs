@@ -8,7 +8,7 @@ namespace CylaLia.ProcessForce.Tools.InventoryTransferSelectors
     /// Holds the state for one transfer of quality-test items: the lines plus form and
     /// default-warehouse context.
     /// </summary>
-    internal class InventoryTransferData
+    internal partial class InventoryTransferData
     {
         public List<WarehouseLine> WarehouseLines { get; set; }
         public IQualityControlTest2 QualityControlTest2Udo { get; set; }

@@ -752,7 +752,7 @@ namespace CylaLia.ProcessForce.Tools.InventoryTransferSelectors
                     var batchInventory = new List<WarehouseLine>();
                     // Batches with an empty batch number are ignored, and only warehouses with a
                     // positive stock quantity become rows.
-                    foreach (IQualityControlTestBatches batch in ExchangeData.QualityControlTest2Udo.Batches.Where(p => !String.IsNullOrEmpty(p.U_Batch)))
+                    foreach (IQualityControlTest2Batches batch in ExchangeData.QualityControlTest2Udo.Batches.Where(p => !String.IsNullOrEmpty(p.U_Batch)))
                         foreach (var i in SystemQueries.GetBatchQuantity("", itemCode, batch.U_Batch).Where(b => b.Value > 0))
                             batchInventory.Add(new WarehouseLine(true, 0, batch.U_Batch, "", "", "", i.Key, targetWarehouse, i.Value, 0, 0, 0));
                     foreach (var line in batchInventory)
@@ -782,7 +782,7 @@ namespace CylaLia.ProcessForce.Tools.InventoryTransferSelectors
                 case API.Documents.QualityControl.QualityControlTools.ManageType.Serial:
                     var serials = new List<WarehouseLine>();
                     // Serial entries without a positive system number are ignored.
-                    foreach (IQualityControlTestSerialNumbers serial in ExchangeData.QualityControlTest2Udo.SerialNumbers.Where(p => p.U_SysNumber > 0))
+                    foreach (IQualityControlTest2SerialNumbers serial in ExchangeData.QualityControlTest2Udo.SerialNumbers.Where(p => p.U_SysNumber > 0))
                     {
                         var isSample = serial.U_IsSample.Equals("Y");
                         foreach (var i in SystemQueries.GetSerialNumberQuantity("", itemCode, serial.U_SysNumber).Where(s => s.Value > 0))
