@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
 {
     /// <summary>
     /// The qualification screen (menu DORBEFEN_OQCQ, form DORBEFEN_QCQual) on a database of its own
-    /// that holds the qualification object (DORBEFEN_OQCQ over @DORBEFEN_OQCQ). The screen is opened
+    /// that holds the qualification object (DORBEFEN_QCQual over @DORBEFEN_OQCQ). The screen is opened
     /// behind the licence check, as its menu entry would open it once the licence is granted.
     /// </summary>
     public class QualificationScreenTests : IDisposable
@@ -36,10 +36,10 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
             Assert.Equal(0, company.Connect());
             ConnectionHolder.Initialize(null, company);
 
-            var udo = (UserObjectsMD)company.GetBusinessObject(BoObjectTypes.oUserObjectsMD);
-            if (!udo.GetByKey("DORBEFEN_OQCQ"))
+            var table = (UserTablesMD)company.GetBusinessObject(BoObjectTypes.oUserTables);
+            if (!table.GetByKey("DORBEFEN_OQCQ"))
             {
-                var table = (UserTablesMD)company.GetBusinessObject(BoObjectTypes.oUserTables);
+                table = (UserTablesMD)company.GetBusinessObject(BoObjectTypes.oUserTables);
                 table.TableName = "DORBEFEN_OQCQ";
                 table.TableDescription = "Qualifications";
                 table.TableType = BoUTBTableType.bott_MasterData;
@@ -56,9 +56,13 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
                 remarks.Description = "Remarks";
                 remarks.Type = BoFieldTypes.db_Memo;
                 Assert.Equal(0, remarks.Add());
+            }
+            var udo = (UserObjectsMD)company.GetBusinessObject(BoObjectTypes.oUserObjectsMD);
+            if (!udo.GetByKey("DORBEFEN_QCQual"))
+            {
                 udo = (UserObjectsMD)company.GetBusinessObject(BoObjectTypes.oUserObjectsMD);
-                udo.Code = "DORBEFEN_OQCQ";
-                udo.Name = "DORBEFEN_OQCQ";
+                udo.Code = "DORBEFEN_QCQual";
+                udo.Name = "DORBEFEN_QCQual";
                 udo.TableName = "DORBEFEN_OQCQ";
                 udo.ObjectType = BoUDOObjType.boud_MasterData;
                 udo.CanDelete = BoYesNoEnum.tYES;

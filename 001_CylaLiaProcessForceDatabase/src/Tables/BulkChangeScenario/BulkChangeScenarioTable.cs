@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.Database.Tables.BulkChangeScenario
     /// find enabled, plus ten child tables that hold its filters and results.
     /// </summary>
     [TableInstall]
-    public class BulkChangeScenarioTable : UDOManager
+    public partial class BulkChangeScenarioTable : UDOManager
     {
         public BulkChangeScenarioTable(IUIDIConnection connection) : base(connection) { }
 

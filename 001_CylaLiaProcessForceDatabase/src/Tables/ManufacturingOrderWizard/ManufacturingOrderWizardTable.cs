@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ManufacturingOrderWizard
     /// the list of child line tables.
     /// </summary>
     [global::CylaLia.Core.DI.Setup.Attributes.TableInstall]
-    public class ManufacturingOrderWizardTable : UDOManager
+    public partial class ManufacturingOrderWizardTable : UDOManager
     {
         public ManufacturingOrderWizardTable(IUIDIConnection connection)
             : base(connection)

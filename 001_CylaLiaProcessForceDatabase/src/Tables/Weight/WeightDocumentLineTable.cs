@@ -14,7 +14,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Weight
     /// </summary>
     /// <see cref="WeightDocumentTable"/>
     [TableInstall]
-    class WeightDocumentLineTable : UDOManager
+    partial class WeightDocumentLineTable : UDOManager
     {
         // Constructor
         #region Constructors

@@ -15,7 +15,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Weight
     /// </summary>
     /// <see cref="WeightDocumentLineTable"/>
     [TableInstall]
-    class WeightDocumentTable : UDOManager
+    partial class WeightDocumentTable : UDOManager
     {
         // Constructor
         #region Constructors

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.Qualification
     /// entry.
     /// </summary>
     [TableInstall]
-    internal class QualificationTable: UDOManager
+    internal partial class QualificationTable: UDOManager
     {
         public QualificationTable(IUIDIConnection connection) : base(connection)
         {

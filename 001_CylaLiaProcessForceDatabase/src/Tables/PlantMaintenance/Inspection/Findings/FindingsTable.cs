@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Inspection.Findi
     /// Findings header master data; its class and category lines live in ClassesTable.
     /// </summary>
     [TableInstall()]
-    public class FindingsTable : UDOManager
+    public partial class FindingsTable : UDOManager
     {
         public FindingsTable(IUIDIConnection connection) : base(connection)
         {

@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Inspection.MESIn
     /// read from or written to.
     /// </summary>
     [TableInstall()]
-    public class MESInspectionPointTable : UDOManager
+    public partial class MESInspectionPointTable : UDOManager
     {
         public MESInspectionPointTable(IUIDIConnection connection)
             : base(connection)

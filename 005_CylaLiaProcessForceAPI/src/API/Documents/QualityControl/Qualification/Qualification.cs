@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.Qualification
 
         public override string UDOCode
         {
-            get { return "DORBEFEN_OQCQ"; }
+            get { return "DORBEFEN_QCQual"; }
         }
 
         public override string TableName
