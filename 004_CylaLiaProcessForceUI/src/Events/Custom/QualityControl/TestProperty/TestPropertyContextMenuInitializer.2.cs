@@ -16,7 +16,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
     /// instance.
     /// </summary>
     [EnableEvent("DORBEFEN_TestPrp")]
-    internal class TestPropertyContextMenuInitializer : ApplicationRightClickEvent
+    internal partial class TestPropertyContextMenuInitializer : ApplicationRightClickEvent
     {
         public TestPropertyContextMenuInitializer()
             :base()

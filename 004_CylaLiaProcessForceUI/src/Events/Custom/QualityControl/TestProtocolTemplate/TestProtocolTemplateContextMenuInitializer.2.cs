@@ -14,7 +14,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
     /// matrix row entries and business-partner relation entries.
     /// </summary>
     [EnableEvent("DORBEFEN_TestTempl")]
-    class TestProtocolTemplateContextMenuInitializer : CylaLia.Core.UI.Events.ApplicationRightClickEvent
+    partial class TestProtocolTemplateContextMenuInitializer : CylaLia.Core.UI.Events.ApplicationRightClickEvent
     {
         public TestProtocolTemplateContextMenuInitializer()
         {

@@ -8,7 +8,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.Complaint
 {
     [UDOObject(ObjectTypes.Complaint, ObjectTypes.DORBEFEN_Complaint, ObjectTypes.DORBEFEN_OComplaint, ObjectTypes.DORBEFEN_TComplaint, ObjectTypes.QualityControlComplaint, ObjectTypes._Complaint, ObjectTypes.oComplaint, ObjectTypes.pfuoComplaint, ObjectTypes.ComplaintCustomer)]
-    public class Complaint : QualityControlUDOBean, IComplaint
+    public partial class Complaint : QualityControlUDOBean, IComplaint
     {
         private readonly ComplaintReasons reasons;
         private readonly ComplaintBatches batches;
