@@ -263,10 +263,10 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers.ContextMenu
             }
         }
 
-        public void Add(ContextMenuItem contextMenuItem, int contextMenuItemPosition)
+        public void Add(ContextMenuItem contextMenuItem, int sortOrder)
         {
             // Adding the same item twice throws, because items are dictionary keys.
-            _contextMenuItems.Add(contextMenuItem, contextMenuItemPosition);
+            _contextMenuItems.Add(contextMenuItem, sortOrder);
         }
 
         /// <summary>

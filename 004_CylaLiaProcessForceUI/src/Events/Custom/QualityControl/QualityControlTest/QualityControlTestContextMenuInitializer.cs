@@ -11,7 +11,7 @@ using Factory = CylaLia.ProcessForce.API.Core.Factory;
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest
 {
     [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_QCTest")]
-    class QualityControlTestContextMenuInitializer : CylaLia.Core.UI.Events.ApplicationRightClickEvent
+    partial class QualityControlTestContextMenuInitializer : CylaLia.Core.UI.Events.ApplicationRightClickEvent
     {
         private ContextMenuManager _contextMenuManager;
         public QualityControlTestContextMenuInitializer()

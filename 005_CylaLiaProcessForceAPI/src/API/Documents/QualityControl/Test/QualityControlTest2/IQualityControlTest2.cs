@@ -93,7 +93,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlT
         int LineId { get; set; }
         int U_Sequence { get; set; }
         string U_PrpCode { get; set; }
-        string U_Expression { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.ConditionType U_Expression { get; set; }
         double U_RangeValueFrom { get; set; }
         double U_RangeValueTo { get; set; }
         string U_UnitOfMeasure { get; set; }
@@ -185,7 +185,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlT
         int LineId { get; set; }
         int U_Sequence { get; set; }
         string U_PrpCode { get; set; }
-        string U_Expression { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.ConditionType U_Expression { get; set; }
         double U_RangeValueFrom { get; set; }
         double U_RangeValueTo { get; set; }
         DateTime? U_ValidFromDate { get; set; }

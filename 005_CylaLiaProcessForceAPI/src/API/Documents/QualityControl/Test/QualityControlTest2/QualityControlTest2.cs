@@ -171,7 +171,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlT
         public int LineId { get { return Get<int>(); } set { Set(value); } }
         public int U_Sequence { get { return Get<int>(); } set { Set(value); } }
         public string U_PrpCode { get { return Get<string>(); } set { Set(value); } }
-        public string U_Expression { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.ConditionType U_Expression { get { return Get<CylaLia.ProcessForce.API.Enumerators.ConditionType>(); } set { Set(value); } }
         public double U_RangeValueFrom { get { return Get<double>(); } set { Set(value); } }
         public double U_RangeValueTo { get { return Get<double>(); } set { Set(value); } }
         public string U_UnitOfMeasure { get { return Get<string>(); } set { Set(value); } }
@@ -319,7 +319,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlT
         public int LineId { get { return Get<int>(); } set { Set(value); } }
         public int U_Sequence { get { return Get<int>(); } set { Set(value); } }
         public string U_PrpCode { get { return Get<string>(); } set { Set(value); } }
-        public string U_Expression { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.ConditionType U_Expression { get { return Get<CylaLia.ProcessForce.API.Enumerators.ConditionType>(); } set { Set(value); } }
         public double U_RangeValueFrom { get { return Get<double>(); } set { Set(value); } }
         public double U_RangeValueTo { get { return Get<double>(); } set { Set(value); } }
         public DateTime? U_ValidFromDate { get { return Get<DateTime?>(); } set { Set(value); } }
