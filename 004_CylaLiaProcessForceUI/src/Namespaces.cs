@@ -672,3 +672,4 @@ namespace CylaLia.Core.UI.Application { internal static class NamespaceMarker { 
 namespace CylaLia.Core.UI.Form { internal static class NamespaceMarker { } }
 namespace ProcessForce.Utils { internal static class NamespaceMarker { } }
 namespace ProcessForce.Data.Factories { internal static class NamespaceMarker { } }
+namespace CT_SAP_Templates.Tools { internal static class NamespaceMarker { } }

@@ -915,5 +915,8 @@ namespace CylaLia.ProcessForce.API.Core
         MaterialReceipt,
         udo_Label,
         Label,
+        otTestProperty,
+        otTestPropertyGroup,
+        otWord,
     }
 }

@@ -22,5 +22,8 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProperty
     public interface ITestPropertyWords : IUDOChildBean, IEnumerable<ITestPropertyWords>
     {
         string U_WordCode { get; set; }
+        // The chosen word's name and remarks the screen shows on the line; not stored.
+        string DS_WordName { get; set; }
+        string DS_WordRemarks { get; set; }
     }
 }

@@ -3,7 +3,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProperty
 {
-    [UDOObject(ObjectTypes.TestProperty, ObjectTypes.PF_CS_TESTPROPERTY, ObjectTypes.QCTestProperty, ObjectTypes.QualityControl_TestProperty)]
+    [UDOObject(ObjectTypes.TestProperty, ObjectTypes.PF_CS_TESTPROPERTY, ObjectTypes.QCTestProperty, ObjectTypes.QualityControl_TestProperty, ObjectTypes.otTestProperty)]
     public class TestProperty : QualityControlUDOBean, ITestProperty
     {
         private static readonly IDictionary<string, string> formDataSources = new Dictionary<string, string>
@@ -68,5 +68,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProperty
         }
 
         public string U_WordCode { get { return Get<string>(); } set { Set(value); } }
+        public string DS_WordName { get; set; }
+        public string DS_WordRemarks { get; set; }
     }
 }
