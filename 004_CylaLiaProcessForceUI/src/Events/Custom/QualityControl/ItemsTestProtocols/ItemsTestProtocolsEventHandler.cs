@@ -164,7 +164,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ItemsTestProtocol
                 UITools.ClearComboBox(revisionCodeComboBox);
                 // A blank first entry lets the user clear the revision choice.
                 revisionCodeComboBox.ValidValues.Add("", "");
-                foreach (var item in ItemDetails.GetListOfRevisonsForItem("", itemCode))
+                foreach (var item in API.Tools.ItemUtils.ItemDetails.GetListOfRevisonsForItem("", itemCode))
                 {
                     revisionCodeComboBox.ValidValues.Add(item.Key, item.Value);
                 }
@@ -173,7 +173,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ItemsTestProtocol
                 // The default is assigned after the values are added, so the combo already holds
                 // the value it is set to.
                 userDataSources.Item("RevCodeDsc").ValueEx =
-                    ItemDetails.GetDefaultRevisionForItem("", itemCode, out description);
+                    API.Tools.ItemUtils.ItemDetails.GetDefaultRevisionForItem("", itemCode, out description);
             }
             catch (Exception)
             {
