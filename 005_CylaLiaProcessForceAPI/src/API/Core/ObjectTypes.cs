@@ -918,5 +918,8 @@ namespace CylaLia.ProcessForce.API.Core
         otProductionOrder,
         otItemRevision,
         otRouting,
+        otTestProperty,
+        otTestPropertyGroup,
+        otWord,
     }
 }
