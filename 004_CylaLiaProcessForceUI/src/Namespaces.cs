@@ -672,3 +672,5 @@ namespace CylaLia.Core.UI.Application { internal static class NamespaceMarker { 
 namespace CylaLia.Core.UI.Form { internal static class NamespaceMarker { } }
 namespace ProcessForce.Utils { internal static class NamespaceMarker { } }
 namespace ProcessForce.Data.Factories { internal static class NamespaceMarker { } }
+namespace CylaLia.Core.UI.EditOrderForm { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.Gantt.NEW.Data.Classes { internal static class NamespaceMarker { } }

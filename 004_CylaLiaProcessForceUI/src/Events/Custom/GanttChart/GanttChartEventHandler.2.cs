@@ -1,4 +1,6 @@
 using static CylaLia.ProcessForce.API.Queries.Query;
+using CylaLia.ProcessForce.API.Queries;
+using CylaLia.ProcessForce.API.Tools;
 using CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData;
 using System;
 using System.Collections.Generic;
@@ -115,7 +117,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
                     // Any code other than "T" or "M" maps to Labor.
                     resources.RscType = resourceType == "T" ? Gantt.NEW.Data.Gantt.Tasks.ExchangeData.ResourceType.Tool : (resourceType == "M"
                         ? Gantt.NEW.Data.Gantt.Tasks.ExchangeData.ResourceType.Machine
-                            : Gantt.NEW.Data.Gantt.Tasks.ExchangeData.ResourceType.Labor);
+                            : Gantt.NEW.Data.Gantt.Tasks.ExchangeData.ResourceType.Labour);
 
                     // Only BOM rows carry the "AltTOOL" column, so reading it from operation rows
                     // would fail.

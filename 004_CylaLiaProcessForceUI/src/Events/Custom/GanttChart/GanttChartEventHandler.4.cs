@@ -17,7 +17,7 @@ using Application = SAPbouiCOM.Framework.Application;
 namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
 {
     [EnableEvent("DORBEFEN_GanttChart")]
-    internal class GanttChartEventHandler : ApplicationItemEvent
+    internal partial class GanttChartEventHandler : ApplicationItemEvent
     {
         private void SaveRscColumnsConfiguration(string columnsConfig)
         {

@@ -14,7 +14,7 @@ using System.Threading;
 namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
 {
     [EnableEvent("DORBEFEN_GanttChart")]
-    internal class GanttChartEventHandler : ApplicationItemEvent
+    internal partial class GanttChartEventHandler : ApplicationItemEvent
     {
         [Log]
         public override void OnFormCloseBefore(string FormUID,ref PItemEvent itemEvent)
@@ -190,7 +190,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
 
         /// <summary>
         /// Maps chart rate codes to chart rate types; unknown, empty or null codes fall back to
-        /// FixedPerHour.
+        /// FixedHours.
         /// </summary>
         private RateType GEtRateType(string str)
         {
@@ -198,78 +198,78 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
             {
                 case "FM":
 
-                    return RateType.FixedForMaterial;
+                    return RateType.FixedMinutes;
 
                 case "FS":
 
-                    return RateType.FixedPerShift;
+                    return RateType.FixedSeconds;
 
                 case "FH":
 
 
-                    return RateType.FixedPerHour;
+                    return RateType.FixedHours;
 
                 case "PPM":
-                    return RateType.PiecePrice_Material;
+                    return RateType.PiecesPerMinute;
 
                 case "PPS":
-                    return RateType.PiecePrice_Shift;
+                    return RateType.PiecesPerSecond;
 
                 case "PPH":
-                    return RateType.PiecePrice_Hour;
+                    return RateType.PiecesPerHour;
 
                 case "MPP":
-                    return RateType.MaterialPerPiece;
+                    return RateType.MinutesPerPiece;
 
                 case "SPP":
-                    return RateType.ShiftPerPiece;
+                    return RateType.SecondsPerPiece;
 
                 case "HPP":
-                    return RateType.HourPerPiece;
+                    return RateType.HoursPerPiece;
             }
 
-            return RateType.FixedPerHour;
+            return RateType.FixedHours;
         }
 
         /// <summary>
         /// Maps the chart rate type to the business-layer rate type; unmapped values fall back to
-        /// PiecePrice_Hour, not FixedPerHour.
+        /// PiecesPerHour, not FixedHours.
         /// </summary>
         private CylaLia.ProcessForce.API.Enumerators.RateType GEtRateType(Gantt.NEW.Data.Gantt.Tasks.ExchangeData.RateType str)
         {
             switch (str)
             {
-                case RateType.FixedPerShift:
+                case RateType.FixedSeconds:
 
-                    return CylaLia.ProcessForce.API.Enumerators.RateType.FixedPerShift;
+                    return CylaLia.ProcessForce.API.Enumerators.RateType.FixedSeconds;
 
-                case RateType.FixedPerHour:
+                case RateType.FixedHours:
 
-                    return CylaLia.ProcessForce.API.Enumerators.RateType.FixedPerHour;
+                    return CylaLia.ProcessForce.API.Enumerators.RateType.FixedHours;
 
-                case RateType.FixedForMaterial:
+                case RateType.FixedMinutes:
 
-                    return CylaLia.ProcessForce.API.Enumerators.RateType.FixedForMaterial;
+                    return CylaLia.ProcessForce.API.Enumerators.RateType.FixedMinutes;
 
-                case RateType.PiecePrice_Material:
-                    return CylaLia.ProcessForce.API.Enumerators.RateType.PiecePrice_Material;
+                case RateType.PiecesPerMinute:
+                    return CylaLia.ProcessForce.API.Enumerators.RateType.PiecesPerMinute;
 
-                case RateType.PiecePrice_Hour:
-                    return CylaLia.ProcessForce.API.Enumerators.RateType.PiecePrice_Hour;
+                case RateType.PiecesPerHour:
+                    return CylaLia.ProcessForce.API.Enumerators.RateType.PiecesPerHour;
 
-                case RateType.PiecePrice_Shift:
-                    return CylaLia.ProcessForce.API.Enumerators.RateType.PiecePrice_Shift;
+                case RateType.PiecesPerSecond:
+                    return CylaLia.ProcessForce.API.Enumerators.RateType.PiecesPerSecond;
 
-                case RateType.ShiftPerPiece:
-                    return CylaLia.ProcessForce.API.Enumerators.RateType.ShiftPerPiece;
-                case RateType.MaterialPerPiece:
-                    return CylaLia.ProcessForce.API.Enumerators.RateType.MaterialPerPiece;
+                case RateType.SecondsPerPiece:
+                    return CylaLia.ProcessForce.API.Enumerators.RateType.SecondsPerPiece;
+                case RateType.MinutesPerPiece:
+                    return CylaLia.ProcessForce.API.Enumerators.RateType.MinutesPerPiece;
 
-                case RateType.HourPerPiece:
-                    return CylaLia.ProcessForce.API.Enumerators.RateType.HourPerPiece;
+                case RateType.HoursPerPiece:
+                    return CylaLia.ProcessForce.API.Enumerators.RateType.HoursPerPiece;
 
                 default:
-                    return CylaLia.ProcessForce.API.Enumerators.RateType.PiecePrice_Hour;
+                    return CylaLia.ProcessForce.API.Enumerators.RateType.PiecesPerHour;
             }
         }
 
