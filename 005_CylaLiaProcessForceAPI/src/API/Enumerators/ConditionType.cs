@@ -35,5 +35,20 @@ namespace CylaLia.ProcessForce.API.Enumerators
         Between = ctBetween,
         [DatabaseValue("EQ")]
         ValueExactly = ctEqual,
+        // The codes themselves, as the operation binding screen names the conditions.
+        [DatabaseValue("EQ")]
+        EQ = ctEqual,
+        [DatabaseValue("NE")]
+        NE = ctNotEqual,
+        [DatabaseValue("GT")]
+        GT = ctGreaterThan,
+        [DatabaseValue("GE")]
+        GE = ctGreaterThanOrEqual,
+        [DatabaseValue("LT")]
+        LT = ctLessThan,
+        [DatabaseValue("LE")]
+        LE = ctLessThanOrEqual,
+        [DatabaseValue("BT")]
+        BT = ctBetween,
     }
 }

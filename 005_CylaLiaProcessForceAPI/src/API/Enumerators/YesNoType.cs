@@ -31,5 +31,10 @@ namespace CylaLia.ProcessForce.API.Enumerators
         ytNo = No,
         [DatabaseValue("Y")]
         ytYes = Yes,
+        // The operation binding screen's spelling.
+        [DatabaseValue("Y")]
+        yntYes = Yes,
+        [DatabaseValue("N")]
+        yntNo = No,
     }
 }

@@ -85,7 +85,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                     string code = sourceDataTable.GetValue("U_ItemCode", selectedRowID);
                     int baseLine = sourceDataTable.GetValue("U_BaseLine", selectedRowID);
                     string itemType = sourceDataTable.GetValue("ItemType",selectedRowID);
-                    // Unrecognised type codes fall back to Item. "PH" is stored as Capacity.
+                    // Unrecognised type codes fall back to Item. "PH" is stored as Phantom.
                     ManufacturingComponentType eItemType = ManufacturingComponentType.Item;
                     switch (itemType)
                     {
@@ -96,7 +96,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                             eItemType = ManufacturingComponentType.Scrap;
                             break;
                         case "PH":
-                            eItemType = ManufacturingComponentType.Capacity;
+                            eItemType = ManufacturingComponentType.Phantom;
                             break;
                         case "IT":
                             eItemType = ManufacturingComponentType.Item;
@@ -111,7 +111,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                     manufacturingOrder.RoutingOperationInputOutput.U_OprCode = selectedOperationCode;
                     manufacturingOrder.RoutingOperationInputOutput.U_RtgOprCode = selectedRoutingOperationCode;
                     manufacturingOrder.RoutingOperationInputOutput.U_ItemCode = code;
-                    manufacturingOrder.RoutingOperationInputOutput.U_Direction = ItemDirection.InputDirection;
+                    manufacturingOrder.RoutingOperationInputOutput.U_Direction = ItemDirection.Input;
                     manufacturingOrder.RoutingOperationInputOutput.U_BaseLine = baseLine;
                     manufacturingOrder.RoutingOperationInputOutput.U_ItemType = eItemType;
                     // A used ratio outside 0..1 yields a zero share instead of a negative or

@@ -162,7 +162,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                     string strDirection = form.DataSources.UserDataSources.Item("OBDirUDS").Value.Trim();
                     // Any direction value other than "I", including an empty one, is treated as
                     // output.
-                    ItemDirection eIO = (strDirection == "I") ? ItemDirection.InputItem : ItemDirection.OutputItem;
+                    ItemDirection eIO = (strDirection == "I") ? ItemDirection.Input : ItemDirection.Output;
                     // Only input/output lines of the chosen routing operation and direction are
                     // offered; the combo value is U_IOOprCode and the description is the item
                     // code.
@@ -213,7 +213,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                     UserDataSource opr = form.DataSources.UserDataSources.Item("OBPoprUDS");
                     string strOpr = opr.Value.Trim();
                     string strDirection = form.DataSources.UserDataSources.Item("OBDirUDS").Value.Trim();
-                    ItemDirection eIO = (strDirection == "I") ? ItemDirection.InputItem : ItemDirection.OutputItem;
+                    ItemDirection eIO = (strDirection == "I") ? ItemDirection.Input : ItemDirection.Output;
                     var records = from IManufacturingOrderRoutingOperationInputOutput p in orderUDO.RoutingOperationInputOutput
                                   where p.U_RtgOprCode.ToString() == strOpr && p.U_Direction == eIO
                                   select new { p.U_IOOprCode, p.U_ItemCode };

@@ -1,23 +1,32 @@
-using CylaLia.ProcessForce.API.Enumerators;
+using System;
+using CylaLia.ProcessForce.API.Documents.ManufacturingOrder;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
 {
-    // Brought from the first commit's ManufacturingOrderOperationBindEventHandler.9.cs (a repeat),
-    // for the component operations handler; its built copy (.3.2) does not compile yet.
     internal partial class ManufacturingOrderOperationBindEventHandler
     {
-        public static ItemDirection GetItemDirectionFormString(string type)
+        /// <summary>Set while the combo handler fills or selects the combos itself.</summary>
+        private bool internalSelection;
+
+        /// <summary>A data table cell's value as a number.</summary>
+        private static int ToInt(object value)
         {
-            // Case-insensitive: "I", "in" and "IN" all map to In. Any other text, including empty,
-            // maps to Out; a null type throws before the switch.
-            switch (type.ToLower())
-            {
-                case "i":
-                case "in":
-                   return ItemDirection.In; 
-                default:
-                   return  ItemDirection.Out;
-            }
+            return Convert.ToInt32(value);
+        }
+
+        /// <summary>A data table cell's value as text.</summary>
+        private static string ToString(object value)
+        {
+            return Convert.ToString(value);
+        }
+    }
+
+    /// <summary>The order's component quantity as the operation binding handler reads it, called on the order.</summary>
+    internal static class ManufacturingOrderOperationBindExtensions
+    {
+        public static double GetFullQuantityOfMOComponent(this IManufacturingOrder udo, string itemType, int baseLine)
+        {
+            return ManufacturingOrderOperationBindEventHandler.GetFullQuantityOfMOComponent(udo, itemType, baseLine);
         }
     }
 }

@@ -138,7 +138,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
     }
 
     /// <summary>Input/output components of the routing operations (table DORBEFEN_MOR14).</summary>
-    public interface IManufacturingOrderRoutingOperationInputOutput : IUDOChildBean, IEnumerable<IManufacturingOrderRoutingOperationInputOutput>
+    public partial interface IManufacturingOrderRoutingOperationInputOutput : IUDOChildBean, IEnumerable<IManufacturingOrderRoutingOperationInputOutput>
     {
         int U_LineNum { get; set; }
         string U_RtgCode { get; set; }
@@ -155,7 +155,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
     }
 
     /// <summary>Properties of the operation input/output components (table DORBEFEN_MOR15).</summary>
-    public interface IManufacturingOrderRoutingOperationInputOutputProperties : IUDOChildBean, IEnumerable<IManufacturingOrderRoutingOperationInputOutputProperties>
+    public partial interface IManufacturingOrderRoutingOperationInputOutputProperties : IUDOChildBean, IEnumerable<IManufacturingOrderRoutingOperationInputOutputProperties>
     {
         int U_LineNum { get; set; }
         string U_RtgCode { get; set; }

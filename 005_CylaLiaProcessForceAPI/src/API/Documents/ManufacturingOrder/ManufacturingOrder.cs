@@ -355,7 +355,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
         public string U_PrpCode { get { return Get<string>(); } set { Set(value); } }
     }
 
-    public class ManufacturingOrderRoutingOperationInputOutput : ChildBeans<IManufacturingOrderRoutingOperationInputOutput>, IManufacturingOrderRoutingOperationInputOutput
+    public partial class ManufacturingOrderRoutingOperationInputOutput : ChildBeans<IManufacturingOrderRoutingOperationInputOutput>, IManufacturingOrderRoutingOperationInputOutput
     {
         public ManufacturingOrderRoutingOperationInputOutput(UDOBean masterBean) : base(masterBean)
         {
@@ -379,7 +379,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
         public double U_Quantity { get { return Get<double>(); } set { Set(value); } }
     }
 
-    public class ManufacturingOrderRoutingOperationInputOutputProperties : ChildBeans<IManufacturingOrderRoutingOperationInputOutputProperties>, IManufacturingOrderRoutingOperationInputOutputProperties
+    public partial class ManufacturingOrderRoutingOperationInputOutputProperties : ChildBeans<IManufacturingOrderRoutingOperationInputOutputProperties>, IManufacturingOrderRoutingOperationInputOutputProperties
     {
         public ManufacturingOrderRoutingOperationInputOutputProperties(UDOBean masterBean) : base(masterBean)
         {
