@@ -1,0 +1,103 @@
+using System.Linq;
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
+using CylaLia.Core.UI.Tools;
+using static CylaLia.Core.UI.UIInitializator;
+using CylaLia.ProcessForce.API.Core;
+using CylaLia.ProcessForce.API.Core.Factory;
+using CylaLia.ProcessForce.API.Documents.ManufacturingOrder;
+using CylaLia.ProcessForce.API.Enumerators;
+using CylaLia.ProcessForce.Tests.API;
+using SAPbobsCOM;
+using Xunit;
+using Gui = SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
+{
+    /// <summary>
+    /// The manufacturing order's operation binding screen (DORBEFEN_MOROpBind), opened behind the
+    /// licence check: the order's components are offered for the operation chosen, and the one
+    /// picked is bound to it as an input with its whole quantity.
+    /// </summary>
+    public class OperationBindingScreenTests
+    {
+        [Fact]
+        public void ThePickedComponentIsBoundToTheOperationAsInputWithItsWholeQuantity()
+        {
+            Company company = ApiDatabase.Prepare();
+            InstallConfiguration(company);
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            ConnectionHolder.Application = api.GetApplication();
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_MorOperDet").LoadForm();
+            // The initializer resizes the form and selects its first tab on a thread of its own.
+            System.Threading.Thread.Sleep(300);
+
+            var order = (IManufacturingOrder)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ManufacturingOrder);
+            order.Items.U_LineNum = 1;
+            order.Items.U_ItemCode = "MOB-A";
+            order.Items.U_Description = "Flour";
+            order.Items.U_Sequence = 10;
+            order.Items.U_Result = 8;
+            order.Items.Add();
+            order.Items.U_LineNum = 2;
+            order.Items.U_ItemCode = "MOB-B";
+            order.Items.U_Description = "Salt";
+            order.Items.U_Sequence = 20;
+            order.Items.U_Result = 0.5;
+            FormDataHolder.SetResource(form.UniqueID, "udo", order);
+            Gui.DataTable operations = form.DataSources.DataTables.Item("OBOpDT");
+            operations.Rows.Add(1);
+            operations.SetValue("U_RtgOprCode", 0, 1);
+            operations.SetValue("U_OprCode", 0, "OP10");
+            ((Gui.Grid)form.Items.Item("OBOpGrd").Specific).Rows.SelectedRows.Add(0);
+
+            object handler = ItemEventRegister.GetProperEvent("DORBEFEN_MOROpBind");
+            handler.GetType().GetMethod("LoadInOutItems").Invoke(handler, new object[] { form, order, 0 });
+            Gui.DataTable offered = form.DataSources.DataTables.Item("OBInptDT");
+            Assert.Equal(new[] { "IT MOB-A Flour 10 1", "IT MOB-B Salt 20 2" }, Enumerable.Range(0, offered.Rows.Count)
+                .Select(i => $"{offered.GetValue("ItemType", i)} {offered.GetValue("U_ItemCode", i)} {offered.GetValue("ItemName", i)} {offered.GetValue("U_Sequence", i)} {offered.GetValue("U_BaseLine", i)}").ToArray());
+
+            ((Gui.Grid)form.Items.Item("OBInptGrd").Specific).Rows.SelectedRows.Add(0);
+            form.Items.Item("AddInBtn").Click();
+
+            var bound = order.RoutingOperationInputOutput.Where(l => l.IsRowFilled()).ToList();
+            Assert.Single(bound);
+            Assert.Equal("OP10 1 MOB-A Input Item 1 ratio 1 qty 8", $"{bound[0].U_OprCode} {bound[0].U_RtgOprCode} {bound[0].U_ItemCode} " +
+                $"{(bound[0].U_Direction == ItemDirection.Input ? "Input" : "Output")} {(bound[0].U_ItemType == ManufacturingComponentType.Item ? "Item" : "other")} " +
+                $"{bound[0].U_BaseLine} ratio {bound[0].U_Ratio} qty {bound[0].U_Quantity}");
+            Gui.DataTable inputs = form.DataSources.DataTables.Item("OBSelIN");
+            Assert.Equal(1, inputs.Rows.Count);
+            Assert.Equal("IT MOB-A Flour I 8 1", $"{inputs.GetValue("U_ItemType", 0)} {inputs.GetValue("U_ItemCode", 0)} {inputs.GetValue("ItemName", 0)} " +
+                $"{inputs.GetValue("U_Direction", 0)} {inputs.GetValue("U_Quantity", 0)} {inputs.GetValue("U_Ratio", 0)}");
+            form.Close();
+        }
+
+        /// <summary>The general settings' automatic ratio flag (@DORBEFEN_CONFIG.U_AutoCalcRatio) that the binding reads, off.</summary>
+        static void InstallConfiguration(Company company)
+        {
+            var table = (UserTablesMD)company.GetBusinessObject(BoObjectTypes.oUserTables);
+            if (!table.GetByKey("DORBEFEN_CONFIG"))
+            {
+                table.TableName = "DORBEFEN_CONFIG";
+                table.TableDescription = "Configuration";
+                table.TableType = BoUTBTableType.bott_NoObject;
+                Assert.Equal(0, table.Add());
+            }
+            var field = (UserFieldsMD)company.GetBusinessObject(BoObjectTypes.oUserFields);
+            field.TableName = "@DORBEFEN_CONFIG";
+            field.Name = "AutoCalcRatio";
+            field.Description = "Auto Calc Ratio";
+            field.Type = BoFieldTypes.db_Alpha;
+            field.EditSize = 1;
+            // Already there when an earlier run or another test added it.
+            field.Add();
+        }
+    }
+}
