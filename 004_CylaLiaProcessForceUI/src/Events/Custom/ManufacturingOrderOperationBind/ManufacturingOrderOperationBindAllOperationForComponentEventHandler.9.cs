@@ -1,4 +1,5 @@
 using CylaLia.ProcessForce.API.Documents.BillOfMaterials;
+using CylaLia.ProcessForce.API.Documents.ManufacturingOrder;
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Events;
 
