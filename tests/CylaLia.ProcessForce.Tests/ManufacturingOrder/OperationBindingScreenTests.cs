@@ -19,7 +19,8 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
     /// <summary>
     /// The manufacturing order's operation binding screen (DORBEFEN_MOROpBind), opened behind the
     /// licence check: the order's components are offered for the operation chosen, and the one
-    /// picked is bound to it as an input with its whole quantity.
+    /// picked is bound to it as an input with its whole quantity; the component operations dialog
+    /// writes a component's quantities split over its operations back to the order.
     /// </summary>
     public class OperationBindingScreenTests
     {
@@ -77,6 +78,73 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             Assert.Equal("IT MOB-A Flour I 8 1", $"{inputs.GetValue("U_ItemType", 0)} {inputs.GetValue("U_ItemCode", 0)} {inputs.GetValue("ItemName", 0)} " +
                 $"{inputs.GetValue("U_Direction", 0)} {inputs.GetValue("U_Quantity", 0)} {inputs.GetValue("U_Ratio", 0)}");
             form.Close();
+        }
+
+        [Fact]
+        public void TheComponentsQuantitiesSplitOverItsOperationsAreWrittenBackToTheOrderOnOk()
+        {
+            Company company = ApiDatabase.Prepare();
+            InstallConfiguration(company);
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            ConnectionHolder.Application = api.GetApplication();
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            // The operation binding screen with the order's flour bound half and half to OP10 and OP20.
+            Gui.Form binding = FormDispatcher.Dispatch("DORBEFEN_MorOperDet").LoadForm();
+            System.Threading.Thread.Sleep(300);
+            var order = (IManufacturingOrder)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ManufacturingOrder);
+            order.Items.U_LineNum = 1;
+            order.Items.U_ItemCode = "MOB-A";
+            order.Items.U_Result = 10;
+            foreach (var (opr, line) in new[] { ("OP10", 1), ("OP20", 2) })
+            {
+                if (line > 1)
+                {
+                    order.RoutingOperationInputOutput.Add();
+                }
+                var io = order.RoutingOperationInputOutput;
+                io.U_RtgCode = "R1";
+                io.U_OprCode = opr;
+                io.U_RtgOprCode = line;
+                io.U_IOOprCode = line;
+                io.U_ItemCode = "MOB-A";
+                io.U_Direction = ItemDirection.Input;
+                io.U_ItemType = ManufacturingComponentType.Item;
+                io.U_BaseLine = 1;
+                io.U_Ratio = 0.5;
+                io.U_Quantity = 5;
+            }
+            FormDataHolder.SetResource(binding.UniqueID, "udo", order);
+            Gui.DataTable operations = binding.DataSources.DataTables.Item("OBOpDT");
+            operations.Rows.Add(1);
+            operations.SetValue("U_RtgOprCode", 0, 1);
+            operations.SetValue("U_OprCode", 0, "OP10");
+            ((Gui.Grid)binding.Items.Item("OBOpGrd").Specific).Rows.SelectedRows.Add(0);
+
+            // The component's operations dialog as the binding screen's context menu opens it.
+            Gui.Form dialog = FormDispatcher.Dispatch("DORBEFEN_MOOBREP").LoadForm();
+            dialog.DataSources.UserDataSources.Item("MOorBOM").Value = "MO";
+            var lines = order.RoutingOperationInputOutput.Where(l => l.U_ItemType == ManufacturingComponentType.Item && l.U_BaseLine == 1).ToList();
+            Assert.True(CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingOrderOperationBind.ManufacturingOrderOperationBindAllOperationForComponentForm.FillTheForm(dialog, order, lines, 10));
+            FormDataHolder.SetResource(dialog.UniqueID, "parentForm", binding.UniqueID);
+            FormDataHolder.SetResource(dialog.UniqueID, "MO", order);
+            Gui.DataTable split = dialog.DataSources.DataTables.Item("Data");
+            split.SetValue("Quantity", 0, 7.0);
+            split.SetValue("Ratio", 0, 0.7);
+            split.SetValue("Quantity", 1, 3.0);
+            split.SetValue("Ratio", 1, 0.3);
+            dialog.Mode = Gui.BoFormMode.fm_UPDATE_MODE;
+            dialog.Items.Item("1").Click();
+
+            Assert.Equal(new[] { "OP10 0.7 7", "OP20 0.3 3" }, order.RoutingOperationInputOutput.Where(l => l.IsRowFilled())
+                .Select(l => $"{l.U_OprCode} {l.U_Ratio.ToString(System.Globalization.CultureInfo.InvariantCulture)} {l.U_Quantity.ToString(System.Globalization.CultureInfo.InvariantCulture)}").ToArray());
+            Gui.DataTable inputs = binding.DataSources.DataTables.Item("OBSelIN");
+            Assert.Equal("MOB-A 7 0.7", $"{inputs.GetValue("U_ItemCode", 0)} {((double)inputs.GetValue("U_Quantity", 0)).ToString(System.Globalization.CultureInfo.InvariantCulture)} {((double)inputs.GetValue("U_Ratio", 0)).ToString(System.Globalization.CultureInfo.InvariantCulture)}");
+            Assert.Equal(Gui.BoFormMode.fm_UPDATE_MODE, binding.Mode);
+            binding.Close();
         }
 
         /// <summary>The general settings' automatic ratio flag (@DORBEFEN_CONFIG.U_AutoCalcRatio) that the binding reads, off.</summary>

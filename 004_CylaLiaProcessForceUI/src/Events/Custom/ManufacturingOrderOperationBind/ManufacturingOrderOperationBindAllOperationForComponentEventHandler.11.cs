@@ -1,5 +1,5 @@
 using CylaLia.Core.DI.Database;
-using CylaLia.Core.DI.Database.QueryManager;
+using static CylaLia.Core.DI.Database.QueryManager;
 using CylaLia.Core.DI.SAPJobs;
 using CylaLia.Core.UI;
 using CylaLia.Core.UI.Events;
@@ -18,8 +18,6 @@ using SAPbouiCOM;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BOProcessTypeEnum = CylaLia.ProcessForce.API.Documents.BillOfMaterials.ProcessTypeEnum;
-using UniqueIDType = CylaLia.Core.UI.Attributes.UniqueIDType;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
 {

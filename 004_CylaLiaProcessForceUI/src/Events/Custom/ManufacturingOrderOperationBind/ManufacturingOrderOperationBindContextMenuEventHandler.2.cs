@@ -81,7 +81,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
             {
                 case "IT":
                     {
-                        manufacturingComponentType = ManufacturingComponentType.Input;
+                        manufacturingComponentType = ManufacturingComponentType.Item;
                         return true;
                     }
                 case "CP":
