@@ -12,7 +12,7 @@ using SAPbouiCOM;
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
 {
     [EnableEvent("DORBEFEN_MOROpBind")]
-    internal class ManufacturingOrderOperationBindContextMenuInitializer : ApplicationRightClickEvent
+    internal partial class ManufacturingOrderOperationBindContextMenuInitializer : ApplicationRightClickEvent
     {
         public ManufacturingOrderOperationBindContextMenuInitializer()
         {
@@ -82,23 +82,23 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
         /// </summary>
         public static bool GetManufacturingComponentType(string itemType, out ManufacturingComponentType manufacturingComponentType)
         {
-            /// Item = 1,
-            /// Capacity = 2,
-            /// Subcontracting = 3,
-            /// PHTAlternativeItem = 4
+            /// Item = 0,
+            /// CoProduct = 1,
+            /// Scrap = 2,
+            /// Phantom = 3
             switch (itemType)
             {
                 case "IT":
                     manufacturingComponentType = ManufacturingComponentType.Item;
                     return true;
                 case "CP":
-                    manufacturingComponentType = ManufacturingComponentType.Capacity;
+                    manufacturingComponentType = ManufacturingComponentType.CoProduct;
                     return true;
                 case "SC":
-                    manufacturingComponentType = ManufacturingComponentType.Subcontracting;
+                    manufacturingComponentType = ManufacturingComponentType.Scrap;
                     return true;
                 case "PH":
-                    manufacturingComponentType = ManufacturingComponentType.PHTAlternativeItem;
+                    manufacturingComponentType = ManufacturingComponentType.Phantom;
                     return true;
                 default:
                     manufacturingComponentType = ManufacturingComponentType.Item;
