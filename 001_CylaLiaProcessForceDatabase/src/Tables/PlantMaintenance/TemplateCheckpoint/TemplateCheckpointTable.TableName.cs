@@ -5,5 +5,8 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.TemplateCheckpoi
     partial class TemplateCheckpointTable
     {
         protected override string TableName => "DORBEFEN_OTCH";
+        // The object's code: the type of the screen that edits it, under which the add-on opens it
+        // (FormOpener.OpenMasterDataForm("DORBEFEN_TempCheck", ...)) and the API saves it.
+        protected override string ObjectCode => "DORBEFEN_TempCheck";
     }
 }
