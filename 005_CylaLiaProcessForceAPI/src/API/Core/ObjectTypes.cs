@@ -915,5 +915,16 @@ namespace CylaLia.ProcessForce.API.Core
         MaterialReceipt,
         udo_Label,
         Label,
+        poItemDetails,
+        ItemDetailsDocument,
+        poBatchTemplates,
+        poSerialTemplates,
+        poExpiryExtensionTemplate,
+        poItemClassifications,
+        poItemPhrases,
+        poItemGroups,
+        poItemTexts,
+        poPropertyCodes,
+        ITEM_PROPERTY,
     }
 }

@@ -7,7 +7,7 @@ namespace CylaLia.ProcessForce.API.Core
     /// header table and the child tables, named with their '@'), with the steps the form's data
     /// events call around add, update, load and delete.
     /// </summary>
-    public interface UIUDOBean
+    public partial interface UIUDOBean
     {
         void LoadFromForm(Form form);
 

@@ -27,6 +27,7 @@ using System.Data;
 using System.Linq;
 using UdoObjectType = CylaLia.ProcessForce.API.Core.ObjectTypes;
 using Recordset = SAPbobsCOM.Recordset;
+using ItemUtils = CylaLia.ProcessForce.API.Tools.ItemUtils;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
 {

@@ -78,7 +78,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
                         case "prpCodCol":
                             // The document is loaded from the form so the row count reflects
                             // unsaved rows.
-                            IItemDetails itemDetails = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemDetailsDocument);
+                            IItemDetails itemDetails = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ItemDetailsDocument);
                             ((API.Core.UIUDOBean)itemDetails).LoadFromForm(UiForm);
                             Column col = ((Matrix)(UiForm.Items.Item("idtPrpMtx").Specific)).Columns.Item("prpCodCol");                            
                             // Row numbers are one-based, so this matches only the last row, which

@@ -15,6 +15,7 @@ using CylaLia.ProcessForce.API;
 using CylaLia.ProcessForce.UI.Events.Base;
 using SAPbouiCOM;
 using System;
+using ItemUtils = CylaLia.ProcessForce.API.Tools.ItemUtils;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
 {
@@ -273,7 +274,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
 
                         // The costing default is only reapplied for items whose EvalSystem in OITM
                         // is "S". For other items the form is not reloaded at all.
-                        if (SqlQueryManager.GetValue("", "OITM", "EvalSystem", "ItemCode", iidt.U_ItemCode) == "S")
+                        if (QueryManager.ExecuteSimpleQuery<string>("", "OITM", "EvalSystem", "ItemCode", iidt.U_ItemCode) == "S")
                         {
                             iidt.Revisions.SetCurrentLine(itemEvent.Row - 1);
                             if (iidt.Revisions.U_IsCostingDefault == YesNoType.ytYes)
@@ -354,7 +355,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
         /// </summary>
         private bool IsItemBillOfMaterials(string itemCode)
         {
-            return ItemUtils.Technology.CheckItemAgainstBillOfMaterialsDefinitions(string.Empty, itemCode);
+            return ItemUtils.Technology.BillOfMaterialExists(string.Empty, itemCode, null, true);
         }
     }
 }

@@ -11,7 +11,7 @@ using System.Collections.Generic;
 namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
 {
     [EnableEvent("DORBEFEN_ItemDetails")]
-    class ItemDetailsEventHandler : ApplicationItemEvent
+    partial class ItemDetailsEventHandler : ApplicationItemEvent
     {
         public override bool HandleEvent(ref PItemEvent itemEvent)
         {
@@ -93,7 +93,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
                 // The ITEM_PROPERTY document is loaded by key, and each non-empty U_WordCode on
                 // its word lines is mapped to its word table code; empty codes are skipped rather
                 // than added as blanks.
-                var item = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ITEM_PROPERTY) as IItemProperty;
+                var item = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ITEM_PROPERTY) as IItemProperty;
                 item.GetByKey(code);
 
                 for (int i = 0; i < item.Words.Count; i++)
@@ -116,7 +116,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
             // Null or empty input returns an empty string without a lookup.
             if (string.IsNullOrEmpty(wordCode)) return string.Empty;
 
-            return QualityControlTools.GetWordTableCode("", wordCode);
+            return API.Documents.QualityControl.QualityControlTools.GetWordTableCode("", wordCode);
         }
 
         private void SwitchPanels(PItemEvent itemEvent)

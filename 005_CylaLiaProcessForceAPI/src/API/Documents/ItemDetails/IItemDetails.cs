@@ -3,7 +3,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.ItemDetails
 {
     /// <summary>Item details (UDO DORBEFEN_ItemDetails): the add-on's data on an item and its revisions.</summary>
-    public interface IItemDetails : IUDOBean
+    public partial interface IItemDetails : IUDOBean
     {
         string Code { get; set; }
         string Name { get; set; }

@@ -4,14 +4,15 @@ using CylaLia.ProcessForce.API.Enumerators;
 
 namespace CylaLia.ProcessForce.API.Documents.ItemDetails
 {
-    [UDOObject(ObjectTypes.ItemDetails, ObjectTypes.PF_ITEMDETAILS_UDO_API, ObjectTypes.ITEM_DETAILS, ObjectTypes.em_ItemDetail, ObjectTypes.otItemDetails, ObjectTypes.ItemDetail, ObjectTypes.protoItemDetails, ObjectTypes.DocItemDetails, ObjectTypes.OItemDetails, ObjectTypes.DORBEFEN_ItemDetails, ObjectTypes.odtItemDetails)]
-    public class ItemDetails : UDOBean, IItemDetails
+    [UDOObject(ObjectTypes.ItemDetails, ObjectTypes.PF_ITEMDETAILS_UDO_API, ObjectTypes.ITEM_DETAILS, ObjectTypes.em_ItemDetail, ObjectTypes.otItemDetails, ObjectTypes.ItemDetail, ObjectTypes.protoItemDetails, ObjectTypes.DocItemDetails, ObjectTypes.OItemDetails, ObjectTypes.DORBEFEN_ItemDetails, ObjectTypes.odtItemDetails, ObjectTypes.poItemDetails, ObjectTypes.ItemDetailsDocument)]
+    public partial class ItemDetails : UDOBean, IItemDetails
     {
         private readonly ItemDetailsRevisions revisions;
 
         public ItemDetails(string token) : base(token)
         {
             revisions = RegisterChild(new ItemDetailsRevisions(this));
+            RegisterLines();
         }
 
         public override string UDOCode

@@ -32,7 +32,7 @@ namespace CylaLia.ProcessForce.API.Documents.ItemProperty
         string U_WordCode { get; set; }
     }
 
-    [UDOObject(ObjectTypes.ItemProperty, ObjectTypes.DORBEFEN_OIPR, ObjectTypes.ttItemProperty)]
+    [UDOObject(ObjectTypes.ItemProperty, ObjectTypes.DORBEFEN_OIPR, ObjectTypes.ttItemProperty, ObjectTypes.ITEM_PROPERTY, ObjectTypes.PF_ItemProperty_UDO)]
     public class ItemProperty : UDOBean, IItemProperty
     {
         private readonly ItemPropertyWords words;
