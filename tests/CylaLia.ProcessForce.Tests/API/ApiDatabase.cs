@@ -74,17 +74,40 @@ namespace CylaLia.ProcessForce.Tests.API
             UserObjectsMD udo = company.GetBusinessObject(BoObjectTypes.oUserObjectsMD) as UserObjectsMD;
             if (udo.GetByKey("DORBEFEN_ItemDetails"))
             {
-                return;
+                if (udo.ChildTables.Count == 4)
+                {
+                    return;
+                }
+                // Made by an earlier version with fewer child tables: made again.
+                Check(udo.Remove(), "UDO DORBEFEN_ItemDetails removed");
             }
-            AddTable("DORBEFEN_OIDT", "Item Details", BoUTBTableType.bott_MasterData);
-            AddField("@DORBEFEN_OIDT", "ItemCode", 50);
-            AddTable("DORBEFEN_IDT1", "Item Details Revisions", BoUTBTableType.bott_MasterDataLines);
-            AddField("@DORBEFEN_IDT1", "Code", 50);
-            AddField("@DORBEFEN_IDT1", "Description", 100);
-            AddField("@DORBEFEN_IDT1", "ParentItemCode", 50);
-            AddField("@DORBEFEN_IDT1", "Status", 3);
-            AddField("@DORBEFEN_IDT1", "Default", 1);
-            AddField("@DORBEFEN_IDT1", "Remarks", 254);
+            if (AddTable("DORBEFEN_OIDT", "Item Details", BoUTBTableType.bott_MasterData))
+            {
+                AddField("@DORBEFEN_OIDT", "ItemCode", 50);
+            }
+            if (AddTable("DORBEFEN_IDT1", "Item Details Revisions", BoUTBTableType.bott_MasterDataLines))
+            {
+                AddField("@DORBEFEN_IDT1", "Code", 50);
+                AddField("@DORBEFEN_IDT1", "Description", 100);
+                AddField("@DORBEFEN_IDT1", "ParentItemCode", 50);
+                AddField("@DORBEFEN_IDT1", "Status", 3);
+                AddField("@DORBEFEN_IDT1", "Default", 1);
+                AddField("@DORBEFEN_IDT1", "Remarks", 254);
+            }
+            if (AddTable("DORBEFEN_IDT2", "Item Details Attachments", BoUTBTableType.bott_MasterDataLines))
+            {
+                AddField("@DORBEFEN_IDT2", "FullPath", 254);
+                AddField("@DORBEFEN_IDT2", "AttPath", 254);
+            }
+            if (AddTable("DORBEFEN_IDT4", "Item Details Properties", BoUTBTableType.bott_MasterDataLines))
+            {
+                AddField("@DORBEFEN_IDT4", "PrpCode", 20);
+                AddField("@DORBEFEN_IDT4", "WordCode", 20);
+            }
+            if (AddTable("DORBEFEN_IDT12", "Item Details Origins", BoUTBTableType.bott_MasterDataLines))
+            {
+                AddField("@DORBEFEN_IDT12", "CountryCode", 3);
+            }
 
             udo = company.GetBusinessObject(BoObjectTypes.oUserObjectsMD) as UserObjectsMD;
             udo.Code = "DORBEFEN_ItemDetails";
@@ -92,7 +115,15 @@ namespace CylaLia.ProcessForce.Tests.API
             udo.TableName = "DORBEFEN_OIDT";
             udo.ObjectType = BoUDOObjType.boud_MasterData;
             udo.CanDelete = BoYesNoEnum.tYES;
-            udo.ChildTables.TableName = "DORBEFEN_IDT1";
+            string[] children = { "DORBEFEN_IDT1", "DORBEFEN_IDT2", "DORBEFEN_IDT4", "DORBEFEN_IDT12" };
+            for (int i = 0; i < children.Length; i++)
+            {
+                if (i > 0)
+                {
+                    udo.ChildTables.Add();
+                }
+                udo.ChildTables.TableName = children[i];
+            }
             Check(udo.Add(), "UDO DORBEFEN_ItemDetails");
         }
 
