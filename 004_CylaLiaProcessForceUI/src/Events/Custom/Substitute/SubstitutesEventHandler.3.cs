@@ -302,7 +302,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                     formUDO.Revisions.SetCurrentLine(itemEvent.Row - 1);
                     formUDO.Revisions.U_SItemCode = itemCode;
                     formUDO.Revisions.SItemName = selectedObjects.GetValue("ItemName", 0);
-                    formUDO.Revisions.U_SRevision = ItemDetails.GetItemDefaultRevisionCode("", itemCode);
+                    formUDO.Revisions.U_SRevision = API.Tools.ItemUtils.ItemDetails.GetDefaultRevision("", itemCode).Code;
                     formUDO.Revisions.U_IsDefault = YesNoType.Yes;
                     formUDO.Revisions.U_Ratio = 1;
 

@@ -16,7 +16,7 @@ namespace CylaLia.ProcessForce.API.Documents.Inventory.Substitute
     }
 
     /// <summary>Revisions lines (table DORBEFEN_SIT1); as a collection, the current line.</summary>
-    public interface ISubstituteRevision : IUDOChildBean, IEnumerable<ISubstituteRevision>
+    public partial interface ISubstituteRevision : IUDOChildBean, IEnumerable<ISubstituteRevision>
     {
         /// <summary>The line's number in the document (its LineId).</summary>
         int U_LineNum { get; }

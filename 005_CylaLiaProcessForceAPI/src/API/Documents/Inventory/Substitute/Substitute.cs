@@ -42,7 +42,7 @@ namespace CylaLia.ProcessForce.API.Documents.Inventory.Substitute
         }
     }
 
-    public class SubstituteRevision : ChildBeans<ISubstituteRevision>, ISubstituteRevision
+    public partial class SubstituteRevision : ChildBeans<ISubstituteRevision>, ISubstituteRevision
     {
         // Not a column of its own: the line number is the line's LineId (kept out of the field list).
         int ISubstituteRevision.U_LineNum { get { return Get<int>("LineId"); } }
