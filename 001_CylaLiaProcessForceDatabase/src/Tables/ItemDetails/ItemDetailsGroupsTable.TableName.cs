@@ -1,12 +1,11 @@
 namespace CylaLia.ProcessForce.Database.Tables.ItemDetails
 {
     // The field lengths, which the first commit does not give: each as its name says.
-    // The table's name, which the first commit does not give: the item details' child tables are
-    // numbered in the order ItemDetailsTable lists them (DORBEFEN_IDT1 revisions, IDT2 attachments and
-    // IDT13 inventory, as their archive tables say, IDT12 origins, as the add-on reads it).
+    // The table's name, which the first commit does not give: as the add-on's item details screen
+    // reads its matrices' data sources and link columns, groups (U_GrpCode) in DORBEFEN_IDT5.
     partial class ItemDetailsGroupsTable
     {
-        protected override string TableName => "DORBEFEN_IDT7";
+        protected override string TableName => "DORBEFEN_IDT5";
 
         private const int FIELD_LENGTH_01 = 1;
         private const int FIELD_LENGTH_10 = 10;

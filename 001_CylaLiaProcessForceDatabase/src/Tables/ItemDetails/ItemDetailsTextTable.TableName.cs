@@ -1,10 +1,9 @@
 namespace CylaLia.ProcessForce.Database.Tables.ItemDetails
 {
-    // The table's name, which the first commit does not give: the item details' child tables are
-    // numbered in the order ItemDetailsTable lists them (DORBEFEN_IDT1 revisions, IDT2 attachments and
-    // IDT13 inventory, as their archive tables say, IDT12 origins, as the add-on reads it).
+    // The table's name, which the first commit does not give: as the add-on's item details screen
+    // reads its matrices' data sources and link columns, texts (U_TxtCode) in DORBEFEN_IDT7.
     partial class ItemDetailsTextTable
     {
-        protected override string TableName => "DORBEFEN_IDT6";
+        protected override string TableName => "DORBEFEN_IDT7";
     }
 }
