@@ -921,5 +921,16 @@ namespace CylaLia.ProcessForce.API.Core
         otTestProperty,
         otTestPropertyGroup,
         otWord,
+        poItemDetails,
+        ItemDetailsDocument,
+        poBatchTemplates,
+        poSerialTemplates,
+        poExpiryExtensionTemplate,
+        poItemClassifications,
+        poItemPhrases,
+        poItemGroups,
+        poItemTexts,
+        poPropertyCodes,
+        ITEM_PROPERTY,
     }
 }
