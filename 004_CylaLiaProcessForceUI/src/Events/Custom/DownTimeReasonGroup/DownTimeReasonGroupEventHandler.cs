@@ -9,7 +9,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTimeReasonGroup
     using PostSharp.Patterns.Diagnostics;
     [EnableEvent("CT_DS_DTReaonGroup")]
     [Log]
-    public class DownTimeReasonGroupEventHandler : ApplicationItemEvent
+    public partial class DownTimeReasonGroupEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Runs before the form loads, so the matrix headers and title are already translated when
