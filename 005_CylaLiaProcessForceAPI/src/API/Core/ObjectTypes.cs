@@ -915,5 +915,13 @@ namespace CylaLia.ProcessForce.API.Core
         MaterialReceipt,
         udo_Label,
         Label,
+        MP_Schedule,
+        UDO_BasedPreventiveMaintenanceSchedule,
+        UDO_F_PMSchedule_D,
+        MainOrder_Template,
+        MainOrder_Document,
+        Tasks,
+        Trades,
+        CheckTemplates,
     }
 }

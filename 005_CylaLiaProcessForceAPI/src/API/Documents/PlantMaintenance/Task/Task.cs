@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Task
 {
-    [UDOObject(ObjectTypes.Task, ObjectTypes.UDO_F_DORBEFEN_Task_D, ObjectTypes.tasks, ObjectTypes.UDO_M_Task)]
+    [UDOObject(ObjectTypes.Task, ObjectTypes.Tasks, ObjectTypes.UDO_F_DORBEFEN_Task_D, ObjectTypes.tasks, ObjectTypes.UDO_M_Task)]
     public class Task : UDOBean, ITask
     {
         private readonly Checklist checklists;

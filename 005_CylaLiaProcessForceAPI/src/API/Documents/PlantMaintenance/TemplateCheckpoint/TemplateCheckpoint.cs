@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.TemplateCheckpoint
 {
-    [UDOObject(ObjectTypes.TemplateCheckpoint, ObjectTypes.uPMTemplateCheckpoint, ObjectTypes.DORBEFEN_OTCH, ObjectTypes.UDO_M_TemplateCheck, ObjectTypes.taskTempCheckpoints)]
+    [UDOObject(ObjectTypes.TemplateCheckpoint, ObjectTypes.CheckTemplates, ObjectTypes.uPMTemplateCheckpoint, ObjectTypes.DORBEFEN_OTCH, ObjectTypes.UDO_M_TemplateCheck, ObjectTypes.taskTempCheckpoints)]
     public partial class TemplateCheckpoint : CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlUDOBean, ITemplateCheckpoint
     {
 
