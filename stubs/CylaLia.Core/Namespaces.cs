@@ -61,7 +61,6 @@ namespace CylaLia.Core.DI.Database.LockManager { internal static class Namespace
 namespace CylaLia.Core.DI.Database.Managers { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.DI.Database.ObjectsQueryFilters { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.DI.Database.OpenRecordSets { internal static class NamespaceMarker { } }
-namespace CylaLia.Core.DI.Database.Parameters { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.DI.Database.Properties { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.DI.Database.Queries { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.DI.Database.QueryGeneration { internal static class NamespaceMarker { } }

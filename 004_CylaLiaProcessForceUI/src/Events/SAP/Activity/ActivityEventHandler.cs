@@ -12,6 +12,7 @@ using System.Linq;
 using CylaLia.ProcessForce.API.Tools;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Tools.DataSelector;
+using ItemUtils = CylaLia.ProcessForce.API.Tools.ItemUtils;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.Activity
 {
