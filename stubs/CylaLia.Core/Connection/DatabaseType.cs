@@ -24,5 +24,7 @@ namespace CylaLia.Core.Connection
         DIAPI = 0,
         DIRECT = 1,
         Addon = 2,
+        /// <summary>The connection to the company through the DI API, as some callers name it.</summary>
+        SBO = DIAPI,
     }
 }

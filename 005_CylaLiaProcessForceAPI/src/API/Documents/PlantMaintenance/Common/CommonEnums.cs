@@ -109,10 +109,15 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
         Required,
     }
 
-    /// <summary>The confidence in a reading.</summary>
+    /// <summary>The confidence in a reading (U_ConfidenceRating of the checklist lines: V, I, D).</summary>
     public enum ConfidenceRating
     {
+        [DatabaseValue("V")]
         Ok,
+        [DatabaseValue("I")]
+        Invalid,
+        [DatabaseValue("D")]
+        Discontinuity,
     }
 
     /// <summary>A material line of a maintenance template or order as the schedule hands it on.</summary>

@@ -62,4 +62,19 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
             return (string)FieldValueConverter.ToDatabase(value);
         }
     }
+
+    /// <summary>Confidence ratings between their table values (V, I, D) and the enumerator.</summary>
+    public static class ConfidenceRatingConverter
+    {
+        public static ConfidenceRating Convert(string value)
+        {
+            object field = FieldValueConverter.ToFieldType(value, typeof(ConfidenceRating));
+            return field == null ? default(ConfidenceRating) : (ConfidenceRating)field;
+        }
+
+        public static string Convert(ConfidenceRating value)
+        {
+            return (string)FieldValueConverter.ToDatabase(value);
+        }
+    }
 }

@@ -112,7 +112,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus U_MainOrderStatus { get; set; }
         string U_MainOrderPriority { get; set; }
         string U_MainOrderDocument { get; set; }
-        string U_ConfidenceRating { get; set; }
+        CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.ConfidenceRating U_ConfidenceRating { get; set; }
         CylaLia.ProcessForce.API.Enumerators.YesNoType U_Completed { get; set; }
     }
 

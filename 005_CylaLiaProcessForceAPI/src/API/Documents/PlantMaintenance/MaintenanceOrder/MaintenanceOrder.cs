@@ -218,7 +218,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus U_MainOrderStatus { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus>(); } set { Set(value); } }
         public string U_MainOrderPriority { get { return Get<string>(); } set { Set(value); } }
         public string U_MainOrderDocument { get { return Get<string>(); } set { Set(value); } }
-        public string U_ConfidenceRating { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.ConfidenceRating U_ConfidenceRating { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.ConfidenceRating>(); } set { Set(value); } }
         public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Completed { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
     }
 
