@@ -1,0 +1,102 @@
+using System;
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
+using static CylaLia.Core.UI.UIInitializator;
+using Npgsql;
+using SAPbobsCOM;
+using Xunit;
+using Gui = SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tests.PlantMaintenance
+{
+    /// <summary>
+    /// The inspection results screen (menu DORBEFEN_InspectionResults, form DORBEFEN_InspResults) on a
+    /// database of its own holding a maintenance order's checklist lines (@DORBEFEN_OMTR, @DORBEFEN_MTR2),
+    /// the inspection readings made for them (@DORBEFEN_OIRD) and the item's aspect points
+    /// (@DORBEFEN_MIT6), with the columns 001 gives them. The screen is opened behind the licence check,
+    /// as its menu entry would open it once the licence is granted, and the results of an item are
+    /// loaded as its Select button loads them.
+    /// </summary>
+    public class InspectionResultsTests : IDisposable
+    {
+        const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_pm_insres";
+        readonly Company company;
+
+        public InspectionResultsTests()
+        {
+            Environment.SetEnvironmentVariable("SBO_DI_CONNECTION", Connection);
+            using (var admin = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=postgres"))
+            {
+                admin.Open();
+                using (var exists = new NpgsqlCommand("SELECT 1 FROM pg_database WHERE datname = 'sbo_test_pm_insres'", admin))
+                    if (exists.ExecuteScalar() == null)
+                        using (var create = new NpgsqlCommand("CREATE DATABASE sbo_test_pm_insres", admin))
+                            create.ExecuteNonQuery();
+            }
+            company = new Company();
+            Assert.Equal(0, company.Connect());
+            ConnectionHolder.Initialize(null, company);
+            using (var db = new NpgsqlConnection(Connection))
+            {
+                db.Open();
+                using (var fill = new NpgsqlCommand(@"
+DROP TABLE IF EXISTS ""@DORBEFEN_OMTR"", ""@DORBEFEN_MTR2"", ""@DORBEFEN_OIRD"", ""@DORBEFEN_MIT6"";
+CREATE TABLE ""@DORBEFEN_OMTR"" (""DocEntry"" integer PRIMARY KEY, ""DocNum"" integer);
+CREATE TABLE ""@DORBEFEN_MTR2"" (""DocEntry"" integer, ""LineId"" integer, ""U_LineNum"" integer, ""U_MICode"" varchar(50),
+  ""U_CheckCode"" varchar(50), ""U_Type"" varchar(2), ""U_CheckScope"" varchar(100), ""U_AspectPointId"" varchar(50),
+  ""U_AspectPointDescription"" varchar(100), ""U_ConfidenceRating"" varchar(1), ""U_InspectionValue"" numeric(19,6),
+  ""U_Findings"" varchar(50), ""U_InspStatus"" varchar(10), ""U_Completed"" varchar(1));
+CREATE TABLE ""@DORBEFEN_OIRD"" (""DocEntry"" integer PRIMARY KEY, ""DocNum"" integer, ""CreateDate"" timestamp, ""UpdateDate"" timestamp,
+  ""U_MaintenanceOrder"" varchar(50), ""U_MaintenanceOrderCheckpointLineNum"" bigint, ""U_Date"" timestamp, ""U_Time"" integer,
+  ""U_UoM"" varchar(50), ""U_MESIPCode"" varchar(50));
+CREATE TABLE ""@DORBEFEN_MIT6"" (""Code"" varchar(50), ""LineId"" integer, ""U_AspectPointId"" varchar(50), ""U_Aspect"" varchar(50),
+  ""U_AspectDescription"" varchar(100), ""U_PointId"" varchar(50), ""U_PointDescription"" varchar(100), ""U_PointType"" varchar(50),
+  ""U_PointTypeDescription"" varchar(100), ""U_NominalValue"" numeric(19,6));
+INSERT INTO ""@DORBEFEN_OMTR"" VALUES (7, 107);
+INSERT INTO ""@DORBEFEN_MTR2"" VALUES
+  (7, 1, 1, 'PUMP', 'CHK-T', 'IN', 'Bearing', 'AP1', 'Bearing temperature', 'V', 71.5, 'F1', 'O', 'N'),
+  (7, 2, 2, 'PUMP', 'CHK-V', 'IN', 'Housing', 'AP2', 'Vibration', 'V', 0, '', 'O', 'N'),
+  (7, 3, 3, 'FAN', 'CHK-T', 'IN', 'Bearing', 'AP1', 'Bearing temperature', 'V', 40, '', 'O', 'N');
+INSERT INTO ""@DORBEFEN_OIRD"" VALUES
+  (3, 33, CURRENT_DATE, NULL, '7', 1, CURRENT_DATE, 930, 'C', 'MES1'),
+  (4, 34, CURRENT_DATE, NULL, '7', 3, CURRENT_DATE, 1000, 'C', 'MES1');
+INSERT INTO ""@DORBEFEN_MIT6"" VALUES
+  ('PUMP', 1, 'AP1', 'TEMP', 'Temperature', 'P1', 'Drive end bearing', 'PT', 'Bearing point', 70);", db))
+                    fill.ExecuteNonQuery();
+            }
+        }
+
+        public void Dispose()
+        {
+            company.Disconnect();
+        }
+
+        [Fact]
+        public void TheItemsInspectedCheckpointsAreListedWithTheirReadingAndAspectPoint()
+        {
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            ConnectionHolder.Application = api.GetApplication();
+            Assembly ui = Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_InspResults").LoadForm();
+            form.DataSources.UserDataSources.Item("MiCode").ValueEx = "PUMP";
+            form.DataSources.UserDataSources.Item("ShowEnt").ValueEx = "Y";
+            ui.GetType("CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionResults.InspectionResultsTools")
+                .GetMethod("LoadInspectionResults").Invoke(null, new object[] { form });
+
+            Gui.DataTable rows = form.DataSources.DataTables.Item("InspResDt");
+            Assert.Equal(1, rows.Rows.Count);
+            Assert.Equal("1", form.DataSources.UserDataSources.Item("NoOfEnt").ValueEx);
+            Assert.Equal("CHK-T|9:30|TEMP|Drive end bearing|V|71.5|33|7|107",
+                string.Format("{0}|{1}|{2}|{3}|{4}|{5}|{6}|{7}|{8}", rows.GetValue("CheckPointCode", 0), rows.GetValue("Time", 0),
+                    rows.GetValue("Aspect", 0), rows.GetValue("PointDecription", 0), rows.GetValue("ConfidenceRating", 0),
+                    Convert.ToDouble(rows.GetValue("Value", 0)).ToString(System.Globalization.CultureInfo.InvariantCulture),
+                    rows.GetValue("InspDocument", 0), rows.GetValue("MoDocEntry", 0), rows.GetValue("MoDocNum", 0)));
+        }
+    }
+}
