@@ -916,8 +916,6 @@ namespace CylaLia.ProcessForce.API.Core
         udo_Label,
         Label,
         MP_Schedule,
-        UDO_BasedPreventiveMaintenanceSchedule,
-        UDO_F_PMSchedule_D,
         MainOrder_Template,
         MainOrder_Document,
         Tasks,
