@@ -932,5 +932,11 @@ namespace CylaLia.ProcessForce.API.Core
         poItemTexts,
         poPropertyCodes,
         ITEM_PROPERTY,
+        MP_Schedule,
+        MainOrder_Template,
+        MainOrder_Document,
+        Tasks,
+        Trades,
+        CheckTemplates,
     }
 }

@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
 {
-    [UDOObject(ObjectTypes.MaintenanceOrder, ObjectTypes.otProdMaintenanceOrder, ObjectTypes.ptk_MaintenanceOrder, ObjectTypes.maintenanceOrder, ObjectTypes.MaintOrder, ObjectTypes.U_PMMaintenanceOrder, ObjectTypes.AssetMaintenanceOrder, ObjectTypes.DORBEFEN_OPMO, ObjectTypes.UDO_D_MaintenanceOrder, ObjectTypes.otMaintenanceAction)]
+    [UDOObject(ObjectTypes.MaintenanceOrder, ObjectTypes.MainOrder_Document, ObjectTypes.otProdMaintenanceOrder, ObjectTypes.ptk_MaintenanceOrder, ObjectTypes.maintenanceOrder, ObjectTypes.MaintOrder, ObjectTypes.U_PMMaintenanceOrder, ObjectTypes.AssetMaintenanceOrder, ObjectTypes.DORBEFEN_OPMO, ObjectTypes.UDO_D_MaintenanceOrder, ObjectTypes.otMaintenanceAction)]
     public partial class MaintenanceOrder : UDOBean, IMaintenanceOrder
     {
         private readonly MaintenanceOrderTasks tasks;
@@ -218,7 +218,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus U_MainOrderStatus { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus>(); } set { Set(value); } }
         public string U_MainOrderPriority { get { return Get<string>(); } set { Set(value); } }
         public string U_MainOrderDocument { get { return Get<string>(); } set { Set(value); } }
-        public string U_ConfidenceRating { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.ConfidenceRating U_ConfidenceRating { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.ConfidenceRating>(); } set { Set(value); } }
         public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Completed { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
     }
 
