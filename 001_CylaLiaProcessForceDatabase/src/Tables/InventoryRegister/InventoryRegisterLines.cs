@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.InventoryRegister {
     /// InventoryRegisterTable and has no find columns of its own.
     /// </summary>
     [TableInstall]
-    public class InventoryRegisterLines : UDOManager {
+    public partial class InventoryRegisterLines : UDOManager {
         public InventoryRegisterLines(IUIDIConnection connection) : base(connection) { }
 
         protected override IUDOTable CreateUDOTable() {

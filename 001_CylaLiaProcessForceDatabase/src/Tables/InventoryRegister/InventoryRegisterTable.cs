@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.InventoryRegister {
     /// ManageSeries is on.
     /// </summary>
     [TableInstall]
-    public class InventoryRegisterTable : UDOManager {
+    public partial class InventoryRegisterTable : UDOManager {
         public InventoryRegisterTable(IUIDIConnection connection) : base(connection) { }
 
         protected override IUDOTable CreateUDOTable() {
