@@ -98,11 +98,11 @@ namespace CylaLia.Core.DI.Setup.UDO
                 Step(type.Name, () => installer.InstallQueryCategory(((QueryCategory)Activator.CreateInstance(type, true)).Name));
             foreach (Type type in install.Where(t => typeof(Query).IsAssignableFrom(t)))
                 Step(type.Name, () => installer.InstallQuery((Query)Activator.CreateInstance(type, true)));
-            foreach (Type type in types.Where(t => typeof(FormattedSearch).IsAssignableFrom(t) && !t.IsAbstract))
+            foreach (Type type in types.Where(t => typeof(FormattedSearch).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(FormattedSearch)))
                 Step(type.Name, () => installer.InstallFormattedSearch((FormattedSearch)Activator.CreateInstance(type, true)));
             foreach (Type type in install.Where(t => typeof(Alert).IsAssignableFrom(t)))
                 Step(type.Name, () => installer.InstallAlert((Alert)Activator.CreateInstance(type, true)));
-            foreach (Type type in types.Where(t => typeof(ReportLayoutInfo).IsAssignableFrom(t) && !t.IsAbstract))
+            foreach (Type type in types.Where(t => typeof(ReportLayoutInfo).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(ReportLayoutInfo)))
                 Step(type.Name, () => installer.InstallReport((ReportLayoutInfo)Activator.CreateInstance(type, true)));
 
             if (!OmmitActions)
