@@ -101,9 +101,11 @@ namespace CylaLia.Core.DI.Database
             if (column == null)
                 throw new ArgumentException("No column " + index + " in the record set.");
             object value = table.Rows[position][column];
-            // Whole numbers as the DI record set gives them: int when they fit.
+            // Numbers as the DI record set gives them: whole numbers as int when they fit, decimals as double.
             if (value is long l && l >= int.MinValue && l <= int.MaxValue)
                 return (int)l;
+            if (value is decimal d)
+                return (double)d;
             return value == DBNull.Value ? EmptyValue(column.DataType) : value;
         }
 
