@@ -40,8 +40,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalJournalEntries
 "426",
 "427",
 })]
-    [EnableEvent]
-    [ApplyFilter("10000005","10000003","720","721","940","700001","65214","65213","142","143","182","141","181","60092","139","140","180","133","179","6091","392","170","171","172","426","427")]
     public class AdditionalJournalEntriesDataEventHandler : ApplicationDataEvent
     {
         // Posts the extra cost-accounting entries only when the add itself succeeded; any

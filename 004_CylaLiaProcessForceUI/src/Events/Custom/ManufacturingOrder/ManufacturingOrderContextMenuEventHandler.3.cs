@@ -207,7 +207,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                     transfer.FromWarehouse = defaultItemWhs;
                     transfer.ToWarehouse = defaultItemWhs;
                 }
-                int decimals = UnitConverter.GetQuantityDecimalPrecision(string.Empty);
+                int decimals = global::CylaLia.Core.DI.Tools.ItemUtils.GetQuantity_Precision(string.Empty);
                 foreach (var item in componentLeft)
                 {
                     // The filter above compares raw values, but the line quantity is built from

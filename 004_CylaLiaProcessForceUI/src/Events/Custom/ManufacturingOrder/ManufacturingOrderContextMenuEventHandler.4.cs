@@ -130,7 +130,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                     target.FromWarehouse = warehouse;
                     target.ToWarehouse = warehouse;
                 }
-                var quantityDecimalPrecision = UnitConverter.GetQuantityDecimalPrecision(string.Empty);
+                var quantityDecimalPrecision = ItemUtils.GetQuantity_Precision(string.Empty);
                 foreach (var line in lines)
                 {
                     // Compares at the configured quantity precision, so a remainder that

@@ -5,7 +5,6 @@ using CylaLia.ProcessForce.UI.Events.Helpers;
 namespace CylaLia.ProcessForce.UI.Events.Custom.OrderlessProductionDocument
 {
     [global::CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_OlProd")]
-    [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_OlProd")]
     internal class OrderlessProductionDocumentMenuEventhandler : ApplicationContextMenuEvent
     {
         #region Menu Events

@@ -11,7 +11,6 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchNumberTransactionReportSelecti
     /// change together.
     /// </summary>
     [global::CylaLia.Core.UI.Attributes.EnableEvent("46")]
-    [CylaLia.Core.UI.Attributes.EnableEvent("46")]
     internal class BatchNumberTransactionReportSelectionCryteriaEventHandler : ApplicationItemEvent
     {
         // Raised when the selection screen was opened hidden: the report then hides its Back button once.

@@ -8,8 +8,6 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ChangeLogForm
 {
     [EnableEvent]
     [ApplyFilter(new[] { "285" })]
-    [EnableEvent]
-    [ApplyFilter("285")]
     class ShowHistoryDataEventHandler : ApplicationDataEvent
     {
         public override void OnFormDataLoadBefore(ref PBusinessObjectInfo businessObjectInfo)
