@@ -18,7 +18,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using Grid = SAPbouiCOM.Grid;
-using DataTable = CylaLia.ProcessForce.API.UI.Tools.DataTables.DataTable;
+using DataTable = SAPbouiCOM.DataTable;
 using XmlHelper = CylaLia.ProcessForce.API.UI.XmlHelper;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
@@ -79,7 +79,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
 
         }
 
-        private DataTable GetInItems(IManufacturingOrder mor, int rtgOprCode, string oprCode)
+        private API.UI.Tools.DataTables.DataTable GetInItems(IManufacturingOrder mor, int rtgOprCode, string oprCode)
         {
             // Each key is the component type joined to the base line, so type Item with line 3
             // gives "Item3". Links with base line 0 or an empty routing code are not counted as
@@ -100,14 +100,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                             b.U_Sequence,
                             b.U_LineNum
                         );
-            var dt = new DataTable()
+            var dt = new API.UI.Tools.DataTables.DataTable()
             {
                 Rows = CreatePositions.ToArray()
             };
             return dt;
         }
 
-        private DataTable GetOutItems(IManufacturingOrder mor, int rtgOprCode, string oprCode)
+        private API.UI.Tools.DataTables.DataTable GetOutItems(IManufacturingOrder mor, int rtgOprCode, string oprCode)
         {
             // These are the same keys as in GetInItems; scraps and co-products are checked against
             // them with their own type prefixes.
@@ -157,7 +157,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
 
 
 
-            var dt = new DataTable()
+            var dt = new API.UI.Tools.DataTables.DataTable()
             {
                 Rows = CreatePositionsCopr.Union(CreatePositionsScraps).ToArray()
             };
