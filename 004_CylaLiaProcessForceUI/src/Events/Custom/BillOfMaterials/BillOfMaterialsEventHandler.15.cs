@@ -7,6 +7,7 @@ using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.Core.UI.Attributes;
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
 {
+    [EnableEvent("DORBEFEN_OBOMCode")]
     partial class BillOfMaterialsEventHandler : ApplicationItemEvent
     {
         void SetItemsSequence(SAPbouiCOM.Form form)
