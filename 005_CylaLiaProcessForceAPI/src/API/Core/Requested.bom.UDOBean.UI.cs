@@ -17,13 +17,9 @@ namespace CylaLia.ProcessForce.API.Core
                         ReadRecord(header, header.Offset, FieldDictionary);
                     }
                 }
-                else if (childs.ContainsKey(name))
-                {
-                    ReadChild(form, childs[name]);
-                }
                 else
                 {
-                    ReadChild(form, Child(MatrixTable(form, name)));
+                    LoadFromForm(form, childs.ContainsKey(name) ? name : MatrixTable(form, name));
                 }
             }
         }

@@ -1,5 +1,3 @@
-using CylaLia.Core.DI.Database;
-
 namespace CylaLia.ProcessForce.API.Documents.QualityControl
 {
     public static partial class QualityControlTools
@@ -7,7 +5,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl
         /// <summary>The key (Code) of the wordbook entry with the word code given.</summary>
         public static string GetWordTableCode(string token, string wordCode)
         {
-            return QueryManager.ExecuteSimpleQuery<string>(token, "@DORBEFEN_OWRD", "Code", "U_WordCode", wordCode);
+            return global::CylaLia.ProcessForce.API.Tools.ItemUtils.ItemDetails.GetWordCode(token, wordCode);
         }
     }
 }

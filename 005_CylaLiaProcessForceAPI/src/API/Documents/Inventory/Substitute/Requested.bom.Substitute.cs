@@ -1,6 +1,3 @@
-using System.Runtime.CompilerServices;
-using CylaLia.ProcessForce.API.Core;
-
 namespace CylaLia.ProcessForce.API.Documents.Inventory.Substitute
 {
     public partial interface ISubstituteRevision
@@ -11,20 +8,7 @@ namespace CylaLia.ProcessForce.API.Documents.Inventory.Substitute
 
     public partial class SubstituteRevision
     {
-        // Kept per line (by the line's fields), beside the stored fields.
-        private static readonly ConditionalWeakTable<FieldDictionary, StrongBox<string>> itemNames = new ConditionalWeakTable<FieldDictionary, StrongBox<string>>();
-
-        public string SItemName
-        {
-            get
-            {
-                StrongBox<string> name;
-                return itemNames.TryGetValue(FieldDictionary, out name) ? name.Value : string.Empty;
-            }
-            set
-            {
-                itemNames.GetOrCreateValue(FieldDictionary).Value = value;
-            }
-        }
+        // Not stored, and nothing reads it back: the screen sets it beside the line's item code.
+        public string SItemName { get; set; }
     }
 }
