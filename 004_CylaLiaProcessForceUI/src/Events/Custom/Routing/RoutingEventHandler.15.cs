@@ -10,7 +10,6 @@ using CylaLia.Core.UI;
 using CylaLia.Core.UI.Controls;
 using Item = SAPbouiCOM.Item;
 using Form = SAPbouiCOM.Form;
-using MenuEvent = CylaLia.Core.UI.Events.MenuEvent;
 using PItemEvent = CylaLia.Core.UI.Events.PItemEvent;
 using CylaLia.Core.DI.Tools;
 using CylaLia.ProcessForce.API.Documents.Routing;

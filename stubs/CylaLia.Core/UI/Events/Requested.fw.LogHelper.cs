@@ -1,0 +1,15 @@
+// Replacement of the maker's framework (CylaLia.Core), written from its callers: the screens' log of a
+// fault caught in a handler (where it was caught and the exception), written to the error output like
+// the framework's other error registrations; the caller rethrows or goes on as it chooses.
+using System;
+
+namespace CylaLia.Core.UI.Events
+{
+    public static class LogHelper
+    {
+        public static void Error(string message, Exception exception)
+        {
+            Console.Error.WriteLine("Error: " + (exception == null ? message : message + " (" + exception.Message + ")"));
+        }
+    }
+}
