@@ -11,7 +11,6 @@ using System.Globalization;
 using System.Linq;
 using CylaLia.Core.DI.Tools;
 using System.Xml.Linq;
-using CylaLia.Core.DI.Company;
 namespace CylaLia.ProcessForce.UI.Events.SAP.IssueBatchSelector
 {
     [EnableEvent("42")]
