@@ -14,8 +14,8 @@ namespace CylaLia.ProcessForce.API.Queries
             /// </summary>
             public static CTRecordset GetMinAndMaxActualDateTimesForOperationsRelations(string token, int docEntry)
             {
-                const string start = "ADD_SECONDS(T0.\"U_StartDate\", FLOOR(IFNULL(T0.\"U_StartTime\", 0) / 100) * 3600 + MOD(IFNULL(T0.\"U_StartTime\", 0), 100) * 60)";
-                const string end = "ADD_SECONDS(T0.\"U_EndDate\", FLOOR(IFNULL(T0.\"U_EndTime\", 0) / 100) * 3600 + MOD(IFNULL(T0.\"U_EndTime\", 0), 100) * 60)";
+                const string start = "ADD_SECONDS(T0.\"U_StartDate\", CAST(IFNULL(T0.\"U_StartTime\", 0) / 100 AS INTEGER) * 3600 + MOD(IFNULL(T0.\"U_StartTime\", 0), 100) * 60)";
+                const string end = "ADD_SECONDS(T0.\"U_EndDate\", CAST(IFNULL(T0.\"U_EndTime\", 0) / 100 AS INTEGER) * 3600 + MOD(IFNULL(T0.\"U_EndTime\", 0), 100) * 60)";
                 var rs = new CTRecordset(token);
                 rs.DoQuery(
                     "SELECT MIN(" + start + ") AS \"MinActual\", IFNULL(MAX(" + end + "), MAX(" + start + ")) AS \"MaxActual\", " +

@@ -257,7 +257,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         public string U_IsRollUpDefault { get { return Get<string>(); } set { Set(value); } }
     }
 
-    public class BillOfMaterialRoutingOperations : ChildBeans<IBillOfMaterialRoutingOperations>, IBillOfMaterialRoutingOperations
+    public partial class BillOfMaterialRoutingOperations : ChildBeans<IBillOfMaterialRoutingOperations>, IBillOfMaterialRoutingOperations
     {
         public BillOfMaterialRoutingOperations(UDOBean masterBean) : base(masterBean)
         {
@@ -376,7 +376,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         public string U_PrpCode { get { return Get<string>(); } set { Set(value); } }
     }
 
-    public class BillOfMaterialRoutingOperationRelations : ChildBeans<IBillOfMaterialRoutingOperationRelations>, IBillOfMaterialRoutingOperationRelations
+    public partial class BillOfMaterialRoutingOperationRelations : ChildBeans<IBillOfMaterialRoutingOperationRelations>, IBillOfMaterialRoutingOperationRelations
     {
         public BillOfMaterialRoutingOperationRelations(UDOBean masterBean) : base(masterBean)
         {

@@ -96,12 +96,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
         }
     }
 
-    /// <summary>
-    /// A routing operation as a scheduling task. Its predecessors, as the scheduling board ties
-    /// them: the operations its advanced relations name (U_HasRelations), else the operation it
-    /// overlays (U_OprOverlayId, a line number), else the first operation of the nearest lower
-    /// sequence.
-    /// </summary>
+    /// <summary>A routing operation as a scheduling task, tied to the others as RoutingOperationPredacessors tells.</summary>
     public partial class ManufacturingOrderRoutingOperations : IOperationTask
     {
         private IBaseTask parentTask;
@@ -110,7 +105,8 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
         private RelationType? relationType;
         private TaskState taskState;
 
-        public int DocEntry
+        // Not a public property: the bean would take it for the row's own DocEntry column.
+        int IManufacturingOrderRoutingOperations.DocEntry
         {
             get { return ((IManufacturingOrder)MasterBean).DocEntry; }
         }
@@ -131,29 +127,10 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
         private List<IOperationTask> FindPredacessors()
         {
             var order = (IManufacturingOrder)MasterBean;
-            var operations = order.RoutingOperations.Where(p => p.IsRowFilled()).ToList();
-            var result = new List<IManufacturingOrderRoutingOperations>();
-            if (U_HasRelations == YesNoType.Yes)
-            {
-                foreach (var relation in order.RoutingOperationRelations.Where(p => p.IsRowFilled() && p.U_BaseLine == U_LineNum))
-                {
-                    result.AddRange(operations.Where(p => p.U_LineNum == relation.U_POprLine).Take(1));
-                }
-            }
-            else if (U_OprOverlayId > 0)
-            {
-                result.AddRange(operations.Where(p => p.U_LineNum == U_OprOverlayId).Take(1));
-            }
-            else
-            {
-                var lower = operations.Where(p => p.U_OprSequence < U_OprSequence).ToList();
-                if (lower.Any())
-                {
-                    int sequence = lower.Max(p => p.U_OprSequence);
-                    result.Add(lower.First(p => p.U_OprSequence == sequence));
-                }
-            }
-            return result.Cast<IOperationTask>().ToList();
+            return RoutingOperationPredacessors.Find<IManufacturingOrderRoutingOperations>(this,
+                order.RoutingOperations.Where(p => p.IsRowFilled()), p => p.U_LineNum, p => p.U_OprSequence,
+                U_HasRelations == YesNoType.Yes, U_OprOverlayId,
+                order.RoutingOperationRelations.Where(p => p.IsRowFilled() && p.U_BaseLine == U_LineNum).Select(p => p.U_POprLine));
         }
 
         RelationType IOperationTask.RelationType
@@ -164,18 +141,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
                 {
                     return relationType.Value;
                 }
-                if (U_OprOverlayId > 0)
-                {
-                    return RelationType.Finish_Finish;
-                }
-                switch (U_RelationType)
-                {
-                    case OperationRelationType.startfinish: return RelationType.StartFinish;
-                    case OperationRelationType.startstart: return RelationType.StartStart;
-                    case OperationRelationType.finishfinish: return RelationType.FinishFinish;
-                    case OperationRelationType.Sequence: return RelationType.SequenceOnSameResource;
-                    default: return RelationType.FinishStart;
-                }
+                return RoutingOperationPredacessors.RelationOf(U_RelationType, U_OprOverlayId);
             }
             set { relationType = value; }
         }
@@ -204,7 +170,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
 
         int IBaseTask.DocEntry
         {
-            get { return DocEntry; }
+            get { return ((IManufacturingOrder)MasterBean).DocEntry; }
             set { ((IManufacturingOrder)MasterBean).DocEntry = value; }
         }
 
