@@ -22,7 +22,7 @@ using SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.OperationRelationPert
 {
-    [LoadForm("UI/Forms/Custom/OperationRelationPert/DORBEFEN_OperationRelationPertForm.xml", new[] {"DORBEFEN_OpRlPrt"})]
+    [LoadForm("DORBEFEN_ORPert", "UI/Forms/Custom/OperationRelationPert/DORBEFEN_OperationRelationPertForm.xml", new[] { "DORBEFEN_OpRlPrt" }, RequiredLicenceType.ProductionOrders, RequiredLicenceType.StandardOrders)]
     internal class OperationRelationPertForm : AbstractFormInitializer
     {
         public OperationRelationPertForm(Application application) : base(application) { }
