@@ -3,6 +3,7 @@
 using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
 using static CylaLia.Core.UI.UIInitializator;
 using CylaLia.ProcessForce.Tests.API;
 using SAPbobsCOM;
@@ -26,14 +27,8 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
             Assembly.Load("CylaLia.ProcessForce.UI");
             EventRegisterHelper.Register();
             ItemEventRegister.RegisterAllEvents();
-            string menus = "<Application><Menus><action type=\"add\">" +
-                "<Menu UniqueID=\"DORBEFEN_IPSF\" FatherUID=\"4352\" String=\"Item Properties Selector\"/>" +
-                "</action></Menus></Application>";
-            application.LoadBatchActions(ref menus);
 
-            application.ActivateMenuItem("DORBEFEN_IPSF");
-
-            SAPbouiCOM.Form form = application.Forms.ActiveForm;
+            SAPbouiCOM.Form form = FormDispatcher.Dispatch("DORBEFEN_IPSF").LoadForm();
             Assert.Equal("DORBEFEN_ItmPrpSct", form.TypeEx);
             SAPbouiCOM.DataTable properties = form.DataSources.DataTables.Item("Prps");
             Assert.Equal(64, properties.Rows.Count);

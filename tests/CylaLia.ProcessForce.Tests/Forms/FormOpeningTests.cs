@@ -1,8 +1,10 @@
 // The add-on's own forms as a click on their menu entry opens them: the framework finds the
-// [LoadForm] initializer of the entry, loads the form XML shipped with the add-on and initializes it.
+// [LoadForm] initializer of the entry, checks its licences (the licence server stand-in refuses), and
+// behind that check loads the form XML shipped with the add-on and initializes it.
 using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
 using static CylaLia.Core.UI.UIInitializator;
 using SAPbouiCOM;
 using Xunit;
@@ -12,7 +14,7 @@ namespace CylaLia.ProcessForce.Tests.Forms
     public class FormOpeningTests
     {
         [Fact]
-        public void TheLabelsMenuOpensTheLabelFormFromItsXml()
+        public void TheLabelsMenuIsRefusedWithoutALicenceAndBehindTheCheckTheFormOpensFromItsXml()
         {
             InstallLabelTable(CylaLia.ProcessForce.Tests.API.ApiDatabase.Prepare());
             SboGuiApi api = new SboGuiApi();
@@ -29,9 +31,10 @@ namespace CylaLia.ProcessForce.Tests.Forms
             int openForms = application.Forms.Count;
 
             application.ActivateMenuItem("DORBEFEN_61");
+            Assert.Equal(openForms, application.Forms.Count);
 
+            Form form = FormDispatcher.Dispatch("DORBEFEN_61").LoadForm();
             Assert.Equal(openForms + 1, application.Forms.Count);
-            Form form = application.Forms.ActiveForm;
             Assert.Equal("DORBEFEN_Label", form.TypeEx);
             Assert.True(form.Visible);
             Assert.Equal(BoFormItemTypes.it_BUTTON, form.Items.Item("1").Type);

@@ -3,6 +3,7 @@ using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Database;
 using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
 using CylaLia.ProcessForce.Tests.API;
 using SAPbobsCOM;
 using SAPbouiCOM;
@@ -34,10 +35,6 @@ namespace CylaLia.ProcessForce.Tests.Label
             Assembly.Load("CylaLia.ProcessForce.UI");
             EventRegisterHelper.Register();
             ItemEventRegister.RegisterAllEvents();
-            string menus = "<Application><Menus><action type=\"add\">" +
-                "<Menu UniqueID=\"DORBEFEN_61\" FatherUID=\"4352\" String=\"Labels\"/>" +
-                "</action></Menus></Application>";
-            application.LoadBatchActions(ref menus);
             for (int i = application.Forms.Count - 1; i >= 0; i--)
             {
                 // a labels form another test left open (the form's UID is fixed) is closed first
@@ -46,8 +43,7 @@ namespace CylaLia.ProcessForce.Tests.Label
                     application.Forms.Item(i).Close();
                 }
             }
-            application.ActivateMenuItem("DORBEFEN_61");
-            SAPbouiCOM.Form form = application.Forms.ActiveForm;
+            SAPbouiCOM.Form form = FormDispatcher.Dispatch("DORBEFEN_61").LoadForm();
             form.Mode = BoFormMode.fm_ADD_MODE;
 
             Type actions = typeof(SboGuiApi).Assembly.GetType("SAPbouiCOM.UserActions", true);

@@ -13,7 +13,7 @@ using CylaLia.Core.UI.Tools;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.ItemPropertiesSelector
 {
-    [LoadForm("UI/Forms/Custom/ItemPropertiesSelector/DORBEFEN_ItemPropertiesSelectorForm.xml", new string[] { "DORBEFEN_IPSF" })]
+    [LoadForm("UI/Forms/Custom/ItemPropertiesSelector/DORBEFEN_ItemPropertiesSelectorForm.xml", new string[] { "DORBEFEN_IPSF" }, RequiredLicenceType.ProcessForceBase)]
     class ItemPropertiesSelectorForm : AbstractFormInitializer
     {
         public ItemPropertiesSelectorForm(Application application) : base(application)

@@ -8,7 +8,7 @@ using SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.Label
 {
-    [LoadForm("UI/Forms/Custom/Label/DORBEFEN_LabelForm.xml", new[] { "DORBEFEN_61" })]
+    [LoadForm("UI/Forms/Custom/Label/DORBEFEN_LabelForm.xml", new[] { "DORBEFEN_61" }, RequiredLicenceType.Extended, RequiredLicenceType.Base)]
     internal class LabelForm : AbstractFormInitializer
     {
         #region Constructors

@@ -17,7 +17,7 @@ using Column = SAPbouiCOM.Column;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.PreferredVendors
 {
-    [LoadForm("PreferredVendorsForm", "UI/Forms/Custom/PreferredVendors/PreferredVendorsForm.xml", new[] { "PreferredVendors" })]
+    [LoadForm("PreferredVendorsForm", "UI/Forms/Custom/PreferredVendors/PreferredVendorsForm.xml", new[] { "PreferredVendors" }, RequiredLicenceType.ProductionManagementMRP, RequiredLicenceType.BaseProcessForce)]
     internal partial class PreferredVendorsForm : AbstractFormInitializer
     {
         public PreferredVendorsForm(Application application) : base(application)

@@ -6,7 +6,7 @@ using IDataSource = CylaLia.Core.UI.DataSources;
 namespace CylaLia.ProcessForce.UI.Forms.Custom.ReworkReasons
 {
     [LoadForm("DORBEFEN_RWReasonCodes", @"UI/Forms/Custom/ReworkReasons/DORBEFEN_ReworkReasonForm.xml",
-        new[] { "DORBEFEN_RWReason" })]
+        new[] { "DORBEFEN_RWReason" }, RequiredLicenceType.Manufacturing, RequiredLicenceType.Basic)]
     public class ReworkReasonForm : AbstractFormInitializer
     {
         public ReworkReasonForm(Application application) : base(application)

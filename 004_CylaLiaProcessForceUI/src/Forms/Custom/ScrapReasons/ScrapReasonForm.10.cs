@@ -7,7 +7,7 @@ using IDataSource = CylaLia.Core.UI.DataSources;
 namespace CylaLia.ProcessForce.UI.Forms.Custom.ScrapReasons
 {
     [LoadForm("DORBEFEN_SCReasonCodes", @"UI/Forms/Custom/ScrapReasons/DORBEFEN_ScrapReasonForm.xml",
-      new[] { "DORBEFEN_SCReason" })]
+      new[] { "DORBEFEN_SCReason" }, RequiredLicenceType.Manufacturing, RequiredLicenceType.Basic)]
     public class ScrapReasonForm : AbstractFormInitializer
     {
         public ScrapReasonForm(Application application) : base(application)
