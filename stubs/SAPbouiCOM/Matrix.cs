@@ -131,7 +131,8 @@ namespace SAPbouiCOM
         public dynamic GetCellSpecific(object ColumnUID, int lRow)
         {
             var col = Columns.Item(ColumnUID);
-            CheckRow(lRow);
+            // Row 0 is the column's own cell: its control holds what is column-wide (a combo's valid values).
+            if (lRow != 0) CheckRow(lRow);
             return col.CellControl(lRow);
         }
 
@@ -375,8 +376,8 @@ namespace SAPbouiCOM
         internal object CellControl(int row)
         {
             var item = matrix.Item;
-            Func<string> get = () => matrix.CellValue(UniqueID, row);
-            Action<string> set = v => matrix.SetCellValue(UniqueID, row, v);
+            Func<string> get = () => row == 0 ? string.Empty : matrix.CellValue(UniqueID, row);
+            Action<string> set = v => { if (row != 0) matrix.SetCellValue(UniqueID, row, v); };
             switch (Type)
             {
                 case BoFormItemTypes.it_COMBO_BOX:
