@@ -356,3 +356,26 @@ ALTER TABLE "WTR1" ADD COLUMN IF NOT EXISTS "U_DocEntry" varchar(11);
 ALTER TABLE "WTR1" ADD COLUMN IF NOT EXISTS "U_DocNum" varchar(11);
 ALTER TABLE "WTR1" ADD COLUMN IF NOT EXISTS "U_ItemType" varchar(2);
 ALTER TABLE "WTR1" ADD COLUMN IF NOT EXISTS "U_LineNum" integer;
+-- A time from text in a format (TO_TIME(text, 'HHMI')); HH is the hour of the day.
+CREATE OR REPLACE FUNCTION to_time(a text, f text) RETURNS time LANGUAGE sql IMMUTABLE AS 'SELECT to_timestamp(a, replace(replace(f, ''HH24'', ''HH''), ''HH'', ''HH24''))::time';
+-- A purchase order's, purchase request's, goods receipt PO's and goods return's line: its manufacturing
+-- order reference (the subcontracting procurement report lists the lines of an order's resources and items).
+ALTER TABLE "POR1" ADD COLUMN IF NOT EXISTS "U_DocEntry" integer;
+ALTER TABLE "POR1" ADD COLUMN IF NOT EXISTS "U_ItemType" varchar(2);
+ALTER TABLE "POR1" ADD COLUMN IF NOT EXISTS "U_LineNum" integer;
+ALTER TABLE "PRQ1" ADD COLUMN IF NOT EXISTS "U_DocEntry" integer;
+ALTER TABLE "PRQ1" ADD COLUMN IF NOT EXISTS "U_ItemType" varchar(2);
+ALTER TABLE "PRQ1" ADD COLUMN IF NOT EXISTS "U_LineNum" integer;
+-- A purchase request line's vendor code (the report joins the business partner on it).
+ALTER TABLE "PRQ1" ADD COLUMN IF NOT EXISTS "VendorNum" varchar(15);
+ALTER TABLE "PDN1" ADD COLUMN IF NOT EXISTS "U_DocEntry" integer;
+ALTER TABLE "PDN1" ADD COLUMN IF NOT EXISTS "U_ItemType" varchar(2);
+ALTER TABLE "PDN1" ADD COLUMN IF NOT EXISTS "U_LineNum" integer;
+ALTER TABLE "RPD1" ADD COLUMN IF NOT EXISTS "U_DocEntry" integer;
+ALTER TABLE "RPD1" ADD COLUMN IF NOT EXISTS "U_ItemType" varchar(2);
+ALTER TABLE "RPD1" ADD COLUMN IF NOT EXISTS "U_LineNum" integer;
+-- Their lower-case views again, with these columns (the report names the tables without quotes).
+CREATE OR REPLACE VIEW por1 AS SELECT * FROM "POR1";
+CREATE OR REPLACE VIEW prq1 AS SELECT * FROM "PRQ1";
+CREATE OR REPLACE VIEW pdn1 AS SELECT * FROM "PDN1";
+CREATE OR REPLACE VIEW rpd1 AS SELECT * FROM "RPD1";
