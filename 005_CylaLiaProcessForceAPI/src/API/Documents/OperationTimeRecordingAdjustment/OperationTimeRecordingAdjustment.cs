@@ -2,7 +2,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecordingAdjustment
 {
-    [UDOObject(ObjectTypes.OperationTimeRecordingAdjustment, ObjectTypes.OperTRecAdj, ObjectTypes.OT_OperationTimeRecordingAdjustment, ObjectTypes.oPF_OperationTimeRecordingAdjustment, ObjectTypes.OperationTimeRecordingsAdjustment)]
+    [UDOObject(ObjectTypes.OperationTimeRecordingAdjustment, ObjectTypes.OperTRecAdj, ObjectTypes.OT_OperationTimeRecordingAdjustment, ObjectTypes.oPF_OperationTimeRecordingAdjustment, ObjectTypes.OperationTimeRecordingsAdjustment, ObjectTypes.DORBEFEN_OTRTA)]
     public class OperationTimeRecordingAdjustment : UDOBean, IOperationTimeRecordingAdjustment
     {
         private readonly OperationTimeRecordingAdjustmentLines lines;
