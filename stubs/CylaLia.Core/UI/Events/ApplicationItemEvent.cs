@@ -26,7 +26,7 @@ namespace CylaLia.Core.UI.Events
         protected List<string> controlsToValidate;
 
         /// <summary>Restores the form's layout after the client resizes it.</summary>
-        protected FormRestoreAdjustHelper formRestoreAdjHelper;
+        protected FormRestoreAdjuster formRestoreAdjHelper;
 
         /// <summary>Whether the handler has laid out its form for its first showing.</summary>
         protected bool isFormResizedForInitialization;

@@ -15,7 +15,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
         public DownTimeEventHandler()
         {
             InitializeFormResizeInfo();
-            formRestoreAdjHelper = new FormRestoreAdjustHelper();
+            formRestoreAdjHelper = new CylaLia.ProcessForce.Tools.FormRestoreAdjustHelper();
         }
         public void InitializeFormResizeInfo()
         {

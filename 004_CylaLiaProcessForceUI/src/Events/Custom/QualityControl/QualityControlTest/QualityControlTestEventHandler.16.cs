@@ -25,7 +25,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
             validatingControls.Add("QctAttMtx");
             validatingControls.Add("QctIPrMtx");
             InitializeFormResizeInfo();
-            formRestoreAdjHelper = new CylaLia.Core.UI.Events.FormRestoreAdjustHelper();
+            formRestoreAdjHelper = new CylaLia.ProcessForce.Tools.FormRestoreAdjustHelper();
         }
     }
 }

@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
             this.validatingControls = new List<string>(1);
             InitializeFormResizeInfo();
             // The helper supplies the DisableEventAfterResize flag that the resize handler checks.
-            this.formRestoreAdjHelper = new CylaLia.Core.UI.Events.FormRestoreAdjustHelper();
+            this.formRestoreAdjHelper = new CylaLia.ProcessForce.Tools.FormRestoreAdjustHelper();
         }
         #endregion
 

@@ -1,14 +1,15 @@
 // Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
 // Brings a form back to the size it had before it was maximized or minimized when the user
 // restores it; while it resizes the form itself, DisableEventAfterResize tells the handler to
-// leave that resize alone.
+// leave that resize alone. The handlers' field formRestoreAdjHelper holds it; they create the add-on's
+// CylaLia.ProcessForce.Tools.FormRestoreAdjustHelper, as they name it, which derives from this.
 using System.Collections.Generic;
 using CylaLia.Core.Connection;
 using SAPbouiCOM;
 
 namespace CylaLia.Core.UI.Events
 {
-    public partial class FormRestoreAdjustHelper
+    public partial class FormRestoreAdjuster
     {
         private sealed class Shape
         {
