@@ -6,8 +6,9 @@
 // block DO BEGIN ... END as PostgreSQL's DO $$ BEGIN ... END $$ (its statements run as PL/pgSQL),
 // and an UPDATE of an alias that its FROM clause names (UPDATE T0 SET T0."A" = .. FROM "TAB" T0
 // JOIN ..; UPDATE "TAB" T0 SET .. as UPDATE T0 SET ..), or of a table that its FROM clause names again, as an UPDATE
-// of the table from a SELECT of the values over that FROM clause, row by row (on ctid), and HANA's aggregate FIRST_VALUE(x ORDER BY y) (without
-// OVER) as (ARRAY_AGG(x ORDER BY y))[1]. The framework's direct record set (CylaLia.Core's CTRecordset),
+// of the table from a SELECT of the values over that FROM clause, row by row (on ctid), HANA's aggregate FIRST_VALUE(x ORDER BY y) (without
+// OVER) as (ARRAY_AGG(x ORDER BY y))[1], and COALESCE(x, '') as COALESCE(CAST(x AS TEXT), '') (HANA reads the empty
+// string as a value of x's type, so a date or number column is tested for NULL or empty that way). The framework's direct record set (CylaLia.Core's CTRecordset),
 // which runs the add-on's SQL on the same database, reads it the same way.
 using System;
 using System.Collections.Generic;
@@ -33,8 +34,20 @@ namespace SAPbobsCOM
 
         private static readonly Regex FirstValue = new Regex(@"\bFIRST_VALUE\s*\(([^()]*?\bORDER\s+BY\b[^()]*)\)(?!\s*OVER\b)", RegexOptions.IgnoreCase);
 
+        private static readonly Regex Coalesce = new Regex(@"\bCOALESCE\s*\(", RegexOptions.IgnoreCase);
+
         internal static string Translate(string sql)
         {
+            foreach (Match m in Coalesce.Matches(sql).Cast<Match>().Reverse())
+            {
+                int open = m.Index + m.Length;
+                int close = EndOfSelect(sql, open);
+                List<string> args = close < sql.Length && !InLiteral(sql, m.Index) ? SplitTopLevel(sql.Substring(open, close - open), ',') : null;
+                if (args != null && args.Count == 2 && args[1].Trim() == "''")
+                {
+                    sql = sql.Substring(0, open) + "CAST(" + args[0] + " AS TEXT), ''" + sql.Substring(close);
+                }
+            }
             sql = FirstValue.Replace(sql, m => InLiteral(sql, m.Index) ? m.Value : "(ARRAY_AGG(" + m.Groups[1].Value + "))[1]");
             Match block = Block.Match(sql);
             if (block.Success)
