@@ -506,3 +506,4 @@ namespace CylaLia.Core.Connector { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.Errors { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.Forms.Schedule { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.SAP.UI.Localization { internal static class NamespaceMarker { } }
+namespace CylaLia.Core.Helpers.ClassWrappers { internal static class NamespaceMarker { } }

@@ -21,6 +21,7 @@ using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.Documents.Costing;
 using CylaLia.ProcessForce.API.Documents.Costing.ItemCosting;
 using CylaLia.ProcessForce.API.Costing.Revaluators;
+using ItemCostingGuiTools = CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting.ItemCostingTools;
 
 using CylaLia.ProcessForce.API;
 

@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.Costing.ItemCosting
 {
     /// <summary>Item costing (UDO and header DORBEFEN_OITC and its lines): an item's costs per cost category.</summary>
-    public interface IItemCosting : IUDOBean, UIUDOBean
+    public partial interface IItemCosting : IUDOBean, UIUDOBean
     {
         string Code { get; set; }
         string Name { get; set; }

@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.Costing.ItemCosting
 {
     [UDOObject(ObjectTypes.ItemCosting, ObjectTypes.ctItemCosting, ObjectTypes.pf_ItemCosting)]
-    public class ItemCosting : UDOBean, IItemCosting
+    public partial class ItemCosting : UDOBean, IItemCosting
     {
         private readonly ItemCostingCostingDetails costingDetails;
         private readonly ItemCostingCoproducts coproducts;
