@@ -113,5 +113,27 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
             Assert.Equal(3, matrix.RowCount);
             Assert.False(matrix.CommonSetting.GetCellEditable(2, 1));
         }
+
+        [Fact]
+        public void OnAnEmptyTableTheScreenOpensWithItsEmptyRow()
+        {
+            using (var db = new NpgsqlConnection(Connection))
+            {
+                db.Open();
+                using (var reset = new NpgsqlCommand(@"DELETE FROM ""@DORBEFEN_OQCQ""", db))
+                    reset.ExecuteNonQuery();
+            }
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            ConnectionHolder.Application = api.GetApplication();
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_OQCQ").LoadForm();
+            var matrix = (Gui.Matrix)form.Items.Item("DataMtx").Specific;
+            Assert.Equal(1, matrix.RowCount);
+            Assert.Equal("1", matrix.Columns.Item("#").Cells.Item(1).Value);
+        }
     }
 }

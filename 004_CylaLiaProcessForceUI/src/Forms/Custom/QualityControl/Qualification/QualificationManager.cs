@@ -108,9 +108,9 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.Qualification
                 mtx.FlushToDataSource();
                 int length = dataRows.Count;
                 // A fresh grid holds one blank row, so a lone row with no original code is reused
-                // rather than a second blank being appended; one loaded row (non-empty OrgCode) or
-                // any two or more rows always get a new row.
-                if ((length == 1) && (!String.IsNullOrEmpty(dataTable.GetValue("OrgCode", length - 1))) || (length > 1))
+                // rather than a second blank being appended; one loaded row (non-empty OrgCode),
+                // no rows, or any two or more rows always get a new row.
+                if ((length == 1) && (!String.IsNullOrEmpty(dataTable.GetValue("OrgCode", length - 1))) || (length != 1))
                 {
                     dataRows.Add();
                 }

@@ -26,11 +26,11 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.Inspection.Findi
                 // checks below see what is on screen.
                 mtx.FlushToDataSource();
                 int rowsCount = rows.Count;
-                // A single row with no Code is reused rather than duplicated; with more than one
-                // row a row is always added, whatever the last Code holds.
+                // A single row with no Code is reused rather than duplicated; with none, or more
+                // than one row, a row is always added, whatever the last Code holds.
                 if (rowsCount == 1 && !string.IsNullOrEmpty(dsData.GetValue("Code", rowsCount - 1)))
                     rows.Add();
-                else if (rowsCount > 1)
+                else if (rowsCount != 1)
                     rows.Add();
                 int lastRow = rows.Count - 1;
                 // RowNo is 1-based, so the row at index 2 gets RowNo 3.
