@@ -109,6 +109,13 @@ namespace SAPbobsCOM
                     + string.Join(", ", Columns.Select((c, i) => "@p" + i)) + ")", Values());
                 SaveLines(f);
                 f.Execute("UPDATE \"OUTB\" SET \"UsedInObj\" = @p1 WHERE \"TableName\" = @p0", TableName, Code);
+                if (ObjectType == BoUDOObjType.boud_Document)
+                {
+                    // A document object gets the numbering series "Primary", its default.
+                    int series = DiRecord.NextKey(f, "NNM1", "Series");
+                    f.Execute("INSERT INTO \"NNM1\" (\"Series\", \"SeriesName\", \"ObjectCode\") VALUES (@p0, 'Primary', @p1)", series, Code);
+                    f.Execute("INSERT INTO \"ONNM\" (\"ObjectCode\", \"DfltSeries\") VALUES (@p0, @p1) ON CONFLICT DO NOTHING", Code, series);
+                }
                 SyncLog(f);
             });
         }

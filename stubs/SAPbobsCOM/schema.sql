@@ -379,3 +379,13 @@ CREATE OR REPLACE VIEW por1 AS SELECT * FROM "POR1";
 CREATE OR REPLACE VIEW prq1 AS SELECT * FROM "PRQ1";
 CREATE OR REPLACE VIEW pdn1 AS SELECT * FROM "PDN1";
 CREATE OR REPLACE VIEW rpd1 AS SELECT * FROM "RPD1";
+
+-- A new company's numbering series "Primary" of each document type, its object's default.
+INSERT INTO "NNM1" ("Series", "SeriesName", "ObjectCode")
+  SELECT (SELECT COALESCE(MAX("Series"), 0) FROM "NNM1") + ROW_NUMBER() OVER (ORDER BY v.n), 'Primary', v.code
+  FROM (VALUES ('13', 1), ('14', 2), ('15', 3), ('16', 4), ('17', 5), ('18', 6), ('19', 7), ('20', 8), ('21', 9), ('22', 10),
+    ('23', 11), ('59', 12), ('60', 13), ('67', 14), ('112', 15), ('163', 16), ('164', 17), ('165', 18), ('166', 19),
+    ('540000006', 20), ('1250000001', 21), ('1470000113', 22)) v(code, n)
+  WHERE NOT EXISTS (SELECT 1 FROM "NNM1" WHERE "ObjectCode" = v.code);
+INSERT INTO "ONNM" ("ObjectCode", "DfltSeries") SELECT "ObjectCode", MIN("Series") FROM "NNM1" WHERE "SeriesName" = 'Primary' GROUP BY "ObjectCode"
+  ON CONFLICT DO NOTHING;

@@ -228,15 +228,21 @@ namespace SAPbouiCOM
         int MessageBox(string Text, int DefaultBtn = 1, string Btn1Caption = "Ok", string Btn2Caption = "", string Btn3Caption = "");
     }
 
-    /// <summary>The client's company: hands out the DI API's company, connected to the same database.</summary>
+    /// <summary>The client's company: hands out the DI API's company, connected to the same database
+    /// (the one SBO_DI_CONNECTION names, as the client's own reads do).</summary>
     public partial class Company
     {
         private SAPbobsCOM.Company diCompany;
+        private string diConnection;
 
         public object GetDICompany()
         {
-            if (diCompany == null)
+            string s = Environment.GetEnvironmentVariable("SBO_DI_CONNECTION");
+            if (diCompany == null || s != diConnection)
+            {
                 diCompany = Client.ConnectDiCompany();
+                diConnection = s;
+            }
             return diCompany;
         }
 
