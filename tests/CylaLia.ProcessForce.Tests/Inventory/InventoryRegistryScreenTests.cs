@@ -1,0 +1,125 @@
+using System;
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
+using static CylaLia.Core.UI.UIInitializator;
+using CylaLia.ProcessForce.API.Core;
+using CylaLia.ProcessForce.API.Core.Factory;
+using CylaLia.ProcessForce.API.Documents.InventoryRegister;
+using Npgsql;
+using SAPbobsCOM;
+using Xunit;
+using Gui = SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tests.Inventory
+{
+    /// <summary>
+    /// The inventory registry screen (menu DORBEFEN_OIRG, form DORBEFEN_InvReg) on a database of its own
+    /// that holds the register object (DORBEFEN_OIRG over @DORBEFEN_OIRG and its lines @DORBEFEN_IRG1),
+    /// opened behind the licence check as its menu entry would open it once the licence is granted.
+    /// </summary>
+    public class InventoryRegistryScreenTests : IDisposable
+    {
+        const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_invregistry";
+        readonly Company company;
+
+        public InventoryRegistryScreenTests()
+        {
+            Environment.SetEnvironmentVariable("SBO_DI_CONNECTION", Connection);
+            using (var admin = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=postgres"))
+            {
+                admin.Open();
+                using (var exists = new NpgsqlCommand("SELECT 1 FROM pg_database WHERE datname = 'sbo_test_invregistry'", admin))
+                    if (exists.ExecuteScalar() == null)
+                        using (var create = new NpgsqlCommand("CREATE DATABASE sbo_test_invregistry", admin))
+                            create.ExecuteNonQuery();
+            }
+            company = new Company();
+            Assert.Equal(0, company.Connect());
+            ConnectionHolder.Initialize(null, company);
+
+            var udo = (UserObjectsMD)company.GetBusinessObject(BoObjectTypes.oUserObjectsMD);
+            if (udo.GetByKey("DORBEFEN_OIRG")) return;
+            AddTable("DORBEFEN_OIRG", BoUTBTableType.bott_Document);
+            AddField("@DORBEFEN_OIRG", "Status", BoFieldTypes.db_Alpha);
+            AddField("@DORBEFEN_OIRG", "DocDate", BoFieldTypes.db_Date);
+            AddField("@DORBEFEN_OIRG", "TrgDocEnt", BoFieldTypes.db_Numeric);
+            AddField("@DORBEFEN_OIRG", "TrgDocTpe", BoFieldTypes.db_Numeric);
+            AddTable("DORBEFEN_IRG1", BoUTBTableType.bott_DocumentLines);
+            foreach (string name in new[] { "ItemCode", "Batch", "LplCode", "WhsCode" })
+                AddField("@DORBEFEN_IRG1", name, BoFieldTypes.db_Alpha);
+            AddField("@DORBEFEN_IRG1", "Quantity", BoFieldTypes.db_Float);
+
+            udo = (UserObjectsMD)company.GetBusinessObject(BoObjectTypes.oUserObjectsMD);
+            udo.Code = "DORBEFEN_OIRG";
+            udo.Name = "DORBEFEN_OIRG";
+            udo.TableName = "DORBEFEN_OIRG";
+            udo.ObjectType = BoUDOObjType.boud_Document;
+            udo.ChildTables.TableName = "DORBEFEN_IRG1";
+            Assert.Equal(0, udo.Add());
+        }
+
+        void AddTable(string name, BoUTBTableType type)
+        {
+            var table = (UserTablesMD)company.GetBusinessObject(BoObjectTypes.oUserTables);
+            if (table.GetByKey(name)) return;
+            table.TableName = name;
+            table.TableDescription = name;
+            table.TableType = type;
+            Assert.Equal(0, table.Add());
+        }
+
+        void AddField(string table, string name, BoFieldTypes type)
+        {
+            var field = (UserFieldsMD)company.GetBusinessObject(BoObjectTypes.oUserFields);
+            field.TableName = table;
+            field.Name = name;
+            field.Description = name;
+            field.Type = type;
+            if (type == BoFieldTypes.db_Alpha) field.EditSize = 20;
+            if (type == BoFieldTypes.db_Float) field.SubType = BoFldSubTypes.st_Quantity;
+            Assert.Equal(0, field.Add());
+        }
+
+        public void Dispose()
+        {
+            company.Disconnect();
+        }
+
+        [Fact]
+        public void AClosedRegisterOpensInViewModeAnOpenOneInOkMode()
+        {
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            ConnectionHolder.Application = api.GetApplication();
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            string Register(InventoryRegisterStatus status)
+            {
+                var register = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.InventoryRegister) as IInventoryRegister;
+                register.U_Status = status;
+                register.U_DocDate = DateTime.Today;
+                register.Lines.U_ItemCode = "A";
+                register.Lines.U_Quantity = 2;
+                Assert.True(register.Add() == 0, register.ErrorDescription);
+                return register.DocEntry.ToString();
+            }
+            string closed = Register(InventoryRegisterStatus.Closed);
+            string open = Register(InventoryRegisterStatus.Open);
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_OIRG").LoadForm();
+            Assert.Equal("DORBEFEN_InvReg", form.TypeEx);
+            // The client reads the record into the form (find or browse) and raises the data load events.
+            MethodInfo load = typeof(Gui.Form).Assembly.GetType("SAPbouiCOM.FormData").GetMethod("Load", BindingFlags.NonPublic | BindingFlags.Static);
+
+            Assert.True((bool)load.Invoke(null, new object[] { form, closed }));
+            Assert.Equal(Gui.BoFormMode.fm_VIEW_MODE, form.Mode);
+            Assert.True((bool)load.Invoke(null, new object[] { form, open }));
+            Assert.Equal(Gui.BoFormMode.fm_OK_MODE, form.Mode);
+            Assert.Equal("2", ((Gui.Matrix)form.Items.Item("linesMtx").Specific).Columns.Item("Quantity").Cells.Item(1).Specific.Value.ToString().Split('.')[0]);
+        }
+    }
+}
