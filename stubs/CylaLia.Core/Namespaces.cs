@@ -506,3 +506,5 @@ namespace CylaLia.Core.Connector { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.Errors { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.Forms.Schedule { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.SAP.UI.Localization { internal static class NamespaceMarker { } }
+namespace CylaLia.Core.Diagnostic.Logging { internal static class NamespaceMarker { } }
+namespace CylaLia.Core.DI.Database.UpdateService { internal static class NamespaceMarker { } }

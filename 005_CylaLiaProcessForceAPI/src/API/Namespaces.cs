@@ -585,3 +585,5 @@ namespace CylaLia.ProcessForce.API.Diagnostic { internal static class NamespaceM
 namespace CylaLia.ProcessForce.API.LicenseHandling { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Realization { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.ValidationErrorsHandling { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.Logic { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.Logic.Others { internal static class NamespaceMarker { } }
