@@ -1,0 +1,105 @@
+using System;
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using static CylaLia.Core.UI.UIInitializator;
+using Npgsql;
+using SAPbobsCOM;
+using Xunit;
+using Gui = SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tests.Pick
+{
+    /// <summary>
+    /// The sales order screen (client form 139): choosing the customer in its list fills the
+    /// delivery time field the add-on adds (delTimeE) with the customer's delivery time slot
+    /// (U_DelTimeSlot of the business partner), on a database of its own.
+    /// </summary>
+    public class SalesOrderCustomerDeliveryTimeTests : IDisposable
+    {
+        const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_pick_sodeltime";
+        readonly Company company;
+
+        public SalesOrderCustomerDeliveryTimeTests()
+        {
+            Environment.SetEnvironmentVariable("SBO_DI_CONNECTION", Connection);
+            using (var admin = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=postgres"))
+            {
+                admin.Open();
+                using (var exists = new NpgsqlCommand("SELECT 1 FROM pg_database WHERE datname = 'sbo_test_pick_sodeltime'", admin))
+                    if (exists.ExecuteScalar() == null)
+                        using (var create = new NpgsqlCommand("CREATE DATABASE sbo_test_pick_sodeltime", admin))
+                            create.ExecuteNonQuery();
+            }
+            company = new Company();
+            Assert.Equal(0, company.Connect());
+            ConnectionHolder.Initialize(null, company);
+
+            // The user fields the database install adds: the customer's delivery time slot and the
+            // order's delivery time, receive date and receive time.
+            foreach (var f in new[] { new[] { "OCRD", "DelTimeSlot", "T" }, new[] { "ORDR", "DelTime", "T" }, new[] { "ORDR", "RecDate", "D" }, new[] { "ORDR", "RecTime", "T" } })
+            {
+                if (Array.IndexOf(Fields(f[0]).Split(','), "U_" + f[1]) >= 0) continue;
+                var field = (UserFieldsMD)company.GetBusinessObject(BoObjectTypes.oUserFields);
+                field.TableName = f[0];
+                field.Name = f[1];
+                field.Description = f[1];
+                field.Type = BoFieldTypes.db_Date;
+                if (f[2] == "T") field.SubType = BoFldSubTypes.st_Time;
+                Assert.Equal(0, field.Add());
+            }
+            using (var db = new NpgsqlConnection(Connection))
+            {
+                db.Open();
+                using (var sql = new NpgsqlCommand("DELETE FROM \"OCRD\" WHERE \"CardCode\" = 'C-DT'; INSERT INTO \"OCRD\" (\"CardCode\", \"CardName\", \"CardType\", \"U_DelTimeSlot\") VALUES ('C-DT', 'Customer', 'C', 930)", db))
+                    sql.ExecuteNonQuery();
+            }
+        }
+
+        static string Fields(string table)
+        {
+            using (var db = new NpgsqlConnection(Connection))
+            {
+                db.Open();
+                using (var sql = new NpgsqlCommand("SELECT string_agg(column_name, ',') FROM information_schema.columns WHERE table_name = '" + table + "'", db))
+                    return Convert.ToString(sql.ExecuteScalar());
+            }
+        }
+
+        public void Dispose()
+        {
+            company.Disconnect();
+        }
+
+        [Fact]
+        public void ChoosingTheCustomerFillsItsDeliveryTime()
+        {
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            ConnectionHolder.Application = api.GetApplication();
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            string uid = "SO" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string xml = "<Application><forms><action type=\"add\"><form uid=\"" + uid + "\" FormType=\"139\" title=\"Sales Order\">" +
+                "<datasources><dbdatasources><action type=\"add\"><datasource tablename=\"ORDR\"/></action></dbdatasources></datasources>" +
+                "<ChooseFromListCollection><action type=\"add\"><ChooseFromList UniqueID=\"2\" ObjectType=\"2\" MultiSelection=\"0\"/></action></ChooseFromListCollection>" +
+                "<items><action type=\"add\">" +
+                "<item uid=\"4\" type=\"16\"><specific ChooseFromListUID=\"2\" ChooseFromListAlias=\"CardCode\"><databind databound=\"1\" table=\"ORDR\" alias=\"CardCode\"/></specific></item>" +
+                "<item uid=\"40\" type=\"113\"><specific/></item>" +
+                "<item uid=\"12\" type=\"16\"><specific/></item><item uid=\"13\" type=\"8\"><specific/></item>" +
+                "<item uid=\"46\" type=\"16\"><specific/></item><item uid=\"86\" type=\"8\"><specific/></item>" +
+                "<item uid=\"138\" type=\"99\"><specific/></item><item uid=\"38\" type=\"127\"><specific/></item>" +
+                "</action></items></form></action></forms></Application>";
+            ConnectionHolder.Application.LoadBatchActions(ref xml);
+            Gui.Form form = ConnectionHolder.Application.Forms.Item(uid);
+
+            // The user picks the customer in the list of the customer code field.
+            Type choosing = typeof(Gui.Form).Assembly.GetType("SAPbouiCOM.Choosing");
+            choosing.GetMethod("Choose", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { form, form.Items.Item("4"), string.Empty, 0, "C-DT" });
+
+            Assert.Equal("0930", ((Gui.EditText)form.Items.Item("delTimeE").Specific).Value);
+        }
+    }
+}
