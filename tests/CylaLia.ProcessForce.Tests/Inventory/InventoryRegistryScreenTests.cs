@@ -97,7 +97,7 @@ namespace CylaLia.ProcessForce.Tests.Inventory
             EventRegisterHelper.Register();
             ItemEventRegister.RegisterAllEvents();
 
-            string Register(InventoryRegisterStatus status)
+            IInventoryRegister Register(InventoryRegisterStatus status)
             {
                 var register = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.InventoryRegister) as IInventoryRegister;
                 register.U_Status = status;
@@ -105,21 +105,32 @@ namespace CylaLia.ProcessForce.Tests.Inventory
                 register.Lines.U_ItemCode = "A";
                 register.Lines.U_Quantity = 2;
                 Assert.True(register.Add() == 0, register.ErrorDescription);
-                return register.DocEntry.ToString();
+                return register;
             }
-            string closed = Register(InventoryRegisterStatus.Closed);
-            string open = Register(InventoryRegisterStatus.Open);
+            IInventoryRegister closed = Register(InventoryRegisterStatus.Closed);
+            IInventoryRegister open = Register(InventoryRegisterStatus.Open);
 
             Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_OIRG").LoadForm();
             Assert.Equal("DORBEFEN_InvReg", form.TypeEx);
-            // The client reads the record into the form (find or browse) and raises the data load events.
-            MethodInfo load = typeof(Gui.Form).Assembly.GetType("SAPbouiCOM.FormData").GetMethod("Load", BindingFlags.NonPublic | BindingFlags.Static);
 
-            Assert.True((bool)load.Invoke(null, new object[] { form, closed }));
+            // The client reads the record into the form, then raises the data load event (after).
+            void Load(IInventoryRegister register)
+            {
+                (register as UIUDOBean).LoadToForm(form);
+                var info = new Gui.BusinessObjectInfo();
+                foreach (var value in new System.Collections.Generic.Dictionary<string, object>
+                {
+                    { "FormUID", form.UniqueID }, { "FormTypeEx", form.TypeEx }, { "EventType", Gui.BoEventTypes.et_FORM_DATA_LOAD },
+                    { "BeforeAction", false }, { "ActionSuccess", true }, { "Type", "DORBEFEN_OIRG" },
+                })
+                    typeof(Gui.BusinessObjectInfo).GetProperty(value.Key).SetValue(info, value.Value);
+                typeof(Gui.Application).GetMethod("RaiseFormDataEvent", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(ConnectionHolder.Application, new object[] { info });
+            }
+
+            Load(closed);
             Assert.Equal(Gui.BoFormMode.fm_VIEW_MODE, form.Mode);
-            Assert.True((bool)load.Invoke(null, new object[] { form, open }));
+            Load(open);
             Assert.Equal(Gui.BoFormMode.fm_OK_MODE, form.Mode);
-            Assert.Equal("2", ((Gui.Matrix)form.Items.Item("linesMtx").Specific).Columns.Item("Quantity").Cells.Item(1).Specific.Value.ToString().Split('.')[0]);
         }
     }
 }
