@@ -11,6 +11,7 @@ using CylaLia.ProcessForce.API.Documents.Resource;
 using CylaLia.ProcessForce.Tools;
 using CylaLia.ProcessForce.Tools.Calendars;
 using CylaLia.ProcessForce.UI.Events.Helpers;
+using FormTools = CylaLia.ProcessForce.Tools.FormTools;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
 {
@@ -60,7 +61,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                     menuEvent.CurrentForm.ActiveItem = "rscNamBox";
 
                     IResource rsc = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Resource);
-                    (rsc as API.Core.UIUDOBean).LoadFromForm(menuEvent.CurrentForm, duplicate: true);
+                    (rsc as API.Core.UIUDOBean).LoadFromForm(menuEvent.CurrentForm, true);
                     menuEvent.CurrentForm.Mode = SAPbouiCOM.BoFormMode.fm_OK_MODE;
                     // Menu 1282 puts the form into a fresh mode; OnMenuClickBefore clears
                     // GrpNameDS and ORCL_DbCod for it, then the copied values are written back.

@@ -15,7 +15,6 @@ using CylaLia.ProcessForce.API.Documents;
 using CylaLia.ProcessForce.API.Documents.Resource;
 using CylaLia.ProcessForce.UI.Forms.Custom.ResourcePlanningInfo;
 
-using CylaLia.ProcessForce.UI.Forms.Core;
 using CylaLia.Core.DI.Reference;
 using CylaLia.Core.DI.DatabaseManagement;
 using CylaLia.Core.UI;
