@@ -91,7 +91,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourcePlanningInfo
                     {
                         // The COM wrappers obtained above are released here even if changing the
                         // items failed, and the form is always unfrozen.
-                        Tools.Memory.ReleaseComObject(new object[] { OperatorItem, FieldItem, OperatorItemCombo, FieldItemCombo, QueryItemText, QueryItem, IsQueryCh });
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(new object[] { OperatorItem, FieldItem, OperatorItemCombo, FieldItemCombo, QueryItemText, QueryItem, IsQueryCh });
                         itemEvent.CurrentForm.Freeze(false);
                     }
                 }

@@ -81,7 +81,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                         formActive.Close();
                         // formActive is released here and again in the outer finally, so both
                         // releases run on a duplicate.
-                        Tools.Memory.ReleaseComObject(formActive);
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(formActive);
                     }
                     finally
                     {
@@ -107,7 +107,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
             {
                 // The active form's COM reference is released on every path, including when any
                 // step above throws.
-                Tools.Memory.ReleaseComObject(formActive);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(formActive);
             }
         }
     }

@@ -10,6 +10,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.TemplateCheckpoint
 
         public TemplateCheckpoint(string token) : base(token)
         {
+            findings = RegisterChild(new Findings(this), "Findings");
         }
 
         public override string UDOCode
