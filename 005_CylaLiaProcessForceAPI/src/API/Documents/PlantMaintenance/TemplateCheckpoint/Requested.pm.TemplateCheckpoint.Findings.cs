@@ -8,9 +8,6 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.TemplateCheckpoint
     {
         /// <summary>The checkpoint's findings lines (DORBEFEN_TCH1, the matrix of the same name on its form).</summary>
         IFindings Findings { get; }
-
-        /// <summary>Looks up again the entry type and unit of the checkpoint's meter type (U_MeterType) for its form.</summary>
-        void UpdateDatasourcesEntryTypeAndUoM();
     }
 
     /// <summary>A findings line of a template checkpoint: the inspection finding and the user's selection of it.</summary>
@@ -35,11 +32,6 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.TemplateCheckpoint
         public IFindings Findings
         {
             get { return findings; }
-        }
-
-        public void UpdateDatasourcesEntryTypeAndUoM()
-        {
-            LookUpFormValues();
         }
     }
 

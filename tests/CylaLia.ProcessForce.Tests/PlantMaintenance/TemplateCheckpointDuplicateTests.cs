@@ -1,0 +1,137 @@
+// The template checkpoint screen (form type DORBEFEN_TempCheck): its Duplicate menu entry opens a new
+// checkpoint in add mode with the header and the coded findings lines of the checkpoint on screen, and
+// closes that one. The screen is opened behind the licence check, as its menu entry would open it once
+// the licence is granted.
+using System;
+using System.Linq;
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
+using static CylaLia.Core.UI.UIInitializator;
+using Npgsql;
+using SAPbobsCOM;
+using Xunit;
+using Gui = SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tests.PlantMaintenance
+{
+    public class TemplateCheckpointDuplicateTests : IDisposable
+    {
+        const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_pm_tch";
+        readonly Company company;
+
+        public TemplateCheckpointDuplicateTests()
+        {
+            Environment.SetEnvironmentVariable("SBO_DI_CONNECTION", Connection);
+            using (var admin = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=postgres"))
+            {
+                admin.Open();
+                using (var exists = new NpgsqlCommand("SELECT 1 FROM pg_database WHERE datname = 'sbo_test_pm_tch'", admin))
+                    if (exists.ExecuteScalar() == null)
+                        using (var create = new NpgsqlCommand("CREATE DATABASE sbo_test_pm_tch", admin))
+                            create.ExecuteNonQuery();
+            }
+            company = new Company();
+            Assert.Equal(0, company.Connect());
+            ConnectionHolder.Initialize(null, company);
+            Install();
+        }
+
+        public void Dispose()
+        {
+            company.Disconnect();
+        }
+
+        [Fact]
+        public void DuplicateOpensANewCheckpointWithTheHeaderAndTheCodedFindingsAndClosesTheFirst()
+        {
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+            string menus = "<Application><Menus><action type=\"add\">" +
+                "<Menu UniqueID=\"Duplicate\" FatherUID=\"1280\" String=\"Duplicate\"/>" +
+                "</action></Menus></Application>";
+            application.LoadBatchActions(ref menus);
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_TempCheck").LoadForm();
+            string first = form.UniqueID;
+            Gui.DBDataSource header = form.DataSources.DBDataSources.Item("@DORBEFEN_OTCH");
+            header.SetValue("Code", 0, "OIL");
+            header.SetValue("U_MIClass", 0, "PUMP");
+            header.SetValue("U_CheckScope", 0, "Check the oil level");
+            Gui.DBDataSource findings = form.DataSources.DBDataSources.Item("@DORBEFEN_TCH1");
+            foreach (var (code, description, select) in new[] { ("LEAK", "Oil leak", "Y"), ("", "", "N"), ("LOW", "Level low", "N") })
+            {
+                findings.InsertRecord(findings.Size);
+                findings.SetValue("U_FindCode", findings.Size - 1, code);
+                findings.SetValue("U_Description", findings.Size - 1, description);
+                findings.SetValue("U_Select", findings.Size - 1, select);
+                findings.SetValue("U_General", findings.Size - 1, "N");
+            }
+            form.Select();
+
+            application.ActivateMenuItem("Duplicate");
+
+            Assert.DoesNotContain(application.Forms.Cast<Gui.Form>(), f => f.UniqueID == first);
+            Gui.Form copy = application.Forms.ActiveForm;
+            Assert.Equal("DORBEFEN_TempCheck", copy.TypeEx);
+            Assert.Equal(Gui.BoFormMode.fm_ADD_MODE, copy.Mode);
+            Gui.DBDataSource copyHeader = copy.DataSources.DBDataSources.Item("@DORBEFEN_OTCH");
+            Assert.Equal("OIL", copyHeader.GetValue("Code", 0).Trim());
+            Assert.Equal("PUMP", copyHeader.GetValue("U_MIClass", 0).Trim());
+            Assert.Equal("Check the oil level", copyHeader.GetValue("U_CheckScope", 0).Trim());
+            Gui.DBDataSource copyFindings = copy.DataSources.DBDataSources.Item("@DORBEFEN_TCH1");
+            var lines = Enumerable.Range(0, copyFindings.Size)
+                .Select(i => copyFindings.GetValue("U_FindCode", i).Trim() + "/" + copyFindings.GetValue("U_Description", i).Trim() + "/" + copyFindings.GetValue("U_Select", i).Trim())
+                .ToList();
+            Assert.Equal(new[] { "LEAK/Oil leak/Y", "LOW/Level low/N" }, lines.Where(l => !l.StartsWith("/")));
+        }
+
+        /// <summary>The template checkpoint object (header DORBEFEN_OTCH, findings lines DORBEFEN_TCH1) with the fields its screen binds.</summary>
+        void Install()
+        {
+            var udo = company.GetBusinessObject(BoObjectTypes.oUserObjectsMD) as UserObjectsMD;
+            if (udo.GetByKey("DORBEFEN_TempCheck"))
+            {
+                return;
+            }
+            foreach (var table in new[]
+            {
+                new[] { "DORBEFEN_OTCH", "M", "CheckScope", "Type", "MIClass", "MICategory", "MICode", "MIName", "MeterType", "Aspect", "AspectDescription",
+                    "PointType", "PointTypeDescription", "UoM", "RequiredEntry", "Done", "FollowUp", "SourceFollowUp", "TemplateMainOrder", "MainOrderStatus",
+                    "MainOrderPriority", "Memo", "Remarks" },
+                new[] { "DORBEFEN_TCH1", "L", "FindCode", "Description", "MIClass", "MICategory", "General", "TemplateMO", "MOStatus", "MOPriority", "Memo", "Select" },
+            })
+            {
+                var md = company.GetBusinessObject(BoObjectTypes.oUserTables) as UserTablesMD;
+                md.TableName = table[0];
+                md.TableDescription = table[0];
+                md.TableType = table[1] == "M" ? BoUTBTableType.bott_MasterData : BoUTBTableType.bott_MasterDataLines;
+                Assert.Equal(0, md.Add());
+                foreach (string name in table.Skip(2))
+                {
+                    var field = company.GetBusinessObject(BoObjectTypes.oUserFields) as UserFieldsMD;
+                    field.TableName = "@" + table[0];
+                    field.Name = name;
+                    field.Description = name;
+                    field.Type = BoFieldTypes.db_Alpha;
+                    field.EditSize = 100;
+                    Assert.Equal(0, field.Add());
+                }
+            }
+            udo = company.GetBusinessObject(BoObjectTypes.oUserObjectsMD) as UserObjectsMD;
+            udo.Code = "DORBEFEN_TempCheck";
+            udo.Name = "DORBEFEN_OTCH";
+            udo.TableName = "DORBEFEN_OTCH";
+            udo.ObjectType = BoUDOObjType.boud_MasterData;
+            udo.CanDelete = BoYesNoEnum.tYES;
+            udo.ChildTables.TableName = "DORBEFEN_TCH1";
+            Assert.Equal(0, udo.Add());
+        }
+    }
+}
