@@ -15,7 +15,6 @@ using CylaLia.ProcessForce.API.Documents;
 using CylaLia.ProcessForce.API.Documents.Resource;
 using CylaLia.ProcessForce.UI.Forms.Custom.ResourcePlanningInfo;
 
-using CylaLia.ProcessForce.UI.Forms.Core;
 using CylaLia.Core.DI.Reference;
 using CylaLia.Core.DI.DatabaseManagement;
 using CylaLia.Core.UI;
@@ -92,7 +91,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourcePlanningInfo
                     {
                         // The COM wrappers obtained above are released here even if changing the
                         // items failed, and the form is always unfrozen.
-                        Tools.Memory.ReleaseComObject(new object[] { OperatorItem, FieldItem, OperatorItemCombo, FieldItemCombo, QueryItemText, QueryItem, IsQueryCh });
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(new object[] { OperatorItem, FieldItem, OperatorItemCombo, FieldItemCombo, QueryItemText, QueryItem, IsQueryCh });
                         itemEvent.CurrentForm.Freeze(false);
                     }
                 }
