@@ -585,3 +585,8 @@ namespace CylaLia.ProcessForce.API.Diagnostic { internal static class NamespaceM
 namespace CylaLia.ProcessForce.API.LicenseHandling { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Realization { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.ValidationErrorsHandling { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.API.Controls { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.API.Documents.MRPBase { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.API.Core.MenuInfo { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTest { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.Models.Database { internal static class NamespaceMarker { } }

@@ -4,3 +4,5 @@ namespace CylaLia.ProcessForce.API.Events.Args { internal static class Namespace
 namespace CylaLia.ProcessForce.ProductionOrders { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Database.DBDataSource { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.BinAllocation { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.UI.Layouts.QualityControl.QualityTest { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTestPool.QualityControlTestPoolCustomFormatting { internal static class NamespaceMarker { } }

@@ -5,7 +5,7 @@ using CylaLia.Core.UI.Attributes;
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTestPool
 {
     [EnableEvent("DORBEFEN_QCPool")]
-    class QualityControlTestPoolEventHandler : ApplicationItemEvent
+    partial class QualityControlTestPoolEventHandler : ApplicationItemEvent
     {
         public override void OnMatrixLoadBefore(string FormUID, ref PItemEvent itemEvent)
         {

@@ -23,7 +23,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
     /// Handles item events only for forms of type DORBEFEN_QCPool.
     /// </summary>
     [EnableEvent("DORBEFEN_QCPool")]
-    class QualityControlTestPoolEventHandler : ApplicationItemEvent
+    partial class QualityControlTestPoolEventHandler : ApplicationItemEvent
     {
         [Log("extreeme")]
         public override void OnMatrixLinkPressedBefore(string FormUID, ref PItemEvent itemEvent)

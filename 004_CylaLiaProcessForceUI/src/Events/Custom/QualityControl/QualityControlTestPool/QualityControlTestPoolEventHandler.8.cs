@@ -17,7 +17,7 @@ using IQualityControlTestPool = CylaLia.ProcessForce.API.Documents.QualityContro
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTestPool
 {
     [EnableEvent("DORBEFEN_QCPool")]
-    class QualityControlTestPoolEventHandler : ApplicationItemEvent
+    partial class QualityControlTestPoolEventHandler : ApplicationItemEvent
     {
         public override void OnFormStatusChanged(ref PMenuEvent menuEvent)
         {

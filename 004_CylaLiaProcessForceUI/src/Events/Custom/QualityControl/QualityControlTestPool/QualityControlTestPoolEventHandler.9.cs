@@ -8,7 +8,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
     /// Binds this handler to the screen type named by this string.
     /// </summary>
     [EnableEvent("DORBEFEN_QCPool")]
-    class QualityControlTestPoolEventHandler : ApplicationItemEvent
+    partial class QualityControlTestPoolEventHandler : ApplicationItemEvent
     {
         public void InitializeFormResizeInfo()
         {

@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
 /// This handler receives events only for forms of type DORBEFEN_QCPool.
 /// </summary>
 [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_QCPool")]
-internal class QualityControlTestPoolEventHandler : ApplicationItemEvent
+internal partial class QualityControlTestPoolEventHandler : ApplicationItemEvent
 {
     public QualityControlTestPoolEventHandler() : base()
     {
