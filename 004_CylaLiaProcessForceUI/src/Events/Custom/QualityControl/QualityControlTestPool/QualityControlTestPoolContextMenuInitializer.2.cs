@@ -23,18 +23,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
         {
             // Menu items are added with the form check on, so they show only for the right form
             // type.
-            _contextMenuManager = new CylaLia.ProcessForce.UI.Events.Helpers.ContextMenu.ContextMenuManager(doNotCheckIfCorrectForm: false);
+            _contextMenuManager = new CylaLia.ProcessForce.UI.Events.Helpers.ContextMenu.ContextMenuManager(false);
             Helpers.ContextMenu.ContextMenuItem separatorMenuItem = new Helpers.ContextMenu.ContextMenuItem("", "", ContextMenuType.Separator, ContextMenuItemType.Static, CanShowOpeningAndClosingRemarks);
             // Items inserted at the same position push earlier ones down, so the final order
             // depends on the sequence of these Add calls.
-            _contextMenuManager.Add(separatorMenuItem, postion: 2);
+            _contextMenuManager.Add(separatorMenuItem, 2);
             ContextMenuItem openCheckListMenuItem = new ContextMenuItem(BatchReport,
                BatchReport, ContextMenuType.String, ContextMenuItemType.Static, IsBatchReportEnabled);
-            _contextMenuManager.Add(openCheckListMenuItem, postion: 2);
+            _contextMenuManager.Add(openCheckListMenuItem, 2);
 
             ContextMenuItem openingAndClosingRemarksMenuItem = new ContextMenuItem(OpeningAndClosingRemarks,
                "DORBEFEN_OpnAndClsRemarks", ContextMenuType.String, ContextMenuItemType.Static, CanShowOpeningAndClosingRemarks);
-            _contextMenuManager.Add(openingAndClosingRemarksMenuItem, postion: 3);
+            _contextMenuManager.Add(openingAndClosingRemarksMenuItem, 3);
         }
         public override void OnRightClickBefore(ref PContextMenuInfo eventInfo, bool BubbleEvent, string formTypeEx)
         {

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
         public QualityPlanContextMenuInitializer()
 
         {
-            _contextMenuManager = new ContextMenuManager(withResubmission: false);
+            _contextMenuManager = new ContextMenuManager(false);
         }
 
         [Log(LogLevel.Debug)]

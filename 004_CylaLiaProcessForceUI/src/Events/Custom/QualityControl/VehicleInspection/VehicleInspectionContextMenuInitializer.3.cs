@@ -16,7 +16,7 @@ using ContextMenuType = CylaLia.ProcessForce.UI.Events.Helpers.ContextMenu.Conte
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
 {
     [EnableEvent("DORBEFEN_VehInsp")]
-    class VehicleInspectionContextMenuInitializer : ApplicationRightClickEvent
+    partial class VehicleInspectionContextMenuInitializer : ApplicationRightClickEvent
     {
         /// <summary>
         /// Row starts at -1 so it holds no row index until one is set.

@@ -52,7 +52,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTestPo
     }
 
     [UDOObject(ObjectTypes.enQualityControlTestPool)]
-    public class QualityControlTestPool : UDOBean, IQualityControlTestPool
+    public partial class QualityControlTestPool : UDOBean, IQualityControlTestPool
     {
         public QualityControlTestPool(string token) : base(token)
         {
