@@ -51,7 +51,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTestPo
         string U_Origin { get; set; }
     }
 
-    [UDOObject(ObjectTypes.enQualityControlTestPool)]
+    [UDOObject(ObjectTypes.enQualityControlTestPool, ObjectTypes.QualityControlTestPool, ObjectTypes.DORBEFEN_OQTP)]
     public partial class QualityControlTestPool : UDOBean, IQualityControlTestPool
     {
         public QualityControlTestPool(string token) : base(token)
