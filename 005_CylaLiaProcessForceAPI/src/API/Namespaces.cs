@@ -587,3 +587,8 @@ namespace CylaLia.ProcessForce.API.Realization { internal static class Namespace
 namespace CylaLia.ProcessForce.API.ValidationErrorsHandling { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Logic { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Logic.Others { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.API.Controls { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.API.Documents.MRPBase { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.API.Core.MenuInfo { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTest { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.Models.Database { internal static class NamespaceMarker { } }

@@ -939,5 +939,6 @@ namespace CylaLia.ProcessForce.API.Core
         Trades,
         CheckTemplates,
         Type_InventoryRegister_CODE,
+        ftQCBatchNumberMD,
     }
 }

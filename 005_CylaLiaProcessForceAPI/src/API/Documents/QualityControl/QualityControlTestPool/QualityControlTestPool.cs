@@ -51,8 +51,8 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTestPo
         string U_Origin { get; set; }
     }
 
-    [UDOObject(ObjectTypes.enQualityControlTestPool)]
-    public class QualityControlTestPool : UDOBean, IQualityControlTestPool
+    [UDOObject(ObjectTypes.enQualityControlTestPool, ObjectTypes.QualityControlTestPool, ObjectTypes.DORBEFEN_OQTP)]
+    public partial class QualityControlTestPool : UDOBean, IQualityControlTestPool
     {
         public QualityControlTestPool(string token) : base(token)
         {
