@@ -20,5 +20,8 @@ namespace CylaLia.ProcessForce.API.Enumerators
         Input = 11,
         [DatabaseValue("S")]
         Subcontracting = Subcontractor,
+        // The resource screen's spelling.
+        [DatabaseValue("S")]
+        Outside = Subcontractor,
     }
 }

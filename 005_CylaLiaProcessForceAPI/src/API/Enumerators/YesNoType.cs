@@ -36,5 +36,8 @@ namespace CylaLia.ProcessForce.API.Enumerators
         yntYes = Yes,
         [DatabaseValue("N")]
         yntNo = No,
+        // The resource screen's spelling.
+        [DatabaseValue("Y")]
+        YS = Yes,
     }
 }

@@ -95,7 +95,7 @@ namespace CylaLia.ProcessForce.API.Documents.Resource
         System.DateTime U_AttDate { get; set; }
     }
 
-    public interface IResourcePlanningInformation : IUDOChildBean, IEnumerable<IResourcePlanningInformation>
+    public partial interface IResourcePlanningInformation : IUDOChildBean, IEnumerable<IResourcePlanningInformation>
     {
         string U_PlanningInfo { get; set; }
         string U_Field { get; set; }

@@ -170,7 +170,7 @@ namespace CylaLia.ProcessForce.API.Documents.Resource
         public System.DateTime U_AttDate { get { return Get<System.DateTime>(); } set { Set(value); } }
     }
 
-    public class ResourcePlanningInformation : ChildBeans<IResourcePlanningInformation>, IResourcePlanningInformation
+    public partial class ResourcePlanningInformation : ChildBeans<IResourcePlanningInformation>, IResourcePlanningInformation
     {
         public ResourcePlanningInformation(UDOBean masterBean) : base(masterBean)
         {
