@@ -60,7 +60,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                     menuEvent.CurrentForm.ActiveItem = "rscNamBox";
 
                     IResource rsc = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Resource);
-                    (rsc as API.Core.UIUDOBean).LoadFromForm(menuEvent.CurrentForm, true);
+                    (rsc as API.Core.UIUDOBean).LoadFromForm(menuEvent.CurrentForm, duplicate: true);
                     menuEvent.CurrentForm.Mode = SAPbouiCOM.BoFormMode.fm_OK_MODE;
                     // Menu 1282 puts the form into a fresh mode; OnMenuClickBefore clears
                     // GrpNameDS and ORCL_DbCod for it, then the copied values are written back.
@@ -134,7 +134,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                         // the user is warned and the event stops bubbling.
                         if (ConnectionHolder.Application.Menus.Item("15883").Checked)
                         {
-                            ProcessForce.Tools.FormTools.ClickPicker(menuEvent.CurrentForm, "HdnRctTbx");
+                            FormTools.ClickPicker(menuEvent.CurrentForm, "HdnRctTbx");
                         }
                         else
                         {
