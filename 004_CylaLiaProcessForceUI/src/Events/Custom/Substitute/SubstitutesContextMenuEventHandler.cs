@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
     /// Obsługa menu kontekstowego dla formularza Substytutów
     /// </summary>
     [EnableEvent("DORBEFEN_Substitute")]
-    class SubstitutesContextMenuEventHandler : ApplicationContextMenuEvent
+    partial class SubstitutesContextMenuEventHandler : ApplicationContextMenuEvent
     {
         /// <summary>
         /// Only Add and Find are tracked here. Focus on the code field is set once the action has
@@ -39,7 +39,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                     // A failure to set focus is ignored, so row handling below still runs.
                     if (menuEvent.MenuUID == AddButton || menuEvent.MenuUID == FindButton)
                     {
-                        CylaLia.Core.UI.Tools.FormTools.SetFocusOnEditTextItem(form, "CodeTbx");
+                        CylaLia.ProcessForce.API.UI.Tools.FormTools.SetFocusOnEditTextItem(form, "CodeTbx");
                     }
                 }
                 catch

@@ -23,7 +23,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
         /// Keyed by form UniqueID so each open substitute form keeps only its latest chosen row;
         /// static, so the choice is shared by every instance of this handler.
         /// </summary>
-        private static Dictionary<string, int> BomConfigurationRowsToDelete = new Dictionary<string, int>(1);
+        internal static Dictionary<string, int> BomConfigurationRowsToDelete = new Dictionary<string, int>(1);
 
         #endregion Variables
 
