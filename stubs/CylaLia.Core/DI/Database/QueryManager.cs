@@ -58,9 +58,9 @@ namespace CylaLia.Core.DI.Database
             return new CTRecordset(token);
         }
 
-        public static global::SAPbobsCOM.Recordset CreateSAPRecordset(string token)
+        public static SAPRecordset CreateSAPRecordset(string token)
         {
-            return (global::SAPbobsCOM.Recordset)ConnectionHolder.GetCompany(token).GetBusinessObject(global::SAPbobsCOM.BoObjectTypes.BoRecordset);
+            return new SAPRecordset(token);
         }
 
         public static T ExecuteSimpleQuery<T>(string token, string table, string resultField)

@@ -165,7 +165,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedManufacturingOrder
 
                     var itemCode = GetItemCode(oForm);
                     // An empty result means no item detail record exists, and no form is opened.
-                    var itmDetailCode = ItemDetails.GetItemDetailCode("", itemCode);
+                    var itmDetailCode = API.Tools.ItemUtils.ItemDetails.GetItemDetailCode("", itemCode);
 
                     if (string.IsNullOrEmpty(itmDetailCode))
                     {
