@@ -42,5 +42,11 @@ namespace CylaLia.Core.DI.Tools
         {
             return QueryManager.ExecuteSimpleQuery<int?>(token, "OWHS", "BPLid", "WhsCode", whsCode) ?? -1;
         }
+
+        /// <summary>Whether the company works with branches (the orderless production screens ask without a token).</summary>
+        public static bool BrancheEnabled()
+        {
+            return BrancheEnabled(string.Empty);
+        }
     }
 }

@@ -35,6 +35,7 @@ using CylaLia.ProcessForce.API.Tools;
 using CylaLia.ProcessForce.API.DatabaseManagment;
 using CylaLia.ProcessForce.DataAccess.DatedTaxRates;
 using CylaLia.ProcessForce.API.UI.Tools;
+using ItemUtils = CylaLia.Core.DI.Tools.ItemUtils;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.OrderlessProductionDocument
 {
@@ -60,7 +61,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.OrderlessProductionDocument
                 SAPbobsCOM.DocumentTypeParams oDocumentTypeParam = oSeriesService.GetDataInterface(SAPbobsCOM.SeriesServiceDataInterfaces.ssdiDocumentTypeParams);
                 // The document type passed to the series service is the form type, so the series
                 // lookup must use the same code that LoadSeries uses below.
-                oDocumentTypeParam.Document = FormTypeEx;
+                oDocumentTypeParam.Document = "DORBEFEN_OlProd";
 
                 SAPbobsCOM.Series oSeries = oSeriesService.GetDefaultSeries(oDocumentTypeParam);
 

@@ -45,7 +45,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.OrderlessProductionTemplate
                         // A blank template document supplies the user fields and then loads from
                         // and back to the form. This round trip fills the form's controls from its
                         // own data sources.
-                        IOrderlessProductionTemplate document = (IOrderlessProductionTemplate)Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.OrderlessProductionTemplate);
+                        IOrderlessProductionTemplate document = (IOrderlessProductionTemplate)UdoFactoryClass.CreateDocument("", ObjectTypes.OrderlessProductionTemplate);
                         CylaLia.ProcessForce.API.UI.Tools.UDFInitializator.InitializeUserFields(document, ref form);
 
                         // Lines is the matrix used for the form's user settings.
@@ -70,7 +70,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.OrderlessProductionTemplate
                                 form.Freeze(true);
                                 var height = form.Height < originalXmlHeight ? originalXmlHeight : form.Height;
                                 var width = form.Width < originalXmlWidth ? originalXmlWidth : form.Width;
-                                form.Resize(Width: width, Height: height);
+                                form.Resize(width, height);
                                 form.Freeze(false);
                             }
                             catch { }

@@ -36,7 +36,7 @@ namespace CylaLia.ProcessForce.API.Documents.OrderlessProductionDocument
         bool IsRowFilled();
     }
 
-    [UDOObject(ObjectTypes.OrderlessProductionDocument)]
+    [UDOObject(ObjectTypes.OrderlessProductionDocument, ObjectTypes.DORBEFEN_OPRD_UDO, ObjectTypes.OrderlessProduction)]
     public class OrderlessProductionDocument : UDOBean, IOrderlessProductionDocument
     {
         private readonly OrderlessProductionDocumentLines lines;
