@@ -379,3 +379,5 @@ CREATE OR REPLACE VIEW por1 AS SELECT * FROM "POR1";
 CREATE OR REPLACE VIEW prq1 AS SELECT * FROM "PRQ1";
 CREATE OR REPLACE VIEW pdn1 AS SELECT * FROM "PDN1";
 CREATE OR REPLACE VIEW rpd1 AS SELECT * FROM "RPD1";
+-- The sales unit of measure of an item (the forecast screen shows it on its lines).
+ALTER TABLE "OITM" ADD COLUMN IF NOT EXISTS "SalesUnit" varchar(100);

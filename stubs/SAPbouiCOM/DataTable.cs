@@ -89,7 +89,7 @@ namespace SAPbouiCOM
 
         public void LoadFromXML(string XML) => LoadSerializedXML(BoDataTableXmlSelect.dxs_All, XML);
 
-        /// <summary>Loads the client's data table XML: columns (when there) replace the columns, rows replace the rows.</summary>
+        /// <summary>Loads the client's data table XML: columns (when there) replace the columns, rows replace the rows (their cells in Cells or right in the row).</summary>
         public void LoadSerializedXML(BoDataTableXmlSelect XmlSelect, string XmlData)
         {
             var root = XElement.Parse(XmlData);
@@ -108,7 +108,8 @@ namespace SAPbouiCOM
             foreach (var xr in xrows.Elements("Row"))
             {
                 var row = columns.Select(c => c.Empty()).ToArray();
-                var cells = xr.Element("Cells")?.Elements("Cell") ?? Enumerable.Empty<XElement>();
+                // Cells as the client writes them (Row/Cells/Cell), or as the forecast screen writes them (Row/Cell).
+                var cells = xr.Element("Cells")?.Elements("Cell") ?? xr.Elements("Cell");
                 foreach (var cell in cells)
                 {
                     var uid = (string)cell.Element("ColumnUid");

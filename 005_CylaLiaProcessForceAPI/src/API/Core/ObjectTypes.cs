@@ -938,5 +938,6 @@ namespace CylaLia.ProcessForce.API.Core
         Tasks,
         Trades,
         CheckTemplates,
+        otForecast,
     }
 }

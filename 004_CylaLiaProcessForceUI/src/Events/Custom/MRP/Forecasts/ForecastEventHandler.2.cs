@@ -24,7 +24,7 @@ using System.Linq;
 namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
 {
     [EnableEvent("DORBEFEN_Forecast")]
-    class ForecastEventHandler : ApplicationItemEvent
+    partial class ForecastEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Shared by every form of this type. Only one pick-list selection can be pending at a

@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.MRP.Forecast
 {
-    [UDOObject(ObjectTypes.Forecast)]
+    [UDOObject(ObjectTypes.Forecast, ObjectTypes.DORBEFEN_OFCT, ObjectTypes.otForecast)]
     public class Forecast : UDOBean, IForecast
     {
         private readonly ForecastRows rows;

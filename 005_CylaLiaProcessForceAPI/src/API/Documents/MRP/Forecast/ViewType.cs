@@ -2,7 +2,7 @@ using CylaLia.ProcessForce.API.Enumerators;
 
 namespace CylaLia.ProcessForce.API.Documents.MRP.Forecast
 {
-    /// <summary>The periods a forecast is shown in (U_View, one letter); Weekly and Monthly are other names of Week and Month.</summary>
+    /// <summary>The periods a forecast is shown in (U_View, one letter); Weekly and Monthly (vtMonth), vtDay are other names of Week, Month and Day.</summary>
     public enum ViewType
     {
         [DatabaseValue("D")]
@@ -15,5 +15,9 @@ namespace CylaLia.ProcessForce.API.Documents.MRP.Forecast
         Weekly = Week,
         [DatabaseValue("M")]
         Monthly = Month,
+        [DatabaseValue("D")]
+        vtDay = Day,
+        [DatabaseValue("M")]
+        vtMonth = Month,
     }
 }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using CylaLia.ProcessForce.API.Documents.MRP.Forecast;
 
-namespace CylaLia.ProcessForce.Tools.MRP.Forecast
+namespace CylaLia.ProcessForce.Tools.Data.MRP
 {
     /// <summary>
     /// Demand forecast header for MRP; a new instance has empty strings, minimum dates, month view

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace CylaLia.ProcessForce.Tools.MRP.Forecast
+namespace CylaLia.ProcessForce.Tools.Data.MRP
 {
     /// <summary>
     /// One sales forecast line; every text field starts as an empty string, so none is null until a
