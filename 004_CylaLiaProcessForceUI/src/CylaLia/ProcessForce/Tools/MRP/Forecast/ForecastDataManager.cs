@@ -395,7 +395,7 @@ namespace CylaLia.ProcessForce.Tools.MRP.Forecast
                 case BoLanguages.ln_English_Sg:
                 case BoLanguages.ln_English_Gb:
                 case BoLanguages.ln_English_Cy:
-                    return "GB";
+                    return "EN";
 
                 case BoLanguages.ln_Finnish:
                     return "FI";
@@ -459,9 +459,9 @@ namespace CylaLia.ProcessForce.Tools.MRP.Forecast
                     return "UK";
 
                 default:
-                    // Unlisted UI languages fall back to "GB". This code is passed to
+                    // Unlisted UI languages fall back to "EN" (English). This code is passed to
                     // CultureInfo.GetCultureInfo for the column titles.
-                    return "GB";
+                    return "EN";
             }
         }
 
@@ -585,8 +585,9 @@ namespace CylaLia.ProcessForce.Tools.MRP.Forecast
             }
 
             // Pipes are stripped because "|" is used below as the split marker. A pipe inside a
-            // cell value would otherwise break the row and cell parsing.
-            xml = xml.Replace("\n", "").Replace("\t", "").Replace("\r", "").Replace("|", "");
+            // cell value would otherwise break the row and cell parsing. The client writes a row's
+            // cells inside Cells; that wrapper is dropped so the last value of a row stays clean.
+            xml = xml.Replace("\n", "").Replace("\t", "").Replace("\r", "").Replace("|", "").Replace("<Cells>", "").Replace("</Cells>", "");
 
             string rootTagStart = "<Rows>";
             string rootTagEnd = "</Rows>";
