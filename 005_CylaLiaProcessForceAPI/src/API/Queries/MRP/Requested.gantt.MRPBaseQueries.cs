@@ -18,5 +18,29 @@ namespace CylaLia.ProcessForce.API.Queries.MRP
                 "WHERE B.\"U_ItemCode\" = @p0 AND T1.\"U_IsMrpDefault\" = 'Y'", itemCode);
             return rs;
         }
+
+        /// <summary>The item's default preferred vendor (DORBEFEN_PVR1 line with IsDefault = 'Y'): U_VendorCode; no row when there is none.</summary>
+        public CTRecordset GetDefaultVendorCode(string token, string itemCode)
+        {
+            CTRecordset rs = QueryManager.CreateRecordset(token);
+            rs.DoQuery(
+                "SELECT T0.\"U_VendorCode\" FROM \"@DORBEFEN_PVR1\" T0 " +
+                "WHERE T0.\"U_ItemCode\" = @p0 AND T0.\"U_IsDefault\" = 'Y' ORDER BY T0.\"LineId\"", itemCode);
+            return rs;
+        }
+
+        /// <summary>
+        /// The item's preferred vendors valid on the date (no start or end date counts as open), in
+        /// line order: U_VendorCode, U_Percentage.
+        /// </summary>
+        public CTRecordset GetItemVendors(string token, string itemCode, System.DateTime date)
+        {
+            CTRecordset rs = QueryManager.CreateRecordset(token);
+            rs.DoQuery(
+                "SELECT T0.\"U_VendorCode\", T0.\"U_Percentage\" FROM \"@DORBEFEN_PVR1\" T0 " +
+                "WHERE T0.\"U_ItemCode\" = @p0 AND (T0.\"U_StartDate\" IS NULL OR T0.\"U_StartDate\" <= @p1) " +
+                "AND (T0.\"U_EndDate\" IS NULL OR T0.\"U_EndDate\" >= @p1) ORDER BY T0.\"LineId\"", itemCode, date.Date);
+            return rs;
+        }
     }
 }
