@@ -38,17 +38,24 @@ namespace CylaLia.ProcessForce.Tests.Mrp
                             create.ExecuteNonQuery();
             }
             Environment.SetEnvironmentVariable("SBO_DI_CONNECTION", Server + ";Database=" + DatabaseName);
-            var company = new SAPbobsCOM.Company();
-            Assert.True(company.Connect() == 0, company.GetLastErrorDescription());
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            // the client keeps the database it signed on to first (another test's when one ran
+            // before): the forecast's tables and record go there
+            var company = (SAPbobsCOM.Company)application.Company.GetDICompany();
             ConnectionHolder.Initialize(null, company);
+            ConnectionHolder.Application = application;
             GC.KeepAlive(typeof(CylaLia.ProcessForce.Database.Tables.Shifts.ShiftTable));
             new Setup(string.Empty, new List<ICustomField>(), true, "CylaLia.ProcessForce.Database.dll",
                 "CylaLia.ProcessForce.Database.Tables.MRP.Forecast", "CylaLia.ProcessForce.Database.Tables.ItemDetails",
                 "CylaLia.ProcessForce.Database.Tables.Configuration")
             {
+                // tables only: no upgrade actions, no version written into a database another test may use
                 GetCurrentDbNumber = () => 0.0,
-                GetRequiredDbNumber = () => 1.0,
+                GetRequiredDbNumber = () => 0.0,
                 CreateProgressBar = false,
+                OmmitActions = true,
             }.Update();
 
             string code = "F" + Guid.NewGuid().ToString("N").Substring(0, 8);
@@ -74,9 +81,6 @@ namespace CylaLia.ProcessForce.Tests.Mrp
             forecast.Rows.U_Quantity = 7;
             Assert.True(forecast.Add() == 0, forecast.ErrorDescription);
 
-            var api = new Gui.SboGuiApi();
-            api.Connect("0");
-            ConnectionHolder.Application = api.GetApplication();
             Assembly.Load("CylaLia.ProcessForce.UI");
             EventRegisterHelper.Register();
             ItemEventRegister.RegisterAllEvents();
@@ -99,7 +103,7 @@ namespace CylaLia.ProcessForce.Tests.Mrp
             actions.GetMethod("SetCell", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { form, form.Items.Item("RowsMtx"), "D20260301", 1, "9" });
             actions.GetMethod("Press", BindingFlags.NonPublic | BindingFlags.Static)
                 .Invoke(null, new object[] { form, form.Items.Item("1"), Gui.BoCellClickType.ct_Regular });
-            using (var db = new NpgsqlConnection(Server + ";Database=" + DatabaseName))
+            using (var db = new NpgsqlConnection(Server + ";Database=" + application.Company.DatabaseName))
             {
                 db.Open();
                 using (var read = new NpgsqlCommand("SELECT string_agg(to_char(\"U_Date\", 'MM') || '=' || \"U_Quantity\"::int, ',' ORDER BY \"U_Date\") FROM \"@DORBEFEN_MFC1\" WHERE \"Code\" = '" + code + "'", db))
