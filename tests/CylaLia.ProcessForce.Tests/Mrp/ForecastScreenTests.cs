@@ -44,6 +44,7 @@ namespace CylaLia.ProcessForce.Tests.Mrp
             // the client keeps the database it signed on to first (another test's when one ran
             // before): the forecast's tables and record go there
             var company = (SAPbobsCOM.Company)application.Company.GetDICompany();
+            Environment.SetEnvironmentVariable("SBO_DI_CONNECTION", Server + ";Database=" + application.Company.DatabaseName);
             ConnectionHolder.Initialize(null, company);
             ConnectionHolder.Application = application;
             GC.KeepAlive(typeof(CylaLia.ProcessForce.Database.Tables.Shifts.ShiftTable));
