@@ -389,3 +389,5 @@ INSERT INTO "NNM1" ("Series", "SeriesName", "ObjectCode")
   WHERE NOT EXISTS (SELECT 1 FROM "NNM1" WHERE "ObjectCode" = v.code);
 INSERT INTO "ONNM" ("ObjectCode", "DfltSeries") SELECT "ObjectCode", MIN("Series") FROM "NNM1" WHERE "SeriesName" = 'Primary' GROUP BY "ObjectCode"
   ON CONFLICT DO NOTHING;
+-- The sales unit of measure of an item (the forecast screen shows it on its lines).
+ALTER TABLE "OITM" ADD COLUMN IF NOT EXISTS "SalesUnit" varchar(100);

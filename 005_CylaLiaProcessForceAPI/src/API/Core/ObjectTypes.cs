@@ -940,5 +940,6 @@ namespace CylaLia.ProcessForce.API.Core
         CheckTemplates,
         Type_InventoryRegister_CODE,
         ftQCBatchNumberMD,
+        otForecast,
     }
 }
