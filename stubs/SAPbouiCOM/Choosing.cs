@@ -22,7 +22,7 @@ namespace SAPbouiCOM
                 Client.Error("no choose-from-list " + cflUid + " on form " + form.UniqueID);
                 return;
             }
-            var before = (ChooseFromListEvent)ItemEvent.For(form, BoEventTypes.et_CHOOSE_FROM_LIST, true, item.UniqueID, col, row);
+            var before = (ChooseFromListEventClass)ItemEvent.For(form, BoEventTypes.et_CHOOSE_FROM_LIST, true, item.UniqueID, col, row);
             before.ChooseFromListUID = cflUid;
             if (!form.App.RaiseItemEvent(form.UniqueID, before))
             {
@@ -35,7 +35,7 @@ namespace SAPbouiCOM
                 Client.Error("no record " + value + " in list " + cflUid + " (object " + cfl.ObjectType + ")");
                 return;
             }
-            var after = (ChooseFromListEvent)ItemEvent.For(form, BoEventTypes.et_CHOOSE_FROM_LIST, false, item.UniqueID, col, row);
+            var after = (ChooseFromListEventClass)ItemEvent.For(form, BoEventTypes.et_CHOOSE_FROM_LIST, false, item.UniqueID, col, row);
             after.ChooseFromListUID = cflUid;
             after.SelectedObjects = chosen;
             after.ItemChanged = true;
@@ -50,7 +50,7 @@ namespace SAPbouiCOM
             UserActions.Raise(form, BoEventTypes.et_PICKER_CLICKED, false, item.UniqueID);
             string cflUid = ListOf(item, string.Empty);
             if (string.IsNullOrEmpty(cflUid)) return;
-            var before = (ChooseFromListEvent)ItemEvent.For(form, BoEventTypes.et_CHOOSE_FROM_LIST, true, item.UniqueID);
+            var before = (ChooseFromListEventClass)ItemEvent.For(form, BoEventTypes.et_CHOOSE_FROM_LIST, true, item.UniqueID);
             before.ChooseFromListUID = cflUid;
             if (form.App.RaiseItemEvent(form.UniqueID, before))
                 Client.Print("LIST " + cflUid + " open: choose " + form.UniqueID + " " + item.UniqueID + " <value>");

@@ -23,7 +23,7 @@ namespace SAPbouiCOM
 
         internal static ItemEvent For(Form form, BoEventTypes type, bool before, string itemUid = "", string colUid = "", int row = -1)
         {
-            var e = type == BoEventTypes.et_CHOOSE_FROM_LIST ? new ChooseFromListEvent() : new ItemEvent();
+            var e = type == BoEventTypes.et_CHOOSE_FROM_LIST ? new ChooseFromListEventClass() : new ItemEvent();
             e.Fill(form, type, before, itemUid, colUid, row);
             return e;
         }
@@ -44,8 +44,14 @@ namespace SAPbouiCOM
         }
     }
 
-    /// <summary>A choose-from-list event: the item event of the list, with the rows the user chose.</summary>
-    public partial class ChooseFromListEvent : ItemEvent, IChooseFromListEvent
+    /// <summary>A choose-from-list event: the item event of the list, with the rows the user chose
+    /// (an interface, as in the client's API, so that other item events can be cast to it).</summary>
+    public partial interface ChooseFromListEvent : IChooseFromListEvent
+    {
+    }
+
+    /// <summary>The client's choose-from-list event.</summary>
+    public partial class ChooseFromListEventClass : ItemEvent, ChooseFromListEvent
     {
         public string ChooseFromListUID { get; internal set; }
         public DataTable SelectedObjects { get; internal set; }
