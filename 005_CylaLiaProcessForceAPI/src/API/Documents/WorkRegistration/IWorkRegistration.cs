@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.API.Documents.WorkRegistration
     }
 
     /// <summary>The manufacturing order operations worked on (table DORBEFEN_WRG1); as a collection, the current line.</summary>
-    public interface IWorkRegistrationManufacturingOrders : IUDOChildBean, IEnumerable<IWorkRegistrationManufacturingOrders>
+    public partial interface IWorkRegistrationManufacturingOrders : IUDOChildBean, IEnumerable<IWorkRegistrationManufacturingOrders>
     {
         int U_DocEntry { get; set; }
         string U_RtgCode { get; set; }
@@ -26,7 +26,7 @@ namespace CylaLia.ProcessForce.API.Documents.WorkRegistration
     }
 
     /// <summary>The employees' working times (table DORBEFEN_WRG2); as a collection, the current line.</summary>
-    public interface IWorkRegistrationEmployees : IUDOChildBean, IEnumerable<IWorkRegistrationEmployees>
+    public partial interface IWorkRegistrationEmployees : IUDOChildBean, IEnumerable<IWorkRegistrationEmployees>
     {
         int U_EmpId { get; set; }
         DateTime U_StartDate { get; set; }

@@ -34,7 +34,7 @@ namespace CylaLia.ProcessForce.API.Documents.WorkRegistration
         public IWorkRegistrationEmployees Employees { get { return employees; } }
     }
 
-    public class WorkRegistrationManufacturingOrders : ChildBeans<IWorkRegistrationManufacturingOrders>, IWorkRegistrationManufacturingOrders
+    public partial class WorkRegistrationManufacturingOrders : ChildBeans<IWorkRegistrationManufacturingOrders>, IWorkRegistrationManufacturingOrders
     {
         public WorkRegistrationManufacturingOrders(UDOBean masterBean) : base(masterBean)
         {
@@ -51,7 +51,7 @@ namespace CylaLia.ProcessForce.API.Documents.WorkRegistration
         public string U_WorkRegCode { get { return Get<string>(); } set { Set(value); } }
     }
 
-    public class WorkRegistrationEmployees : ChildBeans<IWorkRegistrationEmployees>, IWorkRegistrationEmployees
+    public partial class WorkRegistrationEmployees : ChildBeans<IWorkRegistrationEmployees>, IWorkRegistrationEmployees
     {
         public WorkRegistrationEmployees(UDOBean masterBean) : base(masterBean)
         {
