@@ -41,8 +41,7 @@ namespace CylaLia.ProcessForce.Tests.Mrp
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();
-            // the client keeps the database it signed on to first (another test's when one ran
-            // before): the forecast's tables and record go there
+            // the forecast's tables and record go to the client's company database
             var company = (SAPbobsCOM.Company)application.Company.GetDICompany();
             Environment.SetEnvironmentVariable("SBO_DI_CONNECTION", Server + ";Database=" + application.Company.DatabaseName);
             ConnectionHolder.Initialize(null, company);
