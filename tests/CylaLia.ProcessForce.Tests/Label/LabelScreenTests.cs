@@ -29,8 +29,7 @@ namespace CylaLia.ProcessForce.Tests.Label
             api.Connect("0");
             SAPbouiCOM.Application application = api.GetApplication();
             ConnectionHolder.Application = application;
-            // the client stores forms' objects in the database it signed on to first (another test's
-            // when one ran before): the labels' object stands there too
+            // the client stores forms' objects through its own company: the labels' object stands there too
             Install((SAPbobsCOM.Company)application.Company.GetDICompany());
             Assembly.Load("CylaLia.ProcessForce.UI");
             EventRegisterHelper.Register();
