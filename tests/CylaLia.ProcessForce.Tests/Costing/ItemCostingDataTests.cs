@@ -67,7 +67,7 @@ namespace CylaLia.ProcessForce.Tests.Costing
             Assert.True(company.Connect() == 0, company.GetLastErrorDescription());
             ConnectionHolder.Initialize(null, company);
             GC.KeepAlive(typeof(CylaLia.ProcessForce.Database.Tables.Shifts.ShiftTable));
-            new Setup(string.Empty, new List<ICustomField>(), true, "CylaLia.ProcessForce.Database.dll",
+            new Setup(string.Empty, CylaLia.ProcessForce.Database.Tools.UDFInitializer.GetUDFs(), true, "CylaLia.ProcessForce.Database.dll",
                 "CylaLia.ProcessForce.Database.Tables", "CylaLia.ProcessForce.Database.Reports", "CylaLia.ProcessForce.Database.Authorizations",
                 "CylaLia.ProcessForce.Database.Actions", "CylaLia.ProcessForce.Database.Alerts")
             {
