@@ -11,11 +11,11 @@ using PostSharp.Patterns.Diagnostics;
 using System;
 using PostSharp.Patterns.Diagnostics.Backends.Universal;
 using ApplicationException = System.ApplicationException;
-using Translations = CylaLia.Core.Translations;
 
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest
 {
+    using Translations = CylaLia.Core.Translations;
     [Log(AttributePriority = 2)]
 
     internal partial class QualityControlTestTools
