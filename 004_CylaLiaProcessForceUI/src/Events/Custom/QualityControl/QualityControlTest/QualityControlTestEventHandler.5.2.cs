@@ -66,7 +66,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     // form.
                     if (evargs.Type == "DORBEFEN_OpenComplaint")
                     {
-                        FormOpener.OpenDocumentForm("DORBEFEN_CPL", values.First().Value["DocEntry"].ToString(), ObjectTypes.TemplateSet);
+                        FormOpener.OpenDocumentForm("DORBEFEN_CPL", values.First().Value["DocEntry"].ToString(), ObjectTypes.Complaint);
                     }
                 }
 
@@ -95,7 +95,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 // The form is round-tripped through a bean so the field change
                                 // goes through the document object rather than being typed into
                                 // the item directly.
-                                IQualityControlTest2 qualityControlTest = (IQualityControlTest2)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest2);
+                                IQualityControlTest2 qualityControlTest = (IQualityControlTest2)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
                                 ((UIUDOBean)qualityControlTest).LoadFromForm(parentForm);
 
                                 qualityControlTest.U_RevCode = (string)data[data.Keys[0]]["U_Code"];
@@ -112,7 +112,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                             case "CFL_SerialSS":
                             case "CFL_SerialIS":
                             case "CFL_SerialBI":
-                                IQualityControlTest2 qualityControlTestUDOBean = (IQualityControlTest2)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest2);
+                                IQualityControlTest2 qualityControlTestUDOBean = (IQualityControlTest2)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
                                 ((UIUDOBean)qualityControlTestUDOBean).LoadFromForm(parentForm);
                                 // New serial rows start at the line the selector was opened from.
                                 qualityControlTestUDOBean.SerialNumbers.SetCurrentLine(DataSelectorRowNo);
