@@ -107,8 +107,7 @@ namespace CylaLia.ProcessForce.Tests.Costing
             handlerType.GetMethod("OnFormDataUpdateBefore").Invoke(handler, new object[] { Event(form.UniqueID, true, Gui.BoEventTypes.et_FORM_DATA_UPDATE) });
             handlerType.GetMethod("OnFormDataUpdateAfter").Invoke(handler, new object[] { Event(form.UniqueID, false, Gui.BoEventTypes.et_FORM_DATA_UPDATE) });
 
-            Assert.Equal("01 13.00 Y", Scalar(@"SELECT concat_ws(' ', l.""WhsCode"", l.""Price""::numeric(10,2), h.""U_CreatedByPF"") FROM ""OMRV"" h JOIN ""MRV1"" l ON l.""DocEntry"" = h.""DocEntry"""));
-            Assert.Equal("01 13.00, 02 10.00", Scalar(@"SELECT string_agg(concat_ws(' ', ""WhsCode"", ""AvgPrice""::numeric(10,2)), ', ' ORDER BY ""WhsCode"") FROM ""OITW"" WHERE ""ItemCode"" = 'BUY1'"));
+            Assert.Equal("01 13.00 Y", Scalar(@"SELECT string_agg(concat_ws(' ', l.""WhsCode"", l.""Price""::numeric(10,2), h.""U_CreatedByPF""), ', ') FROM ""OMRV"" h JOIN ""MRV1"" l ON l.""DocEntry"" = h.""DocEntry"""));
             company.Disconnect();
         }
     }

@@ -41,10 +41,7 @@ namespace CylaLia.ProcessForce.Tests.Mrp
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();
-            // the client keeps the database it signed on to first (another test's when one ran
-            // before): the forecast's tables and record go there
             var company = (SAPbobsCOM.Company)application.Company.GetDICompany();
-            Environment.SetEnvironmentVariable("SBO_DI_CONNECTION", Server + ";Database=" + application.Company.DatabaseName);
             ConnectionHolder.Initialize(null, company);
             ConnectionHolder.Application = application;
             GC.KeepAlive(typeof(CylaLia.ProcessForce.Database.Tables.Shifts.ShiftTable));
@@ -52,7 +49,7 @@ namespace CylaLia.ProcessForce.Tests.Mrp
                 "CylaLia.ProcessForce.Database.Tables.MRP.Forecast", "CylaLia.ProcessForce.Database.Tables.ItemDetails",
                 "CylaLia.ProcessForce.Database.Tables.Configuration")
             {
-                // tables only: no upgrade actions, no version written into a database another test may use
+                // tables only: no upgrade actions, no version written
                 GetCurrentDbNumber = () => 0.0,
                 GetRequiredDbNumber = () => 0.0,
                 CreateProgressBar = false,
