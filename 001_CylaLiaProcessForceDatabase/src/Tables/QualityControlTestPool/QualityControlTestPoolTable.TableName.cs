@@ -5,5 +5,8 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControlTestPool
     partial class QualityControlTestPoolTable
     {
         protected override string TableName => "DORBEFEN_OQCP";
+        // The object's code: the pool screen's type, under which its initializer and context menu
+        // handler load and pick its numbering series and the batch details screen opens a pool.
+        protected override string ObjectCode => "DORBEFEN_QCPool";
     }
 }

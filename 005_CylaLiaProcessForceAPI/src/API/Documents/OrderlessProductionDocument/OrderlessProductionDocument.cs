@@ -36,7 +36,7 @@ namespace CylaLia.ProcessForce.API.Documents.OrderlessProductionDocument
         bool IsRowFilled();
     }
 
-    [UDOObject(ObjectTypes.OrderlessProductionDocument, ObjectTypes.DORBEFEN_OPRD_UDO, ObjectTypes.OrderlessProduction)]
+    [UDOObject(ObjectTypes.OrderlessProductionDocument, ObjectTypes.DORBEFEN_OPRD_UDO, ObjectTypes.OrderlessProduction, ObjectTypes.otOrderlessProdcutionDocument)]
     public class OrderlessProductionDocument : UDOBean, IOrderlessProductionDocument
     {
         private readonly OrderlessProductionDocumentLines lines;

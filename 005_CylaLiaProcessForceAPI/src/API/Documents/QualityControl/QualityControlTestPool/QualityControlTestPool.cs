@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTestPool
 {
     /// <summary>
-    /// Quality control test pool (UDO DORBEFEN_OQCP, document table DORBEFEN_OQCP): the header of
+    /// Quality control test pool (UDO DORBEFEN_QCPool, document table DORBEFEN_OQCP): the header of
     /// a pool of samples tested together under one test protocol.
     /// </summary>
     public interface IQualityControlTestPool : IUDOBean, UIUDOBean
@@ -60,7 +60,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTestPo
 
         public override string UDOCode
         {
-            get { return "DORBEFEN_OQCP"; }
+            get { return "DORBEFEN_QCPool"; }
         }
 
         public override string TableName
