@@ -30,13 +30,11 @@ namespace CylaLia.ProcessForce.API.Queries.QualityControl
 
         /// <summary>
         /// The quality control tests (DocEntry) of the item made for the goods receipt (its DocEntry
-        /// in U_MnfOrder); no row when there is none.
+        /// in U_MnfOrder, transaction type GR); no row when there is none.
         /// </summary>
         public CTRecordset QCTExistsGoodReceipt(string token, string itemCode, int docEntry)
         {
-            var rs = new CTRecordset(token);
-            rs.DoQuery("SELECT \"DocEntry\" FROM \"@DORBEFEN_OQCT\" WHERE \"U_ItemCode\" = @p0 AND \"U_MnfOrder\" = @p1", itemCode, docEntry);
-            return rs;
+            return QCTestExistsForTransactionType(token, itemCode, docEntry, "GR", 0);
         }
 
         /// <summary>
@@ -53,11 +51,11 @@ namespace CylaLia.ProcessForce.API.Queries.QualityControl
 
         /// <summary>
         /// The quality control tests (DocEntry) of the item made for the goods receipt PO (its DocEntry
-        /// in U_MnfOrder); no row when there is none.
+        /// in U_MnfOrder, transaction type PG); no row when there is none.
         /// </summary>
         public CTRecordset QCTExistsGoodReceiptPO(string token, string itemCode, int docEntry)
         {
-            return QCTExistsGoodReceipt(token, itemCode, docEntry);
+            return QCTestExistsForTransactionType(token, itemCode, docEntry, "PG", 0);
         }
     }
 }

@@ -42,7 +42,7 @@ namespace CylaLia.ProcessForce.API.Tools
         public static int GetMorBranchCode(string token, int docEntry)
         {
             string warehouse = QueryManager.ExecuteSimpleQuery<string>(token, "@DORBEFEN_OMOR", "U_Warehouse", "DocEntry", docEntry);
-            return QueryManager.ExecuteSimpleQuery<int>(token, "OWHS", "BPLid", "WhsCode", warehouse);
+            return CylaLia.Core.DI.Tools.ItemUtils.GetBranchCode(token, warehouse);
         }
 
         /// <summary>Whether the item's revision is made from a bill of materials of its own.</summary>
