@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
+using CylaLia.Core.DI.Setup.UDO;
+using CylaLia.Core.DI.Setup.UDO.Model;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Forms;
 using static CylaLia.Core.UI.UIInitializator;
@@ -15,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
     /// The inspection results screen (menu DORBEFEN_InspectionResults, form DORBEFEN_InspResults) on a
     /// database of its own holding a maintenance order's checklist lines (@DORBEFEN_OMTR, @DORBEFEN_MTR2),
     /// the inspection readings made for them (@DORBEFEN_OIRD) and the item's aspect points
-    /// (@DORBEFEN_MIT6), with the columns 001 gives them. The screen is opened behind the licence check,
+    /// (@DORBEFEN_MIT6), installed by 001. The screen is opened behind the licence check,
     /// as its menu entry would open it once the licence is granted, and the results of an item are
     /// loaded as its Select button loads them.
     /// </summary>
@@ -30,39 +33,39 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
             using (var admin = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=postgres"))
             {
                 admin.Open();
-                using (var exists = new NpgsqlCommand("SELECT 1 FROM pg_database WHERE datname = 'sbo_test_pm_insres'", admin))
-                    if (exists.ExecuteScalar() == null)
-                        using (var create = new NpgsqlCommand("CREATE DATABASE sbo_test_pm_insres", admin))
-                            create.ExecuteNonQuery();
+                foreach (string sql in new[] { "DROP DATABASE IF EXISTS sbo_test_pm_insres WITH (FORCE)", "CREATE DATABASE sbo_test_pm_insres" })
+                    using (var command = new NpgsqlCommand(sql, admin))
+                        command.ExecuteNonQuery();
             }
             company = new Company();
             Assert.Equal(0, company.Connect());
             ConnectionHolder.Initialize(null, company);
+            GC.KeepAlive(typeof(CylaLia.ProcessForce.Database.Tables.Shifts.ShiftTable));
+            new Setup(string.Empty, new List<ICustomField>(), true, "CylaLia.ProcessForce.Database.dll",
+                "CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrder", "CylaLia.ProcessForce.Database.Tables.PlantMaintenance.InspectionReading",
+                "CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintainableItem")
+            {
+                GetCurrentDbNumber = () => 0.0,
+                GetRequiredDbNumber = () => 1.0,
+                CreateProgressBar = false,
+                OmmitActions = true,
+            }.Update();
             using (var db = new NpgsqlConnection(Connection))
             {
                 db.Open();
                 using (var fill = new NpgsqlCommand(@"
-DROP TABLE IF EXISTS ""@DORBEFEN_OMTR"", ""@DORBEFEN_MTR2"", ""@DORBEFEN_OIRD"", ""@DORBEFEN_MIT6"";
-CREATE TABLE ""@DORBEFEN_OMTR"" (""DocEntry"" integer PRIMARY KEY, ""DocNum"" integer);
-CREATE TABLE ""@DORBEFEN_MTR2"" (""DocEntry"" integer, ""LineId"" integer, ""U_LineNum"" integer, ""U_MICode"" varchar(50),
-  ""U_CheckCode"" varchar(50), ""U_Type"" varchar(2), ""U_CheckScope"" varchar(100), ""U_AspectPointId"" varchar(50),
-  ""U_AspectPointDescription"" varchar(100), ""U_ConfidenceRating"" varchar(1), ""U_InspectionValue"" numeric(19,6),
-  ""U_Findings"" varchar(50), ""U_InspStatus"" varchar(10), ""U_Completed"" varchar(1));
-CREATE TABLE ""@DORBEFEN_OIRD"" (""DocEntry"" integer PRIMARY KEY, ""DocNum"" integer, ""CreateDate"" timestamp, ""UpdateDate"" timestamp,
-  ""U_MaintenanceOrder"" varchar(50), ""U_MaintenanceOrderCheckpointLineNum"" bigint, ""U_Date"" timestamp, ""U_Time"" integer,
-  ""U_UoM"" varchar(50), ""U_MESIPCode"" varchar(50));
-CREATE TABLE ""@DORBEFEN_MIT6"" (""Code"" varchar(50), ""LineId"" integer, ""U_AspectPointId"" varchar(50), ""U_Aspect"" varchar(50),
-  ""U_AspectDescription"" varchar(100), ""U_PointId"" varchar(50), ""U_PointDescription"" varchar(100), ""U_PointType"" varchar(50),
-  ""U_PointTypeDescription"" varchar(100), ""U_NominalValue"" numeric(19,6));
-INSERT INTO ""@DORBEFEN_OMTR"" VALUES (7, 107);
-INSERT INTO ""@DORBEFEN_MTR2"" VALUES
+INSERT INTO ""@DORBEFEN_OMTR"" (""DocEntry"", ""DocNum"") VALUES (7, 107);
+INSERT INTO ""@DORBEFEN_MTR2"" (""DocEntry"", ""LineId"", ""U_LineNum"", ""U_MICode"", ""U_CheckCode"", ""U_Type"", ""U_CheckScope"", ""U_AspectPointId"",
+  ""U_AspectPointDescription"", ""U_ConfidenceRating"", ""U_InspectionValue"", ""U_Findings"", ""U_InspStatus"", ""U_Completed"") VALUES
   (7, 1, 1, 'PUMP', 'CHK-T', 'IN', 'Bearing', 'AP1', 'Bearing temperature', 'V', 71.5, 'F1', 'O', 'N'),
   (7, 2, 2, 'PUMP', 'CHK-V', 'IN', 'Housing', 'AP2', 'Vibration', 'V', 0, '', 'O', 'N'),
   (7, 3, 3, 'FAN', 'CHK-T', 'IN', 'Bearing', 'AP1', 'Bearing temperature', 'V', 40, '', 'O', 'N');
-INSERT INTO ""@DORBEFEN_OIRD"" VALUES
+INSERT INTO ""@DORBEFEN_OIRD"" (""DocEntry"", ""DocNum"", ""CreateDate"", ""UpdateDate"", ""U_MaintenanceOrder"", ""U_MaintenanceOrderCheckpointLineNum"",
+  ""U_Date"", ""U_Time"", ""U_UoM"", ""U_MESIPCode"") VALUES
   (3, 33, CURRENT_DATE, NULL, '7', 1, CURRENT_DATE, 930, 'C', 'MES1'),
   (4, 34, CURRENT_DATE, NULL, '7', 3, CURRENT_DATE, 1000, 'C', 'MES1');
-INSERT INTO ""@DORBEFEN_MIT6"" VALUES
+INSERT INTO ""@DORBEFEN_MIT6"" (""Code"", ""LineId"", ""U_AspectPointId"", ""U_Aspect"", ""U_AspectDescription"", ""U_PointId"", ""U_PointDescription"",
+  ""U_PointType"", ""U_PointTypeDescription"", ""U_NominalValue"") VALUES
   ('PUMP', 1, 'AP1', 'TEMP', 'Temperature', 'P1', 'Drive end bearing', 'PT', 'Bearing point', 70);", db))
                     fill.ExecuteNonQuery();
             }
