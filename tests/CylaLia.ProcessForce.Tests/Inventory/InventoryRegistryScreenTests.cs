@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
+using CylaLia.Core.DI.Setup.UDO;
+using CylaLia.Core.DI.Setup.UDO.Model;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Forms;
 using static CylaLia.Core.UI.UIInitializator;
@@ -16,7 +19,7 @@ namespace CylaLia.ProcessForce.Tests.Inventory
 {
     /// <summary>
     /// The inventory registry screen (menu DORBEFEN_OIRG, form DORBEFEN_InvReg) on a database of its own
-    /// that holds the register object (DORBEFEN_OIRG over @DORBEFEN_OIRG and its lines @DORBEFEN_IRG1),
+    /// with 001's register object (DORBEFEN_OIRG over @DORBEFEN_OIRG and its lines @DORBEFEN_IRG1),
     /// opened behind the licence check as its menu entry would open it once the licence is granted.
     /// </summary>
     public class InventoryRegistryScreenTests : IDisposable
@@ -30,56 +33,21 @@ namespace CylaLia.ProcessForce.Tests.Inventory
             using (var admin = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=postgres"))
             {
                 admin.Open();
-                using (var exists = new NpgsqlCommand("SELECT 1 FROM pg_database WHERE datname = 'sbo_test_invregistry'", admin))
-                    if (exists.ExecuteScalar() == null)
-                        using (var create = new NpgsqlCommand("CREATE DATABASE sbo_test_invregistry", admin))
-                            create.ExecuteNonQuery();
+                foreach (string sql in new[] { "DROP DATABASE IF EXISTS sbo_test_invregistry WITH (FORCE)", "CREATE DATABASE sbo_test_invregistry" })
+                    using (var command = new NpgsqlCommand(sql, admin))
+                        command.ExecuteNonQuery();
             }
             company = new Company();
             Assert.Equal(0, company.Connect());
             ConnectionHolder.Initialize(null, company);
-
-            var udo = (UserObjectsMD)company.GetBusinessObject(BoObjectTypes.oUserObjectsMD);
-            if (udo.GetByKey("DORBEFEN_OIRG")) return;
-            AddTable("DORBEFEN_OIRG", BoUTBTableType.bott_Document);
-            AddField("@DORBEFEN_OIRG", "Status", BoFieldTypes.db_Alpha);
-            AddField("@DORBEFEN_OIRG", "DocDate", BoFieldTypes.db_Date);
-            AddField("@DORBEFEN_OIRG", "TrgDocEnt", BoFieldTypes.db_Numeric);
-            AddField("@DORBEFEN_OIRG", "TrgDocTpe", BoFieldTypes.db_Numeric);
-            AddTable("DORBEFEN_IRG1", BoUTBTableType.bott_DocumentLines);
-            foreach (string name in new[] { "ItemCode", "Batch", "LplCode", "WhsCode" })
-                AddField("@DORBEFEN_IRG1", name, BoFieldTypes.db_Alpha);
-            AddField("@DORBEFEN_IRG1", "Quantity", BoFieldTypes.db_Float);
-
-            udo = (UserObjectsMD)company.GetBusinessObject(BoObjectTypes.oUserObjectsMD);
-            udo.Code = "DORBEFEN_OIRG";
-            udo.Name = "DORBEFEN_OIRG";
-            udo.TableName = "DORBEFEN_OIRG";
-            udo.ObjectType = BoUDOObjType.boud_Document;
-            udo.ChildTables.TableName = "DORBEFEN_IRG1";
-            Assert.Equal(0, udo.Add());
-        }
-
-        void AddTable(string name, BoUTBTableType type)
-        {
-            var table = (UserTablesMD)company.GetBusinessObject(BoObjectTypes.oUserTables);
-            if (table.GetByKey(name)) return;
-            table.TableName = name;
-            table.TableDescription = name;
-            table.TableType = type;
-            Assert.Equal(0, table.Add());
-        }
-
-        void AddField(string table, string name, BoFieldTypes type)
-        {
-            var field = (UserFieldsMD)company.GetBusinessObject(BoObjectTypes.oUserFields);
-            field.TableName = table;
-            field.Name = name;
-            field.Description = name;
-            field.Type = type;
-            if (type == BoFieldTypes.db_Alpha) field.EditSize = 20;
-            if (type == BoFieldTypes.db_Float) field.SubType = BoFldSubTypes.st_Quantity;
-            Assert.Equal(0, field.Add());
+            GC.KeepAlive(typeof(CylaLia.ProcessForce.Database.Tables.Shifts.ShiftTable));
+            new Setup(string.Empty, new List<ICustomField>(), true, "CylaLia.ProcessForce.Database.dll", "CylaLia.ProcessForce.Database.Tables.InventoryRegister")
+            {
+                GetCurrentDbNumber = () => 0.0,
+                GetRequiredDbNumber = () => 1.0,
+                CreateProgressBar = false,
+                OmmitActions = true,
+            }.Update();
         }
 
         public void Dispose()

@@ -3,9 +3,12 @@
 // closes that one. The screen is opened behind the licence check, as its menu entry would open it once
 // the licence is granted.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using CylaLia.Core.Connection;
+using CylaLia.Core.DI.Setup.UDO;
+using CylaLia.Core.DI.Setup.UDO.Model;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Forms;
 using static CylaLia.Core.UI.UIInitializator;
@@ -27,15 +30,21 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
             using (var admin = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=postgres"))
             {
                 admin.Open();
-                using (var exists = new NpgsqlCommand("SELECT 1 FROM pg_database WHERE datname = 'sbo_test_pm_tch'", admin))
-                    if (exists.ExecuteScalar() == null)
-                        using (var create = new NpgsqlCommand("CREATE DATABASE sbo_test_pm_tch", admin))
-                            create.ExecuteNonQuery();
+                foreach (string sql in new[] { "DROP DATABASE IF EXISTS sbo_test_pm_tch WITH (FORCE)", "CREATE DATABASE sbo_test_pm_tch" })
+                    using (var command = new NpgsqlCommand(sql, admin))
+                        command.ExecuteNonQuery();
             }
             company = new Company();
             Assert.Equal(0, company.Connect());
             ConnectionHolder.Initialize(null, company);
-            Install();
+            GC.KeepAlive(typeof(CylaLia.ProcessForce.Database.Tables.Shifts.ShiftTable));
+            new Setup(string.Empty, new List<ICustomField>(), true, "CylaLia.ProcessForce.Database.dll", "CylaLia.ProcessForce.Database.Tables.PlantMaintenance.TemplateCheckpoint")
+            {
+                GetCurrentDbNumber = () => 0.0,
+                GetRequiredDbNumber = () => 1.0,
+                CreateProgressBar = false,
+                OmmitActions = true,
+            }.Update();
         }
 
         public void Dispose()
@@ -90,48 +99,6 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
                 .Select(i => copyFindings.GetValue("U_FindCode", i).Trim() + "/" + copyFindings.GetValue("U_Description", i).Trim() + "/" + copyFindings.GetValue("U_Select", i).Trim())
                 .ToList();
             Assert.Equal(new[] { "LEAK/Oil leak/Y", "LOW/Level low/N" }, lines.Where(l => !l.StartsWith("/")));
-        }
-
-        /// <summary>The template checkpoint object (header DORBEFEN_OTCH, findings lines DORBEFEN_TCH1) with the fields its screen binds.</summary>
-        void Install()
-        {
-            var udo = company.GetBusinessObject(BoObjectTypes.oUserObjectsMD) as UserObjectsMD;
-            if (udo.GetByKey("DORBEFEN_TempCheck"))
-            {
-                return;
-            }
-            foreach (var table in new[]
-            {
-                new[] { "DORBEFEN_OTCH", "M", "CheckScope", "Type", "MIClass", "MICategory", "MICode", "MIName", "MeterType", "Aspect", "AspectDescription",
-                    "PointType", "PointTypeDescription", "UoM", "RequiredEntry", "Done", "FollowUp", "SourceFollowUp", "TemplateMainOrder", "MainOrderStatus",
-                    "MainOrderPriority", "Memo", "Remarks" },
-                new[] { "DORBEFEN_TCH1", "L", "FindCode", "Description", "MIClass", "MICategory", "General", "TemplateMO", "MOStatus", "MOPriority", "Memo", "Select" },
-            })
-            {
-                var md = company.GetBusinessObject(BoObjectTypes.oUserTables) as UserTablesMD;
-                md.TableName = table[0];
-                md.TableDescription = table[0];
-                md.TableType = table[1] == "M" ? BoUTBTableType.bott_MasterData : BoUTBTableType.bott_MasterDataLines;
-                Assert.Equal(0, md.Add());
-                foreach (string name in table.Skip(2))
-                {
-                    var field = company.GetBusinessObject(BoObjectTypes.oUserFields) as UserFieldsMD;
-                    field.TableName = "@" + table[0];
-                    field.Name = name;
-                    field.Description = name;
-                    field.Type = BoFieldTypes.db_Alpha;
-                    field.EditSize = 100;
-                    Assert.Equal(0, field.Add());
-                }
-            }
-            udo = company.GetBusinessObject(BoObjectTypes.oUserObjectsMD) as UserObjectsMD;
-            udo.Code = "DORBEFEN_TempCheck";
-            udo.Name = "DORBEFEN_OTCH";
-            udo.TableName = "DORBEFEN_OTCH";
-            udo.ObjectType = BoUDOObjType.boud_MasterData;
-            udo.CanDelete = BoYesNoEnum.tYES;
-            udo.ChildTables.TableName = "DORBEFEN_TCH1";
-            Assert.Equal(0, udo.Add());
         }
     }
 }

@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
+using CylaLia.Core.DI.Setup.UDO;
+using CylaLia.Core.DI.Setup.UDO.Model;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Forms;
 using static CylaLia.Core.UI.UIInitializator;
@@ -12,8 +15,8 @@ using Gui = SAPbouiCOM;
 namespace CylaLia.ProcessForce.Tests.QualityControl
 {
     /// <summary>
-    /// The defects screen (menu DORBEFEN_42, form DORBEFEN_Defect) on a database of its own that holds
-    /// the defect object (DORBEFEN_Defect over @DORBEFEN_ODEF) and its group table. The screen is
+    /// The defects screen (menu DORBEFEN_42, form DORBEFEN_Defect) on a database of its own with 001's
+    /// defect object (DORBEFEN_Defect over @DORBEFEN_ODEF) and its group table. The screen is
     /// opened behind the licence check; the client's Find menu entry switches it to find mode, where
     /// a defect is found by the code typed into its code field.
     /// </summary>
@@ -28,56 +31,28 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
             using (var admin = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=postgres"))
             {
                 admin.Open();
-                using (var exists = new NpgsqlCommand("SELECT 1 FROM pg_database WHERE datname = 'sbo_test_qc_defect'", admin))
-                    if (exists.ExecuteScalar() == null)
-                        using (var create = new NpgsqlCommand("CREATE DATABASE sbo_test_qc_defect", admin))
-                            create.ExecuteNonQuery();
+                foreach (string sql in new[] { "DROP DATABASE IF EXISTS sbo_test_qc_defect WITH (FORCE)", "CREATE DATABASE sbo_test_qc_defect" })
+                    using (var command = new NpgsqlCommand(sql, admin))
+                        command.ExecuteNonQuery();
             }
             company = new Company();
             Assert.Equal(0, company.Connect());
             ConnectionHolder.Initialize(null, company);
-            AddTable("DORBEFEN_ODEG", "Defect Groups", "DefGrpCode", "DefGrpName", "DefGrpRemarks");
-            AddTable("DORBEFEN_ODEF", "Defects", "DefCode", "DefName", "DefRemarks", "DefGrpCode");
-            var udo = (UserObjectsMD)company.GetBusinessObject(BoObjectTypes.oUserObjectsMD);
-            if (!udo.GetByKey("DORBEFEN_Defect"))
+            GC.KeepAlive(typeof(CylaLia.ProcessForce.Database.Tables.Shifts.ShiftTable));
+            new Setup(string.Empty, new List<ICustomField>(), true, "CylaLia.ProcessForce.Database.dll",
+                "CylaLia.ProcessForce.Database.Tables.QualityControl.Defect", "CylaLia.ProcessForce.Database.Tables.QualityControl.DefectGroup")
             {
-                udo = (UserObjectsMD)company.GetBusinessObject(BoObjectTypes.oUserObjectsMD);
-                udo.Code = "DORBEFEN_Defect";
-                udo.Name = "DORBEFEN_Defect";
-                udo.TableName = "DORBEFEN_ODEF";
-                udo.ObjectType = BoUDOObjType.boud_MasterData;
-                udo.CanFind = BoYesNoEnum.tYES;
-                Assert.Equal(0, udo.Add());
-            }
+                GetCurrentDbNumber = () => 0.0,
+                GetRequiredDbNumber = () => 1.0,
+                CreateProgressBar = false,
+                OmmitActions = true,
+            }.Update();
             using (var db = new NpgsqlConnection(Connection))
             {
                 db.Open();
-                using (var reset = new NpgsqlCommand(@"DELETE FROM ""@DORBEFEN_ODEF""; DELETE FROM ""@DORBEFEN_ODEG"";
-                    INSERT INTO ""@DORBEFEN_ODEG"" (""Code"", ""Name"", ""U_DefGrpCode"", ""U_DefGrpName"") VALUES ('G1', 'G1', 'SURF', 'Surface');
+                using (var reset = new NpgsqlCommand(@"INSERT INTO ""@DORBEFEN_ODEG"" (""Code"", ""Name"", ""U_DefGrpCode"", ""U_DefGrpName"") VALUES ('G1', 'G1', 'SURF', 'Surface');
                     INSERT INTO ""@DORBEFEN_ODEF"" (""Code"", ""Name"", ""U_DefCode"", ""U_DefName"", ""U_DefGrpCode"") VALUES ('1', '1', 'SCR', 'Scratch', 'SURF'), ('2', '2', 'DNT', 'Dent', 'SURF')", db))
                     reset.ExecuteNonQuery();
-            }
-        }
-
-        void AddTable(string name, string description, params string[] fields)
-        {
-            var table = (UserTablesMD)company.GetBusinessObject(BoObjectTypes.oUserTables);
-            if (table.GetByKey(name))
-                return;
-            table = (UserTablesMD)company.GetBusinessObject(BoObjectTypes.oUserTables);
-            table.TableName = name;
-            table.TableDescription = description;
-            table.TableType = BoUTBTableType.bott_MasterData;
-            Assert.Equal(0, table.Add());
-            foreach (string field in fields)
-            {
-                var udf = (UserFieldsMD)company.GetBusinessObject(BoObjectTypes.oUserFields);
-                udf.TableName = "@" + name;
-                udf.Name = field;
-                udf.Description = field;
-                udf.Type = BoFieldTypes.db_Alpha;
-                udf.EditSize = 100;
-                Assert.Equal(0, udf.Add());
             }
         }
 
