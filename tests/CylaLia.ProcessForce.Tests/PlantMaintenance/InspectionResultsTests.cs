@@ -1,12 +1,10 @@
 using System;
-using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
-using CylaLia.Core.DI.Setup.UDO;
-using CylaLia.Core.DI.Setup.UDO.Model;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Forms;
 using static CylaLia.Core.UI.UIInitializator;
+using CylaLia.ProcessForce.Tests.API;
 using Npgsql;
 using SAPbobsCOM;
 using Xunit;
@@ -29,27 +27,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
 
         public InspectionResultsTests()
         {
-            Environment.SetEnvironmentVariable("SBO_DI_CONNECTION", Connection);
-            using (var admin = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=postgres"))
-            {
-                admin.Open();
-                foreach (string sql in new[] { "DROP DATABASE IF EXISTS sbo_test_pm_insres WITH (FORCE)", "CREATE DATABASE sbo_test_pm_insres" })
-                    using (var command = new NpgsqlCommand(sql, admin))
-                        command.ExecuteNonQuery();
-            }
-            company = new Company();
-            Assert.Equal(0, company.Connect());
-            ConnectionHolder.Initialize(null, company);
-            GC.KeepAlive(typeof(CylaLia.ProcessForce.Database.Tables.Shifts.ShiftTable));
-            new Setup(string.Empty, new List<ICustomField>(), true, "CylaLia.ProcessForce.Database.dll",
-                "CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrder", "CylaLia.ProcessForce.Database.Tables.PlantMaintenance.InspectionReading",
-                "CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintainableItem")
-            {
-                GetCurrentDbNumber = () => 0.0,
-                GetRequiredDbNumber = () => 1.0,
-                CreateProgressBar = false,
-                OmmitActions = true,
-            }.Update();
+            company = FreshDatabase.Make("sbo_test_pm_insres", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.InspectionReading", "PlantMaintenance.MaintainableItem");
             using (var db = new NpgsqlConnection(Connection))
             {
                 db.Open();

@@ -19,8 +19,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void ALoadedStartedComplaintHasOnlyItsStartDateEditable()
         {
-            Company company = ApiDatabase.Prepare();
-            Install(company);
+            Company company = FreshDatabase.Make("sbo_test_qc_complaint", "QualityControl.Complaint");
             string id = Guid.NewGuid().ToString("N").Substring(0, 8);
 
             var api = new Gui.SboGuiApi();
@@ -57,45 +56,6 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
             Assert.True(form.Items.Item("QcTestTbx").Enabled);
             Assert.Equal(Gui.BoModeVisualBehavior.mvb_True, form.Items.Item("StrDatTbx").GetAutoManagedAttribute(Gui.BoAutoManagedAttr.ama_Editable, Gui.BoAutoFormMode.afm_Update));
             Assert.Equal(Gui.BoModeVisualBehavior.mvb_False, form.Items.Item("CrdDatTbx").GetAutoManagedAttribute(Gui.BoAutoManagedAttr.ama_Editable, Gui.BoAutoFormMode.afm_Ok));
-        }
-
-        /// <summary>The complaint table (document) with the fields the screen's data handler reads.</summary>
-        static void Install(Company company)
-        {
-            var table = company.GetBusinessObject(BoObjectTypes.oUserTables) as UserTablesMD;
-            if (table.GetByKey("DORBEFEN_OCPL"))
-            {
-                return;
-            }
-            table.TableName = "DORBEFEN_OCPL";
-            table.TableDescription = "Complaints";
-            table.TableType = BoUTBTableType.bott_Document;
-            Assert.Equal(0, table.Add());
-            foreach (string name in new[] { "Status", "QualityTest", "QcTest", "ComplaintType", "BpCode" })
-            {
-                var field = company.GetBusinessObject(BoObjectTypes.oUserFields) as UserFieldsMD;
-                field.TableName = "@DORBEFEN_OCPL";
-                field.Name = name;
-                field.Description = name;
-                field.Type = BoFieldTypes.db_Alpha;
-                field.EditSize = 50;
-                Assert.Equal(0, field.Add());
-            }
-            foreach (string name in new[] { "Created", "Started", "OnHold", "Closed" })
-            {
-                var field = company.GetBusinessObject(BoObjectTypes.oUserFields) as UserFieldsMD;
-                field.TableName = "@DORBEFEN_OCPL";
-                field.Name = name;
-                field.Description = name;
-                field.Type = BoFieldTypes.db_Date;
-                Assert.Equal(0, field.Add());
-            }
-            var contact = company.GetBusinessObject(BoObjectTypes.oUserFields) as UserFieldsMD;
-            contact.TableName = "@DORBEFEN_OCPL";
-            contact.Name = "BpContactCode";
-            contact.Description = "BpContactCode";
-            contact.Type = BoFieldTypes.db_Numeric;
-            Assert.Equal(0, contact.Add());
         }
     }
 }

@@ -1,12 +1,10 @@
 using System;
-using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
-using CylaLia.Core.DI.Setup.UDO;
-using CylaLia.Core.DI.Setup.UDO.Model;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Forms;
 using static CylaLia.Core.UI.UIInitializator;
+using CylaLia.ProcessForce.Tests.API;
 using Npgsql;
 using SAPbobsCOM;
 using Xunit;
@@ -27,26 +25,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
 
         public DefectScreenFindTests()
         {
-            Environment.SetEnvironmentVariable("SBO_DI_CONNECTION", Connection);
-            using (var admin = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=postgres"))
-            {
-                admin.Open();
-                foreach (string sql in new[] { "DROP DATABASE IF EXISTS sbo_test_qc_defect WITH (FORCE)", "CREATE DATABASE sbo_test_qc_defect" })
-                    using (var command = new NpgsqlCommand(sql, admin))
-                        command.ExecuteNonQuery();
-            }
-            company = new Company();
-            Assert.Equal(0, company.Connect());
-            ConnectionHolder.Initialize(null, company);
-            GC.KeepAlive(typeof(CylaLia.ProcessForce.Database.Tables.Shifts.ShiftTable));
-            new Setup(string.Empty, new List<ICustomField>(), true, "CylaLia.ProcessForce.Database.dll",
-                "CylaLia.ProcessForce.Database.Tables.QualityControl.Defect", "CylaLia.ProcessForce.Database.Tables.QualityControl.DefectGroup")
-            {
-                GetCurrentDbNumber = () => 0.0,
-                GetRequiredDbNumber = () => 1.0,
-                CreateProgressBar = false,
-                OmmitActions = true,
-            }.Update();
+            company = FreshDatabase.Make("sbo_test_qc_defect", "QualityControl.Defect", "QualityControl.DefectGroup");
             using (var db = new NpgsqlConnection(Connection))
             {
                 db.Open();

@@ -19,21 +19,12 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
 {
     public class ItemsTestProtocolsScreenTests
     {
-        static readonly string[] Fields =
-        {
-            "ItemCode", "RevCode", "TestPrclCode", "TestPrclName", "FrqInputQuantityFrom", "FrqInputQuantityTo", "FrqQuantity",
-            "FrqNumberOfSamples", "FrqAutoCreate", "FrqRefersTo", "TrsOprCode", "WhsCode", "BinCode", "FrqAcceptanceNumber",
-            "FrqRejectionNumber", "FrqARObligatory", "FrqCreatePool", "TrsPurGdsRcptPo", "TrsPurApInv", "TrsCpl", "TrsMnfPickRcpt",
-            "TrsMnfGdsRcpt", "TrsMnfOrder", "TrsInvBtchReTest", "TrsInvSnReTest", "StockTrans",
-        };
-
         [Fact]
         public void TickingTheComplaintsBoxListsTheItemsProtocolsForComplaints()
         {
-            Company company = ApiDatabase.Prepare();
-            Install(company);
+            Company company = FreshDatabase.Make("sbo_test_qc_itmprtl", "QualityControl.TestProtocol");
             string id = Guid.NewGuid().ToString("N").Substring(0, 8);
-            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_api"))
+            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_qc_itmprtl"))
             {
                 db.Open();
                 foreach (var (code, item, complaints) in new[] { ("A", "I" + id, "Y"), ("B", "I" + id, "N"), ("C", "X" + id, "Y") })
@@ -69,30 +60,6 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
             Assert.Equal(1, listed.Rows.Count);
             Assert.Equal("A" + id, listed.GetValue("U_TestPrclCode", 0));
             Assert.Equal("Protocol A", listed.GetValue("U_TestPrclName", 0));
-        }
-
-        /// <summary>The test protocol table (master data) with the fields the screen's query reads.</summary>
-        static void Install(Company company)
-        {
-            var table = company.GetBusinessObject(BoObjectTypes.oUserTables) as UserTablesMD;
-            if (table.GetByKey("DORBEFEN_OTCL"))
-            {
-                return;
-            }
-            table.TableName = "DORBEFEN_OTCL";
-            table.TableDescription = "Test protocols";
-            table.TableType = BoUTBTableType.bott_MasterData;
-            Assert.Equal(0, table.Add());
-            foreach (string name in Fields)
-            {
-                var field = company.GetBusinessObject(BoObjectTypes.oUserFields) as UserFieldsMD;
-                field.TableName = "@DORBEFEN_OTCL";
-                field.Name = name;
-                field.Description = name;
-                field.Type = BoFieldTypes.db_Alpha;
-                field.EditSize = 50;
-                Assert.Equal(0, field.Add());
-            }
         }
     }
 }

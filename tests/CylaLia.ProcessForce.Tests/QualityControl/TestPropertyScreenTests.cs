@@ -24,8 +24,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void AGroupChosenInItsListIsSetOnThePropertyWithItsNameAndRemarks()
         {
-            Company company = ApiDatabase.Prepare();
-            Install(company);
+            Company company = FreshDatabase.Make("sbo_test_qc_tstprp", "QualityControl.TestProperty", "QualityControl.TestPropertyGroup");
             string id = Guid.NewGuid().ToString("N").Substring(0, 8);
             var group = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.TestPropertyGroup) as ITestPropertyGroup;
             group.Code = "G" + id;
@@ -58,51 +57,6 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
             Assert.Equal("Viscosity", form.DataSources.UserDataSources.Item("TsGrNamDs").ValueEx);
             Assert.Equal("at 20 C", form.DataSources.UserDataSources.Item("TsGrRmkDs").ValueEx);
             Assert.Equal("P" + id, form.DataSources.DBDataSources.Item("@DORBEFEN_OTPR").GetValue("U_TestPrpCode", 0).Trim());
-        }
-
-        /// <summary>The test property group and test property UDOs (the property with its words lines) as far as the screen reads them.</summary>
-        static void Install(Company company)
-        {
-            var udo = company.GetBusinessObject(BoObjectTypes.oUserObjectsMD) as UserObjectsMD;
-            if (udo.GetByKey("DORBEFEN_TestPrp"))
-            {
-                return;
-            }
-            foreach (var table in new[]
-            {
-                new[] { "DORBEFEN_OTPG", "M", "TestPrpGrpCode", "TestPrpGrpName", "TestPrpGrpRemarks" },
-                new[] { "DORBEFEN_OTPR", "M", "TestPrpCode", "TestPrpGrpCode" },
-                new[] { "DORBEFEN_TPR1", "L", "WordCode" },
-            })
-            {
-                var md = company.GetBusinessObject(BoObjectTypes.oUserTables) as UserTablesMD;
-                md.TableName = table[0];
-                md.TableDescription = table[0];
-                md.TableType = table[1] == "M" ? BoUTBTableType.bott_MasterData : BoUTBTableType.bott_MasterDataLines;
-                Assert.Equal(0, md.Add());
-                foreach (string name in table.Skip(2))
-                {
-                    var field = company.GetBusinessObject(BoObjectTypes.oUserFields) as UserFieldsMD;
-                    field.TableName = "@" + table[0];
-                    field.Name = name;
-                    field.Description = name;
-                    field.Type = BoFieldTypes.db_Alpha;
-                    field.EditSize = 100;
-                    Assert.Equal(0, field.Add());
-                }
-            }
-            foreach (var (code, table, child) in new[] { ("DORBEFEN_TestPrpGrp", "DORBEFEN_OTPG", (string)null), ("DORBEFEN_TestPrp", "DORBEFEN_OTPR", "DORBEFEN_TPR1") })
-            {
-                udo = company.GetBusinessObject(BoObjectTypes.oUserObjectsMD) as UserObjectsMD;
-                udo.Code = code;
-                udo.Name = table;
-                udo.TableName = table;
-                udo.ObjectType = BoUDOObjType.boud_MasterData;
-                udo.CanDelete = BoYesNoEnum.tYES;
-                if (child != null)
-                    udo.ChildTables.TableName = child;
-                Assert.Equal(0, udo.Add());
-            }
         }
     }
 }

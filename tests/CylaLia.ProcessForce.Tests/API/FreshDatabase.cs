@@ -1,0 +1,45 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using CylaLia.Core.Connection;
+using CylaLia.Core.DI.Setup.UDO;
+using CylaLia.Core.DI.Setup.UDO.Model;
+using Npgsql;
+using SAPbobsCOM;
+using Xunit;
+
+namespace CylaLia.ProcessForce.Tests.API
+{
+    /// <summary>
+    /// A test's own company database, made anew, connected through the DI stand-in and handed to the
+    /// framework, with the tables and objects of the named 001 namespaces installed as the program's
+    /// install makes them (no upgrade actions).
+    /// </summary>
+    internal static class FreshDatabase
+    {
+        public static Company Make(string database, params string[] tableNamespaces)
+        {
+            using (var admin = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=postgres"))
+            {
+                admin.Open();
+                foreach (string sql in new[] { "DROP DATABASE IF EXISTS " + database + " WITH (FORCE)", "CREATE DATABASE " + database })
+                    using (var command = new NpgsqlCommand(sql, admin))
+                        command.ExecuteNonQuery();
+            }
+            Environment.SetEnvironmentVariable("SBO_DI_CONNECTION", "Host=127.0.0.1;Username=postgres;Database=" + database);
+            var company = new Company();
+            Assert.True(company.Connect() == 0, company.GetLastErrorDescription());
+            ConnectionHolder.Initialize(null, company);
+            GC.KeepAlive(typeof(CylaLia.ProcessForce.Database.Tables.Shifts.ShiftTable));
+            new Setup(string.Empty, new List<ICustomField>(), true, "CylaLia.ProcessForce.Database.dll",
+                tableNamespaces.Select(n => "CylaLia.ProcessForce.Database.Tables." + n).ToArray())
+            {
+                GetCurrentDbNumber = () => 0.0,
+                GetRequiredDbNumber = () => 1.0,
+                CreateProgressBar = false,
+                OmmitActions = true,
+            }.Update();
+            return company;
+        }
+    }
+}
