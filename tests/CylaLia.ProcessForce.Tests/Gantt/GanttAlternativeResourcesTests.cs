@@ -20,10 +20,7 @@ namespace CylaLia.ProcessForce.Tests.Gantt
         [Fact]
         public void OtherMachinesOfTheRoutingOperationAreTheAlternatives()
         {
-            Company company = ApiDatabase.Prepare();
-            Install(company);
-            Run("DELETE FROM \"@DORBEFEN_BOM16\" WHERE \"U_BomCode\" = @p0", "GT-BOM");
-            Run("DELETE FROM \"@DORBEFEN_ORSC\" WHERE \"U_RscCode\" = @p0", "GT-M2");
+            FreshDatabase.Make("sbo_test_gantt_alt", "BillOfMaterials", "Resources");
             Run("INSERT INTO \"@DORBEFEN_ORSC\" (\"Code\", \"Name\", \"U_RscCode\", \"U_RscName\") VALUES (@p0, @p0, @p0, @p1)", "GT-M2", "Second saw");
             AddLine(1, "GT-M1", "M", "", "N", 0, 1, "FM", 5, "FM", 0, "FM", 10, "FM", 0);
             AddLine(2, "GT-M2", "M", "", "Y", 4, 2, "FM", 5, "FH", 1, "PPH", 30, "HPP", 0.5);
@@ -74,52 +71,6 @@ namespace CylaLia.ProcessForce.Tests.Gantt
         {
             using (var rs = new CTRecordset(string.Empty))
                 rs.DoQuery(sql, values);
-        }
-
-        /// <summary>The bill of materials' routing operation resources and the resources, with the fields the request reads.</summary>
-        static void Install(Company company)
-        {
-            Table(company, "DORBEFEN_BOM16", BoUTBTableType.bott_MasterDataLines);
-            foreach (string name in new[] { "BomCode", "RevCode", "RtgCode", "OprCode", "RscCode", "RscType", "MachineCode", "HasCycles",
-                "QueueRate", "SetupRate", "RunRate", "StockRate" })
-                Field(company, "@DORBEFEN_BOM16", name, BoFieldTypes.db_Alpha);
-            foreach (string name in new[] { "LineNum", "RtgOprCode", "NrOfResources" })
-                Field(company, "@DORBEFEN_BOM16", name, BoFieldTypes.db_Numeric);
-            foreach (string name in new[] { "CycleCap", "QueueTime", "SetupTime", "RunTime", "StockTime" })
-                Field(company, "@DORBEFEN_BOM16", name, BoFieldTypes.db_Float);
-            Table(company, "DORBEFEN_ORSC", BoUTBTableType.bott_MasterData);
-            Field(company, "@DORBEFEN_ORSC", "RscCode", BoFieldTypes.db_Alpha);
-            Field(company, "@DORBEFEN_ORSC", "RscName", BoFieldTypes.db_Alpha);
-        }
-
-        static void Table(Company company, string name, BoUTBTableType type)
-        {
-            var table = (UserTablesMD)company.GetBusinessObject(BoObjectTypes.oUserTables);
-            if (table.GetByKey(name))
-                return;
-            table.TableName = name;
-            table.TableDescription = name;
-            table.TableType = type;
-            Assert.Equal(0, table.Add());
-        }
-
-        static void Field(Company company, string table, string name, BoFieldTypes type)
-        {
-            using (var rs = new CTRecordset(string.Empty))
-            {
-                rs.DoQuery("SELECT 1 FROM information_schema.columns WHERE table_name = @p0 AND column_name = @p1", table, "U_" + name);
-                if (rs.RecordCount > 0)
-                    return;
-            }
-            var field = (UserFieldsMD)company.GetBusinessObject(BoObjectTypes.oUserFields);
-            field.TableName = table;
-            field.Name = name;
-            field.Description = name;
-            field.Type = type;
-            if (type == BoFieldTypes.db_Float)
-                field.SubType = BoFldSubTypes.st_Quantity;
-            field.EditSize = type == BoFieldTypes.db_Alpha ? 50 : 11;
-            Assert.Equal(0, field.Add());
         }
     }
 }
