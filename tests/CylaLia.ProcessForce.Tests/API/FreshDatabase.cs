@@ -26,6 +26,8 @@ namespace CylaLia.ProcessForce.Tests.API
                     using (var command = new NpgsqlCommand(sql, admin))
                         command.ExecuteNonQuery();
             }
+            // Pooled connections to a database of the same name made before are gone with it.
+            NpgsqlConnection.ClearAllPools();
             Environment.SetEnvironmentVariable("SBO_DI_CONNECTION", "Host=127.0.0.1;Username=postgres;Database=" + database);
             var company = new Company();
             Assert.True(company.Connect() == 0, company.GetLastErrorDescription());

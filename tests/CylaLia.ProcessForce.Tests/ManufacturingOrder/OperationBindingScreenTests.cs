@@ -27,8 +27,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void ThePickedComponentIsBoundToTheOperationAsInputWithItsWholeQuantity()
         {
-            Company company = ApiDatabase.Prepare();
-            InstallConfiguration(company);
+            FreshDatabase.Make("sbo_test_mo_opbind", "Configuration");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             ConnectionHolder.Application = api.GetApplication();
@@ -83,8 +82,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void TheComponentsQuantitiesSplitOverItsOperationsAreWrittenBackToTheOrderOnOk()
         {
-            Company company = ApiDatabase.Prepare();
-            InstallConfiguration(company);
+            FreshDatabase.Make("sbo_test_mo_opbind", "Configuration");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             ConnectionHolder.Application = api.GetApplication();
@@ -145,27 +143,6 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             Assert.Equal("MOB-A 7 0.7", $"{inputs.GetValue("U_ItemCode", 0)} {((double)inputs.GetValue("U_Quantity", 0)).ToString(System.Globalization.CultureInfo.InvariantCulture)} {((double)inputs.GetValue("U_Ratio", 0)).ToString(System.Globalization.CultureInfo.InvariantCulture)}");
             Assert.Equal(Gui.BoFormMode.fm_UPDATE_MODE, binding.Mode);
             binding.Close();
-        }
-
-        /// <summary>The general settings' automatic ratio flag (@DORBEFEN_CONFIG.U_AutoCalcRatio) that the binding reads, off.</summary>
-        static void InstallConfiguration(Company company)
-        {
-            var table = (UserTablesMD)company.GetBusinessObject(BoObjectTypes.oUserTables);
-            if (!table.GetByKey("DORBEFEN_CONFIG"))
-            {
-                table.TableName = "DORBEFEN_CONFIG";
-                table.TableDescription = "Configuration";
-                table.TableType = BoUTBTableType.bott_NoObject;
-                Assert.Equal(0, table.Add());
-            }
-            var field = (UserFieldsMD)company.GetBusinessObject(BoObjectTypes.oUserFields);
-            field.TableName = "@DORBEFEN_CONFIG";
-            field.Name = "AutoCalcRatio";
-            field.Description = "Auto Calc Ratio";
-            field.Type = BoFieldTypes.db_Alpha;
-            field.EditSize = 1;
-            // Already there when an earlier run or another test added it.
-            field.Add();
         }
     }
 }
