@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Setup.UDO;
@@ -12,12 +11,18 @@ namespace CylaLia.ProcessForce.Tests.API
 {
     /// <summary>
     /// A test's own company database, made anew, connected through the DI stand-in and handed to the
-    /// framework, with the tables and objects of the named 001 namespaces installed as the program's
+    /// framework, with the tables and objects of the named 001 namespaces (and user fields) installed as the program's
     /// install makes them (no upgrade actions).
     /// </summary>
     internal static class FreshDatabase
     {
         public static Company Make(string database, params string[] tableNamespaces)
+        {
+            return MakeWithUserFields(database, new string[0], tableNamespaces);
+        }
+
+        /// <summary>The same with 001's user fields of the named client tables (OCRD, IGE1, ...).</summary>
+        public static Company MakeWithUserFields(string database, string[] userFieldTables, params string[] tableNamespaces)
         {
             using (var admin = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=postgres"))
             {
@@ -33,7 +38,7 @@ namespace CylaLia.ProcessForce.Tests.API
             Assert.True(company.Connect() == 0, company.GetLastErrorDescription());
             ConnectionHolder.Initialize(null, company);
             GC.KeepAlive(typeof(CylaLia.ProcessForce.Database.Tables.Shifts.ShiftTable));
-            new Setup(string.Empty, new List<ICustomField>(), true, "CylaLia.ProcessForce.Database.dll",
+            new Setup(string.Empty, CylaLia.ProcessForce.Database.Tools.UDFInitializer.GetUDFs().Where(f => userFieldTables.Contains(f.TableName)).ToList(), true, "CylaLia.ProcessForce.Database.dll",
                 tableNamespaces.Select(n => "CylaLia.ProcessForce.Database.Tables." + n).ToArray())
             {
                 GetCurrentDbNumber = () => 0.0,

@@ -18,8 +18,7 @@ namespace CylaLia.ProcessForce.Tests.Gantt
         [Fact]
         public void BatchIssuedIntoAnOrderPrecedesTheBatchReceivedFromIt()
         {
-            SAPbobsCOM.Company company = ApiDatabase.Prepare();
-            InstallFields(company);
+            FreshDatabase.MakeWithUserFields("sbo_test_gantt_btr", new[] { "IGE1", "IGN1", "OBTN" }, "ItemDetails");
             var api = new SAPbouiCOM.SboGuiApi();
             api.Connect("0");
             ConnectionHolder.Application = api.GetApplication();
@@ -69,34 +68,6 @@ namespace CylaLia.ProcessForce.Tests.Gantt
             using (var rs = new CTRecordset(string.Empty))
             {
                 rs.DoQuery(sql, values);
-            }
-        }
-
-        /// <summary>The user fields the trace reads, as the database install gives them.</summary>
-        static void InstallFields(SAPbobsCOM.Company company)
-        {
-            foreach (var field in new[]
-            {
-                Tuple.Create("IGE1", "BaseType", SAPbobsCOM.BoFieldTypes.db_Alpha), Tuple.Create("IGE1", "BaseEntry", SAPbobsCOM.BoFieldTypes.db_Numeric),
-                Tuple.Create("IGN1", "BaseType", SAPbobsCOM.BoFieldTypes.db_Alpha), Tuple.Create("IGN1", "BaseEntry", SAPbobsCOM.BoFieldTypes.db_Numeric),
-                Tuple.Create("OBTN", "RevisionDesc", SAPbobsCOM.BoFieldTypes.db_Alpha), Tuple.Create("OBTN", "SupNumber", SAPbobsCOM.BoFieldTypes.db_Alpha),
-            })
-            {
-                using (var rs = new CTRecordset(string.Empty))
-                {
-                    rs.DoQuery("SELECT 1 FROM information_schema.columns WHERE table_name = @p0 AND column_name = @p1", field.Item1, "U_" + field.Item2);
-                    if (rs.RecordCount > 0)
-                    {
-                        continue;
-                    }
-                }
-                var md = company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oUserFields) as SAPbobsCOM.UserFieldsMD;
-                md.TableName = field.Item1;
-                md.Name = field.Item2;
-                md.Description = field.Item2;
-                md.Type = field.Item3;
-                md.EditSize = field.Item3 == SAPbobsCOM.BoFieldTypes.db_Alpha ? 50 : 11;
-                Assert.Equal(0, md.Add());
             }
         }
     }

@@ -3,6 +3,7 @@ using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
 using static CylaLia.Core.UI.UIInitializator;
+using CylaLia.ProcessForce.Tests.API;
 using Npgsql;
 using SAPbobsCOM;
 using Xunit;
@@ -22,47 +23,13 @@ namespace CylaLia.ProcessForce.Tests.Pick
 
         public SalesOrderCustomerDeliveryTimeTests()
         {
-            Environment.SetEnvironmentVariable("SBO_DI_CONNECTION", Connection);
-            using (var admin = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=postgres"))
-            {
-                admin.Open();
-                using (var exists = new NpgsqlCommand("SELECT 1 FROM pg_database WHERE datname = 'sbo_test_pick_sodeltime'", admin))
-                    if (exists.ExecuteScalar() == null)
-                        using (var create = new NpgsqlCommand("CREATE DATABASE sbo_test_pick_sodeltime", admin))
-                            create.ExecuteNonQuery();
-            }
-            company = new Company();
-            Assert.Equal(0, company.Connect());
-            ConnectionHolder.Initialize(null, company);
-
-            // The user fields the database install adds: the customer's delivery time slot and the
-            // order's delivery time, receive date and receive time.
-            foreach (var f in new[] { new[] { "OCRD", "DelTimeSlot", "T" }, new[] { "ORDR", "DelTime", "T" }, new[] { "ORDR", "RecDate", "D" }, new[] { "ORDR", "RecTime", "T" } })
-            {
-                if (Array.IndexOf(Fields(f[0]).Split(','), "U_" + f[1]) >= 0) continue;
-                var field = (UserFieldsMD)company.GetBusinessObject(BoObjectTypes.oUserFields);
-                field.TableName = f[0];
-                field.Name = f[1];
-                field.Description = f[1];
-                field.Type = BoFieldTypes.db_Date;
-                if (f[2] == "T") field.SubType = BoFldSubTypes.st_Time;
-                Assert.Equal(0, field.Add());
-            }
+            // The user fields the database install adds to the customer (its delivery time slot) and the order.
+            company = FreshDatabase.MakeWithUserFields("sbo_test_pick_sodeltime", new[] { "OCRD", "ORDR" }, "Configuration");
             using (var db = new NpgsqlConnection(Connection))
             {
                 db.Open();
-                using (var sql = new NpgsqlCommand("DELETE FROM \"OCRD\" WHERE \"CardCode\" = 'C-DT'; INSERT INTO \"OCRD\" (\"CardCode\", \"CardName\", \"CardType\", \"U_DelTimeSlot\") VALUES ('C-DT', 'Customer', 'C', 930)", db))
+                using (var sql = new NpgsqlCommand("INSERT INTO \"OCRD\" (\"CardCode\", \"CardName\", \"CardType\", \"U_DelTimeSlot\") VALUES ('C-DT', 'Customer', 'C', 930)", db))
                     sql.ExecuteNonQuery();
-            }
-        }
-
-        static string Fields(string table)
-        {
-            using (var db = new NpgsqlConnection(Connection))
-            {
-                db.Open();
-                using (var sql = new NpgsqlCommand("SELECT string_agg(column_name, ',') FROM information_schema.columns WHERE table_name = '" + table + "'", db))
-                    return Convert.ToString(sql.ExecuteScalar());
             }
         }
 
