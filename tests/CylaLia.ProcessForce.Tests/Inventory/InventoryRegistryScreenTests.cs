@@ -8,7 +8,6 @@ using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.Documents.InventoryRegister;
 using CylaLia.ProcessForce.Tests.API;
-using Npgsql;
 using SAPbobsCOM;
 using Xunit;
 using Gui = SAPbouiCOM;
@@ -22,7 +21,6 @@ namespace CylaLia.ProcessForce.Tests.Inventory
     /// </summary>
     public class InventoryRegistryScreenTests : IDisposable
     {
-        const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_invregistry";
         readonly Company company;
 
         public InventoryRegistryScreenTests()

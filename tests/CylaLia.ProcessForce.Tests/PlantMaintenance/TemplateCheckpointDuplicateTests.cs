@@ -10,7 +10,6 @@ using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Forms;
 using static CylaLia.Core.UI.UIInitializator;
 using CylaLia.ProcessForce.Tests.API;
-using Npgsql;
 using SAPbobsCOM;
 using Xunit;
 using Gui = SAPbouiCOM;
@@ -19,7 +18,6 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
 {
     public class TemplateCheckpointDuplicateTests : IDisposable
     {
-        const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_pm_tch";
         readonly Company company;
 
         public TemplateCheckpointDuplicateTests()

@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void ALoadedStartedComplaintHasOnlyItsStartDateEditable()
         {
-            Company company = FreshDatabase.Make("sbo_test_qc_complaint", "QualityControl.Complaint");
+            FreshDatabase.Make("sbo_test_qc_complaint", "QualityControl.Complaint");
             string id = Guid.NewGuid().ToString("N").Substring(0, 8);
 
             var api = new Gui.SboGuiApi();

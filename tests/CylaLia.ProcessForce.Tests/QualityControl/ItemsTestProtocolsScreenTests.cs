@@ -22,7 +22,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void TickingTheComplaintsBoxListsTheItemsProtocolsForComplaints()
         {
-            Company company = FreshDatabase.Make("sbo_test_qc_itmprtl", "QualityControl.TestProtocol");
+            FreshDatabase.Make("sbo_test_qc_itmprtl", "QualityControl.TestProtocol");
             string id = Guid.NewGuid().ToString("N").Substring(0, 8);
             using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_qc_itmprtl"))
             {

@@ -1,9 +1,7 @@
 using System;
-using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
-using CylaLia.Core.DI.Setup.UDO;
-using CylaLia.Core.DI.Setup.UDO.Model;
+using CylaLia.ProcessForce.Tests.API;
 using Npgsql;
 using Xunit;
 
@@ -22,27 +20,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void ATestIsFoundForItsDocumentTypeAndForItsSerialNumber()
         {
-            using (var admin = new NpgsqlConnection(Server + ";Database=postgres"))
-            {
-                admin.Open();
-                using (var exists = new NpgsqlCommand("SELECT 1 FROM pg_database WHERE datname = '" + DatabaseName + "'", admin))
-                    if (exists.ExecuteScalar() == null)
-                        using (var create = new NpgsqlCommand("CREATE DATABASE " + DatabaseName, admin))
-                            create.ExecuteNonQuery();
-            }
-            Environment.SetEnvironmentVariable("SBO_DI_CONNECTION", Server + ";Database=" + DatabaseName);
-            var company = new SAPbobsCOM.Company();
-            Assert.True(company.Connect() == 0, company.GetLastErrorDescription());
-            ConnectionHolder.Initialize(null, company);
-            GC.KeepAlive(typeof(CylaLia.ProcessForce.Database.Tables.QualityControlTestPool.QualityControlTestPoolTable));
-            new Setup(string.Empty, new List<ICustomField>(), true, "CylaLia.ProcessForce.Database.dll",
-                "CylaLia.ProcessForce.Database.Tables.QualityControl.QualityControlTest")
-            {
-                GetCurrentDbNumber = () => 0.0,
-                GetRequiredDbNumber = () => 1.0,
-                CreateProgressBar = false,
-                OmmitActions = true,
-            }.Update();
+            FreshDatabase.Make(DatabaseName, "QualityControl.QualityControlTest");
             using (var db = new NpgsqlConnection(Server + ";Database=" + DatabaseName))
             {
                 db.Open();

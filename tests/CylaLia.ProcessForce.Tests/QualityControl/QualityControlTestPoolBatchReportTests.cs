@@ -2,11 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
-using CylaLia.Core.DI.Setup.UDO;
-using CylaLia.Core.DI.Setup.UDO.Model;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Forms;
 using static CylaLia.Core.UI.UIInitializator;
+using CylaLia.ProcessForce.Tests.API;
 using Npgsql;
 using Xunit;
 using Gui = SAPbouiCOM;
@@ -26,29 +25,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void TheBatchReportEntryShowsTheBatchesOfThePoolsTests()
         {
-            using (var admin = new NpgsqlConnection(Server + ";Database=postgres"))
-            {
-                admin.Open();
-                using (var exists = new NpgsqlCommand("SELECT 1 FROM pg_database WHERE datname = '" + DatabaseName + "'", admin))
-                    if (exists.ExecuteScalar() == null)
-                        using (var create = new NpgsqlCommand("CREATE DATABASE " + DatabaseName, admin))
-                            create.ExecuteNonQuery();
-            }
-            Environment.SetEnvironmentVariable("SBO_DI_CONNECTION", Server + ";Database=" + DatabaseName);
-            var company = new SAPbobsCOM.Company();
-            Assert.True(company.Connect() == 0, company.GetLastErrorDescription());
-            ConnectionHolder.Initialize(null, company);
-            GC.KeepAlive(typeof(CylaLia.ProcessForce.Database.Tables.QualityControlTestPool.QualityControlTestPoolTable));
-            new Setup(string.Empty, new List<ICustomField>(), true, "CylaLia.ProcessForce.Database.dll",
-                "CylaLia.ProcessForce.Database.Tables.QualityControlTestPool",
-                "CylaLia.ProcessForce.Database.Tables.QualityControl.QualityControlTest",
-                "CylaLia.ProcessForce.Database.Tables.AdditionalBatchDetails")
-            {
-                GetCurrentDbNumber = () => 0.0,
-                GetRequiredDbNumber = () => 1.0,
-                CreateProgressBar = false,
-                OmmitActions = true,
-            }.Update();
+            FreshDatabase.Make(DatabaseName, "QualityControlTestPool", "QualityControl.QualityControlTest", "AdditionalBatchDetails");
             using (var db = new NpgsqlConnection(Server + ";Database=" + DatabaseName))
             {
                 db.Open();

@@ -24,7 +24,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void AGroupChosenInItsListIsSetOnThePropertyWithItsNameAndRemarks()
         {
-            Company company = FreshDatabase.Make("sbo_test_qc_tstprp", "QualityControl.TestProperty", "QualityControl.TestPropertyGroup");
+            FreshDatabase.Make("sbo_test_qc_tstprp", "QualityControl.TestProperty", "QualityControl.TestPropertyGroup");
             string id = Guid.NewGuid().ToString("N").Substring(0, 8);
             var group = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.TestPropertyGroup) as ITestPropertyGroup;
             group.Code = "G" + id;

@@ -1,13 +1,10 @@
 using System;
-using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
-using CylaLia.Core.DI.Setup.UDO;
-using CylaLia.Core.DI.Setup.UDO.Model;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Forms;
 using static CylaLia.Core.UI.UIInitializator;
-using Npgsql;
+using CylaLia.ProcessForce.Tests.API;
 using Xunit;
 using Gui = SAPbouiCOM;
 
@@ -20,31 +17,12 @@ namespace CylaLia.ProcessForce.Tests.Resources
     /// </summary>
     public class ResourceWarningSourceTests
     {
-        const string Server = "Host=127.0.0.1;Username=postgres";
         const string DatabaseName = "sbo_test_bom_rsc";
 
         [Fact]
         public void TickingTheWarningSqlQueryDropsItsTableFieldAndVariable()
         {
-            using (var admin = new NpgsqlConnection(Server + ";Database=postgres"))
-            {
-                admin.Open();
-                using (var exists = new NpgsqlCommand("SELECT 1 FROM pg_database WHERE datname = '" + DatabaseName + "'", admin))
-                    if (exists.ExecuteScalar() == null)
-                        using (var create = new NpgsqlCommand("CREATE DATABASE " + DatabaseName, admin))
-                            create.ExecuteNonQuery();
-            }
-            Environment.SetEnvironmentVariable("SBO_DI_CONNECTION", Server + ";Database=" + DatabaseName);
-            var company = new SAPbobsCOM.Company();
-            Assert.True(company.Connect() == 0, company.GetLastErrorDescription());
-            ConnectionHolder.Initialize(null, company);
-            GC.KeepAlive(typeof(CylaLia.ProcessForce.Database.Tables.Shifts.ShiftTable));
-            new Setup(string.Empty, new List<ICustomField>(), true, "CylaLia.ProcessForce.Database.dll", "CylaLia.ProcessForce.Database.Tables.Resources")
-            {
-                GetCurrentDbNumber = () => 0.0,
-                GetRequiredDbNumber = () => 1.0,
-                CreateProgressBar = false,
-            }.Update();
+            FreshDatabase.Make(DatabaseName, "Resources");
 
             var api = new Gui.SboGuiApi();
             api.Connect("0");
