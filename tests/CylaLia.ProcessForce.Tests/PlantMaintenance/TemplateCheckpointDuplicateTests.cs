@@ -9,7 +9,7 @@ using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Forms;
 using static CylaLia.Core.UI.UIInitializator;
-using Npgsql;
+using CylaLia.ProcessForce.Tests.API;
 using SAPbobsCOM;
 using Xunit;
 using Gui = SAPbouiCOM;
@@ -18,24 +18,11 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
 {
     public class TemplateCheckpointDuplicateTests : IDisposable
     {
-        const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_pm_tch";
         readonly Company company;
 
         public TemplateCheckpointDuplicateTests()
         {
-            Environment.SetEnvironmentVariable("SBO_DI_CONNECTION", Connection);
-            using (var admin = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=postgres"))
-            {
-                admin.Open();
-                using (var exists = new NpgsqlCommand("SELECT 1 FROM pg_database WHERE datname = 'sbo_test_pm_tch'", admin))
-                    if (exists.ExecuteScalar() == null)
-                        using (var create = new NpgsqlCommand("CREATE DATABASE sbo_test_pm_tch", admin))
-                            create.ExecuteNonQuery();
-            }
-            company = new Company();
-            Assert.Equal(0, company.Connect());
-            ConnectionHolder.Initialize(null, company);
-            Install();
+            company = FreshDatabase.Make("sbo_test_pm_tch", "PlantMaintenance.TemplateCheckpoint");
         }
 
         public void Dispose()
@@ -90,48 +77,6 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
                 .Select(i => copyFindings.GetValue("U_FindCode", i).Trim() + "/" + copyFindings.GetValue("U_Description", i).Trim() + "/" + copyFindings.GetValue("U_Select", i).Trim())
                 .ToList();
             Assert.Equal(new[] { "LEAK/Oil leak/Y", "LOW/Level low/N" }, lines.Where(l => !l.StartsWith("/")));
-        }
-
-        /// <summary>The template checkpoint object (header DORBEFEN_OTCH, findings lines DORBEFEN_TCH1) with the fields its screen binds.</summary>
-        void Install()
-        {
-            var udo = company.GetBusinessObject(BoObjectTypes.oUserObjectsMD) as UserObjectsMD;
-            if (udo.GetByKey("DORBEFEN_TempCheck"))
-            {
-                return;
-            }
-            foreach (var table in new[]
-            {
-                new[] { "DORBEFEN_OTCH", "M", "CheckScope", "Type", "MIClass", "MICategory", "MICode", "MIName", "MeterType", "Aspect", "AspectDescription",
-                    "PointType", "PointTypeDescription", "UoM", "RequiredEntry", "Done", "FollowUp", "SourceFollowUp", "TemplateMainOrder", "MainOrderStatus",
-                    "MainOrderPriority", "Memo", "Remarks" },
-                new[] { "DORBEFEN_TCH1", "L", "FindCode", "Description", "MIClass", "MICategory", "General", "TemplateMO", "MOStatus", "MOPriority", "Memo", "Select" },
-            })
-            {
-                var md = company.GetBusinessObject(BoObjectTypes.oUserTables) as UserTablesMD;
-                md.TableName = table[0];
-                md.TableDescription = table[0];
-                md.TableType = table[1] == "M" ? BoUTBTableType.bott_MasterData : BoUTBTableType.bott_MasterDataLines;
-                Assert.Equal(0, md.Add());
-                foreach (string name in table.Skip(2))
-                {
-                    var field = company.GetBusinessObject(BoObjectTypes.oUserFields) as UserFieldsMD;
-                    field.TableName = "@" + table[0];
-                    field.Name = name;
-                    field.Description = name;
-                    field.Type = BoFieldTypes.db_Alpha;
-                    field.EditSize = 100;
-                    Assert.Equal(0, field.Add());
-                }
-            }
-            udo = company.GetBusinessObject(BoObjectTypes.oUserObjectsMD) as UserObjectsMD;
-            udo.Code = "DORBEFEN_TempCheck";
-            udo.Name = "DORBEFEN_OTCH";
-            udo.TableName = "DORBEFEN_OTCH";
-            udo.ObjectType = BoUDOObjType.boud_MasterData;
-            udo.CanDelete = BoYesNoEnum.tYES;
-            udo.ChildTables.TableName = "DORBEFEN_TCH1";
-            Assert.Equal(0, udo.Add());
         }
     }
 }
