@@ -15,8 +15,8 @@ namespace CylaLia.ProcessForce.API.Queries
             {
                 using (var rs = new CTRecordset(token))
                 {
-                    rs.DoQuery("UPDATE \"@DORBEFEN_OIDT\" SET \"U_InheritStatus\" = 'Y', \"U_BatchQueue\" = 'N' WHERE \"U_InheritStatus\" IS NULL AND \"U_BatchQueue\" IS NULL");
-                    rs.DoQuery("UPDATE \"OITB\" SET \"U_InheritStatus\" = 'Y', \"U_InheritQueue\" = 'Y' WHERE \"U_InheritStatus\" IS NULL AND \"U_InheritQueue\" IS NULL");
+                    rs.DoQuery("UPDATE \"@DORBEFEN_OIDT\" SET \"U_InheritStatus\" = @p0, \"U_BatchQueue\" = @p1 WHERE \"U_InheritStatus\" IS NULL AND \"U_BatchQueue\" IS NULL", "Y", "N");
+                    rs.DoQuery("UPDATE \"OITB\" SET \"U_InheritStatus\" = @p0, \"U_InheritQueue\" = @p0 WHERE \"U_InheritStatus\" IS NULL AND \"U_InheritQueue\" IS NULL", "Y");
                 }
             }
         }
