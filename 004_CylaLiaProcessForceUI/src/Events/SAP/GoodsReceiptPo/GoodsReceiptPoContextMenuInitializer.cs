@@ -13,7 +13,7 @@ using Tools = CylaLia.Core.DI.Tools;
 namespace CylaLia.ProcessForce.UI.Events.SAP.GoodsReceiptPo
 {
     [EnableEvent("143")]
-    class GoodsReceiptPoContextMenuInitializer : ApplicationRightClickEvent
+    partial class GoodsReceiptPoContextMenuInitializer : ApplicationRightClickEvent
     {
         private ContextMenuManager _contextMenuManager;
         public GoodsReceiptPoContextMenuInitializer()
@@ -79,7 +79,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GoodsReceiptPo
                         // The cell and its specific object are released on every iteration,
                         // including the continue and break paths, because each one is a separate
                         // COM object.
-                        Tools.Memory.ReleaseComObject(d, cell);
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(d, cell);
                     }
                     retValue++;
                     if (i == selectedRow)
@@ -92,7 +92,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GoodsReceiptPo
             }
             finally
             {
-                Tools.Memory.ReleaseComObject(column, matrix, matrixM, items);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(column, matrix, matrixM, items);
             }
         }
         /// <summary>
@@ -120,7 +120,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GoodsReceiptPo
             }
             finally
             {
-                Tools.Memory.ReleaseComObject(doc_type, doc_typeM, items);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(doc_type, doc_typeM, items);
             }
         }
         /// <summary>
@@ -163,7 +163,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GoodsReceiptPo
             }
             finally
             {
-                Tools.Memory.ReleaseComObject(DBD,DBDS,ds,doc_type, doc_typeM, items);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(DBD,DBDS,ds,doc_type, doc_typeM, items);
             }
         }
         /// <summary>
