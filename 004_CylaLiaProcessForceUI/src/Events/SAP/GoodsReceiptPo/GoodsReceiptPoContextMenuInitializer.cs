@@ -64,7 +64,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GoodsReceiptPo
                     {
                         // A "T" row is not counted, so it never shifts the numbering of the rows
                         // after it.
-                        if (d.value == "T")
+                        if (d.Value == "T")
                         {
                             if (i == selectedRow)
                             {
