@@ -391,5 +391,3 @@ INSERT INTO "ONNM" ("ObjectCode", "DfltSeries") SELECT "ObjectCode", MIN("Series
   ON CONFLICT DO NOTHING;
 -- The sales unit of measure of an item (the forecast screen shows it on its lines).
 ALTER TABLE "OITM" ADD COLUMN IF NOT EXISTS "SalesUnit" varchar(100);
--- How an item is issued first: 0 by its serial and batch numbers, 1 by its bin locations.
-ALTER TABLE "OITM" ADD COLUMN IF NOT EXISTS "IssuePriBy" smallint DEFAULT 0;
