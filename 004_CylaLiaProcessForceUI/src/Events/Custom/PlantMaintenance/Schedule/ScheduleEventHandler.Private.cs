@@ -18,8 +18,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
     {
         private void GetTemplateData(string templateCode, ISchedule udo, int templateRowNo)
         {
-            var c = Factory.UdoFactoryClass;
-            IMaintenanceOrderTemplate tmpl = c.CreateDocument("", ObjectTypes.PF_MaintenanceOrderTemplate);
+            IMaintenanceOrderTemplate tmpl = Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.PF_MaintenanceOrderTemplate);
             // A nonzero result from GetByKey means the template could not be loaded. In that case
             // the schedule is left untouched and no route line is written.
             if (tmpl.GetByKey(templateCode) != 0)

@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         string U_JobScope { get; set; }
         string U_MOClassCode { get; set; }
         string U_MOCategoryCode { get; set; }
-        string U_MODependent { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_MODependent { get; set; }
         string U_MOType { get; set; }
         TimeSpan U_Duration { get; set; }
         TimeSpan U_HoursPerDay { get; set; }

@@ -55,7 +55,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         public string U_JobScope { get { return Get<string>(); } set { Set(value); } }
         public string U_MOClassCode { get { return Get<string>(); } set { Set(value); } }
         public string U_MOCategoryCode { get { return Get<string>(); } set { Set(value); } }
-        public string U_MODependent { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_MODependent { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public string U_MOType { get { return Get<string>(); } set { Set(value); } }
         public TimeSpan U_Duration { get { return Common.DurationField.Get(FieldDictionary); } set { Common.DurationField.Set(FieldDictionary, value); } }
         public TimeSpan U_HoursPerDay { get { return Common.DurationField.Get(FieldDictionary); } set { Common.DurationField.Set(FieldDictionary, value); } }
