@@ -13,7 +13,6 @@ using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
 {
-    [EnableEvent("DORBEFEN_PMSchedule")]
     internal partial class ScheduleEventHandler : ApplicationItemEvent
     {
         private void GetTemplateData(string templateCode, ISchedule udo, int templateRowNo)
