@@ -13,13 +13,11 @@ using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
 {
-    [EnableEvent("DORBEFEN_PMSchedule")]
     internal partial class ScheduleEventHandler : ApplicationItemEvent
     {
         private void GetTemplateData(string templateCode, ISchedule udo, int templateRowNo)
         {
-            var c = Factory.UdoFactoryClass;
-            IMaintenanceOrderTemplate tmpl = c.CreateDocument("", ObjectTypes.PF_MaintenanceOrderTemplate);
+            IMaintenanceOrderTemplate tmpl = Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.PF_MaintenanceOrderTemplate);
             // A nonzero result from GetByKey means the template could not be loaded. In that case
             // the schedule is left untouched and no route line is written.
             if (tmpl.GetByKey(templateCode) != 0)
