@@ -8,8 +8,6 @@ using CylaLia.Core.SqlBuilder;
 using CylaLia.ProcessForce.API.Queries.MRP;
 using CylaLia.ProcessForce.API.Routings.ProductionOperations;
 using CylaLia.ProcessForce.Tools.MRP;
-using CloseReason = CylaLia.ProcessForce.Tools.MRP.Enum.CloseReason;
-using StatusBasedOn = CylaLia.ProcessForce.Tools.MRP.Enum.StatusBasedOn;
 using CylaLia.ProcessForce.API.Queries;
 using CylaLia.ProcessForce.API.Utils;
 using CylaLia.ProcessForce.Tools.SystemForms.Helpers;
@@ -19,7 +17,6 @@ using SAPbobsCOM;
 using System.Windows.Forms;
 using SAPbouiCOM;
 using CylaLia.Core.DI.Tools;
-using static CylaLia.ProcessForce.API.Production.MRP.ColumnsInfoManager;
 using CylaLia.Core.DI.Database;
 #endregion
 

@@ -72,7 +72,7 @@ namespace CylaLia.ProcessForce.Tools.Validators
             return true;
         }
 
-        private static ProductionOrders ConvertToProductionOrder(IManufacturingOrder udo)
+        private static SAPbobsCOM.ProductionOrders ConvertToProductionOrder(IManufacturingOrder udo)
         {
             try
             {
@@ -99,7 +99,7 @@ namespace CylaLia.ProcessForce.Tools.Validators
                 throw new Exception(string.Format("The Product Tree for {0} coproduct could not be created: {1}", udo.Coproducts.U_ItemCode, e.Message));
             }
 
-            ProductionOrders newProductionOrder = (ProductionOrders)ConnectionHolder.Company.GetBusinessObject(BoObjectTypes.oProductionOrders);
+            SAPbobsCOM.ProductionOrders newProductionOrder = (SAPbobsCOM.ProductionOrders)ConnectionHolder.Company.GetBusinessObject(BoObjectTypes.oProductionOrders);
             newProductionOrder.ItemNo = udo.Coproducts.U_ItemCode;
             newProductionOrder.ProductionOrderType = BoProductionOrderTypeEnum.bopotStandard;
             newProductionOrder.ProductionOrderStatus = BoProductionOrderStatusEnum.boposPlanned;

@@ -117,7 +117,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
         /// Fills the unit code, unit name, quantity and factor columns of one row in the order
         /// recommendation table.
         /// </summary>
-        private void SetUnitOfMeasureData(DataTable dataTable, int rowNo)
+        private void SetUnitOfMeasureData(SAPbouiCOM.DataTable dataTable, int rowNo)
         {
             var orderType = GetOrderType(dataTable, rowNo);
             // Manufacturing orders and inventory transfer requests never use the group's
