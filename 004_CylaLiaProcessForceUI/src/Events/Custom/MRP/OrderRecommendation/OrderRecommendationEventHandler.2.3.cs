@@ -136,7 +136,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
                         ChooseFromList _ChooseFromList = oForm0.ChooseFromLists.Item("CFL_UnitOfMeasure");
                         try
                         {
-                            _ChooseFromList.SetConditions(GetUnitOfMeasureConditions(_ChooseFromList, definitionUOMGroup));
+                            _ChooseFromList.SetConditions(GetUnitOfMeasureConditions(definitionUOMGroup));
                         }
                         finally
                         {
