@@ -196,6 +196,7 @@ namespace CylaLia.ProcessForce.Tools.DataTransferers
 
     private Matrix source;
 
+    private DataTable destination;
 
     private List<MrpRow> sourceRows;
 

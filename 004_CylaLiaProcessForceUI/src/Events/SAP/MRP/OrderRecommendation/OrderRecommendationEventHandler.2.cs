@@ -7,7 +7,6 @@ using CylaLia.ProcessForce.API.Tools;
 using CylaLia.ProcessForce.UI.Events.SAP.MRP.OrderRecommendation;
 using CylaLia.ProcessForce.UI.Forms.Custom.MRP.OrderRecommendation;
 using System;
-using PostSharp.Patterns.Diagnostics;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
