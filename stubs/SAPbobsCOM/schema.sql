@@ -391,3 +391,5 @@ INSERT INTO "ONNM" ("ObjectCode", "DfltSeries") SELECT "ObjectCode", MIN("Series
   ON CONFLICT DO NOTHING;
 -- The sales unit of measure of an item (the forecast screen shows it on its lines).
 ALTER TABLE "OITM" ADD COLUMN IF NOT EXISTS "SalesUnit" varchar(100);
+-- Whether a blanket agreement's own prices are used (the order recommendations read it with the agreements that fit a line).
+ALTER TABLE "OOAT" ADD COLUMN IF NOT EXISTS "UseDiscnt" char(1) DEFAULT 'N';

@@ -17,13 +17,14 @@ namespace CylaLia.ProcessForce.API.Queries.MRP
 
         /// <summary>
         /// The business partner's blanket agreements that fit the parameters: valid on the date, with
-        /// a line of the item whose planned quantity covers the quantity: AbsID, Number, UnitPrice.
+        /// a line of the item whose planned quantity covers the quantity: AbsID, Number, the line's UnitPrice and
+        /// the agreement's UseDiscnt.
         /// </summary>
         public CTRecordset GetBlanketAgreements(string token, string bpCode, System.DateTime date, string itemCode, double quantity)
         {
             CTRecordset rs = QueryManager.CreateRecordset(token);
             rs.DoQuery(
-                "SELECT T0.\"AbsID\", T0.\"Number\", T1.\"UnitPrice\" FROM \"OOAT\" T0 INNER JOIN \"OAT1\" T1 ON T1.\"AgrNo\" = T0.\"AbsID\" " +
+                "SELECT T0.\"AbsID\", T0.\"Number\", T1.\"UnitPrice\", T0.\"UseDiscnt\" FROM \"OOAT\" T0 INNER JOIN \"OAT1\" T1 ON T1.\"AgrNo\" = T0.\"AbsID\" " +
                 "WHERE T0.\"BpCode\" = @p0 AND T1.\"ItemCode\" = @p2 AND T0.\"StartDate\" <= @p1 AND T0.\"EndDate\" >= @p1 " +
                 "AND T1.\"PlanQty\" >= @p3 ORDER BY T0.\"AbsID\"", bpCode, date.Date, itemCode, quantity);
             return rs;
