@@ -11,11 +11,17 @@ namespace CylaLia.ProcessForce.Tools.Validators
     /// </summary>
     internal class OrderData
     {
+        private static readonly Dictionary<string, OrderType> OrderTypes = new Dictionary<string, OrderType>
+        {
+            { "P", OrderType.PurchaseOrder }, { "W", OrderType.ManufacturingOrder }, { "T", OrderType.InventoryTransferRequest },
+            { "Q", OrderType.PurchaseQuotation }, { "R", OrderType.PurchaseRequest }
+        };
+
         public OrderData(MrpRow row)
         {
             RowNo = row.RowNo;
             Create = row.Create;
-            OrderType = row.OrderType;
+            OrderType = OrderTypes[row.OrderType.ToString()];
             ItemCode = row.ItemCode;
             RevisionCode = row.RevisionCode;
             Quantity = row.Quantity;
