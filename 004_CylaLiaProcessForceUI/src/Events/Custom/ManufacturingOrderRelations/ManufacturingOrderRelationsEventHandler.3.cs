@@ -1,4 +1,4 @@
-using CylaLia.ProcessForce.API.Documents.ManufacturingOrder.ManufacturingAdvancedRelationsModel;
+using static CylaLia.ProcessForce.API.Documents.ManufacturingOrder.ManufacturingAdvancedRelationsModel;
 using CylaLia.Core.UI.Attributes;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderRelations
