@@ -8,7 +8,7 @@ using CylaLia.Core.UI;
 using CylaLia.Core.UI.Forms;
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Tools;
-using CylaLia.Core.UI.UIInitializator;
+using static CylaLia.Core.UI.UIInitializator;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.ProcessForce.Utils;
 using CylaLia.ProcessForce.API.Core;
@@ -17,7 +17,6 @@ using CylaLia.ProcessForce.API.Documents.OperationTimeRecording;
 using CylaLia.ProcessForce.API.UI.Tools;
 using CylaLia.Core.UI.ExceptionForm;
 using CylaLia.Core.ProcessForce.Preferences;
-using CylaLia.Core.UI.Items;
 using CylaLia.ProcessForce.Scheduling;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.OperationTimeRecordings
