@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecording
 {
-    [UDOObject(ObjectTypes.OperationTimeRecording, ObjectTypes.OT_OperationTimeRecording, ObjectTypes.OperationTimeRecordingObject, ObjectTypes.trORTDocument)]
+    [UDOObject(ObjectTypes.OperationTimeRecording, ObjectTypes.OT_OperationTimeRecording, ObjectTypes.OperationTimeRecordingObject, ObjectTypes.trORTDocument, ObjectTypes.eOperationTimeRecording)]
     public class OperationTimeRecording : UDOBean, IOperationTimeRecording
     {
         private readonly OperationTimeRecordingLines lines;
