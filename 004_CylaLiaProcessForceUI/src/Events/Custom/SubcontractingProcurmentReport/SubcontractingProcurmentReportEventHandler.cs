@@ -1,5 +1,5 @@
 using CylaLia.Core.UI.Events;
-using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 using CylaLia.ProcessForce.API.UI;
 using CylaLia.ProcessForce.API.Core;
 using SAPbouiCOM;
@@ -23,13 +23,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SubcontractingProcurmentReport
             switch (itemEvent.ColUID)
             {
                 case "U_RscCode":
-                    FormOpener.OpenMasterDataForm("DORBEFEN_12", FormOpener.GetResourceCode(typeof(Technology), string.Empty, dataTable.GetValue("U_RscCode", rowIndex)), ObjectTypes.Resource);
+                    FormOpener.OpenMasterDataForm("DORBEFEN_12", Technology.GetResourceCode(string.Empty, dataTable.GetValue("U_RscCode", rowIndex)), ObjectTypes.Resource);
                     // Cancelling the event stops the default link handling, so only the form
                     // opened here appears.
                     SetBubbleEvent(false);
                     break;
                 case "U_OprCode":
-                    FormOpener.OpenMasterDataForm("DORBEFEN_14", FormOpener.GetOperationCode(typeof(Technology), string.Empty, dataTable.GetValue("U_OprCode", rowIndex)), ObjectTypes.Operation);
+                    FormOpener.OpenMasterDataForm("DORBEFEN_14", Technology.GetOperationCode(string.Empty, dataTable.GetValue("U_OprCode", rowIndex)), ObjectTypes.Operation);
                     SetBubbleEvent(false);
                     break;
                 case "DocNum":
