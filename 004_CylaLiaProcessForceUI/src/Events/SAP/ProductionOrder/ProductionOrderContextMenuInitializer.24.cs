@@ -5,7 +5,6 @@ using CylaLia.Core.UI.Tools;
 using CylaLia.Core.DI;
 using CylaLia.ProcessForce.API.Documents.ProductionOrder;
 using CylaLia.UI.Tools;
-using CylaLia.ProcessForce.UI.Documents;
 using CylaLia.Core.SystemForms;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.ProductionOrder
