@@ -187,7 +187,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.CostedBillOfMaterials
             }
         }
 
-        private static bool RoutingWithDefaultCost(ProcessForce.API.Documents.BillOfMaterials.IBillOfMaterialRouting routing)
+        private static bool RoutingWithDefaultCost(ProcessForce.API.Documents.BillOfMaterials.IBillOfMaterialRoutings routing)
         {
             // The match ignores case, so "y" counts too. If U_IsRollUpDefault is null, Equals
             // throws, because it is called on the value itself.

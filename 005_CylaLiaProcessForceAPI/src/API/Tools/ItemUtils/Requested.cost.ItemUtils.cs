@@ -1,0 +1,19 @@
+using CylaLia.Core.DI.Database;
+
+namespace CylaLia.ProcessForce.API.Tools
+{
+    public static partial class ItemUtils
+    {
+        /// <summary>The warehouse's name (OWHS WhsName); empty when there is no such warehouse.</summary>
+        public static string GetWarehouseName(string token, string whsCode)
+        {
+            return QueryManager.ExecuteSimpleQuery<string>(token, "OWHS", "WhsName", "WhsCode", whsCode) ?? string.Empty;
+        }
+
+        /// <summary>The item's inventory unit of measure (OITM InvntryUom); empty when there is no such item.</summary>
+        public static string GetItemUoM(string token, string itemCode)
+        {
+            return QueryManager.ExecuteSimpleQuery<string>(token, "OITM", "InvntryUom", "ItemCode", itemCode) ?? string.Empty;
+        }
+    }
+}
