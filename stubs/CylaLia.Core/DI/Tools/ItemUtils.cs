@@ -71,12 +71,12 @@ namespace CylaLia.Core.DI.Tools
             return Math.Floor(value * factor) / factor;
         }
 
-        /// <summary>A value read from the database as a decimal (0 when empty).</summary>
-        public static decimal GetDoublePrcesision(object value)
+        /// <summary>A value read from the database as a double (0 when empty).</summary>
+        public static double GetDoublePrcesision(object value)
         {
             if (value == null || value is DBNull || (value is string s && s.Trim().Length == 0))
-                return 0m;
-            return Convert.ToDecimal(value, System.Globalization.CultureInfo.InvariantCulture);
+                return 0d;
+            return Convert.ToDouble(value, System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 }

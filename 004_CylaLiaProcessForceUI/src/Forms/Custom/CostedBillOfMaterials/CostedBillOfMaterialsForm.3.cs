@@ -24,9 +24,9 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.CostedBillOfMaterials
     [global::CylaLia.Core.UI.Attributes.LoadForm(
         @"UI\Forms\Custom\CostedBillOfMaterials\CostedBillOfMaterials.xml",
         new[] { "DORBEFEN_CostedBOMForm" },
-        global::RequiredLicenceType.CostingAdvanced,
-        global::RequiredLicenceType.ProcessForce)]
-    public class CostedBillOfMaterialsForm : AbstractFormInitializer
+        global::CylaLia.Core.UI.Attributes.RequiredLicenceType.CostingAdvanced,
+        global::CylaLia.Core.UI.Attributes.RequiredLicenceType.ProcessForce)]
+    public partial class CostedBillOfMaterialsForm : AbstractFormInitializer
     {
         public CostedBillOfMaterialsForm(Application application) : base(application)
         {
@@ -47,12 +47,12 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.CostedBillOfMaterials
                 FormDataHolder.SetResource(
                     FormConsts.UdoType,
                     FormConsts.SourceUdoResourceKey + form.UniqueID,
-                    this.billOfMaterialsUdo);
+                    billOfMaterialsUdo);
 
                 // Marks this form's cost categories as not yet initialized.
                 FormDataHolder.SetResource(form.UniqueID,FormConsts.CostCategoriesInitializedResourceKey, false);
 
-                var billOfMaterial = this.GetBillOfMaterials(form.UniqueID);
+                var billOfMaterial = GetBillOfMaterials(form.UniqueID);
 
                 SetBillOfMaterialsData(billOfMaterial, form);
                 var costCategoriesCollection = CostingTools.GetCustomCostCategoriesWithNames(string.Empty);

@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.API.Tools
         /// <summary>The item's inventory unit of measure (OITM InvntryUom); empty when there is no such item.</summary>
         public static string GetItemUoM(string token, string itemCode)
         {
-            return QueryManager.ExecuteSimpleQuery<string>(token, "OITM", "InvntryUom", "ItemCode", itemCode) ?? string.Empty;
+            return CylaLia.Core.DI.Tools.ItemUtils.GetItemUnitOfMesure(token, itemCode);
         }
     }
 }

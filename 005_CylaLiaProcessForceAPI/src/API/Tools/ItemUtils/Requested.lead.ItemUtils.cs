@@ -7,8 +7,8 @@ namespace CylaLia.ProcessForce.API.Tools
 {
     public static partial class ItemUtils
     {
-        /// <summary>The value rounded as the framework rounds quantities and amounts.</summary>
-        public static decimal GetDoublePrcesision(object value)
+        /// <summary>A value read from the database as a double (0 when empty).</summary>
+        public static double GetDoublePrcesision(object value)
         {
             return CylaLia.Core.DI.Tools.ItemUtils.GetDoublePrcesision(value);
         }
