@@ -5,12 +5,11 @@ using CylaLia.Core.UI.Tools;
 using CylaLia.Core.UI.Events;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.Core.UI.Attributes;
-using CylaLia.Core.UI.Native.Enums;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.CostedBillOfMaterials
 {
     [EnableEvent("DORBEFEN_CostedBOM")]
-    internal class CostedBillOfMaterialsContextMenuInitializer : ApplicationRightClickEvent
+    internal partial class CostedBillOfMaterialsContextMenuInitializer : ApplicationRightClickEvent
     {
         public CostedBillOfMaterialsContextMenuInitializer()
         {

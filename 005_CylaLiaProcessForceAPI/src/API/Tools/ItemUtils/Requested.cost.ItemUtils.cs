@@ -15,5 +15,14 @@ namespace CylaLia.ProcessForce.API.Tools
         {
             return CylaLia.Core.DI.Tools.ItemUtils.GetItemUnitOfMesure(token, itemCode);
         }
+
+        public static partial class Technology
+        {
+            /// <summary>The code of the bill of materials of the item's revision, as GetBomCode with the company's token.</summary>
+            public static string GetBomCode(string itemCode, string revCode)
+            {
+                return GetBomCode(string.Empty, itemCode, revCode);
+            }
+        }
     }
 }
