@@ -16,5 +16,36 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
             bool full = rs.RecordCount > 0 && System.Convert.ToString(rs.Fields.Item(0).Value) == "1";
             form.Items.Item(itemUid).Enabled = full;
         }
+
+        // The pool's choose-from-list handler passes the transaction series as the user data
+        // source holds it (text) and the pool's creation date as the object holds it (nullable):
+        // read as the other copies of that handler read them (TryParse: 0 when not a number; no
+        // date: the company's date).
+        internal static SAPbouiCOM.Conditions GetManufacturingOrderDocNumConditions(string transType, string itemCode, string series)
+        {
+            int.TryParse(series, out int seriesId);
+            return GetManufacturingOrderDocNumConditions(transType, itemCode, seriesId);
+        }
+
+        internal static SAPbouiCOM.Conditions GetTransactionDocumentConditions(string transType, string bpCode, string itemCode, string series)
+        {
+            int.TryParse(series, out int seriesId);
+            return GetTransactionDocumentConditions(transType, bpCode, itemCode, seriesId);
+        }
+
+        internal static SAPbouiCOM.Conditions GetTestProtocolConditionsForPool(System.DateTime? createdDate)
+        {
+            return GetTestProtocolConditionsForPool(createdDate ?? System.DateTime.MinValue);
+        }
+
+        // The answer of CanGeneratePool (QualityControlTestTools.9), as QualityControlTestTools.12
+        // declares it; that piece is out of the build (it waits for the QC test generator): once it
+        // builds, this copy goes.
+        internal enum QCTestTypeAnswer
+        {
+            Test,
+            Pool,
+            Cancel
+        }
     }
 }

@@ -2,7 +2,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.Other.SupplierScoreCard
 {
-    [UDOObject(ObjectTypes._Scorecard)]
+    [UDOObject(ObjectTypes._Scorecard, ObjectTypes.obj_SupplierScoreCard)]
     public class SupplierScoreCard : UDOBean, ISupplierScoreCard
     {
         public SupplierScoreCard(string token) : base(token)
