@@ -377,7 +377,6 @@ namespace CylaLia.ProcessForce.API.Generators { internal static class NamespaceM
 namespace CylaLia.ProcessForce.API.Generators.DocumentGenerator.DocumentFactory.QualityControl.Test { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Generators.Metadata { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Generators.Metadata.Basic { internal static class NamespaceMarker { } }
-namespace CylaLia.ProcessForce.API.Generators.QCTestDocumentsGenerator { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Generators.SerialNumberGenerator { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Globals { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Globals.UDF { internal static class NamespaceMarker { } }

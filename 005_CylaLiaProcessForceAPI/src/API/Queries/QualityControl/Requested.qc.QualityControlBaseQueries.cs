@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using CylaLia.Core.DI.Database;
 
 namespace CylaLia.ProcessForce.API.Queries.QualityControl
@@ -36,6 +37,41 @@ namespace CylaLia.ProcessForce.API.Queries.QualityControl
             rs.DoQuery("SELECT C.\"DocEntry\" AS \"ComplaintDocEntry\" FROM \"@DORBEFEN_ONTR\" N " +
                 "INNER JOIN \"@DORBEFEN_OCPL\" C ON C.\"U_QcTest\" = N.\"U_QcTestNo\" WHERE N.\"DocEntry\" = @p0 ORDER BY C.\"DocEntry\"", docEntry);
             return rs;
+        }
+
+        /// <summary>
+        /// The number ("Count") of the item's test protocols that apply to a transaction: its
+        /// transaction column (a U_Trs... flag of the test protocol table, as the callers name it)
+        /// is 'Y', its revision is none or the one given, its operation (U_TrsOprCode) is none or
+        /// the one given, and its business partner column is empty (any partner) or the partner
+        /// given; for a pick receipt an empty partner counts only when the protocol does not say
+        /// otherwise (U_TrsMnfPickRcptEmptyBpNot4All 'Y').
+        /// </summary>
+        public CTRecordset CountOfQualityControlTestProtocols(string token, string itemCode, string revisionCode, string operationCode, string transactionTypeField, string businessPartnerTypeField, string businessPartnerCode, bool isPickReceipt)
+        {
+            string transaction = Column(transactionTypeField);
+            string partner = Column(businessPartnerTypeField);
+            var qm = new QueryManager();
+            qm.CommandText = "SELECT COUNT(*) AS \"Count\" FROM \"@DORBEFEN_OTCL\" T0 WHERE T0.\"U_ItemCode\" = @itemCode " +
+                "AND T0." + transaction + " = 'Y' " +
+                "AND (IFNULL(T0.\"U_RevCode\", '') = '' OR T0.\"U_RevCode\" = @revCode) " +
+                "AND (IFNULL(T0.\"U_TrsOprCode\", '') = '' OR T0.\"U_TrsOprCode\" = @oprCode) " +
+                "AND ((IFNULL(T0." + partner + ", '') = ''" + (isPickReceipt ? " AND IFNULL(T0.\"U_TrsMnfPickRcptEmptyBpNot4All\", 'N') <> 'Y'" : "") + ") " +
+                "OR T0." + partner + " = @bpCode)";
+            qm.AddParameter("itemCode", itemCode);
+            qm.AddParameter("revCode", revisionCode ?? string.Empty);
+            qm.AddParameter("oprCode", operationCode ?? string.Empty);
+            qm.AddParameter("bpCode", businessPartnerCode ?? string.Empty);
+            return qm.Execute(token);
+        }
+
+        // A column of the test protocol table named by the caller, as a quoted name (letters,
+        // digits and underscores only).
+        private static string Column(string name)
+        {
+            if (!Regex.IsMatch(name ?? string.Empty, "^[A-Za-z0-9_]+$"))
+                throw new System.ArgumentException("Not a column name: " + name);
+            return "\"" + name + "\"";
         }
     }
 }

@@ -38,14 +38,5 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
             return GetTestProtocolConditionsForPool(createdDate ?? System.DateTime.MinValue);
         }
 
-        // The answer of CanGeneratePool (QualityControlTestTools.9), as QualityControlTestTools.12
-        // declares it; that piece is out of the build (it waits for the QC test generator): once it
-        // builds, this copy goes.
-        internal enum QCTestTypeAnswer
-        {
-            Test,
-            Pool,
-            Cancel
-        }
     }
 }

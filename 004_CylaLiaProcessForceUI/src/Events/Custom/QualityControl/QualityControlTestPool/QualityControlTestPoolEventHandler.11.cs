@@ -1,6 +1,7 @@
 using System;
 using SAPbouiCOM;
 using CylaLia.ProcessForce.API.Core;
+using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTestPool;
 using CylaLia.ProcessForce.UI.Forms.Custom.DataSelector;
 using CylaLia.Core.Exceptions;
