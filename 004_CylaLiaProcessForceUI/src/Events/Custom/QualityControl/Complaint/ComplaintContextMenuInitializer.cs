@@ -21,7 +21,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
         /// open complaint form overwrites the row of the first; -1 until the batch grid has been
         /// right-clicked.
         /// </summary>
-        static int Row = -1;
+        internal static int Row = -1;
         public ComplaintContextMenuInitializer()
         {
             _contextMenuManager = new ContextMenuManager(false);

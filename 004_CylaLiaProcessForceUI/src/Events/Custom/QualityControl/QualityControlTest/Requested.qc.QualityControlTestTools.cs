@@ -38,5 +38,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
             return GetTestProtocolConditionsForPool(createdDate ?? System.DateTime.MinValue);
         }
 
+
+        // The complaint's context menu asks with the item, the transaction and partner columns and
+        // the partner only: any revision and operation.
+        internal static bool TestProtocolExists(string itemCode, string transactionTypeField, string businessPartnerTypeField, string businessPartnerCode)
+        {
+            return TestProtocolExists(itemCode, "", "", transactionTypeField, businessPartnerTypeField, businessPartnerCode);
+        }
     }
 }
