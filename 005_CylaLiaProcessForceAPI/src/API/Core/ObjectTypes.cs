@@ -941,6 +941,6 @@ namespace CylaLia.ProcessForce.API.Core
         Type_InventoryRegister_CODE,
         ftQCBatchNumberMD,
         otForecast,
-        obj_SupplierScoreCard,
+        ListOfReasons,
     }
 }

@@ -73,5 +73,76 @@ namespace CylaLia.ProcessForce.API.Queries.QualityControl
                 throw new System.ArgumentException("Not a column name: " + name);
             return "\"" + name + "\"";
         }
+
+        /// <summary>
+        /// The serial numbers ("SysNumber") of the item that the document (its entry and client
+        /// object type) moved, as the inventory transaction log records them (the complaint tools'
+        /// serial number query).
+        /// </summary>
+        public CTRecordset GetComplaintMatchingSerialNo(string token, string itemCode, int docEntry, int docType)
+        {
+            var rs = new CTRecordset(token);
+            rs.DoQuery("SELECT DISTINCT S.\"SysNumber\" FROM \"OSRN\" S WHERE S.\"ItemCode\" = @p0 AND S.\"SysNumber\" IN (" + MovedSysNumbers + ") ORDER BY S.\"SysNumber\"",
+                itemCode, docEntry, docType);
+            return rs;
+        }
+
+        /// <summary>
+        /// The batches ("DistNumber") of the item that the document (its entry and client object
+        /// type) moved, as the inventory transaction log records them (the complaint tools' batch
+        /// query).
+        /// </summary>
+        public CTRecordset GetComplaintMatchingBatchNo(string token, string itemCode, int docEntry, int docType)
+        {
+            var rs = new CTRecordset(token);
+            rs.DoQuery("SELECT DISTINCT B.\"DistNumber\" FROM \"OBTN\" B WHERE B.\"ItemCode\" = @p0 AND B.\"SysNumber\" IN (" + MovedSysNumbers + ") ORDER BY B.\"DistNumber\"",
+                itemCode, docEntry, docType);
+            return rs;
+        }
+
+        // The system numbers of the item (@p0) in the log entries of the document (@p1 entry, @p2 type).
+        private const string MovedSysNumbers = "SELECT I.\"SysNumber\" FROM \"ITL1\" I INNER JOIN \"OITL\" L ON L.\"LogEntry\" = I.\"LogEntry\" " +
+            "WHERE L.\"ItemCode\" = @p0 AND L.\"DocEntry\" = @p1 AND L.\"DocType\" = @p2";
+
+        /// <summary>
+        /// The serial numbers ("SysNumber") of the item picked on pick receipts for the
+        /// manufacturing order: picked lines of the receipt lines based on the order (base type
+        /// 999000001, the pick documents' mark of a manufacturing order line).
+        /// </summary>
+        public CTRecordset GetComplaintMatchingSerialNoForManufacturingOrder(string token, string itemCode, int docEntry)
+        {
+            var rs = new CTRecordset(token);
+            rs.DoQuery("SELECT DISTINCT P2.\"U_SnSysNumber\" AS \"SysNumber\" " + PickedForOrder + " AND IFNULL(P2.\"U_SnSysNumber\", 0) <> 0 ORDER BY 1",
+                itemCode, docEntry);
+            return rs;
+        }
+
+        /// <summary>
+        /// The batches ("DistNumber") of the item picked on pick receipts for the manufacturing
+        /// order (as GetComplaintMatchingSerialNoForManufacturingOrder).
+        /// </summary>
+        public CTRecordset GetComplaintMatchingBatchNoForManufacturingOrder(string token, string itemCode, int docEntry)
+        {
+            var rs = new CTRecordset(token);
+            rs.DoQuery("SELECT DISTINCT P2.\"U_BnDistNumber\" AS \"DistNumber\" " + PickedForOrder + " AND IFNULL(P2.\"U_BnDistNumber\", '') <> '' ORDER BY 1",
+                itemCode, docEntry);
+            return rs;
+        }
+
+        // Picked lines (DORBEFEN_PRE2) of the item (@p0) whose receipt line (DORBEFEN_PRE1, by its line
+        // number in U_ReqItmLn) is based on the manufacturing order (@p1).
+        private const string PickedForOrder = "FROM \"@DORBEFEN_PRE2\" P2 INNER JOIN \"@DORBEFEN_PRE1\" P1 ON P1.\"DocEntry\" = P2.\"DocEntry\" AND P1.\"U_LineNum\" = P2.\"U_ReqItmLn\" " +
+            "WHERE P2.\"U_ItemCode\" = @p0 AND P1.\"U_BaseType\" = '999000001' AND P1.\"U_BaseEntry\" = @p1";
+
+        /// <summary>
+        /// The test protocols (U_TestPrclCode) of the item that apply to complaints (U_TrsCpl 'Y');
+        /// no row when there is none.
+        /// </summary>
+        public CTRecordset TestProtocolExistsComplaint(string token, string itemCode)
+        {
+            var rs = new CTRecordset(token);
+            rs.DoQuery("SELECT \"U_TestPrclCode\" FROM \"@DORBEFEN_OTCL\" WHERE \"U_ItemCode\" = @p0 AND \"U_TrsCpl\" = 'Y'", itemCode);
+            return rs;
+        }
     }
 }

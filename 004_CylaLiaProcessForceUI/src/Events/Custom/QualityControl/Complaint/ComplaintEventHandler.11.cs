@@ -31,7 +31,7 @@ using ObjectTypes = CylaLia.ProcessForce.API.Core.ObjectTypes;
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
 {
     [EnableEvent("DORBEFEN_Complaint")]
-    internal class ComplaintEventHandler : ApplicationItemEvent
+    internal partial class ComplaintEventHandler : ApplicationItemEvent
     {
         public ComplaintEventHandler()
         {
@@ -436,7 +436,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         if (!string.IsNullOrEmpty(complaintDocument.Batches.U_Batch))
                         {
                             var additionalBatchDetails =
-                                QualityControlTools.GetAdditionalBatchDetailsCode(string.Empty
+                                API.Documents.QualityControl.QualityControlTools.GetAdditionalBatchDetailsCode(string.Empty
                                     , complaintDocument.U_ItemCode, complaintDocument.Batches.U_Batch);
                             if (!string.IsNullOrEmpty(additionalBatchDetails))
                             {
@@ -1019,7 +1019,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                             // Both the stored complaint number and its display copies are set, so
                             // the new test shows its source complaint.
                             qcTestDocument.DS_ComplaintNo = complaintDocument.U_ComplaintNo.ToString();
-                            qcTestDocument.DS_ComplaintDocEntry = complaintDocument.DocEntry;
+                            qcTestDocument.DS_ComplaintDocEntry = complaintDocument.DocEntry.ToString();
                             qcTestDocument.DS_ComplaintDocNo = complaintDocument.DocNum.ToString();
                             qcTestDocument.SetDefaultSeries();
 
@@ -1647,7 +1647,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                 try
                 {
                     itemRsnMtx.Left = itemItmCodeLbl.Left;
-                    itemRsnMtx.Width = itemItmCodeTbx.Left + itemItmCodeTbx.Width + FormTools.UpdateByFontSize(70, 10);
+                    itemRsnMtx.Width = itemItmCodeTbx.Left + itemItmCodeTbx.Width + Core.UI.Tools.FormTools.UpdateByFontSize(70, 10);
 
                     // The gap between the item-code and item-name rows becomes the row spacing
                     // below. For example, code at top 15, name at top 30 and height 14 give a gap

@@ -2,7 +2,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.Other.SupplierScoreCard
 {
-    [UDOObject(ObjectTypes._Scorecard, ObjectTypes.obj_SupplierScoreCard)]
+    [UDOObject(ObjectTypes._Scorecard)]
     public class SupplierScoreCard : UDOBean, ISupplierScoreCard
     {
         public SupplierScoreCard(string token) : base(token)

@@ -8,7 +8,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.Complaint
     /// Quality control complaint (UDO DORBEFEN_Complaint, document table DORBEFEN_OCPL). The DS_ values
     /// are what the screen shows beside the complaint's own fields; they are not stored.
     /// </summary>
-    public interface IComplaint : IUDOBean, UIUDOBean
+    public partial interface IComplaint : IUDOBean, UIUDOBean
     {
         int DocEntry { get; set; }
         int DocNum { get; set; }

@@ -34,5 +34,12 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.Complaint
                 }
             }
         }
+
+        public string DS_BpName { get { return GetFormValue(); } set { SetFormValue(value); } }
+        public string DS_BpContactName { get { return GetFormValue(); } set { SetFormValue(value); } }
+        public string DS_ItemName { get { return GetFormValue(); } set { SetFormValue(value); } }
+        public string DS_OriginatorId { get { return GetFormValue(); } set { SetFormValue(value); } }
+        public string DS_OwnerId { get { return GetFormValue(); } set { SetFormValue(value); } }
+        public string DS_DocNum { get { return GetFormValue(); } set { SetFormValue(value); } }
     }
 }
