@@ -24,9 +24,9 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
             {
                 db.Open();
                 // A100: complaints, any partner; A200: complaints, partner V1 only; A300: not for
-                // complaints.
-                using (var insert = new NpgsqlCommand(@"INSERT INTO ""@DORBEFEN_OTCL"" (""Code"", ""Name"", ""U_TestPrclCode"", ""U_ItemCode"", ""U_TrsCpl"", ""U_TrsPurGdsRcptPoBp"") VALUES
-                    ('1', '1', 'P1', 'A100', 'Y', NULL), ('2', '2', 'P2', 'A200', 'Y', 'V1'), ('3', '3', 'P3', 'A300', 'N', NULL)", db))
+                // complaints; A500: complaints, revision R1 (the complaint asks for any revision).
+                using (var insert = new NpgsqlCommand(@"INSERT INTO ""@DORBEFEN_OTCL"" (""Code"", ""Name"", ""U_TestPrclCode"", ""U_ItemCode"", ""U_TrsCpl"", ""U_TrsPurGdsRcptPoBp"", ""U_RevCode"") VALUES
+                    ('1', '1', 'P1', 'A100', 'Y', NULL, NULL), ('2', '2', 'P2', 'A200', 'Y', 'V1', NULL), ('3', '3', 'P3', 'A300', 'N', NULL, NULL), ('4', '4', 'P4', 'A500', 'Y', NULL, 'R1')", db))
                     insert.ExecuteNonQuery();
             }
 
@@ -42,6 +42,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
             Assert.False(forComplaint("A200", "C9"));
             Assert.False(forComplaint("A300", "C9"));
             Assert.False(forComplaint("A400", "C9"));
+            Assert.True(forComplaint("A500", "C9"));
         }
     }
 }

@@ -42,8 +42,8 @@ namespace CylaLia.ProcessForce.API.Queries.QualityControl
         /// <summary>
         /// The number ("Count") of the item's test protocols that apply to a transaction: its
         /// transaction column (a U_Trs... flag of the test protocol table, as the callers name it)
-        /// is 'Y', its revision is none or the one given, its operation (U_TrsOprCode) is none or
-        /// the one given, and its business partner column is empty (any partner) or the partner
+        /// is 'Y', its revision is none or the one given (any when none is given), its operation
+        /// (U_TrsOprCode) likewise, and its business partner column is empty (any partner) or the partner
         /// given; for a pick receipt an empty partner counts only when the protocol does not say
         /// otherwise (U_TrsMnfPickRcptEmptyBpNot4All 'Y').
         /// </summary>
@@ -54,8 +54,8 @@ namespace CylaLia.ProcessForce.API.Queries.QualityControl
             var qm = new QueryManager();
             qm.CommandText = "SELECT COUNT(*) AS \"Count\" FROM \"@DORBEFEN_OTCL\" T0 WHERE T0.\"U_ItemCode\" = @itemCode " +
                 "AND T0." + transaction + " = 'Y' " +
-                "AND (IFNULL(T0.\"U_RevCode\", '') = '' OR T0.\"U_RevCode\" = @revCode) " +
-                "AND (IFNULL(T0.\"U_TrsOprCode\", '') = '' OR T0.\"U_TrsOprCode\" = @oprCode) " +
+                "AND (@revCode = '' OR IFNULL(T0.\"U_RevCode\", '') = '' OR T0.\"U_RevCode\" = @revCode) " +
+                "AND (@oprCode = '' OR IFNULL(T0.\"U_TrsOprCode\", '') = '' OR T0.\"U_TrsOprCode\" = @oprCode) " +
                 "AND ((IFNULL(T0." + partner + ", '') = ''" + (isPickReceipt ? " AND IFNULL(T0.\"U_TrsMnfPickRcptEmptyBpNot4All\", 'N') <> 'Y'" : "") + ") " +
                 "OR T0." + partner + " = @bpCode)";
             qm.AddParameter("itemCode", itemCode);
