@@ -152,12 +152,12 @@ namespace CylaLia.ProcessForce.API.Core
             current = position;
         }
 
-        public void DelRowAtPos(int position)
+        /// <summary>Deletes the line at the position; returns 1, the lines deleted.</summary>
+        public int DelRowAtPos(int position)
         {
             if (IsRow)
             {
-                rowOwner.DelRowAtPos(position);
-                return;
+                return rowOwner.DelRowAtPos(position);
             }
             ChildBeans row = rows[position];
             if (row.OriginalPosition >= 0)
@@ -169,6 +169,7 @@ namespace CylaLia.ProcessForce.API.Core
             {
                 current = Math.Max(0, rows.Count - 1);
             }
+            return 1;
         }
 
         /// <summary>Whether the current line is filled (see IsRowFilled).</summary>

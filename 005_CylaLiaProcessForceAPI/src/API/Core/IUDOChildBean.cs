@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.API.Core
         void SetCurrentLine(int line);
         int Add();
         void AddRowAtPos(int position);
-        void DelRowAtPos(int position);
+        int DelRowAtPos(int position);
         UDFItems UDFItems { get; }
         bool DS_IsRowFilled { get; }
         bool IsRowFilled();

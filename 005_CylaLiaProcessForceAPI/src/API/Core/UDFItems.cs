@@ -23,12 +23,12 @@ namespace CylaLia.ProcessForce.API.Core
             return fieldDictionary()[databasePropertyName];
         }
 
-        public List<string> getUDFNames()
+        public string[] getUDFNames()
         {
             return fieldDictionary().GetFieldInformations
                 .Select(p => p.DatabasePropertyName)
                 .Where(p => p.StartsWith("U_") && !declared.Contains(p))
-                .ToList();
+                .ToArray();
         }
     }
 }

@@ -320,7 +320,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         public double U_Quantity { get { return Get<double>(); } set { Set(value); } }
     }
 
-    public class BillOfMaterialRoutingOperationInputOutputProperties : ChildBeans<IBillOfMaterialRoutingOperationInputOutputProperties>, IBillOfMaterialRoutingOperationInputOutputProperties
+    public partial class BillOfMaterialRoutingOperationInputOutputProperties : ChildBeans<IBillOfMaterialRoutingOperationInputOutputProperties>, IBillOfMaterialRoutingOperationInputOutputProperties
     {
         public BillOfMaterialRoutingOperationInputOutputProperties(UDOBean masterBean) : base(masterBean)
         {

@@ -154,7 +154,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
     }
 
     /// <summary>Properties of the operation input/output components (table DORBEFEN_BOM15); as a collection, the current line.</summary>
-    public interface IBillOfMaterialRoutingOperationInputOutputProperties : IUDOChildBean, IEnumerable<IBillOfMaterialRoutingOperationInputOutputProperties>
+    public partial interface IBillOfMaterialRoutingOperationInputOutputProperties : IUDOChildBean, IEnumerable<IBillOfMaterialRoutingOperationInputOutputProperties>
     {
         int U_LineNum { get; set; }
         string U_RtgCode { get; set; }

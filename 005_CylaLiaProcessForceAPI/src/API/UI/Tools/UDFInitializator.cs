@@ -22,7 +22,7 @@ namespace CylaLia.ProcessForce.API.UI.Tools
             }
             string table = "@" + bean.TableName;
             var udfNames = bean.UDFItems.getUDFNames();
-            if (udfNames.Count == 0)
+            if (udfNames.Length == 0)
             {
                 return;
             }
