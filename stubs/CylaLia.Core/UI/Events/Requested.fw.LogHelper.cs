@@ -5,7 +5,7 @@ using System;
 
 namespace CylaLia.Core.UI.Events
 {
-    public static class LogHelper
+    public static partial class LogHelper
     {
         public static void Error(string message, Exception exception)
         {

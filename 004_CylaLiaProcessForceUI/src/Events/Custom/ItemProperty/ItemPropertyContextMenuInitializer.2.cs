@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemProperty
     /// Builds the right-click menu for the item property form and clears it after the click.
     /// </summary>
     [EnableEvent(PackageConstans.DORBEFEN_ItemPrp)]
-    class ItemPropertyContextMenuInitializer : ApplicationRightClickEvent
+    partial class ItemPropertyContextMenuInitializer : ApplicationRightClickEvent
     {
         public ItemPropertyContextMenuInitializer()
         {

@@ -21,6 +21,7 @@ using System.Windows.Forms;
 using CylaLia.Core.Helpers;
 using Newtonsoft.Json;
 using PostSharp.Patterns.Diagnostics;
+using Log = CylaLia.Core.UI.Events.LogHelper;
 
 namespace CylaLia.ProcessForce.UI.Forms.SAP.ItemMasterData
 {

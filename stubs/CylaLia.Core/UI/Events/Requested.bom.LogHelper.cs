@@ -1,0 +1,15 @@
+// Replacement of the maker's framework (CylaLia.Core), written from its callers: the log of an
+// exception caught where no message of its own is given (the item master screen's change
+// trackers), written to the error output as the other error logs are.
+using System;
+
+namespace CylaLia.Core.UI.Events
+{
+    public static partial class LogHelper
+    {
+        public static void Message(Exception exception)
+        {
+            Error(exception.GetType().Name, exception);
+        }
+    }
+}
