@@ -409,6 +409,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
         {
             Add,
             AddRow = Add,
+            NewRow = Add,
             Create = Add,
             Copy = Add,
             Delete,

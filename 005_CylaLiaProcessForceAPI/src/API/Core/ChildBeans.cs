@@ -246,6 +246,10 @@ namespace CylaLia.ProcessForce.API.Core
             }
             var fields = BeanFields.Create(definitions, MasterBean.NotifyFieldChanged);
             fields.Ensure("LineId", "LineId", typeof(int));
+            foreach (string name in DisplayFields)
+            {
+                fields.Ensure(name, name, typeof(string)).IsDisplay = true;
+            }
             return fields;
         }
     }

@@ -272,8 +272,9 @@ namespace CylaLia.ProcessForce.API.Core
         {
             foreach (FieldInformation field in fields.Changed)
             {
-                // The object's own numbering (DocEntry, DocNum, LineId) is given by the service.
-                if (field.DatabasePropertyName == "DocEntry" || field.DatabasePropertyName == "LineId" || (adding && field.DatabasePropertyName == "DocNum"))
+                // The object's own numbering (DocEntry, DocNum, LineId) is given by the service; a
+                // display field is in no table.
+                if (field.DatabasePropertyName == "DocEntry" || field.DatabasePropertyName == "LineId" || (adding && field.DatabasePropertyName == "DocNum") || field.IsDisplay)
                 {
                     continue;
                 }

@@ -30,7 +30,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BusinessPartnerRelations
             ObjectType = objectType;
             // The parent UDO is taken from the child collection so both always refer to the same
             // record.
-            Udo = (TUDOBean)(object)((ChildBeans)(object)lines).BaseUdo;
+            Udo = (TUDOBean)(object)((ChildBeans)(object)lines).MasterBean;
             Lines = lines;
         }
 

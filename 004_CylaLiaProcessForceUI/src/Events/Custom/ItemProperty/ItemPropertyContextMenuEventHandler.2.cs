@@ -90,7 +90,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemProperty
                 // Find and add share this path; mForm is the form stored in the before-handler.
                 if (menuEvent.MenuUID == "1281" || menuEvent.MenuUID == "1282")
                 {
-                    FormTools.SetFocusOnEditTextItem(mForm, "prpCodTbx");
+                    API.UI.Tools.FormTools.SetFocusOnEditTextItem(mForm, "prpCodTbx");
                 }
             }
             catch (Exception ex)

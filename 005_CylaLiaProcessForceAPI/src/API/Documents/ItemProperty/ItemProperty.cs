@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System;
 using CylaLia.ProcessForce.API.Core;
+using CylaLia.ProcessForce.API.Documents.BusinessPartnerRelations;
 
 namespace CylaLia.ProcessForce.API.Documents.ItemProperty
 {
@@ -24,6 +26,7 @@ namespace CylaLia.ProcessForce.API.Documents.ItemProperty
         string U_Returns { get; set; }
         string U_Other { get; set; }
         IItemPropertyWords Words { get; }
+        IBusinessPartnerRelations BusinessPartnerRelations { get; }
     }
 
     /// <summary>Words an item property may take (table DORBEFEN_IPR1); as a collection, the current line.</summary>
@@ -36,10 +39,12 @@ namespace CylaLia.ProcessForce.API.Documents.ItemProperty
     public class ItemProperty : UDOBean, IItemProperty
     {
         private readonly ItemPropertyWords words;
+        private readonly ItemPropertyBusinessPartnerRelations businessPartnerRelations;
 
         public ItemProperty(string token) : base(token)
         {
             words = RegisterChild(new ItemPropertyWords(this));
+            businessPartnerRelations = RegisterChild(new ItemPropertyBusinessPartnerRelations(this));
         }
 
         public override string UDOCode
@@ -73,6 +78,11 @@ namespace CylaLia.ProcessForce.API.Documents.ItemProperty
         {
             get { return words; }
         }
+
+        public IBusinessPartnerRelations BusinessPartnerRelations
+        {
+            get { return businessPartnerRelations; }
+        }
     }
 
     public class ItemPropertyWords : ChildBeans<IItemPropertyWords>, IItemPropertyWords
@@ -87,5 +97,29 @@ namespace CylaLia.ProcessForce.API.Documents.ItemProperty
         }
 
         public string U_WordCode { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    /// <summary>Business partners related to the item property (table DORBEFEN_IPR2); each line shows
+    /// the partner's name (CardName).</summary>
+    public class ItemPropertyBusinessPartnerRelations : ChildBeans<IBusinessPartnerRelations>, IBusinessPartnerRelations
+    {
+        public ItemPropertyBusinessPartnerRelations(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_IPR2"; }
+        }
+
+        protected override System.Collections.Generic.IEnumerable<string> DisplayFields
+        {
+            get { return new[] { "CardName" }; }
+        }
+
+        public int U_LineNum { get { return Get<int>(); } set { Set(value); } }
+        public string U_CardCode { get { return Get<string>(); } set { Set(value); } }
+        public DateTime U_FromDate { get { return Get<DateTime>(); } set { Set(value); } }
+        public DateTime U_ToDate { get { return Get<DateTime>(); } set { Set(value); } }
     }
 }

@@ -1,0 +1,7 @@
+namespace CylaLia.ProcessForce.API.Core
+{
+    public partial interface IUDOChildBean
+    {
+        ChildBeans CurrentChild { get; }
+    }
+}
