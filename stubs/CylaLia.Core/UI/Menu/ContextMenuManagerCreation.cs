@@ -20,6 +20,8 @@ namespace CylaLia.Core.UI.Menu
             STRING = Menu,
             SubMenu = Popup,
             Default = Menu,
+            // A plain entry of the client's context menu (the item details screen's revision entries).
+            SAP = Menu,
         }
 
         private sealed class Entry

@@ -10,7 +10,6 @@ using CylaLia.Core.Events;
 using CylaLia.ProcessForce.API.Documents.ItemDetails;
 using CylaLia.ProcessForce.API.Core.Factory;
 using static CylaLia.ProcessForce.API.Tools.ItemUtils;
-using CylaLia.ProcessForce.UI.Events.Helpers.Matrix;
 using CylaLia.Core.Exceptions;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.Core.UI.Attributes;
@@ -20,7 +19,7 @@ using System;
 namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
 {
     [EnableEvent("DORBEFEN_ItemDetails")]
-    internal class ItemDetailsContextMenuInitializer : ApplicationRightClickEvent
+    internal partial class ItemDetailsContextMenuInitializer : ApplicationRightClickEvent
     {
         public ItemDetailsContextMenuInitializer()
         {

@@ -21,7 +21,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ItemDetails
     /// licence types.
     /// </summary>
     [LoadForm(FormTypeEx, "UI/Forms/Custom/ItemDetails/DORBEFEN_ItemDetailsForm.xml", new[] { "DORBEFEN_1", "DORBEFEN_1_FROM_ITEM_MASTER" }, RequiredLicenceType.Trial, RequiredLicenceType.Engineering)]
-    internal class ItemDetailsForm : AbstractFormInitializer
+    internal partial class ItemDetailsForm : AbstractFormInitializer
     {
         public const string FormTypeEx = "DORBEFEN_ItemDetails";
 
