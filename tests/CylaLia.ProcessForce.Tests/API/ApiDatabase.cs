@@ -71,10 +71,16 @@ namespace CylaLia.ProcessForce.Tests.API
 
         private static void InstallItemDetails()
         {
+            // The bills of materials (by item and revision) that a revision's deletion looks up.
+            if (AddTable("DORBEFEN_OBOM", "Bill of Materials", BoUTBTableType.bott_MasterData))
+            {
+                AddField("@DORBEFEN_OBOM", "ItemCode", 50);
+                AddField("@DORBEFEN_OBOM", "Revision", 50);
+            }
             UserObjectsMD udo = company.GetBusinessObject(BoObjectTypes.oUserObjectsMD) as UserObjectsMD;
             if (udo.GetByKey("DORBEFEN_ItemDetails"))
             {
-                if (udo.ChildTables.Count == 4)
+                if (udo.ChildTables.Count == 5)
                 {
                     return;
                 }
@@ -108,6 +114,10 @@ namespace CylaLia.ProcessForce.Tests.API
             {
                 AddField("@DORBEFEN_IDT12", "CountryCode", 3);
             }
+            if (AddTable("DORBEFEN_IDT11", "Item Details Prop. BusPart", BoUTBTableType.bott_MasterDataLines))
+            {
+                AddField("@DORBEFEN_IDT11", "CardCode", 15);
+            }
 
             udo = company.GetBusinessObject(BoObjectTypes.oUserObjectsMD) as UserObjectsMD;
             udo.Code = "DORBEFEN_ItemDetails";
@@ -115,7 +125,7 @@ namespace CylaLia.ProcessForce.Tests.API
             udo.TableName = "DORBEFEN_OIDT";
             udo.ObjectType = BoUDOObjType.boud_MasterData;
             udo.CanDelete = BoYesNoEnum.tYES;
-            string[] children = { "DORBEFEN_IDT1", "DORBEFEN_IDT2", "DORBEFEN_IDT4", "DORBEFEN_IDT12" };
+            string[] children = { "DORBEFEN_IDT1", "DORBEFEN_IDT2", "DORBEFEN_IDT4", "DORBEFEN_IDT12", "DORBEFEN_IDT11" };
             for (int i = 0; i < children.Length; i++)
             {
                 if (i > 0)

@@ -153,7 +153,7 @@ namespace CylaLia.ProcessForce.API.Core
         }
 
         /// <summary>Deletes the line at the position; returns 1, the lines deleted.</summary>
-        public int DelRowAtPos(int position)
+        public virtual int DelRowAtPos(int position)
         {
             if (IsRow)
             {

@@ -67,6 +67,18 @@ namespace CylaLia.ProcessForce.API.Documents.ItemDetails
             get { return "DORBEFEN_IDT1"; }
         }
 
+        /// <summary>A revision that is the parent of a bill of materials is not deleted.</summary>
+        public override int DelRowAtPos(int position)
+        {
+            string itemCode = ((ItemDetails)MasterBean).U_ItemCode;
+            string revision = ((IItemDetailsRevisions)Childs[position]).U_Code;
+            if (!string.IsNullOrEmpty(revision) && Tools.ItemUtils.Technology.BillOfMaterialExists(MasterBean.Token, itemCode, revision))
+            {
+                throw new ItemDetailsUsedInBOMAsParentException(itemCode, revision);
+            }
+            return base.DelRowAtPos(position);
+        }
+
         public string U_Code { get { return Get<string>(); } set { Set(value); } }
         public string U_Description { get { return Get<string>(); } set { Set(value); } }
         public string U_ParentItemCode { get { return Get<string>(); } set { Set(value); } }

@@ -16,6 +16,9 @@ namespace CylaLia.ProcessForce.API.Documents.ItemDetails
 
         /// <summary>The item's countries of origin (table DORBEFEN_IDT12).</summary>
         IItemDetailsOrigins Origins { get; }
+
+        /// <summary>Business partners related to the item's properties (table DORBEFEN_IDT11).</summary>
+        BusinessPartnerRelations.IBusinessPartnerRelationsThridLevel BusinessPartnerRelations { get; }
     }
 
     /// <summary>An attachment of the item; as a collection, the current line.</summary>
@@ -43,6 +46,12 @@ namespace CylaLia.ProcessForce.API.Documents.ItemDetails
         private ItemDetailsAttachments attachments;
         private ItemDetailsProperties properties;
         private ItemDetailsOrigins origins;
+        private ItemDetailsBusinessPartnerRelations businessPartnerRelations;
+
+        public BusinessPartnerRelations.IBusinessPartnerRelationsThridLevel BusinessPartnerRelations
+        {
+            get { return businessPartnerRelations; }
+        }
 
         public IItemDetailsAttachments Attachments
         {
@@ -64,6 +73,7 @@ namespace CylaLia.ProcessForce.API.Documents.ItemDetails
             attachments = RegisterChild(new ItemDetailsAttachments(this));
             properties = RegisterChild(new ItemDetailsProperties(this));
             origins = RegisterChild(new ItemDetailsOrigins(this));
+            businessPartnerRelations = RegisterChild(new ItemDetailsBusinessPartnerRelations(this));
         }
 
         /// <summary>The object holds no resources of its own: the rows live in the general service's data.</summary>
@@ -166,5 +176,30 @@ namespace CylaLia.ProcessForce.API.Documents.ItemDetails
                 form.Mode = BoFormMode.fm_UPDATE_MODE;
             }
         }
+    }
+
+    /// <summary>Business partners related to the item's property lines (table DORBEFEN_IDT11, by the
+    /// property line's U_LineNum); each line shows the partner's name (CardName).</summary>
+    public class ItemDetailsBusinessPartnerRelations : ChildBeans<BusinessPartnerRelations.IBusinessPartnerRelationsThridLevel>, BusinessPartnerRelations.IBusinessPartnerRelationsThridLevel
+    {
+        public ItemDetailsBusinessPartnerRelations(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_IDT11"; }
+        }
+
+        protected override IEnumerable<string> DisplayFields
+        {
+            get { return new[] { "CardName" }; }
+        }
+
+        public int U_LineNum { get { return Get<int>(); } set { Set(value); } }
+        public int U_BaseLineNum { get { return Get<int>(); } set { Set(value); } }
+        public string U_CardCode { get { return Get<string>(); } set { Set(value); } }
+        public DateTime U_FromDate { get { return Get<DateTime>(); } set { Set(value); } }
+        public DateTime U_ToDate { get { return Get<DateTime>(); } set { Set(value); } }
     }
 }

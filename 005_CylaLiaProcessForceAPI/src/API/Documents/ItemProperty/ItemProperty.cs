@@ -101,7 +101,7 @@ namespace CylaLia.ProcessForce.API.Documents.ItemProperty
 
     /// <summary>Business partners related to the item property (table DORBEFEN_IPR2); each line shows
     /// the partner's name (CardName).</summary>
-    public class ItemPropertyBusinessPartnerRelations : ChildBeans<IBusinessPartnerRelations>, IBusinessPartnerRelations
+    public class ItemPropertyBusinessPartnerRelations : ChildBeans<IBusinessPartnerRelationsThridLevel>, IBusinessPartnerRelationsThridLevel
     {
         public ItemPropertyBusinessPartnerRelations(UDOBean masterBean) : base(masterBean)
         {
@@ -121,5 +121,8 @@ namespace CylaLia.ProcessForce.API.Documents.ItemProperty
         public string U_CardCode { get { return Get<string>(); } set { Set(value); } }
         public DateTime U_FromDate { get { return Get<DateTime>(); } set { Set(value); } }
         public DateTime U_ToDate { get { return Get<DateTime>(); } set { Set(value); } }
+
+        // The property's partner lines hang under no line of it.
+        int IBusinessPartnerRelationsThridLevel.U_BaseLineNum { get { return 0; } set { } }
     }
 }
