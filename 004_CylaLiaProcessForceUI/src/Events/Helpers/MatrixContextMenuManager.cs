@@ -63,7 +63,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
             try
             {
                 // XML dosyalarinin hepsini bul ve icinden gerekli matrixleri ata
-                string[] templateFormXmlPaths = Directory.GetFiles(Path.Combine(Environment.CurrentDirectory, "UI\\Forms"), "*Form.xml", SearchOption.AllDirectories);
+                string[] templateFormXmlPaths = Directory.GetFiles(Path.Combine(Environment.CurrentDirectory, "UI/Forms"), "*Form.xml", SearchOption.AllDirectories);
 
                 string templateFormXmlPath = string.Empty;
 
