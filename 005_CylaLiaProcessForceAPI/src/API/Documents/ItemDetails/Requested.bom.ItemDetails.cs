@@ -33,6 +33,8 @@ namespace CylaLia.ProcessForce.API.Documents.ItemDetails
     {
         string U_PrpCode { get; set; }
         string U_WordCode { get; set; }
+        /// <summary>The line's number, which its partner relations (DORBEFEN_IDT11) take as base line.</summary>
+        new int U_LineNum { get; set; }
     }
 
     /// <summary>A country of origin of the item; as a collection, the current line.</summary>
@@ -110,6 +112,7 @@ namespace CylaLia.ProcessForce.API.Documents.ItemDetails
 
         public string U_PrpCode { get { return Get<string>(); } set { Set(value); } }
         public string U_WordCode { get { return Get<string>(); } set { Set(value); } }
+        public int U_LineNum { get { return Get<int>(); } set { Set(value); } }
     }
 
     public class ItemDetailsOrigins : ChildBeans<IItemDetailsOrigins>, IItemDetailsOrigins
