@@ -6,8 +6,6 @@ using CylaLia.Core.Translations;
 using CylaLia.ProcessForce.UI.Forms.SAP.ItemMasterData;
 using PostSharp.Patterns.Diagnostics;
 using SAPbouiCOM;
-using Application = CylaLia.Core.UI.Application;
-using ApplicationForm = CylaLia.Core.UI.ApplicationForm;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
 {
