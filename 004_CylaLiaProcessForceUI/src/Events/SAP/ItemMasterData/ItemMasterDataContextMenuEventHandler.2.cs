@@ -13,6 +13,7 @@ using CylaLia.Core.DI.Database;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
 {
+    using UDO = CylaLia.ProcessForce.API.Core.ObjectTypes;
     [EnableEvent("150")]
     class ItemMasterDataContextMenuEventHandler : ApplicationContextMenuEvent
     {
