@@ -23,8 +23,5 @@ namespace CylaLia.ProcessForce.API.Enumerators
         // The placeholder an out parameter takes when a type string is not recognised.
         [DatabaseValue("")]
         Input = None,
-        // A component item of the parts list, as the item mass replace names it.
-        [DatabaseValue("IT")]
-        PPLItem = Item,
     }
 }

@@ -772,9 +772,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemMassReplace
             for (int i = 0; i < udo.RoutingsOperationInputOutput.Count; i++)
             {
                 udo.RoutingsOperationInputOutput.SetCurrentLine(i);
-                // Only bindings whose base line is this line and whose type is PPLItem are moved.
+                // Only bindings whose base line is this line and whose type is Item are moved.
                 // Bindings of other lines or other component types stay where they are.
-                if (udo.RoutingsOperationInputOutput.U_BaseLine == itemLineNo && udo.RoutingsOperationInputOutput.U_ItemType == ManufacturingComponentType.PPLItem) // ManufacturingComponentType.PPLItem == 1
+                if (udo.RoutingsOperationInputOutput.U_BaseLine == itemLineNo && udo.RoutingsOperationInputOutput.U_ItemType == ManufacturingComponentType.Item)
                 {
                     toBeRemoved.Add(i);
                     OperationInputOutput newIo = new OperationInputOutput();
