@@ -79,25 +79,5 @@ namespace CylaLia.ProcessForce.Tools.Validators
         public Dictionary<string, object> UserDataFields { get; set; }
 
         public string GetRevisionName() => API.Tools.ItemUtils.GetRevisionName(ItemCode, RevisionCode);
-
-        // Which checked recommendations go into the lead one's document when the document type is
-        // consolidated: a purchase order or quotation per vendor, a purchase request or transfer
-        // request for all (per business place where several are in use); a purchase order line or
-        // a manufacturing order per item, revision and warehouse.
-        public bool EqualsForPurchasingWithoutBusinessPlaceID(OrderData lead) => Create && OrderType == OrderType.PurchaseOrder && lead.OrderType == OrderType.PurchaseOrder && VendorCode == lead.VendorCode;
-
-        public bool EqualsForPurchasingWithBusinessPlaceID(OrderData lead) => EqualsForPurchasingWithoutBusinessPlaceID(lead) && BusinessPlaceId == lead.BusinessPlaceId;
-
-        public bool EqualsForPurchaseOrder(OrderData lead) => EqualsForPurchasingWithBusinessPlaceID(lead) && ItemCode == lead.ItemCode && RevisionCode == lead.RevisionCode && WarehouseCode == lead.WarehouseCode;
-
-        public bool EqualsForQuotationWithoutBusinessPlace(OrderData lead) => Create && OrderType == OrderType.PurchaseQuotation && lead.OrderType == OrderType.PurchaseQuotation && VendorCode == lead.VendorCode;
-
-        public bool EqualsForQuotationWithBusinessPlace(OrderData lead) => EqualsForQuotationWithoutBusinessPlace(lead) && BusinessPlaceId == lead.BusinessPlaceId;
-
-        public bool EqualsForPurchaseWithBusinessPlaceID(OrderData lead) => Create && OrderType == OrderType.PurchaseRequest && lead.OrderType == OrderType.PurchaseRequest && BusinessPlaceId == lead.BusinessPlaceId;
-
-        public bool EqualsForInventoryTransferRequest(OrderData lead) => Create && OrderType == OrderType.InventoryTransferRequest && lead.OrderType == OrderType.InventoryTransferRequest;
-
-        public bool EqualsForManufacturingOrder(OrderData lead) => Create && OrderType == OrderType.ManufacturingOrder && lead.OrderType == OrderType.ManufacturingOrder && ItemCode == lead.ItemCode && RevisionCode == lead.RevisionCode && WarehouseCode == lead.WarehouseCode;
     }
 }
