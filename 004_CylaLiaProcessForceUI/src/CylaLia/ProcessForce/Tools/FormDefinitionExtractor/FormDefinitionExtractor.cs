@@ -51,7 +51,7 @@ namespace CylaLia.ProcessForce.Tools.FormDefinitionExtractor
         {
             // The folder is resolved against the process working directory, not the assembly
             // location.
-            return System.IO.Path.Combine(Environment.CurrentDirectory, "UI\\Forms");
+            return System.IO.Path.Combine(Environment.CurrentDirectory, "UI", "Forms");
         }
 
         private List<string> GetFilePaths()
