@@ -66,6 +66,12 @@ namespace CylaLia.ProcessForce.API.Core
 
         public bool LoadToFormBeforeAdd(Form form)
         {
+            // A master data object's screen binds its own code field, not the key: a new object
+            // gets the table's next free Code (as the add-on's own rows keyed by Code get theirs).
+            if (KeyName == "Code" && string.IsNullOrEmpty(FieldDictionary["Code"].Value as string))
+            {
+                FieldDictionary["Code"].Value = new CylaLia.Core.DI.Tools.CodeGenerator(TableName).GenerateCode(Token);
+            }
             return CheckAndShow(form);
         }
 
