@@ -135,7 +135,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GanttChart
                 pbManager.NextPosition();
                 package.NormalizationData = GetNormalizeData(resources);
 
-                var manufacturingOrders = new List<ManufacturingOrder>();
+                var manufacturingOrders = new List<Gantt.NEW.Data.Gantt.Tasks.ExchangeData.ManufacturingOrder>();
                 var pdcTasks = new List<PDCTask>();
                 pbManager.SetText(Translation.GetTranslatedMessage("DORBEFEN_LoadManufacturingOrders",
                     new object[] {resources.Count}));

@@ -24,7 +24,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GanttChart
 {
     internal partial class GantDataPreparer
     {
-        internal static ManufacturingOrder getMor(IManufacturingOrder mor, Dictionary<string, ExctendedInformations> extendedInformations, List<SalesOrder> salesReference, List<TaskStatusHelper> taskStatuses)
+        internal static Gantt.NEW.Data.Gantt.Tasks.ExchangeData.ManufacturingOrder getMor(IManufacturingOrder mor, Dictionary<string, ExctendedInformations> extendedInformations, List<SalesOrder> salesReference, List<TaskStatusHelper> taskStatuses)
         {
             // Orders without a routing code have no operations to chart and yield null instead of
             // an empty entry.
@@ -48,7 +48,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GanttChart
                 // resources below copy the updated ReceiptedQuantity.
                 ScheduleManager.FillReceiptedQtyOnMor(ref mor, taskStatuses);
 
-                var inst = new ManufacturingOrder();
+                var inst = new Gantt.NEW.Data.Gantt.Tasks.ExchangeData.ManufacturingOrder();
                 bool canEdit = true;
                 // RequiresRescheduling sets canEdit through the ref argument, so canEdit starts as
                 // true and keeps that value unless the call changes it.

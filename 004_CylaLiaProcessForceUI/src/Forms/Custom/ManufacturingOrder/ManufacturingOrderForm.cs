@@ -44,7 +44,7 @@ using CylaLia.ProcessForce.Forms.Custom.ManufacturingOrder;
 using CylaLia.ProcessForce.Reports.OperationReport;
 using CylaLia.ProcessForce.UI.Events.Custom.Document;
 using CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder;
-using CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest.QualityControlTestTools;
+using static CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest.QualityControlTestTools;
 using CylaLia.ProcessForce.UI.Menu;
 
 using SAPbouiCOM;
@@ -87,7 +87,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingOrder
     using CylaLia.Core;
     using CylaLia.Core.DI.Documents;
     using CylaLia.Core.Connection;
-    using CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest.QualityControlTestTools;
+    using static CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest.QualityControlTestTools;
     using CylaLia.ProcessForce.API.Core.Tools;
     using CylaLia.ProcessForce.API.Forms.Custom.ManufacturingOrder;
     using CylaLia.ProcessForce.API.Documents;

@@ -3,7 +3,7 @@ using CylaLia.Core.DI.Database;
 namespace CylaLia.ProcessForce.API.Documents.DistributionRules
 {
     /// <summary>The company's use of cost accounting dimensions (ODIM).</summary>
-    public static class DistributionRules
+    public static partial class DistributionRules
     {
         /// <summary>1 when the company has more than one active dimension, else 0.</summary>
         public static int UseMultiDimensions()
