@@ -142,7 +142,7 @@ namespace SAPbobsCOM
 
         internal static string StandardColumns(BoUTBTableType type, string tableName)
         {
-            const string log = "\"Object\" varchar(20), \"LogInst\" integer";
+            const string log = "\"Object\" varchar(50), \"LogInst\" integer";
             const string stamps = "\"UserSign\" integer, \"Transfered\" char(1) DEFAULT 'N', \"CreateDate\" timestamp, \"CreateTime\" smallint, \"UpdateDate\" timestamp, \"UpdateTime\" smallint, \"DataSource\" char(1)";
             switch (type)
             {

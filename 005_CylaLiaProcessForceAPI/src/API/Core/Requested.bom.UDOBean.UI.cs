@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.API.Core
                 }
                 else
                 {
-                    LoadFromForm(form, childs.ContainsKey(name) ? name : MatrixTable(form, name));
+                    ReadChild(form, Child(childs.ContainsKey(name) ? name : MatrixTable(form, name)));
                 }
             }
         }

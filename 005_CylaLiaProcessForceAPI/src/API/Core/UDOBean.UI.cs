@@ -39,7 +39,7 @@ namespace CylaLia.ProcessForce.API.Core
 
         public void LoadFromForm(Form form, string childName)
         {
-            ReadChild(form, Child(childName));
+            LoadFromForm(form, new[] { childName });
         }
 
         public void LoadToForm(Form form)

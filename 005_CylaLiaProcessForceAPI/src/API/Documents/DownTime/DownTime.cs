@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.DownTime
 {
-    [UDOObject(ObjectTypes.DownTime, ObjectTypes.Document_DownTime)]
+    [UDOObject(ObjectTypes.DownTime, ObjectTypes.Document_DownTime, ObjectTypes.DORBEFEN_DownTime)]
     public partial class DownTime : CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlUDOBean, IDownTime
     {
         private readonly DownTimeLines reasons;

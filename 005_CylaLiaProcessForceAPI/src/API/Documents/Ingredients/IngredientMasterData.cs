@@ -3,7 +3,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.Ingredients
 {
-    [UDOObject(ObjectTypes.IngredientMasterData, ObjectTypes.ocIngredientMasterData, ObjectTypes.otIngredientMasterData, ObjectTypes.DORBEFEN_IDTIMD)]
+    [UDOObject(ObjectTypes.IngredientMasterData, ObjectTypes.ocIngredientMasterData, ObjectTypes.otIngredientMasterData, ObjectTypes.DORBEFEN_IDTIMD, ObjectTypes.ProcessForceIngredient)]
     public partial class IngredientMasterData : UDOBean, IIngredientMasterData
     {
         private readonly IngredientMasterDataAllergens allergens;

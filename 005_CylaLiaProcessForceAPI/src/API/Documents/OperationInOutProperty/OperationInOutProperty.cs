@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.API.Documents.OperationInOutProperty
         string U_WordCode { get; set; }
     }
 
-    [UDOObject(ObjectTypes.OperationInOutProperty, ObjectTypes.IOperationInOutProperty)]
+    [UDOObject(ObjectTypes.OperationInOutProperty, ObjectTypes.IOperationInOutProperty, ObjectTypes.AssemblyResult_oop)]
     public class OperationInOutProperty : UDOBean, IOperationInOutProperty
     {
         private readonly OperationInOutPropertyWords words;

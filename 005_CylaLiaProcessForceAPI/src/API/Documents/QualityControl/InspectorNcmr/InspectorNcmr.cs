@@ -3,7 +3,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.InspectorNcmr
 {
-    [UDOObject(ObjectTypes.InspectorNcmr, ObjectTypes.IpInspectionNCMR)]
+    [UDOObject(ObjectTypes.InspectorNcmr, ObjectTypes.IpInspectionNCMR, ObjectTypes.DORBEFEN_OI23)]
     public class InspectorNcmr : QualityControlUDOBean, IInspectorNcmr
     {
         public InspectorNcmr(string token) : base(token)
