@@ -1,0 +1,63 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
+using static CylaLia.Core.UI.UIInitializator;
+using CylaLia.ProcessForce.Tests.API;
+using Npgsql;
+using SAPbobsCOM;
+using Xunit;
+using Gui = SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tests.QualityControl
+{
+    /// <summary>
+    /// The vehicle inspection screen (menu DORBEFEN_VIC, form DORBEFEN_VehInsp) on a database of its own with
+    /// 001's vehicle inspection object (DORBEFEN_VehInsp over @DORBEFEN_OCVI), opened behind the licence check:
+    /// in add mode, the trailer licence plate typed and OK pressed, the inspection is saved.
+    /// </summary>
+    public class VehicleInspectionScreenAddTests : IDisposable
+    {
+        const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_qc_vehinsp";
+        readonly Company company;
+
+        public VehicleInspectionScreenAddTests()
+        {
+            company = FreshDatabase.Make("sbo_test_qc_vehinsp", "VehicleInspection");
+        }
+
+        public void Dispose()
+        {
+            company.Disconnect();
+        }
+
+        [Fact]
+        public void AnInspectionTypedInAddModeIsSaved()
+        {
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            var application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_VIC").LoadForm();
+            application.ActivateMenuItem("1282");
+            Assert.Equal(Gui.BoFormMode.fm_ADD_MODE, form.Mode);
+
+            var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+            run.Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "UDF_U_TrLicPl", "TR-4711" } });
+            run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "1" } });
+
+            using (var db = new NpgsqlConnection(Connection))
+            {
+                db.Open();
+                using (var count = new NpgsqlCommand(@"SELECT COUNT(*) FROM ""@DORBEFEN_OCVI"" WHERE ""U_TrLicPl"" = 'TR-4711'", db))
+                    Assert.Equal(1L, Convert.ToInt64(count.ExecuteScalar()));
+            }
+        }
+    }
+}
