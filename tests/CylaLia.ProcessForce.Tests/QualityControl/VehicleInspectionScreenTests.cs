@@ -3,6 +3,7 @@ using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Forms;
+using CylaLia.ProcessForce.Tests.API;
 using static CylaLia.Core.UI.UIInitializator;
 using Npgsql;
 using SAPbobsCOM;
@@ -13,54 +14,18 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
 {
     /// <summary>
     /// The vehicle inspection screen (menu DORBEFEN_VIC, form DORBEFEN_VehInsp): each check's reason
-    /// combo boxes offer the vehicle inspection reasons (@DORBEFEN_OCVC) marked for that check. The
-    /// screen is opened behind the licence check, as its menu entry would open it.
+    /// combo boxes offer the vehicle inspection reasons (@DORBEFEN_OCVC) marked for that check, on a database
+    /// of its own with 001's vehicle inspection objects. The screen is opened behind the licence check, as its
+    /// menu entry would open it.
     /// </summary>
     public class VehicleInspectionScreenTests : IDisposable
     {
-        const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_qc";
+        const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_qc_vehinsp_reasons";
         readonly Company company;
 
         public VehicleInspectionScreenTests()
         {
-            Environment.SetEnvironmentVariable("SBO_DI_CONNECTION", Connection);
-            using (var admin = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=postgres"))
-            {
-                admin.Open();
-                using (var exists = new NpgsqlCommand("SELECT 1 FROM pg_database WHERE datname = 'sbo_test_qc'", admin))
-                    if (exists.ExecuteScalar() == null)
-                        using (var create = new NpgsqlCommand("CREATE DATABASE sbo_test_qc", admin))
-                            create.ExecuteNonQuery();
-            }
-            company = new Company();
-            Assert.Equal(0, company.Connect());
-            ConnectionHolder.Initialize(null, company);
-
-            var udo = (UserObjectsMD)company.GetBusinessObject(BoObjectTypes.oUserObjectsMD);
-            if (!udo.GetByKey("DORBEFEN_VehInspRsn"))
-            {
-                var table = (UserTablesMD)company.GetBusinessObject(BoObjectTypes.oUserTables);
-                table.TableName = "DORBEFEN_OCVC";
-                table.TableDescription = "Vehicle Inspection Reasons";
-                table.TableType = BoUTBTableType.bott_MasterData;
-                Assert.Equal(0, table.Add());
-                foreach (var (name, size) in new[] { ("RsnCode", 20), ("RsnName", 100), ("ChSpills", 1), ("Rubbish", 1), ("SpProd", 1), ("OdorInsp", 1), ("PestInsp", 1), ("PgInsp", 1), ("Temp", 1) })
-                {
-                    var field = (UserFieldsMD)company.GetBusinessObject(BoObjectTypes.oUserFields);
-                    field.TableName = "@DORBEFEN_OCVC";
-                    field.Name = name;
-                    field.Description = name;
-                    field.Type = BoFieldTypes.db_Alpha;
-                    field.EditSize = size;
-                    Assert.Equal(0, field.Add());
-                }
-                udo = (UserObjectsMD)company.GetBusinessObject(BoObjectTypes.oUserObjectsMD);
-                udo.Code = "DORBEFEN_VehInspRsn";
-                udo.Name = "DORBEFEN_OCVC";
-                udo.TableName = "DORBEFEN_OCVC";
-                udo.ObjectType = BoUDOObjType.boud_MasterData;
-                Assert.Equal(0, udo.Add());
-            }
+            company = FreshDatabase.Make("sbo_test_qc_vehinsp_reasons", "VehicleInspection");
             using (var db = new NpgsqlConnection(Connection))
             {
                 db.Open();
