@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
         {
             try
             {
-                Form currentForm = businessObjectInfo.CurrentForm;
+                Form currentForm = tempForm = businessObjectInfo.CurrentForm;
                 try
                 {
                     // The object is stored in a field rather than a local because

@@ -70,10 +70,12 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
         InProgress,
         [DatabaseValue("CL")]
         Closed,
+        [DatabaseValue("CN")]
         Cancelled,
         Defined,
         Done,
         NotPlanned,
+        [DatabaseValue("ON")]
         OnHold,
         Planned,
         ReleasedForExecution,
@@ -81,6 +83,19 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
         no,
         [DatabaseValue("O")]
         O = Open,
+        // The other statuses of 001's lists (U_MOStatus, U_MainOrderStatus).
+        [DatabaseValue("WR")]
+        WorkRequest = 100,
+        [DatabaseValue("NS")]
+        NotScheduled,
+        [DatabaseValue("SC")]
+        Scheduled,
+        [DatabaseValue("RL")]
+        Released,
+        [DatabaseValue("FN")]
+        Finished,
+        [DatabaseValue("NO")]
+        NotSet,
     }
 
     /// <summary>How an aspect depends on time.</summary>
@@ -94,6 +109,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
     /// <summary>Where a follow-up of a checkpoint comes from (U_SourceFollowUp).</summary>
     public enum FollowUpSource
     {
+        // The tables' default (no follow-up), the value the task screen falls back to.
+        [DatabaseValue("H")]
         None,
         General,
         Inspection,
