@@ -1,0 +1,41 @@
+using System.Collections.Generic;
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
+using static CylaLia.Core.UI.UIInitializator;
+using CylaLia.ProcessForce.Tests.API;
+using Xunit;
+using Gui = SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tests.PlantMaintenance
+{
+    /// <summary>
+    /// The down time screen (menu DORBEFEN_DownTime) on a database of its own with 001's down time
+    /// object: a down time added there is saved and its add ends without an error.
+    /// </summary>
+    public class DownTimeScreenAddTests
+    {
+        [Fact]
+        public void ADownTimeAddedOnItsScreenEndsWithoutAnError()
+        {
+            FreshDatabase.Make("sbo_test_pm_downtime_add", "DownTime", "DownTimeReason");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+            var messages = new List<string>();
+            application.StatusBarEvent += (text, type) => messages.Add(type + " " + text);
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_DownTime").LoadForm();
+            application.ActivateMenuItem("1282");
+            ((Gui.EditText)form.Items.Item("rscCodBox").Specific).Value = "MILL";
+            form.Items.Item("1").Click();
+
+            Assert.Equal(new[] { "smt_Success Operation completed successfully" }, messages);
+        }
+    }
+}
