@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void ADownTimeAddedOnItsScreenEndsWithoutAnError()
         {
-            FreshDatabase.Make("sbo_test_pm_downtime_add", "DownTime", "DownTimeReason");
+            var company = FreshDatabase.Make("sbo_test_pm_downtime_add", "DownTime", "DownTimeReason");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();
@@ -36,6 +36,10 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
             form.Items.Item("1").Click();
 
             Assert.Equal(new[] { "smt_Success Operation completed successfully" }, messages);
+            var saved = (SAPbobsCOM.Recordset)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
+            saved.DoQuery("SELECT \"U_RscCode\" FROM \"@DORBEFEN_ODTM\"");
+            Assert.Equal(1, saved.RecordCount);
+            Assert.Equal("MILL", saved.Fields.Item("U_RscCode").Value);
         }
     }
 }

@@ -182,8 +182,8 @@ namespace CylaLia.ProcessForce.API.Documents.ItemDetails
     }
 
     /// <summary>Business partners related to the item's property lines (table DORBEFEN_IDT11, by the
-    /// property line's U_LineNum); each line shows the partner's name (CardName).</summary>
-    public class ItemDetailsBusinessPartnerRelations : ChildBeans<BusinessPartnerRelations.IBusinessPartnerRelationsThridLevel>, BusinessPartnerRelations.IBusinessPartnerRelationsThridLevel
+    /// property line's U_LineNum).</summary>
+    public class ItemDetailsBusinessPartnerRelations : BusinessPartnerRelations.BusinessPartnerRelationsLines, BusinessPartnerRelations.IBusinessPartnerRelationsThridLevel
     {
         public ItemDetailsBusinessPartnerRelations(UDOBean masterBean) : base(masterBean)
         {
@@ -194,15 +194,6 @@ namespace CylaLia.ProcessForce.API.Documents.ItemDetails
             get { return "DORBEFEN_IDT11"; }
         }
 
-        protected override IEnumerable<string> DisplayFields
-        {
-            get { return new[] { "CardName" }; }
-        }
-
-        public int U_LineNum { get { return Get<int>(); } set { Set(value); } }
         public int U_BaseLineNum { get { return Get<int>(); } set { Set(value); } }
-        public string U_CardCode { get { return Get<string>(); } set { Set(value); } }
-        public DateTime U_FromDate { get { return Get<DateTime>(); } set { Set(value); } }
-        public DateTime U_ToDate { get { return Get<DateTime>(); } set { Set(value); } }
     }
 }

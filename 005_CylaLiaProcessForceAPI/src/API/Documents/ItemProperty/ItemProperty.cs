@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Documents.BusinessPartnerRelations;
 
@@ -99,9 +98,8 @@ namespace CylaLia.ProcessForce.API.Documents.ItemProperty
         public string U_WordCode { get { return Get<string>(); } set { Set(value); } }
     }
 
-    /// <summary>Business partners related to the item property (table DORBEFEN_IPR2); each line shows
-    /// the partner's name (CardName).</summary>
-    public class ItemPropertyBusinessPartnerRelations : ChildBeans<IBusinessPartnerRelationsThridLevel>, IBusinessPartnerRelationsThridLevel
+    /// <summary>Business partners related to the item property (table DORBEFEN_IPR2).</summary>
+    public class ItemPropertyBusinessPartnerRelations : BusinessPartnerRelationsLines, IBusinessPartnerRelationsThridLevel
     {
         public ItemPropertyBusinessPartnerRelations(UDOBean masterBean) : base(masterBean)
         {
@@ -111,16 +109,6 @@ namespace CylaLia.ProcessForce.API.Documents.ItemProperty
         {
             get { return "DORBEFEN_IPR2"; }
         }
-
-        protected override System.Collections.Generic.IEnumerable<string> DisplayFields
-        {
-            get { return new[] { "CardName" }; }
-        }
-
-        public int U_LineNum { get { return Get<int>(); } set { Set(value); } }
-        public string U_CardCode { get { return Get<string>(); } set { Set(value); } }
-        public DateTime U_FromDate { get { return Get<DateTime>(); } set { Set(value); } }
-        public DateTime U_ToDate { get { return Get<DateTime>(); } set { Set(value); } }
 
         // The property's partner lines hang under no line of it.
         int IBusinessPartnerRelationsThridLevel.U_BaseLineNum { get { return 0; } set { } }
