@@ -109,13 +109,15 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
     /// <summary>Where a follow-up of a checkpoint comes from (U_SourceFollowUp).</summary>
     public enum FollowUpSource
     {
-        // The tables' default (no follow-up), the value the task screen falls back to.
-        [DatabaseValue("H")]
         None,
         General,
         Inspection,
         MeterReading,
         PointResult,
+        // The tables' default, to which the task screen resets the combo where the template
+        // checkpoint screen (another copy) resets the source to User.
+        [DatabaseValue("H")]
+        User,
     }
 
     /// <summary>The status of an inspection reading.</summary>
