@@ -23,5 +23,10 @@ namespace CylaLia.ProcessForce.API.Enumerators
         // The placeholder an out parameter takes when a type string is not recognised.
         [DatabaseValue("")]
         Input = None,
+        // The names the bill of materials technology screen uses for an item and a co-product.
+        [DatabaseValue("IT")]
+        ItemResource = Item,
+        [DatabaseValue("CP")]
+        Coproduct = CoProduct,
     }
 }

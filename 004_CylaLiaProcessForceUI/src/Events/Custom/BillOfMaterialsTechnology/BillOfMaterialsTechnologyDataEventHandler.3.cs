@@ -15,7 +15,7 @@ using Factory = CylaLia.ProcessForce.API.Core.Factory;
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 {
     [EnableEvent("DORBEFEN_OBOMTech")]
-    public class BillOfMaterialsTechnologyDataEventHandler : ApplicationDataEvent
+    public partial class BillOfMaterialsTechnologyDataEventHandler : ApplicationDataEvent
     {
         #region MyRegion
 

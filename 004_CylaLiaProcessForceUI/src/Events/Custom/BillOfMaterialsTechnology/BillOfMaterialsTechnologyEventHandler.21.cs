@@ -92,7 +92,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                             var phantom = BOM.Items.FirstOrDefault(p => p.U_LineNum == item);
                             if (phantom != null)
                             {
-                                var phantomBOMCode = ItemUtils.Technology.GetBomCode("", phantom.U_ItemCode, phantom.U_Revision);
+                                var phantomBOMCode = Technology.GetBomCode("", phantom.U_ItemCode, phantom.U_Revision);
                                 if (!string.IsNullOrEmpty(phantomBOMCode))
                                 {
                                     // Unbinding resets the relation flag and type and clears every
@@ -249,7 +249,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                 // The full quantity comes from the component's type and base line, not from the
                 // rows remaining here, so the quantity is spread again across whatever lines are
                 // left.
-                var sumQty = (decimal)(bom.GetFullQuantityOfMOComponent(component.U_ItemType.ToString(), component.U_BaseLine));
+                var sumQty = (decimal)(GetFullQuantityOfMOComponent(bom, component.U_ItemType.ToString(), component.U_BaseLine));
                 // The ratio is floored to the quantity precision, so its sum over all lines can
                 // fall short of 1. For example, with 3 lines and precision 2, the ratio is 0.33
                 // per line and the shortfall of 0.01 goes to the last line.

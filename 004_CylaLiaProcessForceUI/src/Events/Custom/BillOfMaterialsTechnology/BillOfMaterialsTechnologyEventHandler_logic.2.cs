@@ -2,7 +2,6 @@ using CylaLia.Core.DI.Database;
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Events;
 using CylaLia.ProcessForce.API.Extensions;
-using CylaLia.ProcessForce.UI.PostSharp;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

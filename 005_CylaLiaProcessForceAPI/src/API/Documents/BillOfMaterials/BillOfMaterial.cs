@@ -217,7 +217,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         public double U_Result { get { return Get<double>(); } set { Set(value); } }
     }
 
-    public class BillOfMaterialPhantoms : ChildBeans<IBillOfMaterialPhantoms>, IBillOfMaterialPhantoms
+    public partial class BillOfMaterialPhantoms : ChildBeans<IBillOfMaterialPhantoms>, IBillOfMaterialPhantoms
     {
         public BillOfMaterialPhantoms(UDOBean masterBean) : base(masterBean)
         {
@@ -273,7 +273,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         public string U_OprCode { get { return Get<string>(); } set { Set(value); } }
         public int U_RtgOprCode { get { return Get<int>(); } set { Set(value); } }
         public int U_OprSequence { get { return Get<int>(); } set { Set(value); } }
-        public int U_OprOverlayCode { get { return Get<int>(); } set { Set(value); } }
+        public string U_OprOverlayCode { get { return Get<string>(); } set { Set(value); } }
     }
 
     public class BillOfMaterialRoutingOperationProperties : ChildBeans<IBillOfMaterialRoutingOperationProperties>, IBillOfMaterialRoutingOperationProperties

@@ -86,7 +86,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
     }
 
     /// <summary>Phantoms (table DORBEFEN_BOM5); as a collection, the current line.</summary>
-    public interface IBillOfMaterialPhantoms : IUDOChildBean, IEnumerable<IBillOfMaterialPhantoms>
+    public partial interface IBillOfMaterialPhantoms : IUDOChildBean, IEnumerable<IBillOfMaterialPhantoms>
     {
         int U_LineNum { get; set; }
         int U_Sequence { get; set; }
@@ -112,14 +112,14 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
     }
 
     /// <summary>Operations of the routings (table DORBEFEN_BOM12); as a collection, the current line.</summary>
-    public interface IBillOfMaterialRoutingOperations : IUDOChildBean, IEnumerable<IBillOfMaterialRoutingOperations>
+    public partial interface IBillOfMaterialRoutingOperations : IUDOChildBean, IEnumerable<IBillOfMaterialRoutingOperations>
     {
         int U_LineNum { get; set; }
         string U_RtgCode { get; set; }
         string U_OprCode { get; set; }
         int U_RtgOprCode { get; set; }
         int U_OprSequence { get; set; }
-        int U_OprOverlayCode { get; set; }
+        string U_OprOverlayCode { get; set; }
         bool IsRowFilled();
     }
 

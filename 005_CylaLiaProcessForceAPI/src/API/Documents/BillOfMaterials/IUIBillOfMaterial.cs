@@ -4,7 +4,7 @@ using SAPbouiCOM;
 namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
 {
     /// <summary>A bill of materials bound to its screen.</summary>
-    public interface IUIBillOfMaterial : IBillOfMaterial, UIUDOBean
+    public partial interface IUIBillOfMaterial : IBillOfMaterial, UIUDOBean
     {
         /// <summary>Writes the whole bill of materials to the form, its combo boxes left as they are.</summary>
         void LoadToFormWithourRefreshingComboBoxes(Form form);

@@ -1,0 +1,13 @@
+using SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.API.Core
+{
+    public partial interface UIUDOBean
+    {
+        /// <summary>
+        /// Writes to the form only the parts named: "header" for the header, a child table by its
+        /// name, or the child table a matrix of the form shows, by the matrix's UID.
+        /// </summary>
+        void LoadToForm(Form form, params string[] itemsToLoad);
+    }
+}
