@@ -12,10 +12,5 @@ namespace CylaLia.ProcessForce.API.Enumerators
         In = Input,
         [DatabaseValue("O")]
         Out = Output,
-        // The names the bill of materials technology screen uses for the same two values.
-        [DatabaseValue("I")]
-        DirIn = Input,
-        [DatabaseValue("O")]
-        DirOut = Output,
     }
 }

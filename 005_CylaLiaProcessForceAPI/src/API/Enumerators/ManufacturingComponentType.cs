@@ -28,5 +28,8 @@ namespace CylaLia.ProcessForce.API.Enumerators
         ItemResource = Item,
         [DatabaseValue("CP")]
         Coproduct = CoProduct,
+        // The placeholder the technology screen's out parameter starts from (no type recognised).
+        [DatabaseValue("")]
+        Out = None,
     }
 }

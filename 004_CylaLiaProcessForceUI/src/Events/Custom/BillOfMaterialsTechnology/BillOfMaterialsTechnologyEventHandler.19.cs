@@ -94,7 +94,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
             string RtgCode = form.DataSources.UserDataSources.Item("OBPRtgUDS").Value.Trim();
             string OprCode = form.DataSources.UserDataSources.Item("OBPoprUDS").Value.Trim();
             // Any direction value other than "I" is treated as output.
-            ItemDirection direction = form.DataSources.UserDataSources.Item("OBDirUDS").Value.Trim() == "I" ? ItemDirection.DirIn : ItemDirection.DirOut;
+            ItemDirection direction = form.DataSources.UserDataSources.Item("OBDirUDS").Value.Trim() == "I" ? ItemDirection.Input : ItemDirection.Output;
             ComboBox oItemsCbx = form.Items.Item("OBItmCbx").Specific as ComboBox;
 
             // The combo box is cleared first, so entries from a previously selected operation

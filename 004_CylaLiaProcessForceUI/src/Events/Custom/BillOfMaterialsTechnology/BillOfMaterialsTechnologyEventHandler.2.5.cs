@@ -14,6 +14,7 @@ using System.Linq;
 using CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind;
 using CylaLia.ProcessForce.API.Documents.BillOfMaterials;
 using Factory = CylaLia.ProcessForce.API.Core.Factory;
+using Connection = CylaLia.Core.Connection;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 {

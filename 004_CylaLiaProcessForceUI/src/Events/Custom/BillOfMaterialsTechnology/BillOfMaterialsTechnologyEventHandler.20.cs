@@ -109,7 +109,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                                     foreach (var oper in bom.RoutingOperations.Where(p => p.U_RtgOprCode == rtgOprCode && p.U_PhantomBOMCode == phantomBOMCode))
                                     {
                                         oper.U_HasRelations = YesNoType.ytNo;
-                                        oper.U_RelationType = OperationRelationType.rtNone;
+                                        oper.U_RelationType = OperationRelationType.None;
                                         oper.U_PhantomBOMCode = string.Empty;
                                         oper.U_OprOverlayCode = string.Empty;
                                         oper.U_OprOverlayId = 0;
