@@ -33,7 +33,7 @@ namespace CylaLia.Core.UI.Tools
         }
 
         /// <summary>Fills the table with the records of the data source whose fields hold the values given (every column the table has).</summary>
-        public static void CopyDbDataSourceToDataTable(DataTable dataTable, DBDataSource dbDataSource, Dictionary<string, string> conditions, DataTableXmlFiller fill = null)
+        public static void CopyDbDataSourceToDataTable(this DataTable dataTable, DBDataSource dbDataSource, Dictionary<string, string> conditions, DataTableXmlFiller fill = null)
         {
             XDocument document = XDocument.Parse(dataTable.SerializeAsXML(BoDataTableXmlSelect.dxs_All));
             XElement rows = document.Root.Element("Rows");
@@ -68,7 +68,7 @@ namespace CylaLia.Core.UI.Tools
         }
 
         /// <summary>Sets the target column of each row to what the function gives for the source column.</summary>
-        public static void FillDynamicValuesForDataTable(DataTable dataTable, string sourceColumn, string targetColumn, Func<string, string> value)
+        public static void FillDynamicValuesForDataTable(this DataTable dataTable, string sourceColumn, string targetColumn, Func<string, string> value)
         {
             for (int row = 0; row < dataTable.Rows.Count; row++)
             {

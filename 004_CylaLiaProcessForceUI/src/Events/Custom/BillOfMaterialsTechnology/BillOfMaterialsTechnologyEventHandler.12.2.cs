@@ -279,7 +279,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
         /// each grid is emptied right after its own copy, so a failure part way leaves earlier
         /// grids empty and later ones untouched.
         /// </summary>
-        public static void SaveAllDataTablesToDbDataSource(Form frm, bool clearDataTables)
+        public static void SaveAllDataTablesToDbDataSource(Form frm, bool clearDataTables = false)
         {
             DataSource dataSource = frm.DataSources;
             SAPbouiCOM.DataTables dataTables = dataSource.DataTables;

@@ -11,6 +11,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
     using SAPbouiCOM;
     using System;
     using System.Collections.Generic;
+    using BillOfMaterialRouting = CylaLia.ProcessForce.API.Documents.BillOfMaterials.BillOfMaterialRoutings;
 
     public partial class BillOfMaterialsTechnologyEventHandler : ApplicationItemEvent
     {
@@ -25,7 +26,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
             DataTable dataTable = frm.DataSources.DataTables.Item("OprGrdDT");
             // Pending grid edits are pushed into the DB data sources before the document is loaded
             // from the form, so they are not lost when the document is written back.
-            this.SaveAllDataTablesToDbDataSource(frm, false);
+            SaveAllDataTablesToDbDataSource(frm, false);
             (document as UIUDOBean).LoadFromForm(frm, true);
             string currentRoutingCode = dataTable.GetValue("U_RtgCode", rowIndex);
             string currentOperationCode = dataTable.GetValue("U_OprCode", rowIndex);
@@ -69,14 +70,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                 }
             }
             (document as UIUDOBean).LoadToForm(frm);
-            this.RefreshSelectedRouting(frm, false);
+            RefreshSelectedRouting(frm, false);
         }
 
         private void RoutingCFL(PItemEvent itemEvent, DataTable dt)
         {
             IBillOfMaterial document = (IBillOfMaterial)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.otBillOfMaterial);
             Form frm = itemEvent.CurrentForm;
-            this.SaveAllDataTablesToDbDataSource(frm, false);
+            SaveAllDataTablesToDbDataSource(frm, false);
             (document as UIUDOBean).LoadFromForm(frm, true);
             Matrix oMatrix = frm.Items.Item("Routings").Specific as Matrix;
             // The selected row is read before the form is reloaded, and the selection change is
@@ -121,7 +122,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
             int currentRow = nextSelectedRow;
             if (currentRow > 0)
             {
-                this.SelectionChanged(currentRow, -1, "Routings", frm.UniqueID);
+                SelectionChanged(currentRow, -1, "Routings", frm.UniqueID);
             }
         }
 
@@ -210,7 +211,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                     DataTableDbDataSourceTools.FillDynamicValuesForDataTable(dtOperationPropertiesDataSource, "U_PrpCode", "PrpName", GetOperationPropertyName);
                 }
 
-                this.FillWordCodesNamesOperation(frm.DataSources.DataTables.Item("OperPrpDT"));
+                FillWordCodesNamesOperation(frm.DataSources.DataTables.Item("OperPrpDT"));
             }
             finally
             {

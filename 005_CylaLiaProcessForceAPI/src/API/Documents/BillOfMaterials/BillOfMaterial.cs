@@ -241,7 +241,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         public double U_Result { get { return Get<double>(); } set { Set(value); } }
     }
 
-    public class BillOfMaterialRoutings : ChildBeans<IBillOfMaterialRoutings>, IBillOfMaterialRoutings
+    public partial class BillOfMaterialRoutings : ChildBeans<IBillOfMaterialRoutings>, IBillOfMaterialRoutings
     {
         public BillOfMaterialRoutings(UDOBean masterBean) : base(masterBean)
         {
@@ -294,7 +294,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         public string U_PrpCode { get { return Get<string>(); } set { Set(value); } }
     }
 
-    public class BillOfMaterialRoutingOperationInputOutput : ChildBeans<IBillOfMaterialRoutingOperationInputOutput>, IBillOfMaterialRoutingOperationInputOutput
+    public partial class BillOfMaterialRoutingOperationInputOutput : ChildBeans<IBillOfMaterialRoutingOperationInputOutput>, IBillOfMaterialRoutingOperationInputOutput
     {
         public BillOfMaterialRoutingOperationInputOutput(UDOBean masterBean) : base(masterBean)
         {
@@ -357,7 +357,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         public string U_RscCode { get { return Get<string>(); } set { Set(value); } }
     }
 
-    public class BillOfMaterialRoutingOperationResourceProperties : ChildBeans<IBillOfMaterialRoutingOperationResourceProperties>, IBillOfMaterialRoutingOperationResourceProperties
+    public partial class BillOfMaterialRoutingOperationResourceProperties : ChildBeans<IBillOfMaterialRoutingOperationResourceProperties>, IBillOfMaterialRoutingOperationResourceProperties
     {
         public BillOfMaterialRoutingOperationResourceProperties(UDOBean masterBean) : base(masterBean)
         {

@@ -135,7 +135,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
     }
 
     /// <summary>Input/output components of the routing operations (table DORBEFEN_BOM14); as a collection, the current line.</summary>
-    public interface IBillOfMaterialRoutingOperationInputOutput : IUDOChildBean, IEnumerable<IBillOfMaterialRoutingOperationInputOutput>
+    public partial interface IBillOfMaterialRoutingOperationInputOutput : IUDOChildBean, IEnumerable<IBillOfMaterialRoutingOperationInputOutput>
     {
         int U_LineNum { get; set; }
         string U_BomCode { get; set; }
@@ -177,7 +177,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
     }
 
     /// <summary>Properties of the operation resources (table DORBEFEN_BOM17); as a collection, the current line.</summary>
-    public interface IBillOfMaterialRoutingOperationResourceProperties : IUDOChildBean, IEnumerable<IBillOfMaterialRoutingOperationResourceProperties>
+    public partial interface IBillOfMaterialRoutingOperationResourceProperties : IUDOChildBean, IEnumerable<IBillOfMaterialRoutingOperationResourceProperties>
     {
         int U_LineNum { get; set; }
         string U_RtgCode { get; set; }

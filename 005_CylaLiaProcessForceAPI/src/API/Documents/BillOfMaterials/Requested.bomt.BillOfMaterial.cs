@@ -46,6 +46,17 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         string U_PhantomBOMCode { get; set; }
     }
 
+    public partial interface IBillOfMaterialRoutingOperationInputOutput
+    {
+        YesNoType U_InTimeCalc { get; set; }
+    }
+
+    public partial interface IBillOfMaterialRoutingOperationResourceProperties
+    {
+        string U_OprCode { get; set; }
+        int U_RtOpRscCode { get; set; }
+    }
+
     public partial class BillOfMaterial
     {
         /// <summary>Set by the technology screen while an update writes the object back to it.</summary>
@@ -95,5 +106,22 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
     {
         public double U_OprOverlayQty { get { return Get<double>(); } set { Set(value); } }
         public string U_PhantomBOMCode { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public partial class BillOfMaterialRoutingOperationInputOutput
+    {
+        public YesNoType U_InTimeCalc { get { return Get<YesNoType>(); } set { Set(value); } }
+    }
+
+    public partial class BillOfMaterialRoutingOperationResourceProperties
+    {
+        public string U_OprCode { get { return Get<string>(); } set { Set(value); } }
+        public int U_RtOpRscCode { get { return Get<int>(); } set { Set(value); } }
+    }
+
+    public partial class BillOfMaterialRoutings
+    {
+        /// <summary>The name of the routing the technology screen's routing list picked (shown beside its code; not stored).</summary>
+        public string RtgName { get; set; }
     }
 }
