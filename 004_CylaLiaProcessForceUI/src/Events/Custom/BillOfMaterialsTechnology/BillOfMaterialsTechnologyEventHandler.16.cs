@@ -11,17 +11,11 @@ using CylaLia.ProcessForce.API;
 using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.Tools;
 using CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials.Tools;
-using SHBeans = CylaLia.ProcessForce.API.Documents.StandardHourRates;
-using Items = CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials.Tools.Items;
 using SAPbobsCOM;
 using SAPbouiCOM;
 using BoEventTypes = SAPbouiCOM.BoEventTypes;
 using Form = SAPbouiCOM.Form;
-using ProductionOrders = CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials.Tools.ProductionOrders;
 using Resources = CylaLia.ProcessForce.API.Resources;
-using Specifications = CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials.Tools.Specifications;
-using Technologies = CylaLia.ProcessForce.API.Tools.Technologies;
-using UDO = CylaLia.Core.UI.Tools.UDO;
 using CylaLia.Forms.ManyMany.API;
 using CylaLia.ProcessForce.UI.Events.Custom.ProductionOrder.Helpers;
 using CylaLia.Core.UI.Events.Attributes;
@@ -38,7 +32,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 
             // Grid edits are written to the DB data sources first so that LoadFromForm sees the
             // current rows.
-            SaveAllDataTablesToDbDataSource(form, isFromFormData: false);
+            SaveAllDataTablesToDbDataSource(form, false);
 
             (bean as UIUDOBean).LoadFromForm(form);
 

@@ -83,13 +83,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                     switch (ItemType)
                     {
                         case "CP":
-                            I = ManufacturingComponentType.CapacityPlanning;
+                            I = ManufacturingComponentType.CoProduct;
                             break;
                         case "SC":
-                            I = ManufacturingComponentType.ServiceComponent;
+                            I = ManufacturingComponentType.Scrap;
                             break;
                         case "PH":
-                            I = ManufacturingComponentType.PhantomComponent;
+                            I = ManufacturingComponentType.Phantom;
                             break;
                         case "IT":
                             I = ManufacturingComponentType.Item;
@@ -144,22 +144,22 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                     switch (ItemType)
                     {
                         case "CP":
-                            Tuple<int, string> seq = GetSequence(bom, BaseLine, ItemType);
+                            Tuple<int, string> seq = GetSequence(bom, BaseLine, item, ItemType);
                             selectedOut.SetValue("U_Sequence", i, seq.Item1.ToString());
                             selectedOut.SetValue("ItemName", i, seq.Item2.ToString());
                             break;
                         case "SC":
-                            Tuple<int, string> seq2 = GetSequence(bom, BaseLine, ItemType);
+                            Tuple<int, string> seq2 = GetSequence(bom, BaseLine, item, ItemType);
                             selectedOut.SetValue("U_Sequence", i, seq2.Item1.ToString());
                             selectedOut.SetValue("ItemName", i, seq2.Item2.ToString());
                             break;
                         case "PH":
-                            Tuple<int, string> seq3 = GetSequence(bom, BaseLine, ItemType);
+                            Tuple<int, string> seq3 = GetSequence(bom, BaseLine, item, ItemType);
                             selectedOut.SetValue("U_Sequence", i, seq3.Item1.ToString());
                             selectedOut.SetValue("ItemName", i, seq3.Item2.ToString());
                             break;
                         case "IT":
-                            Tuple<int, string> seq4 = GetSequence(bom, BaseLine, ItemType);
+                            Tuple<int, string> seq4 = GetSequence(bom, BaseLine, item, ItemType);
                             selectedOut.SetValue("U_Sequence", i, seq4.Item1.ToString());
                             selectedOut.SetValue("ItemName", i, seq4.Item2.ToString());
                             break;
@@ -237,13 +237,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                     switch (ItemType)
                     {
                         case "CP":
-                            I = ManufacturingComponentType.CapacityPlanning;
+                            I = ManufacturingComponentType.CoProduct;
                             break;
                         case "SC":
-                            I = ManufacturingComponentType.ServiceComponent;
+                            I = ManufacturingComponentType.Scrap;
                             break;
                         case "PH":
-                            I = ManufacturingComponentType.PhantomComponent;
+                            I = ManufacturingComponentType.Phantom;
                             break;
                         case "IT":
                             I = ManufacturingComponentType.Item;
@@ -292,22 +292,22 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                     switch (ItemType)
                     {
                         case "CP":
-                            Tuple<int, string> seq = GetSequence(bom, BaseLine, ItemType);
+                            Tuple<int, string> seq = GetSequence(bom, BaseLine, item, ItemType);
                             selectedIn.SetValue("U_Sequence", i, seq.Item1.ToString());
                             selectedIn.SetValue("ItemName", i, seq.Item2.ToString());
                             break;
                         case "SC":
-                            Tuple<int, string> seq2 = GetSequence(bom, BaseLine, ItemType);
+                            Tuple<int, string> seq2 = GetSequence(bom, BaseLine, item, ItemType);
                             selectedIn.SetValue("U_Sequence", i, seq2.Item1.ToString());
                             selectedIn.SetValue("ItemName", i, seq2.Item2.ToString());
                             break;
                         case "PH":
-                            Tuple<int, string> seq3 = GetSequence(bom, BaseLine, ItemType);
+                            Tuple<int, string> seq3 = GetSequence(bom, BaseLine, item, ItemType);
                             selectedIn.SetValue("U_Sequence", i, seq3.Item1.ToString());
                             selectedIn.SetValue("ItemName", i, seq3.Item2.ToString());
                             break;
                         case "IT":
-                            Tuple<int, string> seq4 = GetSequence(bom, BaseLine, ItemType);
+                            Tuple<int, string> seq4 = GetSequence(bom, BaseLine, item, ItemType);
                             selectedIn.SetValue("U_Sequence", i, seq4.Item1.ToString());
                             selectedIn.SetValue("ItemName", i, seq4.Item2.ToString());
                             break;

@@ -276,7 +276,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         public string U_OprOverlayCode { get { return Get<string>(); } set { Set(value); } }
     }
 
-    public class BillOfMaterialRoutingOperationProperties : ChildBeans<IBillOfMaterialRoutingOperationProperties>, IBillOfMaterialRoutingOperationProperties
+    public partial class BillOfMaterialRoutingOperationProperties : ChildBeans<IBillOfMaterialRoutingOperationProperties>, IBillOfMaterialRoutingOperationProperties
     {
         public BillOfMaterialRoutingOperationProperties(UDOBean masterBean) : base(masterBean)
         {

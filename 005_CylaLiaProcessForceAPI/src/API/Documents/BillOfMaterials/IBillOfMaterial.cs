@@ -124,7 +124,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
     }
 
     /// <summary>Properties of the routing operations (table DORBEFEN_BOM13); as a collection, the current line.</summary>
-    public interface IBillOfMaterialRoutingOperationProperties : IUDOChildBean, IEnumerable<IBillOfMaterialRoutingOperationProperties>
+    public partial interface IBillOfMaterialRoutingOperationProperties : IUDOChildBean, IEnumerable<IBillOfMaterialRoutingOperationProperties>
     {
         int U_LineNum { get; set; }
         string U_RtgCode { get; set; }

@@ -55,6 +55,17 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
     {
         string U_OprCode { get; set; }
         int U_RtOpRscCode { get; set; }
+        string U_WordCode { get; set; }
+    }
+
+    public partial interface IBillOfMaterialRoutingOperationProperties
+    {
+        string U_WordCode { get; set; }
+    }
+
+    public partial interface IBillOfMaterialRoutingOperationInputOutputProperties
+    {
+        string U_WordCode { get; set; }
     }
 
     public partial class BillOfMaterial
@@ -117,6 +128,17 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
     {
         public string U_OprCode { get { return Get<string>(); } set { Set(value); } }
         public int U_RtOpRscCode { get { return Get<int>(); } set { Set(value); } }
+        public string U_WordCode { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public partial class BillOfMaterialRoutingOperationProperties
+    {
+        public string U_WordCode { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public partial class BillOfMaterialRoutingOperationInputOutputProperties
+    {
+        public string U_WordCode { get { return Get<string>(); } set { Set(value); } }
     }
 
     public partial class BillOfMaterialRoutings
