@@ -300,15 +300,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                     return true;
 
                 case "CP":
-                    manufacturingComponentType = ManufacturingComponentType.ComplexItem;
+                    manufacturingComponentType = ManufacturingComponentType.CoProduct;
                     return true;
 
                 case "SC":
-                    manufacturingComponentType = ManufacturingComponentType.SCI;
+                    manufacturingComponentType = ManufacturingComponentType.Scrap;
                     return true;
 
                 case "PH":
-                    manufacturingComponentType = ManufacturingComponentType.ProductionHead;
+                    manufacturingComponentType = ManufacturingComponentType.Phantom;
                     return true;
 
                 default:
