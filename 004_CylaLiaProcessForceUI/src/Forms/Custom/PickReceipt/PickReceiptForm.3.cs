@@ -26,6 +26,7 @@ using CylaLia.Core.UI;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Events.Args;
 using CylaLia.Core.UI.Tools;
+using static CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest.QualityControlTestTools;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.PickReceipt
 {
@@ -33,7 +34,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickReceipt
     /// Registered for form type "DORBEFEN_53" and loaded from the XML layout; the licence types listed
     /// gate when this initializer runs.
     /// </summary>
-    [LoadForm(@"UI/Forms/Custom/PickReceipt/DORBEFEN_PickReceiptForm.xml", new string[] { "DORBEFEN_53" }, CylaLia.Licencing.RequiredLicenceType.MRP, CylaLia.Licencing.RequiredLicenceType.Administration)]
+    [LoadForm(@"UI/Forms/Custom/PickReceipt/DORBEFEN_PickReceiptForm.xml", new string[] { "DORBEFEN_53" }, RequiredLicenceType.MRP, RequiredLicenceType.Administration)]
     internal class PickReceiptForm : AbstractFormInitializer
     {
         #region Fields
