@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.Routing
 {
-    [UDOObject(ObjectTypes.Routing, ObjectTypes.DORBEFEN_Routing, ObjectTypes.OperationRouting, ObjectTypes.RoutingHeader, ObjectTypes.DORBEFEN_ORTG)]
+    [UDOObject(ObjectTypes.Routing, ObjectTypes.DORBEFEN_Routing, ObjectTypes.OperationRouting, ObjectTypes.RoutingHeader, ObjectTypes.DORBEFEN_ORTG, ObjectTypes.diRouting, ObjectTypes.etRouting)]
     public partial class Routing : UDOBean, IRouting
     {
         private readonly RoutingOperations operations;
