@@ -30,7 +30,7 @@ internal partial class RoutingEventHandler : ApplicationItemEvent
         InitializeFormResizeInfo();
         ItemsToValidate = new List<string>();
         ItemsToValidate.Add("rtgCodBox");
-        formRestoreAdjHelper = new Tools.FormRestoreAdjustHelper();
+        formRestoreAdjHelper = new ProcessForce.Tools.FormRestoreAdjustHelper();
     }
 
     #region Utils
