@@ -25,7 +25,6 @@ using System.Linq;
 using CylaLia.ProcessForce.API.Overheads;
 using CylaLia.Core.Exceptions;
 using CylaLia.ProcessForce.API.Configuration;
-using CylaLia.ProcessForce.UI.Events.Custom.Events;
 using CylaLia.Core.UI;
 using CylaLia.ProcessForce.API.Files;
 using Factory = CylaLia.ProcessForce.API.Core.Factory;

@@ -4,8 +4,6 @@ using CylaLia.Core.UI.Forms;
 using CylaLia.ProcessForce.API;
 using PostSharp.Patterns.Diagnostics;
 using PostSharp.Patterns.Diagnostics.ExecutionTime;
-using RequiredLicence = CylaLia.ProcessForce.Application.RequiredLicence;
-using RequiredLicenceType = CylaLia.Core.RequiredLicenceType;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.OperationTimeRecordings
 {

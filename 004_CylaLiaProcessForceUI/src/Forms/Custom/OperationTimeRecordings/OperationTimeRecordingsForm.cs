@@ -2,13 +2,14 @@ using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Forms;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Core.Factory;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.Documents.OperationTimeRecording;
 using CylaLia.ProcessForce.API.UI.Tools;
 using System;
 namespace CylaLia.ProcessForce.UI.Forms.Custom.OperationTimeRecordings
 {
     [LoadForm("DORBEFEN_OperTimeRec", @"UI\Forms\Custom\OperationTimeRecordings\DORBEFEN_OperationTimeRecordingsForm.xml", new string[] { "DORBEFEN_86" }, RequiredLicenceType.FormLicense, RequiredLicenceType.FormLicense)]
-    public class OperationTimeRecordingsForm : CylaLia.Core.UI.Forms.AbstractFormInitializer
+    public partial class OperationTimeRecordingsForm : CylaLia.Core.UI.Forms.AbstractFormInitializer
     {
         public OperationTimeRecordingsForm(SAPbouiCOM.Application appl) : base(appl)
         {

@@ -5,7 +5,6 @@ using CylaLia.Core.UI.Forms;
 using CylaLia.ProcessForce.API;
 using CylaLia.Core.UI.Tools;
 using CylaLia.Core.UI.Events;
-using CylaLia.Core.UI.CFL;
 using PostSharp.Patterns.Diagnostics;
 using CylaLia.ProcessForce.API.UI.Tools;
 using CylaLia.ProcessForce.API.Core;
@@ -20,7 +19,7 @@ using CylaLia.Core.Connection;
 namespace CylaLia.ProcessForce.UI.Forms.Custom.OperationTimeRecordingsAdjustment
 {
     [LoadForm("DORBEFEN_OperTRecAdj", @"UI\Forms\Custom\OperationTimeRecordingsAdjustment\DORBEFEN_OperationTimeRecordingsAdjustmentForm.xml", new string[] { "DORBEFEN_87" }, RequiredLicenceType.BasicAndProcessEdition, RequiredLicenceType.ProfessionalEdition)]
-    public class OperationTimeRecordingsAdjustmentForm : AbstractFormInitializer
+    public partial class OperationTimeRecordingsAdjustmentForm : AbstractFormInitializer
     {
         public OperationTimeRecordingsAdjustmentForm(Application appl) : base(appl)
         {

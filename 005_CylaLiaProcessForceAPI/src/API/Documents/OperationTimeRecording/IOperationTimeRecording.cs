@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using CylaLia.ProcessForce.API.Core;
+using CylaLia.ProcessForce.API.Enumerators;
 
 namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecording
 {
@@ -27,7 +28,7 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecording
         string U_RelatedType { get; set; }
         string U_OprCode { get; set; }
         string U_RscCode { get; set; }
-        string U_TimeType { get; set; }
+        RecordingTimeType U_TimeType { get; set; }
         DateTime U_StartDate { get; set; }
         int U_StartTime { get; set; }
         DateTime U_EndDate { get; set; }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using CylaLia.ProcessForce.API.Core;
+using CylaLia.ProcessForce.API.Enumerators;
 
 namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecording
 {
@@ -73,7 +74,7 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecording
         public string U_RelatedType { get { return Get<string>(); } set { Set(value); } }
         public string U_OprCode { get { return Get<string>(); } set { Set(value); } }
         public string U_RscCode { get { return Get<string>(); } set { Set(value); } }
-        public string U_TimeType { get { return Get<string>(); } set { Set(value); } }
+        public RecordingTimeType U_TimeType { get { return Get<RecordingTimeType>(); } set { Set(value); } }
         public DateTime U_StartDate { get { return Get<DateTime>(); } set { Set(value); } }
         public int U_StartTime { get { return Get<int>(); } set { Set(value); } }
         public DateTime U_EndDate { get { return Get<DateTime>(); } set { Set(value); } }

@@ -3,7 +3,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecordingAdjustment
 {
-    /// <summary>Operation time recording adjustment (UDO DORBEFEN_OATR, header DORBEFEN_OATR): corrections of recorded operation times.</summary>
+    /// <summary>Operation time recording adjustment (UDO DORBEFEN_OperTRecAdj, header DORBEFEN_OATR): corrections of recorded operation times.</summary>
     public interface IOperationTimeRecordingAdjustment : IUDOBean, UIUDOBean
     {
         int DocEntry { get; set; }

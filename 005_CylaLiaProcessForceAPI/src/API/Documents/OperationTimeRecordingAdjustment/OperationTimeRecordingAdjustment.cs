@@ -1,3 +1,4 @@
+using System;
 using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecordingAdjustment
@@ -16,7 +17,7 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecordingAdjustment
 
         public override string UDOCode
         {
-            get { return "DORBEFEN_OATR"; }
+            get { return "DORBEFEN_OperTRecAdj"; }
         }
 
         public override string TableName
@@ -31,6 +32,10 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecordingAdjustment
 
         public int DocEntry { get { return Get<int>(); } set { Set(value); } }
         public int DocNum { get { return Get<int>(); } set { Set(value); } }
+        public int Series { get { return Get<int>(); } set { Set(value); } }
+        public DateTime U_DocDate { get { return Get<DateTime>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+        public string U_Closed { get { return Get<string>(); } set { Set(value); } }
         public IOperationTimeRecordingAdjustmentLines Lines { get { return lines; } }
         public IOperationTimeRecordingAdjustmentReasons Reasons { get { return reasons; } }
     }
