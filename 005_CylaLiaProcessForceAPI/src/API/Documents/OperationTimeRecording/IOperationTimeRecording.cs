@@ -29,6 +29,7 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecording
         string U_OprCode { get; set; }
         string U_RscCode { get; set; }
         RecordingTimeType U_TimeType { get; set; }
+        string OperationStatus { get; set; }
         DateTime U_StartDate { get; set; }
         int U_StartTime { get; set; }
         DateTime U_EndDate { get; set; }

@@ -57,7 +57,7 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecording
         }
     }
 
-    public class OperationTimeRecordingLines : ChildBeans<IOperationTimeRecordingLines>, IOperationTimeRecordingLines
+    public partial class OperationTimeRecordingLines : ChildBeans<IOperationTimeRecordingLines>, IOperationTimeRecordingLines
     {
         public OperationTimeRecordingLines(UDOBean masterBean) : base(masterBean)
         {

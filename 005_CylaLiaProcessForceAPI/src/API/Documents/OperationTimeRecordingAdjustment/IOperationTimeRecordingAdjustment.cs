@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using CylaLia.ProcessForce.API.Core;
 
@@ -10,6 +11,19 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecordingAdjustment
         int DocNum { get; set; }
         IOperationTimeRecordingAdjustmentLines Lines { get; }
         IOperationTimeRecordingAdjustmentReasons Reasons { get; }
+        IOperationTimeRecordingAdjustmentEmployeeTimeRecords EmployeeTimeRecords { get; }
+    }
+
+    /// <summary>The employees' times of the adjusted lines (table DORBEFEN_ATR2); as a collection, the current line.</summary>
+    public interface IOperationTimeRecordingAdjustmentEmployeeTimeRecords : IUDOChildBean, IEnumerable<IOperationTimeRecordingAdjustmentEmployeeTimeRecords>
+    {
+        int U_BaseLine { get; set; }
+        int U_EmplID { get; set; }
+        DateTime U_DateFrom { get; set; }
+        int U_TimeFrom { get; set; }
+        DateTime U_DateTo { get; set; }
+        int U_TimeTo { get; set; }
+        string U_TeamCode { get; set; }
     }
 
     /// <summary>The adjusted times (table DORBEFEN_ATR1); as a collection, the current line.</summary>

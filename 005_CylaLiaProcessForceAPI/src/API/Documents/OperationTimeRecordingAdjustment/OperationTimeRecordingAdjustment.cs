@@ -1,3 +1,4 @@
+using System.Linq;
 using System;
 using CylaLia.ProcessForce.API.Core;
 
@@ -8,11 +9,13 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecordingAdjustment
     {
         private readonly OperationTimeRecordingAdjustmentLines lines;
         private readonly OperationTimeRecordingAdjustmentReasons reasons;
+        private readonly OperationTimeRecordingAdjustmentEmployeeTimeRecords employeeTimeRecords;
 
         public OperationTimeRecordingAdjustment(string token) : base(token)
         {
             lines = RegisterChild(new OperationTimeRecordingAdjustmentLines(this));
             reasons = RegisterChild(new OperationTimeRecordingAdjustmentReasons(this));
+            employeeTimeRecords = RegisterChild(new OperationTimeRecordingAdjustmentEmployeeTimeRecords(this));
         }
 
         public override string UDOCode
@@ -38,6 +41,7 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecordingAdjustment
         public string U_Closed { get { return Get<string>(); } set { Set(value); } }
         public IOperationTimeRecordingAdjustmentLines Lines { get { return lines; } }
         public IOperationTimeRecordingAdjustmentReasons Reasons { get { return reasons; } }
+        public IOperationTimeRecordingAdjustmentEmployeeTimeRecords EmployeeTimeRecords { get { return employeeTimeRecords; } }
     }
 
     public class OperationTimeRecordingAdjustmentLines : ChildBeans<IOperationTimeRecordingAdjustmentLines>, IOperationTimeRecordingAdjustmentLines
@@ -70,5 +74,45 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecordingAdjustment
         public string U_ReasonCode { get { return Get<string>(); } set { Set(value); } }
         public double U_Qty { get { return Get<double>(); } set { Set(value); } }
         public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public class OperationTimeRecordingAdjustmentEmployeeTimeRecords : ChildBeans<IOperationTimeRecordingAdjustmentEmployeeTimeRecords>, IOperationTimeRecordingAdjustmentEmployeeTimeRecords
+    {
+        public OperationTimeRecordingAdjustmentEmployeeTimeRecords(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_ATR2"; }
+        }
+
+        public int U_BaseLine { get { return Get<int>(); } set { Set(value); } }
+        public int U_EmplID { get { return Get<int>(); } set { Set(value); } }
+        public DateTime U_DateFrom { get { return Get<DateTime>(); } set { Set(value); } }
+        public int U_TimeFrom { get { return Get<int>(); } set { Set(value); } }
+        public DateTime U_DateTo { get { return Get<DateTime>(); } set { Set(value); } }
+        public int U_TimeTo { get { return Get<int>(); } set { Set(value); } }
+        public string U_TeamCode { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    /// <summary>Copies between time recording adjustments.</summary>
+    public static class OperationTimeRecordingAdjustmentHelper
+    {
+        /// <summary>Adds to the target the employee time records of the source's line lineNum (U_BaseLine).</summary>
+        public static void CopyEmplyeeTimeRecording(IOperationTimeRecordingAdjustment source, IOperationTimeRecordingAdjustment target, int lineNum)
+        {
+            foreach (IOperationTimeRecordingAdjustmentEmployeeTimeRecords record in source.EmployeeTimeRecords.Where(p => p.U_BaseLine == lineNum).ToList())
+            {
+                target.EmployeeTimeRecords.Add();
+                target.EmployeeTimeRecords.U_BaseLine = record.U_BaseLine;
+                target.EmployeeTimeRecords.U_EmplID = record.U_EmplID;
+                target.EmployeeTimeRecords.U_DateFrom = record.U_DateFrom;
+                target.EmployeeTimeRecords.U_TimeFrom = record.U_TimeFrom;
+                target.EmployeeTimeRecords.U_DateTo = record.U_DateTo;
+                target.EmployeeTimeRecords.U_TimeTo = record.U_TimeTo;
+                target.EmployeeTimeRecords.U_TeamCode = record.U_TeamCode;
+            }
+        }
     }
 }
