@@ -6,7 +6,6 @@ using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Events;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.Core.Exceptions;
-using CylaLia.Core.UI.Matrix;
 using CylaLia.Core.UI;
 using CylaLia.Core.UI.Grids;
 using CylaLia.Core.Connection;

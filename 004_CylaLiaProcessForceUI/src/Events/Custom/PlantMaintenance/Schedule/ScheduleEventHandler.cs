@@ -6,7 +6,6 @@ using SBO = SAPbobsCOM;
 using System;
 using CylaLia.ProcessForce.Database;
 using CylaLia.Core.UI.Tools;
-using CylaLia.ProcessForce.UI.XML.Forms.Attributes;
 using System.Collections.Generic;
 using CylaLia.Core.DI;
 using CylaLia.Core.DI.Tools;
@@ -23,7 +22,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
     /// Binds this handler to the DORBEFEN_PMSchedule form type.
     /// </summary>
     [EnableEvent("DORBEFEN_PMSchedule")]
-    class ScheduleEventHandler : ApplicationItemEvent
+    partial class ScheduleEventHandler : ApplicationItemEvent
     {
         public ScheduleEventHandler()
         {
