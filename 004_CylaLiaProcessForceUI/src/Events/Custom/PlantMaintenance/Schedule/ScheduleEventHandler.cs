@@ -6,6 +6,7 @@ using SBO = SAPbobsCOM;
 using System;
 using CylaLia.ProcessForce.Database;
 using CylaLia.Core.UI.Tools;
+using CylaLia.ProcessForce.UI.XML.Forms.Attributes;
 using System.Collections.Generic;
 using CylaLia.Core.DI;
 using CylaLia.Core.DI.Tools;
@@ -22,7 +23,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
     /// Binds this handler to the DORBEFEN_PMSchedule form type.
     /// </summary>
     [EnableEvent("DORBEFEN_PMSchedule")]
-    partial class ScheduleEventHandler : ApplicationItemEvent
+    class ScheduleEventHandler : ApplicationItemEvent
     {
         public ScheduleEventHandler()
         {

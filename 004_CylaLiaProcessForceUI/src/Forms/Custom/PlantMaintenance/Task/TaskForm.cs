@@ -50,7 +50,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.Task
 
                 // A document object is created only so that its user fields can be added to the
                 // form before the tabs and drop-downs are set up.
-                ITask udo = UdoFactoryClass.CreateDocument(constants.ObjectCode.Task);
+                ITask udo = UdoFactoryClass.CreateDocument(ObjectTypes.Task);
                 UDFInitializator.InitializeUserFields(udo, ref form);
 
                 this.SelectFolder(form);
