@@ -1,0 +1,51 @@
+// The manufacturing order screen (form type DORBEFEN_ManufacOrd, its form XML) on a fresh database with the
+// order's tables: opened behind the licence check as its menu entry would open it once the licence is granted.
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
+using static CylaLia.Core.UI.UIInitializator;
+using CylaLia.ProcessForce.Tests.API;
+using Npgsql;
+using Xunit;
+using Gui = SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
+{
+    public class ManufacturingOrderScreenTests
+    {
+        const string Database = "sbo_test_mo_screen";
+
+        [Fact]
+        public void ANewOrderGetsTheDefaultSeriesAndItsNextNumberAndIsAddedThroughTheScreen()
+        {
+            FreshDatabase.Make(Database, "ManufacturingOrder");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            ConnectionHolder.Application = api.GetApplication();
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_ManufacOrd").LoadForm();
+
+            Gui.DBDataSource header = form.DataSources.DBDataSources.Item("@DORBEFEN_OMOR");
+            var series = (Gui.ComboBox)form.Items.Item("Series").Specific;
+            Assert.True(series.ValidValues.Count > 0);
+            Assert.Equal(series.ValidValues.Item(0).Value, header.GetValue("Series", 0).Trim());
+            Assert.Equal("1", header.GetValue("DocNum", 0).Trim());
+            Assert.Equal("N", form.DataSources.UserDataSources.Item("Resch").Value);
+
+            header.SetValue("U_ItemCode", 0, "MO-BREAD");
+            header.SetValue("U_Quantity", 0, "12");
+            form.Items.Item("1").Click();
+
+            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=" + Database))
+            {
+                db.Open();
+                using (var read = new NpgsqlCommand(@"SELECT concat_ws(' ', ""DocNum"", ""U_ItemCode"", ""U_Quantity""::float8) FROM ""@DORBEFEN_OMOR""", db))
+                    Assert.Equal("1 MO-BREAD 12", read.ExecuteScalar());
+            }
+        }
+    }
+}
