@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         const string Database = "sbo_test_mo_screen";
 
         [Fact]
-        public void ANewOrderGetsTheDefaultSeriesAndItsNextNumberAndIsAddedThroughTheScreen()
+        public void ANewOrderGetsTheDefaultSeriesAndItsNextNumberIsAddedThroughTheScreenAndFoundAgain()
         {
             FreshDatabase.Make(Database, "ManufacturingOrder");
             var api = new Gui.SboGuiApi();
@@ -46,6 +46,13 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
                 using (var read = new NpgsqlCommand(@"SELECT concat_ws(' ', ""DocNum"", ""U_ItemCode"", ""U_Quantity""::float8) FROM ""@DORBEFEN_OMOR""", db))
                     Assert.Equal("1 MO-BREAD 12", read.ExecuteScalar());
             }
+
+            api.GetApplication().ActivateMenuItem("1281");
+            Assert.Equal(Gui.BoFormMode.fm_FIND_MODE, form.Mode);
+            ((Gui.EditText)form.Items.Item("docEntry").Specific).Value = "1";
+            form.Items.Item("1").Click();
+            Assert.Equal(Gui.BoFormMode.fm_OK_MODE, form.Mode);
+            Assert.Equal("MO-BREAD", header.GetValue("U_ItemCode", 0).Trim());
         }
     }
 }
