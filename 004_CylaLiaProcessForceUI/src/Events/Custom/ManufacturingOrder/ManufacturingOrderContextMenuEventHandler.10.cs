@@ -18,7 +18,6 @@ using CylaLia.ProcessForce.UI.Menu;
 using CylaLia.ProcessForce.API.Tools;
 using CylaLia.ProcessForce.API.Documents.OperationTimeRecording;
 using CylaLia.ProcessForce.UI.Forms.Custom.OperationTimeRecordings;
-using CylaLia.ProcessForce.UI.Events.Events;
 using CylaLia.ProcessForce.UI.Forms.Custom.DataSelector;
 using CylaLia.Core.ProcessForceConnection;
 using CylaLia.Core.Connection;

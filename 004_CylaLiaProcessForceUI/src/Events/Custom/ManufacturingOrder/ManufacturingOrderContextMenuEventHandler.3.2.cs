@@ -8,6 +8,7 @@ using System.Text;
 using CylaLia.ProcessForce.API.UDO;
 using CylaLia.ProcessForce.API.Documents.Production.Adjustment;
 using CylaLia.ProcessForce.API.Documents.ManufacturingOrder;
+using CylaLia.ProcessForce.API.Documents.ManufacturingOrder.Helpers;
 using CylaLia.ProcessForce.API.Queries;
 using CylaLia.Core.DI.Database;
 using CylaLia.ProcessForce.Models;

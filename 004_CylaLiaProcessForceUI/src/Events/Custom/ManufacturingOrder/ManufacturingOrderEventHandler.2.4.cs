@@ -85,7 +85,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                             SetBubbleEvent(false);
                             // The default save is cancelled here; the document object saves the
                             // form data inside its own transaction instead.
-                            var mOrder = UdoFactoryClass.CreateDocument() as IManufacturingOrder;
+                            var mOrder = UdoFactoryClass.CreateDocument<IManufacturingOrder>() as IManufacturingOrder;
                             (mOrder as UIUDOBean).LoadFromForm(form, true);
                             try
                             {
@@ -135,20 +135,20 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                     if (relationModel.IsSomethingToBeUpdated())
                     {
                         SetBubbleEvent(false);
-                        var mOrder = UdoFactoryClass.CreateDocument() as IManufacturingOrder;
+                        var mOrder = UdoFactoryClass.CreateDocument<IManufacturingOrder>() as IManufacturingOrder;
                         (mOrder as UIUDOBean).LoadFromForm(form, true);
                         UDOLogManager.GetLastLogEntry(mOrder as UDOBean, mOrder.DocEntry.ToString());
                         mOrder.Update();
                         form.Mode = BoFormMode.fm_OK_MODE;
                         RefreshFormFromMenu();
-                        ConnectionHolder.Application.StatusBar.SetText(Translations.Translation.GetTranslatedMessage("DORBEFEN_Updated"), BoMessageTime.bmt_Medium, BoStatusBarMessageType.smt_Success);
+                        ConnectionHolder.Application.StatusBar.SetText(Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_Updated"), BoMessageTime.bmt_Medium, BoStatusBarMessageType.smt_Success);
                     }
                 }
                 finally
                 {
                     // The COM data source wrappers are released and the form is unfrozen even when
                     // the update throws, so the screen never stays frozen.
-                    Tools.Memory.ReleaseComObject(ds, dbDs, dbDataSource_pf_omor);
+                    Core.DI.Tools.Memory.ReleaseComObject(ds, dbDs, dbDataSource_pf_omor);
                     form.Freeze(false);
                 }
             }
@@ -212,7 +212,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                 try
                 {
                     itemEvent.CurrentForm.Freeze(true);
-                    var mOrder = UdoFactoryClass.CreateDocument() as IManufacturingOrder;
+                    var mOrder = UdoFactoryClass.CreateDocument<IManufacturingOrder>() as IManufacturingOrder;
                     (mOrder as UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
                     mOrder.Items.SetCurrentLine(itemEvent.Row - 1);
                     // Rows marked as sub-receipt items return without any further check, so the
@@ -276,7 +276,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                     {
 
                         form.Freeze(true);
-                        var mOrder = UdoFactoryClass.CreateDocument(string.Empty) as IManufacturingOrder;
+                        var mOrder = UdoFactoryClass.CreateDocument<IManufacturingOrder>(string.Empty) as IManufacturingOrder;
                         (mOrder as UIUDOBean).LoadFromForm(form);
                         // The clicked row is 1-based, so it is shifted by one to match the 0-based
                         // attachment line.

@@ -202,7 +202,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingOrder
         // UIDs of the matrices checked before a row is deleted while the form is in update mode.
         private static string[] tablesToValidateWhileFormMode_UpdateBeforeDelRow = { "mtx_2", "mtx_0", "mtx_3" };
         // The same three matrices are checked against document status and field editability.
-        private static string[] matrixes_to_validate_by__status_and_editable_field = { "mtx_2", "mtx_0", "mtx_3" };
+        internal static string[] matrixes_to_validate_by__status_and_editable_field = { "mtx_2", "mtx_0", "mtx_3" };
         public static bool IsFileDialogDisplayed
         {
             get

@@ -73,7 +73,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
     }
 
     /// <summary>Manufacturing order items (table DORBEFEN_MOR3); as a collection, the current line.</summary>
-    public interface IManufacturingOrderItems : IManufacturingOrderComponent, IEnumerable<IManufacturingOrderItems>
+    public partial interface IManufacturingOrderItems : IManufacturingOrderComponent, IEnumerable<IManufacturingOrderItems>
     {
     }
 

@@ -178,7 +178,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
         }
     }
 
-    public class ManufacturingOrderItems : ChildBeans<IManufacturingOrderItems>, IManufacturingOrderItems
+    public partial class ManufacturingOrderItems : ChildBeans<IManufacturingOrderItems>, IManufacturingOrderItems
     {
         public ManufacturingOrderItems(UDOBean masterBean) : base(masterBean)
         {
