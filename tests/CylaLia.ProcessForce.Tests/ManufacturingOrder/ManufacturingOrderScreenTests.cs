@@ -1,5 +1,7 @@
 // The manufacturing order screen (form type DORBEFEN_ManufacOrd, its form XML) on a fresh database with the
-// order's tables: opened behind the licence check as its menu entry would open it once the licence is granted.
+// order's tables: opened from its menu entry (DORBEFEN_6) behind the licence check, as it opens once the licence
+// is granted; an order added there (its click handler saves the grids into the order first) is found again in
+// find mode.
 using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
@@ -27,7 +29,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             EventRegisterHelper.Register();
             ItemEventRegister.RegisterAllEvents();
 
-            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_ManufacOrd").LoadForm();
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_6").LoadForm();
 
             Gui.DBDataSource header = form.DataSources.DBDataSources.Item("@DORBEFEN_OMOR");
             var series = (Gui.ComboBox)form.Items.Item("Series").Specific;
