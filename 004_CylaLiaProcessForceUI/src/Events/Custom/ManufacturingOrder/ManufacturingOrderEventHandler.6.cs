@@ -16,7 +16,6 @@ using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Tools;
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
-    [EnableEvent("DORBEFEN_ManufacOrd")]
     partial class ManufacturingOrderEventHandler : ApplicationItemEvent
     {
 
@@ -95,7 +94,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
         /// </summary>
         private void ValidateBomRecursive(string token, string currentItemCode, string morHeaderItemCode)
         {
-            string bomEntry = QueryManager.ExecuteSimpleQuery<string>(callerToken: token, tableName: "@DORBEFEN_OBOM", returnValueColumn: "DocEntry", whereColumn: "U_ItemCode", value: currentItemCode);
+            string bomEntry = QueryManager.ExecuteSimpleQuery<string>(token, "@DORBEFEN_OBOM", "DocEntry", "U_ItemCode", currentItemCode);
             BillOfMaterial bom = UdoFactoryClass.CreateDocument(token, ObjectTypes.BillOfMaterial);
             // With no bill of materials for the item, the document stays unloaded and its lines
             // are iterated as they stand.
