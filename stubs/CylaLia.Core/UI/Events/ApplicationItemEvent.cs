@@ -374,7 +374,7 @@ namespace CylaLia.Core.UI.Events
                 case BoEventTypes.et_DOUBLE_CLICK: if (before) OnDoubleClickBefore(formUID, ref itemEvent); else OnDoubleClickAfter(formUID, ref itemEvent); break;
                 case BoEventTypes.et_MATRIX_LINK_PRESSED: if (before) OnMatrixLinkPressedBefore(formUID, ref itemEvent); else OnMatrixLinkPressedAfter(formUID, ref itemEvent); break;
                 case BoEventTypes.et_MATRIX_COLLAPSE_PRESSED: if (before) OnMatrixCollapsePressedBefore(formUID, ref itemEvent); else OnMatrixCollapsePressedAfter(formUID, ref itemEvent); break;
-                case BoEventTypes.et_VALIDATE: if (before) OnValidateBefore(formUID, ref itemEvent); else OnValidateAfter(formUID, ref itemEvent); break;
+                case BoEventTypes.et_VALIDATE: if (before) OnValidateBefore(formUID, ref itemEvent); else { OnValidateAfter(formUID, ref itemEvent); (FrmValidator as IFormValidator)?.Validate(itemEvent); } break;
                 case BoEventTypes.et_MATRIX_LOAD: if (before) OnMatrixLoadBefore(formUID, ref itemEvent); else OnMatrixLoadAfter(formUID, ref itemEvent); break;
                 case BoEventTypes.et_DATASOURCE_LOAD: if (before) OnDataSourceLoadBefore(formUID, ref itemEvent); else OnDataSourceLoadAfter(formUID, ref itemEvent); break;
                 case BoEventTypes.et_FORM_LOAD: if (before) OnFormLoadBefore(formUID, ref itemEvent); else OnFormLoadAfter(formUID, ref itemEvent); break;

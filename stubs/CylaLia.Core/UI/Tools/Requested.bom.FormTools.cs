@@ -1,5 +1,8 @@
 // Replacement of the maker's framework (CylaLia.Core), written from its callers: steps on a form that
-// the screens share (the item group screen sets its group name, a user data source, through it).
+// the screens share (the item group screen sets its group name, a user data source, through it; the
+// bill of materials screen locks the bin cell of the lines issued manually).
+using System;
+using System.Collections.Generic;
 using SAPbouiCOM;
 
 namespace CylaLia.Core.UI.Tools
@@ -10,6 +13,32 @@ namespace CylaLia.Core.UI.Tools
         public static void SetUDSValue(Form form, string userDataSourceUid, string value)
         {
             form.DataSources.UserDataSources.Item(userDataSourceUid).Value = value;
+        }
+
+        /// <summary>
+        /// Sets cell properties of the matrix: by row (1-based), by column index (as in Columns.Item),
+        /// the property name ("editable", "backColor", "fontColor") and its value.
+        /// </summary>
+        public static void SetPropertiesForMatrixCells(Matrix matrix, Dictionary<int, Dictionary<int, List<Tuple<string, object>>>> properties)
+        {
+            CommonSetting setting = matrix.CommonSetting;
+            foreach (var row in properties)
+                foreach (var column in row.Value)
+                    foreach (var property in column.Value)
+                    {
+                        switch (property.Item1.ToLowerInvariant())
+                        {
+                            case "editable":
+                                setting.SetCellEditable(row.Key, column.Key + 1, Convert.ToBoolean(property.Item2));
+                                break;
+                            case "backcolor":
+                                setting.SetCellBackColor(row.Key, column.Key + 1, Convert.ToInt32(property.Item2));
+                                break;
+                            case "fontcolor":
+                                setting.SetCellFontColor(row.Key, column.Key + 1, Convert.ToInt32(property.Item2));
+                                break;
+                        }
+                    }
         }
     }
 }

@@ -1,7 +1,6 @@
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Tools;
-using CylaLia.ProcessForce.API.Tools.ItemUtils;
 using SAPbouiCOM;
 using System;
 using System.Collections.Generic;
@@ -10,9 +9,9 @@ using PostSharp.Patterns.Diagnostics;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
 {
-    [EnableEvent("DORBEFEN_OBOMCode")]
+    using static CylaLia.ProcessForce.API.Tools.ItemUtils;
     [Log(AttributePriority = 2)]
-    internal class BillOfMaterialsEventHandler : ApplicationItemEvent
+    internal partial class BillOfMaterialsEventHandler : ApplicationItemEvent
     {
         public override void OnFormResizeAfter(string FormUID, ref PItemEvent itemEvent)
         {

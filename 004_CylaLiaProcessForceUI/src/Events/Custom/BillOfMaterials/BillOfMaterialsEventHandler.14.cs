@@ -73,7 +73,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
             MtxInfo.AddInformation("Phantoms", "tab_2", 3);
             this.InitializeFormResizeInfo();
 
-            this.formRestoreAdjHelper = new Tools.FormRestoreAdjustHelper();
+            this.formRestoreAdjHelper = new ProcessForce.Tools.FormRestoreAdjustHelper();
         }
 
         public void InitializeFormResizeInfo()
@@ -103,7 +103,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                 itemEvent.CurrentForm.DataSources.UserDataSources.Item("ChildForm").Value = formyield.UniqueID;
 
                 var billOfMaterial = API.Core.Factory.UdoFactoryClass.CreateDocument(String.Empty, API.Core.ObjectTypes.BillOfMaterial) as API.Documents.BillOfMaterials.IBillOfMaterial;
-                (billOfMaterial as API.Core.UIUDOBean).LoadFromForm(form);
+                (billOfMaterial as API.Core.UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
                 // The document is stored under the dialog's UID so the dialog can read the full
                 // bill of materials.
                 FormDataHolder.SetResource(formyield.UniqueID, "UDO", billOfMaterial);

@@ -11,7 +11,6 @@ using CylaLia.ProcessForce.API.Core.Data;
 using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.Documents.BillOfMaterials;
 using CylaLia.ProcessForce.API.Documents.ManufacturingOrder;
-using CylaLia.ProcessForce.API.Documents.DistributionRules;
 using CylaLia.ProcessForce.API.UDOInterfaces;
 using CylaLia.ProcessForce.API.UI.Tools;
 using SAPbouiCOM;
@@ -25,6 +24,7 @@ using CylaLia.ProcessForce.UI.Forms;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.BillOfMaterials
 {
+    using CylaLia.ProcessForce.API.Documents.DistributionRules;
     [LoadForm(@"UI/Forms/Custom/BillOfMaterials/DORBEFEN_BillOfMaterialsForm.xml", new string[] { "DORBEFEN_2", "lnkBOM", "DORBEFEN_2_FROM_ITEM_MASTER" }, RequiredLicenceType.ProcessForce)]
     internal partial class BillOfMaterialsForm : AbstractFormInitializer
     {

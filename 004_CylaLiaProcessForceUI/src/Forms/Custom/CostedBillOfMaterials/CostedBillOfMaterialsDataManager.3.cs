@@ -4,13 +4,13 @@ using CylaLia.ProcessForce.API.Utils;
 using CylaLia.ProcessForce.API;
 using CylaLia.ProcessForce.API.Documents;
 using CylaLia.ProcessForce.API.Documents.BillOfMaterialsUdf;
-using BillOfMaterials = CylaLia.ProcessForce.API.Documents.BillOfMaterials;
 using CylaLia.ProcessForce.API.Tools;
 using CylaLia.Core.UI;
 using Xml = System.Xml.Linq;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.CostedBillOfMaterials
 {
+    using BillOfMaterials = CylaLia.ProcessForce.API.Documents.BillOfMaterials;
     public partial class CostedBillOfMaterialsDataManager
     {
         /// <summary>

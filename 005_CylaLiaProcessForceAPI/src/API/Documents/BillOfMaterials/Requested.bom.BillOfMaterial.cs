@@ -63,4 +63,97 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         public double U_PrpConValueTo { get { return Get<double>(); } set { Set(value); } }
         public string U_UnitOfMeasure { get { return Get<string>(); } set { Set(value); } }
     }
+
+    // The fields of the header and the lines (as 001 declares them) that the bill of materials screen reads and sets.
+    public partial interface IBillOfMaterial
+    {
+        string U_YieldFormula { get; set; }
+        string U_ItemFormula { get; set; }
+        string U_ScrapFormula { get; set; }
+        string U_CoproductFormula { get; set; }
+        string U_Remarks { get; set; }
+        string U_Project { get; set; }
+        string U_BpCode { get; set; }
+        string U_OcrCode { get; set; }
+        string U_OcrCode2 { get; set; }
+        string U_OcrCode3 { get; set; }
+        string U_OcrCode4 { get; set; }
+        string U_OcrCode5 { get; set; }
+    }
+
+    public partial interface IBillOfMaterialItems
+    {
+        string U_OcrCode { get; set; }
+        string U_OcrCode2 { get; set; }
+        string U_OcrCode3 { get; set; }
+        string U_OcrCode4 { get; set; }
+        string U_OcrCode5 { get; set; }
+        string U_Project { get; set; }
+        YesNoType U_SubRecepitItem { get; set; }
+    }
+
+    public partial interface IBillOfMaterialCoProducts
+    {
+        string U_OcrCode { get; set; }
+        string U_OcrCode2 { get; set; }
+        string U_OcrCode3 { get; set; }
+        string U_OcrCode4 { get; set; }
+        string U_OcrCode5 { get; set; }
+    }
+
+    public partial interface IBillOfMaterialScraps
+    {
+        string U_OcrCode { get; set; }
+        string U_OcrCode2 { get; set; }
+        string U_OcrCode3 { get; set; }
+        string U_OcrCode4 { get; set; }
+        string U_OcrCode5 { get; set; }
+        string U_Project { get; set; }
+    }
+
+    public partial class BillOfMaterial
+    {
+        public string U_YieldFormula { get { return Get<string>(); } set { Set(value); } }
+        public string U_ItemFormula { get { return Get<string>(); } set { Set(value); } }
+        public string U_ScrapFormula { get { return Get<string>(); } set { Set(value); } }
+        public string U_CoproductFormula { get { return Get<string>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+        public string U_Project { get { return Get<string>(); } set { Set(value); } }
+        public string U_BpCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode2 { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode3 { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode4 { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode5 { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public partial class BillOfMaterialItems
+    {
+        public string U_OcrCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode2 { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode3 { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode4 { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode5 { get { return Get<string>(); } set { Set(value); } }
+        public string U_Project { get { return Get<string>(); } set { Set(value); } }
+        public YesNoType U_SubRecepitItem { get { return Get<YesNoType>(); } set { Set(value); } }
+    }
+
+    public partial class BillOfMaterialCoProducts
+    {
+        public string U_OcrCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode2 { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode3 { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode4 { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode5 { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public partial class BillOfMaterialScraps
+    {
+        public string U_OcrCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode2 { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode3 { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode4 { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode5 { get { return Get<string>(); } set { Set(value); } }
+        public string U_Project { get { return Get<string>(); } set { Set(value); } }
+    }
 }
