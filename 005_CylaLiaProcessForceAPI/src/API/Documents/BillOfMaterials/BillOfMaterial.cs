@@ -217,7 +217,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         public double U_Result { get { return Get<double>(); } set { Set(value); } }
     }
 
-    public class BillOfMaterialPhantoms : ChildBeans<IBillOfMaterialPhantoms>, IBillOfMaterialPhantoms
+    public partial class BillOfMaterialPhantoms : ChildBeans<IBillOfMaterialPhantoms>, IBillOfMaterialPhantoms
     {
         public BillOfMaterialPhantoms(UDOBean masterBean) : base(masterBean)
         {

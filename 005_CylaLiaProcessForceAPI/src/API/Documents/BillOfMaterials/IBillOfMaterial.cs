@@ -86,7 +86,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
     }
 
     /// <summary>Phantoms (table DORBEFEN_BOM5); as a collection, the current line.</summary>
-    public interface IBillOfMaterialPhantoms : IUDOChildBean, IEnumerable<IBillOfMaterialPhantoms>
+    public partial interface IBillOfMaterialPhantoms : IUDOChildBean, IEnumerable<IBillOfMaterialPhantoms>
     {
         int U_LineNum { get; set; }
         int U_Sequence { get; set; }

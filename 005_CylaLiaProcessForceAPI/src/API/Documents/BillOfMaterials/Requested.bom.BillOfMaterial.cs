@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using CylaLia.ProcessForce.API.Enumerators;
 
 namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
@@ -155,5 +156,56 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         public string U_OcrCode4 { get { return Get<string>(); } set { Set(value); } }
         public string U_OcrCode5 { get { return Get<string>(); } set { Set(value); } }
         public string U_Project { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    // What a line shows besides its table's columns (not saved): the revision's name, and for a component
+    // the item's name, procurement type and unit of measure and whether it has substitutes ("Y").
+    public partial interface IBillOfMaterialPhantoms
+    {
+        string RevisionName { get; set; }
+    }
+
+    public partial class BillOfMaterialItems
+    {
+        protected override IEnumerable<string> DisplayFields
+        {
+            get { return new[] { "RevisionName", "ItemName", "ItemType", "ItemUOM", "HasSubstitute" }; }
+        }
+
+        public string RevisionName { get { return Get<string>(); } set { Set(value); } }
+        public string ItemName { get { return Get<string>(); } set { Set(value); } }
+        public string ItemType { get { return Get<string>(); } set { Set(value); } }
+        public string ItemUOM { get { return Get<string>(); } set { Set(value); } }
+        public string HasSubstitute { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public partial class BillOfMaterialCoProducts
+    {
+        protected override IEnumerable<string> DisplayFields
+        {
+            get { return new[] { "RevisionName" }; }
+        }
+
+        public string RevisionName { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public partial class BillOfMaterialScraps
+    {
+        protected override IEnumerable<string> DisplayFields
+        {
+            get { return new[] { "RevisionName" }; }
+        }
+
+        public string RevisionName { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public partial class BillOfMaterialPhantoms
+    {
+        protected override IEnumerable<string> DisplayFields
+        {
+            get { return new[] { "RevisionName" }; }
+        }
+
+        public string RevisionName { get { return Get<string>(); } set { Set(value); } }
     }
 }
