@@ -14,7 +14,7 @@ using Factory = CylaLia.ProcessForce.API.Core.Factory;
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
 {
     [EnableEvent("DORBEFEN_OBOMCode")]
-    internal class BillOfMaterialsContextMenuInitializer : ApplicationRightClickEvent
+    internal partial class BillOfMaterialsContextMenuInitializer : ApplicationRightClickEvent
     {
         private ContextMenuManager _contextMenuManager;
         /// <summary>
