@@ -103,7 +103,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                 itemEvent.CurrentForm.DataSources.UserDataSources.Item("ChildForm").Value = formyield.UniqueID;
 
                 var billOfMaterial = API.Core.Factory.UdoFactoryClass.CreateDocument(String.Empty, API.Core.ObjectTypes.BillOfMaterial) as API.Documents.BillOfMaterials.IBillOfMaterial;
-                (billOfMaterial as API.Core.UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+                (billOfMaterial as API.Core.UIUDOBean).LoadFromForm(form);
                 // The document is stored under the dialog's UID so the dialog can read the full
                 // bill of materials.
                 FormDataHolder.SetResource(formyield.UniqueID, "UDO", billOfMaterial);
