@@ -73,7 +73,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
             MtxInfo.AddInformation("Phantoms", "tab_2", 3);
             this.InitializeFormResizeInfo();
 
-            this.formRestoreAdjHelper = new Tools.FormRestoreAdjustHelper();
+            this.formRestoreAdjHelper = new ProcessForce.Tools.FormRestoreAdjustHelper();
         }
 
         public void InitializeFormResizeInfo()
