@@ -54,5 +54,53 @@ namespace CylaLia.ProcessForce.Tests.Routing
                 form.Close();
             }
         }
+
+        /// <summary>
+        /// The property grid shows one operation's properties: writing it back (as every save does) updates
+        /// that operation's property and keeps the other operation's.
+        /// </summary>
+        [Fact]
+        public void SavingTheShownOperationsPropertiesKeepsTheOtherOperations()
+        {
+            FreshDatabase.Make("sbo_test_rtg_grids", "Routings");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            ConnectionHolder.Application = api.GetApplication();
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_13").LoadForm();
+            try
+            {
+                var properties = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
+                properties.Clear();
+                for (int operation = 1; operation <= 2; operation++)
+                {
+                    properties.InsertRecord(properties.Size);
+                    properties.SetValue("U_RtgCode", operation - 1, "RTG-A");
+                    properties.SetValue("U_RtgOprCode", operation - 1, operation.ToString());
+                    properties.SetValue("U_PrpCode", operation - 1, "TEMP");
+                    properties.SetValue("U_Remarks", operation - 1, "old");
+                }
+                var shown = form.DataSources.DataTables.Item("OprPrpDT");
+                shown.Rows.Add();
+                shown.SetValue("U_RtgCode", 0, "RTG-A");
+                shown.SetValue("U_RtgOprCode", 0, 2);
+                shown.SetValue("U_PrpCode", 0, "TEMP");
+                shown.SetValue("U_Remarks", 0, "new");
+
+                Assembly.Load("CylaLia.ProcessForce.UI").GetType("CylaLia.ProcessForce.UI.Events.Custom.Routing.RoutingEventHandler")
+                    .GetMethod("SaveAllGridsToDBDataSource").Invoke(null, new object[] { form, false });
+
+                Assert.Equal(2, properties.Size);
+                Assert.Equal("old", properties.GetValue("U_Remarks", 0).Trim());
+                Assert.Equal("new", properties.GetValue("U_Remarks", 1).Trim());
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
     }
 }

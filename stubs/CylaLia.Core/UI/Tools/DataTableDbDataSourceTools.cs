@@ -14,22 +14,46 @@ namespace CylaLia.Core.UI.Tools
     {
         public delegate void DataTableXmlFiller(ref XDocument document);
 
-        /// <summary>Replaces the records of the data source with the rows of the table (the columns named); each extra column is numbered 1, 2, ...</summary>
+        /// <summary>
+        /// Writes the rows of the table into the data source. The columns named are the keys: a row whose keys
+        /// match a record's updates that record, any other row is added as a new record, and records that no row
+        /// matches stay (a grid may show only a part of them). Every column of the table that the data source
+        /// holds is written; each extra column is numbered 1, 2, ... by row.
+        /// </summary>
         public static void CopyDataTableToDBDataSource(DataTable dataTable, DBDataSource dbDataSource, List<string> columnNames, List<string> numberedColumns = null)
         {
-            dbDataSource.Clear();
+            var fields = new List<string>();
+            for (int i = 0; i < dbDataSource.Fields.Count; i++)
+            {
+                fields.Add(dbDataSource.Fields.Item(i).Name);
+            }
+            List<string> columns = dataTable.Columns.Cast<DataColumn>().Select(c => c.Name)
+                .Where(c => fields.Contains(c, StringComparer.OrdinalIgnoreCase)).ToList();
             for (int row = 0; row < dataTable.Rows.Count; row++)
             {
-                dbDataSource.InsertRecord(row);
-                foreach (string column in columnNames)
+                int record = 0;
+                while (record < dbDataSource.Size && !columnNames.All(k => dbDataSource.GetValue(k, record).Trim() == Text(dataTable, k, row)))
                 {
-                    dbDataSource.SetValue(column, row, Convert.ToString(dataTable.GetValue(column, row), CultureInfo.InvariantCulture));
+                    record++;
+                }
+                if (record == dbDataSource.Size)
+                {
+                    dbDataSource.InsertRecord(record);
+                }
+                foreach (string column in columns)
+                {
+                    dbDataSource.SetValue(column, record, Text(dataTable, column, row));
                 }
                 foreach (string column in numberedColumns ?? new List<string>())
                 {
-                    dbDataSource.SetValue(column, row, (row + 1).ToString(CultureInfo.InvariantCulture));
+                    dbDataSource.SetValue(column, record, (row + 1).ToString(CultureInfo.InvariantCulture));
                 }
             }
+        }
+
+        private static string Text(DataTable dataTable, string column, int row)
+        {
+            return Convert.ToString(dataTable.GetValue(column, row), CultureInfo.InvariantCulture).Trim();
         }
 
         /// <summary>Fills the table with the records of the data source whose fields hold the values given (every column the table has).</summary>
