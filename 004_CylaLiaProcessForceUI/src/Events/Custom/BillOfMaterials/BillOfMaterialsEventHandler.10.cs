@@ -10,6 +10,7 @@ using PostSharp.Patterns.Diagnostics;
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
 {
     using static CylaLia.ProcessForce.API.Tools.ItemUtils;
+    [EnableEvent("DORBEFEN_OBOMCode")]
     [Log(AttributePriority = 2)]
     internal partial class BillOfMaterialsEventHandler : ApplicationItemEvent
     {

@@ -16,6 +16,7 @@ using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Tools;
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
+    [EnableEvent("DORBEFEN_ManufacOrd")]
     partial class ManufacturingOrderEventHandler : ApplicationItemEvent
     {
 

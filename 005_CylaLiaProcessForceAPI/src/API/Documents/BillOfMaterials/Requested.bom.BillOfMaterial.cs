@@ -72,14 +72,9 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         string U_ItemFormula { get; set; }
         string U_ScrapFormula { get; set; }
         string U_CoproductFormula { get; set; }
-        string U_Remarks { get; set; }
         string U_Project { get; set; }
         string U_BpCode { get; set; }
         string U_OcrCode { get; set; }
-        string U_OcrCode2 { get; set; }
-        string U_OcrCode3 { get; set; }
-        string U_OcrCode4 { get; set; }
-        string U_OcrCode5 { get; set; }
     }
 
     public partial interface IBillOfMaterialItems
@@ -90,7 +85,6 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         string U_OcrCode4 { get; set; }
         string U_OcrCode5 { get; set; }
         string U_Project { get; set; }
-        YesNoType U_SubRecepitItem { get; set; }
     }
 
     public partial interface IBillOfMaterialCoProducts
@@ -118,14 +112,9 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         public string U_ItemFormula { get { return Get<string>(); } set { Set(value); } }
         public string U_ScrapFormula { get { return Get<string>(); } set { Set(value); } }
         public string U_CoproductFormula { get { return Get<string>(); } set { Set(value); } }
-        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
         public string U_Project { get { return Get<string>(); } set { Set(value); } }
         public string U_BpCode { get { return Get<string>(); } set { Set(value); } }
         public string U_OcrCode { get { return Get<string>(); } set { Set(value); } }
-        public string U_OcrCode2 { get { return Get<string>(); } set { Set(value); } }
-        public string U_OcrCode3 { get { return Get<string>(); } set { Set(value); } }
-        public string U_OcrCode4 { get { return Get<string>(); } set { Set(value); } }
-        public string U_OcrCode5 { get { return Get<string>(); } set { Set(value); } }
     }
 
     public partial class BillOfMaterialItems
@@ -136,7 +125,6 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         public string U_OcrCode4 { get { return Get<string>(); } set { Set(value); } }
         public string U_OcrCode5 { get { return Get<string>(); } set { Set(value); } }
         public string U_Project { get { return Get<string>(); } set { Set(value); } }
-        public YesNoType U_SubRecepitItem { get { return Get<YesNoType>(); } set { Set(value); } }
     }
 
     public partial class BillOfMaterialCoProducts

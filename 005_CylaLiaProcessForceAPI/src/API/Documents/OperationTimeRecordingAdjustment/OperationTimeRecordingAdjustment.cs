@@ -37,8 +37,6 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecordingAdjustment
         public int DocNum { get { return Get<int>(); } set { Set(value); } }
         public int Series { get { return Get<int>(); } set { Set(value); } }
         public DateTime U_DocDate { get { return Get<DateTime>(); } set { Set(value); } }
-        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
-        public string U_Closed { get { return Get<string>(); } set { Set(value); } }
         public IOperationTimeRecordingAdjustmentLines Lines { get { return lines; } }
         public IOperationTimeRecordingAdjustmentReasons Reasons { get { return reasons; } }
         public IOperationTimeRecordingAdjustmentEmployeeTimeRecords EmployeeTimeRecords { get { return employeeTimeRecords; } }
