@@ -7,7 +7,7 @@ namespace CylaLia.ProcessForce.API.Tools
         /// <summary>True when the item (OITM) is no inventory item but a purchase item.</summary>
         public static bool IsNotStockAndPPurchaseItem(string token, string itemCode)
         {
-            return QueryManager.ExecuteSimpleQuery<string>(token, "OITM", "InvntItem", "ItemCode", itemCode) == "N"
+            return !IsStockItem(token, itemCode)
                 && QueryManager.ExecuteSimpleQuery<string>(token, "OITM", "PrchseItem", "ItemCode", itemCode) == "Y";
         }
 
