@@ -34,7 +34,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl
         /// <summary>
         /// The batches and serial numbers of the item that the transaction document (its entry and
         /// the object type of its transaction type) moved, as the inventory transaction log records
-        /// them (OITL by document type and entry, ITL1 with OBTN / OSRN), in number order; the batch
+        /// them (OITL by document type and entry, ITL1 with OBTN / OSRN), the batches in number order; the batch
         /// number, when given, keeps that batch only. The lots are those batches' lot numbers
         /// (OBTN.LotNumber, when set). A document type that is not a client object type (the
         /// manufacturing order, the pick receipt) is not in that log: no batches or serial numbers.
@@ -66,10 +66,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl
                     rs.MoveNext();
                 }
             }
-            qm.CommandText = "SELECT DISTINCT S.\"SysNumber\" " + moved.Replace(" WHERE ",
-                " JOIN \"OSRN\" S ON S.\"ItemCode\" = I.\"ItemCode\" AND S.\"SysNumber\" = I.\"SysNumber\" WHERE ") +
-                " ORDER BY S.\"SysNumber\"";
-            using (var rs = qm.Execute(token))
+            using (var rs = Queries.ItemDetails.ItemDetailsBaseQuerties.GetDocumentNumbers(token, "OSRN", "SysNumber", docType, itemCode, docEntry))
             {
                 while (!rs.EoF)
                 {

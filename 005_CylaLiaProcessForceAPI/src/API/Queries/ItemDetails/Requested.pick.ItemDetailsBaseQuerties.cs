@@ -59,7 +59,7 @@ namespace CylaLia.ProcessForce.API.Queries.ItemDetails
 
         // The batches (OBTN) or serials (OSRN) of the item that the document's inventory
         // transactions (OITL/ITL1) moved: one column, one row each.
-        private static CTRecordset GetDocumentNumbers(string token, string numbersTable, string column, int docType, string itemCode, int docEntry)
+        internal static CTRecordset GetDocumentNumbers(string token, string numbersTable, string column, int docType, string itemCode, int docEntry)
         {
             var rs = new CTRecordset(token);
             rs.DoQuery("SELECT DISTINCT T2.\"" + column + "\" FROM \"OITL\" T0 INNER JOIN \"ITL1\" T1 ON T1.\"LogEntry\" = T0.\"LogEntry\" " +

@@ -81,10 +81,7 @@ namespace CylaLia.ProcessForce.API.Queries.QualityControl
         /// </summary>
         public CTRecordset GetComplaintMatchingSerialNo(string token, string itemCode, int docEntry, int docType)
         {
-            var rs = new CTRecordset(token);
-            rs.DoQuery("SELECT DISTINCT S.\"SysNumber\" FROM \"OSRN\" S WHERE S.\"ItemCode\" = @p0 AND S.\"SysNumber\" IN (" + MovedSysNumbers + ") ORDER BY S.\"SysNumber\"",
-                itemCode, docEntry, docType);
-            return rs;
+            return ItemDetails.ItemDetailsBaseQuerties.GetDocumentNumbers(token, "OSRN", "SysNumber", docType, itemCode, docEntry);
         }
 
         /// <summary>
@@ -94,15 +91,8 @@ namespace CylaLia.ProcessForce.API.Queries.QualityControl
         /// </summary>
         public CTRecordset GetComplaintMatchingBatchNo(string token, string itemCode, int docEntry, int docType)
         {
-            var rs = new CTRecordset(token);
-            rs.DoQuery("SELECT DISTINCT B.\"DistNumber\" FROM \"OBTN\" B WHERE B.\"ItemCode\" = @p0 AND B.\"SysNumber\" IN (" + MovedSysNumbers + ") ORDER BY B.\"DistNumber\"",
-                itemCode, docEntry, docType);
-            return rs;
+            return ItemDetails.ItemDetailsBaseQuerties.GetDocumentNumbers(token, "OBTN", "DistNumber", docType, itemCode, docEntry);
         }
-
-        // The system numbers of the item (@p0) in the log entries of the document (@p1 entry, @p2 type).
-        private const string MovedSysNumbers = "SELECT I.\"SysNumber\" FROM \"ITL1\" I INNER JOIN \"OITL\" L ON L.\"LogEntry\" = I.\"LogEntry\" " +
-            "WHERE L.\"ItemCode\" = @p0 AND L.\"DocEntry\" = @p1 AND L.\"DocType\" = @p2";
 
         /// <summary>
         /// The serial numbers ("SysNumber") of the item picked on pick receipts for the
