@@ -4,9 +4,6 @@ namespace SAPbouiCOM
 {
     public interface IDataBind
     {
-        bool DataBound { get; }
-        string TableName { get; }
-        string Alias { get; }
         void SetBound(bool Bound, string TableName = "", string Alias = "");
     }
 

@@ -9,8 +9,6 @@ namespace CylaLia.ProcessForce.API.Generators
         /// <summary>The document a QC transaction type (U_TransType) refers to.</summary>
         public class DocumentProperties
         {
-            public string TransactionType { get; set; }
-
             /// <summary>The document's object type (its series and links are of this type).</summary>
             public string DocumentType { get; set; }
         }
@@ -42,7 +40,7 @@ namespace CylaLia.ProcessForce.API.Generators
                 case "IT": documentType = "67"; break;
                 default: documentType = ""; break;
             }
-            return new DocumentProperties { TransactionType = transactionType, DocumentType = documentType };
+            return new DocumentProperties { DocumentType = documentType };
         }
     }
 }

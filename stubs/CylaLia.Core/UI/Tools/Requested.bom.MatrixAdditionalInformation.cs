@@ -9,7 +9,6 @@ namespace CylaLia.Core.UI.Tools
     {
         public class MatrixInfo
         {
-            public string MatrixUID { get; set; }
             public string ButtonUID { get; set; }
             public int PaneLevel { get; set; }
         }
@@ -18,7 +17,7 @@ namespace CylaLia.Core.UI.Tools
 
         public void AddInformation(string matrixUID, string buttonUID, int paneLevel)
         {
-            informations[matrixUID] = new MatrixInfo { MatrixUID = matrixUID, ButtonUID = buttonUID, PaneLevel = paneLevel };
+            informations[matrixUID] = new MatrixInfo { ButtonUID = buttonUID, PaneLevel = paneLevel };
         }
 
         /// <summary>The folder and pane of the matrix; null for a matrix not noted.</summary>
