@@ -24,11 +24,6 @@ namespace CylaLia.ProcessForce.API.Core
             }
         }
 
-        public void LoadToForm(Form form, params string[] itemsToLoad)
-        {
-            LoadPartsToForm(form, itemsToLoad);
-        }
-
         /// <summary>The table (without its "@") that the columns of the form's matrix are bound to.</summary>
         private static string MatrixTable(Form form, string matrixUid)
         {

@@ -7,7 +7,7 @@ namespace CylaLia.ProcessForce.API.Core
     {
         /// <summary>Writes to the form only the parts named: "header" (the header record) and child tables
         /// by their names; the other data sources of the form stay as they are.</summary>
-        protected void LoadPartsToForm(Form form, params string[] parts)
+        public void LoadToForm(Form form, params string[] parts)
         {
             foreach (string part in parts)
             {

@@ -53,7 +53,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
 
         public void LoadToFormWithoutUIOperations(SAPbouiCOM.Form form, params string[] parts)
         {
-            LoadPartsToForm(form, parts);
+            LoadToForm(form, parts);
         }
 
         public string Code { get { return Get<string>(); } set { Set(value); } }
