@@ -51,7 +51,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.CostedBillOfMaterials
         }
         private static string GetItemUnitOfMeasure(string itemCode)
         {
-            return API.Tools.ItemUtils.GetItemUoM("", itemCode);
+            return CylaLia.Core.DI.Tools.ItemUtils.GetItemUnitOfMesure("", itemCode);
         }
 
         private static string GetRoutingName(string rtgCode)

@@ -10,12 +10,6 @@ namespace CylaLia.ProcessForce.API.Tools
             return QueryManager.ExecuteSimpleQuery<string>(token, "OWHS", "WhsName", "WhsCode", whsCode) ?? string.Empty;
         }
 
-        /// <summary>The item's inventory unit of measure (OITM InvntryUom); empty when there is no such item.</summary>
-        public static string GetItemUoM(string token, string itemCode)
-        {
-            return CylaLia.Core.DI.Tools.ItemUtils.GetItemUnitOfMesure(token, itemCode);
-        }
-
         public static partial class Technology
         {
             /// <summary>The code of the bill of materials of the item's revision, as GetBomCode with the company's token.</summary>
