@@ -1,5 +1,6 @@
 // The complaint screen (menu DORBEFEN_CPL): opened from its menu, its resize handler lays out the
-// item, revision, transaction, document and date rows and the reasons matrix without an error.
+// transaction and document rows one and two rows below the revision row (at the item rows' spacing),
+// the document link one pixel above its box and the reasons matrix under the item code label.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -15,7 +16,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
     public class ComplaintScreenLayoutTests
     {
         [Fact]
-        public void TheComplaintScreenOpensAndLaysOutWithoutAnError()
+        public void TheComplaintScreenLaysOutTheTransactionAndDocumentRowsBelowTheRevision()
         {
             FreshDatabase.Make("sbo_test_smoke5_cpl", "QualityControl.Complaint");
             var api = new Gui.SboGuiApi();
@@ -31,7 +32,14 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
             Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_CPL").LoadForm();
 
             Assert.DoesNotContain(messages, m => m.StartsWith("smt_Error"));
-            Assert.True(form.Visible);
+            Gui.Items items = form.Items;
+            int row = items.Item("ItmNamTbx").Top - items.Item("ItmCodTbx").Top - items.Item("ItmNamTbx").Height + items.Item("RevTbx").Height;
+            Assert.Equal(items.Item("RevTbx").Left, items.Item("TrsTypCmb").Left);
+            Assert.Equal(items.Item("RevTbx").Top + row, items.Item("TrsTypCmb").Top);
+            Assert.Equal(items.Item("RevTbx").Top + row * 2, items.Item("DocNoTbx").Top);
+            Assert.Equal(items.Item("DocNoTbx").Top - 1, items.Item("DocNoLnk").Top);
+            Assert.Equal(items.Item("ItmCodLnk").Left, items.Item("DocNoLnk").Left);
+            Assert.Equal(items.Item("ItmCodLbl").Left, items.Item("cplRsnMtx").Left);
         }
     }
 }
