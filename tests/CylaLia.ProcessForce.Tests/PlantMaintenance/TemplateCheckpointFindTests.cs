@@ -41,7 +41,10 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
 
             Assert.Empty(messages);
             Assert.Equal(Gui.BoFormMode.fm_OK_MODE, form.Mode);
-            Assert.Equal("Oil level", form.DataSources.DBDataSources.Item("@DORBEFEN_OTCH").GetValue("U_AspectDescription", 0).Trim());
+            var header = form.DataSources.DBDataSources.Item("@DORBEFEN_OTCH");
+            Assert.Equal("Oil level", header.GetValue("U_AspectDescription", 0).Trim());
+            // The key the data handler gave the checkpoint on add.
+            Assert.NotEqual("", header.GetValue("Code", 0).Trim());
         }
     }
 }

@@ -40,7 +40,10 @@ namespace CylaLia.ProcessForce.Tests.Resources
 
             Assert.DoesNotContain(messages, m => m.StartsWith("smt_Error"));
             Assert.Equal(Gui.BoFormMode.fm_OK_MODE, form.Mode);
-            Assert.Equal("PRESSES", form.DataSources.DBDataSources.Item("@DORBEFEN_ORGR").GetValue("U_RscGrpCode", 0).Trim());
+            var header = form.DataSources.DBDataSources.Item("@DORBEFEN_ORGR");
+            Assert.Equal("PRESSES", header.GetValue("U_RscGrpCode", 0).Trim());
+            // The key the data handler gave the group on add.
+            Assert.NotEqual("", header.GetValue("Code", 0).Trim());
         }
     }
 }
