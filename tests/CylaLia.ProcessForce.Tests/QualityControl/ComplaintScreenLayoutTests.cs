@@ -1,6 +1,7 @@
 // The complaint screen (menu DORBEFEN_CPL): opened from its menu, its resize handler lays out the
 // transaction and document rows one and two rows below the revision row (at the item rows' spacing),
-// the document link one pixel above its box and the reasons matrix under the item code label.
+// the document link one pixel above its box and the reasons matrix under the item code label (the
+// item and revision rows placed by its form XML, the rows it moves left unplaced there).
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
