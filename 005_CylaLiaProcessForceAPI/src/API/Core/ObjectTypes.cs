@@ -942,5 +942,6 @@ namespace CylaLia.ProcessForce.API.Core
         ftQCBatchNumberMD,
         otForecast,
         ListOfReasons,
+        otDocumentPickReceipt,
     }
 }

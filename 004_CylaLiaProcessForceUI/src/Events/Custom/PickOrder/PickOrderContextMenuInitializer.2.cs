@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
     /// not by its callback each time the menu is built.
     /// </summary>
     [EnableEvent("DORBEFEN_PickOrder")]
-    class PickOrderContextMenuInitializer : ApplicationRightClickEvent
+    partial class PickOrderContextMenuInitializer : ApplicationRightClickEvent
     {
         public  PickOrderContextMenuInitializer()
         {

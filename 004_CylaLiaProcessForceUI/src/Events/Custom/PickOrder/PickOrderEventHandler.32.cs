@@ -703,7 +703,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                     if (udoPO.RequiredItems.U_IssuedQty > 0)
                         return;
 
-                    Substitute original =
+                    SubstituteTools.Substitute original =
                         SubstituteTools.GetOriginalItemData("", udoPO.RequiredItems.U_BaseEntry,
                             udoPO.RequiredItems.U_BaseLineNo, udoPO.RequiredItems.U_BaseRef);
                     if (string.IsNullOrEmpty(original.ItemCode))
@@ -1612,7 +1612,7 @@ group by t1.""DocNum"",t0.""DocEntry"",t0.""U_LineNum"", t0.""U_OprCode"",t2.""U
             return value == null ? null : value.Replace("'", "''");
         }
 
-        private void OpenDataSelectorForm(Form form, List<Substitute> substitutes, string whsCode, string cflId, PItemEvent itemEvent)
+        private void OpenDataSelectorForm(Form form, List<SubstituteTools.Substitute> substitutes, string whsCode, string cflId, PItemEvent itemEvent)
         {
             // The "Sub" table is cleared and refilled on each opening, so earlier selections do
             // not linger.

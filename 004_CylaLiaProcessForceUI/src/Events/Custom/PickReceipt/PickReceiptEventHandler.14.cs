@@ -36,7 +36,6 @@ using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.UI;
 using CylaLia.ProcessForce.UI.Tools;
 using CylaLia.ProcessForce.API.Enumerators;
-using CylaLia.Core.DI.Database.DataTable;
 using CylaLia.ProcessForce.API.Tools;
 using CylaLia.Core;
 

@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.PickOrder
 {
     [UDOObject(ObjectTypes.PickOrder, ObjectTypes.Document_PickOrder, ObjectTypes.cPickOrder, ObjectTypes.PICK_ORDER, ObjectTypes.Pick_Order, ObjectTypes.DocumentPickOrder, ObjectTypes.DORBEFEN_OPickOrder, ObjectTypes.DORBEFEN_OPOR)]
-    public class PickOrder : UDOBean, IPickOrder
+    public partial class PickOrder : UDOBean, IPickOrder
     {
         private readonly PickOrderRequiredItems requiredItems;
         private readonly PickOrderPickedItems pickedItems;

@@ -4,8 +4,8 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.PickReceipt
 {
-    [UDOObject(ObjectTypes.PickReceipt, ObjectTypes.Document_PickReceipt, ObjectTypes.ProductionReceiptPickReceipt)]
-    public class PickReceipt : UDOBean, IPickReceipt
+    [UDOObject(ObjectTypes.PickReceipt, ObjectTypes.Document_PickReceipt, ObjectTypes.ProductionReceiptPickReceipt, ObjectTypes.otDocumentPickReceipt)]
+    public partial class PickReceipt : UDOBean, IPickReceipt
     {
         private readonly PickReceiptRequiredItems requiredItems;
         private readonly PickReceiptPickedItems pickedItems;
