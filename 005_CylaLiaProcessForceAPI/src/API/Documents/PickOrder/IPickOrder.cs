@@ -16,7 +16,6 @@ namespace CylaLia.ProcessForce.API.Documents.PickOrder
         IPickOrderRequiredItems RequiredItems { get; }
         IPickOrderPickedItems PickedItems { get; }
         IPickOrderRelations Relations { get; }
-        IPickOrderLicencePlateRelations LicencePlateRelations { get; }
         IPickOrderBinAllocations BinAllocations { get; }
     }
 
@@ -73,14 +72,6 @@ namespace CylaLia.ProcessForce.API.Documents.PickOrder
     /// <summary>Relations lines (table DORBEFEN_POR3); as a collection, the current line.</summary>
     public interface IPickOrderRelations : IUDOChildBean, IEnumerable<IPickOrderRelations>
     {
-    }
-
-    /// <summary>LicencePlateRelations lines (table DORBEFEN_POR4); as a collection, the current line.</summary>
-    public interface IPickOrderLicencePlateRelations : IUDOChildBean, IEnumerable<IPickOrderLicencePlateRelations>
-    {
-        string U_LplCode { get; set; }
-        string U_Type { get; set; }
-        string U_Closed { get; set; }
     }
 
     /// <summary>BinAllocations lines (table DORBEFEN_POR5); as a collection, the current line.</summary>

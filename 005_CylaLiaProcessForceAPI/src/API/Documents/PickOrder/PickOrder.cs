@@ -10,7 +10,6 @@ namespace CylaLia.ProcessForce.API.Documents.PickOrder
         private readonly PickOrderRequiredItems requiredItems;
         private readonly PickOrderPickedItems pickedItems;
         private readonly PickOrderRelations relations;
-        private readonly PickOrderLicencePlateRelations licencePlateRelations;
         private readonly PickOrderBinAllocations binAllocations;
 
         public PickOrder(string token) : base(token)
@@ -18,7 +17,6 @@ namespace CylaLia.ProcessForce.API.Documents.PickOrder
             requiredItems = RegisterChild(new PickOrderRequiredItems(this), "RequiredItems");
             pickedItems = RegisterChild(new PickOrderPickedItems(this), "PickedItems");
             relations = RegisterChild(new PickOrderRelations(this), "Relations");
-            licencePlateRelations = RegisterChild(new PickOrderLicencePlateRelations(this), "LicencePlateRelations");
             binAllocations = RegisterChild(new PickOrderBinAllocations(this), "BinAllocations");
         }
 
@@ -57,11 +55,6 @@ namespace CylaLia.ProcessForce.API.Documents.PickOrder
         public IPickOrderRelations Relations
         {
             get { return relations; }
-        }
-
-        public IPickOrderLicencePlateRelations LicencePlateRelations
-        {
-            get { return licencePlateRelations; }
         }
 
         public IPickOrderBinAllocations BinAllocations
@@ -172,22 +165,6 @@ namespace CylaLia.ProcessForce.API.Documents.PickOrder
             get { return "DORBEFEN_POR3"; }
         }
 
-    }
-
-    public class PickOrderLicencePlateRelations : ChildBeans<IPickOrderLicencePlateRelations>, IPickOrderLicencePlateRelations
-    {
-        public PickOrderLicencePlateRelations(UDOBean masterBean) : base(masterBean)
-        {
-        }
-
-        public override string TableName
-        {
-            get { return "DORBEFEN_POR4"; }
-        }
-
-        public string U_LplCode { get { return Get<string>(); } set { Set(value); } }
-        public string U_Type { get { return Get<string>(); } set { Set(value); } }
-        public string U_Closed { get { return Get<string>(); } set { Set(value); } }
     }
 
     public class PickOrderBinAllocations : ChildBeans<IPickOrderBinAllocations>, IPickOrderBinAllocations
