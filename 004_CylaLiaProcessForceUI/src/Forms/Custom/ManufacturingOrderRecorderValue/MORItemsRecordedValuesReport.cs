@@ -7,7 +7,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingOrderRecorderValue
 {
     [LoadForm("DORBEFEN_MorItmRvRpt", @"UI\Forms\Custom\ManufacturingOrderRecorderValue\MORItemsRecordedValuesReportForm.xml", new string[] { "DORBEFEN_MORItPrpRecRep", "3" }, RequiredLicenceType.LocalReports, RequiredLicenceType.Production)]
     
-    class MORItemsRecordedValuesReport : AbstractFormInitializer
+    partial class MORItemsRecordedValuesReport : AbstractFormInitializer
     {
         public MORItemsRecordedValuesReport(SAPbouiCOM.Application application) : base(application)
         {

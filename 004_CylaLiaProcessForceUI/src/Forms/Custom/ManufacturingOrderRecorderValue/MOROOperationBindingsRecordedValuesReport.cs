@@ -9,7 +9,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingOrderRecorderValue
 {
     [LoadForm("DORBEFEN_MorOpBindRvRpt", "UI\\Forms\\Custom\\ManufacturingOrderRecorderValue\\MOROOperationBindingsRecordedValuesReportForm.xml", new[] { "DORBEFEN_MOROpBindRecRep", "3" }, RequiredLicenceType.RecordedValues, RequiredLicenceType.Base)]
     [Log(AttributeTargetMemberAttributes = MulticastAttributes.Public | MulticastAttributes.Protected)]
-    internal class MOROOperationBindingsRecordedValuesReport : AbstractFormInitializer
+    internal partial class MOROOperationBindingsRecordedValuesReport : AbstractFormInitializer
     {
         public MOROOperationBindingsRecordedValuesReport(Application application) : base(application) { }
 

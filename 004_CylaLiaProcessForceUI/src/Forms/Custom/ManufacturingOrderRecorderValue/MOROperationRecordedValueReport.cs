@@ -7,7 +7,7 @@ using System.Data;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingOrderRecorderValue
 {
-    [LoadForm("DORBEFEN_MorOpRvRpt", @"UI\Forms\Custom\ManufacturingOrderRecorderValue\MOROperationRecordedValueReportForm.xml", new string[] { "DORBEFEN_MOROpRecRep", "3" }, CylaLia.Core.RequiredLicenceType.ProcessForce, CylaLia.Core.RequiredLicenceType.ProcessForceTrial)]
+    [LoadForm("DORBEFEN_MorOpRvRpt", @"UI\Forms\Custom\ManufacturingOrderRecorderValue\MOROperationRecordedValueReportForm.xml", new string[] { "DORBEFEN_MOROpRecRep", "3" }, RequiredLicenceType.ProcessForce, RequiredLicenceType.ProcessForceTrial)]
     public partial class MOROperationRecordedValueReport : AbstractFormInitializer
     {
         public MOROperationRecordedValueReport(SAPbouiCOM.Application application) : base(application)
