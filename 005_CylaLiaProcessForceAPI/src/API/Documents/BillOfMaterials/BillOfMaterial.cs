@@ -338,7 +338,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         public string U_PrpCode { get { return Get<string>(); } set { Set(value); } }
     }
 
-    public class BillOfMaterialRoutingOperationResources : ChildBeans<IBillOfMaterialRoutingOperationResources>, IBillOfMaterialRoutingOperationResources
+    public partial class BillOfMaterialRoutingOperationResources : ChildBeans<IBillOfMaterialRoutingOperationResources>, IBillOfMaterialRoutingOperationResources
     {
         public BillOfMaterialRoutingOperationResources(UDOBean masterBean) : base(masterBean)
         {

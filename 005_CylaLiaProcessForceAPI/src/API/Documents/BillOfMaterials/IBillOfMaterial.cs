@@ -165,7 +165,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
     }
 
     /// <summary>Resources of the routing operations (table DORBEFEN_BOM16); as a collection, the current line.</summary>
-    public interface IBillOfMaterialRoutingOperationResources : IUDOChildBean, IEnumerable<IBillOfMaterialRoutingOperationResources>
+    public partial interface IBillOfMaterialRoutingOperationResources : IUDOChildBean, IEnumerable<IBillOfMaterialRoutingOperationResources>
     {
         int U_LineNum { get; set; }
         string U_RtgCode { get; set; }
