@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.Costing.ResourceCosting
 {
     /// <summary>Resource costing (UDO DORBEFEN_RscCost, header DORBEFEN_ORCT).</summary>
-    public interface IResourceCosting : IUDOBean, UIUDOBean
+    public partial interface IResourceCosting : IUDOBean, UIUDOBean
     {
         string Code { get; set; }
         string Name { get; set; }

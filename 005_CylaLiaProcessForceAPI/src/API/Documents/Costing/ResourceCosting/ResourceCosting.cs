@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.Costing.ResourceCosting
 {
     [UDOObject(ObjectTypes.ResourceCosting, ObjectTypes.RESOURCE_COSTING, ObjectTypes.ProcessForce_ResourceCosting, ObjectTypes.Resource_Costing, ObjectTypes.otProdTool_Resource_Costing)]
-    public class ResourceCosting : UDOBean, IResourceCosting
+    public partial class ResourceCosting : UDOBean, IResourceCosting
     {
         private readonly ResourceCostingCosts costs;
         private readonly ResourceCostingOverheadCosts overheadCosts;
