@@ -21,7 +21,7 @@ using CylaLia.ProcessForce.UI.Tools.CustomAttributes;
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTestPool
 {
     [EnableEvent("DORBEFEN_QCPool")]
-    class QualityControlTestPoolEventHandler : ApplicationItemEvent
+    partial class QualityControlTestPoolEventHandler : ApplicationItemEvent
     {
         internal static void TransactionTypeComboBoxSelectedAfter(Form form, bool itemChanged = true)
         {

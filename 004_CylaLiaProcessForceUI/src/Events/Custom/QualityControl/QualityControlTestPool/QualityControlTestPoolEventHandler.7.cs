@@ -8,7 +8,7 @@ using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTestPool;
 using CylaLia.ProcessForce.API.Enumerators;
 using CylaLia.ProcessForce.API.Generators;
-using CylaLia.ProcessForce.API.Tools.ItemUtils;
+using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 using CylaLia.ProcessForce.API.UI.Tools;
 using CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTestPool.QualityControlTestPoolCustomFormatting;
 using SAPbouiCOM;

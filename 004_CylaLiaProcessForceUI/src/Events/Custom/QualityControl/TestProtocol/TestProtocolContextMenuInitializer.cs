@@ -14,7 +14,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
     /// added.
     /// </summary>
     [EnableEvent("DORBEFEN_TestPrcl")]
-    class TestProtocolContextMenuInitializer : ApplicationRightClickEvent
+    partial class TestProtocolContextMenuInitializer : ApplicationRightClickEvent
     {
         public TestProtocolContextMenuInitializer()
         {

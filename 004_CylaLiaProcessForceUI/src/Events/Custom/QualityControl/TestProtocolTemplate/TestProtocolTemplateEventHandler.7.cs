@@ -346,7 +346,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
 
         #endregion
 
-        private FormRestoreAdjustHelper formRestoreAdjHelper;
+        private CylaLia.ProcessForce.Tools.FormRestoreAdjustHelper formRestoreAdjHelper;
     }
 
 }

@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProperty
 {
     /// <summary>Quality control test property (UDO DORBEFEN_TestPrp, table DORBEFEN_OTPR).</summary>
-    public interface ITestProperty : IUDOBean, UIUDOBean
+    public partial interface ITestProperty : IUDOBean, UIUDOBean
     {
         string Code { get; set; }
         string Name { get; set; }

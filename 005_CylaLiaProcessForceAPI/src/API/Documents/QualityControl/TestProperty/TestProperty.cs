@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProperty
 {
     [UDOObject(ObjectTypes.TestProperty, ObjectTypes.PF_CS_TESTPROPERTY, ObjectTypes.QCTestProperty, ObjectTypes.QualityControl_TestProperty, ObjectTypes.otTestProperty)]
-    public class TestProperty : QualityControlUDOBean, ITestProperty
+    public partial class TestProperty : QualityControlUDOBean, ITestProperty
     {
         private static readonly IDictionary<string, string> formDataSources = new Dictionary<string, string>
         {
@@ -18,6 +18,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProperty
         public TestProperty(string token) : base(token)
         {
             words = RegisterChild(new TestPropertyWords(this), "Words");
+            businessPartnerRelations = RegisterChild(new TestPropertyBusinessPartnerRelations(this), "BusinessPartnerRelations");
         }
 
         public override string UDOCode

@@ -9,7 +9,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocol
     /// what the screen shows beside the protocol's own fields (names and keys of what it points at);
     /// they are not stored.
     /// </summary>
-    public interface ITestProtocol : IUDOBean, UIUDOBean
+    public partial interface ITestProtocol : IUDOBean, UIUDOBean
     {
         string Code { get; set; }
         string Name { get; set; }

@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocol
 {
     [UDOObject(ObjectTypes.TestProtocol, ObjectTypes.DORBEFEN_TestPrcl, ObjectTypes.QCTestProtocol, ObjectTypes.QCProtocol, ObjectTypes.oTestProtocol_UDO, ObjectTypes.ttTestProtocol)]
-    public class TestProtocol : QualityControlUDOBean, ITestProtocol
+    public partial class TestProtocol : QualityControlUDOBean, ITestProtocol
     {
         private readonly TestProtocolProperties properties;
         private readonly TestProtocolResources resources;
@@ -24,6 +24,8 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocol
             itemProperties = RegisterChild(new TestProtocolItemProperties(this), "ItemProperties");
             frequencyRules = RegisterChild(new TestProtocolFrequencyRules(this), "FrequencyRules");
             qualityPlans = RegisterChild(new TestProtocolQualityPlans(this), "QualityPlans");
+            propertiesBusinessPartnerRelations = RegisterChild(new TestProtocolPropertiesBusinessPartnerRelations(this), "PropertiesBusinessPartnerRelations");
+            itemPropertiesBusinessPartnerRelations = RegisterChild(new TestProtocolItemPropertiesBusinessPartnerRelations(this), "ItemPropertiesBusinessPartnerRelations");
         }
 
         public override string UDOCode

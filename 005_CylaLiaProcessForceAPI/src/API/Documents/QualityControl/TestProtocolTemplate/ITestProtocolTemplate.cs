@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocolTemplate
 {
     /// <summary>Quality control test protocol template (UDO DORBEFEN_TestTempl, table DORBEFEN_OTPT).</summary>
-    public interface ITestProtocolTemplate : IUDOBean, UIUDOBean
+    public partial interface ITestProtocolTemplate : IUDOBean, UIUDOBean
     {
         string Code { get; set; }
         string Name { get; set; }

@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocolTemplate
 {
     [UDOObject(ObjectTypes.TestProtocolTemplate, ObjectTypes.DORBEFEN_TestTempl, ObjectTypes.QualityControlProtocolTemplate)]
-    public class TestProtocolTemplate : QualityControlUDOBean, ITestProtocolTemplate
+    public partial class TestProtocolTemplate : QualityControlUDOBean, ITestProtocolTemplate
     {
         private static readonly IDictionary<string, string> formDataSources = new Dictionary<string, string>
         {
@@ -17,6 +17,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocolTemplate
         public TestProtocolTemplate(string token) : base(token)
         {
             properties = RegisterChild(new TestProtocolTemplateProperties(this), "Properties");
+            businessPartnerRelations = RegisterChild(new TestProtocolTemplateBusinessPartnerRelations(this), "BusinessPartnerRelations");
         }
 
         public override string UDOCode
