@@ -6,4 +6,3 @@ namespace CylaLia.ProcessForce.Database.DBDataSource { internal static class Nam
 namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.BinAllocation { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Layouts.QualityControl.QualityTest { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTestPool.QualityControlTestPoolCustomFormatting { internal static class NamespaceMarker { } }
-namespace CylaLia.ProcessForce.UI.Tools.CustomAttributes { internal static class NamespaceMarker { } }
