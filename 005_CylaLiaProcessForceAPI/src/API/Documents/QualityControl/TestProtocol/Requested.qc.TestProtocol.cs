@@ -28,6 +28,28 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocol
         }
     }
 
+    public partial interface ITestProtocolProperties
+    {
+        /// <summary>The line's number, which its partner relations (DORBEFEN_TCL8) take as base line.</summary>
+        new int U_LineNum { get; set; }
+    }
+
+    public partial class TestProtocolProperties
+    {
+        public int U_LineNum { get { return Get<int>(); } set { Set(value); } }
+    }
+
+    public partial interface ITestProtocolItemProperties
+    {
+        /// <summary>The line's number, which its partner relations (DORBEFEN_TCL7) take as base line.</summary>
+        new int U_LineNum { get; set; }
+    }
+
+    public partial class TestProtocolItemProperties
+    {
+        public int U_LineNum { get { return Get<int>(); } set { Set(value); } }
+    }
+
     /// <summary>Business partners related to a test property line (table DORBEFEN_TCL8; BaseLineNum: the line's U_LineNum).</summary>
     public class TestProtocolPropertiesBusinessPartnerRelations : BusinessPartnerRelationsLines, IBusinessPartnerRelationsThridLevel
     {

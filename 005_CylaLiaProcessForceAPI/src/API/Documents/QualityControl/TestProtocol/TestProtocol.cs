@@ -132,7 +132,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocol
         }
     }
 
-    public class TestProtocolProperties : ChildBeans<ITestProtocolProperties>, ITestProtocolProperties
+    public partial class TestProtocolProperties : ChildBeans<ITestProtocolProperties>, ITestProtocolProperties
     {
         public TestProtocolProperties(UDOBean masterBean) : base(masterBean)
         {
@@ -228,7 +228,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocol
         public DateTime? U_AttDate { get { return Get<DateTime?>(); } set { Set(value); } }
     }
 
-    public class TestProtocolItemProperties : ChildBeans<ITestProtocolItemProperties>, ITestProtocolItemProperties
+    public partial class TestProtocolItemProperties : ChildBeans<ITestProtocolItemProperties>, ITestProtocolItemProperties
     {
         public TestProtocolItemProperties(UDOBean masterBean) : base(masterBean)
         {

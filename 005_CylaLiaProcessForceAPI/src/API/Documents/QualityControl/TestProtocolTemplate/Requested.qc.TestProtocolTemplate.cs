@@ -19,6 +19,17 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocolTemplate
         }
     }
 
+    public partial interface ITestProtocolTemplateProperties
+    {
+        /// <summary>The line's number, which its partner relations (DORBEFEN_TPT2) take as base line.</summary>
+        new int U_LineNum { get; set; }
+    }
+
+    public partial class TestProtocolTemplateProperties
+    {
+        public int U_LineNum { get { return Get<int>(); } set { Set(value); } }
+    }
+
     /// <summary>Business partners related to a property line (table DORBEFEN_TPT2; BaseLineNum: the line's U_LineNum).</summary>
     public class TestProtocolTemplateBusinessPartnerRelations : BusinessPartnerRelationsLines, IBusinessPartnerRelationsThridLevel
     {

@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocolTemplate
 {
-    [UDOObject(ObjectTypes.TestProtocolTemplate, ObjectTypes.DORBEFEN_TestTempl, ObjectTypes.QualityControlProtocolTemplate)]
+    [UDOObject(ObjectTypes.TestProtocolTemplate, ObjectTypes.DORBEFEN_TestTempl, ObjectTypes.QualityControlProtocolTemplate, ObjectTypes.oTestProtocolTemplate)]
     public partial class TestProtocolTemplate : QualityControlUDOBean, ITestProtocolTemplate
     {
         private static readonly IDictionary<string, string> formDataSources = new Dictionary<string, string>
@@ -56,7 +56,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocolTemplate
         }
     }
 
-    public class TestProtocolTemplateProperties : ChildBeans<ITestProtocolTemplateProperties>, ITestProtocolTemplateProperties
+    public partial class TestProtocolTemplateProperties : ChildBeans<ITestProtocolTemplateProperties>, ITestProtocolTemplateProperties
     {
         public TestProtocolTemplateProperties(UDOBean masterBean) : base(masterBean)
         {
