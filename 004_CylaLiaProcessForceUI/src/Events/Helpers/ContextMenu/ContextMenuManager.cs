@@ -20,11 +20,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers.ContextMenu
 
         public ContextMenuManagerCreation CreationManager { get; private set; }
 
-        /// <summary>
-        /// This constructor leaves the item dictionary and uid list null, so Add and the
-        /// right-click handlers fail until the other constructor is used.
-        /// </summary>
-        public ContextMenuManager() { }
+        public ContextMenuManager() : this(false) { }
 
         public ContextMenuManager(bool isStandardContextMenuEnabled = false)
         {
