@@ -58,7 +58,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.QualityControlRepo
         /// <summary>
         /// Connect FormItem and ReportItem,
         /// </summary>
-        private static Dictionary<string, string> ItemUidToDbFieldMapping = new Dictionary<string, string>()
+        internal static Dictionary<string, string> ItemUidToDbFieldMapping = new Dictionary<string, string>()
         {
                     {"itemCode_f", "ItemCode" },
                     { "itemCode_t", "ItemCode" },
