@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocol
 {
     [UDOObject(ObjectTypes.TestProtocol, ObjectTypes.DORBEFEN_TestPrcl, ObjectTypes.QCTestProtocol, ObjectTypes.QCProtocol, ObjectTypes.oTestProtocol_UDO, ObjectTypes.ttTestProtocol)]
-    public class TestProtocol : QualityControlUDOBean, ITestProtocol
+    public partial class TestProtocol : QualityControlUDOBean, ITestProtocol
     {
         private readonly TestProtocolProperties properties;
         private readonly TestProtocolResources resources;
@@ -24,6 +24,8 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocol
             itemProperties = RegisterChild(new TestProtocolItemProperties(this), "ItemProperties");
             frequencyRules = RegisterChild(new TestProtocolFrequencyRules(this), "FrequencyRules");
             qualityPlans = RegisterChild(new TestProtocolQualityPlans(this), "QualityPlans");
+            propertiesBusinessPartnerRelations = RegisterChild(new TestProtocolPropertiesBusinessPartnerRelations(this), "PropertiesBusinessPartnerRelations");
+            itemPropertiesBusinessPartnerRelations = RegisterChild(new TestProtocolItemPropertiesBusinessPartnerRelations(this), "ItemPropertiesBusinessPartnerRelations");
         }
 
         public override string UDOCode
@@ -130,7 +132,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocol
         }
     }
 
-    public class TestProtocolProperties : ChildBeans<ITestProtocolProperties>, ITestProtocolProperties
+    public partial class TestProtocolProperties : ChildBeans<ITestProtocolProperties>, ITestProtocolProperties
     {
         public TestProtocolProperties(UDOBean masterBean) : base(masterBean)
         {
@@ -226,7 +228,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocol
         public DateTime? U_AttDate { get { return Get<DateTime?>(); } set { Set(value); } }
     }
 
-    public class TestProtocolItemProperties : ChildBeans<ITestProtocolItemProperties>, ITestProtocolItemProperties
+    public partial class TestProtocolItemProperties : ChildBeans<ITestProtocolItemProperties>, ITestProtocolItemProperties
     {
         public TestProtocolItemProperties(UDOBean masterBean) : base(masterBean)
         {

@@ -4,8 +4,8 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocolTemplate
 {
-    [UDOObject(ObjectTypes.TestProtocolTemplate, ObjectTypes.DORBEFEN_TestTempl, ObjectTypes.QualityControlProtocolTemplate)]
-    public class TestProtocolTemplate : QualityControlUDOBean, ITestProtocolTemplate
+    [UDOObject(ObjectTypes.TestProtocolTemplate, ObjectTypes.DORBEFEN_TestTempl, ObjectTypes.QualityControlProtocolTemplate, ObjectTypes.oTestProtocolTemplate)]
+    public partial class TestProtocolTemplate : QualityControlUDOBean, ITestProtocolTemplate
     {
         private static readonly IDictionary<string, string> formDataSources = new Dictionary<string, string>
         {
@@ -17,6 +17,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocolTemplate
         public TestProtocolTemplate(string token) : base(token)
         {
             properties = RegisterChild(new TestProtocolTemplateProperties(this), "Properties");
+            businessPartnerRelations = RegisterChild(new TestProtocolTemplateBusinessPartnerRelations(this), "BusinessPartnerRelations");
         }
 
         public override string UDOCode
@@ -55,7 +56,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocolTemplate
         }
     }
 
-    public class TestProtocolTemplateProperties : ChildBeans<ITestProtocolTemplateProperties>, ITestProtocolTemplateProperties
+    public partial class TestProtocolTemplateProperties : ChildBeans<ITestProtocolTemplateProperties>, ITestProtocolTemplateProperties
     {
         public TestProtocolTemplateProperties(UDOBean masterBean) : base(masterBean)
         {
