@@ -560,8 +560,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.MaterialsShortage
         private DataTable dt;
         private static AdminInfo adminInfo;
 
-        readonly static string ItemCode = string.Empty;
-        readonly static IManufacturingOrderService udo = null;
+        public static string ItemCode = string.Empty;
+        public static IManufacturingOrderService udo = null;
         private static readonly Dictionary<string, string> columnNameToTranslatedNameMapping = new Dictionary<string, string>() {
             { "ItemCode", "MaterialShortageItemCodeColumn" },
             { "ItemName", "MaterialShortageItemNameColumn" },
