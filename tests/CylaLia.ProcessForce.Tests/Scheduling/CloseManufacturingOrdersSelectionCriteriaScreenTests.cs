@@ -43,6 +43,7 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
             var messages = new List<string>();
             application.StatusBarEvent += (text, type) => messages.Add(type + " " + text);
 
+            FormDataHolder.Clear("morSelector");
             Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_MORCSC").LoadForm();
             Gui.DataTable warehouses = form.DataSources.DataTables.Item("whsDataTable");
             Assert.Equal(new[] { "W1 Y", "W2 Y" }, Enumerable.Range(0, warehouses.Rows.Count)
