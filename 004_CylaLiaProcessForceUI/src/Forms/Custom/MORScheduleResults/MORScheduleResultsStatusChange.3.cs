@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.MORScheduleResults
     /// </summary>
     [LoadForm(MenuUid: "DORBEFEN_SchBoaStaCha",
             XmlFile: @"UI/Forms/Custom/MORScheduleResults/DORBEFEN_MORScheduleResultsStatusChange.xml",
-            ActionUids: new string[] { "DORBEFEN_SchBoaStaCha" })]
+            ActionUids: new string[] { "DORBEFEN_SchBoaStaCha" }, RequiredLicence: RequiredLicenceType.ProcessForceManufacturing)]
     public class MORScheduleResultsStatusChange : AbstractFormInitializer
     {
         // Empty and not referenced by the code in this class.
