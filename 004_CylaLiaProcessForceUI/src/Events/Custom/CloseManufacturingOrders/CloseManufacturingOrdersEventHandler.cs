@@ -123,7 +123,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CloseManufacturingOrders
 
                     if (filterOn)
                     {
-                        List<int> filteredLines = FormTools.FilterRowsFromGridDataTable(gridSource);
+                        List<int> filteredLines = CylaLia.ProcessForce.Tools.FormTools.FilterRowsFromGridDataTable(gridSource);
                         // Builds a new dictionary. The count shown on the progress text reflects
                         // the filtered set, but pbar.Max was taken before filtering.
                         itemsToProcess= itemsToProcess.Where(x => filteredLines.Contains(x.Key)).ToDictionary(x => x.Key,x=>x.Value);
