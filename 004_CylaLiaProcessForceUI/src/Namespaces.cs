@@ -675,3 +675,4 @@ namespace ProcessForce.Data.Factories { internal static class NamespaceMarker { 
 namespace CT_SAP_Templates.Tools { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.UI.EditOrderForm { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Gantt.NEW.Data.Classes { internal static class NamespaceMarker { } }
+namespace SapQuery { internal static class NamespaceMarker { } }

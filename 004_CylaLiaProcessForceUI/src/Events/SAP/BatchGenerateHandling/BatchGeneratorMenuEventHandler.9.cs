@@ -41,7 +41,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchGenerateHandling
         /// <summary>
         /// The automatic batch form, held statically so other handlers can reach it.
         /// </summary>
-        public static batchesForm_adv batchesFormAuto;
+        public static SAPbouiCOM.Form batchesFormAuto;
         static BatchGeneratorMenuEventHandler()
         {
         }

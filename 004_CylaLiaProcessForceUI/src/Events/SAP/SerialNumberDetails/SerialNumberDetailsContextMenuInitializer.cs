@@ -21,7 +21,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SerialNumberDetails
     /// the same filter.
     /// </summary>
     [EnableEvent("65051")]
-    class SerialNumberDetailsContextMenuInitializer : ApplicationRightClickEvent
+    partial class SerialNumberDetailsContextMenuInitializer : ApplicationRightClickEvent
     {
         /// <summary>
         /// Adds the quality control entries to menu "1280" before the menu is shown. It does

@@ -1,0 +1,18 @@
+namespace CylaLia.ProcessForce.UI.Events.SAP.BatchGenerateHandling
+{
+    public partial class BatchGeneratorMenuEventHandler
+    {
+        /// <summary>One batch or serial managed line of a document, as ObtainBatchInformations reads it from the matrix.</summary>
+        internal partial class BatchGenerateItem
+        {
+            public int DocLine { get; set; }
+            public string ItemCode { get; set; }
+            public string Classification { get; set; }
+            public double Quantity { get; set; }
+            public string Revision { get; set; }
+            public string RevisionDscRiption { get; set; }
+            public string MorNumber { get; set; }
+            public string PickNumer { get; set; }
+        }
+    }
+}
