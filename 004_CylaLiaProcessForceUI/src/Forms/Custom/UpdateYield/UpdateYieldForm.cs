@@ -11,7 +11,6 @@ using CylaLia.ProcessForce.API.UI.Tools;
 using CylaLia.Core.Logging;
 using SAPbouiCOM;
 using DataTable = System.Data.DataTable;
-using Menu = CylaLia.Core.UI.Menus.Menu;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.UpdateYield
 {
@@ -19,7 +18,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.UpdateYield
     /// The form type is registered for the single form type "DORBEFEN_UpdateYield", so this
     /// initializer runs only for the yield update screen.
     /// </summary>
-    [LoadForm("DORBEFEN_UpdateYield", @"UI/Forms/Custom/UpdateYield/UpdateYieldForm.xml", new[] { "DORBEFEN_UpdateYield" })]
+    [LoadForm("DORBEFEN_UpdateYield", @"UI/Forms/Custom/UpdateYield/UpdateYieldForm.xml", new[] { "DORBEFEN_UpdateYield" }, RequiredLicenceType.ManufacturingOrder)]
     public class UpdateYieldForm : AbstractFormInitializer
     {
         #region Constructors
