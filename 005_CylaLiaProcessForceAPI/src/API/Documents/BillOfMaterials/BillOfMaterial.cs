@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Enumerators;
 namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
 {
     [UDOObject(ObjectTypes.BoM, ObjectTypes.BillOfMaterials, ObjectTypes.BillOfMaterial, ObjectTypes.otBillOfMaterials, ObjectTypes.otBillOfMaterial, ObjectTypes.CT_OBOM, ObjectTypes.ptBillOfMaterials, ObjectTypes.DorbeFenBom, ObjectTypes.PF_OBOM, ObjectTypes.BillOfMaterials_ObjectType, ObjectTypes.protoBillOfMaterial, ObjectTypes.btBillOfMaterials, ObjectTypes.OBillOfMaterials)]
-    public partial class BillOfMaterial : UDOBean, IBillOfMaterial, IUIBillOfMaterial
+    public partial class BillOfMaterial : ExtendedUDO, IBillOfMaterial, IUIBillOfMaterial
     {
         private readonly BillOfMaterialItems items;
         private readonly BillOfMaterialCoProducts coProducts;
