@@ -23,7 +23,12 @@ namespace CylaLia.ProcessForce.API.UI
         /// <summary>Opens the screen of the menu entry and finds the record with the key (Code or DocEntry) given.</summary>
         public static Form OpenMasterDataForm(string menuUid, object key)
         {
-            Form form = OpenMasterDataForm(menuUid);
+            return OpenMasterDataForm(OpenMasterDataForm(menuUid), key);
+        }
+
+        /// <summary>Finds the record with the key (Code or DocEntry) given on a screen already open.</summary>
+        public static Form OpenMasterDataForm(Form form, object key)
+        {
             string text = key == null ? string.Empty : Convert.ToString(key, CultureInfo.InvariantCulture).Trim();
             if (text.Length == 0)
             {

@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.API.Documents.Costing.ResourceCosting
         // U_RscCode of the resource, U_CostCode of the cost category.
         public string DS_ResourceTableCode
         {
-            get { return string.IsNullOrEmpty(U_RscCode) ? string.Empty : QueryManager.ExecuteSimpleQuery<string>(Token, "@DORBEFEN_ORSC", "Code", "U_RscCode", U_RscCode) ?? string.Empty; }
+            get { return string.IsNullOrEmpty(U_RscCode) ? string.Empty : Tools.ItemUtils.Technology.GetResourceCode(Token, U_RscCode) ?? string.Empty; }
         }
 
         public string DS_CostCategoryTableCode

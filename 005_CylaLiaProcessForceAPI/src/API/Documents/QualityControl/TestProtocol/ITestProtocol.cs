@@ -78,7 +78,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocol
     }
 
     /// <summary>The protocol's test properties (table DORBEFEN_TCL2); as a collection, the current line.</summary>
-    public partial interface ITestProtocolProperties : IUDOChildBean, IEnumerable<ITestProtocolProperties>
+    public interface ITestProtocolProperties : IUDOChildBean, IEnumerable<ITestProtocolProperties>
     {
         int LineId { get; set; }
         int U_Sequence { get; set; }
@@ -142,7 +142,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocol
     }
 
     /// <summary>The protocol's item properties (table DORBEFEN_TCL6); as a collection, the current line.</summary>
-    public partial interface ITestProtocolItemProperties : IUDOChildBean, IEnumerable<ITestProtocolItemProperties>
+    public interface ITestProtocolItemProperties : IUDOChildBean, IEnumerable<ITestProtocolItemProperties>
     {
         int LineId { get; set; }
         int U_Sequence { get; set; }

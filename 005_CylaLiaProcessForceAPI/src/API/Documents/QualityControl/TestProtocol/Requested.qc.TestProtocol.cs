@@ -28,25 +28,15 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocol
         }
     }
 
-    public partial interface ITestProtocolProperties
-    {
-        /// <summary>The line's number, which its partner relations (DORBEFEN_TCL8) take as base line.</summary>
-        new int U_LineNum { get; set; }
-    }
-
     public partial class TestProtocolProperties
     {
+        /// <summary>The line's number (a field of the line, as its partner relations in DORBEFEN_TCL8 take it as base line).</summary>
         public int U_LineNum { get { return Get<int>(); } set { Set(value); } }
-    }
-
-    public partial interface ITestProtocolItemProperties
-    {
-        /// <summary>The line's number, which its partner relations (DORBEFEN_TCL7) take as base line.</summary>
-        new int U_LineNum { get; set; }
     }
 
     public partial class TestProtocolItemProperties
     {
+        /// <summary>The line's number (a field of the line, as its partner relations in DORBEFEN_TCL7 take it as base line).</summary>
         public int U_LineNum { get { return Get<int>(); } set { Set(value); } }
     }
 

@@ -24,7 +24,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocolTemplate
     /// DS_ values are what the screen shows beside a line (names and keys of the property and the
     /// reference it points at, the dates the line was made and changed); they are not stored.
     /// </summary>
-    public partial interface ITestProtocolTemplateProperties : IUDOChildBean, IEnumerable<ITestProtocolTemplateProperties>
+    public interface ITestProtocolTemplateProperties : IUDOChildBean, IEnumerable<ITestProtocolTemplateProperties>
     {
         int LineId { get; set; }
         int U_Sequence { get; set; }

@@ -19,14 +19,9 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocolTemplate
         }
     }
 
-    public partial interface ITestProtocolTemplateProperties
-    {
-        /// <summary>The line's number, which its partner relations (DORBEFEN_TPT2) take as base line.</summary>
-        new int U_LineNum { get; set; }
-    }
-
     public partial class TestProtocolTemplateProperties
     {
+        /// <summary>The line's number (a field of the line, as its partner relations in DORBEFEN_TPT2 take it as base line).</summary>
         public int U_LineNum { get { return Get<int>(); } set { Set(value); } }
     }
 
