@@ -34,12 +34,15 @@ namespace SAPbouiCOM
         {
             var result = Db.Run(Query);
             this.Query = Query;
-            columns.Clear();
-            rows.Clear();
-            foreach (var c in result.Columns)
-                columns.Add(new DataColumn(this, c.Name, c.Type, c.Size));
-            foreach (var r in result.Rows)
-                rows.Add(columns.Select((c, i) => c.Coerce(r[i])).ToArray());
+            lock (GridColumns.CallLock)
+            {
+                columns.Clear();
+                rows.Clear();
+                foreach (var c in result.Columns)
+                    columns.Add(new DataColumn(this, c.Name, c.Type, c.Size));
+                foreach (var r in result.Rows)
+                    rows.Add(columns.Select((c, i) => c.Coerce(r[i])).ToArray());
+            }
         }
 
         public dynamic GetValue(object Column, int rowIndex)
@@ -160,6 +163,11 @@ namespace SAPbouiCOM
 
         public DataColumn Add(string UID, BoFieldsType ColFieldType, int MaxLength = 254)
         {
+            lock (GridColumns.CallLock) return AddColumn(UID, ColFieldType, MaxLength);
+        }
+
+        private DataColumn AddColumn(string UID, BoFieldsType ColFieldType, int MaxLength)
+        {
             if (table.columns.Any(c => c.Name == UID)) throw new ComException("DataTable - Column already exists: " + UID);
             var col = new DataColumn(table, UID, ColFieldType, MaxLength);
             table.columns.Add(col);
@@ -171,6 +179,11 @@ namespace SAPbouiCOM
         public DataColumn Item(object Index) => table.columns[table.ColumnIndex(Index)];
 
         public void Remove(object Index)
+        {
+            lock (GridColumns.CallLock) RemoveColumn(Index);
+        }
+
+        private void RemoveColumn(object Index)
         {
             int i = table.ColumnIndex(Index);
             table.columns.RemoveAt(i);

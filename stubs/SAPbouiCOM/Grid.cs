@@ -74,6 +74,13 @@ namespace SAPbouiCOM
         private readonly List<GridColumn> columns = new List<GridColumn>();
         private GridColumn rowsHeader;
 
+        /// <summary>
+        /// The client runs the UI API's calls one at a time (COM calls from other threads wait for
+        /// its UI thread): add-on code that fills grids from worker threads (the manufacturing
+        /// order screen's user field tasks) does not see a grid's columns half rebuilt.
+        /// </summary>
+        internal static readonly object CallLock = new object();
+
         internal GridColumns(Grid grid)
         {
             this.grid = grid;
@@ -83,12 +90,20 @@ namespace SAPbouiCOM
         {
             get
             {
-                Sync();
-                return columns.Count;
+                lock (CallLock)
+                {
+                    Sync();
+                    return columns.Count;
+                }
             }
         }
 
         public GridColumn Item(object Index)
+        {
+            lock (CallLock) return ItemOf(Index);
+        }
+
+        private GridColumn ItemOf(object Index)
         {
             Sync();
             if (Index is int i)
@@ -105,20 +120,31 @@ namespace SAPbouiCOM
 
         public IEnumerator GetEnumerator()
         {
-            Sync();
-            return columns.ToList().GetEnumerator();
+            lock (CallLock)
+            {
+                Sync();
+                return columns.ToList().GetEnumerator();
+            }
         }
 
         internal IEnumerable<GridColumn> All
         {
             get
             {
-                Sync();
-                return columns;
+                lock (CallLock)
+                {
+                    Sync();
+                    return columns.ToList();
+                }
             }
         }
 
         private void Sync()
+        {
+            lock (CallLock) SyncColumns();
+        }
+
+        private void SyncColumns()
         {
             var dt = grid.DataTable;
             if (dt == null) return;
@@ -128,6 +154,11 @@ namespace SAPbouiCOM
 
         /// <summary>One column per data table column, keeping the type and settings of those that stay.</summary>
         internal void Rebuild()
+        {
+            lock (CallLock) RebuildColumns();
+        }
+
+        private void RebuildColumns()
         {
             var old = columns.ToDictionary(c => c.UniqueID);
             columns.Clear();
@@ -147,8 +178,11 @@ namespace SAPbouiCOM
                 default: made = new EditTextColumn(grid, col.UniqueID); break;
             }
             made.CopySettings(col);
-            int i = columns.IndexOf(col);
-            if (i >= 0) columns[i] = made;
+            lock (CallLock)
+            {
+                int i = columns.IndexOf(col);
+                if (i >= 0) columns[i] = made;
+            }
             return made;
         }
     }
