@@ -34,7 +34,7 @@ namespace SAPbouiCOM
         {
             var result = Db.Run(Query);
             this.Query = Query;
-            lock (GridColumns.CallLock)
+            lock (ClientCalls.Lock)
             {
                 columns.Clear();
                 rows.Clear();
@@ -163,7 +163,7 @@ namespace SAPbouiCOM
 
         public DataColumn Add(string UID, BoFieldsType ColFieldType, int MaxLength = 254)
         {
-            lock (GridColumns.CallLock) return AddColumn(UID, ColFieldType, MaxLength);
+            lock (ClientCalls.Lock) return AddColumn(UID, ColFieldType, MaxLength);
         }
 
         private DataColumn AddColumn(string UID, BoFieldsType ColFieldType, int MaxLength)
@@ -180,7 +180,7 @@ namespace SAPbouiCOM
 
         public void Remove(object Index)
         {
-            lock (GridColumns.CallLock) RemoveColumn(Index);
+            lock (ClientCalls.Lock) RemoveColumn(Index);
         }
 
         private void RemoveColumn(object Index)

@@ -74,13 +74,6 @@ namespace SAPbouiCOM
         private readonly List<GridColumn> columns = new List<GridColumn>();
         private GridColumn rowsHeader;
 
-        /// <summary>
-        /// The client runs the UI API's calls one at a time (COM calls from other threads wait for
-        /// its UI thread): add-on code that fills grids from worker threads (the manufacturing
-        /// order screen's user field tasks) does not see a grid's columns half rebuilt.
-        /// </summary>
-        internal static readonly object CallLock = new object();
-
         internal GridColumns(Grid grid)
         {
             this.grid = grid;
@@ -90,7 +83,7 @@ namespace SAPbouiCOM
         {
             get
             {
-                lock (CallLock)
+                lock (ClientCalls.Lock)
                 {
                     Sync();
                     return columns.Count;
@@ -100,7 +93,7 @@ namespace SAPbouiCOM
 
         public GridColumn Item(object Index)
         {
-            lock (CallLock) return ItemOf(Index);
+            lock (ClientCalls.Lock) return ItemOf(Index);
         }
 
         private GridColumn ItemOf(object Index)
@@ -120,7 +113,7 @@ namespace SAPbouiCOM
 
         public IEnumerator GetEnumerator()
         {
-            lock (CallLock)
+            lock (ClientCalls.Lock)
             {
                 Sync();
                 return columns.ToList().GetEnumerator();
@@ -131,7 +124,7 @@ namespace SAPbouiCOM
         {
             get
             {
-                lock (CallLock)
+                lock (ClientCalls.Lock)
                 {
                     Sync();
                     return columns.ToList();
@@ -141,7 +134,7 @@ namespace SAPbouiCOM
 
         private void Sync()
         {
-            lock (CallLock) SyncColumns();
+            lock (ClientCalls.Lock) SyncColumns();
         }
 
         private void SyncColumns()
@@ -155,7 +148,7 @@ namespace SAPbouiCOM
         /// <summary>One column per data table column, keeping the type and settings of those that stay.</summary>
         internal void Rebuild()
         {
-            lock (CallLock) RebuildColumns();
+            lock (ClientCalls.Lock) RebuildColumns();
         }
 
         private void RebuildColumns()
@@ -178,7 +171,7 @@ namespace SAPbouiCOM
                 default: made = new EditTextColumn(grid, col.UniqueID); break;
             }
             made.CopySettings(col);
-            lock (CallLock)
+            lock (ClientCalls.Lock)
             {
                 int i = columns.IndexOf(col);
                 if (i >= 0) columns[i] = made;

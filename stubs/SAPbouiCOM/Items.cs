@@ -17,10 +17,18 @@ namespace SAPbouiCOM
             this.form = form;
         }
 
-        public int Count => items.Count;
+        public int Count
+        {
+            get { lock (ClientCalls.Lock) return items.Count; }
+        }
 
         /// <summary>An item by UID (string) or position (int).</summary>
         public Item Item(object name)
+        {
+            lock (ClientCalls.Lock) return ItemOf(name);
+        }
+
+        private Item ItemOf(object name)
         {
             if (name is int i)
             {
@@ -35,6 +43,11 @@ namespace SAPbouiCOM
 
         public Item Add(string UniqueID, BoFormItemTypes Type)
         {
+            lock (ClientCalls.Lock) return AddItem(UniqueID, Type);
+        }
+
+        private Item AddItem(string UniqueID, BoFormItemTypes Type)
+        {
             if (Find(UniqueID) != null) throw new ComException("Item - Already exists: " + UniqueID);
             var item = new Item(form, UniqueID, Type);
             items.Add(item);
@@ -43,14 +56,23 @@ namespace SAPbouiCOM
 
         public void Remove(object Index)
         {
-            items.Remove(Item(Index));
+            lock (ClientCalls.Lock) items.Remove(Item(Index));
         }
 
-        public IEnumerator GetEnumerator() => items.ToList().GetEnumerator();
+        public IEnumerator GetEnumerator()
+        {
+            lock (ClientCalls.Lock) return items.ToList().GetEnumerator();
+        }
 
-        internal Item Find(string uid) => items.FirstOrDefault(i => i.UniqueID == uid);
+        internal Item Find(string uid)
+        {
+            lock (ClientCalls.Lock) return items.FirstOrDefault(i => i.UniqueID == uid);
+        }
 
-        internal IEnumerable<Item> All => items;
+        internal IEnumerable<Item> All
+        {
+            get { lock (ClientCalls.Lock) return items.ToList(); }
+        }
     }
 
     /// <summary>An item of a form; Specific is the control of its type.</summary>
