@@ -83,12 +83,20 @@ namespace SAPbouiCOM
         {
             get
             {
-                Sync();
-                return columns.Count;
+                lock (ClientCalls.Lock)
+                {
+                    Sync();
+                    return columns.Count;
+                }
             }
         }
 
         public GridColumn Item(object Index)
+        {
+            lock (ClientCalls.Lock) return ItemOf(Index);
+        }
+
+        private GridColumn ItemOf(object Index)
         {
             Sync();
             if (Index is int i)
@@ -105,20 +113,31 @@ namespace SAPbouiCOM
 
         public IEnumerator GetEnumerator()
         {
-            Sync();
-            return columns.ToList().GetEnumerator();
+            lock (ClientCalls.Lock)
+            {
+                Sync();
+                return columns.ToList().GetEnumerator();
+            }
         }
 
         internal IEnumerable<GridColumn> All
         {
             get
             {
-                Sync();
-                return columns;
+                lock (ClientCalls.Lock)
+                {
+                    Sync();
+                    return columns.ToList();
+                }
             }
         }
 
         private void Sync()
+        {
+            lock (ClientCalls.Lock) SyncColumns();
+        }
+
+        private void SyncColumns()
         {
             var dt = grid.DataTable;
             if (dt == null) return;
@@ -128,6 +147,11 @@ namespace SAPbouiCOM
 
         /// <summary>One column per data table column, keeping the type and settings of those that stay.</summary>
         internal void Rebuild()
+        {
+            lock (ClientCalls.Lock) RebuildColumns();
+        }
+
+        private void RebuildColumns()
         {
             var old = columns.ToDictionary(c => c.UniqueID);
             columns.Clear();
@@ -147,8 +171,11 @@ namespace SAPbouiCOM
                 default: made = new EditTextColumn(grid, col.UniqueID); break;
             }
             made.CopySettings(col);
-            int i = columns.IndexOf(col);
-            if (i >= 0) columns[i] = made;
+            lock (ClientCalls.Lock)
+            {
+                int i = columns.IndexOf(col);
+                if (i >= 0) columns[i] = made;
+            }
             return made;
         }
     }
