@@ -18,10 +18,14 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
             return ReadPairs(token, "SELECT \"Code\", \"Name\" FROM \"@DORBEFEN_OPRI\" ORDER BY \"Code\"", false);
         }
 
-        /// <summary>Employees (empID, first and last name); an empty entry first unless addEmpty is false.</summary>
+        /// <summary>
+        /// Employees (empID, first and last name). The list holds no empty key whatever addEmpty says:
+        /// the release maintenance orders screen asks with addEmpty true and then adds its own empty
+        /// key ("All") before these entries.
+        /// </summary>
         public static Dictionary<string, string> GetEmployees(bool addEmpty = true)
         {
-            return ReadPairs("", "SELECT \"empID\", COALESCE(\"firstName\", '') || ' ' || COALESCE(\"lastName\", '') FROM \"OHEM\" ORDER BY \"empID\"", addEmpty);
+            return ReadPairs("", "SELECT \"empID\", COALESCE(\"firstName\", '') || ' ' || COALESCE(\"lastName\", '') FROM \"OHEM\" ORDER BY \"empID\"", false);
         }
 
         /// <summary>Users (USER_CODE, U_NAME).</summary>
