@@ -10,6 +10,9 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.TemplateCheckpoint
 
         /// <summary>The unit of the checkpoint's meter type, shown on its form; not stored.</summary>
         string DS_MeterUnit { get; set; }
+
+        /// <summary>Looks DS_EntryType and DS_MeterUnit up again from the meter type (U_MeterType).</summary>
+        void UpdateDatasourcesEntryTypeAndUoM();
     }
 
     /// <summary>
@@ -36,6 +39,11 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.TemplateCheckpoint
                     { "DS_MeterUnit", "MtrUnitDS" },
                 };
             }
+        }
+
+        public void UpdateDatasourcesEntryTypeAndUoM()
+        {
+            LookUpFormValues();
         }
 
         protected override void LookUpFormValues()

@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+using CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common;
+
+namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpoint
+{
+    internal partial class TemplateCheckpointEventHandler
+    {
+        // The items the constructor lists for validation.
+        private List<string> _validateItems;
+
+        /// <summary>A finding of the checkpoint's findings list, as its constructors fill it.</summary>
+        public partial class Finding
+        {
+            public string Code { get; set; }
+            public string Description { get; set; }
+            public string ClassCode { get; set; }
+            public string CategoryCode { get; set; }
+            public bool General { get; set; }
+            public bool Selected { get; set; }
+            public string TemplateMO { get; set; }
+            public MaintenanceOrderStatus MOStatus { get; set; }
+            public string MOPriority { get; set; }
+            public string MemoFolluwUp { get; set; }
+        }
+    }
+}
