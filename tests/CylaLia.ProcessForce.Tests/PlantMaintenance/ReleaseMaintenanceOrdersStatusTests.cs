@@ -43,6 +43,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
             int docEntry = order.DocEntry;
 
             Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_RelMainOrders").LoadForm();
+            Assert.True(messages.Count == 0, string.Join(" | ", messages));
             Gui.DataTable orders = form.DataSources.DataTables.Item("MOrdersDt");
             orders.Rows.Add(1);
             orders.SetValue("MoDocEntry", 0, docEntry.ToString());
