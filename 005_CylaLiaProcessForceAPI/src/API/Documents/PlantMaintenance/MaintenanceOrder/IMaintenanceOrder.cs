@@ -51,22 +51,22 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         string U_Dimension3 { get; set; }
         string U_Dimension4 { get; set; }
         string U_Dimension5 { get; set; }
-        IMaintenanceOrderTasks Tasks { get; }
-        IMaintenanceOrderChecklists Checklists { get; }
-        IMaintenanceOrderMaterials Materials { get; }
-        IMaintenanceOrderTools Tools { get; }
+        ITask Tasks { get; }
+        IChecklist Checklists { get; }
+        IMaterial Materials { get; }
+        ITool Tools { get; }
         IMaintenanceOrderAttachments Attachments { get; }
         IMaintenanceOrderActivities Activities { get; }
-        IMaintenanceOrderDocuments Documents { get; }
-        IMaintenanceOrderRouteMaintenanceOrders RouteMaintenanceOrders { get; }
-        IMaintenanceOrderRouteTasks RouteTasks { get; }
-        IMaintenanceOrderRouteChecklists RouteChecklists { get; }
-        IMaintenanceOrderRouteMaterials RouteMaterials { get; }
-        IMaintenanceOrderRouteTools RouteTools { get; }
+        IDocument Documents { get; }
+        IRouteMaintenanceOrder RouteMaintenanceOrders { get; }
+        IRouteTask RouteTasks { get; }
+        IRouteChecklist RouteChecklists { get; }
+        IRouteMaterial RouteMaterials { get; }
+        IRouteTool RouteTools { get; }
     }
 
     /// <summary>Tasks lines (table DORBEFEN_MTR1); as a collection, the current line.</summary>
-    public interface IMaintenanceOrderTasks : IUDOChildBean, IEnumerable<IMaintenanceOrderTasks>
+    public interface ITask : IUDOChildBean, IEnumerable<ITask>
     {
         /// <summary>The line's number in its table (LineId), read only.</summary>
         int U_LineNum { get; }
@@ -80,7 +80,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
     }
 
     /// <summary>Checklists lines (table DORBEFEN_MTR2); as a collection, the current line.</summary>
-    public interface IMaintenanceOrderChecklists : IUDOChildBean, IEnumerable<IMaintenanceOrderChecklists>
+    public interface IChecklist : IUDOChildBean, IEnumerable<IChecklist>
     {
         /// <summary>The line's number in its table (LineId), read only.</summary>
         int U_LineNum { get; }
@@ -117,7 +117,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
     }
 
     /// <summary>Materials lines (table DORBEFEN_MTR3); as a collection, the current line.</summary>
-    public interface IMaintenanceOrderMaterials : IUDOChildBean, IEnumerable<IMaintenanceOrderMaterials>
+    public interface IMaterial : IUDOChildBean, IEnumerable<IMaterial>
     {
         /// <summary>The line's number in its table (LineId), read only.</summary>
         int U_LineNum { get; }
@@ -139,7 +139,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
     }
 
     /// <summary>Tools lines (table DORBEFEN_MTR4); as a collection, the current line.</summary>
-    public interface IMaintenanceOrderTools : IUDOChildBean, IEnumerable<IMaintenanceOrderTools>
+    public interface ITool : IUDOChildBean, IEnumerable<ITool>
     {
         /// <summary>The line's number in its table (LineId), read only.</summary>
         int U_LineNum { get; }
@@ -179,7 +179,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
     }
 
     /// <summary>Documents lines (table DORBEFEN_MTR7); as a collection, the current line.</summary>
-    public interface IMaintenanceOrderDocuments : IUDOChildBean, IEnumerable<IMaintenanceOrderDocuments>
+    public interface IDocument : IUDOChildBean, IEnumerable<IDocument>
     {
         int U_OperEntry { get; set; }
         int U_OperDocNum { get; set; }
@@ -201,7 +201,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
     }
 
     /// <summary>RouteMaintenanceOrders lines (table DORBEFEN_MTR8); as a collection, the current line.</summary>
-    public interface IMaintenanceOrderRouteMaintenanceOrders : IUDOChildBean, IEnumerable<IMaintenanceOrderRouteMaintenanceOrders>
+    public interface IRouteMaintenanceOrder : IUDOChildBean, IEnumerable<IRouteMaintenanceOrder>
     {
         /// <summary>The line's number in its table (LineId), read only.</summary>
         int U_LineNum { get; }
@@ -242,7 +242,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
     }
 
     /// <summary>RouteTasks lines (table DORBEFEN_MTR9); as a collection, the current line.</summary>
-    public interface IMaintenanceOrderRouteTasks : IUDOChildBean, IEnumerable<IMaintenanceOrderRouteTasks>
+    public interface IRouteTask : IUDOChildBean, IEnumerable<IRouteTask>
     {
         /// <summary>The line's number in its table (LineId), read only.</summary>
         int U_LineNum { get; }
@@ -257,7 +257,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
     }
 
     /// <summary>RouteChecklists lines (table DORBEFEN_MTR10); as a collection, the current line.</summary>
-    public interface IMaintenanceOrderRouteChecklists : IUDOChildBean, IEnumerable<IMaintenanceOrderRouteChecklists>
+    public interface IRouteChecklist : IUDOChildBean, IEnumerable<IRouteChecklist>
     {
         /// <summary>The line's number in its table (LineId), read only.</summary>
         int U_LineNum { get; }
@@ -289,7 +289,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
     }
 
     /// <summary>RouteMaterials lines (table DORBEFEN_MTR11); as a collection, the current line.</summary>
-    public interface IMaintenanceOrderRouteMaterials : IUDOChildBean, IEnumerable<IMaintenanceOrderRouteMaterials>
+    public interface IRouteMaterial : IUDOChildBean, IEnumerable<IRouteMaterial>
     {
         /// <summary>The line's number in its table (LineId), read only.</summary>
         int U_LineNum { get; }
@@ -314,7 +314,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
     }
 
     /// <summary>RouteTools lines (table DORBEFEN_MTR12); as a collection, the current line.</summary>
-    public interface IMaintenanceOrderRouteTools : IUDOChildBean, IEnumerable<IMaintenanceOrderRouteTools>
+    public interface IRouteTool : IUDOChildBean, IEnumerable<IRouteTool>
     {
         /// <summary>The line's number in its table (LineId), read only.</summary>
         int U_LineNum { get; }

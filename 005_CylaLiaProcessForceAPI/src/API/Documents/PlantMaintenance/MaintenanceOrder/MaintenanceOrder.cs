@@ -96,22 +96,22 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         public string U_Dimension4 { get { return Get<string>(); } set { Set(value); } }
         public string U_Dimension5 { get { return Get<string>(); } set { Set(value); } }
 
-        public IMaintenanceOrderTasks Tasks
+        public ITask Tasks
         {
             get { return tasks; }
         }
 
-        public IMaintenanceOrderChecklists Checklists
+        public IChecklist Checklists
         {
             get { return checklists; }
         }
 
-        public IMaintenanceOrderMaterials Materials
+        public IMaterial Materials
         {
             get { return materials; }
         }
 
-        public IMaintenanceOrderTools Tools
+        public ITool Tools
         {
             get { return tools; }
         }
@@ -126,38 +126,38 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
             get { return activities; }
         }
 
-        public IMaintenanceOrderDocuments Documents
+        public IDocument Documents
         {
             get { return documents; }
         }
 
-        public IMaintenanceOrderRouteMaintenanceOrders RouteMaintenanceOrders
+        public IRouteMaintenanceOrder RouteMaintenanceOrders
         {
             get { return routeMaintenanceOrders; }
         }
 
-        public IMaintenanceOrderRouteTasks RouteTasks
+        public IRouteTask RouteTasks
         {
             get { return routeTasks; }
         }
 
-        public IMaintenanceOrderRouteChecklists RouteChecklists
+        public IRouteChecklist RouteChecklists
         {
             get { return routeChecklists; }
         }
 
-        public IMaintenanceOrderRouteMaterials RouteMaterials
+        public IRouteMaterial RouteMaterials
         {
             get { return routeMaterials; }
         }
 
-        public IMaintenanceOrderRouteTools RouteTools
+        public IRouteTool RouteTools
         {
             get { return routeTools; }
         }
     }
 
-    public class MaintenanceOrderTasks : ChildBeans<IMaintenanceOrderTasks>, IMaintenanceOrderTasks
+    public class MaintenanceOrderTasks : ChildBeans<ITask>, ITask
     {
         public int U_LineNum { get { return Get<int>("LineId"); } }
         public MaintenanceOrderTasks(UDOBean masterBean) : base(masterBean)
@@ -178,7 +178,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Done { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
     }
 
-    public class MaintenanceOrderChecklists : ChildBeans<IMaintenanceOrderChecklists>, IMaintenanceOrderChecklists
+    public class MaintenanceOrderChecklists : ChildBeans<IChecklist>, IChecklist
     {
         public int U_LineNum { get { return Get<int>("LineId"); } }
         public MaintenanceOrderChecklists(UDOBean masterBean) : base(masterBean)
@@ -222,7 +222,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Completed { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
     }
 
-    public class MaintenanceOrderMaterials : ChildBeans<IMaintenanceOrderMaterials>, IMaintenanceOrderMaterials
+    public class MaintenanceOrderMaterials : ChildBeans<IMaterial>, IMaterial
     {
         public int U_LineNum { get { return Get<int>("LineId"); } }
         public MaintenanceOrderMaterials(UDOBean masterBean) : base(masterBean)
@@ -251,7 +251,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Safety { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
     }
 
-    public class MaintenanceOrderToolLines : ChildBeans<IMaintenanceOrderTools>, IMaintenanceOrderTools
+    public class MaintenanceOrderToolLines : ChildBeans<ITool>, ITool
     {
         public int U_LineNum { get { return Get<int>("LineId"); } }
         public MaintenanceOrderToolLines(UDOBean masterBean) : base(masterBean)
@@ -314,7 +314,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         public string U_Priority { get { return Get<string>(); } set { Set(value); } }
     }
 
-    public class MaintenanceOrderDocuments : ChildBeans<IMaintenanceOrderDocuments>, IMaintenanceOrderDocuments
+    public class MaintenanceOrderDocuments : ChildBeans<IDocument>, IDocument
     {
         public MaintenanceOrderDocuments(UDOBean masterBean) : base(masterBean)
         {
@@ -344,7 +344,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         public int U_TimeEntry { get { return Get<int>(); } set { Set(value); } }
     }
 
-    public class MaintenanceOrderRouteMaintenanceOrders : ChildBeans<IMaintenanceOrderRouteMaintenanceOrders>, IMaintenanceOrderRouteMaintenanceOrders
+    public class MaintenanceOrderRouteMaintenanceOrders : ChildBeans<IRouteMaintenanceOrder>, IRouteMaintenanceOrder
     {
         public int U_LineNum { get { return Get<int>("LineId"); } }
         public MaintenanceOrderRouteMaintenanceOrders(UDOBean masterBean) : base(masterBean)
@@ -392,7 +392,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Print { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
     }
 
-    public class MaintenanceOrderRouteTasks : ChildBeans<IMaintenanceOrderRouteTasks>, IMaintenanceOrderRouteTasks
+    public class MaintenanceOrderRouteTasks : ChildBeans<IRouteTask>, IRouteTask
     {
         public int U_LineNum { get { return Get<int>("LineId"); } }
         public MaintenanceOrderRouteTasks(UDOBean masterBean) : base(masterBean)
@@ -414,7 +414,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Done { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
     }
 
-    public class MaintenanceOrderRouteChecklists : ChildBeans<IMaintenanceOrderRouteChecklists>, IMaintenanceOrderRouteChecklists
+    public class MaintenanceOrderRouteChecklists : ChildBeans<IRouteChecklist>, IRouteChecklist
     {
         public int U_LineNum { get { return Get<int>("LineId"); } }
         public MaintenanceOrderRouteChecklists(UDOBean masterBean) : base(masterBean)
@@ -453,7 +453,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         public string U_MainOrderDocument { get { return Get<string>(); } set { Set(value); } }
     }
 
-    public class MaintenanceOrderRouteMaterials : ChildBeans<IMaintenanceOrderRouteMaterials>, IMaintenanceOrderRouteMaterials
+    public class MaintenanceOrderRouteMaterials : ChildBeans<IRouteMaterial>, IRouteMaterial
     {
         public int U_LineNum { get { return Get<int>("LineId"); } }
         public MaintenanceOrderRouteMaterials(UDOBean masterBean) : base(masterBean)
@@ -485,7 +485,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Safety { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
     }
 
-    public class MaintenanceOrderRouteTools : ChildBeans<IMaintenanceOrderRouteTools>, IMaintenanceOrderRouteTools
+    public class MaintenanceOrderRouteTools : ChildBeans<IRouteTool>, IRouteTool
     {
         public int U_LineNum { get { return Get<int>("LineId"); } }
         public MaintenanceOrderRouteTools(UDOBean masterBean) : base(masterBean)
