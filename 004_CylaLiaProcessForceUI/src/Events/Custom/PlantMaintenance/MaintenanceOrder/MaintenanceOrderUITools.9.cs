@@ -67,7 +67,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     mtx.FlushToDataSource();
                 }
 
-                IMaintenanceOrder udo = Factory.UdoFactoryClass.CreateDocument("");
+                IMaintenanceOrder udo = Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrder);
                 (udo as UIUDOBean).LoadFromForm(form);
 
                 if (add)
@@ -286,7 +286,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     catch (Exception ex) { ExceptionHandler.RegisterError(ex.Message, true, ex); }
                     udo.RouteMaintenanceOrders.SetCurrentLine(mainLineNo);
                     string moCode = udo.RouteMaintenanceOrders.U_MO;
-                    IMaintenanceOrder mo = Factory.UdoFactoryClass.CreateDocument("");
+                    IMaintenanceOrder mo = Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrder);
                     // In the DI API, GetByKey returns 0 on success. A blank code or a failed load
                     // leaves the grid empty.
                     if (!string.IsNullOrWhiteSpace(moCode) && mo.GetByKey(moCode) == 0)

@@ -34,7 +34,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintenanceOrder
     {
         public MaintenanceOrderForm(SAPbouiCOM.Application application) : base(application)
         {
-            this.IsFileDialogDisplayed = false;
+            IsFileDialogDisplayed = false;
         }
 
         // Runs once when the form opens. The form stays frozen while it is filled and is always

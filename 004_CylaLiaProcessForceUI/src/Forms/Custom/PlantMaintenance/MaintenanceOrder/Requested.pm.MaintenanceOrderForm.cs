@@ -5,7 +5,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintenanceOrder
     internal partial class MaintenanceOrderForm
     {
         /// <summary>Whether the attachments' file dialog is open (the constructor clears it).</summary>
-        internal bool IsFileDialogDisplayed { get; set; }
+        internal static bool IsFileDialogDisplayed { get; set; }
 
         internal partial class Controls
         {

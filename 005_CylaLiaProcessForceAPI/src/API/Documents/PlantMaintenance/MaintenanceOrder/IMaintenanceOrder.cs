@@ -80,7 +80,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
     }
 
     /// <summary>Checklists lines (table DORBEFEN_MTR2); as a collection, the current line.</summary>
-    public interface IChecklist : IUDOChildBean, IEnumerable<IChecklist>
+    public partial interface IChecklist : IUDOChildBean, IEnumerable<IChecklist>
     {
         /// <summary>The line's number in its table (LineId), read only.</summary>
         int U_LineNum { get; }
@@ -257,7 +257,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
     }
 
     /// <summary>RouteChecklists lines (table DORBEFEN_MTR10); as a collection, the current line.</summary>
-    public interface IRouteChecklist : IUDOChildBean, IEnumerable<IRouteChecklist>
+    public partial interface IRouteChecklist : IUDOChildBean, IEnumerable<IRouteChecklist>
     {
         /// <summary>The line's number in its table (LineId), read only.</summary>
         int U_LineNum { get; }

@@ -178,7 +178,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Done { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
     }
 
-    public class MaintenanceOrderChecklists : ChildBeans<IChecklist>, IChecklist
+    public partial class MaintenanceOrderChecklists : ChildBeans<IChecklist>, IChecklist
     {
         public int U_LineNum { get { return Get<int>("LineId"); } }
         public MaintenanceOrderChecklists(UDOBean masterBean) : base(masterBean)
@@ -414,7 +414,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
         public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Done { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
     }
 
-    public class MaintenanceOrderRouteChecklists : ChildBeans<IRouteChecklist>, IRouteChecklist
+    public partial class MaintenanceOrderRouteChecklists : ChildBeans<IRouteChecklist>, IRouteChecklist
     {
         public int U_LineNum { get { return Get<int>("LineId"); } }
         public MaintenanceOrderRouteChecklists(UDOBean masterBean) : base(masterBean)
