@@ -46,11 +46,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 // Each of the three loads runs on its own, so a route selection is written even
                 // when no task row is selected.
                 if (selRow > -1)
-                    LoadChecklist(form, selRow, updateItems:true);
+                    LoadChecklist(form, selRow, loadFromMatrix:true);
                 if (selRouteRow > -1)
-                    LoadRouteTasks(form, selRouteRow, updateItems:true);
+                    LoadRouteTasks(form, selRouteRow, loadFromMatrix:true);
                 if (selRouteTaskRow > -1)
-                    LoadRouteChecklist(form, selRouteTaskRow, updateItems:true);
+                    LoadRouteChecklist(form, selRouteTaskRow, loadFromMatrix:true);
             }
             finally
             {
@@ -79,10 +79,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
 
             try
             {
-                var checklistColumnIndexes = new Controls.TasksChecklist.CurrentChecklist.Columns.ColumnIndexes(defaultSpecificC);
+                var checklistColumnIndexes = new Forms.Custom.PlantMaintenance.MaintenanceOrderTemplate.MaintenanceOrderTemplateForm.Controls.TasksChecklist.CurrentChecklist.Columns.ColumnIndexes(defaultSpecificC);
                 FormDataHolder.SetResource(form.UniqueID, "curentChecklistColumnIndexes", checklistColumnIndexes);
 
-                var routeChecklistColumnIndexes = new Controls.Route.TasksChecklist.CurrentChecklist.Columns.ColumnIndexes(defaultSpecificRC);
+                var routeChecklistColumnIndexes = new Forms.Custom.PlantMaintenance.MaintenanceOrderTemplate.MaintenanceOrderTemplateForm.Controls.Route.TasksChecklist.CurrentChecklist.Columns.ColumnIndexes(defaultSpecificRC);
                 FormDataHolder.SetResource(form.UniqueID, "routeChecklistColumnIndexes", routeChecklistColumnIndexes);
             }
             finally
@@ -113,7 +113,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 columnIndexes = FormDataHolder.GetResource(form.UniqueID, "curentChecklistColumnIndexes");
             }
 
-            List<string> accessControledCells = Controls.TasksChecklist.CurrentChecklist.Columns.AccessControledCells;
+            List<string> accessControledCells = Forms.Custom.PlantMaintenance.MaintenanceOrderTemplate.MaintenanceOrderTemplateForm.Controls.TasksChecklist.CurrentChecklist.Columns.AccessControledCells;
             // "Done" is always read-only, whatever the checkpoint type.
             List<string> coloumnsToSkip = new List<string> { "Done" };
 

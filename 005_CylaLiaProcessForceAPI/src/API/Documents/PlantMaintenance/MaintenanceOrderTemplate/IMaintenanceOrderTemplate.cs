@@ -57,7 +57,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
     }
 
     /// <summary>Checklists lines (table DORBEFEN_MOT2); as a collection, the current line.</summary>
-    public interface IMaintenanceOrderTemplateChecklists : IUDOChildBean, IEnumerable<IMaintenanceOrderTemplateChecklists>
+    public partial interface IMaintenanceOrderTemplateChecklists : IUDOChildBean, IEnumerable<IMaintenanceOrderTemplateChecklists>
     {
         /// <summary>The line's number in its table (LineId), read only.</summary>
         int U_LineNum { get; }
@@ -188,7 +188,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
     }
 
     /// <summary>RouteChecklists lines (table DORBEFEN_MOT8); as a collection, the current line.</summary>
-    public interface IMaintenanceOrderTemplateRouteChecklists : IUDOChildBean, IEnumerable<IMaintenanceOrderTemplateRouteChecklists>
+    public partial interface IMaintenanceOrderTemplateRouteChecklists : IUDOChildBean, IEnumerable<IMaintenanceOrderTemplateRouteChecklists>
     {
         /// <summary>The line's number in its table (LineId), read only.</summary>
         int U_LineNum { get; }

@@ -5,29 +5,29 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTemplate
 {
     [UDOObject(ObjectTypes.MaintenanceOrderTemplate, ObjectTypes.MainOrder_Template, ObjectTypes.Document_MaintenanceOrderTemplate, ObjectTypes.ODN_TemplateMO, ObjectTypes.otMaintenanceOrderTemplate, ObjectTypes.PF_MaintenanceOrderTemplate, ObjectTypes.TemplateMaintenanceOrder, ObjectTypes.AssetMaintenanceOrderTemplate, ObjectTypes.DORBEFEN_OTMO, ObjectTypes.UDO_M_MaintenanceOrderTemplate, ObjectTypes.maintenanceOrderTemplates, ObjectTypes.pf_ManufacturingOrderTemplate, ObjectTypes.DORBEFEN_OMOTM)]
-    public class MaintenanceOrderTemplate : UDOBean, IMaintenanceOrderTemplate
+    public partial class MaintenanceOrderTemplate : UDOBean, IMaintenanceOrderTemplate
     {
         private readonly MaintenanceOrderTemplateTasks tasks;
-        private readonly MaintenanceOrderTemplateChecklists checklists;
+        private readonly Checklist checklists;
         private readonly MaintenanceOrderTemplateMaterials materials;
         private readonly MaintenanceOrderTemplateTools tools;
         private readonly MaintenanceOrderTemplateAttachments attachments;
         private readonly MaintenanceOrderTemplateRouteTemplates routeTemplates;
         private readonly MaintenanceOrderTemplateRouteTasks routeTasks;
-        private readonly MaintenanceOrderTemplateRouteChecklists routeChecklists;
+        private readonly RouteChecklist routeChecklists;
         private readonly RouteMaterial routeMaterials;
         private readonly RouteTool routeTools;
 
         public MaintenanceOrderTemplate(string token) : base(token)
         {
             tasks = RegisterChild(new MaintenanceOrderTemplateTasks(this), "Tasks");
-            checklists = RegisterChild(new MaintenanceOrderTemplateChecklists(this), "Checklists");
+            checklists = RegisterChild(new Checklist(this), "Checklists");
             materials = RegisterChild(new MaintenanceOrderTemplateMaterials(this), "Materials");
             tools = RegisterChild(new MaintenanceOrderTemplateTools(this), "Tools");
             attachments = RegisterChild(new MaintenanceOrderTemplateAttachments(this), "Attachments");
             routeTemplates = RegisterChild(new MaintenanceOrderTemplateRouteTemplates(this), "RouteTemplates");
             routeTasks = RegisterChild(new MaintenanceOrderTemplateRouteTasks(this), "RouteTasks");
-            routeChecklists = RegisterChild(new MaintenanceOrderTemplateRouteChecklists(this), "RouteChecklists");
+            routeChecklists = RegisterChild(new RouteChecklist(this), "RouteChecklists");
             routeMaterials = RegisterChild(new RouteMaterial(this), "RouteMaterials");
             routeTools = RegisterChild(new RouteTool(this), "RouteTools");
         }
@@ -138,10 +138,10 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Done { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
     }
 
-    public class MaintenanceOrderTemplateChecklists : ChildBeans<IMaintenanceOrderTemplateChecklists>, IMaintenanceOrderTemplateChecklists
+    public partial class Checklist : ChildBeans<IMaintenanceOrderTemplateChecklists>, IMaintenanceOrderTemplateChecklists
     {
         public int U_LineNum { get { return Get<int>("LineId"); } }
-        public MaintenanceOrderTemplateChecklists(UDOBean masterBean) : base(masterBean)
+        public Checklist(UDOBean masterBean) : base(masterBean)
         {
         }
 
@@ -314,10 +314,10 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
         public int U_PeopleRequired { get { return Get<int>(); } set { Set(value); } }
     }
 
-    public class MaintenanceOrderTemplateRouteChecklists : ChildBeans<IMaintenanceOrderTemplateRouteChecklists>, IMaintenanceOrderTemplateRouteChecklists
+    public partial class RouteChecklist : ChildBeans<IMaintenanceOrderTemplateRouteChecklists>, IMaintenanceOrderTemplateRouteChecklists
     {
         public int U_LineNum { get { return Get<int>("LineId"); } }
-        public MaintenanceOrderTemplateRouteChecklists(UDOBean masterBean) : base(masterBean)
+        public RouteChecklist(UDOBean masterBean) : base(masterBean)
         {
         }
 
