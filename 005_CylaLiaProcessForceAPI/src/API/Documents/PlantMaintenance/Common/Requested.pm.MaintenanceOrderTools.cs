@@ -44,5 +44,63 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
             }
             return result;
         }
+
+        /// <summary>Removes the template's checklist lines of the task line taskLineNum (U_TaskLineNum); the other lines stay.</summary>
+        public static void DeleteChecklistFromUdo(CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTemplate.IMaintenanceOrderTemplate template, int taskLineNum)
+        {
+            var checklists = template.Checklists;
+            for (int line = checklists.Count - 1; line >= 0; line--)
+            {
+                checklists.SetCurrentLine(line);
+                if (checklists.U_TaskLineNum == taskLineNum)
+                    checklists.DelRowAtPos(line);
+            }
+        }
+
+        /// <summary>Removes the template's route checklist lines of the route task line routeTaskLineNum (U_RouteTaskLineNum); the other lines stay.</summary>
+        public static void DeleteRouteChecklistFromUdo(CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTemplate.IMaintenanceOrderTemplate template, int routeTaskLineNum)
+        {
+            var routeChecklists = template.RouteChecklists;
+            for (int line = routeChecklists.Count - 1; line >= 0; line--)
+            {
+                routeChecklists.SetCurrentLine(line);
+                if (routeChecklists.U_RouteTaskLineNum == routeTaskLineNum)
+                    routeChecklists.DelRowAtPos(line);
+            }
+        }
+
+        /// <summary>
+        /// Removes the template's route template line whose line number is templateLineNum with the
+        /// lines that belong to it: its route tasks (U_TemplateLineNo) and their route checklist
+        /// lines, its route materials and route tools.
+        /// </summary>
+        public static void DeleteRouteTemplateFromUdo(CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTemplate.IMaintenanceOrderTemplate template, int templateLineNum)
+        {
+            var routeTasks = template.RouteTasks;
+            for (int line = routeTasks.Count - 1; line >= 0; line--)
+            {
+                routeTasks.SetCurrentLine(line);
+                if (routeTasks.U_TemplateLineNo == templateLineNum)
+                {
+                    DeleteRouteChecklistFromUdo(template, routeTasks.U_LineNum);
+                    routeTasks.DelRowAtPos(line);
+                }
+            }
+            DeleteRouteMaterialsFromUdo(template, templateLineNum);
+            var routeTools = template.RouteTools;
+            for (int line = routeTools.Count - 1; line >= 0; line--)
+            {
+                routeTools.SetCurrentLine(line);
+                if (routeTools.U_TemplateLineNo == templateLineNum)
+                    routeTools.DelRowAtPos(line);
+            }
+            var routeTemplates = template.RouteTemplates;
+            for (int line = routeTemplates.Count - 1; line >= 0; line--)
+            {
+                routeTemplates.SetCurrentLine(line);
+                if (routeTemplates.U_LineNum == templateLineNum)
+                    routeTemplates.DelRowAtPos(line);
+            }
+        }
     }
 }
