@@ -40,6 +40,6 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.CloseManufacturingOrdersSelection
         private static Dictionary<string, string> columnNameToTranslationMessageMapping;
 
         // The warehouses the selection may cover, in the grid's columns (RowsHeader, Select, WhsCode, WhsName); the screen ticks them all.
-        private readonly string whsQuery = @"SELECT 0 AS ""RowsHeader"", 'N' AS ""Select"", ""WhsCode"", ""WhsName"" FROM ""OWHS"" ORDER BY ""WhsCode""";
+        internal static readonly string whsQuery = @"SELECT 0 AS ""RowsHeader"", 'N' AS ""Select"", ""WhsCode"", ""WhsName"" FROM ""OWHS"" ORDER BY ""WhsCode""";
     }
 }

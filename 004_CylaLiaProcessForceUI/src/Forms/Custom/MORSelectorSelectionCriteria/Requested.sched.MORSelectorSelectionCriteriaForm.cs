@@ -32,7 +32,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.MORSelectorSelectionCriteria
         private static readonly string _fromSuffix = "_f";
         private static readonly string _toSuffix = "_t";
 
-        // The warehouses the selection may cover, in the grid's columns (RowsHeader, Select, WhsCode, WhsName); the screen ticks them all.
-        private readonly string whsQuery = @"SELECT 0 AS ""RowsHeader"", 'N' AS ""Select"", ""WhsCode"", ""WhsName"" FROM ""OWHS"" ORDER BY ""WhsCode""";
+        // The warehouses the selection may cover: the same query as the close orders selection criteria screen.
+        private readonly string whsQuery = CloseManufacturingOrdersSelectionCriteria.CloseManufacturingOrdersSelectionCriteriaForm.whsQuery;
     }
 }
