@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
     /// <summary>
     /// The maintenance order screen (menu DORBEFEN_MainOrd) on a database of its own with 001's
     /// maintenance order object: it opens with its lists filled, an order added there is found again by
-    /// its number.
+    /// its job scope.
     /// </summary>
     public class MaintenanceOrderAddFindTests
     {

@@ -30,7 +30,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintenanceOrder
                         internal const string Findings = "Findings";
                         internal const string MiCode = "MICode";
                         internal const string FollowUp = "FollowUp";
-                        internal const string TemplateMaintenanceOrder = "TempMO";
+                        internal const string TemplateMaintenanceOrder = "TemplateMO";
 
                         public partial class ColumnIndexes
                         {
@@ -64,7 +64,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintenanceOrder
                             internal const string Findings = "Findings";
                             internal const string MiCode = "MICode";
                             internal const string FollowUp = "FollowUp";
-                            internal const string TemplateMaintenanceOrder = "TempMO";
+                            internal const string TemplateMaintenanceOrder = "TemplateMO";
 
                             public partial class ColumnIndexes
                             {

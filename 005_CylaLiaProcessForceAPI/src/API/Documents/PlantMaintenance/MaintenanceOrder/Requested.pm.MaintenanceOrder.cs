@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using CylaLia.Core.DI.Database;
 using CylaLia.ProcessForce.API.Core;
 
@@ -31,52 +30,16 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
 
     public partial class MaintenanceOrderChecklists
     {
-        private readonly Dictionary<string, string> formValues = new Dictionary<string, string>();
-
         public MeterReading.EntryType DS_EntryType { get { return MeterReading.EntryTypeConverter.Convert(GetLineValue()); } set { SetLineValue(MeterReading.EntryTypeConverter.Convert(value)); } }
         public string DS_PhysicalMICode { get { return GetLineValue(); } set { SetLineValue(value); } }
         public string DS_MeterUnit { get { return GetLineValue(); } set { SetLineValue(value); } }
         public string DS_UoM { get { return GetLineValue(); } set { SetLineValue(value); } }
-
-        private string GetLineValue([System.Runtime.CompilerServices.CallerMemberName] string property = null)
-        {
-            int line = CurrentPos;
-            string value;
-            return line >= 0 && line < Count && ((MaintenanceOrderChecklists)Childs[line]).formValues.TryGetValue(property, out value) ? value : string.Empty;
-        }
-
-        private void SetLineValue(string value, [System.Runtime.CompilerServices.CallerMemberName] string property = null)
-        {
-            int line = CurrentPos;
-            if (line >= 0 && line < Count)
-            {
-                ((MaintenanceOrderChecklists)Childs[line]).formValues[property] = value ?? string.Empty;
-            }
-        }
     }
 
     public partial class MaintenanceOrderRouteChecklists
     {
-        private readonly Dictionary<string, string> formValues = new Dictionary<string, string>();
-
         public MeterReading.EntryType DS_EntryType { get { return MeterReading.EntryTypeConverter.Convert(GetLineValue()); } set { SetLineValue(MeterReading.EntryTypeConverter.Convert(value)); } }
         public string DS_PhysicalMICode { get { return GetLineValue(); } set { SetLineValue(value); } }
-
-        private string GetLineValue([System.Runtime.CompilerServices.CallerMemberName] string property = null)
-        {
-            int line = CurrentPos;
-            string value;
-            return line >= 0 && line < Count && ((MaintenanceOrderRouteChecklists)Childs[line]).formValues.TryGetValue(property, out value) ? value : string.Empty;
-        }
-
-        private void SetLineValue(string value, [System.Runtime.CompilerServices.CallerMemberName] string property = null)
-        {
-            int line = CurrentPos;
-            if (line >= 0 && line < Count)
-            {
-                ((MaintenanceOrderRouteChecklists)Childs[line]).formValues[property] = value ?? string.Empty;
-            }
-        }
     }
 
     public partial class MaintenanceOrder
@@ -96,7 +59,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
                 for (int line = 0; line < lines.Count; line++)
                 {
                     lines.SetCurrentLine(line);
-                    string[] meter = GetEffectiveMeter(lines.U_MICode, lines.U_MeterType);
+                    string[] meter = GetEffectiveMeter(Token, lines.U_MICode, lines.U_MeterType);
                     lines.DS_EntryType = MeterReading.EntryTypeConverter.Convert(meter[0]);
                     lines.DS_PhysicalMICode = meter[2];
                 }
@@ -109,7 +72,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
             for (int line = 0; line < checklistLines.Count; line++)
             {
                 checklistLines.SetCurrentLine(line);
-                string[] meter = GetEffectiveMeter(checklistLines.U_MICode, checklistLines.U_MeterType);
+                string[] meter = GetEffectiveMeter(Token, checklistLines.U_MICode, checklistLines.U_MeterType);
                 checklistLines.DS_EntryType = MeterReading.EntryTypeConverter.Convert(meter[0]);
                 checklistLines.DS_MeterUnit = meter[1];
                 checklistLines.DS_PhysicalMICode = meter[2];
@@ -119,13 +82,13 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
                 checklistLines.SetCurrentLine(currentLine);
         }
 
-        /// <summary>Entry type, unit and physical item of the item's effective meter of the type (DORBEFEN_MIT1).</summary>
-        private string[] GetEffectiveMeter(string miCode, string meterType)
+        /// <summary>Entry type, unit and physical item of the item's effective meter of the type (DORBEFEN_MIT1); the template's lines read it too.</summary>
+        internal static string[] GetEffectiveMeter(string token, string miCode, string meterType)
         {
             var values = new[] { string.Empty, string.Empty, string.Empty };
             if (string.IsNullOrEmpty(miCode) || string.IsNullOrEmpty(meterType))
                 return values;
-            using (var rs = new CTRecordset(Token))
+            using (var rs = new CTRecordset(token))
             {
                 rs.DoQuery("SELECT \"U_EntryType\", \"U_MeterUnit\", \"U_PhysicalMICode\" FROM \"@DORBEFEN_MIT1\" WHERE \"Code\" = @p0 AND \"U_EMType\" = @p1", miCode, meterType);
                 if (rs.RecordCount > 0)
