@@ -1,5 +1,5 @@
-// The item details screen's planning data tab: choosing another revision in the tab's revision combo
-// shows that revision's planning data (its row of @DORBEFEN_IDT1) in the tab's fields.
+// The item details screen's planning data and inventory tabs: choosing another revision in a tab's revision
+// combo shows that revision's data (its row of @DORBEFEN_IDT1) in the tab's fields.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,6 +19,9 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
 {
     public class ItemDetailsPlanningRevisionTests
     {
+        // Made once (the client stand-in keeps its connection to a database of the same name).
+        private static readonly Lazy<Company> Database = new Lazy<Company>(() => FreshDatabase.Make("sbo_test_sap2_idtpln", "ItemDetails"));
+
         private static void Run(Gui.Application application, string command, params string[] args)
         {
             typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands")
@@ -29,7 +32,34 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
         [Fact]
         public void ChoosingARevisionInThePlanningTabShowsItsPlanningData()
         {
-            Company company = FreshDatabase.Make("sbo_test_sap2_idtpln", "ItemDetails");
+            Gui.Form form = OpenWithTwoRevisions("UPDATE \"@DORBEFEN_IDT1\" SET \"U_PlanningMethod\" = 'M', \"U_LeadTime\" = 5, \"U_MinOrderQty\" = 12.5, \"U_ForcePrimaryDemand\" = 'Y'", "pldevcbx");
+
+            Assert.Equal("M", form.DataSources.UserDataSources.Item("PlnMetUds").Value);
+            Assert.Equal("5", form.DataSources.UserDataSources.Item("LedTimUds").Value);
+            Assert.Equal(12.5, double.Parse(((Gui.EditText)form.Items.Item("pldMiQTxt").Specific).Value, System.Globalization.CultureInfo.InvariantCulture));
+            Assert.True(((Gui.CheckBox)form.Items.Item("pldFpDChx").Specific).Checked);
+        }
+
+        [Fact]
+        public void ChoosingARevisionManagedByWarehouseInTheInventoryTabLocksTheItemLevelStock()
+        {
+            Gui.Form form = OpenWithTwoRevisions("UPDATE \"@DORBEFEN_IDT1\" SET \"U_ManagInvByWhs\" = 'Y', \"U_MaxStock\" = 40", "inrevcbx");
+
+            Assert.True(((Gui.CheckBox)form.Items.Item("MibwCbx").Specific).Checked);
+            Assert.Equal(40, double.Parse(((Gui.EditText)form.Items.Item("invMaxTxt").Specific).Value, System.Globalization.CultureInfo.InvariantCulture));
+            Assert.False(form.Items.Item("invMaxTxt").Enabled);
+            Assert.True(((Gui.Grid)form.Items.Item("invWhsMtx").Specific).Columns.Item("U_MaxStock").Visible);
+        }
+
+        /// <summary>
+        /// An item details record with revisions R1 and R2 (R2's row changed by the update given) shown
+        /// on the screen; the user then chooses R2 in the tab's revision combo.
+        /// </summary>
+        private static Gui.Form OpenWithTwoRevisions(string updateOfR2, string revisionCombo)
+        {
+            Company company = Database.Value;
+            Environment.SetEnvironmentVariable("SBO_DI_CONNECTION", "Host=127.0.0.1;Username=postgres;Database=sbo_test_sap2_idtpln");
+            ConnectionHolder.Initialize(null, company);
             string id = Guid.NewGuid().ToString("N").Substring(0, 8);
             var stored = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemDetails) as IItemDetails;
             stored.Code = stored.Name = stored.U_ItemCode = "I" + id;
@@ -40,8 +70,7 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
             }
             Assert.True(stored.Add() == 0, stored.ErrorDescription);
             var rs = company.GetBusinessObject(BoObjectTypes.BoRecordset) as Recordset;
-            rs.DoQuery("UPDATE \"@DORBEFEN_IDT1\" SET \"U_PlanningMethod\" = 'M', \"U_LeadTime\" = 5, \"U_MinOrderQty\" = 12.5, \"U_ForcePrimaryDemand\" = 'Y' " +
-                "WHERE \"Code\" = 'I" + id + "' AND \"U_Code\" = 'R2'");
+            rs.DoQuery(updateOfR2 + " WHERE \"Code\" = 'I" + id + "' AND \"U_Code\" = 'R2'");
 
             var api = new Gui.SboGuiApi();
             api.Connect("0");
@@ -58,16 +87,12 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
             Assert.True(shown.GetByKey("I" + id) == 0, shown.ErrorDescription);
             (shown as UIUDOBean).LoadToForm(form);
             // The revisions offered by the tab's combo (filled from the record when it loads).
-            var revisions = (Gui.ComboBox)form.Items.Item("pldevcbx").Specific;
+            var revisions = (Gui.ComboBox)form.Items.Item(revisionCombo).Specific;
             revisions.ValidValues.Add("R1", "R1");
             revisions.ValidValues.Add("R2", "R2");
 
-            Run(application, "set", form.UniqueID, "pldevcbx", "R2");
-
-            Assert.Equal("M", form.DataSources.UserDataSources.Item("PlnMetUds").Value);
-            Assert.Equal("5", form.DataSources.UserDataSources.Item("LedTimUds").Value);
-            Assert.Equal(12.5, double.Parse(((Gui.EditText)form.Items.Item("pldMiQTxt").Specific).Value, System.Globalization.CultureInfo.InvariantCulture));
-            Assert.True(((Gui.CheckBox)form.Items.Item("pldFpDChx").Specific).Checked);
+            Run(application, "set", form.UniqueID, revisionCombo, "R2");
+            return form;
         }
     }
 }
