@@ -122,12 +122,8 @@ namespace CylaLia.ProcessForce.API.Tools
             /// <summary>The item's default revision (code and description); empty when it has none.</summary>
             public static CodeDescriptionContainer GetDefaultRevision(string token, string itemCode)
             {
-                using (CTRecordset rs = QueryManager.CreateRecordset(token))
+                using (CTRecordset rs = Queries.Query.ItemDetailsQueries.GetDefaultRevision(token, itemCode))
                 {
-                    rs.DoQuery(
-                        "SELECT T1.\"U_Code\", T1.\"U_Description\" FROM \"@DORBEFEN_OIDT\" T0 " +
-                        "INNER JOIN \"@DORBEFEN_IDT1\" T1 ON T1.\"Code\" = T0.\"Code\" " +
-                        "WHERE T0.\"U_ItemCode\" = @p0 AND T1.\"U_Default\" = 'Y'", itemCode);
                     if (rs.RecordCount == 0)
                     {
                         return new CodeDescriptionContainer(string.Empty, string.Empty);
