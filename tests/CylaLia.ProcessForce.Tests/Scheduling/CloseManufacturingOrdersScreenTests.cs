@@ -18,10 +18,9 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
 {
     /// <summary>
     /// The close manufacturing orders screen (DORBEFEN_MORC) on a database of its own with 001's
-    /// manufacturing order object. Its initializer is not built yet (its selection runs through a
-    /// temporary table the database makes), so the form is loaded from its XML with the selected
-    /// order in its grid, as the initializer leaves it: an order ticked to close there is closed on
-    /// OK with the close date given in its row, and the summary opens.
+    /// manufacturing order object, loaded from its XML with the selected order in its grid, as its
+    /// initializer leaves it (CloseManufacturingOrdersListTests opens it from its criteria): an order
+    /// ticked to close there is closed on OK with the close date given in its row, and the summary opens.
     /// </summary>
     public class CloseManufacturingOrdersScreenTests
     {

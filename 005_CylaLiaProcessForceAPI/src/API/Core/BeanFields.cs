@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.API.Core
     /// (U_ fields and the object's own columns such as Code, DocEntry or LineId) and the user
     /// fields the company has on the table (CUFD).
     /// </summary>
-    internal static class BeanFields
+    internal static partial class BeanFields
     {
         private static readonly HashSet<string> SystemFields = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {

@@ -48,6 +48,7 @@ namespace CylaLia.ProcessForce.API.Core
                 {
                     fieldDictionary = BeanFields.Create(BeanFields.Definitions(GetType(), TableName, Token), FieldChanged);
                     fieldDictionary.Ensure(KeyName, KeyName, KeyName == "DocEntry" ? typeof(int) : typeof(string));
+                    BeanFields.MarkTimeUserFields(fieldDictionary, TableName, Token);
                 }
                 return fieldDictionary;
             }

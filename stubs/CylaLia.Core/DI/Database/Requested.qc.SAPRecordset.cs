@@ -3,7 +3,7 @@
 // screens through FormDataHolder); it reads the company database as CTRecordset does.
 namespace CylaLia.Core.DI.Database
 {
-    public class SAPRecordset : CTRecordset
+    public partial class SAPRecordset : CTRecordset
     {
         public SAPRecordset(string token = "") : base(token)
         {

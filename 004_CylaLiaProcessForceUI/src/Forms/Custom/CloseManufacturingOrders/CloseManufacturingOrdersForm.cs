@@ -18,6 +18,7 @@ using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Documents.ManufacturingOrder;
 using CylaLia.ProcessForce.API.Resources.MORSelector;
 using CylaLia.ProcessForce.API.Tools;
+using CylaLia.ProcessForce.API.UI;
 using CylaLia.ProcessForce.API.UI.Tools;
 using CylaLia.ProcessForce.Tools;
 using CylaLia.ProcessForce.Tools.MORSelector;
@@ -29,7 +30,7 @@ using Factory = CylaLia.ProcessForce.API.Core.Factory;
 namespace CylaLia.ProcessForce.UI.Forms.Custom.CloseManufacturingOrders
 {
     [LoadForm("DORBEFEN_MORC", "UI/Forms/Custom/CloseManufacturingOrders/CloseManufacturingOrders.xml", new string[] {"ok"}, RequiredLicenceType.Administration,RequiredLicenceType.Base)]
-    public class CloseManufacturingOrdersForm:AbstractFormInitializer
+    public partial class CloseManufacturingOrdersForm:AbstractFormInitializer
     {
         private static string query = string.Empty;
 
