@@ -676,3 +676,4 @@ namespace CT_SAP_Templates.Tools { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.UI.EditOrderForm { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Gantt.NEW.Data.Classes { internal static class NamespaceMarker { } }
 namespace SapQuery { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.API.Core.ManufacturingOrderStatuses { internal static class NamespaceMarker { } }

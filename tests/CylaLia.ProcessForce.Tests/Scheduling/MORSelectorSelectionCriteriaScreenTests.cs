@@ -66,7 +66,7 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
             }
             catch
             {
-                // The screen it hands the criteria to (form type "MORSel") is not built yet.
+                // The screen it hands the criteria to (form type "MORSel") finds no order tables on this database.
             }
             object criteria = FormDataHolder.GetResource("morSelector", "morSelector");
             Assert.NotNull(criteria);

@@ -19,12 +19,12 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.MORSelector
     using Core.UI.ProgressBars;
     using Core.UI.Tools;
     using Core.Translations;
-    using Tools.MORSelector;
+    using ProcessForce.Tools.MORSelector;
     using UIApplication = Core.Connection.ConnectionHolder;
 
     [LoadForm("DORBEFEN_MORSS", "UI/Forms/Custom/MOR Selector/MORSelector.xml",
         new[] {"MORSel"}, RequiredLicenceType.OwnProcess, RequiredLicenceType.OperationPlanning)]
-    public class MORSelectorForm : AbstractFormInitializer
+    public partial class MORSelectorForm : AbstractFormInitializer
     {
         public MORSelectorForm(SAPbouiCOM.Application application) : base(application)
         {
@@ -183,7 +183,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.MORSelector
 
                 // Dates earlier than 1899 are removed from these three date columns before the
                 // grid loads the XML; other date columns are not checked.
-                Tools.XmlHelper.RemoveDatesBelow1899(ref xmlResult,
+                API.UI.XmlHelper.RemoveDatesBelow1899(ref xmlResult,
                     new List<string>()
                     {
                         "U_PlannedEndDate",
