@@ -393,3 +393,10 @@ INSERT INTO "ONNM" ("ObjectCode", "DfltSeries") SELECT "ObjectCode", MIN("Series
 ALTER TABLE "OITM" ADD COLUMN IF NOT EXISTS "SalesUnit" varchar(100);
 -- Whether a blanket agreement's own prices are used (the order recommendations read it with the agreements that fit a line).
 ALTER TABLE "OOAT" ADD COLUMN IF NOT EXISTS "UseDiscnt" char(1) DEFAULT 'N';
+-- An item's 64 properties (QryGroup1..QryGroup64, Y/N), which the item property filters of the selection screens test.
+DO $$
+BEGIN
+  FOR i IN 1..64 LOOP
+    EXECUTE format('ALTER TABLE "OITM" ADD COLUMN IF NOT EXISTS "QryGroup%s" char(1) DEFAULT ''N''', i);
+  END LOOP;
+END $$;
