@@ -194,7 +194,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                 (doc as UIUDOBean).LoadFromForm(form);
 
 
-                                int actRow = MaintainableItemUITools.GetSelectedRow(form, "CT_PFPMS11");
+                                int actRow = CylaLia.Core.UI.Tools.UITools.GetSelectedRow(form, "CT_PFPMS11");
                                 // Matrix rows are 1-based while attachment lines are 0-based, so
                                 // row 1 maps to line 0. The bound check skips a selected row past
                                 // the last attachment, for example row 4 when there are only 3
@@ -244,7 +244,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                 (doc as UIUDOBean).LoadFromForm(form);
 
 
-                                int actRow = MaintainableItemUITools.GetSelectedRow(form, "CT_PFPMS11");
+                                int actRow = CylaLia.Core.UI.Tools.UITools.GetSelectedRow(form, "CT_PFPMS11");
                                 if (actRow != -1 && actRow - 1 < doc.Attachments.Count)
                                 {
                                     doc.Attachments.SetCurrentLine(actRow - 1);
