@@ -5,8 +5,8 @@ namespace CylaLia.ProcessForce.API.Core
     internal static partial class BeanFields
     {
         /// <summary>
-        /// Marks the user fields of the table that hold a time of day (the client's date type with
-        /// the time edit type: CUFD TypeID 'D', EditType 'T').
+        /// Marks the user fields of the table that hold a time of day (CUFD TypeID 'N' with EditType
+        /// 'T', as the order schedule results screen tests them).
         /// </summary>
         internal static void MarkTimeUserFields(FieldDictionary dictionary, string tableName, string token)
         {
@@ -14,7 +14,7 @@ namespace CylaLia.ProcessForce.API.Core
             qm.SimpleTableName = "CUFD";
             qm.SetSimpleResultFields(new string[] { "AliasID" });
             qm.SetSimpleWhereFields(new string[] { "TableID", "TypeID", "EditType" });
-            using (CTRecordset rs = qm.ExecuteSimpleParameters(token, "@" + tableName, "D", "T"))
+            using (CTRecordset rs = qm.ExecuteSimpleParameters(token, "@" + tableName, "N", "T"))
             {
                 for (int i = 0; i < rs.RecordCount; i++)
                 {

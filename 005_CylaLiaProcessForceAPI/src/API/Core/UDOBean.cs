@@ -48,7 +48,6 @@ namespace CylaLia.ProcessForce.API.Core
                 {
                     fieldDictionary = BeanFields.Create(BeanFields.Definitions(GetType(), TableName, Token), FieldChanged);
                     fieldDictionary.Ensure(KeyName, KeyName, KeyName == "DocEntry" ? typeof(int) : typeof(string));
-                    BeanFields.MarkTimeUserFields(fieldDictionary, TableName, Token);
                 }
                 return fieldDictionary;
             }
@@ -61,6 +60,7 @@ namespace CylaLia.ProcessForce.API.Core
                 if (udfItems == null)
                 {
                     udfItems = new UDFItems(() => FieldDictionary, new HashSet<string>(BeanFields.Declared(GetType()).Select(p => p.Name)));
+                    BeanFields.MarkTimeUserFields(FieldDictionary, TableName, Token);
                 }
                 return udfItems;
             }

@@ -1,3 +1,4 @@
+using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Database;
 
 namespace CylaLia.ProcessForce.API.Tools
@@ -13,21 +14,16 @@ namespace CylaLia.ProcessForce.API.Tools
     public static class AuthorizationUtils
     {
         /// <summary>
-        /// The user's level of the permission: full for a superuser or a full permission (F), read
-        /// only for R, denied otherwise (N, or none given).
+        /// The user's level of the permission, as the DI API's GetSystemPermission gives it for the
+        /// user's code: full (1), read only (2), denied otherwise.
         /// </summary>
         public static AuthorizationType GetAuthorizationType(string token, int userId, string permissionId)
         {
-            var qm = new QueryManager();
-            qm.CommandText = "SELECT CASE WHEN U.\"SUPERUSER\" = 'Y' OR P.\"Permission\" = 'F' THEN 'F' WHEN P.\"Permission\" = 'R' THEN 'R' ELSE 'N' END AS \"Permission\" "
-                + "FROM \"OUSR\" U LEFT JOIN \"USR3\" P ON P.\"UserLink\" = U.\"USERID\" AND P.\"PermId\" = @permissionId WHERE U.\"USERID\" = @userId";
-            qm.AddParameter("permissionId", permissionId);
-            qm.AddParameter("userId", userId);
-            using (CTRecordset rs = qm.Execute(token))
-            {
-                string permission = rs.RecordCount > 0 ? (string)rs.Fields.Item("Permission").Value : "N";
-                return permission == "F" ? AuthorizationType.Full : permission == "R" ? AuthorizationType.ReadOnly : AuthorizationType.Denied;
-            }
+            string userCode = QueryManager.ExecuteSimpleQuery<string>(token, "OUSR", "USER_CODE", "USERID", userId);
+            SAPbobsCOM.SBObob bridge = ConnectionHolder.GetCompany(token).GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoBridge);
+            SAPbobsCOM.Recordset rs = bridge.GetSystemPermission(userCode, permissionId);
+            string permission = rs.RecordCount > 0 ? System.Convert.ToString(rs.Fields.Item(0).Value) : "0";
+            return permission == "1" ? AuthorizationType.Full : permission == "2" ? AuthorizationType.ReadOnly : AuthorizationType.Denied;
         }
     }
 }
