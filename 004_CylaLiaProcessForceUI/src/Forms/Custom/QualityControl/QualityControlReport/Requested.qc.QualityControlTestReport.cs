@@ -6,7 +6,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.QualityControlRepo
         private static readonly string _fromSuffix = "_f";
         private static readonly string _toSuffix = "_t";
 
-        // The warehouses the report may cover, in the grid's columns (RowsHeader, Select, WhsCode, WhsName); the screen ticks them all.
-        private readonly string whsQuery = @"SELECT 0 AS ""RowsHeader"", 'N' AS ""Select"", ""WhsCode"", ""WhsName"" FROM ""OWHS"" ORDER BY ""WhsCode""";
+        // The warehouses the report may cover: the same query as the selection criteria screens' warehouse grid.
+        private readonly string whsQuery = CloseManufacturingOrdersSelectionCriteria.CloseManufacturingOrdersSelectionCriteriaForm.whsQuery;
     }
 }
