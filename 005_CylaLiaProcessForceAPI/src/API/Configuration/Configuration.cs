@@ -7,7 +7,7 @@ namespace CylaLia.ProcessForce.API.Configuration
     /// The MRP series of the configuration record (@DORBEFEN_CONFIG), read when made and written back
     /// by UpdateConfiguration.
     /// </summary>
-    public class Configuration
+    public partial class Configuration
     {
         private readonly string token;
 

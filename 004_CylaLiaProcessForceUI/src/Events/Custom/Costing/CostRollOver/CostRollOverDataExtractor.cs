@@ -30,7 +30,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostRollOver
         {
             // Loaded once here and passed to every item query, so each call of ExtractData uses
             // the same value.
-            DumbItem = Configuration.GetDumbItem("");
+            DumbItem = API.Configuration.Configuration.GetDumbItem("");
 
             Items = new List<RollOverItem>();
             Warehouses = new List<string>();
