@@ -1,5 +1,6 @@
 using CylaLia.Core.DI.Database;
 using CylaLia.Core.UI;
+using CylaLia.Core.UI.Forms;
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Tools;
 using CylaLia.Core.Wrappers;

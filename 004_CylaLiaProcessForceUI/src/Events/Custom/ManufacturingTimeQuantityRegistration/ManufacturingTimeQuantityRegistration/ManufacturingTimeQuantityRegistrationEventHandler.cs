@@ -13,6 +13,7 @@ using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.Documents.Production_Planing.Manufacturing_Order.TimeQuantityRegistration;
 using CylaLia.ProcessForce.API.Tools;
+using ItemUtils = CylaLia.ProcessForce.API.Tools.ItemUtils;
 using CylaLia.ProcessForce.API.UI;
 using SAPbouiCOM;
 using CylaLia.ProcessForce.UI.Forms.Custom.DataSelector;
