@@ -21,8 +21,10 @@ namespace CylaLia.ProcessForce.API.Core
             try
             {
                 ErrorDescription = null;
+                // An empty value is left out (the column stays empty, as the client stores an empty
+                // user field), so that a number column read empty from the form is not written as text.
                 List<FieldInformation> fields = FieldDictionary.GetFieldInformations
-                    .Where(p => p.DatabasePropertyName != "Code" && !p.IsDisplay && p.Value != null)
+                    .Where(p => p.DatabasePropertyName != "Code" && !p.IsDisplay && p.Value != null && !(p.Value is string && ((string)p.Value).Length == 0))
                     .ToList();
                 string columns = string.Join(", ", fields.Select(p => "\"" + p.DatabasePropertyName + "\""));
                 string values = string.Join(", ", fields.Select((p, i) => "@p" + i));
