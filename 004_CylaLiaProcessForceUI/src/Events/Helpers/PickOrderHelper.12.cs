@@ -26,7 +26,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                         string manageType = ItemUtils.GetItemManageType(string.Empty, itm.U_ItemCode);
                         if (manageType == "B")
                         {
-                            if (type == UpdatePickItemsType.All || type == UpdatePickItemsType.BatchOnly)
+                            if (type == UpdatePickItemsType.All || type == UpdatePickItemsType.BatchesOnly)
                             {
                                 var pickedItemsCountable = pOrder.PickedItems.Where(pi => pi.U_ReqItmLn == itm.U_LineNum).Where(pi => pi.U_Issued == "N");
 

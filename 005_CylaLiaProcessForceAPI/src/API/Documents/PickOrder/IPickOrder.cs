@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.API.Documents.PickOrder
     }
 
     /// <summary>RequiredItems lines (table DORBEFEN_POR1); as a collection, the current line.</summary>
-    public interface IPickOrderRequiredItems : IUDOChildBean, IEnumerable<IPickOrderRequiredItems>
+    public partial interface IPickOrderRequiredItems : IUDOChildBean, IEnumerable<IPickOrderRequiredItems>
     {
         /// <summary>The line's number in the document (its LineId), which picked lines name in U_ReqItmLn.</summary>
         int U_LineNum { get; }
@@ -75,7 +75,7 @@ namespace CylaLia.ProcessForce.API.Documents.PickOrder
     }
 
     /// <summary>BinAllocations lines (table DORBEFEN_POR5); as a collection, the current line.</summary>
-    public interface IPickOrderBinAllocations : IUDOChildBean, IEnumerable<IPickOrderBinAllocations>
+    public partial interface IPickOrderBinAllocations : IUDOChildBean, IEnumerable<IPickOrderBinAllocations>
     {
         int U_BinAbsEntry { get; set; }
         double U_Quantity { get; set; }

@@ -63,7 +63,7 @@ namespace CylaLia.ProcessForce.API.Documents.PickOrder
         }
     }
 
-    public class PickOrderRequiredItems : ChildBeans<IPickOrderRequiredItems>, IPickOrderRequiredItems
+    public partial class PickOrderRequiredItems : ChildBeans<IPickOrderRequiredItems>, IPickOrderRequiredItems
     {
         // Not a column of its own: the line number is the line's LineId (kept out of the field list).
         int IPickOrderRequiredItems.U_LineNum { get { return Get<int>("LineId"); } }
@@ -167,7 +167,7 @@ namespace CylaLia.ProcessForce.API.Documents.PickOrder
 
     }
 
-    public class PickOrderBinAllocations : ChildBeans<IPickOrderBinAllocations>, IPickOrderBinAllocations
+    public partial class PickOrderBinAllocations : ChildBeans<IPickOrderBinAllocations>, IPickOrderBinAllocations
     {
         public PickOrderBinAllocations(UDOBean masterBean) : base(masterBean)
         {
