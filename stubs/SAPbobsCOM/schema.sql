@@ -400,5 +400,3 @@ BEGIN
     EXECUTE format('ALTER TABLE "OITM" ADD COLUMN IF NOT EXISTS "QryGroup%s" char(1) DEFAULT ''N''', i);
   END LOOP;
 END $$;
--- What an item's issues are chosen by first (0: serial and batch numbers, 1: bin locations), which the pick order reads.
-ALTER TABLE "OITM" ADD COLUMN IF NOT EXISTS "IssuePriBy" smallint DEFAULT 0;
