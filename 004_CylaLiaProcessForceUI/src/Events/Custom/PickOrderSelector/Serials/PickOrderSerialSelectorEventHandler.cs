@@ -572,7 +572,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Serials
                         // The bin link opens bin master data by the bin code in the clicked row.
                         case "BinCode":
                             var binsDataTable = itemEvent.CurrentForm.DataSources.DataTables.Item("dtSelSer");
-                            ProcessForce.Tools.BinAllocations.BinTools.OpenBinMasterData((string)binsDataTable.GetValue(itemEvent.ColUID, itemEvent.Row));
+                            FormOpener.OpenBinMasterData((string)binsDataTable.GetValue(itemEvent.ColUID, itemEvent.Row));
                             SetBubbleEvent(false);
                             break;
                         default:
