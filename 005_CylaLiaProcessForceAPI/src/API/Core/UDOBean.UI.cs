@@ -189,7 +189,10 @@ namespace CylaLia.ProcessForce.API.Core
             var columns = Columns(source);
             foreach (FieldInformation field in fields.GetFieldInformations.Where(p => columns.Contains(p.DatabasePropertyName)))
             {
-                field.Value = FromText(source.GetValue(field.DatabasePropertyName, record), field.FieldType);
+                string text = source.GetValue(field.DatabasePropertyName, record);
+                int hhmm;
+                // A time field's text is hours and minutes in one number (800 for 8:00).
+                field.Value = field.IsTime && int.TryParse(text, out hhmm) ? FieldValueConverter.ToFieldType(hhmm, field.FieldType) : FromText(text, field.FieldType);
             }
         }
 
@@ -198,7 +201,8 @@ namespace CylaLia.ProcessForce.API.Core
             var columns = Columns(source);
             foreach (FieldInformation field in fields.GetFieldInformations.Where(p => columns.Contains(p.DatabasePropertyName)))
             {
-                source.SetValue(field.DatabasePropertyName, record, ToText(field.Value));
+                object value = field.Value;
+                source.SetValue(field.DatabasePropertyName, record, field.IsTime && value is DateTime ? (((DateTime)value).Hour * 100 + ((DateTime)value).Minute).ToString(CultureInfo.InvariantCulture) : ToText(value));
             }
         }
 

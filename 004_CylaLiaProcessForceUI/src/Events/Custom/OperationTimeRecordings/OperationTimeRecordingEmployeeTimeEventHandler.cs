@@ -224,9 +224,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                         // The DI bridge formats the date in the company's date format so the user
                         // data source accepts it; the COM object is released in the finally block.
                         form.DataSources.UserDataSources.Item("TotDteFr").ValueEx = sbo.Format_DateToString(firstEmployee.WorkStart).Fields.Item(0).Value;
-                        form.DataSources.UserDataSources.Item("TotTmeFr").ValueEx = firstEmployee.WorkStart.ToString(ConfigurationHolder.Configuration[CylaLia.ProcessForce.API.Configuration.ConfigurationType.General].TimeFormat);
+                        form.DataSources.UserDataSources.Item("TotTmeFr").ValueEx = firstEmployee.WorkStart.ToString(ConfigurationHolder.Configuration[string.Empty].TimeFormat);
                         form.DataSources.UserDataSources.Item("TotDteTo").ValueEx = sbo.Format_DateToString(lastEmployee.WorkEnd).Fields.Item(0).Value;
-                        form.DataSources.UserDataSources.Item("TotTmeTo").ValueEx = lastEmployee.WorkEnd.ToString(ConfigurationHolder.Configuration[CylaLia.ProcessForce.API.Configuration.ConfigurationType.General].TimeFormat);
+                        form.DataSources.UserDataSources.Item("TotTmeTo").ValueEx = lastEmployee.WorkEnd.ToString(ConfigurationHolder.Configuration[string.Empty].TimeFormat);
 
 
                         TimeSpan workSpan = CylaLia.ProcessForce.API.Documents.OperationTimeRecording.OperationTimeRecordingHelper.CalcTotalWorkTime(udo);
@@ -239,7 +239,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                     }
                     finally
                     {
-                        CylaLia.Core.DI.Tools.COMObjectTool.ReleaseCOMObject(sbo);
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(sbo);
                     }
 
                     return true;

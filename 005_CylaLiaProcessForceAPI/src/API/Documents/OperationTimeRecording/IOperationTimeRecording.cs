@@ -31,10 +31,10 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecording
         RecordingTimeType U_TimeType { get; set; }
         string OperationStatus { get; set; }
         DateTime U_StartDate { get; set; }
-        int U_StartTime { get; set; }
+        DateTime U_StartTime { get; set; }
         DateTime U_EndDate { get; set; }
-        int U_EndTime { get; set; }
-        int U_WorkingHours { get; set; }
+        DateTime U_EndTime { get; set; }
+        TimeSpan U_WorkingHours { get; set; }
         int U_Effort { get; set; }
         int U_NrOfResources { get; set; }
         string U_Remarks { get; set; }
@@ -53,14 +53,14 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecording
     }
 
     /// <summary>EmployeeTimeRecords lines (table DORBEFEN_OTR2); as a collection, the current line.</summary>
-    public interface IOperationTimeRecordingEmployeeTimeRecords : IUDOChildBean, IEnumerable<IOperationTimeRecordingEmployeeTimeRecords>
+    public partial interface IOperationTimeRecordingEmployeeTimeRecords : IUDOChildBean, IEnumerable<IOperationTimeRecordingEmployeeTimeRecords>
     {
         int U_BaseLine { get; set; }
         int U_EmplID { get; set; }
         DateTime U_DateFrom { get; set; }
-        int U_TimeFrom { get; set; }
+        DateTime U_TimeFrom { get; set; }
         DateTime U_DateTo { get; set; }
-        int U_TimeTo { get; set; }
+        DateTime U_TimeTo { get; set; }
         string U_TeamCode { get; set; }
     }
 

@@ -76,10 +76,10 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecording
         public string U_RscCode { get { return Get<string>(); } set { Set(value); } }
         public RecordingTimeType U_TimeType { get { return Get<RecordingTimeType>(); } set { Set(value); } }
         public DateTime U_StartDate { get { return Get<DateTime>(); } set { Set(value); } }
-        public int U_StartTime { get { return Get<int>(); } set { Set(value); } }
+        public DateTime U_StartTime { get { return Get<DateTime>(); } set { Set(value); } }
         public DateTime U_EndDate { get { return Get<DateTime>(); } set { Set(value); } }
-        public int U_EndTime { get { return Get<int>(); } set { Set(value); } }
-        public int U_WorkingHours { get { return Get<int>(); } set { Set(value); } }
+        public DateTime U_EndTime { get { return Get<DateTime>(); } set { Set(value); } }
+        public TimeSpan U_WorkingHours { get { return Get<TimeSpan>(); } set { Set(value); } }
         public int U_Effort { get { return Get<int>(); } set { Set(value); } }
         public int U_NrOfResources { get { return Get<int>(); } set { Set(value); } }
         public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
@@ -97,7 +97,7 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecording
         public string U_Closed { get { return Get<string>(); } set { Set(value); } }
     }
 
-    public class OperationTimeRecordingEmployeeTimeRecords : ChildBeans<IOperationTimeRecordingEmployeeTimeRecords>, IOperationTimeRecordingEmployeeTimeRecords
+    public partial class OperationTimeRecordingEmployeeTimeRecords : ChildBeans<IOperationTimeRecordingEmployeeTimeRecords>, IOperationTimeRecordingEmployeeTimeRecords
     {
         public OperationTimeRecordingEmployeeTimeRecords(UDOBean masterBean) : base(masterBean)
         {
@@ -111,9 +111,9 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecording
         public int U_BaseLine { get { return Get<int>(); } set { Set(value); } }
         public int U_EmplID { get { return Get<int>(); } set { Set(value); } }
         public DateTime U_DateFrom { get { return Get<DateTime>(); } set { Set(value); } }
-        public int U_TimeFrom { get { return Get<int>(); } set { Set(value); } }
+        public DateTime U_TimeFrom { get { return Get<DateTime>(); } set { Set(value); } }
         public DateTime U_DateTo { get { return Get<DateTime>(); } set { Set(value); } }
-        public int U_TimeTo { get { return Get<int>(); } set { Set(value); } }
+        public DateTime U_TimeTo { get { return Get<DateTime>(); } set { Set(value); } }
         public string U_TeamCode { get { return Get<string>(); } set { Set(value); } }
     }
 

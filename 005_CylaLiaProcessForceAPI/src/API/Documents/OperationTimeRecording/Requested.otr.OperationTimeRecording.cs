@@ -29,7 +29,7 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecording
     }
 
     /// <summary>Copies between time recordings.</summary>
-    public static class OperationTimeRecordingHelper
+    public static partial class OperationTimeRecordingHelper
     {
         /// <summary>Adds to the target the employee time records of the source's line lineNum (U_BaseLine).</summary>
         public static void CopyEmplyeeTimeRecording(IOperationTimeRecording source, IOperationTimeRecording target, int lineNum)
