@@ -245,7 +245,7 @@ namespace CylaLia.ProcessForce.API.Core
                 definitions = BeanFields.Definitions(GetType(), TableName, MasterBean.Token);
             }
             var fields = BeanFields.Create(definitions, MasterBean.NotifyFieldChanged);
-            BeanFields.MarkTimeUserFields(fields, TableName, MasterBean.Token);
+            MarkTimeFields(fields);
             fields.Ensure("LineId", "LineId", typeof(int));
             foreach (string name in DisplayFields)
             {

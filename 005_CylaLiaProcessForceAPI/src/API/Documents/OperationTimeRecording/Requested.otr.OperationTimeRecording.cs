@@ -31,12 +31,16 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecording
     /// <summary>Copies between time recordings.</summary>
     public static partial class OperationTimeRecordingHelper
     {
-        /// <summary>Adds to the target the employee time records of the source's line lineNum (U_BaseLine).</summary>
+        /// <summary>
+        /// Writes into the target's last line, one after another, the employee time records of the source's line
+        /// lineNum (U_BaseLine), each followed by a new line: the target ends with the empty line the employee
+        /// time screen takes new entries in (its opener clears that current line's dates).
+        /// </summary>
         public static void CopyEmplyeeTimeRecording(IOperationTimeRecording source, IOperationTimeRecording target, int lineNum)
         {
             foreach (IOperationTimeRecordingEmployeeTimeRecords record in source.EmployeeTimeRecords.Where(p => p.U_BaseLine == lineNum).ToList())
             {
-                target.EmployeeTimeRecords.Add();
+                target.EmployeeTimeRecords.SetCurrentLine(target.EmployeeTimeRecords.Count - 1);
                 target.EmployeeTimeRecords.U_BaseLine = record.U_BaseLine;
                 target.EmployeeTimeRecords.U_EmplID = record.U_EmplID;
                 target.EmployeeTimeRecords.U_DateFrom = record.U_DateFrom;
@@ -44,6 +48,7 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecording
                 target.EmployeeTimeRecords.U_DateTo = record.U_DateTo;
                 target.EmployeeTimeRecords.U_TimeTo = record.U_TimeTo;
                 target.EmployeeTimeRecords.U_TeamCode = record.U_TeamCode;
+                target.EmployeeTimeRecords.Add();
             }
         }
     }
