@@ -209,7 +209,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
                     }
                     finally
                     {
-                        COMObjectTool.ReleaseCOMObject(oBridge);
+                        Memory.ReleaseComObject(oBridge);
                     }
                     return true;
                 }

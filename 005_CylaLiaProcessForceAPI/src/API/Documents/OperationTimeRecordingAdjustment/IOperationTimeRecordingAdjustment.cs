@@ -15,19 +15,19 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecordingAdjustment
     }
 
     /// <summary>The employees' times of the adjusted lines (table DORBEFEN_ATR2); as a collection, the current line.</summary>
-    public interface IOperationTimeRecordingAdjustmentEmployeeTimeRecords : IUDOChildBean, IEnumerable<IOperationTimeRecordingAdjustmentEmployeeTimeRecords>
+    public partial interface IOperationTimeRecordingAdjustmentEmployeeTimeRecords : IUDOChildBean, IEnumerable<IOperationTimeRecordingAdjustmentEmployeeTimeRecords>
     {
         int U_BaseLine { get; set; }
         int U_EmplID { get; set; }
         DateTime U_DateFrom { get; set; }
-        int U_TimeFrom { get; set; }
+        DateTime U_TimeFrom { get; set; }
         DateTime U_DateTo { get; set; }
-        int U_TimeTo { get; set; }
+        DateTime U_TimeTo { get; set; }
         string U_TeamCode { get; set; }
     }
 
     /// <summary>The adjusted times (table DORBEFEN_ATR1); as a collection, the current line.</summary>
-    public interface IOperationTimeRecordingAdjustmentLines : IUDOChildBean, IEnumerable<IOperationTimeRecordingAdjustmentLines>
+    public partial interface IOperationTimeRecordingAdjustmentLines : IUDOChildBean, IEnumerable<IOperationTimeRecordingAdjustmentLines>
     {
         string U_RscCode { get; set; }
     }

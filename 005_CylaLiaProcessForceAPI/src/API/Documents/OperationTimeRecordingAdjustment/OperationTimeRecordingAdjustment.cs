@@ -42,7 +42,7 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecordingAdjustment
         public IOperationTimeRecordingAdjustmentEmployeeTimeRecords EmployeeTimeRecords { get { return employeeTimeRecords; } }
     }
 
-    public class OperationTimeRecordingAdjustmentLines : ChildBeans<IOperationTimeRecordingAdjustmentLines>, IOperationTimeRecordingAdjustmentLines
+    public partial class OperationTimeRecordingAdjustmentLines : ChildBeans<IOperationTimeRecordingAdjustmentLines>, IOperationTimeRecordingAdjustmentLines
     {
         public OperationTimeRecordingAdjustmentLines(UDOBean masterBean) : base(masterBean)
         {
@@ -74,7 +74,7 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecordingAdjustment
         public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
     }
 
-    public class OperationTimeRecordingAdjustmentEmployeeTimeRecords : ChildBeans<IOperationTimeRecordingAdjustmentEmployeeTimeRecords>, IOperationTimeRecordingAdjustmentEmployeeTimeRecords
+    public partial class OperationTimeRecordingAdjustmentEmployeeTimeRecords : ChildBeans<IOperationTimeRecordingAdjustmentEmployeeTimeRecords>, IOperationTimeRecordingAdjustmentEmployeeTimeRecords
     {
         public OperationTimeRecordingAdjustmentEmployeeTimeRecords(UDOBean masterBean) : base(masterBean)
         {
@@ -88,21 +88,25 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecordingAdjustment
         public int U_BaseLine { get { return Get<int>(); } set { Set(value); } }
         public int U_EmplID { get { return Get<int>(); } set { Set(value); } }
         public DateTime U_DateFrom { get { return Get<DateTime>(); } set { Set(value); } }
-        public int U_TimeFrom { get { return Get<int>(); } set { Set(value); } }
+        public DateTime U_TimeFrom { get { return Get<DateTime>(); } set { Set(value); } }
         public DateTime U_DateTo { get { return Get<DateTime>(); } set { Set(value); } }
-        public int U_TimeTo { get { return Get<int>(); } set { Set(value); } }
+        public DateTime U_TimeTo { get { return Get<DateTime>(); } set { Set(value); } }
         public string U_TeamCode { get { return Get<string>(); } set { Set(value); } }
     }
 
     /// <summary>Copies between time recording adjustments.</summary>
-    public static class OperationTimeRecordingAdjustmentHelper
+    public static partial class OperationTimeRecordingAdjustmentHelper
     {
-        /// <summary>Adds to the target the employee time records of the source's line lineNum (U_BaseLine).</summary>
+        /// <summary>
+        /// Writes into the target's last line, one after another, the employee time records of the source's line
+        /// lineNum (U_BaseLine), each followed by a new line: the target ends with the empty line the employee
+        /// time screen takes new entries in (its opener clears that current line's dates).
+        /// </summary>
         public static void CopyEmplyeeTimeRecording(IOperationTimeRecordingAdjustment source, IOperationTimeRecordingAdjustment target, int lineNum)
         {
             foreach (IOperationTimeRecordingAdjustmentEmployeeTimeRecords record in source.EmployeeTimeRecords.Where(p => p.U_BaseLine == lineNum).ToList())
             {
-                target.EmployeeTimeRecords.Add();
+                target.EmployeeTimeRecords.SetCurrentLine(target.EmployeeTimeRecords.Count - 1);
                 target.EmployeeTimeRecords.U_BaseLine = record.U_BaseLine;
                 target.EmployeeTimeRecords.U_EmplID = record.U_EmplID;
                 target.EmployeeTimeRecords.U_DateFrom = record.U_DateFrom;
@@ -110,6 +114,7 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecordingAdjustment
                 target.EmployeeTimeRecords.U_DateTo = record.U_DateTo;
                 target.EmployeeTimeRecords.U_TimeTo = record.U_TimeTo;
                 target.EmployeeTimeRecords.U_TeamCode = record.U_TeamCode;
+                target.EmployeeTimeRecords.Add();
             }
         }
     }
