@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BatchTemplate
     /// Remembers the form on the find (1281) and add (1282) menus so focus can be put on the code
     /// field after the client has switched the form mode.
     /// </summary>
-    [EnableEvent(CylaLia.ProcessForce.UI.Forms.CylaLia.BatchTemplate.BatchTemplate.SrfId)]
+    [EnableEvent("DORBEFEN_BatchTemplate")]
     class BatchTemplateContextEventHandler : ApplicationContextMenuEvent
     {
         public override void OnMenuClickBefore(ref PMenuEvent menuEvent, bool BubbleEvent)
@@ -46,7 +46,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BatchTemplate
     /// Handles the batch number template editor: pane switching, placeholder buttons, the
     /// classification warning on save, and formula validation.
     /// </summary>
-    [EnableEvent(CylaLia.ProcessForce.UI.Forms.CylaLia.BatchTemplate.BatchTemplate.SrfId)]
+    [EnableEvent("DORBEFEN_BatchTemplate")]
     class BatchTemplateEventHandler : ApplicationItemEvent
     {
         public BatchTemplateEventHandler()
@@ -275,7 +275,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BatchTemplate
         }
         public override bool HandleEvent(ref PItemEvent itemEvent)
         {
-            return itemEvent.FormTypeEx == CylaLia.ProcessForce.UI.Forms.CylaLia.BatchTemplate.BatchTemplate.SrfId;
+            return itemEvent.FormTypeEx == "DORBEFEN_BatchTemplate";
         }
 
         public override void OnEveryEvent(string FormUID, ref PItemEvent itemEvent)

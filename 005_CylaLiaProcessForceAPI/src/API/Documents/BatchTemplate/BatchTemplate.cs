@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.BatchTemplate
 {
     [UDOObject(ObjectTypes.BatchTemplate, ObjectTypes.BtcTemplate, ObjectTypes.DORBEFEN_BatchTemplate, ObjectTypes.DORBEFEN_OBTM)]
-    public class BatchTemplate : UDOBean, IBatchTemplate
+    public partial class BatchTemplate : UDOBean, IBatchTemplate
     {
 
         public BatchTemplate(string token) : base(token)

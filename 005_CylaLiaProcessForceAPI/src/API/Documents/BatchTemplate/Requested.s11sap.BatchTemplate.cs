@@ -1,0 +1,60 @@
+using System;
+using System.Globalization;
+using System.Text.RegularExpressions;
+
+namespace CylaLia.ProcessForce.API.Documents.BatchTemplate
+{
+    /// <summary>
+    /// Checks of the template's two number patterns (the item's and the supplier's), as the template
+    /// screen's validate button asks for them: a pattern is valid when it is not empty, names no
+    /// placeholder but those the screen's buttons append (BatchTemplateMembers), and, when it holds
+    /// the date placeholder, its date format gives a date text.
+    /// </summary>
+    public partial class BatchTemplate
+    {
+        private static readonly string[] Placeholders =
+        {
+            BatchTemplateMembers.ManufacturingOrderReferenceDocNum, BatchTemplateMembers.ProductionInstructionCardReferenceDocNum,
+            BatchTemplateMembers.Classification, BatchTemplateMembers.Counter, BatchTemplateMembers.Date, BatchTemplateMembers.ItemCode
+        };
+
+        public bool ValidateFormula()
+        {
+            return ValidateFormula("U_Template", "U_DateFormat");
+        }
+
+        public bool ValidateSuppFormula()
+        {
+            return ValidateFormula("U_SuppTemplate", "U_SuppDateFormat");
+        }
+
+        private bool ValidateFormula(string templateField, string dateFormatField)
+        {
+            string template = Convert.ToString(FieldDictionary[templateField].Value);
+            if (string.IsNullOrWhiteSpace(template))
+            {
+                return false;
+            }
+            foreach (Match placeholder in Regex.Matches(template, "%[^%]*%"))
+            {
+                if (Array.IndexOf(Placeholders, placeholder.Value) < 0)
+                {
+                    return false;
+                }
+            }
+            if (template.Contains(BatchTemplateMembers.Date))
+            {
+                string format = Convert.ToString(FieldDictionary[dateFormatField].Value);
+                try
+                {
+                    return !string.IsNullOrWhiteSpace(format) && DateTime.Today.ToString(format.Trim(), CultureInfo.InvariantCulture).Length > 0;
+                }
+                catch (FormatException)
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+    }
+}
