@@ -8,7 +8,8 @@ namespace CylaLia.ProcessForce.API.Tools
     {
         Full,
         ReadOnly,
-        Denied
+        Denied,
+        No = Denied,
     }
 
     public static class AuthorizationUtils

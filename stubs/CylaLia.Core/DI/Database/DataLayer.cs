@@ -12,6 +12,8 @@ namespace CylaLia.Core.DI.Database
         Out = 0,
         Initialized = 1,
         Default = Initialized, Correct = Initialized, Ready = Initialized, Ok = Initialized, Connected = Initialized,
+        // Working and loading objects in bulk (callers then load many at once); the stand-in layer never is.
+        Bulk = 2,
     }
 
     public static partial class DataLayer

@@ -415,7 +415,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DocumentStatusChangeWizard
                         // Only DocNum and StatusName are passed to the sort helper. The sort
                         // direction is kept in ManufacturingOrdersSortType and flipped between
                         // double-clicks.
-                        FormTools.SortMatriOrGrid(itemEvent.CurrentForm, itemEvent.ItemUID, itemEvent.ColUID, new List<string>() {"DocNum", "StatusName"},
+                        CylaLia.ProcessForce.Tools.FormTools.SortMatriOrGrid(itemEvent.CurrentForm, itemEvent.ItemUID, itemEvent.ColUID, new List<string>() {"DocNum", "StatusName"},
                             ref ManufacturingOrdersSortType);
                     }
 
