@@ -1,6 +1,4 @@
 using System;
-using System.Globalization;
-using System.Text.RegularExpressions;
 
 namespace CylaLia.ProcessForce.API.Documents.SerialTemplate
 {
@@ -12,8 +10,6 @@ namespace CylaLia.ProcessForce.API.Documents.SerialTemplate
     /// </summary>
     public partial class SerialTemplate
     {
-        private static readonly string[] Placeholders = { "%Date%", "%Counter%", "%ItemCode%", "%Classification%", "%MORDN%", "%PORDN%" };
-
         public bool ValidateDistFormula()
         {
             return ValidateFormula("U_DistTempl", "U_DistDtFr");
@@ -31,31 +27,7 @@ namespace CylaLia.ProcessForce.API.Documents.SerialTemplate
 
         private bool ValidateFormula(string templateField, string dateFormatField)
         {
-            string template = Convert.ToString(FieldDictionary[templateField].Value);
-            if (string.IsNullOrWhiteSpace(template))
-            {
-                return false;
-            }
-            foreach (Match placeholder in Regex.Matches(template, "%[^%]*%"))
-            {
-                if (Array.IndexOf(Placeholders, placeholder.Value) < 0)
-                {
-                    return false;
-                }
-            }
-            if (template.Contains("%Date%"))
-            {
-                string format = Convert.ToString(FieldDictionary[dateFormatField].Value);
-                try
-                {
-                    return !string.IsNullOrWhiteSpace(format) && DateTime.Today.ToString(format.Trim(), CultureInfo.InvariantCulture).Length > 0;
-                }
-                catch (FormatException)
-                {
-                    return false;
-                }
-            }
-            return true;
+            return BatchTemplate.BatchTemplate.IsValidPattern(Convert.ToString(FieldDictionary[templateField].Value), Convert.ToString(FieldDictionary[dateFormatField].Value));
         }
     }
 }
