@@ -14,7 +14,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
         public static TimeSpan Get(FieldDictionary fields, [CallerMemberName] string field = null)
         {
             object value = fields[field].Value;
-            return value == null ? TimeSpan.Zero : TimeSpan.FromSeconds(Convert.ToDouble(value));
+            return value == null || (value is string text && text.Trim().Length == 0) ? TimeSpan.Zero : TimeSpan.FromSeconds(Convert.ToDouble(value));
         }
 
         public static void Set(FieldDictionary fields, TimeSpan value, [CallerMemberName] string field = null)
