@@ -30,15 +30,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
     /// filter.
     /// </summary>
     [EnableEvent("DORBEFEN_Task")]
-    class TaskEventHandler : ApplicationItemEvent
+    partial class TaskEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// An empty selector type and row -1 mean no data selector pick is pending.
         /// </summary>
         public TaskEventHandler()
         {
-            this.DataSelectorType = "";
-            this.DataSelectorRowNo = -1;
+            DataSelectorType = "";
+            DataSelectorRowNo = -1;
 
             // Items listed here trigger the default language step in OnValidateAfter when they
             // change.
@@ -521,7 +521,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                             form.Freeze(true);
                             ITask task = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.tasks) as ITask;
                             (task as UIUDOBean).LoadFromForm(form);
-                            int selectedRow = MaintainableItemUITools.GetSelectedRow(form, "DORBEFEN_TSK4");
+                            int selectedRow = CylaLia.Core.UI.Tools.UITools.GetSelectedRow(form, "DORBEFEN_TSK4");
                             // selectedRow is 1-based and -1 means no selection. Rows past the
                             // stored attachments, such as a trailing empty row, are ignored.
                             if (selectedRow != -1 && selectedRow - 1 < task.Attachments.Count)
@@ -567,7 +567,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                             form.Freeze(true);
                             ITask task = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.tasks) as ITask;
                             (task as UIUDOBean).LoadFromForm(form);
-                            int selectedRow = MaintainableItemUITools.GetSelectedRow(form, "DORBEFEN_TSK4");
+                            int selectedRow = CylaLia.Core.UI.Tools.UITools.GetSelectedRow(form, "DORBEFEN_TSK4");
                             if (selectedRow != -1 && selectedRow - 1 < task.Attachments.Count)
                             {
                                 task.Attachments.SetCurrentLine(selectedRow - 1);

@@ -8,7 +8,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.Task
         internal new const string FormType = "DORBEFEN_Task";
 
         /// <summary>Whether the attachments' file dialog is open (the constructor clears it).</summary>
-        internal bool IsFileDialogDisplayed { get; set; }
+        internal static bool IsFileDialogDisplayed { get; set; }
 
         internal partial class Controls
         {

@@ -37,7 +37,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.Task
             : base(application)
         {
             // No file dialog is shown when this form opens.
-            this.IsFileDialogDisplayed = false;
+            IsFileDialogDisplayed = false;
         }
 
         public override void InitializeForm(Form form)

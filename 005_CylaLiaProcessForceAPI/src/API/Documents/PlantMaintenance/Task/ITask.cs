@@ -24,7 +24,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Task
     }
 
     /// <summary>Checklists lines (table DORBEFEN_TSK1); as a collection, the current line.</summary>
-    public interface IChecklist : IUDOChildBean, IEnumerable<IChecklist>
+    public partial interface IChecklist : IUDOChildBean, IEnumerable<IChecklist>
     {
         int U_Sequence { get; set; }
         string U_CheckCode { get; set; }

@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Task
 {
     [UDOObject(ObjectTypes.Task, ObjectTypes.Tasks, ObjectTypes.UDO_F_DORBEFEN_Task_D, ObjectTypes.tasks, ObjectTypes.UDO_M_Task)]
-    public class Task : UDOBean, ITask
+    public partial class Task : UDOBean, ITask
     {
         private readonly Checklist checklists;
         private readonly TaskAttachments attachments;
@@ -50,7 +50,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Task
         }
     }
 
-    public class Checklist : ChildBeans<IChecklist>, IChecklist
+    public partial class Checklist : ChildBeans<IChecklist>, IChecklist
     {
         public Checklist(UDOBean masterBean) : base(masterBean)
         {
