@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocol
 {
-    [UDOObject(ObjectTypes.TestProtocol, ObjectTypes.DORBEFEN_TestPrcl, ObjectTypes.QCTestProtocol, ObjectTypes.QCProtocol, ObjectTypes.oTestProtocol_UDO, ObjectTypes.ttTestProtocol)]
+    [UDOObject(ObjectTypes.TestProtocol, ObjectTypes.DORBEFEN_TestPrcl, ObjectTypes.QCTestProtocol, ObjectTypes.QCProtocol, ObjectTypes.oTestProtocol_UDO, ObjectTypes.ttTestProtocol, ObjectTypes.pf_OTestProtocol)]
     public partial class TestProtocol : QualityControlUDOBean, ITestProtocol
     {
         private readonly TestProtocolProperties properties;
