@@ -47,11 +47,6 @@ namespace CylaLia.ProcessForce.API.Core
             {
                 return null;
             }
-            if (target == typeof(TimeSpan))
-            {
-                // A duration is stored as whole seconds.
-                return TimeSpan.FromSeconds(Convert.ToDouble(raw, CultureInfo.InvariantCulture));
-            }
             if (target == typeof(DateTime) && raw is int)
             {
                 // A time field holds hours and minutes as one number (800 for 8:00).
@@ -72,10 +67,6 @@ namespace CylaLia.ProcessForce.API.Core
                 FieldInfo field = type.GetField(Enum.GetName(type, value));
                 var attribute = (DatabaseValueAttribute)Attribute.GetCustomAttribute(field, typeof(DatabaseValueAttribute));
                 return attribute != null ? attribute.Value : field.Name;
-            }
-            if (value is TimeSpan)
-            {
-                return (int)((TimeSpan)value).TotalSeconds;
             }
             return value;
         }

@@ -1,5 +1,3 @@
-using CylaLia.Core.UI.Forms;
-
 namespace CylaLia.ProcessForce.UI.Events.Custom.DocumentStatusChangeWizard
 {
     public partial class DocumentStatusChangeWizzardEventHandler
@@ -8,6 +6,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DocumentStatusChangeWizard
         /// The stylesheet that turns the MOR selector's record set into the grid's data table (the wizard
         /// fills its order grid from the same selector query as the MOR selector and close orders screens).
         /// </summary>
-        private static readonly string xslFilePath = AbstractFormInitializer.FullPath("UI/Forms/Custom/MOR Selector/MORSelector.xsl");
+        private static readonly string xslFilePath = CylaLia.ProcessForce.UI.Forms.Custom.MORSelector.MORSelectorForm.xslFilePath;
     }
 }

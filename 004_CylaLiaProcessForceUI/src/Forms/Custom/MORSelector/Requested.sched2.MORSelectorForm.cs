@@ -5,6 +5,6 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.MORSelector
     public partial class MORSelectorForm
     {
         /// <summary>The transform of the selected orders' record set into the rows of the order grid's data table.</summary>
-        private static readonly string xslFilePath = AbstractFormInitializer.FullPath("UI/Forms/Custom/MOR Selector/MORSelector.xsl");
+        internal static readonly string xslFilePath = AbstractFormInitializer.FullPath("UI/Forms/Custom/MOR Selector/MORSelector.xsl");
     }
 }

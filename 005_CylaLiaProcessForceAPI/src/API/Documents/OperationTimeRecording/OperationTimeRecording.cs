@@ -79,7 +79,7 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecording
         public DateTime U_StartTime { get { return Get<DateTime>(); } set { Set(value); } }
         public DateTime U_EndDate { get { return Get<DateTime>(); } set { Set(value); } }
         public DateTime U_EndTime { get { return Get<DateTime>(); } set { Set(value); } }
-        public TimeSpan U_WorkingHours { get { return Get<TimeSpan>(); } set { Set(value); } }
+        public TimeSpan U_WorkingHours { get { return PlantMaintenance.Common.DurationField.Get(FieldDictionary); } set { PlantMaintenance.Common.DurationField.Set(FieldDictionary, value); } }
         public int U_Effort { get { return Get<int>(); } set { Set(value); } }
         public int U_NrOfResources { get { return Get<int>(); } set { Set(value); } }
         public string U_Remarks { get { return Get<string>(); } set { Set(value); } }

@@ -23,7 +23,8 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecording
             get { return Moment(U_DateTo, U_TimeTo); }
         }
 
-        private static DateTime Moment(DateTime date, DateTime time)
+        /// <summary>A date with a time of day (the adjustment's employee rows use it too).</summary>
+        internal static DateTime Moment(DateTime date, DateTime time)
         {
             // An empty date field reads as 1899-12-30 (or nothing at all).
             return date <= new DateTime(1899, 12, 30) ? DateTime.MinValue : date.Date + time.TimeOfDay;

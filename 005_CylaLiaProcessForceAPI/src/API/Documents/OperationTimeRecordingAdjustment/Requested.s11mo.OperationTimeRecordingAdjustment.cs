@@ -21,7 +21,7 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecordingAdjustment
         public DateTime U_StartTime { get { return Get<DateTime>(); } set { Set(value); } }
         public DateTime U_EndDate { get { return Get<DateTime>(); } set { Set(value); } }
         public DateTime U_EndTime { get { return Get<DateTime>(); } set { Set(value); } }
-        public TimeSpan U_WorkingHours { get { return Get<TimeSpan>(); } set { Set(value); } }
+        public TimeSpan U_WorkingHours { get { return PlantMaintenance.Common.DurationField.Get(FieldDictionary); } set { PlantMaintenance.Common.DurationField.Set(FieldDictionary, value); } }
     }
 
     public partial interface IOperationTimeRecordingAdjustmentEmployeeTimeRecords
@@ -36,18 +36,12 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecordingAdjustment
     {
         public DateTime WorkStart
         {
-            get { return Moment(U_DateFrom, U_TimeFrom); }
+            get { return OperationTimeRecording.OperationTimeRecordingEmployeeTimeRecords.Moment(U_DateFrom, U_TimeFrom); }
         }
 
         public DateTime WorkEnd
         {
-            get { return Moment(U_DateTo, U_TimeTo); }
-        }
-
-        private static DateTime Moment(DateTime date, DateTime time)
-        {
-            // An empty date field reads as 1899-12-30 (or nothing at all).
-            return date <= new DateTime(1899, 12, 30) ? DateTime.MinValue : date.Date + time.TimeOfDay;
+            get { return OperationTimeRecording.OperationTimeRecordingEmployeeTimeRecords.Moment(U_DateTo, U_TimeTo); }
         }
     }
 
