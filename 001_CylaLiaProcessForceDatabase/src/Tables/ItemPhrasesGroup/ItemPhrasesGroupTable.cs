@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ItemPhrasesGroup
     /// Header master-data table for item phrase groups. It has no child tables.
     /// </summary>
     [TableInstall]
-    public class ItemPhrasesGroupTable : UDOManager
+    public partial class ItemPhrasesGroupTable : UDOManager
     {
         public ItemPhrasesGroupTable(IUIDIConnection connection) : base(connection)
         {
