@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
     /// <summary>
     /// The maintenance order template screen (menu DORBEFEN_MainOrdTemp) on a database of its own with
     /// 001's template object: it opens with its lists filled, a template added there is found again by
-    /// its code.
+    /// its code; added without hours per day, it is stored with 8 hours (as whole seconds).
     /// </summary>
     public class MaintenanceOrderTemplateAddFindTests
     {
@@ -46,6 +46,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
             Assert.True(messages.TrueForAll(m => !m.StartsWith("smt_Error")), string.Join(" | ", messages));
             Assert.Equal(Gui.BoFormMode.fm_OK_MODE, form.Mode);
             Assert.Equal("Replace the pump seal", form.DataSources.DBDataSources.Item("@DORBEFEN_OMOT").GetValue("U_JobScope", 0).Trim());
+            Assert.Equal(8 * 3600, int.Parse(form.DataSources.DBDataSources.Item("@DORBEFEN_OMOT").GetValue("U_HoursPerDay", 0).Trim()));
         }
     }
 }
