@@ -19,6 +19,7 @@ namespace CylaLia.ProcessForce.API.Core
             {
                 ReadChild(form, child);
             }
+            NameChildsByMatrix(form);
         }
 
         public void LoadFromForm(Form form, bool flushMatrices)
