@@ -1,7 +1,7 @@
 // Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
 // Translated texts by key, read from the add-on's own translation files (XML) as the add-on hands
 // them out through CoreConfiguration.Translations.TranslationPathInvoker. A key with no
-// translation stands for itself.
+// translation stands for itself (a choose-from-list key: a "Translation with id" text).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -48,9 +48,12 @@ namespace CylaLia.Core.Translations
             return Lookup(TranslationsTypes.FormColumnName, key);
         }
 
+        /// <summary>A key with no choose-from-list translation comes back as a "Translation with id" text: the
+        /// callers that translate a label word by word keep the word then.</summary>
         public static string GetTranslatedCFLMessage(string key)
         {
-            return Lookup(TranslationsTypes.Cfl, key);
+            string text = Lookup(TranslationsTypes.Cfl, key);
+            return key != null && text == key ? "Translation with id " + key + " not found" : text;
         }
 
         private static string Format(string text, object[] args)
