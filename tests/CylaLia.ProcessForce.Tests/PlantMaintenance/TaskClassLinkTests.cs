@@ -30,12 +30,13 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
 
             Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_Task").LoadForm();
             application.ActivateMenuItem("1282");
+            int before = CountOpen(application, "DORBEFEN_Class");
             form.Items.Item("ClassLnk").Click();
-            Assert.Equal(0, CountOpen(application, "DORBEFEN_Class"));
+            Assert.Equal(before, CountOpen(application, "DORBEFEN_Class"));
 
             ((Gui.EditText)form.Items.Item("ClassTbx").Specific).Value = "PUMPS";
             form.Items.Item("ClassLnk").Click();
-            Assert.Equal(1, CountOpen(application, "DORBEFEN_Class"));
+            Assert.Equal(before + 1, CountOpen(application, "DORBEFEN_Class"));
         }
 
         private static int CountOpen(Gui.Application application, string formType)
