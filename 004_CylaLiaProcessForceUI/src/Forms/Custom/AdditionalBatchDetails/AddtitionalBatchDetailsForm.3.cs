@@ -15,6 +15,8 @@ using CylaLia.Core.Attributes;
 using CylaLia.Core.Messaging;
 using CylaLia.Core.DI.Database;
 using CylaLia.Core.Helpers;
+using FormTools = CylaLia.ProcessForce.Tools.FormTools;
+using QcData = CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest.QualityControlTestTools.QcData;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.AdditionalBatchDetails
 {

@@ -16,7 +16,6 @@ using System;
 using CylaLia.Core.Connection;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTest;
-using CylaLia.ProcessForce.UI.Tools.CustomAttributes;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTestPool
 {
