@@ -6,7 +6,7 @@ using CylaLia.Core.UI.Events;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Tools;
-using CylaLia.Core.UI.Tools.Converters.DoubleConverter;
+using CylaLia.Core.UI.Tools.Converters;
 using CylaLia.ProcessForce.API.Generators.SerialNumberGenerator;
 using CylaLia.ProcessForce.UI.Events.SAP.BatchGenerateHandling;
 

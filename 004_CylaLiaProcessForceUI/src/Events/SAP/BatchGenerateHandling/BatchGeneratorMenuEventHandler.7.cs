@@ -4,7 +4,7 @@ using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.MessageBoxes;
 using CylaLia.Core.UI.ProgressBars;
 using CylaLia.Core.UI.Tools.Converters.DateConverter;
-using static CylaLia.Core.UI.Tools.Converters.DoubleConverter;
+using CylaLia.Core.UI.Tools.Converters;
 using CylaLia.ProcessForce.API.Generators.SerialNumberGenerator;
 using CylaLia.ProcessForce.UI.Events.SAP.BatchGenerateHandling.Forms.BatchGeneratorForm;
 using SAPbouiCOM;
