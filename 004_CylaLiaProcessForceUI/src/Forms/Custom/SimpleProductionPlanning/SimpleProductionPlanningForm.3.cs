@@ -19,7 +19,6 @@ using SAPbobsCOM;
 using SAPbouiCOM;
 using System.Data.Odbc;
 using System.Linq;
-using Warehouse = CylaLia.Core.DataBinding.Warehouse;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.SimpleProductionPlanning
 {
