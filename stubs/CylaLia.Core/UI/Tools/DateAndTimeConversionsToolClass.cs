@@ -97,16 +97,16 @@ namespace CylaLia.Core.UI.Tools
             return parts;
         }
 
-        /// <summary>A time typed as "8", "830", "0830" or "8:30", as "HH:mm"; empty (and valid false) when it is no time of day.</summary>
-        public static string ConvertAndValidateTimeEntryForSAPFormat(string time, out bool valid)
+        /// <summary>A time typed as "8", "830", "0830" or "8:30", as "HH:mm"; empty (and error true) when it is no time of day.</summary>
+        public static string ConvertAndValidateTimeEntryForSAPFormat(string time, out bool error)
         {
-            valid = TryParseTime(time, out TimeSpan value);
-            return valid ? value.ToString(@"hh\:mm", CultureInfo.InvariantCulture) : string.Empty;
+            error = !TryParseTime(time, out TimeSpan value);
+            return error ? string.Empty : value.ToString(@"hh\:mm", CultureInfo.InvariantCulture);
         }
 
         public static string GetTimeStringFromString(string time)
         {
-            return ConvertAndValidateTimeEntryForSAPFormat(time, out bool valid);
+            return ConvertAndValidateTimeEntryForSAPFormat(time, out bool error);
         }
 
         private static bool TryParseTime(string time, out TimeSpan value)
