@@ -9,7 +9,6 @@ using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.DI.Database.Queries;
 using CylaLia.Core.UI.Events;
 using CylaLia.ProcessForce.API.Tools.Converters;
-using Duration = CylaLia.ProcessForce.API.DataTypes.Duration;
 using CylaLia.ProcessForce.SourceAdapters;
 using CylaLia.Core.IoC;
 using CylaLia.ProcessForce.API.Queries.MRP;
