@@ -1,0 +1,11 @@
+namespace CylaLia.ProcessForce.API.Enumerators
+{
+    /// <summary>
+    /// Status of a manufacturing order's routing operation (U_Status of DORBEFEN_MOR12), compared
+    /// by name with the stored code. Only "not scheduled" is read by the callers.
+    /// </summary>
+    public enum ProdOrderStatusType
+    {
+        NS,
+    }
+}
