@@ -23,8 +23,5 @@ namespace CylaLia.ProcessForce.API.Enumerators
         // The resource screen's spelling.
         [DatabaseValue("S")]
         Outside = Subcontractor,
-        // The order's resource grid handler's spelling (ManufacturingOrderEventHandler.15).
-        [DatabaseValue("M")]
-        rscMachine = Machine,
     }
 }

@@ -216,13 +216,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                         // For a machine this leaves only the columns outside _cantChangeIfMachine
                         // editable, e.g. U_RscCode, RresourceName and U_IssueType; other types get
                         // every listed column.
-                        bool editable = modelResurce.U_RscType != ResourceType.rscMachine || !(_cantChangeIfMachine.Contains(col));
+                        bool editable = modelResurce.U_RscType != ResourceType.Machine || !(_cantChangeIfMachine.Contains(col));
                         commonSetting.SetCellEditable(i + 1, ResourceColumnsIndexes[col], editable); //value col   
                     }
 
                     // U_MachineCode is in _cantChangeIfMachine and so was just locked for a
                     // machine; it is reopened here, so only a machine row can edit it.
-                    if (modelResurce.U_RscType == ResourceType.rscMachine)
+                    if (modelResurce.U_RscType == ResourceType.Machine)
                     {
                         commonSetting.SetCellEditable(i + 1, ResourceColumnsIndexes["U_MachineCode"], true); //value col  
                     }
