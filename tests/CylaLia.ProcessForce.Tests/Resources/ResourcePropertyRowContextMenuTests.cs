@@ -15,7 +15,7 @@ namespace CylaLia.ProcessForce.Tests.Resources
 {
     public class ResourcePropertyRowContextMenuTests
     {
-        [Fact(Skip = "Passes alone; in the full run the row is not added (an earlier test's state, not found yet)")]
+        [Fact]
         public void TheAddRowEntryInsertsAPropertyLineBeforeTheClickedOne()
         {
             FreshDatabase.Make("sbo_test_rsc_rowmenu", "Resources");
