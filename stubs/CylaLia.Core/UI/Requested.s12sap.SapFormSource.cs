@@ -15,7 +15,9 @@ namespace CylaLia.Core.UI
 
     public static class SAP_FormTypesText
     {
-        /// <summary>The client's incoming payments screen.</summary>
+        /// <summary>The client's incoming payments screen. No file of the repo names this number (it is the client's own; the
+        /// additional journal entries handler's ApplyFilter lists "170" among client screens, unnamed); its one reader
+        /// (JournalEntriesUDFFormEventHandler.6.16) returns whatever it holds.</summary>
         public const int FORM_TYPE_PAYMENTS_RECEIPTS = 170;
     }
 }

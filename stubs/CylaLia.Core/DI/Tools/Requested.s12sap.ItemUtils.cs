@@ -6,10 +6,10 @@ namespace CylaLia.Core.DI.Tools
 {
     public static partial class ItemUtils
     {
-        /// <summary>The item's number of inventory units in a purchasing unit (OITM.NumInBuy; 1 when not set).</summary>
+        /// <summary>The item's number of inventory units in a purchasing unit (OITM.NumInBuy, read as the quantity splitter reads it).</summary>
         public static double GetPurchaseBoxQty(string token, string itemCode)
         {
-            return QueryManager.ExecuteSimpleQuery<double?>(token, "OITM", "NumInBuy", "ItemCode", itemCode) ?? 1;
+            return QueryManager.ExecuteSimpleQuery<double>(token, "OITM", "NumInBuy", "ItemCode", itemCode);
         }
     }
 }
