@@ -12,8 +12,8 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
 {
     /// <summary>
     /// The item phrase groups screen (menu DORBEFEN_36, form DORBEFEN_ItemPhGrp) on a database of its own
-    /// with 001's item phrase group object as the install makes it: a group added there is saved and
-    /// found again by its group code.
+    /// with 001's item phrase group object as the install makes it: add mode puts the cursor into the group
+    /// code, and a group added there is saved and found again by its group code.
     /// </summary>
     public class ItemPhrasesGroupScreenTests
     {
@@ -34,6 +34,7 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
             Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_36").LoadForm();
             application.ActivateMenuItem("1282");
             Assert.Equal(Gui.BoFormMode.fm_ADD_MODE, form.Mode);
+            Assert.Equal("oprCodBox", form.ActiveItem); // the menu handler puts the cursor into the group code
             Gui.DBDataSource group = form.DataSources.DBDataSources.Item("@DORBEFEN_ItemPhGrp");
             group.SetValue("U_GrpCode", 0, "SAFETY");
             group.SetValue("U_GrpName", 0, "Safety phrases");
