@@ -13,7 +13,8 @@ namespace CylaLia.ProcessForce.Tests.Inventory
     /// <summary>
     /// The substitutes screen (menu DORBEFEN_Substitute) on a database of its own with 001's substitute
     /// object: add mode puts the cursor into the code box, an entry added under a code typed there is
-    /// saved, and find mode finds it again by that code.
+    /// saved, and find mode finds it again by that code, its BOM configuration grid emptied and locked
+    /// until a revision is chosen.
     /// </summary>
     public class SubstituteScreenTests
     {
@@ -52,6 +53,9 @@ namespace CylaLia.ProcessForce.Tests.Inventory
 
             Assert.Equal(Gui.BoFormMode.fm_OK_MODE, form.Mode);
             Assert.Equal("SUBITEM", form.DataSources.DBDataSources.Item("@DORBEFEN_OSIT").GetValue("Code", 0).Trim());
+            // Its BOM configurations wait for a revision to be chosen: the grid is emptied and locked.
+            Assert.Equal(0, ((Gui.Matrix)form.Items.Item("DataMtx").Specific).RowCount);
+            Assert.False(form.Items.Item("DataMtx").Enabled);
         }
     }
 }
