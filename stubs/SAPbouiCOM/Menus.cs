@@ -49,8 +49,7 @@ namespace SAPbouiCOM
         {
             var uid = CreationPackage.UniqueID;
             if (string.IsNullOrEmpty(uid)) throw new ComException("Menu - No unique ID");
-            // A form's right-click menu holds its UIDs per form: each open form of a type may carry the same entries.
-            if ((form != null ? Find(uid) != null : application.MenuRegistry.ContainsKey(uid)) && CreationPackage.Type != BoMenuType.mt_SEPERATOR)
+            if (application.MenuRegistry.ContainsKey(uid) && CreationPackage.Type != BoMenuType.mt_SEPERATOR)
                 throw new ComException("Menu - Already exists: " + uid);
             var item = new MenuItem(application, uid, CreationPackage.String, CreationPackage.Type, parent)
             {
@@ -138,12 +137,7 @@ namespace SAPbouiCOM
             if (Parent != null) Parent.SubMenus.List.Remove(this);
             else foreach (var f in application.Forms.All) f.Menu.List.Remove(this);
             if (application.MenuRegistry.TryGetValue(UID, out var registered) && registered == this)
-            {
                 application.MenuRegistry.Remove(UID);
-                // Another open form's entry of the same UID stays clickable.
-                var other = application.Forms.All.SelectMany(f => f.Menu.List).FirstOrDefault(m => m.UID == UID);
-                if (other != null) application.MenuRegistry[UID] = other;
-            }
         }
     }
 

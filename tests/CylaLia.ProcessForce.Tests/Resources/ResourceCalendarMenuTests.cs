@@ -92,6 +92,8 @@ namespace CylaLia.ProcessForce.Tests.Resources
             {
                 view.Close();
                 form.Close();
+                // The entry added for this click goes again: the screens add it to each form's own right-click menu.
+                application.Menus.RemoveEx("RscCalView");
             }
         }
     }
