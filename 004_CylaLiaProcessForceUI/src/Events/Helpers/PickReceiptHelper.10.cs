@@ -10,6 +10,7 @@ using CylaLia.Core.UI.Tools;
 using CylaLia.ProcessForce.API;
 using CylaLia.ProcessForce.API.Documents.PickReceipt;
 using CylaLia.ProcessForce.API.Generators;
+using CylaLia.ProcessForce.API.Generators.SerialNumberGenerator;
 using CylaLia.ProcessForce.API.Utils;
 using CylaLia.ProcessForce.CostAccounting.CostRolling;
 using CylaLia.ProcessForce.UI.Helpers;
