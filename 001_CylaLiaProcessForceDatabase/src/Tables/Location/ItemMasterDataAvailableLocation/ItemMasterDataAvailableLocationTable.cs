@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Location.ItemMasterDataAvailableL
   /// Master-data object that assigns items to locations, one row per item and location pair.
   /// </summary>
   [TableInstall]
-  public class ItemMasterDataAvailableLocationTable : UDOManager
+  public partial class ItemMasterDataAvailableLocationTable : UDOManager
   {
     public ItemMasterDataAvailableLocationTable(IUIDIConnection connection) : base(connection)
     {
