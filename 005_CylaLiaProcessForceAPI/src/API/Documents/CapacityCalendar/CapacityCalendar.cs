@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.CapacityCalendar
 {
-    [UDOObject(ObjectTypes.CapacityCalendar)]
+    [UDOObject(ObjectTypes.CapacityCalendar, ObjectTypes.CapacityCalendar_Object)]
     public class CapacityCalendar : UDOBean, ICapacityCalendar
     {
         private readonly CapacityCalendarResources resources;

@@ -3,7 +3,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.Ingredients
 {
-    [UDOObject(ObjectTypes.IngredientDailyValue, ObjectTypes.IngredientDailyValueMasterData, ObjectTypes.UDO_IngredientDailyValueMasterData, ObjectTypes.udoIdgDV)]
+    [UDOObject(ObjectTypes.IngredientDailyValue, ObjectTypes.IngredientDailyValueMasterData, ObjectTypes.UDO_IngredientDailyValueMasterData, ObjectTypes.udoIdgDV, ObjectTypes.DORBEFEN_IDGDV)]
     public class IngredientDailyValueMasterData : UDOBean, IIngredientDailyValueMasterData
     {
         private readonly IngredientDailyValueMasterDataIngredients ingredients;

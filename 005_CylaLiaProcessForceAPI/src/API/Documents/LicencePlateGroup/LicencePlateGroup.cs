@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.LicencePlateGroup
 {
-    [UDOObject(ObjectTypes.LicencePlateGroup)]
+    [UDOObject(ObjectTypes.LicencePlateGroup, ObjectTypes.LicensePlateGroup)]
     public class LicencePlateGroup : UDOBean, ILicencePlateGroup
     {
 

@@ -9,7 +9,7 @@ namespace CylaLia.ProcessForce.API.Documents.Resource
     /// Resource master data. Beside its own fields the form shows the resource group's key and name,
     /// the resource's calendar, the item's and the vendor's names (DS_ values, looked up after a load).
     /// </summary>
-    [UDOObject(ObjectTypes.Resource, ObjectTypes.IdResource, ObjectTypes.ResourceDocument, ObjectTypes.otResource, ObjectTypes.oResource, ObjectTypes.MD_Resource, ObjectTypes.ProductionResource, ObjectTypes.oCT_Resource)]
+    [UDOObject(ObjectTypes.Resource, ObjectTypes.IdResource, ObjectTypes.ResourceDocument, ObjectTypes.otResource, ObjectTypes.oResource, ObjectTypes.MD_Resource, ObjectTypes.ProductionResource, ObjectTypes.oCT_Resource, ObjectTypes.fsResource_AR)]
     public partial class Resource : QualityControlUDOBean, IResource
     {
         private readonly ResourceProperties properties;

@@ -2,7 +2,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.CommonMasterData.Category
 {
-    [UDOObject(ObjectTypes.Category)]
+    [UDOObject(ObjectTypes.Category, ObjectTypes.DORBEFEN_OCTG)]
     public class Category : UDOBean, ICategory
     {
         public Category(string token) : base(token)

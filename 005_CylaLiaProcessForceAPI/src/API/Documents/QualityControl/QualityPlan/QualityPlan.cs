@@ -3,7 +3,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.QualityPlan
 {
-    [UDOObject(ObjectTypes.QualityPlan, ObjectTypes.UD_QualityPlan, ObjectTypes.OT_QUALITY_PLAN, ObjectTypes.DORBEFEN_OQUALITYPLAN, ObjectTypes.OQPL)]
+    [UDOObject(ObjectTypes.QualityPlan, ObjectTypes.UD_QualityPlan, ObjectTypes.OT_QUALITY_PLAN, ObjectTypes.DORBEFEN_OQUALITYPLAN, ObjectTypes.OQPL, ObjectTypes.FrmQualityPlan)]
     public class QualityPlan : UDOBean, IQualityPlan
     {
         public QualityPlan(string token) : base(token)

@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocolTemplate
 {
-    [UDOObject(ObjectTypes.TestProtocolTemplate, ObjectTypes.DORBEFEN_TestTempl, ObjectTypes.QualityControlProtocolTemplate, ObjectTypes.oTestProtocolTemplate)]
+    [UDOObject(ObjectTypes.TestProtocolTemplate, ObjectTypes.DORBEFEN_TestTempl, ObjectTypes.QualityControlProtocolTemplate, ObjectTypes.oTestProtocolTemplate, ObjectTypes.FrmTestProtocolTemplate)]
     public partial class TestProtocolTemplate : QualityControlUDOBean, ITestProtocolTemplate
     {
         private static readonly IDictionary<string, string> formDataSources = new Dictionary<string, string>
