@@ -1,0 +1,48 @@
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
+using static CylaLia.Core.UI.UIInitializator;
+using CylaLia.ProcessForce.Tests.API;
+using Npgsql;
+using Xunit;
+using Gui = SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tests.Calendars
+{
+    /// <summary>
+    /// The capacity calendar screen (menu DORBEFEN_22) on a database of its own with 001's capacity
+    /// calendar object: a calendar added in add mode goes through the screen's data handler, which
+    /// gives it the table's next free code, and is saved with the remarks typed.
+    /// </summary>
+    public class CapacityCalendarScreenTests
+    {
+        const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_capacity_calendar_screen";
+
+        [Fact]
+        public void ACalendarAddedOnTheScreenIsSavedUnderANewCode()
+        {
+            FreshDatabase.Make("sbo_test_capacity_calendar_screen", "CapacityCalendar");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            var application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_22").LoadForm();
+            application.ActivateMenuItem("1282");
+            Assert.Equal(Gui.BoFormMode.fm_ADD_MODE, form.Mode);
+            ((Gui.EditText)form.Items.Item("cclRmkBox").Specific).Value = "Plant calendar";
+            form.Items.Item("1").Click();
+
+            using (var db = new NpgsqlConnection(Connection))
+            {
+                db.Open();
+                using (var read = new NpgsqlCommand(@"SELECT concat(""Code"", ' ', ""U_CalRemarks"") FROM ""@DORBEFEN_OCAL""", db))
+                    Assert.Equal("1 Plant calendar", read.ExecuteScalar());
+            }
+        }
+    }
+}
