@@ -1,0 +1,54 @@
+using System.Collections.Generic;
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
+using static CylaLia.Core.UI.UIInitializator;
+using CylaLia.ProcessForce.Tests.API;
+using Npgsql;
+using Xunit;
+using Gui = SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tests.Resources
+{
+    /// <summary>
+    /// The teams screen (menu DORBEFEN_19) on a database of its own with 001's team object: a team
+    /// added with remarks typed into its remarks box gets the table's next code from the screen's
+    /// data handler, and find mode finds it again by those remarks.
+    /// </summary>
+    public class TeamScreenTests
+    {
+        const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_team_screen";
+
+        [Fact]
+        public void ATeamAddedWithRemarksIsFoundAgain()
+        {
+            FreshDatabase.Make("sbo_test_team_screen", "Teams");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            var application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_19").LoadForm();
+            application.ActivateMenuItem("1282");
+            ((Gui.EditText)form.Items.Item("teamRmkBox").Specific).Value = "Night crew";
+            form.Items.Item("1").Click();
+
+            using (var db = new NpgsqlConnection(Connection))
+            {
+                db.Open();
+                using (var read = new NpgsqlCommand(@"SELECT concat(""Code"", ' ', ""U_Remarks"") FROM ""@DORBEFEN_OTEM""", db))
+                    Assert.Equal("1 Night crew", read.ExecuteScalar());
+            }
+
+            application.ActivateMenuItem("1281");
+            ((Gui.EditText)form.Items.Item("teamRmkBox").Specific).Value = "Night crew";
+            form.Items.Item("1").Click();
+            Assert.Equal(Gui.BoFormMode.fm_OK_MODE, form.Mode);
+            Assert.Equal("1", form.DataSources.DBDataSources.Item("@DORBEFEN_OTEM").GetValue("Code", 0).Trim());
+        }
+    }
+}
