@@ -15,16 +15,17 @@ namespace SAPbouiCOM
                 item.ApplyAutoManaged(mode);
         }
 
-        /// <summary>Closes a form: close before (unless the add-on itself closes it), unload before and after, close after.</summary>
+        /// <summary>Closes a form: close before (unless the add-on itself closes it), unload before, close after, unload after.</summary>
         internal static void CloseForm(Form form, bool raiseBefore)
         {
             if (form.Closed || form.UniqueID == Forms.MainMenuUid) return;
             if (raiseBefore && !UserActions.Raise(form, BoEventTypes.et_FORM_CLOSE, true)) return;
             if (!UserActions.Raise(form, BoEventTypes.et_FORM_UNLOAD, true)) return;
+            // The add-on's close-after handlers still read the form (its data sources, grids, parent link).
+            UserActions.Raise(form, BoEventTypes.et_FORM_CLOSE, false);
             form.MarkClosed();
             form.App.Forms.Remove(form);
             UserActions.Raise(form, BoEventTypes.et_FORM_UNLOAD, false);
-            UserActions.Raise(form, BoEventTypes.et_FORM_CLOSE, false);
             foreach (var m in form.Menu.List.ToList()) m.Detach();
             form.App.Forms.ActivateNext();
         }
