@@ -8,6 +8,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.QualityPlan
     {
         public QualityPlan(string token) : base(token)
         {
+            RegisterChild(new QualityPlanLines(this));
         }
 
         public override string UDOCode
