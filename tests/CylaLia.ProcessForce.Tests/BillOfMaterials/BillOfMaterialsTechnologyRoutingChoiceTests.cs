@@ -7,41 +7,102 @@ using CylaLia.Core.UI.Forms;
 using static CylaLia.Core.UI.UIInitializator;
 using CylaLia.ProcessForce.Tests.API;
 using Npgsql;
-using SAPbobsCOM;
 using Xunit;
 using Gui = SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.Tests.BillOfMaterials
 {
     /// <summary>
-    /// The bill of materials technology screen (menu DORBEFEN_81) behind the licence check: a routing chosen on a
-    /// line of the routings matrix (choose-from-list RtgCflC; the screen's choose-from-list handler writes the
-    /// routing into the bill) becomes the bill's routing and is saved with it.
+    /// The bill of materials technology screen (menu DORBEFEN_81) behind the licence check, each on a database of
+    /// its own: what is chosen in its routings matrix (choose-from-list RtgCflC) and its operations grid
+    /// (OprCflC) is written into the bill by the screen's choose-from-list handler.
     /// </summary>
-    public class BillOfMaterialsTechnologyRoutingChoiceTests : IDisposable
+    public class BillOfMaterialsTechnologyRoutingChoiceTests
     {
-        const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_bomt_rtgcfl";
-        readonly Company company;
-
-        public BillOfMaterialsTechnologyRoutingChoiceTests()
-        {
-            company = FreshDatabase.Make("sbo_test_bomt_rtgcfl", "BillOfMaterials", "Routings");
-        }
-
-        public void Dispose()
-        {
-            company.Disconnect();
-        }
-
         [Fact]
         public void ARoutingChosenFromTheRoutingsListIsSavedWithTheBill()
         {
-            using (var db = new NpgsqlConnection(Connection))
+            const string database = "sbo_test_bomt_rtgcfl";
+            var company = FreshDatabase.Make(database, "BillOfMaterials", "Routings");
+            try
+            {
+                Insert(database, @"INSERT INTO ""@DORBEFEN_ORTG"" (""Code"", ""Name"", ""U_RtgCode"", ""U_RtgName"") VALUES ('1', '1', 'RTG-CUT', 'Cutting')");
+                var application = Start(out var run);
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_81").LoadForm();
+                application.ActivateMenuItem("1282");
+                run.Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "7", "BOMT-RTG" } });
+                var lines = form.DataSources.DBDataSources.Item("@DORBEFEN_BOM11");
+                lines.InsertRecord(lines.Size);
+                ((Gui.Matrix)form.Items.Item("Routings").Specific).LoadFromDataSource();
+
+                run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "Routings", "U_RtgCode", "1", "1" } });
+                Assert.Equal("RTG-CUT", lines.GetValue("U_RtgCode", 0).Trim());
+                run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "1" } });
+
+                using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=" + database))
+                {
+                    db.Open();
+                    using (var saved = new NpgsqlCommand(@"SELECT string_agg(""U_RtgCode"", ',') FROM ""@DORBEFEN_BOM11""", db))
+                        Assert.Equal("RTG-CUT", Convert.ToString(saved.ExecuteScalar()));
+                }
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+
+        /// <summary>An operation chosen on a line of the operations grid takes the place of that line's operation.</summary>
+        [Fact]
+        public void AnOperationChosenOnTheOperationsGridReplacesThatLinesOperation()
+        {
+            const string database = "sbo_test_bomt_oprcfl";
+            var company = FreshDatabase.Make(database, "BillOfMaterials", "Routings", "Operations");
+            try
+            {
+                Insert(database, @"INSERT INTO ""@DORBEFEN_OOPR"" (""Code"", ""Name"", ""U_OprCode"", ""U_OprName"") VALUES ('1', '1', 'OP-WELD', 'Welding')");
+                var application = Start(out var run);
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_81").LoadForm();
+                application.ActivateMenuItem("1282");
+                run.Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "7", "BOMT-OPR" } });
+                var routings = form.DataSources.DBDataSources.Item("@DORBEFEN_BOM11");
+                routings.InsertRecord(routings.Size);
+                routings.SetValue("U_RtgCode", 0, "RTG-CUT");
+                ((Gui.Matrix)form.Items.Item("Routings").Specific).LoadFromDataSource();
+                var operations = form.DataSources.DBDataSources.Item("@DORBEFEN_BOM12");
+                operations.InsertRecord(operations.Size);
+                operations.SetValue("U_RtgCode", 0, "RTG-CUT");
+                operations.SetValue("U_RtgOprCode", 0, "1");
+                operations.SetValue("U_OprCode", 0, "OP-CUT");
+                var shown = form.DataSources.DataTables.Item("OprGrdDT");
+                shown.Rows.Add();
+                shown.SetValue("U_RtgCode", 0, "RTG-CUT");
+                shown.SetValue("U_RtgOprCode", 0, 1);
+                shown.SetValue("U_OprCode", 0, "OP-CUT");
+
+                run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "OprGrd", "U_OprCode", "0", "1" } });
+
+                Assert.Equal(1, operations.Size);
+                Assert.Equal("OP-WELD", operations.GetValue("U_OprCode", 0).Trim());
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+
+        static void Insert(string database, string sql)
+        {
+            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=" + database))
             {
                 db.Open();
-                using (var add = new NpgsqlCommand(@"INSERT INTO ""@DORBEFEN_ORTG"" (""Code"", ""Name"", ""U_RtgCode"", ""U_RtgName"") VALUES ('1', '1', 'RTG-CUT', 'Cutting')", db))
+                using (var add = new NpgsqlCommand(sql, db))
                     add.ExecuteNonQuery();
             }
+        }
+
+        static Gui.Application Start(out MethodInfo run)
+        {
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             var application = api.GetApplication();
@@ -49,25 +110,8 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
             Assembly.Load("CylaLia.ProcessForce.UI");
             EventRegisterHelper.Register();
             ItemEventRegister.RegisterAllEvents();
-            var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
-
-            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_81").LoadForm();
-            application.ActivateMenuItem("1282");
-            run.Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "7", "BOMT-RTG" } });
-            var routings = (Gui.Matrix)form.Items.Item("Routings").Specific;
-            var lines = form.DataSources.DBDataSources.Item("@DORBEFEN_BOM11");
-            lines.InsertRecord(lines.Size);
-            routings.LoadFromDataSource();
-            run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "Routings", "U_RtgCode", "1", "1" } });
-            Assert.Equal("RTG-CUT", lines.GetValue("U_RtgCode", 0).Trim());
-            run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "1" } });
-
-            using (var db = new NpgsqlConnection(Connection))
-            {
-                db.Open();
-                using (var saved = new NpgsqlCommand(@"SELECT string_agg(""U_RtgCode"", ',') FROM ""@DORBEFEN_BOM11""", db))
-                    Assert.Equal("RTG-CUT", Convert.ToString(saved.ExecuteScalar()));
-            }
+            run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+            return application;
         }
     }
 }
