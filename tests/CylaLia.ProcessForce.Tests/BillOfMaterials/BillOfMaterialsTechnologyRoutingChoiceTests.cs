@@ -91,6 +91,46 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
             }
         }
 
+        /// <summary>A resource chosen on a line of the operation resources grid takes the place of that line's resource.</summary>
+        [Fact]
+        public void AResourceChosenOnTheResourcesGridReplacesThatLinesResource()
+        {
+            const string database = "sbo_test_bomt_rsccfl";
+            var company = FreshDatabase.Make(database, "BillOfMaterials", "Routings", "Resources");
+            try
+            {
+                Insert(database, @"INSERT INTO ""@DORBEFEN_ORSC"" (""Code"", ""Name"", ""U_RscCode"", ""U_RscName"") VALUES ('1', '1', 'RSC-LASER', 'Laser')");
+                var application = Start(out var run);
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_81").LoadForm();
+                application.ActivateMenuItem("1282");
+                run.Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "7", "BOMT-RSC" } });
+                var resources = form.DataSources.DBDataSources.Item("@DORBEFEN_BOM16");
+                resources.InsertRecord(resources.Size);
+                var shown = form.DataSources.DataTables.Item("OprRscGrdDT");
+                shown.Rows.Add();
+                foreach (var field in new[] { "U_RtgCode", "U_OprCode", "U_RscCode" })
+                {
+                    var value = field == "U_RtgCode" ? "RTG-CUT" : field == "U_OprCode" ? "OP-CUT" : "RSC-SAW";
+                    resources.SetValue(field, 0, value);
+                    shown.SetValue(field, 0, value);
+                }
+                foreach (var field in new[] { "U_LineNum", "U_RtgOprCode", "U_RtgOprRscCode" })
+                {
+                    resources.SetValue(field, 0, "1");
+                    shown.SetValue(field, 0, 1);
+                }
+
+                run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "OprRscGrd", "U_RscCode", "0", "1" } });
+
+                Assert.Equal(1, resources.Size);
+                Assert.Equal("RSC-LASER", resources.GetValue("U_RscCode", 0).Trim());
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+
         static void Insert(string database, string sql)
         {
             using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=" + database))
