@@ -131,6 +131,51 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
             }
         }
 
+        /// <summary>A test protocol chosen on a line of the operations grid is saved with that operation.</summary>
+        [Fact]
+        public void ATestProtocolChosenOnTheOperationsGridIsSavedWithThatOperation()
+        {
+            const string database = "sbo_test_bomt_prclcfl";
+            var company = FreshDatabase.Make(database, "BillOfMaterials", "Routings", "QualityControl.TestProtocol");
+            try
+            {
+                Insert(database, @"INSERT INTO ""@DORBEFEN_OTCL"" (""Code"", ""Name"", ""U_TestPrclCode"") VALUES ('1', '1', 'TP-100')");
+                var application = Start(out var run);
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_81").LoadForm();
+                application.ActivateMenuItem("1282");
+                run.Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "7", "BOMT-PRCL" } });
+                var routings = form.DataSources.DBDataSources.Item("@DORBEFEN_BOM11");
+                routings.InsertRecord(routings.Size);
+                routings.SetValue("U_RtgCode", 0, "RTG-CUT");
+                ((Gui.Matrix)form.Items.Item("Routings").Specific).LoadFromDataSource();
+                var operations = form.DataSources.DBDataSources.Item("@DORBEFEN_BOM12");
+                operations.InsertRecord(operations.Size);
+                operations.SetValue("U_RtgCode", 0, "RTG-CUT");
+                operations.SetValue("U_RtgOprCode", 0, "1");
+                operations.SetValue("U_OprCode", 0, "OP-CUT");
+                var shown = form.DataSources.DataTables.Item("OprGrdDT");
+                shown.Rows.Add();
+                shown.SetValue("U_RtgCode", 0, "RTG-CUT");
+                shown.SetValue("U_RtgOprCode", 0, 1);
+                shown.SetValue("U_OprCode", 0, "OP-CUT");
+
+                run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "OprGrd", "U_TestProtocolNo", "0", "1" } });
+                Assert.Equal("TP-100", shown.GetValue("U_TestProtocolNo", 0));
+                run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "1" } });
+
+                using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=" + database))
+                {
+                    db.Open();
+                    using (var saved = new NpgsqlCommand(@"SELECT string_agg(""U_OprCode"" || ' ' || ""U_TestProtocolNo"", ',') FROM ""@DORBEFEN_BOM12""", db))
+                        Assert.Equal("OP-CUT TP-100", Convert.ToString(saved.ExecuteScalar()));
+                }
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+
         static void Insert(string database, string sql)
         {
             using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=" + database))
