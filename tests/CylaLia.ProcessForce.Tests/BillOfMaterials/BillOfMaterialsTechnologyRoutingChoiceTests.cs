@@ -176,6 +176,36 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
             }
         }
 
+        /// <summary>A machine chosen on a resources line takes that machine's times from the machine's own line.</summary>
+        [Fact]
+        public void AMachineChosenOnAResourcesLineTakesTheMachinesTimes()
+        {
+            const string database = "sbo_test_bomt_maccfl";
+            var company = FreshDatabase.Make(database, "BillOfMaterials", "Resources");
+            try
+            {
+                Insert(database, @"INSERT INTO ""@DORBEFEN_ORSC"" (""Code"", ""Name"", ""U_RscCode"", ""U_RscName"") VALUES ('1', '1', 'M-PRESS', 'Press')");
+                var application = Start(out var run);
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_81").LoadForm();
+                var shown = form.DataSources.DataTables.Item("OprRscGrdDT");
+                shown.Rows.Add(2);
+                shown.SetValue("U_RscCode", 0, "M-PRESS");
+                shown.SetValue("U_RunTime", 0, 7.5);
+                shown.SetValue("U_RunRate", 0, "1");
+                shown.SetValue("U_RscCode", 1, "L-ANNA");
+
+                run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "OprRscGrd", "U_MachineCode", "1", "1" } });
+
+                Assert.Equal("M-PRESS", shown.GetValue("U_MachineCode", 1));
+                Assert.Equal(7.5, Convert.ToDouble(shown.GetValue("U_RunTime", 1)));
+                Assert.Equal("1", shown.GetValue("U_RunRate", 1));
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+
         static void Insert(string database, string sql)
         {
             using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=" + database))
