@@ -206,6 +206,31 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
             }
         }
 
+        /// <summary>A project chosen on a resources line is that line's project.</summary>
+        [Fact]
+        public void AProjectChosenOnAResourcesLineIsThatLinesProject()
+        {
+            const string database = "sbo_test_bomt_prjcfl";
+            var company = FreshDatabase.Make(database, "BillOfMaterials");
+            try
+            {
+                Insert(database, @"INSERT INTO ""OPRJ"" (""PrjCode"", ""PrjName"") VALUES ('PRJ-NORTH', 'North hall')");
+                var application = Start(out var run);
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_81").LoadForm();
+                var shown = form.DataSources.DataTables.Item("OprRscGrdDT");
+                shown.Rows.Add();
+                shown.SetValue("U_RscCode", 0, "M-PRESS");
+
+                run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "OprRscGrd", "U_Project", "0", "PRJ-NORTH" } });
+
+                Assert.Equal("PRJ-NORTH", shown.GetValue("U_Project", 0));
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+
         static void Insert(string database, string sql)
         {
             using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=" + database))
