@@ -48,6 +48,7 @@ namespace CylaLia.Core.UI
                         if (!string.IsNullOrEmpty(menu)) byMenu[menu] = registration;
                     }
                 }
+                FormDispatcher.Build(forms.Select(f => f.Initializer));
             }
 
             /// <summary>The item event handler registered for the form type (the first one), or null.</summary>
