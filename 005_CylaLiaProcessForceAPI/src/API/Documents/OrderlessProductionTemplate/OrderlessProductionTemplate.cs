@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.OrderlessProductionTemplate
 {
-    [UDOObject(ObjectTypes.OrderlessProductionTemplate, ObjectTypes.otOrderlessProductionTemplate, ObjectTypes.orderlessProductionTemplate)]
+    [UDOObject(ObjectTypes.OrderlessProductionTemplate, ObjectTypes.otOrderlessProductionTemplate, ObjectTypes.orderlessProductionTemplate, ObjectTypes.OlProdTepl)]
     public class OrderlessProductionTemplate : UDOBean, IOrderlessProductionTemplate
     {
         private readonly OrderlessProductionTemplateLines lines;

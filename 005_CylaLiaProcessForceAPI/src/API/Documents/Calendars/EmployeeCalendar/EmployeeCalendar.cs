@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Documents.Calendars;
 
 namespace CylaLia.ProcessForce.API.Documents.Calendars.EmployeeCalendar
 {
-    [UDOObject(ObjectTypes.EmployeeCalendar, ObjectTypes.eEmployeeCalendar, ObjectTypes.CT_OUDO_EmployeeCalendar, ObjectTypes.oEmployeeCalednar)]
+    [UDOObject(ObjectTypes.EmployeeCalendar, ObjectTypes.eEmployeeCalendar, ObjectTypes.CT_OUDO_EmployeeCalendar, ObjectTypes.oEmployeeCalednar, ObjectTypes.EmployeeCalendar_ID)]
     public class EmployeeCalendar : UDOBean, IEmployeeCalendar
     {
         private readonly EmployeeCalendarWorkingHours workingHours;

@@ -8,7 +8,7 @@ using CylaLia.ProcessForce.API.Documents._Quality_Control_._VehicleInspections_.
 
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.VehicleInspections.VehicleInspection
 {
-    [UDOObject(ObjectTypes.VehicleInspection, ObjectTypes.OQCVIC, ObjectTypes.PFUDO_VehicleInspection)]
+    [UDOObject(ObjectTypes.VehicleInspection, ObjectTypes.OQCVIC, ObjectTypes.PFUDO_VehicleInspection, ObjectTypes.udoVehicleInspection)]
     public class VehicleInspection : UDOBean, IVehicleInspection
     {
         public VehicleInspection(string token) : base(token)
