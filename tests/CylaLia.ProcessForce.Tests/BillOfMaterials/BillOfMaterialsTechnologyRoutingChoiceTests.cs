@@ -14,8 +14,8 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
 {
     /// <summary>
     /// The bill of materials technology screen (menu DORBEFEN_81) behind the licence check, each on a database of
-    /// its own: what is chosen in its routings matrix (choose-from-list RtgCflC) and its operations grid
-    /// (OprCflC) is written into the bill by the screen's choose-from-list handler.
+    /// its own: what is chosen in its routings matrix (choose-from-list RtgCflC), its operations grid (OprCflC,
+    /// OprCflPrcl) and its resources grid (RscCflC, RscMflC, CFL_Project) is written by the screen's choose-from-list handler.
     /// </summary>
     public class BillOfMaterialsTechnologyRoutingChoiceTests
     {

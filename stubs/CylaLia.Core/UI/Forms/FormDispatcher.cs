@@ -17,7 +17,7 @@ namespace CylaLia.Core.UI.Forms
         private static readonly Dictionary<Type, Tuple<SAPbouiCOM.Application, AbstractFormInitializer>> initializers =
             new Dictionary<Type, Tuple<SAPbouiCOM.Application, AbstractFormInitializer>>();
 
-        /// <summary>The initializer of the form that the menu entry (or form type) opens, built on its first opening on the client.</summary>
+        /// <summary>The initializer of the form that the menu entry (or form type) opens, built when the forms register (or, where that failed, on its first opening on the client).</summary>
         public static AbstractFormInitializer Dispatch(string menuUID)
         {
             Type type = ItemEventRegister.FindInitializer(menuUID);
