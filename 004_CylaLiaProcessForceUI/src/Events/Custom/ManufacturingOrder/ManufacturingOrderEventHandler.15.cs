@@ -3,12 +3,10 @@ using CylaLia.Core.UI;
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Events;
 using SAPbouiCOM;
-using FormSource = GeneratorSource.View.Forms.ManufacturingOrderForm;
 using SAPItemEvent = SAPbouiCOM.ItemEvent;
 using CylaLia.Core;
 using System.Linq;
 using CylaLia.Core;
-using CylaLia.ProcessForce.UI.Matrix;
 using CylaLia.Core.Service;
 using CylaLia.ProcessForce.UI.EventFilters;
 using CylaLia.ProcessForce.UI.Utils;
@@ -29,7 +27,6 @@ using CylaLia.ProcessForce.API;
 using CylaLia.ProcessForce.API.Execution.Routing;
 using CylaLia.Core.License;
 using CylaLia.ProcessForce.API.Scheduling;
-using MessageBox = CylaLia.Core.MessageBox;
 using CylaLia.ProcessForce.Scheduling.SchedulableResourceCalendar;
 using CylaLia.ProcessForce.API.Settings;
 using CylaLia.ProcessForce.UI.Events.Custom.Common;
@@ -219,13 +216,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                         // For a machine this leaves only the columns outside _cantChangeIfMachine
                         // editable, e.g. U_RscCode, RresourceName and U_IssueType; other types get
                         // every listed column.
-                        bool editable = modelResurce.U_RscType != ResourceType.rscMachine || !(_cantChangeIfMachine.Contains(col));
+                        bool editable = modelResurce.U_RscType != ResourceType.Machine || !(_cantChangeIfMachine.Contains(col));
                         commonSetting.SetCellEditable(i + 1, ResourceColumnsIndexes[col], editable); //value col   
                     }
 
                     // U_MachineCode is in _cantChangeIfMachine and so was just locked for a
                     // machine; it is reopened here, so only a machine row can edit it.
-                    if (modelResurce.U_RscType == ResourceType.rscMachine)
+                    if (modelResurce.U_RscType == ResourceType.Machine)
                     {
                         commonSetting.SetCellEditable(i + 1, ResourceColumnsIndexes["U_MachineCode"], true); //value col  
                     }

@@ -22,10 +22,8 @@ using CylaLia.ProcessForce.API.Exceptions.Unhandled;
 
 using CylaLia.ProcessForce.UI.Events.ModalForms.WorkCenterCalendarForm;
 using CylaLia.ProcessForce.API.Code;
-using CylaLia.ProcessForce.UI.Events.ManufacturingOrder;
 using CylaLia.ProcessForce.API.Models;
 using CylaLia.ProcessForce.API.Models.UDO;
-using CylaLia.Core.QueryManager;
 using SAPbobsCOM;
 using static CylaLia.ProcessForce.API.Queries.Query;
 
