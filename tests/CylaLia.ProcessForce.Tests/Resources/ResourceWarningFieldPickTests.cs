@@ -1,0 +1,56 @@
+// The resource screen (menu DORBEFEN_12): the warning field's list shows, in the data selector, the fields of
+// the warning's source (here the dynamic scheduling times); the field picked there becomes the warning field
+// and gives its SQL variable.
+using System.Linq;
+using System.Collections.Generic;
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
+using CylaLia.Core.UI.Tools.DataSelector;
+using static CylaLia.Core.UI.UIInitializator;
+using CylaLia.ProcessForce.Tests.API;
+using Xunit;
+using Gui = SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tests.Resources
+{
+    public class ResourceWarningFieldPickTests
+    {
+        [Fact]
+        public void TheFieldPickedInTheWarningFieldsListBecomesTheWarningField()
+        {
+            FreshDatabase.Make("sbo_test_s14formsa_rscwrn", "Resources");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+            var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_12").LoadForm();
+            Gui.DBDataSource header = form.DataSources.DBDataSources.Item("@DORBEFEN_ORSC");
+            header.SetValue("U_WarningTable", 0, "Dyn");
+            run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "WrnFldTbx", "x" } });
+
+            Gui.Form selector = application.Forms.ActiveForm;
+            Assert.Equal("DORBEFEN_DataSelector", selector.TypeEx);
+            Assert.Equal("#OprStart", selector.DataSources.DataTables.Item("dataTable").GetValue("FieldId", 0));
+            DataSelectotEventArgs picked = DataSelectorHolder.Representations[selector.UniqueID];
+            run.Invoke(null, new object[] { application, "press", new List<string> { selector.UniqueID, "grid", "0" } });
+            run.Invoke(null, new object[] { application, "press", new List<string> { selector.UniqueID, "selectBtn" } });
+            // The pick goes back to the resource screen's handler.
+            var registrations = (System.Collections.IEnumerable)typeof(EventRegisterHelper)
+                .GetProperty("Registrations", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            var handler = registrations.Cast<object>()
+                .Select(r => r.GetType().GetField("Handler", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(r))
+                .OfType<ApplicationItemEvent>().Single(h => h.GetType().Name == "ResourceEventHandler");
+            handler.OnDataSelectionAfter(form.UniqueID, picked);
+
+            Assert.Equal("#OprStart", header.GetValue("U_WarningField", 0).Trim());
+            Assert.Equal("@Dyn.#OprStart", header.GetValue("U_WarningSqlVariable", 0).Trim());
+        }
+    }
+}
