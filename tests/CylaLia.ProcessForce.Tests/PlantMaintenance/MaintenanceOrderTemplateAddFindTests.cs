@@ -13,7 +13,8 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
     /// <summary>
     /// The maintenance order template screen (menu DORBEFEN_MainOrdTemp) on a database of its own with
     /// 001's template object: it opens with its lists filled, a template added there is found again by
-    /// its code; added without hours per day, it is stored with 8 hours (as whole seconds).
+    /// its code, with its code box locked (the data handler moves on to the job scope box); added without
+    /// hours per day, it is stored with 8 hours (as whole seconds).
     /// </summary>
     public class MaintenanceOrderTemplateAddFindTests
     {
@@ -36,7 +37,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
             Assert.True(messages.Count == 0, string.Join(" | ", messages));
             application.ActivateMenuItem("1282");
             ((Gui.EditText)form.Items.Item("CodeTbx").Specific).Value = "SEAL";
-            ((Gui.EditText)form.Items.Item("JobScpTbx").Specific).Value = "Replace the pump seal";
+            ((Gui.EditText)form.Items.Item("JobScTbx").Specific).Value = "Replace the pump seal";
             form.Items.Item("1").Click();
             Assert.True(messages.TrueForAll(m => !m.StartsWith("smt_Error")), string.Join(" | ", messages));
             application.ActivateMenuItem("1281");
@@ -47,6 +48,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
             Assert.Equal(Gui.BoFormMode.fm_OK_MODE, form.Mode);
             Assert.Equal("Replace the pump seal", form.DataSources.DBDataSources.Item("@DORBEFEN_OMOT").GetValue("U_JobScope", 0).Trim());
             Assert.Equal(8 * 3600, int.Parse(form.DataSources.DBDataSources.Item("@DORBEFEN_OMOT").GetValue("U_HoursPerDay", 0).Trim()));
+            Assert.False(form.Items.Item("CodeTbx").Enabled);
         }
     }
 }
