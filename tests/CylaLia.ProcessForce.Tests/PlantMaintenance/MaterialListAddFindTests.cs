@@ -1,0 +1,53 @@
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
+using static CylaLia.Core.UI.UIInitializator;
+using CylaLia.ProcessForce.Tests.API;
+using Npgsql;
+using Xunit;
+using Gui = SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tests.PlantMaintenance
+{
+    /// <summary>
+    /// The material list screen (menu DORBEFEN_MatList) on a database of its own with 001's material
+    /// list object: a list added under a typed code with its description is found again by that code,
+    /// with its code box locked (the data handler moves on to the description box).
+    /// </summary>
+    public class MaterialListAddFindTests
+    {
+        [Fact]
+        public void AMaterialListAddedUnderItsCodeIsFoundAgainWithItsCodeLocked()
+        {
+            FreshDatabase.Make("sbo_test_s14smoke_matlist", "PlantMaintenance.MaterialList");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_MatList").LoadForm();
+            application.ActivateMenuItem("1282");
+            ((Gui.EditText)form.Items.Item("CodeTbx").Specific).Value = "SEALKIT";
+            ((Gui.EditText)form.Items.Item("DescTbx").Specific).Value = "Pump seal kit";
+            form.Items.Item("1").Click();
+            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_s14smoke_matlist"))
+            {
+                db.Open();
+                using (var read = new NpgsqlCommand(@"SELECT concat(""Code"", ' ', ""U_Description"") FROM ""@DORBEFEN_OMLT""", db))
+                    Assert.Equal("SEALKIT Pump seal kit", read.ExecuteScalar());
+            }
+
+            application.ActivateMenuItem("1281");
+            ((Gui.EditText)form.Items.Item("CodeTbx").Specific).Value = "SEALKIT";
+            form.Items.Item("1").Click();
+
+            Assert.Equal(Gui.BoFormMode.fm_OK_MODE, form.Mode);
+            Assert.Equal("Pump seal kit", ((Gui.EditText)form.Items.Item("DescTbx").Specific).Value.Trim());
+            Assert.False(form.Items.Item("CodeTbx").Enabled);
+        }
+    }
+}
