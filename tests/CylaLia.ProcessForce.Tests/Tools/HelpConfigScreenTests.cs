@@ -1,0 +1,67 @@
+// The help configurator screen (menu DORBEFEN_65), opened behind the licence check: a row's item
+// list, opened once the row has a form type, lists the items of that form type's form XML in the
+// data selector, and the item picked there becomes the row's item.
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
+using CylaLia.ProcessForce.Tests.API;
+using SAPbobsCOM;
+using Xunit;
+using static CylaLia.Core.UI.UIInitializator;
+using Gui = SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tests.Tools
+{
+    public class HelpConfigScreenTests
+    {
+        private static void Act(Gui.Application application, string verb, params string[] args)
+        {
+            typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands")
+                .GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { application, verb, new List<string>(args) });
+        }
+
+        [Fact]
+        public void TheItemListOfARowListsTheItemsOfItsFormTypeAndThePickedOneBecomesTheRowsItem()
+        {
+            Company company = FreshDatabase.Make("sbo_test_s14formsb_helpcfg", "HelpConfig");
+            try
+            {
+                var api = new Gui.SboGuiApi();
+                api.Connect("0");
+                Gui.Application application = api.GetApplication();
+                ConnectionHolder.Application = application;
+                Assembly.Load("CylaLia.ProcessForce.UI");
+                EventRegisterHelper.Register();
+                ItemEventRegister.RegisterAllEvents();
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_65").LoadForm();
+
+                Act(application, "cell", form.UniqueID, "hlpFlsMtx", "frmTypCol", "1", "DORBEFEN_HelpConfig");
+                Act(application, "choose", form.UniqueID, "hlpFlsMtx", "itmUIdCol", "1", "hlpFlsMtx");
+
+                Gui.Form selector = Enumerable.Range(0, application.Forms.Count).Select(i => application.Forms.Item(i))
+                    .Single(f => f.TypeEx == "DORBEFEN_DataSelector");
+                Gui.DataTable listed = selector.DataSources.DataTables.Item("dataTable");
+                Assert.Equal(new[] { "1", "2", "infoLbl", "hlpFlsMtx" },
+                    Enumerable.Range(0, listed.Rows.Count).Select(r => (string)listed.GetValue("itmUidCol", r)));
+
+                var registrations = (System.Collections.IEnumerable)typeof(EventRegisterHelper)
+                    .GetProperty("Registrations", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+                var handler = registrations.Cast<object>()
+                    .Select(r => r.GetType().GetField("Handler", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(r))
+                    .OfType<ApplicationItemEvent>().Single(h => h.GetType().Name == "HelpConfigEventHandler");
+                handler.OnDataSelectionAfter(form.UniqueID, new SortedList<int, Dictionary<string, object>>
+                    { { 3, new Dictionary<string, object> { { "rowNoCol", 4 }, { "itmUidCol", "hlpFlsMtx" } } } });
+
+                Assert.Equal("hlpFlsMtx", form.DataSources.DataTables.Item("helpCfgDt").GetValue("itmUIdCol", 0));
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+    }
+}
