@@ -1,7 +1,7 @@
-// The manufacturing order selector's selection criteria screen (menu DORBEFEN_MORSched), opened
-// behind the licence check: its item properties button opens the item properties selector, and
-// what the user leaves there (here: ignore the properties) shows in the criteria's property
-// description.
+// Screens whose item properties button opens the item properties selector, opened behind the
+// licence check: what the user leaves in the selector (here: ignore the properties) shows in the
+// screen's property description (the manufacturing order selector's selection criteria, menu
+// DORBEFEN_MORSched; the document status change wizard, menu DORBEFEN_DocStaChaWiz).
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -16,7 +16,7 @@ using Gui = SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.Tests.Scheduling
 {
-    public class MORSelectorCriteriaItemPropertiesTests
+    public class ItemPropertiesDescriptionTests
     {
         private static void Act(Gui.Application application, string verb, params string[] args)
         {
@@ -25,10 +25,9 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
                 .Invoke(null, new object[] { application, verb, new List<string>(args) });
         }
 
-        [Fact]
-        public void IgnoringTheItemPropertiesShowsInThePropertyDescription()
+        private static void IgnoringTheItemPropertiesShowsInThePropertyDescription(string database, string menu, string button)
         {
-            Company company = FreshDatabase.Make("sbo_test_s14formsb_morssc", "Resources", "ItemProperty", "ItemPropertyGroup");
+            Company company = FreshDatabase.Make(database, "Resources", "ItemProperty", "ItemPropertyGroup");
             try
             {
                 var api = new Gui.SboGuiApi();
@@ -38,9 +37,9 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
                 Assembly.Load("CylaLia.ProcessForce.UI");
                 EventRegisterHelper.Register();
                 ItemEventRegister.RegisterAllEvents();
-                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_MORSched").LoadForm();
+                Gui.Form form = FormDispatcher.Dispatch(menu).LoadForm();
 
-                Act(application, "press", form.UniqueID, "itemProps_");
+                Act(application, "press", form.UniqueID, button);
                 Act(application, "press", "DORBEFEN_ItmPrpSct", "2");
 
                 Assert.Equal(Translation.GetTranslatedMessage("DORBEFEN_ItemPropertiesSelector_Ignore"),
@@ -50,6 +49,18 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
             {
                 company.Disconnect();
             }
+        }
+
+        [Fact]
+        public void OnTheMORSelectorSelectionCriteria()
+        {
+            IgnoringTheItemPropertiesShowsInThePropertyDescription("sbo_test_s14formsb_morssc", "DORBEFEN_MORSched", "itemProps_");
+        }
+
+        [Fact]
+        public void OnTheDocumentStatusChangeWizard()
+        {
+            IgnoringTheItemPropertiesShowsInThePropertyDescription("sbo_test_s14formsb_dscw", "DORBEFEN_DocStaChaWiz", "PrpsBtn");
         }
     }
 }
