@@ -126,16 +126,17 @@ namespace SAPbouiCOM
         }
 
         public Item Item { get; }
-        public DataBind DataBind { get; }
+        public DataBind DataBind { get; private set; }
 
         private Func<string> cellGet;
         private Action<string> cellSet;
 
-        /// <summary>Makes this control the view of a matrix or grid cell: its value is the cell's.</summary>
-        internal void ShowCell(Func<string> get, Action<string> set)
+        /// <summary>Makes this control the view of a matrix or grid cell: its value is the cell's, its binding the column's.</summary>
+        internal void ShowCell(Func<string> get, Action<string> set, DataBind bind = null)
         {
             cellGet = get;
             cellSet = set;
+            if (bind != null) DataBind = bind;
         }
 
         internal string RawValue

@@ -382,17 +382,17 @@ namespace SAPbouiCOM
             {
                 case BoFormItemTypes.it_COMBO_BOX:
                     var combo = new ComboBox(item) { ValidValues = ValidValues, ExpandType = ExpandType };
-                    combo.ShowCell(get, set);
+                    combo.ShowCell(get, set, DataBind);
                     return combo;
                 case BoFormItemTypes.it_CHECK_BOX:
                     var check = new CheckBox(item) { ValOn = ValOn, ValOff = ValOff };
-                    check.ShowCell(get, set);
+                    check.ShowCell(get, set, DataBind);
                     return check;
                 case BoFormItemTypes.it_PICTURE:
                     return new PictureBox(item);
             }
             var edit = new EditText(item) { ChooseFromListUID = ChooseFromListUID, ChooseFromListAlias = ChooseFromListAlias };
-            edit.ShowCell(get, set);
+            edit.ShowCell(get, set, DataBind);
             return edit;
         }
     }
