@@ -3,7 +3,6 @@
 // originator (number and name).
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
@@ -40,9 +39,8 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
 
                 // The user opens the originator box's list ("choose <form> OrgTbx ..."): the screen
                 // lists the employees in its data selector instead.
-                typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands")
-                    .GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
-                    .Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "OrgTbx", "7" } });
+                var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+                run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "OrgTbx", "7" } });
 
                 Gui.Form selector = null;
                 for (int i = 0; i < application.Forms.Count; i++)
@@ -51,18 +49,11 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
                 Assert.NotNull(selector);
                 Gui.DataTable listed = selector.DataSources.DataTables.Item("dataTable");
                 Assert.Equal(1, listed.Rows.Count);
-                var row = new Dictionary<string, object>();
-                for (int c = 0; c < listed.Columns.Count; c++)
-                    row[listed.Columns.Item(c).Name] = listed.GetValue(c, 0);
-                Assert.Equal(7, Convert.ToInt32(row["empID"]));
+                Assert.Equal(7, Convert.ToInt32(listed.GetValue("empID", 0)));
 
-                // The employee picked there goes back to the complaint screen's handler.
-                var registrations = (System.Collections.IEnumerable)typeof(EventRegisterHelper)
-                    .GetProperty("Registrations", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-                var handler = registrations.Cast<object>()
-                    .Select(r => r.GetType().GetField("Handler", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(r))
-                    .OfType<ApplicationItemEvent>().Single(h => h.GetType().Name == "ComplaintEventHandler");
-                handler.OnDataSelectionAfter(form.UniqueID, new SortedList<int, Dictionary<string, object>> { { 1, row } });
+                // The employee picked there goes back to the complaint screen's handler when the selector closes.
+                run.Invoke(null, new object[] { application, "press", new List<string> { selector.UniqueID, "grid", "0" } });
+                run.Invoke(null, new object[] { application, "press", new List<string> { selector.UniqueID, "selectBtn" } });
 
                 Gui.DBDataSource complaint = form.DataSources.DBDataSources.Item("@DORBEFEN_OCPL");
                 Assert.Equal("7", complaint.GetValue("U_Originator", 0).Trim());

@@ -1,13 +1,11 @@
 // The resource screen (menu DORBEFEN_12): the warning field's list shows, in the data selector, the fields of
 // the warning's source (here the dynamic scheduling times); the field picked there becomes the warning field
 // and gives its SQL variable.
-using System.Linq;
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Forms;
-using CylaLia.Core.UI.Tools.DataSelector;
 using static CylaLia.Core.UI.UIInitializator;
 using CylaLia.ProcessForce.Tests.API;
 using Xunit;
@@ -38,16 +36,9 @@ namespace CylaLia.ProcessForce.Tests.Resources
             Gui.Form selector = application.Forms.ActiveForm;
             Assert.Equal("DORBEFEN_DataSelector", selector.TypeEx);
             Assert.Equal("#OprStart", selector.DataSources.DataTables.Item("dataTable").GetValue("FieldId", 0));
-            DataSelectotEventArgs picked = DataSelectorHolder.Representations[selector.UniqueID];
             run.Invoke(null, new object[] { application, "press", new List<string> { selector.UniqueID, "grid", "0" } });
+            // The pick goes back to the resource screen's handler when the selector closes.
             run.Invoke(null, new object[] { application, "press", new List<string> { selector.UniqueID, "selectBtn" } });
-            // The pick goes back to the resource screen's handler.
-            var registrations = (System.Collections.IEnumerable)typeof(EventRegisterHelper)
-                .GetProperty("Registrations", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-            var handler = registrations.Cast<object>()
-                .Select(r => r.GetType().GetField("Handler", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(r))
-                .OfType<ApplicationItemEvent>().Single(h => h.GetType().Name == "ResourceEventHandler");
-            handler.OnDataSelectionAfter(form.UniqueID, picked);
 
             Assert.Equal("#OprStart", header.GetValue("U_WarningField", 0).Trim());
             Assert.Equal("@Dyn.#OprStart", header.GetValue("U_WarningSqlVariable", 0).Trim());

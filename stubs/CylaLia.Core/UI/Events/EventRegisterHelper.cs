@@ -3,7 +3,8 @@
 // events and calls, for each event on a form of a handler's type ([EnableEvent] / [ApplyFilter];
 // a class without them takes every form and chooses in its HandleEvent, as the status bar handler,
 // the report links handler and the license plate handler do), the handler's method for that event
-// and phase, handing BubbleEvent back to the client.
+// and phase, handing BubbleEvent back to the client. A data selector that closes after the user's pick hands
+// the rows on to the handlers of the form that opened it (OnDataSelectionAfter).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,6 +12,7 @@ using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Menu;
+using CylaLia.Core.UI.Tools.DataSelector;
 using SAPbouiCOM;
 
 namespace CylaLia.Core.UI.Events
@@ -177,6 +179,32 @@ namespace CylaLia.Core.UI.Events
                     BubbleEvent = false;
                     return;
                 }
+            }
+            if (pVal.EventType == BoEventTypes.et_FORM_UNLOAD && !pVal.BeforeAction) HandOnDataSelection(formUid);
+        }
+
+        /// <summary>
+        /// A data selector closed after its handler stored the chosen rows: they go to the item handlers of the form
+        /// that opened it, with that form's UID; as the selector's registration (DataSelectorForm.OpenForm) when it
+        /// has one, else as the holder's list (a selector loaded directly, the holder's FormUid naming its opener).
+        /// </summary>
+        private static void HandOnDataSelection(string selectorUid)
+        {
+            DataSelectotEventArgs args;
+            if (DataSelectorHolder.Representations.TryGetValue(selectorUid, out args))
+            {
+                DataSelectorHolder.Representations.Remove(selectorUid);
+                if (args.Values == null || args.Values.Count == 0) return;
+                foreach (ApplicationItemEvent handler in HandlersFor<ApplicationItemEvent>(args.MasterFormTypeEx))
+                    Call(handler, false, () => handler.OnDataSelectionAfter(args.MasterFormUID, args));
+            }
+            else if (DataSelectorHolder.Values != null && DataSelectorHolder.Values.Count > 0)
+            {
+                SortedList<int, Dictionary<string, object>> values = DataSelectorHolder.Values;
+                string masterUid = DataSelectorHolder.FormUid;
+                DataSelectorHolder.Values = null;
+                foreach (ApplicationItemEvent handler in HandlersFor<ApplicationItemEvent>(EventForms.Get(masterUid)?.TypeEx))
+                    Call(handler, false, () => handler.OnDataSelectionAfter(masterUid, values));
             }
         }
 
