@@ -48,13 +48,8 @@ namespace CylaLia.ProcessForce.Tests.Tools
                 Assert.Equal(new[] { "1", "2", "infoLbl", "hlpFlsMtx" },
                     Enumerable.Range(0, listed.Rows.Count).Select(r => (string)listed.GetValue("itmUidCol", r)));
 
-                var registrations = (System.Collections.IEnumerable)typeof(EventRegisterHelper)
-                    .GetProperty("Registrations", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-                var handler = registrations.Cast<object>()
-                    .Select(r => r.GetType().GetField("Handler", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(r))
-                    .OfType<ApplicationItemEvent>().Single(h => h.GetType().Name == "HelpConfigEventHandler");
-                handler.OnDataSelectionAfter(form.UniqueID, new SortedList<int, Dictionary<string, object>>
-                    { { 3, new Dictionary<string, object> { { "rowNoCol", 4 }, { "itmUidCol", "hlpFlsMtx" } } } });
+                Act(application, "press", selector.UniqueID, "grid", "3");
+                Act(application, "press", selector.UniqueID, "selectBtn");
 
                 Assert.Equal("hlpFlsMtx", form.DataSources.DataTables.Item("helpCfgDt").GetValue("itmUIdCol", 0));
             }
