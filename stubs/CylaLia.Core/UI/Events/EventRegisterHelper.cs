@@ -134,6 +134,8 @@ namespace CylaLia.Core.UI.Events
         /// <summary>Calls one handler, turning a failure into an error on the status bar and, before the action, a stopped event.</summary>
         private static bool Call(ApplicationEventBase handler, bool before, Action call)
         {
+            // An event raised while the handler works on another (a form it loads) leaves that call's BubbleEvent as it was.
+            bool outer = handler.GetBubbleEvent(), bubble;
             handler.ResetBubbleEvent();
             try
             {
@@ -145,7 +147,12 @@ namespace CylaLia.Core.UI.Events
                 StatusBarMessages.Error(handler.GetApplication(), inner.Message);
                 if (before) return false;
             }
-            return !before || handler.GetBubbleEvent();
+            finally
+            {
+                bubble = handler.GetBubbleEvent();
+                handler.SetBubbleEvent(outer);
+            }
+            return !before || bubble;
         }
 
         internal static void OnItemEvent(string FormUID, ref ItemEvent pVal, out bool BubbleEvent)
