@@ -7,7 +7,6 @@ using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Forms;
-using CylaLia.Core.UI.Tools.DataSelector;
 using CylaLia.ProcessForce.Tests.API;
 using SAPbobsCOM;
 using Xunit;
@@ -47,12 +46,13 @@ namespace CylaLia.ProcessForce.Tests.Costing
                 string code = rs.Fields.Item("Code").Value.ToString();
                 rs.DoQuery("INSERT INTO \"@DORBEFEN_RCT1\" (\"Code\", \"LineId\", \"U_CostType\", \"U_HourRate\", \"U_Total\") VALUES ('" + code + "', 1, 'RT', 30, 30)");
 
-                DataSelectorHolder.FormUid = "SEL1";
-                var handler = (ApplicationItemEvent)ItemEventRegister.GetProperEvent("DORBEFEN_RscCost");
-                handler.OnDataSelectionAfter(form.UniqueID, new SortedList<int, Dictionary<string, object>>
-                {
-                    { 1, new Dictionary<string, object> { { "Code", code }, { "U_RscCode", "OVEN" }, { "U_CostCategoryCode", "000" } } },
-                });
+                // In find mode the resource box's list opens the costings in the data selector.
+                form.Mode = Gui.BoFormMode.fm_FIND_MODE;
+                Run(application, "choose", form.UniqueID, "RscCodTbx", "OVEN");
+                Gui.Form selector = application.Forms.ActiveForm;
+                Assert.Equal(code, selector.DataSources.DataTables.Item("dataTable").GetValue("Code", 0));
+                Run(application, "press", selector.UniqueID, "grid", "0");
+                Run(application, "press", selector.UniqueID, "selectBtn");
 
                 Assert.Equal(Gui.BoFormMode.fm_OK_MODE, form.Mode);
                 Assert.Equal("OVEN", ((Gui.EditText)form.Items.Item("RscCodTbx").Specific).Value);
@@ -63,7 +63,6 @@ namespace CylaLia.ProcessForce.Tests.Costing
             }
             finally
             {
-                DataSelectorHolder.FormUid = null;
                 company.Disconnect();
             }
         }
