@@ -143,6 +143,12 @@ namespace CylaLia.ProcessForce.API.Core
             return Run(() =>
             {
                 var service = new UDOService(Token, UDOCode);
+                // A master data object added without a Code gets the table's next free Code, as on
+                // its screen (LoadToFormBeforeAdd): the add-on's own callers set none.
+                if (KeyName == "Code" && string.IsNullOrEmpty(FieldDictionary["Code"].Value as string))
+                {
+                    FieldDictionary["Code"].Value = new CylaLia.Core.DI.Tools.CodeGenerator(TableName).GenerateCode(Token);
+                }
                 GeneralData data = service.NewData();
                 Write(FieldDictionary, data, true);
                 foreach (ChildBeans child in childOrder)
