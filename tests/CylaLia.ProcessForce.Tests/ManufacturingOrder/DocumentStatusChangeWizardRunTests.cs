@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
     /// The document status change wizard (menu DORBEFEN_DocStaChaWiz) opened behind the licence check, on a
     /// database of its own with 001's order, resource and configuration tables: with Released ticked, Next
     /// lists the released orders (not the started one) and Run sets them to the first status offered
-    /// (not scheduled).
+    /// (not scheduled); Close then closes the wizard.
     /// </summary>
     public class DocumentStatusChangeWizardRunTests
     {
@@ -51,6 +51,10 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             Assert.Equal(ManufacturingOrderStatus.NotScheduled, Load(released).U_Status);
             Assert.Equal(ManufacturingOrderStatus.Started, Load(started).U_Status);
             Assert.Equal("OK", form.DataSources.DataTables.Item("resultsDT").GetValue("Result", 0));
+
+            string uid = form.UniqueID;
+            run.Invoke(null, new object[] { application, "press", new List<string> { uid, "ClosBtn" } });
+            Assert.ThrowsAny<System.Exception>(() => application.Forms.Item(uid));
         }
 
         private static int AddOrder(string itemCode, ManufacturingOrderStatus status)

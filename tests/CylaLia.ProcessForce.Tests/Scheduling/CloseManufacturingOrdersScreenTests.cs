@@ -20,7 +20,8 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
     /// The close manufacturing orders screen (DORBEFEN_MORC) on a database of its own with 001's
     /// manufacturing order object, loaded from its XML with the selected order in its grid, as its
     /// initializer leaves it (CloseManufacturingOrdersListTests opens it from its criteria): an order
-    /// ticked to close there is closed on OK with the close date given in its row, and the summary opens.
+    /// ticked to close there is closed on OK with the close date given in its row, and the summary opens
+    /// (and closes on its own OK button).
     /// </summary>
     public class CloseManufacturingOrdersScreenTests
     {
@@ -75,6 +76,9 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
             }
             Gui.Form summary = application.Forms.Cast<Gui.Form>().Last(f => f.TypeEx == "DORBEFEN_MORS");
             Assert.True(summary.Visible);
+            string uid = summary.UniqueID;
+            summary.Items.Item("ok").Click();
+            Assert.ThrowsAny<Exception>(() => application.Forms.Item(uid));
         }
     }
 }
