@@ -1,6 +1,7 @@
 // The PM schedule screen's item handler: the links of its task, route template and tool lines ask for
 // the task, maintenance order template and maintainable item screens' menu entries (each passes the
-// licence check first, refused by the stand-in licence server).
+// licence check first, refused by the stand-in licence server); its delete button removes the selected
+// attachment line.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -16,7 +17,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
     public class ScheduleLinesLinkTests
     {
         [Fact]
-        public void TheTaskRouteTemplateAndToolLinksAskForTheirScreens()
+        public void TheLineLinksAskForTheirScreensAndTheDeleteButtonRemovesTheSelectedAttachment()
         {
             FreshDatabase.Make("sbo_test_s14formse_pmslnk", "PlantMaintenance.Schedule");
             var api = new Gui.SboGuiApi();
@@ -51,6 +52,19 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
             }
 
             Assert.Equal(new[] { "DORBEFEN_Task", "DORBEFEN_MainOrdTemp", "DORBEFEN_MainItem" }, asked);
+
+            Gui.DBDataSource attachments = form.DataSources.DBDataSources.Item("@DORBEFEN_PMS11");
+            attachments.Clear();
+            attachments.InsertRecord(0);
+            attachments.SetValue("U_Path", 0, "/tmp/a.pdf");
+            attachments.InsertRecord(1);
+            attachments.SetValue("U_Path", 1, "/tmp/b.pdf");
+            var matrix = (Gui.Matrix)form.Items.Item("CT_PFPMS11").Specific;
+            matrix.LoadFromDataSource();
+            matrix.SelectRow(1, true, false);
+            form.Items.Item("DeleteBtn").Click();
+            Assert.Equal(1, attachments.Size);
+            Assert.Equal("/tmp/b.pdf", attachments.GetValue("U_Path", 0).Trim());
         }
     }
 }
