@@ -1,6 +1,8 @@
-// The complaint screen: the originator's link arrow opens the employee screen of the originator, the QC
-// test's link arrow asks for the QC test screen (menu DORBEFEN_OQCT, refused by the stand-in licence server
-// after it is asked), and clearing the quality test box empties the complaint's QC test and locks its box.
+// The complaint screen: an item chosen in the item code's list becomes the complaint's item and clears
+// the source document number chosen for the old item; the originator's link arrow opens the employee
+// screen of the originator, the QC test's link arrow asks for the QC test screen (menu DORBEFEN_OQCT,
+// refused by the stand-in licence server after it is asked), and clearing the quality test box empties
+// the complaint's QC test and locks its box.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -14,10 +16,10 @@ using Gui = SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.Tests.QualityControl
 {
-    public class ComplaintLinksTests
+    public class ComplaintItemAndLinksTests
     {
         [Fact]
-        public void TheOriginatorAndQcTestLinksOpenTheirScreensAndClearingTheQualityTestEmptiesTheQcTest()
+        public void AChosenItemTheLinksAndTheQualityTestBoxDoTheirJobs()
         {
             Company company = FreshDatabase.Make("sbo_test_s14formsg_cpllnk", "QualityControl.Complaint");
             try
@@ -29,6 +31,8 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
                 Assembly.Load("CylaLia.ProcessForce.UI");
                 EventRegisterHelper.Register();
                 ItemEventRegister.RegisterAllEvents();
+                ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
+                    "INSERT INTO \"OITM\" (\"ItemCode\") VALUES ('CP-1')");
                 string menus = "<Application><Menus><action type=\"add\"><Menu UniqueID=\"DORBEFEN_OQCT\" FatherUID=\"4352\" String=\"QC Test\"/></action></Menus></Application>";
                 application.LoadBatchActions(ref menus);
                 var asked = new List<string>();
@@ -44,6 +48,12 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
                 complaint.SetValue("U_Originator", 0, "7");
                 complaint.SetValue("U_QualityTest", 0, "Y");
                 complaint.SetValue("U_QcTest", 0, "12");
+                form.DataSources.UserDataSources.Item("DocNumDs").Value = "5";
+
+                var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+                run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "ItmCodTbx", "CP-1" } });
+                Assert.Equal("CP-1", complaint.GetValue("U_ItemCode", 0).Trim());
+                Assert.Equal("", form.DataSources.UserDataSources.Item("DocNumDs").Value);
 
                 form.Items.Item("OrgLnk").Click();
                 Assert.Equal("Employee 7", application.Forms.ActiveForm.Title);
