@@ -1,4 +1,4 @@
-// Quality control master data screens: the group picked in a defect's or a reason's group list becomes
+// Quality control master data screens: the group picked in a defect's or a (NCMR) reason's group list becomes
 // the record's group with the group's name shown beside it; the employee picked in an NCMR inspector's
 // employee list becomes the inspector's employee with the employee's names shown.
 using System.Collections.Generic;
@@ -58,6 +58,23 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
                 Gui.Form form = Choose(company, "INSERT INTO \"@DORBEFEN_ORSG\" (\"Code\", \"Name\", \"U_RsnGrpCode\", \"U_RsnGrpName\") VALUES ('1', '1', 'TRN', 'Transport')",
                     "DORBEFEN_44", "rsnGrCTbx", "1");
                 Assert.Equal("TRN", form.DataSources.DBDataSources.Item("@DORBEFEN_ORSN").GetValue("U_RsnGrpCode", 0).Trim());
+                Assert.Equal("Transport", form.DataSources.UserDataSources.Item("RnGrNamDs").ValueEx);
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void TheReasonGroupPickedBecomesTheNcmrReasonsGroup()
+        {
+            Company company = FreshDatabase.Make("sbo_test_s14formsg_rsnncmr", "QualityControl.ReasonNcmr", "QualityControl.ReasonGroup");
+            try
+            {
+                Gui.Form form = Choose(company, "INSERT INTO \"@DORBEFEN_ORSG\" (\"Code\", \"Name\", \"U_RsnGrpCode\", \"U_RsnGrpName\") VALUES ('1', '1', 'TRN', 'Transport')",
+                    "DORBEFEN_5", "rsnGrCTbx", "1");
+                Assert.Equal("TRN", form.DataSources.DBDataSources.Item("@DORBEFEN_ORNN").GetValue("U_RsnGrpCode", 0).Trim());
                 Assert.Equal("Transport", form.DataSources.UserDataSources.Item("RnGrNamDs").ValueEx);
             }
             finally
