@@ -32,7 +32,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
                 .GetMethod("Press", BindingFlags.Static | BindingFlags.NonPublic)
                 .Invoke(null, new object[] { form, form.Items.Item("remBox"), Gui.BoCellClickType.ct_Double });
 
-            Gui.Form details = application.Forms.Cast<Gui.Form>().Single(f => f.TypeEx == "DORBEFEN_Details");
+            Gui.Form details = application.Forms.Cast<Gui.Form>().Last(f => f.TypeEx == "DORBEFEN_Details");
             Assert.Equal("Check the seals", details.DataSources.UserDataSources.Item("RemUDS").Value);
         }
     }

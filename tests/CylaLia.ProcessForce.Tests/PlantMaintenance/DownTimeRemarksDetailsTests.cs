@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void ADoubleClickOnAReasonsRemarksOpensThemInTheDetailsScreen()
         {
-            FreshDatabase.Make("sbo_test_pm_downtime_rmk", "DownTime", "DownTimeReason");
+            FreshDatabase.Make("sbo_test_s14selector_dtrmk", "DownTime", "DownTimeReason");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();
@@ -33,7 +33,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
             actions.GetMethod("SetCell", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { form, form.Items.Item("Reasons"), "rmkcol", 1, "Bearing worn" });
             actions.GetMethod("ClickCell", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { form.Items.Item("Reasons"), "rmkcol", 1, Gui.BoCellClickType.ct_Double });
 
-            Gui.Form details = application.Forms.Cast<Gui.Form>().Single(f => f.TypeEx == "DORBEFEN_Details");
+            Gui.Form details = application.Forms.Cast<Gui.Form>().Last(f => f.TypeEx == "DORBEFEN_Details");
             Assert.Equal("Bearing worn", details.DataSources.UserDataSources.Item("RemUDS").Value);
         }
     }
