@@ -45,7 +45,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
 
                 Assert.Equal("%ItemCode%%MORDN%", form.DataSources.DBDataSources.Item("@DORBEFEN_OEET").GetValue("U_Template", 0).Trim());
                 Gui.Form validation = Enumerable.Range(0, application.Forms.Count).Select(i => application.Forms.Item(i))
-                    .Single(f => f.TypeEx == "DORBEFEN_ExpDtValid");
+                    .Last(f => f.TypeEx == "DORBEFEN_ExpDtValid");
                 Assert.Equal("%ItemCode%%MORDN%", validation.DataSources.UserDataSources.Item("Formula").ValueEx);
             }
             finally

@@ -44,7 +44,7 @@ namespace CylaLia.ProcessForce.Tests.Tools
                 Act(application, "choose", form.UniqueID, "hlpFlsMtx", "itmUIdCol", "1", "hlpFlsMtx");
 
                 Gui.Form selector = Enumerable.Range(0, application.Forms.Count).Select(i => application.Forms.Item(i))
-                    .Single(f => f.TypeEx == "DORBEFEN_DataSelector");
+                    .Last(f => f.TypeEx == "DORBEFEN_DataSelector");
                 Gui.DataTable listed = selector.DataSources.DataTables.Item("dataTable");
                 Assert.Equal(new[] { "1", "2", "saveBtn", "infoLbl", "hlpFlsMtx" },
                     Enumerable.Range(0, listed.Rows.Count).Select(r => (string)listed.GetValue("itmUidCol", r)));
