@@ -17,6 +17,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("CylaLia.Core")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Interop.SAPbouiCOM")]
 
 namespace SAPbobsCOM
 {
@@ -26,7 +27,7 @@ namespace SAPbobsCOM
 
         private static readonly Regex NationalTypes = new Regex(@"\b(NVARCHAR|NCHAR|NCLOB)\b", RegexOptions.IgnoreCase);
 
-        private static readonly Regex NationalLiteral = new Regex(@"(?<![A-Za-z0-9_""'])N'");
+        private static readonly Regex NationalLiteral = new Regex(@"(?<![A-Za-z0-9_""'])[Nn]'");
 
         private static readonly Regex SequenceValue = new Regex("(\"[^\"]+\")\\.(NEXTVAL|CURRVAL)\\b", RegexOptions.IgnoreCase);
 
@@ -69,7 +70,7 @@ namespace SAPbobsCOM
             }
             if (NationalLiteral.IsMatch(sql))
             {
-                // A national literal N'..' as a plain literal, which (as in HANA) compares with a column of any type.
+                // A national literal N'..' (or n'..') as a plain literal, which (as in HANA) compares with a column of any type.
                 sql = NationalLiteral.Replace(sql, m => InLiteral(sql, m.Index) ? m.Value : "'");
             }
             if (NationalTypes.IsMatch(sql))

@@ -29,10 +29,10 @@ namespace SAPbouiCOM
         /// <summary>The last query run by ExecuteQuery.</summary>
         internal string Query { get; private set; }
 
-        /// <summary>Runs the query and replaces the columns and rows with its result.</summary>
+        /// <summary>Runs the query (HANA's form, read as the DI stand-in reads it) and replaces the columns and rows with its result.</summary>
         public void ExecuteQuery(string Query)
         {
-            var result = Db.Run(Query);
+            var result = Db.Run(SAPbobsCOM.Dialect.Translate(Query));
             this.Query = Query;
             lock (ClientCalls.Lock)
             {

@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.Tests.CoreUI
         static readonly MethodInfo run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
         Gui.Application application;
 
-        /// <summary>A fresh database (with the quantity registrations' table for their screen) with the given rows, then the screen of the menu entry, opened behind the licence check.</summary>
+        /// <summary>A fresh database (with the quantity registrations' table for their screen) with the given rows, then the screen of the menu entry (if any), opened behind the licence check.</summary>
         Gui.Form Open(string database, string menu, string rows, params string[] tableNamespaces)
         {
             Company company = FreshDatabase.Make(database, tableNamespaces);
@@ -35,7 +35,7 @@ namespace CylaLia.ProcessForce.Tests.CoreUI
             Assembly.Load("CylaLia.ProcessForce.UI");
             EventRegisterHelper.Register();
             ItemEventRegister.RegisterAllEvents();
-            return FormDispatcher.Dispatch(menu).LoadForm();
+            return menu == null ? null : FormDispatcher.Dispatch(menu).LoadForm();
         }
 
         /// <summary>The user opens the list ("choose form item [column row] value"), picks the row in the selector and presses Select.</summary>
@@ -114,6 +114,35 @@ namespace CylaLia.ProcessForce.Tests.CoreUI
                 "ItemDetails");
             Pick(form, 1, "OgnCpyFEdt", "x");
             Assert.Equal("B2", form.DataSources.UserDataSources.Item("CpyFDs").ValueEx);
+        }
+
+        [Fact]
+        public void TheGoodsReceiptsListOfExistingQualityControlTestsShowsTheTestsOfTheReceiptsItem()
+        {
+            Open("sbo_test_s14sel1_grqct", null,
+                "INSERT INTO \"OIGN\" (\"DocEntry\", \"DocNum\") VALUES (801, 801); INSERT INTO \"IGN1\" (\"DocEntry\", \"LineNum\", \"ItemCode\", \"Quantity\") VALUES (801, 0, 'GRQC', 5); " +
+                "INSERT INTO \"@DORBEFEN_OQCT\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_MnfOrder\", \"U_TransType\") VALUES (5, 5, 'GRQC', 801, 'GR'), (6, 6, 'GRQC', 801, 'GR'), (7, 7, 'OTHER', 801, 'GR')",
+                "QualityControl.QualityControlTest");
+            string xml = "<Application><forms><action type=\"add\"><form uid=\"GR721\" FormType=\"721\" title=\"Goods Receipt\" mode=\"1\">" +
+                "<datasources><dbdatasources><action type=\"add\"><datasource tablename=\"OIGN\"/><datasource tablename=\"IGN1\"/></action></dbdatasources></datasources>" +
+                "<items><action type=\"add\"><item uid=\"13\" type=\"127\"><specific><columns><action type=\"add\">" +
+                "<column uid=\"1\" type=\"16\"><databind databound=\"1\" table=\"IGN1\" alias=\"ItemCode\"/></column><column uid=\"U_Revision\" type=\"16\"/><column uid=\"U_RevisionName\" type=\"16\"/>" +
+                "</action></columns></specific></item></action></items></form></action></forms></Application>";
+            application.LoadBatchActions(ref xml);
+            Gui.Form form = application.Forms.Item("GR721");
+            form.DataSources.DBDataSources.Item("OIGN").Query();
+            form.DataSources.DBDataSources.Item("IGN1").Query();
+            form.Mode = Gui.BoFormMode.fm_OK_MODE;
+            // The user's right click on the receipt's line, then the context menu's entry that lists its QC tests.
+            run.Invoke(null, new object[] { application, "rclick", new List<string> { "GR721", "13", "1", "1" } });
+            run.Invoke(null, new object[] { application, "menu", new List<string> { "DORBEFEN_OpenExsitingQualityControlTest", "GR721" } });
+
+            Gui.Form selector = application.Forms.ActiveForm;
+            Assert.Equal("DORBEFEN_DataSelector", selector.TypeEx);
+            Gui.DataTable listed = selector.DataSources.DataTables.Item("dataTable");
+            Assert.Equal(2, listed.Rows.Count);
+            Assert.Equal("5 6", listed.GetValue("DocEntry", 0) + " " + listed.GetValue("DocEntry", 1));
+            selector.Close();
         }
     }
 }
