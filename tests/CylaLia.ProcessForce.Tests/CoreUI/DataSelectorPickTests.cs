@@ -1,6 +1,7 @@
 // Screens whose own lists open the data selector: the row a user picks there goes back to the screen's handler
 // (through the framework, when the selector closes) and lands in the screen's record.
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Setup.UDO;
@@ -117,12 +118,13 @@ namespace CylaLia.ProcessForce.Tests.CoreUI
         }
 
         [Fact]
-        public void TheGoodsReceiptsListOfExistingQualityControlTestsShowsTheTestsOfTheReceiptsItem()
+        public void AGoodsReceiptLinesQualityControlTestsAreListedAndTheTestProtocolPickedOpensANewTestOfIt()
         {
             Open("sbo_test_s14sel1_grqct", null,
                 "INSERT INTO \"OIGN\" (\"DocEntry\", \"DocNum\") VALUES (801, 801); INSERT INTO \"IGN1\" (\"DocEntry\", \"LineNum\", \"ItemCode\", \"Quantity\") VALUES (801, 0, 'GRQC', 5); " +
-                "INSERT INTO \"@DORBEFEN_OQCT\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_MnfOrder\", \"U_TransType\") VALUES (5, 5, 'GRQC', 801, 'GR'), (6, 6, 'GRQC', 801, 'GR'), (7, 7, 'OTHER', 801, 'GR')",
-                "QualityControl.QualityControlTest");
+                "INSERT INTO \"@DORBEFEN_OQCT\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_MnfOrder\", \"U_TransType\") VALUES (5, 5, 'GRQC', 801, 'GR'), (6, 6, 'GRQC', 801, 'GR'), (7, 7, 'OTHER', 801, 'GR'); " +
+                "INSERT INTO \"@DORBEFEN_OTCL\" (\"Code\", \"Name\", \"U_TestPrclCode\", \"U_ItemCode\", \"U_TrsMnfGdsRcpt\") VALUES ('1', '1', 'TP1', 'GRQC', 'Y'), ('2', '2', 'TP2', 'GRQC', 'Y')",
+                "QualityControl.QualityControlTest", "QualityControl.TestProtocol");
             string xml = "<Application><forms><action type=\"add\"><form uid=\"GR721\" FormType=\"721\" title=\"Goods Receipt\" mode=\"1\">" +
                 "<datasources><dbdatasources><action type=\"add\"><datasource tablename=\"OIGN\"/><datasource tablename=\"IGN1\"/></action></dbdatasources></datasources>" +
                 "<items><action type=\"add\"><item uid=\"13\" type=\"127\"><specific><columns><action type=\"add\">" +
@@ -136,13 +138,21 @@ namespace CylaLia.ProcessForce.Tests.CoreUI
             // The user's right click on the receipt's line, then the context menu's entry that lists its QC tests.
             run.Invoke(null, new object[] { application, "rclick", new List<string> { "GR721", "13", "1", "1" } });
             run.Invoke(null, new object[] { application, "menu", new List<string> { "DORBEFEN_OpenExsitingQualityControlTest", "GR721" } });
-
             Gui.Form selector = application.Forms.ActiveForm;
             Assert.Equal("DORBEFEN_DataSelector", selector.TypeEx);
             Gui.DataTable listed = selector.DataSources.DataTables.Item("dataTable");
-            Assert.Equal(2, listed.Rows.Count);
-            Assert.Equal("5 6", listed.GetValue("DocEntry", 0) + " " + listed.GetValue("DocEntry", 1));
+            Assert.Equal("5 6", string.Join(" ", Enumerable.Range(0, listed.Rows.Count).Select(r => listed.GetValue("DocEntry", r))));
             selector.Close();
+
+            // The entry that creates a QC test lists the item's test protocols; the one picked gives the new test.
+            run.Invoke(null, new object[] { application, "menu", new List<string> { "DORBEFEN_CreateQualityControlTest", "GR721" } });
+            selector = application.Forms.ActiveForm;
+            run.Invoke(null, new object[] { application, "press", new List<string> { selector.UniqueID, "grid", "1" } });
+            run.Invoke(null, new object[] { application, "press", new List<string> { selector.UniqueID, "selectBtn" } });
+            Gui.Form test = application.Forms.ActiveForm;
+            Assert.Equal("DORBEFEN_QCTest", test.TypeEx);
+            Gui.DBDataSource header = test.DataSources.DBDataSources.Item("@DORBEFEN_OQCT");
+            Assert.Equal("TP2 GR 801", string.Join(" ", header.GetValue("U_TestProtocolNo", 0).Trim(), header.GetValue("U_TransType", 0).Trim(), header.GetValue("U_MnfOrder", 0).Trim()));
         }
     }
 }

@@ -81,8 +81,10 @@ namespace CylaLia.ProcessForce.API.Core
             return CheckAndShow(form);
         }
 
+        /// <summary>Shows the object on the form (after a load, or a new object that a screen opens with).</summary>
         public virtual void LoadToFormAfterLoad(Form form)
         {
+            LoadToForm(form);
         }
 
         public void LoadToFormWithDuplicate(Form form)

@@ -56,10 +56,11 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl
             WriteFormValues(form);
         }
 
-        /// <summary>After a load, the pointed-at records' values are looked up and shown.</summary>
+        /// <summary>The object is shown, with the pointed-at records' values looked up.</summary>
         public override void LoadToFormAfterLoad(Form form)
         {
             LookUpFormValues();
+            base.LoadToFormAfterLoad(form);
             WriteFormValues(form);
         }
 
