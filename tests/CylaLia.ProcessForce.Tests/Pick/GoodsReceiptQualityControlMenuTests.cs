@@ -108,6 +108,9 @@ namespace CylaLia.ProcessForce.Tests.Pick
             Assert.Equal("GRQC-B", value("ItemCode"));
             Assert.Equal(801, value("DocEntry"));
             Assert.Equal(new List<string> { "B-1" }, (List<string>)value("Batches"));
+            // The entries the right click hung on the client's menu go again, as a later right click adds its own.
+            foreach (string entry in new[] { "DORBEFEN_OpenExsitingQualityControlTest", "DORBEFEN_CreateQualityControlTest" })
+                if (application.Menus.Exists(entry)) application.Menus.RemoveEx(entry);
         }
     }
 }
