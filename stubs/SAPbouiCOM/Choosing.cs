@@ -7,7 +7,7 @@ namespace SAPbouiCOM
     internal static class Choosing
     {
         /// <summary>Choose-from-list before; unless stopped, the record with that key (within the list's conditions)
-        /// is looked up; after, with the chosen rows in SelectedObjects; the item takes the chosen value.</summary>
+        /// is looked up in the list the item names after the before handlers; after, with the chosen rows in SelectedObjects; the item takes the chosen value.</summary>
         internal static void Choose(Form form, Item item, string col, int row, string value)
         {
             string cflUid = ListOf(item, col);
@@ -28,6 +28,12 @@ namespace SAPbouiCOM
             {
                 Client.Print("REFUSED: CHOOSE_FROM_LIST " + form.UniqueID + " " + item.UniqueID);
                 return;
+            }
+            // A handler may point the item at another list in the before event: that list opens.
+            if (ListOf(item, col) is string opened && opened != cflUid && form.ChooseFromLists.Find(opened) is ChooseFromList other)
+            {
+                cflUid = opened;
+                cfl = other;
             }
             var chosen = ObjectLists.Lookup(cfl, value);
             if (chosen == null || chosen.Rows.Count == 0)

@@ -626,8 +626,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         // The conditions are first replaced with a new empty collection, so the
                         // list's earlier filter is cleared before the filter for the current item
                         // and document is applied.
-                        cflBatches.SetConditions((Conditions) Activator.CreateInstance(
-                            Type.GetTypeFromCLSID(new Guid("2BF953B9-745C-4CFE-8337-094653DE508B"))));
+                        cflBatches.SetConditions((Conditions) ConnectionHolder.Application.CreateObject(BoCreatableObjectType.cot_Conditions));
                         cflBatches.SetConditions(GetBatchCflConditions(form, complaintDocument.U_ItemCode,
                             Convert.ToInt32(complaintDocument.U_DocNo), complaintDocument.U_TransType));
                     }
@@ -705,8 +704,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         // The serial list's earlier filter is cleared with an empty collection
                         // before the current one is applied. The same handler serves all four
                         // serial lists.
-                        cflSerialNumbers.SetConditions((Conditions) Activator.CreateInstance(
-                            Type.GetTypeFromCLSID(new Guid("2BF953B9-745C-4CFE-8337-094653DE508B"))));
+                        cflSerialNumbers.SetConditions((Conditions) ConnectionHolder.Application.CreateObject(BoCreatableObjectType.cot_Conditions));
                         cflSerialNumbers.SetConditions(GetSerialNoCflConditions(form, complaintDocument.U_ItemCode,
                             Convert.ToInt32(complaintDocument.U_DocNo), complaintDocument.U_TransType));
                     }
@@ -835,8 +833,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                     // The filter is cleared and rebuilt on whichever list the document-number
                     // field now points to. For "GR" that is the list assigned on an earlier pass,
                     // because that case changes no list.
-                    cFlDocumentNumber.SetConditions(Activator.CreateInstance(
-                        Type.GetTypeFromCLSID(new Guid("2BF953B9-745C-4CFE-8337-094653DE508B"))) as Conditions);
+                    cFlDocumentNumber.SetConditions(ConnectionHolder.Application.CreateObject(BoCreatableObjectType.cot_Conditions) as Conditions);
                     cFlDocumentNumber.SetConditions(GetDocumentNoCflConditions(form));
                 }
                 else if (chooseFromListEvent.ChooseFromListUID == "CFL_TrsRsnCode")
@@ -1968,8 +1965,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                 var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
                 ((UIUDOBean) complaintDocument).LoadFromForm(form);
 
-                var conditions = (Conditions) Activator.CreateInstance(
-                    Type.GetTypeFromCLSID(new Guid("2BF953B9-745C-4CFE-8337-094653DE508B")));
+                var conditions = (Conditions) ConnectionHolder.Application.CreateObject(BoCreatableObjectType.cot_Conditions);
                 var singleCondition = conditions.Add();
                 singleCondition.BracketOpenNum = 1;
 
@@ -2007,8 +2003,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                 var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
                 ((UIUDOBean) complaintDocument).LoadFromForm(form);
 
-                var conditions = (Conditions) Activator.CreateInstance(
-                    Type.GetTypeFromCLSID(new Guid("2BF953B9-745C-4CFE-8337-094653DE508B")));
+                var conditions = (Conditions) ConnectionHolder.Application.CreateObject(BoCreatableObjectType.cot_Conditions);
                 var singleCondition = conditions.Add();
                 singleCondition.BracketOpenNum = 1;
                 singleCondition.Alias = "CardType";
@@ -2042,8 +2037,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                 var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
                 ((UIUDOBean) complaintDocument).LoadFromForm(form);
 
-                var conditions = (Conditions) Activator.CreateInstance(
-                    Type.GetTypeFromCLSID(new Guid("2BF953B9-745C-4CFE-8337-094653DE508B")));
+                var conditions = (Conditions) ConnectionHolder.Application.CreateObject(BoCreatableObjectType.cot_Conditions);
                 var singleFilter = conditions.Add();
                 singleFilter.BracketOpenNum = 1;
                 singleFilter.Alias = "CardCode";
@@ -2068,8 +2062,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                 var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
                 ((UIUDOBean) complaintDocument).LoadFromForm(form);
 
-                var conditions = (Conditions) Activator.CreateInstance(
-                    Type.GetTypeFromCLSID(new Guid("2BF953B9-745C-4CFE-8337-094653DE508B")));
+                var conditions = (Conditions) ConnectionHolder.Application.CreateObject(BoCreatableObjectType.cot_Conditions);
                 var singleFilter = conditions.Add();
                 singleFilter.BracketOpenNum = 1;
                 singleFilter.Alias = "ItemCode";
@@ -2092,8 +2085,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                 var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
                 ((UIUDOBean) complaintDocument).LoadFromForm(form);
 
-                var conditions = (Conditions) Activator.CreateInstance(
-                    Type.GetTypeFromCLSID(new Guid("2BF953B9-745C-4CFE-8337-094653DE508B")));
+                var conditions = (Conditions) ConnectionHolder.Application.CreateObject(BoCreatableObjectType.cot_Conditions);
                 var singleFilter = conditions.Add();
                 singleFilter.BracketOpenNum = 1;
                 singleFilter.Alias = "ItemCode";
@@ -2141,8 +2133,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
             List<string> listedSysSerialNumbers =
                 GetMatchingSerialNo(itemCode, docId, ComplaintTools.GetSapDocumentType(transType));
 
-            var conditions = (Conditions) Activator.CreateInstance(
-                Type.GetTypeFromCLSID(new Guid("2BF953B9-745C-4CFE-8337-094653DE508B")));
+            var conditions = (Conditions) ConnectionHolder.Application.CreateObject(BoCreatableObjectType.cot_Conditions);
 
             // With no matching serials the list is still restricted to the item. It also requires
             // an empty SuppSerial, instead of showing every serial of the item. The brackets
@@ -2280,8 +2271,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
         {
             var listedBatchNo = GetMatchingBatches(itemCode, docId, ComplaintTools.GetSapDocumentType(transType));
 
-            var conditions = (Conditions) Activator.CreateInstance(
-                Type.GetTypeFromCLSID(new Guid("2BF953B9-745C-4CFE-8337-094653DE508B")));
+            var conditions = (Conditions) ConnectionHolder.Application.CreateObject(BoCreatableObjectType.cot_Conditions);
 
             // With no matching batches the list is limited to the item plus an empty DistNumber,
             // instead of every batch of the item.
@@ -2411,8 +2401,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
 
                 var listOfDocEntries =
                     GetDocumentNo(complaintDocument.U_TransType, complaintDocument.U_BpCode, complaintDocument.U_ItemCode);
-                var conditions = (Conditions) Activator.CreateInstance(
-                    Type.GetTypeFromCLSID(new Guid("2BF953B9-745C-4CFE-8337-094653DE508B")));
+                var conditions = (Conditions) ConnectionHolder.Application.CreateObject(BoCreatableObjectType.cot_Conditions);
 
                 // With no candidate documents the list filters on DocEntry 0 rather than staying
                 // unfiltered.
