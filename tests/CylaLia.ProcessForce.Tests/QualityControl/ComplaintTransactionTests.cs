@@ -1,7 +1,8 @@
 // The complaint screen's transaction and attachments tabs: the source document's list offers the documents of
-// the transaction type with the partner and item, the batch and serial lists the numbers that document moved,
-// the attachments' Delete button drops the selected line, and the right click's "create QC test" lists the
-// item's test protocols for complaints and opens a new test of the one picked.
+// the transaction type with the partner and item, the batch and serial lists the numbers that document moved
+// (a serial's link arrow opens its details), the attachments' Delete button drops the selected line, and the
+// right click's "create QC test" lists the item's test protocols for complaints and opens a new test of the
+// one picked.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -93,6 +94,9 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
                 Assert.Equal("", serials.GetValue("U_SysNumber", 0).Trim());
                 Run("choose", form.UniqueID, "cplSnMtx", "sysNumCol", "1", "5");
                 Assert.Equal("5", serials.GetValue("U_SysNumber", 0).Trim());
+                // The serial's link arrow opens the client's serial number details of it (OSRN 20).
+                Run("link", form.UniqueID, "cplSnMtx", "sysNumCol", "1");
+                Assert.EndsWith(" 20", application.Forms.ActiveForm.Title);
             }
             finally
             {
