@@ -721,8 +721,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingTimeQuantityRegistr
 
             try
             {
-                // This reads index Count - 1 and so assumes QtyTable already has at least one row.
-                if (!string.IsNullOrWhiteSpace(QtyTable.GetValue("RsnCodeL", dtrs.Count - 1)))
+                // The first line (an empty table) is added as well.
+                if (dtrs.Count == 0 || !string.IsNullOrWhiteSpace(QtyTable.GetValue("RsnCodeL", dtrs.Count - 1)))
                     dtrs.Add();
 
                 // RowNumDA is 1-based. For example, with three rows, index 2 gets the value 3.
