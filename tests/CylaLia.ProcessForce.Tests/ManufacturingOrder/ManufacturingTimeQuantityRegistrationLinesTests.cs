@@ -1,6 +1,7 @@
 // The manufacturing time quantity registration screen (menu DORBEFEN_TQR) behind the licence check, as a user
 // fills it in add mode: the order from its list, the operation and the resource from the order's lines in the
-// data selector (the resource's line comes to the quantity lines), a rework reason and its quantity on that line.
+// data selector (the resource's line comes to the quantity lines), a rework reason and its quantity on that line,
+// counted in the total and saved with the registration.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -34,7 +35,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
                 "INSERT INTO \"@DORBEFEN_MOR16\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_RtgOprCode\", \"U_OprCode\", \"U_RscCode\") VALUES (7, 1, 3, 2, 'PACK', 'SAW'), (7, 2, 4, 2, 'PACK', 'DRILL'); " +
                 "INSERT INTO \"@DORBEFEN_OOPR\" (\"Code\", \"U_OprCode\", \"U_OprName\") VALUES ('1', 'CUT', 'Cut'), ('2', 'PACK', 'Pack'); " +
                 "INSERT INTO \"@DORBEFEN_ORSC\" (\"Code\", \"U_RscCode\", \"U_RscName\") VALUES ('1', 'SAW', 'Saw'), ('2', 'DRILL', 'Drill'); " +
-                "INSERT INTO \"@DORBEFEN_ORWRS\" (\"Code\", \"Name\") VALUES ('RW1', 'Regrind')");
+                "INSERT INTO \"@DORBEFEN_ORWRS\" (\"Code\", \"Name\") VALUES ('RW1', 'Regrind'), ('RW2', 'Polish')");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             application = api.GetApplication();
@@ -77,6 +78,39 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
                 Assert.Equal(1, lines.RowCount);
                 Assert.Equal("PACK DRILL RW S", string.Join(" ", ((Gui.EditText)lines.GetCellSpecific("oprCol", 1)).Value, ((Gui.EditText)lines.GetCellSpecific("rscCol", 1)).Value,
                     ((Gui.ComboBox)lines.GetCellSpecific("rsnTCol", 1)).Value, ((Gui.ComboBox)lines.GetCellSpecific("tmTCol", 1)).Value));
+            }
+            finally
+            {
+                form.Close();
+                company.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void AReworkLinesReasonAndQuantityCountInTheTotalAndAreSavedWithTheRegistration()
+        {
+            Gui.Form form = Open("sbo_test_s15s15mtqr_rwk");
+            try
+            {
+                User("set", form.UniqueID, "tbxTimeT", "R");
+                Pick(form, 1, "tbxopr", "x");
+                Pick(form, 0, "tbxrsc", "x");
+                Pick(form, 0, "qtyMtx", "rsnCCol", "1", "x");
+                User("cell", form.UniqueID, "qtyMtx", "qtCol", "1", "2");
+                User("set", form.UniqueID, "tbxQt", "10");
+
+                var lines = (Gui.Matrix)form.Items.Item("qtyMtx").Specific;
+                Assert.Equal("RW1 Regrind", ((Gui.EditText)lines.GetCellSpecific("rsnCCol", 1)).Value + " " + ((Gui.EditText)lines.GetCellSpecific("rsnNCol", 1)).Value);
+                Assert.Equal("12", form.DataSources.UserDataSources.Item("TlQt").ValueEx);
+
+                User("press", form.UniqueID, "buttonOK");
+                Assert.Equal(Gui.BoFormMode.fm_OK_MODE, form.Mode);
+                var rows = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+                rows.DoQuery("SELECT \"U_BaseLine\", \"U_Type\", \"U_ReasonType\", \"U_ReasonCode\", \"U_Quantity\" FROM \"@DORBEFEN_OTQY\" ORDER BY \"U_Quantity\"");
+                var saved = new List<string>();
+                for (; !rows.EoF; rows.MoveNext())
+                    saved.Add(string.Join(" ", rows.Fields.Item(0).Value, rows.Fields.Item(1).Value, rows.Fields.Item(2).Value, rows.Fields.Item(3).Value, rows.Fields.Item(4).Value));
+                Assert.Equal(new[] { "3 R RW RW1 2", "3 R   10" }, saved);
             }
             finally
             {
