@@ -1,7 +1,7 @@
 // The manufacturing time quantity registration screen (menu DORBEFEN_TQR) behind the licence check, as a user
 // fills it in add mode: the order from its list, the operation and the resource from the order's lines in the
 // data selector (the resource's line comes to the quantity lines), a rework reason and its quantity on that line,
-// counted in the total and saved with the registration.
+// counted in the total and saved with the registration; the employee picked, saved with the quantity.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -111,6 +111,32 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
                 for (; !rows.EoF; rows.MoveNext())
                     saved.Add(string.Join(" ", rows.Fields.Item(0).Value, rows.Fields.Item(1).Value, rows.Fields.Item(2).Value, rows.Fields.Item(3).Value, rows.Fields.Item(4).Value));
                 Assert.Equal(new[] { "3 R RW RW1 2", "3 R   10" }, saved);
+            }
+            finally
+            {
+                form.Close();
+                company.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void TheEmployeePickedIsSavedWithTheQuantity()
+        {
+            Gui.Form form = Open("sbo_test_s15s15mtqr_emp");
+            try
+            {
+                ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery("INSERT INTO \"OHEM\" (\"empID\", \"firstName\", \"lastName\") VALUES (5, 'Ann', 'Lee')");
+                User("set", form.UniqueID, "tbxTimeT", "S");
+                Pick(form, 1, "tbxopr", "x");
+                Pick(form, 0, "tbxrsc", "x");
+                User("choose", form.UniqueID, "tbxEmp", "5");
+                User("set", form.UniqueID, "tbxQt", "4");
+
+                User("press", form.UniqueID, "buttonOK");
+                var rows = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+                rows.DoQuery("SELECT \"U_EmpID\", \"U_Type\", \"U_Quantity\" FROM \"@DORBEFEN_OTQY\"");
+                Assert.Equal(1, rows.RecordCount);
+                Assert.Equal("5 S 4", string.Join(" ", rows.Fields.Item(0).Value, rows.Fields.Item(1).Value, rows.Fields.Item(2).Value));
             }
             finally
             {
