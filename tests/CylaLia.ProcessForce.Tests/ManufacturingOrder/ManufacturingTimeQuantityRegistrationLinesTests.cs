@@ -1,7 +1,8 @@
 // The manufacturing time quantity registration screen (menu DORBEFEN_TQR) behind the licence check, as a user
 // fills it in add mode: the order from its list, the operation and the resource from the order's lines in the
 // data selector (the resource's line comes to the quantity lines), a rework reason and its quantity on that line,
-// counted in the total and saved with the registration; the employee picked, saved with the quantity.
+// counted in the total and saved with the registration (a line turned to scrap takes a scrap reason); the
+// employee picked, saved with the quantity.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -35,7 +36,8 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
                 "INSERT INTO \"@DORBEFEN_MOR16\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_RtgOprCode\", \"U_OprCode\", \"U_RscCode\") VALUES (7, 1, 3, 2, 'PACK', 'SAW'), (7, 2, 4, 2, 'PACK', 'DRILL'); " +
                 "INSERT INTO \"@DORBEFEN_OOPR\" (\"Code\", \"U_OprCode\", \"U_OprName\") VALUES ('1', 'CUT', 'Cut'), ('2', 'PACK', 'Pack'); " +
                 "INSERT INTO \"@DORBEFEN_ORSC\" (\"Code\", \"U_RscCode\", \"U_RscName\") VALUES ('1', 'SAW', 'Saw'), ('2', 'DRILL', 'Drill'); " +
-                "INSERT INTO \"@DORBEFEN_ORWRS\" (\"Code\", \"Name\") VALUES ('RW1', 'Regrind'), ('RW2', 'Polish')");
+                "INSERT INTO \"@DORBEFEN_ORWRS\" (\"Code\", \"Name\") VALUES ('RW1', 'Regrind'), ('RW2', 'Polish'); " +
+                "INSERT INTO \"@DORBEFEN_OSCRS\" (\"Code\", \"Name\") VALUES ('SC1', 'Broken'), ('SC2', 'Bent')");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             application = api.GetApplication();
@@ -137,6 +139,33 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
                 rows.DoQuery("SELECT \"U_EmpID\", \"U_Type\", \"U_Quantity\" FROM \"@DORBEFEN_OTQY\"");
                 Assert.Equal(1, rows.RecordCount);
                 Assert.Equal("5 S 4", string.Join(" ", rows.Fields.Item(0).Value, rows.Fields.Item(1).Value, rows.Fields.Item(2).Value));
+            }
+            finally
+            {
+                form.Close();
+                company.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void ALineTurnedToScrapTakesAScrapReasonAndIsSavedAsScrap()
+        {
+            Gui.Form form = Open("sbo_test_s15s15mtqr_scr");
+            try
+            {
+                User("set", form.UniqueID, "tbxTimeT", "R");
+                Pick(form, 1, "tbxopr", "x");
+                Pick(form, 0, "tbxrsc", "x");
+                User("cell", form.UniqueID, "qtyMtx", "rsnTCol", "1", "SC");
+                Pick(form, 1, "qtyMtx", "rsnCCol", "1", "x");
+                User("cell", form.UniqueID, "qtyMtx", "qtCol", "1", "3");
+                User("set", form.UniqueID, "tbxQt", "10");
+                User("press", form.UniqueID, "buttonOK");
+
+                var rows = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+                rows.DoQuery("SELECT \"U_ReasonType\", \"U_ReasonCode\", \"U_Quantity\" FROM \"@DORBEFEN_OTQY\" WHERE \"U_ReasonCode\" <> ''");
+                Assert.Equal(1, rows.RecordCount);
+                Assert.Equal("SC SC2 3", string.Join(" ", rows.Fields.Item(0).Value, rows.Fields.Item(1).Value, rows.Fields.Item(2).Value));
             }
             finally
             {
