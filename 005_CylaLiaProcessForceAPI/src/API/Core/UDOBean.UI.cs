@@ -62,7 +62,7 @@ namespace CylaLia.ProcessForce.API.Core
 
         public void LoadToForm(Form form, string childName)
         {
-            WriteChild(form, Child(childName));
+            LoadToForm(form, new[] { childName });
         }
 
         public bool LoadToFormBeforeAdd(Form form)

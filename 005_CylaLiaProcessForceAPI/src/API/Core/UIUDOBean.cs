@@ -22,7 +22,7 @@ namespace CylaLia.ProcessForce.API.Core
 
         void LoadToForm(Form form);
 
-        /// <summary>Writes only the named child table (its child name or table name) to the form.</summary>
+        /// <summary>Writes only the named child table (its child name or table name), or "header", to the form.</summary>
         void LoadToForm(Form form, string childName);
 
         /// <summary>Checks the object before the form adds it; false (with ErrorDescription) cancels the add.</summary>
