@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
     {
         [Theory]
         [InlineData("prjh", "Project", "", "@DORBEFEN_OBOM", "U_Project", "PRJ-NORTH")]
-        [InlineData("ocrh", "dstRulBox", "", "@DORBEFEN_OBOM", "U_OcrCode", "SALES")]
+        [InlineData("ocrh", "190", "", "@DORBEFEN_OBOM", "U_OccrCode U_OcrCode", "SALES")]
         [InlineData("bp", "BpCode", "", "@DORBEFEN_OBOM", "U_BpCode", "C-ANNA")]
         [InlineData("ocri", "Items", "OcrCode2", "@DORBEFEN_BOM1", "U_OcrCode2", "SALES")]
         [InlineData("prji", "Items", "Project", "@DORBEFEN_BOM1", "U_Project", "PRJ-NORTH")]
@@ -54,7 +54,8 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
 
                 run.Invoke(null, new object[] { application, "choose", args });
 
-                Assert.Equal(value == "7" ? "01-A1" : value, lines.GetValue(field, 0).Trim());
+                foreach (var name in field.Split(' '))
+                    Assert.Equal(value == "7" ? "01-A1" : value, lines.GetValue(name, 0).Trim());
             }
             finally
             {
