@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
 {
     /// <summary>
     /// The bill of materials screen (menu DORBEFEN_2) behind the licence check, each pick on a database of its own:
-    /// what is chosen in the header's and the rows' project, business partner, dimension and bin lists is written
+    /// what is chosen in the header's and the rows' project, business partner, dimension, bin, warehouse and item lists is written
     /// by the screen's choose-from-list handler into the bill (the company has two dimensions).
     /// </summary>
     public class BillOfMaterialsListPickTests
@@ -21,6 +21,12 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
         [Theory]
         [InlineData("prjh", "Project", "", "@DORBEFEN_OBOM", "U_Project", "PRJ-NORTH")]
         [InlineData("ocrh", "190", "", "@DORBEFEN_OBOM", "U_OccrCode U_OcrCode", "SALES")]
+        [InlineData("whsi", "Items", "col_122", "@DORBEFEN_BOM1", "U_WhsCode", "02")]
+        [InlineData("itmc", "CoProducts", "col_1", "@DORBEFEN_BOM3", "U_ItemCode", "CAKE")]
+        [InlineData("whsc", "CoProducts", "col_122", "@DORBEFEN_BOM3", "U_WhsCode", "02")]
+        [InlineData("itmp", "Phantoms", "col_1", "@DORBEFEN_BOM5", "U_ItemCode", "CAKE")]
+        [InlineData("itms", "Scraps", "col_1", "@DORBEFEN_BOM4", "U_ItemCode", "CAKE")]
+        [InlineData("whss", "Scraps", "col_122", "@DORBEFEN_BOM4", "U_WhsCode", "02")]
         [InlineData("bp", "BpCode", "", "@DORBEFEN_OBOM", "U_BpCode", "C-ANNA")]
         [InlineData("ocri", "Items", "OcrCode2", "@DORBEFEN_BOM1", "U_OcrCode2", "SALES")]
         [InlineData("prji", "Items", "Project", "@DORBEFEN_BOM1", "U_Project", "PRJ-NORTH")]
@@ -39,6 +45,8 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
                     INSERT INTO ""OCRD"" (""CardCode"", ""CardName"") VALUES ('C-ANNA', 'Anna');
                     INSERT INTO ""OOCR"" (""OcrCode"", ""OcrName"") VALUES ('SALES', 'Sales');
                     UPDATE ""ODIM"" SET ""DimActive"" = 'Y' WHERE ""DimCode"" = 2;
+                    INSERT INTO ""OITM"" (""ItemCode"", ""ItemName"") VALUES ('CAKE', 'Cake');
+                    INSERT INTO ""OWHS"" (""WhsCode"", ""WhsName"") VALUES ('02', 'South');
                     INSERT INTO ""OBIN"" (""AbsEntry"", ""BinCode"", ""WhsCode"") VALUES (7, '01-A1', '01')");
                 var application = Start(out var run);
                 Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_2").LoadForm();
