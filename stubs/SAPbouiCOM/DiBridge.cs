@@ -292,6 +292,7 @@ namespace SAPbouiCOM
         private static readonly Dictionary<string, (string Table, string Key)> ClientObjects = new Dictionary<string, (string, string)>
         {
             ["1"] = ("OACT", "AcctCode"), ["2"] = ("OCRD", "CardCode"), ["4"] = ("OITM", "ItemCode"), ["12"] = ("OUSR", "USER_CODE"),
+            ["10000206"] = ("OBIN", "AbsEntry"),
             ["13"] = ("OINV", "DocEntry"), ["14"] = ("ORIN", "DocEntry"), ["15"] = ("ODLN", "DocEntry"), ["16"] = ("ORDN", "DocEntry"),
             ["17"] = ("ORDR", "DocEntry"), ["18"] = ("OPCH", "DocEntry"), ["19"] = ("ORPC", "DocEntry"), ["20"] = ("OPDN", "DocEntry"),
             ["21"] = ("ORPD", "DocEntry"), ["22"] = ("OPOR", "DocEntry"), ["23"] = ("OQUT", "DocEntry"), ["24"] = ("ORCT", "DocEntry"),
@@ -303,7 +304,6 @@ namespace SAPbouiCOM
             ["10000044"] = ("OBTN", "AbsEntry"), ["1250000001"] = ("OWTQ", "DocEntry"), ["1470000113"] = ("OPRQ", "DocEntry"),
             ["540000006"] = ("OPQT", "DocEntry"), ["10000199"] = ("OUOM", "UomEntry"),
             ["11"] = ("OCPR", "CntctCode"),
-            ["10000206"] = ("OBIN", "AbsEntry"),
         };
 
         /// <summary>The record whose key is the value, as a data table with all its fields; null when none.</summary>
