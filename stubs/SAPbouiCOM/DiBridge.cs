@@ -292,6 +292,7 @@ namespace SAPbouiCOM
         private static readonly Dictionary<string, (string Table, string Key)> ClientObjects = new Dictionary<string, (string, string)>
         {
             ["1"] = ("OACT", "AcctCode"), ["2"] = ("OCRD", "CardCode"), ["4"] = ("OITM", "ItemCode"), ["12"] = ("OUSR", "USER_CODE"),
+            ["10000206"] = ("OBIN", "AbsEntry"),
             ["13"] = ("OINV", "DocEntry"), ["14"] = ("ORIN", "DocEntry"), ["15"] = ("ODLN", "DocEntry"), ["16"] = ("ORDN", "DocEntry"),
             ["17"] = ("ORDR", "DocEntry"), ["18"] = ("OPCH", "DocEntry"), ["19"] = ("ORPC", "DocEntry"), ["20"] = ("OPDN", "DocEntry"),
             ["21"] = ("ORPD", "DocEntry"), ["22"] = ("OPOR", "DocEntry"), ["23"] = ("OQUT", "DocEntry"), ["24"] = ("ORCT", "DocEntry"),
