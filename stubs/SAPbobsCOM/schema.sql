@@ -337,6 +337,8 @@ BEGIN
 END $$;
 -- The company setting that keeps an item's cost per warehouse (Y) or for the company (N).
 ALTER TABLE "OADM" ADD COLUMN IF NOT EXISTS "PriceSys" char(1) DEFAULT 'N';
+-- The company setting that keeps a perpetual inventory (Y) or not (N).
+ALTER TABLE "OADM" ADD COLUMN IF NOT EXISTS "ContInvnt" char(1) DEFAULT 'N';
 -- The client's saved grid filters: one row a rule (user, form, grid, 1-based grid column, rule number, values).
 CREATE TABLE IF NOT EXISTS "GFL1" ("UserCode" integer, "FormID" varchar(50), "GridID" varchar(50), "GridColumn" integer, "FilterRule" integer, "Value" varchar(254), "ValueTo" varchar(254));
 -- An activity's contact person, duration (and its unit), recurrence pattern.

@@ -91,5 +91,25 @@ namespace CylaLia.ProcessForce.Tests.CommonMasterData
             Assert.Equal("COMP FINAL", Scalar(@"SELECT concat_ws(' ', ""U_DefaultComp"", ""U_DefaultFinalComp"") FROM ""OBPL"" WHERE ""BPLId"" = 1"));
             Assert.Equal("FINAL 1 01 COMP 1", Scalar(@"SELECT concat_ws(' ', T0.""Code"", CAST(T0.""Qauntity"" AS integer), T0.""ToWH"", T1.""Code"", CAST(T1.""Quantity"" AS integer)) FROM ""OITT"" T0 JOIN ""ITT1"" T1 ON T1.""Father"" = T0.""Code"""));
         }
+
+        [Fact]
+        public void AComponentPickedInABranchsRowIsSavedOnOk()
+        {
+            Scalar(@"UPDATE ""OITM"" SET ""InvntItem"" = 'N', ""SellItem"" = 'N', ""PrchseItem"" = 'N', ""AssetItem"" = 'N' WHERE ""ItemCode"" = 'COMP'");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            var application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            Gui.Form form = FormDispatcher.Dispatch("BranchComp").LoadForm();
+            var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+            run.Invoke(null, new object[] { application, "choose", new System.Collections.Generic.List<string> { form.UniqueID, "DataMtx", "Component", "1", "COMP" } });
+            run.Invoke(null, new object[] { application, "press", new System.Collections.Generic.List<string> { form.UniqueID, "1" } });
+
+            Assert.Equal("COMP", Scalar(@"SELECT ""U_DefaultComp"" FROM ""OBPL"" WHERE ""BPLId"" = 1"));
+        }
     }
 }

@@ -56,7 +56,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CommonMasterData.BranchComponent
                     // The Conditions collection is created from its COM class id rather than with
                     // new, and is cast to SAPbouiCOM.Conditions. If the cast fails, conditions is
                     // null and the following Add call throws.
-                    var conditions = Activator.CreateInstance(System.Runtime.InteropServices.Marshal.GetTypeFromCLSID(new Guid("2BF953B9-745C-4CFE-8337-094653DE508B"))) as SAPbouiCOM.Conditions;
+                    var conditions = Core.Connection.ConnectionHolder.Application.CreateObject(SAPbouiCOM.BoCreatableObjectType.cot_Conditions) as SAPbouiCOM.Conditions;
 
                     var condition = conditions.Add();
                     condition.BracketOpenNum = 1;
