@@ -53,9 +53,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CommonMasterData.BranchComponent
                         Core.Connection.ConnectionHolder.Application.StatusBar.SetText(Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_Branches_ThisBranchDoesNotHaveDefaultWarehouseDefined"), SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Warning);
                         return;
                     }
-                    // The Conditions collection is created from its COM class id rather than with
-                    // new, and is cast to SAPbouiCOM.Conditions. If the cast fails, conditions is
-                    // null and the following Add call throws.
+                    // The Conditions collection is created by the client and cast to SAPbouiCOM.Conditions.
+                    // If the cast fails, conditions is null and the following Add call throws.
                     var conditions = Core.Connection.ConnectionHolder.Application.CreateObject(SAPbouiCOM.BoCreatableObjectType.cot_Conditions) as SAPbouiCOM.Conditions;
 
                     var condition = conditions.Add();
