@@ -11,15 +11,15 @@ using Gui = SAPbouiCOM;
 namespace CylaLia.ProcessForce.Tests.Routing
 {
     /// <summary>
-    /// The operation property screen (menu DORBEFEN_16): a property added there under the code typed
-    /// into its code box is found again by that code.
+    /// The operation property screen (menu DORBEFEN_16) and the operation input/output property screen
+    /// (DORBEFEN_18): a property added there under the code typed into the code box is found again by
+    /// that code.
     /// </summary>
     public class OperationPropertyScreenTests
     {
-        [Fact]
-        public void AnOperationPropertyAddedOnItsScreenIsFoundAgain()
+        private static string AddAndFind(string database, string menu, string table, string codeField)
         {
-            FreshDatabase.Make("sbo_test_s15rtg_oprprp", "OperationProperties", "Wordbook");
+            FreshDatabase.Make(database, "OperationProperties", "Wordbook");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();
@@ -28,7 +28,7 @@ namespace CylaLia.ProcessForce.Tests.Routing
             EventRegisterHelper.Register();
             ItemEventRegister.RegisterAllEvents();
 
-            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_16").LoadForm();
+            Gui.Form form = FormDispatcher.Dispatch(menu).LoadForm();
             try
             {
                 var messages = new List<string>();
@@ -42,12 +42,24 @@ namespace CylaLia.ProcessForce.Tests.Routing
 
                 Assert.Empty(messages);
                 Assert.Equal(Gui.BoFormMode.fm_OK_MODE, form.Mode);
-                Assert.Equal("TEMP", form.DataSources.DBDataSources.Item("@DORBEFEN_OPRO").GetValue("U_OprPrpCode", 0).Trim());
+                return form.DataSources.DBDataSources.Item(table).GetValue(codeField, 0).Trim();
             }
             finally
             {
                 form.Close();
             }
+        }
+
+        [Fact]
+        public void AnOperationPropertyAddedOnItsScreenIsFoundAgain()
+        {
+            Assert.Equal("TEMP", AddAndFind("sbo_test_s15rtg_oprprp", "DORBEFEN_16", "@DORBEFEN_OPRO", "U_OprPrpCode"));
+        }
+
+        [Fact]
+        public void AnOperationInOutPropertyAddedOnItsScreenIsFoundAgain()
+        {
+            Assert.Equal("TEMP", AddAndFind("sbo_test_s15rtg_oprio", "DORBEFEN_18", "@DORBEFEN_OIOP", "U_PrpCode"));
         }
     }
 }
