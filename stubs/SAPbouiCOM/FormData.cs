@@ -61,6 +61,9 @@ namespace SAPbouiCOM
 
         private static bool Save(Form form, BoEventTypes type)
         {
+            // The client writes the matrices into their data sources before the before event too,
+            // so the handlers read the lines the user typed.
+            foreach (var m in form.Items.All.Select(i => i.Specific).OfType<Matrix>()) m.FlushToDataSource();
             var before = Info(form, type, true, form.BusinessObject.Key);
             if (!form.App.RaiseFormDataEvent(before))
             {
