@@ -48,6 +48,9 @@ CREATE OR REPLACE VIEW tables AS SELECT * FROM "TABLES";
 -- The landscape's register of installed extensions (what the about screen reads); empty here
 CREATE SCHEMA IF NOT EXISTS "SLDDATA";
 CREATE TABLE IF NOT EXISTS "SLDDATA".extensions ("NAME" varchar(100) PRIMARY KEY, "Version" varchar(30));
+-- The common database's register of installed add-ons (read first by the about screen); empty here
+CREATE SCHEMA IF NOT EXISTS "SBOCOMMON";
+CREATE TABLE IF NOT EXISTS "SBOCOMMON".sari ("InstName" varchar(254) PRIMARY KEY, "AddOnVer" varchar(30));
 
 -- HANA's one-row table
 CREATE TABLE IF NOT EXISTS "DUMMY" ("DUMMY" char(1));
