@@ -45,9 +45,11 @@ namespace SAPbouiCOM
             }
         }
 
+        /// <summary>A cell's value; the first row of a table without rows reads as the column's empty value (the screens read it so to tell an empty table).</summary>
         public dynamic GetValue(object Column, int rowIndex)
         {
             int c = ColumnIndex(Column);
+            if (rowIndex == 0 && rows.Count == 0) return columns[c].Empty();
             CheckRow(rowIndex);
             return rows[rowIndex][c] ?? columns[c].Empty();
         }
