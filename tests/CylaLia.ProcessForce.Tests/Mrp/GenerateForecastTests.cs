@@ -1,5 +1,6 @@
-// The forecast screen's Create button opens the generate forecast screen; items picked as its item range,
-// with OK, become forecast lines: one per item revision and warehouse that keeps the item.
+// The forecast screen's Create button opens the generate forecast screen; the items picked there by an
+// item range or by a warehouse range, with OK, become forecast lines: one per item revision and warehouse
+// that keeps the item.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -18,16 +19,28 @@ namespace CylaLia.ProcessForce.Tests.Mrp
         [Fact]
         public void PickedItemRangeGivesTheForecastItsLines()
         {
-            Company company = FreshDatabase.Make("sbo_test_s15s15mrp_genfc", "MRP.Forecast", "ItemDetails", "Configuration");
+            Assert.Equal(new[] { "GF-ITEM R1 GW", "GF-ITEM R2 GW", "GF-OTHER R1 GX" },
+                Generate("sbo_test_s15s15mrp_genfc", "I", "ItemFromTbx", "GF-ITEM", "ItemToTbx", "GF-OTHER"));
+        }
+
+        [Fact]
+        public void PickedWarehouseRangeGivesTheForecastTheLinesOfItsItems()
+        {
+            Assert.Equal(new[] { "GF-OTHER R1 GX" }, Generate("sbo_test_s15s15mrp_genfcw", "W", "WhsFromTbx", "GX", "WhsToTbx", "GX"));
+        }
+
+        private static List<string> Generate(string database, string selectBy, string fromBox, string from, string toBox, string to)
+        {
+            Company company = FreshDatabase.Make(database, "MRP.Forecast", "ItemDetails", "Configuration");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
-                rs.DoQuery("INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\") VALUES ('GF-ITEM', 'Generated item')");
-                rs.DoQuery("INSERT INTO \"OWHS\" (\"WhsCode\", \"WhsName\") VALUES ('GW', 'Generated')");
-                rs.DoQuery("INSERT INTO \"OITW\" (\"ItemCode\", \"WhsCode\") VALUES ('GF-ITEM', 'GW')");
-                rs.DoQuery("INSERT INTO \"@DORBEFEN_OIDT\" (\"Code\", \"Name\", \"U_ItemCode\") VALUES ('1', '1', 'GF-ITEM')");
+                rs.DoQuery("INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\") VALUES ('GF-ITEM', 'Generated item'), ('GF-OTHER', 'Other item')");
+                rs.DoQuery("INSERT INTO \"OWHS\" (\"WhsCode\", \"WhsName\") VALUES ('GW', 'Generated'), ('GX', 'Other')");
+                rs.DoQuery("INSERT INTO \"OITW\" (\"ItemCode\", \"WhsCode\") VALUES ('GF-ITEM', 'GW'), ('GF-OTHER', 'GX')");
+                rs.DoQuery("INSERT INTO \"@DORBEFEN_OIDT\" (\"Code\", \"Name\", \"U_ItemCode\") VALUES ('1', '1', 'GF-ITEM'), ('2', '2', 'GF-OTHER')");
                 rs.DoQuery("INSERT INTO \"@DORBEFEN_IDT1\" (\"Code\", \"LineId\", \"U_Code\", \"U_ParentItemCode\", \"U_Description\", \"U_Status\") " +
-                    "VALUES ('1', 1, 'R1', 'GF-ITEM', 'First', 'ACT'), ('1', 2, 'R2', 'GF-ITEM', 'Second', 'ACT')");
+                    "VALUES ('1', 1, 'R1', 'GF-ITEM', 'First', 'ACT'), ('1', 2, 'R2', 'GF-ITEM', 'Second', 'ACT'), ('2', 1, 'R1', 'GF-OTHER', 'First', 'ACT')");
                 var api = new Gui.SboGuiApi();
                 api.Connect("0");
                 Gui.Application application = api.GetApplication();
@@ -44,14 +57,17 @@ namespace CylaLia.ProcessForce.Tests.Mrp
                 Do("set", form.UniqueID, "ViewCmb", "M");
                 Do("press", form.UniqueID, "CreateBtn");
                 string generate = form.DataSources.UserDataSources.Item("GenForm").ValueEx;
-                Do("set", generate, "SelItemCmb", "I");
-                Do("choose", generate, "ItemFromTbx", "GF-ITEM");
-                Do("choose", generate, "ItemToTbx", "GF-ITEM");
+                Do("set", generate, "SelItemCmb", selectBy);
+                Do("choose", generate, fromBox, from);
+                Do("choose", generate, toBox, to);
                 Do("press", generate, "1");
 
                 Gui.DataTable rows = form.DataSources.DataTables.Item("Rows");
-                Assert.Equal("GF-ITEM R1 GW", rows.GetValue("ItemCode", 0) + " " + rows.GetValue("RevCode", 0) + " " + rows.GetValue("WhsCode", 0));
-                Assert.Equal("GF-ITEM R2 GW", rows.GetValue("ItemCode", 1) + " " + rows.GetValue("RevCode", 1) + " " + rows.GetValue("WhsCode", 1));
+                var lines = new List<string>();
+                for (int i = 0; i < rows.Rows.Count; i++)
+                    if (rows.GetValue("ItemCode", i).ToString() != "")
+                        lines.Add(rows.GetValue("ItemCode", i) + " " + rows.GetValue("RevCode", i) + " " + rows.GetValue("WhsCode", i));
+                return lines;
             }
             finally
             {
