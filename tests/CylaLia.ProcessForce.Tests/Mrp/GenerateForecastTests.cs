@@ -1,5 +1,5 @@
 // The forecast screen's Create button opens the generate forecast screen; the items picked there by an
-// item range or by a warehouse range, with OK, become forecast lines: one per item revision and warehouse
+// item range, a vendor range or a warehouse range, with OK, become forecast lines: one per item revision and warehouse
 // that keeps the item.
 using System.Collections.Generic;
 using System.Reflection;
@@ -29,13 +29,20 @@ namespace CylaLia.ProcessForce.Tests.Mrp
             Assert.Equal(new[] { "GF-OTHER R1 GX" }, Generate("sbo_test_s15s15mrp_genfcw", "W", "WhsFromTbx", "GX", "WhsToTbx", "GX"));
         }
 
+        [Fact]
+        public void PickedVendorRangeGivesTheForecastTheLinesOfItsItems()
+        {
+            Assert.Equal(new[] { "GF-ITEM R1 GW", "GF-ITEM R2 GW" }, Generate("sbo_test_s15s15mrp_genfcv", "V", "VenFromTbx", "GV", "VenToTbx", "GV"));
+        }
+
         private static List<string> Generate(string database, string selectBy, string fromBox, string from, string toBox, string to)
         {
             Company company = FreshDatabase.Make(database, "MRP.Forecast", "ItemDetails", "Configuration");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
-                rs.DoQuery("INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\") VALUES ('GF-ITEM', 'Generated item'), ('GF-OTHER', 'Other item')");
+                rs.DoQuery("INSERT INTO \"OCRD\" (\"CardCode\", \"CardName\", \"CardType\") VALUES ('GV', 'Vendor', 'S')");
+                rs.DoQuery("INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\", \"CardCode\") VALUES ('GF-ITEM', 'Generated item', 'GV'), ('GF-OTHER', 'Other item', NULL)");
                 rs.DoQuery("INSERT INTO \"OWHS\" (\"WhsCode\", \"WhsName\") VALUES ('GW', 'Generated'), ('GX', 'Other')");
                 rs.DoQuery("INSERT INTO \"OITW\" (\"ItemCode\", \"WhsCode\") VALUES ('GF-ITEM', 'GW'), ('GF-OTHER', 'GX')");
                 rs.DoQuery("INSERT INTO \"@DORBEFEN_OIDT\" (\"Code\", \"Name\", \"U_ItemCode\") VALUES ('1', '1', 'GF-ITEM'), ('2', '2', 'GF-OTHER')");
