@@ -35,7 +35,14 @@ namespace CylaLia.ProcessForce.Tests.Mrp
             Assert.Equal(new[] { "GF-ITEM R1 GW", "GF-ITEM R2 GW" }, Generate("sbo_test_s15s15mrp_genfcv", "V", "VenFromTbx", "GV", "VenToTbx", "GV"));
         }
 
-        private static List<string> Generate(string database, string selectBy, string fromBox, string from, string toBox, string to)
+        [Fact]
+        public void OnlyDefaultRevisionsWhenTheDefaultFilterSaysYes()
+        {
+            Assert.Equal(new[] { "GF-ITEM R1 GW", "GF-OTHER R1 GX" },
+                Generate("sbo_test_s15s15mrp_genfcd", "I", "ItemFromTbx", "GF-ITEM", "ItemToTbx", "GF-OTHER", "DefaultCmb", "Y"));
+        }
+
+        private static List<string> Generate(string database, string selectBy, string fromBox, string from, string toBox, string to, params string[] filter)
         {
             Company company = FreshDatabase.Make(database, "MRP.Forecast", "ItemDetails", "Configuration");
             try
@@ -46,8 +53,8 @@ namespace CylaLia.ProcessForce.Tests.Mrp
                 rs.DoQuery("INSERT INTO \"OWHS\" (\"WhsCode\", \"WhsName\") VALUES ('GW', 'Generated'), ('GX', 'Other')");
                 rs.DoQuery("INSERT INTO \"OITW\" (\"ItemCode\", \"WhsCode\") VALUES ('GF-ITEM', 'GW'), ('GF-OTHER', 'GX')");
                 rs.DoQuery("INSERT INTO \"@DORBEFEN_OIDT\" (\"Code\", \"Name\", \"U_ItemCode\") VALUES ('1', '1', 'GF-ITEM'), ('2', '2', 'GF-OTHER')");
-                rs.DoQuery("INSERT INTO \"@DORBEFEN_IDT1\" (\"Code\", \"LineId\", \"U_Code\", \"U_ParentItemCode\", \"U_Description\", \"U_Status\") " +
-                    "VALUES ('1', 1, 'R1', 'GF-ITEM', 'First', 'ACT'), ('1', 2, 'R2', 'GF-ITEM', 'Second', 'ACT'), ('2', 1, 'R1', 'GF-OTHER', 'First', 'ACT')");
+                rs.DoQuery("INSERT INTO \"@DORBEFEN_IDT1\" (\"Code\", \"LineId\", \"U_Code\", \"U_ParentItemCode\", \"U_Description\", \"U_Status\", \"U_Default\") " +
+                    "VALUES ('1', 1, 'R1', 'GF-ITEM', 'First', 'ACT', 'Y'), ('1', 2, 'R2', 'GF-ITEM', 'Second', 'ACT', 'N'), ('2', 1, 'R1', 'GF-OTHER', 'First', 'ACT', 'Y')");
                 var api = new Gui.SboGuiApi();
                 api.Connect("0");
                 Gui.Application application = api.GetApplication();
@@ -67,6 +74,8 @@ namespace CylaLia.ProcessForce.Tests.Mrp
                 Do("set", generate, "SelItemCmb", selectBy);
                 Do("choose", generate, fromBox, from);
                 Do("choose", generate, toBox, to);
+                for (int i = 0; i < filter.Length; i += 2)
+                    Do("set", generate, filter[i], filter[i + 1]);
                 Do("press", generate, "1");
 
                 Gui.DataTable rows = form.DataSources.DataTables.Item("Rows");
