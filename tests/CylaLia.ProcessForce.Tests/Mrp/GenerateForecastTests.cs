@@ -42,6 +42,13 @@ namespace CylaLia.ProcessForce.Tests.Mrp
                 Generate("sbo_test_s15s15mrp_genfcd", "I", "ItemFromTbx", "GF-ITEM", "ItemToTbx", "GF-OTHER", "DefaultCmb", "Y"));
         }
 
+        [Fact]
+        public void OnlyRevisionsOfTheChosenStatus()
+        {
+            Assert.Equal(new[] { "GF-OTHER R1 GX" },
+                Generate("sbo_test_s15s15mrp_genfcs", "I", "ItemFromTbx", "GF-ITEM", "ItemToTbx", "GF-OTHER", "StatusCmb", "ENG"));
+        }
+
         private static List<string> Generate(string database, string selectBy, string fromBox, string from, string toBox, string to, params string[] filter)
         {
             Company company = FreshDatabase.Make(database, "MRP.Forecast", "ItemDetails", "Configuration");
@@ -54,7 +61,7 @@ namespace CylaLia.ProcessForce.Tests.Mrp
                 rs.DoQuery("INSERT INTO \"OITW\" (\"ItemCode\", \"WhsCode\") VALUES ('GF-ITEM', 'GW'), ('GF-OTHER', 'GX')");
                 rs.DoQuery("INSERT INTO \"@DORBEFEN_OIDT\" (\"Code\", \"Name\", \"U_ItemCode\") VALUES ('1', '1', 'GF-ITEM'), ('2', '2', 'GF-OTHER')");
                 rs.DoQuery("INSERT INTO \"@DORBEFEN_IDT1\" (\"Code\", \"LineId\", \"U_Code\", \"U_ParentItemCode\", \"U_Description\", \"U_Status\", \"U_Default\") " +
-                    "VALUES ('1', 1, 'R1', 'GF-ITEM', 'First', 'ACT', 'Y'), ('1', 2, 'R2', 'GF-ITEM', 'Second', 'ACT', 'N'), ('2', 1, 'R1', 'GF-OTHER', 'First', 'ACT', 'Y')");
+                    "VALUES ('1', 1, 'R1', 'GF-ITEM', 'First', 'ACT', 'Y'), ('1', 2, 'R2', 'GF-ITEM', 'Second', 'ACT', 'N'), ('2', 1, 'R1', 'GF-OTHER', 'First', 'ENG', 'Y')");
                 var api = new Gui.SboGuiApi();
                 api.Connect("0");
                 Gui.Application application = api.GetApplication();
