@@ -22,7 +22,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
         /// </summary>
         public static Conditions GetSalesOrdersConditions(string query)
         {
-            var conditions = (Conditions)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("{2BF953B9-745C-4CFE-8337-094653DE508B}")));
+            var conditions = (Conditions)ConnectionHolder.Application.CreateObject(BoCreatableObjectType.cot_Conditions);
             using (var rs = new QueryManager { CommandText = query }.Execute(""))
             {
                 // With no rows, the filter matches DocEntry against an empty value, which leaves

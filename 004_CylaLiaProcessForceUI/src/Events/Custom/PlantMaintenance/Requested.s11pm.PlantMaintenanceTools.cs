@@ -32,7 +32,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance
 
         internal static Conditions GetConditions(List<string> codes, string alias = "Code")
         {
-            var conditions = (Conditions)Activator.CreateInstance(System.Runtime.InteropServices.Marshal.GetTypeFromCLSID(new Guid("2BF953B9-745C-4CFE-8337-094653DE508B")));
+            var conditions = (Conditions)CylaLia.Core.Connection.ConnectionHolder.Application.CreateObject(BoCreatableObjectType.cot_Conditions);
             int count = codes.Count;
             for (int i = 0; i < count; i++)
             {

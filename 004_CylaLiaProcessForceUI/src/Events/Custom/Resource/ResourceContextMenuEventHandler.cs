@@ -120,7 +120,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                     // the menu does nothing.
                     if (!string.IsNullOrEmpty(rsc.U_RscCode))
                     {
-                        var cflConditions = (SAPbouiCOM.Conditions)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("2BF953B9-745C-4CFE-8337-094653DE508B")));
+                        var cflConditions = (SAPbouiCOM.Conditions)ConnectionHolder.Application.CreateObject(SAPbouiCOM.BoCreatableObjectType.cot_Conditions);
                         var condition = cflConditions.Add();
                         // A single bracketed condition limits the lookup to costing rows whose
                         // U_RscCode equals this resource's code.

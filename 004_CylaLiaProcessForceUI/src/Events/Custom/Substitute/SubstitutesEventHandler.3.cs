@@ -936,9 +936,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
         }
         private SAPbouiCOM.Conditions GetBomConditions(List<string> codes)
         {
-            // The Conditions collection is built from a COM class id rather than taken from the
+            // The Conditions collection is made by the client rather than taken from the
             // choose-from-list. This gives an empty set that SetConditions then swaps in whole.
-            var conditions = (SAPbouiCOM.Conditions)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("2BF953B9-745C-4CFE-8337-094653DE508B")));
+            var conditions = (SAPbouiCOM.Conditions)ConnectionHolder.Application.CreateObject(SAPbouiCOM.BoCreatableObjectType.cot_Conditions);
 
             // The caller never passes an empty list. With no codes, no condition is added and the
             // choose-from-list would not be narrowed at all.

@@ -230,8 +230,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Team
         /// </summary>
         private SAPbouiCOM.Conditions CreateConditionsForChargehandFullName(SAPbouiCOM.Form form, int employeeId)
         {
-            // Creates a Conditions COM object from its class id for SetConditions.
-            var conds = Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("2BF953B9-745C-4CFE-8337-094653DE508B"))) as SAPbouiCOM.Conditions;
+            // Creates a Conditions collection through the client for SetConditions.
+            var conds = ConnectionHolder.Application.CreateObject(BoCreatableObjectType.cot_Conditions) as SAPbouiCOM.Conditions;
 
             var etChargehandFullName = form.Items.Item("chhFulBox").Specific as SAPbouiCOM.EditText;
 

@@ -934,11 +934,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingTimeQuantityRegistr
                 //create strongly typed Conditions  
                 SAPbouiCOM.Conditions oConditions = null;
 
-                // The Conditions object is created from its COM class ID because the UI API gives
+                // The Conditions object is created by the client because the UI API gives
                 // no constructor for a standalone Conditions collection.
-                oConditions = (SAPbouiCOM.Conditions)System.Activator.CreateInstance(
-                                System.Runtime.InteropServices.Marshal.GetTypeFromCLSID(
-                                            new System.Guid("2BF953B9-745C-4CFE-8337-094653DE508B")));
+                oConditions = (SAPbouiCOM.Conditions)Core.Connection.ConnectionHolder.Application.CreateObject(BoCreatableObjectType.cot_Conditions);
 
                 QueryManager qm = new QueryManager();
                 qm.SimpleTableName = "@DORBEFEN_MOR12";
@@ -1014,9 +1012,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingTimeQuantityRegistr
                 //create strongly typed Conditions  
                 SAPbouiCOM.Conditions oConditions = null;
 
-                oConditions = (SAPbouiCOM.Conditions)System.Activator.CreateInstance(
-                                System.Runtime.InteropServices.Marshal.GetTypeFromCLSID(
-                                            new System.Guid("2BF953B9-745C-4CFE-8337-094653DE508B")));
+                oConditions = (SAPbouiCOM.Conditions)Core.Connection.ConnectionHolder.Application.CreateObject(BoCreatableObjectType.cot_Conditions);
 
                 QueryManager qm = new QueryManager();
                 qm.SimpleTableName = "@DORBEFEN_MOR16";

@@ -78,9 +78,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     if (filteredManufacturingOrders.Count == 0) return null;
                     else
                     {
-                        // Conditions is a COM interface, so the collection is created from its
-                        // class ID rather than with new.
-                        Conditions conds = (Conditions)Activator.CreateInstance(System.Runtime.InteropServices.Marshal.GetTypeFromCLSID(new Guid("2BF953B9-745C-4CFE-8337-094653DE508B")));
+                        // Conditions is a COM interface, so the collection is created by the
+                        // client rather than with new.
+                        Conditions conds = (Conditions)ConnectionHolder.Application.CreateObject(BoCreatableObjectType.cot_Conditions);
                         for (int i = 0; i < filteredManufacturingOrders.Count; i++)
                         {
                             Condition cond = conds.Add();
