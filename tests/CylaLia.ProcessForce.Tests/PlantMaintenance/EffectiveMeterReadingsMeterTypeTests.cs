@@ -17,8 +17,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
     /// The effective meter readings history (form DORBEFEN_EfMetReads) and its item handler: choosing
     /// a meter type in the report's combo shows that type's meter unit (@DORBEFEN_OEMT, installed by
     /// 001) before the history reloads. The combo's value is offered as the handler's own fill offers
-    /// the item's meter types; that fill and the history read the meter reading queries, whose
-    /// resources are not in the repo.
+    /// the item's meter types.
     /// </summary>
     public class EffectiveMeterReadingsMeterTypeTests : IDisposable
     {
