@@ -21,7 +21,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         static Company Make(string database, params string[] sql)
         {
             Company company = FreshDatabase.Make(database, "PlantMaintenance.Task", "PlantMaintenance.MaintainableItem",
-                "PlantMaintenance.EffectiveMeterType", "PlantMaintenance.MeterReading", "PlantMaintenance.MaintenanceOrder");
+                "PlantMaintenance.EffectiveMeterType", "PlantMaintenance.MeterReading", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.Priority");
             var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
             rs.DoQuery("INSERT INTO \"@DORBEFEN_OMIT\" (\"Code\", \"Name\") VALUES ('MI1', 'MI1'), ('MI2', 'MI2')");
             rs.DoQuery("INSERT INTO \"@DORBEFEN_OEMT\" (\"Code\", \"Name\") VALUES ('RUNH', 'RUNH'), ('KM', 'KM')");
