@@ -8,6 +8,7 @@ using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.DI.Database;
 
 using CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common;
+using CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule;
 using CylaLia.Core.DI.Tools;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
@@ -65,6 +66,71 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                 }
 
                 return list;
+            }
+        }
+
+        internal static void ClearMaterialListData(Form form)
+        {
+            var ds = form.DataSources;
+            var userDataSources = ds.UserDataSources;
+            var rTempMO = userDataSources.Item("RTempMO");
+            var rMLCode = userDataSources.Item("RMLCode");
+            var rMLDesc = userDataSources.Item("RMLDesc");
+            var rMLClass = userDataSources.Item("RMLClass");
+
+            try
+            {
+                rTempMO.ValueEx = "";
+                rMLCode.ValueEx = "";
+                rMLDesc.ValueEx = "";
+                rMLClass.ValueEx = "";
+            }
+            finally
+            {
+                Memory.ReleaseComObject(rMLClass);
+                Memory.ReleaseComObject(rMLDesc);
+                Memory.ReleaseComObject(rMLCode);
+                Memory.ReleaseComObject(rTempMO);
+                Memory.ReleaseComObject(userDataSources);
+                Memory.ReleaseComObject(ds);
+            }
+        }
+
+
+        internal static void LoadMaterialTemplates(Form form, ISchedule udo)
+        {
+            var items = form.Items;
+            var item = items.Item("RTempMoCmb");
+            var combo = item.Specific as ComboBox;
+            var validities = combo.ValidValues;
+            try
+            {
+                // Removes entries from the last index down to 0, so the indices still to be
+                // removed stay valid as the list shrinks.
+                for (int i = (validities.Count - 1); i >= 0; i--)
+                {
+                    validities.Remove(i, BoSearchKey.psk_Index);
+                }
+
+                foreach (IScheduleRouteTemplates rt in udo.RouteTemplates)
+                {
+                    // Routing templates without a template code get no combo entry. The entry's
+                    // value is the template line number and its description is the template code.
+                    if (!String.IsNullOrEmpty(rt.U_TemplateCode))
+                    {
+                        // GetCurrentTemplateLineNo later parses this value back to an int through
+                        // "RTempMO".
+                        validities.Add(rt.U_LineNum.ToString(), rt.U_TemplateCode);
+                    }
+                }
+
+            }
+            finally
+            {
+                Memory.ReleaseComObject(validities);
+                Memory.ReleaseComObject(combo);
+                Memory.ReleaseComObject(item);
+                Memory.ReleaseComObject(items);
             }
         }
 
