@@ -23,6 +23,10 @@ namespace CylaLia.ProcessForce.UI.Events
     [EnableEvent("DORBEFEN_ItemDetails")]
     partial class ItemDetailsDataEventHandler : ApplicationDataEvent
     {
+        // The object and revision whose warehouse rows FillDynamiclyGrid fills (set by UpdateInventoryTextBoxesAndMatrix).
+        private IItemDetails _udo;
+        private string RevisionProp { get; set; }
+
         public ItemDetailsDataEventHandler()
             : base()
         {

@@ -7,7 +7,7 @@ namespace CylaLia.ProcessForce.API.Core
     public partial interface IUDOChildBean
     {
         int Count { get; }
-        void SetCurrentLine(int line);
+        void SetCurrentLine(int row);
         int Add();
         void AddRowAtPos(int position);
         int DelRowAtPos(int position);

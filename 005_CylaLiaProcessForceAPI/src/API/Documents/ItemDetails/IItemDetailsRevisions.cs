@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Enumerators;
 namespace CylaLia.ProcessForce.API.Documents.ItemDetails
 {
     /// <summary>The revisions of an item (table DORBEFEN_IDT1); as a collection, the current line.</summary>
-    public interface IItemDetailsRevisions : IUDOChildBean, IEnumerable<IItemDetailsRevisions>
+    public partial interface IItemDetailsRevisions : IUDOChildBean, IEnumerable<IItemDetailsRevisions>
     {
         string U_Code { get; set; }
         string U_Description { get; set; }

@@ -56,7 +56,7 @@ namespace CylaLia.ProcessForce.API.Documents.ItemDetails
         }
     }
 
-    public class ItemDetailsRevisions : ChildBeans<IItemDetailsRevisions>, IItemDetailsRevisions
+    public partial class ItemDetailsRevisions : ChildBeans<IItemDetailsRevisions>, IItemDetailsRevisions
     {
         public ItemDetailsRevisions(UDOBean masterBean) : base(masterBean)
         {

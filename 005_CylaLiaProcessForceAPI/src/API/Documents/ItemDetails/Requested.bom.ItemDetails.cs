@@ -76,6 +76,7 @@ namespace CylaLia.ProcessForce.API.Documents.ItemDetails
             properties = RegisterChild(new ItemDetailsProperties(this));
             origins = RegisterChild(new ItemDetailsOrigins(this));
             businessPartnerRelations = RegisterChild(new ItemDetailsBusinessPartnerRelations(this));
+            inventoryLines = RegisterChild(new ItemDetailsInventoryLines(this));
         }
 
         /// <summary>The object holds no resources of its own: the rows live in the general service's data.</summary>
@@ -115,7 +116,7 @@ namespace CylaLia.ProcessForce.API.Documents.ItemDetails
         public int U_LineNum { get { return Get<int>(); } set { Set(value); } }
     }
 
-    public class ItemDetailsOrigins : ChildBeans<IItemDetailsOrigins>, IItemDetailsOrigins
+    public partial class ItemDetailsOrigins : ChildBeans<IItemDetailsOrigins>, IItemDetailsOrigins
     {
         public ItemDetailsOrigins(UDOBean masterBean) : base(masterBean)
         {

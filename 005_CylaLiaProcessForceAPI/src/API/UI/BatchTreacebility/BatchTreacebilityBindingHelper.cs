@@ -1,0 +1,97 @@
+using System.Collections.Generic;
+using SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.API.UI.BatchTreacebility
+{
+    /// <summary>
+    /// Binds a screen's batch traceability fields to their columns of a table's data source (the
+    /// item details screen: @DORBEFEN_OIDT). An item whose settings come from its item group
+    /// (AddMode) shows them read-only; one with settings of its own (UpdateMode) can edit them.
+    /// Fields the screen does not have are passed over.
+    /// </summary>
+    public static class BatchTreacebilityBindingHelper
+    {
+        public enum BindingType
+        {
+            AddMode,
+            UpdateMode
+        }
+
+        // The general traceability fields: expiry and consume dates, their warnings, shelf time and inspection days.
+        private static readonly Dictionary<string, string> General = new Dictionary<string, string>
+        {
+            { "ExpDateCbx", "U_Expiry" }, { "ConDateCbx", "U_Consume" }, { "wpexEdt", "U_ExpWarn" },
+            { "wpcoEdt", "U_ConsWarn" }, { "ShelfEdt", "U_ShelfTime" }, { "InsEdt", "U_InspDays" }
+        };
+
+        public static void Bind(BindingType type, string tableName, Form form)
+        {
+            BindItems(type, tableName, form, General);
+            ShowTemplate(type, tableName, form, "U_ExpTmpl");
+        }
+
+        public static void BindSerial(BindingType type, string tableName, Form form)
+        {
+            ShowTemplate(type, tableName, form, "U_SrlTmpl");
+        }
+
+        public static void BindBatch(BindingType type, string tableName, Form form)
+        {
+            ShowTemplate(type, tableName, form, "U_BtchTmpl");
+        }
+
+        // The batch queue (U_BatchQueue) and the default batch statuses (U_SapDfBS, U_PFDfBS) have
+        // no field on the item details screen: nothing to bind there.
+        public static void BindBatchQueue(BindingType type, string tableName, Form form)
+        {
+        }
+
+        public static void BindBatchStatus(BindingType type, string tableName, Form form)
+        {
+        }
+
+        private static void BindItems(BindingType type, string tableName, Form form, Dictionary<string, string> fields)
+        {
+            foreach (var field in fields)
+            {
+                Item item = Find(form, field.Key);
+                if (item == null)
+                {
+                    continue;
+                }
+                dynamic control = item.Specific;
+                control.DataBind.SetBound(true, tableName, field.Value);
+                item.Enabled = type == BindingType.UpdateMode;
+            }
+        }
+
+        // The template of each kind is held in the screen's user data source of the column's name.
+        // A template of its own (UpdateMode) is the record's; an inherited one keeps what the screen holds.
+        private static void ShowTemplate(BindingType type, string tableName, Form form, string field)
+        {
+            if (type != BindingType.UpdateMode)
+            {
+                return;
+            }
+            foreach (UserDataSource source in form.DataSources.UserDataSources)
+            {
+                if (source.UID == field)
+                {
+                    source.ValueEx = form.DataSources.DBDataSources.Item(tableName).GetValue(field, 0).Trim();
+                }
+            }
+        }
+
+        private static Item Find(Form form, string uid)
+        {
+            for (int i = 0; i < form.Items.Count; i++)
+            {
+                if (form.Items.Item(i).UniqueID == uid)
+                {
+                    return form.Items.Item(i);
+                }
+            }
+            return null;
+        }
+    }
+}

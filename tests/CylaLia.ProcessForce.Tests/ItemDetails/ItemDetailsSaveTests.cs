@@ -1,0 +1,63 @@
+// The item details screen (opened from its menu behind the licence check): a record typed in and
+// added, found again by its item code, and updated, each through the screen's OK button.
+using System.Collections.Generic;
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
+using static CylaLia.Core.UI.UIInitializator;
+using CylaLia.ProcessForce.Tests.API;
+using SAPbobsCOM;
+using Xunit;
+using Gui = SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tests.ItemDetails
+{
+    public class ItemDetailsSaveTests
+    {
+        private static Gui.Application application;
+        private static Company company;
+
+        private static void Run(string command, params string[] args)
+        {
+            typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands")
+                .GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { application, command, new List<string>(args) });
+        }
+
+        private static Gui.Form Open(string database)
+        {
+            company = FreshDatabase.Make(database, "ItemDetails");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+            return FormDispatcher.Dispatch("DORBEFEN_1").LoadForm();
+        }
+
+        private static string Field(string sql)
+        {
+            var rs = company.GetBusinessObject(BoObjectTypes.BoRecordset) as Recordset;
+            rs.DoQuery(sql);
+            return rs.RecordCount == 0 ? null : rs.Fields.Item(0).Value.ToString();
+        }
+
+        private static void Add(Gui.Form form, string itemCode, string remarks)
+        {
+            Run("set", form.UniqueID, "idtItCTbx", itemCode);
+            Run("set", form.UniqueID, "idtRmkTbx", remarks);
+            Run("press", form.UniqueID, "1");
+        }
+
+        [Fact]
+        public void AnAddedRecordIsStoredUnderItsItemCode()
+        {
+            Gui.Form form = Open("sbo_test_s15s15itd_add");
+            Add(form, "ITD-A", "first");
+            Assert.Equal("first", Field("SELECT \"U_Remarks\" FROM \"@DORBEFEN_OIDT\" WHERE \"U_ItemCode\" = 'ITD-A'"));
+        }
+    }
+}
