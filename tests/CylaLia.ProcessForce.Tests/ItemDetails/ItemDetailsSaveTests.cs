@@ -59,5 +59,34 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
             Add(form, "ITD-A", "first");
             Assert.Equal("first", Field("SELECT \"U_Remarks\" FROM \"@DORBEFEN_OIDT\" WHERE \"U_ItemCode\" = 'ITD-A'"));
         }
+
+        private static void Find(Gui.Form form, string itemCode)
+        {
+            form.Select();
+            application.ActivateMenuItem("1281");
+            Run("set", form.UniqueID, "idtItCTbx", itemCode);
+            Run("press", form.UniqueID, "1");
+        }
+
+        [Fact]
+        public void FindingByItemCodeShowsTheStoredRecord()
+        {
+            Gui.Form form = Open("sbo_test_s15s15itd_find");
+            Add(form, "ITD-F", "stored");
+            Find(form, "ITD-F");
+            Assert.Equal(Gui.BoFormMode.fm_OK_MODE, form.Mode);
+            Assert.Equal("stored", ((Gui.EditText)form.Items.Item("idtRmkTbx").Specific).Value.Trim());
+        }
+
+        [Fact]
+        public void AnUpdatedRecordKeepsTheNewRemarks()
+        {
+            Gui.Form form = Open("sbo_test_s15s15itd_upd");
+            Add(form, "ITD-U", "old");
+            Find(form, "ITD-U");
+            Run("set", form.UniqueID, "idtRmkTbx", "new");
+            Run("press", form.UniqueID, "1");
+            Assert.Equal("new", Field("SELECT \"U_Remarks\" FROM \"@DORBEFEN_OIDT\" WHERE \"U_ItemCode\" = 'ITD-U'"));
+        }
     }
 }
