@@ -80,7 +80,7 @@ namespace CylaLia.ProcessForce.Tests.API
             UserObjectsMD udo = company.GetBusinessObject(BoObjectTypes.oUserObjectsMD) as UserObjectsMD;
             if (udo.GetByKey("DORBEFEN_ItemDetails"))
             {
-                if (udo.ChildTables.Count == 5)
+                if (udo.ChildTables.Count == 6)
                 {
                     return;
                 }
@@ -118,6 +118,11 @@ namespace CylaLia.ProcessForce.Tests.API
             {
                 AddField("@DORBEFEN_IDT11", "CardCode", 15);
             }
+            if (AddTable("DORBEFEN_IDT13", "Item Details Inventory", BoUTBTableType.bott_MasterDataLines))
+            {
+                AddField("@DORBEFEN_IDT13", "RevisionCode", 50);
+                AddField("@DORBEFEN_IDT13", "WhsCode", 8);
+            }
 
             udo = company.GetBusinessObject(BoObjectTypes.oUserObjectsMD) as UserObjectsMD;
             udo.Code = "DORBEFEN_ItemDetails";
@@ -125,7 +130,7 @@ namespace CylaLia.ProcessForce.Tests.API
             udo.TableName = "DORBEFEN_OIDT";
             udo.ObjectType = BoUDOObjType.boud_MasterData;
             udo.CanDelete = BoYesNoEnum.tYES;
-            string[] children = { "DORBEFEN_IDT1", "DORBEFEN_IDT2", "DORBEFEN_IDT4", "DORBEFEN_IDT12", "DORBEFEN_IDT11" };
+            string[] children = { "DORBEFEN_IDT1", "DORBEFEN_IDT2", "DORBEFEN_IDT4", "DORBEFEN_IDT12", "DORBEFEN_IDT11", "DORBEFEN_IDT13" };
             for (int i = 0; i < children.Length; i++)
             {
                 if (i > 0)
