@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using CylaLia.Core.UI.Tools;
 using CylaLia.ProcessForce.API.Documents.Routing;
 using SAPbobsCOM;
-using CylaLia.ProcessForce.UI.MenuManager;
 using CylaLia.Core.ContextualMenu;
 using CylaLia.Core.Documents;
 using CylaLia.ProcessForce.UI.Tools;
@@ -400,16 +399,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
 
                                             blockToCopyResource.First().U_RscCode = selectedResource;
 
-                                            // When a resource defines an issue method, the method
-                                            // name is turned into the IssueType value through the
-                                            // EnumType attribute on that type. A resource with no
-                                            // issue method keeps the old issue type.
+                                            // When a resource defines an issue method, it becomes
+                                            // the line's issue type (the line holds the database
+                                            // value). A resource with no issue method keeps the
+                                            // old issue type.
                                             var issueMethod = Technology.GetIssueMethod("", selectedResource);
                                             if (!string.IsNullOrEmpty(issueMethod))
                                             {
-                                                EnumType issueTypeEnum = blockToCopyResource.First().U_IssueType.GetType().GetCustomAttributes(typeof(EnumType), false)[0] as EnumType;
-                                                int issueTypeValue = issueTypeEnum.getValue((string)issueMethod);
-                                                blockToCopyResource.First().U_IssueType = (IssueType)issueTypeValue;
+                                                blockToCopyResource.First().U_IssueType = issueMethod;
                                             }
                                         }
                                         else

@@ -107,7 +107,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
 							// opens.
 							SetBubbleEvent(false);
 
-                            var testProcedureName = QueryManager.ExecuteSimpleQuery<string>(TableNames.TestOperationProcedureList, "@DORBEFEN_OTCL", "Code", "U_TestPrclCode", testProcedureCode);
+                            var testProcedureName = QueryManager.ExecuteSimpleQuery<string>(string.Empty, "@DORBEFEN_OTCL", "Code", "U_TestPrclCode", testProcedureCode);
                             if (!string.IsNullOrEmpty(testProcedureName))
                             {
                                 FormOpener.OpenMasterDataForm("DORBEFEN_51", testProcedureName, ObjectTypes.TestProcedure, false);

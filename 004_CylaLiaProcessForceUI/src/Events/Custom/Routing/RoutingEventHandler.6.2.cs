@@ -44,7 +44,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
             // writing the typed codes did not succeed.
             if (String.IsNullOrEmpty(ocrCodes) || !wasOcrCodesSet)
             {
-                FormDispatcher formDispatcher = FormDispatcher.Dispatch("DORBEFEN_SDRF");
+                var formDispatcher = FormDispatcher.Dispatch("DORBEFEN_SDRF");
 
                 formDispatcher.LoadForm();
                 Form dfrmx = ConnectionHolder.Application.Forms.ActiveForm;
@@ -162,10 +162,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                     switch (itemEvent.ItemUID)
                     {
                         case "rtgOprMtx":
-                            this.OperationsRowChanged(ConnectionHolder.Application.Forms.Item(FormUID), itemEvent.Row);
+                            OperationsRowChanged(ConnectionHolder.Application.Forms.Item(FormUID), itemEvent.Row);
                             break;
                         case "rtgRscGrd":
-                            this.ResourcesRowChanged(ConnectionHolder.Application.Forms.Item(FormUID), itemEvent.Row, true);
+                            ResourcesRowChanged(ConnectionHolder.Application.Forms.Item(FormUID), itemEvent.Row, true);
                             break;
                     }
                 }
@@ -187,7 +187,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                 bool oldmodeok = frm.Mode == BoFormMode.fm_OK_MODE;
                 Object value;
                 value = frm.DataSources.UserDataSources.Item("OprCdCbxDS").ValueEx;
-                this.ResourceComboBoxChanged(frm, Convert.ToString(value), true);
+                ResourceComboBoxChanged(frm, Convert.ToString(value), true);
 
                 if (oldmodeok)
                     frm.Mode = BoFormMode.fm_OK_MODE;
@@ -239,7 +239,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                 {
                     // Ticking the hidden checkbox marks the form as changed through a normal UI
                     // action; if the click throws, the mode is set to update directly instead.
-                    FormTools.ClickOnCheckBox(form, "dataChdChx");
+                    CylaLia.ProcessForce.Tools.FormTools.ClickOnCheckBox(form, "dataChdChx");
                 }
                 catch
                 {

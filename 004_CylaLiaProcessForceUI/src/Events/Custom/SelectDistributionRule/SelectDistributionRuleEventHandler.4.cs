@@ -17,6 +17,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SelectDistributionRule
     [EnableEvent("DORBEFEN_DistrRule")]
     internal class SelectDistributionRuleEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
     {
+        private Form oForm;
+
         /// <summary>
         /// Load Distribution Rules for opened Distribution Rule form.
         /// </summary>
@@ -78,7 +80,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SelectDistributionRule
                 string formId = this.oForm.DataSources.UserDataSources.Item("BaseFormDS").ValueEx;
                 // BaseFormDS holds the unique ID of the form that opened this one, set when the
                 // form is dispatched.
-                var baseForm = Connection.ConnectionHolder.Application.Forms.Item(formId);
+                var baseForm = ConnectionHolder.Application.Forms.Item(formId);
 
                 if (this.oForm.Mode == BoFormMode.fm_UPDATE_MODE)
                 {
@@ -435,7 +437,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SelectDistributionRule
                 // The dispatched form becomes the active form, and the following lines rely on
                 // that to reach it.
                 FormDispatcher.Dispatch("DORBEFEN_SDRF").LoadForm();
-                var matrixBase = Connection.ConnectionHolder.Application.Forms.ActiveForm;
+                var matrixBase = ConnectionHolder.Application.Forms.ActiveForm;
                 // These sources tell the confirm handler which form and object to write back to.
                 matrixBase.DataSources.UserDataSources.Item("BaseFormDS").ValueEx = formUniqueID;
                 matrixBase.DataSources.UserDataSources.Item("BaseObjDS").ValueEx = distRuleBaseObj;
@@ -503,7 +505,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SelectDistributionRule
             try
             {
                 FormDispatcher.Dispatch("DORBEFEN_SDRF").LoadForm();
-                var matrixBase = Connection.ConnectionHolder.Application.Forms.ActiveForm;
+                var matrixBase = ConnectionHolder.Application.Forms.ActiveForm;
                 matrixBase.DataSources.UserDataSources.Item("BaseFormDS").ValueEx = formUniqueID;
                 matrixBase.DataSources.UserDataSources.Item("BaseObjDS").ValueEx = distRuleBaseObj;
 

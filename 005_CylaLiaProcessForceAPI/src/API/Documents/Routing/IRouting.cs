@@ -52,6 +52,8 @@ namespace CylaLia.ProcessForce.API.Documents.Routing
         string U_UnitOfMeasure { get; set; }
         string U_WordCode { get; set; }
         string U_Remarks { get; set; }
+        /// <summary>The line's number (LineId).</summary>
+        int U_LineID { get; set; }
     }
 
     /// <summary>OperationResources lines (table DORBEFEN_RTG3); as a collection, the current line.</summary>
@@ -99,6 +101,8 @@ namespace CylaLia.ProcessForce.API.Documents.Routing
         string U_UnitOfMeasure { get; set; }
         string U_WordCode { get; set; }
         string U_Remarks { get; set; }
+        /// <summary>The line's number (LineId).</summary>
+        int U_LineID { get; set; }
     }
 
     /// <summary>Relations lines (table DORBEFEN_RTG5); as a collection, the current line.</summary>

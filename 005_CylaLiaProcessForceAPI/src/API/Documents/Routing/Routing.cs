@@ -111,6 +111,7 @@ namespace CylaLia.ProcessForce.API.Documents.Routing
         public string U_UnitOfMeasure { get { return Get<string>(); } set { Set(value); } }
         public string U_WordCode { get { return Get<string>(); } set { Set(value); } }
         public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+        int IRoutingOperationProperties.U_LineID { get { return Get<int>("LineId"); } set { Set(value, "LineId"); } }
     }
 
     public class RoutingOperationResources : ChildBeans<IRoutingOperationResources>, IRoutingOperationResources
@@ -173,6 +174,7 @@ namespace CylaLia.ProcessForce.API.Documents.Routing
         public string U_UnitOfMeasure { get { return Get<string>(); } set { Set(value); } }
         public string U_WordCode { get { return Get<string>(); } set { Set(value); } }
         public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+        int IRoutingOperationResourceProperties.U_LineID { get { return Get<int>("LineId"); } set { Set(value, "LineId"); } }
     }
 
     public class RoutingRelations : ChildBeans<IRoutingRelations>, IRoutingRelations
