@@ -37,7 +37,6 @@ namespace CylaLia.ProcessForce.API.Code { internal static class NamespaceMarker 
 namespace CylaLia.ProcessForce.API.Codes { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Collections { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Collections.QualityControl.TestProtocol { internal static class NamespaceMarker { } }
-namespace CylaLia.ProcessForce.API.Common.RoutingOperationRelations { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Configurations { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Configurations.ItemGroupGroup { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Constants { internal static class NamespaceMarker { } }

@@ -107,6 +107,7 @@ namespace CylaLia.ProcessForce.API.Core
 
         public void SetCurrentLine(int line)
         {
+            MasterBean.CurrentChild = IsRow ? rowOwner : this;
             if (IsRow)
             {
                 rowOwner.SetCurrentLine(line);

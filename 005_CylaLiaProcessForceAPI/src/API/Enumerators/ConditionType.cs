@@ -29,6 +29,9 @@ namespace CylaLia.ProcessForce.API.Enumerators
         /// <summary>The value is typed in by the tester.</summary>
         [DatabaseValue("EM")]
         isEnteredManually,
+        /// <summary>A property row that asks for no particular value (the routing screen's new rows).</summary>
+        [DatabaseValue("AV")]
+        Optional = AnyValue,
         [DatabaseValue("EQ")]
         Equal = ctEqual,
         [DatabaseValue("BT")]

@@ -14,5 +14,11 @@ namespace CylaLia.ProcessForce.API.Enumerators
         startstart,
         finishfinish,
         Sequence,
+        // The relation screen's types (its manager sets them).
+        Sequential,
+        Lagging,
+        Finishing,
+        Overlapping,
+        Starting,
     }
 }

@@ -12,6 +12,9 @@ namespace CylaLia.ProcessForce.Scheduling.ScheduleManager
 
         /// <summary>Backward scheduling: every operation after those that wait for it.</summary>
         List<IOperationTask> GetBackwardCalculationPathExternal(IManufacturingOrderTask order, SchedulingContainer container);
+
+        /// <summary>The operations of the order that the operation may wait for: all but itself and those that wait for it, near and far.</summary>
+        List<IOperationTask> GetPossiblePredacessors(IManufacturingOrderTask order, IOperationTask operation);
     }
 
     public partial class PathRetriver : IPathRetriver

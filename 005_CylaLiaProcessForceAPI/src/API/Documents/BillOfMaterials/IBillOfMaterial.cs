@@ -194,6 +194,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         int U_LineNum { get; set; }
         string U_RtgCode { get; set; }
         string U_PhantomItemCode { get; set; }
+        string U_PhantomOprCode { get; set; }
         bool IsRowFilled();
     }
 }

@@ -195,5 +195,9 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
     {
         public int U_BaseLine { get { return Get<int>(); } set { Set(value); } }
         public int U_POprLine { get { return Get<int>(); } set { Set(value); } }
+        public string U_PhantomOprCode { get { return Get<string>(); } set { Set(value); } }
+        // The predecessor's operation code and name as the relation screen shows them (not saved).
+        public string OprCode { get; set; }
+        public string OprName { get; set; }
     }
 }

@@ -46,7 +46,7 @@ namespace CylaLia.ProcessForce.API.Documents.Routing
         string U_RtgCode { get; set; }
         int U_RtgOprCode { get; set; }
         string U_PrpCode { get; set; }
-        string U_PrpConType { get; set; }
+        Enumerators.ConditionType U_PrpConType { get; set; }
         double U_PrpConValue { get; set; }
         double U_PrpConValueTo { get; set; }
         string U_UnitOfMeasure { get; set; }
@@ -93,7 +93,7 @@ namespace CylaLia.ProcessForce.API.Documents.Routing
         int U_RtgOprCode { get; set; }
         int U_RtgOprRscCode { get; set; }
         string U_PrpCode { get; set; }
-        string U_PrpConType { get; set; }
+        Enumerators.ConditionType U_PrpConType { get; set; }
         double U_PrpConValue { get; set; }
         double U_PrpConValueTo { get; set; }
         string U_UnitOfMeasure { get; set; }

@@ -13,5 +13,16 @@ namespace CylaLia.ProcessForce.API.Documents.Routing
         {
             LoadToForm(form);
         }
+
+        /// <summary>
+        /// As LoadToFormVithoutComboboxes, then empties the resource grid's data table (OprRscDT), so
+        /// that the grid, refilled from the data source after it (the screen's resource combo change),
+        /// writes no rows of before the reload back into the data source.
+        /// </summary>
+        public void LoadToFormVithoutComboBoxesClearingDT(Form form)
+        {
+            LoadToFormVithoutComboboxes(form);
+            form.DataSources.DataTables.Item("OprRscDT").Rows.Clear();
+        }
     }
 }

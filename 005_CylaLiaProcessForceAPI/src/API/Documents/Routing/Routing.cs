@@ -105,7 +105,7 @@ namespace CylaLia.ProcessForce.API.Documents.Routing
         public string U_RtgCode { get { return Get<string>(); } set { Set(value); } }
         public int U_RtgOprCode { get { return Get<int>(); } set { Set(value); } }
         public string U_PrpCode { get { return Get<string>(); } set { Set(value); } }
-        public string U_PrpConType { get { return Get<string>(); } set { Set(value); } }
+        public Enumerators.ConditionType U_PrpConType { get { return Get<Enumerators.ConditionType>(); } set { Set(value); } }
         public double U_PrpConValue { get { return Get<double>(); } set { Set(value); } }
         public double U_PrpConValueTo { get { return Get<double>(); } set { Set(value); } }
         public string U_UnitOfMeasure { get { return Get<string>(); } set { Set(value); } }
@@ -167,7 +167,7 @@ namespace CylaLia.ProcessForce.API.Documents.Routing
         public int U_RtgOprCode { get { return Get<int>(); } set { Set(value); } }
         public int U_RtgOprRscCode { get { return Get<int>(); } set { Set(value); } }
         public string U_PrpCode { get { return Get<string>(); } set { Set(value); } }
-        public string U_PrpConType { get { return Get<string>(); } set { Set(value); } }
+        public Enumerators.ConditionType U_PrpConType { get { return Get<Enumerators.ConditionType>(); } set { Set(value); } }
         public double U_PrpConValue { get { return Get<double>(); } set { Set(value); } }
         public double U_PrpConValueTo { get { return Get<double>(); } set { Set(value); } }
         public string U_UnitOfMeasure { get { return Get<string>(); } set { Set(value); } }

@@ -123,6 +123,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.RoutingOperationRelations.Manage
             return settings;
         }
 
+        public UDOBean UDO { get; set; }
+
         public IBaseOperationRelation Operation { get; set; }
 
         public string U_FormUID { get; set; }
@@ -414,7 +416,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.RoutingOperationRelations.Manage
                 // the same line can be picked again through another phantom path.
                 if (relOpr.U_POprLine != 0)
                 {
-                    var availblePredacessor = availblePredacessors.FirstOrDefault(p => (p as ChildBeans).U_LineNum == relOpr.U_POprLine);
+                    var availblePredacessor = availblePredacessors.FirstOrDefault(p => (p as IUDOChildBean).U_LineNum == relOpr.U_POprLine);
                     if (availblePredacessor != null && relOpr is IBillOfMaterialRoutingOperationRelations && string.IsNullOrEmpty((relOpr as IBillOfMaterialRoutingOperationRelations).U_PhantomItemCode))
                     {
                         availblePredacessors.Remove(availblePredacessor);
