@@ -1,0 +1,105 @@
+// The routing screen (menu DORBEFEN_13, form DORBEFEN_Routing): the add-row and delete-row entries of the
+// operations matrix's right-click menu (RoutingContextMenuEventHandler) insert a line before the clicked
+// operation and remove the clicked operation.
+using System.Collections.Generic;
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
+using static CylaLia.Core.UI.UIInitializator;
+using CylaLia.ProcessForce.Tests.API;
+using SAPbobsCOM;
+using Xunit;
+using Gui = SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tests.Routing
+{
+    public class RoutingRowContextMenuTests
+    {
+        [Fact]
+        public void TheAddRowEntryInsertsAnOperationLineBeforeTheClickedOne()
+        {
+            RightClickFirstOperation("sbo_test_s15rtc_addrow", "add", operations =>
+            {
+                Assert.Equal(3, operations.RowCount);
+                Assert.Equal("", Cell(operations, 1));
+                Assert.Equal("CUT", Cell(operations, 2));
+                Assert.Equal("DRL", Cell(operations, 3));
+            });
+        }
+
+        [Fact]
+        public void TheDeleteRowEntryRemovesTheClickedOperationLine()
+        {
+            RightClickFirstOperation("sbo_test_s15rtc_delrow", "del", operations =>
+            {
+                Assert.Equal(1, operations.RowCount);
+                Assert.Equal("DRL", Cell(operations, 1));
+            });
+        }
+
+        private static string Cell(Gui.Matrix matrix, int row)
+        {
+            return ((Gui.EditText)matrix.Columns.Item("oprCodCol").Cells.Item(row).Specific).Value.Trim();
+        }
+
+        // A routing with the operations CUT and DRL, added and found again; the entry is clicked on the first one.
+        private static void RightClickFirstOperation(string database, string entry, System.Action<Gui.Matrix> check)
+        {
+            Company company = FreshDatabase.Make(database, "Routings", "Operations");
+            var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+            rs.DoQuery("INSERT INTO \"@DORBEFEN_OOPR\" (\"Code\", \"Name\", \"U_OprCode\", \"U_OprName\") VALUES ('1', '1', 'CUT', 'Cutting'), ('2', '2', 'DRL', 'Drilling')");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_13").LoadForm();
+            try
+            {
+                var messages = new List<string>();
+                application.StatusBarEvent += (text, type) => { if (type == Gui.BoStatusBarMessageType.smt_Error) messages.Add(text); };
+                application.ActivateMenuItem("1282");
+                ((Gui.EditText)form.Items.Item("rtgCodBox").Specific).Value = "RTG-M";
+                ((Gui.EditText)form.Items.Item("rtgNamBox").Specific).Value = "Cut and drill";
+                var operations = (Gui.Matrix)form.Items.Item("rtgOprMtx").Specific;
+                string[] codes = { "CUT", "DRL" };
+                for (int row = 1; row <= 2; row++)
+                {
+                    operations.AddRow(1, -1);
+                    ((Gui.EditText)operations.Columns.Item("oprSeqCol").Cells.Item(row).Specific).Value = (row * 10).ToString();
+                    ((Gui.EditText)operations.Columns.Item("oprCodCol").Cells.Item(row).Specific).Value = codes[row - 1];
+                }
+                form.Items.Item("1").Click();
+                application.ActivateMenuItem("1281");
+                ((Gui.EditText)form.Items.Item("rtgCodBox").Specific).Value = "RTG-M";
+                form.Items.Item("1").Click();
+
+                // The entry is clicked while the menu is shown: after the before event, before the after event.
+                bool clicked = false;
+                application.RightClickEvent += (ref Gui.ContextMenuInfo info, out bool bubble) =>
+                {
+                    bubble = true;
+                    if (!info.BeforeAction || clicked || info.FormUID != form.UniqueID) return;
+                    clicked = true;
+                    application.ActivateMenuItem("DORBEFEN_Routing|rtgOprMtx|" + entry);
+                };
+                typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands")
+                    .GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
+                    .Invoke(null, new object[] { application, "rclick", new List<string> { form.UniqueID, "rtgOprMtx", "oprCodCol", "1" } });
+
+                Assert.True(clicked);
+                Assert.Equal("", string.Join(" | ", messages));
+                check(operations);
+            }
+            finally
+            {
+                form.Close();
+                company.Disconnect();
+            }
+        }
+    }
+}
