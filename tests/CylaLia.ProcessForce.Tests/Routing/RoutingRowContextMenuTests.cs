@@ -1,6 +1,6 @@
-// The routing screen (menu DORBEFEN_13, form DORBEFEN_Routing): the add-row and delete-row entries of the
+// The routing screen (menu DORBEFEN_13, form DORBEFEN_Routing): the add-row, delete-row and duplicate entries of the
 // operations matrix's right-click menu (RoutingContextMenuEventHandler) insert a line before the clicked
-// operation and remove the clicked operation.
+// operation, remove the clicked operation, and open a new routing holding the found one's operations.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -35,6 +35,18 @@ namespace CylaLia.ProcessForce.Tests.Routing
             {
                 Assert.Equal(1, operations.RowCount);
                 Assert.Equal("DRL", Cell(operations, 1));
+            });
+        }
+
+        [Fact]
+        public void TheDuplicateEntryOpensANewRoutingWithTheOperations()
+        {
+            RightClickFirstOperation("sbo_test_s15rtc_dup", null, operations =>
+            {
+                Gui.Form form = ConnectionHolder.Application.Forms.ActiveForm;
+                Assert.Equal(Gui.BoFormMode.fm_ADD_MODE, form.Mode);
+                Assert.Equal("CUT", Cell(operations, 1));
+                Assert.Equal("DRL", Cell(operations, 2));
             });
         }
 
@@ -85,7 +97,7 @@ namespace CylaLia.ProcessForce.Tests.Routing
                     bubble = true;
                     if (!info.BeforeAction || clicked || info.FormUID != form.UniqueID) return;
                     clicked = true;
-                    application.ActivateMenuItem("DORBEFEN_Routing|rtgOprMtx|" + entry);
+                    application.ActivateMenuItem(entry == null ? "_duplicate" : "DORBEFEN_Routing|rtgOprMtx|" + entry);
                 };
                 typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands")
                     .GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
