@@ -10,6 +10,7 @@ namespace CylaLia.ProcessForce.API.Core
     {
         public void LoadFromForm(Form form)
         {
+            var userFields = UDFItems; // marks the time fields, whose form text is 800 for 8:00
             DBDataSource header = Source(form, TableName);
             if (header != null && header.Size > 0)
             {
@@ -45,6 +46,7 @@ namespace CylaLia.ProcessForce.API.Core
 
         public void LoadToForm(Form form)
         {
+            var userFields = UDFItems; // marks the time fields, whose form text is 800 for 8:00
             DBDataSource header = Source(form, TableName);
             if (header != null)
             {
