@@ -115,6 +115,7 @@ CREATE TABLE IF NOT EXISTS "OITM" (
 CREATE TABLE IF NOT EXISTS "ITM1" ("ItemCode" varchar(50) NOT NULL, "PriceList" smallint NOT NULL, "Price" numeric(21,6), "Currency" varchar(3), "Factor" numeric(21,6) DEFAULT 1, PRIMARY KEY ("ItemCode", "PriceList"));
 CREATE TABLE IF NOT EXISTS "ITM2" ("ItemCode" varchar(50) NOT NULL, "VendorCode" varchar(15) NOT NULL, PRIMARY KEY ("ItemCode", "VendorCode"));
 CREATE TABLE IF NOT EXISTS "OPLN" ("ListNum" smallint PRIMARY KEY, "ListName" varchar(32), "BASE_NUM" smallint, "Factor" numeric(21,6) DEFAULT 1, "RoundSys" char(1), "PrimCurr" varchar(3));
+CREATE TABLE IF NOT EXISTS "OCYC" ("Code" integer PRIMARY KEY, "Name" varchar(100));
 INSERT INTO "OPLN" ("ListNum", "ListName", "BASE_NUM") SELECT 1, 'Price List 01', 1 WHERE NOT EXISTS (SELECT 1 FROM "OPLN");
 CREATE TABLE IF NOT EXISTS "OSPP" ("ItemCode" varchar(50) NOT NULL, "CardCode" varchar(15) NOT NULL, "Price" numeric(21,6), "Currency" varchar(3), "Discount" numeric(21,6), "ListNum" smallint, PRIMARY KEY ("ItemCode", "CardCode"));
 CREATE TABLE IF NOT EXISTS "OWHS" ("WhsCode" varchar(8) PRIMARY KEY, "WhsName" varchar(100), "Locked" char(1) DEFAULT 'N', "BinActivat" char(1) DEFAULT 'N', "DftBinAbs" integer,

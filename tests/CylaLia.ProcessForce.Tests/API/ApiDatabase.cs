@@ -77,6 +77,14 @@ namespace CylaLia.ProcessForce.Tests.API
                 AddField("@DORBEFEN_OBOM", "ItemCode", 50);
                 AddField("@DORBEFEN_OBOM", "Revision", 50);
             }
+            // The revision matrix's costing and MRP default flags, added to a revisions table made before them.
+            foreach (string flag in new[] { "IsCostingDefault", "IsMrpDefault" })
+            {
+                Recordset columns = company.GetBusinessObject(BoObjectTypes.BoRecordset) as Recordset;
+                columns.DoQuery("SELECT \"column_name\" FROM information_schema.columns WHERE table_name = '@DORBEFEN_IDT1' AND column_name IN ('U_Code', 'U_" + flag + "')");
+                if (columns.RecordCount == 1)
+                    AddField("@DORBEFEN_IDT1", flag, 1);
+            }
             UserObjectsMD udo = company.GetBusinessObject(BoObjectTypes.oUserObjectsMD) as UserObjectsMD;
             if (udo.GetByKey("DORBEFEN_ItemDetails"))
             {
@@ -99,6 +107,8 @@ namespace CylaLia.ProcessForce.Tests.API
                 AddField("@DORBEFEN_IDT1", "Status", 3);
                 AddField("@DORBEFEN_IDT1", "Default", 1);
                 AddField("@DORBEFEN_IDT1", "Remarks", 254);
+                AddField("@DORBEFEN_IDT1", "IsCostingDefault", 1);
+                AddField("@DORBEFEN_IDT1", "IsMrpDefault", 1);
             }
             if (AddTable("DORBEFEN_IDT2", "Item Details Attachments", BoUTBTableType.bott_MasterDataLines))
             {

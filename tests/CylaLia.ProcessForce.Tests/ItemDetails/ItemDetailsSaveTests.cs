@@ -1,6 +1,7 @@
 // The item details screen (opened from its menu behind the licence check): a record typed in and
 // added, found again by its item code, and updated, each through the screen's OK button.
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
@@ -25,9 +26,9 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
                 .Invoke(null, new object[] { application, command, new List<string>(args) });
         }
 
-        private static Gui.Form Open(string database)
+        private static Gui.Form Open(string database, params string[] moreTables)
         {
-            company = FreshDatabase.Make(database, "ItemDetails");
+            company = FreshDatabase.Make(database, new[] { "ItemDetails" }.Concat(moreTables).ToArray());
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             application = api.GetApplication();
@@ -76,6 +77,24 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
             Find(form, "ITD-F");
             Assert.Equal(Gui.BoFormMode.fm_OK_MODE, form.Mode);
             Assert.Equal("stored", ((Gui.EditText)form.Items.Item("idtRmkTbx").Specific).Value.Trim());
+        }
+
+        [Fact]
+        public void AFoundRecordShowsItsDefaultRevisionAndItsWarehouseRows()
+        {
+            Gui.Form form = Open("sbo_test_s15s15itd2_show", "BillOfMaterials");
+            Add(form, "ITD-S", "shown");
+            Field("INSERT INTO \"@DORBEFEN_IDT1\" (\"Code\", \"LineId\", \"U_Code\", \"U_Description\", \"U_Default\", \"U_IsCostingDefault\", \"U_ManagInvByWhs\", \"U_MinOrderQty\") "
+                + "SELECT \"Code\", 1, 'R1', 'First', 'Y', 'Y', 'Y', 7 FROM \"@DORBEFEN_OIDT\" WHERE \"U_ItemCode\" = 'ITD-S'");
+            Field("INSERT INTO \"@DORBEFEN_IDT13\" (\"Code\", \"LineId\", \"U_ParentItemCode\", \"U_RevisionCode\", \"U_WhsCode\", \"U_MaxStock\") "
+                + "SELECT \"Code\", 1, 'ITD-S', 'R1', '01', 30 FROM \"@DORBEFEN_OIDT\" WHERE \"U_ItemCode\" = 'ITD-S'");
+            Find(form, "ITD-S");
+            Assert.True(((Gui.CheckBox)((Gui.Matrix)form.Items.Item("idtRevMtx").Specific).Columns.Item("iscDefCol").Cells.Item(1).Specific).Checked);
+            Assert.Equal("R1", ((Gui.ComboBox)form.Items.Item("inrevcbx").Specific).Selected.Value);
+            Assert.Equal(7, double.Parse(((Gui.EditText)form.Items.Item("pldMiQTxt").Specific).Value, System.Globalization.CultureInfo.InvariantCulture));
+            Gui.DataTable whs = ((Gui.Grid)form.Items.Item("invWhsMtx").Specific).DataTable;
+            Assert.Equal("01", whs.GetValue("U_WhsCode", 0).ToString());
+            Assert.True(((Gui.Grid)form.Items.Item("invWhsMtx").Specific).Columns.Item("U_MaxStock").Visible);
         }
 
         [Fact]
