@@ -34,6 +34,8 @@ namespace CylaLia.ProcessForce.API.Enumerators
         Optional = AnyValue,
         [DatabaseValue("EQ")]
         Equal = ctEqual,
+        [DatabaseValue("EQ")]
+        E = ctEqual,
         [DatabaseValue("BT")]
         Between = ctBetween,
         [DatabaseValue("EQ")]

@@ -20,6 +20,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CylaLia.ProcessForce.Tools;
 using CylaLia.ProcessForce.API.Documents.DistributionRules;
+using IMasterDataBean = SAPbouiCOM.Form;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Operation
 {
@@ -30,6 +31,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Operation
     [EnableEvent("DORBEFEN_Operation")]
     public class OperationEventHandler : ApplicationItemEvent
     {
+        private Form frm;
+        private bool clicking;
         /// <summary>
         /// The resize info is prepared before any event arrives, so OnFormResizeAfter can rely on
         /// formresizer and formRestoreAdjHelper being set.

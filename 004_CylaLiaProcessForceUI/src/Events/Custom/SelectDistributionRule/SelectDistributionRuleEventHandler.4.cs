@@ -438,8 +438,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SelectDistributionRule
                 // that to reach it.
                 FormDispatcher.Dispatch("DORBEFEN_SDRF").LoadForm();
                 var matrixBase = ConnectionHolder.Application.Forms.ActiveForm;
-                // These sources tell the confirm handler which form and object to write back to.
+                // These sources tell the confirm handler which form, row and object to write back to.
                 matrixBase.DataSources.UserDataSources.Item("BaseFormDS").ValueEx = formUniqueID;
+                matrixBase.DataSources.UserDataSources.Item("BaseRowDS").ValueEx = row.ToString();
                 matrixBase.DataSources.UserDataSources.Item("BaseObjDS").ValueEx = distRuleBaseObj;
 
                 CylaLia.ProcessForce.API.Documents.SelectDistributionRule.ISelectDistributionRule distributionRule =

@@ -25,6 +25,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Operation
     class OperationForm : AbstractFormInitializer
 
     {
+        private const string DEFAULT_FOLDER_TO_SELECT = "paramTab";
+        private const string OBJECTCODE = "DORBEFEN_Operation";
         public OperationForm() : base(ConnectionHolder.Application)
         { }
         private void SelectDefaultFolder(SAPbouiCOM.Form form)

@@ -19,12 +19,18 @@ namespace CylaLia.ProcessForce.API.Documents.Operation
         IOperationResourceProperties OperationResourceProperties { get; }
     }
 
+    /// <summary>The operation's load to its screen that leaves the screen's combo boxes as they are.</summary>
+    public interface IUIOperation
+    {
+        void LoadToFormWithoutComboBoxes(SAPbouiCOM.Form form);
+    }
+
     /// <summary>OperationProperties lines (table DORBEFEN_OPR1); as a collection, the current line.</summary>
     public interface IOperationProperties : IUDOChildBean, IEnumerable<IOperationProperties>
     {
         string U_OprCode { get; set; }
         string U_PrpCode { get; set; }
-        string U_PrpConType { get; set; }
+        API.Enumerators.ConditionType U_PrpConType { get; set; }
         double U_PrpConValue { get; set; }
         double U_PrpConValueTo { get; set; }
         string U_UnitOfMeasure { get; set; }

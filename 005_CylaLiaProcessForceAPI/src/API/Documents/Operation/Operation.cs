@@ -4,8 +4,8 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.Operation
 {
-    [UDOObject(ObjectTypes.Operation, ObjectTypes.otOperation, ObjectTypes.oOperation, ObjectTypes.DORBEFEN_OOPR)]
-    public class Operation : UDOBean, IOperation
+    [UDOObject(ObjectTypes.Operation, ObjectTypes.otOperation, ObjectTypes.oOperation, ObjectTypes.DORBEFEN_OOPR, ObjectTypes.DORBEFEN_Operation)]
+    public class Operation : UDOBean, IOperation, IUIOperation
     {
         private readonly OperationProperties operationProperties;
         private readonly OperationResources operationResources;
@@ -50,6 +50,12 @@ namespace CylaLia.ProcessForce.API.Documents.Operation
         {
             get { return operationResourceProperties; }
         }
+
+        // The object's load writes only its data sources; a combo box bound to a user data source keeps its selection.
+        public void LoadToFormWithoutComboBoxes(SAPbouiCOM.Form form)
+        {
+            LoadToForm(form);
+        }
     }
 
     public class OperationProperties : ChildBeans<IOperationProperties>, IOperationProperties
@@ -65,7 +71,7 @@ namespace CylaLia.ProcessForce.API.Documents.Operation
 
         public string U_OprCode { get { return Get<string>(); } set { Set(value); } }
         public string U_PrpCode { get { return Get<string>(); } set { Set(value); } }
-        public string U_PrpConType { get { return Get<string>(); } set { Set(value); } }
+        public API.Enumerators.ConditionType U_PrpConType { get { return Get<API.Enumerators.ConditionType>(); } set { Set(value); } }
         public double U_PrpConValue { get { return Get<double>(); } set { Set(value); } }
         public double U_PrpConValueTo { get { return Get<double>(); } set { Set(value); } }
         public string U_UnitOfMeasure { get { return Get<string>(); } set { Set(value); } }

@@ -33,6 +33,7 @@ namespace CylaLia.ProcessForce.API.Documents.SelectDistributionRule
         {
             { Objects.Routing, "OperationResources" },
             { Objects.GeneralResource, "OperationResources" },
+            { Objects.Resources, "OperationResources" },
         };
 
         private readonly string token;
