@@ -870,6 +870,7 @@ namespace CylaLia.ProcessForce.API.Core
         DORBEFEN_UCO_InspectionReading,
         PFBInspectionReading,
         TradeUDO,
+        TradeID,
         UDO_D_CylaLiaManagmentDocument,
         UDO_D_InspectionRead,
         UDO_D_MaintenanceOrder,

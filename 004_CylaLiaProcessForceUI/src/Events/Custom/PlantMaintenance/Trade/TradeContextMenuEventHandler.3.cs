@@ -123,6 +123,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
     [EnableEvent("DORBEFEN_Trade")]
     partial class TradeContextMenuInitializer : ApplicationRightClickEvent
     {
+        private ContextMenuManager _contextMenuManager;
+
         public TradeContextMenuInitializer()
         {
             _contextMenuManager = new ContextMenuManager(false);
