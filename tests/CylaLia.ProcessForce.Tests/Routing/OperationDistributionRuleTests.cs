@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.Tests.Routing
 {
     /// <summary>
     /// The operation screen's resource lines: the distribution rule link opens the distribution rule
-    /// selection screen, the rule picked there lands in the line, and adding the operation keeps it.
+    /// selection screen, the rule picked there lands in the line, and the added operation, found again, shows it.
     /// </summary>
     public class OperationDistributionRuleTests
     {
@@ -55,6 +55,12 @@ namespace CylaLia.ProcessForce.Tests.Routing
                 Assert.Equal(1, rs.RecordCount);
                 Assert.Equal("DRILL", rs.Fields.Item("U_RscCode").Value);
                 Assert.Equal("CC1", rs.Fields.Item("U_OcrCode").Value);
+
+                form.Mode = Gui.BoFormMode.fm_FIND_MODE;
+                run.Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "oprCodBox", "OP-D" } });
+                run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "1" } });
+                Assert.Equal(Gui.BoFormMode.fm_OK_MODE, form.Mode);
+                Assert.Equal("CC1", resources.GetValue("U_OcrCode", 0).Trim());
             }
             finally
             {
