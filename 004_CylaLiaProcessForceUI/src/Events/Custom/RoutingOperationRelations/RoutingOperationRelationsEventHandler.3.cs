@@ -30,6 +30,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.RoutingOperationRelations {
                 var rowCount = 0;
                 // Phantom input/output lines are only those on the same routing, routing operation
                 // and operation as the operation being edited.
+                if (manager.UDO is IBillOfMaterial) {
                 var phantoms = (manager.UDO as IBillOfMaterial).RoutingsOperationInputOutput.Where(p => CostingTools.IsPhantom(string.Empty, p.U_ItemCode) && p.U_RtgCode == (manager.Operation as IBillOfMaterialRoutingOperations).U_RtgCode && p.U_RtgOprCode == (manager.Operation as IBillOfMaterialRoutingOperations).U_RtgOprCode && p.U_OprCode == manager.Operation.U_OprCode);
                 foreach (var phantom in phantoms) {
                     // A phantom already linked by an existing relation is skipped, so its
@@ -57,6 +58,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.RoutingOperationRelations {
                             }
                         }
                     }
+                }
                 }
                 foreach (var opr in manager.GetAvailbleOperations()) {
                     var operation = (opr as CylaLia.ProcessForce.API.Common.RoutingOperationRelations.IBaseOperationRelation);

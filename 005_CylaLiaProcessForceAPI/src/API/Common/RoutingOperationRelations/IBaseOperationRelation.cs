@@ -9,6 +9,8 @@ namespace CylaLia.ProcessForce.API.Common.RoutingOperationRelations
     public interface IBaseOperationRelation
     {
         int U_LineNum { get; set; }
+        string U_OprCode { get; set; }
+        int U_OprSequence { get; set; }
         YesNoType U_HasRelations { get; set; }
         OperationRelationType U_RelationType { get; set; }
         double U_OprOverlayQty { get; set; }

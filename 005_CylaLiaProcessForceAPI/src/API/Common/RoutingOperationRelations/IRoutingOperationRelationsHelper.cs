@@ -12,6 +12,8 @@ namespace CylaLia.ProcessForce.API.Common.RoutingOperationRelations
         int U_LineNum { get; set; }
         int U_BaseLine { get; set; }
         int U_POprLine { get; set; }
+        /// <summary>The code of the operation the line names (U_POprLine), as the relation grid shows it.</summary>
+        string OprCode { get; }
         void FillLinesForOperation(int operationLineNum);
     }
 }

@@ -64,7 +64,7 @@ namespace CylaLia.ProcessForce.API.Documents.Routing
         }
     }
 
-    public class RoutingOperations : ChildBeans<IRoutingOperations>, IRoutingOperations
+    public partial class RoutingOperations : ChildBeans<IRoutingOperations>, IRoutingOperations
     {
         public RoutingOperations(UDOBean masterBean) : base(masterBean)
         {
@@ -177,7 +177,7 @@ namespace CylaLia.ProcessForce.API.Documents.Routing
         int IRoutingOperationResourceProperties.U_LineID { get { return Get<int>("LineId"); } set { Set(value, "LineId"); } }
     }
 
-    public class RoutingRelations : ChildBeans<IRoutingRelations>, IRoutingRelations
+    public partial class RoutingRelations : ChildBeans<IRoutingRelations>, IRoutingRelations
     {
         public RoutingRelations(UDOBean masterBean) : base(masterBean)
         {

@@ -222,9 +222,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.RoutingOperationRelations.Manage
         {
             get
             {
-                // This resolves the helper from the master bean's current child on every access,
-                // so it follows whichever child collection is current, not the one first assigned.
-                return (RelationHolder as ChildBeans).MasterBean.CurrentChild as IRoutingOperationRelationsHelper;
+                // The relation lines handed in: the collection reads and writes its current line.
+                return RelationHolder;
             }
         }
 
