@@ -22,7 +22,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.RoutingOperationRelations
                 var mgr = FormDataHolder.GetResource(menuEvent.CurrentForm.UniqueID, "RtgRelManager")
                     as RoutingOperationRelationManager;
                 var id = -1;
-                int.TryParse(menuEvent.MenuUID, out id);
+                // The clicked row is the last part of the entry's UID ("..._Delete_Row|form|row").
+                int.TryParse(menuEvent.MenuUID.Substring(menuEvent.MenuUID.LastIndexOf('|') + 1), out id);
                 if (id >= 0)
                 {
                     var item = menuEvent.CurrentForm.Items.Item("oprGrd");
