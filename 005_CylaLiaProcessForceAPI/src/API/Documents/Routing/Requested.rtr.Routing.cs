@@ -48,6 +48,7 @@ namespace CylaLia.ProcessForce.API.Documents.Routing
     public partial class RoutingOperations : IBaseOperationRelation, IOperationTask
     {
         private List<IOperationTask> predacessors;
+        private IBaseTask parentTask;
         private List<IResourceTask> childs = new List<IResourceTask>();
         private RelationType? relationType;
         private DateTime start, finish;
@@ -90,7 +91,7 @@ namespace CylaLia.ProcessForce.API.Documents.Routing
         List<IResourceTask> IOperationTask.Childs { get { return childs; } set { childs = value; } }
         string IOperationTask.TextInfo { get { return string.Format("{0} ({1})", U_OprCode, U_OprSequence); } }
         bool IOperationTask.CanMove() { return true; }
-        IBaseTask IBaseTask.Parent { get { return MasterBean as IBaseTask; } set { } }
+        IBaseTask IBaseTask.Parent { get { return parentTask ?? MasterBean as IBaseTask; } set { parentTask = value; } }
         int IBaseTask.DocEntry { get; set; }
         int IBaseTask.DocNumber { get; set; }
         DateTime IBaseTask.Start { get { return start; } set { start = value; } }
