@@ -67,7 +67,7 @@ namespace CylaLia.ProcessForce.API.Core
             LoadToForm(form, new[] { childName });
         }
 
-        public bool LoadToFormBeforeAdd(Form form)
+        public virtual bool LoadToFormBeforeAdd(Form form)
         {
             // A master data object's screen binds its own code field, not the key: a new object
             // gets the table's next free Code (as the add-on's own rows keyed by Code get theirs).

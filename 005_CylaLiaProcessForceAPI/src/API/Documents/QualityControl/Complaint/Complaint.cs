@@ -106,6 +106,16 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.Complaint
             Series = DocumentsHelper.GetDefaultSeriesForDocument(ConnectionHolder.GetCompany(Token), UDOCode, ref nextNumber);
         }
 
+        /// <summary>A new complaint without a number takes the next complaint number (unique) before it is added.</summary>
+        public override bool LoadToFormBeforeAdd(SAPbouiCOM.Form form)
+        {
+            if (U_ComplaintNo == 0)
+            {
+                U_ComplaintNo = GetNextComplaintNo();
+            }
+            return base.LoadToFormBeforeAdd(form);
+        }
+
         public int GetNextComplaintNo()
         {
             using (var rs = new CTRecordset(Token))
