@@ -1,5 +1,6 @@
 // The complaint screen (menu DORBEFEN_CPL): two complaints added one after the other each get their own
-// complaint number (U_ComplaintNo, unique) and document number, and both are saved.
+// complaint number (U_ComplaintNo, unique) and document number, and both are saved; a found complaint
+// shows its number in the complaint number box.
 using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
@@ -12,7 +13,7 @@ using Gui = SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.Tests.QualityControl
 {
-    public class QcNumberingTests
+    public class ComplaintNumberTests
     {
         [Fact]
         public void TwoComplaintsAddedInARowGetTheirOwnNumbers()
@@ -36,6 +37,10 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
                 using (var read = new NpgsqlCommand(@"SELECT string_agg(concat(""DocNum"", '/', ""U_ComplaintNo""), ' ' ORDER BY ""DocEntry"") FROM ""@DORBEFEN_OCPL""", db))
                     Assert.Equal("1/1 2/2", read.ExecuteScalar());
             }
+            application.ActivateMenuItem("1281"); // find the second: its number shows in the complaint number box
+            form.DataSources.DBDataSources.Item("@DORBEFEN_OCPL").SetValue("DocNum", 0, "2");
+            form.Items.Item("1").Click();
+            Assert.Equal("2", ((Gui.EditText)form.Items.Item("CplNoTbx").Specific).Value.Trim());
             form.Close();
         }
     }
