@@ -627,6 +627,7 @@ namespace CylaLia.ProcessForce.API.Core
         oResources,
         oTestProtocolTemplate,
         oTestProtocol_UDO,
+        obj_SupplierScoreCard,
         ocIngredientMasterData,
         odtItemDetails,
         odtItemText,

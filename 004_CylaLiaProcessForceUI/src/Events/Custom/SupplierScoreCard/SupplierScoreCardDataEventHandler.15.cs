@@ -185,7 +185,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
         {
             // Only forms of this type are handled; events from other forms on the same object are
             // ignored.
-            return businessObjectInfo.FormTypeEx == "DORBEFEN_OIOP_CODE";
+            return businessObjectInfo.FormTypeEx == "DORBEFEN_SupplierSC";
         }
     }
 }

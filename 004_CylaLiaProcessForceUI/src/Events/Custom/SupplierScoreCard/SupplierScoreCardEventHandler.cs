@@ -16,7 +16,7 @@ using Factory = CylaLia.ProcessForce.API.Core.Factory;
 namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
 {
     [EnableEvent("DORBEFEN_SupplierSC")]
-    class SupplierScoreCardEventHandler : ApplicationItemEvent
+    partial class SupplierScoreCardEventHandler : ApplicationItemEvent
     {
 
         public SupplierScoreCardEventHandler() : base()
@@ -50,13 +50,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
                 // A stored size of zero, or any failure reading the layout file, falls back to 490
                 // by 750.
                 if (height == 0 || width == 0)
-                    this.resizer = new RectangleResizer(height: 490, width: 750); //set default value.
+                    this.resizer = new RectangleResizer(defaultHeight: 490, defaultWidth: 750); //set default value.
                 else
-                    this.resizer = new RectangleResizer(height: height, width: width);
+                    this.resizer = new RectangleResizer(defaultHeight: height, defaultWidth: width);
             }
             catch
             {
-                this.resizer = new RectangleResizer(height: 490, width: 750); //set default value.
+                this.resizer = new RectangleResizer(defaultHeight: 490, defaultWidth: 750); //set default value.
             }
             isInitResizing = true;
         }

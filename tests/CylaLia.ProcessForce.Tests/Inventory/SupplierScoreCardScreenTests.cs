@@ -1,0 +1,68 @@
+// The supplier score card screen (menu DORBEFEN_SSC, form DORBEFEN_SupplierSC), opened behind the licence
+// check on a database of its own: the supplier chosen in the partner list gets its scores from its goods
+// receipt PO lines and goods returns.
+using System.Collections.Generic;
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
+using static CylaLia.Core.UI.UIInitializator;
+using CylaLia.ProcessForce.Tests.API;
+using SAPbobsCOM;
+using Xunit;
+using Gui = SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tests.Inventory
+{
+    public class SupplierScoreCardScreenTests
+    {
+        static Company Database(string name)
+        {
+            Company company = FreshDatabase.Make(name, "SupplierScoreCard", "Configuration", "QualityControl.Complaint", "QualityControl.QualityControlTest");
+            ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
+                @"INSERT INTO ""OCRD"" (""CardCode"", ""CardName"", ""CardType"") VALUES ('S1', 'Steel Ltd', 'S');
+                  UPDATE ""@DORBEFEN_CONFIG"" SET ""U_SSCCmpl"" = 11, ""U_SSCFQCT"" = 11, ""U_SSCRet"" = 11, ""U_SSCOnTime"" = 11, ""U_SSCEarly"" = 11, ""U_SSCLate"" = 11,
+                    ""U_SSCEqQt"" = 11, ""U_SSCUdQt"" = 11, ""U_SSCOvQt"" = 12;
+                  INSERT INTO ""OPOR"" (""DocEntry"", ""DocNum"", ""CardCode"", ""DocDate"") VALUES (1, 1, 'S1', CURRENT_DATE - 20);
+                  INSERT INTO ""POR1"" (""DocEntry"", ""LineNum"", ""ItemCode"", ""Quantity"", ""ShipDate"") VALUES (1, 0, 'A', 10, CURRENT_DATE), (1, 1, 'B', 10, CURRENT_DATE - 10);
+                  INSERT INTO ""OPDN"" (""DocEntry"", ""DocNum"", ""CardCode"", ""DocDate"") VALUES (1, 1, 'S1', CURRENT_DATE);
+                  INSERT INTO ""PDN1"" (""DocEntry"", ""LineNum"", ""ItemCode"", ""Quantity"", ""BaseType"", ""BaseEntry"", ""BaseLine"") VALUES (1, 0, 'A', 10, 22, 1, 0), (1, 1, 'B', 10, 22, 1, 1);
+                  INSERT INTO ""ORPD"" (""DocEntry"", ""DocNum"", ""CardCode"", ""DocDate"") VALUES (1, 1, 'S1', CURRENT_DATE)");
+            return company;
+        }
+
+        static Gui.Form Open(out Gui.Application application, out MethodInfo run)
+        {
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+            run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+            return FormDispatcher.Dispatch("DORBEFEN_SSC").LoadForm();
+        }
+
+        [Fact]
+        public void TheChosenSuppliersReceiptsAndReturnsAreScored()
+        {
+            Company company = Database("sbo_test_s16s16ssc_scores");
+            try
+            {
+                Gui.Form form = Open(out Gui.Application application, out MethodInfo run);
+                run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "bpcEdt", "S1" } });
+
+                Gui.DataTable details = form.DataSources.DataTables.Item("SSCdtDT");
+                Assert.Equal(1.0, (double)details.GetValue(1, 3));   // goods returns, month to date
+                Assert.Equal(1.0, (double)details.GetValue(1, 5));   // on time
+                Assert.Equal(1.0, (double)details.GetValue(1, 7));   // late
+                Assert.Equal(5.5, (double)details.GetValue(2, 7));   // 11 % of one receipt line in two
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+    }
+}
