@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Tests.API
     /// <summary>
     /// A test's own company database, made anew, connected through the DI stand-in and handed to the
     /// framework, with the tables and objects of the named 001 namespaces (and user fields) installed as the program's
-    /// install makes them (no upgrade actions).
+    /// install makes them (no upgrade actions); a namespace named in full (CylaLia.GarveLio...) is taken as it is.
     /// </summary>
     internal static class FreshDatabase
     {
@@ -39,7 +39,7 @@ namespace CylaLia.ProcessForce.Tests.API
             ConnectionHolder.Initialize(null, company);
             GC.KeepAlive(typeof(CylaLia.ProcessForce.Database.Tables.Shifts.ShiftTable));
             new Setup(string.Empty, CylaLia.ProcessForce.Database.Tools.UDFInitializer.GetUDFs().Where(f => userFieldTables.Contains(f.TableName)).ToList(), true, "CylaLia.ProcessForce.Database.dll",
-                tableNamespaces.Select(n => "CylaLia.ProcessForce.Database.Tables." + n).ToArray())
+                tableNamespaces.Select(n => n.StartsWith("CylaLia.") ? n : "CylaLia.ProcessForce.Database.Tables." + n).ToArray())
             {
                 GetCurrentDbNumber = () => 0.0,
                 GetRequiredDbNumber = () => 1.0,

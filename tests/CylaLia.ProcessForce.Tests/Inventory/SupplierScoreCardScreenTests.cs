@@ -1,6 +1,6 @@
 // The supplier score card screen (menu DORBEFEN_SSC, form DORBEFEN_SupplierSC), opened behind the licence
 // check on a database of its own: the supplier chosen in the partner list gets its scores from its goods
-// receipt PO lines and goods returns.
+// receipt PO lines and goods returns, and a card saved for a supplier is found again by its code.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.Inventory
     {
         static Company Database(string name)
         {
-            Company company = FreshDatabase.Make(name, "SupplierScoreCard", "Configuration", "QualityControl.Complaint", "QualityControl.QualityControlTest");
+            Company company = FreshDatabase.Make(name, "SupplierScoreCard", "CylaLia.GarveLio.Database.Tables.SupplierScoreCard", "Configuration", "QualityControl.Complaint", "QualityControl.QualityControlTest");
             ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
                 @"INSERT INTO ""OCRD"" (""CardCode"", ""CardName"", ""CardType"") VALUES ('S1', 'Steel Ltd', 'S');
                   UPDATE ""@DORBEFEN_CONFIG"" SET ""U_SSCCmpl"" = 11, ""U_SSCFQCT"" = 11, ""U_SSCRet"" = 11, ""U_SSCOnTime"" = 11, ""U_SSCEarly"" = 11, ""U_SSCLate"" = 11,
@@ -58,6 +58,36 @@ namespace CylaLia.ProcessForce.Tests.Inventory
                 Assert.Equal(1.0, (double)details.GetValue(1, 5));   // on time
                 Assert.Equal(1.0, (double)details.GetValue(1, 7));   // late
                 Assert.Equal(5.5, (double)details.GetValue(2, 7));   // 11 % of one receipt line in two
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void ACardSavedForASupplierIsFoundAgainByItsCode()
+        {
+            Company company = Database("sbo_test_s16s16ssc_save");
+            try
+            {
+                Gui.Form form = Open(out Gui.Application application, out MethodInfo run);
+                application.ActivateMenuItem("1282");
+                run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "bpcEdt", "S1" } });
+                run.Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "latEdt", "15" } });
+                run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "1" } });
+
+                var saved = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+                saved.DoQuery("SELECT \"U_NoOfDaysLate\" FROM \"@DORBEFEN_OSSC\" WHERE \"U_BpCode\" = 'S1'");
+                Assert.Equal(1, saved.RecordCount);
+
+                application.ActivateMenuItem("1281");
+                ((Gui.EditText)form.Items.Item("bpcEdt").Specific).Value = "S1";
+                form.Items.Item("1").Click();
+
+                Assert.Equal(Gui.BoFormMode.fm_OK_MODE, form.Mode);
+                Assert.Equal("15", form.DataSources.DBDataSources.Item("@DORBEFEN_OSSC").GetValue("U_NoOfDaysLate", 0).Trim());
+                Assert.Equal(2.0, (double)form.DataSources.DataTables.Item("SSCdtDT").GetValue(1, 5)); // within 15 days both receipts are on time
             }
             finally
             {
