@@ -4,7 +4,7 @@ namespace CylaLia.Core.UI.Resizing
 {
     public partial class Control
     {
-        public Control(string uniqueID, bool resizeColumns, bool updateSpacing = false)
+        public Control(string uniqueID, bool resizeColumns = true, bool updateSpacing = false)
         {
             UniqueID = uniqueID;
             ResizeColumns = resizeColumns;

@@ -377,7 +377,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
 
                     // Runs after SetControlsEnabled, so the protocol-specific control settings
                     // apply on top of the general enablement.
-                    FormTools.SetControlsOnQCTestProtocolForm(form, TestProtocol);
+                    API.UI.Tools.FormTools.SetControlsOnQCTestProtocolForm(form, TestProtocol);
                 }
                 catch (Exception ex)
                 {
