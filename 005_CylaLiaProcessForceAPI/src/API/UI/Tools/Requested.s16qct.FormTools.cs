@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocol;
+using CylaLia.ProcessForce.API.Enumerators;
 using SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.API.UI.Tools
@@ -30,11 +31,11 @@ namespace CylaLia.ProcessForce.API.UI.Tools
         public static void SetControlsOnQCTestProtocolForm(Form form, ITestProtocol protocol)
         {
             bool find = form.Mode == BoFormMode.fm_FIND_MODE;
-            form.Items.Item("trsBPCTbx").Enabled = protocol.U_TrsPurApInv == "Y" || protocol.U_TrsPurGdsRcptPo == "Y";
-            form.Items.Item("trsMBPTbx").Enabled = protocol.U_TrsMnfPickRcpt == "Y" || protocol.U_TrsMnfGdsRcpt == "Y";
-            form.Items.Item("trsOprCmb").Enabled = protocol.U_TrsMnfOrder == "Y";
-            form.Items.Item("trsMWOOChk").Enabled = find || (protocol.U_TrsMnfOrder == "Y" && !string.IsNullOrEmpty(protocol.U_TrsOprCode));
-            form.Items.Item("trsSnBtCbx").Enabled = find || protocol.U_TrsMnfOrder == "Y" || protocol.U_TrsMnfPickRcpt == "Y";
+            form.Items.Item("trsBPCTbx").Enabled = protocol.U_TrsPurApInv == YesNoType.Yes || protocol.U_TrsPurGdsRcptPo == YesNoType.Yes;
+            form.Items.Item("trsMBPTbx").Enabled = protocol.U_TrsMnfPickRcpt == YesNoType.Yes || protocol.U_TrsMnfGdsRcpt == YesNoType.Yes;
+            form.Items.Item("trsOprCmb").Enabled = protocol.U_TrsMnfOrder == YesNoType.Yes;
+            form.Items.Item("trsMWOOChk").Enabled = find || (protocol.U_TrsMnfOrder == YesNoType.Yes && !string.IsNullOrEmpty(protocol.U_TrsOprCode));
+            form.Items.Item("trsSnBtCbx").Enabled = find || protocol.U_TrsMnfOrder == YesNoType.Yes || protocol.U_TrsMnfPickRcpt == YesNoType.Yes;
         }
     }
 }

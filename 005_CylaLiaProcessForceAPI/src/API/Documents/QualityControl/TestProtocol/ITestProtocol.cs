@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using CylaLia.ProcessForce.API.Core;
+using CylaLia.ProcessForce.API.Enumerators;
 
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocol
 {
@@ -39,20 +40,20 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocol
         double U_FrqInputQuantityTo { get; set; }
         int U_FrqAcceptanceNumber { get; set; }
         int U_FrqRejectionNumber { get; set; }
-        string U_FrqAutoCreate { get; set; }
+        YesNoType U_FrqAutoCreate { get; set; }
         string U_FrqCreatePool { get; set; }
         string U_FrqRefersTo { get; set; }
         string U_FrqParamsFromQPlan { get; set; }
         string U_FrqARObligatory { get; set; }
-        string U_UseFreqRules { get; set; }
-        string U_TrsPurGdsRcptPo { get; set; }
+        YesNoType U_UseFreqRules { get; set; }
+        YesNoType U_TrsPurGdsRcptPo { get; set; }
         string U_TrsPurGdsRcptPoBp { get; set; }
-        string U_TrsPurApInv { get; set; }
-        string U_TrsMnfPickRcpt { get; set; }
+        YesNoType U_TrsPurApInv { get; set; }
+        YesNoType U_TrsMnfPickRcpt { get; set; }
         string U_TrsMnfPickRcptBp { get; set; }
         string U_TrsMnfPickRcptEmptyBpNot4All { get; set; }
-        string U_TrsMnfGdsRcpt { get; set; }
-        string U_TrsMnfOrder { get; set; }
+        YesNoType U_TrsMnfGdsRcpt { get; set; }
+        YesNoType U_TrsMnfOrder { get; set; }
         string U_TrsOprCode { get; set; }
         string U_TsrOnly4MorWithOperation { get; set; }
         string U_TrsInvBtchReTest { get; set; }

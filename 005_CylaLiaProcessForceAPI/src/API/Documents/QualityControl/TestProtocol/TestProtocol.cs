@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using CylaLia.ProcessForce.API.Core;
+using CylaLia.ProcessForce.API.Enumerators;
 
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocol
 {
@@ -66,20 +67,21 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocol
         public double U_FrqInputQuantityTo { get { return Get<double>(); } set { Set(value); } }
         public int U_FrqAcceptanceNumber { get { return Get<int>(); } set { Set(value); } }
         public int U_FrqRejectionNumber { get { return Get<int>(); } set { Set(value); } }
-        public string U_FrqAutoCreate { get { return Get<string>(); } set { Set(value); } }
+        // The flags of the form's check boxes: an empty flag (a box never ticked) reads as No.
+        public YesNoType U_FrqAutoCreate { get { return Get<YesNoType?>() ?? YesNoType.No; } set { Set(value); } }
         public string U_FrqCreatePool { get { return Get<string>(); } set { Set(value); } }
         public string U_FrqRefersTo { get { return Get<string>(); } set { Set(value); } }
         public string U_FrqParamsFromQPlan { get { return Get<string>(); } set { Set(value); } }
         public string U_FrqARObligatory { get { return Get<string>(); } set { Set(value); } }
-        public string U_UseFreqRules { get { return Get<string>(); } set { Set(value); } }
-        public string U_TrsPurGdsRcptPo { get { return Get<string>(); } set { Set(value); } }
+        public YesNoType U_UseFreqRules { get { return Get<YesNoType?>() ?? YesNoType.No; } set { Set(value); } }
+        public YesNoType U_TrsPurGdsRcptPo { get { return Get<YesNoType?>() ?? YesNoType.No; } set { Set(value); } }
         public string U_TrsPurGdsRcptPoBp { get { return Get<string>(); } set { Set(value); } }
-        public string U_TrsPurApInv { get { return Get<string>(); } set { Set(value); } }
-        public string U_TrsMnfPickRcpt { get { return Get<string>(); } set { Set(value); } }
+        public YesNoType U_TrsPurApInv { get { return Get<YesNoType?>() ?? YesNoType.No; } set { Set(value); } }
+        public YesNoType U_TrsMnfPickRcpt { get { return Get<YesNoType?>() ?? YesNoType.No; } set { Set(value); } }
         public string U_TrsMnfPickRcptBp { get { return Get<string>(); } set { Set(value); } }
         public string U_TrsMnfPickRcptEmptyBpNot4All { get { return Get<string>(); } set { Set(value); } }
-        public string U_TrsMnfGdsRcpt { get { return Get<string>(); } set { Set(value); } }
-        public string U_TrsMnfOrder { get { return Get<string>(); } set { Set(value); } }
+        public YesNoType U_TrsMnfGdsRcpt { get { return Get<YesNoType?>() ?? YesNoType.No; } set { Set(value); } }
+        public YesNoType U_TrsMnfOrder { get { return Get<YesNoType?>() ?? YesNoType.No; } set { Set(value); } }
         public string U_TrsOprCode { get { return Get<string>(); } set { Set(value); } }
         public string U_TsrOnly4MorWithOperation { get { return Get<string>(); } set { Set(value); } }
         public string U_TrsInvBtchReTest { get { return Get<string>(); } set { Set(value); } }
