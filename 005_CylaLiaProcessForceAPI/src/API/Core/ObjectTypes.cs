@@ -94,6 +94,7 @@ namespace CylaLia.ProcessForce.API.Core
         DORBEFEN_OBJ_OBOM,
         DORBEFEN_OBJ_OLPROD,
         DORBEFEN_OBJ_OLPRODTEPL,
+        DORBEFEN_OBOMCode,
         DORBEFEN_OBTM,
         DORBEFEN_OCPL,
         DORBEFEN_OCTG,

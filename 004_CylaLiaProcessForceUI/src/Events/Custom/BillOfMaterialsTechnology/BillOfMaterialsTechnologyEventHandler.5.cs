@@ -78,7 +78,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                 cflCharge.Add(oprResourcesDataTable.GetValue("U_OcrCode4", currentRowInGrid).Trim());
                 cflCharge.Add(oprResourcesDataTable.GetValue("U_OcrCode5", currentRowInGrid).Trim());
 
-                PrevForm.DataSources.UserDataSources.Item("BaseObjDS").ValueEx = Objects.BOM.ToString();
+                PrevForm.DataSources.UserDataSources.Item("BaseObjDS").ValueEx = Objects.BillOfMaterialsTechnology.ToString();
 
                 SelectDistributionRuleEventHandler.LoadDistributionRules(PrevForm, cflCharge.ToArray());
             }

@@ -34,6 +34,7 @@ namespace CylaLia.ProcessForce.API.Documents.SelectDistributionRule
             { Objects.Routing, "OperationResources" },
             { Objects.GeneralResource, "OperationResources" },
             { Objects.Resources, "OperationResources" },
+            { Objects.BillOfMaterialsTechnology, "DORBEFEN_BOM16" },
         };
 
         private readonly string token;

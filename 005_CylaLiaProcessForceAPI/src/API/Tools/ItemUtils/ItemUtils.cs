@@ -101,6 +101,12 @@ namespace CylaLia.ProcessForce.API.Tools
                 return QueryManager.ExecuteSimpleQuery<string>(token, "@DORBEFEN_OPRR", "Code", "U_RscPrpCode", prpCode);
             }
 
+            /// <summary>The key (Code) of the operation property with the property code given.</summary>
+            public static string GetOperationPropertyCode(string token, string prpCode)
+            {
+                return QueryManager.ExecuteSimpleQuery<string>(token, "@DORBEFEN_OPRO", "Code", "U_OprPrpCode", prpCode);
+            }
+
             /// <summary>The bills of materials of the item (their Code), one a record; none when it has none.</summary>
             public static CTRecordset GetBillOfMaterialCode(string token, string itemCode)
             {
