@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Setup.Attributes;
 using CylaLia.Core.DI.Setup.UDO.Model;
+using CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrderTemplate;
 using SAPbobsCOM;
 
 namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Trade
@@ -38,7 +39,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Trade
                 column.SetColumnDescription(alias);
                 columns.Add(column);
             }
-            IUDOTable table = new UDOTable(new List<IUDOField> { Field("Description", "Description", BoFieldTypes.db_Alpha, 250), Field("Class", "Class", BoFieldTypes.db_Alpha, 100) },
+            IUDOTable table = new UDOTable(new List<IUDOField> { UDOFieldFactory.Create("Description", "Description", BoFieldTypes.db_Alpha, 250), UDOFieldFactory.Create("Class", "Class", BoFieldTypes.db_Alpha, 100) },
                 columns, TableName, TableDescription, BoUTBTableType.bott_MasterData, new List<IUDOTableKey>());
             table.RegisteredUDOCode = ObjectCode;
             table.RegisteredUDOName = TableName;
@@ -58,19 +59,6 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Trade
         {
             ChildTablesClasses.AddRange(new[] { "TradeRatesTable", "TradeQualificationsTable" });
         }
-
-        internal static UDOTableField Field(string name, string description, BoFieldTypes type, int size = 0, BoFldSubTypes subType = BoFldSubTypes.st_None)
-        {
-            var field = new UDOTableField();
-            field.SetName(name);
-            field.SetDescription(description);
-            field.SetType(type);
-            if (subType != BoFldSubTypes.st_None)
-                field.SubType = subType;
-            if (size > 0)
-                field.SetEditSize(size);
-            return field;
-        }
     }
 
     /// <summary>The rates of a trade (DORBEFEN_TRD1): type of hours, department, hourly rate in a currency, from and to date.</summary>
@@ -89,12 +77,12 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Trade
         {
             return new UDOTable(new List<IUDOField>
             {
-                TradeTable.Field("TypeOfHours", "Type of Hours", BoFieldTypes.db_Alpha, 30),
-                TradeTable.Field("Department", "Department", BoFieldTypes.db_Alpha, 10),
-                TradeTable.Field("HourlyRate", "Hourly Rate", BoFieldTypes.db_Float, 0, BoFldSubTypes.st_Price),
-                TradeTable.Field("Currency", "Currency", BoFieldTypes.db_Alpha, 3),
-                TradeTable.Field("StartDate", "Start Date", BoFieldTypes.db_Date),
-                TradeTable.Field("EndDate", "End Date", BoFieldTypes.db_Date),
+                UDOFieldFactory.Create("TypeOfHours", "Type of Hours", BoFieldTypes.db_Alpha, 30),
+                UDOFieldFactory.Create("Department", "Department", BoFieldTypes.db_Alpha, 10),
+                UDOFieldFactory.Create("HourlyRate", "Hourly Rate", BoFieldTypes.db_Float, 0, BoFldSubTypes.st_Price),
+                UDOFieldFactory.Create("Currency", "Currency", BoFieldTypes.db_Alpha, 3),
+                UDOFieldFactory.Create("StartDate", "Start Date", BoFieldTypes.db_Date),
+                UDOFieldFactory.Create("EndDate", "End Date", BoFieldTypes.db_Date),
             }, TableName, TableDescription, BoUTBTableType.bott_MasterDataLines, new List<IUDOTableKey>());
         }
 
@@ -119,9 +107,9 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Trade
         {
             return new UDOTable(new List<IUDOField>
             {
-                TradeTable.Field("QualificationCode", "Qualification Code", BoFieldTypes.db_Alpha, 50),
-                TradeTable.Field("Description", "Description", BoFieldTypes.db_Alpha, 250),
-                TradeTable.Field("Class", "Class", BoFieldTypes.db_Alpha, 100),
+                UDOFieldFactory.Create("QualificationCode", "Qualification Code", BoFieldTypes.db_Alpha, 50),
+                UDOFieldFactory.Create("Description", "Description", BoFieldTypes.db_Alpha, 250),
+                UDOFieldFactory.Create("Class", "Class", BoFieldTypes.db_Alpha, 100),
             }, TableName, TableDescription, BoUTBTableType.bott_MasterDataLines, new List<IUDOTableKey>());
         }
 

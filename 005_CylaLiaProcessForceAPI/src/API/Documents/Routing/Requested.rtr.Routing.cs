@@ -33,7 +33,7 @@ namespace CylaLia.ProcessForce.API.Documents.Routing
         int IManufacturingOrderTask.Priority { get; set; }
         IBaseTask IBaseTask.Parent { get { return parentTask; } set { parentTask = value; } }
         int IBaseTask.DocEntry { get { return docEntry; } set { docEntry = value; } }
-        int IBaseTask.DocNumber { get { return docEntry; } set { docEntry = value; } }
+        int IBaseTask.DocNumber { get; set; }
         DateTime IBaseTask.Start { get { return start; } set { start = value; } }
         DateTime IBaseTask.Finish { get { return finish; } set { finish = value; } }
         TaskState IBaseTask.TaskState { get { return taskState; } set { taskState = value; } }
