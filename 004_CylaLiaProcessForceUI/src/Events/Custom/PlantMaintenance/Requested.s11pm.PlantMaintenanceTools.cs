@@ -8,8 +8,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance
     partial class PlantMaintenanceTools
     {
         // The same look-up helpers as in PlantMaintenanceTools.6.cs, which stays out of the build
-        // (its meter reading opener needs the meter reading pieces of .7); the task screen's handler
-        // calls them. These copies go once that piece builds.
+        // (its meter reading opener needs the meter reading pieces of .7); the task and maintenance
+        // order screens' handlers call them. These copies go once that piece builds.
         internal static List<string> GetData(string sql, bool codeField = true)
         {
             var list = new List<string>(1);
@@ -28,6 +28,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance
         internal static List<string> GetData(string sql, string value, bool codeField = true)
         {
             return GetData(String.Format(sql, value?.Replace("'", "''")), codeField);
+        }
+
+        internal static List<string> GetData(string sql, string value1, string value2, bool codeField = true)
+        {
+            return GetData(String.Format(sql, value1?.Replace("'", "''"), value2?.Replace("'", "''")), codeField);
         }
 
         internal static Conditions GetConditions(List<string> codes, string alias = "Code")

@@ -23,7 +23,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
     using MaintenanceOrderDocument = CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder.MaintenanceOrder;
 
     [EnableEvent("DORBEFEN_MainOrd")]
-    internal class MaintenanceOrderContextMenuInitializer : ApplicationRightClickEvent
+    internal partial class MaintenanceOrderContextMenuInitializer : ApplicationRightClickEvent
     {
         private readonly ContextMenuManager _contextMenuManager;
         private bool? batchAtStart;
