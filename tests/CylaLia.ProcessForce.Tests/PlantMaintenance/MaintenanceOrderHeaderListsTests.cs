@@ -1,0 +1,60 @@
+// The maintenance order screen (form DORBEFEN_MainOrd): the MI category, MO category and material
+// list boxes offer only the categories of the order's MI / MO class and the lists of its material list class.
+using System.Collections.Generic;
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
+using CylaLia.ProcessForce.Tests.API;
+using SAPbobsCOM;
+using Xunit;
+using static CylaLia.Core.UI.UIInitializator;
+using Gui = SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tests.PlantMaintenance
+{
+    public class MaintenanceOrderHeaderListsTests
+    {
+        [Fact]
+        public void TheCategoryAndMaterialListBoxesOfferOnlyTheOrdersClasses()
+        {
+            Company company = FreshDatabase.Make("sbo_test_s16s16mol_mohdr", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.MaintainableItem",
+                "PlantMaintenance.Priority", "PlantMaintenance.Schedule", "PlantMaintenance.MaterialList", "CommonMasterData.Category");
+            try
+            {
+                var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+                rs.DoQuery("INSERT INTO \"@DORBEFEN_OCTG\" (\"Code\", \"Name\", \"U_Entity\", \"U_ClassCode\") VALUES ('MIC1', 'MIC1', 'MI', 'PUMPS'), ('MIC2', 'MIC2', 'MI', 'FANS'), " +
+                    "('MOC1', 'MOC1', 'MO', 'REPAIR'), ('MOC2', 'MOC2', 'MO', 'CLEAN')");
+                rs.DoQuery("INSERT INTO \"@DORBEFEN_OMLT\" (\"Code\", \"Name\", \"U_Class\") VALUES ('ML1', 'ML1', 'PUMPS'), ('ML2', 'ML2', 'FANS')");
+
+                var api = new Gui.SboGuiApi();
+                api.Connect("0");
+                Gui.Application application = api.GetApplication();
+                ConnectionHolder.Application = application;
+                Assembly.Load("CylaLia.ProcessForce.UI");
+                EventRegisterHelper.Register();
+                ItemEventRegister.RegisterAllEvents();
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_MainOrd").LoadForm();
+                application.ActivateMenuItem("1282");
+                var header = form.DataSources.DBDataSources.Item("@DORBEFEN_OMTR");
+                header.SetValue("U_MIClassCode", 0, "PUMPS");
+                header.SetValue("U_MOClassCode", 0, "REPAIR");
+                header.SetValue("U_MaterialListClass", 0, "PUMPS");
+
+                var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+                foreach (var box in new[] { new[] { "MICatTbx", "U_MICategoryCode", "MIC2", "MIC1" }, new[] { "MOCatTbx", "U_MOCategoryCode", "MOC2", "MOC1" },
+                    new[] { "MatLstTbx", "U_MaterialListCode", "ML2", "ML1" } })
+                {
+                    run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, box[0], box[2] } });
+                    Assert.Equal("", header.GetValue(box[1], 0).Trim());
+                    run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, box[0], box[3] } });
+                    Assert.Equal(box[3], header.GetValue(box[1], 0).Trim());
+                }
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+    }
+}
