@@ -1,5 +1,6 @@
 // The maintenance order screen (form DORBEFEN_MainOrd): the MI category, MO category and material
-// list boxes offer only the categories of the order's MI / MO class and the lists of its material list class;
+// list boxes offer only the categories of the order's MI / MO class and the lists of its material list class
+// (the route's list once a route order is chosen);
 // the meter type column of the checklist and route checklist offers only the meter types of the line's item.
 using System.Collections.Generic;
 using System.Reflection;
@@ -53,6 +54,15 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
                     run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, box[0], box[3] } });
                     Assert.Equal(box[3], header.GetValue(box[1], 0).Trim());
                 }
+                var routeLists = form.DataSources.UserDataSources;
+                run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "RMLCodeTbx", "ML1" } });
+                Assert.Equal("", routeLists.Item("RMLCode").ValueEx);
+                routeLists.Item("RTempMO").ValueEx = "ROUTE1";
+                routeLists.Item("RMLClass").ValueEx = "PUMPS";
+                run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "RMLCodeTbx", "ML2" } });
+                Assert.Equal("", routeLists.Item("RMLCode").ValueEx);
+                run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "RMLCodeTbx", "ML1" } });
+                Assert.Equal("ML1", routeLists.Item("RMLCode").ValueEx);
                 foreach (var lines in new[] { new[] { "@DORBEFEN_MTR2", "Checklist", "CheckMtx" }, new[] { "@DORBEFEN_MTR10", "RouteCheck", "RouteCheck" } })
                 {
                     var line = form.DataSources.DBDataSources.Item(lines[0]);
