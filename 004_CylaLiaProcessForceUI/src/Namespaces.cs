@@ -1,5 +1,7 @@
 // Namespaces of the add-on that its files import but that hold none of its built classes; each holds
 // one internal marker so that the `using` compiles. No member is declared here.
+namespace CylaLia.ProcessForce.API.Documents.ProductionConfirmation { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.API.Tracking.Jobs { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.AddOn { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.AddOn.Resources { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.AddOnInstall { internal static class NamespaceMarker { } }
@@ -12,6 +14,7 @@ namespace CylaLia.ProcessForce.BL.SalesOrder { internal static class NamespaceMa
 namespace CylaLia.ProcessForce.BO { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.BOM { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Base.Helpers { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.BaseClasses { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.BaseMenu { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.BasicForms.General.M { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.BasicForms.General.M.Calendars { internal static class NamespaceMarker { } }
@@ -30,6 +33,7 @@ namespace CylaLia.ProcessForce.BusinessObjects.ProductionRequests { internal sta
 namespace CylaLia.ProcessForce.BusinessObjects.SalesOrders { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.CapacityCalendar { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.CapacityCalendarControl { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.CapacityCalendarControl.Interface { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.CapacityCalendarControl.Solid { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.CapacityCalendarControl.Views { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.ChooseFromLists { internal static class NamespaceMarker { } }

@@ -509,3 +509,4 @@ namespace CylaLia.Core.SAP.UI.Localization { internal static class NamespaceMark
 namespace CylaLia.Core.Helpers.ClassWrappers { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.Diagnostic.Logging { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.DI.Database.UpdateService { internal static class NamespaceMarker { } }
+namespace CylaLia.Core.UI.Events.PreFilter { internal static class NamespaceMarker { } }

@@ -9,3 +9,4 @@ namespace DlhSoft.Windows.Controls.Primitives { internal static class NamespaceM
 namespace DlhSoft.Windows.Input { internal static class NamespaceMarker { } }
 namespace DlhSoft.Windows.Data.Controls { internal static class NamespaceMarker { } }
 namespace DlhSoft.ProjectData.GanttChart.WPF { internal static class NamespaceMarker { } }
+namespace DlhSoft.ProjectData.PertChart.LightWPF.Model { internal static class NamespaceMarker { } }

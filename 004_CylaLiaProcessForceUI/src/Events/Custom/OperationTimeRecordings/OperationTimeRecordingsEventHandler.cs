@@ -11,7 +11,6 @@ using CylaLia.ProcessForce.API;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Documents;
 using CylaLia.ProcessForce.API.Documents.OperationTimeRecording;
-using CylaLia.ProcessForce.Core;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
 {

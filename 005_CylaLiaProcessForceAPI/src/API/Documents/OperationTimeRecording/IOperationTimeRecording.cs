@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecording
     }
 
     /// <summary>Lines lines (table DORBEFEN_OTR1); as a collection, the current line.</summary>
-    public interface IOperationTimeRecordingLines : IUDOChildBean, IEnumerable<IOperationTimeRecordingLines>
+    public partial interface IOperationTimeRecordingLines : IUDOChildBean, IEnumerable<IOperationTimeRecordingLines>
     {
         int U_BaseEntry { get; set; }
         string U_BaseDocNum { get; set; }
