@@ -11,15 +11,15 @@ namespace CylaLia.Core.UI.Events.Helpers
 
         public static RightClickMenuInfo Instance => instance;
 
-        public string FormUid { get; private set; }
+        public string FormUid { get; set; }
 
-        public string ItemUid { get; private set; }
+        public string ItemUid { get; set; }
 
-        public string ColumnId { get; private set; }
+        public string ColumnId { get; set; }
 
-        public int Row { get; private set; }
+        public int Row { get; set; }
 
-        public BoEventTypes EventType { get; private set; }
+        public BoEventTypes EventType { get; set; }
 
         internal void Note(ContextMenuInfo eventInfo)
         {

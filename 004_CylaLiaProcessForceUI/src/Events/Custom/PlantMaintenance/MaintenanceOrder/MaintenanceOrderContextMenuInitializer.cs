@@ -23,7 +23,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
     using MaintenanceOrderDocument = CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder.MaintenanceOrder;
 
     [EnableEvent("DORBEFEN_MainOrd")]
-    internal partial class MaintenanceOrderContextMenuInitializer : ApplicationRightClickEvent
+    internal class MaintenanceOrderContextMenuInitializer : ApplicationRightClickEvent
     {
         private readonly ContextMenuManager _contextMenuManager;
         private bool? batchAtStart;
@@ -263,7 +263,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 MainOrderPriority = moudo.Checklists.U_MainOrderPriority,
                 CreatedFrom = CreatedFromType.ReadingDocument_MOChecklist,
                 ReadingDocEntry = moudo.Checklists.U_ReadingDocNo,
-                MeterReadingStatus = moudo.Checklists.U_MRStatus,
+                MeterReadingStatus = MeterReadingStatusConverter.ToStatus(moudo.Checklists.U_MRStatus),
                 IsCorrection = YesNoType.ynt_No
             };
 
@@ -337,7 +337,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 MainOrderStatus = moudo.Checklists.U_MainOrderStatus,
                 MainOrderPriority = moudo.Checklists.U_MainOrderPriority,
                 InspectionDocumentNumber = moudo.Checklists.U_InspectionDocNo,
-                InspectionReadingStatus = moudo.Checklists.U_InspStatus
+                InspectionReadingStatus = InspectionReadingStatusConverter.ToStatus(moudo.Checklists.U_InspStatus)
             };
 
 
@@ -409,7 +409,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 MainOrderStatus = moudo.Checklists.U_MainOrderStatus,
                 MainOrderPriority = moudo.Checklists.U_MainOrderPriority,
                 InspectionDocumentNumber = moudo.Checklists.U_InspectionDocNo,
-                InspectionReadingStatus = moudo.Checklists.U_InspStatus
+                InspectionReadingStatus = InspectionReadingStatusConverter.ToStatus(moudo.Checklists.U_InspStatus)
             };
 
 

@@ -34,6 +34,24 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
             }
             return status == null ? string.Empty : (string)CylaLia.ProcessForce.API.Core.FieldValueConverter.ToDatabase(status);
         }
+
+        /// <summary>The status of a checklist line's code; an unknown or empty code gives the enum's first value.</summary>
+        public static MeterReading.MeterReadingStatus ToStatus(string value)
+        {
+            return ToEnum<MeterReading.MeterReadingStatus>(value);
+        }
+
+        internal static T ToEnum<T>(string value) where T : struct
+        {
+            try
+            {
+                return (T)(CylaLia.ProcessForce.API.Core.FieldValueConverter.ToFieldType(value ?? string.Empty, typeof(T)) ?? default(T));
+            }
+            catch (System.FormatException)
+            {
+                return default(T);
+            }
+        }
     }
 
     /// <summary>
@@ -45,6 +63,12 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
         public static string Convert(string value)
         {
             return value == "ST" || value == "CL" ? value : string.Empty;
+        }
+
+        /// <summary>The status of a checklist line's code (by name); another code gives Open.</summary>
+        public static InspectionReadingStatus ToStatus(string value)
+        {
+            return MeterReadingStatusConverter.ToEnum<InspectionReadingStatus>(value);
         }
     }
 }

@@ -85,5 +85,9 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading
         public FollowUpSource SourceFollowUp { get; set; }
         public string ReadingDocEntry { get; set; }
         public MeterReadingStatus MeterReadingStatus { get; set; }
+        public string MemoFollowUp { get; set; }
+        public string TemplateMO { get; set; }
+        public MaintenanceOrderStatus MainOrderStatus { get; set; }
+        public string MainOrderPriority { get; set; }
     }
 }
