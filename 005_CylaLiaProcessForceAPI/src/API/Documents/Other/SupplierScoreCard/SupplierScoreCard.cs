@@ -3,7 +3,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.Other.SupplierScoreCard
 {
-    [UDOObject(ObjectTypes._Scorecard, ObjectTypes.DORBEFEN_OSSC, ObjectTypes.obj_SupplierScoreCard)]
+    [UDOObject(ObjectTypes._Scorecard, ObjectTypes.DORBEFEN_OSSC, ObjectTypes.obj_SupplierScoreCard, ObjectTypes.extNone_SupplierScoreCard)]
     public class SupplierScoreCard : UDOBean, ISupplierScoreCard
     {
         private readonly SupplierScoreCardAttachments attachments;
