@@ -14,7 +14,10 @@ namespace CylaLia.ProcessForce.API.UI.BatchTreacebility
         public enum BindingType
         {
             AddMode,
-            UpdateMode
+            UpdateMode,
+            // The item group screen's names: settings of its own (Create) can be edited, inherited ones (Update) are read-only.
+            Create = UpdateMode,
+            Update = AddMode
         }
 
         // The general traceability fields: expiry and consume dates, their warnings, shelf time and inspection days.
@@ -23,6 +26,30 @@ namespace CylaLia.ProcessForce.API.UI.BatchTreacebility
             { "ExpDateCbx", "U_Expiry" }, { "ConDateCbx", "U_Consume" }, { "wpexEdt", "U_ExpWarn" },
             { "wpcoEdt", "U_ConsWarn" }, { "ShelfEdt", "U_ShelfTime" }, { "InsEdt", "U_InspDays" }
         };
+
+        // The batch creation by manufacturing order status fields.
+        private static readonly Dictionary<string, string> BatchCreation = new Dictionary<string, string>
+        {
+            { "btchCrCbx", "U_BatchCreate" }, { "BCrtecom", "U_GenBatchPoint" }
+        };
+
+        // The templates the screen holds in user data sources start empty, until a binding shows the record's.
+        public static void InitUDS(Form form)
+        {
+            foreach (UserDataSource source in form.DataSources.UserDataSources)
+            {
+                if (source.UID == "U_ExpTmpl" || source.UID == "U_SrlTmpl" || source.UID == "U_BtchTmpl")
+                {
+                    source.ValueEx = string.Empty;
+                }
+            }
+        }
+
+        // Inherited batch creation settings are shown read-only, settings of its own can be edited.
+        public static void BindBatchCreationByMORStatus(bool inherited, string tableName, Form form)
+        {
+            BindItems(inherited ? BindingType.AddMode : BindingType.UpdateMode, tableName, form, BatchCreation);
+        }
 
         public static void Bind(BindingType type, string tableName, Form form)
         {
