@@ -16,10 +16,12 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
         private const string ItemGroupXml =
             "<Application><forms><action type=\"add\">" +
             "<form uid=\"IG63s16imd\" FormType=\"63\" ObjectType=\"52\" title=\"Item Groups\" mode=\"3\">" +
-            "<datasources><dbdatasources><action type=\"add\"><datasource tablename=\"OITB\"/></action></dbdatasources></datasources>" +
+            "<datasources><dbdatasources><action type=\"add\"><datasource tablename=\"OITB\"/></action></dbdatasources>" +
+            "<userdatasources><action type=\"add\"><datasource uid=\"U_InspDays\" type=\"9\" size=\"10\"/></action></userdatasources></datasources>" +
             "<items><action type=\"add\"><item uid=\"1\" type=\"4\" left=\"5\" top=\"200\" width=\"65\" height=\"19\"/></action></items>" +
             "</form></action></forms></Application>";
 
+        // U_InspDays: the screen already holds the add-on's controls (its form updater ran on an earlier load).
         [Fact]
         public void AnOwnBatchTemplateMustBeFilledToAddTheGroup()
         {

@@ -946,5 +946,8 @@ namespace CylaLia.ProcessForce.API.Core
         otForecast,
         ListOfReasons,
         otDocumentPickReceipt,
+        PF_EXPORT_EXTERNAL,
+        TRACIBILITY_TEMPLATE,
+        PF_SERIAL_NUMBER_TEMPLATE,
     }
 }

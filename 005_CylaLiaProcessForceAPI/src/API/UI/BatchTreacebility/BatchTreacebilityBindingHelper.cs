@@ -5,7 +5,7 @@ namespace CylaLia.ProcessForce.API.UI.BatchTreacebility
 {
     /// <summary>
     /// Binds a screen's batch traceability fields to their columns of a table's data source (the
-    /// item details screen: @DORBEFEN_OIDT). An item whose settings come from its item group
+    /// item details screen: @DORBEFEN_OIDT; the item groups screen: OITB). An item whose settings come from its item group
     /// (AddMode) shows them read-only; one with settings of its own (UpdateMode) can edit them.
     /// Fields the screen does not have are passed over.
     /// </summary>
@@ -17,7 +17,10 @@ namespace CylaLia.ProcessForce.API.UI.BatchTreacebility
             UpdateMode,
             // The item group screen's names: settings of its own (Create) can be edited, inherited ones (Update) are read-only.
             Create = UpdateMode,
-            Update = AddMode
+            Update = AddMode,
+            // Its item handler's names: a box ticked to inherit binds read-only (Bind), unticked the group's own (UnBind).
+            Bind = AddMode,
+            UnBind = UpdateMode
         }
 
         // The general traceability fields: expiry and consume dates, their warnings, shelf time and inspection days.
