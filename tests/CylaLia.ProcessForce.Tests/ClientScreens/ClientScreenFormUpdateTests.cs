@@ -1,5 +1,6 @@
-// The client's users defaults (153), users (20700), warehouses (62) and document settings (228) screens:
-// on load, their handlers add the add-on's controls from the form update files under UI/Forms/SAP.
+// The client's users defaults (153), users (20700), warehouses (62), document settings (228) and
+// equipment card (60150) screens: on load, their handlers add the add-on's controls from the form update
+// files under UI/Forms/SAP; the equipment card's Add menu then empties the add-on's main item fields.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -22,7 +23,31 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
         [InlineData("20700", "<item uid=\"8\" type=\"8\"/><item uid=\"18\" type=\"113\"/><item uid=\"1320000001\" type=\"8\"/>", "stdProCbx")]
         [InlineData("62", "<item uid=\"42\" type=\"8\"/><item uid=\"41\" type=\"16\"/>", "rLeadTimE")]
         [InlineData("228", "<item uid=\"6\" type=\"113\"/><item uid=\"30\" type=\"8\"/><item uid=\"234000059\" type=\"121\"/><item uid=\"40\" type=\"8\"/><item uid=\"111\" type=\"16\"/>", "MatPhMO")]
+        [InlineData("60150", EquipmentCardItems, "AppTypeCmb")]
         public void TheScreenOpensWithTheAddOnsControls(string formType, string clientItems, string addOnItem)
+        {
+            Gui.Application application = Open("S16SX" + formType, formType, clientItems, out List<string> messages);
+
+            Assert.DoesNotContain(messages, m => m.StartsWith("smt_Error"));
+            Assert.Equal(addOnItem, application.Forms.Item("S16SX" + formType).Items.Item(addOnItem).UniqueID);
+        }
+
+        private const string EquipmentCardItems = "<item uid=\"4\" type=\"8\"/><item uid=\"44\" type=\"8\"/><item uid=\"163\" type=\"8\"/><item uid=\"171\" type=\"16\"/><item uid=\"164\" type=\"8\"/><item uid=\"172\" type=\"113\"/>";
+
+        [Fact]
+        public void TheEquipmentCardsAddMenuEmptiesTheMainItemFields()
+        {
+            Gui.Application application = Open("S16SXEQADD", "60150", EquipmentCardItems, out _);
+            Gui.Form card = application.Forms.Item("S16SXEQADD");
+            card.DataSources.UserDataSources.Item("MICode").ValueEx = "I1";
+            MethodInfo run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+
+            run.Invoke(null, new object[] { application, "menu", new List<string> { "1282", "S16SXEQADD" } });
+
+            Assert.Equal("", ((Gui.EditText)card.Items.Item("MiCodeTbx").Specific).Value);
+        }
+
+        private static Gui.Application Open(string uid, string formType, string clientItems, out List<string> messages)
         {
             var api = new Gui.SboGuiApi();
             api.Connect("0");
@@ -31,15 +56,12 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
             Assembly.Load("CylaLia.ProcessForce.UI");
             EventRegisterHelper.Register();
             ItemEventRegister.RegisterAllEvents();
-            var messages = new List<string>();
-            application.StatusBarEvent += (text, type) => messages.Add(type + " " + text);
-
-            string uid = "S16SX" + formType;
+            var seen = new List<string>();
+            application.StatusBarEvent += (text, type) => seen.Add(type + " " + text);
             string xml = Screen(uid, formType, clientItems);
             application.LoadBatchActions(ref xml);
-
-            Assert.DoesNotContain(messages, m => m.StartsWith("smt_Error"));
-            Assert.Equal(addOnItem, application.Forms.Item(uid).Items.Item(addOnItem).UniqueID);
+            messages = seen;
+            return application;
         }
     }
 }
