@@ -1,6 +1,7 @@
 // The client's users defaults (153), users (20700), warehouses (62), document settings (228) and
 // equipment card (60150) screens: on load, their handlers add the add-on's controls from the form update
-// files under UI/Forms/SAP; the equipment card's Add menu then empties the add-on's main item fields.
+// files under UI/Forms/SAP (goods issue, 720, and delivery, 140, get none and stay open); the
+// equipment card's Add menu then empties the add-on's main item fields.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -30,6 +31,20 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
 
             Assert.DoesNotContain(messages, m => m.StartsWith("smt_Error"));
             Assert.Equal(addOnItem, application.Forms.Item("S16SX" + formType).Items.Item(addOnItem).UniqueID);
+        }
+
+        private const string RevisionColumn = "<specific><columns><action type=\"add\"><column uid=\"U_Revision\" type=\"16\"/><column uid=\"U_RevisionName\" type=\"16\"/><column uid=\"U_DocNum\" type=\"16\"/><column uid=\"U_DocEntry\" type=\"16\"/><column uid=\"U_ItemType\" type=\"16\"/><column uid=\"U_LineNum\" type=\"16\"/></action></columns></specific>";
+
+        // Their load handlers look up none of the added items: the screen stays open (a failed update closes it).
+        [Theory]
+        [InlineData("720", "<item uid=\"13\" type=\"127\">" + RevisionColumn + "</item>")]
+        [InlineData("140", "<item uid=\"38\" type=\"127\">" + RevisionColumn + "</item>")]
+        public void TheScreenStaysOpenAfterItsUpdate(string formType, string clientItems)
+        {
+            Gui.Application application = Open("S16SXO" + formType, formType, clientItems, out List<string> messages);
+
+            Assert.DoesNotContain(messages, m => m.StartsWith("smt_Error"));
+            Assert.Equal(formType, application.Forms.Item("S16SXO" + formType).TypeEx);
         }
 
         private const string EquipmentCardItems = "<item uid=\"4\" type=\"8\"/><item uid=\"44\" type=\"8\"/><item uid=\"163\" type=\"8\"/><item uid=\"171\" type=\"16\"/><item uid=\"164\" type=\"8\"/><item uid=\"172\" type=\"113\"/>";
