@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
+using CylaLia.ProcessForce.Tests.API;
 using static CylaLia.Core.UI.UIInitializator;
 using Xunit;
 using Gui = SAPbouiCOM;
@@ -14,6 +15,9 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
 {
     public class ClientScreenFormUpdateTests
     {
+        // A database of their own (the procurement wizard's handler reads the order series from it).
+        static ClientScreenFormUpdateTests() => FreshDatabase.Make("sbo_test_s16sx_screens");
+
         private static string Screen(string uid, string type, string items) =>
             "<Application><forms><action type=\"add\"><form uid=\"" + uid + "\" FormType=\"" + type + "\">" +
             "<items><action type=\"add\">" + items + "</action></items></form></action></forms></Application>";
