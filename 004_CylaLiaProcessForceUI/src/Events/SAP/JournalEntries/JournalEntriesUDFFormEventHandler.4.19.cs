@@ -4,6 +4,7 @@ using CylaLia.Core.UI.Events;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
 {
+    [EnableEvent("-392")]
     partial class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
     {
         private SAPbouiCOM.Form form;
