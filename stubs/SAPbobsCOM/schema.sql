@@ -113,6 +113,7 @@ CREATE TABLE IF NOT EXISTS "OITM" (
   "SWeight1" numeric(21,6), "BWeight1" numeric(21,6), "UserText" text, "PicturName" varchar(200), "Canceled" char(1) DEFAULT 'N',
   "UserSign" integer, "CreateDate" timestamp, "UpdateDate" timestamp);
 CREATE TABLE IF NOT EXISTS "ITM1" ("ItemCode" varchar(50) NOT NULL, "PriceList" smallint NOT NULL, "Price" numeric(21,6), "Currency" varchar(3), "Factor" numeric(21,6) DEFAULT 1, PRIMARY KEY ("ItemCode", "PriceList"));
+CREATE TABLE IF NOT EXISTS "ITM9" ("ItemCode" varchar(50) NOT NULL, "PriceList" smallint NOT NULL, "UomEntry" integer NOT NULL, "Price" numeric(21,6), "Currency" varchar(3), PRIMARY KEY ("ItemCode", "PriceList", "UomEntry"));
 CREATE TABLE IF NOT EXISTS "ITM2" ("ItemCode" varchar(50) NOT NULL, "VendorCode" varchar(15) NOT NULL, PRIMARY KEY ("ItemCode", "VendorCode"));
 CREATE TABLE IF NOT EXISTS "OPLN" ("ListNum" smallint PRIMARY KEY, "ListName" varchar(32), "BASE_NUM" smallint, "Factor" numeric(21,6) DEFAULT 1, "RoundSys" char(1), "PrimCurr" varchar(3));
 CREATE TABLE IF NOT EXISTS "OCYC" ("Code" integer PRIMARY KEY, "Name" varchar(100));
