@@ -17,7 +17,7 @@ namespace SAPbouiCOM
         public bool ActionSuccess { get; internal set; }
         public bool InnerEvent { get; internal set; }
         public bool ItemChanged { get; internal set; }
-        public bool PopUpIndicator { get; internal set; }
+        public int PopUpIndicator { get; internal set; }
         public int CharPressed { get; internal set; }
         public BoModifiersEnum Modifiers { get; internal set; }
 

@@ -38,7 +38,7 @@ namespace CylaLia.Core.UI.Events
 
         public bool ItemChanged => OriginalEvent.ItemChanged;
 
-        public bool PopUpIndicator => OriginalEvent.PopUpIndicator;
+        public int PopUpIndicator => OriginalEvent.PopUpIndicator;
 
         public int CharPressed => OriginalEvent.CharPressed;
 

@@ -89,8 +89,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GenerateBatches
 
         public override bool HandleEvent(ref PItemEvent itemEvent)
         {
-            // Only events from forms of type DORBEFEN_GenBtch reach the handlers above.
-            return ("DORBEFEN_GenBtch" == itemEvent.FormTypeEx);
+            // Only events from forms of type DORBEFEN_GenSer reach the handlers above.
+            return ("DORBEFEN_GenSer" == itemEvent.FormTypeEx);
         }
     }
 }

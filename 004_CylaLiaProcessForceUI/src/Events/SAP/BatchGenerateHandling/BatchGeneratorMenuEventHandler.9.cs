@@ -66,6 +66,6 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchGenerateHandling
         /// Shared by every instance of the handler, since it is static. Items stay queued until
         /// other code reads or clears them, so stale entries from an earlier open can remain.
         /// </summary>
-        static List<BatchGenerateItem> OnOpenBatchSelectorData = new List<BatchGenerateItem>();
+        internal static List<BatchGenerateItem> OnOpenBatchSelectorData = new List<BatchGenerateItem>();
     }
 }

@@ -106,11 +106,11 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchSelector
         }
 
         /// <summary>
-        /// Events are handled only for form type 41.
+        /// Events are handled only for form type 21 (the client's serial numbers screen).
         /// </summary>
         public override bool HandleEvent(ref PItemEvent itemEvent)
         {
-            return itemEvent.FormType == 41;
+            return itemEvent.FormType == 21;
         }
 
         /// <summary>

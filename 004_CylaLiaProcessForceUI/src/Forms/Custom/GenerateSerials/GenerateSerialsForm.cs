@@ -8,12 +8,11 @@ using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Forms;
 using CylaLia.Core.UI.Tools;
 using CylaLia.Core.DI.Tools;
-using CylaLia.Core.DI.Company;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.GenerateSerials
 {
     [LoadForm("DORBEFEN_GenSer", "UI/Forms/Custom/GenerateSerials/DORBEFEN_GenerateSerialsForm.xml", new string[] { "DORBEFEN_SerGenSP" }, RequiredLicenceType.Traceability, RequiredLicenceType.Base)]
-    internal class GenerateSerialsForm : AbstractFormInitializer
+    internal partial class GenerateSerialsForm : AbstractFormInitializer
     {
         public GenerateSerialsForm (Application app) : base(app) { }
 
@@ -33,14 +32,14 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GenerateSerials
                 // so a quantity of 2.5 is always written as "2.5" and never as "2,5".
                 userDataSources.Item("Qty").ValueEx = Data.Quantity.ToString(CultureInfo.InvariantCulture);
                
-                if (ParentFormType == BOUserObjectsType.bouItems)
+                if (ParentFormType == ParentType.SAP)
                 {     
                     userDataSources.Item("MaxQty").ValueEx = Data.Quantity.ToString(CultureInfo.InvariantCulture);
                 } 
                 else
                 {
-                    // Any parent other than an item form stores a fixed -100 here, so the maximum
-                    // is not tied to Data.Quantity.
+                    // Any parent other than the client's serial screen stores a fixed -100 here, so the
+                    // maximum is not tied to Data.Quantity.
                     userDataSources.Item("MaxQty").ValueEx = "-100";
                 }
 
