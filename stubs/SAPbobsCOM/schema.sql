@@ -99,6 +99,7 @@ CREATE TABLE IF NOT EXISTS "OOAT" ("AbsID" integer PRIMARY KEY, "Number" varchar
 -- Items, warehouses, batches and serials ---------------------------------------------------------
 CREATE TABLE IF NOT EXISTS "OITB" ("ItmsGrpCod" integer PRIMARY KEY, "ItmsGrpNam" varchar(100), "Locked" char(1) DEFAULT 'N', "BalInvntAc" varchar(15), "ExpensesAc" varchar(15));
 INSERT INTO "OITB" ("ItmsGrpCod", "ItmsGrpNam") SELECT 100, 'Items' WHERE NOT EXISTS (SELECT 1 FROM "OITB");
+CREATE TABLE IF NOT EXISTS "OINS" ("insID" integer PRIMARY KEY, "itemCode" varchar(50), "internalSN" varchar(36));
 CREATE TABLE IF NOT EXISTS "OIGW" ("ItmsGrpCod" integer NOT NULL, "WhsCode" varchar(8) NOT NULL, "DftBinAbs" integer, PRIMARY KEY ("ItmsGrpCod", "WhsCode"));
 CREATE TABLE IF NOT EXISTS "OITM" (
   "ItemCode" varchar(50) PRIMARY KEY, "ItemName" varchar(200), "FrgnName" varchar(200), "ItmsGrpCod" integer DEFAULT 100, "CodeBars" varchar(254),

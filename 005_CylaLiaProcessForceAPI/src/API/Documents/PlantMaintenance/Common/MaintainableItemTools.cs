@@ -26,5 +26,18 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
             }
             return result;
         }
+
+        /// <summary>The id (insID) of the client's equipment card of the item with the serial number; empty when there is none.</summary>
+        public static string GetEquipmentCardId(string token, string itemCode, string serialNo)
+        {
+            var qm = new CylaLia.Core.DI.Database.QueryManager();
+            qm.CommandText = "SELECT \"insID\" FROM \"OINS\" WHERE \"itemCode\" = @itemCode AND \"internalSN\" = @serialNo";
+            qm.AddParameter("itemCode", itemCode);
+            qm.AddParameter("serialNo", serialNo);
+            using (var rs = qm.Execute(token))
+            {
+                return rs.EoF ? string.Empty : System.Convert.ToString(rs.Fields.Item(0).Value);
+            }
+        }
     }
 }

@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTemplate
 {
-    [UDOObject(ObjectTypes.MaintenanceOrderTemplate, ObjectTypes.MainOrder_Template, ObjectTypes.Document_MaintenanceOrderTemplate, ObjectTypes.ODN_TemplateMO, ObjectTypes.otMaintenanceOrderTemplate, ObjectTypes.PF_MaintenanceOrderTemplate, ObjectTypes.TemplateMaintenanceOrder, ObjectTypes.AssetMaintenanceOrderTemplate, ObjectTypes.DORBEFEN_OTMO, ObjectTypes.UDO_M_MaintenanceOrderTemplate, ObjectTypes.maintenanceOrderTemplates, ObjectTypes.pf_ManufacturingOrderTemplate, ObjectTypes.DORBEFEN_OMOTM, ObjectTypes.PF_MOT_PRJ)]
+    [UDOObject(ObjectTypes.MaintenanceOrderTemplate, ObjectTypes.MainOrder_Template, ObjectTypes.Document_MaintenanceOrderTemplate, ObjectTypes.ODN_TemplateMO, ObjectTypes.otMaintenanceOrderTemplate, ObjectTypes.PF_MaintenanceOrderTemplate, ObjectTypes.TemplateMaintenanceOrder, ObjectTypes.AssetMaintenanceOrderTemplate, ObjectTypes.DORBEFEN_OTMO, ObjectTypes.UDO_M_MaintenanceOrderTemplate, ObjectTypes.maintenanceOrderTemplates, ObjectTypes.pf_ManufacturingOrderTemplate, ObjectTypes.DORBEFEN_OMOTM, ObjectTypes.PF_MOT_PRJ, ObjectTypes.UDO_F_DORBEFEN_MainOrdTemp_D)]
     public partial class MaintenanceOrderTemplate : UDOBean, IMaintenanceOrderTemplate
     {
         private readonly MaintenanceOrderTemplateTasks tasks;
