@@ -412,6 +412,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
             NewRow = Add,
             Create = Add,
             Copy = Add,
+            Duplicate = Add,
             Delete,
             NotApplicable,
             None = NotApplicable

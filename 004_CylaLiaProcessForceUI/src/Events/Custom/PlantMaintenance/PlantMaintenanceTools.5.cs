@@ -1,5 +1,6 @@
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance
 {
+    using System;
     using System.Collections.Generic;
     using System.Linq;
     using CylaLia.Core.DI.Database;
@@ -9,6 +10,31 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance
     using CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem;
     internal partial class PlantMaintenanceTools
     {
+        /// <summary>
+        /// The report form reads these static External values when it loads, so they must be set
+        /// before Dispatch; they stay set afterwards and carry over to the next load unless
+        /// overwritten.
+        /// </summary>
+        internal static void MaintenanceOrdersReport(string miCode, string miName, string pmScheduleCode = "", string pmScheduleLineCode = "", int pmScheduleLineId = 0)
+        {
+            try
+            {
+                CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintenanceOrdersReport.MaintenanceOrdersReportForm.ExternalMiCode = miCode;
+                CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintenanceOrdersReport.MaintenanceOrdersReportForm.ExternalMiName = miName;
+                CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintenanceOrdersReport.MaintenanceOrdersReportForm.ExternalPMScheduleCode = pmScheduleCode;
+                CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintenanceOrdersReport.MaintenanceOrdersReportForm.ExternalPMScheduleLineCode = pmScheduleLineCode;
+                // A line id of 0 is passed on as the text "0", not as an empty string, so the form
+                // receives "0" when no line is given.
+                CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintenanceOrdersReport.MaintenanceOrdersReportForm.ExternalPMScheduleLineId = pmScheduleLineId.ToString();
+                CylaLia.Core.UI.Forms.FormDispatcher.Dispatch("DORBEFEN_MOReport").LoadForm();
+            }
+            catch (Exception)
+            {
+                // The exception is rethrown unchanged, so callers see the original failure.
+                throw;
+            }
+        }
+
         /// <summary>
         /// Returns the stored material lines for one maintenance record, in recordset order; a null
         /// or empty code or no matching rows gives an empty list, never null.

@@ -115,7 +115,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
 				newData.U_MOCategoryCode = data.U_MOCategoryCode;
 				newData.U_Remarks = data.U_Remarks;
 
-				foreach (IServicedMI row in data.ServicedMIs)
+				foreach (IScheduleServicedMIs row in data.ServicedMIs)
 				{
 					if (string.IsNullOrEmpty(row.U_MICode))
 						continue;
@@ -164,7 +164,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
 				// line 3 copied as the second row becomes 3 -> 2, so copied checklists keep
 				// pointing at the same task.
 				Dictionary<int, int> revTaskLines = new Dictionary<int, int>(1);
-				foreach (ITask row in data.Tasks)
+				foreach (IScheduleTasks row in data.Tasks)
 				{
 					if (string.IsNullOrEmpty(row.U_TaskCode))
                         continue;
@@ -180,7 +180,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
 					revTaskLines.Add(row.U_LineNum, newData.Tasks.U_LineNum);
 					newData.Tasks.Add();
 				}
-				foreach (IChecklist row in data.Checklists)
+				foreach (IScheduleChecklists row in data.Checklists)
 				{
 					if (row.U_TaskLineNum <= 0 || string.IsNullOrEmpty(row.U_CheckCode))
                         continue;
@@ -211,7 +211,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
 				Dictionary<int, int> revTempTaskLines = new Dictionary<int, int>(1);
 				// Templates must be copied before route tasks, materials and tools, because those
 				// loops look up revTempLines.
-				foreach (IRouteTemplate row in data.RouteTemplates)
+				foreach (IScheduleRouteTemplates row in data.RouteTemplates)
 				{
 					if (row.U_Sequence <= 0 || string.IsNullOrEmpty(row.U_TemplateCode) || string.IsNullOrEmpty(row.U_MICode))
                         continue;
@@ -234,7 +234,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
 				}
 				// Route tasks must be copied before route checklists, because the checklists look
 				// up revTempTaskLines.
-				foreach (IRouteTask row in data.RouteTasks)
+				foreach (IScheduleRouteTasks row in data.RouteTasks)
 				{
 					if (row.U_TemplateLineNo <= 0 || string.IsNullOrEmpty(row.U_TaskCode))
 						continue;
@@ -248,7 +248,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
 					revTempTaskLines.Add(row.U_LineNum, newData.RouteTasks.U_LineNum);
 					newData.RouteTasks.Add();
 				}
-				foreach (IRouteChecklist row in data.RouteChecklists)
+				foreach (IScheduleRouteChecklists row in data.RouteChecklists)
 				{
                     if (row.U_RouteTaskLineNum <= 0 || string.IsNullOrEmpty(row.U_CheckCode))
 						continue;
@@ -268,7 +268,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
 					newData.RouteChecklists.U_Remarks = row.U_Remarks;
 					newData.RouteChecklists.Add();
 				}
-				foreach (IRouteMaterial row in data.RouteMaterials)
+				foreach (IScheduleRouteMaterials row in data.RouteMaterials)
 				{
 					if (row.U_TemplateLineNo <= 0 || string.IsNullOrEmpty(row.U_ItemCode))
                         continue;
@@ -286,7 +286,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
 					newData.RouteMaterials.U_IssueType = row.U_IssueType;
 					newData.RouteMaterials.Add();
 				}
-				foreach (IRouteTool row in data.RouteTools)
+				foreach (IScheduleRouteTools row in data.RouteTools)
 				{
 					if (row.U_TemplateLineNo <= 0 || string.IsNullOrEmpty(row.U_ItemCode))
 						continue;
@@ -310,7 +310,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
 				newData.U_MaterialListCode = data.U_MaterialListCode;
 				newData.U_MaterialListName = data.U_MaterialListName;
 				newData.U_MaterialListClass = data.U_MaterialListClass;
-				foreach (IMaterial row in data.Materials)
+				foreach (IScheduleMaterials row in data.Materials)
 				{
 					if (string.IsNullOrEmpty(row.U_ItemCode))
 						continue;
@@ -324,7 +324,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
 					newData.Materials.U_IssueType = row.U_IssueType;
 					newData.Materials.Add();
 				}
-				foreach (ITool row in data.Tools)
+				foreach (IScheduleTools row in data.Tools)
 				{
 					if (string.IsNullOrEmpty(row.U_ItemCode))
 						continue;

@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
 {
-    [UDOObject(ObjectTypes.Schedule, ObjectTypes.MP_Schedule, ObjectTypes.otMaintenanceSchedule, ObjectTypes.PMSchedule, ObjectTypes.PF_PMSchedule, ObjectTypes.PFM_ScheduleSetup, ObjectTypes.PlantMaintenanceSchedule, ObjectTypes.pf_PMSchedule)]
+    [UDOObject(ObjectTypes.Schedule, ObjectTypes.MP_Schedule, ObjectTypes.otMaintenanceSchedule, ObjectTypes.PMSchedule, ObjectTypes.PF_PMSchedule, ObjectTypes.PFM_ScheduleSetup, ObjectTypes.PlantMaintenanceSchedule, ObjectTypes.pf_PMSchedule, ObjectTypes.UDO_F_PMSchedule_D)]
     public class Schedule : UDOBean, ISchedule
     {
         private readonly ScheduleServicedMIs servicedMIs;
