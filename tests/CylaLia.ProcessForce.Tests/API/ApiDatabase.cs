@@ -85,10 +85,15 @@ namespace CylaLia.ProcessForce.Tests.API
                 if (columns.RecordCount == 1)
                     AddField("@DORBEFEN_IDT1", flag, 1);
             }
+            // The property lines' remarks, added to a properties table made before them.
+            Recordset remarks = company.GetBusinessObject(BoObjectTypes.BoRecordset) as Recordset;
+            remarks.DoQuery("SELECT \"column_name\" FROM information_schema.columns WHERE table_name = '@DORBEFEN_IDT4' AND column_name IN ('U_PrpCode', 'U_Remarks')");
+            if (remarks.RecordCount == 1)
+                AddField("@DORBEFEN_IDT4", "Remarks", 254);
             UserObjectsMD udo = company.GetBusinessObject(BoObjectTypes.oUserObjectsMD) as UserObjectsMD;
             if (udo.GetByKey("DORBEFEN_ItemDetails"))
             {
-                if (udo.ChildTables.Count == 6)
+                if (udo.ChildTables.Count == 10)
                 {
                     return;
                 }
@@ -119,6 +124,14 @@ namespace CylaLia.ProcessForce.Tests.API
             {
                 AddField("@DORBEFEN_IDT4", "PrpCode", 20);
                 AddField("@DORBEFEN_IDT4", "WordCode", 20);
+                AddField("@DORBEFEN_IDT4", "Remarks", 254);
+            }
+            foreach (string[] codeLines in new[] { new[] { "DORBEFEN_IDT3", "ClsCode" }, new[] { "DORBEFEN_IDT5", "GrpCode" }, new[] { "DORBEFEN_IDT6", "PhCode" }, new[] { "DORBEFEN_IDT7", "TxtCode" } })
+            {
+                if (AddTable(codeLines[0], codeLines[0], BoUTBTableType.bott_MasterDataLines))
+                {
+                    AddField("@" + codeLines[0], codeLines[1], 20);
+                }
             }
             if (AddTable("DORBEFEN_IDT12", "Item Details Origins", BoUTBTableType.bott_MasterDataLines))
             {
@@ -140,7 +153,7 @@ namespace CylaLia.ProcessForce.Tests.API
             udo.TableName = "DORBEFEN_OIDT";
             udo.ObjectType = BoUDOObjType.boud_MasterData;
             udo.CanDelete = BoYesNoEnum.tYES;
-            string[] children = { "DORBEFEN_IDT1", "DORBEFEN_IDT2", "DORBEFEN_IDT4", "DORBEFEN_IDT12", "DORBEFEN_IDT11", "DORBEFEN_IDT13" };
+            string[] children = { "DORBEFEN_IDT1", "DORBEFEN_IDT2", "DORBEFEN_IDT4", "DORBEFEN_IDT12", "DORBEFEN_IDT11", "DORBEFEN_IDT13", "DORBEFEN_IDT3", "DORBEFEN_IDT5", "DORBEFEN_IDT6", "DORBEFEN_IDT7" };
             for (int i = 0; i < children.Length; i++)
             {
                 if (i > 0)

@@ -1,4 +1,5 @@
 using CylaLia.Core.DI.Tools;
+using CylaLia.Core.DI.Database;
 using CylaLia.Core.UI.Events;
 using CylaLia.ProcessForce.API;
 using CylaLia.ProcessForce.API.Core.Factory;

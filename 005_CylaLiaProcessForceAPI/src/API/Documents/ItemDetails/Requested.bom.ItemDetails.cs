@@ -29,7 +29,7 @@ namespace CylaLia.ProcessForce.API.Documents.ItemDetails
     }
 
     /// <summary>A property of the item; as a collection, the current line.</summary>
-    public interface IItemDetailsProperties : IUDOChildBean, IEnumerable<IItemDetailsProperties>
+    public partial interface IItemDetailsProperties : IUDOChildBean, IEnumerable<IItemDetailsProperties>
     {
         string U_PrpCode { get; set; }
         string U_WordCode { get; set; }
@@ -77,6 +77,7 @@ namespace CylaLia.ProcessForce.API.Documents.ItemDetails
             origins = RegisterChild(new ItemDetailsOrigins(this));
             businessPartnerRelations = RegisterChild(new ItemDetailsBusinessPartnerRelations(this));
             inventoryLines = RegisterChild(new ItemDetailsInventoryLines(this));
+            RegisterCodeLines();
         }
 
         /// <summary>The object holds no resources of its own: the rows live in the general service's data.</summary>
@@ -100,7 +101,7 @@ namespace CylaLia.ProcessForce.API.Documents.ItemDetails
         public string U_AttPath { get { return Get<string>(); } set { Set(value); } }
     }
 
-    public class ItemDetailsProperties : ChildBeans<IItemDetailsProperties>, IItemDetailsProperties
+    public partial class ItemDetailsProperties : ChildBeans<IItemDetailsProperties>, IItemDetailsProperties
     {
         public ItemDetailsProperties(UDOBean masterBean) : base(masterBean)
         {
