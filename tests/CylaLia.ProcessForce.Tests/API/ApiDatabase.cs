@@ -85,11 +85,6 @@ namespace CylaLia.ProcessForce.Tests.API
                 if (columns.RecordCount == 1)
                     AddField("@DORBEFEN_IDT1", flag, 1);
             }
-            // The property lines' remarks, added to a properties table made before them.
-            Recordset remarks = company.GetBusinessObject(BoObjectTypes.BoRecordset) as Recordset;
-            remarks.DoQuery("SELECT \"column_name\" FROM information_schema.columns WHERE table_name = '@DORBEFEN_IDT4' AND column_name IN ('U_PrpCode', 'U_Remarks')");
-            if (remarks.RecordCount == 1)
-                AddField("@DORBEFEN_IDT4", "Remarks", 254);
             UserObjectsMD udo = company.GetBusinessObject(BoObjectTypes.oUserObjectsMD) as UserObjectsMD;
             if (udo.GetByKey("DORBEFEN_ItemDetails"))
             {
@@ -124,7 +119,6 @@ namespace CylaLia.ProcessForce.Tests.API
             {
                 AddField("@DORBEFEN_IDT4", "PrpCode", 20);
                 AddField("@DORBEFEN_IDT4", "WordCode", 20);
-                AddField("@DORBEFEN_IDT4", "Remarks", 254);
             }
             foreach (string[] codeLines in new[] { new[] { "DORBEFEN_IDT3", "ClsCode" }, new[] { "DORBEFEN_IDT5", "GrpCode" }, new[] { "DORBEFEN_IDT6", "PhCode" }, new[] { "DORBEFEN_IDT7", "TxtCode" } })
             {

@@ -194,6 +194,7 @@ namespace CylaLia.ProcessForce.API.Core
         DORBEFEN_Wordbook,
         Defect,
         DefectGroup,
+        DefaultItemDetails,
         DocItemDetails,
         DocLicencePlates,
         DocResourcesAccounting,

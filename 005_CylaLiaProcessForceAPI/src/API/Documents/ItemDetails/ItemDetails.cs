@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Enumerators;
 
 namespace CylaLia.ProcessForce.API.Documents.ItemDetails
 {
-    [UDOObject(ObjectTypes.ItemDetails, ObjectTypes.PF_ITEMDETAILS_UDO_API, ObjectTypes.ITEM_DETAILS, ObjectTypes.em_ItemDetail, ObjectTypes.otItemDetails, ObjectTypes.ItemDetail, ObjectTypes.protoItemDetails, ObjectTypes.DocItemDetails, ObjectTypes.OItemDetails, ObjectTypes.DORBEFEN_ItemDetails, ObjectTypes.odtItemDetails, ObjectTypes.poItemDetails, ObjectTypes.ItemDetailsDocument, ObjectTypes.DORBEFEN_IDT, ObjectTypes.DORBEFEN_OITM, ObjectTypes.DORBEFEN_OPDT, ObjectTypes.ItemMasterData)]
+    [UDOObject(ObjectTypes.ItemDetails, ObjectTypes.PF_ITEMDETAILS_UDO_API, ObjectTypes.ITEM_DETAILS, ObjectTypes.em_ItemDetail, ObjectTypes.otItemDetails, ObjectTypes.ItemDetail, ObjectTypes.protoItemDetails, ObjectTypes.DocItemDetails, ObjectTypes.DefaultItemDetails, ObjectTypes.OItemDetails, ObjectTypes.DORBEFEN_ItemDetails, ObjectTypes.odtItemDetails, ObjectTypes.poItemDetails, ObjectTypes.ItemDetailsDocument, ObjectTypes.DORBEFEN_IDT, ObjectTypes.DORBEFEN_OITM, ObjectTypes.DORBEFEN_OPDT, ObjectTypes.ItemMasterData)]
     public partial class ItemDetails : UDOBean, IItemDetails
     {
         private readonly ItemDetailsRevisions revisions;

@@ -76,7 +76,7 @@ namespace CylaLia.ProcessForce.API.Documents.ItemDetails
             properties = RegisterChild(new ItemDetailsProperties(this));
             origins = RegisterChild(new ItemDetailsOrigins(this));
             businessPartnerRelations = RegisterChild(new ItemDetailsBusinessPartnerRelations(this));
-            inventoryLines = RegisterChild(new ItemDetailsInventoryLines(this));
+            inventoryLines = RegisterChild(new ItemDetailsInventoryLines(this), "invWhsMtx");
             RegisterCodeLines();
         }
 

@@ -49,6 +49,9 @@ namespace CylaLia.ProcessForce.API.Documents.ItemDetails
     public interface IItemDetailsInventoryLines : IUDOChildBean, IEnumerable<IItemDetailsInventoryLines>
     {
         string U_WhsCode { get; set; }
+        double U_MinStock { get; set; }
+        double U_MaxStock { get; set; }
+        double U_ReqStock { get; set; }
         /// <summary>The warehouse's name (OWHS).</summary>
         string DS_WhsName { get; }
     }
@@ -106,6 +109,9 @@ namespace CylaLia.ProcessForce.API.Documents.ItemDetails
         }
 
         public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
+        public double U_MinStock { get { return Get<double>(); } set { Set(value); } }
+        public double U_MaxStock { get { return Get<double>(); } set { Set(value); } }
+        public double U_ReqStock { get { return Get<double>(); } set { Set(value); } }
 
         public string DS_WhsName
         {

@@ -20,7 +20,10 @@ namespace CylaLia.ProcessForce.API.UI.BatchTreacebility
             Update = AddMode,
             // Its item handler's names: a box ticked to inherit binds read-only (Bind), unticked the group's own (UnBind).
             Bind = AddMode,
-            UnBind = UpdateMode
+            UnBind = UpdateMode,
+            // The item details' item handler's names: a box ticked to inherit (MANAGED) binds read-only, unticked (PL_MANAGED) the item's own.
+            MANAGED = AddMode,
+            PL_MANAGED = UpdateMode
         }
 
         // The general traceability fields: expiry and consume dates, their warnings, shelf time and inspection days.
