@@ -42,10 +42,21 @@ namespace CylaLia.ProcessForce
         Exception,
     }
 
-    // [LogAspect], [LogAspect(DebugOnly = false)], [LogAspect(AttributeExclude = true)]
+    // Named by [LogAspect(ExceptionThrown = LogExceptionThrown.ReplaceWithWarning, ...)].
+    public enum LogExceptionThrown
+    {
+        ReplaceWithWarning,
+    }
+
+    // [LogAspect], [LogAspect(DebugOnly = false)], [LogAspect(AttributeExclude = true)],
+    // [LogAspect(ExceptionThrown = LogExceptionThrown.ReplaceWithWarning, ExceptionThrownSeverity = LogLevel.Warning)]
     public class LogAspectAttribute : MulticastAttribute
     {
         public bool DebugOnly { get; set; }
+
+        public LogExceptionThrown ExceptionThrown { get; set; }
+
+        public LogLevel ExceptionThrownSeverity { get; set; }
     }
 
     // [LogException], [LogException(LogLevel.Warning)], [LogException(LogSeverity.Error)],

@@ -232,8 +232,10 @@ namespace CylaLia.ProcessForce.API.Core
             }
             List<FieldDictionary> saved = rows.Where(r => r.OriginalPosition >= 0 || r.IsRowFilled())
                 .Select(r => r.rowFields).ToList();
-            int last = saved.Select(f => Convert.ToInt32((object)f["U_LineNum"].Value ?? 0)).DefaultIfEmpty(0).Max();
-            foreach (FieldDictionary fields in saved.Where(f => Convert.ToInt32((object)f["U_LineNum"].Value ?? 0) == 0))
+            // a line number read from a form as empty text is none
+            Func<FieldDictionary, int> number = f => f["U_LineNum"].Value as string == string.Empty ? 0 : Convert.ToInt32((object)f["U_LineNum"].Value ?? 0);
+            int last = saved.Select(number).DefaultIfEmpty(0).Max();
+            foreach (FieldDictionary fields in saved.Where(f => number(f) == 0))
             {
                 fields["U_LineNum"].Value = ++last;
             }

@@ -9,7 +9,7 @@ using CylaLia.ProcessForce.API.Documents.OperationTimeRecording;
 namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
 {
     [EnableEvent("DORBEFEN_OperTimeRec")]
-    internal class OperationTimeRecordingsEventHandler : ApplicationItemEvent
+    internal partial class OperationTimeRecordingsEventHandler : ApplicationItemEvent
     {
 
         public override void OnChooseFromListAfter(string FormUID, ref PItemEvent itemEvent)

@@ -1,4 +1,5 @@
 using CylaLia.Core.Connection;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 using CylaLia.Core.Translations;
 

@@ -2,18 +2,14 @@ using CylaLia.Core.DI.Database;
 using CylaLia.Core.DI.Tools;
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Events;
-using CylaLia.Core.UI.Events.Messages;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Core.Factory;
-using CylaLia.ProcessForce.API.Core.Query;
-using CylaLia.ProcessForce.API.Core.UI.DataSources;
 using CylaLia.ProcessForce.API.Documents.OperationTimeRecording;
 using CylaLia.ProcessForce.API.Documents.OperationTimeRecordingAdjustment;
 using CylaLia.ProcessForce.API.Documents.ProductionOrder;
 using CylaLia.ProcessForce.API.Exceptions;
 using CylaLia.ProcessForce.API.Queries;
 using CylaLia.ProcessForce.API.Tools;
-using CylaLia.ProcessForce.UI.Events.Custom.CountingBox;
 using CylaLia.ProcessForce.UI.Events.Custom.ProductionOrder;
 using PostSharp.Patterns.Diagnostics;
 using SAPbouiCOM;
@@ -25,7 +21,7 @@ using System.Linq;
 namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
 {
     [EnableEvent("DORBEFEN_OperTimeRec")]
-    class OperationTimeRecordingsEventHandler : ApplicationItemEvent
+    partial class OperationTimeRecordingsEventHandler : ApplicationItemEvent
     {
         #region helper
         private List<string> GetLineNumsForOperation(string docentry, string doclinenum)

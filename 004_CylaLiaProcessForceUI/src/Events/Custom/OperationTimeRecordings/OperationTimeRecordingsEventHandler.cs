@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
     /// resizes and restores and recalculating line data in add mode.
     /// </summary>
     [EnableEvent("DORBEFEN_OperTimeRec")]
-    class OperationTimeRecordingsEventHandler : ApplicationItemEvent
+    partial class OperationTimeRecordingsEventHandler : ApplicationItemEvent
     {
         public OperationTimeRecordingsEventHandler()
         {

@@ -35,7 +35,8 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecording
         DateTime U_EndDate { get; set; }
         DateTime U_EndTime { get; set; }
         TimeSpan U_WorkingHours { get; set; }
-        int U_Effort { get; set; }
+        /// <summary>Stored as whole seconds.</summary>
+        TimeSpan U_Effort { get; set; }
         int U_NrOfResources { get; set; }
         string U_Remarks { get; set; }
         string U_AcctCode { get; set; }

@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Enumerators;
 
 namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecording
 {
-    [UDOObject(ObjectTypes.OperationTimeRecording, ObjectTypes.OT_OperationTimeRecording, ObjectTypes.OperationTimeRecordingObject, ObjectTypes.trORTDocument, ObjectTypes.eOperationTimeRecording, ObjectTypes.fms_OperationTimeRecording)]
+    [UDOObject(ObjectTypes.OperationTimeRecording, ObjectTypes.OT_OperationTimeRecording, ObjectTypes.OperationTimeRecordingObject, ObjectTypes.trORTDocument, ObjectTypes.eOperationTimeRecording, ObjectTypes.fms_OperationTimeRecording, ObjectTypes.DORBEFEN_TReq_LinesModel)]
     public class OperationTimeRecording : UDOBean, IOperationTimeRecording
     {
         private readonly OperationTimeRecordingLines lines;
@@ -80,7 +80,7 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecording
         public DateTime U_EndDate { get { return Get<DateTime>(); } set { Set(value); } }
         public DateTime U_EndTime { get { return Get<DateTime>(); } set { Set(value); } }
         public TimeSpan U_WorkingHours { get { return PlantMaintenance.Common.DurationField.Get(FieldDictionary); } set { PlantMaintenance.Common.DurationField.Set(FieldDictionary, value); } }
-        public int U_Effort { get { return Get<int>(); } set { Set(value); } }
+        public TimeSpan U_Effort { get { return PlantMaintenance.Common.DurationField.Get(FieldDictionary); } set { PlantMaintenance.Common.DurationField.Set(FieldDictionary, value); } }
         public int U_NrOfResources { get { return Get<int>(); } set { Set(value); } }
         public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
         public string U_AcctCode { get { return Get<string>(); } set { Set(value); } }

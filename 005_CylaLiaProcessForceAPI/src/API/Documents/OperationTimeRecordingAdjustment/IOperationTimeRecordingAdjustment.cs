@@ -12,6 +12,8 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecordingAdjustment
         IOperationTimeRecordingAdjustmentLines Lines { get; }
         IOperationTimeRecordingAdjustmentReasons Reasons { get; }
         IOperationTimeRecordingAdjustmentEmployeeTimeRecords EmployeeTimeRecords { get; }
+        /// <summary>Adds a line for each filled line of the operation time recording docEntry (see the implementation).</summary>
+        void CreateAdjustmentFromOperationTimeRecordings(int docEntry);
     }
 
     /// <summary>The employees' times of the adjusted lines (table DORBEFEN_ATR2); as a collection, the current line.</summary>

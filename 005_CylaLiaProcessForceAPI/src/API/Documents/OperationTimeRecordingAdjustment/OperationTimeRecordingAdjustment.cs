@@ -4,8 +4,8 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecordingAdjustment
 {
-    [UDOObject(ObjectTypes.OperationTimeRecordingAdjustment, ObjectTypes.OperTRecAdj, ObjectTypes.OT_OperationTimeRecordingAdjustment, ObjectTypes.oPF_OperationTimeRecordingAdjustment, ObjectTypes.OperationTimeRecordingsAdjustment, ObjectTypes.DORBEFEN_OTRTA)]
-    public class OperationTimeRecordingAdjustment : UDOBean, IOperationTimeRecordingAdjustment
+    [UDOObject(ObjectTypes.OperationTimeRecordingAdjustment, ObjectTypes.OperTRecAdj, ObjectTypes.OT_OperationTimeRecordingAdjustment, ObjectTypes.oPF_OperationTimeRecordingAdjustment, ObjectTypes.OperationTimeRecordingsAdjustment, ObjectTypes.DORBEFEN_OTRTA, ObjectTypes.DORBEFEN_OTRAdjust)]
+    public partial class OperationTimeRecordingAdjustment : UDOBean, IOperationTimeRecordingAdjustment
     {
         private readonly OperationTimeRecordingAdjustmentLines lines;
         private readonly OperationTimeRecordingAdjustmentReasons reasons;
