@@ -115,6 +115,7 @@ namespace CylaLia.ProcessForce.Execution.Operations.UI.ServiceCalls.RoutingOpera
 namespace CylaLia.ProcessForce.Execution.ReportingChange.UI.Forms { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Extensions { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Extensions.Diagnostics { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.Diagnostics.TimeMeasurement.Activity { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Filters.Shared { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Finance.Database.Query { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Forms { internal static class NamespaceMarker { } }

@@ -7,6 +7,8 @@ namespace CylaLia.ProcessForce.API.Core
     public interface IUDOBean
     {
         string ErrorDescription { get; }
+        /// <summary>The connection token the object reads and writes through.</summary>
+        string Token { get; }
         int GetByKey(string key);
         int GetByKey(int docEntry);
         int Add();

@@ -1,7 +1,7 @@
 namespace CylaLia.ProcessForce.API.Core
 {
     /// <summary>A user-defined field of a UDO row: its name (U_...) and value.</summary>
-    public interface IUDFItem
+    public partial interface IUDFItem
     {
         string Name { get; }
 

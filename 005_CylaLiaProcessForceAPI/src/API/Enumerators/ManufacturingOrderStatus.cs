@@ -21,6 +21,11 @@ namespace CylaLia.ProcessForce.API.Enumerators
         /// <summary>The status the form's copy of an order gives the copy (it clears its dates and
         /// links): stored as a new order's status, not scheduled (read back as NotScheduled).</summary>
         [DatabaseValue("NS")]
-        ModificationOrder
+        ModificationOrder,
+        // The scheduling board's names of the not scheduled status.
+        [DatabaseValue("NS")]
+        Planned = NotScheduled,
+        [DatabaseValue("NS")]
+        NotStarted = NotScheduled
     }
 }

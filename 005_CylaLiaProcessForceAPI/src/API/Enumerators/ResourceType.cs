@@ -10,6 +10,9 @@ namespace CylaLia.ProcessForce.API.Enumerators
         Machine = 1,
         [DatabaseValue("L")]
         Labour = 2,
+        // The load report's spelling.
+        [DatabaseValue("L")]
+        Labor = Labour,
         [DatabaseValue("T")]
         Tool = 3,
         [DatabaseValue("S")]

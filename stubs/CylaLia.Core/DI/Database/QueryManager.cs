@@ -1,5 +1,6 @@
 // Replacement of the maker's framework (CylaLia.Core), written from its callers: simple queries
-// (one table, result fields, equality conditions) built here with their values as parameters.
+// (one table, result fields, equality conditions) built here with their values as parameters; a value
+// that is an IN list (SqlInStatement) makes its field's condition an IN.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -47,9 +48,10 @@ namespace CylaLia.Core.DI.Database
             string select = resultFields.Length == 0 ? "*" : string.Join(", ", resultFields.Select(Quote));
             string sql = "SELECT " + select + " FROM " + Quote(SimpleTableName);
             if (whereFields.Length > 0)
-                sql += " WHERE " + string.Join(" AND ", whereFields.Select((f, i) => Quote(f) + " = @p" + i));
+                sql += " WHERE " + string.Join(" AND ", whereFields.Select((f, i) =>
+                    values[i] is SqlInStatement inList ? Quote(f) + " IN (" + inList.Value + ")" : Quote(f) + " = @p" + i));
             var rs = new CTRecordset(token);
-            rs.DoQuery(sql, values.Select(Normalize).ToArray());
+            rs.DoQuery(sql, values.Select(v => v is SqlInStatement ? null : Normalize(v)).ToArray());
             return rs;
         }
 

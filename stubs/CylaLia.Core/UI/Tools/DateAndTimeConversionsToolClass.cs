@@ -140,6 +140,12 @@ namespace CylaLia.Core.UI.Tools
             return true;
         }
 
+        /// <summary>The time of day of a date and time as the grids show it (the 24- or 12-hour clock).</summary>
+        public static string GetTimeFromDateTimeObject(DateTime time, bool h24)
+        {
+            return time.ToString(h24 ? "HH:mm" : "hh:mmtt", CultureInfo.InvariantCulture);
+        }
+
         /// <summary>A date as the data sources keep it (yyyyMMdd); none is empty.</summary>
         public static string GetDateStringFromDateTimeObject(DateTime? date)
         {

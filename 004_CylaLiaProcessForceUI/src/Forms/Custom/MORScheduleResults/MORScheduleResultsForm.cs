@@ -36,7 +36,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.MORScheduleResults
         public static bool FromSalesOrder = false;
         public static string ScheduleMode = "F";
         public static string ParentOrderRecomendationForm;
-        public static DataTable MRPData;
+        internal static List<CylaLia.ProcessForce.Tools.Validators.OrderData> MRPData;
         public static bool isAddRowsButtonVisible = true;
         public static bool LockSemiQuantity = true;
 
@@ -235,7 +235,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.MORScheduleResults
                 catch (Exception ex) { };
             }
 
-            FormTools.DisableControlsIfHaventPermission(FormMixtureDefinition, new[] { "Ok", "11", }, "DORBEFEN_OMOR",
+            CylaLia.ProcessForce.API.UI.Tools.FormTools.DisableControlsIfHaventPermission(FormMixtureDefinition, new[] { "Ok", "11", }, "DORBEFEN_OMOR",
                BoAutoManagedAttr.ama_Editable);
 
             // A null result leaves the Create values as loaded; any value other than "Y" is
@@ -335,10 +335,10 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.MORScheduleResults
             folder.Select();
         }
 
-        private void UpdateActive(ScheduleResults rslt)
+        private void UpdateActive(API.Scheduling.ScheduleResults rslt)
         {
             foreach (IManufacturingOrder mor in rslt.Results)
-                ((ManufacturingOrder)mor).Create = true;
+                ((API.Documents.ManufacturingOrder.ManufacturingOrder)mor).Create = true;
         }
     }
 }

@@ -61,5 +61,11 @@ namespace CylaLia.ProcessForce.API.Scheduling.Helpers
             }
             return result;
         }
+
+        /// <summary>The recordings' state of one order (its first recorded resource line; an empty state when it has none).</summary>
+        public static TaskStatusHelper MakeTaskStatusObjectFromSingleMOR(string token, Documents.ManufacturingOrder.IManufacturingOrder mor)
+        {
+            return GetTaskStatusForMors(token, new[] { mor.DocEntry }).FirstOrDefault() ?? new TaskStatusHelper { DocEntry = mor.DocEntry };
+        }
     }
 }

@@ -23,5 +23,23 @@ namespace CylaLia.ProcessForce.API.UI.Tools
                 form.Items.Item(itemUid).Enabled = false;
             }
         }
+
+        /// <summary>
+        /// Turns the form-managed attribute off for the items in every form mode unless the logged-on
+        /// user has full authorization for the user permission.
+        /// </summary>
+        public static void DisableControlsIfHaventPermission(SAPbouiCOM.Form form, string[] itemUids, string permissionId, SAPbouiCOM.BoAutoManagedAttr attribute)
+        {
+            SBObob bridge = ConnectionHolder.Company.GetBusinessObject(BoObjectTypes.BoBridge);
+            Recordset rs = bridge.GetSystemPermission(ConnectionHolder.Company.UserName, permissionId);
+            if (rs.RecordCount > 0 && System.Convert.ToString(rs.Fields.Item(0).Value) == "1")
+            {
+                return;
+            }
+            foreach (string itemUid in itemUids)
+            {
+                form.Items.Item(itemUid).SetAutoManagedAttribute(attribute, -1, SAPbouiCOM.BoModeVisualBehavior.mvb_False);
+            }
+        }
     }
 }

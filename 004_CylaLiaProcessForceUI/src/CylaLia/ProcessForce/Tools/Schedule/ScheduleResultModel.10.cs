@@ -46,6 +46,32 @@ namespace CylaLia.ProcessForce.Tools.Schedule
             public double Ordered { get; set; }
         }
 
+        /// <summary>
+        /// Returns ancestor indexes depth first. An ancestor reached by more than one path appears
+        /// once per path, and IndexOf gives -1 for a parent that is not in the results.
+        /// </summary>
+        public List<int> GetParentsIndexes(ManufacturingOrder mor)
+        {
+            try
+            {
+               List<int> indexes = new List<int>(); 
+                if (mor.Parents == null || mor.Parents.Count == 0)
+                {
+                    return indexes;
+                }
+                foreach (var parent in mor.Parents.Select(p => p as ManufacturingOrder).ToList())
+                {
+                    indexes.Add(Results.Results.IndexOf(parent));
+                    indexes.AddRange(GetParentsIndexes(parent));
+                }
+                return indexes;
+            }
+            catch (Exception ex)
+            {
+                throw;
+            }
+        }
+
         internal void InitializeLoadReportModel(string token)
         {
 

@@ -2,7 +2,7 @@ using System;
 
 using CylaLia.Core.DI;
 using CylaLia.Core.DI.Database;
-using CylaLia.Core.DI.Database.Parameters;
+using static CylaLia.Core.DI.Database.Parameters;
 using CylaLia.Core;
 using SAPbobsCOM;
 

@@ -23,7 +23,7 @@ namespace CylaLia.ProcessForce.Tools.Schedule
         internal bool LinkChilds { get; set; }
         [DoNotLog]
         internal Dictionary<IManufacturingOrder, Dictionary<string, object>> AttachedProperties = new Dictionary<IManufacturingOrder, Dictionary<string, object>>();
-        Dictionary<string, (string DescriptionID, string MappedDBValue)> _udfMetadataCache = new Dictionary<string, (string DescriptionID, string MappedDBValue)>();
+        Dictionary<string, (string type, string edit)> _udfMetadataCache = new Dictionary<string, (string type, string edit)>();
 
         internal const string PlanningDatePropertyName = "PlanningDate";
         internal const string Reschdeuled = "Resch";
@@ -138,7 +138,7 @@ namespace CylaLia.ProcessForce.Tools.Schedule
                 return parentPlanningDates.Min();
         }
         [Log("extreeme")]
-        public object GetAttachedProperty(IManufacturingOrder mor, string PropertyName)
+        public dynamic GetAttachedProperty(IManufacturingOrder mor, string PropertyName)
         {
             // Missing orders throw; a missing property name throws KeyNotFoundException from the
             // inner dictionary.
