@@ -136,6 +136,7 @@ CREATE TABLE IF NOT EXISTS "OBTQ" ("AbsEntry" integer PRIMARY KEY, "ItemCode" va
 CREATE TABLE IF NOT EXISTS "OSRN" ("AbsEntry" integer PRIMARY KEY, "ItemCode" varchar(50) NOT NULL, "SysNumber" integer NOT NULL, "DistNumber" varchar(36), "MnfSerial" varchar(36),
   "LotNumber" varchar(36), "ExpDate" timestamp, "MnfDate" timestamp, "InDate" timestamp, "Location" varchar(100), "Notes" text, "Status" char(1) DEFAULT '0',
   "CreateDate" timestamp, "ItemName" varchar(200), "ObjType" varchar(20) DEFAULT '10000045');
+CREATE TABLE IF NOT EXISTS "OINS" ("insID" integer PRIMARY KEY, "itemCode" varchar(50), "manufSN" varchar(36), "internalSN" varchar(36));
 CREATE TABLE IF NOT EXISTS "OSRQ" ("AbsEntry" integer PRIMARY KEY, "ItemCode" varchar(50), "SysNumber" integer, "WhsCode" varchar(8), "Quantity" numeric(21,6) DEFAULT 0, "MdAbsEntry" integer);
 CREATE TABLE IF NOT EXISTS "OSRI" ("ItemCode" varchar(50) NOT NULL, "SysSerial" integer NOT NULL, "IntrSerial" varchar(36), "SuppSerial" varchar(36), "BatchId" varchar(36),
   "WhsCode" varchar(8), "Status" smallint DEFAULT 0, "ExpDate" timestamp, "PrdDate" timestamp, "InDate" timestamp, PRIMARY KEY ("ItemCode", "SysSerial"));

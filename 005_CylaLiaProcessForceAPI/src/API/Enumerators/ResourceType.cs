@@ -6,6 +6,9 @@ namespace CylaLia.ProcessForce.API.Enumerators
     /// </summary>
     public enum ResourceType
     {
+        /// <summary>No resource (N: a maintainable item's resource type when none is assigned).</summary>
+        [DatabaseValue("N")]
+        NotSet = 0,
         [DatabaseValue("M")]
         Machine = 1,
         [DatabaseValue("L")]

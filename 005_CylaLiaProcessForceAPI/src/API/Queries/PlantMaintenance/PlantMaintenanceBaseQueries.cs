@@ -21,5 +21,13 @@ namespace CylaLia.ProcessForce.API.Queries.PlantMaintenance
                 return rs.RecordCount == 0 ? string.Empty : Convert.ToString(rs.Fields.Item("empID").Value);
             }
         }
+
+        /// <summary>The items (column itemCode) that have customer equipment cards (OINS).</summary>
+        public CTRecordset GetEquipmentCardItems(string token = "")
+        {
+            var rs = new CTRecordset(token);
+            rs.DoQuery("SELECT DISTINCT T0.\"itemCode\" FROM \"OINS\" T0");
+            return rs;
+        }
     }
 }

@@ -15,6 +15,7 @@ using CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading;
 using CylaLia.ProcessForce.API.UI.Tools;
 using SAPbouiCOM;
 using CylaLia.Core.UI.Tools;
+using FormTools = CylaLia.ProcessForce.API.UI.Tools.FormTools;
 using static CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintainableItem.MaintainableItemForm.Controls.EffectiveMeters;
 using static CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintainableItem.MaintainableItemForm.Controls.EffectiveMeters.Columns;
 using MaintainableItemObject = CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem.MaintainableItem;

@@ -22,11 +22,11 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
         CylaLia.ProcessForce.API.Enumerators.YesNoType U_AssignedObjects { get; set; }
         string U_ResourceCode { get; set; }
         string U_ResourceName { get; set; }
-        string U_ResourceType { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.ResourceType U_ResourceType { get; set; }
         string U_ItemCode { get; set; }
         string U_RevisionCode { get; set; }
         string U_ItemName { get; set; }
-        string U_ItemType { get; set; }
+        ItemType U_ItemType { get; set; }
         string U_EquipmentCard { get; set; }
         string U_FixedAssetNo { get; set; }
         string U_FixedAssetName { get; set; }

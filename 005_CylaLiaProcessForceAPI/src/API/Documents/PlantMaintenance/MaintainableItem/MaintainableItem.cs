@@ -51,11 +51,11 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
         public CylaLia.ProcessForce.API.Enumerators.YesNoType U_AssignedObjects { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public string U_ResourceCode { get { return Get<string>(); } set { Set(value); } }
         public string U_ResourceName { get { return Get<string>(); } set { Set(value); } }
-        public string U_ResourceType { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.ResourceType U_ResourceType { get { return Get<CylaLia.ProcessForce.API.Enumerators.ResourceType>(); } set { Set(value); } }
         public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
         public string U_RevisionCode { get { return Get<string>(); } set { Set(value); } }
         public string U_ItemName { get { return Get<string>(); } set { Set(value); } }
-        public string U_ItemType { get { return Get<string>(); } set { Set(value); } }
+        public ItemType U_ItemType { get { return Get<ItemType>(); } set { Set(value); } }
         public string U_EquipmentCard { get { return Get<string>(); } set { Set(value); } }
         public string U_FixedAssetNo { get { return Get<string>(); } set { Set(value); } }
         public string U_FixedAssetName { get { return Get<string>(); } set { Set(value); } }

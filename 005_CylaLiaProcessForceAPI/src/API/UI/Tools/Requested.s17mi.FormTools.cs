@@ -1,0 +1,42 @@
+using System.Collections.Generic;
+using CylaLia.Core.Connection;
+using SAPbobsCOM;
+using SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.API.UI.Tools
+{
+    // Written from their callers: the maintainable item screen's tools (assigned objects and meter controls).
+    public static partial class FormTools
+    {
+        /// <summary>
+        /// Makes each of the controls editable in the modes given when it is in the editable list, else
+        /// gives it the behaviour given.
+        /// </summary>
+        public static void SetControlsAutoManagedAttribute(SAPbouiCOM.Items items, List<string> controls, List<string> editableControls, BoAutoFormMode modes, BoModeVisualBehavior value)
+        {
+            foreach (string uid in controls)
+            {
+                items.Item(uid).SetAutoManagedAttribute(BoAutoManagedAttr.ama_Editable, (int)modes,
+                    editableControls.Contains(uid) ? BoModeVisualBehavior.mvb_True : value);
+            }
+        }
+
+        /// <summary>True when the logged-on user has full authorization for the permission (a superuser always).</summary>
+        public static bool IsEnabledAccordingPermission(string permissionId)
+        {
+            SBObob bridge = ConnectionHolder.Company.GetBusinessObject(BoObjectTypes.BoBridge);
+            Recordset rs = bridge.GetSystemPermission(ConnectionHolder.Company.UserName, permissionId);
+            return rs.RecordCount > 0 && System.Convert.ToString(rs.Fields.Item(0).Value) == "1";
+        }
+
+        /// <summary>When the edit text is among the controls, ties its choose-from-list (and alias) to it again.</summary>
+        public static void ActivateCflFix(SAPbouiCOM.Items items, List<string> controls, string itemUid, string cflUid, string alias)
+        {
+            if (!controls.Contains(itemUid))
+                return;
+            EditText edit = items.Item(itemUid).Specific;
+            edit.ChooseFromListUID = cflUid;
+            edit.ChooseFromListAlias = alias;
+        }
+    }
+}
