@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
         DateTime U_CommissionDate { get; set; }
         string U_ParentMICode { get; set; }
         string U_ParentMIName { get; set; }
-        string U_ParentMIType { get; set; }
+        MaintainableItemType U_ParentMIType { get; set; }
         CylaLia.ProcessForce.API.Enumerators.YesNoType U_Dependent { get; set; }
         CylaLia.ProcessForce.API.Enumerators.YesNoType U_AssignedObjects { get; set; }
         string U_ResourceCode { get; set; }

@@ -46,7 +46,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
         public DateTime U_CommissionDate { get { return Get<DateTime>(); } set { Set(value); } }
         public string U_ParentMICode { get { return Get<string>(); } set { Set(value); } }
         public string U_ParentMIName { get { return Get<string>(); } set { Set(value); } }
-        public string U_ParentMIType { get { return Get<string>(); } set { Set(value); } }
+        public MaintainableItemType U_ParentMIType { get { return Get<MaintainableItemType>(); } set { Set(value); } }
         public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Dependent { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public CylaLia.ProcessForce.API.Enumerators.YesNoType U_AssignedObjects { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public string U_ResourceCode { get { return Get<string>(); } set { Set(value); } }
