@@ -22,7 +22,7 @@ using MaintainableItemObject = CylaLia.ProcessForce.API.Documents.PlantMaintenan
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableItem
 {
-    internal class MaintainableItemUITools
+    internal partial class MaintainableItemUITools
     {
         internal static void LoadItemRevisions(Form form, string itemCode)
         {
