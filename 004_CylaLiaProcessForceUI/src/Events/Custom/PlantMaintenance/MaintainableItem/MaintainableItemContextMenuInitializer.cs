@@ -20,6 +20,7 @@ using CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem;
 using CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading;
 using CylaLia.ProcessForce.API.Enumerators;
 using CylaLia.ProcessForce.API.Documents.Sales.Batch;
+using CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableItem
 {
