@@ -38,5 +38,11 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
                 return System.Convert.ToInt32(rs.Fields.Item(0).Value) > 0;
             }
         }
+
+        /// <summary>The column of the customer equipment card (OINS) that holds its serial number, as the screens' equipment card lists and links read it.</summary>
+        public static string GetEquipmentCardSerialNumberFieldName(string token)
+        {
+            return "internalSN";
+        }
     }
 }

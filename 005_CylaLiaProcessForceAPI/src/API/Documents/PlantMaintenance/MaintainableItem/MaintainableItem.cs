@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
 {
-    [UDOObject(ObjectTypes.MaintainableItem, ObjectTypes.otMaintenanceItem, ObjectTypes.eMaintainableItem, ObjectTypes.otMaintanceItem, ObjectTypes.OT_MAINTENANCE_ITEM, ObjectTypes.DORBEFEN_MAINTAINABLE_ITEM, ObjectTypes.PlantMaintenanceItem, ObjectTypes.AssetMaintenanceItem, ObjectTypes.TemplateMaintenaceItem, ObjectTypes.DORBEFEN_OPMI, ObjectTypes.DORBEFEN_OMIT, ObjectTypes.UDO_M_MainItem, ObjectTypes.otMaintainableItem, ObjectTypes.assetMI, ObjectTypes.pf_MachineDefinition)]
+    [UDOObject(ObjectTypes.MaintainableItem, ObjectTypes.otMaintenanceItem, ObjectTypes.eMaintainableItem, ObjectTypes.otMaintanceItem, ObjectTypes.OT_MAINTENANCE_ITEM, ObjectTypes.DORBEFEN_MAINTAINABLE_ITEM, ObjectTypes.PlantMaintenanceItem, ObjectTypes.AssetMaintenanceItem, ObjectTypes.TemplateMaintenaceItem, ObjectTypes.DORBEFEN_OPMI, ObjectTypes.DORBEFEN_OMIT, ObjectTypes.UDO_M_MainItem, ObjectTypes.otMaintainableItem, ObjectTypes.assetMI, ObjectTypes.pf_MachineDefinition, ObjectTypes.PF_MAINIT)]
     public class MaintainableItem : UDOBean, IMaintainableItem
     {
         private readonly MaintainableItemEffectiveMeters effectiveMeters;
