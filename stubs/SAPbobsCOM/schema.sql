@@ -99,7 +99,6 @@ CREATE TABLE IF NOT EXISTS "OOAT" ("AbsID" integer PRIMARY KEY, "Number" varchar
 -- Items, warehouses, batches and serials ---------------------------------------------------------
 CREATE TABLE IF NOT EXISTS "OITB" ("ItmsGrpCod" integer PRIMARY KEY, "ItmsGrpNam" varchar(100), "Locked" char(1) DEFAULT 'N', "BalInvntAc" varchar(15), "ExpensesAc" varchar(15));
 INSERT INTO "OITB" ("ItmsGrpCod", "ItmsGrpNam") SELECT 100, 'Items' WHERE NOT EXISTS (SELECT 1 FROM "OITB");
-CREATE TABLE IF NOT EXISTS "OINS" ("insID" integer PRIMARY KEY, "itemCode" varchar(50), "internalSN" varchar(36));
 CREATE TABLE IF NOT EXISTS "OIGW" ("ItmsGrpCod" integer NOT NULL, "WhsCode" varchar(8) NOT NULL, "DftBinAbs" integer, PRIMARY KEY ("ItmsGrpCod", "WhsCode"));
 CREATE TABLE IF NOT EXISTS "OITM" (
   "ItemCode" varchar(50) PRIMARY KEY, "ItemName" varchar(200), "FrgnName" varchar(200), "ItmsGrpCod" integer DEFAULT 100, "CodeBars" varchar(254),
@@ -138,6 +137,7 @@ CREATE TABLE IF NOT EXISTS "OBTQ" ("AbsEntry" integer PRIMARY KEY, "ItemCode" va
 CREATE TABLE IF NOT EXISTS "OSRN" ("AbsEntry" integer PRIMARY KEY, "ItemCode" varchar(50) NOT NULL, "SysNumber" integer NOT NULL, "DistNumber" varchar(36), "MnfSerial" varchar(36),
   "LotNumber" varchar(36), "ExpDate" timestamp, "MnfDate" timestamp, "InDate" timestamp, "Location" varchar(100), "Notes" text, "Status" char(1) DEFAULT '0',
   "CreateDate" timestamp, "ItemName" varchar(200), "ObjType" varchar(20) DEFAULT '10000045');
+CREATE TABLE IF NOT EXISTS "OINS" ("insID" integer PRIMARY KEY, "itemCode" varchar(50), "internalSN" varchar(36));
 CREATE TABLE IF NOT EXISTS "OSRQ" ("AbsEntry" integer PRIMARY KEY, "ItemCode" varchar(50), "SysNumber" integer, "WhsCode" varchar(8), "Quantity" numeric(21,6) DEFAULT 0, "MdAbsEntry" integer);
 CREATE TABLE IF NOT EXISTS "OSRI" ("ItemCode" varchar(50) NOT NULL, "SysSerial" integer NOT NULL, "IntrSerial" varchar(36), "SuppSerial" varchar(36), "BatchId" varchar(36),
   "WhsCode" varchar(8), "Status" smallint DEFAULT 0, "ExpDate" timestamp, "PrdDate" timestamp, "InDate" timestamp, PRIMARY KEY ("ItemCode", "SysSerial"));

@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
 {
-    [UDOObject(ObjectTypes.MaintainableItem, ObjectTypes.otMaintenanceItem, ObjectTypes.eMaintainableItem, ObjectTypes.otMaintanceItem, ObjectTypes.OT_MAINTENANCE_ITEM, ObjectTypes.DORBEFEN_MAINTAINABLE_ITEM, ObjectTypes.PlantMaintenanceItem, ObjectTypes.AssetMaintenanceItem, ObjectTypes.TemplateMaintenaceItem, ObjectTypes.DORBEFEN_OPMI, ObjectTypes.DORBEFEN_OMIT, ObjectTypes.UDO_M_MainItem, ObjectTypes.otMaintainableItem, ObjectTypes.assetMI, ObjectTypes.pf_MachineDefinition)]
+    [UDOObject(ObjectTypes.MaintainableItem, ObjectTypes.otMaintenanceItem, ObjectTypes.eMaintainableItem, ObjectTypes.otMaintanceItem, ObjectTypes.OT_MAINTENANCE_ITEM, ObjectTypes.DORBEFEN_MAINTAINABLE_ITEM, ObjectTypes.PlantMaintenanceItem, ObjectTypes.AssetMaintenanceItem, ObjectTypes.TemplateMaintenaceItem, ObjectTypes.DORBEFEN_OPMI, ObjectTypes.DORBEFEN_OMIT, ObjectTypes.UDO_M_MainItem, ObjectTypes.otMaintainableItem, ObjectTypes.assetMI, ObjectTypes.pf_MachineDefinition, ObjectTypes.PF_MAINIT)]
     public class MaintainableItem : UDOBean, IMaintainableItem
     {
         private readonly MaintainableItemEffectiveMeters effectiveMeters;
@@ -46,16 +46,16 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
         public DateTime U_CommissionDate { get { return Get<DateTime>(); } set { Set(value); } }
         public string U_ParentMICode { get { return Get<string>(); } set { Set(value); } }
         public string U_ParentMIName { get { return Get<string>(); } set { Set(value); } }
-        public string U_ParentMIType { get { return Get<string>(); } set { Set(value); } }
+        public MaintainableItemType U_ParentMIType { get { return Get<MaintainableItemType>(); } set { Set(value); } }
         public CylaLia.ProcessForce.API.Enumerators.YesNoType U_Dependent { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public CylaLia.ProcessForce.API.Enumerators.YesNoType U_AssignedObjects { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public string U_ResourceCode { get { return Get<string>(); } set { Set(value); } }
         public string U_ResourceName { get { return Get<string>(); } set { Set(value); } }
-        public string U_ResourceType { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.ResourceType U_ResourceType { get { return Get<CylaLia.ProcessForce.API.Enumerators.ResourceType>(); } set { Set(value); } }
         public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
         public string U_RevisionCode { get { return Get<string>(); } set { Set(value); } }
         public string U_ItemName { get { return Get<string>(); } set { Set(value); } }
-        public string U_ItemType { get { return Get<string>(); } set { Set(value); } }
+        public ItemType U_ItemType { get { return Get<ItemType>(); } set { Set(value); } }
         public string U_EquipmentCard { get { return Get<string>(); } set { Set(value); } }
         public string U_FixedAssetNo { get { return Get<string>(); } set { Set(value); } }
         public string U_FixedAssetName { get { return Get<string>(); } set { Set(value); } }
