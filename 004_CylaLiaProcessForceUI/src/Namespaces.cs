@@ -1,5 +1,6 @@
 // Namespaces of the add-on that its files import but that hold none of its built classes; each holds
 // one internal marker so that the `using` compiles. No member is declared here.
+namespace CommonQueries { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.ProductionConfirmation { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Tracking.Jobs { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.AddOn { internal static class NamespaceMarker { } }

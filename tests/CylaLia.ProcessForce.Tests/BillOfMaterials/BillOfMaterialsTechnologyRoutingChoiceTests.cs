@@ -139,7 +139,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
             var company = FreshDatabase.Make(database, "BillOfMaterials", "Routings", "QualityControl.TestProtocol");
             try
             {
-                Insert(database, @"INSERT INTO ""@DORBEFEN_OTCL"" (""Code"", ""Name"", ""U_TestPrclCode"") VALUES ('1', '1', 'TP-100')");
+                Insert(database, @"INSERT INTO ""@DORBEFEN_OTCL"" (""Code"", ""Name"", ""U_TestPrclCode"", ""U_ItemCode"", ""U_TrsOprCode"") VALUES ('1', '1', 'TP-100', 'BOMT-PRCL', 'OP-CUT')");
                 var application = Start(out var run);
                 Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_81").LoadForm();
                 application.ActivateMenuItem("1282");
@@ -184,12 +184,13 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
             var company = FreshDatabase.Make(database, "BillOfMaterials", "Resources");
             try
             {
-                Insert(database, @"INSERT INTO ""@DORBEFEN_ORSC"" (""Code"", ""Name"", ""U_RscCode"", ""U_RscName"") VALUES ('1', '1', 'M-PRESS', 'Press')");
+                Insert(database, @"INSERT INTO ""@DORBEFEN_ORSC"" (""Code"", ""Name"", ""U_RscCode"", ""U_RscName"", ""U_Activity"") VALUES ('1', '1', 'M-PRESS', 'Press', 'A')");
                 var application = Start(out var run);
                 Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_81").LoadForm();
                 var shown = form.DataSources.DataTables.Item("OprRscGrdDT");
                 shown.Rows.Add(2);
                 shown.SetValue("U_RscCode", 0, "M-PRESS");
+                shown.SetValue("U_RscType", 0, "M");
                 shown.SetValue("U_RunTime", 0, 7.5);
                 shown.SetValue("U_RunRate", 0, "1");
                 shown.SetValue("U_RscCode", 1, "L-ANNA");

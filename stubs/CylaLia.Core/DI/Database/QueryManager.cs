@@ -37,7 +37,8 @@ namespace CylaLia.Core.DI.Database
         }
 
         /// <summary>Reads the result fields of the rows whose where fields equal the values given (values beyond the
-        /// where fields, which callers pass to a query without where fields, are not used).</summary>
+        /// where fields, which callers pass to a query without where fields, are not used); a value made by
+        /// GenerateSqlInStatment is an IN list (an empty one matches nothing).</summary>
         public CTRecordset ExecuteSimpleParameters(string token, params object[] values)
         {
             values = values ?? new object[0];
@@ -47,7 +48,9 @@ namespace CylaLia.Core.DI.Database
             string select = resultFields.Length == 0 ? "*" : string.Join(", ", resultFields.Select(Quote));
             string sql = "SELECT " + select + " FROM " + Quote(SimpleTableName);
             if (whereFields.Length > 0)
-                sql += " WHERE " + string.Join(" AND ", whereFields.Select((f, i) => Quote(f) + " = @p" + i));
+                sql += " WHERE " + string.Join(" AND ", whereFields.Select((f, i) => values[i] is SqlInStatement list
+                    ? Quote(f) + " IN (" + (list.Value.Length == 0 ? "NULL" : list.Value) + ")"
+                    : Quote(f) + " = @p" + i));
             var rs = new CTRecordset(token);
             rs.DoQuery(sql, values.Select(Normalize).ToArray());
             return rs;
@@ -101,7 +104,7 @@ namespace CylaLia.Core.DI.Database
 
         private static object Normalize(object value)
         {
-            return value is Enum ? value.ToString() : value;
+            return value is Enum ? value.ToString() : value is SqlInStatement ? null : value;
         }
 
         internal static string Quote(string name)

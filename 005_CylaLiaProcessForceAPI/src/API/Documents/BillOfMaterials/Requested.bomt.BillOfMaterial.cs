@@ -20,6 +20,9 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
     public partial interface IBillOfMaterialItems
     {
         string DS_ItemName { get; }
+        // Read by the technology screen's operation overlay list; no table of 001 declares the
+        // field, so it reads empty.
+        System.DateTime U_RevDate { get; set; }
     }
 
     public partial interface IBillOfMaterialCoProducts
@@ -49,6 +52,9 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
     public partial interface IBillOfMaterialRoutingOperationInputOutput
     {
         YesNoType U_InTimeCalc { get; set; }
+        // Read by the technology screen's operation overlay list (phantom lines); no table of 001
+        // declares the field, so it reads empty.
+        string U_LineType { get; set; }
     }
 
     public partial interface IBillOfMaterialRoutingOperationResourceProperties
@@ -96,6 +102,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
     public partial class BillOfMaterialItems
     {
         public string DS_ItemName { get { return ItemUtils.GetItemName(MasterBean.Token, U_ItemCode); } }
+        public System.DateTime U_RevDate { get { return Get<System.DateTime>(); } set { Set(value); } }
     }
 
     public partial class BillOfMaterialCoProducts
@@ -122,6 +129,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
     public partial class BillOfMaterialRoutingOperationInputOutput
     {
         public YesNoType U_InTimeCalc { get { return Get<YesNoType>(); } set { Set(value); } }
+        public string U_LineType { get { return Get<string>(); } set { Set(value); } }
     }
 
     public partial class BillOfMaterialRoutingOperationResourceProperties

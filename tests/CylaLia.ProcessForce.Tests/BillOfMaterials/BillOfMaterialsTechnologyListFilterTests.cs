@@ -1,0 +1,103 @@
+using System.Collections.Generic;
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
+using static CylaLia.Core.UI.UIInitializator;
+using CylaLia.ProcessForce.Tests.API;
+using Npgsql;
+using Xunit;
+using Gui = SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tests.BillOfMaterials
+{
+    /// <summary>
+    /// The bill of materials technology screen (menu DORBEFEN_81) behind the licence check: before its lists open,
+    /// the screen's handler narrows them (test protocols of the bill's item and the line's operation; machines among
+    /// the active machine resources of the operation's resource lines), so a record outside them is not taken.
+    /// </summary>
+    public class BillOfMaterialsTechnologyListFilterTests
+    {
+        [Fact]
+        public void TheTestProtocolListOffersOnlyTheBillItemsProtocolsOfThatOperation()
+        {
+            const string database = "sbo_test_s17s17bomt_prcl";
+            var company = FreshDatabase.Make(database, "BillOfMaterials", "QualityControl.TestProtocol");
+            try
+            {
+                Insert(database, @"INSERT INTO ""@DORBEFEN_OTCL"" (""Code"", ""Name"", ""U_TestPrclCode"", ""U_ItemCode"", ""U_TrsOprCode"") VALUES
+                    ('1', '1', 'TP-CUT', 'BOMT-F', 'OP-CUT'), ('2', '2', 'TP-WELD', 'BOMT-F', 'OP-WELD'), ('3', '3', 'TP-ELSE', 'OTHER', 'OP-CUT')");
+                var application = Start(out var run);
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_81").LoadForm();
+                application.ActivateMenuItem("1282");
+                run.Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "7", "BOMT-F" } });
+                var shown = form.DataSources.DataTables.Item("OprGrdDT");
+                shown.Rows.Add();
+                shown.SetValue("U_OprCode", 0, "OP-CUT");
+
+                foreach (string other in new[] { "2", "3" })
+                {
+                    run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "OprGrd", "U_TestProtocolNo", "0", other } });
+                    Assert.Equal("", shown.GetValue("U_TestProtocolNo", 0));
+                }
+                run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "OprGrd", "U_TestProtocolNo", "0", "1" } });
+                Assert.Equal("TP-CUT", shown.GetValue("U_TestProtocolNo", 0));
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void TheMachineListOffersOnlyTheOperationsMachineResources()
+        {
+            const string database = "sbo_test_s17s17bomt_mach";
+            var company = FreshDatabase.Make(database, "BillOfMaterials", "Resources");
+            try
+            {
+                Insert(database, @"INSERT INTO ""@DORBEFEN_ORSC"" (""Code"", ""Name"", ""U_RscCode"", ""U_RscName"", ""U_Activity"") VALUES
+                    ('1', '1', 'M-PRESS', 'Press', 'A'), ('2', '2', 'M-SAW', 'Saw', 'A')");
+                var application = Start(out var run);
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_81").LoadForm();
+                var shown = form.DataSources.DataTables.Item("OprRscGrdDT");
+                shown.Rows.Add(2);
+                shown.SetValue("U_RscCode", 0, "M-PRESS");
+                shown.SetValue("U_RscType", 0, "M");
+                shown.SetValue("U_RscCode", 1, "L-ANNA");
+
+                run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "OprRscGrd", "U_MachineCode", "1", "2" } });
+                Assert.Equal("", shown.GetValue("U_MachineCode", 1));
+                run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "OprRscGrd", "U_MachineCode", "1", "1" } });
+                Assert.Equal("M-PRESS", shown.GetValue("U_MachineCode", 1));
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+
+        static void Insert(string database, string sql)
+        {
+            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=" + database))
+            {
+                db.Open();
+                using (var add = new NpgsqlCommand(sql, db))
+                    add.ExecuteNonQuery();
+            }
+        }
+
+        static Gui.Application Start(out MethodInfo run)
+        {
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            var application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+            run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+            return application;
+        }
+    }
+}
