@@ -269,7 +269,13 @@ namespace SAPbouiCOM
         public string Description { get; }
     }
 
-    public partial class ComboBox : ValueControl
+    /// <summary>The combo box's own interface, through which callers select a value.</summary>
+    public partial interface IComboBox
+    {
+        void Select(object Index, BoSearchKey SearchKey = BoSearchKey.psk_Index);
+    }
+
+    public partial class ComboBox : ValueControl, IComboBox
     {
         internal ComboBox(Item item) : base(item)
         {

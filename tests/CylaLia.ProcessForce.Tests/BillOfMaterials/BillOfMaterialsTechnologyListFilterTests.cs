@@ -14,7 +14,8 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
     /// <summary>
     /// The bill of materials technology screen (menu DORBEFEN_81) behind the licence check: before its lists open,
     /// the screen's handler narrows them (test protocols of the bill's item and the line's operation; machines among
-    /// the active machine resources of the operation's resource lines), so a record outside them is not taken.
+    /// the active machine resources of the operation's resource lines), so a record outside them is not taken; and
+    /// its context menu handler acts on the entry picked (Delete Row on the operations grid).
     /// </summary>
     public class BillOfMaterialsTechnologyListFilterTests
     {
@@ -70,6 +71,52 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
                 Assert.Equal("", shown.GetValue("U_MachineCode", 1));
                 run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "OprRscGrd", "U_MachineCode", "1", "1" } });
                 Assert.Equal("M-PRESS", shown.GetValue("U_MachineCode", 1));
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+
+        /// <summary>The operations grid's right-click Delete Row (context menu handler) takes the operation out of the bill.</summary>
+        [Fact]
+        public void DeleteRowOnTheOperationsGridTakesTheOperationOutOfTheBill()
+        {
+            const string database = "sbo_test_s17s17bomt_opdel";
+            var company = FreshDatabase.Make(database, "BillOfMaterials");
+            try
+            {
+                var application = Start(out var run);
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_81").LoadForm();
+                application.ActivateMenuItem("1282");
+                run.Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "7", "BOMT-DEL" } });
+                var operations = form.DataSources.DBDataSources.Item("@DORBEFEN_BOM12");
+                var shown = form.DataSources.DataTables.Item("OprGrdDT");
+                shown.Rows.Add(2);
+                foreach (var (row, code) in new[] { (0, "OP-CUT"), (1, "OP-WELD") })
+                {
+                    operations.InsertRecord(operations.Size);
+                    operations.SetValue("U_RtgCode", row, "RTG-1");
+                    operations.SetValue("U_RtgOprCode", row, (row + 1).ToString());
+                    operations.SetValue("U_OprCode", row, code);
+                    shown.SetValue("U_RtgCode", row, "RTG-1");
+                    shown.SetValue("U_RtgOprCode", row, row + 1);
+                    shown.SetValue("U_OprCode", row, code);
+                }
+
+                // The user picks the entry while the context menu is up.
+                application.RightClickEvent += (ref Gui.ContextMenuInfo info, out bool bubble) =>
+                {
+                    bubble = true;
+                    if (info.BeforeAction && info.FormUID == form.UniqueID)
+                        run.Invoke(null, new object[] { application, "menu", new List<string> { "_BMOperDel0", form.UniqueID } });
+                };
+                run.Invoke(null, new object[] { application, "rclick", new List<string> { form.UniqueID, "OprGrd", "U_OprCode", "0" } });
+
+                var left = new List<string>();
+                for (int i = 0; i < operations.Size; i++)
+                    left.Add(operations.GetValue("U_OprCode", i).Trim());
+                Assert.Equal(new[] { "OP-WELD" }, left.FindAll(c => c.Length > 0));
             }
             finally
             {

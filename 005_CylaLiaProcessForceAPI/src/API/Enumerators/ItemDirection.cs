@@ -12,5 +12,10 @@ namespace CylaLia.ProcessForce.API.Enumerators
         In = Input,
         [DatabaseValue("O")]
         Out = Output,
+        // The names the bill of materials technology screen's context menu uses.
+        [DatabaseValue("I")]
+        idInput = Input,
+        [DatabaseValue("O")]
+        idOutput = Output,
     }
 }

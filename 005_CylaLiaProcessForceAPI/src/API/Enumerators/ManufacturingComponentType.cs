@@ -31,5 +31,8 @@ namespace CylaLia.ProcessForce.API.Enumerators
         // The placeholder the technology screen's out parameter starts from (no type recognised).
         [DatabaseValue("")]
         Out = None,
+        // The placeholder the technology screen's context menu starts its out parameter from.
+        [DatabaseValue("")]
+        ResourceCapacity = None,
     }
 }

@@ -49,6 +49,11 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         string U_PhantomBOMCode { get; set; }
     }
 
+    // The bill's routing operation is the operation the relations screen edits (its context menu hands it over).
+    public partial interface IBillOfMaterialRoutingOperations : CylaLia.ProcessForce.API.Common.RoutingOperationRelations.IBaseOperationRelation
+    {
+    }
+
     public partial interface IBillOfMaterialRoutingOperationInputOutput
     {
         YesNoType U_InTimeCalc { get; set; }
