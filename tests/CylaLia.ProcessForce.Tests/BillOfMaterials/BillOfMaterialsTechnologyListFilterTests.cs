@@ -124,6 +124,43 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
             }
         }
 
+        /// <summary>A click on an operation's row header (item handler's click) shows that operation's resources.</summary>
+        [Fact]
+        public void SelectingAnOperationShowsItsResources()
+        {
+            const string database = "sbo_test_s17s17bomt_oprsel";
+            var company = FreshDatabase.Make(database, "BillOfMaterials", "Resources");
+            try
+            {
+                var application = Start(out var run);
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_81").LoadForm();
+                var resources = form.DataSources.DBDataSources.Item("@DORBEFEN_BOM16");
+                var shown = form.DataSources.DataTables.Item("OprGrdDT");
+                shown.Rows.Add(2);
+                foreach (var (row, code, resource) in new[] { (0, "OP-CUT", "M-SAW"), (1, "OP-WELD", "M-WELDER") })
+                {
+                    shown.SetValue("U_RtgCode", row, "RTG-1");
+                    shown.SetValue("U_RtgOprCode", row, row + 1);
+                    shown.SetValue("U_OprCode", row, code);
+                    resources.InsertRecord(resources.Size);
+                    resources.SetValue("U_RtgCode", row, "RTG-1");
+                    resources.SetValue("U_RtgOprCode", row, (row + 1).ToString());
+                    resources.SetValue("U_OprCode", row, code);
+                    resources.SetValue("U_RscCode", row, resource);
+                }
+
+                run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "OprGrd", "1" } });
+
+                var listed = form.DataSources.DataTables.Item("OprRscGrdDT");
+                Assert.Equal(1, listed.Rows.Count);
+                Assert.Equal("M-WELDER", listed.GetValue("U_RscCode", 0));
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+
         static void Insert(string database, string sql)
         {
             using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=" + database))

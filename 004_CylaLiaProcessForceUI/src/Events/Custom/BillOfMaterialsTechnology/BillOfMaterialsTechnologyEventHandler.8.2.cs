@@ -262,6 +262,5 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
         }
         #endregion
 
-        FormResize formresizer = new FormResize();
     }
 }
