@@ -15,7 +15,8 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
     /// The bill of materials technology screen (menu DORBEFEN_81) behind the licence check: before its lists open,
     /// the screen's handler narrows them (test protocols of the bill's item and the line's operation; machines among
     /// the active machine resources of the operation's resource lines), so a record outside them is not taken; and
-    /// its context menu handler acts on the entry picked (Delete Row on the operations grid).
+    /// its context menu handler acts on the entry picked (Delete Row on the operations grid), and a click on an
+    /// operation's row header shows its resources.
     /// </summary>
     public class BillOfMaterialsTechnologyListFilterTests
     {
