@@ -683,3 +683,7 @@ namespace CylaLia.Core.UI.EditOrderForm { internal static class NamespaceMarker 
 namespace CylaLia.ProcessForce.Gantt.NEW.Data.Classes { internal static class NamespaceMarker { } }
 namespace SapQuery { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Core.ManufacturingOrderStatuses { internal static class NamespaceMarker { } }
+namespace CylaLia.Core.UI.Events.Messages { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.API.Core.Query { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.API.Core.UI.DataSources { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.UI.Events.Custom.CountingBox { internal static class NamespaceMarker { } }

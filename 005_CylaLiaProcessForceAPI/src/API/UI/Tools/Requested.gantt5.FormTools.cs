@@ -1,6 +1,3 @@
-using CylaLia.Core.Connection;
-using SAPbobsCOM;
-
 namespace CylaLia.ProcessForce.API.UI.Tools
 {
     public static partial class FormTools
@@ -11,10 +8,7 @@ namespace CylaLia.ProcessForce.API.UI.Tools
         /// </summary>
         public static void DisableControlsIfHaventPermission(SAPbouiCOM.Form form, string[] itemUids, string permissionId)
         {
-            SBObob bridge = ConnectionHolder.Company.GetBusinessObject(BoObjectTypes.BoBridge);
-            Recordset rs = bridge.GetSystemPermission(ConnectionHolder.Company.UserName, permissionId);
-            bool full = rs.RecordCount > 0 && System.Convert.ToString(rs.Fields.Item(0).Value) == "1";
-            if (full)
+            if (IsEnabledAccordingPermission(permissionId))
             {
                 return;
             }
@@ -30,9 +24,7 @@ namespace CylaLia.ProcessForce.API.UI.Tools
         /// </summary>
         public static void DisableControlsIfHaventPermission(SAPbouiCOM.Form form, string[] itemUids, string permissionId, SAPbouiCOM.BoAutoManagedAttr attribute)
         {
-            SBObob bridge = ConnectionHolder.Company.GetBusinessObject(BoObjectTypes.BoBridge);
-            Recordset rs = bridge.GetSystemPermission(ConnectionHolder.Company.UserName, permissionId);
-            if (rs.RecordCount > 0 && System.Convert.ToString(rs.Fields.Item(0).Value) == "1")
+            if (IsEnabledAccordingPermission(permissionId))
             {
                 return;
             }

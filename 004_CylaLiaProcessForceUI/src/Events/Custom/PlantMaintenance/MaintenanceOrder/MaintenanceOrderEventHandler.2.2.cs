@@ -546,7 +546,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                                     {
                                         break;
                                     }
-                                    var equipmentCardId = MaintainableItemTools.GetEquipmentCardId("", ItemCode, EquipmentCard);
+                                    var equipmentCardId = MaintainableItemUITools.GetEquipmentCardId(ItemCode, EquipmentCard);
                                     if (string.IsNullOrEmpty(equipmentCardId))
                                     {
                                         break;
