@@ -240,6 +240,8 @@ namespace SAPbouiCOM
             string s = Environment.GetEnvironmentVariable("SBO_DI_CONNECTION");
             if (diCompany == null || s != diConnection)
             {
+                // The company of the database left gives its connection back.
+                diCompany?.Disconnect();
                 diCompany = Client.ConnectDiCompany();
                 diConnection = s;
             }

@@ -48,12 +48,15 @@ namespace CylaLia.Core.DI.Database
             values = values.Take(whereFields.Length).ToArray();
             string select = resultFields.Length == 0 ? "*" : string.Join(", ", resultFields.Select(Quote));
             string sql = "SELECT " + select + " FROM " + Quote(SimpleTableName);
+            // An IN list's values are passed as parameters after the where fields' own (@pN, @pN+1, ...).
+            var args = values.Select(v => v is SqlInStatement ? null : Normalize(v)).ToList();
             if (whereFields.Length > 0)
                 sql += " WHERE " + string.Join(" AND ", whereFields.Select((f, i) => values[i] is SqlInStatement list
-                    ? Quote(f) + " IN (" + (list.Value.Length == 0 ? "NULL" : list.Value) + ")"
+                    ? Quote(f) + " IN (" + (list.Items.Length == 0 ? "NULL"
+                        : string.Join(", ", list.Items.Select(v => { args.Add(Normalize(v)); return "@p" + (args.Count - 1); }))) + ")"
                     : Quote(f) + " = @p" + i));
             var rs = new CTRecordset(token);
-            rs.DoQuery(sql, values.Select(v => v is SqlInStatement ? null : Normalize(v)).ToArray());
+            rs.DoQuery(sql, args.ToArray());
             return rs;
         }
 

@@ -13,7 +13,8 @@ namespace CylaLia.Core.DI.Database
             return new SqlInStatement(string.Join(",", values.Select(v =>
                 v is int || v is long || v is short || v is decimal || v is double
                     ? System.Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture)
-                    : "'" + System.Convert.ToString(v).Replace("'", "''") + "'")));
+                    : "'" + System.Convert.ToString(v).Replace("'", "''") + "'")))
+            { Items = values.Cast<object>().ToArray() };
         }
     }
 
@@ -26,6 +27,9 @@ namespace CylaLia.Core.DI.Database
         }
 
         public string Value { get; private set; }
+
+        /// <summary>The values themselves, which a query run by the framework passes as parameters.</summary>
+        public object[] Items { get; internal set; } = new object[0];
 
         public override string ToString()
         {
