@@ -238,7 +238,7 @@ namespace SAPbouiCOM
         public object GetDICompany()
         {
             string s = Environment.GetEnvironmentVariable("SBO_DI_CONNECTION");
-            if (diCompany == null || s != diConnection)
+            if (diCompany == null || s != diConnection || !diCompany.Connected)
             {
                 // The company of the database left gives its connection back.
                 diCompany?.Disconnect();

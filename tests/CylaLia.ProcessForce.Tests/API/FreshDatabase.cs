@@ -24,8 +24,6 @@ namespace CylaLia.ProcessForce.Tests.API
         /// <summary>The same with 001's user fields of the named client tables (OCRD, IGE1, ...).</summary>
         public static Company MakeWithUserFields(string database, string[] userFieldTables, params string[] tableNamespaces)
         {
-            // The company of the test before (tests run one at a time) gives its connection back.
-            ConnectionHolder.Company?.Disconnect();
             using (var admin = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=postgres"))
             {
                 admin.Open();
