@@ -40,7 +40,6 @@ namespace CylaLia.Core.UI.Events
         public static void Register()
         {
             Application application = ConnectionHolder.Application;
-            var earlier = registrations.ToList();
             registrations.Clear();
             foreach (Type type in HandlerTypes())
             {
@@ -56,8 +55,6 @@ namespace CylaLia.Core.UI.Events
                 {
                     Exception inner = ex is TargetInvocationException && ex.InnerException != null ? ex.InnerException : ex;
                     StatusBarMessages.Error(application, type.FullName + ": " + inner.Message);
-                    // A handler made once before whose constructor cannot run twice (as the host makes each once) stays.
-                    registrations.AddRange(earlier.Where(r => r.Handler.GetType() == type));
                     continue;
                 }
                 registrations.Add(new Registration { Handler = handler, FormTypes = formTypes });
