@@ -951,5 +951,9 @@ namespace CylaLia.ProcessForce.API.Core
         PF_EXPORT_EXTERNAL,
         TRACIBILITY_TEMPLATE,
         PF_SERIAL_NUMBER_TEMPLATE,
+        // The item master data screen's names of the preferred vendors, bill of materials and item costing objects.
+        DORBEFEN_OPVR,
+        DORBEFEN_OBOM,
+        DORBEFEN_OITC,
     }
 }

@@ -39,5 +39,10 @@ namespace CylaLia.ProcessForce.API.Enumerators
         // The resource screen's spelling.
         [DatabaseValue("Y")]
         YS = Yes,
+        // The item master data screen's spelling.
+        [DatabaseValue("Y")]
+        DORBEFEN_Yes = Yes,
+        [DatabaseValue("N")]
+        DORBEFEN_No = No,
     }
 }

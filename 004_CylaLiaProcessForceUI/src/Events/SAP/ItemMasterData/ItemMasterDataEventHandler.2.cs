@@ -31,6 +31,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
     [EnableEvent("150")]
     internal class ItemMasterDataEventHandler : ApplicationItemEvent
     {
+        // Cleared when the screen closes; no file of the class declared it.
+        private bool phantomValueChanged;
+
         public ItemMasterDataEventHandler() : base()
         {
         }
