@@ -1,11 +1,6 @@
 using System.Collections.Generic;
-using System.Reflection;
-using CylaLia.Core.Connection;
-using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Forms;
-using static CylaLia.Core.UI.UIInitializator;
 using CylaLia.ProcessForce.Tests.API;
-using Npgsql;
 using Xunit;
 using Gui = SAPbouiCOM;
 
@@ -27,9 +22,9 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
             var company = FreshDatabase.Make(database, "BillOfMaterials", "QualityControl.TestProtocol");
             try
             {
-                Insert(database, @"INSERT INTO ""@DORBEFEN_OTCL"" (""Code"", ""Name"", ""U_TestPrclCode"", ""U_ItemCode"", ""U_TrsOprCode"") VALUES
+                BillOfMaterialsTechnologyRoutingChoiceTests.Insert(database, @"INSERT INTO ""@DORBEFEN_OTCL"" (""Code"", ""Name"", ""U_TestPrclCode"", ""U_ItemCode"", ""U_TrsOprCode"") VALUES
                     ('1', '1', 'TP-CUT', 'BOMT-F', 'OP-CUT'), ('2', '2', 'TP-WELD', 'BOMT-F', 'OP-WELD'), ('3', '3', 'TP-ELSE', 'OTHER', 'OP-CUT')");
-                var application = Start(out var run);
+                var application = BillOfMaterialsTechnologyRoutingChoiceTests.Start(out var run);
                 Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_81").LoadForm();
                 application.ActivateMenuItem("1282");
                 run.Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "7", "BOMT-F" } });
@@ -58,9 +53,9 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
             var company = FreshDatabase.Make(database, "BillOfMaterials", "Resources");
             try
             {
-                Insert(database, @"INSERT INTO ""@DORBEFEN_ORSC"" (""Code"", ""Name"", ""U_RscCode"", ""U_RscName"", ""U_Activity"") VALUES
+                BillOfMaterialsTechnologyRoutingChoiceTests.Insert(database, @"INSERT INTO ""@DORBEFEN_ORSC"" (""Code"", ""Name"", ""U_RscCode"", ""U_RscName"", ""U_Activity"") VALUES
                     ('1', '1', 'M-PRESS', 'Press', 'A'), ('2', '2', 'M-SAW', 'Saw', 'A')");
-                var application = Start(out var run);
+                var application = BillOfMaterialsTechnologyRoutingChoiceTests.Start(out var run);
                 Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_81").LoadForm();
                 var shown = form.DataSources.DataTables.Item("OprRscGrdDT");
                 shown.Rows.Add(2);
@@ -87,7 +82,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
             var company = FreshDatabase.Make(database, "BillOfMaterials");
             try
             {
-                var application = Start(out var run);
+                var application = BillOfMaterialsTechnologyRoutingChoiceTests.Start(out var run);
                 Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_81").LoadForm();
                 application.ActivateMenuItem("1282");
                 run.Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "7", "BOMT-DEL" } });
@@ -133,7 +128,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
             var company = FreshDatabase.Make(database, "BillOfMaterials", "Resources");
             try
             {
-                var application = Start(out var run);
+                var application = BillOfMaterialsTechnologyRoutingChoiceTests.Start(out var run);
                 Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_81").LoadForm();
                 var resources = form.DataSources.DBDataSources.Item("@DORBEFEN_BOM16");
                 var shown = form.DataSources.DataTables.Item("OprGrdDT");
@@ -160,29 +155,6 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
             {
                 company.Disconnect();
             }
-        }
-
-        static void Insert(string database, string sql)
-        {
-            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=" + database))
-            {
-                db.Open();
-                using (var add = new NpgsqlCommand(sql, db))
-                    add.ExecuteNonQuery();
-            }
-        }
-
-        static Gui.Application Start(out MethodInfo run)
-        {
-            var api = new Gui.SboGuiApi();
-            api.Connect("0");
-            var application = api.GetApplication();
-            ConnectionHolder.Application = application;
-            Assembly.Load("CylaLia.ProcessForce.UI");
-            EventRegisterHelper.Register();
-            ItemEventRegister.RegisterAllEvents();
-            run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
-            return application;
         }
     }
 }

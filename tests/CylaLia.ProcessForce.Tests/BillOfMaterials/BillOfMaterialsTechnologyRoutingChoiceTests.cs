@@ -232,7 +232,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
             }
         }
 
-        static void Insert(string database, string sql)
+        internal static void Insert(string database, string sql)
         {
             using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=" + database))
             {
@@ -242,7 +242,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
             }
         }
 
-        static Gui.Application Start(out MethodInfo run)
+        internal static Gui.Application Start(out MethodInfo run)
         {
             var api = new Gui.SboGuiApi();
             api.Connect("0");

@@ -44,7 +44,8 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
             string xml = ItemMasterXml;
             application.LoadBatchActions(ref xml);
             Gui.Form form = application.Forms.Item("S18CALIMD");
-            Assert.Equal("CostTab", form.Items.Item("CostTab").UniqueID);
+            // The costing folder opens the pane of the add-on's costing controls.
+            Assert.Equal(10001, ((Gui.Folder)form.Items.Item("CostTab").Specific).Pane);
 
             // The user ticks "requirements" ("set S18CALIMD preqts Y").
             typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)

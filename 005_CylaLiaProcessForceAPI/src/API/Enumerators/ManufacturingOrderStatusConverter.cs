@@ -1,5 +1,3 @@
-using System.Reflection;
-
 namespace CylaLia.ProcessForce.API.Enumerators
 {
     /// <summary>
@@ -10,9 +8,7 @@ namespace CylaLia.ProcessForce.API.Enumerators
     {
         public static string Convert(ManufacturingOrderStatus status)
         {
-            FieldInfo field = typeof(ManufacturingOrderStatus).GetField(status.ToString());
-            DatabaseValueAttribute value = field?.GetCustomAttribute<DatabaseValueAttribute>();
-            return value != null ? value.Value : status.ToString();
+            return (string)CylaLia.ProcessForce.API.Core.FieldValueConverter.ToDatabase(status);
         }
     }
 }

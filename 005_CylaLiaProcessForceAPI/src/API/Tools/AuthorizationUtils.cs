@@ -20,7 +20,12 @@ namespace CylaLia.ProcessForce.API.Tools
         /// </summary>
         public static AuthorizationType GetAuthorizationType(string token, int userId, string permissionId)
         {
-            string userCode = QueryManager.ExecuteSimpleQuery<string>(token, "OUSR", "USER_CODE", "USERID", userId);
+            return GetAuthorizationType(token, QueryManager.ExecuteSimpleQuery<string>(token, "OUSR", "USER_CODE", "USERID", userId), permissionId);
+        }
+
+        /// <summary>The same for the user's code.</summary>
+        public static AuthorizationType GetAuthorizationType(string token, string userCode, string permissionId)
+        {
             SAPbobsCOM.SBObob bridge = ConnectionHolder.GetCompany(token).GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoBridge);
             SAPbobsCOM.Recordset rs = bridge.GetSystemPermission(userCode, permissionId);
             string permission = rs.RecordCount > 0 ? System.Convert.ToString(rs.Fields.Item(0).Value) : "0";

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using CylaLia.Core.Connection;
-using SAPbobsCOM;
 using SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.API.UI.Tools
@@ -24,9 +23,8 @@ namespace CylaLia.ProcessForce.API.UI.Tools
         /// <summary>True when the logged-on user has full authorization for the permission (a superuser always).</summary>
         public static bool IsEnabledAccordingPermission(string permissionId)
         {
-            SBObob bridge = ConnectionHolder.Company.GetBusinessObject(BoObjectTypes.BoBridge);
-            Recordset rs = bridge.GetSystemPermission(ConnectionHolder.Company.UserName, permissionId);
-            return rs.RecordCount > 0 && System.Convert.ToString(rs.Fields.Item(0).Value) == "1";
+            return CylaLia.ProcessForce.API.Tools.AuthorizationUtils.GetAuthorizationType(string.Empty, ConnectionHolder.Company.UserName, permissionId)
+                == CylaLia.ProcessForce.API.Tools.AuthorizationType.Full;
         }
 
         /// <summary>When the edit text is among the controls, ties its choose-from-list (and alias) to it again.</summary>

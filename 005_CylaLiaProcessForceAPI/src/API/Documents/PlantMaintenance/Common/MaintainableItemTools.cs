@@ -43,13 +43,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
         /// <summary>True when a maintenance order already names the maintainable item (its assignment is then fixed).</summary>
         public static bool IsMaintainableItemAlreadyAssigned(string miCode, string token = "")
         {
-            var qm = new CylaLia.Core.DI.Database.QueryManager();
-            qm.CommandText = "SELECT COUNT(*) FROM \"@DORBEFEN_OMTR\" WHERE \"U_MICode\" = @miCode";
-            qm.AddParameter("miCode", miCode);
-            using (var rs = qm.Execute(token))
-            {
-                return System.Convert.ToInt32(rs.Fields.Item(0).Value) > 0;
-            }
+            return PlantMaintenanceDeleteManager.IsUsed(token, miCode, "DORBEFEN_OMTR", "U_MICode");
         }
 
         /// <summary>The column of the customer equipment card (OINS) that holds its serial number, as the screens' equipment card lists and links read it.</summary>

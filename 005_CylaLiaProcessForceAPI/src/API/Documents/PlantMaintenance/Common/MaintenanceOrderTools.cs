@@ -267,7 +267,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
             return hoursPerDay.HasValue && CheckHoursPerDayValue(hoursPerDay.Value);
         }
 
-        /// <summary>Reads a duration written "h:mm" (hours may pass 24) or as a number of hours.</summary>
+        /// <summary>Reads a duration written "h:mm" or "h:mm:ss" (hours may pass 24) or as a number of hours.</summary>
         public static bool ConvertStringAsTimeSpan(string text, out TimeSpan value)
         {
             value = TimeSpan.Zero;
@@ -282,10 +282,11 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
                 value = TimeSpan.FromHours(hours);
                 return true;
             }
-            int h, m;
-            if (parts.Length != 2 || !int.TryParse(parts[0], out h) || !int.TryParse(parts[1], out m) || h < 0 || m < 0 || m > 59)
+            int h, m, sec = 0;
+            if (parts.Length > 3 || !int.TryParse(parts[0], out h) || !int.TryParse(parts[1], out m) || h < 0 || m < 0 || m > 59
+                || (parts.Length == 3 && (!int.TryParse(parts[2], out sec) || sec < 0 || sec > 59)))
                 return false;
-            value = new TimeSpan(h, m, 0);
+            value = new TimeSpan(h, m, sec);
             return true;
         }
 

@@ -27,7 +27,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
             }
         }
 
-        private static bool IsUsed(string token, string code, string table, string field)
+        internal static bool IsUsed(string token, string code, string table, string field)
         {
             var qm = new QueryManager();
             qm.CommandText = "SELECT COUNT(1) FROM \"@" + table + "\" WHERE \"" + field + "\" = @code";
