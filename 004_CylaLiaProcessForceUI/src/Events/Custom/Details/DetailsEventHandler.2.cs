@@ -94,11 +94,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Details
                                 switch (statusCombo.Value)
                                 {
                                     case "FI":
-                                        ManufacturingOrder.UISetFormByStatus(parentForm, ManufacturingOrderStatus.Finished, true);
+                                        API.Documents.ManufacturingOrder.ManufacturingOrder.UISetFormByStatus(parentForm, ManufacturingOrderStatus.Finished, true);
                                         break;
 
                                     case "CL":
-                                        ManufacturingOrder.UISetFormByStatus(parentForm, ManufacturingOrderStatus.Closed, true);
+                                        API.Documents.ManufacturingOrder.ManufacturingOrder.UISetFormByStatus(parentForm, ManufacturingOrderStatus.Closed, true);
                                         break;
                                 }
                             }
