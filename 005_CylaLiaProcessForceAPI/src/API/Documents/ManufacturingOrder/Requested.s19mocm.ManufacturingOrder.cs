@@ -8,19 +8,21 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
     /// after an order is loaded, and again for a finished or closed order after its remarks changed
     /// the form's mode). A finished or closed order can no longer be edited: its edit fields, combo
     /// boxes and matrices (the kinds the screen's handlers count as editable) are disabled; the
-    /// remarks box (an extended edit) and the buttons stay as they are. Any other status enables them.
+    /// remarks box (an extended edit) and the buttons stay as they are. Any other status leaves the
+    /// items as the screen's handlers set them.
     /// The third argument, which every caller passes as true, is not told by any caller.
     /// </summary>
     public partial class ManufacturingOrder
     {
         public static void UISetFormByStatus(Form form, ManufacturingOrderStatus status, bool setAll = true)
         {
-            bool editable = status != ManufacturingOrderStatus.Finished && status != ManufacturingOrderStatus.Closed;
+            if (status != ManufacturingOrderStatus.Finished && status != ManufacturingOrderStatus.Closed)
+                return;
             for (int i = 0; i < form.Items.Count; i++)
             {
                 SAPbouiCOM.Item item = form.Items.Item(i);
                 if (item.Type == BoFormItemTypes.it_EDIT || item.Type == BoFormItemTypes.it_MATRIX || item.Type == BoFormItemTypes.it_COMBO_BOX)
-                    item.Enabled = editable;
+                    item.Enabled = false;
             }
         }
     }
