@@ -22,6 +22,17 @@ namespace CylaLia.ProcessForce.API.Core
             return recalcRequired;
         }
 
+        /// <summary>
+        /// Whether a change of the field bound to a form item (its table as the form binds it, with
+        /// or without '@', its alias and line) calls for recalculation: as any field set marks the
+        /// formulas, a field of the object's header or lines does.
+        /// </summary>
+        public bool RecalcRequired(string tableName, string alias, int line)
+        {
+            string table = tableName.TrimStart('@');
+            return table == TableName || Childs.ContainsKey(table);
+        }
+
         public void RecalcFormulasNew()
         {
             RecalcFormulas();

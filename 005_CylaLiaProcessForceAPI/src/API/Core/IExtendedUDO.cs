@@ -6,6 +6,7 @@ namespace CylaLia.ProcessForce.API.Core
     public interface IExtendedUDO
     {
         bool RecalcRequired();
+        bool RecalcRequired(string tableName, string alias, int line);
         void RecalcFormulasNew();
     }
 }

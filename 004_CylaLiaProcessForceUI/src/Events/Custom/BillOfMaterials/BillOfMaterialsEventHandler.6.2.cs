@@ -7,7 +7,6 @@ using CylaLia.ProcessForce.API.Documents.BillOfMaterials;
 using CylaLia.ProcessForce.API.Documents.ProductionOrder;
 using CylaLia.ProcessForce.API.Documents.SelectDistributionRule;
 using CylaLia.ProcessForce.API.Tools;
-using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 using CylaLia.ProcessForce.UI.Events.Custom.SelectDistributionRule;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Tools.DBTools;
@@ -27,6 +26,7 @@ using System.Globalization;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
 {
+    using static CylaLia.ProcessForce.API.Tools.ItemUtils;
     /// <summary>
     /// Handles item, form and menu events for the bill-of-materials form. HandleEvent restricts it
     /// to forms of type DORBEFEN_OBOMCode.

@@ -75,6 +75,10 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         string U_Project { get; set; }
         string U_BpCode { get; set; }
         string U_OcrCode { get; set; }
+        string U_OcrCode2 { get; set; }
+        string U_OcrCode3 { get; set; }
+        string U_OcrCode4 { get; set; }
+        string U_OcrCode5 { get; set; }
     }
 
     public partial interface IBillOfMaterialItems
@@ -115,6 +119,10 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         public string U_Project { get { return Get<string>(); } set { Set(value); } }
         public string U_BpCode { get { return Get<string>(); } set { Set(value); } }
         public string U_OcrCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode2 { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode3 { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode4 { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode5 { get { return Get<string>(); } set { Set(value); } }
     }
 
     public partial class BillOfMaterialItems
