@@ -22,6 +22,9 @@ namespace SAPbouiCOM
                 Client.Error("no choose-from-list " + cflUid + " on form " + form.UniqueID);
                 return;
             }
+            // The user's click into a matrix cell to open its list gives that cell the focus.
+            if (row > 0 && item.Specific is Matrix m)
+                m.SetCellFocus(row, m.Columns.All.ToList().FindIndex(c => c.UniqueID == col));
             var before = (ChooseFromListEventClass)ItemEvent.For(form, BoEventTypes.et_CHOOSE_FROM_LIST, true, item.UniqueID, col, row);
             before.ChooseFromListUID = cflUid;
             if (!form.App.RaiseItemEvent(form.UniqueID, before))

@@ -16,13 +16,13 @@ using CylaLia.ProcessForce.API.UI;
 using CylaLia.ProcessForce.UI.Forms.Custom.DataSelector;
 using CylaLia.ProcessForce.API;
 using CylaLia.Core.UI.Tools.DataSelector;
-using static CylaLia.ProcessForce.API.Tools.ItemUtils;
 using CylaLia.ProcessForce.UI.Events;
 using CylaLia.Core.UI.Tools.DataSelector.QueryColumns;
 using CylaLia.Core.Exceptions;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
 {
+    using static CylaLia.ProcessForce.API.Tools.ItemUtils;
     partial class BillOfMaterialsEventHandler : ApplicationItemEvent
     {
         public override void OnClickAfter(string FormUID, ref PItemEvent itemEvent)
