@@ -1,12 +1,13 @@
-// The bill of materials' attachments (table DORBEFEN_BOM7, a child of the object in 001) and a component line's
-// subcontracting flag (U_SubRecepitItem), as the bill of materials screen reads and sets them.
+// The bill of materials as a form's object (UIUDOBean), its attachments (table DORBEFEN_BOM7, a child of the
+// object in 001) and a component line's subcontracting flag (U_SubRecepitItem), as its screen reads and sets them.
 using System.Collections.Generic;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Enumerators;
 
 namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
 {
-    public partial interface IBillOfMaterial
+    /// <summary>The bill of materials reads itself from and writes itself to its screen, as the screen's handler calls it.</summary>
+    public partial interface IBillOfMaterial : UIUDOBean
     {
         /// <summary>The bill's attachments (table DORBEFEN_BOM7).</summary>
         IBillOfMaterialAttachments Attachments { get; }

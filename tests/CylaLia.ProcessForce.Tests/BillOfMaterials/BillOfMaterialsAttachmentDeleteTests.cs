@@ -1,0 +1,50 @@
+// The bill of materials screen (menu DORBEFEN_2) on a database of its own: on the attachments folder, the Delete
+// button takes the selected attachment line out of the bill.
+using System.Collections.Generic;
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
+using static CylaLia.Core.UI.UIInitializator;
+using CylaLia.ProcessForce.Tests.API;
+using Xunit;
+using Gui = SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tests.BillOfMaterials
+{
+    public class BillOfMaterialsAttachmentDeleteTests
+    {
+        [Fact]
+        public void DeleteTakesTheSelectedAttachmentOut()
+        {
+            FreshDatabase.Make("sbo_test_s19bom_attdel", "BillOfMaterials");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+            var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_2").LoadForm();
+            Gui.DBDataSource attachments = form.DataSources.DBDataSources.Item("@DORBEFEN_BOM7");
+            foreach (var path in new[] { "recipe.pdf", "label.png" })
+            {
+                attachments.InsertRecord(attachments.Size);
+                attachments.SetValue("U_AttPath", attachments.Size - 1, path);
+            }
+            ((Gui.Matrix)form.Items.Item("Attachment").Specific).LoadFromDataSource();
+
+            foreach (var action in new[] { new[] { "tab_0" }, new[] { "Attachment", "1" }, new[] { "AttDelBtn" } })
+            {
+                var words = new List<string> { form.UniqueID };
+                words.AddRange(action);
+                run.Invoke(null, new object[] { application, "press", words });
+            }
+
+            Assert.Equal(1, attachments.Size);
+            Assert.Equal("label.png", attachments.GetValue("U_AttPath", 0).Trim());
+        }
+    }
+}
