@@ -423,6 +423,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ReceiptFromProduction.EventHandl
 namespace CylaLia.ProcessForce.UI.Events.Custom.RouteCardSchedulingFormClasses { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events.Custom.RoutingOperations.MachineTime { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events.Custom.Rtg { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.UI.Events.Custom.SelectFromInventory { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events.Custom.Settings { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events.Custom.Specification { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events.Custom.StagesRouting { internal static class NamespaceMarker { } }
@@ -472,9 +473,11 @@ namespace CylaLia.ProcessForce.UI.Events.Wizards { internal static class Namespa
 namespace CylaLia.ProcessForce.UI.Events.helpers { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events_Common { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events_SAP { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.UI.ExtendedMenu { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Extensions { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Extensions.Application.Forms.Abstracts { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Extensions.PFApplicationExtensions { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.UI.Extensions.SystemObjects { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Factories { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Factories.Events.Custom.PlantMaintenance.DowntimeReportBase { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Filters { internal static class NamespaceMarker { } }

@@ -288,6 +288,7 @@ namespace CylaLia.Core.UI.Events.Design { internal static class NamespaceMarker 
 namespace CylaLia.Core.UI.Events.Enumerators { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.UI.Events.EventArgs { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.UI.Events.EventArguments { internal static class NamespaceMarker { } }
+namespace CylaLia.Core.UI.Events.EventFilters { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.UI.Events.EventHandler { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.UI.Events.EventHandlers { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.UI.Events.EventProperties { internal static class NamespaceMarker { } }
@@ -440,6 +441,7 @@ namespace CylaLia.Core.UI.UiObjects { internal static class NamespaceMarker { } 
 namespace CylaLia.Core.UI.UiObjects.FormColumns { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.UI.UserControls { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.UI.UserDefinedField { internal static class NamespaceMarker { } }
+namespace CylaLia.Core.UI.UserFeedBack { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.UI.UserFormSettings { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.UI.UserTools { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.UI.VCL { internal static class NamespaceMarker { } }

@@ -93,6 +93,7 @@ namespace CylaLia.ProcessForce.API.Costing.Enums { internal static class Namespa
 namespace CylaLia.ProcessForce.API.Costing.New { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.CustomEvents { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.CustomFieldsMapping { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.API.CustomQueries { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Customer { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Customer.Address { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.DBObject { internal static class NamespaceMarker { } }
@@ -120,12 +121,14 @@ namespace CylaLia.ProcessForce.API.DocumentExternal { internal static class Name
 namespace CylaLia.ProcessForce.API.DocumentParameters.ClosingDocuments { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.DocumentTypes { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.Absence { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.API.Documents.ActivitiesAndTasks { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.ActivityTrace { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.ActivityTrace.Status { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.ActualResource { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.BaseDocuments { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.Batch { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.BatchCreator { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.API.Documents.BatchSubstitution.Core { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials.Components { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials.Operations { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials.Synchronization { internal static class NamespaceMarker { } }
@@ -214,6 +217,7 @@ namespace CylaLia.ProcessForce.API.Documents.ObjectData.ChildTables { internal s
 namespace CylaLia.ProcessForce.API.Documents.OperationCost { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.OperationExecutionBase { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.OperationInOutProperty { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.API.Documents.OperationReport { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecordingAdjustment { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.OperationTransition { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.OperationTransition.Validation { internal static class NamespaceMarker { } }
@@ -242,6 +246,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceSchedul
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterProjectedReading { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.ResourceCategories { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Trade { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.API.Documents.Pool { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.PostProduction { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.PrintLabelDefinition { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.Processes { internal static class NamespaceMarker { } }
@@ -249,6 +254,7 @@ namespace CylaLia.ProcessForce.API.Documents.ProductProcesses { internal static 
 namespace CylaLia.ProcessForce.API.Documents.Production { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.Production.Adjustment { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.ProductionDocuments { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.API.Documents.ProductionDowntime.Core { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.ProductionOrder { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.ProductionOrderDetail { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.ProductionOrders { internal static class NamespaceMarker { } }
@@ -289,6 +295,7 @@ namespace CylaLia.ProcessForce.API.Documents.ReopenProductionOrder { internal st
 namespace CylaLia.ProcessForce.API.Documents.ReportSubmission { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.ResourceAllocation { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.ResourceAllocationPlanning { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.API.Documents.ResourceAttendance.Core { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.ResourceGroup { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.ResourceMalfunction { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.ResourcePlanningMaterial { internal static class NamespaceMarker { } }
@@ -385,6 +392,7 @@ namespace CylaLia.ProcessForce.API.Handlers.Documents.Allergen { internal static
 namespace CylaLia.ProcessForce.API.Helpers { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Interfaces.Documents.QualityControl.ComplaintReason { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Interfaces.Utils { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.API.InventoryEntryContainers { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.ItemStandards { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Items { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Items.BillOfMaterials { internal static class NamespaceMarker { } }

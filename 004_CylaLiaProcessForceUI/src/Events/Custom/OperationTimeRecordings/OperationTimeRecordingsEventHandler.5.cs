@@ -16,7 +16,7 @@ using System.Linq;
 using SAPbouiCOM;
 using CylaLia.Core.DI.Database;
 using CylaLia.ProcessForce.UI.Extensions.SystemObjects;
-using CylaLia.BaseLayer.Annotations;
+using JetBrains.Annotations;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
 {

@@ -15,6 +15,7 @@ using CylaLia.ProcessForce.UI.Events.Custom.SelectDistributionRule;
 using CylaLia.ProcessForce.UI.ExtendedMenu;
 using SAPbouiCOM;
 using CylaLia.Core.Connection;
+using Connection = CylaLia.Core.Connection;
 using DiMe = CylaLia.Core.DI;
 using CylaLia.Core.UI.Attributes;
 using CylaLia.ProcessForce.API.Documents.OperationReport;
@@ -24,7 +25,6 @@ using ProductionDowntimeCore = CylaLia.ProcessForce.API.Documents.ProductionDown
 using CylaLia.ProcessForce.API.InventoryEntryContainers;
 using DateTime = System.DateTime;
 using CylaLia.Core.UI.UserFeedBack;
-using CylaLia.ProcessForce.UI.Documents.SelectDistributionRule.SelectPartRelease;
 using SubstitutionCore = CylaLia.ProcessForce.API.Documents.BatchSubstitution.Core;
 using CylaLia.Core.UI.Events.Args;
 using System.Linq.Expressions;
@@ -36,7 +36,7 @@ using static SAPbouiCOM.Framework.Application;
 namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
 {
     [EnableEvent("DORBEFEN_OperTimeRec")]
-    class OperationTimeRecordingsEventHandler : ApplicationItemEvent
+    partial class OperationTimeRecordingsEventHandler : ApplicationItemEvent
     {
         private static string[] colstovalidate = new string[] { "edcol", "etcol", "sdcol", "nrRes", "stcol", "U_NetQty", "recqccol" };
 

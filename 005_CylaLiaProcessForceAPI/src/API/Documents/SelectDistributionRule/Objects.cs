@@ -29,6 +29,7 @@ namespace CylaLia.ProcessForce.API.Documents.SelectDistributionRule
         ManufacturingOrdersScraps,
         OperationTimeRecording,
         OperationTimeRecordingAdjustment,
+        OperationTimeRecordingLine,
         PickOrderDefinedRow,
         PickReceipt,
     }

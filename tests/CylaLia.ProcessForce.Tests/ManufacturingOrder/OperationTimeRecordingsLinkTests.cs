@@ -1,0 +1,54 @@
+// The operation time recording screen's line links (item handler piece .8): a line's operation, resource
+// and base order links ask for the operation, resource and manufacturing order screens' menu entries (each
+// passes the licence check first, refused by the stand-in licence server).
+using System.Collections.Generic;
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
+using static CylaLia.Core.UI.UIInitializator;
+using CylaLia.ProcessForce.Tests.API;
+using Xunit;
+using Gui = SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
+{
+    public class OperationTimeRecordingsLinkTests
+    {
+        [Fact]
+        public void ALinesLinksAskForItsOperationResourceAndOrderScreens()
+        {
+            FreshDatabase.Make("sbo_test_s19s19otr_lnk", "OperationTimeRecordings", "Operations", "Resources");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+            string menus = "<Application><Menus><action type=\"add\"><Menu UniqueID=\"DORBEFEN_14\" FatherUID=\"4352\" String=\"Operations\"/>" +
+                "<Menu UniqueID=\"DORBEFEN_12\" FatherUID=\"4352\" String=\"Resources\"/><Menu UniqueID=\"DORBEFEN_6\" FatherUID=\"4352\" String=\"Orders\"/></action></Menus></Application>";
+            application.LoadBatchActions(ref menus);
+            var asked = new List<string>();
+            application.MenuEvent += (ref Gui.MenuEvent menu, out bool bubble) =>
+            {
+                bubble = true;
+                if (menu.BeforeAction && menu.MenuUID.StartsWith("DORBEFEN_"))
+                    asked.Add(menu.MenuUID);
+            };
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_86").LoadForm();
+            var lines = form.DataSources.DBDataSources.Item("@DORBEFEN_OTR1");
+            lines.InsertRecord(0);
+            lines.SetValue("U_OprCode", 0, "CUT");
+            lines.SetValue("U_RscCode", 0, "SAW");
+            lines.SetValue("U_BaseEntry", 0, "7");
+            ((Gui.Matrix)form.Items.Item("lines").Specific).LoadFromDataSource();
+            var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+            foreach (string column in new[] { "occol", "rccol", "bdcol" })
+                run.Invoke(null, new object[] { application, "link", new List<string> { form.UniqueID, "lines", column, "1" } });
+
+            Assert.Equal(new[] { "DORBEFEN_14", "DORBEFEN_12", "DORBEFEN_6" }, asked);
+        }
+    }
+}
