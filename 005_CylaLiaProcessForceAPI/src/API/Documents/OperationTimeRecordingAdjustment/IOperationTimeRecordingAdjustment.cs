@@ -14,6 +14,8 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecordingAdjustment
         IOperationTimeRecordingAdjustmentEmployeeTimeRecords EmployeeTimeRecords { get; }
         /// <summary>Adds a line for each filled line of the operation time recording docEntry (see the implementation).</summary>
         void CreateAdjustmentFromOperationTimeRecordings(int docEntry);
+        /// <summary>Adds a line for each filled line of the adjustment docEntry (see the implementation).</summary>
+        void CreateAdjustmentFromOperationTimeRecordingsAdjustment(int docEntry);
     }
 
     /// <summary>The employees' times of the adjusted lines (table DORBEFEN_ATR2); as a collection, the current line.</summary>

@@ -1,0 +1,58 @@
+// The operation time recording adjustment screen (menu DORBEFEN_87), its item handler (piece .14): Copy To
+// "adjustment" on a found adjustment opens a new adjustment whose lines adjust that adjustment's lines.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
+using static CylaLia.Core.UI.UIInitializator;
+using CylaLia.ProcessForce.API.Documents.OperationTimeRecordingAdjustment;
+using CylaLia.ProcessForce.API.Enumerators;
+using CylaLia.ProcessForce.Tests.API;
+using Xunit;
+using Gui = SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
+{
+    public class OperationTimeRecordingsAdjustmentCopyTests
+    {
+        [Fact]
+        public void AnAdjustmentCopiedToAnAdjustmentGivesItsLinesToTheNewOne()
+        {
+            FreshDatabase.Make("sbo_test_s19s19otr_cpy", "OperationTimeRecordings", "OperationTimeRecordingsAdjustment");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_87").LoadForm();
+            var adjustment = new OperationTimeRecordingAdjustment(string.Empty);
+            adjustment.Series = int.Parse(form.DataSources.DBDataSources.Item("@DORBEFEN_OATR").GetValue("Series", 0).Trim());
+            adjustment.Lines.SetCurrentLine(0);
+            adjustment.Lines.U_MORDocEntry = 7;
+            adjustment.Lines.U_MORDocNum = "17";
+            adjustment.Lines.U_OprCode = "CUT";
+            adjustment.Lines.U_RscCode = "SAW";
+            adjustment.Lines.U_TimeType = RecordingTimeType.Run;
+            adjustment.Lines.U_NrOfResources = 2;
+            adjustment.Lines.U_WorkingHours = TimeSpan.FromMinutes(90);
+            Assert.True(adjustment.Add() == 0, adjustment.ErrorDescription);
+
+            application.ActivateMenuItem("1281");
+            ((Gui.EditText)form.Items.Item("porDNmBox").Specific).Value = adjustment.DocNum.ToString();
+            form.Items.Item("1").Click();
+            typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "CpyTo", "TOADT" } });
+
+            Gui.Form copy = application.Forms.ActiveForm;
+            Assert.NotEqual(form.UniqueID, copy.UniqueID);
+            Gui.DBDataSource lines = copy.DataSources.DBDataSources.Item("@DORBEFEN_ATR1");
+            Assert.Equal(adjustment.DocEntry + " 7 CUT SAW 2", string.Join(" ", lines.GetValue("U_BaseEntry", 0).Trim(), lines.GetValue("U_MORDocEntry", 0).Trim(),
+                lines.GetValue("U_OprCode", 0).Trim(), lines.GetValue("U_RscCode", 0).Trim(), lines.GetValue("U_NrOfResources", 0).Trim()));
+        }
+    }
+}
