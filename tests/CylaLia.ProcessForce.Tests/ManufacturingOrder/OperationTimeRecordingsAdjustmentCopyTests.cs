@@ -1,5 +1,6 @@
 // The operation time recording adjustment screen (menu DORBEFEN_87), its item handler (piece .14): Copy To
-// "adjustment" on a found adjustment opens a new adjustment whose lines adjust that adjustment's lines.
+// "adjustment" on a found adjustment opens a new adjustment whose lines adjust that adjustment's lines; a
+// recording picked to copy from fills the lines and warns of its finished manufacturing orders.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -7,9 +8,13 @@ using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Forms;
 using static CylaLia.Core.UI.UIInitializator;
+using CylaLia.ProcessForce.API.Core;
+using CylaLia.ProcessForce.API.Core.Factory;
+using CylaLia.ProcessForce.API.Documents.OperationTimeRecording;
 using CylaLia.ProcessForce.API.Documents.OperationTimeRecordingAdjustment;
 using CylaLia.ProcessForce.API.Enumerators;
 using CylaLia.ProcessForce.Tests.API;
+using Npgsql;
 using Xunit;
 using Gui = SAPbouiCOM;
 
@@ -17,10 +22,8 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
 {
     public class OperationTimeRecordingsAdjustmentCopyTests
     {
-        [Fact]
-        public void AnAdjustmentCopiedToAnAdjustmentGivesItsLinesToTheNewOne()
+        static Gui.Application StartClient()
         {
-            FreshDatabase.Make("sbo_test_s19s19otr_cpy", "OperationTimeRecordings", "OperationTimeRecordingsAdjustment");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();
@@ -28,6 +31,20 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             Assembly.Load("CylaLia.ProcessForce.UI");
             EventRegisterHelper.Register();
             ItemEventRegister.RegisterAllEvents();
+            return application;
+        }
+
+        static void Run(Gui.Application application, string verb, params string[] args)
+        {
+            typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { application, verb, new List<string>(args) });
+        }
+
+        [Fact]
+        public void AnAdjustmentCopiedToAnAdjustmentGivesItsLinesToTheNewOne()
+        {
+            FreshDatabase.Make("sbo_test_s19s19otr_cpy", "OperationTimeRecordings", "OperationTimeRecordingsAdjustment");
+            Gui.Application application = StartClient();
 
             Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_87").LoadForm();
             var adjustment = new OperationTimeRecordingAdjustment(string.Empty);
@@ -45,14 +62,46 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             application.ActivateMenuItem("1281");
             ((Gui.EditText)form.Items.Item("porDNmBox").Specific).Value = adjustment.DocNum.ToString();
             form.Items.Item("1").Click();
-            typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
-                .Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "CpyTo", "TOADT" } });
+            Run(application, "set", form.UniqueID, "CpyTo", "TOADT");
 
             Gui.Form copy = application.Forms.ActiveForm;
             Assert.NotEqual(form.UniqueID, copy.UniqueID);
             Gui.DBDataSource lines = copy.DataSources.DBDataSources.Item("@DORBEFEN_ATR1");
             Assert.Equal(adjustment.DocEntry + " 7 CUT SAW 2", string.Join(" ", lines.GetValue("U_BaseEntry", 0).Trim(), lines.GetValue("U_MORDocEntry", 0).Trim(),
                 lines.GetValue("U_OprCode", 0).Trim(), lines.GetValue("U_RscCode", 0).Trim(), lines.GetValue("U_NrOfResources", 0).Trim()));
+        }
+
+        [Fact]
+        public void ARecordingPickedToCopyFromFillsTheLinesAndWarnsOfItsFinishedOrders()
+        {
+            FreshDatabase.Make("sbo_test_s19s19otr_cfr", "OperationTimeRecordings", "OperationTimeRecordingsAdjustment", "ManufacturingOrder");
+            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_s19s19otr_cfr"))
+            {
+                db.Open();
+                using (var insert = new NpgsqlCommand(@"INSERT INTO ""@DORBEFEN_OMOR"" (""DocEntry"", ""DocNum"", ""U_Status"") VALUES (7, 17, 'FI')", db))
+                    insert.ExecuteNonQuery();
+            }
+            Gui.Application application = StartClient();
+            var messages = new List<string>();
+            application.StatusBarEvent += (text, type) => messages.Add(text);
+            Gui.Form recordingForm = FormDispatcher.Dispatch("DORBEFEN_86").LoadForm();
+            var recording = (IOperationTimeRecording)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.OperationTimeRecording);
+            recording.Series = int.Parse(recordingForm.DataSources.DBDataSources.Item("@DORBEFEN_OOTR").GetValue("Series", 0).Trim());
+            recording.Lines.SetCurrentLine(0);
+            recording.Lines.U_BaseEntry = 7;
+            recording.Lines.U_BaseDocNum = "17";
+            recording.Lines.U_OprCode = "CUT";
+            recording.Lines.U_RscCode = "SAW";
+            recording.Lines.U_TimeType = RecordingTimeType.Run;
+            recording.Lines.U_NrOfResources = 1;
+            Assert.True(recording.Add() == 0, recording.ErrorDescription);
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_87").LoadForm();
+            Run(application, "choose", form.UniqueID, "HidCFLBtn", recording.DocNum.ToString());
+
+            Gui.DBDataSource lines = form.DataSources.DBDataSources.Item("@DORBEFEN_ATR1");
+            Assert.Equal(recording.DocEntry + " 17 CUT", string.Join(" ", lines.GetValue("U_BaseEntry", 0).Trim(), lines.GetValue("U_MORDocNum", 0).Trim(), lines.GetValue("U_OprCode", 0).Trim()));
+            Assert.Contains("DORBEFEN_ManOrdersInFinStatusWrng", messages);
         }
     }
 }
