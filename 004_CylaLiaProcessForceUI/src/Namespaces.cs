@@ -423,7 +423,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ReceiptFromProduction.EventHandl
 namespace CylaLia.ProcessForce.UI.Events.Custom.RouteCardSchedulingFormClasses { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events.Custom.RoutingOperations.MachineTime { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events.Custom.Rtg { internal static class NamespaceMarker { } }
-namespace CylaLia.ProcessForce.UI.Events.Custom.SelectFromInventory { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events.Custom.Settings { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events.Custom.Specification { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events.Custom.StagesRouting { internal static class NamespaceMarker { } }
@@ -477,7 +476,6 @@ namespace CylaLia.ProcessForce.UI.ExtendedMenu { internal static class Namespace
 namespace CylaLia.ProcessForce.UI.Extensions { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Extensions.Application.Forms.Abstracts { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Extensions.PFApplicationExtensions { internal static class NamespaceMarker { } }
-namespace CylaLia.ProcessForce.UI.Extensions.SystemObjects { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Factories { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Factories.Events.Custom.PlantMaintenance.DowntimeReportBase { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Filters { internal static class NamespaceMarker { } }

@@ -121,7 +121,6 @@ namespace CylaLia.ProcessForce.API.DocumentExternal { internal static class Name
 namespace CylaLia.ProcessForce.API.DocumentParameters.ClosingDocuments { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.DocumentTypes { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.Absence { internal static class NamespaceMarker { } }
-namespace CylaLia.ProcessForce.API.Documents.ActivitiesAndTasks { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.ActivityTrace { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.ActivityTrace.Status { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.ActualResource { internal static class NamespaceMarker { } }
@@ -246,7 +245,6 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceSchedul
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterProjectedReading { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.ResourceCategories { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Trade { internal static class NamespaceMarker { } }
-namespace CylaLia.ProcessForce.API.Documents.Pool { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.PostProduction { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.PrintLabelDefinition { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.Processes { internal static class NamespaceMarker { } }

@@ -16,7 +16,7 @@ using System.Linq;
 using SAPbouiCOM;
 using CylaLia.Core.DI.Database;
 using CylaLia.ProcessForce.UI.Extensions.SystemObjects;
-using JetBrains.Annotations;
+using CylaLia.BaseLayer.Annotations;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
 {
