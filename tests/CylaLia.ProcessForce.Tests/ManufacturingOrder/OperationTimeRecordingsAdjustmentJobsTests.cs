@@ -1,6 +1,7 @@
 // The operation time recording adjustment screen (menu DORBEFEN_87), its item handler (piece .14): Copy To
 // "adjustment" on a found adjustment opens a new adjustment whose lines adjust that adjustment's lines; a
-// recording picked to copy from fills the lines and warns of its finished manufacturing orders.
+// recording picked to copy from fills the lines and warns of its finished manufacturing orders; a line's
+// changed end time, the recalculation confirmed, sets its working hours.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -20,7 +21,7 @@ using Gui = SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
 {
-    public class OperationTimeRecordingsAdjustmentCopyTests
+    public class OperationTimeRecordingsAdjustmentJobsTests
     {
         static Gui.Application StartClient()
         {
@@ -102,6 +103,24 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             Gui.DBDataSource lines = form.DataSources.DBDataSources.Item("@DORBEFEN_ATR1");
             Assert.Equal(recording.DocEntry + " 17 CUT", string.Join(" ", lines.GetValue("U_BaseEntry", 0).Trim(), lines.GetValue("U_MORDocNum", 0).Trim(), lines.GetValue("U_OprCode", 0).Trim()));
             Assert.Contains("DORBEFEN_ManOrdersInFinStatusWrng", messages);
+        }
+
+        [Fact]
+        public void ALinesChangedEndTimeConfirmedSetsItsWorkingHours()
+        {
+            FreshDatabase.Make("sbo_test_s19s19otr_val", "OperationTimeRecordingsAdjustment");
+            Gui.Application application = StartClient();
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_87").LoadForm();
+            var lines = form.DataSources.DBDataSources.Item("@DORBEFEN_ATR1");
+            lines.InsertRecord(0);
+            foreach (var field in new[] { "U_RscCode=SAW", "U_StartDate=20261214", "U_StartTime=800", "U_EndDate=20261214", "U_EndTime=1030" })
+                lines.SetValue(field.Split('=')[0], 0, field.Split('=')[1]);
+            ((Gui.Matrix)form.Items.Item("lines").Specific).LoadFromDataSource();
+
+            // The end time typed (as the data source holds it); the question's first button (Yes) is the answer
+            // of a client reading no input.
+            Run(application, "cell", form.UniqueID, "lines", "etcol", "1", "1030");
+            Assert.Equal(9000.0, double.Parse(lines.GetValue("U_WorkingHours", 0), System.Globalization.CultureInfo.InvariantCulture));
         }
     }
 }
