@@ -1,7 +1,8 @@
 // The operation time recording adjustment screen (menu DORBEFEN_87), its item handler (piece .14): Copy To
 // "adjustment" on a found adjustment opens a new adjustment whose lines adjust that adjustment's lines; a
 // recording picked to copy from fills the lines and warns of its finished manufacturing orders; a line's
-// changed end time, the recalculation confirmed, sets its working hours.
+// changed end time, the recalculation confirmed, sets its working hours; the distribution rule picked from
+// a line's rule link lands in the line.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -121,6 +122,26 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             // of a client reading no input.
             Run(application, "cell", form.UniqueID, "lines", "etcol", "1", "1030");
             Assert.Equal(9000.0, double.Parse(lines.GetValue("U_WorkingHours", 0), System.Globalization.CultureInfo.InvariantCulture));
+        }
+
+        [Fact]
+        public void TheRulePickedFromALinesRuleLinkLandsInTheLine()
+        {
+            var company = FreshDatabase.Make("sbo_test_s19s19otr_rul", "OperationTimeRecordingsAdjustment");
+            var rs = (SAPbobsCOM.Recordset)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
+            rs.DoQuery("INSERT INTO \"OOCR\" (\"OcrCode\", \"OcrName\", \"DimCode\", \"Active\") VALUES ('CC1', 'Assembly hall', 1, 'Y')");
+            Gui.Application application = StartClient();
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_87").LoadForm();
+            var lines = form.DataSources.DBDataSources.Item("@DORBEFEN_ATR1");
+            lines.InsertRecord(0);
+            lines.SetValue("U_RscCode", 0, "SAW");
+            ((Gui.Matrix)form.Items.Item("lines").Specific).LoadFromDataSource();
+
+            Run(application, "link", form.UniqueID, "lines", "OcrCodeDS", "1");
+            Gui.Form selection = application.Forms.ActiveForm;
+            Run(application, "choose", selection.UniqueID, "3", "Col02", "1", "CC1");
+            Run(application, "press", selection.UniqueID, "1");
+            Assert.Equal("CC1", lines.GetValue("U_OcrCode", 0).Trim());
         }
     }
 }

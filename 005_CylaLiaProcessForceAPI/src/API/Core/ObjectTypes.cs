@@ -161,6 +161,8 @@ namespace CylaLia.ProcessForce.API.Core
         DORBEFEN_OVehicleInspection,
         DORBEFEN_OWOR,
         DORBEFEN_O_VehicleInspectonReasons,
+        DORBEFEN_OperTRecAdj,
+        DORBEFEN_OperTimeRec,
         DORBEFEN_Operation,
         DORBEFEN_OperationResource,
         DORBEFEN_OperationResourceModel,

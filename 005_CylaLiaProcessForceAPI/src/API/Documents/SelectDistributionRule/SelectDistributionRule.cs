@@ -35,6 +35,8 @@ namespace CylaLia.ProcessForce.API.Documents.SelectDistributionRule
             { Objects.GeneralResource, "OperationResources" },
             { Objects.Resources, "OperationResources" },
             { Objects.BillOfMaterialsTechnology, "DORBEFEN_BOM16" },
+            { Objects.OperationTimeRecordingLine, "lines" },
+            { Objects.OperationTimeRecordingAdjustment, "lines" },
         };
 
         private readonly string token;
