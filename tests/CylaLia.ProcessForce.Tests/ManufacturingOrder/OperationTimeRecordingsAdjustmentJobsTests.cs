@@ -1,6 +1,7 @@
 // The operation time recording adjustment screen (menu DORBEFEN_87), its item handler (piece .14): Copy To
 // "adjustment" on a found adjustment opens a new adjustment whose lines adjust that adjustment's lines; a
-// recording picked to copy from fills the lines and warns of its finished manufacturing orders; a line's
+// recording picked to copy from fills the lines and warns of its finished manufacturing orders, an adjustment
+// picked in the data selector (its only row) to copy from fills them too; a line's
 // changed end time, the recalculation confirmed, sets its working hours; the distribution rule picked from
 // a line's rule link lands in the line.
 using System;
@@ -142,6 +143,27 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             Run(application, "choose", selection.UniqueID, "3", "Col02", "1", "CC1");
             Run(application, "press", selection.UniqueID, "1");
             Assert.Equal("CC1", lines.GetValue("U_OcrCode", 0).Trim());
+        }
+
+        [Fact]
+        public void AnAdjustmentPickedToCopyFromFillsTheLines()
+        {
+            FreshDatabase.Make("sbo_test_s19s19otr_cfa", "OperationTimeRecordingsAdjustment");
+            Gui.Application application = StartClient();
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_87").LoadForm();
+            var adjustment = new OperationTimeRecordingAdjustment(string.Empty);
+            adjustment.Series = int.Parse(form.DataSources.DBDataSources.Item("@DORBEFEN_OATR").GetValue("Series", 0).Trim());
+            adjustment.Lines.SetCurrentLine(0);
+            adjustment.Lines.U_OprCode = "CUT";
+            adjustment.Lines.U_RscCode = "SAW";
+            adjustment.Lines.U_NrOfResources = 1;
+            Assert.True(adjustment.Add() == 0, adjustment.ErrorDescription);
+
+            // The data selector passes its only row at once.
+            Run(application, "set", form.UniqueID, "CpyFrom", "ATR");
+
+            Gui.DBDataSource lines = form.DataSources.DBDataSources.Item("@DORBEFEN_ATR1");
+            Assert.Equal(adjustment.DocEntry + " CUT SAW", string.Join(" ", lines.GetValue("U_BaseEntry", 0).Trim(), lines.GetValue("U_OprCode", 0).Trim(), lines.GetValue("U_RscCode", 0).Trim()));
         }
     }
 }
