@@ -3,7 +3,8 @@
 // recording picked to copy from fills the lines and warns of its finished manufacturing orders, an adjustment
 // picked in the data selector (its only row) to copy from fills them too; a line's
 // changed end time, the recalculation confirmed, sets its working hours; the distribution rule picked from
-// a line's rule link lands in the line.
+// a line's rule link lands in the line; a line's operation, resource and order links ask for their screens'
+// menu entries (refused by the stand-in licence server).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -164,6 +165,33 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
 
             Gui.DBDataSource lines = form.DataSources.DBDataSources.Item("@DORBEFEN_ATR1");
             Assert.Equal(adjustment.DocEntry + " CUT SAW", string.Join(" ", lines.GetValue("U_BaseEntry", 0).Trim(), lines.GetValue("U_OprCode", 0).Trim(), lines.GetValue("U_RscCode", 0).Trim()));
+        }
+
+        [Fact]
+        public void ALinesLinksAskForItsOperationResourceAndOrderScreens()
+        {
+            FreshDatabase.Make("sbo_test_s19s19otr_alk", "OperationTimeRecordingsAdjustment", "Operations", "Resources");
+            Gui.Application application = StartClient();
+            string menus = "<Application><Menus><action type=\"add\"><Menu UniqueID=\"DORBEFEN_14\" FatherUID=\"4352\" String=\"Operations\"/>" +
+                "<Menu UniqueID=\"DORBEFEN_12\" FatherUID=\"4352\" String=\"Resources\"/><Menu UniqueID=\"DORBEFEN_6\" FatherUID=\"4352\" String=\"Orders\"/></action></Menus></Application>";
+            application.LoadBatchActions(ref menus);
+            var asked = new List<string>();
+            application.MenuEvent += (ref Gui.MenuEvent menu, out bool bubble) =>
+            {
+                bubble = true;
+                if (menu.BeforeAction && menu.MenuUID.StartsWith("DORBEFEN_"))
+                    asked.Add(menu.MenuUID);
+            };
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_87").LoadForm();
+            var lines = form.DataSources.DBDataSources.Item("@DORBEFEN_ATR1");
+            lines.InsertRecord(0);
+            lines.SetValue("U_OprCode", 0, "CUT");
+            lines.SetValue("U_RscCode", 0, "SAW");
+            ((Gui.Matrix)form.Items.Item("lines").Specific).LoadFromDataSource();
+
+            foreach (string column in new[] { "occol", "rccol", "mdcol" })
+                Run(application, "link", form.UniqueID, "lines", column, "1");
+            Assert.Equal(new[] { "DORBEFEN_14", "DORBEFEN_12", "DORBEFEN_6" }, asked);
         }
     }
 }
