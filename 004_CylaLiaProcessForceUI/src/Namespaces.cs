@@ -472,6 +472,7 @@ namespace CylaLia.ProcessForce.UI.Events.Wizards { internal static class Namespa
 namespace CylaLia.ProcessForce.UI.Events.helpers { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events_Common { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events_SAP { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.UI.ExtendedMenu { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Extensions { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Extensions.Application.Forms.Abstracts { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Extensions.PFApplicationExtensions { internal static class NamespaceMarker { } }
