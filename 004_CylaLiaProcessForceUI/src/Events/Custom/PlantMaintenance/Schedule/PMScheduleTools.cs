@@ -19,17 +19,25 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
         /// <summary>On each serviced item row the meter unit cell is editable only while the row has a meter type.</summary>
         internal static void SetAccessToCelservicedMiMatrix(Form form, ISchedule schedule)
         {
+            for (int row = 1; row <= schedule.ServicedMIs.Count; row++)
+            {
+                SetAccessToCelservicedMiMatrix(form, schedule, row);
+            }
+        }
+
+        /// <summary>The same for one row of the serviced items matrix (1-based).</summary>
+        internal static void SetAccessToCelservicedMiMatrix(Form form, ISchedule schedule, int row)
+        {
             var matrix = (Matrix)form.Items.Item("DORBEFEN_PMS1").Specific;
             int column = 0;
             while (matrix.Columns.Item(column).UniqueID != "MeterUnit")
             {
                 column++;
             }
-            for (int row = 1; row <= matrix.RowCount && row <= schedule.ServicedMIs.Count; row++)
-            {
-                schedule.ServicedMIs.SetCurrentLine(row - 1);
-                matrix.CommonSetting.SetCellEditable(row, column, !string.IsNullOrEmpty(schedule.ServicedMIs.U_EMType));
-            }
+            if (row > matrix.RowCount || row > schedule.ServicedMIs.Count)
+                return;
+            schedule.ServicedMIs.SetCurrentLine(row - 1);
+            matrix.CommonSetting.SetCellEditable(row, column, !string.IsNullOrEmpty(schedule.ServicedMIs.U_EMType));
         }
     }
 }

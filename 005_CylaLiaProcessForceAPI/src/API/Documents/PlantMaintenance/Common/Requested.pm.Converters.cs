@@ -72,3 +72,18 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
         }
     }
 }
+
+namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
+{
+    /// <summary>
+    /// Maintenance order types as the orders and templates hold them (U_MOType: MR, SR, CR, NR, BR, PR,
+    /// codes the API keeps as text, like the priorities above).
+    /// </summary>
+    public static class MaintenanceOrderTypeConverter
+    {
+        public static string Convert(object value)
+        {
+            return System.Convert.ToString(value) ?? string.Empty;
+        }
+    }
+}

@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
 {
     /// <summary>Preventive maintenance schedule (UDO DORBEFEN_PMSchedule, header DORBEFEN_OPMS).</summary>
-    public interface ISchedule : IUDOBean, UIUDOBean
+    public partial interface ISchedule : IUDOBean, UIUDOBean
     {
         string Code { get; set; }
         string Name { get; set; }
@@ -69,13 +69,13 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
         string U_MOType { get; set; }
         CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus U_MOStatus { get; set; }
         string U_MOPriority { get; set; }
-        int U_MODuration { get; set; }
+        TimeSpan U_MODuration { get; set; }
         TimeSpan U_HoursPerDay { get; set; }
         string U_TimeBased { get; set; }
         DateTime U_RequiredDate { get; set; }
-        int U_RequiredTime { get; set; }
+        DateTime U_RequiredTime { get; set; }
         DateTime U_StartingDate { get; set; }
-        int U_StartingTime { get; set; }
+        DateTime U_StartingTime { get; set; }
         int U_PerformEvery { get; set; }
         string U_PerformEveryType { get; set; }
         int U_FreqWarning { get; set; }

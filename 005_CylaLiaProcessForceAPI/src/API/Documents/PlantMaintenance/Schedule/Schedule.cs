@@ -4,8 +4,8 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
 {
-    [UDOObject(ObjectTypes.Schedule, ObjectTypes.MP_Schedule, ObjectTypes.otMaintenanceSchedule, ObjectTypes.PMSchedule, ObjectTypes.PF_PMSchedule, ObjectTypes.PFM_ScheduleSetup, ObjectTypes.PlantMaintenanceSchedule, ObjectTypes.pf_PMSchedule, ObjectTypes.UDO_F_PMSchedule_D)]
-    public class Schedule : UDOBean, ISchedule
+    [UDOObject(ObjectTypes.Schedule, ObjectTypes.MP_Schedule, ObjectTypes.otMaintenanceSchedule, ObjectTypes.PMSchedule, ObjectTypes.PF_PMSchedule, ObjectTypes.PFM_ScheduleSetup, ObjectTypes.PlantMaintenanceSchedule, ObjectTypes.pf_PMSchedule, ObjectTypes.UDO_F_PMSchedule_D, ObjectTypes.DORBEFEN_PMSchedule)]
+    public partial class Schedule : UDOBean, ISchedule
     {
         private readonly ScheduleServicedMIs servicedMIs;
         private readonly ScheduleTasks tasks;
@@ -158,13 +158,13 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
         public string U_MOType { get { return Get<string>(); } set { Set(value); } }
         public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus U_MOStatus { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus>(); } set { Set(value); } }
         public string U_MOPriority { get { return Get<string>(); } set { Set(value); } }
-        public int U_MODuration { get { return Get<int>(); } set { Set(value); } }
+        public TimeSpan U_MODuration { get { return Common.DurationField.Get(FieldDictionary); } set { Common.DurationField.Set(FieldDictionary, value); } }
         public TimeSpan U_HoursPerDay { get { return Common.DurationField.Get(FieldDictionary); } set { Common.DurationField.Set(FieldDictionary, value); } }
         public string U_TimeBased { get { return Get<string>(); } set { Set(value); } }
         public DateTime U_RequiredDate { get { return Get<DateTime>(); } set { Set(value); } }
-        public int U_RequiredTime { get { return Get<int>(); } set { Set(value); } }
+        public DateTime U_RequiredTime { get { return Get<DateTime>(); } set { Set(value); } }
         public DateTime U_StartingDate { get { return Get<DateTime>(); } set { Set(value); } }
-        public int U_StartingTime { get { return Get<int>(); } set { Set(value); } }
+        public DateTime U_StartingTime { get { return Get<DateTime>(); } set { Set(value); } }
         public int U_PerformEvery { get { return Get<int>(); } set { Set(value); } }
         public string U_PerformEveryType { get { return Get<string>(); } set { Set(value); } }
         public int U_FreqWarning { get { return Get<int>(); } set { Set(value); } }
