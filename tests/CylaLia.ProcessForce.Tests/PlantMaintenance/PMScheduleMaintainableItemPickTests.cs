@@ -1,5 +1,6 @@
 // The PM schedule screen: a maintainable item picked in the header's list becomes the schedule's item,
-// with its description, class and category.
+// with its description, class and category; one picked on a serviced item line fills the line, which
+// starts the next day.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -38,6 +39,33 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
             Assert.Equal("Feed pump", header.GetValue("U_MIName", 0).Trim());
             Assert.Equal("PUMPS", header.GetValue("U_MIClassCode", 0).Trim());
             Assert.Equal("CENTRIF", header.GetValue("U_MICategoryCode", 0).Trim());
+        }
+
+        [Fact]
+        public void TheItemPickedOnAServicedLineFillsTheLine()
+        {
+            Company company = FreshDatabase.Make("sbo_test_s19s19pm_pmsline", "PlantMaintenance", "CommonMasterData");
+            ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
+                "INSERT INTO \"@DORBEFEN_OMIT\" (\"Code\", \"Name\", \"U_Description\", \"U_MIClass\") VALUES ('FAN2', 'FAN2', 'Exhaust fan', 'FANS')");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_OPMS").LoadForm();
+            Gui.DBDataSource lines = form.DataSources.DBDataSources.Item("@DORBEFEN_PMS1");
+            if (lines.Size == 0) lines.InsertRecord(0);
+            ((Gui.Matrix)form.Items.Item("DORBEFEN_PMS1").Specific).LoadFromDataSource();
+            var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+            run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "DORBEFEN_PMS1", "MICode", "1", "FAN2" } });
+
+            Assert.Equal("FAN2", lines.GetValue("U_MICode", 0).Trim());
+            Assert.Equal("Exhaust fan", lines.GetValue("U_Description", 0).Trim());
+            Assert.Equal("FANS", lines.GetValue("U_MIClassCode", 0).Trim());
+            Assert.Equal(ConnectionHolder.GetCompanyDate().AddDays(1).ToString("yyyyMMdd"), lines.GetValue("U_StartingDate", 0).Trim());
         }
     }
 }
