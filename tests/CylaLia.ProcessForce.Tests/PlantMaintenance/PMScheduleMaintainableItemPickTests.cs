@@ -1,7 +1,8 @@
 // The PM schedule screen: a maintainable item picked in the header's list becomes the schedule's item,
 // with its description, class and category; one picked on a serviced item line fills the line, which
-// starts the next day.
+// starts the next day; a task picked on a task line fills the line and brings the task's checklist.
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
@@ -66,6 +67,34 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
             Assert.Equal("Exhaust fan", lines.GetValue("U_Description", 0).Trim());
             Assert.Equal("FANS", lines.GetValue("U_MIClassCode", 0).Trim());
             Assert.Equal(ConnectionHolder.GetCompanyDate().AddDays(1).ToString("yyyyMMdd"), lines.GetValue("U_StartingDate", 0).Trim());
+        }
+
+        [Fact]
+        public void TheTaskPickedOnATaskLineBringsItsChecklist()
+        {
+            Company company = FreshDatabase.Make("sbo_test_s19s19pm_pmstask", "PlantMaintenance", "CommonMasterData");
+            ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
+                "INSERT INTO \"@DORBEFEN_OTSK\" (\"Code\", \"Name\", \"U_Description\", \"U_EstimatedDuration\", \"U_PeopleRequired\") VALUES ('LUBE', 'LUBE', 'Lubricate', 1800, 2); " +
+                "INSERT INTO \"@DORBEFEN_TSK1\" (\"Code\", \"LineId\", \"U_LineNum\", \"U_Sequence\", \"U_CheckCode\", \"U_CheckScope\") VALUES ('LUBE', 1, 1, 1, 'OILLVL', 'Check the oil level')");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_OPMS").LoadForm();
+            Gui.DBDataSource tasks = form.DataSources.DBDataSources.Item("@DORBEFEN_PMS2");
+            if (tasks.Size == 0) tasks.InsertRecord(0);
+            ((Gui.Matrix)form.Items.Item("DORBEFEN_PMS2").Specific).LoadFromDataSource();
+            var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+            run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "DORBEFEN_PMS2", "TaskCode", "1", "LUBE" } });
+
+            Assert.Equal("LUBE", tasks.GetValue("U_TaskCode", 0).Trim());
+            Assert.Equal("Lubricate", tasks.GetValue("U_TaskName", 0).Trim());
+            Gui.DBDataSource checklist = form.DataSources.DBDataSources.Item("@DORBEFEN_PMS3");
+            Assert.Contains(Enumerable.Range(0, checklist.Size), i => checklist.GetValue("U_CheckCode", i).Trim() == "OILLVL" && checklist.GetValue("U_CheckScope", i).Trim() == "Check the oil level");
         }
     }
 }
