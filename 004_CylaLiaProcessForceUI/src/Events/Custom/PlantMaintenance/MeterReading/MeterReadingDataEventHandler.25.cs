@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
     class MeterReadingDataEventHandler : ApplicationDataEvent
     {
         private const string MeterReadFormType = "DORBEFEN_MeterRead";
-        private const int MeterReadObjectType = 202;
+        private const int MeterReadObjectType = (int)ObjectTypes.MeterReading;
 
         public MeterReadingDataEventHandler() : base()
         {

@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading
 {
     [UDOObject(ObjectTypes.MeterReading, ObjectTypes.MeterReadings, ObjectTypes.MeterRead, ObjectTypes.MaintenanceMeterReading, ObjectTypes.OT_METER_READING, ObjectTypes.PhysicalMeterReading, ObjectTypes.UDO_D_MeterRead)]
-    public class MeterReading : UDOBean, IMeterReading
+    public partial class MeterReading : UDOBean, IMeterReading
     {
         private readonly MeterReadingInheritences inheritences;
 

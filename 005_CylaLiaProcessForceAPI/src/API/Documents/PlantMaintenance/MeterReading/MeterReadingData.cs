@@ -34,14 +34,24 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading
         }
     }
 
-    /// <summary>The screen a meter reading was created from (U_CreatedFromType).</summary>
+    /// <summary>
+    /// The screen a meter reading was created from (U_CreatedFromType: MIM the maintainable item's effective
+    /// meter, MIS its meter setting correction, MIC its meter connection, MOC a maintenance order's
+    /// checkpoint, OTH other). A printed work order has no code of its own in 001's list.
+    /// </summary>
     public enum CreatedFromType
     {
+        [DatabaseValue("MIM")]
         MaintainableItem,
+        [DatabaseValue("MIS")]
         MaintainableItem2,
+        [DatabaseValue("MIC")]
         MaintainableItemEffMeterConnection,
+        [DatabaseValue("MOC")]
         ReadingDocument_MOChecklist,
         PrintWorkOrder,
+        [DatabaseValue("OTH")]
+        Other,
     }
 
     /// <summary>The status of a meter reading (U_Status: ST, CA, PR, CL, CN).</summary>
