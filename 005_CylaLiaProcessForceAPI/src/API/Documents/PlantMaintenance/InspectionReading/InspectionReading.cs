@@ -4,8 +4,8 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.InspectionReading
 {
-    [UDOObject(ObjectTypes.InspectionReading, ObjectTypes.DORBEFEN_InspectionReading, ObjectTypes.DORBEFEN_InspectionRead, ObjectTypes.DORBEFEN_UCO_InspectionReading, ObjectTypes.PFBInspectionReading, ObjectTypes.UDO_D_InspectionRead, ObjectTypes.otInspection)]
-    public class InspectionReading : UDOBean, IInspectionReading
+    [UDOObject(ObjectTypes.InspectionReading, ObjectTypes.DORBEFEN_InspectionReading, ObjectTypes.DORBEFEN_InspectionRead, ObjectTypes.DORBEFEN_UCO_InspectionReading, ObjectTypes.PFBInspectionReading, ObjectTypes.UDO_D_InspectionRead, ObjectTypes.otInspection, ObjectTypes.DORBEFEN_OINR)]
+    public partial class InspectionReading : UDOBean, IInspectionReading
     {
 
         public InspectionReading(string token) : base(token)
