@@ -8,6 +8,20 @@ namespace CylaLia.ProcessForce.API.UI.Tools
     public static partial class FormTools
     {
         /// <summary>
+        /// Disables the form's edit fields, combo boxes and matrices (the items a screen's handlers count as
+        /// editable); a document whose status ends its editing is shown so. Extended edits and buttons stay.
+        /// </summary>
+        public static void DisableEditableItems(Form form)
+        {
+            for (int i = 0; i < form.Items.Count; i++)
+            {
+                Item item = form.Items.Item(i);
+                if (item.Type == BoFormItemTypes.it_EDIT || item.Type == BoFormItemTypes.it_MATRIX || item.Type == BoFormItemTypes.it_COMBO_BOX)
+                    item.Enabled = false;
+            }
+        }
+
+        /// <summary>
         /// Makes each of the controls editable in the modes given when it is in the editable list, else
         /// gives it the behaviour given.
         /// </summary>

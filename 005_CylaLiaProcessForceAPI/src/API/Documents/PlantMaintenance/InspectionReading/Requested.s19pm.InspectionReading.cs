@@ -12,12 +12,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.InspectionReading
         {
             if (inspectionReading.U_Status != "CL")
                 return;
-            for (int i = 0; i < form.Items.Count; i++)
-            {
-                SAPbouiCOM.Item item = form.Items.Item(i);
-                if (item.Type == BoFormItemTypes.it_EDIT || item.Type == BoFormItemTypes.it_MATRIX || item.Type == BoFormItemTypes.it_COMBO_BOX)
-                    item.Enabled = false;
-            }
+            UI.Tools.FormTools.DisableEditableItems(form);
         }
     }
 }
