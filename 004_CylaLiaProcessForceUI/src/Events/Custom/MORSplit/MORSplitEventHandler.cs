@@ -17,6 +17,8 @@ using System.Linq;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.MORSplit
 {
+    using ManufacturingOrder = CylaLia.ProcessForce.API.Documents.ManufacturingOrder.ManufacturingOrder;
+
     [EnableEvent("DORBEFEN_MORSPLIT")]
     internal class MORSplitEventHandler : ApplicationItemEvent
     {
@@ -85,7 +87,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSplit
                 itemEvent.CurrentForm.Freeze(true);
                 if (itemEvent.EventType == SAPbouiCOM.BoEventTypes.et_VALIDATE && itemEvent.ItemUID == "prGrd" || itemEvent.ItemUID == "chGrd")
                 {
-                    Tools.Schedule.SplitModel model = FormDataHolder.GetResource(itemEvent.CurrentForm.UniqueID, "Model");
+                    SplitModel model = FormDataHolder.GetResource(itemEvent.CurrentForm.UniqueID, "Model");
                     if (model != null)
                     {
                         bool updateChilds = false;
@@ -109,7 +111,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSplit
                                 {
                                     string itemManageType = CylaLia.Core.DI.Tools.ItemUtils.GetItemManageType(string.Empty, editedMor.U_ItemCode);
                                     double sourceQty = dataTable.GetValue("Quantity", itemEvent.Row);
-                                    int qtyDecimalPlaces = Tools.Schedule.SplitModel.GetQtyDecimalPlaces();
+                                    int qtyDecimalPlaces = SplitModel.GetQtyDecimalPlaces();
                                     // Zero or negative counts are rejected before any division by
                                     // newNoOfMors.
                                     if (newNoOfMors <= 0)
@@ -183,7 +185,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSplit
                                 {
                                     double qtyToAlloc = dataTable.GetValue("Quantity", itemEvent.Row);
                                     string itemManageType = CylaLia.Core.DI.Tools.ItemUtils.GetItemManageType(string.Empty, editedMor.U_ItemCode);
-                                    int qtyDecimalPlaces = Tools.Schedule.SplitModel.GetQtyDecimalPlaces();
+                                    int qtyDecimalPlaces = SplitModel.GetQtyDecimalPlaces();
                                     if (newMorQty <= 0)
                                     {
                                         Core.Connection.ConnectionHolder.Application.StatusBar.SetText(Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AllocQnGreat0"), SAPbouiCOM.BoMessageTime.bmt_Short,
@@ -258,7 +260,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSplit
         /// <summary>
         /// Sets CloneSalesReference on every descendant of parentMOR to the parent's value.
         /// </summary>
-        private void UpdateCloneSalesOrderPropForChilds(ManufacturingOrder parentMOR, Tools.Schedule.SplitModel model)
+        private void UpdateCloneSalesOrderPropForChilds(ManufacturingOrder parentMOR, SplitModel model)
         {
             if (parentMOR != null && model != null)
             {
@@ -406,7 +408,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSplit
                             // The results model is refreshed from its form before orders are
                             // inserted, so edits made there are kept.
                             model2.LoadFromForm(srcForm2);
-                            Tools.Schedule.SplitModel model1 = FormDataHolder.GetResource(itemEvent.CurrentForm.UniqueID, "Model");
+                            SplitModel model1 = FormDataHolder.GetResource(itemEvent.CurrentForm.UniqueID, "Model");
                             if (model1 != null)
                             {
                                 var copiedChilds = new Dictionary<string, List<IManufacturingOrder>>();
@@ -564,7 +566,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSplit
                             childGrid.DataTable.SetValue("Create", row, isTecReference);
                         }
 
-                        Tools.Schedule.SplitModel model1 = FormDataHolder.GetResource(itemEvent.CurrentForm.UniqueID, "Model");
+                        SplitModel model1 = FormDataHolder.GetResource(itemEvent.CurrentForm.UniqueID, "Model");
                         if (model1 != null)
                         {
                             // The model is synced so Ok sees the toggled Create flags.
@@ -588,7 +590,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSplit
                     var chGrid = chMatrix.Specific as SAPbouiCOM.Grid;
                     try
                     {
-                        Tools.Schedule.SplitModel model1 = FormDataHolder.GetResource(itemEvent.CurrentForm.UniqueID, "Model");
+                        SplitModel model1 = FormDataHolder.GetResource(itemEvent.CurrentForm.UniqueID, "Model");
                         List<ManufacturingOrder> selectedParents = new List<ManufacturingOrder>();
                         for (int i = 0; i < grid.Rows.SelectedRows.Count; i++)
                         {

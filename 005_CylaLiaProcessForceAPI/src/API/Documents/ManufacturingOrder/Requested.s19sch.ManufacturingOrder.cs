@@ -1,0 +1,51 @@
+namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
+{
+    public partial interface IManufacturingOrder
+    {
+        string U_ProdType { get; set; }
+
+        void RecalcFormulasNew();
+    }
+
+    /// <summary>
+    /// How the split screen divides an order (written from its callers): by the number of orders typed
+    /// (the residue goes to the last order), or by the quantity per order typed (the residue becomes an order
+    /// of its own).
+    /// </summary>
+    public enum SplitMode
+    {
+        Qty,
+        NoOfMors
+    }
+
+    /// <summary>
+    /// What the split screen keeps on a scheduled order (written from its callers): into how many orders
+    /// it is split, the quantity of each and the residue, how, and whether the new orders take the parent
+    /// order and sales order references.
+    /// </summary>
+    public partial class ManufacturingOrder
+    {
+        /// <summary>The production type's stored code (001's valid values: I in-house, E external).</summary>
+        public string U_ProdType { get { return Get<string>(); } set { Set(value); } }
+
+        /// <summary>
+        /// Recomputes the order's formulas. The formulas of an order's lines (their results from the bill's
+        /// quantities) stand in no file of the repo: nothing is recomputed, the lines keep their results.
+        /// </summary>
+        public void RecalcFormulasNew()
+        {
+        }
+
+        public int SplitNrOfMors { get; set; }
+
+        public double SplitMORQty { get; set; }
+
+        public double SplitResidueQty { get; set; }
+
+        public SplitMode SplitMode { get; set; }
+
+        public bool UpdateParentReference { get; set; }
+
+        public bool CloneSalesReference { get; set; }
+    }
+}
