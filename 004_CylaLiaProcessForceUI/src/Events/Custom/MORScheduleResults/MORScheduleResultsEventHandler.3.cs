@@ -12,6 +12,8 @@ using CylaLia.Core.UI;
 using CylaLia.Core.DI.Database;
 using CylaLia.Core.UI.Forms;
 using CylaLia.Core;
+using CylaLia.ProcessForce.API.Core;
+using CylaLia.ProcessForce.API.Tools;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
 {
