@@ -18,7 +18,6 @@ using CylaLia.ProcessForce.API.Documents.OperationTimeRecording;
 using CylaLia.ProcessForce.API.Documents.OperationTimeRecordingAdjustment;
 using CylaLia.ProcessForce.API.Enumerators;
 using CylaLia.ProcessForce.Tests.API;
-using Npgsql;
 using Xunit;
 using Gui = SAPbouiCOM;
 
@@ -78,13 +77,8 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void ARecordingPickedToCopyFromFillsTheLinesAndWarnsOfItsFinishedOrders()
         {
-            FreshDatabase.Make("sbo_test_s19s19otr_cfr", "OperationTimeRecordings", "OperationTimeRecordingsAdjustment", "ManufacturingOrder");
-            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_s19s19otr_cfr"))
-            {
-                db.Open();
-                using (var insert = new NpgsqlCommand(@"INSERT INTO ""@DORBEFEN_OMOR"" (""DocEntry"", ""DocNum"", ""U_Status"") VALUES (7, 17, 'FI')", db))
-                    insert.ExecuteNonQuery();
-            }
+            SAPbobsCOM.Company company = FreshDatabase.Make("sbo_test_s19s19otr_cfr", "OperationTimeRecordings", "OperationTimeRecordingsAdjustment", "ManufacturingOrder");
+            ((SAPbobsCOM.Recordset)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset)).DoQuery(@"INSERT INTO ""@DORBEFEN_OMOR"" (""DocEntry"", ""DocNum"", ""U_Status"") VALUES (7, 17, 'FI')");
             Gui.Application application = StartClient();
             var messages = new List<string>();
             application.StatusBarEvent += (text, type) => messages.Add(text);

@@ -4,7 +4,8 @@ using SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.API.UI.Tools
 {
-    // Written from their callers: the maintainable item screen's tools (assigned objects and meter controls).
+    // Written from their callers: the maintainable item screen's tools (assigned objects and meter controls),
+    // and the lock of a document whose status ends its editing (orders, meter and inspection readings).
     public static partial class FormTools
     {
         /// <summary>

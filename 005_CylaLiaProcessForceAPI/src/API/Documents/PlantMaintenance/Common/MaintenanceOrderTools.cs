@@ -54,10 +54,12 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
             return ReadCodes(token, "SELECT T0.\"U_ClassCode\" FROM \"@DORBEFEN_OIPT\" T0 WHERE T0.\"U_ClassCode\" IS NOT NULL", new[] { "Code" }, new[] { pointType }, false);
         }
 
-        /// <summary>Codes of the maintainable items of the class, category, effective meter type and code given (each filter only when set).</summary>
-        public static List<string> GetMaintainableItems(string token, bool addEmpty, string classCode, string categoryCode, string emType = "", string miCode = "")
+        /// <summary>Codes of the maintainable items of the class, category, effective meter type and code given (each filter only when set); inactive items (U_Inactive Y) only when asked.</summary>
+        public static List<string> GetMaintainableItems(string token, bool addEmpty, string classCode, string categoryCode, string emType = "", string miCode = "", bool includeInactive = true)
         {
             string sql = "SELECT T0.\"Code\" FROM \"@DORBEFEN_OMIT\" T0 WHERE 1 = 1";
+            if (!includeInactive)
+                sql += " AND IFNULL(T0.\"U_Inactive\", 'N') <> 'Y'";
             if (!string.IsNullOrWhiteSpace(emType))
                 sql += " AND EXISTS (SELECT 1 FROM \"@DORBEFEN_MIT1\" T1 WHERE T1.\"Code\" = T0.\"Code\" AND T1.\"U_EMType\" = @emType)";
             return ReadCodes(token, sql, new[] { "U_MIClass", "U_MICategory", "Code", "emType" }, new[] { classCode, categoryCode, miCode, emType }, addEmpty);

@@ -83,7 +83,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
     {
         public static string Convert(object value)
         {
-            return System.Convert.ToString(value) ?? string.Empty;
+            return MaintenanceOrderPriorityConverter.Convert(value);
         }
     }
 }

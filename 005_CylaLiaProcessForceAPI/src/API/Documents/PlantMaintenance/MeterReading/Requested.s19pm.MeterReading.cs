@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading
         public static void UISetFormControls(Form form, IMeterReading meterReading)
         {
             var status = Common.MeterReadingStatusConverter.ToStatus(meterReading.U_Status);
-            if (string.IsNullOrEmpty(meterReading.U_Status) || (status != MeterReadingStatus.Closed && status != MeterReadingStatus.Canceled))
+            if (status != MeterReadingStatus.Closed && status != MeterReadingStatus.Canceled)
                 return;
             UI.Tools.FormTools.DisableEditableItems(form);
         }

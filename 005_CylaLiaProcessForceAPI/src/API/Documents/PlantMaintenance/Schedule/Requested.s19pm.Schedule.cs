@@ -44,7 +44,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
 
     public partial interface IScheduleServicedMIs
     {
-        /// <summary>The last maintenance order's number and status and the meter reading's number, as the screen shows them (not stored).</summary>
+        /// <summary>The last maintenance order's number and status and the meter reading's number, kept per line while the screen fills it (not stored; no column shows them).</summary>
         string DS_LastMODocNum { get; set; }
         string DS_LastMOStatus { get; set; }
         string DS_MeterReadingDocNum { get; set; }
@@ -52,8 +52,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
 
     public partial class ScheduleServicedMIs
     {
-        public string DS_LastMODocNum { get; set; }
-        public string DS_LastMOStatus { get; set; }
-        public string DS_MeterReadingDocNum { get; set; }
+        public string DS_LastMODocNum { get { return GetLineValue(); } set { SetLineValue(value); } }
+        public string DS_LastMOStatus { get { return GetLineValue(); } set { SetLineValue(value); } }
+        public string DS_MeterReadingDocNum { get { return GetLineValue(); } set { SetLineValue(value); } }
     }
 }
