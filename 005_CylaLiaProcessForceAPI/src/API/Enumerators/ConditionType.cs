@@ -55,5 +55,8 @@ namespace CylaLia.ProcessForce.API.Enumerators
         LE = ctLessThanOrEqual,
         [DatabaseValue("BT")]
         BT = ctBetween,
+        /// <summary>A property line picked on the resource screen: a condition on the value, as other screens give a picked property (EQ).</summary>
+        [DatabaseValue("EQ")]
+        Mathimatical = ctEqual,
     }
 }

@@ -71,7 +71,7 @@ namespace CylaLia.ProcessForce.API.Documents.Resource
         IResourcePlanningInformation PlanningInformation { get; }
     }
 
-    public interface IResourceProperties : IUDOChildBean, IEnumerable<IResourceProperties>
+    public partial interface IResourceProperties : IUDOChildBean, IEnumerable<IResourceProperties>
     {
         string U_RscCode { get; set; }
         string U_PrpCode { get; set; }

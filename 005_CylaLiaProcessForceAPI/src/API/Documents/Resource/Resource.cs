@@ -119,7 +119,7 @@ namespace CylaLia.ProcessForce.API.Documents.Resource
         }
     }
 
-    public class ResourceProperties : ChildBeans<IResourceProperties>, IResourceProperties
+    public partial class ResourceProperties : ChildBeans<IResourceProperties>, IResourceProperties
     {
         public ResourceProperties(UDOBean masterBean) : base(masterBean)
         {
