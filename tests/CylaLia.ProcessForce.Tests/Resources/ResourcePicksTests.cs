@@ -1,0 +1,87 @@
+// The resource screen (menu DORBEFEN_12, form DORBEFEN_Resource): the group picked from the group name
+// box's list (CFL_RSC_GRP) becomes the resource's group, and the box shows the group's name; a property
+// picked on a property line (CFL_RSC_PRP1) becomes that line's property, with an EQ condition.
+using System.Collections.Generic;
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
+using static CylaLia.Core.UI.UIInitializator;
+using CylaLia.ProcessForce.Tests.API;
+using SAPbobsCOM;
+using Xunit;
+using Gui = SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tests.Resources
+{
+    public class ResourcePicksTests
+    {
+        private static Gui.Form Open(out Gui.Application application)
+        {
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+            return FormDispatcher.Dispatch("DORBEFEN_12").LoadForm();
+        }
+
+        private static void Run(Gui.Application application, string verb, params string[] args)
+        {
+            typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands")
+                .GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { application, verb, new List<string>(args) });
+        }
+
+        [Fact]
+        public void TheGroupPickedFromTheListBecomesTheResourcesGroup()
+        {
+            Company company = FreshDatabase.Make("sbo_test_s20s20res_grp", "Resources");
+            var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+            rs.DoQuery("INSERT INTO \"@DORBEFEN_ORGR\" (\"Code\", \"Name\", \"U_RscGrpCode\", \"U_RscGrpName\") VALUES ('7', '7', 'SAWS', 'Saw machines')");
+
+            Gui.Form form = Open(out Gui.Application application);
+            try
+            {
+                Run(application, "choose", form.UniqueID, "grpNamBox", "7");
+
+                Assert.Equal("Saw machines", ((Gui.EditText)form.Items.Item("grpNamBox").Specific).Value.Trim());
+                Assert.Equal("SAWS", form.DataSources.DBDataSources.Item("@DORBEFEN_ORSC").GetValue("U_RscGrpCode", 0).Trim());
+            }
+            finally
+            {
+                form.Close();
+                company.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void ThePropertyPickedOnALineBecomesThatLinesProperty()
+        {
+            Company company = FreshDatabase.Make("sbo_test_s20s20res_prp", "Resources", "ResourcesProperty");
+            var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+            rs.DoQuery("INSERT INTO \"@DORBEFEN_OPRR\" (\"Code\", \"Name\", \"U_RscPrpCode\", \"U_RscPrpName\") VALUES ('3', '3', 'HEIGHT', 'Height')");
+
+            Gui.Form form = Open(out Gui.Application application);
+            try
+            {
+                Gui.DBDataSource lines = form.DataSources.DBDataSources.Item("@DORBEFEN_RSC1");
+                lines.Clear();
+                lines.InsertRecord(0);
+                ((Gui.Matrix)form.Items.Item("rscPrpMtx").Specific).LoadFromDataSource();
+
+                Run(application, "choose", form.UniqueID, "rscPrpMtx", "prpCodCol", "1", "3");
+
+                Assert.Equal("HEIGHT", lines.GetValue("U_PrpCode", 0).Trim());
+                Assert.Equal("EQ", lines.GetValue("U_PrpConType", 0).Trim());
+            }
+            finally
+            {
+                form.Close();
+                company.Disconnect();
+            }
+        }
+    }
+}
