@@ -1,6 +1,7 @@
 // The resource screen (menu DORBEFEN_12, form DORBEFEN_Resource): the group picked from the group name
 // box's list (CFL_RSC_GRP) becomes the resource's group, and the box shows the group's name; a property
-// picked on a property line (CFL_RSC_PRP1) becomes that line's property, with an EQ condition.
+// picked on a property line (CFL_RSC_PRP1) becomes that line's property, with an EQ condition; a word
+// picked on a line (CFL_WordCode, narrowed to the words of the line's property) becomes its word.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -76,6 +77,36 @@ namespace CylaLia.ProcessForce.Tests.Resources
 
                 Assert.Equal("HEIGHT", lines.GetValue("U_PrpCode", 0).Trim());
                 Assert.Equal("EQ", lines.GetValue("U_PrpConType", 0).Trim());
+            }
+            finally
+            {
+                form.Close();
+                company.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void TheWordPickedOnAPropertyLineBecomesThatLinesWord()
+        {
+            Company company = FreshDatabase.Make("sbo_test_s20s20res_wrd", "Resources", "ResourcesProperty", "Wordbook");
+            var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+            rs.DoQuery("INSERT INTO \"@DORBEFEN_OPRR\" (\"Code\", \"Name\", \"U_RscPrpCode\") VALUES ('3', '3', 'HEIGHT')");
+            rs.DoQuery("INSERT INTO \"@DORBEFEN_PRR1\" (\"Code\", \"LineId\", \"U_WordCode\") VALUES ('3', 1, 'TALL')");
+            rs.DoQuery("INSERT INTO \"@DORBEFEN_OWRD\" (\"Code\", \"Name\", \"U_WordCode\", \"U_WordName\") VALUES ('10', '10', 'TALL', 'Tall')");
+
+            Gui.Form form = Open(out Gui.Application application);
+            try
+            {
+                Gui.DBDataSource lines = form.DataSources.DBDataSources.Item("@DORBEFEN_RSC1");
+                lines.Clear();
+                lines.InsertRecord(0);
+                lines.SetValue("U_PrpCode", 0, "HEIGHT");
+                ((Gui.Matrix)form.Items.Item("rscPrpMtx").Specific).LoadFromDataSource();
+
+                Run(application, "choose", form.UniqueID, "rscPrpMtx", "prpWrCCol", "1", "10");
+
+                Assert.Equal("TALL", lines.GetValue("U_WordCode", 0).Trim());
+                Assert.Equal("HEIGHT", lines.GetValue("U_PrpCode", 0).Trim());
             }
             finally
             {
