@@ -18,6 +18,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchesSetup
     [Log]
     internal class BatchDetailsEventHandler : ApplicationItemEvent
     {
+        private string _CurrItemCode;
+        private int _CurrRow;
+
         /// <summary>
         /// The selected matrix row starts at 1, so the first batch row counts as selected until a
         /// row of item "3" is clicked.
