@@ -44,5 +44,10 @@ namespace CylaLia.ProcessForce.API.Enumerators
         DORBEFEN_Yes = Yes,
         [DatabaseValue("N")]
         DORBEFEN_No = No,
+        // The test protocol screen's spelling.
+        [DatabaseValue("Y")]
+        ctYes = Yes,
+        [DatabaseValue("N")]
+        ctNo = No,
     }
 }

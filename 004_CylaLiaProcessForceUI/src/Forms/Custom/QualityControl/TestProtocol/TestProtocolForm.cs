@@ -324,6 +324,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.TestProtocol
             internal class QcProperties
             {
                 internal const string GridItemUid = "tprPrpMtx";
+                internal const string ID = GridItemUid;
                 internal const string QcPropertiesTabItemUid = "tprPrpTab";
                 internal const string QcCharacteristics = "tprRct";
 
@@ -358,6 +359,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.TestProtocol
             internal class ItemProperties
             {
                 internal const string GridItemUid = "tprIPrMtx";
+                internal const string ID = GridItemUid;
 
                 internal static readonly List<string> SortSupportedColumns;
 
@@ -458,6 +460,14 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.TestProtocol
                     internal const string UseFor = "UseFor";
                 }
             }
+
+            // The item handler's names of the same controls (TestProtocolEventHandler.4); the
+            // "only for MOR with operation" box is the one the transaction flags enable with it.
+            internal class TrsOprCmb { internal const string ID = Transactions.OperationComboBoxItemUid; }
+            internal class TrsMnfOrdChk { internal const string ID = Transactions.MarkWorkOrderAsOperationCompletedCheckBoxUid; }
+            internal class QCResources { internal const string ID = Resources.GridItemUid; }
+            internal class QCItems { internal const string ID = Items.GridItemUid; }
+            internal class AttachmentsMatrix { internal const string ID = Attachments.GridItemUid; }
         }
 
         internal class DataSources

@@ -55,7 +55,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocol
         YesNoType U_TrsMnfGdsRcpt { get; set; }
         YesNoType U_TrsMnfOrder { get; set; }
         string U_TrsOprCode { get; set; }
-        string U_TsrOnly4MorWithOperation { get; set; }
+        YesNoType U_TsrOnly4MorWithOperation { get; set; }
         string U_TrsInvBtchReTest { get; set; }
         string U_TrsInvSnReTest { get; set; }
         string U_StockTrans { get; set; }

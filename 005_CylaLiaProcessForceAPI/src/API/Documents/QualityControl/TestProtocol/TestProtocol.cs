@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Enumerators;
 
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocol
 {
-    [UDOObject(ObjectTypes.TestProtocol, ObjectTypes.DORBEFEN_TestPrcl, ObjectTypes.QCTestProtocol, ObjectTypes.QCProtocol, ObjectTypes.oTestProtocol_UDO, ObjectTypes.ttTestProtocol, ObjectTypes.pf_OTestProtocol)]
+    [UDOObject(ObjectTypes.TestProtocol, ObjectTypes.DORBEFEN_TestPrcl, ObjectTypes.QCTestProtocol, ObjectTypes.QCProtocol, ObjectTypes.oTestProtocol_UDO, ObjectTypes.ttTestProtocol, ObjectTypes.pf_OTestProtocol, ObjectTypes.Test)]
     public partial class TestProtocol : QualityControlUDOBean, ITestProtocol
     {
         private readonly TestProtocolProperties properties;
@@ -83,7 +83,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocol
         public YesNoType U_TrsMnfGdsRcpt { get { return Get<YesNoType?>() ?? YesNoType.No; } set { Set(value); } }
         public YesNoType U_TrsMnfOrder { get { return Get<YesNoType?>() ?? YesNoType.No; } set { Set(value); } }
         public string U_TrsOprCode { get { return Get<string>(); } set { Set(value); } }
-        public string U_TsrOnly4MorWithOperation { get { return Get<string>(); } set { Set(value); } }
+        public YesNoType U_TsrOnly4MorWithOperation { get { return Get<YesNoType?>() ?? YesNoType.No; } set { Set(value); } }
         public string U_TrsInvBtchReTest { get { return Get<string>(); } set { Set(value); } }
         public string U_TrsInvSnReTest { get { return Get<string>(); } set { Set(value); } }
         public string U_StockTrans { get { return Get<string>(); } set { Set(value); } }
