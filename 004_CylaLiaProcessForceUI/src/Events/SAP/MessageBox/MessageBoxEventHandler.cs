@@ -16,7 +16,6 @@ using CylaLia.Core.Translations;
 using CylaLia.Core.Connection;
 using System.Collections.Generic;
 using CylaLia.Core.UI.Tools;
-using CylaLia.ProcessForce.Documents;
 using CylaLia.Core.DI;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.MessageBox
@@ -28,6 +27,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.MessageBox
     [EnableEvent("0")]
     internal class MessageBoxEventHandler : ApplicationItemEvent
     {
+        private SAPbouiCOM.Form form;
+
         public MessageBoxEventHandler() : base()
         {
         }
