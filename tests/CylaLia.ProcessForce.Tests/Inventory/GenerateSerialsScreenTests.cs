@@ -21,7 +21,7 @@ namespace CylaLia.ProcessForce.Tests.Inventory
 
         const string DocumentXml =
             "<Application><forms><action type=\"add\"><form uid=\"GR143s17bat\" FormType=\"143\" title=\"Goods Receipt PO\" mode=\"3\">" +
-            "<items><action type=\"add\"><item uid=\"38\" type=\"127\" left=\"5\" top=\"100\" width=\"400\" height=\"100\"><specific><columns><action type=\"add\">" +
+            "<items><action type=\"add\"><item uid=\"10000330\" type=\"4\"/><item uid=\"38\" type=\"127\" left=\"5\" top=\"100\" width=\"400\" height=\"100\"><specific><columns><action type=\"add\">" +
             "<column uid=\"1\" type=\"16\"/><column uid=\"10002117\" type=\"16\"/><column uid=\"110\" type=\"16\"/>" +
             "<column uid=\"U_Classification\" type=\"16\"/><column uid=\"U_Revision\" type=\"16\"/><column uid=\"U_RevisionName\" type=\"16\"/>" +
             "</action></columns></specific></item></action></items></form></action></forms></Application>";

@@ -27,6 +27,7 @@ namespace CylaLia.ProcessForce.Tests.Pick
             "</action></dbdatasources></datasources>" +
             "<items><action type=\"add\">" +
             "<item uid=\"81\" type=\"113\" left=\"5\" top=\"5\" width=\"100\" height=\"14\"/>" +
+            "<item uid=\"10000330\" type=\"4\" left=\"300\" top=\"5\" width=\"80\" height=\"19\"/>" +
             "<item uid=\"38\" type=\"127\" left=\"5\" top=\"100\" width=\"400\" height=\"100\">" +
             "<specific><columns><action type=\"add\">" +
             "<column uid=\"1\" type=\"16\" title=\"Item No.\" editable=\"1\"><databind databound=\"1\" table=\"PDN1\" alias=\"ItemCode\"/></column>" +

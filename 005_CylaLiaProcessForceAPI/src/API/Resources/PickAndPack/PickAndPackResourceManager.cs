@@ -13,6 +13,10 @@ namespace CylaLia.ProcessForce.API.Resources.PickAndPack
         public const string GetLastGoodsReturnDraft =
             "SELECT TOP 1 T0.\"DocEntry\" FROM \"ODRF\" T0 WHERE T0.\"ObjType\" = '21' ORDER BY T0.\"DocEntry\" DESC";
 
+        /// <summary>The newest draft of a goods receipt PO (object type 20): DocEntry.</summary>
+        public const string GetLastGoodsReceiptPODraft =
+            "SELECT TOP 1 T0.\"DocEntry\" FROM \"ODRF\" T0 WHERE T0.\"ObjType\" = '20' ORDER BY T0.\"DocEntry\" DESC";
+
         /// <summary>
         /// The lines of the inventory transfer @InvTransferDocEntry, as a purchase document's lines
         /// copied from it read them.
@@ -25,6 +29,7 @@ namespace CylaLia.ProcessForce.API.Resources.PickAndPack
         private static readonly Dictionary<string, string> resources = new Dictionary<string, string>
         {
             { nameof(GetLastGoodsReturnDraft), GetLastGoodsReturnDraft },
+            { nameof(GetLastGoodsReceiptPODraft), GetLastGoodsReceiptPODraft },
             { nameof(GetInvTransferLines), GetInvTransferLines },
         };
 
