@@ -40,14 +40,22 @@ namespace CylaLia.ProcessForce.Tests.Pick
         }
 
         [Fact]
-        public void TheReceiptShowsTheFromInventoryTransferButtonWithItsListOfTransfers()
+        public void TheReceiptShowsTheFromInventoryTransferButtonWithTheVendorsTransfers()
         {
-            Gui.Form form = Open("sbo_test_s20s20sap_grpobtn", "S20GRPOBTN", "SELECT 1", out _);
+            Gui.Form form = Open("sbo_test_s20s20sap_grpobtn", "S20GRPOBTN",
+                "INSERT INTO \"OWTR\" (\"DocEntry\", \"DocNum\", \"CardCode\") VALUES (11, 11, 'V100'), (12, 12, 'V200')", out Gui.Application application);
             Gui.Item button = form.Items.Item("DORBEFEN_ItBtn");
             Assert.True(button.Visible);
             Assert.Equal(form.Items.Item("10000330").Top, button.Top);
             Assert.Equal("DORBEFEN_ItCFL", ((Gui.Button)button.Specific).ChooseFromListUID);
-            Assert.Equal("67", form.ChooseFromLists.Item("DORBEFEN_ItCFL").ObjectType);
+            Gui.ChooseFromList transfers = form.ChooseFromLists.Item("DORBEFEN_ItCFL");
+            Assert.Equal("67", transfers.ObjectType);
+
+            // With the vendor typed, the button's list holds that vendor's transfers only (another's is not there to choose).
+            run.Invoke(null, new object[] { application, "set", new List<string> { "S20GRPOBTN", "4", "V100" } });
+            run.Invoke(null, new object[] { application, "choose", new List<string> { "S20GRPOBTN", "DORBEFEN_ItBtn", "12" } });
+            Gui.Conditions conditions = transfers.GetConditions();
+            Assert.Equal("1 CardCode V100", conditions.Count + " " + conditions.Item(0).Alias + " " + conditions.Item(0).CondVal);
         }
 
         [Fact]
