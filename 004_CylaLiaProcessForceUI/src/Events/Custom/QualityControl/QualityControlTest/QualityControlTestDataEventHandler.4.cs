@@ -352,7 +352,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 udo = (IQualityControlTest2)Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_QCTest);
                 ((UIUDOBean)udo).LoadFromForm(form);
                 ((UIUDOBean)udo).LoadToFormAfterLoad(form);
-                FormTools.SetControlsOnQCTestForm(form, udo);
+                API.UI.Tools.FormTools.SetControlsOnQCTestForm(form, udo);
             }
             catch (Exception exc)
             {
