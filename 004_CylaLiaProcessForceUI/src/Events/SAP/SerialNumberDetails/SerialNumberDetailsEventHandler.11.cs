@@ -26,7 +26,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SerialNumberDetails
                 {
                 // The layout comes from the XML file and is applied before the form loads, so
                 // later steps can rely on its items.
-                Tools.FormUpdater.Engine.FormUpdater.UpdateFormEx(itemEvent.CurrentForm, itemEvent.FormTypeEx, "UI\\Forms\\SAP\\SerialNumberDetails\\DORBEFEN_SerialNumberDetailsForm.xml", "Serial Number Details");
+                CylaLia.ProcessForce.Tools.FormUpdater.Engine.FormUpdater.UpdateFormEx(itemEvent.CurrentForm, itemEvent.FormTypeEx, "UI\\Forms\\SAP\\SerialNumberDetails\\DORBEFEN_SerialNumberDetailsForm.xml", "Serial Number Details");
                 }
             catch (Exception)
                 {

@@ -50,14 +50,12 @@ namespace CylaLia.ProcessForce.API.Queries.QualityControl
         public CTRecordset CountOfQualityControlTestProtocols(string token, string itemCode, string revisionCode, string operationCode, string transactionTypeField, string businessPartnerTypeField, string businessPartnerCode, bool isPickReceipt)
         {
             string transaction = Column(transactionTypeField);
-            string partner = Column(businessPartnerTypeField);
             var qm = new QueryManager();
             qm.CommandText = "SELECT COUNT(*) AS \"Count\" FROM \"@DORBEFEN_OTCL\" T0 WHERE T0.\"U_ItemCode\" = @itemCode " +
                 "AND T0." + transaction + " = 'Y' " +
                 "AND (@revCode = '' OR IFNULL(T0.\"U_RevCode\", '') = '' OR T0.\"U_RevCode\" = @revCode) " +
                 "AND (@oprCode = '' OR IFNULL(T0.\"U_TrsOprCode\", '') = '' OR T0.\"U_TrsOprCode\" = @oprCode) " +
-                "AND ((IFNULL(T0." + partner + ", '') = ''" + (isPickReceipt ? " AND IFNULL(T0.\"U_TrsMnfPickRcptEmptyBpNot4All\", 'N') <> 'Y'" : "") + ") " +
-                "OR T0." + partner + " = @bpCode)";
+                PartnerCondition(businessPartnerTypeField, "@bpCode", isPickReceipt);
             qm.AddParameter("itemCode", itemCode);
             qm.AddParameter("revCode", revisionCode ?? string.Empty);
             qm.AddParameter("oprCode", operationCode ?? string.Empty);
@@ -65,9 +63,21 @@ namespace CylaLia.ProcessForce.API.Queries.QualityControl
             return qm.Execute(token);
         }
 
+        // The partner condition on the test protocol's partner column named by the caller: empty (any
+        // partner; for a pick receipt only when the protocol does not say otherwise) or the partner
+        // given; none when the transaction has no partner column (stock transfer, retests).
+        internal static string PartnerCondition(string businessPartnerTypeField, string bpCode, bool isPickReceipt)
+        {
+            if (string.IsNullOrEmpty(businessPartnerTypeField))
+                return "";
+            string partner = Column(businessPartnerTypeField);
+            return "AND ((IFNULL(T0." + partner + ", '') = ''" + (isPickReceipt ? " AND IFNULL(T0.\"U_TrsMnfPickRcptEmptyBpNot4All\", 'N') <> 'Y'" : "") + ") " +
+                "OR T0." + partner + " = " + bpCode + ")";
+        }
+
         // A column of the test protocol table named by the caller, as a quoted name (letters,
         // digits and underscores only).
-        private static string Column(string name)
+        internal static string Column(string name)
         {
             if (!Regex.IsMatch(name ?? string.Empty, "^[A-Za-z0-9_]+$"))
                 throw new System.ArgumentException("Not a column name: " + name);

@@ -341,7 +341,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                         // only manufacturing orders.
                         doc.U_MnfOrder = qcData.DocEntry;
                         doc.U_MnfOprCode = qcData.OperationCode;
-                        doc.U_Origin = qcData.Origin;
+                        doc.U_Origin = API.Enumerators.DatabaseValueAttribute.Of(qcData.Origin);
                         // A batch retest pool carries only the first batch.
                         if(doc.U_TransType=="BT")
                         {
@@ -361,7 +361,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                         doc.U_BpCode = qcData.BpCode;
                         doc.U_MnfOrder = qcData.DocEntry;
                         doc.U_MnfOprCode = qcData.OperationCode;
-                        doc.U_Origin = qcData.Origin;
+                        doc.U_Origin = API.Enumerators.DatabaseValueAttribute.Of(qcData.Origin);
                         // Each batch becomes its own line. SetCurrentLine selects line i before
                         // the values are set, and Add appends it.
                         for (var i = 0; i < qcData.Batches.Count; i++)
