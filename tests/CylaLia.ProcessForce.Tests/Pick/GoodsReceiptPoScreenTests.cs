@@ -76,7 +76,7 @@ namespace CylaLia.ProcessForce.Tests.Pick
             application.RightClickEvent += (ref Gui.ContextMenuInfo info, out bool bubble) =>
             {
                 bubble = true;
-                if (info.BeforeAction)
+                if (info.BeforeAction && info.FormUID == "S20GRPOQCT")
                     run.Invoke(null, new object[] { application, "menu", new List<string> { "DORBEFEN_CreateQualityControlTest|S20GRPOQCT|1", "S20GRPOQCT" } });
             };
             run.Invoke(null, new object[] { application, "rclick", new List<string> { "S20GRPOQCT", "38", "1", "1" } });
