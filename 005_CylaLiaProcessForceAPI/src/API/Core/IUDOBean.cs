@@ -11,6 +11,8 @@ namespace CylaLia.ProcessForce.API.Core
         string Token { get; }
         int GetByKey(string key);
         int GetByKey(int docEntry);
+        /// <summary>The record as the given instance of its change log holds it.</summary>
+        int GetByKey(string key, int instance);
         int Add();
         int Update();
         int Delete();

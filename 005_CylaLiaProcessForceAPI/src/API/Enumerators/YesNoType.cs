@@ -9,6 +9,8 @@ namespace CylaLia.ProcessForce.API.Enumerators
         // Other spellings the plant maintenance screens use for the same two values.
         [DatabaseValue("Y")]
         YES = Yes,
+        [DatabaseValue("Y")]
+        yes = Yes,
         [DatabaseValue("N")]
         NO = No,
         [DatabaseValue("Y")]

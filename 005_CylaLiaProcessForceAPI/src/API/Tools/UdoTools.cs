@@ -9,5 +9,16 @@ namespace CylaLia.ProcessForce.API.Tools
         {
             return !string.IsNullOrEmpty(QueryManager.ExecuteSimpleQuery<string>(string.Empty, "OUDO", "Code", "TableName", "DORBEFEN_IDT1"));
         }
+
+        /// <summary>The API's object type of the UDO registered under the code (a change log's object).</summary>
+        public static CylaLia.ProcessForce.API.Core.ObjectTypes GetObjectTypeByObjectCode(string objectCode)
+        {
+            var objectType = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.ObjectTypeOfUdo(objectCode);
+            if (objectType == null)
+            {
+                throw new System.ArgumentException(string.Format("The API has no object for the UDO {0}.", objectCode), "objectCode");
+            }
+            return objectType.Value;
+        }
     }
 }

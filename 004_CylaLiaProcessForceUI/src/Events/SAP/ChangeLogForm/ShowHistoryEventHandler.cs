@@ -19,6 +19,11 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ChangeLogForm
     [ApplyFilter(new string[] { "285" })]
     internal class ShowHistoryEventHandler : ApplicationItemEvent
     {
+        private List<IFormInitializer> initializers;
+        private string objectType;
+        private string instanceNumber;
+        private string docEntry;
+
         public override void OnDoubleClickAfter(string FormUID, ref PItemEvent itemEvent)
         {
             // The list is reused across double-clicks and cleared first, so a selection made later

@@ -23,7 +23,10 @@ namespace CylaLia.ProcessForce.API.UI.BatchTreacebility
             UnBind = UpdateMode,
             // The item details' item handler's names: a box ticked to inherit (MANAGED) binds read-only, unticked (PL_MANAGED) the item's own.
             MANAGED = AddMode,
-            PL_MANAGED = UpdateMode
+            PL_MANAGED = UpdateMode,
+            // The change log's history view's names: a box ticked to inherit binds the stored field read-only (UDF), unticked the item's own (Manual).
+            UDF = AddMode,
+            Manual = UpdateMode
         }
 
         // The general traceability fields: expiry and consume dates, their warnings, shelf time and inspection days.
