@@ -55,7 +55,7 @@ namespace CylaLia.ProcessForce.API.Enumerators
         LE = ctLessThanOrEqual,
         [DatabaseValue("BT")]
         BT = ctBetween,
-        /// <summary>A property line picked on the resource screen: a condition on the value, as other screens give a picked property (EQ).</summary>
+        /// <summary>A property line picked on the resource screen: no file names its code; stored as the code other screens give a picked property (EQ).</summary>
         [DatabaseValue("EQ")]
         Mathimatical = ctEqual,
     }

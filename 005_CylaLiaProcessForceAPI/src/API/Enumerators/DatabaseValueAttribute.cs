@@ -16,11 +16,10 @@ namespace CylaLia.ProcessForce.API.Enumerators
 
         public string Value { get; private set; }
 
-        /// <summary>The value that stands in the database for the enumerator value.</summary>
+        /// <summary>The value that stands in the database for the enumerator value (as the beans store it).</summary>
         public static string Of(Enum value)
         {
-            var attribute = (DatabaseValueAttribute)GetCustomAttribute(value.GetType().GetField(value.ToString()), typeof(DatabaseValueAttribute));
-            return attribute != null ? attribute.Value : value.ToString();
+            return (string)Core.FieldValueConverter.ToDatabase(value);
         }
     }
 }

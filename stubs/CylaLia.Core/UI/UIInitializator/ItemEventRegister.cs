@@ -95,7 +95,7 @@ namespace CylaLia.Core.UI
                 return forms.FirstOrDefault(f => f.Attribute.FormType == menuOrFormType)?.Attribute.Licences ?? new RequiredLicenceType[0];
             }
 
-            /// <summary>The initializers whose form XML binds the form to the object type (its ObjectType attribute), of the forms whose licences the licence server grants (a form opened from another screen passes the check as one opened from its menu).</summary>
+            /// <summary>The initializers whose form XML binds the form to the object type (its ObjectType attribute), of the forms whose licences the licence server grants.</summary>
             internal static IEnumerable<Type> FindInitializersOfObject(string objectType)
             {
                 foreach (FormRegistration registration in forms)
