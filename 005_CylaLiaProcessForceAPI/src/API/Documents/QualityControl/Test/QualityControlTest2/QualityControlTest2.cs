@@ -6,7 +6,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlTest2
 {
-    [UDOObject(ObjectTypes.QualityControlTest, ObjectTypes.DORBEFEN_QCTest, ObjectTypes.DORBEFEN_QCTest2, ObjectTypes.DORBEFEN_OQCT, ObjectTypes.tQualityControlTest2)]
+    [UDOObject(ObjectTypes.QualityControlTest, ObjectTypes.DORBEFEN_QCTest, ObjectTypes.DORBEFEN_QCTest2, ObjectTypes.DORBEFEN_OQCT, ObjectTypes.tQualityControlTest2, ObjectTypes.TestCode)]
     public partial class QualityControlTest2 : QualityControlUDOBean, IQualityControlTest2
     {
         private readonly QualityControlTest2TestResults testResults;
