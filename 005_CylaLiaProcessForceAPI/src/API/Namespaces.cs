@@ -534,7 +534,6 @@ namespace CylaLia.ProcessForce.API.Tools.Helpers { internal static class Namespa
 namespace CylaLia.ProcessForce.API.Tools.ItemDetails { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Tools.Items { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Tools.MRP { internal static class NamespaceMarker { } }
-namespace CylaLia.ProcessForce.API.Tools.ManufacturingOrderTools { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Tools.OperationUtils { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Tools.SeriesConfiguration { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Tools.UDO { internal static class NamespaceMarker { } }

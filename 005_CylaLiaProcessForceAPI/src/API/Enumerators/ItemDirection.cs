@@ -17,5 +17,10 @@ namespace CylaLia.ProcessForce.API.Enumerators
         idInput = Input,
         [DatabaseValue("O")]
         idOutput = Output,
+        // The letters the manufacturing order's context menu initializer uses.
+        [DatabaseValue("I")]
+        I = Input,
+        [DatabaseValue("O")]
+        O = Output,
     }
 }

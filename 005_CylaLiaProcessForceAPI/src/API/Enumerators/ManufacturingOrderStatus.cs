@@ -26,6 +26,20 @@ namespace CylaLia.ProcessForce.API.Enumerators
         [DatabaseValue("NS")]
         Planned = NotScheduled,
         [DatabaseValue("NS")]
-        NotStarted = NotScheduled
+        NotStarted = NotScheduled,
+        // The one-letter names the order's context menu initializer uses (its comments give R, S, F, N).
+        [DatabaseValue("NS")]
+        N = NotScheduled,
+        // P (planned) and C stand with R and S for the open orders there; C is read as Scheduled (a judgement: no file gives it).
+        [DatabaseValue("NS")]
+        P = NotScheduled,
+        [DatabaseValue("SC")]
+        C = Scheduled,
+        [DatabaseValue("RL")]
+        R = Released,
+        [DatabaseValue("ST")]
+        S = Started,
+        [DatabaseValue("FI")]
+        F = Finished
     }
 }

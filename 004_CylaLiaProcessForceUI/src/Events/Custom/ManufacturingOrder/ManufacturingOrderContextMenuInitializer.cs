@@ -23,7 +23,6 @@ using CylaLia.ProcessForce.UI.Events.Helpers;
 using CylaLia.ProcessForce.UI.Events.Helpers.ContextMenu;
 using SAPbouiCOM;
 using UIApiPlugin;
-using Application = CylaLia.Core.UI.Application.Application;
 using CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingOrder;
 using SAPbobsCOM;
 using DataTable = SAPbouiCOM.DataTable;
@@ -1318,7 +1317,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
             // All documents linked to this entry are loaded so the check below can see whether an
             // adjustment already exists; this makes the entry disappear after one adjustment is
             // made.
-            var collection = ManufacturingOrderTools.DocumentsTools
+            var collection = DocumentsTools
                 .GetLinkedDocumentsCollection(string.Empty, manufacturingrecord.DocEntry);
 
             if (manufacturingrecord.OperationType != "999000002" &&

@@ -1,0 +1,14 @@
+namespace CylaLia.ProcessForce.API.Enumerators
+{
+    /// <summary>
+    /// Codes of how a resource line is issued (U_IssueType of DORBEFEN_MOR16, a text field as on the bill's and
+    /// the operation's resource lines; 001 fills it from the resource's issue method, "M" by default).
+    /// </summary>
+    public static class IssueType
+    {
+        /// <summary>The default 001 gives every resource line (the BOM technology screen names it Machine).</summary>
+        public const string Machine = "M";
+        /// <summary>A resource whose work time is recorded. A judgement: no file gives its code; "W" is read from its name.</summary>
+        public const string Work = "W";
+    }
+}
