@@ -2,6 +2,8 @@
 // one internal marker so that the `using` compiles. No member is declared here.
 namespace CommonQueries { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.ProductionConfirmation { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.API.Documents.ActivitiesAndTasks { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.API.Documents.Pool { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Tracking.Jobs { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.AddOn { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.AddOn.Resources { internal static class NamespaceMarker { } }
@@ -423,6 +425,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ReceiptFromProduction.EventHandl
 namespace CylaLia.ProcessForce.UI.Events.Custom.RouteCardSchedulingFormClasses { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events.Custom.RoutingOperations.MachineTime { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events.Custom.Rtg { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.UI.Events.Custom.SelectFromInventory { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events.Custom.Settings { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events.Custom.Specification { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events.Custom.StagesRouting { internal static class NamespaceMarker { } }
@@ -476,6 +479,7 @@ namespace CylaLia.ProcessForce.UI.ExtendedMenu { internal static class Namespace
 namespace CylaLia.ProcessForce.UI.Extensions { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Extensions.Application.Forms.Abstracts { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Extensions.PFApplicationExtensions { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.UI.Extensions.SystemObjects { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Factories { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Factories.Events.Custom.PlantMaintenance.DowntimeReportBase { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Filters { internal static class NamespaceMarker { } }

@@ -15,5 +15,12 @@ namespace CylaLia.ProcessForce.API.Enumerators
         Run,
         [DatabaseValue("L")]
         Stock,
+        // Time types the screens' right-click checks name (scrap and rework lines on the recording,
+        // employee and machine lines on the adjustment) and whose one-letter codes no file gives: a
+        // judgement, no code, so no stored line is of them and those checks offer nothing.
+        Scrap,
+        Rework,
+        Employee,
+        Machine,
     }
 }

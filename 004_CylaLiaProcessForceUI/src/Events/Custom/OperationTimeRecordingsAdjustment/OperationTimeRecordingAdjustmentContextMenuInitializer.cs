@@ -13,6 +13,7 @@ using SAPbobsCOM;
 using SAPbouiCOM;
 using System;
 using CylaLia.Core.UI.Attributes;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustment
 {
@@ -23,6 +24,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
     [EnableEvent("DORBEFEN_OperTRecAdj")]
     internal class OperationTimeRecordingAdjustmentContextMenuInitializer : ApplicationRightClickEvent
     {
+        private ContextMenuManager _contextMenuManager;
+
         #region Constructors
 
         public OperationTimeRecordingAdjustmentContextMenuInitializer() : base()

@@ -5,8 +5,8 @@ using CylaLia.ProcessForce.API.Enumerators;
 
 namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecording
 {
-    [UDOObject(ObjectTypes.OperationTimeRecording, ObjectTypes.OT_OperationTimeRecording, ObjectTypes.OperationTimeRecordingObject, ObjectTypes.trORTDocument, ObjectTypes.eOperationTimeRecording, ObjectTypes.fms_OperationTimeRecording, ObjectTypes.DORBEFEN_TReq_LinesModel, ObjectTypes.DORBEFEN_OperTimeRec)]
-    public class OperationTimeRecording : UDOBean, IOperationTimeRecording
+    [UDOObject(ObjectTypes.OperationTimeRecording, ObjectTypes.OT_OperationTimeRecording, ObjectTypes.OperationTimeRecordingObject, ObjectTypes.eOperationTimeRecording, ObjectTypes.fms_OperationTimeRecording, ObjectTypes.DORBEFEN_TReq_LinesModel, ObjectTypes.DORBEFEN_OperTimeRec, ObjectTypes.otOperationTimeRecording)]
+    public partial class OperationTimeRecording : UDOBean, IOperationTimeRecording
     {
         private readonly OperationTimeRecordingLines lines;
         private readonly OperationTimeRecordingEmployeeTimeRecords employeeTimeRecords;

@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecordingAdjustment
 {
-    [UDOObject(ObjectTypes.OperationTimeRecordingAdjustment, ObjectTypes.OperTRecAdj, ObjectTypes.OT_OperationTimeRecordingAdjustment, ObjectTypes.oPF_OperationTimeRecordingAdjustment, ObjectTypes.OperationTimeRecordingsAdjustment, ObjectTypes.DORBEFEN_OTRTA, ObjectTypes.DORBEFEN_OTRAdjust, ObjectTypes.DORBEFEN_OperTRecAdj)]
+    [UDOObject(ObjectTypes.OperationTimeRecordingAdjustment, ObjectTypes.OperTRecAdj, ObjectTypes.OT_OperationTimeRecordingAdjustment, ObjectTypes.oPF_OperationTimeRecordingAdjustment, ObjectTypes.OperationTimeRecordingsAdjustment, ObjectTypes.DORBEFEN_OTRTA, ObjectTypes.DORBEFEN_OTRAdjust, ObjectTypes.DORBEFEN_OperTRecAdj, ObjectTypes.trORTDocument)]
     public partial class OperationTimeRecordingAdjustment : UDOBean, IOperationTimeRecordingAdjustment
     {
         private readonly OperationTimeRecordingAdjustmentLines lines;
