@@ -688,3 +688,5 @@ namespace CylaLia.Core.UI.Events.Messages { internal static class NamespaceMarke
 namespace CylaLia.ProcessForce.API.Core.Query { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Core.UI.DataSources { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events.Custom.CountingBox { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.UI.Editors { internal static class NamespaceMarker { } }
+namespace SBOLayer.DataContainers { internal static class NamespaceMarker { } }

@@ -512,3 +512,4 @@ namespace CylaLia.Core.Helpers.ClassWrappers { internal static class NamespaceMa
 namespace CylaLia.Core.Diagnostic.Logging { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.DI.Database.UpdateService { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.UI.Events.PreFilter { internal static class NamespaceMarker { } }
+namespace CylaLia.Core.UI.Catalogs { internal static class NamespaceMarker { } }

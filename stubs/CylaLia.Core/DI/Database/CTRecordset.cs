@@ -67,10 +67,17 @@ namespace CylaLia.Core.DI.Database
                         command.Parameters.AddWithValue(names[i], values[i] ?? DBNull.Value);
                 }
                 var result = new DataTable();
-                using (NpgsqlDataReader reader = command.ExecuteReader())
+                try
                 {
-                    if (reader.FieldCount > 0)
-                        result.Load(reader);
+                    using (NpgsqlDataReader reader = command.ExecuteReader())
+                    {
+                        if (reader.FieldCount > 0)
+                            result.Load(reader);
+                    }
+                }
+                catch (PostgresException e)
+                {
+                    throw new Exceptions.SQLQueryException(e.Message, e);
                 }
                 table = result;
                 position = 0;

@@ -10,6 +10,7 @@ using CylaLia.Core.UI.MenuManagement;
 using CylaLia.Core.UI.ProgressBars;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Generators;
+using CylaLia.ProcessForce.API.Generators.SerialNumberGenerator;
 using CylaLia.ProcessForce.API.Items;
 using CylaLia.ProcessForce.API.Items.MachineTimes;
 using CylaLia.ProcessForce.API;

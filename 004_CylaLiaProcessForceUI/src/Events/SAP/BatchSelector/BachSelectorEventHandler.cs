@@ -22,7 +22,7 @@ using CylaLia.Core.DI.Database;
 namespace CylaLia.ProcessForce.UI.Events.SAP.BatchSelector
 {
     [CylaLia.Core.UI.Attributes.EnableEvent("41")]
-    class BachSelectorEventHandler : ApplicationItemEvent
+    partial class BachSelectorEventHandler : ApplicationItemEvent
     {
         #region Fields
 

@@ -1,5 +1,6 @@
 using CylaLia.Core.DI.Database;
 using CylaLia.Core.UI;
+using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Catalogs;
 using CylaLia.Core.UI.Forms;
 using CylaLia.Core.UI.Tools;
@@ -15,7 +16,7 @@ using System.Linq;
 namespace CylaLia.ProcessForce.UI.Forms.Custom.GenerateBatches
 {
     [Core.UI.Attributes.LoadForm("DORBEFEN_GenBtch", "UI/Forms/Custom/GenerateBatches/DORBEFEN_GeneratebatchesForm.xml", new string[] { "DORBEFEN_BatchGenSP" }, RequiredLicenceType.GenerateBatchesFromRelease, RequiredLicenceType.NONE)]
-    internal class GenerateBatchesForm : Core.UI.Forms.AbstractFormInitializer
+    internal partial class GenerateBatchesForm : Core.UI.Forms.AbstractFormInitializer
     {
         public GenerateBatchesForm(Application app) : base(app)
         {
@@ -35,9 +36,9 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GenerateBatches
                 uds.Item("Counter").Value = "1";
                 uds.Item("ParentUID").Value = ParentFormUID;
                 uds.Item("Qty").ValueEx = Data.Quantity.ToString(CultureInfo.InvariantCulture);
-                // Only a release document as parent caps MaxQty at the batch quantity. Every other
-                // parent type gets the fixed value -100.
-                if (ParentFormType == CylaLia.ProcessForce.API.Core.ObjectTypes.ReleaseDocument)
+                // Only the client's batch numbers screen as parent caps MaxQty at the batch quantity.
+                // Every other parent type gets the fixed value -100.
+                if (ParentFormType == ParentType.SAP)
                 {
                     uds.Item("MaxQty").ValueEx = Data.Quantity.ToString(CultureInfo.InvariantCulture);
                 }
