@@ -18,10 +18,10 @@ namespace CylaLia.ProcessForce.Tests.Inventory
     {
         const string Database = "sbo_test_s21s21batch_docbtch";
 
-        const string DocumentXml =
-            "<Application><forms><action type=\"add\"><form uid=\"GR143s21bat\" FormType=\"143\" title=\"Goods Receipt PO\" mode=\"3\">" +
+        static string DocumentXml(string uid) =>
+            "<Application><forms><action type=\"add\"><form uid=\"" + uid + "\" FormType=\"143\" title=\"Goods Receipt PO\" mode=\"3\">" +
             "<items><action type=\"add\"><item uid=\"10000330\" type=\"4\"/><item uid=\"38\" type=\"127\" left=\"5\" top=\"100\" width=\"400\" height=\"100\"><specific><columns><action type=\"add\">" +
-            "<column uid=\"1\" type=\"16\"/><column uid=\"10002117\" type=\"16\"/><column uid=\"U_Classification\" type=\"16\"/>" +
+            "<column uid=\"1\" type=\"16\"/><column uid=\"10002117\" type=\"16\"/><column uid=\"110\" type=\"16\"/><column uid=\"U_Classification\" type=\"16\"/>" +
             "<column uid=\"U_Revision\" type=\"16\"/><column uid=\"U_RevisionName\" type=\"16\"/>" +
             "</action></columns></specific></item></action></items></form></action></forms></Application>";
 
@@ -31,13 +31,13 @@ namespace CylaLia.ProcessForce.Tests.Inventory
         }
 
         // The client's batch numbers screen: the document's lines (35, over SBDR) and the batches of the selected line (3).
-        static readonly string BatchScreenXml =
-            "<Application><forms><action type=\"add\"><form uid=\"BN41s21bat\" FormType=\"41\" title=\"Batch Number Setup\" mode=\"3\">" +
+        static string BatchScreenXml(string uid) =>
+            "<Application><forms><action type=\"add\"><form uid=\"" + uid + "\" FormType=\"41\" title=\"Batch Number Setup\" mode=\"3\">" +
             "<datasources><dbdatasources><action type=\"add\"><datasource tablename=\"SBDR\"/></action></dbdatasources></datasources>" +
             "<items><action type=\"add\"><item uid=\"1\" type=\"4\" left=\"5\" top=\"300\" width=\"65\" height=\"19\"/>" +
             "<item uid=\"7\" type=\"8\" left=\"5\" top=\"5\" width=\"80\" height=\"14\"/><item uid=\"234000002\" type=\"113\" left=\"100\" top=\"300\" width=\"80\" height=\"14\"/>" +
             "<item uid=\"35\" type=\"127\" left=\"5\" top=\"30\" width=\"400\" height=\"100\"><specific><columns><action type=\"add\">" +
-            "<column uid=\"0\" type=\"16\"/></action></columns></specific></item>" +
+            "<column uid=\"0\" type=\"16\"/><column uid=\"38\" type=\"16\"/></action></columns></specific></item>" +
             "<item uid=\"3\" type=\"127\" left=\"5\" top=\"150\" width=\"400\" height=\"100\"><specific><columns><action type=\"add\">" +
             ObtnColumn("2", "DistNumber") + ObtnColumn("5", "Quantity") +
             ObtnColumn("9", "Status", 113, "<ValidValues><action type=\"add\"><ValidValue value=\"0\" description=\"Released\"/><ValidValue value=\"2\" description=\"Locked\"/></action></ValidValues>") +
@@ -48,9 +48,9 @@ namespace CylaLia.ProcessForce.Tests.Inventory
             ObtnColumn("U_RevisionDesc", "U_RevisionDesc") + ObtnColumn("U_Revision", "U_Revision") + ObtnColumn("U_Origin", "U_Origin") + ObtnColumn("U_BestBefDate", "U_BestBefDate") +
             "</action></columns></specific></item></action></items></form></action></forms></Application>";
 
-        static void Sql(string sql)
+        static void Sql(string sql, string database = Database)
         {
-            using (var connection = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=" + Database))
+            using (var connection = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=" + database))
             {
                 connection.Open();
                 using (var command = new NpgsqlCommand(sql, connection))
@@ -76,7 +76,7 @@ namespace CylaLia.ProcessForce.Tests.Inventory
             EventRegisterHelper.Register();
             ItemEventRegister.RegisterAllEvents();
 
-            string xml = DocumentXml;
+            string xml = DocumentXml("GR143s21bat");
             application.LoadBatchActions(ref xml);
             Form document = application.Forms.Item("GR143s21bat");
             var lines = (Matrix)document.Items.Item("38").Specific;
@@ -85,7 +85,7 @@ namespace CylaLia.ProcessForce.Tests.Inventory
             lines.Columns.Item("10002117").Cells.Item(1).Specific.Value = "4";
 
             // The screen the client opens for the document's batch column (the stand-in has none of its screens).
-            xml = BatchScreenXml;
+            xml = BatchScreenXml("BN41s21bat");
             application.LoadBatchActions(ref xml);
             Form batches = application.Forms.Item("BN41s21bat");
             DBDataSource sbdr = batches.DataSources.DBDataSources.Item("SBDR");
@@ -110,6 +110,60 @@ namespace CylaLia.ProcessForce.Tests.Inventory
             Assert.Equal("0", batchRows.Columns.Item("9").Cells.Item(1).Specific.Value);
             Assert.Equal("I", batchRows.Columns.Item("U_QCStatus").Cells.Item(1).Specific.Value);
             Assert.Equal("PL", batchRows.Columns.Item("U_Origin").Cells.Item(1).Specific.Value);
+            company.Disconnect();
+        }
+    
+        // The batch numbers screen's Create button (36) opens, behind its licence check, the add-on's batch
+        // generator screen for the selected line: its item and the line's quantity still without batches.
+        [Fact]
+        public void TheGeneratorScreenOpensForTheSelectedLine()
+        {
+            const string database = "sbo_test_s21s21batch_genscr";
+            var company = FreshDatabase.Make(database, "ItemDetails", "AdditionalBatchDetails");
+            Sql("INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\", \"ManBtchNum\") VALUES ('BAT21G', 'Batch item', 'Y')", database);
+            Sql("CREATE TABLE \"SBDR\" (\"ItemCode\" varchar(50), \"DocQuan\" numeric(19,6), \"TotalCreat\" numeric(19,6), \"LineNum\" integer, \"WhseCode\" varchar(8))", database);
+            var api = new SboGuiApi();
+            api.Connect("0");
+            Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+            MethodInfo run = typeof(Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+
+            string xml = DocumentXml("GR143s21gen");
+            application.LoadBatchActions(ref xml);
+            var lines = (Matrix)application.Forms.Item("GR143s21gen").Items.Item("38").Specific;
+            lines.AddRow(1);
+            lines.Columns.Item("1").Cells.Item(1).Specific.Value = "BAT21G";
+            lines.Columns.Item("10002117").Cells.Item(1).Specific.Value = "5";
+            lines.Columns.Item("110").Cells.Item(1).Specific.Value = "0";
+            // A goods receipt PO's right click disables this entry of the one client a test run shares.
+            application.Menus.Item("5896").Enabled = true;
+            run.Invoke(null, new object[] { application, "menu", new System.Collections.Generic.List<string> { "5896", "GR143s21gen" } });
+
+            xml = BatchScreenXml("BN41s21gen");
+            application.LoadBatchActions(ref xml);
+            Form batches = application.Forms.Item("BN41s21gen");
+            DBDataSource sbdr = batches.DataSources.DBDataSources.Item("SBDR");
+            if (sbdr.Size == 0) sbdr.InsertRecord(0);
+            sbdr.SetValue("ItemCode", 0, "BAT21G");
+            sbdr.SetValue("DocQuan", 0, "5");
+            sbdr.SetValue("TotalCreat", 0, "0");
+            sbdr.SetValue("LineNum", 0, "0");
+            sbdr.SetValue("WhseCode", 0, "01");
+            var docLines = (Matrix)batches.Items.Item("35").Specific;
+            docLines.AddRow(1);
+            docLines.Columns.Item("38").Cells.Item(1).Specific.Value = "0";
+            // Selected without a click: the setup handler's row click (BatchesSetup) stops on Marshal.ReleaseComObject under Mono.
+            docLines.SelectRow(1, true, false);
+
+            var handlerType = Assembly.Load("CylaLia.ProcessForce.UI").GetType("CylaLia.ProcessForce.UI.Events.SAP.BatchSelector.BachSelectorEventHandler");
+            handlerType.GetMethod("OpenBatchCreator", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(System.Activator.CreateInstance(handlerType, true), new object[] { new PItemEvent("BN41s21gen", new ItemEvent()) });
+            var generator = application.Forms.Item(batches.DataSources.UserDataSources.Item("ChildUID").Value).DataSources.UserDataSources;
+            Assert.Equal("BAT21G", generator.Item("ItemCode").Value);
+            Assert.Equal("5", generator.Item("Qty").ValueEx);
             company.Disconnect();
         }
     }

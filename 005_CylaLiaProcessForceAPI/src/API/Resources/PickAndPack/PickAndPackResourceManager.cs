@@ -26,8 +26,21 @@ namespace CylaLia.ProcessForce.API.Resources.PickAndPack
             "T0.\"U_DocEntry\", T0.\"U_DocNum\", T0.\"U_ItemType\", T0.\"U_LineNum\" " +
             "FROM \"WTR1\" T0 WHERE T0.\"DocEntry\" = @InvTransferDocEntry ORDER BY T0.\"LineNum\"";
 
+        /// <summary>
+        /// The user fields of the client's batches (OBTN) that a pick receipt's picked lines
+        /// (@DORBEFEN_PRE2) have too (same alias), one row a valid value (none: one row with empty
+        /// ones), as the batch generator screen reads them.
+        /// </summary>
+        public const string GetCommonUDFsOBTNandPRE2 =
+            "SELECT T0.\"AliasID\", T0.\"Descr\", T0.\"FieldID\", T0.\"TypeID\", T0.\"EditType\", T0.\"Dflt\", " +
+            "IFNULL(T2.\"FldValue\", '') AS \"ValidValue\", IFNULL(T2.\"Descr\", '') AS \"ValidValueDesc\" " +
+            "FROM \"CUFD\" T0 INNER JOIN \"CUFD\" T1 ON T1.\"TableID\" = '@DORBEFEN_PRE2' AND T1.\"AliasID\" = T0.\"AliasID\" " +
+            "LEFT OUTER JOIN \"UFD1\" T2 ON T2.\"TableID\" = T0.\"TableID\" AND T2.\"FieldID\" = T0.\"FieldID\" " +
+            "WHERE T0.\"TableID\" = 'OBTN' ORDER BY T0.\"FieldID\", T2.\"IndexID\"";
+
         private static readonly Dictionary<string, string> resources = new Dictionary<string, string>
         {
+            { nameof(GetCommonUDFsOBTNandPRE2), GetCommonUDFsOBTNandPRE2 },
             { nameof(GetLastGoodsReturnDraft), GetLastGoodsReturnDraft },
             { nameof(GetLastGoodsReceiptPODraft), GetLastGoodsReceiptPODraft },
             { nameof(GetInvTransferLines), GetInvTransferLines },
