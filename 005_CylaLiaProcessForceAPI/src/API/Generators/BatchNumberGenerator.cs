@@ -41,7 +41,8 @@ namespace CylaLia.ProcessForce.API.Generators
             int supplierCounter = Counter(template, "U_SuppCounter");
             for (int i = 0; i < count; i++)
             {
-                var result = GetBatchSettings(token, itemCode, revision, sapDocument, 0, 0);
+                var result = GetBatchSettings(token, itemCode, classification, sapDocument, 0, 0);
+                result.Revision = revision;
                 result.DistNumber = Fill(template, "U_Template", "U_DateFormat", ref counter, ref counterUsed, itemCode, classification, morNumber, pickNumber);
                 result.SuppNumber = Fill(template, "U_SuppTemplate", "U_SuppDateFormat", ref supplierCounter, ref supplierCounterUsed, itemCode, classification, morNumber, pickNumber);
                 result.RevisionDscription = revisionDescription;
@@ -62,12 +63,13 @@ namespace CylaLia.ProcessForce.API.Generators
         }
 
         /// <summary>
-        /// The values a new batch of the item takes without its numbers: statuses, origin, revision. The
-        /// two numbers its callers pass as zero are not read.
+        /// The values a new batch of the item takes without its numbers: statuses (of the client's
+        /// documents or of the add-on's) and origin. The classification and the two document entries
+        /// (the base manufacturing order's and the pick receipt's) change none of them.
         /// </summary>
-        public static BatchNumberGeneratedResults GetBatchSettings(string token, string itemCode, string revision, bool sapDocument, int unused1, int unused2)
+        public static BatchNumberGeneratedResults GetBatchSettings(string token, string itemCode, string classification, bool sapDocument, int baseEntry, int docEntry)
         {
-            var result = new BatchNumberGeneratedResults { Revision = revision };
+            var result = new BatchNumberGeneratedResults();
             using (var records = Queries.Query.SystemQueries.GetGlobalBatchSettings(token, string.Empty))
             {
                 string status = Convert.ToString(records.Fields.Item(sapDocument ? "U_SapDfBS" : "U_PFDfBS").Value);
