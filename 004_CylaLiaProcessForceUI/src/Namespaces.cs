@@ -693,3 +693,5 @@ namespace CylaLia.ProcessForce.API.Core.Query { internal static class NamespaceM
 namespace CylaLia.ProcessForce.API.Core.UI.DataSources { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events.Custom.CountingBox { internal static class NamespaceMarker { } }
 namespace UIApiPlugin { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.UI.Editors { internal static class NamespaceMarker { } }
+namespace SBOLayer.DataContainers { internal static class NamespaceMarker { } }
