@@ -10,7 +10,7 @@ namespace SAPbouiCOM
         internal const string Help =
             "menu <menuUID> [<form>] | set <form> <item> <value> | cell <form> <item> <column> <row> <value> | press <form> <item> [<row>] | " +
             "choose <form> <item> [<column> <row>] <value> | rclick <form> <item> [<column> <row>] | link <form> <item> [<column> <row>] | " +
-            "show <form> | forms | answer <n> | quit";
+            "key <form> <item> [<column> <row>] <char> [ctrl|shift|alt] | show <form> | forms | answer <n> | quit";
 
         internal static void Run(Application app, string verb, List<string> args)
         {
@@ -60,6 +60,15 @@ namespace SAPbouiCOM
                 case "rclick":
                     if (!Need(args, 2, "rclick <form> <item> [<column> <row>]")) return;
                     OnItem(app, args, (f, i) => UserActions.RightClick(f, i, args.Count > 3 ? args[2] : string.Empty, args.Count > 3 && int.TryParse(args[3], out var r) ? r : -1));
+                    return;
+                case "key":
+                    if (!Need(args, 3, "key <form> <item> [<column> <row>] <char> [ctrl|shift|alt]")) return;
+                    {
+                        var mod = Enum.TryParse("mt_" + args[args.Count - 1].ToUpperInvariant(), out BoModifiersEnum m) && args.Count > 3 ? m : BoModifiersEnum.mt_None;
+                        int n = args.Count - (mod == BoModifiersEnum.mt_None ? 0 : 1);
+                        if (!int.TryParse(args[n - 1], out var ch)) { Client.Error("not a character code: " + args[n - 1]); return; }
+                        OnItem(app, args, (f, i) => UserActions.Key(f, i, n > 3 ? args[2] : string.Empty, n > 4 && int.TryParse(args[3], out var r) ? r : -1, ch, mod));
+                    }
                     return;
                 case "link":
                     if (!Need(args, 2, "link <form> <item> [<column> <row>]")) return;

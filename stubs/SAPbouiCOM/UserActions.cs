@@ -318,6 +318,14 @@ namespace SAPbouiCOM
             Client.Error("item " + item.UniqueID + " has no link");
         }
 
+        /// <summary>A key pressed (its character code, with the modifier keys held) in an item or a matrix cell: the key-down events before and after.</summary>
+        internal static void Key(Form form, Item item, string col, int row, int ch, BoModifiersEnum mod)
+        {
+            Action<ItemEvent> fill = e => { e.CharPressed = ch; e.Modifiers = mod; };
+            if (Raise(form, BoEventTypes.et_KEY_DOWN, true, item.UniqueID, col, row, fill: fill))
+                Raise(form, BoEventTypes.et_KEY_DOWN, false, item.UniqueID, col, row, fill: fill);
+        }
+
         internal static string Quote(string s) => "\"" + (s ?? string.Empty).Replace("\"", "\\\"") + "\"";
     }
 }

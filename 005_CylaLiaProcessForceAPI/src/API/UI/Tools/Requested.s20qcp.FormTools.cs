@@ -16,6 +16,9 @@ namespace CylaLia.ProcessForce.API.UI.Tools
             Properties,
             QualityControl = Properties,
             ItemProperties,
+            // The QC test's test result and item property lines (QualityControlTestTools.3).
+            TestResult,
+            ItemProperty = ItemProperties,
         }
 
         /// <summary>

@@ -18,7 +18,7 @@ using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.Tools.MultipleTestResults
 {
-  class MultipleTestResultsManager
+  partial class MultipleTestResultsManager
   {
     internal static Dictionary<string, MultipleTestResultsManager> Instances = new Dictionary<string, MultipleTestResultsManager>(1);
 

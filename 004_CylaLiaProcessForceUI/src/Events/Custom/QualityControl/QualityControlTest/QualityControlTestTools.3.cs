@@ -31,7 +31,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
           // The grid row number is one-based and the document lines are zero-based, so row 1 maps
           // to line 0.
           oQualityControlTest.TestResults.SetCurrentLine((rowNumber - 1));
-          (oQualityControlTest.TestResults as QualityControlTestTestResults).SetResultStatus();
+          (oQualityControlTest.TestResults as QualityControlTest2TestResults).SetResultStatus();
           // Recolouring runs after the status is recalculated, so the colour reflects the new
           // result.
           FormTools.SetFontColorInMatrix(form, oQualityControlTest, FormTools.QCMatrixKind.TestResult, rowNumber);
@@ -55,7 +55,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
         if (rowNumber >= 0 && rowNumber <= oQualityControlTest.ItemProperties.Count)
         {
           oQualityControlTest.ItemProperties.SetCurrentLine((rowNumber - 1));
-          (oQualityControlTest.ItemProperties as QualityControlTestItemProperties).SetResultStatus();
+          (oQualityControlTest.ItemProperties as QualityControlTest2ItemProperties).SetResultStatus();
           FormTools.SetFontColorInMatrix(form, oQualityControlTest, FormTools.QCMatrixKind.ItemProperty, rowNumber);
           (oQualityControlTest as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
         }

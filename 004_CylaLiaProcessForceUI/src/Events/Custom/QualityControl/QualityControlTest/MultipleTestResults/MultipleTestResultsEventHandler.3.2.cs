@@ -10,6 +10,7 @@ using CylaLia.ProcessForce.Tools.MultipleTestResults;
 using SAPbouiCOM;
 using System;
 using System.Text.RegularExpressions;
+using QualityControlTools = CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTools;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest.MultipleTestResults
 {

@@ -157,7 +157,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlT
         }
     }
 
-    public class QualityControlTest2TestResults : ChildBeans<IQualityControlTest2TestResults>, IQualityControlTest2TestResults
+    public partial class QualityControlTest2TestResults : ChildBeans<IQualityControlTest2TestResults>, IQualityControlTest2TestResults
     {
         public QualityControlTest2TestResults(UDOBean masterBean) : base(masterBean)
         {
@@ -305,7 +305,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlT
         public DateTime? U_AttDate { get { return Get<DateTime?>(); } set { Set(value); } }
     }
 
-    public class QualityControlTest2ItemProperties : ChildBeans<IQualityControlTest2ItemProperties>, IQualityControlTest2ItemProperties
+    public partial class QualityControlTest2ItemProperties : ChildBeans<IQualityControlTest2ItemProperties>, IQualityControlTest2ItemProperties
     {
         public QualityControlTest2ItemProperties(UDOBean masterBean) : base(masterBean)
         {
