@@ -527,6 +527,8 @@ namespace CylaLia.ProcessForce.API.Core
         TestPropertyGroup,
         TestProtocol,
         TestProtocolGroup,
+        TestProtocolProperty,
+        TestProtocolTemplateGroup,
         Test_Document,
         TimeAdjustmentEntry,
         TimeEntry,

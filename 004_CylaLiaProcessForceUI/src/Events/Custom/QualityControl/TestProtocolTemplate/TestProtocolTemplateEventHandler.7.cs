@@ -34,7 +34,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
             validatingControls.Add("tptPrpMtx");
 
             InitializeFormResizeInfo();
-            formRestoreAdjHelper = new Tools.FormRestoreAdjustHelper();
+            formRestoreAdjHelper = new ProcessForce.Tools.FormRestoreAdjustHelper();
         }
         #region Handlers
 
