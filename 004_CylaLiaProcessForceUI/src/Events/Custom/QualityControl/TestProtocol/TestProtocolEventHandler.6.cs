@@ -596,7 +596,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
             {
                 // Any failure in any case is logged as an error instead of being thrown, so a
                 // failed selection leaves the form as far as it got.
-                ExceptionHandler.RegisterError(ex.Message, logAsError: true, exception: ex);
+                ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
         }
     }
