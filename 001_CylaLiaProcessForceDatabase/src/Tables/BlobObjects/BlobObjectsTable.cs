@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.BlobObjects
     /// composite key built in GetKeys.
     /// </summary>
     [TableInstall]
-    public class BlobObjectsTable : UDOManager
+    public partial class BlobObjectsTable : UDOManager
     {
         public BlobObjectsTable(IUIDIConnection connection) : base(connection)
         {
