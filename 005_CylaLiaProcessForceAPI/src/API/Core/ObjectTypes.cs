@@ -961,5 +961,6 @@ namespace CylaLia.ProcessForce.API.Core
         DORBEFEN_OPVR,
         DORBEFEN_OBOM,
         DORBEFEN_OITC,
+        otQualityControlTestPool,
     }
 }

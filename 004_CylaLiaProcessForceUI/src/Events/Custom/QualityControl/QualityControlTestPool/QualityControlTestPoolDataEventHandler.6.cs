@@ -339,7 +339,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     (udo as UIUDOBean).LoadToFormAfterLoad(form);
 
                     // Enables and disables the form controls to match the loaded pool.
-                    FormTools.SetControlsOnQCTestPoolForm(form, udo);
+                    API.UI.Tools.FormTools.SetControlsOnQCTestPoolForm(form, udo);
                 }
                 catch (Exception ex)
                 {

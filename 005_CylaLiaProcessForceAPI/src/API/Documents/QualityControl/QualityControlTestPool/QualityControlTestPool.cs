@@ -51,7 +51,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTestPo
         string U_Origin { get; set; }
     }
 
-    [UDOObject(ObjectTypes.enQualityControlTestPool, ObjectTypes.QualityControlTestPool, ObjectTypes.DORBEFEN_OQTP, ObjectTypes.dt_QualityControlTestPool, ObjectTypes.DORBEFEN_OQCCS, ObjectTypes.TestCodeset)]
+    [UDOObject(ObjectTypes.enQualityControlTestPool, ObjectTypes.QualityControlTestPool, ObjectTypes.DORBEFEN_OQTP, ObjectTypes.dt_QualityControlTestPool, ObjectTypes.DORBEFEN_OQCCS, ObjectTypes.TestCodeset, ObjectTypes.otQualityControlTestPool)]
     public partial class QualityControlTestPool : UDOBean, IQualityControlTestPool
     {
         public QualityControlTestPool(string token) : base(token)
