@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.AdditionalBatchDetails
     /// a word code.
     /// </summary>
     [TableInstall]
-    public class AdditionalBatchDetailsPropertiesTable : UDOManager
+    public partial class AdditionalBatchDetailsPropertiesTable : UDOManager
     {
         public AdditionalBatchDetailsPropertiesTable(IUIDIConnection connection) : base(connection)
         {

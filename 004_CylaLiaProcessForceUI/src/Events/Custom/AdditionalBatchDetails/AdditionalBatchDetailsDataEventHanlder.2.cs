@@ -16,6 +16,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
     [EnableEvent("DORBEFEN_AdtBtch")]
     public partial class AdditionalBatchDetailsDataEventHanlder : ApplicationDataEvent
     {
+        // The document read from the form before an update, which the update's after event writes back.
+        private IAdditionalBatchDetails udo;
+
         public AdditionalBatchDetailsDataEventHanlder()
         {
         }

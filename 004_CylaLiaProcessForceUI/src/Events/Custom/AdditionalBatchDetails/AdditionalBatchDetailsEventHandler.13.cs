@@ -37,6 +37,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
     [EnableEvent("DORBEFEN_AdtBtch")]
     public class AdditionalBatchDetailsEventHandler : ApplicationItemEvent
     {
+        // The properties rectangle's resizer, made when the form loads.
+        private RectangleResizer rectangleResizer;
+
         /// <summary>
         /// Modify form for match with actuall resolution. 
         /// </summary> 

@@ -136,7 +136,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GenerateBatches
         // common list has alias Color with the same type.
         private static List<Tuple<string, string, string, string, string, List<Tuple<string, string>>, string>> FilterForPfOABT(string FormUID, List<Tuple<string, string, string, string, string, List<Tuple<string, string>>, string>> UDFlst)
         {
-            AdditionalBatchDetails additionalBatchDetails = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.AdditionalBatchDetails);
+            API.Documents.AdditionalBatchDetails.AdditionalBatchDetails additionalBatchDetails = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.AdditionalBatchDetails);
             var uniqueUDF = new List<Tuple<string, string, string, string, string, List<Tuple<string, string>>, string>>();
             var validValues = new List<Tuple<string, string>>();
             foreach (var item in additionalBatchDetails.UDFItems.getUDFNames())

@@ -24,5 +24,23 @@ namespace CylaLia.ProcessForce.API.Documents.AdditionalBatchDetails
         string U_Remarks { get; set; }
         DateTime U_BestBefDate { get; set; }
         string U_Origin { get; set; }
+        IAdditionalBatchDetailsProperties Properties { get; }
+        IAdditionalBatchDetailsAttachments Attachments { get; }
+    }
+
+    /// <summary>The batch's property lines; as a collection, the current line.</summary>
+    public interface IAdditionalBatchDetailsProperties : IUDOChildBean, IEnumerable<IAdditionalBatchDetailsProperties>
+    {
+        string U_PrpCode { get; set; }
+        string U_WordCode { get; set; }
+        string U_ActualWordValue { get; set; }
+    }
+
+    /// <summary>The batch's attachment lines; as a collection, the current line.</summary>
+    public interface IAdditionalBatchDetailsAttachments : IUDOChildBean, IEnumerable<IAdditionalBatchDetailsAttachments>
+    {
+        string U_FullPath { get; set; }
+        string U_BPCode { get; set; }
+        string U_BPName { get; set; }
     }
 }
