@@ -1,10 +1,12 @@
 using System;
 using System.Threading.Tasks;
+using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Database;
 using CylaLia.Core.Exceptions;
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Tools;
+using CylaLia.Core.Translations;
 using CylaLia.Core.UI.Tools.DataSelector;
 using CylaLia.ProcessForce.API.Resources.PickAndPack;
 using CylaLia.ProcessForce.Tools.FormUpdater.Engine;
@@ -18,6 +20,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP
     [EnableEvent(FormID: "940")]
     partial class StockTransferEventHandler : ApplicationItemEvent
     {
+        // The copy-to button combo that the screen's update file (DORBEFEN_StockTransferForm.xml) adds;
+        // a judgement: no file names its UID, so the update file and this name are written together.
+        private const string CopyToBtnUID = "btnCopyTo";
 
 
         public override void OnFormLoadBefore(string FormUID, ref PItemEvent itemEvent)
@@ -27,13 +32,13 @@ namespace CylaLia.ProcessForce.UI.Events.SAP
                 FormUpdater.UpdateFormEx(itemEvent.CurrentForm, itemEvent.FormTypeEx, @"UI\Forms\SAP\StockTransfer\DORBEFEN_StockTransferForm.xml", "Stock Transfer");
                 // Two separate lists on the same object type let the DocEntry column and the
                 // DocNum column each open their own picker with its own alias.
-                ChooseFromListCreationParams cfl = Connection.ConnectionHolder.Application.CreateObject(BoCreatableObjectType.cot_ChooseFromListCreationParams);
+                ChooseFromListCreationParams cfl = ConnectionHolder.Application.CreateObject(BoCreatableObjectType.cot_ChooseFromListCreationParams);
                 cfl.ObjectType = "DORBEFEN_ManufacOrd";
                 cfl.UniqueID = "MOR";
                 cfl.MultiSelection = false;
                 itemEvent.CurrentForm.ChooseFromLists.Add(cfl);
 
-                ChooseFromListCreationParams cflMORNum = Connection.ConnectionHolder.Application.CreateObject(BoCreatableObjectType.cot_ChooseFromListCreationParams);
+                ChooseFromListCreationParams cflMORNum = ConnectionHolder.Application.CreateObject(BoCreatableObjectType.cot_ChooseFromListCreationParams);
                 cflMORNum.ObjectType = "DORBEFEN_ManufacOrd";
                 cflMORNum.UniqueID = "MORNum";
                 cflMORNum.MultiSelection = false;
@@ -61,21 +66,21 @@ namespace CylaLia.ProcessForce.UI.Events.SAP
                 copyToButton.Visible = true;
                 copyToButton.DisplayDesc = true;
                 var copyToButtonCombo = copyToButton.Specific as ButtonCombo;
-                copyToButtonCombo.ValidValues.Add("ToGoodsReceiptPO", Translations.Translation.GetTranslatedMessage("DORBEFEN_InvReg_Doc_Name_PurchaseDeliveryNotes"));
-                copyToButtonCombo.ValidValues.Add("ToGoodsReturn", Translations.Translation.GetTranslatedMessage("DORBEFEN_GoodsReturn"));
+                copyToButtonCombo.ValidValues.Add("ToGoodsReceiptPO", Translation.GetTranslatedMessage("DORBEFEN_InvReg_Doc_Name_PurchaseDeliveryNotes"));
+                copyToButtonCombo.ValidValues.Add("ToGoodsReturn", Translation.GetTranslatedMessage("DORBEFEN_GoodsReturn"));
                 copyToButtonCombo.ExpandType = BoExpandType.et_DescriptionOnly;
 
                 // copyToButtonCombo is already used by the lines above this null check. If the
                 // item is not a ButtonCombo, the code fails earlier and lands in the catch.
                 if (copyToButtonCombo != null)
                 {
-                    copyToButtonCombo.Caption = Translations.Translation.GetTranslatedMessage("DORBEFEN_OperationsTimeRecortigcoyTo");
+                    copyToButtonCombo.Caption = Translation.GetTranslatedMessage("DORBEFEN_OperationsTimeRecortigcoyTo");
                 }
             }
             catch (Exception exc)
             {
                 StatusBarTools.DisplayErrorMessage($"{exc.Message}");
-                Exceptions.ExceptionHandler.RegisterError($"{exc.Message}", true, exc);
+                ExceptionHandler.RegisterError($"{exc.Message}", true, exc);
             }
         }
 
@@ -92,7 +97,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP
             catch (Exception exc)
             {
                 StatusBarTools.DisplayErrorMessage($"{exc.Message}");
-                Exceptions.ExceptionHandler.RegisterError($"{exc.Message}", true, exc);
+                ExceptionHandler.RegisterError($"{exc.Message}", true, exc);
             }
         }
 
@@ -139,7 +144,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP
             catch (Exception exc)
             {
                 StatusBarTools.DisplayErrorMessage($"{exc.Message}");
-                Exceptions.ExceptionHandler.RegisterError($"{exc.Message}", true, exc);
+                ExceptionHandler.RegisterError($"{exc.Message}", true, exc);
             }
         }
 
@@ -152,7 +157,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP
         {
             try
             {
-                var draftDoc = (SAPbobsCOM.Documents)Connection.ConnectionHolder.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oDrafts);
+                var draftDoc = (SAPbobsCOM.Documents)ConnectionHolder.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oDrafts);
                 var qm = new QueryManager();
                 if (objTypeNum == (int)SAPbobsCOM.BoObjectTypes.oPurchaseDeliveryNotes)
                 {
@@ -179,7 +184,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP
                     draftDoc.GetByKey(draftDocEntry);
                     UpdateDraftLines(draftDoc, stockEntry);
                     draftDoc.Update();
-                    Connection.ConnectionHolder.Application.OpenForm(BoFormObjectEnum.fo_Drafts, "",
+                    ConnectionHolder.Application.OpenForm(BoFormObjectEnum.fo_Drafts, "",
                         draftDocEntry.ToString());
                     // Remove runs straight after OpenForm. The user keeps working on the opened
                     // form, not on a stored draft.
@@ -189,7 +194,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP
             catch (Exception exc)
             {
                 StatusBarTools.DisplayErrorMessage($"{exc.Message}");
-                Exceptions.ExceptionHandler.RegisterError($"{exc.Message}", true, exc);
+                ExceptionHandler.RegisterError($"{exc.Message}", true, exc);
             }
         }
 
@@ -301,7 +306,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP
             catch (Exception exc)
             {
                 StatusBarTools.DisplayErrorMessage($"{exc.Message}");
-                Exceptions.ExceptionHandler.RegisterError($"{exc.Message}", true, exc);
+                ExceptionHandler.RegisterError($"{exc.Message}", true, exc);
             }
         }
 
@@ -312,7 +317,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP
                 // QC actions run only while a data selector is active and the event's form is a
                 // stock transfer.
                 if (!string.IsNullOrEmpty(DataSelectorHolder.FormUid) &&
-                    Connection.ConnectionHolder.Application.Forms.Item(FormUID).TypeEx == FormType)
+                    ConnectionHolder.Application.Forms.Item(FormUID).TypeEx == FormType)
                 {
                     if (evargs.Type == "DORBEFEN_CreateQCT")
                     {
@@ -328,7 +333,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP
             catch (Exception exc)
             {
                 StatusBarTools.DisplayErrorMessage($"{exc.Message}");
-                Exceptions.ExceptionHandler.RegisterError($"{exc.Message}", true, exc);
+                ExceptionHandler.RegisterError($"{exc.Message}", true, exc);
             }
         }
 
@@ -344,7 +349,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP
             catch (Exception exc)
             {
                 StatusBarTools.DisplayErrorMessage($"{exc.Message}");
-                Exceptions.ExceptionHandler.RegisterError($"{exc.Message}", true, exc);
+                ExceptionHandler.RegisterError($"{exc.Message}", true, exc);
             }
         }
         /// <summary>
@@ -360,7 +365,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP
             catch (Exception exception)
             {
                 StatusBarTools.DisplayErrorMessage(exception.Message);
-                Exceptions.ExceptionHandler.RegisterError($"{exception.Message}", true, exception);
+                ExceptionHandler.RegisterError($"{exception.Message}", true, exception);
             }
 
             return false;

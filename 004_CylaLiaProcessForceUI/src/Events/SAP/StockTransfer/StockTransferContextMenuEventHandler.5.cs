@@ -38,7 +38,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.StockTransfer
             {
                 // Throws KeyNotFoundException if no line was captured for this form; the catch
                 // reports it.
-                QcData qcData = StockTransferContextMenuInitializer.QualityControlData[formUid];
+                var qcData = StockTransferContextMenuInitializer.QualityControlData[formUid];
 
                 // Existence is checked by item only, with an empty business partner; the partner
                 // filter is applied in the selector query.

@@ -11,6 +11,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.StockTransfer
     using CylaLia.Core.UI.Events;
     using CylaLia.Core.UI.Tools;
     using CylaLia.ProcessForce.API.Queries.FastQueries;
+    using CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest;
     using CylaLia.ProcessForce.UI.Events.Helpers;
     using CylaLia.ProcessForce.UI.Events.Helpers.ContextMenu;
     using CylaLia.ProcessForce.UI.Forms.Custom.DataSelector;
@@ -33,7 +34,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.StockTransfer
         /// Keyed by form UID so several open stock transfer forms keep their own selected line; the
         /// menu handler reads it back.
         /// </summary>
-        public static Dictionary<string, QcData> QualityControlData = new Dictionary<string, QcData>();
+        public static Dictionary<string, QualityControlTestTools.QcData> QualityControlData = new Dictionary<string, QualityControlTestTools.QcData>();
 
         public override void OnRightClickBefore(ref PContextMenuInfo eventInfo, bool BubbleEvent, string formTypeEx)
         {
@@ -80,7 +81,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.StockTransfer
                         string bpCode = contentDbDataSource.GetValue("CardCode", 0).TrimEnd();
                         if (!string.IsNullOrEmpty(itemCode))
                         {
-                            QcData qcData = new QcData();
+                            var qcData = new QualityControlTestTools.QcData();
                             qcData.ItemCode = itemCode;
                             qcData.DocEntry = docEntry;
                             qcData.BpCode = bpCode;
