@@ -1,12 +1,10 @@
 using System;
 using System.Threading.Tasks;
-using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Database;
 using CylaLia.Core.Exceptions;
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Tools;
-using CylaLia.Core.Translations;
 using CylaLia.Core.UI.Tools.DataSelector;
 using CylaLia.ProcessForce.API.Resources.PickAndPack;
 using CylaLia.ProcessForce.Tools.FormUpdater.Engine;
@@ -17,6 +15,10 @@ using SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP
 {
+    using Connection = CylaLia.Core.Connection;
+    using Exceptions = CylaLia.Core.Exceptions;
+    using Translations = CylaLia.Core.Translations;
+
     [EnableEvent(FormID: "940")]
     partial class StockTransferEventHandler : ApplicationItemEvent
     {
@@ -32,13 +34,13 @@ namespace CylaLia.ProcessForce.UI.Events.SAP
                 FormUpdater.UpdateFormEx(itemEvent.CurrentForm, itemEvent.FormTypeEx, @"UI\Forms\SAP\StockTransfer\DORBEFEN_StockTransferForm.xml", "Stock Transfer");
                 // Two separate lists on the same object type let the DocEntry column and the
                 // DocNum column each open their own picker with its own alias.
-                ChooseFromListCreationParams cfl = ConnectionHolder.Application.CreateObject(BoCreatableObjectType.cot_ChooseFromListCreationParams);
+                ChooseFromListCreationParams cfl = Connection.ConnectionHolder.Application.CreateObject(BoCreatableObjectType.cot_ChooseFromListCreationParams);
                 cfl.ObjectType = "DORBEFEN_ManufacOrd";
                 cfl.UniqueID = "MOR";
                 cfl.MultiSelection = false;
                 itemEvent.CurrentForm.ChooseFromLists.Add(cfl);
 
-                ChooseFromListCreationParams cflMORNum = ConnectionHolder.Application.CreateObject(BoCreatableObjectType.cot_ChooseFromListCreationParams);
+                ChooseFromListCreationParams cflMORNum = Connection.ConnectionHolder.Application.CreateObject(BoCreatableObjectType.cot_ChooseFromListCreationParams);
                 cflMORNum.ObjectType = "DORBEFEN_ManufacOrd";
                 cflMORNum.UniqueID = "MORNum";
                 cflMORNum.MultiSelection = false;
@@ -66,21 +68,21 @@ namespace CylaLia.ProcessForce.UI.Events.SAP
                 copyToButton.Visible = true;
                 copyToButton.DisplayDesc = true;
                 var copyToButtonCombo = copyToButton.Specific as ButtonCombo;
-                copyToButtonCombo.ValidValues.Add("ToGoodsReceiptPO", Translation.GetTranslatedMessage("DORBEFEN_InvReg_Doc_Name_PurchaseDeliveryNotes"));
-                copyToButtonCombo.ValidValues.Add("ToGoodsReturn", Translation.GetTranslatedMessage("DORBEFEN_GoodsReturn"));
+                copyToButtonCombo.ValidValues.Add("ToGoodsReceiptPO", Translations.Translation.GetTranslatedMessage("DORBEFEN_InvReg_Doc_Name_PurchaseDeliveryNotes"));
+                copyToButtonCombo.ValidValues.Add("ToGoodsReturn", Translations.Translation.GetTranslatedMessage("DORBEFEN_GoodsReturn"));
                 copyToButtonCombo.ExpandType = BoExpandType.et_DescriptionOnly;
 
                 // copyToButtonCombo is already used by the lines above this null check. If the
                 // item is not a ButtonCombo, the code fails earlier and lands in the catch.
                 if (copyToButtonCombo != null)
                 {
-                    copyToButtonCombo.Caption = Translation.GetTranslatedMessage("DORBEFEN_OperationsTimeRecortigcoyTo");
+                    copyToButtonCombo.Caption = Translations.Translation.GetTranslatedMessage("DORBEFEN_OperationsTimeRecortigcoyTo");
                 }
             }
             catch (Exception exc)
             {
                 StatusBarTools.DisplayErrorMessage($"{exc.Message}");
-                ExceptionHandler.RegisterError($"{exc.Message}", true, exc);
+                Exceptions.ExceptionHandler.RegisterError($"{exc.Message}", true, exc);
             }
         }
 
@@ -97,7 +99,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP
             catch (Exception exc)
             {
                 StatusBarTools.DisplayErrorMessage($"{exc.Message}");
-                ExceptionHandler.RegisterError($"{exc.Message}", true, exc);
+                Exceptions.ExceptionHandler.RegisterError($"{exc.Message}", true, exc);
             }
         }
 
@@ -144,7 +146,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP
             catch (Exception exc)
             {
                 StatusBarTools.DisplayErrorMessage($"{exc.Message}");
-                ExceptionHandler.RegisterError($"{exc.Message}", true, exc);
+                Exceptions.ExceptionHandler.RegisterError($"{exc.Message}", true, exc);
             }
         }
 
@@ -157,7 +159,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP
         {
             try
             {
-                var draftDoc = (SAPbobsCOM.Documents)ConnectionHolder.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oDrafts);
+                var draftDoc = (SAPbobsCOM.Documents)Connection.ConnectionHolder.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oDrafts);
                 var qm = new QueryManager();
                 if (objTypeNum == (int)SAPbobsCOM.BoObjectTypes.oPurchaseDeliveryNotes)
                 {
@@ -184,7 +186,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP
                     draftDoc.GetByKey(draftDocEntry);
                     UpdateDraftLines(draftDoc, stockEntry);
                     draftDoc.Update();
-                    ConnectionHolder.Application.OpenForm(BoFormObjectEnum.fo_Drafts, "",
+                    Connection.ConnectionHolder.Application.OpenForm(BoFormObjectEnum.fo_Drafts, "",
                         draftDocEntry.ToString());
                     // Remove runs straight after OpenForm. The user keeps working on the opened
                     // form, not on a stored draft.
@@ -194,7 +196,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP
             catch (Exception exc)
             {
                 StatusBarTools.DisplayErrorMessage($"{exc.Message}");
-                ExceptionHandler.RegisterError($"{exc.Message}", true, exc);
+                Exceptions.ExceptionHandler.RegisterError($"{exc.Message}", true, exc);
             }
         }
 
@@ -306,7 +308,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP
             catch (Exception exc)
             {
                 StatusBarTools.DisplayErrorMessage($"{exc.Message}");
-                ExceptionHandler.RegisterError($"{exc.Message}", true, exc);
+                Exceptions.ExceptionHandler.RegisterError($"{exc.Message}", true, exc);
             }
         }
 
@@ -317,7 +319,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP
                 // QC actions run only while a data selector is active and the event's form is a
                 // stock transfer.
                 if (!string.IsNullOrEmpty(DataSelectorHolder.FormUid) &&
-                    ConnectionHolder.Application.Forms.Item(FormUID).TypeEx == FormType)
+                    Connection.ConnectionHolder.Application.Forms.Item(FormUID).TypeEx == FormType)
                 {
                     if (evargs.Type == "DORBEFEN_CreateQCT")
                     {
@@ -333,7 +335,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP
             catch (Exception exc)
             {
                 StatusBarTools.DisplayErrorMessage($"{exc.Message}");
-                ExceptionHandler.RegisterError($"{exc.Message}", true, exc);
+                Exceptions.ExceptionHandler.RegisterError($"{exc.Message}", true, exc);
             }
         }
 
@@ -349,7 +351,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP
             catch (Exception exc)
             {
                 StatusBarTools.DisplayErrorMessage($"{exc.Message}");
-                ExceptionHandler.RegisterError($"{exc.Message}", true, exc);
+                Exceptions.ExceptionHandler.RegisterError($"{exc.Message}", true, exc);
             }
         }
         /// <summary>
@@ -365,7 +367,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP
             catch (Exception exception)
             {
                 StatusBarTools.DisplayErrorMessage(exception.Message);
-                ExceptionHandler.RegisterError($"{exception.Message}", true, exception);
+                Exceptions.ExceptionHandler.RegisterError($"{exception.Message}", true, exception);
             }
 
             return false;
