@@ -411,3 +411,5 @@ BEGIN
     EXECUTE format('ALTER TABLE "OITM" ADD COLUMN IF NOT EXISTS "QryGroup%s" char(1) DEFAULT ''N''', i);
   END LOOP;
 END $$;
+-- The client's batch numbers screen's document lines (its data source SBDR: item, quantity, created quantity, line, warehouse).
+CREATE TABLE IF NOT EXISTS "SBDR" ("ItemCode" varchar(50), "DocQuan" numeric(19,6), "TotalCreat" numeric(19,6), "LineNum" integer, "WhseCode" varchar(8));

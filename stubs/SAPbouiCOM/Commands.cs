@@ -10,7 +10,7 @@ namespace SAPbouiCOM
         internal const string Help =
             "menu <menuUID> [<form>] | set <form> <item> <value> | cell <form> <item> <column> <row> <value> | press <form> <item> [<row>] | " +
             "choose <form> <item> [<column> <row>] <value> | rclick <form> <item> [<column> <row>] | link <form> <item> [<column> <row>] | " +
-            "key <form> <item> [<column> <row>] <char> [ctrl|shift|alt] | show <form> | forms | answer <n> | quit";
+            "key <form> <item> [<column> <row>] <code> [ctrl|shift|alt] | show <form> | forms | answer <n> | quit";
 
         internal static void Run(Application app, string verb, List<string> args)
         {
@@ -62,7 +62,7 @@ namespace SAPbouiCOM
                     OnItem(app, args, (f, i) => UserActions.RightClick(f, i, args.Count > 3 ? args[2] : string.Empty, args.Count > 3 && int.TryParse(args[3], out var r) ? r : -1));
                     return;
                 case "key":
-                    if (!Need(args, 3, "key <form> <item> [<column> <row>] <char> [ctrl|shift|alt]")) return;
+                    if (!Need(args, 3, "key <form> <item> [<column> <row>] <code> [ctrl|shift|alt]")) return;
                     {
                         var mod = Enum.TryParse("mt_" + args[args.Count - 1].ToUpperInvariant(), out BoModifiersEnum m) && args.Count > 3 ? m : BoModifiersEnum.mt_None;
                         int n = args.Count - (mod == BoModifiersEnum.mt_None ? 0 : 1);

@@ -67,7 +67,6 @@ namespace CylaLia.ProcessForce.Tests.Inventory
             Sql("INSERT INTO \"@DORBEFEN_OIDT\" (\"Code\", \"Name\", \"U_ItemCode\", \"U_BtchTmpl\", \"U_DftOrigin\") VALUES ('1', '1', 'BAT21', 'BT21', 'PL')");
             Sql("UPDATE \"@DORBEFEN_CONFIG\" SET \"U_SapDfBS\" = 'R', \"U_SapDfQCS\" = 'I'");
             // The client's own rows of the batch numbers screen.
-            Sql("CREATE TABLE \"SBDR\" (\"ItemCode\" varchar(50), \"DocQuan\" numeric(19,6), \"TotalCreat\" numeric(19,6), \"LineNum\" integer, \"WhseCode\" varchar(8))");
             var api = new SboGuiApi();
             api.Connect("0");
             Application application = api.GetApplication();
@@ -121,7 +120,6 @@ namespace CylaLia.ProcessForce.Tests.Inventory
             const string database = "sbo_test_s21s21batch_genscr";
             var company = FreshDatabase.Make(database, "ItemDetails", "AdditionalBatchDetails");
             Sql("INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\", \"ManBtchNum\") VALUES ('BAT21G', 'Batch item', 'Y')", database);
-            Sql("CREATE TABLE \"SBDR\" (\"ItemCode\" varchar(50), \"DocQuan\" numeric(19,6), \"TotalCreat\" numeric(19,6), \"LineNum\" integer, \"WhseCode\" varchar(8))", database);
             var api = new SboGuiApi();
             api.Connect("0");
             Application application = api.GetApplication();

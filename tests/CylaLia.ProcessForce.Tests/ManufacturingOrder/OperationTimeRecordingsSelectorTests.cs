@@ -75,7 +75,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             matrix.SelectRow(1, true, false);
             bool picked = false;
             // The user picks the entry while the context menu is up.
-            application.RightClickEvent += (ref Gui.ContextMenuInfo info, out bool bubble) =>
+            Gui.RightClickEventHandler pick = (ref Gui.ContextMenuInfo info, out bool bubble) =>
             {
                 bubble = true;
                 if (info.BeforeAction && info.FormUID == form.UniqueID && !picked && form.Menu.Exists("DORBEFEN_EmplTimeRec"))
@@ -84,7 +84,9 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
                     Run("menu", "DORBEFEN_EmplTimeRec", form.UniqueID);
                 }
             };
+            application.RightClickEvent += pick;
             Run("rclick", form.UniqueID, "lines", "rccol", "1");
+            application.RightClickEvent -= pick;
 
             Assert.True(picked);
             Gui.Form employees = application.Forms.ActiveForm;
@@ -105,7 +107,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             matrix.LoadFromDataSource();
             matrix.SelectRow(1, true, false);
             bool picked = false;
-            application.RightClickEvent += (ref Gui.ContextMenuInfo info, out bool bubble) =>
+            Gui.RightClickEventHandler pick = (ref Gui.ContextMenuInfo info, out bool bubble) =>
             {
                 bubble = true;
                 if (info.BeforeAction && info.FormUID == form.UniqueID && !picked && form.Menu.Exists("DORBEFEN_EmplTimeRecAdj"))
@@ -114,7 +116,9 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
                     Run("menu", "DORBEFEN_EmplTimeRecAdj", form.UniqueID);
                 }
             };
+            application.RightClickEvent += pick;
             Run("rclick", form.UniqueID, "lines", "rccol", "1");
+            application.RightClickEvent -= pick;
 
             Assert.True(picked);
             Gui.Form employees = application.Forms.ActiveForm;

@@ -22,6 +22,7 @@ using CylaLia.ProcessForce.API.Tools.ManufacturingOrderTools;
 using CylaLia.ProcessForce.UI.Events.Helpers;
 using CylaLia.ProcessForce.UI.Events.Helpers.ContextMenu;
 using SAPbouiCOM;
+using ManufacturingOrderTools = CylaLia.ProcessForce.API.Tools.ManufacturingOrderTools;
 using UIApiPlugin;
 using CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingOrder;
 using SAPbobsCOM;
@@ -1317,7 +1318,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
             // All documents linked to this entry are loaded so the check below can see whether an
             // adjustment already exists; this makes the entry disappear after one adjustment is
             // made.
-            var collection = DocumentsTools
+            var collection = ManufacturingOrderTools.DocumentsTools
                 .GetLinkedDocumentsCollection(string.Empty, manufacturingrecord.DocEntry);
 
             if (manufacturingrecord.OperationType != "999000002" &&

@@ -10,6 +10,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.StockTransfer
     using CylaLia.Core.UI.Tools;
     using CylaLia.ProcessForce.API.Queries.FastQueries;
     using CylaLia.ProcessForce.API.Queries.QualityControl;
+    using CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest;
     using CylaLia.ProcessForce.UI.Forms.Custom.DataSelector;
 
     using SAPbouiCOM;
@@ -38,7 +39,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.StockTransfer
             {
                 // Throws KeyNotFoundException if no line was captured for this form; the catch
                 // reports it.
-                var qcData = StockTransferContextMenuInitializer.QualityControlData[formUid];
+                QualityControlTestTools.QcData qcData = StockTransferContextMenuInitializer.QualityControlData[formUid];
 
                 // Existence is checked by item only, with an empty business partner; the partner
                 // filter is applied in the selector query.

@@ -81,7 +81,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.StockTransfer
                         string bpCode = contentDbDataSource.GetValue("CardCode", 0).TrimEnd();
                         if (!string.IsNullOrEmpty(itemCode))
                         {
-                            var qcData = new QualityControlTestTools.QcData();
+                            QualityControlTestTools.QcData qcData = new QualityControlTestTools.QcData();
                             qcData.ItemCode = itemCode;
                             qcData.DocEntry = docEntry;
                             qcData.BpCode = bpCode;

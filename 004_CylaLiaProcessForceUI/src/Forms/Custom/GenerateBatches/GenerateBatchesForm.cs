@@ -38,6 +38,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GenerateBatches
                 uds.Item("Qty").ValueEx = Data.Quantity.ToString(CultureInfo.InvariantCulture);
                 // Only the client's batch numbers screen as parent caps MaxQty at the batch quantity.
                 // Every other parent type gets the fixed value -100.
+                // A judgement: the openers set a ParentType (as for the serial generator; the .2 copy caps a document line's), not the release document named here before.
                 if (ParentFormType == ParentType.SAP)
                 {
                     uds.Item("MaxQty").ValueEx = Data.Quantity.ToString(CultureInfo.InvariantCulture);

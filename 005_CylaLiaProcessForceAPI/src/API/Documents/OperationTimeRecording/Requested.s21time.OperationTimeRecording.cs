@@ -14,6 +14,7 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecording
     {
         /// <summary>Held for the current recalculation only (not a field of the line's table); the
         /// duration calculations here change no quantity.</summary>
+        // A judgement: no file tells which quantities a changed duration recalculates, so none is, and nothing reads the flag.
         public bool IsBlockRecalculateQty { get; set; }
 
         /// <summary>The line closes its task (Y/N, the screen's close task column).</summary>

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.API.Documents.Wordbook
         string U_OperIoProp { get; set; }
     }
 
-    [UDOObject(ObjectTypes.DORBEFEN_Wordbook, ObjectTypes.PF_Wordbook, ObjectTypes.WordTable)]
+    [UDOObject(ObjectTypes.DORBEFEN_Wordbook, ObjectTypes.PF_Wordbook)]
     public class Wordbook : UDOBean, IWordbook
     {
         public Wordbook(string token) : base(token)

@@ -78,12 +78,13 @@ namespace CylaLia.ProcessForce.API.Generators.SerialNumberGenerator
             return template.GetByKey(code.Trim()) == 0 ? template : null;
         }
 
-        private static int Counter(SerialTemplateBean template, string field)
+        // Shared with the batch number generator (its batch template has the same placeholders).
+        internal static int Counter(Core.UDOBean template, string field)
         {
             return Convert.ToInt32(template.FieldDictionary[field].Value ?? 0, CultureInfo.InvariantCulture);
         }
 
-        private static string Fill(SerialTemplateBean template, string templateField, string dateFormatField, ref int counter, ref int used,
+        internal static string Fill(Core.UDOBean template, string templateField, string dateFormatField, ref int counter, ref int used,
             string itemCode, string classification, string baseDocNum, string selDocNum)
         {
             string text = Convert.ToString(template.FieldDictionary[templateField].Value) ?? string.Empty;

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using CylaLia.Core.DI.Database;
+using CylaLia.ProcessForce.API.Queries.QualityControl;
 
 namespace CylaLia.ProcessForce.API.Tools
 {
@@ -11,9 +11,8 @@ namespace CylaLia.ProcessForce.API.Tools
             public static List<string> GetListOfWordCodesForProperty(string token, string propertyCode)
             {
                 var result = new List<string>();
-                using (var rs = new CTRecordset(token))
+                using (var rs = new QualityControlBaseQueries().GetReferenceCodes(token, GetItemDetailPropertyTableCode(token, propertyCode)))
                 {
-                    rs.DoQuery("SELECT T1.\"U_WordCode\" FROM \"@DORBEFEN_OIPR\" T0 INNER JOIN \"@DORBEFEN_IPR1\" T1 ON T1.\"Code\" = T0.\"Code\" WHERE T0.\"U_PrpCode\" = @p0 ORDER BY T1.\"LineId\"", propertyCode);
                     while (!rs.EoF)
                     {
                         result.Add(System.Convert.ToString(rs.Fields.Item(0).Value));
@@ -26,7 +25,7 @@ namespace CylaLia.ProcessForce.API.Tools
             /// <summary>The key (Code) of the item property of the property code; null when there is none.</summary>
             public static string GetItemDetailPropertyCode(string token, string propertyCode)
             {
-                return QueryManager.ExecuteSimpleQuery<string>(token, "@DORBEFEN_OIPR", "Code", "U_PrpCode", propertyCode);
+                return GetItemDetailPropertyTableCode(token, propertyCode);
             }
         }
     }

@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.Inspector
 {
-    [UDOObject(ObjectTypes.Inspector, ObjectTypes.QualityControl_Inspector, ObjectTypes.InspectorTable)]
+    [UDOObject(ObjectTypes.Inspector, ObjectTypes.QualityControl_Inspector)]
     public class Inspector : QualityControlUDOBean, IInspector
     {
 

@@ -3,7 +3,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProperty
 {
-    [UDOObject(ObjectTypes.TestProperty, ObjectTypes.PF_CS_TESTPROPERTY, ObjectTypes.QCTestProperty, ObjectTypes.QualityControl_TestProperty, ObjectTypes.otTestProperty, ObjectTypes.TestProtocolProperty)]
+    [UDOObject(ObjectTypes.TestProperty, ObjectTypes.PF_CS_TESTPROPERTY, ObjectTypes.QCTestProperty, ObjectTypes.QualityControl_TestProperty, ObjectTypes.otTestProperty)]
     public partial class TestProperty : QualityControlUDOBean, ITestProperty
     {
         private static readonly IDictionary<string, string> formDataSources = new Dictionary<string, string>

@@ -3,7 +3,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocolGroup
 {
-    [UDOObject(ObjectTypes.TestProtocolGroup, ObjectTypes.otDORBEFEN_TestProtocolGroup, ObjectTypes.TestProtocolTemplateGroup)]
+    [UDOObject(ObjectTypes.TestProtocolGroup, ObjectTypes.otDORBEFEN_TestProtocolGroup)]
     public class TestProtocolGroup : UDOBean, ITestProtocolGroup
     {
         public TestProtocolGroup(string token) : base(token)
