@@ -16,6 +16,7 @@ using CylaLia.ProcessForce.API.Core;
 using CylaLia.Core.DI.Tools;
 using CylaLia.ProcessForce.UI.Events.SAP.BatchGenerateHandling;
 using CylaLia.Core.UI.Tools;
+using ItemUtils = CylaLia.ProcessForce.API.Tools.ItemUtils;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.BatchDetails
 {

@@ -27,10 +27,10 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchSelector
         #region Fields
 
         static bool IsOpenStandardSAPMechanism = false;
-        static bool OpenGenerateBatches = false;
-        static string ParentFormUID = string.Empty;
-        static string ParentFormType = string.Empty;
-        static int SelectedDocLineNum = 0;
+        internal static bool OpenGenerateBatches = false;
+        internal static string ParentFormUID = string.Empty;
+        internal static string ParentFormType = string.Empty;
+        internal static int SelectedDocLineNum = 0;
         static bool IsChangingRevision = false;
 
         #endregion Fields
