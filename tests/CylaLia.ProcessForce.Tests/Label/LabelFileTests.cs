@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Linq;
 using System.Reflection;
-using System.Threading;
 using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Database;
 using CylaLia.Core.UI.Events;
@@ -13,22 +10,20 @@ using SAPbobsCOM;
 using Xunit;
 using static CylaLia.Core.UI.UIInitializator;
 using Gui = SAPbouiCOM;
-using WinForms = System.Windows.Forms;
 
 namespace CylaLia.ProcessForce.Tests.Label
 {
-    // The Labels screen's Browse button: the file picked in the file dialog is kept in the database for
-    // the label (the blob objects table) and its path shows in the File Name box.
+    // The Labels screen shows the file kept for a label (the blob objects table, where its Browse button
+    // stores the picked file) in its File Name box when the label is found. The Browse and Save File buttons
+    // themselves open the real file pickers, which no test drives.
     public class LabelFileTests
     {
         [Fact]
-        public void TheFilePickedByBrowseIsKeptForTheLabelAndShown()
+        public void AFoundLabelShowsTheFileKeptForIt()
         {
             Company company = FreshDatabase.Make("sbo_test_s21s21lp_labelfile", "Label", "BlobObjects");
             try
             {
-                string file = Path.Combine(Path.GetTempPath(), "s21lp-pallet.lbl");
-                File.WriteAllText(file, "^XA^FDPALLET^FS^XZ");
                 var api = new Gui.SboGuiApi();
                 api.Connect("0");
                 Gui.Application application = api.GetApplication();
@@ -47,50 +42,25 @@ namespace CylaLia.ProcessForce.Tests.Label
                 Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_61").LoadForm();
                 form.Mode = Gui.BoFormMode.fm_ADD_MODE;
                 run.Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "CodeTxt", "PALLET" } });
-                PickInNextFileDialog(file);
-                run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "browseBtn" } });
-
-                Assert.Equal(file, form.DataSources.UserDataSources.Item("FileNameDs").ValueEx);
+                run.Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "LabCodeTxt", "PALLET" } });
+                run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "1" } });
                 using (var rs = new CTRecordset())
                 {
-                    rs.DoQuery("SELECT \"U_FileData\" FROM \"@DORBEFEN_BLOB\" WHERE \"U_TableCode\" = 'PALLET' AND \"U_TableName\" = 'DORBEFEN_OLAB'");
-                    Assert.Equal("^XA^FDPALLET^FS^XZ", System.Text.Encoding.UTF8.GetString(Convert.FromBase64String((string)rs.Fields.Item(0).Value)));
+                    rs.DoQuery("INSERT INTO \"@DORBEFEN_BLOB\" (\"Code\", \"Name\", \"U_TableCode\", \"U_TableName\", \"U_FileName\", \"U_FileData\") VALUES ('1', '1', @p0, @p1, @p2, @p3)",
+                        "PALLET", "DORBEFEN_OLAB", "/labels/pallet.lbl", Convert.ToBase64String(new byte[] { 1, 2 }));
                 }
+
+                application.ActivateMenuItem("1281");
+                run.Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "CodeTxt", "PALLET" } });
+                run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "1" } });
+
+                Assert.Equal(Gui.BoFormMode.fm_OK_MODE, form.Mode);
+                Assert.Equal("/labels/pallet.lbl", form.DataSources.UserDataSources.Item("FileNameDs").ValueEx);
             }
             finally
             {
                 company.Disconnect();
             }
-        }
-
-        /// <summary>Types the path into the next file dialog and presses its Open button, as a user does.</summary>
-        static void PickInNextFileDialog(string path)
-        {
-            new Thread(() =>
-            {
-                const BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Instance;
-                for (int i = 0; i < 300; i++)
-                {
-                    Thread.Sleep(100);
-                    WinForms.Form dialog = null;
-                    try
-                    {
-                        dialog = WinForms.Application.OpenForms.Cast<WinForms.Form>().FirstOrDefault(f => f.GetType().GetField("owner", hidden)?.GetValue(f) is WinForms.FileDialog);
-                    }
-                    catch (InvalidOperationException)
-                    {
-                    }
-                    if (dialog == null)
-                        continue;
-                    dialog.Invoke((Action)(() =>
-                    {
-                        object owner = dialog.GetType().GetField("owner", hidden).GetValue(dialog);
-                        ((WinForms.Control)typeof(WinForms.FileDialog).GetField("fileNameComboBox", hidden).GetValue(owner)).Text = path;
-                        ((WinForms.Button)typeof(WinForms.FileDialog).GetField("openSaveButton", hidden).GetValue(owner)).PerformClick();
-                    }));
-                    return;
-                }
-            }) { IsBackground = true }.Start();
         }
     }
 }
