@@ -56,7 +56,6 @@ namespace CylaLia.ProcessForce.Tests.Inventory
             Sql("INSERT INTO \"@DORBEFEN_OSTM\" (\"Code\", \"Name\", \"U_DistTempl\", \"U_DistCntr\", \"U_MnfTempl\", \"U_LotTempl\") VALUES ('SN17', 'SN17', 'SN-%Counter%', 4, 'M', 'L')");
             Sql("INSERT INTO \"@DORBEFEN_OIDT\" (\"Code\", \"Name\", \"U_ItemCode\", \"U_SrlTmpl\") VALUES ('1', '1', 'SER17', 'SN17')");
             // The client's own rows of the serial numbers screen.
-            Sql("CREATE TABLE \"SBDR\" (\"ItemCode\" varchar(50), \"DocQuan\" numeric(19,6), \"TotalCreat\" numeric(19,6), \"LineNum\" integer, \"WhseCode\" varchar(8))");
             var api = new SboGuiApi();
             api.Connect("0");
             Application application = api.GetApplication();
