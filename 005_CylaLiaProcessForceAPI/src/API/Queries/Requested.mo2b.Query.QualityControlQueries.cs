@@ -26,10 +26,15 @@ namespace CylaLia.ProcessForce.API.Queries
                 return rs;
             }
 
-            private const string ManufacturingOrderTestProtocols =
-                "SELECT T0.\"Code\" FROM \"@DORBEFEN_OTCL\" T0 " +
-                "WHERE T0.\"U_ItemCode\" = @p1 AND COALESCE(T0.\"U_RevCode\", '') = @p2 AND T0.\"U_TrsMnfOrder\" = 'Y' " +
-                "AND (T0.\"U_ValidFrom\" IS NULL OR T0.\"U_ValidFrom\" <= @p0) AND (T0.\"U_ValidTo\" IS NULL OR T0.\"U_ValidTo\" >= @p0)";
+            private static readonly string ManufacturingOrderTestProtocols = TestProtocolsOfTransaction("U_TrsMnfOrder");
+
+            /// <summary>The codes of the item and revision's test protocols (@p1, @p2) valid on the date (@p0) whose transaction flag is ticked.</summary>
+            private static string TestProtocolsOfTransaction(string transactionFlag)
+            {
+                return "SELECT T0.\"Code\" FROM \"@DORBEFEN_OTCL\" T0 " +
+                    "WHERE T0.\"U_ItemCode\" = @p1 AND COALESCE(T0.\"U_RevCode\", '') = @p2 AND T0.\"" + transactionFlag + "\" = 'Y' " +
+                    "AND (T0.\"U_ValidFrom\" IS NULL OR T0.\"U_ValidFrom\" <= @p0) AND (T0.\"U_ValidTo\" IS NULL OR T0.\"U_ValidTo\" >= @p0)";
+            }
         }
     }
 }

@@ -14,10 +14,7 @@ namespace CylaLia.ProcessForce.API.Queries
             public static CTRecordset GetTestProtocolTemplatesCodesItemCodeForRetest(string token, DateTime date, string itemCode, string revCode)
             {
                 var rs = new CTRecordset(token);
-                rs.DoQuery("SELECT T0.\"Code\" FROM \"@DORBEFEN_OTCL\" T0 " +
-                    "WHERE T0.\"U_ItemCode\" = @p1 AND COALESCE(T0.\"U_RevCode\", '') = @p2 AND T0.\"U_TrsInvBtchReTest\" = 'Y' " +
-                    "AND (T0.\"U_ValidFrom\" IS NULL OR T0.\"U_ValidFrom\" <= @p0) AND (T0.\"U_ValidTo\" IS NULL OR T0.\"U_ValidTo\" >= @p0)",
-                    date.Date, itemCode, revCode ?? string.Empty);
+                rs.DoQuery(TestProtocolsOfTransaction("U_TrsInvBtchReTest"), date.Date, itemCode, revCode ?? string.Empty);
                 return rs;
             }
         }
