@@ -22,8 +22,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
 {
 
      [PostSharp.Patterns.Diagnostics.LogAttribute]
-     [EnableEvent("DORBEFEN_QCTest")]
-     class QualityControlTestEventHandler : ApplicationItemEvent
+     partial class QualityControlTestEventHandler : ApplicationItemEvent
      {
           // double click (open attachment)
           public override void OnDoubleClickBefore(String FormUID, ref CylaLia.Core.UI.Events.PItemEvent itemEvent)
@@ -212,7 +211,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                    // Batch details are looked up by the header item code together
                                    // with the row's batch, so the same batch number under another
                                    // item resolves to a different record.
-                                   String code = QualityControlTools.GetAdditionalBatchDetailsCode(string.Empty, testHeader.U_ItemCode, testHeader.Batches.U_Batch);
+                                   String code = CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTools.GetAdditionalBatchDetailsCode(string.Empty, testHeader.U_ItemCode, testHeader.Batches.U_Batch);
                                    if (!String.IsNullOrEmpty(code))
                                    {
                                         CylaLia.ProcessForce.API.UI.FormOpener.OpenMasterDataForm("DORBEFEN_85", code, ObjectTypes.AdditionalBatchDetails);
