@@ -35,6 +35,16 @@ namespace CylaLia.ProcessForce.API.Core
             return fields.ContainsKey(databasePropertyName);
         }
 
+        /// <summary>Sets a field's value (converted, marked changed) without notifying the object of the change.</summary>
+        public void SetValueWithoutHandling(string databasePropertyName, object newValue)
+        {
+            FieldInformation field = this[databasePropertyName];
+            Action onChanged = field.OnChanged;
+            field.OnChanged = null;
+            field.Value = newValue;
+            field.OnChanged = onChanged;
+        }
+
         internal FieldInformation Ensure(string databasePropertyName, string fieldDescription, Type fieldType)
         {
             FieldInformation field;

@@ -8,7 +8,7 @@ namespace CylaLia.Core.UI.Tools
     public static partial class ChooseFromListConditionTools
     {
         /// <summary>The field equals one of the values.</summary>
-        public static Conditions AddOrConditions(string[] values, string alias)
+        public static Conditions AddOrConditions(this string[] values, string alias)
         {
             return AddConditions(values, alias, BoConditionOperation.co_EQUAL, BoConditionRelationship.cr_OR);
         }

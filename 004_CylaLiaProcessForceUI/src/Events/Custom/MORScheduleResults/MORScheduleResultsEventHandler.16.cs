@@ -6,6 +6,8 @@ using SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
 {
+    using ManufacturingOrder = CylaLia.ProcessForce.API.Documents.ManufacturingOrder.ManufacturingOrder;
+
     internal partial class MORScheduleResultsEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
     {
         /// <summary>

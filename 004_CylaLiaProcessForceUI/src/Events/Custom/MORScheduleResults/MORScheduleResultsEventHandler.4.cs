@@ -14,6 +14,8 @@ using CylaLia.ProcessForce.API;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
 {
+    using ManufacturingOrder = CylaLia.ProcessForce.API.Documents.ManufacturingOrder.ManufacturingOrder;
+
     /// <summary>
     /// Binds this handler to item events of the form type registered under this UID.
     /// </summary>

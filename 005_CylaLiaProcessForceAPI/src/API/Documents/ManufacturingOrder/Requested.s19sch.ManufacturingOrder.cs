@@ -34,6 +34,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
         /// </summary>
         public void RecalcFormulasNew()
         {
+            recalcRequired = false;
         }
 
         public int SplitNrOfMors { get; set; }
