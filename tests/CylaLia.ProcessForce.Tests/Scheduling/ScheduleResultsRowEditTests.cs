@@ -4,11 +4,13 @@ using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Forms;
+using CylaLia.Core.UI.Tools;
 using static CylaLia.Core.UI.UIInitializator;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.Documents.ManufacturingOrder;
 using CylaLia.ProcessForce.API.Enumerators;
+using CylaLia.ProcessForce.API.Scheduling;
 using CylaLia.ProcessForce.Tests.API;
 using Xunit;
 using Gui = SAPbouiCOM;
@@ -16,8 +18,9 @@ using Gui = SAPbouiCOM;
 namespace CylaLia.ProcessForce.Tests.Scheduling
 {
     /// <summary>
-    /// The scheduling board's row edits (MORScheduleResultsEventHandler.16 and .4): with the semi-product
-    /// quantities locked (the board's default), a scheduled date typed for an order moves its suborder's too.
+    /// The scheduling board's row edits (MORScheduleResultsEventHandler.16 and .4), on orders opened from the
+    /// MOR selector: with the semi-product quantities locked (the board's default), a scheduled date typed for an
+    /// order moves its suborder's too; a row's routing list offers only the routings of the order's bill.
     /// </summary>
     public class ScheduleResultsRowEditTests
     {
@@ -25,18 +28,56 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
         public void AScheduledDateTypedForAnOrderMovesItsSuborder()
         {
             FreshDatabase.Make("sbo_test_s22s22morsched_schdate", "ManufacturingOrder", "Resources", "Configuration", "OperationTimeRecordings");
-            var parent = (IManufacturingOrder)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ManufacturingOrder);
-            parent.U_ItemCode = "TOP-1";
-            parent.U_Quantity = 2;
-            parent.U_Status = ManufacturingOrderStatus.Released;
-            Assert.Equal(0, parent.Add());
-            var child = (IManufacturingOrder)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ManufacturingOrder);
-            child.U_ItemCode = "SEMI-1";
-            child.U_Quantity = 4;
-            child.U_Status = ManufacturingOrderStatus.Released;
-            child.U_ParentMorDocEntry = parent.DocEntry;
-            Assert.Equal(0, child.Add());
+            int parent = AddOrder("TOP-1", 0);
+            AddOrder("SEMI-1", parent);
+            Gui.Form board = OpenBoard(2);
+            Gui.DataTable rows = board.DataSources.DataTables.Item("Data");
+            Assert.Equal("TOP-1", rows.GetValue("ItemCode", 0));
+            Assert.NotEqual((object)new DateTime(2027, 1, 15), rows.GetValue("SchDate", 1));
 
+            Call(board, "SetCell", board.Items.Item("9"), "SchDate", 0, "20270115");
+
+            Assert.Equal("SEMI-1", rows.GetValue("ItemCode", 1));
+            Assert.Equal(new DateTime(2027, 1, 15), ((DateTime)rows.GetValue("SchDate", 1)).Date);
+        }
+
+        [Fact]
+        public void ARowsRoutingListOffersOnlyTheRoutingsOfItsBill()
+        {
+            FreshDatabase.Make("sbo_test_s22s22morsched_rtg", "ManufacturingOrder", "Resources", "Configuration", "OperationTimeRecordings", "BillOfMaterials", "Routings");
+            var rs = (SAPbobsCOM.Recordset)ConnectionHolder.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
+            rs.DoQuery("INSERT INTO \"@DORBEFEN_ORTG\" (\"Code\", \"Name\", \"U_RtgCode\") VALUES ('R1', 'R1', 'R1'), ('R2', 'R2', 'R2')");
+            rs.DoQuery("INSERT INTO \"@DORBEFEN_OBOM\" (\"Code\", \"Name\", \"U_ItemCode\", \"U_Revision\") VALUES ('B1', 'B1', 'RTG-1', 'code00')");
+            rs.DoQuery("INSERT INTO \"@DORBEFEN_BOM11\" (\"Code\", \"LineId\", \"U_RtgCode\") VALUES ('B1', 1, 'R2')");
+            AddOrder("RTG-1", 0);
+            Gui.Form board = OpenBoard(1);
+            Type choosing = typeof(Gui.SboGuiApi).Assembly.GetType("SAPbouiCOM.Choosing", true);
+            MethodInfo choose = choosing.GetMethod("Choose", BindingFlags.NonPublic | BindingFlags.Static);
+
+            choose.Invoke(null, new object[] { board, board.Items.Item("9"), "Routing", 0, "R1" });
+            object model = FormDataHolder.GetResource(board.UniqueID, "Model");
+            var results = (ScheduleResults)model.GetType().GetProperty("Results", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(model);
+            Assert.NotEqual("R1", results.Results[0].U_RtgCode);
+
+            choose.Invoke(null, new object[] { board, board.Items.Item("9"), "Routing", 0, "R2" });
+            Assert.Equal("R2", results.Results[0].U_RtgCode);
+            Assert.Equal("R2", board.DataSources.DataTables.Item("Data").GetValue("Routing", 0));
+        }
+
+        private static int AddOrder(string itemCode, int parent)
+        {
+            var order = (IManufacturingOrder)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ManufacturingOrder);
+            order.U_ItemCode = itemCode;
+            order.U_Revision = "code00";
+            order.U_Quantity = 2;
+            order.U_Status = ManufacturingOrderStatus.Released;
+            order.U_ParentMorDocEntry = parent;
+            Assert.Equal(0, order.Add());
+            return order.DocEntry;
+        }
+
+        private static Gui.Form OpenBoard(int orders)
+        {
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();
@@ -49,18 +90,10 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
             criteria.DataSources.UserDataSources.Item("released").ValueEx = "Y";
             criteria.Items.Item("ok").Click();
             Gui.Form selector = application.Forms.Cast<Gui.Form>().Last(f => f.TypeEx == "DORBEFEN_MORSS");
-            selector.DataSources.DataTables.Item("morDT").SetValue("Close", 0, "Y");
-            selector.DataSources.DataTables.Item("morDT").SetValue("Close", 1, "Y");
+            for (int i = 0; i < orders; i++)
+                selector.DataSources.DataTables.Item("morDT").SetValue("Close", i, "Y");
             Call(selector, "Set", selector.Items.Item("11"), "SB");
-            Gui.Form board = application.Forms.Cast<Gui.Form>().Last(f => f.TypeEx == "DORBEFEN_MORSEMRESH");
-            Gui.DataTable rows = board.DataSources.DataTables.Item("Data");
-            Assert.Equal("TOP-1", rows.GetValue("ItemCode", 0));
-
-            Assert.NotEqual((object)new DateTime(2027, 1, 15), rows.GetValue("SchDate", 1));
-            Call(board, "SetCell", board.Items.Item("9"), "SchDate", 0, "20270115");
-
-            Assert.Equal("SEMI-1", rows.GetValue("ItemCode", 1));
-            Assert.Equal(new DateTime(2027, 1, 15), ((DateTime)rows.GetValue("SchDate", 1)).Date);
+            return application.Forms.Cast<Gui.Form>().Last(f => f.TypeEx == "DORBEFEN_MORSEMRESH");
         }
 
         private static void Call(Gui.Form form, string action, params object[] args)
