@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
     /// <summary>
     /// The scheduling board's row edits (MORScheduleResultsEventHandler.16 and .4), on orders opened from the
     /// MOR selector: with the semi-product quantities locked (the board's default), a scheduled date typed for an
-    /// order moves its suborder's too; a row's routing list offers only the routings of the order's bill.
+    /// order moves its suborder's too and a quantity typed scales its suborder's; a row's routing list offers only the routings of the order's bill.
     /// </summary>
     public class ScheduleResultsRowEditTests
     {
@@ -39,6 +39,23 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
 
             Assert.Equal("SEMI-1", rows.GetValue("ItemCode", 1));
             Assert.Equal(new DateTime(2027, 1, 15), ((DateTime)rows.GetValue("SchDate", 1)).Date);
+        }
+
+        [Fact]
+        public void AQuantityTypedForAnOrderScalesItsSuborder()
+        {
+            FreshDatabase.Make("sbo_test_s22s22morsched_qty", "ManufacturingOrder", "Resources", "Configuration", "OperationTimeRecordings", "ItemDetails");
+            var rs = (SAPbobsCOM.Recordset)ConnectionHolder.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
+            rs.DoQuery("UPDATE \"@DORBEFEN_CONFIG\" SET \"U_MrpInSemiCr\" = 'N', \"U_SumSemiFG\" = 'N'");
+            int parent = AddOrder("TOP-2", 0);
+            AddOrder("SEMI-2", parent);
+            Gui.Form board = OpenBoard(2);
+
+            Call(board, "SetCell", board.Items.Item("9"), "Quantity", 0, "6");
+
+            Gui.DataTable rows = board.DataSources.DataTables.Item("Data");
+            Assert.Equal("SEMI-2", rows.GetValue("ItemCode", 1));
+            Assert.Equal(6.0, (double)rows.GetValue("Quantity", 1));
         }
 
         [Fact]

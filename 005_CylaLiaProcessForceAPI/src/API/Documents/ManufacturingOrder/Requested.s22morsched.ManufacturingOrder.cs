@@ -1,5 +1,5 @@
 // The product's API (CylaLia.ProcessForce.API), written from its callers in this repo: the scheduling board's
-// row edits (004 MORScheduleResultsEventHandler.4).
+// row edits (004 MORScheduleResultsEventHandler.4) and model, which take the order as an extended UDO (API.Core.IExtendedUDO).
 namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
 {
     public partial interface IManufacturingOrder
@@ -9,7 +9,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
         int U_SOEntry { get; }
     }
 
-    public partial class ManufacturingOrder
+    public partial class ManufacturingOrder : API.Core.IExtendedUDO
     {
         private bool recalcRequired;
 
@@ -17,6 +17,13 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
         public bool RecalcRequired()
         {
             return recalcRequired;
+        }
+
+        /// <summary>Whether a change of the field bound to a form item calls for recalculation: a field of the order's header or lines does (as for the API's extended UDOs).</summary>
+        public bool RecalcRequired(string tableName, string alias, int line)
+        {
+            string table = tableName.TrimStart('@');
+            return table == TableName || Childs.ContainsKey(table);
         }
 
         protected override void FieldChanged()
