@@ -28,15 +28,6 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
         /// <summary>The production type's stored code (001's valid values: I in-house, E external).</summary>
         public string U_ProdType { get { return Get<string>(); } set { Set(value); } }
 
-        /// <summary>
-        /// Recomputes the order's formulas. The formulas of an order's lines (their results from the bill's
-        /// quantities) stand in no file of the repo: nothing is recomputed, the lines keep their results.
-        /// </summary>
-        public void RecalcFormulasNew()
-        {
-            recalcRequired = false;
-        }
-
         public int SplitNrOfMors { get; set; }
 
         public double SplitMORQty { get; set; }
