@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.Costing.ItemCosting
 {
-    [UDOObject(ObjectTypes.ItemCosting, ObjectTypes.ctItemCosting, ObjectTypes.pf_ItemCosting, ObjectTypes.DORBEFEN_OITC)]
+    [UDOObject(ObjectTypes.ItemCosting, ObjectTypes.ctItemCosting, ObjectTypes.pf_ItemCosting, ObjectTypes.DORBEFEN_OITC, ObjectTypes.ProductCostingHeader)]
     public partial class ItemCosting : UDOBean, IItemCosting
     {
         private readonly ItemCostingCostingDetails costingDetails;

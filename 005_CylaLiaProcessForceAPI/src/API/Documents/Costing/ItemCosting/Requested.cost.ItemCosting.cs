@@ -34,15 +34,7 @@ namespace CylaLia.ProcessForce.API.Documents.Costing.ItemCosting
         {
             foreach (IItemCostingRolledCostPrecision row in UsedRolledCosts(warehouses))
             {
-                decimal material = row.ATLMaterial, fixOH = row.ATLFixOH, varOH = row.ATLVarOH;
-                row.ATLMaterial = 0m;
-                row.ATLFixOH = 0m;
-                row.ATLVarOH = 0m;
-                row.ATLTotal = row.ATLTotal - material - fixOH - varOH;
-                row.TCMaterial = row.TCMaterial - material;
-                row.TCFixOH = row.TCFixOH - fixOH;
-                row.TCVarOH = row.TCVarOH - varOH;
-                row.TCTotal = row.TCTotal - material - fixOH - varOH;
+                row.Neutralize();
             }
         }
 
