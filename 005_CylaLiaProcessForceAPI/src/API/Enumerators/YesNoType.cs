@@ -51,5 +51,8 @@ namespace CylaLia.ProcessForce.API.Enumerators
         ctYes = Yes,
         [DatabaseValue("N")]
         ctNo = No,
+        // The QC test pool screen's spelling.
+        [DatabaseValue("Y")]
+        YNY_YES = Yes,
     }
 }

@@ -16,6 +16,7 @@ using System;
 using CylaLia.Core.Connection;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTest;
+using FormTools = CylaLia.ProcessForce.API.UI.Tools.FormTools;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTestPool
 {

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using CylaLia.ProcessForce.API.Core;
+using CylaLia.ProcessForce.API.Enumerators;
 
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTestPool
 {
@@ -38,7 +40,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTestPo
         double U_SampleSize { get; set; }
         string U_BatchNumber { get; set; }
         string U_LotNumber { get; set; }
-        string U_ParamsFromQPlan { get; set; }
+        YesNoType? U_ParamsFromQPlan { get; set; }
         string U_QualityPlanCode { get; set; }
         string U_LetterCode { get; set; }
         int U_NumberOfSamples { get; set; }
@@ -49,10 +51,20 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTestPo
         string U_Header { get; set; }
         string U_Footer { get; set; }
         string U_Origin { get; set; }
+        string DS_ManufacturingSeries { get; set; }
+        string DS_ManufacturingDocNum { get; set; }
+        string DS_ManufacturingOperationName { get; set; }
+        string DS_ManufacturingOperationTableCode { get; set; }
+        string DS_ManufacturingOperationStatus { get; set; }
+        string DS_InspectorTableCode { get; set; }
+        string DS_ComplaintSeries { get; set; }
+        string DS_ComplaintNo { get; set; }
+        string DS_ComplaintDocNo { get; set; }
+        string DS_ComplaintDocEntry { get; set; }
     }
 
-    [UDOObject(ObjectTypes.enQualityControlTestPool, ObjectTypes.QualityControlTestPool, ObjectTypes.DORBEFEN_OQTP, ObjectTypes.dt_QualityControlTestPool, ObjectTypes.DORBEFEN_OQCCS, ObjectTypes.TestCodeset, ObjectTypes.otQualityControlTestPool)]
-    public partial class QualityControlTestPool : UDOBean, IQualityControlTestPool
+    [UDOObject(ObjectTypes.enQualityControlTestPool, ObjectTypes.QualityControlTestPool, ObjectTypes.DORBEFEN_OQTP, ObjectTypes.dt_QualityControlTestPool, ObjectTypes.DORBEFEN_OQCCS, ObjectTypes.TestCodeset, ObjectTypes.otQualityControlTestPool, ObjectTypes.DORBEFEN_QCPool, ObjectTypes.DORBEFEN_OQCPOL, ObjectTypes.Test_Document)]
+    public partial class QualityControlTestPool : QualityControlUDOBean, IQualityControlTestPool
     {
         public QualityControlTestPool(string token) : base(token)
         {
@@ -102,7 +114,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTestPo
         public double U_SampleSize { get { return Get<double>(); } set { Set(value); } }
         public string U_BatchNumber { get { return Get<string>(); } set { Set(value); } }
         public string U_LotNumber { get { return Get<string>(); } set { Set(value); } }
-        public string U_ParamsFromQPlan { get { return Get<string>(); } set { Set(value); } }
+        public YesNoType? U_ParamsFromQPlan { get { return Get<YesNoType?>(); } set { Set(value); } }
         public string U_QualityPlanCode { get { return Get<string>(); } set { Set(value); } }
         public string U_LetterCode { get { return Get<string>(); } set { Set(value); } }
         public int U_NumberOfSamples { get { return Get<int>(); } set { Set(value); } }
@@ -113,5 +125,33 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTestPo
         public string U_Header { get { return Get<string>(); } set { Set(value); } }
         public string U_Footer { get { return Get<string>(); } set { Set(value); } }
         public string U_Origin { get { return Get<string>(); } set { Set(value); } }
+        public string DS_ManufacturingSeries { get { return GetFormValue(); } set { SetFormValue(value); } }
+        public string DS_ManufacturingDocNum { get { return GetFormValue(); } set { SetFormValue(value); } }
+        public string DS_ManufacturingOperationName { get { return GetFormValue(); } set { SetFormValue(value); } }
+        public string DS_ManufacturingOperationTableCode { get { return GetFormValue(); } set { SetFormValue(value); } }
+        public string DS_ManufacturingOperationStatus { get { return GetFormValue(); } set { SetFormValue(value); } }
+        public string DS_InspectorTableCode { get { return GetFormValue(); } set { SetFormValue(value); } }
+        public string DS_ComplaintSeries { get { return GetFormValue(); } set { SetFormValue(value); } }
+        public string DS_ComplaintNo { get { return GetFormValue(); } set { SetFormValue(value); } }
+        public string DS_ComplaintDocNo { get { return GetFormValue(); } set { SetFormValue(value); } }
+        public string DS_ComplaintDocEntry { get { return GetFormValue(); } set { SetFormValue(value); } }
+
+        // The pool screen's sources of the values it shows (the ones its data handlers clear); the
+        // complaint's series, document number and entry have none on the screen.
+        private static readonly IDictionary<string, string> formDataSources = new Dictionary<string, string>
+        {
+            { "DS_ManufacturingDocNum", "TrMfDNmDs" },
+            { "DS_ManufacturingSeries", "TrMfSerDs" },
+            { "DS_ManufacturingOperationName", "TrMfONmDs" },
+            { "DS_ManufacturingOperationStatus", "TrMfOStDs" },
+            { "DS_ManufacturingOperationTableCode", "TrMfOTCDs" },
+            { "DS_InspectorTableCode", "InspTCDs" },
+            { "DS_ComplaintNo", "CmplNoDs" },
+        };
+
+        protected override IDictionary<string, string> FormDataSources
+        {
+            get { return formDataSources; }
+        }
     }
 }
