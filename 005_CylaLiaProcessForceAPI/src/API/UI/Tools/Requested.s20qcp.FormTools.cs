@@ -19,6 +19,10 @@ namespace CylaLia.ProcessForce.API.UI.Tools
             // The QC test's test result and item property lines (QualityControlTestTools.3).
             TestResult,
             ItemProperty = ItemProperties,
+            // The QC test's choose-from-list handler's names: its testing stage (test result) and
+            // property tests (item property) lines.
+            qmkTestingStage = TestResult,
+            qmkPropertyTests = ItemProperties,
         }
 
         /// <summary>

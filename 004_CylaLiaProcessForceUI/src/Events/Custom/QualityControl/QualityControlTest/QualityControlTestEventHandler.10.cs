@@ -12,6 +12,8 @@ using CylaLia.ProcessForce.API.Documents.QualityControl.Test;
 using CylaLia.ProcessForce.API.Enumerators;
 using CylaLia.ProcessForce.API.UI.Tools;
 using SAPbouiCOM;
+using FormTools = CylaLia.ProcessForce.API.UI.Tools.FormTools;
+using QualityControlTest2 = CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlTest2;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest
 {

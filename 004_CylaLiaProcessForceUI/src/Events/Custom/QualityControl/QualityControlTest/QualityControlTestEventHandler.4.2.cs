@@ -16,6 +16,8 @@ using CylaLia.Core.UI.Tools;
 using CylaLia.ProcessForce.Tools.InventoryTransferSelectors;
 using CylaLia.ProcessForce.UI.Events.Helpers;
 using QualityControlTools = CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTools;
+using FormTools = CylaLia.ProcessForce.API.UI.Tools.FormTools;
+using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest
 {
@@ -31,7 +33,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
             // the transfer.
             IQualityControlTest2 qcTest = UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.QualityControlTest);
             ((CylaLia.ProcessForce.API.Core.UIUDOBean)qcTest).LoadFromForm(itemEvent.CurrentForm);
-            var transferData = new Tools.InventoryTransferSelectors.InventoryTransferData()
+            var transferData = new InventoryTransferData()
             {
                 QualityControlTestFormId = itemEvent.CurrentForm.UniqueID,
                 QualityControlTest2Udo = qcTest,
@@ -52,13 +54,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 // Only pure serial items create the transfer directly.
                 case QualityControlTools.ManageType.SerialAndBatch:
                 case QualityControlTools.ManageType.Batch:
-                    var batchInventoryTransferManager = new Tools.InventoryTransferSelectors.InventoryTransferSelectorsManager();
+                    var batchInventoryTransferManager = new InventoryTransferSelectorsManager();
                     batchInventoryTransferManager.DisplaySelectionForm(itemEvent.CurrentForm.UniqueID);
 
                     break;
 
                 case QualityControlTools.ManageType.Serial:
-                    var serialInventoryTransferManager = new Tools.InventoryTransferSelectors.InventoryTransferSelectorsManager();
+                    var serialInventoryTransferManager = new InventoryTransferSelectorsManager();
                     serialInventoryTransferManager.CreateTransfer(itemEvent.CurrentForm.UniqueID);
 
                     break;
@@ -271,7 +273,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     catch (Exception ex)
                     {
                         Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_FormRefreshError", ex.Message);
-                        ExceptionHandler.RegisterError(ex.Message, displayMessageBox: true, exception: ex);
+                        ExceptionHandler.RegisterError(ex.Message, true, ex);
                     }
                     finally
                     {
@@ -336,7 +338,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                         catch (Exception ex)
                         {
                             Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_FormRefreshError", ex.Message);
-                            ExceptionHandler.RegisterError(ex.Message, displayMessageBox: true, exception: ex);
+                            ExceptionHandler.RegisterError(ex.Message, true, ex);
                         }
                         finally
                         {
@@ -409,7 +411,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                         catch (Exception ex)
                         {
                             Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_FormRefreshError", ex.Message);
-                            ExceptionHandler.RegisterError(ex.Message, displayMessageBox: true, exception: ex);
+                            ExceptionHandler.RegisterError(ex.Message, true, ex);
                         }
                         finally
                         {
