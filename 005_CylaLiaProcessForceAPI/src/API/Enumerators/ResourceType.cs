@@ -29,5 +29,10 @@ namespace CylaLia.ProcessForce.API.Enumerators
         // The resource screen's spelling.
         [DatabaseValue("S")]
         Outside = Subcontractor,
+        // The load report's spelling.
+        [DatabaseValue("T")]
+        rtTool = Tool,
+        /// <summary>The load report's fixture, counted on its machine's times (no code in the database's values).</summary>
+        rtFixture = 12,
     }
 }

@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
     using Core.Connection;
     using Core.Translations;
     using Core.UI.Attributes;
-    using Tools.Schedule;
+    using CylaLia.ProcessForce.Tools.Schedule;
 
     using SAPbouiCOM;
 

@@ -1,5 +1,6 @@
 using CylaLia.Core.UI.Tools;
 using CylaLia.ProcessForce.API.Scheduling;
+using CylaLia.ProcessForce.Scheduling.Model;
 using PostSharp.Patterns.Diagnostics;
 using System;
 using System.Collections.Generic;

@@ -18,7 +18,9 @@ namespace CylaLia.ProcessForce.Tools.Schedule
             /// Explicit numbers keep the stored or selected option stable if members are reordered.
             /// </summary>
             ByResource = 0,
-            ByGroup = 1
+            ByGroup = 1,
+            // The load report grid's spelling.
+            Resource = ByResource
         }
 
         public enum RscLoadPeriod
