@@ -29,13 +29,16 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
         {
             FreshDatabase.Make("sbo_test_s23load_report", "ManufacturingOrder", "Resources", "Configuration", "OperationTimeRecordings", "Calendars");
             var rs = (SAPbobsCOM.Recordset)ConnectionHolder.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
-            rs.DoQuery("INSERT INTO \"@DORBEFEN_ORSC\" (\"Code\", \"Name\", \"U_RscCode\", \"U_RscName\", \"U_RscType\", \"U_Infinite\") VALUES ('1', '1', 'PRESS', 'Press', 'M', 'N')");
-            var calendar = (IResourceCalendar)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ResourceCalendar);
-            calendar.U_ResourceCode = "PRESS";
-            calendar.WorkingHours.U_Day = "MON";
-            calendar.WorkingHours.U_FromTime = new DateTime(2000, 1, 1, 8, 0, 0);
-            calendar.WorkingHours.U_ToTime = new DateTime(2000, 1, 1, 16, 0, 0);
-            Assert.True(calendar.Add() == 0, calendar.ErrorDescription);
+            rs.DoQuery("INSERT INTO \"@DORBEFEN_ORSC\" (\"Code\", \"Name\", \"U_RscCode\", \"U_RscName\", \"U_RscType\", \"U_Infinite\") VALUES ('1', '1', 'PRESS', 'Press', 'M', 'N'), ('2', '2', 'DIE', 'Die', 'T', 'N')");
+            foreach (string resource in new[] { "PRESS", "DIE" })
+            {
+                var calendar = (IResourceCalendar)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ResourceCalendar);
+                calendar.U_ResourceCode = resource;
+                calendar.WorkingHours.U_Day = "MON";
+                calendar.WorkingHours.U_FromTime = new DateTime(2000, 1, 1, 8, 0, 0);
+                calendar.WorkingHours.U_ToTime = new DateTime(2000, 1, 1, 16, 0, 0);
+                Assert.True(calendar.Add() == 0, calendar.ErrorDescription);
+            }
             // Monday 4 January 2027: the board's (released) order takes the press 8:00-12:00, a scheduled one 13:00-15:00.
             AddOrder("LOAD-1", ManufacturingOrderStatus.Released, 8, 9, 12);
             AddOrder("LOAD-2", ManufacturingOrderStatus.Scheduled, 13, 13, 15);
@@ -49,6 +52,11 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
             Call(board, "Set", board.Items.Item("perioCbx"), "0");
             int row = Enumerable.Range(0, load.Rows.Count).First(r => (string)load.GetValue("RscCode", r) == "PRESS");
             Assert.Equal("4:0 / 8:0", load.GetValue("04-01-2027", row));
+            // the die, a tool, is placed from its operation's start (14:00) on its calendar: 1 hour's
+            // setup and 3 hours' run take Monday till 16:00 and the next Monday till 10:00
+            row = Enumerable.Range(0, load.Rows.Count).First(r => (string)load.GetValue("RscCode", r) == "DIE");
+            Assert.Equal("2:0 / 8:0", load.GetValue("04-01-2027", row));
+            Assert.Equal("2:0 / 8:0", load.GetValue("11-01-2027", row));
 
             board.DataSources.UserDataSources.Item("inclSch").ValueEx = "Y";
             Call(board, "Set", board.Items.Item("perioCbx"), "1");
@@ -73,6 +81,24 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
             line.U_SetupStartTime = day.AddHours(setupFrom);
             line.U_SetupEndTime = line.U_RunStartTime = day.AddHours(runFrom);
             line.U_RunEndTime = day.AddHours(runTo);
+            if (status == ManufacturingOrderStatus.Released)
+            {
+                order.RoutingOperations.U_RtgOprCode = 1;
+                order.RoutingOperations.U_OperStartDate = day;
+                order.RoutingOperations.U_OperStartTime = day.AddHours(14);
+                line.U_RtgOprCode = 1;
+                ((IUDOChildBean)line).Add();
+                var die = (ManufacturingOrderRoutingOperationResources)line;
+                die.U_RtgOprCode = 1;
+                die.U_RscCode = "DIE";
+                die.U_RscType = ResourceType.Tool;
+                die.U_NrOfResources = 1;
+                die.U_Qty = 2;
+                die.U_SetupRate = RateType.FixedHours;
+                die.U_SetupTime = 1;
+                die.U_RunRate = RateType.FixedHours;
+                die.U_RunTime = 3;
+            }
             Assert.Equal(0, order.Add());
         }
 

@@ -63,8 +63,14 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
             return new ResourceEffort
             {
                 SetupTime = ComputeTimeSpan(U_SetupRate, U_SetupTime, quantity, false, U_CycleCap, U_NrOfResources),
-                RunTime = ComputeTimeSpan(U_RunRate, U_RunTime, quantity, U_HasCycles == YesNoType.ynYes, U_CycleCap, U_NrOfResources),
+                RunTime = ComputeTimeSpan(U_RunRate, U_RunTime, quantity, HasCycles, U_CycleCap, U_NrOfResources),
             };
+        }
+
+        // Y in U_HasCycles (an empty field would read as the enumeration's first member, Yes)
+        private bool HasCycles
+        {
+            get { return FieldDictionary.ContainsKey("U_HasCycles") && Convert.ToString(FieldDictionary["U_HasCycles"].Value) == "Y"; }
         }
 
         private static TimeSpan ComputeTimeSpan(RateType rateType, double timeValue, double quantity, bool hasCycles, double cycleCapacity, int numberOfResources)
