@@ -96,8 +96,8 @@ namespace CylaLia.ProcessForce.API.Queries
 
             /// <summary>
             /// The time the resource lines of the orders in the database take their resources, per
-            /// period (keyed as in GetResourceCalendarReportAvailability) within the start and end
-            /// when they are given (start before end): each line's setup and run, as stored, counted
+            /// period (keyed as in GetResourceCalendarReportAvailability) within the periods of the
+            /// start and end when they are given (start before end): each line's setup and run, as stored, counted
             /// in its resource's working time; for all resources times the line's number of
             /// resources. The orders are those the report's settings select, other than the board's
             /// own; by status, the ticked of scheduled (SC), released (RL) and started (ST), or the
@@ -122,8 +122,8 @@ namespace CylaLia.ProcessForce.API.Queries
                         int count = line.U_NrOfResources > 0 ? line.U_NrOfResources : 1;
                         foreach (var interval in Intervals(line))
                         {
-                            DateTime from = start <= end && interval.Item1 < start ? start : interval.Item1;
-                            DateTime to = start <= end && interval.Item2 > end ? end : interval.Item2;
+                            DateTime from = start <= end && interval.Item1 < PeriodStart(start, period) ? PeriodStart(start, period) : interval.Item1;
+                            DateTime to = start <= end && interval.Item2 > PeriodEnd(PeriodStart(end, period), period) ? PeriodEnd(PeriodStart(end, period), period) : interval.Item2;
                             for (DateTime key = PeriodStart(from, period); key < to; key = PeriodEnd(key, period))
                             {
                                 DateTime next = PeriodEnd(key, period);
