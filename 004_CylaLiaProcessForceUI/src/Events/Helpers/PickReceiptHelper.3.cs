@@ -7,6 +7,7 @@ using CylaLia.Core.DI.Tools;
 using CylaLia.Core.Translations;
 using CylaLia.ProcessForce.API.Documents.PickReceipt;
 using CylaLia.ProcessForce.API.Generators;
+using CylaLia.ProcessForce.API.Generators.SerialNumberGenerator;
 using CylaLia.ProcessForce.API.Queries;
 using SAPbouiCOM;
 

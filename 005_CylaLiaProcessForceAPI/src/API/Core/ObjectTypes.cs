@@ -598,6 +598,7 @@ namespace CylaLia.ProcessForce.API.Core
         ctOperationInOutProperty,
         ctPickOrder,
         doItemPhrase,
+        doPickReceipt,
         doSchedule,
         dorbefen_PickReceiptDoc,
         dt_QualityControlTestPool,

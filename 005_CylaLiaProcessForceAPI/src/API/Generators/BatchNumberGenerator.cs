@@ -20,8 +20,13 @@ namespace CylaLia.ProcessForce.API.Generators
     /// </summary>
     public static class BatchNumberGenerator
     {
-        /// <summary>One batch of a document line (the client's batch generation of a document's lines).</summary>
-        public static BatchNumberGeneratedResults GenerateBatch(string token, string itemCode, string classification, string revision, string revisionDescription)
+        /// <summary>
+        /// One batch of a document line (the client's batch generation of a document's lines; with
+        /// sapDocument false, a pick receipt's line, whose base order's and own numbers fill the order
+        /// reference placeholders).
+        /// </summary>
+        public static BatchNumberGeneratedResults GenerateBatch(string token, string itemCode, string classification, string revision, string revisionDescription,
+            bool sapDocument = true, string baseDocNum = "", string selDocNum = "")
         {
             var template = GetTemplate(token, itemCode);
             if (template == null)
@@ -31,10 +36,10 @@ namespace CylaLia.ProcessForce.API.Generators
             int counter = SerialNumberGenerator.SerialNumberGenerator.Counter(template, "U_Counter");
             int supplierCounter = SerialNumberGenerator.SerialNumberGenerator.Counter(template, "U_SuppCounter");
             int counterUsed = 0, supplierCounterUsed = 0;
-            var result = GetBatchSettings(token, itemCode, classification, true, 0, 0);
+            var result = GetBatchSettings(token, itemCode, classification, sapDocument, 0, 0);
             result.Revision = revision;
-            result.DistNumber = SerialNumberGenerator.SerialNumberGenerator.Fill(template, "U_Template", "U_DateFormat", ref counter, ref counterUsed, itemCode, classification, string.Empty, string.Empty);
-            result.SuppNumber = SerialNumberGenerator.SerialNumberGenerator.Fill(template, "U_SuppTemplate", "U_SuppDateFormat", ref supplierCounter, ref supplierCounterUsed, itemCode, classification, string.Empty, string.Empty);
+            result.DistNumber = SerialNumberGenerator.SerialNumberGenerator.Fill(template, "U_Template", "U_DateFormat", ref counter, ref counterUsed, itemCode, classification, baseDocNum, selDocNum);
+            result.SuppNumber = SerialNumberGenerator.SerialNumberGenerator.Fill(template, "U_SuppTemplate", "U_SuppDateFormat", ref supplierCounter, ref supplierCounterUsed, itemCode, classification, baseDocNum, selDocNum);
             result.RevisionDscription = revisionDescription;
             if (counterUsed > 0 || supplierCounterUsed > 0)
             {
@@ -63,6 +68,8 @@ namespace CylaLia.ProcessForce.API.Generators
                 result.StatusStr = string.IsNullOrWhiteSpace(status) ? string.Empty
                     : BatchStatusConverter.Convert(BatchStatusConverter.Convert(status)).ToString(CultureInfo.InvariantCulture);
                 result.QCStatusStr = Convert.ToString(records.Fields.Item(sapDocument ? "U_SapDfQCS" : "U_PFDfQCS").Value);
+                result.Status = status;
+                result.QCStatus = result.QCStatusStr;
             }
             var itemDetails = new ItemDetails(token ?? string.Empty);
             if (itemDetails.GetByItemCode(itemCode))
@@ -97,10 +104,15 @@ namespace CylaLia.ProcessForce.API.Generators
         /// <summary>The client's status value ("0") of the batch status combo.</summary>
         public string StatusStr { get; set; }
         public string QCStatusStr { get; set; }
+        /// <summary>The add-on's one-letter batch status and QC status codes, as a pick receipt's picked line keeps them.</summary>
+        public string Status { get; set; }
+        public string QCStatus { get; set; }
         public string Revision { get; set; }
         public string RevisionDscription { get; set; }
         public string Origin { get; set; }
         public DateTime ExpiryDate { get; set; }
+        public DateTime ManufacturingDate { get; set; }
+        public DateTime AdmissionDate { get; set; }
         public DateTime ExpiryTime { get; set; }
         public DateTime ConsumeDate { get; set; }
         public DateTime InspectionDate { get; set; }
@@ -109,6 +121,16 @@ namespace CylaLia.ProcessForce.API.Generators
         public DateTime WarningConsumeDate { get; set; }
         public DateTime WarningExpiryDate { get; set; }
         public DateTime BestBeforeDate { get; set; }
+    }
+
+    /// <summary>The batch's classification is not found (the pick receipt's generation skips the line).</summary>
+    public class BatchGenaratorClassificationNotFoundException : Exception
+    {
+    }
+
+    /// <summary>The serial template lacks a setting its generation needs.</summary>
+    public class SerialGeneratorTemplateDoesntFillSettingsOptionException : Exception
+    {
     }
 
     /// <summary>The item has no batch template to number its batches from.</summary>

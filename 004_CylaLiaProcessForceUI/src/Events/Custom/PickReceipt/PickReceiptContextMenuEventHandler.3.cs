@@ -275,7 +275,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                         // below.
                         if (!string.IsNullOrEmpty(cItemCode))
                         {
-                            var qualityControlData = new PickReceiptForm.QcData();
+                            var qualityControlData = new QualityControl.QualityControlTest.QualityControlTestTools.QcData();
                             qualityControlData.ItemCode = cItemCode;
                             qualityControlData.DocEntry = nDocEntry;
 
@@ -385,7 +385,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
 
                         if (!string.IsNullOrEmpty(cItemCode))
                         {
-                            var qualityControlData = new PickReceiptForm.QcData();
+                            var qualityControlData = new QualityControl.QualityControlTest.QualityControlTestTools.QcData();
                             qualityControlData.ItemCode = cItemCode;
                             qualityControlData.DocEntry = nDocEntry;
 

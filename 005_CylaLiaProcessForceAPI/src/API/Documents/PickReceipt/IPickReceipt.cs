@@ -71,7 +71,7 @@ namespace CylaLia.ProcessForce.API.Documents.PickReceipt
         DateTime U_BnMnfDate { get; set; }
         DateTime U_BnExpDate { get; set; }
         DateTime U_BnWExpDate { get; set; }
-        int U_BnExpTime { get; set; }
+        DateTime U_BnExpTime { get; set; }
         DateTime U_BnConsDate { get; set; }
         DateTime U_BnWConsDate { get; set; }
         string U_BnStatus { get; set; }

@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.PickReceipt
 {
-    [UDOObject(ObjectTypes.PickReceipt, ObjectTypes.Document_PickReceipt, ObjectTypes.ProductionReceiptPickReceipt, ObjectTypes.otDocumentPickReceipt)]
+    [UDOObject(ObjectTypes.PickReceipt, ObjectTypes.Document_PickReceipt, ObjectTypes.ProductionReceiptPickReceipt, ObjectTypes.otDocumentPickReceipt, ObjectTypes.doPickReceipt)]
     public partial class PickReceipt : UDOBean, IPickReceipt
     {
         private readonly PickReceiptRequiredItems requiredItems;
@@ -133,7 +133,7 @@ namespace CylaLia.ProcessForce.API.Documents.PickReceipt
         public DateTime U_BnMnfDate { get { return Get<DateTime>(); } set { Set(value); } }
         public DateTime U_BnExpDate { get { return Get<DateTime>(); } set { Set(value); } }
         public DateTime U_BnWExpDate { get { return Get<DateTime>(); } set { Set(value); } }
-        public int U_BnExpTime { get { return Get<int>(); } set { Set(value); } }
+        public DateTime U_BnExpTime { get { return Get<DateTime>(); } set { Set(value); } }
         public DateTime U_BnConsDate { get { return Get<DateTime>(); } set { Set(value); } }
         public DateTime U_BnWConsDate { get { return Get<DateTime>(); } set { Set(value); } }
         public string U_BnStatus { get { return Get<string>(); } set { Set(value); } }

@@ -1,0 +1,109 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
+using CylaLia.Core.UI.Tools;
+using CylaLia.ProcessForce.API.Core;
+using CylaLia.ProcessForce.API.Core.Factory;
+using CylaLia.ProcessForce.API.Documents.PickReceipt;
+using static CylaLia.Core.UI.UIInitializator;
+using CylaLia.ProcessForce.Tests.API;
+using Npgsql;
+using Xunit;
+using Gui = SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tests.Pick
+{
+    /// <summary>
+    /// The pick receipt screen (menu DORBEFEN_53) on a database of its own: a saved receipt whose line
+    /// picks 5 of a batch managed item offers on a right click of that line its selector entry; the
+    /// entry generates the line's picked batch from the item's batch template (PickReceiptHelper.
+    /// GeneratePickItemsForAllLines, with the line's receipt price) and opens the batch selector with the line.
+    /// </summary>
+    public class PickReceiptBatchSelectorTests
+    {
+        const string Database = "sbo_test_s23_s23receipt_batch";
+
+        static void Sql(string sql)
+        {
+            using (var connection = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=" + Database))
+            {
+                connection.Open();
+                using (var command = new NpgsqlCommand(sql, connection))
+                    command.ExecuteNonQuery();
+            }
+        }
+
+        [Fact]
+        public void TheSelectorEntryGeneratesTheLinesBatchAndOpensTheBatchSelector()
+        {
+            var company = FreshDatabase.MakeWithUserFields(Database, new[] { "OITB" }, "PickReceipt", "ItemDetails", "BatchTemplate", "Configuration", "ManufacturingOrder", "QualityControl.QualityControlTest");
+            Sql("INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\", \"ManBtchNum\") VALUES ('PRB23', 'Batch item', 'Y')");
+            Sql("INSERT INTO \"OWHS\" (\"WhsCode\", \"WhsName\") VALUES ('W23', 'Receipts')");
+            Sql("INSERT INTO \"OITW\" (\"ItemCode\", \"WhsCode\", \"AvgPrice\") VALUES ('PRB23', 'W23', 12.5)");
+            Sql("INSERT INTO \"@DORBEFEN_OBTM\" (\"Code\", \"Name\", \"U_TemplateName\", \"U_Template\", \"U_Counter\", \"U_SuppTemplate\", \"U_SuppCounter\") VALUES ('BT23', 'BT23', 'BT23', 'B-%ItemCode%-%Counter%', 7, 'S', 0)");
+            Sql("INSERT INTO \"@DORBEFEN_OIDT\" (\"Code\", \"Name\", \"U_ItemCode\", \"U_BtchTmpl\") VALUES ('1', '1', 'PRB23', 'BT23')");
+            Sql("UPDATE \"@DORBEFEN_CONFIG\" SET \"U_PFDfBS\" = 'R', \"U_PFDfQCS\" = 'I'");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            var receipt = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PickReceipt) as IPickReceipt;
+            receipt.RequiredItems.Add();
+            receipt.RequiredItems.U_ItemCode = "PRB23";
+            receipt.RequiredItems.U_DstWhsCode = "W23";
+            receipt.RequiredItems.U_PlannedQty = 5;
+            receipt.RequiredItems.U_PickedQty = 5;
+            Assert.True(receipt.Add() == 0, receipt.ErrorDescription);
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_53").LoadForm();
+            application.ActivateMenuItem("1281");
+            ((Gui.EditText)form.Items.Item("porDNmBox").Specific).Value = receipt.DocNum.ToString();
+            form.Items.Item("1").Click();
+            Assert.Equal(Gui.BoFormMode.fm_OK_MODE, form.Mode);
+
+            MethodInfo run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+            string entry = "DORBEFEN_PickReceiptSelector" + form.UniqueID + "|1";
+            bool offered = false;
+            // The user picks the entry while the context menu is up.
+            Gui.RightClickEventHandler pick = (ref Gui.ContextMenuInfo info, out bool bubble) =>
+            {
+                bubble = true;
+                if (!info.BeforeAction || info.FormUID != form.UniqueID)
+                    return;
+                offered = form.Menu.Exists(entry);
+                if (offered)
+                    run.Invoke(null, new object[] { application, "menu", new List<string> { entry, form.UniqueID } });
+            };
+            application.RightClickEvent += pick;
+            run.Invoke(null, new object[] { application, "rclick", new List<string> { form.UniqueID, "preRqIMtx", "rqIItCCol", "1" } });
+            application.RightClickEvent -= pick;
+            Assert.True(offered);
+
+            string selectorUid = form.DataSources.UserDataSources.Item("AssgForm").Value;
+            Gui.Form selector = application.Forms.Item(selectorUid);
+            Assert.Equal("DORBEFEN_PReceiptBatchS", selector.TypeEx);
+            Gui.DataTable lines = selector.DataSources.DataTables.Item("dtPickItms");
+            Assert.Equal(1, lines.Rows.Count);
+            Assert.Equal("PRB23", lines.GetValue("ItemCode", 0));
+
+            var held = (IPickReceipt)FormDataHolder.GetResource(selectorUid, "pOrderUdo");
+            var picked = held.PickedItems.Where(p => p.U_ItemCode == "PRB23").ToList();
+            Assert.Single(picked);
+            Assert.Equal("B-PRB23-8", picked[0].U_BnDistNumber);
+            Assert.Equal(5d, picked[0].U_Quantity);
+            Assert.Equal("I", picked[0].U_BnQCStatus);
+            held.RequiredItems.SetCurrentLine(0);
+            Assert.Equal(12.5, held.RequiredItems.U_Price);
+            selector.Close();
+            form.Close();
+            company.Disconnect();
+        }
+    }
+}
