@@ -101,6 +101,15 @@ namespace CylaLia.ProcessForce.Tests.Pick
             Assert.Equal("I", picked[0].U_BnQCStatus);
             held.RequiredItems.SetCurrentLine(0);
             Assert.Equal(12.5, held.RequiredItems.U_Price);
+            // The line's row pressed on the selector's items grid (its item handler, as the client raises it
+            // for a grid cell) shows the line's batches.
+            var press = (Gui.ItemEvent)typeof(Gui.ItemEvent).GetMethod("For", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { selector, Gui.BoEventTypes.et_ITEM_PRESSED, true, "grdItms", "ItemCode", 0 });
+            var handler = ItemEventRegister.GetProperEvent("DORBEFEN_PReceiptBatchS");
+            handler.GetType().GetMethod("OnItemPressedBefore").Invoke(handler, new object[] { selectorUid, new PItemEvent(selectorUid, press) });
+            Gui.DataTable batches = selector.DataSources.DataTables.Item("dtBatches");
+            Assert.Equal("B-PRB23-8", batches.GetValue("Batch", 0));
+            Assert.Equal(5d, (double)batches.GetValue("BatchQty", 0));
             selector.Close();
             form.Close();
             company.Disconnect();

@@ -228,7 +228,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptBatchSelector
                             batchData.Quantity = (reqLine.U_PlannedQty - reqLine.U_ReceiptedQty - reqLine.U_PickedQty) < 0 ? 0 : reqLine.U_PlannedQty - reqLine.U_ReceiptedQty - reqLine.U_PickedQty;
                         }
                         batchData.Revision = reqLine.U_RevisionCode;
-                        batchData.RevisionDscRiption = ItemDetails.GetRevisionName("", batchData.ItemCode, batchData.Revision);
+                        batchData.RevisionDscRiption = CylaLia.ProcessForce.API.Tools.ItemUtils.ItemDetails.GetRevisionName("", batchData.ItemCode, batchData.Revision);
                         batchData.MorNumber = (QueryManager.ExecuteSimpleQuery<int>("", "@DORBEFEN_OMOR", "DocNum", "DocEntry", reqLine.U_BaseEntry)).ToString();
                         batchData.PickNumer = pickReceipt.DocNum.ToString();
                         // The generator form reads its input from these static fields, so they

@@ -199,7 +199,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickReceiptSelectors.BinAllocatio
                         {
 
 
-                            string srcItemManageType = Tools.ItemUtils.GetItemManageType(string.Empty, ri.U_ItemCode);
+                            string srcItemManageType = CylaLia.Core.DI.Tools.ItemUtils.GetItemManageType(string.Empty, ri.U_ItemCode);
 
                             BinUIAllocationReqItem reqItem = new BinUIAllocationReqItem();
                             reqItem.LineNum = ri.U_LineNum;
@@ -335,7 +335,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickReceiptSelectors.BinAllocatio
 
                         // The warehouse is released here, after the default-bin lookup above has
                         // used it.
-                        Tools.Memory.ReleaseComObject(warehouse);
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(warehouse);
                     }
                 }
 

@@ -32,6 +32,15 @@ namespace CylaLia.ProcessForce.API.Documents._Other_.AdditionalBatchDetails
             }
         }
 
+        /// <summary>
+        /// The status as the pick receipt's batch selector shows it in its Status column: the code,
+        /// whose description that column's combo box shows (a judgement: no file gives another form).
+        /// </summary>
+        public static string ConvertToString(string code)
+        {
+            return (code ?? string.Empty).Trim();
+        }
+
         /// <summary>The client's status number (the value of its Status combo boxes).</summary>
         public static int Convert(BatchStatus status)
         {
