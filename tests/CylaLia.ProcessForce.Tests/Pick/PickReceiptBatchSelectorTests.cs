@@ -20,7 +20,8 @@ namespace CylaLia.ProcessForce.Tests.Pick
     /// The pick receipt screen (menu DORBEFEN_53) on a database of its own: a saved receipt whose line
     /// picks 5 of a batch managed item offers on a right click of that line its selector entry; the
     /// entry generates the line's picked batch from the item's batch template (PickReceiptHelper.
-    /// GeneratePickItemsForAllLines, with the line's receipt price) and opens the batch selector with the line.
+    /// GeneratePickItemsForAllLines, with the line's receipt price) and opens the batch selector with the line;
+    /// the line pressed there shows its batch, and OK writes the edited batch back onto the receipt screen.
     /// </summary>
     public class PickReceiptBatchSelectorTests
     {
@@ -37,7 +38,7 @@ namespace CylaLia.ProcessForce.Tests.Pick
         }
 
         [Fact]
-        public void TheSelectorEntryGeneratesTheLinesBatchAndOpensTheBatchSelector()
+        public void TheSelectorEntryOpensTheLinesGeneratedBatchAndItsOkWritesItBack()
         {
             var company = FreshDatabase.MakeWithUserFields(Database, new[] { "OITB" }, "PickReceipt", "ItemDetails", "BatchTemplate", "Configuration", "ManufacturingOrder", "QualityControl.QualityControlTest");
             Sql("INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\", \"ManBtchNum\") VALUES ('PRB23', 'Batch item', 'Y')");
@@ -110,6 +111,17 @@ namespace CylaLia.ProcessForce.Tests.Pick
             Gui.DataTable batches = selector.DataSources.DataTables.Item("dtBatches");
             Assert.Equal("B-PRB23-8", batches.GetValue("Batch", 0));
             Assert.Equal(5d, (double)batches.GetValue("BatchQty", 0));
+
+            // The batch's quantity changed to 4 and OK pressed: the receipt screen shows the picked batch of 4.
+            batches.SetValue("BatchQty", 0, 4d);
+            selector.Mode = Gui.BoFormMode.fm_UPDATE_MODE;
+            press = (Gui.ItemEvent)typeof(Gui.ItemEvent).GetMethod("For", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { selector, Gui.BoEventTypes.et_ITEM_PRESSED, true, "1", "", -1 });
+            handler.GetType().GetMethod("OnItemPressedBefore").Invoke(handler, new object[] { selectorUid, new PItemEvent(selectorUid, press) });
+            Gui.DBDataSource pickedLines = form.DataSources.DBDataSources.Item("@DORBEFEN_PRE2");
+            Assert.Equal("B-PRB23-8", pickedLines.GetValue("U_BnDistNumber", 0).Trim());
+            Assert.Equal(4d, double.Parse(pickedLines.GetValue("U_Quantity", 0), System.Globalization.CultureInfo.InvariantCulture));
+            Assert.Equal(Gui.BoFormMode.fm_UPDATE_MODE, form.Mode);
             selector.Close();
             form.Close();
             company.Disconnect();

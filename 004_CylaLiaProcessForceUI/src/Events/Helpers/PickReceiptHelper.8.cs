@@ -120,7 +120,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                             // The status is converted from the grid text when it was entered,
                             // otherwise the batch default is used. The QC status below follows the
                             // same rule.
-                            prodOrder.PickedItems.U_BnStatus = !string.IsNullOrEmpty(batchStatus) ? BatchStatusConverter.Convert(BatchDataTable.GetValue("Status", i)) : batchGenerator.Status;
+                            prodOrder.PickedItems.U_BnStatus = !string.IsNullOrEmpty(batchStatus) ? BatchStatusConverter.ConvertToCode(BatchDataTable.GetValue("Status", i)) : batchGenerator.Status;
                             prodOrder.PickedItems.U_BnQCStatus = !string.IsNullOrEmpty(qcStatus) ? QCStatusConverter.Convert(BatchDataTable.GetValue("QCStatus", i)) : batchGenerator.QCStatus;
                             prodOrder.PickedItems.U_Remarks= remarks;
                             if (bestBeforeDate is DateTime)
@@ -194,7 +194,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
 
                                 // Unlike the new-line branch, status and QC status are always
                                 // converted from the grid, even when the cell is empty.
-                                prodOrder.PickedItems.U_BnStatus = BatchStatusConverter.Convert(BatchDataTable.GetValue("Status", i));
+                                prodOrder.PickedItems.U_BnStatus = BatchStatusConverter.ConvertToCode(BatchDataTable.GetValue("Status", i));
                                 prodOrder.PickedItems.U_BnQCStatus = QCStatusConverter.Convert(BatchDataTable.GetValue("QCStatus", i));
                                 prodOrder.PickedItems.U_Remarks = remarks;
                                 if (bestBeforeDate is DateTime)

@@ -41,6 +41,12 @@ namespace CylaLia.ProcessForce.API.Documents._Other_.AdditionalBatchDetails
             return (code ?? string.Empty).Trim();
         }
 
+        /// <summary>The code back from the batch selector's Status column (see ConvertToString).</summary>
+        public static string ConvertToCode(string status)
+        {
+            return (status ?? string.Empty).Trim();
+        }
+
         /// <summary>The client's status number (the value of its Status combo boxes).</summary>
         public static int Convert(BatchStatus status)
         {
