@@ -21,7 +21,8 @@ namespace CylaLia.ProcessForce.Tests.Pick
     /// picks 5 of a batch managed item offers on a right click of that line its selector entry; the
     /// entry generates the line's picked batch from the item's batch template (PickReceiptHelper.
     /// GeneratePickItemsForAllLines, with the line's receipt price) and opens the batch selector with the line;
-    /// the line pressed there shows its batch, and OK writes the edited batch back onto the receipt screen.
+    /// the line pressed there shows its batch, OK writes the edited batch back onto the receipt screen, and the
+    /// selector's Generate Batches button opens the batch generator, whose batch joins the selector's grid.
     /// </summary>
     public class PickReceiptBatchSelectorTests
     {
@@ -112,16 +113,27 @@ namespace CylaLia.ProcessForce.Tests.Pick
             Assert.Equal("B-PRB23-8", batches.GetValue("Batch", 0));
             Assert.Equal(5d, (double)batches.GetValue("BatchQty", 0));
 
-            // The batch's quantity changed to 4 and OK pressed: the receipt screen shows the picked batch of 4.
+            // The first batch's quantity changed to 4 and OK pressed: the receipt screen shows the picked batch of 4.
             batches.SetValue("BatchQty", 0, 4d);
             selector.Mode = Gui.BoFormMode.fm_UPDATE_MODE;
             press = (Gui.ItemEvent)typeof(Gui.ItemEvent).GetMethod("For", BindingFlags.Static | BindingFlags.NonPublic)
                 .Invoke(null, new object[] { selector, Gui.BoEventTypes.et_ITEM_PRESSED, true, "1", "", -1 });
             handler.GetType().GetMethod("OnItemPressedBefore").Invoke(handler, new object[] { selectorUid, new PItemEvent(selectorUid, press) });
             Gui.DBDataSource pickedLines = form.DataSources.DBDataSources.Item("@DORBEFEN_PRE2");
-            Assert.Equal("B-PRB23-8", pickedLines.GetValue("U_BnDistNumber", 0).Trim());
-            Assert.Equal(4d, double.Parse(pickedLines.GetValue("U_Quantity", 0), System.Globalization.CultureInfo.InvariantCulture));
+            var shown = Enumerable.Range(0, pickedLines.Size).Where(r => pickedLines.GetValue("U_BnDistNumber", r).Trim().Length > 0)
+                .ToDictionary(r => pickedLines.GetValue("U_BnDistNumber", r).Trim(), r => double.Parse(pickedLines.GetValue("U_Quantity", r), System.Globalization.CultureInfo.InvariantCulture));
+            Assert.Equal(new Dictionary<string, double> { { "B-PRB23-8", 4 } }, shown);
             Assert.Equal(Gui.BoFormMode.fm_UPDATE_MODE, form.Mode);
+
+            // Its Generate Batches button opens the batch generator for the line; a batch generated there joins the grid.
+            run.Invoke(null, new object[] { application, "press", new List<string> { selectorUid, "btnGenBtch" } });
+            string generatorUid = selector.DataSources.UserDataSources.Item("ChildUID").Value;
+            Gui.UserDataSources generator = application.Forms.Item(generatorUid).DataSources.UserDataSources;
+            generator.Item("Counter").Value = "1";
+            generator.Item("Qty").ValueEx = "3";
+            run.Invoke(null, new object[] { application, "press", new List<string> { generatorUid, "18" } });
+            Assert.Equal(new[] { "B-PRB23-8", "B-PRB23-9" }, Enumerable.Range(0, 2).Select(r => (string)batches.GetValue("Batch", r)));
+            Assert.Equal(3d, (double)batches.GetValue("BatchQty", 1));
             selector.Close();
             form.Close();
             company.Disconnect();

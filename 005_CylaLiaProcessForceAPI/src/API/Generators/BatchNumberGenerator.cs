@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.API.Generators
     /// are left unset (DateTime.MinValue, which the callers write as an empty
     /// cell): no file gives how they follow from the item's shelf life, warning and inspection settings.
     /// </summary>
-    public static class BatchNumberGenerator
+    public static partial class BatchNumberGenerator
     {
         /// <summary>
         /// One batch of a document line (the client's batch generation of a document's lines; with

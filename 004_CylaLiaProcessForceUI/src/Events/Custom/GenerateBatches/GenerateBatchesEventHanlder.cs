@@ -50,7 +50,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GenerateBatches
                 // other value is the open quantity on the ERP batch grid and caps the split.
                 if (maxqty < qty && maxqty != -100)
                 {
-                    ConnectionHolder.Application.StatusBar.SetText(Translations.Translation.GetTranslatedMessage("DORBEFEN_BatchGenQtyToBig"), BoMessageTime.bmt_Medium, BoStatusBarMessageType.smt_Error);
+                    ConnectionHolder.Application.StatusBar.SetText(Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_BatchGenQtyToBig"), BoMessageTime.bmt_Medium, BoStatusBarMessageType.smt_Error);
                     return;
                 }
 
@@ -59,7 +59,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GenerateBatches
 
                 if (counter <= 0)
                 {
-                    ConnectionHolder.Application.StatusBar.SetText(Translations.Translation.GetTranslatedMessage("DORBEFEN_CounterMustBePositive"), BoMessageTime.bmt_Medium, BoStatusBarMessageType.smt_Error);
+                    ConnectionHolder.Application.StatusBar.SetText(Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_CounterMustBePositive"), BoMessageTime.bmt_Medium, BoStatusBarMessageType.smt_Error);
                     return;
                 }
 
@@ -81,7 +81,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GenerateBatches
                 if (totalQty != qty)
                 {
                     lastAdd = qty - totalQty;
-                    ConnectionHolder.Application.StatusBar.SetText(Translations.Translation.GetTranslatedMessage("DORBEFEN_RestInAlstRrow"), BoMessageTime.bmt_Medium, BoStatusBarMessageType.smt_Error);
+                    ConnectionHolder.Application.StatusBar.SetText(Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_RestInAlstRrow"), BoMessageTime.bmt_Medium, BoStatusBarMessageType.smt_Error);
                 }
                 List<BatchNumberGeneratedResults> results = new List<BatchNumberGeneratedResults>();
                 int ctrFormula = 0, ctrSupFormula = 0;
@@ -218,7 +218,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GenerateBatches
 
         private void StartClickingSAP(decimal qty, decimal lastAdd, Form frm, List<BatchNumberGeneratedResults> batches, Form genfrm, string itemCode, int ctrFormula, int ctrSupFormula)
         {
-            var progress = new ProgressBarManager(ConnectionHolder.Application, String.Format(Translations.Translation.GetTranslatedMessage("DORBEFEN_GeneratingBatches"), 0, batches.Count), batches.Count);
+            var progress = new ProgressBarManager(ConnectionHolder.Application, String.Format(Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_GeneratingBatches"), 0, batches.Count), batches.Count);
 
             try
             {
@@ -259,7 +259,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GenerateBatches
 
                 for (int i = 0; i < batches.Count; i++)
                 {
-                    progress.SetText(String.Format(Translations.Translation.GetTranslatedMessage("DORBEFEN_GeneratingBatches"), i + 1, batches.Count));
+                    progress.SetText(String.Format(Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_GeneratingBatches"), i + 1, batches.Count));
                     progress.NextPosition();
                     int j = 0;
                     // A new batch always goes into the last visible row, which the grid keeps
@@ -386,7 +386,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GenerateBatches
                             // j has already moved past the column that failed, so stepping it back
                             // once gives the column that raised the error.
                             var colName = cols[columns[--j]];
-                            ExceptionHandler.RegisterErrorAndDisplay(new Result { Errors = { new Error(String.Format(Translations.Translation.GetTranslatedMessage("DORBEFEN_BatchColumnNotActive"), colName)) } }, true);
+                            ExceptionHandler.RegisterErrorAndDisplay(new Result { Errors = { new Error(String.Format(Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_BatchColumnNotActive"), colName)) } }, true);
                         }
                         else
                         {

@@ -35,7 +35,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptBatchSelector
         /// form UID. It is static so every form of this type shares it. Entries are added but never
         /// removed here, so a reopened form with a reused UID starts from the row stored before.
         /// </summary>
-        private static Dictionary<string, int> _lastSelectedRows = new Dictionary<string, int>();
+        internal static Dictionary<string, int> _lastSelectedRows = new Dictionary<string, int>();
 
         private bool changetoFormModeUpdate;
 
