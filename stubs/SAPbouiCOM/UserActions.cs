@@ -228,7 +228,8 @@ namespace SAPbouiCOM
                 Raise(form, BoEventTypes.et_VALIDATE, false, uid, col, row, true);
         }
 
-        /// <summary>The row header of a matrix or grid pressed: click before and after, and the row is selected.</summary>
+        /// <summary>The row header of a matrix or grid pressed: click before and after, and the row is selected; on a matrix
+        /// then item pressed before and after on its row number column (its first column), as the client raises it.</summary>
         internal static void SelectRow(Item item, int row)
         {
             var form = item.Form;
@@ -239,6 +240,9 @@ namespace SAPbouiCOM
                 if (!Raise(form, BoEventTypes.et_CLICK, true, item.UniqueID, string.Empty, row)) return;
                 m.SelectRow(row, true, false);
                 Raise(form, BoEventTypes.et_CLICK, false, item.UniqueID, string.Empty, row);
+                string header = m.Columns.Count > 0 ? m.Columns.Item(0).UniqueID : string.Empty;
+                if (Raise(form, BoEventTypes.et_ITEM_PRESSED, true, item.UniqueID, header, row))
+                    Raise(form, BoEventTypes.et_ITEM_PRESSED, false, item.UniqueID, header, row);
                 return;
             }
             if (item.Specific is Grid g)

@@ -10,5 +10,9 @@ namespace CylaLia.ProcessForce.API.Enumerators
         public const string Machine = "M";
         /// <summary>A resource whose work time is recorded. A judgement: no file gives its code; "W" is read from its name.</summary>
         public const string Work = "W";
+        /// <summary>A resource line whose time is corrected for the whole order (the order screen keeps its issue type
+        /// cell locked while such lines count). A judgement: "B", the code the order screen's and the BOM technology screen's
+        /// resource checks compare with in the same rule.</summary>
+        public const string GlobalCorrection = "B";
     }
 }

@@ -22,6 +22,9 @@ namespace CylaLia.ProcessForce.API.Enumerators
         /// links): stored as a new order's status, not scheduled (read back as NotScheduled).</summary>
         [DatabaseValue("NS")]
         ModificationOrder,
+        /// <summary>The stored status "NO": the order's status is still to be worked out (the order screen's status reader).</summary>
+        [DatabaseValue("NO")]
+        CalculateOrderStatus,
         // The scheduling board's names of the not scheduled status.
         [DatabaseValue("NS")]
         Planned = NotScheduled,

@@ -56,8 +56,8 @@ namespace CylaLia.Core.UI.Tools
             return Convert.ToString(dataTable.GetValue(column, row), CultureInfo.InvariantCulture).Trim();
         }
 
-        /// <summary>Fills the table with the records of the data source whose fields hold the values given (every column the table has).</summary>
-        public static void CopyDbDataSourceToDataTable(this DataTable dataTable, DBDataSource dbDataSource, Dictionary<string, string> conditions, DataTableXmlFiller fill = null)
+        /// <summary>Fills the table with the records of the data source whose fields hold the values given (every column the table has); gives the table's XML as loaded.</summary>
+        public static XDocument CopyDbDataSourceToDataTable(this DataTable dataTable, DBDataSource dbDataSource, Dictionary<string, string> conditions, DataTableXmlFiller fill = null)
         {
             XDocument document = XDocument.Parse(dataTable.SerializeAsXML(BoDataTableXmlSelect.dxs_All));
             XElement rows = document.Root.Element("Rows");
@@ -89,6 +89,7 @@ namespace CylaLia.Core.UI.Tools
             }
             fill?.Invoke(ref document);
             dataTable.LoadSerializedXML(BoDataTableXmlSelect.dxs_All, document.ToString());
+            return document;
         }
 
         /// <summary>Sets the target column of each row to what the function gives for the source column.</summary>

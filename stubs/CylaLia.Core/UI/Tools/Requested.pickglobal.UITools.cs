@@ -24,5 +24,16 @@ namespace CylaLia.Core.UI.Tools
             Matrix matrix = (Matrix)form.Items.Item(matrixUID).Specific;
             return matrix.GetNextSelectedRow(0, BoOrderType.ot_RowOrder);
         }
+
+        /// <summary>The selected rows of the matrix (counted from 1), in row order.</summary>
+        public static int[] GetSelectedRowsFromMatrix(Matrix matrix)
+        {
+            var rows = new System.Collections.Generic.List<int>();
+            for (int row = matrix.GetNextSelectedRow(0, BoOrderType.ot_RowOrder); row > 0; row = matrix.GetNextSelectedRow(row, BoOrderType.ot_RowOrder))
+            {
+                rows.Add(row);
+            }
+            return rows.ToArray();
+        }
     }
 }

@@ -163,14 +163,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                 }
             }
         }
-        static int[] _resourceColumnsIndexes = null;
+        static Dictionary<string, int> _resourceColumnsIndexes = null;
 
         static string formUid = string.Empty;
 
         /// <summary>
         /// -1 means no sales order row is selected.
         /// </summary>
-        static int SalesOrderCFLRowNo = -1;
+        internal static int SalesOrderCFLRowNo = -1;
 
         /// <summary>
         /// Form item UIDs whose change is handled by a rescheduling message box.

@@ -8,8 +8,6 @@ using CylaLia.ProcessForce.UI.Forms.Custom;
 using SAPbouiCOM;
 using System;
 using System.Collections.Generic;
-using static CylaLia.ProcessForce.UI.Forms.Custom.AssignMaterialsToYieldEntry.AssignMaterialsToYieldEntryForm;
-using MATRIXDesigned = CylaLia.Core.UI.Attributes.MATRIXDesignedAttribute;
 using CylaLia.ProcessForce.API.Enumerators;
 using CylaLia.Core.UI.Events.EventArgs;
 using CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingOrderRelations;
@@ -32,6 +30,9 @@ using CylaLia.Core;
 using CylaLia.Core.Messages;
 using CylaLia.Core.Logging;
 using CylaLia.ProcessForce.UI.Forms.Custom.DataSelector;
+using CylaLia.ProcessForce.API.Core.Factory;
+using CylaLia.Core.UI.Forms;
+using static CylaLia.ProcessForce.API.Queries.Query;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
@@ -99,7 +100,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                 var itemCode = manufacturingOrder.U_ItemCode;
                 // The revision form is opened by the item detail code for the header item, not by
                 // the order's U_Revision.
-                var revision = ItemDetails.GetItemDetailCode(code: itemCode);
+                var revision = API.Tools.Items.ItemDetails.GetItemDetailCode(code: itemCode);
                 FormOpener.OpenMasterDataForm(RevisionTypes.ObjectId, revision, ObjectTypes.Revision, false);
             }
             else if (itemEvent.ItemUID.Equals("advRelBtn"))
@@ -138,7 +139,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                 var itemCode = manufacturingOrder.U_ItemCode;
                 var revision = manufacturingOrder.U_Revision;
                 // The BOM is looked up by the header item code together with its revision.
-                var bomCode = ItemDetails.GetBomCode(code: itemCode, revision: revision);
+                var bomCode = API.Tools.Items.ItemDetails.GetBomCode(code: itemCode, revision: revision);
                 FormOpener.OpenMasterDataForm(TechnologyTypes.ObjectId, bomCode, ObjectTypes.Technology, false);
             }
             #endregion
@@ -227,11 +228,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                                     // the data source, so the combo can show the default series.
                                     seriesSpecific.ValidValues.LoadSeries(ManufacturingOrderTypes.ObjectId, BoSeriesMode.sf_Add);
 
-                                    int nextNumber;
+                                    int nextNumber = 0;
                                     // The default series and its next number are written together.
                                     // DocNum must match the series just set, for example series 12
                                     // with next number 1005 gives DocNum "1005".
-                                    mordDbs.SetValue("Series", 0, CylaLia.Core.DI.Tools.DocumentsHelper.GetDefaultSeriesForDocument(CylaLia.Core.Connection.ConnectionHolder.GetCompany(), ManufacturingOrderTypes.ObjectId, out nextNumber).ToString());
+                                    mordDbs.SetValue("Series", 0, CylaLia.Core.DI.Tools.DocumentsHelper.GetDefaultSeriesForDocument(CylaLia.Core.Connection.ConnectionHolder.GetCompany(), ManufacturingOrderTypes.ObjectId, ref nextNumber).ToString());
                                     mordDbs.SetValue("DocNum", 0, nextNumber.ToString());
 
                                 }

@@ -249,11 +249,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                         SAPbouiCOM.ComboBox combo = itemEvent.CurrentForm.Items.Item("9").Specific as SAPbouiCOM.ComboBox;
                         if (combo.Value == "FI")
                         {
-                            CylaLia.ProcessForce.API.Documents.ManufacturingOrder.ManufacturingOrder.UISetFormByStatus(form, ManufacturingOrderStatus.Finished, true);
+                            CylaLia.ProcessForce.API.Documents.ManufacturingOrder.ManufacturingOrder.UISetFormByStatus(itemEvent.CurrentForm, ManufacturingOrderStatus.Finished, true);
                         }
                         else if (combo.Value == "CL")
                         {
-                            CylaLia.ProcessForce.API.Documents.ManufacturingOrder.ManufacturingOrder.UISetFormByStatus(form, ManufacturingOrderStatus.Closed, true);
+                            CylaLia.ProcessForce.API.Documents.ManufacturingOrder.ManufacturingOrder.UISetFormByStatus(itemEvent.CurrentForm, ManufacturingOrderStatus.Closed, true);
                         }
                         else
                         {

@@ -93,7 +93,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
     }
 
     /// <summary>Sales order lines the order is made for (table DORBEFEN_MOR6).</summary>
-    public interface IManufacturingOrderSalesOrders : IUDOChildBean, IEnumerable<IManufacturingOrderSalesOrders>
+    public partial interface IManufacturingOrderSalesOrders : IUDOChildBean, IEnumerable<IManufacturingOrderSalesOrders>
     {
         int U_DocEntry { get; set; }
         string U_DocNo { get; set; }

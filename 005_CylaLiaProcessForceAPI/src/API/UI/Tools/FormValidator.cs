@@ -63,13 +63,13 @@ namespace CylaLia.ProcessForce.API.UI.Tools
 
         public class ItemValidator
         {
-            public ItemValidator(string token, FormValidatorInvoker[] invokers)
+            public ItemValidator(string token, params FormValidatorInvoker[] invokers)
                 : this(token, null, invokers)
             {
             }
 
             /// <summary>Steps of a matrix run only for the columns given.</summary>
-            public ItemValidator(string token, string[] columns, FormValidatorInvoker[] invokers)
+            public ItemValidator(string token, string[] columns, params FormValidatorInvoker[] invokers)
             {
                 Token = token;
                 Columns = columns;

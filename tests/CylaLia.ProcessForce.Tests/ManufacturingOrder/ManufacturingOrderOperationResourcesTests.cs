@@ -1,0 +1,106 @@
+// The manufacturing order screen (menu DORBEFEN_6): pressing an operation's row (its row number column, noCol) selects
+// it and shows the resource lines of that operation in the resource grid (an empty line after them to enter the
+// next one); an inactive resource line is locked, a machine's machine code stays locked and its times are editable.
+// An order found (the screen back in OK mode) has its relation flag set by whether the relations table names it.
+using System.Collections.Generic;
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
+using static CylaLia.Core.UI.UIInitializator;
+using CylaLia.ProcessForce.Tests.API;
+using SAPbobsCOM;
+using Xunit;
+using Gui = SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
+{
+    public class ManufacturingOrderOperationResourcesTests
+    {
+        [Fact]
+        public void PressingAnOperationRowShowsItsResourcesAndLocksTheInactiveOnes()
+        {
+            Company company = FreshDatabase.Make("sbo_test_s23moops_oprrsc", "ManufacturingOrder", "Resources");
+            ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
+                "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Quantity\", \"U_Status\") VALUES (1, 1, 'FG', 5, 'RL'); " +
+                "INSERT INTO \"@DORBEFEN_MOR12\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_RtgCode\", \"U_RtgOprCode\", \"U_OprCode\", \"U_OprSequence\", \"U_Status\") VALUES " +
+                "(1, 1, 1, 'RTG', 1, 'CUT', 10, 'NS'), (1, 2, 2, 'RTG', 2, 'PACK', 20, 'NS'); " +
+                "INSERT INTO \"@DORBEFEN_MOR16\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_RtgCode\", \"U_RtgOprCode\", \"U_OprCode\", \"U_RscCode\", \"U_RscType\", \"U_Active\", \"U_RunTime\") VALUES " +
+                "(1, 1, 1, 'RTG', 1, 'CUT', 'SAW', 'M', 'Y', 2), (1, 2, 2, 'RTG', 1, 'CUT', 'OLDSAW', 'M', 'N', 3), (1, 3, 3, 'RTG', 2, 'PACK', 'PACKER', 'L', 'Y', 1)");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+            var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_6").LoadForm();
+            application.ActivateMenuItem("1281");
+            ((Gui.EditText)form.Items.Item("docEntry").Specific).Value = "1";
+            form.Items.Item("1").Click();
+            try
+            {
+                Gui.DataTable resources = form.DataSources.DataTables.Item("OprRscGrdDT");
+                var grid = (Gui.Grid)form.Items.Item("OprRscGrd").Specific;
+                int runTime = grid.Columns.Count, machineCode = 0, resource = 0;
+                for (int i = 0; i < grid.Columns.Count; i++)
+                {
+                    string uid = grid.Columns.Item(i).UniqueID;
+                    if (uid == "U_RunTime") runTime = i + 1;
+                    if (uid == "U_MachineCode") machineCode = i + 1;
+                    if (uid == "U_RscCode") resource = i + 1;
+                }
+
+                run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "Operation", "1" } });
+                Assert.Equal(new[] { 1 }, CylaLia.Core.UI.Tools.UITools.GetSelectedRowsFromMatrix((Gui.Matrix)form.Items.Item("Operation").Specific));
+                Assert.Equal("SAW OLDSAW ", string.Join(" ", resources.GetValue("U_RscCode", 0), resources.GetValue("U_RscCode", 1), resources.Rows.Count > 2 ? resources.GetValue("U_RscCode", 2) : "-"));
+                Assert.True(grid.CommonSetting.GetCellEditable(1, runTime));
+                Assert.False(grid.CommonSetting.GetCellEditable(1, machineCode));
+                Assert.False(grid.CommonSetting.GetCellEditable(2, resource));
+                Assert.True(grid.CommonSetting.GetCellEditable(3, resource));
+
+                run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "Operation", "2" } });
+                Assert.Equal("PACKER", resources.GetValue("U_RscCode", 0));
+                Assert.Equal(2, resources.Rows.Count);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void AnOrderFoundIsFlaggedByWhetherItHasRelations()
+        {
+            Company company = FreshDatabase.Make("sbo_test_s23moops_morrel", "ManufacturingOrder", "ManufacturingRelations");
+            ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
+                "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Quantity\", \"U_Status\") VALUES (1, 1, 'FG', 5, 'RL'), (2, 2, 'SEMI', 5, 'RL'), (3, 3, 'OTHER', 1, 'RL'); " +
+                "INSERT INTO \"@DORBEFEN_OMAR\" (\"Code\", \"Name\", \"U_ParentDocEntry\", \"U_ChildDocEntry\") VALUES ('1', '1', 1, 2)");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_6").LoadForm();
+            try
+            {
+                foreach (string docEntry in new[] { "2", "3" })
+                {
+                    application.ActivateMenuItem("1281");
+                    ((Gui.EditText)form.Items.Item("docEntry").Specific).Value = docEntry;
+                    form.Items.Item("1").Click();
+                    Assert.Equal(docEntry == "2" ? "Y" : "N", form.DataSources.UserDataSources.Item("morRelDS").Value);
+                }
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+    }
+}
