@@ -1,6 +1,7 @@
 // The manufacturing order screen (menu DORBEFEN_6): pressing an operation's row (its row number column, noCol) selects
 // it and shows the resource lines of that operation in the resource grid (an empty line after them to enter the
 // next one); an inactive resource line is locked, a machine's machine code stays locked and its times are editable.
+// On a started order a resource line with a receipted quantity (its time recordings) keeps its resource locked.
 // An order found (the screen back in OK mode) has its relation flag set by whether the relations table names it.
 using System.Collections.Generic;
 using System.Reflection;
@@ -64,6 +65,46 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
                 run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "Operation", "2" } });
                 Assert.Equal("PACKER", resources.GetValue("U_RscCode", 0));
                 Assert.Equal(2, resources.Rows.Count);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void OnAStartedOrderAResourceLineWithAReceiptedQuantityKeepsItsResourceLocked()
+        {
+            Company company = FreshDatabase.Make("sbo_test_s23moops_rcpt", "ManufacturingOrder", "Resources", "OperationTimeRecordings");
+            ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
+                "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Quantity\", \"U_Status\") VALUES (1, 1, 'FG', 5, 'ST'); " +
+                "INSERT INTO \"@DORBEFEN_MOR12\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_RtgCode\", \"U_RtgOprCode\", \"U_OprCode\", \"U_OprSequence\", \"U_Status\") VALUES (1, 1, 1, 'RTG', 1, 'CUT', 10, 'ST'); " +
+                "INSERT INTO \"@DORBEFEN_MOR16\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_RtgCode\", \"U_RtgOprCode\", \"U_OprCode\", \"U_RscCode\", \"U_RscType\", \"U_Active\") VALUES " +
+                "(1, 1, 1, 'RTG', 1, 'CUT', 'SAW', 'M', 'Y'), (1, 2, 2, 'RTG', 1, 'CUT', 'DRILL', 'M', 'Y'); " +
+                "INSERT INTO \"@DORBEFEN_OTR1\" (\"DocEntry\", \"LineId\", \"U_BaseEntry\", \"U_BaseLineNum\", \"U_ReceiptedQty\") VALUES (1, 1, 1, 1, 2)");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+            var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_6").LoadForm();
+            application.ActivateMenuItem("1281");
+            ((Gui.EditText)form.Items.Item("docEntry").Specific).Value = "1";
+            form.Items.Item("1").Click();
+            try
+            {
+                run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "Operation", "1" } });
+                var grid = (Gui.Grid)form.Items.Item("OprRscGrd").Specific;
+                int resource = 0;
+                for (int i = 0; i < grid.Columns.Count; i++)
+                    if (grid.Columns.Item(i).UniqueID == "U_RscCode") resource = i + 1;
+                Assert.Equal("SAW", form.DataSources.DataTables.Item("OprRscGrdDT").GetValue("U_RscCode", 0));
+                Assert.False(grid.CommonSetting.GetCellEditable(1, resource));
+                Assert.True(grid.CommonSetting.GetCellEditable(2, resource));
             }
             finally
             {
