@@ -5,7 +5,7 @@ using SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
-    // The handler's state that its pieces .33 and .5.3 read and write and no file of the first commit declares.
+    // The handler's state that its pieces .33 and .5.3 read and write, and the object factory .4.3 calls, which no file of the first commit declares.
     internal partial class ManufacturingOrderEventHandler
     {
         /// <summary>Set while the attachments' display button clicks the attachment cell, so that press is let through.</summary>
