@@ -1,7 +1,8 @@
 // The manufacturing order screen (menu DORBEFEN_6): pressing an operation's row (its row number column, noCol) selects
 // it and shows the resource lines of that operation in the resource grid (an empty line after them to enter the
 // next one); an inactive resource line is locked, a machine's machine code stays locked and its times are editable.
-// On a started order a resource line with a receipted quantity (its time recordings) keeps its resource locked.
+// On a started order a resource line with a receipted quantity (its time recordings) keeps its resource locked, and
+// with an actual quantity on the order the issue type column is locked.
 // An order found (the screen back in OK mode) has its relation flag set by whether the relations table names it.
 using System.Collections.Generic;
 using System.Reflection;
@@ -77,7 +78,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         {
             Company company = FreshDatabase.Make("sbo_test_s23moops_rcpt", "ManufacturingOrder", "Resources", "OperationTimeRecordings");
             ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
-                "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Quantity\", \"U_Status\") VALUES (1, 1, 'FG', 5, 'ST'); " +
+                "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Quantity\", \"U_Status\", \"U_ActualQty\") VALUES (1, 1, 'FG', 5, 'ST', 3); " +
                 "INSERT INTO \"@DORBEFEN_MOR12\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_RtgCode\", \"U_RtgOprCode\", \"U_OprCode\", \"U_OprSequence\", \"U_Status\") VALUES (1, 1, 1, 'RTG', 1, 'CUT', 10, 'ST'); " +
                 "INSERT INTO \"@DORBEFEN_MOR16\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_RtgCode\", \"U_RtgOprCode\", \"U_OprCode\", \"U_RscCode\", \"U_RscType\", \"U_Active\") VALUES " +
                 "(1, 1, 1, 'RTG', 1, 'CUT', 'SAW', 'M', 'Y'), (1, 2, 2, 'RTG', 1, 'CUT', 'DRILL', 'M', 'Y'); " +
@@ -105,6 +106,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
                 Assert.Equal("SAW", form.DataSources.DataTables.Item("OprRscGrdDT").GetValue("U_RscCode", 0));
                 Assert.False(grid.CommonSetting.GetCellEditable(1, resource));
                 Assert.True(grid.CommonSetting.GetCellEditable(2, resource));
+                Assert.False(grid.Columns.Item("U_IssueType").Editable);
             }
             finally
             {
