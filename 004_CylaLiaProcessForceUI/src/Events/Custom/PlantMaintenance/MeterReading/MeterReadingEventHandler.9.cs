@@ -53,7 +53,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     case "CFLMICodes":
                         // Remembers which list is open, so the base handler knows the selection
                         // source.
-                        this.DataSelectorType = cflEvent.ChooseFromListUID;
+                        DataSelectorType = cflEvent.ChooseFromListUID;
                         var cFLMICodes = cflCollection.Item(cflEvent.ChooseFromListUID);
                         // With a physical item already chosen, only MI codes tied to it are
                         // offered. Otherwise only MI codes that are not inherited are offered.

@@ -120,12 +120,16 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
         User,
     }
 
-    /// <summary>The status of an inspection reading.</summary>
+    /// <summary>The status of an inspection reading (U_Status: ST started, CL closed; a required reading is a started one).</summary>
     public enum InspectionReadingStatus
     {
+        [DatabaseValue("ST")]
         Open,
         Rejected,
+        [DatabaseValue("ST")]
         Required,
+        [DatabaseValue("CL")]
+        Closed,
     }
 
     /// <summary>The confidence in a reading (U_ConfidenceRating of the checklist lines: V, I, D).</summary>

@@ -21,7 +21,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.InspectionReading
         int U_Time { get; set; }
         string U_AspectPointId { get; set; }
         string U_UoM { get; set; }
-        string U_Status { get; set; }
+        CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.InspectionReadingStatus U_Status { get; set; }
         string U_CheckCode { get; set; }
         string U_CheckScope { get; set; }
         CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType U_CheckpointType { get; set; }

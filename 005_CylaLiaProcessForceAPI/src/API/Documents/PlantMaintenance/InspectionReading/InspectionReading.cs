@@ -41,7 +41,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.InspectionReading
         public int U_Time { get { return Get<int>(); } set { Set(value); } }
         public string U_AspectPointId { get { return Get<string>(); } set { Set(value); } }
         public string U_UoM { get { return Get<string>(); } set { Set(value); } }
-        public string U_Status { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.InspectionReadingStatus U_Status { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.InspectionReadingStatus>(); } set { Set(value); } }
         public string U_CheckCode { get { return Get<string>(); } set { Set(value); } }
         public string U_CheckScope { get { return Get<string>(); } set { Set(value); } }
         public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType U_CheckpointType { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType>(); } set { Set(value); } }

@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.InspectionReading
     {
         public static void UISetFormControls(Form form, IInspectionReading inspectionReading)
         {
-            if (inspectionReading.U_Status != "CL")
+            if (inspectionReading.U_Status != Common.InspectionReadingStatus.Closed)
                 return;
             UI.Tools.FormTools.DisableEditableItems(form);
         }

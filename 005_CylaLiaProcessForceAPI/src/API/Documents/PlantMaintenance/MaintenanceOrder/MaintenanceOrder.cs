@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
 {
-    [UDOObject(ObjectTypes.MaintenanceOrder, ObjectTypes.MainOrder_Document, ObjectTypes.otProdMaintenanceOrder, ObjectTypes.ptk_MaintenanceOrder, ObjectTypes.maintenanceOrder, ObjectTypes.MaintOrder, ObjectTypes.U_PMMaintenanceOrder, ObjectTypes.AssetMaintenanceOrder, ObjectTypes.DORBEFEN_OPMO, ObjectTypes.UDO_D_MaintenanceOrder, ObjectTypes.otMaintenanceAction, ObjectTypes.DORBEFEN_CMOR, ObjectTypes.PFC_MAINORDUDO, ObjectTypes.ProcessOrder, ObjectTypes.otMainOrder)]
+    [UDOObject(ObjectTypes.MaintenanceOrder, ObjectTypes.MainOrder_Document, ObjectTypes.otProdMaintenanceOrder, ObjectTypes.ptk_MaintenanceOrder, ObjectTypes.maintenanceOrder, ObjectTypes.MaintOrder, ObjectTypes.U_PMMaintenanceOrder, ObjectTypes.AssetMaintenanceOrder, ObjectTypes.DORBEFEN_OPMO, ObjectTypes.UDO_D_MaintenanceOrder, ObjectTypes.otMaintenanceAction, ObjectTypes.DORBEFEN_CMOR, ObjectTypes.PFC_MAINORDUDO, ObjectTypes.ProcessOrder, ObjectTypes.otMainOrder, ObjectTypes.DORBEFEN_OMTN)]
     public partial class MaintenanceOrder : UDOBean, IMaintenanceOrder
     {
         private readonly MaintenanceOrderTasks tasks;

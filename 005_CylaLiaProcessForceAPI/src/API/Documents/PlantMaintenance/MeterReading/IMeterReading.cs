@@ -22,7 +22,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading
         string U_Meter { get; set; }
         string U_MeterType { get; set; }
         string U_MeterUnit { get; set; }
-        string U_Status { get; set; }
+        MeterReadingStatus U_Status { get; set; }
         string U_CheckCode { get; set; }
         string U_CheckScope { get; set; }
         CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType U_CheckpointType { get; set; }

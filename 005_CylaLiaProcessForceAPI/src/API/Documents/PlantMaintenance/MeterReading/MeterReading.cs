@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading
 {
-    [UDOObject(ObjectTypes.MeterReading, ObjectTypes.MeterReadings, ObjectTypes.MeterRead, ObjectTypes.MaintenanceMeterReading, ObjectTypes.OT_METER_READING, ObjectTypes.PhysicalMeterReading, ObjectTypes.UDO_D_MeterRead)]
+    [UDOObject(ObjectTypes.MeterReading, ObjectTypes.MeterReadings, ObjectTypes.MeterRead, ObjectTypes.MaintenanceMeterReading, ObjectTypes.OT_METER_READING, ObjectTypes.PhysicalMeterReading, ObjectTypes.UDO_D_MeterRead, ObjectTypes.DORBEFEN_OMTR, ObjectTypes.DORBEFEN_OMRI)]
     public partial class MeterReading : UDOBean, IMeterReading
     {
         private readonly MeterReadingInheritences inheritences;
@@ -44,7 +44,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading
         public string U_Meter { get { return Get<string>(); } set { Set(value); } }
         public string U_MeterType { get { return Get<string>(); } set { Set(value); } }
         public string U_MeterUnit { get { return Get<string>(); } set { Set(value); } }
-        public string U_Status { get { return Get<string>(); } set { Set(value); } }
+        public MeterReadingStatus U_Status { get { return Get<MeterReadingStatus>(); } set { Set(value); } }
         public string U_CheckCode { get { return Get<string>(); } set { Set(value); } }
         public string U_CheckScope { get { return Get<string>(); } set { Set(value); } }
         public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType U_CheckpointType { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointType>(); } set { Set(value); } }
@@ -68,7 +68,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading
         }
     }
 
-    public class MeterReadingInheritences : ChildBeans<IMeterReadingInheritences>, IMeterReadingInheritences
+    public partial class MeterReadingInheritences : ChildBeans<IMeterReadingInheritences>, IMeterReadingInheritences
     {
         public MeterReadingInheritences(UDOBean masterBean) : base(masterBean)
         {

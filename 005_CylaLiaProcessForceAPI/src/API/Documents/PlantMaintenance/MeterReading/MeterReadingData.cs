@@ -69,6 +69,9 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading
         Canceled,
         [DatabaseValue("CN")]
         Cancelled = Canceled,
+        // A reading made new (its physical meter picked again) starts over.
+        [DatabaseValue("ST")]
+        Created = Started,
     }
 
     /// <summary>What a new meter reading is opened with.</summary>

@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading
     {
         public static void UISetFormControls(Form form, IMeterReading meterReading)
         {
-            var status = Common.MeterReadingStatusConverter.ToStatus(meterReading.U_Status);
+            var status = meterReading.U_Status;
             if (status != MeterReadingStatus.Closed && status != MeterReadingStatus.Canceled)
                 return;
             UI.Tools.FormTools.DisableEditableItems(form);
