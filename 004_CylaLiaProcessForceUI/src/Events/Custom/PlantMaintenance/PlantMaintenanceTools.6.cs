@@ -72,7 +72,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance
             // Every code gets its own Alias = value condition, joined to the next by OR. The first
             // opens an extra bracket and the last closes one, so three codes give ((Code = a) OR
             // (Code = b) OR (Code = c)). An empty list returns no conditions at all.
-            var conditions = (Conditions)System.Activator.CreateInstance(System.Runtime.InteropServices.Marshal.GetTypeFromCLSID(new Guid("2BF953B9-745C-4CFE-8337-094653DE508B")));
+            // Made by the client (its conditions class by CLSID, which Mono cannot create).
+            var conditions = (Conditions)CylaLia.Core.Connection.ConnectionHolder.Application.CreateObject(BoCreatableObjectType.cot_Conditions);
             int count = codes.Count;
             for (int i = 0; i < count; i++)
             {

@@ -15,8 +15,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance
         [ExtremelyVerbose()]
         private static void CreateMeterReading(MeterReadingData meterReadingData)
         {
-            Form formMeter = FormDispatcher.Dispatch("DORBEFEN_MeterRead");
-            formMeter = formMeter.LoadForm();
+            Form formMeter = FormDispatcher.Dispatch("DORBEFEN_MeterRead").LoadForm();
             try
             {
                 // Freezing stops redraws while many fields change; the finally block always

@@ -45,7 +45,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance
                 // linked meter, anything else the physical meter.
                 meterReadingDocument.U_Meter = string.IsNullOrWhiteSpace(meterReadingDocument.U_PhysicalMICode) ? Meter.LinkedMeter : Meter.PhysicalMeter;
                 meterReadingDocument.U_CreatedFromType = meterReadingData.CreatedFrom;
-                (meterReadingDocument as MeterReading).LoadMeterReadingData();
+                (meterReadingDocument as API.Documents.PlantMaintenance.MeterReading.MeterReading).LoadMeterReadingData();
                 // Add returns 0 on success; on any other result nothing further happens and no
                 // message is shown here.
                 if (meterReadingDocument.Add() == 0)
@@ -54,8 +54,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance
                     // DocEntry is read before reloading, so the saved record is reloaded and
                     // SaveMeterData and Update act on the stored document.
                     meterReadingDocument.GetByKey(docEntry.ToString());
-                    (meterReadingDocument as MeterReading).SaveMeterData();
-                    (meterReadingDocument as MeterReading).CloseCheckPoint();
+                    (meterReadingDocument as API.Documents.PlantMaintenance.MeterReading.MeterReading).SaveMeterData();
+                    (meterReadingDocument as API.Documents.PlantMaintenance.MeterReading.MeterReading).CloseCheckPoint();
                     if (meterReadingDocument.Update() == 0)
                     {
                         // The item is changed only after both Add and Update of the reading

@@ -211,7 +211,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             (mainItem as UIUDOBean).LoadFromForm(form);
             // A fresh, separate maintainable item form is opened as the copy target; the data is
             // read from the current form first because that form is closed later in this method.
-            SAPbouiCOM.Form sourceForm = FormDispatcher.Dispatch("DORBEFEN_MainItem").LoadForm(sourceFormUID: null);
+            SAPbouiCOM.Form sourceForm = FormDispatcher.Dispatch("DORBEFEN_MainItem").LoadForm();
             try
             {
                 // The form stays frozen while all rows are written, and the finally block always
@@ -364,7 +364,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                     targetMainItem.Conditions.U_ConditionDescription = obj.U_ConditionDescription;
                     targetMainItem.Conditions.U_ConditionClass = obj.U_ConditionClass;
 
-                    if ((targetMainItem.Conditions as Condition).IsRowFilled())
+                    if ((targetMainItem.Conditions as API.Documents.PlantMaintenance.MaintainableItem.Condition).IsRowFilled())
                     {
                         (targetMainItem.Conditions as IUDOChildBean).Add();
                     }

@@ -699,7 +699,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                             // aspect-point rows, leaving out this row's own point, so the dialog
                             // cannot offer a duplicate aspect/point pair. The current row's point
                             // stays selectable.
-                            var points = string.Join("', N'", ((IEnumerable<API.Documents.PlantMaintenance.MaintainableItem.IMaintainableItemAspectPoints>)mi.AspectPoints).Where(x => x.U_Aspect == aspect && x.U_PointId != point).Select(x => (x.U_PointId ?? "").Replace("'", "''")).ToList());
+                            var points = string.Join("', N'", ((IEnumerable<API.Documents.PlantMaintenance.MaintainableItem.IAspectPoint>)mi.AspectPoints).Where(x => x.U_Aspect == aspect && x.U_PointId != point).Select(x => (x.U_PointId ?? "").Replace("'", "''")).ToList());
                             // The NOT IN filter is appended only when at least one point was
                             // found. An empty list would produce "not in (N'')", which still
                             // matches every non-empty id but is avoided by sending no clause at

@@ -234,7 +234,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                     // U_ReadingDocNo is reached through the concrete
                                     // EffectiveMeter type. The stored value is the DocEntry as
                                     // text.
-                                    var effectiveMeter = (mainItemUDO.EffectiveMeters as CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem.MaintainableItemEffectiveMeters);
+                                    var effectiveMeter = (mainItemUDO.EffectiveMeters as CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem.EffectiveMeter);
                                     if (effectiveMeter.U_ReadingDocNo == docEntry)
                                         effectiveMeter.U_ReadingDocNo = "";
                                     effectiveMeter.U_ReadingDocNo = docEntry;
@@ -308,7 +308,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                     // A new aspect class clears the aspect and its description on
                                     // the same line, because both belong to the previous class.
                                     aspectList.U_Aspect = "";
-                                    (aspectList as CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem.MaintainableItemAspects).U_AspectDescription = "";
+                                    (aspectList as CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem.Aspect).U_AspectDescription = "";
 
                                     (mainItemUDO as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
 
@@ -330,7 +330,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                     // A new method class clears the method code and its
                                     // description in the same way as the aspect above.
                                     aspectMethodList.U_MethodCode = "";
-                                    (aspectMethodList as CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem.MaintainableItemAspects).U_MethodDescription = "";
+                                    (aspectMethodList as CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem.Aspect).U_MethodDescription = "";
                                     (mainItemUDO as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
 
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
@@ -346,7 +346,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                     conditionList.SetCurrentLine(itemEvent.Row - 1);
                                     // The condition fields are set through the concrete Condition
                                     // type, on the line chosen just before.
-                                    CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem.MaintainableItemConditions condition = (mainItemUDO.Conditions as CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem.MaintainableItemConditions);
+                                    CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem.Condition condition = (mainItemUDO.Conditions as CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem.Condition);
 
                                     if (condition.U_ConditionClass == conditionUID)
                                         condition.U_ConditionClass = "";
@@ -368,7 +368,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                     if (String.IsNullOrEmpty(extPointTypeUID))
                                         break;
                                     conditionList1.SetCurrentLine(itemEvent.Row - 1);
-                                    CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem.MaintainableItemConditions condition1 = (mainItemUDO.Conditions as CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem.MaintainableItemConditions);
+                                    CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem.Condition condition1 = (mainItemUDO.Conditions as CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem.Condition);
 
                                     if (condition1.U_PointType == extPointTypeUID)
                                         condition1.U_PointType = "";

@@ -279,9 +279,9 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.InspectionResult
             }
         }
 
-        private static string ExternalMiCode = "";
-        private static string ExternalMiName = "";
-        private static bool ExternalShowEntries = false;
+        internal static string ExternalMiCode = "";
+        internal static string ExternalMiName = "";
+        internal static bool ExternalShowEntries = false;
 
         private void SetExternalData(Form form)
         {

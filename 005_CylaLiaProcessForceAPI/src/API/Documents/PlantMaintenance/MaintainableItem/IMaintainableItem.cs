@@ -46,17 +46,17 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
         string U_Dimension4 { get; set; }
         string U_Dimension5 { get; set; }
         string U_Remarks { get; set; }
-        IMaintainableItemEffectiveMeters EffectiveMeters { get; }
+        IEffectiveMeter EffectiveMeters { get; }
         IMaintainableItemAttachments Attachments { get; }
         IMaintainableItemActivities Activities { get; }
-        IMaintainableItemPoints Points { get; }
-        IMaintainableItemAspects Aspects { get; }
-        IMaintainableItemAspectPoints AspectPoints { get; }
-        IMaintainableItemConditions Conditions { get; }
+        IPoint Points { get; }
+        IAspect Aspects { get; }
+        IAspectPoint AspectPoints { get; }
+        ICondition Conditions { get; }
     }
 
     /// <summary>EffectiveMeters lines (table DORBEFEN_MIT1); as a collection, the current line.</summary>
-    public interface IMaintainableItemEffectiveMeters : IUDOChildBean, IEnumerable<IMaintainableItemEffectiveMeters>
+    public interface IEffectiveMeter : IUDOChildBean, IEnumerable<IEffectiveMeter>
     {
         string U_EMType { get; set; }
         string U_TypeName { get; set; }
@@ -87,7 +87,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
     }
 
     /// <summary>Points lines (table DORBEFEN_MIT4); as a collection, the current line.</summary>
-    public interface IMaintainableItemPoints : IUDOChildBean, IEnumerable<IMaintainableItemPoints>
+    public interface IPoint : IUDOChildBean, IEnumerable<IPoint>
     {
         string U_PointId { get; set; }
         string U_PointDescription { get; set; }
@@ -105,7 +105,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
     }
 
     /// <summary>Aspects lines (table DORBEFEN_MIT5); as a collection, the current line.</summary>
-    public interface IMaintainableItemAspects : IUDOChildBean, IEnumerable<IMaintainableItemAspects>
+    public interface IAspect : IUDOChildBean, IEnumerable<IAspect>
     {
         string U_Aspect { get; set; }
         string U_AspectDescription { get; set; }
@@ -132,7 +132,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
     }
 
     /// <summary>AspectPoints lines (table DORBEFEN_MIT6); as a collection, the current line.</summary>
-    public interface IMaintainableItemAspectPoints : IUDOChildBean, IEnumerable<IMaintainableItemAspectPoints>
+    public interface IAspectPoint : IUDOChildBean, IEnumerable<IAspectPoint>
     {
         string U_AspectPointId { get; set; }
         string U_Description { get; set; }
@@ -163,7 +163,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
     }
 
     /// <summary>Conditions lines (table DORBEFEN_MIT7); as a collection, the current line.</summary>
-    public interface IMaintainableItemConditions : IUDOChildBean, IEnumerable<IMaintainableItemConditions>
+    public interface ICondition : IUDOChildBean, IEnumerable<ICondition>
     {
         string U_PointType { get; set; }
         string U_PointTypeDescription { get; set; }

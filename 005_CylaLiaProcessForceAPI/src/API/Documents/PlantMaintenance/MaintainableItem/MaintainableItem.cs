@@ -7,23 +7,23 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
     [UDOObject(ObjectTypes.MaintainableItem, ObjectTypes.otMaintenanceItem, ObjectTypes.eMaintainableItem, ObjectTypes.otMaintanceItem, ObjectTypes.OT_MAINTENANCE_ITEM, ObjectTypes.DORBEFEN_MAINTAINABLE_ITEM, ObjectTypes.PlantMaintenanceItem, ObjectTypes.AssetMaintenanceItem, ObjectTypes.TemplateMaintenaceItem, ObjectTypes.DORBEFEN_OPMI, ObjectTypes.DORBEFEN_OMIT, ObjectTypes.UDO_M_MainItem, ObjectTypes.otMaintainableItem, ObjectTypes.assetMI, ObjectTypes.pf_MachineDefinition, ObjectTypes.PF_MAINIT)]
     public class MaintainableItem : UDOBean, IMaintainableItem
     {
-        private readonly MaintainableItemEffectiveMeters effectiveMeters;
+        private readonly EffectiveMeter effectiveMeters;
         private readonly MaintainableItemAttachments attachments;
         private readonly MaintainableItemActivities activities;
-        private readonly MaintainableItemPoints points;
-        private readonly MaintainableItemAspects aspects;
-        private readonly MaintainableItemAspectPoints aspectPoints;
-        private readonly MaintainableItemConditions conditions;
+        private readonly Point points;
+        private readonly Aspect aspects;
+        private readonly AspectPoint aspectPoints;
+        private readonly Condition conditions;
 
         public MaintainableItem(string token) : base(token)
         {
-            effectiveMeters = RegisterChild(new MaintainableItemEffectiveMeters(this), "EffectiveMeters");
+            effectiveMeters = RegisterChild(new EffectiveMeter(this), "EffectiveMeters");
             attachments = RegisterChild(new MaintainableItemAttachments(this), "Attachments");
             activities = RegisterChild(new MaintainableItemActivities(this), "Activities");
-            points = RegisterChild(new MaintainableItemPoints(this), "Points");
-            aspects = RegisterChild(new MaintainableItemAspects(this), "Aspects");
-            aspectPoints = RegisterChild(new MaintainableItemAspectPoints(this), "AspectPoints");
-            conditions = RegisterChild(new MaintainableItemConditions(this), "Conditions");
+            points = RegisterChild(new Point(this), "Points");
+            aspects = RegisterChild(new Aspect(this), "Aspects");
+            aspectPoints = RegisterChild(new AspectPoint(this), "AspectPoints");
+            conditions = RegisterChild(new Condition(this), "Conditions");
         }
 
         public override string UDOCode
@@ -76,7 +76,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
         public string U_Dimension5 { get { return Get<string>(); } set { Set(value); } }
         public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
 
-        public IMaintainableItemEffectiveMeters EffectiveMeters
+        public IEffectiveMeter EffectiveMeters
         {
             get { return effectiveMeters; }
         }
@@ -91,30 +91,30 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
             get { return activities; }
         }
 
-        public IMaintainableItemPoints Points
+        public IPoint Points
         {
             get { return points; }
         }
 
-        public IMaintainableItemAspects Aspects
+        public IAspect Aspects
         {
             get { return aspects; }
         }
 
-        public IMaintainableItemAspectPoints AspectPoints
+        public IAspectPoint AspectPoints
         {
             get { return aspectPoints; }
         }
 
-        public IMaintainableItemConditions Conditions
+        public ICondition Conditions
         {
             get { return conditions; }
         }
     }
 
-    public class MaintainableItemEffectiveMeters : ChildBeans<IMaintainableItemEffectiveMeters>, IMaintainableItemEffectiveMeters
+    public class EffectiveMeter : ChildBeans<IEffectiveMeter>, IEffectiveMeter
     {
-        public MaintainableItemEffectiveMeters(UDOBean masterBean) : base(masterBean)
+        public EffectiveMeter(UDOBean masterBean) : base(masterBean)
         {
         }
 
@@ -167,9 +167,9 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
         public string U_Priority { get { return Get<string>(); } set { Set(value); } }
     }
 
-    public class MaintainableItemPoints : ChildBeans<IMaintainableItemPoints>, IMaintainableItemPoints
+    public class Point : ChildBeans<IPoint>, IPoint
     {
-        public MaintainableItemPoints(UDOBean masterBean) : base(masterBean)
+        public Point(UDOBean masterBean) : base(masterBean)
         {
         }
 
@@ -193,9 +193,9 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
         public string U_LinkedMICategory { get { return Get<string>(); } set { Set(value); } }
     }
 
-    public class MaintainableItemAspects : ChildBeans<IMaintainableItemAspects>, IMaintainableItemAspects
+    public class Aspect : ChildBeans<IAspect>, IAspect
     {
-        public MaintainableItemAspects(UDOBean masterBean) : base(masterBean)
+        public Aspect(UDOBean masterBean) : base(masterBean)
         {
         }
 
@@ -228,9 +228,9 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
         public string U_MaxExtremeWO { get { return Get<string>(); } set { Set(value); } }
     }
 
-    public class MaintainableItemAspectPoints : ChildBeans<IMaintainableItemAspectPoints>, IMaintainableItemAspectPoints
+    public class AspectPoint : ChildBeans<IAspectPoint>, IAspectPoint
     {
-        public MaintainableItemAspectPoints(UDOBean masterBean) : base(masterBean)
+        public AspectPoint(UDOBean masterBean) : base(masterBean)
         {
         }
 
@@ -267,9 +267,9 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem
         public string U_MESRWID { get { return Get<string>(); } set { Set(value); } }
     }
 
-    public class MaintainableItemConditions : ChildBeans<IMaintainableItemConditions>, IMaintainableItemConditions
+    public class Condition : ChildBeans<ICondition>, ICondition
     {
-        public MaintainableItemConditions(UDOBean masterBean) : base(masterBean)
+        public Condition(UDOBean masterBean) : base(masterBean)
         {
         }
 
