@@ -26,5 +26,9 @@ namespace CylaLia.Core.Connection
         Addon = 2,
         /// <summary>The connection to the company through the DI API, as some callers name it.</summary>
         SBO = DIAPI,
+        /// <summary>The add-on's connection through the client (UI API), as some callers name it.</summary>
+        UI = Addon,
+        /// <summary>A connection of the business object model (the client's own process), for which the order recommendation transfer shows a progress bar; not the add-on's.</summary>
+        BusinessObjectModel = 3,
     }
 }

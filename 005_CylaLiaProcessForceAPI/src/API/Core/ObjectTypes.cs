@@ -965,5 +965,8 @@ namespace CylaLia.ProcessForce.API.Core
         DORBEFEN_OBOM,
         DORBEFEN_OITC,
         otQualityControlTestPool,
+        /// <summary>The bill of materials, as the order recommendation's item link names it.</summary>
+        Estimation
+
     }
 }

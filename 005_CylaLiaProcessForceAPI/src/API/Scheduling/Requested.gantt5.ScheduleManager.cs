@@ -6,8 +6,27 @@ using CylaLia.ProcessForce.Scheduling.Task;
 
 namespace CylaLia.ProcessForce.API.Scheduling
 {
-    public static partial class ScheduleManager
+    public partial class ScheduleManager
     {
+        public ScheduleManager()
+        {
+        }
+
+        public ScheduleManager(string token)
+        {
+        }
+
+        /// <summary>
+        /// Schedules one order (its operations' dates and times from its scheduling method). The
+        /// scheduling engine is not written: no file of the repo describes how it lays operations
+        /// on the resources' calendars, so this refuses, and the callers report the order as not
+        /// created or not scheduled.
+        /// </summary>
+        public void Schedule(IManufacturingOrder mor, bool forward = true, bool loadToForm = false)
+        {
+            throw new System.NotSupportedException("The scheduling engine is not available.");
+        }
+
         /// <summary>
         /// Writes onto each resource line of the order what its time recordings say: the receipted
         /// quantity and the status (partly completed once time is booked, closed once a recording

@@ -168,7 +168,13 @@ namespace CylaLia.Core.DI.Database
         }
     }
 
-    public partial class CTField
+    /// <summary>A field of a recordset, as callers hold it to read each row's value.</summary>
+    public interface ICTField
+    {
+        dynamic Value { get; }
+    }
+
+    public partial class CTField : ICTField
     {
         private readonly CTRecordset recordset;
         private readonly object index;

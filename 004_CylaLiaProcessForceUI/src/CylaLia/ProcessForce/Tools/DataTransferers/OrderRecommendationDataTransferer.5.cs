@@ -57,7 +57,7 @@ namespace CylaLia.ProcessForce.Tools.DataTransferers
                 xml.Append(this.GetDataTableCellXml(MrpColumn.BaseUnitOfMeasureQuantity, (inventoryCalculatedQuantity.HasValue ? inventoryCalculatedQuantity.Value : row.InventoryUnitOfMeasureQuantity).ToString("0.################################", CultureInfo.InvariantCulture)));
             }
             xml.Append(this.GetDataTableCellXml(MrpColumn.DefaultUnitOfMeasureGroupCode, defaultGroup));
-            xml.Append(this.GetDataTableCellXml(MrpColumn.DefaultUnitOfMeasureCode, this.GetDefaultUnitOfMeasureCode(row.ItemCode, isDemand)));
+            xml.Append(this.GetDataTableCellXml(MrpColumn.DefaultUnitOfMeasureCode, GetDefaultUnitOfMeasureCode(row.ItemCode, isDemand)));
             // Dates are written as eight digits with the time part dropped. For example, a due
             // date in March of some year becomes yyyy0315.
             xml.Append(this.GetDataTableCellXml(MrpColumn.ReleaseDate, row.ReleaseDate.ToString("yyyyMMdd")));
@@ -109,7 +109,7 @@ namespace CylaLia.ProcessForce.Tools.DataTransferers
             {
                 // The agreement is matched on vendor, due date, item and quantity. The inventory
                 // quantity is used when it was given, and row.Quantity otherwise.
-                blanketAgreementData = this.GetMatchingBlanketAgreementNo(!String.IsNullOrEmpty(vendorCode) ? vendorCode : row.BusinessPartnerCode, row.DueDate, row.ItemCode, inventoryCalculatedQuantity.HasValue ? inventoryCalculatedQuantity.Value : row.Quantity);
+                blanketAgreementData = GetMatchingBlanketAgreementNo(!String.IsNullOrEmpty(vendorCode) ? vendorCode : row.BusinessPartnerCode, row.DueDate, row.ItemCode, inventoryCalculatedQuantity.HasValue ? inventoryCalculatedQuantity.Value : row.Quantity);
                 // Price sources for purchase orders are tried in this order: blanket agreement,
                 // system-determined price, vendor special price, unit-of-measure price when the
                 // item has a real group, then business partner price. The first that applies wins.
@@ -549,7 +549,7 @@ namespace CylaLia.ProcessForce.Tools.DataTransferers
                 if (vendorCurrencyCode != LocalCurrency)
                 {
                     pricingListCurrency = LocalCurrency;
-                    ratio = this.GetCurrencyRatio(vendorCurrencyCode, DateTime.Today);
+                    ratio = GetCurrencyRatio(vendorCurrencyCode, DateTime.Today);
                     string currencyCode = "";
                     // For example, a price of 45 with a ratio of 1.1, a quantity of 24 and 12
                     // items per unit gives 45 * 1.1 * 24 / 12 = 99 in local currency.
@@ -575,7 +575,7 @@ namespace CylaLia.ProcessForce.Tools.DataTransferers
             xml.Append(this.GetDataTableCellXml(MrpColumn.ExceptionDetails, row.ExceptionDetails));
             xml.Append(this.GetDataTableCellXml(MrpColumn.DocumentEntry, row.DocumentEntry));
             xml.Append(this.GetDataTableCellXml(MrpColumn.BusinessPlace, row.BusinessPlace));
-            xml.Append(this.GetDataTableCellXml(MrpColumn.BusinessPlaceName, this.GetBusinessPlaceName(row.BusinessPlace)));
+            xml.Append(this.GetDataTableCellXml(MrpColumn.BusinessPlaceName, GetBusinessPlaceName(row.BusinessPlace)));
             xml.Append(this.GetDataTableCellXml(MrpColumn.GrossPrice, row.GrossPrice.ToString(CultureInfo.InvariantCulture)));
             xml.Append(this.GetDataTableCellXml(MrpColumn.ItemMinimumOrderQuantity, row.ItemMinimumOrderQuantity.ToString(CultureInfo.InvariantCulture)));
             xml.Append(this.GetDataTableCellXml(MrpColumn.ItemOrderMultiple, row.ItemOrderMultiple.ToString(CultureInfo.InvariantCulture)));
@@ -584,10 +584,10 @@ namespace CylaLia.ProcessForce.Tools.DataTransferers
             xml.Append(this.GetDataTableCellXml(MrpColumn.FirstRequestDate, row.FirstRequestDate.ToString("yyyyMMdd")));
             // When a purchasing quantity was given, the unit shown is the item's default one,
             // matching the quantity written above. Otherwise the row's own unit is kept.
-            string defaultUoMCode = purchasingCalculatedQuantity.HasValue ? this.GetDefaultUnitOfMeasureCode(row.ItemCode, isDemand) : row.UnitOfMeasureCode;
+            string defaultUoMCode = purchasingCalculatedQuantity.HasValue ? GetDefaultUnitOfMeasureCode(row.ItemCode, isDemand) : row.UnitOfMeasureCode;
             // The unit's name and entry replace the row's values only when this lookup returns a
             // unit.
-            UnitOfMeasure unitOfMeasure = purchasingCalculatedQuantity.HasValue ? this.GetUnitOfMeasure(row.ItemCode, defaultUoMCode) : null;
+            UnitOfMeasure unitOfMeasure = purchasingCalculatedQuantity.HasValue ? GetUnitOfMeasure(row.ItemCode, defaultUoMCode) : null;
             xml.Append(this.GetDataTableCellXml(MrpColumn.UnitOfMeasureCode, defaultUoMCode));
             xml.Append(this.GetDataTableCellXml(MrpColumn.UnitOfMeasure, unitOfMeasure != null ? unitOfMeasure.Name : row.UnitOfMeasure));
             xml.Append(this.GetDataTableCellXml(MrpColumn.UnitOfMeasureEntry, unitOfMeasure != null ? unitOfMeasure.Entry : row.UnitOfMeasureEntry));

@@ -196,8 +196,6 @@ namespace CylaLia.ProcessForce.Tools.DataTransferers
 
     private Matrix source;
 
-    private DataTable destination;
-
     private List<MrpRow> sourceRows;
 
     #endregion

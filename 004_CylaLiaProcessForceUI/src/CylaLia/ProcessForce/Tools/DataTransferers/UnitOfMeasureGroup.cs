@@ -60,7 +60,7 @@ internal class UnitOfMeasureGroup
         }
     }
     [Log("detailed")]
-    internal static Dictionary<int, UnitOfMeasureGroup> GetUnitOfMeasureGroups(string token)
+    internal static Dictionary<int, UnitOfMeasureGroup> GetUnitOfMeasureGroups(string token = "")
     {
         try
         {

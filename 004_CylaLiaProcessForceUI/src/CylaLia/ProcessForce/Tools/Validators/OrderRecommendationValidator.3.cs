@@ -347,7 +347,7 @@ namespace CylaLia.ProcessForce.Tools.Validators
                                         mo.U_PlannedStartDate = order.ReleaseDate;
                                         mo.U_Warehouse = order.WarehouseCode;
                                         (mo as CylaLia.ProcessForce.API.Documents.ManufacturingOrder.ManufacturingOrder).ProductionOrderOriginType = BoProductionOrderOriginEnum.bopooMRP;
-                                        mo.U_SchedulingMtd = PF_MORSchedulingMthd.Forwards;
+                                        mo.U_SchedulingMtd = PF_MORSchedulingMthd.Forward;
                                         mo.U_Classification = order.Classification;
                                         mo.U_Remarks = mrpOriginComments;
                                         if (consolidate[OrderRecommendationDocuments.ManufacturingOrder])

@@ -34,7 +34,7 @@ namespace CylaLia.ProcessForce.Tools.Validators
             {
                 try
                 {
-                    IMRPOrderRecomendations objMrpRec = UdoFactoryClass.CreateDocument("", (ObjectTypes)131);
+                    IMRPOrderRecomendations objMrpRec = UdoFactoryClass.CreateDocument("", ObjectTypes.MRPORCM);
                     if (objMrpRec.GetByKey(order.RecommendationId) == (int)BoOperationResult.Success)
                     {
                         // U_OpenInvntQty accumulates ordered quantity, so this difference is what

@@ -40,7 +40,7 @@ namespace CylaLia.ProcessForce.Tools.Validators
         {
             switch (data.OrderType)
             {
-                case OrderType.Purchase:
+                case OrderType.PurchaseOrder:
                     return ValidatePurchaseOrder(data, ordRcms);
                 case OrderType.ManufacturingOrder:
                     return ValidateManufacturingOrder(data);

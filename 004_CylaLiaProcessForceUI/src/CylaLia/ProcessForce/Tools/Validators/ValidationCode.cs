@@ -23,6 +23,12 @@ namespace CylaLia.ProcessForce.Tools.Validators
         PurchaseRequestAddingSuccess = 4,
         PurchaseRequestAddingError = -6000,
         PurchaseQuotationAddingSuccess = 5,
-        PurchaseQuotationAddingError = -7000
+        PurchaseQuotationAddingError = -7000,
+        // The names another version of the validator gives the inventory transfer request and
+        // purchase request results.
+        InventoryTransferRequestValid = InventoryTransferAddingSuccess,
+        InventoryTransferRequestValidationErrorCode = InventoryTransferAddingError,
+        PurchaseRequestValid = PurchaseRequestAddingSuccess,
+        PurchaseRequestValidationErrorCode = PurchaseRequestAddingError
     }
 }
