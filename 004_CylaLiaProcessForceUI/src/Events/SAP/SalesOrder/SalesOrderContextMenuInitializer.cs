@@ -34,7 +34,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                 {
                     // Keeps the clicked row so later menu handling can see which line the menu was
                     // opened on.
-                    this.RowNo = eventInfo.Row;
+                    RowNo = eventInfo.Row;
                     var frm = eventInfo.CurrentForm;
                     var matrix = frm.Items.Item(ItemsMatrixUID).Specific as Matrix;
                     var MenuItem = ConnectionHolder.Application.Menus.Item("1280");

@@ -101,7 +101,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
         /// <summary>
         /// These are static, so their values are shared by every open sales order form.
         /// </summary>
-        private static Dictionary<String, int> MatrixRows = new Dictionary<String, int>();
+        internal static Dictionary<String, int> MatrixRows = new Dictionary<String, int>();
         private static bool IsItemsCFLOpened = false;
         private static String SalesOrderFormId = "";
         private static int RowNo = -1;
