@@ -17,6 +17,8 @@ using CylaLia.ProcessForce.UI.Forms.Custom.DataSelector;
 namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptSelectors.BinAllocation
 
 {
+    using Model = CylaLia.ProcessForce.UI.Forms.Custom.PickReceiptSelectors.BinAllocations.Model;
+
     /// <summary>
     /// The same form type string gates both attributes and HandleEvent, so renaming it in one place
     /// only silently detaches this handler from the form.
