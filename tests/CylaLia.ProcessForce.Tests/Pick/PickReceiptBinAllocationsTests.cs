@@ -18,8 +18,8 @@ namespace CylaLia.ProcessForce.Tests.Pick
     /// <summary>
     /// The pick receipt's bin allocations screen (CT_BinAllocReceipt), opened from the batch selector's bin
     /// quantity link of a picked batch: its automatic allocation "current bins" lists the bins holding the
-    /// item in the line's warehouse (OIBQ), the fullest first with the batch's whole quantity;
-    /// "current and historical" adds the bin that held it before.
+    /// item in the line's warehouse (OIBQ), the fullest first with the batch's whole quantity, which OK puts
+    /// on the receipt; "current and historical" adds the bin that held it before.
     /// </summary>
     public class PickReceiptBinAllocationsTests
     {
@@ -95,6 +95,10 @@ namespace CylaLia.ProcessForce.Tests.Pick
             Assert.Equal(new[] { "W23-03", "W23-01", "" }, Enumerable.Range(0, rows.Rows.Count).Select(r => ((string)rows.GetValue("Bin", r)).Trim()));
             Assert.Equal(new[] { 5d, 0d, 0d }, Enumerable.Range(0, rows.Rows.Count).Select(r => (double)rows.GetValue("Alloc", r)));
             Assert.Equal(Gui.BoFormMode.fm_UPDATE_MODE, bins.Mode);
+            // OK puts the allocation on the receipt the selector holds.
+            run.Invoke(null, new object[] { application, "press", new List<string> { bins.UniqueID, "1" } });
+            var held = (IPickReceipt)CylaLia.Core.UI.Tools.FormDataHolder.GetResource(selectorUid, "pOrderUdo");
+            Assert.Equal(new[] { System.Tuple.Create(3, 5d) }, held.BinAllocations.Where(a => a.U_BinAbsEntry != 0).Select(a => System.Tuple.Create(a.U_BinAbsEntry, a.U_Quantity)));
             run.Invoke(null, new object[] { application, "set", new List<string> { bins.UniqueID, "btnAlloc", "CurrentAndHistorical" } });
             Assert.Equal(new[] { "W23-03", "W23-01", "W23-02", "" }, Enumerable.Range(0, rows.Rows.Count).Select(r => ((string)rows.GetValue("Bin", r)).Trim()));
             bins.Close();
