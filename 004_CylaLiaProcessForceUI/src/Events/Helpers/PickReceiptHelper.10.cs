@@ -155,8 +155,8 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                         else
                         {
                             // An empty last row is reused instead of adding a new one, so no blank
-                            // line is left behind.
-                            if ((pReceipt.PickedItems.Last() as PickReceiptPickedItems).IsRowFilled())
+                            // line is left behind. A receipt with no picked rows yet gets its first one.
+                            if (!pReceipt.PickedItems.Any() || (pReceipt.PickedItems.Last() as PickReceiptPickedItems).IsRowFilled())
                                 pReceipt.PickedItems.Add();
 
                             pickedItem = pReceipt.PickedItems.Last();

@@ -17,6 +17,9 @@ using CylaLia.ProcessForce.UI.Forms.Custom.DataSelector;
 namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptSelectors.Serials {
     [EnableEvent("DORBEFEN_PReceiptSerSel")]
     partial class PickReceiptSerialSelectorEventHandler : ApplicationItemEvent {
+        // The last pressed row of the items grid, keyed by the selector's form UID.
+        private Dictionary<string, int> _lastSelectedRows;
+
         public PickReceiptSerialSelectorEventHandler() : base() {
             _lastSelectedRows = new Dictionary<string, int>();
 

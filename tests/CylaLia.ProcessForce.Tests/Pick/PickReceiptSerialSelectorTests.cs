@@ -1,0 +1,109 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
+using CylaLia.Core.UI.Tools;
+using CylaLia.ProcessForce.API.Core;
+using CylaLia.ProcessForce.API.Core.Factory;
+using CylaLia.ProcessForce.API.Documents.PickReceipt;
+using static CylaLia.Core.UI.UIInitializator;
+using CylaLia.ProcessForce.Tests.API;
+using Npgsql;
+using Xunit;
+using Gui = SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tests.Pick
+{
+    /// <summary>
+    /// The pick receipt screen (menu DORBEFEN_53) on a database of its own: a saved receipt whose line picks 2 of a
+    /// serial managed item offers on a right click of that line its selector entry, which opens the serial
+    /// selector (PickReceiptHelper.ShowSelector) with the line; with the line pressed there, OK refuses a serial
+    /// already in stock in the line's warehouse (OSRN, OSRQ) and writes a new serial onto the receipt screen.
+    /// </summary>
+    public class PickReceiptSerialSelectorTests
+    {
+        const string Database = "sbo_test_s23_s23serial";
+
+        static void Sql(string sql)
+        {
+            using (var connection = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=" + Database))
+            {
+                connection.Open();
+                using (var command = new NpgsqlCommand(sql, connection))
+                    command.ExecuteNonQuery();
+            }
+        }
+
+        [Fact]
+        public void TheSelectorEntryOpensTheSerialSelectorAndItsOkWritesTheSerialBack()
+        {
+            var company = FreshDatabase.MakeWithUserFields(Database, new[] { "OITB" }, "PickReceipt", "ItemDetails", "Configuration", "ManufacturingOrder", "QualityControl.QualityControlTest");
+            Sql("INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\", \"ManSerNum\") VALUES ('PRS23', 'Serial item', 'Y')");
+            Sql("INSERT INTO \"OWHS\" (\"WhsCode\", \"WhsName\") VALUES ('W23', 'Receipts')");
+            Sql("INSERT INTO \"OSRN\" (\"AbsEntry\", \"ItemCode\", \"SysNumber\", \"DistNumber\") VALUES (1, 'PRS23', 1, 'SN-23-0')");
+            Sql("INSERT INTO \"OSRQ\" (\"AbsEntry\", \"ItemCode\", \"SysNumber\", \"WhsCode\", \"Quantity\") VALUES (1, 'PRS23', 1, 'W23', 1)");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            var receipt = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PickReceipt) as IPickReceipt;
+            receipt.RequiredItems.Add();
+            receipt.RequiredItems.U_ItemCode = "PRS23";
+            receipt.RequiredItems.U_DstWhsCode = "W23";
+            receipt.RequiredItems.U_PlannedQty = 2;
+            Assert.True(receipt.Add() == 0, receipt.ErrorDescription);
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_53").LoadForm();
+            application.ActivateMenuItem("1281");
+            ((Gui.EditText)form.Items.Item("porDNmBox").Specific).Value = receipt.DocNum.ToString();
+            form.Items.Item("1").Click();
+            Assert.Equal(Gui.BoFormMode.fm_OK_MODE, form.Mode);
+
+            MethodInfo run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+            string entry = "DORBEFEN_PickReceiptSelector" + form.UniqueID + "|1";
+            Gui.RightClickEventHandler pick = (ref Gui.ContextMenuInfo info, out bool bubble) =>
+            {
+                bubble = true;
+                if (info.BeforeAction && info.FormUID == form.UniqueID && form.Menu.Exists(entry))
+                    run.Invoke(null, new object[] { application, "menu", new List<string> { entry, form.UniqueID } });
+            };
+            application.RightClickEvent += pick;
+            run.Invoke(null, new object[] { application, "rclick", new List<string> { form.UniqueID, "preRqIMtx", "rqIItCCol", "1" } });
+            application.RightClickEvent -= pick;
+
+            string selectorUid = form.DataSources.UserDataSources.Item("AssgForm").Value;
+            Gui.Form selector = application.Forms.Item(selectorUid);
+            Assert.Equal("DORBEFEN_PReceiptSerSel", selector.TypeEx);
+            Assert.Equal("PRS23", selector.DataSources.DataTables.Item("dtPickItms").GetValue("ItemCode", 0));
+
+            // The line's row pressed on the items grid; a serial typed into its serial row and OK pressed.
+            var handler = ItemEventRegister.GetProperEvent("DORBEFEN_PReceiptSerSel");
+            var press = (Gui.ItemEvent)typeof(Gui.ItemEvent).GetMethod("For", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { selector, Gui.BoEventTypes.et_ITEM_PRESSED, true, "grdItms", "ItemCode", 0 });
+            handler.GetType().GetMethod("OnItemPressedBefore").Invoke(handler, new object[] { selectorUid, new PItemEvent(selectorUid, press) });
+            Gui.DataTable serials = selector.DataSources.DataTables.Item("dtSerials");
+            Gui.DBDataSource pickedLines = form.DataSources.DBDataSources.Item("@DORBEFEN_PRE2");
+            selector.Mode = Gui.BoFormMode.fm_UPDATE_MODE;
+            press = (Gui.ItemEvent)typeof(Gui.ItemEvent).GetMethod("For", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { selector, Gui.BoEventTypes.et_ITEM_PRESSED, true, "1", "", -1 });
+            // A serial already in stock in the warehouse (OSRN, OSRQ quantity 1) blocks OK: nothing is written.
+            serials.SetValue("IntSerial", 0, "SN-23-0");
+            handler.GetType().GetMethod("OnItemPressedBefore").Invoke(handler, new object[] { selectorUid, new PItemEvent(selectorUid, press) });
+            Assert.DoesNotContain(Enumerable.Range(0, pickedLines.Size), r => pickedLines.GetValue("U_SnDistNumber", r).Trim().Length > 0);
+            serials.SetValue("IntSerial", 0, "SN-23-1");
+            handler.GetType().GetMethod("OnItemPressedBefore").Invoke(handler, new object[] { selectorUid, new PItemEvent(selectorUid, press) });
+            var shown = Enumerable.Range(0, pickedLines.Size).Select(r => pickedLines.GetValue("U_SnDistNumber", r).Trim()).Where(s => s.Length > 0);
+            Assert.Equal(new[] { "SN-23-1" }, shown);
+            Assert.Equal(Gui.BoFormMode.fm_UPDATE_MODE, form.Mode);
+            selector.Close();
+            form.Close();
+            company.Disconnect();
+        }
+    }
+}
