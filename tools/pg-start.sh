@@ -8,6 +8,12 @@ if ! grep -q '^host all postgres 127.0.0.1/32 trust' "$hba"; then
   sed -i '1i host all postgres 127.0.0.1/32 trust' "$hba"
   pg_ctlcluster "$ver" main reload 2>/dev/null || true
 fi
+# The test run keeps a connection or more per test database open while it runs: room for a few hundred.
+conf=/etc/postgresql/$ver/main/conf.d/sbo.conf
+if [ ! -f "$conf" ]; then
+  echo 'max_connections = 1000' > "$conf"
+  pg_ctlcluster "$ver" main status >/dev/null 2>&1 && pg_ctlcluster "$ver" main restart
+fi
 pg_ctlcluster "$ver" main status >/dev/null 2>&1 || pg_ctlcluster "$ver" main start
 for i in $(seq 1 30); do pg_isready -q -h 127.0.0.1 && break; sleep 1; done
 db=$(echo "${SBO_DI_CONNECTION:-Database=sbo}" | tr ';' '\n' | sed -n 's/^Database=//p')
