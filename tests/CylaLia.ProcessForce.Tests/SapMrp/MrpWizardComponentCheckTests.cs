@@ -9,6 +9,7 @@ using CylaLia.ProcessForce.Tests.API;
 using SAPbobsCOM;
 using Xunit;
 using static CylaLia.Core.UI.UIInitializator;
+using Npgsql;
 using Gui = SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.Tests.SapMrp
@@ -38,6 +39,17 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
                 application.LoadBatchActions(ref xml);
 
                 Assert.ThrowsAny<Exception>(() => application.Forms.Item("S23MRPW"));
+
+                // With the component set the wizard opens.
+                using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_s23_s23mrp_wizard"))
+                {
+                    db.Open();
+                    using (var fill = new NpgsqlCommand(@"UPDATE ""@DORBEFEN_CONFIG"" SET ""U_MrpCoProdItemCode"" = 'COPROD'", db))
+                        fill.ExecuteNonQuery();
+                }
+                xml = WizardXml;
+                application.LoadBatchActions(ref xml);
+                Assert.Equal("65215", application.Forms.Item("S23MRPW").TypeEx);
             }
             finally
             {
