@@ -4,7 +4,7 @@ namespace CylaLia.ProcessForce.API.Core
     /// A UDO with computed fields: any field set (header or line) marks its formulas for
     /// recalculation; RecalcFormulasNew recomputes them through RecalcFormulas.
     /// </summary>
-    public abstract class ExtendedUDO : UDOBean, IExtendedUDO
+    public abstract partial class ExtendedUDO : UDOBean, IExtendedUDO
     {
         private bool recalcRequired;
 

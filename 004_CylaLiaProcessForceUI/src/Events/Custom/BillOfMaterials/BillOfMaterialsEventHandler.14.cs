@@ -113,7 +113,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                 uds.Item("Formula").Value = billOfMaterial.U_YieldFormula;
                 uds.Item("IFormula").Value = billOfMaterial.U_ItemFormula;
                 uds.Item("SFormula").Value = billOfMaterial.U_ScrapFormula;
-                uds.Item("Cformula").Value = billOfMaterial.U_CoproductFormula;
+                uds.Item("CFormula").Value = billOfMaterial.U_CoproductFormula;
                 // The dialog uses this to find and update the form that opened it.
                 uds.Item("FatherUID").Value = FormUID;
             }

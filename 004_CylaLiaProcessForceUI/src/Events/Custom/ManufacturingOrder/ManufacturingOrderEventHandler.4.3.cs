@@ -162,7 +162,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                 yieldFormulaFrmDataSources.Item("Formula").Value = uiForm.U_YieldFormula;
                 yieldFormulaFrmDataSources.Item("IFormula").Value = uiForm.U_ItemFormula;
                 yieldFormulaFrmDataSources.Item("SFormula").Value = uiForm.U_ScrapFormula;
-                yieldFormulaFrmDataSources.Item("Cformula").Value = uiForm.U_CoproductFormula;
+                yieldFormulaFrmDataSources.Item("CFormula").Value = uiForm.U_CoproductFormula;
                 // FatherUID lets the yield formula form write its result back to this order form.
                 yieldFormulaFrmDataSources.Item("FatherUID").Value = FormUID;
             }
