@@ -293,6 +293,8 @@ ALTER TABLE "OADM" ADD COLUMN IF NOT EXISTS "AutoITW" char(1) DEFAULT 'Y';
 ALTER TABLE "OADM" ADD COLUMN IF NOT EXISTS "EnAutoRsz" char(1) DEFAULT 'N';
 ALTER TABLE "OADM" ADD COLUMN IF NOT EXISTS "InstFixAst" char(1) DEFAULT 'N';
 ALTER TABLE "OADM" ADD COLUMN IF NOT EXISTS "MDStyle" char(1);
+-- The user signature of the company record (the pick receipt screen preselects that user's employee): the stand-in's user, manager.
+ALTER TABLE "OADM" ADD COLUMN IF NOT EXISTS "UserSign" integer DEFAULT 1;
 -- The line quantity the batch screens read: the document unit's quantity for '0', the document quantity (DocQuan) for '1'.
 ALTER TABLE "OADM" ADD COLUMN IF NOT EXISTS "DspBUoM" char(1) DEFAULT '1';
 ALTER TABLE "CINF" ADD COLUMN IF NOT EXISTS "EnbSgmnAct" char(1) DEFAULT 'N';

@@ -13,16 +13,16 @@ namespace CylaLia.ProcessForce.Tests.Pick
     /// <summary>
     /// The pick receipt screen (menu DORBEFEN_53) on a database of its own with 001's pick receipt
     /// object: a pick receipt added there (numbered by the screen from its default series) is found
-    /// again in find mode by its number. Its item event handler (PickReceiptEventHandler) is not built
-    /// yet, so the initializer stops at the form resizer it asks that handler for (a status bar error)
-    /// after the series, number and lines are set up.
+    /// again in find mode by its number (its data handler PickReceiptDataEventHandler adds and loads it). The
+    /// screen opens past the form resizer its item handler (PickReceiptEventHandler) gives, which reads the
+    /// general settings (001's configuration object) when the receipt is saved.
     /// </summary>
     public class PickReceiptScreenTests
     {
         [Fact]
         public void APickReceiptAddedOnItsScreenIsFoundByItsNumber()
         {
-            var company = FreshDatabase.Make("sbo_test_pick_receipt_screen", "PickReceipt");
+            var company = FreshDatabase.Make("sbo_test_pick_receipt_screen", "PickReceipt", "Configuration");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();
@@ -34,6 +34,7 @@ namespace CylaLia.ProcessForce.Tests.Pick
             application.StatusBarEvent += (text, type) => messages.Add(type + " " + text);
 
             Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_53").LoadForm();
+            Assert.DoesNotContain(messages, m => m.Contains("FormInitError"));
             application.ActivateMenuItem("1282");
             Assert.Equal(Gui.BoFormMode.fm_ADD_MODE, form.Mode);
             string docNum = ((Gui.EditText)form.Items.Item("porDNmBox").Specific).Value;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using CylaLia.ProcessForce.API.Documents.PickReceipt;
 
 // The actions the manufacturing order screen asks the factory for (UdoFactoryClass.CreateAction) to make a pick
 // receipt for production receipt and a pick order for production issue from chosen operation lines: their members
@@ -9,6 +10,14 @@ namespace CylaLia.ProcessForce.API.Actions.CreatePickReceiptForProductionReceipt
     public enum PickOrderdReceiptType
     {
         Operations,
+        /// <summary>All the order's receipt lines (the pick receipt screen's copy from orders, MOR_ALL).</summary>
+        All,
+        /// <summary>The co-product lines (MOR_CP).</summary>
+        MaterialIssueOrAdjustmentCoProduct,
+        /// <summary>The scrap lines (MOR_SC).</summary>
+        MaterialIssueOrAdjustmentScrap,
+        /// <summary>The order's product where no pick receipt bases on it yet (MOR_FG).</summary>
+        MaterialIssueOrAdjustmentHasNoBasesInPickReceipt,
     }
 
     public interface ICreatePickReceiptForProductionReceiptInternal
@@ -18,6 +27,10 @@ namespace CylaLia.ProcessForce.API.Actions.CreatePickReceiptForProductionReceipt
         bool OmmitHeader { get; set; }
         /// <summary>Makes the pick receipt of the co-product lines (UDOlines) and scrap lines (UDOlines2) of each order; gives its DocEntry.</summary>
         object DoAction(Dictionary<int, List<int>> UDOlines, Dictionary<int, List<int>> UDOlines2);
+        /// <summary>Adds the lines of the orders (of ReceiptType) to the pick receipt on the screen (the pick receipt screen's copy from).</summary>
+        void DoAction(ref IPickReceipt udo);
+        /// <summary>As DoAction(ref udo), of the chosen operations' lines (UDOlines: not scrap; UDOlines2: scrap) of each order.</summary>
+        void DoAction(ref IPickReceipt udo, Dictionary<int, List<int>> UDOlines, Dictionary<int, List<int>> UDOlines2);
     }
 }
 

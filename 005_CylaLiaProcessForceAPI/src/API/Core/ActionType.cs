@@ -14,6 +14,7 @@ namespace CylaLia.ProcessForce.API.Core
         CreatePickOrder,
         CreatePickOrderForMaintenanceIssue,
         CreatePickOrderForProductionIssue,
+        CreatePickReceipt,
         CreatePickReceiptForProductionReceipt,
         CreateReceiptDocument,
         DORBEFEN_ACTION_PICKORDER_PM_ISSUE,

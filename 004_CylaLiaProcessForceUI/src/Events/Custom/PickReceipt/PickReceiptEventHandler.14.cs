@@ -41,6 +41,12 @@ using CylaLia.Core;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
 {
+    using Connection = CylaLia.Core.Connection;
+    using Factory = CylaLia.ProcessForce.API.Core.Factory;
+    using ItemUtils = CylaLia.Core.DI.Tools.ItemUtils;
+    using SqlQueryManager = CylaLia.ProcessForce.API.Tools.SqlQueryManager;
+    using SerialNumberGenerator = CylaLia.ProcessForce.API.Generators.SerialNumberGenerator.SerialNumberGenerator;
+
     internal partial class PickReceiptEventHandler : ApplicationItemEvent
     {
         #region ctor
