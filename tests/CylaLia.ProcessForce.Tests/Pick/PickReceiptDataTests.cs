@@ -18,7 +18,8 @@ namespace CylaLia.ProcessForce.Tests.Pick
     /// The pick receipt screen (menu DORBEFEN_53) with its item handler (PickReceiptEventHandler) and data
     /// handler (PickReceiptDataEventHandler): a receipt with a picked batch is added from the screen, and an
     /// update that would take an item's stock above its warehouse maximum asks first; answered No, the
-    /// update is refused with the limit's warning.
+    /// update is refused with the limit's warning; Copy From of all a manufacturing order's outputs fills the
+    /// receipt with the order's product and co-product (their open quantities).
     /// </summary>
     public class PickReceiptDataTests
     {
@@ -124,6 +125,33 @@ namespace CylaLia.ProcessForce.Tests.Pick
             Assert.Contains(messages, m => m.Contains("Item PRN24, warehouse W24: the stock 8 and the received 5 exceed the maximum stock 10."));
             Assert.Equal(Gui.BoFormMode.fm_UPDATE_MODE, form.Mode);
             Assert.Equal(1m, Scalar(db, "SELECT \"U_PickedQty\" FROM \"@DORBEFEN_PRE1\" WHERE \"U_ItemCode\" = 'PRN24'"));
+        }
+        [Fact]
+        public void CopyFromAnOrderFillsTheReceiptWithItsProductAndCoProduct()
+        {
+            const string db = "sbo_test_s24_s24prdata_copy";
+            FreshDatabase.Make(db, "PickReceipt", "Configuration", "ManufacturingOrder");
+            Sql(db, "INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\") VALUES ('FG24', 'Product'), ('CP24', 'Co-product')");
+            Sql(db, "INSERT INTO \"OWHS\" (\"WhsCode\", \"WhsName\") VALUES ('W24', 'Receipts')");
+            Sql(db, "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Quantity\", \"U_ActualQty\", \"U_Warehouse\", \"U_Status\") VALUES (1, 1, 'FG24', 10, 4, 'W24', 'RL')");
+            Sql(db, "INSERT INTO \"@DORBEFEN_MOR1\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_ItemCode\", \"U_PlannedQty\", \"U_ActualQty\", \"U_WhsCode\") VALUES (1, 1, 1, 'CP24', 3, 0, 'W24')");
+            var messages = new List<string>();
+            Gui.Application application = Start(messages);
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_53").LoadForm();
+            application.ActivateMenuItem("1282");
+            // Copy From "all of the order" chosen (the combo keeps the choice here), then the order picked in its list.
+            form.DataSources.UserDataSources.Item("CpyFrmTp").Value = "MOR_ALL";
+            MethodInfo run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+            run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "HidCFLBtn", "1" } });
+
+            Gui.DBDataSource lines = form.DataSources.DBDataSources.Item("@DORBEFEN_PRE1");
+            Assert.Equal("FG24", lines.GetValue("U_ItemCode", 0).Trim());
+            Assert.Equal("HR", lines.GetValue("U_BaseRef", 0).Trim());
+            Assert.Equal(6d, double.Parse(lines.GetValue("U_PlannedQty", 0), System.Globalization.CultureInfo.InvariantCulture));
+            Assert.Equal("CP24", lines.GetValue("U_ItemCode", 1).Trim());
+            Assert.Equal("CP", lines.GetValue("U_BaseRef", 1).Trim());
+            Assert.Equal(3d, double.Parse(lines.GetValue("U_PlannedQty", 1), System.Globalization.CultureInfo.InvariantCulture));
         }
     }
 }
