@@ -131,11 +131,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
         }
         #endregion
 
-        internal sealed class SerialNumber
+        internal sealed partial class SerialNumber
         {
         }
 
-        internal sealed class BatchNumber
+        internal sealed partial class BatchNumber
         {
         }
     }

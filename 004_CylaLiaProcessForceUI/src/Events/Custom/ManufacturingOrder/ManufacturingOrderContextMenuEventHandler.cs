@@ -30,11 +30,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
             documentNumbers = new List<int>();
         }
 
-        internal sealed class SerialNumber
+        internal sealed partial class SerialNumber
         {
         }
 
-        internal sealed class BatchNumber
+        internal sealed partial class BatchNumber
         {
         }
     }
