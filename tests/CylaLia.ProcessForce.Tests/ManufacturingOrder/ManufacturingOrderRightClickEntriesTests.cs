@@ -1,6 +1,7 @@
 // The manufacturing order screen's right-click entries that its menu handler (ManufacturingOrderContextMenuEventHandler
 // .2) carries out before the click: the costed order opened for a saved order, its planned costs refreshed
-// from the item costings, and the report of a component line's substitutes.
+// from the item costings, a component line's substitute record made for the product, and the report of a
+// component line's substitutes.
 using System.Linq;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -148,6 +149,39 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             finally
             {
                 report.Close();
+                order.Close();
+            }
+        }
+
+        [Fact]
+        public void TheEditSubstitutesEntryMakesTheLinesSubstituteRecordForTheProduct()
+        {
+            Gui.Form order = OpenOrder("sbo_test_s24moctx_subedit", new[]
+            {
+                "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Revision\", \"U_Quantity\", \"U_Status\") VALUES (1, 1, 'FG', 'R1', 5, 'NS')",
+                "INSERT INTO \"@DORBEFEN_MOR3\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_Sequence\", \"U_ItemCode\", \"U_Revision\", \"U_WhsCode\") VALUES (1, 1, 1, 1, 'RM', 'R2', 'W1')",
+            }, out Gui.Application application);
+            try
+            {
+                RightClickAndPick(application, order, "DORBEFEN_BomSubMenu", "Items", "col_1", "1");
+
+                using (var db = new Npgsql.NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_s24moctx_subedit"))
+                {
+                    db.Open();
+                    using (var query = new Npgsql.NpgsqlCommand("SELECT T1.\"U_Revision\", T2.\"U_ParentRevCode\", T2.\"U_BomCode\", T2.\"U_BomRevCode\" FROM \"@DORBEFEN_SIT1\" T1 " +
+                        "JOIN \"@DORBEFEN_SIT2\" T2 ON T2.\"Code\" = T1.\"Code\" WHERE T1.\"Code\" = 'RM'", db))
+                    using (var reader = query.ExecuteReader())
+                    {
+                        Assert.True(reader.Read());
+                        Assert.Equal("R2", reader.GetString(0));
+                        Assert.Equal("R2", reader.GetString(1));
+                        Assert.Equal("FG", reader.GetString(2));
+                        Assert.Equal("R1", reader.GetString(3));
+                    }
+                }
+            }
+            finally
+            {
                 order.Close();
             }
         }

@@ -127,7 +127,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
             _contextMenuManager.Add(
                 new ContextMenuItem(EditSubstitutesMenuId, EditSubstitutesMenuId, ContextMenuType.String,
                     ContextMenuItemType.Static, new ContextMenuItem.IsEnabledDelegate(IsSubstituteEnabled),
-                    SubstitutesSubMenuId), 1);
+                    SubstitutesSubMenuId), 2);
 
             _contextMenuManager.Add(
                 new ContextMenuItem(SubstitutesReportMenuId, SubstitutesReportMenuId, ContextMenuType.String,
