@@ -22,6 +22,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.LicensePlate
         /// </summary>
         public static string LicensePlateFormUid = string.Empty;
 
+        /// <summary>The entries' UIDs, as the plate's menu handler reads them.</summary>
+        public const string LicensePlateRegisterContextMenu = "lplRegCtm";
+        public const string LicensePlateUnregisterContextMenu = "lplUnrCtm";
+
         public override void OnRightClickBefore(ref CylaLia.Core.UI.Events.PContextMenuInfo eventInfo, bool BubbleEvent, string formTypeEx)
         {
 

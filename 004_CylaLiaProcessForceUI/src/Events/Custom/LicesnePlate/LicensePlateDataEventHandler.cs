@@ -15,6 +15,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.LicesnePlate
     {
         public LicensePlateDataEventHandler() : base() { }
 
+        private ILicencePlate licplateobject;
+
         #region Add
 
         [Log()]

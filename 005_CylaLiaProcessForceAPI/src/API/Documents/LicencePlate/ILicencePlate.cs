@@ -17,6 +17,9 @@ namespace CylaLia.ProcessForce.API.Documents.LicencePlate
         ILicencePlateItems Items { get; }
         ILicencePlateBatchNumbers BatchNumbers { get; }
         ILicencePlateSerialNumbers SerialNumbers { get; }
+
+        /// <summary>Records the plate's items as moved into (true) or out of (false) the warehouse.</summary>
+        void ChangeWarehouseCode(string whsCode, bool into);
     }
 
     /// <summary>Items lines (table DORBEFEN_LPL1); as a collection, the current line.</summary>

@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.LicencePlate
 {
     [UDOObject(ObjectTypes.LicencePlate, ObjectTypes.otLicencePlate, ObjectTypes.ptLiecencePlate)]
-    public class LicencePlate : UDOBean, ILicencePlate
+    public partial class LicencePlate : UDOBean, ILicencePlate
     {
         private readonly LicencePlateItems items;
         private readonly LicencePlateBatchNumbers batchNumbers;
