@@ -414,6 +414,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationCosting { internal stat
 namespace CylaLia.ProcessForce.UI.Events.Custom.OperationList { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events.Custom.Operations { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events.Custom.OrderStatus { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Serials { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Common { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.EquipmentCard { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Inspection.Class { internal static class NamespaceMarker { } }
