@@ -17,6 +17,7 @@ using CylaLia.ProcessForce.API.Tools;
 using CylaLia.ProcessForce.API.Enumerators;
 using Memory = CylaLia.Core.DI.Tools.Memory;
 using Factory = CylaLia.ProcessForce.API.Core.Factory;
+using SqlQueryManager = CylaLia.Core.DI.Database.SqlQueryManager;
 
 namespace CylaLia.ProcessForce.UI.Events
 {

@@ -8,6 +8,7 @@ namespace CylaLia.ProcessForce.API.Core
         CreateAdjustment,
         CreateAdjustments,
         CreateDeliveryFromPickOrder,
+        CreateFromMOR,
         CreateGoodsIssueFromPickOrderBasedOnMaintenanceIssue,
         CreateGoodsIssueFromPickOrderBasedOnProductionIssue,
         CreateGoodsReceiptFromPickReceiptBasedOnProductionReceipt,

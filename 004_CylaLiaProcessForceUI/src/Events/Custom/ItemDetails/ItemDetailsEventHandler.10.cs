@@ -8,6 +8,7 @@ using CylaLia.ProcessForce.API.Documents.ItemDetails;
 using CylaLia.ProcessForce.API.Tools;
 using SAPbouiCOM;
 using System;
+using SqlQueryManager = CylaLia.Core.DI.Database.SqlQueryManager;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
 {

@@ -63,7 +63,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
             itemsToValidate.Add("porDatBox");
             itemsToValidate.Add("porRqIMtx");
             InitializeFormResizeInfo();
-            formRestoreAdjHelper = new Tools.FormRestoreAdjustHelper();
+            formRestoreAdjHelper = new global::CylaLia.ProcessForce.Tools.FormRestoreAdjustHelper();
         }
 
         #region Event Handling

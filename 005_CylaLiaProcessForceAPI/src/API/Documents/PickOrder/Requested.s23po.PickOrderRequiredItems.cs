@@ -75,3 +75,19 @@ namespace CylaLia.ProcessForce.API.Documents.PickOrder
         }
     }
 }
+
+namespace CylaLia.ProcessForce.API.Documents.PickOrder
+{
+    public partial class PickOrderRequiredItems
+    {
+        /// <summary>
+        /// The name of the branch of the line's source warehouse (shown, not stored: the line's table
+        /// has no branch field); a value set is the one the warehouse gives, so setting it keeps nothing.
+        /// </summary>
+        public string Branch
+        {
+            get { return string.IsNullOrEmpty(U_SrcWhsCode) ? string.Empty : ItemUtils.GetBranchName(MasterBean.Token, U_SrcWhsCode); }
+            set { }
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using System;
+using System.Reflection;
+
+namespace CylaLia.ProcessForce.API.Resources.ItemDetails
+{
+    /// <summary>
+    /// The item details queries kept as named texts: GetResurce(name) gives the text of the member
+    /// of that name (as the technology resources are read).
+    /// </summary>
+    public static partial class QueryResourceManager
+    {
+        public static string GetResurce(string name)
+        {
+            var field = typeof(QueryResourceManager).GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static);
+            if (field == null)
+                throw new ArgumentException("No query named " + name, nameof(name));
+            return (string)field.GetValue(null);
+        }
+
+        /// <summary>
+        /// An item's revisions (item details lines @DORBEFEN_IDT1 of the item's @DORBEFEN_OIDT) for the
+        /// data selector: code, description and status, the status words given as {0} (ACT), {1} (BPO),
+        /// {2} (ENG) and {3} (OBS), the item code as {4} (its quotes doubled by the caller).
+        /// </summary>
+        private static readonly string GetItemRevisionsWithStatuses =
+            "SELECT T0.\"U_Code\", T0.\"U_Description\", CASE T0.\"U_Status\" WHEN 'ACT' THEN '{0}' WHEN 'BPO' THEN '{1}' " +
+            "WHEN 'ENG' THEN '{2}' WHEN 'OBS' THEN '{3}' END AS \"STATUS\" " +
+            "FROM \"@DORBEFEN_IDT1\" T0 INNER JOIN \"@DORBEFEN_OIDT\" T1 ON T0.\"Code\" = T1.\"Code\" WHERE T1.\"U_ItemCode\" = '{4}'";
+    }
+}
