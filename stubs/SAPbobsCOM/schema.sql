@@ -413,3 +413,5 @@ BEGIN
 END $$;
 -- The client's batch numbers screen's document lines (its data source SBDR: item, quantity, created quantity, line, warehouse).
 CREATE TABLE IF NOT EXISTS "SBDR" ("ItemCode" varchar(50), "DocQuan" numeric(19,6), "TotalCreat" numeric(19,6), "LineNum" integer, "WhseCode" varchar(8));
+-- A batch's quantity per bin location (the pick order's bin allocation screen lists a batch's bins).
+CREATE TABLE IF NOT EXISTS "OBBQ" ("AbsEntry" integer PRIMARY KEY, "ItemCode" varchar(50), "SnBMDAbs" integer, "BinAbs" integer, "OnHandQty" numeric(21,6), "WhsCode" varchar(8));

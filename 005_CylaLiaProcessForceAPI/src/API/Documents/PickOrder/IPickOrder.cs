@@ -50,7 +50,7 @@ namespace CylaLia.ProcessForce.API.Documents.PickOrder
     }
 
     /// <summary>PickedItems lines (table DORBEFEN_POR2); as a collection, the current line.</summary>
-    public interface IPickOrderPickedItems : IUDOChildBean, IEnumerable<IPickOrderPickedItems>
+    public partial interface IPickOrderPickedItems : IUDOChildBean, IEnumerable<IPickOrderPickedItems>
     {
         /// <summary>The line's number in the document (its LineId).</summary>
         int U_LineNum { get; }

@@ -125,7 +125,7 @@ namespace CylaLia.ProcessForce.API.Documents.PickOrder
         }
     }
 
-    public class PickOrderPickedItems : ChildBeans<IPickOrderPickedItems>, IPickOrderPickedItems
+    public partial class PickOrderPickedItems : ChildBeans<IPickOrderPickedItems>, IPickOrderPickedItems
     {
         // Not a column of its own: the line number is the line's LineId (kept out of the field list).
         int IPickOrderPickedItems.U_LineNum { get { return Get<int>("LineId"); } }

@@ -91,3 +91,36 @@ namespace CylaLia.ProcessForce.API.Documents.PickOrder
         }
     }
 }
+
+namespace CylaLia.ProcessForce.API.Documents.PickOrder
+{
+    public partial interface IPickOrderRequiredItems
+    {
+        /// <summary>The pick order's DocEntry (the line's document).</summary>
+        int DocEntry { get; }
+    }
+
+    public partial interface IPickOrderPickedItems
+    {
+        /// <summary>The pick order's DocEntry (the line's document).</summary>
+        int DocEntry { get; }
+    }
+
+    public partial class PickOrderRequiredItems
+    {
+        // Not a field of the line: the document's key (kept out of the field list).
+        int IPickOrderRequiredItems.DocEntry { get { return ((IPickOrder)MasterBean).DocEntry; } }
+
+        /// <summary>How the line's item is managed: S by serial numbers, B by batches, N neither.</summary>
+        public string GetItemManageType()
+        {
+            return ItemUtils.GetItemManageType(MasterBean.Token, U_ItemCode);
+        }
+    }
+
+    public partial class PickOrderPickedItems
+    {
+        // Not a field of the line: the document's key (kept out of the field list).
+        int IPickOrderPickedItems.DocEntry { get { return ((IPickOrder)MasterBean).DocEntry; } }
+    }
+}

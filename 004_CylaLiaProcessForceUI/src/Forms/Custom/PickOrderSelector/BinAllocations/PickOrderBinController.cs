@@ -13,11 +13,13 @@ using SAPbouiCOM;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Translations = CylaLia.Core.Translations;
-using Resources = CylaLia.ProcessForce.API.Resources;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.PickOrderSelector.BinAllocations
 {
+    // Inside the namespace, so that they are found before the add-on's own Translations and Resources namespaces.
+    using Translations = CylaLia.Core.Translations;
+    using Resources = CylaLia.ProcessForce.API.Resources;
+
     class PickOrderBinController
     {
         /// <summary>
