@@ -215,4 +215,11 @@ namespace SAPbobsCOM
         ln_TrdtnlChinese_Hk = 35,
         ln_Ukrainian = 44,
     }
+
+    /// <summary>How an item's issues are chosen first (item master data IssuePriBy): by serial and batch numbers or by bin locations.</summary>
+    public enum IssuePrimarilyByEnum
+    {
+        ipbSerialAndBatchNumbers = 0,
+        ipbBinLocations = 1,
+    }
 }

@@ -415,3 +415,5 @@ END $$;
 CREATE TABLE IF NOT EXISTS "SBDR" ("ItemCode" varchar(50), "DocQuan" numeric(19,6), "TotalCreat" numeric(19,6), "LineNum" integer, "WhseCode" varchar(8));
 -- A batch's quantity per bin location (the pick order's bin allocation screen lists a batch's bins).
 CREATE TABLE IF NOT EXISTS "OBBQ" ("AbsEntry" integer PRIMARY KEY, "ItemCode" varchar(50), "SnBMDAbs" integer, "BinAbs" integer, "OnHandQty" numeric(21,6), "WhsCode" varchar(8));
+-- How an item's issues are chosen first: 0 by serial and batch numbers, 1 by bin locations.
+ALTER TABLE "OITM" ADD COLUMN IF NOT EXISTS "IssuePriBy" smallint DEFAULT 0;
