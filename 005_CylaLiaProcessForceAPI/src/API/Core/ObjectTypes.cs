@@ -598,6 +598,7 @@ namespace CylaLia.ProcessForce.API.Core
         ctOperationInOutProperty,
         ctPickOrder,
         doItemPhrase,
+        doPickReceipt,
         doSchedule,
         dorbefen_PickReceiptDoc,
         dt_QualityControlTestPool,
@@ -965,5 +966,8 @@ namespace CylaLia.ProcessForce.API.Core
         DORBEFEN_OBOM,
         DORBEFEN_OITC,
         otQualityControlTestPool,
+        /// <summary>The bill of materials, as the order recommendation's item link names it.</summary>
+        Estimation
+
     }
 }
