@@ -6,14 +6,9 @@ namespace CylaLia.ProcessForce.API.UI
 {
     public static partial class FormOpener
     {
-        // The client's bin location object (OBIN), as the add-on's bin lists name it (ObjectType 10000206).
+        // The client's bin location object (OBIN), as the add-on's bin lists name it (ObjectType 10000206);
+        // OpenBinMasterData is in Requested.s23serial.FormOpener.cs.
         private const BoFormObjectEnum BinLocationObject = (BoFormObjectEnum)10000206;
-
-        /// <summary>Opens the client's bin location master data on the bin code given.</summary>
-        public static Form OpenBinMasterData(string binCode)
-        {
-            return ConnectionHolder.Application.OpenForm(BinLocationObject, string.Empty, binCode);
-        }
 
         /// <summary>
         /// Opens what the client shows of a bin's content for an item and a pick order: the bin's master

@@ -21,6 +21,8 @@ namespace CylaLia.ProcessForce.API.Actions.CreatePickOrderForProductionIssue
         void DoAction(ref IPickOrder pickOrder);
         /// <summary>Only the item lines (U_LineNum) given per order.</summary>
         void DoAction(ref IPickOrder pickOrder, Dictionary<int, List<int>> itemLines);
+        /// <summary>Makes the pick order of the item lines of each order (the manufacturing order screen's); gives its DocEntry.</summary>
+        object DoAction(Dictionary<int, List<int>> UDOlines);
     }
 
     /// <summary>
@@ -86,6 +88,15 @@ namespace CylaLia.ProcessForce.API.Actions.CreatePickOrderForProductionIssue
                     }
                 }
             }
+        }
+
+        public object DoAction(Dictionary<int, List<int>> UDOlines)
+        {
+            IPickOrder pickOrder = new PickOrder(token);
+            DoAction(ref pickOrder, UDOlines);
+            if (pickOrder.Add() != 0)
+                throw new System.InvalidOperationException(pickOrder.ErrorDescription);
+            return pickOrder.DocEntry;
         }
 
         private static void AddLine(IPickOrder pickOrder, int docEntry, int lineNum, CTRecordset rs, double quantity)
