@@ -9,7 +9,7 @@ namespace CylaLia.Core.Exceptions
     {
         public static void RegisterError<TFlag, TException>(string message, TFlag isError, TException exception) where TException : Exception
         {
-            RegisterError(message, Convert.ToBoolean(isError), exception);
+            RegisterError(message, Convert.ToBoolean(isError), (Exception)exception);
         }
     }
 }
