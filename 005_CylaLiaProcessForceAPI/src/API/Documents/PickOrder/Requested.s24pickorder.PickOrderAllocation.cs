@@ -22,8 +22,8 @@ namespace CylaLia.ProcessForce.API.Documents.PickOrder
         /// (DORBEFEN_POR5) are made anew from its quantity, over the bins of its required line's source
         /// warehouse that hold its batch (the item, without a batch), first in first, each up to its stock
         /// less what the order's other picked lines not issued have allocated there. Nothing when the
-        /// warehouse manages no bins. A line without a line number gets the next one, for its allocations
-        /// to name it. Throws AutoAllocateBinsException when the bins do not hold the whole quantity (what
+        /// warehouse manages no bins. A line not saved yet (no LineId, the line number the allocations
+        /// name) gets the next one, as the service numbers the lines it adds. Throws AutoAllocateBinsException when the bins do not hold the whole quantity (what
         /// they hold stays allocated).
         /// </summary>
         public void AutoAllocateBins()
@@ -36,7 +36,7 @@ namespace CylaLia.ProcessForce.API.Documents.PickOrder
             if (string.IsNullOrEmpty(whsCode) || string.IsNullOrEmpty(line.U_ItemCode) || !ItemUtils.CkeckBinEbabledWarehouse(token, whsCode))
                 return;
             if (line.U_LineNum == 0)
-                ((API.Core.IUDOChildBean)this).U_LineNum = ((PickOrderPickedItems)order.PickedItems).Childs.Cast<IPickOrderPickedItems>().Select(p => p.U_LineNum).DefaultIfEmpty(0).Max() + 1;
+                Set(((PickOrderPickedItems)order.PickedItems).Childs.Cast<IPickOrderPickedItems>().Select(p => p.U_LineNum).DefaultIfEmpty(0).Max() + 1, "LineId");
             int lineNum = line.U_LineNum;
             string batch = line.U_BnDistNumber;
 

@@ -22,7 +22,7 @@ namespace CylaLia.ProcessForce.API.Queries.PickAndPack
         {
             bool bins = isWhsBinsEnabled && issuePrimarilyBy == IssuePrimarilyByEnum.ipbBinLocations;
             string onPor = bins
-                ? "(SELECT IFNULL(SUM(A.\"U_Quantity\"), 0) FROM \"@DORBEFEN_POR5\" A INNER JOIN \"@DORBEFEN_POR2\" P ON P.\"DocEntry\" = A.\"DocEntry\" AND P.\"U_LineNum\" = A.\"U_SnAndBnLine\" " +
+                ? "(SELECT IFNULL(SUM(A.\"U_Quantity\"), 0) FROM \"@DORBEFEN_POR5\" A INNER JOIN \"@DORBEFEN_POR2\" P ON P.\"DocEntry\" = A.\"DocEntry\" AND P.\"LineId\" = A.\"U_SnAndBnLine\" " +
                   "WHERE P.\"DocEntry\" <> @DocEntry AND P.\"U_ItemCode\" = T0.\"ItemCode\" AND P.\"U_BnDistNumber\" = T0.\"DistNumber\" AND IFNULL(P.\"U_Issued\", 'N') <> 'Y' AND A.\"U_BinAbsEntry\" = Q.\"BinAbs\")"
                 : "(SELECT IFNULL(SUM(P.\"U_Quantity\"), 0) FROM \"@DORBEFEN_POR2\" P " +
                   "WHERE P.\"DocEntry\" <> @DocEntry AND P.\"U_ItemCode\" = T0.\"ItemCode\" AND P.\"U_BnDistNumber\" = T0.\"DistNumber\" AND IFNULL(P.\"U_Issued\", 'N') <> 'Y')";
