@@ -42,10 +42,7 @@ namespace CylaLia.ProcessForce.Tests.Pick
             order.RequiredItems.U_PlannedQty = 3;
             Assert.True(order.Add() == 0, order.ErrorDescription);
 
-            // Its item handler (PickOrderEventHandler) is not built yet, so the initializer stops at the
-            // form resizer it asks that handler for, after the series, number and lines are set up.
-            Record.Exception(() => FormDispatcher.Dispatch("DORBEFEN_24").LoadForm());
-            Gui.Form form = application.Forms.ActiveForm;
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_24").LoadForm();
             Assert.Equal("DORBEFEN_PickOrder", form.TypeEx);
             application.ActivateMenuItem("1281");
             ((Gui.EditText)form.Items.Item("porDNmBox").Specific).Value = order.DocNum.ToString();

@@ -33,7 +33,7 @@ namespace CylaLia.ProcessForce.API.Actions.CreatePickOrderForProductionIssue
     /// planned quantity. Lines with nothing open are passed over; the pick order's lines are kept and
     /// its trailing empty line is filled first.
     /// </summary>
-    [UDOAction(ActionType.CreateFromMOR)]
+    [UDOAction(ActionType.CreateFromMOR, ActionType.CreatePickOrderForProductionIssue)]
     public class CreatePickOrderForProductionIssue : ICreatePickOrderForProductionIssueInternal
     {
         private readonly string token;
