@@ -695,3 +695,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CountingBox { internal static cl
 namespace UIApiPlugin { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Editors { internal static class NamespaceMarker { } }
 namespace SBOLayer.DataContainers { internal static class NamespaceMarker { } }
+namespace IUDO_GanttChart_Tasks { internal static class NamespaceMarker { } }
+namespace IUDO_PertChart_Tasks { internal static class NamespaceMarker { } }
+namespace IUDO_SchedulingWizard_Tasks { internal static class NamespaceMarker { } }

@@ -20,9 +20,9 @@ namespace CylaLia.Core.Exceptions
         }
 
         /// <summary>The form of RegisterError that the screens call from their catch blocks (message, show it, the exception).</summary>
-        public static void RegisterErrorAndDisplay(string message, bool show = false, Exception exception = null)
+        public static void RegisterErrorAndDisplay(string errorMessage, bool interactiveInfo = false, Exception exception = null)
         {
-            RegisterError(message, show, exception);
+            RegisterError(errorMessage, interactiveInfo, exception);
         }
     }
 }

@@ -45,6 +45,49 @@ namespace CylaLia.ProcessForce.API.Scheduling
             return null;
         }
 
+        /// <summary>The moment the effort starts when it is to end at the given moment (GetFinish backward).</summary>
+        public DateTime? GetStart(DateTime finish, TimeSpan effort)
+        {
+            if (effort <= TimeSpan.Zero)
+                return finish;
+            TimeSpan left = effort;
+            for (int i = 0; i < HorizonDays; i++)
+            {
+                DateTime day = finish.Date.AddDays(-i);
+                foreach (var range in Enumerable.Reverse(CommonRanges(day)))
+                {
+                    DateTime to = day + range.EndTime > finish ? finish : day + range.EndTime;
+                    DateTime from = day + range.StartTime;
+                    if (to <= from)
+                        continue;
+                    if (to - from >= left)
+                        return to - left;
+                    left -= to - from;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>The first moment of common working time at or after the moment (backward: the last at or before it); null when none.</summary>
+        public DateTime? GetWorkingMoment(DateTime at, bool forward)
+        {
+            for (int i = 0; i < HorizonDays; i++)
+            {
+                DateTime day = at.Date.AddDays(forward ? i : -i);
+                var ranges = CommonRanges(day);
+                foreach (var range in forward ? ranges : Enumerable.Reverse(ranges))
+                {
+                    DateTime from = day + range.StartTime;
+                    DateTime to = day + range.EndTime;
+                    if (forward && to > at)
+                        return from > at ? from : at;
+                    if (!forward && from < at)
+                        return to < at ? to : at;
+                }
+            }
+            return null;
+        }
+
         private List<TimeRange> CommonRanges(DateTime day)
         {
             List<TimeRange> common = null;

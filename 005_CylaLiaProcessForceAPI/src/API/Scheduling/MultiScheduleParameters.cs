@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.API.Scheduling
             this.token = token;
         }
 
-        public List<IManufacturingOrder> InputList { get; } = new List<IManufacturingOrder>();
+        public List<IManufacturingOrder> InputList { get; set; } = new List<IManufacturingOrder>();
 
         public void Add(IManufacturingOrder mor)
         {

@@ -14,13 +14,15 @@ namespace CylaLia.ProcessForce.API.Scheduling
 
         public ScheduleManager(string token)
         {
+            this.token = token;
         }
 
         /// <summary>
-        /// Schedules one order (its operations' dates and times from its scheduling method). The
-        /// scheduling engine is not written: no file of the repo describes how it lays operations
-        /// on the resources' calendars, so this refuses, and the callers report the order as not
-        /// created or not scheduled.
+        /// Schedules one order (its operations' dates and times from its scheduling method). Its
+        /// callers' flags (forward given as true whatever the order's method, loadToForm) and the
+        /// anchor dates they set (a forward order's planned end from its required date) fit no rule
+        /// of the run of several orders (Schedule(MultiScheduleParameters)), so this refuses, and
+        /// the callers report the order as not created or not scheduled.
         /// </summary>
         public void Schedule(IManufacturingOrder mor, bool forward = true, bool loadToForm = false)
         {

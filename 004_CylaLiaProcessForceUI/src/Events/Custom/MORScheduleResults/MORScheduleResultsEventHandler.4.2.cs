@@ -28,7 +28,6 @@ using CylaLia.ProcessForce.API.Documents.ManufacturingOrder.ManufacturingOperati
 using CylaLia.ProcessForce.API.RoundingOperation;
 using CylaLia.ProcessForce.API.Constants;
 using CylaLia.ProcessForce.Utilities.ESS;
-using Progress = CylaLia.Core.UI.Forms.Progress;
 using CylaLia.Core.DI.UI.Forms.Attributes.BubbleEvents;
 using CylaLia.ProcessForce.SP.Queries;
 using CylaLia.ProcessForce.UI.Forms.Custom.MORScheduleResults;
@@ -44,6 +43,9 @@ using CylaLia.ProcessForce.API;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
 {
+    // the API's order, not the namespace of the order's screens beside this one
+    using ManufacturingOrder = CylaLia.ProcessForce.API.Documents.ManufacturingOrder.ManufacturingOrder;
+
     partial class MORScheduleResultsEventHandler : ApplicationItemEvent
     {
         /// <summary>

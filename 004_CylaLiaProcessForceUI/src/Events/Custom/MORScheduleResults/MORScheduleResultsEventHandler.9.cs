@@ -10,6 +10,9 @@ using System.Xml.Linq;
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.ProgressBars;
 using CylaLia.Core.UI.Tools;
+using CylaLia.ProcessForce.API.Scheduling;
+using ConnectionHolder = CylaLia.Core.Connection.ConnectionHolder;
+using Translation = CylaLia.Core.Translations.Translation;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
 {
