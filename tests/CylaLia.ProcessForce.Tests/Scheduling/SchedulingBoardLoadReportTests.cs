@@ -4,7 +4,6 @@ using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Forms;
-using CylaLia.Core.UI.Tools;
 using static CylaLia.Core.UI.UIInitializator;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Core.Factory;
@@ -19,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
 {
     /// <summary>
     /// The scheduling board's load report (LoadReportModel, refreshed by the period choice of
-    /// MORScheduleResultsEventHandler.13): a resource's time taken per day by the board's orders and,
+    /// MORScheduleResultsEventHandler.13, made by the load tab of .4.2): a resource's time taken per day by the board's orders and,
     /// when asked, by the other orders in the database, against its working time from its calendar.
     /// </summary>
     public class SchedulingBoardLoadReportTests
@@ -43,10 +42,8 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
             AddOrder("LOAD-1", ManufacturingOrderStatus.Released, 8, 9, 12);
             AddOrder("LOAD-2", ManufacturingOrderStatus.Scheduled, 13, 13, 15);
             Gui.Form board = OpenBoard(1);
-            object model = FormDataHolder.GetResource(board.UniqueID, "Model");
-            // the load report as the board's load tab makes it (MORScheduleResultsEventHandler.4.2)
-            model.GetType().GetProperty("loadReportModel", BindingFlags.NonPublic | BindingFlags.Instance)
-                .SetValue(model, Activator.CreateInstance(model.GetType().Assembly.GetType("CylaLia.ProcessForce.Tools.Schedule.LoadReportModel", true)));
+            // the board's load tab makes the load report (MORScheduleResultsEventHandler.4.2)
+            board.Items.Item("rscLoadTab").Click();
             Gui.DataTable load = board.DataSources.DataTables.Item("RscLoad");
 
             Call(board, "Set", board.Items.Item("perioCbx"), "0");
