@@ -96,7 +96,7 @@ namespace SAPbobsCOM
             }
         }
 
-        /// <summary>Closes the connection; an open transaction is rolled back.</summary>
+        /// <summary>Closes the connection; an open transaction is rolled back and the session's "#" tables dropped.</summary>
         public void Disconnect()
         {
             if (Connection != null)
@@ -106,6 +106,9 @@ namespace SAPbobsCOM
                     Transaction.Rollback();
                     Transaction = null;
                 }
+                // The session's local temporary tables ("#NAME"), kept as tables (Dialect), go with it.
+                using (var command = new NpgsqlCommand("DO $$ DECLARE t text; BEGIN FOR t IN SELECT tablename FROM pg_tables WHERE schemaname = current_schema() AND tablename LIKE '#%' LOOP EXECUTE 'DROP TABLE ' || quote_ident(t); END LOOP; END $$", Connection))
+                    command.ExecuteNonQuery();
                 Connection.Close();
                 Connection = null;
             }

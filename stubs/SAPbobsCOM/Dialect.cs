@@ -8,7 +8,9 @@
 // JOIN ..; UPDATE "TAB" T0 SET .. as UPDATE T0 SET ..), or of a table that its FROM clause names again, as an UPDATE
 // of the table from a SELECT of the values over that FROM clause, row by row (on ctid), HANA's aggregate FIRST_VALUE(x ORDER BY y) (without
 // OVER) as (ARRAY_AGG(x ORDER BY y))[1], and COALESCE(x, '') as COALESCE(CAST(x AS TEXT), '') (HANA reads the empty
-// string as a value of x's type, so a date or number column is tested for NULL or empty that way). The framework's direct record set (CylaLia.Core's CTRecordset),
+// string as a value of x's type, so a date or number column is tested for NULL or empty that way), and HANA's local temporary
+// table ("#NAME", kept for the session) as a table, since the stand-in reads through pooled connections (the company drops
+// its "#" tables when it disconnects). The framework's direct record set (CylaLia.Core's CTRecordset),
 // which runs the add-on's SQL on the same database, reads it the same way.
 using System;
 using System.Collections.Generic;
@@ -35,10 +37,13 @@ namespace SAPbobsCOM
 
         private static readonly Regex FirstValue = new Regex(@"\bFIRST_VALUE\s*\(([^()]*?\bORDER\s+BY\b[^()]*)\)(?!\s*OVER\b)", RegexOptions.IgnoreCase);
 
+        private static readonly Regex LocalTemporary = new Regex(@"\bCREATE\s+LOCAL\s+TEMPORARY\s+(COLUMN\s+|ROW\s+)?TABLE\b", RegexOptions.IgnoreCase);
+
         private static readonly Regex Coalesce = new Regex(@"\bCOALESCE\s*\(", RegexOptions.IgnoreCase);
 
         internal static string Translate(string sql)
         {
+            sql = LocalTemporary.Replace(sql, m => InLiteral(sql, m.Index) ? m.Value : "CREATE TABLE");
             foreach (Match m in Coalesce.Matches(sql).Cast<Match>().Reverse())
             {
                 int open = m.Index + m.Length;

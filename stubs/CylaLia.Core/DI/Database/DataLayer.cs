@@ -10,7 +10,7 @@ namespace CylaLia.Core.DI.Database
     public enum DataLayerState
     {
         Out = 0,
-        Disabled = Out,
+        Disabled = Out, NotConnected = Out,
         Initialized = 1,
         Default = Initialized, Correct = Initialized, Ready = Initialized, Ok = Initialized, Connected = Initialized,
         // Working and loading objects in bulk (callers then load many at once); the stand-in layer never is.

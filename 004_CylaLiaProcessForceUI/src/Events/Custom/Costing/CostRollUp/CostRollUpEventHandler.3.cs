@@ -15,7 +15,7 @@ using CylaLia.ProcessForce.API.DynamicCosting.Common;
 using CylaLia.ProcessForce.API.DynamicCosting.RollUp;
 using CylaLia.ProcessForce.API.Queries;
 using CylaLia.ProcessForce.API.Queries.CostingQueries;
-using CylaLia.ProcessForce.API.Queries.Query;
+using static CylaLia.ProcessForce.API.Queries.Query;
 using CylaLia.ProcessForce.API.UI;
 using CylaLia.ProcessForce.Tools.DataTransferers;
 using CylaLia.ProcessForce.UI.Events.Custom.ItemPropertiesSelector;
@@ -26,7 +26,6 @@ using System.Collections.Concurrent;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Tools;
 using CylaLia.Core.DI.Tools;
-using CylaLia.ProcessForce.UI.Events.Custom.Costing.CostingTools;
 using CylaLia.Core.Common;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostRollUp

@@ -2,7 +2,7 @@ namespace CylaLia.ProcessForce.API.DynamicCosting.RollUp.Data
 {
     /// <summary>How long (in milliseconds) each step of a cost roll-up run took: loading its data, the
     /// calculation, preparing and saving the results, and the whole run.</summary>
-    public class Performance
+    public partial class Performance
     {
         public long ItemsInitializationTime { get; set; }
         public long CostDetailsInitializationTime { get; set; }
