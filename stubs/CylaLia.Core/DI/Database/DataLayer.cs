@@ -3,6 +3,7 @@
 // (the callers tell the user to configure the licence server connection when it is not there). The
 // licence server stand-in hands out nothing, so the layer stays out and gives no connection.
 using System.Data;
+using System.Data.Common;
 
 namespace CylaLia.Core.DI.Database
 {
@@ -25,7 +26,7 @@ namespace CylaLia.Core.DI.Database
         }
 
         /// <summary>A connection to the data layer's database, or null when the licence server gave none.</summary>
-        public static IDbConnection GetConnection()
+        public static DbConnection GetConnection()
         {
             return null;
         }

@@ -9,7 +9,7 @@ namespace CylaLia.Core.DI.Database
     {
         public static DbConnection GetConnection(string token)
         {
-            return GetConnection() as DbConnection;
+            return GetConnection();
         }
     }
 

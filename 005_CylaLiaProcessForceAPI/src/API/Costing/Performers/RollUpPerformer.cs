@@ -17,12 +17,12 @@ namespace CylaLia.ProcessForce.API.Costing.Performers
     /// - this level: the bill's resources on that routing (@DORBEFEN_BOM16): each time type's hours (the costed
     ///   bill of materials screen's rule: units FS/FM/FH per batch, SPP/MPP/HPP per piece, PPS/PPM/PPH pieces per
     ///   time, cycles rounded up) at the resource costing's hour rate, fixed and variable overhead of that type
-    ///   (@DORBEFEN_RCT1 QT/ST/RT/TT) in the category, over the bill's quantity;
+    ///   (@DORBEFEN_RCT1 QT/ST/RT/TT) in the category, for a batch of the bill's quantity and over it;
     /// - co-product adjustment none; total cost their sum.
     /// A component's unit cost is its used rolled cost line's total cost of the warehouse, else its costing line
     /// (cost, fixed and variable overhead subtotal). With the structure overridden, components with a bill of
-    /// materials are rolled up first; otherwise their stored costs are taken. With the batch size, the bill's
-    /// quantity is its item costing's optimal costing batch size when one is set.
+    /// materials are rolled up first; otherwise their stored costs are taken. With the batch size, the resources
+    /// are costed for a batch of the item costing's optimal costing batch size when one is set.
     /// </summary>
     public class RollUpPerformer
     {
@@ -61,6 +61,20 @@ namespace CylaLia.ProcessForce.API.Costing.Performers
             return result;
         }
 
+        /// <summary>
+        /// The unit total costs (material, resources, fixed, variable overhead, total) of the bill's item made on the
+        /// routing in batches of the size given, its components at their stored costs (of the warehouse when costs are
+        /// kept per warehouse).
+        /// </summary>
+        public double[] CalculateSingle(string itemCode, string revision, string routing, string warehouse, double batchSize)
+        {
+            perWarehouse = CostingTools.GetIsItemCostManagedPerWarehouse(token);
+            warehouses = new List<string>();
+            double[] lower, level;
+            Calculate(itemCode, revision, GetCosting(itemCode, revision), warehouse ?? string.Empty, routing ?? string.Empty, batchSize, out lower, out level);
+            return lower.Select((value, i) => value + level[i]).ToArray();
+        }
+
         private void RollUpBillOfMaterials(string itemCode, string revision)
         {
             if (!rolled.Add(itemCode + "\u0001" + revision))
@@ -81,7 +95,7 @@ namespace CylaLia.ProcessForce.API.Costing.Performers
                     continue;
                 }
                 double[] lower, level;
-                Calculate(itemCode, revision, costing, warehouse, Convert.ToString(line[2]) ?? string.Empty, out lower, out level);
+                Calculate(itemCode, revision, costing, warehouse, Convert.ToString(line[2]) ?? string.Empty, 0, out lower, out level);
                 var values = new List<object> { costing, line[0] };
                 string[] parts = { "Material", "Resources", "FixOH", "VarOH", "Total" };
                 double[] total = new double[5];
@@ -100,7 +114,7 @@ namespace CylaLia.ProcessForce.API.Costing.Performers
         }
 
         /// <summary>Unit costs (material, resources, fixed, variable overhead, total) from the lower level and this level.</summary>
-        private void Calculate(string itemCode, string revision, string costing, string warehouse, string routing, out double[] lower, out double[] level)
+        private void Calculate(string itemCode, string revision, string costing, string warehouse, string routing, double batchSize, out double[] lower, out double[] level)
         {
             lower = new double[5];
             level = new double[5];
@@ -110,8 +124,13 @@ namespace CylaLia.ProcessForce.API.Costing.Performers
                 return;
             }
             string bom = Convert.ToString(header[0][0]);
-            double batch = Number(header[0][1]);
-            if (useBatchSize)
+            double quantity = Number(header[0][1]) > 0 ? Number(header[0][1]) : 1;
+            double batch = quantity;
+            if (batchSize > 0)
+            {
+                batch = batchSize;
+            }
+            else if (useBatchSize)
             {
                 double optimal = Number(QueryManager.ExecuteSimpleQuery<object>(token, "@DORBEFEN_OITC", "U_OptCostBatchSize", "Code", costing));
                 batch = optimal > 0 ? optimal : batch;
@@ -122,7 +141,7 @@ namespace CylaLia.ProcessForce.API.Costing.Performers
                 double[] unit = GetUnitCost(Convert.ToString(component[0]), Convert.ToString(component[1]) ?? string.Empty, warehouse);
                 for (int i = 0; i < 4; i++)
                 {
-                    lower[i] += unit[i] * Number(component[2]) / batch;
+                    lower[i] += unit[i] * Number(component[2]) / quantity;
                 }
             }
             foreach (object[] resource in Rows("SELECT T0.\"U_QueueRate\", T0.\"U_QueueTime\", T0.\"U_SetupRate\", T0.\"U_SetupTime\", T0.\"U_RunRate\", T0.\"U_RunTime\", " +
@@ -184,9 +203,9 @@ namespace CylaLia.ProcessForce.API.Costing.Performers
             {
                 return unit;
             }
-            List<object[]> rolledCost = Rows("SELECT \"U_TCMaterial\", \"U_TCResources\", \"U_TCFixOH\", \"U_TCVarOH\" FROM \"@DORBEFEN_ITC5\" WHERE \"Code\" = @p0 AND \"U_Use\" = 'Y' AND COALESCE(\"U_WhsCode\", '') = @p1", costing, warehouse);
+            List<object[]> rolledCost = Rows("SELECT \"U_TCMaterial\", \"U_TCResources\", \"U_TCFixOH\", \"U_TCVarOH\" FROM \"@DORBEFEN_ITC5\" WHERE \"Code\" = @p0 AND \"U_Use\" = 'Y' AND (@p2 = 'N' OR COALESCE(\"U_WhsCode\", '') = @p1)", costing, warehouse, perWarehouse ? "Y" : "N");
             List<object[]> line = rolledCost.Count > 0 ? rolledCost
-                : Rows("SELECT \"U_ItemCost\", 0, \"U_FixOHSubTotal\", \"U_VarOHSubTotal\" FROM \"@DORBEFEN_ITC1\" WHERE \"Code\" = @p0 AND COALESCE(\"U_WhsCode\", '') = @p1", costing, warehouse);
+                : Rows("SELECT \"U_ItemCost\", 0, \"U_FixOHSubTotal\", \"U_VarOHSubTotal\" FROM \"@DORBEFEN_ITC1\" WHERE \"Code\" = @p0 AND (@p2 = 'N' OR COALESCE(\"U_WhsCode\", '') = @p1)", costing, warehouse, perWarehouse ? "Y" : "N");
             if (line.Count > 0)
             {
                 for (int i = 0; i < 4; i++)

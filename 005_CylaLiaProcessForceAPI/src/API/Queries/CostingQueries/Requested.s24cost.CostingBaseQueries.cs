@@ -32,5 +32,14 @@ namespace CylaLia.ProcessForce.API.Queries.CostingQueries
                 "WHERE T0.\"Code\" IN (" + (string.IsNullOrEmpty(bomCodesList) ? "NULL" : bomCodesList) + ")");
             return rs;
         }
+
+        /// <summary>The routings (RoutingCode) of the bill of materials of the item's revision.</summary>
+        public CTRecordset GetCostsComparisonRoutings(string itemCode, string revisionCode)
+        {
+            CTRecordset rs = QueryManager.CreateRecordset(string.Empty);
+            rs.DoQuery("SELECT T1.\"U_RtgCode\" AS \"RoutingCode\" FROM \"@DORBEFEN_OBOM\" T0 INNER JOIN \"@DORBEFEN_BOM11\" T1 ON T1.\"Code\" = T0.\"Code\" " +
+                "WHERE T0.\"U_ItemCode\" = @p0 AND T0.\"U_Revision\" = @p1 ORDER BY T1.\"LineId\"", itemCode, revisionCode);
+            return rs;
+        }
     }
 }

@@ -488,7 +488,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
 
                 udo.ExampleBatchSizes.U_IsDefault = "Y";
                 udo.ExampleBatchSizes.U_BatchSize = batchSize;
-                udo.ExampleBatchSizes.U_Description = Translations.Translation.GetTranslatedMessage("CostsComparisonDefaultBatchSizeValue");
+                udo.ExampleBatchSizes.U_Description = CylaLia.Core.Translations.Translation.GetTranslatedMessage("CostsComparisonDefaultBatchSizeValue");
 
                 udo.ExampleBatchSizes.Add();
             }

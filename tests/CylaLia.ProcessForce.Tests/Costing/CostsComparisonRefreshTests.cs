@@ -1,0 +1,70 @@
+// The costs comparison screen's Refresh button (form DORBEFEN_CostsComp, its item handler), behind the data layer's
+// check (the licence server hands out no data layer): each example batch size line gets the bill's unit costs made
+// in batches of that size.
+using System;
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.ProcessForce.API.Core;
+using CylaLia.ProcessForce.API.Core.Factory;
+using CylaLia.ProcessForce.API.Documents.Costing.CostsComparison;
+using CylaLia.ProcessForce.Tests.API;
+using SAPbobsCOM;
+using Xunit;
+
+namespace CylaLia.ProcessForce.Tests.Costing
+{
+    public class CostsComparisonRefreshTests
+    {
+        [Fact]
+        public void RefreshCostsEachExampleBatchSize()
+        {
+            Company company = FreshDatabase.Make("sbo_test_s24cost_cmp", "Costing.CostsComparison", "Costing.ItemCosting", "Costing.CostCategory", "Costing.ResourceCosting", "BillOfMaterials", "ItemDetails", "Configuration");
+            try
+            {
+                // PARENT's bill makes 2 from 4 COMP (costing 5 with a fixed overhead of 1) and an hour a batch of RES1
+                // (30 an hour) on its roll-up default routing RT1, in cost category 001.
+                var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+                foreach (string sql in new[]
+                {
+                    "INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\") VALUES ('PARENT', 'Made item'), ('COMP', 'Bought item')",
+                    "INSERT INTO \"@DORBEFEN_OBOM\" (\"Code\", \"Name\", \"U_ItemCode\", \"U_Revision\", \"U_Quantity\") VALUES ('B1', 'B1', 'PARENT', 'R1', 2)",
+                    "INSERT INTO \"@DORBEFEN_BOM1\" (\"Code\", \"LineId\", \"U_ItemCode\", \"U_Revision\", \"U_Result\") VALUES ('B1', 1, 'COMP', 'R1', 4)",
+                    "INSERT INTO \"@DORBEFEN_BOM11\" (\"Code\", \"LineId\", \"U_RtgCode\", \"U_IsRollUpDefault\") VALUES ('B1', 1, 'RT1', 'Y')",
+                    "INSERT INTO \"@DORBEFEN_BOM16\" (\"Code\", \"LineId\", \"U_RtgCode\", \"U_RscCode\", \"U_RunRate\", \"U_RunTime\") VALUES ('B1', 1, 'RT1', 'RES1', 'FH', 1)",
+                    "INSERT INTO \"@DORBEFEN_ORCT\" (\"Code\", \"Name\", \"U_RscCode\", \"U_CostCategoryCode\") VALUES ('R1', 'R1', 'RES1', '001')",
+                    "INSERT INTO \"@DORBEFEN_RCT1\" (\"Code\", \"LineId\", \"U_CostType\", \"U_HourRate\") VALUES ('R1', 1, 'RT', 30)",
+                    "INSERT INTO \"@DORBEFEN_OITC\" (\"Code\", \"Name\", \"U_ItemCode\", \"U_RevCode\", \"U_CostCategoryCode\") VALUES ('CC', 'CC', 'COMP', 'R1', '001')",
+                    "INSERT INTO \"@DORBEFEN_ITC1\" (\"Code\", \"LineId\", \"U_Use\", \"U_WhsCode\", \"U_ItemCost\", \"U_FixOHSubTotal\") VALUES ('CC', 1, 'Y', '01', 5, 1)",
+                })
+                    rs.DoQuery(sql);
+
+                // The comparison of PARENT R1 in 001 with example batch sizes 2 and 4 and the new row.
+                var comparison = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_CostsComp) as ICostsComparison;
+                comparison.U_ItemCode = "PARENT";
+                comparison.U_RevisionCode = "R1";
+                comparison.U_CostCategoryCode = "001";
+                comparison.ExampleBatchSizes.SetCurrentLine(0);
+                comparison.ExampleBatchSizes.U_BatchSize = 2;
+                comparison.ExampleBatchSizes.Add();
+                comparison.ExampleBatchSizes.U_BatchSize = 4;
+                comparison.ExampleBatchSizes.Add();
+
+                Type handler = Assembly.Load("CylaLia.ProcessForce.UI").GetType("CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison.CostsComparisonEventHandler");
+                handler.GetMethod("RefreshCosts", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(Activator.CreateInstance(handler, true), new object[] { comparison });
+
+                // Per unit: components 4 / 2 x (5 + 1) = 12; the hour's 30 over a batch of 2 is 15, over 4 is 7.5.
+                comparison.ExampleBatchSizes.SetCurrentLine(0);
+                Assert.Equal(10.0, comparison.ExampleBatchSizes.U_TCMaterial, 6);
+                Assert.Equal(27.0, comparison.ExampleBatchSizes.U_TCTotal, 6);
+                comparison.ExampleBatchSizes.SetCurrentLine(1);
+                Assert.Equal(7.5, comparison.ExampleBatchSizes.U_TCResources, 6);
+                Assert.Equal(19.5, comparison.ExampleBatchSizes.U_TCTotal, 6);
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+    }
+}
