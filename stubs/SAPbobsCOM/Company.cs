@@ -107,8 +107,9 @@ namespace SAPbobsCOM
                     Transaction = null;
                 }
                 // The session's local temporary tables ("#NAME"), kept as tables (Dialect), go with it.
-                using (var command = new NpgsqlCommand("DO $$ DECLARE t text; BEGIN FOR t IN SELECT tablename FROM pg_tables WHERE schemaname = current_schema() AND tablename LIKE '#%' LOOP EXECUTE 'DROP TABLE ' || quote_ident(t); END LOOP; END $$", Connection))
-                    command.ExecuteNonQuery();
+                if (Connection.State == System.Data.ConnectionState.Open)
+                    using (var command = new NpgsqlCommand("DO $$ DECLARE t text; BEGIN FOR t IN SELECT tablename FROM pg_tables WHERE schemaname = current_schema() AND tablename LIKE '#%' LOOP EXECUTE 'DROP TABLE ' || quote_ident(t); END LOOP; END $$", Connection))
+                        command.ExecuteNonQuery();
                 Connection.Close();
                 Connection = null;
             }

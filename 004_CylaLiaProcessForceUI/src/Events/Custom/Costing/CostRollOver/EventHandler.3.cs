@@ -38,6 +38,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostRollOver
 
         public EventHandler()
         {
+            InitializeFormResizeInfo();
+            this.formRestoreAdjHelper = new CylaLia.ProcessForce.Tools.FormRestoreAdjustHelper();
         }
 
         #endregion
@@ -506,5 +508,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostRollOver
         }
 
         #endregion
+
+        public void InitializeFormResizeInfo()
+        {
+            // The layout file path is resolved against the process's current directory, not the
+            // assembly location.
+            formresizer = new FormResizeInfo(Environment.CurrentDirectory + "\\UI/Forms/Custom/Costing/CostRollOver/DORBEFEN_CostRollOverForm.xml");
+        }
     }
 }

@@ -35,6 +35,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostRollUp
     {
         public CostRollUpEventHandler()
         {
+            InitializeFormResizeInfo();
+            formRestoreAdjHelper = new CylaLia.ProcessForce.Tools.FormRestoreAdjustHelper();
         }
 
         public override void OnItemPressedBefore(string FormUID, ref PItemEvent itemEvent)
@@ -729,6 +731,34 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostRollUp
                 }
             }
             return sqlParts;
+        }
+
+        public override void OnFormResizeAfter(string FormUID, ref PItemEvent itemEvent)
+        {
+            try
+            {
+                // Skips the resize that follows a restore or adjust handled by the helper, so the
+                // layout is not applied twice.
+                if (!formRestoreAdjHelper.DisableEventAfterResize)
+                {
+                    Form Form = itemEvent.CurrentForm;
+                    formRestoreAdjHelper.OnFormResize(Form, ref itemEvent);
+                    // Layout is recalculated only for a visible form.
+                    if (Form.Visible)
+                        formresizer.Resize(ref Form);
+                }
+            }
+            catch (Exception)
+            {
+                throw;
+            }
+        }
+
+        public void InitializeFormResizeInfo()
+        {
+            // The layout file path is built from the process working directory, so resizing
+            // depends on the add-on being started from its install folder.
+            formresizer = new FormResizeInfo(Environment.CurrentDirectory + "\\UI/Forms/Custom/Costing/CostRollUp/DORBEFEN_CostRollUpForm.xml");
         }
     }
 }
