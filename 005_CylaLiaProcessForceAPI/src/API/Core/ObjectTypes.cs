@@ -552,6 +552,7 @@ namespace CylaLia.ProcessForce.API.Core
         UDO_F_Ontr,
         UDO_F_OrderlessProductionTemplate_D,
         UDO_F_PMSchedule_D,
+        UDO_BasedPreventiveMaintenanceSchedule,
         UDO_F_Property,
         UDO_F_QCPool,
         UDO_F_QualityTest,

@@ -15,7 +15,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
         DateTime U_DeactivatedDate { get; set; }
         string U_OutOfService { get; set; }
         string U_TimeBased { get; set; }
-        string U_MeterBased { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_MeterBased { get; set; }
         string U_Extluding { get; set; }
         int U_PerformEvery { get; set; }
         string U_PerformEveryType { get; set; }
@@ -37,7 +37,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
         string U_MaterialListCode { get; set; }
         string U_MaterialListName { get; set; }
         string U_MaterialListClass { get; set; }
-        string U_ManualTrigger { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_ManualTrigger { get; set; }
         string U_Remarks { get; set; }
         IScheduleServicedMIs ServicedMIs { get; }
         IScheduleTasks Tasks { get; }
@@ -80,7 +80,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
         string U_PerformEveryType { get; set; }
         int U_FreqWarning { get; set; }
         string U_FreqWarningType { get; set; }
-        string U_MeterBased { get; set; }
+        CylaLia.ProcessForce.API.Enumerators.YesNoType U_MeterBased { get; set; }
         string U_Extluding { get; set; }
         double U_StartingValue { get; set; }
         double U_RequiredMeterValue { get; set; }

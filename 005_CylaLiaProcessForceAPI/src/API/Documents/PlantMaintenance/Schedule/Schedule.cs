@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
 {
-    [UDOObject(ObjectTypes.Schedule, ObjectTypes.MP_Schedule, ObjectTypes.otMaintenanceSchedule, ObjectTypes.PMSchedule, ObjectTypes.PF_PMSchedule, ObjectTypes.PFM_ScheduleSetup, ObjectTypes.PlantMaintenanceSchedule, ObjectTypes.pf_PMSchedule, ObjectTypes.UDO_F_PMSchedule_D, ObjectTypes.DORBEFEN_PMSchedule)]
+    [UDOObject(ObjectTypes.Schedule, ObjectTypes.MP_Schedule, ObjectTypes.otMaintenanceSchedule, ObjectTypes.PMSchedule, ObjectTypes.PF_PMSchedule, ObjectTypes.PFM_ScheduleSetup, ObjectTypes.PlantMaintenanceSchedule, ObjectTypes.pf_PMSchedule, ObjectTypes.UDO_F_PMSchedule_D, ObjectTypes.DORBEFEN_PMSchedule, ObjectTypes.UDO_BasedPreventiveMaintenanceSchedule)]
     public partial class Schedule : UDOBean, ISchedule
     {
         private readonly ScheduleServicedMIs servicedMIs;
@@ -52,7 +52,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
         public DateTime U_DeactivatedDate { get { return Get<DateTime>(); } set { Set(value); } }
         public string U_OutOfService { get { return Get<string>(); } set { Set(value); } }
         public string U_TimeBased { get { return Get<string>(); } set { Set(value); } }
-        public string U_MeterBased { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_MeterBased { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public string U_Extluding { get { return Get<string>(); } set { Set(value); } }
         public int U_PerformEvery { get { return Get<int>(); } set { Set(value); } }
         public string U_PerformEveryType { get { return Get<string>(); } set { Set(value); } }
@@ -74,7 +74,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
         public string U_MaterialListCode { get { return Get<string>(); } set { Set(value); } }
         public string U_MaterialListName { get { return Get<string>(); } set { Set(value); } }
         public string U_MaterialListClass { get { return Get<string>(); } set { Set(value); } }
-        public string U_ManualTrigger { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_ManualTrigger { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
 
         public IScheduleServicedMIs ServicedMIs
@@ -169,7 +169,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
         public string U_PerformEveryType { get { return Get<string>(); } set { Set(value); } }
         public int U_FreqWarning { get { return Get<int>(); } set { Set(value); } }
         public string U_FreqWarningType { get { return Get<string>(); } set { Set(value); } }
-        public string U_MeterBased { get { return Get<string>(); } set { Set(value); } }
+        public CylaLia.ProcessForce.API.Enumerators.YesNoType U_MeterBased { get { return Get<CylaLia.ProcessForce.API.Enumerators.YesNoType>(); } set { Set(value); } }
         public string U_Extluding { get { return Get<string>(); } set { Set(value); } }
         public double U_StartingValue { get { return Get<double>(); } set { Set(value); } }
         public double U_RequiredMeterValue { get { return Get<double>(); } set { Set(value); } }
