@@ -19,6 +19,7 @@ using CylaLia.ProcessForce.API.Documents.ManufacturingOrder.Helpers;
 using CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common;
 using CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder;
 using static CylaLia.ProcessForce.API.Queries.Query;
+using CheckpointsData = CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointsData;
 using CylaLia.ProcessForce.API.UI;
 using CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance;
 using CylaLia.ProcessForce.UI.Events.Helpers;
@@ -148,7 +149,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     // Duplication reads the current form into a bean before a second form is
                     // opened. The copy is built from the data as shown, including unsaved edits.
                     case "DORBEFEN_Duplicate":
-                        IMaintenanceOrder oldOne = UdoFactoryClass.CreateDocument(type: ObjectTypes.MaintenanceOrder);
+                        IMaintenanceOrder oldOne = UdoFactoryClass.CreateDocument(objectType: ObjectTypes.MaintenanceOrder);
                         (oldOne as UIUDOBean).LoadFromForm(form);                        
                         var newFormType = FormDispatcher.Dispatch("DORBEFEN_MainOrd");
                         Form newForm = (Form)newFormType.LoadForm();
@@ -159,7 +160,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                             // then starts as an empty new order that DuplicateMaintenaceOrder
                             // fills.
                             newForm.Mode = BoFormMode.fm_ADD_MODE;
-                            IMaintenanceOrder mordData = UdoFactoryClass.CreateDocument(type: ObjectTypes.MaintenanceOrder);
+                            IMaintenanceOrder mordData = UdoFactoryClass.CreateDocument(objectType: ObjectTypes.MaintenanceOrder);
                             (mordData as UIUDOBean).LoadFromForm(newForm);
                             MaintenanceOrderUITools.DuplicateMaintenaceOrder(oldOne, mordData);
                             (mordData as UIUDOBean).LoadToForm(newForm);
@@ -250,7 +251,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                                 // generic path also disposes the stored context-menu row data,
                                 // which the custom handlers do not do.
                                 default:
-                                    MatrixContextMenuManager.AddRow(menuEvent, UdoFactoryClass.CreateDocument(type: ObjectTypes.MaintenanceOrder));
+                                    MatrixContextMenuManager.AddRow(menuEvent, UdoFactoryClass.CreateDocument(objectType: ObjectTypes.MaintenanceOrder));
                                     MatrixContextMenuManager.DisposeContextMenu(menuEvent);//dispose context menu row data
                                     break;
                             }
@@ -286,7 +287,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                                     this.DelRowOnRouteToolsGrid(menuEvent);
                                     break;
                                 default:
-                                    MatrixContextMenuManager.DeleteRow(menuEvent, UdoFactoryClass.CreateDocument(type: ObjectTypes.MaintenanceOrder));
+                                    MatrixContextMenuManager.DeleteRow(menuEvent, UdoFactoryClass.CreateDocument(objectType: ObjectTypes.MaintenanceOrder));
                                     MatrixContextMenuManager.DisposeContextMenu(menuEvent);//dispose context menu row data
                                     break;
                             }
@@ -348,7 +349,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 int rowPos = MatrixContextMenuManager.GetMatrixRowNo(menuEvent) - 1;
                 try
                 {
-                    IMaintenanceOrder mtBean = UdoFactoryClass.CreateDocument(type: ObjectTypes.MaintenanceOrder);
+                    IMaintenanceOrder mtBean = UdoFactoryClass.CreateDocument(objectType: ObjectTypes.MaintenanceOrder);
                     (mtBean as UIUDOBean).LoadFromForm(form);
                     mtBean.Tasks.SetCurrentLine(rowPos);
 
@@ -407,7 +408,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
 
                 try
                 {
-                    IMaintenanceOrder mtBean = UdoFactoryClass.CreateDocument(type: ObjectTypes.MaintenanceOrder);
+                    IMaintenanceOrder mtBean = UdoFactoryClass.CreateDocument(objectType: ObjectTypes.MaintenanceOrder);
                     (mtBean as UIUDOBean).LoadFromForm(form);
 
                     mtBean.Checklists.SetCurrentLine(checkbookRowPosition);
@@ -497,7 +498,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 int taskPos = MaintenanceOrderUITools.GetTaskUdoRowNum(form, checklistEventRow);
                 try
                 {
-                    IMaintenanceOrder mtBean = UdoFactoryClass.CreateDocument(type: ObjectTypes.MaintenanceOrder);
+                    IMaintenanceOrder mtBean = UdoFactoryClass.CreateDocument(objectType: ObjectTypes.MaintenanceOrder);
                     (mtBean as UIUDOBean).LoadFromForm(form);
                     // Maps the clicked matrix row to its position in the full checklist collection
                     // before deleting.
@@ -537,7 +538,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 int rowPos = MatrixContextMenuManager.GetMatrixRowNo(menuEvent) - 1;
                 try
                 {
-                    IMaintenanceOrder mtBean = UdoFactoryClass.CreateDocument(type: ObjectTypes.MaintenanceOrder);
+                    IMaintenanceOrder mtBean = UdoFactoryClass.CreateDocument(objectType: ObjectTypes.MaintenanceOrder);
                     (mtBean as UIUDOBean).LoadFromForm(form);
                     mtBean.RouteMaintenanceOrders.SetCurrentLine(rowPos);
 
@@ -585,7 +586,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 int curMatrixRow = MaintenanceOrderUITools.GetRouteTeplatesUdoRowNum(form, eventRowNo);                
                 try
                 {
-                    IMaintenanceOrder mtBean = UdoFactoryClass.CreateDocument(type: ObjectTypes.MaintenanceOrder);
+                    IMaintenanceOrder mtBean = UdoFactoryClass.CreateDocument(objectType: ObjectTypes.MaintenanceOrder);
                     (mtBean as UIUDOBean).LoadFromForm(form);
                     mtBean.RouteTasks.SetCurrentLine(curRowNum);
 
@@ -643,7 +644,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 int curMatrixRow = MaintenanceOrderUITools.GetRouteTeplatesUdoRowNum(form, eventRowNo);
                 try
                 {
-                    IMaintenanceOrder mtBean = UdoFactoryClass.CreateDocument(type: ObjectTypes.MaintenanceOrder);
+                    IMaintenanceOrder mtBean = UdoFactoryClass.CreateDocument(objectType: ObjectTypes.MaintenanceOrder);
                     (mtBean as UIUDOBean).LoadFromForm(form);
 
                     mtBean.RouteTasks.SetCurrentLine(curRowNum);
@@ -697,7 +698,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 int parentRow = MaintenanceOrderUITools.GetRouteTasksUdoRowNumFromRouteChecklistMatrix(form, matrixEventRow);
                 try
                 {
-                    IMaintenanceOrder mtBean = UdoFactoryClass.CreateDocument(type: ObjectTypes.MaintenanceOrder);
+                    IMaintenanceOrder mtBean = UdoFactoryClass.CreateDocument(objectType: ObjectTypes.MaintenanceOrder);
                     (mtBean as UIUDOBean).LoadFromForm(form);
 
                     mtBean.RouteChecklists.SetCurrentLine(udoRow);
@@ -782,7 +783,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 int parentRow = MaintenanceOrderUITools.GetRouteTasksUdoRowNumFromRouteChecklistMatrix(form, matrixEventRow);
                 try
                 {
-                    IMaintenanceOrder mtBean = UdoFactoryClass.CreateDocument(type: ObjectTypes.MaintenanceOrder);
+                    IMaintenanceOrder mtBean = UdoFactoryClass.CreateDocument(objectType: ObjectTypes.MaintenanceOrder);
                     (mtBean as UIUDOBean).LoadFromForm(form);
 
                     mtBean.RouteChecklists.DelRowAtPos(udoRow);
@@ -819,7 +820,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 int udoRow = MaintenanceOrderUITools.GetRouteToolsUdoRowNum(form, menuEventRow);
                 try
                 {
-                    IMaintenanceOrder mtBean = UdoFactoryClass.CreateDocument(type: ObjectTypes.MaintenanceOrder);
+                    IMaintenanceOrder mtBean = UdoFactoryClass.CreateDocument(objectType: ObjectTypes.MaintenanceOrder);
                     (mtBean as UIUDOBean).LoadFromForm(form);
 
                     mtBean.RouteTools.DelRowAtPos(udoRow);
@@ -857,7 +858,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 int curRowNum = MaintenanceOrderUITools.GetRouteToolsUdoRowNum(form, eventRowNo);
                 try
                 {
-                    IMaintenanceOrder mtBean = UdoFactoryClass.CreateDocument(type: ObjectTypes.MaintenanceOrder);
+                    IMaintenanceOrder mtBean = UdoFactoryClass.CreateDocument(objectType: ObjectTypes.MaintenanceOrder);
                     (mtBean as UIUDOBean).LoadFromForm(form);
                     mtBean.RouteTools.SetCurrentLine(curRowNum);
 
@@ -912,7 +913,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 int udoRow = MaintenanceOrderUITools.GetRouteMaterialsUdoRowNum(form, menuEventRow);
                 try
                 {
-                    IMaintenanceOrder mtBean = UdoFactoryClass.CreateDocument(type: ObjectTypes.MaintenanceOrder);
+                    IMaintenanceOrder mtBean = UdoFactoryClass.CreateDocument(objectType: ObjectTypes.MaintenanceOrder);
                     (mtBean as UIUDOBean).LoadFromForm(form);
                     mtBean.RouteMaterials.DelRowAtPos(udoRow);
                     (mtBean as UIUDOBean).LoadToForm(form);
@@ -948,7 +949,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 int curRowNum = MaintenanceOrderUITools.GetRouteMaterialsUdoRowNum(form, eventRowNo);
                 try
                 {
-                    IMaintenanceOrder mtBean = UdoFactoryClass.CreateDocument(type: ObjectTypes.MaintenanceOrder);
+                    IMaintenanceOrder mtBean = UdoFactoryClass.CreateDocument(objectType: ObjectTypes.MaintenanceOrder);
                     (mtBean as UIUDOBean).LoadFromForm(form);
                     mtBean.RouteMaterials.SetCurrentLine(curRowNum);
 
@@ -1137,13 +1138,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 return;
             }
 
-            IMaintenanceOrder maintenanceOrder = UdoFactoryClass.CreateDocument(type: ObjectTypes.MaintenanceOrder) as IMaintenanceOrder;
+            IMaintenanceOrder maintenanceOrder = UdoFactoryClass.CreateDocument(objectType: ObjectTypes.MaintenanceOrder) as IMaintenanceOrder;
             (maintenanceOrder as UIUDOBean).LoadFromForm(form);
             int docEntry = maintenanceOrder.DocEntry;
 
             // The order is loaded again by DocEntry, so document lines come from the saved order,
             // not from values on the form.
-            maintenanceOrder = UdoFactoryClass.CreateDocument(type: ObjectTypes.MaintenanceOrder);
+            maintenanceOrder = UdoFactoryClass.CreateDocument(objectType: ObjectTypes.MaintenanceOrder);
             (maintenanceOrder as IUDOBean).GetByKey(docEntry.ToString());
             maintenanceOrder.Documents.SetCurrentLine(row - 1);
 

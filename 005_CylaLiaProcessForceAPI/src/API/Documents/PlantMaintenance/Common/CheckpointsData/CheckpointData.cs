@@ -28,5 +28,9 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.Checkpoints
         public string TemplateMO { get; set; }
         public MaintenanceOrderStatus MainOrderStatus { get; set; }
         public string MainOrderPriority { get; set; }
+        public string AspectPointId { get; set; }
+        public string AspectPointDescription { get; set; }
+        public string MethodCode { get; set; }
+        public string Condition { get; set; }
     }
 }

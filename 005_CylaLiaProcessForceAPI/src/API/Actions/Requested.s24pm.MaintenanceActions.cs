@@ -1,0 +1,57 @@
+// The actions the maintenance order's context menu asks the factory for (UdoFactoryClass.CreateAction): an
+// adjustment of a document line the order issued and a pick order for the order's issue to maintenance,
+// their members as the handler calls them. No action of the API implements them (the factory reports it):
+// the adjustment corrects the line's FIFO cost layers, and nothing in the repository describes those layers
+// or the correction documents; no file describes the pick order made for a maintenance issue.
+using CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder;
+
+namespace CylaLia.ProcessForce.API.Actions.CreateAdjustment
+{
+    public interface ICreateAdjustment
+    {
+        IMaintenanceOrder MaintenanceOrder { get; set; }
+        string ItemCode { get; set; }
+        int OperEntry { get; set; }
+        int OperLine { get; set; }
+        AdjustmentEnums.AdjustmentType AdjustmentType { get; set; }
+        bool DoAction(out object newDocEntry);
+    }
+
+    public static class AdjustmentEnums
+    {
+        /// <summary>The adjusted line's document: a receipt from (R) or an issue for (I) production.</summary>
+        public enum AdjustmentType
+        {
+            RIssueForProduction,
+            IIssueForProduction,
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Actions.CreatePickOrderForMaintenanceIssue
+{
+    public interface ICreatePickOrderForMaintenanceIssue
+    {
+        void AddMaintenanceOrderDocEntry(int docEntry);
+        bool DoAction(out object newDocEntry);
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Queries
+{
+    public static partial class Query
+    {
+        public static partial class SystemQueries
+        {
+            /// <summary>
+            /// The FIFO cost layers of a maintenance order's document line (its type, entry and line), as the
+            /// order's adjustment reads them (U_OperType of each layer). No file gives the layers' table or the
+            /// query: it refuses.
+            /// </summary>
+            public static CylaLia.Core.DI.Database.CTRecordset GetFifoLayersForCorrectionMaintenanceOrder(string token, int docEntry, string operType, int operEntry, int operLine)
+            {
+                throw new System.NotSupportedException("The FIFO cost layers of a maintenance order's documents are in no file of the repository.");
+            }
+        }
+    }
+}
