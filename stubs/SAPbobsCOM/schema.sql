@@ -129,6 +129,7 @@ CREATE TABLE IF NOT EXISTS "OIBQ" ("AbsEntry" integer PRIMARY KEY, "ItemCode" va
 CREATE TABLE IF NOT EXISTS "OUOM" ("UomEntry" integer PRIMARY KEY, "UomCode" varchar(20), "UomName" varchar(100), "Locked" char(1) DEFAULT 'N');
 CREATE TABLE IF NOT EXISTS "OUGP" ("UgpEntry" integer PRIMARY KEY, "UgpCode" varchar(20), "UgpName" varchar(100), "BaseUom" integer);
 CREATE TABLE IF NOT EXISTS "UGP1" ("UgpEntry" integer NOT NULL, "UomEntry" integer NOT NULL, "AltQty" numeric(21,6), "BaseQty" numeric(21,6), "LineNum" integer, PRIMARY KEY ("UgpEntry", "UomEntry"));
+CREATE TABLE IF NOT EXISTS "OMRC" ("FirmCode" integer PRIMARY KEY, "FirmName" varchar(30));
 CREATE TABLE IF NOT EXISTS "OBTN" ("AbsEntry" integer PRIMARY KEY, "ItemCode" varchar(50) NOT NULL, "SysNumber" integer NOT NULL, "DistNumber" varchar(36), "MnfSerial" varchar(36),
   "LotNumber" varchar(36), "ExpDate" timestamp, "MnfDate" timestamp, "InDate" timestamp, "Location" varchar(100), "Notes" text, "Status" char(1) DEFAULT '0',
   "Quantity" numeric(21,6) DEFAULT 0, "CreateDate" timestamp, "ItemName" varchar(200), "ObjType" varchar(20) DEFAULT '10000044');

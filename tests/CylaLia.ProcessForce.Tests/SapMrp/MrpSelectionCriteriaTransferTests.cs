@@ -1,0 +1,56 @@
+// The add-on's MRP selection criteria screen (DORBEFEN_MrpSelCrt): OK reads the scenario's open
+// recommendations of the MRP run (@DORBEFEN_OMRC) and opens the order recommendation screen with them.
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
+using CylaLia.ProcessForce.Tests.API;
+using SAPbobsCOM;
+using Xunit;
+using static CylaLia.Core.UI.UIInitializator;
+using Gui = SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tests.SapMrp
+{
+    public class MrpSelectionCriteriaTransferTests
+    {
+        [Fact]
+        public void OkOpensTheOrderRecommendationsWithTheScenariosOpenRows()
+        {
+            Company company = FreshDatabase.Make("sbo_test_s24pm_mrpsel", "MRP.MRPOrderRecomendation", "Scenario", "ItemDetails", "Configuration", "OrderRecommendation");
+            var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+            rs.DoQuery("INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\") VALUES ('MRP-ITEM', 'Bought item')");
+            rs.DoQuery("INSERT INTO \"OCRD\" (\"CardCode\", \"CardName\", \"CardType\") VALUES ('V-MRP', 'Vendor', 'S')");
+            rs.DoQuery("INSERT INTO \"@DORBEFEN_OSCE\" (\"Code\", \"Name\", \"U_StartDate\", \"U_EndDate\") VALUES ('SC1', 'Scenario 1', '2026-01-01', '2026-03-31')");
+            rs.DoQuery("INSERT INTO \"@DORBEFEN_OMRC\" (\"Code\", \"Name\", \"U_ScenarioCode\", \"U_DocumentType\", \"U_ItemCode\", \"U_CardCode\", \"U_DueDate\", \"U_WhsCode\", \"U_InvntQty\", \"U_OpenInvntQty\", \"U_Opened\") VALUES " +
+                "('1', '1', 'SC1', '22', 'MRP-ITEM', 'V-MRP', '2026-02-01', '01', 10, 4, 'P'), ('2', '2', 'SC1', '22', 'MRP-ITEM', 'V-MRP', '2026-02-02', '01', 5, 5, 'C'), ('3', '3', 'SC2', '22', 'MRP-ITEM', 'V-MRP', '2026-02-03', '01', 7, 0, 'A')");
+
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+            var messages = new List<string>();
+            application.StatusBarEvent += (text, type) => messages.Add(type + " " + text);
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_MrpSelCrit").LoadForm();
+            Gui.UserDataSources sources = form.DataSources.UserDataSources;
+            sources.Item("Scenario").ValueEx = "SC1";
+            sources.Item("OrderType").ValueEx = "All";
+            form.Items.Item("1").Click();
+
+            Assert.True(messages.TrueForAll(m => !m.StartsWith("smt_Error")), string.Join(" | ", messages));
+            Gui.Form recommendations = application.Forms.Cast<Gui.Form>().Last(f => f.TypeEx == "DORBEFEN_OrdRec");
+            Gui.DataTable rows = recommendations.DataSources.DataTables.Item("OrdRecDT");
+            Assert.Equal(1, rows.Rows.Count);
+            Assert.Equal("1", rows.GetValue("RecId", 0).ToString());
+            Assert.Equal("MRP-ITEM", rows.GetValue("7", 0).ToString());
+            Assert.Equal("V-MRP", rows.GetValue("12", 0).ToString());
+            Assert.Equal(6.0, System.Convert.ToDouble(rows.GetValue("NewMrpQty", 0)));
+        }
+    }
+}
