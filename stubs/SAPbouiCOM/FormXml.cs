@@ -8,6 +8,7 @@
 //     ChooseFromListCollection/action/ChooseFromList[@UniqueID @ObjectType @MultiSelection] (conditions/Condition)
 //     items/action[@type]/item[@uid @type (BoFormItemTypes) @left @top @width @height @visible @enabled
 //       @from_pane @to_pane @linkto @description @AffectsFormMode]
+//       AutoManagedAttribute/Attribute[@id (BoAutoManagedAttr) @modeOk @modeUpdate @modeAdd @modeFind @modeView (BoModeVisualBehavior)]
 //       specific[@caption @ChooseFromListUID @ChooseFromListAlias @val_on @val_off @pane @linkedObject @DataTable]
 //         databind[@databound @table @alias] (no table: a user data source named by alias; @DataTable: that data table's column alias)
 //         ValidValues/action[@type]/ValidValue[@value @description]
@@ -219,6 +220,11 @@ namespace SAPbouiCOM
             if (Attr(x, "linkto") is string lt) item.LinkTo = lt;
             if (Attr(x, "description") is string d) item.Description = d;
             if (Bool(x, "AffectsFormMode") is bool afm) item.AffectsFormMode = afm;
+            foreach (var a in Children(x, "AutoManagedAttribute").SelectMany(m => Children(m, "Attribute")))
+                foreach (var mode in new[] { ("modeOk", BoAutoFormMode.afm_Ok), ("modeUpdate", BoAutoFormMode.afm_Update), ("modeAdd", BoAutoFormMode.afm_Add),
+                    ("modeFind", BoAutoFormMode.afm_Find), ("modeView", BoAutoFormMode.afm_View) })
+                    if (Int(a, "id") is int id && Int(a, mode.Item1) is int value)
+                        item.SetAutoManagedAttribute((BoAutoManagedAttr)id, (int)mode.Item2, (BoModeVisualBehavior)value);
             if (Bool(x, "disp_desc") is bool dd) item.DisplayDesc = dd;
             if (Bool(x, "right_just") is bool rj) item.RightJustified = rj;
             var s = Children(x, "specific").FirstOrDefault();

@@ -7,7 +7,7 @@ namespace CylaLia.ProcessForce.API.Generators
     public static partial class QCTestDocumentsGenerator
     {
         /// <summary>The document a QC transaction type (U_TransType) refers to.</summary>
-        public class DocumentProperties
+        public partial class DocumentProperties
         {
             /// <summary>The document's object type (its series and links are of this type).</summary>
             public string DocumentType { get; set; }

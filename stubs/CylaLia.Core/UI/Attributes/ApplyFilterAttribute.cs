@@ -1,6 +1,6 @@
 // Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
 // [ApplyFilter] marks an event handler class for the event framework, as [EnableEvent] does: only
-// events of forms of the types it names reach the handler.
+// events of forms of the types it names (of a data event, its object's type too) reach the handler.
 using System;
 
 namespace CylaLia.Core.UI.Attributes

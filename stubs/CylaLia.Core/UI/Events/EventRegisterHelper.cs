@@ -218,7 +218,10 @@ namespace CylaLia.Core.UI.Events
         internal static void OnFormDataEvent(ref BusinessObjectInfo BusinessObjectInfo, out bool BubbleEvent)
         {
             BubbleEvent = true;
-            foreach (ApplicationDataEvent handler in HandlersFor<ApplicationDataEvent>(BusinessObjectInfo.FormTypeEx))
+            // The handlers of the form's type and those of the object's type (the documents' add handler names 20, 59, ...).
+            string formTypeEx = BusinessObjectInfo.FormTypeEx, objectType = BusinessObjectInfo.Type;
+            foreach (ApplicationDataEvent handler in registrations.Where(r => r.Handler is ApplicationDataEvent && (r.Matches(formTypeEx) || r.Matches(objectType)))
+                .Select(r => (ApplicationDataEvent)r.Handler).ToList())
             {
                 PBusinessObjectInfo info = new PBusinessObjectInfo(BusinessObjectInfo);
                 if (!Call(handler, BusinessObjectInfo.BeforeAction, () =>

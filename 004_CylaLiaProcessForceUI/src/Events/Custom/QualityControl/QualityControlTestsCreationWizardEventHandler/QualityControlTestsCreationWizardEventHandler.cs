@@ -7,6 +7,7 @@ using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.ProgressBars;
 using CylaLia.ProcessForce.API.Core;
+using CylaLia.ProcessForce.API.Generators;
 using static CylaLia.ProcessForce.API.Generators.QCTestDocumentsGenerator;
 using static CylaLia.ProcessForce.API.Queries.Query;
 using static CylaLia.ProcessForce.API.Tools.ItemUtils;
