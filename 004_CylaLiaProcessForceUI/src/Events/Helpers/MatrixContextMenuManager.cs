@@ -408,6 +408,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
         public enum ContextMenuEventType
         {
             Add,
+            AddNew = Add,
             AddRow = Add,
             NewRow = Add,
             Create = Add,

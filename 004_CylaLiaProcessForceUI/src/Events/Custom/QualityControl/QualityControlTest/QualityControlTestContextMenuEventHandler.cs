@@ -28,6 +28,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
     using CylaLia.Core.UI.Tools;
 
     using CylaLia.Core.UI.Attributes;
+    using FormTools = CylaLia.ProcessForce.API.UI.Tools.FormTools;
 
     [EnableEvent("DORBEFEN_QCTest")]
     class QualityControlTestContextMenuEventHandler : ApplicationContextMenuEvent

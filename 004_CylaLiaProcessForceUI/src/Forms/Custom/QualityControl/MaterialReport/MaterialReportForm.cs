@@ -9,7 +9,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.MaterialReport
     [LoadForm("DORBEFEN_CQTMtRpt",
                "UI\\Forms\\Custom\\QualityControl\\QualityControlTest\\MaterialReport\\DORBEFEN_MaterialReport.xml",
                new string[] { "DORBEFEN_QCCMRpt", "3" }, RequiredLicenceType.ProcessForceQuality, RequiredLicenceType.ProcessForce)]
-    class MaterialReportForm : CylaLia.Core.UI.Forms.AbstractFormInitializer
+    partial class MaterialReportForm : CylaLia.Core.UI.Forms.AbstractFormInitializer
     {
 
         public MaterialReportForm(SAPbouiCOM.Application application) : base(application)

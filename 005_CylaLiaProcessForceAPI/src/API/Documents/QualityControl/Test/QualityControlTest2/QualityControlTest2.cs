@@ -6,7 +6,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlTest2
 {
-    [UDOObject(ObjectTypes.QualityControlTest, ObjectTypes.DORBEFEN_QCTest, ObjectTypes.DORBEFEN_QCTest2, ObjectTypes.DORBEFEN_OQCT, ObjectTypes.tQualityControlTest2, ObjectTypes.TestCode)]
+    [UDOObject(ObjectTypes.QualityControlTest, ObjectTypes.DORBEFEN_QCTest, ObjectTypes.DORBEFEN_QCTest2, ObjectTypes.DORBEFEN_OQCT, ObjectTypes.DORBEFEN_QCT, ObjectTypes.tQualityControlTest2, ObjectTypes.TestCode)]
     public partial class QualityControlTest2 : QualityControlUDOBean, IQualityControlTest2
     {
         private readonly QualityControlTest2TestResults testResults;
@@ -29,6 +29,8 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlT
             attachments = RegisterChild(new QualityControlTest2Attachments(this), "Attachments");
             itemProperties = RegisterChild(new QualityControlTest2ItemProperties(this), "ItemProperties");
             multipleTestResults = RegisterChild(new QualityControlTest2MultipleTestResults(this), "MultipleTestResults");
+            testResultBusinessPartnerRelations = RegisterChild(new QualityControlTest2TestResultBusinessPartnerRelations(this), "TestResultBusinessPartnerRelations");
+            itemPropertyBusinessPartnerRelations = RegisterChild(new QualityControlTest2ItemPropertyBusinessPartnerRelations(this), "ItemPropertyBusinessPartnerRelations");
         }
 
         public override string UDOCode
