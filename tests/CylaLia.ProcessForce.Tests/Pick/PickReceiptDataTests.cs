@@ -16,7 +16,7 @@ namespace CylaLia.ProcessForce.Tests.Pick
 {
     /// <summary>
     /// The pick receipt screen (menu DORBEFEN_53) with its item handler (PickReceiptEventHandler) and data
-    /// handler (PickReceiptDataEventHandler): a receipt with a picked batch is added from the screen, and an
+    /// handler (PickReceiptDataEventHandler) (adding from the screen: PickReceiptScreenTests): an
     /// update that would take an item's stock above its warehouse maximum asks first; answered No, the
     /// update is refused with the limit's warning; Copy From of all a manufacturing order's outputs fills the
     /// receipt with the order's product and co-product (their open quantities).
@@ -54,39 +54,6 @@ namespace CylaLia.ProcessForce.Tests.Pick
             ItemEventRegister.RegisterAllEvents();
             application.StatusBarEvent += (text, type) => messages.Add(type + " " + text);
             return application;
-        }
-
-        [Fact]
-        public void AReceiptWithAPickedBatchIsAddedFromTheScreen()
-        {
-            const string db = "sbo_test_s24_s24prdata_add";
-            FreshDatabase.Make(db, "PickReceipt", "Configuration");
-            Sql(db, "INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\", \"ManBtchNum\") VALUES ('PRB24', 'Batch item', 'Y')");
-            Sql(db, "INSERT INTO \"OWHS\" (\"WhsCode\", \"WhsName\") VALUES ('W24', 'Receipts')");
-            var messages = new List<string>();
-            Gui.Application application = Start(messages);
-
-            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_53").LoadForm();
-            application.ActivateMenuItem("1282");
-            var receipt = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PickReceipt) as IPickReceipt;
-            ((UIUDOBean)receipt).LoadFromForm(form);
-            receipt.RequiredItems.Add();
-            receipt.RequiredItems.U_ItemCode = "PRB24";
-            receipt.RequiredItems.U_DstWhsCode = "W24";
-            receipt.RequiredItems.U_PlannedQty = 5;
-            receipt.RequiredItems.U_PickedQty = 5;
-            receipt.PickedItems.Add();
-            receipt.PickedItems.U_ItemCode = "PRB24";
-            receipt.PickedItems.U_BnDistNumber = "B-24-1";
-            receipt.PickedItems.U_Quantity = 5;
-            receipt.PickedItems.U_Receipted = "N";
-            receipt.PickedItems.U_ReqItmLn = receipt.RequiredItems.U_LineNum;
-            ((UIUDOBean)receipt).LoadToForm(form);
-            form.Items.Item("1").Click();
-
-            Assert.Contains("smt_Success Operation completed successfully", messages);
-            Assert.Equal(5m, Scalar(db, "SELECT \"U_PickedQty\" FROM \"@DORBEFEN_PRE1\" WHERE \"U_ItemCode\" = 'PRB24'"));
-            Assert.Equal(5m, Scalar(db, "SELECT \"U_Quantity\" FROM \"@DORBEFEN_PRE2\" WHERE \"U_BnDistNumber\" = 'B-24-1'"));
         }
 
         [Fact]

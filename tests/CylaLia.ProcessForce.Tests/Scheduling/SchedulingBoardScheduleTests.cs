@@ -63,8 +63,6 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
                 line.U_RunTime = operation == 1 ? 1 : 6;
             }
             Assert.Equal(0, order.Add());
-            var dbg = (SAPbobsCOM.Recordset)ConnectionHolder.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
-            dbg.DoQuery("SELECT \"U_PlannedStartDate\", \"U_PlannedStartTime\" FROM \"@DORBEFEN_OMOR\"");
 
             Gui.Form board = OpenBoard();
             board.DataSources.DataTables.Item("Data").SetValue("Create", 0, "Y");

@@ -3,7 +3,7 @@ using CylaLia.ProcessForce.API.Documents.PickReceipt;
 
 // The action the manufacturing order screen asks the factory for (UdoFactoryClass.CreateAction) to make a pick
 // receipt for production receipt from chosen operation lines: its members as the screen's handler calls them.
-// No action of the API implements it yet (the factory reports it). The pick order's is in
+// CreatePickReceiptForProductionReceipt/CreatePickReceipt.cs implements it; the pick order's is in
 // CreatePickOrderForProductionIssue/CreatePickOrderForProductionIssue.cs.
 namespace CylaLia.ProcessForce.API.Actions.CreatePickReceiptForProductionReceipt
 {

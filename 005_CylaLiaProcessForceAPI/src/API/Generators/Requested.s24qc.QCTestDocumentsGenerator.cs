@@ -105,7 +105,8 @@ namespace CylaLia.ProcessForce.API.Generators
                 for (; !rs.EoF; rs.MoveNext())
                 {
                     tests.Add(new QCTestItemData(token, Convert.ToString(rs.Fields.Item("ItemCode").Value), docEntry, objectType, Convert.ToString(rs.Fields.Item("TestProtocolNo").Value),
-                        Convert.ToString(rs.Fields.Item("BusinessPartner").Value), false, Convert.ToInt32(rs.Fields.Item("NumberOfSamples").Value)));
+                        Convert.ToString(rs.Fields.Item("BusinessPartner").Value), false, Convert.ToInt32(rs.Fields.Item("NumberOfSamples").Value))
+                    { CreatePool = "Y".Equals(Convert.ToString(rs.Fields.Item("CreatePool").Value)) });
                 }
             }
             foreach (QCTestItemData test in tests)

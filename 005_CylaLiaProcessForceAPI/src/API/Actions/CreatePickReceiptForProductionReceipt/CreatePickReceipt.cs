@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.API.Actions.CreatePickReceiptForProductionReceipt
     /// </summary>
     // A judgement: the receipt lines mirror the pick order's copy from orders (document type 60 there, the
     // goods issue; 59, the goods receipt, here); a product line's base line is 0 (the order's header).
-    [UDOAction(ActionType.CreatePickReceipt)]
+    [UDOAction(ActionType.CreatePickReceipt, ActionType.CreatePickReceiptForProductionReceipt)]
     public class CreatePickReceipt : ICreatePickReceiptForProductionReceiptInternal
     {
         private readonly string token;

@@ -14,19 +14,19 @@ namespace CylaLia.ProcessForce.Tools.DataTransferers
         /// price (ITM1), units of the item's unit group (OUGP, OUOM: purchase, inventory, sales).
         /// </summary>
         internal const string GetRecommendationsHANA = @"SELECT T0.""Code"" AS ""RecommendationId"", T0.""U_DocumentType"" AS ""DocumentType"",
- T0.""U_ItemCode"" AS ""ItemCode"", IFNULL(I.""ItemName"", '') AS ""ItemName"",
- IFNULL(T0.""U_InvntQty"", 0) AS ""InventoryQuantity"", IFNULL(T0.""U_OpenInvntQty"", 0) AS ""AlreadyCreatedQuantity"",
- IFNULL(T0.""U_InvntUoM"", '') AS ""InventoryUoM"", IFNULL(T0.""U_Revision"", '') AS ""RevisionCode"", IFNULL(R.""U_Description"", '') AS ""RevisionName"",
- T0.""U_DueDate"" AS ""DueDate"", IFNULL(T0.""U_CardCode"", '') AS ""VendorCode"", IFNULL(C.""CardName"", '') AS ""VendorName"",
- IFNULL(P.""Price"", 0) AS ""VendorPrice"", IFNULL(P.""Currency"", '') AS ""VendorCurrency"",
- IFNULL(I.""UgpEntry"", -1) AS ""GroupBaseUoMId"", IFNULL(G.""UgpCode"", '') AS ""GroupBaseUoM"",
- IFNULL(PU.""UomCode"", IFNULL(I.""BuyUnitMsr"", '')) AS ""PurchaseUoMCode"", IFNULL(PU.""UomName"", IFNULL(I.""BuyUnitMsr"", '')) AS ""PurchaseUoMName"",
- IFNULL(NULLIF(I.""NumInBuy"", 0), 1) AS ""PurchaseUoMToBaseUoMQty"", IFNULL(P.""Price"", 0) * IFNULL(NULLIF(I.""NumInBuy"", 0), 1) AS ""PurchaseUoMCost"",
- IFNULL(IU.""UomCode"", IFNULL(I.""InvntryUom"", '')) AS ""InventoryUoMCode"", IFNULL(IU.""UomName"", IFNULL(I.""InvntryUom"", '')) AS ""InventoryUoMName"",
- 1 AS ""InventoryUoMToBaseUoMQty"", IFNULL(P.""Price"", 0) AS ""InvnentoryUoMCost"",
- IFNULL(SU.""UomCode"", IFNULL(I.""SalUnitMsr"", '')) AS ""SalesUoMCode"", IFNULL(SU.""UomName"", IFNULL(I.""SalUnitMsr"", '')) AS ""SalesUoMName"",
- IFNULL(NULLIF(I.""NumInSale"", 0), 1) AS ""SalesUoMToBaseUoMQty"", IFNULL(P.""Price"", 0) * IFNULL(NULLIF(I.""NumInSale"", 0), 1) AS ""SalesUoMCost"",
- IFNULL(T0.""U_WhsCode"", '') AS ""FromWarehouse"", IFNULL(T0.""U_ToWhsCode"", T0.""U_WhsCode"") AS ""ToWarehouse""
+ T0.""U_ItemCode"" AS ""ItemCode"", COALESCE(I.""ItemName"", '') AS ""ItemName"",
+ COALESCE(T0.""U_InvntQty"", 0) AS ""InventoryQuantity"", COALESCE(T0.""U_OpenInvntQty"", 0) AS ""AlreadyCreatedQuantity"",
+ COALESCE(T0.""U_InvntUoM"", '') AS ""InventoryUoM"", COALESCE(T0.""U_Revision"", '') AS ""RevisionCode"", COALESCE(R.""U_Description"", '') AS ""RevisionName"",
+ T0.""U_DueDate"" AS ""DueDate"", COALESCE(T0.""U_CardCode"", '') AS ""VendorCode"", COALESCE(C.""CardName"", '') AS ""VendorName"",
+ COALESCE(P.""Price"", 0) AS ""VendorPrice"", COALESCE(P.""Currency"", '') AS ""VendorCurrency"",
+ COALESCE(I.""UgpEntry"", -1) AS ""GroupBaseUoMId"", COALESCE(G.""UgpCode"", '') AS ""GroupBaseUoM"",
+ COALESCE(PU.""UomCode"", COALESCE(I.""BuyUnitMsr"", '')) AS ""PurchaseUoMCode"", COALESCE(PU.""UomName"", COALESCE(I.""BuyUnitMsr"", '')) AS ""PurchaseUoMName"",
+ COALESCE(NULLIF(I.""NumInBuy"", 0), 1) AS ""PurchaseUoMToBaseUoMQty"", COALESCE(P.""Price"", 0) * COALESCE(NULLIF(I.""NumInBuy"", 0), 1) AS ""PurchaseUoMCost"",
+ COALESCE(IU.""UomCode"", COALESCE(I.""InvntryUom"", '')) AS ""InventoryUoMCode"", COALESCE(IU.""UomName"", COALESCE(I.""InvntryUom"", '')) AS ""InventoryUoMName"",
+ 1 AS ""InventoryUoMToBaseUoMQty"", COALESCE(P.""Price"", 0) AS ""InvnentoryUoMCost"",
+ COALESCE(SU.""UomCode"", COALESCE(I.""SalUnitMsr"", '')) AS ""SalesUoMCode"", COALESCE(SU.""UomName"", COALESCE(I.""SalUnitMsr"", '')) AS ""SalesUoMName"",
+ COALESCE(NULLIF(I.""NumInSale"", 0), 1) AS ""SalesUoMToBaseUoMQty"", COALESCE(P.""Price"", 0) * COALESCE(NULLIF(I.""NumInSale"", 0), 1) AS ""SalesUoMCost"",
+ COALESCE(T0.""U_WhsCode"", '') AS ""FromWarehouse"", COALESCE(NULLIF(T0.""U_ToWhsCode"", ''), T0.""U_WhsCode"") AS ""ToWarehouse""
 FROM ""@DORBEFEN_OMRC"" T0
  LEFT JOIN ""OITM"" I ON I.""ItemCode"" = T0.""U_ItemCode""
  LEFT JOIN ""@DORBEFEN_IDT1"" R ON R.""U_ParentItemCode"" = T0.""U_ItemCode"" AND R.""U_Code"" = T0.""U_Revision""
@@ -36,13 +36,13 @@ FROM ""@DORBEFEN_OMRC"" T0
  LEFT JOIN ""OUOM"" PU ON PU.""UomEntry"" = I.""PUoMEntry""
  LEFT JOIN ""OUOM"" IU ON IU.""UomEntry"" = I.""IUoMEntry""
  LEFT JOIN ""OUOM"" SU ON SU.""UomEntry"" = I.""SUoMEntry""
-WHERE T0.""U_ScenarioCode"" = N'{0}' AND IFNULL(T0.""U_Opened"", '') <> 'C'
+WHERE T0.""U_ScenarioCode"" = N'{0}' AND COALESCE(T0.""U_Opened"", '') <> 'C'
  AND (N'{1}' = N'' OR T0.""U_ItemCode"" >= N'{1}') AND (N'{2}' = N'' OR T0.""U_ItemCode"" <= N'{2}')
  AND (N'{3}' = N'' OR T0.""U_CardCode"" >= N'{3}') AND (N'{4}' = N'' OR T0.""U_CardCode"" <= N'{4}')
 {5}
 ORDER BY T0.""U_DueDate"", T0.""Code""";
 
-        /// <summary>The same on MSSQL (its quoted names read the same there).</summary>
+        /// <summary>The same on MSSQL (its quoted names and COALESCE read the same there).</summary>
         internal const string GetRecommendations = GetRecommendationsHANA;
 
         /// <summary>The item's group (OITM ItmsGrpCod) is {0}.</summary>
@@ -56,11 +56,12 @@ ORDER BY T0.""U_DueDate"", T0.""Code""";
 
         /// <summary>
         /// The rolled cost total (TCTotal) of the item {0} and revision {1} in the warehouse {2} (its item
-        /// costing's rolled cost lines, @DORBEFEN_OITC/ITC5; ALL: any warehouse), the used line first.
+        /// costing's rolled cost lines in cost category 000, @DORBEFEN_OITC/ITC5; ALL: any warehouse), the used
+        /// line first.
         /// </summary>
         internal const string GetManufacturingOrderPrice = @"SELECT T1.""U_TCTotal"" AS ""TCTotal""
 FROM ""@DORBEFEN_OITC"" T0 JOIN ""@DORBEFEN_ITC5"" T1 ON T1.""Code"" = T0.""Code""
-WHERE T0.""U_ItemCode"" = N'{0}' AND T0.""U_RevCode"" = N'{1}' AND (N'{2}' = N'ALL' OR T1.""U_WhsCode"" = N'{2}')
+WHERE T0.""U_ItemCode"" = N'{0}' AND T0.""U_RevCode"" = N'{1}' AND T0.""U_CostCategoryCode"" = N'000' AND (N'{2}' = N'ALL' OR T1.""U_WhsCode"" = N'{2}')
 ORDER BY CASE WHEN T1.""U_Use"" = 'Y' THEN 0 ELSE 1 END";
     }
 }
