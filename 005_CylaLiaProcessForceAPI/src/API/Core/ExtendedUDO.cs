@@ -40,7 +40,7 @@ namespace CylaLia.ProcessForce.API.Core
         }
 
         /// <summary>Recomputes the object's formula fields; an object without formulas has nothing to do.</summary>
-        protected virtual void RecalcFormulas()
+        public virtual void RecalcFormulas()
         {
         }
     }

@@ -23,6 +23,12 @@ namespace CylaLia.ProcessForce.API.Core
             return fieldDictionary()[databasePropertyName];
         }
 
+        /// <summary>The number of user-defined fields (those getUDFNames lists).</summary>
+        public int Count
+        {
+            get { return getUDFNames().Length; }
+        }
+
         public string[] getUDFNames()
         {
             return fieldDictionary().GetFieldInformations

@@ -21,6 +21,12 @@ namespace CylaLia.ProcessForce.API.Queries
                     new[] { "U_ParentItemCode", "U_Code" }, new object[] { itemCode, revision });
                 return string.IsNullOrEmpty(leadTime) ? TimeSpan.Zero : DateAndTimeConversionsToolClass.ConvertLeadTimeToTimeSpan(leadTime);
             }
+
+            /// <summary>The internal lead time of the item's revision, as above, by the names the scheduling board's add rows dialog gives.</summary>
+            public static TimeSpan GetValueOfInternalLeadTime(string itemCode, string revision, string warehouse, DateTime requiredDate, string token = "")
+            {
+                return GetValueOfInternalLeadTime(token, string.Empty, string.Empty, itemCode, revision, warehouse, requiredDate, true, true);
+            }
         }
     }
 }

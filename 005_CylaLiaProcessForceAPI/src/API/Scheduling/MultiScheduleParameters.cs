@@ -25,16 +25,33 @@ namespace CylaLia.ProcessForce.API.Scheduling
             InputList.Add(mor);
         }
 
-        /// <summary>Each order's parents are the orders of the list its parent order entry names.</summary>
+        /// <summary>Each order's parents are the orders of the list its parent order entry names, and the unsaved ones it was linked to.</summary>
         public void UpdateParents()
         {
             foreach (ManufacturingOrder mor in InputList)
             {
-                mor.Parents = InputList.Where(p => p.DocEntry > 0 && p.DocEntry == mor.U_ParentMorDocEntry).ToList();
+                mor.Parents = InputList.Where(p => (p.DocEntry > 0 && p.DocEntry == mor.U_ParentMorDocEntry) || (p.DocEntry == 0 && mor.Parents.Contains(p))).ToList();
             }
         }
 
         /// <summary>Parents first: orders by their level (their depth below their top order), in their given order otherwise.</summary>
+        /// <summary>Whether the orders come from the MRP's recommendations (their semi-products are then split by the items' order quantities).</summary>
+        public bool FromMRP { get; set; }
+
+        /// <summary>
+        /// Adds, after each order of the list that no order of the list has as its parent, the unsaved orders of
+        /// its semi-products and their lower levels (ManufacturingOrder.GetMorListForSemiProductInternal).
+        /// </summary>
+        public void CreateLowerlevelChildren()
+        {
+            foreach (ManufacturingOrder mor in InputList.ToList())
+            {
+                if (InputList.Any(p => ((ManufacturingOrder)p).Parents.Contains(mor)))
+                    continue;
+                InputList.InsertRange(InputList.IndexOf(mor) + 1, mor.GetMorListForSemiProductInternal(true, FromMRP, 1d));
+            }
+        }
+
         public void SortMor()
         {
             foreach (ManufacturingOrder mor in InputList)

@@ -305,7 +305,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                                 {
                                     deliveryDate = reqDate;
                                     mor.U_RequiredDate = reqDate;
-                                    mor.U_RequiredTime = reqDate;
+                                    ((API.Documents.ManufacturingOrder.IManufacturingOrder)mor).U_RequiredTime = reqDate;
                                     mor.InternalLeadTime = SchedulingQueries.GetValueOfInternalLeadTime(itemCode: mor.U_ItemCode, revision: mor.U_Revision, warehouse: mor.U_Warehouse, requiredDate: mor.U_RequiredDate);
                                     // The delivery date is the required date plus the internal
                                     // lead time. For example, 10 May 08:00 plus a lead time of 2
@@ -362,7 +362,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                                     {
                                         var morManual = childMor as API.Documents.ManufacturingOrder.ManufacturingOrder;
                                         morManual.U_RequiredDate = deliveryDate;
-                                        morManual.U_RequiredTime = deliveryDate;
+                                        ((API.Documents.ManufacturingOrder.IManufacturingOrder)morManual).U_RequiredTime = deliveryDate;
                                         morManual.InternalLeadTime = SchedulingQueries.GetValueOfInternalLeadTime(itemCode: morManual.U_ItemCode, revision: morManual.U_Revision, warehouse: morManual.U_Warehouse, requiredDate: morManual.U_RequiredDate);
                                     }
                                     // Children are updated before the parent, and each one after
@@ -423,7 +423,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                     DataTable dataTable = itemEvent.CurrentForm.DataSources.DataTables.Item("Data");
                     var dataTableRowIndex = (itemEvent.CurrentForm.Items.Item("AddRowGrd").Specific as Grid).GetDataTableRowIndex(itemEvent.Row);
                     var itemcode = dataTable.GetValue("ItemCode", dataTableRowIndex);
-                    FormOpener.OpenMasterDataForm("DORBEFEN_1", ItemDetails.GetItemDetailCode(string.Empty, itemcode), ObjectTypes.ItemDetails);
+                    FormOpener.OpenMasterDataForm("DORBEFEN_1", API.Tools.ItemUtils.ItemDetails.GetItemDetailCode(string.Empty, itemcode), ObjectTypes.ItemDetails);
                 }
                 if (itemEvent.ColUID == "Routing")
                 {

@@ -81,11 +81,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                     newMOR.DeliveryDateTime = selectedMOR.DeliveryDateTime;
                     newMOR.InternalLeadTime = selectedMOR.InternalLeadTime;
                     newMOR.U_RequiredDate = selectedMOR.U_RequiredDate;
-                    newMOR.U_RequiredTime = selectedMOR.U_RequiredTime;
+                    ((API.Documents.ManufacturingOrder.IManufacturingOrder)newMOR).U_RequiredTime = ((API.Documents.ManufacturingOrder.IManufacturingOrder)selectedMOR).U_RequiredTime;
                     newMOR.U_PlannedEndDate = selectedMOR.U_PlannedEndDate;
-                    newMOR.U_PlannedEndTime = selectedMOR.U_PlannedEndTime;
+                    ((API.Documents.ManufacturingOrder.IManufacturingOrder)newMOR).U_PlannedEndTime = ((API.Documents.ManufacturingOrder.IManufacturingOrder)selectedMOR).U_PlannedEndTime;
                     newMOR.U_PlannedStartDate = selectedMOR.U_PlannedStartDate;
-                    newMOR.U_PlannedStartTime = selectedMOR.U_PlannedStartTime;
+                    ((API.Documents.ManufacturingOrder.IManufacturingOrder)newMOR).U_PlannedStartTime = ((API.Documents.ManufacturingOrder.IManufacturingOrder)selectedMOR).U_PlannedStartTime;
                     newMOR.DeliveryDateTime = selectedMOR.DeliveryDateTime;
                     newMOR.OriginalDeliveryDateTime = selectedMOR.OriginalDeliveryDateTime;
                     newMOR.Parents = selectedMOR.Parents;
@@ -127,11 +127,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                         childMor.CalculateScheduleResultAdditionalFields();
 
                         childMorInterface.U_RequiredDate = selectedMOR.U_RequiredDate;
-                        childMorInterface.U_RequiredTime = selectedMOR.U_RequiredTime;
+                        ((API.Documents.ManufacturingOrder.IManufacturingOrder)childMorInterface).U_RequiredTime = ((API.Documents.ManufacturingOrder.IManufacturingOrder)selectedMOR).U_RequiredTime;
                         childMorInterface.U_PlannedEndDate = selectedMOR.U_PlannedEndDate;
-                        childMorInterface.U_PlannedEndTime = selectedMOR.U_PlannedEndTime;
+                        ((API.Documents.ManufacturingOrder.IManufacturingOrder)childMorInterface).U_PlannedEndTime = ((API.Documents.ManufacturingOrder.IManufacturingOrder)selectedMOR).U_PlannedEndTime;
                         childMorInterface.U_PlannedStartDate = selectedMOR.U_PlannedStartDate;
-                        childMorInterface.U_PlannedStartTime = selectedMOR.U_PlannedStartTime;
+                        ((API.Documents.ManufacturingOrder.IManufacturingOrder)childMorInterface).U_PlannedStartTime = ((API.Documents.ManufacturingOrder.IManufacturingOrder)selectedMOR).U_PlannedStartTime;
                     }
 
                     // Finds the insertion point. It moves past the rows right after the selected
@@ -209,11 +209,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                     newMOR.DeliveryDateTime = selectedMOR.DeliveryDateTime;
                     newMOR.InternalLeadTime = selectedMOR.InternalLeadTime;
                     newMOR.U_RequiredDate = selectedMOR.U_RequiredDate;
-                    newMOR.U_RequiredTime = selectedMOR.U_RequiredTime;
+                    ((API.Documents.ManufacturingOrder.IManufacturingOrder)newMOR).U_RequiredTime = ((API.Documents.ManufacturingOrder.IManufacturingOrder)selectedMOR).U_RequiredTime;
                     newMOR.U_PlannedEndDate = selectedMOR.U_PlannedEndDate;
-                    newMOR.U_PlannedEndTime = selectedMOR.U_PlannedEndTime;
+                    ((API.Documents.ManufacturingOrder.IManufacturingOrder)newMOR).U_PlannedEndTime = ((API.Documents.ManufacturingOrder.IManufacturingOrder)selectedMOR).U_PlannedEndTime;
                     newMOR.U_PlannedStartDate = selectedMOR.U_PlannedStartDate;
-                    newMOR.U_PlannedStartTime = selectedMOR.U_PlannedStartTime;
+                    ((API.Documents.ManufacturingOrder.IManufacturingOrder)newMOR).U_PlannedStartTime = ((API.Documents.ManufacturingOrder.IManufacturingOrder)selectedMOR).U_PlannedStartTime;
                     newMOR.DeliveryDateTime = selectedMOR.DeliveryDateTime;
                     newMOR.OriginalDeliveryDateTime = selectedMOR.OriginalDeliveryDateTime;
                     newMOR.Parents = selectedMOR.Parents;
@@ -251,11 +251,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                         childMor.CalculateScheduleResultAdditionalFields();
 
                         childMorInterface.U_RequiredDate = selectedMOR.U_RequiredDate;
-                        childMorInterface.U_RequiredTime = selectedMOR.U_RequiredTime;
+                        ((API.Documents.ManufacturingOrder.IManufacturingOrder)childMorInterface).U_RequiredTime = ((API.Documents.ManufacturingOrder.IManufacturingOrder)selectedMOR).U_RequiredTime;
                         childMorInterface.U_PlannedEndDate = selectedMOR.U_PlannedEndDate;
-                        childMorInterface.U_PlannedEndTime = selectedMOR.U_PlannedEndTime;
+                        ((API.Documents.ManufacturingOrder.IManufacturingOrder)childMorInterface).U_PlannedEndTime = ((API.Documents.ManufacturingOrder.IManufacturingOrder)selectedMOR).U_PlannedEndTime;
                         childMorInterface.U_PlannedStartDate = selectedMOR.U_PlannedStartDate;
-                        childMorInterface.U_PlannedStartTime = selectedMOR.U_PlannedStartTime;
+                        ((API.Documents.ManufacturingOrder.IManufacturingOrder)childMorInterface).U_PlannedStartTime = ((API.Documents.ManufacturingOrder.IManufacturingOrder)selectedMOR).U_PlannedStartTime;
                     }
 
                     int nextInd = selectedIndex + 1;

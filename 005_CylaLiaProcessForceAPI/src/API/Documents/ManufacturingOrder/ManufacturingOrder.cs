@@ -66,7 +66,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
         public double U_ActualQty { get { return Get<double>(); } set { Set(value); } }
         public double U_Factor { get { return Get<double>(); } set { Set(value); } }
         public string U_Warehouse { get { return Get<string>(); } set { Set(value); } }
-        public string U_BOMCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_BOMCode { get { return Get<string>(); } set { Set(value); FillFromBillOfMaterials(value); } }
         public string U_RtgCode { get { return Get<string>(); } set { Set(value); } }
         public string U_SubcontractorCode { get { return Get<string>(); } set { Set(value); } }
         public string U_Classification { get { return Get<string>(); } set { Set(value); } }
