@@ -6,7 +6,7 @@ using CylaLia.ProcessForce.API.Tools.MRP.Obj;
 
 namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
 {
-    [UDOObject(ObjectTypes.ManufacturingOrder, ObjectTypes.pf_ManufacturingOrder, ObjectTypes.MO, ObjectTypes.MANUFACTURING_ORDER, ObjectTypes.MfgOrd, ObjectTypes.otMOR, ObjectTypes.ManufacturingOrders, ObjectTypes.pf_MO, ObjectTypes.otManufacturingOrder, ObjectTypes.manufacturingOrder, ObjectTypes.oManufacturingOrder, ObjectTypes.omt_ManufacturingOrder, ObjectTypes.ProcessForceManufacturingOrder, ObjectTypes.MOR, ObjectTypes.DORBEFEN_OManufacturingOrder, ObjectTypes.CT_ProductionOrder)]
+    [UDOObject(ObjectTypes.ManufacturingOrder, ObjectTypes.pf_ManufacturingOrder, ObjectTypes.MO, ObjectTypes.MANUFACTURING_ORDER, ObjectTypes.MfgOrd, ObjectTypes.otMOR, ObjectTypes.ManufacturingOrders, ObjectTypes.pf_MO, ObjectTypes.otManufacturingOrder, ObjectTypes.manufacturingOrder, ObjectTypes.oManufacturingOrder, ObjectTypes.omt_ManufacturingOrder, ObjectTypes.ProcessForceManufacturingOrder, ObjectTypes.MOR, ObjectTypes.DORBEFEN_OManufacturingOrder, ObjectTypes.CT_ProductionOrder, ObjectTypes.MORMST)]
     public partial class ManufacturingOrder : ExtendedUDO, IManufacturingOrder, IDocHeader
     {
         private readonly ManufacturingOrderItems items;

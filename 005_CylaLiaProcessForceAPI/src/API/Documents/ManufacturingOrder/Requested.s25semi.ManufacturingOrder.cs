@@ -152,9 +152,14 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
         /// required), this order as its parent and the next level; with splitByOrderQuantities the quantity is split
         /// into orders by the item's minimum and maximum order quantities (ItemUtils.Technology.GetSubChildQty). The
         /// orders share the order's reference dictionary. An item that is made in an order above is not made again.
+        /// The order's planned line quantities are worked out for its quantity first when a field changed since.
         /// </summary>
         public List<IManufacturingOrder> GetMorListForSemiProductInternal(bool lowerLevels = true, bool splitByOrderQuantities = false, double baseQuantity = 1d)
         {
+            if (RecalcRequired())
+            {
+                RecalcFormulasNew();
+            }
             var result = new List<IManufacturingOrder>();
             foreach (ManufacturingOrderItems line in items.Childs.Where(p => p.IsRowFilled()).ToList())
             {
