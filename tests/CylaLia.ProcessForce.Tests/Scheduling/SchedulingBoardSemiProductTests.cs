@@ -19,7 +19,9 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
     /// The semi-product sub-order explosion on the scheduling board (opened from the MOR selector): the add rows
     /// dialog (AddRowsEventHandler.7) adds an order built from its item's bill with an order for its semi-product,
     /// and the board's right-click copy and delete entries (MORScheduleResultsContextMenuEventHandler.2) copy an
-    /// order with new semi-product orders and delete an order with its lower levels. The bill TOP-S (quantity 1)
+    /// order with new semi-product orders and delete an order with its lower levels, and the order recommendation
+    /// screen's scheduling board pick (OrderRecommendationEventHandler's OpenSchedulingBoard) opens the board with the
+    /// rows' orders and their semi-product orders. The bill TOP-S (quantity 1)
     /// uses 2 of SEMI-S, which has a bill of its own, and 5 of RAW, which has none.
     /// </summary>
     public class SchedulingBoardSemiProductTests
@@ -63,6 +65,51 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
             RightClickAndPick(board, 1, "DORBEFEN_DeleteRow|" + board.UniqueID + "|1");
 
             Assert.Equal(new[] { "TOP-S" }, Enumerable.Range(0, rows.Rows.Count).Select(i => (string)rows.GetValue("ItemCode", i)).ToArray());
+        }
+
+        [Fact]
+        public void TheMrpScreensAllOrdersPickOpensTheBoardWithTheRowsOrdersAndTheirSemiProductOrders()
+        {
+            MakeBills("sbo_test_s25_s25semi_mrp");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+            string xml = "<Application><forms><action type=\"add\"><form uid=\"S25SEMIMRP\" FormType=\"DORBEFEN_OrdRec\" title=\"Order Recommendation\">" +
+                "<datasources><userdatasources><action type=\"add\">" +
+                string.Concat(new[] { "ManOrdSrs", "ConsPurDoc", "ConsInvReq", "ConsManOrd" }.Select(u => "<datasource uid=\"" + u + "\" type=\"9\" size=\"11\"/>")) +
+                "</action></userdatasources><DataTables><DataTable Uid=\"OrdRecDT\"><Columns>" +
+                "<Column Uid=\"0\" Type=\"2\"/><Column Uid=\"2\" Type=\"1\" MaxLength=\"1\"/><Column Uid=\"8\" Type=\"1\" MaxLength=\"1\"/>" +
+                "<Column Uid=\"7\" Type=\"1\" MaxLength=\"50\"/><Column Uid=\"RevCodeCol\" Type=\"1\" MaxLength=\"50\"/><Column Uid=\"5\" Type=\"7\"/>" +
+                "<Column Uid=\"3\" Type=\"4\"/><Column Uid=\"9\" Type=\"1\" MaxLength=\"8\"/>" +
+                "</Columns></DataTable></DataTables></datasources><items><action type=\"add\">" +
+                "<item uid=\"yca\" type=\"130\" left=\"6\" top=\"161\" width=\"180\" height=\"15\"><specific/></item>" +
+                "</action></items></form></action></forms></Application>";
+            application.LoadBatchActions(ref xml);
+            Gui.Form screen = application.Forms.Item("S25SEMIMRP");
+            screen.DataSources.UserDataSources.Item("ManOrdSrs").ValueEx = "1";
+            Gui.DataTable data = screen.DataSources.DataTables.Item("OrdRecDT");
+            data.Rows.Add(1);
+            data.SetValue("0", 0, 1);
+            data.SetValue("2", 0, "Y");
+            data.SetValue("8", 0, "W");
+            data.SetValue("7", 0, "TOP-S");
+            data.SetValue("RevCodeCol", 0, "code00");
+            data.SetValue("5", 0, 3);
+            data.SetValue("3", 0, "20270301");
+            data.SetValue("9", 0, "01");
+            // as the screen's initializer fills the combo
+            ((Gui.ButtonCombo)screen.Items.Item("yca").Specific).ValidValues.Add("MOR", "All");
+
+            Call(screen, "Set", screen.Items.Item("yca"), "MOR");
+
+            Gui.Form board = application.Forms.Cast<Gui.Form>().Last(f => f.TypeEx == "DORBEFEN_MORSEMRESH");
+            Gui.DataTable rows = board.DataSources.DataTables.Item("Data");
+            Assert.Equal(new[] { "TOP-S", "SEMI-S" }, Enumerable.Range(0, rows.Rows.Count).Select(i => (string)rows.GetValue("ItemCode", i)).ToArray());
+            Assert.Equal(6.0, (double)rows.GetValue("Quantity", 1));
         }
 
         private static void MakeBills(string database)
