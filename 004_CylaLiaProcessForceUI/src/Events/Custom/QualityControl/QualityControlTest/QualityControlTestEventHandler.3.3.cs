@@ -17,6 +17,7 @@ using CylaLia.Core.Translations;
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Forms;
 using CylaLia.Core.UI.Tools;
+using FormTools = CylaLia.ProcessForce.API.UI.Tools.FormTools;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest
 {
@@ -49,7 +50,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                         // The form is frozen while it is reloaded and always unfrozen in finally,
                         // so an error cannot leave the form frozen.
                         form.Freeze(true);
-                        udoBean = (IQualityControlTest2)UdoFactoryClass.CreateDocument();
+                        udoBean = UdoFactoryClass.CreateDocument<IQualityControlTest2>();
 
                         udoBean.LoadFromForm(form);
 
@@ -126,7 +127,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     try
                     {
                         form1.Freeze(true);
-                        udoBean1 = (IQualityControlTest2)UdoFactoryClass.CreateDocument();
+                        udoBean1 = UdoFactoryClass.CreateDocument<IQualityControlTest2>();
 
                         udoBean1.LoadFromForm(form1);
 
@@ -167,7 +168,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                             form2 = itemEvent.CurrentForm;
                             try
                             {
-                                IQualityControlTest2 udoBean2 = (IQualityControlTest2)UdoFactoryClass.CreateDocument();
+                                IQualityControlTest2 udoBean2 = UdoFactoryClass.CreateDocument<IQualityControlTest2>();
                                 udoBean2.LoadFromForm(form2);
 
                                 // Recomputes the overall test status from the line results before
@@ -191,7 +192,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                             try
                             {
                                 form2.Freeze(true);
-                                IQualityControlTest2 udoBean2 = (IQualityControlTest2)UdoFactoryClass.CreateDocument();
+                                IQualityControlTest2 udoBean2 = UdoFactoryClass.CreateDocument<IQualityControlTest2>();
                                 udoBean2.LoadFromForm(form2);
 
                                 // Matrix rows are 1-based in the UI while the document lines are
@@ -246,7 +247,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                             {
                                 form2.Freeze(true);
 
-                                IQualityControlTest2 udoBean2 = (IQualityControlTest2)UdoFactoryClass.CreateDocument();
+                                IQualityControlTest2 udoBean2 = UdoFactoryClass.CreateDocument<IQualityControlTest2>();
                                 udoBean2.LoadFromForm(form2);
 
                                 udoBean2.SetQCTestsStatus();
@@ -270,7 +271,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                             try
                             {
                                 form2.Freeze(true);
-                                IQualityControlTest2 udoBean2 = (IQualityControlTest2)UdoFactoryClass.CreateDocument();
+                                IQualityControlTest2 udoBean2 = UdoFactoryClass.CreateDocument<IQualityControlTest2>();
                                 udoBean2.LoadFromForm(form2);
 
                                 udoBean2.ItemProperties.SetCurrentLine(itemEvent.Row - 1);
@@ -328,7 +329,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     try
                     {
                         form3.Freeze(true);
-                        udoBean3 = (IQualityControlTest2)UdoFactoryClass.CreateDocument();
+                        udoBean3 = UdoFactoryClass.CreateDocument<IQualityControlTest2>();
                         udoBean3.LoadFromForm(form3);
 
                         ((EditText)form3.Items.Item("SeriesTbx").Specific).Value = DocumentSeriesTools.GetNextDocumentNumber("DORBEFEN_QCTest", udoBean3.Series).ToString();
@@ -369,7 +370,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 try
                                 {
                                     //Create the UDO
-                                    var udoBean = (IQualityControlTest2)UdoFactoryClass.CreateDocument();
+                                    udoBean = UdoFactoryClass.CreateDocument<IQualityControlTest2>();
 
                                     //Reade the documemt from form.
                                     udoBean.LoadFromForm(form4);
@@ -481,7 +482,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     {
                         form5.Freeze(true);
 
-                        udoBean5 = (IQualityControlTest2)UdoFactoryClass.CreateDocument();
+                        udoBean5 = UdoFactoryClass.CreateDocument<IQualityControlTest2>();
                         udoBean5.LoadFromForm(form5);
 
                         form5.Items.Item("MnfSerCmb").Enabled = true;
@@ -532,7 +533,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     {
                         form6.Freeze(true);
 
-                        IQualityControlTest2 udoBean6 = (IQualityControlTest2)UdoFactoryClass.CreateDocument();
+                        IQualityControlTest2 udoBean6 = UdoFactoryClass.CreateDocument<IQualityControlTest2>();
 
                         udoBean6.LoadFromForm(form6);
 
