@@ -20,6 +20,9 @@ using CylaLia.ProcessForce.UI.Forms.Custom.DataSelector;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
 {
+    // The sibling namespace Events.Custom.PickOrderMessanger (its handler) would hide the form class of that name.
+    using PickOrderMessanger = CylaLia.ProcessForce.UI.Forms.Custom.PickOrderMessanger.PickOrderMessanger;
+
     [EnableEvent("DORBEFEN_PickOrder")]
     partial class PickOrderContextMenuEventHandler : ApplicationContextMenuEvent
     {

@@ -33,6 +33,9 @@ using Microsoft.CSharp.RuntimeBinder;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
 {
+    // The sibling namespace Events.Custom.PickOrderMessanger (its handler) would hide the form class of that name.
+    using PickOrderMessanger = CylaLia.ProcessForce.UI.Forms.Custom.PickOrderMessanger.PickOrderMessanger;
+
     [EnableEvent("DORBEFEN_PickReceipt")]
     internal class PickReceiptContextMenuEventHandler : ApplicationContextMenuEvent
     {
