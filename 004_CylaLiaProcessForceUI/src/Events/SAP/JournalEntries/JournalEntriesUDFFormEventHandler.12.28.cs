@@ -33,13 +33,6 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
         {
         }
 
-        private void EnableDisableUDFFormItem(string itemUID, bool enable)
-        {
-            // Throws if the panel has no item with this UID; setting Enabled to false makes the
-            // field read-only.
-            form.Items.Item(itemUID).Enabled = enable;
-        }
-
         public override void OnPrintBefore(string FormUID, ref PItemEvent itemEvent)
         {
             try
@@ -50,13 +43,13 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
                 // Clicking "PF_LID_3" on the current form runs only after the base handling, so
                 // base logic sees the form before the click changes it. If the item is absent,
                 // Item throws and the catch reports it.
-                CylaLia.Core.DI.Database.SBODatabaseMenager.CurrentForm.Items.Item("PF_LID_3").Click();
+                CylaLia.Core.Connection.ConnectionHolder.Application.Forms.ActiveForm.Items.Item("PF_LID_3").Click();
             }
             catch (Exception ex)
             {
                 // Exceptions are reported here and not rethrown, so a failure never stops the
                 // event chain.
-                MenuEventHandler.HandleException(ex);
+                CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
         }
 
@@ -75,7 +68,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
             }
             catch (Exception ex)
             {
-                MenuEventHandler.HandleException(ex);
+                CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
         }
 
@@ -90,7 +83,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
             }
             catch (Exception ex)
             {
-                MenuEventHandler.HandleException(ex);
+                CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
         }
 
@@ -104,7 +97,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
             }
             catch (Exception ex)
             {
-                MenuEventHandler.HandleException(ex);
+                CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
         }
     }

@@ -1,0 +1,16 @@
+namespace CylaLia.ProcessForce.API.DynamicCosting.Synchronization
+{
+    /// <summary>
+    /// Passes the items' costing on to the new costing's data layer. Its callers run it only while that
+    /// data layer is ready (the licence server hands out its connection, which the stand-in never does);
+    /// no file gives the data layer's costing tables or what goes into them: it refuses.
+    /// </summary>
+    public static class ItemCostingDbSynchronizer
+    {
+        /// <summary>The costing of one item, or of every item when the item code is empty.</summary>
+        public static void SynchronizeCosting(string token, string itemCode)
+        {
+            throw new System.NotSupportedException("The new costing's data layer tables are in no file of the repository.");
+        }
+    }
+}
