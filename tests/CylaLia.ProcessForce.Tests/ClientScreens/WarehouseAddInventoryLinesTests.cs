@@ -1,5 +1,6 @@
 // The client's warehouses screen (form type 62): after a warehouse is added, its data handler brings the
-// item details' inventory lines (one per revision and warehouse) in step with the items' warehouses.
+// item details' inventory lines (one per revision and warehouse) in step with the items' warehouses; a save
+// that switches the warehouse's bin locations on or off asks for the add-on's menus to be rebuilt.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -17,8 +18,10 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
     {
         private const string Database = "sbo_test_s25_s25sap_whs";
 
+        static WarehouseAddInventoryLinesTests() => FreshDatabase.Make(Database, "ItemDetails");
+
         private const string WarehouseXml =
-            "<Application><forms><action type=\"add\"><form uid=\"S25WHS62\" FormType=\"62\" ObjectType=\"64\" title=\"Warehouses\" mode=\"3\">" +
+            "<Application><forms><action type=\"add\"><form uid=\"{0}\" FormType=\"62\" ObjectType=\"64\" title=\"Warehouses\" mode=\"{1}\">" +
             "<datasources><dbdatasources><action type=\"add\"><datasource tablename=\"OWHS\"/></action></dbdatasources></datasources>" +
             "<items><action type=\"add\"><item uid=\"1\" type=\"4\"/><item uid=\"42\" type=\"8\"/><item uid=\"41\" type=\"16\"/></action></items>" +
             "</form></action></forms></Application>";
@@ -26,26 +29,16 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
         [Fact]
         public void AnAddedWarehouseGetsItsInventoryLinesAndAGoneOneLosesThem()
         {
-            FreshDatabase.Make(Database, "ItemDetails");
             // Item A1's revision R1 has lines for W1 (with its stock limit) and W9, which the item no longer has;
             // the client's add of warehouse W2 gave the item its OITW row.
             Sql("INSERT INTO \"@DORBEFEN_OIDT\" (\"Code\", \"Name\", \"U_ItemCode\") VALUES ('A1', 'A1', 'A1')",
                 "INSERT INTO \"@DORBEFEN_IDT1\" (\"Code\", \"LineId\", \"U_Code\") VALUES ('A1', 1, 'R1')",
                 "INSERT INTO \"OITW\" (\"ItemCode\", \"WhsCode\") VALUES ('A1', 'W1'), ('A1', 'W2')",
                 "INSERT INTO \"@DORBEFEN_IDT13\" (\"Code\", \"LineId\", \"U_RevisionCode\", \"U_WhsCode\", \"U_MinStock\") VALUES ('A1', 1, 'R1', 'W1', 5), ('A1', 2, 'R1', 'W9', 0)");
-            var api = new Gui.SboGuiApi();
-            api.Connect("0");
-            Gui.Application application = api.GetApplication();
-            ConnectionHolder.Application = application;
-            Assembly.Load("CylaLia.ProcessForce.UI");
-            EventRegisterHelper.Register();
-            ItemEventRegister.RegisterAllEvents();
-            string xml = WarehouseXml;
-            application.LoadBatchActions(ref xml);
+            Gui.Application application = Open("S25WHS62", "3");
             application.Forms.Item("S25WHS62").DataSources.DBDataSources.Item("OWHS").SetValue("WhsCode", 0, "W2");
 
-            typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
-                .Invoke(null, new object[] { application, "press", new List<string> { "S25WHS62", "1" } });
+            Press(application, "S25WHS62");
 
             var lines = new List<string>();
             using (var connection = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=" + Database))
@@ -57,6 +50,47 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
             }
             Assert.Equal(new[] { "R1 W1 5 1", "R1 W2 0 2" }, lines);
         }
+
+        [Theory]
+        [InlineData("Y", true)]
+        [InlineData("N", false)]
+        public void ASaveThatSwitchesBinLocationsAsksForTheMenusRebuild(string binsAfterSave, bool rebuild)
+        {
+            string warehouse = "B" + binsAfterSave;
+            Sql("INSERT INTO \"OWHS\" (\"WhsCode\", \"WhsName\", \"BinActivat\") VALUES ('" + warehouse + "', 'Main', 'N')");
+            Gui.Application application = Open("S25WHSB" + binsAfterSave, "2");
+            application.Forms.Item("S25WHSB" + binsAfterSave).DataSources.DBDataSources.Item("OWHS").SetValue("WhsCode", 0, warehouse);
+            bool? asked = null;
+            // The client's save of the warehouse, between the add-on's before and after handlers.
+            application.FormDataEvent += (ref Gui.BusinessObjectInfo info, out bool bubble) =>
+            {
+                bubble = true;
+                if (info.BeforeAction) Sql("UPDATE \"OWHS\" SET \"BinActivat\" = '" + binsAfterSave + "' WHERE \"WhsCode\" = '" + warehouse + "'");
+                else asked = (bool)typeof(CylaLia.ProcessForce.UI.Events.SAP.Warehouses.WarehousesDataEventHandler).GetField("RebuildMenu", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            };
+
+            Press(application, "S25WHSB" + binsAfterSave);
+
+            Assert.Equal(rebuild, asked);
+        }
+
+        private static Gui.Application Open(string uid, string mode)
+        {
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+            string xml = string.Format(WarehouseXml, uid, mode);
+            application.LoadBatchActions(ref xml);
+            return application;
+        }
+
+        private static void Press(Gui.Application application, string uid) =>
+            typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { application, "press", new List<string> { uid, "1" } });
 
         private static void Sql(params string[] statements)
         {
