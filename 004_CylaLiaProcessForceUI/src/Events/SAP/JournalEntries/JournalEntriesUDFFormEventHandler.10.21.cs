@@ -7,8 +7,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries {
     /// Binds this handler to the form whose type is "-392"; other forms never reach these
     /// overrides.
     /// </summary>
-    [EnableEvent("-392")]
-    class JournalEntriesUDFFormEventHandler : ApplicationItemEvent {
+    partial class JournalEntriesUDFFormEventHandler : ApplicationItemEvent {
         public override void OnMatrixCollapsePressedBefore(string FormUID, ref PItemEvent itemEvent)
         {
         }

@@ -7,8 +7,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
     /// Subscribes this handler to form type "-392"; the overrides below stay empty, so these events
     /// reach the form with no handling here.
     /// </summary>
-    [EnableEvent("-392")]
-    class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
+    partial class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
     {
 
 

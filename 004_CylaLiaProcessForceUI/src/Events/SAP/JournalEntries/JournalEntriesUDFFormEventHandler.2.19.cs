@@ -7,8 +7,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
     /// Subscribes this handler to form type "-392"; the overrides below are empty, so drag, combo
     /// selection and data-load events on that form pass through without any action here.
     /// </summary>
-    [EnableEvent("-392")]
-    class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
+    partial class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Empty overrides leave the event unchanged; adding code to a Before handler runs ahead of

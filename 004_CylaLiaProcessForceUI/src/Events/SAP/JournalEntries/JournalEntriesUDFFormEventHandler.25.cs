@@ -18,7 +18,6 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
     /// <summary>
     /// Attaches this handler to the forms of type "-392".
     /// </summary>
-    [EnableEvent("-392")]
     partial class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
     {
         public JournalEntriesUDFFormEventHandler() : base() { }

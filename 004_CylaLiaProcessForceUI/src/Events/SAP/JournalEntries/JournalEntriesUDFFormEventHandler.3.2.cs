@@ -7,8 +7,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
     /// Registers this handler for form type "-392"; the overrides below are empty, so each event
     /// passes through with no change to itemEvent.
     /// </summary>
-    [CylaLia.Core.UI.Attributes.EnableEvent("-392")]
-    internal class JournalEntriesUDFFormEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
+    internal partial class JournalEntriesUDFFormEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
     {
         /// <summary>
         /// Empty overrides replace whatever the base class would do for these events.
