@@ -32,7 +32,7 @@ namespace CylaLia.ProcessForce.UI.Events.Global
                         // SelRow must hold an integer; a blank or non-numeric value makes
                         // int.Parse throw, and the row is then neither added nor removed.
                         var selRow = int.Parse(form.DataSources.UserDataSources.Item("SelRow").Value);
-                        (o as UIBillOfMaterial).AddRowInChild(splitted[2], selRow);
+                        (o as IUIBillOfMaterial).AddRowInChild(splitted[2], selRow);
                         (o as UIUDOBean).LoadToForm(form, new string[] { splitted[2] });
                     }
                     else if (splitted[1] == "DORBEFEN_ManufacOrd")
@@ -51,7 +51,7 @@ namespace CylaLia.ProcessForce.UI.Events.Global
                         IBillOfMaterial o = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.btBillOfMaterials) as API.Documents.BillOfMaterials.IBillOfMaterial;
                         (o as UIUDOBean).LoadFromForm(form, new string[] { splitted[2] });
                         var selRow = int.Parse(form.DataSources.UserDataSources.Item("SelRow").Value);
-                        (o as UIBillOfMaterial).DeleteRowInChild(splitted[2], selRow);
+                        (o as IUIBillOfMaterial).DeleteRowInChild(splitted[2], selRow);
                         (o as UIUDOBean).LoadToForm(form, new string[] { splitted[2] });
                         // Only the bill of materials is put into update mode after a deletion, so
                         // the form treats the removed row as a change to save; the manufacturing

@@ -383,20 +383,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients
         private bool isInitResizing;
 
         /// <summary>
-        /// These control IDs are the fields whose edits require the form to be reloaded through the
-        /// business object. Adding a control here makes its validation trigger a full reload.
+        /// The control IDs whose edits require the form to be reloaded through the business object
+        /// (none until one is added). Adding a control here makes its validation trigger a full reload.
         /// </summary>
-        private readonly HashSet<string> validatingControls = new HashSet<string>(new[]
-        {
-            CylaLia.ProcessForce.UI.Forms.Production.UDO.IdGategory.IngredientCategoryForm.Controls.ItemCode.EditId,
-            CylaLia.ProcessForce.UI.Forms.Production.UDO.IdGategory.IngredientCategoryForm.Controls.ItemCode.StaticTextId,
-            CylaLia.ProcessForce.UI.Forms.Production.UDO.IdGategory.IngredientCategoryForm.Controls.ItemCode.ButtonId,
-            IngredientCategoryForm.Controls.IngredientGroup.ComboId,
-            IngredientCategoryForm.Controls.IngredientGroup.StaticTextId,
-            IngredientCategoryForm.Controls.IngredientSet.ComboId,
-            IngredientCategoryForm.Controls.IngredientSet.StaticTextId,
-            IngredientCategoryForm.Controls.IngredientSet.MatrixId,
-            CylaLia.ProcessForce.UI.Forms.Production.UDO.IdGategory.IngredientCategoryForm.Controls.NotForecastTimePhasedDemand.CheckBoxId
-        });
+        private List<string> validatingControls;
+
+        private RectangleResizer resizer;
     }
 }

@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetailsQuestion
             this.ItemDetailsQuestionFormLabelInfoId = "QF_LBLINF";
             this.ItemDetailsQuestionFormLabelValueId = "QF_LBLVAL";
             this.ItemDetailsFormId = "DORBEFEN_ItemDetails";
-            this.ItemDetailsFormCodeEditTextId = "7";
+            this.ItemDetailsFormCodeEditTextId = "idtItCTbx";
         }
 
         public override void OnItemPressedBefore(string FormUID, ref PItemEvent itemEvent)
