@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ManufacturingOrderSeriesConfigura
   /// series, one row per manufacturing order series.
   /// </summary>
   [TableInstall]
-  public class ManufacturingOrderSeriesConfigurationTable : UDOManager
+  public partial class ManufacturingOrderSeriesConfigurationTable : UDOManager
   {
     public ManufacturingOrderSeriesConfigurationTable(IUIDIConnection connection) : base(connection) { }
     protected override IUDOTable CreateUDOTable()
