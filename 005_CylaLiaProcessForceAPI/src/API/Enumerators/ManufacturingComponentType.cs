@@ -34,5 +34,14 @@ namespace CylaLia.ProcessForce.API.Enumerators
         // The placeholder the technology screen's context menu starts its out parameter from.
         [DatabaseValue("")]
         ResourceCapacity = None,
+        // The names the bill of materials' substitutes entries give the component lines' types.
+        [DatabaseValue("")]
+        mc_Undefiend = None,
+        [DatabaseValue("IT")]
+        mc_Materials = Item,
+        [DatabaseValue("CP")]
+        mc_CoProducts = CoProduct,
+        [DatabaseValue("SC")]
+        mc_Scrap = Scrap,
     }
 }

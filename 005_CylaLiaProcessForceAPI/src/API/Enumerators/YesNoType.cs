@@ -54,5 +54,8 @@ namespace CylaLia.ProcessForce.API.Enumerators
         // The QC test pool screen's spelling.
         [DatabaseValue("Y")]
         YNY_YES = Yes,
+        // The spelling of the bill of materials' substitutes entries.
+        [DatabaseValue("N")]
+        yt_No = No,
     }
 }

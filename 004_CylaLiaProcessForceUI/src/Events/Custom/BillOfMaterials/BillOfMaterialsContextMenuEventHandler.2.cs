@@ -100,7 +100,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                     // The "000" category is the same fixed cost category used when comparisons are
                     // created and looked up in GetCostsCompareCode. Keep the three uses in step.
                     CylaLia.ProcessForce.Tools.CostedBillOfMaterials.Gui.CostedBillOfMaterialsGuiManager cls =
-                        new Tools.CostedBillOfMaterials.Gui.CostedBillOfMaterialsGuiManager(String.Empty, code, "000");
+                        new CylaLia.ProcessForce.Tools.CostedBillOfMaterials.Gui.CostedBillOfMaterialsGuiManager(String.Empty, code, "000");
                     cls.InitializeForm();
                 }
                 finally
@@ -464,7 +464,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
 
                     // The company date is the reference date the query uses when it checks
                     // substitute validity.
-                    string revDate = CylaLia.Core.Connection.ConnectionHolder.GetCompanyDate();
+                    DateTime revDate = CylaLia.Core.Connection.ConnectionHolder.GetCompanyDate();
 
                     using (CylaLia.Core.DI.Database.CTRecordset rs = new BaseSystemQueries().GetSubstituteItemsForReport(string.Empty, itemCode, itemRevCode, bomItemCode, bomItemRev, revDate, docEntry, componentType, lineNum, whsCode))
                     {
