@@ -1,6 +1,7 @@
 // The item details question dialog's OK (QF_BTN): the revision picked in its combo goes onto the lines of the item
 // shown on the item details screen, in the bills of materials and in the manufacturing orders not finished or closed.
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
@@ -36,6 +37,9 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
                 ItemEventRegister.RegisterAllEvents();
                 MethodInfo run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
 
+                // The dialog reads the first open item details screen: none of another test stays before this one.
+                foreach (Gui.Form open in application.Forms.Cast<Gui.Form>().Where(f => f.TypeEx == "DORBEFEN_ItemDetails").ToList())
+                    open.Close();
                 Gui.Form details = FormDispatcher.Dispatch("DORBEFEN_1").LoadForm();
                 details.DataSources.DBDataSources.Item("@DORBEFEN_OIDT").SetValue("U_ItemCode", 0, "Q-PART");
                 Gui.Form dialog = FormDispatcher.Dispatch("1").LoadForm();
@@ -52,6 +56,7 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
                 Assert.Equal("R2", rs.Fields.Item(0).Value);
                 rs.MoveNext();
                 Assert.Equal("R1", rs.Fields.Item(0).Value);
+                details.Close();
             }
             finally
             {

@@ -3,7 +3,7 @@
 namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
 {
     /// <summary>A manufacturing order bound to its screen's matrices.</summary>
-    public interface IUIManufacturingOrder
+    public partial interface IUIManufacturingOrder
     {
         /// <summary>The child table (its name in the object) that the screen's matrix shows.</summary>
         string GetChildName(string matrixUid);
