@@ -140,6 +140,9 @@ namespace CylaLia.ProcessForce.Gantt.Builder { internal static class NamespaceMa
 namespace CylaLia.ProcessForce.Gantt.Commit { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Gantt.Controls.MapExplorer { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Gantt.Core { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.Gantt.Core.Dependencies { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.Gantt.Core.Forms.Custom.GanttChartFormManger { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.Gantt.Core.SharedObjects { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Gantt.Forms { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Gantt.Gantt { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Gantt.General { internal static class NamespaceMarker { } }
@@ -149,6 +152,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Enums { internal static class Name
 namespace CylaLia.ProcessForce.Gantt.NEW.Data.Exceptions { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Database { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Exceptions { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Project { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.Enums { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData.Consts { internal static class NamespaceMarker { } }

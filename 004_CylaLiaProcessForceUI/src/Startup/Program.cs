@@ -28,6 +28,9 @@ namespace CylaLia.ProcessForce.UI.Startup
             // The hosted views (Gantt, diagrams) talk back to the add-on over this server's pipe.
             ConnectionHolder.EventServer = new CylaLia.Core.UI.PipeEvents.Server.EventServer(
                 "ProcessForce_" + System.Diagnostics.Process.GetCurrentProcess().Id, Guid.NewGuid().ToString("N"));
+            var ganttEvents = new CylaLia.ProcessForce.UI.Events.Custom.GanttChart.GanttXControlEventHandler();
+            ConnectionHolder.EventServer.MessageReceived += ganttEvents.MessageRecived;
+            ConnectionHolder.EventServer.ResponseMessageReceived += ganttEvents.ResponseMessageRecived;
             ConnectionHolder.EventServer.Start();
 
             new ProcessForceUIInitializer().Initialize();

@@ -234,7 +234,6 @@ namespace CylaLia.ProcessForce.API.Documents.PP { internal static class Namespac
 namespace CylaLia.ProcessForce.API.Documents.PP.Operation { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.PickOrder.Assigner { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.Plan { internal static class NamespaceMarker { } }
-namespace CylaLia.ProcessForce.API.Documents.PlanningNormalization { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.CheckpointsData { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Inspection.Finding { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Inspection.MESInspectionPoint { internal static class NamespaceMarker { } }

@@ -14,8 +14,9 @@ namespace CylaLia.Core.DI.Database
         Disabled = Out, NotConnected = Out,
         Initialized = 1,
         Default = Initialized, Correct = Initialized, Ready = Initialized, Ok = Initialized, Connected = Initialized,
-        // Working and loading objects in bulk (callers then load many at once); the stand-in layer never is.
-        Bulk = 2,
+        // Working and loading objects in bulk (callers then load many at once; the scheduling board's
+        // save calls it a transaction in progress); the stand-in layer never is.
+        Bulk = 2, TransactionInProgress = Bulk,
     }
 
     public static partial class DataLayer

@@ -75,9 +75,9 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls.WinForms
                 : columnOrders.Split(new[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries).Select(p => int.Parse(p.Trim())).ToList();
         }
 
-        public string GetMORColumnsOrder()
+        public List<int> GetMORColumnsOrder()
         {
-            return string.Join(",", Model.ManOrdersGridColumnOrders ?? new List<int>());
+            return Model.ManOrdersGridColumnOrders ?? new List<int>();
         }
 
         public void LoadTranslations(List<Tuple<string, string>> translations)

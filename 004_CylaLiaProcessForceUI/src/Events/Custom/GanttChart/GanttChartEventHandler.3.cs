@@ -4,6 +4,7 @@ using CylaLia.Core.DI.Tools;
 using CylaLia.Core.UI;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Tools;
+using Connection = CylaLia.Core.Connection;
 using CylaLia.ProcessForce.Gantt.Core.Dependencies;
 using CylaLia.ProcessForce.Gantt.Core.Forms.Custom.GanttChartFormManger;
 using CylaLia.ProcessForce.Gantt.Core.SharedObjects;

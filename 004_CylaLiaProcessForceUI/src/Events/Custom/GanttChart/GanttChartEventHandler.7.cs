@@ -33,7 +33,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using MessageBox = System.Windows.Forms.MessageBox;
-using ResourceAssignment = CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData.ResourceAssignment;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
 {

@@ -37,7 +37,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
                 boms.Add(bom);
             }
 
-            mor.U_Status = item.Status;
+            mor.U_Status = (ManufacturingOrderStatus)item.Status;
             mor.U_Priority = item.Prority;
 
             // Min and Max throw on an empty OperationsData, so every order needs at least one
@@ -71,7 +71,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
                     routOp.U_OperEndDate = opr.OperationEndDate;
                     routOp.U_OperEndTime = opr.OperationEndDate;
 
-                    routOp.U_TotalSeconds = opr.OperationEndDate - opr.OperationStartTime;
+                    routOp.U_TotalSeconds = (int)(opr.OperationEndDate - opr.OperationStartTime).TotalSeconds;
                 }
             }
 
@@ -95,7 +95,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
 
                     rscLine = (ManufacturingOrderRoutingOperationResources)(mor).RoutingOperationResources;
 
-                    if (!string.IsNullOrEmpty(rsc.RelatedToolsGroup) && rsc.RscType == ResourceType.Machine)
+                    if (!string.IsNullOrEmpty(rsc.RelatedToolsGroup) && rsc.RscType == Gantt.NEW.Data.Gantt.Tasks.ExchangeData.ResourceType.Machine)
                     {
                         // Dictionary.Add throws if two inserted machines share a RelatedToolsGroup
                         // within the same map.
@@ -173,14 +173,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
                     // Properties are copied only when the bill of materials has rows for this
                     // resource. A filled trailing row gets a fresh row first, and each copied
                     // property then opens the next row.
-                    if (bomRscLine != null && bomToTake.RoutingsOperationResourceProperties.Any(x => x.U_RtOpRscCode == bomRscLine.U_RtOpRscCode))
+                    if (bomRscLine != null && bomToTake.RoutingsOperationResourceProperties.Any(x => x.U_RtOpRscCode == bomRscLine.U_RtgOprRscCode))
                     {
                         if ((mor.RoutingOperationResourceProperties as ManufacturingOrderRoutingOperationResourceProperties).IsRowFilled())
                         {
                             mor.RoutingOperationResourceProperties.Add();
                         }
 
-                        foreach (var prop in bomToTake.RoutingsOperationResourceProperties.Where(x => x.U_RtOpRscCode == bomRscLine.U_RtOpRscCode))
+                        foreach (var prop in bomToTake.RoutingsOperationResourceProperties.Where(x => x.U_RtOpRscCode == bomRscLine.U_RtgOprRscCode))
                         {
                             mor.RoutingOperationResourceProperties.U_OprCode = prop.U_OprCode;
                             mor.RoutingOperationResourceProperties.U_PrpCode = prop.U_PrpCode;
@@ -225,7 +225,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
 
                     // A line is only ever set inactive here. An active Gantt status does not turn
                     // an inactive line back on.
-                    if (rsc.Status == Scheduling.Task.TaskStatus.Inactive)
+                    if (rsc.Status == CylaLia.ProcessForce.Scheduling.Task.TaskStatus.Inactive)
                     {
                         rscLine.U_Active = YesNoType.yntNo;
                     }
@@ -310,11 +310,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
                 // 300, run 3600 and stock 0 give 4500.
                 rscLine.U_TotalSeconds = rscLine.U_RunTotal + rscLine.U_SetupTotal + rscLine.U_StockTotal + rscLine.U_QueueTotal;
 
-                // Normalization entries are matched on order DocEntry, routing operation and line
-                // number. They get merged date and time values for each phase start and end.
-                if (thisMorNormalization.Any(x => x.Mor_DocEntry == rscLine.ManufacturingOrder.DocEntry && x.Mor_RtgOprCode == rscLine.U_RtgOprCode && x.U_Line == rscLine.U_LineNum))
+                // Normalization entries are matched on order DocEntry and resource line number. They
+                // get merged date and time values for each phase start and end.
+                if (thisMorNormalization.Any(x => x.BaseEntry == mor.DocEntry && x.BaseLine == rscLine.U_LineNum))
                 {
-                    var norm = thisMorNormalization.FirstOrDefault(x => x.Mor_DocEntry == rscLine.ManufacturingOrder.DocEntry && x.Mor_RtgOprCode == rscLine.U_RtgOprCode && x.U_Line == rscLine.U_LineNum);
+                    var norm = thisMorNormalization.FirstOrDefault(x => x.BaseEntry == mor.DocEntry && x.BaseLine == rscLine.U_LineNum);
                     norm.ToRunEnd = DateAndTimeConversionsToolClass.MergeDateAndTimeObjectsIntoOne(rsc.RunEnd, rsc.RunEndTime);
                     norm.ToQueueEnd = DateAndTimeConversionsToolClass.MergeDateAndTimeObjectsIntoOne(rsc.QueueEnd, rsc.QueueEndTime);
                     norm.ToStockEnd = DateAndTimeConversionsToolClass.MergeDateAndTimeObjectsIntoOne(rsc.StockEnd, rsc.StockEndTime);
@@ -327,9 +327,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
                 }
             }
 
-            // Rows are removed highest number first, so removing one does not shift the positions
-            // still to be removed. This relies on U_LineNum matching the row position.
-            foreach (var localresline in mor.RoutingOperationResources.Where(x => x.U_Deleted == YesNoType.yntYes).Select(x => x.U_LineNum).OrderByDescending(x => x))
+            // Lines of the allocations the chart deleted go first. Rows are removed highest number
+            // first, so removing one does not shift the positions still to be removed. This relies
+            // on U_LineNum matching the row position.
+            foreach (var localresline in mor.RoutingOperationResources.Where(x => item.Resources.Any(y => y.TaskState == TaskState.Deleted && y.LineNum == x.U_LineNum)).Select(x => x.U_LineNum).OrderByDescending(x => x))
             {
                 mor.RoutingOperationResources.DelRowAtPos(localresline);
             }

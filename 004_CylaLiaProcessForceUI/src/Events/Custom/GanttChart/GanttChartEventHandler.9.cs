@@ -203,7 +203,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
                         // The item's default revision is used to look for a bill of materials.
                         // When one exists, it is opened; otherwise the item master data form is
                         // opened.
-                        string version = ItemDetails.GetDefaultRevisionForItem(string.Empty, DocEntry, out type);
+                        string version = API.Tools.ItemUtils.ItemDetails.GetDefaultRevisionForItem(string.Empty, DocEntry, out type);
                         if (Technology.BillOfMaterialExists(string.Empty, DocEntry, version, false))
                         {
                             FormOpener.OpenBillOfMaterials(DocEntry, version, false);

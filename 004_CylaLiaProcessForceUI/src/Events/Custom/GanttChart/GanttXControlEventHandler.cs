@@ -331,7 +331,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
         
 
         /// <summary>
-        /// Unknown codes fall back to FixedHour. A null string also takes the default branch,
+        /// Unknown codes fall back to FixedHours. A null string also takes the default branch,
         /// because a switch on null matches no case label.
         /// </summary>
         private RateType GEtRateType( string str)
@@ -339,25 +339,25 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
 
             switch (str){
                 case "FM":
-                    return RateType.FixedMinute;
+                    return RateType.FixedMinutes;
                 case "FS":
-                    return RateType.FixedSetup;
+                    return RateType.FixedSeconds;
                 case "FH":
-                    return RateType.FixedHour;
+                    return RateType.FixedHours;
                 case "PPM":
-                    return RateType.PiecePerMinute;
+                    return RateType.PiecesPerMinute;
                 case "PPS":
-                    return RateType.PiecePerSetup;
+                    return RateType.PiecesPerSecond;
                 case "PPH":
-                    return RateType.PiecePerHour;
+                    return RateType.PiecesPerHour;
                 case "MPP":
-                    return RateType.MinutePerPiece;
+                    return RateType.MinutesPerPiece;
                 case "SPP":
-                    return RateType.SetupPerPiece;
+                    return RateType.SecondsPerPiece;
                 case "HPP":
-                    return RateType.HourPerPiece;
+                    return RateType.HoursPerPiece;
                 default:
-                    return RateType.FixedHour;
+                    return RateType.FixedHours;
             };
 
         }
@@ -413,7 +413,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
                         resources.StockRateType = GEtRateType(rec.Fields.Item("U_StockRate").Value);
                         resources.QueueValue = rec.Fields.Item("U_QueueTime").Value;
                         resources.SetupValue = rec.Fields.Item("U_SetupTime").Value;
-                        resources.RscType = ResourceType.Resource;
+                        resources.RscType = ResourceType.Machine;
                         resources.RunValue = rec.Fields.Item("U_RunTime").Value;
                         resources.StockValue = rec.Fields.Item("U_StockTime").Value;
                         ret.Add(resources);
@@ -516,7 +516,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
                 // Int32.Parse throws if DocEntry is not an integer. This happens after the order
                 // has already been scheduled.
                 var taskStatuses = TaskStatusHelper.GetTaskStatusForMors(string.Empty, new int[] { Int32.Parse(DocEntry) });
-                ManufacturingOrder manufacturingOrder = null;
+                Gantt.NEW.Data.Gantt.Tasks.ExchangeData.ManufacturingOrder manufacturingOrder = GantDataPreparer.getMor(mOR, additionalData, salesOroders, taskStatuses);
                 SchedulingDataPackage schedulingDataPackage = new SchedulingDataPackage();
 
                 var FormUid = e.Parameters["FormUID"].ToString();
@@ -530,7 +530,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
                     form.Mode = BoFormMode.fm_UPDATE_MODE;
                 var control = (form.Items.Item("gantt").Specific as ActiveX).Object as CylaLia.ProcessForce.Gantt.NEW.Controls.WinForms.GantXControl;
 
-                schedulingDataPackage.ManufacturingOrders = new List<ManufacturingOrder>(new ManufacturingOrder[] { });
+                schedulingDataPackage.ManufacturingOrders = new List<Gantt.NEW.Data.Gantt.Tasks.ExchangeData.ManufacturingOrder>(new Gantt.NEW.Data.Gantt.Tasks.ExchangeData.ManufacturingOrder[] { });
 
 
 

@@ -38,6 +38,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
             routingOperationResources = RegisterChild(new ManufacturingOrderRoutingOperationResources(this));
             attachments = RegisterChild(new ManufacturingOrderAttachments(this));
             routingOperationRelations = RegisterChild(new ManufacturingOrderRoutingOperationRelations(this));
+            routingOperationResourceProperties = RegisterChild(new ManufacturingOrderRoutingOperationResourceProperties(this));
         }
 
         public override string UDOCode

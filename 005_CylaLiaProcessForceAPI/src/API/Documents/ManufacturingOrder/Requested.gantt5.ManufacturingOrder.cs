@@ -154,10 +154,10 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
         public DateTime U_StockEndTime { get { return Get<DateTime>(); } set { Set(value); } }
 
         /// <summary>The queue total of the line (U_QueueTotal, seconds).</summary>
-        public TimeSpan U_QueueTotal { get { return Seconds("U_QueueTotal"); } }
-        public TimeSpan U_SetupTotal { get { return Seconds("U_SetupTotal"); } }
-        public TimeSpan U_RunTotal { get { return Seconds("U_RunTotal"); } }
-        public TimeSpan U_StockTotal { get { return Seconds("U_StockTotal"); } }
+        public TimeSpan U_QueueTotal { get { return Seconds("U_QueueTotal"); } set { SetSeconds("U_QueueTotal", value); } }
+        public TimeSpan U_SetupTotal { get { return Seconds("U_SetupTotal"); } set { SetSeconds("U_SetupTotal", value); } }
+        public TimeSpan U_RunTotal { get { return Seconds("U_RunTotal"); } set { SetSeconds("U_RunTotal", value); } }
+        public TimeSpan U_StockTotal { get { return Seconds("U_StockTotal"); } set { SetSeconds("U_StockTotal", value); } }
 
         /// <summary>The earliest planned start of the line (queue, else setup), as scheduled.</summary>
         public DateTime OriginalMinStartTime

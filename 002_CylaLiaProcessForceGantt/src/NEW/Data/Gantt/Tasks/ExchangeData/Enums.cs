@@ -42,4 +42,14 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData
         PiecesPerMinute,
         PiecesPerHour,
     }
+
+    /// <summary>
+    /// Whose times an operation of the exchange carries: Internal (the default, every routing
+    /// operation the add-on sends) or External.
+    /// </summary>
+    public enum OperationType
+    {
+        Internal,
+        External,
+    }
 }

@@ -36,6 +36,12 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData {
         public bool HasAdvancedRelation { get; set; }
         public int LineNum { get; set; }
 
+        /// <summary>
+        /// Internal: an operation of the order's routing, whose times the add-on saves from the
+        /// chart; External: one the chart shows but whose times stay as stored.
+        /// </summary>
+        public OperationType OperationType { get; set; }
+
         [XmlIgnore]
         public string TextInfo { get { return string.Format("{0} ({1})", OperationCode, OperationSequence); } }
 
