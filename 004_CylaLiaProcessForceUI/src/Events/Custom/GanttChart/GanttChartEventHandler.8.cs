@@ -327,16 +327,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
                 }
             }
 
-            // Lines of the allocations the chart deleted go first. Rows are removed highest number
-            // first, so removing one does not shift the positions still to be removed. This relies
-            // on U_LineNum matching the row position.
-            foreach (var localresline in mor.RoutingOperationResources.Where(x => item.Resources.Any(y => y.TaskState == TaskState.Deleted && y.LineNum == x.U_LineNum)).Select(x => x.U_LineNum).OrderByDescending(x => x))
+            // Lines of the allocations the chart deleted go first. Rows are removed by their
+            // position, highest first, so removing one does not shift the positions still to be
+            // removed.
+            foreach (var localresline in mor.RoutingOperationResources.Select((x, position) => new { x, position }).Where(p => item.Resources.Any(y => y.TaskState == TaskState.Deleted && y.LineNum == p.x.U_LineNum)).Select(p => p.position).OrderByDescending(x => x))
             {
                 mor.RoutingOperationResources.DelRowAtPos(localresline);
             }
             // Inactive rows go in a second pass. This includes rows just marked inactive above, so
             // they never reach the update.
-            foreach (var localresline in mor.RoutingOperationResources.Where(x => x.U_Active == YesNoType.yntNo).Select(x => x.U_LineNum).OrderByDescending(x => x))
+            foreach (var localresline in mor.RoutingOperationResources.Select((x, position) => new { x, position }).Where(p => p.x.U_Active == YesNoType.yntNo).Select(p => p.position).OrderByDescending(x => x))
             {
                 mor.RoutingOperationResources.DelRowAtPos(localresline);
             }
