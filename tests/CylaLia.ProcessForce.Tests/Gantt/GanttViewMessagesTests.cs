@@ -72,6 +72,32 @@ namespace CylaLia.ProcessForce.Tests.Gantt
             Assert.Equal(12d, alternative.RunValue);
         }
 
+        [Fact]
+        public void ResourceLoadRequestIsAnsweredWithTheOrdersMinutesInThePeriod()
+        {
+            FreshDatabase.Make("sbo_test_s25_s25gantt_load", "ManufacturingOrder");
+            // order 5 takes the press Monday 4 January 2027 8:00-11:00, order 6 the drill
+            using (var rs = new CTRecordset(string.Empty))
+                rs.DoQuery("INSERT INTO \"@DORBEFEN_MOR16\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_RscCode\", \"U_Active\", \"U_SetupStartDate\", \"U_SetupStartTime\", " +
+                    "\"U_RunEndDate\", \"U_RunEndTime\") VALUES (5, 1, 1, 'PRESS', 'Y', @p0, 800, @p0, 1100), (6, 1, 1, 'DRILL', 'Y', @p0, 800, @p0, 1100)", new DateTime(2027, 1, 4));
+            Connect();
+
+            var response = (Response)Call("ResponseMessageRecived", null, new Message
+            {
+                EventSender = "GanttXControl",
+                EventType = "GetRscData",
+                Parameters = new Dictionary<string, object>
+                {
+                    { "StartDate", "01/04/2027 09:00:00" }, { "EndDate", "01/05/2027 00:00:00" }, { "RscCode", "PRESS" }, { "FormUID", "GanttForm" },
+                },
+            }, null)[2];
+
+            var load = Exchange.AvalibilityDataPackage.Deserialize(response.ResponseObject);
+            var order = Assert.Single(load.Data);
+            Assert.Equal(5, order.DocEntry);
+            Assert.Equal(120, order.Minutes);
+        }
+
         private static void Connect()
         {
             var api = new Gui.SboGuiApi();
