@@ -161,7 +161,7 @@ namespace CylaLia.ProcessForce.Tests.API
 
         private static void InstallManufacturingOrder()
         {
-            string[] children = { "DORBEFEN_MOR1", "DORBEFEN_MOR2", "DORBEFEN_MOR3", "DORBEFEN_MOR4", "DORBEFEN_MOR6", "DORBEFEN_MOR11", "DORBEFEN_MOR12", "DORBEFEN_MOR13", "DORBEFEN_MOR14", "DORBEFEN_MOR15", "DORBEFEN_MOR16", "DORBEFEN_MOR19", "DORBEFEN_MOR20" };
+            string[] children = { "DORBEFEN_MOR1", "DORBEFEN_MOR2", "DORBEFEN_MOR3", "DORBEFEN_MOR4", "DORBEFEN_MOR6", "DORBEFEN_MOR11", "DORBEFEN_MOR12", "DORBEFEN_MOR13", "DORBEFEN_MOR14", "DORBEFEN_MOR15", "DORBEFEN_MOR16", "DORBEFEN_MOR17", "DORBEFEN_MOR19", "DORBEFEN_MOR20" };
             UserObjectsMD udo = company.GetBusinessObject(BoObjectTypes.oUserObjectsMD) as UserObjectsMD;
             if (udo.GetByKey("DORBEFEN_ManufacOrd"))
             {
