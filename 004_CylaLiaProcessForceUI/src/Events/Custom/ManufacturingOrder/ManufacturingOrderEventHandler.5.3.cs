@@ -271,7 +271,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
             }
         }
 
-        private void MakeOperationLinesDisable(SAPbouiCOM.Form frm)
+        internal static void MakeOperationLinesDisable(SAPbouiCOM.Form frm)
         {
             var mtrOpertion = (SAPbouiCOM.Matrix)frm.Items.Item("Operation").Specific;
             // The matrix is flushed first, so the data source holds the current edits before the

@@ -34,6 +34,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
     {
         private IManufacturingOrder _udo;
 
+        private SAPbouiCOM.Form form;
+
         private IManufacturingOrder udo
         {
             get
@@ -90,7 +92,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                     //** POBRANIE DANYCH Z FORMULARZA
                     //**********************************
 
-                    (udo as UIUDOBean).LoadFromForm(frm: frm, PerformAdditionalActions: true);
+                    (udo as UIUDOBean).LoadFromForm(frm, true);
 
                     //**********************************************
                     //** REJESTRACJA LINII W ISSUE TYPIE INNYM NIZ : M, B, F ORAZ BATCH/SERIAL
@@ -516,19 +518,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 
                         ||
                         QueryManager.ExecuteSimpleQuery<int>(
-                            company: string.Empty,
-                            selectedObject: "@DORBEFEN_OMAR",
-                            returnField: "DocEntry",
-                            whereField: "U_ChildDocEntry",
-                            value: order.DocEntry) != 0
+                            string.Empty,
+                            "@DORBEFEN_OMAR",
+                            "DocEntry",
+                            "U_ChildDocEntry",
+                            order.DocEntry) != 0
 
                         ||
                         QueryManager.ExecuteSimpleQuery<int>(
-                            company: string.Empty,
-                            selectedObject: "@DORBEFEN_OMAR",
-                            returnField: "DocEntry",
-                            whereField: "U_ParentDocEntry",
-                            value: order.DocEntry) != 0)
+                            string.Empty,
+                            "@DORBEFEN_OMAR",
+                            "DocEntry",
+                            "U_ParentDocEntry",
+                            order.DocEntry) != 0)
                     {
                         isChildOrParent = true;
                     }
@@ -576,8 +578,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                     .Where(x => x != currentMOR.DocEntry)
                     .ToList();
 
-                var bulkObjects = numbersToSchedule
-                    .GetBulkObjects<int, IManufacturingOrder>(company: string.Empty, objectType: ObjectTypes.pf_MO);
+                var bulkObjects = BulkUdoConverter.GetBulkObjects<int, IManufacturingOrder>(string.Empty, ObjectTypes.pf_MO, numbersToSchedule);
 
                 scheduleParams.AddRange(bulkObjects);
 
@@ -690,7 +691,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                     ManufacturingOrderEventHandler.SaveAllDataTables(form, false);
 
                     udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.pf_MO) as IManufacturingOrder;
-                    (udo as UIUDOBean).LoadFromForm(frm: form, PerformAdditionalActions: true);
+                    (udo as UIUDOBean).LoadFromForm(form, true);
 
                     // The bill of materials check runs before the issue type and phantom checks. A
                     // mismatch cancels the update with the BOM code, item and revision in the
@@ -1045,7 +1046,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                     //********************************
                     //waliduje na poziomie comboboxow
                     //bo procedury pozwalaja tak czesto na blede cykle wzp
-                    (udo as API.Documents.ManufacturingOrder.ManufacturingOrder).MakeOperationLinesDisable(frm);
+                    ManufacturingOrderEventHandler.MakeOperationLinesDisable(frm);
 
                     CylaLia.ProcessForce.API.Tools.ManufacturingOrderTools.DocumentsTools.LoadLinkedDocuments(frm);
                 }

@@ -71,7 +71,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                     // overwriting it needlessly.
                     if (manufacturingOrder.RecalcRequired())
                     {
-                        manufacturingOrder.RecalcFormulas();
+                        manufacturingOrder.RecalcFormulasNew();
                         (manufacturingOrder as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(parentForm);
                     }
                 }
