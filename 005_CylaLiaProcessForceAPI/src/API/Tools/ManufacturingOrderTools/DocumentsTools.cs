@@ -6,7 +6,7 @@ using CylaLia.ProcessForce.API.Documents.ManufacturingOrder.Helpers;
 namespace CylaLia.ProcessForce.API.Tools.ManufacturingOrderTools
 {
     /// <summary>The documents posted for a manufacturing order.</summary>
-    public static class DocumentsTools
+    public static partial class DocumentsTools
     {
         /// <summary>
         /// The order's linked document lines: its goods issue lines (IGE1, type 60) and journal lines (JDT1,
