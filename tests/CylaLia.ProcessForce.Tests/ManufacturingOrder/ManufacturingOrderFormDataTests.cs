@@ -30,9 +30,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             }
         }
 
-        // The handler is built once MultiScheduleParameters.CreateLowerlevelChildren (the semi-product sub-order
-        // explosion, branch s25semi) is in: then its line leaves OutOfBuild.props and this Skip goes.
-        [Fact(Skip = "ManufacturingOrderFormDataEventHandler waits for MultiScheduleParameters.CreateLowerlevelChildren (s25semi)")]
+        [Fact]
         public void APhantomExplodedOnAddBecomesItsBillsComponentsAndAnOrderOfAnotherItemsBillIsNotUpdated()
         {
             Company company = FreshDatabase.MakeWithUserFields(Database, new[] { "IGE1", "JDT1" }, "ManufacturingOrder", "BillOfMaterials", "ItemDetails", "ManufacturingRelations");
