@@ -420,3 +420,6 @@ CREATE TABLE IF NOT EXISTS "SBDR" ("ItemCode" varchar(50), "DocQuan" numeric(19,
 CREATE TABLE IF NOT EXISTS "OBBQ" ("AbsEntry" integer PRIMARY KEY, "ItemCode" varchar(50), "SnBMDAbs" integer, "BinAbs" integer, "OnHandQty" numeric(21,6), "WhsCode" varchar(8));
 -- How an item's issues are chosen first: 0 by serial and batch numbers, 1 by bin locations.
 ALTER TABLE "OITM" ADD COLUMN IF NOT EXISTS "IssuePriBy" smallint DEFAULT 0;
+-- A user's own decimal and thousands separators (none: the company's, OADM).
+ALTER TABLE "OUSR" ADD COLUMN IF NOT EXISTS "DecSep" varchar(1);
+ALTER TABLE "OUSR" ADD COLUMN IF NOT EXISTS "ThousSep" varchar(1);

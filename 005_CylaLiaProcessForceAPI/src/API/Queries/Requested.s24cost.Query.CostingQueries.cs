@@ -12,6 +12,15 @@ namespace CylaLia.ProcessForce.API.Queries
         /// </summary>
         public static class CostingQueries
         {
+            /// <summary>The costed bill of materials lines (@DORBEFEN_ITC7) of the item revision's costing in the cost category.</summary>
+            public static CTRecordset GetITC7Records(string token, string itemCode, string revision, string costCategory)
+            {
+                CTRecordset rs = QueryManager.CreateRecordset(token);
+                rs.DoQuery("SELECT T0.* FROM \"@DORBEFEN_ITC7\" T0 JOIN \"@DORBEFEN_OITC\" T1 ON T1.\"Code\" = T0.\"Code\" " +
+                    "WHERE T1.\"U_ItemCode\" = @p0 AND T1.\"U_RevCode\" = @p1 AND T1.\"U_CostCategoryCode\" = @p2 ORDER BY T0.\"LineId\"", itemCode, revision ?? string.Empty, costCategory);
+                return rs;
+            }
+
             public static void CreateTempItemsTable(string token, string tempName, DbConnection connection)
             {
                 Recordset(token, connection).DoQuery("CREATE LOCAL TEMPORARY TABLE \"#" + tempName + "\" (\"ItemCode\" VARCHAR(50))");

@@ -164,7 +164,7 @@ namespace CylaLia.ProcessForce.API.Costing.Performers
         }
 
         /// <summary>The seconds of a time type (0 queue, 1 setup, 2 run, 3 stock) for a batch of the quantity.</summary>
-        private static double Seconds(int type, object[] resource, double quantity)
+        internal static double Seconds(int type, object[] resource, double quantity)
         {
             string unit = Convert.ToString(resource[type * 2]);
             double time = Number(resource[type * 2 + 1]);

@@ -9,6 +9,13 @@ namespace CylaLia.ProcessForce.API.Queries.CostedBillOfMaterials
     /// </summary>
     public class CostedBillOfMaterialsQueries
     {
+        /// <summary>The bill of materials (Code) of the item's default revision; none when it has none.</summary>
+        public CTRecordset GetBomCodeForDefaultItemRevision(string token, string itemCode)
+        {
+            return Query(token, "SELECT T0.\"Code\" FROM \"@DORBEFEN_OBOM\" T0 JOIN \"@DORBEFEN_OIDT\" T1 ON T1.\"U_ItemCode\" = T0.\"U_ItemCode\" " +
+                "JOIN \"@DORBEFEN_IDT1\" T2 ON T2.\"Code\" = T1.\"Code\" AND T2.\"U_Code\" = T0.\"U_Revision\" WHERE T0.\"U_ItemCode\" = @p0 AND T2.\"U_Default\" = 'Y' ORDER BY T0.\"Code\"", itemCode);
+        }
+
         /// <summary>The rolled costs of the item revision's costing in the cost category.</summary>
         public CTRecordset GetBOMTotalCosts(string token, string itemCode, string revision, string whsCode, string costCategory)
         {

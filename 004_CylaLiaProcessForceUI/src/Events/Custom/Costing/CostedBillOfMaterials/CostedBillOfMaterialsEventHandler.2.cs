@@ -12,6 +12,8 @@ using CylaLia.Core.UI.Attributes;
 using CylaLia.ProcessForce.Tools.CostedBillOfMaterials.Settings;
 using SAPbouiCOM;
 using Form = SAPbouiCOM.Form;
+using ItemType = CylaLia.ProcessForce.API.DynamicCosting.CostedBillOfMaterials.Data.ItemType;
+using Column = SAPbouiCOM.Column;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterials
 {
@@ -691,7 +693,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterials
                 string value = item.ValueEx;
                 if (string.IsNullOrEmpty(value))
                     return CalculationType.Dynamic;
-                return value == "D" ? CalculationType.Dynamic : CalculationType.Standard;
+                return value == "D" ? CalculationType.Dynamic : CalculationType.Static;
             }
             finally
             {

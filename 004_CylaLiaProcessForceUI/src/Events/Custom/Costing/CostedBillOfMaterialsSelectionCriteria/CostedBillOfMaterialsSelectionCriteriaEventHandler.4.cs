@@ -144,12 +144,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterialsSel
 
                     // The data-layer checks apply only when dynamic costing is on; otherwise the
                     // view opens without them.
-                    bool isDynamicCostingEnabled = DynamicCostingDataManager.IsDynamicCostingEnabled(DICompany);
+                    bool isDynamicCostingEnabled = DynamicCostingDataManager.IsDynamicCostingEnabled(string.Empty);
                     if (isDynamicCostingEnabled)
                     {
                         try
                         {
-                            if (DataLayer.GetLayerState(this.DICompany) != DataLayerState.Initialized)
+                            if (DataLayer.GetLayerState(string.Empty) != DataLayerState.Initialized)
                             {
                                 StatusBarTools.DisplayErrorMessage("DORBEFEN_CostRollUp_NewCostingHowToConfigureCylaLiaLicenseServerConnectionInfo");
                                 StatusBarTools.DisplayErrorMessage("DORBEFEN_CostRollUp_NewCostingRequiresCylaLiaLicenseServerConfiguredError");
@@ -160,7 +160,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterialsSel
                             }
                             // The connection is opened only to prove it can be obtained and is
                             // disposed at once; a null or a throw both count as misconfiguration.
-                            using (var conn = DataLayer.GetConnection(DICompany))
+                            using (var conn = DataLayer.GetConnection(string.Empty))
                             {
                                 if (conn == null)
                                 {
@@ -181,7 +181,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterialsSel
                     }
 
                     // open main form
-                    CostedBillOfMaterialsGuiManager manager = new CostedBillOfMaterialsGuiManager(this.DICompany, bomCode, "000");
+                    CostedBillOfMaterialsGuiManager manager = new CostedBillOfMaterialsGuiManager(string.Empty, bomCode, "000");
                     try
                     {
                         manager.InitializeForm();
@@ -211,7 +211,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterialsSel
         private String GetBomCode(String itemCode)
         {
             CostedBillOfMaterialsQueries query = new CostedBillOfMaterialsQueries();
-            using (CTRecordset rs = query.GetBomCodeForDefaultItemRevision(DICompany, itemCode))
+            using (CTRecordset rs = query.GetBomCodeForDefaultItemRevision(string.Empty, itemCode))
             {
                 if (rs.RecordCount == 0)
                 {
@@ -324,7 +324,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterialsSel
             // Both codes are needed to look up a BOM; if either is null or empty the result is an
             // empty string, which the caller reports as a missing BOM structure.
             if (string.IsNullOrEmpty(itemCode) || string.IsNullOrEmpty(revisionCode)) { return string.Empty; }
-            return ItemUtils.Technology.GetBomCode(string.Empty, itemCode, revisionCode);
+            return API.Tools.ItemUtils.Technology.GetBomCode(string.Empty, itemCode, revisionCode);
         }
     }
 }

@@ -78,7 +78,7 @@ namespace CylaLia.ProcessForce.Tools.CostedBillOfMaterials.Gui
         /// </summary>
         private int UpdByFontSize(int value)
         {
-            return FormTools.UpdateByFontSize(value, 10);
+            return CylaLia.Core.UI.Tools.FormTools.UpdateByFontSize(value, 10);
         }
 
         /// <summary>

@@ -73,7 +73,7 @@ namespace CylaLia.ProcessForce.Tools.CostedBillOfMaterials.Gui
                 {
                     if (DataManager.Data != null)
                     {
-                        string ic =  ItemUtils.GetItemCostingCode(Token, DataManager.Data.ItemCode, DataManager.Data.RevisionCode, CostCategoryCode);
+                        string ic =  API.Tools.ItemUtils.GetItemCostingCode(Token, DataManager.Data.ItemCode, DataManager.Data.RevisionCode, CostCategoryCode);
                         var qm = new CylaLia.Core.DI.Database.QueryManager();
                         qm.SimpleTableName = "@DORBEFEN_ITC7";
                         qm.SimpleReultFields = new string[] { "U_RtgCode" };

@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.Tools.CostedBillOfMaterials.Gui
       DataManager.CollapseAll(DataManager.Data);
       // The grid is refilled and recoloured after the tree changes, so the saved column layout is
       // applied last and not overwritten.
-      LoadData(addNewRecord: true, GetRoutingCode(Form));
+      LoadData(switchRouting: true, GetRoutingCode(Form));
       LoadDataToMatrix();
       ColorAndResizeMatrixNew(true);
       LoadColumnSettings();
@@ -91,7 +91,7 @@ namespace CylaLia.ProcessForce.Tools.CostedBillOfMaterials.Gui
       
           this.Form = form;
           DataManager.ExpandAll(DataManager.Data);
-          LoadData(addNewRecord: true, GetRoutingCode(Form));
+          LoadData(switchRouting: true, GetRoutingCode(Form));
           LoadDataToMatrix();
           ColorAndResizeMatrixNew(true);
           LoadColumnSettings();
@@ -104,7 +104,7 @@ namespace CylaLia.ProcessForce.Tools.CostedBillOfMaterials.Gui
           // The grid is only rebuilt when the row's state actually changed.
           if(CollapseOrExpandRow(rowNo))
           {
-            LoadData(addNewRecord: true, GetRoutingCode(Form));
+            LoadData(switchRouting: true, GetRoutingCode(Form));
             LoadDataToMatrix();
             ColorAndResizeMatrixNew(true);
             LoadColumnSettings();
