@@ -1,0 +1,85 @@
+// The old costed bill of materials screen (form DORBEFEN_CstdBlMts, its GUI manager), opened from its selection
+// criteria screen (DORBEFEN_CostedBomSC) behind the licence check: OK on a picked item opens the tree of its default
+// revision's bill with the static costs, and a click in a row's level column collapses that row.
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
+using CylaLia.ProcessForce.Tests.API;
+using SAPbobsCOM;
+using Xunit;
+using static CylaLia.Core.UI.UIInitializator;
+using Gui = SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tests.Costing
+{
+    public class CostedBillOfMaterialsTreeTests
+    {
+        [Fact]
+        public void SelectionOpensTheCostedTreeAndALevelClickCollapsesARow()
+        {
+            Company company = FreshDatabase.Make("sbo_test_s25_s25cbom_tree", "Costing.ItemCosting", "Costing.CostCategory", "Costing.ResourceCosting",
+                "Costing.CostedBillOfMaterialsColumnSettings", "BillOfMaterials", "ItemDetails", "Configuration", "Routings", "Operations", "Resources");
+            try
+            {
+                // FG's default revision R1 has bill B1 making 2 from 4 RM (costing 5, fixed overhead 1) and, on its roll-up
+                // default routing RT1, operation OP1 with an hour a batch of RES1 (30 an hour) in cost category 000; FG's
+                // item costing holds costed lines, so no roll-up runs.
+                var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+                foreach (string sql in new[]
+                {
+                    "INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\") VALUES ('FG', 'Made item'), ('RM', 'Bought item')",
+                    "INSERT INTO \"@DORBEFEN_OIDT\" (\"Code\", \"Name\", \"U_ItemCode\") VALUES ('FG', 'FG', 'FG')",
+                    "INSERT INTO \"@DORBEFEN_IDT1\" (\"Code\", \"LineId\", \"U_Code\", \"U_Default\") VALUES ('FG', 1, 'R1', 'Y')",
+                    "INSERT INTO \"@DORBEFEN_OBOM\" (\"Code\", \"Name\", \"U_ItemCode\", \"U_Revision\", \"U_Quantity\") VALUES ('B1', 'B1', 'FG', 'R1', 2)",
+                    "INSERT INTO \"@DORBEFEN_BOM1\" (\"Code\", \"LineId\", \"U_ItemCode\", \"U_Revision\", \"U_Result\") VALUES ('B1', 1, 'RM', 'R1', 4)",
+                    "INSERT INTO \"@DORBEFEN_BOM11\" (\"Code\", \"LineId\", \"U_RtgCode\", \"U_IsRollUpDefault\") VALUES ('B1', 1, 'RT1', 'Y')",
+                    "INSERT INTO \"@DORBEFEN_BOM12\" (\"Code\", \"LineId\", \"U_RtgCode\", \"U_RtgOprCode\", \"U_OprCode\", \"U_OprSequence\") VALUES ('B1', 1, 'RT1', 1, 'OP1', 10)",
+                    "INSERT INTO \"@DORBEFEN_BOM16\" (\"Code\", \"LineId\", \"U_RtgCode\", \"U_RtgOprCode\", \"U_RscCode\", \"U_RunRate\", \"U_RunTime\") VALUES ('B1', 1, 'RT1', 1, 'RES1', 'FH', 1)",
+                    "INSERT INTO \"@DORBEFEN_ORCT\" (\"Code\", \"Name\", \"U_RscCode\", \"U_CostCategoryCode\") VALUES ('R1', 'R1', 'RES1', '000')",
+                    "INSERT INTO \"@DORBEFEN_RCT1\" (\"Code\", \"LineId\", \"U_CostType\", \"U_HourRate\") VALUES ('R1', 1, 'RT', 30)",
+                    "INSERT INTO \"@DORBEFEN_OITC\" (\"Code\", \"Name\", \"U_ItemCode\", \"U_RevCode\", \"U_CostCategoryCode\") VALUES ('CF', 'CF', 'FG', 'R1', '000'), ('CR', 'CR', 'RM', 'R1', '000')",
+                    "INSERT INTO \"@DORBEFEN_ITC1\" (\"Code\", \"LineId\", \"U_Use\", \"U_ItemCost\", \"U_FixOHSubTotal\") VALUES ('CR', 1, 'Y', 5, 1)",
+                    "INSERT INTO \"@DORBEFEN_ITC7\" (\"Code\", \"LineId\", \"U_LineLevel\", \"U_LineType\", \"U_RtgCode\") VALUES ('CF', 1, 0, 'RTG', 'RT1')",
+                })
+                    rs.DoQuery(sql);
+
+                var api = new Gui.SboGuiApi();
+                api.Connect("0");
+                Gui.Application application = api.GetApplication();
+                ConnectionHolder.Application = application;
+                Assembly.Load("CylaLia.ProcessForce.UI");
+                EventRegisterHelper.Register();
+                ItemEventRegister.RegisterAllEvents();
+                MethodInfo raise = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.UserActions").GetMethod("Raise", BindingFlags.Static | BindingFlags.NonPublic);
+
+                Gui.Form criteria = FormDispatcher.Dispatch("CostedBomC").LoadForm();
+                criteria.DataSources.UserDataSources.Item("ItemCode").ValueEx = "FG";
+                raise.Invoke(null, new object[] { criteria, Gui.BoEventTypes.et_ITEM_PRESSED, true, "1", "", -1, false, true, null });
+
+                Gui.Form form = application.Forms.Cast<Gui.Form>().Single(f => f.TypeEx == "DORBEFEN_CstdBlMts");
+                Gui.DataTable rows = form.DataSources.DataTables.Item("DataDt");
+                // The final good, its raw material, its routing, operation and resource with the resource's four time rows.
+                Assert.Equal(9, rows.Rows.Count);
+                Assert.Equal(new[] { "FinalGood", "RawMaterial", "Routing", "Operation", "Resource" }, Enumerable.Range(0, 5).Select(i => (string)rows.GetValue("Type", i)));
+                Assert.Equal("RT1", rows.GetValue("ItemCode", 2));
+                // Per unit: 4 / 2 x (5 + 1) = 12 from below, the hour's 30 over a batch of 2 is 15 at this level.
+                double Number(object text) => double.Parse((string)text, NumberStyles.Any, CultureInfo.InvariantCulture);
+                Assert.Equal(15, Number(rows.GetValue("AtlRes", 2)), 6);
+                Assert.Equal(10, Number(rows.GetValue("AtlMat", 1)), 6);
+                Assert.Equal(27, Number(rows.GetValue("TcTotal", 0)), 6);
+                Assert.Equal("27", form.DataSources.UserDataSources.Item("TcTotal").ValueEx);
+
+                raise.Invoke(null, new object[] { form, Gui.BoEventTypes.et_CLICK, false, "DataMtx", "Level2", 3, false, true, null });
+                Assert.Equal(3, rows.Rows.Count);
+                Assert.Equal("Y", rows.GetValue("Collapsed", 2));
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+    }
+}
