@@ -20,46 +20,17 @@ namespace CylaLia.ProcessForce.Tests.Costing
         [Fact]
         public void SelectionOpensTheCostedTreeAndALevelClickCollapsesARow()
         {
-            Company company = FreshDatabase.Make("sbo_test_s25_s25cbom_tree", "Costing.ItemCosting", "Costing.CostCategory", "Costing.ResourceCosting",
-                "Costing.CostedBillOfMaterialsColumnSettings", "BillOfMaterials", "ItemDetails", "Configuration", "Routings", "Operations", "Resources");
+            Company company = Make("sbo_test_s25_s25cbom_tree");
             try
             {
-                // FG's default revision R1 has bill B1 making 2 from 4 RM (costing 5, fixed overhead 1) and, on its roll-up
-                // default routing RT1, operation OP1 with an hour a batch of RES1 (30 an hour) in cost category 000; FG's
-                // item costing holds costed lines, so no roll-up runs.
-                var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
-                foreach (string sql in new[]
-                {
-                    "INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\") VALUES ('FG', 'Made item'), ('RM', 'Bought item')",
-                    "INSERT INTO \"@DORBEFEN_OIDT\" (\"Code\", \"Name\", \"U_ItemCode\") VALUES ('FG', 'FG', 'FG')",
-                    "INSERT INTO \"@DORBEFEN_IDT1\" (\"Code\", \"LineId\", \"U_Code\", \"U_Default\") VALUES ('FG', 1, 'R1', 'Y')",
-                    "INSERT INTO \"@DORBEFEN_OBOM\" (\"Code\", \"Name\", \"U_ItemCode\", \"U_Revision\", \"U_Quantity\") VALUES ('B1', 'B1', 'FG', 'R1', 2)",
-                    "INSERT INTO \"@DORBEFEN_BOM1\" (\"Code\", \"LineId\", \"U_ItemCode\", \"U_Revision\", \"U_Result\") VALUES ('B1', 1, 'RM', 'R1', 4)",
-                    "INSERT INTO \"@DORBEFEN_BOM11\" (\"Code\", \"LineId\", \"U_RtgCode\", \"U_IsRollUpDefault\") VALUES ('B1', 1, 'RT1', 'Y')",
-                    "INSERT INTO \"@DORBEFEN_BOM12\" (\"Code\", \"LineId\", \"U_RtgCode\", \"U_RtgOprCode\", \"U_OprCode\", \"U_OprSequence\") VALUES ('B1', 1, 'RT1', 1, 'OP1', 10)",
-                    "INSERT INTO \"@DORBEFEN_BOM16\" (\"Code\", \"LineId\", \"U_RtgCode\", \"U_RtgOprCode\", \"U_RscCode\", \"U_RunRate\", \"U_RunTime\") VALUES ('B1', 1, 'RT1', 1, 'RES1', 'FH', 1)",
-                    "INSERT INTO \"@DORBEFEN_ORCT\" (\"Code\", \"Name\", \"U_RscCode\", \"U_CostCategoryCode\") VALUES ('R1', 'R1', 'RES1', '000')",
-                    "INSERT INTO \"@DORBEFEN_RCT1\" (\"Code\", \"LineId\", \"U_CostType\", \"U_HourRate\") VALUES ('R1', 1, 'RT', 30)",
-                    "INSERT INTO \"@DORBEFEN_OITC\" (\"Code\", \"Name\", \"U_ItemCode\", \"U_RevCode\", \"U_CostCategoryCode\") VALUES ('CF', 'CF', 'FG', 'R1', '000'), ('CR', 'CR', 'RM', 'R1', '000')",
-                    "INSERT INTO \"@DORBEFEN_ITC1\" (\"Code\", \"LineId\", \"U_Use\", \"U_ItemCost\", \"U_FixOHSubTotal\") VALUES ('CR', 1, 'Y', 5, 1)",
-                    "INSERT INTO \"@DORBEFEN_ITC7\" (\"Code\", \"LineId\", \"U_LineLevel\", \"U_LineType\", \"U_RtgCode\") VALUES ('CF', 1, 0, 'RTG', 'RT1')",
-                })
-                    rs.DoQuery(sql);
-
-                var api = new Gui.SboGuiApi();
-                api.Connect("0");
-                Gui.Application application = api.GetApplication();
-                ConnectionHolder.Application = application;
-                Assembly.Load("CylaLia.ProcessForce.UI");
-                EventRegisterHelper.Register();
-                ItemEventRegister.RegisterAllEvents();
+                Gui.Application application = Start(company);
                 MethodInfo raise = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.UserActions").GetMethod("Raise", BindingFlags.Static | BindingFlags.NonPublic);
 
                 Gui.Form criteria = FormDispatcher.Dispatch("CostedBomC").LoadForm();
                 criteria.DataSources.UserDataSources.Item("ItemCode").ValueEx = "FG";
                 raise.Invoke(null, new object[] { criteria, Gui.BoEventTypes.et_ITEM_PRESSED, true, "1", "", -1, false, true, null });
 
-                Gui.Form form = application.Forms.Cast<Gui.Form>().Single(f => f.TypeEx == "DORBEFEN_CstdBlMts");
+                Gui.Form form = application.Forms.Cast<Gui.Form>().Last(f => f.TypeEx == "DORBEFEN_CstdBlMts");
                 Gui.DataTable rows = form.DataSources.DataTables.Item("DataDt");
                 // The final good, its raw material, its routing, operation and resource with the resource's four time rows.
                 Assert.Equal(9, rows.Rows.Count);
@@ -80,6 +51,77 @@ namespace CylaLia.ProcessForce.Tests.Costing
             {
                 company.Disconnect();
             }
+        }
+
+        [Fact]
+        public void CostsComparisonEntryOpensTheTreeForTheExampleBatchSize()
+        {
+            Company company = Make("sbo_test_s25_s25cbom_cmp");
+            try
+            {
+                Gui.Application application = Start(company);
+                // The comparison's right click remembered B1 in 000 on RT1 for an example batch size of 4.
+                System.Type initializer = Assembly.Load("CylaLia.ProcessForce.UI").GetType("CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison.CostsComparisonContextMenuInitializer");
+                initializer.GetField("CurrentBomCode").SetValue(null, "B1");
+                initializer.GetField("CurrentCostCategory").SetValue(null, "000");
+                initializer.GetField("CurrentRoutingCode").SetValue(null, "RT1");
+                initializer.GetField("CurrentBatchSize").SetValue(null, 4.0);
+                FormDispatcher.Dispatch("DORBEFEN_OCMP").LoadForm();
+
+                application.ActivateMenuItem("RMBCostBom");
+
+                Gui.Form form = application.Forms.Cast<Gui.Form>().Last(f => f.TypeEx == "DORBEFEN_CstdBlMts");
+                Gui.UserDataSources header = form.DataSources.UserDataSources;
+                Assert.Equal("RT1", header.Item("RtgCode").ValueEx);
+                Assert.Equal("4", header.Item("BatchSize").ValueEx);
+                // 27 a unit (the static costs, for a batch of the bill's quantity) in a batch of 4.
+                Assert.Equal("108", header.Item("TotalValue").ValueEx);
+                Assert.Equal("", initializer.GetField("CurrentBomCode").GetValue(null));
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+
+        private static Company Make(string database)
+        {
+            return FreshDatabase.Make(database, "Costing.ItemCosting", "Costing.CostCategory", "Costing.ResourceCosting", "Costing.CostsComparison",
+                "Costing.CostedBillOfMaterialsColumnSettings", "BillOfMaterials", "ItemDetails", "Configuration", "Routings", "Operations", "Resources");
+        }
+
+        private static Gui.Application Start(Company company)
+        {
+            // FG's default revision R1 has bill B1 making 2 from 4 RM (costing 5, fixed overhead 1) and, on its roll-up
+            // default routing RT1, operation OP1 with an hour a batch of RES1 (30 an hour) in cost category 000; FG's
+            // item costing holds costed lines, so no roll-up runs.
+            var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+            foreach (string sql in new[]
+            {
+                "INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\") VALUES ('FG', 'Made item'), ('RM', 'Bought item')",
+                "INSERT INTO \"@DORBEFEN_OIDT\" (\"Code\", \"Name\", \"U_ItemCode\") VALUES ('FG', 'FG', 'FG')",
+                "INSERT INTO \"@DORBEFEN_IDT1\" (\"Code\", \"LineId\", \"U_Code\", \"U_Default\") VALUES ('FG', 1, 'R1', 'Y')",
+                "INSERT INTO \"@DORBEFEN_OBOM\" (\"Code\", \"Name\", \"U_ItemCode\", \"U_Revision\", \"U_Quantity\") VALUES ('B1', 'B1', 'FG', 'R1', 2)",
+                "INSERT INTO \"@DORBEFEN_BOM1\" (\"Code\", \"LineId\", \"U_ItemCode\", \"U_Revision\", \"U_Result\") VALUES ('B1', 1, 'RM', 'R1', 4)",
+                "INSERT INTO \"@DORBEFEN_BOM11\" (\"Code\", \"LineId\", \"U_RtgCode\", \"U_IsRollUpDefault\") VALUES ('B1', 1, 'RT1', 'Y')",
+                "INSERT INTO \"@DORBEFEN_BOM12\" (\"Code\", \"LineId\", \"U_RtgCode\", \"U_RtgOprCode\", \"U_OprCode\", \"U_OprSequence\") VALUES ('B1', 1, 'RT1', 1, 'OP1', 10)",
+                "INSERT INTO \"@DORBEFEN_BOM16\" (\"Code\", \"LineId\", \"U_RtgCode\", \"U_RtgOprCode\", \"U_RscCode\", \"U_RunRate\", \"U_RunTime\") VALUES ('B1', 1, 'RT1', 1, 'RES1', 'FH', 1)",
+                "INSERT INTO \"@DORBEFEN_ORCT\" (\"Code\", \"Name\", \"U_RscCode\", \"U_CostCategoryCode\") VALUES ('R1', 'R1', 'RES1', '000')",
+                "INSERT INTO \"@DORBEFEN_RCT1\" (\"Code\", \"LineId\", \"U_CostType\", \"U_HourRate\") VALUES ('R1', 1, 'RT', 30)",
+                "INSERT INTO \"@DORBEFEN_OITC\" (\"Code\", \"Name\", \"U_ItemCode\", \"U_RevCode\", \"U_CostCategoryCode\") VALUES ('CF', 'CF', 'FG', 'R1', '000'), ('CR', 'CR', 'RM', 'R1', '000')",
+                "INSERT INTO \"@DORBEFEN_ITC1\" (\"Code\", \"LineId\", \"U_Use\", \"U_ItemCost\", \"U_FixOHSubTotal\") VALUES ('CR', 1, 'Y', 5, 1)",
+                "INSERT INTO \"@DORBEFEN_ITC7\" (\"Code\", \"LineId\", \"U_LineLevel\", \"U_LineType\", \"U_RtgCode\") VALUES ('CF', 1, 0, 'RTG', 'RT1')",
+            })
+                rs.DoQuery(sql);
+
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+            return application;
         }
     }
 }
