@@ -84,6 +84,43 @@ namespace CylaLia.ProcessForce.Tests.Costing
             }
         }
 
+        [Fact]
+        public void DynamicCalculationCostsTheBatchSizeOverTheYieldWithRealRawMaterialCosts()
+        {
+            Company company = Make("sbo_test_s25_s25cbom_dyn");
+            try
+            {
+                Gui.Application application = Start(company);
+                MethodInfo raise = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.UserActions").GetMethod("Raise", BindingFlags.Static | BindingFlags.NonPublic);
+                Gui.Form criteria = FormDispatcher.Dispatch("CostedBomC").LoadForm();
+                criteria.DataSources.UserDataSources.Item("ItemCode").ValueEx = "FG";
+                raise.Invoke(null, new object[] { criteria, Gui.BoEventTypes.et_ITEM_PRESSED, true, "1", "", -1, false, true, null });
+                Gui.Form form = application.Forms.Cast<Gui.Form>().Last(f => f.TypeEx == "DORBEFEN_CstdBlMts");
+                Gui.UserDataSources header = form.DataSources.UserDataSources;
+
+                // Dynamic calculation picked, real raw material costs ticked, a batch size of 6 typed.
+                header.Item("CalcType").ValueEx = "D";
+                raise.Invoke(null, new object[] { form, Gui.BoEventTypes.et_COMBO_SELECT, false, "ClcTypeCmb", "", -1, true, true, null });
+                Assert.True(form.Items.Item("UseRealCbx").Enabled);
+                header.Item("UseReal").ValueEx = "Y";
+                header.Item("BatchSize").ValueEx = "6";
+                raise.Invoke(null, new object[] { form, Gui.BoEventTypes.et_VALIDATE, false, "BatSizeTbx", "", -1, true, true, null });
+
+                // Per unit: 4 / 2 x 3 = 6 of material; the hour's 30 over the 3 good pieces of a batch of 6 is 10.
+                Gui.DataTable rows = form.DataSources.DataTables.Item("DataDt");
+                double Number(object text) => double.Parse((string)text, NumberStyles.Any, CultureInfo.InvariantCulture);
+                Assert.Equal(6, Number(rows.GetValue("AtlMat", 1)), 6);
+                Assert.Equal(0, Number(rows.GetValue("AtlFix", 1)), 6);
+                Assert.Equal(10, Number(rows.GetValue("AtlRes", 2)), 6);
+                Assert.Equal("16", header.Item("TcTotal").ValueEx);
+                Assert.Equal("6", header.Item("BatchSize").ValueEx);
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+
         private static Company Make(string database)
         {
             return FreshDatabase.Make(database, "Costing.ItemCosting", "Costing.CostCategory", "Costing.ResourceCosting", "Costing.CostsComparison",
@@ -92,16 +129,17 @@ namespace CylaLia.ProcessForce.Tests.Costing
 
         private static Gui.Application Start(Company company)
         {
-            // FG's default revision R1 has bill B1 making 2 from 4 RM (costing 5, fixed overhead 1) and, on its roll-up
+            // FG's default revision R1 has bill B1 making 2 (yield 50 %) from 4 RM (average price 3) (costing 5, fixed overhead 1) and, on its roll-up
             // default routing RT1, operation OP1 with an hour a batch of RES1 (30 an hour) in cost category 000; FG's
             // item costing holds costed lines, so no roll-up runs.
             var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
             foreach (string sql in new[]
             {
                 "INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\") VALUES ('FG', 'Made item'), ('RM', 'Bought item')",
+                "UPDATE \"OITM\" SET \"AvgPrice\" = 3 WHERE \"ItemCode\" = 'RM'",
                 "INSERT INTO \"@DORBEFEN_OIDT\" (\"Code\", \"Name\", \"U_ItemCode\") VALUES ('FG', 'FG', 'FG')",
                 "INSERT INTO \"@DORBEFEN_IDT1\" (\"Code\", \"LineId\", \"U_Code\", \"U_Default\") VALUES ('FG', 1, 'R1', 'Y')",
-                "INSERT INTO \"@DORBEFEN_OBOM\" (\"Code\", \"Name\", \"U_ItemCode\", \"U_Revision\", \"U_Quantity\") VALUES ('B1', 'B1', 'FG', 'R1', 2)",
+                "INSERT INTO \"@DORBEFEN_OBOM\" (\"Code\", \"Name\", \"U_ItemCode\", \"U_Revision\", \"U_Quantity\", \"U_Yield\") VALUES ('B1', 'B1', 'FG', 'R1', 2, 50)",
                 "INSERT INTO \"@DORBEFEN_BOM1\" (\"Code\", \"LineId\", \"U_ItemCode\", \"U_Revision\", \"U_Result\") VALUES ('B1', 1, 'RM', 'R1', 4)",
                 "INSERT INTO \"@DORBEFEN_BOM11\" (\"Code\", \"LineId\", \"U_RtgCode\", \"U_IsRollUpDefault\") VALUES ('B1', 1, 'RT1', 'Y')",
                 "INSERT INTO \"@DORBEFEN_BOM12\" (\"Code\", \"LineId\", \"U_RtgCode\", \"U_RtgOprCode\", \"U_OprCode\", \"U_OprSequence\") VALUES ('B1', 1, 'RT1', 1, 'OP1', 10)",
