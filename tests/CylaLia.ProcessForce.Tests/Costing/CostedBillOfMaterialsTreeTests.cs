@@ -1,6 +1,6 @@
 // The old costed bill of materials screen (form DORBEFEN_CstdBlMts, its GUI manager), opened from its selection
 // criteria screen (DORBEFEN_CostedBomSC) behind the licence check: OK on a picked item opens the tree of its default
-// revision's bill with the static costs, and a click in a row's level column collapses that row.
+// revision's bill with the static costs, a click in a row's level column collapses that row and Save keeps it.
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.Costing
     public class CostedBillOfMaterialsTreeTests
     {
         [Fact]
-        public void SelectionOpensTheCostedTreeAndALevelClickCollapsesARow()
+        public void SelectionOpensTheCostedTreeALevelClickCollapsesARowAndSaveKeepsIt()
         {
             Company company = Make("sbo_test_s25_s25cbom_tree");
             try
@@ -46,6 +46,15 @@ namespace CylaLia.ProcessForce.Tests.Costing
                 raise.Invoke(null, new object[] { form, Gui.BoEventTypes.et_CLICK, false, "DataMtx", "Level2", 3, false, true, null });
                 Assert.Equal(3, rows.Rows.Count);
                 Assert.Equal("Y", rows.GetValue("Collapsed", 2));
+
+                // Save keeps the tree as a saved costed bill of materials: its totals and a line a row (the raw material, routing, operation, resource).
+                raise.Invoke(null, new object[] { form, Gui.BoEventTypes.et_ITEM_PRESSED, true, "SaveBtn", "", -1, false, true, null });
+                var saved = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+                saved.DoQuery("SELECT T0.\"U_ItemCode\", T0.\"U_TCTotal\", (SELECT COUNT(*) FROM \"@DORBEFEN_CBM1\" T1 WHERE T1.\"Code\" = T0.\"Code\") FROM \"@DORBEFEN_OCBM\" T0");
+                Assert.Equal(1, saved.RecordCount);
+                Assert.Equal("FG", saved.Fields.Item(0).Value);
+                Assert.Equal(27, System.Convert.ToDouble(saved.Fields.Item(1).Value), 6);
+                Assert.Equal(4, System.Convert.ToInt32(saved.Fields.Item(2).Value));
             }
             finally
             {
@@ -123,7 +132,7 @@ namespace CylaLia.ProcessForce.Tests.Costing
 
         private static Company Make(string database)
         {
-            return FreshDatabase.Make(database, "Costing.ItemCosting", "Costing.CostCategory", "Costing.ResourceCosting", "Costing.CostsComparison",
+            return FreshDatabase.Make(database, "Costing.ItemCosting", "Costing.CostCategory", "Costing.ResourceCosting", "Costing.CostsComparison", "Costing.CostedBillOfMaterials",
                 "Costing.CostedBillOfMaterialsColumnSettings", "BillOfMaterials", "ItemDetails", "Configuration", "Routings", "Operations", "Resources");
         }
 
