@@ -53,7 +53,6 @@ namespace CylaLia.ProcessForce.API.DynamicCosting.CostedBillOfMaterials.Data
             IsExtracted = Data != null;
             if (IsExtracted)
             {
-                Data.ItemName = Data.ItemName ?? string.Empty;
                 SetTotalValues(Data, Data.BatchSize);
             }
         }
