@@ -94,6 +94,36 @@ namespace CylaLia.ProcessForce.Tests.Costing
         }
 
         [Fact]
+        public void TheBillOfMaterialsCostedBomEntryOpensTheTreeOfTheShownBill()
+        {
+            Company company = Make("sbo_test_s25_bomctx_cbom");
+            try
+            {
+                Gui.Application application = Start(company);
+                // The bill of materials screen (its right-click handler, BillOfMaterialsContextMenuEventHandler) showing B1.
+                Gui.Form bill = FormDispatcher.Dispatch("DORBEFEN_2").LoadForm();
+                bill.DataSources.DBDataSources.Item("@DORBEFEN_OBOM").SetValue("Code", 0, "B1");
+                bill.Mode = Gui.BoFormMode.fm_OK_MODE;
+                // A right click offers the entry (its context menu initializer), which is then picked.
+                application.RightClickEvent += (ref Gui.ContextMenuInfo info, out bool bubble) =>
+                {
+                    bubble = true;
+                    if (info.BeforeAction && bill.Menu.Exists("DORBEFEN_CostedBOM"))
+                        application.ActivateMenuItem("DORBEFEN_CostedBOM");
+                };
+                typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
+                    .Invoke(null, new object[] { application, "rclick", new System.Collections.Generic.List<string> { bill.UniqueID, "Items" } });
+
+                Gui.Form form = application.Forms.Cast<Gui.Form>().Last(f => f.TypeEx == "DORBEFEN_CstdBlMts");
+                Assert.Equal("27", form.DataSources.UserDataSources.Item("TcTotal").ValueEx);
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+
+        [Fact]
         public void DynamicCalculationCostsTheBatchSizeOverTheYieldWithRealRawMaterialCosts()
         {
             Company company = Make("sbo_test_s25_s25cbom_dyn");
