@@ -19,6 +19,11 @@ namespace CylaLia.ProcessForce.API.Actions.CreatePickReceiptForProductionReceipt
         MaterialIssueOrAdjustmentScrap,
         /// <summary>The order's product where no pick receipt bases on it yet (MOR_FG).</summary>
         MaterialIssueOrAdjustmentHasNoBasesInPickReceipt,
+        // The order screen's right-click names (s25morc): its scrap and co-product receipts, and the receipt of
+        // everything the order makes (a judgement: "others" beside the operations' lines, the receipt "all").
+        Scrap = MaterialIssueOrAdjustmentScrap,
+        CoProduct = MaterialIssueOrAdjustmentCoProduct,
+        ProductionReceiptOthers = All,
     }
 
     public interface ICreatePickReceiptForProductionReceiptInternal

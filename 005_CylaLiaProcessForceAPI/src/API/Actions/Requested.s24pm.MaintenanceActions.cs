@@ -3,6 +3,7 @@
 // their members as the handler calls them. No action of the API implements them (the factory reports it):
 // the adjustment corrects the line's FIFO cost layers, and nothing in the repository describes those layers
 // or the correction documents; no file describes the pick order made for a maintenance issue.
+using CylaLia.ProcessForce.API.Actions.CreateAdjustment.HelpStructures;
 using CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder;
 
 namespace CylaLia.ProcessForce.API.Actions.CreateAdjustment
@@ -10,13 +11,19 @@ namespace CylaLia.ProcessForce.API.Actions.CreateAdjustment
     public interface ICreateAdjustment
     {
         IMaintenanceOrder MaintenanceOrder { get; set; }
+        /// <summary>The manufacturing order whose document line is adjusted (the order screen's adjustment entry).</summary>
+        CylaLia.ProcessForce.API.Documents.ManufacturingOrder.IManufacturingOrder ManufacturingOrder { get; set; }
         string ItemCode { get; set; }
         int OperEntry { get; set; }
         int OperLine { get; set; }
         AdjustmentEnums.AdjustmentType AdjustmentType { get; set; }
         bool DoAction(out object newDocEntry);
     }
+}
 
+// The namespace every caller names the adjustment's enumerations by.
+namespace CylaLia.ProcessForce.API.Actions.CreateAdjustment.HelpStructures
+{
     public static class AdjustmentEnums
     {
         /// <summary>The adjusted line's document: a receipt from (R) or an issue for (I) production.</summary>
@@ -24,6 +31,10 @@ namespace CylaLia.ProcessForce.API.Actions.CreateAdjustment
         {
             RIssueForProduction,
             IIssueForProduction,
+            /// <summary>A manufacturing order's goods receipt line (59) corrected down.</summary>
+            AdjustmentLess,
+            /// <summary>A manufacturing order's goods issue line (60) corrected up.</summary>
+            AdjustmentPlus,
         }
     }
 }

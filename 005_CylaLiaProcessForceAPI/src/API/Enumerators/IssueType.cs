@@ -14,5 +14,11 @@ namespace CylaLia.ProcessForce.API.Enumerators
         /// cell locked while such lines count). A judgement: "B", the code the order screen's and the BOM technology screen's
         /// resource checks compare with in the same rule.</summary>
         public const string GlobalCorrection = "B";
+        /// <summary>A resource line whose time is recorded from the order as planned (the order's "time recording" entry).
+        /// A judgement: "B", the backflush code of the order's material lines, read as the automatic issue.</summary>
+        public const string Auto = "B";
+        /// <summary>A resource line whose time is recorded per operation when asked (the operation's "time recording" entry).
+        /// A judgement: "M", the manual code of the order's material lines and 001's default.</summary>
+        public const string AsRequired = "M";
     }
 }

@@ -43,6 +43,11 @@ namespace CylaLia.ProcessForce.API.Enumerators
         [DatabaseValue("ST")]
         S = Started,
         [DatabaseValue("FI")]
-        F = Finished
+        F = Finished,
+        // The names the order screen's operation delete checks (a judgement: both read as closed, CL).
+        [DatabaseValue("CL")]
+        ClosedAction = Closed,
+        [DatabaseValue("CL")]
+        ClosedManually = Closed,
     }
 }

@@ -22,5 +22,13 @@ namespace CylaLia.ProcessForce.API.Enumerators
         Rework,
         Employee,
         Machine,
+        // The order screen's right-click names: the setup (its operation entry's "pre-aggregation") and the
+        // stock time (its "transfer", its resource entry's "storage").
+        [DatabaseValue("S")]
+        PreAggregation = Setup,
+        [DatabaseValue("L")]
+        Transfer = Stock,
+        [DatabaseValue("L")]
+        Storage = Stock,
     }
 }

@@ -34,5 +34,10 @@ namespace CylaLia.ProcessForce.API.Enumerators
         rtTool = Tool,
         /// <summary>The load report's fixture, counted on its machine's times (no code in the database's values).</summary>
         rtFixture = 12,
+        // The order screen's right-click names (a tool, a subcontractor).
+        [DatabaseValue("T")]
+        Tools = Tool,
+        [DatabaseValue("S")]
+        S = Subcontractor,
     }
 }

@@ -9,7 +9,7 @@ namespace CylaLia.ProcessForce.API.Scheduling
     /// are added one by one, then each is tied to its parent order among them and the list is
     /// sorted so that a parent comes before its suborders.
     /// </summary>
-    public class MultiScheduleParameters
+    public partial class MultiScheduleParameters
     {
         private readonly string token;
 

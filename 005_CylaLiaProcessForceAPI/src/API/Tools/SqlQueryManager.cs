@@ -8,9 +8,9 @@ namespace CylaLia.ProcessForce.API.Tools
     public static class SqlQueryManager
     {
         /// <summary>The numbers as the list of an IN (...) condition: "1,2,3"; NULL (no row matches) for none.</summary>
-        public static string GenerateSqlInStatment(List<int> values)
+        public static string GenerateSqlInStatment(IEnumerable<int> values)
         {
-            if (values == null || values.Count == 0)
+            if (values == null || !values.Any())
                 return "NULL";
             return string.Join(",", values.Select(v => v.ToString(CultureInfo.InvariantCulture)));
         }

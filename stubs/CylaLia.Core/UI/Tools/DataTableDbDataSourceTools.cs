@@ -92,8 +92,11 @@ namespace CylaLia.Core.UI.Tools
             return document;
         }
 
+        /// <summary>What a target cell holds for a source cell's value (FillDynamicValuesForDataTable).</summary>
+        public delegate string ReturnValueDelegate(string value);
+
         /// <summary>Sets the target column of each row to what the function gives for the source column.</summary>
-        public static void FillDynamicValuesForDataTable(this DataTable dataTable, string sourceColumn, string targetColumn, Func<string, string> value)
+        public static void FillDynamicValuesForDataTable(this DataTable dataTable, string sourceColumn, string targetColumn, ReturnValueDelegate value)
         {
             for (int row = 0; row < dataTable.Rows.Count; row++)
             {

@@ -29,7 +29,7 @@ namespace CylaLia.Core.UI.Tools
             return date.Date + ConvertTimeAsNumberToTimeSpanObject(time.ToString(CultureInfo.InvariantCulture));
         }
 
-        public static DateTime MergeDateAndTimeObjectsIntoOne(DateTime date, DateTime time)
+        public static DateTime MergeDateAndTimeObjectsIntoOne(this DateTime date, DateTime time)
         {
             return date.Date + time.TimeOfDay;
         }
@@ -144,6 +144,12 @@ namespace CylaLia.Core.UI.Tools
         public static string GetTimeFromDateTimeObject(DateTime time, bool h24)
         {
             return time.ToString(h24 ? "HH:mm" : "hh:mmtt", CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>The time of day in the company's time format (its 24-hour setting).</summary>
+        public static string GetTimeFromDateTimeObject(DateTime time, DateTimeFormattingSapSettings format)
+        {
+            return GetTimeFromDateTimeObject(time, format.h24);
         }
 
         /// <summary>A date as the data sources keep it (yyyyMMdd); none is empty.</summary>

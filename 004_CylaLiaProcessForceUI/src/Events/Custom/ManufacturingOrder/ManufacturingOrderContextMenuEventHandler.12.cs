@@ -226,7 +226,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
             // loaded into the form.
             otr.Series=OperationTimeRecordingsForm.GetDefaultSeries();
             // The document is only shown on the form for review; nothing here saves it.
-            var formOtr = Forms.FormDispatcher.Dispatch("DORBEFEN_86").LoadForm();
+            var formOtr = CylaLia.Core.UI.Forms.FormDispatcher.Dispatch("DORBEFEN_86").LoadForm();
             try
             {
                 // The form is frozen while it is filled so it redraws once at the end. The finally

@@ -62,7 +62,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                     (menuEvent.CurrentForm.Items.Item("Series").Specific as ComboBox).ValidValues.LoadSeries("DORBEFEN_ManufacOrd", BoSeriesMode.sf_Add);
 
                     int docNum = 0;
-                    int series = DocumentsHelper.GetDefaultSeriesForDocument(ConnectionHolder.GetCompany(), "DORBEFEN_ManufacOrd", out docNum);
+                    int series = DocumentsHelper.GetDefaultSeriesForDocument(ConnectionHolder.GetCompany(), "DORBEFEN_ManufacOrd", ref docNum);
                     var dataSource = menuEvent.CurrentForm.DataSources.DBDataSources.Item("@DORBEFEN_OMOR");
                     dataSource.SetValue("Series", 0, series.ToString());
                     dataSource.SetValue("DocNum", 0, docNum.ToString());
@@ -191,7 +191,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                             // warning is shown and the event is stopped from bubbling.
                             if (ConnectionHolder.Application.Menus.Item("15883").Checked == true)
                             {
-                                FormTools.ClickPicker(form, "HidOQMTbx");
+                                CylaLia.ProcessForce.Tools.FormTools.ClickPicker(form, "HidOQMTbx");
                             }
                             else
                             {
@@ -243,7 +243,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                             #region Create Test
                             if (ConnectionHolder.Application.Menus.Item("15883").Checked == true)
                             {
-                                FormTools.ClickPicker(form, "HidCQTTbx");
+                                CylaLia.ProcessForce.Tools.FormTools.ClickPicker(form, "HidCQTTbx");
                             }
                             else
                             {
@@ -287,7 +287,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                             #region Open Test
                             if (ConnectionHolder.Application.Menus.Item("15883").Checked == true)
                             {
-                                FormTools.ClickPicker(form, "HidOQTTbx");
+                                CylaLia.ProcessForce.Tools.FormTools.ClickPicker(form, "HidOQTTbx");
                             }
                             else
                             {
@@ -330,7 +330,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                             #region Create Test
                             if (ConnectionHolder.Application.Menus.Item("15883").Checked == true)
                             {
-                                FormTools.ClickPicker(form, "HidCQOTbx");
+                                CylaLia.ProcessForce.Tools.FormTools.ClickPicker(form, "HidCQOTbx");
                             }
                             else
                             {
@@ -372,7 +372,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                             #region Open Test
                             if (ConnectionHolder.Application.Menus.Item("15883").Checked == true)
                             {
-                                FormTools.ClickPicker(form, "HidOQOTbx");
+                                CylaLia.ProcessForce.Tools.FormTools.ClickPicker(form, "HidOQOTbx");
                             }
                             else
                             {
@@ -415,7 +415,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                             #region Create Test
                             if (ConnectionHolder.Application.Menus.Item("15883").Checked == true)
                             {
-                                FormTools.ClickPicker(form, "HidCQRTbx");
+                                CylaLia.ProcessForce.Tools.FormTools.ClickPicker(form, "HidCQRTbx");
                             }
                             else
                             {
@@ -456,7 +456,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                             #region Open Test
                             if (ConnectionHolder.Application.Menus.Item("15883").Checked == true)
                             {
-                                FormTools.ClickPicker(form, "HidOQRTbx");
+                                CylaLia.ProcessForce.Tools.FormTools.ClickPicker(form, "HidOQRTbx");
                             }
                             else
                             {
@@ -645,7 +645,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                         var item1 = items.Item("Series");
                         var comboBox = (item1.Specific as SAPbouiCOM.ComboBox);
                         int docNum = 0;
-                        int series = DocumentsHelper.GetDefaultSeriesForDocument(ConnectionHolder.GetCompany(), "DORBEFEN_ManufacOrd", out docNum);
+                        int series = DocumentsHelper.GetDefaultSeriesForDocument(ConnectionHolder.GetCompany(), "DORBEFEN_ManufacOrd", ref docNum);
                         var dataSources = form.DataSources;
                         var dbDataSources = dataSources.DBDataSources;
                         var dbDataSouce1 = dbDataSources.Item("@DORBEFEN_OMOR");

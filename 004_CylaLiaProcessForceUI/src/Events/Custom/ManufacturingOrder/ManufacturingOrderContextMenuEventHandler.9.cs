@@ -168,7 +168,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                 API.Scheduling.ScheduleResults results = new API.Scheduling.ScheduleManager(String.Empty).Schedule(parameters);
                 progressBarManger.NextPosition();
 
-                CylaLia.ProcessForce.UI.Forms.Custom.MORScheduleResults.MORScheduleResultsForm.Mode = Tools.Schedule.Mode.SemiCreationUpdate;
+                CylaLia.ProcessForce.UI.Forms.Custom.MORScheduleResults.MORScheduleResultsForm.Mode = CylaLia.ProcessForce.Tools.Schedule.Mode.SemiCreationUpdate;
                 CylaLia.ProcessForce.UI.Forms.Custom.MORScheduleResults.MORScheduleResultsForm.ResultsToLoad = results;
             }
             finally
@@ -234,7 +234,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
          
             API.Scheduling.ScheduleResults results = new API.Scheduling.ScheduleManager(String.Empty).Schedule(parameters);
             // Add mode tells the results form that the orders are not yet saved.
-            CylaLia.ProcessForce.UI.Forms.Custom.MORScheduleResults.MORScheduleResultsForm.Mode = isAdd ? Tools.Schedule.Mode.SemiCreationAdd : Tools.Schedule.Mode.SemiCreationUpdate;
+            CylaLia.ProcessForce.UI.Forms.Custom.MORScheduleResults.MORScheduleResultsForm.Mode = isAdd ? CylaLia.ProcessForce.Tools.Schedule.Mode.SemiCreationAdd : CylaLia.ProcessForce.Tools.Schedule.Mode.SemiCreationUpdate;
             CylaLia.ProcessForce.UI.Forms.Custom.MORScheduleResults.MORScheduleResultsForm.ResultsToLoad = results;
             // The results form expects "B" for backward scheduling and "F" for any other method.
             CylaLia.ProcessForce.UI.Forms.Custom.MORScheduleResults.MORScheduleResultsForm.ScheduleMode = mainMor.U_SchedulingMtd == API.Documents.ManufacturingOrder.PF_MORSchedulingMthd.Backward ? "B" : "F";
@@ -342,7 +342,7 @@ group by t1.""DocNum"",t0.""DocEntry"",t0.""U_LineNum"", t0.""U_OprCode"",t2.""U
             // string literal.
             DataSelectorForm.DataTable =
                string.Format(str,
-               SqlQueryManager.GenerateSqlInStatment(docentrys),
+               API.Tools.SqlQueryManager.GenerateSqlInStatment(docentrys),
                Translation.GetTranslatedMessage("DORBEFEN_MOR_OprStatusST").Replace("'", "''"),
                Translation.GetTranslatedMessage("DORBEFEN_MOR_OprStatusNS").Replace("'", "''"),
                Translation.GetTranslatedMessage("DORBEFEN_MOR_OprStatusHO").Replace("'", "''"),

@@ -231,7 +231,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
         /// listed key columns. When clearDataTables is set, each grid is emptied right after its
         /// own copy, so its rows live only in the DB data source from then on.
         /// </summary>
-        public static void SaveAllDataTables(Form frm, bool clearDataTables)
+        public static void SaveAllDataTables(Form frm, bool clearDataTables = false)
         {
             #region operations in rounting resources copy
             DataTable mrk = frm.DataSources.DataTables.Item("OprRscGrdDT");

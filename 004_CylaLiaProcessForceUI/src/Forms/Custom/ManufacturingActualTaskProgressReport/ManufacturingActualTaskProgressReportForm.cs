@@ -21,6 +21,9 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingActualTaskProgressRe
    )]
     public class ManufacturingActualTaskProgressReportForm : AbstractFormInitializer
     {
+        /// <summary>The manufacturing order whose tasks the report shows (set by the order's right-click entry before it opens the report).</summary>
+        public static int DocEntry { get; set; }
+
         public ManufacturingActualTaskProgressReportForm(Application application) : base(application)
         {
         }

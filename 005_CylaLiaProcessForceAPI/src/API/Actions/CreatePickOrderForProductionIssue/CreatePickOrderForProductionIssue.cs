@@ -33,8 +33,8 @@ namespace CylaLia.ProcessForce.API.Actions.CreatePickOrderForProductionIssue
     /// planned quantity. Lines with nothing open are passed over; the pick order's lines are kept and
     /// its trailing empty line is filled first.
     /// </summary>
-    [UDOAction(ActionType.CreateFromMOR, ActionType.CreatePickOrderForProductionIssue)]
-    public class CreatePickOrderForProductionIssue : ICreatePickOrderForProductionIssueInternal
+    [UDOAction(ActionType.CreateFromMOR, ActionType.CreatePickOrderForProductionIssue, ActionType.CreatePickOrder)]
+    public partial class CreatePickOrderForProductionIssue : ICreatePickOrderForProductionIssueInternal, ICreatePickOrderForProductionIssue
     {
         private readonly string token;
         private readonly List<int> orders = new List<int>();

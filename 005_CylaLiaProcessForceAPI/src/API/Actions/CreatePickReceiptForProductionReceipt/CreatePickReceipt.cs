@@ -19,8 +19,8 @@ namespace CylaLia.ProcessForce.API.Actions.CreatePickReceiptForProductionReceipt
     /// </summary>
     // A judgement: the receipt lines mirror the pick order's copy from orders (document type 60 there, the
     // goods issue; 59, the goods receipt, here); a product line's base line is 0 (the order's header).
-    [UDOAction(ActionType.CreatePickReceipt, ActionType.CreatePickReceiptForProductionReceipt)]
-    public class CreatePickReceipt : ICreatePickReceiptForProductionReceiptInternal
+    [UDOAction(ActionType.CreatePickReceipt, ActionType.CreatePickReceiptForProductionReceipt, ActionType.CreateReceiptDocument)]
+    public partial class CreatePickReceipt : ICreatePickReceiptForProductionReceiptInternal, ICreatePickReceiptForProductionReceipt
     {
         private readonly string token;
         private readonly List<int> orders = new List<int>();
@@ -30,7 +30,8 @@ namespace CylaLia.ProcessForce.API.Actions.CreatePickReceiptForProductionReceipt
             this.token = token ?? string.Empty;
         }
 
-        public PickOrderdReceiptType ReceiptType { get; set; }
+        /// <summary>What the receipt is made of; unless told otherwise, the orders' products (the order screen's receipt from production).</summary>
+        public PickOrderdReceiptType ReceiptType { get; set; } = PickOrderdReceiptType.MaterialIssueOrAdjustmentHasNoBasesInPickReceipt;
 
         public bool OmmitHeader { get; set; }
 

@@ -36,6 +36,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
             routingOperationInputOutput = RegisterChild(new ManufacturingOrderRoutingOperationInputOutput(this));
             routingOperationInputOutputProperties = RegisterChild(new ManufacturingOrderRoutingOperationInputOutputProperties(this));
             routingOperationResources = RegisterChild(new ManufacturingOrderRoutingOperationResources(this));
+            routingOperationResourceProperties = RegisterChild(new ManufacturingOrderRoutingOperationResourceProperties(this));
             attachments = RegisterChild(new ManufacturingOrderAttachments(this));
             routingOperationRelations = RegisterChild(new ManufacturingOrderRoutingOperationRelations(this));
         }

@@ -6,7 +6,7 @@ using CylaLia.ProcessForce.API.Enumerators;
 namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecording
 {
     /// <summary>Operation time recording (UDO DORBEFEN_OperTimeRec, header DORBEFEN_OOTR).</summary>
-    public interface IOperationTimeRecording : IUDOBean, UIUDOBean
+    public partial interface IOperationTimeRecording : IUDOBean, UIUDOBean
     {
         int DocEntry { get; set; }
         int DocNum { get; set; }
