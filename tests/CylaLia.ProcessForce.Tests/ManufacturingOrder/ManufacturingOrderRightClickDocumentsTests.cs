@@ -1,6 +1,7 @@
 // The manufacturing order screen's right-click entries that its menu handler carries out after the click
 // (ManufacturingOrderContextMenuEventHandler .27 with .11, .14): the time recording of an operation's planned
-// times, and the pick order for production of the order's manually issued components.
+// times, the pick order for production of the order's manually issued components and the pick receipt from
+// production of its product.
 using System.Linq;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -19,7 +20,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         static Gui.Form OpenOrder(string database, string[] sql, out Gui.Application application, out Recordset rs)
         {
             Company company = FreshDatabase.MakeWithUserFields(database, new[] { "OITB" }, "ManufacturingOrder", "ItemDetails", "Configuration",
-                "ManufacturingRelations", "Operations", "Resources", "OperationTimeRecordings", "PickOrder");
+                "ManufacturingRelations", "Operations", "Resources", "OperationTimeRecordings", "PickOrder", "PickReceipt", "QualityControl.QualityControlTest");
             rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
             foreach (string statement in sql)
                 rs.DoQuery(statement);
@@ -93,13 +94,13 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         }
 
         [Fact]
-        public void TheIssueForProductionEntryMakesThePickOrderOfTheManualComponents()
+        public void TheIssueAndReceiptEntriesMakeThePickOrderOfTheManualComponentsAndThePickReceiptOfTheProduct()
         {
             Gui.Form order = OpenOrder("sbo_test_s25_s25morc_pick", new[]
             {
                 "UPDATE \"@DORBEFEN_CONFIG\" SET \"U_RefrMoFrm\" = 'N'",
-                "INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\") VALUES ('RM', 'Flour'), ('BF', 'Salt')",
-                "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Quantity\", \"U_Status\") VALUES (1, 1, 'FG', 10, 'RL')",
+                "INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\") VALUES ('RM', 'Flour'), ('BF', 'Salt'), ('FG', 'Bread')",
+                "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Quantity\", \"U_ActualQty\", \"U_Warehouse\", \"U_Status\") VALUES (1, 1, 'FG', 10, 6, 'W2', 'RL')",
                 "INSERT INTO \"@DORBEFEN_MOR3\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_Sequence\", \"U_ItemCode\", \"U_WhsCode\", \"U_PlannedQty\", \"U_ActualQty\", \"U_IssueType\") " +
                     "VALUES (1, 1, 1, 1, 'RM', 'W1', 10, 4, 'M'), (1, 2, 2, 2, 'BF', 'W1', 3, 0, 'B')",
             }, out Gui.Application application, out Recordset rs);
@@ -112,6 +113,11 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
                 rs.DoQuery("SELECT \"U_ItemCode\", \"U_BaseEntry\", \"U_BaseLineNo\" FROM \"@DORBEFEN_POR1\" WHERE COALESCE(\"U_ItemCode\", '') <> ''");
                 Assert.Equal(1, rs.RecordCount);
                 Assert.Equal("RM 1 1", $"{rs.Fields.Item("U_ItemCode").Value} {rs.Fields.Item("U_BaseEntry").Value} {rs.Fields.Item("U_BaseLineNo").Value}");
+
+                RightClickAndPick(application, order, "DORBEFEN_fromProd", null, "docEntry");
+                rs.DoQuery("SELECT \"U_ItemCode\", \"U_BaseRef\", \"U_PlannedQty\" FROM \"@DORBEFEN_PRE1\" WHERE \"U_BaseEntry\" = 1");
+                Assert.Equal(1, rs.RecordCount);
+                Assert.Equal("FG HR 4", $"{rs.Fields.Item("U_ItemCode").Value} {rs.Fields.Item("U_BaseRef").Value} {rs.Fields.Item("U_PlannedQty").Value}");
             }
             finally
             {
