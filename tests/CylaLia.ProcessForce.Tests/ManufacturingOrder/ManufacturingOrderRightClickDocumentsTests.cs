@@ -1,7 +1,7 @@
 // The manufacturing order screen's right-click entries that its menu handler carries out after the click
 // (ManufacturingOrderContextMenuEventHandler .27 with .11, .14): the time recording of an operation's planned
 // times, the pick order for production of the order's manually issued components and the pick receipt from
-// production of its product.
+// production of its product; and the add row entry of the resource properties grid (the order's @DORBEFEN_MOR17 lines).
 using System.Linq;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         static Gui.Form OpenOrder(string database, string[] sql, out Gui.Application application, out Recordset rs)
         {
             Company company = FreshDatabase.MakeWithUserFields(database, new[] { "OITB" }, "ManufacturingOrder", "ItemDetails", "Configuration",
-                "ManufacturingRelations", "Operations", "Resources", "OperationTimeRecordings", "PickOrder", "PickReceipt", "QualityControl.QualityControlTest");
+                "ManufacturingRelations", "Operations", "Resources", "OperationTimeRecordings", "PickOrder", "PickReceipt", "QualityControl.QualityControlTest", "ResourcesProperty");
             rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
             foreach (string statement in sql)
                 rs.DoQuery(statement);
@@ -118,6 +118,38 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
                 rs.DoQuery("SELECT \"U_ItemCode\", \"U_BaseRef\", \"U_PlannedQty\" FROM \"@DORBEFEN_PRE1\" WHERE \"U_BaseEntry\" = 1");
                 Assert.Equal(1, rs.RecordCount);
                 Assert.Equal("FG HR 4", $"{rs.Fields.Item("U_ItemCode").Value} {rs.Fields.Item("U_BaseRef").Value} {rs.Fields.Item("U_PlannedQty").Value}");
+            }
+            finally
+            {
+                order.Close();
+            }
+        }
+
+        [Fact]
+        public void TheResourcePropertiesAddRowEntryPutsAnEmptyLineOfTheResourceAboveTheClickedProperty()
+        {
+            Gui.Form order = OpenOrder("sbo_test_s25_s25morc_resprp", new[]
+            {
+                "INSERT INTO \"@DORBEFEN_OPRR\" (\"Code\", \"Name\", \"U_RscPrpCode\", \"U_RscPrpName\") VALUES ('TEMP', 'TEMP', 'TEMP', 'Temperature')",
+                "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Quantity\", \"U_Status\") VALUES (1, 1, 'FG', 10, 'NS')",
+                "INSERT INTO \"@DORBEFEN_MOR17\" (\"DocEntry\", \"LineId\", \"U_RtgCode\", \"U_OprCode\", \"U_RtgOprCode\", \"U_RtOpRscCode\", \"U_PrpCode\") " +
+                    "VALUES (1, 1, 'RT', 'OP10', 1, 1, 'TEMP'), (1, 2, 'RT', 'OP10', 1, 2, 'TEMP')",
+            }, out Gui.Application application, out _);
+            Gui.DataTable shown = order.DataSources.DataTables.Item("ResPropDT");
+            shown.Rows.Add(1);
+            shown.SetValue("U_PrpCode", 0, "TEMP");
+            shown.SetValue("U_RtgCode", 0, "RT");
+            shown.SetValue("U_OprCode", 0, "OP10");
+            shown.SetValue("U_RtgOprCode", 0, 1);
+            shown.SetValue("U_RtOpRscCode", 0, 1);
+            try
+            {
+                RightClickAndPick(application, order, "_MOResPrpAdd0", null, "ResPrpGrd", "U_PrpCode", "0");
+
+                Gui.DBDataSource lines = order.DataSources.DBDataSources.Item("@DORBEFEN_MOR17");
+                Assert.Equal(new[] { " OP10 1 1", "TEMP OP10 1 1", "TEMP OP10 1 2" }, Enumerable.Range(0, lines.Size)
+                    .Select(i => $"{lines.GetValue("U_PrpCode", i).Trim()} {lines.GetValue("U_OprCode", i).Trim()} {lines.GetValue("U_RtgOprCode", i).Trim()} {lines.GetValue("U_RtOpRscCode", i).Trim()}").ToArray());
+                Assert.Equal("TEMP Temperature", $"{shown.GetValue("U_PrpCode", 0)} {shown.GetValue("PrpName", 0)}");
             }
             finally
             {
