@@ -1,7 +1,8 @@
 // The manufacturing order screen's right-click entries that its menu handler carries out after the click
 // (ManufacturingOrderContextMenuEventHandler .27 with .11, .14): the time recording of an operation's planned
 // times, the pick order for production of the order's manually issued components and the pick receipt from
-// production of its product; and the add row entry of the resource properties grid (the order's @DORBEFEN_MOR17 lines).
+// production of its product; the add row entry of the resource properties grid (the order's @DORBEFEN_MOR17 lines);
+// and the operation binding screen opened with the order's operations.
 using System.Linq;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -153,6 +154,34 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             }
             finally
             {
+                order.Close();
+            }
+        }
+
+        [Fact]
+        public void TheOperationBindingEntryOpensTheBindingScreenWithTheOrdersOperations()
+        {
+            Gui.Form order = OpenOrder("sbo_test_s25_s25morc_opbind", new[]
+            {
+                "INSERT INTO \"@DORBEFEN_OOPR\" (\"Code\", \"Name\", \"U_OprCode\", \"U_OprName\") VALUES ('OP10', 'OP10', 'OP10', 'Mixing'), ('OP20', 'OP20', 'OP20', 'Baking')",
+                "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Quantity\", \"U_Status\") VALUES (1, 1, 'FG', 10, 'NS')",
+                "INSERT INTO \"@DORBEFEN_MOR12\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_RtgCode\", \"U_RtgOprCode\", \"U_OprCode\") VALUES (1, 1, 1, 'RT', 1, 'OP10'), (1, 2, 2, 'RT', 2, 'OP20')",
+            }, out Gui.Application application, out _);
+
+            Gui.Form binding = RightClickAndPick(application, order, "DORBEFEN_MOR_OPRBindOpen", "DORBEFEN_MOROpBind", "docEntry");
+            try
+            {
+                Gui.DataTable operations = binding.DataSources.DataTables.Item("OBOpDT");
+                Assert.Equal(new[] { "1 OP10 Mixing", "2 OP20 Baking" }, Enumerable.Range(0, operations.Rows.Count)
+                    .Select(i => $"{operations.GetValue("U_RtgOprCode", i)} {operations.GetValue("U_OprCode", i)} {operations.GetValue("OperName", i)}").ToArray());
+                var choice = ((Gui.ComboBox)binding.Items.Item("OBPoprCbx").Specific).ValidValues;
+                Assert.Equal(new[] { "1 OP10", "2 OP20" }, Enumerable.Range(0, choice.Count).Select(i => $"{choice.Item(i).Value} {choice.Item(i).Description}").ToArray());
+                Assert.Equal(binding.UniqueID, order.DataSources.UserDataSources.Item("ChildForm").Value);
+                Assert.Equal(order.UniqueID, binding.DataSources.UserDataSources.Item("FatherUID").Value);
+            }
+            finally
+            {
+                binding.Close();
                 order.Close();
             }
         }
