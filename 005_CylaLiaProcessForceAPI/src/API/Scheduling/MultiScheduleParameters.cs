@@ -34,7 +34,6 @@ namespace CylaLia.ProcessForce.API.Scheduling
             }
         }
 
-        /// <summary>Parents first: orders by their level (their depth below their top order), in their given order otherwise.</summary>
         /// <summary>Whether the orders come from the MRP's recommendations (their semi-products are then split by the items' order quantities).</summary>
         public bool FromMRP { get; set; }
 
@@ -52,6 +51,7 @@ namespace CylaLia.ProcessForce.API.Scheduling
             }
         }
 
+        /// <summary>Parents first: orders by their level (their depth below their top order), in their given order otherwise.</summary>
         public void SortMor()
         {
             foreach (ManufacturingOrder mor in InputList)

@@ -39,7 +39,6 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
             routingOperationResourceProperties = RegisterChild(new ManufacturingOrderRoutingOperationResourceProperties(this));
             attachments = RegisterChild(new ManufacturingOrderAttachments(this));
             routingOperationRelations = RegisterChild(new ManufacturingOrderRoutingOperationRelations(this));
-            routingOperationResourceProperties = RegisterChild(new ManufacturingOrderRoutingOperationResourceProperties(this));
         }
 
         public override string UDOCode

@@ -95,6 +95,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
     /// <summary>Properties of the routing operations' resource lines (table DORBEFEN_MOR17); as a collection, the current line.</summary>
     public interface IManufacturingOrderRoutingOperationResourceProperties : IUDOChildBean, IEnumerable<IManufacturingOrderRoutingOperationResourceProperties>
     {
+        string U_RtgCode { get; set; }
         int U_RtgOprCode { get; set; }
         string U_OprCode { get; set; }
         int U_RtOpRscCode { get; set; }
@@ -119,6 +120,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
             get { return "DORBEFEN_MOR17"; }
         }
 
+        public string U_RtgCode { get { return Get<string>(); } set { Set(value); } }
         public int U_RtgOprCode { get { return Get<int>(); } set { Set(value); } }
         public string U_OprCode { get { return Get<string>(); } set { Set(value); } }
         public int U_RtOpRscCode { get { return Get<int>(); } set { Set(value); } }

@@ -56,57 +56,19 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
         }
     }
 
-    /// <summary>Properties of the operations' resources (table DORBEFEN_MOR17); as a collection, the current line.</summary>
-    public interface IManufacturingOrderRoutingOperationResourceProperties : IUDOChildBean, IEnumerable<IManufacturingOrderRoutingOperationResourceProperties>
-    {
-        string U_RtgCode { get; set; }
-        string U_OprCode { get; set; }
-        int U_RtgOprCode { get; set; }
-        int U_RtOpRscCode { get; set; }
-        string U_PrpCode { get; set; }
-    }
-
-    public class ManufacturingOrderRoutingOperationResourceProperties : ChildBeans<IManufacturingOrderRoutingOperationResourceProperties>, IManufacturingOrderRoutingOperationResourceProperties
-    {
-        public ManufacturingOrderRoutingOperationResourceProperties(UDOBean masterBean) : base(masterBean)
-        {
-        }
-
-        public override string TableName
-        {
-            get { return "DORBEFEN_MOR17"; }
-        }
-
-        public string U_RtgCode { get { return Get<string>(); } set { Set(value); } }
-        public string U_OprCode { get { return Get<string>(); } set { Set(value); } }
-        public int U_RtgOprCode { get { return Get<int>(); } set { Set(value); } }
-        public int U_RtOpRscCode { get { return Get<int>(); } set { Set(value); } }
-        public string U_PrpCode { get { return Get<string>(); } set { Set(value); } }
-    }
-
     public partial interface IManufacturingOrder
     {
-        IManufacturingOrderRoutingOperationResourceProperties RoutingOperationResourceProperties { get; }
-
         /// <summary>Makes the order a new order's copy of itself (the screen's Copy entry loads it back as a duplicate).</summary>
         void Clone();
     }
 
     /// <summary>The order's UI engine: what the order screen's handlers do on the form through the order.</summary>
-    public interface IUIManufacturingOrder : IManufacturingOrder, UIUDOBean
+    public partial interface IUIManufacturingOrder : IManufacturingOrder, UIUDOBean
     {
-        void EnableDisableRevisions(Form form, ManufacturingOrderStatus status, bool includeHeader);
     }
 
     public partial class ManufacturingOrder : IUIManufacturingOrder
     {
-        private readonly ManufacturingOrderRoutingOperationResourceProperties routingOperationResourceProperties;
-
-        public IManufacturingOrderRoutingOperationResourceProperties RoutingOperationResourceProperties
-        {
-            get { return routingOperationResourceProperties; }
-        }
-
         /// <summary>
         /// A judgement (no file says what a copy keeps): the copy is a planned order with nothing made yet, so
         /// its status is not scheduled and the actual quantities of the header and of the item, co-product and
@@ -123,24 +85,6 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
             }
         }
 
-        /// <summary>
-        /// A judgement (no file says which status locks a revision): the revisions can be changed while
-        /// nothing of the order is made (not scheduled, scheduled, released); a started, finished or closed
-        /// order keeps them. The header's revision (includeHeader) and the revision column of the item,
-        /// co-product, scrap and phantom lines.
-        /// </summary>
-        public void EnableDisableRevisions(Form form, ManufacturingOrderStatus status, bool includeHeader)
-        {
-            bool enabled = status != ManufacturingOrderStatus.Started && status != ManufacturingOrderStatus.Finished && status != ManufacturingOrderStatus.Closed;
-            if (includeHeader)
-            {
-                form.Items.Item("Revision").Enabled = enabled;
-            }
-            foreach (string matrix in new[] { "Items", "CoProducts", "Scraps", "Phantoms" })
-            {
-                ((Matrix)form.Items.Item(matrix).Specific).Columns.Item("col_10").Editable = enabled;
-            }
-        }
 
         /// <summary>The order's routing operations into the operation binding screen's grid table (OBOpDT).</summary>
         public void LoadOperationsToDataTable(Form form)

@@ -4,28 +4,10 @@ using System.Linq;
 using CylaLia.ProcessForce.API.Enumerators;
 
 // What the order screen's right click (004 ManufacturingOrderContextMenuEventHandler .7, .9, .13) asks of the
-// order beside its fields: whether rescheduling left every task frozen, the phantom line's explosion, the
-// purchase documents for its subcontracted (service) resources and its semi-product orders.
+// order beside its fields: whether rescheduling left every task frozen and the purchase documents for its
+// subcontracted (service) resources (its phantom explosion and semi-product orders are written beside the order).
 namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
 {
-    public partial interface IManufacturingOrderItems
-    {
-        /// <summary>Replaces the current line, a phantom, with its components.</summary>
-        void ExplodePhantom();
-    }
-
-    public partial class ManufacturingOrderItems
-    {
-        /// <summary>
-        /// Nothing in the repository tells how a phantom's components come onto the order (which bill and
-        /// revision, their quantities, warehouses, operations and issue types), so this refuses.
-        /// </summary>
-        public void ExplodePhantom()
-        {
-            throw new NotSupportedException("No file of the repository describes how a phantom line of a manufacturing order is exploded.");
-        }
-    }
-
     public partial interface IManufacturingOrder
     {
         /// <summary>Makes the purchase documents (drafts) of the order's service (subcontracting) resources; gives their DocEntries and the errors met.</summary>
@@ -52,16 +34,6 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
         {
             throw new NotSupportedException("No file of the repository describes the purchase documents of a manufacturing order's service resources.");
         }
-
-        /// <summary>
-        /// The semi-product orders below the order (for its quantity, or for baseQuantity). No file tells
-        /// which components become orders of their own, with which bill, revision, quantity and dates, so
-        /// this refuses.
-        /// </summary>
-        public List<IManufacturingOrder> GetMorListForSemiProductInternal(bool recursive, double baseQuantity = 0)
-        {
-            throw new NotSupportedException("No file of the repository describes how a manufacturing order's semi-product orders are made.");
-        }
     }
 }
 
@@ -77,18 +49,6 @@ namespace CylaLia.ProcessForce.API.Enumerators
 
 namespace CylaLia.ProcessForce.API.Scheduling
 {
-    public partial class MultiScheduleParameters
-    {
-        /// <summary>
-        /// Adds the semi-product orders below the listed orders (ManufacturingOrder.GetMorListForSemiProductInternal),
-        /// which no file describes: it refuses.
-        /// </summary>
-        public void CreateLowerlevelChildren()
-        {
-            throw new NotSupportedException("No file of the repository describes how a manufacturing order's semi-product orders are made.");
-        }
-    }
-
     public partial class ScheduleManager
     {
         /// <summary>FillReceiptedQtyOnMor with the time recordings of the order itself (TaskStatusHelper.GetTaskStatusForMors).</summary>
