@@ -147,6 +147,7 @@ namespace SAPbobsCOM
                 case BoObjectTypes.oUserQueries: return new UserQueries(this);
                 case BoObjectTypes.oFormattedSearches: return new FormattedSearches(this);
                 case BoObjectTypes.oCreditNotes:
+                case BoObjectTypes.oDeliveryNotes:
                 case BoObjectTypes.oReturns:
                 case BoObjectTypes.oOrders:
                 case BoObjectTypes.oPurchaseInvoices:

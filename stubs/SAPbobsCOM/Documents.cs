@@ -17,7 +17,7 @@ namespace SAPbobsCOM
         internal static readonly Dictionary<BoObjectTypes, string> Header = new Dictionary<BoObjectTypes, string>
         {
             { BoObjectTypes.oCreditNotes, "ORIN" },
-            { BoObjectTypes.oReturns, "ORDN" }, { BoObjectTypes.oOrders, "ORDR" },
+            { BoObjectTypes.oDeliveryNotes, "ODLN" }, { BoObjectTypes.oReturns, "ORDN" }, { BoObjectTypes.oOrders, "ORDR" },
             { BoObjectTypes.oPurchaseInvoices, "OPCH" }, { BoObjectTypes.oPurchaseCreditNotes, "ORPC" },
             { BoObjectTypes.oPurchaseDeliveryNotes, "OPDN" }, { BoObjectTypes.oPurchaseReturns, "ORPD" },
             { BoObjectTypes.oPurchaseOrders, "OPOR" }, { BoObjectTypes.oPurchaseQuotations, "OPQT" },

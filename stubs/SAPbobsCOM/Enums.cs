@@ -7,6 +7,7 @@ namespace SAPbobsCOM
     {
         oItems = 4,
         oCreditNotes = 14,
+        oDeliveryNotes = 15,
         oReturns = 16,
         oOrders = 17,
         oPurchaseInvoices = 18,

@@ -1,9 +1,8 @@
 // Written from their caller, the pick documents' data window (PickOrderMessangerEventHandler), which fills
-// one of these actions from the window's fields when its OK is pressed and runs it. What each action posts
-// (the goods issue of a pick order's picked lines for production or maintenance, the goods receipt of a
-// pick receipt's lines with its backflush entries and exits, the delivery of a pick order's lines), and how
-// the manufacturing or maintenance order follows, is in no file of the repository: no action implements
-// these contracts, so the factory reports the missing action (as for the maintenance order's pick order).
+// one of these actions from the window's fields when its OK is pressed and runs it: the goods issue of a pick
+// order's picked lines for production or maintenance, the goods receipt of a pick receipt's lines with its
+// backflush entries and exits, the delivery of a pick order's lines. Requested.s26pickact.PickDocumentActions.cs
+// implements them.
 using System;
 
 namespace CylaLia.ProcessForce.API.Actions.CreateGoodsIssueFromPickOrderBasedOnProductionIssue
