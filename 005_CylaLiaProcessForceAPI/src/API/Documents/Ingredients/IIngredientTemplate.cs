@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.Ingredients
 {
     /// <summary>Ingredient template (UDO and table DORBEFEN_OIGT).</summary>
-    public interface IIngredientTemplate : IUDOBean, UIUDOBean
+    public partial interface IIngredientTemplate : IUDOBean, UIUDOBean
     {
         string Code { get; set; }
         string Name { get; set; }

@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.Ingredients
 {
     /// <summary>Ingredient data of an item (UDO DORBEFEN_ItmIgdData, header DORBEFEN_OIID).</summary>
-    public interface IItemIngredientData : IUDOBean, UIUDOBean
+    public partial interface IItemIngredientData : IUDOBean, UIUDOBean
     {
         string Code { get; set; }
         string Name { get; set; }

@@ -5,8 +5,8 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.Ingredients
 {
     // UDO code as the database part registers it (IngredientTempleteTable).
-    [UDOObject(ObjectTypes.IngredientTemplate, ObjectTypes.DORBEFEN_OIGT, ObjectTypes.udt_ProductionIngredientGroup)]
-    public class IngredientTemplate : UDOBean, IIngredientTemplate
+    [UDOObject(ObjectTypes.IngredientTemplate, ObjectTypes.DORBEFEN_OIGT, ObjectTypes.udt_ProductionIngredientGroup, ObjectTypes.IgdTmpl)]
+    public partial class IngredientTemplate : UDOBean, IIngredientTemplate
     {
         private readonly IngredientTemplateIngredients ingredients;
         private readonly IngredientTemplateNutrients nutrients;

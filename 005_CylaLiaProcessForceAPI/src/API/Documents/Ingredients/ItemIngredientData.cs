@@ -4,8 +4,8 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.Ingredients
 {
-    [UDOObject(ObjectTypes.ItemIngredientData)]
-    public class ItemIngredientData : UDOBean, IItemIngredientData
+    [UDOObject(ObjectTypes.ItemIngredientData, ObjectTypes.IgdData)]
+    public partial class ItemIngredientData : UDOBean, IItemIngredientData
     {
         private readonly ItemIngredientDataIngredients ingredients;
         private readonly ItemIngredientDataNutrients nutrients;

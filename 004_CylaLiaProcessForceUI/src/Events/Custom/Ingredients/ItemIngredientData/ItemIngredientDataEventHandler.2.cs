@@ -178,7 +178,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                         string revisionCode = string.Empty;
                         // Choosing an item also sets its default revision and refreshes name and
                         // inventory unit, so header fields stay consistent with the item.
-                        var revision = ItemDetails.GetDefaultRevisionForItem("", itemCode, out revisionCode);
+                        var revision = API.Tools.ItemUtils.ItemDetails.GetDefaultRevisionForItem("", itemCode, out revisionCode);
                         itemEvent.CurrentForm.DataSources.DBDataSources.Item("@DORBEFEN_OIID").SetValue("U_ItemCode", 0, itemCode);
                         itemEvent.CurrentForm.DataSources.DBDataSources.Item("@DORBEFEN_OIID").SetValue("U_Revision", 0, revision);
                         // Name and unit of measure are display-only user data sources read from
