@@ -184,7 +184,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                         // Name and unit of measure are display-only user data sources read from
                         // the item master.
                         itemEvent.CurrentForm.DataSources.UserDataSources.Item("ItmNme").ValueEx = MasterDataHelper.GetMasterDataSingleValue("", "OITM", "ItemName", "ItemCode", itemCode);
-                        itemEvent.CurrentForm.DataSources.UserDataSources.Item("ItmUoM").ValueEx = MasterDataHelper.GetMasterDataSingleValue("", "OITM", "InvntryUom", "ItemCode", itemCode);
+                        itemEvent.CurrentForm.DataSources.UserDataSources.Item("ItmUom").ValueEx = MasterDataHelper.GetMasterDataSingleValue("", "OITM", "InvntryUom", "ItemCode", itemCode);
                         if (itemEvent.CurrentForm.Mode != BoFormMode.fm_ADD_MODE)
                             itemEvent.CurrentForm.Mode = BoFormMode.fm_UPDATE_MODE;
                         // The round trip through the document recomputes values derived from the
