@@ -178,13 +178,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                         string revisionCode = string.Empty;
                         // Choosing an item also sets its default revision and refreshes name and
                         // inventory unit, so header fields stay consistent with the item.
-                        var revision = ItemDetails.GetDefaultRevisionForItem("", itemCode, out revisionCode);
+                        var revision = API.Tools.ItemUtils.ItemDetails.GetDefaultRevisionForItem("", itemCode, out revisionCode);
                         itemEvent.CurrentForm.DataSources.DBDataSources.Item("@DORBEFEN_OIID").SetValue("U_ItemCode", 0, itemCode);
                         itemEvent.CurrentForm.DataSources.DBDataSources.Item("@DORBEFEN_OIID").SetValue("U_Revision", 0, revision);
                         // Name and unit of measure are display-only user data sources read from
                         // the item master.
                         itemEvent.CurrentForm.DataSources.UserDataSources.Item("ItmNme").ValueEx = MasterDataHelper.GetMasterDataSingleValue("", "OITM", "ItemName", "ItemCode", itemCode);
-                        itemEvent.CurrentForm.DataSources.UserDataSources.Item("ItmUoM").ValueEx = MasterDataHelper.GetMasterDataSingleValue("", "OITM", "InvntryUom", "ItemCode", itemCode);
+                        itemEvent.CurrentForm.DataSources.UserDataSources.Item("ItmUom").ValueEx = MasterDataHelper.GetMasterDataSingleValue("", "OITM", "InvntryUom", "ItemCode", itemCode);
                         if (itemEvent.CurrentForm.Mode != BoFormMode.fm_ADD_MODE)
                             itemEvent.CurrentForm.Mode = BoFormMode.fm_UPDATE_MODE;
                         // The round trip through the document recomputes values derived from the
