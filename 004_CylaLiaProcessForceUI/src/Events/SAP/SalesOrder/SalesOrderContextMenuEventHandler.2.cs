@@ -14,11 +14,12 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
 {
     using BaseForms = Core.UI.Forms;
     using Documents = API.Documents;
+    using Tools = CylaLia.ProcessForce.Tools;
     using System.Globalization;
     using System.Runtime.InteropServices;
     using System.Threading.Tasks;
 
-    [EnableEvent(UIAPI.Forms.FormsInfo.SalesOrderTypeEx)]
+    [EnableEvent("139")]
     [Log]
     partial class SalesOrderContextMenuEventHandler : Core.UI.Events.ApplicationContextMenuEvent
     {
@@ -261,7 +262,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                 // type, for other handlers to read.
                 if (menuEvent.MenuUID.Equals(availableToPromiseMenuId))
                 {
-                    Core.UI.Tools.FormDataHolder.SetResource(UIAPI.Forms.FormsInfo.SalesOrderTypeEx, "atp", true);
+                    Core.UI.Tools.FormDataHolder.SetResource("139", "atp", true);
                 }
 
                 SAPbouiCOM.Form frm = null;
@@ -288,7 +289,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                     frm = ConnectionHolder.Application.Forms.ActiveForm;
                     // The active form is used only if it is a sales order form. Otherwise the
                     // error is logged and the handler stops before freezing anything.
-                    if (frm.TypeEx != UIAPI.Forms.FormsInfo.SalesOrderTypeEx)
+                    if (frm.TypeEx != "139")
                     {
                         Core.Exceptions.ExceptionHandler.RegisterError("Invalid form type.", true);
                         ConnectionHolder.Application.StatusBar.SetText("Invalid form type.", SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Warning);
@@ -498,7 +499,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                     SAPbouiCOM.EditText cardCodeText = (frm.Items.Item("4").Specific as SAPbouiCOM.EditText);
                     // The internal lead time depends on customer, item, revision, warehouse and
                     // delivery time. It is later subtracted from delivery to get the release date.
-                    var internalLeadTime = API.Queries.Query.SchedulingQueries.GetValueOfInternalLeadTime(string.Empty, cardCodeText.Value, itemCode, revision, whsCode, shipTime);
+                    var internalLeadTime = API.Queries.Query.SchedulingQueries.GetValueOfInternalLeadTime(string.Empty, string.Empty, cardCodeText.Value, itemCode, revision, whsCode, shipTime, false, true);
 
                     string projectCode = (matrix.GetCellSpecific("31", i) as SAPbouiCOM.EditText).Value.Trim();
 
@@ -550,7 +551,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                                                                                                                                    receiptTimeStr);
                     SAPbouiCOM.EditText cardCodeText = (form.Items.Item("4").Specific as SAPbouiCOM.EditText);
 
-                    var internalLeadTime = API.Queries.Query.SchedulingQueries.GetValueOfInternalLeadTime(string.Empty, cardCodeText.Value, itemCode, revCode, whsCode, shipTime);
+                    var internalLeadTime = API.Queries.Query.SchedulingQueries.GetValueOfInternalLeadTime(string.Empty, string.Empty, cardCodeText.Value, itemCode, revCode, whsCode, shipTime, false, true);
                     
 
                     if (!string.IsNullOrEmpty(itemCode))
@@ -845,18 +846,18 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                 
 
                 documentToCreate.U_RequiredDate = releaseDate;
-                documentToCreate.U_RequiredTime = releaseDate;
+                ((API.Documents.ManufacturingOrder.IManufacturingOrder)documentToCreate).U_RequiredTime = releaseDate;
                 // Backward scheduling ends at the release date. Forward scheduling starts at the
                 // company's current date and time.
                 if (SchDirBwrd)
                 {
                     documentToCreate.U_PlannedEndDate = releaseDate;
-                    documentToCreate.U_PlannedEndTime = releaseDate;
+                    ((API.Documents.ManufacturingOrder.IManufacturingOrder)documentToCreate).U_PlannedEndTime = releaseDate;
                 }
                 else
                 {
                     documentToCreate.U_PlannedStartDate = Core.Connection.ConnectionHolder.GetCompanyDateTime();
-                    documentToCreate.U_PlannedStartTime = Core.Connection.ConnectionHolder.GetCompanyDateTime();
+                    ((API.Documents.ManufacturingOrder.IManufacturingOrder)documentToCreate).U_PlannedStartTime = Core.Connection.ConnectionHolder.GetCompanyDateTime();
                 }
                 // The configured direction is applied only when U_UseDflSchMtdInSchBoard is "Y".
                 // Otherwise the method is always Backward.
@@ -1002,7 +1003,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                         mor.RecalculateManufacturingTimes = true;
                         SAPbouiCOM.EditText cardCodeText = (menuEvent.CurrentForm.Items.Item("4").Specific as SAPbouiCOM.EditText);
 
-                        var internalLeadTime = API.Queries.Query.SchedulingQueries.GetValueOfInternalLeadTime(string.Empty, cardCodeText.Value, Forms.SAP.SalesOrder.SalesOrderForm.Data.ItemCode, Forms.SAP.SalesOrder.SalesOrderForm.Data.Revision, Forms.SAP.SalesOrder.SalesOrderForm.Data.WarehouseCode, Forms.SAP.SalesOrder.SalesOrderForm.Data.DeliveryDateTime);
+                        var internalLeadTime = API.Queries.Query.SchedulingQueries.GetValueOfInternalLeadTime(string.Empty, string.Empty, cardCodeText.Value, Forms.SAP.SalesOrder.SalesOrderForm.Data.ItemCode, Forms.SAP.SalesOrder.SalesOrderForm.Data.Revision, Forms.SAP.SalesOrder.SalesOrderForm.Data.WarehouseCode, Forms.SAP.SalesOrder.SalesOrderForm.Data.DeliveryDateTime, false, true);
                         // The release date is delivery minus internal lead time, computed the same
                         // way as for a whole document.
                         var releaseDate = Forms.SAP.SalesOrder.SalesOrderForm.Data.DeliveryDateTime - internalLeadTime;
