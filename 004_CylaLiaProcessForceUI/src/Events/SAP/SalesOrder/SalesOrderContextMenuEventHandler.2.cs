@@ -422,6 +422,44 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                         { Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_SalesOrder_DataCouldNotBeRefreshedError", ex.Message); }
                     }
 
+                    // The MRP relation map of the clicked line (brought from the repeat
+                    // SalesOrderContextMenuEventHandler.cs, the only copy that answers this entry).
+                    if (menuEvent.MenuUID == "shwMRLM")
+                    {
+                        SAPbouiCOM.Items items = menuEvent.CurrentForm.Items;
+                        SAPbouiCOM.Item docNumItem = items.Item("8");
+                        var docNumField = docNumItem.Specific as SAPbouiCOM.EditText;
+
+                        SAPbouiCOM.Item docSeriesItem = items.Item("88");
+                        var docSeriesCB = docSeriesItem.Specific as SAPbouiCOM.ComboBox;
+                        try
+                        {
+                            int docNum = System.Convert.ToInt32(docNumField.Value);
+                            int docSeries = System.Convert.ToInt32(docSeriesCB.Selected.Value);
+                            int docEntry = SalesOrderEventHandler.GetSalesOrderDocEntry(docNum, docSeries);
+                            // RowNo must point to a selected row, and the document must exist in the
+                            // database.
+                            if (SalesOrderContextMenuInitializer.RowNo > 0 && docEntry > 0)
+                            {
+                                int lineNum = int.Parse(menuEvent.CurrentForm.DataSources.DBDataSources.Item("RDR1").GetValue("LineNum", SalesOrderContextMenuInitializer.RowNo - 1).Trim());
+
+                                API.UI.FormOpener.OpenAppEnginePluginForm("DORBEFEN_PPF_MAP", new Dictionary<string, string>() {
+                                                { "recCode", String.Empty },
+                                                { "scenarioCode", String.Empty },
+                                                { "docType", "17" },
+                                                { "docKey", docEntry.ToString() },
+                                                { "docLineNum",lineNum.ToString() },
+                                                { "includeUnrealizedRecommendations", "false" },
+                                                { "runId", String.Empty }
+                                            });
+                            }
+                        }
+                        finally
+                        {
+                            CylaLia.Core.DI.Tools.Memory.ReleaseComObject(docSeriesCB, docSeriesItem, docNumField, docNumItem, items);
+                        }
+                    }
+
                     // The row-level menu entries under 1280 are removed after each command, so
                     // they only appear when the context menu is built again.
                     var menuItem = ConnectionHolder.Application.Menus.Item("1280");
