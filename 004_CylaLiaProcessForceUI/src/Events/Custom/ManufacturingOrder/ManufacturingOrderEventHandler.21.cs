@@ -6,7 +6,6 @@ using CylaLia.Core.UI.Tools;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Documents.ManufacturingOrder;
 using CylaLia.ProcessForce.UI.Events.Common;
-using CylaLia.ProcessForce.UI.Forms.ManufacturingOrder;
 using SAPbouiCOM;
 using System;
 using System.Collections.Generic;
@@ -15,14 +14,13 @@ using CylaLia.ProcessForce.UI.Events.Custom.SelectDistributionRule;
 using CylaLia.Core.UI.Attributes;
 using SdkDataSource = CylaLia.Core.UI.Tools.DataTableDbDataSourceTools;
 using CylaLia.ProcessForce.API.Documents.SelectDistributionRule;
-using CylaLia.Core.Helpers.SboApplication;
-using CylaLia.ProcessForce.UI.Events.Common.MultiSelectionExpression;
 using CylaLia.Core.DI.Database;
+using Factory = CylaLia.ProcessForce.API.Core.Factory;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
     [EnableEvent("DORBEFEN_ManufacOrd")]
-    class ManufacturingOrderEventHandler : ApplicationItemEvent
+    partial class ManufacturingOrderEventHandler : ApplicationItemEvent
     {
 
 
@@ -106,7 +104,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                     switch (cflUID)
                     {
                         case "CFLOcrCodeH":
-                            activeForm.DataSources.UserDataSources.Item("BaseObjDS").ValueEx = Objects.MOH.ToString();
+                            activeForm.DataSources.UserDataSources.Item("BaseObjDS").ValueEx = Objects.ManufacturingOrder.ToString();
                             OrderedOcrCodes.Add(manufacturingOrder.U_OcrCode);
                             OrderedOcrCodes.Add(manufacturingOrder.U_OcrCode2);
                             OrderedOcrCodes.Add(manufacturingOrder.U_OcrCode3);
@@ -114,7 +112,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                             OrderedOcrCodes.Add(manufacturingOrder.U_OcrCode5);
                             break;
                         case "CFLOcrCodeI":
-                            activeForm.DataSources.UserDataSources.Item("BaseObjDS").ValueEx = Objects.MOI.ToString();
+                            activeForm.DataSources.UserDataSources.Item("BaseObjDS").ValueEx = Objects.ManufacturingOrderInputItem.ToString();
                             (manufacturingOrder.Items as IUDOChildBean).SetCurrentLine(row - 1);
                             OrderedOcrCodes.Add(manufacturingOrder.Items.U_OcrCode);
                             OrderedOcrCodes.Add(manufacturingOrder.Items.U_OcrCode2);
@@ -123,7 +121,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                             OrderedOcrCodes.Add(manufacturingOrder.Items.U_OcrCode5);
                             break;
                         case "CFLOcrCodeC":
-                            activeForm.DataSources.UserDataSources.Item("BaseObjDS").ValueEx = Objects.MOC.ToString();
+                            activeForm.DataSources.UserDataSources.Item("BaseObjDS").ValueEx = Objects.ManufacturingOrderCoItem.ToString();
                             (manufacturingOrder.Coproducts as IUDOChildBean).SetCurrentLine(row - 1);
                             OrderedOcrCodes.Add(manufacturingOrder.Coproducts.U_OcrCode);
                             OrderedOcrCodes.Add(manufacturingOrder.Coproducts.U_OcrCode2);
@@ -154,10 +152,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                             OrderedOcrCodes.Add(item.U_OcrCode3);
                             OrderedOcrCodes.Add(item.U_OcrCode4);
                             OrderedOcrCodes.Add(item.U_OcrCode5);
-                            activeForm.DataSources.UserDataSources.Item("BaseObjDS").ValueEx = Objects.MOM.ToString();
+                            activeForm.DataSources.UserDataSources.Item("BaseObjDS").ValueEx = Objects.ManufacturingOrderRoutingOprRes.ToString();
                             break;
                         case "CFLOcrCodeS":
-                            activeForm.DataSources.UserDataSources.Item("BaseObjDS").ValueEx = Objects.MOP.ToString();
+                            activeForm.DataSources.UserDataSources.Item("BaseObjDS").ValueEx = Objects.ManufacturingOrderScrap.ToString();
                             (manufacturingOrder.Scraps as IUDOChildBean).SetCurrentLine(row - 1);
                             OrderedOcrCodes.Add(manufacturingOrder.Scraps.U_OcrCode);
                             OrderedOcrCodes.Add(manufacturingOrder.Scraps.U_OcrCode2);

@@ -78,12 +78,12 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
     }
 
     /// <summary>Manufacturing order co-products (table DORBEFEN_MOR1); as a collection, the current line.</summary>
-    public interface IManufacturingOrderCoproducts : IManufacturingOrderComponent, IEnumerable<IManufacturingOrderCoproducts>
+    public partial interface IManufacturingOrderCoproducts : IManufacturingOrderComponent, IEnumerable<IManufacturingOrderCoproducts>
     {
     }
 
     /// <summary>Manufacturing order scraps (table DORBEFEN_MOR4); as a collection, the current line.</summary>
-    public interface IManufacturingOrderScraps : IManufacturingOrderComponent, IEnumerable<IManufacturingOrderScraps>
+    public partial interface IManufacturingOrderScraps : IManufacturingOrderComponent, IEnumerable<IManufacturingOrderScraps>
     {
     }
 

@@ -205,7 +205,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
         public double U_VariableCost { get { return Get<double>(); } set { Set(value); } }
     }
 
-    public class ManufacturingOrderCoproducts : ChildBeans<IManufacturingOrderCoproducts>, IManufacturingOrderCoproducts
+    public partial class ManufacturingOrderCoproducts : ChildBeans<IManufacturingOrderCoproducts>, IManufacturingOrderCoproducts
     {
         public ManufacturingOrderCoproducts(UDOBean masterBean) : base(masterBean)
         {
@@ -231,7 +231,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
         public double U_VariableCost { get { return Get<double>(); } set { Set(value); } }
     }
 
-    public class ManufacturingOrderScraps : ChildBeans<IManufacturingOrderScraps>, IManufacturingOrderScraps
+    public partial class ManufacturingOrderScraps : ChildBeans<IManufacturingOrderScraps>, IManufacturingOrderScraps
     {
         public ManufacturingOrderScraps(UDOBean masterBean) : base(masterBean)
         {

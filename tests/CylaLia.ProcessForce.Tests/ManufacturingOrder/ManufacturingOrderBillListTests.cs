@@ -1,0 +1,48 @@
+// The manufacturing order screen's bill of materials list (CFL_OMOR; the form XML holds no lists, so the test puts
+// it on a box of the opened screen): its choose-from-list handler (ManufacturingOrderEventHandler.3.3) leaves out the
+// bills of phantom items, so a phantom bill cannot be picked and another bill can.
+using System.Collections.Generic;
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
+using static CylaLia.Core.UI.UIInitializator;
+using CylaLia.ProcessForce.Tests.API;
+using SAPbobsCOM;
+using Xunit;
+using Gui = SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
+{
+    public class ManufacturingOrderBillListTests
+    {
+        [Fact]
+        public void TheBillListLeavesOutThePhantomItemsBills()
+        {
+            Company company = FreshDatabase.Make("sbo_test_s26_s26mo33_bills", "ManufacturingOrder", "BillOfMaterials");
+            ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
+                "INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\", \"Phantom\") VALUES ('KIT', 'Kit', 'Y'), ('BREAD', 'Bread', 'N'); " +
+                "INSERT INTO \"@DORBEFEN_OBOM\" (\"Code\", \"Name\", \"U_ItemCode\") VALUES ('B-KIT', 'B-KIT', 'KIT'), ('B-BREAD', 'B-BREAD', 'BREAD')");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+            var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_6").LoadForm();
+            form.ChooseFromLists.Add(new Gui.ChooseFromListCreationParams { UniqueID = "CFL_OMOR", ObjectType = "DORBEFEN_OBOMCode" });
+            var box = (Gui.EditText)form.Items.Add("BomCode", Gui.BoFormItemTypes.it_EDIT).Specific;
+            box.ChooseFromListUID = "CFL_OMOR";
+            box.ChooseFromListAlias = "Code";
+
+            run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "BomCode", "B-KIT" } });
+            Assert.Equal(string.Empty, box.Value);
+            run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "BomCode", "B-BREAD" } });
+            Assert.Equal("B-BREAD", box.Value);
+            company.Disconnect();
+        }
+    }
+}
