@@ -5,6 +5,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using CylaLia.Core.Connection;
+using CylaLia.Core.Diagnostics;
+using CylaLia.Core.UI.Forms;
+using CylaLia.ProcessForce.Diagnostics;
 using CylaLia.Core.UI.Events;
 using CylaLia.ProcessForce.Tests.API;
 using SAPbobsCOM;
@@ -19,7 +22,35 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
         [Fact]
         public void TheDocumentsEntryOpensTheBoardWithTheLinesOrderAndItsSemiProductsOrder()
         {
-            Company company = FreshDatabase.MakeWithUserFields("sbo_test_s26_s26soctx_doc", new[] { "ORDR", "RDR1", "OADP", "OCRD" },
+            RunTheDocumentsEntry("sbo_test_s26_s26soctx_doc", "S26SOCTX", (application, form) => { });
+        }
+
+        /// <summary>With a diagnostic session on, the board's opening is recorded; a double click on its row in the debug
+        /// session screen (DebugSessionEventHandler) opens the board again from the recorded lines.</summary>
+        [Fact]
+        public void TheRecordedBoardOpeningIsReplayedFromTheDebugSessionScreen()
+        {
+            DiagnosticManager.AddsDebugSession(string.Empty, new PFUIDebugSession(string.Empty));
+            try
+            {
+                RunTheDocumentsEntry("sbo_test_s26_debug", "S26DEBUG", (application, form) =>
+                {
+                    int boards = application.Forms.Cast<Gui.Form>().Count(f => f.TypeEx == "DORBEFEN_MORSEMRESH");
+                    Gui.Form debug = FormDispatcher.Dispatch("CT_Debug").LoadForm();
+                    typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.UserActions").GetMethod("ClickCell", BindingFlags.Static | BindingFlags.NonPublic)
+                        .Invoke(null, new object[] { debug.Items.Item("Grid"), "Type", 0, Gui.BoCellClickType.ct_Double });
+                    Assert.Equal(boards + 1, application.Forms.Cast<Gui.Form>().Count(f => f.TypeEx == "DORBEFEN_MORSEMRESH"));
+                });
+            }
+            finally
+            {
+                DiagnosticManager.RemovesDebugSession(string.Empty);
+            }
+        }
+
+        private static void RunTheDocumentsEntry(string database, string uid, System.Action<Gui.Application, Gui.Form> then)
+        {
+            Company company = FreshDatabase.MakeWithUserFields(database, new[] { "ORDR", "RDR1", "OADP", "OCRD" },
                 "ManufacturingOrder", "Resources", "Configuration", "OperationTimeRecordings", "BillOfMaterials", "Routings", "ItemDetails");
             try
             {
@@ -38,7 +69,7 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
                 Assembly.Load("CylaLia.ProcessForce.UI");
                 EventRegisterHelper.Register();
                 ItemEventRegister.RegisterAllEvents();
-                string xml = "<Application><forms><action type=\"add\"><form uid=\"S26SOCTX\" FormType=\"139\" title=\"Sales Order\">" +
+                string xml = "<Application><forms><action type=\"add\"><form uid=\"" + uid + "\" FormType=\"139\" title=\"Sales Order\">" +
                     "<datasources><dbdatasources><action type=\"add\"><datasource tablename=\"ORDR\"/><datasource tablename=\"RDR1\"/></action></dbdatasources></datasources>" +
                     "<items><action type=\"add\"><item uid=\"4\" type=\"16\"><specific><databind databound=\"1\" table=\"ORDR\" alias=\"CardCode\"/></specific></item>" +
                     "<item uid=\"40\" type=\"113\"><specific/></item><item uid=\"12\" type=\"16\"><specific/></item><item uid=\"13\" type=\"8\"><specific/></item>" +
@@ -49,7 +80,7 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
                     "<column uid=\"U_RevisionName\" type=\"16\"><databind databound=\"1\" table=\"RDR1\" alias=\"U_RevisionName\"/></column>" +
                     "</action></columns></specific></item></action></items></form></action></forms></Application>";
                 application.LoadBatchActions(ref xml);
-                Gui.Form form = application.Forms.Item("S26SOCTX");
+                Gui.Form form = application.Forms.Item(uid);
                 foreach (string table in new[] { "ORDR", "RDR1" })
                 {
                     var conditions = (Gui.Conditions)application.CreateObject(Gui.BoCreatableObjectType.cot_Conditions);
@@ -76,6 +107,7 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
                 Gui.DataTable rows = board.DataSources.DataTables.Item("Data");
                 Assert.Equal(new[] { "FG 3 15 4", "SEMI 6 0 4" }, Enumerable.Range(0, rows.Rows.Count)
                     .Select(i => $"{rows.GetValue("ItemCode", i)} {rows.GetValue("Quantity", i)} {rows.GetValue("SalesOrder", i)} {rows.GetValue("Priority", i)}").ToArray());
+                then(application, form);
             }
             finally
             {

@@ -30,5 +30,10 @@ namespace CylaLia.ProcessForce.Diagnostics
         public List<RowData> List { get; set; }
 
         public Tools.Schedule.Mode Mode { get; set; }
+
+        public static SalesOrderOpenSchedulingDiagnosticActionParameter Deserialize(string parameter)
+        {
+            return JsonConvert.DeserializeObject<SalesOrderOpenSchedulingDiagnosticActionParameter>(parameter);
+        }
     }
 }
