@@ -125,7 +125,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
                             itemDetails.Revisions.U_Code = result.Fields.Item("U_RevCode").Value;
                             itemDetails.Revisions.U_Description = result.Fields.Item("U_RevName").Value;
                             itemDetails.Revisions.U_Default = CylaLia.ProcessForce.API.Enumerators.YesNoType.Yes;
-                            itemDetails.Revisions.U_Status = RevisionStatus.Enabled;
+                            itemDetails.Revisions.U_Status = CylaLia.ProcessForce.API.Enumerators.RevisionStatus.Active;
                             itemDetails.Revisions.U_IsMrpDefault = CylaLia.ProcessForce.API.Enumerators.YesNoType.Yes;
                             itemDetails.Revisions.U_IsCostingDefault = CylaLia.ProcessForce.API.Enumerators.YesNoType.Yes;
 
@@ -260,7 +260,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
                                 itemDetails.Revisions.U_Code = result.Fields.Item("U_RevCode").Value;
                                 itemDetails.Revisions.U_Description = result.Fields.Item("U_RevName").Value;
                                 itemDetails.Revisions.U_Default = CylaLia.ProcessForce.API.Enumerators.YesNoType.Yes;
-                                itemDetails.Revisions.U_Status = RevisionStatus.Enabled;
+                                itemDetails.Revisions.U_Status = CylaLia.ProcessForce.API.Enumerators.RevisionStatus.Active;
                                 itemDetails.Revisions.U_IsMrpDefault = CylaLia.ProcessForce.API.Enumerators.YesNoType.Yes;
                                 itemDetails.Revisions.U_IsCostingDefault = CylaLia.ProcessForce.API.Enumerators.YesNoType.Yes;
                             }
@@ -407,7 +407,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
         /// Static flag shared by all item master forms. When it is false, one update skips the
         /// bill-of-material description refresh and sets it back to true.
         /// </summary>
-        private static bool CanUpdateBillOfMaterialDescription = true;
+        public static bool CanUpdateBillOfMaterialDescription = true;
 
         /// <summary>
         /// Runs before an item update. The checks are ordered so that a cancelling check returns
@@ -471,14 +471,14 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
                         if (string.IsNullOrEmpty(preferredVendorsId))
                         {
                             IPreferredVendors preferredVendors = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PreferredVendors);
+                            preferredVendors.U_ItemCode = currentItemCode;
                             // Positions on the last row before filling the row fields.
                             preferredVendors.Rows.SetCurrentLine(preferredVendors.Rows.Count - 1);
                             DateTime currentDate = ConnectionHolder.GetCompanyDate(string.Empty);
                             // The new vendor's period runs from the company date to 31 December of
                             // that year.
                             DateTime endYear = new DateTime(currentDate.Year, 12, 31);
-                            // The row takes the item code from the header of the new, still empty
-                            // document.
+                            // The row takes the item code from the header.
                             preferredVendors.Rows.U_ItemCode = preferredVendors.U_ItemCode;
                             preferredVendors.Rows.U_VendorCode = preferredVendor;
                             preferredVendors.Rows.U_IsDefault = CylaLia.ProcessForce.API.Enumerators.YesNoType.No;
@@ -497,6 +497,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
                             if (preferredVendors.GetByKey(preferredVendorsId) == 0)
                             {
                                 preferredVendors.Rows.SetCurrentLine(preferredVendors.Rows.Count - 1);
+                                // A filled last row is kept: the vendor goes on a new row after it.
+                                if ((preferredVendors.Rows as PreferredVendorsRows).IsFilled)
+                                    preferredVendors.Rows.Add();
                                 DateTime currentDate = ConnectionHolder.GetCompanyDate(string.Empty);
                                 DateTime endYear = new DateTime(currentDate.Year, 12, 31);
                                 preferredVendors.Rows.U_ItemCode = preferredVendors.U_ItemCode;
@@ -999,7 +1002,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
                     // orders. With branches, each branch names its own.
                     if (!MrpTools.AreBranchesEnabled(string.Empty))
                     {
-                        if (GeneralSettings.MrpProductionOrderComponent == ItemMasterDataForm.ItemCodes[businessObjectInfo.FormUID])
+                        if (CylaLia.ProcessForce.API.Configuration.GeneralSettings.MrpProductionOrderComponent == ItemMasterDataForm.ItemCodes[businessObjectInfo.FormUID])
                         {
                             SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ItemMasterData_DefaultCoproductComponentInfo"));
                             return;
@@ -1375,7 +1378,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
             }
             else
             {
-                if (CylaLia.ProcessForce.API.Tools.ItemUtils.ItemDetails.GetMrpDumbItemCode(string.Empty) == itemCode)
+                if (CylaLia.ProcessForce.API.Configuration.GeneralSettings.MrpProductionOrderComponent == itemCode)
                 {
                     return true;
                 }

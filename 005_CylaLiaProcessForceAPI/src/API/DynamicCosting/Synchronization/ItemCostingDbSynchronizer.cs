@@ -5,7 +5,7 @@ namespace CylaLia.ProcessForce.API.DynamicCosting.Synchronization
     /// data layer is ready (the licence server hands out its connection, which the stand-in never does);
     /// no file gives the data layer's costing tables or what goes into them: it refuses.
     /// </summary>
-    public static class ItemCostingDbSynchronizer
+    public partial class ItemCostingDbSynchronizer
     {
         /// <summary>The costing of one item, or of every item when the item code is empty.</summary>
         public static void SynchronizeCosting(string token, string itemCode)

@@ -3,7 +3,7 @@ using CylaLia.ProcessForce.API.Configuration;
 namespace CylaLia.ProcessForce.API.Tools.MRP
 {
     /// <summary>Checks the MRP screens make on the general settings before they open.</summary>
-    public static class MrpTools
+    public static partial class MrpTools
     {
         /// <summary>
         /// True when the general settings name the item that MRP's production orders take for

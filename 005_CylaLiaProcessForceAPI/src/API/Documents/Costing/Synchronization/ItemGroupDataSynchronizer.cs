@@ -7,7 +7,7 @@ namespace CylaLia.ProcessForce.API.Documents.Costing.Synchronization
     /// Passes an item group's costing (default cost type, cost price list and price mode of OITB) on
     /// to the item details of its items that take their costing from the group.
     /// </summary>
-    public class ItemGroupDataSynchronizer
+    public partial class ItemGroupDataSynchronizer
     {
         private readonly string token;
         private readonly int groupCode;

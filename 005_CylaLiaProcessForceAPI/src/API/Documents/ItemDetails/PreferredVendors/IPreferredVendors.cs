@@ -3,7 +3,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.API.Documents.ItemDetails.PreferredVendors
 {
     /// <summary>An item's preferred vendors (UDO DORBEFEN_OPVR, header DORBEFEN_OPVR, lines DORBEFEN_PVR1).</summary>
-    public interface IPreferredVendors : IUDOBean, UIUDOBean
+    public partial interface IPreferredVendors : IUDOBean, UIUDOBean
     {
         string Code { get; set; }
         string Name { get; set; }

@@ -7,7 +7,7 @@ using CylaLia.ProcessForce.API.Enumerators;
 namespace CylaLia.ProcessForce.API.Documents.ItemDetails.PreferredVendors
 {
     [UDOObject(ObjectTypes.PreferredVendors, ObjectTypes.ItemPreferredVendors, ObjectTypes.DORBEFEN_OPRV, ObjectTypes.DORBEFEN_OPVR)]
-    public class PreferredVendors : UDOBean, IPreferredVendors
+    public partial class PreferredVendors : UDOBean, IPreferredVendors
     {
         private readonly PreferredVendorsRows rows;
 
