@@ -388,6 +388,11 @@ ALTER TABLE "PDN1" ADD COLUMN IF NOT EXISTS "U_LineNum" integer;
 ALTER TABLE "RPD1" ADD COLUMN IF NOT EXISTS "U_DocEntry" integer;
 ALTER TABLE "RPD1" ADD COLUMN IF NOT EXISTS "U_ItemType" varchar(2);
 ALTER TABLE "RPD1" ADD COLUMN IF NOT EXISTS "U_LineNum" integer;
+-- The drafts' lines have the document lines' user fields too (the client keeps them on DRF1 as well).
+ALTER TABLE "DRF1" ADD COLUMN IF NOT EXISTS "U_DocEntry" integer;
+ALTER TABLE "DRF1" ADD COLUMN IF NOT EXISTS "U_ItemType" varchar(2);
+ALTER TABLE "DRF1" ADD COLUMN IF NOT EXISTS "U_LineNum" integer;
+CREATE OR REPLACE VIEW drf1 AS SELECT * FROM "DRF1";
 -- Their lower-case views again, with these columns (the report names the tables without quotes).
 CREATE OR REPLACE VIEW por1 AS SELECT * FROM "POR1";
 CREATE OR REPLACE VIEW prq1 AS SELECT * FROM "PRQ1";

@@ -1,8 +1,10 @@
 // The actions the maintenance order's context menu asks the factory for (UdoFactoryClass.CreateAction): an
 // adjustment of a document line the order issued and a pick order for the order's issue to maintenance,
-// their members as the handler calls them. No action of the API implements them (the factory reports it):
-// the adjustment corrects the line's FIFO cost layers, and nothing in the repository describes those layers
-// or the correction documents; no file describes the pick order made for a maintenance issue.
+// their members as the handler calls them. The adjustment (also the manufacturing order's) is CreateAdjustment
+// (Actions/CreateAdjustment/Requested.s26adj.CreateAdjustment.cs), which reverses a manufacturing order's line;
+// a maintenance order's refuses, as its series question before it does (its FIFO cost layers are in no file).
+// No action of the API implements the pick order (the factory reports it): no file describes the pick order
+// made for a maintenance issue.
 using CylaLia.ProcessForce.API.Actions.CreateAdjustment.HelpStructures;
 using CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder;
 

@@ -27,12 +27,64 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
         }
 
         /// <summary>
-        /// No file tells which vendor, item, price and quantity a service resource's purchase document
-        /// takes, so this refuses.
+        /// One draft purchase document per vendor of the order's active service (subcontractor, S) resource lines: each
+        /// line buys the resource's purchase item (@DORBEFEN_ORSC U_ItemCode) from its vendor (U_VendorCode) for the
+        /// quantity the line is scheduled for (U_Qty, else the order's quantity) by the order's required date, and names
+        /// the order's resource line as the subcontracting procurement report reads it (U_DocEntry, U_LineNum, U_ItemType
+        /// RS). A purchase request has no vendor of its own: its lines name it (LineVendor). A resource without a vendor
+        /// or an item, and a document the company refuses, is an error.
         /// </summary>
         public List<int> CreateProcurmentDocumentForService(ProcurmentDocumentType documentType, out List<string> errors)
         {
-            throw new NotSupportedException("No file of the repository describes the purchase documents of a manufacturing order's service resources.");
+            errors = new List<string>();
+            var entries = new List<int>();
+            var lines = new List<Tuple<string, string, IManufacturingOrderRoutingOperationResources>>();
+            foreach (var line in RoutingOperationResources.Where(p => p.IsRowFilled() && p.U_RscType == ResourceType.Subcontractor && p.U_Active != YesNoType.No))
+            {
+                using (var rs = new CylaLia.Core.DI.Database.CTRecordset(Token))
+                {
+                    rs.DoQuery("SELECT \"U_VendorCode\", \"U_ItemCode\" FROM \"@DORBEFEN_ORSC\" WHERE \"U_RscCode\" = @p0", line.U_RscCode);
+                    string vendor = rs.EoF ? null : Convert.ToString(rs.Fields.Item("U_VendorCode").Value);
+                    string item = rs.EoF ? null : Convert.ToString(rs.Fields.Item("U_ItemCode").Value);
+                    if (string.IsNullOrEmpty(vendor) || string.IsNullOrEmpty(item))
+                        errors.Add("The resource " + line.U_RscCode + " has no vendor or purchase item.");
+                    else
+                        lines.Add(Tuple.Create(vendor, item, line));
+                }
+            }
+            var company = CylaLia.Core.Connection.ConnectionHolder.GetCompany(Token);
+            foreach (var vendor in lines.GroupBy(p => p.Item1))
+            {
+                var draft = (SAPbobsCOM.Documents)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oDrafts);
+                bool order = documentType == ProcurmentDocumentType.PurchaseOrder;
+                draft.DocObjectCode = order ? SAPbobsCOM.BoObjectTypes.oPurchaseOrders : SAPbobsCOM.BoObjectTypes.oPurchaseRequest;
+                if (order)
+                    draft.CardCode = vendor.Key;
+                else
+                    draft.Requester = company.UserName;
+                if (U_RequiredDate != DateTime.MinValue)
+                {
+                    draft.DocDueDate = U_RequiredDate;
+                    draft.RequriedDate = U_RequiredDate;
+                }
+                foreach (var line in vendor)
+                {
+                    if (!string.IsNullOrEmpty(draft.Lines.ItemCode))
+                        draft.Lines.Add();
+                    draft.Lines.ItemCode = line.Item2;
+                    draft.Lines.Quantity = line.Item3.U_Qty > 0 ? line.Item3.U_Qty : U_Quantity;
+                    if (!order)
+                        draft.Lines.LineVendor = vendor.Key;
+                    draft.Lines.UserFields.Fields.Item("U_DocEntry").Value = DocEntry;
+                    draft.Lines.UserFields.Fields.Item("U_LineNum").Value = line.Item3.U_LineNum;
+                    draft.Lines.UserFields.Fields.Item("U_ItemType").Value = "RS";
+                }
+                if (draft.Add() != 0)
+                    errors.Add(company.GetLastErrorDescription());
+                else
+                    entries.Add(Convert.ToInt32(company.GetNewObjectKey()));
+            }
+            return entries;
         }
     }
 }
