@@ -50,14 +50,13 @@ namespace CylaLia.ProcessForce.API.Actions.CreateAdjustment
             var original = (Documents)company.GetBusinessObject(receipt ? BoObjectTypes.oInventoryGenEntry : BoObjectTypes.oInventoryGenExit);
             if (!original.GetByKey(OperEntry))
                 return false;
-            int index = -1;
-            for (int i = 0; i < original.Lines.Count && index < 0; i++)
+            bool found = false;
+            for (int i = 0; i < original.Lines.Count && !found; i++)
             {
                 original.Lines.SetCurrentLine(i);
-                if (original.Lines.LineNum == OperLine)
-                    index = i;
+                found = original.Lines.LineNum == OperLine;
             }
-            if (index < 0)
+            if (!found)
                 return false;
             Document_Lines from = original.Lines;
             int series;
