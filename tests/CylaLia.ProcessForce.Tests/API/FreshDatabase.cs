@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Setup.UDO;
@@ -10,7 +12,7 @@ using Xunit;
 namespace CylaLia.ProcessForce.Tests.API
 {
     /// <summary>
-    /// A test's own company database, made anew, connected through the DI stand-in and handed to the
+    /// A test's own company database, made anew (a copy of a template made once a run), connected through the DI stand-in and handed to the
     /// framework, with the tables and objects of the named 001 namespaces (and user fields) installed as the program's
     /// install makes them (no upgrade actions); a namespace named in full (CylaLia.GarveLio...) is taken as it is.
     /// </summary>
@@ -24,19 +26,57 @@ namespace CylaLia.ProcessForce.Tests.API
         /// <summary>The same with 001's user fields of the named client tables (OCRD, IGE1, ...).</summary>
         public static Company MakeWithUserFields(string database, string[] userFieldTables, params string[] tableNamespaces)
         {
+            // Each set of tables is installed once a run, into a template copied from one with the stand-in's
+            // schema; a test's database is a copy of its template (PostgreSQL copies a database in a moment).
+            string key = string.Join(",", userFieldTables) + "|" + string.Join(",", tableNamespaces);
+            if (!Templates.ContainsKey(key))
+            {
+                if (!Templates.ContainsKey(string.Empty))
+                    Templates[string.Empty] = MakeTemplate(null, () => { });
+                Templates[key] = MakeTemplate(Templates[string.Empty], () => Install(userFieldTables, tableNamespaces));
+            }
+            return Connect(database, Templates[key]);
+        }
+
+        private static readonly Dictionary<string, string> Templates = new Dictionary<string, string>();
+
+        private static string MakeTemplate(string from, Action install)
+        {
+            string name = "sbo_tpl_" + Process.GetCurrentProcess().Id + "_" + Templates.Count;
+            if (Templates.Count == 0)
+                AppDomain.CurrentDomain.ProcessExit += (s, e) => Admin(Templates.Values.Select(t => "DROP DATABASE IF EXISTS " + t + " WITH (FORCE)").ToArray());
+            Company company = Connect(name, from);
+            install();
+            company.Disconnect();
+            NpgsqlConnection.ClearAllPools();
+            return name;
+        }
+
+        private static void Admin(params string[] sqls)
+        {
             using (var admin = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=postgres"))
             {
                 admin.Open();
-                foreach (string sql in new[] { "DROP DATABASE IF EXISTS " + database + " WITH (FORCE)", "CREATE DATABASE " + database })
+                foreach (string sql in sqls)
                     using (var command = new NpgsqlCommand(sql, admin))
                         command.ExecuteNonQuery();
             }
+        }
+
+        private static Company Connect(string database, string template)
+        {
+            Admin("DROP DATABASE IF EXISTS " + database + " WITH (FORCE)", "CREATE DATABASE " + database + (template == null ? string.Empty : " TEMPLATE " + template));
             // Pooled connections to a database of the same name made before are gone with it.
             NpgsqlConnection.ClearAllPools();
             Environment.SetEnvironmentVariable("SBO_DI_CONNECTION", "Host=127.0.0.1;Username=postgres;Database=" + database);
             var company = new Company();
             Assert.True(company.Connect() == 0, company.GetLastErrorDescription());
             ConnectionHolder.Initialize(null, company);
+            return company;
+        }
+
+        private static void Install(string[] userFieldTables, string[] tableNamespaces)
+        {
             GC.KeepAlive(typeof(CylaLia.ProcessForce.Database.Tables.Shifts.ShiftTable));
             new Setup(string.Empty, CylaLia.ProcessForce.Database.Tools.UDFInitializer.GetUDFs().Where(f => userFieldTables.Contains(f.TableName)).ToList(), true, "CylaLia.ProcessForce.Database.dll",
                 tableNamespaces.Select(n => n.StartsWith("CylaLia.") ? n : "CylaLia.ProcessForce.Database.Tables." + n).ToArray())
@@ -46,7 +86,6 @@ namespace CylaLia.ProcessForce.Tests.API
                 CreateProgressBar = false,
                 OmmitActions = true,
             }.Update();
-            return company;
         }
     }
 }
