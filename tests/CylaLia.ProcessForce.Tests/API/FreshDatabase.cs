@@ -43,8 +43,6 @@ namespace CylaLia.ProcessForce.Tests.API
         private static string MakeTemplate(string from, Action install)
         {
             string name = "sbo_tpl_" + Process.GetCurrentProcess().Id + "_" + Templates.Count;
-            if (Templates.Count == 0)
-                AppDomain.CurrentDomain.ProcessExit += (s, e) => Admin(Templates.Values.Select(t => "DROP DATABASE IF EXISTS " + t + " WITH (FORCE)").ToArray());
             Company company = Connect(name, from);
             install();
             company.Disconnect();
