@@ -18,15 +18,20 @@ namespace CylaLia.ProcessForce.API.Scheduling
         }
 
         /// <summary>
-        /// Schedules one order (its operations' dates and times from its scheduling method). Its
-        /// callers' flags (forward given as true whatever the order's method, loadToForm) and the
-        /// anchor dates they set (a forward order's planned end from its required date) fit no rule
-        /// of the run of several orders (Schedule(MultiScheduleParameters)), so this refuses, and
-        /// the callers report the order as not created or not scheduled.
+        /// Schedules one order through the run of several orders (Schedule(MultiScheduleParameters)) with its
+        /// rules: forward chooses the direction (forward from the planned start, else back from the planned end);
+        /// a frozen order keeps its dates; a finished or closed order, or one with time recorded on a line, is
+        /// refused (CannotRescheduleManufacturingOrderNotCorrectStatusesException). The callers write the order
+        /// to their form themselves, so loadToForm changes nothing here.
         /// </summary>
         public void Schedule(IManufacturingOrder mor, bool forward = true, bool loadToForm = false)
         {
-            throw new System.NotSupportedException("The scheduling engine is not available.");
+            var order = (ManufacturingOrder)mor;
+            if (IsYes(order.FieldDictionary["U_Freeze"].Value))
+                return;
+            if (!CanReschedule(order))
+                throw new CannotRescheduleManufacturingOrderNotCorrectStatusesException(mor.DocNum.ToString());
+            ScheduleOrder(order, forward);
         }
 
         /// <summary>
