@@ -1,7 +1,8 @@
-// The manufacturing order screen's sales order list (CFL_15; the form XML holds no lists, so the test puts it on the
-// sales order matrix of the opened order): its choose-from-list handler (.3.3) opens the data selector with the open
-// sales order lines of the order's item, and the line picked there goes onto the order (.34 LoadSalesOrdersToMor,
-// called by the handler's OnDataSelectionAfter).
+// The manufacturing order screen's data selectors opened by its choose-from-list handler (.3.3; the form XML holds no
+// lists, so the test puts them on the opened order): the sales order list (CFL_15) offers the open sales order lines of
+// the order's item and the line picked goes onto the order (.34 LoadSalesOrdersToMor); the machine list (RscMflC) of a
+// task's resource line offers the operation's active machines and the one picked is the line's machine. Both picks
+// reach the handler's OnDataSelectionAfter.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -18,43 +19,76 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
 {
     public class ManufacturingOrderSalesOrderPickTests
     {
-        [Fact]
-        public void TheSalesOrderLinePickedInTheSelectorGoesOntoTheOrder()
+        static Gui.Form OpenOrder(string database, string sql, out Gui.Application application)
         {
-            Company company = FreshDatabase.MakeWithUserFields("sbo_test_s26_s26mosel_so", new[] { "OADP" }, "ManufacturingOrder", "ItemDetails", "Configuration", "ManufacturingRelations");
+            Company company = FreshDatabase.MakeWithUserFields(database, new[] { "OADP" }, "ManufacturingOrder", "Resources", "ManufacturingRelations");
             ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
-                "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Quantity\", \"U_Status\") VALUES (1, 1, 'BREAD', 10, 'RL'); " +
-                "INSERT INTO \"ORDR\" (\"DocEntry\", \"DocNum\", \"DocStatus\") VALUES (7, 70, 'O'); " +
-                "INSERT INTO \"RDR1\" (\"DocEntry\", \"LineNum\", \"VisOrder\", \"ItemCode\", \"Dscription\", \"Quantity\", \"InvQty\", \"WhsCode\", \"LineStatus\") VALUES " +
-                "(7, 0, 0, 'CAKE', 'Cake', 1, 1, '01', 'O'), (7, 1, 1, 'BREAD', 'Bread', 3, 3, '01', 'O'), (7, 2, 2, 'BREAD', 'Bread', 4, 4, '01', 'O')");
+                "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Quantity\", \"U_Status\") VALUES (1, 1, 'BREAD', 10, 'RL'); " + sql);
             var api = new Gui.SboGuiApi();
             api.Connect("0");
-            Gui.Application application = api.GetApplication();
+            application = api.GetApplication();
             ConnectionHolder.Application = application;
             Assembly.Load("CylaLia.ProcessForce.UI");
             EventRegisterHelper.Register();
             ItemEventRegister.RegisterAllEvents();
-            var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
-
             Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_6").LoadForm();
             application.ActivateMenuItem("1281");
             ((Gui.EditText)form.Items.Item("docEntry").Specific).Value = "1";
             form.Items.Item("1").Click();
+            return form;
+        }
+
+        static void Run(Gui.Application application, string verb, params string[] args) =>
+            typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { application, verb, args.ToList() });
+
+        /// <summary>Chooses in the list of the cell, then picks the selector's row (of the rows it must list).</summary>
+        static void ChooseAndPick(Gui.Application application, Gui.Form form, string item, string column, string row, int rows, string pick)
+        {
+            Run(application, "choose", form.UniqueID, item, column, row, "x");
+            Gui.Form selector = application.Forms.ActiveForm;
+            Assert.Equal(rows, ((Gui.Grid)selector.Items.Item("grid").Specific).Rows.Count);
+            Run(application, "press", selector.UniqueID, "grid", pick);
+            Run(application, "press", selector.UniqueID, "selectBtn");
+        }
+
+        [Fact]
+        public void TheSalesOrderLinePickedInTheSelectorGoesOntoTheOrder()
+        {
+            Gui.Form form = OpenOrder("sbo_test_s26_s26mosel_so",
+                "INSERT INTO \"ORDR\" (\"DocEntry\", \"DocNum\", \"DocStatus\") VALUES (7, 70, 'O'); " +
+                "INSERT INTO \"RDR1\" (\"DocEntry\", \"LineNum\", \"VisOrder\", \"ItemCode\", \"Dscription\", \"Quantity\", \"InvQty\", \"WhsCode\", \"LineStatus\") VALUES " +
+                "(7, 0, 0, 'CAKE', 'Cake', 1, 1, '01', 'O'), (7, 1, 1, 'BREAD', 'Bread', 3, 3, '01', 'O'), (7, 2, 2, 'BREAD', 'Bread', 4, 4, '01', 'O')", out Gui.Application application);
             form.ChooseFromLists.Add(new Gui.ChooseFromListCreationParams { UniqueID = "CFL_15", ObjectType = "17" });
             ((Gui.Matrix)form.Items.Item("SalesOrd").Specific).Columns.Item("docCol").ChooseFromListUID = "CFL_15";
 
-            run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "SalesOrd", "docCol", "1", "7" } });
-            Gui.Form selector = application.Forms.ActiveForm;
-            Assert.Equal(2, ((Gui.Grid)selector.Items.Item("grid").Specific).Rows.Count);
-            run.Invoke(null, new object[] { application, "press", new List<string> { selector.UniqueID, "grid", "1" } });
-            run.Invoke(null, new object[] { application, "press", new List<string> { selector.UniqueID, "selectBtn" } });
+            ChooseAndPick(application, form, "SalesOrd", "docCol", "1", 2, "1");
 
             Gui.DBDataSource lines = form.DataSources.DBDataSources.Item("@DORBEFEN_MOR6");
             Assert.Equal("7 70 2 BREAD 4", string.Join(" ", new[] { "U_DocEntry", "U_DocNo", "U_LineNo", "U_ItemCode", "U_Quantity" }
                 .Select(f => lines.GetValue(f, 0).Trim().Replace(".000000", ""))));
             Assert.Equal(Gui.BoFormMode.fm_UPDATE_MODE, form.Mode);
             form.Close();
-            company.Disconnect();
+        }
+
+        [Fact]
+        public void TheMachinePickedForATaskIsItsResourceLinesMachine()
+        {
+            Gui.Form form = OpenOrder("sbo_test_s26_s26mosel_mach",
+                "INSERT INTO \"@DORBEFEN_ORSC\" (\"Code\", \"Name\", \"U_RscCode\", \"U_RscType\", \"U_Activity\") VALUES " +
+                "('PRESS', 'PRESS', 'PRESS', 'M', 'A'), ('LATHE', 'LATHE', 'LATHE', 'M', 'A'), ('OLD', 'OLD', 'OLD', 'M', 'I'), ('FIT', 'FIT', 'FIT', 'T', 'A'); " +
+                "INSERT INTO \"@DORBEFEN_MOR12\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_RtgCode\", \"U_RtgOprCode\", \"U_OprCode\", \"U_OprSequence\", \"U_Status\") VALUES (1, 1, 1, 'RTG', 1, 'CUT', 10, 'NS'); " +
+                "INSERT INTO \"@DORBEFEN_MOR16\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_RtgCode\", \"U_RtgOprCode\", \"U_OprCode\", \"U_RscCode\", \"U_RscType\", \"U_Active\") VALUES " +
+                "(1, 1, 1, 'RTG', 1, 'CUT', 'PRESS', 'M', 'Y'), (1, 2, 2, 'RTG', 1, 'CUT', 'OLD', 'M', 'Y'), (1, 3, 3, 'RTG', 1, 'CUT', 'LATHE', 'M', 'Y'), (1, 4, 4, 'RTG', 1, 'CUT', 'FIT', 'T', 'Y')",
+                out Gui.Application application);
+            Run(application, "press", form.UniqueID, "Operation", "1");
+            form.ChooseFromLists.Add(new Gui.ChooseFromListCreationParams { UniqueID = "RscMflC", ObjectType = "DORBEFEN_ORSC" });
+            ((Gui.EditTextColumn)((Gui.Grid)form.Items.Item("OprRscGrd").Specific).Columns.Item("U_MachineCode")).ChooseFromListUID = "RscMflC";
+
+            ChooseAndPick(application, form, "OprRscGrd", "U_MachineCode", "3", 2, "1");
+
+            Assert.Equal("LATHE", form.DataSources.DataTables.Item("OprRscGrdDT").GetValue("U_MachineCode", 3));
+            form.Close();
         }
     }
 }

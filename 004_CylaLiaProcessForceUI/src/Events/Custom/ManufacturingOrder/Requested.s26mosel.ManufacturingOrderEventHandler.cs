@@ -16,22 +16,28 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
     {
         /// <summary>
         /// The sales order lines picked (CFL_15) go onto the order's sales order lines from the row the
-        /// list was opened on; the order picked in the parent list (ParentMorCfl) becomes the parent.
+        /// list was opened on; the order picked in the parent list (ParentMorCfl) becomes the parent; the
+        /// machine picked (Machines) goes into the machine cell of the resource line the list was opened on.
         /// </summary>
         public override void OnDataSelectionAfter(string FormUID, DataSelectotEventArgs evargs)
         {
-            if (evargs.Type != "CFL_15" && evargs.Type != "ParentMorCfl") return;
+            if (evargs.Type != "CFL_15" && evargs.Type != "ParentMorCfl" && evargs.Type != "Machines") return;
             Form form = ConnectionHolder.Application.Forms.Item(FormUID);
-            IManufacturingOrder udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ManufacturingOrder) as IManufacturingOrder;
             if (form.Mode == BoFormMode.fm_OK_MODE) form.Mode = BoFormMode.fm_UPDATE_MODE;
+            var picked = evargs.Values.First().Value;
+            if (evargs.Type == "Machines")
+            {
+                form.DataSources.DataTables.Item("OprRscGrdDT").SetValue("U_MachineCode", evargs.Row, picked["U_RscCode"]);
+                return;
+            }
+            IManufacturingOrder udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ManufacturingOrder) as IManufacturingOrder;
             (udo as UIUDOBean).LoadFromForm(form);
             if (evargs.Type == "CFL_15")
                 LoadSalesOrdersToMor(udo, evargs);
             else
             {
-                var parent = evargs.Values.First().Value;
-                udo.U_ParentMorDocEntry = Convert.ToInt32(parent["DocEntry"]);
-                udo.U_ParentMorDocNum = Convert.ToInt32(parent["DocNum"]);
+                udo.U_ParentMorDocEntry = Convert.ToInt32(picked["DocEntry"]);
+                udo.U_ParentMorDocNum = Convert.ToInt32(picked["DocNum"]);
                 form.DataSources.UserDataSources.Item("parentUDS").Value = udo.U_ParentMorDocNum.ToString();
             }
             (udo as UIUDOBean).LoadToForm(form);
