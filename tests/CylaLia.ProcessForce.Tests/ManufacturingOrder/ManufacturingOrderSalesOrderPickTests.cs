@@ -1,8 +1,8 @@
 // The manufacturing order screen's data selectors opened by its choose-from-list handler (.3.3; the form XML holds no
 // lists, so the test puts them on the opened order): the sales order list (CFL_15) offers the open sales order lines of
 // the order's item and the line picked goes onto the order (.34 LoadSalesOrdersToMor); the machine list (RscMflC) of a
-// task's resource line offers the operation's active machines and the one picked is the line's machine. Both picks
-// reach the handler's OnDataSelectionAfter.
+// task's resource line offers the operation's active machines and the one picked is the line's machine; the order picked in
+// the parent list (ParentMorCfl, on a new order) is its parent. The picks reach the handler's OnDataSelectionAfter.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -19,7 +19,8 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
 {
     public class ManufacturingOrderSalesOrderPickTests
     {
-        static Gui.Form OpenOrder(string database, string sql, out Gui.Application application)
+        /// <summary>The order's screen with order 1 found, or (find false) a new order of its item.</summary>
+        static Gui.Form OpenOrder(string database, string sql, out Gui.Application application, bool find = true)
         {
             Company company = FreshDatabase.MakeWithUserFields(database, new[] { "OADP" }, "ManufacturingOrder", "Resources", "ManufacturingRelations");
             ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
@@ -32,6 +33,11 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             EventRegisterHelper.Register();
             ItemEventRegister.RegisterAllEvents();
             Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_6").LoadForm();
+            if (!find)
+            {
+                form.DataSources.DBDataSources.Item("@DORBEFEN_OMOR").SetValue("U_ItemCode", 0, "BREAD");
+                return form;
+            }
             application.ActivateMenuItem("1281");
             ((Gui.EditText)form.Items.Item("docEntry").Specific).Value = "1";
             form.Items.Item("1").Click();
@@ -88,6 +94,23 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             ChooseAndPick(application, form, "OprRscGrd", "U_MachineCode", "3", 2, "1");
 
             Assert.Equal("LATHE", form.DataSources.DataTables.Item("OprRscGrdDT").GetValue("U_MachineCode", 3));
+            form.Close();
+        }
+
+        [Fact]
+        public void TheOrderPickedInTheParentListIsTheOrdersParent()
+        {
+            Gui.Form form = OpenOrder("sbo_test_s26_s26mosel_par",
+                "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Quantity\", \"U_Status\") VALUES (2, 20, 'SANDWICH', 5, 'RL'), (3, 30, 'TOAST', 5, 'RL'); " +
+                "INSERT INTO \"@DORBEFEN_MOR3\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_ItemCode\") VALUES (2, 1, 1, 'BREAD'), (3, 1, 1, 'BREAD')", out Gui.Application application, false);
+            form.ChooseFromLists.Add(new Gui.ChooseFromListCreationParams { UniqueID = "ParentMorCfl", ObjectType = "DORBEFEN_ManufacOrd" });
+            var box = (Gui.EditText)form.Items.Add("parentBox", Gui.BoFormItemTypes.it_EDIT).Specific;
+            box.ChooseFromListUID = "ParentMorCfl";
+
+            ChooseAndPick(application, form, "parentBox", "", "", 2, "1");
+
+            var header = form.DataSources.DBDataSources.Item("@DORBEFEN_OMOR");
+            Assert.Equal("3 30", header.GetValue("U_ParentMorDocEntry", 0).Trim() + " " + header.GetValue("U_ParentMorDocNum", 0).Trim());
             form.Close();
         }
     }
