@@ -110,7 +110,7 @@ namespace CylaLia.ProcessForce.UI.Events.Global
             {
                 try
                 {
-                    var fileName = Tools.HelpConfigHandler.HelpConfigHandler.GetHelpFilePath();
+                    var fileName = CylaLia.ProcessForce.Tools.HelpConfigHandler.HelpConfigHandler.GetHelpFilePath();
                     if (!string.IsNullOrEmpty(fileName))
                     {
                         System.Diagnostics.Process p = new System.Diagnostics.Process();
@@ -125,7 +125,7 @@ namespace CylaLia.ProcessForce.UI.Events.Global
                 finally
                 {
                     // The help configuration is disposed even when starting the process throws.
-                    Tools.HelpConfigHandler.HelpConfigHandler.Dispose();
+                    CylaLia.ProcessForce.Tools.HelpConfigHandler.HelpConfigHandler.Dispose();
                 }
 
             }
@@ -451,12 +451,12 @@ namespace CylaLia.ProcessForce.UI.Events.Global
             else if (menuEvent.MenuUID == "DORBEFEN_RestBOMD")
             {
                 FormDispatcher.ValidateLicence(menuEvent.MenuUID);
-               BillOfMaterialsResotre.RestoreAllBoms();
+               BillOfMaterialsRestore.RestoreAllBoms();
             }
             else if (menuEvent.MenuUID == "DORBEFEN_RestADB")
             {
                 FormDispatcher.ValidateLicence(menuEvent.MenuUID);
-                RestoreAditionalBatchDetails.Restore();
+                RestoreAditionalBatchDetails.Restore(string.Empty);
             }
             else if (menuEvent.MenuUID == "DORBEFEN_RestECL")
             {
@@ -889,9 +889,9 @@ namespace CylaLia.ProcessForce.UI.Events.Global
            
                 RestoreChangeLog(menuEvent);
             }
-            else if (AppEngineManager.IsAEForm(menuEvent.MenuUID))
+            else if (AppEngineManagerUI.IsAEForm(menuEvent.MenuUID))
             {
-                AppEngineManager.OpenForm(menuEvent.MenuUID);
+                AppEngineManagerUI.OpenForm(menuEvent.MenuUID);
             }
             else if (menuEvent.MenuUID == "DORBEFEN_HltChck")
             {

@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.API.Queries
         /// connection given (the data layer's; the company's when none): the items of a range (empty: open),
         /// an item group and an item properties condition; their bills of materials.
         /// </summary>
-        public static class CostingQueries
+        public static partial class CostingQueries
         {
             /// <summary>The costed bill of materials lines (@DORBEFEN_ITC7) of the item revision's costing in the cost category.</summary>
             public static CTRecordset GetITC7Records(string token, string itemCode, string revision, string costCategory)

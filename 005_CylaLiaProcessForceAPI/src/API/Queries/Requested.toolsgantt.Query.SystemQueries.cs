@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.API.Queries
             /// The SQL that finds the documents whose line table (of a document object, with a
             /// U_LineNum field) holds a line number twice: docEntry, objectCode, tableName.
             /// </summary>
-            public static string GetDuplicatedULineNumsObj(string token)
+            public static string GetDuplicatedULineNumsObj(string token = "")
             {
                 var parts = new List<string>();
                 foreach (var table in GetLineTables(token))
@@ -28,7 +28,7 @@ namespace CylaLia.ProcessForce.API.Queries
             /// As GetDuplicatedULineNumsObj, over the log tables of those line tables: a line number
             /// twice within one logged instance of a document.
             /// </summary>
-            public static string GetDuplicatedULineNumsLogs(string token)
+            public static string GetDuplicatedULineNumsLogs(string token = "")
             {
                 var parts = new List<string>();
                 foreach (var table in GetLineTables(token))

@@ -13,7 +13,7 @@ namespace CylaLia.Core.DI.Database
         Out = 0,
         Disabled = Out, NotConnected = Out,
         Initialized = 1,
-        Default = Initialized, Correct = Initialized, Ready = Initialized, Ok = Initialized, Connected = Initialized,
+        Default = Initialized, Correct = Initialized, Ready = Initialized, Ok = Initialized, Connected = Initialized, LicensedAndConnected = Initialized,
         // Working and loading objects in bulk (callers then load many at once; the scheduling board's
         // save calls it a transaction in progress); the stand-in layer never is.
         Bulk = 2, TransactionInProgress = Bulk,

@@ -252,7 +252,11 @@ namespace CylaLia.Core.UI.Events
                 BubbleEvent = false;
                 return;
             }
-            UIInitializator.ItemEventRegister.OnMenuEvent(pVal);
+            if (!UIInitializator.ItemEventRegister.OnMenuEvent(pVal))
+            {
+                BubbleEvent = false;
+                return;
+            }
             Form form = ActiveForm();
             string formTypeEx = form?.TypeEx;
             bool before = pVal.BeforeAction;

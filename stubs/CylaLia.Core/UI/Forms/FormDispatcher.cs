@@ -17,13 +17,14 @@ namespace CylaLia.Core.UI.Forms
         private static readonly Dictionary<Type, Tuple<SAPbouiCOM.Application, AbstractFormInitializer>> initializers =
             new Dictionary<Type, Tuple<SAPbouiCOM.Application, AbstractFormInitializer>>();
 
-        /// <summary>The initializer of the form that the menu entry (or form type) opens, built when the forms register (or, where that failed, on its first opening on the client).</summary>
+        /// <summary>The initializer of the form that the menu entry (or form type) opens, built when the forms register (or, where that failed, on its first opening on the client);
+        /// null when no form is registered for it (the global menu handler then leaves the entry alone).</summary>
         public static AbstractFormInitializer Dispatch(string menuUID)
         {
             Type type = ItemEventRegister.FindInitializer(menuUID);
             if (type == null)
             {
-                throw new ArgumentException("No form is registered for the menu entry " + menuUID + ".");
+                return null;
             }
             lock (initializers)
             {

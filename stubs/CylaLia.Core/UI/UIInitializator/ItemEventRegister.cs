@@ -65,20 +65,20 @@ namespace CylaLia.Core.UI
                     .SelectMany(r => r.FormTypes).Distinct().ToList();
             }
 
-            /// <summary>A click on a [LoadForm] menu entry (before the client acts): after the licence check, the form opens.</summary>
-            internal static void OnMenuEvent(MenuEvent pVal)
+            /// <summary>A click on a [LoadForm] menu entry (before the client acts): the licence check; a refusal stops the click.
+            /// The form opens in the add-on's global menu handler (ProcessForceMenuEventHandler).</summary>
+            internal static bool OnMenuEvent(MenuEvent pVal)
             {
-                if (!pVal.BeforeAction || !byMenu.ContainsKey(pVal.MenuUID)) return;
-                Application application = ConnectionHolder.Application;
+                if (!pVal.BeforeAction || !byMenu.ContainsKey(pVal.MenuUID)) return true;
                 try
                 {
                     FormDispatcher.ValidateLicence(pVal.MenuUID);
-                    FormDispatcher.Dispatch(pVal.MenuUID).LoadForm();
+                    return true;
                 }
                 catch (Exception ex)
                 {
-                    Exception inner = ex is TargetInvocationException && ex.InnerException != null ? ex.InnerException : ex;
-                    StatusBarMessages.Error(application, inner.Message);
+                    StatusBarMessages.Error(ConnectionHolder.Application, ex.Message);
+                    return false;
                 }
             }
 
