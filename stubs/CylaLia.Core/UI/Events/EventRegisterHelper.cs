@@ -260,18 +260,27 @@ namespace CylaLia.Core.UI.Events
             Form form = ActiveForm();
             string formTypeEx = form?.TypeEx;
             bool before = pVal.BeforeAction;
-            foreach (ApplicationContextMenuEvent handler in HandlersFor<ApplicationContextMenuEvent>(formTypeEx))
+            string outerClick = UIInitializator.ItemEventRegister.ClickedMenu;
+            UIInitializator.ItemEventRegister.ClickedMenu = pVal.MenuUID;
+            try
             {
-                PMenuEvent menuEvent = new PMenuEvent(pVal, form);
-                if (!Call(handler, before, () =>
+                foreach (ApplicationContextMenuEvent handler in HandlersFor<ApplicationContextMenuEvent>(formTypeEx))
                 {
-                    if (before) handler.OnMenuClickBefore(ref menuEvent, true);
-                    else handler.OnMenuClickAfter(ref menuEvent, true);
-                }))
-                {
-                    BubbleEvent = false;
-                    return;
+                    PMenuEvent menuEvent = new PMenuEvent(pVal, form);
+                    if (!Call(handler, before, () =>
+                    {
+                        if (before) handler.OnMenuClickBefore(ref menuEvent, true);
+                        else handler.OnMenuClickAfter(ref menuEvent, true);
+                    }))
+                    {
+                        BubbleEvent = false;
+                        return;
+                    }
                 }
+            }
+            finally
+            {
+                UIInitializator.ItemEventRegister.ClickedMenu = outerClick;
             }
             if (!before && form != null && FormStatusMenus.Contains(pVal.MenuUID))
             {

@@ -82,10 +82,15 @@ namespace CylaLia.Core.UI
                 }
             }
 
+            /// <summary>The menu entry whose click the handlers work on: the global menu handler dispatches it as a menu
+            /// entry only (an entry named as a form type, as the complaint's remarks entry, opens no form there).</summary>
+            internal static string ClickedMenu;
+
             /// <summary>The initializer that a menu entry opens, else the one of that form type.</summary>
             internal static Type FindInitializer(string menuOrFormType)
             {
                 if (menuOrFormType != null && byMenu.TryGetValue(menuOrFormType, out FormRegistration registration)) return registration.Initializer;
+                if (menuOrFormType == ClickedMenu) return null;
                 return forms.FirstOrDefault(f => f.Attribute.FormType == menuOrFormType)?.Initializer;
             }
 
