@@ -674,7 +674,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                                     mors2Create.Add(DocEntry);
                                     API.Documents.ManufacturingOrder.IManufacturingOrder mor = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ManufacturingOrder);
                                     mor.GetByKey(DocEntry.ToString());
-                                    (mor as API.Documents.ManufacturingOrder.ManufacturingOrder).GetListOfMorsWithRelationsToCurrentMor(DocEntry, ref mors2Create);
+                                    (mor as API.Documents.ManufacturingOrder.ManufacturingOrder).GetListOfMorsWithAllRelationsToCurrentMor(DocEntry, ref mors2Create);
                                     rs.MoveNext();
                                 }
                             }
