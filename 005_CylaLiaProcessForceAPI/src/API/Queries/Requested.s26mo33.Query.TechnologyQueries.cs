@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using CylaLia.Core.DI.Database;
 
 namespace CylaLia.ProcessForce.API.Queries
@@ -40,24 +39,23 @@ namespace CylaLia.ProcessForce.API.Queries
             }
 
             /// <summary>
-            /// The SQL text of the open sales order lines the orders given make items for, ending in its WHERE
-            /// clause (callers add conditions on the sales order t0): DocEntry, DocNum, LineNum, ItemCode, Dscription,
-            /// Quantity, InvQty, WhsCode and Line (the line's visual number), as the order screen's sales order lines take them.
+            /// The SQL text of the open sales order lines of the items the orders given make (GetItemCodesForSalesOrdersForMORs),
+            /// ending in its WHERE clause (callers add conditions on the sales order t0): DocEntry, DocNum, LineNum, ItemCode,
+            /// Dscription, Quantity, InvQty, WhsCode and Line (the line's visual number), as the order screen's sales order lines take them.
             /// </summary>
-            // A judgement: an order makes its product, co-products and scrap items (as an unsaved order's list is built).
             public static string GetAvailableSalesOrdersForMORs(List<int> mors)
             {
-                var names = mors.Select((mor, i) => "@M" + i).ToList();
-                var query = new QueryManager
-                {
-                    CommandText = "SELECT t0.\"DocEntry\", t0.\"DocNum\", t1.\"LineNum\", t1.\"ItemCode\", t1.\"Dscription\", t1.\"Quantity\", t1.\"InvQty\", t1.\"WhsCode\", t1.\"VisOrder\" + 1 AS \"Line\" " +
-                                  "FROM \"ORDR\" t0 INNER JOIN \"RDR1\" t1 ON t1.\"DocEntry\" = t0.\"DocEntry\" WHERE t0.\"DocStatus\" = 'O' AND t1.\"LineStatus\" = 'O' AND t1.\"ItemCode\" IN (" +
-                                  "SELECT \"U_ItemCode\" FROM \"@DORBEFEN_OMOR\" WHERE \"DocEntry\" IN ({0}) UNION SELECT \"U_ItemCode\" FROM \"@DORBEFEN_MOR1\" WHERE \"DocEntry\" IN ({0}) " +
-                                  "UNION SELECT \"U_ItemCode\" FROM \"@DORBEFEN_MOR4\" WHERE \"DocEntry\" IN ({0}))"
-                };
-                query.CommandText = string.Format(query.CommandText, names.Count == 0 ? "NULL" : string.Join(", ", names));
-                for (int i = 0; i < mors.Count; i++)
-                    query.AddParameter("M" + i, mors[i]);
+                var query = new QueryManager();
+                var names = new List<string>();
+                using (CTRecordset items = GetItemCodesForSalesOrdersForMORs(string.Empty, mors))
+                    for (; !items.EoF; items.MoveNext())
+                    {
+                        query.AddParameter("I" + names.Count, items.Fields.Item("ItemCode").Value.ToString());
+                        names.Add("@I" + names.Count);
+                    }
+                query.CommandText = "SELECT t0.\"DocEntry\", t0.\"DocNum\", t1.\"LineNum\", t1.\"ItemCode\", t1.\"Dscription\", t1.\"Quantity\", t1.\"InvQty\", t1.\"WhsCode\", t1.\"VisOrder\" + 1 AS \"Line\" " +
+                                    "FROM \"ORDR\" t0 INNER JOIN \"RDR1\" t1 ON t1.\"DocEntry\" = t0.\"DocEntry\" WHERE t0.\"DocStatus\" = 'O' AND t1.\"LineStatus\" = 'O' AND t1.\"ItemCode\" IN (" +
+                                    (names.Count == 0 ? "NULL" : string.Join(", ", names)) + ")";
                 return query.GetPreparedSQL();
             }
 
