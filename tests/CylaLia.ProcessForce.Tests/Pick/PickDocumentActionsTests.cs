@@ -83,7 +83,7 @@ namespace CylaLia.ProcessForce.Tests.Pick
                 "PickOrder", "ManufacturingOrder");
             RightClick(application, "DORBEFEN_24", "porRqIMtx", "DORBEFEN_PickListAddGIssueDocumentMOR").Items.Item("1").Click();
 
-            Assert.Equal("2|7|2|B1", Value("SELECT CAST(L.\"Quantity\" AS int) || '|' || L.\"U_BaseEntry\" || '|' || L.\"U_BaseLine\" || '|' || N.\"DistNumber\" FROM \"IGE1\" L, \"OBTQ\" Q JOIN \"OBTN\" N ON N.\"AbsEntry\" = Q.\"MdAbsEntry\" WHERE Q.\"Quantity\" = 3"));
+            Assert.Equal("2|7|2|IT|DORBEFEN_PickOrder|B1", Value("SELECT CAST(L.\"Quantity\" AS int) || '|' || L.\"U_DocEntry\" || '|' || L.\"U_LineNum\" || '|' || L.\"U_ItemType\" || '|' || L.\"U_BaseType\" || '|' || N.\"DistNumber\" FROM \"IGE1\" L, \"OBTQ\" Q JOIN \"OBTN\" N ON N.\"AbsEntry\" = Q.\"MdAbsEntry\" WHERE Q.\"Quantity\" = 3"));
             Assert.Equal("2|0|Y|2.5", Value("SELECT CAST(R.\"U_IssuedQty\" AS int) || '|' || CAST(R.\"U_PickedQty\" AS int) || '|' || P.\"U_Issued\" || '|' || CAST(M.\"U_ActualQty\" AS real) FROM \"@DORBEFEN_POR1\" R, \"@DORBEFEN_POR2\" P, \"@DORBEFEN_MOR3\" M"));
         }
 
@@ -112,7 +112,7 @@ namespace CylaLia.ProcessForce.Tests.Pick
                 .Invoke(null, new object[] { "11111113333", "1", "Maintenance", fields, parent.UniqueID });
             window.Items.Item("1").Click();
 
-            Assert.Equal("2|3|999000004|Maintenance|3", Value("SELECT CAST(L.\"Quantity\" AS int) || '|' || L.\"U_BaseEntry\" || '|' || L.\"U_BaseType\" || '|' || H.\"Comments\" || '|' || CAST(W.\"OnHand\" AS int) FROM \"IGE1\" L JOIN \"OIGE\" H ON H.\"DocEntry\" = L.\"DocEntry\", \"OITW\" W WHERE W.\"ItemCode\" = 'C'"));
+            Assert.Equal("2|1|DORBEFEN_PickOrder|Maintenance|3", Value("SELECT CAST(L.\"Quantity\" AS int) || '|' || L.\"U_BaseEntry\" || '|' || L.\"U_BaseType\" || '|' || H.\"Comments\" || '|' || CAST(W.\"OnHand\" AS int) FROM \"IGE1\" L JOIN \"OIGE\" H ON H.\"DocEntry\" = L.\"DocEntry\", \"OITW\" W WHERE W.\"ItemCode\" = 'C'"));
             Assert.Equal("2|1", Value("SELECT CAST(SUM(\"U_IssuedQty\") AS int) || '|' || CAST(SUM(\"U_PickedQty\") AS int) FROM \"@DORBEFEN_POR1\""));
             Assert.Equal(2.0, Convert.ToDouble(Value("SELECT \"U_ActualQty\" FROM \"@DORBEFEN_MTR3\"")));
         }
@@ -129,8 +129,8 @@ namespace CylaLia.ProcessForce.Tests.Pick
                 "PickReceipt", "ManufacturingOrder", "QualityControl.QualityControlTest");
             RightClick(application, "DORBEFEN_53", "preRqIMtx", "DORBEFEN_PickListAddGReceiptDocumentMOR").Items.Item("1").Click();
 
-            Assert.Equal("FG 2 7", Value("SELECT \"ItemCode\" || ' ' || CAST(\"Quantity\" AS int) || ' ' || \"U_BaseEntry\" FROM \"IGN1\""));
-            Assert.Equal("C 4 1", Value("SELECT \"ItemCode\" || ' ' || CAST(\"Quantity\" AS int) || ' ' || \"U_BaseLine\" FROM \"IGE1\""));
+            Assert.Equal("FG 2 DORBEFEN_PickReceipt", Value("SELECT \"ItemCode\" || ' ' || CAST(\"Quantity\" AS int) || ' ' || \"U_BaseType\" FROM \"IGN1\""));
+            Assert.Equal("C 4 7 1", Value("SELECT \"ItemCode\" || ' ' || CAST(\"Quantity\" AS int) || ' ' || \"U_DocEntry\" || ' ' || \"U_LineNum\" FROM \"IGE1\""));
             Assert.Equal("2|4|0|0|2", Value("SELECT CAST(O.\"U_ActualQty\" AS int) || '|' || CAST(C.\"U_ActualQty\" AS int) || '|' || CAST(A.\"U_ActualQty\" AS int) || '|' || CAST(R.\"U_PickedQty\" AS int) || '|' || CAST(R.\"U_ReceiptedQty\" AS int) " +
                 "FROM \"@DORBEFEN_OMOR\" O, \"@DORBEFEN_MOR3\" C, \"@DORBEFEN_MOR3\" A, \"@DORBEFEN_PRE1\" R WHERE C.\"U_ItemCode\" = 'C' AND A.\"U_ItemCode\" = 'A'"));
         }

@@ -39,8 +39,12 @@ namespace CylaLia.ProcessForce.API.Actions
             return document;
         }
 
-        /// <summary>A new line (the first one is there already), based on the add-on's order line given (user fields U_Base...).</summary>
-        internal static Document_Lines AddLine(Documents document, string itemCode, double quantity, string whsCode, string accCode, string project, string[] ocrCodes, string baseType, int baseEntry, int baseLine)
+        /// <summary>
+        /// A new line (the first one is there already), based on the document line given (user fields U_Base...: 001's
+        /// pick document or adjusted line); a goods issue line of a manufacturing order's line (itemType) names it (U_DocEntry, U_ItemType, U_LineNum).
+        /// </summary>
+        internal static Document_Lines AddLine(Documents document, string itemCode, double quantity, string whsCode, string accCode, string project, string[] ocrCodes, string baseType, int baseEntry, int baseLine,
+            string itemType = null, int orderEntry = 0, int orderLine = 0)
         {
             Document_Lines line = document.Lines;
             if (!string.IsNullOrEmpty(line.ItemCode))
@@ -61,6 +65,12 @@ namespace CylaLia.ProcessForce.API.Actions
                 line.UserFields.Fields.Item("U_BaseType").Value = baseType;
                 line.UserFields.Fields.Item("U_BaseEntry").Value = baseEntry;
                 line.UserFields.Fields.Item("U_BaseLine").Value = baseLine;
+            }
+            if (itemType != null)
+            {
+                line.UserFields.Fields.Item("U_DocEntry").Value = Convert.ToString(orderEntry);
+                line.UserFields.Fields.Item("U_ItemType").Value = itemType;
+                line.UserFields.Fields.Item("U_LineNum").Value = orderLine;
             }
             return line;
         }
@@ -124,7 +134,8 @@ namespace CylaLia.ProcessForce.API.Actions
 
         /// <summary>
         /// The pick order's lines given (their picked quantities, picked batches and serials) as lines of the document,
-        /// based on their orders' lines (withBase: through the user fields U_Base...; else a sales order line, base type 17).
+        /// based (withBase: the user fields U_Base...) on the pick order's line, a manufacturing order's item naming its line;
+        /// else on their sales order line (base type 17).
         /// </summary>
         internal static Dictionary<IPickOrderRequiredItems, double> AddLines(IPickOrder order, IEnumerable<IPickOrderRequiredItems> lines, Documents document, bool withBase)
         {
@@ -132,7 +143,8 @@ namespace CylaLia.ProcessForce.API.Actions
             foreach (IPickOrderRequiredItems line in lines)
             {
                 Document_Lines documentLine = AddLine(document, line.U_ItemCode, line.U_PickedQty, line.U_SrcWhsCode, line.U_AccCode, line.U_Project,
-                    new[] { line.U_OcrCode, line.U_OcrCode2, line.U_OcrCode3, line.U_OcrCode4, line.U_OcrCode5 }, withBase ? line.U_BaseType : null, line.U_BaseEntry, line.U_BaseLineNo);
+                    new[] { line.U_OcrCode, line.U_OcrCode2, line.U_OcrCode3, line.U_OcrCode4, line.U_OcrCode5 }, withBase ? "DORBEFEN_PickOrder" : null, order.DocEntry, line.U_LineNum,
+                    withBase && line.U_BaseType == "999000001" ? "IT" : null, line.U_BaseEntry, line.U_BaseLineNo);
                 if (!withBase && line.U_BaseType == "17")
                 {
                     documentLine.BaseType = 17;
@@ -179,7 +191,7 @@ namespace CylaLia.ProcessForce.API.Actions
 
     /// <summary>
     /// A goods issue (60) of the pick order's lines based on orders of one type: each line with a picked quantity,
-    /// from its source warehouse, based (U_BaseType, U_BaseEntry, U_BaseLine) on its order's line.
+    /// from its source warehouse, based (U_BaseType, U_BaseEntry, U_BaseLine) on the pick order's line.
     /// </summary>
     public abstract class PickOrderGoodsIssue
     {
@@ -214,9 +226,12 @@ namespace CylaLia.ProcessForce.API.Actions
                 return false;
             Documents issue = PickDocumentPosting.NewDocument(token, BoObjectTypes.oInventoryGenExit, GeExitSeries, DocDate, TaxDate, DocumentMemo, JurnalMemo);
             var posted = PickDocumentPosting.AddLines(order, lines, issue, true);
-            result = PickDocumentPosting.Post(token, order, () => PickDocumentPosting.MarkIssued(order, posted), issue)[0];
-            foreach (var line in posted)
-                BookOnOrder(line.Key, line.Value);
+            result = PickDocumentPosting.Post(token, order, () =>
+            {
+                PickDocumentPosting.MarkIssued(order, posted);
+                foreach (var line in posted)
+                    BookOnOrder(line.Key, line.Value);
+            }, issue)[0];
             return true;
         }
     }
@@ -369,7 +384,7 @@ namespace CylaLia.ProcessForce.API.Actions.CreateGoodsReceiptFromPickReceiptBase
             foreach (IPickReceiptRequiredItems line in lines)
             {
                 Document_Lines documentLine = PickDocumentPosting.AddLine(receipt, line.U_ItemCode, line.U_PickedQty, line.U_DstWhsCode, line.U_AccCode, line.U_Project,
-                    new[] { line.U_OcrCode, line.U_OcrCode2, line.U_OcrCode3, line.U_OcrCode4, line.U_OcrCode5 }, line.U_BaseType, line.U_BaseEntry, line.U_BaseLineNo);
+                    new[] { line.U_OcrCode, line.U_OcrCode2, line.U_OcrCode3, line.U_OcrCode4, line.U_OcrCode5 }, "DORBEFEN_PickReceipt", pickReceipt.DocEntry, line.U_LineNum);
                 if (line.U_Price > 0)
                     documentLine.UnitPrice = line.U_Price;
                 foreach (IPickReceiptPickedItems picked in Picked(pickReceipt, line))
@@ -398,7 +413,7 @@ namespace CylaLia.ProcessForce.API.Actions.CreateGoodsReceiptFromPickReceiptBase
                     continue;
                 booked.Add(Tuple.Create(table, line.U_BaseRef == "HR" ? null : "U_LineNum", line.U_BaseEntry, line.U_BaseLineNo, line.U_PickedQty));
                 if (line.U_BaseRef == "HR")
-                    Backflush(line.U_BaseEntry, line.U_PickedQty, exit, entry, booked);
+                    Backflush(line.U_BaseEntry, line.U_PickedQty, exit, entry, booked, pickReceipt.DocEntry, line.U_LineNum);
             }
             result = PickDocumentPosting.Post(token, pickReceipt, () =>
             {
@@ -409,14 +424,17 @@ namespace CylaLia.ProcessForce.API.Actions.CreateGoodsReceiptFromPickReceiptBase
                     line.U_ReceiptedQty += line.U_PickedQty;
                     line.U_PickedQty = 0;
                 }
+                foreach (var line in booked)
+                    PickDocumentPosting.AddActualQuantity(token, line.Item1, line.Item2, line.Item3, line.Item4, line.Item5);
             }, receipt, exit, entry)[0];
-            foreach (var line in booked)
-                PickDocumentPosting.AddActualQuantity(token, line.Item1, line.Item2, line.Item3, line.Item4, line.Item5);
             return true;
         }
 
-        /// <summary>The order's backflushed items as lines of the exit, its backflushed co-products and scrap of the entry.</summary>
-        private void Backflush(int docEntry, double receipted, Documents exit, Documents entry, List<Tuple<string, string, int, int, double>> booked)
+        /// <summary>
+        /// The order's backflushed items as lines of the exit (naming their order lines), its backflushed co-products and scrap
+        /// of the entry; all based on the pick receipt's line of the product (a judgement).
+        /// </summary>
+        private void Backflush(int docEntry, double receipted, Documents exit, Documents entry, List<Tuple<string, string, int, int, double>> booked, int pickEntry, int pickLine)
         {
             double orderQuantity;
             using (var rs = new CTRecordset(token))
@@ -441,7 +459,7 @@ namespace CylaLia.ProcessForce.API.Actions.CreateGoodsReceiptFromPickReceiptBase
                         PickDocumentPosting.AddLine(table == "DORBEFEN_MOR3" ? exit : entry, Convert.ToString(rs.Fields.Item("U_ItemCode").Value), quantity,
                             Convert.ToString(rs.Fields.Item("U_WhsCode").Value), null, Convert.ToString(rs.Fields.Item("U_Project").Value),
                             new[] { "U_OcrCode", "U_OcrCode2", "U_OcrCode3", "U_OcrCode4", "U_OcrCode5" }.Select(c => (string)Convert.ToString(rs.Fields.Item(c).Value)).ToArray(),
-                            "999000001", docEntry, lineNum);
+                            "DORBEFEN_PickReceipt", pickEntry, pickLine, table == "DORBEFEN_MOR3" ? "IT" : null, docEntry, lineNum);
                         booked.Add(Tuple.Create(table, "U_LineNum", docEntry, lineNum, quantity));
                     }
                 }
