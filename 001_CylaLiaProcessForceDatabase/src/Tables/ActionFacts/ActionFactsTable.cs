@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ActionFacts
     /// time it happened.
     /// </summary>
     [TableInstall]
-    public class ActionFactsTable : UDOManager
+    public partial class ActionFactsTable : UDOManager
     {
         public ActionFactsTable(IUIDIConnection connection)
             : base(connection)

@@ -14,7 +14,7 @@ namespace CylaLia.ProcessForce.Database.Tables.BPLeadTime
     /// appear only once.
     /// </summary>
     [TableInstall]
-    public class BPLeadTimeTable : UDOManager
+    public partial class BPLeadTimeTable : UDOManager
     {
         public BPLeadTimeTable(IUIDIConnection connection) : base(connection)
         {

@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ItemClassificationGroup {
     /// keyed by the user-entered GrpCode.
     /// </summary>
     [TableInstall]
-    public class ItemClassificationGroupTable : UDOManager {
+    public partial class ItemClassificationGroupTable : UDOManager {
         public ItemClassificationGroupTable(IUIDIConnection connection) : base(connection) { }
 
         protected override IUDOTable CreateUDOTable() {

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.MRPLink
     /// other tables.
     /// </summary>
     [TableInstall(1)]
-    public class MRPLinkTable : UDOManager
+    public partial class MRPLinkTable : UDOManager
     {
         public MRPLinkTable(IUIDIConnection connection) : base(connection)
         {

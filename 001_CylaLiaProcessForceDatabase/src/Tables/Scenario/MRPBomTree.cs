@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Scenario
     /// table and are told apart by ScenarioGuid.
     /// </summary>
     [TableInstall()]
-    public class MRPBOMTree : UDOManager
+    public partial class MRPBOMTree : UDOManager
     {
         public MRPBOMTree(IUIDIConnection connection) : base(connection)
         {

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Weight
 	/// and no child tables.
 	/// </summary>
 	[TableInstall]
-	public class WeightLogTable : UDOManager
+	public partial class WeightLogTable : UDOManager
 	{
 		public WeightLogTable(IUIDIConnection connection) : base(connection)
 		{

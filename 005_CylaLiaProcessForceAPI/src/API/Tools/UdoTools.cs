@@ -4,10 +4,14 @@ namespace CylaLia.ProcessForce.API.Tools
 {
     public static class UdoTools
     {
-        /// <summary>Whether the item revisions table (DORBEFEN_IDT1) is registered as a UDO of its own.</summary>
+        /// <summary>
+        /// Whether the item revisions object is registered: DORBEFEN_ItemRevisions (001's ItemRevisionsTable),
+        /// whose list the documents' revision columns open (the item details' revision lines, DORBEFEN_IDT1,
+        /// are a child table, never an object of their own).
+        /// </summary>
         public static bool ItemRevisionsObjectExists()
         {
-            return !string.IsNullOrEmpty(QueryManager.ExecuteSimpleQuery<string>(string.Empty, "OUDO", "Code", "TableName", "DORBEFEN_IDT1"));
+            return !string.IsNullOrEmpty(QueryManager.ExecuteSimpleQuery<string>(string.Empty, "OUDO", "Code", "Code", "DORBEFEN_ItemRevisions"));
         }
 
         /// <summary>The API's object type of the UDO registered under the code (a change log's object).</summary>

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ItemDetails.RevisionsHelper
     /// U_ItemCode and has its own validity window.
     /// </summary>
     [TableInstall]
-    public class ItemRevisionsTable : UDOManager
+    public partial class ItemRevisionsTable : UDOManager
     {
         public ItemRevisionsTable(IUIDIConnection connection) : base(connection)
         {

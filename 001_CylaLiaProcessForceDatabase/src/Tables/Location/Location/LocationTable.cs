@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Location.Location
   /// brother location codes.
   /// </summary>
   [TableInstall]
-  public class LocationTable : UDOManager
+  public partial class LocationTable : UDOManager
   {
     public LocationTable(IUIDIConnection company) : base(company) { }
 

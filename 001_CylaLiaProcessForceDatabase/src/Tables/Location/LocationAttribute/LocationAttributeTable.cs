@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Location.LocationAttribute
     /// Standalone attribute definitions with no child tables.
     /// </summary>
     [TableInstall]
-    public class LocationAttributeTable : UDOManager
+    public partial class LocationAttributeTable : UDOManager
     {
         public LocationAttributeTable(IUIDIConnection company) : base(company) { }
 

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Location.LocationAvailability
   /// are allowed between two dates.
   /// </summary>
   [TableInstall]
-  public class LocationAvailabilityTable : UDOManager
+  public partial class LocationAvailabilityTable : UDOManager
   {
     public LocationAvailabilityTable(IUIDIConnection company) : base(company) { }
 

@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Location.LocationInventoryData
   /// batch identifiers.
   /// </summary>
   [TableInstall]
-  public class LocationInventoryDataTable : UDOManager
+  public partial class LocationInventoryDataTable : UDOManager
   {
     public LocationInventoryDataTable(IUIDIConnection connection) : base(connection)
     {

@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Location.LocationMasterData
     /// child.
     /// </summary>
     [TableInstall]
-    public class LocationMasterDataAttributesTable : UDOManager
+    public partial class LocationMasterDataAttributesTable : UDOManager
     {
         public LocationMasterDataAttributesTable(IUIDIConnection connection) : base(connection) { }
 

@@ -14,7 +14,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Location.LocationMasterData
     /// LocationMasterDataAttributesTable.
     /// </summary>
     [TableInstall]
-    public class LocationMasterDataTable : UDOManager
+    public partial class LocationMasterDataTable : UDOManager
     {
         public LocationMasterDataTable(IUIDIConnection company) : base(company) { }
 

@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Location.LocationQueue
     /// belongs to one queue header.
     /// </summary>
     [TableInstall]
-    public class LocationQueueLocationsTable : UDOManager
+    public partial class LocationQueueLocationsTable : UDOManager
     {
         public LocationQueueLocationsTable(IUIDIConnection connection) : base(connection) { }
 

@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Location.LocationQueue
     /// Header of the per-item location queue; its lines live in LocationQueueLocationsTable.
     /// </summary>
     [TableInstall]
-    public class LocationQueueTable : UDOManager
+    public partial class LocationQueueTable : UDOManager
     {
         public LocationQueueTable(IUIDIConnection company) : base(company) { }
 

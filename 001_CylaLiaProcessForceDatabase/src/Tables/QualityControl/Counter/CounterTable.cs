@@ -9,7 +9,7 @@ using SAPbobsCOM;
 namespace CylaLia.ProcessForce.Database.Tables.QualityControl.Counter
 {
     [TableInstall]
-    internal class CounterTable : UDOManager
+    internal partial class CounterTable : UDOManager
     {
         public CounterTable(IUIDIConnection connection)
             : base(connection)

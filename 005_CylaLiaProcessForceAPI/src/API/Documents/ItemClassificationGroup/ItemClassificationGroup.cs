@@ -2,7 +2,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.ItemClassificationGroup
 {
-    /// <summary>Item classification group (UDO DORBEFEN_ItemClasGrp, header DORBEFEN_ItemClasGrp; fields as the database part declares them).</summary>
+    /// <summary>Item classification group (UDO DORBEFEN_ItemClasGrp, header DORBEFEN_OICG; fields as the database part declares them).</summary>
     public interface IItemClassificationGroup : IUDOBean, UIUDOBean
     {
         string Code { get; set; }
@@ -26,7 +26,7 @@ namespace CylaLia.ProcessForce.API.Documents.ItemClassificationGroup
 
         public override string TableName
         {
-            get { return "DORBEFEN_ItemClasGrp"; }
+            get { return "DORBEFEN_OICG"; }
         }
 
         public string Code { get { return Get<string>(); } set { Set(value); } }

@@ -7,7 +7,7 @@ namespace CylaLia.ProcessForce.API.Tools
             /// <summary>The key (Code) of the item classification group with the group code given.</summary>
             public static string GetItemClassificationGroupTableCode(string token, string grpCode)
             {
-                return CylaLia.Core.DI.Database.QueryManager.ExecuteSimpleQuery<string>(token, "@DORBEFEN_ItemClasGrp", "Code", "U_GrpCode", grpCode);
+                return CylaLia.Core.DI.Database.QueryManager.ExecuteSimpleQuery<string>(token, "@DORBEFEN_OICG", "Code", "U_GrpCode", grpCode);
             }
 
             /// <summary>The key (Code) of the item property with the property code given.</summary>
