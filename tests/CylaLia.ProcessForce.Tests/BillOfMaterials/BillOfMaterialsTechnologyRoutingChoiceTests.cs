@@ -232,6 +232,30 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
             }
         }
 
+        /// <summary>A negative overlay quantity typed on a line of the operations grid is refused.</summary>
+        [Fact]
+        public void ANegativeOverlayQuantityOnTheOperationsGridIsRefused()
+        {
+            var company = FreshDatabase.Make("sbo_test_s27_s27xml_ovl", "BillOfMaterials");
+            try
+            {
+                var application = Start(out var run);
+                var errors = new List<string>();
+                application.StatusBarEvent += (text, type) => { if (type == Gui.BoStatusBarMessageType.smt_Error) errors.Add(text); };
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_81").LoadForm();
+                form.DataSources.DataTables.Item("OprGrdDT").Rows.Add();
+
+                run.Invoke(null, new object[] { application, "cell", new List<string> { form.UniqueID, "OprGrd", "U_OprOverlayQty", "0", "2" } });
+                Assert.Empty(errors);
+                run.Invoke(null, new object[] { application, "cell", new List<string> { form.UniqueID, "OprGrd", "U_OprOverlayQty", "0", "-1" } });
+                Assert.Single(errors);
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+
         internal static void Insert(string database, string sql)
         {
             using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=" + database))

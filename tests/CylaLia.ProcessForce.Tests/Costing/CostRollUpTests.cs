@@ -64,6 +64,11 @@ namespace CylaLia.ProcessForce.Tests.Costing
                 Assert.Equal(12.0, double.Parse(rs.Fields.Item("U_LLTotal").Value.ToString(), CultureInfo.InvariantCulture));
                 Assert.Equal(15.0, double.Parse(rs.Fields.Item("U_ATLResources").Value.ToString(), CultureInfo.InvariantCulture));
                 Assert.Equal(27.0, double.Parse(rs.Fields.Item("U_TCTotal").Value.ToString(), CultureInfo.InvariantCulture));
+
+                // Rolling up over the structure unticked again disables its four options, the costed BOM's among them.
+                run.Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "OverStrCbx", "Y" } });
+                run.Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "OverStrCbx", "N" } });
+                Assert.False(form.Items.Item("ClcCBOMCbx").Enabled);
             }
             finally
             {

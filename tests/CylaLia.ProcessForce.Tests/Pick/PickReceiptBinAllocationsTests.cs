@@ -42,7 +42,7 @@ namespace CylaLia.ProcessForce.Tests.Pick
             Sql("INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\", \"ManBtchNum\") VALUES ('PRB23', 'Batch item', 'Y')");
             Sql("INSERT INTO \"OWHS\" (\"WhsCode\", \"WhsName\", \"BinActivat\") VALUES ('W23', 'Receipts', 'Y')");
             Sql("INSERT INTO \"OITW\" (\"ItemCode\", \"WhsCode\", \"AvgPrice\") VALUES ('PRB23', 'W23', 12.5)");
-            Sql("INSERT INTO \"OBIN\" (\"AbsEntry\", \"BinCode\", \"WhsCode\") VALUES (1, 'W23-01', 'W23'), (2, 'W23-02', 'W23'), (3, 'W23-03', 'W23')");
+            Sql("INSERT INTO \"OBIN\" (\"AbsEntry\", \"BinCode\", \"WhsCode\") VALUES (1, 'W23-01', 'W23'), (2, 'W23-02', 'W23'), (3, 'W23-03', 'W23'), (4, 'W23-04', 'W23')");
             Sql("INSERT INTO \"OIBQ\" (\"AbsEntry\", \"ItemCode\", \"BinAbs\", \"OnHandQty\", \"WhsCode\") VALUES (1, 'PRB23', 2, 0, 'W23'), (2, 'PRB23', 3, 5, 'W23'), (3, 'PRB23', 1, 2, 'W23')");
             Sql("INSERT INTO \"@DORBEFEN_OBTM\" (\"Code\", \"Name\", \"U_TemplateName\", \"U_Template\", \"U_Counter\", \"U_SuppTemplate\", \"U_SuppCounter\") VALUES ('BT23', 'BT23', 'BT23', 'B-%ItemCode%-%Counter%', 7, 'S', 0)");
             Sql("INSERT INTO \"@DORBEFEN_OIDT\" (\"Code\", \"Name\", \"U_ItemCode\", \"U_BtchTmpl\") VALUES ('1', '1', 'PRB23', 'BT23')");
@@ -101,6 +101,9 @@ namespace CylaLia.ProcessForce.Tests.Pick
             Assert.Equal(new[] { System.Tuple.Create(3, 5d) }, held.BinAllocations.Where(a => a.U_BinAbsEntry != 0).Select(a => System.Tuple.Create(a.U_BinAbsEntry, a.U_Quantity)));
             run.Invoke(null, new object[] { application, "set", new List<string> { bins.UniqueID, "btnAlloc", "CurrentAndHistorical" } });
             Assert.Equal(new[] { "W23-03", "W23-01", "W23-02", "" }, Enumerable.Range(0, rows.Rows.Count).Select(r => ((string)rows.GetValue("Bin", r)).Trim()));
+            // A bin picked from the bin column's list on the empty row takes that row.
+            run.Invoke(null, new object[] { application, "choose", new List<string> { bins.UniqueID, "mtxBins", "bin", "4", "4" } });
+            Assert.Equal("W23-04", ((string)rows.GetValue("Bin", 3)).Trim());
             bins.Close();
             selector.Close();
             form.Close();

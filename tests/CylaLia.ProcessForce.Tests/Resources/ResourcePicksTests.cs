@@ -114,5 +114,53 @@ namespace CylaLia.ProcessForce.Tests.Resources
                 company.Disconnect();
             }
         }
+
+        [Fact]
+        public void TheHiddenCostingEntryAsksForTheCostingPickedForTheResource()
+        {
+            Company company = FreshDatabase.Make("sbo_test_s27_s27xml_hdn", "Resources", "Calendars", "ResourcesAccounting", "Costing.ResourceCosting");
+            var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+            rs.DoQuery("INSERT INTO \"@DORBEFEN_ORCT\" (\"Code\", \"Name\", \"U_RscCode\", \"U_CostCategoryCode\") VALUES ('C7', 'C7', 'OVEN', '000')");
+
+            Gui.Form form = Open(out Gui.Application application);
+            try
+            {
+                // On the found resource (pickers shown) the right-click entry opens the hidden costing list on its code.
+                application.ActivateMenuItem("1282");
+                Run(application, "set", form.UniqueID, "rscCodBox", "OVEN");
+                Run(application, "press", form.UniqueID, "1");
+                application.ActivateMenuItem("1281");
+                Run(application, "set", form.UniqueID, "rscCodBox", "OVEN");
+                Run(application, "press", form.UniqueID, "1");
+                application.Menus.Item("15883").Checked = true;
+                Gui.RightClickEventHandler entry = (ref Gui.ContextMenuInfo info, out bool bubble) =>
+                {
+                    bubble = true;
+                    if (info.BeforeAction && form.Menu.Exists("HdnRscCst")) application.ActivateMenuItem("HdnRscCst");
+                };
+                application.RightClickEvent += entry;
+                Run(application, "rclick", form.UniqueID, "rscCodBox");
+                application.RightClickEvent -= entry;
+                Assert.Equal("OVEN", form.DataSources.UserDataSources.Item("HdnRscCst").ValueEx);
+                // The costing picked asks for the resource costing screen (behind the licence check).
+                string menus = "<Application><Menus><action type=\"add\"><Menu UniqueID=\"DORBEFEN_CRCT\" FatherUID=\"4352\" String=\"Resource Costing\"/></action></Menus></Application>";
+                application.LoadBatchActions(ref menus);
+                int asked = 0;
+                application.MenuEvent += (ref Gui.MenuEvent menu, out bool bubble) =>
+                {
+                    bubble = true;
+                    if (menu.BeforeAction && menu.MenuUID == "DORBEFEN_CRCT") asked++;
+                };
+                Run(application, "choose", form.UniqueID, "HdnRctTbx", "C7");
+
+                Assert.Equal(1, asked);
+                Assert.Equal(string.Empty, form.DataSources.UserDataSources.Item("HdnRscCst").ValueEx);
+            }
+            finally
+            {
+                form.Close();
+                company.Disconnect();
+            }
+        }
     }
 }

@@ -27,7 +27,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
             Form form = itemEvent.CurrentForm;
             if (itemEvent.ItemUID == "OprGrd")
             {
-                if (itemEvent.ColUID == "U_OprOverlayValue")
+                if (itemEvent.ColUID == "U_OprOverlayQty")
                 {
                     DataTable dt = form.DataSources.DataTables.Item("OprGrdDT");
                     Grid GD = form.Items.Item(itemEvent.ItemUID).Specific;
@@ -36,7 +36,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                     int eventRowUDT = GD.GetDataTableRowIndex(itemEvent.Row);
                     // Overlay values may be zero or positive. A negative value cancels the
                     // validate event and shows an error.
-                    if ((double)dt.GetValue("U_OprOverlayValue", eventRowUDT) < 0)
+                    if ((double)dt.GetValue("U_OprOverlayQty", eventRowUDT) < 0)
                     {
                         base.SetBubbleEvent(false);
                         Connection.ConnectionHolder.Application.StatusBar.SetText(Translation.GetTranslatedMessage("DORBEFEN_BOM_OperationOverlayValueValidation"), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
