@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpoint
 {
@@ -8,7 +7,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
         // The items the constructor lists for validation.
         private List<string> _validateItems;
 
-        /// <summary>A finding of the checkpoint's findings list, as its constructors fill it.</summary>
+        /// <summary>A finding of the checkpoint's findings list, as its constructor fills it.</summary>
         public partial class Finding
         {
             public string Code { get; set; }
@@ -17,10 +16,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
             public string CategoryCode { get; set; }
             public bool General { get; set; }
             public bool Selected { get; set; }
-            public string TemplateMO { get; set; }
-            public MaintenanceOrderStatus MOStatus { get; set; }
-            public string MOPriority { get; set; }
-            public string MemoFolluwUp { get; set; }
         }
     }
 }

@@ -646,24 +646,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 hashCode = hashCode * -1521134295 + General.GetHashCode();
                 return hashCode;
             }
-
-            /// <summary>
-            /// By default a finding has status O, empty strings for order template, priority and
-            /// memo, and is not selected.
-            /// </summary>
-            public Finding(string code, string description, string classCode, string categoryCode, bool general, string templateMO = "", MaintenanceOrderStatus moStatus = MaintenanceOrderStatus.O, string moPriority = "", string memoFolluwUp = "", bool selected = false)
-            {
-                Code = code;
-                Description = description;
-                ClassCode = classCode;
-                CategoryCode = categoryCode;
-                TemplateMO = templateMO;
-                MOStatus = moStatus;
-                MOPriority = moPriority;
-                MemoFolluwUp = memoFolluwUp;
-                General = general;
-                Selected = selected;
-            }
         }
 
         private void SelectDeselectFindings(ITemplateCheckpoint udo)
