@@ -1,0 +1,52 @@
+// The serial template screen's placeholder buttons (menu DORBEFEN_69): each appends its placeholder to
+// its template (item code and counter to the distribution number template, the date to the lot template),
+// and the template so built is saved with the record.
+using System.Collections.Generic;
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
+using static CylaLia.Core.UI.UIInitializator;
+using CylaLia.ProcessForce.Tests.API;
+using SAPbobsCOM;
+using Xunit;
+using Gui = SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tests.Inventory
+{
+    public class SerialTemplatePlaceholderButtonsTests
+    {
+        [Fact]
+        public void ThePressedPlaceholdersAreAppendedAndSaved()
+        {
+            Company company = FreshDatabase.Make("sbo_test_s27_s27items_sertmpl", "SerialTemplate");
+            try
+            {
+                var api = new Gui.SboGuiApi();
+                api.Connect("0");
+                Gui.Application application = api.GetApplication();
+                ConnectionHolder.Application = application;
+                Assembly.Load("CylaLia.ProcessForce.UI");
+                EventRegisterHelper.Register();
+                ItemEventRegister.RegisterAllEvents();
+                MethodInfo run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_69").LoadForm();
+                application.ActivateMenuItem("1282");
+                run.Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "CodeEdt", "SN02" } });
+                foreach (string button in new[] { "ItmBtn", "CountBtn", "LotDateBt" })
+                    run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, button } });
+                run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "1" } });
+
+                var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+                rs.DoQuery("SELECT \"U_DistTempl\", \"U_LotTempl\" FROM \"@DORBEFEN_OSTM\" WHERE \"Code\" = 'SN02'");
+                Assert.Equal("%ItemCode%%Counter%", rs.Fields.Item(0).Value.ToString().Trim());
+                Assert.Equal("%Date%", rs.Fields.Item(1).Value.ToString().Trim());
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+    }
+}
