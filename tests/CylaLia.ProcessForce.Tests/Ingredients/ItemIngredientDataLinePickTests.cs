@@ -1,0 +1,56 @@
+// The item ingredient data screen's ingredients matrix (menu DORBEFEN_IDTIID): an ingredient picked from
+// the code column's list (CFL_IGD) fills the clicked line, a new line opens after it, and OK saves it.
+using System.Collections.Generic;
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
+using CylaLia.ProcessForce.Tests.API;
+using SAPbobsCOM;
+using Xunit;
+using static CylaLia.Core.UI.UIInitializator;
+using Gui = SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tests.Ingredients
+{
+    public class ItemIngredientDataLinePickTests
+    {
+        [Fact]
+        public void APickedIngredientFillsTheLineAndIsSaved()
+        {
+            Company company = FreshDatabase.Make("sbo_test_s27_s27items_iidpick", "Ingredients", "Ingredients.ItemMasterIngredientData");
+            try
+            {
+                var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+                rs.DoQuery("INSERT INTO \"@DORBEFEN_OIMD\" (\"Code\", \"Name\", \"U_Code\", \"U_Desc\") VALUES ('5', '5', 'GLUTEN', 'Gluten')");
+                var api = new Gui.SboGuiApi();
+                api.Connect("0");
+                Gui.Application application = api.GetApplication();
+                ConnectionHolder.Application = application;
+                Assembly.Load("CylaLia.ProcessForce.UI");
+                EventRegisterHelper.Register();
+                ItemEventRegister.RegisterAllEvents();
+                MethodInfo run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_IDTIID").LoadForm();
+                application.ActivateMenuItem("1282");
+                form.DataSources.DBDataSources.Item("@DORBEFEN_OIID").SetValue("U_ItemCode", 0, "BREAD");
+                Gui.DBDataSource lines = form.DataSources.DBDataSources.Item("@DORBEFEN_IID1");
+                lines.Clear();
+                lines.InsertRecord(0);
+                ((Gui.Matrix)form.Items.Item("mtxIgd").Specific).LoadFromDataSource();
+                run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "mtxIgd", "colIgdCode", "1", "5" } });
+                Assert.Equal("GLUTEN", lines.GetValue("U_IgdCode", 0).Trim());
+                Assert.Equal(2, lines.Size);
+
+                run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "1" } });
+                rs.DoQuery("SELECT l.\"U_IgdCode\" FROM \"@DORBEFEN_IID1\" l JOIN \"@DORBEFEN_OIID\" h ON h.\"Code\" = l.\"Code\" WHERE h.\"U_ItemCode\" = 'BREAD' AND l.\"U_IgdCode\" <> ''");
+                Assert.Equal("GLUTEN", rs.Fields.Item(0).Value.ToString().Trim());
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+    }
+}
