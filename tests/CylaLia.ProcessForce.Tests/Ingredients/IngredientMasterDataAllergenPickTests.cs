@@ -1,0 +1,51 @@
+// The ingredient master data screen's allergens matrix (form DORBEFEN_IgdMasterData): allergens picked
+// from the code column's list (CFL_AlgCode) fill the clicked line and the lines after it.
+using System.Collections.Generic;
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
+using static CylaLia.Core.UI.UIInitializator;
+using CylaLia.ProcessForce.Tests.API;
+using SAPbobsCOM;
+using Xunit;
+using Gui = SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tests.Ingredients
+{
+    public class IngredientMasterDataAllergenPickTests
+    {
+        [Fact]
+        public void APickedAllergenFillsTheClickedLine()
+        {
+            Company company = FreshDatabase.Make("sbo_test_s27_s27items_imdalg", "Ingredients", "Allergens");
+            try
+            {
+                var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+                rs.DoQuery("INSERT INTO \"@DORBEFEN_OALG\" (\"Code\", \"Name\", \"U_Code\", \"U_Name\") VALUES ('2', '2', 'NUTS', 'Nuts')");
+                var api = new Gui.SboGuiApi();
+                api.Connect("0");
+                Gui.Application application = api.GetApplication();
+                ConnectionHolder.Application = application;
+                Assembly.Load("CylaLia.ProcessForce.UI");
+                EventRegisterHelper.Register();
+                ItemEventRegister.RegisterAllEvents();
+
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_IgdMasterData").LoadForm();
+                Gui.DBDataSource lines = form.DataSources.DBDataSources.Item("@DORBEFEN_IMD1");
+                lines.Clear();
+                lines.InsertRecord(0);
+                ((Gui.Matrix)form.Items.Item("mtxAlg").Specific).LoadFromDataSource();
+                typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
+                    .Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "mtxAlg", "colAlgCode", "1", "2" } });
+
+                Assert.Equal("NUTS", lines.GetValue("U_AlgCode", 0).Trim());
+                Assert.Equal(2, lines.Size);
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+    }
+}
