@@ -44,6 +44,22 @@ namespace CylaLia.ProcessForce.Tests.Forms
             Assert.NotEqual(string.Empty, test.GetValue("DocNum", 0).Trim());
         }
 
+        /// <summary>After a manufacturing order is added the screen, still in add mode, offers the series' next number.</summary>
+        [Fact]
+        public void AnAddedOrderLeavesTheNextNumberOnTheScreen()
+        {
+            FreshDatabase.Make("sbo_test_s27_s27smoke_mor", "ManufacturingOrder");
+            var messages = new List<string>();
+            Gui.Form form = Open("DORBEFEN_6", messages);
+            Gui.DBDataSource header = form.DataSources.DBDataSources.Item("@DORBEFEN_OMOR");
+            header.SetValue("U_ItemCode", 0, "MO-BREAD");
+            form.Items.Item("1").Click();
+
+            Assert.Empty(messages);
+            Assert.Equal(Gui.BoFormMode.fm_ADD_MODE, form.Mode);
+            Assert.Equal("2", header.GetValue("DocNum", 0).Trim());
+        }
+
         /// <summary>Add and find mode empty the additional batch details' item name and document numbers shown from the last record.</summary>
         [Fact]
         public void AddAndFindModeEmptyTheBatchDetailsShownValues()
