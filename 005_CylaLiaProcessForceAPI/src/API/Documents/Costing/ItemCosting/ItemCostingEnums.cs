@@ -1,48 +1,53 @@
+using CylaLia.ProcessForce.API.Enumerators;
+
 namespace CylaLia.ProcessForce.API.Documents.Costing.ItemCosting
 {
-    /// <summary>Whether an overhead cost is fixed or variable (U_OverheadType of the overhead cost lines).</summary>
+    /// <summary>Whether an overhead cost is fixed or variable (U_OverheadType of the overhead cost lines, stored
+    /// as "F"/"V"). The right-click menus name them FixedOverhead/VariableOverhead: the same values.</summary>
     public enum OverheadType
     {
         None,
         Unknown,
         Unspecified,
-        Fixed,
-        Variable,
-        FixedOverhead,
-        VariableOverhead,
+        [DatabaseValue("F")] Fixed,
+        [DatabaseValue("V")] Variable,
         Overhead,
+        [DatabaseValue("F")] FixedOverhead = Fixed,
+        [DatabaseValue("V")] VariableOverhead = Variable,
     }
 
-    /// <summary>What an overhead cost is calculated from (U_OverheadSubtype of the overhead cost lines).</summary>
+    /// <summary>What an overhead cost is calculated from (U_OverheadSubtype of the overhead cost lines, stored as
+    /// the codes of the six overhead columns: "F", "FO", "FP", "V", "VO", "VP"). The screens and managers name
+    /// the same six under several names; those are the same values.</summary>
     public enum OverheadSubtype
     {
         None,
         Unknown,
         Unspecified,
-        Fixed,
-        FixedGoods,
-        FixedMachine,
-        FixedOther,
-        FixedOverheadCostBased,
-        FixedOverheadHoursBased,
-        FixedOverheadProcessBased,
-        FixedPercentage,
-        FixedPrct,
-        FixedProcess,
-        FixedResource,
-        FixedResult,
+        [DatabaseValue("F")] Fixed,
+        [DatabaseValue("FO")] FixedOther,
+        [DatabaseValue("FP")] FixedPercentage,
+        [DatabaseValue("V")] Variable,
+        [DatabaseValue("VO")] VariableOther,
+        [DatabaseValue("VP")] VariablePercentage,
         ProductionOrderOverhead,
-        Variable,
-        VariableGoods,
-        VariableMachine,
-        VariableOther,
-        VariableOverheadCostBased,
-        VariableOverheadHoursBased,
-        VariableOverheadProcessBased,
-        VariablePercentage,
-        VariablePrct,
-        VariableProcess,
-        VariableResource,
-        VariableResult,
+        [DatabaseValue("F")] FixedResource = Fixed,
+        [DatabaseValue("F")] FixedResult = Fixed,
+        [DatabaseValue("F")] FixedOverheadHoursBased = Fixed,
+        [DatabaseValue("FO")] FixedMachine = FixedOther,
+        [DatabaseValue("FO")] FixedGoods = FixedOther,
+        [DatabaseValue("FO")] FixedOverheadCostBased = FixedOther,
+        [DatabaseValue("FP")] FixedProcess = FixedPercentage,
+        [DatabaseValue("FP")] FixedPrct = FixedPercentage,
+        [DatabaseValue("FP")] FixedOverheadProcessBased = FixedPercentage,
+        [DatabaseValue("V")] VariableResource = Variable,
+        [DatabaseValue("V")] VariableResult = Variable,
+        [DatabaseValue("V")] VariableOverheadHoursBased = Variable,
+        [DatabaseValue("VO")] VariableMachine = VariableOther,
+        [DatabaseValue("VO")] VariableGoods = VariableOther,
+        [DatabaseValue("VO")] VariableOverheadCostBased = VariableOther,
+        [DatabaseValue("VP")] VariableProcess = VariablePercentage,
+        [DatabaseValue("VP")] VariablePrct = VariablePercentage,
+        [DatabaseValue("VP")] VariableOverheadProcessBased = VariablePercentage,
     }
 }
