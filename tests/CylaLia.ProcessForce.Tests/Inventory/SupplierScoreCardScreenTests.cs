@@ -94,5 +94,34 @@ namespace CylaLia.ProcessForce.Tests.Inventory
                 company.Disconnect();
             }
         }
+        [Fact]
+        public void DeleteRemovesTheSelectedAttachment()
+        {
+            Company company = Database("sbo_test_s27_s27r2qc_sscatt");
+            try
+            {
+                Gui.Form form = Open(out Gui.Application application, out MethodInfo run);
+                Gui.DBDataSource attachments = form.DataSources.DBDataSources.Item("@DORBEFEN_SSC1");
+                attachments.Clear();
+                foreach (string file in new[] { "a.pdf", "b.pdf" })
+                {
+                    attachments.InsertRecord(attachments.Size);
+                    attachments.SetValue("U_Path", attachments.Size - 1, "/docs");
+                    attachments.SetValue("U_FileName", attachments.Size - 1, file);
+                }
+                var matrix = (Gui.Matrix)form.Items.Item("SSCAttMtx").Specific;
+                matrix.LoadFromDataSource();
+                run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "tab_3" } });
+                matrix.SelectRow(1, true, false);
+                run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "attDelBtn" } });
+
+                Assert.Equal(1, matrix.RowCount);
+                Assert.Equal("b.pdf", attachments.GetValue("U_FileName", 0).Trim());
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
     }
 }
