@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.Tests.Pick
     /// <summary>
     /// The pick receipt screen (menu DORBEFEN_53) on a database of its own: a saved receipt whose line picks 2 of a
     /// serial managed item offers on a right click of that line its selector entry, which opens the serial
-    /// selector (PickReceiptHelper.ShowSelector) with the line; with the line pressed there, OK refuses a serial
+    /// selector (PickReceiptHelper.ShowSelector) with the line; with the line pressed there, a revision picked in a serial row's revision list becomes its revision, OK refuses a serial
     /// already in stock in the line's warehouse (OSRN, OSRQ) and writes a new serial onto the receipt screen.
     /// </summary>
     public class PickReceiptSerialSelectorTests
@@ -88,6 +88,10 @@ namespace CylaLia.ProcessForce.Tests.Pick
                 .Invoke(null, new object[] { selector, Gui.BoEventTypes.et_ITEM_PRESSED, true, "grdItms", "ItemCode", 0 });
             handler.GetType().GetMethod("OnItemPressedBefore").Invoke(handler, new object[] { selectorUid, new PItemEvent(selectorUid, press) });
             Gui.DataTable serials = selector.DataSources.DataTables.Item("dtSerials");
+            // A revision of the item picked in the serial row's revision list (CFL_RevisionCode) becomes the row's revision.
+            Sql("INSERT INTO \"@DORBEFEN_OIRV\" (\"Code\", \"Name\", \"U_Code\", \"U_Description\", \"U_Status\", \"U_ItemCode\") VALUES ('R23', 'R23', 'R23', 'Revision 23', 'ACT', 'PRS23')");
+            run.Invoke(null, new object[] { application, "choose", new List<string> { selectorUid, "grdSerials", "RevCode", "0", "R23" } });
+            Assert.Equal("R23|Revision 23", serials.GetValue("RevCode", 0) + "|" + serials.GetValue("RevName", 0));
             Gui.DBDataSource pickedLines = form.DataSources.DBDataSources.Item("@DORBEFEN_PRE2");
             selector.Mode = Gui.BoFormMode.fm_UPDATE_MODE;
             press = (Gui.ItemEvent)typeof(Gui.ItemEvent).GetMethod("For", BindingFlags.Static | BindingFlags.NonPublic)
