@@ -1,5 +1,7 @@
 // The global double click handler on a matrix cell: a double click on a down time reason's remarks (a memo
-// field) opens the details screen with the cell's text, as the handler finds the cell's field by its binding.
+// field) opens the details screen with the cell's text, as the handler finds the cell's field by its binding; the
+// text edited there goes back to the cell on OK.
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -35,7 +37,11 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
 
             Gui.Form details = application.Forms.Cast<Gui.Form>().Last(f => f.TypeEx == "DORBEFEN_Details");
             Assert.Equal("Bearing worn", details.DataSources.UserDataSources.Item("RemUDS").Value);
-            details.Close();
+            // The text edited in the screen's box (item 5) goes back to the cell on OK.
+            var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+            run.Invoke(null, new object[] { application, "set", new List<string> { details.UniqueID, "5", "Bearing replaced" } });
+            run.Invoke(null, new object[] { application, "press", new List<string> { details.UniqueID, "1" } });
+            Assert.Equal("Bearing replaced", ((Gui.EditText)reasons.GetCellSpecific("rmkcol", 1)).Value);
         }
     }
 }
