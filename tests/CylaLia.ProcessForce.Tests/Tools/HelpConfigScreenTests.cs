@@ -1,7 +1,7 @@
 // The help configurator screen (menu DORBEFEN_65), opened behind the licence check: a row's item
 // list, opened once the row has a form type, lists the items of that form type's form XML in the
 // data selector, and the item picked there becomes the row's item; a row saved there is stored in
-// @DORBEFEN_OHCF and shown when the screen opens again.
+// @DORBEFEN_OHCF and shown when the screen, closed by its cancel button, opens again.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -46,7 +46,7 @@ namespace CylaLia.ProcessForce.Tests.Tools
                 Gui.Form selector = Enumerable.Range(0, application.Forms.Count).Select(i => application.Forms.Item(i))
                     .Last(f => f.TypeEx == "DORBEFEN_DataSelector");
                 Gui.DataTable listed = selector.DataSources.DataTables.Item("dataTable");
-                Assert.Equal(new[] { "1", "2", "saveBtn", "infoLbl", "hlpFlsMtx" },
+                Assert.Equal(new[] { "1", "2", "saveBtn", "infoLbl", "hlpFlsMtx", "cancelBtn", "expCsvBtn", "impCsvBtn" },
                     Enumerable.Range(0, listed.Rows.Count).Select(r => (string)listed.GetValue("itmUidCol", r)));
 
                 Act(application, "press", selector.UniqueID, "grid", "4");
@@ -87,7 +87,9 @@ namespace CylaLia.ProcessForce.Tests.Tools
                 Assert.Equal(1, rs.RecordCount);
                 Assert.Equal("/help/config.pdf", rs.Fields.Item("U_HelpFilePath").Value);
 
-                form.Close();
+                // The screen's cancel button closes it.
+                Act(application, "press", form.UniqueID, "cancelBtn");
+                Assert.DoesNotContain(Enumerable.Range(0, application.Forms.Count), i => application.Forms.Item(i).UniqueID == form.UniqueID);
                 Gui.DataTable shown = FormDispatcher.Dispatch("DORBEFEN_65").LoadForm().DataSources.DataTables.Item("helpCfgDt");
                 Assert.Equal("hlpFlsMtx", shown.GetValue("itmUIdCol", 0));
                 Assert.Equal("/help/config.pdf", shown.GetValue("hlpFPhCol", 0));
