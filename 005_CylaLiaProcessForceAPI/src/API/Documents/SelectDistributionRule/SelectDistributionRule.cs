@@ -37,6 +37,8 @@ namespace CylaLia.ProcessForce.API.Documents.SelectDistributionRule
             { Objects.BillOfMaterialsTechnology, "DORBEFEN_BOM16" },
             { Objects.OperationTimeRecordingLine, "lines" },
             { Objects.OperationTimeRecordingAdjustment, "lines" },
+            { Objects.PickOrderDefinedRow, "DORBEFEN_POR1" },
+            { Objects.PickReceipt, "DORBEFEN_PRE1" },
         };
 
         private readonly string token;
@@ -96,7 +98,12 @@ namespace CylaLia.ProcessForce.API.Documents.SelectDistributionRule
                 lines[Convert.ToInt32(sources.Item("DimNoDS").ValueEx) - 1] = sources.Item("CodeDS").ValueEx;
             }
 
-            var objectType = (ObjectTypes)Enum.Parse(typeof(ObjectTypes), baseForm.BusinessObject.Type);
+            // The base screen's object is named by its UDO code, which not every object type is named after.
+            ObjectTypes objectType;
+            if (!Enum.TryParse(baseForm.BusinessObject.Type, out objectType))
+            {
+                objectType = UdoFactoryClass.ObjectTypeOfUdo(baseForm.BusinessObject.Type).Value;
+            }
             UDOBean udo = UdoFactoryClass.CreateDocument(token, objectType) as UDOBean;
             udo.LoadFromForm(baseForm);
             UdoObject = udo;
