@@ -1,0 +1,46 @@
+// The bill of materials screen's header distribution rule arrow (PDclnkButt on dstRulBox): it opens the distribution
+// rule selection screen for the bill.
+using System.Collections.Generic;
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
+using static CylaLia.Core.UI.UIInitializator;
+using CylaLia.ProcessForce.Tests.API;
+using SAPbobsCOM;
+using Xunit;
+using Gui = SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tests.BillOfMaterials
+{
+    public class BillOfMaterialsHeaderDistributionRuleTests
+    {
+        [Fact]
+        public void TheArrowOpensTheRuleSelectionForTheBill()
+        {
+            Company company = FreshDatabase.Make("sbo_test_s27_s27r2mfg_bomrule", "BillOfMaterials");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+            var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_2").LoadForm();
+            try
+            {
+                run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "PDclnkButt" } });
+                Gui.Form selection = application.Forms.ActiveForm;
+                Assert.Equal("DORBEFEN_DistrRule", selection.TypeEx);
+                Assert.Equal(form.UniqueID, selection.DataSources.UserDataSources.Item("BaseFormDS").ValueEx);
+                Assert.Equal("BillOfMaterials", selection.DataSources.UserDataSources.Item("BaseObjDS").ValueEx);
+            }
+            finally
+            {
+                form.Close();
+                company.Disconnect();
+            }
+        }
+    }
+}
