@@ -76,5 +76,60 @@ namespace CylaLia.ProcessForce.Tests.Costing
                 company.Disconnect();
             }
         }
+
+        // The same from the resource costing screen (menu DORBEFEN_CRCT): the variable overhead of a run time line.
+        [Fact]
+        public void EnteredResourceOverheadsBecomeOverheadLinesOfTheLinesTimeAndTheirSum()
+        {
+            Company company = FreshDatabase.Make("sbo_test_s27_ovr_rct", "Costing.ResourceCosting", "Costing.OverheadTypes", "Configuration", "Resources");
+            try
+            {
+                var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+                rs.DoQuery(@"INSERT INTO ""@DORBEFEN_OOHT"" (""Code"", ""Name"", ""U_Type"") VALUES ('EN', 'Energy', 'F'), ('ST', 'Staff', 'V');
+                    UPDATE ""@DORBEFEN_CONFIG"" SET ""U_UseMultiFixVarCost"" = 'Y';
+                    INSERT INTO ""@DORBEFEN_ORCT"" (""Code"", ""Name"", ""U_RscCode"", ""U_CostCategoryCode"") VALUES ('R1', 'R1', 'OVEN', '001');
+                    INSERT INTO ""@DORBEFEN_RCT1"" (""Code"", ""LineId"", ""U_CostType"") VALUES ('R1', 1, 'RT')");
+
+                var api = new Gui.SboGuiApi();
+                api.Connect("0");
+                Gui.Application application = api.GetApplication();
+                ConnectionHolder.Application = application;
+                Assembly.Load("CylaLia.ProcessForce.UI");
+                EventRegisterHelper.Register();
+                ItemEventRegister.RegisterAllEvents();
+                MethodInfo run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_CRCT").LoadForm();
+                var costing = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ProcessForce_ResourceCosting);
+                Assert.True(costing.GetByKey("R1") == 0, costing.ErrorDescription);
+                (costing as UIUDOBean).LoadToForm(form);
+                form.Mode = Gui.BoFormMode.fm_OK_MODE;
+
+                Gui.RightClickEventHandler pick = (ref Gui.ContextMenuInfo info, out bool bubble) =>
+                {
+                    bubble = true;
+                    if (info.BeforeAction && info.FormUID == form.UniqueID && application.Menus.Exists("MultistructureOverheadCosts"))
+                        run.Invoke(null, new object[] { application, "menu", new List<string> { "MultistructureOverheadCosts", form.UniqueID } });
+                };
+                application.RightClickEvent += pick;
+                run.Invoke(null, new object[] { application, "rclick", new List<string> { form.UniqueID, "RctCstMtx", "varOhCol", "1" } });
+                application.RightClickEvent -= pick;
+
+                Gui.Form overheads = application.Forms.ActiveForm;
+                Assert.Equal("DORBEFEN_RCTOverCst", overheads.TypeEx);
+                Assert.Equal(1, overheads.DataSources.DataTables.Item("Data").Rows.Count);
+                run.Invoke(null, new object[] { application, "cell", new List<string> { overheads.UniqueID, "DataMtx", "Value", "1", "3" } });
+                run.Invoke(null, new object[] { application, "press", new List<string> { overheads.UniqueID, "1" } });
+
+                Assert.Equal(3, double.Parse(form.DataSources.DBDataSources.Item("@DORBEFEN_RCT1").GetValue("U_VarOH", 0), System.Globalization.CultureInfo.InvariantCulture));
+                run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "1" } });
+                rs.DoQuery(@"SELECT concat_ws(' ', ""U_ResourceTimeType"", ""U_OverheadTypeCode"", ""U_OverheadType"", ""U_Value""::numeric(6,1)) AS l FROM ""@DORBEFEN_RCT2"" WHERE ""Code"" = 'R1'");
+                Assert.Equal("RUN ST V 3.0", rs.Fields.Item("l").Value.ToString());
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
     }
 }
