@@ -75,21 +75,5 @@ namespace CylaLia.ProcessForce.Tests.Forms
             }
             Assert.Empty(messages);
         }
-
-        /// <summary>Add and find mode put the cursor into the item classification group's code.</summary>
-        [Fact]
-        public void AddAndFindModeFocusTheClassificationGroupCode()
-        {
-            FreshDatabase.Make("sbo_test_s27_s27smoke_icg", "ItemClassificationGroup");
-            var messages = new List<string>();
-            Gui.Form form = Open("DORBEFEN_31", messages);
-            foreach (string menu in new[] { "1282", "1281" })
-            {
-                form.ActiveItem = "1";
-                ConnectionHolder.Application.ActivateMenuItem(menu);
-                Assert.Equal("oprCodBox", form.ActiveItem);
-            }
-            Assert.Empty(messages);
-        }
     }
 }

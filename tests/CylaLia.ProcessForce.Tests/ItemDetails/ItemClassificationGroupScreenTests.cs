@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
     /// <summary>
     /// The item classification groups screen (menu DORBEFEN_31, form DORBEFEN_ItemClasGrp) on a database of its
     /// own with 001's group object as the install makes it (object DORBEFEN_ItemClasGrp, table DORBEFEN_OICG): a
-    /// group added there is saved and found again by its group code, and the API finds its key by that code.
+    /// group added there is saved and found again by its group code (add and find mode put the cursor into the code box), and the API finds its key by that code.
     /// </summary>
     public class ItemClassificationGroupScreenTests
     {
@@ -32,8 +32,10 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
             ItemEventRegister.RegisterAllEvents();
 
             Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_31").LoadForm();
+            form.ActiveItem = "1";
             application.ActivateMenuItem("1282");
             Assert.Equal(Gui.BoFormMode.fm_ADD_MODE, form.Mode);
+            Assert.Equal("oprCodBox", form.ActiveItem);
             Gui.DBDataSource group = form.DataSources.DBDataSources.Item("@DORBEFEN_OICG");
             group.SetValue("U_GrpCode", 0, "HAZARD");
             group.SetValue("U_GrpName", 0, "Hazard classes");
@@ -47,8 +49,10 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
             }
             Assert.False(string.IsNullOrEmpty(ProcessForce.API.Tools.ItemUtils.ItemDetails.GetItemClassificationGroupTableCode(string.Empty, "HAZARD")));
 
+            form.ActiveItem = "1";
             application.ActivateMenuItem("1281");
             Assert.Equal(Gui.BoFormMode.fm_FIND_MODE, form.Mode);
+            Assert.Equal("oprCodBox", form.ActiveItem);
             group.SetValue("U_GrpCode", 0, "HAZARD");
             form.Items.Item("1").Click();
 
