@@ -2,19 +2,21 @@ using System;
 using System.IO;
 using System.Linq;
 using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.Documents.ManufacturingOrder;
 using CylaLia.ProcessForce.Tests.API;
 using Npgsql;
 using Xunit;
+using static CylaLia.Core.UI.UIInitializator;
 
 namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
 {
     /// <summary>
     /// The materials shortage screen (form initializer of DORBEFEN_MORMS), opened behind the licence
     /// check from its shipped form XML for the order the order's menu hands it: each inventory item
-    /// line with its quantity still to issue and the stock of its warehouse and of all warehouses.
+    /// line with its quantity still to issue and the stock of its warehouse and of all warehouses; its OK closes it.
     /// </summary>
     public class MaterialsShortageTests
     {
@@ -55,6 +57,8 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
 
             Type formType = System.Reflection.Assembly.Load("CylaLia.ProcessForce.UI")
                 .GetType("CylaLia.ProcessForce.UI.Forms.Custom.MaterialsShortage.MaterialsShortageForm");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
             formType.GetField("ItemCode").SetValue(null, "MOR-X");
             formType.GetField("udo").SetValue(null, order);
             var screen = (CylaLia.Core.UI.Forms.AbstractFormInitializer)Activator.CreateInstance(formType, ConnectionHolder.Application);
@@ -69,6 +73,10 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
                 $"committed {data.GetValue("TotCommited", 0)} ordered {data.GetValue("AOrdered", 0)} available {data.GetValue("TotAvail", 0)} " +
                 $"shortage {data.GetValue("TotShort", 0)} | lead {data.GetValue("Lead Time", 0)}");
             Assert.True(form.Visible);
+
+            // The handlers close the screen on its Ok (and Cancel, the same branch); its OK had the client's UID 1.
+            form.Items.Item("Ok").Click();
+            Assert.DoesNotContain(ConnectionHolder.Application.Forms.Cast<SAPbouiCOM.Form>(), f => f.UniqueID == form.UniqueID);
         }
     }
 }
