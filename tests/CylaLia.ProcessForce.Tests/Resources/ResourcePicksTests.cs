@@ -1,7 +1,9 @@
 // The resource screen (menu DORBEFEN_12, form DORBEFEN_Resource): the group picked from the group name
 // box's list (CFL_RSC_GRP) becomes the resource's group, and the box shows the group's name; a property
 // picked on a property line (CFL_RSC_PRP1) becomes that line's property, with an EQ condition; a word
-// picked on a line (CFL_WordCode, narrowed to the words of the line's property) becomes its word.
+// picked on a line (CFL_WordCode, narrowed to the words of the line's property) becomes its word; the item
+// picked in the item box (CFL_ItemCode) becomes the resource's item, a distribution rule picked in the second
+// dimension box (CFL_Dim1..5) its U_OcrCode2.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -107,6 +109,31 @@ namespace CylaLia.ProcessForce.Tests.Resources
 
                 Assert.Equal("TALL", lines.GetValue("U_WordCode", 0).Trim());
                 Assert.Equal("HEIGHT", lines.GetValue("U_PrpCode", 0).Trim());
+            }
+            finally
+            {
+                form.Close();
+                company.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void ThePickedItemAndDistributionRuleBecomeTheResources()
+        {
+            Company company = FreshDatabase.Make("sbo_test_s27_s27items_rscpick", "Resources");
+            var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+            rs.DoQuery("INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\") VALUES ('SAW-1', 'Saw blade')");
+            rs.DoQuery("INSERT INTO \"OOCR\" (\"OcrCode\", \"OcrName\", \"DimCode\") VALUES ('PLANT2', 'Plant 2', 2)");
+
+            Gui.Form form = Open(out Gui.Application application);
+            try
+            {
+                Run(application, "choose", form.UniqueID, "ItmCodTbx", "SAW-1");
+                Run(application, "choose", form.UniqueID, "Dim2Tbx", "PLANT2");
+
+                Gui.DBDataSource resource = form.DataSources.DBDataSources.Item("@DORBEFEN_ORSC");
+                Assert.Equal("SAW-1", resource.GetValue("U_ItemCode", 0).Trim());
+                Assert.Equal("PLANT2", resource.GetValue("U_OcrCode2", 0).Trim());
             }
             finally
             {
