@@ -234,6 +234,8 @@ namespace SAPbouiCOM
             UID = uid;
             DataType = type;
             Length = length;
+            // As in the client, a whole-number source not yet set reads 0 (readers Convert.ToInt32 it).
+            if (type == BoDataType.dt_SHORT_NUMBER || type == BoDataType.dt_LONG_NUMBER) value = "0";
         }
 
         public string UID { get; }

@@ -1,5 +1,5 @@
 // The bill of materials screen's header distribution rule arrow (PDclnkButt on dstRulBox): it opens the distribution
-// rule selection screen for the bill.
+// rule selection screen for the bill, and the rule picked there and confirmed lands in the bill's header.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -16,9 +16,11 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
     public class BillOfMaterialsHeaderDistributionRuleTests
     {
         [Fact]
-        public void TheArrowOpensTheRuleSelectionForTheBill()
+        public void TheRulePickedThroughTheArrowLandsInTheBill()
         {
-            Company company = FreshDatabase.Make("sbo_test_s27_s27r2mfg_bomrule", "BillOfMaterials");
+            Company company = FreshDatabase.Make("sbo_test_s27_s27bomdr_rule", "BillOfMaterials");
+            var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+            rs.DoQuery("INSERT INTO \"OOCR\" (\"OcrCode\", \"OcrName\", \"DimCode\", \"Active\") VALUES ('CC1', 'Assembly hall', 1, 'Y')");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();
@@ -35,6 +37,11 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
                 Assert.Equal("DORBEFEN_DistrRule", selection.TypeEx);
                 Assert.Equal(form.UniqueID, selection.DataSources.UserDataSources.Item("BaseFormDS").ValueEx);
                 Assert.Equal("BillOfMaterials", selection.DataSources.UserDataSources.Item("BaseObjDS").ValueEx);
+                run.Invoke(null, new object[] { application, "choose", new List<string> { selection.UniqueID, "3", "Col02", "1", "CC1" } });
+                run.Invoke(null, new object[] { application, "press", new List<string> { selection.UniqueID, "1" } });
+
+                Assert.Equal("CC1", form.DataSources.DBDataSources.Item("@DORBEFEN_OBOM").GetValue("U_OcrCode", 0).Trim());
+                Assert.Equal("CC1", ((Gui.EditText)form.Items.Item("dstRulBox").Specific).Value);
             }
             finally
             {
