@@ -14,7 +14,8 @@ if [ ! -f "$conf" ]; then
   echo 'max_connections = 1000' > "$conf"
   pg_ctlcluster "$ver" main status >/dev/null 2>&1 && pg_ctlcluster "$ver" main restart
 fi
-pg_ctlcluster "$ver" main status >/dev/null 2>&1 || pg_ctlcluster "$ver" main start
+# After a crash PostgreSQL syncs every database's files before it serves: wait up to ten minutes, not pg_ctl's one.
+pg_ctlcluster "$ver" main status >/dev/null 2>&1 || pg_ctlcluster "$ver" main start -- -t 600
 for i in $(seq 1 30); do pg_isready -q -h 127.0.0.1 && break; sleep 1; done
 db=$(echo "${SBO_DI_CONNECTION:-Database=sbo}" | tr ';' '\n' | sed -n 's/^Database=//p')
 db=${db:-sbo}

@@ -32,13 +32,50 @@ namespace CylaLia.ProcessForce.Tests.API
             if (!Templates.ContainsKey(key))
             {
                 if (!Templates.ContainsKey(string.Empty))
+                {
+                    DropEndedRunsTemplates();
                     Templates[string.Empty] = MakeTemplate(null, () => { });
+                }
                 Templates[key] = MakeTemplate(Templates[string.Empty], () => Install(userFieldTables, tableNamespaces));
             }
+            // Tests run one at a time: the earlier tests' databases are done with, once nothing holds them
+            // (the client stand-in keeps a connection to the database it last read until it reads another).
+            NpgsqlConnection.ClearAllPools();
+            foreach (string done in EarlierTestDatabases.ToList())
+                try
+                {
+                    Admin("DROP DATABASE IF EXISTS " + done);
+                    EarlierTestDatabases.Remove(done);
+                }
+                catch (PostgresException)
+                {
+                }
+            EarlierTestDatabases.Add(database);
             return Connect(database, Templates[key]);
         }
 
         private static readonly Dictionary<string, string> Templates = new Dictionary<string, string>();
+
+        // What runs leave fills the disk over some hundred runs, and PostgreSQL's start after a crash, which syncs
+        // every database's files, then outlasts pg_ctl's wait: a test's database goes when a later test makes its
+        // own, and a run's templates when a later run starts.
+        private static readonly HashSet<string> EarlierTestDatabases = new HashSet<string>();
+
+        private static void DropEndedRunsTemplates()
+        {
+            var running = new HashSet<string>(Process.GetProcesses().Select(p => p.Id.ToString()));
+            var ended = new List<string>();
+            using (var admin = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=postgres"))
+            {
+                admin.Open();
+                using (var command = new NpgsqlCommand("SELECT datname FROM pg_database WHERE datname LIKE 'sbo\\_tpl\\_%'", admin))
+                using (var reader = command.ExecuteReader())
+                    while (reader.Read())
+                        if (!running.Contains(reader.GetString(0).Split('_')[2]))
+                            ended.Add(reader.GetString(0));
+            }
+            Admin(ended.Select(name => "DROP DATABASE IF EXISTS " + name + " WITH (FORCE)").ToArray());
+        }
 
         private static string MakeTemplate(string from, Action install)
         {

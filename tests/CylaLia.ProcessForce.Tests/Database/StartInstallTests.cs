@@ -52,6 +52,13 @@ namespace CylaLia.ProcessForce.Tests.Database
                 using (var udo = new NpgsqlCommand("SELECT COUNT(*) FROM \"OUDO\" WHERE \"Code\" = 'DORBEFEN_ItemDetails'", connection))
                     Assert.Equal(1L, Convert.ToInt64(udo.ExecuteScalar()));
             }
+            NpgsqlConnection.ClearAllPools();
+            using (var connection = new NpgsqlConnection(Server + ";Database=postgres"))
+            {
+                connection.Open();
+                using (var drop = new NpgsqlCommand("DROP DATABASE " + DatabaseName + " WITH (FORCE)", connection))
+                    drop.ExecuteNonQuery();
+            }
         }
     }
 }
