@@ -1,5 +1,6 @@
 // The bill of materials screen's header distribution rule arrow (PDclnkButt on dstRulBox): it opens the distribution
-// rule selection screen for the bill, and the rule picked there and confirmed lands in the bill's header.
+// rule selection screen for the bill, and the rule picked there and confirmed lands in the bill's header and shows in
+// the box (the screen binds the box only when the company uses more than one dimension, as here).
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -18,9 +19,10 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
         [Fact]
         public void TheRulePickedThroughTheArrowLandsInTheBill()
         {
-            Company company = FreshDatabase.Make("sbo_test_s27_s27bomdr_rule", "BillOfMaterials");
+            Company company = FreshDatabase.Make("sbo_test_s28_s28bomdr_rule", "BillOfMaterials");
             var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
             rs.DoQuery("INSERT INTO \"OOCR\" (\"OcrCode\", \"OcrName\", \"DimCode\", \"Active\") VALUES ('CC1', 'Assembly hall', 1, 'Y')");
+            rs.DoQuery("UPDATE \"ODIM\" SET \"DimActive\" = 'Y' WHERE \"DimCode\" = 2");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();
