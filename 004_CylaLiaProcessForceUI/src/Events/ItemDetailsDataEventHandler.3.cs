@@ -36,7 +36,8 @@ namespace CylaLia.ProcessForce.UI.Events
 
         /// <summary>
         /// Validates the origins and lets the object decide whether the add may go on; any
-        /// exception cancels the add and shows the message.
+        /// exception cancels the add and shows the message. The object is kept in tempUdo for
+        /// OnFormDataAddAfter.
         /// </summary>
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
@@ -46,6 +47,7 @@ namespace CylaLia.ProcessForce.UI.Events
             {
 
                 IItemDetails udo = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemDetails) as IItemDetails;
+                tempUdo = udo;
                 (udo as UIUDOBean).LoadFromForm(frm, true);
 
                 (udo.Origins as ItemDetailsOrigins).Validate();

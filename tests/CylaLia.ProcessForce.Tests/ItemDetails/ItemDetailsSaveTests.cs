@@ -57,8 +57,11 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
         public void AnAddedRecordIsStoredUnderItsItemCode()
         {
             Gui.Form form = Open("sbo_test_s15s15itd_add");
+            var errors = new List<string>();
+            application.StatusBarEvent += (text, type) => { if (type == Gui.BoStatusBarMessageType.smt_Error) errors.Add(text); };
             Add(form, "ITD-A", "first");
             Assert.Equal("first", Field("SELECT \"U_Remarks\" FROM \"@DORBEFEN_OIDT\" WHERE \"U_ItemCode\" = 'ITD-A'"));
+            Assert.Empty(errors); // the after-add handler finds the object its before-add built
         }
 
         private static void Find(Gui.Form form, string itemCode)

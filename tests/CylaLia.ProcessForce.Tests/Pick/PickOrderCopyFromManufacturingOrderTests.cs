@@ -15,7 +15,8 @@ namespace CylaLia.ProcessForce.Tests.Pick
     /// <summary>
     /// The pick order screen (menu DORBEFEN_24) on a database of its own: Copy From, Manufacturing Order,
     /// and an order picked in its list fill a new pick order with the order's manually issued item line
-    /// (its open 5 of 8 planned, 3 issued, from its warehouse, based on the order's line); Add saves it.
+    /// (its open 5 of 8 planned, 3 issued, from its warehouse, based on the order's line); Add saves it,
+    /// and the next order shows the series' next number.
     /// </summary>
     public class PickOrderCopyFromManufacturingOrderTests
     {
@@ -78,6 +79,8 @@ namespace CylaLia.ProcessForce.Tests.Pick
             run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "1" } });
             Assert.Equal(new[] { "POC24|W24|5|999000001|7|1" },
                 Rows("SELECT \"U_ItemCode\", \"U_SrcWhsCode\", CAST(\"U_PlannedQty\" AS integer), \"U_BaseType\", \"U_BaseEntry\", \"U_BaseLineNo\" FROM \"@DORBEFEN_POR1\" WHERE \"U_ItemCode\" <> ''"));
+            // The next order, blank after the add, gets the default series and its next number again.
+            Assert.Equal("2", ((Gui.EditText)form.Items.Item("porDNmBox").Specific).Value);
             form.Close();
             company.Disconnect();
         }

@@ -424,7 +424,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
             Form form = itemEvent.CurrentForm;
             if (itemEvent.ItemUID == "1" &&
                 form.Mode == BoFormMode.fm_ADD_MODE &&
-                string.IsNullOrEmpty((form.Items.Item("porSrsCbx").Specific as ComboBox).Selected.Description))
+                string.IsNullOrEmpty((form.Items.Item("porSrsCbx").Specific as ComboBox).Selected?.Description))
             {
                 SetPickOrderSeries(form);
             }
