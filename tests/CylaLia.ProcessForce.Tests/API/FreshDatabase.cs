@@ -41,15 +41,29 @@ namespace CylaLia.ProcessForce.Tests.API
             // Tests run one at a time: the earlier tests' databases are done with, once nothing holds them
             // (the client stand-in keeps a connection to the database it last read until it reads another).
             NpgsqlConnection.ClearAllPools();
-            foreach (string done in EarlierTestDatabases.ToList())
-                try
+            using (var admin = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=postgres"))
+            {
+                admin.Open();
+                var free = new List<string>();
+                using (var command = new NpgsqlCommand("SELECT datname FROM pg_database d WHERE datname = ANY(@p0) " +
+                    "AND NOT EXISTS (SELECT 1 FROM pg_stat_activity a WHERE a.datname = d.datname)", admin))
                 {
-                    Admin("DROP DATABASE IF EXISTS " + done);
-                    EarlierTestDatabases.Remove(done);
+                    command.Parameters.AddWithValue("p0", EarlierTestDatabases.ToArray());
+                    using (var reader = command.ExecuteReader())
+                        while (reader.Read())
+                            free.Add(reader.GetString(0));
                 }
-                catch (PostgresException)
-                {
-                }
+                foreach (string done in free)
+                    try
+                    {
+                        using (var drop = new NpgsqlCommand("DROP DATABASE " + done, admin))
+                            drop.ExecuteNonQuery();
+                        EarlierTestDatabases.Remove(done);
+                    }
+                    catch (PostgresException)
+                    {
+                    }
+            }
             EarlierTestDatabases.Add(database);
             return Connect(database, Templates[key]);
         }
