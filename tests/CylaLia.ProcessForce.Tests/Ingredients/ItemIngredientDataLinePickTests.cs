@@ -52,5 +52,45 @@ namespace CylaLia.ProcessForce.Tests.Ingredients
                 company.Disconnect();
             }
         }
+
+        // The header's template list (CFL_IgdTmpl) and revision list (CFL_REV, which opens the data selector over
+        // the item's revisions) write the picked codes into the header.
+        [Fact]
+        public void ThePickedTemplateAndRevisionFillTheHeader()
+        {
+            Company company = FreshDatabase.Make("sbo_test_s28_s28smoke_iidhdr", "Ingredients", "Ingredients.ItemMasterIngredientData", "ItemDetails");
+            try
+            {
+                ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
+                    "INSERT INTO \"@DORBEFEN_OIGT\" (\"Code\", \"Name\", \"U_Code\") VALUES ('7', '7', 'BAKERY');" +
+                    "INSERT INTO \"@DORBEFEN_OIDT\" (\"Code\", \"Name\", \"U_ItemCode\") VALUES ('BREAD', 'BREAD', 'BREAD');" +
+                    "INSERT INTO \"@DORBEFEN_IDT1\" (\"Code\", \"LineId\", \"U_Code\") VALUES ('BREAD', 1, 'R1'), ('BREAD', 2, 'R2')");
+                var api = new Gui.SboGuiApi();
+                api.Connect("0");
+                Gui.Application application = api.GetApplication();
+                ConnectionHolder.Application = application;
+                Assembly.Load("CylaLia.ProcessForce.UI");
+                EventRegisterHelper.Register();
+                ItemEventRegister.RegisterAllEvents();
+                MethodInfo run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_IDTIID").LoadForm();
+                application.ActivateMenuItem("1282");
+                Gui.DBDataSource header = form.DataSources.DBDataSources.Item("@DORBEFEN_OIID");
+                header.SetValue("U_ItemCode", 0, "BREAD");
+                run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "tbxTmpl", "7" } });
+                Assert.Equal("BAKERY", header.GetValue("U_IgdTmpl", 0).Trim());
+
+                run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "tbxRev", "x" } });
+                Gui.Form selector = application.Forms.ActiveForm;
+                run.Invoke(null, new object[] { application, "press", new List<string> { selector.UniqueID, "grid", "1" } });
+                run.Invoke(null, new object[] { application, "press", new List<string> { selector.UniqueID, "selectBtn" } });
+                Assert.Equal("R2", header.GetValue("U_Revision", 0).Trim());
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
     }
 }
