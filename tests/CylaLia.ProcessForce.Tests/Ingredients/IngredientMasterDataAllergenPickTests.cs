@@ -47,5 +47,36 @@ namespace CylaLia.ProcessForce.Tests.Ingredients
                 company.Disconnect();
             }
         }
+
+        // The category box's list (CFL_IgdCategory, over 001's categories object) makes the picked category the ingredient's.
+        [Fact]
+        public void APickedCategoryBecomesTheIngredientsCategory()
+        {
+            Company company = FreshDatabase.Make("sbo_test_s28_s28smoke_imdcat", "Ingredients");
+            try
+            {
+                ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
+                    "CREATE TABLE \"@DORBEFEN_OIGC\" (\"Code\" varchar(50), \"Name\" varchar(100), \"U_Code\" varchar(50), \"U_Name\" varchar(100));" +
+                    "INSERT INTO \"OUDO\" (\"Code\", \"TableName\", \"TYPE\") VALUES ('DORBEFEN_IdgCategory', 'DORBEFEN_OIGC', '1');" +
+                    "INSERT INTO \"@DORBEFEN_OIGC\" VALUES ('3', '3', 'SPICE', 'Spices')");
+                var api = new Gui.SboGuiApi();
+                api.Connect("0");
+                Gui.Application application = api.GetApplication();
+                ConnectionHolder.Application = application;
+                Assembly.Load("CylaLia.ProcessForce.UI");
+                EventRegisterHelper.Register();
+                ItemEventRegister.RegisterAllEvents();
+
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_IgdMasterData").LoadForm();
+                typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
+                    .Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "tbxCat", "3" } });
+
+                Assert.Equal("SPICE", form.DataSources.DBDataSources.Item("@DORBEFEN_OIMD").GetValue("U_Category", 0).Trim());
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
     }
 }
