@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
@@ -5,6 +6,7 @@ using CylaLia.Core.UI.Forms;
 using static CylaLia.Core.UI.UIInitializator;
 using CylaLia.ProcessForce.Tests.API;
 using Npgsql;
+using SAPbobsCOM;
 using Xunit;
 using Gui = SAPbouiCOM;
 
@@ -49,6 +51,28 @@ namespace CylaLia.ProcessForce.Tests.Ingredients
         public void AClassificationIsAddedUnderTheNextCodeAndFoundAgain()
         {
             AddAndFind("sbo_test_igd_class_screen", "IngredientClassification", "DORBEFEN_IDTCSS", "@DORBEFEN_OICS");
+        }
+
+        // The classification's type box list (CFL_IGDClassTpe, over 001's classification types) makes the picked type the classification's.
+        [Fact]
+        public void APickedTypeBecomesTheClassificationsType()
+        {
+            Company company = FreshDatabase.Make("sbo_test_s28_s28smoke_igdcltp", "IngredientClassification", "IngredientClassificationType");
+            ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery("INSERT INTO \"@DORBEFEN_OICT\" (\"Code\", \"Name\", \"U_Code\") VALUES ('4', '4', 'ORIGIN')");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            var application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_IDTCSS").LoadForm();
+            typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "ClsTpeTbx", "4" } });
+
+            Assert.Equal("ORIGIN", form.DataSources.DBDataSources.Item("@DORBEFEN_OICS").GetValue("U_ClassType", 0).Trim());
+            company.Disconnect();
         }
 
         [Fact]
