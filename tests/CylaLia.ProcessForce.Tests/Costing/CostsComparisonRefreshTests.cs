@@ -66,5 +66,43 @@ namespace CylaLia.ProcessForce.Tests.Costing
                 company.Disconnect();
             }
         }
+
+        // On the screen (menu DORBEFEN_OCMP) the item box's list (CFL_BillOfMaterials) takes the picked bill's item and
+        // revision, and the routing box's list (CFL_Routings) offers only that bill's routings.
+        [Fact]
+        public void TheScreensBillAndRoutingListsFillTheHeader()
+        {
+            Company company = FreshDatabase.Make("sbo_test_s28_s28smoke_cmphdr", "Costing.CostsComparison", "BillOfMaterials", "Routings");
+            try
+            {
+                ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
+                    "INSERT INTO \"@DORBEFEN_OBOM\" (\"Code\", \"Name\", \"U_ItemCode\", \"U_Revision\", \"U_Quantity\") VALUES ('B1', 'B1', 'PARENT', 'R1', 2);" +
+                    "INSERT INTO \"@DORBEFEN_BOM11\" (\"Code\", \"LineId\", \"U_RtgCode\") VALUES ('B1', 1, 'RT1');" +
+                    "INSERT INTO \"@DORBEFEN_ORTG\" (\"Code\", \"Name\", \"U_RtgCode\") VALUES ('1', '1', 'RT1'), ('2', '2', 'RT2')");
+                var api = new SAPbouiCOM.SboGuiApi();
+                api.Connect("0");
+                SAPbouiCOM.Application application = api.GetApplication();
+                ConnectionHolder.Application = application;
+                Assembly.Load("CylaLia.ProcessForce.UI");
+                CylaLia.Core.UI.Events.EventRegisterHelper.Register();
+                CylaLia.Core.UI.UIInitializator.ItemEventRegister.RegisterAllEvents();
+                MethodInfo run = typeof(SAPbouiCOM.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+
+                SAPbouiCOM.Form form = CylaLia.Core.UI.Forms.FormDispatcher.Dispatch("DORBEFEN_OCMP").LoadForm();
+                application.ActivateMenuItem("1282");
+                run.Invoke(null, new object[] { application, "choose", new System.Collections.Generic.List<string> { form.UniqueID, "ItmCodeTbx", "B1" } });
+                SAPbouiCOM.DBDataSource header = form.DataSources.DBDataSources.Item("@DORBEFEN_OCMP");
+                Assert.Equal("PARENT R1", header.GetValue("U_ItemCode", 0).Trim() + " " + header.GetValue("U_RevisionCode", 0).Trim());
+
+                run.Invoke(null, new object[] { application, "choose", new System.Collections.Generic.List<string> { form.UniqueID, "RtgCodeTbx", "2" } });
+                Assert.Equal(string.Empty, header.GetValue("U_RoutingCode", 0).Trim());
+                run.Invoke(null, new object[] { application, "choose", new System.Collections.Generic.List<string> { form.UniqueID, "RtgCodeTbx", "1" } });
+                Assert.Equal("RT1", header.GetValue("U_RoutingCode", 0).Trim());
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
     }
 }

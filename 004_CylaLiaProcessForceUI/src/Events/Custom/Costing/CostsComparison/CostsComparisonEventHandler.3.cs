@@ -535,8 +535,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
         /// </summary>
         private SAPbouiCOM.Conditions GetRoutingConditions(List<string> routings)
         {
-            // The Conditions object is created from its COM class id instead of with new.
-            SAPbouiCOM.Conditions cons = (SAPbouiCOM.Conditions)System.Activator.CreateInstance(System.Runtime.InteropServices.Marshal.GetTypeFromCLSID(new Guid("2BF953B9-745C-4CFE-8337-094653DE508B")));
+            // Made by the client (its conditions class by CLSID, which Mono cannot create).
+            SAPbouiCOM.Conditions cons = (SAPbouiCOM.Conditions)CylaLia.Core.Connection.ConnectionHolder.Application.CreateObject(SAPbouiCOM.BoCreatableObjectType.cot_Conditions);
 
             int count = routings.Count;
 
