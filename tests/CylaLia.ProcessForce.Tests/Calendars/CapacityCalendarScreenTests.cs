@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
@@ -42,6 +43,33 @@ namespace CylaLia.ProcessForce.Tests.Calendars
                 db.Open();
                 using (var read = new NpgsqlCommand(@"SELECT concat(""Code"", ' ', ""U_CalRemarks"") FROM ""@DORBEFEN_OCAL""", db))
                     Assert.Equal("1 Plant calendar", read.ExecuteScalar());
+            }
+        }
+
+        // The code typed into the code box (which the screen's handler validates) is the calendar's code.
+        [Fact]
+        public void TheCodeTypedIsTheCalendarsCode()
+        {
+            FreshDatabase.Make("sbo_test_s28_s28smoke_cclcode", "CapacityCalendar");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            var application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_22").LoadForm();
+            application.ActivateMenuItem("1282");
+            typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "cclCodBox", "PLANT" } });
+            form.Items.Item("1").Click();
+
+            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_s28_s28smoke_cclcode"))
+            {
+                db.Open();
+                using (var read = new NpgsqlCommand(@"SELECT ""U_CalCode"" FROM ""@DORBEFEN_OCAL""", db))
+                    Assert.Equal("PLANT", read.ExecuteScalar());
             }
         }
     }

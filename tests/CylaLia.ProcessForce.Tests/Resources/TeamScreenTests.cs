@@ -50,5 +50,32 @@ namespace CylaLia.ProcessForce.Tests.Resources
             Assert.Equal(Gui.BoFormMode.fm_OK_MODE, form.Mode);
             Assert.Equal("1", form.DataSources.DBDataSources.Item("@DORBEFEN_OTEM").GetValue("Code", 0).Trim());
         }
+
+        // The code typed into the code box (which the screen's handler validates) is the team's code.
+        [Fact]
+        public void TheCodeTypedIsTheTeamsCode()
+        {
+            FreshDatabase.Make("sbo_test_s28_s28smoke_teamcode", "Teams");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            var application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_19").LoadForm();
+            application.ActivateMenuItem("1282");
+            typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "teamCodBox", "NIGHT" } });
+            form.Items.Item("1").Click();
+
+            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_s28_s28smoke_teamcode"))
+            {
+                db.Open();
+                using (var read = new NpgsqlCommand(@"SELECT ""U_TeamCode"" FROM ""@DORBEFEN_OTEM""", db))
+                    Assert.Equal("NIGHT", read.ExecuteScalar());
+            }
+        }
     }
 }
