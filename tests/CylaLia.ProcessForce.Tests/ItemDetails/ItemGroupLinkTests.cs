@@ -55,5 +55,23 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
             form.Items.Item("grpCodLnk").Click();
             Assert.Equal(1, asked);
         }
+
+        // The item phrase's group box list (CFL_1, over the phrase groups) makes the picked group the phrase's.
+        [Fact]
+        public void ThePickedGroupBecomesThePhrasesGroup()
+        {
+            ((SAPbobsCOM.Recordset)FreshDatabase.Make("sbo_test_s28_s28smoke_iphgrp", "ItemPhrases", "ItemPhrasesGroup").GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset))
+                .DoQuery("INSERT INTO \"@DORBEFEN_ItemPhGrp\" (\"Code\", \"Name\", \"U_GrpCode\") VALUES ('6', '6', 'SAFETY')");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            ConnectionHolder.Application = api.GetApplication();
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_35").LoadForm();
+            typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { ConnectionHolder.Application, "choose", new System.Collections.Generic.List<string> { form.UniqueID, "GrpCodBox", "6" } });
+            Assert.Equal("SAFETY", form.DataSources.DBDataSources.Item("@DORBEFEN_OIPH").GetValue("U_GrpCode", 0).Trim());
+        }
     }
 }
