@@ -178,9 +178,8 @@ namespace SAPbouiCOM
                 if (column == null) { Client.Error("no column " + col + " in matrix " + item.UniqueID); return; }
                 if (row < 1 || row > m.RowCount) { Client.Error("no row " + row + " in matrix " + item.UniqueID + " (rows 1 to " + m.RowCount + ")"); return; }
                 if (!column.Editable || !column.Visible) { Client.Error("column " + col + " is not editable"); return; }
-                // The client counts the row number column '#' as column 0; a matrix without one starts at 1.
-                var columns = m.Columns.All.ToList();
-                if (!m.CommonSetting.GetCellEditable(row, columns.IndexOf(column) + (columns[0].UniqueID == "#" ? 0 : 1))) { Client.Error("cell " + col + " " + row + " is not editable"); return; }
+                // The client numbers a matrix's columns by their place: the first, the row number column ('#', 'RowNo', ...), is 0.
+                if (!m.CommonSetting.GetCellEditable(row, m.Columns.All.ToList().IndexOf(column))) { Client.Error("cell " + col + " " + row + " is not editable"); return; }
                 CellEvents(form, item, col, row, value, column.Type, column.ValidValues, column.ValOn, column.ValOff,
                     () => m.CellValue(col, row), v => m.SetCellValue(col, row, v), column.AffectsFormMode);
                 return;

@@ -110,5 +110,49 @@ namespace CylaLia.ProcessForce.Tests.Costing
             Assert.Equal("01 13.00 Y", Scalar(@"SELECT string_agg(concat_ws(' ', l.""WhsCode"", l.""Price""::numeric(10,2), h.""U_CreatedByPF""), ', ') FROM ""OMRV"" h JOIN ""MRV1"" l ON l.""DocEntry"" = h.""DocEntry"""));
             company.Disconnect();
         }
+
+        // A found costing's lines lock their cells by type, through the handler's column numbers (the row
+        // number column 0): a price list line opens its "when zero" price and locks its item cost; a manual
+        // line locks its "when zero" price.
+        [Fact]
+        public void AFoundCostingLocksItsLinesCellsByType()
+        {
+            var company = CylaLia.ProcessForce.Tests.API.FreshDatabase.Make("sbo_test_s28_s28cols_itc", "Costing.ItemCosting", "Configuration", "BillOfMaterials");
+            try
+            {
+                var rs = (SAPbobsCOM.Recordset)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
+                rs.DoQuery(@"INSERT INTO ""OITM"" (""ItemCode"", ""ItemName"", ""EvalSystem"") VALUES ('BUY1', 'Bought item', 'A');
+                    INSERT INTO ""OITW"" (""ItemCode"", ""WhsCode"") VALUES ('BUY1', '01'), ('BUY1', '02');
+                    INSERT INTO ""@DORBEFEN_OITC"" (""Code"", ""Name"", ""U_ItemCode"", ""U_CostCategoryCode"") VALUES ('C1', 'C1', 'BUY1', '001');
+                    INSERT INTO ""@DORBEFEN_ITC1"" (""Code"", ""LineId"", ""U_Use"", ""U_WhsCode"", ""U_Type"") VALUES ('C1', 1, 'Y', '01', 'ML'), ('C1', 2, 'Y', '02', 'PL')");
+                var api = new Gui.SboGuiApi();
+                api.Connect("0");
+                Gui.Application application = api.GetApplication();
+                ConnectionHolder.Application = application;
+                Assembly.Load("CylaLia.ProcessForce.UI");
+                EventRegisterHelper.Register();
+                ItemEventRegister.RegisterAllEvents();
+                MethodInfo run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_CITC").LoadForm();
+                application.ActivateMenuItem("1281");
+                form.DataSources.DBDataSources.Item("@DORBEFEN_OITC").SetValue("U_ItemCode", 0, "BUY1");
+                form.Items.Item("1").Click();
+                Assert.Equal(Gui.BoFormMode.fm_OK_MODE, form.Mode);
+
+                // What the stand-in client refuses is read from its output.
+                PropertyInfo output = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Client").GetProperty("Out", BindingFlags.Static | BindingFlags.NonPublic);
+                var log = new System.IO.StringWriter();
+                output.SetValue(null, log);
+                foreach (var (col, row) in new[] { ("whenZeroCol", "2"), ("itmCstCol", "2"), ("whenZeroCol", "1") })
+                    run.Invoke(null, new object[] { application, "cell", new List<string> { form.UniqueID, "CstDtsMtx", col, row, "7" } });
+                output.SetValue(null, Console.Out);
+                Assert.Equal("ERROR: cell itmCstCol 2 is not editable|ERROR: cell whenZeroCol 1 is not editable", string.Join("|", log.ToString().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries)));
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
     }
 }
