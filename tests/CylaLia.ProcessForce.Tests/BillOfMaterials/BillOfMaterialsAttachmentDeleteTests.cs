@@ -46,5 +46,43 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
             Assert.Equal(1, attachments.Size);
             Assert.Equal("label.png", attachments.GetValue("U_AttPath", 0).Trim());
         }
+
+        // Display clicks the selected line's full path, the matrix's column 5 (its sixth, as on the complaint screen).
+        [Fact]
+        public void DisplayClicksTheSelectedAttachmentsFullPath()
+        {
+            FreshDatabase.Make("sbo_test_s28_s28cols_bomatt", "BillOfMaterials");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+            var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_2").LoadForm();
+            Gui.DBDataSource attachments = form.DataSources.DBDataSources.Item("@DORBEFEN_BOM7");
+            foreach (var path in new[] { "recipe.pdf", "label.png" })
+            {
+                attachments.InsertRecord(attachments.Size);
+                attachments.SetValue("U_FullPath", attachments.Size - 1, "/docs/" + path);
+            }
+            ((Gui.Matrix)form.Items.Item("Attachment").Specific).LoadFromDataSource();
+            run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "tab_0" } });
+            run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "Attachment", "2" } });
+
+            string clicked = null;
+            Gui.ItemEventHandler record = (string formUid, ref Gui.ItemEvent e, out bool bubble) =>
+            {
+                bubble = true;
+                if (e.ItemUID == "Attachment" && e.EventType == Gui.BoEventTypes.et_CLICK && !e.BeforeAction) clicked = e.ColUID + " " + e.Row;
+            };
+            application.ItemEvent += record;
+            run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "AttDspBtn" } });
+            application.ItemEvent -= record;
+
+            Assert.Equal("fpathCol 2", clicked);
+        }
     }
 }

@@ -1,6 +1,8 @@
 // The bill of materials screen (menu DORBEFEN_2, form DORBEFEN_OBOMCode, its form XML) on a database of its
 // own with 001's bill of materials object: opened behind the licence check, a bill of materials with one
 // component line is added through its data handler and found again in find mode by its item code.
+using System;
+using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
@@ -61,6 +63,40 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
             var matrix = (Gui.Matrix)form.Items.Item("Items").Specific;
             Assert.Equal(1, matrix.RowCount);
             Assert.Equal("FLOUR", ((Gui.EditText)matrix.Columns.Item("col_1").Cells.Item(1).Specific).Value);
+        }
+
+        // A found bill locks the bin cell of a line issued manually (M), the items matrix's col_bin by its place,
+        // and leaves it open on a backflush (B) line.
+        [Fact]
+        public void AFoundBillLocksTheBinOfALineIssuedManually()
+        {
+            var company = FreshDatabase.Make("sbo_test_s28_s28cols_bombin", "BillOfMaterials");
+            ((SAPbobsCOM.Recordset)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset)).DoQuery(
+                @"INSERT INTO ""@DORBEFEN_OBOM"" (""Code"", ""Name"", ""U_ItemCode"", ""U_Revision"") VALUES ('B1', 'B1', 'CAKE', 'R1');
+                INSERT INTO ""@DORBEFEN_BOM1"" (""Code"", ""LineId"", ""U_ItemCode"", ""U_IssueType"") VALUES ('B1', 1, 'FLOUR', 'M'), ('B1', 2, 'SUGAR', 'B')");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+            MethodInfo run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_2").LoadForm();
+            application.ActivateMenuItem("1281");
+            ((Gui.EditText)form.Items.Item("7").Specific).Value = "CAKE";
+            form.Items.Item("1").Click();
+            Assert.Equal(Gui.BoFormMode.fm_OK_MODE, form.Mode);
+
+            // What the stand-in client refuses is read from its output.
+            PropertyInfo output = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Client").GetProperty("Out", BindingFlags.Static | BindingFlags.NonPublic);
+            var log = new System.IO.StringWriter();
+            output.SetValue(null, log);
+            foreach (var row in new[] { "1", "2" })
+                run.Invoke(null, new object[] { application, "cell", new List<string> { form.UniqueID, "Items", "col_bin", row, "01-A1" } });
+            output.SetValue(null, Console.Out);
+            Assert.Equal("ERROR: cell col_bin 1 is not editable", log.ToString().Trim());
+            company.Disconnect();
         }
     }
 }

@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
+using static CylaLia.Core.UI.UIInitializator;
 using CylaLia.Core.Connection;
 using Npgsql;
 using SAPbobsCOM;
@@ -66,6 +70,42 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         public void ATypeNothingNamesCanBeDeleted()
         {
             Assert.True(CanDelete("KM"));
+        }
+
+        // The screen (menu DORBEFEN_EMType) locks the code of each loaded type, its column 1 after the row number
+        // column RowNo (column 0), while the name stays editable.
+        [Fact]
+        public void ALoadedTypesCodeIsLockedAndItsNameIsNot()
+        {
+            Company company = CylaLia.ProcessForce.Tests.API.FreshDatabase.Make("sbo_test_s28_s28cols_emt", "PlantMaintenance.EffectiveMeterType");
+            try
+            {
+                ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery("INSERT INTO \"@DORBEFEN_OEMT\" (\"Code\", \"Name\", \"U_TypeName\") VALUES ('KM', 'KM', 'Kilometres')");
+                var api = new Gui.SboGuiApi();
+                api.Connect("0");
+                Gui.Application application = api.GetApplication();
+                ConnectionHolder.Application = application;
+                Assembly.Load("CylaLia.ProcessForce.UI");
+                EventRegisterHelper.Register();
+                ItemEventRegister.RegisterAllEvents();
+                MethodInfo run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_EMType").LoadForm();
+
+                // What the stand-in client refuses is read from its output.
+                PropertyInfo output = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Client").GetProperty("Out", BindingFlags.Static | BindingFlags.NonPublic);
+                var log = new System.IO.StringWriter();
+                output.SetValue(null, log);
+                foreach (var col in new[] { "Code", "TypeName" })
+                    run.Invoke(null, new object[] { application, "cell", new List<string> { form.UniqueID, "DataMtx", col, "1", "MILES" } });
+                output.SetValue(null, Console.Out);
+
+                Assert.Equal("ERROR: cell Code 1 is not editable", log.ToString().Trim());
+                Assert.Equal("MILES", ((Gui.Matrix)form.Items.Item("DataMtx").Specific).Columns.Item("TypeName").Cells.Item(1).Specific.Value);
+            }
+            finally
+            {
+                company.Disconnect();
+            }
         }
     }
 }

@@ -73,5 +73,42 @@ namespace CylaLia.ProcessForce.Tests.Resources
                 form.Close();
             }
         }
+
+        // Editing a planning information line whose SQL query is on locks its table and field and opens its query
+        // (the handler's columns 3, 4 and 7, the row number column 0).
+        [Fact]
+        public void APlanningLineWithSqlQueryOnHasItsTableAndFieldLocked()
+        {
+            CylaLia.ProcessForce.Tests.API.FreshDatabase.Make("sbo_test_s28_s28cols_rsc3", "Resources");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+            MethodInfo run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_12").LoadForm();
+            try
+            {
+                Gui.DBDataSource lines = form.DataSources.DBDataSources.Item("@DORBEFEN_RSC3");
+                lines.Clear();
+                lines.InsertRecord(0);
+                lines.SetValue("U_IsSqlQueryEnabled", 0, "Y");
+                ((Gui.Matrix)form.Items.Item("DORBEFEN_RSC3").Specific).LoadFromDataSource();
+                // What the stand-in client refuses is read from its output.
+                PropertyInfo output = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Client").GetProperty("Out", BindingFlags.Static | BindingFlags.NonPublic);
+                var log = new System.IO.StringWriter();
+                output.SetValue(null, log);
+                foreach (var (col, value) in new[] { ("PlanInfo", "Speed"), ("Table", "OMOR"), ("Field", "U_Color"), ("SqlQuery", "SELECT 1") })
+                    run.Invoke(null, new object[] { application, "cell", new List<string> { form.UniqueID, "DORBEFEN_RSC3", col, "1", value } });
+                output.SetValue(null, Console.Out);
+                Assert.Equal("ERROR: cell Table 1 is not editable|ERROR: cell Field 1 is not editable", log.ToString().Trim().Replace(Environment.NewLine, "|"));
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
     }
 }

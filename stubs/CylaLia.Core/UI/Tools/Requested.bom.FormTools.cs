@@ -29,13 +29,13 @@ namespace CylaLia.Core.UI.Tools
                         switch (property.Item1.ToLowerInvariant())
                         {
                             case "editable":
-                                setting.SetCellEditable(row.Key, column.Key + 1, Convert.ToBoolean(property.Item2));
+                                setting.SetCellEditable(row.Key, column.Key, Convert.ToBoolean(property.Item2));
                                 break;
                             case "backcolor":
-                                setting.SetCellBackColor(row.Key, column.Key + 1, Convert.ToInt32(property.Item2));
+                                setting.SetCellBackColor(row.Key, column.Key, Convert.ToInt32(property.Item2));
                                 break;
                             case "fontcolor":
-                                setting.SetCellFontColor(row.Key, column.Key + 1, Convert.ToInt32(property.Item2));
+                                setting.SetCellFontColor(row.Key, column.Key, Convert.ToInt32(property.Item2));
                                 break;
                         }
                     }

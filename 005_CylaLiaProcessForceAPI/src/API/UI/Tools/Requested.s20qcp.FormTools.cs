@@ -43,7 +43,7 @@ namespace CylaLia.ProcessForce.API.UI.Tools
                 {
                     DataBind bind = matrix.Columns.Item(c).DataBind;
                     if (bind.TableName == "@" + lines.TableName && bind.Alias == "U_RangeValueTo")
-                        matrix.CommonSetting.SetCellEditable(row, c + 1, between);
+                        matrix.CommonSetting.SetCellEditable(row, c, between);
                 }
             }
         }
