@@ -39,6 +39,9 @@ namespace CylaLia.ProcessForce.API.Documents.SelectDistributionRule
             { Objects.OperationTimeRecordingAdjustment, "lines" },
             { Objects.PickOrderDefinedRow, "DORBEFEN_POR1" },
             { Objects.PickReceipt, "DORBEFEN_PRE1" },
+            { Objects.BillOfMaterialsItems, "DORBEFEN_BOM1" },
+            { Objects.BillOfMaterialsCoProducts, "DORBEFEN_BOM3" },
+            { Objects.BillOfMaterialsScraps, "DORBEFEN_BOM4" },
         };
 
         private readonly string token;
