@@ -14,7 +14,7 @@ namespace CylaLia.ProcessForce.Tests.Calendars
     /// <summary>
     /// The capacity calendar screen (menu DORBEFEN_22) on a database of its own with 001's capacity
     /// calendar object: a calendar added in add mode goes through the screen's data handler, which
-    /// gives it the table's next free code, and is saved with the remarks typed.
+    /// gives it the table's next free code, and is saved with the calendar code and remarks typed.
     /// </summary>
     public class CapacityCalendarScreenTests
     {
@@ -36,40 +36,15 @@ namespace CylaLia.ProcessForce.Tests.Calendars
             application.ActivateMenuItem("1282");
             Assert.Equal(Gui.BoFormMode.fm_ADD_MODE, form.Mode);
             ((Gui.EditText)form.Items.Item("cclRmkBox").Specific).Value = "Plant calendar";
+            typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "cclCodBox", "PLANT" } });
             form.Items.Item("1").Click();
 
             using (var db = new NpgsqlConnection(Connection))
             {
                 db.Open();
-                using (var read = new NpgsqlCommand(@"SELECT concat(""Code"", ' ', ""U_CalRemarks"") FROM ""@DORBEFEN_OCAL""", db))
-                    Assert.Equal("1 Plant calendar", read.ExecuteScalar());
-            }
-        }
-
-        // The code typed into the code box (which the screen's handler validates) is the calendar's code.
-        [Fact]
-        public void TheCodeTypedIsTheCalendarsCode()
-        {
-            FreshDatabase.Make("sbo_test_s28_s28smoke_cclcode", "CapacityCalendar");
-            var api = new Gui.SboGuiApi();
-            api.Connect("0");
-            var application = api.GetApplication();
-            ConnectionHolder.Application = application;
-            Assembly.Load("CylaLia.ProcessForce.UI");
-            EventRegisterHelper.Register();
-            ItemEventRegister.RegisterAllEvents();
-
-            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_22").LoadForm();
-            application.ActivateMenuItem("1282");
-            typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
-                .Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "cclCodBox", "PLANT" } });
-            form.Items.Item("1").Click();
-
-            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_s28_s28smoke_cclcode"))
-            {
-                db.Open();
-                using (var read = new NpgsqlCommand(@"SELECT ""U_CalCode"" FROM ""@DORBEFEN_OCAL""", db))
-                    Assert.Equal("PLANT", read.ExecuteScalar());
+                using (var read = new NpgsqlCommand(@"SELECT concat(""Code"", ' ', ""U_CalCode"", ' ', ""U_CalRemarks"") FROM ""@DORBEFEN_OCAL""", db))
+                    Assert.Equal("1 PLANT Plant calendar", read.ExecuteScalar());
             }
         }
     }

@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.Tests.Resources
 {
     /// <summary>
     /// The teams screen (menu DORBEFEN_19) on a database of its own with 001's team object: a team
-    /// added with remarks typed into its remarks box gets the table's next code from the screen's
+    /// added with a code and remarks typed into their boxes gets the table's next code from the screen's
     /// data handler, and find mode finds it again by those remarks.
     /// </summary>
     public class TeamScreenTests
@@ -35,13 +35,15 @@ namespace CylaLia.ProcessForce.Tests.Resources
             Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_19").LoadForm();
             application.ActivateMenuItem("1282");
             ((Gui.EditText)form.Items.Item("teamRmkBox").Specific).Value = "Night crew";
+            typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "teamCodBox", "NIGHT" } });
             form.Items.Item("1").Click();
 
             using (var db = new NpgsqlConnection(Connection))
             {
                 db.Open();
-                using (var read = new NpgsqlCommand(@"SELECT concat(""Code"", ' ', ""U_Remarks"") FROM ""@DORBEFEN_OTEM""", db))
-                    Assert.Equal("1 Night crew", read.ExecuteScalar());
+                using (var read = new NpgsqlCommand(@"SELECT concat(""Code"", ' ', ""U_TeamCode"", ' ', ""U_Remarks"") FROM ""@DORBEFEN_OTEM""", db))
+                    Assert.Equal("1 NIGHT Night crew", read.ExecuteScalar());
             }
 
             application.ActivateMenuItem("1281");
@@ -49,33 +51,6 @@ namespace CylaLia.ProcessForce.Tests.Resources
             form.Items.Item("1").Click();
             Assert.Equal(Gui.BoFormMode.fm_OK_MODE, form.Mode);
             Assert.Equal("1", form.DataSources.DBDataSources.Item("@DORBEFEN_OTEM").GetValue("Code", 0).Trim());
-        }
-
-        // The code typed into the code box (which the screen's handler validates) is the team's code.
-        [Fact]
-        public void TheCodeTypedIsTheTeamsCode()
-        {
-            FreshDatabase.Make("sbo_test_s28_s28smoke_teamcode", "Teams");
-            var api = new Gui.SboGuiApi();
-            api.Connect("0");
-            var application = api.GetApplication();
-            ConnectionHolder.Application = application;
-            Assembly.Load("CylaLia.ProcessForce.UI");
-            EventRegisterHelper.Register();
-            ItemEventRegister.RegisterAllEvents();
-
-            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_19").LoadForm();
-            application.ActivateMenuItem("1282");
-            typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
-                .Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "teamCodBox", "NIGHT" } });
-            form.Items.Item("1").Click();
-
-            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_s28_s28smoke_teamcode"))
-            {
-                db.Open();
-                using (var read = new NpgsqlCommand(@"SELECT ""U_TeamCode"" FROM ""@DORBEFEN_OTEM""", db))
-                    Assert.Equal("NIGHT", read.ExecuteScalar());
-            }
         }
     }
 }
