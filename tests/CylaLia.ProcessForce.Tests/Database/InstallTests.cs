@@ -126,6 +126,13 @@ namespace CylaLia.ProcessForce.Tests.Database
             Assert.False(second.IsUpdateRequired(true));
             second.Update();
             Assert.Empty(second.Log.Added);
+            NpgsqlConnection.ClearAllPools();
+            using (var connection = new NpgsqlConnection(Server + ";Database=postgres"))
+            {
+                connection.Open();
+                using (var drop = new NpgsqlCommand("DROP DATABASE " + DatabaseName + " WITH (FORCE)", connection))
+                    drop.ExecuteNonQuery();
+            }
         }
     }
 }
