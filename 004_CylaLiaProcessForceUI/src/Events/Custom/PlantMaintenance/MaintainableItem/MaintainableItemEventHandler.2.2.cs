@@ -155,16 +155,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                     // Assigning a fresh, empty Conditions object first drops any
                                     // conditions left on this list from an earlier opening, so the
                                     // list built below replaces them rather than adding to them.
-                                    formItemList.SetConditions((Conditions)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("2BF953B9-745C-4CFE-8337-094653DE508B"))));
-                                    var conditions = (Conditions)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("2BF953B9-745C-4CFE-8337-094653DE508B")));
+                                    formItemList.SetConditions((Conditions)CylaLia.Core.Connection.ConnectionHolder.Application.CreateObject(BoCreatableObjectType.cot_Conditions));
+                                    var conditions = (Conditions)CylaLia.Core.Connection.ConnectionHolder.Application.CreateObject(BoCreatableObjectType.cot_Conditions);
 
                                     // Builds one condition per serial number, all joined by OR
                                     // inside one outer pair of brackets. For three serials A, B
-                                    // and C the brackets come out as ((insId = A) OR (insId = B)
-                                    // OR (insId = C)): the first condition opens 2 and closes 1,
+                                    // and C the brackets come out as ((insID = A) OR (insID = B)
+                                    // OR (insID = C)): the first condition opens 2 and closes 1,
                                     // the middle one opens 1 and closes 1, and the last opens 1
                                     // and closes 2, so 4 opens match 4 closes. With a single
-                                    // serial that condition opens 2 and closes 2, giving ((insId =
+                                    // serial that condition opens 2 and closes 2, giving ((insID =
                                     // A)).
                                     var counter = serialNumbers.Count;
                                     for (int condCounter = 0; condCounter < counter; condCounter++)
@@ -178,7 +178,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                         {
                                             condition.BracketOpenNum = 1;
                                         }
-                                        condition.Alias = "insId";
+                                        condition.Alias = "insID";
                                         condition.Operation = BoConditionOperation.co_EQUAL;
                                         condition.CondVal = serialNumbers[condCounter];
                                         // Only the last condition closes the outer bracket and has
