@@ -15,17 +15,16 @@ using Gui = SAPbouiCOM;
 namespace CylaLia.ProcessForce.Tests.PlantMaintenance
 {
     /// <summary>
-    /// The release maintenance orders screen (menu DORBEFEN_RelMainOrders): an order ticked in its list
-    /// is moved from the chosen status to the new one by the Change Status button. The list's own
-    /// query text (ReleaseMaintenanceOrdersResources) is not in the repository, so the row is put into
-    /// the list's data table as that load would, and the button is enabled as the load does.
+    /// The release maintenance orders screen (menu DORBEFEN_RelMainOrders): the orders of the status
+    /// chosen are counted in its number of entries, Show Entries lists them, and an order ticked in the
+    /// list is moved from the chosen status to the new one by the Change Status button.
     /// </summary>
     public class ReleaseMaintenanceOrdersStatusTests
     {
         [Fact]
         public void ATickedOrderIsMovedToTheNewStatus()
         {
-            FreshDatabase.Make("sbo_test_pm_relmo", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.MaintainableItem",
+            FreshDatabase.Make("sbo_test_s29_s29relmo_relmo", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.MaintainableItem",
                 "PlantMaintenance.Schedule", "CommonMasterData.Class", "CommonMasterData.Category");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
@@ -36,24 +35,29 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
             ItemEventRegister.RegisterAllEvents();
             var messages = new List<string>();
             application.StatusBarEvent += (text, type) => messages.Add(type + " " + text);
+            var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
 
             IMaintenanceOrder order = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrder);
             order.U_MOStatus = MaintenanceOrderStatus.NotScheduled;
             Assert.True(order.Add() == 0, order.ErrorDescription);
             int docEntry = order.DocEntry;
+            IMaintenanceOrder other = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrder);
+            other.U_MOStatus = MaintenanceOrderStatus.Released;
+            Assert.True(other.Add() == 0, other.ErrorDescription);
 
             Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_RelMainOrders").LoadForm();
+            run.Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "MOStFrCbx", "NS" } });
+            run.Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "MOStToCbx", "NS" } });
+            Assert.Equal("1", ((Gui.EditText)form.Items.Item("NoOfEntTbx").Specific).Value);
+            run.Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "ShwEntCbx", "Y" } });
             Assert.True(messages.Count == 0, string.Join(" | ", messages));
             Gui.DataTable orders = form.DataSources.DataTables.Item("MOrdersDt");
-            orders.Rows.Add(1);
-            orders.SetValue("MoDocEntry", 0, docEntry.ToString());
-            orders.SetValue("MoStatus", 0, "NS");
-            orders.SetValue("Update", 0, "Y");
-            ((Gui.Matrix)form.Items.Item("MainOrdMtx").Specific).LoadFromDataSourceEx(true);
-            form.DataSources.UserDataSources.Item("ChStatFrom").ValueEx = "NS";
-            form.DataSources.UserDataSources.Item("ChStatTo").ValueEx = "RL";
-            form.Items.Item("ChgStBtn").Enabled = true;
-            form.Items.Item("ChgStBtn").Click();
+            Assert.Equal(1, orders.Rows.Count);
+            Assert.Equal(docEntry.ToString(), orders.GetValue("MoDocEntry", 0).ToString());
+            run.Invoke(null, new object[] { application, "cell", new List<string> { form.UniqueID, "MainOrdMtx", "Update", "1", "Y" } });
+            run.Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "ChgStFrCbx", "NS" } });
+            run.Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "ChgStToCbx", "RL" } });
+            run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "ChgStBtn" } });
 
             IMaintenanceOrder stored = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrder);
             Assert.Equal(0, stored.GetByKey(docEntry));
