@@ -100,6 +100,11 @@ namespace SAPbobsCOM
         internal override string KeyColumn { get { return "ItemCode"; } }
         internal override string OrderColumn { get { return "WhsCode"; } }
 
+        /// <summary>The line's WhsCode is its own value, not a number the DI gives.</summary>
+        internal override void Prepare(Dictionary<string, object> row, int n)
+        {
+        }
+
         public string WarehouseCode { get { return G("WhsCode", string.Empty); } set { S("WhsCode", value); } }
         public int DefaultBin { get { return G("DftBinAbs", 0); } set { S("DftBinAbs", value); } }
         public double InStock { get { return G("OnHand", 0d); } }
@@ -111,6 +116,11 @@ namespace SAPbobsCOM
         internal override string Table { get { return "ITM2"; } }
         internal override string KeyColumn { get { return "ItemCode"; } }
         internal override string OrderColumn { get { return "VendorCode"; } }
+
+        /// <summary>The line's VendorCode is its own value, not a number the DI gives.</summary>
+        internal override void Prepare(Dictionary<string, object> row, int n)
+        {
+        }
 
         public string BPCode { get { return G("VendorCode", string.Empty); } set { S("VendorCode", value); } }
     }
