@@ -14,7 +14,7 @@ namespace CylaLia.ProcessForce.Tests.Tools
 {
     public class GlobalMenuHandlerTests
     {
-        static Gui.Application Start(params string[] menuUids)
+        internal static Gui.Application Start(params string[] menuUids)
         {
             var api = new Gui.SboGuiApi();
             api.Connect("0");
