@@ -1,11 +1,9 @@
-// The maintainable item screen's line lists (MaintainableItemQueries, MaintainableItemEventHandler.2.2): an aspect
-// of the row's class and a point of the item not yet paired with the row's aspect are picked in the data selector
-// onto the item's lines (MaintainableItemEventHandler.15); the other lists' texts, formatted as their callers
-// format them, run and give the columns the callers caption and the picks read.
+// The maintainable item screen's line lists (MaintainableItemQueries, MaintainableItemEventHandler.2.2), opened
+// from their columns and picked in the data selector onto the item's lines (MaintainableItemEventHandler.15): an
+// aspect of the row's class, a point of the item not yet paired with the row's aspect; on a points row a point type
+// of the row's class, an output MES inspection point and an item of the row's linked class other than the item.
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
-using System.Resources;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Forms;
@@ -38,7 +36,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void AnAspectAndAPointArePickedOntoTheItemsLines()
         {
-            Company company = Make("sbo_test_s29_s29miq_lines");
+            Company company = Make("sbo_test_s29_s29milists_lines");
             try
             {
                 var api = new Gui.SboGuiApi();
@@ -84,33 +82,53 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         }
 
         [Fact]
-        public void TheOtherListsRunWithTheirCallersColumns()
+        public void APointTypeAnMESPointAndALinkedItemArePickedOntoThePointsRow()
         {
-            Company company = Make("sbo_test_s29_s29miq_texts");
+            Company company = Make("sbo_test_s29_s29milists_points");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
-                rs.DoQuery("INSERT INTO \"@DORBEFEN_OEMT\" (\"Code\", \"Name\", \"U_EntryType\", \"U_MeterUnit\") VALUES ('RUNH', 'RUNH', 'R', 'H')");
-                rs.DoQuery("INSERT INTO \"@DORBEFEN_OMIT\" (\"Code\", \"Name\", \"U_MeterUnit\") VALUES ('PH1', 'PH1', 'H')");
-                var texts = new ResourceManager("CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableItem.MaintainableItemQueries",
-                    Assembly.Load("CylaLia.ProcessForce.UI"));
-                string classes = "Code U_Description U_ClassCode ClassDescription";
-                var lists = new[]
+                rs.DoQuery("INSERT INTO \"@DORBEFEN_OCLS\" (\"Code\", \"Name\", \"U_Description\") VALUES ('PC1', 'PC1', 'Pressure points')");
+                rs.DoQuery("INSERT INTO \"@DORBEFEN_OIPT\" (\"Code\", \"Name\", \"U_Description\", \"U_ClassCode\") VALUES ('PT0', 'PT0', 'Other class', 'PC2'), ('PT1', 'PT1', 'Pressure', 'PC1')");
+                rs.DoQuery("INSERT INTO \"@DORBEFEN_OMIP\" (\"Code\", \"Name\", \"U_Description\", \"U_Category\", \"U_DirectionType\") VALUES " +
+                    "('IPI', 'IPI', 'Inlet', 'IN', 'I'), ('IPO', 'IPO', 'Outlet', 'OUT', 'O')");
+                rs.DoQuery("UPDATE \"@DORBEFEN_OMIT\" SET \"U_MIClass\" = 'LC1' WHERE \"Code\" = 'MI1'");
+                rs.DoQuery("INSERT INTO \"@DORBEFEN_OMIT\" (\"Code\", \"Name\", \"U_MIClass\", \"U_MICategory\") VALUES ('MI2', 'MI2', 'LC1', 'LCAT'), ('MI3', 'MI3', 'LC2', '')");
+                rs.DoQuery("UPDATE \"@DORBEFEN_MIT4\" SET \"U_ClassCode\" = 'PC1', \"U_LinkedMIClassCode\" = 'LC1' WHERE \"Code\" = 'MI1' AND \"LineId\" = 1");
+                var api = new Gui.SboGuiApi();
+                api.Connect("0");
+                Gui.Application application = api.GetApplication();
+                ConnectionHolder.Application = application;
+                Assembly.Load("CylaLia.ProcessForce.UI");
+                EventRegisterHelper.Register();
+                ItemEventRegister.RegisterAllEvents();
+                var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_MainItem").LoadForm();
+                application.ActivateMenuItem("1281");
+                ((Gui.EditText)form.Items.Item("MiCodeTbx").Specific).Value = "MI1";
+                form.Items.Item("1").Click();
+                Gui.DBDataSource points = form.DataSources.DBDataSources.Item("@DORBEFEN_MIT4");
+
+                // Each list opens the data selector from its column; its first row is the one the list keeps:
+                // the point type of the row's class (as the method and condition lists keep their class's), the
+                // output MES point of a point row, and the items of the row's linked class but the item itself.
+                foreach (var column in new[] { "PointType", "MESIPCode", "LinkedMI" })
                 {
-                    new { Key = "GetMIPointTypes", Args = new object[] { "--", "" }, Columns = classes, Rows = 0 },
-                    new { Key = "GetMIMethods", Args = new object[] { "", "AC1" }, Columns = classes, Rows = 0 },
-                    new { Key = "GetMIConditions", Args = new object[] { "--", "" }, Columns = classes, Rows = 0 },
-                    new { Key = "GetMIAspects", Args = new object[] { "--", "" }, Columns = classes + " U_MeterUnit", Rows = 2 },
-                    new { Key = "GetMESIPCodes", Args = new object[] { "O" }, Columns = "Code U_Description U_Class U_Category", Rows = 0 },
-                    new { Key = "GetLinkedMI", Args = new object[] { "MI1', N'PH1" }, Columns = "Code U_Description U_MIClass U_MICategory U_MIType TypeName U_MIStatus StatusName U_Branch BranchName U_Department DepartmentName", Rows = 2 },
-                    new { Key = "GetPhysicalMICodes", Args = new object[] { "RUNH" }, Columns = "Code U_Description U_MIType TypeName U_MIStatus StatusName U_ResourceCode U_ItemCode U_EquipmentCard U_FixedAssetNo U_EntryType", Rows = 1 },
-                };
-                foreach (var list in lists)
-                {
-                    rs.DoQuery(string.Format(texts.GetString(list.Key), list.Args));
-                    Assert.Equal(list.Columns, string.Join(" ", Enumerable.Range(0, rs.Fields.Count).Select(i => rs.Fields.Item(i).Name)));
-                    Assert.Equal(list.Rows, rs.RecordCount);
+                    run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "DORBEFEN_MIT4", column, "1", "x" } });
+                    Gui.Form selector = application.Forms.ActiveForm;
+                    Assert.Equal("DORBEFEN_DataSelector", selector.TypeEx);
+                    run.Invoke(null, new object[] { application, "press", new List<string> { selector.UniqueID, "grid", "0" } });
+                    run.Invoke(null, new object[] { application, "press", new List<string> { selector.UniqueID, "selectBtn" } });
                 }
+                Assert.Equal("PT1", points.GetValue("U_PointType", 0).Trim());
+                Assert.Equal("Pressure", points.GetValue("U_PointTypeDescription", 0).Trim());
+                Assert.Equal("Pressure points", points.GetValue("U_ClassDescription", 0).Trim());
+                Assert.Equal("IPO", points.GetValue("U_MESIPCode", 0).Trim());
+                Assert.Equal("Outlet", points.GetValue("U_MESIPDescription", 0).Trim());
+                Assert.Equal("OUT", points.GetValue("U_MESIPCategory", 0).Trim());
+                Assert.Equal("MI2", points.GetValue("U_LinkedMICode", 0).Trim());
+                Assert.Equal("LCAT", points.GetValue("U_LinkedMICategory", 0).Trim());
             }
             finally
             {
