@@ -1,0 +1,61 @@
+// The maintenance order screen's row press (MaintenanceOrderEventHandler.3, on the row number column "RowNo"):
+// a task row shows its task's checklist lines, a route order row shows the tasks of the order it names.
+using System.Collections.Generic;
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
+using static CylaLia.Core.UI.UIInitializator;
+using CylaLia.ProcessForce.Tests.API;
+using SAPbobsCOM;
+using Xunit;
+using Gui = SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tests.PlantMaintenance
+{
+    public class MaintenanceOrderTaskRowTests
+    {
+        [Fact]
+        public void ThePressedTaskRowShowsItsChecklistAndTheRouteRowItsTasks()
+        {
+            Company company = FreshDatabase.Make("sbo_test_s29_s29motask_morow", "PlantMaintenance", "CommonMasterData");
+            var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+            rs.DoQuery("INSERT INTO \"@DORBEFEN_OMTR\" (\"DocEntry\", \"DocNum\", \"U_MICode\", \"U_MOStatus\") VALUES (1, 1, 'PUMP', 'RL'), (2, 2, 'PUMP', 'RL')");
+            rs.DoQuery("INSERT INTO \"@DORBEFEN_MTR1\" (\"DocEntry\", \"LineId\", \"U_TaskCode\") VALUES (1, 1, 'OIL'), (1, 2, 'BELT'), (2, 1, 'SEAL')");
+            rs.DoQuery("INSERT INTO \"@DORBEFEN_MTR2\" (\"DocEntry\", \"LineId\", \"U_TaskLineNum\", \"U_CheckCode\", \"U_Type\") VALUES " +
+                "(1, 1, 1, 'OIL-LEVEL', 'CI'), (1, 2, 2, 'BELT-WEAR', 'CI'), (1, 3, 2, 'BELT-TENSION', 'CI')");
+            rs.DoQuery("INSERT INTO \"@DORBEFEN_MTR8\" (\"DocEntry\", \"LineId\", \"U_Code\", \"U_MO\") VALUES (1, 1, 'ROUTE1', '2')");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+            var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+            try
+            {
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_MainOrd").LoadForm();
+                run.Invoke(null, new object[] { application, "menu", new List<string> { "1290", form.UniqueID } });
+                Assert.Equal("1", form.DataSources.DBDataSources.Item("@DORBEFEN_OMTR").GetValue("DocEntry", 0).Trim());
+
+                run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "DORBEFEN_MTR1", "2" } });
+                var checklist = (Gui.Matrix)form.Items.Item("CheckMtx").Specific;
+                var shown = new List<string>();
+                for (int row = 1; row <= checklist.RowCount; row++)
+                    shown.Add(((Gui.EditText)checklist.Columns.Item("CheckCode").Cells.Item(row).Specific).Value.Trim());
+                // task 2's lines, then the empty row for a new line
+                Assert.Equal(new[] { "BELT-WEAR", "BELT-TENSION", "" }, shown);
+
+                run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "DORBEFEN_MTR8", "1" } });
+                var routeTasks = (Gui.Matrix)form.Items.Item("RouteTasks").Specific;
+                Assert.Equal(1, routeTasks.RowCount);
+                Assert.Equal("SEAL", ((Gui.EditText)routeTasks.Columns.Item("TaskCode").Cells.Item(1).Specific).Value.Trim());
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+    }
+}
