@@ -2,6 +2,9 @@
 // from their columns and picked in the data selector onto the item's lines (MaintainableItemEventHandler.15): an
 // aspect of the row's class, a point of the item not yet paired with the row's aspect; on a points row a point type
 // of the row's class, an output MES inspection point and an item of the row's linked class other than the item.
+// The order template lists of the aspects and aspect points rows, and an aspect point row's aspect taken with its
+// limits and templates from the item's aspects, picked in the data selector; the lists the client fills itself
+// (MaintainableItemEventHandler.4): a fixed asset (items that are no asset refused) and an aspect row's class.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -20,7 +23,8 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         static Company Make(string database)
         {
             Company company = FreshDatabase.Make(database, "PlantMaintenance.MaintainableItem", "PlantMaintenance.MaintenanceOrder",
-                "PlantMaintenance.Inspection", "PlantMaintenance.EffectiveMeterType", "CommonMasterData.Class");
+                "PlantMaintenance.Inspection", "PlantMaintenance.EffectiveMeterType", "CommonMasterData.Class",
+                "PlantMaintenance.MaintenanceOrderTemplate");
             var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
             rs.DoQuery("INSERT INTO \"@DORBEFEN_OCLS\" (\"Code\", \"Name\", \"U_Description\") VALUES ('AC1', 'AC1', 'Rotating parts')");
             rs.DoQuery("INSERT INTO \"@DORBEFEN_OIAS\" (\"Code\", \"Name\", \"U_Description\", \"U_ClassCode\", \"U_MeterUnit\") VALUES " +
@@ -129,6 +133,96 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
                 Assert.Equal("OUT", points.GetValue("U_MESIPCategory", 0).Trim());
                 Assert.Equal("MI2", points.GetValue("U_LinkedMICode", 0).Trim());
                 Assert.Equal("LCAT", points.GetValue("U_LinkedMICategory", 0).Trim());
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+        [Fact]
+        public void OrderTemplatesAndAnAspectArePickedOntoTheAspectRows()
+        {
+            Company company = Make("sbo_test_s29_s29micfl2_templates");
+            try
+            {
+                var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+                rs.DoQuery("INSERT INTO \"@DORBEFEN_OMOT\" (\"Code\", \"Name\", \"U_ProblemCode\") VALUES ('MOT1', 'MOT1', 'LEAK')");
+                rs.DoQuery("UPDATE \"@DORBEFEN_MIT5\" SET \"U_Aspect\" = 'VIB', \"U_AspectDescription\" = 'Vibration', \"U_NominalValue\" = 5, \"U_MaxStdWO\" = 'MOT2' WHERE \"Code\" = 'MI1'");
+                var api = new Gui.SboGuiApi();
+                api.Connect("0");
+                Gui.Application application = api.GetApplication();
+                ConnectionHolder.Application = application;
+                Assembly.Load("CylaLia.ProcessForce.UI");
+                EventRegisterHelper.Register();
+                ItemEventRegister.RegisterAllEvents();
+                var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_MainItem").LoadForm();
+                application.ActivateMenuItem("1281");
+                ((Gui.EditText)form.Items.Item("MiCodeTbx").Specific).Value = "MI1";
+                form.Items.Item("1").Click();
+
+                // A template on the aspect row, the aspect on the second aspect point row, then a template on that row.
+                foreach (var (matrix, column) in new[] { ("DORBEFEN_MIT5", "AspMinSWO"), ("DORBEFEN_MIT6", "Aspect"), ("DORBEFEN_MIT6", "AspMaxExWO") })
+                {
+                    run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, matrix, column, matrix == "DORBEFEN_MIT5" ? "1" : "2", "x" } });
+                    Gui.Form selector = application.Forms.ActiveForm;
+                    Assert.Equal("DORBEFEN_DataSelector", selector.TypeEx);
+                    run.Invoke(null, new object[] { application, "press", new List<string> { selector.UniqueID, "grid", "0" } });
+                    run.Invoke(null, new object[] { application, "press", new List<string> { selector.UniqueID, "selectBtn" } });
+                }
+                Gui.DBDataSource aspects = form.DataSources.DBDataSources.Item("@DORBEFEN_MIT5");
+                Assert.Equal("MOT1", aspects.GetValue("U_MinStdWO", 0).Trim());
+                Gui.DBDataSource aspectPoints = form.DataSources.DBDataSources.Item("@DORBEFEN_MIT6");
+                Assert.Equal("VIB", aspectPoints.GetValue("U_Aspect", 1).Trim());
+                Assert.Equal("Vibration", aspectPoints.GetValue("U_AspectDescription", 1).Trim());
+                Assert.Equal(5, double.Parse(aspectPoints.GetValue("U_NominalValue", 1), System.Globalization.CultureInfo.InvariantCulture));
+                Assert.Equal("MOT2", aspectPoints.GetValue("U_MaxStdWO", 1).Trim());
+                Assert.Equal("MOT1", aspectPoints.GetValue("U_MaxExtremeWO", 1).Trim());
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void AFixedAssetAndAnAspectClassAreTakenFromTheirLists()
+        {
+            Company company = Make("sbo_test_s29_s29micfl2_standard");
+            try
+            {
+                var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+                rs.DoQuery("INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\", \"AssetItem\") VALUES ('PRESS', 'Press', 'N'), ('FA1', 'Press asset', 'Y')");
+                rs.DoQuery("INSERT INTO \"@DORBEFEN_OCLS\" (\"Code\", \"Name\", \"U_Description\") VALUES ('AC9', 'AC9', 'Static parts')");
+                rs.DoQuery("UPDATE \"@DORBEFEN_MIT5\" SET \"U_Aspect\" = 'VIB', \"U_AspectDescription\" = 'Vibration' WHERE \"Code\" = 'MI1'");
+                var api = new Gui.SboGuiApi();
+                api.Connect("0");
+                Gui.Application application = api.GetApplication();
+                ConnectionHolder.Application = application;
+                Assembly.Load("CylaLia.ProcessForce.UI");
+                EventRegisterHelper.Register();
+                ItemEventRegister.RegisterAllEvents();
+                var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_MainItem").LoadForm();
+                application.ActivateMenuItem("1281");
+                ((Gui.EditText)form.Items.Item("MiCodeTbx").Specific).Value = "MI1";
+                form.Items.Item("1").Click();
+                Gui.DBDataSource header = form.DataSources.DBDataSources.Item("@DORBEFEN_OMIT");
+
+                // The fixed asset list keeps the asset items only: an item that is no asset is not there.
+                run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "FixANoTbx", "PRESS" } });
+                Assert.Equal("", header.GetValue("U_FixedAssetNo", 0).Trim());
+                run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "FixANoTbx", "FA1" } });
+                Assert.Equal("FA1", header.GetValue("U_FixedAssetNo", 0).Trim());
+
+                // A new class on the aspect row takes the row's aspect, which belonged to the former class, away.
+                run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "DORBEFEN_MIT5", "AspClass", "1", "AC9" } });
+                Gui.DBDataSource aspects = form.DataSources.DBDataSources.Item("@DORBEFEN_MIT5");
+                Assert.Equal("AC9", aspects.GetValue("U_AspectClassCode", 0).Trim());
+                Assert.Equal("", aspects.GetValue("U_Aspect", 0).Trim());
+                Assert.Equal("", aspects.GetValue("U_AspectDescription", 0).Trim());
             }
             finally
             {
