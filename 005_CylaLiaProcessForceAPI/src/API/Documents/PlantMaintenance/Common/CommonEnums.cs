@@ -4,7 +4,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
 {
     /// <summary>
     /// The type of a checkpoint (U_Type of the checklist lines; the tables' values CI, QS, QN, QL, IN, MR).
-    /// The callers name further kinds of points; those are stored under their names.
+    /// The callers name further kinds of points; those are stored under their names. The names at the end
+    /// are other names the callers give to a table value.
     /// </summary>
     public enum CheckpointType
     {
@@ -23,34 +24,27 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
         MeterReading,
         Acceptance,
         Aspect,
-        AspectInspection,
         Characteristic,
         Choice,
         Condition,
         Counter,
         CounterReadingContaining,
-        Defect,
-        EmStands,
-        EquipmentMeter,
         FloatValueIndicationContaining,
         Informative,
         Insert,
         InspectionReading,
         Instruction,
-        Meter,
         Metering,
         NonRecurrentPoint,
         Number,
         ParameterMeasurementCounter,
         ParameterMeasurementManual,
         Percent,
-        PhysicalMeterReading,
         PointMetrical,
         PointMetricalPhoto,
         PointPhoto,
         PointTextual,
         PointTextualPhoto,
-        Points,
         QuantitativeEngineeringContaining,
         Quantity,
         RecurrentPoint,
@@ -58,7 +52,24 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
         Subtitle,
         Tooling,
         ValueIndicationContaining,
-        chckpType_MeterMeasurement,
+        // Names the callers give to a table value, judged from what each does for the type: the meter
+        // type list, meter readings, entry type and physical meter; the aspects, point types, aspect points.
+        [DatabaseValue("MR")]
+        Meter = MeterReading,
+        [DatabaseValue("MR")]
+        EquipmentMeter = MeterReading,
+        [DatabaseValue("MR")]
+        PhysicalMeterReading = MeterReading,
+        [DatabaseValue("MR")]
+        EmStands = MeterReading,
+        [DatabaseValue("MR")]
+        chckpType_MeterMeasurement = MeterReading,
+        [DatabaseValue("IN")]
+        Points = Inspection,
+        [DatabaseValue("IN")]
+        AspectInspection = Inspection,
+        [DatabaseValue("IN")]
+        Defect = Inspection,
     }
 
     /// <summary>The status of a maintenance order (U_MOStatus, U_MainOrderStatus).</summary>
