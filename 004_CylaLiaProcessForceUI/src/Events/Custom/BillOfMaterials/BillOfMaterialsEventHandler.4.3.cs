@@ -35,10 +35,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                     {
                         DataSelectorForm.Title = CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_BOMREVISIONLIST"); ;
                         var query = "select t0.\"U_Code\" ,T0.\"U_Description\" , CASE  when t0.\"U_Status\" ='ACT' then @Active " +
-                                    "when t0.\"U_Status\" ='BPO' then @BPO" +
-                                    "when t0.\"U_Status\" ='ENG' then @ENG" +
+                                    "when t0.\"U_Status\" ='BPO' then @BPO " +
+                                    "when t0.\"U_Status\" ='ENG' then @ENG " +
                                     "when t0.\"U_Status\" ='OBS' then @OBS" +
-                                    " end \"STATUS\" from \"@DORBEFEN_IDT1\" t0 inner join \"@DORBEFEN_OIDT\" t1 on t0.\"Code\"=t1.\"Code\"where t1.\"U_ItemCode\"=@ItemCode";
+                                    " end \"STATUS\" from \"@DORBEFEN_IDT1\" t0 inner join \"@DORBEFEN_OIDT\" t1 on t0.\"Code\"=t1.\"Code\" where t1.\"U_ItemCode\"=@ItemCode";
                         string itemCode = string.Empty;
                         ((Matrix)form.Items.Item(itemEvent.ItemUID).Specific).FlushToDataSource();
 
