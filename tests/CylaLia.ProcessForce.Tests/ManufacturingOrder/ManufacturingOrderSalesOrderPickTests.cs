@@ -1,5 +1,5 @@
-// The manufacturing order screen's data selectors opened by its choose-from-list handler (.3.3; the form XML holds no
-// lists, so the test puts them on the opened order): the sales order list (CFL_15) offers the open sales order lines of
+// The manufacturing order screen's data selectors opened by its choose-from-list handler (.3.3; the sales order and
+// machine lists are in the form XML, the parent list the test puts on a box of the opened order): the sales order list (CFL_15) offers the open sales order lines of
 // the order's item and the line picked goes onto the order (.34 LoadSalesOrdersToMor); the machine list (RscMflC) of a
 // task's resource line offers the operation's active machines and the one picked is the line's machine; the order picked in
 // the parent list (ParentMorCfl, on a new order) is its parent. The picks reach the handler's OnDataSelectionAfter.
@@ -65,8 +65,6 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
                 "INSERT INTO \"ORDR\" (\"DocEntry\", \"DocNum\", \"DocStatus\") VALUES (7, 70, 'O'); " +
                 "INSERT INTO \"RDR1\" (\"DocEntry\", \"LineNum\", \"VisOrder\", \"ItemCode\", \"Dscription\", \"Quantity\", \"InvQty\", \"WhsCode\", \"LineStatus\") VALUES " +
                 "(7, 0, 0, 'CAKE', 'Cake', 1, 1, '01', 'O'), (7, 1, 1, 'BREAD', 'Bread', 3, 3, '01', 'O'), (7, 2, 2, 'BREAD', 'Bread', 4, 4, '01', 'O')", out Gui.Application application);
-            form.ChooseFromLists.Add(new Gui.ChooseFromListCreationParams { UniqueID = "CFL_15", ObjectType = "17" });
-            ((Gui.Matrix)form.Items.Item("SalesOrd").Specific).Columns.Item("docCol").ChooseFromListUID = "CFL_15";
 
             ChooseAndPick(application, form, "SalesOrd", "docCol", "1", 2, "1");
 
@@ -88,8 +86,6 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
                 "(1, 1, 1, 'RTG', 1, 'CUT', 'PRESS', 'M', 'Y'), (1, 2, 2, 'RTG', 1, 'CUT', 'OLD', 'M', 'Y'), (1, 3, 3, 'RTG', 1, 'CUT', 'LATHE', 'M', 'Y'), (1, 4, 4, 'RTG', 1, 'CUT', 'FIT', 'T', 'Y')",
                 out Gui.Application application);
             Run(application, "press", form.UniqueID, "Operation", "1");
-            form.ChooseFromLists.Add(new Gui.ChooseFromListCreationParams { UniqueID = "RscMflC", ObjectType = "DORBEFEN_ORSC" });
-            ((Gui.EditTextColumn)((Gui.Grid)form.Items.Item("OprRscGrd").Specific).Columns.Item("U_MachineCode")).ChooseFromListUID = "RscMflC";
 
             ChooseAndPick(application, form, "OprRscGrd", "U_MachineCode", "3", 2, "1");
 
