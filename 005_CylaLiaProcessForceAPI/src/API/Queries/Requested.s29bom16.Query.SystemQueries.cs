@@ -17,15 +17,14 @@ namespace CylaLia.ProcessForce.API.Queries
             {
                 using (var rs = new CTRecordset(token))
                 {
-                    rs.DoQuery("UPDATE \"@DORBEFEN_BOM16\" SET " +
+                    rs.DoQuery("UPDATE T0 SET " +
                         "\"U_QueueTime\" = M.\"U_QueueTime\", \"U_QueueRate\" = M.\"U_QueueRate\", \"U_SetupTime\" = M.\"U_SetupTime\", \"U_SetupRate\" = M.\"U_SetupRate\", " +
                         "\"U_RunTime\" = M.\"U_RunTime\", \"U_RunRate\" = M.\"U_RunRate\", \"U_StockTime\" = M.\"U_StockTime\", \"U_StockRate\" = M.\"U_StockRate\", " +
                         "\"U_HasCycles\" = M.\"U_HasCycles\", \"U_CycleCap\" = M.\"U_CycleCap\", \"U_NrOfResources\" = M.\"U_NrOfResources\", " +
                         "\"U_QueueTotal\" = M.\"U_QueueTotal\", \"U_SetupTotal\" = M.\"U_SetupTotal\", \"U_RunTotal\" = M.\"U_RunTotal\", \"U_StockTotal\" = M.\"U_StockTotal\" " +
-                        "FROM \"@DORBEFEN_BOM16\" M WHERE \"@DORBEFEN_BOM16\".\"U_RscType\" = @p0 AND M.\"U_RscType\" = @p1 " +
-                        "AND M.\"Code\" = \"@DORBEFEN_BOM16\".\"Code\" AND M.\"U_RtgCode\" = \"@DORBEFEN_BOM16\".\"U_RtgCode\" " +
-                        "AND M.\"U_OprCode\" = \"@DORBEFEN_BOM16\".\"U_OprCode\" AND M.\"U_RtgOprCode\" = \"@DORBEFEN_BOM16\".\"U_RtgOprCode\" " +
-                        "AND M.\"U_RscCode\" = \"@DORBEFEN_BOM16\".\"U_MachineCode\"",
+                        "FROM \"@DORBEFEN_BOM16\" T0 INNER JOIN \"@DORBEFEN_BOM16\" M ON M.\"Code\" = T0.\"Code\" AND M.\"U_RtgCode\" = T0.\"U_RtgCode\" " +
+                        "AND M.\"U_OprCode\" = T0.\"U_OprCode\" AND M.\"U_RtgOprCode\" = T0.\"U_RtgOprCode\" AND M.\"U_RscCode\" = T0.\"U_MachineCode\" " +
+                        "WHERE T0.\"U_RscType\" = @p0 AND M.\"U_RscType\" = @p1",
                         "T", "M");
                 }
             }
