@@ -56,7 +56,7 @@ namespace CylaLia.ProcessForce.Tests.API
                 foreach (string done in free)
                     try
                     {
-                        using (var drop = new NpgsqlCommand("DROP DATABASE " + done, admin))
+                        using (var drop = new NpgsqlCommand("DROP DATABASE " + done, admin) { CommandTimeout = 0 })
                             drop.ExecuteNonQuery();
                         EarlierTestDatabases.Remove(done);
                     }
@@ -107,7 +107,7 @@ namespace CylaLia.ProcessForce.Tests.API
             {
                 admin.Open();
                 foreach (string sql in sqls)
-                    using (var command = new NpgsqlCommand(sql, admin))
+                    using (var command = new NpgsqlCommand(sql, admin) { CommandTimeout = 0 })
                         command.ExecuteNonQuery();
             }
         }
