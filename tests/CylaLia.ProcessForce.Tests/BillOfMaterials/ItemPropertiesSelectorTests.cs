@@ -1,5 +1,6 @@
 // The item properties selector: its menu entry opens the form from its XML, and the form lists the
-// company's item properties (client table OITG), number and name, one row each.
+// company's item properties (client table OITG), number and name, one row each; its controls start locked
+// and unticking "Ignore Properties" (item 6) unlocks them.
 using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
@@ -36,6 +37,12 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
             Assert.Equal("Organic", (string)properties.GetValue("Name", 4));
             Assert.Equal("N", (string)properties.GetValue("IsChecked", 4));
             Assert.Equal(64, ((SAPbouiCOM.Matrix)form.Items.Item("5").Specific).RowCount);
+
+            Assert.False(form.Items.Item("5").Enabled);
+            form.Items.Item("6").Click();
+            Assert.Equal("N", form.DataSources.UserDataSources.Item("Ignore").ValueEx);
+            Assert.True(form.Items.Item("5").Enabled);
+            Assert.True(((SAPbouiCOM.Matrix)form.Items.Item("5").Specific).Columns.Item("2").Editable);
         }
     }
 }

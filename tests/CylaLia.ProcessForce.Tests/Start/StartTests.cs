@@ -1,5 +1,6 @@
 // The add-on's start as the client starts it: the exe attaches to the stand-in client, builds its
-// menus and hooks its handlers, then carries out the user's actions until quit ends it.
+// menus and hooks its handlers, then carries out the user's actions until quit ends it. The menu offers the
+// screens a user opens by themselves, not those that show only what their opener hands them.
 using System.Diagnostics;
 using System.IO;
 using Xunit;
@@ -30,6 +31,7 @@ namespace CylaLia.ProcessForce.Tests.Start
 
                 Assert.Contains("MENU DORBEFEN_MENU: ", output);
                 Assert.Contains("DORBEFEN_21 \"Shift\"", output);
+                Assert.DoesNotContain("DORBEFEN_SEMI_CREA_RPT", output);
                 Assert.Contains("ERROR: no menu DORBEFEN_NONE", output);
                 Assert.Equal(0, process.ExitCode);
             }
