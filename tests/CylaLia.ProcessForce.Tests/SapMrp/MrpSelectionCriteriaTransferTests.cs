@@ -1,5 +1,6 @@
 // The add-on's MRP selection criteria screen (DORBEFEN_MrpSelCrt): OK reads the scenario's open
-// recommendations of the MRP run (@DORBEFEN_OMRC) and opens the order recommendation screen with them.
+// recommendations of the MRP run (@DORBEFEN_OMRC) and opens the order recommendation screen with them,
+// which its list (matrix 3, bound to the data table the transfer fills) shows.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -51,6 +52,9 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
             Assert.Equal("MRP-ITEM", rows.GetValue("7", 0).ToString());
             Assert.Equal("V-MRP", rows.GetValue("12", 0).ToString());
             Assert.Equal(6.0, System.Convert.ToDouble(rows.GetValue("NewMrpQty", 0)));
+            var list = (Gui.Matrix)recommendations.Items.Item("3").Specific;
+            Assert.Equal(1, list.RowCount);
+            Assert.Equal("MRP-ITEM", ((Gui.EditText)list.Columns.Item("7").Cells.Item(1).Specific).Value);
         }
     }
 }
