@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
@@ -12,8 +13,9 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
 {
     /// <summary>
     /// The material list screen (menu DORBEFEN_MatList) on a database of its own with 001's material
-    /// list object: a list added under a typed code with its description is found again by that code,
-    /// with its code box locked (the data handler moves on to the description box).
+    /// list object: a list added under a typed code with its description and a line (item picked in the
+    /// line's item column, quantity typed) is found again by that code, with its code box locked (the
+    /// data handler moves on to the description box).
     /// </summary>
     public class MaterialListAddFindTests
     {
@@ -21,6 +23,11 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         public void AMaterialListAddedUnderItsCodeIsFoundAgainWithItsCodeLocked()
         {
             FreshDatabase.Make("sbo_test_s14smoke_matlist", "PlantMaintenance.MaterialList");
+            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_s14smoke_matlist"))
+            {
+                db.Open();
+                new NpgsqlCommand(@"INSERT INTO ""OWHS"" (""WhsCode"") VALUES ('01'); INSERT INTO ""OITM"" (""ItemCode"", ""ItemName"", ""InvntryUom"", ""DfltWH"") VALUES ('SEAL', 'Seal', 'pcs', '01')", db).ExecuteNonQuery();
+            }
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();
@@ -33,12 +40,17 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
             application.ActivateMenuItem("1282");
             ((Gui.EditText)form.Items.Item("CodeTbx").Specific).Value = "SEALKIT";
             ((Gui.EditText)form.Items.Item("DescTbx").Specific).Value = "Pump seal kit";
+            MethodInfo run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+            run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "DORBEFEN_MLT1", "ItemCode", "1", "SEAL" } });
+            run.Invoke(null, new object[] { application, "cell", new List<string> { form.UniqueID, "DORBEFEN_MLT1", "Quantity", "1", "3" } });
             form.Items.Item("1").Click();
             using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_s14smoke_matlist"))
             {
                 db.Open();
                 using (var read = new NpgsqlCommand(@"SELECT concat(""Code"", ' ', ""U_Description"") FROM ""@DORBEFEN_OMLT""", db))
                     Assert.Equal("SEALKIT Pump seal kit", read.ExecuteScalar());
+                using (var read = new NpgsqlCommand(@"SELECT concat_ws(' ', ""U_ItemCode"", ""U_Quantity""::float8, ""U_UoM"", ""U_WhsCode"") FROM ""@DORBEFEN_MLT1""", db))
+                    Assert.Equal("SEAL 3 pcs 01", read.ExecuteScalar());
             }
 
             application.ActivateMenuItem("1281");

@@ -402,7 +402,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 try {
                     form.Freeze(true);
                     IMaterialList row = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaterialList);
-                    (row as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                    // The matrix is flushed first, so the cell just typed is read and written back.
+                    (row as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
                     // The code control is only updated once the record has a code; errors from
                     // that step are ignored so the form is still written back and unfrozen.
                     if (!string.IsNullOrEmpty(row.Code))
