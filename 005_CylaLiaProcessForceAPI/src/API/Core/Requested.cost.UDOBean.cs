@@ -6,7 +6,8 @@ namespace CylaLia.ProcessForce.API.Core
     public abstract partial class UDOBean
     {
         /// <summary>Writes to the form only the parts named: "header" (the header record) and child tables
-        /// by their names; the other data sources of the form stay as they are.</summary>
+        /// by their names or by the matrices that show them (as LoadFromForm reads them); the other data
+        /// sources of the form stay as they are.</summary>
         public void LoadToForm(Form form, params string[] parts)
         {
             foreach (string part in parts)
@@ -26,7 +27,7 @@ namespace CylaLia.ProcessForce.API.Core
                 }
                 else
                 {
-                    WriteChild(form, Child(part));
+                    WriteChild(form, Child(childs.ContainsKey(part) ? part : MatrixTable(form, part)));
                 }
             }
         }

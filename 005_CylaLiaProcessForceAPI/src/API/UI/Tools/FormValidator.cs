@@ -53,6 +53,11 @@ namespace CylaLia.ProcessForce.API.UI.Tools
                 {
                     continue;
                 }
+                if (validator.Columns != null)
+                {
+                    // The cell just typed is in the matrix only; the steps read the matrix's table.
+                    ((Matrix)itemEvent.CurrentForm.Items.Item(itemEvent.ItemUID).Specific).FlushToDataSource();
+                }
                 object udo = UdoFactoryClass.CreateDocument(string.IsNullOrEmpty(validator.Token) ? token : validator.Token, objectType);
                 foreach (FormValidatorInvoker invoker in validator.Invokers)
                 {
