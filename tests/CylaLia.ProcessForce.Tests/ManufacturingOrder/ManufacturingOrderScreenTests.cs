@@ -1,7 +1,7 @@
 // The manufacturing order screen (form type DORBEFEN_ManufacOrd, its form XML) on a fresh database with the
 // order's tables: opened from its menu entry (DORBEFEN_6) behind the licence check, as it opens once the licence
-// is granted; an order added there (its click handler saves the grids into the order first) is found again in
-// find mode.
+// is granted; an order typed into its boxes (item, quantity, warehouse, required date, bill of materials) and added
+// there (its click handler saves the grids into the order first) is found again in find mode.
 using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
@@ -38,15 +38,15 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             Assert.Equal("1", header.GetValue("DocNum", 0).Trim());
             Assert.Equal("N", form.DataSources.UserDataSources.Item("Resch").Value);
 
-            header.SetValue("U_ItemCode", 0, "MO-BREAD");
-            header.SetValue("U_Quantity", 0, "12");
+            foreach (var box in new[] { "11 MO-BREAD", "Quantity 12", "whs 01", "reqDate 20270115", "bomCode 7" })
+                ((Gui.EditText)form.Items.Item(box.Split(' ')[0]).Specific).Value = box.Split(' ')[1];
             form.Items.Item("1").Click();
 
             using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=" + Database))
             {
                 db.Open();
-                using (var read = new NpgsqlCommand(@"SELECT concat_ws(' ', ""DocNum"", ""U_ItemCode"", ""U_Quantity""::float8) FROM ""@DORBEFEN_OMOR""", db))
-                    Assert.Equal("1 MO-BREAD 12", read.ExecuteScalar());
+                using (var read = new NpgsqlCommand(@"SELECT concat_ws(' ', ""DocNum"", ""U_ItemCode"", ""U_Quantity""::float8, ""U_Warehouse"", ""U_RequiredDate""::date, ""U_BOMCode"") FROM ""@DORBEFEN_OMOR""", db))
+                    Assert.Equal("1 MO-BREAD 12 01 2027-01-15 7", read.ExecuteScalar());
             }
 
             api.GetApplication().ActivateMenuItem("1281");
@@ -55,6 +55,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             form.Items.Item("1").Click();
             Assert.Equal(Gui.BoFormMode.fm_OK_MODE, form.Mode);
             Assert.Equal("MO-BREAD", header.GetValue("U_ItemCode", 0).Trim());
+            Assert.Equal("01", ((Gui.EditText)form.Items.Item("whs").Specific).Value.Trim());
         }
     }
 }

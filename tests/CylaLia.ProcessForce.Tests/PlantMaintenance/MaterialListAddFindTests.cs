@@ -22,7 +22,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void AMaterialListAddedUnderItsCodeIsFoundAgainWithItsCodeLocked()
         {
-            FreshDatabase.Make("sbo_test_s14smoke_matlist", "PlantMaintenance.MaterialList");
+            FreshDatabase.Make("sbo_test_s14smoke_matlist", "PlantMaintenance.MaterialList", "ItemDetails");
             using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_s14smoke_matlist"))
             {
                 db.Open();
