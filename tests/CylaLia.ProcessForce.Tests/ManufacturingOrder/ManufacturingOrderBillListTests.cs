@@ -1,5 +1,5 @@
-// The manufacturing order screen's bill of materials list (CFL_OMOR; the form XML holds no lists, so the test puts
-// it on a box of the opened screen): its choose-from-list handler (ManufacturingOrderEventHandler.3.3) leaves out the
+// The manufacturing order screen's bill of materials list (CFL_OMOR, on its bill of materials box): its
+// choose-from-list handler (ManufacturingOrderEventHandler.3.3) leaves out the
 // bills of phantom items, so a phantom bill cannot be picked and another bill can.
 using System.Collections.Generic;
 using System.Reflection;
@@ -33,14 +33,11 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
 
             Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_6").LoadForm();
-            form.ChooseFromLists.Add(new Gui.ChooseFromListCreationParams { UniqueID = "CFL_OMOR", ObjectType = "DORBEFEN_OBOMCode" });
-            var box = (Gui.EditText)form.Items.Add("BomCode", Gui.BoFormItemTypes.it_EDIT).Specific;
-            box.ChooseFromListUID = "CFL_OMOR";
-            box.ChooseFromListAlias = "Code";
+            var box = (Gui.EditText)form.Items.Item("bomCode").Specific;
 
-            run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "BomCode", "B-KIT" } });
+            run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "bomCode", "B-KIT" } });
             Assert.Equal(string.Empty, box.Value);
-            run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "BomCode", "B-BREAD" } });
+            run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "bomCode", "B-BREAD" } });
             Assert.Equal("B-BREAD", box.Value);
             company.Disconnect();
         }

@@ -42,6 +42,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             application.ActivateMenuItem("1281");
             ((Gui.EditText)form.Items.Item("docEntry").Specific).Value = "1";
             form.Items.Item("1").Click();
+            form.Items.Item("tab_6").Click();
             try
             {
                 Gui.DataTable resources = form.DataSources.DataTables.Item("OprRscGrdDT");
@@ -96,6 +97,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             application.ActivateMenuItem("1281");
             ((Gui.EditText)form.Items.Item("docEntry").Specific).Value = "1";
             form.Items.Item("1").Click();
+            form.Items.Item("tab_6").Click();
             try
             {
                 run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "Operation", "1" } });

@@ -37,6 +37,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             application.ActivateMenuItem("1281");
             ((Gui.EditText)form.Items.Item("docEntry").Specific).Value = "1";
             form.Items.Item("1").Click();
+            form.Items.Item("tab_6").Click();
             try
             {
                 run.Invoke(null, new object[] { application, "cell", new List<string> { form.UniqueID, "Operation", "OvlValue", "1", "2" } });

@@ -44,6 +44,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             application.ActivateMenuItem("1281");
             ((Gui.EditText)form.Items.Item("docEntry").Specific).Value = "1";
             form.Items.Item("1").Click();
+            Run(application, "press", form.UniqueID, "tab_6");
             Run(application, "press", form.UniqueID, "Operation", "1");
             Gui.DataTable lines = form.DataSources.DataTables.Item("OprRscGrdDT");
 

@@ -1,5 +1,5 @@
 // The manufacturing order screen's data selectors opened by its choose-from-list handler (.3.3; the sales order and
-// machine lists are in the form XML, the parent list the test puts on a box of the opened order): the sales order list (CFL_15) offers the open sales order lines of
+// machine and parent lists are in the form XML): the sales order list (CFL_15) offers the open sales order lines of
 // the order's item and the line picked goes onto the order (.34 LoadSalesOrdersToMor); the machine list (RscMflC) of a
 // task's resource line offers the operation's active machines and the one picked is the line's machine; the order picked in
 // the parent list (ParentMorCfl, on a new order) is its parent. The picks reach the handler's OnDataSelectionAfter.
@@ -85,6 +85,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
                 "INSERT INTO \"@DORBEFEN_MOR16\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_RtgCode\", \"U_RtgOprCode\", \"U_OprCode\", \"U_RscCode\", \"U_RscType\", \"U_Active\") VALUES " +
                 "(1, 1, 1, 'RTG', 1, 'CUT', 'PRESS', 'M', 'Y'), (1, 2, 2, 'RTG', 1, 'CUT', 'OLD', 'M', 'Y'), (1, 3, 3, 'RTG', 1, 'CUT', 'LATHE', 'M', 'Y'), (1, 4, 4, 'RTG', 1, 'CUT', 'FIT', 'T', 'Y')",
                 out Gui.Application application);
+            Run(application, "press", form.UniqueID, "tab_6");
             Run(application, "press", form.UniqueID, "Operation", "1");
 
             ChooseAndPick(application, form, "OprRscGrd", "U_MachineCode", "3", 2, "1");
@@ -99,11 +100,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             Gui.Form form = OpenOrder("sbo_test_s26_s26mosel_par",
                 "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Quantity\", \"U_Status\") VALUES (2, 20, 'SANDWICH', 5, 'RL'), (3, 30, 'TOAST', 5, 'RL'); " +
                 "INSERT INTO \"@DORBEFEN_MOR3\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_ItemCode\") VALUES (2, 1, 1, 'BREAD'), (3, 1, 1, 'BREAD')", out Gui.Application application, false);
-            form.ChooseFromLists.Add(new Gui.ChooseFromListCreationParams { UniqueID = "ParentMorCfl", ObjectType = "DORBEFEN_ManufacOrd" });
-            var box = (Gui.EditText)form.Items.Add("parentBox", Gui.BoFormItemTypes.it_EDIT).Specific;
-            box.ChooseFromListUID = "ParentMorCfl";
-
-            ChooseAndPick(application, form, "parentBox", "", "", 2, "1");
+            ChooseAndPick(application, form, "parMor", "", "", 2, "1");
 
             var header = form.DataSources.DBDataSources.Item("@DORBEFEN_OMOR");
             Assert.Equal("3 30", header.GetValue("U_ParentMorDocEntry", 0).Trim() + " " + header.GetValue("U_ParentMorDocNum", 0).Trim());
