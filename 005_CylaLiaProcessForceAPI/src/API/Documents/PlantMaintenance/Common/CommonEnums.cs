@@ -109,11 +109,13 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
         NotSet,
     }
 
-    /// <summary>How an aspect depends on time.</summary>
+    /// <summary>How an aspect depends on time (U_TimeDependency: LI, LD).</summary>
     public enum TimeDependencyType
     {
         Independent,
+        [DatabaseValue("LI")]
         LifeTimeLimit,
+        [DatabaseValue("LD")]
         TimeInterval,
     }
 
