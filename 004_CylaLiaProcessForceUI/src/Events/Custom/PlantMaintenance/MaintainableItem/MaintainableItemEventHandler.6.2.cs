@@ -233,7 +233,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
         }
         public override void OnValidateAfter(string FormUID, ref PItemEvent itemEvent)
         {
-            if (itemEvent.ItemChanged)
+            // Never in find mode, where the values written back would become search criteria.
+            if (itemEvent.ItemChanged && itemEvent.FormMode != (int)SAPbouiCOM.BoFormMode.fm_FIND_MODE)
             {
                 if (ItemsToValidate.Contains(itemEvent.ItemUID))
                 {
