@@ -35,7 +35,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                         SAPbouiCOM.ValidValues validValues = seriesCombo.ValidValues;
                         try
                         {
-                            validValues.LoadSeries("DORBEFEN_InspectionRead", SAPbouiCOM.BoSeriesMode.sf_View);
+                            validValues.LoadSeries("DORBEFEN_InspRead", SAPbouiCOM.BoSeriesMode.sf_View);
                         }
                         finally
                         {
@@ -85,12 +85,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                             // Add mode lists only the series that can be used for new documents,
                             // so the combo must be reloaded in this mode before a default is
                             // picked.
-                            validValues.LoadSeries("DORBEFEN_InspectionRead", SAPbouiCOM.BoSeriesMode.sf_Add);
+                            validValues.LoadSeries("DORBEFEN_InspRead", SAPbouiCOM.BoSeriesMode.sf_Add);
                             int docNum = 0;
                             // Returns the default series and, through docNum, the next number in
                             // it; both go into row 0 so the combo and number field show them
                             // before the user types.
-                            int series = CylaLia.Core.DI.Tools.DocumentsHelper.GetDefaultSeriesForDocument(CylaLia.Core.Connection.ConnectionHolder.GetCompany(""), "DORBEFEN_InspectionRead", ref docNum);
+                            int series = CylaLia.Core.DI.Tools.DocumentsHelper.GetDefaultSeriesForDocument(CylaLia.Core.Connection.ConnectionHolder.GetCompany(""), "DORBEFEN_InspRead", ref docNum);
                             dbDataSource.SetValue("Series", 0, series.ToString());
                             dbDataSource.SetValue("DocNum", 0, docNum.ToString());
                         }

@@ -565,7 +565,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                             {
                                 // The document number shown is the next one for the chosen series
                                 // and is recomputed on each series change.
-                                docNum.Value = DocumentSeriesTools.GetNextDocumentNumber("DORBEFEN_InspectionRead", document.Series).ToString();
+                                docNum.Value = DocumentSeriesTools.GetNextDocumentNumber("DORBEFEN_InspRead", document.Series).ToString();
                             }
                             finally
                             {

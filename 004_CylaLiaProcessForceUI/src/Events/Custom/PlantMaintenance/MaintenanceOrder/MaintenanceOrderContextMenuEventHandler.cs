@@ -61,7 +61,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                             SAPbouiCOM.ValidValues validValues = Combobox.ValidValues;
                             try
                             {
-                                validValues.LoadSeries("DORBEFEN_MainOrder", SAPbouiCOM.BoSeriesMode.sf_View);
+                                validValues.LoadSeries("DORBEFEN_MainOrd", SAPbouiCOM.BoSeriesMode.sf_View);
                             }
                             finally
                             {
@@ -120,13 +120,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                             SAPbouiCOM.DBDataSource dbDataSource = dbDataSources.Item("@DORBEFEN_OMTR");
                             try
                             {
-                                validValues.LoadSeries("DORBEFEN_MainOrder", SAPbouiCOM.BoSeriesMode.sf_Add);
+                                validValues.LoadSeries("DORBEFEN_MainOrd", SAPbouiCOM.BoSeriesMode.sf_Add);
 
                                 int newSource = 0;
                                 // The helper returns the default series ID and fills newSource
                                 // with that series' next document number. Both go into the header
                                 // so the new order shows its number before saving.
-                                int IDSource = DocumentsHelper.GetDefaultSeriesForDocument(ConnectionHolder.GetCompany(""), "DORBEFEN_MainOrder", ref newSource);
+                                int IDSource = DocumentsHelper.GetDefaultSeriesForDocument(ConnectionHolder.GetCompany(""), "DORBEFEN_MainOrd", ref newSource);
                                 dbDataSource.SetValue("Series", 0, IDSource.ToString());
                                 dbDataSource.SetValue("DocNum", 0, newSource.ToString());
                             }
@@ -316,10 +316,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
             SAPbouiCOM.DBDataSource dbDataSource = dbDataSources.Item("@DORBEFEN_OMTR");
             try
             {
-                validValues.LoadSeries("DORBEFEN_MainOrder", SAPbouiCOM.BoSeriesMode.sf_Add);
+                validValues.LoadSeries("DORBEFEN_MainOrd", SAPbouiCOM.BoSeriesMode.sf_Add);
 
                 int newSource = 0;
-                int IDSource = DocumentsHelper.GetDefaultSeriesForDocument(ConnectionHolder.GetCompany(""), "DORBEFEN_MainOrder", ref newSource);
+                int IDSource = DocumentsHelper.GetDefaultSeriesForDocument(ConnectionHolder.GetCompany(""), "DORBEFEN_MainOrd", ref newSource);
                 dbDataSource.SetValue("Series", 0, IDSource.ToString());
                 dbDataSource.SetValue("DocNum", 0, newSource.ToString());
             }

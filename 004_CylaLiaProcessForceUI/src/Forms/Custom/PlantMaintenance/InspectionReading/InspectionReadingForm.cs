@@ -169,13 +169,13 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.InspectionReadin
             {
                 // Only series valid in add mode are loaded, matching a form that opens for a new
                 // reading.
-                validValues.LoadSeries("DORBEFEN_InspectionRead", BoSeriesMode.sf_Add);
+                validValues.LoadSeries("DORBEFEN_InspRead", BoSeriesMode.sf_Add);
                 cmbSeries.ExpandType = BoExpandType.et_DescriptionOnly;
 
                 int number = 0;
                 // number is filled by ref with the next document number of the default series.
                 // Both values are written to row 0 of the header data source.
-                int id = DocumentsHelper.GetDefaultSeriesForDocument(Core.Connection.ConnectionHolder.GetCompany(), "DORBEFEN_InspectionRead", ref number);
+                int id = DocumentsHelper.GetDefaultSeriesForDocument(Core.Connection.ConnectionHolder.GetCompany(), "DORBEFEN_InspRead", ref number);
                 formDataSource.SetValue("Series", 0, id.ToString());
                 formDataSource.SetValue("DocNum", 0, number.ToString());
             }

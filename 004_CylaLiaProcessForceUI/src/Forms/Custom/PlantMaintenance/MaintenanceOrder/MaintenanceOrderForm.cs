@@ -99,12 +99,12 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintenanceOrder
             try
             {
                 // With sf_Add, only series that are valid for adding a document are loaded.
-                validValues.LoadSeries("DORBEFEN_MainOrder", BoSeriesMode.sf_Add);
+                validValues.LoadSeries("DORBEFEN_MainOrd", BoSeriesMode.sf_Add);
                 cb.ExpandType = BoExpandType.et_DescriptionOnly;
                 int nextNumber = 0;
                 // nextNumber is passed by ref and gets the next document number of the returned
                 // default series. Both values are stored as strings because SetValue takes text.
-                int defaultSeries = DocumentsHelper.GetDefaultSeriesForDocument(ConnectionHolder.GetCompany(), "DORBEFEN_MainOrder", ref nextNumber);
+                int defaultSeries = DocumentsHelper.GetDefaultSeriesForDocument(ConnectionHolder.GetCompany(), "DORBEFEN_MainOrd", ref nextNumber);
                 dbd.SetValue("Series", 0, defaultSeries.ToString());
                 dbd.SetValue("DocNum", 0, nextNumber.ToString());
             }
