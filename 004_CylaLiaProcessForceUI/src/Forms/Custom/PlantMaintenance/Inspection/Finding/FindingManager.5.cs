@@ -72,10 +72,10 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.Inspection.Findi
                 matrix.FlushToDataSource();
                 int rowsCount = classRows.Count;
                 // A single row with an empty ClassCode is reused rather than followed by another
-                // blank; with zero rows nothing is added and the writes below target index -1.
+                // blank; with none or more rows one is added.
                 if (rowsCount == 1 && !String.IsNullOrEmpty(classTable.GetValue("ClassCode", rowsCount - 1)))
                     classRows.Add();
-                else if (rowsCount > 1)
+                else if (rowsCount != 1)
                     classRows.Add();
                 int lineNum = classRows.Count - 1;
                 // RowNo is one-based: the third row (index 2) gets RowNo 3.
