@@ -74,6 +74,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.AboutScreen
             // on a visible form.
             form.Visible = true;
             this.SetGridColumnTranslation(installHistoryGrid);
+            LoadHistory(form);
             // The resize runs on a separate thread after a short delay so it happens once the form
             // has finished opening; any failure there is swallowed and the form keeps its current
             // size.
