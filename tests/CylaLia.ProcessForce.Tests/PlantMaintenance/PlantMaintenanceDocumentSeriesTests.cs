@@ -43,8 +43,9 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
             run.Invoke(null, new object[] { application, "menu", new List<string> { "1282", reading.UniqueID } });
             run.Invoke(null, new object[] { application, "set", new List<string> { reading.UniqueID, "ValueTbx", "5" } });
             run.Invoke(null, new object[] { application, "press", new List<string> { reading.UniqueID, "1" } });
-            rs.DoQuery("SELECT \"Series\", \"DocNum\" FROM \"@DORBEFEN_OIRD\"");
-            Assert.Equal(SeriesOf("DORBEFEN_InspRead") + " 1", rs.Fields.Item("Series").Value.ToString() + " " + rs.Fields.Item("DocNum").Value.ToString());
+            string series = SeriesOf("DORBEFEN_InspRead");
+            rs.DoQuery("SELECT \"Series\" || ' ' || \"DocNum\" AS \"S\" FROM \"@DORBEFEN_OIRD\"");
+            Assert.Equal(series + " 1", rs.Fields.Item("S").Value.ToString());
         }
     }
 }
