@@ -15,8 +15,8 @@ namespace CylaLia.ProcessForce.Tests.Inventory
 {
     /// <summary>
     /// The serial template screen (menu DORBEFEN_69) on a database of its own with 001's serial template object
-    /// (DORBEFEN_SerialTemplate over @DORBEFEN_OSTM), opened behind the licence check: in add mode, a code typed
-    /// and OK pressed, the template is saved under that code with its object's code.
+    /// (DORBEFEN_SerialTemplate over @DORBEFEN_OSTM), opened behind the licence check: in add mode, a code and name typed
+    /// and OK pressed, the template is saved under that code with its name and its object's code.
     /// </summary>
     public class SerialTemplateScreenAddTests : IDisposable
     {
@@ -50,13 +50,14 @@ namespace CylaLia.ProcessForce.Tests.Inventory
 
             var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
             run.Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "CodeEdt", "SN01" } });
+            run.Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "TmpNamEdt", "Pumps" } });
             run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "1" } });
 
             using (var db = new NpgsqlConnection(Connection))
             {
                 db.Open();
-                using (var obj = new NpgsqlCommand(@"SELECT ""Object"" FROM ""@DORBEFEN_OSTM"" WHERE ""Code"" = 'SN01'", db))
-                    Assert.Equal("DORBEFEN_SerialTemplate", obj.ExecuteScalar());
+                using (var obj = new NpgsqlCommand(@"SELECT ""Object"" || ' ' || ""U_TemplateName"" FROM ""@DORBEFEN_OSTM"" WHERE ""Code"" = 'SN01'", db))
+                    Assert.Equal("DORBEFEN_SerialTemplate Pumps", obj.ExecuteScalar());
             }
         }
     }
