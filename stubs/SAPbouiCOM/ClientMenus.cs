@@ -114,10 +114,22 @@ namespace SAPbouiCOM
                 case First:
                 case Last: FormData.Browse(form, uid); break;
                 case Refresh: FormData.Reload(form); break;
+                case AddRow: AddRowToMatrix(form); break;
                 case Remove: FormData.Remove(form); break;
                 case Print:
                 case PrintPreview: PrintForm(form, uid == PrintPreview); break;
             }
+        }
+
+        /// <summary>Data > Add Row (not in find mode): an empty row at the end of the matrix that has the cursor, and so a
+        /// record at the end of the data sources it is bound to; the record shown changes to update mode.</summary>
+        private static void AddRowToMatrix(Form form)
+        {
+            if (form.Mode == BoFormMode.fm_FIND_MODE || !(form.Items.Find(form.ActiveItem ?? string.Empty)?.Specific is Matrix matrix)) return;
+            matrix.FlushToDataSource();
+            matrix.AddRow();
+            matrix.FlushToDataSource();
+            UserActions.Changed(form, true);
         }
     }
 

@@ -9,11 +9,14 @@ namespace SAPbouiCOM
     {
         internal const string Help =
             "menu <menuUID> [<form>] | set <form> <item> <value> | cell <form> <item> <column> <row> <value> | press <form> <item> [<row>] | " +
-            "choose <form> <item> [<column> <row>] <value> | rclick <form> <item> [<column> <row>] | link <form> <item> [<column> <row>] | " +
+            "choose <form> <item> [<column> <row>] <value> | rclick <form> <item> [<column> <row>] (then menu <entry> picks from it) | link <form> <item> [<column> <row>] | " +
             "key <form> <item> [<column> <row>] <code> [ctrl|shift|alt] | show <form> | forms | answer <n> | quit";
 
         internal static void Run(Application app, string verb, List<string> args)
         {
+            // An open right-click menu stays open for the user's pick (menu <entry> [<form>]); anything else closes it first.
+            bool pick = verb == "menu" && args.Count > 0 && UserActions.PicksFromMenu(app, args[0], args.Count > 1 ? args[1] : null);
+            if (!pick) UserActions.CloseMenu(app);
             switch (verb)
             {
                 case "forms":
@@ -29,6 +32,7 @@ namespace SAPbouiCOM
                         app.Forms.Activate(on);
                     }
                     if (!ClientMenus.Click(app, args[0])) Client.Error("no menu " + args[0]);
+                    if (pick) UserActions.CloseMenu(app);
                     return;
                 case "show":
                     if (!Need(args, 1, "show <form>")) return;

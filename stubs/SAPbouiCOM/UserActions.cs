@@ -1,6 +1,7 @@
 // Stand-in for the ERP client's UI API (SAPbouiCOM): what the client does when the user acts on a form
 // (types, picks, ticks, presses, chooses, right-clicks), with the item events before and after.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 namespace SAPbouiCOM
@@ -277,8 +278,9 @@ namespace SAPbouiCOM
                 Raise(form, BoEventTypes.et_MATRIX_LINK_PRESSED, false, item.UniqueID, col, row);
         }
 
-        /// <summary>Right click on an item (or cell): the right-click event before and after; then the form's and
-        /// the client's right-click entries are listed.</summary>
+        /// <summary>Right click on an item (or cell): the right-click event before; unless stopped, the form's and the client's
+        /// right-click entries are listed, and the menu stays open for the user's pick (see PicksFromMenu, CloseMenu).
+        /// A right click on a matrix cell puts the cursor in that cell.</summary>
         internal static void RightClick(Form form, Item item, string col, int row)
         {
             var info = new ContextMenuInfo
@@ -286,19 +288,46 @@ namespace SAPbouiCOM
                 FormUID = form.UniqueID, ItemUID = item?.UniqueID ?? string.Empty, ColUID = col ?? string.Empty, Row = row,
                 EventType = BoEventTypes.et_RIGHT_CLICK, BeforeAction = true, TypeEx = form.Type,
             };
+            if (item?.Specific is Matrix m && row > 0)
+                m.SetCellFocus(row, m.Columns.All.ToList().FindIndex(c => c.UniqueID == col));
             if (!form.App.RaiseRightClickEvent(info))
             {
                 Client.Print("REFUSED: RIGHT_CLICK " + form.UniqueID);
                 return;
             }
-            var after = new ContextMenuInfo
+            var entries = ClientMenus.ContextEntries(form.App, form).ToList();
+            Client.Print("CONTEXT MENU: " + (entries.Count == 0 ? "(empty)" : string.Join(" | ", entries.Select(m => m.UID + " " + Quote(m.String)))));
+            menuForm = form;
+            menuInfo = info;
+        }
+
+        private static Form menuForm;
+        private static ContextMenuInfo menuInfo;
+
+        /// <summary>Whether picking the menu entry (on the form named, if one is) is a pick from the right-click menu that is open.</summary>
+        internal static bool PicksFromMenu(Application app, string uid, string formUid)
+        {
+            if (menuForm == null || menuForm.App != app || menuForm.Closed) return false;
+            if (!string.IsNullOrEmpty(formUid) && app.Forms.Find(formUid) != menuForm) return false;
+            return Offered(ClientMenus.ContextEntries(app, menuForm)).Any(m => m.UID == uid);
+        }
+
+        private static IEnumerable<MenuItem> Offered(IEnumerable<MenuItem> entries) =>
+            entries.SelectMany(m => new[] { m }.Concat(m.Type == BoMenuType.mt_POPUP ? Offered(m.SubMenus.List) : Enumerable.Empty<MenuItem>()));
+
+        /// <summary>The right-click menu closes (after a pick, or as the user does anything else): the right-click event after.</summary>
+        internal static void CloseMenu(Application app)
+        {
+            var form = menuForm;
+            var info = menuInfo;
+            menuForm = null;
+            menuInfo = null;
+            if (form == null || form.App != app || form.Closed) return;
+            form.App.RaiseRightClickEvent(new ContextMenuInfo
             {
                 FormUID = info.FormUID, ItemUID = info.ItemUID, ColUID = info.ColUID, Row = info.Row,
                 EventType = BoEventTypes.et_RIGHT_CLICK, BeforeAction = false, ActionSuccess = true, TypeEx = form.Type,
-            };
-            form.App.RaiseRightClickEvent(after);
-            var entries = ClientMenus.ContextEntries(form.App, form).ToList();
-            Client.Print("CONTEXT MENU: " + (entries.Count == 0 ? "(empty)" : string.Join(" | ", entries.Select(m => m.UID + " " + Quote(m.String)))));
+            });
         }
 
         /// <summary>The golden arrow of an edit text or matrix cell: link pressed before and after, then the linked record opens.</summary>

@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Enumerators;
 
 namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
 {
-    [UDOObject(ObjectTypes.BoM, ObjectTypes.BOM, ObjectTypes.BillOfMaterials, ObjectTypes.BillOfMaterial, ObjectTypes.Estimation, ObjectTypes.otBillOfMaterials, ObjectTypes.otBillOfMaterial, ObjectTypes.CT_OBOM, ObjectTypes.ptBillOfMaterials, ObjectTypes.DorbeFenBom, ObjectTypes.PF_OBOM, ObjectTypes.BillOfMaterials_ObjectType, ObjectTypes.protoBillOfMaterial, ObjectTypes.btBillOfMaterials, ObjectTypes.OBillOfMaterials, ObjectTypes.ObjectTypeBillOfMaterial, ObjectTypes.etBillOfMaterial, ObjectTypes.pfBillOfMaterial, ObjectTypes.DORBEFEN_OBOMCode, ObjectTypes.DORBEFEN_OBOM, ObjectTypes.WorkOrderBillOfMaterials)]
+    [UDOObject(ObjectTypes.BoM, ObjectTypes.BOM, ObjectTypes.dOBOM, ObjectTypes.BillOfMaterials, ObjectTypes.BillOfMaterial, ObjectTypes.Estimation, ObjectTypes.otBillOfMaterials, ObjectTypes.otBillOfMaterial, ObjectTypes.CT_OBOM, ObjectTypes.ptBillOfMaterials, ObjectTypes.DorbeFenBom, ObjectTypes.PF_OBOM, ObjectTypes.BillOfMaterials_ObjectType, ObjectTypes.protoBillOfMaterial, ObjectTypes.btBillOfMaterials, ObjectTypes.OBillOfMaterials, ObjectTypes.ObjectTypeBillOfMaterial, ObjectTypes.etBillOfMaterial, ObjectTypes.pfBillOfMaterial, ObjectTypes.DORBEFEN_OBOMCode, ObjectTypes.DORBEFEN_OBOM, ObjectTypes.WorkOrderBillOfMaterials)]
     public partial class BillOfMaterial : ExtendedUDO, IBillOfMaterial, IUIBillOfMaterial
     {
         private readonly BillOfMaterialItems items;
