@@ -14,6 +14,8 @@ namespace SAPbouiCOM
             if (connectionString == null)
                 throw new ArgumentNullException(nameof(connectionString));
             application = Client.Attach(connectionString);
+            // An add-on that connects (again) sets its handlers up anew: a right-click menu still open is closed first.
+            UserActions.CloseMenu(application);
         }
 
         public Application GetApplication(int applicationId = -1)

@@ -1,6 +1,7 @@
 // The bill of materials screen (menu DORBEFEN_2, form DORBEFEN_OBOMCode) on a database of its own: a right click
 // on a component line offers the matrix's add-row and delete-row entries (its context menu initializer keeps the
-// clicked row in the form's SelRow user data source before it builds the menu).
+// clicked row in the form's SelRow user data source before it builds the menu), and the add entry picked from the
+// menu inserts a line above the clicked one (the last line, the empty one to enter, takes none).
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -16,7 +17,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
     public class BillOfMaterialsRowContextMenuTests
     {
         [Fact]
-        public void ARightClickOnAComponentLineOffersAddAndDeleteRow()
+        public void ARightClickOnAComponentLineOffersAddAndDeleteRowAndItsAddInsertsALine()
         {
             FreshDatabase.Make("sbo_test_bom_rowmenu", "BillOfMaterials");
             var api = new Gui.SboGuiApi();
@@ -33,19 +34,22 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
             lines.SetValue("U_ItemCode", 0, "FLOUR");
             ((Gui.Matrix)form.Items.Item("Items").Specific).LoadFromDataSource();
 
-            var offered = new List<string>();
-            application.RightClickEvent += (ref Gui.ContextMenuInfo info, out bool bubble) =>
-            {
-                bubble = true;
-                if (info.BeforeAction && info.FormUID == form.UniqueID)
-                    foreach (string entry in new[] { "DORBEFEN_OBOMCode|Items|add", "DORBEFEN_OBOMCode|Items|del" })
-                        if (form.Menu.Exists(entry)) offered.Add(entry);
-            };
-            typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands")
-                .GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
-                .Invoke(null, new object[] { application, "rclick", new List<string> { form.UniqueID, "Items", "col_1", "1" } });
+            var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+            System.Action<string[]> user = words => run.Invoke(null, new object[] { application, words[0], new List<string>(words).GetRange(1, words.Length - 1) });
+            var items = (Gui.Matrix)form.Items.Item("Items").Specific;
 
-            Assert.Equal(new[] { "DORBEFEN_OBOMCode|Items|add", "DORBEFEN_OBOMCode|Items|del" }, offered);
+            // The menu stays up for the pick; the user's next action (Data > Add Row, an empty line to enter) closes it.
+            user(new[] { "rclick", form.UniqueID, "Items", "col_1", "1" });
+            Assert.True(form.Menu.Exists("DORBEFEN_OBOMCode|Items|add") && form.Menu.Exists("DORBEFEN_OBOMCode|Items|del"));
+            user(new[] { "menu", "1292", form.UniqueID });
+            Assert.False(form.Menu.Exists("DORBEFEN_OBOMCode|Items|add"));
+            Assert.Equal(2, items.RowCount);
+
+            // The add entry picked on the component line inserts a line above it.
+            user(new[] { "rclick", form.UniqueID, "Items", "col_1", "1" });
+            user(new[] { "menu", "DORBEFEN_OBOMCode|Items|add", form.UniqueID });
+            Assert.Equal(3, items.RowCount);
+            Assert.Equal("FLOUR", ((Gui.EditText)items.Columns.Item("col_1").Cells.Item(2).Specific).Value.Trim());
             Assert.Equal("1", form.DataSources.UserDataSources.Item("SelRow").Value.Trim());
         }
     }

@@ -51,6 +51,10 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
 
             Assert.True(offeredWhileUp);
             Assert.Equal(2, CylaLia.ProcessForce.UI.Events.SAP.PurchaseOrder.PurchaseOrderContextMenuInitializer.RowNo);
+            // The user's next action closes the menu.
+            typeof(Application).Assembly.GetType("SAPbouiCOM.Commands")
+                .GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { application, "forms", new List<string>() });
             Assert.False(application.Menus.Item("1280").SubMenus.Exists("shwMRLM"));
         }
     }

@@ -96,7 +96,10 @@ namespace CylaLia.ProcessForce.Tests.Pick
             Assert.Equal(new[] { true, true }, offered);
             RightClickLine1(application, form, 902);
             Assert.Equal(new[] { true, false }, offered);
-            // The entries are taken away after.
+            // The entries are taken away once the user's next action closes the menu.
+            typeof(SAPbouiCOM.Application).Assembly.GetType("SAPbouiCOM.Commands")
+                .GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { application, "forms", new List<string>() });
             Assert.False(Offered(application, "DORBEFEN_CreateQualityControlTest|GRPO143|1"));
         }
 

@@ -101,6 +101,10 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
             typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands")
                 .GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
                 .Invoke(null, new object[] { application, "rclick", new List<string> { uid, "cplCodTbx" } });
+            // The user's next action closes the menu.
+            typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands")
+                .GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { application, "forms", new List<string>() });
 
             Assert.True(activityOffered);
             Assert.True(qcTestOffered);

@@ -27,17 +27,11 @@ namespace CylaLia.ProcessForce.Tests.Routing
             run.Invoke(null, new object[] { application, words[0], words.Skip(1).ToList() });
         }
 
-        /// <summary>Right-clicks the item's row and clicks the entry while the menu is shown.</summary>
+        /// <summary>Right-clicks the item's row and picks the entry from the menu shown.</summary>
         void RightClick(Gui.Form form, string item, string column, string row, string entry)
         {
-            Gui.RightClickEventHandler click = (ref Gui.ContextMenuInfo info, out bool bubble) =>
-            {
-                bubble = true;
-                if (info.BeforeAction && info.FormUID == form.UniqueID) application.ActivateMenuItem(entry);
-            };
-            application.RightClickEvent += click;
             Do("rclick", form.UniqueID, item, column, row);
-            application.RightClickEvent -= click;
+            Do("menu", entry, form.UniqueID);
         }
 
         [Fact]

@@ -1,7 +1,7 @@
 // The client's sales order (form type 139): a right click on a line of a saved open order offers the
 // add-on's entries (manufacturing orders for the document, assign the line to an order, the MRP
 // relation map) and, for an item that heads a bill of materials, the creation of an order for the
-// line; the entries are gone again after the click.
+// line; the entries are gone again once the menu closes.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -79,6 +79,10 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
                     .GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
                     .Invoke(null, new object[] { application, "rclick", new List<string> { form.UniqueID, "38", "1", "1" } });
                 application.RightClickEvent -= look;
+                // The user's next action closes the menu.
+                typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands")
+                    .GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
+                    .Invoke(null, new object[] { application, "forms", new List<string>() });
 
                 Assert.Equal(new[] { "morCrtDoc", "asgnMorC1", "shwMRLM", "morCrtId" }, offered);
                 Assert.False(data.SubMenus.Exists("morCrtId"));
