@@ -53,16 +53,10 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
             header.SetValue("U_QcTestPoolNo", 0, "7");
             pool.Mode = Gui.BoFormMode.fm_OK_MODE;
 
-            // The user right-clicks the pool and picks the batch report entry while the menu is shown.
-            application.RightClickEvent += (ref Gui.ContextMenuInfo info, out bool bubble) =>
-            {
-                bubble = true;
-                if (info.BeforeAction)
-                    application.ActivateMenuItem("DORBEFEN_QCTBatchRpt");
-            };
-            typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands")
-                .GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
-                .Invoke(null, new object[] { application, "rclick", new List<string> { pool.UniqueID, "SeriesCmb" } });
+            // The user right-clicks the pool and picks the batch report entry from the menu shown.
+            var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+            run.Invoke(null, new object[] { application, "rclick", new List<string> { pool.UniqueID, "SeriesCmb" } });
+            run.Invoke(null, new object[] { application, "menu", new List<string> { "DORBEFEN_QCTBatchRpt", pool.UniqueID } });
 
             Gui.Form report = null;
             for (int i = 0; i < application.Forms.Count; i++)
