@@ -49,7 +49,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
             Assert.Equal(Gui.BoFormMode.fm_ADD_MODE, form.Mode);
 
             var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
-            run.Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "UDF_U_TrLicPl", "TR-4711" } });
+            run.Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "TrLicPlTbx", "TR-4711" } });
             run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "1" } });
 
             using (var db = new NpgsqlConnection(Connection))
