@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using CylaLia.ProcessForce.Tests.API;
+using Npgsql;
+using Xunit;
+
+namespace CylaLia.ProcessForce.Tests.Forms
+{
+    /// <summary>
+    /// Every form XML of 004 whose ObjectType is a UDO has an item or a matrix column bound to each user field of
+    /// that UDO's header and child tables, as 001's table classes install them; but for the fields that stay out.
+    /// </summary>
+    public class FormFieldsTests
+    {
+        // Tables ("@TABLE") and fields ("@TABLE.U_Field", or "U_Field" in every table) that no item binds.
+        private static readonly HashSet<string> StayOut = new HashSet<string>
+        {
+            // The line number the framework gives every lines table: the matrix's row number.
+            "U_LineNum",
+            // Edited on the business partner relations screen that the form's right-click menu opens, which hands
+            // its lines back to the form's data source: a matrix bound to them would write over them.
+            "@DORBEFEN_IPR2", "@DORBEFEN_TPR2", "@DORBEFEN_TPT2", "@DORBEFEN_QCT10", "@DORBEFEN_QCT11",
+            // Edited on screens of their own: the multiple test results of a QC test, the employees and reasons
+            // of a time recording's line.
+            "@DORBEFEN_QCT9", "@DORBEFEN_OTR2", "@DORBEFEN_OTR3", "@DORBEFEN_ATR2", "@DORBEFEN_ATR3",
+            // Shown in matrices and grids bound to data tables that the screen's code fills from these tables and
+            // copies back (checklist, route tasks and checkpoints, materials, tools; the BOMs of a substitute;
+            // the certificates of an ingredient): a matrix bound to them would write over the copy.
+            "@DORBEFEN_PMS3", "@DORBEFEN_PMS5", "@DORBEFEN_PMS6", "@DORBEFEN_PMS7", "@DORBEFEN_PMS8",
+            "@DORBEFEN_MOT2", "@DORBEFEN_MOT7", "@DORBEFEN_MOT8", "@DORBEFEN_MOT9", "@DORBEFEN_MOT10",
+            "@DORBEFEN_SIT2", "@DORBEFEN_IMD3", "@DORBEFEN_IID5",
+        };
+
+        // Forms still without an item for each field of their object.
+        private static readonly HashSet<string> ToDo = new HashSet<string>
+        {
+            "DORBEFEN_BillOfMaterialsForm.xml", "DORBEFEN_BillOfMaterialsTechnologyForm.xml", "DORBEFEN_CalendarTemplateForm.xml",
+            "DORBEFEN_EmployeeCalendarForm.xml", "DORBEFEN_ResourceCalendarForm.xml", "ResourceCalendarStandardHoursForm.xml",
+            "CostsComparisonForm.xml", "DORBEFEN_ItemCostingForm.xml", "DORBEFEN_ResourceCostingForm.xml", "DORBEFEN_DownTimeForm.xml",
+            "DORBEFEN_InventoryRegistryForm.xml", "DORBEFEN_ItemDetailsForm.xml", "ForecastForm.xml", "DORBEFEN_ManufacturingOrderForm.xml",
+            "DORBEFEN_OperationForm.xml", "OrderlessProductionDocumentForm.xml", "OrderlessProductionTemplateForm.xml",
+            "DORBEFEN_PickOrderForm.xml", "DORBEFEN_PickReceiptForm.xml", "InspectionReadingForm.xml", "MaintainableItemForm.xml",
+            "MaintenanceOrderForm.xml", "MaterialListForm.xml", "DORBEFEN_TestProtocolForm.xml", "ReasonGroupsForm.xml",
+            "DORBEFEN_ResourceForm.xml", "DORBEFEN_ResourcesAccountingForm.xml", "DORBEFEN_RoutingForm.xml", "DORBEFEN_ShiftForm.xml",
+            "DORBEFEN_TeamForm.xml",
+        };
+
+        [Fact]
+        public void EachUserFieldOfAFormsObjectHasAnItem()
+        {
+            const string database = "sbo_test_forms_object_fields";
+            FreshDatabase.Make(database, "CylaLia.ProcessForce.Database.Tables").Disconnect();
+            var tables = new Dictionary<string, List<string>>();
+            var fields = new Dictionary<string, List<string>>();
+            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=" + database))
+            {
+                db.Open();
+                Read(db, "SELECT \"Code\", '@' || \"TableName\" FROM \"OUDO\" UNION ALL SELECT \"Code\", '@' || \"TableName\" FROM \"UDO1\"", tables);
+                Read(db, "SELECT \"TableID\", 'U_' || \"AliasID\" FROM \"CUFD\" WHERE \"TableID\" LIKE '@%'", fields);
+            }
+            var missing = new List<string>();
+            foreach (string file in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UI", "Forms"), "*.xml", SearchOption.AllDirectories)
+                .Where(f => !ToDo.Contains(Path.GetFileName(f))))
+                foreach (XElement form in XDocument.Load(file).Descendants().Where(e => Name(e) == "form"))
+                {
+                    if (!tables.TryGetValue(Attr(form, "objecttype") ?? string.Empty, out var objectTables)) continue;
+                    var bound = new HashSet<string>(form.Descendants().Where(e => Name(e) == "databind").Select(e => Attr(e, "table") + "." + Attr(e, "alias")));
+                    foreach (string table in objectTables.Where(t => !StayOut.Contains(t) && fields.ContainsKey(t)))
+                        missing.AddRange(fields[table].Where(f => !bound.Contains(table + "." + f) && !StayOut.Contains(f) && !StayOut.Contains(table + "." + f))
+                            .Select(f => Path.GetFileName(file) + ": " + table + "." + f));
+                }
+            Assert.True(missing.Count == 0, string.Join("\n", missing));
+        }
+
+        private static void Read(NpgsqlConnection db, string sql, Dictionary<string, List<string>> into)
+        {
+            using (var command = new NpgsqlCommand(sql, db))
+            using (var reader = command.ExecuteReader())
+                while (reader.Read())
+                {
+                    if (!into.ContainsKey(reader.GetString(0))) into[reader.GetString(0)] = new List<string>();
+                    into[reader.GetString(0)].Add(reader.GetString(1));
+                }
+        }
+
+        private static string Name(XElement e) => e.Name.LocalName.ToLowerInvariant();
+
+        private static string Attr(XElement e, string name) => e.Attributes().FirstOrDefault(a => a.Name.LocalName.ToLowerInvariant() == name)?.Value;
+    }
+}
