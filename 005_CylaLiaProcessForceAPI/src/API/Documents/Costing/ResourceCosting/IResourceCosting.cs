@@ -19,12 +19,15 @@ namespace CylaLia.ProcessForce.API.Documents.Costing.ResourceCosting
     public interface IResourceCostingCosts : IUDOChildBean, IEnumerable<IResourceCostingCosts>
     {
         string U_CostType { get; set; }
+        double U_HourRate { get; set; }
         double U_FixOH { get; set; }
         double U_FixOHPrct { get; set; }
+        double U_FixOHPrctCost { get; set; }
         double U_FixOHOther { get; set; }
         double U_FixOHSubTotal { get; set; }
         double U_VarOH { get; set; }
         double U_VarOHPrct { get; set; }
+        double U_VarOHPrctCost { get; set; }
         double U_VarOHOther { get; set; }
         double U_VarOHSubTotal { get; set; }
         double U_Total { get; set; }

@@ -1,12 +1,23 @@
 using System;
 using System.Collections.Generic;
+using CylaLia.Core.DI.Database;
 using CylaLia.ProcessForce.API.Core;
+using SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.API.Documents.Costing.ResourceCosting
 {
     [UDOObject(ObjectTypes.ResourceCosting, ObjectTypes.RESOURCE_COSTING, ObjectTypes.ProcessForce_ResourceCosting, ObjectTypes.Resource_Costing, ObjectTypes.otProdTool_Resource_Costing)]
-    public partial class ResourceCosting : UDOBean, IResourceCosting
+    /// <summary>
+    /// A costing of a resource has a cost line for each time of the resource, by cost type: queue (QT), setup (ST),
+    /// run (RT) and stock (TT) time, as the roll-up and the costed orders read them; a costing of a resource gets them
+    /// when it is shown or saved without them. Each line's overhead percentage costs, subtotals and total are worked
+    /// out from its hour rate and overheads. The screen shows the resource's name beside its code (ORCTRscNm); its
+    /// handlers read the costing with what was typed into the cost lines (their refresh after an edit writes it back).
+    /// </summary>
+    public partial class ResourceCosting : UDOBean, IResourceCosting, UIUDOBean
     {
+        private static readonly string[] CostTypes = { "QT", "ST", "RT", "TT" };
+
         private readonly ResourceCostingCosts costs;
         private readonly ResourceCostingOverheadCosts overheadCosts;
 
@@ -40,6 +51,53 @@ namespace CylaLia.ProcessForce.API.Documents.Costing.ResourceCosting
         {
             get { return overheadCosts; }
         }
+
+        void UIUDOBean.LoadFromForm(Form form)
+        {
+            LoadFromForm(form, true);
+        }
+
+        void UIUDOBean.LoadToForm(Form form)
+        {
+            CompleteCosts();
+            LoadToForm(form);
+            form.DataSources.UserDataSources.Item("ORCTRscNm").ValueEx = string.IsNullOrEmpty(U_RscCode) ? string.Empty
+                : QueryManager.ExecuteSimpleQuery<string>(Token, "@DORBEFEN_ORSC", "U_RscName", "U_RscCode", U_RscCode) ?? string.Empty;
+        }
+
+        /// <summary>Before a save (from the screen) the costing is completed as it is shown.</summary>
+        protected override bool Validate()
+        {
+            CompleteCosts();
+            return true;
+        }
+
+        public override int Add()
+        {
+            CompleteCosts();
+            return base.Add();
+        }
+
+        /// <summary>Adds the cost lines a costing of a resource lacks and works out each line's overhead costs and totals.</summary>
+        private void CompleteCosts()
+        {
+            if (!string.IsNullOrEmpty(U_RscCode) && costs.Count == 0)
+            {
+                foreach (string costType in CostTypes)
+                {
+                    costs.Add();
+                    costs.U_CostType = costType;
+                }
+            }
+            foreach (IResourceCostingCosts line in costs)
+            {
+                line.U_FixOHPrctCost = line.U_HourRate * line.U_FixOHPrct / 100.0;
+                line.U_VarOHPrctCost = line.U_HourRate * line.U_VarOHPrct / 100.0;
+                line.U_FixOHSubTotal = line.U_FixOH + line.U_FixOHOther + line.U_FixOHPrctCost;
+                line.U_VarOHSubTotal = line.U_VarOH + line.U_VarOHOther + line.U_VarOHPrctCost;
+                line.U_Total = line.U_HourRate + line.U_FixOHSubTotal + line.U_VarOHSubTotal;
+            }
+        }
     }
 
     public class ResourceCostingCosts : ChildBeans<IResourceCostingCosts>, IResourceCostingCosts
@@ -54,12 +112,15 @@ namespace CylaLia.ProcessForce.API.Documents.Costing.ResourceCosting
         }
 
         public string U_CostType { get { return Get<string>(); } set { Set(value); } }
+        public double U_HourRate { get { return Get<double>(); } set { Set(value); } }
         public double U_FixOH { get { return Get<double>(); } set { Set(value); } }
         public double U_FixOHPrct { get { return Get<double>(); } set { Set(value); } }
+        public double U_FixOHPrctCost { get { return Get<double>(); } set { Set(value); } }
         public double U_FixOHOther { get { return Get<double>(); } set { Set(value); } }
         public double U_FixOHSubTotal { get { return Get<double>(); } set { Set(value); } }
         public double U_VarOH { get { return Get<double>(); } set { Set(value); } }
         public double U_VarOHPrct { get { return Get<double>(); } set { Set(value); } }
+        public double U_VarOHPrctCost { get { return Get<double>(); } set { Set(value); } }
         public double U_VarOHOther { get { return Get<double>(); } set { Set(value); } }
         public double U_VarOHSubTotal { get { return Get<double>(); } set { Set(value); } }
         public double U_Total { get { return Get<double>(); } set { Set(value); } }
