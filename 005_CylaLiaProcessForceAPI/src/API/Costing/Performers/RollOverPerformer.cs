@@ -13,7 +13,8 @@ namespace CylaLia.ProcessForce.API.Costing.Performers
     /// item costing of the source category overwrite those of its item costing of the target category, line by
     /// line of the same warehouse (and routing), in the given warehouses when costs are kept per warehouse.
     /// With resources, each resource costing's lines (@DORBEFEN_RCT1, by cost type) likewise.
-    /// A target costing or line that is not there is not made; cost types and price lists stay the target's.
+    /// A target costing that is not there is made first (as a costing is made, with its lines); a target line that
+    /// is not there is not made; cost types and price lists stay the target's.
     /// </summary>
     public class RollOverPerformer
     {
@@ -47,10 +48,19 @@ namespace CylaLia.ProcessForce.API.Costing.Performers
                     foreach (Revision revision in item.Revisions)
                     {
                         string source = GetCode("@DORBEFEN_OITC", "U_ItemCode", item.ItemCode, revision.Code, fromCostCategory);
-                        string target = GetCode("@DORBEFEN_OITC", "U_ItemCode", item.ItemCode, revision.Code, toCostCategory);
-                        if (source == null || target == null)
+                        if (source == null)
                         {
                             continue;
+                        }
+                        string target = GetCode("@DORBEFEN_OITC", "U_ItemCode", item.ItemCode, revision.Code, toCostCategory);
+                        if (target == null)
+                        {
+                            var costing = new Documents.Costing.ItemCosting.ItemCosting(token) { U_ItemCode = item.ItemCode, U_RevCode = revision.Code, U_CostCategoryCode = toCostCategory };
+                            if (costing.Add() != 0)
+                            {
+                                throw new System.Exception(costing.ErrorDescription);
+                            }
+                            target = costing.Code;
                         }
                         CopyLines("@DORBEFEN_ITC1", CostingLineColumns, new[] { "U_WhsCode" }, source, target, perWarehouse);
                         CopyLines("@DORBEFEN_ITC5", RolledCostColumns, new[] { "U_WhsCode", "U_RtgCode" }, source, target, perWarehouse);
@@ -68,10 +78,16 @@ namespace CylaLia.ProcessForce.API.Costing.Performers
                     foreach (string[] pair in pairs)
                     {
                         string target = GetCode("@DORBEFEN_ORCT", "U_RscCode", pair[1], null, toCostCategory);
-                        if (target != null)
+                        if (target == null)
                         {
-                            CopyLines("@DORBEFEN_RCT1", ResourceLineColumns, new[] { "U_CostType" }, pair[0], target, false);
+                            var costing = new Documents.Costing.ResourceCosting.ResourceCosting(token) { U_RscCode = pair[1], U_CostCategoryCode = toCostCategory };
+                            if (costing.Add() != 0)
+                            {
+                                throw new System.Exception(costing.ErrorDescription);
+                            }
+                            target = costing.Code;
                         }
+                        CopyLines("@DORBEFEN_RCT1", ResourceLineColumns, new[] { "U_CostType" }, pair[0], target, false);
                     }
                 }
             }

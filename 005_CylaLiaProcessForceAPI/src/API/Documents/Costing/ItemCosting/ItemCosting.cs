@@ -1,12 +1,29 @@
 using System;
+using System.Collections.Generic;
 using CylaLia.Core.DI.Database;
 using CylaLia.ProcessForce.API.Core;
+using SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.API.Documents.Costing.ItemCosting
 {
     [UDOObject(ObjectTypes.ItemCosting, ObjectTypes.ctItemCosting, ObjectTypes.pf_ItemCosting, ObjectTypes.DORBEFEN_OITC, ObjectTypes.ProductCostingHeader)]
-    public partial class ItemCosting : UDOBean, IItemCosting
+    /// <summary>
+    /// An item costing has a costing line (@DORBEFEN_ITC1) for each warehouse of the item that is no drop-ship
+    /// warehouse when the company keeps item costs per warehouse, else one for all warehouses ("ALL"), and a rolled
+    /// cost line (@DORBEFEN_ITC5) for each of those warehouses and routing of the item's bill of materials (no
+    /// routing when it has none), as the costing screen, the roll-over and the roll-up read them. A costing gets them
+    /// when it is shown or saved without them: used, of the item's default cost type (its item details', else the
+    /// general settings'), their costs taken as Update Costs takes them. The screen shows the item's name, unit,
+    /// valuation method, its bill's batch size and default routing beside them; its handlers read the costing with
+    /// what was typed into its lines.
+    /// </summary>
+    public partial class ItemCosting : UDOBean, IItemCosting, UIUDOBean
     {
+        private static readonly Dictionary<string, string> ValuationMethods = new Dictionary<string, string>
+        {
+            { "S", "Standard" }, { "A", "Moving Average" }, { "F", "FIFO" }, { "B", "Serial/Batch" },
+        };
+
         private readonly ItemCostingCostingDetails costingDetails;
         private readonly ItemCostingCoproducts coproducts;
         private readonly ItemCostingScrap scrap;
@@ -90,6 +107,91 @@ namespace CylaLia.ProcessForce.API.Documents.Costing.ItemCosting
         public IItemCostingRolledCostPrecision RolledCostPrecision { get { return rolledCostPrecision; } }
         public IItemCostingOverheadCosts OverheadCosts { get { return overheadCosts; } }
         public IItemCostingCostedBomLines CostedBomLines { get { return costedBomLines; } }
+
+        void UIUDOBean.LoadFromForm(Form form)
+        {
+            LoadFromForm(form, true);
+        }
+
+        void UIUDOBean.LoadToForm(Form form)
+        {
+            CompleteLines();
+            LoadToForm(form);
+            UserDataSources sources = form.DataSources.UserDataSources;
+            sources.Item("OITCItmNm").ValueEx = QueryManager.ExecuteSimpleQuery<string>(Token, "OITM", "ItemName", "ItemCode", U_ItemCode) ?? string.Empty;
+            sources.Item("OITCItmUm").ValueEx = QueryManager.ExecuteSimpleQuery<string>(Token, "OITM", "InvntryUom", "ItemCode", U_ItemCode) ?? string.Empty;
+            string valuation;
+            sources.Item("OITCItmVN").ValueEx = ValuationMethods.TryGetValue(DS_ItemValuationMethod, out valuation) ? valuation : string.Empty;
+            object batchSize = QueryManager.ExecuteSimpleQuery<object>(Token, "@DORBEFEN_OBOM", "U_BatchSize", "Code", DS_BomTableCode);
+            sources.Item("OITCBtSize").ValueEx = batchSize == null || batchSize is DBNull ? "0" : Convert.ToString(batchSize, System.Globalization.CultureInfo.InvariantCulture);
+            sources.Item("DRtgCode").ValueEx = DS_DefaultRoutingCode;
+        }
+
+        public override bool LoadToFormBeforeAdd(Form form)
+        {
+            CompleteLines();
+            return base.LoadToFormBeforeAdd(form);
+        }
+
+        public override int Add()
+        {
+            CompleteLines();
+            return base.Add();
+        }
+
+        /// <summary>Adds the costing and rolled cost lines a costing of an item lacks (see the class).</summary>
+        private void CompleteLines()
+        {
+            if (string.IsNullOrEmpty(U_ItemCode))
+            {
+                return;
+            }
+            List<string> warehouses = CostingTools.GetIsItemCostManagedPerWarehouse(Token)
+                ? CylaLia.ProcessForce.API.Tools.ItemUtils.GetItemNonDropShipWarehouses(Token, U_ItemCode)
+                : new List<string> { "ALL" };
+            if (rolledCostPrecision.Count == 0)
+            {
+                var routings = new List<string>();
+                using (var rs = new CTRecordset(Token))
+                {
+                    rs.DoQuery("SELECT \"U_RtgCode\" FROM \"@DORBEFEN_BOM11\" WHERE \"Code\" = @p0 ORDER BY \"LineId\"", DS_BomTableCode);
+                    for (int i = 0; i < rs.RecordCount; i++, rs.MoveNext())
+                    {
+                        routings.Add(Convert.ToString(rs.Fields.Item(0).Value));
+                    }
+                }
+                if (routings.Count == 0)
+                {
+                    routings.Add(string.Empty);
+                }
+                foreach (string warehouse in warehouses)
+                {
+                    foreach (string routing in routings)
+                    {
+                        rolledCostPrecision.Add();
+                        rolledCostPrecision.U_Use = "Y";
+                        rolledCostPrecision.U_WhsCode = warehouse;
+                        rolledCostPrecision.U_RtgCode = routing;
+                    }
+                }
+            }
+            if (costingDetails.Count == 0 && warehouses.Count > 0)
+            {
+                string costType = QueryManager.ExecuteSimpleQuery<string>(Token, "@DORBEFEN_OIDT", "U_DfltCostType", "U_ItemCode", U_ItemCode);
+                if (string.IsNullOrEmpty(costType))
+                {
+                    costType = QueryManager.ExecuteSimpleQuery<string>(Token, "@DORBEFEN_CONFIG", "U_DfltCostType");
+                }
+                foreach (string warehouse in warehouses)
+                {
+                    costingDetails.Add();
+                    costingDetails.U_Use = "Y";
+                    costingDetails.U_WhsCode = warehouse;
+                    costingDetails.U_Type = costType;
+                }
+                Refresh();
+            }
+        }
     }
 
     public partial class ItemCostingCostingDetails : ChildBeans<IItemCostingCostingDetails>, IItemCostingCostingDetails
