@@ -1,6 +1,6 @@
 // The cost roll-over screen (menu DORBEFEN_CROV, form DORBEFEN_CostRollOver), opened behind the licence check: its
-// Run button copies the item costing and resource costing of one cost category onto another (the roll-over
-// performer, as the screen runs it while the new costing is off).
+// Run button copies the item costing and resource costing of one cost category onto another, made for it when it
+// has none (the roll-over performer, as the screen runs it while the new costing is off).
 using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
@@ -20,11 +20,11 @@ namespace CylaLia.ProcessForce.Tests.Costing
         [Fact]
         public void RunCopiesTheSourceCategorysCostsOntoTheTarget()
         {
-            Company company = FreshDatabase.Make("sbo_test_s24cost_rov", "Costing.ItemCosting", "Costing.CostCategory", "Costing.ResourceCosting", "ItemDetails", "Configuration");
+            Company company = FreshDatabase.Make("sbo_test_s24cost_rov", "Costing.ItemCosting", "Costing.CostCategory", "Costing.ResourceCosting", "ItemDetails", "Configuration", "BillOfMaterials");
             try
             {
-                // Item BUY1 (revision R1) costs 4 with a fixed overhead of 1 in category 000 and nothing yet in 001;
-                // resource RES1 has a run hour rate of 30 in 000.
+                // Item BUY1 (revision R1) costs 4 with a fixed overhead of 1 in category 000 and has no costing in 001;
+                // resource RES1 has a run hour rate of 30 in 000 and none in 001.
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
                 foreach (string sql in new[]
                 {
@@ -32,13 +32,13 @@ namespace CylaLia.ProcessForce.Tests.Costing
                     "INSERT INTO \"@DORBEFEN_OIDT\" (\"Code\", \"Name\", \"U_ItemCode\") VALUES ('D1', 'D1', 'BUY1')",
                     "INSERT INTO \"@DORBEFEN_IDT1\" (\"Code\", \"LineId\", \"U_Code\", \"U_Default\") VALUES ('D1', 1, 'R1', 'Y')",
                     "INSERT INTO \"@DORBEFEN_OCCT\" (\"Code\", \"Name\", \"U_CostCode\", \"U_CostName\", \"U_Active\") VALUES ('N1', 'N1', '001', 'Next year', 'Y')",
-                    "INSERT INTO \"@DORBEFEN_OITC\" (\"Code\", \"Name\", \"U_ItemCode\", \"U_RevCode\", \"U_CostCategoryCode\") VALUES ('C0', 'C0', 'BUY1', 'R1', '000'), ('C1', 'C1', 'BUY1', 'R1', '001')",
+                    "INSERT INTO \"@DORBEFEN_OITC\" (\"Code\", \"Name\", \"U_ItemCode\", \"U_RevCode\", \"U_CostCategoryCode\") VALUES ('C0', 'C0', 'BUY1', 'R1', '000')",
                     "INSERT INTO \"@DORBEFEN_ITC1\" (\"Code\", \"LineId\", \"U_Use\", \"U_WhsCode\", \"U_Type\", \"U_ItemCost\", \"U_FixOH\", \"U_FixOHSubTotal\", \"U_Total\") " +
-                        "VALUES ('C0', 1, 'Y', '01', 'MA', 4, 1, 1, 5), ('C1', 1, 'Y', '01', 'MA', 0, 0, 0, 0)",
+                        "VALUES ('C0', 1, 'Y', 'ALL', 'ML', 4, 1, 1, 5)",
                     "INSERT INTO \"@DORBEFEN_ITC5\" (\"Code\", \"LineId\", \"U_Use\", \"U_WhsCode\", \"U_TCMaterial\", \"U_TCFixOH\", \"U_TCTotal\") " +
-                        "VALUES ('C0', 1, 'Y', '01', '4', '1', '5'), ('C1', 1, 'Y', '01', '0', '0', '0')",
-                    "INSERT INTO \"@DORBEFEN_ORCT\" (\"Code\", \"Name\", \"U_RscCode\", \"U_CostCategoryCode\") VALUES ('R0', 'R0', 'RES1', '000'), ('R1', 'R1', 'RES1', '001')",
-                    "INSERT INTO \"@DORBEFEN_RCT1\" (\"Code\", \"LineId\", \"U_CostType\", \"U_HourRate\", \"U_Total\") VALUES ('R0', 1, 'RT', 30, 30), ('R1', 1, 'RT', 0, 0)",
+                        "VALUES ('C0', 1, 'Y', 'ALL', '4', '1', '5')",
+                    "INSERT INTO \"@DORBEFEN_ORCT\" (\"Code\", \"Name\", \"U_RscCode\", \"U_CostCategoryCode\") VALUES ('R0', 'R0', 'RES1', '000')",
+                    "INSERT INTO \"@DORBEFEN_RCT1\" (\"Code\", \"LineId\", \"U_CostType\", \"U_HourRate\", \"U_Total\") VALUES ('R0', 1, 'RT', 30, 30)",
                 })
                     rs.DoQuery(sql);
 
@@ -61,12 +61,12 @@ namespace CylaLia.ProcessForce.Tests.Costing
                 })
                     run.Invoke(null, new object[] { application, command[0], new List<string>(command).GetRange(1, command.Length - 1) });
 
-                rs.DoQuery("SELECT \"U_ItemCost\", \"U_Total\" FROM \"@DORBEFEN_ITC1\" WHERE \"Code\" = 'C1'");
+                rs.DoQuery("SELECT \"U_ItemCost\", \"U_Total\" FROM \"@DORBEFEN_ITC1\" T0 JOIN \"@DORBEFEN_OITC\" T1 ON T1.\"Code\" = T0.\"Code\" WHERE T1.\"U_CostCategoryCode\" = '001'");
                 Assert.Equal(4.0, double.Parse(rs.Fields.Item("U_ItemCost").Value.ToString(), CultureInfo.InvariantCulture));
                 Assert.Equal(5.0, double.Parse(rs.Fields.Item("U_Total").Value.ToString(), CultureInfo.InvariantCulture));
-                rs.DoQuery("SELECT \"U_TCTotal\" FROM \"@DORBEFEN_ITC5\" WHERE \"Code\" = 'C1'");
+                rs.DoQuery("SELECT \"U_TCTotal\" FROM \"@DORBEFEN_ITC5\" T0 JOIN \"@DORBEFEN_OITC\" T1 ON T1.\"Code\" = T0.\"Code\" WHERE T1.\"U_CostCategoryCode\" = '001'");
                 Assert.Equal("5", rs.Fields.Item("U_TCTotal").Value.ToString().Trim());
-                rs.DoQuery("SELECT \"U_HourRate\" FROM \"@DORBEFEN_RCT1\" WHERE \"Code\" = 'R1'");
+                rs.DoQuery("SELECT \"U_HourRate\" FROM \"@DORBEFEN_RCT1\" T0 JOIN \"@DORBEFEN_ORCT\" T1 ON T1.\"Code\" = T0.\"Code\" WHERE T1.\"U_CostCategoryCode\" = '001' AND T0.\"U_CostType\" = 'RT'");
                 Assert.Equal(30.0, double.Parse(rs.Fields.Item("U_HourRate").Value.ToString(), CultureInfo.InvariantCulture));
             }
             finally

@@ -1,7 +1,7 @@
 // The resource costing screen (menu DORBEFEN_CRCT, form DORBEFEN_RscCost), opened behind the licence
-// check: a costing of a resource and cost category added on it is saved under a new code; picked
-// in its record search (the data selector), it is shown again, and as cost category "000" its cost
-// lines are locked while the setting that allows changing them is off.
+// check: a costing of a resource and cost category added on it is saved under a new code with its four
+// cost lines; picked in its record search (the data selector), it is shown again with the resource's name,
+// and as cost category "000" its cost lines are locked while the setting that allows changing them is off.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -44,7 +44,6 @@ namespace CylaLia.ProcessForce.Tests.Costing
                 rs.DoQuery("SELECT \"Code\" FROM \"@DORBEFEN_ORCT\" WHERE \"U_RscCode\" = 'OVEN' AND \"U_CostCategoryCode\" = '000'");
                 Assert.Equal(1, rs.RecordCount);
                 string code = rs.Fields.Item("Code").Value.ToString();
-                rs.DoQuery("INSERT INTO \"@DORBEFEN_RCT1\" (\"Code\", \"LineId\", \"U_CostType\", \"U_HourRate\", \"U_Total\") VALUES ('" + code + "', 1, 'RT', 30, 30)");
 
                 // In find mode the resource box's list opens the costings in the data selector.
                 form.Mode = Gui.BoFormMode.fm_FIND_MODE;
@@ -57,8 +56,9 @@ namespace CylaLia.ProcessForce.Tests.Costing
                 Assert.Equal(Gui.BoFormMode.fm_OK_MODE, form.Mode);
                 Assert.Equal("OVEN", ((Gui.EditText)form.Items.Item("RscCodTbx").Specific).Value);
                 Assert.Equal("000", ((Gui.EditText)form.Items.Item("CstCatTbx").Specific).Value);
+                Assert.Equal("Oven", ((Gui.EditText)form.Items.Item("RscNamTbx").Specific).Value);
                 var matrix = (Gui.Matrix)form.Items.Item("RctCstMtx").Specific;
-                Assert.Equal(1, matrix.RowCount);
+                Assert.Equal(4, matrix.RowCount);
                 Assert.False(matrix.CommonSetting.GetCellEditable(1, 3));
             }
             finally
