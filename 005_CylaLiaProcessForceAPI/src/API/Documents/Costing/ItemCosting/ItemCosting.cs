@@ -6,7 +6,6 @@ using SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.API.Documents.Costing.ItemCosting
 {
-    [UDOObject(ObjectTypes.ItemCosting, ObjectTypes.ctItemCosting, ObjectTypes.pf_ItemCosting, ObjectTypes.DORBEFEN_OITC, ObjectTypes.ProductCostingHeader)]
     /// <summary>
     /// An item costing has a costing line (@DORBEFEN_ITC1) for each warehouse of the item that is no drop-ship
     /// warehouse when the company keeps item costs per warehouse, else one for all warehouses ("ALL"), and a rolled
@@ -17,6 +16,7 @@ namespace CylaLia.ProcessForce.API.Documents.Costing.ItemCosting
     /// valuation method, its bill's batch size and default routing beside them; its handlers read the costing with
     /// what was typed into its lines.
     /// </summary>
+    [UDOObject(ObjectTypes.ItemCosting, ObjectTypes.ctItemCosting, ObjectTypes.pf_ItemCosting, ObjectTypes.DORBEFEN_OITC, ObjectTypes.ProductCostingHeader)]
     public partial class ItemCosting : UDOBean, IItemCosting, UIUDOBean
     {
         private static readonly Dictionary<string, string> ValuationMethods = new Dictionary<string, string>

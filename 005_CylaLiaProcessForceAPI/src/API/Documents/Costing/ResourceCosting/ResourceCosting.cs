@@ -6,7 +6,6 @@ using SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.API.Documents.Costing.ResourceCosting
 {
-    [UDOObject(ObjectTypes.ResourceCosting, ObjectTypes.RESOURCE_COSTING, ObjectTypes.ProcessForce_ResourceCosting, ObjectTypes.Resource_Costing, ObjectTypes.otProdTool_Resource_Costing)]
     /// <summary>
     /// A costing of a resource has a cost line for each time of the resource, by cost type: queue (QT), setup (ST),
     /// run (RT) and stock (TT) time, as the roll-up and the costed orders read them; a costing of a resource gets them
@@ -14,6 +13,7 @@ namespace CylaLia.ProcessForce.API.Documents.Costing.ResourceCosting
     /// out from its hour rate and overheads. The screen shows the resource's name beside its code (ORCTRscNm); its
     /// handlers read the costing with what was typed into the cost lines (their refresh after an edit writes it back).
     /// </summary>
+    [UDOObject(ObjectTypes.ResourceCosting, ObjectTypes.RESOURCE_COSTING, ObjectTypes.ProcessForce_ResourceCosting, ObjectTypes.Resource_Costing, ObjectTypes.otProdTool_Resource_Costing)]
     public partial class ResourceCosting : UDOBean, IResourceCosting, UIUDOBean
     {
         private static readonly string[] CostTypes = { "QT", "ST", "RT", "TT" };

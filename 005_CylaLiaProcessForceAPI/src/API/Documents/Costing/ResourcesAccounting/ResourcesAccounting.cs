@@ -6,12 +6,12 @@ using SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.API.Documents.Costing.ResourcesAccounting
 {
-    [UDOObject(ObjectTypes.BOResourcesAccounting, ObjectTypes.ResourcesAccounting)]
     /// <summary>
     /// The screen shows the accounts line in its grid rscAcct, an account a row in the order of the line's account
     /// fields (the order of the screen's titles): the account code (acctCode), its format code (acctCode2, shown when
     /// the company's accounts are segmented) and name (acctName). The grid is read and written with the object.
     /// </summary>
+    [UDOObject(ObjectTypes.BOResourcesAccounting, ObjectTypes.ResourcesAccounting)]
     public class ResourcesAccounting : UDOBean, IResourcesAccounting, UIUDOBean
     {
         private static readonly string[] AccountFields =
