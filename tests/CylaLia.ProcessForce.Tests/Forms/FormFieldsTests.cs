@@ -32,20 +32,30 @@ namespace CylaLia.ProcessForce.Tests.Forms
             "@DORBEFEN_PMS3", "@DORBEFEN_PMS5", "@DORBEFEN_PMS6", "@DORBEFEN_PMS7", "@DORBEFEN_PMS8",
             "@DORBEFEN_MOT2", "@DORBEFEN_MOT7", "@DORBEFEN_MOT8", "@DORBEFEN_MOT9", "@DORBEFEN_MOT10",
             "@DORBEFEN_SIT2", "@DORBEFEN_IMD3", "@DORBEFEN_IID5",
+            // The same for a forecast's rows, an operation's resource properties, a routing's operation and resource
+            // properties and resources, and an order's operation and resource properties and resources.
+            "@DORBEFEN_MFC1", "@DORBEFEN_OPR3", "@DORBEFEN_RTG2", "@DORBEFEN_RTG3", "@DORBEFEN_RTG4",
+            "@DORBEFEN_MOR13", "@DORBEFEN_MOR16", "@DORBEFEN_MOR17",
+            // Edited on screens of their own or written by the code: a pick document's picked batches and serials
+            // (its selectors), their bins (the bin allocation screen) and the links between its lines; an order's
+            // operation inputs and outputs and their properties (the operation binding screen), the times its time
+            // recordings book and its operations' relations (the relations screen); a routing's operation relations.
+            "@DORBEFEN_POR2", "@DORBEFEN_POR3", "@DORBEFEN_POR5", "@DORBEFEN_PRE2", "@DORBEFEN_PRE3", "@DORBEFEN_PRE4",
+            "@DORBEFEN_MOR14", "@DORBEFEN_MOR15", "@DORBEFEN_MOR18", "@DORBEFEN_MOR20", "@DORBEFEN_RTG5",
+            // The order's distribution rule box, which its initializer binds when several dimensions are in use.
+            "@DORBEFEN_OMOR.U_OcrCode",
         };
 
         // Forms still without an item for each field of their object.
         private static readonly HashSet<string> ToDo = new HashSet<string>
         {
-            "DORBEFEN_BillOfMaterialsForm.xml", "DORBEFEN_BillOfMaterialsTechnologyForm.xml", "DORBEFEN_CalendarTemplateForm.xml",
-            "DORBEFEN_EmployeeCalendarForm.xml", "DORBEFEN_ResourceCalendarForm.xml", "ResourceCalendarStandardHoursForm.xml",
-            "CostsComparisonForm.xml", "DORBEFEN_ItemCostingForm.xml", "DORBEFEN_ResourceCostingForm.xml", "DORBEFEN_DownTimeForm.xml",
-            "DORBEFEN_InventoryRegistryForm.xml", "DORBEFEN_ItemDetailsForm.xml", "ForecastForm.xml", "DORBEFEN_ManufacturingOrderForm.xml",
-            "DORBEFEN_OperationForm.xml", "OrderlessProductionDocumentForm.xml", "OrderlessProductionTemplateForm.xml",
-            "DORBEFEN_PickOrderForm.xml", "DORBEFEN_PickReceiptForm.xml", "InspectionReadingForm.xml", "MaintainableItemForm.xml",
-            "MaintenanceOrderForm.xml", "MaterialListForm.xml", "DORBEFEN_TestProtocolForm.xml", "ReasonGroupsForm.xml",
-            "DORBEFEN_ResourceForm.xml", "DORBEFEN_ResourcesAccountingForm.xml", "DORBEFEN_RoutingForm.xml", "DORBEFEN_ShiftForm.xml",
-            "DORBEFEN_TeamForm.xml",
+            "DORBEFEN_BillOfMaterialsForm.xml", "DORBEFEN_BillOfMaterialsTechnologyForm.xml",
+            "DORBEFEN_CalendarTemplateForm.xml", "DORBEFEN_EmployeeCalendarForm.xml", "DORBEFEN_ResourceCalendarForm.xml",
+            "ResourceCalendarStandardHoursForm.xml", "CostsComparisonForm.xml", "DORBEFEN_ItemCostingForm.xml",
+            "DORBEFEN_ResourceCostingForm.xml", "DORBEFEN_DownTimeForm.xml", "DORBEFEN_InventoryRegistryForm.xml",
+            "DORBEFEN_ItemDetailsForm.xml", "InspectionReadingForm.xml", "MaintainableItemForm.xml", "MaintenanceOrderForm.xml",
+            "DORBEFEN_TestProtocolForm.xml", "ReasonGroupsForm.xml", "DORBEFEN_ResourcesAccountingForm.xml",
+            "DORBEFEN_ShiftForm.xml", "DORBEFEN_TeamForm.xml",
         };
 
         [Fact]
