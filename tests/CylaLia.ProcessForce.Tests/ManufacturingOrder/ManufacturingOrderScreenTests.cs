@@ -1,7 +1,9 @@
 // The manufacturing order screen (form type DORBEFEN_ManufacOrd, its form XML) on a fresh database with the
 // order's tables: opened from its menu entry (DORBEFEN_6) behind the licence check, as it opens once the licence
-// is granted; an order typed into its boxes (item, quantity, warehouse, required date, bill of materials) and added
-// there (its click handler saves the grids into the order first) is found again in find mode.
+// is granted; an order typed into its boxes (item, quantity, warehouse, required date, bill of materials) with a line
+// (added through the lines' right-click entry, its item and quantity typed) and added there (its click handler saves
+// the grids into the order first) is found again in find mode.
+using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
@@ -40,6 +42,14 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
 
             foreach (var box in new[] { "11 MO-BREAD", "Quantity 12", "whs 01", "reqDate 20270115", "bomCode 7" })
                 ((Gui.EditText)form.Items.Item(box.Split(' ')[0]).Specific).Value = box.Split(' ')[1];
+            MethodInfo run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+            foreach (var action in new[] { "rclick|Items", "menu|DORBEFEN_ManufacOrd|Items|add", "cell|Items|col_1|1|FLOUR", "cell|Items|Qty|1|2" })
+            {
+                var words = new List<string>(action.Split('|'));
+                if (words[0] == "menu") words = new List<string> { "menu", action.Substring(5) };
+                else words.Insert(1, form.UniqueID);
+                run.Invoke(null, new object[] { api.GetApplication(), words[0], words.GetRange(1, words.Count - 1) });
+            }
             form.Items.Item("1").Click();
 
             using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=" + Database))
@@ -47,6 +57,8 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
                 db.Open();
                 using (var read = new NpgsqlCommand(@"SELECT concat_ws(' ', ""DocNum"", ""U_ItemCode"", ""U_Quantity""::float8, ""U_Warehouse"", ""U_RequiredDate""::date, ""U_BOMCode"") FROM ""@DORBEFEN_OMOR""", db))
                     Assert.Equal("1 MO-BREAD 12 01 2027-01-15 7", read.ExecuteScalar());
+                using (var read = new NpgsqlCommand(@"SELECT concat_ws(' ', ""U_ItemCode"", ""U_Quantity""::float8) FROM ""@DORBEFEN_MOR3""", db))
+                    Assert.Equal("FLOUR 2", read.ExecuteScalar());
             }
 
             api.GetApplication().ActivateMenuItem("1281");

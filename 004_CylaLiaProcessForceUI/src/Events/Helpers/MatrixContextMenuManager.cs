@@ -612,7 +612,8 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                     // finally block always unfreezes it, even on failure.
                     form.Freeze(true);
 
-                    (udoData as UIUDOBean).LoadFromForm(form);
+                    // The matrices are flushed first, so the lines typed and not yet saved are kept.
+                    (udoData as UIUDOBean).LoadFromForm(form, true);
 
                     UDOBean data = (UDOBean)udoData;
 
@@ -678,7 +679,8 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                 {
                     form.Freeze(true);
 
-                    (udoData as UIUDOBean).LoadFromForm(form);
+                    // The matrices are flushed first, so the lines typed and not yet saved are kept.
+                    (udoData as UIUDOBean).LoadFromForm(form, true);
 
                     UDOBean data = (UDOBean)udoData;
 
