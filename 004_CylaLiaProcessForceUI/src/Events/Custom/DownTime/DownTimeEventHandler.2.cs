@@ -38,7 +38,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
                     case "Rsc":
                     case "Rsc1":
                         var dn = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.Document_DownTime) as API.Documents.DownTime.IDownTime;
-                        (dn as API.Core.UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+                        (dn as API.Core.UIUDOBean).LoadFromForm(itemEvent.CurrentForm, true);
                         dn.U_RscCode = ev.SelectedObjects.GetValue("U_RscCode", 0);
                         // The resource name is copied only when the event's form mode is not 0.
                         if (ev.FormMode != 0)
@@ -51,7 +51,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
                     case "DORBEFEN_Reason":
                     case "DORBEFEN_Reason.1":
                         var dnl = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.Document_DownTime) as API.Documents.DownTime.IDownTime;
-                        (dnl as API.Core.UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+                        (dnl as API.Core.UIUDOBean).LoadFromForm(itemEvent.CurrentForm, true);
                         // Row is 1-based in the UI event and the reasons collection is 0-based, so
                         // row 3 maps to line 2.
                         dnl.Reasons.SetCurrentLine(itemEvent.Row - 1);
@@ -70,21 +70,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
                         break;
                     case "EMPL":
                         var dt = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.Document_DownTime) as API.Documents.DownTime.IDownTime;
-                        (dt as API.Core.UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+                        (dt as API.Core.UIUDOBean).LoadFromForm(itemEvent.CurrentForm, true);
                         dt.U_TechnicID = ev.SelectedObjects.GetValue("empID", 0);
                         (dt as API.Documents.DownTime.DownTime).TechnicalNAmew = string.Format("{0} {1}", ev.SelectedObjects.GetValue("firstName", 0), ev.SelectedObjects.GetValue("lastName", 0));
                         (dt as API.Core.UIUDOBean).LoadToForm(itemEvent.CurrentForm);
                         break;
                     case "CB":
                         var dd = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.Document_DownTime) as API.Documents.DownTime.IDownTime;
-                        (dd as API.Core.UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+                        (dd as API.Core.UIUDOBean).LoadFromForm(itemEvent.CurrentForm, true);
                         dd.U_ClosedBy = ev.SelectedObjects.GetValue("empID", 0);
                         (dd as API.Documents.DownTime.DownTime).Createbyname = string.Format("{0} {1}", ev.SelectedObjects.GetValue("firstName", 0), ev.SelectedObjects.GetValue("lastName", 0));
                         (dd as API.Core.UIUDOBean).LoadToForm(itemEvent.CurrentForm);
                         break;
                     case "RI":
                         var dr = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.Document_DownTime) as API.Documents.DownTime.IDownTime;
-                        (dr as API.Core.UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+                        (dr as API.Core.UIUDOBean).LoadFromForm(itemEvent.CurrentForm, true);
                         dr.U_ReporterID = ev.SelectedObjects.GetValue("empID", 0);
                         (dr as API.Documents.DownTime.DownTime).ReporeterName = string.Format("{0} {1}", ev.SelectedObjects.GetValue("firstName", 0), ev.SelectedObjects.GetValue("lastName", 0));
                         (dr as API.Core.UIUDOBean).LoadToForm(itemEvent.CurrentForm);
@@ -151,7 +151,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
             {
                 var form = Core.Connection.ConnectionHolder.Application.Forms.Item(FormUID);
                 var dt = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.Document_DownTime) as API.Documents.DownTime.IDownTime;
-                (dt as API.Core.UIUDOBean).LoadFromForm(form);
+                (dt as API.Core.UIUDOBean).LoadFromForm(form, true);
                 // DocEntry, DocNum, U_LineNum and U_OprCode must be columns of the selector query;
                 // a missing key throws here.
                 dt.U_MorDE = Convert.ToInt32(evargs.Values.First().Value["DocEntry"]);
