@@ -1,6 +1,6 @@
 // The resource calendar view's right-click entry "Configure Standard Hours" (ConfStdHours): it creates the
 // standard hours configuration 00000001 once and opens the standard hours screen (DORBEFEN_RscCalStdHrs)
-// on it; hours changed there are saved with OK.
+// on it; hours typed into its boxes there are saved with OK.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -71,9 +71,9 @@ namespace CylaLia.ProcessForce.Tests.Calendars
             Gui.DBDataSource source = hours.DataSources.DBDataSources.Item("@DORBEFEN_ORSH");
             Assert.Equal("00000001", source.GetValue("Code", 0).Trim());
             Assert.Equal("800", source.GetValue("U_MondayStart", 0).Trim());
-            source.SetValue("U_MondayStart", 0, "730");
-            hours.Mode = Gui.BoFormMode.fm_UPDATE_MODE;
-            hours.Items.Item("1").Click();
+            foreach (var action in new[] { new List<string> { hours.UniqueID, "MonStrTbx", "730" }, new List<string> { hours.UniqueID, "1" } })
+                typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
+                    .Invoke(null, new object[] { application, action.Count == 3 ? "set" : "press", action });
             Assert.Equal("730", Scalar("SELECT \"U_MondayStart\" FROM \"@DORBEFEN_ORSH\" WHERE \"Code\" = '00000001'"));
             hours.Close();
         }
