@@ -239,7 +239,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
                         // Freezing stops the form from redrawing while data is written back to it;
                         // the finally block always unfreezes it, even when the refresh fails.
                         form.Freeze(true);
-                        (udo as UIUDOBean).LoadFromForm(form);
+                        (udo as UIUDOBean).LoadFromForm(form, true);
                         (udo as UIUDOBean).LoadToForm(form);
                     }
                     catch (Exception e)

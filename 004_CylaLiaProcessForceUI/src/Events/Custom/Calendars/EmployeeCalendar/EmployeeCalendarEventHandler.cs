@@ -257,7 +257,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.EmployeeCalendar
                         // document; the finally block unfreezes it even when loading fails.
                         form.Freeze(true);
 
-                        ((UIUDOBean)udo).LoadFromForm(form);
+                        ((UIUDOBean)udo).LoadFromForm(form, true);
                         ((UIUDOBean)udo).LoadToForm(form);
                     }
                     catch (Exception x)
