@@ -34,9 +34,9 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
                     .Invoke(null, new object[] { application, args[0], new List<string>(args).GetRange(1, args.Length - 1) });
 
                 Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_ExpExtTempl").LoadForm();
-                Act("set", form.UniqueID, "TemplateEdt", "ADD_DAYS(TO_DATE('20260101', 'YYYYMMDD'), LENGTH('");
+                Act("set", form.UniqueID, "TmplEdt", "ADD_DAYS(TO_DATE('20260101', 'YYYYMMDD'), LENGTH('");
                 Act("press", form.UniqueID, "ItmBtn");
-                Act("set", form.UniqueID, "TemplateEdt", form.DataSources.DBDataSources.Item("@DORBEFEN_OEET").GetValue("U_Template", 0).Trim() + "'))");
+                Act("set", form.UniqueID, "TmplEdt", form.DataSources.DBDataSources.Item("@DORBEFEN_OEET").GetValue("U_Template", 0).Trim() + "'))");
                 Act("press", form.UniqueID, "ValBtn");
                 Gui.Form validation = Enumerable.Range(0, application.Forms.Count).Select(i => application.Forms.Item(i))
                     .Last(f => f.TypeEx == "DORBEFEN_ExpDtValid");
