@@ -12,8 +12,8 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
 {
     /// <summary>
     /// The maintenance order screen (menu DORBEFEN_MainOrd) on a database of its own with 001's
-    /// maintenance order object: it opens with its lists filled, an order added there is found again by
-    /// its job scope.
+    /// maintenance order object: it opens in add mode with its lists filled, an
+    /// order added there at once (without the Add menu entry) is found again by its job scope.
     /// </summary>
     public class MaintenanceOrderAddFindTests
     {
@@ -34,7 +34,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
 
             Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_MainOrd").LoadForm();
             Assert.True(messages.Count == 0, string.Join(" | ", messages));
-            application.ActivateMenuItem("1282");
+            Assert.Equal(Gui.BoFormMode.fm_ADD_MODE, form.Mode);
             ((Gui.EditText)form.Items.Item("JobScpTbx").Specific).Value = "Replace the pump seal";
             form.Items.Item("1").Click();
             Assert.True(messages.TrueForAll(m => !m.StartsWith("smt_Error")), string.Join(" | ", messages));
