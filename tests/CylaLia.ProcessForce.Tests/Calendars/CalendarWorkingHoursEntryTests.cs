@@ -1,0 +1,63 @@
+// The calendar template, employee calendar and resource calendar screens: a working hours line added from the
+// matrix's right-click entry and typed into its day, from and to columns is saved with the calendar and comes back
+// when the calendar is found.
+using System.Collections.Generic;
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
+using static CylaLia.Core.UI.UIInitializator;
+using CylaLia.ProcessForce.Tests.API;
+using SAPbobsCOM;
+using Xunit;
+using Gui = SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tests.Calendars
+{
+    public class CalendarWorkingHoursEntryTests
+    {
+        [Theory]
+        [InlineData("DORBEFEN_CLTMP", "set", "CodeTbx", null, "@DORBEFEN_CTL1")]
+        [InlineData("DORBEFEN_EMCAL", "choose", "EmpIdTbx", "\"OHEM\" (\"empID\", \"firstName\") VALUES (1, 'Ann')", "@DORBEFEN_ECL1")]
+        [InlineData("DORBEFEN_RSCAL", "choose", "CodeTbx", "\"@DORBEFEN_ORSC\" (\"Code\", \"U_RscCode\") VALUES ('1', 'R1')", "@DORBEFEN_RCL1")]
+        public void AnEnteredWorkingHoursLineIsSavedAndFound(string menu, string verb, string owner, string row, string lines)
+        {
+            Company company = FreshDatabase.Make("sbo_test_cal_hours_" + menu.Substring(9).ToLower(), "Calendars", "Resources");
+            try
+            {
+                var rows = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+                if (row != null) rows.DoQuery("INSERT INTO " + row);
+                var api = new Gui.SboGuiApi();
+                api.Connect("0");
+                Gui.Application application = api.GetApplication();
+                ConnectionHolder.Application = application;
+                Assembly.Load("CylaLia.ProcessForce.UI");
+                EventRegisterHelper.Register();
+                ItemEventRegister.RegisterAllEvents();
+                void Act(params string[] args) => typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands")
+                    .GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
+                    .Invoke(null, new object[] { application, args[0], new List<string>(args).GetRange(1, args.Length - 1) });
+
+                Gui.Form form = FormDispatcher.Dispatch(menu).LoadForm();
+                Act("menu", "1282");
+                Act(verb, form.UniqueID, owner, "1");
+                Act("rclick", form.UniqueID, "WrkHrsMtx");
+                Act("menu", form.TypeEx + "|WrkHrsMtx|add", form.UniqueID);
+                Act("cell", form.UniqueID, "WrkHrsMtx", "DayCol", "1", "MON");
+                Act("cell", form.UniqueID, "WrkHrsMtx", "FrmTimCol", "1", "800");
+                Act("cell", form.UniqueID, "WrkHrsMtx", "ToTimCol", "1", "1600");
+                Act("press", form.UniqueID, "1");
+                Act("menu", "1281");
+                Act("set", form.UniqueID, owner, owner == "CodeTbx" && verb == "choose" ? "R1" : "1");
+                Act("press", form.UniqueID, "1");
+
+                Gui.DBDataSource hours = form.DataSources.DBDataSources.Item(lines);
+                Assert.Equal("MON 800 1600", hours.GetValue("U_Day", 0).Trim() + " " + hours.GetValue("U_FromTime", 0).Trim() + " " + hours.GetValue("U_ToTime", 0).Trim());
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+    }
+}
