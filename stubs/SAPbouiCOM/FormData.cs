@@ -96,7 +96,14 @@ namespace SAPbouiCOM
                 form.SetModeQuietly(BoFormMode.fm_OK_MODE);
                 form.Mode = BoFormMode.fm_ADD_MODE;
             }
-            else form.SetModeQuietly(BoFormMode.fm_OK_MODE);
+            else
+            {
+                // After an update the client reloads the record and redraws the form: each matrix
+                // and grid raises its load events (a grid keeps its data table).
+                if (key != null) Udo.Read(form, key);
+                form.SetModeQuietly(BoFormMode.fm_OK_MODE);
+                LoadMatrices(form, true);
+            }
             return true;
         }
 
@@ -126,14 +133,20 @@ namespace SAPbouiCOM
             form.BusinessObject.Key = key;
             form.SetModeQuietly(BoFormMode.fm_OK_MODE);
             foreach (var item in form.Items.All) item.ApplyAutoManaged(BoFormMode.fm_OK_MODE);
-            foreach (var item in form.Items.All.Where(i => i.Type == BoFormItemTypes.it_MATRIX).ToList())
-            {
-                if (!UserActions.Raise(form, BoEventTypes.et_MATRIX_LOAD, true, item.UniqueID)) continue;
-                ((Matrix)item.Specific).LoadFromDataSource();
-                UserActions.Raise(form, BoEventTypes.et_MATRIX_LOAD, false, item.UniqueID);
-            }
+            LoadMatrices(form, false);
             form.App.RaiseFormDataEvent(Info(form, BoEventTypes.et_FORM_DATA_LOAD, false, key, true));
             return true;
+        }
+
+        /// <summary>Each matrix loads from its data sources (with grids: each grid too), with its matrix load events before and after.</summary>
+        private static void LoadMatrices(Form form, bool grids)
+        {
+            foreach (var item in form.Items.All.Where(i => i.Type == BoFormItemTypes.it_MATRIX || grids && i.Type == BoFormItemTypes.it_GRID).ToList())
+            {
+                if (!UserActions.Raise(form, BoEventTypes.et_MATRIX_LOAD, true, item.UniqueID)) continue;
+                (item.Specific as Matrix)?.LoadFromDataSource();
+                UserActions.Raise(form, BoEventTypes.et_MATRIX_LOAD, false, item.UniqueID);
+            }
         }
 
         /// <summary>Next, previous, first, last record of the object.</summary>
