@@ -1,14 +1,16 @@
 using System.Collections.Generic;
 using CylaLia.Core.Connection;
+using CylaLia.Core.DI.Setup.Attributes;
 using CylaLia.Core.DI.Setup.UDO.Model;
 using SAPbobsCOM;
 
 namespace CylaLia.ProcessForce.Database.Tables.LicencePlate
 {
     /// <summary>
-    /// License plate group master data. Like the journal, it has no TableInstall attribute.
+    /// License plate group master data.
     /// </summary>
-    public class LicencePlateGroupTable : UDOManager
+    [TableInstall]
+    public partial class LicencePlateGroupTable : UDOManager
     {
         public LicencePlateGroupTable(IUIDIConnection connection) : base(connection)
         {

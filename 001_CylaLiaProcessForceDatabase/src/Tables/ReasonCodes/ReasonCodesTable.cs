@@ -1,15 +1,16 @@
 using System.Collections.Generic;
 using CylaLia.Core.Connection;
+using CylaLia.Core.DI.Setup.Attributes;
 using CylaLia.Core.DI.Setup.UDO.Model;
 using SAPbobsCOM;
 using UDFConstants = CylaLia.Core.DI.Database.SystemObjects.UserDefinedField.Constants;
 namespace CylaLia.ProcessForce.Database.Tables.ReasonCodes
 {
     /// <summary>
-    /// This class has no TableInstall attribute, unlike the other tables, so it is left out
-    /// wherever installation is found through that attribute.
+    /// Reason codes are master data; each code belongs to a reason group.
     /// </summary>
-    public class ReasonCodesTable : UDOManager
+    [TableInstall]
+    public partial class ReasonCodesTable : UDOManager
     {
         public ReasonCodesTable(IUIDIConnection connection)
             : base(connection)

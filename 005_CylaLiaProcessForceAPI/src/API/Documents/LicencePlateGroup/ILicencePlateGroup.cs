@@ -4,7 +4,7 @@ using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.LicencePlateGroup
 {
-    /// <summary>Licence plate group (UDO DORBEFEN_LicPlateGroup, header DORBEFEN_OLPG).</summary>
+    /// <summary>Licence plate group (UDO and header DORBEFEN_OLPG).</summary>
     public interface ILicencePlateGroup : IUDOBean, UIUDOBean
     {
         string Code { get; set; }

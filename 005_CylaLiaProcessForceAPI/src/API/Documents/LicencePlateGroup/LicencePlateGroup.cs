@@ -14,7 +14,7 @@ namespace CylaLia.ProcessForce.API.Documents.LicencePlateGroup
 
         public override string UDOCode
         {
-            get { return "DORBEFEN_LicPlateGroup"; }
+            get { return "DORBEFEN_OLPG"; }
         }
 
         public override string TableName
