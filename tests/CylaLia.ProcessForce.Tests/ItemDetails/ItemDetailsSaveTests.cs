@@ -101,6 +101,24 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
         }
 
         [Fact]
+        public void AFindAfterAnUpdateShowsTheFoundRecordsRevisions()
+        {
+            // The update holds back the matrix loads of the client's reload after it, and those only.
+            Gui.Form form = Open("sbo_test_itemdetails_update_find", "BillOfMaterials");
+            Add(form, "ITD-1", "one");
+            Add(form, "ITD-2", "two");
+            Field("INSERT INTO \"@DORBEFEN_IDT1\" (\"Code\", \"LineId\", \"U_Code\", \"U_Default\") "
+                + "SELECT \"Code\", 1, 'R' || \"Code\", 'Y' FROM \"@DORBEFEN_OIDT\"");
+            Find(form, "ITD-1");
+            Run("set", form.UniqueID, "idtRmkTbx", "changed");
+            Run("press", form.UniqueID, "1");
+            Find(form, "ITD-2");
+            Assert.Equal(1, ((Gui.Matrix)form.Items.Item("idtRevMtx").Specific).RowCount);
+            Assert.Equal(Field("SELECT 'R' || \"Code\" FROM \"@DORBEFEN_OIDT\" WHERE \"U_ItemCode\" = 'ITD-2'"),
+                form.DataSources.DBDataSources.Item("@DORBEFEN_IDT1").GetValue("U_Code", 0).Trim());
+        }
+
+        [Fact]
         public void AnUpdatedRecordKeepsTheNewRemarks()
         {
             Gui.Form form = Open("sbo_test_s15s15itd_upd");

@@ -52,5 +52,33 @@ namespace CylaLia.ProcessForce.Tests.Resources
             Assert.Equal(Gui.BoFormMode.fm_OK_MODE, form.Mode);
             Assert.Equal("1", form.DataSources.DBDataSources.Item("@DORBEFEN_OTEM").GetValue("Code", 0).Trim());
         }
+
+        [Fact]
+        public void AFoundTeamShowsItsChargehandsAndMembersNames()
+        {
+            FreshDatabase.Make("sbo_test_team_names", "Teams");
+            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_team_names"))
+            {
+                db.Open();
+                new NpgsqlCommand(@"INSERT INTO ""OHEM"" (""empID"", ""firstName"", ""lastName"") VALUES (1, 'Anna', 'Berg'), (2, 'Bob', 'Stone');
+                    INSERT INTO ""@DORBEFEN_OTEM"" (""Code"", ""Name"", ""U_TeamCode"", ""U_TeamChargehandId"") VALUES ('1', '1', 'T1', 1);
+                    INSERT INTO ""@DORBEFEN_TEM1"" (""Code"", ""LineId"", ""U_TeamCode"", ""U_EmpId"") VALUES ('1', 1, 'T1', 2)", db).ExecuteNonQuery();
+            }
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            var application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_19").LoadForm();
+            application.ActivateMenuItem("1281");
+            ((Gui.EditText)form.Items.Item("teamCodBox").Specific).Value = "T1";
+            form.Items.Item("1").Click();
+            var members = (Gui.Matrix)form.Items.Item("teamMemMtx").Specific;
+            Assert.Equal("Anna Berg", ((Gui.EditText)form.Items.Item("chhFulBox").Specific).Value);
+            Assert.Equal("Bob Stone", ((Gui.EditText)members.GetCellSpecific("fstNamCol", 1)).Value + " " + ((Gui.EditText)members.GetCellSpecific("lstNamCol", 1)).Value);
+        }
     }
 }
