@@ -22,9 +22,12 @@ namespace SAPbouiCOM
                 Client.Error("no choose-from-list " + cflUid + " on form " + form.UniqueID);
                 return;
             }
-            // The user's click into a matrix cell to open its list gives that cell the focus.
+            // The user's click into a matrix cell to open its list gives that cell the focus; a row the matrix does not show has no cell.
             if (row > 0 && item.Specific is Matrix m)
+            {
+                if (row > m.RowCount) { Client.Error("no row " + row + " in matrix " + item.UniqueID + " (rows 1 to " + m.RowCount + ")"); return; }
                 m.SetCellFocus(row, m.Columns.All.ToList().FindIndex(c => c.UniqueID == col));
+            }
             var before = (ChooseFromListEventClass)ItemEvent.For(form, BoEventTypes.et_CHOOSE_FROM_LIST, true, item.UniqueID, col, row);
             before.ChooseFromListUID = cflUid;
             if (!form.App.RaiseItemEvent(form.UniqueID, before))

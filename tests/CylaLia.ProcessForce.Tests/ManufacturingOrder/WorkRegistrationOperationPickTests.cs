@@ -36,6 +36,8 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
                 var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
 
                 Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_54").LoadForm();
+                run.Invoke(null, new object[] { application, "rclick", new List<string> { form.UniqueID, "wrgMOrMtx", "morDcECol", "1" } });
+                run.Invoke(null, new object[] { application, "menu", new List<string> { "1292", form.UniqueID } });
                 run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "wrgMOrMtx", "morDcECol", "1", "7" } });
                 Gui.Form selector = application.Forms.ActiveForm;
                 Assert.Equal("DORBEFEN_DataSelector", selector.TypeEx);
