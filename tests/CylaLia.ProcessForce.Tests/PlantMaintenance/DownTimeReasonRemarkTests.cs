@@ -1,5 +1,5 @@
-// The down time screen: a remark typed on a reason line stays when the next reason is picked from the list
-// (the pick writes the lines back into the form) and is saved with the down time.
+// The down time screen: a remark typed on a reason line (the first one added with Data > Add Row) stays when the
+// next reason is picked from the list (the pick writes the lines back into the form) and is saved with the down time.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -36,6 +36,8 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
 
                 Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_DownTime").LoadForm();
                 application.ActivateMenuItem("1282");
+                Act("rclick", form.UniqueID, "Reasons");
+                Act("menu", "1292");
                 Act("choose", form.UniqueID, "Reasons", "rccol", "1", "R01");
                 Act("cell", form.UniqueID, "Reasons", "rmkcol", "1", "motor stalled");
                 Act("choose", form.UniqueID, "Reasons", "rccol", "2", "R02");
