@@ -13,8 +13,8 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
 {
     /// <summary>
     /// The material list screen (menu DORBEFEN_MatList) on a database of its own with 001's material
-    /// list object: a list added under a typed code with its description and a line (item picked in the
-    /// line's item column, quantity typed) is found again by that code, with its code box locked (the
+    /// list object: a list added under a typed code with its description and a line (added with Data > Add Row,
+    /// its item picked in the line's item column, quantity typed) is found again by that code, with its code box locked (the
     /// data handler moves on to the description box).
     /// </summary>
     public class MaterialListAddFindTests
@@ -41,6 +41,8 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
             ((Gui.EditText)form.Items.Item("CodeTbx").Specific).Value = "SEALKIT";
             ((Gui.EditText)form.Items.Item("DescTbx").Specific).Value = "Pump seal kit";
             MethodInfo run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+            run.Invoke(null, new object[] { application, "rclick", new List<string> { form.UniqueID, "DORBEFEN_MLT1" } });
+            run.Invoke(null, new object[] { application, "menu", new List<string> { "1292" } });
             run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "DORBEFEN_MLT1", "ItemCode", "1", "SEAL" } });
             run.Invoke(null, new object[] { application, "cell", new List<string> { form.UniqueID, "DORBEFEN_MLT1", "Quantity", "1", "3" } });
             form.Items.Item("1").Click();
