@@ -50,12 +50,10 @@ namespace CylaLia.ProcessForce.Tests.Forms
         private static readonly HashSet<string> ToDo = new HashSet<string>
         {
             "DORBEFEN_BillOfMaterialsForm.xml", "DORBEFEN_BillOfMaterialsTechnologyForm.xml",
-            "DORBEFEN_CalendarTemplateForm.xml", "DORBEFEN_EmployeeCalendarForm.xml", "DORBEFEN_ResourceCalendarForm.xml",
-            "ResourceCalendarStandardHoursForm.xml", "CostsComparisonForm.xml", "DORBEFEN_ItemCostingForm.xml",
-            "DORBEFEN_ResourceCostingForm.xml", "DORBEFEN_DownTimeForm.xml", "DORBEFEN_InventoryRegistryForm.xml",
+            "CostsComparisonForm.xml", "DORBEFEN_ItemCostingForm.xml", "DORBEFEN_ResourceCostingForm.xml",
             "DORBEFEN_ItemDetailsForm.xml", "InspectionReadingForm.xml", "MaintainableItemForm.xml", "MaintenanceOrderForm.xml",
             "DORBEFEN_TestProtocolForm.xml", "ReasonGroupsForm.xml", "DORBEFEN_ResourcesAccountingForm.xml",
-            "DORBEFEN_ShiftForm.xml", "DORBEFEN_TeamForm.xml",
+            "DORBEFEN_TeamForm.xml",
         };
 
         [Fact]
