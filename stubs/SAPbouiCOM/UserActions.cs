@@ -280,7 +280,7 @@ namespace SAPbouiCOM
 
         /// <summary>Right click on an item (or cell): the right-click event before; unless stopped, the form's and the client's
         /// right-click entries are listed, and the menu stays open for the user's pick (see PicksFromMenu, CloseMenu).
-        /// A right click on a matrix cell puts the cursor in that cell.</summary>
+        /// A right click on a matrix cell puts the cursor in that cell; on a matrix without a row, in the matrix.</summary>
         internal static void RightClick(Form form, Item item, string col, int row)
         {
             var info = new ContextMenuInfo
@@ -290,6 +290,8 @@ namespace SAPbouiCOM
             };
             if (item?.Specific is Matrix m && row > 0)
                 m.SetCellFocus(row, m.Columns.All.ToList().FindIndex(c => c.UniqueID == col));
+            else if (item?.Specific is Matrix)
+                form.ActiveItem = item.UniqueID;
             if (!form.App.RaiseRightClickEvent(info))
             {
                 Client.Print("REFUSED: RIGHT_CLICK " + form.UniqueID);

@@ -15,5 +15,10 @@ namespace CylaLia.ProcessForce.API.Core
         {
             get { return new string[0]; }
         }
+
+        /// <summary>Shows what the table's lines show besides its columns in the form's cells that no column binds (after the lines are written to the form).</summary>
+        protected internal virtual void ShowNames(SAPbouiCOM.Form form)
+        {
+        }
     }
 }

@@ -187,6 +187,7 @@ namespace CylaLia.ProcessForce.API.Core
                 record++;
             }
             ShowInMatrices(form, source);
+            child.ShowNames(form);
         }
 
         private static void ReadRecord(DBDataSource source, int record, FieldDictionary fields)

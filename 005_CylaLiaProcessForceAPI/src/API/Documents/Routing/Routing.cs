@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using CylaLia.ProcessForce.API.Core;
 
 namespace CylaLia.ProcessForce.API.Documents.Routing
@@ -77,7 +78,7 @@ namespace CylaLia.ProcessForce.API.Documents.Routing
 
         public string U_RtgCode { get { return Get<string>(); } set { Set(value); } }
         public int U_RtgOprCode { get { return Get<int>(); } set { Set(value); } }
-        public string U_OprCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_OprCode { get { return Get<string>(); } set { Set(value); TakeOperation(value); } }
         public int U_OprSequence { get { return Get<int>(); } set { Set(value); } }
         public int U_OprOverlayId { get { return Get<int>(); } set { Set(value); } }
         public string U_OprOverlayCode { get { return Get<string>(); } set { Set(value); } }
@@ -89,6 +90,31 @@ namespace CylaLia.ProcessForce.API.Documents.Routing
         public string U_TestProtocolNo { get { return Get<string>(); } set { Set(value); } }
         int IRoutingOperations.U_LineNum { get { return Get<int>("LineId"); } set { Set(value, "LineId"); } }
         string IRoutingOperations.DS_OprName { get { return Tools.ItemUtils.Technology.GetOperationName(MasterBean.Token, U_OprCode); } }
+
+        /// <summary>The routing screen's operations matrix: its name column, which no column of the table binds, shows each line's operation name.</summary>
+        protected internal override void ShowNames(SAPbouiCOM.Form form)
+        {
+            SAPbouiCOM.Matrix matrix;
+            try { matrix = (SAPbouiCOM.Matrix)form.Items.Item("rtgOprMtx").Specific; }
+            catch (Exception) { return; }
+            for (int row = 1; row <= matrix.RowCount && row <= Count; row++)
+                ((SAPbouiCOM.EditText)matrix.Columns.Item("oprNamCol").Cells.Item(row).Specific).Value = ((IRoutingOperations)Childs[row - 1]).DS_OprName ?? string.Empty;
+        }
+
+        /// <summary>
+        /// A line given an operation (the screen's pick) is the routing's: it takes the routing's code and, when it has
+        /// none yet, the routing's next operation number (the key its properties and resources name) and the sequence
+        /// ten after the last one.
+        /// </summary>
+        private void TakeOperation(string operationCode)
+        {
+            var line = (RoutingOperations)CurrentChild;
+            if (string.IsNullOrEmpty(operationCode) || line == null) return;
+            var others = Childs.Cast<RoutingOperations>().Where(p => p != line).ToList();
+            line.U_RtgCode = ((Routing)MasterBean).U_RtgCode;
+            if (line.U_RtgOprCode == 0) line.U_RtgOprCode = others.Select(p => p.U_RtgOprCode).DefaultIfEmpty(0).Max() + 1;
+            if (line.U_OprSequence == 0) line.U_OprSequence = others.Select(p => p.U_OprSequence).DefaultIfEmpty(0).Max() + 10;
+        }
     }
 
     public class RoutingOperationProperties : ChildBeans<IRoutingOperationProperties>, IRoutingOperationProperties
