@@ -6,10 +6,17 @@ namespace CylaLia.ProcessForce.API.Enumerators
     /// </summary>
     public enum ManufacturingComponentType
     {
+        // A value's ToString is one of its names: the one a binary search of the names sorted by value (then by their
+        // place here) lands on, the second of value 0's and the first of value 1's. The operation binding compares it
+        // with the names Item and Cooproduct (a component's full quantity), so those two stand there.
         [DatabaseValue("IT")]
-        Item,
+        ItemResource = 0,
+        [DatabaseValue("IT")]
+        Item = 0,
         [DatabaseValue("CP")]
-        CoProduct,
+        Cooproduct = 1,
+        [DatabaseValue("CP")]
+        CoProduct = 1,
         [DatabaseValue("SC")]
         Scrap,
         [DatabaseValue("PH")]
@@ -18,14 +25,10 @@ namespace CylaLia.ProcessForce.API.Enumerators
         Resource,
         [DatabaseValue("")]
         None,
-        [DatabaseValue("CP")]
-        Cooproduct = CoProduct,
         // The placeholder an out parameter takes when a type string is not recognised.
         [DatabaseValue("")]
         Input = None,
-        // The names the bill of materials technology screen uses for an item and a co-product.
-        [DatabaseValue("IT")]
-        ItemResource = Item,
+        // The names the bill of materials technology screen uses for an item (ItemResource, above) and a co-product.
         [DatabaseValue("CP")]
         Coproduct = CoProduct,
         // The placeholder the technology screen's out parameter starts from (no type recognised).

@@ -199,8 +199,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                 IManufacturingOrder Mo = FormDataHolder.GetResource(form.UniqueID, "udo");
                 // Components are grouped by item type plus base line, so each group is every row
                 // bound to one order component across all operations; the key is built from both
-                // values as strings.
-                var components = Mo.RoutingOperationInputOutput.GroupBy(x => x.U_ItemType.ToString() + x.U_BaseLine.ToString()).ToList();
+                // values as strings. Only filled rows count (the add buttons leave an empty one to fill).
+                var components = Mo.RoutingOperationInputOutput.Where(x => ((ChildBeans)x).IsRowFilled()).GroupBy(x => x.U_ItemType.ToString() + x.U_BaseLine.ToString()).ToList();
 
                 for (int i = 0; i < components.Count(); i++)
                 {

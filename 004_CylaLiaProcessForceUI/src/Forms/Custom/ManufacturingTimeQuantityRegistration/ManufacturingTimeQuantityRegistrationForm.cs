@@ -41,6 +41,32 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingTimeQuantityRegistra
         {
         }
 
+        /// <summary>
+        /// Opened from a manufacturing order's resource line (the order's context menu sets the static context first):
+        /// the registration is for that order, operation and resource line. The context is cleared for the next opening.
+        /// </summary>
+        public override void InitializeForm(Form form)
+        {
+            if (DocEntry == 0)
+                return;
+            try
+            {
+                form.DataSources.DBDataSources.Item("@DORBEFEN_OTQY").SetValue("U_BaseEntry", 0, DocEntry.ToString());
+                var userDataSources = form.DataSources.UserDataSources;
+                userDataSources.Item("DocNum").Value = QueryManager.ExecuteSimpleQuery<int>(string.Empty, "@DORBEFEN_OMOR", "DocNum", "DocEntry", DocEntry).ToString();
+                userDataSources.Item("OprCode").Value = OperationCode;
+                userDataSources.Item("RscCode").Value = ResourceCode;
+                userDataSources.Item("RscLineNum").Value = LineNum.ToString();
+            }
+            finally
+            {
+                DocEntry = 0;
+                LineNum = 0;
+                OperationCode = "";
+                ResourceCode = "";
+            }
+        }
+
 		// Empty nested classes only give a naming layout for controls, matrix columns,
 		// choose-from-lists and data sources, and hold no members yet.
 		public class Controls

@@ -212,22 +212,29 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.OperationRelationPert
             // materials, which shows structure only.
             data.Source = "MOR";
             string xml = PertOperationDataCollection.Serialize(data);
-            // Location is the assembly file, so Parent gives the folder that contains it, and that
-            // folder is passed to the chart host.
-            DirectoryInfo info = new DirectoryInfo(Assembly.GetExecutingAssembly().Location);
-            string folder = info.Parent.FullName;
-            var asx = ((ActiveX)form.Items.Item("PertChrt").Specific);
-            var host = (OperationMapHost)asx.Object;
-            host.SetLanguage(ConnectionHolder.Application.Language.ToString());
-            // Authentication and SetData run on a thread-pool task, so this method returns before
-            // the chart has its data and any exception thrown inside the task is not observed
-            // here.
-            Task task = new Task(() =>
+            ShowInChart();
+
+            // The chart host (a WPF view in a Windows Forms host) is reached only from here, so the operations'
+            // data above is made where the host's assemblies cannot be loaded too.
+            void ShowInChart()
             {
-                host.Authenticate(ConnectionHolder.EventServer.ServerName, ConnectionHolder.EventServer.ServerPassword);
-                host.SetData(folder, xml);
-            });
-            task.Start();
+                // Location is the assembly file, so Parent gives the folder that contains it, and that
+                // folder is passed to the chart host.
+                DirectoryInfo info = new DirectoryInfo(Assembly.GetExecutingAssembly().Location);
+                string folder = info.Parent.FullName;
+                var asx = ((ActiveX)form.Items.Item("PertChrt").Specific);
+                var host = (OperationMapHost)asx.Object;
+                host.SetLanguage(ConnectionHolder.Application.Language.ToString());
+                // Authentication and SetData run on a thread-pool task, so this method returns before
+                // the chart has its data and any exception thrown inside the task is not observed
+                // here.
+                Task task = new Task(() =>
+                {
+                    host.Authenticate(ConnectionHolder.EventServer.ServerName, ConnectionHolder.EventServer.ServerPassword);
+                    host.SetData(folder, xml);
+                });
+                task.Start();
+            }
         }
 
         public static void InitializePertChartOperations(Form form, BillOfMaterial retriever, string rtgCode)

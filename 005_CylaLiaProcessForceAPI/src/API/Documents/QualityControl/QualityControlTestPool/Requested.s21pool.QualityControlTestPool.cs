@@ -3,10 +3,30 @@ using CylaLia.Core.DI.Database;
 
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTestPool
 {
-    // Written from its caller: the pool screen's data handler (QualityControlTestPoolDataEventHandler.6),
+    // The close check written from its caller: the pool screen's data handler (QualityControlTestPoolDataEventHandler.6),
     // which asks before a pool is closed (status CL) when this check gives 1 to 5, one message each.
     public partial class QualityControlTestPool
     {
+        /// <summary>
+        /// A new pool without a number takes the next pool number before it is added: the number its QC tests
+        /// (U_QcPoolNo), its batch report and close check name it by, which its screen shows but does not let the
+        /// user type (as a complaint takes its number).
+        /// </summary>
+        public override bool LoadToFormBeforeAdd(SAPbouiCOM.Form form)
+        {
+            if (U_QcTestPoolNo == 0)
+            {
+                var qm = new QueryManager();
+                qm.CommandText = "SELECT MAX(\"U_QcTestPoolNo\") AS \"MaxNo\" FROM \"@DORBEFEN_OQCP\"";
+                using (var rs = qm.Execute(Token))
+                {
+                    object max = rs.RecordCount == 0 ? null : rs.Fields.Item("MaxNo").Value;
+                    U_QcTestPoolNo = (max == null || max is DBNull ? 0 : Convert.ToInt32(max)) + 1;
+                }
+            }
+            return base.LoadToFormBeforeAdd(form);
+        }
+
         /// <summary>
         /// Whether the pool's test status can close it. 0: yes; 5: the pool's test status is neither
         /// passed (PS) nor failed (FL); passed with fewer of its QC tests (U_QcPoolNo, the pool's
