@@ -35,7 +35,7 @@ namespace SAPbouiCOM
         internal static DbResult Select(string table, Conditions conditions, string orderBy = null)
         {
             var args = new List<object>();
-            var where = Where(conditions, args);
+            var where = Where(conditions, args, Dates(table));
             var sql = "SELECT * FROM " + Quote(table) + (where.Length > 0 ? " WHERE " + where : string.Empty);
             if (!string.IsNullOrEmpty(orderBy)) sql += " ORDER BY " + Quote(orderBy);
             return Query(sql, args.ToArray());
@@ -43,8 +43,13 @@ namespace SAPbouiCOM
 
         internal static string Quote(string name) => "\"" + name.Replace("\"", "\"\"") + "\"";
 
-        /// <summary>The SQL of conditions as the client's list of conditions reads them: brackets, relationships, operations.</summary>
-        internal static string Where(Conditions conditions, List<object> args)
+        /// <summary>The date fields of a table, which conditions compare as dates.</summary>
+        internal static HashSet<string> Dates(string table) =>
+            new HashSet<string>(Columns(table).Where(c => c.Type == BoFieldsType.ft_Date).Select(c => c.Name), StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>The SQL of conditions as the client's list of conditions reads them: brackets, relationships, operations;
+        /// a date field (of those named) is compared as a date with the value read as one (as the client gives dates, 20261216).</summary>
+        internal static string Where(Conditions conditions, List<object> args, ICollection<string> dates = null)
         {
             if (conditions == null || conditions.Count == 0) return string.Empty;
             var sb = new StringBuilder();
@@ -52,7 +57,7 @@ namespace SAPbouiCOM
             {
                 var c = conditions.Item(i);
                 sb.Append(new string('(', Math.Max(0, c.BracketOpenNum)));
-                sb.Append(Test(c, args));
+                sb.Append(Test(c, args, dates != null && dates.Contains(c.Alias)));
                 sb.Append(new string(')', Math.Max(0, c.BracketCloseNum)));
                 if (i < conditions.Count - 1)
                     sb.Append(c.Relationship == BoConditionRelationship.cr_OR ? " OR " : " AND ");
@@ -60,7 +65,7 @@ namespace SAPbouiCOM
             return sb.ToString();
         }
 
-        private static string Test(Condition c, List<object> args)
+        private static string Test(Condition c, List<object> args, bool date)
         {
             string field = Quote(c.Alias);
             string P(string v)
@@ -68,35 +73,38 @@ namespace SAPbouiCOM
                 args.Add(v ?? string.Empty);
                 return "@p" + (args.Count - 1);
             }
+            string D(string v) => date ? "CAST(" + P(v) + " AS DATE)" : P(v);
             string other = c.CompareFields ? Quote(c.ComparedAlias) : null;
             string text = "CAST(" + field + " AS VARCHAR)";
+            string value = date ? "CAST(" + field + " AS DATE)" : text;
             switch (c.Operation)
             {
-                case BoConditionOperation.co_EQUAL: return text + " = " + (other ?? P(c.CondVal));
-                case BoConditionOperation.co_NOT_EQUAL: return "(" + text + " <> " + (other ?? P(c.CondVal)) + " OR " + field + " IS NULL)";
-                case BoConditionOperation.co_GRATER_THAN: return Compare(field, ">", c, P, other);
-                case BoConditionOperation.co_LESS_THAN: return Compare(field, "<", c, P, other);
+                case BoConditionOperation.co_EQUAL: return value + " = " + (other ?? D(c.CondVal));
+                case BoConditionOperation.co_NOT_EQUAL: return "(" + value + " <> " + (other ?? D(c.CondVal)) + " OR " + field + " IS NULL)";
+                case BoConditionOperation.co_GRATER_THAN: return Compare(field, ">", c, P, other, date);
+                case BoConditionOperation.co_LESS_THAN: return Compare(field, "<", c, P, other, date);
                 case BoConditionOperation.co_GRATER_EQUAL:
-                case BoConditionOperation.co_NOT_LESS_THAN: return Compare(field, ">=", c, P, other);
+                case BoConditionOperation.co_NOT_LESS_THAN: return Compare(field, ">=", c, P, other, date);
                 case BoConditionOperation.co_LESS_EQUAL:
-                case BoConditionOperation.co_NOT_GRATER_THAN: return Compare(field, "<=", c, P, other);
+                case BoConditionOperation.co_NOT_GRATER_THAN: return Compare(field, "<=", c, P, other, date);
                 case BoConditionOperation.co_CONTAIN: return text + " LIKE '%' || " + P(c.CondVal) + " || '%'";
                 case BoConditionOperation.co_NOT_CONTAIN: return text + " NOT LIKE '%' || " + P(c.CondVal) + " || '%'";
                 case BoConditionOperation.co_START: return text + " LIKE " + P(c.CondVal) + " || '%'";
                 case BoConditionOperation.co_END: return text + " LIKE '%' || " + P(c.CondVal);
-                case BoConditionOperation.co_BETWEEN: return "(" + Compare(field, ">=", c, P, null) + " AND " + Compare(field, "<=", new Condition { CondVal = c.CondEndVal }, P, null) + ")";
-                case BoConditionOperation.co_NOT_BETWEEN: return "NOT (" + Compare(field, ">=", c, P, null) + " AND " + Compare(field, "<=", new Condition { CondVal = c.CondEndVal }, P, null) + ")";
+                case BoConditionOperation.co_BETWEEN: return "(" + Compare(field, ">=", c, P, null, date) + " AND " + Compare(field, "<=", new Condition { CondVal = c.CondEndVal }, P, null, date) + ")";
+                case BoConditionOperation.co_NOT_BETWEEN: return "NOT (" + Compare(field, ">=", c, P, null, date) + " AND " + Compare(field, "<=", new Condition { CondVal = c.CondEndVal }, P, null, date) + ")";
                 case BoConditionOperation.co_IS_NULL: return "(" + field + " IS NULL OR " + text + " = '')";
                 case BoConditionOperation.co_NOT_NULL: return "(" + field + " IS NOT NULL AND " + text + " <> '')";
             }
             return "1 = 1";
         }
 
-        /// <summary>An ordering comparison: numeric when the value is a number, else as text.</summary>
-        private static string Compare(string field, string op, Condition c, Func<string, string> p, string other)
+        /// <summary>An ordering comparison: as dates on a date field, numeric when the value is a number, else as text.</summary>
+        private static string Compare(string field, string op, Condition c, Func<string, string> p, string other, bool date)
         {
             if (other != null) return field + " " + op + " " + other;
             var v = c.CondVal ?? string.Empty;
+            if (date) return "CAST(" + field + " AS DATE) " + op + " CAST(" + p(v) + " AS DATE)";
             if (double.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out _))
                 return "CAST(" + field + " AS DOUBLE PRECISION) " + op + " CAST(" + p(v) + " AS DOUBLE PRECISION)";
             return "CAST(" + field + " AS VARCHAR) " + op + " " + p(v);

@@ -324,7 +324,7 @@ namespace SAPbouiCOM
             else throw new ComException("The stand-in client has no list of object " + cfl.ObjectType);
             var conditions = cfl.CurrentConditions.Copy();
             var args = new List<object>();
-            var where = Db.Where(conditions, args);
+            var where = Db.Where(conditions, args, Db.Dates(table));
             args.Add(value ?? string.Empty);
             var sql = "SELECT * FROM " + Db.Quote(table) + " WHERE " + (where.Length > 0 ? "(" + where + ") AND " : string.Empty)
                 + "CAST(" + Db.Quote(key) + " AS VARCHAR) = @p" + (args.Count - 1);
