@@ -48,7 +48,7 @@ namespace SAPbouiCOM
             new HashSet<string>(Columns(table).Where(c => c.Type == BoFieldsType.ft_Date).Select(c => c.Name), StringComparer.OrdinalIgnoreCase);
 
         /// <summary>The SQL of conditions as the client's list of conditions reads them: brackets, relationships, operations;
-        /// a date field (of those named) is compared as a date with the value read as one (as the client gives dates, 20261216).</summary>
+        /// a date field (of those named) is compared as a date with a date value (as the client gives dates, 20261216).</summary>
         internal static string Where(Conditions conditions, List<object> args, ICollection<string> dates = null)
         {
             if (conditions == null || conditions.Count == 0) return string.Empty;
@@ -57,13 +57,16 @@ namespace SAPbouiCOM
             {
                 var c = conditions.Item(i);
                 sb.Append(new string('(', Math.Max(0, c.BracketOpenNum)));
-                sb.Append(Test(c, args, dates != null && dates.Contains(c.Alias)));
+                sb.Append(Test(c, args, dates != null && dates.Contains(c.Alias) && IsDate(c.CondVal)));
                 sb.Append(new string(')', Math.Max(0, c.BracketCloseNum)));
                 if (i < conditions.Count - 1)
                     sb.Append(c.Relationship == BoConditionRelationship.cr_OR ? " OR " : " AND ");
             }
             return sb.ToString();
         }
+
+        private static bool IsDate(string value) =>
+            DateTime.TryParseExact(value ?? string.Empty, new[] { "yyyyMMdd", "yyyy-MM-dd" }, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out _);
 
         private static string Test(Condition c, List<object> args, bool date)
         {

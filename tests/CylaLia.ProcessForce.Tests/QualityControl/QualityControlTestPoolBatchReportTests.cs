@@ -1,10 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.Reflection;
-using CylaLia.Core.Connection;
-using CylaLia.Core.UI.Events;
-using CylaLia.Core.UI.Forms;
-using static CylaLia.Core.UI.UIInitializator;
 using CylaLia.ProcessForce.Tests.API;
 using Npgsql;
 using Xunit;
@@ -14,8 +8,8 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
 {
     /// <summary>
     /// The QC test pool screen (menu DORBEFEN_QCPool), opened behind the licence check on a database
-    /// of its own that holds 001's pool, QC test and additional batch details tables: the batch
-    /// report entry of its context menu shows the batches of the pool's QC tests.
+    /// of its own that holds 001's pool, QC test and additional batch details tables: a pool added there takes the next
+    /// pool number, and the batch report entry of its context menu shows the batches of the pool's QC tests.
     /// </summary>
     public class QualityControlTestPoolBatchReportTests
     {
@@ -32,31 +26,25 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
                 // The numbering series the screen lists (the pool's and the goods receipt PO's), two QC
                 // tests of pool 7 (batches B1, B2) and one of pool 8 (batch B3).
                 using (var reset = new NpgsqlCommand(@"INSERT INTO ""NNM1"" (""Series"", ""SeriesName"", ""ObjectCode"") VALUES (901, 'Primary', 'DORBEFEN_QCPool'), (902, 'Primary', '20') ON CONFLICT DO NOTHING;
-                    DELETE FROM ""@DORBEFEN_QCT2""; DELETE FROM ""@DORBEFEN_OQCT"";
+                    DELETE FROM ""@DORBEFEN_QCT2""; DELETE FROM ""@DORBEFEN_OQCT""; DELETE FROM ""@DORBEFEN_OQCP"";
+                    INSERT INTO ""@DORBEFEN_OQCP"" (""DocEntry"", ""DocNum"", ""U_QcTestPoolNo"") VALUES (90, 90, 6);
                     INSERT INTO ""@DORBEFEN_OQCT"" (""DocEntry"", ""DocNum"", ""U_ItemCode"", ""U_QcPoolNo"") VALUES (1, 101, 'A100', 7), (2, 102, 'A100', 8), (3, 103, 'A100', 7);
                     INSERT INTO ""@DORBEFEN_QCT2"" (""DocEntry"", ""LineId"", ""U_Batch"") VALUES (1, 1, 'B1'), (2, 1, 'B3'), (3, 1, 'B2')", db))
                     reset.ExecuteNonQuery();
             }
 
-            var api = new Gui.SboGuiApi();
-            api.Connect("0");
-            Gui.Application application = api.GetApplication();
-            ConnectionHolder.Application = application;
-            Assembly.Load("CylaLia.ProcessForce.UI");
-            EventRegisterHelper.Register();
-            ItemEventRegister.RegisterAllEvents();
-
-            Gui.Form pool = FormDispatcher.Dispatch("DORBEFEN_QCPool").LoadForm();
-            Gui.DBDataSource header = pool.DataSources.DBDataSources.Item("@DORBEFEN_OQCP");
-            if (header.Size == 0)
-                header.InsertRecord(0);
-            header.SetValue("U_QcTestPoolNo", 0, "7");
-            pool.Mode = Gui.BoFormMode.fm_OK_MODE;
-
-            // The user right-clicks the pool and picks the batch report entry from the menu shown.
-            var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
-            run.Invoke(null, new object[] { application, "rclick", new List<string> { pool.UniqueID, "SeriesCmb" } });
-            run.Invoke(null, new object[] { application, "menu", new List<string> { "DORBEFEN_QCTBatchRpt", pool.UniqueID } });
+            // The user adds a pool (it takes the next pool number, 7), finds it and picks the batch report entry from its right-click menu.
+            var user = new UserSession();
+            string pool = user.Open("DORBEFEN_QCPool");
+            user.Do("menu", "1282");
+            user.Do("set", pool, "DescriptionTbx", "Acid pool");
+            user.Do("press", pool, "1");
+            user.Do("menu", "1281");
+            user.Do("set", pool, "DescriptionTbx", "Acid pool");
+            user.Do("press", pool, "1");
+            user.Do("rclick", pool, "DescriptionTbx");
+            user.Do("menu", "DORBEFEN_QCTBatchRpt", pool);
+            Gui.Application application = user.Application;
 
             Gui.Form report = null;
             for (int i = 0; i < application.Forms.Count; i++)

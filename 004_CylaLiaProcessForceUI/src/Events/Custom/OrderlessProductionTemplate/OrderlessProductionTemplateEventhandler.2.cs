@@ -231,7 +231,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OrderlessProductionTemplate
                         IOrderlessProductionTemplate document = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.orderlessProductionTemplate) as IOrderlessProductionTemplate;
                         if (cflEvent.ChooseFromListUID == "DORBEFEN_OBOM" || cflEvent.ChooseFromListUID == "DORBEFEN_OBOM.1")
                         {
-                            ((object)document as UIUDOBean).LoadFromForm(form, true);
+                            ((object)document as UIUDOBean).LoadFromForm(form);
                             document.Lines.SetCurrentLine(itemEvent.Row - 1);
                             // The first selected row's Code becomes the line's bill of materials;
                             // any further selected rows are ignored.
@@ -244,7 +244,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OrderlessProductionTemplate
                         }
                         if (cflEvent.ChooseFromListUID == "DORBEFEN_ORTG")
                         {
-                            ((object)document as UIUDOBean).LoadFromForm(form, true);
+                            ((object)document as UIUDOBean).LoadFromForm(form);
                             document.Lines.SetCurrentLine(itemEvent.Row - 1);
                             // The routing list returns the routing code in U_RtgCode, not in Code.
                             document.Lines.U_RtgCode = cflEvent.SelectedObjects.GetValue("U_RtgCode", 0);

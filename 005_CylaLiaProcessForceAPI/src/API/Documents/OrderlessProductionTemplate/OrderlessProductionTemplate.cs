@@ -29,6 +29,15 @@ namespace CylaLia.ProcessForce.API.Documents.OrderlessProductionTemplate
         public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
         public DateTime U_Date { get { return Get<DateTime>(); } set { Set(value); } }
 
+        /// <summary>
+        /// Read from its screen with what was typed into its lines: the screen's handlers reload the template from the form after a
+        /// pick or a choice in a line, to keep what the user has not saved yet.
+        /// </summary>
+        void UIUDOBean.LoadFromForm(SAPbouiCOM.Form form)
+        {
+            LoadFromForm(form, true);
+        }
+
         public IOrderlessProductionTemplateLines Lines
         {
             get { return lines; }

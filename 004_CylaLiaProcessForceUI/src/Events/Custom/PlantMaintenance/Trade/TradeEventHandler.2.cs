@@ -107,7 +107,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                                     // and it is written back. This keeps edits the user has not
                                     // saved yet.
                                     var trade = (ITrade)UdoFactoryClass.CreateDocument("", ObjectTypes.TradeUDO);
-                                    ((UIUDOBean)trade).LoadFromForm(Form, true);
+                                    ((UIUDOBean)trade).LoadFromForm(Form);
                                     switch (cflEvent.ChooseFromListUID)
                                     {
                                         case "CFLQualifications":
@@ -289,7 +289,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                     {
                         Form.Freeze(true);
                         var trade = (ITrade)UdoFactoryClass.CreateDocument("", ObjectTypes.TradeUDO);
-                        ((UIUDOBean)trade).LoadFromForm(Form, true);
+                        ((UIUDOBean)trade).LoadFromForm(Form);
                         ((UIUDOBean)trade).LoadToForm(Form);
                     }
                     finally

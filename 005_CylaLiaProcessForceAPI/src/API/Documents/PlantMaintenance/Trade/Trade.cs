@@ -30,6 +30,15 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Trade
         public string U_Description { get { return Get<string>(); } set { Set(value); } }
         public string U_Class { get { return Get<string>(); } set { Set(value); } }
 
+        /// <summary>
+        /// Read from its screen with what was typed into its lines: the screen's handlers reload the trade from the form after a
+        /// pick or a choice in a line, to keep what the user has not saved yet.
+        /// </summary>
+        void UIUDOBean.LoadFromForm(SAPbouiCOM.Form form)
+        {
+            LoadFromForm(form, true);
+        }
+
         public IRate Rates
         {
             get { return rates; }
