@@ -32,8 +32,8 @@ namespace SAPbouiCOM
                         app.Forms.Activate(on);
                     }
                     if (!ClientMenus.Click(app, args[0])) Client.Error("no menu " + args[0]);
-                    // A submenu picked opens; the menu stays up for the pick of one of its entries.
-                    if (pick && app.MenuRegistry[args[0]].Type != BoMenuType.mt_POPUP) UserActions.CloseMenu(app);
+                    // A submenu picked opens; the menu stays up for the pick of one of its entries (an entry its handler removed is none).
+                    if (pick && !(app.MenuRegistry.TryGetValue(args[0], out var picked) && picked.Type == BoMenuType.mt_POPUP)) UserActions.CloseMenu(app);
                     return;
                 case "show":
                     if (!Need(args, 1, "show <form>")) return;

@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
 {
     /// <summary>
     /// The down time screen (menu DORBEFEN_DownTime) on a database of its own with 001's down time
-    /// object: a down time added there is saved and its add ends without an error.
+    /// object: a down time added there is saved and its add ends without an error; Find brings it back by its number.
     /// </summary>
     public class DownTimeScreenAddTests
     {
@@ -40,6 +40,14 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
             saved.DoQuery("SELECT \"U_RscCode\" FROM \"@DORBEFEN_ODTM\"");
             Assert.Equal(1, saved.RecordCount);
             Assert.Equal("MILL", saved.Fields.Item("U_RscCode").Value);
+
+            // A second one, then the first found by the document number typed into its box.
+            ((Gui.EditText)form.Items.Item("rscCodBox").Specific).Value = "SAW";
+            form.Items.Item("1").Click();
+            application.ActivateMenuItem("1281");
+            ((Gui.EditText)form.Items.Item("porDNmBox").Specific).Value = "1";
+            form.Items.Item("1").Click();
+            Assert.Equal("MILL", ((Gui.EditText)form.Items.Item("rscCodBox").Specific).Value);
         }
     }
 }
