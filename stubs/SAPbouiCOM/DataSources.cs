@@ -69,6 +69,7 @@ namespace SAPbouiCOM
     public partial class DBDataSource
     {
         private List<string> fieldNames;
+        private Dictionary<string, string> newRecord;
         private readonly List<Dictionary<string, string>> records = new List<Dictionary<string, string>>();
 
         internal DBDataSource(string tableName)
@@ -123,11 +124,15 @@ namespace SAPbouiCOM
             records[RecordNumber][field] = NewVal ?? string.Empty;
         }
 
-        /// <summary>Inserts an empty record at the position (the end when past it).</summary>
-        public void InsertRecord(int RecordNumber)
+        /// <summary>Inserts a new record at the position (the end when past it), its fields as the client gives them.</summary>
+        public void InsertRecord(int RecordNumber) => InsertRecord(RecordNumber, false);
+
+        /// <summary>Inserts a record, all fields empty (a find's) or as the client gives a new one.</summary>
+        internal void InsertRecord(int RecordNumber, bool empty)
         {
             var rec = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-            foreach (var f in FieldNames) rec[f] = string.Empty;
+            if (newRecord == null) newRecord = Db.NewRecord(TableName);
+            foreach (var f in FieldNames) rec[f] = !empty && newRecord.TryGetValue(f, out var v) ? v : string.Empty;
             if (RecordNumber < 0 || RecordNumber > records.Count) records.Add(rec);
             else records.Insert(RecordNumber, rec);
         }

@@ -31,6 +31,22 @@ namespace SAPbouiCOM
             return Query("SELECT * FROM " + Quote(table) + " WHERE 1 = 0").Columns;
         }
 
+        /// <summary>What the client gives a new record of the table: each user field its default value, an empty number 0.</summary>
+        internal static Dictionary<string, string> NewRecord(string table)
+        {
+            var values = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            var columns = Query("SELECT column_name, column_default, data_type FROM information_schema.columns WHERE table_schema = current_schema() AND table_name = @p0", table);
+            foreach (var row in columns.Rows)
+            {
+                var name = (string)row[0];
+                if (!name.StartsWith("U_")) continue;
+                var dflt = System.Text.RegularExpressions.Regex.Match(row[1] as string ?? string.Empty, @"^'((?:[^']|'')*)'|^(-?[0-9.]+)$");
+                if (dflt.Success) values[name] = dflt.Groups[1].Success ? dflt.Groups[1].Value.Replace("''", "'") : dflt.Groups[2].Value;
+                else if ((string)row[2] == "numeric" || (string)row[2] == "double precision") values[name] = "0";
+            }
+            return values;
+        }
+
         /// <summary>The records of a table that meet the conditions, in key order; the values go as parameters.</summary>
         internal static DbResult Select(string table, Conditions conditions, string orderBy = null)
         {

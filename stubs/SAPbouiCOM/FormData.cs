@@ -32,13 +32,13 @@ namespace SAPbouiCOM
             return true;
         }
 
-        /// <summary>An empty record for add or find mode: DB data sources hold one empty record, matrices none.</summary>
+        /// <summary>A new record for add mode, an empty one for find mode: DB data sources hold one record, matrices none.</summary>
         internal static void NewRecord(Form form)
         {
             foreach (var db in form.DataSources.DBDataSources.All)
             {
                 db.Clear();
-                if (db == MainSource(form)) db.InsertRecord(0);
+                if (db == MainSource(form)) db.InsertRecord(0, form.Mode == BoFormMode.fm_FIND_MODE);
             }
             foreach (var m in form.Items.All.Select(i => i.Specific).OfType<Matrix>())
                 if (m.Columns.All.Any(c => c.DataBind.DataBound && !c.DataBind.ToDataTable && !string.IsNullOrEmpty(c.DataBind.TableName)))
