@@ -52,6 +52,44 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
             LoadToForm(form);
         }
 
+        /// <summary>The bill is shown with its revision list refreshed (LoadToFormWithourRefreshingComboBoxes leaves it).</summary>
+        void UIUDOBean.LoadToForm(SAPbouiCOM.Form form)
+        {
+            LoadToForm(form);
+            RefreshRevisionComboBox(form);
+        }
+
+        public override void LoadToFormAfterLoad(SAPbouiCOM.Form form)
+        {
+            base.LoadToFormAfterLoad(form);
+            RefreshRevisionComboBox(form);
+        }
+
+        /// <summary>On a form with the bill's revision combo box (13): its values are the revisions of the bill's item.</summary>
+        private void RefreshRevisionComboBox(SAPbouiCOM.Form form)
+        {
+            SAPbouiCOM.ComboBox comboBox = null;
+            for (int i = 0; i < form.Items.Count; i++)
+            {
+                if (form.Items.Item(i).UniqueID == "13")
+                {
+                    comboBox = form.Items.Item(i).Specific as SAPbouiCOM.ComboBox;
+                }
+            }
+            if (comboBox == null)
+            {
+                return;
+            }
+            while (comboBox.ValidValues.Count > 0)
+            {
+                comboBox.ValidValues.Remove(0, SAPbouiCOM.BoSearchKey.psk_Index);
+            }
+            foreach (var revision in Tools.ItemUtils.ItemDetails.GetListOfRevisonsForItem(Token, U_ItemCode ?? string.Empty))
+            {
+                comboBox.ValidValues.Add(revision.Key, revision.Value);
+            }
+        }
+
         public void LoadToFormWithoutUIOperations(SAPbouiCOM.Form form, params string[] parts)
         {
             LoadToForm(form, parts);
