@@ -10,7 +10,7 @@
 // OVER) as (ARRAY_AGG(x ORDER BY y))[1], and COALESCE(x, '') as COALESCE(CAST(x AS TEXT), '') (HANA reads the empty
 // string as a value of x's type, so a date or number column is tested for NULL or empty that way), and HANA's local temporary
 // table ("#NAME", kept for the session) as a table, since the stand-in reads through pooled connections (the company drops
-// its "#" tables when it disconnects). The framework's direct record set (CylaLia.Core's CTRecordset),
+// its "#" tables when it disconnects), and a SQLScript procedure as a PL/pgSQL one (PlProcedure). The framework's direct record set (CylaLia.Core's CTRecordset),
 // which runs the add-on's SQL on the same database, reads it the same way.
 using System;
 using System.Collections.Generic;
@@ -60,6 +60,11 @@ namespace SAPbobsCOM
             {
                 sql = "DO $sqlscript$ BEGIN" + block.Groups[1].Value + "END $sqlscript$";
             }
+            Match procedure = Procedure.Match(sql);
+            if (procedure.Success)
+            {
+                sql = PlProcedure(procedure);
+            }
             // HANA's UPDATE "TAB" T0 SET .. FROM "TAB" T0, ..: the update of the alias that its FROM clause names.
             sql = UpdateTableAlias.Replace(sql, m => InLiteral(sql, m.Index)
                 || !Regex.IsMatch(sql.Substring(m.Index + m.Length), @"\bFROM\b[^;]*\s" + Regex.Escape(m.Groups[2].Value) + @"\b", RegexOptions.IgnoreCase)
@@ -99,6 +104,47 @@ namespace SAPbobsCOM
                 string body = sql.Substring(m.Index + m.Length, end - (m.Index + m.Length));
                 sql = head + body.TrimEnd() + " LIMIT " + m.Groups[2].Value + (end < sql.Length ? " " : string.Empty) + sql.Substring(end);
             }
+        }
+
+        private static readonly Regex Procedure = new Regex(@"^\s*CREATE\s+PROCEDURE\s+(.+?)\s*\((.*?)\)\s*LANGUAGE\s+SQLSCRIPT\s+AS\s+BEGIN\b(.*)\bEND\s*;?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+
+        private static readonly Regex Declaration = new Regex(@"^\s*DECLARE\s+([^;]*;)", RegexOptions.IgnoreCase);
+
+        private static readonly Regex ResultSet = new Regex(@"\bSELECT\s+([^;]*?)\s+AS\s+(""[^""]+"")\s+FROM\s+DUMMY\s*;\s*$", RegexOptions.IgnoreCase);
+
+        private static readonly Regex ScriptWords = new Regex(@"(?<!:):(?=[""A-Za-z_])|\bEXEC\b|\bWHILE\b(?=.*?\bDO\b)|\bDO\b|\bEND\s+WHILE\b", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+
+        /// <summary>HANA's procedure CREATE PROCEDURE name (params) LANGUAGE SQLSCRIPT AS BEGIN [DECLARE ..;] .. END as a PL/pgSQL
+        /// procedure: its declarations before its BEGIN, :variable as variable, EXEC as EXECUTE, WHILE .. DO .. END WHILE as
+        /// WHILE .. LOOP .. END LOOP, and its result set, a closing SELECT x AS "Name" FROM DUMMY, as its INOUT parameter "Name"
+        /// (which CALL returns as its one row).</summary>
+        private static string PlProcedure(Match procedure)
+        {
+            string parameters = procedure.Groups[2].Value, body = procedure.Groups[3].Value, declarations = string.Empty;
+            for (Match d = Declaration.Match(body); d.Success; d = Declaration.Match(body))
+            {
+                declarations += " " + d.Groups[1].Value;
+                body = body.Substring(d.Length);
+            }
+            Match result = ResultSet.Match(body);
+            if (result.Success && !InLiteral(body, result.Index))
+            {
+                parameters += ", INOUT " + result.Groups[2].Value + " TEXT DEFAULT NULL";
+                body = body.Substring(0, result.Index) + result.Groups[2].Value + " := " + result.Groups[1].Value + ";\n";
+            }
+            bool inWhile = false;
+            body = ScriptWords.Replace(body, m =>
+            {
+                if (InLiteral(body, m.Index)) return m.Value;
+                string word = m.Value.ToUpperInvariant();
+                if (word == ":") return string.Empty;
+                if (word == "EXEC") return "EXECUTE";
+                if (word == "WHILE") { inWhile = true; return m.Value; }
+                if (word == "DO" && inWhile) { inWhile = false; return "LOOP"; }
+                return word == "DO" ? m.Value : "END LOOP";
+            });
+            return "CREATE PROCEDURE " + procedure.Groups[1].Value + " (" + parameters + ") LANGUAGE plpgsql AS $sqlscript$"
+                + (declarations.Length > 0 ? " DECLARE" + declarations : string.Empty) + " BEGIN" + body + "END $sqlscript$";
         }
 
         private static readonly Regex UpdateTableAlias = new Regex(@"\bUPDATE\s+(""[^""]+""|[A-Za-z_][A-Za-z0-9_]*)\s+(?!SET\b)([A-Za-z_][A-Za-z0-9_]*)\s+SET\b", RegexOptions.IgnoreCase);
