@@ -311,7 +311,6 @@ namespace CylaLia.ProcessForce.API.Documents.Service { internal static class Nam
 namespace CylaLia.ProcessForce.API.Documents.Settings { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.Shared { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.Shift { internal static class NamespaceMarker { } }
-namespace CylaLia.ProcessForce.API.Documents.SimpleProductionPlanning { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.Teams { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.TimeEntry { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.TimeQuantityRegistration { internal static class NamespaceMarker { } }
