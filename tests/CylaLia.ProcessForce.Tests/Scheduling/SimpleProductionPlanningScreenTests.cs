@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
@@ -45,6 +46,37 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
             Assert.Equal("42", ((EditText)matrix.Columns.Item("morDcECol").Cells.Item(1).Specific).Value);
             Assert.Equal("CUT", ((EditText)matrix.Columns.Item("oprCodCol").Cells.Item(1).Specific).Value);
             form.Close();
+        }
+
+        // The operations selector (sppSelFrm) opened with the planning screen's status table handed over by the
+        // transferer lists the operations not yet assigned, numbered anew, and lets one be selected.
+        [Fact]
+        public void TheSelectorListsThePlanningsUnassignedOperations()
+        {
+            var api = new SboGuiApi();
+            api.Connect("0");
+            Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+            Form planning = FormDispatcher.Dispatch("DORBEFEN_23").LoadForm();
+            DataTable status = planning.DataSources.DataTables.Item("statusDt");
+            status.Rows.Add(2);
+            foreach (int row in new[] { 0, 1 })
+            {
+                status.SetValue("morDcECol", row, 7 + row);
+                status.SetValue("oprCodCol", row, row == 0 ? "CUT" : "BAKE");
+                status.SetValue("oprAsgCol", row, row == 0 ? "Y" : "N");
+            }
+            Assembly.Load("CylaLia.ProcessForce.UI").GetType("CylaLia.ProcessForce.UI.Events.Helpers.SimpleProductionPlanningDataTransferer")
+                .GetField("CurrentDataTable").SetValue(null, status);
+
+            Form selector = FormDispatcher.Dispatch("sppSelFrm").LoadForm();
+            Matrix operations = (Matrix)selector.Items.Item("operMtx").Specific;
+            Assert.Equal("1 8 BAKE", string.Join(" ", new[] { "rowNoCol", "morDcECol", "oprCodCol" }
+                .Select(column => ((EditText)operations.Columns.Item(column).Cells.Item(1).Specific).Value)));
+            Assert.True(selector.Items.Item("selectBtn").Enabled);
         }
     }
 }

@@ -1,0 +1,52 @@
+// The bill of materials screen (menu DORBEFEN_2) on a database of its own: choosing the bill's item lists its
+// revisions in the revision combo box (13), the quantity's validation works out the total quantity at the yield a new
+// bill starts with (its user field's default, 100), and the bill is added with the revision picked.
+using System.Collections.Generic;
+using System.Reflection;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using CylaLia.Core.UI.Forms;
+using static CylaLia.Core.UI.UIInitializator;
+using CylaLia.ProcessForce.Tests.API;
+using SAPbobsCOM;
+using Xunit;
+using Gui = SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tests.BillOfMaterials
+{
+    public class BillOfMaterialsItemRevisionTests
+    {
+        [Fact]
+        public void ChoosingTheItemListsItsRevisionsAndTheBillIsAddedWithThePickedOne()
+        {
+            Company company = FreshDatabase.Make("sbo_test_bom_itemrevisions", "BillOfMaterials", "ItemDetails");
+            var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+            rs.DoQuery("INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\") VALUES ('CAKE', 'Cake'); " +
+                "INSERT INTO \"@DORBEFEN_OIDT\" (\"Code\", \"Name\", \"U_ItemCode\") VALUES ('CAKE', 'CAKE', 'CAKE'); " +
+                "INSERT INTO \"@DORBEFEN_IDT1\" (\"Code\", \"LineId\", \"U_Code\", \"U_Description\") VALUES ('CAKE', 1, 'R1', 'First'), ('CAKE', 2, 'R2', 'Second')");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+            var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_2").LoadForm();
+            void Do(params string[] action) => run.Invoke(null, new object[] { application, action[0], new List<string>(action).GetRange(1, action.Length - 1) });
+
+            Do("choose", form.UniqueID, "7", "CAKE");
+            var revisions = ((Gui.ComboBox)form.Items.Item("13").Specific).ValidValues;
+            Assert.Equal(2, revisions.Count);
+            Assert.Equal("R2 Second", revisions.Item(1).Value + " " + revisions.Item(1).Description);
+            Do("set", form.UniqueID, "13", "R2");
+            Do("set", form.UniqueID, "Quantity", "4");
+            Assert.Equal("4", form.DataSources.UserDataSources.Item("TotalQty").Value);
+            Do("press", form.UniqueID, "1");
+
+            rs.DoQuery("SELECT \"U_ItemCode\" || ' ' || \"U_Revision\" FROM \"@DORBEFEN_OBOM\"");
+            Assert.Equal("CAKE R2", rs.Fields.Item(0).Value);
+            company.Disconnect();
+        }
+    }
+}
