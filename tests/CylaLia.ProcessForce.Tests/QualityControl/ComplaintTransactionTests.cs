@@ -91,7 +91,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
                 serials.InsertRecord(0);
                 ((Gui.Matrix)form.Items.Item("cplSnMtx").Specific).LoadFromDataSource();
                 Run("choose", form.UniqueID, "cplSnMtx", "sysNumCol", "1", "6");
-                Assert.Equal("", serials.GetValue("U_SysNumber", 0).Trim());
+                Assert.Equal("0", serials.GetValue("U_SysNumber", 0).Trim());
                 Run("choose", form.UniqueID, "cplSnMtx", "sysNumCol", "1", "5");
                 Assert.Equal("5", serials.GetValue("U_SysNumber", 0).Trim());
                 // The serial's link arrow opens the client's serial number details of it (OSRN 20).
