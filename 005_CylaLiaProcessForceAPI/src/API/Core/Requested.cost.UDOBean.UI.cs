@@ -9,23 +9,6 @@ namespace CylaLia.ProcessForce.API.Core
         /// data source reads its rows from it again.</summary>
         private static void ShowInMatrices(Form form, DBDataSource source)
         {
-            foreach (Matrix matrix in MatricesOf(form, source))
-            {
-                matrix.LoadFromDataSource();
-            }
-        }
-
-        /// <summary>What the user typed into the lines is in the matrices that show them, not yet in their data source.</summary>
-        private static void FlushMatrices(Form form, DBDataSource source)
-        {
-            foreach (Matrix matrix in MatricesOf(form, source))
-            {
-                matrix.FlushToDataSource();
-            }
-        }
-
-        private static System.Collections.Generic.IEnumerable<Matrix> MatricesOf(Form form, DBDataSource source)
-        {
             for (int i = 0; i < form.Items.Count; i++)
             {
                 Item item = form.Items.Item(i);
@@ -38,7 +21,7 @@ namespace CylaLia.ProcessForce.API.Core
                 {
                     if (string.Equals(matrix.Columns.Item(c).DataBind.TableName, source.TableName, StringComparison.OrdinalIgnoreCase))
                     {
-                        yield return matrix;
+                        matrix.LoadFromDataSource();
                         break;
                     }
                 }

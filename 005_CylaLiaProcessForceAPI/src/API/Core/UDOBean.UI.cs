@@ -162,7 +162,6 @@ namespace CylaLia.ProcessForce.API.Core
             {
                 return;
             }
-            FlushMatrices(form, source);
             child.Clear();
             for (int record = 0; record < source.Size; record++)
             {

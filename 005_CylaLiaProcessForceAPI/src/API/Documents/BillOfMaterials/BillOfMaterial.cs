@@ -65,6 +65,35 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
             RefreshRevisionComboBox(form);
         }
 
+        /// <summary>
+        /// The bill is read from its screen with its lines as the screen shows them: what the user typed into a line is in
+        /// the matrix of the lines, not yet in its data source (a quantity typed was lost to the reload of the line's
+        /// validation), so those matrices are written into their data sources first.
+        /// </summary>
+        void UIUDOBean.LoadFromForm(SAPbouiCOM.Form form)
+        {
+            FlushLineMatrices(form);
+            LoadFromForm(form);
+        }
+
+        void UIUDOBean.LoadFromForm(SAPbouiCOM.Form form, params string[] itemsToLoad)
+        {
+            FlushLineMatrices(form);
+            LoadFromForm(form, itemsToLoad);
+        }
+
+        private static void FlushLineMatrices(SAPbouiCOM.Form form)
+        {
+            for (int i = 0; i < form.Items.Count; i++)
+            {
+                SAPbouiCOM.Item item = form.Items.Item(i);
+                if (item.Specific is SAPbouiCOM.Matrix matrix && System.Array.IndexOf(new[] { "Items", "CoProducts", "Scraps", "Phantoms" }, item.UniqueID) >= 0)
+                {
+                    matrix.FlushToDataSource();
+                }
+            }
+        }
+
         /// <summary>On a form with the bill's revision combo box (13): its values are the revisions of the bill's item.</summary>
         private void RefreshRevisionComboBox(SAPbouiCOM.Form form)
         {
