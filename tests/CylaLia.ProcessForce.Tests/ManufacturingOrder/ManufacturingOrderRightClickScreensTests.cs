@@ -42,6 +42,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         public void TheQuantityRegistrationOpensForTheClickedResourceLine()
         {
             FindOrder("sbo_test_mo_rclick_tqr");
+            user.Do("press", order, "tab_6");
             user.Do("press", order, "Operation", "2");
             user.Do("rclick", order, "OprRscGrd", "U_RscCode", "0");
             user.Do("menu", "DORBEFEN_MORQTRRpt");
