@@ -36,20 +36,30 @@ namespace CylaLia.ProcessForce.Tests.Forms
             // properties and resources, and an order's operation and resource properties and resources.
             "@DORBEFEN_MFC1", "@DORBEFEN_OPR3", "@DORBEFEN_RTG2", "@DORBEFEN_RTG3", "@DORBEFEN_RTG4",
             "@DORBEFEN_MOR13", "@DORBEFEN_MOR16", "@DORBEFEN_MOR17",
+            // The same on the bill of materials technology screen for a bill's routing operations, their properties,
+            // resources and resource properties, and its operations' inputs and outputs and their properties.
+            "@DORBEFEN_BOM12", "@DORBEFEN_BOM13", "@DORBEFEN_BOM14", "@DORBEFEN_BOM15", "@DORBEFEN_BOM16", "@DORBEFEN_BOM17",
+            // A bill's routings, edited with their operations on the technology screen that the bill's right-click menu
+            // opens (its routings matrix binds them): on the bill's screen, which holds none of the operations, a matrix
+            // bound to them would write the routings it read over the ones the technology screen saved since.
+            "@DORBEFEN_BOM11",
             // Edited on screens of their own or written by the code: a pick document's picked batches and serials
             // (its selectors), their bins (the bin allocation screen) and the links between its lines; an order's
             // operation inputs and outputs and their properties (the operation binding screen), the times its time
             // recordings book and its operations' relations (the relations screen); a routing's operation relations.
             "@DORBEFEN_POR2", "@DORBEFEN_POR3", "@DORBEFEN_POR5", "@DORBEFEN_PRE2", "@DORBEFEN_PRE3", "@DORBEFEN_PRE4",
             "@DORBEFEN_MOR14", "@DORBEFEN_MOR15", "@DORBEFEN_MOR18", "@DORBEFEN_MOR20", "@DORBEFEN_RTG5",
+            // A bill's operation relations (the relations screen of its technology screen's right-click menu).
+            "@DORBEFEN_BOM20",
             // The order's distribution rule box, which its initializer binds when several dimensions are in use.
             "@DORBEFEN_OMOR.U_OcrCode",
+            // The same for the bill of materials' distribution rule box.
+            "@DORBEFEN_OBOM.U_OcrCode",
         };
 
         // Forms still without an item for each field of their object.
         private static readonly HashSet<string> ToDo = new HashSet<string>
         {
-            "DORBEFEN_BillOfMaterialsForm.xml", "DORBEFEN_BillOfMaterialsTechnologyForm.xml",
             "DORBEFEN_CalendarTemplateForm.xml", "DORBEFEN_EmployeeCalendarForm.xml", "DORBEFEN_ResourceCalendarForm.xml",
             "ResourceCalendarStandardHoursForm.xml", "CostsComparisonForm.xml", "DORBEFEN_ItemCostingForm.xml",
             "DORBEFEN_ResourceCostingForm.xml", "DORBEFEN_DownTimeForm.xml", "DORBEFEN_InventoryRegistryForm.xml",
