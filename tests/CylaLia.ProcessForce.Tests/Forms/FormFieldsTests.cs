@@ -22,16 +22,22 @@ namespace CylaLia.ProcessForce.Tests.Forms
             "U_LineNum",
             // Edited on the business partner relations screen that the form's right-click menu opens, which hands
             // its lines back to the form's data source: a matrix bound to them would write over them.
-            "@DORBEFEN_IPR2", "@DORBEFEN_TPR2", "@DORBEFEN_TPT2", "@DORBEFEN_QCT10", "@DORBEFEN_QCT11",
+            "@DORBEFEN_IPR2", "@DORBEFEN_TPR2", "@DORBEFEN_TPT2", "@DORBEFEN_QCT10", "@DORBEFEN_QCT11", "@DORBEFEN_TCL7",
+            "@DORBEFEN_TCL8", "@DORBEFEN_IDT11",
             // Edited on screens of their own: the multiple test results of a QC test, the employees and reasons
             // of a time recording's line.
             "@DORBEFEN_QCT9", "@DORBEFEN_OTR2", "@DORBEFEN_OTR3", "@DORBEFEN_ATR2", "@DORBEFEN_ATR3",
             // Shown in matrices and grids bound to data tables that the screen's code fills from these tables and
             // copies back (checklist, route tasks and checkpoints, materials, tools; the BOMs of a substitute;
-            // the certificates of an ingredient): a matrix bound to them would write over the copy.
+            // the certificates of an ingredient; the accounts of a resources accounting, a grid row an account;
+            // the inventory lines of an item's details): a matrix bound to them would write over the copy.
             "@DORBEFEN_PMS3", "@DORBEFEN_PMS5", "@DORBEFEN_PMS6", "@DORBEFEN_PMS7", "@DORBEFEN_PMS8",
             "@DORBEFEN_MOT2", "@DORBEFEN_MOT7", "@DORBEFEN_MOT8", "@DORBEFEN_MOT9", "@DORBEFEN_MOT10",
-            "@DORBEFEN_SIT2", "@DORBEFEN_IMD3", "@DORBEFEN_IID5",
+            "@DORBEFEN_MTR2", "@DORBEFEN_MTR9", "@DORBEFEN_MTR10", "@DORBEFEN_MTR11", "@DORBEFEN_MTR12",
+            "@DORBEFEN_SIT2", "@DORBEFEN_IMD3", "@DORBEFEN_IID5", "@DORBEFEN_RAC1", "@DORBEFEN_IDT13",
+            // Bound by the warehouse columns the item costing's initializer writes in place of its form's
+            // markers (a link or a combo, as warehouse costing is on or off).
+            "@DORBEFEN_ITC1.U_WhsCode", "@DORBEFEN_ITC2.U_WhsCode", "@DORBEFEN_ITC3.U_WhsCode", "@DORBEFEN_ITC5.U_WhsCode",
         };
 
         // Forms still without an item for each field of their object.
@@ -39,13 +45,10 @@ namespace CylaLia.ProcessForce.Tests.Forms
         {
             "DORBEFEN_BillOfMaterialsForm.xml", "DORBEFEN_BillOfMaterialsTechnologyForm.xml", "DORBEFEN_CalendarTemplateForm.xml",
             "DORBEFEN_EmployeeCalendarForm.xml", "DORBEFEN_ResourceCalendarForm.xml", "ResourceCalendarStandardHoursForm.xml",
-            "CostsComparisonForm.xml", "DORBEFEN_ItemCostingForm.xml", "DORBEFEN_ResourceCostingForm.xml", "DORBEFEN_DownTimeForm.xml",
-            "DORBEFEN_InventoryRegistryForm.xml", "DORBEFEN_ItemDetailsForm.xml", "ForecastForm.xml", "DORBEFEN_ManufacturingOrderForm.xml",
+            "DORBEFEN_DownTimeForm.xml", "DORBEFEN_InventoryRegistryForm.xml", "ForecastForm.xml", "DORBEFEN_ManufacturingOrderForm.xml",
             "DORBEFEN_OperationForm.xml", "OrderlessProductionDocumentForm.xml", "OrderlessProductionTemplateForm.xml",
-            "DORBEFEN_PickOrderForm.xml", "DORBEFEN_PickReceiptForm.xml", "InspectionReadingForm.xml", "MaintainableItemForm.xml",
-            "MaintenanceOrderForm.xml", "MaterialListForm.xml", "DORBEFEN_TestProtocolForm.xml", "ReasonGroupsForm.xml",
-            "DORBEFEN_ResourceForm.xml", "DORBEFEN_ResourcesAccountingForm.xml", "DORBEFEN_RoutingForm.xml", "DORBEFEN_ShiftForm.xml",
-            "DORBEFEN_TeamForm.xml",
+            "DORBEFEN_PickOrderForm.xml", "DORBEFEN_PickReceiptForm.xml", "MaterialListForm.xml", "DORBEFEN_ResourceForm.xml",
+            "DORBEFEN_RoutingForm.xml", "DORBEFEN_ShiftForm.xml",
         };
 
         [Fact]
