@@ -22,7 +22,7 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
         [Fact]
         public void PrintingTheShownRecordTakesItsCodeAsLayoutKey()
         {
-            ApiDatabase.Prepare();
+            FreshDatabase.Make("sbo_test_itemdetails_print", "ItemDetails");
             string code = "IDS" + Guid.NewGuid().ToString("N").Substring(0, 8);
             var stored = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemDetails) as IItemDetails;
             stored.Code = stored.Name = stored.U_ItemCode = code;

@@ -1,6 +1,6 @@
 // The test protocol screen (menu DORBEFEN_51): a protocol added with two property lines, the first entered
 // through the matrix's right-click add entry, the second through Data > Add Row; each property picked on a
-// new line gets the next sequence (ten more than the highest).
+// new line gets the next sequence (ten more than the highest); an expression and range typed on a line are kept.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -42,10 +42,15 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
                 user(new[] { "choose", form.UniqueID, "tprPrpMtx", "prpCodCol", "1", "1" });
                 user(new[] { "menu", "1292", form.UniqueID });
                 user(new[] { "choose", form.UniqueID, "tprPrpMtx", "prpCodCol", "2", "2" });
+
+                // Typed cells stay past the handlers' reloads: "between" opens the upper value to typing.
+                user(new[] { "cell", form.UniqueID, "tprPrpMtx", "prpExpCol", "1", "BT" });
+                user(new[] { "cell", form.UniqueID, "tprPrpMtx", "prpFrmCol", "1", "4" });
+                user(new[] { "cell", form.UniqueID, "tprPrpMtx", "prpToCol", "1", "9" });
                 user(new[] { "press", form.UniqueID, "1" });
 
-                rs.DoQuery("SELECT string_agg(concat_ws(' ', \"U_PrpCode\", \"U_Sequence\"), ', ' ORDER BY \"LineId\") FROM \"@DORBEFEN_TCL2\"");
-                Assert.Equal("PH 10, MOIST 20", rs.Fields.Item(0).Value.ToString());
+                rs.DoQuery("SELECT string_agg(concat_ws(' ', \"U_PrpCode\", \"U_Sequence\", \"U_Expression\", \"U_RangeValueFrom\"::float, \"U_RangeValueTo\"::float), ', ' ORDER BY \"LineId\") FROM \"@DORBEFEN_TCL2\"");
+                Assert.Equal("PH 10 BT 4 9, MOIST 20", rs.Fields.Item(0).Value.ToString());
             }
             finally
             {

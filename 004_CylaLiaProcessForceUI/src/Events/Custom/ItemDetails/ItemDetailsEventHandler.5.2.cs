@@ -83,7 +83,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
                 try
                 {
                     cForm.Freeze(true);
-                    (doc as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(cForm);
+                    (doc as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(cForm, true);
                     (doc as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(cForm);
                 }
                 catch (Exception ex)

@@ -121,7 +121,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Team
             {
                 var frm = itemEvent.CurrentForm;
                 var t = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Team) as ITeam;
-                (t as UIUDOBean).LoadFromForm(frm);
+                (t as UIUDOBean).LoadFromForm(frm, true);
                 if (itemEvent.ItemUID == "chhFulBox")
                 {
                     var empNOBox = frm.Items.Item("chhFulBox").Specific as EditText;

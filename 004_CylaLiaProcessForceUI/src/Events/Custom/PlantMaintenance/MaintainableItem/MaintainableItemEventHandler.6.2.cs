@@ -243,7 +243,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                     {
                         form.Freeze(true);
                         IMaintainableItem maintainableItem = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OPMI);
-                        maintainableItem.LoadFromForm(form);
+                        maintainableItem.LoadFromForm(form, true);
 
                         // SAP Business One stores an empty date as 1899-12-30, so that value, like
                         // MinValue and MaxValue, is treated as unset and replaced with today. The

@@ -156,7 +156,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                 ITestProtocol udoTestProtocol = UdoFactoryClass.CreateDocument("", ObjectTypes.Test);
 
 
-                (udoTestProtocol as UIUDOBean).LoadFromForm(form);
+                (udoTestProtocol as UIUDOBean).LoadFromForm(form, true);
 
                 // Matrix rows are 1-based in the event while document lines are 0-based, so row 3
                 // selects line 2.
@@ -185,7 +185,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                 ITestProtocol udoTestProtocol = UdoFactoryClass.CreateDocument("", ObjectTypes.Test);
 
 
-                (udoTestProtocol as UIUDOBean).LoadFromForm(form);
+                (udoTestProtocol as UIUDOBean).LoadFromForm(form, true);
 
                 // Same 1-based to 0-based conversion as for the test properties: row 1 is line 0.
                 udoTestProtocol.ItemProperties.SetCurrentLine(itemEvent.Row - 1);

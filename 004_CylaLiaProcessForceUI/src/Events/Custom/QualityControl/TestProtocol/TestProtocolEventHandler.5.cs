@@ -170,7 +170,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                     try
                     {
                         form.Freeze(true);
-                        (frq as UIUDOBean).LoadFromForm(form);
+                        (frq as UIUDOBean).LoadFromForm(form, true);
                         (frq as UIUDOBean).LoadToForm(form);
                     }
                     catch (Exception exception)
