@@ -22,16 +22,19 @@ namespace CylaLia.ProcessForce.Tests.Forms
             "U_LineNum",
             // Edited on the business partner relations screen that the form's right-click menu opens, which hands
             // its lines back to the form's data source: a matrix bound to them would write over them.
-            "@DORBEFEN_IPR2", "@DORBEFEN_TPR2", "@DORBEFEN_TPT2", "@DORBEFEN_QCT10", "@DORBEFEN_QCT11",
+            "@DORBEFEN_IPR2", "@DORBEFEN_TPR2", "@DORBEFEN_TPT2", "@DORBEFEN_QCT10", "@DORBEFEN_QCT11", "@DORBEFEN_TCL7",
+            "@DORBEFEN_TCL8", "@DORBEFEN_IDT11",
             // Edited on screens of their own: the multiple test results of a QC test, the employees and reasons
             // of a time recording's line.
             "@DORBEFEN_QCT9", "@DORBEFEN_OTR2", "@DORBEFEN_OTR3", "@DORBEFEN_ATR2", "@DORBEFEN_ATR3",
             // Shown in matrices and grids bound to data tables that the screen's code fills from these tables and
             // copies back (checklist, route tasks and checkpoints, materials, tools; the BOMs of a substitute;
-            // the certificates of an ingredient): a matrix bound to them would write over the copy.
+            // the certificates of an ingredient; the accounts of a resources accounting, a grid row an account;
+            // the inventory lines of an item's details): a matrix bound to them would write over the copy.
             "@DORBEFEN_PMS3", "@DORBEFEN_PMS5", "@DORBEFEN_PMS6", "@DORBEFEN_PMS7", "@DORBEFEN_PMS8",
             "@DORBEFEN_MOT2", "@DORBEFEN_MOT7", "@DORBEFEN_MOT8", "@DORBEFEN_MOT9", "@DORBEFEN_MOT10",
-            "@DORBEFEN_SIT2", "@DORBEFEN_IMD3", "@DORBEFEN_IID5",
+            "@DORBEFEN_MTR2", "@DORBEFEN_MTR9", "@DORBEFEN_MTR10", "@DORBEFEN_MTR11", "@DORBEFEN_MTR12",
+            "@DORBEFEN_SIT2", "@DORBEFEN_IMD3", "@DORBEFEN_IID5", "@DORBEFEN_RAC1", "@DORBEFEN_IDT13",
             // The same for a forecast's rows, an operation's resource properties, a routing's operation and resource
             // properties and resources, and an order's operation and resource properties and resources.
             "@DORBEFEN_MFC1", "@DORBEFEN_OPR3", "@DORBEFEN_RTG2", "@DORBEFEN_RTG3", "@DORBEFEN_RTG4",
@@ -53,17 +56,6 @@ namespace CylaLia.ProcessForce.Tests.Forms
             "@DORBEFEN_BOM20",
             // The order's distribution rule box, which its initializer binds when several dimensions are in use.
             "@DORBEFEN_OMOR.U_OcrCode",
-            // The same for the bill of materials' distribution rule box.
-            "@DORBEFEN_OBOM.U_OcrCode",
-        };
-
-        // Forms still without an item for each field of their object.
-        private static readonly HashSet<string> ToDo = new HashSet<string>
-        {
-            "CostsComparisonForm.xml", "DORBEFEN_ItemCostingForm.xml", "DORBEFEN_ResourceCostingForm.xml",
-            "DORBEFEN_ItemDetailsForm.xml", "InspectionReadingForm.xml", "MaintainableItemForm.xml", "MaintenanceOrderForm.xml",
-            "DORBEFEN_TestProtocolForm.xml", "ReasonGroupsForm.xml", "DORBEFEN_ResourcesAccountingForm.xml",
-            "DORBEFEN_TeamForm.xml",
         };
 
         [Fact]
@@ -80,8 +72,7 @@ namespace CylaLia.ProcessForce.Tests.Forms
                 Read(db, "SELECT \"TableID\", 'U_' || \"AliasID\" FROM \"CUFD\" WHERE \"TableID\" LIKE '@%'", fields);
             }
             var missing = new List<string>();
-            foreach (string file in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UI", "Forms"), "*.xml", SearchOption.AllDirectories)
-                .Where(f => !ToDo.Contains(Path.GetFileName(f))))
+            foreach (string file in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UI", "Forms"), "*.xml", SearchOption.AllDirectories))
                 foreach (XElement form in XDocument.Load(file).Descendants().Where(e => Name(e) == "form"))
                 {
                     if (!tables.TryGetValue(Attr(form, "objecttype") ?? string.Empty, out var objectTables)) continue;
