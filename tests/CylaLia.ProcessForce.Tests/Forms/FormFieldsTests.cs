@@ -54,8 +54,11 @@ namespace CylaLia.ProcessForce.Tests.Forms
             "@DORBEFEN_MOR14", "@DORBEFEN_MOR15", "@DORBEFEN_MOR18", "@DORBEFEN_MOR20", "@DORBEFEN_RTG5",
             // A bill's operation relations (the relations screen of its technology screen's right-click menu).
             "@DORBEFEN_BOM20",
-            // The order's distribution rule box, which its initializer binds when several dimensions are in use.
-            "@DORBEFEN_OMOR.U_OcrCode",
+            // The order's and the bill's distribution rule boxes, which their initializers bind when several dimensions are in use.
+            "@DORBEFEN_OMOR.U_OcrCode", "@DORBEFEN_OBOM.U_OcrCode",
+            // Bound by the warehouse columns the item costing's initializer writes in place of its form's
+            // markers (a link or a combo, as warehouse costing is on or off).
+            "@DORBEFEN_ITC1.U_WhsCode", "@DORBEFEN_ITC2.U_WhsCode", "@DORBEFEN_ITC3.U_WhsCode", "@DORBEFEN_ITC5.U_WhsCode",
         };
 
         [Fact]
