@@ -9,7 +9,7 @@ namespace SAPbouiCOM
     {
         internal const string Help =
             "menu <menuUID> [<form>] | set <form> <item> <value> | cell <form> <item> <column> <row> <value> | press <form> <item> [<row>] | " +
-            "choose <form> <item> [<column> <row>] <value> | rclick <form> <item> [<column> <row>] (then menu <entry> picks from it) | link <form> <item> [<column> <row>] | " +
+            "dclick <form> <item> [<column> <row>] | choose <form> <item> [<column> <row>] <value> | rclick <form> <item> [<column> <row>] (then menu <entry> picks from it) | link <form> <item> [<column> <row>] | " +
             "key <form> <item> [<column> <row>] <code> [ctrl|shift|alt] | show <form> | forms | answer <n> | quit";
 
         internal static void Run(Application app, string verb, List<string> args)
@@ -54,6 +54,13 @@ namespace SAPbouiCOM
                         OnItem(app, args, (f, i) => UserActions.SelectRow(i, prow));
                     else
                         OnItem(app, args, (f, i) => UserActions.Press(f, i, BoCellClickType.ct_Regular));
+                    return;
+                case "dclick":
+                    if (!Need(args, 2, "dclick <form> <item> [<column> <row>]")) return;
+                    if (args.Count > 3 && int.TryParse(args[3], out var drow))
+                        OnItem(app, args, (f, i) => UserActions.ClickCell(i, args[2], drow, BoCellClickType.ct_Double));
+                    else
+                        OnItem(app, args, (f, i) => UserActions.Press(f, i, BoCellClickType.ct_Double));
                     return;
                 case "choose":
                     if (!Need(args, 3, "choose <form> <item> [<column> <row>] <value>")) return;

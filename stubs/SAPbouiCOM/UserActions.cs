@@ -231,7 +231,7 @@ namespace SAPbouiCOM
         }
 
         /// <summary>The row header of a matrix or grid pressed: click before and after, and the row is selected; on a matrix
-        /// then item pressed before and after on its row number column (its first column), as the client raises it.</summary>
+        /// the click and then item pressed before and after are on its row number column (its first column), as the client raises them.</summary>
         internal static void SelectRow(Item item, int row)
         {
             var form = item.Form;
@@ -239,10 +239,10 @@ namespace SAPbouiCOM
             if (item.Specific is Matrix m)
             {
                 if (row < 1 || row > m.RowCount) { Client.Error("no row " + row + " in matrix " + item.UniqueID + " (rows 1 to " + m.RowCount + ")"); return; }
-                if (!Raise(form, BoEventTypes.et_CLICK, true, item.UniqueID, string.Empty, row)) return;
-                m.SelectRow(row, true, false);
-                Raise(form, BoEventTypes.et_CLICK, false, item.UniqueID, string.Empty, row);
                 string header = m.Columns.Count > 0 ? m.Columns.Item(0).UniqueID : string.Empty;
+                if (!Raise(form, BoEventTypes.et_CLICK, true, item.UniqueID, header, row)) return;
+                m.SelectRow(row, true, false);
+                Raise(form, BoEventTypes.et_CLICK, false, item.UniqueID, header, row);
                 if (Raise(form, BoEventTypes.et_ITEM_PRESSED, true, item.UniqueID, header, row))
                     Raise(form, BoEventTypes.et_ITEM_PRESSED, false, item.UniqueID, header, row);
                 return;

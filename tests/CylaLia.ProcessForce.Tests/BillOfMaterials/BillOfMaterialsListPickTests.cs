@@ -38,7 +38,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
         public void AValueChosenInAListIsTheBillsValue(string job, string item, string column, string table, string field, string value)
         {
             string database = "sbo_test_s15bom_" + job;
-            var company = FreshDatabase.Make(database, "BillOfMaterials");
+            var company = FreshDatabase.Make(database, "BillOfMaterials", "ItemDetails");
             try
             {
                 Insert(database, @"INSERT INTO ""OPRJ"" (""PrjCode"", ""PrjName"") VALUES ('PRJ-NORTH', 'North hall');

@@ -35,7 +35,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
                 lines.InsertRecord(lines.Size);
                 ((Gui.Matrix)form.Items.Item("Routings").Specific).LoadFromDataSource();
 
-                run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "Routings", "U_RtgCode", "1", "1" } });
+                run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "Routings", "rtCodCol", "1", "1" } });
                 Assert.Equal("RTG-CUT", lines.GetValue("U_RtgCode", 0).Trim());
                 run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "1" } });
 

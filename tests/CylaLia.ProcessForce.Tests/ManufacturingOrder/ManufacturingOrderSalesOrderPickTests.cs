@@ -65,6 +65,9 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
                 "INSERT INTO \"ORDR\" (\"DocEntry\", \"DocNum\", \"DocStatus\") VALUES (7, 70, 'O'); " +
                 "INSERT INTO \"RDR1\" (\"DocEntry\", \"LineNum\", \"VisOrder\", \"ItemCode\", \"Dscription\", \"Quantity\", \"InvQty\", \"WhsCode\", \"LineStatus\") VALUES " +
                 "(7, 0, 0, 'CAKE', 'Cake', 1, 1, '01', 'O'), (7, 1, 1, 'BREAD', 'Bread', 3, 3, '01', 'O'), (7, 2, 2, 'BREAD', 'Bread', 4, 4, '01', 'O')", out Gui.Application application);
+            Run(application, "press", form.UniqueID, "tab_5");
+            Run(application, "rclick", form.UniqueID, "SalesOrd");
+            Run(application, "menu", "1292");
 
             ChooseAndPick(application, form, "SalesOrd", "docCol", "1", 2, "1");
 

@@ -23,7 +23,10 @@ namespace CylaLia.ProcessForce.API.UI
         /// <summary>Opens the screen of the menu entry and finds the record with the key (Code or DocEntry) given.</summary>
         public static Form OpenMasterDataForm(string menuUid, object key)
         {
-            return OpenMasterDataForm(OpenMasterDataForm(menuUid), key);
+            string caller = ConnectionHolder.Application.Forms.ActiveForm.UniqueID;
+            Form form = OpenMasterDataForm(menuUid);
+            // A screen that did not open (its licence check refused it) leaves the caller's form active: nothing is sought on it.
+            return form.UniqueID == caller ? form : OpenMasterDataForm(form, key);
         }
 
         /// <summary>Finds the record with the key (Code or DocEntry) given on a screen already open.</summary>

@@ -127,7 +127,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         public string Code { get { return Get<string>(); } set { Set(value); } }
         public string Name { get { return Get<string>(); } set { Set(value); } }
         public int DocEntry { get { return Get<int>(); } set { Set(value); } }
-        public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_ItemCode { get { return Get<string>(); } set { string old = Get<string>(); Set(value); TakeItem(FieldDictionary, Token, old, value, false, false); } }
         public string U_Revision { get { return Get<string>(); } set { Set(value); } }
         public double U_Quantity { get { return Get<double>(); } set { Set(value); } }
         public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
@@ -193,6 +193,44 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
             get { return routingsOperationRelation; }
         }
 
+        /// <summary>
+        /// An item code set on the bill or on one of its lines in place of another (the screens clear the code before they
+        /// set the one picked, so a pick is always a change): the bill or line takes the item's name as its description
+        /// and, but for a phantom line, its inventory unit, as 001's UpdateDescriptionOnBOM fills them; a line the item's
+        /// default revision, which the screens read right after the code; a component, co-product or scrap line the item's
+        /// default warehouse and its issue method as issue type (B backflush, M manual), as the initial data creator
+        /// fills them. What a screen keeps of a line's former values it sets again after the code.
+        /// </summary>
+        internal static void TakeItem(FieldDictionary fields, string token, string oldCode, string itemCode, bool line, bool stock)
+        {
+            if (string.IsNullOrEmpty(itemCode) || itemCode == oldCode)
+            {
+                return;
+            }
+            using (var rs = new CTRecordset(token))
+            {
+                rs.DoQuery("SELECT \"ItemName\", \"InvntryUom\", \"DfltWH\", \"IssueMthd\" FROM \"OITM\" WHERE \"ItemCode\" = @p0", itemCode);
+                if (rs.RecordCount == 0)
+                {
+                    return;
+                }
+                fields["U_Description"].Value = rs.Fields.Item(0).Value;
+                if (!line || stock)
+                {
+                    fields["U_InventoryUoM"].Value = rs.Fields.Item(1).Value;
+                }
+                if (stock)
+                {
+                    fields["U_WhsCode"].Value = rs.Fields.Item(2).Value;
+                    fields["U_IssueType"].Value = rs.Fields.Item(3).Value;
+                }
+            }
+            if (line)
+            {
+                fields["U_Revision"].Value = Tools.ItemUtils.ItemDetails.GetDefaultRevision(token, itemCode).Code;
+            }
+        }
+
         public int GetByItemCodeAndRevision(string itemCode, string revision)
         {
             var qm = new QueryManager();
@@ -226,7 +264,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
 
         public int U_LineNum { get { return Get<int>(); } set { Set(value); } }
         public int U_Sequence { get { return Get<int>(); } set { Set(value); } }
-        public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_ItemCode { get { return Get<string>(); } set { string old = Get<string>(); Set(value); BillOfMaterial.TakeItem(FieldDictionary, MasterBean.Token, old, value, true, true); } }
         public string U_Revision { get { return Get<string>(); } set { Set(value); } }
         public string U_Description { get { return Get<string>(); } set { Set(value); } }
         public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
@@ -250,7 +288,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
 
         public int U_LineNum { get { return Get<int>(); } set { Set(value); } }
         public int U_Sequence { get { return Get<int>(); } set { Set(value); } }
-        public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_ItemCode { get { return Get<string>(); } set { string old = Get<string>(); Set(value); BillOfMaterial.TakeItem(FieldDictionary, MasterBean.Token, old, value, true, true); } }
         public string U_Revision { get { return Get<string>(); } set { Set(value); } }
         public string U_Description { get { return Get<string>(); } set { Set(value); } }
         public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
@@ -274,7 +312,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
 
         public int U_LineNum { get { return Get<int>(); } set { Set(value); } }
         public int U_Sequence { get { return Get<int>(); } set { Set(value); } }
-        public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_ItemCode { get { return Get<string>(); } set { string old = Get<string>(); Set(value); BillOfMaterial.TakeItem(FieldDictionary, MasterBean.Token, old, value, true, true); } }
         public string U_Revision { get { return Get<string>(); } set { Set(value); } }
         public string U_Description { get { return Get<string>(); } set { Set(value); } }
         public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
@@ -298,7 +336,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
 
         public int U_LineNum { get { return Get<int>(); } set { Set(value); } }
         public int U_Sequence { get { return Get<int>(); } set { Set(value); } }
-        public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_ItemCode { get { return Get<string>(); } set { string old = Get<string>(); Set(value); BillOfMaterial.TakeItem(FieldDictionary, MasterBean.Token, old, value, true, false); } }
         public string U_Revision { get { return Get<string>(); } set { Set(value); } }
         public string U_Description { get { return Get<string>(); } set { Set(value); } }
         public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
