@@ -1,5 +1,6 @@
 // Namespaces of the add-on that its files import but that hold none of its built classes; each holds
 // one internal marker so that the `using` compiles. No member is declared here.
+
 namespace CommonQueries { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.ProductionConfirmation { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.ActivitiesAndTasks { internal static class NamespaceMarker { } }
@@ -703,3 +704,28 @@ namespace SBOLayer.DataContainers { internal static class NamespaceMarker { } }
 namespace IUDO_GanttChart_Tasks { internal static class NamespaceMarker { } }
 namespace IUDO_PertChart_Tasks { internal static class NamespaceMarker { } }
 namespace IUDO_SchedulingWizard_Tasks { internal static class NamespaceMarker { } }
+
+// Namespaces that the bill of materials handlers import but that hold none of the built classes; each
+// holds one internal marker so that the `using` compiles. No member is declared here.
+namespace Bean_Documents.BillOfMaterials { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.UI.Events.Custom.SelectDistributionRule { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingOrderOperationBind { internal static class NamespaceMarker { } }
+
+// Namespaces that the manufacturing order, operation, resource and routing files import but that hold
+// none of the built classes (yet); each holds one internal marker so that the `using` compiles.
+namespace CylaLia.ProcessForce.UI.Forms.Custom.MORScheduleResults { internal static class NamespaceMarkerMo { } }
+namespace CylaLia.ProcessForce.UI.Forms.Custom.MaterialsShortage { internal static class NamespaceMarkerMo { } }
+namespace CylaLia.ProcessForce.UI.Forms.Custom.OperationRelationPert { internal static class NamespaceMarkerMo { } }
+namespace CylaLia.ProcessForce.UI.Forms.Custom.SubcontractingMaterialReport { internal static class NamespaceMarkerMo { } }
+namespace CylaLia.ProcessForce.UI.Forms.Custom.SubcontractingProcurmentReport { internal static class NamespaceMarkerMo { } }
+namespace CylaLia.ProcessForce.UI.Forms.Custom.ActivityReport { internal static class NamespaceMarkerMo { } }
+namespace CylaLia.ProcessForce.UI.Forms.Custom.SemiCoproductReport { internal static class NamespaceMarkerMo { } }
+namespace CylaLia.ProcessForce.UI.Forms.Custom.SelectDistributionRule { internal static class NamespaceMarkerMo { } }
+namespace CylaLia.ProcessForce.UI.Events.Custom.SelectDistributionRule { internal static class NamespaceMarkerMo { } }
+namespace CylaLia.ProcessForce.UI.Events.SAP.InventoryStatus.Tools { internal static class NamespaceMarkerMo { } }
+namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder.ManufacturingOrderProductScheduling { internal static class NamespaceMarkerMo { } }
+namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder.Helpers.Forms { internal static class NamespaceMarkerMo { } }
+namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder.Distribution { internal static class NamespaceMarkerMo { } }
+namespace CylaLia.ProcessForce.API.Technology { internal static class NamespaceMarkerMo { } }
+namespace CylaLia.Core.UI.Events.MenuEvents { internal static class NamespaceMarkerMo { } }
+namespace PostSharp.Patterns.Diagnostics.Backends.CylaLia { internal static class NamespaceMarkerMo { } }

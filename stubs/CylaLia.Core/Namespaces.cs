@@ -1,6 +1,7 @@
 // Namespaces of the maker's framework that the first commit's files import but call nothing in (as far
 // as the parts' built files go); each holds one internal marker so that its `using` compiles.
 // No public member is declared here.
+
 namespace CylaLia.BaseLayer.Authorization { internal static class NamespaceMarker { } }
 namespace CylaLia.ClientAOP.PostSharp { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.ActionHandling { internal static class NamespaceMarker { } }
@@ -513,3 +514,23 @@ namespace CylaLia.Core.Diagnostic.Logging { internal static class NamespaceMarke
 namespace CylaLia.Core.DI.Database.UpdateService { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.UI.Events.PreFilter { internal static class NamespaceMarker { } }
 namespace CylaLia.Core.UI.Catalogs { internal static class NamespaceMarker { } }
+
+// Replacement of the maker's framework (CylaLia.Core): namespaces that the Gantt part's files import
+// but call nothing in; each holds one internal marker so that its `using` compiles.
+namespace CylaLia.Core.UI.WPF.BaseClasses { internal static class NamespaceMarker { } }
+
+// Replacement of the maker's framework (CylaLia.Core): a namespace that quality control files
+// import but call nothing in (a namespace marker, as in Namespaces.cs).
+namespace CylaLia.Core.UI.Events.Checks { internal static class NamespaceMarker { } }
+namespace CylaLia.Core.UI.Report { internal static class NamespaceMarker { } }
+
+// Replacement of the maker's framework (CylaLia.Core): namespaces that the add-on's files import and that
+// hold nothing they use (the time recording reasons screen's initializer imports them).
+namespace CylaLia.Core.ProcessForce.Utils { internal static class NamespaceMarkerMo { } }
+namespace CylaLia.Core.ProcessForce.Preferences { internal static class NamespaceMarkerMo { } }
+namespace CylaLia.Core.UI.ExceptionForm { internal static class NamespaceMarkerMo { } }
+
+// Replacement of the maker's framework (CylaLia.Core): namespaces that the pick order helper imports
+// (under an alias) but calls nothing in; each holds one internal marker so that its `using` compiles.
+namespace CylaLia.Core.CoreGod { internal static class NamespaceMarker { } }
+namespace CylaLia.Core.UI.Tools.BaseForm { internal static class NamespaceMarker { } }

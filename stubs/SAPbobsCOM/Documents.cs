@@ -2,6 +2,7 @@
 // stock transfers (StockTransfer) over the client's document tables (OIGE/IGE1, OPDN/PDN1,
 // OPCH/PCH1, OWTR/WTR1, ODRF/DRF1 ...). Add numbers the document (series in NNM1) and writes
 // header and lines; GetByKey reads them; Update writes them back; Cancel/Close set the status.
+
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -452,5 +453,24 @@ namespace SAPbobsCOM
         public string FromWarehouse { get { return G("Filler", string.Empty); } set { S("Filler", value); } }
         public string ToWarehouse { get { return G("ToWhsCode", string.Empty); } set { S("ToWhsCode", value); } }
         public DateTime DueDate { get { return G("DocDueDate", new DateTime(1899, 12, 30)); } set { S("DocDueDate", value); } }
+    }
+}
+
+// Stand-in for the ERP's DI API (SAPbobsCOM): the document members the pick documents' actions set (005
+// Actions/PickDocumentActions.cs): the journal memo and a line's distribution rules.
+namespace SAPbobsCOM
+{
+    public partial class Documents
+    {
+        public string JournalMemo { get { return G("JrnlMemo", string.Empty); } set { S("JrnlMemo", value); } }
+    }
+
+    public abstract partial class DocumentLinesBase
+    {
+        public string CostingCode { get { return G("OcrCode", string.Empty); } set { S("OcrCode", value); } }
+        public string CostingCode2 { get { return G("OcrCode2", string.Empty); } set { S("OcrCode2", value); } }
+        public string CostingCode3 { get { return G("OcrCode3", string.Empty); } set { S("OcrCode3", value); } }
+        public string CostingCode4 { get { return G("OcrCode4", string.Empty); } set { S("OcrCode4", value); } }
+        public string CostingCode5 { get { return G("OcrCode5", string.Empty); } set { S("OcrCode5", value); } }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the ERP client's UI API (SAPbouiCOM): a form's data sources (DB data sources bound to
 // tables, user data sources, data tables filled by queries).
+
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -348,5 +349,21 @@ namespace SAPbouiCOM
             return double.TryParse(s.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? d
                 : double.TryParse(s.Trim(), NumberStyles.Float, CultureInfo.CurrentCulture, out d) ? d : 0;
         }
+    }
+}
+
+// Stand-in for the ERP client's UI API (SAPbouiCOM): the names under which the plant maintenance
+// screens hold a form's data sources (DataSources).
+namespace SAPbouiCOM
+{
+    public interface DataSources
+    {
+        DBDataSources DBDataSources { get; }
+        UserDataSources UserDataSources { get; }
+        DataTables DataTables { get; }
+    }
+
+    public partial class DataSource : DataSources
+    {
     }
 }

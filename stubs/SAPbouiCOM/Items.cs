@@ -1,4 +1,5 @@
 // Stand-in for the ERP client's UI API (SAPbouiCOM): the items of a form.
+
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -187,5 +188,19 @@ namespace SAPbouiCOM
         bool Visible { get; set; }
         bool Enabled { get; set; }
         void Click(BoCellClickType ClickType = BoCellClickType.ct_Regular);
+    }
+}
+
+// Stand-in for the ERP client's UI API (SAPbouiCOM): the interface of a form's items.
+namespace SAPbouiCOM
+{
+    public partial interface IItems
+    {
+        int Count { get; }
+        Item Item(object name);
+    }
+
+    public partial class Items : IItems
+    {
     }
 }

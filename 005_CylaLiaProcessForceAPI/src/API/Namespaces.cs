@@ -1,6 +1,7 @@
 // Namespaces of the product's API that the first commit's files import but call nothing in (as far
 // as the parts' built files go); each holds one internal marker so that its `using` compiles.
 // No public member is declared here.
+
 namespace CylaLia.GarveLio.API.Core { internal static class NamespaceMarker { } }
 namespace CylaLia.GarveLio.API.Core.Factory { internal static class NamespaceMarker { } }
 namespace CylaLia.GarveLio.API.Documents.Calendars.EmployeeCalendar { internal static class NamespaceMarker { } }
@@ -593,3 +594,14 @@ namespace CylaLia.ProcessForce.API.Documents.MRPBase { internal static class Nam
 namespace CylaLia.ProcessForce.API.Core.MenuInfo { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTest { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.Models.Database { internal static class NamespaceMarker { } }
+
+// Namespaces of the product's API that the Gantt part's files import but call nothing in; each
+// holds one internal marker so that its `using` compiles. No public member is declared here.
+namespace CylaLia.ProcessForce.API.Constants.Tables { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.API.DLHPS { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.API.Dialogs { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.API.Shortages { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.API.Tools.Engine { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.API.Tools.GanttAPI { internal static class NamespaceMarker { } }
+namespace CylaLia.ProcessForce.Data.Finals { internal static class NamespaceMarker { } }
+namespace CylaLia.Models.Enumerations { internal static class NamespaceMarker { } }

@@ -1,8 +1,10 @@
 // Replacement of the maker's framework (CylaLia.Core), written from its callers: holds the
 // connection the add-on hands over at start, and the company's transaction and date helpers.
+
 using System;
 using CylaLia.Core.DI.Database;
 using SAPbobsCOM;
+using CylaLia.Core.UI.PipeEvents.Server;
 
 namespace CylaLia.Core.Connection
 {
@@ -71,6 +73,29 @@ namespace CylaLia.Core.Connection
                 rs.DoQuery("SELECT LOCALTIMESTAMP");
                 return Convert.ToDateTime(rs.Fields.Item(0).Value);
             }
+        }
+    }
+}
+
+// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
+namespace CylaLia.Core.Connection
+{
+    public static partial class ConnectionHolder
+    {
+        /// <summary>The add-on's event server, to which the hosted views are pointed.</summary>
+        public static EventServer EventServer { get; set; }
+    }
+}
+
+// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo: ending
+// the transaction with the option alone (the close manufacturing orders screen rolls back so).
+namespace CylaLia.Core.Connection
+{
+    public static partial class ConnectionHolder
+    {
+        public static void EndTransaction(BoWfTransOpt option)
+        {
+            EndTransaction(string.Empty, option);
         }
     }
 }

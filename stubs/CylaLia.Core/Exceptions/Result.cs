@@ -1,6 +1,8 @@
 // Replacement of the maker's framework (CylaLia.Core), written from its callers: the outcome of a
 // setup step, with the errors it met.
+
 using System.Collections.Generic;
+using System.Linq;
 
 namespace CylaLia.Core.Exceptions
 {
@@ -53,6 +55,29 @@ namespace CylaLia.Core.Exceptions
         public override string ToString()
         {
             return Code == 0 ? Message : Code + ": " + Message;
+        }
+    }
+}
+
+// Replacement of the maker's framework (CylaLia.Core), written from its callers: an error that is
+// only a warning (shown as such on the status bar).
+namespace CylaLia.Core.Exceptions
+{
+    public partial class Error
+    {
+        public bool IsWarning { get; set; }
+    }
+}
+
+// Replacement of the maker's framework (CylaLia.Core), written from its callers: the warnings among a
+// result's errors (the pick receipt screen asks about each before it saves).
+namespace CylaLia.Core.Exceptions
+{
+    public partial class Result
+    {
+        public List<Error> GetWarnings()
+        {
+            return Errors.Where(e => e.IsWarning).ToList();
         }
     }
 }

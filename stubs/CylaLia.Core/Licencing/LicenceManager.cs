@@ -2,6 +2,7 @@
 // The licence check: every licensed entry asks the licence server, and the server stand-in
 // refuses every request, so a check that needs a licence fails, no licence is ever assigned,
 // and the licence screens find none.
+
 using System;
 using System.Linq;
 using CylaLia.Core.UI.Attributes;
@@ -127,6 +128,22 @@ namespace CylaLia.Core.Licencing
         internal static bool Answers(string address, string port)
         {
             return false;
+        }
+    }
+}
+
+// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
+namespace CylaLia.Core.Licencing
+{
+    public static partial class LicenceManager
+    {
+        /// <summary>
+        /// The hardware key the licence server gives this installation; the server stand-in refuses
+        /// every request, so this throws (callers report that the licence service cannot be reached).
+        /// </summary>
+        public static string GetHarwareKey()
+        {
+            throw new InvalidOperationException(LicenceServer.Refusal);
         }
     }
 }

@@ -2,6 +2,7 @@
 // Translated texts by key, read from the add-on's own translation files (XML) as the add-on hands
 // them out through CoreConfiguration.Translations.TranslationPathInvoker. A key with no
 // translation stands for itself (a choose-from-list key: a "Translation with id" text).
+
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -112,6 +113,72 @@ namespace CylaLia.Core.Translations
                 }
             }
             return table;
+        }
+    }
+}
+
+// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
+// A form's definition in a language, for a form whose definition the caller has already read.
+namespace CylaLia.Core.Translations
+{
+    public static partial class Translation
+    {
+        /// <summary>
+        /// The form definition stored under the form's UID for the language; where the form
+        /// translation file has none, the definition given (the form in its own language), or
+        /// notFound when none is given. translatedFormUid names the copy the caller reads.
+        /// </summary>
+        public static string GetTranslatedForm(string lang, string formUid, bool reload, string notFound, XmlDocument form, string translatedFormUid)
+        {
+            string translated = GetTranslatedForm(lang, formUid, reload, null);
+            if (translated != null)
+            {
+                return translated;
+            }
+            return form != null ? form.OuterXml : notFound;
+        }
+    }
+}
+
+// Replacement of the maker's framework (CylaLia.Core), written from its callers (004
+// src/Forms/Custom/GanttChart/GanttChartForm.cs hands the chart the texts of its model).
+namespace CylaLia.Core.Translations
+{
+    public static partial class Translation
+    {
+        /// <summary>The message translations of a model: those whose key begins with the model's name (keys kept whole).</summary>
+        public static List<KeyValuePair<string, string>> GetTrasnlationsForModel(string model)
+        {
+            Dictionary<string, string> table;
+            lock (sync)
+            {
+                if (!texts.TryGetValue(TranslationsTypes.Message, out table)) table = Load(TranslationsTypes.Message, language);
+            }
+            return table.Where(p => p.Key.StartsWith(model, StringComparison.Ordinal)).ToList();
+        }
+    }
+}
+
+// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
+// Translated form definitions: the add-on's form translation file holds, under a form's UID, the
+// form's definition (XML) in a language.
+namespace CylaLia.Core.Translations
+{
+    public static partial class Translation
+    {
+        /// <summary>
+        /// The form definition stored under the form's UID for the language, or notFound when the
+        /// form translation file has none.
+        /// </summary>
+        public static string GetTranslatedForm(string lang, string formUid, bool reload, string notFound)
+        {
+            Dictionary<string, string> table;
+            lock (sync)
+            {
+                if (reload || lang != language || !texts.TryGetValue(TranslationsTypes.Form, out table))
+                    table = Load(TranslationsTypes.Form, lang);
+            }
+            return formUid != null && table.TryGetValue(formUid, out string form) && !string.IsNullOrEmpty(form) ? form : notFound;
         }
     }
 }

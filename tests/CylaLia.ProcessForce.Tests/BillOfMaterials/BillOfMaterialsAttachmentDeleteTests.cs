@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
         [Fact]
         public void DeleteTakesTheSelectedAttachmentOut()
         {
-            FreshDatabase.Make("sbo_test_s19bom_attdel", "BillOfMaterials");
+            FreshDatabase.Make("sbo_test_billofmaterials_attdel", "BillOfMaterials");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();
@@ -51,7 +51,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
         [Fact]
         public void DisplayClicksTheSelectedAttachmentsFullPath()
         {
-            FreshDatabase.Make("sbo_test_s28_s28cols_bomatt", "BillOfMaterials");
+            FreshDatabase.Make("sbo_test_billofmaterials_bomatt", "BillOfMaterials");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
         [Fact]
         public void TheBinListOfALineOffersItsWarehousesBinsAndThePickIsTheLinesBin()
         {
-            Company company = FreshDatabase.Make("sbo_test_s19bom_bin", "BillOfMaterials");
+            Company company = FreshDatabase.Make("sbo_test_billofmaterials_bin", "BillOfMaterials");
             ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
                 "INSERT INTO \"OWHS\" (\"WhsCode\", \"WhsName\") VALUES ('02', 'South'); " +
                 "INSERT INTO \"OBIN\" (\"AbsEntry\", \"BinCode\", \"WhsCode\") VALUES (5, '02-B1', '02'), (7, '01-A1', '01'), (8, '01-A2', '01')");

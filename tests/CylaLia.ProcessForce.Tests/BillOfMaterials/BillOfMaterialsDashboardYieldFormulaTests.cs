@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
         [Fact]
         public void TheDashboardFolderFormulaButtonAndRevisionLinkDoTheirJobs()
         {
-            FreshDatabase.Make("sbo_test_s14formse_bomdash", "BillOfMaterials", "ItemDetails");
+            FreshDatabase.Make("sbo_test_billofmaterials_bomdash", "BillOfMaterials", "ItemDetails");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();

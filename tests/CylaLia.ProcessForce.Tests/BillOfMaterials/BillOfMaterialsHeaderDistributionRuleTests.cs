@@ -21,7 +21,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
         [Fact]
         public void TheRulePickedThroughTheArrowLandsInTheBill()
         {
-            OnTheScreen("sbo_test_s28_s28bomdr_rule", (application, form, run) =>
+            OnTheScreen("sbo_test_billofmaterials_rule", (application, form, run) =>
             {
                 run("press", form.UniqueID, "PDclnkButt");
                 Gui.Form selection = application.Forms.ActiveForm;
@@ -40,7 +40,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
         [Fact]
         public void TheRulePickedThroughAnItemLinesArrowLandsInTheLine()
         {
-            OnTheScreen("sbo_test_s28_s28bomline_rule", (application, form, run) =>
+            OnTheScreen("sbo_test_billofmaterials_rule2", (application, form, run) =>
             {
                 Gui.DBDataSource lines = form.DataSources.DBDataSources.Item("@DORBEFEN_BOM1");
                 lines.Clear();

@@ -23,7 +23,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
         [InlineData("saved", "B1")]
         public void AnItemWithSubstitutesPickedInARowIsTheRowsItem(string job, string bomCode)
         {
-            var company = FreshDatabase.Make("sbo_test_s15subv_" + job, "BillOfMaterials", "Substitute", "ItemDetails");
+            var company = FreshDatabase.Make("sbo_test_billofmaterials_" + job, "BillOfMaterials", "Substitute", "ItemDetails");
             try
             {
                 new CreateSubstituteIndicatorViews().Run();

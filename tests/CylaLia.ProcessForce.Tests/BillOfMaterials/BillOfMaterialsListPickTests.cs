@@ -37,7 +37,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
         [InlineData("prjs", "Scraps", "Project", "@DORBEFEN_BOM4", "U_Project", "PRJ-NORTH")]
         public void AValueChosenInAListIsTheBillsValue(string job, string item, string column, string table, string field, string value)
         {
-            string database = "sbo_test_s15bom_" + job;
+            string database = "sbo_test_billofmaterials_2" + job;
             var company = FreshDatabase.Make(database, "BillOfMaterials", "ItemDetails");
             try
             {

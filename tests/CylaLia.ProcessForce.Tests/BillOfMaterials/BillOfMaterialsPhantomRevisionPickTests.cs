@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
         [Fact]
         public void ThePhantomLinesRevisionListOffersItsItemsRevisionsAndThePickIsTheLinesRevision()
         {
-            Company company = FreshDatabase.Make("sbo_test_s29_s29mocfl_pharev", "BillOfMaterials", "ItemDetails");
+            Company company = FreshDatabase.Make("sbo_test_billofmaterials_pharev", "BillOfMaterials", "ItemDetails");
             ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
                 "INSERT INTO \"@DORBEFEN_OIDT\" (\"Code\", \"Name\", \"U_ItemCode\") VALUES ('KIT', 'KIT', 'KIT'), ('DOUGH', 'DOUGH', 'DOUGH'); " +
                 "INSERT INTO \"@DORBEFEN_IDT1\" (\"Code\", \"LineId\", \"U_Code\", \"U_Description\", \"U_Status\") VALUES " +

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
         [Fact]
         public void TheRevisionPickedFromTheLinkIsTheBillsRevision()
         {
-            Company company = FreshDatabase.Make("sbo_test_s19bom_revlink", "BillOfMaterials", "ItemDetails");
+            Company company = FreshDatabase.Make("sbo_test_billofmaterials_revlink", "BillOfMaterials", "ItemDetails");
             ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
                 "INSERT INTO \"@DORBEFEN_OIDT\" (\"Code\", \"Name\", \"U_ItemCode\") VALUES ('IDCAKE', 'IDCAKE', 'CAKE'); " +
                 "INSERT INTO \"@DORBEFEN_IDT1\" (\"Code\", \"LineId\", \"U_Code\", \"U_Description\", \"U_Status\") VALUES ('IDCAKE', 1, 'R1', 'First', 'ACT'), ('IDCAKE', 2, 'R2', 'Second', 'ENG')");

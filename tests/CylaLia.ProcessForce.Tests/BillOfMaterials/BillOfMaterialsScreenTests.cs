@@ -70,7 +70,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
         [Fact]
         public void AFoundBillLocksTheBinOfALineIssuedManually()
         {
-            var company = FreshDatabase.Make("sbo_test_s28_s28cols_bombin", "BillOfMaterials", "ItemDetails");
+            var company = FreshDatabase.Make("sbo_test_billofmaterials_bombin", "BillOfMaterials", "ItemDetails");
             ((SAPbobsCOM.Recordset)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset)).DoQuery(
                 @"INSERT INTO ""@DORBEFEN_OBOM"" (""Code"", ""Name"", ""U_ItemCode"", ""U_Revision"") VALUES ('B1', 'B1', 'CAKE', 'R1');
                 INSERT INTO ""@DORBEFEN_BOM1"" (""Code"", ""LineId"", ""U_ItemCode"", ""U_IssueType"") VALUES ('B1', 1, 'FLOUR', 'M'), ('B1', 2, 'SUGAR', 'B')");

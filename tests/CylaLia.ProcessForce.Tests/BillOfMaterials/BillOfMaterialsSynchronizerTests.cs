@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
 {
     public class BillOfMaterialsSynchronizerTests
     {
-        const string Database = "sbo_test_s25_s25mofd_bomsync";
+        const string Database = "sbo_test_billofmaterials_bomsync";
 
         static string Tree()
         {

@@ -22,7 +22,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
         [Fact]
         public void TheRulePickedForAResourceLineIsSavedWithTheBill()
         {
-            Company company = FreshDatabase.Make("sbo_test_s16bt_rule", "BillOfMaterials");
+            Company company = FreshDatabase.Make("sbo_test_billofmaterials_rule3", "BillOfMaterials");
             var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
             rs.DoQuery("INSERT INTO \"OOCR\" (\"OcrCode\", \"OcrName\", \"DimCode\", \"Active\") VALUES ('CC1', 'Assembly hall', 1, 'Y')");
             var api = new Gui.SboGuiApi();

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
         [Fact]
         public void TheTestProtocolListOffersOnlyTheBillItemsProtocolsOfThatOperation()
         {
-            const string database = "sbo_test_s17s17bomt_prcl";
+            const string database = "sbo_test_billofmaterials_prcl";
             var company = FreshDatabase.Make(database, "BillOfMaterials", "QualityControl.TestProtocol");
             try
             {
@@ -49,7 +49,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
         [Fact]
         public void TheMachineListOffersOnlyTheOperationsMachineResources()
         {
-            const string database = "sbo_test_s17s17bomt_mach";
+            const string database = "sbo_test_billofmaterials_mach";
             var company = FreshDatabase.Make(database, "BillOfMaterials", "Resources");
             try
             {
@@ -78,7 +78,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
         [Fact]
         public void DeleteRowOnTheOperationsGridTakesTheOperationOutOfTheBill()
         {
-            const string database = "sbo_test_s17s17bomt_opdel";
+            const string database = "sbo_test_billofmaterials_opdel";
             var company = FreshDatabase.Make(database, "BillOfMaterials");
             try
             {
@@ -124,7 +124,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
         [Fact]
         public void SelectingAnOperationShowsItsResources()
         {
-            const string database = "sbo_test_s17s17bomt_oprsel";
+            const string database = "sbo_test_billofmaterials_oprsel";
             var company = FreshDatabase.Make(database, "BillOfMaterials", "Resources");
             try
             {

@@ -236,7 +236,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
         [Fact]
         public void ANegativeOverlayQuantityOnTheOperationsGridIsRefused()
         {
-            var company = FreshDatabase.Make("sbo_test_s27_s27xml_ovl", "BillOfMaterials");
+            var company = FreshDatabase.Make("sbo_test_billofmaterials_ovl", "BillOfMaterials");
             try
             {
                 var application = Start(out var run);

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
         [Fact]
         public void ChangingTheYieldShowsTheTotalQuantityAndOpensTheUpdateYieldDialog()
         {
-            FreshDatabase.Make("sbo_test_s19bom_yield", "BillOfMaterials", "ItemDetails");
+            FreshDatabase.Make("sbo_test_billofmaterials_yield", "BillOfMaterials", "ItemDetails");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();

@@ -33,7 +33,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
         [Fact]
         public void TheItemLinkAsksForItsBillAndTheRevisionLinkForItsItemDetails()
         {
-            Company company = FreshDatabase.Make("sbo_test_s14formsd_massrep", "BillOfMaterials", "ItemDetails");
+            Company company = FreshDatabase.Make("sbo_test_billofmaterials_massrep", "BillOfMaterials", "ItemDetails");
             ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
                 "INSERT INTO \"@DORBEFEN_OBOM\" (\"Code\", \"Name\", \"U_ItemCode\", \"U_Revision\") VALUES ('B1', 'B1', 'MR-FG', 'R1')");
             Gui.Application application = Start();
@@ -62,7 +62,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
         [Fact]
         public void TheSummaryClosesOnOk()
         {
-            FreshDatabase.Make("sbo_test_s14formsd_massrepsum", "BillOfMaterials");
+            FreshDatabase.Make("sbo_test_billofmaterials_massrepsum", "BillOfMaterials");
             Gui.Application application = Start();
             ItemMassReplaceSummaryForm.SummaryData = new List<System.Tuple<string, string, bool, string>> { System.Tuple.Create("MR-FG", "R1", true, "OK") };
             Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_IMRS_Init").LoadForm();

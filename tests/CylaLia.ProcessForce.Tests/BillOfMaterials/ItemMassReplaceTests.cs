@@ -42,7 +42,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
         [Fact]
         public void TheOriginalItemPickedListsTheBillsThatUseIt()
         {
-            Gui.Form form = OpenWithOriginalPicked("sbo_test_s15s15imr_list", out _, out Company company, out _);
+            Gui.Form form = OpenWithOriginalPicked("sbo_test_billofmaterials_list", out _, out Company company, out _);
             try
             {
                 Gui.DataTable boms = form.DataSources.DataTables.Item("BomsDt");
@@ -61,7 +61,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
         [Fact]
         public void OkReplacesTheItemInTheBillAndTheSummaryListsIt()
         {
-            Gui.Form form = OpenWithOriginalPicked("sbo_test_s15s15imr_replace", out Gui.Application application, out Company company, out MethodInfo run);
+            Gui.Form form = OpenWithOriginalPicked("sbo_test_billofmaterials_replace", out Gui.Application application, out Company company, out MethodInfo run);
             try
             {
                 run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "NewItmTbx", "MR-NEW" } });

@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
         [Fact]
         public void TheAddRowEntryInsertsASubgroupLineBeforeTheClickedOne()
         {
-            FreshDatabase.Make("sbo_test_s14formse_ipgrow", "ItemPropertyGroup");
+            FreshDatabase.Make("sbo_test_billofmaterials_ipgrow", "ItemPropertyGroup");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();

@@ -37,7 +37,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
         [Fact]
         public void AddInsertsAnEmptyLineAtTheKeptRowAndDelRemovesIt()
         {
-            Company company = FreshDatabase.Make("sbo_test_s25_s25misc_mtx", "BillOfMaterials");
+            Company company = FreshDatabase.Make("sbo_test_billofmaterials_mtx", "BillOfMaterials");
             try
             {
                 MethodInfo run = Start("DORBEFEN_OBOMCode", out Gui.Application application);
@@ -69,7 +69,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
         [Fact]
         public void OnTheOrderTheMatrixNamesItsChildTable()
         {
-            Company company = FreshDatabase.Make("sbo_test_s25_s25misc_mtxmo", "ManufacturingOrder");
+            Company company = FreshDatabase.Make("sbo_test_billofmaterials_mtxmo", "ManufacturingOrder");
             try
             {
                 MethodInfo run = Start("DORBEFEN_ManufacOrd", out Gui.Application application);

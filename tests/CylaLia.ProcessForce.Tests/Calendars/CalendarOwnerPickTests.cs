@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.Tests.Calendars
         [InlineData("DORBEFEN_EmpCalendar", "EmpIdTbx", "INSERT INTO \"OHEM\" (\"empID\", \"firstName\") VALUES (1, 'Ann')", "@DORBEFEN_OECL", "U_EmployeeId", "1", "Calendars.EmployeeCalendar")]
         public void ThePickedOwnerBecomesTheCalendars(string screen, string box, string rows, string table, string field, string owner, string tables)
         {
-            Company company = FreshDatabase.Make("sbo_test_s28_s28smoke_calown" + box.Substring(0, 3).ToLower(), tables, "Calendars.ResourceCalendar");
+            Company company = FreshDatabase.Make("sbo_test_calendars_calown" + box.Substring(0, 3).ToLower(), tables, "Calendars.ResourceCalendar");
             try
             {
                 ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(rows);

@@ -17,9 +17,9 @@ namespace CylaLia.ProcessForce.Tests.Calendars
     public class HolidaysPickTests
     {
         [Theory]
-        [InlineData("DORBEFEN_CalTemplate", "Calendars.CalendarTemplate", "@DORBEFEN_CTL3", "sbo_test_s14sel2_caltmp")]
-        [InlineData("DORBEFEN_EmpCalendar", "Calendars.EmployeeCalendar", "@DORBEFEN_ECL3", "sbo_test_s14sel2_empcal")]
-        [InlineData("DORBEFEN_RscCalendar", "Calendars.ResourceCalendar", "@DORBEFEN_RCL3", "sbo_test_s14sel2_rsccal")]
+        [InlineData("DORBEFEN_CalTemplate", "Calendars.CalendarTemplate", "@DORBEFEN_CTL3", "sbo_test_calendars_caltmp")]
+        [InlineData("DORBEFEN_EmpCalendar", "Calendars.EmployeeCalendar", "@DORBEFEN_ECL3", "sbo_test_calendars_empcal")]
+        [InlineData("DORBEFEN_RscCalendar", "Calendars.ResourceCalendar", "@DORBEFEN_RCL3", "sbo_test_calendars_rsccal")]
         public void TheDaysOfTheHolidayCodePickedBecomeTheScreensHolidayLines(string screen, string tables, string holidayLines, string database)
         {
             Company company = FreshDatabase.Make(database, tables);

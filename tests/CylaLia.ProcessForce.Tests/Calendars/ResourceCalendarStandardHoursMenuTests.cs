@@ -16,7 +16,7 @@ namespace CylaLia.ProcessForce.Tests.Calendars
 {
     public class ResourceCalendarStandardHoursMenuTests
     {
-        const string Database = "sbo_test_s15s15rcs_stdhours";
+        const string Database = "sbo_test_calendars_stdhours";
 
         [Fact]
         public void TheViewsStandardHoursEntryOpensTheConfigurationAndOkSavesIt()

@@ -24,7 +24,7 @@ namespace CylaLia.ProcessForce.Tests.Calendars
     public class ResourceCalendarToolTests
     {
         const string Server = "Host=127.0.0.1;Username=postgres";
-        const string DatabaseName = "sbo_test_pm5_caltool";
+        const string DatabaseName = "sbo_test_calendars_caltool";
 
         static object Scalar(string sql)
         {

@@ -23,7 +23,7 @@ namespace CylaLia.ProcessForce.Tests.Calendars
     public class ResourceCalendarViewTests
     {
         const string Server = "Host=127.0.0.1;Username=postgres";
-        const string DatabaseName = "sbo_test_pm5_cal";
+        const string DatabaseName = "sbo_test_calendars_cal";
         const int Holiday = 9829119, WorkingDay = 14803440, StandardDay = 13434879;
 
         [Fact]

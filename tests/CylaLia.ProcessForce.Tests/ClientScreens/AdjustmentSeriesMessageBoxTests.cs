@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
         [Fact]
         public void TheSeriesQuestionBecomesTheSeriesDialog()
         {
-            FreshDatabase.Make("sbo_test_s20s20sap_adjmsg");
+            FreshDatabase.Make("sbo_test_clientscreens_adjmsg");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();
@@ -32,12 +32,12 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
             AdjustDocumentDetails.seriesForReceiptFromProduction = false;
             AdjustDocumentDetails.seriesForJournalEntries = false;
             AdjustDocumentDetails.DocMemo = "Adjustment of order 7";
-            string xml = "<Application><forms><action type=\"add\"><form uid=\"S20ADJMSG\" FormType=\"0\">" +
+            string xml = "<Application><forms><action type=\"add\"><form uid=\"ADJMSG\" FormType=\"0\">" +
                 "<items><action type=\"add\"><item uid=\"1\" type=\"4\"/><item uid=\"2\" type=\"4\"/>" +
                 "<item uid=\"7\" type=\"8\"><specific caption=\"" + Translation.GetTranslatedMessage("DORBEFEN_CHOOSESERIESFORDOCUMNTS") + "\"/></item>" +
                 "</action></items></form></action></forms></Application>";
             application.LoadBatchActions(ref xml);
-            Gui.Form form = application.Forms.Item("S20ADJMSG");
+            Gui.Form form = application.Forms.Item("ADJMSG");
 
             var issueSeries = (Gui.ComboBox)form.Items.Item("cmbOIGE").Specific;
             Assert.Equal(1, issueSeries.ValidValues.Count);
@@ -45,8 +45,8 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
             Assert.Equal("Adjustment of order 7", ((Gui.EditText)form.Items.Item("DocRef").Specific).Value);
 
             var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
-            run.Invoke(null, new object[] { application, "set", new List<string> { "S20ADJMSG", "DocRef", "Scrap correction" } });
-            run.Invoke(null, new object[] { application, "press", new List<string> { "S20ADJMSG", "1" } });
+            run.Invoke(null, new object[] { application, "set", new List<string> { "ADJMSG", "DocRef", "Scrap correction" } });
+            run.Invoke(null, new object[] { application, "press", new List<string> { "ADJMSG", "1" } });
 
             Assert.Equal(int.Parse(issueSeries.ValidValues.Item(0).Value), AdjustDocumentDetails.seriesForDocuments["60"]);
             Assert.Equal("Scrap correction", AdjustDocumentDetails.DocMemo);

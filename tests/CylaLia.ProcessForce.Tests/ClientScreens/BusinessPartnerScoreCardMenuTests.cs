@@ -28,7 +28,7 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
         [Fact]
         public void TheScoreCardEntryOpensANewCardOfThePartner()
         {
-            Company company = FreshDatabase.Make("sbo_test_s16s16sap_bpssc", "SupplierScoreCard", "CylaLia.GarveLio.Database.Tables.SupplierScoreCard", "Configuration", "QualityControl.Complaint", "QualityControl.QualityControlTest");
+            Company company = FreshDatabase.Make("sbo_test_clientscreens_bpssc", "SupplierScoreCard", "CylaLia.GarveLio.Database.Tables.SupplierScoreCard", "Configuration", "QualityControl.Complaint", "QualityControl.QualityControlTest");
             try
             {
                 ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(

@@ -21,7 +21,7 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
         [Fact]
         public void TheFirstInstanceShowsThePropertyNameBeforeItsChange()
         {
-            FreshDatabase.Make("sbo_test_s20misc_history", "OperationProperties", "Wordbook");
+            FreshDatabase.Make("sbo_test_clientscreens_history", "OperationProperties", "Wordbook");
             var property = (IOperationInOutProperty)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.OperationInOutProperty);
             property.U_PrpCode = "COLOUR";
             property.U_PrpName = "Colour";

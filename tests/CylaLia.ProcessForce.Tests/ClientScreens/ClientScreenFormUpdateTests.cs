@@ -16,7 +16,7 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
     public class ClientScreenFormUpdateTests
     {
         // A database of their own (the procurement wizard's handler reads the order series from it).
-        static ClientScreenFormUpdateTests() => FreshDatabase.Make("sbo_test_s16sx_screens");
+        static ClientScreenFormUpdateTests() => FreshDatabase.Make("sbo_test_clientscreens_screens");
 
         private static string Screen(string uid, string type, string items) =>
             "<Application><forms><action type=\"add\"><form uid=\"" + uid + "\" FormType=\"" + type + "\">" +
@@ -33,10 +33,10 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
         [InlineData("651", "<item uid=\"143\" type=\"8\"/><item uid=\"145\" type=\"16\" top=\"15\"/><item uid=\"146\" type=\"8\"/><item uid=\"47\" type=\"8\"/><item uid=\"48\" type=\"116\"/><item uid=\"50\" type=\"16\" width=\"100\"/><item uid=\"148\" type=\"16\"/>", "tbxrsc")]
         public void TheScreenOpensWithTheAddOnsControls(string formType, string clientItems, string addOnItem)
         {
-            Gui.Application application = Open("S16SX" + formType, formType, clientItems, out List<string> messages);
+            Gui.Application application = Open("SX" + formType, formType, clientItems, out List<string> messages);
 
             Assert.DoesNotContain(messages, m => m.StartsWith("smt_Error"));
-            Assert.Equal(addOnItem, application.Forms.Item("S16SX" + formType).Items.Item(addOnItem).UniqueID);
+            Assert.Equal(addOnItem, application.Forms.Item("SX" + formType).Items.Item(addOnItem).UniqueID);
         }
 
         private const string RevisionColumn = "<specific><columns><action type=\"add\"><column uid=\"U_Revision\" type=\"16\"/><column uid=\"U_RevisionName\" type=\"16\"/><column uid=\"U_DocNum\" type=\"16\"/><column uid=\"U_DocEntry\" type=\"16\"/><column uid=\"U_ItemType\" type=\"16\"/><column uid=\"U_LineNum\" type=\"16\"/></action></columns></specific>";
@@ -47,10 +47,10 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
         [InlineData("140", "<item uid=\"38\" type=\"127\">" + RevisionColumn + "</item>")]
         public void TheScreenStaysOpenAfterItsUpdate(string formType, string clientItems)
         {
-            Gui.Application application = Open("S16SXO" + formType, formType, clientItems, out List<string> messages);
+            Gui.Application application = Open("SXO" + formType, formType, clientItems, out List<string> messages);
 
             Assert.DoesNotContain(messages, m => m.StartsWith("smt_Error"));
-            Assert.Equal(formType, application.Forms.Item("S16SXO" + formType).TypeEx);
+            Assert.Equal(formType, application.Forms.Item("SXO" + formType).TypeEx);
         }
 
         private const string EquipmentCardItems = "<item uid=\"4\" type=\"8\"/><item uid=\"44\" type=\"8\"/><item uid=\"163\" type=\"8\"/><item uid=\"171\" type=\"16\"/><item uid=\"164\" type=\"8\"/><item uid=\"172\" type=\"113\"/>";
@@ -58,12 +58,12 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
         [Fact]
         public void TheEquipmentCardsAddMenuEmptiesTheMainItemFields()
         {
-            Gui.Application application = Open("S16SXEQADD", "60150", EquipmentCardItems, out _);
-            Gui.Form card = application.Forms.Item("S16SXEQADD");
+            Gui.Application application = Open("SXEQADD", "60150", EquipmentCardItems, out _);
+            Gui.Form card = application.Forms.Item("SXEQADD");
             card.DataSources.UserDataSources.Item("MICode").ValueEx = "I1";
             MethodInfo run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
 
-            run.Invoke(null, new object[] { application, "menu", new List<string> { "1282", "S16SXEQADD" } });
+            run.Invoke(null, new object[] { application, "menu", new List<string> { "1282", "SXEQADD" } });
 
             Assert.Equal("", ((Gui.EditText)card.Items.Item("MiCodeTbx").Specific).Value);
         }

@@ -15,7 +15,7 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
     public class EquipmentCardLoadTests
     {
         private const string CardXml =
-            "<Application><forms><action type=\"add\"><form uid=\"S18EQLOAD\" FormType=\"60150\" ObjectType=\"176\">" +
+            "<Application><forms><action type=\"add\"><form uid=\"EQLOAD\" FormType=\"60150\" ObjectType=\"176\">" +
             "<datasources><dbdatasources><action type=\"add\"><datasource tablename=\"OINS\"/></action></dbdatasources></datasources>" +
             "<items><action type=\"add\"><item uid=\"4\" type=\"8\"/><item uid=\"44\" type=\"8\"/><item uid=\"163\" type=\"8\"/><item uid=\"171\" type=\"16\"/>" +
             "<item uid=\"164\" type=\"8\"/><item uid=\"172\" type=\"113\"/></action></items></form></action></forms></Application>";
@@ -23,8 +23,8 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
         [Fact]
         public void ALoadedCardShowsItsMaintainableItem()
         {
-            FreshDatabase.Make("sbo_test_s18s18sap_eqload", "PlantMaintenance.MaintainableItem");
-            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_s18s18sap_eqload"))
+            FreshDatabase.Make("sbo_test_clientscreens_eqload", "PlantMaintenance.MaintainableItem");
+            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_clientscreens_eqload"))
             {
                 db.Open();
                 new NpgsqlCommand("INSERT INTO \"@DORBEFEN_OMIT\" (\"Code\", \"Name\", \"U_Description\", \"U_ItemCode\", \"U_EquipmentCard\", \"U_ItemType\") " +
@@ -39,7 +39,7 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
             ItemEventRegister.RegisterAllEvents();
             string xml = CardXml;
             application.LoadBatchActions(ref xml);
-            Gui.Form card = application.Forms.Item("S18EQLOAD");
+            Gui.Form card = application.Forms.Item("EQLOAD");
             card.DataSources.DBDataSources.Item("OINS").SetValue("itemCode", 0, "PRESS");
             card.DataSources.DBDataSources.Item("OINS").SetValue("internalSN", 0, "SN-7");
 
@@ -47,7 +47,7 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
             var info = new Gui.BusinessObjectInfo();
             foreach (var value in new Dictionary<string, object>
             {
-                { "FormUID", "S18EQLOAD" }, { "FormTypeEx", "60150" }, { "EventType", Gui.BoEventTypes.et_FORM_DATA_LOAD },
+                { "FormUID", "EQLOAD" }, { "FormTypeEx", "60150" }, { "EventType", Gui.BoEventTypes.et_FORM_DATA_LOAD },
                 { "BeforeAction", false }, { "ActionSuccess", true }, { "Type", "176" },
             })
                 typeof(Gui.BusinessObjectInfo).GetProperty(value.Key).SetValue(info, value.Value);

@@ -25,7 +25,7 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
         [Fact]
         public void AnOwnBatchTemplateMustBeFilledToAddTheGroup()
         {
-            FreshDatabase.MakeWithUserFields("sbo_test_s16s16imd_igadd", new[] { "OITB" });
+            FreshDatabase.MakeWithUserFields("sbo_test_clientscreens_igadd", new[] { "OITB" });
             SboGuiApi api = new SboGuiApi();
             api.Connect("0");
             Application application = api.GetApplication();

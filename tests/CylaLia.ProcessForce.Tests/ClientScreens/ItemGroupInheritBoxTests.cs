@@ -28,7 +28,7 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
         [Fact]
         public void TheInheritBoxLocksAndFreesTheOwnExpiryFields()
         {
-            FreshDatabase.MakeWithUserFields("sbo_test_s16s16imd_iginh", new[] { "OITB" });
+            FreshDatabase.MakeWithUserFields("sbo_test_clientscreens_iginh", new[] { "OITB" });
             SboGuiApi api = new SboGuiApi();
             api.Connect("0");
             Application application = api.GetApplication();

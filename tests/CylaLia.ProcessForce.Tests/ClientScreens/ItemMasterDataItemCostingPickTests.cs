@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
     {
         // The client's own items the add-on's items are placed by, and its warehouse matrix with the dimension columns.
         private const string ItemMasterXml =
-            "<Application><forms><action type=\"add\"><form uid=\"S29IMDITC\" FormType=\"150\" ObjectType=\"4\" title=\"Item Master Data\" mode=\"1\">" +
+            "<Application><forms><action type=\"add\"><form uid=\"IMDITC\" FormType=\"150\" ObjectType=\"4\" title=\"Item Master Data\" mode=\"1\">" +
             "<datasources><dbdatasources><action type=\"add\"><datasource tablename=\"OITM\"/></action></dbdatasources></datasources>" +
             "<items><action type=\"add\">" +
             "<item uid=\"76\" type=\"8\"/><item uid=\"80\" type=\"16\"/><item uid=\"1320002069\" type=\"99\"/>" +
@@ -33,7 +33,7 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
         [Fact]
         public void TheItemsCostingPickedAsksForTheItemCostingScreen()
         {
-            Company company = FreshDatabase.Make("sbo_test_s29_s29sapcfl_itc", "Costing.ItemCosting");
+            Company company = FreshDatabase.Make("sbo_test_clientscreens_itc", "Costing.ItemCosting");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
@@ -48,7 +48,7 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
                 ItemEventRegister.RegisterAllEvents();
                 string xml = ItemMasterXml;
                 application.LoadBatchActions(ref xml);
-                Gui.Form form = application.Forms.Item("S29IMDITC");
+                Gui.Form form = application.Forms.Item("IMDITC");
                 form.DataSources.DBDataSources.Item("OITM").SetValue("ItemCode", 0, "CAKE");
 
                 // With pickers shown, the right-click entry opens the hidden list on the item's code.
@@ -59,7 +59,7 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
                     if (info.BeforeAction && application.Menus.Exists("HdnItcCst")) application.ActivateMenuItem("HdnItcCst");
                 };
                 application.RightClickEvent += entry;
-                Run(application, "rclick", "S29IMDITC", "80");
+                Run(application, "rclick", "IMDITC", "80");
                 application.RightClickEvent -= entry;
                 Assert.Equal("CAKE", form.DataSources.UserDataSources.Item("HdnItmCst").ValueEx);
                 string menus = "<Application><Menus><action type=\"add\"><Menu UniqueID=\"DORBEFEN_CITC\" FatherUID=\"4352\" String=\"Item Costing\"/></action></Menus></Application>";
@@ -73,9 +73,9 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
 
                 // Another item's costing is not in the list; the item's own asks for the item costing screen
                 // (behind the licence check) and the hidden field is cleared.
-                Run(application, "choose", "S29IMDITC", "HdnItcTbx", "PIE000");
+                Run(application, "choose", "IMDITC", "HdnItcTbx", "PIE000");
                 Assert.Equal(0, asked);
-                Run(application, "choose", "S29IMDITC", "HdnItcTbx", "CAKE000");
+                Run(application, "choose", "IMDITC", "HdnItcTbx", "CAKE000");
                 Assert.Equal(1, asked);
                 Assert.Equal(string.Empty, form.DataSources.UserDataSources.Item("HdnItmCst").ValueEx);
             }

@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
 {
     public class ItemMasterDataSaveTests
     {
-        private const string Database = "sbo_test_s26_s26itemmd_save";
+        private const string Database = "sbo_test_clientscreens_save";
 
         static ItemMasterDataSaveTests() => FreshDatabase.MakeWithUserFields(Database, new[] { "OITM", "OITB" }, "ItemDetails", "Configuration", "PreferredVendors", "BillOfMaterials");
 
@@ -39,12 +39,12 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
         public void AnAddedItemGetsItsItemDetailsWithTheFirstRevision()
         {
             Sql("UPDATE \"@DORBEFEN_CONFIG\" SET \"U_RevCode\" = 'R00', \"U_RevName\" = 'First'");
-            Gui.Application application = Open("S26IMDADD", "3");
-            var item = application.Forms.Item("S26IMDADD").DataSources.DBDataSources.Item("OITM");
+            Gui.Application application = Open("IMDADD", "3");
+            var item = application.Forms.Item("IMDADD").DataSources.DBDataSources.Item("OITM");
             foreach (var value in new Dictionary<string, string> { { "ItemCode", "CAKE" }, { "PlaningSys", "M" }, { "LeadTime", "7" }, { "MinOrdrQty", "2.5" }, { "ByWh", "N" } })
                 item.SetValue(value.Key, 0, value.Value);
 
-            RaiseAdded(application, "S26IMDADD");
+            RaiseAdded(application, "IMDADD");
 
             Assert.Equal(new[] { "CAKE R00 First ACT Y Y Y M 7 2.5 N" }, Rows(
                 "SELECT T0.\"U_ItemCode\", T1.\"U_Code\", T1.\"U_Description\", T1.\"U_Status\", T1.\"U_Default\", T1.\"U_IsMrpDefault\", T1.\"U_IsCostingDefault\", " +
@@ -57,13 +57,13 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
             Sql("INSERT INTO \"OITM\" (\"ItemCode\", \"EvalSystem\") VALUES ('SRC', 'A')",
                 "INSERT INTO \"@DORBEFEN_OIDT\" (\"Code\", \"Name\", \"U_ItemCode\", \"U_Remarks\") VALUES ('SRC', 'SRC', 'SRC', 'Kept')",
                 "INSERT INTO \"@DORBEFEN_IDT1\" (\"Code\", \"LineId\", \"U_Code\", \"U_Description\", \"U_Status\") VALUES ('SRC', 1, 'R7', 'Seventh', 'ACT')");
-            Gui.Application application = Open("S26IMDCPY", "3");
-            Gui.Form form = application.Forms.Item("S26IMDCPY");
+            Gui.Application application = Open("IMDCPY", "3");
+            Gui.Form form = application.Forms.Item("IMDCPY");
             foreach (var value in new Dictionary<string, string> { { "ItemCode", "COPY" }, { "EvalSystem", "A" }, { "ManBtchNum", "N" }, { "ManSerNum", "N" } })
                 form.DataSources.DBDataSources.Item("OITM").SetValue(value.Key, 0, value.Value);
             form.DataSources.UserDataSources.Item("CCtemCode").Value = "SRC";
 
-            RaiseAdded(application, "S26IMDCPY");
+            RaiseAdded(application, "IMDCPY");
 
             Assert.Equal(new[] { "COPY Kept R7 Seventh", "SRC Kept R7 Seventh" }, Rows(
                 "SELECT T0.\"U_ItemCode\", T0.\"U_Remarks\", T1.\"U_Code\", T1.\"U_Description\" FROM \"@DORBEFEN_OIDT\" T0 JOIN \"@DORBEFEN_IDT1\" T1 ON T1.\"Code\" = T0.\"Code\" " +
@@ -75,14 +75,14 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
         {
             Sql("INSERT INTO \"@DORBEFEN_OPVR\" (\"Code\", \"Name\", \"U_ItemCode\") VALUES ('P1', 'P1', 'JAM')",
                 "INSERT INTO \"@DORBEFEN_PVR1\" (\"Code\", \"LineId\", \"U_VendorCode\", \"U_IsDefault\", \"U_Percentage\") VALUES ('P1', 1, 'V1', 'Y', 100)");
-            Gui.Application application = Open("S26IMDUPD", "2");
-            var item = application.Forms.Item("S26IMDUPD").DataSources.DBDataSources.Item("OITM");
+            Gui.Application application = Open("IMDUPD", "2");
+            var item = application.Forms.Item("IMDUPD").DataSources.DBDataSources.Item("OITM");
             item.SetValue("ItemCode", 0, "JAM");
             item.SetValue("CardCode", 0, "V2");
 
             // The user presses Update: the handler's before-update runs ahead of the client's save.
             typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
-                .Invoke(null, new object[] { application, "press", new List<string> { "S26IMDUPD", "1" } });
+                .Invoke(null, new object[] { application, "press", new List<string> { "IMDUPD", "1" } });
 
             Assert.Equal(new[] { "V1 N 100", "V2 Y 0" }, Rows("SELECT \"U_VendorCode\", \"U_IsDefault\", CAST(\"U_Percentage\" AS integer) FROM \"@DORBEFEN_PVR1\" WHERE \"Code\" = 'P1' ORDER BY \"LineId\""));
         }

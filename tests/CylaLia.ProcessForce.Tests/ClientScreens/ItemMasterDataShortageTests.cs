@@ -15,7 +15,7 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
     {
         // The client's own items the add-on's items are placed by, and its warehouse matrix with the dimension columns.
         private const string ItemMasterXml =
-            "<Application><forms><action type=\"add\"><form uid=\"S18CALIMD\" FormType=\"150\" ObjectType=\"4\" title=\"Item Master Data\">" +
+            "<Application><forms><action type=\"add\"><form uid=\"CALIMD\" FormType=\"150\" ObjectType=\"4\" title=\"Item Master Data\">" +
             "<datasources><dbdatasources><action type=\"add\"><datasource tablename=\"OITM\"/></action></dbdatasources></datasources>" +
             "<items><action type=\"add\">" +
             "<item uid=\"76\" type=\"8\"/><item uid=\"80\" type=\"16\"/><item uid=\"1320002069\" type=\"99\"/>" +
@@ -31,7 +31,7 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
         [Fact]
         public void TickingRequirementsTicksShortages()
         {
-            FreshDatabase.Make("sbo_test_s18s18cal_imd");
+            FreshDatabase.Make("sbo_test_clientscreens_imd");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();
@@ -43,13 +43,13 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
             application.StatusBarEvent += (text, type) => messages.Add(type + " " + text);
             string xml = ItemMasterXml;
             application.LoadBatchActions(ref xml);
-            Gui.Form form = application.Forms.Item("S18CALIMD");
+            Gui.Form form = application.Forms.Item("CALIMD");
             // The costing folder opens the pane of the add-on's costing controls.
             Assert.Equal(10001, ((Gui.Folder)form.Items.Item("CostTab").Specific).Pane);
 
-            // The user ticks "requirements" ("set S18CALIMD preqts Y").
+            // The user ticks "requirements" ("set CALIMD preqts Y").
             typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
-                .Invoke(null, new object[] { application, "set", new List<string> { "S18CALIMD", "preqts", "Y" } });
+                .Invoke(null, new object[] { application, "set", new List<string> { "CALIMD", "preqts", "Y" } });
 
             Assert.DoesNotContain(messages, m => m.StartsWith("smt_Error"));
             Assert.True(((Gui.CheckBox)form.Items.Item("shtrcts").Specific).Checked);

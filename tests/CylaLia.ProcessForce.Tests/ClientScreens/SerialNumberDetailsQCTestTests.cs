@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
         [Fact]
         public void AnExistingQCTestOfTheSerialIsPickedAndOpened()
         {
-            Company company = FreshDatabase.Make("sbo_test_s20s20abd_snqct", "QualityControl.QualityControlTest", "QualityControl.Complaint", "ManufacturingOrder");
+            Company company = FreshDatabase.Make("sbo_test_clientscreens_snqct", "QualityControl.QualityControlTest", "QualityControl.Complaint", "ManufacturingOrder");
             ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
                 "INSERT INTO \"OSRN\" (\"AbsEntry\", \"ItemCode\", \"SysNumber\", \"DistNumber\") VALUES (1, 'SN-1', 7, 'S-7'); " +
                 "INSERT INTO \"@DORBEFEN_OQCT\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_TransType\") VALUES (3, 3, 'SN-1', 'ST'), (4, 4, 'SN-1', 'ST'); " +

@@ -43,9 +43,9 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
         [Fact]
         public void LoadAddsCopyToButtonAndOrderPickers()
         {
-            FreshDatabase.Make("sbo_test_s21s21sap_stx");
+            FreshDatabase.Make("sbo_test_clientscreens_stx");
             var messages = new List<string>();
-            Gui.Form form = Open("S21SAPSTX", messages);
+            Gui.Form form = Open("SAPSTX", messages);
 
             Assert.DoesNotContain(messages, m => m.StartsWith("smt_Error"));
             Gui.Item copyTo = form.Items.Item("btnCopyTo");
@@ -64,21 +64,21 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
         [Fact]
         public void PickedOrderFillsTheLinesOrderNumber()
         {
-            FreshDatabase.Make("sbo_test_s21s21sap_stm", "ManufacturingOrder");
-            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_s21s21sap_stm"))
+            FreshDatabase.Make("sbo_test_clientscreens_stm", "ManufacturingOrder");
+            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_clientscreens_stm"))
             {
                 db.Open();
                 using (var insert = new NpgsqlCommand(@"INSERT INTO ""@DORBEFEN_OMOR"" (""DocEntry"", ""DocNum"") VALUES (5, 1005)", db))
                     insert.ExecuteNonQuery();
             }
             var messages = new List<string>();
-            Gui.Form form = Open("S21SAPSTM", messages);
+            Gui.Form form = Open("SAPSTM", messages);
             var matrix = (Gui.Matrix)form.Items.Item("23").Specific;
             matrix.AddRow();
 
-            // The user picks order 5 in the first line's order column ("choose S21SAPSTM 23 U_DocEntry 1 5").
+            // The user picks order 5 in the first line's order column ("choose SAPSTM 23 U_DocEntry 1 5").
             typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
-                .Invoke(null, new object[] { ConnectionHolder.Application, "choose", new List<string> { "S21SAPSTM", "23", "U_DocEntry", "1", "5" } });
+                .Invoke(null, new object[] { ConnectionHolder.Application, "choose", new List<string> { "SAPSTM", "23", "U_DocEntry", "1", "5" } });
 
             Assert.DoesNotContain(messages, m => m.StartsWith("smt_Error"));
             Assert.Equal("1005", ((Gui.EditText)matrix.Columns.Item("U_DocNum").Cells.Item(1).Specific).Value);

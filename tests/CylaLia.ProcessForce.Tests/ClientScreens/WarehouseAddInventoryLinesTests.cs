@@ -16,7 +16,7 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
 {
     public class WarehouseAddInventoryLinesTests
     {
-        private const string Database = "sbo_test_s25_s25sap_whs";
+        private const string Database = "sbo_test_clientscreens_whs";
 
         static WarehouseAddInventoryLinesTests() => FreshDatabase.Make(Database, "ItemDetails");
 
@@ -35,10 +35,10 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
                 "INSERT INTO \"@DORBEFEN_IDT1\" (\"Code\", \"LineId\", \"U_Code\") VALUES ('A1', 1, 'R1')",
                 "INSERT INTO \"OITW\" (\"ItemCode\", \"WhsCode\") VALUES ('A1', 'W1'), ('A1', 'W2')",
                 "INSERT INTO \"@DORBEFEN_IDT13\" (\"Code\", \"LineId\", \"U_RevisionCode\", \"U_WhsCode\", \"U_MinStock\") VALUES ('A1', 1, 'R1', 'W1', 5), ('A1', 2, 'R1', 'W9', 0)");
-            Gui.Application application = Open("S25WHS62", "3");
-            application.Forms.Item("S25WHS62").DataSources.DBDataSources.Item("OWHS").SetValue("WhsCode", 0, "W2");
+            Gui.Application application = Open("WHS62", "3");
+            application.Forms.Item("WHS62").DataSources.DBDataSources.Item("OWHS").SetValue("WhsCode", 0, "W2");
 
-            Press(application, "S25WHS62");
+            Press(application, "WHS62");
 
             var lines = new List<string>();
             using (var connection = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=" + Database))
@@ -58,8 +58,8 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
         {
             string warehouse = "B" + binsAfterSave;
             Sql("INSERT INTO \"OWHS\" (\"WhsCode\", \"WhsName\", \"BinActivat\") VALUES ('" + warehouse + "', 'Main', 'N')");
-            Gui.Application application = Open("S25WHSB" + binsAfterSave, "2");
-            application.Forms.Item("S25WHSB" + binsAfterSave).DataSources.DBDataSources.Item("OWHS").SetValue("WhsCode", 0, warehouse);
+            Gui.Application application = Open("WHSB" + binsAfterSave, "2");
+            application.Forms.Item("WHSB" + binsAfterSave).DataSources.DBDataSources.Item("OWHS").SetValue("WhsCode", 0, warehouse);
             bool? asked = null;
             // The client's save of the warehouse, between the add-on's before and after handlers.
             application.FormDataEvent += (ref Gui.BusinessObjectInfo info, out bool bubble) =>
@@ -69,7 +69,7 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
                 else asked = (bool)typeof(CylaLia.ProcessForce.UI.Events.SAP.Warehouses.WarehousesDataEventHandler).GetField("RebuildMenu", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
             };
 
-            Press(application, "S25WHSB" + binsAfterSave);
+            Press(application, "WHSB" + binsAfterSave);
 
             Assert.Equal(rebuild, asked);
         }

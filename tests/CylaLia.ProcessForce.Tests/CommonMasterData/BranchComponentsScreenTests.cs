@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.CommonMasterData
     /// </summary>
     public class BranchComponentsScreenTests : IDisposable
     {
-        const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_bom5";
+        const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_commonmasterdata_bom5";
         readonly Company company;
 
         static object Scalar(string sql)
@@ -37,9 +37,9 @@ namespace CylaLia.ProcessForce.Tests.CommonMasterData
             using (var admin = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=postgres"))
             {
                 admin.Open();
-                using (var exists = new NpgsqlCommand("SELECT 1 FROM pg_database WHERE datname = 'sbo_test_bom5'", admin))
+                using (var exists = new NpgsqlCommand("SELECT 1 FROM pg_database WHERE datname = 'sbo_test_commonmasterdata_bom5'", admin))
                     if (exists.ExecuteScalar() == null)
-                        using (var create = new NpgsqlCommand("CREATE DATABASE sbo_test_bom5", admin))
+                        using (var create = new NpgsqlCommand("CREATE DATABASE sbo_test_commonmasterdata_bom5", admin))
                             create.ExecuteNonQuery();
             }
             company = new Company();

@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.Tests.CommonMasterData
     /// </summary>
     public class CategoryRowJobsTests
     {
-        const string Database = "sbo_test_s15s15lbl_category";
+        const string Database = "sbo_test_commonmasterdata_category";
 
         static void Run(Gui.Application application, string verb, params string[] args)
         {

@@ -54,7 +54,7 @@ namespace CylaLia.ProcessForce.Tests.CoreUI
         [Fact]
         public void TheSubstitutesRevisionPickedBecomesTheLinesSubstituteRevision()
         {
-            Gui.Form form = Open("sbo_test_s14sel1_subst", "DORBEFEN_Substitute",
+            Gui.Form form = Open("sbo_test_coreui_subst", "DORBEFEN_Substitute",
                 "INSERT INTO \"@DORBEFEN_IDT1\" (\"Code\", \"LineId\", \"U_ParentItemCode\", \"U_Code\", \"U_Status\") VALUES ('ALT', 1, 'ALT', 'R1', 'ACT'), ('ALT', 2, 'ALT', 'R2', 'ACT')",
                 "Substitute", "ItemDetails");
             Gui.DBDataSource lines = form.DataSources.DBDataSources.Item("@DORBEFEN_SIT1");
@@ -68,7 +68,7 @@ namespace CylaLia.ProcessForce.Tests.CoreUI
         [Fact]
         public void TheToolPickedInTheResourcesToolListBecomesItsLinkedTool()
         {
-            Gui.Form form = Open("sbo_test_s14sel1_rsctool", "DORBEFEN_12",
+            Gui.Form form = Open("sbo_test_coreui_rsctool", "DORBEFEN_12",
                 "INSERT INTO \"@DORBEFEN_ORSC\" (\"Code\", \"U_RscCode\", \"U_RscType\") VALUES ('1', 'DRILL', 'T'), ('2', 'HAMMER', 'T'), ('3', 'MILL', 'M')",
                 "Resources");
             Gui.DBDataSource tools = form.DataSources.DBDataSources.Item("@DORBEFEN_RSC2");
@@ -81,7 +81,7 @@ namespace CylaLia.ProcessForce.Tests.CoreUI
         [Fact]
         public void TheOrdersResourceLinePickedAfterTheOrderBecomesTheDownTimesOperation()
         {
-            Gui.Form form = Open("sbo_test_s14sel1_dtm", "DORBEFEN_DownTime",
+            Gui.Form form = Open("sbo_test_coreui_dtm", "DORBEFEN_DownTime",
                 "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Status\") VALUES (7, 17, 'FG', 'RL'); " +
                 "INSERT INTO \"@DORBEFEN_MOR16\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_RtgOprCode\", \"U_OprCode\", \"U_RscCode\") VALUES (7, 1, 3, 1, 'CUT', 'MILL'), (7, 2, 4, 2, 'PACK', 'MILL')",
                 "DownTime", "DownTimeReason", "ManufacturingOrder", "Operations", "Resources");
@@ -95,7 +95,7 @@ namespace CylaLia.ProcessForce.Tests.CoreUI
         [Fact]
         public void TheOrdersOperationPickedBecomesTheQuantityRegistrationsOperation()
         {
-            Gui.Form form = Open("sbo_test_s14sel1_tqr", "DORBEFEN_TQR",
+            Gui.Form form = Open("sbo_test_coreui_tqr", "DORBEFEN_TQR",
                 "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\") VALUES (7, 7, 'FG'); " +
                 "INSERT INTO \"@DORBEFEN_MOR12\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_RtgOprCode\", \"U_OprCode\", \"U_OprSequence\") VALUES (7, 1, 1, 1, 'CUT', 10), (7, 2, 2, 2, 'PACK', 20); " +
                 "INSERT INTO \"@DORBEFEN_OOPR\" (\"Code\", \"U_OprCode\", \"U_OprName\") VALUES ('1', 'CUT', 'Cut'), ('2', 'PACK', 'Pack')",
@@ -110,7 +110,7 @@ namespace CylaLia.ProcessForce.Tests.CoreUI
         [Fact]
         public void TheItemPickedInTheItemDetailsCopyFromListBecomesTheItemToCopyFrom()
         {
-            Gui.Form form = Open("sbo_test_s14sel1_idtcpy", "DORBEFEN_ItemDetails",
+            Gui.Form form = Open("sbo_test_coreui_idtcpy", "DORBEFEN_ItemDetails",
                 "INSERT INTO \"@DORBEFEN_OIDT\" (\"Code\", \"Name\", \"U_ItemCode\") VALUES ('A1', 'A1', 'A1'), ('B2', 'B2', 'B2')",
                 "ItemDetails");
             Pick(form, 1, "OgnCpyFEdt", "x");
@@ -120,7 +120,7 @@ namespace CylaLia.ProcessForce.Tests.CoreUI
         [Fact]
         public void AGoodsReceiptLinesQualityControlTestsAreListedAndTheTestProtocolPickedOpensANewTestOfIt()
         {
-            Open("sbo_test_s14sel1_grqct", null,
+            Open("sbo_test_coreui_grqct", null,
                 "INSERT INTO \"OIGN\" (\"DocEntry\", \"DocNum\") VALUES (801, 801); INSERT INTO \"IGN1\" (\"DocEntry\", \"LineNum\", \"ItemCode\", \"Quantity\") VALUES (801, 0, 'GRQC', 5); " +
                 "INSERT INTO \"@DORBEFEN_OQCT\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_MnfOrder\", \"U_TransType\") VALUES (5, 5, 'GRQC', 801, 'GR'), (6, 6, 'GRQC', 801, 'GR'), (7, 7, 'OTHER', 801, 'GR'); " +
                 "INSERT INTO \"@DORBEFEN_OTCL\" (\"Code\", \"Name\", \"U_TestPrclCode\", \"U_ItemCode\", \"U_TrsMnfGdsRcpt\") VALUES ('1', '1', 'TP1', 'GRQC', 'Y'), ('2', '2', 'TP2', 'GRQC', 'Y')",

@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.Tests.Costing
         [InlineData("DORBEFEN_CROV")]
         public void ThePickedItemsBecomeTheRange(string menu)
         {
-            Company company = FreshDatabase.Make("sbo_test_s27_s27r2mfg_" + menu.Substring(9).ToLowerInvariant(), "Costing.ItemCosting", "Costing.CostCategory", "Costing.ResourceCosting", "ItemDetails", "Configuration");
+            Company company = FreshDatabase.Make("sbo_test_costing_" + menu.Substring(9).ToLowerInvariant(), "Costing.ItemCosting", "Costing.CostCategory", "Costing.ResourceCosting", "ItemDetails", "Configuration");
             var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
             rs.DoQuery("INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\") VALUES ('A-1', 'First'), ('Z-9', 'Last')");
             var api = new Gui.SboGuiApi();

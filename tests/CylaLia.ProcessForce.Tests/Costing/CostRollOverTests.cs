@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.Tests.Costing
         [Fact]
         public void RunCopiesTheSourceCategorysCostsOntoTheTarget()
         {
-            Company company = FreshDatabase.Make("sbo_test_s24cost_rov", "Costing.ItemCosting", "Costing.CostCategory", "Costing.ResourceCosting", "ItemDetails", "Configuration", "BillOfMaterials");
+            Company company = FreshDatabase.Make("sbo_test_costing_rov", "Costing.ItemCosting", "Costing.CostCategory", "Costing.ResourceCosting", "ItemDetails", "Configuration", "BillOfMaterials");
             try
             {
                 // Item BUY1 (revision R1) costs 4 with a fixed overhead of 1 in category 000 and has no costing in 001;

@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.Tests.Costing
         [Fact]
         public void RunRollsTheComponentsAndResourcesUpIntoTheParentsRolledCost()
         {
-            Company company = FreshDatabase.Make("sbo_test_s24cost_rup", "Costing.ItemCosting", "Costing.CostCategory", "Costing.ResourceCosting", "BillOfMaterials", "ItemDetails", "Configuration");
+            Company company = FreshDatabase.Make("sbo_test_costing_rup", "Costing.ItemCosting", "Costing.CostCategory", "Costing.ResourceCosting", "BillOfMaterials", "ItemDetails", "Configuration");
             try
             {
                 // PARENT's bill (revision R1) makes 2 from 4 COMP (costing 5 with a fixed overhead of 1) and an hour of

@@ -23,7 +23,7 @@ namespace CylaLia.ProcessForce.Tests.Costing
         [Fact]
         public void PlusFoldsTheGroupsTheItemLinkAsksForTheBillAndOkCloses()
         {
-            Company company = FreshDatabase.Make("sbo_test_s14formsd_costbom", "Costing.ItemCosting", "Costing.CostCategory", "BillOfMaterials", "ItemDetails");
+            Company company = FreshDatabase.Make("sbo_test_costing_costbom", "Costing.ItemCosting", "Costing.CostCategory", "BillOfMaterials", "ItemDetails");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);

@@ -24,7 +24,7 @@ namespace CylaLia.ProcessForce.Tests.Costing
         [Fact]
         public void ClickOnTheRawMaterialsRowListsTheRawMaterialsWithTheirCosts()
         {
-            Company company = FreshDatabase.Make("sbo_test_cost10", "Costing.ItemCosting", "Costing.CostCategory", "BillOfMaterials", "ItemDetails");
+            Company company = FreshDatabase.Make("sbo_test_costing_cost10", "Costing.ItemCosting", "Costing.CostCategory", "BillOfMaterials", "ItemDetails");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);

@@ -25,7 +25,7 @@ namespace CylaLia.ProcessForce.Tests.Costing
         [Fact]
         public void ShowsTheFinalProductAndTheRawMaterialsCostsFromTheItemCostings()
         {
-            Company company = FreshDatabase.Make("sbo_test_cost8", "Costing.ItemCosting", "Costing.CostCategory", "BillOfMaterials", "ItemDetails");
+            Company company = FreshDatabase.Make("sbo_test_costing_cost8", "Costing.ItemCosting", "Costing.CostCategory", "BillOfMaterials", "ItemDetails");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);

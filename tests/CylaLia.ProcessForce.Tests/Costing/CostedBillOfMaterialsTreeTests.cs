@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.Tests.Costing
         [Fact]
         public void SelectionOpensTheCostedTreeALevelClickCollapsesARowAndSaveKeepsIt()
         {
-            Company company = Make("sbo_test_s25_s25cbom_tree");
+            Company company = Make("sbo_test_costing_tree");
             try
             {
                 Gui.Application application = Start(company);
@@ -65,7 +65,7 @@ namespace CylaLia.ProcessForce.Tests.Costing
         [Fact]
         public void CostsComparisonEntryOpensTheTreeForTheExampleBatchSize()
         {
-            Company company = Make("sbo_test_s25_s25cbom_cmp");
+            Company company = Make("sbo_test_costing_cmp");
             try
             {
                 Gui.Application application = Start(company);
@@ -96,7 +96,7 @@ namespace CylaLia.ProcessForce.Tests.Costing
         [Fact]
         public void TheBillOfMaterialsCostedBomEntryOpensTheTreeOfTheShownBill()
         {
-            Company company = Make("sbo_test_s25_bomctx_cbom");
+            Company company = Make("sbo_test_costing_bomctx_cbom");
             try
             {
                 Gui.Application application = Start(company);
@@ -126,7 +126,7 @@ namespace CylaLia.ProcessForce.Tests.Costing
         [Fact]
         public void DynamicCalculationCostsTheBatchSizeOverTheYieldWithRealRawMaterialCosts()
         {
-            Company company = Make("sbo_test_s25_s25cbom_dyn");
+            Company company = Make("sbo_test_costing_dyn");
             try
             {
                 Gui.Application application = Start(company);

@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.Tests.Costing
         [Fact]
         public void ShowsTheOrdersPlannedAndActualCosts()
         {
-            Company company = FreshDatabase.Make("sbo_test_s23cost_mor", "ManufacturingOrder", "Operations", "Resources",
+            Company company = FreshDatabase.Make("sbo_test_costing_mor", "ManufacturingOrder", "Operations", "Resources",
                 "Costing.ResourceCosting", "OperationTimeRecordings");
             try
             {

@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.Tests.Costing
         [Fact]
         public void TheScreenShowsTheInstalledRecordAndSavesAPickedCostCategory()
         {
-            FreshDatabase.Make("sbo_test_s15s15pma_ccf", "ProductionCosting");
+            FreshDatabase.Make("sbo_test_costing_ccf", "ProductionCosting");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();
@@ -28,7 +28,7 @@ namespace CylaLia.ProcessForce.Tests.Costing
             Assembly.Load("CylaLia.ProcessForce.UI");
             EventRegisterHelper.Register();
             ItemEventRegister.RegisterAllEvents();
-            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_s15s15pma_ccf"))
+            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_costing_ccf"))
             {
                 db.Open();
                 using (var fill = new NpgsqlCommand(@"INSERT INTO ""@CT_PC_OCCT"" (""Code"", ""Name"") VALUES ('CC1', 'Labour')", db))
@@ -46,7 +46,7 @@ namespace CylaLia.ProcessForce.Tests.Costing
             form.Items.Item("1").Click();
 
             Assert.DoesNotContain(messages, m => m.StartsWith("smt_Error"));
-            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_s15s15pma_ccf"))
+            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_costing_ccf"))
             {
                 db.Open();
                 using (var read = new NpgsqlCommand(@"SELECT ""U_CCtCode"" FROM ""@CT_PC_OCCF"" WHERE ""Code"" = '00000001'", db))

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.Costing
         [Fact]
         public void RefreshCostsEachExampleBatchSize()
         {
-            Company company = FreshDatabase.Make("sbo_test_s24cost_cmp", "Costing.CostsComparison", "Costing.ItemCosting", "Costing.CostCategory", "Costing.ResourceCosting", "BillOfMaterials", "ItemDetails", "Configuration");
+            Company company = FreshDatabase.Make("sbo_test_costing_cmp2", "Costing.CostsComparison", "Costing.ItemCosting", "Costing.CostCategory", "Costing.ResourceCosting", "BillOfMaterials", "ItemDetails", "Configuration");
             try
             {
                 // PARENT's bill makes 2 from 4 COMP (costing 5 with a fixed overhead of 1) and an hour a batch of RES1
@@ -72,7 +72,7 @@ namespace CylaLia.ProcessForce.Tests.Costing
         [Fact]
         public void TheScreensBillAndRoutingListsFillTheHeader()
         {
-            Company company = FreshDatabase.Make("sbo_test_s28_s28smoke_cmphdr", "Costing.CostsComparison", "BillOfMaterials", "Routings");
+            Company company = FreshDatabase.Make("sbo_test_costing_cmphdr", "Costing.CostsComparison", "BillOfMaterials", "Routings");
             try
             {
                 ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(

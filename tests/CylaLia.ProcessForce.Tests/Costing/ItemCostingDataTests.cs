@@ -117,7 +117,7 @@ namespace CylaLia.ProcessForce.Tests.Costing
         [Fact]
         public void AFoundCostingLocksItsLinesCellsByType()
         {
-            var company = CylaLia.ProcessForce.Tests.API.FreshDatabase.Make("sbo_test_s28_s28cols_itc", "Costing.ItemCosting", "Configuration", "BillOfMaterials");
+            var company = CylaLia.ProcessForce.Tests.API.FreshDatabase.Make("sbo_test_costing_itc", "Costing.ItemCosting", "Configuration", "BillOfMaterials");
             try
             {
                 var rs = (SAPbobsCOM.Recordset)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);

@@ -23,7 +23,7 @@ namespace CylaLia.ProcessForce.Tests.Costing
         [Fact]
         public void EnteredFixedOverheadsBecomeOverheadLinesAndTheirSum()
         {
-            Company company = FreshDatabase.Make("sbo_test_s27_s27ovr_itc", "Costing.ItemCosting", "Costing.OverheadTypes", "Configuration", "BillOfMaterials");
+            Company company = FreshDatabase.Make("sbo_test_costing_itc2", "Costing.ItemCosting", "Costing.OverheadTypes", "Configuration", "BillOfMaterials");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
@@ -81,7 +81,7 @@ namespace CylaLia.ProcessForce.Tests.Costing
         [Fact]
         public void EnteredResourceOverheadsBecomeOverheadLinesOfTheLinesTimeAndTheirSum()
         {
-            Company company = FreshDatabase.Make("sbo_test_s27_ovr_rct", "Costing.ResourceCosting", "Costing.OverheadTypes", "Configuration", "Resources");
+            Company company = FreshDatabase.Make("sbo_test_costing_ovr_rct", "Costing.ResourceCosting", "Costing.OverheadTypes", "Configuration", "Resources");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);

@@ -22,7 +22,7 @@ namespace CylaLia.ProcessForce.Tests.Costing
         [Fact]
         public void UpdateCostsTakesTheItemsActualCostIntoTheRolledCosts()
         {
-            Company company = FreshDatabase.Make("sbo_test_s23cost_itc", "Costing.ItemCosting", "Costing.CostCategory", "ItemDetails", "Configuration", "BillOfMaterials");
+            Company company = FreshDatabase.Make("sbo_test_costing_itc3", "Costing.ItemCosting", "Costing.CostCategory", "ItemDetails", "Configuration", "BillOfMaterials");
             try
             {
                 // A moving average item now costing 10, its costing of category 001 taking the actual cost,

@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.Tests.Costing
         [Fact]
         public void AddedCostingIsFoundAgainAndItsCategory000LinesAreLocked()
         {
-            Company company = FreshDatabase.Make("sbo_test_cost11", "Costing.ResourceCosting", "Costing.CostCategory", "Resources", "Configuration");
+            Company company = FreshDatabase.Make("sbo_test_costing_cost11", "Costing.ResourceCosting", "Costing.CostCategory", "Resources", "Configuration");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);

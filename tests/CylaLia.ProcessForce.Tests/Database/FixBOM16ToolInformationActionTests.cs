@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.Tests.Database
     /// </summary>
     public class FixBOM16ToolInformationActionTests
     {
-        private const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_s29_s29bom16_tools";
+        private const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_database_tools";
 
         private static string Scalar(string sql)
         {
@@ -31,7 +31,7 @@ namespace CylaLia.ProcessForce.Tests.Database
         [Fact]
         public void ABrokenToolLineTakesItsMachinesInformation()
         {
-            FreshDatabase.Make("sbo_test_s29_s29bom16_tools", "BillOfMaterials");
+            FreshDatabase.Make("sbo_test_database_tools", "BillOfMaterials");
             Scalar(@"INSERT INTO ""@DORBEFEN_BOM16"" (""Code"", ""LineId"", ""U_LineNum"", ""U_BomCode"", ""U_RevCode"", ""U_RtgCode"", ""U_RtgOprCode"", ""U_OprCode"",
                 ""U_RscCode"", ""U_RscType"", ""U_MachineCode"", ""U_QueueRate"", ""U_QueueTime"", ""U_SetupRate"", ""U_SetupTime"", ""U_RunRate"", ""U_RunTime"",
                 ""U_StockRate"", ""U_StockTime"", ""U_HasCycles"", ""U_CycleCap"", ""U_NrOfResources"", ""U_QueueTotal"", ""U_SetupTotal"", ""U_RunTotal"", ""U_StockTotal"") VALUES

@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.Tests.Database
     /// </summary>
     public class MigrateResourceInfoActionTests
     {
-        private const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_s12db_rscinfo";
+        private const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_database_rscinfo";
 
         private static string Scalar(string sql)
         {
@@ -34,7 +34,7 @@ namespace CylaLia.ProcessForce.Tests.Database
         [Fact]
         public void OldPlanningInfoFieldsBecomePlanningInformationLines()
         {
-            FreshDatabase.Make("sbo_test_s12db_rscinfo", "Resources", "Calendars.ResourceCalendar", "ResourcesAccounting");
+            FreshDatabase.Make("sbo_test_database_rscinfo", "Resources", "Calendars.ResourceCalendar", "ResourcesAccounting");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             ConnectionHolder.Application = api.GetApplication();

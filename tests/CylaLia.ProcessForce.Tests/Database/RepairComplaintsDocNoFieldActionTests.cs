@@ -29,7 +29,7 @@ namespace CylaLia.ProcessForce.Tests.Database
         [Fact]
         public void AComplaintsDocumentNumberBecomesItsDocEntry()
         {
-            FreshDatabase.Make("sbo_test_s29_s29cpldocno_repair", "QualityControl.Complaint", "ManufacturingOrder");
+            FreshDatabase.Make("sbo_test_database_repair", "QualityControl.Complaint", "ManufacturingOrder");
             using (var rs = new CTRecordset(string.Empty))
                 rs.DoQuery("INSERT INTO \"OPDN\" (\"DocEntry\", \"DocNum\", \"CardCode\") VALUES (7, 1007, 'V1')");
             string goodsReceipt = Add("PG", "1007");

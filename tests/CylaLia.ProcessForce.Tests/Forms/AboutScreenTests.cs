@@ -20,9 +20,9 @@ namespace CylaLia.ProcessForce.Tests.Forms
         [Fact]
         public void TheAboutScreenShowsTheBuildTheAddOnRegisterHolds()
         {
-            FreshDatabase.Make("sbo_test_s15s15smoke_about", "Configuration");
+            FreshDatabase.Make("sbo_test_forms_about", "Configuration");
             string setup = IntPtr.Size == 4 ? "CylaLia.ProcessForce.Setup.exe" : "CylaLia.ProcessForce.Setup.x64.exe";
-            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_s15s15smoke_about"))
+            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_forms_about"))
             {
                 db.Open();
                 using (var insert = new NpgsqlCommand("INSERT INTO \"SBOCOMMON\".sari (\"InstName\", \"AddOnVer\") VALUES (@name, '10.00.412')", db))

@@ -33,7 +33,7 @@ namespace CylaLia.ProcessForce.Tests.Forms
         [Fact]
         public void ANewQualityControlTestTakesTheFirstTransactionType()
         {
-            FreshDatabase.Make("sbo_test_s27_s27smoke_qct", "QualityControl.QualityControlTest", "QualityControl.NcmrTransaction");
+            FreshDatabase.Make("sbo_test_forms_qct", "QualityControl.QualityControlTest", "QualityControl.NcmrTransaction");
             var messages = new List<string>();
             Gui.Form form = Open("DORBEFEN_OQCT", messages);
             ConnectionHolder.Application.ActivateMenuItem("1282");
@@ -48,7 +48,7 @@ namespace CylaLia.ProcessForce.Tests.Forms
         [Fact]
         public void AnAddedOrderLeavesTheNextNumberOnTheScreen()
         {
-            FreshDatabase.Make("sbo_test_s27_s27smoke_mor", "ManufacturingOrder");
+            FreshDatabase.Make("sbo_test_forms_mor", "ManufacturingOrder");
             var messages = new List<string>();
             Gui.Form form = Open("DORBEFEN_6", messages);
             Gui.DBDataSource header = form.DataSources.DBDataSources.Item("@DORBEFEN_OMOR");
@@ -64,7 +64,7 @@ namespace CylaLia.ProcessForce.Tests.Forms
         [Fact]
         public void AddAndFindModeEmptyTheBatchDetailsShownValues()
         {
-            FreshDatabase.Make("sbo_test_s27_s27smoke_abt", "AdditionalBatchDetails");
+            FreshDatabase.Make("sbo_test_forms_abt", "AdditionalBatchDetails");
             var messages = new List<string>();
             Gui.Form form = Open("DORBEFEN_85", messages);
             foreach (string menu in new[] { "1282", "1281" })

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.Gantt
         [Fact]
         public void TheBatchPickedInTheDataSelectorBecomesTheCriteriasBatch()
         {
-            Company company = FreshDatabase.Make("sbo_test_s14selector_btcr", "ItemDetails");
+            Company company = FreshDatabase.Make("sbo_test_gantt_btcr", "ItemDetails");
             try
             {
                 ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(

@@ -25,7 +25,7 @@ namespace CylaLia.ProcessForce.Tests.Gantt
         [Fact]
         public void ChartsOrdersAreWrittenIntoTheManufacturingOrders()
         {
-            FreshDatabase.Make("sbo_test_s25_s25gantt_save", "ManufacturingOrder", "Resources", "Configuration", "BillOfMaterials");
+            FreshDatabase.Make("sbo_test_gantt_save", "ManufacturingOrder", "Resources", "Configuration", "BillOfMaterials");
             var order = (IManufacturingOrder)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ManufacturingOrder);
             order.U_ItemCode = "GANTT-1";
             order.U_Quantity = 2;

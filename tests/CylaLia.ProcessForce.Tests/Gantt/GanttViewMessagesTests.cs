@@ -24,7 +24,7 @@ namespace CylaLia.ProcessForce.Tests.Gantt
         [Fact]
         public void ResourceSortSettingsFromTheViewAreSavedOnTheResource()
         {
-            FreshDatabase.Make("sbo_test_s25_s25gantt_sort", "Resources");
+            FreshDatabase.Make("sbo_test_gantt_sort", "Resources");
             var resource = (IResource)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Resource);
             resource.U_RscCode = "PRESS";
             resource.U_RscName = "Press";
@@ -44,7 +44,7 @@ namespace CylaLia.ProcessForce.Tests.Gantt
         [Fact]
         public void AlternativesRequestIsAnsweredWithTheOperationsBomLines()
         {
-            FreshDatabase.Make("sbo_test_s25_s25gantt_alt", "BillOfMaterials");
+            FreshDatabase.Make("sbo_test_gantt_alt2", "BillOfMaterials");
             using (var rs = new CTRecordset(string.Empty))
                 rs.DoQuery("INSERT INTO \"@DORBEFEN_BOM16\" (\"Code\", \"LineId\", \"U_LineNum\", \"U_BomCode\", \"U_RevCode\", \"U_RtgCode\", \"U_RtgOprCode\", \"U_OprCode\", " +
                     "\"U_RscCode\", \"U_RscType\", \"U_HasCycles\", \"U_CycleCap\", \"U_NrOfResources\", \"U_QueueRate\", \"U_QueueTime\", \"U_SetupRate\", \"U_SetupTime\", " +
@@ -75,7 +75,7 @@ namespace CylaLia.ProcessForce.Tests.Gantt
         [Fact]
         public void ResourceLoadRequestIsAnsweredWithTheOrdersMinutesInThePeriod()
         {
-            FreshDatabase.Make("sbo_test_s25_s25gantt_load", "ManufacturingOrder");
+            FreshDatabase.Make("sbo_test_gantt_load", "ManufacturingOrder");
             // order 5 takes the press Monday 4 January 2027 8:00-11:00, order 6 the drill
             using (var rs = new CTRecordset(string.Empty))
                 rs.DoQuery("INSERT INTO \"@DORBEFEN_MOR16\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_RscCode\", \"U_Active\", \"U_SetupStartDate\", \"U_SetupStartTime\", " +

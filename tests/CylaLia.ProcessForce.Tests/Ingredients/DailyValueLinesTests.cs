@@ -27,7 +27,7 @@ namespace CylaLia.ProcessForce.Tests.Ingredients
         [Fact]
         public void AChosenNutrientBecomesTheLinesIngredientAndItsLinkOpensTheNutrients()
         {
-            Company company = FreshDatabase.Make("sbo_test_s14formsb_igddv", "Ingredients", "NutrientMasterData");
+            Company company = FreshDatabase.Make("sbo_test_ingredients_igddv", "Ingredients", "NutrientMasterData");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);

@@ -22,7 +22,7 @@ namespace CylaLia.ProcessForce.Tests.Ingredients
         {
             // The categories' table (001's IngredientsCategoryTable, in the tables' root namespace with every other
             // table) with the columns the screen's data source reads.
-            Company company = FreshDatabase.Make("sbo_test_s25_s25misc_igc", "IngredientClassification");
+            Company company = FreshDatabase.Make("sbo_test_ingredients_igc", "IngredientClassification");
             ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
                 "CREATE TABLE \"@DORBEFEN_OIGC\" (\"Code\" varchar(50), \"Name\" varchar(100), \"U_Code\" varchar(50), \"U_Name\" varchar(100))");
             var api = new Gui.SboGuiApi();

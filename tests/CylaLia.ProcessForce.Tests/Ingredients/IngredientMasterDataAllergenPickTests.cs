@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.Ingredients
         [Fact]
         public void APickedAllergenFillsTheClickedLine()
         {
-            Company company = FreshDatabase.Make("sbo_test_s27_s27items_imdalg", "Ingredients", "Allergens");
+            Company company = FreshDatabase.Make("sbo_test_ingredients_imdalg", "Ingredients", "Allergens");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
@@ -52,7 +52,7 @@ namespace CylaLia.ProcessForce.Tests.Ingredients
         [Fact]
         public void APickedCategoryBecomesTheIngredientsCategory()
         {
-            Company company = FreshDatabase.Make("sbo_test_s28_s28smoke_imdcat", "Ingredients");
+            Company company = FreshDatabase.Make("sbo_test_ingredients_imdcat", "Ingredients");
             try
             {
                 ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(

@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.Tests.Ingredients
         [Fact]
         public void APickedPartnerFillsTheSpecificationLineAndTheCertificate()
         {
-            Company company = FreshDatabase.Make("sbo_test_s27_s27r2qc_imdbp", "Ingredients");
+            Company company = FreshDatabase.Make("sbo_test_ingredients_imdbp", "Ingredients");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);

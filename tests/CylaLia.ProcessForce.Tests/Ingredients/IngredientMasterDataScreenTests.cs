@@ -57,7 +57,7 @@ namespace CylaLia.ProcessForce.Tests.Ingredients
         [Fact]
         public void APickedTypeBecomesTheClassificationsType()
         {
-            Company company = FreshDatabase.Make("sbo_test_s28_s28smoke_igdcltp", "IngredientClassification", "IngredientClassificationType");
+            Company company = FreshDatabase.Make("sbo_test_ingredients_igdcltp", "IngredientClassification", "IngredientClassificationType");
             ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery("INSERT INTO \"@DORBEFEN_OICT\" (\"Code\", \"Name\", \"U_Code\") VALUES ('4', '4', 'ORIGIN')");
             var api = new Gui.SboGuiApi();
             api.Connect("0");

@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.Tests.Ingredients
         [Fact]
         public void TheFoldersShowTheirPanesAndTheCategoryLinkAsksForTheCategory()
         {
-            Company company = FreshDatabase.Make("sbo_test_s14formsd_igdmd", "Ingredients");
+            Company company = FreshDatabase.Make("sbo_test_ingredients_igdmd", "Ingredients");
             // The category table is 001's IngredientsCategoryTable, whose namespace holds every table.
             ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
                 "CREATE TABLE \"@DORBEFEN_OIGC\" (\"Code\" varchar(50), \"U_Code\" varchar(50))");

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.Ingredients
         [Fact]
         public void CalculateRollsTheComponentsDataUp()
         {
-            Company company = FreshDatabase.Make("sbo_test_s26_s26misc_iid", "BillOfMaterials", "Ingredients.ItemMasterIngredientData");
+            Company company = FreshDatabase.Make("sbo_test_ingredients_iid", "BillOfMaterials", "Ingredients.ItemMasterIngredientData");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.Ingredients
         [Fact]
         public void APickedPartnerFillsTheCertificate()
         {
-            Company company = FreshDatabase.Make("sbo_test_s27_s27r2qc_iidcert", "Ingredients.ItemMasterIngredientData");
+            Company company = FreshDatabase.Make("sbo_test_ingredients_iidcert", "Ingredients.ItemMasterIngredientData");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);

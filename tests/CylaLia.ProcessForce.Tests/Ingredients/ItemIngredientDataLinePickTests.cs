@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.Ingredients
         [Fact]
         public void APickedIngredientFillsTheLineAndIsSaved()
         {
-            Company company = FreshDatabase.Make("sbo_test_s27_s27items_iidpick", "Ingredients", "Ingredients.ItemMasterIngredientData");
+            Company company = FreshDatabase.Make("sbo_test_ingredients_iidpick", "Ingredients", "Ingredients.ItemMasterIngredientData");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
@@ -58,7 +58,7 @@ namespace CylaLia.ProcessForce.Tests.Ingredients
         [Fact]
         public void ThePickedTemplateAndRevisionFillTheHeader()
         {
-            Company company = FreshDatabase.Make("sbo_test_s28_s28smoke_iidhdr", "Ingredients", "Ingredients.ItemMasterIngredientData", "ItemDetails");
+            Company company = FreshDatabase.Make("sbo_test_ingredients_iidhdr", "Ingredients", "Ingredients.ItemMasterIngredientData", "ItemDetails");
             try
             {
                 ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(

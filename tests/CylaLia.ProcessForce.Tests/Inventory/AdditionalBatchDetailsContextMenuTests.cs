@@ -26,7 +26,7 @@ namespace CylaLia.ProcessForce.Tests.Inventory
         [Fact]
         public void TheTraceabilityEntryOpensTheSelectionOnTheBatch()
         {
-            const string database = "sbo_test_s25_s25qcpk_abdmenu";
+            const string database = "sbo_test_inventory_abdmenu";
             FreshDatabase.Make(database, "AdditionalBatchDetails", "QualityControl.QualityControlTest", "QualityControl.Complaint");
             using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=" + database))
             {

@@ -46,7 +46,7 @@ namespace CylaLia.ProcessForce.Tests.Inventory
         [Fact]
         public void ABatchsDetailsPropertiesAndStockAreShown()
         {
-            Gui.Form form = OpenBatch("sbo_test_s21abd_show");
+            Gui.Form form = OpenBatch("sbo_test_inventory_show");
             Assert.Equal("DORBEFEN_AdtBtch", form.TypeEx);
             Assert.Equal(Gui.BoFormMode.fm_OK_MODE, form.Mode);
             Assert.Equal("L1", form.DataSources.DBDataSources.Item("@DORBEFEN_OABT").GetValue("U_DistNumber", 0).Trim());
@@ -60,11 +60,11 @@ namespace CylaLia.ProcessForce.Tests.Inventory
         [Fact]
         public void ChangedDetailsAreSaved()
         {
-            Gui.Form form = OpenBatch("sbo_test_s21abd_save");
+            Gui.Form form = OpenBatch("sbo_test_inventory_save");
             form.DataSources.DBDataSources.Item("@DORBEFEN_OABT").SetValue("U_Notes", 0, "Kept cool");
             form.Mode = Gui.BoFormMode.fm_UPDATE_MODE;
             form.Items.Item("1").Click();
-            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_s21abd_save"))
+            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_inventory_save"))
             {
                 db.Open();
                 using (var read = new NpgsqlCommand(@"SELECT ""U_Notes"" FROM ""@DORBEFEN_OABT"" WHERE ""Code"" = '9'", db))

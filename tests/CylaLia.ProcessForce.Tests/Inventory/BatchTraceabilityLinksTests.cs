@@ -33,7 +33,7 @@ namespace CylaLia.ProcessForce.Tests.Inventory
         [Fact]
         public void TheItemAndBatchLinksAskForTheirScreens()
         {
-            Company company = FreshDatabase.Make("sbo_test_s14formsd_btdt", "ItemDetails", "AdditionalBatchDetails");
+            Company company = FreshDatabase.Make("sbo_test_inventory_btdt", "ItemDetails", "AdditionalBatchDetails");
             var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
             rs.DoQuery("INSERT INTO \"@DORBEFEN_OIDT\" (\"Code\", \"Name\", \"U_ItemCode\") VALUES ('7', '7', 'BT-1')");
             rs.DoQuery("INSERT INTO \"@DORBEFEN_OABT\" (\"Code\", \"Name\", \"U_ItemCode\", \"U_DistNumber\") VALUES ('9', '9', 'BT-1', 'L1')");
@@ -60,7 +60,7 @@ namespace CylaLia.ProcessForce.Tests.Inventory
         [Fact]
         public void BackOpensTheSelectionCriteriaWithTheItemAndBatch()
         {
-            FreshDatabase.Make("sbo_test_s14formsd_btpert", "AdditionalBatchDetails");
+            FreshDatabase.Make("sbo_test_inventory_btpert", "AdditionalBatchDetails");
             Gui.Application application = Start();
             Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_BTPt").LoadForm();
             form.DataSources.UserDataSources.Item("ItemCode").ValueEx = "BT-1";

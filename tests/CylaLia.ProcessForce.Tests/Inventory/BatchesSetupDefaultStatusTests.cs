@@ -15,7 +15,7 @@ namespace CylaLia.ProcessForce.Tests.Inventory
 {
     public class BatchesSetupDefaultStatusTests
     {
-        const string Database = "sbo_test_s20s20bat_btchdef";
+        const string Database = "sbo_test_inventory_btchdef";
 
         // The client's screen: the document's lines (35) and the batches of the selected line (3).
         const string SetupScreenXml =

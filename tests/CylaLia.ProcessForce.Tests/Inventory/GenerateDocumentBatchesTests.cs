@@ -16,7 +16,7 @@ namespace CylaLia.ProcessForce.Tests.Inventory
 {
     public class GenerateDocumentBatchesTests
     {
-        const string Database = "sbo_test_s21s21batch_docbtch";
+        const string Database = "sbo_test_inventory_docbtch";
 
         static string DocumentXml(string uid) =>
             "<Application><forms><action type=\"add\"><form uid=\"" + uid + "\" FormType=\"143\" title=\"Goods Receipt PO\" mode=\"3\">" +
@@ -117,7 +117,7 @@ namespace CylaLia.ProcessForce.Tests.Inventory
         [Fact]
         public void TheGeneratorScreenOpensForTheSelectedLine()
         {
-            const string database = "sbo_test_s21s21batch_genscr";
+            const string database = "sbo_test_inventory_genscr";
             var company = FreshDatabase.Make(database, "ItemDetails", "AdditionalBatchDetails");
             Sql("INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\", \"ManBtchNum\") VALUES ('BAT21G', 'Batch item', 'Y')", database);
             var api = new SboGuiApi();

@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.Tests.Inventory
 {
     public class GenerateSerialsScreenTests
     {
-        const string Database = "sbo_test_s17s17bat_genser";
+        const string Database = "sbo_test_inventory_genser";
 
         const string DocumentXml =
             "<Application><forms><action type=\"add\"><form uid=\"GR143s17bat\" FormType=\"143\" title=\"Goods Receipt PO\" mode=\"3\">" +

@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.Tests.Inventory
     /// </summary>
     public class LicensePlateScreenTests : IDisposable
     {
-        const string Database = "sbo_test_s24_s24lpl";
+        const string Database = "sbo_test_inventory_lpl";
         static bool made;
         readonly Company company;
 

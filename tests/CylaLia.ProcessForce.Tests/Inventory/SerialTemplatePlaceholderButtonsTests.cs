@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.Tests.Inventory
         [Fact]
         public void ThePressedPlaceholdersAreAppendedAndSaved()
         {
-            Company company = FreshDatabase.Make("sbo_test_s27_s27items_sertmpl", "SerialTemplate");
+            Company company = FreshDatabase.Make("sbo_test_inventory_sertmpl", "SerialTemplate");
             try
             {
                 var api = new Gui.SboGuiApi();

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.Inventory
         [Fact]
         public void OnlyABomTakingTheRevisionCanBePicked()
         {
-            Company company = FreshDatabase.Make("sbo_test_s15cond_subbom", "Substitute", "BillOfMaterials");
+            Company company = FreshDatabase.Make("sbo_test_inventory_subbom", "Substitute", "BillOfMaterials");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);

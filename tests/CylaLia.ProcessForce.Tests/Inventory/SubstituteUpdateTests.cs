@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.Tests.Inventory
         [Fact]
         public void AFoundEntryOpensItsRevisionsGridAndSavesItsChangedRemarks()
         {
-            FreshDatabase.Make("sbo_test_s15s15smoke_subst", "Substitute");
+            FreshDatabase.Make("sbo_test_inventory_subst", "Substitute");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             var application = api.GetApplication();
@@ -48,7 +48,7 @@ namespace CylaLia.ProcessForce.Tests.Inventory
             form.Items.Item("1").Click();
 
             Assert.Equal(Gui.BoFormMode.fm_OK_MODE, form.Mode);
-            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_s15s15smoke_subst"))
+            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_inventory_subst"))
             {
                 db.Open();
                 using (var read = new NpgsqlCommand(@"SELECT ""U_Remarks"" FROM ""@DORBEFEN_OSIT"" WHERE ""Code"" = 'SUBITEM'", db))

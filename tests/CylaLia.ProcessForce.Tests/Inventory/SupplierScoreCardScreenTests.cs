@@ -47,7 +47,7 @@ namespace CylaLia.ProcessForce.Tests.Inventory
         [Fact]
         public void TheChosenSuppliersReceiptsAndReturnsAreScored()
         {
-            Company company = Database("sbo_test_s16s16ssc_scores");
+            Company company = Database("sbo_test_inventory_scores");
             try
             {
                 Gui.Form form = Open(out Gui.Application application, out MethodInfo run);
@@ -68,7 +68,7 @@ namespace CylaLia.ProcessForce.Tests.Inventory
         [Fact]
         public void ACardSavedForASupplierIsFoundAgainByItsCode()
         {
-            Company company = Database("sbo_test_s16s16ssc_save");
+            Company company = Database("sbo_test_inventory_save2");
             try
             {
                 Gui.Form form = Open(out Gui.Application application, out MethodInfo run);
@@ -97,7 +97,7 @@ namespace CylaLia.ProcessForce.Tests.Inventory
         [Fact]
         public void DeleteRemovesTheSelectedAttachment()
         {
-            Company company = Database("sbo_test_s27_s27r2qc_sscatt");
+            Company company = Database("sbo_test_inventory_sscatt");
             try
             {
                 Gui.Form form = Open(out Gui.Application application, out MethodInfo run);

@@ -17,12 +17,12 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
     /// </summary>
     public class ItemClassificationGroupScreenTests
     {
-        const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_s27_s27tbl_clsgrp";
+        const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_itemdetails_clsgrp";
 
         [Fact]
         public void AnAddedGroupIsSavedAndFoundAgainByItsCode()
         {
-            FreshDatabase.Make("sbo_test_s27_s27tbl_clsgrp", "ItemClassificationGroup");
+            FreshDatabase.Make("sbo_test_itemdetails_clsgrp", "ItemClassificationGroup");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             var application = api.GetApplication();

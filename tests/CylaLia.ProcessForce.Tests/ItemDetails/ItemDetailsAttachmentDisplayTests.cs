@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
         [Fact]
         public void DisplayClicksTheSelectedAttachmentsPath()
         {
-            Company company = FreshDatabase.Make("sbo_test_s27_s27revb_idtatt", "ItemDetails");
+            Company company = FreshDatabase.Make("sbo_test_itemdetails_idtatt", "ItemDetails");
             try
             {
                 var api = new Gui.SboGuiApi();

@@ -30,7 +30,7 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
 
         private static Gui.Form Open(string database, params string[] moreTables)
         {
-            company = FreshDatabase.Make("sbo_test_s27_s27idt_" + database, new[] { "ItemDetails" }.Concat(moreTables).ToArray());
+            company = FreshDatabase.Make("sbo_test_itemdetails_" + database, new[] { "ItemDetails" }.Concat(moreTables).ToArray());
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             application = api.GetApplication();

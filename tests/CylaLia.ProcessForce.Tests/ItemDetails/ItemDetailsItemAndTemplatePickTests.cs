@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
         [Fact]
         public void ThePickedItemsDetailsAreShownAndThePickedEvaluationTemplateIsTheirs()
         {
-            Company company = FreshDatabase.Make("sbo_test_s29_s29misccfl_idtpick", "ItemDetails", "ExpiryDateEvalTemplate");
+            Company company = FreshDatabase.Make("sbo_test_itemdetails_idtpick", "ItemDetails", "ExpiryDateEvalTemplate");
             var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
             rs.DoQuery("INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\", \"EvalSystem\") VALUES ('IDP-1', 'Standard priced', 'S'); " +
                 "INSERT INTO \"@DORBEFEN_OEET\" (\"Code\", \"Name\") VALUES ('EVT1', 'Quarterly')");

@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
     public class ItemDetailsPlanningRevisionTests
     {
         // Made once (the client stand-in keeps its connection to a database of the same name).
-        private static readonly Lazy<Company> Database = new Lazy<Company>(() => FreshDatabase.Make("sbo_test_sap2_idtpln", "ItemDetails"));
+        private static readonly Lazy<Company> Database = new Lazy<Company>(() => FreshDatabase.Make("sbo_test_itemdetails_idtpln", "ItemDetails"));
 
         private static void Run(Gui.Application application, string command, params string[] args)
         {
@@ -58,7 +58,7 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
         private static Gui.Form OpenWithTwoRevisions(string updateOfR2, string revisionCombo)
         {
             Company company = Database.Value;
-            Environment.SetEnvironmentVariable("SBO_DI_CONNECTION", "Host=127.0.0.1;Username=postgres;Database=sbo_test_sap2_idtpln");
+            Environment.SetEnvironmentVariable("SBO_DI_CONNECTION", "Host=127.0.0.1;Username=postgres;Database=sbo_test_itemdetails_idtpln");
             ConnectionHolder.Initialize(null, company);
             string id = Guid.NewGuid().ToString("N").Substring(0, 8);
             var stored = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemDetails) as IItemDetails;

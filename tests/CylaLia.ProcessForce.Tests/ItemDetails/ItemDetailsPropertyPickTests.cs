@@ -19,8 +19,8 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
         [Fact]
         public void APickedPropertysDescriptionBecomesTheLinesRemarks()
         {
-            FreshDatabase.Make("sbo_test_s17s17id_idtprp", "ItemDetails", "ItemProperty");
-            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_s17s17id_idtprp"))
+            FreshDatabase.Make("sbo_test_itemdetails_idtprp", "ItemDetails", "ItemProperty");
+            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_itemdetails_idtprp"))
             {
                 db.Open();
                 using (var fill = new NpgsqlCommand(@"INSERT INTO ""@DORBEFEN_OIPR"" (""Code"", ""Name"", ""U_PrpCode"", ""U_PrpDesc"") VALUES ('1', '1', 'COLOR', 'Colour of the casing')", db))

@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
         [Fact]
         public void OkPutsThePickedRevisionOnTheItemsLinesOfBillsAndOpenOrders()
         {
-            Company company = FreshDatabase.Make("sbo_test_s25_s25misc_idq", "BillOfMaterials", "ItemDetails", "ManufacturingOrder");
+            Company company = FreshDatabase.Make("sbo_test_itemdetails_idq", "BillOfMaterials", "ItemDetails", "ManufacturingOrder");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);

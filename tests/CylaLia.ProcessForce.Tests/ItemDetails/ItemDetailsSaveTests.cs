@@ -56,7 +56,7 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
         [Fact]
         public void AnAddedRecordIsStoredUnderItsItemCode()
         {
-            Gui.Form form = Open("sbo_test_s15s15itd_add");
+            Gui.Form form = Open("sbo_test_itemdetails_add");
             var errors = new List<string>();
             application.StatusBarEvent += (text, type) => { if (type == Gui.BoStatusBarMessageType.smt_Error) errors.Add(text); };
             Add(form, "ITD-A", "first");
@@ -75,7 +75,7 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
         [Fact]
         public void FindingByItemCodeShowsTheStoredRecord()
         {
-            Gui.Form form = Open("sbo_test_s15s15itd_find");
+            Gui.Form form = Open("sbo_test_itemdetails_find");
             Add(form, "ITD-F", "stored");
             Find(form, "ITD-F");
             Assert.Equal(Gui.BoFormMode.fm_OK_MODE, form.Mode);
@@ -85,7 +85,7 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
         [Fact]
         public void AFoundRecordShowsItsDefaultRevisionAndItsWarehouseRows()
         {
-            Gui.Form form = Open("sbo_test_s15s15itd2_show", "BillOfMaterials");
+            Gui.Form form = Open("sbo_test_itemdetails_show", "BillOfMaterials");
             Add(form, "ITD-S", "shown");
             Field("INSERT INTO \"@DORBEFEN_IDT1\" (\"Code\", \"LineId\", \"U_Code\", \"U_Description\", \"U_Default\", \"U_IsCostingDefault\", \"U_ManagInvByWhs\", \"U_MinOrderQty\") "
                 + "SELECT \"Code\", 1, 'R1', 'First', 'Y', 'Y', 'Y', 7 FROM \"@DORBEFEN_OIDT\" WHERE \"U_ItemCode\" = 'ITD-S'");
@@ -121,7 +121,7 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
         [Fact]
         public void AnUpdatedRecordKeepsTheNewRemarks()
         {
-            Gui.Form form = Open("sbo_test_s15s15itd_upd");
+            Gui.Form form = Open("sbo_test_itemdetails_upd");
             Add(form, "ITD-U", "old");
             Find(form, "ITD-U");
             Run("set", form.UniqueID, "idtRmkTbx", "new");

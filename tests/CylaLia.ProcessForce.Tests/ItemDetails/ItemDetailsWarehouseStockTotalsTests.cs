@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
         [Fact]
         public void APressOnTheWarehouseGridTotalsItsStockLimits()
         {
-            FreshDatabase.Make("sbo_test_s17s17id_idtinv", "ItemDetails");
+            FreshDatabase.Make("sbo_test_itemdetails_idtinv", "ItemDetails");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();

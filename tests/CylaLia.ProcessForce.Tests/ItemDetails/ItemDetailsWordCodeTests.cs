@@ -20,8 +20,8 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
         [Fact]
         public void ThePropertyLinesWordListOffersTheWordsOfItsProperty()
         {
-            FreshDatabase.Make("sbo_test_s14formsa_idtwrd", "ItemDetails", "ItemProperty", "Wordbook");
-            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_s14formsa_idtwrd"))
+            FreshDatabase.Make("sbo_test_itemdetails_idtwrd", "ItemDetails", "ItemProperty", "Wordbook");
+            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_itemdetails_idtwrd"))
             {
                 db.Open();
                 using (var fill = new NpgsqlCommand(@"INSERT INTO ""@DORBEFEN_OIPR"" (""Code"", ""Name"", ""U_PrpCode"") VALUES ('1', '1', 'COLOR');

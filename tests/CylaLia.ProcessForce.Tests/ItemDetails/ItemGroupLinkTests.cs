@@ -41,7 +41,7 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
         [Fact]
         public void TheItemGroupsGroupLinkAsksForTheGroupScreen()
         {
-            Gui.Form form = Open("sbo_test_s14formse_igrlnk", "DORBEFEN_37", "DORBEFEN_38", "ItemGroup");
+            Gui.Form form = Open("sbo_test_itemdetails_igrlnk", "DORBEFEN_37", "DORBEFEN_38", "ItemGroup");
             form.DataSources.DBDataSources.Item("@DORBEFEN_OIGR").SetValue("U_GGrpCode", 0, "G1");
             form.Items.Item("grpCodLnk").Click();
             Assert.Equal(1, asked);
@@ -50,7 +50,7 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
         [Fact]
         public void TheItemPhrasesGroupLinkAsksForTheGroupScreen()
         {
-            Gui.Form form = Open("sbo_test_s14formse_iphlnk", "DORBEFEN_35", "DORBEFEN_36", "ItemPhrases");
+            Gui.Form form = Open("sbo_test_itemdetails_iphlnk", "DORBEFEN_35", "DORBEFEN_36", "ItemPhrases");
             form.DataSources.DBDataSources.Item("@DORBEFEN_OIPH").SetValue("U_GrpCode", 0, "G1");
             form.Items.Item("grpCodLnk").Click();
             Assert.Equal(1, asked);
@@ -60,7 +60,7 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
         [Fact]
         public void ThePickedGroupBecomesThePhrasesGroup()
         {
-            ((SAPbobsCOM.Recordset)FreshDatabase.Make("sbo_test_s28_s28smoke_iphgrp", "ItemPhrases", "ItemPhrasesGroup").GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset))
+            ((SAPbobsCOM.Recordset)FreshDatabase.Make("sbo_test_itemdetails_iphgrp", "ItemPhrases", "ItemPhrasesGroup").GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset))
                 .DoQuery("INSERT INTO \"@DORBEFEN_ItemPhGrp\" (\"Code\", \"Name\", \"U_GrpCode\") VALUES ('6', '6', 'SAFETY')");
             var api = new Gui.SboGuiApi();
             api.Connect("0");

@@ -21,7 +21,7 @@ namespace CylaLia.ProcessForce.Tests.Label
         [Fact]
         public void AFoundLabelShowsTheFileKeptForIt()
         {
-            Company company = FreshDatabase.Make("sbo_test_s21s21lp_labelfile", "Label", "BlobObjects");
+            Company company = FreshDatabase.Make("sbo_test_label_labelfile", "Label", "BlobObjects");
             try
             {
                 var api = new Gui.SboGuiApi();

@@ -16,7 +16,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void TheDialogsOkWritesTheCalculatedYieldsOntoTheOrder()
         {
-            FreshDatabase.Make("sbo_test_s24mo_yield", "ManufacturingOrder");
+            FreshDatabase.Make("sbo_test_manufacturingorder_yield", "ManufacturingOrder");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void TheOrdersRightClickEntryListsItsTasksProgress()
         {
-            Company company = FreshDatabase.MakeWithUserFields("sbo_test_s26_s26taskrep_rpt", new[] { "OITB" }, "ManufacturingOrder", "ItemDetails", "Configuration",
+            Company company = FreshDatabase.MakeWithUserFields("sbo_test_manufacturingorder_rpt", new[] { "OITB" }, "ManufacturingOrder", "ItemDetails", "Configuration",
                 "ManufacturingRelations", "Operations", "Resources", "Costing.ResourceCosting", "Costing.ItemCosting", "OperationTimeRecordings", "Substitute",
                 "DownTime", "CylaLia.GarveLio.Database.Tables.TimeRecordingTempEntry");
             var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);

@@ -62,7 +62,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void TheAdjustmentOfAnIssueLineReceiptsItBackAndTakesItOffTheItemsActualQuantity()
         {
-            Gui.Form order = OpenOrder("sbo_test_s26_s26adj_adj", new[]
+            Gui.Form order = OpenOrder("sbo_test_manufacturingorder_adj", new[]
             {
                 "INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\") VALUES ('RM', 'Flour')",
                 "INSERT INTO \"OWHS\" (\"WhsCode\", \"WhsName\") VALUES ('W1', 'Main')",
@@ -94,7 +94,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void ThePurchaseOrderEntryDraftsOneOrderPerVendorOfTheServiceResources()
         {
-            Gui.Form order = OpenOrder("sbo_test_s26_s26adj_po", new[]
+            Gui.Form order = OpenOrder("sbo_test_manufacturingorder_po", new[]
             {
                 "INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\") VALUES ('PAINT', 'Painting service')",
                 "INSERT INTO \"OCRD\" (\"CardCode\", \"CardName\", \"CardType\") VALUES ('V1', 'Painter', 'S')",

@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void TheBillListLeavesOutThePhantomItemsBills()
         {
-            Company company = FreshDatabase.Make("sbo_test_s26_s26mo33_bills", "ManufacturingOrder", "BillOfMaterials");
+            Company company = FreshDatabase.Make("sbo_test_manufacturingorder_bills", "ManufacturingOrder", "BillOfMaterials");
             ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
                 "INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\", \"Phantom\") VALUES ('KIT', 'Kit', 'Y'), ('BREAD', 'Bread', 'N'); " +
                 "INSERT INTO \"@DORBEFEN_OBOM\" (\"Code\", \"Name\", \"U_ItemCode\") VALUES ('B-KIT', 'B-KIT', 'KIT'), ('B-BREAD', 'B-BREAD', 'BREAD')");

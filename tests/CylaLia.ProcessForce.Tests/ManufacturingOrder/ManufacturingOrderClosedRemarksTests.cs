@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void TheDetailsScreensOkWritesTheRemarksBackAndAClosedOrderStaysLocked()
         {
-            Company company = FreshDatabase.Make("sbo_test_s19s19mocm_remok", "ManufacturingOrder");
+            Company company = FreshDatabase.Make("sbo_test_manufacturingorder_remok", "ManufacturingOrder");
             var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
             rs.DoQuery(@"INSERT INTO ""@DORBEFEN_OMOR"" (""DocEntry"", ""DocNum"", ""U_ItemCode"", ""U_Quantity"", ""U_Status"", ""U_Remarks"") VALUES (1, 1, 'MO-CLOSED', 5, 'CL', 'Check the seals')");
             var api = new Gui.SboGuiApi();

@@ -15,7 +15,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
 {
     public class ManufacturingOrderContextMenuTests
     {
-        const string Database = "sbo_test_s21s21mo_menu";
+        const string Database = "sbo_test_manufacturingorder_menu";
 
         [Fact]
         public void ARightClickOnAReleasedOrderOffersItsIssueForProduction()

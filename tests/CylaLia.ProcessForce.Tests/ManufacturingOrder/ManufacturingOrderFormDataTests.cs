@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
 {
     public class ManufacturingOrderFormDataTests
     {
-        const string Database = "sbo_test_s25_s25mofd_fdata";
+        const string Database = "sbo_test_manufacturingorder_fdata";
 
         static string Read(string sql)
         {

@@ -22,7 +22,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void PressingAnOperationRowShowsItsResourcesAndLocksTheInactiveOnes()
         {
-            Company company = FreshDatabase.Make("sbo_test_s23moops_oprrsc", "ManufacturingOrder", "Resources");
+            Company company = FreshDatabase.Make("sbo_test_manufacturingorder_oprrsc", "ManufacturingOrder", "Resources");
             ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
                 "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Quantity\", \"U_Status\") VALUES (1, 1, 'FG', 5, 'RL'); " +
                 "INSERT INTO \"@DORBEFEN_MOR12\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_RtgCode\", \"U_RtgOprCode\", \"U_OprCode\", \"U_OprSequence\", \"U_Status\") VALUES " +
@@ -77,7 +77,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void OnAStartedOrderAResourceLineWithAReceiptedQuantityKeepsItsResourceLocked()
         {
-            Company company = FreshDatabase.Make("sbo_test_s23moops_rcpt", "ManufacturingOrder", "Resources", "OperationTimeRecordings");
+            Company company = FreshDatabase.Make("sbo_test_manufacturingorder_rcpt", "ManufacturingOrder", "Resources", "OperationTimeRecordings");
             ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
                 "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Quantity\", \"U_Status\", \"U_ActualQty\") VALUES (1, 1, 'FG', 5, 'ST', 3); " +
                 "INSERT INTO \"@DORBEFEN_MOR12\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_RtgCode\", \"U_RtgOprCode\", \"U_OprCode\", \"U_OprSequence\", \"U_Status\") VALUES (1, 1, 1, 'RTG', 1, 'CUT', 10, 'ST'); " +
@@ -119,7 +119,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void AnOrderFoundIsFlaggedByWhetherItHasRelations()
         {
-            Company company = FreshDatabase.Make("sbo_test_s23moops_morrel", "ManufacturingOrder", "ManufacturingRelations");
+            Company company = FreshDatabase.Make("sbo_test_manufacturingorder_morrel", "ManufacturingOrder", "ManufacturingRelations");
             ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
                 "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Quantity\", \"U_Status\") VALUES (1, 1, 'FG', 5, 'RL'), (2, 2, 'SEMI', 5, 'RL'), (3, 3, 'OTHER', 1, 'RL'); " +
                 "INSERT INTO \"@DORBEFEN_OMAR\" (\"Code\", \"Name\", \"U_ParentDocEntry\", \"U_ChildDocEntry\") VALUES ('1', '1', 1, 2)");

@@ -25,7 +25,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void TheDeleteEntryTakesTheClickedRelationOffTheGridAndKeepsItsDeletePending()
         {
-            Company company = FreshDatabase.Make("sbo_test_s17s17mob_reldel", "ManufacturingOrder", "ManufacturingRelations");
+            Company company = FreshDatabase.Make("sbo_test_manufacturingorder_reldel", "ManufacturingOrder", "ManufacturingRelations");
             var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
             // Order 501 takes REL-B from order 502 on its line 1 and REL-C from order 503 on its line 2.
             rs.DoQuery(@"INSERT INTO ""@DORBEFEN_OMOR"" (""DocEntry"", ""DocNum"", ""U_ItemCode"", ""U_Quantity"") VALUES (501, 501, 'REL-P', 10), (502, 502, 'REL-B', 20), (503, 503, 'REL-C', 30)");

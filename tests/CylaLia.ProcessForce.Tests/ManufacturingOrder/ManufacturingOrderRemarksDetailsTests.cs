@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void ADoubleClickOnTheRemarksOpensThemInTheDetailsScreen()
         {
-            FreshDatabase.Make("sbo_test_s14formsa_morrem", "ManufacturingOrder");
+            FreshDatabase.Make("sbo_test_manufacturingorder_morrem", "ManufacturingOrder");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();

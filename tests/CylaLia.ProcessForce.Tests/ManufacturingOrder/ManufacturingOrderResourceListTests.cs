@@ -24,7 +24,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void TheResourceListOffersTheOperationsActiveResources()
         {
-            Company company = FreshDatabase.MakeWithUserFields("sbo_test_s29_s29mocfl_rsc", new[] { "OADP" }, "ManufacturingOrder", "Resources", "Operations", "BillOfMaterials", "ManufacturingRelations");
+            Company company = FreshDatabase.MakeWithUserFields("sbo_test_manufacturingorder_rsc", new[] { "OADP" }, "ManufacturingOrder", "Resources", "Operations", "BillOfMaterials", "ManufacturingRelations");
             ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
                 "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Quantity\", \"U_Status\") VALUES (1, 1, 'BREAD', 10, 'RL'); " +
                 "INSERT INTO \"@DORBEFEN_ORSC\" (\"Code\", \"Name\", \"U_RscCode\", \"U_RscName\", \"U_RscType\", \"U_Activity\") VALUES " +

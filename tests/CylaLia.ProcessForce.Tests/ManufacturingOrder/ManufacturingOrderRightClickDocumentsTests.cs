@@ -66,7 +66,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void TheOperationsTimeRecordingTakesItsAsRequiredResourcesPlannedTimes()
         {
-            Gui.Form order = OpenOrder("sbo_test_s25_s25morc_otr", new[]
+            Gui.Form order = OpenOrder("sbo_test_manufacturingorder_otr", new[]
             {
                 "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Quantity\", \"U_Status\") VALUES (1, 1, 'FG', 10, 'RL')",
                 "INSERT INTO \"@DORBEFEN_MOR12\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_RtgCode\", \"U_RtgOprCode\", \"U_OprCode\") VALUES (1, 1, 1, 'RT', 1, 'OP10')",
@@ -97,7 +97,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void TheIssueAndReceiptEntriesMakeThePickOrderOfTheManualComponentsAndThePickReceiptOfTheProduct()
         {
-            Gui.Form order = OpenOrder("sbo_test_s25_s25morc_pick", new[]
+            Gui.Form order = OpenOrder("sbo_test_manufacturingorder_pick", new[]
             {
                 "UPDATE \"@DORBEFEN_CONFIG\" SET \"U_RefrMoFrm\" = 'N'",
                 "INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\") VALUES ('RM', 'Flour'), ('BF', 'Salt'), ('FG', 'Bread')",
@@ -129,7 +129,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void TheResourcePropertiesAddRowEntryPutsAnEmptyLineOfTheResourceAboveTheClickedProperty()
         {
-            Gui.Form order = OpenOrder("sbo_test_s25_s25morc_resprp", new[]
+            Gui.Form order = OpenOrder("sbo_test_manufacturingorder_resprp", new[]
             {
                 "INSERT INTO \"@DORBEFEN_OPRR\" (\"Code\", \"Name\", \"U_RscPrpCode\", \"U_RscPrpName\") VALUES ('TEMP', 'TEMP', 'TEMP', 'Temperature')",
                 "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Quantity\", \"U_Status\") VALUES (1, 1, 'FG', 10, 'NS')",
@@ -161,7 +161,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void TheOperationBindingEntryOpensTheBindingScreenWithTheOrdersOperations()
         {
-            Gui.Form order = OpenOrder("sbo_test_s25_s25morc_opbind", new[]
+            Gui.Form order = OpenOrder("sbo_test_manufacturingorder_opbind", new[]
             {
                 "INSERT INTO \"@DORBEFEN_OOPR\" (\"Code\", \"Name\", \"U_OprCode\", \"U_OprName\") VALUES ('OP10', 'OP10', 'OP10', 'Mixing'), ('OP20', 'OP20', 'OP20', 'Baking')",
                 "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Quantity\", \"U_Status\") VALUES (1, 1, 'FG', 10, 'NS')",

@@ -62,7 +62,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void TheCostedOrderEntryOpensTheOrdersCosts()
         {
-            Gui.Form order = OpenOrder("sbo_test_s24moctx_costed", new[]
+            Gui.Form order = OpenOrder("sbo_test_manufacturingorder_costed", new[]
             {
                 "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Description\", \"U_Revision\", \"U_Quantity\", \"U_ActualQty\", \"U_Status\") " +
                     "VALUES (1, 1, 'FG', 'Bread', 'R1', 5, 4, 'NS')",
@@ -91,7 +91,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void TheRefreshEntryTakesTheLinesCostsFromTheirItemCosting()
         {
-            Gui.Form order = OpenOrder("sbo_test_s24moctx_refresh", new[]
+            Gui.Form order = OpenOrder("sbo_test_manufacturingorder_refresh", new[]
             {
                 "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Revision\", \"U_Quantity\", \"U_Status\") VALUES (1, 1, 'FG', 'R1', 5, 'NS')",
                 "INSERT INTO \"@DORBEFEN_MOR3\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_Sequence\", \"U_ItemCode\", \"U_Revision\", \"U_WhsCode\", \"U_ItemCost\") " +
@@ -121,7 +121,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void TheSubstitutesReportEntryListsTheLinesSubstitutesTheProductAllows()
         {
-            Gui.Form order = OpenOrder("sbo_test_s24moctx_subrep", new[]
+            Gui.Form order = OpenOrder("sbo_test_manufacturingorder_subrep", new[]
             {
                 "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Revision\", \"U_Quantity\", \"U_Status\") VALUES (1, 1, 'FG', 'R1', 5, 'NS')",
                 "INSERT INTO \"@DORBEFEN_MOR3\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_Sequence\", \"U_ItemCode\", \"U_Revision\", \"U_WhsCode\", \"U_Result\") " +
@@ -156,7 +156,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void TheEditSubstitutesEntryMakesTheLinesSubstituteRecordForTheProduct()
         {
-            Gui.Form order = OpenOrder("sbo_test_s24moctx_subedit", new[]
+            Gui.Form order = OpenOrder("sbo_test_manufacturingorder_subedit", new[]
             {
                 "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Revision\", \"U_Quantity\", \"U_Status\") VALUES (1, 1, 'FG', 'R1', 5, 'NS')",
                 "INSERT INTO \"@DORBEFEN_MOR3\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_Sequence\", \"U_ItemCode\", \"U_Revision\", \"U_WhsCode\") VALUES (1, 1, 1, 1, 'RM', 'R2', 'W1')",
@@ -165,7 +165,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             {
                 RightClickAndPick(application, order, "DORBEFEN_BomSubMenu", "Items", "col_1", "1");
 
-                using (var db = new Npgsql.NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_s24moctx_subedit"))
+                using (var db = new Npgsql.NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_manufacturingorder_subedit"))
                 {
                     db.Open();
                     using (var query = new Npgsql.NpgsqlCommand("SELECT T1.\"U_Revision\", T2.\"U_ParentRevCode\", T2.\"U_BomCode\", T2.\"U_BomRevCode\" FROM \"@DORBEFEN_SIT1\" T1 " +

@@ -18,20 +18,20 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
     public class ManufacturingOrderRightClickScreensTests
     {
         Company company;
-        UserSession user;
+        ClientUser user;
         string order;
 
         void FindOrder(string database)
         {
             company = FreshDatabase.MakeWithUserFields(database, new[] { "OITB" }, "ManufacturingOrder", "ItemDetails", "Configuration",
                 "ManufacturingRelations", "Operations", "Resources", "BillOfMaterials", "Rework", "OperationTimeRecordings", "CylaLia.GarveLio.Database.Tables.TaskQuantityRegistration");
-            UserSession.Rows(company,
+            ClientUser.Rows(company,
                 "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Revision\", \"U_Quantity\", \"U_Status\", \"U_RtgCode\", \"U_BOMCode\") VALUES (1, 1, 'FG1', 'R1', 10, 'RL', 'RTG1', '1');" +
                 "INSERT INTO \"@DORBEFEN_OBOM\" (\"Code\", \"Name\", \"U_ItemCode\", \"U_Revision\") VALUES ('1', '1', 'FG1', 'R1');" +
                 "INSERT INTO \"@DORBEFEN_MOR3\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_Sequence\", \"U_ItemCode\", \"U_Result\") VALUES (1, 1, 1, 10, 'RM1', 20), (1, 2, 2, 20, 'RM2', 10);" +
                 "INSERT INTO \"@DORBEFEN_MOR12\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_RtgCode\", \"U_RtgOprCode\", \"U_OprCode\", \"U_OprSequence\") VALUES (1, 1, 1, 'RTG1', 1, 'CUT', 10), (1, 2, 2, 'RTG1', 2, 'WELD', 20);" +
                 "INSERT INTO \"@DORBEFEN_MOR16\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_RtgCode\", \"U_RtgOprCode\", \"U_RtgOprRscCode\", \"U_OprCode\", \"U_RscCode\") VALUES (1, 1, 1, 'RTG1', 1, 1, 'CUT', 'SAW'), (1, 2, 2, 'RTG1', 2, 1, 'WELD', 'ROBOT')");
-            user = new UserSession();
+            user = new ClientUser();
             order = user.Open("DORBEFEN_6");
             user.Do("menu", "1281");
             user.Do("set", order, "docEntry", "1");
@@ -51,7 +51,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             user.Do("set", registration, "tbxQt", "5");
             user.Do("press", registration, "buttonOK");
 
-            Assert.Equal("1 2 R 5", UserSession.Rows(company, "SELECT \"U_BaseEntry\", \"U_BaseLine\", \"U_Type\", \"U_Quantity\" FROM \"@DORBEFEN_OTQY\""));
+            Assert.Equal("1 2 R 5", ClientUser.Rows(company, "SELECT \"U_BaseEntry\", \"U_BaseLine\", \"U_Type\", \"U_Quantity\" FROM \"@DORBEFEN_OTQY\""));
         }
 
         [Fact]
@@ -67,7 +67,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             user.Do("press", binding, "1");
             user.Do("press", order, "1");
 
-            Assert.Equal("RM1 IT CUT 20 I", UserSession.Rows(company, "SELECT \"U_ItemCode\", \"U_ItemType\", \"U_OprCode\", \"U_Quantity\", \"U_Direction\" FROM \"@DORBEFEN_MOR14\""));
+            Assert.Equal("RM1 IT CUT 20 I", ClientUser.Rows(company, "SELECT \"U_ItemCode\", \"U_ItemType\", \"U_OprCode\", \"U_Quantity\", \"U_Direction\" FROM \"@DORBEFEN_MOR14\""));
         }
 
         [Fact]

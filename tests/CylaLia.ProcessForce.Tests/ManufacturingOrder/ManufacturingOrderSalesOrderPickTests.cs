@@ -61,7 +61,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void TheSalesOrderLinePickedInTheSelectorGoesOntoTheOrder()
         {
-            Gui.Form form = OpenOrder("sbo_test_s26_s26mosel_so",
+            Gui.Form form = OpenOrder("sbo_test_manufacturingorder_so",
                 "INSERT INTO \"ORDR\" (\"DocEntry\", \"DocNum\", \"DocStatus\") VALUES (7, 70, 'O'); " +
                 "INSERT INTO \"RDR1\" (\"DocEntry\", \"LineNum\", \"VisOrder\", \"ItemCode\", \"Dscription\", \"Quantity\", \"InvQty\", \"WhsCode\", \"LineStatus\") VALUES " +
                 "(7, 0, 0, 'CAKE', 'Cake', 1, 1, '01', 'O'), (7, 1, 1, 'BREAD', 'Bread', 3, 3, '01', 'O'), (7, 2, 2, 'BREAD', 'Bread', 4, 4, '01', 'O')", out Gui.Application application);
@@ -81,7 +81,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void TheMachinePickedForATaskIsItsResourceLinesMachine()
         {
-            Gui.Form form = OpenOrder("sbo_test_s26_s26mosel_mach",
+            Gui.Form form = OpenOrder("sbo_test_manufacturingorder_mach",
                 "INSERT INTO \"@DORBEFEN_ORSC\" (\"Code\", \"Name\", \"U_RscCode\", \"U_RscType\", \"U_Activity\") VALUES " +
                 "('PRESS', 'PRESS', 'PRESS', 'M', 'A'), ('LATHE', 'LATHE', 'LATHE', 'M', 'A'), ('OLD', 'OLD', 'OLD', 'M', 'I'), ('FIT', 'FIT', 'FIT', 'T', 'A'); " +
                 "INSERT INTO \"@DORBEFEN_MOR12\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_RtgCode\", \"U_RtgOprCode\", \"U_OprCode\", \"U_OprSequence\", \"U_Status\") VALUES (1, 1, 1, 'RTG', 1, 'CUT', 10, 'NS'); " +
@@ -100,7 +100,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void TheOrderPickedInTheParentListIsTheOrdersParent()
         {
-            Gui.Form form = OpenOrder("sbo_test_s26_s26mosel_par",
+            Gui.Form form = OpenOrder("sbo_test_manufacturingorder_par",
                 "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Quantity\", \"U_Status\") VALUES (2, 20, 'SANDWICH', 5, 'RL'), (3, 30, 'TOAST', 5, 'RL'); " +
                 "INSERT INTO \"@DORBEFEN_MOR3\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_ItemCode\") VALUES (2, 1, 1, 'BREAD'), (3, 1, 1, 'BREAD')", out Gui.Application application, false);
             ChooseAndPick(application, form, "parMor", "", "", 2, "1");

@@ -16,7 +16,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
 {
     public class ManufacturingOrderUdfSideFormTests
     {
-        const string Database = "sbo_test_s25_s25mofd_udf";
+        const string Database = "sbo_test_manufacturingorder_udf";
 
         static PItemEvent Raise(Gui.Form form, Gui.BoEventTypes type, bool before, string item, bool changed)
         {

@@ -68,7 +68,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void TheResourcePickedForTheOperationGivesAQuantityLineOfIt()
         {
-            Gui.Form form = Open("sbo_test_s15s15mtqr_rsc");
+            Gui.Form form = Open("sbo_test_manufacturingorder_rsc2");
             try
             {
                 User("set", form.UniqueID, "tbxTimeT", "S");
@@ -91,7 +91,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void AReworkLinesReasonAndQuantityCountInTheTotalAndAreSavedWithTheRegistration()
         {
-            Gui.Form form = Open("sbo_test_s15s15mtqr_rwk");
+            Gui.Form form = Open("sbo_test_manufacturingorder_rwk");
             try
             {
                 User("set", form.UniqueID, "tbxTimeT", "R");
@@ -124,7 +124,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void TheEmployeePickedIsSavedWithTheQuantity()
         {
-            Gui.Form form = Open("sbo_test_s15s15mtqr_emp");
+            Gui.Form form = Open("sbo_test_manufacturingorder_emp");
             try
             {
                 ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery("INSERT INTO \"OHEM\" (\"empID\", \"firstName\", \"lastName\") VALUES (5, 'Ann', 'Lee')");
@@ -150,7 +150,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void ALineTurnedToScrapTakesAScrapReasonAndIsSavedAsScrap()
         {
-            Gui.Form form = Open("sbo_test_s15s15mtqr_scr");
+            Gui.Form form = Open("sbo_test_manufacturingorder_scr");
             try
             {
                 User("set", form.UniqueID, "tbxTimeT", "R");

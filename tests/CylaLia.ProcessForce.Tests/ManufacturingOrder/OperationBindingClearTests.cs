@@ -23,7 +23,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void ClearUnbindsTheOperationsInputs()
         {
-            FreshDatabase.Make("sbo_test_s27_s27r2mfg_opbind", "Configuration");
+            FreshDatabase.Make("sbo_test_manufacturingorder_opbind2", "Configuration");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             ConnectionHolder.Application = api.GetApplication();

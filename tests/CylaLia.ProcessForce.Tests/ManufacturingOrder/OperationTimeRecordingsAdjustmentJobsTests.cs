@@ -46,7 +46,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void AnAdjustmentCopiedToAnAdjustmentGivesItsLinesToTheNewOne()
         {
-            FreshDatabase.Make("sbo_test_s19s19otr_cpy", "OperationTimeRecordings", "OperationTimeRecordingsAdjustment");
+            FreshDatabase.Make("sbo_test_manufacturingorder_cpy", "OperationTimeRecordings", "OperationTimeRecordingsAdjustment");
             Gui.Application application = StartClient();
 
             Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_87").LoadForm();
@@ -77,7 +77,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void ARecordingPickedToCopyFromFillsTheLinesAndWarnsOfItsFinishedOrders()
         {
-            SAPbobsCOM.Company company = FreshDatabase.Make("sbo_test_s19s19otr_cfr", "OperationTimeRecordings", "OperationTimeRecordingsAdjustment", "ManufacturingOrder");
+            SAPbobsCOM.Company company = FreshDatabase.Make("sbo_test_manufacturingorder_cfr", "OperationTimeRecordings", "OperationTimeRecordingsAdjustment", "ManufacturingOrder");
             ((SAPbobsCOM.Recordset)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset)).DoQuery(@"INSERT INTO ""@DORBEFEN_OMOR"" (""DocEntry"", ""DocNum"", ""U_Status"") VALUES (7, 17, 'FI')");
             Gui.Application application = StartClient();
             var messages = new List<string>();
@@ -105,7 +105,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void ALinesChangedEndTimeConfirmedSetsItsWorkingHours()
         {
-            FreshDatabase.Make("sbo_test_s19s19otr_val", "OperationTimeRecordingsAdjustment");
+            FreshDatabase.Make("sbo_test_manufacturingorder_val", "OperationTimeRecordingsAdjustment");
             Gui.Application application = StartClient();
             Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_87").LoadForm();
             var lines = form.DataSources.DBDataSources.Item("@DORBEFEN_ATR1");
@@ -123,7 +123,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void TheRulePickedFromALinesRuleLinkLandsInTheLine()
         {
-            var company = FreshDatabase.Make("sbo_test_s19s19otr_rul", "OperationTimeRecordingsAdjustment");
+            var company = FreshDatabase.Make("sbo_test_manufacturingorder_rul", "OperationTimeRecordingsAdjustment");
             var rs = (SAPbobsCOM.Recordset)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
             rs.DoQuery("INSERT INTO \"OOCR\" (\"OcrCode\", \"OcrName\", \"DimCode\", \"Active\") VALUES ('CC1', 'Assembly hall', 1, 'Y')");
             Gui.Application application = StartClient();
@@ -143,7 +143,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void AnAdjustmentPickedToCopyFromFillsTheLines()
         {
-            FreshDatabase.Make("sbo_test_s19s19otr_cfa", "OperationTimeRecordingsAdjustment");
+            FreshDatabase.Make("sbo_test_manufacturingorder_cfa", "OperationTimeRecordingsAdjustment");
             Gui.Application application = StartClient();
             Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_87").LoadForm();
             var adjustment = new OperationTimeRecordingAdjustment(string.Empty);
@@ -164,7 +164,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void ALinesLinksAskForItsOperationResourceAndOrderScreens()
         {
-            FreshDatabase.Make("sbo_test_s19s19otr_alk", "OperationTimeRecordingsAdjustment", "Operations", "Resources");
+            FreshDatabase.Make("sbo_test_manufacturingorder_alk", "OperationTimeRecordingsAdjustment", "Operations", "Resources");
             Gui.Application application = StartClient();
             string menus = "<Application><Menus><action type=\"add\"><Menu UniqueID=\"DORBEFEN_14\" FatherUID=\"4352\" String=\"Operations\"/>" +
                 "<Menu UniqueID=\"DORBEFEN_12\" FatherUID=\"4352\" String=\"Resources\"/><Menu UniqueID=\"DORBEFEN_6\" FatherUID=\"4352\" String=\"Orders\"/></action></Menus></Application>";

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void BothScreensOpenOnADatabaseWithEveryTable()
         {
-            FreshDatabase.Make("sbo_test_s16otr2_all", "CylaLia.ProcessForce.Database.Tables");
+            FreshDatabase.Make("sbo_test_manufacturingorder_all", "CylaLia.ProcessForce.Database.Tables");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();
@@ -41,7 +41,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void TurningTheResourceCalendarOffSetsALinesWorkingHoursFromItsStartAndEnd()
         {
-            FreshDatabase.Make("sbo_test_s16otr2_dur", "OperationTimeRecordings");
+            FreshDatabase.Make("sbo_test_manufacturingorder_dur", "OperationTimeRecordings");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();

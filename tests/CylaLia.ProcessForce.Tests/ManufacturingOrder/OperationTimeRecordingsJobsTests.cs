@@ -38,7 +38,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void TickingTheResourceCalendarSetsALinesWorkingHoursToTheCalendarsHours()
         {
-            FreshDatabase.Make("sbo_test_s17otr_cal", "OperationTimeRecordings", "Calendars");
+            FreshDatabase.Make("sbo_test_manufacturingorder_cal", "OperationTimeRecordings", "Calendars");
             var calendar = new ResourceCalendar(string.Empty);
             calendar.Code = "SAW";
             calendar.Name = "SAW";
@@ -82,7 +82,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void ARecordingOfAnOrdersOperationIsAddedThroughTheScreen()
         {
-            FreshDatabase.Make("sbo_test_s17otr_add", "OperationTimeRecordings");
+            FreshDatabase.Make("sbo_test_manufacturingorder_add", "OperationTimeRecordings");
             Gui.Application application = StartClient();
             var messages = new System.Collections.Generic.List<string>();
             application.StatusBarEvent += (text, type) => messages.Add(text);
@@ -98,13 +98,13 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
 
             Assert.Contains("Operation completed successfully.", messages);
             Assert.Equal(Gui.BoFormMode.fm_ADD_MODE, form.Mode);
-            Assert.Equal("7 17 3 CUT SAW 5400", Read("sbo_test_s17otr_add", @"SELECT CONCAT_WS(' ', ""U_BaseEntry"", ""U_BaseDocNum"", ""U_BaseLineNum"", ""U_OprCode"", ""U_RscCode"", ""U_WorkingHours"") FROM ""@DORBEFEN_OTR1"""));
+            Assert.Equal("7 17 3 CUT SAW 5400", Read("sbo_test_manufacturingorder_add", @"SELECT CONCAT_WS(' ', ""U_BaseEntry"", ""U_BaseDocNum"", ""U_BaseLineNum"", ""U_OprCode"", ""U_RscCode"", ""U_WorkingHours"") FROM ""@DORBEFEN_OTR1"""));
         }
 
         [Fact]
         public void ARecordingCopiedToAnAdjustmentIsAddedThere()
         {
-            FreshDatabase.Make("sbo_test_s17otr_adj", "OperationTimeRecordings", "OperationTimeRecordingsAdjustment");
+            FreshDatabase.Make("sbo_test_manufacturingorder_adj2", "OperationTimeRecordings", "OperationTimeRecordingsAdjustment");
             Gui.Application application = StartClient();
             Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_86").LoadForm();
             var recording = (IOperationTimeRecording)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.OperationTimeRecording);
@@ -130,7 +130,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             Assert.Equal("DORBEFEN_OperTRecAdj", adjustment.TypeEx);
             adjustment.Items.Item("1").Click();
 
-            Assert.Equal(recording.DocEntry + " 7 17 CUT SAW 2 5400", Read("sbo_test_s17otr_adj", @"SELECT CONCAT_WS(' ', ""U_BaseEntry"", ""U_MORDocEntry"", ""U_MORDocNum"", ""U_OprCode"", ""U_RscCode"", ""U_NrOfResources"", ""U_WorkingHours"") FROM ""@DORBEFEN_ATR1"""));
+            Assert.Equal(recording.DocEntry + " 7 17 CUT SAW 2 5400", Read("sbo_test_manufacturingorder_adj2", @"SELECT CONCAT_WS(' ', ""U_BaseEntry"", ""U_MORDocEntry"", ""U_MORDocNum"", ""U_OprCode"", ""U_RscCode"", ""U_NrOfResources"", ""U_WorkingHours"") FROM ""@DORBEFEN_ATR1"""));
         }
     }
 }

@@ -33,7 +33,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void ALinesLinksAskForItsOperationResourceAndOrderScreens()
         {
-            FreshDatabase.Make("sbo_test_s19s19otr_lnk", "OperationTimeRecordings", "Operations", "Resources");
+            FreshDatabase.Make("sbo_test_manufacturingorder_lnk", "OperationTimeRecordings", "Operations", "Resources");
             Gui.Application application = StartClient();
             string menus = "<Application><Menus><action type=\"add\"><Menu UniqueID=\"DORBEFEN_14\" FatherUID=\"4352\" String=\"Operations\"/>" +
                 "<Menu UniqueID=\"DORBEFEN_12\" FatherUID=\"4352\" String=\"Resources\"/><Menu UniqueID=\"DORBEFEN_6\" FatherUID=\"4352\" String=\"Orders\"/></action></Menus></Application>";
@@ -62,7 +62,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void TheRulePickedFromALinesRuleLinkLandsInTheLine()
         {
-            var company = FreshDatabase.Make("sbo_test_s19s19otr_lrl", "OperationTimeRecordings");
+            var company = FreshDatabase.Make("sbo_test_manufacturingorder_lrl", "OperationTimeRecordings");
             var rs = (SAPbobsCOM.Recordset)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
             rs.DoQuery("INSERT INTO \"OOCR\" (\"OcrCode\", \"OcrName\", \"DimCode\", \"Active\") VALUES ('CC1', 'Assembly hall', 1, 'Y')");
             Gui.Application application = StartClient();

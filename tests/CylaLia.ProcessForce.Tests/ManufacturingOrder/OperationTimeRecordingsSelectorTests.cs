@@ -40,7 +40,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void TheOrdersOperationLinePickedBecomesARecordingLineOfItsRunTime()
         {
-            Gui.Form form = Open("sbo_test_s21s21time_sel",
+            Gui.Form form = Open("sbo_test_manufacturingorder_sel",
                 "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\") VALUES (7, 17, 'FG'); " +
                 "INSERT INTO \"@DORBEFEN_MOR12\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_RtgOprCode\", \"U_OprCode\", \"U_OprSequence\") VALUES (7, 1, 1, 1, 'CUT', 10), (7, 2, 2, 2, 'PACK', 20); " +
                 "INSERT INTO \"@DORBEFEN_MOR16\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_RtgOprCode\", \"U_OprCode\", \"U_RscCode\", \"U_RunTime\", \"U_RunTotal\", \"U_NrOfResources\", \"U_Qty\", " +
@@ -64,7 +64,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void ARightClickOnALineWithAResourceOffersItsEmployeeTimes()
         {
-            Gui.Form form = Open("sbo_test_s21s21time_rcl", "SELECT 1");
+            Gui.Form form = Open("sbo_test_manufacturingorder_rcl", "SELECT 1");
             Gui.DBDataSource lines = form.DataSources.DBDataSources.Item("@DORBEFEN_OTR1");
             if (lines.Size == 0) lines.InsertRecord(0);
             lines.SetValue("U_LineNum", 0, "1");
@@ -97,7 +97,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void ARightClickOnAnAdjustmentLineWithAResourceOffersItsEmployeeTimes()
         {
-            Open("sbo_test_s21s21time_arc", "SELECT 1");
+            Open("sbo_test_manufacturingorder_arc", "SELECT 1");
             Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_87").LoadForm();
             Gui.DBDataSource lines = form.DataSources.DBDataSources.Item("@DORBEFEN_ATR1");
             if (lines.Size == 0) lines.InsertRecord(0);
@@ -129,7 +129,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void ALinesChangedEndTimeSetsItsWorkingHours()
         {
-            Gui.Form form = Open("sbo_test_s21s21time_dur", "SELECT 1");
+            Gui.Form form = Open("sbo_test_manufacturingorder_dur2", "SELECT 1");
             Gui.DBDataSource lines = form.DataSources.DBDataSources.Item("@DORBEFEN_OTR1");
             if (lines.Size == 0) lines.InsertRecord(0);
             lines.SetValue("U_LineNum", 0, "1");

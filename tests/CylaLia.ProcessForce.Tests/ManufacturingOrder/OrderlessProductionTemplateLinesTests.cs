@@ -14,8 +14,8 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         public void TheTypedItemStaysWhenTheLinesBillIsPicked()
         {
             Company company = FreshDatabase.Make("sbo_test_oprt_itembill", "OrderlessProductionTemplate", "BillOfMaterials");
-            UserSession.Rows(company, "INSERT INTO \"@DORBEFEN_OBOM\" (\"Code\", \"Name\", \"U_ItemCode\") VALUES ('1', '1', 'FG1')");
-            var user = new UserSession();
+            ClientUser.Rows(company, "INSERT INTO \"@DORBEFEN_OBOM\" (\"Code\", \"Name\", \"U_ItemCode\") VALUES ('1', '1', 'FG1')");
+            var user = new ClientUser();
             string form = user.Open("DORBEFEN_OlProdTepl");
             user.Do("menu", "1282");
             user.Do("set", form, "codeEdt", "OPT1");
@@ -25,7 +25,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             user.Do("choose", form, "Lines", "pcode", "1", "1");
             user.Do("press", form, "1");
 
-            Assert.Equal("OPT1 FG1 1", UserSession.Rows(company, "SELECT \"Code\", \"U_ItemCode\", \"U_BomCode\" FROM \"@DORBEFEN_PRT1\""));
+            Assert.Equal("OPT1 FG1 1", ClientUser.Rows(company, "SELECT \"Code\", \"U_ItemCode\", \"U_BomCode\" FROM \"@DORBEFEN_PRT1\""));
             user.Form("DORBEFEN_OlProdTepl").Close();
         }
     }

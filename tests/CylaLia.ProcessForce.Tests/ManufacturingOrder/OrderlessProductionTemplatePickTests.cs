@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void TheTemplatePickedBecomesTheDocumentsTemplate()
         {
-            Company company = FreshDatabase.Make("sbo_test_s14formsg_olprod", "OrderlessProductionDocument", "OrderlessProductionTemplate");
+            Company company = FreshDatabase.Make("sbo_test_manufacturingorder_olprod", "OrderlessProductionDocument", "OrderlessProductionTemplate");
             try
             {
                 ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(

@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void AHeaderLinesRoutingListOffersItsBillsRoutingsAndThePickIsTheLinesRouting()
         {
-            Company company = FreshDatabase.Make("sbo_test_s29_s29misccfl_oprtrtg", "OrderlessProductionTemplate", "BillOfMaterials", "Routings");
+            Company company = FreshDatabase.Make("sbo_test_manufacturingorder_oprtrtg", "OrderlessProductionTemplate", "BillOfMaterials", "Routings");
             ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
                 "INSERT INTO \"@DORBEFEN_ORTG\" (\"Code\", \"Name\", \"U_RtgCode\") VALUES ('RT1', 'RT1', 'RT1'), ('RT2', 'RT2', 'RT2'); " +
                 "INSERT INTO \"@DORBEFEN_BOM11\" (\"Code\", \"LineId\", \"U_RtgCode\") VALUES ('B1', 1, 'RT1')");

@@ -21,7 +21,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [InlineData("sc", "DORBEFEN_SCReason", "Rework.ScrapReason", "Scrap.ScrapReasonGroup", "@DORBEFEN_OSCRS", "@DORBEFEN_OSCRG")]
         public void TheGroupPickedInTheGroupBoxBecomesTheReasonsGroup(string db, string menu, string reasons, string groups, string table, string groupTable)
         {
-            Company company = FreshDatabase.Make("sbo_test_s27_s27r2pick_" + db, reasons, groups);
+            Company company = FreshDatabase.Make("sbo_test_manufacturingorder_" + db, reasons, groups);
             var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
             rs.DoQuery("INSERT INTO \"" + groupTable + "\" (\"Code\", \"Name\") VALUES ('G1', 'Group one')");
             var api = new Gui.SboGuiApi();

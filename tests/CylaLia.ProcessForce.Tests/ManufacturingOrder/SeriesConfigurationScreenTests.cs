@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void APickedProductionOrderSeriesIsSavedForTheOrdersSeries()
         {
-            Company company = FreshDatabase.Make("sbo_test_s25_s25misc_srs", "ManufacturingOrder", "ManufacturingOrderSeriesConfiguration");
+            Company company = FreshDatabase.Make("sbo_test_manufacturingorder_srs", "ManufacturingOrder", "ManufacturingOrderSeriesConfiguration");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);

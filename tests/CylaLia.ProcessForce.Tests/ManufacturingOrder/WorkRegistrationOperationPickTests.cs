@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void TheOperationPickedInTheDataSelectorBecomesTheOrderLinesOperation()
         {
-            Company company = FreshDatabase.Make("sbo_test_s14sel2_wrgopr", "WorkRegistration", "ManufacturingOrder", "Operations");
+            Company company = FreshDatabase.Make("sbo_test_manufacturingorder_wrgopr", "WorkRegistration", "ManufacturingOrder", "Operations");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.Mrp
         [Fact]
         public void TheBranchPickedInTheDataSelectorBecomesTheRowsBranch()
         {
-            Company company = FreshDatabase.Make("sbo_test_s14sel2_fcbranch", "MRP.Forecast", "ItemDetails", "Configuration");
+            Company company = FreshDatabase.Make("sbo_test_mrp_fcbranch", "MRP.Forecast", "ItemDetails", "Configuration");
             try
             {
                 ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(

@@ -20,33 +20,33 @@ namespace CylaLia.ProcessForce.Tests.Mrp
         public void PickedItemRangeGivesTheForecastItsLines()
         {
             Assert.Equal(new[] { "GF-ITEM R1 GW", "GF-ITEM R2 GW", "GF-OTHER R1 GX" },
-                Generate("sbo_test_s15s15mrp_genfc", "I", "ItemFromTbx", "GF-ITEM", "ItemToTbx", "GF-OTHER"));
+                Generate("sbo_test_mrp_genfc", "I", "ItemFromTbx", "GF-ITEM", "ItemToTbx", "GF-OTHER"));
         }
 
         [Fact]
         public void PickedWarehouseRangeGivesTheForecastTheLinesOfItsItems()
         {
-            Assert.Equal(new[] { "GF-OTHER R1 GX" }, Generate("sbo_test_s15s15mrp_genfcw", "W", "WhsFromTbx", "GX", "WhsToTbx", "GX"));
+            Assert.Equal(new[] { "GF-OTHER R1 GX" }, Generate("sbo_test_mrp_genfcw", "W", "WhsFromTbx", "GX", "WhsToTbx", "GX"));
         }
 
         [Fact]
         public void PickedVendorRangeGivesTheForecastTheLinesOfItsItems()
         {
-            Assert.Equal(new[] { "GF-ITEM R1 GW", "GF-ITEM R2 GW" }, Generate("sbo_test_s15s15mrp_genfcv", "V", "VenFromTbx", "GV", "VenToTbx", "GV"));
+            Assert.Equal(new[] { "GF-ITEM R1 GW", "GF-ITEM R2 GW" }, Generate("sbo_test_mrp_genfcv", "V", "VenFromTbx", "GV", "VenToTbx", "GV"));
         }
 
         [Fact]
         public void OnlyDefaultRevisionsWhenTheDefaultFilterSaysYes()
         {
             Assert.Equal(new[] { "GF-ITEM R1 GW", "GF-OTHER R1 GX" },
-                Generate("sbo_test_s15s15mrp_genfcd", "I", "ItemFromTbx", "GF-ITEM", "ItemToTbx", "GF-OTHER", "DefaultCmb", "Y"));
+                Generate("sbo_test_mrp_genfcd", "I", "ItemFromTbx", "GF-ITEM", "ItemToTbx", "GF-OTHER", "DefaultCmb", "Y"));
         }
 
         [Fact]
         public void OnlyRevisionsOfTheChosenStatus()
         {
             Assert.Equal(new[] { "GF-OTHER R1 GX" },
-                Generate("sbo_test_s15s15mrp_genfcs", "I", "ItemFromTbx", "GF-ITEM", "ItemToTbx", "GF-OTHER", "StatusCmb", "ENG"));
+                Generate("sbo_test_mrp_genfcs", "I", "ItemFromTbx", "GF-ITEM", "ItemToTbx", "GF-OTHER", "StatusCmb", "ENG"));
         }
 
         private static List<string> Generate(string database, string selectBy, string fromBox, string from, string toBox, string to, params string[] filter)

@@ -42,7 +42,7 @@ namespace CylaLia.ProcessForce.Tests.Pick
         [Fact]
         public void TheReceiptShowsTheFromInventoryTransferButtonWithTheVendorsTransfers()
         {
-            Gui.Form form = Open("sbo_test_s20s20sap_grpobtn", "S20GRPOBTN",
+            Gui.Form form = Open("sbo_test_pick_grpobtn", "GRPOBTN",
                 "INSERT INTO \"OWTR\" (\"DocEntry\", \"DocNum\", \"CardCode\") VALUES (11, 11, 'V100'), (12, 12, 'V200')", out Gui.Application application);
             Gui.Item button = form.Items.Item("DORBEFEN_ItBtn");
             Assert.True(button.Visible);
@@ -52,8 +52,8 @@ namespace CylaLia.ProcessForce.Tests.Pick
             Assert.Equal("67", transfers.ObjectType);
 
             // With the vendor typed, the button's list holds that vendor's transfers only (another's is not there to choose).
-            run.Invoke(null, new object[] { application, "set", new List<string> { "S20GRPOBTN", "4", "V100" } });
-            run.Invoke(null, new object[] { application, "choose", new List<string> { "S20GRPOBTN", "DORBEFEN_ItBtn", "12" } });
+            run.Invoke(null, new object[] { application, "set", new List<string> { "GRPOBTN", "4", "V100" } });
+            run.Invoke(null, new object[] { application, "choose", new List<string> { "GRPOBTN", "DORBEFEN_ItBtn", "12" } });
             Gui.Conditions conditions = transfers.GetConditions();
             Assert.Equal("1 CardCode V100", conditions.Count + " " + conditions.Item(0).Alias + " " + conditions.Item(0).CondVal);
         }
@@ -61,7 +61,7 @@ namespace CylaLia.ProcessForce.Tests.Pick
         [Fact]
         public void TheTestProtocolPickedForAReceiptLineOpensANewTestOfTheReceipt()
         {
-            Gui.Form form = Open("sbo_test_s20s20sap_grpoqct", "S20GRPOQCT",
+            Gui.Form form = Open("sbo_test_pick_grpoqct", "GRPOQCT",
                 "INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\") VALUES ('GRPOQ', 'Item'); " +
                 "INSERT INTO \"OPDN\" (\"DocEntry\", \"DocNum\", \"CardCode\") VALUES (901, 901, 'V100'); INSERT INTO \"PDN1\" (\"DocEntry\", \"LineNum\", \"ItemCode\", \"Quantity\") VALUES (901, 0, 'GRPOQ', 5); " +
                 "INSERT INTO \"@DORBEFEN_OTCL\" (\"Code\", \"Name\", \"U_TestPrclCode\", \"U_ItemCode\", \"U_TrsPurGdsRcptPo\") VALUES ('1', '1', 'TP1', 'GRPOQ', 'Y'), ('2', '2', 'TP2', 'GRPOQ', 'Y')",
@@ -76,10 +76,10 @@ namespace CylaLia.ProcessForce.Tests.Pick
             application.RightClickEvent += (ref Gui.ContextMenuInfo info, out bool bubble) =>
             {
                 bubble = true;
-                if (info.BeforeAction && info.FormUID == "S20GRPOQCT")
-                    run.Invoke(null, new object[] { application, "menu", new List<string> { "DORBEFEN_CreateQualityControlTest|S20GRPOQCT|1", "S20GRPOQCT" } });
+                if (info.BeforeAction && info.FormUID == "GRPOQCT")
+                    run.Invoke(null, new object[] { application, "menu", new List<string> { "DORBEFEN_CreateQualityControlTest|GRPOQCT|1", "GRPOQCT" } });
             };
-            run.Invoke(null, new object[] { application, "rclick", new List<string> { "S20GRPOQCT", "38", "1", "1" } });
+            run.Invoke(null, new object[] { application, "rclick", new List<string> { "GRPOQCT", "38", "1", "1" } });
             Gui.Form selector = application.Forms.ActiveForm;
             Assert.Equal("DORBEFEN_DataSelector", selector.TypeEx);
             run.Invoke(null, new object[] { application, "press", new List<string> { selector.UniqueID, "grid", "1" } });

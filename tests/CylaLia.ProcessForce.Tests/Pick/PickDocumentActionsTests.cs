@@ -32,7 +32,7 @@ namespace CylaLia.ProcessForce.Tests.Pick
 
         static Gui.Application Open(string database, string[] userFieldTables, string sql, params string[] tables)
         {
-            rs = (Recordset)FreshDatabase.MakeWithUserFields("sbo_test_s26_s26pickact_" + database, userFieldTables, tables).GetBusinessObject(BoObjectTypes.BoRecordset);
+            rs = (Recordset)FreshDatabase.MakeWithUserFields("sbo_test_pick_" + database, userFieldTables, tables).GetBusinessObject(BoObjectTypes.BoRecordset);
             rs.DoQuery(Stock + ";" + sql);
             var api = new Gui.SboGuiApi();
             api.Connect("0");

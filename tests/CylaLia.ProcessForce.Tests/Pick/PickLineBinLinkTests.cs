@@ -48,7 +48,7 @@ namespace CylaLia.ProcessForce.Tests.Pick
         [Fact]
         public void TheOrderLinesBinLinkOpensTheBinAllocationsOfAPlainItem()
         {
-            Company company = FreshDatabase.Make("sbo_test_s27_s27r2pick_pobin", "PickOrder", "Configuration");
+            Company company = FreshDatabase.Make("sbo_test_pick_pobin", "PickOrder", "Configuration");
             Gui.Application application = Open(company);
             var order = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PickOrder) as IPickOrder;
             order.RequiredItems.Add();
@@ -74,7 +74,7 @@ namespace CylaLia.ProcessForce.Tests.Pick
         [Fact]
         public void TheReceiptLinesBinLinkOpensTheBinAllocationsOfAPlainItem()
         {
-            Company company = FreshDatabase.MakeWithUserFields("sbo_test_s27_s27r2pick_prbin", new[] { "OITB" }, "PickReceipt", "ItemDetails", "Configuration", "ManufacturingOrder", "QualityControl.QualityControlTest");
+            Company company = FreshDatabase.MakeWithUserFields("sbo_test_pick_prbin", new[] { "OITB" }, "PickReceipt", "ItemDetails", "Configuration", "ManufacturingOrder", "QualityControl.QualityControlTest");
             Gui.Application application = Open(company);
             var receipt = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PickReceipt) as IPickReceipt;
             receipt.RequiredItems.Add();

@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.Tests.Pick
         [InlineData("pr", "PickReceipt", "DORBEFEN_53", "preRqIMtx", "@DORBEFEN_PRE1")]
         public void TheRulePickedForALineLandsInTheLine(string db, string tables, string menu, string matrix, string lineTable)
         {
-            Company company = FreshDatabase.Make("sbo_test_s27_s27r2pick_dr" + db, tables, "Configuration");
+            Company company = FreshDatabase.Make("sbo_test_pick_dr" + db, tables, "Configuration");
             var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
             rs.DoQuery("INSERT INTO \"OOCR\" (\"OcrCode\", \"OcrName\", \"DimCode\", \"Active\") VALUES ('CC1', 'Assembly hall', 1, 'Y')");
             var api = new Gui.SboGuiApi();

@@ -25,7 +25,7 @@ namespace CylaLia.ProcessForce.Tests.Pick
     /// </summary>
     public class PickOrderBatchSelectorTests
     {
-        const string Database = "sbo_test_s24_s24pickorder_batch";
+        const string Database = "sbo_test_pick_batch";
 
         static void Sql(string sql)
         {

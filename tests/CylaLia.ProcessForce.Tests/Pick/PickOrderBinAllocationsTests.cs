@@ -24,7 +24,7 @@ namespace CylaLia.ProcessForce.Tests.Pick
     /// </summary>
     public class PickOrderBinAllocationsTests
     {
-        const string Database = "sbo_test_s24_s24pickorder_bins";
+        const string Database = "sbo_test_pick_bins";
 
         static void Sql(string sql)
         {

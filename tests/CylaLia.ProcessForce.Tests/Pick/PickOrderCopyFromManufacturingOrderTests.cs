@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.Tests.Pick
     /// </summary>
     public class PickOrderCopyFromManufacturingOrderTests
     {
-        const string Database = "sbo_test_s24_s24pickorder_copymor";
+        const string Database = "sbo_test_pick_copymor";
 
         static void Sql(string sql)
         {

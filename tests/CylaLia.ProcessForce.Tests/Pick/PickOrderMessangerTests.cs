@@ -30,7 +30,7 @@ namespace CylaLia.ProcessForce.Tests.Pick
         [Fact]
         public void ANewPostingDateTakesTheSeriesOfItsPeriod()
         {
-            const string database = "sbo_test_s25_s25qcpk_pomsg";
+            const string database = "sbo_test_pick_pomsg";
             FreshDatabase.Make(database, "PickOrder");
             using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=" + database))
             {

@@ -24,7 +24,7 @@ namespace CylaLia.ProcessForce.Tests.Pick
     /// </summary>
     public class PickOrderSerialSelectorTests
     {
-        const string Database = "sbo_test_s24_s24pickorder_serial";
+        const string Database = "sbo_test_pick_serial";
 
         static void Sql(string sql)
         {

@@ -25,14 +25,14 @@ namespace CylaLia.ProcessForce.Tests.Pick
         [Fact]
         public void TheSubstituteEntryListsTheLinesSubstitutesAndItsItem()
         {
-            FreshDatabase.Make("sbo_test_s24_s24pickorder_subst", "PickOrder", "ManufacturingOrder", "Substitute", "Configuration");
+            FreshDatabase.Make("sbo_test_pick_subst", "PickOrder", "ManufacturingOrder", "Substitute", "Configuration");
             foreach (string sql in new[] {
                 "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\") VALUES (7, 7, 'PROD')",
                 "INSERT INTO \"@DORBEFEN_MOR3\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_ItemCode\", \"U_WhsCode\", \"U_Result\") VALUES (7, 1, 1, 'PO-A', 'W24', 4)",
                 "INSERT INTO \"@DORBEFEN_OSIT\" (\"Code\", \"Name\") VALUES ('PO-A', 'PO-A')",
                 "INSERT INTO \"@DORBEFEN_SIT1\" (\"Code\", \"LineId\", \"U_LineNum\", \"U_SItemCode\", \"U_Ratio\", \"U_RplItm\") VALUES ('PO-A', 1, 1, 'PO-SUB', 2, 'Y')",
                 "INSERT INTO \"OITW\" (\"ItemCode\", \"WhsCode\", \"OnHand\") VALUES ('PO-SUB', 'W24', 6), ('PO-A', 'W24', 0)" })
-                using (var connection = new Npgsql.NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_s24_s24pickorder_subst"))
+                using (var connection = new Npgsql.NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_pick_subst"))
                 {
                     connection.Open();
                     using (var command = new Npgsql.NpgsqlCommand(sql, connection))

@@ -26,7 +26,7 @@ namespace CylaLia.ProcessForce.Tests.Pick
     /// </summary>
     public class PickReceiptBatchSelectorTests
     {
-        const string Database = "sbo_test_s23_s23receipt_batch";
+        const string Database = "sbo_test_pick_batch2";
 
         static void Sql(string sql)
         {

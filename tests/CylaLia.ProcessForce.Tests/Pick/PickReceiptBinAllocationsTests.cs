@@ -23,7 +23,7 @@ namespace CylaLia.ProcessForce.Tests.Pick
     /// </summary>
     public class PickReceiptBinAllocationsTests
     {
-        const string Database = "sbo_test_s23_s23prbins";
+        const string Database = "sbo_test_pick_prbins";
 
         static void Sql(string sql)
         {

@@ -59,7 +59,7 @@ namespace CylaLia.ProcessForce.Tests.Pick
         [Fact]
         public void AnUpdateAboveTheWarehouseMaximumIsRefusedWhenTheUserAnswersNo()
         {
-            const string db = "sbo_test_s24_s24prdata_limit";
+            const string db = "sbo_test_pick_limit";
             FreshDatabase.Make(db, "PickReceipt", "Configuration");
             Sql(db, "INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\") VALUES ('PRN24', 'Plain item')");
             Sql(db, "INSERT INTO \"OWHS\" (\"WhsCode\", \"WhsName\") VALUES ('W24', 'Receipts')");
@@ -96,7 +96,7 @@ namespace CylaLia.ProcessForce.Tests.Pick
         [Fact]
         public void CopyFromAnOrderFillsTheReceiptWithItsProductAndCoProduct()
         {
-            const string db = "sbo_test_s24_s24prdata_copy";
+            const string db = "sbo_test_pick_copy";
             FreshDatabase.Make(db, "PickReceipt", "Configuration", "ManufacturingOrder");
             Sql(db, "INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\") VALUES ('FG24', 'Product'), ('CP24', 'Co-product')");
             Sql(db, "INSERT INTO \"OWHS\" (\"WhsCode\", \"WhsName\") VALUES ('W24', 'Receipts')");

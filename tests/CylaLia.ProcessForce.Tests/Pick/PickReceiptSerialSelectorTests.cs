@@ -24,7 +24,7 @@ namespace CylaLia.ProcessForce.Tests.Pick
     /// </summary>
     public class PickReceiptSerialSelectorTests
     {
-        const string Database = "sbo_test_s23_s23serial";
+        const string Database = "sbo_test_pick_serial2";
 
         static void Sql(string sql)
         {

@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.Tests.Pick
     /// </summary>
     public class SalesOrdersSelectorScreenTests : IDisposable
     {
-        const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_pick5sos";
+        const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_pick_pick5sos";
         readonly Company company;
 
         public SalesOrdersSelectorScreenTests()
@@ -29,9 +29,9 @@ namespace CylaLia.ProcessForce.Tests.Pick
             using (var admin = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=postgres"))
             {
                 admin.Open();
-                using (var exists = new NpgsqlCommand("SELECT 1 FROM pg_database WHERE datname = 'sbo_test_pick5sos'", admin))
+                using (var exists = new NpgsqlCommand("SELECT 1 FROM pg_database WHERE datname = 'sbo_test_pick_pick5sos'", admin))
                     if (exists.ExecuteScalar() == null)
-                        using (var create = new NpgsqlCommand("CREATE DATABASE sbo_test_pick5sos", admin))
+                        using (var create = new NpgsqlCommand("CREATE DATABASE sbo_test_pick_pick5sos", admin))
                             create.ExecuteNonQuery();
             }
             company = new Company();

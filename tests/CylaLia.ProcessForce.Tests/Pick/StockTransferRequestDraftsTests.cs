@@ -16,7 +16,7 @@ namespace CylaLia.ProcessForce.Tests.Pick
     /// </summary>
     public class StockTransferRequestDraftsTests : IDisposable
     {
-        const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_pick5drafts";
+        const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_pick_pick5drafts";
         readonly Company company;
 
         public StockTransferRequestDraftsTests()
@@ -25,9 +25,9 @@ namespace CylaLia.ProcessForce.Tests.Pick
             using (var admin = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=postgres"))
             {
                 admin.Open();
-                using (var exists = new NpgsqlCommand("SELECT 1 FROM pg_database WHERE datname = 'sbo_test_pick5drafts'", admin))
+                using (var exists = new NpgsqlCommand("SELECT 1 FROM pg_database WHERE datname = 'sbo_test_pick_pick5drafts'", admin))
                     if (exists.ExecuteScalar() == null)
-                        using (var create = new NpgsqlCommand("CREATE DATABASE sbo_test_pick5drafts", admin))
+                        using (var create = new NpgsqlCommand("CREATE DATABASE sbo_test_pick_pick5drafts", admin))
                             create.ExecuteNonQuery();
             }
             company = new Company();

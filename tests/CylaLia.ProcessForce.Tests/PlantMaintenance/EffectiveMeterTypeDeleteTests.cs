@@ -77,7 +77,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void ALoadedTypesCodeIsLockedAndItsNameIsNot()
         {
-            Company company = CylaLia.ProcessForce.Tests.API.FreshDatabase.Make("sbo_test_s28_s28cols_emt", "PlantMaintenance.EffectiveMeterType");
+            Company company = CylaLia.ProcessForce.Tests.API.FreshDatabase.Make("sbo_test_plantmaintenance_emt", "PlantMaintenance.EffectiveMeterType");
             try
             {
                 ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery("INSERT INTO \"@DORBEFEN_OEMT\" (\"Code\", \"Name\", \"U_TypeName\") VALUES ('KM', 'KM', 'Kilometres')");

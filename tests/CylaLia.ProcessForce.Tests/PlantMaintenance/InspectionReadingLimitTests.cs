@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void AValueAboveTheCriticalMaximumTakesItsTemplate()
         {
-            Company company = FreshDatabase.Make("sbo_test_s23pm_irlimit", "PlantMaintenance", "CommonMasterData");
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_irlimit", "PlantMaintenance", "CommonMasterData");
             ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
                 "INSERT INTO \"@DORBEFEN_MIT6\" (\"Code\", \"LineId\", \"U_AspectPointId\", \"U_MaxPreventive\", \"U_MaxCritical\", \"U_MaxExtreme\", \"U_MaxPrevWO\", \"U_MaxStdWO\", \"U_MaxExtremeWO\") " +
                 "VALUES ('PUMP1', 1, 'TEMP', 60, 80, 100, 'TPLP', 'TPLS', 'TPLX')");

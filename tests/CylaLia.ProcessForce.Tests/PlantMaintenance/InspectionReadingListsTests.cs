@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void TheListsOfferTheItemsOwnMetersAndTheItemsReleasedOrders()
         {
-            Company company = FreshDatabase.Make("sbo_test_s29_s29irq_irlists", "PlantMaintenance", "CommonMasterData");
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_irlists", "PlantMaintenance", "CommonMasterData");
             var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
             rs.DoQuery("INSERT INTO \"@DORBEFEN_OMIT\" (\"Code\", \"Name\") VALUES ('MI1', 'MI1'), ('MI2', 'MI2')");
             rs.DoQuery("INSERT INTO \"@DORBEFEN_MIT1\" (\"Code\", \"LineId\", \"U_EMType\", \"U_Inherited\") VALUES ('MI1', 1, 'RUNH', 'N'), ('MI2', 1, 'RUNH', 'Y')");

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void TheScreenOpensAndAClosedReadingIsShownLocked()
         {
-            Company company = FreshDatabase.Make("sbo_test_s19s19pm_irscreen", "PlantMaintenance", "CommonMasterData");
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_irscreen", "PlantMaintenance", "CommonMasterData");
             ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
                 "INSERT INTO \"@DORBEFEN_OIRD\" (\"DocEntry\", \"DocNum\", \"U_MICode\", \"U_Status\") VALUES (1, 1, 'PUMP1', 'CL')");
             var api = new Gui.SboGuiApi();

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void AnItemWithoutAspectPointsOffersItsParents()
         {
-            Company company = FreshDatabase.Make("sbo_test_s27_s27pm_irap", "PlantMaintenance", "CommonMasterData");
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_irap", "PlantMaintenance", "CommonMasterData");
             var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
             rs.DoQuery("INSERT INTO \"@DORBEFEN_OMIT\" (\"Code\", \"Name\", \"U_ParentMICode\") VALUES ('LINE', 'LINE', ''), ('PUMP', 'PUMP', 'LINE'), ('FAN', 'FAN', '')");
             rs.DoQuery("INSERT INTO \"@DORBEFEN_MIT6\" (\"Code\", \"LineId\", \"U_AspectPointId\", \"U_Description\") VALUES " +

@@ -21,7 +21,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void AnItemAddedWithAMeterIsFoundAgain()
         {
-            FreshDatabase.Make("sbo_test_s17mi_addfind", "PlantMaintenance.MaintainableItem", "PlantMaintenance.MaintenanceOrder");
+            FreshDatabase.Make("sbo_test_plantmaintenance_addfind", "PlantMaintenance.MaintainableItem", "PlantMaintenance.MaintenanceOrder");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();

@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void TheCategoryListOffersOnlyTheCategoriesOfTheClass()
         {
-            Company company = FreshDatabase.Make("sbo_test_s17mi_ctglist", "PlantMaintenance.MaintainableItem", "PlantMaintenance.MaintenanceOrder", "CommonMasterData.Category");
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_ctglist", "PlantMaintenance.MaintainableItem", "PlantMaintenance.MaintenanceOrder", "CommonMasterData.Category");
             var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
             rs.DoQuery("INSERT INTO \"@DORBEFEN_OCTG\" (\"Code\", \"Name\", \"U_Entity\", \"U_ClassCode\") VALUES ('MIC1', 'MIC1', 'MI', 'PUMPS'), ('MIC2', 'MIC2', 'MI', 'FANS')");
             var api = new Gui.SboGuiApi();

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void TheClassLinkOpensTheClassScreenOnlyWhenAClassIsSet()
         {
-            FreshDatabase.Make("sbo_test_s17mi_clslnk", "PlantMaintenance.MaintainableItem", "PlantMaintenance.MaintenanceOrder", "CommonMasterData.Class");
+            FreshDatabase.Make("sbo_test_plantmaintenance_clslnk", "PlantMaintenance.MaintainableItem", "PlantMaintenance.MaintenanceOrder", "CommonMasterData.Class");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();

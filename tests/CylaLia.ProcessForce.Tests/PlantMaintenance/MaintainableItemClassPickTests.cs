@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void APickedClassClearsTheCategory()
         {
-            Company company = FreshDatabase.Make("sbo_test_s17mi_clspick", "PlantMaintenance.MaintainableItem", "PlantMaintenance.MaintenanceOrder", "CommonMasterData.Class");
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_clspick", "PlantMaintenance.MaintainableItem", "PlantMaintenance.MaintenanceOrder", "CommonMasterData.Class");
             var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
             rs.DoQuery("INSERT INTO \"@DORBEFEN_OCLS\" (\"Code\", \"Name\") VALUES ('PUMPS', 'Pumps')");
             var api = new Gui.SboGuiApi();

@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void ASavedMeterRowOffersANewMeterReading()
         {
-            FreshDatabase.Make("sbo_test_s17mi_ctxmenu", "PlantMaintenance.MaintainableItem", "PlantMaintenance.MaintenanceOrder", "Configuration");
+            FreshDatabase.Make("sbo_test_plantmaintenance_ctxmenu", "PlantMaintenance.MaintainableItem", "PlantMaintenance.MaintenanceOrder", "Configuration");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();

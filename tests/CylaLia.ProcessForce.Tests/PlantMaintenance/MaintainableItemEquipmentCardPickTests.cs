@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void TheListHoldsTheItemsCardsAndThePickedSerialIsTaken()
         {
-            Company company = FreshDatabase.Make("sbo_test_s29_s29micard_cards", "PlantMaintenance.MaintainableItem", "PlantMaintenance.MaintenanceOrder", "CommonMasterData.Class");
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_cards", "PlantMaintenance.MaintainableItem", "PlantMaintenance.MaintenanceOrder", "CommonMasterData.Class");
             ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
                 "INSERT INTO \"OINS\" (\"insID\", \"itemCode\", \"internalSN\") VALUES (1, 'PRESS', 'SN-1'), (2, 'PRESS', 'SN-2'), (3, 'LATHE', 'SN-3')");
             var api = new Gui.SboGuiApi();

@@ -40,7 +40,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void AnAspectAndAPointArePickedOntoTheItemsLines()
         {
-            Company company = Make("sbo_test_s29_s29milists_lines");
+            Company company = Make("sbo_test_plantmaintenance_lines");
             try
             {
                 var api = new Gui.SboGuiApi();
@@ -88,7 +88,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void APointTypeAnMESPointAndALinkedItemArePickedOntoThePointsRow()
         {
-            Company company = Make("sbo_test_s29_s29milists_points");
+            Company company = Make("sbo_test_plantmaintenance_points");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
@@ -142,7 +142,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void OrderTemplatesAndAnAspectArePickedOntoTheAspectRows()
         {
-            Company company = Make("sbo_test_s29_s29micfl2_templates");
+            Company company = Make("sbo_test_plantmaintenance_templates");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
@@ -189,7 +189,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void AFixedAssetAndAnAspectClassAreTakenFromTheirLists()
         {
-            Company company = Make("sbo_test_s29_s29micfl2_standard");
+            Company company = Make("sbo_test_plantmaintenance_standard");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);

@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void TheItemTypeOpensAndClosesTheMeterUnit()
         {
-            FreshDatabase.Make("sbo_test_s17mi_meters", "PlantMaintenance.MaintainableItem", "PlantMaintenance.MaintenanceOrder");
+            FreshDatabase.Make("sbo_test_plantmaintenance_meters", "PlantMaintenance.MaintainableItem", "PlantMaintenance.MaintenanceOrder");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();

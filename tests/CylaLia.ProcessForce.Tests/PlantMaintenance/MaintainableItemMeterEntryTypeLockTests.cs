@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void APhysicalMeterRowWithReadingsHasItsEntryTypeLocked()
         {
-            Company company = FreshDatabase.Make("sbo_test_s27_s27pm_milock", "PlantMaintenance.MaintainableItem", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.MeterReading");
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_milock", "PlantMaintenance.MaintainableItem", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.MeterReading");
             var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
             rs.DoQuery("INSERT INTO \"@DORBEFEN_OMIT\" (\"Code\", \"Name\") VALUES ('MI1', 'MI1')");
             rs.DoQuery("INSERT INTO \"@DORBEFEN_MIT1\" (\"Code\", \"LineId\", \"U_EMType\", \"U_PhysicalMICode\") VALUES ('MI1', 1, 'RUNH', 'PH1'), ('MI1', 2, 'KM', 'PH2')");

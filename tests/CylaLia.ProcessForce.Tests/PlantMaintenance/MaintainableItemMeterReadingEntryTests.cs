@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void TheEntryOpensAReadingOfTheMeter()
         {
-            Company company = FreshDatabase.Make("sbo_test_s23pm_mientry", "PlantMaintenance.MaintainableItem", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.MeterReading", "PlantMaintenance.Priority", "Configuration");
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_mientry", "PlantMaintenance.MaintainableItem", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.MeterReading", "PlantMaintenance.Priority", "Configuration");
             ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
                 "INSERT INTO \"@DORBEFEN_OMRD\" (\"DocEntry\", \"DocNum\", \"U_MICode\", \"U_MeterType\", \"U_CalculatedCurrentReading\", \"U_Status\") VALUES (1, 1, 'FAN1', 'HRS', 40, 'PR')");
             var api = new Gui.SboGuiApi();

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void ThePickedItemIsTheParent()
         {
-            Company company = FreshDatabase.Make("sbo_test_s23pm_miparent", "PlantMaintenance.MaintainableItem", "PlantMaintenance.MaintenanceOrder", "CommonMasterData.Class");
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_miparent", "PlantMaintenance.MaintainableItem", "PlantMaintenance.MaintenanceOrder", "CommonMasterData.Class");
             ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
                 "INSERT INTO \"@DORBEFEN_OMIT\" (\"Code\", \"Name\", \"U_Description\", \"U_MIClass\", \"U_MICategory\", \"U_MIType\", \"U_MIStatus\", \"U_Branch\", \"U_Department\") " +
                 "VALUES ('LINE1', 'LINE1', 'Line one', 'C', 'K', 'PN', 'A', 'B1', 'D1')");

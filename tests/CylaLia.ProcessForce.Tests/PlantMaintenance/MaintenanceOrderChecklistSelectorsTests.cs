@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void TheLinesConditionAndMethodListsAreThoseOfItsItemsParent()
         {
-            Company company = FreshDatabase.Make("sbo_test_s29_s29moq_mochk", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.MaintainableItem",
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_mochk", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.MaintainableItem",
                 "PlantMaintenance.Priority", "PlantMaintenance.Schedule", "PlantMaintenance.Inspection");
             try
             {

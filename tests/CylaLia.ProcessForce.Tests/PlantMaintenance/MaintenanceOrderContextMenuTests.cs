@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void ASavedOrderOffersItsIssueSubmenu()
         {
-            FreshDatabase.Make("sbo_test_s16s16moc_menu", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.MaintainableItem",
+            FreshDatabase.Make("sbo_test_plantmaintenance_menu", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.MaintainableItem",
                 "PlantMaintenance.Priority", "PlantMaintenance.Schedule");
             var api = new Gui.SboGuiApi();
             api.Connect("0");

@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void DuplicateOpensANewOrderWithTheJobScopeAndClosesTheFirst()
         {
-            FreshDatabase.Make("sbo_test_s24pm_modup", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.MaintainableItem",
+            FreshDatabase.Make("sbo_test_plantmaintenance_modup", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.MaintainableItem",
                 "PlantMaintenance.Priority", "PlantMaintenance.Schedule");
             var api = new Gui.SboGuiApi();
             api.Connect("0");

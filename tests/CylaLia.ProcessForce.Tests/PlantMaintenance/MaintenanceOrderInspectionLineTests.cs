@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void AnInspectionLineShowsItsAspectPoint()
         {
-            Company company = FreshDatabase.Make("sbo_test_s29_s29ckpt_moins", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.MaintainableItem",
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_moins", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.MaintainableItem",
                 "PlantMaintenance.Priority", "PlantMaintenance.Schedule", "PlantMaintenance.Inspection");
             try
             {

@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void TheOrdersListsOfferOnlyWhatItsClassesAndItemsAllow()
         {
-            Company company = FreshDatabase.Make("sbo_test_s16s16mol_mohdr", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.MaintainableItem",
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_mohdr", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.MaintainableItem",
                 "PlantMaintenance.Priority", "PlantMaintenance.Schedule", "PlantMaintenance.MaterialList", "CommonMasterData.Category", "PlantMaintenance.EffectiveMeterType");
             try
             {

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void TheMICodeListOffersOnlyTheItemsOfTheOrdersClass()
         {
-            Company company = FreshDatabase.Make("sbo_test_s16s16mot_mocfl", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.MaintainableItem",
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_mocfl", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.MaintainableItem",
                 "PlantMaintenance.Priority", "PlantMaintenance.Schedule");
             try
             {

@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void AMeterLineWithReadingsOffersItsHistory()
         {
-            Company company = FreshDatabase.Make("sbo_test_s29_s29ckpt_mohis", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.MaintainableItem",
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_mohis", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.MaintainableItem",
                 "PlantMaintenance.Priority", "PlantMaintenance.Schedule", "PlantMaintenance.MeterReading");
             try
             {

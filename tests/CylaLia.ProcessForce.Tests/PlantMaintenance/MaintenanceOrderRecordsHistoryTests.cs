@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void TheHistoryIsOfferedOnTheChecklistLineWithAReading()
         {
-            Company company = FreshDatabase.Make("sbo_test_s29_s29irq_mohist", "PlantMaintenance", "CommonMasterData");
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_mohist", "PlantMaintenance", "CommonMasterData");
             var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
             rs.DoQuery("INSERT INTO \"@DORBEFEN_OMTR\" (\"DocEntry\", \"DocNum\", \"U_MICode\", \"U_MOStatus\") VALUES (1, 1, 'PUMP', 'RL'), (2, 2, 'PUMP', 'RL')");
             rs.DoQuery("INSERT INTO \"@DORBEFEN_MTR2\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_Type\", \"U_MICode\") VALUES " +

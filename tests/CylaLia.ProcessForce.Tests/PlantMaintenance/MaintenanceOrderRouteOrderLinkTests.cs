@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void TheRouteOrderLineLinkAsksForTheOrderScreenOnlyWhenTheLineNamesAnOrder()
         {
-            FreshDatabase.Make("sbo_test_s29_s29mocols_molnk", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.MaintainableItem",
+            FreshDatabase.Make("sbo_test_plantmaintenance_molnk", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.MaintainableItem",
                 "PlantMaintenance.Priority", "PlantMaintenance.Schedule");
             var api = new Gui.SboGuiApi();
             api.Connect("0");

@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void TheTaskLineLinkAsksForTheTaskScreen()
         {
-            FreshDatabase.Make("sbo_test_s17s17pms_mordlnk", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.MaintainableItem",
+            FreshDatabase.Make("sbo_test_plantmaintenance_mordlnk", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.MaintainableItem",
                 "PlantMaintenance.Priority", "PlantMaintenance.Schedule");
             var api = new Gui.SboGuiApi();
             api.Connect("0");

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void ThePressedTaskRowShowsItsChecklistAndTheRouteRowItsTasks()
         {
-            Company company = FreshDatabase.Make("sbo_test_s29_s29motask_morow", "PlantMaintenance", "CommonMasterData");
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_morow", "PlantMaintenance", "CommonMasterData");
             var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
             rs.DoQuery("INSERT INTO \"@DORBEFEN_OMTR\" (\"DocEntry\", \"DocNum\", \"U_MICode\", \"U_MOStatus\") VALUES (1, 1, 'PUMP', 'RL'), (2, 2, 'PUMP', 'RL')");
             rs.DoQuery("INSERT INTO \"@DORBEFEN_MTR1\" (\"DocEntry\", \"LineId\", \"U_TaskCode\") VALUES (1, 1, 'OIL'), (1, 2, 'BELT'), (2, 1, 'SEAL')");

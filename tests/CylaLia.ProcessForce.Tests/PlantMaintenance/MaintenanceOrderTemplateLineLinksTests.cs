@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void ThePhysicalItemAndRouteTemplateLinksAskForTheirScreens()
         {
-            FreshDatabase.Make("sbo_test_s29_s29colaudit_motlnk", "PlantMaintenance.MaintenanceOrderTemplate", "PlantMaintenance.MaintenanceOrder",
+            FreshDatabase.Make("sbo_test_plantmaintenance_motlnk", "PlantMaintenance.MaintenanceOrderTemplate", "PlantMaintenance.MaintenanceOrder",
                 "PlantMaintenance.Priority");
             var api = new Gui.SboGuiApi();
             api.Connect("0");

@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void TheTaskLineLinkAsksForTheTaskScreen()
         {
-            FreshDatabase.Make("sbo_test_s17s17pms_motlnk", "PlantMaintenance.MaintenanceOrderTemplate", "PlantMaintenance.MaintenanceOrder",
+            FreshDatabase.Make("sbo_test_plantmaintenance_motlnk2", "PlantMaintenance.MaintenanceOrderTemplate", "PlantMaintenance.MaintenanceOrder",
                 "PlantMaintenance.Priority");
             var api = new Gui.SboGuiApi();
             api.Connect("0");

@@ -22,8 +22,8 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void AMaterialListAddedUnderItsCodeIsFoundAgainWithItsCodeLocked()
         {
-            FreshDatabase.Make("sbo_test_s14smoke_matlist", "PlantMaintenance.MaterialList", "ItemDetails");
-            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_s14smoke_matlist"))
+            FreshDatabase.Make("sbo_test_plantmaintenance_matlist", "PlantMaintenance.MaterialList", "ItemDetails");
+            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_plantmaintenance_matlist"))
             {
                 db.Open();
                 new NpgsqlCommand(@"INSERT INTO ""OWHS"" (""WhsCode"") VALUES ('01'); INSERT INTO ""OITM"" (""ItemCode"", ""ItemName"", ""InvntryUom"", ""DfltWH"") VALUES ('SEAL', 'Seal', 'pcs', '01')", db).ExecuteNonQuery();
@@ -46,7 +46,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
             run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "DORBEFEN_MLT1", "ItemCode", "1", "SEAL" } });
             run.Invoke(null, new object[] { application, "cell", new List<string> { form.UniqueID, "DORBEFEN_MLT1", "Quantity", "1", "3" } });
             form.Items.Item("1").Click();
-            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_s14smoke_matlist"))
+            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_plantmaintenance_matlist"))
             {
                 db.Open();
                 using (var read = new NpgsqlCommand(@"SELECT concat(""Code"", ' ', ""U_Description"") FROM ""@DORBEFEN_OMLT""", db))

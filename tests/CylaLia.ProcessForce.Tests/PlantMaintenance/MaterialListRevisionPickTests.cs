@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void TheRevisionPickedInTheDataSelectorBecomesTheLinesRevision()
         {
-            Company company = FreshDatabase.Make("sbo_test_s14sel2_mltrev", "PlantMaintenance.MaterialList", "ItemDetails");
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_mltrev", "PlantMaintenance.MaterialList", "ItemDetails");
             try
             {
                 ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(

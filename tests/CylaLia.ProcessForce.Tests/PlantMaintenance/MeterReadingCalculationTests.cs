@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void AReadingTakesItsUsageFromThePreviousOne()
         {
-            Company company = FreshDatabase.Make("sbo_test_s23pm_mrcalc", "PlantMaintenance", "CommonMasterData");
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_mrcalc", "PlantMaintenance", "CommonMasterData");
             var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
             rs.DoQuery("INSERT INTO \"@DORBEFEN_OMRD\" (\"DocEntry\", \"DocNum\", \"U_MICode\", \"U_MeterType\", \"U_EntryType\", \"U_Reading\", \"U_CalculatedCurrentReading\", " +
                 "\"U_DerivedReading\", \"U_TotalUsage\", \"U_UsageSinceInstall\", \"U_Status\") VALUES (1, 1, 'TRUCK', 'KM', 'R', 1000, 1000, 1000, 5000, 900, 'PR')");

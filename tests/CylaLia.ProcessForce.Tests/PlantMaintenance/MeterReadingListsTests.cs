@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void TheListsOfferTheItemsOwnMetersAndTheirPhysicalMeters()
         {
-            Company company = FreshDatabase.Make("sbo_test_s27_s27pm_mrlists", "PlantMaintenance.MaintainableItem", "PlantMaintenance.MaintenanceOrder",
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_mrlists", "PlantMaintenance.MaintainableItem", "PlantMaintenance.MaintenanceOrder",
                 "PlantMaintenance.MeterReading", "PlantMaintenance.EffectiveMeterType", "PlantMaintenance.Priority", "Configuration");
             var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
             rs.DoQuery("INSERT INTO \"@DORBEFEN_OMIT\" (\"Code\", \"Name\") VALUES ('MI1', 'MI1'), ('MI2', 'MI2'), ('PH1', 'PH1'), ('PH2', 'PH2')");

@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void AClosedReadingIsShownLocked()
         {
-            Company company = FreshDatabase.Make("sbo_test_s19s19pm_mrload", "PlantMaintenance", "CommonMasterData");
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_mrload", "PlantMaintenance", "CommonMasterData");
             ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
                 "INSERT INTO \"@DORBEFEN_OMRD\" (\"DocEntry\", \"DocNum\", \"U_MICode\", \"U_Status\") VALUES (1, 1, 'PUMP1', 'CL')");
             var api = new Gui.SboGuiApi();

@@ -45,7 +45,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void TheTaskMeterTypeListOffersTheItemsMeterTypesOnly()
         {
-            Company company = Make("sbo_test_s15mtr_task",
+            Company company = Make("sbo_test_plantmaintenance_task",
                 "INSERT INTO \"@DORBEFEN_MIT1\" (\"Code\", \"LineId\", \"U_EMType\") VALUES ('MI1', 1, 'RUNH'), ('MI2', 1, 'KM')");
             try
             {
@@ -69,7 +69,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void TheEffectiveHistoryListsTheItemsReadingsOfTheMeterType()
         {
-            Company company = Make("sbo_test_s15mtr_eff",
+            Company company = Make("sbo_test_plantmaintenance_eff",
                 "INSERT INTO \"@DORBEFEN_OMRD\" (\"DocEntry\", \"DocNum\", \"U_MICode\", \"U_MeterType\", \"U_Date\", \"U_Time\", \"U_Reading\") VALUES " +
                 "(1, 1, 'MI1', 'RUNH', '2026-03-01', 800, 12.5), (2, 2, 'MI1', 'KM', '2026-03-02', 900, 40), (3, 3, 'MI2', 'RUNH', '2026-03-03', 1000, 7)",
                 "INSERT INTO \"@DORBEFEN_MRD1\" (\"DocEntry\", \"LineId\", \"U_MICode\", \"U_MeterType\", \"U_Inherited\", \"U_Reading\") VALUES (3, 1, 'MI1', 'RUNH', 'Y', 7)");
@@ -95,7 +95,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void ThePhysicalHistoryListsTheItemsReadingsOfThePhysicalMeter()
         {
-            Company company = Make("sbo_test_s15mtr_phys",
+            Company company = Make("sbo_test_plantmaintenance_phys",
                 "INSERT INTO \"@DORBEFEN_OMRD\" (\"DocEntry\", \"DocNum\", \"U_MICode\", \"U_PhysicalMICode\", \"U_MeterType\", \"U_Date\", \"U_Time\", \"U_Reading\") VALUES " +
                 "(1, 1, 'MI1', 'MI2', 'RUNH', '2026-03-01', 800, 12.5), (2, 2, 'MI1', '', 'KM', '2026-03-02', 900, 40)");
             try

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void TheHistoryRowsLinkToTheirReadingAndPhysicalItem()
         {
-            FreshDatabase.Make("sbo_test_s29_s29colaudit_mrhlnk", "PlantMaintenance.EffectiveMeterType");
+            FreshDatabase.Make("sbo_test_plantmaintenance_mrhlnk", "PlantMaintenance.EffectiveMeterType");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();

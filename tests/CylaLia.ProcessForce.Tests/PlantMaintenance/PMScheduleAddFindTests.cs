@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void AScheduleAddedOnItsScreenGetsACodeAndIsFoundAgain()
         {
-            FreshDatabase.Make("sbo_test_s15s15pma_pms", "PlantMaintenance", "CommonMasterData");
+            FreshDatabase.Make("sbo_test_plantmaintenance_pms", "PlantMaintenance", "CommonMasterData");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();
@@ -37,7 +37,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
             header.SetValue("U_Remarks", 0, "Monthly oil check");
             form.Items.Item("1").Click();
             string code;
-            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_s15s15pma_pms"))
+            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_plantmaintenance_pms"))
             {
                 db.Open();
                 using (var read = new NpgsqlCommand(@"SELECT ""Code"" FROM ""@DORBEFEN_OPMS"" WHERE ""U_Remarks"" = 'Monthly oil check'", db))

@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void DuplicateOpensANewScheduleWithTheHeaderAndTheTaskLinesAndClosesTheFirst()
         {
-            FreshDatabase.Make("sbo_test_s17s17pms_pmsdup", "PlantMaintenance", "CommonMasterData");
+            FreshDatabase.Make("sbo_test_plantmaintenance_pmsdup", "PlantMaintenance", "CommonMasterData");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();

@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void TheTemplatePickedOnAServicedLineFillsTheLineAndOtherClassesAreNotOffered()
         {
-            Company company = FreshDatabase.Make("sbo_test_s29_s29schcfl_pmstmpl", "PlantMaintenance", "CommonMasterData");
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_pmstmpl", "PlantMaintenance", "CommonMasterData");
             ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
                 "INSERT INTO \"@DORBEFEN_OMOT\" (\"Code\", \"Name\", \"U_MOClassCode\", \"U_MOCategoryCode\", \"U_MOType\", \"U_MOPriority\", \"U_HoursPerDay\", \"U_Duration\") " +
                 "VALUES ('TMECH', 'TMECH', 'MECH', 'PREV', 'PR', 'HIGH', 36000, 7200), ('TELEC', 'TELEC', 'ELEC', 'PREV', 'MR', 'LOW', 0, 0)");

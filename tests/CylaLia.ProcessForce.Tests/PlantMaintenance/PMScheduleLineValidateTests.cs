@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void TooManyHoursPerDayAreRefusedAndTheLastServiceReadingLinksToItsScreen()
         {
-            FreshDatabase.Make("sbo_test_s29_s29colaudit_pmsval", "PlantMaintenance", "CommonMasterData");
+            FreshDatabase.Make("sbo_test_plantmaintenance_pmsval", "PlantMaintenance", "CommonMasterData");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();

@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void TheItemPickedBecomesTheSchedulesItemWithItsClassAndCategory()
         {
-            Company company = FreshDatabase.Make("sbo_test_s19s19pm_pmsmi", "PlantMaintenance", "CommonMasterData");
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_pmsmi", "PlantMaintenance", "CommonMasterData");
             ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
                 "INSERT INTO \"@DORBEFEN_OMIT\" (\"Code\", \"Name\", \"U_Description\", \"U_MIClass\", \"U_MICategory\") VALUES ('PUMP1', 'PUMP1', 'Feed pump', 'PUMPS', 'CENTRIF')");
             var api = new Gui.SboGuiApi();
@@ -45,7 +45,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void TheItemPickedOnAServicedLineFillsTheLine()
         {
-            Company company = FreshDatabase.Make("sbo_test_s19s19pm_pmsline", "PlantMaintenance", "CommonMasterData");
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_pmsline", "PlantMaintenance", "CommonMasterData");
             ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
                 "INSERT INTO \"@DORBEFEN_OMIT\" (\"Code\", \"Name\", \"U_Description\", \"U_MIClass\") VALUES ('FAN2', 'FAN2', 'Exhaust fan', 'FANS')");
             var api = new Gui.SboGuiApi();
@@ -72,7 +72,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void TheTaskPickedOnATaskLineBringsItsChecklist()
         {
-            Company company = FreshDatabase.Make("sbo_test_s19s19pm_pmstask", "PlantMaintenance", "CommonMasterData");
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_pmstask", "PlantMaintenance", "CommonMasterData");
             ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
                 "INSERT INTO \"@DORBEFEN_OTSK\" (\"Code\", \"Name\", \"U_Description\", \"U_EstimatedDuration\", \"U_PeopleRequired\") VALUES ('LUBE', 'LUBE', 'Lubricate', 1800, 2); " +
                 "INSERT INTO \"@DORBEFEN_TSK1\" (\"Code\", \"LineId\", \"U_LineNum\", \"U_Sequence\", \"U_CheckCode\", \"U_CheckScope\") VALUES ('LUBE', 1, 1, 1, 'OILLVL', 'Check the oil level')");

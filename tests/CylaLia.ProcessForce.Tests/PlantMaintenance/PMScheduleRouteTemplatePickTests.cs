@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void TheTemplatePickedFillsTheRouteLineAndItsTasks()
         {
-            Company company = FreshDatabase.Make("sbo_test_s17s17pms_pmstpl", "PlantMaintenance", "CommonMasterData");
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_pmstpl", "PlantMaintenance", "CommonMasterData");
             ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
                 "INSERT INTO \"@DORBEFEN_OMOT\" (\"Code\", \"U_JobScope\") VALUES ('SEAL', 'Replace the pump seal'); " +
                 "INSERT INTO \"@DORBEFEN_MOT1\" (\"Code\", \"LineId\", \"U_LineNum\", \"U_TaskCode\", \"U_TaskName\") VALUES ('SEAL', 1, 1, 'DRAIN', 'Drain the pump')");

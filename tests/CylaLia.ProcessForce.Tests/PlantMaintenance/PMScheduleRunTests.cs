@@ -23,7 +23,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void RunMakesAnOrderForTheDueLineAndMovesItsRequiredDate()
         {
-            FreshDatabase.Make("sbo_test_s24pm_pmsrun", "PlantMaintenance", "CommonMasterData");
+            FreshDatabase.Make("sbo_test_plantmaintenance_pmsrun", "PlantMaintenance", "CommonMasterData");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();
@@ -57,7 +57,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
             form.Items.Item("RunBtn").Click();
 
             Assert.True(messages.TrueForAll(m => !m.StartsWith("smt_Error")), string.Join(" | ", messages));
-            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_s24pm_pmsrun"))
+            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_plantmaintenance_pmsrun"))
             {
                 db.Open();
                 var order = new NpgsqlCommand(@"SELECT O.""DocEntry"", O.""U_MICode"", O.""U_SchStartDate"", T.""U_TaskCode"", COUNT(*) OVER ()

@@ -24,7 +24,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void ATickedOrderIsMovedToTheNewStatus()
         {
-            FreshDatabase.Make("sbo_test_s29_s29relmo_relmo", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.MaintainableItem",
+            FreshDatabase.Make("sbo_test_plantmaintenance_relmo", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.MaintainableItem",
                 "PlantMaintenance.Schedule", "CommonMasterData.Class", "CommonMasterData.Category");
             var api = new Gui.SboGuiApi();
             api.Connect("0");

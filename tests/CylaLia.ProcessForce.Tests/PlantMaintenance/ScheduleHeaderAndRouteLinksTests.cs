@@ -46,7 +46,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         public void TheHeaderLinksOpenOrAskForTheScreensOfTheirValues()
         {
             var asked = new List<string>();
-            Gui.Application application = Open("sbo_test_s14formsf_pmshdr", asked, "PlantMaintenance", "CommonMasterData");
+            Gui.Application application = Open("sbo_test_plantmaintenance_pmshdr", asked, "PlantMaintenance", "CommonMasterData");
             Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_OPMS").LoadForm();
             Gui.DBDataSource header = form.DataSources.DBDataSources.Item("@DORBEFEN_OPMS");
             foreach (var link in new[] { "PMClassLnk", "SuperLnk", "MiClassLnk", "MiCategLnk", "MiCodeLnk", "MetTypeLnk", "MoTemplLnk", "MoClassLnk", "MoCategLnk", "MatLCodLnk", "MatLClsLnk" })
@@ -66,8 +66,8 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         public void TheLinksOfTheListedLinesOpenOrAskForTheScreensOfTheirValues()
         {
             var asked = new List<string>();
-            Gui.Application application = Open("sbo_test_s14formsf_pmsrte", asked, "PlantMaintenance", "ItemDetails");
-            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_s14formsf_pmsrte"))
+            Gui.Application application = Open("sbo_test_plantmaintenance_pmsrte", asked, "PlantMaintenance", "ItemDetails");
+            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_plantmaintenance_pmsrte"))
             {
                 db.Open();
                 using (var fill = new NpgsqlCommand(@"INSERT INTO ""@DORBEFEN_OIDT"" (""Code"", ""Name"", ""U_ItemCode"") VALUES ('7', '7', 'I1');

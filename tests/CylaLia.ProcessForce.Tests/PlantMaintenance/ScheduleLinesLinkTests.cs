@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void TheLineLinksAskForTheirScreensAndTheDeleteButtonRemovesTheSelectedAttachment()
         {
-            FreshDatabase.Make("sbo_test_s14formse_pmslnk", "PlantMaintenance.Schedule");
+            FreshDatabase.Make("sbo_test_plantmaintenance_pmslnk", "PlantMaintenance.Schedule");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void ThePickedPointTypeGoesIntoTheLine()
         {
-            Company company = FreshDatabase.Make("sbo_test_s27_s27pm_tskpt", "PlantMaintenance.Task", "PlantMaintenance.MaintainableItem",
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_tskpt", "PlantMaintenance.Task", "PlantMaintenance.MaintainableItem",
                 "PlantMaintenance.EffectiveMeterType", "PlantMaintenance.Inspection", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.Priority");
             var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
             rs.DoQuery("INSERT INTO \"@DORBEFEN_OMIT\" (\"Code\", \"Name\") VALUES ('PUMP', 'PUMP')");

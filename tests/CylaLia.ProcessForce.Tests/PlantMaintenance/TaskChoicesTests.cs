@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void TheClassAndTheCheckpointPickedFillTheTask()
         {
-            Company company = FreshDatabase.Make("sbo_test_s14formsg_task", "PlantMaintenance.Task", "PlantMaintenance.TemplateCheckpoint",
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_task2", "PlantMaintenance.Task", "PlantMaintenance.TemplateCheckpoint",
                 "PlantMaintenance.MaintainableItem", "PlantMaintenance.Priority", "CommonMasterData.Class");
             try
             {

@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void ACategoryOfTheClassIsPickedWithItsClassAndTheClassFindings()
         {
-            Company company = FreshDatabase.Make("sbo_test_s29_s29schcfl_tchctg", "PlantMaintenance.TemplateCheckpoint", "PlantMaintenance.MaintainableItem",
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_tchctg", "PlantMaintenance.TemplateCheckpoint", "PlantMaintenance.MaintainableItem",
                 "PlantMaintenance.Inspection", "PlantMaintenance.EffectiveMeterType", "PlantMaintenance.Priority", "CommonMasterData");
             var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
             foreach (var q in new[] {

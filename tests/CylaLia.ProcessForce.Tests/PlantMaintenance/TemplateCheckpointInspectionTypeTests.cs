@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void TheInspectionTypeGetsTheItemsAspects()
         {
-            Company company = FreshDatabase.Make("sbo_test_s29_s29ckpt_tchin", "PlantMaintenance.TemplateCheckpoint", "PlantMaintenance.MaintainableItem",
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_tchin", "PlantMaintenance.TemplateCheckpoint", "PlantMaintenance.MaintainableItem",
                 "PlantMaintenance.Inspection", "PlantMaintenance.EffectiveMeterType", "PlantMaintenance.Priority");
             var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
             rs.DoQuery("INSERT INTO \"@DORBEFEN_OMIT\" (\"Code\", \"Name\", \"U_Description\", \"U_MIClass\") VALUES ('MI1', 'MI1', 'Pump', 'PMP')");

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void ThePickedItemFillsTheAspectAndPointTypeLists()
         {
-            Company company = FreshDatabase.Make("sbo_test_s27_s27pm_tchmi", "PlantMaintenance.TemplateCheckpoint", "PlantMaintenance.MaintainableItem",
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_tchmi", "PlantMaintenance.TemplateCheckpoint", "PlantMaintenance.MaintainableItem",
                 "PlantMaintenance.Inspection", "PlantMaintenance.EffectiveMeterType", "PlantMaintenance.Priority");
             var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
             foreach (var q in new[] {

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void AMeterCheckpointGetsItsItemsMeterTypes()
         {
-            Company company = FreshDatabase.Make("sbo_test_s29_s29ckpt_tchem", "PlantMaintenance.TemplateCheckpoint", "PlantMaintenance.MaintainableItem",
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_tchem", "PlantMaintenance.TemplateCheckpoint", "PlantMaintenance.MaintainableItem",
                 "PlantMaintenance.Inspection", "PlantMaintenance.EffectiveMeterType", "PlantMaintenance.Priority");
             var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
             rs.DoQuery("INSERT INTO \"@DORBEFEN_OMIT\" (\"Code\", \"Name\", \"U_Description\", \"U_MIClass\") VALUES ('MI1', 'MI1', 'Pump', 'PMP'), ('MI2', 'MI2', 'Fan', 'PMP')");

@@ -18,8 +18,8 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void TheChosenOrderTemplateAndItsPriorityGoIntoTheCheckpoint()
         {
-            FreshDatabase.Make("sbo_test_s14formsf_tchmot", "PlantMaintenance.TemplateCheckpoint", "PlantMaintenance.MaintenanceOrderTemplate");
-            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_s14formsf_tchmot"))
+            FreshDatabase.Make("sbo_test_plantmaintenance_tchmot", "PlantMaintenance.TemplateCheckpoint", "PlantMaintenance.MaintenanceOrderTemplate");
+            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_plantmaintenance_tchmot"))
             {
                 db.Open();
                 using (var fill = new NpgsqlCommand(@"INSERT INTO ""@DORBEFEN_OMOT"" (""Code"", ""Name"", ""U_MOPriority"") VALUES ('MOT1', 'MOT1', '2')", db))

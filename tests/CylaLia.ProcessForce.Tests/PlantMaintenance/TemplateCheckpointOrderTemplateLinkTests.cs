@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void TheOrderTemplateLinkAsksForTheOrderTemplateScreenOnlyWhenATemplateIsSet()
         {
-            FreshDatabase.Make("sbo_test_s14formse_tchmo", "PlantMaintenance.TemplateCheckpoint");
+            FreshDatabase.Make("sbo_test_plantmaintenance_tchmo", "PlantMaintenance.TemplateCheckpoint");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();

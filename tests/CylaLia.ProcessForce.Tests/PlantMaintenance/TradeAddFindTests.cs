@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         [Fact]
         public void ATradeAddedOnItsScreenIsFoundAgainWithItsRate()
         {
-            FreshDatabase.Make("sbo_test_s16pm_trade", "PlantMaintenance.Trade");
+            FreshDatabase.Make("sbo_test_plantmaintenance_trade", "PlantMaintenance.Trade");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();

@@ -15,9 +15,9 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         public void RatesAndQualificationsEnteredInAddedRowsAreSavedAndOneDeleted()
         {
             Company company = FreshDatabase.Make("sbo_test_pm_trade_lines", "PlantMaintenance.Trade", "PlantMaintenance.Qualification");
-            UserSession.Rows(company, "INSERT INTO \"OUDP\" (\"Code\", \"Name\", \"Remarks\") VALUES (1, 'Maint', 'Maintenance'), (2, 'Prod', 'Production');" +
+            ClientUser.Rows(company, "INSERT INTO \"OUDP\" (\"Code\", \"Name\", \"Remarks\") VALUES (1, 'Maint', 'Maintenance'), (2, 'Prod', 'Production');" +
                 "INSERT INTO \"@DORBEFEN_OQLF\" (\"Code\", \"Name\", \"U_Description\") VALUES ('Q1', 'Q1', 'Weld cert')");
-            var user = new UserSession();
+            var user = new ClientUser();
             string form = user.Open("DORBEFEN_Trade");
             user.Do("menu", "1282");
             user.Do("set", form, "CodeTbx", "WELDER");
@@ -40,8 +40,8 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
             user.Do("menu", "DORBEFEN_Trade|DORBEFEN_TRD1|del");
             user.Do("press", form, "1");
 
-            Assert.Equal("2 30", UserSession.Rows(company, "SELECT \"U_Department\", \"U_HourlyRate\" FROM \"@DORBEFEN_TRD1\""));
-            Assert.Equal("Q1 Weld cert", UserSession.Rows(company, "SELECT \"U_QualificationCode\", \"U_Description\" FROM \"@DORBEFEN_TRD2\""));
+            Assert.Equal("2 30", ClientUser.Rows(company, "SELECT \"U_Department\", \"U_HourlyRate\" FROM \"@DORBEFEN_TRD1\""));
+            Assert.Equal("Q1 Weld cert", ClientUser.Rows(company, "SELECT \"U_QualificationCode\", \"U_Description\" FROM \"@DORBEFEN_TRD2\""));
             user.Form("DORBEFEN_Trade").Close();
         }
     }

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void SavingTheBatchesGivesThemTheirAdditionalBatchDetails()
         {
-            Company company = FreshDatabase.Make("sbo_test_s24qc_btmgmt", "AdditionalBatchDetails");
+            Company company = FreshDatabase.Make("sbo_test_qualitycontrol_btmgmt", "AdditionalBatchDetails");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);

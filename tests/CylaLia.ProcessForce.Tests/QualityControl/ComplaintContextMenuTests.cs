@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
 {
     public class ComplaintContextMenuTests : IDisposable
     {
-        const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_qc5";
+        const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_qualitycontrol_qc5";
         readonly Company company;
 
         public ComplaintContextMenuTests()
@@ -26,9 +26,9 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
             using (var admin = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=postgres"))
             {
                 admin.Open();
-                using (var exists = new NpgsqlCommand("SELECT 1 FROM pg_database WHERE datname = 'sbo_test_qc5'", admin))
+                using (var exists = new NpgsqlCommand("SELECT 1 FROM pg_database WHERE datname = 'sbo_test_qualitycontrol_qc5'", admin))
                     if (exists.ExecuteScalar() == null)
-                        using (var create = new NpgsqlCommand("CREATE DATABASE sbo_test_qc5", admin))
+                        using (var create = new NpgsqlCommand("CREATE DATABASE sbo_test_qualitycontrol_qc5", admin))
                             create.ExecuteNonQuery();
             }
             company = new Company();

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void EachFolderShowsItsPane()
         {
-            Company company = FreshDatabase.Make("sbo_test_s27_s27r2qc_cplfld", "QualityControl.Complaint");
+            Company company = FreshDatabase.Make("sbo_test_qualitycontrol_cplfld", "QualityControl.Complaint");
             try
             {
                 var api = new Gui.SboGuiApi();

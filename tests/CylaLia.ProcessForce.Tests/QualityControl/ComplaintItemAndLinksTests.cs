@@ -21,7 +21,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void AChosenItemTheLinksAndTheQualityTestBoxDoTheirJobs()
         {
-            Company company = FreshDatabase.Make("sbo_test_s14formsg_cpllnk", "QualityControl.Complaint");
+            Company company = FreshDatabase.Make("sbo_test_qualitycontrol_cpllnk", "QualityControl.Complaint");
             try
             {
                 var api = new Gui.SboGuiApi();

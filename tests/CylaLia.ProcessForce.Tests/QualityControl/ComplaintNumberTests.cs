@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void TwoComplaintsAddedInARowGetTheirOwnNumbers()
         {
-            FreshDatabase.Make("sbo_test_s16s16num_cpl", "QualityControl.Complaint");
+            FreshDatabase.Make("sbo_test_qualitycontrol_cpl", "QualityControl.Complaint");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();
@@ -31,7 +31,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
             form.Items.Item("1").Click(); // add; the client leaves the form in add mode for the next one
             form.Items.Item("1").Click();
 
-            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_s16s16num_cpl"))
+            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_qualitycontrol_cpl"))
             {
                 db.Open();
                 using (var read = new NpgsqlCommand(@"SELECT string_agg(concat(""DocNum"", '/', ""U_ComplaintNo""), ' ' ORDER BY ""DocEntry"") FROM ""@DORBEFEN_OCPL""", db))

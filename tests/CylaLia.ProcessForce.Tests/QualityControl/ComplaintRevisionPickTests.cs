@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void TheRevisionPickedInTheDataSelectorBecomesTheComplaintsRevision()
         {
-            Company company = FreshDatabase.Make("sbo_test_s27_s27items_cplrev", "QualityControl.Complaint", "ItemDetails");
+            Company company = FreshDatabase.Make("sbo_test_qualitycontrol_cplrev", "QualityControl.Complaint", "ItemDetails");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);

@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void TheComplaintScreenLaysOutTheTransactionAndDocumentRowsBelowTheRevision()
         {
-            FreshDatabase.Make("sbo_test_smoke5_cpl", "QualityControl.Complaint");
+            FreshDatabase.Make("sbo_test_qualitycontrol_cpl2", "QualityControl.Complaint");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();

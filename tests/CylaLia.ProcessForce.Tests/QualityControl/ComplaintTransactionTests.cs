@@ -46,7 +46,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void TheDocumentListOffersTheTypesDocumentsOfThePartnerAndItem()
         {
-            Gui.Form form = Open("sbo_test_s15s15cmp_docno",
+            Gui.Form form = Open("sbo_test_qualitycontrol_docno",
                 "INSERT INTO \"ORDR\" (\"DocEntry\", \"DocNum\", \"CardCode\") VALUES (31, 131, 'C1'), (32, 132, 'C1'); " +
                 "INSERT INTO \"RDR1\" (\"DocEntry\", \"LineNum\", \"ItemCode\") VALUES (31, 0, 'CP-1'), (32, 0, 'OTHER')",
                 "U_BpCode", "C1", "U_ItemCode", "CP-1", "U_TransType", "SS");
@@ -68,7 +68,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void TheBatchAndSerialListsOfferWhatTheSourceDocumentMoved()
         {
-            Gui.Form form = Open("sbo_test_s15s15cmp_bnsn",
+            Gui.Form form = Open("sbo_test_qualitycontrol_bnsn",
                 "INSERT INTO \"OITM\" (\"ItemCode\", \"ManBtchNum\", \"ManSerNum\") VALUES ('CP-B', 'Y', 'N'), ('CP-S', 'N', 'Y'); " +
                 "INSERT INTO \"OITL\" (\"LogEntry\", \"ItemCode\", \"DocEntry\", \"DocType\") VALUES (1, 'CP-B', 41, 20), (2, 'CP-S', 41, 20); " +
                 "INSERT INTO \"ITL1\" (\"LogEntry\", \"ItemCode\", \"SysNumber\") VALUES (1, 'CP-B', 1), (1, 'CP-B', 2), (2, 'CP-S', 5); " +
@@ -107,7 +107,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void TheAttachmentsDeleteButtonDropsTheSelectedLine()
         {
-            Gui.Form form = Open("sbo_test_s15s15cmp_att", "SELECT 1");
+            Gui.Form form = Open("sbo_test_qualitycontrol_att", "SELECT 1");
             try
             {
                 Gui.DBDataSource attachments = form.DataSources.DBDataSources.Item("@DORBEFEN_CPL4");
@@ -134,7 +134,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void TheRightClicksCreateQCTestOpensANewTestOfTheProtocolPicked()
         {
-            Gui.Form form = Open("sbo_test_s15s15cmp_qct",
+            Gui.Form form = Open("sbo_test_qualitycontrol_qct",
                 "INSERT INTO \"@DORBEFEN_OTCL\" (\"Code\", \"Name\", \"U_TestPrclCode\", \"U_ItemCode\", \"U_TrsCpl\") VALUES ('1', '1', 'TP1', 'CP-Q', 'Y'), ('2', '2', 'TP2', 'CP-Q', 'Y'), ('3', '3', 'TP3', 'CP-Q', 'N')",
                 "U_Status", "ST", "U_ItemCode", "CP-Q", "U_RevCode", "R1", "U_TransType", "MO", "U_DocNo", "77", "U_ComplaintNo", "4");
             try

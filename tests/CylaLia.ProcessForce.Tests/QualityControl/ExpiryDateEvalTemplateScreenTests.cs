@@ -27,7 +27,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void ThePlaceholderButtonsBuildTheTemplateThatValidateOpensWith()
         {
-            Company company = FreshDatabase.Make("sbo_test_s14formsb_exptmpl", "ExpiryDateEvalTemplate");
+            Company company = FreshDatabase.Make("sbo_test_qualitycontrol_exptmpl", "ExpiryDateEvalTemplate");
             try
             {
                 var api = new Gui.SboGuiApi();

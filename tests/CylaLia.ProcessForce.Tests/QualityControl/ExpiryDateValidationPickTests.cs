@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void PickedItemAndDocumentsFillTheValidationSources()
         {
-            Company company = FreshDatabase.Make("sbo_test_s27_s27r2qc_expval", "ManufacturingOrder", "PickReceipt");
+            Company company = FreshDatabase.Make("sbo_test_qualitycontrol_expval", "ManufacturingOrder", "PickReceipt");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);

@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void TheGroupEmployeeAndWarehousePickedBecomeTheInspectors()
         {
-            Company company = FreshDatabase.Make("sbo_test_s14formsg_insp", "QualityControl.Inspector", "QualityControl.InspectorGroup");
+            Company company = FreshDatabase.Make("sbo_test_qualitycontrol_insp", "QualityControl.Inspector", "QualityControl.InspectorGroup");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);

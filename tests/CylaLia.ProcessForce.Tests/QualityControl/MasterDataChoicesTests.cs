@@ -35,7 +35,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void TheDefectGroupPickedBecomesTheDefectsGroup()
         {
-            Company company = FreshDatabase.Make("sbo_test_s14formsg_defgrp", "QualityControl.Defect", "QualityControl.DefectGroup");
+            Company company = FreshDatabase.Make("sbo_test_qualitycontrol_defgrp", "QualityControl.Defect", "QualityControl.DefectGroup");
             try
             {
                 Gui.Form form = Choose(company, "INSERT INTO \"@DORBEFEN_ODEG\" (\"Code\", \"Name\", \"U_DefGrpCode\", \"U_DefGrpName\") VALUES ('1', '1', 'SURF', 'Surface defects')",
@@ -52,7 +52,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void TheReasonGroupPickedBecomesTheReasonsGroup()
         {
-            Company company = FreshDatabase.Make("sbo_test_s14formsg_rsngrp", "QualityControl.Reason", "QualityControl.ReasonGroup");
+            Company company = FreshDatabase.Make("sbo_test_qualitycontrol_rsngrp", "QualityControl.Reason", "QualityControl.ReasonGroup");
             try
             {
                 Gui.Form form = Choose(company, "INSERT INTO \"@DORBEFEN_ORSG\" (\"Code\", \"Name\", \"U_RsnGrpCode\", \"U_RsnGrpName\") VALUES ('1', '1', 'TRN', 'Transport')",
@@ -69,7 +69,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void TheReasonGroupPickedBecomesTheNcmrReasonsGroup()
         {
-            Company company = FreshDatabase.Make("sbo_test_s14formsg_rsnncmr", "QualityControl.ReasonNcmr", "QualityControl.ReasonGroup");
+            Company company = FreshDatabase.Make("sbo_test_qualitycontrol_rsnncmr", "QualityControl.ReasonNcmr", "QualityControl.ReasonGroup");
             try
             {
                 Gui.Form form = Choose(company, "INSERT INTO \"@DORBEFEN_ORSG\" (\"Code\", \"Name\", \"U_RsnGrpCode\", \"U_RsnGrpName\") VALUES ('1', '1', 'TRN', 'Transport')",
@@ -86,7 +86,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void TheEmployeePickedBecomesTheNcmrInspectorsEmployee()
         {
-            Company company = FreshDatabase.Make("sbo_test_s14formsg_insncmr", "QualityControl.InspectorNcmr");
+            Company company = FreshDatabase.Make("sbo_test_qualitycontrol_insncmr", "QualityControl.InspectorNcmr");
             try
             {
                 Gui.Form form = Choose(company, "INSERT INTO \"OHEM\" (\"empID\", \"firstName\", \"lastName\") VALUES (7, 'Anna', 'Berg')",

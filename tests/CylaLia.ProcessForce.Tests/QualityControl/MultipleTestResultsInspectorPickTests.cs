@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
     /// </summary>
     public class MultipleTestResultsInspectorPickTests
     {
-        const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_s29_s29tpcfl_mtrins";
+        const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_qualitycontrol_mtrins";
 
         private static void Act(Gui.Application application, string verb, params string[] args)
         {
@@ -40,7 +40,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void PickedInspectorFillsTheRowAndANewRowFollows()
         {
-            FreshDatabase.Make("sbo_test_s29_s29tpcfl_mtrins", "QualityControl.QualityControlTest", "QualityControl.TestProperty", "QualityControl.Inspector", "Configuration");
+            FreshDatabase.Make("sbo_test_qualitycontrol_mtrins", "QualityControl.QualityControlTest", "QualityControl.TestProperty", "QualityControl.Inspector", "Configuration");
             Sql(@"UPDATE ""@DORBEFEN_CONFIG"" SET ""U_EnableMultiTestRes"" = 'Y'");
             Sql(@"INSERT INTO ""@DORBEFEN_OINS"" (""Code"", ""Name"", ""U_InsCode"", ""U_InsName"") VALUES ('7', '7', 'INS1', 'Ann')");
             var api = new Gui.SboGuiApi();

@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
     /// </summary>
     public class MultipleTestResultsTransferTests
     {
-        const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_s21s21qc_multi";
+        const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_qualitycontrol_multi";
 
         private static void Act(Gui.Application application, string verb, params string[] args)
         {
@@ -41,7 +41,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void RecordedResultIsTransferredAndTheLinePassesInGreen()
         {
-            FreshDatabase.Make("sbo_test_s21s21qc_multi", "QualityControl.QualityControlTest", "QualityControl.TestProperty", "Configuration");
+            FreshDatabase.Make("sbo_test_qualitycontrol_multi", "QualityControl.QualityControlTest", "QualityControl.TestProperty", "Configuration");
             Sql(@"UPDATE ""@DORBEFEN_CONFIG"" SET ""U_EnableMultiTestRes"" = 'Y'");
             var api = new Gui.SboGuiApi();
             api.Connect("0");

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void DisplayClicksTheSelectedAttachmentsFullPath()
         {
-            Company company = FreshDatabase.Make("sbo_test_s28_s28cols_ntratt", "QualityControl.NcmrTransaction");
+            Company company = FreshDatabase.Make("sbo_test_qualitycontrol_ntratt", "QualityControl.NcmrTransaction");
             try
             {
                 var api = new Gui.SboGuiApi();

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void DeleteRemovesTheSelectedAttachment()
         {
-            Company company = FreshDatabase.Make("sbo_test_s27_s27r2qc_qctatt", "QualityControl.QualityControlTest");
+            Company company = FreshDatabase.Make("sbo_test_qualitycontrol_qctatt", "QualityControl.QualityControlTest");
             try
             {
                 var api = new Gui.SboGuiApi();

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
     /// </summary>
     public class QualityControlTestClosingTests
     {
-        const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_s20s20qct_close";
+        const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_qualitycontrol_close";
 
         private static void Act(Gui.Application application, string verb, params string[] args)
         {
@@ -30,7 +30,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void ClosingWithAResultToBeDeterminedIsStoppedWhenAnsweredNo()
         {
-            FreshDatabase.Make("sbo_test_s20s20qct_close", "QualityControl.QualityControlTest");
+            FreshDatabase.Make("sbo_test_qualitycontrol_close", "QualityControl.QualityControlTest");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             var application = api.GetApplication();

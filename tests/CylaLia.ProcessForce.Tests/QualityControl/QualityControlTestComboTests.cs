@@ -21,7 +21,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void AStartedStatusUnlocksAndStampsItsDateAlone()
         {
-            FreshDatabase.Make("sbo_test_s25_s25qcpk_qcst", "QualityControl.QualityControlTest");
+            FreshDatabase.Make("sbo_test_qualitycontrol_qcst", "QualityControl.QualityControlTest");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();
@@ -44,7 +44,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void AFailedLineFailsTheTestAndAllPassedLinesPassIt()
         {
-            FreshDatabase.Make("sbo_test_s25_s25qcpk_qcpf", "QualityControl.QualityControlTest");
+            FreshDatabase.Make("sbo_test_qualitycontrol_qcpf", "QualityControl.QualityControlTest");
             IQualityControlTest2 test = UdoFactoryClass.CreateDocument<IQualityControlTest2>();
             test.U_TestStatus = "TD";
             foreach (string passFail in new[] { "P", "T" })

@@ -16,7 +16,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
 {
     public class QualityControlTestItemPropertyPickTests
     {
-        const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_s29_s29qccfl_iprpick";
+        const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_qualitycontrol_iprpick";
 
         private static void Sql(string sql)
         {
@@ -31,7 +31,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void APickedItemPropertyBecomesTheLinesProperty()
         {
-            FreshDatabase.Make("sbo_test_s29_s29qccfl_iprpick", "QualityControl.QualityControlTest", "ItemProperty", "Configuration");
+            FreshDatabase.Make("sbo_test_qualitycontrol_iprpick", "QualityControl.QualityControlTest", "ItemProperty", "Configuration");
             Sql(@"UPDATE ""@DORBEFEN_CONFIG"" SET ""U_DefaultPropertyTestStatus"" = 'T'");
             Sql(@"INSERT INTO ""@DORBEFEN_OIPR"" (""Code"", ""Name"", ""U_PrpCode"", ""U_PrpName"", ""U_UoM"", ""CreateDate"") VALUES ('3', '3', 'VISC', 'Viscosity', 'cP', '2026-03-05')");
             var api = new Gui.SboGuiApi();

@@ -25,7 +25,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void TheReportListsTheDocumentsOfTheTestsBatches()
         {
-            Company company = FreshDatabase.Make("sbo_test_s24qc_mtrpt", "QualityControl.QualityControlTest", "AdditionalBatchDetails", "Configuration");
+            Company company = FreshDatabase.Make("sbo_test_qualitycontrol_mtrpt", "QualityControl.QualityControlTest", "AdditionalBatchDetails", "Configuration");
             try
             {
                 var api = new Gui.SboGuiApi();

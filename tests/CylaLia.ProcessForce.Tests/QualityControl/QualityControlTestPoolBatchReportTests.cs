@@ -34,7 +34,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
             }
 
             // The user adds a pool (it takes the next pool number, 7), finds it and picks the batch report entry from its right-click menu.
-            var user = new UserSession();
+            var user = new ClientUser();
             string pool = user.Open("DORBEFEN_QCPool");
             user.Do("menu", "1282");
             user.Do("set", pool, "DescriptionTbx", "Acid pool");

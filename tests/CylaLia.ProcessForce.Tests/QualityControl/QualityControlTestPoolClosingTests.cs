@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
     /// </summary>
     public class QualityControlTestPoolClosingTests
     {
-        const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_s21s21pool_close";
+        const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_qualitycontrol_close2";
 
         private static void Sql(string text)
         {
@@ -42,7 +42,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void ClosingAPassedPoolWithTooFewPassedTestsIsStoppedWhenAnsweredNo()
         {
-            FreshDatabase.Make("sbo_test_s21s21pool_close", "QualityControlTestPool", "QualityControl.QualityControlTest");
+            FreshDatabase.Make("sbo_test_qualitycontrol_close2", "QualityControlTestPool", "QualityControl.QualityControlTest");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             var application = api.GetApplication();

@@ -26,7 +26,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void APurchaseOrderOfThePartnersItemBecomesThePoolsDocument()
         {
-            Company company = FreshDatabase.Make("sbo_test_s29_s29qccfl_pooldoc", "QualityControlTestPool");
+            Company company = FreshDatabase.Make("sbo_test_qualitycontrol_pooldoc", "QualityControlTestPool");
             try
             {
                 var api = new Gui.SboGuiApi();

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void APickedProtocolBecomesThePoolsProtocolWithItsDefaults()
         {
-            Company company = FreshDatabase.Make("sbo_test_s27_s27items_qcpprot", "QualityControlTestPool", "QualityControl.TestProtocol");
+            Company company = FreshDatabase.Make("sbo_test_qualitycontrol_qcpprot", "QualityControlTestPool", "QualityControl.TestProtocol");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);

@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void ThePickedBatchsQuantityTakesItsQualityPlanLine()
         {
-            Company company = FreshDatabase.Make("sbo_test_s23qc_qcpplan", "QualityControlTestPool", "QualityControl.QualityPlan");
+            Company company = FreshDatabase.Make("sbo_test_qualitycontrol_qcpplan", "QualityControlTestPool", "QualityControl.QualityPlan");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);

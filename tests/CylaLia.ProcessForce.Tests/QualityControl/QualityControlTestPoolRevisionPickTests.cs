@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void TheRevisionPickedInTheDataSelectorBecomesThePoolsRevision()
         {
-            Company company = FreshDatabase.Make("sbo_test_s14sel2_qcprev", "QualityControlTestPool", "ItemDetails");
+            Company company = FreshDatabase.Make("sbo_test_qualitycontrol_qcprev", "QualityControlTestPool", "ItemDetails");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);

@@ -19,8 +19,8 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void ASamplesDocumentLinkOpensItsTest()
         {
-            FreshDatabase.Make("sbo_test_s14formsa_qcpool", "QualityControlTestPool", "QualityControl.QualityControlTest");
-            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_s14formsa_qcpool"))
+            FreshDatabase.Make("sbo_test_qualitycontrol_qcpool", "QualityControlTestPool", "QualityControl.QualityControlTest");
+            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_qualitycontrol_qcpool"))
             {
                 db.Open();
                 using (var fill = new NpgsqlCommand(@"INSERT INTO ""@DORBEFEN_OQCT"" (""DocEntry"", ""DocNum"", ""U_QcTestNo"") VALUES (8, 8, 3)", db))

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void APickedStatusStampsItsDateAndOpensOnlyItsBox()
         {
-            Company company = FreshDatabase.Make("sbo_test_s27_s27r2qc_qcpsts", "QualityControlTestPool");
+            Company company = FreshDatabase.Make("sbo_test_qualitycontrol_qcpsts", "QualityControlTestPool");
             try
             {
                 var api = new Gui.SboGuiApi();

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
     /// </summary>
     public class QualityControlTestPropertyLinkTests
     {
-        const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_s22s22qc_prplink";
+        const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_qualitycontrol_prplink";
 
         private static void Sql(string sql)
         {
@@ -33,7 +33,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void ThePropertyLinkOpensTheTestPropertyScreen()
         {
-            FreshDatabase.Make("sbo_test_s22s22qc_prplink", "QualityControl.QualityControlTest", "QualityControl.TestProperty");
+            FreshDatabase.Make("sbo_test_qualitycontrol_prplink", "QualityControl.QualityControlTest", "QualityControl.TestProperty");
             Sql(@"INSERT INTO ""@DORBEFEN_OTPR"" (""Code"", ""Name"", ""U_TestPrpCode"") VALUES ('7', '7', 'PH')");
             var api = new Gui.SboGuiApi();
             api.Connect("0");

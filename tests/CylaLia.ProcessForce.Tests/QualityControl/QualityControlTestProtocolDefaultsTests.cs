@@ -38,7 +38,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void ATypedProtocolGivesTheNewTestItsDefaults()
         {
-            Company company = FreshDatabase.Make("sbo_test_s23qc_qctdef", "QualityControl.QualityControlTest");
+            Company company = FreshDatabase.Make("sbo_test_qualitycontrol_qctdef", "QualityControl.QualityControlTest");
             try
             {
                 Gui.Application application = Start();
@@ -61,7 +61,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void APickedProtocolSetsTheTransactionDocumentList()
         {
-            Company company = FreshDatabase.Make("sbo_test_s23qc_qctcfl", "QualityControl.QualityControlTest", "QualityControl.TestProtocol");
+            Company company = FreshDatabase.Make("sbo_test_qualitycontrol_qctcfl", "QualityControl.QualityControlTest", "QualityControl.TestProtocol");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);

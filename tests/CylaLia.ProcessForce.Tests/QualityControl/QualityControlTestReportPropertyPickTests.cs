@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void PickedPropertiesFillTheReportsPropertyTables()
         {
-            Company company = FreshDatabase.Make("sbo_test_s27_s27r2qc_qctrep", "ItemProperty", "QualityControl.TestProperty");
+            Company company = FreshDatabase.Make("sbo_test_qualitycontrol_qctrep", "ItemProperty", "QualityControl.TestProperty");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);

@@ -20,8 +20,8 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void TheTestNumbersLinkOpensTheQcTestScreen()
         {
-            FreshDatabase.Make("sbo_test_s14child_qctrlink", "QualityControl.QualityControlTest");
-            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_s14child_qctrlink"))
+            FreshDatabase.Make("sbo_test_qualitycontrol_qctrlink", "QualityControl.QualityControlTest");
+            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_qualitycontrol_qctrlink"))
             {
                 db.Open();
                 using (var fill = new NpgsqlCommand(@"

@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void AddModeClearsTheHelperSources()
         {
-            FreshDatabase.Make("sbo_test_s14formsa_qct", "QualityControl.QualityControlTest");
+            FreshDatabase.Make("sbo_test_qualitycontrol_qct2", "QualityControl.QualityControlTest");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             var application = api.GetApplication();

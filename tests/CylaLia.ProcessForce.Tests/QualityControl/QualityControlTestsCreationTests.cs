@@ -60,7 +60,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void TheWizardCreatesTheTestsOfAGoodsReceiptPo()
         {
-            Company company = Database("sbo_test_s24qc_wizard", "N");
+            Company company = Database("sbo_test_qualitycontrol_wizard", "N");
             try
             {
                 Gui.Application application = Start();
@@ -81,7 +81,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void AGoodsReceiptPoAddGivesItsBatchDetailsAndTests()
         {
-            Company company = Database("sbo_test_s24qc_grpoadd", "Y");
+            Company company = Database("sbo_test_qualitycontrol_grpoadd", "Y");
             try
             {
                 Gui.Application application = Start();

@@ -21,7 +21,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void PickedItemComesWithQuantityOneAndItsDefaultWarehouse()
         {
-            Company company = FreshDatabase.Make("sbo_test_s21s21qc_tclpick", "QualityControl.TestProtocol", "Configuration");
+            Company company = FreshDatabase.Make("sbo_test_qualitycontrol_tclpick", "QualityControl.TestProtocol", "Configuration");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);

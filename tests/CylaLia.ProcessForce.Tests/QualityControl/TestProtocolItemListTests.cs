@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void OnlyPurchasedItemsOfTheQcItemGroupCanBeTheLinesItem()
         {
-            Company company = FreshDatabase.Make("sbo_test_s14formsg_tclitm", "QualityControl.TestProtocol", "Configuration");
+            Company company = FreshDatabase.Make("sbo_test_qualitycontrol_tclitm", "QualityControl.TestProtocol", "Configuration");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);

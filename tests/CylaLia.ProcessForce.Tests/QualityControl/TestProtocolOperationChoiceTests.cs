@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void NoOperationUnticksAndDisablesOnlyForMorWithOperation()
         {
-            FreshDatabase.Make("sbo_test_s20s20qcp_tpopr", "QualityControl.TestProtocol", "Configuration");
+            FreshDatabase.Make("sbo_test_qualitycontrol_tpopr", "QualityControl.TestProtocol", "Configuration");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();

@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void AProtocolAddedWithAPropertyLineIsSavedAndFoundAgain()
         {
-            FreshDatabase.Make("sbo_test_s16qct_tpadd", "QualityControl.TestProtocol", "Configuration", "BillOfMaterials", "Operations");
+            FreshDatabase.Make("sbo_test_qualitycontrol_tpadd", "QualityControl.TestProtocol", "Configuration", "BillOfMaterials", "Operations");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();
@@ -41,7 +41,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
             form.Items.Item("1").Click();
 
             Assert.DoesNotContain(messages, m => m.StartsWith("smt_Error"));
-            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_s16qct_tpadd"))
+            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_qualitycontrol_tpadd"))
             {
                 db.Open();
                 using (var read = new NpgsqlCommand(@"SELECT concat(H.""U_TestPrclCode"", ' / ', L.""U_PrpCode"") FROM ""@DORBEFEN_OTCL"" H JOIN ""@DORBEFEN_TCL2"" L ON L.""Code"" = H.""Code""", db))

@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         public void AFindByATypedDateFindsTheTemplateOfThatDate()
         {
             Company company = FreshDatabase.Make("sbo_test_qc_tpt_datefind", "QualityControl.TestProtocolTemplate");
-            var user = new UserSession();
+            var user = new ClientUser();
             string form = user.Open("DORBEFEN_60");
             foreach (string day in new[] { "16", "17" })
             {

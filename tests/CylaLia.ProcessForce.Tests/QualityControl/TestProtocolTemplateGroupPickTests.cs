@@ -20,8 +20,8 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void PickedGroupBecomesTheTemplatesGroupWithItsName()
         {
-            FreshDatabase.Make("sbo_test_s21s21qc_tptgrp", "QualityControl.TestProtocolTemplate", "QualityControl.TestProtocolGroup");
-            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_s21s21qc_tptgrp"))
+            FreshDatabase.Make("sbo_test_qualitycontrol_tptgrp", "QualityControl.TestProtocolTemplate", "QualityControl.TestProtocolGroup");
+            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_qualitycontrol_tptgrp"))
             {
                 db.Open();
                 using (var insert = new NpgsqlCommand(@"INSERT INTO ""@DORBEFEN_OTCG"" (""Code"", ""Name"", ""U_GrpCode"", ""U_GrpName"") VALUES ('1', '1', 'VIS', 'Visual checks')", db))

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void APickedPropertyBecomesTheLinesProperty()
         {
-            Company company = FreshDatabase.Make("sbo_test_s27_s27items_tptprp", "QualityControl.TestProtocolTemplate", "QualityControl.TestProperty");
+            Company company = FreshDatabase.Make("sbo_test_qualitycontrol_tptprp", "QualityControl.TestProtocolTemplate", "QualityControl.TestProperty");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);

@@ -16,7 +16,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void TickedFlagsEnableThePartnerAndTurnOnAutomaticCreation()
         {
-            FreshDatabase.Make("sbo_test_s16qct_tpflags", "QualityControl.TestProtocol", "Configuration");
+            FreshDatabase.Make("sbo_test_qualitycontrol_tpflags", "QualityControl.TestProtocol", "Configuration");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();

@@ -22,7 +22,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         [Fact]
         public void OnlyTheItemsWarehousesArePickedAndABinOfTheOldOneIsCleared()
         {
-            Company company = FreshDatabase.Make("sbo_test_s29_s29tpcfl_whs", "QualityControl.TestProtocol", "Configuration");
+            Company company = FreshDatabase.Make("sbo_test_qualitycontrol_whs", "QualityControl.TestProtocol", "Configuration");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);

@@ -45,13 +45,13 @@ namespace CylaLia.ProcessForce.Tests.Resources
         [Fact]
         public void AWordChosenOnAnOperationPropertysLineBecomesItsWord()
         {
-            Assert.Equal("RED", ChooseWord("sbo_test_s14formse_oprwrd", "DORBEFEN_16", "@DORBEFEN_PRO1", "OperationProperties"));
+            Assert.Equal("RED", ChooseWord("sbo_test_resources_oprwrd", "DORBEFEN_16", "@DORBEFEN_PRO1", "OperationProperties"));
         }
 
         [Fact]
         public void AWordChosenOnAResourcePropertysLineBecomesItsWord()
         {
-            Assert.Equal("RED", ChooseWord("sbo_test_s14formse_rprwrd", "DORBEFEN_17", "@DORBEFEN_PRR1", "ResourcesProperty"));
+            Assert.Equal("RED", ChooseWord("sbo_test_resources_rprwrd", "DORBEFEN_17", "@DORBEFEN_PRR1", "ResourcesProperty"));
         }
     }
 }

@@ -27,7 +27,7 @@ namespace CylaLia.ProcessForce.Tests.Resources
         [Fact]
         public void TheBinListsOfferTheBinsOfTheResourcesWarehousesAndThePickIsItsBin()
         {
-            Company company = FreshDatabase.Make("sbo_test_s29_s29misccfl_rscbin", "Resources");
+            Company company = FreshDatabase.Make("sbo_test_resources_rscbin", "Resources");
             ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
                 "INSERT INTO \"OWHS\" (\"WhsCode\", \"WhsName\", \"BinActivat\") VALUES ('WB', 'Bins', 'Y'), ('WR', 'Receipts', 'Y'), ('WN', 'No bins', 'N'); " +
                 "INSERT INTO \"OBIN\" (\"AbsEntry\", \"BinCode\", \"WhsCode\") VALUES (21, 'WB-A', 'WB'), (22, 'WB-B', 'WB'), (31, 'WR-A', 'WR')");

@@ -21,7 +21,7 @@ namespace CylaLia.ProcessForce.Tests.Resources
     public class ResourceCalendarMenuTests
     {
         const string Server = "Host=127.0.0.1;Username=postgres";
-        const string DatabaseName = "sbo_test_pm7_rsccal";
+        const string DatabaseName = "sbo_test_resources_rsccal";
         const int Holiday = 9829119;
 
         [Fact]

@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.Tests.Resources
         [Fact]
         public void AResourceGroupAddedOnItsScreenIsFoundAgainByItsCode()
         {
-            FreshDatabase.Make("sbo_test_smoke5_rgr", "Resources");
+            FreshDatabase.Make("sbo_test_resources_rgr", "Resources");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();

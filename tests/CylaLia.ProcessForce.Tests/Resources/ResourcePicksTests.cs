@@ -41,7 +41,7 @@ namespace CylaLia.ProcessForce.Tests.Resources
         [Fact]
         public void TheGroupPickedFromTheListBecomesTheResourcesGroup()
         {
-            Company company = FreshDatabase.Make("sbo_test_s20s20res_grp", "Resources");
+            Company company = FreshDatabase.Make("sbo_test_resources_grp", "Resources");
             var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
             rs.DoQuery("INSERT INTO \"@DORBEFEN_ORGR\" (\"Code\", \"Name\", \"U_RscGrpCode\", \"U_RscGrpName\") VALUES ('7', '7', 'SAWS', 'Saw machines')");
 
@@ -63,7 +63,7 @@ namespace CylaLia.ProcessForce.Tests.Resources
         [Fact]
         public void ThePropertyPickedOnALineBecomesThatLinesProperty()
         {
-            Company company = FreshDatabase.Make("sbo_test_s20s20res_prp", "Resources", "ResourcesProperty");
+            Company company = FreshDatabase.Make("sbo_test_resources_prp", "Resources", "ResourcesProperty");
             var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
             rs.DoQuery("INSERT INTO \"@DORBEFEN_OPRR\" (\"Code\", \"Name\", \"U_RscPrpCode\", \"U_RscPrpName\") VALUES ('3', '3', 'HEIGHT', 'Height')");
 
@@ -90,7 +90,7 @@ namespace CylaLia.ProcessForce.Tests.Resources
         [Fact]
         public void TheWordPickedOnAPropertyLineBecomesThatLinesWord()
         {
-            Company company = FreshDatabase.Make("sbo_test_s20s20res_wrd", "Resources", "ResourcesProperty", "Wordbook");
+            Company company = FreshDatabase.Make("sbo_test_resources_wrd", "Resources", "ResourcesProperty", "Wordbook");
             var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
             rs.DoQuery("INSERT INTO \"@DORBEFEN_OPRR\" (\"Code\", \"Name\", \"U_RscPrpCode\") VALUES ('3', '3', 'HEIGHT')");
             rs.DoQuery("INSERT INTO \"@DORBEFEN_PRR1\" (\"Code\", \"LineId\", \"U_WordCode\") VALUES ('3', 1, 'TALL')");
@@ -120,7 +120,7 @@ namespace CylaLia.ProcessForce.Tests.Resources
         [Fact]
         public void ThePickedItemAndDistributionRuleBecomeTheResources()
         {
-            Company company = FreshDatabase.Make("sbo_test_s27_s27items_rscpick", "Resources");
+            Company company = FreshDatabase.Make("sbo_test_resources_rscpick", "Resources");
             var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
             rs.DoQuery("INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\") VALUES ('SAW-1', 'Saw blade')");
             rs.DoQuery("INSERT INTO \"OOCR\" (\"OcrCode\", \"OcrName\", \"DimCode\") VALUES ('PLANT2', 'Plant 2', 2)");
@@ -145,7 +145,7 @@ namespace CylaLia.ProcessForce.Tests.Resources
         [Fact]
         public void TheHiddenCostingEntryAsksForTheCostingPickedForTheResource()
         {
-            Company company = FreshDatabase.Make("sbo_test_s27_s27xml_hdn", "Resources", "Calendars", "ResourcesAccounting", "Costing.ResourceCosting");
+            Company company = FreshDatabase.Make("sbo_test_resources_hdn", "Resources", "Calendars", "ResourcesAccounting", "Costing.ResourceCosting");
             var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
             rs.DoQuery("INSERT INTO \"@DORBEFEN_ORCT\" (\"Code\", \"Name\", \"U_RscCode\", \"U_CostCategoryCode\") VALUES ('C7', 'C7', 'OVEN', '000')");
 

@@ -21,7 +21,7 @@ namespace CylaLia.ProcessForce.Tests.Resources
     public class ResourceScreenTests
     {
         const string Server = "Host=127.0.0.1;Username=postgres";
-        const string DatabaseName = "sbo_test_pm5_rsc";
+        const string DatabaseName = "sbo_test_resources_rsc";
 
         [Fact]
         public void TheScreenShowsTheActiveDimensionsOnly()
@@ -79,7 +79,7 @@ namespace CylaLia.ProcessForce.Tests.Resources
         [Fact]
         public void APlanningLineWithSqlQueryOnHasItsTableAndFieldLocked()
         {
-            CylaLia.ProcessForce.Tests.API.FreshDatabase.Make("sbo_test_s28_s28cols_rsc3", "Resources");
+            CylaLia.ProcessForce.Tests.API.FreshDatabase.Make("sbo_test_resources_rsc3", "Resources");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.Resources
         [Fact]
         public void TheFieldPickedInTheWarningFieldsListBecomesTheWarningField()
         {
-            FreshDatabase.Make("sbo_test_s14formsa_rscwrn", "Resources");
+            FreshDatabase.Make("sbo_test_resources_rscwrn", "Resources");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.Resources
         [Fact]
         public void OnlyAnEmployeeWithALastNameCanBePickedAsChargehand()
         {
-            Company company = FreshDatabase.Make("sbo_test_s15cond_team", "Teams");
+            Company company = FreshDatabase.Make("sbo_test_resources_team", "Teams");
             try
             {
                 ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(

@@ -15,7 +15,7 @@ namespace CylaLia.ProcessForce.Tests.Rest
 {
     public class PDCSettingsActivityTypeTests
     {
-        const string Database = "sbo_test_s15s15pdc_acttyp";
+        const string Database = "sbo_test_rest_acttyp";
 
         [Fact]
         public void TheActivityTypePickedIsAddedWithTheSettings()

@@ -15,7 +15,7 @@ namespace CylaLia.ProcessForce.Tests.Rest
 {
     public class PDCSettingsMultipleResourcesViewTests
     {
-        const string Database = "sbo_test_s15s15pdc_mltrsc";
+        const string Database = "sbo_test_rest_mltrsc";
 
         [Fact]
         public void TheViewPickedInTheListIsSavedWithTheSettings()

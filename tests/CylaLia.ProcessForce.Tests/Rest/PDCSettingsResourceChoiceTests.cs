@@ -15,7 +15,7 @@ namespace CylaLia.ProcessForce.Tests.Rest
 {
     public class PDCSettingsResourceChoiceTests
     {
-        const string Database = "sbo_test_s15s15pdc_rsccode";
+        const string Database = "sbo_test_rest_rsccode";
 
         [Fact]
         public void TheResourcePickedInTheListIsAddedWithTheSettings()

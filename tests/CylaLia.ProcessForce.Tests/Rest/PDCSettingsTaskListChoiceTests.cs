@@ -18,8 +18,8 @@ namespace CylaLia.ProcessForce.Tests.Rest
         [Fact]
         public void TheQueryPickedInTheTaskListBecomesTheTaskList()
         {
-            FreshDatabase.Make("sbo_test_s14formsf_pdctsk", "PDCSettings");
-            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_s14formsf_pdctsk"))
+            FreshDatabase.Make("sbo_test_rest_pdctsk", "PDCSettings");
+            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_rest_pdctsk"))
             {
                 db.Open();
                 using (var fill = new NpgsqlCommand(@"INSERT INTO ""OQCN"" (""CategoryId"", ""CatName"") VALUES (1, 'Shop floor');

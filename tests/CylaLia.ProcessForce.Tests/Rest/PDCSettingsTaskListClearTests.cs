@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.Tests.Rest
         [Fact]
         public void EmptyingTheTaskListBoxClearsTheTaskList()
         {
-            FreshDatabase.Make("sbo_test_s14formse_pdctsk", "PDCSettings");
+            FreshDatabase.Make("sbo_test_rest_pdctsk2", "PDCSettings");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();

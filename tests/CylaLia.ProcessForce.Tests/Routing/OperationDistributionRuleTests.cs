@@ -22,7 +22,7 @@ namespace CylaLia.ProcessForce.Tests.Routing
         [Fact]
         public void TheRulePickedForAResourceLineIsSavedWithTheOperation()
         {
-            Company company = FreshDatabase.Make("sbo_test_s16opr_rule", "Operations");
+            Company company = FreshDatabase.Make("sbo_test_routing_rule", "Operations");
             var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
             rs.DoQuery("INSERT INTO \"OOCR\" (\"OcrCode\", \"OcrName\", \"DimCode\", \"Active\") VALUES ('CC1', 'Assembly hall', 1, 'Y')");
             var api = new Gui.SboGuiApi();

@@ -53,13 +53,13 @@ namespace CylaLia.ProcessForce.Tests.Routing
         [Fact]
         public void AnOperationPropertyAddedOnItsScreenIsFoundAgain()
         {
-            Assert.Equal("TEMP", AddAndFind("sbo_test_s15rtg_oprprp", "DORBEFEN_16", "@DORBEFEN_OPRO", "U_OprPrpCode"));
+            Assert.Equal("TEMP", AddAndFind("sbo_test_routing_oprprp", "DORBEFEN_16", "@DORBEFEN_OPRO", "U_OprPrpCode"));
         }
 
         [Fact]
         public void AnOperationInOutPropertyAddedOnItsScreenIsFoundAgain()
         {
-            Assert.Equal("TEMP", AddAndFind("sbo_test_s15rtg_oprio", "DORBEFEN_18", "@DORBEFEN_OIOP", "U_PrpCode"));
+            Assert.Equal("TEMP", AddAndFind("sbo_test_routing_oprio", "DORBEFEN_18", "@DORBEFEN_OIOP", "U_PrpCode"));
         }
     }
 }

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.Routing
         [Fact]
         public void TheRulePickedInADimensionColumnBecomesTheLinesRule()
         {
-            Company company = FreshDatabase.Make("sbo_test_s27_s27items_oprdim", "Operations");
+            Company company = FreshDatabase.Make("sbo_test_routing_oprdim", "Operations");
             var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
             rs.DoQuery("INSERT INTO \"OOCR\" (\"OcrCode\", \"OcrName\", \"DimCode\", \"Active\") VALUES ('LINE3', 'Line 3', 3, 'Y')");
             var api = new Gui.SboGuiApi();

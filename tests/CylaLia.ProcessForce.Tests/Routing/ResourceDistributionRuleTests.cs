@@ -22,7 +22,7 @@ namespace CylaLia.ProcessForce.Tests.Routing
         [Fact]
         public void TheRulePickedForAResourceLandsInItsLine()
         {
-            Company company = FreshDatabase.Make("sbo_test_s15dist_rule", "Routings");
+            Company company = FreshDatabase.Make("sbo_test_routing_rule2", "Routings");
             ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
                 "INSERT INTO \"OOCR\" (\"OcrCode\", \"OcrName\", \"DimCode\", \"Active\") VALUES ('CC1', 'Assembly hall', 1, 'Y')");
             var api = new Gui.SboGuiApi();

@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.Tests.Routing
         [Fact]
         public void TheOperationPickedBecomesTheLinesOperation()
         {
-            Company company = FreshDatabase.Make("sbo_test_s15dist_oprpick", "Routings", "Operations");
+            Company company = FreshDatabase.Make("sbo_test_routing_oprpick", "Routings", "Operations");
             ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
                 "INSERT INTO \"@DORBEFEN_OOPR\" (\"Code\", \"Name\", \"U_OprCode\", \"U_OprName\") VALUES ('1', '1', 'CUT', 'Cutting'), ('2', '2', 'WELD', 'Welding')");
             var api = new Gui.SboGuiApi();
@@ -51,7 +51,7 @@ namespace CylaLia.ProcessForce.Tests.Routing
         [Fact]
         public void TheResourcePickedBecomesTheResourceLinesResource()
         {
-            Company company = FreshDatabase.Make("sbo_test_s15dist_rscpick", "Routings", "Resources");
+            Company company = FreshDatabase.Make("sbo_test_routing_rscpick", "Routings", "Resources");
             ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
                 "INSERT INTO \"@DORBEFEN_ORSC\" (\"Code\", \"U_RscCode\", \"U_RscName\", \"U_RscType\") VALUES ('1', 'DRILL', 'Drill', 'M')");
             var api = new Gui.SboGuiApi();

@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.Tests.Routing
         [Fact]
         public void ARoutingsOperationLineIsSavedAndFoundAgain()
         {
-            Company company = FreshDatabase.Make("sbo_test_s15rtg_oprline", "Routings", "Operations");
+            Company company = FreshDatabase.Make("sbo_test_routing_oprline", "Routings", "Operations");
             var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
             rs.DoQuery("INSERT INTO \"@DORBEFEN_OOPR\" (\"Code\", \"Name\", \"U_OprCode\", \"U_OprName\") VALUES ('1', '1', 'CUT', 'Cutting')");
             var api = new Gui.SboGuiApi();

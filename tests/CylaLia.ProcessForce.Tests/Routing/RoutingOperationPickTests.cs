@@ -15,8 +15,8 @@ namespace CylaLia.ProcessForce.Tests.Routing
         public void TwoPickedOperationsAreSavedAsTheRoutingsNumberedLines()
         {
             Company company = FreshDatabase.Make("sbo_test_rtg_pickedlines", "Routings", "Operations");
-            UserSession.Rows(company, "INSERT INTO \"@DORBEFEN_OOPR\" (\"Code\", \"Name\", \"U_OprCode\", \"U_OprName\") VALUES ('1', '1', 'CUT', 'Cutting'), ('2', '2', 'WELD', 'Welding')");
-            var user = new UserSession();
+            ClientUser.Rows(company, "INSERT INTO \"@DORBEFEN_OOPR\" (\"Code\", \"Name\", \"U_OprCode\", \"U_OprName\") VALUES ('1', '1', 'CUT', 'Cutting'), ('2', '2', 'WELD', 'Welding')");
+            var user = new ClientUser();
             string form = user.Open("DORBEFEN_13");
             user.Do("menu", "1282");
             user.Do("set", form, "rtgCodBox", "RTG1");
@@ -31,7 +31,7 @@ namespace CylaLia.ProcessForce.Tests.Routing
             user.Do("set", form, "rtgCodBox", "RTG1");
             user.Do("press", form, "1");
 
-            Assert.Equal("RTG1 1 CUT 10 | RTG1 2 WELD 20", UserSession.Rows(company,
+            Assert.Equal("RTG1 1 CUT 10 | RTG1 2 WELD 20", ClientUser.Rows(company,
                 "SELECT \"U_RtgCode\", \"U_RtgOprCode\", \"U_OprCode\", \"U_OprSequence\" FROM \"@DORBEFEN_RTG1\" ORDER BY \"LineId\""));
             var lines = (Gui.Matrix)user.Form("DORBEFEN_Routing").Items.Item("rtgOprMtx").Specific;
             Assert.Equal("Welding", ((Gui.EditText)lines.Columns.Item("oprNamCol").Cells.Item(2).Specific).Value);

@@ -38,7 +38,7 @@ namespace CylaLia.ProcessForce.Tests.Routing
         public void ThePredecessorPickedInTheRelationsScreenIsKeptWithTheRouting()
         {
             // The user opens the grid's list of the operations PNT may wait for (CUT, DRL), picks CUT and presses OK.
-            Assert.Equal("PNT 1 Y LG", EditRelationsOfPaint("sbo_test_s16s16rtr_add", "", relations =>
+            Assert.Equal("PNT 1 Y LG", EditRelationsOfPaint("sbo_test_routing_add", "", relations =>
             {
                 Do("choose", relations.UniqueID, "oprGrd", "OprCode", "0", "x");
                 Gui.Form selector = application.Forms.ActiveForm;
@@ -53,7 +53,7 @@ namespace CylaLia.ProcessForce.Tests.Routing
         public void TheRelationDeletedInTheRelationsScreenIsGoneFromTheRouting()
         {
             // PNT waits for CUT and DRL; the user deletes the second row (DRL) and presses OK.
-            Assert.Equal("PNT 1 Y LG", EditRelationsOfPaint("sbo_test_s16s16rtr_del",
+            Assert.Equal("PNT 1 Y LG", EditRelationsOfPaint("sbo_test_routing_del",
                 "INSERT INTO \"@DORBEFEN_RTG5\" (\"Code\", \"LineId\", \"U_BaseLine\", \"U_POprLine\", \"U_LineNum\") VALUES ('1', 1, 3, '1', 1), ('1', 2, 3, '2', 2); " +
                 "UPDATE \"@DORBEFEN_RTG1\" SET \"U_HasRelations\" = 'Y', \"U_RelationType\" = 'LG' WHERE \"LineId\" = 3",
                 relations => RightClick(relations, "oprGrd", "OprCode", "1", "DORBEFEN_RtgOprRel_Delete_Row|" + relations.UniqueID + "|1")));

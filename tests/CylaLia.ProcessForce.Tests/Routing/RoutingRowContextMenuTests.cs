@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.Tests.Routing
         [Fact]
         public void TheAddRowEntryInsertsAnOperationLineBeforeTheClickedOne()
         {
-            RightClickFirstOperation("sbo_test_s15rtc_addrow", "add", operations =>
+            RightClickFirstOperation("sbo_test_routing_addrow", "add", operations =>
             {
                 Assert.Equal(3, operations.RowCount);
                 Assert.Equal("", Cell(operations, 1));
@@ -31,7 +31,7 @@ namespace CylaLia.ProcessForce.Tests.Routing
         [Fact]
         public void TheDeleteRowEntryRemovesTheClickedOperationLine()
         {
-            RightClickFirstOperation("sbo_test_s15rtc_delrow", "del", operations =>
+            RightClickFirstOperation("sbo_test_routing_delrow", "del", operations =>
             {
                 Assert.Equal(1, operations.RowCount);
                 Assert.Equal("DRL", Cell(operations, 1));
@@ -41,7 +41,7 @@ namespace CylaLia.ProcessForce.Tests.Routing
         [Fact]
         public void TheDuplicateEntryOpensANewRoutingWithTheOperations()
         {
-            RightClickFirstOperation("sbo_test_s15rtc_dup", null, operations =>
+            RightClickFirstOperation("sbo_test_routing_dup", null, operations =>
             {
                 Gui.Form form = ConnectionHolder.Application.Forms.ActiveForm;
                 Assert.Equal(Gui.BoFormMode.fm_ADD_MODE, form.Mode);

@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
         [Fact]
         public void ThePickedItemAndVendorBecomeTheRangeCriteria()
         {
-            Company company = FreshDatabase.Make("sbo_test_s27_s27items_mrpsel", "Scenario");
+            Company company = FreshDatabase.Make("sbo_test_sapmrp_mrpsel", "Scenario");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);

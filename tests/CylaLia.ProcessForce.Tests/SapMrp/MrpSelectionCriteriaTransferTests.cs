@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
         [Fact]
         public void OkOpensTheOrderRecommendationsWithTheScenariosOpenRows()
         {
-            Company company = FreshDatabase.Make("sbo_test_s24pm_mrpsel", "MRP.MRPOrderRecomendation", "Scenario", "ItemDetails", "Configuration", "OrderRecommendation");
+            Company company = FreshDatabase.Make("sbo_test_sapmrp_mrpsel2", "MRP.MRPOrderRecomendation", "Scenario", "ItemDetails", "Configuration", "OrderRecommendation");
             var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
             rs.DoQuery("INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\") VALUES ('MRP-ITEM', 'Bought item')");
             rs.DoQuery("INSERT INTO \"OCRD\" (\"CardCode\", \"CardName\", \"CardType\") VALUES ('V-MRP', 'Vendor', 'S')");

@@ -17,14 +17,14 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
     public class MrpWizardComponentCheckTests
     {
         private const string WizardXml =
-            "<Application><forms><action type=\"add\"><form uid=\"S23MRPW\" FormType=\"65215\" title=\"MRP Wizard\">" +
+            "<Application><forms><action type=\"add\"><form uid=\"MRPW\" FormType=\"65215\" title=\"MRP Wizard\">" +
             "<items><action type=\"add\"><item uid=\"1\" type=\"4\" left=\"5\" top=\"100\" width=\"65\" height=\"19\"><specific caption=\"OK\"/></item></action></items>" +
             "</form></action></forms></Application>";
 
         [Fact]
         public void TheWizardDoesNotOpenWithoutTheDefaultProductionOrderComponent()
         {
-            Company company = FreshDatabase.Make("sbo_test_s23_s23mrp_wizard", "Configuration");
+            Company company = FreshDatabase.Make("sbo_test_sapmrp_wizard", "Configuration");
             try
             {
                 var api = new Gui.SboGuiApi();
@@ -38,10 +38,10 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
                 string xml = WizardXml;
                 application.LoadBatchActions(ref xml);
 
-                Assert.ThrowsAny<Exception>(() => application.Forms.Item("S23MRPW"));
+                Assert.ThrowsAny<Exception>(() => application.Forms.Item("MRPW"));
 
                 // With the component set the wizard opens.
-                using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_s23_s23mrp_wizard"))
+                using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_sapmrp_wizard"))
                 {
                     db.Open();
                     using (var fill = new NpgsqlCommand(@"UPDATE ""@DORBEFEN_CONFIG"" SET ""U_MrpCoProdItemCode"" = 'COPROD'", db))
@@ -49,7 +49,7 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
                 }
                 xml = WizardXml;
                 application.LoadBatchActions(ref xml);
-                Assert.Equal("65215", application.Forms.Item("S23MRPW").TypeEx);
+                Assert.Equal("65215", application.Forms.Item("MRPW").TypeEx);
             }
             finally
             {

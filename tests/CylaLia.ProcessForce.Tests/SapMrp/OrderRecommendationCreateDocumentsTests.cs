@@ -28,7 +28,7 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
 
         private static readonly string GridXml =
             "<Application><forms><action type=\"add\">" +
-            "<form uid=\"S23ORDCRT\" FormType=\"DORBEFEN_OrdRec\" title=\"Order Recommendation\">" +
+            "<form uid=\"ORDCRT\" FormType=\"DORBEFEN_OrdRec\" title=\"Order Recommendation\">" +
             "<datasources><userdatasources><action type=\"add\">" +
             Source("IsNewMrp") + Source("PurReqSrs") + Source("PurQuoSrs") + Source("PurOrdSrs") + Source("InvReqSrs") + Source("ManOrdSrs") +
             Source("ConsPurDoc") + Source("ConsInvReq") + Source("ConsManOrd") +
@@ -47,7 +47,7 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
         [Fact]
         public void OkTurnsATickedPurchaseRowIntoAPurchaseOrder()
         {
-            Company company = FreshDatabase.Make("sbo_test_s23_s23mrp_create", "OrderRecommendation");
+            Company company = FreshDatabase.Make("sbo_test_sapmrp_create", "OrderRecommendation");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
@@ -78,7 +78,7 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
 
                 string xml = GridXml;
                 application.LoadBatchActions(ref xml);
-                Gui.Form form = application.Forms.Item("S23ORDCRT");
+                Gui.Form form = application.Forms.Item("ORDCRT");
                 form.DataSources.UserDataSources.Item("PurOrdSrs").ValueEx = series;
                 form.DataSources.UserDataSources.Item("IsNewMrp").ValueEx = "N";
                 Gui.DataTable data = form.DataSources.DataTables.Item("OrdRecDT");
@@ -98,7 +98,7 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
 
                 typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands")
                     .GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
-                    .Invoke(null, new object[] { application, "press", new List<string> { "S23ORDCRT", "1" } });
+                    .Invoke(null, new object[] { application, "press", new List<string> { "ORDCRT", "1" } });
 
                 rs.DoQuery("SELECT T0.\"CardCode\", T0.\"Series\", T1.\"ItemCode\", T1.\"Quantity\", T1.\"WhsCode\", T1.\"Price\" " +
                     "FROM \"OPOR\" T0 INNER JOIN \"POR1\" T1 ON T1.\"DocEntry\" = T0.\"DocEntry\"");

@@ -21,7 +21,7 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
 
         private static readonly string GridXml =
             "<Application><forms><action type=\"add\">" +
-            "<form uid=\"S17ORDPICK\" FormType=\"DORBEFEN_OrdRec\" title=\"Order Recommendation\">" +
+            "<form uid=\"ORDPICK\" FormType=\"DORBEFEN_OrdRec\" title=\"Order Recommendation\">" +
             "<datasources><DataTables><DataTable Uid=\"OrdRecDT\"><Columns>" +
             "<Column Uid=\"8\" Type=\"1\" MaxLength=\"1\"/><Column Uid=\"7\" Type=\"1\" MaxLength=\"50\"/><Column Uid=\"6\" Type=\"1\" MaxLength=\"100\"/>" +
             "<Column Uid=\"RevCodeCol\" Type=\"1\" MaxLength=\"50\"/><Column Uid=\"RevNameCol\" Type=\"1\" MaxLength=\"100\"/><Column Uid=\"DefUnitGrp\" Type=\"1\" MaxLength=\"11\"/>" +
@@ -36,7 +36,7 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
         [Fact]
         public void AnItemPickedInARowGivesItItsNameDefaultRevisionAndUnitGroup()
         {
-            Company company = FreshDatabase.Make("sbo_test_s17s17mrp_itempick", "ItemDetails");
+            Company company = FreshDatabase.Make("sbo_test_sapmrp_itempick", "ItemDetails");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
@@ -54,7 +54,7 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
 
                 string xml = GridXml;
                 application.LoadBatchActions(ref xml);
-                Gui.Form form = application.Forms.Item("S17ORDPICK");
+                Gui.Form form = application.Forms.Item("ORDPICK");
                 Gui.DataTable data = form.DataSources.DataTables.Item("OrdRecDT");
                 data.Rows.Add(1);
                 data.SetValue("8", 0, "T");
@@ -62,7 +62,7 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
 
                 typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands")
                     .GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
-                    .Invoke(null, new object[] { application, "choose", new List<string> { "S17ORDPICK", "3", "7", "1", "OR-ITEM" } });
+                    .Invoke(null, new object[] { application, "choose", new List<string> { "ORDPICK", "3", "7", "1", "OR-ITEM" } });
 
                 Assert.Equal("OR-ITEM", data.GetValue("7", 0));
                 Assert.Equal("Recommended item", data.GetValue("6", 0));

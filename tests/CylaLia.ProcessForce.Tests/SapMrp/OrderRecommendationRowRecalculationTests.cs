@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
 {
     public class OrderRecommendationRowRecalculationTests : IDisposable
     {
-        const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_s12cost_ordrec";
+        const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_sapmrp_ordrec";
         readonly Company company;
 
         private static string Column(string uid) =>
@@ -44,9 +44,9 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
             using (var admin = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=postgres"))
             {
                 admin.Open();
-                using (var exists = new NpgsqlCommand("SELECT 1 FROM pg_database WHERE datname = 'sbo_test_s12cost_ordrec'", admin))
+                using (var exists = new NpgsqlCommand("SELECT 1 FROM pg_database WHERE datname = 'sbo_test_sapmrp_ordrec'", admin))
                     if (exists.ExecuteScalar() == null)
-                        using (var create = new NpgsqlCommand("CREATE DATABASE sbo_test_s12cost_ordrec", admin))
+                        using (var create = new NpgsqlCommand("CREATE DATABASE sbo_test_sapmrp_ordrec", admin))
                             create.ExecuteNonQuery();
             }
             company = new Company();

@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
         [Fact]
         public void TheLinesEntryOpensTheLinesOrderScheduledForwardFromItsStart()
         {
-            Company company = FreshDatabase.MakeWithUserFields("sbo_test_s26_s26sched1_line", new[] { "ORDR", "RDR1", "OADP", "OCRD" },
+            Company company = FreshDatabase.MakeWithUserFields("sbo_test_sapmrp_line", new[] { "ORDR", "RDR1", "OADP", "OCRD" },
                 "ManufacturingOrder", "Resources", "Configuration", "OperationTimeRecordings", "BillOfMaterials", "Routings", "ItemDetails", "Calendars");
             try
             {
@@ -48,7 +48,7 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
                 Assembly.Load("CylaLia.ProcessForce.UI");
                 EventRegisterHelper.Register();
                 ItemEventRegister.RegisterAllEvents();
-                string xml = "<Application><forms><action type=\"add\"><form uid=\"S26LINE\" FormType=\"139\" title=\"Sales Order\">" +
+                string xml = "<Application><forms><action type=\"add\"><form uid=\"LINE\" FormType=\"139\" title=\"Sales Order\">" +
                     "<datasources><dbdatasources><action type=\"add\"><datasource tablename=\"ORDR\"/><datasource tablename=\"RDR1\"/></action></dbdatasources></datasources>" +
                     "<items><action type=\"add\"><item uid=\"4\" type=\"16\"><specific><databind databound=\"1\" table=\"ORDR\" alias=\"CardCode\"/></specific></item>" +
                     "<item uid=\"40\" type=\"113\"><specific/></item><item uid=\"12\" type=\"16\"><specific/></item><item uid=\"13\" type=\"8\"><specific/></item>" +
@@ -59,7 +59,7 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
                     "<column uid=\"U_RevisionName\" type=\"16\"><databind databound=\"1\" table=\"RDR1\" alias=\"U_RevisionName\"/></column>" +
                     "</action></columns></specific></item></action></items></form></action></forms></Application>";
                 application.LoadBatchActions(ref xml);
-                Gui.Form form = application.Forms.Item("S26LINE");
+                Gui.Form form = application.Forms.Item("LINE");
                 foreach (string table in new[] { "ORDR", "RDR1" })
                 {
                     var conditions = (Gui.Conditions)application.CreateObject(Gui.BoCreatableObjectType.cot_Conditions);

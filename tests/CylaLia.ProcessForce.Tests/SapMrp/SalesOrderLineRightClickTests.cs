@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
     public class SalesOrderLineRightClickTests
     {
         private const string OrderXml =
-            "<Application><forms><action type=\"add\"><form uid=\"S23SORC\" FormType=\"139\" title=\"Sales Order\">" +
+            "<Application><forms><action type=\"add\"><form uid=\"SORC\" FormType=\"139\" title=\"Sales Order\">" +
             "<datasources><dbdatasources><action type=\"add\"><datasource tablename=\"ORDR\"/><datasource tablename=\"RDR1\"/></action></dbdatasources></datasources>" +
             "<items><action type=\"add\">" +
             "<item uid=\"4\" type=\"16\"><specific><databind databound=\"1\" table=\"ORDR\" alias=\"CardCode\"/></specific></item>" +
@@ -33,7 +33,7 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
         [Fact]
         public void ARightClickOnALineOfAnItemWithABillOffersItsManufacturingOrderEntries()
         {
-            Company company = FreshDatabase.MakeWithUserFields("sbo_test_s23_s23mrp_sorclick", new[] { "ORDR", "RDR1", "OADP" }, "BillOfMaterials", "ItemDetails");
+            Company company = FreshDatabase.MakeWithUserFields("sbo_test_sapmrp_sorclick", new[] { "ORDR", "RDR1", "OADP" }, "BillOfMaterials", "ItemDetails");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
@@ -52,7 +52,7 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
 
                 string xml = OrderXml;
                 application.LoadBatchActions(ref xml);
-                Gui.Form form = application.Forms.Item("S23SORC");
+                Gui.Form form = application.Forms.Item("SORC");
                 foreach (string table in new[] { "ORDR", "RDR1" })
                 {
                     var conditions = (Gui.Conditions)application.CreateObject(Gui.BoCreatableObjectType.cot_Conditions);

@@ -22,7 +22,7 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
         [Fact]
         public void TheDocumentsEntryOpensTheBoardWithTheLinesOrderAndItsSemiProductsOrder()
         {
-            RunTheDocumentsEntry("sbo_test_s26_s26soctx_doc", "S26SOCTX", (application, form) => { });
+            RunTheDocumentsEntry("sbo_test_sapmrp_doc", "SOCTX", (application, form) => { });
         }
 
         /// <summary>With a diagnostic session on, the board's opening is recorded; a double click on its row in the debug
@@ -33,7 +33,7 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
             DiagnosticManager.AddsDebugSession(string.Empty, new PFUIDebugSession(string.Empty));
             try
             {
-                RunTheDocumentsEntry("sbo_test_s26_debug", "S26DEBUG", (application, form) =>
+                RunTheDocumentsEntry("sbo_test_sapmrp_debug", "DEBUG", (application, form) =>
                 {
                     int boards = application.Forms.Cast<Gui.Form>().Count(f => f.TypeEx == "DORBEFEN_MORSEMRESH");
                     Gui.Form debug = FormDispatcher.Dispatch("CT_Debug").LoadForm();

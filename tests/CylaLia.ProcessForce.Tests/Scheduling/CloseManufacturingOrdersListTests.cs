@@ -25,7 +25,7 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
         [Fact]
         public void TheFinishedOrdersChosenAreListed()
         {
-            FreshDatabase.Make("sbo_test_sched2_morc", "ManufacturingOrder", "Resources");
+            FreshDatabase.Make("sbo_test_scheduling_morc", "ManufacturingOrder", "Resources");
             AddOrder("MORC-F", ManufacturingOrderStatus.Finished);
             AddOrder("MORC-R", ManufacturingOrderStatus.Released);
 

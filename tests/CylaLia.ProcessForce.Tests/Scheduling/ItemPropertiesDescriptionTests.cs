@@ -54,13 +54,13 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
         [Fact]
         public void OnTheMORSelectorSelectionCriteria()
         {
-            IgnoringTheItemPropertiesShowsInThePropertyDescription("sbo_test_s14formsb_morssc", "DORBEFEN_MORSched", "itemProps_");
+            IgnoringTheItemPropertiesShowsInThePropertyDescription("sbo_test_scheduling_morssc", "DORBEFEN_MORSched", "itemProps_");
         }
 
         [Fact]
         public void OnTheDocumentStatusChangeWizard()
         {
-            IgnoringTheItemPropertiesShowsInThePropertyDescription("sbo_test_s14formsb_dscw", "DORBEFEN_DocStaChaWiz", "PrpsBtn");
+            IgnoringTheItemPropertiesShowsInThePropertyDescription("sbo_test_scheduling_dscw", "DORBEFEN_DocStaChaWiz", "PrpsBtn");
         }
     }
 }

@@ -26,8 +26,8 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
         [Fact]
         public void TheStartedOrdersChosenAreListed()
         {
-            FreshDatabase.Make("sbo_test_sched2_morss", "ManufacturingOrder", "Resources", "Configuration");
-            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_sched2_morss"))
+            FreshDatabase.Make("sbo_test_scheduling_morss", "ManufacturingOrder", "Resources", "Configuration");
+            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_scheduling_morss"))
             {
                 db.Open();
                 using (var fill = new NpgsqlCommand(@"UPDATE ""@DORBEFEN_CONFIG"" SET ""U_DflCbMor"" = 'N'", db))

@@ -29,7 +29,7 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
         [Fact]
         public void AnOrderSplitInTwoShowsAsTwoOrdersOnTheBoard()
         {
-            FreshDatabase.Make("sbo_test_s19s19sch_split", "ManufacturingOrder", "Resources", "Configuration", "OperationTimeRecordings");
+            FreshDatabase.Make("sbo_test_scheduling_split", "ManufacturingOrder", "Resources", "Configuration", "OperationTimeRecordings");
             var order = (IManufacturingOrder)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ManufacturingOrder);
             order.U_ItemCode = "SPLIT-1";
             order.U_Quantity = 10;

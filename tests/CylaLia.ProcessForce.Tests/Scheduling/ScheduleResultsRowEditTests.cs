@@ -27,7 +27,7 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
         [Fact]
         public void AScheduledDateTypedForAnOrderMovesItsSuborder()
         {
-            FreshDatabase.Make("sbo_test_s22s22morsched_schdate", "ManufacturingOrder", "Resources", "Configuration", "OperationTimeRecordings");
+            FreshDatabase.Make("sbo_test_scheduling_schdate", "ManufacturingOrder", "Resources", "Configuration", "OperationTimeRecordings");
             int parent = AddOrder("TOP-1", 0);
             AddOrder("SEMI-1", parent);
             Gui.Form board = OpenBoard(2);
@@ -44,7 +44,7 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
         [Fact]
         public void AQuantityTypedForAnOrderScalesItsSuborder()
         {
-            FreshDatabase.Make("sbo_test_s22s22morsched_qty", "ManufacturingOrder", "Resources", "Configuration", "OperationTimeRecordings", "ItemDetails");
+            FreshDatabase.Make("sbo_test_scheduling_qty", "ManufacturingOrder", "Resources", "Configuration", "OperationTimeRecordings", "ItemDetails");
             var rs = (SAPbobsCOM.Recordset)ConnectionHolder.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
             rs.DoQuery("UPDATE \"@DORBEFEN_CONFIG\" SET \"U_MrpInSemiCr\" = 'N', \"U_SumSemiFG\" = 'N'");
             int parent = AddOrder("TOP-2", 0);
@@ -61,7 +61,7 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
         [Fact]
         public void ARowsRoutingListOffersOnlyTheRoutingsOfItsBill()
         {
-            FreshDatabase.Make("sbo_test_s22s22morsched_rtg", "ManufacturingOrder", "Resources", "Configuration", "OperationTimeRecordings", "BillOfMaterials", "Routings");
+            FreshDatabase.Make("sbo_test_scheduling_rtg", "ManufacturingOrder", "Resources", "Configuration", "OperationTimeRecordings", "BillOfMaterials", "Routings");
             var rs = (SAPbobsCOM.Recordset)ConnectionHolder.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
             rs.DoQuery("INSERT INTO \"@DORBEFEN_ORTG\" (\"Code\", \"Name\", \"U_RtgCode\") VALUES ('R1', 'R1', 'R1'), ('R2', 'R2', 'R2')");
             rs.DoQuery("INSERT INTO \"@DORBEFEN_OBOM\" (\"Code\", \"Name\", \"U_ItemCode\", \"U_Revision\") VALUES ('B1', 'B1', 'RTG-1', 'code00')");

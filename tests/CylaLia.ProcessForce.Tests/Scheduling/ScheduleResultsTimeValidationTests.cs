@@ -26,7 +26,7 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
             EventRegisterHelper.Register();
             ItemEventRegister.RegisterAllEvents();
             // the board's header start time field, as the handler reads it (the board has no form XML)
-            string uid = "S12B" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            string uid = "B" + Guid.NewGuid().ToString("N").Substring(0, 6);
             string xml = "<Application><forms><action type=\"add\"><form FormType=\"DORBEFEN_MORSEMRESH\" uid=\"" + uid + "\" visible=\"1\">" +
                 "<datasources><userdatasources><action type=\"add\"><datasource uid=\"psdtDs\" type=\"9\" size=\"10\"/></action></userdatasources></datasources>" +
                 "<items><action type=\"add\"><item uid=\"psdt\" type=\"16\"><specific><databind databound=\"1\" alias=\"psdtDs\"/></specific></item></action></items>" +

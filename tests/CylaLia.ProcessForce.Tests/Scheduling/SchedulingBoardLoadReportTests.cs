@@ -26,7 +26,7 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
         [Fact]
         public void ThePeriodChoiceShowsAResourcesLoadAgainstItsCalendar()
         {
-            FreshDatabase.Make("sbo_test_s23load_report", "ManufacturingOrder", "Resources", "Configuration", "OperationTimeRecordings", "Calendars");
+            FreshDatabase.Make("sbo_test_scheduling_report", "ManufacturingOrder", "Resources", "Configuration", "OperationTimeRecordings", "Calendars");
             var rs = (SAPbobsCOM.Recordset)ConnectionHolder.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
             rs.DoQuery("INSERT INTO \"@DORBEFEN_ORSC\" (\"Code\", \"Name\", \"U_RscCode\", \"U_RscName\", \"U_RscType\", \"U_Infinite\") VALUES ('1', '1', 'PRESS', 'Press', 'M', 'N'), ('2', '2', 'DIE', 'Die', 'T', 'N')");
             foreach (string resource in new[] { "PRESS", "DIE" })

@@ -26,7 +26,7 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
         [Fact]
         public void RescheduleAndOkWriteTheOrdersDatesFromTheCalendar()
         {
-            FreshDatabase.Make("sbo_test_s24sched_board", "ManufacturingOrder", "Resources", "Configuration", "OperationTimeRecordings", "Calendars");
+            FreshDatabase.Make("sbo_test_scheduling_board2", "ManufacturingOrder", "Resources", "Configuration", "OperationTimeRecordings", "Calendars");
             var calendar = (IResourceCalendar)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ResourceCalendar);
             calendar.U_ResourceCode = "PRESS";
             calendar.WorkingHours.U_Day = "MON";

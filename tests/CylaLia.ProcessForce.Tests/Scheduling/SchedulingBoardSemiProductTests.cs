@@ -29,7 +29,7 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
         [Fact]
         public void TheAddRowsDialogAddsAnOrderWithItsSemiProductsOrder()
         {
-            MakeBills("sbo_test_s25_s25semi_addrows");
+            MakeBills("sbo_test_scheduling_addrows");
             AddOrder(null, "OTHER");
             Gui.Form board = OpenBoard();
 
@@ -51,7 +51,7 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
         [Fact]
         public void CopyingARowAddsTheCopyWithNewSemiProductOrdersAndDeletingItTakesThemAway()
         {
-            MakeBills("sbo_test_s25_s25semi_copy");
+            MakeBills("sbo_test_scheduling_copy");
             AddOrder("B-TOP", null);
             Gui.Form board = OpenBoard();
             Gui.DataTable rows = board.DataSources.DataTables.Item("Data");
@@ -70,7 +70,7 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
         [Fact]
         public void TheMrpScreensAllOrdersPickOpensTheBoardWithTheRowsOrdersAndTheirSemiProductOrders()
         {
-            MakeBills("sbo_test_s25_s25semi_mrp");
+            MakeBills("sbo_test_scheduling_mrp");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();
@@ -78,7 +78,7 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
             Assembly.Load("CylaLia.ProcessForce.UI");
             EventRegisterHelper.Register();
             ItemEventRegister.RegisterAllEvents();
-            string xml = "<Application><forms><action type=\"add\"><form uid=\"S25SEMIMRP\" FormType=\"DORBEFEN_OrdRec\" title=\"Order Recommendation\">" +
+            string xml = "<Application><forms><action type=\"add\"><form uid=\"SEMIMRP\" FormType=\"DORBEFEN_OrdRec\" title=\"Order Recommendation\">" +
                 "<datasources><userdatasources><action type=\"add\">" +
                 string.Concat(new[] { "ManOrdSrs", "ConsPurDoc", "ConsInvReq", "ConsManOrd" }.Select(u => "<datasource uid=\"" + u + "\" type=\"9\" size=\"11\"/>")) +
                 "</action></userdatasources><DataTables><DataTable Uid=\"OrdRecDT\"><Columns>" +
@@ -89,7 +89,7 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
                 "<item uid=\"yca\" type=\"130\" left=\"6\" top=\"161\" width=\"180\" height=\"15\"><specific/></item>" +
                 "</action></items></form></action></forms></Application>";
             application.LoadBatchActions(ref xml);
-            Gui.Form screen = application.Forms.Item("S25SEMIMRP");
+            Gui.Form screen = application.Forms.Item("SEMIMRP");
             screen.DataSources.UserDataSources.Item("ManOrdSrs").ValueEx = "1";
             Gui.DataTable data = screen.DataSources.DataTables.Item("OrdRecDT");
             data.Rows.Add(1);

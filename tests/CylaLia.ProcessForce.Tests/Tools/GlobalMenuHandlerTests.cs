@@ -42,7 +42,7 @@ namespace CylaLia.ProcessForce.Tests.Tools
         [Fact]
         public void RestoreItemDetailsAnsweredYesGivesEveryItemNewItemDetails()
         {
-            Company company = FreshDatabase.Make("sbo_test_s26_s26pfmenu_idt", "ItemDetails", "Configuration");
+            Company company = FreshDatabase.Make("sbo_test_tools_idt", "ItemDetails", "Configuration");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
@@ -66,7 +66,7 @@ namespace CylaLia.ProcessForce.Tests.Tools
         [Fact]
         public void RestoreAdditionalBatchDetailsGivesTheClientsBatchesTheirDetails()
         {
-            Company company = FreshDatabase.Make("sbo_test_s26_s26pfmenu_adb", "AdditionalBatchDetails");
+            Company company = FreshDatabase.Make("sbo_test_tools_adb", "AdditionalBatchDetails");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
@@ -85,7 +85,7 @@ namespace CylaLia.ProcessForce.Tests.Tools
         [Fact]
         public void RestoreResourceCalendarsGivesAResourceWithoutOneItsCalendar()
         {
-            Company company = FreshDatabase.Make("sbo_test_s26_s26pfmenu_rcl", "Resources", "Calendars");
+            Company company = FreshDatabase.Make("sbo_test_tools_rcl", "Resources", "Calendars");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
@@ -107,11 +107,11 @@ namespace CylaLia.ProcessForce.Tests.Tools
         {
             Gui.Application application = Start("5890");
             string xml = "<Application><forms><action type=\"add\">" +
-                "<form uid=\"S26PFM\" FormType=\"DORBEFEN_S26PFM\"/>" +
+                "<form uid=\"PFM\" FormType=\"DORBEFEN_PFM\"/>" +
                 "</action></forms></Application>";
             application.LoadBatchActions(ref xml);
             application.ActivateMenuItem("5890");
-            string settings = "<Application><forms><action type=\"add\"><form uid=\"S26FS{0}\" FormType=\"998\">" +
+            string settings = "<Application><forms><action type=\"add\"><form uid=\"FS{0}\" FormType=\"998\">" +
                 "<items><action type=\"add\"><item uid=\"234000004\" type=\"4\"/></action></items></form></action></forms></Application>";
             foreach (string n in new[] { "1", "2" })
             {
@@ -119,8 +119,8 @@ namespace CylaLia.ProcessForce.Tests.Tools
                 application.LoadBatchActions(ref form);
             }
 
-            Assert.False(application.Forms.Item("S26FS1").Items.Item("234000004").Enabled);
-            Assert.True(application.Forms.Item("S26FS2").Items.Item("234000004").Enabled);
+            Assert.False(application.Forms.Item("FS1").Items.Item("234000004").Enabled);
+            Assert.True(application.Forms.Item("FS2").Items.Item("234000004").Enabled);
         }
     }
 }

@@ -28,7 +28,7 @@ namespace CylaLia.ProcessForce.Tests.Tools
         [Fact]
         public void TheItemListOfARowListsTheItemsOfItsFormTypeAndThePickedOneBecomesTheRowsItem()
         {
-            Company company = FreshDatabase.Make("sbo_test_s14formsb_helpcfg", "HelpConfig");
+            Company company = FreshDatabase.Make("sbo_test_tools_helpcfg", "HelpConfig");
             try
             {
                 var api = new Gui.SboGuiApi();
@@ -63,7 +63,7 @@ namespace CylaLia.ProcessForce.Tests.Tools
         [Fact]
         public void ARowSavedOnTheScreenIsStoredAndShownWhenTheScreenOpensAgain()
         {
-            Company company = FreshDatabase.Make("sbo_test_s14helpcfg_save", "HelpConfig");
+            Company company = FreshDatabase.Make("sbo_test_tools_save", "HelpConfig");
             try
             {
                 var api = new Gui.SboGuiApi();

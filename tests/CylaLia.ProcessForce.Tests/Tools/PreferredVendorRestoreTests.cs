@@ -14,7 +14,7 @@ namespace CylaLia.ProcessForce.Tests.Tools
         [Fact]
         public void RestorePreferredVendorsAnsweredYesGivesTheItemBackTheVendorsOfItsRecord()
         {
-            Company company = FreshDatabase.Make("sbo_test_s29_s29pvr_restore", "PreferredVendors");
+            Company company = FreshDatabase.Make("sbo_test_tools_restore", "PreferredVendors");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);

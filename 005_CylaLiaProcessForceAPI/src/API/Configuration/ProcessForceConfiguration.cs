@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using CylaLia.Core.DI.Database;
 
 namespace CylaLia.ProcessForce.API.Configuration
 {
@@ -97,6 +98,25 @@ namespace CylaLia.ProcessForce.API.Configuration
             date = date.Replace("/", "'" + (string.IsNullOrEmpty(separator) ? "/" : separator) + "'");
             companyFormats = new[] { date, timeFormat == "1" ? "hh:mm tt" : "HH:mm" };
             return companyFormats;
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Configuration
+{
+    public partial class ProcessForceConfiguration
+    {
+        /// <summary>Writes one field of the configuration record; UpdateConfiguration then reads it back.</summary>
+        private void Write(string field, string value)
+        {
+            using (CTRecordset rs = QueryManager.CreateRecordset(token))
+            {
+                rs.DoQuery("UPDATE \"" + ConfigurationRow.Table + "\" SET \"" + field + "\" = @p0", value);
+            }
+            if (values != null)
+            {
+                values[field] = value;
+            }
         }
     }
 }

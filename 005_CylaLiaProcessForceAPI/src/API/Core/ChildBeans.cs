@@ -276,3 +276,96 @@ namespace CylaLia.ProcessForce.API.Core
         }
     }
 }
+
+namespace CylaLia.ProcessForce.API.Core
+{
+    public abstract partial class ChildBeans
+    {
+        /// <summary>The current line as a bean of its own (a line is its own current line); null on an empty table.</summary>
+        public ChildBeans CurrentChild
+        {
+            get { return IsRow ? this : (current >= 0 && current < rows.Count ? rows[current] : null); }
+        }
+
+        /// <summary>Fields each line shows besides its table's columns (text, not saved).</summary>
+        protected virtual IEnumerable<string> DisplayFields
+        {
+            get { return new string[0]; }
+        }
+
+        /// <summary>Shows what the table's lines show besides its columns in the form's cells that no column binds (after the lines are written to the form).</summary>
+        protected internal virtual void ShowNames(SAPbouiCOM.Form form)
+        {
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Core
+{
+    public partial interface IUDOChildBean
+    {
+        /// <summary>The current row's line number (its LineId, where the row's table has no U_LineNum of its own; a U_LineNum the table's definition leaves untyped reads as text from a form).</summary>
+        int U_LineNum { get; set; }
+    }
+
+    public abstract partial class ChildBeans
+    {
+        int IUDOChildBean.U_LineNum
+        {
+            get { return Convert.ToInt32(Get<object>(FieldDictionary.ContainsKey("U_LineNum") ? "U_LineNum" : "LineId") ?? 0); }
+            set { Set(value, FieldDictionary.ContainsKey("U_LineNum") ? "U_LineNum" : "LineId"); }
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Core
+{
+    public abstract partial class ChildBeans
+    {
+        private Dictionary<string, string> lineValues;
+
+        /// <summary>A value of the current line that is not stored (a DS_ property), by the property's name; empty when not set.</summary>
+        protected string GetLineValue([CallerMemberName] string property = null)
+        {
+            int line = CurrentPos;
+            string value;
+            return line >= 0 && line < Count && Childs[line].lineValues != null && Childs[line].lineValues.TryGetValue(property, out value) ? value : string.Empty;
+        }
+
+        /// <summary>Sets a value of the current line that is not stored (a DS_ property).</summary>
+        protected void SetLineValue(string value, [CallerMemberName] string property = null)
+        {
+            int line = CurrentPos;
+            if (line >= 0 && line < Count)
+            {
+                ChildBeans row = Childs[line];
+                if (row.lineValues == null)
+                    row.lineValues = new Dictionary<string, string>();
+                row.lineValues[property] = value ?? string.Empty;
+            }
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Core
+{
+    public abstract partial class ChildBeans
+    {
+        private List<string> timeFieldNames;
+
+        /// <summary>Marks the line's time fields (read once per table, as the definitions are).</summary>
+        private void MarkTimeFields(FieldDictionary fields)
+        {
+            if (timeFieldNames == null)
+            {
+                var all = BeanFields.Create(definitions, null);
+                BeanFields.MarkTimeUserFields(all, TableName, MasterBean.Token);
+                timeFieldNames = all.GetFieldInformations.Where(p => p.IsTime).Select(p => p.DatabasePropertyName).ToList();
+            }
+            foreach (string name in timeFieldNames)
+            {
+                fields[name].IsTime = true;
+            }
+        }
+    }
+}

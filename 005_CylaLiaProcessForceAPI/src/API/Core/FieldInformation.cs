@@ -48,3 +48,21 @@ namespace CylaLia.ProcessForce.API.Core
         }
     }
 }
+
+namespace CylaLia.ProcessForce.API.Core
+{
+    public partial class FieldInformation
+    {
+        /// <summary>A field a line shows but its table does not hold (e.g. a partner's name); never saved.</summary>
+        internal bool IsDisplay { get; set; }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Core
+{
+    public partial class FieldInformation
+    {
+        /// <summary>Whether the field holds a time of day (a user field of the time edit type).</summary>
+        public bool IsTime { get; internal set; }
+    }
+}

@@ -16,3 +16,11 @@ namespace CylaLia.ProcessForce.API.Core
         bool IsRowFilled();
     }
 }
+
+namespace CylaLia.ProcessForce.API.Core
+{
+    public partial interface IUDOChildBean
+    {
+        ChildBeans CurrentChild { get; }
+    }
+}

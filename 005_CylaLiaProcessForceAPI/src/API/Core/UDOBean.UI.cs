@@ -252,3 +252,96 @@ namespace CylaLia.ProcessForce.API.Core
         }
     }
 }
+
+namespace CylaLia.ProcessForce.API.Core
+{
+    public abstract partial class UDOBean
+    {
+        public void LoadFromForm(Form form, params string[] itemsToLoad)
+        {
+            foreach (string name in itemsToLoad)
+            {
+                if (string.Equals(name, "header", StringComparison.OrdinalIgnoreCase))
+                {
+                    DBDataSource header = Source(form, TableName);
+                    if (header != null && header.Size > 0)
+                    {
+                        ReadRecord(header, header.Offset, FieldDictionary);
+                    }
+                }
+                else
+                {
+                    ReadChild(form, Child(childs.ContainsKey(name) ? name : MatrixTable(form, name)));
+                }
+            }
+        }
+
+        /// <summary>The table (without its "@") that the columns of the form's matrix are bound to.</summary>
+        private static string MatrixTable(Form form, string matrixUid)
+        {
+            Matrix matrix = (Matrix)form.Items.Item(matrixUid).Specific;
+            for (int i = 0; i < matrix.Columns.Count; i++)
+            {
+                DataBind bind = matrix.Columns.Item(i).DataBind;
+                if (bind.DataBound && !string.IsNullOrEmpty(bind.TableName))
+                {
+                    return bind.TableName.TrimStart('@');
+                }
+            }
+            throw new ArgumentException(string.Format("The matrix {0} shows no table.", matrixUid), "matrixUid");
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Core
+{
+    public abstract partial class UDOBean
+    {
+        /// <summary>Shows a child table written to the form: each matrix with a column bound to its
+        /// data source reads its rows from it again.</summary>
+        private static void ShowInMatrices(Form form, DBDataSource source)
+        {
+            for (int i = 0; i < form.Items.Count; i++)
+            {
+                Item item = form.Items.Item(i);
+                if (item.Type != BoFormItemTypes.it_MATRIX)
+                {
+                    continue;
+                }
+                var matrix = (Matrix)item.Specific;
+                for (int c = 0; c < matrix.Columns.Count; c++)
+                {
+                    if (string.Equals(matrix.Columns.Item(c).DataBind.TableName, source.TableName, StringComparison.OrdinalIgnoreCase))
+                    {
+                        matrix.LoadFromDataSource();
+                        break;
+                    }
+                }
+            }
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Core
+{
+    public abstract partial class UDOBean
+    {
+        /// <summary>Names each child table also by the UID of the form's matrix that shows it, the name the
+        /// matrix context menu's add and delete row entries look the child up by.</summary>
+        private void NameChildsByMatrix(Form form)
+        {
+            for (int i = 0; i < form.Items.Count; i++)
+            {
+                Item item = form.Items.Item(i);
+                if (item.Type != BoFormItemTypes.it_MATRIX || childs.ContainsKey(item.UniqueID)) continue;
+                try
+                {
+                    if (childs.TryGetValue(MatrixTable(form, item.UniqueID), out ChildBeans child)) childs[item.UniqueID] = child;
+                }
+                catch (ArgumentException)
+                {
+                }
+            }
+        }
+    }
+}

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using SAPbobsCOM;
+using SAPbouiCOM;
+using CylaLia.Core.DI.Database;
 
 namespace CylaLia.ProcessForce.API.Core
 {
@@ -286,6 +288,210 @@ namespace CylaLia.ProcessForce.API.Core
                     continue;
                 }
                 data.SetProperty(field.DatabasePropertyName, FieldValueConverter.ToDatabase(field.Value));
+            }
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Core
+{
+    public abstract partial class UDOBean
+    {
+        /// <summary>
+        /// Whether the bean keeps its fields in field dictionaries (set by field name) rather than in
+        /// properties of its own: every bean here does.
+        /// </summary>
+        public bool NewMechanism
+        {
+            get { return true; }
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Core
+{
+    public abstract partial class UDOBean
+    {
+        /// <summary>Writes to the form only the parts named: "header" (the header record) and child tables
+        /// by their names or by the matrices that show them (as LoadFromForm reads them); the other data
+        /// sources of the form stay as they are.</summary>
+        public void LoadToForm(Form form, params string[] parts)
+        {
+            foreach (string part in parts)
+            {
+                if (string.Equals(part, "header", StringComparison.OrdinalIgnoreCase))
+                {
+                    DBDataSource header = Source(form, TableName);
+                    if (header == null)
+                    {
+                        continue;
+                    }
+                    if (header.Size == 0)
+                    {
+                        header.InsertRecord(0);
+                    }
+                    WriteRecord(header, header.Offset, FieldDictionary);
+                }
+                else
+                {
+                    WriteChild(form, Child(childs.ContainsKey(part) ? part : MatrixTable(form, part)));
+                }
+            }
+        }
+    }
+
+    /// <summary>A formula of a line could not be worked out: names the matrix (FieldName) and the 0-based
+    /// line (Row) so that the screen can put the cursor on it.</summary>
+    public class UDOFormulaException : UDOException
+    {
+        public UDOFormulaException(string message, string fieldName, int row) : base(message)
+        {
+            FieldName = fieldName;
+            Row = row;
+        }
+
+        public string FieldName { get; private set; }
+
+        public int Row { get; private set; }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Core
+{
+    public abstract partial class UDOBean
+    {
+        /// <summary>
+        /// Fills each user data source of the form that is named after one of the object's header
+        /// fields (as U_BtchTmpl) with that field's value.
+        /// </summary>
+        public void FillAllUserDataSource(Form form)
+        {
+            foreach (UserDataSource source in form.DataSources.UserDataSources)
+            {
+                if (FieldDictionary.ContainsKey(source.UID))
+                {
+                    source.ValueEx = ToText(FieldDictionary[source.UID].Value);
+                }
+            }
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Core
+{
+    public abstract partial class UDOBean
+    {
+        /// <summary>The child table whose line was made current last (SetCurrentLine); null before any.</summary>
+        public ChildBeans CurrentChild { get; internal set; }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Core
+{
+    /// <summary>Master data (keyed by Code) or a document (keyed by DocEntry).</summary>
+    public enum UDOTypes
+    {
+        MasterData,
+        Document
+    }
+
+    public abstract partial class UDOBean
+    {
+        /// <summary>Document when the object is keyed by DocEntry, else master data.</summary>
+        public UDOTypes DocumentType
+        {
+            get { return KeyName == "DocEntry" ? UDOTypes.Document : UDOTypes.MasterData; }
+        }
+
+        /// <summary>
+        /// The record as one instance of its change log holds it (the change log screen's history view):
+        /// the header as the UDO's log table stored it at that change, the lines as they stand (the log
+        /// keeps the header only).
+        /// </summary>
+        public int GetByKey(string key, int instance)
+        {
+            int result = GetByKey(key);
+            if (result != 0)
+            {
+                return result;
+            }
+            string logTable = QueryManager.ExecuteSimpleQuery<string>(Token, "OUDO", "LogTable", "Code", UDOCode);
+            var fields = FieldDictionary.GetFieldInformations.Where(f => !f.IsDisplay).ToList();
+            var qm = new QueryManager();
+            qm.SimpleTableName = "@" + logTable;
+            qm.SetSimpleResultFields(fields.Select(f => f.DatabasePropertyName).ToArray());
+            qm.SetSimpleWhereFields(KeyName, "LogInst");
+            using (CTRecordset rs = qm.ExecuteSimpleParameters(Token, KeyName == "DocEntry" ? (object)int.Parse(key) : key, instance))
+            {
+                if (rs.RecordCount == 0)
+                {
+                    ErrorDescription = string.Format("{0} {1} has no log instance {2}.", UDOCode, key, instance);
+                    return -1;
+                }
+                foreach (FieldInformation field in fields)
+                {
+                    field.Load(rs.Fields.Item(field.DatabasePropertyName).Value);
+                }
+            }
+            return 0;
+        }
+
+        /// <summary>Ties the object to the form it is shown on (its matrices name its child tables) without reading the form's values.</summary>
+        public void InjectUIMode(Form form)
+        {
+            NameChildsByMatrix(form);
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Core
+{
+    public abstract partial class UDOBean
+    {
+        /// <summary>
+        /// The form refresh after a document was saved and read back (the pick receipt screen runs it
+        /// for a closed receipt): the object is shown on the form again, as after a load.
+        /// </summary>
+        public void AfterLoadToFormAltefDataLoad(Form form)
+        {
+            LoadToFormAfterLoad(form);
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Core
+{
+    public abstract partial class UDOBean
+    {
+        /// <summary>
+        /// Makes the object read from the database a new one holding the same data, as a duplicated
+        /// screen does (LoadToFormWithDuplicate): its key and numbering are cleared and every value of
+        /// it and of its lines is to be written, so Add saves a copy.
+        /// </summary>
+        public void Clone()
+        {
+            foreach (ChildBeans child in childOrder)
+            {
+                foreach (ChildBeans row in child.Rows)
+                {
+                    MarkAllChanged(row.FieldDictionary);
+                }
+            }
+            MarkAllChanged(FieldDictionary);
+            foreach (string numbering in new[] { KeyName, "DocEntry", "DocNum" })
+            {
+                if (FieldDictionary.ContainsKey(numbering))
+                {
+                    FieldDictionary[numbering].Load(null);
+                }
+            }
+        }
+
+        private static void MarkAllChanged(FieldDictionary fields)
+        {
+            foreach (FieldInformation field in fields.GetFieldInformations)
+            {
+                field.IsChanged = true;
             }
         }
     }

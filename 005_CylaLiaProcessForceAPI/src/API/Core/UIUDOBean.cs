@@ -43,3 +43,38 @@ namespace CylaLia.ProcessForce.API.Core
         void AfterDelete(bool actionSuccess);
     }
 }
+
+namespace CylaLia.ProcessForce.API.Core
+{
+    public partial interface UIUDOBean
+    {
+        /// <summary>
+        /// Reads from the form only the parts named: "header" for the header, a child table by its
+        /// name, or the child table a matrix of the form shows, by the matrix's UID.
+        /// </summary>
+        void LoadFromForm(Form form, params string[] itemsToLoad);
+
+        /// <summary>Writes to the form only the parts named: "header" for the header, a child table by its name.</summary>
+        void LoadToForm(Form form, params string[] itemsToLoad);
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Core
+{
+    public partial interface UIUDOBean
+    {
+        /// <summary>
+        /// Reads the object from the form for a save: with loadUpdate, what the user typed into the
+        /// form's matrices is first written to their data sources (as with full).
+        /// </summary>
+        void LoadFromForm(Form form, bool loadUpdate, bool full = false);
+    }
+
+    public abstract partial class UDOBean
+    {
+        public void LoadFromForm(Form form, bool loadUpdate, bool full = false)
+        {
+            LoadFromForm(form, loadUpdate || full);
+        }
+    }
+}

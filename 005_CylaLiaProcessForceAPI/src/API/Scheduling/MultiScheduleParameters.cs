@@ -69,3 +69,18 @@ namespace CylaLia.ProcessForce.API.Scheduling
         }
     }
 }
+
+namespace CylaLia.ProcessForce.API.Scheduling
+{
+    public partial class MultiScheduleParameters
+    {
+        /// <summary>Adds the orders given, in their order, as Add adds one.</summary>
+        public void AddRange(IEnumerable<IManufacturingOrder> mors)
+        {
+            foreach (IManufacturingOrder mor in mors)
+            {
+                Add(mor);
+            }
+        }
+    }
+}

@@ -1,5 +1,6 @@
 // Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
 // Base of the form data event handlers (add, update, delete, load of a business object's form).
+
 using SAPbouiCOM;
 
 namespace CylaLia.Core.UI.Events
@@ -54,6 +55,32 @@ namespace CylaLia.Core.UI.Events
                 case BoEventTypes.et_FORM_DATA_DELETE: if (before) OnFormDataDeleteBefore(ref info); else OnFormDataDeleteAfter(ref info); break;
                 case BoEventTypes.et_FORM_DATA_LOAD: if (before) OnFormDataLoadBefore(ref info); else OnFormDataLoadAfter(ref info); break;
             }
+        }
+    }
+}
+
+// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
+namespace CylaLia.Core.UI.Events
+{
+    public abstract partial class ApplicationDataEvent
+    {
+        /// <summary>The form and business object a Before phase keeps for its After phase (under the names the substitute and counter scheme handlers use).</summary>
+        protected Form temporaryForm;
+
+        protected dynamic temporaryUdo;
+    }
+}
+
+// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo: the
+// business object a data handler's Before phase built from its form (tempUdo), under the name `udo`
+// that the pick order's data handlers read its error and delete check from.
+namespace CylaLia.Core.UI.Events
+{
+    public abstract partial class ApplicationDataEvent
+    {
+        protected dynamic udo
+        {
+            get { return tempUdo; }
         }
     }
 }

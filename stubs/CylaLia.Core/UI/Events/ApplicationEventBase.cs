@@ -1,7 +1,12 @@
 // Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
 // What every event handler class shares: the client it is attached to and the BubbleEvent that
 // the framework hands back to the client after calling the handler.
+
 using SAPbouiCOM;
+using CylaLia.Core.UI.Tools;
+using System.Linq;
+using System.Reflection;
+using CylaLia.Core.UI.Attributes;
 
 namespace CylaLia.Core.UI.Events
 {
@@ -53,6 +58,43 @@ namespace CylaLia.Core.UI.Events
         internal void ResetBubbleEvent()
         {
             bubbleEvent = true;
+        }
+    }
+}
+
+// Replacement of the maker's framework (CylaLia.Core), written from its callers: the item and data
+// handlers of a screen with matrices on folders note each matrix's folder and pane here.
+namespace CylaLia.Core.UI.Events
+{
+    public abstract partial class ApplicationEventBase
+    {
+        protected MatrixAdditionalInformation MtxInfo;
+    }
+}
+
+// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
+// The client the handler is attached to, as handlers name it (this.Application, or Application
+// where the class also imports ConnectionHolder statically).
+namespace CylaLia.Core.UI.Events
+{
+    public abstract partial class ApplicationEventBase
+    {
+        protected Application Application
+        {
+            get { return GetApplication(); }
+        }
+    }
+}
+
+// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
+namespace CylaLia.Core.UI.Events
+{
+    public abstract partial class ApplicationEventBase
+    {
+        /// <summary>The form type the handler is enabled for (the first of its EnableEvent attribute); null when it names none.</summary>
+        public string FormType
+        {
+            get { return GetType().GetCustomAttributes<EnableEventAttribute>(true).SelectMany(p => p.FormTypes ?? new string[0]).FirstOrDefault(); }
         }
     }
 }

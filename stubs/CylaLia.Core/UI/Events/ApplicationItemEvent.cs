@@ -1,10 +1,13 @@
 // Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
 // Base of the item event handlers: the framework calls, for each item event on a form of the
 // handler's type, the method for that event and phase (Before/After).
+
 using System.Collections.Generic;
 using SAPbouiCOM;
 using CylaLia.Core.UI.Tools;
 using CylaLia.Core.UI.Tools.DataSelector;
+using System.Linq;
+using CylaLia.Core.UI.Attributes;
 
 namespace CylaLia.Core.UI.Events
 {
@@ -400,5 +403,125 @@ namespace CylaLia.Core.UI.Events
                 case BoEventTypes.et_Drag: if (before) OnDragBefore(formUID, ref itemEvent); else OnDragAfter(formUID, ref itemEvent); break;
             }
         }
+    }
+}
+
+// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
+// The client application a handler talks to, under the name some handlers give it (GetApplication());
+// the form validator the framework runs after each validated item of the handler's forms.
+namespace CylaLia.Core.UI.Events
+{
+    public abstract partial class ApplicationItemEvent
+    {
+        protected SAPbouiCOM.Application UiApplication
+        {
+            get { return GetApplication(); }
+        }
+
+        /// <summary>The handler's form validator (an IFormValidator, which the handler sets up with its own steps).</summary>
+        protected dynamic FrmValidator;
+    }
+}
+
+// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo: the
+// form type an item event handler is enabled for (its [EnableEvent] attribute), which report
+// handlers compare with the event's form type.
+namespace CylaLia.Core.UI.Events
+{
+    public abstract partial class ApplicationItemEvent
+    {
+        /// <summary>The first form type of the handler's [EnableEvent] attribute (null when it names none).</summary>
+        protected string TypeEx
+        {
+            get
+            {
+                return GetType().GetCustomAttributes(typeof(EnableEventAttribute), true).Cast<EnableEventAttribute>()
+                    .SelectMany(a => a.FormTypes ?? new string[0]).FirstOrDefault();
+            }
+        }
+    }
+}
+
+// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
+// The matrix columns whose changed value a handler checks (as ItemsToValidate for items) and the
+// data selector's row under the name some handlers use; the handlers set and read them, the
+// framework only holds them.
+namespace CylaLia.Core.UI.Events
+{
+    public abstract partial class ApplicationItemEvent
+    {
+        protected List<string> ColumnsToValidate;
+
+        /// <summary>The row of the data selector that the handler opened last (DataSelectorRowNo).</summary>
+        public static int DataSelectorRowNumber
+        {
+            get { return DataSelectorRowNo; }
+            set { DataSelectorRowNo = value; }
+        }
+    }
+}
+
+// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
+// The resize state the screens keep between the client's resize events (the form's size from its
+// XML file, its size before and after the resize) and the kind of data selector a screen opened;
+// the handlers set and read them, the framework only holds them.
+namespace CylaLia.Core.UI.Events
+{
+    public abstract partial class ApplicationItemEvent
+    {
+        protected int defaultFormHeight;
+        protected int defaultFormWidth;
+        protected int currentFormHeight;
+        protected int currentFormWidth;
+        protected int newFormHeight;
+        protected int newFormWidth;
+        protected string dataSelectorType;
+    }
+}
+
+// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
+// The flag the handlers set in their constructor or on form load so that the first resize of the
+// form (the one the client raises while opening it) is skipped; the resize handler clears it.
+namespace CylaLia.Core.UI.Events
+{
+    public abstract partial class ApplicationItemEvent
+    {
+        protected bool isInitResizing;
+    }
+}
+
+// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo: the item
+// handlers' look-ups of a form's item, a matrix cell and a matrix's selected row.
+namespace CylaLia.Core.UI.Events
+{
+    public abstract partial class ApplicationItemEvent
+    {
+        /// <summary>The item of the open form.</summary>
+        protected Item GetItem(string formUID, string itemUID)
+        {
+            return application.Forms.Item(formUID).Items.Item(itemUID);
+        }
+
+        /// <summary>The cell's control in the matrix (rows counted from 1).</summary>
+        protected object GetMatrixCell(Matrix matrix, string columnUID, int row)
+        {
+            return matrix.Columns.Item(columnUID).Cells.Item(row).Specific;
+        }
+
+        /// <summary>The first selected row of the form's matrix (counted from 1), or -1 when none is.</summary>
+        protected int GetSelectedRow(Form form, string matrixUID)
+        {
+            return UITools.GetSelectedRow(form, matrixUID);
+        }
+    }
+}
+
+// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo:
+// the ids of the controls whose validation a handler watches (it fills and reads the list itself).
+namespace CylaLia.Core.UI.Events
+{
+    public abstract partial class ApplicationItemEvent
+    {
+        protected List<string> ControlsToValidate;
     }
 }

@@ -1,5 +1,6 @@
 // Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
 // An item event as handlers receive it: the client's event plus the form it happened on.
+
 using SAPbouiCOM;
 
 namespace CylaLia.Core.UI.Events
@@ -55,5 +56,17 @@ namespace CylaLia.Core.UI.Events
         public Form CurrentForm => EventForms.Get(FormUID);
 
         public Form CurrentDisposableForm => CurrentForm;
+    }
+}
+
+// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
+// The item event can be read as the choose-from-list event it carries (handlers cast it so).
+namespace CylaLia.Core.UI.Events
+{
+    public partial class PItemEvent : ChooseFromListEvent
+    {
+        public string ChooseFromListUID => CFL_Event?.ChooseFromListUID;
+
+        public DataTable SelectedObjects => CFL_Event?.SelectedObjects;
     }
 }

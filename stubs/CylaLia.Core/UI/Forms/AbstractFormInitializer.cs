@@ -1,6 +1,7 @@
 // Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
 // Base of the form initializers: a class marked [LoadForm] that loads its form from the form XML
 // and sets it up (InitializeForm) when one of its menu entries is clicked.
+
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,6 +11,7 @@ using System.Threading;
 using System.Xml;
 using CylaLia.Core.UI.Attributes;
 using SAPbouiCOM;
+using CylaLia.Core.UI.Tools;
 
 namespace CylaLia.Core.UI.Forms
 {
@@ -130,5 +132,84 @@ namespace CylaLia.Core.UI.Forms
             }
             return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, path);
         }
+    }
+}
+
+// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
+namespace CylaLia.Core.UI.Forms
+{
+    public abstract partial class AbstractFormInitializer
+    {
+        /// <summary>Set by an initializer that wants its form definition kept for later loads.</summary>
+        protected bool StoreXMLFile { get; set; }
+
+        /// <summary>
+        /// True while a form is initialized from a kept definition instead of the XML file. This
+        /// framework keeps none (every form is built from its XML file), so it stays false.
+        /// </summary>
+        protected bool LoadedFromDictionary { get; set; }
+    }
+}
+
+// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo:
+// the height patch for forms the add-on builds in code. While it is on, such a form's height is
+// taken to the client's font before the form is scaled as a whole; it is off unless turned on.
+namespace CylaLia.Core.UI.Forms
+{
+    public abstract partial class AbstractFormInitializer
+    {
+        public static bool EnablePatchHeightScaler { get; set; }
+
+        /// <summary>A height given for the standard font, at the client's font.</summary>
+        public static int UpdateFormPatchHeightScale(int height)
+        {
+            return (int)System.Math.Round(height * ScalerCreatedForm.GetFontScale() * 0.6f);
+        }
+    }
+}
+
+// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
+namespace CylaLia.Core.UI.Forms
+{
+    public abstract partial class AbstractFormInitializer
+    {
+        /// <summary>Per form type, the items that take the cursor when the form goes to add or find mode.</summary>
+        public static Dictionary<string, FormVisualBehaviour> VisualBehaviour = new Dictionary<string, FormVisualBehaviour>();
+
+        /// <summary>The form type of this initializer (its [LoadForm] form type), as the initializers read it.</summary>
+        public string FormType
+        {
+            get { return FormTypeEx; }
+        }
+
+        /// <summary>Points the initializer at the form XML to load (relative to the program's folder).</summary>
+        public void SetPathToFormXML(string xmlPath)
+        {
+            XmlPath = xmlPath;
+        }
+
+        /// <summary>The same form type, under the name some initializers read it by.</summary>
+        protected string formTypeEx
+        {
+            get { return FormTypeEx; }
+        }
+    }
+
+    /// <summary>The items of a form type that take the cursor in add mode and in find mode.</summary>
+    public partial class FormVisualBehaviour
+    {
+        public string GoToAddModeItemUID { get; set; }
+
+        public string GoToFindModeItemUID { get; set; }
+    }
+}
+
+// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
+namespace CylaLia.Core.UI.Forms
+{
+    public abstract partial class AbstractFormInitializer
+    {
+        /// <summary>Translated form definitions already built: form type, then language, then the form's XML.</summary>
+        public static Dictionary<string, Dictionary<string, string>> translations = new Dictionary<string, Dictionary<string, string>>();
     }
 }

@@ -1,6 +1,7 @@
 // Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
 // Copies between a form's data tables and its DB data sources, and reads and writes the cells of
 // data table XML (DataTable/Rows/Row/Cells/Cell with ColumnUid and Value).
+
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -159,6 +160,19 @@ namespace CylaLia.Core.UI.Tools
                 string key = GetCellValue(row, sourceColumn);
                 if (key != null && values.TryGetValue(key, out string value)) SetCellValue(row, targetColumn, value);
             }
+        }
+    }
+}
+
+// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
+namespace CylaLia.Core.UI.Tools
+{
+    public static partial class DataTableDbDataSourceTools
+    {
+        /// <summary>As the list form, with at most one numbered column (none when the name is empty).</summary>
+        public static void CopyDataTableToDBDataSource(this DataTable dataTable, DBDataSource dbDataSource, List<string> columnNames, string numberedColumn)
+        {
+            CopyDataTableToDBDataSource(dataTable, dbDataSource, columnNames, string.IsNullOrEmpty(numberedColumn) ? null : new List<string> { numberedColumn });
         }
     }
 }

@@ -2,6 +2,7 @@
 // Dates and times as the add-on keeps them: a time of day as a number HHmm (830 is 08:30), an
 // internal lead time as "days:hours:minutes" and a receive lead time as "hours:minutes" (the
 // forms '0:0:0' and '0:0' that the install writes for none).
+
 using System;
 using System.Globalization;
 using System.Linq;
@@ -169,6 +170,23 @@ namespace CylaLia.Core.UI.Tools
         {
             DateTime day = DateTime.ParseExact(date.Trim(), new[] { "yyyyMMdd", "yyyy-MM-dd" }, CultureInfo.InvariantCulture, DateTimeStyles.None);
             return TryParseTime(time, out TimeSpan value) ? day + value : day;
+        }
+    }
+}
+
+// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
+namespace CylaLia.Core.UI.Tools
+{
+    public static partial class DateAndTimeConversionsToolClass
+    {
+        /// <summary>A time of day as the grids show it (the company's 24- or 12-hour clock), on today's date.</summary>
+        public static DateTime ConvertTimeStringToDateTimeObject(string time, DateTimeFormattingSapSettings settings)
+        {
+            if (string.IsNullOrWhiteSpace(time)) return DateTime.Today;
+            DateTime value;
+            if (DateTime.TryParseExact(time.Trim(), new[] { settings.timeFormat, "HH:mm", "hh:mmtt", "hh:mm tt", "H:mm" }, CultureInfo.InvariantCulture, DateTimeStyles.NoCurrentDateDefault, out value))
+                return DateTime.Today + value.TimeOfDay;
+            return DateTime.Today + DateTime.Parse(time, CultureInfo.InvariantCulture).TimeOfDay;
         }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for PostSharp (no weaving): [Log] marks types and methods for logging. Here it only
 // holds what the add-on sets on it; no aspect is woven, so the marked code runs as written.
+
 using PostSharp.Extensibility;
 
 namespace PostSharp.Patterns.Diagnostics
@@ -41,5 +42,21 @@ namespace PostSharp.Patterns.Diagnostics
         public string ApplicationArea { get; set; }
 
         public int AspectPriority { get; set; }
+    }
+}
+
+// Stand-in for PostSharp (no weaving): [Log("T3", "More Detailed")], a logging profile with the
+// detail it logs at; only held, nothing is logged by it.
+namespace PostSharp.Patterns.Diagnostics
+{
+    public partial class LogAttribute
+    {
+        public LogAttribute(string profileName, string detail)
+        {
+            ProfileName = profileName;
+            Detail = detail;
+        }
+
+        public string Detail { get; set; }
     }
 }

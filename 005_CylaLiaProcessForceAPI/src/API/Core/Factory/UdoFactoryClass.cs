@@ -105,3 +105,35 @@ namespace CylaLia.ProcessForce.API.Core.Factory
         }
     }
 }
+
+namespace CylaLia.ProcessForce.API.Core.Factory
+{
+    public static partial class UdoFactoryClass
+    {
+        /// <summary>The object of the type, as the callers name it (documentType), for the connection of the token.</summary>
+        public static dynamic CreateDocument(ObjectTypes documentType, string token = "")
+        {
+            return CreateDocument(token, documentType);
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Core.Factory
+{
+    public static partial class UdoFactoryClass
+    {
+        /// <summary>The object type whose API object is registered under the UDO code; null when none is.</summary>
+        internal static ObjectTypes? ObjectTypeOfUdo(string udoCode)
+        {
+            foreach (var entry in Documents.OrderBy(p => p.Key))
+            {
+                var bean = CreateDocument(string.Empty, entry.Key) as UDOBean;
+                if (bean != null && bean.UDOCode == udoCode)
+                {
+                    return entry.Key;
+                }
+            }
+            return null;
+        }
+    }
+}

@@ -1,6 +1,15 @@
 using CylaLia.Core.DI.Database;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Enumerators;
+using System.Collections.Generic;
+using System.Linq;
+using CylaLia.ProcessForce.API.UI.Tools.DataTables;
+using DataTable = CylaLia.ProcessForce.API.UI.Tools.DataTables.DataTable;
+using SAPbouiCOM;
+using ItemUtils = CylaLia.Core.DI.Tools.ItemUtils;
+using System;
+using CylaLia.ProcessForce.Scheduling.Task;
+using CylaLia.ProcessForce.Scheduling.Task.Realtions;
 
 namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
 {
@@ -496,5 +505,788 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         public int U_LineNum { get { return Get<int>(); } set { Set(value); } }
         public string U_RtgCode { get { return Get<string>(); } set { Set(value); } }
         public string U_PhantomItemCode { get { return Get<string>(); } set { Set(value); } }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
+{
+    public partial interface IBillOfMaterialItems
+    {
+        double U_Factor { get; set; }
+        double U_ScrapPercentage { get; set; }
+    }
+
+    public partial interface IBillOfMaterialCoProducts
+    {
+        double U_Factor { get; set; }
+        string U_FactorDescription { get; set; }
+        string U_Project { get; set; }
+    }
+
+    public partial interface IBillOfMaterialScraps
+    {
+        double U_Factor { get; set; }
+        ScrapType U_Type { get; set; }
+        string U_Remarks { get; set; }
+    }
+
+    public partial interface IBillOfMaterialRoutingOperationInputOutputProperties
+    {
+        string U_BomCode { get; set; }
+        string U_RevCode { get; set; }
+        string U_OprCode { get; set; }
+        ConditionType U_PrpConType { get; set; }
+        double U_PrpConValue { get; set; }
+        double U_PrpConValueTo { get; set; }
+        string U_UnitOfMeasure { get; set; }
+    }
+
+    public partial class BillOfMaterialItems
+    {
+        public double U_Factor { get { return Get<double>(); } set { Set(value); } }
+        public double U_ScrapPercentage { get { return Get<double>(); } set { Set(value); } }
+    }
+
+    public partial class BillOfMaterialCoProducts
+    {
+        public double U_Factor { get { return Get<double>(); } set { Set(value); } }
+        public string U_FactorDescription { get { return Get<string>(); } set { Set(value); } }
+        public string U_Project { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public partial class BillOfMaterialScraps
+    {
+        public double U_Factor { get { return Get<double>(); } set { Set(value); } }
+        public ScrapType U_Type { get { return Get<ScrapType>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public partial class BillOfMaterialRoutingOperationInputOutputProperties
+    {
+        public string U_BomCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_RevCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_OprCode { get { return Get<string>(); } set { Set(value); } }
+        public ConditionType U_PrpConType { get { return Get<ConditionType>(); } set { Set(value); } }
+        public double U_PrpConValue { get { return Get<double>(); } set { Set(value); } }
+        public double U_PrpConValueTo { get { return Get<double>(); } set { Set(value); } }
+        public string U_UnitOfMeasure { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    // The fields of the header and the lines (as 001 declares them) that the bill of materials screen reads and sets.
+    public partial interface IBillOfMaterial
+    {
+        string U_YieldFormula { get; set; }
+        string U_ItemFormula { get; set; }
+        string U_ScrapFormula { get; set; }
+        string U_CoproductFormula { get; set; }
+        string U_Project { get; set; }
+        string U_BpCode { get; set; }
+        string U_OcrCode { get; set; }
+        string U_OcrCode2 { get; set; }
+        string U_OcrCode3 { get; set; }
+        string U_OcrCode4 { get; set; }
+        string U_OcrCode5 { get; set; }
+    }
+
+    public partial interface IBillOfMaterialItems
+    {
+        string U_OcrCode { get; set; }
+        string U_OcrCode2 { get; set; }
+        string U_OcrCode3 { get; set; }
+        string U_OcrCode4 { get; set; }
+        string U_OcrCode5 { get; set; }
+        string U_Project { get; set; }
+    }
+
+    public partial interface IBillOfMaterialCoProducts
+    {
+        string U_OcrCode { get; set; }
+        string U_OcrCode2 { get; set; }
+        string U_OcrCode3 { get; set; }
+        string U_OcrCode4 { get; set; }
+        string U_OcrCode5 { get; set; }
+    }
+
+    public partial interface IBillOfMaterialScraps
+    {
+        string U_OcrCode { get; set; }
+        string U_OcrCode2 { get; set; }
+        string U_OcrCode3 { get; set; }
+        string U_OcrCode4 { get; set; }
+        string U_OcrCode5 { get; set; }
+        string U_Project { get; set; }
+    }
+
+    public partial class BillOfMaterial
+    {
+        public string U_YieldFormula { get { return Get<string>(); } set { Set(value); } }
+        public string U_ItemFormula { get { return Get<string>(); } set { Set(value); } }
+        public string U_ScrapFormula { get { return Get<string>(); } set { Set(value); } }
+        public string U_CoproductFormula { get { return Get<string>(); } set { Set(value); } }
+        public string U_Project { get { return Get<string>(); } set { Set(value); } }
+        public string U_BpCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode2 { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode3 { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode4 { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode5 { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public partial class BillOfMaterialItems
+    {
+        public string U_OcrCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode2 { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode3 { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode4 { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode5 { get { return Get<string>(); } set { Set(value); } }
+        public string U_Project { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public partial class BillOfMaterialCoProducts
+    {
+        public string U_OcrCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode2 { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode3 { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode4 { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode5 { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public partial class BillOfMaterialScraps
+    {
+        public string U_OcrCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode2 { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode3 { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode4 { get { return Get<string>(); } set { Set(value); } }
+        public string U_OcrCode5 { get { return Get<string>(); } set { Set(value); } }
+        public string U_Project { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    // What a line shows besides its table's columns (not saved): the revision's name, and for a component
+    // the item's name, procurement type and unit of measure and whether it has substitutes ("Y").
+    public partial interface IBillOfMaterialPhantoms
+    {
+        string RevisionName { get; set; }
+    }
+
+    public partial class BillOfMaterialItems
+    {
+        protected override IEnumerable<string> DisplayFields
+        {
+            get { return new[] { "RevisionName", "ItemName", "ItemType", "ItemUOM", "HasSubstitute" }; }
+        }
+
+        public string RevisionName { get { return Get<string>(); } set { Set(value); } }
+        public string ItemName { get { return Get<string>(); } set { Set(value); } }
+        public string ItemType { get { return Get<string>(); } set { Set(value); } }
+        public string ItemUOM { get { return Get<string>(); } set { Set(value); } }
+        public string HasSubstitute { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public partial class BillOfMaterialCoProducts
+    {
+        protected override IEnumerable<string> DisplayFields
+        {
+            get { return new[] { "RevisionName" }; }
+        }
+
+        public string RevisionName { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public partial class BillOfMaterialScraps
+    {
+        protected override IEnumerable<string> DisplayFields
+        {
+            get { return new[] { "RevisionName" }; }
+        }
+
+        public string RevisionName { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public partial class BillOfMaterialPhantoms
+    {
+        protected override IEnumerable<string> DisplayFields
+        {
+            get { return new[] { "RevisionName" }; }
+        }
+
+        public string RevisionName { get { return Get<string>(); } set { Set(value); } }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
+{
+    public partial interface IUIBillOfMaterial
+    {
+        /// <summary>
+        /// Fills the technology screen's tables of components that may still be bound to the routing
+        /// operation (routing code, routing operation code): inputs (items, phantoms) in OBInptDT,
+        /// outputs (co-products, scraps) in OBOutDT; the components already bound to it are left out.
+        /// </summary>
+        void LoadInOutItems(Form form, string rtgCode, int rtgOprCode);
+    }
+
+    public partial interface IBillOfMaterialItems
+    {
+        string DS_ItemName { get; }
+        // Read by the technology screen's operation overlay list; no table of 001 declares the
+        // field, so it reads empty.
+        System.DateTime U_RevDate { get; set; }
+    }
+
+    public partial interface IBillOfMaterialCoProducts
+    {
+        string DS_ItemName { get; }
+    }
+
+    public partial interface IBillOfMaterialScraps
+    {
+        string DS_ItemName { get; }
+    }
+
+    public partial interface IBillOfMaterialPhantoms
+    {
+        string DS_ItemName { get; }
+    }
+
+    public partial interface IBillOfMaterialRoutingOperations
+    {
+        int U_OprOverlayId { get; set; }
+        double U_OprOverlayQty { get; set; }
+        YesNoType U_HasRelations { get; set; }
+        OperationRelationType U_RelationType { get; set; }
+        string U_PhantomBOMCode { get; set; }
+    }
+
+    // The bill's routing operation is the operation the relations screen edits (its context menu hands it over).
+    public partial interface IBillOfMaterialRoutingOperations : CylaLia.ProcessForce.API.Common.RoutingOperationRelations.IBaseOperationRelation
+    {
+    }
+
+    public partial interface IBillOfMaterialRoutingOperationInputOutput
+    {
+        YesNoType U_InTimeCalc { get; set; }
+        // Read by the technology screen's operation overlay list (phantom lines); no table of 001
+        // declares the field, so it reads empty.
+        string U_LineType { get; set; }
+    }
+
+    public partial interface IBillOfMaterialRoutingOperationResourceProperties
+    {
+        string U_OprCode { get; set; }
+        int U_RtOpRscCode { get; set; }
+        string U_WordCode { get; set; }
+    }
+
+    public partial interface IBillOfMaterialRoutingOperationProperties
+    {
+        string U_WordCode { get; set; }
+    }
+
+    public partial interface IBillOfMaterialRoutingOperationInputOutputProperties
+    {
+        string U_WordCode { get; set; }
+    }
+
+    public partial class BillOfMaterial
+    {
+        /// <summary>Set by the technology screen while an update writes the object back to it.</summary>
+        public bool WithoutComBoBox { get; set; }
+
+        public void LoadInOutItems(Form form, string rtgCode, int rtgOprCode)
+        {
+            var bound = RoutingsOperationInputOutput
+                .Where(p => p.IsRowFilled() && p.U_BaseLine != 0 && p.U_RtgCode == rtgCode && p.U_RtgOprCode == rtgOprCode)
+                .Select(p => p.U_ItemType + ":" + p.U_BaseLine).ToList();
+
+            var inputs = Items.Where(p => !string.IsNullOrEmpty(p.U_ItemCode) && !bound.Contains(ManufacturingComponentType.Item + ":" + p.U_LineNum))
+                .Select(p => new DataTableRow("IT", p.U_ItemCode, p.DS_ItemName, p.U_Sequence, p.U_LineNum))
+                .Concat(Phantoms.Where(p => !string.IsNullOrEmpty(p.U_ItemCode) && !bound.Contains(ManufacturingComponentType.Phantom + ":" + p.U_LineNum))
+                .Select(p => new DataTableRow("PH", p.U_ItemCode, p.DS_ItemName, p.U_Sequence, p.U_LineNum)));
+            var outputs = CoProducts.Where(p => !string.IsNullOrEmpty(p.U_ItemCode) && !bound.Contains(ManufacturingComponentType.CoProduct + ":" + p.U_LineNum))
+                .Select(p => new DataTableRow("CP", p.U_ItemCode, p.DS_ItemName, p.U_Sequence, p.U_LineNum))
+                .Concat(Scraps.Where(p => !string.IsNullOrEmpty(p.U_ItemCode) && !bound.Contains(ManufacturingComponentType.Scrap + ":" + p.U_LineNum))
+                .Select(p => new DataTableRow("SC", p.U_ItemCode, p.DS_ItemName, p.U_Sequence, p.U_LineNum)));
+
+            form.DataSources.DataTables.Item("OBInptDT").LoadSerializedXML(BoDataTableXmlSelect.dxs_DataOnly, new DataTable { Rows = inputs.ToArray() }.Toxml());
+            form.DataSources.DataTables.Item("OBOutDT").LoadSerializedXML(BoDataTableXmlSelect.dxs_DataOnly, new DataTable { Rows = outputs.ToArray() }.Toxml());
+        }
+    }
+
+    public partial class BillOfMaterialItems
+    {
+        public string DS_ItemName { get { return ItemUtils.GetItemName(MasterBean.Token, U_ItemCode); } }
+        public System.DateTime U_RevDate { get { return Get<System.DateTime>(); } set { Set(value); } }
+    }
+
+    public partial class BillOfMaterialCoProducts
+    {
+        public string DS_ItemName { get { return ItemUtils.GetItemName(MasterBean.Token, U_ItemCode); } }
+    }
+
+    public partial class BillOfMaterialScraps
+    {
+        public string DS_ItemName { get { return ItemUtils.GetItemName(MasterBean.Token, U_ItemCode); } }
+    }
+
+    public partial class BillOfMaterialPhantoms
+    {
+        public string DS_ItemName { get { return ItemUtils.GetItemName(MasterBean.Token, U_ItemCode); } }
+    }
+
+    public partial class BillOfMaterialRoutingOperations
+    {
+        public double U_OprOverlayQty { get { return Get<double>(); } set { Set(value); } }
+        public string U_PhantomBOMCode { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public partial class BillOfMaterialRoutingOperationInputOutput
+    {
+        public YesNoType U_InTimeCalc { get { return Get<YesNoType>(); } set { Set(value); } }
+        public string U_LineType { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public partial class BillOfMaterialRoutingOperationResourceProperties
+    {
+        public string U_OprCode { get { return Get<string>(); } set { Set(value); } }
+        public int U_RtOpRscCode { get { return Get<int>(); } set { Set(value); } }
+        public string U_WordCode { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public partial class BillOfMaterialRoutingOperationProperties
+    {
+        public string U_WordCode { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public partial class BillOfMaterialRoutingOperationInputOutputProperties
+    {
+        public string U_WordCode { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public partial class BillOfMaterialRoutings
+    {
+        /// <summary>The name of the routing the technology screen's routing list picked (shown beside its code; not stored).</summary>
+        public string RtgName { get; set; }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
+{
+    public partial interface IBillOfMaterial
+    {
+        /// <summary>
+        /// The quantity a resource of the routing operation (routing code, routing operation line)
+        /// is costed for on the costed bill of materials screen.
+        /// </summary>
+        double GetCalculationQuantity(string routingCode, int routingOperationCode);
+    }
+
+    public partial class BillOfMaterial
+    {
+        /// <summary>
+        /// The bill's quantity: the costed bill of materials screen recalculates the same expanded
+        /// resource rows with U_Quantity when its costs are refreshed, so expanding a resource gives
+        /// the same figures.
+        /// </summary>
+        public double GetCalculationQuantity(string routingCode, int routingOperationCode)
+        {
+            return U_Quantity;
+        }
+    }
+
+    public partial interface IBillOfMaterialRoutingOperationResources
+    {
+        /// <summary>Whether the resource is the operation's default one (Y/N; field IsDefault of DORBEFEN_BOM16).</summary>
+        string U_IsDefault { get; set; }
+    }
+
+    public partial class BillOfMaterialRoutingOperationResources
+    {
+        public string U_IsDefault { get { return Get<string>(); } set { Set(value); } }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
+{
+    /// <summary>The bill of materials as a scheduling task: the filled operations of its selected routing are its operations.</summary>
+    public partial class BillOfMaterial : IManufacturingOrderTask
+    {
+        private IBaseTask parentTask;
+        private List<IOperationTask> operationTasks;
+        private List<IManufacturingOrderTask> predacessorOrders;
+        private List<IManufacturingOrderTask> sucessorOrders;
+        private bool freeze;
+        private int priority;
+        private DateTime start;
+        private DateTime finish;
+        private TaskState taskState;
+
+        /// <summary>The routing (U_RtgCode) whose operations the bill of materials is looked at through.</summary>
+        public string SelectedRouting { get; set; }
+
+        List<IOperationTask> IManufacturingOrderTask.Operations
+        {
+            get
+            {
+                return operationTasks ?? RoutingOperations
+                    .Where(p => p.IsRowFilled() && (SelectedRouting == null || p.U_RtgCode == SelectedRouting))
+                    .Cast<IOperationTask>().ToList();
+            }
+            set { operationTasks = value; }
+        }
+
+        List<IManufacturingOrderTask> IManufacturingOrderTask.Predacessor
+        {
+            get { return predacessorOrders; }
+            set { predacessorOrders = value; }
+        }
+
+        List<IManufacturingOrderTask> IManufacturingOrderTask.Sucessors
+        {
+            get { return sucessorOrders; }
+            set { sucessorOrders = value; }
+        }
+
+        bool IManufacturingOrderTask.Freeze
+        {
+            get { return freeze; }
+            set { freeze = value; }
+        }
+
+        int IManufacturingOrderTask.Priority
+        {
+            get { return priority; }
+            set { priority = value; }
+        }
+
+        IBaseTask IBaseTask.Parent
+        {
+            get { return parentTask; }
+            set { parentTask = value; }
+        }
+
+        int IBaseTask.DocNumber
+        {
+            get { return DocEntry; }
+            set { DocEntry = value; }
+        }
+
+        DateTime IBaseTask.Start
+        {
+            get { return start; }
+            set { start = value; }
+        }
+
+        DateTime IBaseTask.Finish
+        {
+            get { return finish; }
+            set { finish = value; }
+        }
+
+        TaskState IBaseTask.TaskState
+        {
+            get { return taskState; }
+            set { taskState = value; }
+        }
+
+        bool IBaseTask.Clean(bool recurrentlyAll)
+        {
+            operationTasks = null;
+            return true;
+        }
+    }
+
+    /// <summary>A routing operation as a scheduling task, tied to the others of its routing as RoutingOperationPredacessors tells.</summary>
+    public partial class BillOfMaterialRoutingOperations : IOperationTask
+    {
+        private IBaseTask parentTask;
+        private List<IOperationTask> predacessors;
+        private List<IResourceTask> childs = new List<IResourceTask>();
+        private RelationType? relationType;
+        private DateTime start;
+        private DateTime finish;
+        private TaskState taskState;
+
+        public int U_OprOverlayId { get { return Get<int>(); } set { Set(value); } }
+        public YesNoType U_HasRelations { get { return Get<YesNoType>(); } set { Set(value); } }
+        public OperationRelationType U_RelationType { get { return Get<OperationRelationType>(); } set { Set(value); } }
+
+        List<IOperationTask> IOperationTask.Predacessors
+        {
+            get { return predacessors ?? (predacessors = FindPredacessors()); }
+            set { predacessors = value; }
+        }
+
+        private List<IOperationTask> FindPredacessors()
+        {
+            var bom = (IBillOfMaterial)MasterBean;
+            return RoutingOperationPredacessors.Find<IBillOfMaterialRoutingOperations>(this,
+                bom.RoutingOperations.Where(p => p.IsRowFilled() && p.U_RtgCode == U_RtgCode), p => p.U_LineNum, p => p.U_OprSequence,
+                U_HasRelations == YesNoType.Yes, U_OprOverlayId,
+                bom.RoutingsOperationRelation.Cast<BillOfMaterialRoutingOperationRelations>()
+                    .Where(p => p.IsRowFilled() && p.U_RtgCode == U_RtgCode && p.U_BaseLine == U_LineNum).Select(p => p.U_POprLine));
+        }
+
+        RelationType IOperationTask.RelationType
+        {
+            get { return relationType ?? RoutingOperationPredacessors.RelationOf(U_RelationType, U_OprOverlayId); }
+            set { relationType = value; }
+        }
+
+        List<IResourceTask> IOperationTask.Childs
+        {
+            get { return childs; }
+            set { childs = value; }
+        }
+
+        string IOperationTask.TextInfo
+        {
+            get { return string.Format("{0} ({1})", U_OprCode, U_OprSequence); }
+        }
+
+        bool IOperationTask.CanMove()
+        {
+            return true;
+        }
+
+        IBaseTask IBaseTask.Parent
+        {
+            get { return parentTask ?? MasterBean as IBaseTask; }
+            set { parentTask = value; }
+        }
+
+        int IBaseTask.DocEntry
+        {
+            get { return ((IBillOfMaterial)MasterBean).DocEntry; }
+            set { ((IBillOfMaterial)MasterBean).DocEntry = value; }
+        }
+
+        int IBaseTask.DocNumber
+        {
+            get { return ((IBillOfMaterial)MasterBean).DocEntry; }
+            set { ((IBillOfMaterial)MasterBean).DocEntry = value; }
+        }
+
+        DateTime IBaseTask.Start
+        {
+            get { return start; }
+            set { start = value; }
+        }
+
+        DateTime IBaseTask.Finish
+        {
+            get { return finish; }
+            set { finish = value; }
+        }
+
+        TaskState IBaseTask.TaskState
+        {
+            get { return taskState; }
+            set { taskState = value; }
+        }
+
+        bool IBaseTask.Clean(bool recurrentlyAll)
+        {
+            predacessors = null;
+            return true;
+        }
+    }
+
+    public partial class BillOfMaterialRoutingOperationRelations
+    {
+        public int U_BaseLine { get { return Get<int>(); } set { Set(value); } }
+        public int U_POprLine { get { return Get<int>(); } set { Set(value); } }
+        public string U_PhantomOprCode { get { return Get<string>(); } set { Set(value); } }
+        // The predecessor's operation code and name as the relation screen shows them (not saved).
+        public string OprCode { get; set; }
+        public string OprName { get; set; }
+    }
+}
+
+// The bill of materials as a form's object (UIUDOBean), its attachments (table DORBEFEN_BOM7, a child of the
+// object in 001) and a component line's subcontracting flag (U_SubRecepitItem), as its screen reads and sets them.
+namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
+{
+    /// <summary>The bill of materials reads itself from and writes itself to its screen, as the screen's handler calls it.</summary>
+    public partial interface IBillOfMaterial : UIUDOBean
+    {
+        /// <summary>The bill's attachments (table DORBEFEN_BOM7).</summary>
+        IBillOfMaterialAttachments Attachments { get; }
+    }
+
+    /// <summary>An attachment of the bill of materials; as a collection, the current line.</summary>
+    public interface IBillOfMaterialAttachments : IUDOChildBean, IEnumerable<IBillOfMaterialAttachments>
+    {
+        string U_FullPath { get; set; }
+        string U_AttPath { get; set; }
+    }
+
+    public partial interface IBillOfMaterialItems
+    {
+        YesNoType U_SubRecepitItem { get; set; }
+    }
+
+    public partial class BillOfMaterial
+    {
+        private readonly BillOfMaterialAttachments attachments;
+
+        public IBillOfMaterialAttachments Attachments
+        {
+            get { return attachments; }
+        }
+    }
+
+    public class BillOfMaterialAttachments : ChildBeans<IBillOfMaterialAttachments>, IBillOfMaterialAttachments
+    {
+        public BillOfMaterialAttachments(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_BOM7"; }
+        }
+
+        public string U_FullPath { get { return Get<string>(); } set { Set(value); } }
+        public string U_AttPath { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public partial class BillOfMaterialItems
+    {
+        public YesNoType U_SubRecepitItem { get { return Get<YesNoType>(); } set { Set(value); } }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
+{
+    // The fields of the resource lines' properties (DORBEFEN_BOM17, as 001 declares them) that the
+    // scheduling board's save copies onto a manufacturing order's resource line it adds.
+    public partial interface IBillOfMaterialRoutingOperationResourceProperties
+    {
+        ConditionType U_PrpConType { get; set; }
+        double U_PrpConValue { get; set; }
+        double U_PrpConValueTo { get; set; }
+        string U_UnitOfMeasure { get; set; }
+        string U_Remarks { get; set; }
+    }
+
+    public partial class BillOfMaterialRoutingOperationResourceProperties
+    {
+        public ConditionType U_PrpConType { get { return Get<ConditionType>(); } set { Set(value); } }
+        public double U_PrpConValue { get { return Get<double>(); } set { Set(value); } }
+        public double U_PrpConValueTo { get { return Get<double>(); } set { Set(value); } }
+        public string U_UnitOfMeasure { get { return Get<string>(); } set { Set(value); } }
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+    }
+}
+
+// A line added or deleted in one of the bill's child tables at the row the screen's right click kept (the
+// matrix's add-row and delete-row entries of the global matrix context menu handler); the bill's remarks (header
+// field Remarks of 001's bill of materials table), which its substitutes entry copies.
+namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
+{
+    public partial interface IBillOfMaterial
+    {
+        string U_Remarks { get; set; }
+    }
+
+    public partial interface IUIBillOfMaterial
+    {
+        /// <summary>Inserts an empty line into the child (by its name, e.g. "Items") before the 1-based row.</summary>
+        void AddRowInChild(string childName, int row);
+
+        /// <summary>Deletes the child's line at the 1-based row.</summary>
+        void DeleteRowInChild(string childName, int row);
+    }
+
+    public partial class BillOfMaterial
+    {
+        public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+
+        // The row is the matrix's (1-based), as the built matrix context menu manager reads it.
+        public void AddRowInChild(string childName, int row)
+        {
+            Childs[childName].AddRowAtPos(row - 1);
+        }
+
+        public void DeleteRowInChild(string childName, int row)
+        {
+            Childs[childName].DelRowAtPos(row - 1);
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
+{
+    // The yield percentages of the header and of the component, co-product and scrap lines (float fields
+    // of 001's tables), as the update yield dialog reads and writes them.
+    public partial class BillOfMaterial
+    {
+        public double U_Yield { get { return Get<double>(); } set { Set(value); } }
+    }
+
+    public partial class BillOfMaterialItems
+    {
+        public double U_Yield { get { return Get<double>(); } set { Set(value); } }
+    }
+
+    public partial class BillOfMaterialCoProducts
+    {
+        public double U_Yield { get { return Get<double>(); } set { Set(value); } }
+    }
+
+    public partial class BillOfMaterialScraps
+    {
+        public double U_Yield { get { return Get<double>(); } set { Set(value); } }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
+{
+    public partial interface IBillOfMaterial
+    {
+        string U_Description { get; set; }
+        string U_InventoryUoM { get; set; }
+        string U_OccrCode { get; set; }
+        string U_Currency { get; set; }
+        double U_Factor { get; set; }
+    }
+
+    public partial interface IBillOfMaterialItems
+    {
+        string U_InventoryUoM { get; set; }
+    }
+
+    public partial interface IBillOfMaterialCoProducts
+    {
+        string U_InventoryUoM { get; set; }
+    }
+
+    public partial interface IBillOfMaterialScraps
+    {
+        string U_InventoryUoM { get; set; }
+    }
+
+    public partial class BillOfMaterial
+    {
+        public string U_Description { get { return Get<string>(); } set { Set(value); } }
+        public string U_InventoryUoM { get { return Get<string>(); } set { Set(value); } }
+        public string U_OccrCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_Currency { get { return Get<string>(); } set { Set(value); } }
+        public double U_Factor { get { return Get<double>(); } set { Set(value); } }
+    }
+
+    public partial class BillOfMaterialItems
+    {
+        public string U_InventoryUoM { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public partial class BillOfMaterialCoProducts
+    {
+        public string U_InventoryUoM { get { return Get<string>(); } set { Set(value); } }
+    }
+
+    public partial class BillOfMaterialScraps
+    {
+        public string U_InventoryUoM { get { return Get<string>(); } set { Set(value); } }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using CylaLia.Core.DI.Database;
+using System.Globalization;
 
 namespace CylaLia.ProcessForce.API.Documents.Costing
 {
@@ -61,6 +62,51 @@ namespace CylaLia.ProcessForce.API.Documents.Costing
                 }
             }
             return codes;
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Documents.Costing
+{
+    public static partial class CostingTools
+    {
+        /// <summary>Whether the item is a phantom item (its Phantom flag in the item master data).</summary>
+        public static bool IsPhantom(string token, string itemCode)
+        {
+            return CylaLia.Core.DI.Tools.ItemUtils.IsPahntomItem(token, itemCode);
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Documents.Costing
+{
+    public static partial class CostingTools
+    {
+        /// <summary>The item's cost as the item master keeps it: its warehouse's average price (OITW) when a
+        /// warehouse is given, else the item's (OITM); 0 when there is none.</summary>
+        public static double GetCostingPrice(string token, string itemCode, string warehouse)
+        {
+            object price = string.IsNullOrEmpty(warehouse)
+                ? QueryManager.ExecuteSimpleQuery<object>(token, "OITM", "AvgPrice", "ItemCode", itemCode)
+                : QueryManager.ExecuteSimpleQuery<object>(token, "OITW", "AvgPrice", new[] { "ItemCode", "WhsCode" }, new object[] { itemCode, warehouse });
+            return price == null || price is DBNull ? 0.0 : Convert.ToDouble(price, CultureInfo.InvariantCulture);
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Documents.Costing
+{
+    public static partial class CostingTools
+    {
+        /// <summary>The code of the item's costing default revision (U_IsCostingDefault "Y"); null when it has none.</summary>
+        public static string GetCostingDefaultItemRevision(string token, string itemCode)
+        {
+            using (CTRecordset rs = QueryManager.CreateRecordset(token))
+            {
+                rs.DoQuery("SELECT T1.\"U_Code\" FROM \"@DORBEFEN_OIDT\" T0 INNER JOIN \"@DORBEFEN_IDT1\" T1 ON T1.\"Code\" = T0.\"Code\" " +
+                    "WHERE T0.\"U_ItemCode\" = @p0 AND T1.\"U_IsCostingDefault\" = 'Y' ORDER BY T1.\"LineId\"", itemCode);
+                return rs.RecordCount == 0 ? null : System.Convert.ToString(rs.Fields.Item("U_Code").Value);
+            }
         }
     }
 }

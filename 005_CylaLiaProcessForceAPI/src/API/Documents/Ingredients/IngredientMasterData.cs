@@ -1,5 +1,6 @@
 using System;
 using CylaLia.ProcessForce.API.Core;
+using CylaLia.Core.DI.Database;
 
 namespace CylaLia.ProcessForce.API.Documents.Ingredients
 {
@@ -128,5 +129,51 @@ namespace CylaLia.ProcessForce.API.Documents.Ingredients
         public DateTime U_StatDate { get { return Get<DateTime>(); } set { Set(value); } }
         public string U_Attachment { get { return Get<string>(); } set { Set(value); } }
         public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Documents.Ingredients
+{
+    public partial interface IIngredientMasterData
+    {
+        /// <summary>The ingredient's category (the category whose U_Code is U_Category), read when asked.</summary>
+        IIngredientCategory IngredientCategory { get; }
+    }
+
+    public partial class IngredientMasterData
+    {
+        public IIngredientCategory IngredientCategory
+        {
+            get
+            {
+                var category = new IngredientCategory(Token);
+                string code = QueryManager.ExecuteSimpleQuery<string>(Token, "@" + category.TableName, "Code", "U_Code", U_Category);
+                if (!string.IsNullOrEmpty(code))
+                {
+                    category.GetByKey(code);
+                }
+                return category;
+            }
+        }
+    }
+
+    public partial interface IAllergen
+    {
+        /// <summary>Reads the allergen whose U_Code is the allergen code given (an ingredient's or item's U_AlgCode); 0 when found.</summary>
+        int GetByAlgCode(string algCode);
+    }
+
+    public partial class Allergen
+    {
+        public int GetByAlgCode(string algCode)
+        {
+            string code = QueryManager.ExecuteSimpleQuery<string>(Token, "@" + TableName, "Code", "U_Code", algCode);
+            if (string.IsNullOrEmpty(code))
+            {
+                ErrorDescription = string.Format("The allergen {0} does not exist.", algCode);
+                return -1;
+            }
+            return GetByKey(code);
+        }
     }
 }

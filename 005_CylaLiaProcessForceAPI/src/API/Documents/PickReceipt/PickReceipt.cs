@@ -1,6 +1,10 @@
 using System;
 using System.Collections.Generic;
 using CylaLia.ProcessForce.API.Core;
+using System.Linq;
+using CylaLia.Core.DI.Tools;
+using CylaLia.Core.DI.Database;
+using CylaLia.Core.Exceptions;
 
 namespace CylaLia.ProcessForce.API.Documents.PickReceipt
 {
@@ -177,5 +181,96 @@ namespace CylaLia.ProcessForce.API.Documents.PickReceipt
         public int U_BinAbsEntry { get { return Get<int>(); } set { Set(value); } }
         public double U_Quantity { get { return Get<double>(); } set { Set(value); } }
         public int U_SnAndBnLine { get { return Get<int>(); } set { Set(value); } }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Documents.PickReceipt
+{
+    public partial class PickReceipt
+    {
+        /// <summary>
+        /// Checks each required line of a serial or batch managed item: its picked quantity must equal
+        /// the quantities of its picked lines (those pointing to it by U_ReqItmLn) not yet receipted.
+        /// A mismatch throws SerialNumberQuantityMissMatchException or BatchNumberQuantityMissMatchException,
+        /// on which the screen opens the line's selector.
+        /// </summary>
+        // A judgement: the sums are those the pick receipt helper compares when it generates picked lines.
+        public void ValidatePickedItemsQuantity()
+        {
+            var picked = PickedItems.Where(p => ((PickReceiptPickedItems)p).IsRowFilled()).ToList();
+            foreach (IPickReceiptRequiredItems line in RequiredItems)
+            {
+                if (string.IsNullOrEmpty(line.U_ItemCode))
+                    continue;
+                string manageType = ItemUtils.GetItemManageType(Token, line.U_ItemCode);
+                if (manageType != "S" && manageType != "B")
+                    continue;
+                decimal sum = picked.Where(p => p.U_ReqItmLn == line.U_LineNum && !"Y".Equals(p.U_Receipted, StringComparison.InvariantCultureIgnoreCase)).Sum(p => (decimal)p.U_Quantity);
+                if (sum == (decimal)line.U_PickedQty)
+                    continue;
+                string message = string.Format("Line {0}, item {1}: the picked {2} numbers' quantity {3} does not match the picked quantity {4}.",
+                    line.U_LineNum, line.U_ItemCode, manageType == "S" ? "serial" : "batch", sum, line.U_PickedQty);
+                if (manageType == "S")
+                    throw new SerialNumberQuantityMissMatchException(message);
+                throw new BatchNumberQuantityMissMatchException(message);
+            }
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Documents.PickReceipt
+{
+    public partial class PickReceipt
+    {
+        /// <summary>
+        /// The receipt's lines against the maximum stock of their items in their destination warehouses
+        /// (OITW.MaxStock, where one is set): a warning for each item and warehouse whose stock on hand
+        /// and the receipt's picked quantities there would exceed it. The screen asks about each warning
+        /// before it saves.
+        /// </summary>
+        // A judgement: no file names the limit; the client's warehouse maximum is the inventory limit the
+        // item keeps, and the receipt's picked quantities (summed per item and warehouse) are what it adds.
+        public Result ValidateInventoryLimit()
+        {
+            var result = new Result();
+            var added = new Dictionary<Tuple<string, string>, double>();
+            foreach (IPickReceiptRequiredItems line in RequiredItems)
+            {
+                if (string.IsNullOrEmpty(line.U_ItemCode) || string.IsNullOrEmpty(line.U_DstWhsCode) || line.U_PickedQty <= 0)
+                    continue;
+                var key = Tuple.Create(line.U_ItemCode, line.U_DstWhsCode);
+                double quantity;
+                added.TryGetValue(key, out quantity);
+                added[key] = quantity + line.U_PickedQty;
+            }
+            foreach (var pair in added)
+            {
+                var fields = new[] { "ItemCode", "WhsCode" };
+                var values = new object[] { pair.Key.Item1, pair.Key.Item2 };
+                double max = QueryManager.ExecuteSimpleQuery<double?>(Token, "OITW", "MaxStock", fields, values) ?? 0;
+                if (max <= 0)
+                    continue;
+                double onHand = QueryManager.ExecuteSimpleQuery<double?>(Token, "OITW", "OnHand", fields, values) ?? 0;
+                if (onHand + pair.Value > max)
+                {
+                    result.Add(new Error(string.Format("Item {0}, warehouse {1}: the stock {2} and the received {3} exceed the maximum stock {4}.",
+                        pair.Key.Item1, pair.Key.Item2, onHand, pair.Value, max)) { IsWarning = true });
+                }
+            }
+            return result;
+        }
+    }
+
+    public partial class PickReceiptRequiredItems
+    {
+        /// <summary>
+        /// The name of the branch of the line's destination warehouse (shown, not stored: the line's table
+        /// has no branch field); a value set is the one the warehouse gives, so setting it keeps nothing.
+        /// </summary>
+        public string Branch
+        {
+            get { return string.IsNullOrEmpty(U_DstWhsCode) ? string.Empty : ItemUtils.GetBranchName(MasterBean.Token, U_DstWhsCode); }
+            set { }
+        }
     }
 }

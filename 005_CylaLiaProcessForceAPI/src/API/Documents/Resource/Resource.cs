@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Documents.QualityControl;
 using CylaLia.ProcessForce.API.Enumerators;
+using CylaLia.ProcessForce.API.Documents.Calendars;
+using CylaLia.Core.DI.Database;
 
 namespace CylaLia.ProcessForce.API.Documents.Resource
 {
@@ -186,5 +188,144 @@ namespace CylaLia.ProcessForce.API.Documents.Resource
         public string U_SqlVariable { get { return Get<string>(); } set { Set(value); } }
         public YesNoType U_IsSqlQueryEnabled { get { return Get<YesNoType>(); } set { Set(value); } }
         public string U_SqlQuery { get { return Get<string>(); } set { Set(value); } }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Documents.Resource
+{
+    public partial interface IResource
+    {
+        ResourcePlanningInformationTableType U_WarningTable { get; set; }
+
+        /// <summary>Sets the warning's SQL variable from its table and field.</summary>
+        void SetWarningSqlVariable();
+    }
+
+    public partial class Resource
+    {
+        public ResourcePlanningInformationTableType U_WarningTable { get { return Get<ResourcePlanningInformationTableType>(); } set { Set(value); } }
+        public string U_WarningSqlVariable { get { return Get<string>(); } set { Set(value); } }
+
+        public void SetWarningSqlVariable()
+        {
+            U_WarningSqlVariable = ResourcePlanningInformation.GetSqlVariable(U_WarningTable, U_WarningField);
+        }
+    }
+
+    public partial interface IResourcePlanningInformation
+    {
+        ResourcePlanningInformationTableType U_Table { get; set; }
+
+        /// <summary>Sets the current line's SQL variable from its table and field.</summary>
+        void SetSqlVariable();
+    }
+
+    public partial class ResourcePlanningInformation
+    {
+        public ResourcePlanningInformationTableType U_Table { get { return Get<ResourcePlanningInformationTableType>(); } set { Set(value); } }
+
+        public void SetSqlVariable()
+        {
+            U_SqlVariable = GetSqlVariable(U_Table, U_Field);
+        }
+
+        /// <summary>
+        /// "@table.field" (e.g. "@OMOR.U_Color", "@Dyn.#OprStart"), the form the planning information
+        /// screen stores and the chart reads; empty when no table is chosen.
+        /// </summary>
+        internal static string GetSqlVariable(ResourcePlanningInformationTableType table, string field)
+        {
+            string code = (string)API.Core.FieldValueConverter.ToDatabase(table);
+            if (string.IsNullOrEmpty(code))
+            {
+                return string.Empty;
+            }
+            return string.Format("@{0}.{1}", code, (field ?? string.Empty).Trim());
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Documents.Resource
+{
+    public partial interface IResource
+    {
+        ResourceType U_RscType { get; set; }
+
+        /// <summary>Reads the resource with the resource code given; false when there is none.</summary>
+        bool GetByRscCode(string rscCode);
+    }
+
+    public partial class Resource
+    {
+        public ResourceType U_RscType { get { return Get<ResourceType>(); } set { Set(value); } }
+
+        public bool GetByRscCode(string rscCode)
+        {
+            string code = CalendarLookup.FindCode(Token, TableName, "U_RscCode", rscCode);
+            if (string.IsNullOrEmpty(code))
+            {
+                return false;
+            }
+            return GetByKey(code) == 0;
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Documents.Resource
+{
+    public partial class Resource
+    {
+        /// <summary>
+        /// The group follows the group name shown on the form (GrpNameDS, which the user may edit or clear
+        /// after the group's choose-from-list filled it): no name, no group; a name of a group, that group.
+        /// </summary>
+        public void CorrectResourceGroup(SAPbouiCOM.Form form)
+        {
+            string name = form.DataSources.UserDataSources.Item("GrpNameDS").ValueEx.Trim();
+            if (name.Length == 0)
+            {
+                U_RscGrpCode = string.Empty;
+                return;
+            }
+            string code = QueryManager.ExecuteSimpleQuery<string>(string.Empty, "@DORBEFEN_ORGR", "U_RscGrpCode", "U_RscGrpName", name);
+            if (!string.IsNullOrEmpty(code))
+            {
+                U_RscGrpCode = code;
+            }
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Documents.Resource
+{
+    // What the resource screen's choose-from-list handler sets besides the stored fields: the picked
+    // bins' codes (kept with the object, not saved), the group's name (the name the form shows), and on
+    // a property line its condition type and the property's and word's names (shown, not saved).
+    public partial class Resource
+    {
+        public string BinCode { get { return GetFormValue(); } set { SetFormValue(value); } }
+        public string RBinCode { get { return GetFormValue(); } set { SetFormValue(value); } }
+
+        /// <summary>The resource group's name shown on the form (DS_RscGrpName).</summary>
+        public string ResourceGroupName { get { return DS_RscGrpName; } set { DS_RscGrpName = value; } }
+    }
+
+    public partial interface IResourceProperties
+    {
+        ConditionType U_PrpConType { get; set; }
+        string PropertyName { get; set; }
+        string WordName { get; set; }
+    }
+
+    public partial class ResourceProperties
+    {
+        protected override IEnumerable<string> DisplayFields
+        {
+            get { return new[] { "PropertyName", "WordName" }; }
+        }
+
+        public ConditionType U_PrpConType { get { return Get<ConditionType>(); } set { Set(value); } }
+        public string PropertyName { get { return Get<string>(); } set { Set(value); } }
+        public string WordName { get { return Get<string>(); } set { Set(value); } }
     }
 }

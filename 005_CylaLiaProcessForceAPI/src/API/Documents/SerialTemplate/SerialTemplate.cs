@@ -28,3 +28,35 @@ namespace CylaLia.ProcessForce.API.Documents.SerialTemplate
         public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
     }
 }
+
+namespace CylaLia.ProcessForce.API.Documents.SerialTemplate
+{
+    /// <summary>
+    /// Checks of the template's three number patterns (distribution, lot and manufacturer serial
+    /// numbers), as the template screen's validate buttons ask for them: a pattern is valid when it
+    /// is not empty, names no placeholder but those the screen offers, and, when it holds %Date%,
+    /// its date format gives a date text.
+    /// </summary>
+    public partial class SerialTemplate
+    {
+        public bool ValidateDistFormula()
+        {
+            return ValidateFormula("U_DistTempl", "U_DistDtFr");
+        }
+
+        public bool ValidateLotFormula()
+        {
+            return ValidateFormula("U_LotTempl", "U_LotDtFrmt");
+        }
+
+        public bool ValidateMnfFormula()
+        {
+            return ValidateFormula("U_MnfTempl", "U_MnfDtFr");
+        }
+
+        private bool ValidateFormula(string templateField, string dateFormatField)
+        {
+            return BatchTemplate.BatchTemplate.IsValidPattern(Convert.ToString(FieldDictionary[templateField].Value), Convert.ToString(FieldDictionary[dateFormatField].Value));
+        }
+    }
+}

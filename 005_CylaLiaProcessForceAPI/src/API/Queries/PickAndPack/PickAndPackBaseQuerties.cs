@@ -1,5 +1,6 @@
 using CylaLia.Core.DI.Database;
 using SAPbobsCOM;
+using System;
 
 namespace CylaLia.ProcessForce.API.Queries.PickAndPack
 {
@@ -47,6 +48,22 @@ namespace CylaLia.ProcessForce.API.Queries.PickAndPack
             query.AddParameter("DocEntry", docEntry);
             query.AddParameter("Revision", revision ?? string.Empty);
             return query.GetPreparedSQL().Replace("{", "{{").Replace("}", "}}").Replace("{{0}}", "{0}");
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Queries.PickAndPack
+{
+    public partial class PickAndPackBaseQuerties
+    {
+        /// <summary>
+        /// Restores the manufacturing orders' pick document references (menu DORBEFEN_RestPickRef, "MOR5 documents").
+        /// 001's upgrade moved the order's documents table (@DORBEFEN_MOR5) into the document lines' base and related
+        /// fields and dropped it; no file says what is rebuilt now, from what: it refuses.
+        /// </summary>
+        public void RestorePickDocumentReferences()
+        {
+            throw new NotSupportedException("What restoring the pick document references rebuilds is described in no file of the repository.");
         }
     }
 }

@@ -1,4 +1,5 @@
 using CylaLia.ProcessForce.API.Configuration;
+using CylaLia.Core.DI.Database;
 
 namespace CylaLia.ProcessForce.API.Tools.MRP
 {
@@ -14,6 +15,18 @@ namespace CylaLia.ProcessForce.API.Tools.MRP
         {
             GeneralSettings.Refresh(token ?? string.Empty);
             return !string.IsNullOrWhiteSpace(GeneralSettings.MrpProductionOrderComponent);
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Tools.MRP
+{
+    public static partial class MrpTools
+    {
+        /// <summary>Whether the company works with branches (OADM MltpBrnchs "Y"): then each branch names its own default component.</summary>
+        public static bool AreBranchesEnabled(string token)
+        {
+            return QueryManager.ExecuteSimpleQuery<string>(token, "OADM", "MltpBrnchs") == "Y";
         }
     }
 }

@@ -1,6 +1,7 @@
 // Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
 // Numbers between text and double: as the client shows them (its decimal separator), as its
 // data sources and XML hold them (a dot), and as typed.
+
 using System;
 using System.Globalization;
 
@@ -51,6 +52,34 @@ namespace CylaLia.Core.UI.Tools.Converters
         public string ConvertToUIDot(double value)
         {
             return value.ToString("0.######", CultureInfo.InvariantCulture);
+        }
+    }
+}
+
+// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo: a
+// number as a user data source's ValueEx takes it (dot as separator), as the pick order's bin
+// allocation screen writes its quantities (DoubleConverter.Convert is the
+// pick receipt's, in DoubleConverter.cs).
+namespace CylaLia.Core.UI.Tools.Converters
+{
+    public static class DoubleValueExExtensions
+    {
+        public static string ToValueEx(this double value)
+        {
+            return DoubleConverter.Converter.ConvertToUIDot(value);
+        }
+    }
+}
+
+// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
+namespace CylaLia.Core.UI.Tools.Converters
+{
+    public partial class DoubleConverter
+    {
+        /// <summary>A number as a data table's text cell takes it (dot as separator), as the pick receipt's batch selector writes a bin quantity.</summary>
+        public string Convert(double value)
+        {
+            return ConvertToUIDot(value);
         }
     }
 }

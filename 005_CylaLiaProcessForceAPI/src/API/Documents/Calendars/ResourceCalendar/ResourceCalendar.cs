@@ -109,3 +109,28 @@ namespace CylaLia.ProcessForce.API.Documents.Calendars.ResourceCalendar
         public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
     }
 }
+
+namespace CylaLia.ProcessForce.API.Documents.Calendars.ResourceCalendar
+{
+    public partial interface IResourceCalendar
+    {
+        /// <summary>The key (Code) of the resource master data record of the calendar's resource (U_ResourceCode); empty when there is none.</summary>
+        string DS_ResourceTableCode { get; }
+    }
+
+    public partial class ResourceCalendar
+    {
+        /// <summary>The resource screen opens its record by the table key; the calendar holds the resource code.</summary>
+        public string DS_ResourceTableCode
+        {
+            get
+            {
+                if (string.IsNullOrEmpty(U_ResourceCode))
+                {
+                    return string.Empty;
+                }
+                return CalendarLookup.FindCode(Token, "DORBEFEN_ORSC", "U_RscCode", U_ResourceCode) ?? string.Empty;
+            }
+        }
+    }
+}

@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using CylaLia.Core.DI.Database;
 using CylaLia.ProcessForce.API.Core;
 using SAPbouiCOM;
+using System.Linq;
+using System.Globalization;
+using CylaLia.Core.Exceptions;
 
 namespace CylaLia.ProcessForce.API.Documents.Costing.ItemCosting
 {
@@ -463,5 +466,236 @@ namespace CylaLia.ProcessForce.API.Documents.Costing.ItemCosting
         public double U_TCFixOHEx { get { return Get<double>(); } set { Set(value); } }
         public double U_TCVarOHEx { get { return Get<double>(); } set { Set(value); } }
         public double U_TCTotalEx { get { return Get<double>(); } set { Set(value); } }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Documents.Costing.ItemCosting
+{
+    public partial interface IItemCosting
+    {
+        /// <summary>Recalculates every costing details line (its overheads and total from its item cost).</summary>
+        void RecalculateCostingDetails();
+
+        /// <summary>Takes the costing details' share out of the used rolled costs of the warehouses (of every
+        /// warehouse when none are given): their at-this-level material and overheads go to zero and the
+        /// at-this-level and total costs drop by as much.</summary>
+        void NeutralizeRolledCosts(List<string> warehouses = null);
+
+        /// <summary>Puts the costing details' share into the used rolled costs of the warehouses (of every
+        /// warehouse when none are given): each row gains its warehouse's used costing line's item cost on
+        /// material, its fixed and variable overhead subtotals on the overheads, at this level and in the total
+        /// cost, as the item costing screen moves them when a costing line is edited.</summary>
+        void RecalculateRolledCosts(List<string> warehouses = null);
+    }
+
+    public partial class ItemCosting
+    {
+        public void RecalculateCostingDetails()
+        {
+            foreach (IItemCostingCostingDetails line in CostingDetails)
+            {
+                line.Recalculate();
+            }
+        }
+
+        public void NeutralizeRolledCosts(List<string> warehouses = null)
+        {
+            foreach (IItemCostingRolledCostPrecision row in UsedRolledCosts(warehouses))
+            {
+                row.Neutralize();
+            }
+        }
+
+        public void RecalculateRolledCosts(List<string> warehouses = null)
+        {
+            foreach (IItemCostingRolledCostPrecision row in UsedRolledCosts(warehouses))
+            {
+                IItemCostingCostingDetails line = CostingDetails.FirstOrDefault(x => x.DS_IsUsed && x.U_WhsCode == row.U_WhsCode);
+                if (line == null)
+                {
+                    continue;
+                }
+                decimal material = (decimal)line.U_ItemCost, fixOH = (decimal)line.U_FixOHSubTotal, varOH = (decimal)line.U_VarOHSubTotal;
+                row.ATLMaterial = row.ATLMaterial + material;
+                row.ATLFixOH = row.ATLFixOH + fixOH;
+                row.ATLVarOH = row.ATLVarOH + varOH;
+                row.ATLTotal = row.ATLTotal + material + fixOH + varOH;
+                row.TCMaterial = row.TCMaterial + material;
+                row.TCFixOH = row.TCFixOH + fixOH;
+                row.TCVarOH = row.TCVarOH + varOH;
+                row.TCTotal = row.TCTotal + material + fixOH + varOH;
+            }
+        }
+
+        private IEnumerable<IItemCostingRolledCostPrecision> UsedRolledCosts(List<string> warehouses)
+        {
+            return RolledCostPrecision.Where(x => x.DS_IsUsed && (warehouses == null || warehouses.Contains(x.U_WhsCode)));
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Documents.Costing.ItemCosting
+{
+    public partial interface IItemCostingCostingDetails
+    {
+        /// <summary>Recalculates the current line's overheads from its item cost and its totals.</summary>
+        void Recalculate();
+    }
+
+    public partial interface IItemCostingRolledCostPrecision
+    {
+        decimal ATLMaterial { get; set; }
+        decimal ATLFixOH { get; set; }
+        decimal ATLVarOH { get; set; }
+        decimal ATLTotal { get; set; }
+        decimal TCMaterial { get; set; }
+        decimal TCFixOH { get; set; }
+        decimal TCVarOH { get; set; }
+        decimal TCTotal { get; set; }
+    }
+
+    public partial class ItemCostingCostingDetails
+    {
+        /// <summary>
+        /// The current line's overheads and total from its item cost: each percentage overhead is that
+        /// percentage of the item cost (Fixed/Variable O/H % Cost), each overhead subtotal is its own
+        /// value, its other value and its percentage cost, and the total is the item cost and both
+        /// subtotals.
+        /// </summary>
+        public void Recalculate()
+        {
+            U_FixOHPrctCost = U_ItemCost * U_FixOHPrct / 100.0;
+            U_VarOHPrctCost = U_ItemCost * U_VarOHPrct / 100.0;
+            U_FixOHSubTotal = U_FixOH + U_FixOHOther + U_FixOHPrctCost;
+            U_VarOHSubTotal = U_VarOH + U_VarOHOther + U_VarOHPrctCost;
+            U_Total = U_ItemCost + U_FixOHSubTotal + U_VarOHSubTotal;
+        }
+    }
+
+    public partial class ItemCostingRolledCostPrecision
+    {
+        // The rolled costs are kept as text to hold their full precision; these are them as numbers.
+        public decimal ATLMaterial { get { return ToDecimal(U_ATLMaterial); } set { U_ATLMaterial = ToText(value); } }
+        public decimal ATLFixOH { get { return ToDecimal(U_ATLFixOH); } set { U_ATLFixOH = ToText(value); } }
+        public decimal ATLVarOH { get { return ToDecimal(U_ATLVarOH); } set { U_ATLVarOH = ToText(value); } }
+        public decimal ATLTotal { get { return ToDecimal(U_ATLTotal); } set { U_ATLTotal = ToText(value); } }
+        public decimal TCMaterial { get { return ToDecimal(U_TCMaterial); } set { U_TCMaterial = ToText(value); } }
+        public decimal TCFixOH { get { return ToDecimal(U_TCFixOH); } set { U_TCFixOH = ToText(value); } }
+        public decimal TCVarOH { get { return ToDecimal(U_TCVarOH); } set { U_TCVarOH = ToText(value); } }
+        public decimal TCTotal { get { return ToDecimal(U_TCTotal); } set { U_TCTotal = ToText(value); } }
+
+        private static decimal ToDecimal(string value)
+        {
+            return string.IsNullOrEmpty(value) ? 0m : decimal.Parse(value, NumberStyles.Float, CultureInfo.InvariantCulture);
+        }
+
+        private static string ToText(decimal value)
+        {
+            return value.ToString(CultureInfo.InvariantCulture);
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Documents.Costing.ItemCosting
+{
+    public partial interface IItemCosting
+    {
+        /// <summary>The key (Code) of the costing's cost category (@DORBEFEN_OCCT by its U_CostCode); empty when there is none.</summary>
+        string DS_CostCategoryTableCode { get; }
+
+        /// <summary>The routing of the item's bill of materials that its costs roll up with (U_IsRollUpDefault "Y"); empty when there is none.</summary>
+        string DS_DefaultRoutingCode { get; }
+
+        /// <summary>Updates the costs: each costing line takes its item cost anew from its cost type, as the
+        /// item costing screen fills it when the type is picked (actual cost: the item's cost for FIFO, moving
+        /// average and batch valued items outside cost category 000; price list: the item's price in the line's
+        /// price list; manual: kept), is recalculated, and the rolled costs take the lines' new share.</summary>
+        Result Refresh();
+
+        /// <summary>The same update under the new costing.</summary>
+        Result Refresh2();
+
+        /// <summary>Puts the costing details' share into the used rolled costs of the warehouse.</summary>
+        void RecalculateRolledCostsForWarehouse(string warehouse);
+    }
+
+    public partial interface IItemCostingRolledCostPrecision
+    {
+        /// <summary>Takes the costing details' share out of the current row: its at-this-level material and
+        /// overheads go to zero and the at-this-level and total costs drop by as much.</summary>
+        void Neutralize();
+    }
+
+    public partial class ItemCosting
+    {
+        public string DS_CostCategoryTableCode
+        {
+            get { return QueryManager.ExecuteSimpleQuery<string>(Token, "@DORBEFEN_OCCT", "Code", "U_CostCode", U_CostCategoryCode) ?? string.Empty; }
+        }
+
+        public string DS_DefaultRoutingCode
+        {
+            get
+            {
+                return QueryManager.ExecuteSimpleQuery<string>(Token, "@DORBEFEN_BOM11", "U_RtgCode",
+                    new[] { "Code", "U_IsRollUpDefault" }, new object[] { DS_BomTableCode, "Y" }) ?? string.Empty;
+            }
+        }
+
+        public Result Refresh()
+        {
+            string valuation = DS_ItemValuationMethod;
+            bool perWarehouse = CostingTools.GetIsItemCostManagedPerWarehouse(Token);
+            foreach (IItemCostingCostingDetails line in CostingDetails)
+            {
+                switch (line.U_Type)
+                {
+                    case "AC":
+                    case "AN":
+                        if ((valuation == "F" || valuation == "A" || valuation == "B") && U_CostCategoryCode != "000")
+                        {
+                            line.U_ItemCost = CostingTools.GetCostingPrice(Token, U_ItemCode, perWarehouse ? line.U_WhsCode : "");
+                        }
+                        break;
+                    case "PL":
+                    case "PN":
+                        if (!string.IsNullOrEmpty(line.U_PriceList))
+                        {
+                            line.U_ItemCost = CylaLia.Core.DI.Tools.ItemUtils.GetPriceFormPriceList(Token, U_ItemCode, line.U_PriceList);
+                        }
+                        break;
+                }
+                line.Recalculate();
+            }
+            NeutralizeRolledCosts();
+            RecalculateRolledCosts();
+            return new Result();
+        }
+
+        public Result Refresh2()
+        {
+            return Refresh();
+        }
+
+        public void RecalculateRolledCostsForWarehouse(string warehouse)
+        {
+            RecalculateRolledCosts(new List<string> { warehouse });
+        }
+    }
+
+    public partial class ItemCostingRolledCostPrecision
+    {
+        public void Neutralize()
+        {
+            decimal material = ATLMaterial, fixOH = ATLFixOH, varOH = ATLVarOH;
+            ATLMaterial = 0m;
+            ATLFixOH = 0m;
+            ATLVarOH = 0m;
+            ATLTotal = ATLTotal - material - fixOH - varOH;
+            TCMaterial = TCMaterial - material;
+            TCFixOH = TCFixOH - fixOH;
+            TCVarOH = TCVarOH - varOH;
+            TCTotal = TCTotal - material - fixOH - varOH;
+        }
     }
 }

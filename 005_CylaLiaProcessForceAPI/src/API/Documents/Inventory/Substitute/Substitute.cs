@@ -89,3 +89,18 @@ namespace CylaLia.ProcessForce.API.Documents.Inventory.Substitute
         public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
     }
 }
+
+namespace CylaLia.ProcessForce.API.Documents.Inventory.Substitute
+{
+    public partial interface ISubstituteRevision
+    {
+        /// <summary>The substitute item's name as the screen shows it next to its code (not stored).</summary>
+        string SItemName { get; set; }
+    }
+
+    public partial class SubstituteRevision
+    {
+        // Not stored, and nothing reads it back: the screen sets it beside the line's item code.
+        public string SItemName { get; set; }
+    }
+}

@@ -3,6 +3,10 @@ using System.Collections.Generic;
 using System.Globalization;
 using CylaLia.Core.DI.Database;
 using SAPbouiCOM;
+using CylaLia.Core.Exceptions;
+using CylaLia.ProcessForce.API.Core;
+using CylaLia.ProcessForce.API.Core.Factory;
+using CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder;
 
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
 {
@@ -313,6 +317,190 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
         public static string ConvertTimeSpanAsString(TimeSpan value)
         {
             return string.Format(CultureInfo.InvariantCulture, "{0}:{1:00}", (int)value.TotalHours, Math.Abs(value.Minutes));
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
+{
+    public static partial class MaintenanceOrderTools
+    {
+        /// <summary>What triggered a scheduled order (the valid values of the orders' U_PmSchTriggeredBy, as installed).</summary>
+        public static Dictionary<string, string> GetTriggeredBy(string token = "")
+        {
+            return GetFieldValidValues(token, "@DORBEFEN_OMTR", "PmSchTriggeredBy");
+        }
+
+        /// <summary>
+        /// Moves the given maintenance orders (by DocEntry) from the status fromStatus to toStatus
+        /// (codes of U_MOStatus). An order in another status is left as it is (a warning); an order
+        /// that cannot be read or saved gives an error.
+        /// </summary>
+        public static Result UpdateMOStatuses(string token, List<string> docEntries, string fromStatus, string toStatus)
+        {
+            var result = new Result();
+            var newStatus = (MaintenanceOrderStatus)FieldValueConverter.ToFieldType(toStatus, typeof(MaintenanceOrderStatus));
+            foreach (string docEntry in docEntries)
+            {
+                IMaintenanceOrder order = UdoFactoryClass.CreateDocument(token, ObjectTypes.MaintenanceOrder);
+                if (order.GetByKey(docEntry) != 0)
+                {
+                    result.Add(new Error(order.ErrorDescription));
+                    continue;
+                }
+                if ((string)FieldValueConverter.ToDatabase(order.U_MOStatus) != fromStatus)
+                {
+                    result.Add(new Error(string.Format("Maintenance order {0} is not in status {1}.", order.DocNum, fromStatus)) { IsWarning = true });
+                    continue;
+                }
+                order.U_MOStatus = newStatus;
+                if (order.Update() != 0)
+                {
+                    result.Add(new Error(order.ErrorDescription));
+                }
+            }
+            return result;
+        }
+
+        /// <summary>Removes the template's checklist lines of the task line taskLineNum (U_TaskLineNum); the other lines stay.</summary>
+        public static void DeleteChecklistFromUdo(CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTemplate.IMaintenanceOrderTemplate template, int taskLineNum)
+        {
+            var checklists = template.Checklists;
+            for (int line = checklists.Count - 1; line >= 0; line--)
+            {
+                checklists.SetCurrentLine(line);
+                if (checklists.U_TaskLineNum == taskLineNum)
+                    checklists.DelRowAtPos(line);
+            }
+        }
+
+        /// <summary>Removes the template's route checklist lines of the route task line routeTaskLineNum (U_RouteTaskLineNum); the other lines stay.</summary>
+        public static void DeleteRouteChecklistFromUdo(CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTemplate.IMaintenanceOrderTemplate template, int routeTaskLineNum)
+        {
+            var routeChecklists = template.RouteChecklists;
+            for (int line = routeChecklists.Count - 1; line >= 0; line--)
+            {
+                routeChecklists.SetCurrentLine(line);
+                if (routeChecklists.U_RouteTaskLineNum == routeTaskLineNum)
+                    routeChecklists.DelRowAtPos(line);
+            }
+        }
+
+        /// <summary>
+        /// Removes the template's route template line whose line number is templateLineNum with the
+        /// lines that belong to it: its route tasks (U_TemplateLineNo) and their route checklist
+        /// lines, its route materials and route tools.
+        /// </summary>
+        public static void DeleteRouteTemplateFromUdo(CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTemplate.IMaintenanceOrderTemplate template, int templateLineNum)
+        {
+            var routeTasks = template.RouteTasks;
+            for (int line = routeTasks.Count - 1; line >= 0; line--)
+            {
+                routeTasks.SetCurrentLine(line);
+                if (routeTasks.U_TemplateLineNo == templateLineNum)
+                {
+                    DeleteRouteChecklistFromUdo(template, routeTasks.U_LineNum);
+                    routeTasks.DelRowAtPos(line);
+                }
+            }
+            DeleteRouteMaterialsFromUdo(template, templateLineNum);
+            var routeTools = template.RouteTools;
+            for (int line = routeTools.Count - 1; line >= 0; line--)
+            {
+                routeTools.SetCurrentLine(line);
+                if (routeTools.U_TemplateLineNo == templateLineNum)
+                    routeTools.DelRowAtPos(line);
+            }
+            var routeTemplates = template.RouteTemplates;
+            for (int line = routeTemplates.Count - 1; line >= 0; line--)
+            {
+                routeTemplates.SetCurrentLine(line);
+                if (routeTemplates.U_LineNum == templateLineNum)
+                    routeTemplates.DelRowAtPos(line);
+            }
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
+{
+    public static partial class MaintenanceOrderTools
+    {
+        /// <summary>Codes of the maintainable items of the class and category given (the form the maintainable item screen's linked-item look-up calls).</summary>
+        public static List<string> GetMaintainableItems(string classCodes, string categoryCodes)
+        {
+            return GetMaintainableItems("", false, classCodes, categoryCodes);
+        }
+
+        /// <summary>Codes of the maintainable items of the class, category and effective meter type given (each filter only when set); inactive items (U_Inactive Y) only when asked.</summary>
+        public static List<string> GetMaintainableItems(bool includeInactive, string miClass, string miCategory, string meterType)
+        {
+            return GetMaintainableItems("", false, miClass, miCategory, meterType, "", includeInactive);
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
+{
+    // The maintenance order's counterparts of the template's line removals, as the order's context
+    // menu handler calls them (route lines name their route template line by U_MainOrderLineNo).
+    public static partial class MaintenanceOrderTools
+    {
+        /// <summary>Removes the order's checklist lines of the task line taskLineNum (U_TaskLineNum); the other lines stay.</summary>
+        public static void DeleteChecklistFromUdo(IMaintenanceOrder order, int taskLineNum)
+        {
+            var checklists = order.Checklists;
+            for (int line = checklists.Count - 1; line >= 0; line--)
+            {
+                checklists.SetCurrentLine(line);
+                if (checklists.U_TaskLineNum == taskLineNum)
+                    checklists.DelRowAtPos(line);
+            }
+        }
+
+        /// <summary>Removes the order's route checklist lines of the route task line routeTaskLineNum; the other lines stay.</summary>
+        public static void DeleteRouteChecklistFromUdo(IMaintenanceOrder order, int routeTaskLineNum)
+        {
+            var routeChecklists = order.RouteChecklists;
+            for (int line = routeChecklists.Count - 1; line >= 0; line--)
+            {
+                routeChecklists.SetCurrentLine(line);
+                if (routeChecklists.U_RouteTaskLineNum == routeTaskLineNum)
+                    routeChecklists.DelRowAtPos(line);
+            }
+        }
+
+        /// <summary>
+        /// Removes the order's route template line (route order line) whose line number is lineNum with
+        /// its route tasks and their route checklist lines, its route materials and route tools.
+        /// </summary>
+        public static void DeleteRouteTemplateFromUdo(IMaintenanceOrder order, int lineNum)
+        {
+            var routeTasks = order.RouteTasks;
+            for (int line = routeTasks.Count - 1; line >= 0; line--)
+            {
+                routeTasks.SetCurrentLine(line);
+                if (routeTasks.U_MainOrderLineNo == lineNum)
+                {
+                    DeleteRouteChecklistFromUdo(order, routeTasks.U_LineNum);
+                    routeTasks.DelRowAtPos(line);
+                }
+            }
+            DeleteRouteMaterialsFromUdo(order, lineNum);
+            var routeTools = order.RouteTools;
+            for (int line = routeTools.Count - 1; line >= 0; line--)
+            {
+                routeTools.SetCurrentLine(line);
+                if (routeTools.U_MainOrderLineNo == lineNum)
+                    routeTools.DelRowAtPos(line);
+            }
+            var routeOrders = order.RouteMaintenanceOrders;
+            for (int line = routeOrders.Count - 1; line >= 0; line--)
+            {
+                routeOrders.SetCurrentLine(line);
+                if (routeOrders.U_LineNum == lineNum)
+                    routeOrders.DelRowAtPos(line);
+            }
         }
     }
 }

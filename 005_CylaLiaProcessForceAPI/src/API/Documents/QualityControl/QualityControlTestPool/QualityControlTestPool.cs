@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Enumerators;
+using SAPbouiCOM;
+using CylaLia.Core.DI.Database;
+using CylaLia.ProcessForce.API.Generators;
 
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTestPool
 {
@@ -152,6 +155,157 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTestPo
         protected override IDictionary<string, string> FormDataSources
         {
             get { return formDataSources; }
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTestPool
+{
+    public partial class QualityControlTestPool
+    {
+        /// <summary>
+        /// The pool's copy entry: the pool on the form is read with its lines, the form goes to add
+        /// mode and gets the pool back without its key and numbers (as the add-on's other copy
+        /// entries do, FormDataDuplicator).
+        /// </summary>
+        public static void DuplicateDocument(Form form)
+        {
+            UIUDOBean pool = new QualityControlTestPool(string.Empty);
+            pool.LoadFromForm(form, true);
+            form.Mode = BoFormMode.fm_ADD_MODE;
+            pool.LoadToFormWithDuplicate(form);
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTestPool
+{
+    // The close check written from its caller: the pool screen's data handler (QualityControlTestPoolDataEventHandler.6),
+    // which asks before a pool is closed (status CL) when this check gives 1 to 5, one message each.
+    public partial class QualityControlTestPool
+    {
+        /// <summary>
+        /// A new pool without a number takes the next pool number before it is added: the number its QC tests
+        /// (U_QcPoolNo), its batch report and close check name it by, which its screen shows but does not let the
+        /// user type (as a complaint takes its number).
+        /// </summary>
+        public override bool LoadToFormBeforeAdd(SAPbouiCOM.Form form)
+        {
+            if (U_QcTestPoolNo == 0)
+            {
+                var qm = new QueryManager();
+                qm.CommandText = "SELECT MAX(\"U_QcTestPoolNo\") AS \"MaxNo\" FROM \"@DORBEFEN_OQCP\"";
+                using (var rs = qm.Execute(Token))
+                {
+                    object max = rs.RecordCount == 0 ? null : rs.Fields.Item("MaxNo").Value;
+                    U_QcTestPoolNo = (max == null || max is DBNull ? 0 : Convert.ToInt32(max)) + 1;
+                }
+            }
+            return base.LoadToFormBeforeAdd(form);
+        }
+
+        /// <summary>
+        /// Whether the pool's test status can close it. 0: yes; 5: the pool's test status is neither
+        /// passed (PS) nor failed (FL); passed with fewer of its QC tests (U_QcPoolNo, the pool's
+        /// number) passed than the acceptance number required: 1 while some of its tests are not
+        /// closed (CL), else 2; failed with fewer of them failed than the rejection number required:
+        /// 3 while some are not closed, else 4.
+        /// </summary>
+        // A judgement (no file gives the counting): a test counts by its own test status PS or FL,
+        // against the pool's required numbers as they stand (U_AcReObligatory is not read).
+        public int CheckIfTestStatusOfQCTestPoolIsCorrect()
+        {
+            bool passed = U_TestStatus == "PS";
+            if (!passed && U_TestStatus != "FL")
+                return 5;
+            var qm = new QueryManager();
+            qm.CommandText = "SELECT " +
+                "SUM(CASE WHEN \"U_TestStatus\" = @testStatus THEN 1 ELSE 0 END) AS \"Counted\", " +
+                "SUM(CASE WHEN IFNULL(\"U_Status\", '') <> @closed THEN 1 ELSE 0 END) AS \"NotClosed\" " +
+                "FROM \"@DORBEFEN_OQCT\" WHERE \"U_QcPoolNo\" = @poolNo";
+            qm.AddParameter("testStatus", U_TestStatus);
+            qm.AddParameter("closed", "CL");
+            qm.AddParameter("poolNo", U_QcTestPoolNo);
+            int counted, notClosed;
+            using (var rs = qm.Execute(string.Empty))
+            {
+                counted = Convert.ToInt32(rs.Fields.Item("Counted").Value is DBNull ? 0 : rs.Fields.Item("Counted").Value);
+                notClosed = Convert.ToInt32(rs.Fields.Item("NotClosed").Value is DBNull ? 0 : rs.Fields.Item("NotClosed").Value);
+            }
+            if (counted >= (passed ? U_AcceptanceNumberReq : U_RejectionNumberReq))
+                return 0;
+            return (passed ? 1 : 3) + (notClosed > 0 ? 0 : 1);
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTestPool
+{
+    // Written from its callers: the pool screen's item handler (QualityControlTestPoolEventHandler.5, .6),
+    // which calls it when a transaction type, batch or lot is chosen and shows the pool again.
+    public partial class QualityControlTestPool
+    {
+        /// <summary>
+        /// When the pool takes its parameters from its quality plan (U_ParamsFromQPlan, U_QualityPlanCode,
+        /// 001's DORBEFEN_OQPL with its lines DORBEFEN_QPL1): the plan line whose quantity range holds the
+        /// lot size gives the letter code, the number of samples and the acceptance and rejection numbers
+        /// required, the plan whether they are obligatory; with no such line they are emptied.
+        /// </summary>
+        // A judgement (no file gives the lot size): the quantity of the pool's item that its transaction
+        // document moved, as the inventory transaction log records it (as the batch and lot lists are read,
+        // QualityControlTools.GetBatchLotSerialData), of the chosen batch (U_RefersTo B) or lot (L) only;
+        // a document outside that log (manufacturing order, pick receipt) moved none.
+        public void CalculateParametersFromQualityPlan()
+        {
+            if (U_ParamsFromQPlan != YesNoType.Yes || string.IsNullOrEmpty(U_QualityPlanCode))
+                return;
+            double quantity = GetTransactionQuantity();
+            var qm = new QueryManager();
+            qm.CommandText = "SELECT H.\"U_AcReObligatory\", L.\"U_LetterCode\", L.\"U_NumberOfSamples\", " +
+                "L.\"U_AcceptanceNumber\", L.\"U_RejectionNumber\" FROM \"@DORBEFEN_OQPL\" H " +
+                "LEFT JOIN \"@DORBEFEN_QPL1\" L ON L.\"Code\" = H.\"Code\" AND L.\"U_QuantityFrom\" <= @qty AND L.\"U_QuantityTo\" >= @qty " +
+                "WHERE H.\"Code\" = @plan ORDER BY L.\"U_QuantityFrom\"";
+            qm.AddParameter("qty", quantity);
+            qm.AddParameter("plan", U_QualityPlanCode);
+            using (var rs = qm.Execute(Token))
+            {
+                if (rs.RecordCount == 0)
+                    return;
+                U_AcReObligatory = Convert.ToString(rs.Fields.Item(0).Value);
+                U_LetterCode = Convert.ToString(rs.Fields.Item(1).Value);
+                U_NumberOfSamples = ToInt(rs.Fields.Item(2).Value);
+                U_AcceptanceNumberReq = ToInt(rs.Fields.Item(3).Value);
+                U_RejectionNumberReq = ToInt(rs.Fields.Item(4).Value);
+            }
+        }
+
+        private static int ToInt(object value)
+        {
+            return value is DBNull || value == null ? 0 : Convert.ToInt32(value);
+        }
+
+        private double GetTransactionQuantity()
+        {
+            if (!int.TryParse(QCTestDocumentsGenerator.GetDocumentPropertiesByTransactionType(U_TransType).DocumentType, out int docType))
+                return 0;
+            string part = U_RefersTo == "B" && !string.IsNullOrEmpty(U_BatchNumber) ? "B.\"DistNumber\" = @part"
+                : U_RefersTo == "L" && !string.IsNullOrEmpty(U_LotNumber) ? "B.\"LotNumber\" = @part" : null;
+            var qm = new QueryManager();
+            qm.CommandText = part == null
+                ? "SELECT SUM(ABS(L.\"DocQty\")) FROM \"OITL\" L WHERE L.\"DocType\" = @docType AND L.\"DocEntry\" = @docEntry AND L.\"ItemCode\" = @itemCode"
+                : "SELECT SUM(ABS(I.\"Quantity\")) FROM \"OITL\" L JOIN \"ITL1\" I ON I.\"LogEntry\" = L.\"LogEntry\" " +
+                  "JOIN \"OBTN\" B ON B.\"ItemCode\" = I.\"ItemCode\" AND B.\"SysNumber\" = I.\"SysNumber\" " +
+                  "WHERE L.\"DocType\" = @docType AND L.\"DocEntry\" = @docEntry AND L.\"ItemCode\" = @itemCode AND " + part;
+            qm.AddParameter("docType", docType);
+            qm.AddParameter("docEntry", U_MnfOrder);
+            qm.AddParameter("itemCode", U_ItemCode ?? string.Empty);
+            if (part != null)
+                qm.AddParameter("part", U_RefersTo == "B" ? U_BatchNumber : U_LotNumber);
+            using (var rs = qm.Execute(Token))
+            {
+                object value = rs.Fields.Item(0).Value;
+                return value is DBNull || value == null ? 0 : Convert.ToDouble(value);
+            }
         }
     }
 }

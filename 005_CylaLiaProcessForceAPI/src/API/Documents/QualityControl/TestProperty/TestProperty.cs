@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using CylaLia.ProcessForce.API.Core;
+using CylaLia.ProcessForce.API.Documents.BusinessPartnerRelations;
 
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProperty
 {
@@ -71,5 +72,40 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProperty
         public string U_WordCode { get { return Get<string>(); } set { Set(value); } }
         public string DS_WordName { get; set; }
         public string DS_WordRemarks { get; set; }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProperty
+{
+    public partial interface ITestProperty
+    {
+        /// <summary>Business partners related to the test property (table DORBEFEN_TPR2).</summary>
+        IBusinessPartnerRelations BusinessPartnerRelations { get; }
+    }
+
+    public partial class TestProperty
+    {
+        private readonly TestPropertyBusinessPartnerRelations businessPartnerRelations;
+
+        public IBusinessPartnerRelations BusinessPartnerRelations
+        {
+            get { return businessPartnerRelations; }
+        }
+    }
+
+    /// <summary>Business partners related to the test property (table DORBEFEN_TPR2).</summary>
+    public class TestPropertyBusinessPartnerRelations : BusinessPartnerRelationsLines, IBusinessPartnerRelationsThridLevel
+    {
+        public TestPropertyBusinessPartnerRelations(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_TPR2"; }
+        }
+
+        // The property's partner lines hang under no line of it.
+        int IBusinessPartnerRelationsThridLevel.U_BaseLineNum { get { return 0; } set { } }
     }
 }

@@ -1,3 +1,5 @@
+using System;
+
 namespace CylaLia.ProcessForce.API.DynamicCosting.RollUp.Data
 {
     /// <summary>How long (in milliseconds) each step of a cost roll-up run took: loading its data, the
@@ -21,5 +23,26 @@ namespace CylaLia.ProcessForce.API.DynamicCosting.RollUp.Data
         public long DataPreparingTime { get; set; }
         public long DataSavingTime { get; set; }
         public long TotalTime { get; set; }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.DynamicCosting.RollUp.Data
+{
+    public partial class Performance
+    {
+        /// <summary>The memory in use (bytes) before and after a roll-up's operations.</summary>
+        public static long MemoryBeforeOperations { get; private set; }
+
+        public static long MemoryAfterOperations { get; private set; }
+
+        public static void MeasureMemoryBeforeOperations()
+        {
+            MemoryBeforeOperations = GC.GetTotalMemory(false);
+        }
+
+        public static void MeasureMemoryAfterOperations()
+        {
+            MemoryAfterOperations = GC.GetTotalMemory(false);
+        }
     }
 }

@@ -1,5 +1,6 @@
 // Replacement of the maker's framework (CylaLia.Core), written from its callers: the definition of
 // a user field (of a user table or of a system table) and of a find column.
+
 using System.Collections;
 using System.Collections.Generic;
 using SAPbobsCOM;
@@ -123,5 +124,42 @@ namespace CylaLia.Core.DI.Setup.UDO.Model
         public string ColumnDescription { get; set; }
         public IUDOFindColumn SetColumnAlias(string alias) { ColumnAlias = alias; return this; }
         public IUDOFindColumn SetColumnDescription(string description) { ColumnDescription = description; return this; }
+    }
+}
+
+// Replacement of the maker's framework (CylaLia.Core), written from its callers: a field's name
+// (without the U_ prefix) and description as the pick selectors read them.
+namespace CylaLia.Core.DI.Setup.UDO.Model
+{
+    public partial interface ICustomField
+    {
+        string GetName();
+        string GetDescription();
+    }
+
+    public partial class TableCustomField
+    {
+        public string GetName() { return Name; }
+        public string GetDescription() { return Description; }
+    }
+}
+
+// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo:
+// a user field's type, sub type and size, as the pick order's batch selector reads a system table's
+// user fields (GetType hides object.GetType on the interface, as its callers switch on it).
+namespace CylaLia.Core.DI.Setup.UDO.Model
+{
+    public partial interface ICustomField
+    {
+        new BoFieldTypes GetType();
+        BoFldSubTypes GetSubType();
+        int GetEditSize();
+    }
+
+    public partial class TableCustomField
+    {
+        public new BoFieldTypes GetType() { return Type; }
+        public BoFldSubTypes GetSubType() { return SubType; }
+        public int GetEditSize() { return EditSize; }
     }
 }

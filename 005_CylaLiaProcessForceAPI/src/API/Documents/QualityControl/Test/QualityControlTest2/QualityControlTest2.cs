@@ -3,6 +3,10 @@ using System.Collections.Generic;
 using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Tools;
 using CylaLia.ProcessForce.API.Core;
+using CylaLia.ProcessForce.API.Enumerators;
+using CylaLia.Core.DI.Database;
+using CylaLia.ProcessForce.API.Documents.BusinessPartnerRelations;
+using SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlTest2
 {
@@ -343,5 +347,270 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlT
         public string DS_RsnTableCode { get; set; }
         public string DS_CreateDate { get; set; }
         public string DS_UpdateDate { get; set; }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlTest2
+{
+    // Written from its caller, the QC test screen's data handler, which asks it before a test is
+    // updated to closed (CL): 0 nothing to report, 1 some properties still have their result to be
+    // determined, 2 the test's own status is not specified. A line's result to be determined is the
+    // pass/fail code T (the general settings' default property test status, 001); the test's is TD
+    // (its default in 001) or none.
+    public partial interface IQualityControlTest2
+    {
+        int CheckIfTestStatusOfQCTestIsCorrect();
+    }
+
+    public partial class QualityControlTest2
+    {
+        public int CheckIfTestStatusOfQCTestIsCorrect()
+        {
+            foreach (IQualityControlTest2TestResults line in TestResults)
+                if (line.U_PassFail == "T") return 1;
+            foreach (IQualityControlTest2ItemProperties line in ItemProperties)
+                if (line.U_PassFail == "T") return 1;
+            return string.IsNullOrEmpty(U_TestStatus) || U_TestStatus == "TD" ? 2 : 0;
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlTest2
+{
+    // Written from its callers, the QC test tools (QualityControlTestTools.3), which set the current
+    // test result or item property line's result status after its tested value or reference code
+    // changes and then colour the line. The rule is the one the multiple test results screen applies
+    // to each result (MultipleTestResultsManager.ColorRows / IsPassed): a line with a reference code
+    // passes when the tested reference code is that code (with none tested yet it stays as it is);
+    // otherwise the tested value is compared with the expression's limits (BT both inclusive; an
+    // expression without limits fails, as there).
+    public partial class QualityControlTest2TestResults
+    {
+        public void SetResultStatus()
+        {
+            U_PassFail = QualityControlTest2ResultStatus.Of(U_RefCode, U_TestedRefCode, U_Expression, U_RangeValueFrom, U_RangeValueTo, U_TestedValue, U_PassFail);
+        }
+    }
+
+    public partial class QualityControlTest2ItemProperties
+    {
+        public void SetResultStatus()
+        {
+            U_PassFail = QualityControlTest2ResultStatus.Of(U_RefCode, U_TestedRefCode, U_Expression, U_RangeValueFrom, U_RangeValueTo, U_TestedValue, U_PassFail);
+        }
+    }
+
+    internal static class QualityControlTest2ResultStatus
+    {
+        // A judgement: the line's one-letter pass/fail codes are the passed (P) and failed (F) codes of
+        // 001's batch QC status (OBTN U_QCStatus); no file gives the line's own.
+        internal const string Passed = "P", Failed = "F";
+
+        internal static string Of(string refCode, string testedRefCode, ConditionType expression, double from, double to, double value, string current)
+        {
+            if (!string.IsNullOrEmpty(refCode))
+                return string.IsNullOrEmpty(testedRefCode) ? current : testedRefCode == refCode ? Passed : Failed;
+            bool passed;
+            switch (expression)
+            {
+                case ConditionType.ctBetween: passed = from <= value && value <= to; break;
+                case ConditionType.ctEqual: passed = from == value; break;
+                case ConditionType.ctNotEqual: passed = from != value; break;
+                case ConditionType.ctGreaterThan: passed = from < value; break;
+                case ConditionType.ctGreaterThanOrEqual: passed = from <= value; break;
+                case ConditionType.ctLessThan: passed = from > value; break;
+                case ConditionType.ctLessThanOrEqual: passed = from >= value; break;
+                default: passed = false; break;
+            }
+            return passed ? Passed : Failed;
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlTest2
+{
+    // Written from its caller: the QC test screen's choose-from-list handler (QualityControlTestEventHandler.10),
+    // which gives each property line it adds the default status.
+    public partial interface IQualityControlTest2
+    {
+        /// <summary>The general settings' default status of a new property line (U_DefaultPropertyTestStatus).</summary>
+        string DefaultPropertyTestStatus { get; }
+    }
+
+    public partial class QualityControlTest2
+    {
+        public string DefaultPropertyTestStatus
+        {
+            get { return QueryManager.ExecuteSimpleQuery<string>(Token, "@DORBEFEN_CONFIG", "U_DefaultPropertyTestStatus", "Code", "1") ?? string.Empty; }
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlTest2
+{
+    // Written from its caller, the QC test's right-click handler: the copy entry, and the business
+    // partners related to the test result and item property lines (the test's tables DORBEFEN_QCT11 and
+    // DORBEFEN_QCT10, as it names them; BaseLineNum: the line's U_LineNum), as the test protocol's.
+    public partial interface IQualityControlTest2
+    {
+        IBusinessPartnerRelationsThridLevel TestResultBusinessPartnerRelations { get; }
+
+        IBusinessPartnerRelationsThridLevel ItemPropertyBusinessPartnerRelations { get; }
+    }
+
+    public partial class QualityControlTest2
+    {
+        private readonly QualityControlTest2TestResultBusinessPartnerRelations testResultBusinessPartnerRelations;
+        private readonly QualityControlTest2ItemPropertyBusinessPartnerRelations itemPropertyBusinessPartnerRelations;
+
+        public IBusinessPartnerRelationsThridLevel TestResultBusinessPartnerRelations
+        {
+            get { return testResultBusinessPartnerRelations; }
+        }
+
+        public IBusinessPartnerRelationsThridLevel ItemPropertyBusinessPartnerRelations
+        {
+            get { return itemPropertyBusinessPartnerRelations; }
+        }
+
+        /// <summary>
+        /// The test's copy entry: the test on the form is read with its lines, the form goes to add mode
+        /// and gets the test back without its key and numbers (as the pool's copy entry).
+        /// </summary>
+        public static void DuplicateDocument(Form form)
+        {
+            UIUDOBean test = new QualityControlTest2(string.Empty);
+            test.LoadFromForm(form, true);
+            form.Mode = BoFormMode.fm_ADD_MODE;
+            test.LoadToFormWithDuplicate(form);
+        }
+    }
+
+    public class QualityControlTest2TestResultBusinessPartnerRelations : BusinessPartnerRelationsLines, IBusinessPartnerRelationsThridLevel
+    {
+        public QualityControlTest2TestResultBusinessPartnerRelations(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_QCT11"; }
+        }
+
+        public int U_BaseLineNum { get { return Get<int>(); } set { Set(value); } }
+    }
+
+    public class QualityControlTest2ItemPropertyBusinessPartnerRelations : BusinessPartnerRelationsLines, IBusinessPartnerRelationsThridLevel
+    {
+        public QualityControlTest2ItemPropertyBusinessPartnerRelations(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_QCT10"; }
+        }
+
+        public int U_BaseLineNum { get { return Get<int>(); } set { Set(value); } }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlTest2
+{
+    // Written from its caller, the QC test screen's combo handler (QualityControlTestEventHandler.3.3),
+    // which calls it after a test result's or item property's pass/fail is picked, to recompute the
+    // test's own status from the lines before they are coloured. A judgement, as no file gives the
+    // rule: a failed line (F) fails the test (FL); when every line has passed (P) the test passes (PS);
+    // otherwise it is still to be determined (TD); a test without lines keeps its status.
+    public partial interface IQualityControlTest2
+    {
+        void SetQCTestsStatus();
+    }
+
+    public partial class QualityControlTest2
+    {
+        public void SetQCTestsStatus()
+        {
+            int lines = 0, passed = 0;
+            foreach (IQualityControlTest2TestResults line in TestResults)
+            {
+                if (line.U_PassFail == QualityControlTest2ResultStatus.Failed) { U_TestStatus = "FL"; return; }
+                lines++;
+                if (line.U_PassFail == QualityControlTest2ResultStatus.Passed) passed++;
+            }
+            foreach (IQualityControlTest2ItemProperties line in ItemProperties)
+            {
+                if (line.U_PassFail == QualityControlTest2ResultStatus.Failed) { U_TestStatus = "FL"; return; }
+                lines++;
+                if (line.U_PassFail == QualityControlTest2ResultStatus.Passed) passed++;
+            }
+            if (lines > 0)
+                U_TestStatus = passed == lines ? "PS" : "TD";
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlTest2
+{
+    public partial interface IQualityControlTest2
+    {
+        IQualityControlTest2MultipleTestResults MultipleTestResults { get; }
+    }
+
+    /// <summary>
+    /// The test's multiple test results (table DORBEFEN_QCT9): the results recorded one by one for a
+    /// test line (U_TestLineNo) of the test results (U_TestType "T") or of the item properties ("I");
+    /// as a collection, the current line.
+    /// </summary>
+    public interface IQualityControlTest2MultipleTestResults : IUDOChildBean, IEnumerable<IQualityControlTest2MultipleTestResults>
+    {
+        int LineId { get; set; }
+        int U_TestLineNo { get; set; }
+        string U_TestType { get; set; }
+        double U_TestedValue { get; set; }
+        string U_TestedRefCode { get; set; }
+        DateTime U_Date { get; set; }
+        DateTime U_Time { get; set; }
+        string U_InsCode { get; set; }
+    }
+
+    public partial class QualityControlTest2
+    {
+        private readonly QualityControlTest2MultipleTestResults multipleTestResults;
+
+        public IQualityControlTest2MultipleTestResults MultipleTestResults
+        {
+            get { return multipleTestResults; }
+        }
+
+        /// <summary>
+        /// The condition's code as the test lines store it (its database value: EQ, NE, GT, GE, LT,
+        /// LE, BT ...).
+        /// </summary>
+        public static string GetConditionTypeAbbrev(ConditionType conditionType)
+        {
+            return (string)FieldValueConverter.ToDatabase(conditionType);
+        }
+    }
+
+    public class QualityControlTest2MultipleTestResults : ChildBeans<IQualityControlTest2MultipleTestResults>, IQualityControlTest2MultipleTestResults
+    {
+        public QualityControlTest2MultipleTestResults(UDOBean masterBean) : base(masterBean)
+        {
+        }
+
+        public override string TableName
+        {
+            get { return "DORBEFEN_QCT9"; }
+        }
+
+        public int LineId { get { return Get<int>(); } set { Set(value); } }
+        public int U_TestLineNo { get { return Get<int>(); } set { Set(value); } }
+        public string U_TestType { get { return Get<string>(); } set { Set(value); } }
+        public double U_TestedValue { get { return Get<double>(); } set { Set(value); } }
+        public string U_TestedRefCode { get { return Get<string>(); } set { Set(value); } }
+        public DateTime U_Date { get { return Get<DateTime>(); } set { Set(value); } }
+        public DateTime U_Time { get { return Get<DateTime>(); } set { Set(value); } }
+        public string U_InsCode { get { return Get<string>(); } set { Set(value); } }
     }
 }

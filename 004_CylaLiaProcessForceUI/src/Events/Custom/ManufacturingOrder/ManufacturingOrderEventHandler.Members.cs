@@ -1,0 +1,100 @@
+using CylaLia.Core.UI.Tools;
+using SAPbouiCOM;
+using CylaLia.ProcessForce.API.Core;
+using CylaLia.ProcessForce.API.Core.Factory;
+using CylaLia.ProcessForce.API.Enumerators;
+using System;
+using System.Linq;
+using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Tools.DataSelector;
+using CylaLia.ProcessForce.API.Documents.ManufacturingOrder;
+
+namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
+{
+    internal partial class ManufacturingOrderEventHandler
+    {
+        /// <summary>Set when the form's OK/Add/Update button is clicked; while set, the parent order selector does not open.</summary>
+        private bool updateClickAfterParentCflGuard;
+    }
+}
+
+namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
+{
+    internal partial class ManufacturingOrderEventHandler
+    {
+        /// <summary>Empties a status combo box before its allowed values are added again.</summary>
+        private static void ClearComboBox(ComboBox comboBox)
+        {
+            UITools.ClearComboBox(comboBox);
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
+{
+    // The handler's state that its pieces .33 and .5.3 read and write, and the object factory .4.3 calls, which no file of the first commit declares.
+    internal partial class ManufacturingOrderEventHandler
+    {
+        /// <summary>Set while the attachments' display button clicks the attachment cell, so that press is let through.</summary>
+        private bool isDisplayAttachment;
+        /// <summary>The form's mode and the order's stored status when its OK/Add/Update button was pressed.</summary>
+        private BoFormMode previousFormMode;
+        private ManufacturingOrderStatus prevoiusMorStatus;
+        /// <summary>The order's status before the status combo box changes it.</summary>
+        private ManufacturingOrderStatus previousStatus;
+        /// <summary>The co-product/scrap issue type cell last read (row, matrix, value) and whether it was read.</summary>
+        private int rowNumber;
+        private bool changed;
+        private string previousItemUID;
+        private string comboValue;
+        /// <summary>The form's mode before a key in the remarks or journal entry field.</summary>
+        private BoFormMode modeBeforeKeyPassedAtRemarks;
+
+        /// <summary>The handler's object factory: a new manufacturing order (the object of the handler's screen).</summary>
+        private static class UDOFactory
+        {
+            internal static object CreateDocument()
+            {
+                return UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ManufacturingOrder);
+            }
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
+{
+    // The pick in a data selector that the order's choose-from-list handler (.3.3) opens through
+    // DataSelectorForm.OpenForm: no file of the first commit handles it (.14 and .6.3 take only the
+    // revision selector of item 59, the other overload), and LoadSalesOrdersToMor (.34) had no caller.
+    internal partial class ManufacturingOrderEventHandler
+    {
+        /// <summary>
+        /// The sales order lines picked (CFL_15) go onto the order's sales order lines from the row the
+        /// list was opened on; the order picked in the parent list (ParentMorCfl) becomes the parent; the
+        /// machine picked (Machines) goes into the machine cell of the resource line the list was opened on.
+        /// </summary>
+        public override void OnDataSelectionAfter(string FormUID, DataSelectotEventArgs evargs)
+        {
+            if (evargs.Type != "CFL_15" && evargs.Type != "ParentMorCfl" && evargs.Type != "Machines") return;
+            Form form = ConnectionHolder.Application.Forms.Item(FormUID);
+            if (form.Mode == BoFormMode.fm_OK_MODE) form.Mode = BoFormMode.fm_UPDATE_MODE;
+            var picked = evargs.Values.First().Value;
+            if (evargs.Type == "Machines")
+            {
+                form.DataSources.DataTables.Item("OprRscGrdDT").SetValue("U_MachineCode", evargs.Row, picked["U_RscCode"]);
+                return;
+            }
+            IManufacturingOrder udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ManufacturingOrder) as IManufacturingOrder;
+            (udo as UIUDOBean).LoadFromForm(form);
+            if (evargs.Type == "CFL_15")
+                LoadSalesOrdersToMor(udo, evargs);
+            else
+            {
+                udo.U_ParentMorDocEntry = Convert.ToInt32(picked["DocEntry"]);
+                udo.U_ParentMorDocNum = Convert.ToInt32(picked["DocNum"]);
+                form.DataSources.UserDataSources.Item("parentUDS").Value = udo.U_ParentMorDocNum.ToString();
+            }
+            (udo as UIUDOBean).LoadToForm(form);
+        }
+    }
+}

@@ -1,9 +1,0 @@
-namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest
-{
-    partial class QualityControlTestEventHandler
-    {
-        // Set while the display button opens an attachment, so the attachment matrix takes the
-        // click it raises; other clicks on that matrix are stopped.
-        private bool isDisplayAttachment;
-    }
-}

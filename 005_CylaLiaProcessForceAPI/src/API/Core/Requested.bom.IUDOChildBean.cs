@@ -1,7 +1,0 @@
-namespace CylaLia.ProcessForce.API.Core
-{
-    public partial interface IUDOChildBean
-    {
-        ChildBeans CurrentChild { get; }
-    }
-}
