@@ -27,10 +27,10 @@ namespace CylaLia.ProcessForce.API.UI
         /// <summary>Opens the screen of the menu entry and finds the record with the key (Code or DocEntry) given.</summary>
         public static Form OpenMasterDataForm(string menuUid, object key)
         {
-            string caller = ConnectionHolder.Application.Forms.ActiveForm.UniqueID;
+            int open = ConnectionHolder.Application.Forms.Count;
             Form form = OpenMasterDataForm(menuUid);
-            // A screen that did not open (its licence check refused it) leaves the caller's form active: nothing is sought on it.
-            return form.UniqueID == caller ? form : OpenMasterDataForm(form, key);
+            // A screen that did not open (its licence check refused it) adds no form: nothing is sought on the form active.
+            return ConnectionHolder.Application.Forms.Count == open ? form : OpenMasterDataForm(form, key);
         }
 
         /// <summary>Finds the record with the key (Code or DocEntry) given on a screen already open.</summary>
