@@ -526,9 +526,9 @@ namespace CylaLia.Core.UI.Report { internal static class NamespaceMarker { } }
 
 // Replacement of the maker's framework (CylaLia.Core): namespaces that the add-on's files import and that
 // hold nothing they use (the time recording reasons screen's initializer imports them).
-namespace CylaLia.Core.ProcessForce.Utils { internal static class NamespaceMarkerMo { } }
-namespace CylaLia.Core.ProcessForce.Preferences { internal static class NamespaceMarkerMo { } }
-namespace CylaLia.Core.UI.ExceptionForm { internal static class NamespaceMarkerMo { } }
+namespace CylaLia.Core.ProcessForce.Utils { internal static class NamespaceMarker { } }
+namespace CylaLia.Core.ProcessForce.Preferences { internal static class NamespaceMarker { } }
+namespace CylaLia.Core.UI.ExceptionForm { internal static class NamespaceMarker { } }
 
 // Replacement of the maker's framework (CylaLia.Core): namespaces that the pick order helper imports
 // (under an alias) but calls nothing in; each holds one internal marker so that its `using` compiles.
