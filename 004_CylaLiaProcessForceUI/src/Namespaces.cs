@@ -711,8 +711,8 @@ namespace Bean_Documents.BillOfMaterials { internal static class NamespaceMarker
 namespace CylaLia.ProcessForce.UI.Events.Custom.SelectDistributionRule { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingOrderOperationBind { internal static class NamespaceMarker { } }
 
-// Namespaces that the manufacturing order, operation, resource and routing files import but that hold
-// none of the built classes (yet); each holds one internal marker so that the `using` compiles.
+// Namespaces that the manufacturing order, operation, resource and routing files import; each holds one
+// internal marker so that the `using` compiles whether or not a built class stands in it.
 namespace CylaLia.ProcessForce.UI.Forms.Custom.MORScheduleResults { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Forms.Custom.MaterialsShortage { internal static class NamespaceMarker { } }
 namespace CylaLia.ProcessForce.UI.Forms.Custom.OperationRelationPert { internal static class NamespaceMarker { } }

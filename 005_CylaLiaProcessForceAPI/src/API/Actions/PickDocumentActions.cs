@@ -1,8 +1,8 @@
 // Written from their caller, the pick documents' data window (PickOrderMessangerEventHandler), which fills
 // one of these actions from the window's fields when its OK is pressed and runs it: the goods issue of a pick
 // order's picked lines for production or maintenance, the goods receipt of a pick receipt's lines with its
-// backflush entries and exits, the delivery of a pick order's lines. PickDocumentActions.cs
-// implements them.
+// backflush entries and exits, the delivery of a pick order's lines. The classes below this file's
+// contracts implement them.
 
 using System;
 using System.Collections.Generic;
@@ -98,7 +98,7 @@ namespace CylaLia.ProcessForce.API.Actions
 }
 
 // The actions the pick documents' data window (PickOrderMessangerEventHandler) asks the factory for when its OK is
-// pressed: the contracts are in PickDocumentActions.cs. Each posts the picked, not yet posted
+// pressed: the contracts are at the top of this file. Each posts the picked, not yet posted
 // quantities of a pick order's or pick receipt's lines as client documents (goods issue, goods receipt, delivery),
 // with the batches and serials of their picked lines, and books what was posted on the pick document and on the
 // order each line is based on. Judgements (no file says more): a line's quantity to post is its picked quantity

@@ -101,7 +101,7 @@ namespace CylaLia.ProcessForce.API.UI
     }
 }
 
-// The product's own form opener (see FormOpener.cs), written from its callers in this repo.
+// The product's own form opener (the class above), written from its callers in this repo.
 namespace CylaLia.ProcessForce.API.UI
 {
     public static partial class FormOpener
@@ -194,7 +194,7 @@ namespace CylaLia.ProcessForce.API.UI
     }
 }
 
-// The product's own form opener (see FormOpener.cs), written from its callers in this repo.
+// The product's own form opener (the class above), written from its callers in this repo.
 namespace CylaLia.ProcessForce.API.UI
 {
     public static partial class FormOpener
@@ -262,7 +262,7 @@ namespace CylaLia.ProcessForce.API.UI
     public static partial class FormOpener
     {
         // The client's bin location object (OBIN), as the add-on's bin lists name it (ObjectType 10000206);
-        // OpenBinMasterData is in FormOpener.cs.
+        // OpenBinMasterData is below.
         private const BoFormObjectEnum BinLocationObject = (BoFormObjectEnum)10000206;
 
         /// <summary>
@@ -306,7 +306,7 @@ namespace CylaLia.ProcessForce.API.UI
     }
 }
 
-// The product's own form opener (see FormOpener.cs), written from its callers in this repo.
+// The product's own form opener (the class above), written from its callers in this repo.
 // The app engine's plugin screens (e.g. the MRP relation map "DORBEFEN_PPF_MAP") are web pages of
 // the app engine server whose address the general settings hold (@DORBEFEN_CONFIG, U_AEAddress);
 // the callers pass the page's id and its query values.
