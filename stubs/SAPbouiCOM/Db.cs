@@ -74,7 +74,7 @@ namespace SAPbouiCOM
             {
                 var c = conditions.Item(i);
                 sb.Append(new string('(', Math.Max(0, c.BracketOpenNum)));
-                sb.Append(Test(c, args, dates != null && dates.Contains(c.Alias) && IsDate(c.CondVal)));
+                sb.Append(Test(c, args, dates != null && dates.Contains(c.Alias) && IsDate(c.CondVal) && (string.IsNullOrEmpty(c.CondEndVal) || IsDate(c.CondEndVal))));
                 sb.Append(new string(')', Math.Max(0, c.BracketCloseNum)));
                 if (i < conditions.Count - 1)
                     sb.Append(c.Relationship == BoConditionRelationship.cr_OR ? " OR " : " AND ");

@@ -227,7 +227,7 @@ namespace CylaLia.Core.DI.Database
     }
 }
 
-// Replacement of the maker's framework (CylaLia.Core), requested by the Gantt part: the text of an
+// Replacement of the maker's framework (CylaLia.Core), used by the Gantt part: the text of an
 // SQL IN list made from values (each quoted, quotes doubled).
 namespace CylaLia.Core.DI.Database
 {

@@ -1,4 +1,4 @@
-// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
+// Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo: a progress bar on the client's status bar.
 
 using System;
 
