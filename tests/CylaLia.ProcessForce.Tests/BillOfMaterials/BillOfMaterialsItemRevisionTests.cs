@@ -25,16 +25,10 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
             rs.DoQuery("INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\") VALUES ('CAKE', 'Cake'), ('FLOUR', 'Flour'), ('SUGAR', 'Sugar'); " +
                 "INSERT INTO \"@DORBEFEN_OIDT\" (\"Code\", \"Name\", \"U_ItemCode\") VALUES ('CAKE', 'CAKE', 'CAKE'); " +
                 "INSERT INTO \"@DORBEFEN_IDT1\" (\"Code\", \"LineId\", \"U_Code\", \"U_Description\") VALUES ('CAKE', 1, 'R1', 'First'), ('CAKE', 2, 'R2', 'Second')");
-            var api = new Gui.SboGuiApi();
-            api.Connect("0");
-            Gui.Application application = api.GetApplication();
-            ConnectionHolder.Application = application;
-            Assembly.Load("CylaLia.ProcessForce.UI");
-            EventRegisterHelper.Register();
-            ItemEventRegister.RegisterAllEvents();
-            var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+            var user = new ClientUser();
+            Gui.Application application = user.Application;
             Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_2").LoadForm();
-            void Do(params string[] action) => run.Invoke(null, new object[] { application, action[0], new List<string>(action).GetRange(1, action.Length - 1) });
+            void Do(params string[] action) => user.Do(action);
 
             Do("choose", form.UniqueID, "7", "CAKE");
             var revisions = ((Gui.ComboBox)form.Items.Item("13").Specific).ValidValues;

@@ -1,8 +1,6 @@
-using System;
 using System.Collections.Generic;
 using CylaLia.Core.UI.Forms;
 using CylaLia.ProcessForce.Tests.API;
-using Npgsql;
 using Xunit;
 using Gui = SAPbouiCOM;
 
@@ -41,13 +39,8 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
                 Do("press", form.UniqueID, "1");
 
                 Assert.Equal(2, lines.RowCount);
-                using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=" + database))
-                {
-                    db.Open();
-                    using (var saved = new NpgsqlCommand(@"SELECT (SELECT string_agg(""U_RtgCode"" || ' ' || ""U_Remarks"", ',') FROM ""@DORBEFEN_BOM11"") || ': ' ||
-                        (SELECT string_agg(""U_ItemCode"" || ' ' || CAST(""U_Quantity"" AS INTEGER), ', ' ORDER BY ""LineId"") FROM ""@DORBEFEN_BOM1"")", db))
-                        Assert.Equal("RTG-CUT first: FLOUR 3, SUGAR 5", Convert.ToString(saved.ExecuteScalar()));
-                }
+                Assert.Equal("RTG-CUT first", ClientUser.Rows(company, @"SELECT ""U_RtgCode"", ""U_Remarks"" FROM ""@DORBEFEN_BOM11"""));
+                Assert.Equal("FLOUR 3 | SUGAR 5", ClientUser.Rows(company, @"SELECT ""U_ItemCode"", CAST(""U_Quantity"" AS INTEGER) FROM ""@DORBEFEN_BOM1"" ORDER BY ""LineId"""));
             }
             finally
             {

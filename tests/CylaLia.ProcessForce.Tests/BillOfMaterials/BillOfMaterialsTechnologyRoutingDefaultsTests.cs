@@ -1,8 +1,6 @@
-using System;
 using System.Collections.Generic;
 using CylaLia.Core.UI.Forms;
 using CylaLia.ProcessForce.Tests.API;
-using Npgsql;
 using Xunit;
 using Gui = SAPbouiCOM;
 
@@ -47,12 +45,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
                 Assert.Equal("NNYY", Flags());
                 Do("press", form.UniqueID, "1");
 
-                using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=" + database))
-                {
-                    db.Open();
-                    using (var saved = new NpgsqlCommand(@"SELECT string_agg(""U_RtgCode"" || ' ' || ""U_IsDefault"" || ""U_IsRollUpDefault"", ',' ORDER BY ""LineId"") FROM ""@DORBEFEN_BOM11"" WHERE ""U_RtgCode"" <> ''", db))
-                        Assert.Equal("RTG-CUT NN,RTG-WELD YY", Convert.ToString(saved.ExecuteScalar()));
-                }
+                Assert.Equal("RTG-CUT NN | RTG-WELD YY", ClientUser.Rows(company, @"SELECT ""U_RtgCode"", ""U_IsDefault"" || ""U_IsRollUpDefault"" FROM ""@DORBEFEN_BOM11"" WHERE ""U_RtgCode"" <> '' ORDER BY ""LineId"""));
             }
             finally
             {

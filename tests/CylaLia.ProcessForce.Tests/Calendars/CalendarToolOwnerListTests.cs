@@ -29,16 +29,9 @@ namespace CylaLia.ProcessForce.Tests.Calendars
                 foreach (string insert in new[] { owners, calendars, "@DORBEFEN_OCTL\" (\"Code\", \"Name\", \"U_TemplateCode\") VALUES ('9', '9', 'DAY')",
                     "@DORBEFEN_CTL1\" (\"Code\", \"LineId\", \"U_Day\", \"U_FromTime\", \"U_ToTime\") VALUES ('9', 1, 'MON', 800, 1600)" })
                     rows.DoQuery("INSERT INTO \"" + insert);
-                var api = new Gui.SboGuiApi();
-                api.Connect("0");
-                Gui.Application application = api.GetApplication();
-                ConnectionHolder.Application = application;
-                Assembly.Load("CylaLia.ProcessForce.UI");
-                EventRegisterHelper.Register();
-                ItemEventRegister.RegisterAllEvents();
-                void Act(params string[] args) => typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands")
-                    .GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
-                    .Invoke(null, new object[] { application, args[0], new List<string>(args).GetRange(1, args.Length - 1) });
+                var user = new ClientUser();
+                Gui.Application application = user.Application;
+                void Act(params string[] args) => user.Do(args);
 
                 Gui.Form form = FormDispatcher.Dispatch(menu).LoadForm();
                 Act("choose", form.UniqueID, "TmpCodTbx", "9");

@@ -27,16 +27,9 @@ namespace CylaLia.ProcessForce.Tests.Calendars
             {
                 var rows = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
                 if (row != null) rows.DoQuery("INSERT INTO " + row);
-                var api = new Gui.SboGuiApi();
-                api.Connect("0");
-                Gui.Application application = api.GetApplication();
-                ConnectionHolder.Application = application;
-                Assembly.Load("CylaLia.ProcessForce.UI");
-                EventRegisterHelper.Register();
-                ItemEventRegister.RegisterAllEvents();
-                void Act(params string[] args) => typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands")
-                    .GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
-                    .Invoke(null, new object[] { application, args[0], new List<string>(args).GetRange(1, args.Length - 1) });
+                var user = new ClientUser();
+                Gui.Application application = user.Application;
+                void Act(params string[] args) => user.Do(args);
 
                 Gui.Form form = FormDispatcher.Dispatch(menu).LoadForm();
                 Act("menu", "1282");

@@ -22,24 +22,16 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
             Company company = FreshDatabase.Make("sbo_test_qc_expiry_formula", "ExpiryDateEvalTemplate");
             try
             {
-                var api = new Gui.SboGuiApi();
-                api.Connect("0");
-                Gui.Application application = api.GetApplication();
-                ConnectionHolder.Application = application;
-                Assembly.Load("CylaLia.ProcessForce.UI");
-                EventRegisterHelper.Register();
-                ItemEventRegister.RegisterAllEvents();
-                void Act(params string[] args) => typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands")
-                    .GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
-                    .Invoke(null, new object[] { application, args[0], new List<string>(args).GetRange(1, args.Length - 1) });
+                var user = new ClientUser();
+                Gui.Application application = user.Application;
+                void Act(params string[] args) => user.Do(args);
 
                 Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_ExpExtTempl").LoadForm();
                 Act("set", form.UniqueID, "TmplEdt", "ADD_DAYS(TO_DATE('20260101', 'YYYYMMDD'), LENGTH('");
                 Act("press", form.UniqueID, "ItmBtn");
                 Act("set", form.UniqueID, "TmplEdt", form.DataSources.DBDataSources.Item("@DORBEFEN_OEET").GetValue("U_Template", 0).Trim() + "'))");
                 Act("press", form.UniqueID, "ValBtn");
-                Gui.Form validation = Enumerable.Range(0, application.Forms.Count).Select(i => application.Forms.Item(i))
-                    .Last(f => f.TypeEx == "DORBEFEN_ExpDtValid");
+                Gui.Form validation = user.Form("DORBEFEN_ExpDtValid");
                 Act("set", validation.UniqueID, "ItemCodeTxt", "FG01");
                 Act("press", validation.UniqueID, "Validate");
 

@@ -44,12 +44,8 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
             user.Do("press", pool, "1");
             user.Do("rclick", pool, "DescriptionTbx");
             user.Do("menu", "DORBEFEN_QCTBatchRpt", pool);
-            Gui.Application application = user.Application;
 
-            Gui.Form report = null;
-            for (int i = 0; i < application.Forms.Count; i++)
-                if (application.Forms.Item(i).TypeEx == "DORBEFEN_QCTBatchRpt")
-                    report = application.Forms.Item(i);
+            Gui.Form report = user.Form("DORBEFEN_QCTBatchRpt");
             Assert.NotNull(report);
             Gui.DataTable data = report.DataSources.DataTables.Item("Data");
             Assert.Equal(2, data.Rows.Count);

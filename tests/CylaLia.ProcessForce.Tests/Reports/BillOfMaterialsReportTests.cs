@@ -35,17 +35,11 @@ namespace CylaLia.ProcessForce.Tests.Reports
         public void OkListsTheBillsAndExpandShowsTheirTrees()
         {
             Recordset rs = TwoLevelBill("sbo_test_reports_bomtree");
-            var api = new Gui.SboGuiApi();
-            api.Connect("0");
-            Gui.Application application = api.GetApplication();
-            ConnectionHolder.Application = application;
-            Assembly.Load("CylaLia.ProcessForce.UI");
-            EventRegisterHelper.Register();
-            ItemEventRegister.RegisterAllEvents();
-            MethodInfo run = typeof(Gui.Form).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static);
+            var user = new ClientUser();
+            Gui.Application application = user.Application;
 
             Gui.Form criteria = FormDispatcher.Dispatch("DORBEFEN_BOMREPCR").LoadForm();
-            run.Invoke(null, new object[] { application, "press", new List<string> { criteria.UniqueID, "btn_Ok" } });
+            user.Do("press", criteria.UniqueID, "btn_Ok");
             Gui.Form report = application.Forms.ActiveForm;
             Gui.DataTable rows = report.DataSources.DataTables.Item("bindedData");
             string Tree()
@@ -58,11 +52,11 @@ namespace CylaLia.ProcessForce.Tests.Reports
             Assert.Equal("DORBEFEN_BOMREP", report.TypeEx);
             Assert.Equal("00001 HR FG 2.000000, 00002 HR SA 1.000000", Tree());
 
-            run.Invoke(null, new object[] { application, "press", new List<string> { report.UniqueID, "ExpanBtn" } });
+            user.Do("press", report.UniqueID, "ExpanBtn");
             Assert.Equal("00001 HR FG 2.000000, 00001.00001 IT SA 4.000000, 00001.00001.00001 IT RM2 12.000000, 00001.00002 IT RM1 6.000000, " +
                 "00002 HR SA 1.000000, 00002.00001 IT RM2 3.000000", Tree());
 
-            run.Invoke(null, new object[] { application, "press", new List<string> { report.UniqueID, "BackBtn" } });
+            user.Do("press", report.UniqueID, "BackBtn");
             rs.DoQuery("SELECT COUNT(*) FROM pg_tables WHERE tablename LIKE 'DORBEFEN_BOM_TREE_%'");
             Assert.Equal(0, (int)rs.Fields.Item(0).Value);
         }

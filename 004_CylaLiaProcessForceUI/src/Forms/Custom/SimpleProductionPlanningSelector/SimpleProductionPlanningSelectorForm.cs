@@ -6,7 +6,7 @@ using SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.UI.Forms.Custom.SimpleProductionPlanningSelector
 {
-    [LoadForm("DORBEFEN_SPPSF", "UI/Forms/Custom/SimpleProductionPlanningSelector/DORBEFEN_SimpleProductionPlanningSelectorForm.xml", new string[] { "sppSelFrm" }, RequiredLicenceType.ProcessForce)]
+    [LoadForm("DORBEFEN_SPPSF", "UI/Forms/Custom/SimpleProductionPlanningSelector/DORBEFEN_SimpleProductionPlanningSelectorForm.xml", new string[] { "sppSelFrm" })]
 
     partial class SimpleProductionPlanningSelectorForm : CylaLia.Core.UI.Forms.AbstractFormInitializer
     {
