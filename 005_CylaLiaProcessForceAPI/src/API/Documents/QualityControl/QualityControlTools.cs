@@ -31,26 +31,32 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl
             }
         }
 
-        /// <summary>The document a transfer of tested stock makes.</summary>
+        /// <summary>
+        /// The document a transfer of tested stock makes; the QC test screen names the request Transfer, the
+        /// transfer selector Production.
+        /// </summary>
         public enum DocumentType
         {
-            /// <summary>An inventory transfer request (production).</summary>
-            Production,
             /// <summary>A stock transfer.</summary>
             StockTaking,
             /// <summary>An inventory transfer request.</summary>
             Transfer,
+            /// <summary>An inventory transfer request (production).</summary>
+            Production = Transfer,
             ST,
             TR,
         }
 
-        /// <summary>Whether the stock goes to the quality control warehouse or comes back from it.</summary>
+        /// <summary>
+        /// Whether the stock goes to the quality control warehouse or comes back from it; the QC test screen
+        /// names them ToQCWarehouse and FromQCWarehouse, the transfer selector Sent and Received.
+        /// </summary>
         public enum TransferDirection
         {
             ToQCWarehouse,
             FromQCWarehouse,
-            Sent,
-            Received,
+            Sent = ToQCWarehouse,
+            Received = FromQCWarehouse,
             SOURCE,
             DESTINATION,
         }
@@ -318,13 +324,11 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl
 namespace CylaLia.ProcessForce.API.Documents.QualityControl
 {
     // Written from its caller: the QC test screen's transfers to and from the QC warehouse
-    // (QualityControlTestEventHandler.4.2, CreateTransfer with its "You can also" entry), which open the
-    // batch or serial selection when the test names its batches or serial numbers, make the transfer at
-    // once for an item managed by neither, and warn when a managed item's test names none.
+    // (QualityControlTestEventHandler.4.2, CreateTransfer, which its "You can also" entries call), which open
+    // the batch selection when the test names its batches, and warn when a managed item's test names none;
+    // the answers are those the transfer selector (InventoryTransferSelectorsManager) reads: Batch, Serial, Item.
     public static partial class QualityControlTools
     {
-        // A judgement: the handler's other CreateTransfer version reads other answers (Batch, Serial,
-        // SerialAndBatch, empty stock lists); this gives the answers of the version with the entry's title.
         public static ManageType GetItemManageType(IQualityControlTest2 qcTest)
         {
             bool batches, serials;
@@ -335,10 +339,10 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl
                 serials = rs.RecordCount > 0 && (string)rs.Fields.Item("ManSerNum").Value == "Y";
             }
             if (batches)
-                return qcTest.Batches.Count > 0 ? ManageType.ByBatches : ManageType.BatchItemNotSelected;
+                return qcTest.Batches.Count > 0 ? ManageType.Batch : ManageType.EmptyBatchStockListError;
             if (serials)
-                return qcTest.SerialNumbers.Count > 0 ? ManageType.BySerialNumbers : ManageType.SerialItemNotSelected;
-            return ManageType.NoSpecificSelection;
+                return qcTest.SerialNumbers.Count > 0 ? ManageType.Serial : ManageType.EmptySerialStockListError;
+            return ManageType.Item;
         }
     }
 }

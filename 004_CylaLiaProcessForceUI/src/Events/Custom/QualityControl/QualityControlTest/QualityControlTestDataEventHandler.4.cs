@@ -353,6 +353,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 ((UIUDOBean)udo).LoadFromForm(form);
                 ((UIUDOBean)udo).LoadToFormAfterLoad(form);
                 API.UI.Tools.FormTools.SetControlsOnQCTestForm(form, udo);
+                Forms.Custom.QualityControl.QualityControlTest.QualityControlTestForm.AddValidateValuesToYouCanAlsoButton(form, udo);
             }
             catch (Exception exc)
             {
