@@ -63,7 +63,7 @@ namespace CylaLia.ProcessForce.API.Documents.OrderlessProductionDocument
 
         public int DocEntry { get { return Get<int>(); } set { Set(value); } }
         public int DocNum { get { return Get<int>(); } set { Set(value); } }
-        public string U_TemplateCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_TemplateCode { get { return Get<string>(); } set { Set(value); TakeTemplateLines(value); } }
         public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
         public string U_Shift { get { return Get<string>(); } set { Set(value); } }
         public DateTime U_Date { get { return Get<DateTime>(); } set { Set(value); } }
@@ -72,6 +72,27 @@ namespace CylaLia.ProcessForce.API.Documents.OrderlessProductionDocument
         public IOrderlessProductionDocumentLines Lines
         {
             get { return lines; }
+        }
+
+        /// <summary>
+        /// A template chosen (the screen's pick) brings in its lines after those the document has: item, revision,
+        /// routing, item type, bill of materials and base line; the quantity and warehouse are the user's.
+        /// </summary>
+        private void TakeTemplateLines(string templateCode)
+        {
+            var template = new OrderlessProductionTemplate.OrderlessProductionTemplate(Token);
+            if (string.IsNullOrEmpty(templateCode) || template.GetByKey(templateCode) != 0) return;
+            foreach (OrderlessProductionTemplate.IOrderlessProductionTemplateLines line in template.Lines)
+            {
+                if (lines.Count > 0) lines.SetCurrentLine(lines.Count - 1);
+                if (lines.Count > 0 && lines.IsRowFilled()) lines.Add();
+                lines.U_ItemCode = line.U_ItemCode;
+                lines.U_RevCode = line.U_RevCode;
+                lines.U_RtgCode = line.U_RtgCode;
+                lines.U_ItemType = line.U_ItemType;
+                lines.U_BomCode = line.U_BomCode;
+                lines.U_BaseLine = line.U_BaseLine;
+            }
         }
     }
 
