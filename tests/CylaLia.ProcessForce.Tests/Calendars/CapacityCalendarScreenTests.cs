@@ -14,7 +14,8 @@ namespace CylaLia.ProcessForce.Tests.Calendars
     /// <summary>
     /// The capacity calendar screen (menu DORBEFEN_22) on a database of its own with 001's capacity
     /// calendar object: a calendar added in add mode goes through the screen's data handler, which
-    /// gives it the table's next free code, and is saved with the calendar code and remarks typed.
+    /// gives it the table's next free code, and is saved with the calendar code and remarks typed; a calendar found
+    /// takes periods from its Define Periods tab.
     /// </summary>
     public class CapacityCalendarScreenTests
     {
@@ -46,6 +47,32 @@ namespace CylaLia.ProcessForce.Tests.Calendars
                 using (var read = new NpgsqlCommand(@"SELECT concat(""Code"", ' ', ""U_CalCode"", ' ', ""U_CalRemarks"") FROM ""@DORBEFEN_OCAL""", db))
                     Assert.Equal("1 PLANT Plant calendar", read.ExecuteScalar());
             }
+        }
+
+        [Fact]
+        public void AFoundCalendarIsSavedWithThePeriodsDefinedForTheDaysTicked()
+        {
+            SAPbobsCOM.Company company = FreshDatabase.Make("sbo_test_capacity_calendar_periods", "CapacityCalendar");
+            var user = new ClientUser();
+            string form = user.Open("DORBEFEN_22");
+            user.Do("menu", "1282");
+            user.Do("set", form, "cclCodBox", "CAL1");
+            user.Do("press", form, "1");
+            user.Do("menu", "1281");
+            user.Do("set", form, "cclCodBox", "CAL1");
+            user.Do("press", form, "1");
+
+            // Monday and Tuesday of the week of 5 January 2026, 8:00 to 16:30 at 80 %.
+            user.Do("press", form, "cclDPrTab");
+            foreach (string[] value in new[] { new[] { "dprMonCbx", "Y" }, new[] { "dprTueCbx", "Y" }, new[] { "prdStDBox", "20260105" }, new[] { "prdEnDBox", "20260111" },
+                new[] { "prdStHBox", "8" }, new[] { "prdStMBox", "0" }, new[] { "prdEnHBox", "16" }, new[] { "prdEnMBox", "30" }, new[] { "prdAvlBox", "80" } })
+                user.Do("set", form, value[0], value[1]);
+            user.Do("press", form, "prdCrtBtn");
+            user.Do("press", form, "1");
+
+            Assert.Equal("20260105 800 1630 | 20260106 800 1630", ClientUser.Rows(company,
+                @"SELECT TO_CHAR(""U_StartDate"", 'YYYYMMDD'), ""U_StartTime"", ""U_EndTime"" FROM ""@DORBEFEN_CAL2"" ORDER BY ""LineId"""));
+            company.Disconnect();
         }
     }
 }
