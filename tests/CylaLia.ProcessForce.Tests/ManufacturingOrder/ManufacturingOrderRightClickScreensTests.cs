@@ -24,7 +24,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         void FindOrder(string database)
         {
             company = FreshDatabase.MakeWithUserFields(database, new[] { "OITB" }, "ManufacturingOrder", "ItemDetails", "Configuration",
-                "ManufacturingRelations", "Operations", "Resources", "BillOfMaterials", "Rework", "OperationTimeRecordings", "CylaLia.GarveLio.Database.Tables.TaskQuantityRegistration");
+                "ManufacturingRelations", "Operations", "Resources", "BillOfMaterials", "Rework", "OperationTimeRecordings", "ResourceCheckList", "CylaLia.GarveLio.Database.Tables.TaskQuantityRegistration");
             ClientUser.Rows(company,
                 "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Revision\", \"U_Quantity\", \"U_Status\", \"U_RtgCode\", \"U_BOMCode\") VALUES (1, 1, 'FG1', 'R1', 10, 'RL', 'RTG1', '1');" +
                 "INSERT INTO \"@DORBEFEN_OBOM\" (\"Code\", \"Name\", \"U_ItemCode\", \"U_Revision\") VALUES ('1', '1', 'FG1', 'R1');" +
@@ -52,6 +52,23 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             user.Do("press", registration, "buttonOK");
 
             Assert.Equal("1 2 R 5", ClientUser.Rows(company, "SELECT \"U_BaseEntry\", \"U_BaseLine\", \"U_Type\", \"U_Quantity\" FROM \"@DORBEFEN_OTQY\""));
+        }
+
+        [Fact]
+        public void TheResourceRecordedValueReportOpensForTheClickedResourceLine()
+        {
+            FindOrder("sbo_test_mo_rclick_rscval");
+            ClientUser.Rows(company,
+                "INSERT INTO \"@DORBEFEN_MOR17\" (\"DocEntry\", \"LineId\", \"U_RtgOprCode\", \"U_RtOpRscCode\", \"U_PrpCode\") VALUES (1, 1, 1, 1, 'BLADE'), (1, 2, 2, 1, 'POWER');" +
+                "INSERT INTO \"@DORBEFEN_ORCH\" (\"Code\", \"Name\", \"U_MorEntry\", \"U_RtgOprCode\", \"U_RtopRscCode\", \"U_PrpCode\", \"U_Checked\", \"U_Value\") VALUES ('1', '1', 1, 2, 1, 'POWER', 'Y', 4)");
+            user.Do("press", order, "tab_6");
+            user.Do("press", order, "Operation", "2");
+            user.Do("rclick", order, "OprRscGrd", "U_RscCode", "0");
+            user.Do("menu", "_RecRscV0");
+
+            Gui.DataTable values = ((Gui.Grid)user.Form("DORBEFEN_MorRsRvRpt").Items.Item("Rpt").Specific).DataTable;
+            Assert.Equal(1, values.Rows.Count);
+            Assert.Equal("POWER Y 4", string.Join(" ", values.GetValue("U_PrpCode", 0), values.GetValue("U_Checked", 0), values.GetValue("U_Value", 0)));
         }
 
         [Fact]

@@ -1,0 +1,55 @@
+using CylaLia.ProcessForce.Tests.API;
+using SAPbobsCOM;
+using Xunit;
+using Gui = SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tests.SapMrp
+{
+    /// <summary>
+    /// The order recommendation screen as the MRP selection criteria (menu DORBEFEN_MrpSelCrit) open it: OK with the
+    /// scenario's two purchase recommendations ticked makes a purchase order in the series its purchase order combo
+    /// shows, and the created documents screen lists it.
+    /// </summary>
+    public class OrderRecommendationScreenDocumentsTests
+    {
+        [Fact]
+        public void TickedPurchaseRecommendationsBecomeAPurchaseOrderListedAsCreated()
+        {
+            Company company = FreshDatabase.Make("sbo_test_sapmrp_screen_create", "MRP.MRPOrderRecomendation", "Scenario", "ItemDetails", "Configuration", "OrderRecommendation");
+            ClientUser.Rows(company, "INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\") VALUES ('RM1', 'Flour'), ('RM2', 'Sugar');" +
+                "INSERT INTO \"OCRD\" (\"CardCode\", \"CardName\", \"CardType\") VALUES ('V1', 'Mill', 'S');" +
+                "INSERT INTO \"@DORBEFEN_OSCE\" (\"Code\", \"Name\", \"U_StartDate\", \"U_EndDate\") VALUES ('SC1', 'Scenario 1', '2026-01-01', '2026-03-31');" +
+                "INSERT INTO \"@DORBEFEN_OMRC\" (\"Code\", \"Name\", \"U_ScenarioCode\", \"U_DocumentType\", \"U_ItemCode\", \"U_CardCode\", \"U_DueDate\", \"U_WhsCode\", \"U_InvntQty\", \"U_OpenInvntQty\", \"U_Opened\") VALUES " +
+                "('1', '1', 'SC1', '22', 'RM1', 'V1', '2026-02-01', '01', 10, 0, 'P'), ('2', '2', 'SC1', '22', 'RM2', 'V1', '2026-02-02', '01', 5, 0, 'P')");
+            // The line fields the document creation writes on a purchase order line, which the client's company has.
+            foreach (var field in new[] { "Revision", "RevisionName", "DelTime" })
+            {
+                var md = (UserFieldsMD)company.GetBusinessObject(BoObjectTypes.oUserFields);
+                md.TableName = "POR1";
+                md.Name = field;
+                md.Description = field;
+                md.Type = BoFieldTypes.db_Alpha;
+                md.EditSize = 100;
+                Assert.Equal(0, md.Add());
+            }
+            var user = new ClientUser();
+            string criteria = user.Open("DORBEFEN_MrpSelCrit");
+            user.Do("set", criteria, "ScenCmb", "SC1");
+            user.Do("press", criteria, "1");
+            string recommendations = user.Form("DORBEFEN_OrdRec").UniqueID;
+            string series = ((Gui.ComboBox)user.Form("DORBEFEN_OrdRec").Items.Item("PurOrSrCmb").Specific).Selected.Value;
+            user.Do("cell", recommendations, "3", "2", "1", "Y");
+            user.Do("cell", recommendations, "3", "2", "2", "Y");
+            user.Do("answer", "1");
+            user.Do("press", recommendations, "1");
+
+            Assert.Equal("V1 " + series + " RM1 10 | V1 " + series + " RM2 5", ClientUser.Rows(company,
+                "SELECT T0.\"CardCode\", T0.\"Series\", T1.\"ItemCode\", CAST(T1.\"Quantity\" AS INT) FROM \"OPOR\" T0 " +
+                "INNER JOIN \"POR1\" T1 ON T1.\"DocEntry\" = T0.\"DocEntry\" ORDER BY T1.\"ItemCode\""));
+            Gui.Form created = user.Form("DORBEFEN_CrOrders");
+            Assert.Equal(1, ((Gui.Matrix)created.Items.Item("DataMtx").Specific).RowCount);
+            created.Close();
+            user.Form("DORBEFEN_MrpSelCrt").Close();
+        }
+    }
+}
