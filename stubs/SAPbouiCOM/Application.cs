@@ -97,10 +97,12 @@ namespace SAPbouiCOM
                 throw new ComException("Menu - Not found: " + MenuUID);
         }
 
-        /// <summary>Opens a client screen for a business object. The stand-in has none of the client's screens: it prints
-        /// what would open and opens an empty form of that object, the active form.</summary>
+        /// <summary>Opens the client screen of a business object with the record whose key is Value. For an object whose
+        /// screen the stand-in lacks, it prints what would open and opens an empty form of that object, the active form.</summary>
         public Form OpenForm(BoFormObjectEnum FormType, string ObjectKey = "", string Value = "")
         {
+            if (ClientScreens.ByObject(((int)FormType).ToString()) is ClientScreen screen)
+                return ClientScreens.Open(this, screen, Value);
             Client.Print("OPEN " + FormType + " " + Value + " (a client screen: the stand-in shows it empty)");
             var form = forms.Create(null, ((int)FormType).ToString());
             form.Title = FormType.ToString().Substring(3) + (string.IsNullOrEmpty(Value) ? string.Empty : " " + Value);

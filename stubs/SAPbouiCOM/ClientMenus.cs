@@ -143,7 +143,7 @@ namespace SAPbouiCOM
 // Stand-in for the ERP client's UI API (SAPbouiCOM): the client's own screen for the management of
 // user-defined fields (form type 31, the screen whose OK button the add-on's database setup hangs
 // on), opened from an entry of the client's menu. The stand-in shows it with its OK (1) and Cancel
-// (2) buttons only. Used by the database install.
+// (2) buttons only. Used by the database install. The other client screens open from their entries too (ClientScreens).
 namespace SAPbouiCOM
 {
     internal static partial class ClientMenus
@@ -158,10 +158,13 @@ namespace SAPbouiCOM
         static partial void BuildClientScreens(Application app, MenuItem modules)
         {
             modules.SubMenus.AddEx(new MenuCreationParams { UniqueID = UserDefinedFieldsManagement, String = "User-Defined Fields - Management", Type = BoMenuType.mt_STRING });
+            ClientScreens.Build(app, modules);
         }
 
         static partial void OpenClientScreen(Application app, string uid)
         {
+            if (ClientScreens.ByMenu(uid) is ClientScreen screen)
+                ClientScreens.Open(app, screen);
             if (uid != UserDefinedFieldsManagement)
                 return;
             var form = app.Forms.Create(null, UserDefinedFieldsManagementForm);

@@ -191,6 +191,7 @@ namespace SAPbouiCOM
 
         internal static string Add(Form form)
         {
+            if (ClientScreens.Of(form) is ClientScreen screen) return ClientRecords.Add(form, screen);
             var u = Tables(form);
             var service = Service(u);
             var added = service.Add(Data(form, u, service, false));
@@ -200,6 +201,7 @@ namespace SAPbouiCOM
 
         internal static string Update(Form form)
         {
+            if (ClientScreens.Of(form) is ClientScreen screen) return ClientRecords.Update(form, screen);
             var u = Tables(form);
             var service = Service(u);
             service.Update(Data(form, u, service, true));
@@ -210,6 +212,7 @@ namespace SAPbouiCOM
         /// <summary>Reads a record with GetByParams into the form's data sources.</summary>
         internal static void Read(Form form, string key)
         {
+            if (ClientScreens.Of(form) is ClientScreen screen) { ClientRecords.Read(form, screen, key); return; }
             var u = Tables(form);
             var service = Service(u);
             var data = service.GetByParams(Params(service, u, key));
@@ -235,6 +238,7 @@ namespace SAPbouiCOM
 
         internal static void Delete(Form form, string key)
         {
+            if (ClientScreens.Of(form) is ClientScreen screen) { ClientRecords.Delete(screen, key); return; }
             var u = Tables(form);
             var service = Service(u);
             service.Delete(Params(service, u, key));
@@ -249,6 +253,7 @@ namespace SAPbouiCOM
         /// <summary>The keys of the records that match what the user typed in find mode, in key order.</summary>
         internal static List<string> FindKeys(Form form)
         {
+            if (ClientScreens.Of(form) is ClientScreen screen) return ClientRecords.FindKeys(form, screen);
             var u = Tables(form);
             var main = Source(form, u.Table) ?? FormData.MainSource(form);
             var conditions = new Conditions();
@@ -270,6 +275,7 @@ namespace SAPbouiCOM
 
         internal static List<string> AllKeys(Form form)
         {
+            if (ClientScreens.Of(form) is ClientScreen screen) return ClientRecords.AllKeys(screen);
             var u = Tables(form);
             return Db.Query("SELECT " + Db.Quote(u.Key) + " FROM " + Db.Quote("@" + u.Table) + " ORDER BY 1").Rows.Select(r => Values.ToText(r[0])).ToList();
         }
@@ -278,6 +284,7 @@ namespace SAPbouiCOM
         internal static string ObjectKeyXml(Form form, string key)
         {
             if (string.IsNullOrEmpty(key)) return string.Empty;
+            if (ClientScreens.Of(form) is ClientScreen screen) return ClientRecords.ObjectKeyXml(screen, key);
             var u = UdoTables.Of(form.BusinessObject.Type);
             string field = u?.Key ?? "Code";
             string root = global::System.Xml.XmlConvert.EncodeLocalName((form.BusinessObject.Type ?? "Object") + "Params");

@@ -1,5 +1,5 @@
 // Stand-in for the ERP client's UI API (SAPbouiCOM): the client's data work on a form bound to a business
-// object (a UDO): add, update, find and browse its records through the DI stand-in's general service,
+// object (a UDO, or a client screen's object: ClientRecords): add, update, find and browse its records through the DI stand-in's general service,
 // with the form data events before and after.
 using System;
 using System.Collections.Generic;
@@ -50,6 +50,7 @@ namespace SAPbouiCOM
         internal static DBDataSource MainSource(Form form)
         {
             var bo = form.BusinessObject;
+            if (ClientScreens.Of(form) is ClientScreen screen) return form.DataSources.DBDataSources.Find(screen.Header);
             if (bo != null)
             {
                 if (bo.MainTable == null) bo.MainTable = UdoTables.Of(bo.Type)?.Table ?? string.Empty;

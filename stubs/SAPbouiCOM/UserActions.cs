@@ -165,6 +165,18 @@ namespace SAPbouiCOM
         {
             var target = form.Items.Find(item.LinkTo);
             string key = target?.Specific is EditText e ? e.Value : target?.Specific is ComboBox c ? c.Value : string.Empty;
+            OpenObject(form.App, link, key);
+        }
+
+        /// <summary>The linked record opens on its client screen; for an object whose screen the stand-in lacks, what would open is printed.</summary>
+        private static void OpenObject(Application app, LinkedButton link, string key)
+        {
+            string type = link.LinkedObject != BoLinkedObject.lf_None ? ((int)link.LinkedObject).ToString() : link.LinkedObjectType;
+            if (ClientScreens.ByObject(type) is ClientScreen screen)
+            {
+                ClientScreens.Open(app, screen, key);
+                return;
+            }
             string obj = link.LinkedObject != BoLinkedObject.lf_None ? link.LinkedObject.ToString() : link.LinkedObjectType;
             Client.Print("OPEN " + obj + " " + key);
         }
@@ -275,7 +287,11 @@ namespace SAPbouiCOM
             if (type == BoCellClickType.ct_Double && Raise(form, BoEventTypes.et_DOUBLE_CLICK, true, item.UniqueID, col, row))
                 Raise(form, BoEventTypes.et_DOUBLE_CLICK, false, item.UniqueID, col, row);
             if (type == BoCellClickType.ct_Linked && Raise(form, BoEventTypes.et_MATRIX_LINK_PRESSED, true, item.UniqueID, col, row))
+            {
                 Raise(form, BoEventTypes.et_MATRIX_LINK_PRESSED, false, item.UniqueID, col, row);
+                if (item.Specific is Matrix lm && lm.Columns.Find(col)?.ExtendedObject is LinkedButton cl && (cl.LinkedObject != BoLinkedObject.lf_None || !string.IsNullOrEmpty(cl.LinkedObjectType)))
+                    OpenObject(form.App, cl, lm.CellValue(col, row));
+            }
         }
 
         /// <summary>Right click on an item (or cell): the right-click event before; unless stopped, the form's and the client's

@@ -1,0 +1,131 @@
+// Stand-in for the ERP client's UI API (SAPbouiCOM): the records of a client screen (ClientScreens), read and
+// written through the DI stand-in's object of the screen's type: the header from the header table's data
+// source, the lines from the line tables' data sources.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+
+namespace SAPbouiCOM
+{
+    internal static class ClientRecords
+    {
+        private static SAPbobsCOM.DiRecord New(ClientScreen s) =>
+            (SAPbobsCOM.DiRecord)Db.Company.GetBusinessObject((SAPbobsCOM.BoObjectTypes)int.Parse(s.ObjectType, CultureInfo.InvariantCulture));
+
+        private static void Check(int rc)
+        {
+            if (rc != 0) throw new ComException(Db.Company.GetLastErrorDescription());
+        }
+
+        /// <summary>The key as the header's key column takes it (a number or a code).</summary>
+        private static object Key(ClientScreen s, SAPbobsCOM.DiRecord rec, string key) =>
+            Db.Columns(s.Header).First(c => string.Equals(c.Name, rec.KeyColumn, StringComparison.OrdinalIgnoreCase)).Type == BoFieldsType.ft_Integer
+                ? (object)int.Parse(key, CultureInfo.InvariantCulture) : key;
+
+        private static SAPbobsCOM.DiRecord Get(ClientScreen s, string key)
+        {
+            var rec = New(s);
+            if (!rec.Load(Key(s, rec, key))) throw new ComException(Db.Company.GetLastErrorDescription());
+            return rec;
+        }
+
+        /// <summary>The form's record into the object: the header's values, and the lines that hold more than user fields' defaults.</summary>
+        private static void Fill(Form form, ClientScreen s, SAPbobsCOM.DiRecord rec)
+        {
+            var main = FormData.MainSource(form);
+            if (main != null && main.Size > 0)
+                foreach (var p in main.Records[Math.Min(main.Offset, main.Size - 1)])
+                    if (p.Value.Length > 0 || rec.Row.ContainsKey(p.Key)) rec.Row[p.Key] = p.Value.Length > 0 ? p.Value : null;
+            foreach (var table in s.Lines)
+            {
+                var ds = form.DataSources.DBDataSources.Find(table);
+                var lines = rec.LineSets.FirstOrDefault(l => l.Table == table);
+                if (ds == null || lines == null) continue;
+                lines.Load(ds.Records.Where(r => r.Any(p => p.Value.Length > 0 && !p.Key.StartsWith("U_") && !string.Equals(p.Key, lines.KeyColumn, StringComparison.OrdinalIgnoreCase)))
+                    .Select(r =>
+                    {
+                        var row = SAPbobsCOM.DiRecord.NewRow();
+                        foreach (var p in r.Where(p => p.Value.Length > 0)) row[p.Key] = p.Value;
+                        return row;
+                    }).ToList());
+            }
+        }
+
+        internal static string Add(Form form, ClientScreen s)
+        {
+            var rec = New(s);
+            Fill(form, s, rec);
+            Check(rec.Add());
+            return Db.Company.GetNewObjectKey();
+        }
+
+        internal static string Update(Form form, ClientScreen s)
+        {
+            var main = FormData.MainSource(form);
+            var probe = New(s);
+            var key = main.GetValue(probe.KeyColumn, Math.Min(main.Offset, main.Size - 1)).Trim();
+            var rec = Get(s, key);
+            Fill(form, s, rec);
+            Check(rec.Update());
+            return key;
+        }
+
+        /// <summary>Reads the record into the form's header and line data sources.</summary>
+        internal static void Read(Form form, ClientScreen s, string key)
+        {
+            var rec = Get(s, key);
+            var main = FormData.MainSource(form);
+            if (main != null)
+            {
+                main.Clear();
+                main.InsertRecord(0);
+                foreach (var f in main.FieldNames) main.SetValue(f, 0, rec.Row.TryGetValue(f, out var v) ? Values.ToText(v) : string.Empty);
+            }
+            foreach (var table in s.Lines)
+            {
+                var ds = form.DataSources.DBDataSources.Find(table);
+                var lines = rec.LineSets.FirstOrDefault(l => l.Table == table);
+                if (ds == null || lines == null) continue;
+                ds.Clear();
+                foreach (var row in lines.Rows)
+                {
+                    ds.InsertRecord(ds.Size);
+                    foreach (var f in ds.FieldNames) ds.SetValue(f, ds.Size - 1, row.TryGetValue(f, out var v) ? Values.ToText(v) : string.Empty);
+                }
+            }
+        }
+
+        internal static void Delete(ClientScreen s, string key) => Check(Get(s, key).Remove());
+
+        /// <summary>The keys of the records whose header fields match what the user typed in find mode, in key order.</summary>
+        internal static List<string> FindKeys(Form form, ClientScreen s)
+        {
+            var main = FormData.MainSource(form);
+            var conditions = new Conditions();
+            if (main != null && main.Size > 0)
+                foreach (var p in main.Records[0].Where(p => p.Value.Trim().Length > 0))
+                {
+                    if (conditions.Count > 0) conditions.Item(conditions.Count - 1).Relationship = BoConditionRelationship.cr_AND;
+                    var c = conditions.Add();
+                    c.Alias = p.Key;
+                    c.Operation = p.Value.Contains("*") ? BoConditionOperation.co_START : BoConditionOperation.co_EQUAL;
+                    c.CondVal = p.Value.Trim().TrimEnd('*');
+                }
+            return Keys(s, Db.Select(s.Header, conditions, New(s).KeyColumn));
+        }
+
+        internal static List<string> AllKeys(ClientScreen s) => Keys(s, Db.Select(s.Header, new Conditions(), New(s).KeyColumn));
+
+        private static List<string> Keys(ClientScreen s, DbResult result)
+        {
+            int at = result.Columns.FindIndex(c => string.Equals(c.Name, New(s).KeyColumn, StringComparison.OrdinalIgnoreCase));
+            return result.Rows.Select(r => Values.ToText(r[at])).ToList();
+        }
+
+        /// <summary>The key as the client gives it in ObjectKey: XML with the object's key element.</summary>
+        internal static string ObjectKeyXml(ClientScreen s, string key) =>
+            string.IsNullOrEmpty(key) ? string.Empty
+            : "<?xml version=\"1.0\" encoding=\"UTF-16\" ?><" + s.Name + "Params><" + s.KeyName + ">" + System.Security.SecurityElement.Escape(key) + "</" + s.KeyName + "></" + s.Name + "Params>";
+    }
+}
