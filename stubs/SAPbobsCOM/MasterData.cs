@@ -144,6 +144,12 @@ namespace SAPbobsCOM
         public string WarehouseName { get { return G("WhsName", string.Empty); } set { S("WhsName", value); } }
         public BoYesNoEnum EnableBinLocations { get { return G("BinActivat", BoYesNoEnum.tNO); } set { S("BinActivat", value); } }
         public int DefaultBin { get { return G("DftBinAbs", 0); } set { S("DftBinAbs", value); } }
+
+        /// <summary>A new warehouse joins every item's warehouses (OITW), as the client adds it.</summary>
+        internal override void AfterAdd(NpgsqlCommandFactory f, object key)
+        {
+            f.Execute("INSERT INTO \"OITW\" (\"ItemCode\", \"WhsCode\") SELECT \"ItemCode\", @p0 FROM \"OITM\"", key);
+        }
     }
 
     public partial class ItemGroups : DiRecord
