@@ -134,6 +134,10 @@ namespace SAPbobsCOM
                 case BoObjectTypes.oItems: return new Items(this);
                 case BoObjectTypes.oWarehouses: return new Warehouses(this);
                 case BoObjectTypes.oItemGroups: return new ItemGroups(this);
+                case BoObjectTypes.oBusinessPartners:
+                case BoObjectTypes.oUsers:
+                case BoObjectTypes.oEmployeesInfo:
+                case BoObjectTypes.oCustomerEquipmentCards: return new ClientMasterRecord(this, Object);
                 case BoObjectTypes.oProductTrees: return new ProductTrees(this);
                 case BoObjectTypes.oProductionOrders: return new ProductionOrders(this);
                 case BoObjectTypes.oStockTransfer:

@@ -5,7 +5,9 @@ namespace SAPbobsCOM
 {
     public enum BoObjectTypes
     {
+        oBusinessPartners = 2,
         oItems = 4,
+        oUsers = 12,
         oCreditNotes = 14,
         oDeliveryNotes = 15,
         oReturns = 16,
@@ -29,6 +31,8 @@ namespace SAPbobsCOM
         oFormattedSearches = 170,
         oUserTables = 153,
         oMaterialRevaluation = 162,
+        oEmployeesInfo = 171,
+        oCustomerEquipmentCards = 176,
         oCorrectionPurchaseInvoice = 163,
         oCorrectionPurchaseInvoiceReversal = 164,
         oCorrectionInvoice = 165,

@@ -1,7 +1,8 @@
 // Stand-in for the ERP's DI API (SAPbobsCOM): master data objects over the client's tables:
 // Items (OITM, warehouse info OITW, preferred vendors ITM2), Warehouses (OWHS), ItemGroups (OITB,
 // warehouse info OGAR... kept in ITB1 here), ProductTrees (OITT/ITT1), ProductionOrders
-// (OWOR/WOR1), MaterialRevaluation (OMRV/MRV1) and JournalEntries (OJDT/JDT1).
+// (OWOR/WOR1), MaterialRevaluation (OMRV/MRV1), JournalEntries (OJDT/JDT1), and the business partners,
+// users, employees and equipment cards that the client's screens write (ClientMasterRecord).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -487,5 +488,46 @@ namespace SAPbobsCOM
         public double Credit { get { return G("Credit", 0d); } set { S("Credit", value); } }
         public string ProjectCode { get { return G("Project", string.Empty); } set { S("Project", value); } }
         public DateTime DueDate { get { return G("DueDate", new DateTime(1899, 12, 30)); } set { S("DueDate", value); } }
+    }
+}
+
+namespace SAPbobsCOM
+{
+    /// <summary>Business partners (OCRD), users (OUSR), employees (OHEM) and equipment cards (OINS) as the client's
+    /// screens write them: the header row; a number key is the next one.</summary>
+    public partial class ClientMasterRecord : DiRecord
+    {
+        private readonly BoObjectTypes type;
+
+        internal ClientMasterRecord(Company company, BoObjectTypes type) : base(company)
+        {
+            this.type = type;
+        }
+
+        internal override string HeaderTable
+        {
+            get { return type == BoObjectTypes.oBusinessPartners ? "OCRD" : type == BoObjectTypes.oUsers ? "OUSR" : type == BoObjectTypes.oEmployeesInfo ? "OHEM" : "OINS"; }
+        }
+
+        internal override string KeyColumn
+        {
+            get { return type == BoObjectTypes.oBusinessPartners ? "CardCode" : type == BoObjectTypes.oUsers ? "USERID" : type == BoObjectTypes.oEmployeesInfo ? "empID" : "insID"; }
+        }
+
+        internal override string ObjectCode { get { return ((int)type).ToString(CultureInfo.InvariantCulture); } }
+
+        public bool GetByKey(object Key)
+        {
+            return Load(Key);
+        }
+
+        internal override object BeforeAdd(NpgsqlCommandFactory f)
+        {
+            if (type != BoObjectTypes.oBusinessPartners)
+            {
+                S(KeyColumn, NextKey(f, HeaderTable, KeyColumn));
+            }
+            return G<object>(KeyColumn, null);
+        }
     }
 }
