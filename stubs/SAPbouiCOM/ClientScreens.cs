@@ -36,6 +36,10 @@ namespace SAPbouiCOM
             new ClientScreen { Name = "Warehouses", FormType = "62", Menu = "11265", Title = "Warehouses - Setup", ObjectType = "64", KeyName = "WarehouseCode", Header = "OWHS" },
             new ClientScreen { Name = "EmployeeMasterData", FormType = "60100", Menu = "3590", Title = "Employee Master Data", ObjectType = "171", KeyName = "EmployeeID", Header = "OHEM", OpensInFind = true },
             new ClientScreen { Name = "GeneralSettings", FormType = "138", Menu = "8199", Title = "General Settings" },
+            new ClientScreen { Name = "ItemGroups", FormType = "63", Menu = "11264", Title = "Item Groups - Setup", ObjectType = "52", KeyName = "Number", Header = "OITB" },
+            new ClientScreen { Name = "BusinessPartnerMasterData", FormType = "134", Menu = "2561", Title = "Business Partner Master Data", ObjectType = "2", KeyName = "CardCode", Header = "OCRD", OpensInFind = true },
+            new ClientScreen { Name = "Users", FormType = "20700", Menu = "8451", Title = "Users - Setup", ObjectType = "12", KeyName = "InternalKey", Header = "OUSR" },
+            new ClientScreen { Name = "EquipmentCard", FormType = "60150", Menu = "3591", Title = "Customer Equipment Card", ObjectType = "176", KeyName = "EquipmentCardNum", Header = "OINS", OpensInFind = true },
         };
 
         internal static ClientScreen ByMenu(string uid) => All.FirstOrDefault(s => s.Menu == uid);
