@@ -1,6 +1,6 @@
 // Stand-in for the ERP client's UI API (SAPbouiCOM): the client's own screens that the add-on extends, as a
 // registry (form type, menu entry, title, business object, layout, tables). A screen's layout is a client
-// batch XML file (ClientScreens/<Layout>.xml next to this assembly) with only the items the add-on names.
+// batch XML file (ClientScreens/<Layout>.xml in the program's folder) with only the items the add-on names.
 // A screen opens from its menu entry (and so from ActivateMenuItem), from Application.OpenForm and from a
 // link arrow to its object, with the load events as any form; its records are read and written through the
 // DI stand-in's object of that type (ClientRecords).
@@ -63,7 +63,7 @@ namespace SAPbouiCOM
         /// <summary>Opens the screen from its layout (load events before and after); with a key, that record is loaded.</summary>
         internal static Form Open(Application app, ClientScreen s, string key = null)
         {
-            var path = Path.Combine(Path.GetDirectoryName(typeof(ClientScreens).Assembly.Location), "ClientScreens", (s.Layout ?? s.Name) + ".xml");
+            var path = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "ClientScreens", (s.Layout ?? s.Name) + ".xml");
             var root = XElement.Parse(File.ReadAllText(path));
             var x = root.Descendants("form").First();
             x.SetAttributeValue("FormType", s.FormType);

@@ -1,0 +1,72 @@
+// The client's master data screens as the stand-in client opens them from its menu and saves them through the DI
+// stand-in: an item added on Item Master Data (menu 3073) gets its item details with the first revision, and an
+// update with a preferred vendor puts the vendor among its preferred vendors; a warehouse added (menu 11265) makes
+// the items' inventory lines for it; Employee Master Data (menu 3590) opens the employee's calendar view from its
+// right-click entry.
+using CylaLia.ProcessForce.Tests.API;
+using SAPbobsCOM;
+using Xunit;
+
+namespace CylaLia.ProcessForce.Tests.ClientScreens
+{
+    public class MasterDataScreensTests
+    {
+        [Fact]
+        public void AnItemAddedOnItemMasterDataGetsItsItemDetailsAndItsPreferredVendorOnUpdate()
+        {
+            Company company = FreshDatabase.MakeWithUserFields("sbo_test_clientscreens_imd", new[] { "OITM", "OITB", "OITW" }, "ItemDetails", "Configuration", "PreferredVendors", "BillOfMaterials");
+            ClientUser.Rows(company, "UPDATE \"@DORBEFEN_CONFIG\" SET \"U_RevCode\" = 'R00', \"U_RevName\" = 'First'; INSERT INTO \"OCRD\" (\"CardCode\", \"CardType\") VALUES ('V1', 'S')");
+            var user = new ClientUser();
+
+            user.Do("menu", "3073");
+            user.Do("menu", "1282");
+            user.Do("set", "150", "5", "CAKE");
+            user.Do("press", "150", "1");
+            Assert.Equal("CAKE R00 First Y", ClientUser.Rows(company, "SELECT T0.\"U_ItemCode\", T1.\"U_Code\", T1.\"U_Description\", T1.\"U_Default\" " +
+                "FROM \"@DORBEFEN_OIDT\" T0 JOIN \"@DORBEFEN_IDT1\" T1 ON T1.\"Code\" = T0.\"Code\""));
+
+            user.Do("menu", "1281");
+            user.Do("set", "150", "5", "CAKE");
+            user.Do("press", "150", "1");
+            user.Do("set", "150", "30", "V1");
+            user.Do("press", "150", "1");
+            Assert.Equal("CAKE V1 | V1 Y", ClientUser.Rows(company, "SELECT \"ItemCode\", \"CardCode\" FROM \"OITM\"") + " | " +
+                ClientUser.Rows(company, "SELECT \"U_VendorCode\", \"U_IsDefault\" FROM \"@DORBEFEN_PVR1\""));
+            company.Disconnect();
+        }
+
+        [Fact]
+        public void AWarehouseAddedMakesTheItemsInventoryLinesForIt()
+        {
+            Company company = FreshDatabase.Make("sbo_test_clientscreens_whsadd", "ItemDetails");
+            ClientUser.Rows(company, "INSERT INTO \"OITM\" (\"ItemCode\") VALUES ('A1'); " +
+                "INSERT INTO \"@DORBEFEN_OIDT\" (\"Code\", \"Name\", \"U_ItemCode\") VALUES ('A1', 'A1', 'A1'); " +
+                "INSERT INTO \"@DORBEFEN_IDT1\" (\"Code\", \"LineId\", \"U_Code\") VALUES ('A1', 1, 'R1')");
+            var user = new ClientUser();
+
+            user.Do("menu", "11265");
+            user.Do("set", "62", "5", "W2");
+            user.Do("press", "62", "1");
+
+            Assert.Equal("R1 W2", ClientUser.Rows(company, "SELECT \"U_RevisionCode\", \"U_WhsCode\" FROM \"@DORBEFEN_IDT13\" WHERE \"Code\" = 'A1'"));
+            company.Disconnect();
+        }
+
+        [Fact]
+        public void EmployeeMasterDataOpensTheEmployeesCalendarView()
+        {
+            Company company = FreshDatabase.Make("sbo_test_clientscreens_emp", "Calendars", "Resources");
+            ClientUser.Rows(company, "INSERT INTO \"OHEM\" (\"empID\", \"firstName\", \"lastName\") VALUES (7, 'Ann', 'Smith')");
+            var user = new ClientUser();
+
+            user.Do("menu", "3590");
+            user.Do("set", "60100", "33", "7");
+            user.Do("press", "60100", "1");
+            user.Do("rclick", "60100", "38");
+            user.Do("menu", "EmpCalVw");
+
+            Assert.Equal("7", user.Form("DORBEFEN_EmpCalView").DataSources.UserDataSources.Item("EmpId").ValueEx);
+            company.Disconnect();
+        }
+    }
+}
