@@ -60,13 +60,13 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
             Sql("INSERT INTO \"OWHS\" (\"WhsCode\", \"WhsName\", \"BinActivat\") VALUES ('" + warehouse + "', 'Main', 'N')");
             Gui.Application application = Open("WHSB" + binsAfterSave, "2");
             application.Forms.Item("WHSB" + binsAfterSave).DataSources.DBDataSources.Item("OWHS").SetValue("WhsCode", 0, warehouse);
+            application.Forms.Item("WHSB" + binsAfterSave).DataSources.DBDataSources.Item("OWHS").SetValue("BinActivat", 0, binsAfterSave);
             bool? asked = null;
-            // The client's save of the warehouse, between the add-on's before and after handlers.
+            // The client saves the warehouse between the add-on's before and after handlers.
             application.FormDataEvent += (ref Gui.BusinessObjectInfo info, out bool bubble) =>
             {
                 bubble = true;
-                if (info.BeforeAction) Sql("UPDATE \"OWHS\" SET \"BinActivat\" = '" + binsAfterSave + "' WHERE \"WhsCode\" = '" + warehouse + "'");
-                else asked = (bool)typeof(CylaLia.ProcessForce.UI.Events.SAP.Warehouses.WarehousesDataEventHandler).GetField("RebuildMenu", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+                if (!info.BeforeAction) asked = (bool)typeof(CylaLia.ProcessForce.UI.Events.SAP.Warehouses.WarehousesDataEventHandler).GetField("RebuildMenu", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
             };
 
             Press(application, "WHSB" + binsAfterSave);
