@@ -137,7 +137,9 @@ namespace SAPbobsCOM
                 case BoObjectTypes.oBusinessPartners:
                 case BoObjectTypes.oUsers:
                 case BoObjectTypes.oEmployeesInfo:
-                case BoObjectTypes.oCustomerEquipmentCards: return new ClientMasterRecord(this, Object);
+                case BoObjectTypes.oCustomerEquipmentCards:
+                case ClientMasterRecord.BatchNumberDetails:
+                case ClientMasterRecord.SerialNumberDetails: return new ClientMasterRecord(this, Object);
                 case BoObjectTypes.oProductTrees: return new ProductTrees(this);
                 case BoObjectTypes.oProductionOrders: return new ProductionOrders(this);
                 case BoObjectTypes.oStockTransfer:

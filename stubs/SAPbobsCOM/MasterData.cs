@@ -2,7 +2,7 @@
 // Items (OITM, warehouse info OITW, preferred vendors ITM2), Warehouses (OWHS), ItemGroups (OITB,
 // warehouse info OGAR... kept in ITB1 here), ProductTrees (OITT/ITT1), ProductionOrders
 // (OWOR/WOR1), MaterialRevaluation (OMRV/MRV1), JournalEntries (OJDT/JDT1), and the business partners,
-// users, employees and equipment cards that the client's screens write (ClientMasterRecord).
+// users, employees, equipment cards and batch and serial number details that the client's screens write (ClientMasterRecord).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -493,10 +493,13 @@ namespace SAPbobsCOM
 
 namespace SAPbobsCOM
 {
-    /// <summary>Business partners (OCRD), users (OUSR), employees (OHEM) and equipment cards (OINS) as the client's
-    /// screens write them: the header row; a number key is the next one.</summary>
+    /// <summary>Business partners (OCRD), users (OUSR), employees (OHEM), equipment cards (OINS) and the batch and serial
+    /// number details (OBTN, OSRN: objects the DI API reaches through services only) as the client's screens write them:
+    /// the header row; a number key is the next one.</summary>
     public partial class ClientMasterRecord : DiRecord
     {
+        internal const BoObjectTypes BatchNumberDetails = (BoObjectTypes)10000044;
+        internal const BoObjectTypes SerialNumberDetails = (BoObjectTypes)10000045;
         private readonly BoObjectTypes type;
 
         internal ClientMasterRecord(Company company, BoObjectTypes type) : base(company)
@@ -506,12 +509,20 @@ namespace SAPbobsCOM
 
         internal override string HeaderTable
         {
-            get { return type == BoObjectTypes.oBusinessPartners ? "OCRD" : type == BoObjectTypes.oUsers ? "OUSR" : type == BoObjectTypes.oEmployeesInfo ? "OHEM" : "OINS"; }
+            get
+            {
+                return type == BoObjectTypes.oBusinessPartners ? "OCRD" : type == BoObjectTypes.oUsers ? "OUSR" : type == BoObjectTypes.oEmployeesInfo ? "OHEM"
+                    : type == BatchNumberDetails ? "OBTN" : type == SerialNumberDetails ? "OSRN" : "OINS";
+            }
         }
 
         internal override string KeyColumn
         {
-            get { return type == BoObjectTypes.oBusinessPartners ? "CardCode" : type == BoObjectTypes.oUsers ? "USERID" : type == BoObjectTypes.oEmployeesInfo ? "empID" : "insID"; }
+            get
+            {
+                return type == BoObjectTypes.oBusinessPartners ? "CardCode" : type == BoObjectTypes.oUsers ? "USERID" : type == BoObjectTypes.oEmployeesInfo ? "empID"
+                    : type == BatchNumberDetails || type == SerialNumberDetails ? "AbsEntry" : "insID";
+            }
         }
 
         internal override string ObjectCode { get { return ((int)type).ToString(CultureInfo.InvariantCulture); } }

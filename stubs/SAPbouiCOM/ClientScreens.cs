@@ -26,6 +26,8 @@ namespace SAPbouiCOM
         internal string[] Lines = new string[0];
         /// <summary>Whether the screen opens in find mode (master data), else in add mode.</summary>
         internal bool OpensInFind;
+        /// <summary>A button of the screen's own that runs the find, besides OK (1).</summary>
+        internal string FindButton;
     }
 
     internal static class ClientScreens
@@ -39,6 +41,8 @@ namespace SAPbouiCOM
             new ClientScreen { Name = "ItemGroups", FormType = "63", Menu = "11264", Title = "Item Groups - Setup", ObjectType = "52", KeyName = "Number", Header = "OITB" },
             new ClientScreen { Name = "BusinessPartnerMasterData", FormType = "134", Menu = "2561", Title = "Business Partner Master Data", ObjectType = "2", KeyName = "CardCode", Header = "OCRD", OpensInFind = true },
             new ClientScreen { Name = "Users", FormType = "20700", Menu = "8451", Title = "Users - Setup", ObjectType = "12", KeyName = "InternalKey", Header = "OUSR" },
+            new ClientScreen { Name = "BatchDetails", FormType = "65053", Menu = "12290", Title = "Batch Details", ObjectType = "10000044", KeyName = "DocEntry", Header = "OBTN", OpensInFind = true, FindButton = "37" },
+            new ClientScreen { Name = "SerialNumberDetails", FormType = "65051", Menu = "12291", Title = "Serial Number Details", ObjectType = "10000045", KeyName = "DocEntry", Header = "OSRN", OpensInFind = true },
             new ClientScreen { Name = "EquipmentCard", FormType = "60150", Menu = "3591", Title = "Customer Equipment Card", ObjectType = "176", KeyName = "EquipmentCardNum", Header = "OINS", OpensInFind = true },
         };
 

@@ -147,7 +147,7 @@ namespace SAPbouiCOM
                     break;
                 case Button _:
                 case ButtonCombo _:
-                    if (uid == "1") success = FormData.Ok(form);
+                    if (uid == "1" || uid == ClientScreens.Of(form)?.FindButton) success = FormData.Ok(form);
                     break;
                 case LinkedButton link:
                     OpenLinked(form, item, link);
