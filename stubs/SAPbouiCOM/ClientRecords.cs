@@ -30,13 +30,14 @@ namespace SAPbouiCOM
             return rec;
         }
 
-        /// <summary>The form's record into the object: the header's values, and the lines that hold more than user fields' defaults.</summary>
+        /// <summary>The form's record into the object: the header's values (a record read keeps its key), and the lines that hold more than user fields' defaults.</summary>
         private static void Fill(Form form, ClientScreen s, SAPbobsCOM.DiRecord rec)
         {
             var main = FormData.MainSource(form);
             if (main != null && main.Size > 0)
                 foreach (var p in main.Records[Math.Min(main.Offset, main.Size - 1)])
-                    if (p.Value.Length > 0 || rec.Row.ContainsKey(p.Key)) rec.Row[p.Key] = p.Value.Length > 0 ? p.Value : null;
+                    if (!(rec.Row.ContainsKey(p.Key) && string.Equals(p.Key, rec.KeyColumn, StringComparison.OrdinalIgnoreCase)) && (p.Value.Length > 0 || rec.Row.ContainsKey(p.Key)))
+                        rec.Row[p.Key] = p.Value.Length > 0 ? p.Value : null;
             foreach (var table in s.Lines)
             {
                 var ds = form.DataSources.DBDataSources.Find(table);
