@@ -34,7 +34,7 @@ namespace SAPbouiCOM
     {
         internal static readonly List<ClientScreen> All = new List<ClientScreen>
         {
-            new ClientScreen { Name = "ItemMasterData", FormType = "150", Menu = "3073", Title = "Item Master Data", ObjectType = "4", KeyName = "ItemCode", Header = "OITM", Lines = new[] { "ITM2" }, OpensInFind = true },
+            new ClientScreen { Name = "ItemMasterData", FormType = "150", Menu = "3073", Title = "Item Master Data", ObjectType = "4", KeyName = "ItemCode", Header = "OITM", Lines = new[] { "OITW", "ITM2" }, OpensInFind = true },
             new ClientScreen { Name = "Warehouses", FormType = "62", Menu = "11265", Title = "Warehouses - Setup", ObjectType = "64", KeyName = "WarehouseCode", Header = "OWHS" },
             new ClientScreen { Name = "EmployeeMasterData", FormType = "60100", Menu = "3590", Title = "Employee Master Data", ObjectType = "171", KeyName = "EmployeeID", Header = "OHEM", OpensInFind = true },
             new ClientScreen { Name = "GeneralSettings", FormType = "138", Menu = "8199", Title = "General Settings" },
