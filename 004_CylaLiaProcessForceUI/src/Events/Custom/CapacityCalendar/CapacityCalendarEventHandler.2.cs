@@ -297,7 +297,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CapacityCalendar
             {
                 Form form = itemEvent.CurrentForm;
                 ICapacityCalendar cc = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.CapacityCalendar) as ICapacityCalendar;
-                (cc as UIUDOBean).LoadFromForm(form);
+                (cc as UIUDOBean).LoadFromForm(form, true);
                 (cc as UIUDOBean).LoadToForm(form);
             }
         }
@@ -367,7 +367,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CapacityCalendar
 
                         if (!string.IsNullOrEmpty(rscCode))
                         {
-                            (cc as UIUDOBean).LoadFromForm(form);
+                            (cc as UIUDOBean).LoadFromForm(form, true);
                             // Resources line indexes are zero-based while the matrix row is
                             // one-based, so the first selected object goes on the clicked row and
                             // each further one on the next line. For example, clicking row 3 and
@@ -613,7 +613,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CapacityCalendar
                         if (daysSelection == DaysSelection.All && !createSeparately)
                         {
                             ICapacityCalendar cc = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.CapacityCalendar) as ICapacityCalendar;
-                            (cc as UIUDOBean).LoadFromForm(form);
+                            (cc as UIUDOBean).LoadFromForm(form, true);
 
                             DateTimeRange period = new DateTimeRange(
                                 form.DataSources.UserDataSources.Item("StrDateDs").ValueEx,
@@ -647,7 +647,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CapacityCalendar
                         else if (daysSelection == DaysSelection.Several || (daysSelection == DaysSelection.All && createSeparately))
                         {
                             ICapacityCalendar cc = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.CapacityCalendar) as ICapacityCalendar;
-                            (cc as UIUDOBean).LoadFromForm(form);
+                            (cc as UIUDOBean).LoadFromForm(form, true);
 
                             DateTimeRange period = new DateTimeRange(
                                 form.DataSources.UserDataSources.Item("StrDateDs").ValueEx,

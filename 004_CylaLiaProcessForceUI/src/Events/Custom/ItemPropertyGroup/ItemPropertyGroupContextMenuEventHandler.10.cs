@@ -225,7 +225,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPropertyGroup {
                 API.Documents.ItemPropertyGroup.IItemPropertyGroup mItemPropertyGroup = UdoFactoryClass.CreateDocument("", ObjectTypes.ItemPropertyGroup) as API.Documents.ItemPropertyGroup.IItemPropertyGroup;
                 try {
                     form.Freeze(true);
-                    (mItemPropertyGroup as UIUDOBean).LoadFromForm(form);
+                    (mItemPropertyGroup as UIUDOBean).LoadFromForm(form, true);
                     (mItemPropertyGroup as UIUDOBean).LoadToForm(form);
                 }
                 catch (Exception ex) {

@@ -299,7 +299,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                     Form form = ConnectionHolder.Application.Forms.Item(FormUID);
                     form.Freeze(true);
                     IResource resource = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Resource);
-                    (resource as UIUDOBean).LoadFromForm(form);
+                    (resource as UIUDOBean).LoadFromForm(form, true);
                     try
                     {
 
@@ -344,7 +344,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                     {
                         form.Freeze(true);
                         IResource resource = UdoFactoryClass.CreateDocument("", ObjectTypes.Resource);
-                        (resource as UIUDOBean).LoadFromForm(form);
+                        (resource as UIUDOBean).LoadFromForm(form, true);
                         resource.PlanningInformation.SetCurrentLine(evargs.Row - 1);
 
                         // Only single selection is allowed for this picker, so only the first
@@ -371,7 +371,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                     {
                         form.Freeze(true);
                         IResource resource = UdoFactoryClass.CreateDocument("", ObjectTypes.Resource);
-                        (resource as UIUDOBean).LoadFromForm(form);
+                        (resource as UIUDOBean).LoadFromForm(form, true);
                         
                         resource.U_WarningField = evargs.Values[evargs.Values.Keys[0]]["FieldId"].ToString();
                         resource.SetWarningSqlVariable();

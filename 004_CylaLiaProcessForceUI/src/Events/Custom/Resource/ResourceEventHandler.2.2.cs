@@ -95,7 +95,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                 {
                     // Matrix rows are 1-based and child lines are 0-based, hence Row - 1.
                     IResource resource = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IdResource);
-                    (resource as UIUDOBean).LoadFromForm(form);
+                    (resource as UIUDOBean).LoadFromForm(form, true);
                     (resource.PlanningInformation as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
                     // The SQL query and the table/field choice exclude each other. Turning SQL on
                     // resets the table to resource storage and clears the field. Turning it off
@@ -131,7 +131,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                 try
                 {
                     IResource resource = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IdResource);
-                    (resource as UIUDOBean).LoadFromForm(form);
+                    (resource as UIUDOBean).LoadFromForm(form, true);
                     // The warning settings follow the same either-or rule: SQL query, or table and
                     // field.
                     if (resource.U_IsWarnSqlEnabled == YesNoType.YS)
@@ -302,7 +302,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                     // unfreeze in finally runs even after the early return.
                     form.Freeze(true);
                     IResource resource = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IdResource);
-                    (resource as UIUDOBean).LoadFromForm(form);
+                    (resource as UIUDOBean).LoadFromForm(form, true);
                     int rowID = GetSelectedRow(form, "rscAttMtx");
                     if (rowID != -1)
                     {
@@ -396,7 +396,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
             { 
                 form.Freeze(true);
                 var rsc = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IdResource) as IResource;
-                (rsc as UIUDOBean).LoadFromForm(form);
+                (rsc as UIUDOBean).LoadFromForm(form, true);
                 // The resource count is forced to at least 1. A count of 0 or less becomes 1
                 // before the data goes back to the form.
                 if (rsc.U_ResourceCount <= 0)

@@ -24,7 +24,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
 				{
 					currentForm.Freeze(true);
 					resource = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.fsResource_AR);
-					((object)resource as UIUDOBean).LoadFromForm(currentForm);
+					((object)resource as UIUDOBean).LoadFromForm(currentForm, true);
 					((IUDOChildBean)resource.Attachments).SetCurrentLine(itemEvent.Row - 1);
 					if (!string.IsNullOrEmpty(resource.Attachments.U_FullPath))
 					{
@@ -51,7 +51,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
 				{
 					currentForm.Freeze(true);
 					resource = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.fsResource_AR);
-					((object)resource as UIUDOBean).LoadFromForm(currentForm);
+					((object)resource as UIUDOBean).LoadFromForm(currentForm, true);
 					// The flag is set only by the before-handler for an empty path, so this branch
 					// runs only after the picker was shown for that double-click.
 					if (ResourceForm.IsFileDialogDisplayed)

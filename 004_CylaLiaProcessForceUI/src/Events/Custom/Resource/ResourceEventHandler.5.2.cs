@@ -60,7 +60,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                     // unfreezes it.
                     form.Freeze(true);
                     IResource document = UdoFactoryClass.CreateDocument("", ObjectTypes.Resource);
-                    ((UIUDOBean)document).LoadFromForm(form);
+                    ((UIUDOBean)document).LoadFromForm(form, true);
 
                     ((IUDOChildBean)document.PlanningInformation).SetCurrentLine(itemEvent.Row - 1);
 
@@ -86,7 +86,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
 
                     form.Freeze(true);
                     IResource document = UdoFactoryClass.CreateDocument("", ObjectTypes.Resource);
-                    ((UIUDOBean)document).LoadFromForm(form);
+                    ((UIUDOBean)document).LoadFromForm(form, true);
                     // Same rule as the planning table: a new warning table clears the warning
                     // field before its SQL variable is regenerated.
                     document.U_WarningField = "";
@@ -377,7 +377,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
 
                 IResource sapObject = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Resource) as IResource;
 
-                ((UIUDOBean)sapObject).LoadFromForm(form);
+                ((UIUDOBean)sapObject).LoadFromForm(form, true);
 
                 SAPbouiCOM.Item resourceCountItem = items.Item("nbrres");
 
@@ -481,7 +481,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
 
                 IResource sapObject = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Resource) as IResource;
 
-                ((UIUDOBean)sapObject).LoadFromForm(form);
+                ((UIUDOBean)sapObject).LoadFromForm(form, true);
 
                 bool sibcontractor = isSibcontractor;
 

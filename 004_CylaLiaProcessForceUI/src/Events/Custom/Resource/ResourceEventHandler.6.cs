@@ -54,7 +54,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                                 // Writing fields without loading first would overwrite the form
                                 // with an otherwise empty resource.
                                 IResource oResourceType = (CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.Resource) as IResource);
-                                ((API.Core.UIUDOBean)oResourceType).LoadFromForm(oForm);
+                                ((API.Core.UIUDOBean)oResourceType).LoadFromForm(oForm, true);
                                 (oResourceType).U_BinAbs = selected.GetValue("AbsEntry", 0);
                                 (oResourceType as API.Documents.Resource.Resource).BinCode = selected.GetValue("BinCode", 0);
 
@@ -83,7 +83,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                             try
                             {
                                 IResource oResourceType = (CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.Resource) as IResource);
-                                ((API.Core.UIUDOBean)oResourceType).LoadFromForm(oForm);
+                                ((API.Core.UIUDOBean)oResourceType).LoadFromForm(oForm, true);
                                 (oResourceType).U_RBinAbs = selected.GetValue("AbsEntry", 0);
                                 (oResourceType as API.Documents.Resource.Resource).RBinCode = selected.GetValue("BinCode", 0);
 
@@ -107,7 +107,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                             try
                             {
                                 IResource oResourceType = (CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.Resource) as IResource);
-                                ((API.Core.UIUDOBean)oResourceType).LoadFromForm(oForm);
+                                ((API.Core.UIUDOBean)oResourceType).LoadFromForm(oForm, true);
                                 (oResourceType).U_WhsCode = selected.GetValue("WhsCode", 0).ToString();
                                 (oResourceType).U_BinAbs = 0;
                                 (oResourceType as API.Documents.Resource.Resource).BinCode = "";
@@ -144,7 +144,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                             try
                             {
                                 IResource oResourceType = (CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.Resource) as IResource);
-                                ((API.Core.UIUDOBean)oResourceType).LoadFromForm(oForm);
+                                ((API.Core.UIUDOBean)oResourceType).LoadFromForm(oForm, true);
                                 (oResourceType).U_RWhsCode = selected.GetValue("WhsCode", 0).ToString();
                                 (oResourceType).U_RBinAbs = 0;
                                 (oResourceType as API.Documents.Resource.Resource).RBinCode = "";
@@ -180,7 +180,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                             try
                             {
                                 IResource oResourceType = (CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.Resource) as IResource);
-                                ((API.Core.UIUDOBean)oResourceType).LoadFromForm(oForm);
+                                ((API.Core.UIUDOBean)oResourceType).LoadFromForm(oForm, true);
                                 (oResourceType).U_Project = selected.GetValue("PrjCode", 0).ToString();
 
                                 ((API.Core.UIUDOBean)oResourceType).LoadToForm(oForm);
@@ -204,7 +204,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                             try
                             {
                                 IResource oResourceType = (CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.Resource) as IResource);
-                                ((API.Core.UIUDOBean)oResourceType).LoadFromForm(oForm);
+                                ((API.Core.UIUDOBean)oResourceType).LoadFromForm(oForm, true);
                                 (oResourceType).U_OcrCode = selected.GetValue("OcrCode", 0).ToString();
 
                                 ((API.Core.UIUDOBean)oResourceType).LoadToForm(oForm);
@@ -227,7 +227,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                             try
                             {
                                 IResource oResourceType = (CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.Resource) as IResource);
-                                ((API.Core.UIUDOBean)oResourceType).LoadFromForm(oForm);
+                                ((API.Core.UIUDOBean)oResourceType).LoadFromForm(oForm, true);
                                 (oResourceType).U_OcrCode2 = selected.GetValue("OcrCode", 0).ToString();
 
                                 ((API.Core.UIUDOBean)oResourceType).LoadToForm(oForm);
@@ -250,7 +250,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                             try
                             {
                                 IResource oResourceType = (CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.Resource) as IResource);
-                                ((API.Core.UIUDOBean)oResourceType).LoadFromForm(oForm);
+                                ((API.Core.UIUDOBean)oResourceType).LoadFromForm(oForm, true);
                                 (oResourceType).U_OcrCode3 = selected.GetValue("OcrCode", 0).ToString();
 
                                 ((API.Core.UIUDOBean)oResourceType).LoadToForm(oForm);
@@ -273,7 +273,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                             try
                             {
                                 IResource oResourceType = (CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.Resource) as IResource);
-                                ((API.Core.UIUDOBean)oResourceType).LoadFromForm(oForm);
+                                ((API.Core.UIUDOBean)oResourceType).LoadFromForm(oForm, true);
                                 (oResourceType).U_OcrCode4 = selected.GetValue("OcrCode", 0).ToString();
 
                                 ((API.Core.UIUDOBean)oResourceType).LoadToForm(oForm);
@@ -296,7 +296,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                             try
                             {
                                 IResource oResourceType = (CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.Resource) as IResource);
-                                ((API.Core.UIUDOBean)oResourceType).LoadFromForm(oForm);
+                                ((API.Core.UIUDOBean)oResourceType).LoadFromForm(oForm, true);
                                 (oResourceType).U_OcrCode5 = selected.GetValue("OcrCode", 0).ToString();
 
                                 ((API.Core.UIUDOBean)oResourceType).LoadToForm(oForm);
@@ -325,7 +325,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
 
                             var oForm = itemEvent.CurrentForm;
                             var resource = API.Core.Factory.UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.Resource) as IResource;
-                            ((UIUDOBean)resource).LoadFromForm(oForm);
+                            ((UIUDOBean)resource).LoadFromForm(oForm, true);
                             resource.U_RscGrpCode = codeValue;
                             ((API.Documents.Resource.Resource)resource).ResourceGroupName = nameValue;
                             ((UIUDOBean)resource).LoadToForm(oForm);
@@ -350,7 +350,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                             }
                             var oForm = itemEvent.CurrentForm;
                             var resource = API.Core.Factory.UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.Resource) as IResource;
-                            ((UIUDOBean)resource).LoadFromForm(oForm);
+                            ((UIUDOBean)resource).LoadFromForm(oForm, true);
 
                             resource.U_VendorCode = code;
                             // The vendor name is set alongside the code so both form fields show
@@ -377,7 +377,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                             }
                             var oForm = itemEvent.CurrentForm;
                             var resource = API.Core.Factory.UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.Resource) as IResource;
-                            ((UIUDOBean)resource).LoadFromForm(oForm);
+                            ((UIUDOBean)resource).LoadFromForm(oForm, true);
                             resource.U_ItemCode = code;
                             resource.DS_ItemName = name;
                             ((UIUDOBean)resource).LoadToForm(oForm);
@@ -396,7 +396,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
 
                             var oForm = itemEvent.CurrentForm;
                             var oResourceType = (CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.Resource) as IResource);
-                            ((UIUDOBean)oResourceType).LoadFromForm(oForm);
+                            ((UIUDOBean)oResourceType).LoadFromForm(oForm, true);
 
                             // itemEvent.Row is a 1-based grid row and property lines are 0-based,
                             // hence the "- 1". For example, Row 3 with three selections targets
@@ -469,7 +469,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                                 var oForm = itemEvent.CurrentForm;
 
                                 var oResourceType = API.Core.Factory.UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.Resource) as IResource;
-                                (oResourceType as UIUDOBean).LoadFromForm(oForm);
+                                (oResourceType as UIUDOBean).LoadFromForm(oForm, true);
 
                                 // Only the tool code of the clicked linked-tool line is replaced.
                                 // The line is 0-based, hence Row - 1.
@@ -501,7 +501,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                                 var oForm = itemEvent.CurrentForm;
 
                                 var resource = API.Core.Factory.UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.Resource) as IResource;
-                                (resource as UIUDOBean).LoadFromForm(oForm);
+                                (resource as UIUDOBean).LoadFromForm(oForm, true);
 
                                 // Words are stored on the properties lines. The clicked row
                                 // selects which property gets the word code and name.

@@ -255,7 +255,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.WorkRegistration
                         // from and written back to the form; the finally block unfreezes even when
                         // the reload fails.
                         workRegForm.Freeze(true);
-                        (workReg as UIUDOBean).LoadFromForm(workRegForm);
+                        (workReg as UIUDOBean).LoadFromForm(workRegForm, true);
                         (workReg as UIUDOBean).LoadToForm(workRegForm);
                     }
                     catch (Exception exc)
@@ -359,7 +359,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.WorkRegistration
                     {
                         Form workRegForm = itemEvent.CurrentForm;
                         var workReg = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.WorkRegistration) as IWorkRegistration;
-                        (workReg as UIUDOBean).LoadFromForm(workRegForm);
+                        (workReg as UIUDOBean).LoadFromForm(workRegForm, true);
 
                         switch (tempEvent.ChooseFromListUID)
                         {
@@ -454,7 +454,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.WorkRegistration
                             {
                                 Form workRegForm = ConnectionHolder.Application.Forms.Item(FormUid);
                                 var workReg = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.WorkRegistration) as IWorkRegistration;
-                                (workReg as UIUDOBean).LoadFromForm(workRegForm);
+                                (workReg as UIUDOBean).LoadFromForm(workRegForm, true);
                                 // The stored row number is 1-based like the event rows, hence the
                                 // minus one.
                                 workReg.ManufacturingOrders.SetCurrentLine(WorkRegistrationForm.MorRowNo - 1);

@@ -95,7 +95,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                     var doc = UdoFactoryClass.CreateDocument("", ObjectTypes.IgdData) as IItemIngredientData;
                     try
                     {
-                        (doc as UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+                        (doc as UIUDOBean).LoadFromForm(itemEvent.CurrentForm, true);
                         if (doc.Rollup())
                         {
                             // Freezing starts only on success, but the finally block unfreezes in
@@ -198,7 +198,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                         try
                         {
                             itemEvent.CurrentForm.Freeze(true);
-                            (doc as UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+                            (doc as UIUDOBean).LoadFromForm(itemEvent.CurrentForm, true);
                             // Positioning on the clicked line (1-based row to 0-based line) means
                             // the first selected code lands there; each code is then written to
                             // the current line before Add, so a multi-select yields one line per
@@ -231,7 +231,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                         try
                         {
                             itemEvent.CurrentForm.Freeze(true);
-                            (doc as UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+                            (doc as UIUDOBean).LoadFromForm(itemEvent.CurrentForm, true);
                             // Same pattern as ingredients: start at the clicked line and add one
                             // line per selected allergen.
                             doc.Allergens.SetCurrentLine(cfl_event.Row - 1);
@@ -262,7 +262,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                         try
                         {
                             itemEvent.CurrentForm.Freeze(true);
-                            (doc as UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+                            (doc as UIUDOBean).LoadFromForm(itemEvent.CurrentForm, true);
                             // Same pattern as ingredients: start at the clicked line and add one
                             // line per selected nutrient.
                             doc.Nutrients.SetCurrentLine(cfl_event.Row - 1);
@@ -291,7 +291,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                     {
                         var form = itemEvent.CurrentForm;
                         var doc = UdoFactoryClass.CreateDocument("", ObjectTypes.IgdData) as IItemIngredientData;
-                        (doc as UIUDOBean).LoadFromForm(form);
+                        (doc as UIUDOBean).LoadFromForm(form, true);
                         // Same pattern as ingredients: one specification line per selected
                         // business partner, starting at the clicked line.
                         doc.Specifications.SetCurrentLine(cfl_event.Row - 1);
@@ -315,7 +315,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                             var selectedRows = itemEvent.CFL_Event.SelectedObjects.Rows.Count;
                             form.Freeze(true);
                             var doc = UdoFactoryClass.CreateDocument("", ObjectTypes.IgdData) as IItemIngredientData;
-                            (doc as UIUDOBean).LoadFromForm(form);
+                            (doc as UIUDOBean).LoadFromForm(form, true);
                             for (int i = 0; i < selectedRows; i++)
                             {
                                 // The first selected code overwrites the row the list was opened
@@ -381,7 +381,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                             var igdTemplate = UdoFactoryClass.CreateDocument("", ObjectTypes.IgdTmpl) as IIngredientTemplate;
                             igdTemplate.GetByTmplCode(igdTemplateCode);
                             var doc = UdoFactoryClass.CreateDocument("", ObjectTypes.IgdData) as IItemIngredientData;
-                            (doc as UIUDOBean).LoadFromForm(form);
+                            (doc as UIUDOBean).LoadFromForm(form, true);
                             // The template code is set through the document so its own logic runs
                             // when it is written back to the form.
                             doc.U_IgdTmpl = igdTemplateCode;
@@ -453,7 +453,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
             try
             {
                 form.Freeze(true);
-                (doc as UIUDOBean).LoadFromForm(form);
+                (doc as UIUDOBean).LoadFromForm(form, true);
                 (doc as UIUDOBean).LoadToForm(form);
             }
             catch (Exception ex)
@@ -604,7 +604,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                     try
                     {
                         itemEvent.CurrentForm.Freeze(true);
-                        (doc as UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+                        (doc as UIUDOBean).LoadFromForm(itemEvent.CurrentForm, true);
 
                         (doc as UIUDOBean).LoadToForm(itemEvent.CurrentForm);
                     }
@@ -698,7 +698,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                     {
                         itemEvent.CurrentForm.Freeze(true);
                         var doc = UdoFactoryClass.CreateDocument("", ObjectTypes.IgdData) as IItemIngredientData;
-                        (doc as UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+                        (doc as UIUDOBean).LoadFromForm(itemEvent.CurrentForm, true);
                         // Certificates shown for the previously selected classification line are
                         // saved into the document before the grid is reloaded for the newly
                         // pressed row, so edits are not lost when switching lines. Row 0 is the
@@ -721,7 +721,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                         {
                             itemEvent.CurrentForm.Freeze(true);
                             var doc = UdoFactoryClass.CreateDocument("", ObjectTypes.IgdData) as IItemIngredientData;
-                            (doc as UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+                            (doc as UIUDOBean).LoadFromForm(itemEvent.CurrentForm, true);
                             // Certificates are saved into the document before the standard button
                             // runs, so they are part of what gets added or updated; the flag
                             // differs from the line-switch case above.

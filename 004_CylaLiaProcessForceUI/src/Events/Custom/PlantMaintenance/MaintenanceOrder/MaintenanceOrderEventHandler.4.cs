@@ -44,7 +44,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                                 // written back, so the form shows any values the document
                                 // recalculates from the new duration.
                                 IMaintenanceOrder maintenanceOrder = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_CMOR) as IMaintenanceOrder;
-                                (maintenanceOrder as UIUDOBean).LoadFromForm(form);
+                                (maintenanceOrder as UIUDOBean).LoadFromForm(form, true);
                                 // Matrix rows are 1-based in the UI API while the document's line
                                 // collection is 0-based, so row 1 maps to line 0.
                                 maintenanceOrder.Tasks.SetCurrentLine(itemEvent.Row - 1);
@@ -99,7 +99,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                                 if (MaintenanceOrderTools.ConvertStringAsTimeSpan(editText1.Value, ref timeSpanValue))
                                 {
                                     IMaintenanceOrder maintenanceOrder = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_CMOR) as IMaintenanceOrder;
-                                    (maintenanceOrder as UIUDOBean).LoadFromForm(form1);
+                                    (maintenanceOrder as UIUDOBean).LoadFromForm(form1, true);
                                     // Same 1-based row to 0-based line mapping as the task matrix,
                                     // applied to the route lines.
                                     maintenanceOrder.RouteMaintenanceOrders.SetCurrentLine(itemEvent.Row - 1);
@@ -141,7 +141,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                                 if (MaintenanceOrderTools.ConvertStringAsTimeSpan(editText2.Value, ref timeSpanValue) && MaintenanceOrderTools.CheckHoursPerDayValue(timeSpanValue))
                                 {
                                     IMaintenanceOrder maintenanceOrder = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_CMOR) as IMaintenanceOrder;
-                                    (maintenanceOrder as UIUDOBean).LoadFromForm(form2);
+                                    (maintenanceOrder as UIUDOBean).LoadFromForm(form2, true);
                                     maintenanceOrder.RouteMaintenanceOrders.SetCurrentLine(itemEvent.Row - 1);
                                     maintenanceOrder.RouteMaintenanceOrders.U_HoursPerDay = (TimeSpan)timeSpanValue;
                                     (maintenanceOrder as UIUDOBean).LoadToForm(form2);
@@ -181,7 +181,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                         if (MaintenanceOrderTools.ConvertStringAsTimeSpan(editText3.Value, ref timeSpanValue))
                         {
                             IMaintenanceOrder maintenanceOrder = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_CMOR) as IMaintenanceOrder;
-                            (maintenanceOrder as UIUDOBean).LoadFromForm(form3);
+                            (maintenanceOrder as UIUDOBean).LoadFromForm(form3, true);
                             maintenanceOrder.U_Duration = (TimeSpan)timeSpanValue;
                             (maintenanceOrder as UIUDOBean).LoadToForm(form3);
                         }
@@ -212,7 +212,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                         if (MaintenanceOrderTools.ConvertStringAsTimeSpan(editText4.Value, ref timeSpanValue) && MaintenanceOrderTools.CheckHoursPerDayValue(timeSpanValue))
                         {
                             IMaintenanceOrder maintenanceOrder = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_CMOR) as IMaintenanceOrder;
-                            (maintenanceOrder as UIUDOBean).LoadFromForm(form4);
+                            (maintenanceOrder as UIUDOBean).LoadFromForm(form4, true);
                             maintenanceOrder.U_HoursPerDay = (TimeSpan)timeSpanValue;
                             (maintenanceOrder as UIUDOBean).LoadToForm(form4);
                         }
@@ -236,7 +236,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     Form form5 = itemEvent.CurrentForm;
                     // No freeze here: the form is only rewritten when the end date check fails.
                     IMaintenanceOrder maintenanceOrderNew = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_CMOR) as IMaintenanceOrder;
-                    (maintenanceOrderNew as UIUDOBean).LoadFromForm(form5);
+                    (maintenanceOrderNew as UIUDOBean).LoadFromForm(form5, true);
                     // An empty or whitespace result means the scheduled end is acceptable and the
                     // form is left as entered.
                     string errorMessage = (maintenanceOrderNew as CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder.MaintenanceOrder).CheckScheduledEndDateAndTime();

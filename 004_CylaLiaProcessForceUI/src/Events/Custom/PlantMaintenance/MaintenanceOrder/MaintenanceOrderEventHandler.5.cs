@@ -29,7 +29,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     // written back with LoadToForm after the switch. Every case therefore sees all
                     // field values and overwrites the whole form.
                     IMaintenanceOrder mainOrder = UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.PFC_MAINORDUDO);
-                    ((UIUDOBean)(mainOrder)).LoadFromForm(Form);
+                    ((UIUDOBean)(mainOrder)).LoadFromForm(Form, true);
                     switch (itemEvent.ItemUID)
                     {
                         case "DORBEFEN_MTR3":

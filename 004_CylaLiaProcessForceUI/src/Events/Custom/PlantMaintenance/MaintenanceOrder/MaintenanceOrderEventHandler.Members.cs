@@ -91,7 +91,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                         case "CFL_RouteTempCode":
                             {
                                 IMaintenanceOrder udo = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrder);
-                                (udo as UIUDOBean).LoadFromForm(form);
+                                (udo as UIUDOBean).LoadFromForm(form, true);
                                 switch (DataSelectorType)
                                 {
                                     case "CFL_MatListMICode":

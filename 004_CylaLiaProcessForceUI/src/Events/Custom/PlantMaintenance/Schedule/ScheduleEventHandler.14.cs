@@ -135,7 +135,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                     try
                                     {
                                         ISchedule udo = UdoFactoryClass.CreateDocument("", ObjectTypes.Schedule);
-                                        (udo as UIUDOBean).LoadFromForm(form);
+                                        (udo as UIUDOBean).LoadFromForm(form, true);
                                         // The matrix row is 1-based and the current line index is
                                         // 0-based, so row 1 maps to line 0.
                                         udo.ServicedMIs.SetCurrentLine(itemEvent.Row - 1);

@@ -49,7 +49,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                         // The document is read from the form first, so each case changes only the
                         // fields it names. LoadToForm then writes the whole document back, which
                         // keeps any unsaved values already on screen.
-                        ISchedule doc = (ISchedule)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.DORBEFEN_PMSchedule); doc.LoadFromForm(form);
+                        ISchedule doc = (ISchedule)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.DORBEFEN_PMSchedule); doc.LoadFromForm(form, true);
                         string Cfl = cflArgs.ChooseFromListUID;
                         switch (Cfl)
                         {

@@ -254,7 +254,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                 {
                     form.Freeze(true);
                     ISchedule uiBean = (UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.UDO_BasedPreventiveMaintenanceSchedule));
-                    (uiBean as UIUDOBean).LoadFromForm(form); 
+                    (uiBean as UIUDOBean).LoadFromForm(form, true); 
                     uiBean.Attachments.SetCurrentLine(itemEvent.Row-1);
                     // If a path is already stored, the folder and file name are joined into one
                     // Path value here, for example C:\Docs and a.pdf become C:\Docs\a.pdf. The
@@ -286,7 +286,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                 {
                     form.Freeze(true);
                     ISchedule uiBean = (UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.UDO_BasedPreventiveMaintenanceSchedule));
-                    (uiBean as UIUDOBean).LoadFromForm(form);
+                    (uiBean as UIUDOBean).LoadFromForm(form, true);
                     if (ScheduleForm.IsFileDialogDisplayed)
                     {
                         // The flag is cleared at once so that the next double-click starts in a

@@ -241,7 +241,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                             {
                                 form.Freeze(true);
                                 ISchedule doc = UdoFactoryClass.CreateDocument("", ObjectTypes.otMaintenanceSchedule);
-                                (doc as UIUDOBean).LoadFromForm(form);
+                                (doc as UIUDOBean).LoadFromForm(form, true);
 
 
                                 int actRow = CylaLia.Core.UI.Tools.UITools.GetSelectedRow(form, "CT_PFPMS11");

@@ -62,7 +62,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                         // than left in the cell. LoadToForm then writes back the
                                         // value as the document holds it.
                                         ISchedule Schedule = UdoFactoryClass.CreateDocument("", ObjectTypes.PMSchedule);
-                                        (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                                        (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
                                         Schedule.ServicedMIs.SetCurrentLine(itemEvent.Row - 1);
                                         Schedule.ServicedMIs.U_MODuration = timeSpan.Value;
                                         (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
@@ -103,7 +103,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                         if (MaintenanceOrderTools.ConvertStringAsTimeSpan(editText1.Value, ref hoursPerDay) && MaintenanceOrderTools.CheckHoursPerDayValue(hoursPerDay))
                                         {
                                             ISchedule Schedule1 = UdoFactoryClass.CreateDocument("", ObjectTypes.PMSchedule);
-                                            (Schedule1 as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                                            (Schedule1 as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
                                             Schedule1.ServicedMIs.SetCurrentLine(itemEvent.Row - 1);
                                             Schedule1.ServicedMIs.U_HoursPerDay = hoursPerDay.Value;
                                             (Schedule1 as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
@@ -257,7 +257,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                     case "ReqDate":
                                     case "ReqTime":
                                         {
-                                            (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                                            (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
                                             Schedule.ServicedMIs.SetCurrentLine(itemEvent.Row - 1);
                                             Schedule.ServicedMIs.CalculateCurrentTriggerDate();
                                             (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
@@ -271,7 +271,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                     case "PerfEvery":
                                     case "FreqWarn":
                                         {
-                                            (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                                            (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
                                             Schedule.ServicedMIs.SetCurrentLine(itemEvent.Row - 1);
                                             Schedule.ServicedMIs.CalculateTriggerAndRequredDate(SetInitDate: false);
                                             (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
@@ -281,7 +281,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                     // current trigger meter value of the row.
                                     case "ReqMetVal":
                                         {
-                                            (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                                            (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
                                             Schedule.ServicedMIs.SetCurrentLine(itemEvent.Row - 1);
                                             Schedule.ServicedMIs.CalculateCurrentTriggerMeterValue();
                                             (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
@@ -293,7 +293,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                     case "MeterInter":
                                     case "MeterWarn":
                                         {
-                                            (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                                            (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
                                             Schedule.ServicedMIs.SetCurrentLine(itemEvent.Row - 1);
                                             Schedule.ServicedMIs.CalculateTriggerAndRequredMeterValue(SetInitValue: false);
                                             (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
@@ -301,7 +301,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                         }
                                     case "EMType":
                                         {
-                                            (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                                            (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
                                             Schedule.ServicedMIs.SetCurrentLine(itemEvent.Row - 1);
                                             // An empty meter type leaves no valid unit, so the
                                             // unit is cleared. Afterwards the editable state of
@@ -318,7 +318,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                             }
                         case "MiCodeTbx":
                             {
-                                (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                                (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
                                 // Clearing the maintenance item code also clears the fields taken
                                 // from it: its name, meter type and meter unit.
                                 if (string.IsNullOrEmpty(Schedule.U_MICode)) { Schedule.U_MIName = Schedule.U_MeterType = Schedule.U_MeterUnit = ""; }
@@ -327,7 +327,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                             }
                         case "MetTypeTbx":
                             {
-                                (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                                (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
                                 // Clearing the meter type clears the unit. Control access is then
                                 // reapplied, because which header controls are usable depends on
                                 // the meter type.
@@ -340,7 +340,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                         // with the values as the document holds them.
                         case "CodeTbx":
                             {
-                                (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                                (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
                                 (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
                                 break;
                             }

@@ -32,7 +32,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                 if (data.Count > 0 && data[data.Keys[0]].Count > 0 && CurrentTemplateRowNo >= 0)
                 {
                     ISchedule udo = UdoFactoryClass.CreateDocument("", ObjectTypes.Schedule);
-                    (udo as UIUDOBean).LoadFromForm(form);
+                    (udo as UIUDOBean).LoadFromForm(form, true);
                     // The "Code" field of the selected row identifies the template whose data is
                     // copied into line CurrentTemplateRowNo.
                     string Code = data[data.Keys[0]]["Code"].ToString();

@@ -185,7 +185,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                         form.Freeze(true);
 
                         API.Documents.QualityControl.NcmrTransaction.INcmrTransaction ncmr = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.NcmrTransaction) as API.Documents.QualityControl.NcmrTransaction.INcmrTransaction;
-                        (ncmr as API.Core.UIUDOBean).LoadFromForm(form);
+                        (ncmr as API.Core.UIUDOBean).LoadFromForm(form, true);
 
                         int row = GetSelectedRow(form, "NTrAttMtx");
                         if (row != -1)
@@ -230,7 +230,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                     form.Freeze(true);
 
                     API.Documents.QualityControl.NcmrTransaction.INcmrTransaction ncmr = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.NcmrTransaction) as API.Documents.QualityControl.NcmrTransaction.INcmrTransaction;
-                    (ncmr as API.Core.UIUDOBean).LoadFromForm(form);
+                    (ncmr as API.Core.UIUDOBean).LoadFromForm(form, true);
                     // A cell that already holds a path is written back unchanged and the handler
                     // returns without raising the file-dialog flag. Only an empty path cell
                     // proceeds to the dialog.
@@ -455,7 +455,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                     form.Freeze(true);
 
                     API.Documents.QualityControl.NcmrTransaction.INcmrTransaction ncmr = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.NcmrTransaction) as API.Documents.QualityControl.NcmrTransaction.INcmrTransaction;
-                    (ncmr as API.Core.UIUDOBean).LoadFromForm(form);
+                    (ncmr as API.Core.UIUDOBean).LoadFromForm(form, true);
 
                     // Only a double-click whose Before step opened the dialog takes this branch.
                     // Any other double-click just moves the current attachment line.
@@ -503,7 +503,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                     try
                     {
                         form.Freeze(true);
-                        (ncmr as API.Core.UIUDOBean).LoadFromForm(form);
+                        (ncmr as API.Core.UIUDOBean).LoadFromForm(form, true);
 
                         // Defaults fill only empty fields, so values already chosen by the user
                         // are kept. A blank status becomes "CR".
@@ -573,7 +573,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                             if (cflEvent.ChooseFromListUID == "CFL_NcmrCreatorCode")
                             {
                                 API.Documents.QualityControl.NcmrTransaction.INcmrTransaction ncmr = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.NcmrTransaction) as API.Documents.QualityControl.NcmrTransaction.INcmrTransaction;
-                                (ncmr as API.Core.UIUDOBean).LoadFromForm(form);
+                                (ncmr as API.Core.UIUDOBean).LoadFromForm(form, true);
 
                                 ncmr.U_NcmrCrtCode = valuesTable.GetValue("U_InsCode", 0);
                                 ncmr.DS_NcmrCreatorTableCode = valuesTable.GetValue("Code", 0);
@@ -593,7 +593,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                             else if (cflEvent.ChooseFromListUID == "CFL_NcmrReasonCode")
                             {
                                 API.Documents.QualityControl.NcmrTransaction.INcmrTransaction ncmr = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.NcmrTransaction) as API.Documents.QualityControl.NcmrTransaction.INcmrTransaction;
-                                (ncmr as API.Core.UIUDOBean).LoadFromForm(form);
+                                (ncmr as API.Core.UIUDOBean).LoadFromForm(form, true);
                                 // itemEvent.Row is the 1-based matrix row where the list was
                                 // opened.
                                 ncmr.Reasons.SetCurrentLine(itemEvent.Row - 1);

@@ -91,7 +91,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 QualityControlTest2.IQualityControlTest2 qcDoc =
                                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
                                 ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
-                                    .LoadFromForm(objectForm);
+                                    .LoadFromForm(objectForm, true);
                                 qcDoc.U_ItemCode = sboCFL.SelectedObjects.GetValue("ItemCode", 0);
                                 qcDoc.U_ItemName = sboCFL.SelectedObjects.GetValue("ItemName", 0);
                                 qcDoc.SetDefaultSeries();
@@ -108,7 +108,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     QualityControlTest2.IQualityControlTest2 qcDoc =
                         UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
                     ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
-                        .LoadFromForm(objectForm);
+                        .LoadFromForm(objectForm, true);
                     qcDoc.U_WhsCode = sboCFL.SelectedObjects.GetValue("WhsCode", 0);
                     // A bin that doesn't belong to the newly chosen warehouse is cleared, so the
                     // test never pairs a warehouse with a bin from another one.
@@ -129,7 +129,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 QualityControlTest2.IQualityControlTest2 qcDoc =
                                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
                                 ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
-                                    .LoadFromForm(objectForm);
+                                    .LoadFromForm(objectForm, true);
                                 qcDoc.U_ComplaintNo = sboCFL.SelectedObjects.GetValue("U_ComplaintNo", 0);
                                 qcDoc.DS_ComplaintDocEntry = sboCFL.SelectedObjects.GetValue("DocEntry", 0);
                                 // The document number is stored as text for display. The entry key
@@ -152,7 +152,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 QualityControlTest2.IQualityControlTest2 qcDoc =
                                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
                                 ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
-                                    .LoadFromForm(objectForm);
+                                    .LoadFromForm(objectForm, true);
                                 qcDoc.U_PrjCode = sboCFL.SelectedObjects.GetValue("PrjCode", 0);
                                 qcDoc.SetDefaultSeries();
                                 ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
@@ -168,7 +168,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 QualityControlTest2.IQualityControlTest2 qcDoc =
                                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
                                 ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
-                                    .LoadFromForm(objectForm);
+                                    .LoadFromForm(objectForm, true);
                                 qcDoc.U_InsCode = sboCFL.SelectedObjects.GetValue("U_InsCode", 0);
                                 // The table key of the inspector is kept alongside the inspector
                                 // code.
@@ -186,7 +186,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 QualityControlTest2.IQualityControlTest2 qcDoc =
                                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
                                 ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
-                                    .LoadFromForm(objectForm);
+                                    .LoadFromForm(objectForm, true);
 
                                 var selectedObjects = sboCFL.SelectedObjects;
                                 var rows = selectedObjects.Rows.Count;
@@ -269,7 +269,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 QualityControlTest2.IQualityControlTest2 qcDoc =
                                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
                                 ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
-                                    .LoadFromForm(objectForm);
+                                    .LoadFromForm(objectForm, true);
                                 qcDoc.TestResults.SetCurrentLine(itemEvent.Row - 1);
 
                                 qcDoc.TestResults.U_RefCode = sboCFL.SelectedObjects.GetValue("U_WordCode", 0);
@@ -290,7 +290,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 QualityControlTest2.IQualityControlTest2 qcDoc =
                                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
                                 ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
-                                    .LoadFromForm(objectForm);
+                                    .LoadFromForm(objectForm, true);
                                 qcDoc.TestResults.SetCurrentLine(itemEvent.Row - 1);
                                 qcDoc.TestResults.U_RsnCode = sboCFL.SelectedObjects.GetValue("U_RsnCode", 0);
 
@@ -309,7 +309,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 QualityControlTest2.IQualityControlTest2 qcDoc =
                                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
                                 ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
-                                    .LoadFromForm(objectForm);
+                                    .LoadFromForm(objectForm, true);
                                 qcDoc.TestResults.SetCurrentLine(itemEvent.Row - 1);
 
                                 qcDoc.TestResults.U_TestedRefCode = sboCFL.SelectedObjects.GetValue("U_WordCode", 0);
@@ -330,7 +330,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 QualityControlTest2.IQualityControlTest2 qcDoc =
                                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
                                 ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
-                                    .LoadFromForm(objectForm);
+                                    .LoadFromForm(objectForm, true);
                                 var selectedObjects = sboCFL.SelectedObjects;
                                 var rows = selectedObjects.Rows.Count;
                                 // Same append rule as the test results grid: a multi-select starts
@@ -423,7 +423,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 QualityControlTest2.IQualityControlTest2 qcDoc =
                                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
                                 ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
-                                    .LoadFromForm(objectForm);
+                                    .LoadFromForm(objectForm, true);
                                 qcDoc.ItemProperties.SetCurrentLine(itemEvent.Row - 1);
                                 qcDoc.ItemProperties.U_RefCode = sboCFL.SelectedObjects.GetValue("U_WordCode", 0);
 
@@ -443,7 +443,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 QualityControlTest2.IQualityControlTest2 qcDoc =
                                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
                                 ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
-                                    .LoadFromForm(objectForm);
+                                    .LoadFromForm(objectForm, true);
                                 qcDoc.ItemProperties.SetCurrentLine(itemEvent.Row - 1);
                                 qcDoc.ItemProperties.U_RsnCode = sboCFL.SelectedObjects.GetValue("U_RsnCode", 0);
 
@@ -463,7 +463,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 QualityControlTest2.IQualityControlTest2 qcDoc =
                                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
                                 ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
-                                    .LoadFromForm(objectForm);
+                                    .LoadFromForm(objectForm, true);
                                 qcDoc.ItemProperties.SetCurrentLine(itemEvent.Row - 1);
 
                                 qcDoc.ItemProperties.U_TestedRefCode = sboCFL.SelectedObjects.GetValue("U_WordCode", 0);
@@ -485,7 +485,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 QualityControlTest2.IQualityControlTest2 qcDoc =
                                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
                                 ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
-                                    .LoadFromForm(objectForm);
+                                    .LoadFromForm(objectForm, true);
                                 qcDoc.U_NcmrInsCode = sboCFL.SelectedObjects.GetValue("U_InsCode", 0);
                                 qcDoc.DS_NcmrInspectorTableCode = sboCFL.SelectedObjects.GetValue("Code", 0);
 
@@ -501,7 +501,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 QualityControlTest2.IQualityControlTest2 qcDoc =
                                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
                                 ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
-                                    .LoadFromForm(objectForm);
+                                    .LoadFromForm(objectForm, true);
                                 // Writing starts at the clicked row, and every chosen defect is
                                 // followed by a new line. So after any selection the grid ends
                                 // with one empty line, unlike the property grids.
@@ -525,7 +525,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                             QualityControlTest2.IQualityControlTest2 qcDoc =
                                 UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
                             ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
-                                .LoadFromForm(objectForm);
+                                .LoadFromForm(objectForm, true);
                             qcDoc.U_BpCode = sboCFL.SelectedObjects.GetValue("CardCode", 0);
 
                             // Choosing a business partner clears the manufacturing order and
@@ -552,7 +552,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                             QualityControlTest2.IQualityControlTest2 qcDoc =
                                 UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
                             ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
-                                .LoadFromForm(objectForm);
+                                .LoadFromForm(objectForm, true);
                             qcDoc.U_MnfOrder = sboCFL.SelectedObjects.GetValue("DocEntry", 0);
                             qcDoc.DS_ManufacturingDocNum = sboCFL.SelectedObjects.GetValue("DocNum", 0).ToString();
                             qcDoc.DS_ManufacturingSeries = this.GetSeriesName(sboCFL.SelectedObjects.GetValue("Series", 0), "DORBEFEN_ManufacOrd", objectForm);
@@ -578,7 +578,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                             QualityControlTest2.IQualityControlTest2 qcDoc =
                                 UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
                             ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
-                                .LoadFromForm(objectForm);
+                                .LoadFromForm(objectForm, true);
                             qcDoc.U_MnfOprCode = sboCFL.SelectedObjects.GetValue("U_OprCode", 0);
                             // The operation name is looked up again from the operation code
                             // instead of being read from the lookup's columns.
@@ -607,7 +607,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                             QualityControlTest2.IQualityControlTest2 qcDoc =
                                 UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
                             ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
-                                .LoadFromForm(objectForm);
+                                .LoadFromForm(objectForm, true);
                             qcDoc.U_MnfOrder = sboCFL.SelectedObjects.GetValue("DocEntry", 0);
                             qcDoc.DS_ManufacturingDocNum = sboCFL.SelectedObjects.GetValue("DocNum", 0).ToString();
                             qcDoc.DS_ManufacturingSeries = this.GetSeriesName(sboCFL.SelectedObjects.GetValue("Series", 0), QualityControlTestTools.GetTransactionType(qcDoc.U_TransType), objectForm);
@@ -632,7 +632,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 QualityControlTest2.IQualityControlTest2 qcDoc =
                                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
                                 ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
-                                    .LoadFromForm(objectForm);
+                                    .LoadFromForm(objectForm, true);
                                 // Same pattern as defects: the first batch goes into the clicked
                                 // row, and a new line follows every chosen batch, including the
                                 // last.
@@ -657,7 +657,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
 
                                 ((QualityControlTest2.IQualityControlTest2) qcDoc as UIUDOBean)
-                                    .LoadFromForm(objectForm);
+                                    .LoadFromForm(objectForm, true);
 
                                 qcDoc.Items.SetCurrentLine(itemEvent.Row - 1);
 
@@ -696,7 +696,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
 
                                 ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
-                                    .LoadFromForm(objectForm);
+                                    .LoadFromForm(objectForm, true);
 
                                 qcDoc.Items.SetCurrentLine(itemEvent.Row - 1);
 
@@ -719,7 +719,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
 
                             ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
-                                .LoadFromForm(objectForm);
+                                .LoadFromForm(objectForm, true);
 
                             qcDoc.Resources.SetCurrentLine(itemEvent.Row - 1);
 
@@ -757,7 +757,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
 
                             ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
-                                .LoadFromForm(objectForm);
+                                .LoadFromForm(objectForm, true);
 
                             qcDoc.Resources.SetCurrentLine(itemEvent.Row - 1);
 
@@ -780,7 +780,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest) as QualityControlTest2.IQualityControlTest2;
 
                             ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
-                                .LoadFromForm(objectForm);
+                                .LoadFromForm(objectForm, true);
 
                             // Only the bin is set here. Unlike the warehouse lookup, this branch
                             // doesn't check whether the bin belongs to the warehouse.

@@ -52,7 +52,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                         form.Freeze(true);
                         udoBean = UdoFactoryClass.CreateDocument<IQualityControlTest2>();
 
-                        udoBean.LoadFromForm(form);
+                        udoBean.LoadFromForm(form, true);
 
                         string status = udoBean.U_Status;
 
@@ -129,7 +129,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                         form1.Freeze(true);
                         udoBean1 = UdoFactoryClass.CreateDocument<IQualityControlTest2>();
 
-                        udoBean1.LoadFromForm(form1);
+                        udoBean1.LoadFromForm(form1, true);
 
                         // Only pass or fail stamps the pass/fail date; other test statuses leave
                         // the existing date unchanged.
@@ -169,7 +169,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                             try
                             {
                                 IQualityControlTest2 udoBean2 = UdoFactoryClass.CreateDocument<IQualityControlTest2>();
-                                udoBean2.LoadFromForm(form2);
+                                udoBean2.LoadFromForm(form2, true);
 
                                 // Recomputes the overall test status from the line results before
                                 // the matrix is recoloured, so the colours reflect the new
@@ -193,7 +193,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                             {
                                 form2.Freeze(true);
                                 IQualityControlTest2 udoBean2 = UdoFactoryClass.CreateDocument<IQualityControlTest2>();
-                                udoBean2.LoadFromForm(form2);
+                                udoBean2.LoadFromForm(form2, true);
 
                                 // Matrix rows are 1-based in the UI while the document lines are
                                 // 0-based, so row 1 maps to line 0.
@@ -248,7 +248,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 form2.Freeze(true);
 
                                 IQualityControlTest2 udoBean2 = UdoFactoryClass.CreateDocument<IQualityControlTest2>();
-                                udoBean2.LoadFromForm(form2);
+                                udoBean2.LoadFromForm(form2, true);
 
                                 udoBean2.SetQCTestsStatus();
 
@@ -272,7 +272,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                             {
                                 form2.Freeze(true);
                                 IQualityControlTest2 udoBean2 = UdoFactoryClass.CreateDocument<IQualityControlTest2>();
-                                udoBean2.LoadFromForm(form2);
+                                udoBean2.LoadFromForm(form2, true);
 
                                 udoBean2.ItemProperties.SetCurrentLine(itemEvent.Row - 1);
                                 if (udoBean2.ItemProperties.U_Expression != ConditionType.Between)
@@ -483,7 +483,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                         form5.Freeze(true);
 
                         udoBean5 = UdoFactoryClass.CreateDocument<IQualityControlTest2>();
-                        udoBean5.LoadFromForm(form5);
+                        udoBean5.LoadFromForm(form5, true);
 
                         form5.Items.Item("MnfSerCmb").Enabled = true;
                         form5.Items.Item("MnfDcNTbx").Enabled = true;
@@ -535,7 +535,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
 
                         IQualityControlTest2 udoBean6 = UdoFactoryClass.CreateDocument<IQualityControlTest2>();
 
-                        udoBean6.LoadFromForm(form6);
+                        udoBean6.LoadFromForm(form6, true);
 
                         var selectedSeries = ((ComboBox)form6.Items.Item(itemEvent.ItemUID).Specific).Selected.Value;
 

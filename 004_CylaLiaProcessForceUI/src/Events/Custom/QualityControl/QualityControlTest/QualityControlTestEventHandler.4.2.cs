@@ -93,7 +93,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                         {
                             form.Freeze(true);
                             IQualityControlTest2 qcTest = UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.QualityControlTest);
-                            ((CylaLia.ProcessForce.API.Core.UIUDOBean)qcTest).LoadFromForm(form);
+                            ((CylaLia.ProcessForce.API.Core.UIUDOBean)qcTest).LoadFromForm(form, true);
                             // The flag is consumed here. It is reset on the first double-click
                             // after the dialog, so only that click takes this branch.
                             if (QualityControlTestForm.IsFileDialogDisplayed)
@@ -255,7 +255,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     {
                         form.Freeze(true);
 
-                        ((CylaLia.ProcessForce.API.Core.UIUDOBean)qcTest).LoadFromForm(form);
+                        ((CylaLia.ProcessForce.API.Core.UIUDOBean)qcTest).LoadFromForm(form, true);
 
                         // Defaults are filled only where the field is empty, so values already
                         // chosen by the user are never overwritten.
@@ -289,7 +289,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                         if (string.IsNullOrEmpty((form.Items.Item(itemEvent.ItemUID).Specific as EditText).Value.Trim()))
                         {
                             IQualityControlTest2 qcTestMnfOrder = UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.QualityControlTest);
-                            ((CylaLia.ProcessForce.API.Core.UIUDOBean)qcTestMnfOrder).LoadFromForm(form);
+                            ((CylaLia.ProcessForce.API.Core.UIUDOBean)qcTestMnfOrder).LoadFromForm(form, true);
                             qcTestMnfOrder.U_MnfOrder = 0;
                             ((CylaLia.ProcessForce.API.Core.UIUDOBean)qcTestMnfOrder).LoadToForm(form);
 
@@ -540,7 +540,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 form.Freeze(true);
 
                 IQualityControlTest2 qualityControl = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
-                (qualityControl as UIUDOBean).LoadFromForm(form);
+                (qualityControl as UIUDOBean).LoadFromForm(form, true);
                 form.Items.Item("MnfSerCmb").Enabled = true;
                 form.Items.Item("MnfDcNTbx").Enabled = true;
                 // The operation code is editable only for the "MO" transaction type. For every

@@ -96,7 +96,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 // goes through the document object rather than being typed into
                                 // the item directly.
                                 IQualityControlTest2 qualityControlTest = (IQualityControlTest2)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
-                                ((UIUDOBean)qualityControlTest).LoadFromForm(parentForm);
+                                ((UIUDOBean)qualityControlTest).LoadFromForm(parentForm, true);
 
                                 qualityControlTest.U_RevCode = (string)data[data.Keys[0]]["U_Code"];
 
@@ -113,7 +113,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                             case "CFL_SerialIS":
                             case "CFL_SerialBI":
                                 IQualityControlTest2 qualityControlTestUDOBean = (IQualityControlTest2)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
-                                ((UIUDOBean)qualityControlTestUDOBean).LoadFromForm(parentForm);
+                                ((UIUDOBean)qualityControlTestUDOBean).LoadFromForm(parentForm, true);
                                 // New serial rows start at the line the selector was opened from.
                                 qualityControlTestUDOBean.SerialNumbers.SetCurrentLine(DataSelectorRowNo);
                                 // Each selected row is written to the current line and then added,

@@ -282,7 +282,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                         // block unfreezes it even if loading or deleting throws.
                         formDelBtn.Freeze(true);
                         IQualityControlTest2 udoDelBtn = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OQCT);
-                        (udoDelBtn as UIUDOBean).LoadFromForm(formDelBtn);
+                        (udoDelBtn as UIUDOBean).LoadFromForm(formDelBtn, true);
 
                         int selRow = QualityControlTestTools.GetSelectedRow(formDelBtn, "QctAttMtx");
                         // Same row-to-line rule as the display button: matrix row N is attachment

@@ -143,7 +143,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                 try {
                     form.Freeze(true);
                     API.Documents.QualityControl.TestProtocolTemplate.ITestProtocolTemplate testProtocolTemplate = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.TestProtocolTemplate);
-                    (testProtocolTemplate as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                    (testProtocolTemplate as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
 
                     (testProtocolTemplate.Properties as CylaLia.ProcessForce.API.Core.IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
                     // Changing the expression combo clears the upper range bound before the
@@ -175,7 +175,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                     // Freezing stops the form from redrawing while fields are rewritten. The
                     // finally block always unfreezes it and releases the form.
                     form.Freeze(true);
-                    (testProtocolTemplate as UIUDOBean).LoadFromForm(form);
+                    (testProtocolTemplate as UIUDOBean).LoadFromForm(form, true);
                     (testProtocolTemplate as UIUDOBean).LoadToForm(form);
                 }
                 catch (Exception e) {
@@ -202,7 +202,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                         if (dataRows.Count > 0) {
                             if (cflEvent.ChooseFromListUID == GroupCodeCFL) {
                                 CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocolTemplate.ITestProtocolTemplate testProtocolTemplate = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.TestProtocolTemplate);
-                                (testProtocolTemplate as UIUDOBean).LoadFromForm(form);
+                                (testProtocolTemplate as UIUDOBean).LoadFromForm(form, true);
                                 // Only the first selected row is used for a group or reference
                                 // choice. Any other rows in the selection are ignored.
                                 testProtocolTemplate.U_GrpCode = dataTable.GetValue("U_GrpCode", 0);
@@ -224,7 +224,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                                 // the grid.
                                 for (int prpItem = 0; prpItem < dataTable.Rows.Count; prpItem++) {
                                     CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocolTemplate.ITestProtocolTemplate testProtocolTemplate = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.TestProtocolTemplate);
-                                    (testProtocolTemplate as UIUDOBean).LoadFromForm(form);
+                                    (testProtocolTemplate as UIUDOBean).LoadFromForm(form, true);
                                     (testProtocolTemplate.Properties as CylaLia.ProcessForce.API.Core.IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
                                     if (prpItem > 0) {
                                         (testProtocolTemplate.Properties as CylaLia.ProcessForce.API.Core.IUDOChildBean).SetCurrentLine((testProtocolTemplate.Properties as CylaLia.ProcessForce.API.Core.IUDOChildBean).Count - 1);
@@ -272,7 +272,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                             }
                             else if (cflEvent.ChooseFromListUID == ReferenceCodeCFL) {
                                 CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocolTemplate.ITestProtocolTemplate testProtocolTemplate = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.TestProtocolTemplate);
-                                (testProtocolTemplate as UIUDOBean).LoadFromForm(form);
+                                (testProtocolTemplate as UIUDOBean).LoadFromForm(form, true);
                                 (testProtocolTemplate.Properties as CylaLia.ProcessForce.API.Core.IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
                                 testProtocolTemplate.Properties.U_RefCode = dataTable.GetValue("U_WordCode", 0);
                                 testProtocolTemplate.Properties.DS_ReferenceTableCode = dataTable.GetValue("Code", 0);
