@@ -171,7 +171,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemProperty
                 try
                 {
                     form.Freeze(true);
-                    (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                    (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
                     (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
                 }
                 catch (Exception ex)

@@ -577,7 +577,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                 {
                     frm.Freeze(true);
 
-                    (udo as UIUDOBean).LoadFromForm(frm);
+                    (udo as UIUDOBean).LoadFromForm(frm, true);
                     if (itemEvent.ColUID == "rqIPiQCol")
                     {
                         // Writing -1 first and then restoring the original value forces the setter

@@ -215,7 +215,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         // refreshes dependent fields after a change to the code, item code or
                         // vendor matrix.
                         IPreferredVendors preferredVendors = UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.ItemPreferredVendors) as IPreferredVendors;
-                        (preferredVendors as UIUDOBean).LoadFromForm(form);
+                        (preferredVendors as UIUDOBean).LoadFromForm(form, true);
                         (preferredVendors as UIUDOBean).LoadToForm(form);
                     }
                     catch (Exception ex)

@@ -358,7 +358,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                     form.Freeze(true);
 
                     API.Documents.Costing.CostsComparison.ICostsComparison udo = API.Core.Factory.UdoFactoryClass.CreateDocument(API.Core.ObjectTypes.DORBEFEN_CostsComp) as API.Documents.Costing.CostsComparison.ICostsComparison;
-                    udo.LoadFromForm(form);
+                    udo.LoadFromForm(form, true);
                     udo.LoadToForm(form);
                 }
                 catch (Exception ex)

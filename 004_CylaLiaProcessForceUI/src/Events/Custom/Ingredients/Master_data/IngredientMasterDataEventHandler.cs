@@ -202,7 +202,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Master_data
                     try
                     {
                         form.Freeze(true);
-                        (masterData as UIUDOBean).LoadFromForm(form);
+                        (masterData as UIUDOBean).LoadFromForm(form, true);
                         (masterData as UIUDOBean).LoadToForm(form);
                     }
                     catch (Exception ex)

@@ -1121,7 +1121,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     form.Freeze(true);
 
                     IMeterReading document = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.DORBEFEN_OMTR);
-                    ((UIUDOBean)document).LoadFromForm(form);
+                    ((UIUDOBean)document).LoadFromForm(form, true);
 
                     switch (itemEvent.ItemUID)
                     {

@@ -824,7 +824,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                                 if (MaintenanceOrderTools.ConvertStringAsTimeSpan(editText.Value, ref ts))
                                 {
                                     ITask task = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.tasks) as ITask;
-                                    (task as UIUDOBean).LoadFromForm(form);
+                                    (task as UIUDOBean).LoadFromForm(form, true);
                                     task.U_EstimatedDuration = ts.Value;
                                     (task as UIUDOBean).LoadToForm(form);
                                 }
@@ -860,7 +860,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 {
                     form.Freeze(true);
                     ITask task = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.tasks) as ITask;
-                    (task as UIUDOBean).LoadFromForm(form);
+                    (task as UIUDOBean).LoadFromForm(form, true);
                     // "U" is the default language when none is set.
                     if (string.IsNullOrEmpty(task.U_Language)) task.U_Language = "U";
                     (task as UIUDOBean).LoadToForm(form);

@@ -1267,7 +1267,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                     try
                     {
                         form.Freeze(true);
-                        ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                        ((UIUDOBean) complaintDocument).LoadFromForm(form, true);
 
                         // Empty header values get defaults on the first edit: complaint type "C",
                         // status "CR", transaction type "PG".

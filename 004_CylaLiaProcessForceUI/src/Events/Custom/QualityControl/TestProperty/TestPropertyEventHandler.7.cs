@@ -170,7 +170,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
                         // written to it again, so the user sees a single repaint. The finally
                         // block always unfreezes it, even if the refresh fails.
                         form.Freeze(true);
-                        (activeSheetDocument as UIUDOBean).LoadFromForm(form);
+                        (activeSheetDocument as UIUDOBean).LoadFromForm(form, true);
                         (activeSheetDocument as UIUDOBean).LoadToForm(form);
                     }
                     catch (Exception e)

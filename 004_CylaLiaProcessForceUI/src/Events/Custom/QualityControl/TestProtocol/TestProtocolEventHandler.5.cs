@@ -48,7 +48,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                 // A fresh protocol object is filled from the current form values so the rules
                 // below see every field, not only the one being edited.
                 var frq = Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.ttTestProtocol) as ITestProtocol;
-                (frq as UIUDOBean).LoadFromForm(form);
+                (frq as UIUDOBean).LoadFromForm(form, true);
 
                 switch (itemEvent.ItemUID)
                 {
@@ -186,7 +186,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                 else if (itemEvent.ItemUID == "frqTBTTbx")
                 {
                     var frq = Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.ttTestProtocol) as ITestProtocol;
-                    (frq as UIUDOBean).LoadFromForm(form);
+                    (frq as UIUDOBean).LoadFromForm(form, true);
                     // Assigning an empty value and then the original again makes the setter run on
                     // the same value before it is written back to the form. Empty input is left
                     // untouched.
