@@ -233,7 +233,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                             // that depend on the combo value are refreshed on screen.
                             form.Freeze(true);
                             var _doc = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.AdditionalBatchDetails) as IAdditionalBatchDetails);
-                            (_doc as UIUDOBean).LoadFromForm(form);
+                            (_doc as UIUDOBean).LoadFromForm(form, true);
                             (_doc as UIUDOBean).LoadToForm(form);
                         }
                         finally
@@ -266,7 +266,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                         {
                             form.Freeze(true);
                             var _doc = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.AdditionalBatchDetails) as IAdditionalBatchDetails);
-                            (_doc as UIUDOBean).LoadFromForm(form);
+                            (_doc as UIUDOBean).LoadFromForm(form, true);
                             _doc.U_Origin = cfl.SelectedObjects.GetValue("Code", 0).ToString();
                             (_doc as UIUDOBean).LoadToForm(form);
                         }
@@ -282,7 +282,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                         {
                             form.Freeze(true);
                             var _doc = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.AdditionalBatchDetails) as IAdditionalBatchDetails);
-                            (_doc as UIUDOBean).LoadFromForm(form);
+                            (_doc as UIUDOBean).LoadFromForm(form, true);
                             // Attachment lines are 0-based while itemEvent.Row is 1-based.
                             _doc.Attachments.SetCurrentLine(itemEvent.Row - 1);
                             _doc.Attachments.U_BPCode = cfl.SelectedObjects.GetValue("CardCode", 0).ToString();
@@ -301,7 +301,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                         {
                             form.Freeze(true);
                             var _doc = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.AdditionalBatchDetails) as IAdditionalBatchDetails);
-                            (_doc as UIUDOBean).LoadFromForm(form);
+                            (_doc as UIUDOBean).LoadFromForm(form, true);
                             // Each selected property fills one line. The first goes into the
                             // clicked row (itemEvent.Row is 1-based, so row 3 is line 2), and each
                             // Add() opens a new line for the next one.
@@ -333,7 +333,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                         {
                             form.Freeze(true);
                             var _doc = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.AdditionalBatchDetails) as IAdditionalBatchDetails);
-                            (_doc as UIUDOBean).LoadFromForm(form);
+                            (_doc as UIUDOBean).LoadFromForm(form, true);
                             _doc.Properties.SetCurrentLine(itemEvent.Row - 1);
                             _doc.Properties.U_WordCode = cfl.SelectedObjects.GetValue("U_WordCode", 0);
                             (_doc.Properties as API.Documents.AdditionalBatchDetails.AdditionalBatchDetailsProperties).DS_WordName = cfl.SelectedObjects.GetValue("U_WordName", 0);
@@ -352,7 +352,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                         {
                             form.Freeze(true);
                             var _doc = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.AdditionalBatchDetails) as IAdditionalBatchDetails);
-                            (_doc as UIUDOBean).LoadFromForm(form);
+                            (_doc as UIUDOBean).LoadFromForm(form, true);
                             _doc.Properties.SetCurrentLine(itemEvent.Row - 1);
                             _doc.Properties.U_ActualWordValue = cfl.SelectedObjects.GetValue("U_WordCode", 0);
                             (_doc.Properties as API.Documents.AdditionalBatchDetails.AdditionalBatchDetailsProperties).DS_ActiveWordName = cfl.SelectedObjects.GetValue("U_WordName", 0);
@@ -368,7 +368,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                     {
                         var dto = cfl.SelectedObjects.GetValue("U_TestPrclCode", 0).ToString();
                         var _doc = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.AdditionalBatchDetails) as IAdditionalBatchDetails);
-                        (_doc as UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+                        (_doc as UIUDOBean).LoadFromForm(itemEvent.CurrentForm, true);
 
                         // Opens a new quality control test form and fills it from this batch.
                         var testForm = FormDispatcher.Dispatch("DORBEFEN_OQCT").LoadForm();
@@ -378,7 +378,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                             (testForm.Items.Item("TrsTypCmb").Specific as ComboBox).Select(6, BoSearchKey.psk_Index);
 
                             var aux = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest) as IQualityControlTest2);
-                            (aux as UIUDOBean).LoadFromForm(testForm);
+                            (aux as UIUDOBean).LoadFromForm(testForm, true);
                             var doc = (aux as IQualityControlTest2);
                             doc.U_TestProtocolNo = dto;
                             aux.U_TransType = "BT";
@@ -1160,7 +1160,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                     {
                         case "CFL_RevCode":
                             var _doc = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.AdditionalBatchDetails) as IAdditionalBatchDetails);
-                            (_doc as UIUDOBean).LoadFromForm(_form);
+                            (_doc as UIUDOBean).LoadFromForm(_form, true);
                             // Single selection is used, so only the first returned row is read.
                             _doc.U_Revision = evargs.Values.First().Value["U_Code"].ToString();
                             _doc.U_RevisionDesc = evargs.Values.First().Value["U_Description"].ToString();

@@ -138,7 +138,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemProperty
                         ItemPropertyTools.SetSubgroupValidValues(grpComboBox.Selected.Value, subLComboBox);
 
                         var document = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ItemProperty) as CylaLia.ProcessForce.API.Documents.ItemProperty.IItemProperty;
-                        (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                        (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
 
                         // Changing the group invalidates the chosen subgroup; resetting the line
                         // number to 0 before writing back stops a subgroup of the previous group
@@ -225,7 +225,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemProperty
             if (cllEvent.SelectedObjects != null)
             {
                 var curentDocument = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ItemProperty) as CylaLia.ProcessForce.API.Documents.ItemProperty.IItemProperty;
-                (curentDocument as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                (curentDocument as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
 
                 if (cllEvent.ChooseFromListUID == "CFL_WordCode")
                 {

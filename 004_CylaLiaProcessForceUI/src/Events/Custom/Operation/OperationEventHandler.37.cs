@@ -703,7 +703,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Operation
                 {
                     this.frm = itemEvent.CurrentForm;
                     IOperation obj = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Operation) as IOperation;
-                    (obj as UIUDOBean).LoadFromForm(frm);
+                    (obj as UIUDOBean).LoadFromForm(frm, true);
                     (obj as UIUDOBean).LoadToForm(frm);
 
                 }
@@ -799,7 +799,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Operation
                 DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dt, dbsc,
                     new List<string> { "U_OprRscCode" }, new List<string> { "U_LineNum" });
                 IOperation obj = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Operation) as IOperation;
-                (obj as UIUDOBean).LoadFromForm(frm);
+                (obj as UIUDOBean).LoadFromForm(frm, true);
                 switch (cfl.ChooseFromListUID)
                 {
                     case "CFL_WordCode":

@@ -27,7 +27,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
                 // Reads the form into a fresh document bean and writes it back, so the fields
                 // dependent on the validated operation code are refreshed.
                 IOperationInOutProperty operation = global::CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, global::CylaLia.ProcessForce.API.Core.ObjectTypes.IOperationInOutProperty) as global::CylaLia.ProcessForce.API.Documents.OperationInOutProperty.IOperationInOutProperty;
-                (operation as UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+                (operation as UIUDOBean).LoadFromForm(itemEvent.CurrentForm, true);
                 (operation as UIUDOBean).LoadToForm(itemEvent.CurrentForm);
             }
 
@@ -63,7 +63,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
             if (itemEvent.CFL_Event.ChooseFromListUID == "CFL_WordCode")
             {
                 IOperationInOutProperty IOprOperation = global::CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IOperationInOutProperty) as global::CylaLia.ProcessForce.API.Documents.OperationInOutProperty.IOperationInOutProperty;
-                (IOprOperation as UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+                (IOprOperation as UIUDOBean).LoadFromForm(itemEvent.CurrentForm, true);
                 for (int i = 0; i < cfl.SelectedObjects.Rows.Count; i++)
                 {
                     string wordCode = cfl.SelectedObjects.GetValue("U_WordCode", i);

@@ -47,7 +47,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
                     // after the operation code is checked.
                     var opr1 = UdoFactoryClass.CreateDocument("",ObjectTypes.PF_OperationProperty_UDO) as IOperationProperty;
 
-                    (opr1 as API.Core.UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+                    (opr1 as API.Core.UIUDOBean).LoadFromForm(itemEvent.CurrentForm, true);
                     (opr1 as API.Core.UIUDOBean).LoadToForm(itemEvent.CurrentForm);
                     break;
             }
@@ -101,7 +101,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
             if (itemEvent.CFL_Event.ChooseFromListUID == "CFL_WordCode")
             {
                 var opr3 = UdoFactoryClass.CreateDocument("",ObjectTypes.PF_OperationProperty_UDO) as IOperationProperty;
-                (opr3 as API.Core.UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+                (opr3 as API.Core.UIUDOBean).LoadFromForm(itemEvent.CurrentForm, true);
                 for (var i = 0; i < oCFLEvent.SelectedObjects.Rows.Count; i++)
                 {
                     string val = oCFLEvent.SelectedObjects.GetValue(keyCol, i);

@@ -519,7 +519,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                         docEBox.Value = udo.DocEntry.ToString();
                     }
 
-                    (udo as UIUDOBean).LoadFromForm(frm);
+                    (udo as UIUDOBean).LoadFromForm(frm, true);
                     (udo as UIUDOBean).LoadToForm(frm);
                 }
                 catch (global::System.Exception ex)
@@ -829,7 +829,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                 {
                     var udo = Factory.UdoFactoryClass
                         .CreateDocument(string.Empty, ObjectTypes.PickOrder) as IPickOrder;
-                    (udo as UIUDOBean).LoadFromForm(form);
+                    (udo as UIUDOBean).LoadFromForm(form, true);
 
                     if (cfl_Event.ChooseFromListUID == "CFL_BP_Code")
                     {
@@ -1251,7 +1251,7 @@ group by t1.""DocNum"",t0.""DocEntry"",t0.""U_LineNum"", t0.""U_OprCode"",t2.""U
                 var udo = Factory.UdoFactoryClass
                     .CreateDocument(string.Empty, ObjectTypes.PickOrder) as IPickOrder;
                 var frm = ConnectionHolder.Application.Forms.Item(FormUID);
-                (udo as UIUDOBean).LoadFromForm(frm);
+                (udo as UIUDOBean).LoadFromForm(frm, true);
                 udo.RequiredItems.SetCurrentLine(evargs.Row - 1);
                 // An empty selection leaves the line unchanged. The first selected revision is the
                 // one applied.
@@ -1277,7 +1277,7 @@ group by t1.""DocNum"",t0.""DocEntry"",t0.""U_LineNum"", t0.""U_OprCode"",t2.""U
                 var udo = Factory.UdoFactoryClass
                     .CreateDocument(string.Empty, ObjectTypes.PickOrder) as IPickOrder;
                 var frm = ConnectionHolder.Application.Forms.Item(FormUID);
-                (udo as UIUDOBean).LoadFromForm(frm);
+                (udo as UIUDOBean).LoadFromForm(frm, true);
 
                 Dictionary<int, List<int>> docentrysItems = new Dictionary<int, List<int>>();
 
@@ -1314,7 +1314,7 @@ group by t1.""DocNum"",t0.""DocEntry"",t0.""U_LineNum"", t0.""U_OprCode"",t2.""U
                 var udo = Factory.UdoFactoryClass
                     .CreateDocument(string.Empty, ObjectTypes.PickOrder) as IPickOrder;
                 var frm = ConnectionHolder.Application.Forms.Item(FormUID);
-                (udo as UIUDOBean).LoadFromForm(frm);
+                (udo as UIUDOBean).LoadFromForm(frm, true);
 
                 Dictionary<int, List<int>> docentrysOpr1ds = new Dictionary<int, List<int>>();
                 foreach (var val in evargs.Values)
@@ -1378,7 +1378,7 @@ group by t1.""DocNum"",t0.""DocEntry"",t0.""U_LineNum"", t0.""U_OprCode"",t2.""U
                     var baseRowNo = SubstituteRowNo[FormUID];
 
                     var udo = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PickOrder) as IPickOrder;
-                    (udo as UIUDOBean).LoadFromForm(form);
+                    (udo as UIUDOBean).LoadFromForm(form, true);
                     udo.RequiredItems.SetCurrentLine(baseRowNo);
 
                     foreach (var substitution in substitutes.Values)
@@ -1452,7 +1452,7 @@ group by t1.""DocNum"",t0.""DocEntry"",t0.""U_LineNum"", t0.""U_OprCode"",t2.""U
                     var baseRowNo = activeMatrixRowNo - 1;
 
                     var udo = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PickOrder) as IPickOrder;
-                    (udo as UIUDOBean).LoadFromForm(form);
+                    (udo as UIUDOBean).LoadFromForm(form, true);
                     udo.RequiredItems.SetCurrentLine(baseRowNo);
 
                     foreach (var substitution in substitutes.Values)

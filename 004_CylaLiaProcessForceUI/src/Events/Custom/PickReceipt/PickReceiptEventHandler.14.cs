@@ -683,7 +683,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
 
                                 int rowNum = SubstituteRowNo[FormUID];
                                 IPickReceipt udo = Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.PickReceipt);
-                                (udo as UIUDOBean).LoadFromForm(form);
+                                (udo as UIUDOBean).LoadFromForm(form, true);
                                 udo.RequiredItems.SetCurrentLine(rowNum);
 
                                 // The first selection replaces the stored line; each later one is
@@ -762,7 +762,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
 
                             IPickReceipt pickReceipt = Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.PickReceipt);
 
-                            ((UIUDOBean)pickReceipt).LoadFromForm(frm);
+                            ((UIUDOBean)pickReceipt).LoadFromForm(frm, true);
                             pickReceipt.RequiredItems.SetCurrentLine(rowNum);
 
                             // Unlike the item-code path, every selection here adds a new line and
@@ -827,7 +827,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                             CurrentForm.Select();
                             CurrentForm.Freeze(true);
                             IPickReceipt udo = Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.PickReceipt);
-                            (udo as UIUDOBean).LoadFromForm(CurrentForm);
+                            (udo as UIUDOBean).LoadFromForm(CurrentForm, true);
 
                             ICreatePickReceiptForProductionReceiptInternal action = Factory.UdoFactoryClass.CreateAction(string.Empty, API.Core.ActionType.CreatePickReceipt);
 
@@ -876,7 +876,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                                 theForm.Mode = BoFormMode.fm_UPDATE_MODE;
                             }
                             IPickReceipt udo = Factory.UdoFactoryClass.CreateDocument(String.Empty, API.Core.ObjectTypes.PickReceipt);
-                            (udo as IUIPickReceipt).LoadFromForm(theForm);
+                            (udo as IUIPickReceipt).LoadFromForm(theForm, true);
                             udo.RequiredItems.SetCurrentLine(evargs.Row - 1);
                             udo.RequiredItems.U_RevisionCode = (evargs.Values.First().Value)["U_Code"].ToString();
                             (udo as IUIPickReceipt).LoadToForm(theForm);
@@ -1251,7 +1251,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                 {
                     form.Freeze(true);
                     var udo = Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.PickReceipt) as IPickReceipt;
-                    ((UIUDOBean)udo).LoadFromForm(form);
+                    ((UIUDOBean)udo).LoadFromForm(form, true);
                     ((UIUDOBean)udo).LoadToForm(form);
                 }
                 catch (Exception ex)
@@ -1518,7 +1518,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                 if (chf.SelectedObjects != null)
                 {
                     IPickReceipt udo = Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.PickReceipt);
-                    (udo as UIUDOBean).LoadFromForm(frm);
+                    (udo as UIUDOBean).LoadFromForm(frm, true);
 
                     if (chf.ChooseFromListUID == "CFL_BP_Code")
                     {
@@ -1627,7 +1627,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                             string value = chf.SelectedObjects.GetValue("ItemCode", selectedItemsRowsIndex);
                             if (!string.IsNullOrEmpty(value))
                             {
-                                ((UIUDOBean)udo).LoadFromForm(frm);
+                                ((UIUDOBean)udo).LoadFromForm(frm, true);
                                 udo.RequiredItems.SetCurrentLine(chf.Row - 1);
 
                                 // A change of item clears planned, receipted and picked

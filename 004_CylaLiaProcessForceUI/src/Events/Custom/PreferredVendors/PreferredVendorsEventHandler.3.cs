@@ -89,7 +89,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                             try
                             {
                                 form.Freeze(true);
-                                (preferredVendors as UIUDOBean).LoadFromForm(form);
+                                (preferredVendors as UIUDOBean).LoadFromForm(form, true);
 
                                 SAPbouiCOM.DataRows rows = datatable.Rows;
                                 int rowCount = rows.Count;

@@ -70,7 +70,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
                     var resProp = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ResourceProperty)
                         as IResourceProperty;
                     (resProp as CylaLia.ProcessForce.API.Core.UIUDOBean)
-                        .LoadFromForm(itemEvent.CurrentForm);
+                        .LoadFromForm(itemEvent.CurrentForm, true);
                     (resProp as CylaLia.ProcessForce.API.Core.UIUDOBean)
                         .LoadToForm(itemEvent.CurrentForm);
                 }
@@ -129,7 +129,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
                         var resProp = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ResourceProperty)
                         as IResourceProperty;
                         (resProp as CylaLia.ProcessForce.API.Core.UIUDOBean)
-                        .LoadFromForm(itemEvent.CurrentForm);
+                        .LoadFromForm(itemEvent.CurrentForm, true);
                         // The first picked word overwrites the clicked row and each further word
                         // appends a new line, so picking 3 words on row 5 fills row 5 and adds two
                         // lines.

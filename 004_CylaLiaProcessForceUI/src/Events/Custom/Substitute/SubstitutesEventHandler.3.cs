@@ -256,7 +256,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                 if ((chooseEvent.ChooseFromListUID == "CFL_ItemCode" || chooseEvent.ChooseFromListUID == "CFL_ItemName") && (SAPBusinessOneForm.Mode == SAPbouiCOM.BoFormMode.fm_ADD_MODE))
                 {
                     var formUDO = (ISubstitute)UdoFactoryClass.CreateDocument("", ObjectTypes.Substitute);
-                    ((UIUDOBean)formUDO).LoadFromForm(SAPBusinessOneForm);
+                    ((UIUDOBean)formUDO).LoadFromForm(SAPBusinessOneForm, true);
 
                     var dataSource = SAPBusinessOneForm.DataSources;
                     var dbDataSources = dataSource.DBDataSources;
@@ -413,7 +413,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                     {
                         sapbOneForm.Freeze(true);
                         var formUDO = (ISubstitute)UdoFactoryClass.CreateDocument("", ObjectTypes.Substitute);
-                        ((UIUDOBean)formUDO).LoadFromForm(sapbOneForm);
+                        ((UIUDOBean)formUDO).LoadFromForm(sapbOneForm, true);
                         formUDO.Revisions.SetCurrentLine(evargs.Row - 1);
 
                         // Only the first selected row is used. Its "U_Code" column comes from the
@@ -438,7 +438,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                     {
                         sapbOneForm.Freeze(true);
                         var formUDO = (ISubstitute)UdoFactoryClass.CreateDocument("", ObjectTypes.Substitute);
-                        ((UIUDOBean)formUDO).LoadFromForm(sapbOneForm);
+                        ((UIUDOBean)formUDO).LoadFromForm(sapbOneForm, true);
                         formUDO.Revisions.SetCurrentLine(evargs.Row - 1);
 
                         // The line number and the old revision are read before the revision is

@@ -109,7 +109,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
                 {
                     SAPbouiCOM.Form form = itemEvent.CurrentForm;
                     ISupplierScoreCard supplierScoreCard = (CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OSSC) as ISupplierScoreCard);
-                    (supplierScoreCard as UIUDOBean).LoadFromForm(form);
+                    (supplierScoreCard as UIUDOBean).LoadFromForm(form, true);
                     // In find mode the pick is not copied into the document, so the search
                     // criteria on the form are left as they are.
                     if (form.Mode != SAPbouiCOM.BoFormMode.fm_FIND_MODE)

@@ -160,7 +160,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Team
 
                 var frm = itemEvent.CurrentForm;
                 var t = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Team) as ITeam;
-                (t as UIUDOBean).LoadFromForm(frm);
+                (t as UIUDOBean).LoadFromForm(frm, true);
 
                 t.U_TeamChargehandId = r;
 
@@ -182,7 +182,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Team
             {
                 var frm = itemEvent.CurrentForm;
                 var t = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Team) as ITeam;
-                (t as UIUDOBean).LoadFromForm(frm);
+                (t as UIUDOBean).LoadFromForm(frm, true);
                 // Row 0 overwrites the member at the clicked row (CFL rows are 1-based, hence Row
                 // - 1); each further selection appends a new member. Picking 3 employees on row 4
                 // sets line 3 and adds two lines.

@@ -108,7 +108,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
                         {
 
                             ICalendarTemplate udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.CalendarTemplate);
-                            (udo as UIUDOBean).LoadFromForm(form);
+                            (udo as UIUDOBean).LoadFromForm(form, true);
                             // Rows are walked from the last index down so that deleting row i does
                             // not shift the rows still to be visited.
                             for (int i = udo.WorkingHoursExceptions.Count - 1; i >= 0; i--)
@@ -153,7 +153,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
                             try
                             {
                                 ICalendarTemplate udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.CalendarTemplate);
-                                (udo as UIUDOBean).LoadFromForm(form);
+                                (udo as UIUDOBean).LoadFromForm(form, true);
                                 
 
                                 // The same template object is given to the constructor and to
@@ -310,7 +310,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
                         if (data.Count > 0 && data[data.Keys[0]].Count > 0)
                         { 
                             ICalendarTemplate udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.CalendarTemplate);
-                            (udo as UIUDOBean).LoadFromForm(form);
+                            (udo as UIUDOBean).LoadFromForm(form, true);
                             CopyHolidays((String)data[data.Keys[0]]["HldCode"], udo);
                             (udo as UIUDOBean).LoadToForm(form);
                         }

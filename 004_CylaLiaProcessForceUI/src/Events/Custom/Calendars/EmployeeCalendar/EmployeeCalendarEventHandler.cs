@@ -67,7 +67,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.EmployeeCalendar
                     cfl.ChooseFromListUID == "CFL_EmployeeId")
                 {
                     IEmployeeCalendar udo = (IEmployeeCalendar)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.eEmployeeCalendar);
-                    ((UIUDOBean)udo).LoadFromForm(form);
+                    ((UIUDOBean)udo).LoadFromForm(form, true);
 
                     // The employee taken is from the first selected row only.
                     udo.U_EmployeeId = cfl.SelectedObjects.GetValue("empID", 0);
@@ -143,7 +143,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.EmployeeCalendar
                         {
                             IEmployeeCalendar udo = (IEmployeeCalendar)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.eEmployeeCalendar);
 
-                            ((UIUDOBean)udo).LoadFromForm(form);
+                            ((UIUDOBean)udo).LoadFromForm(form, true);
 
                             // Rows are walked from last to first so that deleting row i leaves the
                             // indexes of rows not yet visited unchanged.
@@ -184,7 +184,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.EmployeeCalendar
                             try
                             {
                                 IEmployeeCalendar udo = (IEmployeeCalendar)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.eEmployeeCalendar);
-                                ((UIUDOBean)udo).LoadFromForm(form);
+                                ((UIUDOBean)udo).LoadFromForm(form, true);
 
                                 var replicator = new WorkingDaysExceptionsReplicator(udo, to);
                                 replicator.Replicate(udo);
@@ -318,7 +318,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.EmployeeCalendar
                         if (data.Count > 0 && data[data.Keys[0]].Count > 0)
                         {
                             IEmployeeCalendar udo = (IEmployeeCalendar)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.eEmployeeCalendar);
-                            ((UIUDOBean)udo).LoadFromForm(form);
+                            ((UIUDOBean)udo).LoadFromForm(form, true);
 
                             CopyHolidays((string)data[data.Keys[0]]["HldCode"], udo);
 

@@ -63,7 +63,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
 				if (charged.SelectedObjects != null && charged.SelectedObjects.Rows.Count > 0 && form.Mode != BoFormMode.fm_FIND_MODE && charged.ChooseFromListUID == "CFL_ResourceCode")
 				{
 					IResourceCalendar resourceCalendar = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ResourceCalendar);
-					(resourceCalendar as UIUDOBean).LoadFromForm(form);
+					(resourceCalendar as UIUDOBean).LoadFromForm(form, true);
 					resourceCalendar.U_ResourceCode = charged.SelectedObjects.GetValue("U_RscCode", 0);
 					(resourceCalendar as UIUDOBean).LoadToForm(form);
 					// In add mode the form keeps its mode; otherwise it is switched to update so
@@ -140,7 +140,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
 					else if (btn.Selected.Value.Trim() == "RE")
 					{
 						IResourceCalendar rscCalendar = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ResourceCalendar);
-						(rscCalendar as UIUDOBean).LoadFromForm(form);
+						(rscCalendar as UIUDOBean).LoadFromForm(form, true);
 						// Rows are walked from the last index down so that DelRowAtPos does not
 						// shift the positions of rows still to be visited.
 						for (int i = rscCalendar.WorkingHoursExceptions.Count - 1; i >= 0; i--)
@@ -182,7 +182,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
 						try
 						{
 							IResourceCalendar rscCalendar = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ResourceCalendar);
-							(rscCalendar as UIUDOBean).LoadFromForm(form);
+							(rscCalendar as UIUDOBean).LoadFromForm(form, true);
 
 							new WorkingDaysExceptionsReplicator(rscCalendar, untilDate)
 								.Replicate(rscCalendar);
@@ -314,7 +314,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
 						if ((data.Count > 0) && (data[data.Keys[0]].Count > 0))
 						{
                             IResourceCalendar calendar = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ResourceCalendar);
-                            (calendar as UIUDOBean).LoadFromForm(form);
+                            (calendar as UIUDOBean).LoadFromForm(form, true);
                             CopyHolidays((string)data[data.Keys[0]]["HldCode"], calendar);
 							(calendar as UIUDOBean).LoadToForm(form);
 						}

@@ -98,7 +98,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                             if (form.Mode != BoFormMode.fm_FIND_MODE)
                             {
                                 API.Documents.Costing.CostsComparison.ICostsComparison udo = API.Core.Factory.UdoFactoryClass.CreateDocument(API.Core.ObjectTypes.DORBEFEN_CostsComp);
-                                udo.LoadFromForm(form);
+                                udo.LoadFromForm(form, true);
                                 udo.U_ItemCode = selectedObjects.GetValue("U_ItemCode", 0);
                                 udo.U_RevisionCode = selectedObjects.GetValue("U_Revision", 0);
                                 // A new bill of materials invalidates the previously chosen
@@ -126,7 +126,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                             if (form.Mode != BoFormMode.fm_FIND_MODE)
                             {
                                 API.Documents.Costing.CostsComparison.ICostsComparison udo = API.Core.Factory.UdoFactoryClass.CreateDocument(API.Core.ObjectTypes.DORBEFEN_CostsComp);
-                                udo.LoadFromForm(form);
+                                udo.LoadFromForm(form, true);
                                 udo.U_CostCategoryCode = selectedObjects.GetValue("U_CostCode", 0);
 
                                 ResetCosts(udo);
@@ -143,7 +143,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                             if (form.Mode != BoFormMode.fm_FIND_MODE)
                             {
                                 API.Documents.Costing.CostsComparison.ICostsComparison udo = API.Core.Factory.UdoFactoryClass.CreateDocument(API.Core.ObjectTypes.DORBEFEN_CostsComp);
-                                udo.LoadFromForm(form);
+                                udo.LoadFromForm(form, true);
                                 udo.U_RoutingCode = selectedObjects.GetValue("U_RtgCode", 0);
 
                                 ResetCosts(udo);

@@ -111,7 +111,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Daily_Value
                         // the form and back in. The finally block always unfreezes it, even when
                         // the reload fails.
                         currentForm.Freeze(true);
-                        (bean as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(currentForm);
+                        (bean as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(currentForm, true);
                         (bean as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(currentForm);
                     }
                     catch (Exception ex)
@@ -183,7 +183,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Daily_Value
                         var form = itemEvent.CurrentForm;
                         var bean = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.DORBEFEN_IDGDV)
                                as IIngredientDailyValueMasterData;
-                        (bean as API.Core.UIUDOBean).LoadFromForm(form);
+                        (bean as API.Core.UIUDOBean).LoadFromForm(form, true);
                         // Grid rows in the event are 1-based and the bean's lines are 0-based, so
                         // row 1 maps to line 0; the same offset is used when reading the data
                         // source on link press.

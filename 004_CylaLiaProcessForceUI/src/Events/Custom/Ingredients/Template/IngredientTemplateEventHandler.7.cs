@@ -179,7 +179,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
                         // finally block always unfreezes it, even when the reload fails.
                         Form.Freeze(true);
 
-                        (IgdTemplateItem as API.Core.UIUDOBean).LoadFromForm(Form);
+                        (IgdTemplateItem as API.Core.UIUDOBean).LoadFromForm(Form, true);
                         (IgdTemplateItem as API.Core.UIUDOBean).LoadToForm(Form);
 
                     }
@@ -267,7 +267,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
                     {
                         Form.Freeze(true);
                         IIngredientTemplate Doc = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.IngredientTemplate) as IIngredientTemplate;
-                        (Doc as API.Core.UIUDOBean).LoadFromForm(Form);
+                        (Doc as API.Core.UIUDOBean).LoadFromForm(Form, true);
                         // Lines are added from the row where the list was opened, so row 1 starts
                         // at line index 0. Each selected code is written to the current line, and
                         // Add then moves on, so picking three ingredients fills three consecutive
@@ -298,7 +298,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
                     {
                         Form.Freeze(true);
                         IIngredientTemplate Doc = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.IngredientTemplate) as IIngredientTemplate;
-                        (Doc as API.Core.UIUDOBean).LoadFromForm(Form);
+                        (Doc as API.Core.UIUDOBean).LoadFromForm(Form, true);
                         // This works the same way as the ingredient branch, filling the nutrient
                         // lines from the clicked row onward.
                         Doc.Nutrients.SetCurrentLine(oCFLEvento.Row - 1);

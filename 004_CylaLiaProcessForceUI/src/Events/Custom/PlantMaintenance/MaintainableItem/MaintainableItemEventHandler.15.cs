@@ -49,7 +49,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                     if (data[data.Keys[0]].Count > 0)
                                     {
                                         IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                        (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form);
+                                        (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
                                         API.Documents.PlantMaintenance.MaintainableItem.MaintainableItem maintenanceItem = (mainMaintenanceItem as API.Documents.PlantMaintenance.MaintainableItem.MaintainableItem);
                                         maintenanceItem.U_ParentMICode = (string)data[data.Keys[0]]["Code"];
                                         maintenanceItem.U_ParentMIName = (string)data[data.Keys[0]]["U_Description"];
@@ -115,7 +115,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (DataSelectorRowNo == -1) break;
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form);
+                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
                                     // The cast to the concrete EffectiveMeter type gives access to
                                     // SetCurrentLine. The line must be chosen before the field
                                     // writes, or they land on whichever line is current.
@@ -139,7 +139,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(pointLinkedMACode))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form);
+                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
                                     // SetCurrentLine must run before the assignments, because the
                                     // Points accessors write to the current line.
                                     mainMaintenanceItem.Points.SetCurrentLine(DataSelectorRowNo);
@@ -157,7 +157,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(pointMESIPCode))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form);
+                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
                                     // A selected point takes the code, description and category
                                     // from the picked row.
                                     Point point = (mainMaintenanceItem.Points as Point);
@@ -176,7 +176,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(asppointMESIPCodes))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form);
+                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
                                     mainMaintenanceItem.AspectPoints.SetCurrentLine(DataSelectorRowNo);
                                     // Only the code is copied for aspect points. No description is
                                     // taken from the picked row.
@@ -192,7 +192,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(pointType))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form);
+                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
                                     Point point = (mainMaintenanceItem.Points as Point);
                                     point.SetCurrentLine(DataSelectorRowNo);
                                     // Choosing a point type also sets its class, taken from the
@@ -212,7 +212,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(aspect))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form);
+                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
                                     // Choosing an aspect also copies its class and meter unit into
                                     // the line, so the unit always matches the picked aspect.
                                     Aspect aspectItem = (mainMaintenanceItem.Aspects as Aspect);
@@ -235,7 +235,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(aspectsMethods))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form);
+                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
                                     Aspect aspectItem = (mainMaintenanceItem.Aspects as Aspect);
                                     aspectItem.SetCurrentLine(DataSelectorRowNo);
                                     aspectItem.U_MethodCode = aspectsMethods;
@@ -253,7 +253,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(aspectPointsMethods))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form);
+                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
                                     mainMaintenanceItem.AspectPoints.SetCurrentLine(DataSelectorRowNo);
                                     mainMaintenanceItem.AspectPoints.U_MethodCode = aspectPointsMethods;
                                     mainMaintenanceItem.AspectPoints.U_MethodClassCode = (string)data[data.Keys[0]]["U_ClassCode"];
@@ -271,7 +271,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(aspectMinStdMOCode))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form);
+                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
                                     mainMaintenanceItem.Aspects.SetCurrentLine(DataSelectorRowNo);
                                     mainMaintenanceItem.Aspects.U_MinStdWO = aspectMinStdMOCode;
                                     (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
@@ -285,7 +285,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(aspectMaxStdMOCode))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form);
+                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
                                     mainMaintenanceItem.Aspects.SetCurrentLine(DataSelectorRowNo);
                                     mainMaintenanceItem.Aspects.U_MaxStdWO = aspectMaxStdMOCode;
                                     (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
@@ -299,7 +299,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(aspectMinPMOCode))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form);
+                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
                                     mainMaintenanceItem.Aspects.SetCurrentLine(DataSelectorRowNo);
                                     mainMaintenanceItem.Aspects.U_MinPrevWO = aspectMinPMOCode;
                                     (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
@@ -313,7 +313,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(aspectMaxPMOCode))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form);
+                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
                                     mainMaintenanceItem.Aspects.SetCurrentLine(DataSelectorRowNo);
                                     mainMaintenanceItem.Aspects.U_MaxPrevWO = aspectMaxPMOCode;
                                     (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
@@ -327,7 +327,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(aspectMinExMOCode))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form);
+                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
                                     mainMaintenanceItem.Aspects.SetCurrentLine(DataSelectorRowNo);
                                     mainMaintenanceItem.Aspects.U_MinExtremeWO = aspectMinExMOCode;
                                     (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
@@ -341,7 +341,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(aspectMaxExMOCode))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form);
+                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
                                     mainMaintenanceItem.Aspects.SetCurrentLine(DataSelectorRowNo);
                                     mainMaintenanceItem.Aspects.U_MaxExtremeWO = aspectMaxExMOCode;
                                     (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
@@ -362,7 +362,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                         if (DataSelectorRowNo == -1)
                                             break;
                                         IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                        (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form);
+                                        (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
                                         AspectPoint aspectPoints = (mainMaintenanceItem.AspectPoints as AspectPoint);
                                         aspectPoints.SetCurrentLine(DataSelectorRowNo);
                                         aspectPoints.U_Aspect = (string)data[data.Keys[0]]["U_Aspect"];
@@ -402,7 +402,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                         if (DataSelectorRowNo == -1)
                                             break;
                                         IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                        (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form);
+                                        (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
                                         AspectPoint aspectPoint = (mainMaintenanceItem.AspectPoints as AspectPoint);
                                         aspectPoint.SetCurrentLine(DataSelectorRowNo);
                                         aspectPoint.U_PointId = (string)data[data.Keys[0]]["U_PointId"];
@@ -426,7 +426,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(aspPoPointType))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form);
+                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
                                     AspectPoint AspectPoint = (mainMaintenanceItem.AspectPoints as AspectPoint);
                                     AspectPoint.SetCurrentLine(DataSelectorRowNo);
                                     AspectPoint.U_PointType = aspPoPointType;
@@ -444,7 +444,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(aspPoMinstdMOCode))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form);
+                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
                                     mainMaintenanceItem.AspectPoints.SetCurrentLine(DataSelectorRowNo);
                                     mainMaintenanceItem.AspectPoints.U_MinStdWO = aspPoMinstdMOCode;
                                     (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
@@ -458,7 +458,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(aspPoMaxstdMOCode))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form);
+                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
                                     mainMaintenanceItem.AspectPoints.SetCurrentLine(DataSelectorRowNo);
                                     mainMaintenanceItem.AspectPoints.U_MaxStdWO = aspPoMaxstdMOCode;
                                     (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
@@ -472,7 +472,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(aspPoMinpmOCode))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form);
+                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
                                     mainMaintenanceItem.AspectPoints.SetCurrentLine(DataSelectorRowNo);
                                     mainMaintenanceItem.AspectPoints.U_MinPrevWO = aspPoMinpmOCode;
                                     (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
@@ -486,7 +486,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(aspPoMaxpmOCode))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form);
+                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
                                     mainMaintenanceItem.AspectPoints.SetCurrentLine(DataSelectorRowNo);
                                     mainMaintenanceItem.AspectPoints.U_MaxPrevWO = aspPoMaxpmOCode;
                                     (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
@@ -500,7 +500,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(aspPoMinExMOCode))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form);
+                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
                                     mainMaintenanceItem.AspectPoints.SetCurrentLine(DataSelectorRowNo);
                                     mainMaintenanceItem.AspectPoints.U_MinExtremeWO = aspPoMinExMOCode;
                                     (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
@@ -514,7 +514,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(aspPoMaxExMOCode))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form);
+                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
                                     mainMaintenanceItem.AspectPoints.SetCurrentLine(DataSelectorRowNo);
                                     mainMaintenanceItem.AspectPoints.U_MaxExtremeWO = aspPoMaxExMOCode;
                                     (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
@@ -533,7 +533,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                         if (DataSelectorRowNo == -1)
                                             break;
                                         IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                        (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form);
+                                        (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
                                         API.Documents.PlantMaintenance.MaintainableItem.Condition condition = (mainMaintenanceItem.Conditions as API.Documents.PlantMaintenance.MaintainableItem.Condition);
                                         condition.SetCurrentLine(DataSelectorRowNo);
                                         condition.U_Aspect = (string)data[data.Keys[0]]["U_Aspect"];
@@ -553,7 +553,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 {
 
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form);
+                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
                                     // Description and class are read after the form is loaded, but
                                     // before the line is chosen. They come only from the picked
                                     // row.

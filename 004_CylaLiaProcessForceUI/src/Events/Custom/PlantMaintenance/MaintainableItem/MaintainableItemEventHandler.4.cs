@@ -62,7 +62,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                             // unsaved edits in other fields, which are then written back together
                             // with the new code by LoadToForm.
                             CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem.IMaintainableItem mainItemUDO = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.PF_MAINIT);
-                            (mainItemUDO as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                            (mainItemUDO as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
 
                             var chooseFromListUID = cflEvent.ChooseFromListUID;
                             switch (chooseFromListUID)

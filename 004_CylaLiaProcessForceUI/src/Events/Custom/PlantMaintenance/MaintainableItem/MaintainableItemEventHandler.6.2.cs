@@ -37,7 +37,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 if (itemEvent.ItemUID == "ItmTypeCmb")
                 {
                     IMaintainableItem maintainableItem = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OPMI);
-                    maintainableItem.LoadFromForm(form);
+                    maintainableItem.LoadFromForm(form, true);
 
                     // Meter controls are set between load and write-back, so any values the helper
                     // changes on the document reach the form.

@@ -177,7 +177,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                         // and written back; the finally below always unfreezes it.
                         form.Freeze(true);
                         IMaterialList row = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaterialList);
-                        (row as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                        (row as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
 
                         // Only the first selected row (index 0) is used, even if the list allows
                         // several selections.
@@ -298,7 +298,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                         if (data.Count > 0 && data[data.Keys[0]].Count > 0)
                         {
                             IMaterialList row = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaterialList);
-                            (row as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                            (row as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
 
                             (row.Items as CylaLia.ProcessForce.API.Core.IUDOChildBean).SetCurrentLine(DataSelectorRowNo);
                                 // The "U_Code" key matches the first column of the selector query

@@ -242,7 +242,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                         form.Freeze(true);
 
                         IMeterReading document = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.DORBEFEN_OMTR);
-                        ((UIUDOBean)document).LoadFromForm(form);
+                        ((UIUDOBean)document).LoadFromForm(form, true);
 
                         switch (oCFLEvento.ChooseFromListUID)
                         {
@@ -695,7 +695,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     {
                         string seriesValue = selectedValue.Value;
                         IMeterReading document = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.DORBEFEN_OMTR);
-                        ((UIUDOBean)document).LoadFromForm(form);
+                        ((UIUDOBean)document).LoadFromForm(form, true);
 
                         int series = 0;
                         // A value that does not parse leaves the series at 0.

@@ -222,7 +222,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                     if ((data.Count > 0) && (data[data.Keys[0]].Count > 0) && (DataSelectorRowNo >= 0))
                     {
                         ITask task = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.tasks) as ITask;
-                        (task as UIUDOBean).LoadFromForm(form);
+                        (task as UIUDOBean).LoadFromForm(form, true);
                         switch (DataSelectorType)
                         {
                             case "CFLCheckListAspects":
@@ -303,7 +303,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                         form.Freeze(true);
                         // ---- GET FORM DATA ---- 
                         ITask task = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.tasks) as ITask;
-                        (task as UIUDOBean).LoadFromForm(form);
+                        (task as UIUDOBean).LoadFromForm(form, true);
                         switch (choice.ChooseFromListUID)
                         {
                             case "CFLClasses":

@@ -384,7 +384,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                         form.Freeze(true);
 
                         ITemplateCheckpoint checkpoint = UdoFactoryClass.CreateDocument("", ObjectTypes.TemplateCheckpoint);
-                        (checkpoint as UIUDOBean).LoadFromForm(form);
+                        (checkpoint as UIUDOBean).LoadFromForm(form, true);
                         switch (cflEvent.ChooseFromListUID)
                         {
                             case "CFL_HdrMiClass":
@@ -532,7 +532,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                     case "EMTypeCmb":
                         {
                             ITemplateCheckpoint checkpoint = UdoFactoryClass.CreateDocument("", ObjectTypes.TemplateCheckpoint);
-                            (checkpoint as UIUDOBean).LoadFromForm(form);
+                            (checkpoint as UIUDOBean).LoadFromForm(form, true);
                             checkpoint.UpdateDatasourcesEntryTypeAndUoM();
                             (checkpoint as UIUDOBean).LoadToForm(form);
                         }
@@ -541,7 +541,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                     case "AspectCmb":
                         {
                             ITemplateCheckpoint checkpoint = UdoFactoryClass.CreateDocument("", ObjectTypes.TemplateCheckpoint);
-                            (checkpoint as UIUDOBean).LoadFromForm(form);
+                            (checkpoint as UIUDOBean).LoadFromForm(form, true);
                             checkpoint.U_AspectDescription = TemplateCheckpointForm.GetDescriptionFromCombo(form, "AspectCmb");
                             checkpoint.UpdateDatasourcesEntryTypeAndUoM();
                             (checkpoint as UIUDOBean).LoadToForm(form);
@@ -551,7 +551,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                     case "PointCmb":
                         {
                             ITemplateCheckpoint checkpoint = UdoFactoryClass.CreateDocument("", ObjectTypes.TemplateCheckpoint);
-                            (checkpoint as UIUDOBean).LoadFromForm(form);
+                            (checkpoint as UIUDOBean).LoadFromForm(form, true);
                             checkpoint.U_PointTypeDescription = TemplateCheckpointForm.GetDescriptionFromCombo(form, "PointCmb");
                             (checkpoint as UIUDOBean).LoadToForm(form);
                         }
@@ -560,7 +560,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                     case "TypeCmb":
                         {
                             ITemplateCheckpoint checkpoint = UdoFactoryClass.CreateDocument("", ObjectTypes.TemplateCheckpoint);
-                            (checkpoint as UIUDOBean).LoadFromForm(form);
+                            (checkpoint as UIUDOBean).LoadFromForm(form, true);
                             // Changing the type rearranges the controls before the values are
                             // written back.
                             TemplateCheckpointForm.SetControls(form, checkpoint, true);
@@ -571,7 +571,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                     case "UoMCmb":
                         {
                             ITemplateCheckpoint checkpoint = UdoFactoryClass.CreateDocument("", ObjectTypes.TemplateCheckpoint);
-                            (checkpoint as UIUDOBean).LoadFromForm(form);
+                            (checkpoint as UIUDOBean).LoadFromForm(form, true);
                             // The unit is read from the "UoMDs" user data source bound to the
                             // combo, not from the document.
                             checkpoint.U_UoM = GetUoMFromDatasource(form);

@@ -997,7 +997,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                             var qcTestDocument =
                                 UdoFactoryClass.CreateDocument("",
                                     ObjectTypes.QualityControlTest) as IQualityControlTest2;
-                            ((UIUDOBean) qcTestDocument).LoadFromForm(form);
+                            ((UIUDOBean) qcTestDocument).LoadFromForm(form, true);
 
                             // The complaint comes from the form's held "ComplUdo" resource, not
                             // from the new test form.
@@ -1079,7 +1079,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
 
                     try
                     {
-                        ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                        ((UIUDOBean) complaintDocument).LoadFromForm(form, true);
 
                         // Customer ("C") and supplier ("S") complaints clear the partner and keep
                         // its fields editable. Internal ("I") complaints clear it and lock the
@@ -1124,7 +1124,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                     try
                     {
                         form.Freeze(true);
-                        ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                        ((UIUDOBean) complaintDocument).LoadFromForm(form, true);
 
                         // A new transaction type invalidates the chosen source document, so both
                         // its entry and the displayed number are cleared.
@@ -1321,7 +1321,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         var form = itemEvent.CurrentForm;
                         var complaintDocument =
                             UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                        ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                        ((UIUDOBean) complaintDocument).LoadFromForm(form, true);
 
                         complaintDocument.U_BpCode =
                             ((dynamic) cflEvent.SelectedObjects).GetValue("CardCode", 0);
@@ -1344,7 +1344,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         var form = itemEvent.CurrentForm;
                         var complaintDocument =
                             UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                        ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                        ((UIUDOBean) complaintDocument).LoadFromForm(form, true);
 
                         complaintDocument.U_BpContactCode =
                             ((dynamic) cflEvent.SelectedObjects).GetValue("CntctCode", 0);
@@ -1363,7 +1363,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         var form = itemEvent.CurrentForm;
                         var complaintDocument =
                             UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                        ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                        ((UIUDOBean) complaintDocument).LoadFromForm(form, true);
 
                         complaintDocument.U_WhsCode =
                             ((dynamic) cflEvent.SelectedObjects).GetValue("WhsCode", 0);
@@ -1380,7 +1380,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         var form = itemEvent.CurrentForm;
                         var complaintDocument =
                             UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                        ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                        ((UIUDOBean) complaintDocument).LoadFromForm(form, true);
 
                         complaintDocument.U_PrjCode =
                             ((dynamic) cflEvent.SelectedObjects).GetValue("PrjCode", 0);
@@ -1397,7 +1397,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         var form = itemEvent.CurrentForm;
                         var complaintDocument =
                             UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                        ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                        ((UIUDOBean) complaintDocument).LoadFromForm(form, true);
 
                         complaintDocument.U_ItemCode =
                             ((dynamic) cflEvent.SelectedObjects).GetValue("ItemCode", 0);
@@ -1418,7 +1418,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         var form = itemEvent.CurrentForm;
                         var complaintDocument =
                             UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                        ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                        ((UIUDOBean) complaintDocument).LoadFromForm(form, true);
 
                         // The first selection overwrites the clicked line (matrix row - 1). The
                         // code, table key and name all come from the first selected row.
@@ -1441,7 +1441,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         var form = itemEvent.CurrentForm;
                         var complaintDocument =
                             UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                        ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                        ((UIUDOBean) complaintDocument).LoadFromForm(form, true);
 
                         // The first selected batch is written to the clicked line. Add is called
                         // after each batch, so further batches go onto following lines.
@@ -1469,7 +1469,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         var form = itemEvent.CurrentForm;
                         var complaintDocument =
                             UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                        ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                        ((UIUDOBean) complaintDocument).LoadFromForm(form, true);
 
                         // Each selected serial fills the current line and then Add moves on, so
                         // several picks become several lines starting at the clicked row.
@@ -1515,7 +1515,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
 
                         documentNumberUdf.Value = ((dynamic) cflEvent.SelectedObjects)
                             .GetValue("DocNum", 0).ToString();
-                        ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                        ((UIUDOBean) complaintDocument).LoadFromForm(form, true);
                         complaintDocument.U_DocNo = ((dynamic) cflEvent.SelectedObjects)
                             .GetValue("DocEntry", 0).ToString();
                         ((UIUDOBean) complaintDocument).LoadToForm(form);
@@ -1530,7 +1530,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         var form = itemEvent.CurrentForm;
                         var complaintDocument =
                             UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                        ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                        ((UIUDOBean) complaintDocument).LoadFromForm(form, true);
 
                         complaintDocument.U_ActionWhsCode = ((dynamic) cflEvent.SelectedObjects)
                             .GetValue("WhsCode", 0);
@@ -1546,7 +1546,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         var form = itemEvent.CurrentForm;
                         var complaintDocument =
                             UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                        ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                        ((UIUDOBean) complaintDocument).LoadFromForm(form, true);
 
                         complaintDocument.U_QcTest = ((dynamic) cflEvent.SelectedObjects)
                             .GetValue("DocEntry", 0).ToString();
@@ -1725,7 +1725,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         if (data.Count > 0 && data[data.Keys[0]].Count > 0)
                         {
                             var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                            ((UIUDOBean)complaintDocument).LoadFromForm(form);
+                            ((UIUDOBean)complaintDocument).LoadFromForm(form, true);
                             complaintDocument.U_RevCode = ((string)data[data.Keys[0]]["U_Code"]);
                             ((UIUDOBean)complaintDocument).LoadToForm(form);
                         }
@@ -1737,7 +1737,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         if (dataSelectorRow > 0 && data.Count > 0 && data[data.Keys[0]].Count > 0)
                         {
                             var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                            ((UIUDOBean)complaintDocument).LoadFromForm(form);
+                            ((UIUDOBean)complaintDocument).LoadFromForm(form, true);
                             complaintDocument.Batches.SetCurrentLine(dataSelectorRow - 1);
                             complaintDocument.Batches.U_Batch = ((string)data[data.Keys[0]]["DistNumber"]);
                             ((UIUDOBean)complaintDocument).LoadToForm(form);
@@ -1748,7 +1748,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         if (dataSelectorRow > 0 && data.Count > 0 && data[data.Keys[0]].Count > 0)
                         {
                             var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                            ((UIUDOBean)complaintDocument).LoadFromForm(form);
+                            ((UIUDOBean)complaintDocument).LoadFromForm(form, true);
                             complaintDocument.SerialNumbers.SetCurrentLine(dataSelectorRow - 1);
 
                             // Every selected row adds one serial line, starting at the target row.
@@ -1765,7 +1765,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                     {
                         var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
                         var dict = data[data.Keys[0]];
-                        ((UIUDOBean)complaintDocument).LoadFromForm(form);
+                        ((UIUDOBean)complaintDocument).LoadFromForm(form, true);
                         complaintDocument.U_Originator = (int)dict["empID"];
                         complaintDocument.DS_OriginatorId = dict["empID"].ToString();
                         complaintDocument.DS_OriginatorFirstName = (string)dict["firstName"];
@@ -1785,7 +1785,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                     else if (dataSelectorType == "CFL_Owner" && data.Count == 1)
                     {
                         var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                        ((UIUDOBean)complaintDocument).LoadFromForm(form);
+                        ((UIUDOBean)complaintDocument).LoadFromForm(form, true);
                         var dict = data[data.Keys[0]];
 
                         complaintDocument.U_Owner = (int)dict["empID"];
@@ -1808,7 +1808,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                     {
                         var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
                         var dict = data[data.Keys[0]];
-                        ((UIUDOBean)complaintDocument).LoadFromForm(form);
+                        ((UIUDOBean)complaintDocument).LoadFromForm(form, true);
                         complaintDocument.U_DocNo = dict["DocEntry"].ToString();
                         complaintDocument.DS_DocNum = dict["DocNum"].ToString();
                         ((UIUDOBean)complaintDocument).LoadToForm(form);

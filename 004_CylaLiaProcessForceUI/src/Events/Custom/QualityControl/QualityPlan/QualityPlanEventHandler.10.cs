@@ -165,7 +165,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                                 {
                                     SAPbouiCOM.Form form = itemEvent.CurrentForm;
                                     var doc = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.OT_QUALITY_PLAN) as CylaLia.ProcessForce.API.Documents.QualityControl.QualityPlan.IQualityPlan;
-                                    ((CylaLia.ProcessForce.API.Core.UIUDOBean)doc).LoadFromForm(form);
+                                    ((CylaLia.ProcessForce.API.Core.UIUDOBean)doc).LoadFromForm(form, true);
                                     // Only the first selected row is used; further selections are
                                     // ignored. The whole document is read from the form before one
                                     // field changes, so writing it back keeps every other field as
@@ -184,7 +184,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                                 {
                                     SAPbouiCOM.Form form = itemEvent.CurrentForm;
                                     var doc = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.OT_QUALITY_PLAN) as CylaLia.ProcessForce.API.Documents.QualityControl.QualityPlan.IQualityPlan;
-                                    ((CylaLia.ProcessForce.API.Core.UIUDOBean)doc).LoadFromForm(form);
+                                    ((CylaLia.ProcessForce.API.Core.UIUDOBean)doc).LoadFromForm(form, true);
                                     doc.U_InspectionLevel = evt.SelectedObjects.GetValue("U_Code", 0);
                                     ((CylaLia.ProcessForce.API.Core.UIUDOBean)doc).LoadToForm(form);
                                     if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
@@ -195,7 +195,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                                 {
                                     SAPbouiCOM.Form form = itemEvent.CurrentForm;
                                     var doc = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.OT_QUALITY_PLAN) as CylaLia.ProcessForce.API.Documents.QualityControl.QualityPlan.IQualityPlan;
-                                    ((CylaLia.ProcessForce.API.Core.UIUDOBean)doc).LoadFromForm(form);
+                                    ((CylaLia.ProcessForce.API.Core.UIUDOBean)doc).LoadFromForm(form, true);
                                     doc.U_AcceptanceQualityLimit = evt.SelectedObjects.GetValue("U_Code", 0);
                                     ((CylaLia.ProcessForce.API.Core.UIUDOBean)doc).LoadToForm(form);
                                     if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)

@@ -212,7 +212,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
                                 if (oCFLEvent.ChooseFromListUID == "CFL_GroupCode")
                                 {
                                     var activeSheetDocument = (ITestProperty)UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.otTestProperty);
-                                    (activeSheetDocument as UIUDOBean).LoadFromForm(form);
+                                    (activeSheetDocument as UIUDOBean).LoadFromForm(form, true);
                                     activeSheetDocument.U_TestPrpGrpCode = chooseResult.GetValue("U_TestPrpGrpCode", 0);
                                     // Besides the group code, the table code, name and remarks of
                                     // the chosen group are copied so the display fields match the
@@ -233,7 +233,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
                                 else if (oCFLEvent.ChooseFromListUID == "CFL_WordCode")
                                 {
                                     var activeSheetDocument = (ITestProperty)UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.otTestProperty);
-                                    (activeSheetDocument as UIUDOBean).LoadFromForm(form);
+                                    (activeSheetDocument as UIUDOBean).LoadFromForm(form, true);
                                     // The CFL row is 1-based and the words lines are 0-based, so
                                     // the chosen word lands on the line that was edited.
                                     activeSheetDocument.Words.SetCurrentLine(itemEvent.Row - 1);

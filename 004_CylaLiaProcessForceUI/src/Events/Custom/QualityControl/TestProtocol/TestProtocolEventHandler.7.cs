@@ -40,7 +40,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                         {
                             var testProtocol = (ITestProtocol)UdoFactoryClass.CreateDocument("",
                                 ObjectTypes.pf_OTestProtocol);
-                            ((UIUDOBean)testProtocol).LoadFromForm(form);
+                            ((UIUDOBean)testProtocol).LoadFromForm(form, true);
                             testProtocol.U_RevCode = (string)data[data.Keys[0]]["U_Code"];
                             // The operation belongs to the previous revision, so it is cleared
                             // before the combo box is refilled for the new one.
