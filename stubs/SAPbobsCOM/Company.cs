@@ -146,6 +146,8 @@ namespace SAPbobsCOM
                 case BoObjectTypes.oQueryCategories: return new QueryCategories(this);
                 case BoObjectTypes.oUserQueries: return new UserQueries(this);
                 case BoObjectTypes.oFormattedSearches: return new FormattedSearches(this);
+                case BoObjectTypes.oInvoices:
+                case BoObjectTypes.oQuotations:
                 case BoObjectTypes.oCreditNotes:
                 case BoObjectTypes.oDeliveryNotes:
                 case BoObjectTypes.oReturns:

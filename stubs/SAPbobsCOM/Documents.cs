@@ -17,7 +17,7 @@ namespace SAPbobsCOM
     {
         internal static readonly Dictionary<BoObjectTypes, string> Header = new Dictionary<BoObjectTypes, string>
         {
-            { BoObjectTypes.oCreditNotes, "ORIN" },
+            { BoObjectTypes.oInvoices, "OINV" }, { BoObjectTypes.oCreditNotes, "ORIN" }, { BoObjectTypes.oQuotations, "OQUT" },
             { BoObjectTypes.oDeliveryNotes, "ODLN" }, { BoObjectTypes.oReturns, "ORDN" }, { BoObjectTypes.oOrders, "ORDR" },
             { BoObjectTypes.oPurchaseInvoices, "OPCH" }, { BoObjectTypes.oPurchaseCreditNotes, "ORPC" },
             { BoObjectTypes.oPurchaseDeliveryNotes, "OPDN" }, { BoObjectTypes.oPurchaseReturns, "ORPD" },
@@ -159,6 +159,7 @@ namespace SAPbobsCOM
         internal override void AfterAdd(NpgsqlCommandFactory f, object key)
         {
             Stock.Post(f, Company, HeaderTable, Row, lines);
+            GoodsIssuePosting.Post(f, Company, HeaderTable, Convert.ToInt32(key, CultureInfo.InvariantCulture));
         }
 
         public int Cancel()
@@ -364,6 +365,9 @@ namespace SAPbobsCOM
             row["LineNum"] = n;
             row["VisOrder"] = n;
             row["LineStatus"] = row.TryGetValue("LineStatus", out var s) && s != null ? s : "O";
+            // The quantity in the inventory unit: the line's quantity times the items per unit.
+            double perUnit = RowValues.Get(row, "NumPerMsr", 1d);
+            row["InvQty"] = RowValues.Get(row, "Quantity", 0d) * (perUnit > 0 ? perUnit : 1);
         }
 
         public int LineNum { get { return G("LineNum", CurrentIndex); } }

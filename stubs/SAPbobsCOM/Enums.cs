@@ -6,6 +6,7 @@ namespace SAPbobsCOM
     public enum BoObjectTypes
     {
         oItems = 4,
+        oInvoices = 13,
         oCreditNotes = 14,
         oDeliveryNotes = 15,
         oReturns = 16,
@@ -15,6 +16,7 @@ namespace SAPbobsCOM
         oPurchaseDeliveryNotes = 20,
         oPurchaseReturns = 21,
         oPurchaseOrders = 22,
+        oQuotations = 23,
         oJournalEntries = 30,
         oItemGroups = 52,
         oInventoryGenEntry = 59,
