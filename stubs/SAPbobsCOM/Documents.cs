@@ -112,6 +112,10 @@ namespace SAPbobsCOM
             {
                 throw new DiException(-5002, "The document has no lines");
             }
+            if (G("ObjType", string.Empty).Length == 0 && type != BoObjectTypes.oDrafts)
+            {
+                S("ObjType", ((int)(type == BoObjectTypes.oStockTransferDraft ? BoObjectTypes.oStockTransfer : type)).ToString(CultureInfo.InvariantCulture));
+            }
             if (G("ObjType", string.Empty).Length == 0)
             {
                 throw new DiException(-5002, "The draft's document type (DocObjectCode) is missing");
@@ -119,6 +123,10 @@ namespace SAPbobsCOM
             int entry = NextKey(f, HeaderTable, "DocEntry");
             var now = DateTime.Now;
             S("DocEntry", entry);
+            if (G("Series", 0) <= 0)
+            {
+                S("Series", Sql.Int(f.Scalar("SELECT \"DfltSeries\" FROM \"ONNM\" WHERE \"ObjectCode\" = @p0", G("ObjType", string.Empty))));
+            }
             if (G("DocNum", 0) <= 0)
             {
                 S("DocNum", DocumentTables.NextDocNum(f, HeaderTable, G("ObjType", string.Empty), G("Series", 0)));

@@ -34,6 +34,31 @@ namespace SAPbouiCOM
         {
             new ClientScreen { Name = "ItemMasterData", FormType = "150", Menu = "3073", Title = "Item Master Data", ObjectType = "4", KeyName = "ItemCode", Header = "OITM", Lines = new[] { "ITM2" }, OpensInFind = true },
             new ClientScreen { Name = "Warehouses", FormType = "62", Menu = "11265", Title = "Warehouses - Setup", ObjectType = "64", KeyName = "WarehouseCode", Header = "OWHS" },
+            new ClientScreen { Name = "SalesQuotation", FormType = "149", Menu = "2049", Title = "Sales Quotation", ObjectType = "23", KeyName = "DocEntry", Layout = "MarketingDocument", Header = "OQUT", Lines = new[] { "QUT1" } },
+            new ClientScreen { Name = "SalesOrder", FormType = "139", Menu = "2050", Title = "Sales Order", ObjectType = "17", KeyName = "DocEntry", Layout = "MarketingDocument", Header = "ORDR", Lines = new[] { "RDR1" } },
+            new ClientScreen { Name = "Delivery", FormType = "140", Menu = "2051", Title = "Delivery", ObjectType = "15", KeyName = "DocEntry", Layout = "MarketingDocument", Header = "ODLN", Lines = new[] { "DLN1" } },
+            new ClientScreen { Name = "Return", FormType = "180", Menu = "2052", Title = "Return", ObjectType = "16", KeyName = "DocEntry", Layout = "MarketingDocument", Header = "ORDN", Lines = new[] { "RDN1" } },
+            new ClientScreen { Name = "ARInvoice", FormType = "133", Menu = "2053", Title = "A/R Invoice", ObjectType = "13", KeyName = "DocEntry", Layout = "MarketingDocument", Header = "OINV", Lines = new[] { "INV1" } },
+            new ClientScreen { Name = "ARCreditMemo", FormType = "179", Menu = "2055", Title = "A/R Credit Memo", ObjectType = "14", KeyName = "DocEntry", Layout = "MarketingDocument", Header = "ORIN", Lines = new[] { "RIN1" } },
+            new ClientScreen { Name = "ARReserveInvoice", FormType = "60091", Menu = "AR_RESERVE_INVOICE", Title = "A/R Reserve Invoice", ObjectType = "13", KeyName = "DocEntry", Layout = "MarketingDocument", Header = "OINV", Lines = new[] { "INV1" } },
+            new ClientScreen { Name = "PurchaseRequest", FormType = "1470000200", Menu = "PURCHASE_REQUEST", Title = "Purchase Request", ObjectType = "1470000113", KeyName = "DocEntry", Layout = "MarketingDocument", Header = "OPRQ", Lines = new[] { "PRQ1" } },
+            new ClientScreen { Name = "PurchaseQuotation", FormType = "540000988", Menu = "PURCHASE_QUOTATION", Title = "Purchase Quotation", ObjectType = "540000006", KeyName = "DocEntry", Layout = "MarketingDocument", Header = "OPQT", Lines = new[] { "PQT1" } },
+            new ClientScreen { Name = "PurchaseOrder", FormType = "142", Menu = "2305", Title = "Purchase Order", ObjectType = "22", KeyName = "DocEntry", Layout = "MarketingDocument", Header = "OPOR", Lines = new[] { "POR1" } },
+            new ClientScreen { Name = "GoodsReceiptPo", FormType = "143", Menu = "2306", Title = "Goods Receipt PO", ObjectType = "20", KeyName = "DocEntry", Layout = "MarketingDocument", Header = "OPDN", Lines = new[] { "PDN1" } },
+            new ClientScreen { Name = "GoodsReturn", FormType = "182", Menu = "2307", Title = "Goods Return", ObjectType = "21", KeyName = "DocEntry", Layout = "MarketingDocument", Header = "ORPD", Lines = new[] { "RPD1" } },
+            new ClientScreen { Name = "APInvoice", FormType = "141", Menu = "2308", Title = "A/P Invoice", ObjectType = "18", KeyName = "DocEntry", Layout = "MarketingDocument", Header = "OPCH", Lines = new[] { "PCH1" } },
+            new ClientScreen { Name = "APCreditMemo", FormType = "181", Menu = "2309", Title = "A/P Credit Memo", ObjectType = "19", KeyName = "DocEntry", Layout = "MarketingDocument", Header = "ORPC", Lines = new[] { "RPC1" } },
+            new ClientScreen { Name = "APReserveInvoice", FormType = "60092", Menu = "AP_RESERVE_INVOICE", Title = "A/P Reserve Invoice", ObjectType = "18", KeyName = "DocEntry", Layout = "MarketingDocument", Header = "OPCH", Lines = new[] { "PCH1" } },
+            new ClientScreen { Name = "GoodsIssue", FormType = "720", Menu = "3079", Title = "Goods Issue", ObjectType = "60", KeyName = "DocEntry", Layout = "InventoryDocument", Header = "OIGE", Lines = new[] { "IGE1" } },
+            new ClientScreen { Name = "GoodsReceipt", FormType = "721", Menu = "3078", Title = "Goods Receipt", ObjectType = "59", KeyName = "DocEntry", Layout = "InventoryDocument", Header = "OIGN", Lines = new[] { "IGN1" } },
+            new ClientScreen { Name = "InventoryTransfer", FormType = "940", Menu = "3080", Title = "Inventory Transfer", ObjectType = "67", KeyName = "DocEntry", Layout = "InventoryTransfer", Header = "OWTR", Lines = new[] { "WTR1" } },
+            new ClientScreen { Name = "InventoryTransferRequest", FormType = "1250000940", Menu = "INVENTORY_TRANSFER_REQUEST", Title = "Inventory Transfer Request", ObjectType = "1250000001", KeyName = "DocEntry", Layout = "InventoryTransfer", Header = "OWTQ", Lines = new[] { "WTQ1" } },
+            new ClientScreen { Name = "ProductionOrder", FormType = "65211", Menu = "4369", Title = "Production Order", ObjectType = "202", KeyName = "AbsoluteEntry", Header = "OWOR", Lines = new[] { "WOR1" } },
+            new ClientScreen { Name = "BillOfMaterials", FormType = "672", Menu = "4353", Title = "Bill of Materials", ObjectType = "66", KeyName = "TreeCode", Header = "OITT", Lines = new[] { "ITT1" }, OpensInFind = true },
+            new ClientScreen { Name = "JournalEntry", FormType = "392", Menu = "1540", Title = "Journal Entry", ObjectType = "30", KeyName = "JdtNum", Header = "OJDT", Lines = new[] { "JDT1" } },
+            new ClientScreen { Name = "MrpWizard", FormType = "65200", Menu = "MRP_WIZARD", Title = "MRP Wizard" },
+            new ClientScreen { Name = "MrpSelectionCriteria", FormType = "65215", Menu = "MRP_SELECTION_CRITERIA", Title = "MRP Selection Criteria" },
+            new ClientScreen { Name = "OrderRecommendation", FormType = "65217", Menu = "5942", Title = "Order Recommendation" },
         };
 
         internal static ClientScreen ByMenu(string uid) => All.FirstOrDefault(s => s.Menu == uid);
@@ -54,12 +79,27 @@ namespace SAPbouiCOM
             }
         }
 
+        /// <summary>A shared layout takes the screen's tables in the order it lists its own (header, then lines), and shows a
+        /// user field's item or column only where the table has that field.</summary>
+        private static void OwnTables(XElement root, ClientScreen s)
+        {
+            var own = new[] { s.Header }.Concat(s.Lines).ToArray();
+            var map = root.Descendants("datasource").Select(d => (string)d.Attribute("tablename")).Where(t => t != null).Select((t, i) => (t, i))
+                .Where(p => p.i < own.Length).ToDictionary(p => p.t, p => own[p.i]);
+            foreach (var a in root.Descendants().Attributes().Where(a => (a.Name == "tablename" || a.Name == "table") && map.ContainsKey(a.Value)).ToList())
+                a.Value = map[a.Value];
+            foreach (var bind in root.Descendants("databind").Where(b => ((string)b.Attribute("alias") ?? string.Empty).StartsWith("U_")).ToList())
+                if (!Db.Columns((string)bind.Attribute("table")).Any(c => c.Name == (string)bind.Attribute("alias")))
+                    (bind.Parent.Name == "column" ? bind.Parent : bind.Parent.Parent).Remove();
+        }
+
         /// <summary>Opens the screen from its layout (load events before and after); with a key, that record is loaded.</summary>
         internal static Form Open(Application app, ClientScreen s, string key = null)
         {
             var path = Path.Combine(Path.GetDirectoryName(typeof(ClientScreens).Assembly.Location), "ClientScreens", (s.Layout ?? s.Name) + ".xml");
             var root = XElement.Parse(File.ReadAllText(path));
             var x = root.Descendants("form").First();
+            if (s.Layout != null) OwnTables(root, s);
             x.SetAttributeValue("FormType", s.FormType);
             x.SetAttributeValue("title", s.Title);
             x.SetAttributeValue("ObjectType", s.ObjectType);

@@ -141,6 +141,10 @@ namespace SAPbouiCOM
         internal static void LoadFieldValidValues(ComboBox combo)
         {
             var bind = combo.DataBind;
+            // A client screen's series combo lists the series of its object.
+            if (bind.DataBound && bind.Alias == "Series" && ClientScreens.Of(combo.Item.Form) is ClientScreen screen && combo.ValidValues.Count == 0)
+                foreach (var row in Query("SELECT \"Series\", \"SeriesName\" FROM \"NNM1\" WHERE \"ObjectCode\" = @p0 ORDER BY 1", screen.ObjectType).Rows)
+                    combo.ValidValues.Add(System.Convert.ToString(row[0]), System.Convert.ToString(row[1]));
             if (!bind.DataBound || string.IsNullOrEmpty(bind.TableName) || bind.Alias == null || !bind.Alias.StartsWith("U_") || combo.ValidValues.Count > 0)
                 return;
             var result = Query("SELECT T1.\"FldValue\", T1.\"Descr\" FROM \"CUFD\" T0 JOIN \"UFD1\" T1 ON T1.\"TableID\" = T0.\"TableID\" AND T1.\"FieldID\" = T0.\"FieldID\" " +
