@@ -34,6 +34,12 @@ namespace SAPbouiCOM
         {
             new ClientScreen { Name = "ItemMasterData", FormType = "150", Menu = "3073", Title = "Item Master Data", ObjectType = "4", KeyName = "ItemCode", Header = "OITM", Lines = new[] { "ITM2" }, OpensInFind = true },
             new ClientScreen { Name = "Warehouses", FormType = "62", Menu = "11265", Title = "Warehouses - Setup", ObjectType = "64", KeyName = "WarehouseCode", Header = "OWHS" },
+            new ClientScreen { Name = "EmployeeMasterData", FormType = "60100", Menu = "3590", Title = "Employee Master Data", ObjectType = "171", KeyName = "EmployeeID", Header = "OHEM", OpensInFind = true },
+            new ClientScreen { Name = "GeneralSettings", FormType = "138", Menu = "8199", Title = "General Settings" },
+            new ClientScreen { Name = "ItemGroups", FormType = "63", Menu = "11264", Title = "Item Groups - Setup", ObjectType = "52", KeyName = "Number", Header = "OITB" },
+            new ClientScreen { Name = "BusinessPartnerMasterData", FormType = "134", Menu = "2561", Title = "Business Partner Master Data", ObjectType = "2", KeyName = "CardCode", Header = "OCRD", OpensInFind = true },
+            new ClientScreen { Name = "Users", FormType = "20700", Menu = "8451", Title = "Users - Setup", ObjectType = "12", KeyName = "InternalKey", Header = "OUSR" },
+            new ClientScreen { Name = "EquipmentCard", FormType = "60150", Menu = "3591", Title = "Customer Equipment Card", ObjectType = "176", KeyName = "EquipmentCardNum", Header = "OINS", OpensInFind = true },
             new ClientScreen { Name = "SalesQuotation", FormType = "149", Menu = "2049", Title = "Sales Quotation", ObjectType = "23", KeyName = "DocEntry", Layout = "MarketingDocument", Header = "OQUT", Lines = new[] { "QUT1" } },
             new ClientScreen { Name = "SalesOrder", FormType = "139", Menu = "2050", Title = "Sales Order", ObjectType = "17", KeyName = "DocEntry", Layout = "MarketingDocument", Header = "ORDR", Lines = new[] { "RDR1" } },
             new ClientScreen { Name = "Delivery", FormType = "140", Menu = "2051", Title = "Delivery", ObjectType = "15", KeyName = "DocEntry", Layout = "MarketingDocument", Header = "ODLN", Lines = new[] { "DLN1" } },
