@@ -146,7 +146,7 @@ namespace SAPbobsCOM
             string card = G("CardCode", string.Empty);
             if (card.Length > 0)
             {
-                object name = f.Scalar("SELECT \"CardName\" FROM \"OCRD\" WHERE \"CardCode\" = @p0", card);
+                object name = f.Scalar("SELECT COALESCE(\"CardName\", '') FROM \"OCRD\" WHERE \"CardCode\" = @p0", card);
                 if (name == null)
                 {
                     throw new DiException(-5002, "Invalid BP code: " + card);

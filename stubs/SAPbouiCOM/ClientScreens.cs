@@ -102,7 +102,7 @@ namespace SAPbouiCOM
         /// <summary>Opens the screen from its layout (load events before and after); with a key, that record is loaded.</summary>
         internal static Form Open(Application app, ClientScreen s, string key = null)
         {
-            var path = Path.Combine(Path.GetDirectoryName(typeof(ClientScreens).Assembly.Location), "ClientScreens", (s.Layout ?? s.Name) + ".xml");
+            var path = Path.Combine(Path.GetDirectoryName(new System.Uri(typeof(ClientScreens).Assembly.CodeBase).LocalPath), "ClientScreens", (s.Layout ?? s.Name) + ".xml");
             var root = XElement.Parse(File.ReadAllText(path));
             var x = root.Descendants("form").First();
             if (s.Layout != null) OwnTables(root, s);
