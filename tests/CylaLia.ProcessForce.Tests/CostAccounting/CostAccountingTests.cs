@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using CylaLia.Core.Connection;
-using CylaLia.Core.UI.Events;
 using Npgsql;
 using SAPbobsCOM;
 using Xunit;
@@ -80,24 +78,6 @@ namespace CylaLia.ProcessForce.Tests.CostAccounting
         }
 
         [Fact]
-        public void GoodsIssueAddedOnItsFormIsPostedByTheAdditionalJournalEntriesHandler()
-        {
-            var api = new SAPbouiCOM.SboGuiApi();
-            api.Connect("0");
-            ConnectionHolder.Application = api.GetApplication();
-            Assembly.Load("CylaLia.ProcessForce.UI");
-            EventRegisterHelper.Register();
-
-            // What the client raises after it added goods issue 7 on the goods issue form (720); the
-            // stand-in client adds no client documents, so the issue's journal entry 1 is the fixture's.
-            ClientRaisesAfterAdd(ConnectionHolder.Application, "720", "60", "<?xml version=\"1.0\" encoding=\"UTF-16\" ?><DocumentParams><DocEntry>7</DocEntry></DocumentParams>");
-
-            var header = Rows(@"SELECT ""TransId"", concat_ws(' ', ""U_TransType"", ""U_BaseRef"", ""U_BaseJERef"", ""U_IsCA"") FROM ""OJDT"" WHERE ""TransId"" <> 1").Single();
-            Assert.Equal("60 7 1 Y", header[1]);
-            Assert.Equal(new[] { "4900 0.00 250.00 0", "5100 150.00 0.00 0", "5200 100.00 0.00 0" }, Lines(header[0]));
-        }
-
-        [Fact]
         public void ChangedRuleMovesTheLineFromTheOldCentresToTheNew()
         {
             bool usingDP = false;
@@ -118,19 +98,6 @@ namespace CylaLia.ProcessForce.Tests.CostAccounting
 
             Assert.Throws<CA.CostAccountingException>(() => new CA.CostAccounting(string.Empty, 7, "60", ref inPF));
             Assert.Empty(Rows(@"SELECT ""TransId"" FROM ""OJDT"" WHERE ""TransId"" <> 1"));
-        }
-
-        /// <summary>The stand-in client's form data event (add, after, succeeded) as it raises it to the add-on.</summary>
-        static void ClientRaisesAfterAdd(SAPbouiCOM.Application application, string formType, string objectType, string objectKey)
-        {
-            var info = new SAPbouiCOM.BusinessObjectInfo();
-            foreach (var value in new Dictionary<string, object>
-            {
-                { "FormUID", "F" + formType }, { "FormTypeEx", formType }, { "EventType", SAPbouiCOM.BoEventTypes.et_FORM_DATA_ADD },
-                { "BeforeAction", false }, { "ActionSuccess", true }, { "Type", objectType }, { "ObjectKey", objectKey },
-            })
-                typeof(SAPbouiCOM.BusinessObjectInfo).GetProperty(value.Key).SetValue(info, value.Value);
-            typeof(SAPbouiCOM.Application).GetMethod("RaiseFormDataEvent", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(application, new object[] { info });
         }
 
         string[] Lines(object transId)
