@@ -1,45 +1,18 @@
-// The client's goods receipt PO screen (form type 143): a right click on a line of its item matrix
+// The client's goods receipt PO screen (form type 143), opened on a receipt: a right click on a line of its item matrix
 // offers creating a quality control test for that line, and opening the existing ones only when a
 // test of the receipt's item was made for this receipt (transaction type PG), while the context menu
 // is up; on a database of its own (001's QC test tables).
 using System;
-using System.Collections.Generic;
-using System.Reflection;
-using CylaLia.Core.Connection;
-using CylaLia.Core.UI.Events;
 using CylaLia.ProcessForce.Tests.API;
 using Npgsql;
 using SAPbouiCOM;
 using Xunit;
-using static CylaLia.Core.UI.UIInitializator;
 
 namespace CylaLia.ProcessForce.Tests.Pick
 {
     public class GoodsReceiptPoQualityControlMenuTests : IDisposable
     {
         const string Database = "sbo_test_pickgrpoqc";
-
-        private const string GoodsReceiptPoXml =
-            "<Application><forms><action type=\"add\">" +
-            "<form uid=\"GRPO143\" FormType=\"143\" title=\"Goods Receipt PO\" mode=\"1\">" +
-            "<datasources><dbdatasources><action type=\"add\">" +
-            "<datasource tablename=\"OPDN\"/><datasource tablename=\"PDN1\"/>" +
-            "</action></dbdatasources></datasources>" +
-            "<items><action type=\"add\">" +
-            "<item uid=\"81\" type=\"113\" left=\"5\" top=\"5\" width=\"100\" height=\"14\"/>" +
-            "<item uid=\"10000330\" type=\"4\" left=\"300\" top=\"5\" width=\"80\" height=\"19\"/>" +
-            "<item uid=\"38\" type=\"127\" left=\"5\" top=\"100\" width=\"400\" height=\"100\">" +
-            "<specific><columns><action type=\"add\">" +
-            "<column uid=\"1\" type=\"16\" title=\"Item No.\" editable=\"1\"><databind databound=\"1\" table=\"PDN1\" alias=\"ItemCode\"/></column>" +
-            "<column uid=\"257\" type=\"16\" title=\"Type\" editable=\"0\"/>" +
-            "<column uid=\"U_Revision\" type=\"16\" title=\"Revision\" editable=\"1\"/>" +
-            "<column uid=\"U_RevisionName\" type=\"16\" title=\"Revision Name\" editable=\"1\"/>" +
-            "<column uid=\"U_DocNum\" type=\"16\" title=\"MOR\" editable=\"1\"/>" +
-            "<column uid=\"U_DocEntry\" type=\"16\" title=\"MOR Entry\" editable=\"1\"/>" +
-            "<column uid=\"U_ItemType\" type=\"16\" title=\"MOR Item Type\" editable=\"1\"/>" +
-            "<column uid=\"U_LineNum\" type=\"16\" title=\"MOR Line\" editable=\"1\"/>" +
-            "</action></columns></specific></item>" +
-            "</action></items></form></action></forms></Application>";
 
         readonly SAPbobsCOM.Company company;
 
@@ -71,60 +44,22 @@ namespace CylaLia.ProcessForce.Tests.Pick
         [Fact]
         public void ARightClickOnALineOffersTheTestsOfThatReceipt()
         {
-            SboGuiApi api = new SboGuiApi();
-            api.Connect("0");
-            SAPbouiCOM.Application application = api.GetApplication();
-            ConnectionHolder.Application = application;
-            Assembly.Load("CylaLia.ProcessForce.UI");
-            EventRegisterHelper.Register();
-            ItemEventRegister.RegisterAllEvents();
-
-            // While the context menu is up (after the add-on's handlers of the right click ran).
-            bool[] offered = null;
-            application.RightClickEvent += (ref ContextMenuInfo info, out bool bubble) =>
-            {
-                bubble = true;
-                if (info.BeforeAction)
-                    offered = new[] { Offered(application, "DORBEFEN_CreateQualityControlTest|GRPO143|1"), Offered(application, "DORBEFEN_OpenExsitingQualityControlTest|GRPO143|1") };
-            };
-
-            string xml = GoodsReceiptPoXml;
-            application.LoadBatchActions(ref xml);
-            Form form = application.Forms.Item("GRPO143");
-
-            RightClickLine1(application, form, 901);
-            Assert.Equal(new[] { true, true }, offered);
-            RightClickLine1(application, form, 902);
-            Assert.Equal(new[] { true, false }, offered);
+            var user = new ClientUser();
+            Assert.Equal("True True", RightClickLine1(user, 901));
+            Assert.Equal("True False", RightClickLine1(user, 902));
             // The entries are taken away once the user's next action closes the menu.
-            typeof(SAPbouiCOM.Application).Assembly.GetType("SAPbouiCOM.Commands")
-                .GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
-                .Invoke(null, new object[] { application, "forms", new List<string>() });
-            Assert.False(Offered(application, "DORBEFEN_CreateQualityControlTest|GRPO143|1"));
+            string last = user.Form("143").UniqueID;
+            user.Do("forms");
+            Assert.False(user.Form("143").Menu.Exists("DORBEFEN_CreateQualityControlTest|" + last + "|1"));
         }
 
-        /// <summary>Shows the receipt given in OK mode and right-clicks line 1 of its item matrix.</summary>
-        static void RightClickLine1(SAPbouiCOM.Application application, Form form, int docEntry)
+        /// <summary>Opens the receipt on the client's screen, right-clicks line 1 of its item matrix ("rclick F 38 1 1") and
+        /// tells, while the context menu is up, whether it offers creating a test and opening the existing ones.</summary>
+        static string RightClickLine1(ClientUser user, int docEntry)
         {
-            var conditions = (Conditions)application.CreateObject(BoCreatableObjectType.cot_Conditions);
-            Condition condition = conditions.Add();
-            condition.Alias = "DocEntry";
-            condition.Operation = BoConditionOperation.co_EQUAL;
-            condition.CondVal = docEntry.ToString();
-            form.DataSources.DBDataSources.Item("OPDN").Query(conditions);
-            form.DataSources.DBDataSources.Item("PDN1").Query(conditions);
-            ((Matrix)form.Items.Item("38").Specific).LoadFromDataSource();
-            form.Mode = BoFormMode.fm_OK_MODE;
-
-            // The user's right click on line 1 of the item matrix ("rclick GRPO143 38 1 1").
-            typeof(SAPbouiCOM.Application).Assembly.GetType("SAPbouiCOM.Commands")
-                .GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
-                .Invoke(null, new object[] { application, "rclick", new List<string> { "GRPO143", "38", "1", "1" } });
-        }
-
-        static bool Offered(SAPbouiCOM.Application application, string uid)
-        {
-            return application.Forms.Item("GRPO143").Menu.Exists(uid);
+            Form form = user.Application.OpenForm(BoFormObjectEnum.fo_GoodsReceiptPO, "", docEntry.ToString());
+            user.Do("rclick", form.UniqueID, "38", "1", "1");
+            return form.Menu.Exists("DORBEFEN_CreateQualityControlTest|" + form.UniqueID + "|1") + " " + form.Menu.Exists("DORBEFEN_OpenExsitingQualityControlTest|" + form.UniqueID + "|1");
         }
     }
 }
