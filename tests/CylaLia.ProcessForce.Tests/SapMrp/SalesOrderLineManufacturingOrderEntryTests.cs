@@ -2,15 +2,10 @@
 // it makes an order for the line's item from its bill, schedules it through the one-order ScheduleManager.Schedule
 // (forward, as its caller asks, though the order's method is backward) and opens it on the manufacturing order screen.
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using CylaLia.Core.Connection;
-using CylaLia.Core.UI.Events;
 using CylaLia.ProcessForce.Tests.API;
 using SAPbobsCOM;
 using Xunit;
-using static CylaLia.Core.UI.UIInitializator;
 using Gui = SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.Tests.SapMrp
@@ -41,45 +36,12 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
                 })
                     rs.DoQuery(sql);
 
-                var api = new Gui.SboGuiApi();
-                api.Connect("0");
-                Gui.Application application = api.GetApplication();
-                ConnectionHolder.Application = application;
-                Assembly.Load("CylaLia.ProcessForce.UI");
-                EventRegisterHelper.Register();
-                ItemEventRegister.RegisterAllEvents();
-                string xml = "<Application><forms><action type=\"add\"><form uid=\"LINE\" FormType=\"139\" title=\"Sales Order\">" +
-                    "<datasources><dbdatasources><action type=\"add\"><datasource tablename=\"ORDR\"/><datasource tablename=\"RDR1\"/></action></dbdatasources></datasources>" +
-                    "<items><action type=\"add\"><item uid=\"4\" type=\"16\"><specific><databind databound=\"1\" table=\"ORDR\" alias=\"CardCode\"/></specific></item>" +
-                    "<item uid=\"40\" type=\"113\"><specific/></item><item uid=\"12\" type=\"16\"><specific/></item><item uid=\"13\" type=\"8\"><specific/></item>" +
-                    "<item uid=\"46\" type=\"16\"><specific/></item><item uid=\"86\" type=\"8\"><specific/></item><item uid=\"138\" type=\"99\"><specific/></item>" +
-                    "<item uid=\"38\" type=\"127\" left=\"5\" top=\"40\" width=\"500\" height=\"100\"><specific><columns><action type=\"add\">" +
-                    "<column uid=\"1\" type=\"16\"><databind databound=\"1\" table=\"RDR1\" alias=\"ItemCode\"/></column>" +
-                    "<column uid=\"U_Revision\" type=\"16\"><databind databound=\"1\" table=\"RDR1\" alias=\"U_Revision\"/></column>" +
-                    "<column uid=\"U_RevisionName\" type=\"16\"><databind databound=\"1\" table=\"RDR1\" alias=\"U_RevisionName\"/></column>" +
-                    "</action></columns></specific></item></action></items></form></action></forms></Application>";
-                application.LoadBatchActions(ref xml);
-                Gui.Form form = application.Forms.Item("LINE");
-                foreach (string table in new[] { "ORDR", "RDR1" })
-                {
-                    var conditions = (Gui.Conditions)application.CreateObject(Gui.BoCreatableObjectType.cot_Conditions);
-                    Gui.Condition condition = conditions.Add();
-                    condition.Alias = "DocEntry";
-                    condition.Operation = Gui.BoConditionOperation.co_EQUAL;
-                    condition.CondVal = "5";
-                    form.DataSources.DBDataSources.Item(table).Query(conditions);
-                }
-                ((Gui.Matrix)form.Items.Item("38").Specific).LoadFromDataSource();
-                form.Mode = Gui.BoFormMode.fm_OK_MODE;
-
-                MethodInfo run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
-                application.RightClickEvent += (ref Gui.ContextMenuInfo info, out bool bubble) =>
-                {
-                    bubble = true;
-                    if (info.BeforeAction && info.FormUID == form.UniqueID)
-                        run.Invoke(null, new object[] { application, "menu", new List<string> { "morCrtId", form.UniqueID } });
-                };
-                run.Invoke(null, new object[] { application, "rclick", new List<string> { form.UniqueID, "38", "1", "1" } });
+                // The saved order on the client's screen; the user picks the entry from the right click on its line.
+                var user = new ClientUser();
+                Gui.Application application = user.Application;
+                Gui.Form form = application.OpenForm(Gui.BoFormObjectEnum.fo_Order, "", "5");
+                user.Do("rclick", form.UniqueID, "38", "1", "1");
+                user.Do("menu", "morCrtId", form.UniqueID);
 
                 Gui.Form order = application.Forms.Cast<Gui.Form>().Last(f => f.TypeEx == "DORBEFEN_ManufacOrd");
                 Gui.DBDataSource header = order.DataSources.DBDataSources.Item("@DORBEFEN_OMOR");
