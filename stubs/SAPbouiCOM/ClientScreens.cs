@@ -89,8 +89,8 @@ namespace SAPbouiCOM
             }
         }
 
-        /// <summary>A shared layout takes the screen's tables in the order it lists its own (header, then lines), and shows a
-        /// user field's item or column only where the table has that field.</summary>
+        /// <summary>A shared layout takes the screen's tables in the order it lists its own (header, then lines); an item or
+        /// column of a user field the table lacks stays, unbound.</summary>
         private static void OwnTables(XElement root, ClientScreen s)
         {
             var own = new[] { s.Header }.Concat(s.Lines).ToArray();
@@ -100,7 +100,7 @@ namespace SAPbouiCOM
                 a.Value = map[a.Value];
             foreach (var bind in root.Descendants("databind").Where(b => ((string)b.Attribute("alias") ?? string.Empty).StartsWith("U_")).ToList())
                 if (!Db.Columns((string)bind.Attribute("table")).Any(c => c.Name == (string)bind.Attribute("alias")))
-                    (bind.Parent.Name == "column" ? bind.Parent : bind.Parent.Parent).Remove();
+                    bind.Remove();
         }
 
         /// <summary>Opens the screen from its layout (load events before and after); with a key, that record is loaded.</summary>
