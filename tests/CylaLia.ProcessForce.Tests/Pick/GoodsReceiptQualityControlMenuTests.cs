@@ -1,4 +1,4 @@
-// The client's goods receipt screen (form type 721): a right click on a line of its item matrix,
+// The client's goods receipt screen (form type 721), opened on a receipt: a right click on a line of its item matrix,
 // with the receipt saved (OK mode), keeps the line's item, the receipt and the batches that this
 // receipt brought in of the item, for the "create quality control test" entry; on a database of
 // its own.
@@ -7,8 +7,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
-using CylaLia.Core.UI.Events;
-using static CylaLia.Core.UI.UIInitializator;
+using CylaLia.ProcessForce.Tests.API;
 using Npgsql;
 using SAPbouiCOM;
 using Xunit;
@@ -18,21 +17,6 @@ namespace CylaLia.ProcessForce.Tests.Pick
     public class GoodsReceiptQualityControlMenuTests : IDisposable
     {
         const string Connection = "Host=127.0.0.1;Username=postgres;Database=sbo_test_pickgrqc";
-
-        private const string GoodsReceiptXml =
-            "<Application><forms><action type=\"add\">" +
-            "<form uid=\"GR721\" FormType=\"721\" title=\"Goods Receipt\" mode=\"1\">" +
-            "<datasources><dbdatasources><action type=\"add\">" +
-            "<datasource tablename=\"OIGN\"/><datasource tablename=\"IGN1\"/>" +
-            "</action></dbdatasources></datasources>" +
-            "<items><action type=\"add\">" +
-            "<item uid=\"13\" type=\"127\" left=\"5\" top=\"100\" width=\"400\" height=\"100\">" +
-            "<specific><columns><action type=\"add\">" +
-            "<column uid=\"1\" type=\"16\" title=\"Item No.\" editable=\"1\"><databind databound=\"1\" table=\"IGN1\" alias=\"ItemCode\"/></column>" +
-            "<column uid=\"U_Revision\" type=\"16\" title=\"Revision\" editable=\"1\"/>" +
-            "<column uid=\"U_RevisionName\" type=\"16\" title=\"Revision Name\" editable=\"1\"/>" +
-            "</action></columns></specific></item>" +
-            "</action></items></form></action></forms></Application>";
 
         readonly SAPbobsCOM.Company company;
 
@@ -80,30 +64,17 @@ namespace CylaLia.ProcessForce.Tests.Pick
         [Fact]
         public void ARightClickOnAReceiptLineKeepsItsItemAndTheBatchesTheReceiptBroughtIn()
         {
-            SboGuiApi api = new SboGuiApi();
-            api.Connect("0");
-            SAPbouiCOM.Application application = api.GetApplication();
-            ConnectionHolder.Application = application;
+            // Receipt 801 on the client's screen, and the user's right click on line 1 of its item matrix.
+            var user = new ClientUser();
+            SAPbouiCOM.Application application = user.Application;
+            Form form = application.OpenForm(BoFormObjectEnum.fo_GoodsReceipt, "", "801");
+            user.Do("rclick", form.UniqueID, "13", "1", "1");
             Assembly ui = Assembly.Load("CylaLia.ProcessForce.UI");
-            EventRegisterHelper.Register();
-            ItemEventRegister.RegisterAllEvents();
-
-            string xml = GoodsReceiptXml;
-            application.LoadBatchActions(ref xml);
-            Form form = application.Forms.Item("GR721");
-            form.DataSources.DBDataSources.Item("OIGN").Query();
-            form.DataSources.DBDataSources.Item("IGN1").Query();
-            form.Mode = BoFormMode.fm_OK_MODE;
-
-            // The user's right click on line 1 of the item matrix ("rclick GR721 13 1 1").
-            typeof(SAPbouiCOM.Application).Assembly.GetType("SAPbouiCOM.Commands")
-                .GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
-                .Invoke(null, new object[] { application, "rclick", new List<string> { "GR721", "13", "1", "1" } });
 
             var kept = (IDictionary)ui.GetType("CylaLia.ProcessForce.UI.Forms.SAP.GoodsReceipt.GoodsReceiptForm")
                 .GetField("QualityControlData", BindingFlags.Static | BindingFlags.Public).GetValue(null);
-            Assert.True(kept.Contains("GR721"));
-            object qcData = kept["GR721"];
+            Assert.True(kept.Contains(form.UniqueID));
+            object qcData = kept[form.UniqueID];
             Func<string, object> value = name => qcData.GetType().GetProperty(name).GetValue(qcData);
             Assert.Equal("GRQC-B", value("ItemCode"));
             Assert.Equal(801, value("DocEntry"));
