@@ -125,19 +125,11 @@ namespace CylaLia.ProcessForce.Tests.CoreUI
                 "INSERT INTO \"@DORBEFEN_OQCT\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_MnfOrder\", \"U_TransType\") VALUES (5, 5, 'GRQC', 801, 'GR'), (6, 6, 'GRQC', 801, 'GR'), (7, 7, 'OTHER', 801, 'GR'); " +
                 "INSERT INTO \"@DORBEFEN_OTCL\" (\"Code\", \"Name\", \"U_TestPrclCode\", \"U_ItemCode\", \"U_TrsMnfGdsRcpt\") VALUES ('1', '1', 'TP1', 'GRQC', 'Y'), ('2', '2', 'TP2', 'GRQC', 'Y')",
                 "QualityControl.QualityControlTest", "QualityControl.TestProtocol");
-            string xml = "<Application><forms><action type=\"add\"><form uid=\"GRSEL721\" FormType=\"721\" title=\"Goods Receipt\" mode=\"1\">" +
-                "<datasources><dbdatasources><action type=\"add\"><datasource tablename=\"OIGN\"/><datasource tablename=\"IGN1\"/></action></dbdatasources></datasources>" +
-                "<items><action type=\"add\"><item uid=\"13\" type=\"127\"><specific><columns><action type=\"add\">" +
-                "<column uid=\"1\" type=\"16\"><databind databound=\"1\" table=\"IGN1\" alias=\"ItemCode\"/></column><column uid=\"U_Revision\" type=\"16\"/><column uid=\"U_RevisionName\" type=\"16\"/>" +
-                "</action></columns></specific></item></action></items></form></action></forms></Application>";
-            application.LoadBatchActions(ref xml);
-            Gui.Form form = application.Forms.Item("GRSEL721");
-            form.DataSources.DBDataSources.Item("OIGN").Query();
-            form.DataSources.DBDataSources.Item("IGN1").Query();
-            form.Mode = Gui.BoFormMode.fm_OK_MODE;
+            // Receipt 801 on the client's screen.
+            Gui.Form form = application.OpenForm(Gui.BoFormObjectEnum.fo_GoodsReceipt, "", "801");
             // The user's right click on the receipt's line, then the context menu's entry that lists its QC tests.
-            run.Invoke(null, new object[] { application, "rclick", new List<string> { "GRSEL721", "13", "1", "1" } });
-            run.Invoke(null, new object[] { application, "menu", new List<string> { "DORBEFEN_OpenExsitingQualityControlTest", "GRSEL721" } });
+            run.Invoke(null, new object[] { application, "rclick", new List<string> { form.UniqueID, "13", "1", "1" } });
+            run.Invoke(null, new object[] { application, "menu", new List<string> { "DORBEFEN_OpenExsitingQualityControlTest", form.UniqueID } });
             Gui.Form selector = application.Forms.ActiveForm;
             Assert.Equal("DORBEFEN_DataSelector", selector.TypeEx);
             Gui.DataTable listed = selector.DataSources.DataTables.Item("dataTable");
@@ -145,7 +137,7 @@ namespace CylaLia.ProcessForce.Tests.CoreUI
             selector.Close();
 
             // The entry that creates a QC test lists the item's test protocols; the one picked gives the new test.
-            run.Invoke(null, new object[] { application, "menu", new List<string> { "DORBEFEN_CreateQualityControlTest", "GRSEL721" } });
+            run.Invoke(null, new object[] { application, "menu", new List<string> { "DORBEFEN_CreateQualityControlTest", form.UniqueID } });
             selector = application.Forms.ActiveForm;
             run.Invoke(null, new object[] { application, "press", new List<string> { selector.UniqueID, "grid", "1" } });
             run.Invoke(null, new object[] { application, "press", new List<string> { selector.UniqueID, "selectBtn" } });
