@@ -65,6 +65,7 @@ namespace SAPbouiCOM
             new ClientScreen { Name = "InventoryTransferRequest", FormType = "1250000940", Menu = "INVENTORY_TRANSFER_REQUEST", Title = "Inventory Transfer Request", ObjectType = "1250000001", KeyName = "DocEntry", Layout = "InventoryTransfer", Header = "OWTQ", Lines = new[] { "WTQ1" } },
             new ClientScreen { Name = "ProductionOrder", FormType = "65211", Menu = "4369", Title = "Production Order", ObjectType = "202", KeyName = "AbsoluteEntry", Header = "OWOR", Lines = new[] { "WOR1" } },
             new ClientScreen { Name = "BillOfMaterials", FormType = "672", Menu = "4353", Title = "Bill of Materials", ObjectType = "66", KeyName = "TreeCode", Header = "OITT", Lines = new[] { "ITT1" }, OpensInFind = true },
+            new ClientScreen { Name = "InventoryRevaluation", FormType = "70001", Menu = "INVENTORY_REVALUATION", Title = "Inventory Revaluation", ObjectType = "162", KeyName = "DocEntry", Header = "OMRV", Lines = new[] { "MRV1" } },
             new ClientScreen { Name = "JournalEntry", FormType = "392", Menu = "1540", Title = "Journal Entry", ObjectType = "30", KeyName = "JdtNum", Header = "OJDT", Lines = new[] { "JDT1" } },
             new ClientScreen { Name = "MrpWizard", FormType = "65200", Menu = "MRP_WIZARD", Title = "MRP Wizard" },
             new ClientScreen { Name = "MrpSelectionCriteria", FormType = "65215", Menu = "MRP_SELECTION_CRITERIA", Title = "MRP Selection Criteria" },

@@ -1,21 +1,19 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Database;
 using CylaLia.Core.DI.Setup.UDO;
 using CylaLia.Core.DI.Setup.UDO.Model;
-using CylaLia.Core.UI.Events;
+using CylaLia.ProcessForce.Tests.API;
 using Npgsql;
 using Xunit;
-using Gui = SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.Tests.Costing
 {
     /// <summary>
-    /// The inventory revaluation handler (form type 70001) on a database of its own with the add-on
-    /// installed: saving a revaluation of production order type gives the new price of a standard-valued
+    /// The inventory revaluation handler (form type 70001, the client's screen opened from its menu) on a database of
+    /// its own with the add-on installed: saving a revaluation of production order type gives the new price of a standard-valued
     /// item to its costing of the company's cost category ("000"), in the revalued warehouse's line.
     /// </summary>
     public class InventoryRevaluationTests
@@ -43,15 +41,6 @@ namespace CylaLia.ProcessForce.Tests.Costing
             }
         }
 
-        private static PBusinessObjectInfo Event(string formUid, bool before, string objectKey)
-        {
-            var info = new Gui.BusinessObjectInfo();
-            foreach (var value in new Dictionary<string, object> { { "FormUID", formUid }, { "FormTypeEx", "70001" }, { "BeforeAction", before },
-                { "ActionSuccess", true }, { "Type", "162" }, { "ObjectKey", objectKey }, { "EventType", Gui.BoEventTypes.et_FORM_DATA_ADD } })
-                typeof(Gui.BusinessObjectInfo).GetProperty(value.Key).SetValue(info, value.Value);
-            return new PBusinessObjectInfo(info);
-        }
-
         [Fact]
         public void TheNewPriceOfAStandardItemGoesToItsCompanyCostingInTheRevaluedWarehouse()
         {
@@ -77,26 +66,19 @@ namespace CylaLia.ProcessForce.Tests.Costing
                 INSERT INTO ""@DORBEFEN_IDT1"" (""Code"", ""LineId"", ""U_Code"", ""U_Default"") VALUES ('STD1', 1, 'R1', 'Y');
                 INSERT INTO ""@DORBEFEN_OITC"" (""Code"", ""Name"", ""U_ItemCode"", ""U_RevCode"", ""U_CostCategoryCode"") VALUES ('C1', 'C1', 'STD1', 'R1', '000'), ('C2', 'C2', 'STD1', 'R1', 'MAT');
                 INSERT INTO ""@DORBEFEN_ITC1"" (""Code"", ""LineId"", ""U_Use"", ""U_WhsCode"", ""U_ItemCost"", ""U_Total"") VALUES
-                    ('C1', 1, 'Y', '01', 10, 15), ('C1', 2, 'Y', '02', 10, 15), ('C2', 1, 'Y', '01', 20, 20);
-                INSERT INTO ""OMRV"" (""DocEntry"", ""DocNum"", ""RevalType"") VALUES (7, 7, 'P');
-                INSERT INTO ""MRV1"" (""DocEntry"", ""LineNum"", ""ItemCode"", ""Price"", ""WhsCode"") VALUES (7, 0, 'STD1', 12.5, '01');");
+                    ('C1', 1, 'Y', '01', 10, 15), ('C1', 2, 'Y', '02', 10, 15), ('C2', 1, 'Y', '01', 20, 20);");
 
-            var api = new Gui.SboGuiApi();
-            api.Connect("0");
-            ConnectionHolder.Application = api.GetApplication();
-            string uid = "REV" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            string xml = "<Application><forms><action type=\"add\"><form uid=\"" + uid + "\" FormType=\"70001\" title=\"Inventory Revaluation\">" +
-                "<datasources><dbdatasources><action type=\"add\"><datasource tablename=\"OMRV\"/></action></dbdatasources></datasources>" +
-                "</form></action></forms></Application>";
-            ConnectionHolder.Application.LoadBatchActions(ref xml);
-            Gui.DBDataSource header = ConnectionHolder.Application.Forms.Item(uid).DataSources.DBDataSources.Item("OMRV");
-            if (header.Size == 0) header.InsertRecord(0);
-            header.SetValue("RevalType", 0, "P");
-
-            Type handlerType = Assembly.Load("CylaLia.ProcessForce.UI").GetType("CylaLia.ProcessForce.UI.Events.SAP.InventoryRevaluation.ItemRevaluationDataEventHandler", true);
-            object handler = Activator.CreateInstance(handlerType);
-            handlerType.GetMethod("OnFormDataAddBefore").Invoke(handler, new object[] { Event(uid, true, string.Empty) });
-            handlerType.GetMethod("OnFormDataAddAfter").Invoke(handler, new object[] { Event(uid, false, "<DocumentParams><DocEntry>7</DocEntry></DocumentParams>") });
+            // The user adds a price change of STD1 in warehouse 01 to 12.50 on the client's screen.
+            var user = new ClientUser();
+            user.Do("menu", "INVENTORY_REVALUATION");
+            string uid = user.Form("70001").UniqueID;
+            user.Do("set", uid, "RevalType", "P");
+            user.Do("rclick", uid, "41");
+            user.Do("menu", "1292");
+            user.Do("cell", uid, "41", "6", "1", "STD1");
+            user.Do("cell", uid, "41", "4", "1", "01");
+            user.Do("cell", uid, "41", "2", "1", "12.5");
+            user.Do("press", uid, "1");
 
             Assert.Equal("01 12.50 17.50, 02 10.00 15.00, 01 20.00 20.00", Lines());
             company.Disconnect();
