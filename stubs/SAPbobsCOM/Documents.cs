@@ -17,7 +17,7 @@ namespace SAPbobsCOM
     {
         internal static readonly Dictionary<BoObjectTypes, string> Header = new Dictionary<BoObjectTypes, string>
         {
-            { BoObjectTypes.oCreditNotes, "ORIN" },
+            { BoObjectTypes.oInvoices, "OINV" }, { BoObjectTypes.oCreditNotes, "ORIN" }, { BoObjectTypes.oQuotations, "OQUT" },
             { BoObjectTypes.oDeliveryNotes, "ODLN" }, { BoObjectTypes.oReturns, "ORDN" }, { BoObjectTypes.oOrders, "ORDR" },
             { BoObjectTypes.oPurchaseInvoices, "OPCH" }, { BoObjectTypes.oPurchaseCreditNotes, "ORPC" },
             { BoObjectTypes.oPurchaseDeliveryNotes, "OPDN" }, { BoObjectTypes.oPurchaseReturns, "ORPD" },
@@ -112,6 +112,10 @@ namespace SAPbobsCOM
             {
                 throw new DiException(-5002, "The document has no lines");
             }
+            if (G("ObjType", string.Empty).Length == 0 && type != BoObjectTypes.oDrafts)
+            {
+                S("ObjType", ((int)(type == BoObjectTypes.oStockTransferDraft ? BoObjectTypes.oStockTransfer : type)).ToString(CultureInfo.InvariantCulture));
+            }
             if (G("ObjType", string.Empty).Length == 0)
             {
                 throw new DiException(-5002, "The draft's document type (DocObjectCode) is missing");
@@ -119,6 +123,10 @@ namespace SAPbobsCOM
             int entry = NextKey(f, HeaderTable, "DocEntry");
             var now = DateTime.Now;
             S("DocEntry", entry);
+            if (G("Series", 0) <= 0)
+            {
+                S("Series", Sql.Int(f.Scalar("SELECT \"DfltSeries\" FROM \"ONNM\" WHERE \"ObjectCode\" = @p0", G("ObjType", string.Empty))));
+            }
             if (G("DocNum", 0) <= 0)
             {
                 S("DocNum", DocumentTables.NextDocNum(f, HeaderTable, G("ObjType", string.Empty), G("Series", 0)));
@@ -138,7 +146,7 @@ namespace SAPbobsCOM
             string card = G("CardCode", string.Empty);
             if (card.Length > 0)
             {
-                object name = f.Scalar("SELECT \"CardName\" FROM \"OCRD\" WHERE \"CardCode\" = @p0", card);
+                object name = f.Scalar("SELECT COALESCE(\"CardName\", '') FROM \"OCRD\" WHERE \"CardCode\" = @p0", card);
                 if (name == null)
                 {
                     throw new DiException(-5002, "Invalid BP code: " + card);
@@ -159,6 +167,7 @@ namespace SAPbobsCOM
         internal override void AfterAdd(NpgsqlCommandFactory f, object key)
         {
             Stock.Post(f, Company, HeaderTable, Row, lines);
+            GoodsIssuePosting.Post(f, Company, HeaderTable, Convert.ToInt32(key, CultureInfo.InvariantCulture));
         }
 
         public int Cancel()
@@ -364,6 +373,9 @@ namespace SAPbobsCOM
             row["LineNum"] = n;
             row["VisOrder"] = n;
             row["LineStatus"] = row.TryGetValue("LineStatus", out var s) && s != null ? s : "O";
+            // The quantity in the inventory unit: the line's quantity times the items per unit.
+            double perUnit = RowValues.Get(row, "NumPerMsr", 1d);
+            row["InvQty"] = RowValues.Get(row, "Quantity", 0d) * (perUnit > 0 ? perUnit : 1);
         }
 
         public int LineNum { get { return G("LineNum", CurrentIndex); } }
