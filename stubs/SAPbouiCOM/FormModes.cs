@@ -15,7 +15,7 @@ namespace SAPbouiCOM
                 item.ApplyAutoManaged(mode);
         }
 
-        /// <summary>Closes a form: close before (unless the add-on itself closes it), unload before, close after, unload after.</summary>
+        /// <summary>Closes a form: close before (unless the form is removed), unload before, close after, unload after.</summary>
         internal static void CloseForm(Form form, bool raiseBefore)
         {
             if (form.Closed || form.UniqueID == Forms.MainMenuUid) return;

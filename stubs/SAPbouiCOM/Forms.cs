@@ -300,7 +300,7 @@ namespace SAPbouiCOM
         /// <summary>Closes the form as the user would: close event before and after, unload after.</summary>
         public void Close()
         {
-            FormModes.CloseForm(this, raiseBefore: false);
+            FormModes.CloseForm(this, raiseBefore: true);
         }
 
         internal void MarkClosed()

@@ -1,16 +1,12 @@
 // The update yield dialog (form DORBEFEN_UpdateYield, its form XML) over the bill of materials screen on a database
 // of its own: the dialog gets the bill of materials read from the screen, as the screen's yield change hands it over;
-// with "A" chosen for the items, closing it (the client's Close on the active dialog) gives every filled item line
-// the header's yield and loads the bill back into the screen.
+// with "A" chosen for the items, its OK (17), which closes it, gives every filled item line the header's yield and
+// loads the bill back into the screen.
 using System.Linq;
-using System.Reflection;
-using CylaLia.Core.Connection;
-using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Forms;
 using CylaLia.Core.UI.Tools;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Core.Factory;
-using static CylaLia.Core.UI.UIInitializator;
 using CylaLia.ProcessForce.Tests.API;
 using Xunit;
 using Gui = SAPbouiCOM;
@@ -22,15 +18,10 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
         const string Database = "sbo_test_update_yield";
 
         [Fact]
-        public void ClosingTheDialogWithAllItemsGivesEveryItemLineTheHeadersYield()
+        public void TheDialogsOkWithAllItemsGivesEveryItemLineTheHeadersYield()
         {
             FreshDatabase.Make(Database, "BillOfMaterials");
-            var api = new Gui.SboGuiApi();
-            api.Connect("0");
-            ConnectionHolder.Application = api.GetApplication();
-            Assembly.Load("CylaLia.ProcessForce.UI");
-            EventRegisterHelper.Register();
-            ItemEventRegister.RegisterAllEvents();
+            var user = new ClientUser();
 
             Gui.Form bomForm = FormDispatcher.Dispatch("DORBEFEN_2").LoadForm();
             Gui.DBDataSource header = bomForm.DataSources.DBDataSources.Item("@DORBEFEN_OBOM");
@@ -57,9 +48,8 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
             dialog.DataSources.UserDataSources.Item("FatherUID").Value = bomForm.UniqueID;
 
             ((Gui.ComboBox)dialog.Items.Item("ItemsCmb").Specific).Select("A", Gui.BoSearchKey.psk_ByValue);
-            dialog.Select();
-            api.GetApplication().ActivateMenuItem("1286");
-            Assert.DoesNotContain(api.GetApplication().Forms.Cast<Gui.Form>(), f => f.TypeEx == "DORBEFEN_UpdateYield");
+            dialog.Items.Item("17").Click();
+            Assert.DoesNotContain(user.Application.Forms.Cast<Gui.Form>(), f => f.TypeEx == "DORBEFEN_UpdateYield");
 
             Assert.Equal(90d, double.Parse(lines.GetValue("U_Yield", 0), System.Globalization.CultureInfo.InvariantCulture));
             Assert.Equal(90d, double.Parse(lines.GetValue("U_Yield", 1), System.Globalization.CultureInfo.InvariantCulture));
