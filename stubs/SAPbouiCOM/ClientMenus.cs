@@ -26,6 +26,8 @@ namespace SAPbouiCOM
         internal const string Refresh = "1304";
         internal const string PrintPreview = "519";
         internal const string Print = "520";
+        /// <summary>The setting that lets a choose-from-list's picker be shown; clicking it toggles its tick.</summary>
+        internal const string PickersDisplay = "15883";
 
         /// <summary>The client's menus an add-on finds when it attaches.</summary>
         internal static void Build(Application app)
@@ -46,7 +48,7 @@ namespace SAPbouiCOM
             modules.SubMenus.AddEx(new MenuCreationParams { UniqueID = "4352", String = "Production", Type = BoMenuType.mt_POPUP });
             // Client screens and module menus the add-on names by number (it opens them or hangs its entries there).
             foreach (var uid in new[] { "1300", "1611", "1763", "2563", "3073", "4353", "4358", "4369", "4370", "4371", "43542",
-                "4876", "5377", "5890", "5896", "5907", "8578", "12034", "12290", "15883" })
+                "4876", "5377", "5890", "5896", "5907", "8578", "12034", "12290", PickersDisplay })
                 if (!root.Exists(uid))
                     modules.SubMenus.AddEx(new MenuCreationParams { UniqueID = uid, String = "Client menu " + uid, Type = BoMenuType.mt_STRING });
             BuildClientScreens(app, modules);
@@ -61,7 +63,8 @@ namespace SAPbouiCOM
                 yield return m;
         }
 
-        /// <summary>Clicks a menu entry: menu event before; unless stopped, the client's own action; menu event after.
+        /// <summary>Clicks a menu entry: menu event before; unless stopped, the client's own action (a setting toggles its
+        /// tick); menu event after.
         /// False when there is no such entry.</summary>
         internal static bool Click(Application app, string uid)
         {
@@ -83,6 +86,7 @@ namespace SAPbouiCOM
                 Client.Print("REFUSED: MENU " + uid);
                 return true;
             }
+            if (uid == PickersDisplay) entry.Checked = !entry.Checked;
             if (form != null && form.UniqueID != Forms.MainMenuUid) Act(form, uid);
             OpenClientScreen(app, uid);
             app.RaiseMenuEvent(new MenuEvent { MenuUID = uid, BeforeAction = false });
