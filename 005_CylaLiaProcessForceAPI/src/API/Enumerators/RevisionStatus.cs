@@ -5,6 +5,10 @@ namespace CylaLia.ProcessForce.API.Enumerators
     {
         [DatabaseValue("ACT")]
         Active,
+        [DatabaseValue("BPO")]
+        BeingPhasedOut,
+        [DatabaseValue("ENG")]
+        Engineering,
         [DatabaseValue("OBS")]
         Obsolete,
     }
