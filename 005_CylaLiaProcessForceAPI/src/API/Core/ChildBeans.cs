@@ -21,7 +21,6 @@ namespace CylaLia.ProcessForce.API.Core
         private List<Tuple<string, string, Type>> definitions;
         private UDFItems udfItems;
         private int current;
-        private bool? numbered;
 
         protected ChildBeans(UDOBean masterBean)
         {
@@ -136,12 +135,6 @@ namespace CylaLia.ProcessForce.API.Core
             }
             AppendRow(-1);
             current = rows.Count - 1;
-            // the new line takes the next line number, by which the screens find a line among the others
-            numbered = numbered ?? BeanFields.HasUserField(TableName, MasterBean.Token, "U_LineNum");
-            if (numbered.Value)
-            {
-                FieldDictionary["U_LineNum"].Value = rows.Max(r => LineNumber(r.rowFields)) + 1;
-            }
             return 1;
         }
 
@@ -239,15 +232,14 @@ namespace CylaLia.ProcessForce.API.Core
             }
             List<FieldDictionary> saved = rows.Where(r => r.OriginalPosition >= 0 || r.IsRowFilled())
                 .Select(r => r.rowFields).ToList();
-            int last = saved.Select(LineNumber).DefaultIfEmpty(0).Max();
-            foreach (FieldDictionary fields in saved.Where(f => LineNumber(f) == 0))
+            // a line number read from a form as empty text is none
+            Func<FieldDictionary, int> number = f => f["U_LineNum"].Value as string == string.Empty ? 0 : Convert.ToInt32((object)f["U_LineNum"].Value ?? 0);
+            int last = saved.Select(number).DefaultIfEmpty(0).Max();
+            foreach (FieldDictionary fields in saved.Where(f => number(f) == 0))
             {
                 fields["U_LineNum"].Value = ++last;
             }
         }
-
-        // a line number read from a form as empty text is none
-        private static int LineNumber(FieldDictionary f) => f["U_LineNum"].Value as string == string.Empty ? 0 : Convert.ToInt32((object)f["U_LineNum"].Value ?? 0);
 
         private FieldDictionary NewFields()
         {

@@ -187,6 +187,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BusinessPartnerRelations
             try
             {
                 Lines.Add();
+                // The new line takes the next line number, by which a picked row finds its line.
+                (Lines.CurrentChild as IBusinessPartnerRelations).U_LineNum = Lines.Max(line => line.U_LineNum) + 1;
             }
             catch (Exception ex)
             {
