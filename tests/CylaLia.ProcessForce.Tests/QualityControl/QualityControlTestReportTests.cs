@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
@@ -7,6 +8,7 @@ using CylaLia.Core.UI.Forms;
 using static CylaLia.Core.UI.UIInitializator;
 using CylaLia.ProcessForce.Tests.API;
 using Npgsql;
+using SAPbobsCOM;
 using Xunit;
 using Gui = SAPbouiCOM;
 
@@ -69,6 +71,25 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
             Assert.Equal("A100", data.GetValue("ItemCode", 0));
             Assert.Equal("B1", data.GetValue("Batch", 0));
             Assert.Equal("TP1", data.GetValue("TestProt", 0));
+        }
+
+        /// <summary>The item picked in the item box's list and the status picked in its combo filter the report.</summary>
+        [Fact]
+        public void TheItemPickedAndTheStatusChosenFilterTheReport()
+        {
+            Company company = FreshDatabase.Make("sbo_test_qc_qctrep_boxes", "QualityControl.QualityControlTest");
+            ClientUser.Rows(company, "INSERT INTO \"OITM\" (\"ItemCode\") VALUES ('A100');" +
+                "INSERT INTO \"@DORBEFEN_OQCT\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Status\") VALUES (1, 101, 'A100', 'CR'), (2, 102, 'A100', 'ST'), (3, 103, 'A200', 'ST')");
+            var user = new ClientUser();
+            string selection = user.Open("DORBEFEN_QCTREP");
+            user.Do("choose", selection, "itemCode_f", "A100");
+            user.Do("choose", selection, "itemCode_t", "A100");
+            user.Do("set", selection, "U_Status", "ST");
+            user.Do("press", selection, "1");
+
+            Gui.DataTable data = user.Form("DORBEFEN_QCTR").DataSources.DataTables.Item("QCTRDT");
+            Assert.Equal("102", string.Join(" ", Enumerable.Range(0, data.Rows.Count).Select(i => data.GetValue("QCDocNum", i).ToString())));
+            company.Disconnect();
         }
     }
 }
