@@ -369,3 +369,32 @@ namespace CylaLia.ProcessForce.API.Core
         }
     }
 }
+
+namespace CylaLia.ProcessForce.API.Core
+{
+    public abstract partial class ChildBeans
+    {
+        /// <summary>
+        /// Puts the filled lines of another object's table in place of this table's lines, each field of a line taking
+        /// the source line's field of the same name (the line number aside: the save numbers the lines).
+        /// </summary>
+        internal void CopyLinesFrom(ChildBeans source)
+        {
+            while (Count > 0)
+            {
+                DelRowAtPos(Count - 1);
+            }
+            foreach (ChildBeans line in source.Childs.Where(p => p.IsRowFilled()))
+            {
+                Add();
+                foreach (FieldInformation field in FieldDictionary.GetFieldInformations.Where(p => p.DatabasePropertyName.StartsWith("U_") && p.DatabasePropertyName != "U_LineNum").ToList())
+                {
+                    if (line.FieldDictionary.ContainsKey(field.DatabasePropertyName))
+                    {
+                        field.Value = line.FieldDictionary[field.DatabasePropertyName].Value;
+                    }
+                }
+            }
+        }
+    }
+}

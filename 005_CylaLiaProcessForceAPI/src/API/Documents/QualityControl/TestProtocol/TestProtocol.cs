@@ -49,7 +49,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocol
         public string U_RevCode { get { return Get<string>(); } set { Set(value); } }
         public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
         public string U_BinCode { get { return Get<string>(); } set { Set(value); } }
-        public string U_TemplateCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_TemplateCode { get { return Get<string>(); } set { string old = Get<string>(); Set(value); TakeTemplate(old, value); } }
         public DateTime? U_ValidFrom { get { return Get<DateTime?>(); } set { Set(value); } }
         public DateTime? U_ValidTo { get { return Get<DateTime?>(); } set { Set(value); } }
         public string U_Project { get { return Get<string>(); } set { Set(value); } }
@@ -382,5 +382,24 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocol
         }
 
         public int U_BaseLineNum { get { return Get<int>(); } set { Set(value); } }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocol
+{
+    // Written from its caller: the test protocol screen's template pick blanks the template code before it sets
+    // the one picked, "so choosing the same template again still counts as an assignment".
+    public partial class TestProtocol
+    {
+        /// <summary>A template (its U_TemplateCode) set in place of another: the protocol's test property lines become the template's.</summary>
+        private void TakeTemplate(string oldCode, string templateCode)
+        {
+            if (string.IsNullOrEmpty(templateCode) || templateCode == oldCode)
+                return;
+            var template = new TestProtocolTemplate.TestProtocolTemplate(Token);
+            string code = CylaLia.Core.DI.Database.QueryManager.ExecuteSimpleQuery<string>(Token, "@DORBEFEN_OTPT", "Code", "U_TemplateCode", templateCode);
+            if (!string.IsNullOrEmpty(code) && template.GetByKey(code) == 0)
+                properties.CopyLinesFrom(template.Properties as ChildBeans);
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Tools;
 using CylaLia.ProcessForce.API.Core;
@@ -55,7 +56,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlT
         public int DocEntry { get { return Get<int>(); } set { Set(value); } }
         public int DocNum { get { return Get<int>(); } set { Set(value); } }
         public int Series { get { return Get<int>(); } set { Set(value); } }
-        public string U_TestProtocolNo { get { return Get<string>(); } set { Set(value); } }
+        public string U_TestProtocolNo { get { return Get<string>(); } set { string old = Get<string>(); Set(value); TakeProtocol(old, value); } }
         public int U_QcTestNo { get { return Get<int>(); } set { Set(value); } }
         public string U_Description { get { return Get<string>(); } set { Set(value); } }
         public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
@@ -612,5 +613,31 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlT
         public DateTime U_Date { get { return Get<DateTime>(); } set { Set(value); } }
         public DateTime U_Time { get { return Get<DateTime>(); } set { Set(value); } }
         public string U_InsCode { get { return Get<string>(); } set { Set(value); } }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlTest2
+{
+    // Written from its callers: the QC test screen's handlers set the protocol (its U_TestPrclCode) and blank and
+    // set it again "so the setter sees a change" and the protocol data is reloaded.
+    public partial class QualityControlTest2
+    {
+        /// <summary>
+        /// A protocol set in place of another: the test's test result and item property lines become the protocol's
+        /// test property and item property lines, each with the default status of a new property line.
+        /// </summary>
+        private void TakeProtocol(string oldCode, string protocolCode)
+        {
+            if (string.IsNullOrEmpty(protocolCode) || protocolCode == oldCode)
+                return;
+            var protocol = new TestProtocol.TestProtocol(Token);
+            string code = QueryManager.ExecuteSimpleQuery<string>(Token, "@DORBEFEN_OTCL", "Code", "U_TestPrclCode", protocolCode);
+            if (string.IsNullOrEmpty(code) || protocol.GetByKey(code) != 0)
+                return;
+            testResults.CopyLinesFrom(protocol.Properties as ChildBeans);
+            itemProperties.CopyLinesFrom(protocol.ItemProperties as ChildBeans);
+            foreach (ChildBeans line in testResults.Childs.Concat(itemProperties.Childs))
+                line.FieldDictionary["U_PassFail"].Value = DefaultPropertyTestStatus;
+        }
     }
 }
