@@ -228,14 +228,63 @@ namespace CylaLia.ProcessForce.API.Documents.Routing
 {
     public partial class Routing
     {
-        /// <summary>
-        /// Writes the routing to the form, as LoadToForm, leaving the form's combo boxes (their valid
-        /// values) as they are; this bean's LoadToForm writes only the data sources and touches no combo
-        /// box, so the two do the same.
-        /// </summary>
+        /// <summary>Writes the routing to the form, leaving the form's combo boxes (their valid values) as they are.</summary>
         public void LoadToFormVithoutComboboxes(Form form)
         {
             LoadToForm(form);
+        }
+
+        /// <summary>The routing is shown with its combo box refreshed (LoadToFormVithoutComboboxes leaves it).</summary>
+        void UIUDOBean.LoadToForm(Form form)
+        {
+            FillOperationComboBox(form);
+            LoadToForm(form);
+        }
+
+        public override void LoadToFormAfterLoad(Form form)
+        {
+            FillOperationComboBox(form);
+            base.LoadToFormAfterLoad(form);
+        }
+
+        /// <summary>A resource line without a resource (the line to enter one in) is not saved.</summary>
+        protected override bool Validate()
+        {
+            for (int i = operationResources.Count - 1; i >= 0; i--)
+                if (string.IsNullOrEmpty(((IRoutingOperationResources)operationResources.Childs[i]).U_RscCode))
+                    operationResources.DelRowAtPos(i);
+            return true;
+        }
+
+        /// <summary>
+        /// On a form with the resources tab's operation combo box (rtgOprCbx): its values are the routing's operations
+        /// (U_RtgOprCode, described by the operation's code), and each operation gets an empty resource line with its
+        /// keys (the next resource number of the operation), unless it has one, so the tab's resource grid of the
+        /// operation chosen shows a line to pick a resource in, as the grid's pick and its add row entry take the keys
+        /// of a line shown.
+        /// </summary>
+        private void FillOperationComboBox(Form form)
+        {
+            foreach (RoutingOperations operation in operations.Childs.Cast<RoutingOperations>().Where(p => p.U_RtgOprCode != 0))
+            {
+                var lines = operationResources.Where(p => p.U_RtgOprCode == operation.U_RtgOprCode).ToList();
+                if (lines.Any(p => string.IsNullOrEmpty(p.U_RscCode)))
+                    continue;
+                operationResources.Add();
+                operationResources.U_RtgCode = U_RtgCode;
+                operationResources.U_RtgOprCode = operation.U_RtgOprCode;
+                operationResources.U_RtgOprRscCode = lines.Select(p => p.U_RtgOprRscCode).DefaultIfEmpty(0).Max() + 1;
+            }
+            ComboBox combo = null;
+            for (int i = 0; i < form.Items.Count; i++)
+                if (form.Items.Item(i).UniqueID == "rtgOprCbx")
+                    combo = (ComboBox)form.Items.Item(i).Specific;
+            if (combo == null)
+                return;
+            while (combo.ValidValues.Count > 0)
+                combo.ValidValues.Remove(0, BoSearchKey.psk_Index);
+            foreach (RoutingOperations operation in operations.Childs.Cast<RoutingOperations>().Where(p => p.U_RtgOprCode != 0))
+                combo.ValidValues.Add(operation.U_RtgOprCode.ToString(), operation.U_OprCode);
         }
 
         /// <summary>

@@ -1,0 +1,41 @@
+using CylaLia.ProcessForce.Tests.API;
+using SAPbobsCOM;
+using Xunit;
+
+namespace CylaLia.ProcessForce.Tests.Routing
+{
+    /// <summary>
+    /// The routing screen (menu DORBEFEN_13): the Resources tab's operation combo offers the routing's operations; the
+    /// operation chosen there shows a line to pick a resource in, and the routing is added with that resource on it.
+    /// </summary>
+    public class RoutingOperationResourceTests
+    {
+        [Fact]
+        public void AResourcePickedForAnOperationIsSavedOnIt()
+        {
+            Company company = FreshDatabase.Make("sbo_test_routing_oprrsc", "Routings", "Operations", "Resources");
+            try
+            {
+                ClientUser.Rows(company, @"INSERT INTO ""@DORBEFEN_OOPR"" (""Code"", ""Name"", ""U_OprCode"", ""U_OprName"") VALUES ('1', '1', 'CUT', 'Cutting');
+                    INSERT INTO ""@DORBEFEN_ORSC"" (""Code"", ""Name"", ""U_RscCode"", ""U_RscName"", ""U_RscType"") VALUES ('1', '1', 'M1', 'Machine one', 'M')");
+                var user = new ClientUser();
+                string form = user.Open("DORBEFEN_13");
+                user.Do("menu", "1282", form);
+                user.Do("set", form, "rtgCodBox", "RTG1");
+                user.Do("rclick", form, "rtgOprMtx");
+                user.Do("menu", "1292", form);
+                user.Do("choose", form, "rtgOprMtx", "oprCodCol", "1", "1");
+                user.Do("press", form, "rtgRscTab");
+                user.Do("set", form, "rtgOprCbx", "1");
+                user.Do("choose", form, "rtgRscGrd", "U_RscCode", "0", "1");
+                user.Do("press", form, "1");
+
+                Assert.Equal("RTG1 1 1 M1", ClientUser.Rows(company, @"SELECT ""U_RtgCode"", ""U_RtgOprCode"", ""U_RtgOprRscCode"", ""U_RscCode"" FROM ""@DORBEFEN_RTG3"""));
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+    }
+}
