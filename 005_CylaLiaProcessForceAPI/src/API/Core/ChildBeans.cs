@@ -221,8 +221,9 @@ namespace CylaLia.ProcessForce.API.Core
         }
 
         /// <summary>
-        /// Gives each line to be saved that has no line number (U_LineNum, which the setup gives every
-        /// lines table) the next one of its table, so that a line keeps its number as others come and go.
+        /// Gives each filled line that has no line number (U_LineNum, which the setup gives every
+        /// lines table) the next one of its table, so that a line keeps its number as others come and go;
+        /// an empty line (a form's entry row) stays empty.
         /// </summary>
         internal void NumberLines()
         {
@@ -230,14 +231,13 @@ namespace CylaLia.ProcessForce.API.Core
             {
                 return;
             }
-            List<FieldDictionary> saved = rows.Where(r => r.OriginalPosition >= 0 || r.IsRowFilled())
-                .Select(r => r.rowFields).ToList();
+            List<ChildBeans> saved = rows.Where(r => r.OriginalPosition >= 0 || r.IsRowFilled()).ToList();
             // a line number read from a form as empty text is none
-            Func<FieldDictionary, int> number = f => f["U_LineNum"].Value as string == string.Empty ? 0 : Convert.ToInt32((object)f["U_LineNum"].Value ?? 0);
+            Func<ChildBeans, int> number = r => r.rowFields["U_LineNum"].Value as string == string.Empty ? 0 : Convert.ToInt32((object)r.rowFields["U_LineNum"].Value ?? 0);
             int last = saved.Select(number).DefaultIfEmpty(0).Max();
-            foreach (FieldDictionary fields in saved.Where(f => number(f) == 0))
+            foreach (ChildBeans row in saved.Where(r => number(r) == 0 && r.IsRowFilled()))
             {
-                fields["U_LineNum"].Value = ++last;
+                row.rowFields["U_LineNum"].Value = ++last;
             }
         }
 

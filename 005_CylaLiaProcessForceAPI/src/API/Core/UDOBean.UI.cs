@@ -129,6 +129,11 @@ namespace CylaLia.ProcessForce.API.Core
             {
                 return false;
             }
+            // The lines the screen saves get their line numbers, as the API's own saves give them.
+            foreach (ChildBeans child in childOrder)
+            {
+                child.NumberLines();
+            }
             LoadToForm(form);
             return true;
         }
