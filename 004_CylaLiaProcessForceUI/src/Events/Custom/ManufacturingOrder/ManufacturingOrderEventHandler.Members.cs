@@ -98,3 +98,27 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
         }
     }
 }
+
+namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
+{
+    // The header item's list (CFL_Item on item 11), handled as the other screens' built handlers handle their picks.
+    internal partial class ManufacturingOrderEventHandler
+    {
+        /// <summary>
+        /// The item picked for the order is set on the order read from the form, cleared first so that a pick is always a
+        /// change, and the order, with what its item gives it (name, revision, bill and lines), is written back.
+        /// </summary>
+        public override void OnChooseFromListAfter(string FormUID, ref CylaLia.Core.UI.Events.PItemEvent itemEvent)
+        {
+            var cfl = itemEvent.CFL_Event;
+            if (cfl.ChooseFromListUID != "CFL_Item" || cfl.SelectedObjects == null || cfl.SelectedObjects.Rows.Count == 0)
+                return;
+            Form form = itemEvent.CurrentForm;
+            var order = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ManufacturingOrder) as IManufacturingOrder;
+            ((UIUDOBean)order).LoadFromForm(form, true);
+            order.U_ItemCode = string.Empty;
+            order.U_ItemCode = cfl.SelectedObjects.GetValue("ItemCode", 0);
+            ((UIUDOBean)order).LoadToForm(form);
+        }
+    }
+}

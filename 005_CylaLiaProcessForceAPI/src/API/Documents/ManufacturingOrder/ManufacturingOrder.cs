@@ -59,7 +59,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
         public int DocEntry { get { return Get<int>(); } set { Set(value); } }
         public int DocNum { get { return Get<int>(); } set { Set(value); } }
         public int Series { get { return Get<int>(); } set { Set(value); } }
-        public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_ItemCode { get { return Get<string>(); } set { string old = Get<string>(); Set(value); TakeItem(old, value); } }
         public string U_Revision { get { return Get<string>(); } set { Set(value); } }
         public string U_Description { get { return Get<string>(); } set { Set(value); } }
         public ManufacturingOrderStatus U_Status { get { return Get<ManufacturingOrderStatus>(); } set { Set(value); } }
@@ -2334,5 +2334,61 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
     public partial class ManufacturingOrderRoutingOperations
     {
         public string OperationName { get { return Tools.ItemUtils.Technology.GetOperationName(MasterBean.Token, U_OprCode); } }
+    }
+}
+
+namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
+{
+    using CylaLia.ProcessForce.API.Tools;
+    using SAPbouiCOM;
+
+    // Written from the order screen, whose header item (11) is picked in its list and whose revision combo (Revision)
+    // offers the item's revisions, and from the order's bill (U_BOMCode), which fills the order.
+    public partial class ManufacturingOrder
+    {
+        /// <summary>
+        /// An item set on the order in place of another (the screen clears the code before it sets the one picked): the
+        /// order takes the item's name and default revision and the item's bill of that revision, which fills its lines.
+        /// </summary>
+        private void TakeItem(string oldCode, string itemCode)
+        {
+            if (string.IsNullOrEmpty(itemCode) || itemCode == oldCode)
+                return;
+            U_Description = QueryManager.ExecuteSimpleQuery<string>(Token, "OITM", "ItemName", "ItemCode", itemCode);
+            U_Revision = ItemUtils.ItemDetails.GetDefaultRevision(Token, itemCode).Code;
+            using (var rs = new CTRecordset(Token))
+            {
+                rs.DoQuery("SELECT \"Code\" FROM \"@DORBEFEN_OBOM\" WHERE \"U_ItemCode\" = @p0 AND \"U_Revision\" = @p1", itemCode, U_Revision ?? string.Empty);
+                if (rs.RecordCount > 0)
+                    U_BOMCode = Convert.ToString(rs.Fields.Item(0).Value);
+            }
+        }
+
+        /// <summary>The order is shown with its revision combo holding its item's revisions.</summary>
+        void UIUDOBean.LoadToForm(Form form)
+        {
+            FillRevisionComboBox(form);
+            LoadToForm(form);
+        }
+
+        public override void LoadToFormAfterLoad(Form form)
+        {
+            FillRevisionComboBox(form);
+            base.LoadToFormAfterLoad(form);
+        }
+
+        private void FillRevisionComboBox(Form form)
+        {
+            ComboBox combo = null;
+            for (int i = 0; i < form.Items.Count; i++)
+                if (form.Items.Item(i).UniqueID == "Revision")
+                    combo = form.Items.Item(i).Specific as ComboBox;
+            if (combo == null)
+                return;
+            while (combo.ValidValues.Count > 0)
+                combo.ValidValues.Remove(0, BoSearchKey.psk_Index);
+            foreach (var revision in ItemUtils.ItemDetails.GetListOfRevisonsForItem(Token, U_ItemCode ?? string.Empty))
+                combo.ValidValues.Add(revision.Key, revision.Value);
+        }
     }
 }
