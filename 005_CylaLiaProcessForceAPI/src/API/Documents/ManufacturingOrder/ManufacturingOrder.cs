@@ -2349,10 +2349,13 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
         /// <summary>
         /// An item set on the order in place of another (the screen clears the code before it sets the one picked): the
         /// order takes the item's name and default revision and the item's bill of that revision, which fills its lines.
+        /// The first item set on a new order (the API's callers, which give the rest themselves) and the item of the
+        /// order's bill (set by the bill) take nothing.
         /// </summary>
         private void TakeItem(string oldCode, string itemCode)
         {
-            if (string.IsNullOrEmpty(itemCode) || itemCode == oldCode)
+            if (oldCode == null || string.IsNullOrEmpty(itemCode) || itemCode == oldCode
+                || (!string.IsNullOrEmpty(U_BOMCode) && itemCode == QueryManager.ExecuteSimpleQuery<string>(Token, "@DORBEFEN_OBOM", "U_ItemCode", "Code", U_BOMCode)))
                 return;
             U_Description = QueryManager.ExecuteSimpleQuery<string>(Token, "OITM", "ItemName", "ItemCode", itemCode);
             U_Revision = ItemUtils.ItemDetails.GetDefaultRevision(Token, itemCode).Code;
