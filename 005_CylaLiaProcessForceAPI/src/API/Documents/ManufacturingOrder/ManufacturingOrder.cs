@@ -2340,10 +2340,9 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
 namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
 {
     using CylaLia.ProcessForce.API.Tools;
-    using SAPbouiCOM;
 
-    // Written from the order screen, whose header item (11) is picked in its list and whose revision combo (Revision)
-    // offers the item's revisions, and from the order's bill (U_BOMCode), which fills the order.
+    // Written from the order screen, whose header item (11) is picked in its list, and from the order's bill
+    // (U_BOMCode), which fills the order.
     public partial class ManufacturingOrder
     {
         /// <summary>
@@ -2365,33 +2364,6 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
                 if (rs.RecordCount > 0)
                     U_BOMCode = Convert.ToString(rs.Fields.Item(0).Value);
             }
-        }
-
-        /// <summary>The order is shown with its revision combo holding its item's revisions.</summary>
-        void UIUDOBean.LoadToForm(Form form)
-        {
-            FillRevisionComboBox(form);
-            LoadToForm(form);
-        }
-
-        public override void LoadToFormAfterLoad(Form form)
-        {
-            FillRevisionComboBox(form);
-            base.LoadToFormAfterLoad(form);
-        }
-
-        private void FillRevisionComboBox(Form form)
-        {
-            ComboBox combo = null;
-            for (int i = 0; i < form.Items.Count; i++)
-                if (form.Items.Item(i).UniqueID == "Revision")
-                    combo = form.Items.Item(i).Specific as ComboBox;
-            if (combo == null)
-                return;
-            while (combo.ValidValues.Count > 0)
-                combo.ValidValues.Remove(0, BoSearchKey.psk_Index);
-            foreach (var revision in ItemUtils.ItemDetails.GetListOfRevisonsForItem(Token, U_ItemCode ?? string.Empty))
-                combo.ValidValues.Add(revision.Key, revision.Value);
         }
     }
 }
