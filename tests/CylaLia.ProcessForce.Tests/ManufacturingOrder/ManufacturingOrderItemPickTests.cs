@@ -6,7 +6,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
 {
     /// <summary>
     /// The manufacturing order screen (menu DORBEFEN_6): the item picked for the order gives it its name, its default
-    /// revision and the item's bill of that revision with its lines; the order
+    /// revision (the revision list holding the item's revisions) and the item's bill of that revision with its lines; the order
     /// is added with the bill's line, numbered, at the bill's quantity.
     /// </summary>
     public class ManufacturingOrderItemPickTests
@@ -25,6 +25,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
                 var user = new ClientUser();
                 string form = user.Open("DORBEFEN_6");
                 user.Do("choose", form, "11", "FG1");
+                Assert.Equal(2, ((SAPbouiCOM.ComboBox)user.Application.Forms.Item(form).Items.Item("Revision").Specific).ValidValues.Count);
                 user.Do("press", form, "1");
 
                 Assert.Equal("FG1 code00 Cake 1", ClientUser.Rows(company, @"SELECT ""U_ItemCode"", ""U_Revision"", ""U_Description"", ""U_BOMCode"" FROM ""@DORBEFEN_OMOR"""));

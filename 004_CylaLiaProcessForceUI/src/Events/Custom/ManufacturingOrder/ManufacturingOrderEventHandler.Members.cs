@@ -119,6 +119,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
             order.U_ItemCode = string.Empty;
             order.U_ItemCode = cfl.SelectedObjects.GetValue("ItemCode", 0);
             ((UIUDOBean)order).LoadToForm(form);
+            API.Documents.ManufacturingOrder.ManufacturingOrder.UIRefreshRevisionCombobox(form);
         }
     }
 }
