@@ -6,6 +6,9 @@ namespace CylaLia.ProcessForce.Database.Tables.Configuration
     {
         protected override string TableName => "DORBEFEN_CONFIG";
 
+        // The user object's code, under which the add-on's code asks for its general service.
+        protected override string ObjectCode => "DORBEFEN_Config";
+
         private string TABLENAME => TableName;
 
         private string TABLE_DESC => TableDescription;
