@@ -1,6 +1,6 @@
 // Stand-in for the ERP client's UI API (SAPbouiCOM): the client's data work on a form bound to a business
 // object (a UDO, or a client screen's object: ClientRecords): add, update, find and browse its records through the DI stand-in's general service,
-// with the form data events before and after.
+// with the form data events before and after (a client screen of no object, General Settings: the update events only).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,6 +21,7 @@ namespace SAPbouiCOM
                 case BoFormMode.fm_UPDATE_MODE:
                     if (bo == null)
                     {
+                        if (ClientScreens.All.Any(s => s.FormType == form.TypeEx) && !Settings(form)) return false;
                         form.SetModeQuietly(BoFormMode.fm_OK_MODE);
                         return true;
                     }
@@ -105,6 +106,20 @@ namespace SAPbouiCOM
                 form.SetModeQuietly(BoFormMode.fm_OK_MODE);
                 LoadMatrices(form, true);
             }
+            return true;
+        }
+
+        /// <summary>A client screen of no object (General Settings): the form data update events before and after; the
+        /// client's own settings are kept by no table here.</summary>
+        private static bool Settings(Form form)
+        {
+            if (!form.App.RaiseFormDataEvent(Info(form, BoEventTypes.et_FORM_DATA_UPDATE, true, null)))
+            {
+                Client.Print("REFUSED: " + UserActions.Name(BoEventTypes.et_FORM_DATA_UPDATE) + " " + form.UniqueID);
+                return false;
+            }
+            form.App.RaiseFormDataEvent(Info(form, BoEventTypes.et_FORM_DATA_UPDATE, false, null, true));
+            form.App.StatusBar.Show("Operation completed successfully", BoStatusBarMessageType.smt_Success);
             return true;
         }
 
@@ -210,7 +225,7 @@ namespace SAPbouiCOM
             return new BusinessObjectInfo
             {
                 FormUID = form.UniqueID, FormTypeEx = form.TypeEx, EventType = type, BeforeAction = before,
-                ActionSuccess = !before && success, Type = form.BusinessObject.Type, ObjectKey = Udo.ObjectKeyXml(form, key),
+                ActionSuccess = !before && success, Type = form.BusinessObject?.Type, ObjectKey = Udo.ObjectKeyXml(form, key),
             };
         }
     }

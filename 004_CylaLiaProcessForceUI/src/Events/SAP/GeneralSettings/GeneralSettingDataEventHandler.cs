@@ -681,6 +681,259 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
             if (gd.GetProperty(column) != value) gd.SetProperty(column, value);
         }
 
+        // String columns. A column whose key is U_DfltProd, U_ShowResourceMenu or
+        // U_EnableNewCosting also toggles its menus when saved.
+        static readonly Dictionary<string, string> dicStrNoYN = new Dictionary<string, string>()
+        {
+            { "U_DfltProd", "DflPMnUds" }
+            , { "U_ShowResourceMenu", "EnbRscMenu" }
+            , { "U_BtchTmpl", "DflBTmUds" }
+            , { "U_RefrMoFrm", "ReFMor" }
+            , { "U_RevCode", "RevCode" }
+            , { "U_RevName", "RevName" }
+            , { "U_SrlTmpl", "DflSTmUds" }
+            , { "U_UpdateRecEndAfterChangeReqDate", "UpRecDat"}
+            , { "U_OptFreezeScheduling", "OpSchFr"}
+            , { "U_DflMatExpr", "DflIFrUds" }
+            , { "U_DflCoPExpr", "DflCFrUds" }
+            , { "U_DflScrExpr", "DflSFrUds" }
+            , { "U_Dflt_YieldFormula", "DflYield" }
+            , { "U_Dflt_IYieldFormula", "DflIYield" }
+            , { "U_Dflt_CYieldFormula", "DflCYield" }
+            , { "U_Dflt_SYieldFormula", "DflSYield" }
+            , { "U_DflPhaExpr", "DflPFrUds" }
+            , { "U_BomSync", "BomSncUds" }
+            , { "U_ProdOrdSync", "POrSncUds" }
+            , { "U_UCSOL", "UCSOLUds" }
+            , { "U_DURSO", "DURSOUds" }
+            , { "U_MrpInSemiCr", "MInSCr" }
+            , { "U_MrpInSemiMx", "MaxSCr" }
+            , { "U_MrpCoProdItemCode", "MrpDImUds" }
+            , { "U_Expiry","U_Expiry"}
+            , { "U_Consume","U_Consume"}
+            , { "U_ShelfTime", "U_ShelfT" }
+            , { "U_GantResXFld", "GResUds" }
+            , { "U_DflGanttPeriod", "GPerUds" }
+            , {"U_EvalType", "EvalType" }
+            , {"U_ManIssType", "ManIssType" }
+            ,{"U_ManIssVis", "ManIssVis"}
+            ,{"U_BackIssType","BackIssTyp"}
+            ,{"U_BatchQueue","BatchQueue"}
+            ,{"U_AABPOMth","AABPOMth"}
+            ,{"U_OMSOAMth","OMSOAMth"}
+            ,{"U_BackIssVis", "BackIssVis"}
+            ,{"U_CPEvalType", "CPEType"}
+            ,{"U_SCEvalType", "SCEType"}
+            ,{"U_SapDfBS", "GIBtchStat"}
+            ,{"U_SapDfQCS", "GIQCStat"}
+            ,{"U_PFDfBS", "PFBtchStat"}
+            ,{"U_PFDfQCS", "PFQCStat"}
+            ,{"U_PstResConf", "PstResConf" }
+            ,{"U_PostWiPVar", "PostWiPVar" }
+            ,{"U_BatchCreate", "BCreate"}
+            ,{"U_ProDocType","ProDocType"}
+            ,{"U_ProCreateDocSchMOR","ProCrtMor"}
+            ,{"U_SynchDueDate","SynchDDate"}
+            // 2011-07-25 Bugzilla.499.START
+            , {"U_SbcntCrtGrPO", "CrtGRPO" }
+            , {"U_SbcntCnlGrPO", "CnlGRPO" }
+            // 2011-07-25 Bugzilla.499.STOP
+            ,{"U_EnDrpShip","DrShpDS"}
+            // 2011-10-12 Bugzilla.654.START
+            , { "U_MrpCreateVendorRow", "MrpDpPrVn"}
+            // 2011-10-12 Bugzilla.654.STOP
+            // 2011-11-14 Bugzilla.648.START
+            , { "U_UseSapDtrmndPrice", "UseSPrice" }
+            // 2011-11-14 Bugzilla.648.STOP
+            , {"U_MrpLTPuDo", "MrpLTPuDo" }
+            , {"U_MrpLTInTr", "MrpLTInTr" }
+            //#Start FR PF31-1100
+            , { "U_UseMultiFixVarCost", "UseMFxVrC" }
+            //#End FR PF31-1100
+            , {"U_EnableNewCosting","EnbNewCst"}
+            , { "U_SaveCostingDataCsv", "SaveCstCsv" }
+            , {"U_RestoreCostLogData", "SaveLog" }
+            , { "U_EnableRefMorPlnCst", "EnbRfMrPC" }
+            , { "U_RefreshMorPlnCosts", "RefMorPCs" }
+            , { "U_DfltCostType", "DCDType" }
+            , { "U_DfltCostPriceList", "DCDPL" }
+            , { "U_EnableRCTUpdFor000", "EnbRCTUpd" }
+            , { "U_RollbackAllRollUpIfFailed", "RollFaUds" }
+            , { "U_EnableMultiTestRes", "QcEnMTRUds" }
+            , { "U_ReleaseBatchesOnQCTestPass", "QcRelBaUds"}
+            , { "U_BlockBatchesOnQCTestFail", "QcBlkBtUds" }
+            , { "U_AutoCreateQCTestDocuments", "QcAutoUds" }
+            , { "U_DefaultPropertyTestStatus", "QcDefStUds" }
+            , { "U_MORStatusToCreateQCTestDocument", "QcMORStUds" }
+            , { "U_MORStatusToCreateQCTestDocumentForOperations", "QcMOROpUds" }
+            , { "U_UpdateQCTestProtocolsItemsProperties", "QcUpdTPUds" }
+            , { "U_CopyQCRsltToBatch", "CpyTBUds" }
+            , { "U_ForceReasonIfPropertyTestFailed", "QCForceRsn" }
+            , { "U_EnableCreateClosedQCTests" , "QcEnClTUds" }
+            , { "U_CreateOneQCTestWhileStatusChange" , "Qc1TestUds" }
+            , { "U_PickRevisionBack", "U_RevBac" }
+            , { "U_PickRevisionManual", "U_RevMan" }
+            , { "U_AutoIssue","AutoIss"}
+            , { "U_AutoReceipt","AutoRec" }
+            , { "U_GenBatchPoint", "BCStat" }
+            , { "U_PDCSuggestQty", "PDC_Qty"}
+            , { "U_PDCReceiptMode", "PDC_RcpM" }
+            , { "U_PDCIssueMode", "PDC_IssM" }
+            , { "U_PDCWeightRangeMode", "PDCWRM" }
+            , { "U_PDCConfirmEveryWeight", "PDCConEvW" }
+            , { "U_GLockRT", "GLockRT" }
+            , { "U_EpDateEval", "U_ExpTyp"}
+            , { "U_AdvExpDetTmpl","U_ExpTmpl"}
+            , { "U_PDCCusFiVi", "PDPDVE" }
+            , { "U_PDWaySet", "PDWaySet" }
+            , { "U_PDPaAfD", "PDCadtD" }
+            , { "U_LPLBGant" , "RPLGL" }
+            , {"U_DflCbMor","DflCbMor" }
+            , {"U_LnkChMor", "LnkChMor" }
+            , {"U_DsbCpRv","DsbCpRv"}
+            , {"U_MrpHrItemCode", "MrpHImUds"}
+            , { "U_DfltPurchaseCons", "ConsPur" }
+            , { "U_DfltInventoryCons", "ConsInv" }
+            , { "U_DfltProdCons", "ConsMor" }
+            , { "U_MRPProcessingMethod", "MRPMthd" }
+            , { "U_MRPDueTime", "SapMRPDue" }
+            , { "U_HideSlsOrdrCntrls", "HideSlsOrd" }
+            , { "U_HdRioRPB", "HdRioRPB" }
+            , { "U_SumSemiFG", "SumSemiFG" }
+            , { "U_UseDflSchMtdInSchBoard", "UseSchMiSB" }
+            , { "U_UseRscBlc", "UseRscBlc" }
+            , { "U_RelaGant", "RelaGant" }
+            , { "U_DflSchMtd", "DflSchMtd" }
+            , { "U_IssueResidualQuantity", "U_IsReQty" }
+            , { "U_NoCorrectedFixedBackflush", "NoCFxBf" }
+            , { "U_BackflDistribRulesFromHead", "HdDimBf" }
+            , { "U_AskInBatchAlloc", "AskInAlloc" }
+            , { "U_NoColorBatches", "NoColBtchs" }
+            , { "U_AccSnapIso", "AccSnapIso" }
+            , { "U_CopyClsfPickRcpt", "CopyClsfPR" }
+            , { "U_AutoCalcRatio", "AutoRatio" }
+            , {"U_AskInQCPoolCreation", "QcAskPlUds" }
+            //2013-11-06 FR326.2.START
+            , { "U_EnableAE", "EnbAEUds" }
+            , { "U_AEAddress", "AEUrlUds" }
+            , { "U_AEFormOpnMode", "AEOpnMdUds" }
+            //2013-11-06 FR326.2.STOP
+            , { "U_ForceClassIfCategoryIsSelected", "PMForceCls" }
+            , { "U_OnlyItemsWithShortageTracking", "SHrepOiw" }
+            , { "U_IncludeObsolDoc", "SHinObs" }
+            , { "U_OnlyForShortageSrcWhs", "SHOnfsW" }
+            , { "U_InPurRequest", "SHPurReq" }
+            , { "U_InPurQuotat", "SHPurQut" }
+            , { "U_InPurOrders", "SHPurOrd" }
+            , { "U_InBlPurAgr", "SHBlPurA" }
+            , { "U_InSalesQuot", "SHSalQut" }
+            , { "U_InSalesOrd", "SHSalOrd" }
+            , { "U_InBlSalAgr", "SHBlSaAg" }
+            , { "U_InManOrd", "SHManOrd" }
+            , { "U_InStockTrReq", "SHStTrRq" }
+            , { "U_InRecOrdTrans", "SHRecOrT" }
+            , { "U_InReservInv", "SHResInv" }
+
+            , { "U_PDCFutureNotClosed", "PDCCTask" }
+            , { "U_SetReSch", "SetReSch" }
+            , { "U_PDCRaiseDown", "PDCRD" }
+            , { "U_PDCPauseAfDown", "PDPaAfD" }
+            , { "U_PDCClChi", "PDCClChi" }
+
+            , { "U_SbSIssFromProd", "SbSIssFP" }
+            , { "U_GetDaTfDb", "GetDaTfDb" }
+            , { "U_PDCAtMOR", "PDCAtMOR" }
+            , { "U_PDCAtBOM", "PDCAtBOM" }
+            , { "U_PDCAtIDT", "PDCAtIDT" }
+
+            , { "U_PDCMemo", "PDCMemo" }
+            , { "U_SubOprQty", "oprQtyDS" }
+            , { "U_PDCSNFWG", "PDCSNFWG" }
+            , { "U_PDCIsFOE", "PDCIsFoe" }
+            , { "U_PDCIsPWfI", "PDCIsPWfI" }
+            , { "U_PDCSynchLines", "PDCSynLin" }
+            , { "U_PDCBlockTimeType", "PDCBT"}
+            , { "U_DflDropShip", "DflDSp" }
+
+            , { "U_PDCForceTare", "PDCFrTr" }
+            , { "U_PDCShowAllTasks", "PDCShAT" }
+            //2011-07-18 FR201.START
+            , { "U_DisRscOccupWrng", "PDCDrOW"}
+            , {"U_PDCAirM","PDCAirM"}
+            , {"U_PDCDOb","PDCDOb"}
+            , {"U_PoExMoDlDt","PoExMoDlDt"}
+            , {"U_DfltPrMod","DfltPrMod"}
+            //2011-07-18 FR201.STOP
+        };
+
+        // Integer columns. Convert.ToInt32 on an empty value throws, which fails the whole
+        // save; the series values are checked in the before-event for that reason.
+        static readonly Dictionary<string, string> dicStrKind = new Dictionary<string, string>()
+        {
+
+            { "U_QcRscGrp", "QcRGrUds" }
+            , { "U_QcItmGrp", "QcIGrUds" }
+            , { "U_ProSrsPurReq", "SrsPrRq" }
+            , { "U_ProSrsPurOrd", "SrsPrOr" }
+            , { "U_ProSrsGoodsRcpPO", "SrsGRPo" }
+            , { "U_PDCActType", "PDCActTyp" }
+            , { "U_DfltPrty", "DfltPrty" }
+            , { "U_PDCAct", "PDCAct" }
+            , { "U_GanttMORLimit", "GanttLimit" }
+        };
+
+        // Integer columns where an empty value is saved as 0. A non-numeric text still throws.
+        static readonly Dictionary<string, string> dicInt = new Dictionary<string, string>()
+        {
+            { "U_InspDays", "U_InspDays" }
+            , { "U_ExpWarn", "U_ExpWarn" }
+            , { "U_ConsWarn", "U_ConsWarn" }
+            , { "U_CADimId", "CADimIdUds" }
+            , { "U_InfoIssPrice", "IIP" }
+            , { "U_TaskListID", "U_TlstId" }
+            , { "U_PDCAL", "PDCAL" }
+            , {"U_ADOConnTimeout", "ConnTmOut"}
+            , {"U_ADOCommandTimeout","CommTmOut"}
+        };
+
+        // The shortage weights. They are parsed with the invariant culture, to match the check
+        // in the before-event.
+        static readonly Dictionary<string, string> dicFloat = new Dictionary<string, string>()
+        {
+            { "U_SSCCmpl", "SSCCmpl" }
+            , {"U_SSCFQCT","SSCFQCT" }
+            , {"U_SSCRet", "SSCRet" }
+            , {"U_SSCOnTime","SSCOnTime" }
+            , {"U_SSCEarly","SSCEarly" }
+            , {"U_SSCLate","SSCLate" }
+            , {"U_SSCEqQt","SSCEqQt" }
+            , {"U_SSCUdQt","SSCUdQt" }
+            , {"U_SSCOvQt","SSCOvQt" }
+
+        };
+
+        // Report limit dates in yyyyMMdd form. A missing date is saved as FromOADate(0).
+        static readonly Dictionary<string, string> dicDateTime = new Dictionary<string, string>()
+        {
+            { "U_M_TIME_LimitFrom", "RepLimitFr"},
+            { "U_M_TIME_LimitTo", "RepLimitTo"}
+        };
+
+        /// <summary>
+        /// The reverse of SaveDataToDb(Form): fills the form's user data sources from the
+        /// configuration through the same dictionaries, a date in the yyyyMMdd form.
+        /// </summary>
+        internal static void LoadDataFromDb(SAPbouiCOM.Form form, GeneralData gd)
+        {
+            var uds = form.DataSources.UserDataSources;
+            foreach (var dic in new[] { dicStrNoYN, dicStrKind, dicInt, dicFloat, dicDateTime })
+                foreach (var item in dic)
+                {
+                    object value = gd.GetProperty(item.Key);
+                    uds.Item(item.Value).ValueEx = value is DateTime ? ConvertDate((DateTime)value) : Convert.ToString(value, CultureInfo.InvariantCulture);
+                }
+        }
+
         /// <summary>
         /// Copies the form data sources into the configuration. The dictionaries map a column name
         /// to a data source UID, and the dictionary a column is in decides its type. All the fields
@@ -691,244 +944,6 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
         {
             var dataSource = form.DataSources;
             var uds = dataSource.UserDataSources;
-
-            // String columns. A column whose key is U_DfltProd, U_ShowResourceMenu or
-            // U_EnableNewCosting also toggles its menus when saved.
-            Dictionary<string, string> dicStrNoYN = new Dictionary<string, string>()
-            {
-                { "U_DfltProd", "DflPMnUds" }
-                , { "U_ShowResourceMenu", "EnbRscMenu" }
-                , { "U_BtchTmpl", "DflBTmUds" }
-                , { "U_RefrMoFrm", "ReFMor" }
-                , { "U_RevCode", "RevCode" }
-                , { "U_RevName", "RevName" }
-                , { "U_SrlTmpl", "DflSTmUds" }
-                , { "U_UpdateRecEndAfterChangeReqDate", "UpRecDat"}
-                , { "U_OptFreezeScheduling", "OpSchFr"}
-                , { "U_DflMatExpr", "DflIFrUds" }
-                , { "U_DflCoPExpr", "DflCFrUds" }
-                , { "U_DflScrExpr", "DflSFrUds" }
-                , { "U_Dflt_YieldFormula", "DflYield" }
-                , { "U_Dflt_IYieldFormula", "DflIYield" }
-                , { "U_Dflt_CYieldFormula", "DflCYield" }
-                , { "U_Dflt_SYieldFormula", "DflSYield" }
-                , { "U_DflPhaExpr", "DflPFrUds" }
-                , { "U_BomSync", "BomSncUds" }
-                , { "U_ProdOrdSync", "POrSncUds" }
-                , { "U_UCSOL", "UCSOLUds" }
-                , { "U_DURSO", "DURSOUds" }
-                , { "U_MrpInSemiCr", "MInSCr" }
-                , { "U_MrpInSemiMx", "MaxSCr" }
-                , { "U_MrpCoProdItemCode", "MrpDImUds" }
-                , { "U_Expiry","U_Expiry"}
-                , { "U_Consume","U_Consume"}
-                , { "U_ShelfTime", "U_ShelfT" }
-                , { "U_GantResXFld", "GResUds" }
-                , { "U_DflGanttPeriod", "GPerUds" }
-                , {"U_EvalType", "EvalType" }
-                , {"U_ManIssType", "ManIssType" }
-                ,{"U_ManIssVis", "ManIssVis"}
-                ,{"U_BackIssType","BackIssTyp"}
-                ,{"U_BatchQueue","BatchQueue"}
-                ,{"U_AABPOMth","AABPOMth"}
-                ,{"U_OMSOAMth","OMSOAMth"}
-                ,{"U_BackIssVis", "BackIssVis"}
-                ,{"U_CPEvalType", "CPEType"}
-                ,{"U_SCEvalType", "SCEType"}
-                ,{"U_SapDfBS", "GIBtchStat"}
-                ,{"U_SapDfQCS", "GIQCStat"}
-                ,{"U_PFDfBS", "PFBtchStat"}
-                ,{"U_PFDfQCS", "PFQCStat"}
-                ,{"U_PstResConf", "PstResConf" }
-                ,{"U_PostWiPVar", "PostWiPVar" }
-                ,{"U_BatchCreate", "BCreate"}
-                ,{"U_ProDocType","ProDocType"}
-                ,{"U_ProCreateDocSchMOR","ProCrtMor"}
-                ,{"U_SynchDueDate","SynchDDate"}
-                // 2011-07-25 Bugzilla.499.START
-                , {"U_SbcntCrtGrPO", "CrtGRPO" }
-                , {"U_SbcntCnlGrPO", "CnlGRPO" }
-                // 2011-07-25 Bugzilla.499.STOP
-                ,{"U_EnDrpShip","DrShpDS"}
-                // 2011-10-12 Bugzilla.654.START
-                , { "U_MrpCreateVendorRow", "MrpDpPrVn"}
-                // 2011-10-12 Bugzilla.654.STOP
-                // 2011-11-14 Bugzilla.648.START
-                , { "U_UseSapDtrmndPrice", "UseSPrice" }
-                // 2011-11-14 Bugzilla.648.STOP
-                , {"U_MrpLTPuDo", "MrpLTPuDo" }
-                , {"U_MrpLTInTr", "MrpLTInTr" }
-                //#Start FR PF31-1100
-                , { "U_UseMultiFixVarCost", "UseMFxVrC" }
-                //#End FR PF31-1100
-                , {"U_EnableNewCosting","EnbNewCst"}
-                , { "U_SaveCostingDataCsv", "SaveCstCsv" }
-                , {"U_RestoreCostLogData", "SaveLog" }
-                , { "U_EnableRefMorPlnCst", "EnbRfMrPC" }
-                , { "U_RefreshMorPlnCosts", "RefMorPCs" }
-                , { "U_DfltCostType", "DCDType" }
-                , { "U_DfltCostPriceList", "DCDPL" }
-                , { "U_EnableRCTUpdFor000", "EnbRCTUpd" }
-                , { "U_RollbackAllRollUpIfFailed", "RollFaUds" }
-                , { "U_EnableMultiTestRes", "QcEnMTRUds" }
-                , { "U_ReleaseBatchesOnQCTestPass", "QcRelBaUds"}
-                , { "U_BlockBatchesOnQCTestFail", "QcBlkBtUds" }
-                , { "U_AutoCreateQCTestDocuments", "QcAutoUds" }
-                , { "U_DefaultPropertyTestStatus", "QcDefStUds" }
-                , { "U_MORStatusToCreateQCTestDocument", "QcMORStUds" }
-                , { "U_MORStatusToCreateQCTestDocumentForOperations", "QcMOROpUds" }
-                , { "U_UpdateQCTestProtocolsItemsProperties", "QcUpdTPUds" }
-                , { "U_CopyQCRsltToBatch", "CpyTBUds" }
-                , { "U_ForceReasonIfPropertyTestFailed", "QCForceRsn" }
-                , { "U_EnableCreateClosedQCTests" , "QcEnClTUds" }
-                , { "U_CreateOneQCTestWhileStatusChange" , "Qc1TestUds" }
-                , { "U_PickRevisionBack", "U_RevBac" }
-                , { "U_PickRevisionManual", "U_RevMan" }
-                , { "U_AutoIssue","AutoIss"}
-                , { "U_AutoReceipt","AutoRec" }
-                , { "U_GenBatchPoint", "BCStat" }
-                , { "U_PDCSuggestQty", "PDC_Qty"}
-                , { "U_PDCReceiptMode", "PDC_RcpM" }
-                , { "U_PDCIssueMode", "PDC_IssM" }
-                , { "U_PDCWeightRangeMode", "PDCWRM" }
-                , { "U_PDCConfirmEveryWeight", "PDCConEvW" }
-                , { "U_GLockRT", "GLockRT" }
-                , { "U_EpDateEval", "U_ExpTyp"}
-                , { "U_AdvExpDetTmpl","U_ExpTmpl"}
-                , { "U_PDCCusFiVi", "PDPDVE" }
-                , { "U_PDWaySet", "PDWaySet" }
-                , { "U_PDPaAfD", "PDCadtD" }
-                , { "U_LPLBGant" , "RPLGL" }
-                , {"U_DflCbMor","DflCbMor" }
-                , {"U_LnkChMor", "LnkChMor" }
-                , {"U_DsbCpRv","DsbCpRv"}
-                , {"U_MrpHrItemCode", "MrpHImUds"}
-                , { "U_DfltPurchaseCons", "ConsPur" }
-                , { "U_DfltInventoryCons", "ConsInv" }
-                , { "U_DfltProdCons", "ConsMor" }
-                , { "U_MRPProcessingMethod", "MRPMthd" }
-                , { "U_MRPDueTime", "SapMRPDue" }
-                , { "U_HideSlsOrdrCntrls", "HideSlsOrd" }
-                , { "U_HdRioRPB", "HdRioRPB" }
-                , { "U_SumSemiFG", "SumSemiFG" }
-                , { "U_UseDflSchMtdInSchBoard", "UseSchMiSB" }
-                , { "U_UseRscBlc", "UseRscBlc" }
-                , { "U_RelaGant", "RelaGant" }
-                , { "U_DflSchMtd", "DflSchMtd" }
-                , { "U_IssueResidualQuantity", "U_IsReQty" }
-                , { "U_NoCorrectedFixedBackflush", "NoCFxBf" }
-                , { "U_BackflDistribRulesFromHead", "HdDimBf" }
-                , { "U_AskInBatchAlloc", "AskInAlloc" }
-                , { "U_NoColorBatches", "NoColBtchs" }
-                , { "U_AccSnapIso", "AccSnapIso" }
-                , { "U_CopyClsfPickRcpt", "CopyClsfPR" }
-                , { "U_AutoCalcRatio", "AutoRatio" }
-                , {"U_AskInQCPoolCreation", "QcAskPlUds" }
-                //2013-11-06 FR326.2.START
-                , { "U_EnableAE", "EnbAEUds" }
-                , { "U_AEAddress", "AEUrlUds" }
-                , { "U_AEFormOpnMode", "AEOpnMdUds" }
-                //2013-11-06 FR326.2.STOP
-                , { "U_ForceClassIfCategoryIsSelected", "PMForceCls" }
-                , { "U_OnlyItemsWithShortageTracking", "SHrepOiw" }
-                , { "U_IncludeObsolDoc", "SHinObs" }
-                , { "U_OnlyForShortageSrcWhs", "SHOnfsW" }
-                , { "U_InPurRequest", "SHPurReq" }
-                , { "U_InPurQuotat", "SHPurQut" }
-                , { "U_InPurOrders", "SHPurOrd" }
-                , { "U_InBlPurAgr", "SHBlPurA" }
-                , { "U_InSalesQuot", "SHSalQut" }
-                , { "U_InSalesOrd", "SHSalOrd" }
-                , { "U_InBlSalAgr", "SHBlSaAg" }
-                , { "U_InManOrd", "SHManOrd" }
-                , { "U_InStockTrReq", "SHStTrRq" }
-                , { "U_InRecOrdTrans", "SHRecOrT" }
-                , { "U_InReservInv", "SHResInv" }
-
-                , { "U_PDCFutureNotClosed", "PDCCTask" }
-                , { "U_SetReSch", "SetReSch" }
-                , { "U_PDCRaiseDown", "PDCRD" }
-                , { "U_PDCPauseAfDown", "PDPaAfD" }
-                , { "U_PDCClChi", "PDCClChi" }
-
-                , { "U_SbSIssFromProd", "SbSIssFP" }
-                , { "U_GetDaTfDb", "GetDaTfDb" }
-                , { "U_PDCAtMOR", "PDCAtMOR" }
-                , { "U_PDCAtBOM", "PDCAtBOM" }
-                , { "U_PDCAtIDT", "PDCAtIDT" }
-
-                , { "U_PDCMemo", "PDCMemo" }
-                , { "U_SubOprQty", "oprQtyDS" }
-                , { "U_PDCSNFWG", "PDCSNFWG" }
-                , { "U_PDCIsFOE", "PDCIsFoe" }
-                , { "U_PDCIsPWfI", "PDCIsPWfI" }
-                , { "U_PDCSynchLines", "PDCSynLin" }
-                , { "U_PDCBlockTimeType", "PDCBT"}
-                , { "U_DflDropShip", "DflDSp" }
-
-                , { "U_PDCForceTare", "PDCFrTr" }
-                , { "U_PDCShowAllTasks", "PDCShAT" }
-                //2011-07-18 FR201.START
-                , { "U_DisRscOccupWrng", "PDCDrOW"}
-                , {"U_PDCAirM","PDCAirM"}
-                , {"U_PDCDOb","PDCDOb"}
-                , {"U_PoExMoDlDt","PoExMoDlDt"}
-                , {"U_DfltPrMod","DfltPrMod"}
-                //2011-07-18 FR201.STOP
-            };
-
-            // Integer columns. Convert.ToInt32 on an empty value throws, which fails the whole
-            // save; the series values are checked in the before-event for that reason.
-            Dictionary<string, string> dicStrKind = new Dictionary<string, string>()
-            {
-
-                { "U_QcRscGrp", "QcRGrUds" }
-                , { "U_QcItmGrp", "QcIGrUds" }
-                , { "U_ProSrsPurReq", "SrsPrRq" }
-                , { "U_ProSrsPurOrd", "SrsPrOr" }
-                , { "U_ProSrsGoodsRcpPO", "SrsGRPo" }
-                , { "U_PDCActType", "PDCActTyp" }
-                , { "U_DfltPrty", "DfltPrty" }
-                , { "U_PDCAct", "PDCAct" }
-                , { "U_GanttMORLimit", "GanttLimit" }
-            };
-
-            // Integer columns where an empty value is saved as 0. A non-numeric text still throws.
-            Dictionary<string, string> dicInt = new Dictionary<string, string>()
-            {
-                { "U_InspDays", "U_InspDays" }
-                , { "U_ExpWarn", "U_ExpWarn" }
-                , { "U_ConsWarn", "U_ConsWarn" }
-                , { "U_CADimId", "CADimIdUds" }
-                , { "U_InfoIssPrice", "IIP" }
-                , { "U_TaskListID", "U_TlstId" }
-                , { "U_PDCAL", "PDCAL" }
-                , {"U_ADOConnTimeout", "ConnTmOut"}
-                , {"U_ADOCommandTimeout","CommTmOut"}
-            };
-
-            // The shortage weights. They are parsed with the invariant culture, to match the check
-            // in the before-event.
-            Dictionary<string, string> dicFloat = new Dictionary<string, string>()
-            {
-                { "U_SSCCmpl", "SSCCmpl" }
-                , {"U_SSCFQCT","SSCFQCT" }
-                , {"U_SSCRet", "SSCRet" }
-                , {"U_SSCOnTime","SSCOnTime" }
-                , {"U_SSCEarly","SSCEarly" }
-                , {"U_SSCLate","SSCLate" }
-                , {"U_SSCEqQt","SSCEqQt" }
-                , {"U_SSCUdQt","SSCUdQt" }
-                , {"U_SSCOvQt","SSCOvQt" }
-
-            };
-
-            // Report limit dates in yyyyMMdd form. A missing date is saved as FromOADate(0).
-            Dictionary<string, string> dicDateTime = new Dictionary<string, string>()
-            {
-                { "U_M_TIME_LimitFrom", "RepLimitFr"},
-                { "U_M_TIME_LimitTo", "RepLimitTo"}
-            };
 
             try
             {

@@ -21,6 +21,19 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
         }
 
         /// <summary>
+        /// Adds the add-on's settings to the screen, fills them from the configuration, lists the
+        /// procurement series and totals the supplier scorecard weights.
+        /// </summary>
+        public override void OnFormLoadAfter(string FormUID, ref PItemEvent itemEvent)
+        {
+            SAPbouiCOM.Form form = itemEvent.CurrentForm;
+            new CylaLia.ProcessForce.Tools.FormUpdater.GeneralSettingsFormUpdater().UpdateForm(form, "138");
+            GeneralSettingDataEventHandler.LoadDataFromDb(form, GetGeneralData());
+            SetProcurementRelatedSeries(form);
+            SupplierScoreCardCalculateTotalPercentage(form);
+        }
+
+        /// <summary>
         /// Before any button is handled, the editable state of "PstResConf" is refreshed from the
         /// current settings, so it holds on every press, including presses that open another form.
         /// </summary>
