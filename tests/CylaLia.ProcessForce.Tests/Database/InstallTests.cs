@@ -86,7 +86,7 @@ namespace CylaLia.ProcessForce.Tests.Database
             first.Update();
 
             Assert.NotNull(Scalar("SELECT 1 FROM information_schema.columns WHERE table_name = '@DORBEFEN_OSHF' AND column_name = 'U_ShfCode'"));
-            Assert.NotNull(Scalar("SELECT 1 FROM \"OUDO\" WHERE \"Code\" = 'DORBEFEN_CONFIG'"));
+            Assert.NotNull(Scalar("SELECT 1 FROM \"OUDO\" WHERE \"Code\" = 'DORBEFEN_Config'"));
             Assert.Equal("1", Convert.ToString(Scalar("SELECT \"U_DbVer\" FROM \"@DORBEFEN_CONFIG\" WHERE \"Code\" = '1'"), CultureInfo.InvariantCulture));
             // The manufacturing order's object holds its scrap lines; the dropped documents table it still lists is passed over.
             Assert.NotNull(Scalar("SELECT 1 FROM \"UDO1\" WHERE \"Code\" = 'DORBEFEN_ManufacOrd' AND \"TableName\" = 'DORBEFEN_MOR4'"));

@@ -1,0 +1,39 @@
+// The client's General Settings screen (menu 8199) as the stand-in client opens it: the add-on's settings show,
+// filled from the configuration; ticking resource balancing while a bill of materials' resource has no run time
+// opens Resource Balancing Blockage instead; a setting changed and saved with OK is in the configuration and shows
+// again when the screen is opened anew.
+using CylaLia.ProcessForce.Tests.API;
+using SAPbobsCOM;
+using Xunit;
+using Gui = SAPbouiCOM;
+
+namespace CylaLia.ProcessForce.Tests.ClientScreens
+{
+    public class GeneralSettingsScreenTests
+    {
+        [Fact]
+        public void GeneralSettingsOpensResourceBalancingBlockageAndKeepsASavedSetting()
+        {
+            Company company = FreshDatabase.Make("sbo_test_clientscreens_gs", "Configuration", "BillOfMaterials", "ManufacturingOrder");
+            ClientUser.Rows(company, "INSERT INTO \"@DORBEFEN_BOM16\" (\"Code\", \"LineId\", \"U_BomCode\", \"U_RscCode\", \"U_RunTime\") VALUES ('B1', 1, 'B1', 'R1', 0)");
+            var user = new ClientUser();
+
+            user.Do("menu", "8199");
+            user.Do("press", "138", "RscBlcCbx");
+            Assert.NotNull(user.Form("DORBEFEN_RscBlcBlock"));
+
+            foreach (var (combo, objectCode) in new[] { ("SPRCmb", "1470000113"), ("SPOCmb", "22"), ("SGRPoCmb", "20") })
+                user.Do("set", "138", combo, ClientUser.Rows(company, "SELECT MIN(\"Series\") FROM \"NNM1\" WHERE \"ObjectCode\" = '" + objectCode + "'"));
+            user.Do("press", "138", "DflPMnCbx");
+            // The scorecard total, which the load computes, stops under Mono at Marshal.ReleaseComObject.
+            user.Do("set", "138", "SSCTPEdt", "100");
+            user.Do("press", "138", "1");
+            Assert.Equal("Y", ClientUser.Rows(company, "SELECT \"U_DfltProd\" FROM \"@DORBEFEN_CONFIG\""));
+
+            user.Do("press", "138", "2");
+            user.Do("menu", "8199");
+            Assert.True(((Gui.CheckBox)user.Form("138").Items.Item("DflPMnCbx").Specific).Checked);
+            company.Disconnect();
+        }
+    }
+}
