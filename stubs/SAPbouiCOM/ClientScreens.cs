@@ -72,6 +72,48 @@ namespace SAPbouiCOM
             new ClientScreen { Name = "OrderRecommendation", FormType = "65217", Menu = "5942", Title = "Order Recommendation" },
         };
 
+        /// <summary>The client's serial numbers screen (21) of a document in add mode, for its lines of serial managed items:
+        /// it opens on the document's Add, which waits for its OK, and on Ctrl+Tab in a line (SendKeys); SBDR holds each
+        /// line's item, quantity, serials made, line and warehouse.</summary>
+        internal static readonly ClientScreen SerialNumbers = new ClientScreen { Name = "SerialNumbers", FormType = "21", Title = "Serial Number Selection" };
+
+        /// <summary>The serial numbers screens opened on a document's Add, with the document each adds on its OK.</summary>
+        internal static readonly Dictionary<Form, Form> AddingWithSerials = new Dictionary<Form, Form>();
+
+        internal static Form OpenSerials(Application app, Form document)
+        {
+            var s = Of(document);
+            if (s == null || s.Lines.Length != 1 || document.Mode != BoFormMode.fm_ADD_MODE) return null;
+            foreach (var m in document.Items.All.Select(i => i.Specific).OfType<Matrix>()) m.FlushToDataSource();
+            var lines = document.DataSources.DBDataSources.Item(s.Lines[0]);
+            var serial = Enumerable.Range(0, lines.Size).Where(i => Db.Query("SELECT 1 FROM \"OITM\" WHERE \"ItemCode\" = @p0 AND \"ManSerNum\" = 'Y'",
+                lines.GetValue("ItemCode", i).Trim()).Rows.Count > 0).ToList();
+            if (serial.Count == 0) return null;
+            var form = Open(app, SerialNumbers);
+            var sbdr = form.DataSources.DBDataSources.Item("SBDR");
+            sbdr.Clear();
+            foreach (var i in serial)
+            {
+                sbdr.InsertRecord(sbdr.Size);
+                foreach (var (to, from) in new[] { ("ItemCode", "ItemCode"), ("DocQuan", "Quantity"), ("LineNum", "LineNum"), ("WhseCode", "WhsCode") })
+                    sbdr.SetValue(to, sbdr.Size - 1, lines.GetValue(from, i));
+                sbdr.SetValue("TotalCreat", sbdr.Size - 1, "0");
+            }
+            ((Matrix)form.Items.Item("43").Specific).LoadFromDataSource();
+            ((Matrix)form.Items.Item("3").Specific).AddRow();
+            return form;
+        }
+
+        /// <summary>What the client fills in a document's line as a user types it: its line number, and its quantity in
+        /// inventory units (the layouts have no unit of measure, so one unit each).</summary>
+        internal static void LineTyped(Form form, Matrix m, Column typed, int row)
+        {
+            if (Of(form) == null) return;
+            string Bound(string alias) => m.Columns.All.FirstOrDefault(c => c.DataBind.Alias == alias)?.UniqueID;
+            if (Bound("LineNum") is string line && m.CellValue(line, row) == string.Empty) m.SetCellValue(line, row, (row - 1).ToString());
+            if (typed.DataBind.Alias == "Quantity" && Bound("InvQty") is string inv) m.SetCellValue(inv, row, m.CellValue(typed.UniqueID, row));
+        }
+
         internal static ClientScreen ByMenu(string uid) => All.FirstOrDefault(s => s.Menu == uid);
 
         internal static ClientScreen ByObject(string objectType) => All.FirstOrDefault(s => s.ObjectType != null && s.ObjectType == objectType);

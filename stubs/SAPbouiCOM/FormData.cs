@@ -13,10 +13,21 @@ namespace SAPbouiCOM
         internal static bool Ok(Form form)
         {
             var bo = form.BusinessObject;
+            if (ClientScreens.AddingWithSerials.TryGetValue(form, out var document))
+            {
+                var added = document.Closed || Ok(document);
+                ClientScreens.AddingWithSerials.Remove(form);
+                return added;
+            }
             switch (form.Mode)
             {
                 case BoFormMode.fm_ADD_MODE:
                     if (bo == null) return true;
+                    if (!ClientScreens.AddingWithSerials.Any(p => p.Value == form && !p.Key.Closed) && ClientScreens.OpenSerials(form.App, form) is Form serials)
+                    {
+                        ClientScreens.AddingWithSerials[serials] = form;
+                        return false;
+                    }
                     return Save(form, BoEventTypes.et_FORM_DATA_ADD);
                 case BoFormMode.fm_UPDATE_MODE:
                     if (bo == null)

@@ -195,6 +195,7 @@ namespace SAPbouiCOM
                 if (!m.CommonSetting.GetCellEditable(row, m.Columns.All.ToList().IndexOf(column))) { Client.Error("cell " + col + " " + row + " is not editable"); return; }
                 CellEvents(form, item, col, row, value, column.Type, column.ValidValues, column.ValOn, column.ValOff,
                     () => m.CellValue(col, row), v => m.SetCellValue(col, row, v), column.AffectsFormMode);
+                ClientScreens.LineTyped(form, m, column, row);
                 return;
             }
             if (item.Specific is Grid g)
