@@ -72,7 +72,8 @@ namespace SAPbouiCOM
             new ClientScreen { Name = "OrderRecommendation", FormType = "65217", Menu = "5942", Title = "Order Recommendation" },
         };
 
-        /// <summary>The client's serial numbers screen (21) of a document in add mode, for its lines of serial managed items:
+        /// <summary>The client's serial numbers screen (21) of a receiving document (goods receipt PO, A/P invoice, goods
+        /// receipt) in add mode, for its lines of serial managed items:
         /// it opens on the document's Add, which waits for its OK, and on Ctrl+Tab in a line (SendKeys); SBDR holds each
         /// line's item, quantity, serials made, line and warehouse.</summary>
         internal static readonly ClientScreen SerialNumbers = new ClientScreen { Name = "SerialNumbers", FormType = "21", Title = "Serial Number Selection" };
@@ -83,7 +84,7 @@ namespace SAPbouiCOM
         internal static Form OpenSerials(Application app, Form document)
         {
             var s = Of(document);
-            if (s == null || s.Lines.Length != 1 || document.Mode != BoFormMode.fm_ADD_MODE) return null;
+            if (s == null || !new[] { "143", "141", "721" }.Contains(s.FormType) || document.Mode != BoFormMode.fm_ADD_MODE) return null;
             foreach (var m in document.Items.All.Select(i => i.Specific).OfType<Matrix>()) m.FlushToDataSource();
             var lines = document.DataSources.DBDataSources.Item(s.Lines[0]);
             var serial = Enumerable.Range(0, lines.Size).Where(i => Db.Query("SELECT 1 FROM \"OITM\" WHERE \"ItemCode\" = @p0 AND \"ManSerNum\" = 'Y'",
