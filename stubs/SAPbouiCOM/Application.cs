@@ -116,10 +116,10 @@ namespace SAPbouiCOM
         /// <summary>The client's resources (screen titles).</summary>
         public ResourceData ResourceData { get; } = new ResourceData();
 
-        /// <summary>Ctrl+Tab in a document's line opens the client's serial numbers screen of its lines.</summary>
+        /// <summary>Ctrl+Tab in a document's line opens the client's serial or batch numbers screen of its lines.</summary>
         public void SendKeys(string Keys)
         {
-            if (Keys == "^{TAB}" && forms.Active is Form form) ClientScreens.OpenSerials(this, form);
+            if (Keys == "^{TAB}" && forms.Active is Form form) ClientScreens.OpenNumbers(this, form);
         }
 
         public void RemoveWindowsMessage(BoWindowsMessageType Msg, bool All = true)

@@ -13,19 +13,19 @@ namespace SAPbouiCOM
         internal static bool Ok(Form form)
         {
             var bo = form.BusinessObject;
-            if (ClientScreens.AddingWithSerials.TryGetValue(form, out var document))
+            if (ClientScreens.AddingWithNumbers.TryGetValue(form, out var document))
             {
                 var added = document.Closed || Ok(document);
-                ClientScreens.AddingWithSerials.Remove(form);
+                ClientScreens.AddingWithNumbers.Remove(form);
                 return added;
             }
             switch (form.Mode)
             {
                 case BoFormMode.fm_ADD_MODE:
                     if (bo == null) return true;
-                    if (!ClientScreens.AddingWithSerials.Any(p => p.Value == form && !p.Key.Closed) && ClientScreens.OpenSerials(form.App, form) is Form serials)
+                    if (!ClientScreens.AddingWithNumbers.Any(p => p.Value == form && !p.Key.Closed) && ClientScreens.OpenNumbers(form.App, form) is Form numbers)
                     {
-                        ClientScreens.AddingWithSerials[serials] = form;
+                        ClientScreens.AddingWithNumbers[numbers] = form;
                         return false;
                     }
                     return Save(form, BoEventTypes.et_FORM_DATA_ADD);
