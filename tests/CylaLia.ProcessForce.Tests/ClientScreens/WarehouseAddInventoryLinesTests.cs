@@ -1,13 +1,10 @@
-// The client's warehouses screen (form type 62): after a warehouse is added, its data handler brings the
+// The client's warehouses screen (form type 62, from its menu or opened with a warehouse): after a warehouse is added, its data handler brings the
 // item details' inventory lines (one per revision and warehouse) in step with the items' warehouses; a save
 // that switches the warehouse's bin locations on or off asks for the add-on's menus to be rebuilt.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using CylaLia.Core.Connection;
-using CylaLia.Core.UI.Events;
 using CylaLia.ProcessForce.Tests.API;
-using static CylaLia.Core.UI.UIInitializator;
 using Npgsql;
 using Xunit;
 using Gui = SAPbouiCOM;
@@ -20,12 +17,6 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
 
         static WarehouseAddInventoryLinesTests() => FreshDatabase.Make(Database, "ItemDetails");
 
-        private const string WarehouseXml =
-            "<Application><forms><action type=\"add\"><form uid=\"{0}\" FormType=\"62\" ObjectType=\"64\" title=\"Warehouses\" mode=\"{1}\">" +
-            "<datasources><dbdatasources><action type=\"add\"><datasource tablename=\"OWHS\"/></action></dbdatasources></datasources>" +
-            "<items><action type=\"add\"><item uid=\"1\" type=\"4\"/><item uid=\"42\" type=\"8\"/><item uid=\"41\" type=\"16\"/></action></items>" +
-            "</form></action></forms></Application>";
-
         [Fact]
         public void AnAddedWarehouseGetsItsInventoryLinesAndAGoneOneLosesThem()
         {
@@ -35,10 +26,13 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
                 "INSERT INTO \"@DORBEFEN_IDT1\" (\"Code\", \"LineId\", \"U_Code\") VALUES ('A1', 1, 'R1')",
                 "INSERT INTO \"OITW\" (\"ItemCode\", \"WhsCode\") VALUES ('A1', 'W1'), ('A1', 'W2')",
                 "INSERT INTO \"@DORBEFEN_IDT13\" (\"Code\", \"LineId\", \"U_RevisionCode\", \"U_WhsCode\", \"U_MinStock\") VALUES ('A1', 1, 'R1', 'W1', 5), ('A1', 2, 'R1', 'W9', 0)");
-            Gui.Application application = Open("WHS62", "3");
-            application.Forms.Item("WHS62").DataSources.DBDataSources.Item("OWHS").SetValue("WhsCode", 0, "W2");
+            var user = new ClientUser();
+            user.Do("menu", "11265");
+            string form = user.Form("62").UniqueID;
+            user.Do("set", form, "5", "W2");
+            user.Do("set", form, "7", "Second");
 
-            Press(application, "WHS62");
+            user.Do("press", form, "1");
 
             var lines = new List<string>();
             using (var connection = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=" + Database))
@@ -58,9 +52,12 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
         {
             string warehouse = "B" + binsAfterSave;
             Sql("INSERT INTO \"OWHS\" (\"WhsCode\", \"WhsName\", \"BinActivat\") VALUES ('" + warehouse + "', 'Main', 'N')");
-            Gui.Application application = Open("WHSB" + binsAfterSave, "2");
-            application.Forms.Item("WHSB" + binsAfterSave).DataSources.DBDataSources.Item("OWHS").SetValue("WhsCode", 0, warehouse);
-            application.Forms.Item("WHSB" + binsAfterSave).DataSources.DBDataSources.Item("OWHS").SetValue("BinActivat", 0, binsAfterSave);
+            var user = new ClientUser();
+            Gui.Application application = user.Application;
+            // The warehouse as the program opens it, changed by the user.
+            Gui.Form form = application.OpenForm(Gui.BoFormObjectEnum.fo_Warehouses, "", warehouse);
+            form.DataSources.DBDataSources.Item("OWHS").SetValue("BinActivat", 0, binsAfterSave);
+            user.Do("set", form.UniqueID, "7", "Main " + binsAfterSave);
             bool? asked = null;
             // The client saves the warehouse between the add-on's before and after handlers.
             application.FormDataEvent += (ref Gui.BusinessObjectInfo info, out bool bubble) =>
@@ -69,28 +66,10 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
                 if (!info.BeforeAction) asked = (bool)typeof(CylaLia.ProcessForce.UI.Events.SAP.Warehouses.WarehousesDataEventHandler).GetField("RebuildMenu", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
             };
 
-            Press(application, "WHSB" + binsAfterSave);
+            user.Do("press", form.UniqueID, "1");
 
             Assert.Equal(rebuild, asked);
         }
-
-        private static Gui.Application Open(string uid, string mode)
-        {
-            var api = new Gui.SboGuiApi();
-            api.Connect("0");
-            Gui.Application application = api.GetApplication();
-            ConnectionHolder.Application = application;
-            Assembly.Load("CylaLia.ProcessForce.UI");
-            EventRegisterHelper.Register();
-            ItemEventRegister.RegisterAllEvents();
-            string xml = string.Format(WarehouseXml, uid, mode);
-            application.LoadBatchActions(ref xml);
-            return application;
-        }
-
-        private static void Press(Gui.Application application, string uid) =>
-            typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
-                .Invoke(null, new object[] { application, "press", new List<string> { uid, "1" } });
 
         private static void Sql(params string[] statements)
         {
