@@ -22,7 +22,7 @@ namespace CylaLia.ProcessForce.Tests.Pick
             var user = new ClientUser();
             var messages = new List<string>();
             user.Application.StatusBarEvent += (text, type) => messages.Add(type + " " + text);
-            user.Do("menu", "15883");
+            if (!user.Application.Menus.Item("15883").Checked) user.Do("menu", "15883");
             string form = user.Open("DORBEFEN_53");
             user.Do("set", form, "CpyFrom", "MOR_FG");
             user.Do("choose", form, "HidCFLBtn", "1");

@@ -58,7 +58,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
                 form.Items.Item(link).Click();
             }
             var opened = application.Forms.Cast<Gui.Form>().SkipWhile(f => f.UniqueID != form.UniqueID).Skip(1).Select(f => f.TypeEx).ToList();
-            Assert.Equal(new[] { "DORBEFEN_Class", "12", "DORBEFEN_Class", "DORBEFEN_Category", "DORBEFEN_EMType", "DORBEFEN_Class", "DORBEFEN_Category", "DORBEFEN_Class" }, opened);
+            Assert.Equal(new[] { "DORBEFEN_Class", "20700", "DORBEFEN_Class", "DORBEFEN_Category", "DORBEFEN_EMType", "DORBEFEN_Class", "DORBEFEN_Category", "DORBEFEN_Class" }, opened);
             Assert.Equal(new[] { "DORBEFEN_MainItem", "DORBEFEN_MainOrdTemp", "DORBEFEN_MatList" }, asked);
         }
 

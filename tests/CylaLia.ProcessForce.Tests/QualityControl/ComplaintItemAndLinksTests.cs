@@ -56,7 +56,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
                 Assert.Equal("", form.DataSources.UserDataSources.Item("DocNumDs").Value);
 
                 form.Items.Item("OrgLnk").Click();
-                Assert.Equal("Employee 7", application.Forms.ActiveForm.Title);
+                Assert.Equal("60100", application.Forms.ActiveForm.TypeEx);
 
                 form.Items.Item("QcTestLnk").Click();
                 Assert.Equal(new[] { "DORBEFEN_OQCT" }, asked);

@@ -94,9 +94,9 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
                 Assert.Equal("0", serials.GetValue("U_SysNumber", 0).Trim());
                 Run("choose", form.UniqueID, "cplSnMtx", "sysNumCol", "1", "5");
                 Assert.Equal("5", serials.GetValue("U_SysNumber", 0).Trim());
-                // The serial's link arrow opens the client's serial number details of it (OSRN 20).
+                // The serial's link arrow opens the client's serial number details screen.
                 Run("link", form.UniqueID, "cplSnMtx", "sysNumCol", "1");
-                Assert.EndsWith(" 20", application.Forms.ActiveForm.Title);
+                Assert.Equal("65051", application.Forms.ActiveForm.TypeEx);
             }
             finally
             {

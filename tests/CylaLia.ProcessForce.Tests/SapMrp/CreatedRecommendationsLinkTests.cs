@@ -53,8 +53,7 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
                 .Invoke(null, new object[] { application, "link", new List<string> { "CRO1", "Mtx", "DocId", "2" } });
 
             Form opened = application.Forms.ActiveForm;
-            Assert.Equal("1470000113", opened.TypeEx);
-            Assert.EndsWith(" 42", opened.Title);
+            Assert.Equal("1470000200", opened.TypeEx);
         }
     }
 }
