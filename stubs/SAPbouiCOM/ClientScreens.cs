@@ -70,6 +70,7 @@ namespace SAPbouiCOM
             new ClientScreen { Name = "MrpWizard", FormType = "65200", Menu = "MRP_WIZARD", Title = "MRP Wizard" },
             new ClientScreen { Name = "MrpSelectionCriteria", FormType = "65215", Menu = "MRP_SELECTION_CRITERIA", Title = "MRP Selection Criteria" },
             new ClientScreen { Name = "OrderRecommendation", FormType = "65217", Menu = "5942", Title = "Order Recommendation" },
+            new ClientScreen { Name = "IssueForProduction", FormType = "65213", Menu = "4371", Title = "Issue for Production", ObjectType = "60", KeyName = "DocEntry", Layout = "InventoryDocument", Header = "OIGE", Lines = new[] { "IGE1" } },
         };
 
         /// <summary>The client's serial numbers (21) and batch numbers (41) screens of a receiving document (goods receipt PO,
