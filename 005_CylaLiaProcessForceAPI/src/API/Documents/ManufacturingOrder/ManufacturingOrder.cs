@@ -2110,10 +2110,13 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
         /// <summary>
         /// The planned quantities of the material lines for the order's quantity: a line with a formula that gives a
         /// number takes it (a formula is arithmetic over the order's header fields, as the yield formulas are);
-        /// another line filled from the bill takes its quantity per piece times the order's quantity; other lines keep theirs.
+        /// another line takes its quantity per piece times the order's quantity: one filled from the bill here its bill
+        /// line's, one typed or read from the form its own quantity per the order's bill's quantity; other lines (an order
+        /// without a bill) keep theirs.
         /// </summary>
         public override void RecalcFormulas()
         {
+            IBillOfMaterial bom = string.IsNullOrEmpty(U_BOMCode) ? null : GetBillOfMaterials(U_BOMCode);
             foreach (ChildBeans lines in new ChildBeans[] { items, coproducts, scraps, phantoms })
             {
                 foreach (ChildBeans line in lines.Childs)
@@ -2128,6 +2131,10 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
                     else if (quantityPerPiece.TryGetValue(line, out perPiece))
                     {
                         line.FieldDictionary["U_Result"].Value = perPiece * U_Quantity;
+                    }
+                    else if (bom != null && bom.U_Quantity != 0)
+                    {
+                        line.FieldDictionary["U_Result"].Value = Convert.ToDouble(line.FieldDictionary["U_Quantity"].Value ?? 0d) / bom.U_Quantity * U_Quantity;
                     }
                 }
             }
