@@ -97,6 +97,23 @@ namespace SAPbouiCOM
             }
         }
 
+        /// <summary>The batches a screen of no object lists (its OBTN data source: Batch Management) written through the DI
+        /// stand-in's batch number details.</summary>
+        internal static void WriteBatches(Form form)
+        {
+            var batches = form.DataSources.DBDataSources.Find("OBTN");
+            if (batches == null) return;
+            foreach (var m in form.Items.All.Select(i => i.Specific).OfType<Matrix>()) m.FlushToDataSource();
+            var s = ClientScreens.ByObject("10000044");
+            foreach (var r in batches.Records)
+            {
+                var rec = Get(s, r["AbsEntry"].Trim());
+                foreach (var p in r.Where(p => rec.Row.ContainsKey(p.Key) && !string.Equals(p.Key, rec.KeyColumn, StringComparison.OrdinalIgnoreCase)))
+                    rec.Row[p.Key] = p.Value.Length > 0 ? p.Value : null;
+                Check(rec.Update());
+            }
+        }
+
         internal static void Delete(ClientScreen s, string key) => Check(Get(s, key).Remove());
 
         /// <summary>The keys of the records whose header fields match what the user typed in find mode, in key order.</summary>

@@ -28,6 +28,8 @@ namespace SAPbouiCOM
         internal bool OpensInFind;
         /// <summary>A button of the screen's own that runs the find, besides OK (1).</summary>
         internal string FindButton;
+        /// <summary>The report a selection criteria screen's OK opens (the screen's name); a report has no menu entry of its own.</summary>
+        internal string Report;
     }
 
     internal static class ClientScreens
@@ -70,6 +72,12 @@ namespace SAPbouiCOM
             new ClientScreen { Name = "MrpWizard", FormType = "65200", Menu = "MRP_WIZARD", Title = "MRP Wizard" },
             new ClientScreen { Name = "MrpSelectionCriteria", FormType = "65215", Menu = "MRP_SELECTION_CRITERIA", Title = "MRP Selection Criteria" },
             new ClientScreen { Name = "OrderRecommendation", FormType = "65217", Menu = "5942", Title = "Order Recommendation" },
+            new ClientScreen { Name = "BatchTransactionsSelection", FormType = "46", Menu = "BATCH_TRANSACTIONS_REPORT", Title = "Batch Number Transactions Report - Selection Criteria", Report = "BatchTransactionsReport" },
+            new ClientScreen { Name = "BatchTransactionsReport", FormType = "45", Title = "Batch Number Transactions Report" },
+            new ClientScreen { Name = "BatchManagement", FormType = "65271", Menu = "BATCH_MANAGEMENT", Title = "Batch Management" },
+            new ClientScreen { Name = "BinLocationContentListSelection", FormType = "1470000169", Menu = "BIN_LOCATION_CONTENT_LIST", Title = "Bin Location Content List - Selection Criteria", Report = "BinLocationContentList" },
+            new ClientScreen { Name = "BinLocationContentList", FormType = "1470000164", Title = "Bin Location Content List" },
+            new ClientScreen { Name = "ChangeLog", FormType = "285", Menu = "CHANGE_LOG", Title = "Change Log" },
         };
 
         /// <summary>The client's serial numbers (21) and batch numbers (41) screens of a receiving document (goods receipt PO,
@@ -121,7 +129,50 @@ namespace SAPbouiCOM
             if (typed.DataBind.Alias == "Quantity" && Bound("InvQty") is string inv) m.SetCellValue(inv, row, m.CellValue(typed.UniqueID, row));
         }
 
-        internal static ClientScreen ByMenu(string uid) => All.FirstOrDefault(s => s.Menu == uid);
+        internal static ClientScreen ByMenu(string uid) => All.FirstOrDefault(s => s.Menu != null && s.Menu == uid);
+
+        /// <summary>The report a selection criteria screen's OK opens.</summary>
+        internal static ClientScreen ReportOf(Form form) =>
+            All.FirstOrDefault(r => r.Name == All.FirstOrDefault(s => s.FormType == form.TypeEx)?.Report);
+
+        /// <summary>Batch Management: choosing an item's row (matrix 35) lists that item's batches (matrix 3).</summary>
+        internal static void RowChosen(Form form, Item item, int row)
+        {
+            if (form.TypeEx != "65271" || item.UniqueID != "35") return;
+            var conditions = new Conditions();
+            var c = conditions.Add();
+            c.Alias = "ItemCode";
+            c.Operation = BoConditionOperation.co_EQUAL;
+            c.CondVal = ((Matrix)item.Specific).CellValue("5", row);
+            form.DataSources.DBDataSources.Item("OBTN").Query(conditions);
+            ((Matrix)form.Items.Item("3").Specific).LoadFromDataSource();
+        }
+
+        /// <summary>The change log of the record on the screen active before it: the form data load before (a handler may
+        /// stop it), the instances the object's log table holds of the record, the load after.</summary>
+        private static void History(Form form, Form source)
+        {
+            string type = source?.BusinessObject?.Type, key = source?.BusinessObject?.Key;
+            if (string.IsNullOrEmpty(type)) return;
+            form.SetBusinessObject(type);
+            var info = new BusinessObjectInfo { FormUID = form.UniqueID, FormTypeEx = form.TypeEx, EventType = BoEventTypes.et_FORM_DATA_LOAD, BeforeAction = true, Type = type, ObjectKey = Udo.ObjectKeyXml(form, key) };
+            if (!form.App.RaiseFormDataEvent(info))
+            {
+                Client.Print("REFUSED: FORM_DATA_LOAD " + form.UniqueID);
+                return;
+            }
+            var log = Db.Query("SELECT \"LogTable\" FROM \"OUDO\" WHERE \"Code\" = @p0 AND \"CanLog\" = 'Y'", type).Rows.Select(r => Values.ToText(r[0])).FirstOrDefault();
+            var matrix = (Matrix)form.Items.Item("3").Specific;
+            if (!string.IsNullOrEmpty(log) && !string.IsNullOrEmpty(key) && UdoTables.Of(type) is UdoTables u)
+                foreach (var r in Db.Query("SELECT \"LogInst\", " + Db.Quote(u.Key) + " FROM " + Db.Quote("@" + log) + " WHERE " + Db.Quote(u.Key) + " = @p0 ORDER BY 1",
+                    u.IsDocument ? (object)int.Parse(key) : key).Rows)
+                {
+                    matrix.AddRow();
+                    matrix.SetCellWithoutValidation(matrix.RowCount, "1", Values.ToText(r[0]));
+                    matrix.SetCellWithoutValidation(matrix.RowCount, "2", Values.ToText(r[1]));
+                }
+            form.App.RaiseFormDataEvent(new BusinessObjectInfo { FormUID = form.UniqueID, FormTypeEx = form.TypeEx, EventType = BoEventTypes.et_FORM_DATA_LOAD, ActionSuccess = true, Type = type, ObjectKey = info.ObjectKey });
+        }
 
         internal static ClientScreen ByObject(string objectType) => All.FirstOrDefault(s => s.ObjectType != null && s.ObjectType == objectType);
 
@@ -132,7 +183,7 @@ namespace SAPbouiCOM
         /// <summary>The screens' entries in the client's menu (an entry the client already lists takes the screen's title).</summary>
         internal static void Build(Application app, MenuItem modules)
         {
-            foreach (var s in All)
+            foreach (var s in All.Where(s => s.Menu != null))
             {
                 if (app.Menus.Exists(s.Menu)) app.Menus.Item(s.Menu).String = s.Title;
                 else modules.SubMenus.AddEx(new MenuCreationParams { UniqueID = s.Menu, String = s.Title, Type = BoMenuType.mt_STRING });
@@ -156,6 +207,7 @@ namespace SAPbouiCOM
         /// <summary>Opens the screen from its layout (load events before and after); with a key, that record is loaded.</summary>
         internal static Form Open(Application app, ClientScreen s, string key = null)
         {
+            var source = app.Forms.Active;
             var path = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "ClientScreens", (s.Layout ?? s.Name) + ".xml");
             var root = XElement.Parse(File.ReadAllText(path));
             var x = root.Descendants("form").First();
@@ -167,6 +219,10 @@ namespace SAPbouiCOM
                 x.SetAttributeValue("mode", (int)(s.OpensInFind && string.IsNullOrEmpty(key) ? BoFormMode.fm_FIND_MODE : BoFormMode.fm_ADD_MODE));
             var form = FormXml.LoadForms(app, root.ToString(), null).FirstOrDefault();
             if (form != null && !form.Closed && s.ObjectType != null && !string.IsNullOrEmpty(key)) FormData.Load(form, key);
+            // A matrix of a data table shows the rows of its query (the stand-in's plain query of a report).
+            foreach (var m in form?.Items.All.Select(i => i.Specific).OfType<Matrix>().Where(m => m.Columns.All.Any(c => c.DataBind.ToDataTable)) ?? Enumerable.Empty<Matrix>())
+                m.LoadFromDataSource();
+            if (form != null && !form.Closed && s.Name == "ChangeLog") History(form, source);
             return form;
         }
     }

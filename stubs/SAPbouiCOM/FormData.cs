@@ -120,13 +120,22 @@ namespace SAPbouiCOM
             return true;
         }
 
-        /// <summary>A client screen of no object (General Settings): the form data update events before and after; the
-        /// client's own settings are kept by no table here.</summary>
+        /// <summary>A client screen of no object (General Settings, Batch Management): the form data update events before and
+        /// after; the client's own settings are kept by no table here, the batches Batch Management lists are written.</summary>
         private static bool Settings(Form form)
         {
             if (!form.App.RaiseFormDataEvent(Info(form, BoEventTypes.et_FORM_DATA_UPDATE, true, null)))
             {
                 Client.Print("REFUSED: " + UserActions.Name(BoEventTypes.et_FORM_DATA_UPDATE) + " " + form.UniqueID);
+                return false;
+            }
+            try
+            {
+                ClientRecords.WriteBatches(form);
+            }
+            catch (ComException e)
+            {
+                form.App.StatusBar.Show(e.Message, BoStatusBarMessageType.smt_Error);
                 return false;
             }
             form.App.RaiseFormDataEvent(Info(form, BoEventTypes.et_FORM_DATA_UPDATE, false, null, true));

@@ -157,6 +157,8 @@ namespace SAPbouiCOM
             Raise(form, BoEventTypes.et_ITEM_PRESSED, false, uid, success: success);
             if (uid == "2" && item.Specific is Button && !form.Closed)
                 FormModes.CloseForm(form, raiseBefore: true);
+            else if (uid == "1" && item.Specific is Button && success && ClientScreens.ReportOf(form) is ClientScreen report)
+                ClientScreens.Open(form.App, report);
             else if (uid == "1" && item.Specific is Button && success && modeBefore == BoFormMode.fm_OK_MODE)
                 FormModes.CloseForm(form, raiseBefore: true);
         }
@@ -255,6 +257,7 @@ namespace SAPbouiCOM
                 string header = m.Columns.Count > 0 ? m.Columns.Item(0).UniqueID : string.Empty;
                 if (!Raise(form, BoEventTypes.et_CLICK, true, item.UniqueID, header, row)) return;
                 m.SelectRow(row, true, false);
+                ClientScreens.RowChosen(form, item, row);
                 Raise(form, BoEventTypes.et_CLICK, false, item.UniqueID, header, row);
                 if (Raise(form, BoEventTypes.et_ITEM_PRESSED, true, item.UniqueID, header, row))
                     Raise(form, BoEventTypes.et_ITEM_PRESSED, false, item.UniqueID, header, row);
@@ -278,7 +281,10 @@ namespace SAPbouiCOM
             var form = item.Form;
             if (!Raise(form, BoEventTypes.et_CLICK, true, item.UniqueID, col, row)) return;
             if (item.Specific is Matrix m && m.SelectionMode != BoMatrixSelect.ms_None && row >= 1 && row <= m.RowCount)
+            {
                 m.SelectRow(row, true, false);
+                ClientScreens.RowChosen(form, item, row);
+            }
             if (item.Specific is Grid g && g.SelectionMode != BoMatrixSelect.ms_None && row >= 0)
             {
                 g.Rows.SelectedRows.Clear();
