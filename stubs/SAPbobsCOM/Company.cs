@@ -146,6 +146,9 @@ namespace SAPbobsCOM
                 case BoObjectTypes.oStockTransferDraft:
                 case BoObjectTypes.oInventoryTransferRequest: return new StockTransfer(this, Object);
                 case BoObjectTypes.oMaterialRevaluation: return new MaterialRevaluation(this);
+                case InventoryCountingDocument.Counting:
+                case InventoryCountingDocument.Posting:
+                case InventoryCountingDocument.OpeningBalance: return new InventoryCountingDocument(this, Object);
                 case BoObjectTypes.oJournalEntries: return new JournalEntries(this);
                 case BoObjectTypes.oChooseFromList: return new ChooseFromList(this);
                 case BoObjectTypes.oUserPermissionTree: return new UserPermissionTree(this);

@@ -200,13 +200,16 @@ CREATE TABLE IF NOT EXISTS "WOR1" ("DocEntry" integer NOT NULL, "LineNum" intege
 CREATE TABLE IF NOT EXISTS "OMRV" ("DocEntry" integer PRIMARY KEY, "DocNum" integer, "DocDate" timestamp, "Comments" text, "RevalType" char(1), "ObjType" varchar(20) DEFAULT '162', "TransId" integer);
 CREATE TABLE IF NOT EXISTS "MRV1" ("DocEntry" integer NOT NULL, "LineNum" integer NOT NULL, "ItemCode" varchar(50), "Price" numeric(21,6), "WhsCode" varchar(8), PRIMARY KEY ("DocEntry", "LineNum"));
 
--- Inventory counting and posting
+-- Inventory counting, posting and opening balance
 CREATE TABLE IF NOT EXISTS "OINC" ("DocEntry" integer PRIMARY KEY, "DocNum" integer, "Series" integer, "CountDate" timestamp, "Status" char(1) DEFAULT 'O', "Remarks" text, "UserSign" integer);
 CREATE TABLE IF NOT EXISTS "INC1" ("DocEntry" integer NOT NULL, "LineNum" integer NOT NULL, "ItemCode" varchar(50), "WhsCode" varchar(8), "InWhsQty" numeric(21,6),
   "CountQty" numeric(21,6), "Counted" char(1) DEFAULT 'N', "BinEntry" integer, PRIMARY KEY ("DocEntry", "LineNum"));
 CREATE TABLE IF NOT EXISTS "OIQR" ("DocEntry" integer PRIMARY KEY, "DocNum" integer, "Series" integer, "DocDate" timestamp, "Remarks" text, "UserSign" integer);
 CREATE TABLE IF NOT EXISTS "IQR1" ("DocEntry" integer NOT NULL, "LineNum" integer NOT NULL, "ItemCode" varchar(50), "WhsCode" varchar(8), "InWhsQty" numeric(21,6),
   "CountQty" numeric(21,6), "Quantity" numeric(21,6), "Price" numeric(21,6), "BaseType" integer, "BaseEntry" integer, "BaseLine" integer, PRIMARY KEY ("DocEntry", "LineNum"));
+CREATE TABLE IF NOT EXISTS "OIQI" ("DocEntry" integer PRIMARY KEY, "DocNum" integer, "Series" integer, "DocDate" timestamp, "Remarks" text, "UserSign" integer);
+CREATE TABLE IF NOT EXISTS "IQI1" ("DocEntry" integer NOT NULL, "LineNum" integer NOT NULL, "ItemCode" varchar(50), "WhsCode" varchar(8), "Quantity" numeric(21,6),
+  "Price" numeric(21,6), PRIMARY KEY ("DocEntry", "LineNum"));
 
 -- MRP recommendations
 CREATE TABLE IF NOT EXISTS "ORCM" ("DocEntry" integer PRIMARY KEY, "ItemCode" varchar(50), "Quantity" numeric(21,6), "DueDate" timestamp, "Warehouse" varchar(8),

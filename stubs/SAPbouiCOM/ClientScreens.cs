@@ -70,10 +70,13 @@ namespace SAPbouiCOM
             new ClientScreen { Name = "MrpWizard", FormType = "65200", Menu = "MRP_WIZARD", Title = "MRP Wizard" },
             new ClientScreen { Name = "MrpSelectionCriteria", FormType = "65215", Menu = "MRP_SELECTION_CRITERIA", Title = "MRP Selection Criteria" },
             new ClientScreen { Name = "OrderRecommendation", FormType = "65217", Menu = "5942", Title = "Order Recommendation" },
+            new ClientScreen { Name = "InventoryCounting", FormType = "1474000001", Menu = "INVENTORY_COUNTING", Title = "Inventory Counting", ObjectType = "1470000065", KeyName = "DocumentEntry", Header = "OINC", Lines = new[] { "INC1" } },
+            new ClientScreen { Name = "InventoryPosting", FormType = "1474000006", Menu = "INVENTORY_POSTING", Title = "Inventory Posting", ObjectType = "10000071", KeyName = "DocumentEntry", Header = "OIQR", Lines = new[] { "IQR1" } },
+            new ClientScreen { Name = "InventoryOpeningBalance", FormType = "1474000005", Menu = "INVENTORY_OPENING_BALANCE", Title = "Inventory Opening Balance", ObjectType = "310000001", KeyName = "DocumentEntry", Header = "OIQI", Lines = new[] { "IQI1" } },
         };
 
         /// <summary>The client's serial numbers (21) and batch numbers (41) screens of a receiving document (goods receipt PO,
-        /// A/P invoice, goods receipt) in add mode, for its lines of serial (else batch) managed items: they open on the
+        /// A/P invoice, goods receipt, inventory opening balance) in add mode, for its lines of serial (else batch) managed items: they open on the
         /// document's Add, which waits for the screen's OK, and on Ctrl+Tab in a line (SendKeys); SBDR holds each line's
         /// item, quantity, numbers made, line and warehouse.</summary>
         internal static readonly ClientScreen SerialNumbers = new ClientScreen { Name = "SerialNumbers", FormType = "21", Title = "Serial Number Selection" };
@@ -86,7 +89,7 @@ namespace SAPbouiCOM
         internal static Form OpenNumbers(Application app, Form document)
         {
             var s = Of(document);
-            if (s == null || !new[] { "143", "141", "721" }.Contains(s.FormType) || document.Mode != BoFormMode.fm_ADD_MODE) return null;
+            if (s == null || !new[] { "143", "141", "721", "1474000005" }.Contains(s.FormType) || document.Mode != BoFormMode.fm_ADD_MODE) return null;
             foreach (var m in document.Items.All.Select(i => i.Specific).OfType<Matrix>()) m.FlushToDataSource();
             var lines = document.DataSources.DBDataSources.Item(s.Lines[0]);
             foreach (var (screen, managed, matrix) in new[] { (SerialNumbers, "ManSerNum", "43"), (BatchNumbers, "ManBtchNum", "35") })
