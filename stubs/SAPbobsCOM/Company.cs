@@ -140,6 +140,7 @@ namespace SAPbobsCOM
                 case BoObjectTypes.oCustomerEquipmentCards:
                 case ClientMasterRecord.BatchNumberDetails:
                 case ClientMasterRecord.SerialNumberDetails: return new ClientMasterRecord(this, Object);
+                case BlanketAgreements.ObjectType: return new BlanketAgreements(this);
                 case BoObjectTypes.oProductTrees: return new ProductTrees(this);
                 case BoObjectTypes.oProductionOrders: return new ProductionOrders(this);
                 case BoObjectTypes.oStockTransfer:

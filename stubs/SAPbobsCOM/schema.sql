@@ -94,7 +94,7 @@ CREATE TABLE IF NOT EXISTS "OCLG" ("ClgCode" integer PRIMARY KEY, "CardCode" var
   "DocType" varchar(20), "DocEntry" varchar(11), "UserSign" integer);
 CREATE TABLE IF NOT EXISTS "OAT1" ("AgrNo" integer NOT NULL, "AgrLineNum" integer NOT NULL, "ItemCode" varchar(50), "PlanQty" numeric(21,6), "UnitPrice" numeric(21,6),
   "Currency" varchar(3), PRIMARY KEY ("AgrNo", "AgrLineNum"));
-CREATE TABLE IF NOT EXISTS "OOAT" ("AbsID" integer PRIMARY KEY, "Number" varchar(30), "Series" integer, "BpCode" varchar(15), "Status" char(1), "StartDate" timestamp, "EndDate" timestamp);
+CREATE TABLE IF NOT EXISTS "OOAT" ("AbsID" integer PRIMARY KEY, "Number" integer, "Series" integer, "BpCode" varchar(15), "Status" char(1), "StartDate" timestamp, "EndDate" timestamp);
 
 -- Items, warehouses, batches and serials ---------------------------------------------------------
 CREATE TABLE IF NOT EXISTS "OITB" ("ItmsGrpCod" integer PRIMARY KEY, "ItmsGrpNam" varchar(100), "Locked" char(1) DEFAULT 'N', "BalInvntAc" varchar(15), "ExpensesAc" varchar(15));
@@ -407,7 +407,7 @@ INSERT INTO "NNM1" ("Series", "SeriesName", "ObjectCode")
   SELECT (SELECT COALESCE(MAX("Series"), 0) FROM "NNM1") + ROW_NUMBER() OVER (ORDER BY v.n), 'Primary', v.code
   FROM (VALUES ('13', 1), ('14', 2), ('15', 3), ('16', 4), ('17', 5), ('18', 6), ('19', 7), ('20', 8), ('21', 9), ('22', 10),
     ('23', 11), ('59', 12), ('60', 13), ('67', 14), ('112', 15), ('163', 16), ('164', 17), ('165', 18), ('166', 19),
-    ('540000006', 20), ('1250000001', 21), ('1470000113', 22)) v(code, n)
+    ('540000006', 20), ('1250000001', 21), ('1470000113', 22), ('1250000025', 23)) v(code, n)
   WHERE NOT EXISTS (SELECT 1 FROM "NNM1" WHERE "ObjectCode" = v.code);
 INSERT INTO "ONNM" ("ObjectCode", "DfltSeries") SELECT "ObjectCode", MIN("Series") FROM "NNM1" WHERE "SeriesName" = 'Primary' GROUP BY "ObjectCode"
   ON CONFLICT DO NOTHING;
@@ -415,6 +415,10 @@ INSERT INTO "ONNM" ("ObjectCode", "DfltSeries") SELECT "ObjectCode", MIN("Series
 ALTER TABLE "OITM" ADD COLUMN IF NOT EXISTS "SalesUnit" varchar(100);
 -- Whether a blanket agreement's own prices are used (the order recommendations read it with the agreements that fit a line).
 ALTER TABLE "OOAT" ADD COLUMN IF NOT EXISTS "UseDiscnt" char(1) DEFAULT 'N';
+-- A blanket agreement's number is a whole number, as the client keeps it.
+DROP VIEW IF EXISTS ooat;
+ALTER TABLE "OOAT" ALTER COLUMN "Number" TYPE integer USING NULLIF("Number"::text, '')::integer;
+CREATE OR REPLACE VIEW ooat AS SELECT * FROM "OOAT";
 -- An item's 64 properties (QryGroup1..QryGroup64, Y/N), which the item property filters of the selection screens test.
 DO $$
 BEGIN

@@ -70,6 +70,12 @@ namespace SAPbouiCOM
             new ClientScreen { Name = "MrpWizard", FormType = "65200", Menu = "MRP_WIZARD", Title = "MRP Wizard" },
             new ClientScreen { Name = "MrpSelectionCriteria", FormType = "65215", Menu = "MRP_SELECTION_CRITERIA", Title = "MRP Selection Criteria" },
             new ClientScreen { Name = "OrderRecommendation", FormType = "65217", Menu = "5942", Title = "Order Recommendation" },
+            new ClientScreen { Name = "SalesBlanketAgreement", FormType = "1250000100", Menu = "SALES_BLANKET_AGREEMENT", Title = "Blanket Agreement", ObjectType = "1250000025", KeyName = "AgreementNo", Layout = "BlanketAgreement", Header = "OOAT", Lines = new[] { "OAT1" } },
+            new ClientScreen { Name = "PurchaseBlanketAgreement", FormType = "1250000102", Menu = "PURCHASE_BLANKET_AGREEMENT", Title = "Blanket Agreement", ObjectType = "1250000025", KeyName = "AgreementNo", Layout = "BlanketAgreement", Header = "OOAT", Lines = new[] { "OAT1" } },
+            new ClientScreen { Name = "CompanyDetails", FormType = "136", Menu = "COMPANY_DETAILS", Title = "Company Details" },
+            new ClientScreen { Name = "Projects", FormType = "711", Menu = "PROJECTS", Title = "Projects - Setup", Header = "OPRJ" },
+            new ClientScreen { Name = "Departments", FormType = "942", Menu = "DEPARTMENTS", Title = "Departments - Setup" },
+            new ClientScreen { Name = "Branches", FormType = "943", Menu = "BRANCHES", Title = "Branches - Setup" },
         };
 
         /// <summary>The client's serial numbers (21) and batch numbers (41) screens of a receiving document (goods receipt PO,
@@ -167,6 +173,12 @@ namespace SAPbouiCOM
                 x.SetAttributeValue("mode", (int)(s.OpensInFind && string.IsNullOrEmpty(key) ? BoFormMode.fm_FIND_MODE : BoFormMode.fm_ADD_MODE));
             var form = FormXml.LoadForms(app, root.ToString(), null).FirstOrDefault();
             if (form != null && !form.Closed && s.ObjectType != null && !string.IsNullOrEmpty(key)) FormData.Load(form, key);
+            // A setup screen of no object (Projects) lists its table's records in its matrix.
+            if (form != null && !form.Closed && s.ObjectType == null && s.Header != null)
+            {
+                form.DataSources.DBDataSources.Item(s.Header).Query();
+                foreach (var m in form.Items.All.Select(i => i.Specific).OfType<Matrix>()) m.LoadFromDataSource();
+            }
             return form;
         }
     }
