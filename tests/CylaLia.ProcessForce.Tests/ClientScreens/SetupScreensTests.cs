@@ -1,0 +1,40 @@
+// The client's setup screens the add-on serves, opened from the stand-in client's menu: the OK of Company Details
+// builds the add-on's menus again; a right click on a project of Projects - Setup remembers its row for the check of
+// the project's removal.
+using CylaLia.Core.UI.Tools;
+using CylaLia.ProcessForce.Tests.API;
+using SAPbobsCOM;
+using Xunit;
+
+namespace CylaLia.ProcessForce.Tests.ClientScreens
+{
+    public class SetupScreensTests
+    {
+        [Fact]
+        public void CompanyDetailsOkBuildsTheAddOnsMenusAgain()
+        {
+            FreshDatabase.Make("sbo_test_clientscreens_cmpdet");
+            var user = new ClientUser();
+            Assert.False(user.Application.Menus.Exists("DORBEFEN_MENU"));
+
+            user.Do("menu", "COMPANY_DETAILS");
+            user.Do("press", "136", "1");
+
+            Assert.True(user.Application.Menus.Exists("DORBEFEN_MENU"));
+        }
+
+        [Fact]
+        public void ARightClickOnAProjectRemembersItsRow()
+        {
+            Company company = FreshDatabase.Make("sbo_test_clientscreens_prj");
+            ClientUser.Rows(company, "INSERT INTO \"OPRJ\" (\"PrjCode\", \"PrjName\") VALUES ('P1', 'One'), ('P2', 'Two')");
+            var user = new ClientUser();
+
+            user.Do("menu", "PROJECTS");
+            user.Do("rclick", "711", "3", "PrjCode", "2");
+
+            Assert.Equal(2, FormDataHolder.GetResource("711", "RowClicked"));
+            company.Disconnect();
+        }
+    }
+}
