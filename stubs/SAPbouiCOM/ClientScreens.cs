@@ -82,6 +82,12 @@ namespace SAPbouiCOM
             new ClientScreen { Name = "InventoryCounting", FormType = "1474000001", Menu = "INVENTORY_COUNTING", Title = "Inventory Counting", ObjectType = "1470000065", KeyName = "DocumentEntry", Header = "OINC", Lines = new[] { "INC1" } },
             new ClientScreen { Name = "InventoryPosting", FormType = "1474000006", Menu = "INVENTORY_POSTING", Title = "Inventory Posting", ObjectType = "10000071", KeyName = "DocumentEntry", Header = "OIQR", Lines = new[] { "IQR1" } },
             new ClientScreen { Name = "InventoryOpeningBalance", FormType = "1474000005", Menu = "INVENTORY_OPENING_BALANCE", Title = "Inventory Opening Balance", ObjectType = "310000001", KeyName = "DocumentEntry", Header = "OIQI", Lines = new[] { "IQI1" } },
+            new ClientScreen { Name = "SalesBlanketAgreement", FormType = "1250000100", Menu = "SALES_BLANKET_AGREEMENT", Title = "Blanket Agreement", ObjectType = "1250000025", KeyName = "AgreementNo", Layout = "BlanketAgreement", Header = "OOAT", Lines = new[] { "OAT1" } },
+            new ClientScreen { Name = "PurchaseBlanketAgreement", FormType = "1250000102", Menu = "PURCHASE_BLANKET_AGREEMENT", Title = "Blanket Agreement", ObjectType = "1250000025", KeyName = "AgreementNo", Layout = "BlanketAgreement", Header = "OOAT", Lines = new[] { "OAT1" } },
+            new ClientScreen { Name = "CompanyDetails", FormType = "136", Menu = "COMPANY_DETAILS", Title = "Company Details" },
+            new ClientScreen { Name = "Projects", FormType = "711", Menu = "PROJECTS", Title = "Projects - Setup", Header = "OPRJ" },
+            new ClientScreen { Name = "Departments", FormType = "942", Menu = "DEPARTMENTS", Title = "Departments - Setup" },
+            new ClientScreen { Name = "Branches", FormType = "943", Menu = "BRANCHES", Title = "Branches - Setup" },
         };
 
         /// <summary>The client's serial numbers (21) and batch numbers (41) screens of a receiving document (goods receipt PO,
@@ -227,6 +233,12 @@ namespace SAPbouiCOM
             foreach (var m in form?.Items.All.Select(i => i.Specific).OfType<Matrix>().Where(m => m.Columns.All.Any(c => c.DataBind.ToDataTable)) ?? Enumerable.Empty<Matrix>())
                 m.LoadFromDataSource();
             if (form != null && !form.Closed && s.Name == "ChangeLog") History(form, source);
+            // A setup screen of no object (Projects) lists its table's records in its matrix.
+            if (form != null && !form.Closed && s.ObjectType == null && s.Header != null)
+            {
+                form.DataSources.DBDataSources.Item(s.Header).Query();
+                foreach (var m in form.Items.All.Select(i => i.Specific).OfType<Matrix>()) m.LoadFromDataSource();
+            }
             return form;
         }
     }
