@@ -119,7 +119,7 @@ namespace SAPbouiCOM
         /// <summary>Ctrl+Tab in a document's line opens the client's serial or batch numbers screen of its lines.</summary>
         public void SendKeys(string Keys)
         {
-            if (Keys == "^{TAB}" && forms.Active is Form form) ClientScreens.OpenNumbers(this, form);
+            if (Keys == "^{TAB}" && forms.Active is Form form) ClientNumbers.Open(this, form, false);
         }
 
         public void RemoveWindowsMessage(BoWindowsMessageType Msg, bool All = true)

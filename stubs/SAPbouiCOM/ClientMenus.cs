@@ -48,7 +48,7 @@ namespace SAPbouiCOM
             modules.SubMenus.AddEx(new MenuCreationParams { UniqueID = "4352", String = "Production", Type = BoMenuType.mt_POPUP });
             // Client screens and module menus the add-on names by number (it opens them or hangs its entries there).
             foreach (var uid in new[] { "1300", "1611", "1763", "2563", "3073", "4353", "4358", "4369", "4370", "4371", "43542",
-                "4876", "5377", "5890", "5896", "5907", "8578", "12034", "12290", PickersDisplay })
+                "4876", "5377", "5890", "5896", "5907", "5946", "6034", "8578", "12034", "12290", PickersDisplay })
                 if (!root.Exists(uid))
                     modules.SubMenus.AddEx(new MenuCreationParams { UniqueID = uid, String = "Client menu " + uid, Type = BoMenuType.mt_STRING });
             BuildClientScreens(app, modules);
@@ -169,6 +169,8 @@ namespace SAPbouiCOM
         {
             if (ClientScreens.ByMenu(uid) is ClientScreen screen)
                 ClientScreens.Open(app, screen);
+            if (ClientNumbers.Menus.Contains(uid) && app.Forms.Active is Form document)
+                ClientNumbers.Open(app, document, false);
             if (uid != UserDefinedFieldsManagement)
                 return;
             var form = app.Forms.Create(null, UserDefinedFieldsManagementForm);

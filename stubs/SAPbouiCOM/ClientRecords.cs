@@ -57,7 +57,9 @@ namespace SAPbouiCOM
         {
             var rec = New(s);
             Fill(form, s, rec);
+            ClientNumbers.Into(form, rec, s.Lines.FirstOrDefault());
             Check(rec.Add());
+            ClientNumbers.Added(form);
             return Db.Company.GetNewObjectKey();
         }
 

@@ -72,45 +72,6 @@ namespace SAPbouiCOM
             new ClientScreen { Name = "OrderRecommendation", FormType = "65217", Menu = "5942", Title = "Order Recommendation" },
         };
 
-        /// <summary>The client's serial numbers (21) and batch numbers (41) screens of a receiving document (goods receipt PO,
-        /// A/P invoice, goods receipt) in add mode, for its lines of serial (else batch) managed items: they open on the
-        /// document's Add, which waits for the screen's OK, and on Ctrl+Tab in a line (SendKeys); SBDR holds each line's
-        /// item, quantity, numbers made, line and warehouse.</summary>
-        internal static readonly ClientScreen SerialNumbers = new ClientScreen { Name = "SerialNumbers", FormType = "21", Title = "Serial Number Selection" };
-
-        internal static readonly ClientScreen BatchNumbers = new ClientScreen { Name = "BatchNumbers", FormType = "41", Title = "Batch Number Setup" };
-
-        /// <summary>The serial or batch numbers screens opened on a document's Add, with the document each adds on its OK.</summary>
-        internal static readonly Dictionary<Form, Form> AddingWithNumbers = new Dictionary<Form, Form>();
-
-        internal static Form OpenNumbers(Application app, Form document)
-        {
-            var s = Of(document);
-            if (s == null || !new[] { "143", "141", "721" }.Contains(s.FormType) || document.Mode != BoFormMode.fm_ADD_MODE) return null;
-            foreach (var m in document.Items.All.Select(i => i.Specific).OfType<Matrix>()) m.FlushToDataSource();
-            var lines = document.DataSources.DBDataSources.Item(s.Lines[0]);
-            foreach (var (screen, managed, matrix) in new[] { (SerialNumbers, "ManSerNum", "43"), (BatchNumbers, "ManBtchNum", "35") })
-            {
-                var rows = Enumerable.Range(0, lines.Size).Where(i => Db.Query("SELECT 1 FROM \"OITM\" WHERE \"ItemCode\" = @p0 AND \"" + managed + "\" = 'Y'",
-                    lines.GetValue("ItemCode", i).Trim()).Rows.Count > 0).ToList();
-                if (rows.Count == 0) continue;
-                var form = Open(app, screen);
-                var sbdr = form.DataSources.DBDataSources.Item("SBDR");
-                sbdr.Clear();
-                foreach (var i in rows)
-                {
-                    sbdr.InsertRecord(sbdr.Size);
-                    foreach (var (to, from) in new[] { ("ItemCode", "ItemCode"), ("DocQuan", "Quantity"), ("LineNum", "LineNum"), ("WhseCode", "WhsCode") })
-                        sbdr.SetValue(to, sbdr.Size - 1, lines.GetValue(from, i));
-                    sbdr.SetValue("TotalCreat", sbdr.Size - 1, "0");
-                }
-                ((Matrix)form.Items.Item(matrix).Specific).LoadFromDataSource();
-                ((Matrix)form.Items.Item("3").Specific).AddRow();
-                return form;
-            }
-            return null;
-        }
-
         /// <summary>What the client fills in a document's line as a user types it: its line number, and its quantity in
         /// inventory units (the layouts have no unit of measure, so one unit each).</summary>
         internal static void LineTyped(Form form, Matrix m, Column typed, int row)

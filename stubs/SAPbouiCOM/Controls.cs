@@ -184,6 +184,15 @@ namespace SAPbouiCOM
         public bool SuppressZeros { get; set; }
         public int TabOrder { get; set; }
 
+        /// <summary>The click of a matrix cell's edit text (its cell's click), else of its item.</summary>
+        internal Action<BoCellClickType> CellClick;
+
+        public void Click(BoCellClickType ClickType = BoCellClickType.ct_Regular)
+        {
+            if (CellClick != null) CellClick(ClickType);
+            else Item.Click(ClickType);
+        }
+
         /// <summary>Whether the edit text has the focus; setting it true moves the focus there.</summary>
         public bool Active
         {

@@ -13,22 +13,13 @@ namespace SAPbouiCOM
         internal static bool Ok(Form form)
         {
             var bo = form.BusinessObject;
-            if (ClientScreens.AddingWithNumbers.TryGetValue(form, out var document))
-            {
-                var added = document.Closed || Ok(document);
-                ClientScreens.AddingWithNumbers.Remove(form);
-                return added;
-            }
+            if (ClientNumbers.Ok(form) is bool numbers) return numbers;
             switch (form.Mode)
             {
                 case BoFormMode.fm_ADD_MODE:
                     if (bo == null) return true;
-                    if (!ClientScreens.AddingWithNumbers.Any(p => p.Value == form && !p.Key.Closed) && ClientScreens.OpenNumbers(form.App, form) is Form numbers)
-                    {
-                        ClientScreens.AddingWithNumbers[numbers] = form;
-                        return false;
-                    }
-                    return Save(form, BoEventTypes.et_FORM_DATA_ADD);
+                    if (ClientNumbers.Waiting(form) || ClientNumbers.Open(form.App, form, true) != null) return false;
+                    return AddDocument(form);
                 case BoFormMode.fm_UPDATE_MODE:
                     if (bo == null)
                     {
@@ -71,6 +62,9 @@ namespace SAPbouiCOM
             }
             return form.DataSources.DBDataSources.All.FirstOrDefault();
         }
+
+        /// <summary>Adds the record of a form in add mode (a document whose numbers screens are done).</summary>
+        internal static bool AddDocument(Form form) => Save(form, BoEventTypes.et_FORM_DATA_ADD);
 
         private static bool Save(Form form, BoEventTypes type)
         {

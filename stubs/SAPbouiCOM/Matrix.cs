@@ -159,6 +159,7 @@ namespace SAPbouiCOM
             if (!bMultiSelect) selected.Clear();
             if (bSelect) selected.Add(lRow);
             else selected.Remove(lRow);
+            if (bSelect) ClientNumbers.Selected(this, lRow);
         }
 
         public void ClearSelections() => selected.Clear();
@@ -377,7 +378,7 @@ namespace SAPbouiCOM
         {
             var item = matrix.Item;
             Func<string> get = () => row == 0 ? string.Empty : matrix.CellValue(UniqueID, row);
-            Action<string> set = v => { if (row != 0) matrix.SetCellValue(UniqueID, row, v); };
+            Action<string> set = v => { if (row != 0) { matrix.SetCellValue(UniqueID, row, v); ClientNumbers.Typed(matrix, row, v); } };
             switch (Type)
             {
                 case BoFormItemTypes.it_COMBO_BOX:
@@ -391,7 +392,7 @@ namespace SAPbouiCOM
                 case BoFormItemTypes.it_PICTURE:
                     return new PictureBox(item);
             }
-            var edit = new EditText(item) { ChooseFromListUID = ChooseFromListUID, ChooseFromListAlias = ChooseFromListAlias };
+            var edit = new EditText(item) { ChooseFromListUID = ChooseFromListUID, ChooseFromListAlias = ChooseFromListAlias, CellClick = t => UserActions.ClickCell(item, UniqueID, row, t) };
             edit.ShowCell(get, set, DataBind);
             return edit;
         }

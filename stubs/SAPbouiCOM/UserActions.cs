@@ -148,6 +148,7 @@ namespace SAPbouiCOM
                 case Button _:
                 case ButtonCombo _:
                     if (uid == "1" || uid == ClientScreens.Of(form)?.FindButton) success = FormData.Ok(form);
+                    else ClientNumbers.Pressed(form, uid);
                     break;
                 case LinkedButton link:
                     OpenLinked(form, item, link);
@@ -196,6 +197,7 @@ namespace SAPbouiCOM
                 CellEvents(form, item, col, row, value, column.Type, column.ValidValues, column.ValOn, column.ValOff,
                     () => m.CellValue(col, row), v => m.SetCellValue(col, row, v), column.AffectsFormMode);
                 ClientScreens.LineTyped(form, m, column, row);
+                ClientNumbers.Typed(m, row, m.CellValue(col, row));
                 return;
             }
             if (item.Specific is Grid g)
