@@ -1,8 +1,8 @@
 // Serial numbers for a document line: a goods receipt PO (form 143, opened from the client's menu) of a serial managed
 // item is added, the client's serial numbers screen (form 21) opens with its line, and behind the licence check of
 // its Create button the add-on's generator screen opens for the selected line; its Generate button writes the serials
-// of the item's serial template into the screen's serial matrix. On a database of its own (001's item details and
-// serial template tables).
+// of the item's serial template into the screen's serial matrix, each into the new empty row the client gives after a
+// serial. On a database of its own (001's item details and serial template tables).
 using System.Reflection;
 using CylaLia.Core.UI.Events;
 using CylaLia.ProcessForce.Tests.API;
@@ -27,7 +27,7 @@ namespace CylaLia.ProcessForce.Tests.Inventory
         }
 
         [Fact]
-        public void GenerateWritesTheTemplatesSerialIntoTheLine()
+        public void GenerateWritesTheTemplatesSerialsIntoTheLine()
         {
             var company = FreshDatabase.Make(Database, "ItemDetails", "SerialTemplate");
             Sql("INSERT INTO \"OCRD\" (\"CardCode\", \"CardName\", \"CardType\") VALUES ('V17', 'Vendor', 'S')");
@@ -40,7 +40,7 @@ namespace CylaLia.ProcessForce.Tests.Inventory
             user.Do("rclick", "143", "38");
             user.Do("menu", "1292");
             user.Do("cell", "143", "38", "1", "1", "SER17");
-            user.Do("cell", "143", "38", "11", "1", "1");
+            user.Do("cell", "143", "38", "11", "1", "2");
             user.Do("cell", "143", "38", "24", "1", "01");
             user.Do("press", "143", "1");
             Form serials = user.Form("21");
@@ -54,7 +54,8 @@ namespace CylaLia.ProcessForce.Tests.Inventory
             Assert.Equal("SER17", user.Application.Forms.Item(generator).DataSources.UserDataSources.Item("ItemCode").Value);
 
             user.Do("press", generator, "18");
-            Assert.Equal("SN-5", ((Matrix)serials.Items.Item("3").Specific).Columns.Item("54").Cells.Item(1).Specific.Value);
+            var column = ((Matrix)serials.Items.Item("3").Specific).Columns.Item("54");
+            Assert.Equal("SN-5 SN-6", column.Cells.Item(1).Specific.Value + " " + column.Cells.Item(2).Specific.Value);
             company.Disconnect();
         }
     }
