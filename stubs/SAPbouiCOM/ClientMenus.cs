@@ -113,6 +113,7 @@ namespace SAPbouiCOM
             {
                 case Find: form.Mode = BoFormMode.fm_FIND_MODE; break;
                 case Add: form.Mode = BoFormMode.fm_ADD_MODE; break;
+                case Duplicate: FormModes.Duplicate(form); break;
                 case Close: FormModes.CloseForm(form, raiseBefore: true); break;
                 case Next:
                 case Previous:

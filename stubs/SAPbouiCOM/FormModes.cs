@@ -15,6 +15,15 @@ namespace SAPbouiCOM
                 item.ApplyAutoManaged(mode);
         }
 
+        /// <summary>Data > Duplicate: the shown record's values stay, in add mode, to be added as a new record.</summary>
+        internal static void Duplicate(Form form)
+        {
+            form.SetModeQuietly(BoFormMode.fm_ADD_MODE);
+            if (form.BusinessObject != null) form.BusinessObject.Key = null;
+            foreach (var item in form.Items.All)
+                item.ApplyAutoManaged(BoFormMode.fm_ADD_MODE);
+        }
+
         /// <summary>Closes a form: close before (unless the form is removed), unload before, close after, unload after.</summary>
         internal static void CloseForm(Form form, bool raiseBefore)
         {
