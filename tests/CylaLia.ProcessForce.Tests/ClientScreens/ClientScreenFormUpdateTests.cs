@@ -2,6 +2,7 @@
 // equipment card (60150), activity (651) and procurement wizard (540010007) screens: on load, their
 // handlers add the add-on's controls from the form update files under UI/Forms/SAP (goods issue, 720,
 // and delivery, 140, get none and stay open); the equipment card's Add menu then empties the add-on's main item fields.
+// The screens the stand-in client has open from its menu; the others get a layout of their own here.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -25,10 +26,7 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
         [Theory]
         // The client's own items the add-on's items are placed by, and the add-on item to find.
         [InlineData("153", "<item uid=\"39\" type=\"8\"/><item uid=\"36\" type=\"113\"/><item uid=\"91\" type=\"8\" top=\"200\" height=\"14\"/>", "stdProCbx")]
-        [InlineData("20700", "<item uid=\"8\" type=\"8\"/><item uid=\"18\" type=\"113\"/><item uid=\"1320000001\" type=\"8\"/>", "stdProCbx")]
-        [InlineData("62", "<item uid=\"42\" type=\"8\"/><item uid=\"41\" type=\"16\"/>", "rLeadTimE")]
         [InlineData("228", "<item uid=\"6\" type=\"113\"/><item uid=\"30\" type=\"8\"/><item uid=\"234000059\" type=\"121\"/><item uid=\"40\" type=\"8\"/><item uid=\"111\" type=\"16\"/>", "MatPhMO")]
-        [InlineData("60150", EquipmentCardItems, "AppTypeCmb")]
         [InlineData("540010007", "<item uid=\"540000019\" type=\"127\"/>", "HeaderSeries")]
         [InlineData("651", "<item uid=\"143\" type=\"8\"/><item uid=\"145\" type=\"16\" top=\"15\"/><item uid=\"146\" type=\"8\"/><item uid=\"47\" type=\"8\"/><item uid=\"48\" type=\"116\"/><item uid=\"50\" type=\"16\" width=\"100\"/><item uid=\"148\" type=\"16\"/>", "tbxrsc")]
         public void TheScreenOpensWithTheAddOnsControls(string formType, string clientItems, string addOnItem)
@@ -39,33 +37,51 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
             Assert.Equal(addOnItem, application.Forms.Item("SX" + formType).Items.Item(addOnItem).UniqueID);
         }
 
-        private const string RevisionColumn = "<specific><columns><action type=\"add\"><column uid=\"U_Revision\" type=\"16\"/><column uid=\"U_RevisionName\" type=\"16\"/><column uid=\"U_DocNum\" type=\"16\"/><column uid=\"U_DocEntry\" type=\"16\"/><column uid=\"U_ItemType\" type=\"16\"/><column uid=\"U_LineNum\" type=\"16\"/></action></columns></specific>";
+        // The stand-in client's own screens, from its menu: users (8451), warehouses (11265), equipment card (3591).
+        [Theory]
+        [InlineData("8451", "20700", "stdProCbx")]
+        [InlineData("11265", "62", "rLeadTimE")]
+        [InlineData("3591", "60150", "AppTypeCmb")]
+        public void TheClientsScreenOpensWithTheAddOnsControls(string menu, string formType, string addOnItem)
+        {
+            ClientUser user = OpenFromMenu(menu, out List<string> messages);
+
+            Assert.DoesNotContain(messages, m => m.StartsWith("smt_Error"));
+            Assert.Equal(addOnItem, user.Form(formType).Items.Item(addOnItem).UniqueID);
+        }
 
         // Their load handlers look up none of the added items: the screen stays open (a failed update closes it).
         [Theory]
-        [InlineData("720", "<item uid=\"13\" type=\"127\">" + RevisionColumn + "</item>")]
-        [InlineData("140", "<item uid=\"38\" type=\"127\">" + RevisionColumn + "</item>")]
-        public void TheScreenStaysOpenAfterItsUpdate(string formType, string clientItems)
+        [InlineData("3079", "720")]
+        [InlineData("2051", "140")]
+        public void TheScreenStaysOpenAfterItsUpdate(string menu, string formType)
         {
-            Gui.Application application = Open("SXO" + formType, formType, clientItems, out List<string> messages);
+            ClientUser user = OpenFromMenu(menu, out List<string> messages);
 
             Assert.DoesNotContain(messages, m => m.StartsWith("smt_Error"));
-            Assert.Equal(formType, application.Forms.Item("SXO" + formType).TypeEx);
+            Assert.NotNull(user.Form(formType));
         }
-
-        private const string EquipmentCardItems = "<item uid=\"4\" type=\"8\"/><item uid=\"44\" type=\"8\"/><item uid=\"163\" type=\"8\"/><item uid=\"171\" type=\"16\"/><item uid=\"164\" type=\"8\"/><item uid=\"172\" type=\"113\"/>";
 
         [Fact]
         public void TheEquipmentCardsAddMenuEmptiesTheMainItemFields()
         {
-            Gui.Application application = Open("SXEQADD", "60150", EquipmentCardItems, out _);
-            Gui.Form card = application.Forms.Item("SXEQADD");
+            ClientUser user = OpenFromMenu("3591", out _);
+            Gui.Form card = user.Form("60150");
             card.DataSources.UserDataSources.Item("MICode").ValueEx = "I1";
-            MethodInfo run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
 
-            run.Invoke(null, new object[] { application, "menu", new List<string> { "1282", "SXEQADD" } });
+            user.Do("menu", "1282", card.UniqueID);
 
             Assert.Equal("", ((Gui.EditText)card.Items.Item("MiCodeTbx").Specific).Value);
+        }
+
+        private static ClientUser OpenFromMenu(string menu, out List<string> messages)
+        {
+            var user = new ClientUser();
+            var seen = new List<string>();
+            user.Application.StatusBarEvent += (text, type) => seen.Add(type + " " + text);
+            user.Do("menu", menu);
+            messages = seen;
+            return user;
         }
 
         private static Gui.Application Open(string uid, string formType, string clientItems, out List<string> messages)
