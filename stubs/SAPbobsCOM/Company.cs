@@ -139,7 +139,9 @@ namespace SAPbobsCOM
                 case BoObjectTypes.oEmployeesInfo:
                 case BoObjectTypes.oCustomerEquipmentCards:
                 case ClientMasterRecord.BatchNumberDetails:
-                case ClientMasterRecord.SerialNumberDetails: return new ClientMasterRecord(this, Object);
+                case ClientMasterRecord.SerialNumberDetails:
+                case ClientMasterRecord.Activities:
+                case ClientMasterRecord.UserDefaults: return new ClientMasterRecord(this, Object);
                 case BoObjectTypes.oProductTrees: return new ProductTrees(this);
                 case BoObjectTypes.oProductionOrders: return new ProductionOrders(this);
                 case BoObjectTypes.oStockTransfer:

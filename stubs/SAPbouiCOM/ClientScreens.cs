@@ -70,6 +70,12 @@ namespace SAPbouiCOM
             new ClientScreen { Name = "MrpWizard", FormType = "65200", Menu = "MRP_WIZARD", Title = "MRP Wizard" },
             new ClientScreen { Name = "MrpSelectionCriteria", FormType = "65215", Menu = "MRP_SELECTION_CRITERIA", Title = "MRP Selection Criteria" },
             new ClientScreen { Name = "OrderRecommendation", FormType = "65217", Menu = "5942", Title = "Order Recommendation" },
+            new ClientScreen { Name = "UserDefaults", FormType = "153", Menu = "USER_DEFAULTS", Title = "User Defaults", ObjectType = "93", KeyName = "Code", Header = "OUDG" },
+            new ClientScreen { Name = "InventoryStatus", FormType = "154", Menu = "INVENTORY_STATUS", Title = "Inventory Status" },
+            new ClientScreen { Name = "DocumentSettings", FormType = "228", Menu = "DOCUMENT_SETTINGS", Title = "Document Settings" },
+            new ClientScreen { Name = "Activity", FormType = "651", Menu = "2563", Title = "Activity", ObjectType = "33", KeyName = "ContactCode", Header = "OCLG" },
+            new ClientScreen { Name = "Forecast", FormType = "65201", Menu = "MRP_FORECASTS", Title = "Forecasts" },
+            new ClientScreen { Name = "PeggingInformation", FormType = "65204", Menu = "PEGGING_INFORMATION", Title = "Pegging Information" },
         };
 
         /// <summary>The client's serial numbers (21) and batch numbers (41) screens of a receiving document (goods receipt PO,

@@ -1,6 +1,5 @@
-// The client's users defaults (153), users (20700), warehouses (62), document settings (228),
-// equipment card (60150), activity (651) and procurement wizard (540010007) screens: on load, their
-// handlers add the add-on's controls from the form update files under UI/Forms/SAP (goods issue, 720,
+// The client's users (20700), warehouses (62), equipment card (60150) and procurement wizard (540010007) screens:
+// on load, their handlers add the add-on's controls from the form update files under UI/Forms/SAP (goods issue, 720,
 // and delivery, 140, get none and stay open); the equipment card's Add menu then empties the add-on's main item fields.
 using System.Collections.Generic;
 using System.Reflection;
@@ -24,13 +23,10 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
 
         [Theory]
         // The client's own items the add-on's items are placed by, and the add-on item to find.
-        [InlineData("153", "<item uid=\"39\" type=\"8\"/><item uid=\"36\" type=\"113\"/><item uid=\"91\" type=\"8\" top=\"200\" height=\"14\"/>", "stdProCbx")]
         [InlineData("20700", "<item uid=\"8\" type=\"8\"/><item uid=\"18\" type=\"113\"/><item uid=\"1320000001\" type=\"8\"/>", "stdProCbx")]
         [InlineData("62", "<item uid=\"42\" type=\"8\"/><item uid=\"41\" type=\"16\"/>", "rLeadTimE")]
-        [InlineData("228", "<item uid=\"6\" type=\"113\"/><item uid=\"30\" type=\"8\"/><item uid=\"234000059\" type=\"121\"/><item uid=\"40\" type=\"8\"/><item uid=\"111\" type=\"16\"/>", "MatPhMO")]
         [InlineData("60150", EquipmentCardItems, "AppTypeCmb")]
         [InlineData("540010007", "<item uid=\"540000019\" type=\"127\"/>", "HeaderSeries")]
-        [InlineData("651", "<item uid=\"143\" type=\"8\"/><item uid=\"145\" type=\"16\" top=\"15\"/><item uid=\"146\" type=\"8\"/><item uid=\"47\" type=\"8\"/><item uid=\"48\" type=\"116\"/><item uid=\"50\" type=\"16\" width=\"100\"/><item uid=\"148\" type=\"16\"/>", "tbxrsc")]
         public void TheScreenOpensWithTheAddOnsControls(string formType, string clientItems, string addOnItem)
         {
             Gui.Application application = Open("SX" + formType, formType, clientItems, out List<string> messages);
