@@ -76,6 +76,8 @@ namespace SAPbouiCOM
             new ClientScreen { Name = "Activity", FormType = "651", Menu = "2563", Title = "Activity", ObjectType = "33", KeyName = "ContactCode", Header = "OCLG" },
             new ClientScreen { Name = "Forecast", FormType = "65201", Menu = "MRP_FORECASTS", Title = "Forecasts" },
             new ClientScreen { Name = "PeggingInformation", FormType = "65204", Menu = "PEGGING_INFORMATION", Title = "Pegging Information" },
+            new ClientScreen { Name = "ItemAvailabilityCheck", FormType = "65050", Menu = "ITEM_AVAILABILITY_CHECK", Title = "Item Availability Check" },
+            new ClientScreen { Name = "FilterTable", FormType = "60268", Menu = "4870", Title = "Filter Table" },
         };
 
         /// <summary>The client's serial numbers (21) and batch numbers (41) screens of a receiving document (goods receipt PO,

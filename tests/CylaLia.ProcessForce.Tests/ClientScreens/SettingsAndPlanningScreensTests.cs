@@ -1,9 +1,11 @@
 // The client's user defaults (153), inventory status (154), document settings (228), activity (651), MRP forecast
-// (65201) and pegging information (65204) screens as the stand-in client opens them from their menus: user defaults
-// saved with standard production off disable the production menus; the inventory status grid gets the manufacturing
-// orders of its production orders; a document type with lead times shows the add-on's lead time fields; the links of an
-// activity, a forecast line and a pegged production order ask for the add-on's manufacturing order or bill of materials
-// screen, whose licence check the stand-in licence server refuses.
+// (65201), pegging information (65204), item availability check (65050) and filter table (60268) screens as the
+// stand-in client opens them from their menus: user defaults saved with standard production off disable the production
+// menus; the inventory status grid gets the manufacturing orders of its production orders; a document type with lead
+// times shows the add-on's lead time fields; the links of an activity, a forecast line and a pegged production order and
+// the availability check's bill of materials button ask for the add-on's manufacturing order or bill of materials
+// screen, whose licence check the stand-in licence server refuses; the filter table, opened from the document status
+// change wizard's filtering and closed unfiltered, gives the wizard its orders grid back.
 using System.IO;
 using System.Reflection;
 using CylaLia.ProcessForce.Tests.API;
@@ -141,6 +143,39 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
             user.Do("cell", "65204", "14", "2", "1", "Production Order");
 
             Assert.Contains("REFUSED: MENU DORBEFEN_6", Printed(user, new[] { "link", "65204", "14", "5", "1" }));
+            company.Disconnect();
+        }
+
+        [Fact]
+        public void TheAvailabilityChecksBillOfMaterialsButtonAsksForTheItemsBill()
+        {
+            Company company = FreshDatabase.Make("sbo_test_clientscreens_availability", "BillOfMaterials", "ItemDetails");
+            ClientUser.Rows(company, Bill);
+            var user = new ClientUser();
+
+            user.Do("menu", "ITEM_AVAILABILITY_CHECK");
+            user.Do("set", "65050", "4", "FG");
+
+            Assert.Contains("REFUSED: MENU DORBEFEN_2", Printed(user, new[] { "press", "65050", "22" }));
+            company.Disconnect();
+        }
+
+        [Fact]
+        public void TheFilterTableClosedUnfilteredGivesTheWizardItsOrdersBack()
+        {
+            Company company = FreshDatabase.Make("sbo_test_clientscreens_filter", "ManufacturingOrder", "Resources", "Configuration");
+            var user = new ClientUser();
+            string wizard = user.Open("DORBEFEN_DocStaChaWiz");
+            user.Do("press", wizard, "schChck");
+            user.Do("press", wizard, "NextBtn");
+
+            user.Do("press", wizard, "EnableFilt");
+            Assert.False(user.Form("DORBEFEN_DocStaChaWiz").Items.Item("morOrdrs").Enabled);
+            user.Do("press", "60268", "2");
+
+            Gui.Items items = user.Form("DORBEFEN_DocStaChaWiz").Items;
+            Assert.True(items.Item("morOrdrs").Enabled);
+            Assert.Equal("Filtering", ((Gui.Button)items.Item("EnableFilt").Specific).Caption);
             company.Disconnect();
         }
     }
