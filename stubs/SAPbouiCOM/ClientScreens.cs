@@ -88,6 +88,14 @@ namespace SAPbouiCOM
             new ClientScreen { Name = "Projects", FormType = "711", Menu = "PROJECTS", Title = "Projects - Setup", Header = "OPRJ" },
             new ClientScreen { Name = "Departments", FormType = "942", Menu = "DEPARTMENTS", Title = "Departments - Setup" },
             new ClientScreen { Name = "Branches", FormType = "943", Menu = "BRANCHES", Title = "Branches - Setup" },
+            new ClientScreen { Name = "UserDefaults", FormType = "153", Menu = "USER_DEFAULTS", Title = "User Defaults", ObjectType = "93", KeyName = "Code", Header = "OUDG" },
+            new ClientScreen { Name = "InventoryStatus", FormType = "154", Menu = "INVENTORY_STATUS", Title = "Inventory Status" },
+            new ClientScreen { Name = "DocumentSettings", FormType = "228", Menu = "DOCUMENT_SETTINGS", Title = "Document Settings" },
+            new ClientScreen { Name = "Activity", FormType = "651", Menu = "2563", Title = "Activity", ObjectType = "33", KeyName = "ContactCode", Header = "OCLG" },
+            new ClientScreen { Name = "Forecast", FormType = "65201", Menu = "MRP_FORECASTS", Title = "Forecasts" },
+            new ClientScreen { Name = "PeggingInformation", FormType = "65204", Menu = "PEGGING_INFORMATION", Title = "Pegging Information" },
+            new ClientScreen { Name = "ItemAvailabilityCheck", FormType = "65050", Menu = "ITEM_AVAILABILITY_CHECK", Title = "Item Availability Check" },
+            new ClientScreen { Name = "FilterTable", FormType = "60268", Menu = "4870", Title = "Filter Table" },
         };
 
         /// <summary>What the client fills in a document's line as a user types it: its line number, and its quantity in
