@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
             var errors = new List<string>();
             user.Application.StatusBarEvent += (text, type) => { if (type == Gui.BoStatusBarMessageType.smt_Error) errors.Add(text); };
 
-            user.Do("menu", "CHANGE_LOG", user.Open("DORBEFEN_OlProd"));
+            user.Do("menu", "4876", user.Open("DORBEFEN_OlProd"));
 
             Assert.Equal(new[] { "DORBEFEN_CantOpenChangeLogForThisObject" }, errors);
             company.Disconnect();
