@@ -121,7 +121,7 @@ namespace SAPbouiCOM
                 case Last: FormData.Browse(form, uid); break;
                 case Refresh: FormData.Reload(form); break;
                 case AddRow: AddRowToMatrix(form); break;
-                case Remove: FormData.Remove(form); break;
+                case Remove: if (!ClientQuestions.RemoveRow(form)) FormData.Remove(form); break;
                 case Print:
                 case PrintPreview: PrintForm(form, uid == PrintPreview); break;
             }

@@ -204,12 +204,14 @@ namespace SAPbouiCOM
                 m.LoadFromDataSource();
             if (form != null && !form.Closed && s.Name == "ChangeLog") History(form, source);
             // A setup screen of no object (Projects) lists its table's records in its matrix.
-            if (form != null && !form.Closed && s.ObjectType == null && s.Header != null)
-            {
-                form.DataSources.DBDataSources.Item(s.Header).Query();
-                foreach (var m in form.Items.All.Select(i => i.Specific).OfType<Matrix>()) m.LoadFromDataSource();
-            }
+            if (form != null && !form.Closed && s.ObjectType == null && s.Header != null) List(form, s);
             return form;
+        }
+
+        internal static void List(Form form, ClientScreen s)
+        {
+            form.DataSources.DBDataSources.Item(s.Header).Query();
+            foreach (var m in form.Items.All.Select(i => i.Specific).OfType<Matrix>()) m.LoadFromDataSource();
         }
     }
 }

@@ -172,6 +172,8 @@ namespace SAPbouiCOM
             Form.ActiveItem = Item.UniqueID;
         }
 
+        internal int FocusRow => focus?.rowIndex ?? 0;
+
         public CellPosition GetCellFocus()
         {
             if (focus == null) throw new ComException("Matrix - No cell has the focus");

@@ -147,7 +147,8 @@ namespace SAPbouiCOM
                     break;
                 case Button _:
                 case ButtonCombo _:
-                    if (uid == "1" || uid == ClientScreens.Of(form)?.FindButton) success = FormData.Ok(form);
+                    if (uid == "1" && form.Yes != null) form.Yes();
+                    else if (uid == "1" || uid == ClientScreens.Of(form)?.FindButton) success = FormData.Ok(form);
                     else ClientNumbers.Pressed(form, uid);
                     break;
                 case LinkedButton link:
