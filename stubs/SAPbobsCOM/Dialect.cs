@@ -10,7 +10,8 @@
 // OVER) as (ARRAY_AGG(x ORDER BY y))[1], and COALESCE(x, '') as COALESCE(CAST(x AS TEXT), '') (HANA reads the empty
 // string as a value of x's type, so a date or number column is tested for NULL or empty that way), and HANA's local temporary
 // table ("#NAME", kept for the session) as a table, since the stand-in reads through pooled connections (the company drops
-// its "#" tables when it disconnects), and a SQLScript procedure as a PL/pgSQL one (PlProcedure). The framework's direct record set (CylaLia.Core's CTRecordset),
+// its "#" tables when it disconnects), a SQLScript procedure as a PL/pgSQL one (PlProcedure), and a
+// table function (CREATE FUNCTION .. RETURNS TABLE (..) .. AS BEGIN RETURN SELECT ..; END) as an SQL function. The framework's direct record set (CylaLia.Core's CTRecordset),
 // which runs the add-on's SQL on the same database, reads it the same way.
 using System;
 using System.Collections.Generic;
@@ -65,6 +66,14 @@ namespace SAPbobsCOM
             {
                 sql = PlProcedure(procedure);
             }
+            Match function = TableFunction.Match(sql);
+            if (function.Success)
+            {
+                // HANA's table function as an SQL function, its :parameter as parameter.
+                string body = function.Groups[4].Value;
+                sql = "CREATE FUNCTION " + function.Groups[1].Value + " (" + function.Groups[2].Value + ") RETURNS TABLE (" + function.Groups[3].Value
+                    + ") LANGUAGE sql AS $sqlscript$" + Regex.Replace(body, @"(?<!:):(?="")", m => InLiteral(body, m.Index) ? m.Value : string.Empty) + "$sqlscript$";
+            }
             // HANA's UPDATE "TAB" T0 SET .. FROM "TAB" T0, ..: the update of the alias that its FROM clause names.
             sql = UpdateTableAlias.Replace(sql, m => InLiteral(sql, m.Index)
                 || !Regex.IsMatch(sql.Substring(m.Index + m.Length), @"\bFROM\b[^;]*\s" + Regex.Escape(m.Groups[2].Value) + @"\b", RegexOptions.IgnoreCase)
@@ -107,6 +116,8 @@ namespace SAPbobsCOM
         }
 
         private static readonly Regex Procedure = new Regex(@"^\s*CREATE\s+PROCEDURE\s+(.+?)\s*\((.*?)\)\s*LANGUAGE\s+SQLSCRIPT\s+AS\s+BEGIN\b(.*)\bEND\s*;?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+
+        private static readonly Regex TableFunction = new Regex(@"^\s*CREATE\s+FUNCTION\s+(.+?)\s*\((.*?)\)\s*RETURNS\s+TABLE\s*\((.*?)\)\s*LANGUAGE\s+SQLSCRIPT\s+AS\s+BEGIN\s+RETURN\b(.*?);?\s*END\s*;?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
         private static readonly Regex Declaration = new Regex(@"^\s*DECLARE\s+([^;]*;)", RegexOptions.IgnoreCase);
 
