@@ -1,8 +1,9 @@
 // The client's setup screens the add-on serves, opened from the stand-in client's menu: the OK of Company Details
 // builds the add-on's menus again; a right click on a project of Projects - Setup remembers its row for the check of
 // the project's removal; Remove asks the client's own question, whose Yes the add-on refuses for a project a bill of
-// materials uses.
+// materials uses (the install's DORBEFEN_ProjectInBOM) and lets remove another.
 using CylaLia.Core.UI.Tools;
+using CylaLia.ProcessForce.Database.Actions;
 using CylaLia.ProcessForce.Tests.API;
 using SAPbobsCOM;
 using Xunit;
@@ -42,15 +43,18 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
         public void AProjectABillOfMaterialsUsesStays()
         {
             Company company = FreshDatabase.Make("sbo_test_clientscreens_prjrm");
-            ClientUser.Rows(company, "INSERT INTO \"OPRJ\" (\"PrjCode\", \"PrjName\") VALUES ('P1', 'One')");
+            new CreateBomUseFunctions().Run();
+            ClientUser.Rows(company, "INSERT INTO \"OPRJ\" (\"PrjCode\", \"PrjName\") VALUES ('P1', 'One'), ('P2', 'Two')");
             ClientUser.Rows(company, "INSERT INTO \"@DORBEFEN_OBOM\" (\"Code\", \"Name\", \"U_ItemCode\", \"U_Project\") VALUES ('B1', 'B1', 'A1', 'P1')");
             var user = new ClientUser();
 
             user.Do("menu", "PROJECTS");
-            user.Do("rclick", "711", "3", "PrjCode", "1");
-            user.Do("menu", "1283");
-            Assert.NotNull(user.Form("0"));
-            user.Do("press", "0", "1");
+            foreach (string row in new[] { "1", "2" })
+            {
+                user.Do("rclick", "711", "3", "PrjCode", row);
+                user.Do("menu", "1283");
+                user.Do("press", "0", "1");
+            }
 
             Assert.Equal("P1", ClientUser.Rows(company, "SELECT \"PrjCode\" FROM \"OPRJ\""));
             company.Disconnect();
