@@ -3,7 +3,8 @@
 // batch XML file (ClientScreens/<Layout>.xml in the program's folder) with only the items the add-on names.
 // A screen opens from its menu entry (and so from ActivateMenuItem), from Application.OpenForm and from a
 // link arrow to its object, with the load events as any form; its records are read and written through the
-// DI stand-in's object of that type (ClientRecords).
+// DI stand-in's object of that type (ClientRecords). A combo of a setup table lists its records and the client's
+// "Define New" entry (-9), which opens that table's setup screen.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -30,6 +31,9 @@ namespace SAPbouiCOM
         internal string FindButton;
         /// <summary>The report a selection criteria screen's OK opens (the screen's name); a report has no menu entry of its own.</summary>
         internal string Report;
+        /// <summary>Combos that list a setup table's records and the client's "Define New" entry (-9), which opens the
+        /// table's setup screen: item, table, screen.</summary>
+        internal readonly Dictionary<string, (string Table, string Screen)> DefineNew = new Dictionary<string, (string Table, string Screen)>();
     }
 
     internal static class ClientScreens
@@ -38,7 +42,8 @@ namespace SAPbouiCOM
         {
             new ClientScreen { Name = "ItemMasterData", FormType = "150", Menu = "3073", Title = "Item Master Data", ObjectType = "4", KeyName = "ItemCode", Header = "OITM", Lines = new[] { "OITW", "ITM2" }, OpensInFind = true },
             new ClientScreen { Name = "Warehouses", FormType = "62", Menu = "11265", Title = "Warehouses - Setup", ObjectType = "64", KeyName = "WarehouseCode", Header = "OWHS" },
-            new ClientScreen { Name = "EmployeeMasterData", FormType = "60100", Menu = "3590", Title = "Employee Master Data", ObjectType = "171", KeyName = "EmployeeID", Header = "OHEM", OpensInFind = true },
+            new ClientScreen { Name = "EmployeeMasterData", FormType = "60100", Menu = "3590", Title = "Employee Master Data", ObjectType = "171", KeyName = "EmployeeID", Header = "OHEM", OpensInFind = true,
+                DefineNew = { ["45"] = ("OUDP", "Departments"), ["46"] = ("OUBR", "Branches") } },
             new ClientScreen { Name = "GeneralSettings", FormType = "138", Menu = "8199", Title = "General Settings" },
             new ClientScreen { Name = "ItemGroups", FormType = "63", Menu = "11264", Title = "Item Groups - Setup", ObjectType = "52", KeyName = "Number", Header = "OITB" },
             new ClientScreen { Name = "BusinessPartnerMasterData", FormType = "134", Menu = "2561", Title = "Business Partner Master Data", ObjectType = "2", KeyName = "CardCode", Header = "OCRD", OpensInFind = true },
@@ -152,6 +157,14 @@ namespace SAPbouiCOM
                     matrix.SetCellWithoutValidation(matrix.RowCount, "2", Values.ToText(r[1]));
                 }
             form.App.RaiseFormDataEvent(new BusinessObjectInfo { FormUID = form.UniqueID, FormTypeEx = form.TypeEx, EventType = BoEventTypes.et_FORM_DATA_LOAD, ActionSuccess = true, Type = type, ObjectKey = info.ObjectKey });
+        }
+
+        /// <summary>"Define New" chosen in a combo of a setup table: the client opens the table's setup screen.</summary>
+        internal static bool DefineNewChosen(Form form, string item)
+        {
+            if (!(Of(form) is ClientScreen s && s.DefineNew.TryGetValue(item, out var setup))) return false;
+            Open(form.App, All.First(x => x.Name == setup.Screen));
+            return true;
         }
 
         internal static ClientScreen ByObject(string objectType) => All.FirstOrDefault(s => s.ObjectType != null && s.ObjectType == objectType);

@@ -309,6 +309,8 @@ namespace SAPbouiCOM
         {
             var vv = ValidValues.Find(Convert.ToString(Index), SearchKey);
             if (vv == null) throw new ComException("Combo box - Value not found: " + Index);
+            // The client's "Define New" entry opens the setup screen of the combo's values; the combo keeps its value.
+            if (vv.Value == "-9" && ClientScreens.DefineNewChosen(Item.Form, Item.UniqueID)) return;
             RawValue = vv.Value;
         }
 

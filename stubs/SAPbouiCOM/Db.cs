@@ -145,6 +145,13 @@ namespace SAPbouiCOM
             if (bind.DataBound && bind.Alias == "Series" && ClientScreens.Of(combo.Item.Form) is ClientScreen screen && combo.ValidValues.Count == 0)
                 foreach (var row in Query("SELECT \"Series\", \"SeriesName\" FROM \"NNM1\" WHERE \"ObjectCode\" = @p0 ORDER BY 1", screen.ObjectType).Rows)
                     combo.ValidValues.Add(System.Convert.ToString(row[0]), System.Convert.ToString(row[1]));
+            // A client screen's combo of a setup table lists its records, then the client's "Define New" entry.
+            if (ClientScreens.Of(combo.Item.Form) is ClientScreen own && own.DefineNew.TryGetValue(combo.Item.UniqueID, out var setup) && combo.ValidValues.Count == 0)
+            {
+                foreach (var row in Query("SELECT \"Code\", \"Name\" FROM " + Quote(setup.Table) + " ORDER BY 1").Rows)
+                    combo.ValidValues.Add(System.Convert.ToString(row[0]), System.Convert.ToString(row[1]));
+                combo.ValidValues.Add("-9", "Define New");
+            }
             if (!bind.DataBound || string.IsNullOrEmpty(bind.TableName) || bind.Alias == null || !bind.Alias.StartsWith("U_") || combo.ValidValues.Count > 0)
                 return;
             var result = Query("SELECT T1.\"FldValue\", T1.\"Descr\" FROM \"CUFD\" T0 JOIN \"UFD1\" T1 ON T1.\"TableID\" = T0.\"TableID\" AND T1.\"FieldID\" = T0.\"FieldID\" " +
