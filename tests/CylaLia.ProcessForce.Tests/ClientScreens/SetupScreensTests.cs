@@ -1,10 +1,13 @@
 // The client's setup screens the add-on serves, opened from the stand-in client's menu: the OK of Company Details
 // builds the add-on's menus again; a right click on a project of Projects - Setup remembers its row for the check of
-// the project's removal.
+// the project's removal; the add-on's Departments entry opens Departments - Setup over a hidden Employee Master Data
+// (through its "Define New" department), which closes with it.
+using CylaLia.Core.UI.Menu;
 using CylaLia.Core.UI.Tools;
 using CylaLia.ProcessForce.Tests.API;
 using SAPbobsCOM;
 using Xunit;
+using Gui = SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.Tests.ClientScreens
 {
@@ -35,6 +38,22 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
 
             Assert.Equal(2, FormDataHolder.GetResource("711", "RowClicked"));
             company.Disconnect();
+        }
+
+        [Fact]
+        public void TheDepartmentsEntryOpensTheSetupOverAHiddenEmployeeFormThatClosesWithIt()
+        {
+            FreshDatabase.Make("sbo_test_clientscreens_dept");
+            var user = new ClientUser();
+            new MenuManager("UI/Menu/menu.xml", user.Application, "DORBEFEN_MENU");
+
+            user.Do("menu", "DORBEFEN_Departments");
+            Gui.Form employee = user.Form("60100");
+            Assert.False(employee.Visible);
+            user.Do("press", "942", "2");
+
+            Assert.NotEqual(employee.UniqueID, user.Form("60100")?.UniqueID);
+            user.Application.Menus.RemoveEx("DORBEFEN_MENU");
         }
     }
 }
