@@ -141,7 +141,8 @@ namespace SAPbobsCOM
                 case ClientMasterRecord.BatchNumberDetails:
                 case ClientMasterRecord.SerialNumberDetails:
                 case ClientMasterRecord.Activities:
-                case ClientMasterRecord.UserDefaults: return new ClientMasterRecord(this, Object);
+                case ClientMasterRecord.UserDefaults:
+                case ClientMasterRecord.DistributionRules: return new ClientMasterRecord(this, Object);
                 case BlanketAgreements.ObjectType: return new BlanketAgreements(this);
                 case BoObjectTypes.oProductTrees: return new ProductTrees(this);
                 case BoObjectTypes.oProductionOrders: return new ProductionOrders(this);

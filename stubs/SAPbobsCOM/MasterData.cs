@@ -2,7 +2,7 @@
 // Items (OITM, warehouse info OITW, preferred vendors ITM2), Warehouses (OWHS), ItemGroups (OITB,
 // warehouse info OGAR... kept in ITB1 here), ProductTrees (OITT/ITT1), ProductionOrders
 // (OWOR/WOR1), MaterialRevaluation (OMRV/MRV1), JournalEntries (OJDT/JDT1), and the business partners,
-// users, employees, equipment cards, batch and serial number details, activities and user defaults that the client's screens write (ClientMasterRecord).
+// users, employees, equipment cards, batch and serial number details, activities, user defaults and distribution rules that the client's screens write (ClientMasterRecord).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -494,14 +494,15 @@ namespace SAPbobsCOM
 namespace SAPbobsCOM
 {
     /// <summary>Business partners (OCRD), users (OUSR), employees (OHEM), equipment cards (OINS) and the batch and serial
-    /// number details (OBTN, OSRN: objects the DI API reaches through services only), activities (OCLG) and user defaults
-    /// (OUDG, which the DI API does not reach) as the client's screens write them: the header row; a number key is the next one.</summary>
+    /// number details and distribution rules (OBTN, OSRN, OOCR: objects the DI API reaches through services only), activities
+    /// (OCLG) and user defaults (OUDG, which the DI API does not reach) as the client's screens write them: the header row; a number key is the next one.</summary>
     public partial class ClientMasterRecord : DiRecord
     {
         internal const BoObjectTypes BatchNumberDetails = (BoObjectTypes)10000044;
         internal const BoObjectTypes SerialNumberDetails = (BoObjectTypes)10000045;
         internal const BoObjectTypes Activities = (BoObjectTypes)33;
         internal const BoObjectTypes UserDefaults = (BoObjectTypes)93;
+        internal const BoObjectTypes DistributionRules = (BoObjectTypes)62;
         private readonly BoObjectTypes type;
 
         internal ClientMasterRecord(Company company, BoObjectTypes type) : base(company)
@@ -514,7 +515,7 @@ namespace SAPbobsCOM
             get
             {
                 return type == BoObjectTypes.oBusinessPartners ? "OCRD" : type == BoObjectTypes.oUsers ? "OUSR" : type == BoObjectTypes.oEmployeesInfo ? "OHEM"
-                    : type == BatchNumberDetails ? "OBTN" : type == SerialNumberDetails ? "OSRN" : type == Activities ? "OCLG" : type == UserDefaults ? "OUDG" : "OINS";
+                    : type == BatchNumberDetails ? "OBTN" : type == SerialNumberDetails ? "OSRN" : type == Activities ? "OCLG" : type == UserDefaults ? "OUDG" : type == DistributionRules ? "OOCR" : "OINS";
             }
         }
 
@@ -523,7 +524,7 @@ namespace SAPbobsCOM
             get
             {
                 return type == BoObjectTypes.oBusinessPartners ? "CardCode" : type == BoObjectTypes.oUsers ? "USERID" : type == BoObjectTypes.oEmployeesInfo ? "empID"
-                    : type == BatchNumberDetails || type == SerialNumberDetails ? "AbsEntry" : type == Activities ? "ClgCode" : type == UserDefaults ? "Code" : "insID";
+                    : type == BatchNumberDetails || type == SerialNumberDetails ? "AbsEntry" : type == Activities ? "ClgCode" : type == UserDefaults ? "Code" : type == DistributionRules ? "OcrCode" : "insID";
             }
         }
 
@@ -536,7 +537,7 @@ namespace SAPbobsCOM
 
         internal override object BeforeAdd(NpgsqlCommandFactory f)
         {
-            if (type != BoObjectTypes.oBusinessPartners && type != UserDefaults)
+            if (type != BoObjectTypes.oBusinessPartners && type != UserDefaults && type != DistributionRules)
             {
                 S(KeyColumn, NextKey(f, HeaderTable, KeyColumn));
             }

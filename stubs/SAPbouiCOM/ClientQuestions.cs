@@ -1,7 +1,8 @@
 // Stand-in for the ERP client's UI API (SAPbouiCOM): the client's own questions, shown as its message box form
 // (form type 0: the question 7, Yes 1 and No 2, with the load and item events as any form). Yes does what was
 // asked unless a handler stops its press; No closes the box. Remove (1283) on a row of a setup screen that lists
-// its table (Projects - Setup) asks before the row's record leaves the table.
+// its table (Projects - Setup) asks before the row's record leaves the table; on a record screen (Distribution
+// Rules), before the record shown is removed.
 using System;
 using System.Linq;
 
@@ -28,9 +29,15 @@ namespace SAPbouiCOM
         }
 
         /// <summary>Remove on a setup screen of no object: the row with the cursor goes from the screen's table (its first
-        /// column is the key), once the user says Yes; the screen lists the table again. False on any other screen.</summary>
+        /// column is the key), once the user says Yes; the screen lists the table again. On a client screen's record, Yes
+        /// removes the record. False on any other screen.</summary>
         internal static bool RemoveRow(Form form)
         {
+            if (ClientScreens.Of(form) != null && form.Mode == BoFormMode.fm_OK_MODE)
+            {
+                Ask(form.App, "Do you want to remove this record?", () => FormData.Remove(form));
+                return true;
+            }
             var s = ClientScreens.All.FirstOrDefault(c => c.FormType == form.TypeEx && c.ObjectType == null && c.Header != null);
             var m = form.Items.All.Select(i => i.Specific).OfType<Matrix>().FirstOrDefault();
             var key = m?.Columns.All.FirstOrDefault(c => c.DataBind.TableName == s?.Header);

@@ -102,6 +102,7 @@ namespace SAPbouiCOM
             new ClientScreen { Name = "PeggingInformation", FormType = "65204", Menu = "PEGGING_INFORMATION", Title = "Pegging Information" },
             new ClientScreen { Name = "ItemAvailabilityCheck", FormType = "65050", Menu = "ITEM_AVAILABILITY_CHECK", Title = "Item Availability Check" },
             new ClientScreen { Name = "FilterTable", FormType = "60268", Menu = "4870", Title = "Filter Table" },
+            new ClientScreen { Name = "DistributionRules", FormType = "811", Menu = "DISTRIBUTION_RULES", Title = "Distribution Rules", ObjectType = "62", KeyName = "FactorCode", Header = "OOCR", OpensInFind = true },
         };
 
         /// <summary>What the client fills in a document's line as a user types it: its line number, and its quantity in

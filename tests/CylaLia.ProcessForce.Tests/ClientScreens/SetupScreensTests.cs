@@ -1,7 +1,8 @@
 // The client's setup screens the add-on serves, opened from the stand-in client's menu: the OK of Company Details
 // builds the add-on's menus again; a right click on a project of Projects - Setup remembers its row for the check of
 // the project's removal; Remove asks the client's own question, whose Yes the add-on refuses for a project a bill of
-// materials uses (the install's DORBEFEN_ProjectInBOM) and lets remove another; the add-on's Departments entry opens
+// materials uses (the install's DORBEFEN_ProjectInBOM) and lets remove another, and so for a distribution rule found on
+// Distribution Rules (DORBEFEN_DistributionRuleInBOM); the add-on's Departments entry opens
 // Departments - Setup over a hidden Employee Master Data (through its "Define New" department), which closes with it.
 using CylaLia.Core.UI.Menu;
 using CylaLia.Core.UI.Tools;
@@ -60,6 +61,28 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
             }
 
             Assert.Equal("P1", ClientUser.Rows(company, "SELECT \"PrjCode\" FROM \"OPRJ\""));
+            company.Disconnect();
+        }
+
+        [Fact]
+        public void ADistributionRuleABillOfMaterialsUsesStays()
+        {
+            Company company = FreshDatabase.Make("sbo_test_clientscreens_ocrrm");
+            new CreateBomUseFunctions().Run();
+            ClientUser.Rows(company, "INSERT INTO \"OOCR\" (\"OcrCode\", \"OcrName\") VALUES ('R1', 'One'), ('R2', 'Two')");
+            ClientUser.Rows(company, "INSERT INTO \"@DORBEFEN_BOM1\" (\"Code\", \"LineId\", \"U_ItemCode\", \"U_OcrCode\") VALUES ('B1', 1, 'A1', 'R1')");
+            var user = new ClientUser();
+
+            foreach (string rule in new[] { "R1", "R2" })
+            {
+                user.Do("menu", "DISTRIBUTION_RULES");
+                user.Do("set", "811", "5", rule);
+                user.Do("press", "811", "1");
+                user.Do("menu", "1283");
+                user.Do("press", "0", "1");
+            }
+
+            Assert.Equal("R1", ClientUser.Rows(company, "SELECT \"OcrCode\" FROM \"OOCR\""));
             company.Disconnect();
         }
 
