@@ -153,6 +153,8 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
             ClientUser.Rows(company, Bill);
             var user = new ClientUser();
 
+            // No sales order line's revision kept from before: the item's default revision is asked for.
+            CylaLia.Core.UI.Tools.FormDataHolder.Clear("139");
             user.Do("menu", "ITEM_AVAILABILITY_CHECK");
             user.Do("set", "65050", "4", "FG");
 
