@@ -78,6 +78,7 @@ namespace SAPbouiCOM
             new ClientScreen { Name = "MrpSelectionCriteria", FormType = "65215", Menu = "MRP_SELECTION_CRITERIA", Title = "MRP Selection Criteria" },
             new ClientScreen { Name = "OrderRecommendation", FormType = "65217", Menu = "5942", Title = "Order Recommendation" },
             new ClientScreen { Name = "IssueForProduction", FormType = "65213", Menu = "4371", Title = "Issue for Production", ObjectType = "60", KeyName = "DocEntry", Layout = "InventoryDocument", Header = "OIGE", Lines = new[] { "IGE1" } },
+            new ClientScreen { Name = "ReceiptFromProduction", FormType = "65214", Menu = "4370", Title = "Receipt from Production", ObjectType = "59", KeyName = "DocEntry", Layout = "InventoryDocument", Header = "OIGN", Lines = new[] { "IGN1" } },
             new ClientScreen { Name = "BatchTransactionsSelection", FormType = "46", Menu = "BATCH_TRANSACTIONS_REPORT", Title = "Batch Number Transactions Report - Selection Criteria", Report = "BatchTransactionsReport" },
             new ClientScreen { Name = "BatchTransactionsReport", FormType = "45", Title = "Batch Number Transactions Report" },
             new ClientScreen { Name = "BatchManagement", FormType = "65271", Menu = "BATCH_MANAGEMENT", Title = "Batch Management" },
@@ -103,6 +104,7 @@ namespace SAPbouiCOM
             new ClientScreen { Name = "ItemAvailabilityCheck", FormType = "65050", Menu = "ITEM_AVAILABILITY_CHECK", Title = "Item Availability Check" },
             new ClientScreen { Name = "FilterTable", FormType = "60268", Menu = "4870", Title = "Filter Table" },
             new ClientScreen { Name = "DistributionRules", FormType = "811", Menu = "DISTRIBUTION_RULES", Title = "Distribution Rules", ObjectType = "62", KeyName = "FactorCode", Header = "OOCR", OpensInFind = true },
+            new ClientScreen { Name = "ProcurementWizard", FormType = "540010007", Menu = "PROCUREMENT_WIZARD", Title = "Procurement Confirmation Wizard" },
         };
 
         /// <summary>What the client fills in a document's line as a user types it: its line number, and its quantity in
