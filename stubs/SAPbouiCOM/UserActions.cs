@@ -185,7 +185,7 @@ namespace SAPbouiCOM
             Client.Print("OPEN " + obj + " " + key);
         }
 
-        /// <summary>Sets a matrix or grid cell with the events of typing, picking or ticking there (a matrix cell gets the focus).</summary>
+        /// <summary>Sets a matrix or grid cell with the events of typing, picking or ticking there.</summary>
         internal static void SetCell(Form form, Item item, string col, int row, string value)
         {
             if (!Usable(item)) return;
@@ -197,7 +197,6 @@ namespace SAPbouiCOM
                 if (!column.Editable || !column.Visible) { Client.Error("column " + col + " is not editable"); return; }
                 // The client numbers a matrix's columns by their place: the first, the row number column ('#', 'RowNo', ...), is 0.
                 if (!m.CommonSetting.GetCellEditable(row, m.Columns.All.ToList().IndexOf(column))) { Client.Error("cell " + col + " " + row + " is not editable"); return; }
-                m.SetCellFocus(row, m.Columns.All.ToList().IndexOf(column));
                 CellEvents(form, item, col, row, value, column.Type, column.ValidValues, column.ValOn, column.ValOff,
                     () => m.CellValue(col, row), v => m.SetCellValue(col, row, v), column.AffectsFormMode);
                 ClientScreens.LineTyped(form, m, column, row);

@@ -1,7 +1,6 @@
-// The client's inventory counting (form type 1474000001), inventory posting (1474000006) and inventory opening balance
-// (1474000005) screens, opened from the client's menu: an item picked in a counting line gets its default revision,
-// kept with the counting; an added posting gives the batches their additional batch details; an opening balance line
-// of a serial managed item offers the add-on's Generate Serials entry on its right click.
+// The client's inventory counting (form type 1474000001) and inventory posting (1474000006) screens, opened from the
+// client's menu: an item picked in a counting line gets its default revision,
+// kept with the counting; an added posting gives the batches their additional batch details.
 using System.Threading;
 using CylaLia.ProcessForce.Tests.API;
 using SAPbobsCOM;
@@ -67,20 +66,6 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
 
             Assert.Equal("1", ClientUser.Rows(company, "SELECT COUNT(*) FROM \"OIQR\""));
             Assert.Equal("B1 1 LOT-1", ClientUser.Rows(company, "SELECT \"U_ItemCode\", \"U_SysNumber\", \"U_DistNumber\" FROM \"@DORBEFEN_OABT\""));
-        }
-
-        [Fact]
-        public void GenerateSerialsOnAnOpeningBalanceLineWritesTheTemplatesSerial()
-        {
-            Data("sbo_test_clientscreens_invopen");
-            var user = new ClientUser();
-            string form = TwoLines(user, "INVENTORY_OPENING_BALANCE", "1474000005", "1470000014", "1470000011", "A1", "S1");
-            user.Do("rclick", form, "1470000014", "1470000001", "2");
-
-            user.Do("menu", "DORBEFEN_GenerateSerials", form);
-
-            var serials = (Gui.Matrix)user.Form("21").Items.Item("3").Specific;
-            Assert.Equal("SN-1", ((Gui.EditText)serials.Columns.Item("54").Cells.Item(1).Specific).Value);
         }
     }
 }

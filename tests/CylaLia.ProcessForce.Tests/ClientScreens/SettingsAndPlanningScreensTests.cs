@@ -123,9 +123,10 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
             user.Do("rclick", "65201", "11");
             user.Do("menu", "1292");
             user.Do("cell", "65201", "11", "1", "1", "FG");
+            Gui.Form itemMasterData = user.Form("150");
 
             Assert.Contains("REFUSED: MENU DORBEFEN_2", Printed(user, new[] { "link", "65201", "11", "1", "1" }));
-            Assert.Null(user.Form("150"));
+            Assert.Same(itemMasterData, user.Form("150"));
             company.Disconnect();
         }
 

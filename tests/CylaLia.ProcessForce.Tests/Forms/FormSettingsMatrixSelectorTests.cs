@@ -16,7 +16,7 @@ namespace CylaLia.ProcessForce.Tests.Forms
             FreshDatabase.Make("sbo_test_forms_settings_selector", "Calendars.CalendarTemplate");
             var user = new ClientUser();
             string form = user.Open("DORBEFEN_CLTMP");
-            user.Do("menu", "5890");
+            user.Do("menu", "5890", form);
             var selector = user.Form("DORBEFEN_MtxCfgSelect");
             Assert.Equal("WrkHrsMtx WrkHExMtx HolidsMtx", string.Join(" ", new[] { 2, 3, 4 }.Select(i => selector.Items.Item(i).UniqueID)));
             user.Do("press", selector.UniqueID, "HolidsMtx");

@@ -105,22 +105,17 @@ namespace CylaLia.ProcessForce.Tests.Tools
         [Fact]
         public void FormSettingsOpenedFromAnAddOnScreenLockItsButtonOnce()
         {
-            Gui.Application application = Start("5890");
+            Gui.Application application = Start();
             string xml = "<Application><forms><action type=\"add\">" +
                 "<form uid=\"PFM\" FormType=\"DORBEFEN_PFM\"/>" +
                 "</action></forms></Application>";
             application.LoadBatchActions(ref xml);
             application.ActivateMenuItem("5890");
-            string settings = "<Application><forms><action type=\"add\"><form uid=\"FS{0}\" FormType=\"998\">" +
-                "<items><action type=\"add\"><item uid=\"234000004\" type=\"4\"/></action></items></form></action></forms></Application>";
-            foreach (string n in new[] { "1", "2" })
-            {
-                string form = string.Format(settings, n);
-                application.LoadBatchActions(ref form);
-            }
+            Gui.Form first = application.Forms.ActiveForm;
+            application.ActivateMenuItem("5890");
 
-            Assert.False(application.Forms.Item("FS1").Items.Item("234000004").Enabled);
-            Assert.True(application.Forms.Item("FS2").Items.Item("234000004").Enabled);
+            Assert.False(first.Items.Item("234000004").Enabled);
+            Assert.True(application.Forms.ActiveForm.Items.Item("234000004").Enabled);
         }
     }
 }
