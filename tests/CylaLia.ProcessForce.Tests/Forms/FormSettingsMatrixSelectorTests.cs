@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using CylaLia.ProcessForce.Tests.API;
 using Xunit;
 
@@ -15,6 +16,9 @@ namespace CylaLia.ProcessForce.Tests.Forms
         {
             FreshDatabase.Make("sbo_test_forms_settings_selector", "Calendars.CalendarTemplate");
             var user = new ClientUser();
+            // A right-click on an add-on screen in an earlier test leaves the add-on's context-menu flag set, which sends 5890 down the right-click path.
+            typeof(CylaLia.ProcessForce.UI.Events.SAP.Warehouses.WarehousesDataEventHandler).Assembly.GetType("CylaLia.ProcessForce.UI.Events.Helpers.FormSettingsHolder")
+                .GetProperty("IsContextMenuInitialized", BindingFlags.Static | BindingFlags.Public).SetValue(null, false);
             string form = user.Open("DORBEFEN_CLTMP");
             user.Do("menu", "5890", form);
             var selector = user.Form("DORBEFEN_MtxCfgSelect");
