@@ -135,6 +135,12 @@ namespace SAPbobsCOM
                         abs, item, sys, number, RowValues.Get(b, "ManufacturerSerialNumber", string.Empty), RowValues.Get(b, "InternalSerialNumber", string.Empty),
                         Date(b, "ExpiryDate"), Date(b, "ManufacturingDate"), Date(b, "AddmisionDate") ?? docDate, RowValues.Get(b, "Location", string.Empty),
                         RowValues.Get(b, "Notes", string.Empty), DateTime.Today);
+                    // The batch's status and user fields given with it (the client's batch numbers screen).
+                    var cols = new TableColumns(company, "OBTN");
+                    var given = b.Keys.Where(k => (k == "Status" || k.StartsWith("U_")) && cols.Types.ContainsKey(k)).ToList();
+                    if (given.Count > 0)
+                        f.Execute("UPDATE \"OBTN\" SET " + string.Join(", ", given.Select((k, i) => Sql.Q(cols.Exact(k)) + " = @p" + (i + 1))) + " WHERE \"AbsEntry\" = @p0",
+                            new object[] { abs }.Concat(given.Select(k => cols.ToDb(cols.Exact(k), b[k]))).ToArray());
                     batch = new Dictionary<string, object> { { "AbsEntry", abs }, { "SysNumber", sys } };
                 }
                 int absEntry = Sql.Int(batch["AbsEntry"]);

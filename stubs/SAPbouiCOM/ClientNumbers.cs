@@ -216,7 +216,7 @@ namespace SAPbouiCOM
 
         /// <summary>The numbers given for the document's lines into the DI object's lines (by line number): serial numbers
         /// (a receipt's typed number, manufacturer's number and lot; an issue's system number) and batches with their quantity
-        /// (and a receipt's expiry date). The document's numbers are dropped once it is added.</summary>
+        /// (and a receipt's expiry date, status and user fields). The document's numbers are dropped once it is added.</summary>
         internal static void Into(Form document, SAPbobsCOM.DiRecord rec, string table)
         {
             if (!Given.TryGetValue(document, out var given)) return;
@@ -234,6 +234,7 @@ namespace SAPbouiCOM
                             v["BatchNumber"] = r[kind.Number];
                             v["Quantity"] = Number(r[kind.Quantity]);
                             if (!kind.Issue && Values.ToDateText(r["10"]) is string d && d.Length == 8) v["ExpiryDate"] = DateTime.ParseExact(d, "yyyyMMdd", CultureInfo.InvariantCulture);
+                            if (!kind.Issue) foreach (var c in r.Where(c => c.Key == "9" || c.Key.StartsWith("U_"))) v[c.Key == "9" ? "Status" : c.Key] = c.Value;
                         }
                         else if (kind.Issue) v["SystemSerialNumber"] = (int)Number(r["1"]);
                         else
