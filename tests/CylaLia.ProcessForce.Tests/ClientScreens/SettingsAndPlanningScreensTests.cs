@@ -47,7 +47,7 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
         }
 
         [Fact]
-        public void UserDefaultsWithStandardProductionOffDisableTheProductionMenus()
+        public void UserDefaultsWithStandardProductionOffDisableTheProductionMenusAndOnEnablesThem()
         {
             Company company = FreshDatabase.MakeWithUserFields("sbo_test_clientscreens_udg", new[] { "OUSR", "OUDG" }, "Configuration");
             ClientUser.Rows(company, "UPDATE \"OUSR\" SET \"DfltsGroup\" = 'G1'; UPDATE \"@DORBEFEN_CONFIG\" SET \"U_DfltProd\" = 'Y'");
@@ -60,6 +60,14 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
 
             Assert.Equal("N", ClientUser.Rows(company, "SELECT \"U_StdProd\" FROM \"OUDG\" WHERE \"Code\" = 'G1'"));
             Assert.False(user.Application.Menus.Item("4369").Enabled);
+
+            // Switched on again, the menus come back (and later tests find them as a session starts).
+            user.Do("menu", "1281");
+            user.Do("set", "153", "5", "G1");
+            user.Do("press", "153", "1");
+            user.Do("set", "153", "stdProCbx", "Y");
+            user.Do("press", "153", "1");
+            Assert.True(user.Application.Menus.Item("4369").Enabled);
             company.Disconnect();
         }
 
