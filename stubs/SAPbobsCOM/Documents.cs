@@ -167,7 +167,7 @@ namespace SAPbobsCOM
         internal override void AfterAdd(NpgsqlCommandFactory f, object key)
         {
             Stock.Post(f, Company, HeaderTable, Row, lines);
-            GoodsIssuePosting.Post(f, Company, HeaderTable, Convert.ToInt32(key, CultureInfo.InvariantCulture));
+            JournalPosting.Post(f, Company, HeaderTable, Convert.ToInt32(key, CultureInfo.InvariantCulture));
         }
 
         public int Cancel()

@@ -309,6 +309,9 @@ ALTER TABLE "OITM" ADD COLUMN IF NOT EXISTS "CompoWH" char(1) DEFAULT 'B';
 ALTER TABLE "OITM" ADD COLUMN IF NOT EXISTS "OrdrIntrvl" integer;
 ALTER TABLE "OITM" ADD COLUMN IF NOT EXISTS "ReorderQty" numeric(21,6) DEFAULT 0;
 ALTER TABLE "OOAT" ADD COLUMN IF NOT EXISTS "Series" integer;
+-- The accounts a purchase posts on: the item group's allocation account, the vendor's payable account.
+ALTER TABLE "OITB" ADD COLUMN IF NOT EXISTS "TransferAc" varchar(15);
+ALTER TABLE "OCRD" ADD COLUMN IF NOT EXISTS "DebPayAcct" varchar(15);
 DO $$
 DECLARE
   t text;
