@@ -225,7 +225,7 @@ namespace CylaLia.ProcessForce.API.Core
         /// lines table) the next one of its table, so that a line keeps its number as others come and go;
         /// an empty line (a form's entry row) stays empty.
         /// </summary>
-        internal void NumberLines()
+        protected internal virtual void NumberLines()
         {
             if (!BeanFields.HasUserField(TableName, MasterBean.Token, "U_LineNum"))
             {

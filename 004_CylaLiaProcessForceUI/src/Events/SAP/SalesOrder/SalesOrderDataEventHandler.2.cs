@@ -29,8 +29,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
         }
         public override bool HandleEvent(ref PBusinessObjectInfo businessObjectInfo)
         {
-            // Only events from forms whose FormTypeEx is "62" are handled here.
-            return businessObjectInfo.FormTypeEx == "62";
+            // Only events from forms whose FormTypeEx is "139" (the sales order) are handled here.
+            return businessObjectInfo.FormTypeEx == "139";
         }
 
         private void ValidateItemRevisions(SAPbouiCOM.Form form)
@@ -147,9 +147,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                     // call only puts the value in DateTime form.
                     DateTime validFrom = MaxDate(DateTime.MinValue, rs.Fields.Item("U_ValidFrom").Value);
                     DateTime validTo = MinDate(DateTime.MaxValue, rs.Fields.Item("U_ValidTo").Value);
-                    // A valid-to date that reads as DateTime.MinValue means no upper bound, so the
-                    // revision stays valid from validFrom onward.
-                    if (validTo == DateTime.MinValue)
+                    // A valid-to date that reads as DateTime.MinValue or as the empty date (1899-12-30)
+                    // means no upper bound, so the revision stays valid from validFrom onward.
+                    if (validTo == DateTime.MinValue || validTo == new DateTime(1899, 12, 30))
                     {
                         validTo = DateTime.MaxValue;
                     }

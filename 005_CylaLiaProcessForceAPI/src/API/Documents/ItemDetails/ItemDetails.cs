@@ -83,6 +83,16 @@ namespace CylaLia.ProcessForce.API.Documents.ItemDetails
             return base.DelRowAtPos(position);
         }
 
+        /// <summary>A revision is saved under its item (U_ParentItemCode), by which documents look it up.</summary>
+        protected internal override void NumberLines()
+        {
+            base.NumberLines();
+            foreach (IItemDetailsRevisions revision in Childs.Where(p => p.IsRowFilled()))
+            {
+                revision.U_ParentItemCode = ((ItemDetails)MasterBean).U_ItemCode;
+            }
+        }
+
         public string U_Code { get { return Get<string>(); } set { Set(value); } }
         public string U_Description { get { return Get<string>(); } set { Set(value); } }
         public string U_ParentItemCode { get { return Get<string>(); } set { Set(value); } }
