@@ -27,7 +27,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
                 UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemDetails) as IItemDetails;
             if (iidt == null) return;
 
-            (iidt as UIUDOBean).LoadFromForm(form, "header", "idtRevMtx");
+            (iidt as UIUDOBean).LoadFromForm(form, true);
             
             
             Items items = form.Items;
