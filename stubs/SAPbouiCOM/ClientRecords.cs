@@ -53,6 +53,15 @@ namespace SAPbouiCOM
             }
         }
 
+        /// <summary>What the client shows on a new record before the add: the next number of the key, the object's default series.</summary>
+        internal static void ShowNew(ClientScreen s, DBDataSource main)
+        {
+            foreach (var f in s.ShownOnNew)
+                main.SetValue(f, 0, Values.ToText(f == "Series"
+                    ? Db.Query("SELECT \"DfltSeries\" FROM \"ONNM\" WHERE \"ObjectCode\" = @p0", s.ObjectType).Rows.FirstOrDefault()?[0]
+                    : Db.Query("SELECT COALESCE(MAX(" + Db.Quote(f) + "), 0) + 1 FROM " + Db.Quote(s.Header)).Rows[0][0]));
+        }
+
         internal static string Add(Form form, ClientScreen s)
         {
             var rec = New(s);

@@ -34,6 +34,9 @@ namespace SAPbouiCOM
         /// <summary>Combos that list a setup table's records and the client's "Define New" entry (-9), which opens the
         /// table's setup screen: item, table, screen.</summary>
         internal readonly Dictionary<string, (string Table, string Screen)> DefineNew = new Dictionary<string, (string Table, string Screen)>();
+        /// <summary>The header fields a new record shows before the add, where the add-on reads them: the key's next number,
+        /// the object's default series ("Series").</summary>
+        internal string[] ShownOnNew = new string[0];
     }
 
     internal static class ClientScreens
@@ -42,7 +45,7 @@ namespace SAPbouiCOM
         {
             new ClientScreen { Name = "ItemMasterData", FormType = "150", Menu = "3073", Title = "Item Master Data", ObjectType = "4", KeyName = "ItemCode", Header = "OITM", Lines = new[] { "OITW", "ITM2" }, OpensInFind = true },
             new ClientScreen { Name = "Warehouses", FormType = "62", Menu = "11265", Title = "Warehouses - Setup", ObjectType = "64", KeyName = "WarehouseCode", Header = "OWHS" },
-            new ClientScreen { Name = "EmployeeMasterData", FormType = "60100", Menu = "3590", Title = "Employee Master Data", ObjectType = "171", KeyName = "EmployeeID", Header = "OHEM", OpensInFind = true,
+            new ClientScreen { Name = "EmployeeMasterData", FormType = "60100", Menu = "3590", Title = "Employee Master Data", ObjectType = "171", KeyName = "EmployeeID", Header = "OHEM", OpensInFind = true, ShownOnNew = new[] { "empID" },
                 DefineNew = { ["45"] = ("OUDP", "Departments"), ["46"] = ("OUBR", "Branches") } },
             new ClientScreen { Name = "GeneralSettings", FormType = "138", Menu = "8199", Title = "General Settings" },
             new ClientScreen { Name = "ItemGroups", FormType = "63", Menu = "11264", Title = "Item Groups - Setup", ObjectType = "52", KeyName = "Number", Header = "OITB" },
@@ -89,8 +92,8 @@ namespace SAPbouiCOM
             new ClientScreen { Name = "InventoryCounting", FormType = "1474000001", Menu = "INVENTORY_COUNTING", Title = "Inventory Counting", ObjectType = "1470000065", KeyName = "DocumentEntry", Header = "OINC", Lines = new[] { "INC1" } },
             new ClientScreen { Name = "InventoryPosting", FormType = "1474000006", Menu = "INVENTORY_POSTING", Title = "Inventory Posting", ObjectType = "10000071", KeyName = "DocumentEntry", Header = "OIQR", Lines = new[] { "IQR1" } },
             new ClientScreen { Name = "InventoryOpeningBalance", FormType = "1474000005", Menu = "INVENTORY_OPENING_BALANCE", Title = "Inventory Opening Balance", ObjectType = "310000001", KeyName = "DocumentEntry", Header = "OIQI", Lines = new[] { "IQI1" } },
-            new ClientScreen { Name = "SalesBlanketAgreement", FormType = "1250000100", Menu = "SALES_BLANKET_AGREEMENT", Title = "Blanket Agreement", ObjectType = "1250000025", KeyName = "AgreementNo", Layout = "BlanketAgreement", Header = "OOAT", Lines = new[] { "OAT1" } },
-            new ClientScreen { Name = "PurchaseBlanketAgreement", FormType = "1250000102", Menu = "PURCHASE_BLANKET_AGREEMENT", Title = "Blanket Agreement", ObjectType = "1250000025", KeyName = "AgreementNo", Layout = "BlanketAgreement", Header = "OOAT", Lines = new[] { "OAT1" } },
+            new ClientScreen { Name = "SalesBlanketAgreement", FormType = "1250000100", Menu = "SALES_BLANKET_AGREEMENT", Title = "Blanket Agreement", ObjectType = "1250000025", KeyName = "AgreementNo", Layout = "BlanketAgreement", Header = "OOAT", Lines = new[] { "OAT1" }, ShownOnNew = new[] { "Series" } },
+            new ClientScreen { Name = "PurchaseBlanketAgreement", FormType = "1250000102", Menu = "PURCHASE_BLANKET_AGREEMENT", Title = "Blanket Agreement", ObjectType = "1250000025", KeyName = "AgreementNo", Layout = "BlanketAgreement", Header = "OOAT", Lines = new[] { "OAT1" }, ShownOnNew = new[] { "Series" } },
             new ClientScreen { Name = "CompanyDetails", FormType = "136", Menu = "COMPANY_DETAILS", Title = "Company Details" },
             new ClientScreen { Name = "Projects", FormType = "711", Menu = "PROJECTS", Title = "Projects - Setup", Header = "OPRJ" },
             new ClientScreen { Name = "Departments", FormType = "942", Menu = "DEPARTMENTS", Title = "Departments - Setup" },

@@ -42,6 +42,7 @@ namespace SAPbouiCOM
             {
                 db.Clear();
                 if (db == MainSource(form)) db.InsertRecord(0, form.Mode == BoFormMode.fm_FIND_MODE);
+                if (db == MainSource(form) && form.Mode == BoFormMode.fm_ADD_MODE && ClientScreens.Of(form) is ClientScreen screen) ClientRecords.ShowNew(screen, db);
             }
             foreach (var m in form.Items.All.Select(i => i.Specific).OfType<Matrix>())
                 if (m.Columns.All.Any(c => c.DataBind.DataBound && !c.DataBind.ToDataTable && !string.IsNullOrEmpty(c.DataBind.TableName)))
