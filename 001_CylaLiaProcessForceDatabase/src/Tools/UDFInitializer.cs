@@ -584,6 +584,13 @@ namespace CylaLia.ProcessForce.Database.Tools
             ICustomField DORBEFEN_OBTNRevisionDesc = new TableCustomField();
             DORBEFEN_OBTNRevisionDesc.SetTableName("OBTN"); DORBEFEN_OBTNRevisionDesc.SetName("RevisionDesc"); DORBEFEN_OBTNRevisionDesc.SetDescription(MenuTranslator.GetTranslatedMessage("DORBEFEN_OBTNRevisionDesc_DB_")); DORBEFEN_OBTNRevisionDesc.SetType(SAPbobsCOM.BoFieldTypes.db_Alpha); DORBEFEN_OBTNRevisionDesc.SetEditSize(100);
             UDFs.Add(DORBEFEN_OBTNRevisionDesc);
+            // A serial's revision, as a batch's: the serial number details screen's matrix 43 and its QC tests read them.
+            ICustomField DORBEFEN_OSRNRevision = new TableCustomField();
+            DORBEFEN_OSRNRevision.SetTableName("OSRN"); DORBEFEN_OSRNRevision.SetName("Revision"); DORBEFEN_OSRNRevision.SetDescription(MenuTranslator.GetTranslatedMessage("DORBEFEN_OBTNRevision_DB_")); DORBEFEN_OSRNRevision.SetType(SAPbobsCOM.BoFieldTypes.db_Alpha); DORBEFEN_OSRNRevision.SetEditSize(50);
+            UDFs.Add(DORBEFEN_OSRNRevision);
+            ICustomField DORBEFEN_OSRNRevisionDesc = new TableCustomField();
+            DORBEFEN_OSRNRevisionDesc.SetTableName("OSRN"); DORBEFEN_OSRNRevisionDesc.SetName("RevisionDesc"); DORBEFEN_OSRNRevisionDesc.SetDescription(MenuTranslator.GetTranslatedMessage("DORBEFEN_OBTNRevisionDesc_DB_")); DORBEFEN_OSRNRevisionDesc.SetType(SAPbobsCOM.BoFieldTypes.db_Alpha); DORBEFEN_OSRNRevisionDesc.SetEditSize(100);
+            UDFs.Add(DORBEFEN_OSRNRevisionDesc);
 
             #region QC Fileds
 
