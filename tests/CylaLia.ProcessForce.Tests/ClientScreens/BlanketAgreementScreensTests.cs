@@ -1,7 +1,7 @@
 // The client's blanket agreement screens as the stand-in client opens them from its menu and saves them through the
 // DI stand-in: an item picked on a sales agreement's line gets its default revision, saved with the line; a right
-// click on a saved purchase agreement's line offers the MRP relation map, which looks the agreement up and goes to
-// the app engine (whose address is not set here).
+// click on a new purchase agreement's line, saved in its default series, offers the MRP relation map, which looks the
+// agreement up and goes to the app engine (whose address is not set here).
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
@@ -41,14 +41,12 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
         {
             Company company = FreshDatabase.Make("sbo_test_clientscreens_pba");
             ClientUser.Rows(company, "INSERT INTO \"OCRD\" (\"CardCode\", \"CardType\") VALUES ('V1', 'S'); INSERT INTO \"OITM\" (\"ItemCode\") VALUES ('A1')");
-            string series = ClientUser.Rows(company, "SELECT \"Series\" FROM \"NNM1\" WHERE \"ObjectCode\" = '1250000025'");
             var user = new ClientUser();
             var messages = new List<string>();
             user.Application.StatusBarEvent += (text, type) => messages.Add(type + " " + text);
 
             user.Do("menu", "PURCHASE_BLANKET_AGREEMENT");
             user.Do("set", "1250000102", "1250000006", "V1");
-            user.Do("set", "1250000102", "1980000077", series);
             user.Do("rclick", "1250000102", "1250000045");
             user.Do("menu", "1292");
             user.Do("choose", "1250000102", "1250000045", "1250000001", "1", "A1");

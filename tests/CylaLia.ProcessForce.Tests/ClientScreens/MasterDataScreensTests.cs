@@ -1,8 +1,9 @@
 // The client's master data screens as the stand-in client opens them from its menu and saves them through the DI
 // stand-in: an item added on Item Master Data (menu 3073) gets its item details with the first revision, and an
 // update with a preferred vendor puts the vendor among its preferred vendors; a warehouse added (menu 11265) makes
-// the items' inventory lines for it; Employee Master Data (menu 3590) opens the employee's calendar view from its
-// right-click entry.
+// the items' inventory lines for it; a new employee added on Employee Master Data (menu 3590) gets its calendar, on
+// which its right-click entry opens the calendar view.
+using System.Collections.Generic;
 using CylaLia.ProcessForce.Tests.API;
 using SAPbobsCOM;
 using Xunit;
@@ -53,19 +54,24 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
         }
 
         [Fact]
-        public void EmployeeMasterDataOpensTheEmployeesCalendarView()
+        public void ANewEmployeeGetsItsCalendarWhichTheCalendarViewOpensOn()
         {
-            Company company = FreshDatabase.Make("sbo_test_clientscreens_emp", "Calendars", "Resources");
-            ClientUser.Rows(company, "INSERT INTO \"OHEM\" (\"empID\", \"firstName\", \"lastName\") VALUES (7, 'Ann', 'Smith')");
+            Company company = FreshDatabase.MakeWithUserFields("sbo_test_clientscreens_emp", new[] { "OHEM" }, "Calendars", "Resources");
             var user = new ClientUser();
+            var messages = new List<string>();
+            user.Application.StatusBarEvent += (text, type) => messages.Add(text);
 
             user.Do("menu", "3590");
-            user.Do("set", "60100", "33", "7");
+            user.Do("menu", "1282");
+            user.Do("set", "60100", "37", "Ann");
             user.Do("press", "60100", "1");
+            user.Do("menu", "1291");
             user.Do("rclick", "60100", "38");
             user.Do("menu", "EmpCalVw");
 
-            Assert.Equal("7", user.Form("DORBEFEN_EmpCalView").DataSources.UserDataSources.Item("EmpId").ValueEx);
+            Assert.Equal("1", ClientUser.Rows(company, "SELECT T1.\"U_EmployeeId\" FROM \"OHEM\" T0 JOIN \"@DORBEFEN_OECL\" T1 ON T1.\"U_EmployeeId\" = T0.\"empID\""));
+            Assert.Equal("1", user.Form("DORBEFEN_EmpCalView").DataSources.UserDataSources.Item("EmpId").ValueEx);
+            Assert.DoesNotContain(messages, m => m.Contains("Error"));
             company.Disconnect();
         }
     }

@@ -1,7 +1,8 @@
 // The client's serial number details screen (form 65051): a right click on a serial that has QC tests
 // offers "open existing QC test"; picked while the menu is up, it lists the tests of that serial in
 // the data selector, and the test picked there opens on the QC test screen (its menu entry, behind the
-// licence check). On a database of its own.
+// licence check); Create Quality Control Test on the serial's row lists the
+// serial's test protocols. On a database of its own.
 using System.Collections.Generic;
 using CylaLia.ProcessForce.Tests.API;
 using SAPbobsCOM;
@@ -55,6 +56,28 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
             user.Do("press", selector.UniqueID, "grid", "0");
             user.Do("press", selector.UniqueID, "selectBtn");
             Assert.Contains("DORBEFEN_OQCT", asked);
+            company.Disconnect();
+        }
+
+        [Fact]
+        public void CreateQualityControlTestOnAFoundSerialListsItsTestProtocols()
+        {
+            Company company = FreshDatabase.MakeWithUserFields("sbo_test_clientscreens_snqcp", new[] { "OSRN" }, "QualityControl.TestProtocol");
+            ClientUser.Rows(company, "INSERT INTO \"OITM\" (\"ItemCode\", \"ManSerNum\") VALUES ('SN-1', 'Y'); " +
+                "INSERT INTO \"OSRN\" (\"AbsEntry\", \"ItemCode\", \"SysNumber\", \"DistNumber\") VALUES (1, 'SN-1', 7, 'S-7'); " +
+                "INSERT INTO \"@DORBEFEN_OTCL\" (\"Code\", \"Name\", \"U_ItemCode\", \"U_TrsInvSnReTest\") VALUES ('P1', 'P1', 'SN-1', 'Y')");
+            var user = new ClientUser();
+
+            user.Do("menu", "12291");
+            user.Do("set", "65051", "40", "SN-1");
+            user.Do("set", "65051", "62", "S-7");
+            user.Do("press", "65051", "1");
+            user.Do("rclick", "65051", "43", "0", "1");
+            user.Do("menu", "DORBEFEN_CreateQualityControlTest|1");
+
+            Gui.Form selector = user.Application.Forms.ActiveForm;
+            Assert.Equal("DORBEFEN_DataSelector", selector.TypeEx);
+            Assert.Equal(1, ((Gui.Grid)selector.Items.Item("grid").Specific).DataTable.Rows.Count);
             company.Disconnect();
         }
     }
