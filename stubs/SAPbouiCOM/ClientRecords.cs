@@ -116,6 +116,18 @@ namespace SAPbouiCOM
             }
         }
 
+        /// <summary>A settings screen of no object (Document Settings): the fields its items bind of its table's one record
+        /// are written, no others.</summary>
+        internal static void WriteSettings(Form form)
+        {
+            var s = ClientScreens.All.FirstOrDefault(c => c.FormType == form.TypeEx && c.ObjectType == null && c.Header != null);
+            var header = s == null ? null : form.DataSources.DBDataSources.Find(s.Header);
+            var fields = form.Items.All.Select(i => (i.Specific as ValueControl)?.DataBind).Where(b => b != null && b.DataBound && b.TableName == s?.Header).Select(b => b.Alias).Distinct().ToList();
+            if (header == null || header.Size == 0 || fields.Count == 0) return;
+            Db.Query("UPDATE " + Db.Quote(s.Header) + " SET " + string.Join(", ", fields.Select((f, i) => Db.Quote(f) + " = @p" + i)),
+                fields.Select(f => header.GetValue(f, 0).TrimEnd()).Select(v => v.Length > 0 ? (object)v : null).ToArray());
+        }
+
         internal static void Delete(ClientScreen s, string key) => Check(Get(s, key).Remove());
 
         /// <summary>The keys of the records whose header fields match what the user typed in find mode, in key order.</summary>

@@ -97,7 +97,7 @@ namespace SAPbouiCOM
             new ClientScreen { Name = "Branches", FormType = "943", Menu = "BRANCHES", Title = "Branches - Setup" },
             new ClientScreen { Name = "UserDefaults", FormType = "153", Menu = "USER_DEFAULTS", Title = "User Defaults", ObjectType = "93", KeyName = "Code", Header = "OUDG" },
             new ClientScreen { Name = "InventoryStatus", FormType = "154", Menu = "INVENTORY_STATUS", Title = "Inventory Status" },
-            new ClientScreen { Name = "DocumentSettings", FormType = "228", Menu = "DOCUMENT_SETTINGS", Title = "Document Settings" },
+            new ClientScreen { Name = "DocumentSettings", FormType = "228", Menu = "DOCUMENT_SETTINGS", Title = "Document Settings", Header = "OADP" },
             new ClientScreen { Name = "Activity", FormType = "651", Menu = "2563", Title = "Activity", ObjectType = "33", KeyName = "ContactCode", Header = "OCLG" },
             new ClientScreen { Name = "Forecast", FormType = "65201", Menu = "MRP_FORECASTS", Title = "Forecasts" },
             new ClientScreen { Name = "PeggingInformation", FormType = "65204", Menu = "PEGGING_INFORMATION", Title = "Pegging Information" },
@@ -219,7 +219,7 @@ namespace SAPbouiCOM
             foreach (var m in form?.Items.All.Select(i => i.Specific).OfType<Matrix>().Where(m => m.Columns.All.Any(c => c.DataBind.ToDataTable)) ?? Enumerable.Empty<Matrix>())
                 m.LoadFromDataSource();
             if (form != null && !form.Closed && s.Name == "ChangeLog") History(form, source);
-            // A setup screen of no object (Projects) lists its table's records in its matrix.
+            // A setup screen of no object (Projects) lists its table's records in its matrix; Document Settings shows its one record.
             if (form != null && !form.Closed && s.ObjectType == null && s.Header != null) List(form, s);
             return form;
         }

@@ -114,8 +114,9 @@ namespace SAPbouiCOM
             return true;
         }
 
-        /// <summary>A client screen of no object (General Settings, Batch Management): the form data update events before and
-        /// after; the client's own settings are kept by no table here, the batches Batch Management lists are written.</summary>
+        /// <summary>A client screen of no object (General Settings, Batch Management, Document Settings): the form data update
+        /// events before and after; the client's own settings are kept by no table here, the batches Batch Management lists
+        /// and the fields Document Settings binds of OADP are written.</summary>
         private static bool Settings(Form form)
         {
             if (!form.App.RaiseFormDataEvent(Info(form, BoEventTypes.et_FORM_DATA_UPDATE, true, null)))
@@ -126,6 +127,7 @@ namespace SAPbouiCOM
             try
             {
                 ClientRecords.WriteBatches(form);
+                ClientRecords.WriteSettings(form);
             }
             catch (ComException e)
             {

@@ -445,6 +445,7 @@ namespace CylaLia.ProcessForce.UI.Events
                         form.DataSources.UserDataSources.Item("FrcPrmUds").Value = rev.U_ForcePrimaryDemand == YesNoType.ntYes ? "Y" : "N";
                         form.DataSources.UserDataSources.Item("UseIPPUds").Value = rev.U_UseItmPerPurchUnit == YesNoType.ntYes ? "Y" : "N";
                         form.DataSources.UserDataSources.Item("PlnMetUds").Value = rev.U_PlanningMethod;
+                        form.DataSources.UserDataSources.Item("IltScpUds").Value = rev.U_ILeadTimeScope;
                         form.DataSources.UserDataSources.Item("PrcMetUds").Value = rev.U_ProcurementMethod;
                         form.DataSources.UserDataSources.Item("ordIntUds").Value = rev.U_OrderInterval.ToString();
                         form.DataSources.UserDataSources.Item("OrdMltUds").Value = rev.U_OrderMultiple.ToString();

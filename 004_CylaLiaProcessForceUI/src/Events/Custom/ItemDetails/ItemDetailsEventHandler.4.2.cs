@@ -69,6 +69,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
                         dbSource.SetValue("U_UseItmPerPurchUnit", i, pldUiP.Checked ? "Y" : "N");
                         dbSource.SetValue("U_PlanningMethod", i,
                             form.DataSources.UserDataSources.Item("PlnMetUds").Value);
+                        dbSource.SetValue("U_ILeadTimeScope", i, form.DataSources.UserDataSources.Item("IltScpUds").Value);
                         dbSource.SetValue("U_ProcurementMethod", i,
                             form.DataSources.UserDataSources.Item("PrcMetUds").Value);
                         dbSource.SetValue("U_OrderInterval", i,
