@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
         [Fact]
         public void TickingRequirementsTicksShortages()
         {
-            FreshDatabase.Make("sbo_test_clientscreens_imd");
+            FreshDatabase.MakeWithUserFields("sbo_test_clientscreens_imd", new[] { "OITM" });
             var user = new ClientUser();
             Gui.Application application = user.Application;
             var messages = new List<string>();
