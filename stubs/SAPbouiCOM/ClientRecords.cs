@@ -1,6 +1,7 @@
 // Stand-in for the ERP client's UI API (SAPbouiCOM): the records of a client screen (ClientScreens), read and
 // written through the DI stand-in's object of the screen's type: the header from the header table's data
-// source, the lines from the line tables' data sources.
+// source, the lines from the line tables' data sources; a settings screen of no object writes the fields it binds of
+// its table's one record.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
