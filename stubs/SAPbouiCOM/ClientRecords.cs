@@ -1,6 +1,7 @@
 // Stand-in for the ERP client's UI API (SAPbouiCOM): the records of a client screen (ClientScreens), read and
 // written through the DI stand-in's object of the screen's type: the header from the header table's data
-// source, the lines from the line tables' data sources.
+// source, the lines from the line tables' data sources; a settings screen of no object writes the fields it binds of
+// its table's one record.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -123,6 +124,18 @@ namespace SAPbouiCOM
                     rec.Row[p.Key] = p.Value.Length > 0 ? p.Value : null;
                 Check(rec.Update());
             }
+        }
+
+        /// <summary>A settings screen of no object (Document Settings): the fields its items bind of its table's one record
+        /// are written, no others.</summary>
+        internal static void WriteSettings(Form form)
+        {
+            var s = ClientScreens.All.FirstOrDefault(c => c.FormType == form.TypeEx && c.ObjectType == null && c.Header != null);
+            var header = s == null ? null : form.DataSources.DBDataSources.Find(s.Header);
+            var fields = form.Items.All.Select(i => (i.Specific as ValueControl)?.DataBind).Where(b => b != null && b.DataBound && b.TableName == s?.Header).Select(b => b.Alias).Distinct().ToList();
+            if (header == null || header.Size == 0 || fields.Count == 0) return;
+            Db.Query("UPDATE " + Db.Quote(s.Header) + " SET " + string.Join(", ", fields.Select((f, i) => Db.Quote(f) + " = @p" + i)),
+                fields.Select(f => header.GetValue(f, 0).TrimEnd()).Select(v => v.Length > 0 ? (object)v : null).ToArray());
         }
 
         internal static void Delete(ClientScreen s, string key) => Check(Get(s, key).Remove());
