@@ -318,25 +318,28 @@ namespace SAPbobsCOM
             return TableName;
         }
 
-        /// <summary>ODRF for a document's header table, DRF1 for its lines table, else none.</summary>
-        private static string DraftTable(string table)
+        /// <summary>The other tables that get a document's user field: a field of the client's sample
+        /// tables ORDR (document header) and RDR1 (document rows) belongs to every document's header or
+        /// rows table; one of another document table to the draft table (ODRF, DRF1); else none.</summary>
+        private static IEnumerable<string> SharingTables(string table)
         {
-            foreach (var header in DocumentTables.Header.Values.Concat(new[] { "OINV", "ODLN", "OQUT" }))
+            var headers = DocumentTables.Header.Values.Distinct().ToList();
+            if (table == "ORDR" || table == "RDR1")
             {
-                if (header == "ODRF")
-                {
-                    continue;
-                }
+                return headers.Select(h => table == "ORDR" ? h : DocumentTables.Lines(h)).Where(t => t != table);
+            }
+            foreach (var header in headers.Where(h => h != "ODRF"))
+            {
                 if (table == header)
                 {
-                    return "ODRF";
+                    return new[] { "ODRF" };
                 }
                 if (table == DocumentTables.Lines(header))
                 {
-                    return "DRF1";
+                    return new[] { "DRF1" };
                 }
             }
-            return null;
+            return new string[0];
         }
 
         /// <summary>Adds the column "U_Name" to the table and records the field and its valid values.</summary>
@@ -363,11 +366,9 @@ namespace SAPbobsCOM
                     Sql.AlterColumns(f, PhysicalTable(), () => f.Execute("ALTER TABLE " + Sql.Q(PhysicalTable()) + " ADD COLUMN " + column + " " + ColumnType()
                         + (dflt != null ? " DEFAULT " + dflt : string.Empty)));
                 }
-                // Drafts hold any document: a document's user field is a column of the draft tables too.
-                string draft = DraftTable(TableName);
-                if (draft != null && !Sql.ColumnExists(f, draft, "U_" + Name))
+                foreach (string other in SharingTables(TableName).Where(t => !Sql.ColumnExists(f, t, "U_" + Name)))
                 {
-                    Sql.AlterColumns(f, draft, () => f.Execute("ALTER TABLE " + Sql.Q(draft) + " ADD COLUMN " + column + " " + ColumnType()
+                    Sql.AlterColumns(f, other, () => f.Execute("ALTER TABLE " + Sql.Q(other) + " ADD COLUMN " + column + " " + ColumnType()
                         + (dflt != null ? " DEFAULT " + dflt : string.Empty)));
                 }
                 LogTables.SyncFor(f, TableName);
