@@ -205,6 +205,8 @@ namespace SAPbobsCOM
                     if (value is string si)
                     {
                         if (si.Trim().Length == 0) return null;
+                        // A time field takes a time written as text too (14:30, 02:30PM).
+                        if (si.Contains(":") && DateTime.TryParse(si, inv, DateTimeStyles.NoCurrentDateDefault, out DateTime st)) return st.Hour * 100 + st.Minute;
                         return type == "bigint" ? (object)long.Parse(si, inv) : int.Parse(si, inv);
                     }
                     if (value is Enum) value = Convert.ToInt32(value);

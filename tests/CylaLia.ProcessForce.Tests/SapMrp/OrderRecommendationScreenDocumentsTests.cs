@@ -7,31 +7,21 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
 {
     /// <summary>
     /// The order recommendation screen as the MRP selection criteria (menu DORBEFEN_MrpSelCrit) open it: OK with the
-    /// scenario's two purchase recommendations ticked makes a purchase order in the series its purchase order combo
-    /// shows, and the created documents screen lists it.
+    /// scenario's two purchase recommendations ticked makes a purchase order (its lines write the install's revision
+    /// fields) in the series its purchase order combo shows, and the created documents screen lists it.
     /// </summary>
     public class OrderRecommendationScreenDocumentsTests
     {
         [Fact]
         public void TickedPurchaseRecommendationsBecomeAPurchaseOrderListedAsCreated()
         {
-            Company company = FreshDatabase.Make("sbo_test_sapmrp_screen_create", "MRP.MRPOrderRecomendation", "Scenario", "ItemDetails", "Configuration", "OrderRecommendation");
+            // The install's line fields of the client's document rows (RDR1), which a purchase order line has too.
+            Company company = FreshDatabase.MakeWithUserFields("sbo_test_sapmrp_screen_create", new[] { "RDR1" }, "MRP.MRPOrderRecomendation", "Scenario", "ItemDetails", "Configuration", "OrderRecommendation");
             ClientUser.Rows(company, "INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\") VALUES ('RM1', 'Flour'), ('RM2', 'Sugar');" +
                 "INSERT INTO \"OCRD\" (\"CardCode\", \"CardName\", \"CardType\") VALUES ('V1', 'Mill', 'S');" +
                 "INSERT INTO \"@DORBEFEN_OSCE\" (\"Code\", \"Name\", \"U_StartDate\", \"U_EndDate\") VALUES ('SC1', 'Scenario 1', '2026-01-01', '2026-03-31');" +
                 "INSERT INTO \"@DORBEFEN_OMRC\" (\"Code\", \"Name\", \"U_ScenarioCode\", \"U_DocumentType\", \"U_ItemCode\", \"U_CardCode\", \"U_DueDate\", \"U_WhsCode\", \"U_InvntQty\", \"U_OpenInvntQty\", \"U_Opened\") VALUES " +
                 "('1', '1', 'SC1', '22', 'RM1', 'V1', '2026-02-01', '01', 10, 0, 'P'), ('2', '2', 'SC1', '22', 'RM2', 'V1', '2026-02-02', '01', 5, 0, 'P')");
-            // The line fields the document creation writes on a purchase order line, which the client's company has.
-            foreach (var field in new[] { "Revision", "RevisionName", "DelTime" })
-            {
-                var md = (UserFieldsMD)company.GetBusinessObject(BoObjectTypes.oUserFields);
-                md.TableName = "POR1";
-                md.Name = field;
-                md.Description = field;
-                md.Type = BoFieldTypes.db_Alpha;
-                md.EditSize = 100;
-                Assert.Equal(0, md.Add());
-            }
             var user = new ClientUser();
             string criteria = user.Open("DORBEFEN_MrpSelCrit");
             user.Do("set", criteria, "ScenCmb", "SC1");
