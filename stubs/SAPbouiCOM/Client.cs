@@ -16,6 +16,7 @@ namespace SAPbouiCOM
         private static System.Windows.Forms.Control marshal;
         private static Thread reader;
         private static bool reading;
+        private const int UserPause = 300;
 
         // Message boxes: answers typed ahead, and the one waiting for an answer.
         private static readonly Queue<int> answers = new Queue<int>();
@@ -118,6 +119,9 @@ namespace SAPbouiCOM
                 line = line.Trim();
                 if (line.Length == 0 || line.StartsWith("#")) continue;
                 if (!Dispatch(line)) return;
+                // A user's pause: what the add-on's worker threads do after an action (a picked item's
+                // default revision) is done before the next action, as with a user.
+                Thread.Sleep(UserPause);
             }
             Dispatch("quit");
         }
