@@ -1,6 +1,6 @@
 // The client's General Settings screen (menu 8199) as the stand-in client opens it: the add-on's settings show,
 // filled from the configuration; ticking resource balancing while a bill of materials' resource has no run time
-// opens Resource Balancing Blockage instead; a setting changed and saved with OK is in the configuration and shows
+// opens Resource Balancing Blockage instead, which lists that line; a setting changed and saved with OK is in the configuration and shows
 // again when the screen is opened anew.
 using CylaLia.ProcessForce.Tests.API;
 using SAPbobsCOM;
@@ -20,7 +20,10 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
 
             user.Do("menu", "8199");
             user.Do("press", "138", "RscBlcCbx");
-            Assert.NotNull(user.Form("DORBEFEN_RscBlcBlock"));
+            // The bill's line is listed though no manufacturing order has such a line.
+            Gui.DataTable blockers = user.Form("DORBEFEN_RscBlcBlock").DataSources.DataTables.Item("Data");
+            Assert.Equal(1, blockers.Rows.Count);
+            Assert.Equal("B1 R1", blockers.GetValue("Key", 0) + " " + blockers.GetValue("Resource", 0));
 
             foreach (var (combo, objectCode) in new[] { ("SPRCmb", "1470000113"), ("SPOCmb", "22"), ("SGRPoCmb", "20") })
                 user.Do("set", "138", combo, ClientUser.Rows(company, "SELECT MIN(\"Series\") FROM \"NNM1\" WHERE \"ObjectCode\" = '" + objectCode + "'"));

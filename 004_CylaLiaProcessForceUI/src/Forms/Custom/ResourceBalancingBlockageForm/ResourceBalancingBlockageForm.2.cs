@@ -47,10 +47,9 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ResourceBalancingBlockageForm
 
         public static bool LoadDataToGrid(Form form, CTRecordset rs, CTRecordset rs2)
         {
-            // Returns false unless both recordsets hold at least one record, so a grid with
-            // blockers from only one source is never loaded. The later null and count checks are
-            // therefore always true.
-            if (form == null || rs == null || rs.RecordCount == 0 || rs2 == null || rs2.RecordCount == 0)
+            // Returns false when neither recordset holds a record; the blockers of either are
+            // listed.
+            if (form == null || (rs == null || rs.RecordCount == 0) && (rs2 == null || rs2.RecordCount == 0))
                 return false;
 
             bool result;
