@@ -15,7 +15,7 @@ namespace CylaLia.ProcessForce.Tests.Calendars
     /// The capacity calendar screen (menu DORBEFEN_22) on a database of its own with 001's capacity
     /// calendar object: a calendar added in add mode goes through the screen's data handler, which
     /// gives it the table's next free code, and is saved with the calendar code and remarks typed; a calendar found
-    /// takes periods from its Define Periods tab.
+    /// takes periods from its Define Periods tab, run after run.
     /// </summary>
     public class CapacityCalendarScreenTests
     {
@@ -50,7 +50,7 @@ namespace CylaLia.ProcessForce.Tests.Calendars
         }
 
         [Fact]
-        public void AFoundCalendarIsSavedWithThePeriodsDefinedForTheDaysTicked()
+        public void AFoundCalendarKeepsItsPeriodsWhenPeriodsAreDefinedAgain()
         {
             SAPbobsCOM.Company company = FreshDatabase.Make("sbo_test_capacity_calendar_periods", "CapacityCalendar");
             var user = new ClientUser();
@@ -69,8 +69,14 @@ namespace CylaLia.ProcessForce.Tests.Calendars
                 user.Do("set", form, value[0], value[1]);
             user.Do("press", form, "prdCrtBtn");
             user.Do("press", form, "1");
+            // Run again for the Wednesday: the periods saved before stay.
+            user.Do("set", form, "dprMonCbx", "N");
+            user.Do("set", form, "dprTueCbx", "N");
+            user.Do("set", form, "dprWedCbx", "Y");
+            user.Do("press", form, "prdCrtBtn");
+            user.Do("press", form, "1");
 
-            Assert.Equal("20260105 800 1630 | 20260106 800 1630", ClientUser.Rows(company,
+            Assert.Equal("20260105 800 1630 | 20260106 800 1630 | 20260107 800 1630", ClientUser.Rows(company,
                 @"SELECT TO_CHAR(""U_StartDate"", 'YYYYMMDD'), ""U_StartTime"", ""U_EndTime"" FROM ""@DORBEFEN_CAL2"" ORDER BY ""LineId"""));
             company.Disconnect();
         }

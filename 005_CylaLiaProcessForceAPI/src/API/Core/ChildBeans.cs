@@ -188,10 +188,10 @@ namespace CylaLia.ProcessForce.API.Core
             return value == null ? default(T) : (T)value;
         }
 
-        /// <summary>Sets a field of the current line; on a table without lines the first line is added.</summary>
+        /// <summary>Sets a field of the current line; on the line to come (after the last) that line is added.</summary>
         protected void Set(object value, [CallerMemberName] string field = null)
         {
-            if (!IsRow && rows.Count == 0)
+            if (!IsRow && current >= rows.Count)
             {
                 Add();
             }
@@ -215,9 +215,14 @@ namespace CylaLia.ProcessForce.API.Core
             current = 0;
         }
 
+        /// <summary>
+        /// After a load the current line is the line to come, as on a new object: the last line when it is an empty
+        /// one (a screen's entry row), else a new one after it. Values set and then Add() make a new line; the
+        /// loaded lines stay as they are until SetCurrentLine selects one.
+        /// </summary>
         internal void ResetCurrentLine()
         {
-            current = 0;
+            current = rows.Count > 0 && !rows[rows.Count - 1].IsRowFilled() ? rows.Count - 1 : rows.Count;
         }
 
         /// <summary>

@@ -16,7 +16,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
 
         private ManufacturingOrderSalesOrders Line()
         {
-            return Count == 0 ? this : (ManufacturingOrderSalesOrders)Childs[CurrentPos];
+            return CurrentPos >= Count ? this : (ManufacturingOrderSalesOrders)Childs[CurrentPos];
         }
     }
 }

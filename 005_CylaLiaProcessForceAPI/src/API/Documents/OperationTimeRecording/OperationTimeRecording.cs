@@ -156,10 +156,10 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecording
         /// <summary>The same, read and set on the current line.</summary>
         public string _operationstatus
         {
-            get { return Count == 0 ? null : ((OperationTimeRecordingLines)Childs[CurrentPos]).operationStatus; }
+            get { return CurrentPos >= Count ? null : ((OperationTimeRecordingLines)Childs[CurrentPos]).operationStatus; }
             set
             {
-                if (Count == 0)
+                if (CurrentPos >= Count)
                 {
                     Add();
                 }
