@@ -144,7 +144,7 @@ namespace CylaLia.ProcessForce.Tests.CoreUI
             Gui.Form test = application.Forms.ActiveForm;
             Assert.Equal("DORBEFEN_QCTest", test.TypeEx);
             Gui.DBDataSource header = test.DataSources.DBDataSources.Item("@DORBEFEN_OQCT");
-            Assert.Equal("TP2 GR 801", string.Join(" ", header.GetValue("U_TestProtocolNo", 0).Trim(), header.GetValue("U_TransType", 0).Trim(), header.GetValue("U_MnfOrder", 0).Trim()));
+            Assert.Equal("TP2 GR 801 GRQC", string.Join(" ", header.GetValue("U_TestProtocolNo", 0).Trim(), header.GetValue("U_TransType", 0).Trim(), header.GetValue("U_MnfOrder", 0).Trim(), header.GetValue("U_ItemCode", 0).Trim()));
         }
     }
 }

@@ -1,6 +1,6 @@
 // The client's goods receipt PO screen (form type 143), opened from the client's menu, as the add-on extends it: on
 // load it shows the "from inventory transfer" button with its list of transfers; the test protocol picked for a line
-// of a receipt added there makes a QC test of that receipt (transaction type PG) and its vendor.
+// of a receipt added there makes a QC test of that receipt (transaction type PG), its vendor and the line's item.
 using CylaLia.ProcessForce.Tests.API;
 using SAPbobsCOM;
 using Xunit;
@@ -63,9 +63,11 @@ namespace CylaLia.ProcessForce.Tests.Pick
             string selector = user.Form("DORBEFEN_DataSelector").UniqueID;
             user.Do("press", selector, "grid", "1");
             user.Do("press", selector, "selectBtn");
-            user.Do("press", user.Form("DORBEFEN_QCTest").UniqueID, "1");
+            Gui.Form test = user.Form("DORBEFEN_QCTest");
+            Assert.Equal("GRPOQ", ((Gui.EditText)test.Items.Item("ItmCodTbx").Specific).Value);
+            user.Do("press", test.UniqueID, "1");
 
-            Assert.Equal("TP2 PG V100 1", ClientUser.Rows(company, "SELECT T.\"U_TestProtocolNo\", T.\"U_TransType\", T.\"U_BpCode\", T.\"U_MnfOrder\" " +
+            Assert.Equal("TP2 PG V100 1 GRPOQ Item", ClientUser.Rows(company, "SELECT T.\"U_TestProtocolNo\", T.\"U_TransType\", T.\"U_BpCode\", T.\"U_MnfOrder\", T.\"U_ItemCode\", T.\"U_ItemName\" " +
                 "FROM \"@DORBEFEN_OQCT\" T JOIN \"OPDN\" R ON R.\"DocEntry\" = T.\"U_MnfOrder\" AND R.\"CardCode\" = 'V100'"));
         }
     }

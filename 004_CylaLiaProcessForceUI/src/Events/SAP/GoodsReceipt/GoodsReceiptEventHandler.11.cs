@@ -76,6 +76,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GoodsReceipt {
             _QualityControl.U_TestProtocolNo = protocolNo;
             _QualityControl.U_TransType = "GR";
             _QualityControl.U_BpCode = qcData.BpCode;
+            // The line's item, with its name as the test screen's item pick gives it.
+            _QualityControl.U_ItemCode = qcData.ItemCode;
+            _QualityControl.U_ItemName = CylaLia.Core.DI.Tools.ItemUtils.GetItemName("", qcData.ItemCode);
             // U_MnfOrder takes the goods receipt DocEntry.
             _QualityControl.U_MnfOrder = qcData.DocEntry;
             if (qcData.Batches != null) {

@@ -362,6 +362,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                         doc.U_MnfOrder = qcData.DocEntry;
                         doc.U_MnfOprCode = qcData.OperationCode;
                         doc.U_Origin = API.Enumerators.DatabaseValueAttribute.Of(qcData.Origin);
+                        // The line's item (with its name, as the screen's item pick gives it) and revision.
+                        doc.U_ItemCode = qcData.ItemCode;
+                        doc.U_ItemName = ItemUtils.GetItemName("", qcData.ItemCode);
+                        doc.U_RevCode = qcData.RevisionCode;
                         // Each batch becomes its own line. SetCurrentLine selects line i before
                         // the values are set, and Add appends it.
                         for (var i = 0; i < qcData.Batches.Count; i++)
