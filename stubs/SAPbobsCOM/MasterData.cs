@@ -86,6 +86,12 @@ namespace SAPbobsCOM
             S("UserSign", Company.UserSignature);
             return G("ItemCode", string.Empty);
         }
+
+        /// <summary>A new item joins every warehouse (OITW), as the client adds it.</summary>
+        internal override void AfterAdd(NpgsqlCommandFactory f, object key)
+        {
+            f.Execute("INSERT INTO \"OITW\" (\"ItemCode\", \"WhsCode\") SELECT @p0, \"WhsCode\" FROM \"OWHS\" ON CONFLICT (\"ItemCode\", \"WhsCode\") DO NOTHING", key);
+        }
     }
 
     public partial class Items : IItems
