@@ -76,7 +76,7 @@ namespace SAPbouiCOM
             new ClientScreen { Name = "JournalEntry", FormType = "392", Menu = "1540", Title = "Journal Entry", ObjectType = "30", KeyName = "JdtNum", Header = "OJDT", Lines = new[] { "JDT1" } },
             new ClientScreen { Name = "MrpWizard", FormType = "65200", Menu = "MRP_WIZARD", Title = "MRP Wizard" },
             new ClientScreen { Name = "MrpSelectionCriteria", FormType = "65215", Menu = "MRP_SELECTION_CRITERIA", Title = "MRP Selection Criteria" },
-            new ClientScreen { Name = "OrderRecommendation", FormType = "65217", Menu = "5942", Title = "Order Recommendation" },
+            new ClientScreen { Name = "OrderRecommendation", FormType = "65217", Menu = "5942", Title = "Order Recommendation", Header = "ORCM" },
             new ClientScreen { Name = "IssueForProduction", FormType = "65213", Menu = "4371", Title = "Issue for Production", ObjectType = "60", KeyName = "DocEntry", Layout = "InventoryDocument", Header = "OIGE", Lines = new[] { "IGE1" } },
             new ClientScreen { Name = "ReceiptFromProduction", FormType = "65214", Menu = "4370", Title = "Receipt from Production", ObjectType = "59", KeyName = "DocEntry", Layout = "InventoryDocument", Header = "OIGN", Lines = new[] { "IGN1" } },
             new ClientScreen { Name = "BatchTransactionsSelection", FormType = "46", Menu = "BATCH_TRANSACTIONS_REPORT", Title = "Batch Number Transactions Report - Selection Criteria", Report = "BatchTransactionsReport" },
@@ -219,9 +219,13 @@ namespace SAPbouiCOM
             foreach (var m in form?.Items.All.Select(i => i.Specific).OfType<Matrix>().Where(m => m.Columns.All.Any(c => c.DataBind.ToDataTable)) ?? Enumerable.Empty<Matrix>())
                 m.LoadFromDataSource();
             if (form != null && !form.Closed && s.Name == "ChangeLog") History(form, source);
-            // A setup screen of no object (Projects) lists its table's records in its matrix.
-            if (form != null && !form.Closed && s.ObjectType == null && s.Header != null) List(form, s);
             return form;
+        }
+
+        /// <summary>A screen of no object (Projects, Order Recommendation) lists its table's records in its matrix before its load events.</summary>
+        internal static void Loading(Form form)
+        {
+            if (All.FirstOrDefault(c => c.FormType == form.TypeEx && c.ObjectType == null && c.Header != null) is ClientScreen s) List(form, s);
         }
 
         internal static void List(Form form, ClientScreen s)

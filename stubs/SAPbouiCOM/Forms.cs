@@ -104,10 +104,11 @@ namespace SAPbouiCOM
             return form;
         }
 
-        /// <summary>A created form is loaded: the load event before (a handler can stop the load) and after, the form
+        /// <summary>A created form is loaded (a client screen of no object with its records): the load event before (a handler can stop the load) and after, the form
         /// is drawn (resize after); when it shows, it becomes the active form.</summary>
         internal void Show(Form form)
         {
+            ClientScreens.Loading(form);
             if (!application.RaiseItemEvent(form.UniqueID, ItemEvent.For(form, BoEventTypes.et_FORM_LOAD, true)))
             {
                 Client.Print("REFUSED: FORM_LOAD " + form.UniqueID);
@@ -115,6 +116,8 @@ namespace SAPbouiCOM
                 open.Remove(form);
                 return;
             }
+            // A handler closed it in its load before (the add-on's screen that takes the client's place).
+            if (form.Closed) return;
             form.Loaded = true;
             application.RaiseItemEvent(form.UniqueID, ItemEvent.For(form, BoEventTypes.et_FORM_LOAD, false));
             application.RaiseItemEvent(form.UniqueID, ItemEvent.For(form, BoEventTypes.et_FORM_RESIZE, false));
