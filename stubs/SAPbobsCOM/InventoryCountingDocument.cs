@@ -1,6 +1,7 @@
 // Stand-in for the ERP's DI API (SAPbobsCOM): the inventory counting (OINC/INC1), inventory posting (OIQR/IQR1) and
 // inventory opening balance (OIQI/IQI1) documents (reached through the company service's services in the DI API) as
-// the client's screens save them: the header with the next DocEntry and DocNum, and its lines. No stock is moved.
+// the client's screens save them: the header with the next DocEntry and DocNum, and its lines. Only an opening balance
+// moves stock: it brings its lines' quantities, batches and serial numbers in, as a receipt does.
 
 using System.Collections.Generic;
 using System.Globalization;
@@ -32,6 +33,12 @@ namespace SAPbobsCOM
             S("DocEntry", id);
             S("DocNum", NextKey(f, HeaderTable, "DocNum"));
             return id;
+        }
+
+        internal override void AfterAdd(NpgsqlCommandFactory f, object key)
+        {
+            if (type == OpeningBalance)
+                Stock.Post(f, Company, HeaderTable, new Dictionary<string, object>(Row) { ["ObjType"] = ObjectCode }, lines);
         }
     }
 

@@ -18,13 +18,13 @@ namespace SAPbobsCOM
         {
             switch (objType)
             {
-                case "59": case "20": case "16": case "14": case "18": return 1;
+                case "59": case "20": case "16": case "14": case "18": case "310000001": return 1;
                 case "60": case "15": case "21": case "13": case "19": return -1;
                 default: return 0;
             }
         }
 
-        internal static void Post(NpgsqlCommandFactory f, Company company, string headerTable, Dictionary<string, object> header, DocumentLinesBase lines)
+        internal static void Post(NpgsqlCommandFactory f, Company company, string headerTable, Dictionary<string, object> header, DiLines lines)
         {
             if (headerTable == "ODRF")
             {
