@@ -264,7 +264,8 @@ namespace SAPbouiCOM
             get => mode;
             set
             {
-                if (mode == value) return;
+                // Add mode set again (on a form already in it) clears the form to a new record, as the client does.
+                if (mode == value && value != BoFormMode.fm_ADD_MODE) return;
                 mode = value;
                 FormModes.OnModeSet(this, value);
             }
