@@ -1,6 +1,7 @@
 // The client's inventory counting (form type 1474000001) and inventory posting (1474000006) screens, opened from the
 // client's menu: an item picked in a counting line gets its default revision,
-// kept with the counting; an added posting gives the batches their additional batch details.
+// kept with the counting; an added posting gives the batches their additional batch details, and so does an opening
+// balance (1474000005) the batch it is added with (given on the batch numbers screen, 41).
 using System.Threading;
 using CylaLia.ProcessForce.Tests.API;
 using SAPbobsCOM;
@@ -66,6 +67,24 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
 
             Assert.Equal("1", ClientUser.Rows(company, "SELECT COUNT(*) FROM \"OIQR\""));
             Assert.Equal("B1 1 LOT-1", ClientUser.Rows(company, "SELECT \"U_ItemCode\", \"U_SysNumber\", \"U_DistNumber\" FROM \"@DORBEFEN_OABT\""));
+        }
+
+        [Fact]
+        public void ABatchGivenOnAnOpeningBalanceGetsItsAdditionalBatchDetails()
+        {
+            Company company = Data("sbo_test_clientscreens_invopen");
+            ClientUser.Rows(company, "INSERT INTO \"OWHS\" (\"WhsCode\") VALUES ('01')");
+            var user = new ClientUser();
+            string form = TwoLines(user, "INVENTORY_OPENING_BALANCE", "1474000005", "1470000014", "1470000011", "A1", "B1");
+            user.Do("press", form, "1");
+            user.Do("cell", "41", "3", "2", "1", "OB-1");
+            user.Do("cell", "41", "3", "5", "1", "1");
+            user.Do("press", "41", "1");
+
+            user.Do("press", "41", "1");
+
+            Assert.Equal("1", ClientUser.Rows(company, "SELECT COUNT(*) FROM \"OIQI\""));
+            Assert.Equal("B1 1 OB-1", ClientUser.Rows(company, "SELECT \"U_ItemCode\", \"U_SysNumber\", \"U_DistNumber\" FROM \"@DORBEFEN_OABT\""));
         }
     }
 }

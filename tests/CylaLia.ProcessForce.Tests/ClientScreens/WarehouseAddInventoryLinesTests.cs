@@ -1,6 +1,7 @@
 // The client's warehouses screen (form type 62, from its menu or opened with a warehouse): after a warehouse is added, its data handler brings the
 // item details' inventory lines (one per revision and warehouse) in step with the items' warehouses; a save
-// that switches the warehouse's bin locations on or off asks for the add-on's menus to be rebuilt.
+// that switches the warehouse's bin locations on or off asks for the add-on's menus to be rebuilt. An item added
+// (Item Master Data) after the warehouses gets a warehouse line of each.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -43,6 +44,30 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
                     while (reader.Read()) lines.Add(string.Join(" ", Enumerable.Range(0, 4).Select(i => System.Convert.ToString(reader.GetValue(i), System.Globalization.CultureInfo.InvariantCulture))));
             }
             Assert.Equal(new[] { "R1 W1 5 1", "R1 W2 0 2" }, lines);
+        }
+
+        [Fact]
+        public void AnItemAddedAfterTheWarehousesHasTheirWarehouseLines()
+        {
+            Sql("INSERT INTO \"OWHS\" (\"WhsCode\", \"WhsName\") VALUES ('I1', 'One'), ('I2', 'Two')");
+            var user = new ClientUser();
+            user.Do("menu", "3073");
+            string form = user.Form("150").UniqueID;
+            user.Do("menu", "1282");
+            user.Do("set", form, "5", "NEW1");
+            user.Do("set", form, "7", "New item");
+
+            user.Do("press", form, "1");
+
+            var lines = new List<string>();
+            using (var connection = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=" + Database))
+            {
+                connection.Open();
+                using (var command = new NpgsqlCommand("SELECT \"WhsCode\" FROM \"OITW\" WHERE \"ItemCode\" = 'NEW1' AND \"WhsCode\" IN ('I1', 'I2') ORDER BY 1", connection))
+                using (var reader = command.ExecuteReader())
+                    while (reader.Read()) lines.Add(reader.GetString(0));
+            }
+            Assert.Equal(new[] { "I1", "I2" }, lines);
         }
 
         [Theory]

@@ -1,3 +1,4 @@
+using System.Linq;
 using CylaLia.ProcessForce.Tests.API;
 using SAPbobsCOM;
 using Xunit;
@@ -8,7 +9,8 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
     /// <summary>
     /// The order recommendation screen as the MRP selection criteria (menu DORBEFEN_MrpSelCrit) open it: OK with the
     /// scenario's two purchase recommendations ticked makes a purchase order in the series its purchase order combo
-    /// shows, and the created documents screen lists it.
+    /// shows, and the created documents screen lists it. Opened from the client's menu (5942) instead, it lists the
+    /// recommendations the client's screen holds (ORCM).
     /// </summary>
     public class OrderRecommendationScreenDocumentsTests
     {
@@ -50,6 +52,24 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
             Assert.Equal(1, ((Gui.Matrix)created.Items.Item("DataMtx").Specific).RowCount);
             created.Close();
             user.Form("DORBEFEN_MrpSelCrt").Close();
+        }
+
+        [Fact]
+        public void TheClientsOrderRecommendationListsTheRecommendationsOfOrcm()
+        {
+            Company company = FreshDatabase.MakeWithUserFields("sbo_test_sapmrp_screen_orcm", new[] { "OITM" }, "MRP.MRPOrderRecomendation", "ItemDetails", "Configuration", "OrderRecommendation", "PreferredVendors");
+            ClientUser.Rows(company, "INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\") VALUES ('RM1', 'Flour'), ('FG1', 'Bread');" +
+                "INSERT INTO \"ORCM\" (\"DocEntry\", \"ItemCode\", \"Quantity\", \"DueDate\", \"Warehouse\", \"OrderType\", \"ObjAbs\") VALUES " +
+                "(1, 'RM1', 10, '2026-02-01', '01', 'P', 1), (2, 'FG1', 5, '2026-02-02', '01', 'W', 1)");
+            var user = new ClientUser();
+
+            user.Do("menu", "5942");
+
+            Gui.Form recommendations = user.Form("DORBEFEN_OrdRec");
+            Gui.DataTable rows = recommendations.DataSources.DataTables.Item("OrdRecDT");
+            Assert.Equal(2, ((Gui.Matrix)recommendations.Items.Item("3").Specific).RowCount);
+            Assert.Equal(new[] { "RM1 P", "FG1 W" }, new[] { 0, 1 }.Select(row => rows.GetValue("7", row) + " " + rows.GetValue("8", row)));
+            recommendations.Close();
         }
     }
 }
