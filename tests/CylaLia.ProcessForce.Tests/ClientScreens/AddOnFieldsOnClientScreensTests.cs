@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
         [Fact]
         public void TheAddOnsFieldsAreSavedAndFoundAgain()
         {
-            Company company = FreshDatabase.MakeWithUserFields("sbo_test_clientscreens_addonfields", new[] { "OCRD", "OWHS", "OITM", "OUSR", "OADP" }, "ItemDetails", "Configuration");
+            Company company = FreshDatabase.MakeWithUserFields("sbo_test_clientscreens_addonfields", new[] { "OCRD", "OWHS", "OITM", "OITW", "OUSR", "OADP" }, "ItemDetails", "Configuration");
             ClientUser.Rows(company, "UPDATE \"@DORBEFEN_CONFIG\" SET \"U_RevCode\" = 'R00', \"U_RevName\" = 'First'");
             var user = new ClientUser();
 
