@@ -62,14 +62,14 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
                 " | " + ClientUser.Rows(company, "SELECT \"U_ILeadTime\", \"U_MaxOrderQty\" FROM \"@DORBEFEN_IDT1\""));
 
             user.Do("menu", "8451");
-            foreach (var (item, value) in new[] { ("8", "ann"), ("18", "Ann"), ("stdProCbx", "N") })
+            foreach (var (item, value) in new[] { ("8", "ann"), ("18", "Ann"), ("stdProCbx", "Y") })
                 user.Do("set", "20700", item, value);
             user.Do("press", "20700", "1");
             user.Do("menu", "1281");
             user.Do("set", "20700", "8", "ann");
             user.Do("press", "20700", "1");
-            Assert.Equal("N", Shown(user, "20700", "stdProCbx"));
-            Assert.Equal("N", ClientUser.Rows(company, "SELECT \"U_StdProd\" FROM \"OUSR\" WHERE \"USER_CODE\" = 'ann'"));
+            Assert.Equal("Y", Shown(user, "20700", "stdProCbx"));
+            Assert.Equal("Y", ClientUser.Rows(company, "SELECT \"U_StdProd\" FROM \"OUSR\" WHERE \"USER_CODE\" = 'ann'"));
 
             user.Do("menu", "DOCUMENT_SETTINGS");
             foreach (var (item, value) in new[] { ("6", "17"), ("iLeadTimE", "1:2:3"), ("rLeadTimE", "3:15"), ("ValRevRDR", "Y") })
