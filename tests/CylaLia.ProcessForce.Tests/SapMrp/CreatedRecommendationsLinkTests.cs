@@ -1,11 +1,7 @@
 // The list of documents an MRP run created (form type DORBEFEN_CrOrders): the golden arrow on a
 // line opens the client's screen of that line's document, chosen by the line's type code (R: a
-// purchase request).
-using System.Collections.Generic;
-using System.Reflection;
-using CylaLia.Core.Connection;
-using CylaLia.Core.UI.Events;
-using static CylaLia.Core.UI.UIInitializator;
+// purchase request), on the test's database.
+using CylaLia.ProcessForce.Tests.API;
 using SAPbouiCOM;
 using Xunit;
 
@@ -29,13 +25,10 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
         [Fact]
         public void TheArrowOnAPurchaseRequestLineOpensThatPurchaseRequest()
         {
-            SboGuiApi api = new SboGuiApi();
-            api.Connect("0");
-            Application application = api.GetApplication();
-            ConnectionHolder.Application = application;
-            Assembly.Load("CylaLia.ProcessForce.UI");
-            EventRegisterHelper.Register();
-            ItemEventRegister.RegisterAllEvents();
+            var rs = (SAPbobsCOM.Recordset)FreshDatabase.Make("sbo_test_sapmrp_link").GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
+            rs.DoQuery("INSERT INTO \"OPRQ\" (\"DocEntry\", \"DocNum\") VALUES (42, 42)");
+            var user = new ClientUser();
+            Application application = user.Application;
 
             string xml = CreatedOrdersXml;
             application.LoadBatchActions(ref xml);
@@ -48,12 +41,11 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
             data.SetValue("DocType", 1, "R");
 
             // The user's click on the golden arrow of line 2 ("link CRO1 Mtx DocId 2").
-            typeof(Application).Assembly.GetType("SAPbouiCOM.Commands")
-                .GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
-                .Invoke(null, new object[] { application, "link", new List<string> { "CRO1", "Mtx", "DocId", "2" } });
+            user.Do("link", "CRO1", "Mtx", "DocId", "2");
 
             Form opened = application.Forms.ActiveForm;
             Assert.Equal("1470000200", opened.TypeEx);
+            Assert.Equal("42", opened.DataSources.DBDataSources.Item("OPRQ").GetValue("DocEntry", 0).Trim());
         }
     }
 }
