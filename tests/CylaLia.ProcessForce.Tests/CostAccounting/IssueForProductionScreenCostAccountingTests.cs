@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.Tests.CostAccounting
         [Fact]
         public void AnIssueForProductionAddedOnItsScreenIsPostedOntoTheCentres()
         {
-            Company company = FreshDatabase.MakeWithUserFields("sbo_test_ca_issueforproduction", new[] { "OJDT", "JDT1", "OPRC", "IGE1" }, "Configuration");
+            Company company = FreshDatabase.MakeWithUserFields("sbo_test_ca_issueforproduction", new[] { "OJDT", "JDT1", "OPRC", "IGE1", "OUSR" }, "Configuration");
             try
             {
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
@@ -24,13 +24,16 @@ namespace CylaLia.ProcessForce.Tests.CostAccounting
                     "INSERT INTO \"OITM\" (\"ItemCode\", \"OnHand\") VALUES ('RM1', 100)",
                     "INSERT INTO \"OITW\" (\"ItemCode\", \"WhsCode\", \"OnHand\", \"AvgPrice\") VALUES ('RM1', '01', 100, 5)",
                     "INSERT INTO \"@DORBEFEN_CONFIG\" (\"Code\", \"Name\") SELECT '1', '1' WHERE NOT EXISTS (SELECT 1 FROM \"@DORBEFEN_CONFIG\")",
-                    "UPDATE \"@DORBEFEN_CONFIG\" SET \"U_CADimId\" = 1",
+                    "UPDATE \"@DORBEFEN_CONFIG\" SET \"U_CADimId\" = 1, \"U_DfltProd\" = 'Y'",
                     "INSERT INTO \"OPRC\" (\"PrcCode\", \"U_CT_Acct5\", \"U_CT_ContrAcct\") VALUES ('P1', '5100', '4900'), ('P2', '5200', '4900')",
                     "INSERT INTO \"OOCR\" (\"OcrCode\", \"OcrTotal\") VALUES ('CA1', 100)",
                     "INSERT INTO \"OCR1\" (\"OcrCode\", \"PrcCode\", \"PrcAmount\") VALUES ('CA1', 'P1', 60), ('CA1', 'P2', 40)",
                 })
                     rs.DoQuery(sql);
                 var user = new ClientUser();
+                // The production menus as the add-on sets them when a session starts on this database (standard production on).
+                System.Reflection.Assembly.Load("CylaLia.ProcessForce.UI").GetType("CylaLia.ProcessForce.UI.Events.Helpers.SapMenuInitializer")
+                    .GetMethod("SetProductionMenu", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, null);
                 user.Do("menu", "4371");
                 string issue = user.Form("65213").UniqueID;
                 user.Do("rclick", issue, "13");
