@@ -98,5 +98,54 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
             Assert.Equal("ERROR: cell col_bin 1 is not editable", log.ToString().Trim());
             company.Disconnect();
         }
+
+        // Lines typed on the screen get their results for the bill's quantity (quantity x factor, a component plus its
+        // scrap %; a formula's number, "(n)" being the result of the line of sequence n) and their batch results (for the
+        // batch size per the bill's quantity), which the add saves; a formula that gives no number shows its error.
+        [Fact]
+        public void TypedLinesGetTheirResultsAndBatchResultsWhichTheAddSaves()
+        {
+            const string database = "sbo_test_bom_results";
+            var company = FreshDatabase.Make(database, "BillOfMaterials", "ItemDetails");
+            try
+            {
+                BillOfMaterialsTechnologyRoutingChoiceTests.Insert(database, @"INSERT INTO ""OITM"" (""ItemCode"", ""ItemName"") VALUES ('CAKE', 'Cake'), ('FLOUR', 'Flour'), ('SUGAR', 'Sugar')");
+                Gui.Application application = BillOfMaterialsTechnologyRoutingChoiceTests.Start(out MethodInfo run);
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_2").LoadForm();
+                void Do(params string[] action) => run.Invoke(null, new object[] { application, action[0], new List<string>(action).GetRange(1, action.Length - 1) });
+                Do("choose", form.UniqueID, "7", "CAKE");
+                Do("set", form.UniqueID, "Quantity", "2");
+                Do("set", form.UniqueID, "BtcSizTbx", "4");
+                foreach (string[] line in new[] { new[] { "1", "FLOUR", "10", "2", "50" }, new[] { "2", "SUGAR", "20", "3", "0" } })
+                {
+                    Do("rclick", form.UniqueID, "Items");
+                    Do("menu", "1292");
+                    Do("choose", form.UniqueID, "Items", "col_1", line[0], line[1]);
+                    foreach (var cell in new[] { new[] { "col_0", line[2] }, new[] { "Fac", "1" }, new[] { "Qty", line[3] }, new[] { "Scr", line[4] } })
+                        Do("cell", form.UniqueID, "Items", cell[0], line[0], cell[1]);
+                }
+                Do("cell", form.UniqueID, "Items", "formula", "2", "=(10)*2+U_Quantity");
+
+                PropertyInfo output = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Client").GetProperty("Out", BindingFlags.Static | BindingFlags.NonPublic);
+                var log = new System.IO.StringWriter();
+                output.SetValue(null, log);
+                Do("cell", form.UniqueID, "Items", "formula", "1", "2+");
+                output.SetValue(null, Console.Out);
+                Assert.Contains("STATUS error: Syntax error", log.ToString());
+                form.Items.Item("1").Click();
+
+                // FLOUR 2 x 1 + 50 % = 3, SUGAR 3 x 2 + 2 = 8; for a batch of 4 of the bill's 2: 6 and 16.
+                using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=" + database))
+                {
+                    db.Open();
+                    using (var read = new NpgsqlCommand(@"SELECT string_agg(concat_ws(' ', ""U_ItemCode"", ""U_Result""::float8, ""U_BatchResult""::float8), ', ' ORDER BY ""LineId"") FROM ""@DORBEFEN_BOM1""", db))
+                        Assert.Equal("FLOUR 3 6, SUGAR 8 16", read.ExecuteScalar());
+                }
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
     }
 }

@@ -1290,3 +1290,53 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         public string U_InventoryUoM { get { return Get<string>(); } set { Set(value); } }
     }
 }
+
+namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
+{
+    public partial class BillOfMaterial
+    {
+        /// <summary>
+        /// The results of the component, co-product, scrap and phantom lines for the bill's quantity, as the roll-ups read
+        /// them: a line with a formula takes its number (a leading '=' aside; arithmetic over the bill's numeric header
+        /// fields by name, as the yield formulas, where "(n)" is the result of the line of sequence n of the same lines,
+        /// the lines without a formula being worked out first); another line its quantity times its factor, a component
+        /// line plus its scrap percentage. The batch result is the result for the bill's batch size (result x batch size /
+        /// bill quantity, a quantity of 0 counting as 1). A formula that gives no number stops with its lines and row.
+        /// </summary>
+        public override void RecalcFormulas()
+        {
+            double quantity = U_Quantity == 0 ? 1 : U_Quantity;
+            foreach (string name in new[] { "Items", "CoProducts", "Scraps", "Phantoms" })
+            {
+                IList<ChildBeans> lines = Childs[name].Childs;
+                foreach (ChildBeans line in lines.OrderBy(p => !string.IsNullOrWhiteSpace(p.FieldDictionary["U_Formula"].Value as string)).ToList())
+                {
+                    FieldDictionary fields = line.FieldDictionary;
+                    string formula = ((fields["U_Formula"].Value as string) ?? string.Empty).Trim().TrimStart('=');
+                    double result = LineNumber(fields, "U_Quantity") * LineNumber(fields, "U_Factor") * (1 + LineNumber(fields, "U_ScrapPercentage") / 100);
+                    if (formula.Length > 0)
+                    {
+                        formula = System.Text.RegularExpressions.Regex.Replace(formula, @"\((\d+)\)", match => lines
+                            .Where(p => LineNumber(p.FieldDictionary, "U_Sequence").ToString(System.Globalization.CultureInfo.InvariantCulture) == match.Groups[1].Value)
+                            .Select(p => "(" + LineNumber(p.FieldDictionary, "U_Result").ToString(System.Globalization.CultureInfo.InvariantCulture) + ")")
+                            .DefaultIfEmpty(match.Value).First());
+                        FormulaResult value = CalculateExpression(formula, "U_Result", null, "U_Result2", null, "U_Result3", null, "U_Result4").Item1;
+                        if (!value.IsNumberValue)
+                        {
+                            throw new UDOFormulaException(value.TextValue, name, lines.IndexOf(line));
+                        }
+                        result = value.NumberValue;
+                    }
+                    fields["U_Result"].Value = result;
+                    fields["U_BatchResult"].Value = result * U_BatchSize / quantity;
+                }
+            }
+        }
+
+        /// <summary>A number field of a line as a number (0 when empty or when the line has no such field).</summary>
+        private static double LineNumber(FieldDictionary fields, string name)
+        {
+            return fields.ContainsKey(name) ? Convert.ToDouble(FieldValueConverter.ToFieldType(fields[name].Value, typeof(double)) ?? 0d) : 0d;
+        }
+    }
+}
