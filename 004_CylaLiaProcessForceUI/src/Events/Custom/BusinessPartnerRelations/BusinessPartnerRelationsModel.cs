@@ -87,6 +87,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BusinessPartnerRelations
 
                 grid.AutoResizeColumns();
 
+                // As after each pick, the grid opens with one empty line for input (the first, where
+                // there are no relations yet).
+                if (Lines.All(businessPartners => !String.IsNullOrWhiteSpace(businessPartners.U_CardCode)))
+                {
+                    CreateBusinessPartnerRelation();
+                }
+
                 BindDataTable();
             }
             catch (Exception ex)
