@@ -23,7 +23,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
 
         void FindOrder(string database)
         {
-            company = FreshDatabase.MakeWithUserFields(database, new[] { "OITB" }, "ManufacturingOrder", "ItemDetails", "Configuration",
+            company = FreshDatabase.MakeWithUserFields(database, new[] { "OITB", "OCLG" }, "ManufacturingOrder", "ItemDetails", "Configuration",
                 "ManufacturingRelations", "Operations", "Resources", "BillOfMaterials", "Rework", "OperationTimeRecordings", "ResourceCheckList", "CylaLia.GarveLio.Database.Tables.TaskQuantityRegistration");
             ClientUser.Rows(company,
                 "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Revision\", \"U_Quantity\", \"U_Status\", \"U_RtgCode\", \"U_BOMCode\") VALUES (1, 1, 'FG1', 'R1', 10, 'RL', 'RTG1', '1');" +
@@ -85,6 +85,22 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             user.Do("press", order, "1");
 
             Assert.Equal("RM1 IT CUT 20 I", ClientUser.Rows(company, "SELECT \"U_ItemCode\", \"U_ItemType\", \"U_OprCode\", \"U_Quantity\", \"U_Direction\" FROM \"@DORBEFEN_MOR14\""));
+        }
+
+        [Fact]
+        public void AnActivityMadeByNewActivityIsListedByRelatedActivities()
+        {
+            FindOrder("sbo_test_mo_rclick_activity");
+            ClientUser.Rows(company, "INSERT INTO \"OCRD\" (\"CardCode\", \"CardName\") VALUES ('C1', 'Acme Foods')");
+            user.Do("rclick", order, "docEntry");
+            user.Do("menu", "DORBEFEN_MORAddActVty");
+            user.Do("set", "651", "9", "C1");
+            user.Do("press", "651", "1");
+            user.Do("rclick", order, "docEntry");
+            user.Do("menu", "DORBEFEN_MORActRpt");
+
+            Gui.DataTable activities = user.Form("DORBEFEN_ActivRpt").DataSources.DataTables.Item("Data");
+            Assert.Equal("1 C1 Acme Foods", string.Join(" ", activities.GetValue("ClgCode", 0), activities.GetValue("CardCode", 0), activities.GetValue("CardName", 0)));
         }
 
         [Fact]

@@ -3,7 +3,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ActivityReport
     public partial class ActivityReportForm
     {
         /// <summary>
-        /// The activities linked to a document (@DocType: its object type, @DocKey: its key): the
+        /// The activities linked to a document (U_DocType: its object type, U_DocKey: its key): the
         /// activity, its business partner and contact person, what and when, and its combo-coded
         /// fields (action, duration type, recurrence, priority, closed); by activity number.
         /// </summary>
@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ActivityReport
             "T0.\"Duration\", T0.\"DurType\", T0.\"RecurPat\", T0.\"Priority\", T0.\"Closed\" " +
             "FROM \"OCLG\" T0 LEFT JOIN \"OCRD\" T1 ON T1.\"CardCode\" = T0.\"CardCode\" " +
             "LEFT JOIN \"OCPR\" T2 ON T2.\"CntctCode\" = T0.\"CntctCode\" " +
-            "WHERE T0.\"DocType\" = @DocType AND T0.\"DocEntry\" = @DocKey ORDER BY T0.\"ClgCode\"";
+            "WHERE T0.\"U_DocType\" = @DocType AND T0.\"U_DocKey\" = @DocKey ORDER BY T0.\"ClgCode\"";
 
         /// <summary>The same for SQL Server (the quoted names read the same there).</summary>
         private const string SQLQuery = HANAQuery;
