@@ -300,13 +300,13 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
                 {
                     CreateItemDetails(businessObjectInfo);
 
-                    // Synchronizes only when both planning and inventory pending entries still
-                    // exist for this form. CreateItemDetails may already have removed the
-                    // inventory entry.
-                    if (ItemMasterDataForm.ItemPlaningDataStatus.TryGetValue(form.UniqueID, out var itemPlaningDataUpdateStatus) && ItemMasterDataForm.ItemInventoryDataStatus.TryGetValue(form.UniqueID, out var inventoryDataUpdateStatus))
+                    // Synchronizes, and so clears, whichever planning or inventory pending entries
+                    // still exist for this form (CreateItemDetails may already have removed the
+                    // inventory entry), so none is left for the next item on the form.
+                    if (ItemMasterDataForm.ItemPlaningDataStatus.TryGetValue(form.UniqueID, out var itemPlaningDataUpdateStatus) | ItemMasterDataForm.ItemInventoryDataStatus.TryGetValue(form.UniqueID, out var inventoryDataUpdateStatus))
                     {
-                        itemPlaningDataUpdateStatus.SynchronizeData = true;
-                        inventoryDataUpdateStatus.SynchronizeData = true;
+                        if (itemPlaningDataUpdateStatus != null) itemPlaningDataUpdateStatus.SynchronizeData = true;
+                        if (inventoryDataUpdateStatus != null) inventoryDataUpdateStatus.SynchronizeData = true;
                         SynchronizeItemDetails(itemCode, form.UniqueID, businessObjectInfo);
                     }
 
