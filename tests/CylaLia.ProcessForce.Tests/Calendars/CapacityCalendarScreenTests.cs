@@ -15,7 +15,7 @@ namespace CylaLia.ProcessForce.Tests.Calendars
     /// The capacity calendar screen (menu DORBEFEN_22) on a database of its own with 001's capacity
     /// calendar object: a calendar added in add mode goes through the screen's data handler, which
     /// gives it the table's next free code, and is saved with the calendar code and remarks typed; a calendar found
-    /// takes periods from its Define Periods tab, run after run.
+    /// takes periods from its Define Periods tab, run after run, found again between them.
     /// </summary>
     public class CapacityCalendarScreenTests
     {
@@ -69,15 +69,18 @@ namespace CylaLia.ProcessForce.Tests.Calendars
                 user.Do("set", form, value[0], value[1]);
             user.Do("press", form, "prdCrtBtn");
             user.Do("press", form, "1");
-            // Run again for the Wednesday: the periods saved before stay.
+            // Found again and run for the Wednesday: the periods saved before stay, each with its own number.
+            user.Do("menu", "1281");
+            user.Do("set", form, "cclCodBox", "CAL1");
+            user.Do("press", form, "1");
             user.Do("set", form, "dprMonCbx", "N");
             user.Do("set", form, "dprTueCbx", "N");
             user.Do("set", form, "dprWedCbx", "Y");
             user.Do("press", form, "prdCrtBtn");
             user.Do("press", form, "1");
 
-            Assert.Equal("20260105 800 1630 | 20260106 800 1630 | 20260107 800 1630", ClientUser.Rows(company,
-                @"SELECT TO_CHAR(""U_StartDate"", 'YYYYMMDD'), ""U_StartTime"", ""U_EndTime"" FROM ""@DORBEFEN_CAL2"" ORDER BY ""LineId"""));
+            Assert.Equal("1 20260105 800 1630 | 2 20260106 800 1630 | 3 20260107 800 1630", ClientUser.Rows(company,
+                @"SELECT ""U_CalPrdCode"", TO_CHAR(""U_StartDate"", 'YYYYMMDD'), ""U_StartTime"", ""U_EndTime"" FROM ""@DORBEFEN_CAL2"" ORDER BY ""LineId"""));
             company.Disconnect();
         }
     }

@@ -1,6 +1,7 @@
 // The QC tests creation wizard (DORBEFEN_QCTestWiz) makes the tests of a goods receipt PO's item whose test
 // protocol tests that transaction; a goods receipt PO's add (the client's data event) gives its batches their
-// additional batch details and makes the tests of the protocols that create them automatically.
+// additional batch details and makes the tests of the protocols that create them automatically. A test made takes its
+// DocEntry as its number, and its batch lines the test's.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -52,7 +53,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
         static string Tests(Company company)
         {
             var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
-            rs.DoQuery("SELECT string_agg(concat_ws(' ', T0.\"U_TestProtocolNo\", T0.\"U_ItemCode\", T0.\"U_TransType\", T0.\"U_MnfOrder\", T0.\"U_BpCode\", T0.\"U_Status\", T1.\"U_Batch\"), ', ') "
+            rs.DoQuery("SELECT string_agg(concat_ws(' ', T0.\"U_TestProtocolNo\", T0.\"U_ItemCode\", T0.\"U_TransType\", T0.\"U_MnfOrder\", T0.\"U_BpCode\", T0.\"U_Status\", T0.\"U_QcTestNo\", T1.\"U_Batch\", T1.\"U_QcTestNo\"), ', ') "
                 + "FROM \"@DORBEFEN_OQCT\" T0 LEFT JOIN \"@DORBEFEN_QCT2\" T1 ON T1.\"DocEntry\" = T0.\"DocEntry\"");
             return System.Convert.ToString(rs.Fields.Item(0).Value);
         }
@@ -69,7 +70,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
                 Assert.Equal(5, (int)form.DataSources.DataTables.Item("docWQTDT").GetValue("DocEntry", 0));
                 Run(application, "press", form.UniqueID, "NextBtn");
 
-                Assert.Equal("P1 I1 PG 5 V1 CR B1", Tests(company));
+                Assert.Equal("P1 I1 PG 5 V1 CR 1 B1 1", Tests(company));
                 form.Close();
             }
             finally
@@ -97,7 +98,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
                 var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
                 rs.DoQuery("SELECT concat_ws(' ', \"U_ItemCode\", \"U_SysNumber\", \"U_DistNumber\") FROM \"@DORBEFEN_OABT\"");
                 Assert.Equal("I1 1 B1", System.Convert.ToString(rs.Fields.Item(0).Value));
-                Assert.Equal("P1 I1 PG 5 V1 CR B1", Tests(company));
+                Assert.Equal("P1 I1 PG 5 V1 CR 1 B1 1", Tests(company));
             }
             finally
             {

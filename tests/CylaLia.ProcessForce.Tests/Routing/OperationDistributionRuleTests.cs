@@ -13,7 +13,8 @@ namespace CylaLia.ProcessForce.Tests.Routing
 {
     /// <summary>
     /// The operation screen's resource lines: the distribution rule link opens the distribution rule
-    /// selection screen, the rule picked there lands in the line, and the added operation, found again, shows it.
+    /// selection screen, the rule picked there lands in the line, and the added operation, found again, shows it; the
+/// line is saved with its resource number in the operation.
     /// </summary>
     public class OperationDistributionRuleTests
     {
@@ -51,10 +52,11 @@ namespace CylaLia.ProcessForce.Tests.Routing
                 Assert.Equal("CC1", resources.GetValue("U_OcrCode", 0).Trim());
 
                 run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "1" } });
-                rs.DoQuery("SELECT \"U_RscCode\", \"U_OcrCode\" FROM \"@DORBEFEN_OPR2\"");
+                rs.DoQuery("SELECT \"U_RscCode\", \"U_OcrCode\", \"U_OprRscCode\" FROM \"@DORBEFEN_OPR2\"");
                 Assert.Equal(1, rs.RecordCount);
                 Assert.Equal("DRILL", rs.Fields.Item("U_RscCode").Value);
                 Assert.Equal("CC1", rs.Fields.Item("U_OcrCode").Value);
+                Assert.Equal(1, System.Convert.ToInt32(rs.Fields.Item("U_OprRscCode").Value));
 
                 form.Mode = Gui.BoFormMode.fm_FIND_MODE;
                 run.Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "oprCodBox", "OP-D" } });

@@ -228,22 +228,41 @@ namespace CylaLia.ProcessForce.API.Core
         /// <summary>
         /// Gives each filled line that has no line number (U_LineNum, which the setup gives every
         /// lines table) the next one of its table, so that a line keeps its number as others come and go;
-        /// an empty line (a form's entry row) stays empty.
+        /// an empty line (a form's entry row) stays empty. Each filled line also takes its object's number
+        /// (ObjectNumberField).
         /// </summary>
         protected internal virtual void NumberLines()
         {
-            if (!BeanFields.HasUserField(TableName, MasterBean.Token, "U_LineNum"))
+            foreach (ChildBeans row in rows.Where(r => ObjectNumberField != null && r.IsRowFilled()))
             {
-                return;
+                row.rowFields[ObjectNumberField].Value = MasterBean.FieldDictionary[ObjectNumberField].Value;
             }
+            if (BeanFields.HasUserField(TableName, MasterBean.Token, "U_LineNum"))
+            {
+                NumberLines("U_LineNum");
+            }
+        }
+
+        /// <summary>Gives each filled line that has no number in the field the next one of the table's lines (their highest plus one).</summary>
+        protected void NumberLines(string field)
+        {
             List<ChildBeans> saved = rows.Where(r => r.OriginalPosition >= 0 || r.IsRowFilled()).ToList();
-            // a line number read from a form as empty text is none
-            Func<ChildBeans, int> number = r => r.rowFields["U_LineNum"].Value as string == string.Empty ? 0 : Convert.ToInt32((object)r.rowFields["U_LineNum"].Value ?? 0);
+            // a number read from a form as empty text is none
+            Func<ChildBeans, int> number = r => r.rowFields[field].Value as string == string.Empty ? 0 : Convert.ToInt32((object)r.rowFields[field].Value ?? 0);
             int last = saved.Select(number).DefaultIfEmpty(0).Max();
             foreach (ChildBeans row in saved.Where(r => number(r) == 0 && r.IsRowFilled()))
             {
-                row.rowFields["U_LineNum"].Value = ++last;
+                row.rowFields[field].Value = ++last;
             }
+        }
+
+        /// <summary>
+        /// The lines' field that holds their object's own number or code (the header's field of the same name), on
+        /// which 001's unique keys of the lines are built; none by default.
+        /// </summary>
+        protected virtual string ObjectNumberField
+        {
+            get { return null; }
         }
 
         private FieldDictionary NewFields()

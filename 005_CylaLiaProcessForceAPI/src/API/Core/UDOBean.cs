@@ -211,6 +211,16 @@ namespace CylaLia.ProcessForce.API.Core
             });
         }
 
+        /// <summary>The DocEntry the object's next add gets (one more than the highest of its table).</summary>
+        protected int NextDocEntry()
+        {
+            using (var rs = new CTRecordset(Token))
+            {
+                rs.DoQuery("SELECT COALESCE(MAX(\"DocEntry\"), 0) + 1 FROM \"@" + TableName + "\"");
+                return Convert.ToInt32(rs.Fields.Item(0).Value);
+            }
+        }
+
         /// <summary>An object can be deleted once it has been read from or saved to the database.</summary>
         public virtual bool CanDelete()
         {

@@ -67,7 +67,17 @@ namespace CylaLia.ProcessForce.API.Documents.CapacityCalendar
             get { return "DORBEFEN_CAL2"; }
         }
 
+        protected override string ObjectNumberField => "U_CalCode";
+
+        /// <summary>A period saved takes the next period number of its calendar (U_CalPrdCode, unique with the calendar's code).</summary>
+        protected internal override void NumberLines()
+        {
+            base.NumberLines();
+            NumberLines("U_CalPrdCode");
+        }
+
         public string U_CalCode { get { return Get<string>(); } set { Set(value); } }
+        public int U_CalPrdCode { get { return Get<int>(); } set { Set(value); } }
         public DateTime U_StartDate { get { return Get<DateTime>(); } set { Set(value); } }
         public DateTime U_StartTime { get { return Get<DateTime>(); } set { Set(value); } }
         public DateTime U_EndDate { get { return Get<DateTime>(); } set { Set(value); } }

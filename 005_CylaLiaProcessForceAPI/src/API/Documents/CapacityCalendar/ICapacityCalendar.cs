@@ -25,6 +25,7 @@ namespace CylaLia.ProcessForce.API.Documents.CapacityCalendar
     public interface ICapacityCalendarPeriods : IUDOChildBean, IEnumerable<ICapacityCalendarPeriods>
     {
         string U_CalCode { get; set; }
+        int U_CalPrdCode { get; set; }
         DateTime U_StartDate { get; set; }
         DateTime U_StartTime { get; set; }
         DateTime U_EndDate { get; set; }

@@ -90,6 +90,13 @@ namespace CylaLia.ProcessForce.API.Documents.Operation
             get { return "DORBEFEN_OPR2"; }
         }
 
+        /// <summary>A resource line saved takes the next resource number of its operation (U_OprRscCode, unique with the operation's code).</summary>
+        protected internal override void NumberLines()
+        {
+            base.NumberLines();
+            NumberLines("U_OprRscCode");
+        }
+
         public int U_OprRscCode { get { return Get<int>(); } set { Set(value); } }
         public string U_RscCode { get { return Get<string>(); } set { Set(value); } }
         public string U_OprCode { get { return Get<string>(); } set { Set(value); } }

@@ -139,6 +139,8 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.Complaint
             get { return "DORBEFEN_CPL1"; }
         }
 
+        protected override string ObjectNumberField => "U_ComplaintNo";
+
         public int LineId { get { return Get<int>(); } set { Set(value); } }
         public int U_ComplaintNo { get { return Get<int>(); } set { Set(value); } }
         public string U_RsnCode { get { return Get<string>(); } set { Set(value); } }
@@ -157,6 +159,8 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.Complaint
             get { return "DORBEFEN_CPL2"; }
         }
 
+        protected override string ObjectNumberField => "U_ComplaintNo";
+
         public int LineId { get { return Get<int>(); } set { Set(value); } }
         public int U_ComplaintNo { get { return Get<int>(); } set { Set(value); } }
         public string U_Batch { get { return Get<string>(); } set { Set(value); } }
@@ -172,6 +176,8 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.Complaint
         {
             get { return "DORBEFEN_CPL3"; }
         }
+
+        protected override string ObjectNumberField => "U_ComplaintNo";
 
         public int LineId { get { return Get<int>(); } set { Set(value); } }
         public int U_ComplaintNo { get { return Get<int>(); } set { Set(value); } }

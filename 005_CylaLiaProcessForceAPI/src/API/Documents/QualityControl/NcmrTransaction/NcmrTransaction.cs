@@ -130,6 +130,13 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.NcmrTransaction
             Series = DocumentsHelper.GetDefaultSeriesForDocument(ConnectionHolder.GetCompany(Token), UDOCode, ref nextNumber);
             DocNum = nextNumber;
         }
+
+        /// <summary>An NCMR added takes its DocEntry as its number (U_NcmrNo, unique), as a QC test's NCMR number opens it.</summary>
+        public override bool LoadToFormBeforeAdd(SAPbouiCOM.Form form)
+        {
+            U_NcmrNo = NextDocEntry();
+            return base.LoadToFormBeforeAdd(form);
+        }
     }
 
     public class NcmrTransactionDefects : ChildBeans<INcmrTransactionDefects>, INcmrTransactionDefects
@@ -142,6 +149,8 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.NcmrTransaction
         {
             get { return "DORBEFEN_NTR1"; }
         }
+
+        protected override string ObjectNumberField => "U_NcmrNo";
 
         public int LineId { get { return Get<int>(); } set { Set(value); } }
         public int U_NcmrNo { get { return Get<int>(); } set { Set(value); } }
@@ -158,6 +167,8 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.NcmrTransaction
         {
             get { return "DORBEFEN_NTR2"; }
         }
+
+        protected override string ObjectNumberField => "U_NcmrNo";
 
         public int LineId { get { return Get<int>(); } set { Set(value); } }
         public int U_NcmrNo { get { return Get<int>(); } set { Set(value); } }

@@ -162,6 +162,19 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlT
             int nextNumber = 0;
             Series = DocumentsHelper.GetDefaultSeriesForDocument(ConnectionHolder.GetCompany(Token), UDOCode, ref nextNumber);
         }
+
+        /// <summary>A test added takes its DocEntry as its number (U_QcTestNo, unique), by which NCMRs and the QC screens find it.</summary>
+        public override bool LoadToFormBeforeAdd(Form form)
+        {
+            U_QcTestNo = NextDocEntry();
+            return base.LoadToFormBeforeAdd(form);
+        }
+
+        public override int Add()
+        {
+            U_QcTestNo = NextDocEntry();
+            return base.Add();
+        }
     }
 
     public partial class QualityControlTest2TestResults : ChildBeans<IQualityControlTest2TestResults>, IQualityControlTest2TestResults
@@ -209,6 +222,8 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlT
             get { return "DORBEFEN_QCT2"; }
         }
 
+        protected override string ObjectNumberField => "U_QcTestNo";
+
         public int LineId { get { return Get<int>(); } set { Set(value); } }
         public int U_QcTestNo { get { return Get<int>(); } set { Set(value); } }
         public string U_Batch { get { return Get<string>(); } set { Set(value); } }
@@ -224,6 +239,8 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlT
         {
             get { return "DORBEFEN_QCT3"; }
         }
+
+        protected override string ObjectNumberField => "U_QcTestNo";
 
         public int LineId { get { return Get<int>(); } set { Set(value); } }
         public int U_QcTestNo { get { return Get<int>(); } set { Set(value); } }
@@ -244,6 +261,8 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlT
         {
             get { return "DORBEFEN_QCT4"; }
         }
+
+        protected override string ObjectNumberField => "U_QcTestNo";
 
         public int LineId { get { return Get<int>(); } set { Set(value); } }
         public int U_QcTestNo { get { return Get<int>(); } set { Set(value); } }
