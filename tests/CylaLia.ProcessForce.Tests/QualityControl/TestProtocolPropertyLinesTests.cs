@@ -1,6 +1,7 @@
 // The test protocol screen (menu DORBEFEN_51): a protocol added with two property lines, the first entered
 // through the matrix's right-click add entry, the second through Data > Add Row; each property picked on a
 // new line gets the next sequence (ten more than the highest); an expression and range typed on a line are kept.
+// A protocol updated and found again shows its lines, and the next update keeps them.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -56,6 +57,32 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
             {
                 company.Disconnect();
             }
+        }
+
+        [Fact]
+        public void AProtocolFoundAfterAnUpdateShowsItsLinesAndKeepsThem()
+        {
+            Company company = FreshDatabase.Make("sbo_test_qc_protocol_update", "QualityControl.TestProtocol", "QualityControl.TestProperty");
+            ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery("INSERT INTO \"@DORBEFEN_OTPR\" (\"Code\", \"Name\", \"U_TestPrpCode\") VALUES ('1', '1', 'PH')");
+            var user = new ClientUser();
+            string form = user.Open("DORBEFEN_51");
+            user.Do("menu", "1282");
+            user.Do("set", form, "tprCodTbx", "PRC1");
+            user.Do("rclick", form, "tprPrpMtx", "prpCodCol", "1");
+            user.Do("menu", "DORBEFEN_TestPrcl|tprPrpMtx|add", form);
+            user.Do("choose", form, "tprPrpMtx", "prpCodCol", "1", "1");
+            user.Do("press", form, "1");
+            foreach (string name in new[] { "Acidity", "Acidity check" })
+            {
+                user.Do("menu", "1281");
+                user.Do("set", form, "tprCodTbx", "PRC1");
+                user.Do("press", form, "1");
+                Assert.Equal(1, ((Gui.Matrix)user.Application.Forms.Item(form).Items.Item("tprPrpMtx").Specific).RowCount);
+                user.Do("set", form, "tprNamTbx", name);
+                user.Do("press", form, "1");
+            }
+            Assert.Equal("Acidity check PH", ClientUser.Rows(company, "SELECT H.\"U_TestPrclName\", L.\"U_PrpCode\" FROM \"@DORBEFEN_OTCL\" H JOIN \"@DORBEFEN_TCL2\" L ON L.\"Code\" = H.\"Code\""));
+            company.Disconnect();
         }
     }
 }

@@ -228,14 +228,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                         {
                             // Item throws when the "Load" user data source does not exist yet. The
                             // catch then creates it and sets the same value.
-                            form.DataSources.UserDataSources.Item("Load").Value = "8";
+                            form.DataSources.UserDataSources.Item("Load").Value = "7";
                         }
                         catch
                         {
                             // Created as a short number of size 5 so the value set on the next
                             // line fits.
                             form.DataSources.UserDataSources.Add("Load", BoDataType.dt_SHORT_NUMBER, 5);
-                            form.DataSources.UserDataSources.Item("Load").Value = "8";
+                            form.DataSources.UserDataSources.Item("Load").Value = "7";
                         }
                     }
 
