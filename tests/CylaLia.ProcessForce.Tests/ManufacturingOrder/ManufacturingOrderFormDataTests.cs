@@ -39,6 +39,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             {
                 "INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\", \"Phantom\") VALUES ('FG', 'Cake', 'N'), ('PH', 'Dough', 'Y'), ('RM1', 'Flour', 'N'), ('RM2', 'Yeast', 'N')",
                 "INSERT INTO \"@DORBEFEN_OBOM\" (\"Code\", \"Name\", \"U_ItemCode\", \"U_Revision\", \"U_Quantity\") VALUES ('B-PH', 'B-PH', 'PH', 'R1', 2)",
+                "INSERT INTO \"OITT\" (\"Code\") VALUES ('PH')",
                 "INSERT INTO \"@DORBEFEN_BOM1\" (\"Code\", \"LineId\", \"U_LineNum\", \"U_ItemCode\", \"U_Revision\", \"U_WhsCode\", \"U_IssueType\", \"U_Quantity\") " +
                     "VALUES ('B-PH', 1, 1, 'RM1', 'R1', 'W1', 'M', 4), ('B-PH', 2, 2, 'RM2', 'R1', '', 'B', 1)",
                 "INSERT INTO \"@DORBEFEN_OIDT\" (\"Code\", \"Name\", \"U_ItemCode\") VALUES ('FG', 'FG', 'FG')",

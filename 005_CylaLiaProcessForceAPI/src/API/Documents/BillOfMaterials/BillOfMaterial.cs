@@ -133,6 +133,53 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
             LoadToForm(form, parts);
         }
 
+        /// <summary>
+        /// A bill is not saved when its own item comes back below it (FG1 -> SF1 -> FG1): a component or phantom line of
+        /// the bill's item, or of an item whose bills, through any number of levels, have the bill's item among their
+        /// component or phantom lines, would make roll-ups, orders and MRP walk the loop;
+        /// ItemCodeAlreadyUsedInParentBillOfMaterialsExcpetion names the item whose bill uses it.
+        /// </summary>
+        protected override bool Validate()
+        {
+            var walked = new HashSet<string>();
+            foreach (ChildBeans line in items.Childs.Concat(phantoms.Childs))
+            {
+                CheckItemNotUsedBelow((string)line.FieldDictionary["U_ItemCode"].Value, U_ItemCode, walked);
+            }
+            return true;
+        }
+
+        private void CheckItemNotUsedBelow(string itemCode, string parentItemCode, HashSet<string> walked)
+        {
+            if (string.IsNullOrEmpty(itemCode))
+            {
+                return;
+            }
+            if (itemCode == U_ItemCode)
+            {
+                throw new ItemCodeAlreadyUsedInParentBillOfMaterialsExcpetion(string.Format(
+                    "The item {0} is already used in a bill of materials of {1}, which this bill of materials of {0} uses: a bill of materials cannot use its own item.", U_ItemCode, parentItemCode));
+            }
+            if (!walked.Add(itemCode))
+            {
+                return;
+            }
+            var lines = new List<string>();
+            using (var rs = new CTRecordset(Token))
+            {
+                rs.DoQuery("SELECT L.\"U_ItemCode\" FROM \"@DORBEFEN_OBOM\" H INNER JOIN \"@DORBEFEN_BOM1\" L ON L.\"Code\" = H.\"Code\" WHERE H.\"U_ItemCode\" = @p0 " +
+                    "UNION SELECT L.\"U_ItemCode\" FROM \"@DORBEFEN_OBOM\" H INNER JOIN \"@DORBEFEN_BOM5\" L ON L.\"Code\" = H.\"Code\" WHERE H.\"U_ItemCode\" = @p0", itemCode);
+                for (; !rs.EoF; rs.MoveNext())
+                {
+                    lines.Add(System.Convert.ToString(rs.Fields.Item(0).Value));
+                }
+            }
+            foreach (string line in lines)
+            {
+                CheckItemNotUsedBelow(line, itemCode, walked);
+            }
+        }
+
         public string Code { get { return Get<string>(); } set { Set(value); } }
         public string Name { get { return Get<string>(); } set { Set(value); } }
         public int DocEntry { get { return Get<int>(); } set { Set(value); } }

@@ -192,7 +192,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
 
         public int U_LineNum { get { return Get<int>(); } set { Set(value); } }
         public int U_Sequence { get { return Get<int>(); } set { Set(value); } }
-        public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_ItemCode { get { return Get<string>(); } set { CheckPurchaseOrder(value); Set(value); } }
         public string U_Revision { get { return Get<string>(); } set { Set(value); } }
         public string U_Description { get { return Get<string>(); } set { Set(value); } }
         public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
@@ -1726,6 +1726,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
 
 namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
 {
+    using System.Linq;
     using CylaLia.ProcessForce.API.Core.Factory;
     using CylaLia.ProcessForce.API.Documents.BillOfMaterials;
     using CylaLia.ProcessForce.API.Tools;
@@ -1767,6 +1768,18 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
         public void LoadToFormAferDataEvent(Form form)
         {
             LoadToFormAfterLoad(form);
+        }
+
+        /// <summary>An order whose phantoms' items have no bill of materials in the client (OITT) is not added: PhantomSAPBomDoesntExistException names them.</summary>
+        public override bool LoadToFormBeforeAdd(Form form)
+        {
+            string missing = string.Join(", ", phantoms.Select(p => p.U_ItemCode).Where(p => !string.IsNullOrEmpty(p)).Distinct()
+                .Where(p => string.IsNullOrEmpty(QueryManager.ExecuteSimpleQuery<string>(Token, "OITT", "Code", "Code", p))));
+            if (missing.Length > 0)
+            {
+                throw new PhantomSAPBomDoesntExistException(missing);
+            }
+            return base.LoadToFormBeforeAdd(form);
         }
 
         // A judgement (no file tells the rule): revisions can be changed until the order is released.
@@ -2108,8 +2121,9 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
         }
 
         /// <summary>
-        /// The planned quantities of the material lines for the order's quantity: a line with a formula that gives a
-        /// number takes it (a formula is arithmetic over the order's header fields, as the yield formulas are);
+        /// The planned quantities of the material lines for the order's quantity: a line with a formula takes the number
+        /// it gives (a formula is arithmetic over the order's header fields, as the yield formulas are; one that gives no
+        /// number raises the formula error on its line);
         /// another line takes its quantity per piece times the order's quantity: one filled from the bill here its bill
         /// line's, one typed or read from the form its own quantity per the order's bill's quantity; other lines (an order
         /// without a bill) keep theirs.
@@ -2117,16 +2131,16 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
         public override void RecalcFormulas()
         {
             IBillOfMaterial bom = string.IsNullOrEmpty(U_BOMCode) ? null : GetBillOfMaterials(U_BOMCode);
-            foreach (ChildBeans lines in new ChildBeans[] { items, coproducts, scraps, phantoms })
+            foreach (var lines in MaterialLines)
             {
-                foreach (ChildBeans line in lines.Childs)
+                for (int row = 0; row < lines.Value.Childs.Count; row++)
                 {
+                    ChildBeans line = lines.Value.Childs[row];
                     string formula = line.FieldDictionary["U_Formula"].Value as string;
-                    FormulaResult result = CalculateExpression(formula, "U_Result", null, "U_Result2", null, "U_Result3", null, "U_Result4").Item1;
                     double perPiece;
-                    if (!string.IsNullOrWhiteSpace(formula) && result.IsNumberValue)
+                    if (!string.IsNullOrWhiteSpace(formula))
                     {
-                        line.FieldDictionary["U_Result"].Value = result.NumberValue;
+                        line.FieldDictionary["U_Result"].Value = CalculateLineFormula(lines.Key, row, formula);
                     }
                     else if (quantityPerPiece.TryGetValue(line, out perPiece))
                     {
@@ -2138,6 +2152,40 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
                     }
                 }
             }
+        }
+
+        /// <summary>The material lines by the matrix of the order's screen that shows them.</summary>
+        private Dictionary<string, ChildBeans> MaterialLines
+        {
+            get { return new Dictionary<string, ChildBeans> { { "Items", items }, { "CoProducts", coproducts }, { "Scraps", scraps }, { "Phantoms", phantoms } }; }
+        }
+
+        /// <summary>The number a line's formula gives; a formula that gives none raises the formula error naming the line's matrix and row.</summary>
+        private double CalculateLineFormula(string matrixUid, int row, string formula)
+        {
+            FormulaResult result = CalculateExpression(formula, "U_Result", null, "U_Result2", null, "U_Result3", null, "U_Result4").Item1;
+            if (!result.IsNumberValue)
+            {
+                throw new UDOFormulaException(string.Format("The formula {0} of line {1} gives no number: {2}", formula, row + 1, result.TextValue), matrixUid, row);
+            }
+            return result.NumberValue;
+        }
+
+        /// <summary>An order whose material line has a formula that gives no number is not saved: the formula error names the line.</summary>
+        protected override bool Validate()
+        {
+            foreach (var lines in MaterialLines)
+            {
+                for (int row = 0; row < lines.Value.Childs.Count; row++)
+                {
+                    string formula = lines.Value.Childs[row].FieldDictionary["U_Formula"].Value as string;
+                    if (!string.IsNullOrWhiteSpace(formula))
+                    {
+                        CalculateLineFormula(lines.Key, row, formula);
+                    }
+                }
+            }
+            return true;
         }
 
         /// <summary>
@@ -2370,6 +2418,31 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
                 rs.DoQuery("SELECT \"Code\" FROM \"@DORBEFEN_OBOM\" WHERE \"U_ItemCode\" = @p0 AND \"U_Revision\" = @p1", itemCode, U_Revision ?? string.Empty);
                 if (rs.RecordCount > 0)
                     U_BOMCode = Convert.ToString(rs.Fields.Item(0).Value);
+            }
+        }
+    }
+
+    public partial class ManufacturingOrderItems
+    {
+        /// <summary>
+        /// The item of a saved order's line is not changed while a purchase order line is based on it (POR1's order,
+        /// item type IT and line number, as the subcontracting report joins them).
+        /// </summary>
+        private void CheckPurchaseOrder(string itemCode)
+        {
+            int docEntry = ((ManufacturingOrder)MasterBean).DocEntry;
+            if (docEntry == 0 || U_LineNum == 0 || itemCode == U_ItemCode)
+            {
+                return;
+            }
+            using (var rs = new CTRecordset(MasterBean.Token))
+            {
+                rs.DoQuery("SELECT T0.\"DocNum\" FROM \"OPOR\" T0 INNER JOIN \"POR1\" T1 ON T1.\"DocEntry\" = T0.\"DocEntry\" " +
+                    "WHERE T1.\"U_DocEntry\" = @p0 AND T1.\"U_ItemType\" = @p1 AND T1.\"U_LineNum\" = @p2", docEntry, "IT", U_LineNum);
+                if (rs.RecordCount > 0)
+                {
+                    throw new PurchaseOrderRelatedItemException(string.Format("The item of line {0} cannot be changed: the purchase order {1} is based on it.", U_LineNum, rs.Fields.Item(0).Value));
+                }
             }
         }
     }
