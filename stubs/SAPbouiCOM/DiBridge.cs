@@ -311,7 +311,7 @@ namespace SAPbouiCOM
             ["10000044"] = ("OBTN", "AbsEntry"), ["1250000001"] = ("OWTQ", "DocEntry"), ["1470000113"] = ("OPRQ", "DocEntry"),
             ["540000006"] = ("OPQT", "DocEntry"), ["10000199"] = ("OUOM", "UomEntry"),
             ["11"] = ("OCPR", "CntctCode"), ["94"] = ("OSRI", "SysSerial"), ["176"] = ("OINS", "insID"),
-            ["106"] = ("OIBT", "BatchNum"),
+            ["106"] = ("OIBT", "BatchNum"), ["10000045"] = ("OSRN", "AbsEntry"),
         };
 
         /// <summary>The record whose key is the value, as a data table with all its fields; null when none.</summary>

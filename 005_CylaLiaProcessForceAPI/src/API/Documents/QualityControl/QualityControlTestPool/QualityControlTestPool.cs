@@ -63,7 +63,8 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTestPo
         string DS_ComplaintSeries { get; set; }
         string DS_ComplaintNo { get; set; }
         string DS_ComplaintDocNo { get; set; }
-        string DS_ComplaintDocEntry { get; set; }
+        /// <summary>The complaint's key, kept as text: the complaint list hands it as a number, the complaint screen as text.</summary>
+        object DS_ComplaintDocEntry { get; set; }
     }
 
     [UDOObject(ObjectTypes.enQualityControlTestPool, ObjectTypes.QualityControlTestPool, ObjectTypes.DORBEFEN_OQTP, ObjectTypes.dt_QualityControlTestPool, ObjectTypes.DORBEFEN_OQCCS, ObjectTypes.TestCodeset, ObjectTypes.otQualityControlTestPool, ObjectTypes.DORBEFEN_QCPool, ObjectTypes.DORBEFEN_OQCPOL, ObjectTypes.Test_Document)]
@@ -137,7 +138,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTestPo
         public string DS_ComplaintSeries { get { return GetFormValue(); } set { SetFormValue(value); } }
         public string DS_ComplaintNo { get { return GetFormValue(); } set { SetFormValue(value); } }
         public string DS_ComplaintDocNo { get { return GetFormValue(); } set { SetFormValue(value); } }
-        public string DS_ComplaintDocEntry { get { return GetFormValue(); } set { SetFormValue(value); } }
+        public object DS_ComplaintDocEntry { get { return GetFormValue(); } set { SetFormValue(Convert.ToString(value)); } }
 
         // The pool screen's sources of the values it shows (the ones its data handlers clear); the
         // complaint's series, document number and entry have none on the screen.

@@ -73,7 +73,8 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlT
         string DS_ComplaintSeries { get; set; }
         string DS_ComplaintNo { get; set; }
         string DS_ComplaintDocNo { get; set; }
-        string DS_ComplaintDocEntry { get; set; }
+        /// <summary>The complaint's key, kept as text: the complaint list hands it as a number, the complaint screen as text.</summary>
+        object DS_ComplaintDocEntry { get; set; }
         IQualityControlTest2TestResults TestResults { get; }
         IQualityControlTest2Batches Batches { get; }
         IQualityControlTest2SerialNumbers SerialNumbers { get; }

@@ -115,7 +115,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlT
         public string DS_ComplaintSeries { get { return GetFormValue(); } set { SetFormValue(value); } }
         public string DS_ComplaintNo { get { return GetFormValue(); } set { SetFormValue(value); } }
         public string DS_ComplaintDocNo { get { return GetFormValue(); } set { SetFormValue(value); } }
-        public string DS_ComplaintDocEntry { get { return GetFormValue(); } set { SetFormValue(value); } }
+        public object DS_ComplaintDocEntry { get { return GetFormValue(); } set { SetFormValue(Convert.ToString(value)); } }
 
         public IQualityControlTest2TestResults TestResults
         {
