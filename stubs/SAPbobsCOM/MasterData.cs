@@ -84,6 +84,9 @@ namespace SAPbobsCOM
         {
             S("CreateDate", DateTime.Now.Date);
             S("UserSign", Company.UserSignature);
+            // An item given no default warehouse takes the company's (OADM.DfltWhs), as the client gives it.
+            if (G("DfltWH", string.Empty).Length == 0 && f.Scalar("SELECT \"DfltWhs\" FROM \"OADM\" ORDER BY \"Code\" LIMIT 1") is string whs && whs.Length > 0)
+                S("DfltWH", whs);
             return G("ItemCode", string.Empty);
         }
 

@@ -98,7 +98,11 @@ namespace SAPbouiCOM
                 return;
             }
             if (item.Specific is EditText edit) edit.Value = v;
-            else if (item.Specific is Matrix mx && row >= 1 && row <= mx.RowCount) mx.SetCellValue(col, row, v);
+            else if (item.Specific is Matrix mx && row >= 1 && row <= mx.RowCount)
+            {
+                mx.SetCellValue(col, row, v);
+                ClientScreens.LineTyped(form, mx, mx.Columns.Find(col), row);
+            }
             else if (item.Specific is Grid gr && row >= 0 && row < gr.Rows.Count) gr.DataTable.SetValue(col, row, v);
             UserActions.Changed(form, item.AffectsFormMode);
         }

@@ -110,13 +110,16 @@ namespace SAPbouiCOM
             new ClientScreen { Name = "ProcurementWizard", FormType = "540010007", Menu = "PROCUREMENT_WIZARD", Title = "Procurement Confirmation Wizard" },
         };
 
-        /// <summary>What the client fills in a document's line as a user types it: its line number, and its quantity in
-        /// inventory units (the layouts have no unit of measure, so one unit each).</summary>
+        /// <summary>What the client fills in a document's line as a user types it: its line number, the header's delivery date
+        /// (once it has an item), and its quantity in inventory units (the layouts have no unit of measure, so one unit each).</summary>
         internal static void LineTyped(Form form, Matrix m, Column typed, int row)
         {
-            if (Of(form) == null) return;
+            if (!(Of(form) is ClientScreen s)) return;
             string Bound(string alias) => m.Columns.All.FirstOrDefault(c => c.DataBind.Alias == alias)?.UniqueID;
             if (Bound("LineNum") is string line && m.CellValue(line, row) == string.Empty) m.SetCellValue(line, row, (row - 1).ToString());
+            if (Bound("ShipDate") is string ship && m.CellValue(ship, row) == string.Empty && Bound("ItemCode") is string item && m.CellValue(item, row) != string.Empty
+                && form.DataSources.DBDataSources.Find(s.Header) is DBDataSource h && h.Size > 0 && h.FieldNames.Contains("DocDueDate"))
+                m.SetCellValue(ship, row, h.GetValue("DocDueDate", h.Offset).Trim());
             if (typed.DataBind.Alias == "Quantity" && Bound("InvQty") is string inv) m.SetCellValue(inv, row, m.CellValue(typed.UniqueID, row));
         }
 
@@ -236,6 +239,10 @@ namespace SAPbouiCOM
         {
             form.DataSources.DBDataSources.Item(s.Header).Query();
             foreach (var m in form.Items.All.Select(i => i.Specific).OfType<Matrix>()) m.LoadFromDataSource();
+            // Order Recommendation shows a row's items per purchase unit, its item's (OITM.NumInBuy).
+            if (s.Name == "OrderRecommendation" && form.Items.Item("3").Specific is Matrix rec)
+                for (int r = 1; r <= rec.RowCount; r++)
+                    rec.SetCellValue("18", r, Values.ToText(Db.Query("SELECT \"NumInBuy\" FROM \"OITM\" WHERE \"ItemCode\" = @p0", rec.CellValue("7", r)).Rows.Select(x => x[0]).FirstOrDefault()));
         }
     }
 }

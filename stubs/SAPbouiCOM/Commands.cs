@@ -42,11 +42,11 @@ namespace SAPbouiCOM
                     return;
                 case "set":
                     if (!Need(args, 3, "set <form> <item> <value>")) return;
-                    OnItem(app, args, (f, i) => UserActions.Set(f, i, Rest(args, 2)));
+                    OnItem(app, args, (f, i) => UserActions.Set(f, i, Rest(args, 2)), string.Empty);
                     return;
                 case "cell":
                     if (!Need(args, 5, "cell <form> <item> <column> <row> <value>") || !Row(args[3], out var row)) return;
-                    OnItem(app, args, (f, i) => UserActions.SetCell(f, i, args[2], row, Rest(args, 4)));
+                    OnItem(app, args, (f, i) => UserActions.SetCell(f, i, args[2], row, Rest(args, 4)), args[2], row);
                     return;
                 case "press":
                     if (!Need(args, 2, "press <form> <item> [<row>]")) return;
@@ -119,8 +119,9 @@ namespace SAPbouiCOM
             return form;
         }
 
-        /// <summary>Finds the form and item, makes the form the active one (the user works in it), and acts.</summary>
-        private static void OnItem(Application app, List<string> args, Action<Form, Item> act)
+        /// <summary>Finds the form and item, makes the form the active one (the user works in it), and acts, unless a value
+        /// refused in another field (than the item's, or its cell's when typed) keeps the cursor.</summary>
+        private static void OnItem(Application app, List<string> args, Action<Form, Item> act, string col = null, int row = -1)
         {
             var form = FindForm(app, args[0]);
             if (form == null) return;
@@ -131,7 +132,7 @@ namespace SAPbouiCOM
                 return;
             }
             app.Forms.Activate(form);
-            act(form, item);
+            if (UserActions.Revalidated(form, item, col, row)) act(form, item);
         }
 
         private static void Forms(Application app)

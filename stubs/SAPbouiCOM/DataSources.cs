@@ -343,6 +343,15 @@ namespace SAPbouiCOM
             return NoDate;
         }
 
+        /// <summary>A date as the client shows it: in the company's date format (as the DI API writes it).</summary>
+        internal static string ShownDate(string s)
+        {
+            var d = ParseDate(s);
+            if (d == NoDate) return string.Empty;
+            var bridge = (SAPbobsCOM.SBObob)Db.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoBridge);
+            return Convert.ToString(bridge.Format_DateToString(d).Fields.Item(0).Value);
+        }
+
         internal static double ParseDouble(string s)
         {
             if (string.IsNullOrWhiteSpace(s)) return 0;

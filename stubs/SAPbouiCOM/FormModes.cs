@@ -35,7 +35,8 @@ namespace SAPbouiCOM
             form.MarkClosed();
             form.App.Forms.Remove(form);
             UserActions.Raise(form, BoEventTypes.et_FORM_UNLOAD, false);
-            foreach (var m in form.Menu.List.ToList()) m.Detach();
+            // The form's own entries go with it; an entry of the client's menus that it lists stays the client's.
+            foreach (var m in form.Menu.List.ToList().Where(m => m.Parent == null && !form.App.Menus.List.Contains(m))) m.Detach();
             form.App.Forms.ActivateNext();
         }
     }

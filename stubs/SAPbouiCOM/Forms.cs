@@ -253,6 +253,8 @@ namespace SAPbouiCOM
         public int SupportedModes { get; set; }
         public string DefButton { get; set; }
         public string ActiveItem { get; set; }
+        /// <summary>The field (item, column, row) whose typed value a handler refused: the cursor stays there.</summary>
+        internal (string Item, string Col, int Row)? Refused { get; set; }
         public BoFormStateEnum State { get; set; } = BoFormStateEnum.fs_Restore;
         public BoFormBorderStyle BorderStyle { get; internal set; } = BoFormBorderStyle.fbs_Sizable;
         public bool Modal { get; internal set; }

@@ -184,14 +184,18 @@ namespace SAPbouiCOM
         {
         }
 
-        /// <summary>The matrix in XML: Matrix/ColumnsInfo/ColumnInfo(UniqueID) and Matrix/Rows/Row/Columns/Column(ID, Value).</summary>
+        /// <summary>The matrix in XML: Matrix/ColumnsInfo/ColumnInfo(UniqueID) and Matrix/Rows/Row/Columns/Column(ID, Value);
+        /// a date shows as the client shows it, in the company's date format.</summary>
         public string SerializeAsXML(BoMatrixXmlSelect XmlSelect)
         {
             var cols = Columns.All.Where(c => XmlSelect == BoMatrixXmlSelect.mxs_All || c.Visible).ToList();
+            var dates = new HashSet<string>(cols.Where(c => c.DataBind.DataBound && !c.DataBind.ToDataTable && (string.IsNullOrEmpty(c.DataBind.TableName)
+                ? Form.DataSources.UserDataSources.Find(c.DataBind.Alias)?.DataType == BoDataType.dt_DATE
+                : Db.Dates(c.DataBind.TableName).Contains(c.DataBind.Alias))).Select(c => c.UniqueID));
             return new XElement("Matrix", new XElement("UniqueID", Item.UniqueID),
                 new XElement("ColumnsInfo", cols.Select(c => new XElement("ColumnInfo", new XElement("UniqueID", c.UniqueID), new XElement("Title", c.TitleObject.Caption)))),
                 new XElement("Rows", rows.Select(r => new XElement("Row", new XElement("Columns",
-                    cols.Select(c => new XElement("Column", new XElement("ID", c.UniqueID), new XElement("Value", r[c.UniqueID]))))))))
+                    cols.Select(c => new XElement("Column", new XElement("ID", c.UniqueID), new XElement("Value", dates.Contains(c.UniqueID) ? Values.ShownDate(r[c.UniqueID]) : r[c.UniqueID]))))))))
                 .ToString(SaveOptions.DisableFormatting);
         }
 

@@ -40,6 +40,20 @@ namespace SAPbouiCOM
             Raise(form, BoEventTypes.et_GOT_FOCUS, false, item.UniqueID);
         }
 
+        /// <summary>Whether the user can act on the item, or in its cell (column and row, if given): with a typed value refused
+        /// elsewhere on the form, the client validates it again first (as the cursor leaves it), and while it is refused nothing
+        /// else happens; Cancel (2) leaves the record.</summary>
+        internal static bool Revalidated(Form form, Item item, string col = null, int row = -1)
+        {
+            var at = form.Refused.GetValueOrDefault();
+            if (form.Refused == null || at.Item == item.UniqueID && (col == null ? at.Col.Length == 0 : at.Col == col && at.Row == row)
+                || item.UniqueID == "2" && item.Specific is Button) return true;
+            if (!Raise(form, BoEventTypes.et_VALIDATE, true, at.Item, at.Col, at.Row, true)) return false;
+            form.Refused = null;
+            Raise(form, BoEventTypes.et_VALIDATE, false, at.Item, at.Col, at.Row, true);
+            return true;
+        }
+
         private static bool Usable(Item item)
         {
             if (!item.Visible || !item.Enabled)
@@ -65,8 +79,10 @@ namespace SAPbouiCOM
                     Focus(form, item);
                     edit.Value = value;
                     Changed(form, item.AffectsFormMode);
-                    if (Raise(form, BoEventTypes.et_VALIDATE, true, item.UniqueID, itemChanged: true))
-                        Raise(form, BoEventTypes.et_VALIDATE, false, item.UniqueID, itemChanged: true);
+                    form.Refused = (item.UniqueID, string.Empty, -1);
+                    if (!Raise(form, BoEventTypes.et_VALIDATE, true, item.UniqueID, itemChanged: true)) break;
+                    form.Refused = null;
+                    Raise(form, BoEventTypes.et_VALIDATE, false, item.UniqueID, itemChanged: true);
                     break;
                 case ComboBox combo:
                     var vv = combo.ValidValues.Find(value, BoSearchKey.psk_ByValue) ?? combo.ValidValues.Find(value, BoSearchKey.psk_ByDescription);
@@ -197,6 +213,8 @@ namespace SAPbouiCOM
                 if (!column.Editable || !column.Visible) { Client.Error("column " + col + " is not editable"); return; }
                 // The client numbers a matrix's columns by their place: the first, the row number column ('#', 'RowNo', ...), is 0.
                 if (!m.CommonSetting.GetCellEditable(row, m.Columns.All.ToList().IndexOf(column))) { Client.Error("cell " + col + " " + row + " is not editable"); return; }
+                // The cell being typed has the focus.
+                m.SetCellFocus(row, m.Columns.All.ToList().IndexOf(column));
                 CellEvents(form, item, col, row, value, column.Type, column.ValidValues, column.ValOn, column.ValOff,
                     () => m.CellValue(col, row), v => m.SetCellValue(col, row, v), column.AffectsFormMode);
                 ClientScreens.LineTyped(form, m, column, row);
@@ -244,8 +262,10 @@ namespace SAPbouiCOM
             }
             set(Value);
             Changed(form, affectsMode);
-            if (Raise(form, BoEventTypes.et_VALIDATE, true, uid, col, row, true))
-                Raise(form, BoEventTypes.et_VALIDATE, false, uid, col, row, true);
+            form.Refused = (uid, col, row);
+            if (!Raise(form, BoEventTypes.et_VALIDATE, true, uid, col, row, true)) return;
+            form.Refused = null;
+            Raise(form, BoEventTypes.et_VALIDATE, false, uid, col, row, true);
         }
 
         /// <summary>The row header of a matrix or grid pressed: click before and after, and the row is selected; on a matrix

@@ -1,7 +1,8 @@
 // Replacement of the maker's framework (CylaLia.Core), written from its callers in this repo.
 // Translated texts by key, read from the add-on's own translation files (XML) as the add-on hands
 // them out through CoreConfiguration.Translations.TranslationPathInvoker. A key with no
-// translation stands for itself (a choose-from-list key: a "Translation with id" text).
+// translation stands for itself, with a message's arguments after it (a choose-from-list key: a
+// "Translation with id" text).
 
 using System;
 using System.Collections.Generic;
@@ -34,9 +35,11 @@ namespace CylaLia.Core.Translations
             Load(TranslationsTypes.SapForm, lang);
         }
 
+        /// <summary>The key's text with the arguments in its places; a key with no translation shows with its arguments after it.</summary>
         public static string GetTranslatedMessage(string key, params object[] args)
         {
-            return Format(Lookup(TranslationsTypes.Message, key), args);
+            string text = Lookup(TranslationsTypes.Message, key), shown = Format(text, args);
+            return text == key && shown == text && args != null && args.Length > 0 ? text + " " + string.Join(" ", args) : shown;
         }
 
         public static string GetTranslatedSAPMessage(string key)

@@ -1,7 +1,8 @@
 // The item mass replace screen (form DORBEFEN_ItemMassRep): the original item picked lists the bills of
-// materials that use it in its default revision; OK replaces it there by the new item and the summary
-// (form DORBEFEN_IMSS) lists each bill replaced.
+// materials that use it in its default revision; OK replaces it there by the new item (made on Item Master Data) and the
+// summary (form DORBEFEN_IMSS) lists each bill replaced.
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
@@ -20,7 +21,7 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
         {
             company = FreshDatabase.Make(database, "BillOfMaterials", "ItemDetails");
             ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
-                "INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\", \"DfltWH\") VALUES ('MR-FG', 'Product', '01'), ('MR-OLD', 'Old part', '01'), ('MR-NEW', 'New part', '01'); " +
+                "INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\", \"DfltWH\") VALUES ('MR-FG', 'Product', '01'), ('MR-OLD', 'Old part', '01'); UPDATE \"OADM\" SET \"DfltWhs\" = '01'; " +
                 "INSERT INTO \"@DORBEFEN_OIDT\" (\"Code\", \"Name\", \"U_ItemCode\") VALUES ('D1', 'D1', 'MR-OLD'); " +
                 "INSERT INTO \"@DORBEFEN_IDT1\" (\"Code\", \"LineId\", \"U_Code\", \"U_Description\", \"U_Default\") VALUES ('D1', 1, 'R1', 'First', 'Y'); " +
                 "INSERT INTO \"@DORBEFEN_OBOM\" (\"Code\", \"Name\", \"U_ItemCode\", \"U_Revision\") VALUES ('B1', 'B1', 'MR-FG', 'R1'); " +
@@ -64,6 +65,9 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
             Gui.Form form = OpenWithOriginalPicked("sbo_test_billofmaterials_replace", out Gui.Application application, out Company company, out MethodInfo run);
             try
             {
+                // The new item made on Item Master Data, with the company's default warehouse.
+                foreach (var action in new[] { new[] { "menu", "3073" }, new[] { "menu", "1282" }, new[] { "set", "150", "5", "MR-NEW" }, new[] { "press", "150", "1" } })
+                    run.Invoke(null, new object[] { application, action[0], action.Skip(1).ToList() });
                 run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "NewItmTbx", "MR-NEW" } });
                 run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "1" } });
 

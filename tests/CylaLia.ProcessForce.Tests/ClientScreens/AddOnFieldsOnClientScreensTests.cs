@@ -1,6 +1,7 @@
 // The add-on's fields on the client's screens, bound to the fields 001 adds to the screens' tables: what a user types
 // on Business Partner Master Data, Warehouses, Item Master Data, Users and Document Settings is saved into OCRD, OWHS,
-// OITM, OUSR and OADP and shown again by Find (Document Settings: when it opens again); a wrong lead time is refused.
+// OITM, OUSR and OADP and shown again by Find (Document Settings: when it opens again); a wrong lead time is refused, and
+// OK does not save it.
 using System.Linq;
 using CylaLia.ProcessForce.Tests.API;
 using SAPbobsCOM;
@@ -48,6 +49,9 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
             user.Do("set", "62", "iLeadTimE", "abc");
             user.Application.StatusBarEvent -= shown;
             Assert.Equal("DORBEFEN_InternalLeadTimeNotValid", status);
+            // The refused value keeps the cursor: OK saves nothing.
+            user.Do("press", "62", "1");
+            Assert.Equal("1:0:0", ClientUser.Rows(company, "SELECT \"U_ILeadTime\" FROM \"OWHS\""));
 
             user.Do("menu", "3073");
             user.Do("menu", "1282");

@@ -1,4 +1,4 @@
-// The client's sales order (form type 139), added from the client's menu with two lines: a right click on the line
+// The client's sales order (form type 139), added from the client's menu with two lines (of the order's delivery date): a right click on the line
 // of an item that heads a bill of materials offers the add-on's entries (manufacturing orders for the document,
 // assign the line to an order, the MRP relation map, an order for the line), and the last makes the line's order.
 using System.Linq;
@@ -30,6 +30,8 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
                 user.Do("menu", "2050");
                 string order = user.Form("139").UniqueID;
                 user.Do("set", order, "4", "C1");
+                // The lines take the order's delivery date.
+                user.Do("set", order, "12", "20300320");
                 foreach (var line in new[] { new[] { "1", "FG", "3" }, new[] { "2", "RM", "2" } })
                 {
                     // A right click on the empty matrix, then on its first line, gives it the cursor for Data > Add Row.
@@ -38,7 +40,6 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
                     user.Do("cell", order, "38", "1", line[0], line[1]);
                     user.Do("cell", order, "38", "11", line[0], line[2]);
                     user.Do("cell", order, "38", "24", line[0], "01");
-                    user.Do("cell", order, "38", "25", line[0], "20300320");
                 }
                 foreach (var cell in new[] { new[] { "U_Revision", "code00" }, new[] { "U_DelTime", "1000" }, new[] { "U_RecDate", "20300310" }, new[] { "U_RecTime", "800" } })
                     user.Do("cell", order, "38", cell[0], "1", cell[1]);
