@@ -32,6 +32,11 @@ namespace SAPbobsCOM
             {
                 return (T)Enum.ToObject(target, Convert.ToInt32(v, CultureInfo.InvariantCulture));
             }
+            // A date given as text, as the client writes it (yyyyMMdd).
+            if (target == typeof(DateTime) && v is string text)
+            {
+                return text.Trim().Length == 0 ? empty : (T)(object)DateTime.ParseExact(text.Trim(), "yyyyMMdd", CultureInfo.InvariantCulture);
+            }
             return (T)Convert.ChangeType(v, target, CultureInfo.InvariantCulture);
         }
 

@@ -97,10 +97,13 @@ namespace SAPbouiCOM
                 throw new ComException("Menu - Not found: " + MenuUID);
         }
 
-        /// <summary>Opens the client screen of a business object with the record whose key is Value. For an object whose
-        /// screen the stand-in lacks, it prints what would open and opens an empty form of that object, the active form.</summary>
+        /// <summary>Opens the client screen of a business object with the record whose key is Value (a draft: its document's
+        /// screen holding the draft). For an object whose screen the stand-in lacks, it prints what would open and opens an
+        /// empty form of that object, the active form.</summary>
         public Form OpenForm(BoFormObjectEnum FormType, string ObjectKey = "", string Value = "")
         {
+            if (FormType == BoFormObjectEnum.fo_Drafts && ClientRecords.DraftScreen(Value) is ClientScreen document)
+                return ClientRecords.OpenDraft(this, document, Value);
             if (ClientScreens.ByObject(((int)FormType).ToString()) is ClientScreen screen)
                 return ClientScreens.Open(this, screen, Value);
             Client.Print("OPEN " + FormType + " " + Value + " (a client screen: the stand-in shows it empty)");

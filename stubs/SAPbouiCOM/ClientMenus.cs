@@ -24,6 +24,7 @@ namespace SAPbouiCOM
         internal const string AddRow = "1292";
         internal const string DeleteRow = "1293";
         internal const string Refresh = "1304";
+        internal const string SaveAsDraft = "5907";
         internal const string PrintPreview = "519";
         internal const string Print = "520";
         /// <summary>The setting that lets a choose-from-list's picker be shown; clicking it toggles its tick.</summary>
@@ -48,7 +49,7 @@ namespace SAPbouiCOM
             modules.SubMenus.AddEx(new MenuCreationParams { UniqueID = "4352", String = "Production", Type = BoMenuType.mt_POPUP });
             // Client screens and module menus the add-on names by number (it opens them or hangs its entries there).
             foreach (var uid in new[] { "1300", "1611", "1763", "2563", "3073", "4353", "4358", "4369", "4370", "4371", "43542",
-                "4876", "5377", "5890", "5896", "5907", "5946", "6034", "8578", "12034", "12290", PickersDisplay })
+                "4876", "5377", "5890", "5896", SaveAsDraft, "5946", "6034", "8578", "12034", "12290", PickersDisplay })
                 if (!root.Exists(uid))
                     modules.SubMenus.AddEx(new MenuCreationParams { UniqueID = uid, String = "Client menu " + uid, Type = BoMenuType.mt_STRING });
             BuildClientScreens(app, modules);
@@ -121,6 +122,7 @@ namespace SAPbouiCOM
                 case Last: FormData.Browse(form, uid); break;
                 case Refresh: FormData.Reload(form); break;
                 case AddRow: AddRowToMatrix(form); break;
+                case SaveAsDraft: ClientRecords.SaveAsDraft(form); break;
                 case Remove: if (!ClientQuestions.RemoveRow(form)) FormData.Remove(form); break;
                 case Print:
                 case PrintPreview: PrintForm(form, uid == PrintPreview); break;

@@ -1,7 +1,7 @@
 // Stand-in for the ERP client's UI API (SAPbouiCOM): the records of a client screen (ClientScreens), read and
 // written through the DI stand-in's object of the screen's type: the header from the header table's data
 // source, the lines from the line tables' data sources; a settings screen of no object writes the fields it binds of
-// its table's one record.
+// its table's one record. A document screen saves its document as a draft (Save as Draft), and a draft opens in it.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -31,8 +31,9 @@ namespace SAPbouiCOM
             return rec;
         }
 
-        /// <summary>The form's record into the object: the header's values (a record read keeps its key), and the lines that hold more than user fields' defaults.</summary>
-        private static void Fill(Form form, ClientScreen s, SAPbobsCOM.DiRecord rec)
+        /// <summary>The form's record into the object: the header's values (a record read keeps its key), and the lines that hold more than user fields' defaults
+        /// (a draft's lines go to its own lines table).</summary>
+        private static void Fill(Form form, ClientScreen s, SAPbobsCOM.DiRecord rec, bool draft = false)
         {
             var main = FormData.MainSource(form);
             if (main != null && main.Size > 0)
@@ -42,7 +43,7 @@ namespace SAPbouiCOM
             foreach (var table in s.Lines)
             {
                 var ds = form.DataSources.DBDataSources.Find(table);
-                var lines = rec.LineSets.FirstOrDefault(l => l.Table == table);
+                var lines = draft ? rec.LineSets.First() : rec.LineSets.FirstOrDefault(l => l.Table == table);
                 if (ds == null || lines == null) continue;
                 lines.Load(ds.Records.Where(r => r.Any(p => p.Value.Length > 0 && !p.Key.StartsWith("U_") && !string.Equals(p.Key, lines.KeyColumn, StringComparison.OrdinalIgnoreCase)))
                     .Select(r =>
@@ -71,6 +72,50 @@ namespace SAPbouiCOM
             Check(rec.Add());
             ClientNumbers.Added(form);
             return Db.Company.GetNewObjectKey();
+        }
+
+        /// <summary>Save as Draft on a document screen in add mode: the document is written as a draft of the screen's object
+        /// (ODRF/DRF1) and the screen shows a new document; when it cannot be written, the error and the document stay.</summary>
+        internal static void SaveAsDraft(Form form)
+        {
+            if (form.Mode != BoFormMode.fm_ADD_MODE || !(ClientScreens.Of(form) is ClientScreen s) || !(New(s) is SAPbobsCOM.Documents)) return;
+            foreach (var m in form.Items.All.Select(i => i.Specific).OfType<Matrix>()) m.FlushToDataSource();
+            var draft = (SAPbobsCOM.Documents)Db.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oDrafts);
+            Fill(form, s, draft, true);
+            draft.DocObjectCode = (SAPbobsCOM.BoObjectTypes)int.Parse(s.ObjectType, CultureInfo.InvariantCulture);
+            if (draft.Add() != 0)
+            {
+                form.App.StatusBar.Show(Db.Company.GetLastErrorDescription(), BoStatusBarMessageType.smt_Error);
+                return;
+            }
+            form.Mode = BoFormMode.fm_ADD_MODE;
+        }
+
+        /// <summary>The screen of the document a draft stands for (the draft's object type); null when there is no such draft.</summary>
+        internal static ClientScreen DraftScreen(string key) =>
+            int.TryParse(key, NumberStyles.Integer, CultureInfo.InvariantCulture, out int entry)
+            && Db.Query("SELECT \"ObjType\" FROM \"ODRF\" WHERE \"DocEntry\" = @p0", entry).Rows.FirstOrDefault() is object[] row
+                ? ClientScreens.ByObject(Values.ToText(row[0])) : null;
+
+        /// <summary>A draft opens in its document's screen as a new document with the draft's header and lines (not the
+        /// draft's own entry and number).</summary>
+        internal static Form OpenDraft(Application app, ClientScreen s, string key)
+        {
+            var form = ClientScreens.Open(app, s);
+            var draft = (SAPbobsCOM.Documents)Db.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oDrafts);
+            if (form == null || form.Closed || !draft.GetByKey(int.Parse(key, CultureInfo.InvariantCulture))) return form;
+            var main = FormData.MainSource(form);
+            foreach (var f in main.FieldNames.Where(f => f != "DocEntry" && f != "DocNum" && draft.Row.ContainsKey(f)))
+                main.SetValue(f, 0, Values.ToText(draft.Row[f]));
+            var ds = form.DataSources.DBDataSources.Find(s.Lines.First());
+            ds.Clear();
+            foreach (var row in draft.LineSets.First().Rows)
+            {
+                ds.InsertRecord(ds.Size);
+                foreach (var f in ds.FieldNames.Where(f => f != "DocEntry" && row.ContainsKey(f))) ds.SetValue(f, ds.Size - 1, Values.ToText(row[f]));
+            }
+            foreach (var m in form.Items.All.Select(i => i.Specific).OfType<Matrix>()) m.LoadFromDataSource();
+            return form;
         }
 
         internal static string Update(Form form, ClientScreen s)

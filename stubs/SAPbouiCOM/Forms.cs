@@ -118,6 +118,8 @@ namespace SAPbouiCOM
             }
             // A handler closed it in its load before (the add-on's screen that takes the client's place).
             if (form.Closed) return;
+            // The form takes its starting mode once the add-on's load before has added its items: they follow their auto-managed attributes.
+            foreach (var item in form.Items.All) item.ApplyAutoManaged(form.Mode);
             form.Loaded = true;
             application.RaiseItemEvent(form.UniqueID, ItemEvent.For(form, BoEventTypes.et_FORM_LOAD, false));
             application.RaiseItemEvent(form.UniqueID, ItemEvent.For(form, BoEventTypes.et_FORM_RESIZE, false));

@@ -15,7 +15,7 @@ namespace CylaLia.ProcessForce.Tests.Calendars
     /// The capacity calendar screen (menu DORBEFEN_22) on a database of its own with 001's capacity
     /// calendar object: a calendar added in add mode goes through the screen's data handler, which
     /// gives it the table's next free code, and is saved with the calendar code and remarks typed; a calendar found
-    /// takes periods from its Define Periods tab, run after run.
+    /// takes periods from its Define Periods tab, run after run; what find mode locked is open again in add mode.
     /// </summary>
     public class CapacityCalendarScreenTests
     {
@@ -78,6 +78,33 @@ namespace CylaLia.ProcessForce.Tests.Calendars
 
             Assert.Equal("20260105 800 1630 | 20260106 800 1630 | 20260107 800 1630", ClientUser.Rows(company,
                 @"SELECT TO_CHAR(""U_StartDate"", 'YYYYMMDD'), ""U_StartTime"", ""U_EndTime"" FROM ""@DORBEFEN_CAL2"" ORDER BY ""LineId"""));
+            company.Disconnect();
+        }
+
+        [Fact]
+        public void AfterFindModeACalendarIsAddedWithAResourceAndAPeriod()
+        {
+            SAPbobsCOM.Company company = FreshDatabase.Make("sbo_test_capacity_calendar_find_add", "CapacityCalendar", "Resources");
+            ClientUser.Rows(company, "INSERT INTO \"@DORBEFEN_ORSC\" (\"Code\", \"Name\", \"U_RscCode\") VALUES ('4', '4', 'OVEN')");
+            var user = new ClientUser();
+            string form = user.Open("DORBEFEN_22");
+            user.Do("menu", "1281");
+            user.Do("menu", "1282");
+            user.Do("set", form, "cclCodBox", "NIGHT");
+            user.Do("set", form, "cclRmkBox", "Night shift");
+            user.Do("rclick", form, "cclRscMtx");
+            user.Do("menu", "1292");
+            user.Do("choose", form, "cclRscMtx", "rscCodCol", "1", "4");
+            user.Do("rclick", form, "cclPrdMtx");
+            user.Do("menu", "1292");
+            foreach (string[] cell in new[] { new[] { "StartDateCol", "20260105" }, new[] { "StartTimeCol", "2200" }, new[] { "EndDateCol", "20260106" },
+                new[] { "EndTimeCol", "0600" }, new[] { "Availability", "100" } })
+                user.Do("cell", form, "cclPrdMtx", cell[0], "1", cell[1]);
+            user.Do("press", form, "1");
+
+            Assert.Equal("NIGHT Night shift OVEN", ClientUser.Rows(company, @"SELECT C.""U_CalCode"", C.""U_CalRemarks"", R.""U_RscCode"" FROM ""@DORBEFEN_OCAL"" C JOIN ""@DORBEFEN_CAL1"" R ON R.""Code"" = C.""Code"""));
+            Assert.Equal("20260105 2200 20260106 600", ClientUser.Rows(company,
+                @"SELECT TO_CHAR(""U_StartDate"", 'YYYYMMDD'), ""U_StartTime"", TO_CHAR(""U_EndDate"", 'YYYYMMDD'), ""U_EndTime"" FROM ""@DORBEFEN_CAL2"""));
             company.Disconnect();
         }
     }

@@ -107,7 +107,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             Gui.ItemEventHandler opened = (string formUid, ref Gui.ItemEvent e, out bool bubble) =>
             {
                 bubble = true;
-                if (e.FormTypeEx == "112" && e.EventType == Gui.BoEventTypes.et_FORM_LOAD && !e.BeforeAction)
+                if (e.FormTypeEx == "142" && e.EventType == Gui.BoEventTypes.et_FORM_LOAD && !e.BeforeAction)
                 {
                     rs.DoQuery("SELECT H.\"ObjType\", H.\"CardCode\", L.\"ItemCode\", L.\"Quantity\", L.\"U_DocEntry\", L.\"U_LineNum\", L.\"U_ItemType\" FROM \"ODRF\" H JOIN \"DRF1\" L ON L.\"DocEntry\" = H.\"DocEntry\"");
                     drafted = string.Join(" ", Enumerable.Range(0, 7).Select(i => System.Convert.ToString(rs.Fields.Item(i).Value)));

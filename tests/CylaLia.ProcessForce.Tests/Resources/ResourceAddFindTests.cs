@@ -1,10 +1,7 @@
 using System.Collections.Generic;
-using System.Reflection;
-using CylaLia.Core.Connection;
-using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Forms;
-using static CylaLia.Core.UI.UIInitializator;
 using CylaLia.ProcessForce.Tests.API;
+using SAPbobsCOM;
 using Xunit;
 using Gui = SAPbouiCOM;
 
@@ -12,21 +9,18 @@ namespace CylaLia.ProcessForce.Tests.Resources
 {
     /// <summary>
     /// The resource screen (menu DORBEFEN_12) on a database of its own with 001's resource objects:
-    /// a resource added there through its data handler is found again by its code.
+    /// a resource added there through its data handler is found again by its code; the times and property
+    /// lines that find mode locked are open again on the found resource, and their changes are saved.
     /// </summary>
     public class ResourceAddFindTests
     {
         [Fact]
         public void AResourceAddedOnItsScreenIsFoundAgain()
         {
-            FreshDatabase.Make("sbo_test_md_rsc", "Resources", "Calendars.ResourceCalendar", "ResourcesAccounting");
-            var api = new Gui.SboGuiApi();
-            api.Connect("0");
-            Gui.Application application = api.GetApplication();
-            ConnectionHolder.Application = application;
-            Assembly.Load("CylaLia.ProcessForce.UI");
-            EventRegisterHelper.Register();
-            ItemEventRegister.RegisterAllEvents();
+            Company company = FreshDatabase.Make("sbo_test_md_rsc", "Resources", "Calendars.ResourceCalendar", "ResourcesAccounting", "ResourcesProperty");
+            ClientUser.Rows(company, "INSERT INTO \"@DORBEFEN_OPRR\" (\"Code\", \"Name\", \"U_RscPrpCode\") VALUES ('3', '3', 'SPEED')");
+            var user = new ClientUser();
+            Gui.Application application = user.Application;
             var messages = new List<string>();
             application.StatusBarEvent += (text, type) => messages.Add(type + " " + text);
 
@@ -42,6 +36,16 @@ namespace CylaLia.ProcessForce.Tests.Resources
             Assert.DoesNotContain(messages, m => m.StartsWith("smt_Error"));
             Assert.Equal(Gui.BoFormMode.fm_OK_MODE, form.Mode);
             Assert.Equal("Press one", form.DataSources.DBDataSources.Item("@DORBEFEN_ORSC").GetValue("U_RscName", 0).Trim());
+
+            user.Do("set", form.UniqueID, "rscSeTBox", "20");
+            user.Do("set", form.UniqueID, "rscRuTBox", "45");
+            user.Do("rclick", form.UniqueID, "rscPrpMtx");
+            user.Do("menu", "1292");
+            user.Do("choose", form.UniqueID, "rscPrpMtx", "prpCodCol", "1", "3");
+            user.Do("cell", form.UniqueID, "rscPrpMtx", "PrpConValu", "1", "100");
+            user.Do("press", form.UniqueID, "1");
+            Assert.Equal("20 45", ClientUser.Rows(company, "SELECT \"U_SetupTime\"::float8, \"U_RunTime\"::float8 FROM \"@DORBEFEN_ORSC\""));
+            Assert.Equal("SPEED 100", ClientUser.Rows(company, "SELECT \"U_PrpCode\", \"U_PrpConValue\"::float8 FROM \"@DORBEFEN_RSC1\""));
         }
     }
 }

@@ -94,10 +94,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CapacityCalendar
             // Filling the form from the calendar can mark it modified, so OK mode is forced to
             // show the loaded record as unchanged.
             currentForm.Mode = BoFormMode.fm_OK_MODE;
-            // A loaded calendar takes new periods (its handler makes them in OK and update mode only),
-            // so what Find mode locked opens again; the "separately" box follows the days ticked.
-            foreach (string uid in new[] { "cclRmkBox", "cclRscMtx", "cclPrdMtx", "dprMonCbx", "dprTueCbx", "dprWedCbx", "dprThuCbx", "dprFriCbx", "dprSatCbx", "dprSunCbx", "prdStDBox", "prdEnDBox", "prdStHBox", "prdEnHBox", "prdStMBox", "prdEnMBox", "prdAvlBox", "prdCrtBtn", "prdClrBtn" })
-                currentForm.Items.Item(uid).Enabled = true;
             #endregion
         }
 
