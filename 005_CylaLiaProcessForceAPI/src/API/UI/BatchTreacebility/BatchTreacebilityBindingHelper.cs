@@ -36,6 +36,18 @@ namespace CylaLia.ProcessForce.API.UI.BatchTreacebility
             { "wpcoEdt", "U_ConsWarn" }, { "ShelfEdt", "U_ShelfTime" }, { "InsEdt", "U_InspDays" }
         };
 
+        // The batch queue: the item details screen's and the item groups screen's field.
+        private static readonly Dictionary<string, string> BatchQueue = new Dictionary<string, string>
+        {
+            { "BatchQueueTbx", "U_BatchQueue" }, { "btchQu", "U_BatchQueue" }
+        };
+
+        // The default batch statuses of the client's receipt documents and of the add-on's, on both screens.
+        private static readonly Dictionary<string, string> BatchStatus = new Dictionary<string, string>
+        {
+            { "SapDfBSTbx", "U_SapDfBS" }, { "PFDfBSTbx", "U_PFDfBS" }, { "GRBSCbx", "U_SapDfBS" }, { "PFBSCbx", "U_PFDfBS" }
+        };
+
         // The batch creation by manufacturing order status fields.
         private static readonly Dictionary<string, string> BatchCreation = new Dictionary<string, string>
         {
@@ -76,14 +88,14 @@ namespace CylaLia.ProcessForce.API.UI.BatchTreacebility
             ShowTemplate(type, tableName, form, "U_BtchTmpl");
         }
 
-        // The batch queue (U_BatchQueue) and the default batch statuses (U_SapDfBS, U_PFDfBS) have
-        // no field on the item details screen: nothing to bind there.
         public static void BindBatchQueue(BindingType type, string tableName, Form form)
         {
+            BindItems(type, tableName, form, BatchQueue);
         }
 
         public static void BindBatchStatus(BindingType type, string tableName, Form form)
         {
+            BindItems(type, tableName, form, BatchStatus);
         }
 
         private static void BindItems(BindingType type, string tableName, Form form, Dictionary<string, string> fields)
