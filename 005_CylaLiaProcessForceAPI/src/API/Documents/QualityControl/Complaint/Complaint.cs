@@ -241,5 +241,33 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.Complaint
         public string DS_OriginatorId { get { return GetFormValue(); } set { SetFormValue(value); } }
         public string DS_OwnerId { get { return GetFormValue(); } set { SetFormValue(value); } }
         public string DS_DocNum { get { return GetFormValue(); } set { SetFormValue(value); } }
+
+        // The screen's sources of the partner's, item's, originator's and owner's names (the ones its
+        // data handler clears, less the contact's name, which a pick writes into U_ConPerNam, and the
+        // document number, which the item pick empties on the form itself).
+        private static readonly IDictionary<string, string> formDataSources = new Dictionary<string, string>
+        {
+            { "DS_BpName", "BpNamDs" },
+            { "DS_ItemName", "ItmNamDs" },
+            { "DS_OriginatorId", "OrgIdDs" },
+            { "DS_OriginatorFirstName", "OrgFrNDs" },
+            { "DS_OriginatorLastName", "OrgLsNDs" },
+            { "DS_OwnerId", "OwnIdDs" },
+            { "DS_OwnerFirstName", "OwnFrNDs" },
+            { "DS_OwnerLastName", "OwnLsNDs" },
+        };
+
+        protected override IDictionary<string, string> FormDataSources
+        {
+            get { return formDataSources; }
+        }
+
+        protected override void LookUpFormValues()
+        {
+            LookUp("OCRD", "CardCode", U_BpCode, new Dictionary<string, string> { { "CardName", "DS_BpName" } });
+            LookUp("OITM", "ItemCode", U_ItemCode, new Dictionary<string, string> { { "ItemName", "DS_ItemName" } });
+            LookUp("OHEM", "empID", U_Originator.ToString(), new Dictionary<string, string> { { "empID", "DS_OriginatorId" }, { "firstName", "DS_OriginatorFirstName" }, { "lastName", "DS_OriginatorLastName" } });
+            LookUp("OHEM", "empID", U_Owner.ToString(), new Dictionary<string, string> { { "empID", "DS_OwnerId" }, { "firstName", "DS_OwnerFirstName" }, { "lastName", "DS_OwnerLastName" } });
+        }
     }
 }
