@@ -141,17 +141,16 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                     queryTxt2 = queryTxt + string.Format(@" AND t1.""SysNumber"" IN ({0})", snIds);
                     queryTxt = queryTxt + string.Format(@" AND t1.""SysNumber"" NOT IN ({0})", snIds);
                 }
-                // Single quotes are doubled because the values are formatted straight into SQL
-                // string literals.
-                string safeItemCode = itemCode == null ? null : itemCode.Replace("'", "''");
-                string safeWhsCode = whsCode == null ? null : whsCode.Replace("'", "''");
+                // The item, warehouse and pick order go in as parameters; {0} takes the UDF columns.
+                var serials = new Core.DI.Database.QueryManager { CommandText = string.Format(queryTxt, sbFieldsQueryPart.ToString()) };
+                serials.AddParameter("ItemCode", itemCode);
+                serials.AddParameter("WhsCode", whsCode);
+                serials.AddParameter("DocEntry", pOrder.DocEntry);
                 dtTmp.Rows.Clear();
                 dtSeriale.Rows.Clear();
                 dtSelTmp.Rows.Clear();
                 dtSelectedSeriale.Rows.Clear();
-                // Query placeholders: {0} item code, {1} warehouse, {2} pick order DocEntry, {3}
-                // extra UDF columns.
-                dtTmp.ExecuteQuery(string.Format(queryTxt, safeItemCode, safeWhsCode, pOrder.DocEntry, sbFieldsQueryPart.ToString()));
+                dtTmp.ExecuteQuery(serials.GetPreparedSQL());
                 Grid grid = (Grid)frm.Items.Item("grdSerials").Specific;
                 grid.Columns.Item("BinAbs").Visible = useBin;
                 grid.Columns.Item("BinCode").Visible = useBin;
@@ -162,7 +161,8 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                 dtSeriale.LoadSerializedXML(BoDataTableXmlSelect.dxs_DataOnly, serializedXML);
                 if (!string.IsNullOrEmpty(queryTxt2))
                 {
-                    dtSelTmp.ExecuteQuery(string.Format(queryTxt2, safeItemCode, safeWhsCode, pOrder.DocEntry, sbFieldsQueryPart.ToString()));
+                    serials.CommandText = string.Format(queryTxt2, sbFieldsQueryPart.ToString());
+                    dtSelTmp.ExecuteQuery(serials.GetPreparedSQL());
                     Grid gridSel = (Grid)frm.Items.Item("grdSelSer").Specific;
                     gridSel.Columns.Item("BinAbs").Visible = useBin;
                     gridSel.Columns.Item("BinCode").Visible = useBin;

@@ -143,12 +143,15 @@ namespace CylaLia.ProcessForce.API.Generators
                 return;
             string businessPartner = string.IsNullOrEmpty(properties.BusinessPartnerTransactionField) ? ""
                 : Queries.Query.QualityControlQueries.QCTestDocumentsGeneratorBuisnessPartnerConditionSubQuery(properties.BusinessPartnerTransactionField, properties.TransactionType);
-            string sql = string.Format(Queries.Query.QualityControlQueries.DocumentsWithoutQTQuery + "T0.\"DocEntry\" = @p0 AND P.\"U_FrqAutoCreate\" = 'Y'",
+            var query = new QueryManager();
+            query.CommandText = string.Format(Queries.Query.QualityControlQueries.DocumentsWithoutQTQuery + "T0.\"DocEntry\" = @DocEntry AND P.\"U_FrqAutoCreate\" = 'Y'",
                 properties.TransactionType, properties.DocumentTypeDescription, properties.DataTableHeader, properties.DataTableRows, businessPartner, properties.TestProtocolTransactionField);
+            query.AddParameter("TransactionType", properties.TransactionType);
+            query.AddParameter("DocumentTypeDescription", properties.DocumentTypeDescription);
+            query.AddParameter("DocEntry", docEntry);
             var tests = new List<QCTestItemData>();
-            using (var rs = new CTRecordset(token))
+            using (var rs = query.Execute(token))
             {
-                rs.DoQuery(sql, docEntry);
                 for (; !rs.EoF; rs.MoveNext())
                 {
                     tests.Add(new QCTestItemData(token, Convert.ToString(rs.Fields.Item("ItemCode").Value), docEntry, objectType, Convert.ToString(rs.Fields.Item("TestProtocolNo").Value),

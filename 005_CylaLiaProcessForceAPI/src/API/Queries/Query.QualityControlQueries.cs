@@ -223,20 +223,20 @@ namespace CylaLia.ProcessForce.API.Queries
         {
             /// <summary>
             /// A document type's items and test protocols without a QC test, one row per document, item and
-            /// protocol (the wizard's grid columns): {0} transaction type, {1} document type description,
-            /// {2} header and {3} lines table, {4} business partner condition, {5} the protocol's transaction
-            /// field; the caller adds the last condition. The number of objects is the number of batches the
-            /// document moved of the item (the inventory transaction log), at least one.
+            /// protocol (the wizard's grid columns): the parameters @TransactionType and @DocumentTypeDescription
+            /// ({0} and {1} unused), {2} header and {3} lines table, {4} business partner condition, {5} the
+            /// protocol's transaction field; the caller adds the last condition. The number of objects is the
+            /// number of batches the document moved of the item (the inventory transaction log), at least one.
             /// </summary>
-            internal const string DocumentsWithoutQTQuery = "SELECT DISTINCT 0 AS \"#\", 'N' AS \"Selected\", N'{1}' AS \"DocumentTypeDescription\", T0.\"ObjType\" AS \"DocumentType\", "
-                + "'{0}' AS \"TransactionType\", T0.\"ObjType\" AS \"ObjectType\", T0.\"DocEntry\", T1.\"ItemCode\", P.\"U_TestPrclCode\" AS \"TestProtocolNo\", "
+            internal const string DocumentsWithoutQTQuery = "SELECT DISTINCT 0 AS \"#\", 'N' AS \"Selected\", CAST(@DocumentTypeDescription AS NVARCHAR(254)) AS \"DocumentTypeDescription\", T0.\"ObjType\" AS \"DocumentType\", "
+                + "CAST(@TransactionType AS NVARCHAR(254)) AS \"TransactionType\", T0.\"ObjType\" AS \"ObjectType\", T0.\"DocEntry\", T1.\"ItemCode\", P.\"U_TestPrclCode\" AS \"TestProtocolNo\", "
                 + "T0.\"CardCode\" AS \"BusinessPartner\", '' AS \"Operation\", CAST(GREATEST(1, (SELECT COUNT(DISTINCT L1.\"SysNumber\") FROM \"OITL\" L0 "
                 + "INNER JOIN \"ITL1\" L1 ON L1.\"LogEntry\" = L0.\"LogEntry\" WHERE L0.\"DocType\" = CAST(T0.\"ObjType\" AS INTEGER) AND L0.\"DocEntry\" = T0.\"DocEntry\" "
                 + "AND L0.\"ItemCode\" = T1.\"ItemCode\")) AS INTEGER) AS \"NumberOfObjects\", CAST(COALESCE(P.\"U_FrqNumberOfSamples\", 0) AS INTEGER) AS \"NumberOfSamples\", "
                 + "COALESCE(P.\"U_FrqCreatePool\", 'N') AS \"CreatePool\", 'N' AS \"QCTestForEachObject\" "
                 + "FROM \"{2}\" T0 INNER JOIN \"{3}\" T1 ON T1.\"DocEntry\" = T0.\"DocEntry\" "
                 + "INNER JOIN \"@DORBEFEN_OTCL\" P ON P.\"U_ItemCode\" = T1.\"ItemCode\" AND P.\"{5}\" = 'Y' "
-                + "WHERE T0.\"CANCELED\" = 'N' {4} AND NOT EXISTS (SELECT 1 FROM \"@DORBEFEN_OQCT\" Q WHERE Q.\"U_TransType\" = '{0}' AND Q.\"U_MnfOrder\" = T0.\"DocEntry\" "
+                + "WHERE T0.\"CANCELED\" = 'N' {4} AND NOT EXISTS (SELECT 1 FROM \"@DORBEFEN_OQCT\" Q WHERE Q.\"U_TransType\" = @TransactionType AND Q.\"U_MnfOrder\" = T0.\"DocEntry\" "
                 + "AND Q.\"U_ItemCode\" = T1.\"ItemCode\" AND Q.\"U_TestProtocolNo\" = P.\"U_TestPrclCode\") AND ";
 
             /// <summary>DocumentsWithoutQTQuery of the documents dated from {6} to {7}.</summary>
@@ -253,9 +253,9 @@ namespace CylaLia.ProcessForce.API.Queries
 
             /// <summary>
             /// The manufacturing orders (by required date), their operations and the pick receipts' lines (by
-            /// date) without a QC test, in the columns of DocumentsWithoutQTQuery: {0} transaction type, {1}
-            /// document type description, {2} business partner condition, {3} the protocol's transaction field,
-            /// {4} and {5} the dates; an operation's protocol names the operation (U_TrsOprCode).
+            /// date) without a QC test, in the columns of DocumentsWithoutQTQuery: the parameters
+            /// @TransactionType and @DocumentTypeDescription ({0} and {1} unused), {2} business partner
+            /// condition, {3} the protocol's transaction field, {4} and {5} the dates; an operation's protocol names the operation (U_TrsOprCode).
             /// </summary>
             public static string QualityControlTestsCreationWizardDocumentsWithoutQTManufacturingOrderQuery()
             {
@@ -276,11 +276,11 @@ namespace CylaLia.ProcessForce.API.Queries
 
             private static string ProductionDocumentsWithoutQTQuery(string objectType, string lines, string protocolCondition)
             {
-                return "SELECT DISTINCT 0 AS \"#\", 'N' AS \"Selected\", N'{1}' AS \"DocumentTypeDescription\", '" + objectType + "' AS \"DocumentType\", '{0}' AS \"TransactionType\", '"
+                return "SELECT DISTINCT 0 AS \"#\", 'N' AS \"Selected\", CAST(@DocumentTypeDescription AS NVARCHAR(254)) AS \"DocumentTypeDescription\", '" + objectType + "' AS \"DocumentType\", CAST(@TransactionType AS NVARCHAR(254)) AS \"TransactionType\", '"
                     + objectType + "' AS \"ObjectType\", T0.\"DocEntry\", T0.\"ItemCode\", P.\"U_TestPrclCode\" AS \"TestProtocolNo\", T0.\"CardCode\" AS \"BusinessPartner\", T0.\"Operation\", "
                     + "1 AS \"NumberOfObjects\", CAST(COALESCE(P.\"U_FrqNumberOfSamples\", 0) AS INTEGER) AS \"NumberOfSamples\", COALESCE(P.\"U_FrqCreatePool\", 'N') AS \"CreatePool\", 'N' AS \"QCTestForEachObject\" "
                     + "FROM (" + lines + ") T0 INNER JOIN \"@DORBEFEN_OTCL\" P ON P.\"U_ItemCode\" = T0.\"ItemCode\" AND P.\"{3}\" = 'Y'" + protocolCondition
-                    + " WHERE 1 = 1 {2} AND NOT EXISTS (SELECT 1 FROM \"@DORBEFEN_OQCT\" Q WHERE Q.\"U_TransType\" = '{0}' AND Q.\"U_MnfOrder\" = T0.\"DocEntry\" AND Q.\"U_ItemCode\" = T0.\"ItemCode\" "
+                    + " WHERE 1 = 1 {2} AND NOT EXISTS (SELECT 1 FROM \"@DORBEFEN_OQCT\" Q WHERE Q.\"U_TransType\" = @TransactionType AND Q.\"U_MnfOrder\" = T0.\"DocEntry\" AND Q.\"U_ItemCode\" = T0.\"ItemCode\" "
                     + "AND Q.\"U_TestProtocolNo\" = P.\"U_TestPrclCode\" AND COALESCE(Q.\"U_MnfOprCode\", '') = T0.\"Operation\") AND T0.\"DocDate\" >= {4} AND T0.\"DocDate\" <= {5}";
             }
         }

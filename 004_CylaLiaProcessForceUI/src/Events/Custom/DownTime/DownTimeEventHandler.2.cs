@@ -116,11 +116,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
         {
             CylaLia.ProcessForce.UI.Forms.Custom.DataSelector.DataSelectorForm.FormUid = UID;
 
-            var query2 = ResourceQuery;
-            // The SQL template takes the MOR DocEntry as {0} and the resource code as {1}; single
-            // quotes are doubled so a code like A'1 becomes A''1 inside a quoted literal, and a
-            // null code becomes an empty string.
-            CylaLia.ProcessForce.UI.Forms.Custom.DataSelector.DataSelectorForm.DataTable = string.Format(query2, docentry, (resourceCode ?? string.Empty).Replace("'", "''"));
+            var query2 = new Core.DI.Database.QueryManager { CommandText = ResourceQuery };
+            // The SQL takes the MOR DocEntry and the resource code as parameters; a null code is
+            // an empty string.
+            query2.AddParameter("DocEntry", docentry);
+            query2.AddParameter("RscCode", resourceCode ?? string.Empty);
+            CylaLia.ProcessForce.UI.Forms.Custom.DataSelector.DataSelectorForm.DataTable = query2.GetPreparedSQL();
 
             CylaLia.ProcessForce.UI.Forms.Custom.DataSelector.DataSelectorForm.Title = Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_DTRSC_Title");
             CylaLia.ProcessForce.UI.Forms.Custom.DataSelector.DataSelectorForm.InfoMessage = "";

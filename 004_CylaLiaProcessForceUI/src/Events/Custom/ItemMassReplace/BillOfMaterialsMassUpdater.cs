@@ -32,7 +32,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemMassReplace
 
                 using(var recordset = QueryManager.CreateRecordset(""))
                 {
-                    recordset.DoQuery(string.Format(CylaLia.ProcessForce.API.Resources.Technology.QueryResourceManager.GetResurce("ItemMassReplaceDefaultRevision"), EscapeQueryValue(itemCode)));
+                    recordset.DoQuery(CylaLia.ProcessForce.API.Resources.Technology.QueryResourceManager.GetResurce("ItemMassReplaceDefaultRevision"), itemCode);
                     // When there are no rows, an empty string is returned rather than null.
                     if (recordset.RecordCount == 0) return string.Empty;
 
@@ -45,18 +45,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemMassReplace
             {
                 throw;
             }
-        }
-
-        /// <summary>
-        /// Escapes a value that is placed inside a quoted query literal.
-        /// </summary>
-        /// <param name="value">The value.</param>
-        /// <returns>The escaped value.</returns>
-        private static string EscapeQueryValue(string value)
-        {
-            // Doubling single quotes keeps a value inside its SQL string literal. For example, A'B
-            // becomes A''B. Null passes through unchanged.
-            return value == null ? null : value.Replace("'", "''");
         }
 
         /// <summary>
@@ -142,9 +130,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemMassReplace
 
                 using (var recordset = QueryManager.CreateRecordset(""))
                 {                                        
-                    // Format slot {0} is the item code and slot {1} is the revision. Both are
-                    // escaped because they are placed inside quoted literals.
-                    recordset.DoQuery(string.Format(GetQueryByType(componentsReplace), EscapeQueryValue(itemCode), EscapeQueryValue(revision)));                 
+                    // The item code and the revision are the query's parameters @p0 and @p1.
+                    recordset.DoQuery(GetQueryByType(componentsReplace), itemCode, revision);
                     if (recordset.RecordCount == 0)
                         return new List<BillOfMaterialsHeaderData>();
                     var resultList = new List<BillOfMaterialsHeaderData>();

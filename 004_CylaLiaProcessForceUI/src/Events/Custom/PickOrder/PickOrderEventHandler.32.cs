@@ -655,8 +655,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
             }
 
             // The revision picker is replaced by the data selector, listing the item's revisions
-            // with translated status names. The item code is quoted for SQL by doubling single
-            // quotes. An empty item code opens nothing, but the standard CFL is still cancelled.
+            // with translated status names. An empty item code opens nothing, but the standard CFL
+            // is still cancelled.
             if (cfl_Event.ChooseFromListUID == "CFL_Item_Code2") // bom revisions
             {
                 var itmCode = itemEvent.CurrentForm.DataSources.DBDataSources.Item("@DORBEFEN_POR1")
@@ -665,13 +665,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                 {
                     DataSelectorForm.Title =
                         Translation.GetTranslatedMessage("DORBEFEN_BOMREVISIONLIST");
-                    DataSelectorForm.DataTable = String.Format(
-                        QueryResourceManager.GetResurce("GetItemRevisionsWithStatuses"),
-                        Translation.GetTranslatedMessage("DORBEFEN_ItemDetailsRevisionStatusACT"),
-                        Translation.GetTranslatedMessage("DORBEFEN_ItemDetailsRevisionStatusBPO"),
-                        Translation.GetTranslatedMessage("DORBEFEN_ItemDetailsRevisionStatusENG"),
-                        Translation.GetTranslatedMessage("DORBEFEN_ItemDetailsRevisionStatusOBS"),
-                        EscapeSqlLiteral(itmCode));
+                    var revisions = new QueryManager { CommandText = QueryResourceManager.GetResurce("GetItemRevisionsWithStatuses") };
+                    foreach (var status in new[] { "ACT", "BPO", "ENG", "OBS" })
+                        revisions.AddParameter(status, Translation.GetTranslatedMessage("DORBEFEN_ItemDetailsRevisionStatus" + status));
+                    revisions.AddParameter("ItemCode", itmCode);
+                    DataSelectorForm.DataTable = revisions.GetPreparedSQL();
                     DataSelectorForm.MultipleSelection = false;
                     DataSelectorForm.InfoMessage = string.Empty;
                     DataSelectorForm.FormUid = FormUID;
@@ -1601,15 +1599,6 @@ group by t1.""DocNum"",t0.""DocEntry"",t0.""U_LineNum"", t0.""U_OprCode"",t2.""U
         public void InitializeFormResizeInfo()
         {
             formresizer = new FormResizeInfo("UI/Forms/Custom/PickOrder/DORBEFEN_PickOrderForm.xml");
-        }
-
-        /// <summary>
-        /// Doubles single quotes for use inside a SQL string literal. Example: O'Neil becomes
-        /// O''Neil. Null is passed through unchanged.
-        /// </summary>
-        private static string EscapeSqlLiteral(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
         }
 
         private void OpenDataSelectorForm(Form form, List<SubstituteTools.Substitute> substitutes, string whsCode, string cflId, PItemEvent itemEvent)

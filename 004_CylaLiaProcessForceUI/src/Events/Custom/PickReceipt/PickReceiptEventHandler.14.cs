@@ -484,13 +484,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                 if (!string.IsNullOrEmpty(itemCode))
                 {
                     DataSelectorForm.Title = Translation.GetTranslatedMessage("DORBEFEN_BOMREVISIONLIST");
-                    // Quotes in the item code are doubled before it is put into the query text.
-                    DataSelectorForm.DataTable = string.Format(CylaLia.ProcessForce.API.Resources.ItemDetails.QueryResourceManager.GetResurce("GetItemRevisionsWithStatuses"),
-                                                               Translation.GetTranslatedMessage("DORBEFEN_ItemDetailsRevisionStatusACT"),
-                                                               Translation.GetTranslatedMessage("DORBEFEN_ItemDetailsRevisionStatusBPO"),
-                                                               Translation.GetTranslatedMessage("DORBEFEN_ItemDetailsRevisionStatusENG"),
-                                                               Translation.GetTranslatedMessage("DORBEFEN_ItemDetailsRevisionStatusOBS"),
-                                                                itemCode.Replace("'", "''"));
+                    var revisions = new QueryManager { CommandText = CylaLia.ProcessForce.API.Resources.ItemDetails.QueryResourceManager.GetResurce("GetItemRevisionsWithStatuses") };
+                    foreach (var status in new[] { "ACT", "BPO", "ENG", "OBS" })
+                        revisions.AddParameter(status, Translation.GetTranslatedMessage("DORBEFEN_ItemDetailsRevisionStatus" + status));
+                    revisions.AddParameter("ItemCode", itemCode);
+                    DataSelectorForm.DataTable = revisions.GetPreparedSQL();
                     DataSelectorForm.MultipleSelection = false;
                     DataSelectorForm.InfoMessage = string.Empty;
                     DataSelectorForm.FormUid = FormUID;

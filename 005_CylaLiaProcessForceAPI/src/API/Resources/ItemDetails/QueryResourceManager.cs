@@ -19,13 +19,13 @@ namespace CylaLia.ProcessForce.API.Resources.ItemDetails
 
         /// <summary>
         /// An item's revisions (item details lines @DORBEFEN_IDT1 of the item's @DORBEFEN_OIDT) for the
-        /// data selector: code, description and status, the status words given as {0} (ACT), {1} (BPO),
-        /// {2} (ENG) and {3} (OBS), the item code as {4} (its quotes doubled by the caller).
+        /// data selector: code, description and status, the status words given as the parameters @ACT,
+        /// @BPO, @ENG and @OBS, the item code as @ItemCode.
         /// </summary>
         private static readonly string GetItemRevisionsWithStatuses =
-            "SELECT T0.\"U_Code\", T0.\"U_Description\", CASE T0.\"U_Status\" WHEN 'ACT' THEN '{0}' WHEN 'BPO' THEN '{1}' " +
-            "WHEN 'ENG' THEN '{2}' WHEN 'OBS' THEN '{3}' END AS \"STATUS\" " +
-            "FROM \"@DORBEFEN_IDT1\" T0 INNER JOIN \"@DORBEFEN_OIDT\" T1 ON T0.\"Code\" = T1.\"Code\" WHERE T1.\"U_ItemCode\" = '{4}'";
+            "SELECT T0.\"U_Code\", T0.\"U_Description\", CASE T0.\"U_Status\" WHEN 'ACT' THEN @ACT WHEN 'BPO' THEN @BPO " +
+            "WHEN 'ENG' THEN @ENG WHEN 'OBS' THEN @OBS END AS \"STATUS\" " +
+            "FROM \"@DORBEFEN_IDT1\" T0 INNER JOIN \"@DORBEFEN_OIDT\" T1 ON T0.\"Code\" = T1.\"Code\" WHERE T1.\"U_ItemCode\" = @ItemCode";
     }
 }
 

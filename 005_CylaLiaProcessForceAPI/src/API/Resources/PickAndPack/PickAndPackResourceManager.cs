@@ -39,19 +39,19 @@ namespace CylaLia.ProcessForce.API.Resources.PickAndPack
             "WHERE T0.\"TableID\" = 'OBTN' ORDER BY T0.\"FieldID\", T2.\"IndexID\"";
 
         /// <summary>
-        /// The serial numbers of item '{0}' in warehouse '{1}' (OSRN as T0, its warehouse quantity OSRQ as T1,
-        /// in stock), as the pick order's serial selector lists them for its order {2} (the caller's columns
-        /// in {3}, its conditions added after the WHERE): IntSerial, ManSerial, BatchId (lot), SysNum,
+        /// The serial numbers of item @ItemCode in warehouse @WhsCode (OSRN as T0, its warehouse quantity OSRQ as
+        /// T1, in stock), as the pick order's serial selector lists them for its order @DocEntry (the caller's
+        /// columns in {0}, its conditions added after the WHERE): IntSerial, ManSerial, BatchId (lot), SysNum,
         /// Revision, OnPor (1 when a picked line not issued of another pick order holds it), AllocQty (0: the
         /// warehouse quantities keep no committed serials), ExpDate, BinAbs and BinCode (none).
         /// </summary>
         public const string SerialsQuery =
             "SELECT T0.\"DistNumber\" AS \"IntSerial\", T0.\"MnfSerial\" AS \"ManSerial\", T0.\"LotNumber\" AS \"BatchId\", T0.\"SysNumber\" AS \"SysNum\", " +
             "CAST('' AS NVARCHAR(50)) AS \"Revision\", " +
-            "CASE WHEN EXISTS (SELECT 1 FROM \"@DORBEFEN_POR2\" P WHERE P.\"DocEntry\" <> {2} AND P.\"U_ItemCode\" = T0.\"ItemCode\" AND P.\"U_SnSysNumber\" = T0.\"SysNumber\" AND IFNULL(P.\"U_Issued\", 'N') <> 'Y') THEN '1' ELSE '0' END AS \"OnPor\", " +
-            "'0' AS \"AllocQty\", T0.\"ExpDate\", 0 AS \"BinAbs\", CAST('' AS NVARCHAR(228)) AS \"BinCode\"{3} " +
+            "CASE WHEN EXISTS (SELECT 1 FROM \"@DORBEFEN_POR2\" P WHERE P.\"DocEntry\" <> @DocEntry AND P.\"U_ItemCode\" = T0.\"ItemCode\" AND P.\"U_SnSysNumber\" = T0.\"SysNumber\" AND IFNULL(P.\"U_Issued\", 'N') <> 'Y') THEN '1' ELSE '0' END AS \"OnPor\", " +
+            "'0' AS \"AllocQty\", T0.\"ExpDate\", 0 AS \"BinAbs\", CAST('' AS NVARCHAR(228)) AS \"BinCode\"{0} " +
             "FROM \"OSRN\" T0 INNER JOIN \"OSRQ\" T1 ON T1.\"MdAbsEntry\" = T0.\"AbsEntry\" " +
-            "WHERE T1.\"ItemCode\" = '{0}' AND T1.\"WhsCode\" = '{1}' AND T1.\"Quantity\" > 0";
+            "WHERE T1.\"ItemCode\" = @ItemCode AND T1.\"WhsCode\" = @WhsCode AND T1.\"Quantity\" > 0";
 
         /// <summary>
         /// SerialsQuery for a warehouse with bin locations: the same serials; their bin is chosen on the

@@ -2,16 +2,17 @@ namespace CylaLia.ProcessForce.Tools.DataTransferers
 {
     /// <summary>
     /// The queries of the MRP selection criteria screen's transfer (OrderRecommendationDataTransferer
-    /// .9/.10), written from their callers: the caller puts the values (quotes doubled) into the
-    /// placeholders with string.Format and reads the columns named below.
+    /// .9/.10), written from their callers: the caller gives the values as the parameters named below,
+    /// puts the conditions' text into the placeholder with string.Format and reads the columns named below.
     /// </summary>
     internal static class Mrp25Queries
     {
         /// <summary>
-        /// The MRP run's recommendations (@DORBEFEN_OMRC) of the scenario {0} not closed (U_Opened C) with
-        /// an item between {1} and {2} and a partner between {3} and {4} (an empty bound is none), then
-        /// the conditions {5}: item (OITM), revision (@DORBEFEN_IDT1), partner (OCRD) and its price list's
-        /// price (ITM1), units of the item's unit group (OUGP, OUOM: purchase, inventory, sales).
+        /// The MRP run's recommendations (@DORBEFEN_OMRC) of the scenario @Scenario not closed (U_Opened C)
+        /// with an item between @ItemFrom and @ItemTo and a partner between @VendorFrom and @VendorTo (an
+        /// empty bound is none), then the conditions {0}: item (OITM), revision (@DORBEFEN_IDT1), partner
+        /// (OCRD) and its price list's price (ITM1), units of the item's unit group (OUGP, OUOM: purchase,
+        /// inventory, sales).
         /// </summary>
         internal const string GetRecommendationsHANA = @"SELECT T0.""Code"" AS ""RecommendationId"", T0.""U_DocumentType"" AS ""DocumentType"",
  T0.""U_ItemCode"" AS ""ItemCode"", COALESCE(I.""ItemName"", '') AS ""ItemName"",
@@ -36,32 +37,32 @@ FROM ""@DORBEFEN_OMRC"" T0
  LEFT JOIN ""OUOM"" PU ON PU.""UomEntry"" = I.""PUoMEntry""
  LEFT JOIN ""OUOM"" IU ON IU.""UomEntry"" = I.""IUoMEntry""
  LEFT JOIN ""OUOM"" SU ON SU.""UomEntry"" = I.""SUoMEntry""
-WHERE T0.""U_ScenarioCode"" = N'{0}' AND COALESCE(T0.""U_Opened"", '') <> 'C'
- AND (N'{1}' = N'' OR T0.""U_ItemCode"" >= N'{1}') AND (N'{2}' = N'' OR T0.""U_ItemCode"" <= N'{2}')
- AND (N'{3}' = N'' OR T0.""U_CardCode"" >= N'{3}') AND (N'{4}' = N'' OR T0.""U_CardCode"" <= N'{4}')
-{5}
+WHERE T0.""U_ScenarioCode"" = @Scenario AND COALESCE(T0.""U_Opened"", '') <> 'C'
+ AND (@ItemFrom = N'' OR T0.""U_ItemCode"" >= @ItemFrom) AND (@ItemTo = N'' OR T0.""U_ItemCode"" <= @ItemTo)
+ AND (@VendorFrom = N'' OR T0.""U_CardCode"" >= @VendorFrom) AND (@VendorTo = N'' OR T0.""U_CardCode"" <= @VendorTo)
+{0}
 ORDER BY T0.""U_DueDate"", T0.""Code""";
 
         /// <summary>The same on MSSQL (its quoted names and COALESCE read the same there).</summary>
         internal const string GetRecommendations = GetRecommendationsHANA;
 
-        /// <summary>The item's group (OITM ItmsGrpCod) is {0}.</summary>
-        internal const string ItemGroupCondition = @" AND I.""ItmsGrpCod"" = {0}";
+        /// <summary>The item's group (OITM ItmsGrpCod) is @ItemGrp.</summary>
+        internal const string ItemGroupCondition = @" AND I.""ItmsGrpCod"" = @ItemGrp";
 
-        /// <summary>The partner's group (OCRD GroupCode) is {0}.</summary>
-        internal const string VendorGroupCondition = @" AND C.""GroupCode"" = {0}";
+        /// <summary>The partner's group (OCRD GroupCode) is @VendorGrp.</summary>
+        internal const string VendorGroupCondition = @" AND C.""GroupCode"" = @VendorGrp";
 
-        /// <summary>The recommendation's document type is {0}.</summary>
-        internal const string OrderTypeCondition = @" AND T0.""U_DocumentType"" = N'{0}'";
+        /// <summary>The recommendation's document type is @OrderType.</summary>
+        internal const string OrderTypeCondition = @" AND T0.""U_DocumentType"" = @OrderType";
 
         /// <summary>
-        /// The rolled cost total (TCTotal) of the item {0} and revision {1} in the warehouse {2} (its item
-        /// costing's rolled cost lines in cost category 000, @DORBEFEN_OITC/ITC5; ALL: any warehouse), the used
-        /// line first.
+        /// The rolled cost total (TCTotal) of the item @ItemCode and revision @RevCode in the warehouse
+        /// @WhsCode (its item costing's rolled cost lines in cost category 000, @DORBEFEN_OITC/ITC5; ALL: any
+        /// warehouse), the used line first.
         /// </summary>
         internal const string GetManufacturingOrderPrice = @"SELECT T1.""U_TCTotal"" AS ""TCTotal""
 FROM ""@DORBEFEN_OITC"" T0 JOIN ""@DORBEFEN_ITC5"" T1 ON T1.""Code"" = T0.""Code""
-WHERE T0.""U_ItemCode"" = N'{0}' AND T0.""U_RevCode"" = N'{1}' AND T0.""U_CostCategoryCode"" = N'000' AND (N'{2}' = N'ALL' OR T1.""U_WhsCode"" = N'{2}')
+WHERE T0.""U_ItemCode"" = @ItemCode AND T0.""U_RevCode"" = @RevCode AND T0.""U_CostCategoryCode"" = N'000' AND (@WhsCode = N'ALL' OR T1.""U_WhsCode"" = @WhsCode)
 ORDER BY CASE WHEN T1.""U_Use"" = 'Y' THEN 0 ELSE 1 END";
     }
 }

@@ -20,10 +20,9 @@ namespace CylaLia.ProcessForce.Tools.DataTransferers
             var result = new List<Mrp25Recommendation>(1);
             // The record set is disposed when the block ends, including when a conversion below
             // throws part way through the rows.
-            using (var recSet = new QueryManager
-            {
-                CommandText = GetRecommendationsQuery(conditions)
-            }.Execute())
+            var queryManager = new QueryManager();
+            queryManager.CommandText = GetRecommendationsQuery(conditions, queryManager);
+            using (var recSet = queryManager.Execute())
             {
                 // The loop is bounded by the count read once here, and the cursor is advanced by
                 // hand with MoveNext at the end of each pass.

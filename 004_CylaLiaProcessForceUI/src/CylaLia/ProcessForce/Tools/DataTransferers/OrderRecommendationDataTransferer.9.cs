@@ -302,9 +302,10 @@ namespace CylaLia.ProcessForce.Tools.DataTransferers
         private double GetManfacturingOrderPrice(string itemCode, string revCode, string whsCode = "")
         {
             var queryManager = new QueryManager();
-            // Single quotes in the values are doubled because they are inserted directly into the
-            // query text.
-            queryManager.CommandText = string.Format(Mrp25Queries.GetManufacturingOrderPrice, EscapeSqlValue(itemCode), EscapeSqlValue(revCode), string.IsNullOrEmpty(whsCode) ? "ALL" : EscapeSqlValue(whsCode));
+            queryManager.CommandText = Mrp25Queries.GetManufacturingOrderPrice;
+            queryManager.AddParameter("ItemCode", itemCode);
+            queryManager.AddParameter("RevCode", revCode);
+            queryManager.AddParameter("WhsCode", string.IsNullOrEmpty(whsCode) ? "ALL" : whsCode);
 
             using (var resultRecordset = queryManager.Execute())
             {
@@ -371,21 +372,20 @@ namespace CylaLia.ProcessForce.Tools.DataTransferers
         }
 
         /// <summary>
-        /// Chooses the MSSQL or HANA query text and fills its placeholders in order: scenario, item
-        /// range, vendor range, then the extra conditions block.
+        /// Chooses the MSSQL or HANA query text, gives the query manager the scenario, item range,
+        /// vendor range, order type and groups as parameters and fills in the extra conditions block.
         /// </summary>
-        private static string GetRecommendationsQuery(Dictionary<string, string> conditions)
+        private static string GetRecommendationsQuery(Dictionary<string, string> conditions, QueryManager queryManager)
         {
             var query = ConnectionHolder.DbType == DatabaseType.MSSQL ? Mrp25Queries.GetRecommendations : Mrp25Queries.GetRecommendationsHANA;
 
-            var orderType = EscapeSqlValue(conditions["OrderType"]); //OT
-            var scenario = EscapeSqlValue(conditions["Scenario"]); //SCE
-            var itemFrom = EscapeSqlValue(conditions["ItemFrom"]); //ItF
-            var itemTo = EscapeSqlValue(conditions["ItemTo"]); //ItT
-            var itemGrp = EscapeSqlValue(conditions["ItemGrp"]); //IG
-            var vendorFrom = EscapeSqlValue(conditions["VendorFrom"]); //VF
-            var vendorTo = EscapeSqlValue(conditions["VendorTo"]); //VT
-            var vendorGrp = EscapeSqlValue(conditions["VendorGrp"]); //VG
+            var orderType = conditions["OrderType"]; //OT
+            var itemGrp = conditions["ItemGrp"]; //IG
+            var vendorGrp = conditions["VendorGrp"]; //VG
+            foreach (var name in new[] { "OrderType", "Scenario", "ItemFrom", "ItemTo", "ItemGrp", "VendorFrom", "VendorTo", "VendorGrp" })
+            {
+                queryManager.AddParameter(name, conditions[name]);
+            }
 
             // "ALL" (upper case) means "no group filter" for the item and vendor groups, while the
             // order-type value compared here is "All".
@@ -394,45 +394,41 @@ namespace CylaLia.ProcessForce.Tools.DataTransferers
                 var conditionsBuilder = new StringBuilder();
                 if (!string.IsNullOrEmpty(itemGrp) && itemGrp != "ALL")
                 {
-                    conditionsBuilder.AppendLine(string.Format(Mrp25Queries.ItemGroupCondition, itemGrp));
+                    conditionsBuilder.AppendLine(Mrp25Queries.ItemGroupCondition);
                 }
                 if (!string.IsNullOrEmpty(vendorGrp) && vendorGrp != "ALL")
                 {
-                    conditionsBuilder.AppendLine(string.Format(Mrp25Queries.VendorGroupCondition, vendorGrp));
+                    conditionsBuilder.AppendLine(Mrp25Queries.VendorGroupCondition);
                 }
-                return string.Format(query, scenario, itemFrom, itemTo, vendorFrom, vendorTo, conditionsBuilder.ToString());
+                return string.Format(query, conditionsBuilder.ToString());
             }
 
-            // For these two order types, the vendor range placeholders get empty strings and there
+            // For these two order types, the vendor range parameters get empty strings and there
             // is no vendor group condition, so vendor filters are ignored.
             if (orderType == "DORBEFEN_ManufacOrd" || orderType == "1250000001")
             {
                 var conditionsBuilder = new StringBuilder();
-                conditionsBuilder.AppendLine(string.Format(Mrp25Queries.OrderTypeCondition, orderType));
+                conditionsBuilder.AppendLine(Mrp25Queries.OrderTypeCondition);
                 if (!string.IsNullOrEmpty(itemGrp) && itemGrp != "ALL")
                 {
-                    conditionsBuilder.AppendLine(string.Format(Mrp25Queries.ItemGroupCondition, itemGrp));
+                    conditionsBuilder.AppendLine(Mrp25Queries.ItemGroupCondition);
                 }
-                return string.Format(query, scenario, itemFrom, itemTo, "", "", conditionsBuilder.ToString());
+                queryManager.AddParameter("VendorFrom", "");
+                queryManager.AddParameter("VendorTo", "");
+                return string.Format(query, conditionsBuilder.ToString());
             }
 
             var conditionsBuilder1 = new StringBuilder();
-            conditionsBuilder1.AppendLine(string.Format(Mrp25Queries.OrderTypeCondition, orderType));
+            conditionsBuilder1.AppendLine(Mrp25Queries.OrderTypeCondition);
             if (!string.IsNullOrEmpty(itemGrp) && itemGrp != "ALL")
             {
-                conditionsBuilder1.AppendLine(string.Format(Mrp25Queries.ItemGroupCondition, itemGrp));
+                conditionsBuilder1.AppendLine(Mrp25Queries.ItemGroupCondition);
             }
             if (!string.IsNullOrEmpty(vendorGrp) && vendorGrp != "ALL")
             {
-                conditionsBuilder1.AppendLine(string.Format(Mrp25Queries.VendorGroupCondition, vendorGrp));
+                conditionsBuilder1.AppendLine(Mrp25Queries.VendorGroupCondition);
             }
-            return string.Format(query, scenario, itemFrom, itemTo, vendorFrom, vendorTo, conditionsBuilder1.ToString());
-        }
-
-        private static string EscapeSqlValue(string value)
-        {
-            // A null value stays null, and string.Format then inserts it as an empty string.
-            return value == null ? null : value.Replace("'", "''");
+            return string.Format(query, conditionsBuilder1.ToString());
         }
     }
 }

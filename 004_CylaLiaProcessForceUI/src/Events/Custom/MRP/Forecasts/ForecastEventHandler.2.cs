@@ -236,9 +236,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                     DataSelectorType = "Revision";
 
                     DataSelectorForm.FormUid = FormUID;
-                    // The item code is quoted into the query text, so single quotes are doubled
-                    // first.
-                    DataSelectorForm.DataTable = string.Format(Queries.GetRevisionCodes, EscapeSqlLiteral(itemCode), DateTime.Today.ToString("yyyy-MM-dd"));
+                    var revisions = new QueryManager { CommandText = Queries.GetRevisionCodes };
+                    revisions.AddParameter("ItemCode", itemCode);
+                    revisions.AddParameter("Date", DateTime.Today.ToString("yyyy-MM-dd"));
+                    DataSelectorForm.DataTable = revisions.GetPreparedSQL();
                     DataSelectorForm.Title = CylaLia.Core.Translations.Translation.GetTranslatedMessage("DataSelectorRevisions_DataSelectorTitle");
                     DataSelectorForm.GridCaptions = new string[] { CylaLia.Core.Translations.Translation.GetTranslatedMessage("DataSelectorRevisions_DataSelector_CodeColumn"),
                                                                    CylaLia.Core.Translations.Translation.GetTranslatedMessage("DataSelectorRevisions_DataSelector_DescriptionColumn"),
@@ -842,13 +843,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                 CylaLia.Core.DI.Tools.Memory.ReleaseComObject(ldts);
                 CylaLia.Core.DI.Tools.Memory.ReleaseComObject(ds);
             }
-        }
-
-        private static string EscapeSqlLiteral(string value)
-        {
-            // Doubles single quotes so the value stays one SQL literal, so O'Ring becomes O''Ring.
-            // Null becomes an empty string.
-            return value == null ? "" : value.Replace("'", "''");
         }
 
         private DateTime GetStartWeek(DateTime date)

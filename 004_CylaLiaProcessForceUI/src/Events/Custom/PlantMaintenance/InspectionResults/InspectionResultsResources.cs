@@ -1,6 +1,6 @@
 // The inspection results' queries, which no file of the first commit holds: written from what
 // InspectionResultsTools reads (the columns of the data table it fills, the count) over the tables
-// 001 declares. {0} is the maintainable item's code (quotes doubled by the caller); the text ends in
+// 001 declares. The maintainable item's code is the parameter @MiCode; the text ends in
 // its WHERE clause, which the caller extends with its "and ..." filters on MTR2 (the maintenance
 // order's checklist lines), MIT6 (the item's aspect points) and OIRD (the inspection readings).
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionResults
@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionResul
             " INNER JOIN \"@DORBEFEN_OIRD\" OIRD ON OIRD.\"U_MaintenanceOrder\" = TO_NVARCHAR(OMTR.\"DocEntry\")" +
             " AND OIRD.\"U_MaintenanceOrderCheckpointLineNum\" = MTR2.\"U_LineNum\"" +
             " LEFT JOIN \"@DORBEFEN_MIT6\" MIT6 ON MIT6.\"Code\" = MTR2.\"U_MICode\" AND MIT6.\"U_AspectPointId\" = MTR2.\"U_AspectPointId\"" +
-            " WHERE MTR2.\"U_MICode\" = N'{0}'";
+            " WHERE MTR2.\"U_MICode\" = @MiCode";
 
         /// <summary>The checklist lines of the item that have an inspection reading, one row each.</summary>
         internal static string GetInspectionResultsData =>

@@ -301,10 +301,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionResul
                     // The leading space keeps the first "and" from running into the end of the
                     // base query.
                     string condition = string.Format(" {0}", string.Join(" ", conditions));
-                    // The resource text is a format string whose {0} is the maintenance-item code.
+                    // The resource text takes the maintenance-item code as its parameter @MiCode.
                     // The filter fragments are appended after it, and each one starts with "and",
                     // so the query text has to end in a WHERE clause they can extend.
-                    queryManager.CommandText = string.Format((showEntries) ? InspectionResultsResources.GetInspectionResultsData : InspectionResultsResources.GetInspectionResultsCount, EscapeSqlValue(miCode)) + condition;
+                    queryManager.CommandText = ((showEntries) ? InspectionResultsResources.GetInspectionResultsData : InspectionResultsResources.GetInspectionResultsCount) + condition;
+                    queryManager.AddParameter("MiCode", miCode);
                     using (var recordset = queryManager.Execute())
                     {
                         int count = recordset.RecordCount;

@@ -582,7 +582,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
         }
         if (!string.IsNullOrWhiteSpace(query))
         {
-          queries.Add(query);
+          var prepared = new QueryManager { CommandText = query };
+          prepared.AddParameter("TransactionType", currentDocumentProperty.TransactionType);
+          prepared.AddParameter("DocumentTypeDescription", currentDocumentProperty.DocumentTypeDescription);
+          queries.Add(prepared.GetPreparedSQL());
         }
       }
       if (queries.Count > 0)

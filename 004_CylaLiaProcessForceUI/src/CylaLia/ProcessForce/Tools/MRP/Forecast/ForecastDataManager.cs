@@ -135,17 +135,11 @@ namespace CylaLia.ProcessForce.Tools.MRP.Forecast
             }
         }
 
-        private static string EscapeSqlValue(string value)
-        {
-            // Doubling single quotes lets the id be placed inside a quoted literal in the query
-            // text.
-            return value == null ? null : value.Replace("'", "''");
-        }
-
         private bool RetrieveHeaderData(string id)
         {
             QueryManager qm = new QueryManager();
-            qm.CommandText = string.Format(Queries.GetHeaderData, EscapeSqlValue(id));
+            qm.CommandText = Queries.GetHeaderData;
+            qm.AddParameter("Id", id);
             using (CTRecordset rst = qm.Execute(this.Token))
             {
                 if (rst.RecordCount == 0)
@@ -172,7 +166,8 @@ namespace CylaLia.ProcessForce.Tools.MRP.Forecast
             Data.MRP.Row row;
 
             QueryManager qm = new QueryManager();
-            qm.CommandText = string.Format(Queries.GetRowData, EscapeSqlValue(id));
+            qm.CommandText = Queries.GetRowData;
+            qm.AddParameter("Id", id);
             using (CTRecordset rst = qm.Execute(this.Token))
             {
                 int count = rst.RecordCount;
@@ -230,7 +225,8 @@ namespace CylaLia.ProcessForce.Tools.MRP.Forecast
         private void RetrieveQuantityData(string id)
         {
             QueryManager qm = new QueryManager();
-            qm.CommandText = string.Format(Queries.GetRowQuantityData, EscapeSqlValue(id));
+            qm.CommandText = Queries.GetRowQuantityData;
+            qm.AddParameter("Id", id);
             using (CTRecordset rst = qm.Execute(this.Token))
             {
                 int count = rst.RecordCount;
