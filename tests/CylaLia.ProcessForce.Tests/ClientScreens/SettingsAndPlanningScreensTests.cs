@@ -5,7 +5,8 @@
 // times shows the add-on's lead time fields; the links of an activity, a forecast line and a pegged production order and
 // the availability check's bill of materials button ask for the add-on's manufacturing order or bill of materials
 // screen, whose licence check the stand-in licence server refuses; the filter table, opened from the document status
-// change wizard's filtering and closed unfiltered, gives the wizard its orders grid back.
+// change wizard's filtering and closed unfiltered, gives the wizard its orders grid back; an activity is tied to a
+// manufacturing order, one of its operations and a resource through the lists of its buttons.
 using System.IO;
 using System.Reflection;
 using CylaLia.ProcessForce.Tests.API;
@@ -117,6 +118,31 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
             user.Do("menu", "1290");
 
             Assert.Contains("REFUSED: MENU DORBEFEN_6", Printed(user, new[] { "press", "651", "lnkDspBoat" }));
+            company.Disconnect();
+        }
+
+        // The add-on's object combo points the document button at that object's list; an order's operation and resource
+        // are picked in the selectors over its lines (one line each, which the selector takes), and the activity keeps them.
+        [Fact]
+        public void AnActivityIsTiedToAManufacturingOrderItsOperationAndResource()
+        {
+            Company company = FreshDatabase.MakeWithUserFields("sbo_test_clientscreens_activity_mor", new[] { "OCLG" }, "ManufacturingOrder", "Resources", "Operations");
+            ClientUser.Rows(company, "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\") VALUES (4, 1004); " +
+                "INSERT INTO \"@DORBEFEN_OOPR\" (\"Code\", \"Name\", \"U_OprCode\") VALUES ('CUT', 'CUT', 'CUT'); " +
+                "INSERT INTO \"@DORBEFEN_ORSC\" (\"Code\", \"Name\", \"U_RscCode\") VALUES ('SAW', 'SAW', 'SAW'); " +
+                "INSERT INTO \"@DORBEFEN_MOR12\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_RtgOprCode\", \"U_OprCode\") VALUES (4, 1, 1, 1, 'CUT'); " +
+                "INSERT INTO \"@DORBEFEN_MOR16\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_RtgOprCode\", \"U_OprCode\", \"U_RscCode\") VALUES (4, 1, 2, 1, 'CUT', 'SAW')");
+            var user = new ClientUser();
+
+            user.Do("menu", "2563");
+            user.Do("set", "651", "tbServCall", "DORBEFEN_ManufacOrd");
+            user.Do("choose", "651", "clfDspBoat", "4");
+            user.Do("choose", "651", "clfOpr", "x");
+            user.Do("choose", "651", "clfRsc", "x");
+            user.Do("press", "651", "1");
+
+            Assert.Equal("DORBEFEN_ManufacOrd 4 1004 CUT 1 SAW 2", ClientUser.Rows(company, "SELECT \"U_DocType\", \"U_DocKey\", \"U_DocNum\", " +
+                "\"U_OprCode\", \"U_OprLineNum\", \"U_RscCode\", \"U_RscLineNum\" FROM \"OCLG\""));
             company.Disconnect();
         }
 
