@@ -52,9 +52,13 @@ namespace CylaLia.Core.UI.Tools
             }
         }
 
+        // A date is written in the client's form yyyyMMdd, an empty one (30.12.1899) as no date.
         private static string Text(DataTable dataTable, string column, int row)
         {
-            return Convert.ToString(dataTable.GetValue(column, row), CultureInfo.InvariantCulture).Trim();
+            object value = dataTable.GetValue(column, row);
+            if (value is DateTime date)
+                return date <= new DateTime(1899, 12, 30) ? string.Empty : date.ToString("yyyyMMdd", CultureInfo.InvariantCulture);
+            return Convert.ToString(value, CultureInfo.InvariantCulture).Trim();
         }
 
         /// <summary>Fills the table with the records of the data source whose fields hold the values given (every column the table has); gives the table's XML as loaded.</summary>

@@ -42,6 +42,10 @@ namespace CylaLia.ProcessForce.API.Documents.SelectDistributionRule
             { Objects.BillOfMaterialsItems, "DORBEFEN_BOM1" },
             { Objects.BillOfMaterialsCoProducts, "DORBEFEN_BOM3" },
             { Objects.BillOfMaterialsScraps, "DORBEFEN_BOM4" },
+            { Objects.ManufacturingOrderInputItem, "DORBEFEN_MOR3" },
+            { Objects.ManufacturingOrderCoItem, "DORBEFEN_MOR1" },
+            { Objects.ManufacturingOrderScrap, "DORBEFEN_MOR4" },
+            { Objects.ManufacturingOrderRoutingOprRes, "DORBEFEN_MOR16" },
         };
 
         private readonly string token;
