@@ -110,6 +110,8 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             string refused = Run("cell " + form.UniqueID + " Items col_1 1 \"\"");
             Assert.Contains("STATUS error: The item of line 1 cannot be changed: the purchase order 7 is based on it.", refused);
             Assert.Contains("REFUSED: VALIDATE", refused);
+            // The refused cell keeps the cursor until its item is given back.
+            Run("cell " + form.UniqueID + " Items col_1 1 RM1");
             Assert.DoesNotContain("REFUSED", Run("cell " + form.UniqueID + " Items col_1 2 \"\""));
             form.Close();
         }
