@@ -16,9 +16,10 @@ namespace CylaLia.Core.UI.Tools
         public delegate void DataTableXmlFiller(ref XDocument document);
 
         /// <summary>
-        /// Writes the rows of the table into the data source. The columns named are the keys: a row whose keys
-        /// match a record's updates that record, any other row is added as a new record, and records that no row
-        /// matches stay (a grid may show only a part of them). Every column of the table that the data source
+        /// Writes the rows of the table into the data source. The columns named are the keys: a row updates the
+        /// first record whose keys match that no earlier row updated (rows sharing their keys, as the resource lines
+        /// of one operation, update their records in turn), any other row is added as a new record, and records that
+        /// no row matches stay (a grid may show only a part of them). Every column of the table that the data source
         /// holds is written; each extra column is numbered 1, 2, ... by row.
         /// </summary>
         public static void CopyDataTableToDBDataSource(DataTable dataTable, DBDataSource dbDataSource, List<string> columnNames, List<string> numberedColumns = null)
@@ -30,10 +31,11 @@ namespace CylaLia.Core.UI.Tools
             }
             List<string> columns = dataTable.Columns.Cast<DataColumn>().Select(c => c.Name)
                 .Where(c => fields.Contains(c, StringComparer.OrdinalIgnoreCase)).ToList();
+            var updated = new HashSet<int>();
             for (int row = 0; row < dataTable.Rows.Count; row++)
             {
                 int record = 0;
-                while (record < dbDataSource.Size && !columnNames.All(k => dbDataSource.GetValue(k, record).Trim() == Text(dataTable, k, row)))
+                while (record < dbDataSource.Size && (updated.Contains(record) || !columnNames.All(k => dbDataSource.GetValue(k, record).Trim() == Text(dataTable, k, row))))
                 {
                     record++;
                 }
@@ -41,6 +43,7 @@ namespace CylaLia.Core.UI.Tools
                 {
                     dbDataSource.InsertRecord(record);
                 }
+                updated.Add(record);
                 foreach (string column in columns)
                 {
                     dbDataSource.SetValue(column, record, Text(dataTable, column, row));

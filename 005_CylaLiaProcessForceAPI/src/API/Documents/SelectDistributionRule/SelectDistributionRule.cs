@@ -50,13 +50,15 @@ namespace CylaLia.ProcessForce.API.Documents.SelectDistributionRule
 
         private readonly string token;
         private string[] lines = new string[Fields.Length];
+        private Objects line;
 
         public SelectDistributionRule(string token)
         {
             this.token = token;
         }
 
-        public Objects ObjectName { get; private set; }
+        /// <summary>The object named, but the order's resource line is named by its order, whose screen shows its operation's lines again.</summary>
+        public Objects ObjectName => line == Objects.ManufacturingOrderRoutingOprRes ? Objects.ManufacturingOrder : line;
 
         public bool OmmitLoadingTo { get; set; }
 
@@ -64,7 +66,7 @@ namespace CylaLia.ProcessForce.API.Documents.SelectDistributionRule
 
         public void SetObjectName(string objectName)
         {
-            ObjectName = (Objects)Enum.Parse(typeof(Objects), objectName);
+            line = (Objects)Enum.Parse(typeof(Objects), objectName);
         }
 
         public void SetLines(string[] ocrCodes)
@@ -117,7 +119,7 @@ namespace CylaLia.ProcessForce.API.Documents.SelectDistributionRule
 
             string child;
             FieldDictionary fields = udo.FieldDictionary;
-            if (LineChilds.TryGetValue(ObjectName, out child))
+            if (LineChilds.TryGetValue(line, out child))
             {
                 ChildBeans lineBeans = udo.Childs[child];
                 lineBeans.SetCurrentLine(row - 1);
