@@ -62,7 +62,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                     DataTable origDataTable = resfrm.DataSources.DataTables.Item("OprRscDT");
                     DBDataSource scrDataSource = resfrm.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
 
-                    List<string> fieldsToCopy = new List<string>() { "U_RtgCode", "U_OprCode", "U_RtgOprCode" };
+                    List<string> fieldsToCopy = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
                     // The grid's data table is copied into the RTG3 data source first so
                     // LoadFromForm below sees the resource lines as currently shown, including
                     // their routing and operation keys.

@@ -16,7 +16,6 @@ namespace CylaLia.ProcessForce.API.Documents.SelectDistributionRule
         BillOfMaterialsCoProducts,
         BillOfMaterialsScraps,
         BillOfMaterialsTechnology,
-        GeneralResource,
         Resources,
         Routing,
         ManufacturingOrder,
@@ -32,5 +31,7 @@ namespace CylaLia.ProcessForce.API.Documents.SelectDistributionRule
         OperationTimeRecordingLine,
         PickOrderDefinedRow,
         PickReceipt,
+        // The routing screen names its resource lines so (RoutingEventHandler); they are the routing's.
+        GeneralResource = Routing,
     }
 }

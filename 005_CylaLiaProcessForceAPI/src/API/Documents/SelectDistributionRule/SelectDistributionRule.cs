@@ -32,7 +32,6 @@ namespace CylaLia.ProcessForce.API.Documents.SelectDistributionRule
         private static readonly Dictionary<Objects, string> LineChilds = new Dictionary<Objects, string>
         {
             { Objects.Routing, "OperationResources" },
-            { Objects.GeneralResource, "OperationResources" },
             { Objects.Resources, "OperationResources" },
             { Objects.BillOfMaterialsTechnology, "DORBEFEN_BOM16" },
             { Objects.OperationTimeRecordingLine, "lines" },
