@@ -1,7 +1,8 @@
 // The meter reading screen's lists (MeterReadingEventHandler.9): the item list offers the items with a meter
 // of their own (not inherited), the physical meter list the physical meters connected to the item's meter of
-// the reading's type.
+// the reading's type; a checkpoint picked gives the reading its order template's status and priority.
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
@@ -52,6 +53,21 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
             {
                 company.Disconnect();
             }
+        }
+
+        [Fact]
+        public void ACheckpointPickedGivesItsOrderStatusAndPriority()
+        {
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_mrcheck", "PlantMaintenance.MeterReading", "PlantMaintenance.TemplateCheckpoint", "Configuration");
+            ClientUser.Rows(company, "INSERT INTO \"@DORBEFEN_OTCH\" (\"Code\", \"Name\", \"DocEntry\", \"U_CheckScope\", \"U_RequiredEntry\", \"U_MainOrderStatus\", \"U_MainOrderPriority\") " +
+                "VALUES ('CP1', 'CP1', 1, 'MO', 'Y', 'ST', 'H')");
+            var user = new ClientUser();
+            string form = user.Open("DORBEFEN_MeterRead");
+            user.Do("choose", form, "CheckCodeTbx", "CP1");
+
+            Gui.DBDataSource header = user.Form("DORBEFEN_MeterRead").DataSources.DBDataSources.Item("@DORBEFEN_OMRD");
+            Assert.Equal("CP1 ST H", string.Join(" ", new[] { "U_CheckCode", "U_MainOrderStatus", "U_MainOrderPriority" }.Select(f => header.GetValue(f, 0).Trim())));
+            company.Disconnect();
         }
     }
 }

@@ -32,7 +32,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading
         CylaLia.ProcessForce.API.Enumerators.YesNoType U_FollowUp { get; set; }
         CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource U_SourceFollowUp { get; set; }
         string U_TemplateMainOrder { get; set; }
-        CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus U_MainOrderStatus { get; set; }
+        /// <summary>The order status; set as the enumerator or as its table value (a checkpoint's text).</summary>
+        object U_MainOrderStatus { get; set; }
         string U_MainOrderPriority { get; set; }
         string U_Memo { get; set; }
         CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading.CreatedFromType U_CreatedFromType { get; set; }

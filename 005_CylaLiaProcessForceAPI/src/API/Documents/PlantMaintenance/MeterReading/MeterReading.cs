@@ -58,6 +58,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading
         public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource U_SourceFollowUp { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.FollowUpSource>(); } set { Set(value); } }
         public string U_TemplateMainOrder { get { return Get<string>(); } set { Set(value); } }
         public CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus U_MainOrderStatus { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus>(); } set { Set(value); } }
+        object IMeterReading.U_MainOrderStatus { get { return U_MainOrderStatus; } set { Set(value, "U_MainOrderStatus"); } }
         public string U_MainOrderPriority { get { return Get<string>(); } set { Set(value); } }
         public string U_Memo { get { return Get<string>(); } set { Set(value); } }
         public CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading.CreatedFromType U_CreatedFromType { get { return Get<CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading.CreatedFromType>(); } set { Set(value); } }
