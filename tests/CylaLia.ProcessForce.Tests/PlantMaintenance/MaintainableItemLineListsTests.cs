@@ -5,6 +5,7 @@
 // The order template lists of the aspects and aspect points rows, and an aspect point row's aspect taken with its
 // limits and templates from the item's aspects, picked in the data selector; the lists the client fills itself
 // (MaintainableItemEventHandler.4): a fixed asset (items that are no asset refused) and an aspect row's class.
+// A meter row's physical meter list and its physical meter connection offer the items of the meter type's unit.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -35,6 +36,32 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
                 "('MI1', 1, 'P1', 'Point one', 'PT1', 'Type one'), ('MI1', 2, 'P2', 'Point two', 'PT2', 'Type two')");
             rs.DoQuery("INSERT INTO \"@DORBEFEN_MIT6\" (\"Code\", \"LineId\", \"U_Aspect\", \"U_PointId\") VALUES ('MI1', 1, 'VIB', 'P1'), ('MI1', 2, 'VIB', '')");
             return company;
+        }
+
+        [Fact]
+        public void ThePhysicalMeterListAndConnectionOfferTheItemsOfTheMeterTypesUnit()
+        {
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_physmeters", "PlantMaintenance.MaintainableItem", "PlantMaintenance.MaintenanceOrder",
+                "PlantMaintenance.MeterReading", "PlantMaintenance.EffectiveMeterType", "PlantMaintenance.Priority", "Configuration");
+            ClientUser.Rows(company, "INSERT INTO \"@DORBEFEN_OEMT\" (\"Code\", \"Name\", \"U_EntryType\", \"U_MeterUnit\") VALUES ('EMT1', 'EMT1', 'D', 'H')");
+            ClientUser.Rows(company, "INSERT INTO \"@DORBEFEN_OMIT\" (\"Code\", \"Name\", \"U_MeterUnit\") VALUES ('MI1', 'MI1', ''), ('MI3', 'MI3', 'H'), ('MI4', 'MI4', 'KM')");
+            ClientUser.Rows(company, "INSERT INTO \"@DORBEFEN_MIT1\" (\"Code\", \"LineId\", \"U_EMType\") VALUES ('MI1', 1, 'EMT1')");
+            var user = new ClientUser();
+            string form = user.Open("DORBEFEN_MainItem");
+            user.Do("menu", "1281");
+            user.Do("set", form, "MiCodeTbx", "MI1");
+            user.Do("press", form, "1");
+
+            // The list is given the meter type's unit, the connection the meter type.
+            user.Do("choose", form, "DORBEFEN_MIT1", "PhsMICode", "1", "MI3");
+            Gui.DataTable offered = user.Form("DORBEFEN_DataSelector").DataSources.DataTables.Item("dataTable");
+            Assert.Equal("1 MI3", offered.Rows.Count + " " + offered.GetValue("Code", 0));
+            user.Do("press", user.Form("DORBEFEN_DataSelector").UniqueID, "cancelBtn");
+            user.Do("rclick", form, "DORBEFEN_MIT1", "EmType", "1");
+            user.Do("menu", "PhysicalMeterConnection");
+            offered = user.Form("DORBEFEN_DataSelector").DataSources.DataTables.Item("dataTable");
+            Assert.Equal("1 MI3 D", offered.Rows.Count + " " + offered.GetValue("Code", 0) + " " + offered.GetValue("U_EntryType", 0));
+            company.Disconnect();
         }
 
         [Fact]

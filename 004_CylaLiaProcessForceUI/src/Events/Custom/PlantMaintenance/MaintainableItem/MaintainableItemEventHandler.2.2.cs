@@ -236,7 +236,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                             try
                             {
                                 DataSelectorForm.FormUid = FormUID;
-                                DataSelectorForm.DataTable = string.Format(ML.GetPhysicalMICodes, EscapeSqlText(meterUnit));
+                                var physicalMeters = new CylaLia.Core.DI.Database.QueryManager { CommandText = ML.GetPhysicalMICodes };
+                                physicalMeters.AddParameter("Meter", meterUnit);
+                                DataSelectorForm.DataTable = physicalMeters.GetPreparedSQL();
                                 DataSelectorForm.Title = Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelectorTitle");
                                 DataSelectorForm.GridCaptions = new[] { Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_CodeColumn"),
                                                                         Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_NameColumn"),

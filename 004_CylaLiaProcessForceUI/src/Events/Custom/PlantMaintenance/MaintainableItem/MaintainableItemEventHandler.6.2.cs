@@ -465,7 +465,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             docEx.EffectiveMeters.SetCurrentLine(rowNumber);
 
             DataSelectorForm.FormUid = form.UniqueID;
-            DataSelectorForm.DataTable = string.Format(MaintainableItemQueries.GetPhysicalMICodes, docEx.EffectiveMeters.U_EMType);
+            var physicalMeters = new CylaLia.Core.DI.Database.QueryManager { CommandText = MaintainableItemQueries.GetPhysicalMICodes };
+            physicalMeters.AddParameter("Meter", docEx.EffectiveMeters.U_EMType);
+            DataSelectorForm.DataTable = physicalMeters.GetPreparedSQL();
             DataSelectorForm.Title = Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelectorTitle");
             DataSelectorForm.GridCaptions = new string[] { Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_CodeColumn"),
                                                            Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_NameColumn"),
