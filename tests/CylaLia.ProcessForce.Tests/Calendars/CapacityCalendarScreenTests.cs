@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.Tests.Calendars
 {
     /// <summary>
     /// The capacity calendar screen (menu DORBEFEN_22) on a database of its own with 001's capacity
-    /// calendar object: a calendar added in add mode goes through the screen's data handler, which
+    /// calendar object: the screen opens in add mode, and a calendar added on its first Add goes through the screen's data handler, which
     /// gives it the table's next free code, and is saved with the calendar code and remarks typed; a calendar found
     /// takes periods from its Define Periods tab, run after run, found again between them; what find mode locked is open again in add mode.
     /// </summary>
@@ -34,7 +34,6 @@ namespace CylaLia.ProcessForce.Tests.Calendars
             ItemEventRegister.RegisterAllEvents();
 
             Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_22").LoadForm();
-            application.ActivateMenuItem("1282");
             Assert.Equal(Gui.BoFormMode.fm_ADD_MODE, form.Mode);
             ((Gui.EditText)form.Items.Item("cclRmkBox").Specific).Value = "Plant calendar";
             typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
