@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Xml.Serialization;
 using CylaLia.ProcessForce.API.Documents.Costing.ItemCosting;
@@ -41,7 +43,9 @@ namespace CylaLia.ProcessForce.Tests.Costing
             ConnectionHolder.Initialize(null, company);
             Sql(@"CREATE TABLE IF NOT EXISTS ""@DORBEFEN_CONFIG"" (""Code"" varchar(50) PRIMARY KEY)",
                 @"ALTER TABLE ""@DORBEFEN_CONFIG"" ADD COLUMN IF NOT EXISTS ""U_EnableNewCosting"" varchar(1)",
-                @"INSERT INTO ""@DORBEFEN_CONFIG"" (""Code"") SELECT '1' WHERE NOT EXISTS (SELECT 1 FROM ""@DORBEFEN_CONFIG"")");
+                @"INSERT INTO ""@DORBEFEN_CONFIG"" (""Code"") SELECT '1' WHERE NOT EXISTS (SELECT 1 FROM ""@DORBEFEN_CONFIG"")",
+                // The column settings the screen keeps when it closes (read once a process on first use).
+                @"CREATE TABLE IF NOT EXISTS ""@DORBEFEN_OCBCS"" (""Code"" varchar(50) PRIMARY KEY, ""Name"" varchar(100), ""U_ColumnId"" varchar(50), ""U_ColumnWidth"" int, ""U_IsColumnVisible"" varchar(1))");
         }
 
         static void Sql(params string[] statements)
@@ -57,6 +61,9 @@ namespace CylaLia.ProcessForce.Tests.Costing
 
         public void Dispose()
         {
+            // The screens are closed on this database, so that no later test's event reaches them on another.
+            foreach (Gui.Form open in ConnectionHolder.Application?.Forms.Cast<Gui.Form>().Where(f => f.TypeEx == "DORBEFEN_CstdBlMts").ToList() ?? new List<Gui.Form>())
+                open.Close();
             company.Disconnect();
         }
 

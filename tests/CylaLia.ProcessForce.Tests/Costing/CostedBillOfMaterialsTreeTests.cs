@@ -58,6 +58,7 @@ namespace CylaLia.ProcessForce.Tests.Costing
             }
             finally
             {
+                CloseTrees();
                 company.Disconnect();
             }
         }
@@ -89,6 +90,7 @@ namespace CylaLia.ProcessForce.Tests.Costing
             }
             finally
             {
+                CloseTrees();
                 company.Disconnect();
             }
         }
@@ -119,6 +121,7 @@ namespace CylaLia.ProcessForce.Tests.Costing
             }
             finally
             {
+                CloseTrees();
                 company.Disconnect();
             }
         }
@@ -156,8 +159,17 @@ namespace CylaLia.ProcessForce.Tests.Costing
             }
             finally
             {
+                CloseTrees();
                 company.Disconnect();
             }
+        }
+
+        // The trees are closed on the test's database (their close keeps the column settings), so that no later
+        // test's event reaches them on another.
+        private static void CloseTrees()
+        {
+            foreach (Gui.Form open in ConnectionHolder.Application?.Forms.Cast<Gui.Form>().Where(f => f.TypeEx == "DORBEFEN_CstdBlMts").ToList() ?? new System.Collections.Generic.List<Gui.Form>())
+                open.Close();
         }
 
         private static Company Make(string database)
