@@ -141,9 +141,17 @@ namespace SAPbobsCOM
             return entry;
         }
 
+        // Goods receipts and issues, transfers, their requests and purchase requests have no business partner.
+        private static readonly BoObjectTypes[] WithoutPartner = { BoObjectTypes.oInventoryGenEntry, BoObjectTypes.oInventoryGenExit,
+            BoObjectTypes.oStockTransfer, BoObjectTypes.oInventoryTransferRequest, BoObjectTypes.oPurchaseRequest };
+
         internal override void Check(NpgsqlCommandFactory f)
         {
             string card = G("CardCode", string.Empty);
+            if (card.Length == 0 && !WithoutPartner.Contains(DocObjectCode))
+            {
+                throw new DiException(-5002, "The business partner code (CardCode) is missing");
+            }
             if (card.Length > 0)
             {
                 object name = f.Scalar("SELECT COALESCE(\"CardName\", '') FROM \"OCRD\" WHERE \"CardCode\" = @p0", card);

@@ -2,7 +2,7 @@
 // stand-in: an item added on Item Master Data (menu 3073) gets its item details with the first revision, and an
 // update with a preferred vendor puts the vendor among its preferred vendors; a warehouse added (menu 11265) makes
 // the items' inventory lines for it; a new employee added on Employee Master Data (menu 3590) gets its calendar, on
-// which its right-click entry opens the calendar view.
+// which its right-click entry opens the calendar view, and a login another employee has is refused with an error.
 using System.Collections.Generic;
 using CylaLia.ProcessForce.Tests.API;
 using SAPbobsCOM;
@@ -72,6 +72,30 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
             Assert.Equal("1", ClientUser.Rows(company, "SELECT T1.\"U_EmployeeId\" FROM \"OHEM\" T0 JOIN \"@DORBEFEN_OECL\" T1 ON T1.\"U_EmployeeId\" = T0.\"empID\""));
             Assert.Equal("1", user.Form("DORBEFEN_EmpCalView").DataSources.UserDataSources.Item("EmpId").ValueEx);
             Assert.DoesNotContain(messages, m => m.Contains("Error"));
+            company.Disconnect();
+        }
+
+        [Fact]
+        public void ALoginAnotherEmployeeHasIsRefusedWithAnError()
+        {
+            Company company = FreshDatabase.MakeWithUserFields("sbo_test_clientscreens_login", new[] { "OHEM" }, "Calendars", "Resources");
+            var user = new ClientUser();
+            var messages = new List<string>();
+            user.Application.StatusBarEvent += (text, type) => messages.Add(type + " " + text);
+
+            user.Do("menu", "3590");
+            user.Do("menu", "1282");
+            foreach (string name in new[] { "John", "Anna" })
+            {
+                user.Do("set", "60100", "37", name);
+                user.Do("press", "60100", "3");
+                user.Do("set", "60100", "loginEdit", "JSMITH");
+                user.Do("press", "60100", "1");
+            }
+            user.Form("60100").Close();
+
+            Assert.Equal("John", ClientUser.Rows(company, "SELECT \"firstName\" FROM \"OHEM\""));
+            Assert.Contains("smt_Error DORBEFEN_EmployeePDCLoginMustBeUnique", messages);
             company.Disconnect();
         }
     }

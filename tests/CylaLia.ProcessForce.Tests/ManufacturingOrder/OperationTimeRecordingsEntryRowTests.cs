@@ -7,7 +7,8 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
     /// <summary>
     /// The operation time recording screen (menu DORBEFEN_86): an order's only operation line, picked into the row the user adds, is
     /// saved without the empty entry row the pick leaves after it, and the recording found again is copied to an
-    /// adjustment (Copy To) that is added there. After its Add the screen shows a new, empty record.
+    /// adjustment (Copy To) that is added there. After its Add the screen shows a new, empty record. A line's distribution
+    /// rule picked from the line on the found recording is saved in the line.
     /// </summary>
     public class OperationTimeRecordingsEntryRowTests
     {
@@ -60,6 +61,26 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             user.Do("press", form, "1");
 
             Assert.Equal("1", ClientUser.Rows(company, "SELECT COUNT(*) FROM \"@DORBEFEN_OTR1\""));
+        }
+
+        [Fact]
+        public void TheRulePickedFromALineIsSavedInTheLine()
+        {
+            Company company = Order("sbo_test_manufacturingorder_otrrule");
+            ClientUser.Rows(company, "INSERT INTO \"OOCR\" (\"OcrCode\", \"OcrName\", \"DimCode\", \"Active\") VALUES ('CC1', 'Assembly hall', 1, 'Y')");
+            var user = new ClientUser();
+            string form = Added(user);
+            user.Do("menu", "1281");
+            user.Do("set", form, "porDNmBox", "1");
+            user.Do("press", form, "1");
+
+            user.Do("choose", form, "lines", "OcrCodeDS", "1", "CC1");
+            string selection = user.Form("DORBEFEN_DistrRule").UniqueID;
+            user.Do("choose", selection, "3", "Col02", "1", "CC1");
+            user.Do("press", selection, "1");
+            user.Do("press", form, "1");
+
+            Assert.Equal("CC1", ClientUser.Rows(company, "SELECT \"U_OcrCode\" FROM \"@DORBEFEN_OTR1\""));
         }
     }
 }

@@ -9,8 +9,8 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
     /// <summary>
     /// The order recommendation screen as the MRP selection criteria (menu DORBEFEN_MrpSelCrit) open it: OK with the
     /// scenario's two purchase recommendations ticked makes a purchase order (its lines write the install's revision
-    /// fields) in the series its purchase order combo shows, and the created documents screen lists it; a document that cannot be made
-    /// shows its reason. Opened from the client's menu (5942) instead, also after the MRP wizard closed, it lists the recommendations the
+    /// fields) in the series its purchase order combo shows, and the created documents screen lists it; a document that cannot be made,
+    /// as one without a vendor, shows its reason, and the others are made. Opened from the client's menu (5942) instead, also after the MRP wizard closed, it lists the recommendations the
     /// client's screen holds (ORCM), and a ticked one becomes a purchase order line of its quantity and due date.
     /// </summary>
     public class OrderRecommendationScreenDocumentsTests
@@ -46,25 +46,30 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
         }
 
         [Fact]
-        public void ADocumentThatCannotBeMadeShowsItsReason()
+        public void ADocumentThatCannotBeMadeShowsItsReasonAndTheOthersAreMade()
         {
             Company company = FreshDatabase.MakeWithUserFields("sbo_test_sapmrp_screen_error", new[] { "RDR1" }, "MRP.MRPOrderRecomendation", "Scenario", "ItemDetails", "Configuration", "OrderRecommendation");
-            ClientUser.Rows(company, "INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\") VALUES ('RM1', 'Flour');" +
+            ClientUser.Rows(company, "INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\") VALUES ('RM1', 'Flour'), ('RM2', 'Sugar');" +
+                "INSERT INTO \"OCRD\" (\"CardCode\", \"CardName\", \"CardType\") VALUES ('V1', 'Mill', 'S');" +
                 "INSERT INTO \"@DORBEFEN_OSCE\" (\"Code\", \"Name\", \"U_StartDate\", \"U_EndDate\") VALUES ('SC1', 'Scenario 1', '2026-01-01', '2026-03-31');" +
                 "INSERT INTO \"@DORBEFEN_OMRC\" (\"Code\", \"Name\", \"U_ScenarioCode\", \"U_DocumentType\", \"U_ItemCode\", \"U_CardCode\", \"U_DueDate\", \"U_WhsCode\", \"U_InvntQty\", \"U_OpenInvntQty\", \"U_Opened\") VALUES " +
-                "('1', '1', 'SC1', '22', 'RM1', 'V9', '2026-02-01', '01', 10, 0, 'P')");
+                "('1', '1', 'SC1', '22', 'RM1', 'V1', '2026-02-01', '01', 10, 0, 'P'), ('2', '2', 'SC1', '22', 'RM2', '', '2026-02-01', '01', 5, 0, 'P')");
             var user = new ClientUser();
             string criteria = user.Open("DORBEFEN_MrpSelCrit");
             user.Do("set", criteria, "ScenCmb", "SC1");
             user.Do("press", criteria, "1");
             string recommendations = user.Form("DORBEFEN_OrdRec").UniqueID;
             user.Do("cell", recommendations, "3", "2", "1", "Y");
+            user.Do("cell", recommendations, "3", "2", "2", "Y");
+            user.Do("answer", "1");
             user.Do("press", recommendations, "1");
 
-            // The vendor V9 is no business partner: the errors screen gives the reason the document was not made.
+            // The recommendation without a vendor makes no purchase order: the errors screen gives the reason.
+            Assert.Equal("V1 RM1", ClientUser.Rows(company, "SELECT T0.\"CardCode\", T1.\"ItemCode\" FROM \"OPOR\" T0 INNER JOIN \"POR1\" T1 ON T1.\"DocEntry\" = T0.\"DocEntry\""));
             Gui.Form errors = user.Form("DORBEFEN_OrdRcmErr");
-            Assert.Contains("V9", ((Gui.EditText)errors.Items.Item("Errors").Specific).Value);
+            Assert.Contains("CardCode", ((Gui.EditText)errors.Items.Item("Errors").Specific).Value);
             errors.Close();
+            user.Form("DORBEFEN_CrOrders").Close();
             user.Form("DORBEFEN_OrdRec").Close();
             user.Form("DORBEFEN_MrpSelCrt").Close();
         }

@@ -20,6 +20,13 @@ namespace CylaLia.Core.UI.Tools
             StatusBarMessages.Show(ConnectionHolder.Application, Translation.GetTranslatedMessage(message, args), BoStatusBarMessageType.smt_Success);
         }
 
+        /// <summary>The message shown for the time given, as an error when isError, else as a success.</summary>
+        public static void DisplayMessage(string message, BoMessageTime time, bool isError = false)
+        {
+            ConnectionHolder.Application?.StatusBar.SetText(Translation.GetTranslatedMessage(message),
+                time, isError ? BoStatusBarMessageType.smt_Error : BoStatusBarMessageType.smt_Success);
+        }
+
         /// <summary>As DisplayMessage; the caller names itself.</summary>
         public static void DisplayMessage(Type caller, string message, params object[] args)
         {

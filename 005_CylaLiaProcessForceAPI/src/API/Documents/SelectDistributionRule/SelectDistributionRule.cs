@@ -34,6 +34,7 @@ namespace CylaLia.ProcessForce.API.Documents.SelectDistributionRule
             { Objects.Routing, "OperationResources" },
             { Objects.Resources, "OperationResources" },
             { Objects.BillOfMaterialsTechnology, "DORBEFEN_BOM16" },
+            { Objects.OperationTimeRecording, "lines" },
             { Objects.OperationTimeRecordingLine, "lines" },
             { Objects.OperationTimeRecordingAdjustment, "lines" },
             { Objects.PickOrderDefinedRow, "DORBEFEN_POR1" },
