@@ -20,15 +20,7 @@ namespace CylaLia.ProcessForce.Tests.Routing
                     INSERT INTO ""@DORBEFEN_ORSC"" (""Code"", ""Name"", ""U_RscCode"", ""U_RscName"", ""U_RscType"") VALUES ('1', '1', 'M1', 'Machine one', 'M')");
                 var user = new ClientUser();
                 string form = user.Open("DORBEFEN_13");
-                user.Do("menu", "1282", form);
-                user.Do("set", form, "rtgCodBox", "RTG1");
-                user.Do("rclick", form, "rtgOprMtx");
-                user.Do("menu", "1292", form);
-                user.Do("choose", form, "rtgOprMtx", "oprCodCol", "1", "1");
-                user.Do("press", form, "rtgRscTab");
-                user.Do("set", form, "rtgOprCbx", "1");
-                user.Do("choose", form, "rtgRscGrd", "U_RscCode", "0", "1");
-                user.Do("press", form, "1");
+                Add(user, form, "RTG1");
 
                 Assert.Equal("RTG1 1 1 M1", ClientUser.Rows(company, @"SELECT ""U_RtgCode"", ""U_RtgOprCode"", ""U_RtgOprRscCode"", ""U_RscCode"" FROM ""@DORBEFEN_RTG3"""));
             }
@@ -36,6 +28,42 @@ namespace CylaLia.ProcessForce.Tests.Routing
             {
                 company.Disconnect();
             }
+        }
+
+        /// <summary>A routing added after one found with its resources shown has its own resource lines only.</summary>
+        [Fact]
+        public void ARoutingAddedAfterAFoundOneHasItsOwnResourcesOnly()
+        {
+            Company company = FreshDatabase.Make("sbo_test_routing_addafterfind", "Routings", "Operations", "Resources");
+            ClientUser.Rows(company, @"INSERT INTO ""@DORBEFEN_OOPR"" (""Code"", ""Name"", ""U_OprCode"", ""U_OprName"") VALUES ('1', '1', 'CUT', 'Cutting');
+                INSERT INTO ""@DORBEFEN_ORSC"" (""Code"", ""Name"", ""U_RscCode"", ""U_RscName"", ""U_RscType"") VALUES ('1', '1', 'M1', 'Machine one', 'M')");
+            var user = new ClientUser();
+            string form = user.Open("DORBEFEN_13");
+            Add(user, form, "RTG1");
+            user.Do("menu", "1281", form);
+            user.Do("set", form, "rtgCodBox", "RTG1");
+            user.Do("press", form, "1");
+            user.Do("press", form, "rtgRscTab");
+            user.Do("set", form, "rtgOprCbx", "1");
+            Add(user, form, "RTG2");
+
+            Assert.Equal("RTG1 M1 | RTG2 M1", ClientUser.Rows(company, @"SELECT ""U_RtgCode"", ""U_RscCode"" FROM ""@DORBEFEN_RTG3"" ORDER BY ""Code"""));
+            user.Form("DORBEFEN_Routing").Close();
+            company.Disconnect();
+        }
+
+        // A new routing with operation 1 and resource 1 picked for it.
+        private static void Add(ClientUser user, string form, string code)
+        {
+            user.Do("menu", "1282", form);
+            user.Do("set", form, "rtgCodBox", code);
+            user.Do("rclick", form, "rtgOprMtx");
+            user.Do("menu", "1292", form);
+            user.Do("choose", form, "rtgOprMtx", "oprCodCol", "1", "1");
+            user.Do("press", form, "rtgRscTab");
+            user.Do("set", form, "rtgOprCbx", "1");
+            user.Do("choose", form, "rtgRscGrd", "U_RscCode", "0", "1");
+            user.Do("press", form, "1");
         }
     }
 }

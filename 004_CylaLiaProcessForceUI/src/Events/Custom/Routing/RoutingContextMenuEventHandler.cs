@@ -26,6 +26,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
     {
         public override void OnMenuClickBefore(ref PMenuEvent menuEvent, bool BubbleEvent)
         {
+            // Find and Add mode leave the record shown: its grid rows are kept in its data sources and the
+            // grids emptied, so no save of another routing copies them into its lines.
+            if (menuEvent.MenuUID == "1281" || menuEvent.MenuUID == "1282")
+                RoutingEventHandler.SaveAllGridsToDBDataSource(menuEvent.CurrentForm, true);
         }
         /// <summary>
         /// All work runs after the menu click, and the form stays frozen until the outer finally
