@@ -23,6 +23,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
     [EnableEvent("DORBEFEN_OBOMTech")]
    internal class BillOfMaterialsTechnologyContextMenuEventHandler : CylaLia.Core.UI.Events.ApplicationContextMenuEvent
     {
+        public override void OnMenuClickBefore(ref PMenuEvent menuEvent, bool BubbleEvent)
+        {
+            // Add mode leaves the bill shown: its grid rows are kept in its data sources and the grids emptied,
+            // so the add of the new bill copies none of them into its lines.
+            if (menuEvent.MenuUID == "1282")
+                BillOfMaterialsTechnologyEventHandler.SaveAllDataTablesToDbDataSource(menuEvent.CurrentForm, true);
+        }
+
         public override void OnMenuClickAfter(ref PMenuEvent menuEvent, bool BubbleEvent)
         {
             try
