@@ -215,7 +215,7 @@ namespace SAPbouiCOM
                 if (!m.CommonSetting.GetCellEditable(row, m.Columns.All.ToList().IndexOf(column))) { Client.Error("cell " + col + " " + row + " is not editable"); return; }
                 // The cell being typed has the focus.
                 m.SetCellFocus(row, m.Columns.All.ToList().IndexOf(column));
-                CellEvents(form, item, col, row, value, column.Type, column.ValidValues, column.ValOn, column.ValOff,
+                CellEvents(form, item, col, row, value, column.Type, Db.Offered(column), column.ValOn, column.ValOff,
                     () => m.CellValue(col, row), v => m.SetCellValue(col, row, v), column.AffectsFormMode);
                 ClientScreens.LineTyped(form, m, column, row);
                 ClientNumbers.Typed(m, row, m.CellValue(col, row));
