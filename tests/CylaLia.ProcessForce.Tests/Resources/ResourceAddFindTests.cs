@@ -10,7 +10,8 @@ namespace CylaLia.ProcessForce.Tests.Resources
     /// <summary>
     /// The resource screen (menu DORBEFEN_12) on a database of its own with 001's resource objects:
     /// a resource added there through its data handler is found again by its code; the times and property
-    /// lines that find mode locked are open again on the found resource, and their changes are saved.
+    /// lines that find mode locked are open again on the found resource, and their changes are saved; a property
+    /// line takes a condition type of its field's values and keeps it after a Find.
     /// </summary>
     public class ResourceAddFindTests
     {
@@ -46,6 +47,33 @@ namespace CylaLia.ProcessForce.Tests.Resources
             user.Do("press", form.UniqueID, "1");
             Assert.Equal("20 45", ClientUser.Rows(company, "SELECT \"U_SetupTime\"::float8, \"U_RunTime\"::float8 FROM \"@DORBEFEN_ORSC\""));
             Assert.Equal("SPEED 100", ClientUser.Rows(company, "SELECT \"U_PrpCode\", \"U_PrpConValue\"::float8 FROM \"@DORBEFEN_RSC1\""));
+        }
+
+        [Fact]
+        public void APropertyLinesConditionTypeIsPickedAndKeptAfterFind()
+        {
+            Company company = FreshDatabase.Make("sbo_test_md_rsc_cond", "Resources", "Calendars.ResourceCalendar", "ResourcesAccounting", "ResourcesProperty");
+            ClientUser.Rows(company, "INSERT INTO \"@DORBEFEN_OPRR\" (\"Code\", \"Name\", \"U_RscPrpCode\") VALUES ('3', '3', 'SPEED')");
+            var user = new ClientUser();
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_12").LoadForm();
+            try
+            {
+                user.Do("menu", "1282");
+                user.Do("set", form.UniqueID, "rscCodBox", "PRESS02");
+                user.Do("rclick", form.UniqueID, "rscPrpMtx");
+                user.Do("menu", "1292");
+                user.Do("choose", form.UniqueID, "rscPrpMtx", "prpCodCol", "1", "3");
+                user.Do("cell", form.UniqueID, "rscPrpMtx", "conTypCol", "1", "GT");
+                user.Do("press", form.UniqueID, "1");
+                user.Do("menu", "1281");
+                user.Do("set", form.UniqueID, "rscCodBox", "PRESS02");
+                user.Do("press", form.UniqueID, "1");
+                Assert.Equal("GT", form.DataSources.DBDataSources.Item("@DORBEFEN_RSC1").GetValue("U_PrpConType", 0).Trim());
+            }
+            finally
+            {
+                form.Close();
+            }
         }
     }
 }

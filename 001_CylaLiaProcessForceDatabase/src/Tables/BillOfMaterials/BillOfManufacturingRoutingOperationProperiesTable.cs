@@ -98,6 +98,7 @@ namespace CylaLia.ProcessForce.Database.Tables.BillOfMaterials
             field.SetType(BoFieldTypes.db_Alpha);
             // Edit size 2 limits the condition type to a code of at most two characters.
             field.SetEditSize(2);
+            field.ValidValuesMD = ConditionTypes.ValidValues();
             collection.Add(field);
 
             field = new UDOTableField();

@@ -392,6 +392,7 @@ namespace CylaLia.ProcessForce.Database.Tables.BillOfMaterials
             // The condition type fits in two characters. Any new condition code longer than that
             // cannot be stored without widening this field.
             fldPrpConType.SetEditSize(2);
+            fldPrpConType.ValidValuesMD = ConditionTypes.ValidValues();
             list.Add(fldPrpConType);
 
             var fldPrpConValue = new UDOTableField();

@@ -93,6 +93,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ManufacturingOrder
             t_field.SetDescription("Condition Type");
             t_field.SetType(BoFieldTypes.db_Alpha);
             t_field.SetEditSize(2);
+            t_field.ValidValuesMD = ConditionTypes.ValidValues();
             udoTableFields.Add(t_field);
 
             // PrpConValue and PrpConValueTo together give a range; PrpConValueTo only matters for

@@ -81,6 +81,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ManufacturingOrder
             t_field.SetDescription("Condition Type");
             t_field.SetType(BoFieldTypes.db_Alpha);
             t_field.SetEditSize(2);
+            t_field.ValidValuesMD = ConditionTypes.ValidValues();
             udoTableFields.Add(t_field);
 
             // Lower bound or single value of the condition; PrpConValueTo holds the upper bound

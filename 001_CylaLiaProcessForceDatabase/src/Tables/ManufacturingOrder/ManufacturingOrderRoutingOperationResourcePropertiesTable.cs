@@ -94,6 +94,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ManufacturingOrder
             t_Field.SetDescription("Condition Type");
             t_Field.SetType(BoFieldTypes.db_Alpha);
             t_Field.SetEditSize(2);
+            t_Field.ValidValuesMD = ConditionTypes.ValidValues();
             udoTableFields.Add(t_Field);
 
             // Float with quantity subtype, so condition values follow the quantity decimal

@@ -68,6 +68,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Operations
             field3.SetDescription("Condition Type");
             field3.SetType(BoFieldTypes.db_Alpha);
             field3.SetEditSize(2);
+            field3.ValidValuesMD = ConditionTypes.ValidValues();
             fields.Add(field3);
 
             IUDOField field4 = new UDOTableField();

@@ -78,6 +78,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Operations
             field4.SetDescription("Condition Type");
             field4.SetType(BoFieldTypes.db_Alpha);
             field4.SetEditSize(2);
+            field4.ValidValuesMD = ConditionTypes.ValidValues();
             fields.Add(field4);
 
             IUDOField field5 = new UDOTableField();

@@ -73,6 +73,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Resources
             field3.SetDescription("Condition Type");
             field3.SetType(BoFieldTypes.db_Alpha);
             field3.SetEditSize(2);
+            field3.ValidValuesMD = ConditionTypes.ValidValues();
             fieldsInfo.Add(field3);
 
             IUDOField field4 = new UDOTableField();

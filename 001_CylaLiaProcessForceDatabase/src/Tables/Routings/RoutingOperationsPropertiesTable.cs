@@ -74,6 +74,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Routings
             Field.SetDescription("Condition Type");
             Field.SetType(BoFieldTypes.db_Alpha);
             Field.SetEditSize(2);
+            Field.ValidValuesMD = ConditionTypes.ValidValues();
             fields.Add(Field);
 
             Field = new UDOTableField();

@@ -80,6 +80,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Routings
             Field.SetDescription("Condition Type");
             Field.SetType(BoFieldTypes.db_Alpha);
             Field.SetEditSize(2);
+            Field.ValidValuesMD = ConditionTypes.ValidValues();
             fields.Add(Field);
 
             // PrpConValue and PrpConValueTo together can hold a from and to range, with quantity
