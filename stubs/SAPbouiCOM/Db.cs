@@ -133,7 +133,8 @@ namespace SAPbouiCOM
 }
 
 // Stand-in for the ERP client's UI API (SAPbouiCOM): as the client does, a combo box or matrix combo column
-// bound to a user field of a table offers the field's valid values (CUFD/UFD1) when the form gives it none.
+// bound to a user field of a table offers the field's valid values (CUFD/UFD1) when the form gives it none;
+// a grid combo column, those of the user field of its name in the tables of the form's DB data sources.
 namespace SAPbouiCOM
 {
     internal static partial class Db
@@ -166,12 +167,30 @@ namespace SAPbouiCOM
             return values;
         }
 
+        /// <summary>The values a grid combo column's cells offer: its own, else those of the user field of its name in the
+        /// tables of the form's DB data sources (a grid's data table column comes from the field of its name in them).</summary>
+        internal static ValidValues Offered(ComboBoxColumn column)
+        {
+            if (column.ValidValues.Count > 0)
+                return column.ValidValues;
+            var values = new ValidValues();
+            foreach (var source in column.grid.Item.Form.DataSources.DBDataSources.All)
+                AddFieldValidValues(source.TableName, column.UniqueID, values);
+            return values;
+        }
+
         private static void AddFieldValidValues(DataBind bind, ValidValues values)
         {
-            if (!bind.DataBound || string.IsNullOrEmpty(bind.TableName) || bind.Alias == null || !bind.Alias.StartsWith("U_"))
+            if (bind.DataBound && !string.IsNullOrEmpty(bind.TableName))
+                AddFieldValidValues(bind.TableName, bind.Alias, values);
+        }
+
+        private static void AddFieldValidValues(string table, string alias, ValidValues values)
+        {
+            if (alias == null || !alias.StartsWith("U_"))
                 return;
             var result = Query("SELECT T1.\"FldValue\", T1.\"Descr\" FROM \"CUFD\" T0 JOIN \"UFD1\" T1 ON T1.\"TableID\" = T0.\"TableID\" AND T1.\"FieldID\" = T0.\"FieldID\" " +
-                "WHERE T0.\"TableID\" = @p0 AND T0.\"AliasID\" = @p1 ORDER BY T1.\"IndexID\"", bind.TableName, bind.Alias.Substring(2));
+                "WHERE T0.\"TableID\" = @p0 AND T0.\"AliasID\" = @p1 ORDER BY T1.\"IndexID\"", table, alias.Substring(2));
             foreach (var row in result.Rows)
                 if (values.Find(System.Convert.ToString(row[0]), BoSearchKey.psk_ByValue) == null)
                     values.Add(System.Convert.ToString(row[0]), System.Convert.ToString(row[1]));

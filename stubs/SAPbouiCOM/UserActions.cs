@@ -228,7 +228,7 @@ namespace SAPbouiCOM
                 if (row < 0 || row >= g.Rows.Count) { Client.Error("no row " + row + " in grid " + item.UniqueID + " (rows 0 to " + (g.Rows.Count - 1) + ")"); return; }
                 if (!column.Editable || !column.Visible) { Client.Error("column " + col + " is not editable"); return; }
                 var type = column is ComboBoxColumn ? BoFormItemTypes.it_COMBO_BOX : column is CheckBoxColumn ? BoFormItemTypes.it_CHECK_BOX : BoFormItemTypes.it_EDIT;
-                CellEvents(form, item, col, row, value, type, (column as ComboBoxColumn)?.ValidValues, "Y", "N",
+                CellEvents(form, item, col, row, value, type, column is ComboBoxColumn combo ? Db.Offered(combo) : null, "Y", "N",
                     () => column.Text(row), v => column.SetText(row, v), column.AffectsFormMode);
                 return;
             }
