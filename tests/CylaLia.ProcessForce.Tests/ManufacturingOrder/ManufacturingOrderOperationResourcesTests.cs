@@ -3,6 +3,8 @@
 // next one); an inactive resource line is locked, a machine's machine code stays locked and its times are editable.
 // On a started order a resource line with a receipted quantity (its time recordings) keeps its resource locked, and
 // with an actual quantity on the order the issue type column is locked.
+// An entry row is no line of the order saved: an order updated keeps only its resource lines, and the grid offers its
+// entry row again.
 // An order found (the screen back in OK mode) has its relation flag set by whether the relations table names it.
 using System.Collections.Generic;
 using System.Reflection;
@@ -67,6 +69,50 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
                 run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "Operation", "2" } });
                 Assert.Equal("PACKER", resources.GetValue("U_RscCode", 0));
                 Assert.Equal(2, resources.Rows.Count);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void TheEntryRowsOfTheResourceGridAreNoLinesOfTheOrderSaved()
+        {
+            Company company = FreshDatabase.Make("sbo_test_manufacturingorder_rscentry", "ManufacturingOrder", "BillOfMaterials", "Resources");
+            var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+            rs.DoQuery(
+                "INSERT INTO \"@DORBEFEN_OBOM\" (\"Code\", \"Name\", \"U_ItemCode\", \"U_Revision\") VALUES ('B', 'B', 'FG', 'R1'); " +
+                "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Revision\", \"U_BOMCode\", \"U_Quantity\", \"U_Status\") VALUES (1, 1, 'FG', 'R1', 'B', 5, 'RL'); " +
+                "INSERT INTO \"@DORBEFEN_MOR12\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_RtgCode\", \"U_RtgOprCode\", \"U_OprCode\", \"U_OprSequence\", \"U_Status\") VALUES " +
+                "(1, 1, 1, 'RTG', 1, 'CUT', 10, 'NS'), (1, 2, 2, 'RTG', 2, 'PACK', 20, 'NS'); " +
+                "INSERT INTO \"@DORBEFEN_MOR16\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_RtgCode\", \"U_RtgOprCode\", \"U_OprCode\", \"U_RscCode\", \"U_Active\") VALUES " +
+                "(1, 1, 1, 'RTG', 1, 'CUT', 'SAW', 'Y'), (1, 2, 2, 'RTG', 2, 'PACK', 'PACKER', 'Y')");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+            var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_6").LoadForm();
+            application.ActivateMenuItem("1281");
+            ((Gui.EditText)form.Items.Item("docEntry").Specific).Value = "1";
+            form.Items.Item("1").Click();
+            form.Items.Item("tab_6").Click();
+            try
+            {
+                run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "Operation", "1" } });
+                run.Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "remBox", "changed" } });
+                form.Items.Item("1").Click();
+                rs.DoQuery("SELECT string_agg(concat_ws(' ', \"U_LineNum\", \"U_RscCode\"), '|' ORDER BY \"LineId\") FROM \"@DORBEFEN_MOR16\"");
+                Assert.Equal("1 SAW|2 PACKER", rs.Fields.Item(0).Value);
+
+                run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "Operation", "2" } });
+                Gui.DataTable resources = form.DataSources.DataTables.Item("OprRscGrdDT");
+                Assert.Equal("PACKER|", resources.GetValue("U_RscCode", 0) + "|" + resources.GetValue("U_RscCode", 1));
             }
             finally
             {

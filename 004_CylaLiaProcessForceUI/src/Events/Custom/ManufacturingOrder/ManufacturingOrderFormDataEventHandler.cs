@@ -839,6 +839,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                     (udo as API.Documents.ManufacturingOrder.ManufacturingOrder).EnableDisableRevisions(form, udo.U_Status, true);
                 }
                 form.DataSources.UserDataSources.Item("Load").Value = "8";
+                // The entry rows are not saved: the next operation shown gives them again, as after a Find.
+                form.DataSources.UserDataSources.Item("LoadedL").Value = "N";
                 // The temporary relation data for this order is reset after each update, in the
                 // same way as after an add.
                 FormDataHolder.SetResource("MOR" + udo.DocEntry.ToString(), "TempData", new List<ManufacturingOrderRelationUIModel>());

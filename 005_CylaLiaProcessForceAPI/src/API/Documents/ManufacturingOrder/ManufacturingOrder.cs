@@ -409,6 +409,19 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
             get { return "DORBEFEN_MOR16"; }
         }
 
+        /// <summary>An entry row (a resource line without U_RscCode, AddEmptyRowToResources) is no line of the order saved.</summary>
+        protected internal override void NumberLines()
+        {
+            for (int line = Count - 1; line >= 0; line--)
+            {
+                if (string.IsNullOrEmpty(((ManufacturingOrderRoutingOperationResources)Childs[line]).U_RscCode))
+                {
+                    DelRowAtPos(line);
+                }
+            }
+            base.NumberLines();
+        }
+
         public int U_LineNum { get { return Get<int>(); } set { Set(value); } }
         public string U_RtgCode { get { return Get<string>(); } set { Set(value); } }
         public string U_OprCode { get { return Get<string>(); } set { Set(value); } }
