@@ -9,9 +9,11 @@ if ! grep -q '^host all postgres 127.0.0.1/32 trust' "$hba"; then
   pg_ctlcluster "$ver" main reload 2>/dev/null || true
 fi
 # The test run keeps a connection or more per test database open while it runs: room for a few hundred.
+# Its databases are made anew each run and need no flush to disk at each commit, which the run otherwise mostly waits for.
 conf=/etc/postgresql/$ver/main/conf.d/sbo.conf
-if [ ! -f "$conf" ]; then
-  echo 'max_connections = 1000' > "$conf"
+want=$'max_connections = 1000\nfsync = off\nsynchronous_commit = off\nfull_page_writes = off'
+if [ "$(cat "$conf" 2>/dev/null)" != "$want" ]; then
+  echo "$want" > "$conf"
   pg_ctlcluster "$ver" main status >/dev/null 2>&1 && pg_ctlcluster "$ver" main restart
 fi
 # After a crash PostgreSQL syncs every database's files before it serves: wait up to ten minutes, not pg_ctl's one.

@@ -17,9 +17,10 @@ namespace CylaLia.ProcessForce.Tests.Routing
             ClientUser.Rows(company, "INSERT INTO \"@DORBEFEN_OOPR\" (\"Code\", \"Name\", \"U_OprCode\") VALUES ('1', '1', 'OP1')");
             var user = new ClientUser();
             string form = user.Open("DORBEFEN_14");
+            var screen = user.Application.Forms.Item(form);
             try
             {
-                user.Do("menu", "1281");
+                user.Do("menu", "1281", form);
                 user.Do("set", form, "oprCodBox", "OP1");
                 user.Do("press", form, "1");
                 user.Do("press", form, "resParTab");
@@ -31,7 +32,7 @@ namespace CylaLia.ProcessForce.Tests.Routing
             }
             finally
             {
-                user.Application.Forms.Item(form).Close();
+                screen.Close();
                 company.Disconnect();
             }
         }
