@@ -2064,8 +2064,8 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
         /// <summary>
         /// Fills the order from the bill of materials (U_BOMCode's setter): its item, revision and name, the bill's
         /// quantity, its default routing, its item, co-product, scrap and phantom lines (planned quantity: the bill
-        /// line's quantity) and the operations and operation resources of that routing, in place of the order's
-        /// own. A code of no bill leaves the order as it is.
+        /// line's quantity) and the operations, operation resources and their property lines of that routing, in
+        /// place of the order's own. A code of no bill leaves the order as it is.
         /// </summary>
         private void FillFromBillOfMaterials(string bomCode)
         {
@@ -2094,7 +2094,9 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
             CopyLines((ChildBeans)bom.Scraps, scraps, bomQuantity, null);
             CopyLines((ChildBeans)bom.Phantoms, phantoms, bomQuantity, null);
             CopyLines((ChildBeans)bom.RoutingOperations, routingOperations, 0, routing);
+            CopyLines((ChildBeans)bom.RoutingOperationProperties, routingOperationProperties, 0, routing);
             CopyLines((ChildBeans)bom.RoutingOperationResources, routingOperationResources, 0, routing);
+            CopyLines((ChildBeans)bom.RoutingsOperationResourceProperties, routingOperationResourceProperties, 0, routing);
             U_Quantity = bomQuantity;
         }
 
