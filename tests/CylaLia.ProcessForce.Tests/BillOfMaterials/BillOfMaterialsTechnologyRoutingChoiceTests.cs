@@ -52,12 +52,60 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
             }
         }
 
+        /// <summary>A routing chosen brings its operations, resources and their property lines to the bill, shown when its row is pressed.</summary>
+        [Fact]
+        public void ARoutingChosenBringsItsOperationsResourcesAndPropertyLines()
+        {
+            const string database = "sbo_test_bomt_rtglines";
+            var company = FreshDatabase.Make(database, "BillOfMaterials", "Routings", "Operations", "Resources");
+            try
+            {
+                Insert(database, @"INSERT INTO ""@DORBEFEN_ORTG"" (""Code"", ""Name"", ""U_RtgCode"", ""U_RtgName"") VALUES ('1', '1', 'RTG-CUT', 'Cutting');
+                    INSERT INTO ""@DORBEFEN_RTG1"" (""Code"", ""LineId"", ""U_RtgCode"", ""U_RtgOprCode"", ""U_OprCode"", ""U_OprSequence"") VALUES ('1', 1, 'RTG-CUT', 1, 'OP-CUT', 10), ('1', 2, 'RTG-CUT', 2, 'OP-WELD', 20);
+                    INSERT INTO ""@DORBEFEN_RTG2"" (""Code"", ""LineId"", ""U_RtgCode"", ""U_RtgOprCode"", ""U_PrpCode"") VALUES ('1', 1, 'RTG-CUT', 2, 'PRP-HEAT');
+                    INSERT INTO ""@DORBEFEN_RTG3"" (""Code"", ""LineId"", ""U_RtgCode"", ""U_RtgOprCode"", ""U_RtgOprRscCode"", ""U_RscCode"", ""U_RunTime"") VALUES ('1', 1, 'RTG-CUT', 1, 1, 'RSC-SAW', 5), ('1', 2, 'RTG-CUT', 2, 1, 'RSC-TORCH', 7);
+                    INSERT INTO ""@DORBEFEN_RTG4"" (""Code"", ""LineId"", ""U_RtgCode"", ""U_RtgOprCode"", ""U_RtgOprRscCode"", ""U_PrpCode"") VALUES ('1', 1, 'RTG-CUT', 2, 1, 'PRP-GAS')");
+                var application = Start(out var run);
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_81").LoadForm();
+                application.ActivateMenuItem("1282");
+                run.Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "7", "BOMT-RTGL" } });
+                var lines = form.DataSources.DBDataSources.Item("@DORBEFEN_BOM11");
+                lines.InsertRecord(lines.Size);
+                ((Gui.Matrix)form.Items.Item("Routings").Specific).LoadFromDataSource();
+
+                run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "Routings", "rtCodCol", "1", "1" } });
+                run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "Routings", "1" } });
+                var shown = form.DataSources.DataTables.Item("OprGrdDT");
+                Assert.Equal("OP-CUT,OP-WELD", shown.GetValue("U_OprCode", 0) + "," + shown.GetValue("U_OprCode", 1));
+                Assert.Equal("RSC-SAW", form.DataSources.DataTables.Item("OprRscGrdDT").GetValue("U_RscCode", 0));
+                run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "1" } });
+
+                using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=" + database))
+                {
+                    db.Open();
+                    foreach (var saved in new[]
+                    {
+                        new[] { @"SELECT string_agg(""U_RtgCode"" || ' ' || ""U_RtgOprCode"" || ' ' || ""U_OprCode"" || ' ' || ""U_OprSequence"", ',' ORDER BY ""U_RtgOprCode"") FROM ""@DORBEFEN_BOM12""", "RTG-CUT 1 OP-CUT 10,RTG-CUT 2 OP-WELD 20" },
+                        new[] { @"SELECT string_agg(""U_RtgCode"" || ' ' || ""U_RtgOprCode"" || ' ' || ""U_OprCode"" || ' ' || ""U_PrpCode"", ',') FROM ""@DORBEFEN_BOM13""", "RTG-CUT 2 OP-WELD PRP-HEAT" },
+                        new[] { @"SELECT string_agg(""U_RtgCode"" || ' ' || ""U_RtgOprCode"" || ' ' || ""U_OprCode"" || ' ' || ""U_RscCode"" || ' ' || ""U_RunTime""::int, ',' ORDER BY ""U_RtgOprCode"") FROM ""@DORBEFEN_BOM16""", "RTG-CUT 1 OP-CUT RSC-SAW 5,RTG-CUT 2 OP-WELD RSC-TORCH 7" },
+                        new[] { @"SELECT string_agg(""U_RtgCode"" || ' ' || ""U_RtgOprCode"" || ' ' || ""U_OprCode"" || ' ' || ""U_RtOpRscCode"" || ' ' || ""U_PrpCode"", ',') FROM ""@DORBEFEN_BOM17""", "RTG-CUT 2 OP-WELD 1 PRP-GAS" },
+                    })
+                        using (var read = new NpgsqlCommand(saved[0], db))
+                            Assert.Equal(saved[1], Convert.ToString(read.ExecuteScalar()));
+                }
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+
         /// <summary>An operation chosen on a line of the operations grid takes the place of that line's operation.</summary>
         [Fact]
         public void AnOperationChosenOnTheOperationsGridReplacesThatLinesOperation()
         {
             const string database = "sbo_test_bomt_oprcfl";
-            var company = FreshDatabase.Make(database, "BillOfMaterials", "Routings", "Operations");
+            var company = FreshDatabase.Make(database, "BillOfMaterials", "Routings", "Operations", "Resources");
             try
             {
                 Insert(database, @"INSERT INTO ""@DORBEFEN_OOPR"" (""Code"", ""Name"", ""U_OprCode"", ""U_OprName"") VALUES ('1', '1', 'OP-WELD', 'Welding')");

@@ -287,6 +287,62 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
             }
         }
 
+        /// <summary>
+        /// A routing set on a routing line of the bill (the technology screen clears the code before it sets the one picked,
+        /// so a pick is always a change): the bill takes the routing's operations (DORBEFEN_RTG1), their property lines (RTG2),
+        /// resources (RTG3) and resource property lines (RTG4) as its lines of that routing (BOM12, BOM13, BOM16, BOM17), in
+        /// place of those it had, each under the routing's code. A code of no routing leaves the bill as it is.
+        /// </summary>
+        internal void TakeRouting(string rtgCode)
+        {
+            if (string.IsNullOrEmpty(rtgCode))
+            {
+                return;
+            }
+            var routing = (Routing.IRouting)API.Core.Factory.UdoFactoryClass.CreateDocument(Token, ObjectTypes.Routing);
+            if (routing.GetByKey(Tools.ItemUtils.Technology.GetRoutingCode(Token, rtgCode) ?? string.Empty) != 0)
+            {
+                return;
+            }
+            ILookup<int, string> operationCodes = routing.Operations.Where(p => p.IsRowFilled()).ToLookup(p => p.U_RtgOprCode, p => p.U_OprCode);
+            TakeRoutingLines(routingOperations, (ChildBeans)routing.Operations, rtgCode, operationCodes);
+            TakeRoutingLines(routingOperationProperties, (ChildBeans)routing.OperationProperties, rtgCode, operationCodes);
+            TakeRoutingLines(routingOperationResources, (ChildBeans)routing.OperationResources, rtgCode, operationCodes);
+            TakeRoutingLines(routingsOperationResourceProperties, (ChildBeans)routing.OperationResourceProperties, rtgCode, operationCodes);
+        }
+
+        /// <summary>
+        /// Puts the routing's lines in place of the bill's lines of the routing, each field of the table taking the routing
+        /// line's field of the same name (the line number aside: the save numbers the lines), the operation's code by the
+        /// line's operation number, and a resource property line its resource's number (U_RtOpRscCode).
+        /// </summary>
+        private void TakeRoutingLines(ChildBeans target, ChildBeans source, string rtgCode, ILookup<int, string> operationCodes)
+        {
+            for (int i = target.Count - 1; i >= 0; i--)
+            {
+                if ((string)target.Childs[i].FieldDictionary["U_RtgCode"].Value == rtgCode)
+                {
+                    target.DelRowAtPos(i);
+                }
+            }
+            List<string> fields = target.FieldDictionary.GetFieldInformations.Select(p => p.DatabasePropertyName)
+                .Where(p => p.StartsWith("U_") && p != "U_LineNum" && BeanFields.HasUserField(target.TableName, Token, p)).ToList();
+            foreach (ChildBeans line in source.Childs.Where(p => p.IsRowFilled()))
+            {
+                target.Add();
+                foreach (string name in fields.Where(line.FieldDictionary.ContainsKey))
+                {
+                    target.FieldDictionary[name].Value = line.FieldDictionary[name].Value;
+                }
+                target.FieldDictionary["U_RtgCode"].Value = rtgCode;
+                target.FieldDictionary["U_OprCode"].Value = operationCodes[Convert.ToInt32((object)line.FieldDictionary["U_RtgOprCode"].Value ?? 0)].FirstOrDefault();
+                if (fields.Contains("U_RtOpRscCode"))
+                {
+                    target.FieldDictionary["U_RtOpRscCode"].Value = line.FieldDictionary["U_RtgOprRscCode"].Value;
+                }
+            }
+        }
+
         public int GetByItemCodeAndRevision(string itemCode, string revision)
         {
             var qm = new QueryManager();
@@ -414,7 +470,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
             get { return "DORBEFEN_BOM11"; }
         }
 
-        public string U_RtgCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_RtgCode { get { return Get<string>(); } set { Set(value); ((BillOfMaterial)MasterBean).TakeRouting(value); } }
         public string U_IsDefault { get { return Get<string>(); } set { Set(value); } }
         public string U_IsRollUpDefault { get { return Get<string>(); } set { Set(value); } }
     }
