@@ -159,7 +159,8 @@ namespace SAPbouiCOM
             return p;
         }
 
-        /// <summary>The form's record as general data: the main data source's current record and the child data sources' records.</summary>
+        /// <summary>The form's record as general data: the main data source's current record and the child data sources' records;
+        /// a child table the form holds no data source for is left out, so an update keeps its lines as the client does.</summary>
         private static SAPbobsCOM.GeneralData Data(Form form, UdoTables u, SAPbobsCOM.GeneralService service, bool withKey)
         {
             var data = (SAPbobsCOM.GeneralData)service.GetDataInterface(SAPbobsCOM.GeneralServiceDataInterfaces.gsGeneralData);
@@ -176,7 +177,7 @@ namespace SAPbouiCOM
             foreach (var child in u.Children)
             {
                 var ds = Source(form, child);
-                if (ds == null) continue;
+                if (ds == null) { data.Children.RemoveAll(c => c.Key == child); continue; }
                 var lines = data.Child(child);
                 foreach (var rec in ds.Records)
                 {
