@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using CylaLia.ProcessForce.API.Core;
+using SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.API.Documents.Operation
 {
@@ -51,10 +53,62 @@ namespace CylaLia.ProcessForce.API.Documents.Operation
             get { return operationResourceProperties; }
         }
 
-        // The object's load writes only its data sources; a combo box bound to a user data source keeps its selection.
+        /// <summary>Writes the operation to the form, leaving the form's combo boxes (their valid values) as they are.</summary>
         public void LoadToFormWithoutComboBoxes(SAPbouiCOM.Form form)
         {
             LoadToForm(form);
+        }
+
+        /// <summary>The operation is shown with its resource combo box refreshed (LoadToFormWithoutComboBoxes leaves it).</summary>
+        void UIUDOBean.LoadToForm(Form form)
+        {
+            FillResourceComboBox(form);
+            LoadToForm(form);
+        }
+
+        public override void LoadToFormAfterLoad(Form form)
+        {
+            FillResourceComboBox(form);
+            base.LoadToFormAfterLoad(form);
+        }
+
+        /// <summary>A resource property line without a property (the line to pick one in) is not saved.</summary>
+        protected override bool Validate()
+        {
+            for (int i = operationResourceProperties.Count - 1; i >= 0; i--)
+                if (string.IsNullOrEmpty(((IOperationResourceProperties)operationResourceProperties.Childs[i]).U_PrpCode))
+                    operationResourceProperties.DelRowAtPos(i);
+            return true;
+        }
+
+        /// <summary>
+        /// On a form with the resource properties tab's resource combo box (resCbx): its values are the operation's
+        /// resources (U_OprRscCode, described by the resource's code), and each resource gets an empty property line with
+        /// its keys (its resource number, the line number that follows its lines), unless it has one, so the tab's
+        /// property grid of the resource chosen shows a line to pick a property in, as the grid's pick takes the keys of
+        /// a line shown.
+        /// </summary>
+        private void FillResourceComboBox(Form form)
+        {
+            foreach (OperationResources resource in operationResources.Childs.Cast<OperationResources>().Where(p => p.U_OprRscCode != 0))
+            {
+                var lines = operationResourceProperties.Where(p => p.U_OprRscCode == resource.U_OprRscCode).ToList();
+                if (lines.Any(p => string.IsNullOrEmpty(p.U_PrpCode)))
+                    continue;
+                operationResourceProperties.Add();
+                operationResourceProperties.U_OprRscCode = resource.U_OprRscCode;
+                ((IUDOChildBean)operationResourceProperties).U_LineNum = lines.Count + 1;
+            }
+            ComboBox combo = null;
+            for (int i = 0; i < form.Items.Count; i++)
+                if (form.Items.Item(i).UniqueID == "resCbx")
+                    combo = (ComboBox)form.Items.Item(i).Specific;
+            if (combo == null)
+                return;
+            while (combo.ValidValues.Count > 0)
+                combo.ValidValues.Remove(0, BoSearchKey.psk_Index);
+            foreach (OperationResources resource in operationResources.Childs.Cast<OperationResources>().Where(p => p.U_OprRscCode != 0))
+                combo.ValidValues.Add(resource.U_OprRscCode.ToString(), resource.U_RscCode);
         }
     }
 
