@@ -293,6 +293,8 @@ namespace SAPbouiCOM
                 g.Rows.SelectedRows.Clear();
                 g.Rows.SelectedRows.Add(row);
                 Raise(form, BoEventTypes.et_CLICK, false, item.UniqueID, "RowsHeader", row);
+                if (Raise(form, BoEventTypes.et_ITEM_PRESSED, true, item.UniqueID, "RowsHeader", row))
+                    Raise(form, BoEventTypes.et_ITEM_PRESSED, false, item.UniqueID, "RowsHeader", row);
                 return;
             }
             Client.Error("item " + item.UniqueID + " has no rows");

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CylaLia.ProcessForce.API.Core;
+using CylaLia.ProcessForce.API.Core.Factory;
 using SAPbouiCOM;
 using CylaLia.ProcessForce.API.Common.RoutingOperationRelations;
 using CylaLia.ProcessForce.API.Enumerators;
@@ -109,7 +110,7 @@ namespace CylaLia.ProcessForce.API.Documents.Routing
         /// <summary>
         /// A line given an operation (the screen's pick) is the routing's: it takes the routing's code and, when it has
         /// none yet, the routing's next operation number (the key its properties and resources name) and the sequence
-        /// ten after the last one.
+        /// ten after the last one; then the operation's lines under that number.
         /// </summary>
         private void TakeOperation(string operationCode)
         {
@@ -119,6 +120,7 @@ namespace CylaLia.ProcessForce.API.Documents.Routing
             line.U_RtgCode = ((Routing)MasterBean).U_RtgCode;
             if (line.U_RtgOprCode == 0) line.U_RtgOprCode = others.Select(p => p.U_RtgOprCode).DefaultIfEmpty(0).Max() + 1;
             if (line.U_OprSequence == 0) line.U_OprSequence = others.Select(p => p.U_OprSequence).DefaultIfEmpty(0).Max() + 10;
+            ((Routing)MasterBean).TakeOperationLines(line.U_RtgOprCode, operationCode);
         }
     }
 
@@ -245,6 +247,39 @@ namespace CylaLia.ProcessForce.API.Documents.Routing
         {
             FillOperationComboBox(form);
             base.LoadToFormAfterLoad(form);
+        }
+
+        /// <summary>
+        /// The routing operation (its number given) takes the operation's lines in place of its own: the operation's
+        /// properties (OPR1) as its property lines, its resources (OPR2) as its resource lines and those resources'
+        /// properties (OPR3) as its resource property lines, each field taking the operation line's field of the same
+        /// name, a resource keeping its number in the operation (U_OprRscCode).
+        /// </summary>
+        internal void TakeOperationLines(int rtgOprCode, string operationCode)
+        {
+            var operation = (Operation.IOperation)UdoFactoryClass.CreateDocument(Token, ObjectTypes.Operation);
+            if (operation.GetByKey(Tools.ItemUtils.Technology.GetOperationCode(Token, operationCode)) != 0) return;
+            TakeLines(operationProperties, (ChildBeans)operation.OperationProperties, rtgOprCode);
+            TakeLines(operationResources, (ChildBeans)operation.OperationResources, rtgOprCode);
+            TakeLines(operationResourceProperties, (ChildBeans)operation.OperationResourceProperties, rtgOprCode);
+        }
+
+        private void TakeLines(ChildBeans target, ChildBeans source, int rtgOprCode)
+        {
+            for (int i = target.Count - 1; i >= 0; i--)
+                if (Convert.ToInt32(target.Childs[i].FieldDictionary["U_RtgOprCode"].Value ?? 0) == rtgOprCode)
+                    target.DelRowAtPos(i);
+            foreach (ChildBeans line in source.Childs.Where(p => p.IsRowFilled()))
+            {
+                target.Add();
+                foreach (FieldInformation field in target.FieldDictionary.GetFieldInformations.Where(p => p.DatabasePropertyName.StartsWith("U_") && p.DatabasePropertyName != "U_LineNum").ToList())
+                    if (line.FieldDictionary.ContainsKey(field.DatabasePropertyName))
+                        field.Value = FieldValueConverter.ToDatabase(line.FieldDictionary[field.DatabasePropertyName].Value);
+                target.FieldDictionary["U_RtgCode"].Value = U_RtgCode;
+                target.FieldDictionary["U_RtgOprCode"].Value = rtgOprCode;
+                if (target.FieldDictionary.ContainsKey("U_RtgOprRscCode"))
+                    target.FieldDictionary["U_RtgOprRscCode"].Value = line.FieldDictionary["U_OprRscCode"].Value;
+            }
         }
 
         /// <summary>A resource line without a resource (the line to enter one in) is not saved.</summary>
