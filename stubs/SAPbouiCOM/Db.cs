@@ -43,7 +43,7 @@ namespace SAPbouiCOM
                 if (!name.StartsWith("U_")) continue;
                 var dflt = System.Text.RegularExpressions.Regex.Match(row[1] as string ?? string.Empty, @"^'((?:[^']|'')*)'|^(-?[0-9.]+)$");
                 if (dflt.Success) values[name] = dflt.Groups[1].Success ? dflt.Groups[1].Value.Replace("''", "'") : dflt.Groups[2].Value;
-                else if ((string)row[2] == "numeric" || (string)row[2] == "double precision") values[name] = "0";
+                else if ((string)row[2] == "numeric" || (string)row[2] == "double precision" || (string)row[2] == "bigint" || (string)row[2] == "integer") values[name] = "0";
             }
             return values;
         }

@@ -6,6 +6,7 @@
 // An entry row is no line of the order saved: an order updated keeps only its resource lines, and the grid offers its
 // entry row again.
 // An order found (the screen back in OK mode) has its relation flag set by whether the relations table names it.
+// On a new order filled from its item's bill, each press of an operation row shows that operation's resource lines.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -117,6 +118,38 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             finally
             {
                 form.Close();
+            }
+        }
+
+        [Fact]
+        public void EachPressOfAnOperationRowOfANewOrderShowsItsResources()
+        {
+            Company company = FreshDatabase.Make("sbo_test_manufacturingorder_oprpress", "ManufacturingOrder", "BillOfMaterials", "ItemDetails", "Resources");
+            ClientUser.Rows(company, @"INSERT INTO ""OITM"" (""ItemCode"", ""ItemName"") VALUES ('FG', 'Cake');
+                INSERT INTO ""@DORBEFEN_OIDT"" (""Code"", ""Name"", ""U_ItemCode"") VALUES ('FG', 'FG', 'FG');
+                INSERT INTO ""@DORBEFEN_IDT1"" (""Code"", ""LineId"", ""U_Code"", ""U_Default"", ""U_Status"") VALUES ('FG', 1, 'code00', 'Y', 'ACT');
+                INSERT INTO ""@DORBEFEN_OBOM"" (""Code"", ""Name"", ""U_ItemCode"", ""U_Revision"", ""U_Quantity"") VALUES ('1', '1', 'FG', 'code00', 1);
+                INSERT INTO ""@DORBEFEN_BOM11"" (""Code"", ""LineId"", ""U_RtgCode"", ""U_IsDefault"") VALUES ('1', 1, 'RTG', 'Y');
+                INSERT INTO ""@DORBEFEN_BOM12"" (""Code"", ""LineId"", ""U_RtgCode"", ""U_OprCode"", ""U_RtgOprCode"") VALUES ('1', 1, 'RTG', 'CUT', 1), ('1', 2, 'RTG', 'PACK', 2);
+                INSERT INTO ""@DORBEFEN_BOM16"" (""Code"", ""LineId"", ""U_RtgCode"", ""U_OprCode"", ""U_RtgOprCode"", ""U_RtgOprRscCode"", ""U_RscCode"") VALUES ('1', 1, 'RTG', 'CUT', 1, 1, 'SAW'), ('1', 2, 'RTG', 'PACK', 2, 1, 'PACKER')");
+            var user = new ClientUser();
+            string form = user.Open("DORBEFEN_6");
+            try
+            {
+                user.Do("choose", form, "11", "FG");
+                user.Do("press", form, "tab_6");
+                Gui.DataTable resources = user.Application.Forms.Item(form).DataSources.DataTables.Item("OprRscGrdDT");
+                var shown = new List<string>();
+                foreach (string row in new[] { "1", "2", "1" })
+                {
+                    user.Do("press", form, "Operation", row);
+                    shown.Add(resources.Rows.Count > 0 ? (string)resources.GetValue("U_RscCode", 0) : "-");
+                }
+                Assert.Equal("SAW PACKER SAW", string.Join(" ", shown));
+            }
+            finally
+            {
+                user.Application.Forms.Item(form).Close();
             }
         }
 

@@ -188,7 +188,7 @@ namespace CylaLia.ProcessForce.API.Core
             foreach (ChildBeans row in child.Rows)
             {
                 source.InsertRecord(record);
-                WriteRecord(source, record, row.FieldDictionary);
+                WriteRecord(source, record, row.FieldDictionary, row.IsRowFilled());
                 record++;
             }
             ShowInMatrices(form, source);
@@ -207,12 +207,22 @@ namespace CylaLia.ProcessForce.API.Core
             }
         }
 
-        private static void WriteRecord(DBDataSource source, int record, FieldDictionary fields)
+        /// <summary>
+        /// Writes the fields into the record. A filled line's number field without a value keeps the number the client
+        /// gives a new record (0), as a line read back from the database holds it (the order's resource grid reads the
+        /// line's times as numbers); an empty line stays empty.
+        /// </summary>
+        private static void WriteRecord(DBDataSource source, int record, FieldDictionary fields, bool filledLine = false)
         {
             var columns = Columns(source);
             foreach (FieldInformation field in fields.GetFieldInformations.Where(p => columns.Contains(p.DatabasePropertyName)))
             {
                 object value = field.Value;
+                double number;
+                if (value == null && filledLine && double.TryParse(source.GetValue(field.DatabasePropertyName, record), NumberStyles.Float, CultureInfo.InvariantCulture, out number))
+                {
+                    continue;
+                }
                 source.SetValue(field.DatabasePropertyName, record, field.IsTime && value is DateTime ? (((DateTime)value).Hour * 100 + ((DateTime)value).Minute).ToString(CultureInfo.InvariantCulture) : ToText(value));
             }
         }
@@ -303,7 +313,8 @@ namespace CylaLia.ProcessForce.API.Core
     public abstract partial class UDOBean
     {
         /// <summary>Shows a child table written to the form: each matrix with a column bound to its
-        /// data source reads its rows from it again.</summary>
+        /// data source reads its rows from it again, keeping its selected row (the order screen reads the
+        /// operation row pressed after its lines are written to the form).</summary>
         private static void ShowInMatrices(Form form, DBDataSource source)
         {
             for (int i = 0; i < form.Items.Count; i++)
@@ -318,7 +329,12 @@ namespace CylaLia.ProcessForce.API.Core
                 {
                     if (string.Equals(matrix.Columns.Item(c).DataBind.TableName, source.TableName, StringComparison.OrdinalIgnoreCase))
                     {
+                        int selected = matrix.GetNextSelectedRow();
                         matrix.LoadFromDataSource();
+                        if (selected > 0 && selected <= matrix.RowCount)
+                        {
+                            matrix.SelectRow(selected, true, false);
+                        }
                         break;
                     }
                 }
