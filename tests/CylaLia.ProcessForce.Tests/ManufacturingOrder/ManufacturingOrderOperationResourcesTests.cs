@@ -7,6 +7,8 @@
 // entry row again.
 // An order found (the screen back in OK mode) has its relation flag set by whether the relations table names it.
 // On a new order filled from its item's bill, each press of an operation row shows that operation's resource lines.
+// A resource typed into an operation's entry row is saved with the operation's next resource number and the
+// resource's own type.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -146,6 +148,36 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
                     shown.Add(resources.Rows.Count > 0 ? (string)resources.GetValue("U_RscCode", 0) : "-");
                 }
                 Assert.Equal("SAW PACKER SAW", string.Join(" ", shown));
+            }
+            finally
+            {
+                user.Application.Forms.Item(form).Close();
+            }
+        }
+
+        [Fact]
+        public void AResourceTypedIntoAnOperationsEntryRowTakesItsNextNumberAndItsType()
+        {
+            Company company = FreshDatabase.Make("sbo_test_manufacturingorder_rsctyped", "ManufacturingOrder", "BillOfMaterials", "Resources");
+            ClientUser.Rows(company, @"INSERT INTO ""@DORBEFEN_ORSC"" (""Code"", ""Name"", ""U_RscCode"", ""U_RscType"", ""U_Activity"") VALUES ('BAKER', 'BAKER', 'BAKER', 'L', 'A');
+                INSERT INTO ""@DORBEFEN_OBOM"" (""Code"", ""Name"", ""U_ItemCode"", ""U_Revision"") VALUES ('B', 'B', 'FG', 'R1');
+                INSERT INTO ""@DORBEFEN_OMOR"" (""DocEntry"", ""DocNum"", ""U_ItemCode"", ""U_Revision"", ""U_BOMCode"", ""U_Quantity"", ""U_Status"") VALUES (1, 1, 'FG', 'R1', 'B', 5, 'RL');
+                INSERT INTO ""@DORBEFEN_MOR12"" (""DocEntry"", ""LineId"", ""U_LineNum"", ""U_RtgCode"", ""U_RtgOprCode"", ""U_OprCode"", ""U_Status"") VALUES (1, 1, 1, 'RTG', 1, 'CUT', 'NS'), (1, 2, 2, 'RTG', 2, 'PACK', 'NS');
+                INSERT INTO ""@DORBEFEN_MOR16"" (""DocEntry"", ""LineId"", ""U_LineNum"", ""U_RtgCode"", ""U_RtgOprCode"", ""U_OprCode"", ""U_RtgOprRscCode"", ""U_RscCode"", ""U_RscType"", ""U_Active"") VALUES
+                (1, 1, 1, 'RTG', 1, 'CUT', 1, 'SAW', 'M', 'Y'), (1, 2, 2, 'RTG', 2, 'PACK', 1, 'PACKER', 'M', 'Y')");
+            var user = new ClientUser();
+            string form = user.Open("DORBEFEN_6");
+            try
+            {
+                user.Do("menu", "1281", form);
+                user.Do("set", form, "docEntry", "1");
+                user.Do("press", form, "1");
+                user.Do("press", form, "tab_6");
+                user.Do("press", form, "Operation", "1");
+                user.Do("cell", form, "OprRscGrd", "U_RscCode", "1", "BAKER");
+                user.Do("press", form, "1");
+                Assert.Equal("1 SAW M 1 | 2 PACKER M 1 | 1 BAKER L 2", ClientUser.Rows(company,
+                    @"SELECT ""U_RtgOprCode"", ""U_RscCode"", ""U_RscType"", ""U_RtgOprRscCode"" FROM ""@DORBEFEN_MOR16"" ORDER BY ""LineId"""));
             }
             finally
             {

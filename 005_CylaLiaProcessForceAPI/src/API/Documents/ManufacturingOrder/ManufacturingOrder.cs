@@ -409,7 +409,11 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
             get { return "DORBEFEN_MOR16"; }
         }
 
-        /// <summary>An entry row (a resource line without U_RscCode, AddEmptyRowToResources) is no line of the order saved.</summary>
+        /// <summary>
+        /// An entry row (a resource line without U_RscCode, AddEmptyRowToResources) is no line of the order saved. A
+        /// line added to an operation takes the operation's next resource number (U_RtgOprRscCode, by which the order's
+        /// resource lines are keyed with their operation) and the type of the resource it names.
+        /// </summary>
         protected internal override void NumberLines()
         {
             for (int line = Count - 1; line >= 0; line--)
@@ -420,6 +424,27 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
                 }
             }
             base.NumberLines();
+            foreach (ManufacturingOrderRoutingOperationResources added in Childs)
+            {
+                if (added.U_RtgOprRscCode != 0)
+                {
+                    continue;
+                }
+                int last = 0;
+                foreach (ManufacturingOrderRoutingOperationResources line in Childs)
+                {
+                    if (line.U_RtgOprCode == added.U_RtgOprCode && line.U_RtgOprRscCode > last)
+                    {
+                        last = line.U_RtgOprRscCode;
+                    }
+                }
+                added.U_RtgOprRscCode = last + 1;
+                string type = QueryManager.ExecuteSimpleQuery<string>(MasterBean.Token, "@DORBEFEN_ORSC", "U_RscType", "U_RscCode", added.U_RscCode);
+                if (!string.IsNullOrEmpty(type))
+                {
+                    added.FieldDictionary["U_RscType"].Value = type;
+                }
+            }
         }
 
         public int U_LineNum { get { return Get<int>(); } set { Set(value); } }
