@@ -311,6 +311,15 @@ namespace CylaLia.ProcessForce.API.Core
             get { return IsRow ? this : (current >= 0 && current < rows.Count ? rows[current] : null); }
         }
 
+        /// <summary>
+        /// Whether a filled line written to the form keeps the client's number (0) in a number field it has no value
+        /// for, as a screen reading the lines as numbers needs; no by default (such a field is written empty).
+        /// </summary>
+        protected internal virtual bool KeepsNewRecordNumbers
+        {
+            get { return false; }
+        }
+
         /// <summary>Fields each line shows besides its table's columns (text, not saved).</summary>
         protected virtual IEnumerable<string> DisplayFields
         {

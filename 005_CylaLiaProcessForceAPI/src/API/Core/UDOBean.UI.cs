@@ -188,7 +188,7 @@ namespace CylaLia.ProcessForce.API.Core
             foreach (ChildBeans row in child.Rows)
             {
                 source.InsertRecord(record);
-                WriteRecord(source, record, row.FieldDictionary, row.IsRowFilled());
+                WriteRecord(source, record, row.FieldDictionary, child.KeepsNewRecordNumbers && row.IsRowFilled());
                 record++;
             }
             ShowInMatrices(form, source);
@@ -208,9 +208,9 @@ namespace CylaLia.ProcessForce.API.Core
         }
 
         /// <summary>
-        /// Writes the fields into the record. A filled line's number field without a value keeps the number the client
-        /// gives a new record (0), as a line read back from the database holds it (the order's resource grid reads the
-        /// line's times as numbers); an empty line stays empty.
+        /// Writes the fields into the record. A filled line of a table that keeps the client's numbers
+        /// (ChildBeans.KeepsNewRecordNumbers) keeps, in a number field it has no value for, the number the client gives
+        /// a new record (0), as a line read back from the database holds it.
         /// </summary>
         private static void WriteRecord(DBDataSource source, int record, FieldDictionary fields, bool filledLine = false)
         {

@@ -409,6 +409,12 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
             get { return "DORBEFEN_MOR16"; }
         }
 
+        /// <summary>The order's resource grid reads a resource line's times (U_TotalSeconds and the totals) as numbers.</summary>
+        protected internal override bool KeepsNewRecordNumbers
+        {
+            get { return true; }
+        }
+
         /// <summary>
         /// An entry row (a resource line without U_RscCode, AddEmptyRowToResources) is no line of the order saved. A
         /// line added to an operation takes the operation's next resource number (U_RtgOprRscCode, by which the order's
