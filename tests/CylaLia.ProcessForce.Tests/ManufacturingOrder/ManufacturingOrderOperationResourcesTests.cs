@@ -6,6 +6,9 @@
 // An entry row is no line of the order saved: an order updated keeps only its resource lines, and the grid offers its
 // entry row again.
 // An order found (the screen back in OK mode) has its relation flag set by whether the relations table names it.
+// On a new order filled from its item's bill, each press of an operation row shows that operation's resource lines.
+// A resource typed into an operation's entry row is saved with the operation's next resource number and the
+// resource's own type.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -117,6 +120,68 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             finally
             {
                 form.Close();
+            }
+        }
+
+        [Fact]
+        public void EachPressOfAnOperationRowOfANewOrderShowsItsResources()
+        {
+            Company company = FreshDatabase.Make("sbo_test_manufacturingorder_oprpress", "ManufacturingOrder", "BillOfMaterials", "ItemDetails", "Resources");
+            ClientUser.Rows(company, @"INSERT INTO ""OITM"" (""ItemCode"", ""ItemName"") VALUES ('FG', 'Cake');
+                INSERT INTO ""@DORBEFEN_OIDT"" (""Code"", ""Name"", ""U_ItemCode"") VALUES ('FG', 'FG', 'FG');
+                INSERT INTO ""@DORBEFEN_IDT1"" (""Code"", ""LineId"", ""U_Code"", ""U_Default"", ""U_Status"") VALUES ('FG', 1, 'code00', 'Y', 'ACT');
+                INSERT INTO ""@DORBEFEN_OBOM"" (""Code"", ""Name"", ""U_ItemCode"", ""U_Revision"", ""U_Quantity"") VALUES ('1', '1', 'FG', 'code00', 1);
+                INSERT INTO ""@DORBEFEN_BOM11"" (""Code"", ""LineId"", ""U_RtgCode"", ""U_IsDefault"") VALUES ('1', 1, 'RTG', 'Y');
+                INSERT INTO ""@DORBEFEN_BOM12"" (""Code"", ""LineId"", ""U_RtgCode"", ""U_OprCode"", ""U_RtgOprCode"") VALUES ('1', 1, 'RTG', 'CUT', 1), ('1', 2, 'RTG', 'PACK', 2);
+                INSERT INTO ""@DORBEFEN_BOM16"" (""Code"", ""LineId"", ""U_RtgCode"", ""U_OprCode"", ""U_RtgOprCode"", ""U_RtgOprRscCode"", ""U_RscCode"") VALUES ('1', 1, 'RTG', 'CUT', 1, 1, 'SAW'), ('1', 2, 'RTG', 'PACK', 2, 1, 'PACKER')");
+            var user = new ClientUser();
+            string form = user.Open("DORBEFEN_6");
+            try
+            {
+                user.Do("choose", form, "11", "FG");
+                user.Do("press", form, "tab_6");
+                Gui.DataTable resources = user.Application.Forms.Item(form).DataSources.DataTables.Item("OprRscGrdDT");
+                var shown = new List<string>();
+                foreach (string row in new[] { "1", "2", "1" })
+                {
+                    user.Do("press", form, "Operation", row);
+                    shown.Add(resources.Rows.Count > 0 ? (string)resources.GetValue("U_RscCode", 0) : "-");
+                }
+                Assert.Equal("SAW PACKER SAW", string.Join(" ", shown));
+            }
+            finally
+            {
+                user.Application.Forms.Item(form).Close();
+            }
+        }
+
+        [Fact]
+        public void AResourceTypedIntoAnOperationsEntryRowTakesItsNextNumberAndItsType()
+        {
+            Company company = FreshDatabase.Make("sbo_test_manufacturingorder_rsctyped", "ManufacturingOrder", "BillOfMaterials", "Resources");
+            ClientUser.Rows(company, @"INSERT INTO ""@DORBEFEN_ORSC"" (""Code"", ""Name"", ""U_RscCode"", ""U_RscType"", ""U_Activity"") VALUES ('BAKER', 'BAKER', 'BAKER', 'L', 'A');
+                INSERT INTO ""@DORBEFEN_OBOM"" (""Code"", ""Name"", ""U_ItemCode"", ""U_Revision"") VALUES ('B', 'B', 'FG', 'R1');
+                INSERT INTO ""@DORBEFEN_OMOR"" (""DocEntry"", ""DocNum"", ""U_ItemCode"", ""U_Revision"", ""U_BOMCode"", ""U_Quantity"", ""U_Status"") VALUES (1, 1, 'FG', 'R1', 'B', 5, 'RL');
+                INSERT INTO ""@DORBEFEN_MOR12"" (""DocEntry"", ""LineId"", ""U_LineNum"", ""U_RtgCode"", ""U_RtgOprCode"", ""U_OprCode"", ""U_Status"") VALUES (1, 1, 1, 'RTG', 1, 'CUT', 'NS'), (1, 2, 2, 'RTG', 2, 'PACK', 'NS');
+                INSERT INTO ""@DORBEFEN_MOR16"" (""DocEntry"", ""LineId"", ""U_LineNum"", ""U_RtgCode"", ""U_RtgOprCode"", ""U_OprCode"", ""U_RtgOprRscCode"", ""U_RscCode"", ""U_RscType"", ""U_Active"") VALUES
+                (1, 1, 1, 'RTG', 1, 'CUT', 1, 'SAW', 'M', 'Y'), (1, 2, 2, 'RTG', 2, 'PACK', 1, 'PACKER', 'M', 'Y')");
+            var user = new ClientUser();
+            string form = user.Open("DORBEFEN_6");
+            try
+            {
+                user.Do("menu", "1281", form);
+                user.Do("set", form, "docEntry", "1");
+                user.Do("press", form, "1");
+                user.Do("press", form, "tab_6");
+                user.Do("press", form, "Operation", "1");
+                user.Do("cell", form, "OprRscGrd", "U_RscCode", "1", "BAKER");
+                user.Do("press", form, "1");
+                Assert.Equal("1 SAW M 1 | 2 PACKER M 1 | 1 BAKER L 2", ClientUser.Rows(company,
+                    @"SELECT ""U_RtgOprCode"", ""U_RscCode"", ""U_RscType"", ""U_RtgOprRscCode"" FROM ""@DORBEFEN_MOR16"" ORDER BY ""LineId"""));
+            }
+            finally
+            {
+                user.Application.Forms.Item(form).Close();
             }
         }
 
