@@ -173,6 +173,23 @@ namespace CylaLia.ProcessForce.API.Core
             return 1;
         }
 
+        /// <summary>
+        /// Adds a line that takes the given line's user fields of the same name, in their stored form (the line number
+        /// aside: the save numbers the lines); where a filter is given, only the fields it lets through.
+        /// </summary>
+        protected internal void AddCopyOf(ChildBeans line, Func<string, bool> takes = null)
+        {
+            Add();
+            foreach (FieldInformation field in FieldDictionary.GetFieldInformations.ToList())
+            {
+                string name = field.DatabasePropertyName;
+                if (name.StartsWith("U_") && name != "U_LineNum" && line.FieldDictionary.ContainsKey(name) && (takes == null || takes(name)))
+                {
+                    field.Value = FieldValueConverter.ToDatabase(line.FieldDictionary[name].Value);
+                }
+            }
+        }
+
         /// <summary>Whether the current line is filled (see IsRowFilled).</summary>
         public bool DS_IsRowFilled => IsRowFilled();
 

@@ -326,14 +326,10 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
                 }
             }
             List<string> fields = target.FieldDictionary.GetFieldInformations.Select(p => p.DatabasePropertyName)
-                .Where(p => p.StartsWith("U_") && p != "U_LineNum" && BeanFields.HasUserField(target.TableName, Token, p)).ToList();
+                .Where(p => p.StartsWith("U_") && BeanFields.HasUserField(target.TableName, Token, p)).ToList();
             foreach (ChildBeans line in source.Childs.Where(p => p.IsRowFilled()))
             {
-                target.Add();
-                foreach (string name in fields.Where(line.FieldDictionary.ContainsKey))
-                {
-                    target.FieldDictionary[name].Value = line.FieldDictionary[name].Value;
-                }
+                target.AddCopyOf(line, fields.Contains);
                 target.FieldDictionary["U_RtgCode"].Value = rtgCode;
                 target.FieldDictionary["U_OprCode"].Value = operationCodes[Convert.ToInt32((object)line.FieldDictionary["U_RtgOprCode"].Value ?? 0)].FirstOrDefault();
                 if (fields.Contains("U_RtOpRscCode"))

@@ -2148,15 +2148,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
                 {
                     continue;
                 }
-                target.Add();
-                foreach (FieldInformation field in target.FieldDictionary.GetFieldInformations.ToList())
-                {
-                    string name = field.DatabasePropertyName;
-                    if (name.StartsWith("U_") && name != "U_LineNum" && line.FieldDictionary.ContainsKey(name))
-                    {
-                        field.Value = line.FieldDictionary[name].Value;
-                    }
-                }
+                target.AddCopyOf(line);
                 if (bomQuantity > 0)
                 {
                     double lineQuantity = Convert.ToDouble(line.FieldDictionary["U_Quantity"].Value ?? 0d);

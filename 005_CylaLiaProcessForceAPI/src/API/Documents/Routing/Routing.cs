@@ -271,10 +271,7 @@ namespace CylaLia.ProcessForce.API.Documents.Routing
                     target.DelRowAtPos(i);
             foreach (ChildBeans line in source.Childs.Where(p => p.IsRowFilled()))
             {
-                target.Add();
-                foreach (FieldInformation field in target.FieldDictionary.GetFieldInformations.Where(p => p.DatabasePropertyName.StartsWith("U_") && p.DatabasePropertyName != "U_LineNum").ToList())
-                    if (line.FieldDictionary.ContainsKey(field.DatabasePropertyName))
-                        field.Value = FieldValueConverter.ToDatabase(line.FieldDictionary[field.DatabasePropertyName].Value);
+                target.AddCopyOf(line);
                 target.FieldDictionary["U_RtgCode"].Value = U_RtgCode;
                 target.FieldDictionary["U_RtgOprCode"].Value = rtgOprCode;
                 if (target.FieldDictionary.ContainsKey("U_RtgOprRscCode"))
