@@ -97,8 +97,18 @@ namespace CylaLia.ProcessForce.API.Documents.ItemDetails
         public string U_Description { get { return Get<string>(); } set { Set(value); } }
         public string U_ParentItemCode { get { return Get<string>(); } set { Set(value); } }
         public RevisionStatus U_Status { get { return Get<RevisionStatus>(); } set { Set(value); } }
-        public YesNoType U_Default { get { return Get<YesNoType>(); } set { Set(value); } }
+        public YesNoType U_Default { get { return Get<YesNoType>(); } set { SetDefault(value); } }
         public string U_Remarks { get { return Get<string>(); } set { Set(value); } }
+
+        /// <summary>A revision that becomes the item's default (or costing or MRP default) takes that flag from the item's other revisions.</summary>
+        private void SetDefault(YesNoType value, [System.Runtime.CompilerServices.CallerMemberName] string field = null)
+        {
+            Set(value, field);
+            foreach (ChildBeans other in Childs.Where(p => value == YesNoType.Yes && p.FieldDictionary != FieldDictionary && Equals((object)p.FieldDictionary[field].Value, YesNoType.Yes)))
+            {
+                other.FieldDictionary[field].Value = YesNoType.No;
+            }
+        }
     }
 }
 
@@ -611,8 +621,8 @@ namespace CylaLia.ProcessForce.API.Documents.ItemDetails
 
     public partial class ItemDetailsRevisions
     {
-        public YesNoType U_IsMrpDefault { get { return Get<YesNoType>(); } set { Set(value); } }
-        public YesNoType U_IsCostingDefault { get { return Get<YesNoType>(); } set { Set(value); } }
+        public YesNoType U_IsMrpDefault { get { return Get<YesNoType>(); } set { SetDefault(value); } }
+        public YesNoType U_IsCostingDefault { get { return Get<YesNoType>(); } set { SetDefault(value); } }
         public string U_ComponentWH { get { return Get<string>(); } set { Set(value); } }
         public string U_ILeadTimeScope { get { return Get<string>(); } set { Set(value); } }
     }
