@@ -237,7 +237,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
                             UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemDetails) as IItemDetails;
                         // Returning here still runs the finally block, so the form is unfrozen.
                         if (iidt == null) return;
-                        (iidt as UIUDOBean).LoadFromForm(oForm);
+                        (iidt as UIUDOBean).LoadFromForm(oForm, true);
                         // Matrix rows are 1-based and revision lines 0-based, so clicking row 1
                         // selects line 0.
                         iidt.Revisions.SetCurrentLine(itemEvent.Row - 1);
@@ -271,7 +271,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
                         dynamic iidt =
                             UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemDetails) as IItemDetails;
                         if (iidt == null) return;
-                        (iidt as UIUDOBean).LoadFromForm(oForm);
+                        (iidt as UIUDOBean).LoadFromForm(oForm, true);
 
                         // The costing default is only reapplied for items whose EvalSystem in OITM
                         // is "S". For other items the form is not reloaded at all.
@@ -309,7 +309,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
                         dynamic iidt =
                             UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemDetails) as IItemDetails;
                         if (iidt == null) return;
-                        (iidt as UIUDOBean).LoadFromForm(oForm);
+                        (iidt as UIUDOBean).LoadFromForm(oForm, true);
                         iidt.Revisions.SetCurrentLine(itemEvent.Row - 1);
                         if (iidt.Revisions.U_IsMrpDefault == YesNoType.ytYes)
                         {

@@ -83,13 +83,24 @@ namespace CylaLia.ProcessForce.API.Documents.ItemDetails
             return base.DelRowAtPos(position);
         }
 
-        /// <summary>A revision is saved under its item (U_ParentItemCode), by which documents look it up.</summary>
+        /// <summary>A revision is saved under its item (U_ParentItemCode), by which documents look it up; one ticked as a
+        /// default (or costing or MRP default) that was not saved as one takes that flag from the item's other revisions.</summary>
         protected internal override void NumberLines()
         {
             base.NumberLines();
             foreach (IItemDetailsRevisions revision in Childs.Where(p => p.IsRowFilled()))
             {
                 revision.U_ParentItemCode = ((ItemDetails)MasterBean).U_ItemCode;
+            }
+            foreach (string flag in new[] { "U_Default", "U_IsCostingDefault", "U_IsMrpDefault" })
+            {
+                foreach (ItemDetailsRevisions revision in Childs.Where(p => p.IsRowFilled() && Equals((object)p.FieldDictionary[flag].Value, YesNoType.Yes)))
+                {
+                    if (QueryManager.ExecuteSimpleQuery<string>(MasterBean.Token, "@" + TableName, flag, new[] { "Code", "U_Code" }, ((ItemDetails)MasterBean).Code, revision.U_Code) != "Y")
+                    {
+                        revision.SetDefault(YesNoType.Yes, flag);
+                    }
+                }
             }
         }
 
