@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using CylaLia.Core.DI.Database;
 
 namespace CylaLia.ProcessForce.API.Core
 {
@@ -186,6 +187,31 @@ namespace CylaLia.ProcessForce.API.Core
                 if (name.StartsWith("U_") && name != "U_LineNum" && line.FieldDictionary.ContainsKey(name) && (takes == null || takes(name)))
                 {
                     field.Value = FieldValueConverter.ToDatabase(line.FieldDictionary[name].Value);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The current line given a resource (a screen's pick) takes the resource's (@DORBEFEN_ORSC) times, rates,
+        /// type, cycles and cycle capacity, the fields of the same name, and its issue method as its issue type, where
+        /// the line has those fields.
+        /// </summary>
+        protected internal void TakeResource(string rscCode)
+        {
+            if (string.IsNullOrEmpty(rscCode)) return;
+            string[] fields = { "U_QueueTime", "U_SetupTime", "U_RunTime", "U_StockTime", "U_QueueRate", "U_SetupRate", "U_RunRate", "U_StockRate", "U_RscType", "U_HasCycles", "U_CycleCap", "U_IssueMthd" };
+            var qm = new QueryManager();
+            qm.SimpleTableName = "@DORBEFEN_ORSC";
+            qm.SetSimpleResultFields(fields);
+            qm.SetSimpleWhereFields("U_RscCode");
+            using (CTRecordset rs = qm.ExecuteSimpleParameters(MasterBean.Token, rscCode))
+            {
+                if (rs.RecordCount == 0) return;
+                foreach (string field in fields)
+                {
+                    string name = field == "U_IssueMthd" ? "U_IssueType" : field;
+                    if (FieldDictionary.ContainsKey(name))
+                        FieldDictionary[name].Value = rs.Fields.Item(field).Value;
                 }
             }
         }

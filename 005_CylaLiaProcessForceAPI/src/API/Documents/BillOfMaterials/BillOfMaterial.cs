@@ -568,7 +568,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         public string U_OprCode { get { return Get<string>(); } set { Set(value); } }
         public int U_RtgOprCode { get { return Get<int>(); } set { Set(value); } }
         public int U_RtgOprRscCode { get { return Get<int>(); } set { Set(value); } }
-        public string U_RscCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_RscCode { get { return Get<string>(); } set { Set(value); TakeResource(value); } }
     }
 
     public partial class BillOfMaterialRoutingOperationResourceProperties : ChildBeans<IBillOfMaterialRoutingOperationResourceProperties>, IBillOfMaterialRoutingOperationResourceProperties

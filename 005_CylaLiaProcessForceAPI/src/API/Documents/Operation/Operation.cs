@@ -152,7 +152,7 @@ namespace CylaLia.ProcessForce.API.Documents.Operation
         }
 
         public int U_OprRscCode { get { return Get<int>(); } set { Set(value); } }
-        public string U_RscCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_RscCode { get { return Get<string>(); } set { Set(value); TakeResource(value); } }
         public string U_OprCode { get { return Get<string>(); } set { Set(value); } }
         public string U_IsDefault { get { return Get<string>(); } set { Set(value); } }
         public double U_QueueTime { get { return Get<double>(); } set { Set(value); } }

@@ -161,7 +161,7 @@ namespace CylaLia.ProcessForce.API.Documents.Routing
         public string U_RtgCode { get { return Get<string>(); } set { Set(value); } }
         public int U_RtgOprCode { get { return Get<int>(); } set { Set(value); } }
         public int U_RtgOprRscCode { get { return Get<int>(); } set { Set(value); } }
-        public string U_RscCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_RscCode { get { return Get<string>(); } set { Set(value); TakeResource(value); } }
         public string U_IsDefault { get { return Get<string>(); } set { Set(value); } }
         public double U_QueueTime { get { return Get<double>(); } set { Set(value); } }
         public double U_SetupTime { get { return Get<double>(); } set { Set(value); } }
