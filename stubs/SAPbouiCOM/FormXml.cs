@@ -14,7 +14,8 @@
 //         ValidValues/action[@type]/ValidValue[@value @description]
 //         columns/action[@type]/column[@uid @type @title @editable @visible @width @val_on @val_off
 //           @ChooseFromListUID @ChooseFromListAlias] with databind, ValidValues, ExtendedObject[@linkedObject]
-//       (a grid: specific[@DataTable]/columns/action/column[@uid @type (BoGridColumnType) @editable @ChooseFromListUID @ChooseFromListAlias] for its data table's columns)
+//       (a grid: specific[@DataTable]/columns/action/column[@uid @type (BoGridColumnType) @editable @ChooseFromListUID @ChooseFromListAlias]
+//        with a combo column's ValidValues, for its data table's columns)
 //     DataBrowser[@BrowseBy], Settings[@Enabled @MatrixUID], Menus/action[@type add]/Menu[@UniqueID @String] (the form's right-click entries)
 //   Application/Menus/action[@type add|update|remove]/Menu[@UniqueID @FatherUID @String @Type @Position @Enabled @Checked @Image]
 // Element and attribute names are matched without regard to case.
@@ -311,6 +312,7 @@ namespace SAPbouiCOM
                         if (Bool(c, "editable") is bool e) col.Editable = e;
                         if (Attr(c, "ChooseFromListUID") is string cu && col is EditTextColumn ec) ec.ChooseFromListUID = cu;
                         if (Attr(c, "ChooseFromListAlias") is string ca && col is EditTextColumn ea) ea.ChooseFromListAlias = ca;
+                        if (col is ComboBoxColumn cc) ValidValues(cc.ValidValues, c);
                     }
         }
 
