@@ -61,17 +61,48 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
             LoadToForm(form);
         }
 
-        /// <summary>The bill is shown with its revision list refreshed (LoadToFormWithourRefreshingComboBoxes leaves it).</summary>
+        /// <summary>
+        /// The bill is shown with its revision list and, but while an update writes it back (WithoutComBoBox), its routing
+        /// lists refreshed (LoadToFormWithourRefreshingComboBoxes leaves them).
+        /// </summary>
         void UIUDOBean.LoadToForm(SAPbouiCOM.Form form)
         {
             LoadToForm(form);
             RefreshRevisionComboBox(form);
+            FillRoutingComboBoxes(form);
         }
 
         public override void LoadToFormAfterLoad(SAPbouiCOM.Form form)
         {
             base.LoadToFormAfterLoad(form);
             RefreshRevisionComboBox(form);
+            FillRoutingComboBoxes(form);
+        }
+
+        /// <summary>
+        /// On the technology screen: the routing lists of its property tabs and bindings (rtgOPCbx, rtgRPCbx, rtgInCbx,
+        /// rtgOBCbx, rtgOBPCbx) offer "0" (none chosen, as its handlers reset them) and the bill's routings (U_RtgCode,
+        /// described by the routing's name).
+        /// </summary>
+        private void FillRoutingComboBoxes(SAPbouiCOM.Form form)
+        {
+            for (int i = 0; i < form.Items.Count && !WithoutComBoBox; i++)
+            {
+                if (System.Array.IndexOf(new[] { "rtgOPCbx", "rtgRPCbx", "rtgInCbx", "rtgOBCbx", "rtgOBPCbx" }, form.Items.Item(i).UniqueID) < 0)
+                {
+                    continue;
+                }
+                var comboBox = (SAPbouiCOM.ComboBox)form.Items.Item(i).Specific;
+                while (comboBox.ValidValues.Count > 0)
+                {
+                    comboBox.ValidValues.Remove(0, SAPbouiCOM.BoSearchKey.psk_Index);
+                }
+                comboBox.ValidValues.Add("0", string.Empty);
+                foreach (string rtgCode in Routings.Select(p => p.U_RtgCode).Where(p => !string.IsNullOrEmpty(p)).Distinct())
+                {
+                    comboBox.ValidValues.Add(rtgCode, Tools.ItemUtils.Technology.GetRoutingName(Token, rtgCode) ?? string.Empty);
+                }
+            }
         }
 
         /// <summary>
@@ -291,10 +322,21 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         /// A routing set on a routing line of the bill (the technology screen clears the code before it sets the one picked,
         /// so a pick is always a change): the bill takes the routing's operations (DORBEFEN_RTG1), their property lines (RTG2),
         /// resources (RTG3) and resource property lines (RTG4) as its lines of that routing (BOM12, BOM13, BOM16, BOM17), in
-        /// place of those it had, each under the routing's code. A code of no routing leaves the bill as it is.
+        /// place of those it had, each under the routing's code. A code of no routing leaves the bill as it is; the line's
+        /// former routing (the code cleared) leaves the bill with its lines.
         /// </summary>
-        internal void TakeRouting(string rtgCode)
+        internal void TakeRouting(string oldCode, string rtgCode)
         {
+            foreach (ChildBeans lines in new ChildBeans[] { routingOperations, routingOperationProperties, routingOperationResources, routingsOperationResourceProperties })
+            {
+                for (int i = lines.Count - 1; i >= 0; i--)
+                {
+                    if (!string.IsNullOrEmpty(oldCode) && oldCode != rtgCode && (string)lines.Childs[i].FieldDictionary["U_RtgCode"].Value == oldCode)
+                    {
+                        lines.DelRowAtPos(i);
+                    }
+                }
+            }
             if (string.IsNullOrEmpty(rtgCode))
             {
                 return;
@@ -312,15 +354,16 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         }
 
         /// <summary>
-        /// Puts the routing's lines in place of the bill's lines of the routing, each field of the table taking the routing
-        /// line's field of the same name (the line number aside: the save numbers the lines), the operation's code by the
-        /// line's operation number, and a resource property line its resource's number (U_RtOpRscCode).
+        /// Puts the routing's lines in place of the bill's lines of the routing (of its operation of the number given, when
+        /// one is: the operation's lines), each field of the table taking the routing line's field of the
+        /// same name (the line number aside: the save numbers the lines), the operation's code by the line's operation
+        /// number, and a resource or resource property line its resource's number (an operation line's U_OprRscCode).
         /// </summary>
-        private void TakeRoutingLines(ChildBeans target, ChildBeans source, string rtgCode, ILookup<int, string> operationCodes)
+        private void TakeRoutingLines(ChildBeans target, ChildBeans source, string rtgCode, ILookup<int, string> operationCodes, int rtgOprCode = 0)
         {
             for (int i = target.Count - 1; i >= 0; i--)
             {
-                if ((string)target.Childs[i].FieldDictionary["U_RtgCode"].Value == rtgCode)
+                if ((string)target.Childs[i].FieldDictionary["U_RtgCode"].Value == rtgCode && (rtgOprCode == 0 || Convert.ToInt32((object)target.Childs[i].FieldDictionary["U_RtgOprCode"].Value ?? 0) == rtgOprCode))
                 {
                     target.DelRowAtPos(i);
                 }
@@ -331,12 +374,34 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
             {
                 target.AddCopyOf(line, fields.Contains);
                 target.FieldDictionary["U_RtgCode"].Value = rtgCode;
-                target.FieldDictionary["U_OprCode"].Value = operationCodes[Convert.ToInt32((object)line.FieldDictionary["U_RtgOprCode"].Value ?? 0)].FirstOrDefault();
-                if (fields.Contains("U_RtOpRscCode"))
+                if (rtgOprCode != 0)
                 {
-                    target.FieldDictionary["U_RtOpRscCode"].Value = line.FieldDictionary["U_RtgOprRscCode"].Value;
+                    target.FieldDictionary["U_RtgOprCode"].Value = rtgOprCode;
+                }
+                target.FieldDictionary["U_OprCode"].Value = operationCodes[Convert.ToInt32((object)target.FieldDictionary["U_RtgOprCode"].Value ?? 0)].FirstOrDefault();
+                foreach (string number in new[] { "U_RtgOprRscCode", "U_RtOpRscCode" }.Where(fields.Contains))
+                {
+                    target.FieldDictionary[number].Value = line.FieldDictionary[line.FieldDictionary.ContainsKey("U_OprRscCode") ? "U_OprRscCode" : "U_RtgOprRscCode"].Value;
                 }
             }
+        }
+
+        /// <summary>
+        /// The bill's operation of a routing (its number given) takes the operation's lines in place of its own, as the
+        /// routing's operation does: the operation's properties (OPR1), resources (OPR2) and their properties (OPR3) as its
+        /// lines of BOM13, BOM16 and BOM17, a resource keeping its number in the operation.
+        /// </summary>
+        internal void TakeOperationLines(string rtgCode, int rtgOprCode, string operationCode)
+        {
+            var operation = (Operation.IOperation)API.Core.Factory.UdoFactoryClass.CreateDocument(Token, ObjectTypes.Operation);
+            if (operation.GetByKey(Tools.ItemUtils.Technology.GetOperationCode(Token, operationCode) ?? string.Empty) != 0)
+            {
+                return;
+            }
+            ILookup<int, string> operationCodes = new[] { rtgOprCode }.ToLookup(p => p, p => operationCode);
+            TakeRoutingLines(routingOperationProperties, (ChildBeans)operation.OperationProperties, rtgCode, operationCodes, rtgOprCode);
+            TakeRoutingLines(routingOperationResources, (ChildBeans)operation.OperationResources, rtgCode, operationCodes, rtgOprCode);
+            TakeRoutingLines(routingsOperationResourceProperties, (ChildBeans)operation.OperationResourceProperties, rtgCode, operationCodes, rtgOprCode);
         }
 
         public int GetByItemCodeAndRevision(string itemCode, string revision)
@@ -466,7 +531,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
             get { return "DORBEFEN_BOM11"; }
         }
 
-        public string U_RtgCode { get { return Get<string>(); } set { Set(value); ((BillOfMaterial)MasterBean).TakeRouting(value); } }
+        public string U_RtgCode { get { return Get<string>(); } set { string old = Get<string>(); Set(value); ((BillOfMaterial)MasterBean).TakeRouting(old, value); } }
         public string U_IsDefault { get { return Get<string>(); } set { Set(value); } }
         public string U_IsRollUpDefault { get { return Get<string>(); } set { Set(value); } }
     }
@@ -483,11 +548,26 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         }
 
         public int U_LineNum { get { return Get<int>(); } set { Set(value); } }
-        public string U_RtgCode { get { return Get<string>(); } set { Set(value); } }
-        public string U_OprCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_RtgCode { get { return Get<string>(); } set { Set(value); if (U_RtgOprCode == 0) U_RtgOprCode = this.Where(p => p.U_RtgCode == value).Select(p => p.U_RtgOprCode).DefaultIfEmpty(0).Max() + 1; } }
+        public string U_OprCode { get { return Get<string>(); } set { Set(value); TakeOperation(value); } }
         public int U_RtgOprCode { get { return Get<int>(); } set { Set(value); } }
         public int U_OprSequence { get { return Get<int>(); } set { Set(value); } }
         public string U_OprOverlayCode { get { return Get<string>(); } set { Set(value); } }
+
+        /// <summary>
+        /// A line given an operation (the technology screen's pick) takes, when it has none yet, the next operation number
+        /// of its routing on the bill (the key its properties and resources name) and the sequence ten after the routing's
+        /// last one, then the operation's lines under that number, as the routing's operation pick does.
+        /// </summary>
+        private void TakeOperation(string operationCode)
+        {
+            var line = (BillOfMaterialRoutingOperations)CurrentChild;
+            if (string.IsNullOrEmpty(operationCode) || line == null) return;
+            var others = Childs.Cast<BillOfMaterialRoutingOperations>().Where(p => p != line && p.U_RtgCode == line.U_RtgCode).ToList();
+            if (line.U_RtgOprCode == 0) line.U_RtgOprCode = others.Select(p => p.U_RtgOprCode).DefaultIfEmpty(0).Max() + 1;
+            if (line.U_OprSequence == 0) line.U_OprSequence = others.Select(p => p.U_OprSequence).DefaultIfEmpty(0).Max() + 10;
+            ((BillOfMaterial)MasterBean).TakeOperationLines(line.U_RtgCode, line.U_RtgOprCode, operationCode);
+        }
     }
 
     public partial class BillOfMaterialRoutingOperationProperties : ChildBeans<IBillOfMaterialRoutingOperationProperties>, IBillOfMaterialRoutingOperationProperties
@@ -566,7 +646,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         public int U_LineNum { get { return Get<int>(); } set { Set(value); } }
         public string U_RtgCode { get { return Get<string>(); } set { Set(value); } }
         public string U_OprCode { get { return Get<string>(); } set { Set(value); } }
-        public int U_RtgOprCode { get { return Get<int>(); } set { Set(value); } }
+        public int U_RtgOprCode { get { return Get<int>(); } set { Set(value); if (U_RtgOprRscCode == 0) U_RtgOprRscCode = this.Where(p => p.U_RtgCode == U_RtgCode && p.U_RtgOprCode == value).Select(p => p.U_RtgOprRscCode).DefaultIfEmpty(0).Max() + 1; } }
         public int U_RtgOprRscCode { get { return Get<int>(); } set { Set(value); } }
         public string U_RscCode { get { return Get<string>(); } set { Set(value); } }
     }
