@@ -77,7 +77,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
         {
             IBillOfMaterial document = (IBillOfMaterial)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.otBillOfMaterial);
             Form frm = itemEvent.CurrentForm;
-            SaveAllDataTablesToDbDataSource(frm, false);
+            // The grids are emptied once written back, so the lines of a routing replaced that they show are not
+            // written back again when the selection is shown anew below.
+            SaveAllDataTablesToDbDataSource(frm, true);
             (document as UIUDOBean).LoadFromForm(frm, true);
             Matrix oMatrix = frm.Items.Item("Routings").Specific as Matrix;
             // The selected row is read before the form is reloaded, and the selection change is
