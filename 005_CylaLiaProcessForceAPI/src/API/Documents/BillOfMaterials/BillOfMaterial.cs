@@ -81,8 +81,8 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
 
         /// <summary>
         /// On the technology screen: the routing lists of its property tabs and bindings (rtgOPCbx, rtgRPCbx, rtgInCbx,
-        /// rtgOBCbx, rtgOBPCbx) offer "0" (none chosen, as its handlers reset them) and the bill's routings (U_RtgCode,
-        /// described by the routing's name).
+        /// rtgOBCbx, rtgOBPCbx) offer "0" (none chosen, as its handlers reset them) and the bill's routings by their codes,
+        /// as its routings matrix shows them.
         /// </summary>
         private void FillRoutingComboBoxes(SAPbouiCOM.Form form)
         {
@@ -100,7 +100,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
                 comboBox.ValidValues.Add("0", string.Empty);
                 foreach (string rtgCode in Routings.Select(p => p.U_RtgCode).Where(p => !string.IsNullOrEmpty(p)).Distinct())
                 {
-                    comboBox.ValidValues.Add(rtgCode, Tools.ItemUtils.Technology.GetRoutingName(Token, rtgCode) ?? string.Empty);
+                    comboBox.ValidValues.Add(rtgCode, rtgCode);
                 }
             }
         }
