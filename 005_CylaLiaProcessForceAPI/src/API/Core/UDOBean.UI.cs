@@ -134,6 +134,7 @@ namespace CylaLia.ProcessForce.API.Core
             {
                 child.NumberLines();
             }
+            BeforeSave();
             LoadToForm(form);
             return true;
         }

@@ -106,6 +106,11 @@ namespace CylaLia.ProcessForce.API.Core
             FieldChanged();
         }
 
+        /// <summary>Fills the fields the object works out from its others, before its screen or the API saves it; none by default.</summary>
+        protected virtual void BeforeSave()
+        {
+        }
+
         private object KeyValue
         {
             get { return FieldDictionary[KeyName].Value; }
@@ -151,6 +156,7 @@ namespace CylaLia.ProcessForce.API.Core
                 {
                     FieldDictionary["Code"].Value = new CylaLia.Core.DI.Tools.CodeGenerator(TableName).GenerateCode(Token);
                 }
+                BeforeSave();
                 GeneralData data = service.NewData();
                 Write(FieldDictionary, data, true);
                 foreach (ChildBeans child in childOrder)
@@ -172,6 +178,7 @@ namespace CylaLia.ProcessForce.API.Core
             return Run(() =>
             {
                 var service = new UDOService(Token, UDOCode);
+                BeforeSave();
                 GeneralData data = service.GetByParams(service.NewParams(KeyName, KeyValue));
                 Write(FieldDictionary, data, false);
                 foreach (ChildBeans child in childOrder)

@@ -149,6 +149,56 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
             return true;
         }
 
+        /// <summary>
+        /// The time totals (seconds) of the bill's resource lines, worked out when the bill is saved by the rules of 001's
+        /// upgrade action RestoreBom16TotalTimes, which corrects saved bills once: queue, setup and stock time by their
+        /// rate units; the run time by its rate unit, a unit per piece or pieces per time for the bill's batch size shared
+        /// by the operation's default machine lines (not shared on a labour line), in cycles (rounded up) on a line that
+        /// has them; a tool line takes the totals of its machine's line in the operation, else of the operation's first
+        /// machine line, the default first.
+        /// </summary>
+        // A judgement, as the order's scheduling reads it: a line has cycles only when U_HasCycles is Y.
+        protected override void BeforeSave()
+        {
+            Func<ChildBeans, string, string> text = (line, field) => System.Convert.ToString(line.FieldDictionary[field].Value);
+            Func<ChildBeans, string, double> number = (line, field) => text(line, field).Length == 0 ? 0d : System.Convert.ToDouble(line.FieldDictionary[field].Value, System.Globalization.CultureInfo.InvariantCulture);
+            var lines = routingOperationResources.Childs.Where(p => p.IsRowFilled()).ToList();
+            Func<ChildBeans, List<ChildBeans>> operation = line => lines.Where(p => text(p, "U_RtgCode") == text(line, "U_RtgCode") && text(p, "U_OprCode") == text(line, "U_OprCode")
+                && text(p, "U_RtgOprCode") == text(line, "U_RtgOprCode")).ToList();
+            string[] totals = { "U_QueueTotal", "U_SetupTotal", "U_RunTotal", "U_StockTotal" };
+            foreach (ChildBeans line in lines.Where(p => text(p, "U_RscType") != "T"))
+            {
+                double share = text(line, "U_RscType") == "L" ? U_BatchSize
+                    : U_BatchSize / Math.Max(1, operation(line).Count(p => text(p, "U_RscType") != "L" && text(p, "U_RscType") != "T" && text(p, "U_IsDefault") == "Y"));
+                string rate = text(line, "U_RunRate");
+                double time = number(line, "U_RunTime"), cycles = Math.Ceiling(share / (number(line, "U_CycleCap") == 0 ? 1 : number(line, "U_CycleCap")));
+                double perPiece = rate == "SPP" ? 1 : rate == "MPP" ? 60 : rate == "HPP" ? 3600 : 0, piecesPer = rate == "PPS" ? 1 : rate == "PPM" ? 60 : rate == "PPH" ? 3600 : 0;
+                double run = text(line, "U_HasCycles") == "Y" ? (rate == "FH" || rate == "FM" || rate == "FS" ? cycles * FixedSeconds(rate, time) : 0)
+                    : perPiece > 0 ? share * time * perPiece : piecesPer > 0 ? (time == 0 ? 0 : share / time * piecesPer) : FixedSeconds(rate, time);
+                double[] values = { FixedSeconds(text(line, "U_QueueRate"), number(line, "U_QueueTime")), FixedSeconds(text(line, "U_SetupRate"), number(line, "U_SetupTime")), run,
+                    FixedSeconds(text(line, "U_StockRate"), number(line, "U_StockTime")) };
+                for (int i = 0; i < totals.Length; i++)
+                {
+                    line.FieldDictionary[totals[i]].Value = (int)Math.Round(values[i]);
+                }
+            }
+            foreach (ChildBeans tool in lines.Where(p => text(p, "U_RscType") == "T"))
+            {
+                ChildBeans machine = operation(tool).Where(p => text(p, "U_RscType") == "M").OrderByDescending(p => text(p, "U_RscCode") == text(tool, "U_MachineCode"))
+                    .ThenByDescending(p => text(p, "U_IsDefault") == "Y").FirstOrDefault();
+                for (int i = 0; machine != null && i < totals.Length; i++)
+                {
+                    tool.FieldDictionary[totals[i]].Value = machine.FieldDictionary[totals[i]].Value;
+                }
+            }
+        }
+
+        /// <summary>A time in seconds by its rate unit: hours (FH) and minutes (FM) in seconds, any other as it is.</summary>
+        internal static double FixedSeconds(string rate, double time)
+        {
+            return rate == "FH" ? time * 3600 : rate == "FM" ? time * 60 : time;
+        }
+
         private void CheckItemNotUsedBelow(string itemCode, string parentItemCode, HashSet<string> walked)
         {
             if (string.IsNullOrEmpty(itemCode))

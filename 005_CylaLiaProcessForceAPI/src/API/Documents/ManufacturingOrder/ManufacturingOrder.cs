@@ -2227,6 +2227,71 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
         }
 
         /// <summary>
+        /// What the order works out when it is saved, by the rules of 001's upgrade actions that correct saved orders once
+        /// (YieldInstalationAction, MOROperationsAndResourcesPlannedQyantity, UpdateResourceQuantiry_ReschedulingRlease):
+        /// its total quantity, its quantity over its yield (all of it without a yield); a material line's planned quantity,
+        /// its result; an operation's result, that of the material line bound to it in the time calculation (U_InTimeCalc)
+        /// times the binding's ratio, else the total quantity (the quantity when the operation ignores the yield); a
+        /// resource line's planned quantity, the operation's result shared by its machine and subcontract lines, all of it
+        /// on a labour line, none on a line another names as its base line; its quantity, the bound line's result else the
+        /// order's quantity over the operation's machine lines; and its time totals for that quantity (its effort; queue
+        /// and stock by their rate units, as the bill's).
+        /// </summary>
+        // A judgement: the upgrade action leaves the quantity of an operation without machine lines; here it takes all.
+        protected override void BeforeSave()
+        {
+            foreach (ChildBeans lines in MaterialLines.Values.Concat(new ChildBeans[] { routingOperationResources }))
+            {
+                lines.NumberLines();
+            }
+            double yield = Number(FieldDictionary["U_Yield"].Value);
+            U_TotalQty = yield == 0 ? U_Quantity : U_Quantity * 100 / yield;
+            foreach (ChildBeans line in MaterialLines.Values.SelectMany(p => p.Childs).Where(p => p.FieldDictionary.ContainsKey("U_PlannedQty")))
+            {
+                line.FieldDictionary["U_PlannedQty"].Value = Number(line.FieldDictionary["U_Result"].Value);
+            }
+            var resources = routingOperationResources.Childs.Cast<ManufacturingOrderRoutingOperationResources>().Where(p => p.IsRowFilled()).ToList();
+            foreach (ManufacturingOrderRoutingOperations operation in routingOperations.Childs.Where(p => p.IsRowFilled()))
+            {
+                var binding = routingOperationInputOutput.Childs.Cast<ManufacturingOrderRoutingOperationInputOutput>().FirstOrDefault(p =>
+                    p.U_RtgOprCode == operation.U_RtgOprCode && p.U_OprCode == operation.U_OprCode && Text(p, "U_InTimeCalc") == "Y");
+                string matrix;
+                ChildBeans bound = binding != null && BoundMatrices.TryGetValue(Text(binding, "U_ItemType"), out matrix)
+                    ? MaterialLines[matrix].Childs.FirstOrDefault(p => Number(p.FieldDictionary["U_LineNum"].Value) == binding.U_BaseLine) : null;
+                double boundResult = bound == null ? 0 : Number(bound.FieldDictionary["U_Result"].Value);
+                double result = bound != null ? boundResult * binding.U_Ratio : Text(operation, "U_IgnoreYield") == "Y" ? U_Quantity : U_TotalQty;
+                operation.FieldDictionary["U_Result"].Value = result;
+                var lines = resources.Where(p => p.U_RtgOprCode == operation.U_RtgOprCode && p.U_OprCode == operation.U_OprCode).ToList();
+                int sharing = lines.Count(p => (Text(p, "U_RscType") == "M" || Text(p, "U_RscType") == "S") && p.U_BaseRscLine == 0);
+                int machines = Math.Max(1, lines.Count(p => Text(p, "U_RscType") == "M"));
+                foreach (ManufacturingOrderRoutingOperationResources line in lines)
+                {
+                    line.FieldDictionary["U_PlannedQty"].Value = resources.Any(p => p.U_BaseRscLine == line.U_LineNum) ? 0
+                        : Text(line, "U_RscType") == "L" ? result : sharing == 0 ? 0 : result / sharing;
+                    line.U_Qty = (bound != null ? boundResult : U_Quantity) / machines;
+                    ResourceEffort effort = line.CalculateResurceEffort(line.U_Qty);
+                    line.U_QueueTotal = TimeSpan.FromSeconds(BillOfMaterial.FixedSeconds(Text(line, "U_QueueRate"), line.U_QueueTime));
+                    line.U_SetupTotal = effort.SetupTime;
+                    line.U_RunTotal = effort.RunTime;
+                    line.U_StockTotal = TimeSpan.FromSeconds(BillOfMaterial.FixedSeconds(Text(line, "U_StockRate"), line.U_StockTime));
+                }
+            }
+        }
+
+        // The material lines' matrices by the item type of an operation's binding (U_ItemType of DORBEFEN_MOR14).
+        private static readonly Dictionary<string, string> BoundMatrices = new Dictionary<string, string> { { "IT", "Items" }, { "CP", "CoProducts" }, { "SC", "Scraps" }, { "PH", "Phantoms" } };
+
+        private static string Text(ChildBeans line, string field)
+        {
+            return Convert.ToString(FieldValueConverter.ToDatabase(line.FieldDictionary[field].Value));
+        }
+
+        private static double Number(object value)
+        {
+            return value == null || value as string == string.Empty ? 0d : Convert.ToDouble(value, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
         /// The unsaved orders for the order's semi-products (an item line whose item revision has a bill of
         /// materials), in order, each followed by its own (with lowerLevels). Each is made from the line's bill for
         /// the line's planned quantity times baseQuantity, in the line's warehouse (else the order's), with the
