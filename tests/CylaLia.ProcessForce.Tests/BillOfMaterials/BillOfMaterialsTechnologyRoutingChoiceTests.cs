@@ -100,6 +100,41 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
             }
         }
 
+        /// <summary>
+        /// The bill saved holds its resource lines' time totals (seconds) by their rate units; a per-piece run time for
+        /// the batch size (1) shared by the operation's default machines, a labour line's not shared.
+        /// </summary>
+        [Fact]
+        public void TheBillSavedHoldsItsResourcesTimeTotals()
+        {
+            const string database = "sbo_test_bomt_rsctotals";
+            var company = FreshDatabase.Make(database, "BillOfMaterials", "Routings", "Operations", "Resources");
+            try
+            {
+                Insert(database, @"INSERT INTO ""@DORBEFEN_ORTG"" (""Code"", ""Name"", ""U_RtgCode"") VALUES ('RTG', 'RTG', 'RTG');
+                    INSERT INTO ""@DORBEFEN_RTG1"" (""Code"", ""LineId"", ""U_RtgCode"", ""U_RtgOprCode"", ""U_OprCode"") VALUES ('RTG', 1, 'RTG', 1, 'BAKE');
+                    INSERT INTO ""@DORBEFEN_RTG3"" (""Code"", ""LineId"", ""U_RtgCode"", ""U_RtgOprCode"", ""U_RtgOprRscCode"", ""U_RscCode"", ""U_RscType"", ""U_IsDefault"",
+                        ""U_QueueTime"", ""U_QueueRate"", ""U_SetupTime"", ""U_SetupRate"", ""U_RunTime"", ""U_RunRate"", ""U_StockTime"", ""U_StockRate"") VALUES
+                    ('RTG', 1, 'RTG', 1, 1, 'OVEN1', 'M', 'Y', 5, 'FM', 1, 'FH', 2, 'MPP', 30, 'FS'), ('RTG', 2, 'RTG', 1, 2, 'OVEN2', 'M', 'Y', 0, 'FM', 0, 'FM', 3, 'PPM', 0, 'FM'),
+                    ('RTG', 3, 'RTG', 1, 3, 'BAKER', 'L', 'N', 0, 'FM', 0, 'FM', 4, 'MPP', 0, 'FM')");
+                var user = new ClientUser();
+                string form = user.Open("DORBEFEN_81");
+                user.Do("menu", "1282", form);
+                user.Do("set", form, "7", "BOMT-TOT");
+                user.Do("rclick", form, "Routings");
+                user.Do("menu", "1292");
+                user.Do("choose", form, "Routings", "rtCodCol", "1", "RTG");
+                user.Do("press", form, "1");
+
+                Assert.Equal("OVEN1 300 3600 60 30 | OVEN2 0 0 10 0 | BAKER 0 0 240 0", ClientUser.Rows(company,
+                    @"SELECT ""U_RscCode"", ""U_QueueTotal"", ""U_SetupTotal"", ""U_RunTotal"", ""U_StockTotal"" FROM ""@DORBEFEN_BOM16"" ORDER BY ""LineId"""));
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+
         /// <summary>An operation chosen on a line of the operations grid takes the place of that line's operation.</summary>
         [Fact]
         public void AnOperationChosenOnTheOperationsGridReplacesThatLinesOperation()
