@@ -106,7 +106,10 @@ namespace CylaLia.ProcessForce.API.Core
             FieldChanged();
         }
 
-        /// <summary>Fills the fields the object works out from its others, before its screen or the API saves it; none by default.</summary>
+        /// <summary>
+        /// Fills the fields the object works out from its others, before its screen saves it or the API adds it (an update through
+        /// the API keeps what its caller wrote, e.g. the scheduling board's times); none by default.
+        /// </summary>
         protected virtual void BeforeSave()
         {
         }
@@ -178,7 +181,6 @@ namespace CylaLia.ProcessForce.API.Core
             return Run(() =>
             {
                 var service = new UDOService(Token, UDOCode);
-                BeforeSave();
                 GeneralData data = service.GetByParams(service.NewParams(KeyName, KeyValue));
                 Write(FieldDictionary, data, false);
                 foreach (ChildBeans child in childOrder)
