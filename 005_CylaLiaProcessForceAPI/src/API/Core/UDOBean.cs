@@ -106,6 +106,14 @@ namespace CylaLia.ProcessForce.API.Core
             FieldChanged();
         }
 
+        /// <summary>
+        /// Fills the fields the object works out from its others, before its screen saves it or the API adds it (an update through
+        /// the API keeps what its caller wrote, e.g. the scheduling board's times); none by default.
+        /// </summary>
+        protected virtual void BeforeSave()
+        {
+        }
+
         private object KeyValue
         {
             get { return FieldDictionary[KeyName].Value; }
@@ -151,6 +159,7 @@ namespace CylaLia.ProcessForce.API.Core
                 {
                     FieldDictionary["Code"].Value = new CylaLia.Core.DI.Tools.CodeGenerator(TableName).GenerateCode(Token);
                 }
+                BeforeSave();
                 GeneralData data = service.NewData();
                 Write(FieldDictionary, data, true);
                 foreach (ChildBeans child in childOrder)
