@@ -1302,10 +1302,10 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
             };
         }
 
-        // Y in U_HasCycles (an empty field would read as the enumeration's first member, Yes)
+        // Y in U_HasCycles (an empty field holds no value, where Get would read the enumeration's first member, Yes)
         private bool HasCycles
         {
-            get { return FieldDictionary.ContainsKey("U_HasCycles") && Convert.ToString(FieldDictionary["U_HasCycles"].Value) == "Y"; }
+            get { return FieldDictionary.ContainsKey("U_HasCycles") && Equals((object)FieldDictionary["U_HasCycles"].Value, YesNoType.Yes); }
         }
 
         private static TimeSpan ComputeTimeSpan(RateType rateType, double timeValue, double quantity, bool hasCycles, double cycleCapacity, int numberOfResources)
