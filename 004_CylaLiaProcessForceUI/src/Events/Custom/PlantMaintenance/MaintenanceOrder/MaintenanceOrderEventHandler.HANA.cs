@@ -28,7 +28,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
             if (((IUDOBean)doc).GetByKey(docId) != 0)
                 return;
 
+            var lastRouteMOLineNum = (from x in udo.RouteMaintenanceOrders select x.U_LineNum).Max();
             ((IUDOChildBean)udo.RouteMaintenanceOrders).SetCurrentLine(routeRowNo);
+            // A route line not yet saved has no number: it takes the next one now, which the save
+            // keeps, so the task, material and tool rows below point to it after a Find too.
+            if (udo.RouteMaintenanceOrders.U_LineNum == 0)
+                ((ChildBeans)udo.RouteMaintenanceOrders).FieldDictionary["LineId"].Value = lastRouteMOLineNum + 1;
             // The new sequence is placed after the highest existing one. For example, route
             // sequences 10, 20 and 30 give 40.
             udo.RouteMaintenanceOrders.U_Sequence = (from x in udo.RouteMaintenanceOrders

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using CylaLia.Core.DI.Database;
 using CylaLia.Core.DI.Tools;
 using CylaLia.ProcessForce.API.Core;
@@ -17,7 +18,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
         /// Refills the CurrMat grid for the route step whose number is held in the RTempMO user
         /// data source. In add mode, grid edits for the step shown last are first written back into
         /// the document's route material lines, and the grid is then rebuilt from the document.
-        /// Otherwise the grid shows the materials of the maintenance order linked to the step. With
+        /// Otherwise the grid shows the materials of the maintenance order linked to the step, if any. With
         /// loadFromMatrix set to false, current matrix edits are not flushed before reading.
         /// </summary>
         internal static void LoadRouteMaterials(SAPbouiCOM.Form form, bool loadFromMatrix = true)
@@ -65,7 +66,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     }
                     IMaintenanceOrder document = UdoFactoryClass.CreateDocument("", ObjectTypes.ptk_MaintenanceOrder);
                     (document as UIUDOBean).LoadFromForm(form);
-                    if (isAdd) {
+                    // A step that names no order shows its own lines, as in add mode.
+                    if (isAdd || !document.RouteMaintenanceOrders.Any(x => x.U_LineNum == mainLine && !string.IsNullOrWhiteSpace(x.U_MO))) {
                         if (routeMaterialRows.Count > 0) {
                             // The first grid row's MainLineNo tells which step the grid was
                             // showing, which may differ from the newly selected step. The rows are
@@ -182,14 +184,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                             lastItemCode = routeMaterialDataTable.GetValue("ItemCode", routeMaterialRows.Count - 1);
                         }
                         if (routeMaterialRows.Count == 0||!string.IsNullOrEmpty(lastItemCode)) {
-                            // The entry row is bound to the document's last line, which is
-                            // assigned to the selected step.
+                            // The entry row is bound to the document's last line and shows the
+                            // selected step (the line takes it when filled, so no blank line is saved).
                             document.RouteMaterials.SetCurrentLine(document.RouteMaterials.Count - 1);
-                            document.RouteMaterials.U_MainOrderLineNo = mainLine;
                             routeMaterialRows.Add();
                             var count = routeMaterialRows.Count - 1;
                             routeMaterialDataTable.SetValue("LineNo", count, document.RouteMaterials.U_LineNum);
-                            routeMaterialDataTable.SetValue("MainLineNo", count, document.RouteMaterials.U_MainOrderLineNo);
+                            routeMaterialDataTable.SetValue("MainLineNo", count, mainLine);
                         }
                     }
                     else

@@ -5,6 +5,7 @@ using CylaLia.ProcessForce.API.Core;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using CylaLia.Core.DI.Tools;
 using SapFactory = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass;
 using SapObjectType = CylaLia.ProcessForce.API.Core.ObjectTypes;
@@ -32,7 +33,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 SAPbouiCOM.UserDataSource usRTempMO = oUserDataSources.Item("RTempMO");
                 try
                 {
-                    // Only add mode edits the order's own RouteTools; other modes show a read-only
+                    // Only add mode edits the order's own RouteTools; other modes show them, or a read-only
                     // copy from the linked maintenance order.
                     bool adding = form.Mode == SAPbouiCOM.BoFormMode.fm_ADD_MODE;
                     //------------------------------------------------
@@ -65,7 +66,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                         (IMaintenanceOrder)SapFactory.CreateDocument("", SapObjectType.MaintenanceOrder);
                     (document as UIUDOBean).LoadFromForm(form);
 
-                    if (adding)
+                    // An order line that names no order shows its own tools, as in add mode.
+                    if (adding || !document.RouteMaintenanceOrders.Any(x => x.U_LineNum == requestedLineNo && !string.IsNullOrWhiteSpace(x.U_MO)))
                     {
                         if (oRows.Count > 0)
                         {
@@ -204,15 +206,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                         // rows.
                         if (oRows.Count == 0 || !string.IsNullOrEmpty(itemCode))
                         {
-                            // The last document line is taken as the spare empty line; it is
-                            // tagged with the requested order line so that filling it in the grid
-                            // binds it to that line.
+                            // The last document line is taken as the spare empty line; its grid
+                            // row shows the requested order line, which the line takes when filled
+                            // in the grid (so no blank line is saved).
                             document.RouteTools.SetCurrentLine(document.RouteTools.Count - 1); //for an extra empty row.
-                            document.RouteTools.U_MainOrderLineNo = requestedLineNo;
                             oRows.Add();
                             int currRow = oRows.Count - 1;
                             oDataTable.SetValue("LineNo", currRow, document.RouteTools.U_LineNum);
-                            oDataTable.SetValue("MainLineNo", currRow, document.RouteTools.U_MainOrderLineNo);
+                            oDataTable.SetValue("MainLineNo", currRow, requestedLineNo);
                         }
                     }
                     else

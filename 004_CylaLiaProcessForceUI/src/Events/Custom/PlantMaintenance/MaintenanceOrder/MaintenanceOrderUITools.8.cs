@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
         /// Rebuilds the route-task grid for one route line. A negative row number empties the grid.
         /// In add mode, grid edits to the previously shown line are first written back into the
         /// order's route tasks before the grid is rebuilt from them; otherwise the tasks are read
-        /// from the maintenance order the route line references.
+        /// from the maintenance order the route line references, if it names one.
         /// </summary>
         [Log(AttributeTargetMemberAttributes = MulticastAttributes.Internal | MulticastAttributes.Static)]
         internal static void LoadRouteTasks(Form form, int maintenanceOrderUdoRowNo, bool loadFromMatrix = true)
@@ -61,8 +61,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     string routeMaintenanceOrderCode = maintenanceOrder.RouteMaintenanceOrders.U_Code;
                     string routeMaintenanceOrderNumber = maintenanceOrder.RouteMaintenanceOrders.U_MO;
 
-                    //Add Mode : restore current selection
-                    if (isAddMode)
+                    //Add Mode : restore current selection; a route line that names no order shows its own tasks
+                    if (isAddMode || string.IsNullOrWhiteSpace(routeMaintenanceOrderNumber))
                     {
                         if (rows.Count > 0)
                         {
@@ -176,14 +176,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                         // and only when the route line has a code.
                         if ((rows.Count == 0 || !string.IsNullOrEmpty(lastTaskCode)) && !string.IsNullOrEmpty(routeMaintenanceOrderCode))
                         {
-                            // The spare last route-task line is tied to the selected route line so
-                            // that input typed into the empty row is written back to it.
+                            // The spare row shows the selected route line, which input typed into
+                            // it is written back to (the line itself stays empty until then).
                             maintenanceOrder.RouteTasks.SetCurrentLine(maintenanceOrder.RouteTasks.Count-1);
-                            maintenanceOrder.RouteTasks.U_MainOrderLineNo = routeMaintenanceOrderLineNumber;
                             rows.Add(1);
                             int row = rows.Count - 1;
                             dataTable.SetValue("TaskLineNo", row, maintenanceOrder.RouteTasks.U_LineNum);
-                            dataTable.SetValue("MainLineNo", row, maintenanceOrder.RouteTasks.U_MainOrderLineNo);
+                            dataTable.SetValue("MainLineNo", row, routeMaintenanceOrderLineNumber);
                         }
 
 
