@@ -1,0 +1,54 @@
+using CylaLia.ProcessForce.Tests.API;
+using SAPbobsCOM;
+using Xunit;
+
+namespace CylaLia.ProcessForce.Tests.PlantMaintenance
+{
+    /// <summary>
+    /// The maintenance order screen (menu DORBEFEN_MainOrd): a route line given a template takes the template's
+    /// task, material and tool, which the add saves under the route line, an update keeps, and the route line's
+    /// row press shows again after Find.
+    /// </summary>
+    public class MaintenanceOrderRouteTemplateTests
+    {
+        [Fact]
+        public void ARouteLineKeepsItsTemplatesTaskMaterialAndTool()
+        {
+            Company company = FreshDatabase.Make("sbo_test_pm_moroute", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.MaintenanceOrderTemplate",
+                "PlantMaintenance.Priority");
+            var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+            rs.DoQuery("INSERT INTO \"@DORBEFEN_OMOT\" (\"Code\", \"Name\", \"DocEntry\", \"U_JobScope\") VALUES ('MOT1', 'MOT1', 1, 'Monthly check')");
+            rs.DoQuery("INSERT INTO \"@DORBEFEN_MOT1\" (\"Code\", \"LineId\", \"U_Sequence\", \"U_TaskCode\") VALUES ('MOT1', 1, 10, 'T1')");
+            rs.DoQuery("INSERT INTO \"@DORBEFEN_MOT3\" (\"Code\", \"LineId\", \"U_ItemCode\", \"U_Quantity\") VALUES ('MOT1', 1, 'RM1', 3)");
+            rs.DoQuery("INSERT INTO \"@DORBEFEN_MOT4\" (\"Code\", \"LineId\", \"U_ItemCode\", \"U_Quantity\") VALUES ('MOT1', 1, 'TL1', 1)");
+            var user = new ClientUser();
+            string order = user.Open("DORBEFEN_MainOrd");
+            user.Do("set", order, "JobScpTbx", "Route job");
+            user.Do("rclick", order, "DORBEFEN_MTR8");
+            user.Do("menu", "1292");
+            user.Do("choose", order, "DORBEFEN_MTR8", "TemplCode", "1", "MOT1");
+            string selector = user.Application.Forms.ActiveForm.UniqueID;
+            user.Do("press", selector, "grid", "0");
+            user.Do("press", selector, "selectBtn");
+            user.Do("press", order, "DORBEFEN_MTR8", "1");
+            user.Do("press", order, "1");
+            user.Do("menu", "1281");
+            user.Do("set", order, "DocNumTbx", "1");
+            user.Do("press", order, "1");
+            user.Do("set", order, "JobScpTbx", "Route job 2");
+            user.Do("press", order, "1");
+            user.Do("menu", "1281");
+            user.Do("set", order, "DocNumTbx", "1");
+            user.Do("press", order, "1");
+            user.Do("press", order, "DORBEFEN_MTR8", "1");
+
+            Assert.Equal("1 T1 RM1 TL1", ClientUser.Rows(company, "SELECT r.\"LineId\", t.\"U_TaskCode\", m.\"U_ItemCode\", o.\"U_ItemCode\" FROM \"@DORBEFEN_MTR8\" r " +
+                "JOIN \"@DORBEFEN_MTR9\" t ON t.\"DocEntry\" = r.\"DocEntry\" AND t.\"U_MainOrderLineNo\" = r.\"LineId\" " +
+                "JOIN \"@DORBEFEN_MTR11\" m ON m.\"DocEntry\" = r.\"DocEntry\" AND m.\"U_MainOrderLineNo\" = r.\"LineId\" " +
+                "JOIN \"@DORBEFEN_MTR12\" o ON o.\"DocEntry\" = r.\"DocEntry\" AND o.\"U_MainOrderLineNo\" = r.\"LineId\""));
+            var tasks = (SAPbouiCOM.Matrix)user.Form("DORBEFEN_MainOrd").Items.Item("RouteTasks").Specific;
+            Assert.Equal("T1", tasks.Columns.Item("TaskCode").Cells.Item(1).Specific.Value);
+            user.Form("DORBEFEN_MainOrd").Close();
+        }
+    }
+}
