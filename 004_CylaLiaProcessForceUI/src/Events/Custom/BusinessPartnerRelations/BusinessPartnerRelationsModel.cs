@@ -241,6 +241,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BusinessPartnerRelations
                     }
                 });
 
+                // The empty line kept for input is no relation, so it is not handed back to be saved.
+                foreach (int pos in Lines.Where(line => String.IsNullOrWhiteSpace(line.U_CardCode)).Select(line => ((ChildBeans)(object)line).CurrentPos).OrderByDescending(pos => pos).ToList())
+                {
+                    Lines.DelRowAtPos(pos);
+                }
                 ((object)Udo as UIUDOBean).LoadToForm(ConnectionHolder.Application.Forms.Item(_parentForm.UniqueID));
             }
             catch (Exception ex)

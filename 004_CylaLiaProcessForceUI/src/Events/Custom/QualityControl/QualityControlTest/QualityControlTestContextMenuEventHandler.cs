@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Tools;
 using CylaLia.Core.Exceptions;
@@ -33,6 +34,20 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
     [EnableEvent("DORBEFEN_QCTest")]
     class QualityControlTestContextMenuEventHandler : ApplicationContextMenuEvent
     {
+        /// <summary>
+        /// The number of the line at the position; a line not numbered yet (on a test not yet added) takes
+        /// the next one of its table now, as the add would give it, so its partners are kept under it.
+        /// </summary>
+        private static int LineNumber(IUDOChildBean lines, int pos)
+        {
+            Func<object, int> number = l => int.TryParse(Convert.ToString(((ChildBeans)l).FieldDictionary["U_LineNum"].Value), out int n) ? n : 0;
+            int next = ((IEnumerable<object>)lines).Max(number) + 1;
+            lines.SetCurrentLine(pos);
+            if (number(lines) == 0)
+                lines.U_LineNum = next;
+            return lines.U_LineNum;
+        }
+
         public override void OnMenuClickBefore(ref PMenuEvent menuEvent, bool BubbleEvent)
         {
             // Only the multiple test results entry is handled before the click; all other menus
@@ -146,13 +161,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                             // Matrix rows are 1-based while SetCurrentLine is 0-based, so row 3
                             // selects line index 2.
                             document.TestResults.SetCurrentLine(line - 1);
-                            manager = new BusinessPartnerRelationsThirdLevelModel<IQualityControlTest2, IBusinessPartnerRelationsThridLevel>(menuEvent.CurrentForm, ObjectTypes.DORBEFEN_QCT, document.TestResultBusinessPartnerRelations, document.TestResults.U_LineNum);
+                            manager = new BusinessPartnerRelationsThirdLevelModel<IQualityControlTest2, IBusinessPartnerRelationsThridLevel>(menuEvent.CurrentForm, ObjectTypes.DORBEFEN_QCT, document.TestResultBusinessPartnerRelations, LineNumber(document.TestResults, line - 1));
                             manager.Initialize(new List<string> { "DORBEFEN_QCT11" });
                         }
                         else
                         {
                             document.ItemProperties.SetCurrentLine(line - 1);
-                            manager = new BusinessPartnerRelationsThirdLevelModel<IQualityControlTest2, IBusinessPartnerRelationsThridLevel>(menuEvent.CurrentForm, ObjectTypes.DORBEFEN_QCT, document.ItemPropertyBusinessPartnerRelations, document.ItemProperties.U_LineNum);
+                            manager = new BusinessPartnerRelationsThirdLevelModel<IQualityControlTest2, IBusinessPartnerRelationsThridLevel>(menuEvent.CurrentForm, ObjectTypes.DORBEFEN_QCT, document.ItemPropertyBusinessPartnerRelations, LineNumber(document.ItemProperties, line - 1));
                             manager.Initialize(new List<string> { "DORBEFEN_QCT10" });
                         }
 
