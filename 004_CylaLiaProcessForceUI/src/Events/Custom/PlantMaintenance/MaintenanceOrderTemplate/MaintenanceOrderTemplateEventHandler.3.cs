@@ -33,6 +33,55 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
     [EnableEvent("DORBEFEN_MainOrdTmp")]
     internal partial class MaintenanceOrderTemplateEventHandler : ApplicationItemEvent
     {
+        /// <summary>
+        /// As on the maintenance order: a press in a grid of lines the template keeps in data tables takes
+        /// the grids into the template (Add or Update mode); a task, route template or route task row shows
+        /// its checklist, route tasks or route checklist.
+        /// </summary>
+        public override void OnItemPressedAfter(string FormUID, ref PItemEvent itemEvent)
+        {
+            SAPbouiCOM.Form form = itemEvent.CurrentForm;
+            try
+            {
+                if (form.Mode == SAPbouiCOM.BoFormMode.fm_UPDATE_MODE || form.Mode == SAPbouiCOM.BoFormMode.fm_ADD_MODE)
+                {
+                    switch (itemEvent.ItemUID)
+                    {
+                        case "CheckMtx":
+                        case "RouteTasks":
+                        case "RouteCheck":
+                            MaintenanceOrderTemplateUITools.UpdateUdoFromVirtualGrids(form);
+                            break;
+                        case "CurrMat":
+                            MaintenanceOrderTemplateUITools.LoadRouteMaterials(form, true);
+                            break;
+                        case "CurrTools":
+                            MaintenanceOrderTemplateUITools.LoadRouteTools(form, true);
+                            break;
+                    }
+                }
+                if (itemEvent.Row < 1)
+                    return;
+                if (itemEvent.ItemUID == "DORBEFEN_MOT1")
+                {
+                    MaintenanceOrderTemplateUITools.LoadChecklist(form, itemEvent.Row - 1, true);
+                }
+                else if (itemEvent.ItemUID == "DORBEFEN_MOT6")
+                {
+                    MaintenanceOrderTemplateUITools.LoadRouteTasks(form, itemEvent.Row - 1, true);
+                    MaintenanceOrderTemplateUITools.LoadRouteChecklist(form, -1, true);
+                }
+                else if (itemEvent.ItemUID == "RouteTasks" && itemEvent.ColUID == "RowNo")
+                {
+                    MaintenanceOrderTemplateUITools.LoadRouteChecklist(form, MaintenanceOrderTemplateUITools.GetRouteTasksUdoRowNumFromRouteTaskMatrix(form, itemEvent.Row), true);
+                }
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
+            }
+        }
+
         private void OpenMOTemplatesDataSelector(string formUID, string cflUid, int rowNo, string initialValue)
         {
             try

@@ -62,7 +62,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 }
 
                 IMaintenanceOrderTemplate maintenance = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrderTemplate);
-                (maintenance as UIUDOBean).LoadFromForm(form);
+                (maintenance as UIUDOBean).LoadFromForm(form, loadFromMatrix);
 
                 if (rows.Count > 0)
                 {
@@ -195,8 +195,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 // grid always ends with one blank row and never with two.
                 if (rows.Count == 0 || !string.IsNullOrEmpty(lastItemCode))
                 {
-                    maintenance.RouteMaterials.SetCurrentLine(maintenance.RouteMaterials.Count - 1);
-                    // The document's last line is tagged with the selected template line, so an
+                    SetEntryLine(maintenance.RouteMaterials);
+                    // The document's entry line is tagged with the selected template line, so an
                     // entry typed into the blank row is later saved under that template line.
                     maintenance.RouteMaterials.U_TemplateLineNo = tempLineNo;
                     rows.Add();

@@ -56,7 +56,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     matrix.FlushToDataSource();
                 }
                 IMaintenanceOrderTemplate currentTemplate = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrderTemplate);
-                (currentTemplate as UIUDOBean).LoadFromForm(form);
+                (currentTemplate as UIUDOBean).LoadFromForm(form, loadFromMatrix);
 
                 var rowCount = rows.Count;
                 if (rowCount > 0)
@@ -185,7 +185,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 {
                     // The blank row takes its LineNo from the last route tool. That tool is tagged
                     // with the current template line so that a later write-back can match it.
-                    currentTemplate.RouteTools.SetCurrentLine(currentTemplate.RouteTools.Count - 1);
+                    SetEntryLine(currentTemplate.RouteTools);
                     currentTemplate.RouteTools.U_TemplateLineNo = currentTemplateNo;
                     rows.Add(1);
                     var newLineIndex = rows.Count - 1;

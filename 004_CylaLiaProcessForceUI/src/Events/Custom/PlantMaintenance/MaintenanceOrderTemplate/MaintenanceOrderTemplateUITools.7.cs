@@ -74,7 +74,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
 
 
                     IMaintenanceOrderTemplate document = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrderTemplate);
-                    ((UIUDOBean)document).LoadFromForm(form);
+                    ((UIUDOBean)document).LoadFromForm(form, loadFromMatrix);
 
 
 
@@ -339,8 +339,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                         // A task without a task code gets no blank row.
                         if (!string.IsNullOrEmpty(currTaskCode))
                         {
+                            // The opened task keeps its number (a new one takes it now).
+                            document.Tasks.SetCurrentLine(taskUdoRowNum);
+                            currTaskLineNum = LineNumber(document.Tasks);
                             //Sets current line after the last element in the UDO list
-                            document.Checklists.SetCurrentLine(document.Checklists.Count - 1);
+                            SetEntryLine(document.Checklists);
 
                             // Binds the blank line to the opened task, so a check entered there is
                             // saved under it on the next call.

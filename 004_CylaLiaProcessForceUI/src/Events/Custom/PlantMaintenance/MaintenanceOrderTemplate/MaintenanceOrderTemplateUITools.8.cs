@@ -55,7 +55,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 }
 
                 IMaintenanceOrderTemplate order = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrderTemplate);
-                (order as UIUDOBean).LoadFromForm(form);
+                (order as UIUDOBean).LoadFromForm(form, loadFromMatrix);
                 order.RouteTemplates.SetCurrentLine(templatesUdoRowNum);
                 var templateLineNum = order.RouteTemplates.U_LineNum;
                 var templateTempalteCode = order.RouteTemplates.U_TemplateCode;
@@ -161,7 +161,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     // against, so no entry row is added.
                     if (!string.IsNullOrEmpty(templateTempalteCode))
                     {
-                        order.RouteTasks.SetCurrentLine(order.RouteTasks.Count - 1);
+                        // The selected template line keeps its number (a new one takes it now).
+                        order.RouteTemplates.SetCurrentLine(templatesUdoRowNum);
+                        templateLineNum = LineNumber(order.RouteTemplates);
+                        SetEntryLine(order.RouteTasks);
                         order.RouteTasks.U_TemplateLineNo = templateLineNum;
                         dataRows.Add();
                         int lastRowIndex = dataRows.Count - 1;

@@ -56,7 +56,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
 
                 IMaintenanceOrderTemplate maintenanceOrderTemplate = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrderTemplate);
 
-                (maintenanceOrderTemplate as UIUDOBean).LoadFromForm(form);
+                (maintenanceOrderTemplate as UIUDOBean).LoadFromForm(form, loadFromMatrix);
 
                 (maintenanceOrderTemplate as API.Documents.PlantMaintenance.MaintenanceOrderTemplate.MaintenanceOrderTemplate).UpdateChecklistDataSources(true);
 
@@ -293,7 +293,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     // No entry line is added for a task without a task code.
                     if (!String.IsNullOrEmpty(routeTaskCode))
                     {
-                        maintenanceOrderTemplate.RouteChecklists.SetCurrentLine(maintenanceOrderTemplate.RouteChecklists.Count - 1);
+                        SetEntryLine(maintenanceOrderTemplate.RouteChecklists);
                         // The trailing bean row is tied to the selected task so that its line
                         // number can be matched when the grid is written back. It gets no RowNo,
                         // and only its LineNo and TaskLineNo are filled.

@@ -9,6 +9,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
     /// </summary>
     public enum CheckpointType
     {
+        // No type (an empty U_Type), as a line typed on a screen without one is saved.
+        [DatabaseValue("")]
         None,
         [DatabaseValue("CI")]
         Activity,
@@ -122,6 +124,8 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common
     /// <summary>Where a follow-up of a checkpoint comes from (U_SourceFollowUp).</summary>
     public enum FollowUpSource
     {
+        // No source (an empty U_SourceFollowUp), as a line typed on a screen without one is saved.
+        [DatabaseValue("")]
         None,
         General,
         Inspection,

@@ -32,6 +32,27 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrderTe
             routeTools = RegisterChild(new RouteTool(this), "RouteTools");
         }
 
+        /// <summary>
+        /// A checklist, route task or route checklist line without its code and a route material or tool line without
+        /// its item (the lines the screen's grids keep to enter one in) are not saved.
+        /// </summary>
+        protected override bool Validate()
+        {
+            DropEmpty(checklists, p => p.U_CheckCode);
+            DropEmpty(routeTasks, p => p.U_TaskCode);
+            DropEmpty(routeChecklists, p => p.U_CheckCode);
+            DropEmpty(routeMaterials, p => p.U_ItemCode);
+            DropEmpty(routeTools, p => p.U_ItemCode);
+            return true;
+        }
+
+        private static void DropEmpty<T>(ChildBeans<T> lines, Func<T, string> key) where T : class
+        {
+            for (int i = lines.Count - 1; i >= 0; i--)
+                if (string.IsNullOrEmpty(key((T)(object)lines.Childs[i])))
+                    lines.DelRowAtPos(i);
+        }
+
         public override string UDOCode
         {
             get { return "DORBEFEN_MainOrdTmp"; }
