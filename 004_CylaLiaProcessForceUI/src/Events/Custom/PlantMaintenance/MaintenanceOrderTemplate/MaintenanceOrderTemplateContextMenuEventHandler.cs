@@ -188,6 +188,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
             try
             {
                 form.Freeze(true);
+                // What is typed in the grids is taken into the template first, as a press in them takes it.
+                MaintenanceOrderTemplateUITools.UpdateUdoFromVirtualGrids(form);
                 int cMatrixRowId = MatrixContextMenuManager.GetMatrixRowNo(menuEvent);
                 // Both positions are looked up from the matrix before the document is rebuilt,
                 // while the clicked row still matches the form.
@@ -196,7 +198,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 try
                 {
                     IMaintenanceOrderTemplate moTemplateDocument = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintenanceOrderTemplate);
-                    (moTemplateDocument as API.Core.UIUDOBean).LoadFromForm(form);
+                    (moTemplateDocument as API.Core.UIUDOBean).LoadFromForm(form, true);
                     moTemplateDocument.Checklists.SetCurrentLine(rowNumInUdoClDocument);
                     // orgCheckPoint is the same line object as Checklists, so after AddRowAtPos
                     // the assignments below land on the newly inserted line.
@@ -225,6 +227,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     dataCheckpoint.MainOrderPriority = orgCheckPoint.U_MainOrderPriority;
 
                     moTemplateDocument.Checklists.AddRowAtPos(rowNumInUdoClDocument);
+                    MaintenanceOrderTemplateUITools.LineNumber(moTemplateDocument.Checklists);
 
                     // Copying U_TaskLineNum keeps the new point under the same task as the row it
                     // was cloned from.
@@ -366,6 +369,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
             try
             {
                 form.Freeze(true);
+                // What is typed in the grids is taken into the template first, as a press in them takes it.
+                MaintenanceOrderTemplateUITools.UpdateUdoFromVirtualGrids(form);
                 int cMatrixRowId = MatrixContextMenuManager.GetMatrixRowNo(menuEvent);
                 int rowNumInUdoRtDocument;
 
@@ -377,7 +382,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 try
                 {
                     IMaintenanceOrderTemplate moTemplateDocument = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintenanceOrderTemplate);
-                    (moTemplateDocument as API.Core.UIUDOBean).LoadFromForm(form);
+                    (moTemplateDocument as API.Core.UIUDOBean).LoadFromForm(form, true);
 
                     moTemplateDocument.RouteTasks.SetCurrentLine(rowNumInUdoRtDocument);
 
@@ -391,6 +396,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     int bufferPeopleRequired = moTemplateDocument.RouteTasks.U_PeopleRequired;
 
                     moTemplateDocument.RouteTasks.AddRowAtPos(rowNumInUdoRtDocument);
+                    MaintenanceOrderTemplateUITools.LineNumber(moTemplateDocument.RouteTasks);
                     // Copying U_TemplateLineNo keeps the new task linked to the same route
                     // template.
                     moTemplateDocument.RouteTasks.U_TemplateLineNo = bufferTemplateLineNo;
@@ -487,6 +493,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
             try
             {
                 form.Freeze(true);
+                // What is typed in the grids is taken into the template first, as a press in them takes it.
+                MaintenanceOrderTemplateUITools.UpdateUdoFromVirtualGrids(form);
                 int cMatrixRowId = MatrixContextMenuManager.GetMatrixRowNo(menuEvent);
                 int rowNumInUdoClmDocument;
 
@@ -498,7 +506,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 try
                 {
                     IMaintenanceOrderTemplate moTemplateDocument = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintenanceOrderTemplate);
-                    (moTemplateDocument as API.Core.UIUDOBean).LoadFromForm(form);
+                    (moTemplateDocument as API.Core.UIUDOBean).LoadFromForm(form, true);
 
                     // The source line is read before AddRowAtPos, which moves the current line to
                     // the inserted row.
@@ -526,6 +534,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     dataCheckpoint.MainOrderPriority = moTemplateDocument.RouteChecklists.U_MainOrderPriority;
 
                     moTemplateDocument.RouteChecklists.AddRowAtPos(rowNumInUdoClmDocument);
+                    MaintenanceOrderTemplateUITools.LineNumber(moTemplateDocument.RouteChecklists);
 
                     // Copying the route task line number keeps the new point under the same route
                     // task.
@@ -654,13 +663,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
             try
             {
                 form.Freeze(true);
+                // What is typed in the grids is taken into the template first, as a press in them takes it.
+                MaintenanceOrderTemplateUITools.LoadRouteTools(form, true);
                 int cMatrixRowId = MatrixContextMenuManager.GetMatrixRowNo(menuEvent);
                 int UdoRouteToolsRowNum = MaintenanceOrderTemplateUITools.GetRouteToolsUdoRowNum(form, cMatrixRowId);
 
                 try
                 {
                     IMaintenanceOrderTemplate moTemplateDocument = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintenanceOrderTemplate);
-                    (moTemplateDocument as API.Core.UIUDOBean).LoadFromForm(form);
+                    (moTemplateDocument as API.Core.UIUDOBean).LoadFromForm(form, true);
 
                     moTemplateDocument.RouteTools.SetCurrentLine(UdoRouteToolsRowNum);
 
@@ -675,6 +686,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     string bufferDescription = moTemplateDocument.RouteTools.U_Description;
 
                     moTemplateDocument.RouteTools.AddRowAtPos(UdoRouteToolsRowNum);
+                    MaintenanceOrderTemplateUITools.LineNumber(moTemplateDocument.RouteTools);
                     // CurrTools is the same line object as RouteTools, now on the inserted row.
                     RouteTool CurrTools = moTemplateDocument.RouteTools as RouteTool;
                     CurrTools.U_TemplateLineNo = bufferTemplateLineNo;
@@ -745,13 +757,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
             try
             {
                 form.Freeze(true);
+                // What is typed in the grids is taken into the template first, as a press in them takes it.
+                MaintenanceOrderTemplateUITools.LoadRouteMaterials(form, true);
                 int cMatrixRowId = MatrixContextMenuManager.GetMatrixRowNo(menuEvent);
                 int UdoRouteMaterialsRowNum = MaintenanceOrderTemplateUITools.GetRouteMaterialsUdoRowNum(form, cMatrixRowId);
 
                 try
                 {
                     IMaintenanceOrderTemplate moTemplateDocument = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintenanceOrderTemplate);
-                    (moTemplateDocument as API.Core.UIUDOBean).LoadFromForm(form);
+                    (moTemplateDocument as API.Core.UIUDOBean).LoadFromForm(form, true);
 
                     moTemplateDocument.RouteMaterials.SetCurrentLine(UdoRouteMaterialsRowNum);
 
@@ -766,6 +780,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     string bufferIssueType = moTemplateDocument.RouteMaterials.U_IssueType;
 
                     moTemplateDocument.RouteMaterials.AddRowAtPos(UdoRouteMaterialsRowNum);
+                    MaintenanceOrderTemplateUITools.LineNumber(moTemplateDocument.RouteMaterials);
                     moTemplateDocument.RouteMaterials.U_TemplateLineNo = bufferTemplateLineNo;
                     moTemplateDocument.RouteMaterials.U_ItemCode = bufferItemCode;
                     moTemplateDocument.RouteMaterials.U_RevisionCode = bufferRevisionCode;
