@@ -183,7 +183,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 // an item code. This keeps at most one blank row at the end.
                 if (rows.Count == 0 || !string.IsNullOrEmpty(lastItemCodeLine))// NOT EMPTY
                 {
-                    // The blank row takes its LineNo from the last route tool. That tool is tagged
+                    // The blank row takes its LineNo from the entry line (SetEntryLine). That line is tagged
                     // with the current template line so that a later write-back can match it.
                     SetEntryLine(currentTemplate.RouteTools);
                     currentTemplate.RouteTools.U_TemplateLineNo = currentTemplateNo;

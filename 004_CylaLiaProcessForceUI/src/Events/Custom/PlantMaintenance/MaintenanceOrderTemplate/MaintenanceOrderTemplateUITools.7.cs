@@ -351,7 +351,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
 
                             drs_Checklist.Add();
                             var rowIndeks = drs_Checklist.Count - 1;
-                            // The blank row takes the line number of the template's last line, so
+                            // The blank row takes the line number of the entry line (SetEntryLine), so
                             // the next save finds that line in the map.
                             dt_Checklists.SetValue("LineNo", rowIndeks, document.Checklists.U_LineNum);
                             dt_Checklists.SetValue("TaskLineNo", rowIndeks, document.Checklists.U_TaskLineNum);
