@@ -225,6 +225,34 @@ namespace CylaLia.ProcessForce.API.Core
             return row;
         }
 
+        /// <summary>
+        /// The lines, each the collection's current line while it is the loop's (the callers read the collection in
+        /// their loops); afterwards the current line is the one before, unless the loop moved it.
+        /// </summary>
+        protected IEnumerable<ChildBeans> EachAsCurrentLine()
+        {
+            ChildBeans owner = IsRow ? rowOwner : this;
+            int before = owner.current, set = before;
+            try
+            {
+                foreach (ChildBeans row in owner.rows.ToList())
+                {
+                    if (owner.rows.Contains(row))
+                    {
+                        owner.current = set = owner.rows.IndexOf(row);
+                    }
+                    yield return row;
+                }
+            }
+            finally
+            {
+                if (owner.current == set)
+                {
+                    owner.current = before;
+                }
+            }
+        }
+
         internal void Clear()
         {
             rows.Clear();
@@ -308,7 +336,7 @@ namespace CylaLia.ProcessForce.API.Core
 
         public IEnumerator<T> GetEnumerator()
         {
-            return Childs.Cast<T>().ToList().GetEnumerator();
+            return EachAsCurrentLine().Cast<T>().GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()

@@ -276,6 +276,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Master_data
                 var udo = Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.IngredientMasterData) as API.Documents.Ingredients.IIngredientMasterData;
                 (udo as API.Core.UIUDOBean).LoadFromForm(form);
                 (udo as API.Core.UIUDOBean).LoadToForm(form);
+                Forms.Custom.Ingredients.IngredientMasterDataFormHelper.ClearCertificates(form);
                 // After a load, a form in view mode keeps that mode; any other form is set to OK
                 // mode so the reload does not count as an edit.
                 if (form.Mode != SAPbouiCOM.BoFormMode.fm_VIEW_MODE)
