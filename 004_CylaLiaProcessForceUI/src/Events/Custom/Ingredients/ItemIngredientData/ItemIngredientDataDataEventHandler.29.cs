@@ -19,6 +19,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
 
         public override void OnMenuClickAfter(ref PMenuEvent menuEvent, bool BubbleEvent)
         {
+            // A new record shows no certificates (else its add would save the found record's).
+            if (menuEvent.MenuUID == "1282")
+                ItemIngredientDataFormHelper.ClearCertificates(menuEvent.CurrentForm);
             // Row adds are finished and the menu disposed here; returning skips the delete branch
             // below.
             if (Helpers.MatrixContextMenuManager.GetContextMenuEventType(menuEvent) == Helpers.MatrixContextMenuManager.ContextMenuEventType.AddRow)

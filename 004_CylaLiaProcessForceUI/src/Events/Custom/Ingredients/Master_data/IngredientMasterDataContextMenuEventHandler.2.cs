@@ -34,6 +34,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Master_data
 
         public override void OnMenuClickAfter(ref PMenuEvent menuEvent, bool BubbleEvent)
         {
+            // A new record shows no certificates (else its add would save the found record's).
+            if (menuEvent.MenuUID == "1282")
+                Forms.Custom.Ingredients.IngredientMasterDataFormHelper.ClearCertificates(menuEvent.CurrentForm);
             if (MatrixContextMenuManager.GetContextMenuEventType(menuEvent) == MatrixContextMenuManager.ContextMenuEventType.AddRow)
             {
                 MatrixContextMenuManager.AddRow(menuEvent, Factory.UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.IngredientMasterData) as API.Documents.Ingredients.IIngredientMasterData);
