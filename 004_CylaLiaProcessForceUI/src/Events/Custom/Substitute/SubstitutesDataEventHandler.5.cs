@@ -22,6 +22,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                 temporaryUdo = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.Substitute);
 
                 (this.temporaryUdo as API.Core.UIUDOBean).LoadFromForm(Form, true);
+                Data.SubstituteDataManager.DropBomConfigurationsToUdo(Form, temporaryUdo);
                 if (!(this.temporaryUdo as API.Core.UIUDOBean).LoadToFormBeforeAdd(Form))
                     this.SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("SubstituteAddError", (temporaryUdo.ErrorDescription)));
 

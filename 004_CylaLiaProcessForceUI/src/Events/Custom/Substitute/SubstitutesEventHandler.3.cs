@@ -781,7 +781,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                             try
                             {
                                 var formUDO = (ISubstitute)UdoFactoryClass.CreateDocument("", ObjectTypes.Substitute);
-                                ((UIUDOBean)formUDO).LoadFromForm(SAPBusinessOneForm);
+                                ((UIUDOBean)formUDO).LoadFromForm(SAPBusinessOneForm, true);
 
                                 // The same bounds apply as for the row-number click, with Row <= 0
                                 // also rejecting negative rows.
