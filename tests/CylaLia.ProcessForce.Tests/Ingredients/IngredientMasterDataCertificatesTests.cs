@@ -1,5 +1,6 @@
 // The ingredient master data screen's certificates (@DORBEFEN_IMD3): a certificate typed in the grid of a class row
-// is saved with its ingredient, and a found ingredient's class row shows its own certificate again.
+// is saved with its ingredient, a found ingredient's class row shows its own certificate again, and a new ingredient
+// added after one was shown takes none of it.
 using System.Linq;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -21,7 +22,8 @@ namespace CylaLia.ProcessForce.Tests.Ingredients
             Company company = FreshDatabase.Make("sbo_test_ingredients_imdcerts", "Ingredients", "IngredientClassification");
             try
             {
-                ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery("INSERT INTO \"OCRD\" (\"CardCode\", \"CardName\") VALUES ('V1', 'One'), ('V2', 'Two');" +
+                var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+                rs.DoQuery("INSERT INTO \"OCRD\" (\"CardCode\", \"CardName\") VALUES ('V1', 'One'), ('V2', 'Two');" +
                     "INSERT INTO \"@DORBEFEN_OICS\" (\"Code\", \"Name\", \"U_Code\") VALUES ('CLS1', 'CLS1', 'CLS1'), ('CLS2', 'CLS2', 'CLS2')");
                 var api = new Gui.SboGuiApi();
                 api.Connect("0");
@@ -45,6 +47,10 @@ namespace CylaLia.ProcessForce.Tests.Ingredients
                         act(line);
                     Assert.Equal("V" + n + " C-" + n, certs.GetValue("U_BPCode", 0) + " " + certs.GetValue("U_CertNum", 0));
                 }
+                foreach (string line in new[] { "menu 1282", "set F tbxCode ING3", "press F 1" })
+                    act(line);
+                rs.DoQuery("SELECT string_agg(\"U_CertNum\", ',' ORDER BY \"U_CertNum\") FROM \"@DORBEFEN_IMD3\"");
+                Assert.Equal("C-1,C-2", rs.Fields.Item(0).Value);
             }
             finally
             {
