@@ -34,6 +34,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Master_data
 
         public override void OnMenuClickAfter(ref PMenuEvent menuEvent, bool BubbleEvent)
         {
+            // A new record shows no certificates (else its add would save the found record's).
+            if (menuEvent.MenuUID == "1282")
+                Forms.Custom.Ingredients.IngredientMasterDataFormHelper.ClearCertificates(menuEvent.CurrentForm);
             if (MatrixContextMenuManager.GetContextMenuEventType(menuEvent) == MatrixContextMenuManager.ContextMenuEventType.AddRow)
             {
                 MatrixContextMenuManager.AddRow(menuEvent, Factory.UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.IngredientMasterData) as API.Documents.Ingredients.IIngredientMasterData);
@@ -276,6 +279,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Master_data
                 var udo = Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.IngredientMasterData) as API.Documents.Ingredients.IIngredientMasterData;
                 (udo as API.Core.UIUDOBean).LoadFromForm(form);
                 (udo as API.Core.UIUDOBean).LoadToForm(form);
+                Forms.Custom.Ingredients.IngredientMasterDataFormHelper.ClearCertificates(form);
                 // After a load, a form in view mode keeps that mode; any other form is set to OK
                 // mode so the reload does not count as an edit.
                 if (form.Mode != SAPbouiCOM.BoFormMode.fm_VIEW_MODE)
