@@ -1,6 +1,6 @@
 // The substitutes screen's bill configurations (@DORBEFEN_SIT2): a line's "Default for All BOMs" unticked opens its
 // grid, where a bill picked with its ratio is saved by the update and shown again when the entry is found; a bill
-// given on a new entry (a found one duplicated) is saved by its add.
+// given on a new entry before its add is saved by the add and shown again when the entry is found.
 using System.Linq;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -64,13 +64,17 @@ namespace CylaLia.ProcessForce.Tests.Inventory
         }
 
         [Fact]
-        public void ABillGivenOnANewEntryIsSavedByItsAdd()
+        public void ABillGivenOnANewEntryIsSavedByItsAddAndFoundAgain()
         {
-            Open("sbo_test_inventory_subbilladd");
-            foreach (string line in new[] { "menu 1287", "choose F CodeTbx ITM2", "cell F DORBEFEN_SIT1 Default 1 N", "choose F DataMtx BomCode 1 FG1", "cell F DataMtx Ratio 1 2", "press F 1" })
+            Gui.Form form = Open("sbo_test_inventory_subbilladd");
+            foreach (string line in new[] { "menu 1282", "choose F CodeTbx ITM2", "rclick F DORBEFEN_SIT1", "menu 1292", "choose F DORBEFEN_SIT1 SItemCode 1 RM1",
+                "choose F DORBEFEN_SIT1 ItemRev 1 R1", "rclick F DORBEFEN_SIT1", "menu 1292", "choose F DORBEFEN_SIT1 SItemCode 2 RM1", "choose F DORBEFEN_SIT1 ItemRev 2 R1",
+                "cell F DORBEFEN_SIT1 Default 1 N", "choose F DataMtx BomCode 1 FG1", "cell F DataMtx Ratio 1 2", "press F 1",
+                "menu 1281", "set F CodeTbx ITM2", "press F 1", "press F DORBEFEN_SIT1 1" })
                 act(line);
 
             Assert.Equal("ITM2 1 FG1 2", Bills());
+            Assert.Equal("FG1", form.DataSources.DataTables.Item("Data").GetValue("BomCode", 0));
         }
     }
 }
