@@ -2240,6 +2240,8 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
         // A judgement: the upgrade action leaves the quantity of an operation without machine lines; here it takes all.
         protected override void BeforeSave()
         {
+            // A table without the order's quantity fields has nothing to work out.
+            if (!FieldDictionary.ContainsKey("U_Yield")) return;
             foreach (ChildBeans lines in MaterialLines.Values.Concat(new ChildBeans[] { routingOperationResources }))
             {
                 lines.NumberLines();
