@@ -315,7 +315,7 @@ namespace CylaLia.ProcessForce.API.Core
         }
 
         /// <summary>Gives each filled line that has no number in the field the next one of the table's lines (their highest plus one).</summary>
-        protected void NumberLines(string field)
+        public void NumberLines(string field)
         {
             List<ChildBeans> saved = rows.Where(r => r.OriginalPosition >= 0 || r.IsRowFilled()).ToList();
             // a number read from a form as empty text is none

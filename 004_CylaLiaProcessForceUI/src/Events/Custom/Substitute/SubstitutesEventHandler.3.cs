@@ -793,9 +793,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                                 formUDO.Revisions.SetCurrentLine(itemEvent.Row - 1);
                                 // Lines not yet saved (of a new entry) have no number: they take the next ones now, in
                                 // their order, which the add keeps, so the bills given to a line stay tied to it.
-                                var last = formUDO.Revisions.Max(x => x.U_LineNum);
-                                foreach (var line in formUDO.Revisions.Where(x => x.U_LineNum == 0 && ((ChildBeans)x).IsRowFilled()).ToList())
-                                    ((ChildBeans)line).FieldDictionary["LineId"].Value = ++last;
+                                ((ChildBeans)formUDO.Revisions).NumberLines("LineId");
 
                                 var items = SAPBusinessOneForm.Items;
                                 var item = items.Item("DataMtx");
