@@ -6,7 +6,8 @@ namespace CylaLia.ProcessForce.Tests.Routing
 {
     /// <summary>
     /// The operation screen (menu DORBEFEN_14): a found operation's resource combo (resCbx) offers its resources; the
-    /// resource chosen shows its property lines, and a line to pick a property in, in the resource property grid.
+    /// resource chosen shows its property lines, and a line to pick a property in, in the resource property grid; a
+    /// resource line's issue type is one of its list, a wrong one typed is refused.
     /// </summary>
     public class OperationTests
     {
@@ -55,6 +56,31 @@ namespace CylaLia.ProcessForce.Tests.Routing
                 user.Do("press", form, "1");
 
                 Assert.Equal("1 RP1", ClientUser.Rows(company, @"SELECT ""U_OprRscCode"", ""U_PrpCode"" FROM ""@DORBEFEN_OPR3"""));
+            }
+            finally
+            {
+                screen.Close();
+                company.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void AnIssueTypeNotInItsListIsRefused()
+        {
+            Company company = FreshDatabase.Make("sbo_test_routing_oprrscissue", "Operations");
+            ClientUser.Rows(company, OperationWithTwoResources);
+            var user = new ClientUser();
+            string form = user.Open("DORBEFEN_14");
+            var screen = user.Application.Forms.Item(form);
+            try
+            {
+                Find(user, form);
+                user.Do("press", form, "resTab");
+                user.Do("cell", form, "Resources", "IssueType", "1", "X");
+                user.Do("cell", form, "Resources", "Remarks", "1", "typed");
+                user.Do("press", form, "1");
+
+                Assert.Equal("R1 M typed", ClientUser.Rows(company, @"SELECT ""U_RscCode"", ""U_IssueType"", ""U_Remarks"" FROM ""@DORBEFEN_OPR2"" WHERE ""LineId"" = 1"));
             }
             finally
             {
