@@ -168,10 +168,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                                     return;
                                 }
 
-                                // This also returns when the matrix row equals Revisions.Count, so
-                                // the last grid line never narrows the list. With 4 revision
-                                // lines, a selected row of 4 stops here.
-                                if (row >= formUDO.Revisions.Count)
+                                // The matrix row is 1-based: only a row past the revision lines
+                                // stops here. With 4 revision lines, a selected row of 5 stops.
+                                if (row > formUDO.Revisions.Count)
                                 {
                                     SetBubbleEvent(false);
                                     return;
