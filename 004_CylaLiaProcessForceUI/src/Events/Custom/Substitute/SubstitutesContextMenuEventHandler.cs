@@ -47,6 +47,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
 
                 }
 
+                // A new record starts with an empty bill grid, so its add saves none of the found record's bills.
+                if (menuEvent.MenuUID == AddButton)
+                    Data.SubstituteDataManager.ClearBomConfigurations(form);
+
                 if (MatrixContextMenuManager.GetContextMenuEventType(menuEvent) == MatrixContextMenuManager.ContextMenuEventType.Add)
                 {
                     MatrixContextMenuManager.AddRow(menuEvent, CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.Substitute) as CylaLia.ProcessForce.API.Documents.Inventory.Substitute.ISubstitute);
