@@ -198,9 +198,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute.Data
                     && parentRevCode == currentRevCode
                     && !string.IsNullOrEmpty(bomCode))
                 {
-                    // The UDO's last line is the blank line that Add() appends, so it is filled
-                    // here and Add() then opens the next blank line.
+                    // The UDO's last line is filled here when it is the blank line that Add()
+                    // appends; a saved bill there (as read from the form) gets a new line after it.
                     udo.BomConfigurations.SetCurrentLine(udo.BomConfigurations.Count - 1);
+                    if (udo.BomConfigurations.IsRowFilled())
+                        udo.BomConfigurations.Add();
 
                     udo.BomConfigurations.U_ParentLineNo = parentLineNo;
                     udo.BomConfigurations.U_ParentRevCode = parentRevCode;
