@@ -1,6 +1,8 @@
 // The substitutes screen's bill configurations (@DORBEFEN_SIT2): a line's "Default for All BOMs" unticked opens its
 // grid, where a bill picked with its ratio is saved by the update and shown again when the entry is found; a bill
-// given on a new entry before its add is saved by the add and shown again when the entry is found.
+// given on a new entry before its add is saved by the add and shown again when the entry is found. A bill is picked
+// on the last line too; a new entry after a Find saves none of the found entry's bills; a bill picked on a line keeps
+// the bill saved on another.
 using System.Linq;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -47,7 +49,7 @@ namespace CylaLia.ProcessForce.Tests.Inventory
 
         static string Bills()
         {
-            records.DoQuery("SELECT string_agg(\"Code\" || ' ' || \"U_ParentLineNo\" || ' ' || \"U_BomCode\" || ' ' || CAST(\"U_Ratio\" AS INT), ',' ORDER BY \"Code\") FROM \"@DORBEFEN_SIT2\"");
+            records.DoQuery("SELECT string_agg(\"Code\" || ' ' || \"U_ParentLineNo\" || ' ' || \"U_BomCode\" || ' ' || CAST(\"U_Ratio\" AS INT), ',' ORDER BY \"Code\", \"U_ParentLineNo\") FROM \"@DORBEFEN_SIT2\"");
             return records.Fields.Item(0).Value.ToString();
         }
 
@@ -75,6 +77,38 @@ namespace CylaLia.ProcessForce.Tests.Inventory
 
             Assert.Equal("ITM2 1 FG1 2", Bills());
             Assert.Equal("FG1", form.DataSources.DataTables.Item("Data").GetValue("BomCode", 0));
+        }
+
+        [Fact]
+        public void ABillIsPickedOnTheLastLine()
+        {
+            Open("sbo_test_inventory_sublastbill");
+            foreach (string line in new[] { "cell F DORBEFEN_SIT1 Default 2 N", "choose F DataMtx BomCode 1 FG1", "press F 1" })
+                act(line);
+
+            Assert.Equal("ITM1 2 FG1 1", Bills());
+        }
+
+        [Fact]
+        public void ANewEntryAfterAFindSavesNoneOfTheFoundEntrysBills()
+        {
+            Gui.Form form = Open("sbo_test_inventory_subnewbills");
+            foreach (string line in new[] { "cell F DORBEFEN_SIT1 Default 1 N", "choose F DataMtx BomCode 1 FG1", "menu 1282", "choose F CodeTbx ITM2",
+                "rclick F DORBEFEN_SIT1", "menu 1292", "choose F DORBEFEN_SIT1 SItemCode 1 RM1", "choose F DORBEFEN_SIT1 ItemRev 1 R1", "press F 1" })
+                act(line);
+
+            Assert.Equal("", Bills());
+        }
+
+        [Fact]
+        public void ABillPickedOnALineKeepsTheBillSavedOnAnother()
+        {
+            Open("sbo_test_inventory_subkeptbill");
+            foreach (string line in new[] { "cell F DORBEFEN_SIT1 Default 1 N", "choose F DataMtx BomCode 1 FG1", "press F 1", "menu 1281", "set F CodeTbx ITM1", "press F 1",
+                "cell F DORBEFEN_SIT1 Default 2 N", "choose F DataMtx BomCode 1 FG1", "cell F DataMtx Ratio 1 2", "press F 1" })
+                act(line);
+
+            Assert.Equal("ITM1 1 FG1 1,ITM1 2 FG1 2", Bills());
         }
     }
 }
