@@ -58,6 +58,16 @@ namespace CylaLia.ProcessForce.API.UI.Tools
                     // The cell just typed is in the matrix only; the steps read the matrix's table.
                     ((Matrix)itemEvent.CurrentForm.Items.Item(itemEvent.ItemUID).Specific).FlushToDataSource();
                 }
+                // The steps read (and write back) the matrices they name from their tables: cells typed in them are in the matrices only.
+                string[] named = validator.Invokers.SelectMany(p => p.Arguments.OfType<string[]>()).SelectMany(p => p).ToArray();
+                for (int i = 0; i < itemEvent.CurrentForm.Items.Count; i++)
+                {
+                    Item item = itemEvent.CurrentForm.Items.Item(i);
+                    if (item.Type == BoFormItemTypes.it_MATRIX && named.Contains(item.UniqueID))
+                    {
+                        ((Matrix)item.Specific).FlushToDataSource();
+                    }
+                }
                 object udo = UdoFactoryClass.CreateDocument(string.IsNullOrEmpty(validator.Token) ? token : validator.Token, objectType);
                 foreach (FormValidatorInvoker invoker in validator.Invokers)
                 {
