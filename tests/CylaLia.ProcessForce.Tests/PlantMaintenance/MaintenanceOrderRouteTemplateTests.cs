@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using CylaLia.ProcessForce.Tests.API;
 using SAPbobsCOM;
 using Xunit;
@@ -7,7 +8,8 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
     /// <summary>
     /// The maintenance order screen (menu DORBEFEN_MainOrd): a route line given a template takes the template's
     /// task, material and tool, which the add saves under the route line, an update keeps, and the route line's
-    /// row press shows again after Find.
+    /// row press shows again after Find. The route task grid is emptied after an Add, a Find and New, and a press on
+    /// another route line of a new order shows its tasks without an error.
     /// </summary>
     public class MaintenanceOrderRouteTemplateTests
     {
@@ -48,6 +50,54 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
                 "JOIN \"@DORBEFEN_MTR12\" o ON o.\"DocEntry\" = r.\"DocEntry\" AND o.\"U_MainOrderLineNo\" = r.\"LineId\""));
             var tasks = (SAPbouiCOM.Matrix)user.Form("DORBEFEN_MainOrd").Items.Item("RouteTasks").Specific;
             Assert.Equal("T1", tasks.Columns.Item("TaskCode").Cells.Item(1).Specific.Value);
+            user.Form("DORBEFEN_MainOrd").Close();
+        }
+
+        [Fact]
+        public void TheRouteTaskGridShowsNoTaskOfTheOrderShownBefore()
+        {
+            Company company = FreshDatabase.Make("sbo_test_pm_moroutenext", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.MaintenanceOrderTemplate",
+                "PlantMaintenance.Priority");
+            var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+            rs.DoQuery("INSERT INTO \"@DORBEFEN_OMOT\" (\"Code\", \"Name\", \"DocEntry\", \"U_JobScope\") VALUES ('MOT1', 'MOT1', 1, 'Monthly check')");
+            rs.DoQuery("INSERT INTO \"@DORBEFEN_MOT1\" (\"Code\", \"LineId\", \"U_Sequence\", \"U_TaskCode\") VALUES ('MOT1', 1, 10, 'T1')");
+            var user = new ClientUser();
+            var errors = new List<string>();
+            user.Application.StatusBarEvent += (text, type) => { if (type == SAPbouiCOM.BoStatusBarMessageType.smt_Error) errors.Add(text); };
+            string order = user.Open("DORBEFEN_MainOrd");
+            var tasks = (SAPbouiCOM.Matrix)user.Form("DORBEFEN_MainOrd").Items.Item("RouteTasks").Specific;
+            var rowsShown = new List<int>();
+            user.Do("set", order, "JobScpTbx", "Route job");
+            user.Do("rclick", order, "DORBEFEN_MTR8");
+            user.Do("menu", "1292");
+            foreach (string row in new[] { "1", "2" })
+            {
+                user.Do("choose", order, "DORBEFEN_MTR8", "TemplCode", row, "MOT1");
+                string selector = user.Application.Forms.ActiveForm.UniqueID;
+                user.Do("press", selector, "grid", "0");
+                user.Do("press", selector, "selectBtn");
+                user.Do("press", order, "DORBEFEN_MTR8", row);
+            }
+            user.Do("press", order, "1");
+            rowsShown.Add(tasks.RowCount);
+            foreach (string next in new[] { "1281", "1282" })
+            {
+                user.Do("menu", "1281");
+                user.Do("set", order, "DocNumTbx", "1");
+                user.Do("press", order, "1");
+                user.Do("press", order, "DORBEFEN_MTR8", "1");
+                rowsShown.Add(tasks.RowCount);
+                user.Do("menu", next);
+                if (next == "1281")
+                {
+                    user.Do("set", order, "DocNumTbx", "1");
+                    user.Do("press", order, "1");
+                }
+                rowsShown.Add(tasks.RowCount);
+            }
+
+            Assert.Equal("", string.Join(" | ", errors));
+            Assert.Equal("0 2 0 2 0", string.Join(" ", rowsShown));
             user.Form("DORBEFEN_MainOrd").Close();
         }
     }

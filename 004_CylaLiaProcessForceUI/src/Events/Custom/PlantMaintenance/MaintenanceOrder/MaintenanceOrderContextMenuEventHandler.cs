@@ -105,7 +105,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 {
                     // "1282" is the platform's Add command. After the form enters add mode, the
                     // add-mode series list is loaded. The default series and its next number are
-                    // then written into header row 0 of "@DORBEFEN_OMTR".
+                    // then written into header row 0 of "@DORBEFEN_OMTR", and the route grids of the
+                    // order shown before are emptied.
                     case "1282":
                         try
                         {
@@ -129,6 +130,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                                 int IDSource = DocumentsHelper.GetDefaultSeriesForDocument(ConnectionHolder.GetCompany(""), "DORBEFEN_MainOrd", ref newSource);
                                 dbDataSource.SetValue("Series", 0, IDSource.ToString());
                                 dbDataSource.SetValue("DocNum", 0, newSource.ToString());
+                                MaintenanceOrderEventHandler.ClearMaterialListDataSourcess(form);
+                                MaintenanceOrderEventHandler.ClearCurrentTablesAndMatrixes(form);
                             }
                             finally
                             {
