@@ -8,7 +8,8 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
     /// The maintenance order template screen (menu DORBEFEN_MainOrdTemp): a checklist line typed under a new task and a
     /// route task typed under a new route template line are added with the template (under their lines' numbers, with
     /// no empty line and the task typed before them kept); after Find a route material and tool typed for the route line
-    /// are updated, and a press on the task row shows its checklist again.
+    /// are updated, and a press on the task row shows its checklist again. A checklist line copied by the grid's Add
+    /// entry keeps the line's Done.
     /// </summary>
     public class MaintenanceOrderTemplateGridLinesTests
     {
@@ -60,6 +61,28 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
                 "(SELECT COUNT(*) FROM \"@DORBEFEN_MOT8\"), (SELECT COUNT(*) FROM \"@DORBEFEN_MOT9\"), (SELECT COUNT(*) FROM \"@DORBEFEN_MOT10\")"));
             var checklist = (SAPbouiCOM.Matrix)user.Form("DORBEFEN_MainOrdTmp").Items.Item("CheckMtx").Specific;
             Assert.Equal("CP1", checklist.Columns.Item("CheckCode").Cells.Item(1).Specific.Value);
+            user.Form("DORBEFEN_MainOrdTmp").Close();
+        }
+
+        [Fact]
+        public void AChecklistLineCopiedByTheAddEntryKeepsItsDone()
+        {
+            Company company = FreshDatabase.Make("sbo_test_pm_motcheckadd", "PlantMaintenance.MaintenanceOrderTemplate", "PlantMaintenance.MaintenanceOrder",
+                "PlantMaintenance.Priority");
+            var user = new ClientUser();
+            string form = user.Open("DORBEFEN_MainOrdTemp");
+            user.Do("menu", "1282", form);
+            user.Do("set", form, "CodeTbx", "MOTX");
+            user.Do("rclick", form, "DORBEFEN_MOT1");
+            user.Do("menu", "1292");
+            user.Do("cell", form, "DORBEFEN_MOT1", "TaskCode", "1", "T1");
+            user.Do("press", form, "DORBEFEN_MOT1", "1");
+            user.Do("cell", form, "CheckMtx", "CheckCode", "1", "CP1");
+            user.Do("rclick", form, "CheckMtx", "CheckCode", "1");
+            user.Do("menu", "DORBEFEN_MainOrdTmp|CheckMtx|add");
+            user.Do("press", form, "1");
+
+            Assert.Equal("CP1 N | CP1 N", ClientUser.Rows(company, "SELECT \"U_CheckCode\", \"U_Done\" FROM \"@DORBEFEN_MOT2\" ORDER BY \"LineId\""));
             user.Form("DORBEFEN_MainOrdTmp").Close();
         }
     }

@@ -212,6 +212,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     dataCheckpoint.CheckScope = orgCheckPoint.U_CheckScope;
                     dataCheckpoint.Type = orgCheckPoint.U_Type;
                     dataCheckpoint.RequiredEntry = orgCheckPoint.U_RequiredEntry;
+                    dataCheckpoint.Done = orgCheckPoint.U_Done;
                     dataCheckpoint.MeterType = orgCheckPoint.U_MeterType;
                     dataCheckpoint.MICode = orgCheckPoint.U_MICode;
                     dataCheckpoint.Aspect = orgCheckPoint.U_Aspect;
