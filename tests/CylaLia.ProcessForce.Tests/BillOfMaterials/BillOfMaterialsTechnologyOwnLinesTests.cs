@@ -7,7 +7,9 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
     /// <summary>
     /// The bill of materials technology screen (menu DORBEFEN_81) behind the licence check, on a bill found (B1, routing RT1
     /// with operation OP1 and resource R1): an operation and a resource added on the bill take their numbers and the
-    /// operation's lines; a routing row changed keeps only the new routing's lines; the property tabs list the bill's routings.
+    /// operation's lines; a routing row changed keeps only the new routing's lines; the property tabs list the bill's routings,
+    /// and after a Find of another bill none of the first bill's operations; a resource without a property line shows one to add a
+    /// line to and to pick a property in, and no line left without a property is saved.
     /// </summary>
     public class BillOfMaterialsTechnologyOwnLinesTests
     {
@@ -81,7 +83,8 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
             var company = FreshDatabase.Make("sbo_test_bomt_rtgcbx", "BillOfMaterials", "ItemDetails", "Routings", "Operations", "Resources");
             try
             {
-                ClientUser.Rows(company, Bill + @"INSERT INTO ""@DORBEFEN_OOPR"" (""Code"", ""Name"", ""U_OprCode"") VALUES ('1', '1', 'OP1')");
+                ClientUser.Rows(company, Bill + @"INSERT INTO ""@DORBEFEN_OOPR"" (""Code"", ""Name"", ""U_OprCode"") VALUES ('1', '1', 'OP1');
+                    INSERT INTO ""@DORBEFEN_OBOM"" (""Code"", ""Name"", ""U_ItemCode"") VALUES ('B2', 'B2', 'BOMT-TWO')");
                 var user = new ClientUser();
                 string form = Find(user);
                 var screen = user.Application.Forms.Item(form);
@@ -95,6 +98,40 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
                 user.Do("set", form, "operOPCbx", "1");
 
                 Assert.Equal("P1", screen.DataSources.DataTables.Item("OperPrpDT").GetValue("U_PrpCode", 0));
+                user.Do("menu", "1281", form);
+                user.Do("set", form, "7", "BOMT-TWO");
+                user.Do("press", form, "1");
+                Assert.Equal(1, ((Gui.ComboBox)screen.Items.Item("operOPCbx").Specific).ValidValues.Count);
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void AResourceWithoutAPropertyLineGetsOnePickedAndNoEmptyLineIsSaved()
+        {
+            var company = FreshDatabase.Make("sbo_test_bomt_rscprp", "BillOfMaterials", "ItemDetails", "Routings", "Operations", "Resources", "ResourcesProperty");
+            try
+            {
+                ClientUser.Rows(company, Bill + @"INSERT INTO ""@DORBEFEN_OOPR"" (""Code"", ""Name"", ""U_OprCode"") VALUES ('1', '1', 'OP1');
+                    INSERT INTO ""@DORBEFEN_ORSC"" (""Code"", ""Name"", ""U_RscCode"") VALUES ('1', '1', 'R1');
+                    INSERT INTO ""@DORBEFEN_OPRR"" (""Code"", ""Name"", ""U_RscPrpCode"") VALUES ('1', '1', 'RP1')");
+                var user = new ClientUser();
+                string form = Find(user);
+                user.Do("press", form, "RtTab3");
+                user.Do("set", form, "rtgRPCbx", "RT1");
+                user.Do("set", form, "operRPCbx", "1");
+                user.Do("set", form, "resRPCbx", "1");
+                user.Do("rclick", form, "ResPrpGrd");
+                user.Do("menu", "_BMResPrpAdd-1");
+                Assert.Equal(2, user.Application.Forms.Item(form).DataSources.DataTables.Item("ResPropDT").Rows.Count);
+                user.Do("choose", form, "ResPrpGrd", "U_PrpCode", "0", "1");
+                user.Do("press", form, "1");
+
+                Assert.Equal("RT1 1 1 RP1", ClientUser.Rows(company, @"SELECT ""U_RtgCode"", ""U_RtgOprCode"", ""U_RtOpRscCode"", ""U_PrpCode"" FROM ""@DORBEFEN_BOM17"""));
+                Assert.Equal("P1", ClientUser.Rows(company, @"SELECT ""U_PrpCode"" FROM ""@DORBEFEN_BOM13"""));
             }
             finally
             {

@@ -345,6 +345,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                 {
                     frm.DataSources.UserDataSources.Item(i).Value = string.Empty;
                 }
+
+                // the property tabs' operation and resource lists are filled again when a routing of this record is chosen
+                UITools.ClearComboBox(frm.Items.Item("operOPCbx").Specific as SAPbouiCOM.ComboBox, "0", "");
+                UITools.ClearComboBox(frm.Items.Item("operRPCbx").Specific as SAPbouiCOM.ComboBox, "0", "");
+                UITools.ClearComboBox(frm.Items.Item("resRPCbx").Specific as SAPbouiCOM.ComboBox, "0", "");
             }
             catch (Exception)
             {

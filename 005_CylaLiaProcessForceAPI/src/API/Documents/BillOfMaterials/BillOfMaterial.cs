@@ -67,6 +67,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         /// </summary>
         void UIUDOBean.LoadToForm(SAPbouiCOM.Form form)
         {
+            AddEmptyPropertyLines();
             LoadToForm(form);
             RefreshRevisionComboBox(form);
             FillRoutingComboBoxes(form);
@@ -74,9 +75,38 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
 
         public override void LoadToFormAfterLoad(SAPbouiCOM.Form form)
         {
+            AddEmptyPropertyLines();
             base.LoadToFormAfterLoad(form);
             RefreshRevisionComboBox(form);
             FillRoutingComboBoxes(form);
+        }
+
+        /// <summary>
+        /// Each operation of the bill's routings gets an empty property line with its keys, and each resource an empty
+        /// resource property line with its keys, unless it has one, so the technology screen's property grids show a line
+        /// to pick a property in, as their pick and add row take the keys of a line shown (Validate drops it unpicked).
+        /// </summary>
+        private void AddEmptyPropertyLines()
+        {
+            foreach (BillOfMaterialRoutingOperations operation in routingOperations.Childs.Cast<BillOfMaterialRoutingOperations>().Where(p => p.U_RtgOprCode != 0 && !string.IsNullOrEmpty(p.U_OprCode)))
+            {
+                if (routingOperationProperties.Any(p => p.U_RtgCode == operation.U_RtgCode && p.U_RtgOprCode == operation.U_RtgOprCode && string.IsNullOrEmpty(p.U_PrpCode)))
+                    continue;
+                routingOperationProperties.Add();
+                routingOperationProperties.U_RtgCode = operation.U_RtgCode;
+                routingOperationProperties.U_RtgOprCode = operation.U_RtgOprCode;
+                routingOperationProperties.U_OprCode = operation.U_OprCode;
+            }
+            foreach (BillOfMaterialRoutingOperationResources resource in routingOperationResources.Childs.Cast<BillOfMaterialRoutingOperationResources>().Where(p => !string.IsNullOrEmpty(p.U_RscCode)))
+            {
+                if (routingsOperationResourceProperties.Any(p => p.U_RtgCode == resource.U_RtgCode && p.U_RtgOprCode == resource.U_RtgOprCode && p.U_RtOpRscCode == resource.U_RtgOprRscCode && string.IsNullOrEmpty(p.U_PrpCode)))
+                    continue;
+                routingsOperationResourceProperties.Add();
+                routingsOperationResourceProperties.U_RtgCode = resource.U_RtgCode;
+                routingsOperationResourceProperties.U_RtgOprCode = resource.U_RtgOprCode;
+                routingsOperationResourceProperties.U_RtOpRscCode = resource.U_RtgOprRscCode;
+                routingsOperationResourceProperties.U_OprCode = resource.U_OprCode;
+            }
         }
 
         /// <summary>
@@ -168,10 +198,15 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         /// A bill is not saved when its own item comes back below it (FG1 -> SF1 -> FG1): a component or phantom line of
         /// the bill's item, or of an item whose bills, through any number of levels, have the bill's item among their
         /// component or phantom lines, would make roll-ups, orders and MRP walk the loop;
-        /// ItemCodeAlreadyUsedInParentBillOfMaterialsExcpetion names the item whose bill uses it.
+        /// ItemCodeAlreadyUsedInParentBillOfMaterialsExcpetion names the item whose bill uses it. An operation or resource
+        /// property line without a property (the line to pick one in) is not saved.
         /// </summary>
         protected override bool Validate()
         {
+            foreach (ChildBeans lines in new ChildBeans[] { routingOperationProperties, routingsOperationResourceProperties })
+                for (int i = lines.Count - 1; i >= 0; i--)
+                    if (string.IsNullOrEmpty((string)lines.Childs[i].FieldDictionary["U_PrpCode"].Value))
+                        lines.DelRowAtPos(i);
             var walked = new HashSet<string>();
             foreach (ChildBeans line in items.Childs.Concat(phantoms.Childs))
             {
