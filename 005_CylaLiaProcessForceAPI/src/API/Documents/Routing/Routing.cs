@@ -279,12 +279,16 @@ namespace CylaLia.ProcessForce.API.Documents.Routing
             }
         }
 
-        /// <summary>A resource line without a resource (the line to enter one in) is not saved.</summary>
+        /// <summary>A resource line without a resource, or a property line without a property (the line to enter one in), is not saved.</summary>
         protected override bool Validate()
         {
             for (int i = operationResources.Count - 1; i >= 0; i--)
                 if (string.IsNullOrEmpty(((IRoutingOperationResources)operationResources.Childs[i]).U_RscCode))
                     operationResources.DelRowAtPos(i);
+            foreach (ChildBeans lines in new ChildBeans[] { operationProperties, operationResourceProperties })
+                for (int i = lines.Count - 1; i >= 0; i--)
+                    if (string.IsNullOrEmpty((string)lines.Childs[i].FieldDictionary["U_PrpCode"].Value))
+                        lines.DelRowAtPos(i);
             return true;
         }
 
@@ -293,12 +297,28 @@ namespace CylaLia.ProcessForce.API.Documents.Routing
         /// (U_RtgOprCode, described by the operation's code), and each operation gets an empty resource line with its
         /// keys (the next resource number of the operation), unless it has one, so the tab's resource grid of the
         /// operation chosen shows a line to pick a resource in, as the grid's pick and its add row entry take the keys
-        /// of a line shown.
+        /// of a line shown; each operation, and each of its resources, gets an empty property line with its keys for the
+        /// same reason, unless it has one.
         /// </summary>
         private void FillOperationComboBox(Form form)
         {
             foreach (RoutingOperations operation in operations.Childs.Cast<RoutingOperations>().Where(p => p.U_RtgOprCode != 0))
             {
+                if (!operationProperties.Any(p => p.U_RtgOprCode == operation.U_RtgOprCode && string.IsNullOrEmpty(p.U_PrpCode)))
+                {
+                    operationProperties.Add();
+                    operationProperties.U_RtgCode = U_RtgCode;
+                    operationProperties.U_RtgOprCode = operation.U_RtgOprCode;
+                }
+                foreach (RoutingOperationResources resource in operationResources.Childs.Cast<RoutingOperationResources>().Where(p => p.U_RtgOprCode == operation.U_RtgOprCode && !string.IsNullOrEmpty(p.U_RscCode)))
+                {
+                    if (operationResourceProperties.Any(p => p.U_RtgOprCode == operation.U_RtgOprCode && p.U_RtgOprRscCode == resource.U_RtgOprRscCode && string.IsNullOrEmpty(p.U_PrpCode)))
+                        continue;
+                    operationResourceProperties.Add();
+                    operationResourceProperties.U_RtgCode = U_RtgCode;
+                    operationResourceProperties.U_RtgOprCode = operation.U_RtgOprCode;
+                    operationResourceProperties.U_RtgOprRscCode = resource.U_RtgOprRscCode;
+                }
                 var lines = operationResources.Where(p => p.U_RtgOprCode == operation.U_RtgOprCode).ToList();
                 if (lines.Any(p => string.IsNullOrEmpty(p.U_RscCode)))
                     continue;
