@@ -124,8 +124,8 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
                 user.Do("set", form, "rtgRPCbx", "RT1");
                 user.Do("set", form, "operRPCbx", "1");
                 user.Do("set", form, "resRPCbx", "1");
-                user.Do("rclick", form, "ResPrpGrd");
-                user.Do("menu", "_BMResPrpAdd-1");
+                user.Do("rclick", form, "ResPrpGrd", "U_PrpCode", "0");
+                user.Do("menu", "_BMResPrpAdd0");
                 Assert.Equal(2, user.Application.Forms.Item(form).DataSources.DataTables.Item("ResPropDT").Rows.Count);
                 user.Do("choose", form, "ResPrpGrd", "U_PrpCode", "0", "1");
                 user.Do("press", form, "1");

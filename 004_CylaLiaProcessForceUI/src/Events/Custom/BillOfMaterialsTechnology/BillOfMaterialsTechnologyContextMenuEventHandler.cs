@@ -640,7 +640,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                 form.Freeze(true);
                 CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology.BillOfMaterialsTechnologyEventHandler.SaveAllDataTablesToDbDataSource(form, false);
 
-                int editedRow = Math.Max(0, int.Parse(menuEvent.MenuUID.Replace("_BMOperPrpAdd", ""))); // no row clicked (-1): the first line shown
+                int editedRow = int.Parse(menuEvent.MenuUID.Replace("_BMOperPrpAdd", ""));
                 IBillOfMaterial bom = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BillOfMaterial) as CylaLia.ProcessForce.API.Documents.BillOfMaterials.IBillOfMaterial;
 
                 ((UIUDOBean)bom).LoadFromForm(form);
@@ -751,7 +751,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
             {
                 form.Freeze(true);
                 CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology.BillOfMaterialsTechnologyEventHandler.SaveAllDataTablesToDbDataSource(form, false);
-                int editedRow = Math.Max(0, int.Parse(menuEvent.MenuUID.Replace("_BMResPrpAdd", ""))); // no row clicked (-1): the first line shown
+                int editedRow = int.Parse(menuEvent.MenuUID.Replace("_BMResPrpAdd", ""));
                 IBillOfMaterial bom = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BillOfMaterial) as CylaLia.ProcessForce.API.Documents.BillOfMaterials.IBillOfMaterial;
 
                 ((UIUDOBean)bom).LoadFromForm(form);
