@@ -9,7 +9,8 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
     /// The maintenance order screen (menu DORBEFEN_MainOrd): a route line given a template takes the template's
     /// task, material and tool, which the add saves under the route line, an update keeps, and the route line's
     /// row press shows again after Find. The route task grid is emptied after an Add, a Find and New, and a press on
-    /// another route line of a new order shows its tasks without an error.
+    /// another route line of a new order shows its tasks without an error. The route material and tool grids and the
+    /// task checklist take a second press, and a material or tool quantity typed, without an error.
     /// </summary>
     public class MaintenanceOrderRouteTemplateTests
     {
@@ -98,6 +99,50 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
 
             Assert.Equal("", string.Join(" | ", errors));
             Assert.Equal("0 2 0 2 0", string.Join(" ", rowsShown));
+            user.Form("DORBEFEN_MainOrd").Close();
+        }
+
+        [Fact]
+        public void TheMaterialToolAndChecklistGridsTakeASecondPressAndAQuantityWithoutAnError()
+        {
+            Company company = FreshDatabase.Make("sbo_test_pm_moroutepress", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.MaintenanceOrderTemplate",
+                "PlantMaintenance.Priority");
+            var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+            rs.DoQuery("INSERT INTO \"@DORBEFEN_OMOT\" (\"Code\", \"Name\", \"DocEntry\", \"U_JobScope\") VALUES ('MOT1', 'MOT1', 1, 'Monthly check')");
+            rs.DoQuery("INSERT INTO \"@DORBEFEN_MOT1\" (\"Code\", \"LineId\", \"U_Sequence\", \"U_TaskCode\") VALUES ('MOT1', 1, 10, 'T1')");
+            rs.DoQuery("INSERT INTO \"@DORBEFEN_MOT3\" (\"Code\", \"LineId\", \"U_ItemCode\", \"U_Quantity\") VALUES ('MOT1', 1, 'RM1', 3)");
+            rs.DoQuery("INSERT INTO \"@DORBEFEN_MOT4\" (\"Code\", \"LineId\", \"U_ItemCode\", \"U_Quantity\") VALUES ('MOT1', 1, 'TL1', 1)");
+            rs.DoQuery("INSERT INTO \"@DORBEFEN_OMTR\" (\"DocEntry\", \"DocNum\", \"U_MICode\", \"U_MOStatus\") VALUES (1, 1, 'PUMP', 'RL')");
+            rs.DoQuery("INSERT INTO \"@DORBEFEN_MTR1\" (\"DocEntry\", \"LineId\", \"U_TaskCode\") VALUES (1, 1, 'OIL')");
+            rs.DoQuery("INSERT INTO \"@DORBEFEN_MTR2\" (\"DocEntry\", \"LineId\", \"U_TaskLineNum\", \"U_CheckCode\", \"U_Type\") VALUES " +
+                "(1, 1, 1, 'OIL-LEVEL', 'CI')");
+            var user = new ClientUser();
+            var errors = new List<string>();
+            user.Application.StatusBarEvent += (text, type) => { if (type == SAPbouiCOM.BoStatusBarMessageType.smt_Error) errors.Add(text); };
+            string order = user.Open("DORBEFEN_MainOrd");
+            user.Do("set", order, "JobScpTbx", "Route job");
+            user.Do("rclick", order, "DORBEFEN_MTR8");
+            user.Do("menu", "1292");
+            user.Do("choose", order, "DORBEFEN_MTR8", "TemplCode", "1", "MOT1");
+            string selector = user.Application.Forms.ActiveForm.UniqueID;
+            user.Do("press", selector, "grid", "0");
+            user.Do("press", selector, "selectBtn");
+            user.Do("press", order, "DORBEFEN_MTR8", "1");
+            user.Do("set", order, "RTempMoCmb", "1");
+            foreach (string grid in new[] { "CurrMat", "CurrMat", "CurrTools", "CurrTools" })
+            {
+                user.Do("press", order, grid);
+                user.Do("cell", order, grid, "Quantity", "1", "4");
+            }
+            user.Do("menu", "1281");
+            user.Do("set", order, "DocNumTbx", "1");
+            user.Do("press", order, "1");
+            user.Do("press", order, "DORBEFEN_MTR1", "1");
+            user.Do("press", order, "DORBEFEN_MTR1", "1");
+
+            Assert.Equal("", string.Join(" | ", errors));
+            var checklist = (SAPbouiCOM.Matrix)user.Form("DORBEFEN_MainOrd").Items.Item("CheckMtx").Specific;
+            Assert.Equal("OIL-LEVEL", checklist.Columns.Item("CheckCode").Cells.Item(1).Specific.Value);
             user.Form("DORBEFEN_MainOrd").Close();
         }
     }

@@ -230,9 +230,13 @@ namespace CylaLia.ProcessForce.API.Documents.Routing
 {
     public partial class Routing
     {
-        /// <summary>Writes the routing to the form, leaving the form's combo boxes (their valid values) as they are.</summary>
+        /// <summary>
+        /// Writes the routing to the form, leaving the form's combo boxes (their valid values) as they are; a resource
+        /// just picked gets its empty property line, as on a load.
+        /// </summary>
         public void LoadToFormVithoutComboboxes(Form form)
         {
+            AddEntryLines();
             LoadToForm(form);
         }
 
@@ -293,14 +297,12 @@ namespace CylaLia.ProcessForce.API.Documents.Routing
         }
 
         /// <summary>
-        /// On a form with the resources tab's operation combo box (rtgOprCbx): its values are the routing's operations
-        /// (U_RtgOprCode, described by the operation's code), and each operation gets an empty resource line with its
-        /// keys (the next resource number of the operation), unless it has one, so the tab's resource grid of the
-        /// operation chosen shows a line to pick a resource in, as the grid's pick and its add row entry take the keys
-        /// of a line shown; each operation, and each of its resources, gets an empty property line with its keys for the
-        /// same reason, unless it has one.
+        /// Each operation gets an empty resource line with its keys (the next resource number of the operation), unless
+        /// it has one, so the resources tab's grid of the operation chosen shows a line to pick a resource in, as the
+        /// grid's pick and its add row entry take the keys of a line shown; each operation, and each of its resources,
+        /// gets an empty property line with its keys for the same reason, unless it has one.
         /// </summary>
-        private void FillOperationComboBox(Form form)
+        private void AddEntryLines()
         {
             foreach (RoutingOperations operation in operations.Childs.Cast<RoutingOperations>().Where(p => p.U_RtgOprCode != 0))
             {
@@ -327,6 +329,15 @@ namespace CylaLia.ProcessForce.API.Documents.Routing
                 operationResources.U_RtgOprCode = operation.U_RtgOprCode;
                 operationResources.U_RtgOprRscCode = lines.Select(p => p.U_RtgOprRscCode).DefaultIfEmpty(0).Max() + 1;
             }
+        }
+
+        /// <summary>
+        /// The entry lines are added (AddEntryLines); on a form with the resources tab's operation combo box
+        /// (rtgOprCbx), its values are the routing's operations (U_RtgOprCode, described by the operation's code).
+        /// </summary>
+        private void FillOperationComboBox(Form form)
+        {
+            AddEntryLines();
             ComboBox combo = null;
             for (int i = 0; i < form.Items.Count; i++)
                 if (form.Items.Item(i).UniqueID == "rtgOprCbx")
