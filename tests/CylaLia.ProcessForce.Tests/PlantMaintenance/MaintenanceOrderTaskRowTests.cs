@@ -1,5 +1,6 @@
 // The maintenance order screen's row press (MaintenanceOrderEventHandler.3, on the row number column "RowNo"):
-// a task row shows its task's checklist lines, a route order row shows the tasks of the order it names.
+// a task row shows its task's checklist lines, a route order row shows the tasks of the order it names; another order
+// found shows no checklist line of the order before.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -51,6 +52,12 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
                 var routeTasks = (Gui.Matrix)form.Items.Item("RouteTasks").Specific;
                 Assert.Equal(1, routeTasks.RowCount);
                 Assert.Equal("SEAL", ((Gui.EditText)routeTasks.Columns.Item("TaskCode").Cells.Item(1).Specific).Value.Trim());
+
+                // another order found shows no checklist line of the task shown before
+                run.Invoke(null, new object[] { application, "menu", new List<string> { "1281", form.UniqueID } });
+                run.Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "DocNumTbx", "2" } });
+                run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "1" } });
+                Assert.Equal(0, checklist.RowCount);
             }
             finally
             {

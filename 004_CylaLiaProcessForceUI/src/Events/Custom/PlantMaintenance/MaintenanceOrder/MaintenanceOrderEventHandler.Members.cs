@@ -15,9 +15,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
 {
     internal partial class MaintenanceOrderEventHandler
     {
-        /// <summary>Empties the route lines shown for the chosen route template (as the template screen's handler does): its route tasks, route checklist, materials and tools.</summary>
+        /// <summary>
+        /// Empties the route lines shown for the chosen route template (as the template screen's handler does): its
+        /// route tasks, route checklist, materials and tools; and the checklist of the task shown.
+        /// </summary>
         internal static void ClearCurrentTablesAndMatrixes(Form form)
         {
+            Schedule.ScheduleEventHandler.ClearDataTable(form, "Checklist", "CheckMtx");
             Schedule.ScheduleEventHandler.ClearDataTable(form, "RouteTasks", "RouteTasks");
             Schedule.ScheduleEventHandler.ClearDataTable(form, "RouteCheck", "RouteCheck");
             Schedule.ScheduleEventHandler.ClearDataTable(form, "CurrMat", "CurrMat");
