@@ -24,7 +24,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
         /// Loads the checklist of one route task into the "RouteCheck" grid. In add mode the grid's
         /// current edits are first written back into the order being built, and the grid is then
         /// rebuilt from it. In other modes the rows come from the maintenance order linked to the
-        /// task. A negative routeTaskUdoRowNum just shows an empty grid.
+        /// task, or from the order's own lines where the route line names none. A negative
+        /// routeTaskUdoRowNum just shows an empty grid.
         /// </summary>
         [Log]
         internal static void LoadRouteChecklist(SAPbouiCOM.Form form, int routeTaskUdoRowNum, bool loadFromMatrix = true)
@@ -70,7 +71,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 IMaintenanceOrder udo = Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrder);
                 (udo as UIUDOBean).LoadFromForm(form);
 
-                if (add)
+                // A route line that names no order shows its own tasks in every mode (LoadRouteTasks), so its
+                // task's checklist is its own too; the entry row is offered in add mode only.
+                int routeLine = -1;
+                bool ownLine = !add && int.TryParse(userDataSources.Item("ROrdSelRow").ValueEx, out routeLine) && routeLine >= 0 && routeLine < udo.RouteMaintenanceOrders.Count;
+                if (ownLine)
+                {
+                    udo.RouteMaintenanceOrders.SetCurrentLine(routeLine);
+                    ownLine = string.IsNullOrWhiteSpace(udo.RouteMaintenanceOrders.U_MO);
+                }
+                if (add || ownLine)
                 {
                     (udo as CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder.MaintenanceOrder).UpdateChecklistDataSources(true);
 
@@ -263,7 +273,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     // code, but only if the task has a code. This keeps at most one blank row at
                     // the end. Its LineNo is taken from the document's last line, which is tagged
                     // with the task line.
-                    if ((dtRoutCheckRows.Count == 0 || !string.IsNullOrEmpty(tc)) && !string.IsNullOrEmpty(tcodeUdo))
+                    if (add && (dtRoutCheckRows.Count == 0 || !string.IsNullOrEmpty(tc)) && !string.IsNullOrEmpty(tcodeUdo))
                     {
                         udo.RouteChecklists.SetCurrentLine(udo.RouteChecklists.Count - 1);
                         udo.RouteChecklists.U_RouteTaskLineNum = ltUdo;
