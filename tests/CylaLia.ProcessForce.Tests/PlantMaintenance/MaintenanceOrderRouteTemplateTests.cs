@@ -9,8 +9,9 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
     /// The maintenance order screen (menu DORBEFEN_MainOrd): a route line given a template takes the template's
     /// task, material and tool, which the add saves under the route line, an update keeps, and the route line's
     /// row press shows again after Find. The route task grid is emptied after an Add, a Find and New, and a press on
-    /// another route line of a new order shows its tasks without an error. The route material and tool grids and the
-    /// task checklist take a second press, and a material or tool quantity typed, without an error.
+    /// another route line of a new order shows its tasks without an error. The template's lines edited on a new order
+    /// (a material or tool quantity, a route checklist line's findings) are saved under their route line and route task,
+    /// not done, and the route task shows its checklist after Find.
     /// </summary>
     public class MaintenanceOrderRouteTemplateTests
     {
@@ -103,19 +104,15 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         }
 
         [Fact]
-        public void TheMaterialToolAndChecklistGridsTakeASecondPressAndAQuantityWithoutAnError()
+        public void TheTemplatesLinesEditedOnANewOrderAreSavedUnderTheirRouteLineAndTask()
         {
             Company company = FreshDatabase.Make("sbo_test_pm_moroutepress", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.MaintenanceOrderTemplate",
                 "PlantMaintenance.Priority");
-            var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
-            rs.DoQuery("INSERT INTO \"@DORBEFEN_OMOT\" (\"Code\", \"Name\", \"DocEntry\", \"U_JobScope\") VALUES ('MOT1', 'MOT1', 1, 'Monthly check')");
-            rs.DoQuery("INSERT INTO \"@DORBEFEN_MOT1\" (\"Code\", \"LineId\", \"U_Sequence\", \"U_TaskCode\") VALUES ('MOT1', 1, 10, 'T1')");
-            rs.DoQuery("INSERT INTO \"@DORBEFEN_MOT3\" (\"Code\", \"LineId\", \"U_ItemCode\", \"U_Quantity\") VALUES ('MOT1', 1, 'RM1', 3)");
-            rs.DoQuery("INSERT INTO \"@DORBEFEN_MOT4\" (\"Code\", \"LineId\", \"U_ItemCode\", \"U_Quantity\") VALUES ('MOT1', 1, 'TL1', 1)");
-            rs.DoQuery("INSERT INTO \"@DORBEFEN_OMTR\" (\"DocEntry\", \"DocNum\", \"U_MICode\", \"U_MOStatus\") VALUES (1, 1, 'PUMP', 'RL')");
-            rs.DoQuery("INSERT INTO \"@DORBEFEN_MTR1\" (\"DocEntry\", \"LineId\", \"U_TaskCode\") VALUES (1, 1, 'OIL')");
-            rs.DoQuery("INSERT INTO \"@DORBEFEN_MTR2\" (\"DocEntry\", \"LineId\", \"U_TaskLineNum\", \"U_CheckCode\", \"U_Type\") VALUES " +
-                "(1, 1, 1, 'OIL-LEVEL', 'CI')");
+            ClientUser.Rows(company, @"INSERT INTO ""@DORBEFEN_OMOT"" (""Code"", ""Name"", ""DocEntry"", ""U_JobScope"") VALUES ('MOT1', 'MOT1', 1, 'Monthly check');
+                INSERT INTO ""@DORBEFEN_MOT1"" (""Code"", ""LineId"", ""U_Sequence"", ""U_TaskCode"") VALUES ('MOT1', 1, 10, 'T1');
+                INSERT INTO ""@DORBEFEN_MOT2"" (""Code"", ""LineId"", ""U_TaskLineNum"", ""U_CheckCode"", ""U_Type"") VALUES ('MOT1', 1, 1, 'C1', 'CI'), ('MOT1', 2, 1, 'C2', 'CI');
+                INSERT INTO ""@DORBEFEN_MOT3"" (""Code"", ""LineId"", ""U_ItemCode"", ""U_Quantity"") VALUES ('MOT1', 1, 'RM1', 3);
+                INSERT INTO ""@DORBEFEN_MOT4"" (""Code"", ""LineId"", ""U_ItemCode"", ""U_Quantity"") VALUES ('MOT1', 1, 'TL1', 1)");
             var user = new ClientUser();
             var errors = new List<string>();
             user.Application.StatusBarEvent += (text, type) => { if (type == SAPbouiCOM.BoStatusBarMessageType.smt_Error) errors.Add(text); };
@@ -129,20 +126,28 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
             user.Do("press", selector, "selectBtn");
             user.Do("press", order, "DORBEFEN_MTR8", "1");
             user.Do("set", order, "RTempMoCmb", "1");
-            foreach (string grid in new[] { "CurrMat", "CurrMat", "CurrTools", "CurrTools" })
+            foreach (string grid in new[] { "CurrMat", "CurrTools" })
             {
                 user.Do("press", order, grid);
                 user.Do("cell", order, grid, "Quantity", "1", "4");
+                user.Do("press", order, grid, "1");
             }
+            user.Do("press", order, "RouteTasks", "1");
+            user.Do("cell", order, "RouteCheck", "Findings", "1", "seen");
+            user.Do("press", order, "RouteTasks", "1");
+            user.Do("press", order, "1");
             user.Do("menu", "1281");
             user.Do("set", order, "DocNumTbx", "1");
             user.Do("press", order, "1");
-            user.Do("press", order, "DORBEFEN_MTR1", "1");
-            user.Do("press", order, "DORBEFEN_MTR1", "1");
+            user.Do("press", order, "DORBEFEN_MTR8", "1");
+            user.Do("press", order, "RouteTasks", "1");
 
             Assert.Equal("", string.Join(" | ", errors));
-            var checklist = (SAPbouiCOM.Matrix)user.Form("DORBEFEN_MainOrd").Items.Item("CheckMtx").Specific;
-            Assert.Equal("OIL-LEVEL", checklist.Columns.Item("CheckCode").Cells.Item(1).Specific.Value);
+            Assert.Equal("RM1 4 | TL1 4", ClientUser.Rows(company, @"SELECT ""U_ItemCode"", ""U_Quantity"" FROM ""@DORBEFEN_MTR11"" UNION ALL SELECT ""U_ItemCode"", ""U_Quantity"" FROM ""@DORBEFEN_MTR12"""));
+            Assert.Equal("T1 N C1 seen | T1 N C2 ", ClientUser.Rows(company, @"SELECT t.""U_TaskCode"", t.""U_Done"", c.""U_CheckCode"", c.""U_Findings"" FROM ""@DORBEFEN_MTR10"" c " +
+                @"LEFT JOIN ""@DORBEFEN_MTR9"" t ON t.""DocEntry"" = c.""DocEntry"" AND t.""LineId"" = c.""U_RouteTaskLineNum"" ORDER BY c.""LineId"""));
+            var checklist = (SAPbouiCOM.Matrix)user.Form("DORBEFEN_MainOrd").Items.Item("RouteCheck").Specific;
+            Assert.Equal("C1", checklist.Columns.Item("CheckCode").Cells.Item(1).Specific.Value);
             user.Form("DORBEFEN_MainOrd").Close();
         }
     }

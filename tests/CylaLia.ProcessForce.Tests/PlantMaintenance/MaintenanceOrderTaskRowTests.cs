@@ -1,6 +1,6 @@
 // The maintenance order screen's row press (MaintenanceOrderEventHandler.3, on the row number column "RowNo"):
-// a task row shows its task's checklist lines, a route order row shows the tasks of the order it names (and a route line
-// naming none its own, whose task row shows its checklist); another order found shows no checklist line of the order before.
+// a task row shows its task's checklist lines, a route order row shows the tasks of the order it names; another order
+// found shows no checklist line of the order before; a checklist line edited on a found order is saved under its task.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -66,27 +66,24 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         }
 
         [Fact]
-        public void AFoundOrdersRouteTaskRowShowsItsChecklist()
+        public void AChecklistLineEditedOnAFoundOrderIsSavedUnderItsTask()
         {
-            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_moroutetask", "PlantMaintenance", "CommonMasterData");
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_mocheckedit", "PlantMaintenance", "CommonMasterData");
             ClientUser.Rows(company, @"INSERT INTO ""@DORBEFEN_OMTR"" (""DocEntry"", ""DocNum"", ""U_MICode"", ""U_MOStatus"") VALUES (1, 1, 'PUMP', 'RL');
-                INSERT INTO ""@DORBEFEN_MTR8"" (""DocEntry"", ""LineId"", ""U_Code"") VALUES (1, 1, 'MOT1');
-                INSERT INTO ""@DORBEFEN_MTR9"" (""DocEntry"", ""LineId"", ""U_MainOrderLineNo"", ""U_TaskCode"") VALUES (1, 1, 1, 'T1');
-                INSERT INTO ""@DORBEFEN_MTR10"" (""DocEntry"", ""LineId"", ""U_RouteTaskLineNum"", ""U_CheckCode"", ""U_Type"") VALUES (1, 1, 1, 'C1', 'CI')");
+                INSERT INTO ""@DORBEFEN_MTR1"" (""DocEntry"", ""LineId"", ""U_TaskCode"") VALUES (1, 1, 'OIL'), (1, 2, 'BELT');
+                INSERT INTO ""@DORBEFEN_MTR2"" (""DocEntry"", ""LineId"", ""U_TaskLineNum"", ""U_CheckCode"", ""U_Type"") VALUES (1, 1, 1, 'OIL-LEVEL', 'CI'), (1, 2, 2, 'BELT-WEAR', 'CI')");
             var user = new ClientUser();
-            var errors = new List<string>();
-            user.Application.StatusBarEvent += (text, type) => { if (type == Gui.BoStatusBarMessageType.smt_Error) errors.Add(text); };
             string order = user.Open("DORBEFEN_MainOrd");
             user.Do("menu", "1281");
             user.Do("set", order, "DocNumTbx", "1");
             user.Do("press", order, "1");
-            user.Do("press", order, "DORBEFEN_MTR8", "1");
-            user.Do("press", order, "RouteTasks", "1");
+            user.Do("press", order, "DORBEFEN_MTR1", "1");
+            user.Do("press", order, "DORBEFEN_MTR1", "2");
+            user.Do("cell", order, "CheckMtx", "Findings", "1", "worn");
+            user.Do("press", order, "DORBEFEN_MTR1", "1");
+            user.Do("press", order, "1");
 
-            Assert.Equal("", string.Join(" | ", errors));
-            var checklist = (Gui.Matrix)user.Form("DORBEFEN_MainOrd").Items.Item("RouteCheck").Specific;
-            Assert.Equal(1, checklist.RowCount);
-            Assert.Equal("C1", checklist.Columns.Item("CheckCode").Cells.Item(1).Specific.Value);
+            Assert.Equal("1 1 OIL-LEVEL  | 2 2 BELT-WEAR worn", ClientUser.Rows(company, @"SELECT ""LineId"", ""U_TaskLineNum"", ""U_CheckCode"", ""U_Findings"" FROM ""@DORBEFEN_MTR2"" ORDER BY ""LineId"""));
             user.Form("DORBEFEN_MainOrd").Close();
             company.Disconnect();
         }

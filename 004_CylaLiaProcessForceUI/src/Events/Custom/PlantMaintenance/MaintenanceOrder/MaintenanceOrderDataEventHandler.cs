@@ -10,9 +10,27 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
     // No file of the first commit holds the order screen's data handler. As the template screen's
     // (MaintenanceOrderTemplateDataEventHandler.7): after an add and a load the route grids and the route
     // template picker are emptied, so the next or found order shows none of the previous order's route lines.
+    // Before an add or an update the order drops the lines it does not save (MaintenanceOrder.Validate), as the
+    // template screen's handler (MaintenanceOrderTemplateDataEventHandler.2) has its template do.
     [EnableEvent("DORBEFEN_MainOrd")]
     internal class MaintenanceOrderDataEventHandler : ApplicationDataEvent
     {
+        public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
+        {
+            IMaintenanceOrder udo = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrder);
+            (udo as UIUDOBean).LoadFromForm(businessObjectInfo.CurrentForm, true);
+            if (!(udo as UIUDOBean).LoadToFormBeforeAdd(businessObjectInfo.CurrentForm))
+                SetBubbleEvent(false);
+        }
+
+        public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
+        {
+            IMaintenanceOrder udo = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrder);
+            (udo as UIUDOBean).LoadFromForm(businessObjectInfo.CurrentForm, true);
+            if (!(udo as UIUDOBean).LoadToFormBeforeUpdate(businessObjectInfo.CurrentForm))
+                SetBubbleEvent(false);
+        }
+
         public override void OnFormDataAddAfter(ref PBusinessObjectInfo businessObjectInfo)
         {
             MaintenanceOrderEventHandler.ClearMaterialListDataSourcess(businessObjectInfo.CurrentForm);

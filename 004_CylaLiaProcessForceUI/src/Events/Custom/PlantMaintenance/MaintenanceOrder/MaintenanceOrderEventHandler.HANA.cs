@@ -72,6 +72,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
             foreach (var task in from x in doc.Tasks orderby x.U_Sequence select x)
             {
                 ((IUDOChildBean)udo.RouteTasks).SetCurrentLine(((IUDOChildBean)udo.RouteTasks).Count - 1);
+                NumberLine(udo.RouteTasks);
                 udo.RouteTasks.U_Sequence = task.U_Sequence;
                 udo.RouteTasks.U_MainOrderLineNo = currRouteMOLineNum;
                 udo.RouteTasks.U_TaskCode = task.U_TaskCode;
@@ -79,6 +80,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 udo.RouteTasks.U_Trade = task.U_Trade;
                 udo.RouteTasks.U_EstimatedDuration = task.U_EstimatedDuration;
                 udo.RouteTasks.U_PeopleRequired = task.U_PeopleRequired;
+                udo.RouteTasks.U_Done = YesNoType.ntNo;
                 var currRouteTaskLineNum = udo.RouteTasks.U_LineNum;
                 ((IUDOChildBean)udo.RouteTasks).Add();
 
@@ -93,6 +95,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                         continue;
 
                     ((IUDOChildBean)udo.RouteChecklists).SetCurrentLine(((IUDOChildBean)udo.RouteChecklists).Count - 1);
+                    NumberLine(udo.RouteChecklists);
                     udo.RouteChecklists.U_Sequence = checkList.U_Sequence;
                     // currRouteTaskLineNum is taken before the task's Add(), so each checklist
                     // points to the route task just written.
@@ -121,6 +124,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
             foreach (var material in doc.Materials)
             {
                 ((IUDOChildBean)udo.RouteMaterials).SetCurrentLine(((IUDOChildBean)udo.RouteMaterials).Count - 1);
+                NumberLine(udo.RouteMaterials);
                 udo.RouteMaterials.U_MainOrderLineNo = currRouteMOLineNum;
                 // The material list code, name and class come from the template header, so every
                 // copied material row repeats the same list values.
@@ -140,6 +144,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
             foreach (var tool in doc.Tools)
             {
                 ((IUDOChildBean)udo.RouteTools).SetCurrentLine(((IUDOChildBean)udo.RouteTools).Count - 1);
+                NumberLine(udo.RouteTools);
                 udo.RouteTools.U_MainOrderLineNo = currRouteMOLineNum;
                 udo.RouteTools.U_ItemCode = tool.U_ItemCode;
                 udo.RouteTools.U_ItemName = tool.U_ItemName;
@@ -154,6 +159,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
 
                 ((IUDOChildBean)udo.RouteTools).Add();
             }
+        }
+
+        /// <summary>
+        /// A line not yet saved has no number: the current line takes the next one of its table now, which the save
+        /// keeps, so the route grids' rows find it and the checklist lines copied under a task point to it.
+        /// </summary>
+        private static void NumberLine(object lines)
+        {
+            var beans = (ChildBeans)lines;
+            if (beans.Count == 0)
+                beans.Add();
+            if (Convert.ToInt32(beans.FieldDictionary["LineId"].Value ?? 0) == 0)
+                beans.FieldDictionary["LineId"].Value = beans.Childs.Max(p => Convert.ToInt32(p.FieldDictionary["LineId"].Value ?? 0)) + 1;
         }
 
         /// <summary>

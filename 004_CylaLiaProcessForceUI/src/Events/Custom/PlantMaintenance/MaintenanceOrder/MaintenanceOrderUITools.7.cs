@@ -342,6 +342,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                             // becomes the row's LineNo, and the merge above later uses that value
                             // to find the line.
                             mor.Checklists.SetCurrentLine(mor.Checklists.Count - 1);
+                            // A found order's last line is a saved one, not a blank one waiting: a blank
+                            // one is added, so that no saved line is bound to this task.
+                            if (!string.IsNullOrEmpty(mor.Checklists.U_CheckCode))
+                                mor.Checklists.Add();
                             mor.Checklists.U_TaskLineNum = lineNum;
                             dr.Add();
                             int i = dr.Count - 1;

@@ -276,6 +276,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     if (add && (dtRoutCheckRows.Count == 0 || !string.IsNullOrEmpty(tc)) && !string.IsNullOrEmpty(tcodeUdo))
                     {
                         udo.RouteChecklists.SetCurrentLine(udo.RouteChecklists.Count - 1);
+                        // Where the last line is a saved one, not a blank one waiting, a blank one is added, so
+                        // that no saved line is bound to this task.
+                        if (!string.IsNullOrEmpty(udo.RouteChecklists.U_CheckCode))
+                            udo.RouteChecklists.Add();
                         udo.RouteChecklists.U_RouteTaskLineNum = ltUdo;
 
                         dtRoutCheckRows.Add(1);

@@ -37,6 +37,19 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
             routeTools = RegisterChild(new MaintenanceOrderRouteTools(this), "RouteTools");
         }
 
+        /// <summary>
+        /// A checklist or route checklist line without its check code (the line the screen's checklist grids keep to
+        /// enter one in, which a task's entry row binds to that task) is not saved, as on the template.
+        /// </summary>
+        protected override bool Validate()
+        {
+            foreach (ChildBeans lines in new ChildBeans[] { checklists, routeChecklists })
+                for (int i = lines.Count - 1; i >= 0; i--)
+                    if (string.IsNullOrEmpty((string)lines.Childs[i].FieldDictionary["U_CheckCode"].Value))
+                        lines.DelRowAtPos(i);
+            return true;
+        }
+
         public override string UDOCode
         {
             get { return "DORBEFEN_MainOrd"; }
