@@ -72,7 +72,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
             foreach (var task in from x in doc.Tasks orderby x.U_Sequence select x)
             {
                 ((IUDOChildBean)udo.RouteTasks).SetCurrentLine(((IUDOChildBean)udo.RouteTasks).Count - 1);
-                NumberLine(udo.RouteTasks);
                 udo.RouteTasks.U_Sequence = task.U_Sequence;
                 udo.RouteTasks.U_MainOrderLineNo = currRouteMOLineNum;
                 udo.RouteTasks.U_TaskCode = task.U_TaskCode;
@@ -81,6 +80,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 udo.RouteTasks.U_EstimatedDuration = task.U_EstimatedDuration;
                 udo.RouteTasks.U_PeopleRequired = task.U_PeopleRequired;
                 udo.RouteTasks.U_Done = YesNoType.ntNo;
+                // A line not yet saved has no number: it takes the next one of its table now, which the save
+                // keeps, so the route grids' rows find it and the checklist lines below point to it.
+                ((ChildBeans)udo.RouteTasks).NumberLines("LineId");
                 var currRouteTaskLineNum = udo.RouteTasks.U_LineNum;
                 ((IUDOChildBean)udo.RouteTasks).Add();
 
@@ -95,7 +97,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                         continue;
 
                     ((IUDOChildBean)udo.RouteChecklists).SetCurrentLine(((IUDOChildBean)udo.RouteChecklists).Count - 1);
-                    NumberLine(udo.RouteChecklists);
                     udo.RouteChecklists.U_Sequence = checkList.U_Sequence;
                     // currRouteTaskLineNum is taken before the task's Add(), so each checklist
                     // points to the route task just written.
@@ -117,6 +118,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     udo.RouteChecklists.U_MainOrderStatus = checkList.U_MainOrderStatus;
                     udo.RouteChecklists.U_MainOrderPriority = checkList.U_MainOrderPriority;
 
+                    ((ChildBeans)udo.RouteChecklists).NumberLines("LineId");
                     ((IUDOChildBean)udo.RouteChecklists).Add();
                 }
             }
@@ -124,7 +126,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
             foreach (var material in doc.Materials)
             {
                 ((IUDOChildBean)udo.RouteMaterials).SetCurrentLine(((IUDOChildBean)udo.RouteMaterials).Count - 1);
-                NumberLine(udo.RouteMaterials);
                 udo.RouteMaterials.U_MainOrderLineNo = currRouteMOLineNum;
                 // The material list code, name and class come from the template header, so every
                 // copied material row repeats the same list values.
@@ -138,13 +139,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 udo.RouteMaterials.U_WhsCode = material.U_WhsCode;
                 udo.RouteMaterials.U_IssueType = material.U_IssueType;
 
+                ((ChildBeans)udo.RouteMaterials).NumberLines("LineId");
                 ((IUDOChildBean)udo.RouteMaterials).Add();
             }
 
             foreach (var tool in doc.Tools)
             {
                 ((IUDOChildBean)udo.RouteTools).SetCurrentLine(((IUDOChildBean)udo.RouteTools).Count - 1);
-                NumberLine(udo.RouteTools);
                 udo.RouteTools.U_MainOrderLineNo = currRouteMOLineNum;
                 udo.RouteTools.U_ItemCode = tool.U_ItemCode;
                 udo.RouteTools.U_ItemName = tool.U_ItemName;
@@ -157,21 +158,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 udo.RouteTools.U_TotalHours = tool.U_TotalHours;
                 udo.RouteTools.U_MO = tool.U_MO;
 
+                ((ChildBeans)udo.RouteTools).NumberLines("LineId");
                 ((IUDOChildBean)udo.RouteTools).Add();
             }
-        }
-
-        /// <summary>
-        /// A line not yet saved has no number: the current line takes the next one of its table now, which the save
-        /// keeps, so the route grids' rows find it and the checklist lines copied under a task point to it.
-        /// </summary>
-        private static void NumberLine(object lines)
-        {
-            var beans = (ChildBeans)lines;
-            if (beans.Count == 0)
-                beans.Add();
-            if (Convert.ToInt32(beans.FieldDictionary["LineId"].Value ?? 0) == 0)
-                beans.FieldDictionary["LineId"].Value = beans.Childs.Max(p => Convert.ToInt32(p.FieldDictionary["LineId"].Value ?? 0)) + 1;
         }
 
         /// <summary>
