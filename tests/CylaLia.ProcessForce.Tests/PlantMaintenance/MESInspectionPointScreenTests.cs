@@ -64,6 +64,9 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
             application.ActivateMenuItem("1283");
             Assert.Equal(Gui.BoFormMode.fm_OK_MODE, form.Mode);
 
+            // The remove's confirmation brings forward the form of the last right-click menu (a refused
+            // right click of an earlier screen leaves its id): the user goes back to this screen.
+            form.Select();
             application.ActivateMenuItem("1281");
             ((Gui.EditText)form.Items.Item("CodeTbx").Specific).Value = "TEMP2";
             form.Items.Item("1").Click();
