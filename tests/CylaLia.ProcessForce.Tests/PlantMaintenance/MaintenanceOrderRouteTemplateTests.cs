@@ -11,7 +11,8 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
     /// row press shows again after Find. The route task grid is emptied after an Add, a Find and New, and a press on
     /// another route line of a new order shows its tasks without an error. The template's lines edited on a new order
     /// (a material or tool quantity, a route checklist line's findings) are saved under their route line and route task,
-    /// not done, and the route task shows its checklist after Find.
+    /// not done, and the route task shows its checklist after Find. On a found order, a route material's quantity and
+    /// a route tool's hours edited under a route line naming no order are saved by the update.
     /// </summary>
     public class MaintenanceOrderRouteTemplateTests
     {
@@ -148,6 +149,41 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
                 @"LEFT JOIN ""@DORBEFEN_MTR9"" t ON t.""DocEntry"" = c.""DocEntry"" AND t.""LineId"" = c.""U_RouteTaskLineNum"" ORDER BY c.""LineId"""));
             var checklist = (SAPbouiCOM.Matrix)user.Form("DORBEFEN_MainOrd").Items.Item("RouteCheck").Specific;
             Assert.Equal("C1", checklist.Columns.Item("CheckCode").Cells.Item(1).Specific.Value);
+            user.Form("DORBEFEN_MainOrd").Close();
+        }
+
+        [Fact]
+        public void ARouteLinesMaterialAndToolEditedOnAFoundOrderAreSaved()
+        {
+            Company company = FreshDatabase.Make("sbo_test_pm_moroutefound", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.MaintenanceOrderTemplate",
+                "PlantMaintenance.Priority");
+            ClientUser.Rows(company, @"INSERT INTO ""@DORBEFEN_OMOT"" (""Code"", ""Name"", ""DocEntry"") VALUES ('MOT1', 'MOT1', 1);
+                INSERT INTO ""@DORBEFEN_MOT3"" (""Code"", ""LineId"", ""U_ItemCode"", ""U_Quantity"") VALUES ('MOT1', 1, 'RM1', 5);
+                INSERT INTO ""@DORBEFEN_MOT4"" (""Code"", ""LineId"", ""U_ItemCode"", ""U_Quantity"", ""U_Hours"") VALUES ('MOT1', 1, 'TL1', 1, 2)");
+            var user = new ClientUser();
+            string order = user.Open("DORBEFEN_MainOrd");
+            user.Do("set", order, "JobScpTbx", "Route job");
+            user.Do("rclick", order, "DORBEFEN_MTR8");
+            user.Do("menu", "1292");
+            user.Do("choose", order, "DORBEFEN_MTR8", "TemplCode", "1", "MOT1");
+            string selector = user.Application.Forms.ActiveForm.UniqueID;
+            user.Do("press", selector, "grid", "0");
+            user.Do("press", selector, "selectBtn");
+            user.Do("press", order, "1");
+            user.Do("menu", "1281");
+            user.Do("set", order, "DocNumTbx", "1");
+            user.Do("press", order, "1");
+            user.Do("press", order, "DORBEFEN_MTR8", "1");
+            user.Do("set", order, "RTempMoCmb", "1");
+            foreach (string[] edit in new[] { new[] { "CurrMat", "Quantity", "7" }, new[] { "CurrTools", "Hours", "3" } })
+            {
+                user.Do("press", order, edit[0]);
+                user.Do("cell", order, edit[0], edit[1], "1", edit[2]);
+                user.Do("press", order, edit[0], "1");
+            }
+            user.Do("press", order, "1");
+
+            Assert.Equal("RM1 7 | TL1 3", ClientUser.Rows(company, @"SELECT ""U_ItemCode"", ""U_Quantity"" FROM ""@DORBEFEN_MTR11"" UNION ALL SELECT ""U_ItemCode"", ""U_Hours"" FROM ""@DORBEFEN_MTR12"""));
             user.Form("DORBEFEN_MainOrd").Close();
         }
     }

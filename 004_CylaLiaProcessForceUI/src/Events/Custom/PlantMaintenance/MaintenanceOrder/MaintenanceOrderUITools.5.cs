@@ -16,9 +16,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
     {
         /// <summary>
         /// Refills the CurrMat grid for the route step whose number is held in the RTempMO user
-        /// data source. In add mode, grid edits for the step shown last are first written back into
-        /// the document's route material lines, and the grid is then rebuilt from the document.
-        /// Otherwise the grid shows the materials of the maintenance order linked to the step, if any. With
+        /// data source. Grid edits for the step shown last are first written back into the
+        /// document's route material lines; in add mode, and for a step naming no order, the grid
+        /// is then rebuilt from the document.
+        /// Otherwise the grid shows the materials of the maintenance order linked to the step. With
         /// loadFromMatrix set to false, current matrix edits are not flushed before reading.
         /// </summary>
         internal static void LoadRouteMaterials(SAPbouiCOM.Form form, bool loadFromMatrix = true)
@@ -61,13 +62,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     }
                     // Matrix edits reach the data table only after a flush, so this must run
                     // before the rows are read back below.
-                    if (isAdd & loadFromMatrix) {
+                    if (loadFromMatrix) {
                         mtxRouteMaterial.FlushToDataSource();
                     }
                     IMaintenanceOrder document = UdoFactoryClass.CreateDocument("", ObjectTypes.ptk_MaintenanceOrder);
                     (document as UIUDOBean).LoadFromForm(form);
-                    // A step that names no order shows its own lines, as in add mode.
-                    if (isAdd || !document.RouteMaintenanceOrders.Any(x => x.U_LineNum == mainLine && !string.IsNullOrWhiteSpace(x.U_MO))) {
+                    // A step that names no order shows its own lines, as in add mode. The rows flushed
+                    // above are written back in every mode (an order's rows carry MainLineNo -1).
+                    var ownLines = isAdd || !document.RouteMaintenanceOrders.Any(x => x.U_LineNum == mainLine && !string.IsNullOrWhiteSpace(x.U_MO));
+                    if (loadFromMatrix) {
                         if (routeMaterialRows.Count > 0) {
                             // The first grid row's MainLineNo tells which step the grid was
                             // showing, which may differ from the newly selected step. The rows are
@@ -138,6 +141,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                             // document lines.
                             routeMaterialRows.Clear();
                         }
+                    }
+                    if (ownLines) {
                         // Only lines of the selected step are shown. RowNo is 1-based, so the
                         // third matching line gets RowNo 3.
                         for (int i = 0, n = document.RouteMaterials.Count; i < n; ++i)
@@ -184,9 +189,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                             lastItemCode = routeMaterialDataTable.GetValue("ItemCode", routeMaterialRows.Count - 1);
                         }
                         if (routeMaterialRows.Count == 0||!string.IsNullOrEmpty(lastItemCode)) {
-                            // The entry row is bound to the document's last line and shows the
-                            // selected step (the line takes it when filled, so no blank line is saved).
+                            // The entry row is bound to the document's last line, an empty one (added
+                            // after a found order's lines), and shows the selected step (the line takes
+                            // it when filled, so no blank line is saved).
                             document.RouteMaterials.SetCurrentLine(document.RouteMaterials.Count - 1);
+                            if (document.RouteMaterials.IsRowFilled()) document.RouteMaterials.Add();
                             routeMaterialRows.Add();
                             var count = routeMaterialRows.Count - 1;
                             routeMaterialDataTable.SetValue("LineNo", count, document.RouteMaterials.U_LineNum);
@@ -218,8 +225,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                                     routeMaterialRows.Add();
                                     var count = routeMaterialRows.Count - 1;
                                     // RowNo is 1-based, matching the add-mode branch. MainLineNo
-                                    // is not set here.
+                                    // -1 keeps the row from being written back into the step.
                                     routeMaterialDataTable.SetValue("RowNo", count, count + 1);
+                                    routeMaterialDataTable.SetValue("MainLineNo", count, -1);
                                     routeMaterialDataTable.SetValue("LineNo", count, mo.Materials.U_LineNum);
                                     routeMaterialDataTable.SetValue("ItemCode", count, mo.Materials.U_ItemCode);
                                     routeMaterialDataTable.SetValue("RevCode", count, mo.Materials.U_RevisionCode);

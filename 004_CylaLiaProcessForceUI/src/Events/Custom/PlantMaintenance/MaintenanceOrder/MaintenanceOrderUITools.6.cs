@@ -33,8 +33,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 SAPbouiCOM.UserDataSource usRTempMO = oUserDataSources.Item("RTempMO");
                 try
                 {
-                    // Only add mode edits the order's own RouteTools; other modes show them, or a read-only
-                    // copy from the linked maintenance order.
+                    // Add mode, and an order line naming no order, edit the order's own RouteTools; other
+                    // order lines show a read-only copy from the linked maintenance order.
                     bool adding = form.Mode == SAPbouiCOM.BoFormMode.fm_ADD_MODE;
                     //------------------------------------------------
                     oRows.Clear();
@@ -52,7 +52,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                         return;
                     }
                     //------------------------------------------------
-                    if (adding && loadFromMatrix)
+                    if (loadFromMatrix)
                     {
                         // Pushes pending cell edits into the data table before it is read back
                         // into the document; without this, unsaved typing in the grid would be
@@ -66,8 +66,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                         (IMaintenanceOrder)SapFactory.CreateDocument("", SapObjectType.MaintenanceOrder);
                     (document as UIUDOBean).LoadFromForm(form);
 
-                    // An order line that names no order shows its own tools, as in add mode.
-                    if (adding || !document.RouteMaintenanceOrders.Any(x => x.U_LineNum == requestedLineNo && !string.IsNullOrWhiteSpace(x.U_MO)))
+                    // An order line that names no order shows its own tools, as in add mode. The rows
+                    // flushed above are written back in every mode (an order's rows carry MainLineNo -1).
+                    bool ownTools = adding || !document.RouteMaintenanceOrders.Any(x => x.U_LineNum == requestedLineNo && !string.IsNullOrWhiteSpace(x.U_MO));
+                    if (loadFromMatrix)
                     {
                         if (oRows.Count > 0)
                         {
@@ -158,7 +160,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                             //-----------
                             oRows.Clear();
                         }
-
+                    }
+                    if (ownTools)
+                    {
                         int noOfRoutes = document.RouteTools.Count;
                         for (int ii = 0; ii < noOfRoutes; ii++)
                         {
@@ -206,10 +210,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                         // rows.
                         if (oRows.Count == 0 || !string.IsNullOrEmpty(itemCode))
                         {
-                            // The last document line is taken as the spare empty line; its grid
-                            // row shows the requested order line, which the line takes when filled
-                            // in the grid (so no blank line is saved).
+                            // The last document line is taken as the spare empty line (one is added
+                            // after a found order's lines); its grid row shows the requested order line,
+                            // which the line takes when filled in the grid (so no blank line is saved).
                             document.RouteTools.SetCurrentLine(document.RouteTools.Count - 1); //for an extra empty row.
+                            if (document.RouteTools.IsRowFilled()) document.RouteTools.Add();
                             oRows.Add();
                             int currRow = oRows.Count - 1;
                             oDataTable.SetValue("LineNo", currRow, document.RouteTools.U_LineNum);
@@ -238,6 +243,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                                     oRows.Add();
                                     int currRow = oRows.Count - 1;
                                     oDataTable.SetValue("RowNo", currRow, currRow + 1);
+                                    // MainLineNo -1 keeps the row from being written back into the order line.
+                                    oDataTable.SetValue("MainLineNo", currRow, -1);
                                     oDataTable.SetValue("LineNo", currRow, aux.Tools.U_LineNum);
                                     oDataTable.SetValue("ItemCode", currRow, aux.Tools.U_ItemCode);
                                     oDataTable.SetValue("RevCode", currRow, aux.Tools.U_RevisionCode);
