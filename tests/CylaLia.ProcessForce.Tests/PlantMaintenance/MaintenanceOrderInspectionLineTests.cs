@@ -36,6 +36,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
                 if (task.Size == 0) task.InsertRecord(0);
                 task.SetValue("LineId", 0, "1");
                 task.SetValue("U_TaskCode", 0, "T1");
+                ((Gui.Matrix)form.Items.Item("DORBEFEN_MTR1").Specific).LoadFromDataSource();
                 var line = form.DataSources.DBDataSources.Item("@DORBEFEN_MTR2");
                 if (line.Size == 0) line.InsertRecord(0);
                 line.SetValue("LineId", 0, "1");

@@ -1,6 +1,8 @@
 // The maintenance order screen's row press (MaintenanceOrderEventHandler.3, on the row number column "RowNo"):
 // a task row shows its task's checklist lines, a route order row shows the tasks of the order it names; another order
-// found shows no checklist line of the order before; a checklist line edited on a found order is saved under its task.
+// found shows no checklist line of the order before; a checklist line edited on a found order is saved under its task,
+// as are the lines typed into the checklist's and route checklist's entry rows and a copy's code; a task code typed
+// before a row press is kept.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -84,6 +86,60 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
             user.Do("press", order, "1");
 
             Assert.Equal("1 1 OIL-LEVEL  | 2 2 BELT-WEAR worn", ClientUser.Rows(company, @"SELECT ""LineId"", ""U_TaskLineNum"", ""U_CheckCode"", ""U_Findings"" FROM ""@DORBEFEN_MTR2"" ORDER BY ""LineId"""));
+            user.Form("DORBEFEN_MainOrd").Close();
+            company.Disconnect();
+        }
+
+        [Fact]
+        public void ChecklistLinesTypedOnAFoundOrderAreSaved()
+        {
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_motyped", "PlantMaintenance", "CommonMasterData");
+            ClientUser.Rows(company, @"INSERT INTO ""@DORBEFEN_OMTR"" (""DocEntry"", ""DocNum"", ""U_MICode"", ""U_MOStatus"") VALUES (1, 1, 'PUMP', 'RL');
+                INSERT INTO ""@DORBEFEN_MTR1"" (""DocEntry"", ""LineId"", ""U_TaskCode"") VALUES (1, 1, 'OIL');
+                INSERT INTO ""@DORBEFEN_MTR8"" (""DocEntry"", ""LineId"", ""U_Code"") VALUES (1, 1, 'ROUTE1');
+                INSERT INTO ""@DORBEFEN_MTR9"" (""DocEntry"", ""LineId"", ""U_MainOrderLineNo"", ""U_TaskCode"") VALUES (1, 1, 1, 'SEAL')");
+            var user = new ClientUser();
+            string order = user.Open("DORBEFEN_MainOrd");
+            user.Do("menu", "1281");
+            user.Do("set", order, "DocNumTbx", "1");
+            user.Do("press", order, "1");
+            user.Do("cell", order, "DORBEFEN_MTR1", "EstDur", "1", "1:00");
+            user.Do("press", order, "DORBEFEN_MTR1", "1");
+            // a line typed into the entry row, then a copy of it by the right click's Add, its code typed
+            user.Do("cell", order, "CheckMtx", "CheckCode", "1", "OIL-LEVEL");
+            user.Do("rclick", order, "CheckMtx", "CheckCode", "1");
+            user.Do("menu", "DORBEFEN_MainOrd|CheckMtx|add");
+            user.Do("cell", order, "CheckMtx", "CheckCode", "1", "OIL-COLOUR");
+            user.Do("press", order, "DORBEFEN_MTR1", "1");
+            user.Do("press", order, "DORBEFEN_MTR8", "1");
+            user.Do("press", order, "RouteTasks", "1");
+            user.Do("cell", order, "RouteCheck", "CheckCode", "1", "SEAL-LEAK");
+            user.Do("press", order, "RouteTasks", "1");
+            user.Do("press", order, "1");
+
+            Assert.Equal("3600", ClientUser.Rows(company, @"SELECT ""U_EstimatedDuration"" FROM ""@DORBEFEN_MTR1"""));
+            Assert.Equal("1 OIL-COLOUR | 1 OIL-LEVEL | 1 SEAL-LEAK", ClientUser.Rows(company, @"SELECT ""U_TaskLineNum"", ""U_CheckCode"" FROM ""@DORBEFEN_MTR2"" " +
+                @"UNION ALL SELECT ""U_RouteTaskLineNum"", ""U_CheckCode"" FROM ""@DORBEFEN_MTR10"" ORDER BY 2"));
+            user.Form("DORBEFEN_MainOrd").Close();
+            company.Disconnect();
+        }
+
+        [Fact]
+        public void ATaskCodeTypedBeforeARowPressIsKept()
+        {
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_motaskcode", "PlantMaintenance", "CommonMasterData");
+            var user = new ClientUser();
+            string order = user.Open("DORBEFEN_MainOrd");
+            foreach (string row in new[] { "1", "2" })
+            {
+                user.Do("rclick", order, "DORBEFEN_MTR1");
+                user.Do("menu", "1292");
+                user.Do("cell", order, "DORBEFEN_MTR1", "TaskCode", row, row == "1" ? "OIL" : "BELT");
+            }
+            user.Do("press", order, "DORBEFEN_MTR1", "1");
+            user.Do("press", order, "1");
+
+            Assert.Equal("OIL | BELT", ClientUser.Rows(company, @"SELECT ""U_TaskCode"" FROM ""@DORBEFEN_MTR1"" ORDER BY ""LineId"""));
             user.Form("DORBEFEN_MainOrd").Close();
             company.Disconnect();
         }

@@ -328,6 +328,18 @@ namespace CylaLia.ProcessForce.API.Core
         }
 
         /// <summary>
+        /// The current line's number (LineId). A line not numbered yet (not saved) takes the next one of its table now,
+        /// which the save keeps, so the lines tied to it (a grid's entry line, the lines of a task) keep pointing to it.
+        /// </summary>
+        protected int NumberedLineId()
+        {
+            Func<ChildBeans, int> number = r => int.TryParse(Convert.ToString(r.rowFields["LineId"].Value), out int n) ? n : 0;
+            if (CurrentChild != null && number(CurrentChild) == 0)
+                CurrentChild.rowFields["LineId"].Value = Childs.Max(number) + 1;
+            return Get<int>("LineId");
+        }
+
+        /// <summary>
         /// The lines' field that holds their object's own number or code (the header's field of the same name), on
         /// which 001's unique keys of the lines are built; none by default.
         /// </summary>

@@ -401,6 +401,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
             try
             {
                 form.Freeze(true);
+                // What is typed in the grids is taken into the order first, as a press in them takes it.
+                MaintenanceOrderUITools.UpdateUdoFromVirtualGrids(form);
                 int checklistEventRow = MatrixContextMenuManager.GetMatrixRowNo(menuEvent);
 
                 // The checklist matrix shows only the lines of one task. The helper maps the

@@ -67,10 +67,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                         chkMtx.FlushToDataSource();
 
                     // A new order object is filled from the form's current data, so it includes
-                    // checklist edits that have not been saved. UpdateChecklistDataSources runs
-                    // before the task cursor is set.
+                    // checklist edits that have not been saved; with loadFromMatrix the lines typed
+                    // into the form's matrices are read too, as it writes them back below.
+                    // UpdateChecklistDataSources runs before the task cursor is set.
                     IMaintenanceOrder mor = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrder);
-                    (mor as UIUDOBean).LoadFromForm(form);
+                    (mor as UIUDOBean).LoadFromForm(form, loadFromMatrix);
                     (mor as CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder.MaintenanceOrder).UpdateChecklistDataSources();
                     mor.Tasks.SetCurrentLine(taskUdoRowNum);
 

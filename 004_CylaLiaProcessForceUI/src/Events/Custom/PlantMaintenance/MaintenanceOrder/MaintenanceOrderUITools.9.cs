@@ -60,9 +60,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     return;
                 }
 
-                // Only in add mode are the grid's unsaved cell edits pushed into the data table.
-                // This lets them be copied into the document below. Passing loadFromMatrix = false
-                // skips this and keeps what the table already holds.
+                // In add mode the grid's unsaved cell edits are pushed into the data table (on a
+                // found order's route line naming no order, below). This lets them be copied into
+                // the document below. Passing loadFromMatrix = false skips this and keeps what the
+                // table already holds.
                 if (add & loadFromMatrix)
                 {
                     mtx.FlushToDataSource();
@@ -72,7 +73,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 (udo as UIUDOBean).LoadFromForm(form);
 
                 // A route line that names no order shows its own tasks in every mode (LoadRouteTasks), so its
-                // task's checklist is its own too; the entry row is offered in add mode only.
+                // task's checklist is its own too, with its entry row, and what is typed in it is taken as in add mode.
                 int routeLine = -1;
                 bool ownLine = !add && int.TryParse(userDataSources.Item("ROrdSelRow").ValueEx, out routeLine) && routeLine >= 0 && routeLine < udo.RouteMaintenanceOrders.Count;
                 if (ownLine)
@@ -82,6 +83,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 }
                 if (add || ownLine)
                 {
+                    if (ownLine && loadFromMatrix)
+                        mtx.FlushToDataSource();
                     (udo as CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder.MaintenanceOrder).UpdateChecklistDataSources(true);
 
                     // ltUdo and tcodeUdo describe the newly selected task. ltDt, read next,
@@ -273,7 +276,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     // code, but only if the task has a code. This keeps at most one blank row at
                     // the end. Its LineNo is taken from the document's last line, which is tagged
                     // with the task line.
-                    if (add && (dtRoutCheckRows.Count == 0 || !string.IsNullOrEmpty(tc)) && !string.IsNullOrEmpty(tcodeUdo))
+                    if ((dtRoutCheckRows.Count == 0 || !string.IsNullOrEmpty(tc)) && !string.IsNullOrEmpty(tcodeUdo))
                     {
                         udo.RouteChecklists.SetCurrentLine(udo.RouteChecklists.Count - 1);
                         // Where the last line is a saved one, not a blank one waiting, a blank one is added, so

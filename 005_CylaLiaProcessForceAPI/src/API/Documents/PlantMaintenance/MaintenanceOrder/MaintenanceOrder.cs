@@ -173,7 +173,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
 
     public class MaintenanceOrderTasks : ChildBeans<ITask>, ITask
     {
-        public int U_LineNum { get { return Get<int>("LineId"); } }
+        public int U_LineNum { get { return NumberedLineId(); } }
         public MaintenanceOrderTasks(UDOBean masterBean) : base(masterBean)
         {
         }
@@ -194,7 +194,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
 
     public partial class MaintenanceOrderChecklists : ChildBeans<IChecklist>, IChecklist
     {
-        public int U_LineNum { get { return Get<int>("LineId"); } }
+        public int U_LineNum { get { return NumberedLineId(); } }
         public MaintenanceOrderChecklists(UDOBean masterBean) : base(masterBean)
         {
         }
@@ -430,7 +430,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
 
     public partial class MaintenanceOrderRouteChecklists : ChildBeans<IRouteChecklist>, IRouteChecklist
     {
-        public int U_LineNum { get { return Get<int>("LineId"); } }
+        public int U_LineNum { get { return NumberedLineId(); } }
         public MaintenanceOrderRouteChecklists(UDOBean masterBean) : base(masterBean)
         {
         }
