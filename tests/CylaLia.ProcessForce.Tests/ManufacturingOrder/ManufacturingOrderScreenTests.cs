@@ -2,7 +2,8 @@
 // order's tables: opened from its menu entry (DORBEFEN_6) behind the licence check, as it opens once the licence
 // is granted; an order typed into its boxes (item, quantity, warehouse, required date, bill of materials) with a line
 // (added through the lines' right-click entry, its item and quantity typed) and added there (its click handler saves
-// the grids into the order first) is found again in find mode.
+// the grids into the order first) is found again in find mode. An item picked on a line gives the line what it gives a
+// bill's line; a line's revision is one of its item's, until the order is released.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -68,6 +69,65 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             Assert.Equal(Gui.BoFormMode.fm_OK_MODE, form.Mode);
             Assert.Equal("MO-BREAD", header.GetValue("U_ItemCode", 0).Trim());
             Assert.Equal("01", ((Gui.EditText)form.Items.Item("whs").Specific).Value.Trim());
+        }
+
+        const string ItemRows = @"INSERT INTO ""OITM"" (""ItemCode"", ""ItemName"", ""DfltWH"", ""IssueMthd"") VALUES ('FG1', 'Cake', '01', 'M'), ('RM1', 'Flour', '02', 'B'), ('RM2', 'Sugar', '01', 'B');
+            INSERT INTO ""@DORBEFEN_OIDT"" (""Code"", ""Name"", ""U_ItemCode"") VALUES ('FG1', 'FG1', 'FG1'), ('RM1', 'RM1', 'RM1'), ('RM2', 'RM2', 'RM2');
+            INSERT INTO ""@DORBEFEN_IDT1"" (""Code"", ""LineId"", ""U_Code"", ""U_Description"", ""U_Default"") VALUES ('FG1', 1, 'code00', 'A', 'Y'), ('RM1', 1, 'code00', 'A', 'Y'), ('RM1', 2, 'code01', 'B', 'N'), ('RM2', 1, 'code00', 'A', 'Y')";
+
+        [Fact]
+        public void AnItemPickedOnALineGivesTheLineItsNameDefaultRevisionWarehouseAndIssueType()
+        {
+            SAPbobsCOM.Company company = FreshDatabase.Make("sbo_test_mo_screen_linepick", "ManufacturingOrder", "BillOfMaterials", "ItemDetails", "Resources");
+            try
+            {
+                ClientUser.Rows(company, ItemRows);
+                var user = new ClientUser();
+                string form = user.Open("DORBEFEN_6");
+                user.Do("choose", form, "11", "FG1");
+                foreach (string matrix in new[] { "Items", "CoProducts", "Scraps" })
+                {
+                    user.Do("rclick", form, matrix);
+                    user.Do("menu", "1292");
+                    user.Do("choose", form, matrix, "col_1", "1", "RM1");
+                }
+                user.Do("press", form, "1");
+
+                foreach (string table in new[] { "MOR3", "MOR1", "MOR4" })
+                    Assert.Equal("RM1 Flour code00 02 B", ClientUser.Rows(company, @"SELECT ""U_ItemCode"", ""U_Description"", ""U_Revision"", ""U_WhsCode"", ""U_IssueType"" FROM ""@DORBEFEN_" + table + @""""));
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void ALineFromTheBillOfAFoundOrderIsGivenAnotherRevisionOfItsItem()
+        {
+            SAPbobsCOM.Company company = FreshDatabase.Make("sbo_test_mo_screen_linerev", "ManufacturingOrder", "BillOfMaterials", "ItemDetails", "Resources");
+            try
+            {
+                ClientUser.Rows(company, ItemRows + @";
+                    INSERT INTO ""@DORBEFEN_OBOM"" (""Code"", ""Name"", ""U_ItemCode"", ""U_Revision"", ""U_Quantity"") VALUES ('1', '1', 'FG1', 'code00', 1);
+                    INSERT INTO ""@DORBEFEN_BOM1"" (""Code"", ""LineId"", ""U_ItemCode"", ""U_Revision"", ""U_Quantity"") VALUES ('1', 1, 'RM1', 'code00', 2), ('1', 2, 'RM2', 'code00', 1)");
+                var user = new ClientUser();
+                string form = user.Open("DORBEFEN_6");
+                user.Do("choose", form, "11", "FG1");
+                user.Do("press", form, "1");
+                user.Do("menu", "1281");
+                user.Do("set", form, "docEntry", "1");
+                user.Do("press", form, "1");
+                user.Do("cell", form, "Items", "col_10", "1", "code01");
+                user.Do("cell", form, "Items", "col_10", "2", "code01");
+                user.Do("press", form, "1");
+
+                Assert.Equal("RM1 code01 | RM2 code00", ClientUser.Rows(company, @"SELECT ""U_ItemCode"", ""U_Revision"" FROM ""@DORBEFEN_MOR3"" ORDER BY ""U_ItemCode"""));
+            }
+            finally
+            {
+                company.Disconnect();
+            }
         }
     }
 }

@@ -101,25 +101,60 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
-    // The header item's list (CFL_Item on item 11), handled as the other screens' built handlers handle their picks.
+    // The header item's list (CFL_Item on item 11) and the lines' (CFL_LinItem on the item column of the four line
+    // matrices), handled as the other screens' built handlers handle their picks.
     internal partial class ManufacturingOrderEventHandler
     {
         /// <summary>
-        /// The item picked for the order is set on the order read from the form, cleared first so that a pick is always a
-        /// change, and the order, with what its item gives it (name, revision, bill and lines), is written back.
+        /// The item picked for the order, or for a line, is set on the order read from the form, cleared first so that a
+        /// pick is always a change, and the order, with what its item gives it (name, revision, bill and lines), or the
+        /// lines, with what the item gives the line (as a bill's line of its kind takes it), are written back.
         /// </summary>
         public override void OnChooseFromListAfter(string FormUID, ref CylaLia.Core.UI.Events.PItemEvent itemEvent)
         {
             var cfl = itemEvent.CFL_Event;
-            if (cfl.ChooseFromListUID != "CFL_Item" || cfl.SelectedObjects == null || cfl.SelectedObjects.Rows.Count == 0)
+            if ((cfl.ChooseFromListUID != "CFL_Item" && cfl.ChooseFromListUID != "CFL_LinItem") || cfl.SelectedObjects == null || cfl.SelectedObjects.Rows.Count == 0)
                 return;
             Form form = itemEvent.CurrentForm;
             var order = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ManufacturingOrder) as IManufacturingOrder;
             ((UIUDOBean)order).LoadFromForm(form, true);
+            if (cfl.ChooseFromListUID == "CFL_LinItem")
+            {
+                var lines = new IManufacturingOrderComponent[] { order.Items, order.Coproducts, order.Scraps, order.Phantoms }[Array.IndexOf(new[] { "Items", "CoProducts", "Scraps", "Phantoms" }, itemEvent.ItemUID)];
+                lines.SetCurrentLine(itemEvent.Row - 1);
+                lines.U_ItemCode = string.Empty;
+                lines.U_ItemCode = cfl.SelectedObjects.GetValue("ItemCode", 0);
+                ((UIUDOBean)order).LoadToForm(form, itemEvent.ItemUID);
+                API.Documents.ManufacturingOrder.ManufacturingOrder.UIRefreshRevisionCombobox(form);
+                return;
+            }
             order.U_ItemCode = string.Empty;
             order.U_ItemCode = cfl.SelectedObjects.GetValue("ItemCode", 0);
             ((UIUDOBean)order).LoadToForm(form);
             API.Documents.ManufacturingOrder.ManufacturingOrder.UIRefreshRevisionCombobox(form);
+        }
+    }
+}
+
+namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
+{
+    // The revision column (col_10) of the line matrices offers the revisions of all their lines' items (the client's combo
+    // column holds one list for its rows): a line keeps to its own item's, as the lines' revision lists (.3.3) offer them.
+    internal partial class ManufacturingOrderEventHandler
+    {
+        /// <summary>A revision picked for a line that is not one of its item's is not taken: the line keeps the one it had.</summary>
+        public override void OnComboSelectAfter(string FormUID, ref CylaLia.Core.UI.Events.PItemEvent itemEvent)
+        {
+            if (itemEvent.ColUID != "col_10" || Array.IndexOf(new[] { "Items", "CoProducts", "Scraps", "Phantoms" }, itemEvent.ItemUID) < 0)
+                return;
+            var matrix = (Matrix)itemEvent.CurrentForm.Items.Item(itemEvent.ItemUID).Specific;
+            string itemCode = ((EditText)matrix.GetCellSpecific("col_1", itemEvent.Row)).Value.Trim();
+            string revision = ((ComboBox)matrix.GetCellSpecific("col_10", itemEvent.Row)).Value.Trim();
+            if (API.Tools.ItemUtils.ItemDetails.GetListOfRevisonsForItem(string.Empty, itemCode).ContainsKey(revision))
+                return;
+            DBDataSource lines = itemEvent.CurrentForm.DataSources.DBDataSources.Item(matrix.Columns.Item("col_10").DataBind.TableName);
+            matrix.SetCellWithoutValidation(itemEvent.Row, "col_10", lines.GetValue("U_Revision", itemEvent.Row - 1).Trim());
+            ConnectionHolder.Application.StatusBar.SetText(CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_RevValidationRevisionNotExists", itemCode, revision), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
         }
     }
 }

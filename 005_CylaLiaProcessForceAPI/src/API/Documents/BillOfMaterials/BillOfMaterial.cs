@@ -371,7 +371,8 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
         /// and, but for a phantom line, its inventory unit, as 001's UpdateDescriptionOnBOM fills them; a line the item's
         /// default revision, which the screens read right after the code; a component, co-product or scrap line the item's
         /// default warehouse and its issue method as issue type (B backflush, M manual), as the initial data creator
-        /// fills them. What a screen keeps of a line's former values it sets again after the code.
+        /// fills them. What a screen keeps of a line's former values it sets again after the code. A manufacturing order's
+        /// line of the same kind takes the same, the unit where its table holds one.
         /// </summary>
         internal static void TakeItem(FieldDictionary fields, string token, string oldCode, string itemCode, bool line, bool stock)
         {
@@ -387,7 +388,7 @@ namespace CylaLia.ProcessForce.API.Documents.BillOfMaterials
                     return;
                 }
                 fields["U_Description"].Value = rs.Fields.Item(0).Value;
-                if (!line || stock)
+                if ((!line || stock) && fields.ContainsKey("U_InventoryUoM"))
                 {
                     fields["U_InventoryUoM"].Value = rs.Fields.Item(1).Value;
                 }

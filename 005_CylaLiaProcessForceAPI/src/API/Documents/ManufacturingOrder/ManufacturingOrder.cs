@@ -2,6 +2,7 @@ using System;
 using CylaLia.Core.DI.Database;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Enumerators;
+using CylaLia.ProcessForce.API.Documents.BillOfMaterials;
 using CylaLia.ProcessForce.API.Tools.MRP.Obj;
 
 namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
@@ -179,6 +180,8 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
         }
     }
 
+    // A component, co-product, scrap or phantom line given an item takes what a bill's line of its kind takes
+    // (BillOfMaterial.TakeItem).
     public partial class ManufacturingOrderItems : ChildBeans<IManufacturingOrderItems>, IManufacturingOrderItems
     {
         public ManufacturingOrderItems(UDOBean masterBean) : base(masterBean)
@@ -192,7 +195,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
 
         public int U_LineNum { get { return Get<int>(); } set { Set(value); } }
         public int U_Sequence { get { return Get<int>(); } set { Set(value); } }
-        public string U_ItemCode { get { return Get<string>(); } set { CheckPurchaseOrder(value); Set(value); } }
+        public string U_ItemCode { get { return Get<string>(); } set { CheckPurchaseOrder(value); string old = Get<string>(); Set(value); BillOfMaterial.TakeItem(FieldDictionary, MasterBean.Token, old, value, true, true); } }
         public string U_Revision { get { return Get<string>(); } set { Set(value); } }
         public string U_Description { get { return Get<string>(); } set { Set(value); } }
         public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
@@ -218,7 +221,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
 
         public int U_LineNum { get { return Get<int>(); } set { Set(value); } }
         public int U_Sequence { get { return Get<int>(); } set { Set(value); } }
-        public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_ItemCode { get { return Get<string>(); } set { string old = Get<string>(); Set(value); BillOfMaterial.TakeItem(FieldDictionary, MasterBean.Token, old, value, true, true); } }
         public string U_Revision { get { return Get<string>(); } set { Set(value); } }
         public string U_Description { get { return Get<string>(); } set { Set(value); } }
         public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
@@ -244,7 +247,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
 
         public int U_LineNum { get { return Get<int>(); } set { Set(value); } }
         public int U_Sequence { get { return Get<int>(); } set { Set(value); } }
-        public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_ItemCode { get { return Get<string>(); } set { string old = Get<string>(); Set(value); BillOfMaterial.TakeItem(FieldDictionary, MasterBean.Token, old, value, true, true); } }
         public string U_Revision { get { return Get<string>(); } set { Set(value); } }
         public string U_Description { get { return Get<string>(); } set { Set(value); } }
         public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
@@ -270,7 +273,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
 
         public int U_LineNum { get { return Get<int>(); } set { Set(value); } }
         public int U_Sequence { get { return Get<int>(); } set { Set(value); } }
-        public string U_ItemCode { get { return Get<string>(); } set { Set(value); } }
+        public string U_ItemCode { get { return Get<string>(); } set { string old = Get<string>(); Set(value); BillOfMaterial.TakeItem(FieldDictionary, MasterBean.Token, old, value, true, false); } }
         public string U_Revision { get { return Get<string>(); } set { Set(value); } }
         public string U_Description { get { return Get<string>(); } set { Set(value); } }
         public string U_WhsCode { get { return Get<string>(); } set { Set(value); } }
@@ -1826,10 +1829,12 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
             return base.LoadToFormBeforeAdd(form);
         }
 
-        // A judgement (no file tells the rule): revisions can be changed until the order is released.
+        // A judgement (no file tells the rule): revisions can be changed until the order is released (an order without a
+        // status is not).
         public void EnableDisableRevisions(Form form, ManufacturingOrderStatus status, bool header = true)
         {
-            bool editable = status == ManufacturingOrderStatus.NotScheduled || status == ManufacturingOrderStatus.Scheduled;
+            bool editable = status != ManufacturingOrderStatus.Released && status != ManufacturingOrderStatus.Started
+                && status != ManufacturingOrderStatus.Finished && status != ManufacturingOrderStatus.Closed;
             foreach (string matrixUid in ComponentMatrices)
             {
                 var matrix = form.Items.Item(matrixUid).Specific as Matrix;
@@ -1841,7 +1846,11 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
             }
         }
 
-        /// <summary>The order's revision list: the revisions of the order's item (item details lines), in their order.</summary>
+        /// <summary>
+        /// The order's revision lists: the revisions of the order's item (item details lines), in their order; and the
+        /// revision column of each line matrix, the revisions of its lines' items (each code once), as the bill's line
+        /// revision list offers its item's (GetRevisions): the client's combo column holds one list for all its rows.
+        /// </summary>
         public static void UIRefreshRevisionCombobox(Form form)
         {
             string itemCode = form.DataSources.DBDataSources.Item("@DORBEFEN_OMOR").GetValue("U_ItemCode", 0).Trim();
@@ -1858,6 +1867,23 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
                 {
                     combo.ValidValues.Add(Convert.ToString(rs.Fields.Item("U_Code").Value), Convert.ToString(rs.Fields.Item("U_Description").Value));
                     rs.MoveNext();
+                }
+            }
+            foreach (string matrixUid in ComponentMatrices)
+            {
+                Column column = ((Matrix)form.Items.Item(matrixUid).Specific).Columns.Item(RevisionColumn);
+                DBDataSource lines = form.DataSources.DBDataSources.Item(column.DataBind.TableName);
+                while (column.ValidValues.Count > 0)
+                {
+                    column.ValidValues.Remove(0, BoSearchKey.psk_Index);
+                }
+                var codes = new System.Collections.Generic.HashSet<string>();
+                foreach (string lineItem in Enumerable.Range(0, lines.Size).Select(p => lines.GetValue("U_ItemCode", p).Trim()).Where(p => p.Length > 0).Distinct())
+                {
+                    foreach (var revision in ItemUtils.ItemDetails.GetListOfRevisonsForItem(string.Empty, lineItem).Where(p => codes.Add(p.Key)))
+                    {
+                        column.ValidValues.Add(revision.Key, revision.Value);
+                    }
                 }
             }
         }
