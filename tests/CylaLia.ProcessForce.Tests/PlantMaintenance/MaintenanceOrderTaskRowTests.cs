@@ -2,7 +2,7 @@
 // a task row shows its task's checklist lines, a route order row shows the tasks of the order it names; another order
 // found shows no checklist line of the order before; a checklist line edited on a found order is saved under its task,
 // as are the lines typed into the checklist's and route checklist's entry rows and a copy's code; a task code typed
-// before a row press is kept.
+// before a row press is kept; a copy of the blank entry row is saved with its yes/no fields at their default, N.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -140,6 +140,32 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
             user.Do("press", order, "1");
 
             Assert.Equal("OIL | BELT", ClientUser.Rows(company, @"SELECT ""U_TaskCode"" FROM ""@DORBEFEN_MTR1"" ORDER BY ""LineId"""));
+            user.Form("DORBEFEN_MainOrd").Close();
+            company.Disconnect();
+        }
+
+        [Fact]
+        public void ACopyOfTheBlankChecklistEntryRowIsSavedNotDone()
+        {
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_moblankcopy", "PlantMaintenance", "CommonMasterData");
+            var user = new ClientUser();
+            string order = user.Open("DORBEFEN_MainOrd");
+            user.Do("rclick", order, "DORBEFEN_MTR1");
+            user.Do("menu", "1292");
+            user.Do("cell", order, "DORBEFEN_MTR1", "TaskCode", "1", "OIL");
+            user.Do("press", order, "DORBEFEN_MTR1", "1");
+            user.Do("cell", order, "CheckMtx", "CheckCode", "1", "OIL-LEVEL");
+            // the right click's Add on the typed line, then on the blank entry row it leaves, the copy's code typed
+            foreach (string row in new[] { "1", "3" })
+            {
+                user.Do("rclick", order, "CheckMtx", "CheckCode", row);
+                user.Do("menu", "DORBEFEN_MainOrd|CheckMtx|add");
+            }
+            user.Do("cell", order, "CheckMtx", "CheckCode", "3", "OIL-COLOUR");
+            user.Do("press", order, "DORBEFEN_MTR1", "1");
+            user.Do("press", order, "1");
+
+            Assert.Equal("OIL-COLOUR N N N", ClientUser.Rows(company, @"SELECT ""U_CheckCode"", ""U_RequiredEntry"", ""U_Done"", ""U_FollowUp"" FROM ""@DORBEFEN_MTR2"" WHERE ""U_CheckCode"" = 'OIL-COLOUR'"));
             user.Form("DORBEFEN_MainOrd").Close();
             company.Disconnect();
         }

@@ -74,19 +74,19 @@ namespace CylaLia.ProcessForce.API.Core
             return UserFields(tableName, token).Any(p => p.Key == name);
         }
 
-        /// <summary>The user fields of the table (U_ name, description) as the company defines them.</summary>
-        private static List<KeyValuePair<string, string>> UserFields(string tableName, string token)
+        /// <summary>The user fields of the table (U_ name, description or the CUFD column named) as the company defines them.</summary>
+        internal static List<KeyValuePair<string, string>> UserFields(string tableName, string token, string column = "Descr")
         {
             var result = new List<KeyValuePair<string, string>>();
             var qm = new QueryManager();
             qm.SimpleTableName = "CUFD";
-            qm.SetSimpleResultFields(new string[] { "AliasID", "Descr" });
+            qm.SetSimpleResultFields(new string[] { "AliasID", column });
             qm.SetSimpleWhereFields(new string[] { "TableID" });
             using (CTRecordset rs = qm.ExecuteSimpleParameters(token, "@" + tableName))
             {
                 for (int i = 0; i < rs.RecordCount; i++)
                 {
-                    result.Add(new KeyValuePair<string, string>("U_" + rs.Fields.Item("AliasID").Value, Convert.ToString(rs.Fields.Item("Descr").Value)));
+                    result.Add(new KeyValuePair<string, string>("U_" + rs.Fields.Item("AliasID").Value, Convert.ToString(rs.Fields.Item(column).Value)));
                     rs.MoveNext();
                 }
             }

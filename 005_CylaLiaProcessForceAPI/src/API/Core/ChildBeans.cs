@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using CylaLia.Core.DI.Database;
+using CylaLia.ProcessForce.API.Enumerators;
 
 namespace CylaLia.ProcessForce.API.Core
 {
@@ -20,6 +21,7 @@ namespace CylaLia.ProcessForce.API.Core
         private FieldDictionary rowFields;
         private FieldDictionary emptyRow;
         private List<Tuple<string, string, Type>> definitions;
+        private Dictionary<string, string> fieldDefaults;
         private UDFItems udfItems;
         private int current;
 
@@ -225,10 +227,22 @@ namespace CylaLia.ProcessForce.API.Core
             return FieldDictionary.GetFieldInformations.Any(p => p.DatabasePropertyName.StartsWith("U_") && p.Value != null && !(p.Value is string && ((string)p.Value).Length == 0));
         }
 
+        /// <summary>A field of the current line; an unset yes/no reads as its table's default, where the table gives one.</summary>
         protected T Get<T>([CallerMemberName] string field = null)
         {
-            object value = FieldDictionary[field].Value;
+            object value = FieldDictionary[field].Value ?? (typeof(T) == typeof(YesNoType) ? FieldValueConverter.ToFieldType((IsRow ? rowOwner : this).TableDefault(field), typeof(T)) : null);
             return value == null ? default(T) : (T)value;
+        }
+
+        /// <summary>The default the table gives a user field (CUFD, read once per table); empty where it gives none.</summary>
+        private string TableDefault(string field)
+        {
+            if (fieldDefaults == null)
+            {
+                fieldDefaults = BeanFields.UserFields(TableName, MasterBean.Token, "Dflt").ToDictionary(p => p.Key, p => p.Value);
+            }
+            string value;
+            return fieldDefaults.TryGetValue(field, out value) ? value : null;
         }
 
         /// <summary>Sets a field of the current line; on the line to come (after the last) that line is added.</summary>
