@@ -12,7 +12,9 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
     /// another route line of a new order shows its tasks without an error. The template's lines edited on a new order
     /// (a material or tool quantity, a route checklist line's findings) are saved under their route line and route task,
     /// not done, and the route task shows its checklist after Find. On a found order, a route material's quantity and
-    /// a route tool's hours edited under a route line naming no order are saved by the update.
+    /// a route tool's hours edited under a route line naming no order are saved by the update. A maintenance order picked
+    /// in a route line's order column, or typed there, is kept at the route line's row press and saved, and the route
+    /// line shows that order's tasks after Find.
     /// </summary>
     public class MaintenanceOrderRouteTemplateTests
     {
@@ -184,6 +186,36 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
             user.Do("press", order, "1");
 
             Assert.Equal("RM1 7 | TL1 3", ClientUser.Rows(company, @"SELECT ""U_ItemCode"", ""U_Quantity"" FROM ""@DORBEFEN_MTR11"" UNION ALL SELECT ""U_ItemCode"", ""U_Hours"" FROM ""@DORBEFEN_MTR12"""));
+            user.Form("DORBEFEN_MainOrd").Close();
+        }
+
+        [Fact]
+        public void ARouteLinesOrderPickedOrTypedIsKeptAndShowsItsTasks()
+        {
+            Company company = FreshDatabase.Make("sbo_test_pm_moroutemo", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.Priority");
+            ClientUser.Rows(company, @"INSERT INTO ""@DORBEFEN_OMTR"" (""DocEntry"", ""DocNum"") VALUES (1, 1);
+                INSERT INTO ""@DORBEFEN_MTR1"" (""DocEntry"", ""LineId"", ""U_TaskCode"") VALUES (1, 1, 'T1')");
+            var user = new ClientUser();
+            string order = user.Open("DORBEFEN_MainOrd");
+            user.Do("set", order, "JobScpTbx", "Route job");
+            user.Do("rclick", order, "DORBEFEN_MTR8");
+            user.Do("menu", "1292");
+            user.Do("menu", "1292");
+            user.Do("choose", order, "DORBEFEN_MTR8", "MODoc", "1", "1");
+            string selector = user.Application.Forms.ActiveForm.UniqueID;
+            user.Do("press", selector, "grid", "0");
+            user.Do("press", selector, "selectBtn");
+            user.Do("cell", order, "DORBEFEN_MTR8", "MODoc", "2", "1");
+            user.Do("press", order, "DORBEFEN_MTR8", "2");
+            user.Do("press", order, "1");
+            user.Do("menu", "1281");
+            user.Do("set", order, "JobScpTbx", "Route job");
+            user.Do("press", order, "1");
+            user.Do("press", order, "DORBEFEN_MTR8", "1");
+
+            Assert.Equal("1 1 | 2 1", ClientUser.Rows(company, @"SELECT ""LineId"", ""U_MO"" FROM ""@DORBEFEN_MTR8"" ORDER BY ""LineId"""));
+            var tasks = (SAPbouiCOM.Matrix)user.Form("DORBEFEN_MainOrd").Items.Item("RouteTasks").Specific;
+            Assert.Equal("T1", tasks.Columns.Item("TaskCode").Cells.Item(1).Specific.Value);
             user.Form("DORBEFEN_MainOrd").Close();
         }
     }

@@ -42,6 +42,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 }
                 else if (itemEvent.ItemUID == "DORBEFEN_MTR8" && itemEvent.ColUID == "RowNo")
                 {
+                    // What is typed into the route lines (a line's order or sequence) goes into their data source
+                    // first: the loader reads the route lines from it and writes them back to the matrix.
+                    ((Matrix)form.Items.Item("DORBEFEN_MTR8").Specific).FlushToDataSource();
                     MaintenanceOrderUITools.LoadRouteTasks(form, itemEvent.Row-1, true);
                     // Passing -1 to the route checklist loader means no task is selected yet once
                     // the route tasks are reloaded.

@@ -87,12 +87,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                         case "CFL_RouteToolsRevCodes":
                             SetGridRow(form, "CurrTools", "CurrTools", "RevCode", picked["U_Code"]);
                             break;
-                        // The material and tool lines are the order's own lines (DORBEFEN_MTR3, DORBEFEN_MTR4).
+                        // The material and tool lines are the order's own lines (DORBEFEN_MTR3, DORBEFEN_MTR4); a route
+                        // line (DORBEFEN_MTR8) takes the picked order's DocEntry, which its MODoc column shows.
                         case "CFL_MatListMICode":
                         case "CFL_MaterialsRevCodes":
                         case "CFL_ToolMICode":
                         case "CFL_ToolsRevCodes":
                         case "CFL_RouteTempCode":
+                        case "CFL_RouteMainOrders":
                             {
                                 IMaintenanceOrder udo = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrder);
                                 (udo as UIUDOBean).LoadFromForm(form, true);
@@ -120,6 +122,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                                         GetTemplateData((string)picked["Code"], udo, DataSelectorRowNo);
                                         ClearMaterialListDataSourcess(form);
                                         LoadMaterialTemplatesComboValues(form, udo);
+                                        break;
+                                    case "CFL_RouteMainOrders":
+                                        udo.RouteMaintenanceOrders.SetCurrentLine(DataSelectorRowNo);
+                                        udo.RouteMaintenanceOrders.U_MO = picked["DocEntry"].ToString();
                                         break;
                                 }
                                 (udo as UIUDOBean).LoadToForm(form);
