@@ -12,9 +12,10 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
     /// another route line of a new order shows its tasks without an error. The template's lines edited on a new order
     /// (a material or tool quantity, a route checklist line's findings) are saved under their route line and route task,
     /// not done, and the route task shows its checklist after Find. On a found order, a route material's quantity and
-    /// a route tool's hours edited under a route line naming no order are saved by the update. A maintenance order picked
-    /// in a route line's order column, or typed there, is kept at the route line's row press and saved, and the route
-    /// line shows that order's tasks after Find.
+    /// a route tool's hours edited under a route line naming no order are saved by the update, as are a route task
+    /// typed into its task grid's entry row, a route checklist line typed under it and a right-click copy of a route
+    /// task with its code typed. A maintenance order picked in a route line's order column, or typed there, is kept
+    /// at the route line's row press and saved, and the route line shows that order's tasks after Find.
     /// </summary>
     public class MaintenanceOrderRouteTemplateTests
     {
@@ -216,6 +217,36 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
             Assert.Equal("1 1 | 2 1", ClientUser.Rows(company, @"SELECT ""LineId"", ""U_MO"" FROM ""@DORBEFEN_MTR8"" ORDER BY ""LineId"""));
             var tasks = (SAPbouiCOM.Matrix)user.Form("DORBEFEN_MainOrd").Items.Item("RouteTasks").Specific;
             Assert.Equal("T1", tasks.Columns.Item("TaskCode").Cells.Item(1).Specific.Value);
+            user.Form("DORBEFEN_MainOrd").Close();
+        }
+
+        [Fact]
+        public void ARouteTaskTypedOnAFoundOrderIsSavedWithItsChecklistLine()
+        {
+            Company company = FreshDatabase.Make("sbo_test_pm_moroutetask", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.Priority");
+            ClientUser.Rows(company, @"INSERT INTO ""@DORBEFEN_OMTR"" (""DocEntry"", ""DocNum"", ""U_MOStatus"") VALUES (1, 1, 'RL');
+                INSERT INTO ""@DORBEFEN_MTR8"" (""DocEntry"", ""LineId"", ""U_Code"") VALUES (1, 1, 'MOT1');
+                INSERT INTO ""@DORBEFEN_MTR9"" (""DocEntry"", ""LineId"", ""U_MainOrderLineNo"", ""U_TaskCode"") VALUES (1, 1, 1, 'T1')");
+            var user = new ClientUser();
+            var errors = new List<string>();
+            user.Application.StatusBarEvent += (text, type) => { if (type == SAPbouiCOM.BoStatusBarMessageType.smt_Error) errors.Add(text); };
+            string order = user.Open("DORBEFEN_MainOrd");
+            user.Do("menu", "1281");
+            user.Do("set", order, "DocNumTbx", "1");
+            user.Do("press", order, "1");
+            user.Do("press", order, "DORBEFEN_MTR8", "1");
+            user.Do("cell", order, "RouteTasks", "TaskCode", "2", "T3");
+            user.Do("press", order, "RouteTasks", "2");
+            user.Do("cell", order, "RouteCheck", "CheckCode", "1", "RC3");
+            user.Do("rclick", order, "RouteTasks", "TaskCode", "1");
+            user.Do("menu", "DORBEFEN_MainOrd|RouteTasks|add");
+            user.Do("cell", order, "RouteTasks", "TaskCode", "1", "T4");
+            user.Do("press", order, "RouteTasks", "1");
+            user.Do("press", order, "1");
+
+            Assert.Equal("", string.Join(" | ", errors));
+            Assert.Equal("T1  | T3 RC3 | T4 ", ClientUser.Rows(company, @"SELECT t.""U_TaskCode"", c.""U_CheckCode"" FROM ""@DORBEFEN_MTR9"" t " +
+                @"LEFT JOIN ""@DORBEFEN_MTR10"" c ON c.""DocEntry"" = t.""DocEntry"" AND c.""U_RouteTaskLineNum"" = t.""LineId"" ORDER BY 1"));
             user.Form("DORBEFEN_MainOrd").Close();
         }
     }

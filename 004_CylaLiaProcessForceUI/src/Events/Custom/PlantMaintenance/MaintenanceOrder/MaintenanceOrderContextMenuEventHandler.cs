@@ -584,6 +584,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
             try
             {
                 form.Freeze(true);
+                // What is typed in the grids is taken into the order first, as a press in them takes it.
+                MaintenanceOrderUITools.UpdateUdoFromVirtualGrids(form);
                 int eventRowNo = MatrixContextMenuManager.GetMatrixRowNo(menuEvent);
                 // Two mappings from the same matrix row are needed: the route task's line in the
                 // bean, and the position of the template that owns it.

@@ -72,14 +72,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
         /// <param name="routeTasksMtxRowNum">The route task MTX row number.</param>
         internal static int GetRouteTasksUdoRowNumFromRouteTaskMatrix(SAPbouiCOM.Form form, int routeTasksMtxRowNum)
         {
-            if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
-            {
-                // Outside add mode, the matrix row order is treated as matching the RouteTasks
-                // line order, so the 1-based matrix row becomes the 0-based UDO index directly:
-                // matrix row 3 gives index 2. No data table lookup or range check runs here.
-                return routeTasksMtxRowNum - 1;
-            }
-
             SAPbouiCOM.Items _items = form.Items;
             SAPbouiCOM.Item _item = _items.Item("RouteTasks");
             SAPbouiCOM.Matrix _matrix = _item.Specific as SAPbouiCOM.Matrix;
@@ -98,12 +90,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     return -1;
                 }
 
+                // A row of a route line's order (MainLineNo -1, outside add mode) is taken as that
+                // order's task of the same position: matrix row 3 gives index 2.
+                if (_dataTable.GetValue("MainLineNo", routeTasksMtxRowNum - 1) == -1)
+                {
+                    return routeTasksMtxRowNum - 1;
+                }
+
                 IMaintenanceOrder _doc = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrder);
                 ((UIUDOBean)_doc).LoadFromForm(form);
 
-                // In add mode the matrix row order is not taken as the UDO line order, so the
-                // task's line number stored in the hidden TaskLineNo column is used to find the
-                // line.
+                // The order's own route tasks (in add mode, and of a route line naming no order) are
+                // not taken in the matrix row order, so the task's line number stored in the hidden
+                // TaskLineNo column is used to find the line.
                 int _taskLineNo = _dataTable.GetValue("TaskLineNo", routeTasksMtxRowNum - 1);
 
                 var rowIndex = _doc.RouteTasks.ToList().FindIndex(x => x.U_LineNum == _taskLineNo);

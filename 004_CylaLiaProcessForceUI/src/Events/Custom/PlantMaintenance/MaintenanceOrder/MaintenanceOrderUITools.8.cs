@@ -16,9 +16,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
     {
         /// <summary>
         /// Rebuilds the route-task grid for one route line. A negative row number empties the grid.
-        /// In add mode, grid edits to the previously shown line are first written back into the
-        /// order's route tasks before the grid is rebuilt from them; otherwise the tasks are read
-        /// from the maintenance order the route line references, if it names one.
+        /// Grid edits to the previously shown line are first written back into the order's route
+        /// tasks; in add mode, and for a route line naming no order, the grid is then rebuilt from
+        /// them; otherwise the tasks are read from the maintenance order the route line references.
         /// </summary>
         [Log(AttributeTargetMemberAttributes = MulticastAttributes.Internal | MulticastAttributes.Static)]
         internal static void LoadRouteTasks(Form form, int maintenanceOrderUdoRowNo, bool loadFromMatrix = true)
@@ -48,7 +48,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                         return;
                     }
 
-                    if (isAddMode && loadFromMatrix)
+                    if (loadFromMatrix)
                     {
                         matrix.FlushToDataSource();
                     }
@@ -61,8 +61,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     string routeMaintenanceOrderCode = maintenanceOrder.RouteMaintenanceOrders.U_Code;
                     string routeMaintenanceOrderNumber = maintenanceOrder.RouteMaintenanceOrders.U_MO;
 
-                    //Add Mode : restore current selection; a route line that names no order shows its own tasks
-                    if (isAddMode || string.IsNullOrWhiteSpace(routeMaintenanceOrderNumber))
+                    //Add Mode : restore current selection; a route line that names no order shows its own tasks.
+                    // The rows flushed above are written back in every mode (a route line's order's rows carry MainLineNo -1).
+                    bool ownTasks = isAddMode || string.IsNullOrWhiteSpace(routeMaintenanceOrderNumber);
+                    if (loadFromMatrix)
                     {
                         if (rows.Count > 0)
                         {
@@ -107,6 +109,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                                     }
                                     taskLine = currentTaskLine;
                                     bool taskExists = tasksByMainLineNo.TryGetValue(taskLine,out position);
+                                    // The entry row left empty is not written back either (its line stays empty).
+                                    if (!taskExists && string.IsNullOrEmpty(dataTable.GetValue("TaskCode", i)))
+                                    {
+                                        continue;
+                                    }
                                     if (!taskExists)
                                     {
                                         // Rows not found among the existing tasks are written into
@@ -140,7 +147,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                             // loop above reads them.
                             rows.Clear();
                         }
-
+                    }
+                    if (ownTasks)
+                    {
                         // Rows are rebuilt from the order's route tasks filtered by the newly
                         // selected route line, so the grid now shows this line's tasks including
                         // any just written back.
@@ -177,8 +186,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                         if ((rows.Count == 0 || !string.IsNullOrEmpty(lastTaskCode)) && !string.IsNullOrEmpty(routeMaintenanceOrderCode))
                         {
                             // The spare row shows the selected route line, which input typed into
-                            // it is written back to (the line itself stays empty until then).
+                            // it is written back to (the line itself stays empty until then; one is
+                            // added after a found order's lines).
                             maintenanceOrder.RouteTasks.SetCurrentLine(maintenanceOrder.RouteTasks.Count-1);
+                            if (maintenanceOrder.RouteTasks.IsRowFilled()) maintenanceOrder.RouteTasks.Add();
                             rows.Add(1);
                             int row = rows.Count - 1;
                             dataTable.SetValue("TaskLineNo", row, maintenanceOrder.RouteTasks.U_LineNum);
@@ -200,9 +211,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                                 rows.Add(1);
                                 int row = rows.Count - 1;
                                 dataTable.SetValue("RowNo", row, row + 1);
-                                // Outside add mode the main line number is the UDO row number
-                                // passed in, not the route line's U_LineNum as in add mode.
-                                dataTable.SetValue("MainLineNo", row, maintenanceOrderUdoRowNo);
+                                // MainLineNo -1 keeps the row from being written back into the route line.
+                                dataTable.SetValue("MainLineNo", row, -1);
                                 dataTable.SetValue("TaskLineNo", row, maintenanceOrderTMP.Tasks.U_LineNum);
                                 dataTable.SetValue("Sequence", row, maintenanceOrderTMP.Tasks.U_Sequence);
                                 dataTable.SetValue("TaskCode", row, maintenanceOrderTMP.Tasks.U_TaskCode);

@@ -293,15 +293,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 }
                 else
                 {
-                    int mainLineNo = 0;
-                    try
-                    {
-                        // If the task row cannot be read, the error is registered and mainLineNo
-                        // stays 0. The first route maintenance order line is then used.
-                        mainLineNo = (int)dtRouteTasks.GetValue("MainLineNo", routeTaskUdoRowNum);
-                    }
-                    catch (Exception ex) { ExceptionHandler.RegisterError(ex.Message, true, ex); }
-                    udo.RouteMaintenanceOrders.SetCurrentLine(mainLineNo);
+                    // The route line shown (its order's task rows carry MainLineNo -1); with none, the
+                    // first route maintenance order line is used.
+                    udo.RouteMaintenanceOrders.SetCurrentLine(Math.Max(routeLine, 0));
                     string moCode = udo.RouteMaintenanceOrders.U_MO;
                     IMaintenanceOrder mo = Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrder);
                     // In the DI API, GetByKey returns 0 on success. A blank code or a failed load

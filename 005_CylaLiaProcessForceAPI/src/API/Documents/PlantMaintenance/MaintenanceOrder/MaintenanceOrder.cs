@@ -408,7 +408,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder
 
     public class MaintenanceOrderRouteTasks : ChildBeans<IRouteTask>, IRouteTask
     {
-        public int U_LineNum { get { return Get<int>("LineId"); } }
+        public int U_LineNum { get { return NumberedLineId(); } }
         public MaintenanceOrderRouteTasks(UDOBean masterBean) : base(masterBean)
         {
         }
