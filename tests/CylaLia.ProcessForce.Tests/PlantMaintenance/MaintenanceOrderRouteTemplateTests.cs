@@ -225,8 +225,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         {
             Company company = FreshDatabase.Make("sbo_test_pm_moroutetask", "PlantMaintenance.MaintenanceOrder", "PlantMaintenance.Priority");
             ClientUser.Rows(company, @"INSERT INTO ""@DORBEFEN_OMTR"" (""DocEntry"", ""DocNum"", ""U_MOStatus"") VALUES (1, 1, 'RL');
-                INSERT INTO ""@DORBEFEN_MTR8"" (""DocEntry"", ""LineId"", ""U_Code"") VALUES (1, 1, 'MOT1');
-                INSERT INTO ""@DORBEFEN_MTR9"" (""DocEntry"", ""LineId"", ""U_MainOrderLineNo"", ""U_TaskCode"") VALUES (1, 1, 1, 'T1')");
+                INSERT INTO ""@DORBEFEN_MTR8"" (""DocEntry"", ""LineId"", ""U_Code"") VALUES (1, 1, 'MOT1')");
             var user = new ClientUser();
             var errors = new List<string>();
             user.Application.StatusBarEvent += (text, type) => { if (type == SAPbouiCOM.BoStatusBarMessageType.smt_Error) errors.Add(text); };
@@ -235,8 +234,8 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
             user.Do("set", order, "DocNumTbx", "1");
             user.Do("press", order, "1");
             user.Do("press", order, "DORBEFEN_MTR8", "1");
-            user.Do("cell", order, "RouteTasks", "TaskCode", "2", "T3");
-            user.Do("press", order, "RouteTasks", "2");
+            user.Do("cell", order, "RouteTasks", "TaskCode", "1", "T3");
+            user.Do("press", order, "RouteTasks", "1");
             user.Do("cell", order, "RouteCheck", "CheckCode", "1", "RC3");
             user.Do("rclick", order, "RouteTasks", "TaskCode", "1");
             user.Do("menu", "DORBEFEN_MainOrd|RouteTasks|add");
@@ -245,7 +244,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
             user.Do("press", order, "1");
 
             Assert.Equal("", string.Join(" | ", errors));
-            Assert.Equal("T1  | T3 RC3 | T4 ", ClientUser.Rows(company, @"SELECT t.""U_TaskCode"", c.""U_CheckCode"" FROM ""@DORBEFEN_MTR9"" t " +
+            Assert.Equal("T3 RC3 | T4 ", ClientUser.Rows(company, @"SELECT t.""U_TaskCode"", c.""U_CheckCode"" FROM ""@DORBEFEN_MTR9"" t " +
                 @"LEFT JOIN ""@DORBEFEN_MTR10"" c ON c.""DocEntry"" = t.""DocEntry"" AND c.""U_RouteTaskLineNum"" = t.""LineId"" ORDER BY 1"));
             user.Form("DORBEFEN_MainOrd").Close();
         }

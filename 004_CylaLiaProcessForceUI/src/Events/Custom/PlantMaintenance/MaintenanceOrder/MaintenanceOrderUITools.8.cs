@@ -187,9 +187,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                         {
                             // The spare row shows the selected route line, which input typed into
                             // it is written back to (the line itself stays empty until then; one is
-                            // added after a found order's lines).
+                            // added after a found order's lines, or where it has none).
                             maintenanceOrder.RouteTasks.SetCurrentLine(maintenanceOrder.RouteTasks.Count-1);
-                            if (maintenanceOrder.RouteTasks.IsRowFilled()) maintenanceOrder.RouteTasks.Add();
+                            if (maintenanceOrder.RouteTasks.Count == 0 || maintenanceOrder.RouteTasks.IsRowFilled()) maintenanceOrder.RouteTasks.Add();
                             rows.Add(1);
                             int row = rows.Count - 1;
                             dataTable.SetValue("TaskLineNo", row, maintenanceOrder.RouteTasks.U_LineNum);
