@@ -234,7 +234,7 @@ namespace CylaLia.ProcessForce.API.Core
             return value == null ? default(T) : (T)value;
         }
 
-        /// <summary>The default the table gives a user field (CUFD, read once per table); empty where it gives none.</summary>
+        /// <summary>The default the table gives a user field (CUFD, read once per table); null where it gives none.</summary>
         private string TableDefault(string field)
         {
             if (fieldDefaults == null)
