@@ -140,9 +140,8 @@ having sum( case t1.U_Default when 'Y' then 1 else 0 end) <>1";
                 {
                     // Rows per progress tick. For example, 500 rows with Max 11 gives floor(500 /
                     // 10) = 50, so the bar advances every 50 rows. If there are fewer rows than
-                    // Max - 1, the step is 0, and i % 0 on a double yields NaN, so the bar never
-                    // advances.
-                    step = Math.Floor((double)recordset.RecordCount / (pbar.Max - 1 == 0 ? 1 : pbar.Max - 1));
+                    // Max - 1, the step is kept at 1, so the bar advances on every row.
+                    step = Math.Max(1, Math.Floor((double)recordset.RecordCount / (pbar.Max - 1 == 0 ? 1 : pbar.Max - 1)));
                 }
                 try
                 {
@@ -219,7 +218,7 @@ having sum( case t1.U_Default when 'Y' then 1 else 0 end) <>1";
                     step = 50;
                     if (pbar != null)
                     {
-                        step = Math.Floor((double)recordset.RecordCount / (pbar.Max - 1 == 0 ? 1 : pbar.Max - 1));
+                        step = Math.Max(1, Math.Floor((double)recordset.RecordCount / (pbar.Max - 1 == 0 ? 1 : pbar.Max - 1)));
                     }
                     else
                     {
@@ -282,6 +281,7 @@ having sum( case t1.U_Default when 'Y' then 1 else 0 end) <>1";
                                         var revision = otherValid.First();
                                         revision.Element("U_Default").Value = "Y";
                                         revision.Element("U_Default").RemoveAttributes();
+                                        markedAsActive.Add(parentCode, revision.Element("U_Code").Value);
 
                                     }
                                     else
@@ -349,7 +349,7 @@ having sum( case t1.U_Default when 'Y' then 1 else 0 end) <>1";
                     double step = 50;
                     if (pbar != null)
                     {
-                        step = Math.Floor((double)recordset.RecordCount / (pbar.Max - 1 == 0 ? 1 : pbar.Max - 1));
+                        step = Math.Max(1, Math.Floor((double)recordset.RecordCount / (pbar.Max - 1 == 0 ? 1 : pbar.Max - 1)));
                     }
 
                     billOfMaterialsService = ConnectionHolder.Company.GetCompanyService().GetGeneralService("DORBEFEN_OBOMCode");
@@ -481,7 +481,7 @@ having sum( case t1.U_Default when 'Y' then 1 else 0 end) <>1";
                     double step = 50;
                     if (pbar != null)
                     {
-                        step = Math.Floor((double)recordset.RecordCount / (pbar.Max - 1 == 0 ? 1 : pbar.Max - 1));
+                        step = Math.Max(1, Math.Floor((double)recordset.RecordCount / (pbar.Max - 1 == 0 ? 1 : pbar.Max - 1)));
                     }
 
                     manufacturingOrderService = companyService.GetGeneralService("DORBEFEN_ManufacOrd");
@@ -583,6 +583,7 @@ having sum( case t1.U_Default when 'Y' then 1 else 0 end) <>1";
         private void UpdateSalesOrder_XML()
         {
             string text = "Updateing Sales Order {0} of {1}  ";
+            var linkedLines = new HashSet<string>();
 
             Recordset recordset = ConnectionHolder.Company.GetBusinessObject(BoObjectTypes.BoRecordset);
             {
@@ -605,7 +606,7 @@ inner join [@DORBEFEN_IDT1] T2 on t1.U_ItemCode=t2.U_ParentItemCode and t1.U_Rev
                     double step = 50;
                     if (pbar != null)
                     {
-                        step = Math.Floor((double)recordset.RecordCount / (pbar.Max - 1 == 0 ? 1 : pbar.Max - 1));
+                        step = Math.Max(1, Math.Floor((double)recordset.RecordCount / (pbar.Max - 1 == 0 ? 1 : pbar.Max - 1)));
                     }
 
                     for (int i = 0; i < recordset.RecordCount; i++)
@@ -628,8 +629,8 @@ inner join [@DORBEFEN_IDT1] T2 on t1.U_ItemCode=t2.U_ParentItemCode and t1.U_Rev
                         soDocument.GetByKey(docEntry);
                         var salesOrderLines = soDocument.Lines;
                         // Non-matching lines are overwritten too, even if they already hold a
-                        // revision. An order with several MO links is reloaded and rewritten once
-                        // per link.
+                        // revision, unless an earlier link set them. An order with several MO
+                        // links is reloaded and rewritten once per link.
                         for (int lineIndex = 0; lineIndex < salesOrderLines.Count; lineIndex++)
                         {
                             salesOrderLines.SetCurrentLine(lineIndex);
@@ -637,8 +638,9 @@ inner join [@DORBEFEN_IDT1] T2 on t1.U_ItemCode=t2.U_ParentItemCode and t1.U_Rev
                             {
                                 salesOrderLines.UserFields.Fields.Item("U_Revision").Value = revision;
                                 salesOrderLines.UserFields.Fields.Item("U_RevisionName").Value = returnDescription;
+                                linkedLines.Add(string.Format("{0}:{1}", docEntry, lineNumber));
                             }
-                            else
+                            else if (!linkedLines.Contains(string.Format("{0}:{1}", docEntry, salesOrderLines.LineNum)))
                             {
                                 var description = string.Empty;
                                 var defaultRevision = getDefaultRevision(salesOrderLines.ItemCode, out description);
@@ -647,9 +649,11 @@ inner join [@DORBEFEN_IDT1] T2 on t1.U_ItemCode=t2.U_ParentItemCode and t1.U_Rev
                                 salesOrderLines.UserFields.Fields.Item("U_RevisionName").Value = description;
                             }
                         }
-                        // The Update return code is not read, so a failed update does not stop the
-                        // loop.
-                        soDocument.Update();
+                        // A failed update is registered and does not stop the loop.
+                        if (soDocument.Update() != 0)
+                        {
+                            ExceptionHandler.RegisterError(ConnectionHolder.Company.GetLastErrorDescription(), true);
+                        }
                         recordset.MoveNext();
                     }
 
@@ -791,7 +795,7 @@ inner join [@DORBEFEN_IDT1] T2 on t1.U_ItemCode=t2.U_ParentItemCode and t1.U_Rev
                 Recordset activeRecordset = ConnectionHolder.GetCompany(this.Token).GetBusinessObject(BoObjectTypes.BoRecordset);
                 try
                 {
-                    activeRecordset.DoQuery(string.Format(@"select T1.U_Code ,T1.U_Description from [@DORBEFEN_OIDT] t0 inner join [@DORBEFEN_IDT1] t1 on t0.Code=t1.Code where t0.U_ItemCode=N'{0}' and t1.U_Default='Y'", itemCode == null ? null : itemCode.Replace("'", "''")));
+                    activeRecordset.DoQuery(string.Format(@"select T1.U_Code ,T1.U_Description from [@DORBEFEN_OIDT] t0 inner join [@DORBEFEN_IDT1] t1 on t0.Code=t1.Code where t0.U_ItemCode=N'{0}' and t1.U_Code=N'{1}'", itemCode == null ? null : itemCode.Replace("'", "''"), markedAsActive[itemCode].Replace("'", "''")));
 
                     // The item is in markedAsActive, so its default row was written in stage two.
                     // If no row comes back, reading the field on an empty recordset may fail.

@@ -74,7 +74,7 @@ namespace CylaLia.ProcessForce.Database.Actions
                         pbar.SetText(String.Format(pbarMessage, 0, oRS.RecordCount));
                 double posInterval = 50;
                 if (pbar != null)
-                       posInterval = Math.Floor((double)((double)oRS.RecordCount / (double)(pbar.Max-1 == 0? 1:pbar.Max-1)));
+                       posInterval = Math.Max(1, Math.Floor((double)((double)oRS.RecordCount / (double)(pbar.Max-1 == 0? 1:pbar.Max-1))));
                 var rscCode=string.Empty;
                 var key=string.Empty;
                 for (int i = 0; i < oRS.RecordCount; i++)
@@ -170,7 +170,7 @@ namespace CylaLia.ProcessForce.Database.Actions
                     pbar.SetText(String.Format(pbarMessage, 0, oRS.RecordCount));
                 double posInterval = 50;
                 if (pbar != null)
-                   posInterval = Math.Floor((double)((double)oRS.RecordCount / (double)(pbar.Max-1 == 0? 1:pbar.Max-1)));
+                   posInterval = Math.Max(1, Math.Floor((double)((double)oRS.RecordCount / (double)(pbar.Max-1 == 0? 1:pbar.Max-1))));
                 for (int i = 0; i < oRS.RecordCount; i++)
 				{
 					// These are declared inside the loop so the error message shows the code of
@@ -255,7 +255,7 @@ namespace CylaLia.ProcessForce.Database.Actions
                     pbar.SetText(String.Format(pbarMessage, 0, oRS.RecordCount));
                 double posInterval = 50;
                 if (pbar != null)
-                    posInterval = Math.Floor((double)((double)oRS.RecordCount / (double)(pbar.Max -1 == 0? 1:pbar.Max-1)));
+                    posInterval = Math.Max(1, Math.Floor((double)((double)oRS.RecordCount / (double)(pbar.Max -1 == 0? 1:pbar.Max-1))));
                 for (int i = 0; i < oRS.RecordCount; i++)
 				{
 					var RtgCode = "";
@@ -336,7 +336,7 @@ namespace CylaLia.ProcessForce.Database.Actions
                     pbar.SetText(String.Format(pbarMessage, 0, oRS.RecordCount));
                 double posInterval = 50;
                 if (pbar != null)
-                    posInterval = Math.Floor((double)((double)oRS.RecordCount / (double)(pbar.Max - 1 == 0 ? 1 : pbar.Max - 1)));
+                    posInterval = Math.Max(1, Math.Floor((double)((double)oRS.RecordCount / (double)(pbar.Max - 1 == 0 ? 1 : pbar.Max - 1))));
                 for (int i = 0; i < oRS.RecordCount; i++)
 				{
 					var ItemCode = "";
@@ -417,7 +417,7 @@ namespace CylaLia.ProcessForce.Database.Actions
                     pbar.SetText(String.Format(pbarMessage, 0, oRS.RecordCount));
                 double posInterval = 50;
                 if (pbar != null)
-                    posInterval = Math.Floor((double)((double)oRS.RecordCount / (double)(pbar.Max - 1 == 0 ? 1 : pbar.Max - 1)));
+                    posInterval = Math.Max(1, Math.Floor((double)((double)oRS.RecordCount / (double)(pbar.Max - 1 == 0 ? 1 : pbar.Max - 1))));
                 for (int i = 0; i < oRS.RecordCount; i++)
 				{
 					// These are ints to match the numeric DocEntry and DocNum columns, and they
