@@ -61,6 +61,7 @@ namespace CylaLia.ProcessForce.Database.Actions
                         // what GetByKey loaded in that case.
                         userfields.Update();
                     }
+                    Core.DI.Tools.Memory.ReleaseComObject(userfields);
                 }
             }
             return new Core.Exceptions.Result();

@@ -64,6 +64,10 @@ namespace CylaLia.ProcessForce.Database.Actions
 				result.Errors.Add(new Error(er.Message));
 				return result;
 			}
+			finally
+			{
+				Core.DI.Tools.Memory.ReleaseComObject(userFieldMD);
+			}
 		}
 
 		private Dictionary<string, int> GetFields()

@@ -38,6 +38,7 @@ namespace CylaLia.ProcessForce.Database.Actions
                         // whether or not the removal succeeded.
                         md.Remove();
                     }
+                    Core.DI.Tools.Memory.ReleaseComObject(md);
                 }
             }
             // The query settings are set again before each lookup, so each of the three blocks
@@ -56,6 +57,7 @@ namespace CylaLia.ProcessForce.Database.Actions
                     {
                         md.Remove();
                     }
+                    Core.DI.Tools.Memory.ReleaseComObject(md);
                 }
             }
             manager.SimpleTableName = "CUFD";
@@ -72,6 +74,7 @@ namespace CylaLia.ProcessForce.Database.Actions
                     {
                         md.Remove();
                     }
+                    Core.DI.Tools.Memory.ReleaseComObject(md);
                 }
             }
             return new Result();
