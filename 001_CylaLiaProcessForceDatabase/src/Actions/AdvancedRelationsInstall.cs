@@ -21,9 +21,16 @@ namespace CylaLia.ProcessForce.Database.Actions
             // to isnull.
             var ifnull = Core.Connection.ConnectionHolder.DbType == Core.Connection.DatabaseType.hana ? "ifnull" : "isnull";
             SAPbobsCOM.Recordset rs = Core.Connection.ConnectionHolder.GetCompany().GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
-            rs.DoQuery(string.Format(RTG, ifnull));
-            rs.DoQuery(string.Format(bom, ifnull));
-            rs.DoQuery(string.Format(mor, ifnull));
+            try
+            {
+                rs.DoQuery(string.Format(RTG, ifnull));
+                rs.DoQuery(string.Format(bom, ifnull));
+                rs.DoQuery(string.Format(mor, ifnull));
+            }
+            finally
+            {
+                Core.DI.Tools.Memory.ReleaseComObject(rs);
+            }
             return new Core.Exceptions.Result();
         }
     }
