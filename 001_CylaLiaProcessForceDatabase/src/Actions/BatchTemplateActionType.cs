@@ -26,7 +26,14 @@ namespace CylaLia.ProcessForce.Database.Actions
             }
 
             SAPbobsCOM.Recordset rs = Core.Connection.ConnectionHolder.GetCompany().GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
-            rs.DoQuery(query);
+            try
+            {
+                rs.DoQuery(query);
+            }
+            finally
+            {
+                Core.DI.Tools.Memory.ReleaseComObject(rs);
+            }
 
             return new Core.Exceptions.Result();
         }
