@@ -13,7 +13,14 @@ namespace CylaLia.ProcessForce.Database.Actions
             const string query2 = "Update \"@DORBEFEN_OBTM\" set \"U_SuppCounter\"=0,\"U_SuppDateFormat\" =\"U_DateFormat\",\"U_SuppTemplate\"= '''''' where {0}(\"U_SuppTemplate\",'')=''";
 
             SAPbobsCOM.Recordset rs = Core.Connection.ConnectionHolder.GetCompany().GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
-            rs.DoQuery(string.Format(query2, Core.Connection.ConnectionHolder.DbType == Core.Connection.DatabaseType.hana ? "ifnull" : "isnull"));
+            try
+            {
+                rs.DoQuery(string.Format(query2, Core.Connection.ConnectionHolder.DbType == Core.Connection.DatabaseType.hana ? "ifnull" : "isnull"));
+            }
+            finally
+            {
+                Core.DI.Tools.Memory.ReleaseComObject(rs);
+            }
 
             return new Core.Exceptions.Result();
         }
