@@ -18,8 +18,8 @@ namespace CylaLia.ProcessForce.Database.Actions
                 // Only rows with U_InheritBatch still null are touched. Inherit batch becomes Y
                 // when there is no batch template and N otherwise. Inherit serial becomes Y only
                 // when it was null or empty.
-                rs.DoQuery("update OITB set \"U_InheritBatch\" =  CASE  when coalesce(\"U_BtchTmpl\" ,'')='' then 'Y' else 'N'end ,\"U_InheritSerial\" =  CASE  when coalesce(\"U_InheritSerial\",'')='' then 'Y' else 'N'end  where \"U_InheritBatch\" is null");
-                rs.DoQuery("update \"@DORBEFEN_OIDT\" set \"U_InheritBatch\" =  CASE  when coalesce(\"U_BtchTmpl\" ,'')='' then 'Y' else 'N'end ,\"U_InheritSerial\"=  CASE  when coalesce(\"U_InheritSerial\",'')='' then 'Y' else 'N'end  where \"U_InheritBatch\" is null");
+                rs.DoQuery("update OITB set \"U_InheritBatch\" =  CASE  when coalesce(\"U_BtchTmpl\" ,'')='' then 'Y' else 'N'end ,\"U_InheritSerial\" =  CASE  when coalesce(\"U_InheritSerial\",'')='' then 'Y' else \"U_InheritSerial\" end  where \"U_InheritBatch\" is null");
+                rs.DoQuery("update \"@DORBEFEN_OIDT\" set \"U_InheritBatch\" =  CASE  when coalesce(\"U_BtchTmpl\" ,'')='' then 'Y' else 'N'end ,\"U_InheritSerial\"=  CASE  when coalesce(\"U_InheritSerial\",'')='' then 'Y' else \"U_InheritSerial\" end  where \"U_InheritBatch\" is null");
                 return result;
             }
             catch
