@@ -33,7 +33,7 @@ namespace CylaLia.ProcessForce.Database.Actions
             }
 
             SAPbobsCOM.Recordset recordset = Core.Connection.ConnectionHolder.GetCompany(Token).GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
-            // An exception from any of the three queries is swallowed and never reported, and it
+            // An exception from any of the three queries is passed on to the caller, and it
             // also stops the queries that come after it.
             try
             {
@@ -43,6 +43,7 @@ namespace CylaLia.ProcessForce.Database.Actions
             }
             catch (System.Exception)
             {
+                throw;
             }
             finally
             {
