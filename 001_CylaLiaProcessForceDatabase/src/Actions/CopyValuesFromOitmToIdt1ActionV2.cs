@@ -19,11 +19,12 @@ namespace CylaLia.ProcessForce.Database.Actions
             SAPbobsCOM.Recordset recordset = Core.Connection.ConnectionHolder.GetCompany(Token).GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
             try
             {
-                // A failed update is swallowed, and the result still reports success.
+                // A failed update is passed on to the caller.
                 recordset.DoQuery(sql);
             }
             catch (System.Exception)
             {
+                throw;
             }
             finally
             {
