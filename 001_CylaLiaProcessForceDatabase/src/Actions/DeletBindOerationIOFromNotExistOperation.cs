@@ -25,11 +25,21 @@ namespace CylaLia.ProcessForce.Database.Actions
                     return new Core.Exceptions.Result();
 
             }
-            SAPbobsCOM.Recordset recordset;
+            SAPbobsCOM.Recordset recordset = null;
 
-            recordset = Core.Connection.ConnectionHolder.GetCompany(string.Empty).GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
-            // Exceptions are not caught here, so a failing query reaches the setup runner.
-            recordset.DoQuery(sqlCommand);
+            try
+            {
+                recordset = Core.Connection.ConnectionHolder.GetCompany(string.Empty).GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
+                // Exceptions are not caught here, so a failing query reaches the setup runner.
+                recordset.DoQuery(sqlCommand);
+            }
+            finally
+            {
+                if (recordset != null)
+                {
+                    Core.DI.Tools.Memory.ReleaseComObject(recordset);
+                }
+            }
 
             return new Core.Exceptions.Result();
         }
