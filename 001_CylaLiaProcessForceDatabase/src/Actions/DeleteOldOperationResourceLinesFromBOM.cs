@@ -28,8 +28,15 @@ namespace CylaLia.ProcessForce.Database.Actions
             SAPbobsCOM.Recordset recordset;
 
             recordset = Core.Connection.ConnectionHolder.GetCompany(string.Empty).GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
-            // Query failures are not caught and propagate to the caller.
-            recordset.DoQuery(sqlCommand);
+            try
+            {
+                // Query failures are not caught and propagate to the caller.
+                recordset.DoQuery(sqlCommand);
+            }
+            finally
+            {
+                Core.DI.Tools.Memory.ReleaseComObject(recordset);
+            }
             return new Core.Exceptions.Result();
         }
     }
