@@ -10,6 +10,7 @@ namespace CylaLia.ProcessForce.Database.Actions
         public override CylaLia.Core.Exceptions.Result Run(CylaLia.Core.UI.ProgressBars.ProgressBarManager progressBar = null)
         {
 
+            UserFieldsMD oUserField = null;
             try
             {
                 // The DI connection is re-established before the user-field metadata is changed.
@@ -17,7 +18,7 @@ namespace CylaLia.ProcessForce.Database.Actions
                 // Looks up the numeric field ID of CRD1.DelTimeSlot in CUFD, because
                 // UserFieldsMD.GetByKey needs the table name together with that ID.
                 int fieldId = QueryManager.ExecuteSimpleQuery<int>(Token, "CUFD", "FieldID", new[] { "TableID", "AliasID" }, new object[] { "CRD1", "DelTimeSlot" });
-                UserFieldsMD oUserField = (UserFieldsMD)Core.Connection.ConnectionHolder.GetCompany(Token).GetBusinessObject(BoObjectTypes.oUserFields);
+                oUserField = (UserFieldsMD)Core.Connection.ConnectionHolder.GetCompany(Token).GetBusinessObject(BoObjectTypes.oUserFields);
                 oUserField.GetByKey("CRD1", fieldId);
                 oUserField.Description = "Default Delivery Time";
                 int r = oUserField.Update();
@@ -25,9 +26,6 @@ namespace CylaLia.ProcessForce.Database.Actions
                 // through the catch block as an error result.
                 if (r != 0)
                     throw new System.Exception($"Renaming userfield DeliveryTimeSlot in table CRD1 failed. Return code = {r}");
-                // The COM object is released only on success. When an exception is thrown, this
-                // line is skipped.
-                Core.DI.Tools.Memory.ReleaseComObject(oUserField);
                 return new Result();
             }
             catch (System.Exception e)
@@ -35,6 +33,12 @@ namespace CylaLia.ProcessForce.Database.Actions
                 Result result1 = new Result();
                 result1.Add(new Error(e.Message));
                 return result1;
+            }
+            finally
+            {
+                // The COM object is released whether or not an exception is thrown.
+                if (oUserField != null)
+                    Core.DI.Tools.Memory.ReleaseComObject(oUserField);
             }
 
         }
