@@ -20,9 +20,16 @@ namespace CylaLia.ProcessForce.Database.Actions
             Recordset oRecordset = (Recordset)ConnectionHolder.GetCompany(string.Empty).GetBusinessObject(BoObjectTypes.BoRecordset);
             // Each statement fills only rows whose flag is still null, so repeated runs change
             // nothing. New rows get an empty expiry template and the flag 'N'.
-            oRecordset.DoQuery(q1);
-            oRecordset.DoQuery(q2);
-            oRecordset.DoQuery(q3);                   
+            try
+            {
+                oRecordset.DoQuery(q1);
+                oRecordset.DoQuery(q2);
+                oRecordset.DoQuery(q3);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(oRecordset);
+            }
             return new Result();
         }
         private string q1 = @"update ""@DORBEFEN_CONFIG"" set ""U_AdvExpDetTmpl""='' ,""U_EpDateEval""='N' where ""U_EpDateEval"" is null";
