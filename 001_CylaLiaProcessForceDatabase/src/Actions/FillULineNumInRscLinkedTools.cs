@@ -27,7 +27,9 @@ namespace CylaLia.ProcessForce.Database.Actions
                 QueryManager q = new QueryManager();
                 q.CommandText = query;
                 // Any error is added to the returned Result instead of stopping the installation.
-                q.Execute(Token);
+                using (q.Execute(Token))
+                {
+                }
             }
             catch (Exception ex)
             {
