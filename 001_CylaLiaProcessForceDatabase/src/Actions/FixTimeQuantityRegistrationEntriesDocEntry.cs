@@ -19,8 +19,8 @@ namespace CylaLia.ProcessForce.Database.Actions
                 return new Result();
 
             dynamic recordSet = ConnectionHolder.GetCompany(Token).GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
-            // Only SBO-sourced rows with a null U_BaseEntry are updated.
-            string query = @"update ""@DORBEFEN_OTQY"" set ""@DORBEFEN_OTQY"".""U_BaseEntry"" = mor.""DocEntry"" from ""@DORBEFEN_OTQY"", ""@DORBEFEN_OMOR"" as mor where ""@DORBEFEN_OTQY"".""U_BaseEntry"" = mor.""DocNum"" and ""@DORBEFEN_OTQY"".""U_SourceType"" = 'SBO' and ""@DORBEFEN_OTQY"".""U_BaseEntry"" is null";
+            // Only SBO-sourced rows with a non-null U_BaseEntry are updated.
+            string query = @"update ""@DORBEFEN_OTQY"" set ""@DORBEFEN_OTQY"".""U_BaseEntry"" = mor.""DocEntry"" from ""@DORBEFEN_OTQY"", ""@DORBEFEN_OMOR"" as mor where ""@DORBEFEN_OTQY"".""U_BaseEntry"" = mor.""DocNum"" and ""@DORBEFEN_OTQY"".""U_SourceType"" = 'SBO' and ""@DORBEFEN_OTQY"".""U_BaseEntry"" is not null";
             recordSet.DoQuery(query);
 
             Marshal.ReleaseComObject(recordSet);
