@@ -48,8 +48,15 @@ namespace CylaLia.ProcessForce.Database.Actions
             }
 
             dynamic rec = ConnectionHolder.GetCompany(string.Empty).GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
-            rec.DoQuery(query);
-            rec.DoQuery(queryRlt);
+            try
+            {
+                rec.DoQuery(query);
+                rec.DoQuery(queryRlt);
+            }
+            finally
+            {
+                Core.DI.Tools.Memory.ReleaseComObject((object)rec);
+            }
             return new Result();
         }
     }
