@@ -19,8 +19,8 @@ namespace CylaLia.ProcessForce.Database.Actions
             Result result = new Result();
             Recordset recordSet = ConnectionHolder.Company.GetBusinessObject(BoObjectTypes.BoRecordset);
 
-            // Rows with a null RevisionCode or WhsCode never match the grouped row in the join, so
-            // they are deleted too.
+            // Null RevisionCode or WhsCode values are compared as equal in the join, so such rows
+            // are kept or deleted like any other.
             string query = @"DELETE 
 	IDT13
 FROM
@@ -37,8 +37,8 @@ FROM
 			""U_WhsCode""
 		) as v
 		ON IDT13.""Code"" = v.""Code""
-		AND IDT13.""U_RevisionCode"" = v.""U_RevisionCode""
-		AND IDT13.""U_WhsCode"" = v.""U_WhsCode""
+		AND (IDT13.""U_RevisionCode"" = v.""U_RevisionCode"" OR (IDT13.""U_RevisionCode"" IS NULL AND v.""U_RevisionCode"" IS NULL))
+		AND (IDT13.""U_WhsCode"" = v.""U_WhsCode"" OR (IDT13.""U_WhsCode"" IS NULL AND v.""U_WhsCode"" IS NULL))
 		AND IDT13.""LineId"" = min_LineId
 WHERE
 	v.""Code"" IS NULL";
@@ -66,8 +66,8 @@ WHERE
     			""U_WhsCode""
     		) as v
     		ON IDT13.""Code"" = v.""Code""
-    		AND IDT13.""U_RevisionCode"" = v.""U_RevisionCode""
-    		AND IDT13.""U_WhsCode"" = v.""U_WhsCode""
+    		AND (IDT13.""U_RevisionCode"" = v.""U_RevisionCode"" OR (IDT13.""U_RevisionCode"" IS NULL AND v.""U_RevisionCode"" IS NULL))
+    		AND (IDT13.""U_WhsCode"" = v.""U_WhsCode"" OR (IDT13.""U_WhsCode"" IS NULL AND v.""U_WhsCode"" IS NULL))
     		AND IDT13.""LineId"" = min_LineId
     WHERE
     	v.""Code"" IS NULL
