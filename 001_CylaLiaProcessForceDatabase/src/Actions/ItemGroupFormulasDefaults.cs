@@ -21,7 +21,14 @@ namespace CylaLia.ProcessForce.Database.Actions
             // HANA spells the function IFNULL and SQL Server spells it ISNULL.
             string nullchecker = ConnectionHolder.DbType == Core.Connection.DatabaseType.dt_HANADB ? "ifnull" : "isnull";
             Recordset recordset1 = ConnectionHolder.GetCompany(string.Empty).GetBusinessObject(BoObjectTypes.BoRecordset);
-            recordset1.DoQuery(string.Format(RTG, nullchecker));
+            try
+            {
+                recordset1.DoQuery(string.Format(RTG, nullchecker));
+            }
+            finally
+            {
+                Core.DI.Tools.Memory.ReleaseComObject(recordset1);
+            }
             return new Result();
         }
     }
