@@ -134,7 +134,7 @@ inner join ""@DORBEFEN_MOR16"" t1 on t0.""DocEntry""=t1.""DocEntry"" and  t0.""U
             }
             catch(Exception )
             {
-
+                throw;
             }
             finally
             {
