@@ -15,6 +15,7 @@ namespace CylaLia.ProcessForce.Database.Actions
         public override Result Run(ProgressBarManager progressBar = null)
         {
             Result res = new Result();
+            Recordset recordset = null;
 
             try
             {
@@ -22,7 +23,7 @@ namespace CylaLia.ProcessForce.Database.Actions
                 string queryMor1 = @"update ""@DORBEFEN_MOR1"" set ""U_CostTotal"" = ""U_Result"" * ""U_ItemCost"" where ""U_CostTotal"" is null";
                 string queryMor4 = @"update ""@DORBEFEN_MOR4"" set ""U_CostTotal"" = ""U_Result"" * ""U_ItemCost"" where ""U_CostTotal"" is null";
 
-                Recordset recordset = ConnectionHolder.Company.GetBusinessObject(BoObjectTypes.BoRecordset) as Recordset;
+                recordset = ConnectionHolder.Company.GetBusinessObject(BoObjectTypes.BoRecordset) as Recordset;
 
                 recordset.DoQuery(queryMor3);
                 recordset.DoQuery(queryMor1);
@@ -35,6 +36,11 @@ namespace CylaLia.ProcessForce.Database.Actions
                 // that already ran stay applied.
                 res.Add(new Error(29000013, "Error while updateing manufacturing order "));
                 res.Register("");
+            }
+            finally
+            {
+                if (recordset != null)
+                    Core.DI.Tools.Memory.ReleaseComObject(recordset);
             }
 
             return res;
