@@ -42,12 +42,19 @@ where t0.""U_StartDate""  is null and t0.""U_EndDate"" is null  and t1.""U_Plann
         public override Result Run(Core.UI.ProgressBars.ProgressBarManager progressBar = null)
         {
             Recordset recordset1 = ConnectionHolder.GetCompany(string.Empty).GetBusinessObject(BoObjectTypes.BoRecordset);
-            // The three tables are updated separately and do not depend on each other, so the
-            // order of the three updates does not matter.
-            recordset1.DoQuery(mo3);
-            recordset1.DoQuery(mo2);
-            recordset1.DoQuery(mo4);
-            return new Result();
+            try
+            {
+                // The three tables are updated separately and do not depend on each other, so the
+                // order of the three updates does not matter.
+                recordset1.DoQuery(mo3);
+                recordset1.DoQuery(mo2);
+                recordset1.DoQuery(mo4);
+                return new Result();
+            }
+            finally
+            {
+                Core.DI.Tools.Memory.ReleaseComObject(recordset1);
+            }
         }
     }
 }
