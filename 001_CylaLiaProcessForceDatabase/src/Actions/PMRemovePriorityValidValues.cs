@@ -56,6 +56,7 @@ namespace CylaLia.ProcessForce.Database.Actions
                         // success.
                         udfMD.Update();
                     }
+                    Core.DI.Tools.Memory.ReleaseComObject(udfMD);
                 }
             return new Result();
         }
