@@ -53,6 +53,7 @@ namespace CylaLia.ProcessForce.Database.Actions
                     return new Result();
             }
             oRecordset.DoQuery(sql);
+            Core.DI.Tools.Memory.ReleaseComObject(oRecordset);
             return new Result();
         }
     }
