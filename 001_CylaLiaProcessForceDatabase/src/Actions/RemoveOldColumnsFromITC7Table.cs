@@ -35,21 +35,25 @@ namespace CylaLia.ProcessForce.Database.Actions
 			try
 			{
 				int removed;
-				int result;
+				int result = 0;
 
 				foreach (var fd in toRemove)
 				{
-					// Fields no longer found by key are skipped. The return value of Remove is not
-					// checked.
+					// Fields no longer found by key are skipped. The first failing Remove stops the
+					// loop.
 					if (userFieldMD.GetByKey("@DORBEFEN_ITC7", fd.Value))
 					{
 						removed = userFieldMD.Remove();
+						if (removed != 0)
+						{
+							result = removed;
+							break;
+						}
 					}
 				}
-				// Only -1029 from this Update counts as success. Any other code is reported with
+				// Only a zero code from every Remove counts as success. Any other code is reported with
 				// the last DI error code and description.
-				result = userFieldMD.Update();
-				if (result != -1029)
+				if (result != 0)
 				{
 					var oErrorResult = new Result();
 					oErrorResult.Errors.Add(new Error(dicompany.GetLastErrorCode(), dicompany.GetLastErrorDescription()));
