@@ -337,7 +337,7 @@ JOIN JDT1 jc1 ON jc0.""TransId""=jc1.""TransId""
 LEFT JOIN JDT1 je1
 		ON jc1.""U_BaseEntry""= je1.""TransId""
 		AND jc1.""U_BaseLine"" = je1.""Line_ID""
-LEFT JOIN IGE1 gi
+JOIN IGE1 gi
 	ON je1.""U_RelatedType""		= gi.""U_BaseType""	
 	AND je1.""U_RelatedEntry""	= gi.""U_BaseEntry""	
 	AND je1.""U_RelatedLine""		= gi.""U_BaseLine""	
@@ -492,7 +492,7 @@ END;";
         private static string updateNewFieldsIfExistsDORBEFEN_MOR5_HANA = @"
 DO BEGIN
 	DECLARE CNT INTEGER; 
-	DECLARE sqlstr nvarchar(4000);
+	DECLARE sqlstr NCLOB;
 
 	CNT:=0;
 	SELECT COUNT(*) INTO CNT FROM TABLES WHERE ""SCHEMA_NAME"" = CURRENT_SCHEMA AND ""TABLE_NAME"" = N'@DORBEFEN_MOR5';
