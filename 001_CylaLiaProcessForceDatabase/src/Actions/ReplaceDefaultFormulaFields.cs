@@ -7,6 +7,7 @@ using CylaLia.Core.UI;
 using CylaLia.Core.UI.ProgressBars;
 using SAPbobsCOM;
 using System;
+using CylaLia.Core.DI.Tools;
 
 namespace CylaLia.ProcessForce.Database.Actions
 {
@@ -118,18 +119,36 @@ namespace CylaLia.ProcessForce.Database.Actions
         private void ReplaceValue(string Tablename, string FieldName, Int32 FieldID)
         {
             dynamic field = ConnectionHolder.GetCompany(Token).GetBusinessObject(BoObjectTypes.oUserFields);
-            field.GetByKey(Tablename, FieldID);
-            // The description is kept so the re-created field shows the same label.
-            var originalDescription = field.Description;
-            field.Remove();
+            string originalDescription;
+            try
+            {
+                if (!field.GetByKey(Tablename, FieldID))
+                    throw new Exception("User field " + FieldName + " was not found");
+                // The description is kept so the re-created field shows the same label.
+                originalDescription = field.Description;
+                if (field.Remove() != 0)
+                    throw new Exception("Removing user field " + FieldName + " failed");
+            }
+            finally
+            {
+                Memory.ReleaseComObject(field);
+            }
 
             field = ConnectionHolder.GetCompany(Token).GetBusinessObject(BoObjectTypes.oUserFields);
-            field.TableName = Tablename;
-            field.Type = BoFieldTypes.db_Memo;
-            field.DefaultValue = "";
-            field.Name = FieldName;
-            field.Description = originalDescription;
-            field.Add();
+            try
+            {
+                field.TableName = Tablename;
+                field.Type = BoFieldTypes.db_Memo;
+                field.DefaultValue = "";
+                field.Name = FieldName;
+                field.Description = originalDescription;
+                if (field.Add() != 0)
+                    throw new Exception("Adding user field " + FieldName + " failed");
+            }
+            finally
+            {
+                Memory.ReleaseComObject(field);
+            }
         }
     }
 }
