@@ -66,6 +66,7 @@ namespace CylaLia.ProcessForce.Database.Actions
 			GeneralService oGenService = oServ.GetGeneralService("DORBEFEN_Resource");
 			GeneralDataParams oParams = oGenService.GetDataInterface(GeneralServiceDataInterfaces.gsGeneralDataParams);
 			Recordset oRS = CylaLia.Core.Connection.ConnectionHolder.Company.GetBusinessObject(BoObjectTypes.BoRecordset);
+			GeneralData oCompanyData = null;
 			try
 			{
 				oRS.DoQuery("Select Code, U_RscCode from [@DORBEFEN_ORSC]");
@@ -97,7 +98,9 @@ namespace CylaLia.ProcessForce.Database.Actions
                         }
 
                         oParams.SetProperty("Code", key);
-						GeneralData oCompanyData = oGenService.GetByParams(oParams);
+						Memory.ReleaseComObject(oCompanyData);
+						oCompanyData = null;
+						oCompanyData = oGenService.GetByParams(oParams);
 						string xml = oCompanyData.ToXMLString();
 						var oXdoc = System.Xml.Linq.XDocument.Parse(xml);
 						// First throws if the service XML has no DORBEFEN_ORSC node. The throw is
@@ -146,6 +149,7 @@ namespace CylaLia.ProcessForce.Database.Actions
 				// or the service lookup throws.
 				Memory.ReleaseComObject(oRS);
 				Memory.ReleaseComObject(oServ);
+				Memory.ReleaseComObject(oCompanyData);
 				Memory.ReleaseComObject(oParams);
 				Memory.ReleaseComObject(oGenService);
 			}
@@ -192,8 +196,10 @@ namespace CylaLia.ProcessForce.Database.Actions
                         }
 
                         oParams.SetProperty("Code", key);
-						// Every pass reuses oCompanyData, so the finally block releases only the
-						// object from the last record fetched.
+						// Every pass reuses oCompanyData, so the previous record's object is
+						// released here and the finally block releases the last one fetched.
+						Memory.ReleaseComObject(oCompanyData);
+						oCompanyData = null;
 						oCompanyData = oGenService.GetByParams(oParams);
 						string xml = oCompanyData.ToXMLString();
 						var oXdoc = System.Xml.Linq.XDocument.Parse(xml);
@@ -274,6 +280,8 @@ namespace CylaLia.ProcessForce.Database.Actions
                         }
 
                         oParams.SetProperty("Code", key);
+						Memory.ReleaseComObject(oCompanyData);
+						oCompanyData = null;
 						oCompanyData = oGenService.GetByParams(oParams);
 						string xml = oCompanyData.ToXMLString();
 						var oXdoc = System.Xml.Linq.XDocument.Parse(xml);
@@ -355,6 +363,8 @@ namespace CylaLia.ProcessForce.Database.Actions
                         }
 
                         oParams.SetProperty("Code", key);
+						Memory.ReleaseComObject(oCompanyData);
+						oCompanyData = null;
 						oCompanyData = oGenService.GetByParams(oParams);
 						string xml = oCompanyData.ToXMLString();
 						var oXdoc = System.Xml.Linq.XDocument.Parse(xml);
@@ -439,6 +449,8 @@ namespace CylaLia.ProcessForce.Database.Actions
 
                         // The key parameter here is DocEntry, not Code as in the other passes.
                         oParams.SetProperty("DocEntry", key);
+						Memory.ReleaseComObject(oCompanyData);
+						oCompanyData = null;
 						oCompanyData = oGenService.GetByParams(oParams);
 						string xml = oCompanyData.ToXMLString();
 						var oXdoc = System.Xml.Linq.XDocument.Parse(xml);
