@@ -20,8 +20,8 @@ namespace CylaLia.ProcessForce.Database.Actions
             var otr1 = @"UPDATE T0 SET T0.""U_Closed"" = T1.""U_Closed"" FROM ""@DORBEFEN_OTR1"" T0 INNER JOIN ""@DORBEFEN_OOTR"" T1 on T0.""DocEntry"" = T1.""DocEntry""";
             var atr1 = @"UPDATE T0 SET T0.""U_Closed"" = T1.""U_Closed"" FROM ""@DORBEFEN_ATR1"" T0 INNER JOIN ""@DORBEFEN_OATR"" T1 on T0.""DocEntry"" = T1.""DocEntry""";
             SAPbobsCOM.Recordset recordSet = ConnectionHolder.GetCompany().GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
-            // Errors from either update are swallowed. If the first fails, the second is skipped
-            // and success is still reported.
+            // Errors from either update are passed on to the caller. If the first fails, the second
+            // is skipped and no success is reported.
             try
             {
                 recordSet.DoQuery(otr1);
@@ -29,6 +29,7 @@ namespace CylaLia.ProcessForce.Database.Actions
             }
             catch(System.Exception)
             {
+                throw;
             }
             finally
             {
