@@ -4,6 +4,7 @@ using CylaLia.Core.DI.Setup.Attributes;
 using CylaLia.Core.Exceptions;
 using CylaLia.Core.UI.ProgressBars;
 using SAPbobsCOM;
+using CylaLia.Core.DI.Tools;
 
 namespace CylaLia.ProcessForce.Database.Actions
 {
@@ -29,9 +30,16 @@ namespace CylaLia.ProcessForce.Database.Actions
                     return new Result();
             }
 
-            // The recordset is not released here, and query errors propagate.
+            // Query errors propagate; the recordset is released either way.
             Recordset rsetDocumentsSample = ConnectionHolder.GetCompany(string.Empty).GetBusinessObject(BoObjectTypes.BoRecordset);
-            rsetDocumentsSample.DoQuery(query);
+            try
+            {
+                rsetDocumentsSample.DoQuery(query);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(rsetDocumentsSample);
+            }
             return new Result();
         }
     }
