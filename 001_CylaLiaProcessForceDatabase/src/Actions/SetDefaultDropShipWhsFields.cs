@@ -4,6 +4,7 @@ using CylaLia.Core.DI.Setup.Attributes;
 using CylaLia.Core.Exceptions;
 using CylaLia.Core.UI.ProgressBars;
 using SAPbobsCOM;
+using CylaLia.Core.DI.Tools;
 
 namespace CylaLia.ProcessForce.Database.Actions
 {
@@ -30,7 +31,14 @@ namespace CylaLia.ProcessForce.Database.Actions
             }
 
             Recordset rsetDocumentsSample = ConnectionHolder.GetCompany(string.Empty).GetBusinessObject(BoObjectTypes.BoRecordset);
-            rsetDocumentsSample.DoQuery(query);
+            try
+            {
+                rsetDocumentsSample.DoQuery(query);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(rsetDocumentsSample);
+            }
             return new Result();
         }
     }
