@@ -24,10 +24,17 @@ namespace CylaLia.ProcessForce.Database.Actions
             SAPbobsCOM.Recordset rs = (SAPbobsCOM.Recordset)ConnectionHolder.GetCompany(Token).GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
             // Each statement runs separately; an exception leaves earlier tables updated and later
             // ones untouched.
-            rs.DoQuery(configQuery);
-            rs.DoQuery(basicDataQuery);
-            rs.DoQuery(technologyQuery);
-            rs.DoQuery(calculatingCost);
+            try
+            {
+                rs.DoQuery(configQuery);
+                rs.DoQuery(basicDataQuery);
+                rs.DoQuery(technologyQuery);
+                rs.DoQuery(calculatingCost);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(rs);
+            }
 
             return new Result();
         }
