@@ -22,9 +22,16 @@ from ""@DORBEFEN_OQCT"" t0 inner join ""OITM"" t1 on t0.""U_ItemCode""= t1.""Ite
         public override Result Run(ProgressBarManager progressBar = null)
         {
             var sql = ConnectionHolder.DbType == DatabaseType.SAPHANA ? UpdateHANA : UpdateSQL;
-            // The recordset is not released, and query errors propagate.
+            // The recordset is released after the query, and query errors propagate.
             Recordset rs = ConnectionHolder.Company.GetBusinessObject(BoObjectTypes.BoRecordset) as Recordset;
-            rs.DoQuery(sql);
+            try
+            {
+                rs.DoQuery(sql);
+            }
+            finally
+            {
+                Core.DI.Tools.Memory.ReleaseComObject(rs);
+            }
             return new Result();
         }
     }
