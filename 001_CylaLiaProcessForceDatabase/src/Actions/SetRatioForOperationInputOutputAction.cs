@@ -50,7 +50,7 @@ where bom14.""U_Ratio"" is null";
             }
             catch (Exception)
             {
-
+                throw;
             }
             finally
             {
