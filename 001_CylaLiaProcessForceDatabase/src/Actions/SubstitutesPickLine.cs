@@ -4,6 +4,7 @@ using CylaLia.Core.DI.Setup.Attributes;
 using CylaLia.Core.Exceptions;
 using CylaLia.Core.UI.ProgressBars;
 using SAPbobsCOM;
+using CylaLia.Core.DI.Tools;
 
 namespace CylaLia.ProcessForce.Database.Actions
 {
@@ -19,7 +20,14 @@ namespace CylaLia.ProcessForce.Database.Actions
         {
             // Any failure from DoQuery is not caught here and goes straight to the caller.
             Recordset rs = Core.Connection.ConnectionHolder.GetCompany().GetBusinessObject(BoObjectTypes.BoRecordset);
-            rs.DoQuery(q1);
+            try
+            {
+                rs.DoQuery(q1);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(rs);
+            }
             return new Result();
         }
     }
