@@ -12,6 +12,8 @@ namespace CylaLia.ProcessForce.Database.Actions
         public override Result Run(ProgressBarManager progressBar = null)
         {
             Recordset rs = Core.Connection.ConnectionHolder.GetCompany().GetBusinessObject(BoObjectTypes.BoRecordset);
+            try
+            {
             string sql = string.Empty;
             switch(Core.Connection.ConnectionHolder.DbType)
             {
@@ -34,6 +36,11 @@ namespace CylaLia.ProcessForce.Database.Actions
             }
             rs.DoQuery(sql);
             return new Result();
+            }
+            finally
+            {
+                Core.DI.Tools.Memory.ReleaseComObject(rs);
+            }
         }
     }
 }
