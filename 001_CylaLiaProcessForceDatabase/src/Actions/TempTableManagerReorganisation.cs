@@ -20,7 +20,9 @@ namespace CylaLia.ProcessForce.Database.Actions
             QueryManager qm = new QueryManager();
             // Deletes every row without a filter.
             qm.CommandText = "delete from \"@DORBEFEN_OTTM\"";
-            qm.Execute(Token);
+            using (qm.Execute(Token))
+            {
+            }
             return Result.OK;
         }
     }
