@@ -19,11 +19,18 @@ namespace CylaLia.ProcessForce.Database.Actions
             string query5 = "update \"OUPT\" set \"Name\"='Bill of Materials Report - Selection Criteria'  where \"AbsId\" = 'DORBEFEN_BOMREPCR'";
             var rs = CylaLia.Core.Connection.ConnectionHolder.GetCompany(string.Empty).GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
             // Statements run in order without a catch, so a failure stops the rest and propagates.
-            rs.DoQuery(query);
-            rs.DoQuery(query2);
-            rs.DoQuery(query3);
-            rs.DoQuery(query4);
-            rs.DoQuery(query5);
+            try
+            {
+                rs.DoQuery(query);
+                rs.DoQuery(query2);
+                rs.DoQuery(query3);
+                rs.DoQuery(query4);
+                rs.DoQuery(query5);
+            }
+            finally
+            {
+                Core.DI.Tools.Memory.ReleaseComObject(rs);
+            }
             return new Result();
         }
     }
