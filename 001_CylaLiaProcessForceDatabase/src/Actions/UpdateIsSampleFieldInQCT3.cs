@@ -25,7 +25,7 @@ namespace CylaLia.ProcessForce.Database.Actions
 
             catch(Exception)
             {
-
+                throw;
             }
 
             finally
