@@ -10,7 +10,8 @@ namespace CylaLia.ProcessForce.Tests.DI
     /// <summary>
     /// An upgrade action of 001 whose HANA SQL updates an alias that its FROM clause joins
     /// (UPDATE t1 SET t1."U_IssueType" = .. FROM "@DORBEFEN_OPR2" t1 LEFT JOIN "@DORBEFEN_ORSC" t2 ..),
-    /// run as the setup framework runs it, on a database of its own holding the action's two tables.
+    /// run as the setup framework runs it, on a database of its own holding the action's two tables: a line with
+    /// no issue type takes its resource's issue method (else M), one already chosen keeps it.
     /// </summary>
     public class UpgradeActionTests
     {
@@ -52,8 +53,8 @@ namespace CylaLia.ProcessForce.Tests.DI
             ConnectionHolder.Initialize(null, company);
             Sql(DatabaseName, @"CREATE TABLE ""@DORBEFEN_ORSC"" (""Code"" varchar(50) PRIMARY KEY, ""U_RscCode"" varchar(50), ""U_IssueMthd"" varchar(1));
                 CREATE TABLE ""@DORBEFEN_OPR2"" (""Code"" varchar(50), ""LineId"" integer, ""U_RscCode"" varchar(50), ""U_IssueType"" varchar(1));
-                INSERT INTO ""@DORBEFEN_ORSC"" VALUES ('1', 'BACKFLUSH', 'B'), ('2', 'NOMETHOD', NULL);
-                INSERT INTO ""@DORBEFEN_OPR2"" VALUES ('OP', 1, 'BACKFLUSH', 'X'), ('OP', 2, 'NOMETHOD', 'X'), ('OP', 3, 'UNKNOWN', 'X');");
+                INSERT INTO ""@DORBEFEN_ORSC"" VALUES ('1', 'BACKFLUSH', 'B'), ('2', 'NOMETHOD', NULL), ('3', 'CHOSEN', 'B');
+                INSERT INTO ""@DORBEFEN_OPR2"" VALUES ('OP', 1, 'BACKFLUSH', NULL), ('OP', 2, 'NOMETHOD', NULL), ('OP', 3, 'UNKNOWN', NULL), ('OP', 4, 'CHOSEN', 'M');");
 
             Type type = typeof(CylaLia.ProcessForce.Database.Tables.Shifts.ShiftTable).Assembly
                 .GetType("CylaLia.ProcessForce.Database.Actions.UpdateIssueTypeOnOperationResourcesTable", true);
@@ -64,6 +65,7 @@ namespace CylaLia.ProcessForce.Tests.DI
             Assert.Equal("B", issueTypes["BACKFLUSH"]);
             Assert.Equal("M", issueTypes["NOMETHOD"]);
             Assert.Equal("M", issueTypes["UNKNOWN"]);
+            Assert.Equal("M", issueTypes["CHOSEN"]);
         }
     }
 }
