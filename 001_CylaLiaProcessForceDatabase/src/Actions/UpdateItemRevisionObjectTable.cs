@@ -37,7 +37,17 @@ namespace CylaLia.ProcessForce.Database.Actions
 
                 // The same procedure is invoked with CALL and parenthesised arguments on HANA and
                 // with EXEC on SQL Server; both pass 2 and null.
-                recordset.DoQuery(string.Format("{0} \"DORBEFEN_UpdateItemRevisionsTable\" {1}", isHana ? "CALL" : "EXEC", isHana ? "(2,null);" : "2,null"));
+                try
+                {
+                    recordset.DoQuery(string.Format("{0} \"DORBEFEN_UpdateItemRevisionsTable\" {1}", isHana ? "CALL" : "EXEC", isHana ? "(2,null);" : "2,null"));
+                }
+                finally
+                {
+                    if (recordset != null)
+                    {
+                        Memory.ReleaseComObject(recordset);
+                    }
+                }
 
                 return new Result();
             }
