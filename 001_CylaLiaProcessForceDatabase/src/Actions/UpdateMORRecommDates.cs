@@ -25,7 +25,7 @@ namespace CylaLia.ProcessForce.Database.Actions
 				SET
 					t0.""U_RecommendationEndDate"" = COALESCE(t0.""U_PlannedEndDate"", t0.""U_RequiredDate""),
 					t0.""U_RecommendationEndTime"" = COALESCE(t0.""U_PlannedEndTime"", t0.""U_RequiredTime""),
-					t0.""U_RecommendationStartDate"" = COALESCE(t0.""U_PlannedStartDate"", ADD_DAYS(t0.""U_RecommendationEndDate"", -1 * COALESCE(t1.""U_LeadTime"", 0))),
+					t0.""U_RecommendationStartDate"" = COALESCE(t0.""U_PlannedStartDate"", ADD_DAYS(COALESCE(t0.""U_PlannedEndDate"", t0.""U_RequiredDate""), -1 * COALESCE(t1.""U_LeadTime"", 0))),
 					t0.""U_RecommendationStartTime"" = COALESCE(t0.""U_PlannedStartTime"", 0)
 				FROM
 					""@DORBEFEN_OMOR"" t0
@@ -45,7 +45,7 @@ namespace CylaLia.ProcessForce.Database.Actions
 				SET
 					t0.""U_RecommendationEndDate"" = COALESCE(t0.""U_PlannedEndDate"", t0.""U_RequiredDate""),
 					t0.""U_RecommendationEndTime"" = COALESCE(t0.""U_PlannedEndTime"", t0.""U_RequiredTime""),
-					t0.""U_RecommendationStartDate"" = COALESCE(t0.""U_PlannedStartDate"", DATEADD(DAY, -1 * COALESCE(t1.""U_LeadTime"", 0), t0.""U_RecommendationEndDate"")),
+					t0.""U_RecommendationStartDate"" = COALESCE(t0.""U_PlannedStartDate"", DATEADD(DAY, -1 * COALESCE(t1.""U_LeadTime"", 0), COALESCE(t0.""U_PlannedEndDate"", t0.""U_RequiredDate""))),
 					t0.""U_RecommendationStartTime"" = COALESCE(t0.""U_PlannedStartTime"", 0)
 				FROM
 					""@DORBEFEN_OMOR"" t0
