@@ -1,4 +1,5 @@
 using System.Linq;
+using CylaLia.Core.DI.Tools;
 using CylaLia.Core;
 using CylaLia.Core.DI.Setup.Actions;
 using CylaLia.Core.DI.Setup.Attributes;
@@ -28,9 +29,9 @@ from [@DORBEFEN_OMOR] t0 inner join ojdt t1 on t0.U_JrnlTransId=t1.Number";
                     checked_query = @"update [@DORBEFEN_CONFIG] set U_UpdateTransID='Y'";
                     break;
                 case DatabaseType.HANA:
-                    // Unlike the SQL Server branch, this updates every row. A row with no matching
-                    // journal gets NULL from the subquery.
-                    update_query = @"UPDATE ""@DORBEFEN_OMOR""  t0 set ""U_JrnlTransId""=(select   ""TransId"" from ""OJDT"" where ""Number"" =t0.""U_JrnlTransId"" )";
+                    // Like the SQL Server branch, only rows with a matching journal are updated;
+                    // rows with no matching OJDT row keep their value.
+                    update_query = @"UPDATE ""@DORBEFEN_OMOR""  t0 set ""U_JrnlTransId""=(select   ""TransId"" from ""OJDT"" where ""Number"" =t0.""U_JrnlTransId"" ) where exists (select 1 from ""OJDT"" where ""Number"" =t0.""U_JrnlTransId"" )";
                     checked_query = @"update ""@DORBEFEN_CONFIG"" set ""U_UpdateTransID""='Y'";
                     break;
                 default:
@@ -40,6 +41,8 @@ from [@DORBEFEN_OMOR] t0 inner join ojdt t1 on t0.U_JrnlTransId=t1.Number";
 
             Recordset recordSet = ConnectionHolder.GetCompany(string.Empty).GetBusinessObject(BoObjectTypes.BoRecordset);
 
+            try
+            {
             recordSet.DoQuery(checkUpdatingTransID);
             var obj = recordSet.Fields.Item(0).Value;
             // The flag makes the conversion run once. A second run would treat TransIds as journal
@@ -49,6 +52,11 @@ from [@DORBEFEN_OMOR] t0 inner join ojdt t1 on t0.U_JrnlTransId=t1.Number";
                 recordSet.DoQuery(update_query);
                 // The flag is set only after the update query has finished without throwing.
                 recordSet.DoQuery(checked_query);
+            }
+            }
+            finally
+            {
+                Memory.ReleaseComObject(recordSet);
             }
             return new Result();
 
