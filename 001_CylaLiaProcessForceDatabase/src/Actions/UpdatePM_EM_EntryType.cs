@@ -18,17 +18,15 @@ namespace CylaLia.ProcessForce.Database.Actions
             // The null-coalescing function is named differently on HANA and on SQL Server.
             var ifNullFunction = ConnectionHolder.DbType == DatabaseType.HANA ? "IFNULL" : "ISNULL";
 
-            // Headers are filled before lines, so the join below reads the defaulted header value
+            // Headers are filled before lines, so the lookup below reads the defaulted header value
             // and not a null.
             queries.Add(@"UPDATE ""@DORBEFEN_OEMT"" SET ""U_EntryType"" = 'D' WHERE ""U_EntryType"" IS NULL");
 
             // Lines copy the entry type of their EM type header. Lines with no matching header get
             // 'D'.
-            queries.Add($@"UPDATE t1
-SET t1.""U_EntryType"" = {ifNullFunction}(t2.""U_EntryType"", N'D')
-FROM ""@DORBEFEN_MIT1"" t1
-LEFT JOIN ""@DORBEFEN_OEMT"" t2 on t1.""U_EMType"" = t2.""Code""
-WHERE t1.""U_EntryType"" IS NULL");
+            queries.Add($@"UPDATE ""@DORBEFEN_MIT1""
+SET ""U_EntryType"" = {ifNullFunction}((SELECT t2.""U_EntryType"" FROM ""@DORBEFEN_OEMT"" t2 WHERE t2.""Code"" = ""@DORBEFEN_MIT1"".""U_EMType""), N'D')
+WHERE ""U_EntryType"" IS NULL");
 
             Recordset recordSet = ConnectionHolder.Company.GetBusinessObject(BoObjectTypes.BoRecordset);
             try
