@@ -21,9 +21,15 @@ update  [@DORBEFEN_MOR16] set U_IssueType='M' where U_IssueType is null";
             // HANA returns an empty Result, so nothing is updated there.
             if (ConnectionHolder.DbType == DatabaseType.SAP_HANA) return new Result();
             SAPbobsCOM.Recordset rs = ConnectionHolder.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
-            rs.DoQuery(Query);
-            Marshal.ReleaseComObject(rs);
-            Marshal.FinalReleaseComObject(rs);
+            try
+            {
+                rs.DoQuery(Query);
+            }
+            finally
+            {
+                Marshal.ReleaseComObject(rs);
+                Marshal.FinalReleaseComObject(rs);
+            }
             return new Result();
         }
     }
