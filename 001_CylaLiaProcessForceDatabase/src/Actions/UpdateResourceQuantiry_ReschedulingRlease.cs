@@ -46,10 +46,16 @@ namespace CylaLia.ProcessForce.Database.Actions
             try
             {
                 // Order matters: the function must exist before UpdateQuery and be dropped only
-                // after it. An exception between them leaves the function in place.
+                // after it, whether or not UpdateQuery succeeds.
                 rs.DoQuery(UpdateQuery1);
-                rs.DoQuery(UpdateQuery);
-                rs.DoQuery(UpdateQuery2);
+                try
+                {
+                    rs.DoQuery(UpdateQuery);
+                }
+                finally
+                {
+                    rs.DoQuery(UpdateQuery2);
+                }
                 rs.DoQuery(UpdateRest1);
                 rs.DoQuery(UpdateRest2);
                 var ret = new Result();
