@@ -14,6 +14,7 @@ namespace CylaLia.ProcessForce.Database.Actions
         public override Result Run(ProgressBarManager progressBar = null)
         {
             Result result = new Result();
+            Recordset rec = null;
             try
             {
                 // A yield of 0 or NULL is taken as unset and becomes 100, so later quantity math
@@ -41,7 +42,7 @@ namespace CylaLia.ProcessForce.Database.Actions
                 string Query14 = @"update ""@DORBEFEN_OTR1"" set ""U_Yield""=100 ,""U_NetQty""=""U_ReceiptedQty"" where ""U_NetQty"" is null";
                 string Query15 = @"update ""@DORBEFEN_ATR1"" set ""U_Yield""=100 ,""U_NetQty""=""U_ReceiptedQty"" where ""U_NetQty"" is null";
 
-                var rec = ConnectionHolder.GetCompany().GetBusinessObject(BoObjectTypes.BoRecordset) as Recordset;
+                rec = ConnectionHolder.GetCompany().GetBusinessObject(BoObjectTypes.BoRecordset) as Recordset;
                 // HANA has no isnull; the case-sensitive replace only matches the lowercase
                 // spelling used in these queries.
                 rec.DoQuery(ConnectionHolder.DbType == DatabaseType.SAP_HANA ? Query1.Replace("isnull", "ifnull") : Query1);
@@ -66,6 +67,8 @@ namespace CylaLia.ProcessForce.Database.Actions
             }
             finally
             {
+                if (rec != null)
+                    Memory.ReleaseComObject(rec);
                 
             }
 
