@@ -49,7 +49,7 @@ FROM
 	LEFT OUTER JOIN [@DORBEFEN_CONFIG] T5 ON T5.Code = '1'
 WHERE
 	(CAST(T1.U_InDate AS DATE) = CAST(GETDATE() AS DATE) OR CAST(T1.U_NxtInDate AS DATE) = CAST(GETDATE() AS DATE) 
-	OR( ISNULL(ISNULL(T2.U_InspDays,T4.U_InspDays),T5.U_InspDays)<>0  and   DATEDIFF(day,T1.U_NxtInDate,GETDATE()) % ISNULL(ISNULL(T2.U_InspDays,T4.U_InspDays),T5.U_InspDays) = 0
+	OR( ISNULL(ISNULL(T2.U_InspDays,T4.U_InspDays),T5.U_InspDays)<>0  and   DATEDIFF(day,T1.U_NxtInDate,GETDATE()) >= 0  and   DATEDIFF(day,T1.U_NxtInDate,GETDATE()) % ISNULL(ISNULL(T2.U_InspDays,T4.U_InspDays),T5.U_InspDays) = 0
 	))
 	AND T0.Quantity <> 0
 	AND DATEDIFF(day,T1.CreateDate,GETDATE()) <> 0
@@ -65,7 +65,7 @@ FROM OBTN T00
     LEFT OUTER JOIN OITB T4 ON T4.""ItmsGrpCod"" = T3.""ItmsGrpCod"" AND T4.""U_Inherit"" = 'N' 
     LEFT OUTER JOIN ""@DORBEFEN_CONFIG"" T5 ON T5.""Code"" = '1' 
 WHERE (CAST(T1.""U_InDate"" AS date) = CAST(NOW() AS date) OR CAST(T1.""U_NxtInDate"" AS date) = CAST(NOW() AS date) OR
-   ( IFNULL(IFNULL(T2.""U_InspDays"", T4.""U_InspDays""), T5.""U_InspDays"")<>0   and Mod(DAYS_BETWEEN(T1.""U_NxtInDate"", NOW()), IFNULL(IFNULL(T2.""U_InspDays"", T4.""U_InspDays""), T5.""U_InspDays"")) = 0
+   ( IFNULL(IFNULL(T2.""U_InspDays"", T4.""U_InspDays""), T5.""U_InspDays"")<>0   and DAYS_BETWEEN(T1.""U_NxtInDate"", NOW()) >= 0 and Mod(DAYS_BETWEEN(T1.""U_NxtInDate"", NOW()), IFNULL(IFNULL(T2.""U_InspDays"", T4.""U_InspDays""), T5.""U_InspDays"")) = 0
     )) AND T0.""Quantity"" <> 0 AND DAYS_BETWEEN(T1.""CreateDate"", NOW()) <> 0";
         }
     }
