@@ -217,9 +217,9 @@ namespace CylaLia.ProcessForce.Database.Tables.BillOfMaterials
 
             IUDOField MainTable_Field_QueueRate_Object= new UDOTableField();
 		    MainTable_Field_QueueRate_Object.SetName("QueueRate");
-            // QueueRate carries the same description as SetupRate, so the two columns look alike
+            // QueueRate carries its own description, so the two rate columns can be told apart
             // wherever the description is displayed.
-            MainTable_Field_QueueRate_Object.SetDescription("Setup Rate");
+            MainTable_Field_QueueRate_Object.SetDescription("Queue Rate");
             MainTable_Field_QueueRate_Object.SetType(BoFieldTypes.db_Alpha);
             MainTable_Field_QueueRate_Object.SetEditSize(3);
 
