@@ -301,9 +301,9 @@ namespace CylaLia.ProcessForce.Database.Tables.BillOfMaterials
             Currency.SetName("Currency");
             Currency.SetDescription("Currency");
             Currency.SetEditSize(3);
-            // Currency is a memo field even though its edit size is 3, so the size is not the
-            // limit of what can be stored here.
-            Currency.SetType(BoFieldTypes.db_Memo);
+            // Currency is an alpha field with an edit size of 3, so the size is the limit of
+            // what can be stored here.
+            Currency.SetType(BoFieldTypes.db_Alpha);
             mNestedTableFields.Add(Currency);
 
             IUDOField Remarks = new UDOTableField();
