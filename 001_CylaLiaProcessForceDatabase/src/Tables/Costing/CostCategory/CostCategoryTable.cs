@@ -106,6 +106,10 @@ namespace CylaLia.ProcessForce.Database.Tables.Costing.CostCategory
 
                 try
                 {
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(generalDataParams);
+                    generalDataParams = null;
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(generalData);
+                    generalData = null;
                     generalDataParams = generalService.GetDataInterface(SAPbobsCOM.GeneralServiceDataInterfaces
                         .gsGeneralDataParams) as SAPbobsCOM.GeneralDataParams;
                     // Must match the Code used in the Add above, otherwise GetByParams fetches a
