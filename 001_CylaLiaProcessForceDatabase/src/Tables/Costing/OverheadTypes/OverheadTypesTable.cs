@@ -21,10 +21,9 @@ namespace CylaLia.ProcessForce.Database.Tables.Costing.OverheadTypes
       TableDescription = Translation.GetTranslatedMessage("DORBEFEN_OverheadTypes_TableDescription");
       UdoCode = "DORBEFEN_OverheadType";
       UdoDescription = "Overhead_Types";
-      // Unlike the reason group tables, these column descriptions look like translation keys but
-      // are assigned without Translation.
-      CodeDescription = "DORBEFEN_OverheadTypes_CodeColumnDescription";
-      NameDescription = "DORBEFEN_OverheadTypes_NameColumnDescription";
+      // These column descriptions are translated like the other descriptions in this table.
+      CodeDescription = Translation.GetTranslatedMessage("DORBEFEN_OverheadTypes_CodeColumnDescription");
+      NameDescription = Translation.GetTranslatedMessage("DORBEFEN_OverheadTypes_NameColumnDescription");
 
       // Adds a one-character field that holds either "F" (fixed) or "V" (variable).
       var overheadTypeField = new UDOTableField();
