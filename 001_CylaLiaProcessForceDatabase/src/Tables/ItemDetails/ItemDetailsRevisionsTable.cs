@@ -358,7 +358,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ItemDetails
                 {
                     // Column 0 is the only result field, Code, so each row adds one code in the
                     // order the query returns them.
-                    itemDetailsCodeList.Add(recordset.Fields.Item(0).ToString());
+                    itemDetailsCodeList.Add(recordset.Fields.Item(0).Value.ToString());
                     recordset.MoveNext();
                 }
                 return itemDetailsCodeList;
