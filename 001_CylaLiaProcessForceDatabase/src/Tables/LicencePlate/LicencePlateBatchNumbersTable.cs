@@ -43,9 +43,9 @@ namespace CylaLia.ProcessForce.Database.Tables.LicencePlate
             udoField.SetName("LplCode");
             udoField.SetDescription("License Plate Code");
             udoField.SetType(BoFieldTypes.db_Alpha);
-            // Edit size 8 here, while the header and item tables size LplCode at 30, so longer
-            // plate codes do not fit this column.
-            udoField.SetEditSize(8);
+            // Edit size 30 here, matching the header and item tables, so full plate codes
+            // fit this column.
+            udoField.SetEditSize(30);
             fields.Add(udoField);
 
             IUDOField udoField2 = new UDOTableField();
