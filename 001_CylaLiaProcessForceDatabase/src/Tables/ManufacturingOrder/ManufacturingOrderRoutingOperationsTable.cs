@@ -294,7 +294,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ManufacturingOrder
                 Name = "QCTestDocEntry",
                 Description = "QC Test DocEntry",
                 Type = BoFieldTypes.db_Numeric,
-                EditSize = 1,
+                EditSize = 10,
                 ValuesHashtable = null
             },
             new UDOTableField
