@@ -713,11 +713,9 @@ namespace CylaLia.ProcessForce.Database.Tables.ManufacturingOrder
             }
             else
                 throw new Exception("This database connection type is not supported.");
-            // The backfill runs only on SQL Server and only when upgrading from version 1.699 or
-            // earlier; the HANA statements are built above but never executed here, so a HANA
-            // database keeps null U_Origin values on existing lines. Any other database type has
-            // already thrown before this point.
-            if (ConnectionHolder.DbType == DatabaseType.MSSQL2005)
+            // The backfill runs on SQL Server and HANA only when upgrading from version 1.699 or
+            // earlier. Any other database type has already thrown before this point.
+            if (ConnectionHolder.DbType == DatabaseType.MSSQL2005 || ConnectionHolder.DbType == DatabaseType.HANA)
             {
                 // The comparison uses 1.699 and not 1.7 so that a stored version such as 1.7,
                 // which may be held as a slightly inexact double, is not caught by the check.
