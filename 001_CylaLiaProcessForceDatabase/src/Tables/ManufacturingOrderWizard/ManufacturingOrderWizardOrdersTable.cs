@@ -271,12 +271,11 @@ namespace CylaLia.ProcessForce.Database.Tables.ManufacturingOrderWizard
             factor.SetSubType(BoFldSubTypes.st_Quantity);
             fields.Add(factor);
 
-            // BOMCode allows only 8 characters while ItemCode allows 50; an item code longer than
-            // 8 will not fit here.
+            // BOMCode allows 50 characters, the same as ItemCode, so any item code fits here.
             var BomCode = new UDOTableField();
             BomCode.SetName("BOMCode");
             BomCode.SetDescription("Bill of Materials Code");
-            BomCode.SetEditSize(8);
+            BomCode.SetEditSize(50);
             BomCode.SetType(BoFieldTypes.db_Alpha);
             fields.Add(BomCode);
 
