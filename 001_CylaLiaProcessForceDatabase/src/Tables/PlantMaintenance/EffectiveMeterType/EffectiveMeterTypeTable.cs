@@ -111,9 +111,8 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.EffectiveMeterTy
             columns.Add(tcolumn2);
             var tcolumn3 = new UDOFindColumn();
             tcolumn3.SetColumnAlias("U_EntryType");
-            // This column searches EntryType although its caption says Meter Unit, the same
-            // caption as the next column.
-            tcolumn3.SetColumnDescription("Meter Unit");
+            // This column searches EntryType.
+            tcolumn3.SetColumnDescription("Entry Type");
             columns.Add(tcolumn3);
             var tcolumn4 = new UDOFindColumn();
             tcolumn4.SetColumnAlias("U_MeterUnit");
