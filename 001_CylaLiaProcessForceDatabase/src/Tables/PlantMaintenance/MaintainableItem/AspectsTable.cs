@@ -131,9 +131,9 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintainableItem
 
             var MethodClassDescription = new UDOTableField();
             MethodClassDescription.SetName("MethodClassDescription");
-            // This field is named for the method class, yet its description reads "Aspect Class
+            // This field is named for the method class, and its description reads "Method Class
             // Description", which is what users see as its label.
-            MethodClassDescription.SetDescription("Aspect Class Description");
+            MethodClassDescription.SetDescription("Method Class Description");
             MethodClassDescription.SetType(BoFieldTypes.db_Alpha);
             MethodClassDescription.SetEditSize(250);
             fieldsCollection.Add(MethodClassDescription);
