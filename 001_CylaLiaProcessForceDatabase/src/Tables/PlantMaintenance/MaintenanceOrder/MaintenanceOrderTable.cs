@@ -385,7 +385,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrder
             _udoTableField = new UDOTableField
             {
                 Name = "PmSchMeterBased",
-                Description = "Time Based",
+                Description = "Meter Based",
                 Type = BoFieldTypes.db_Alpha,
                 ValidValuesMD = {{"Y", "Yes"}, { "N", "No"}},
                 EditSize = 1,
