@@ -156,7 +156,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Schedule
 
             UDOTableField field7 = new UDOTableField();
             field7.SetName("MeterBased");
-            field7.SetDescription("Time Based");
+            field7.SetDescription("Meter Based");
             field7.SetType(BoFieldTypes.db_Alpha);
             field7.SetEditSize(1);
             field7.ValidValuesMD.Add("Y", "Yes");
