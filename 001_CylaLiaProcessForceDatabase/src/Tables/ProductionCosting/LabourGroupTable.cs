@@ -52,20 +52,19 @@ namespace CylaLia.ProcessForce.Database.Tables.ProductionCosting
             List<IUDOFindColumn> aliases = new List<IUDOFindColumn>();
 
             IUDOFindColumn column = new UDOFindColumn();
-            // The three search columns all carry the same description, so only the alias tells
-            // them apart in the choose list.
+            // Each of the three search columns carries its own description in the choose list.
             column.SetColumnAlias("Code");
-            column.SetColumnDescription("Cost Category Code");
+            column.SetColumnDescription("Labour Group Code");
             aliases.Add(column);
 
             column = new UDOFindColumn();
             column.SetColumnAlias("Name");
-            column.SetColumnDescription("Cost Category Code");
+            column.SetColumnDescription("Labour Group Name");
             aliases.Add(column);
 
             column = new UDOFindColumn();
             column.SetColumnAlias("U_GrpType");
-            column.SetColumnDescription("Cost Category Code");
+            column.SetColumnDescription("Labour group type");
             aliases.Add(column);
 
             return aliases;
