@@ -21,7 +21,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.TestProperty
         /// </summary>
         protected override string ObjectCode => "DORBEFEN_TPR2_CODE";
         protected override string TableName => "DORBEFEN_TPR2";
-        protected override string TableDescription => "Test Property: Words";
+        protected override string TableDescription => "Test Property: BP Relations";
         protected override string ArchiveTableName => "DORBEFEN_ATPR2";
         /// <summary>
         /// Lines table, so its rows belong to a test property header.
