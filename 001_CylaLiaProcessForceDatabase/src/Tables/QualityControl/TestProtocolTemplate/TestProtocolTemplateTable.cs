@@ -160,11 +160,12 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.TestProtocolTempla
             // leave keys untouched.
             if (current_version < 1.652)
             {
+                UserKeysMD uk = null;
                 try
                 {
                     // Looks up the first user key, index 0, on the template header table and
                     // removes it, so the key from DefineKeys can be created in its place.
-                    var uk = ConnectionHolder.Company.GetBusinessObject(BoObjectTypes.oUserKeys) as UserKeysMD;
+                    uk = ConnectionHolder.Company.GetBusinessObject(BoObjectTypes.oUserKeys) as UserKeysMD;
                     if (uk.GetByKey("@DORBEFEN_OTPT", 0))
                     {
                         // The return code is not checked; a failed removal passes silently unless
@@ -176,6 +177,11 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.TestProtocolTempla
                 {
                     // Errors are recorded and the upgrade goes on rather than stopping.
                     ExceptionHandler.RegisterError(ex.Message, true, ex);
+                }
+                finally
+                {
+                    if (uk != null)
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(uk);
                 }
             }
             return null;
