@@ -107,6 +107,7 @@ namespace CylaLia.ProcessForce.Database.Tables.SerialTemplate
             udoField1.SetName("Remarks");
             udoField1.SetDescription("Remarks");
             udoField1.SetType(BoFieldTypes.db_Memo);
+            retVal.Add(udoField1);
 
             // The date format fields are limited to 20 characters. Templates themselves use memo
             // fields, so their length is not capped this way.
