@@ -565,7 +565,7 @@ namespace CylaLia.ProcessForce.Database.Tables.VehicleInspection
             result.Add(U_Clean);
 
             IUDOFindColumn U_CleanR = new UDOFindColumn();
-            U_CleanR.SetColumnAlias("U_CleanR");
+            U_CleanR.SetColumnAlias("U_cleanR");
             U_CleanR.SetColumnDescription("Clean Remarks");
             result.Add(U_CleanR);
 
