@@ -31,12 +31,13 @@ namespace CylaLia.ProcessForce.Gantt.Controls.Pert
                 AppDomain.CurrentDomain.AssemblyResolve += PF_AssemblyResolver.CurrentDomain_AssemblyResolve;
 
                 System.Runtime.Remoting.Channels.BinaryServerFormatterSinkProvider serverProvider = new System.Runtime.Remoting.Channels.BinaryServerFormatterSinkProvider();
-                serverProvider.TypeFilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Full;
+                serverProvider.TypeFilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Low;
 
                 System.Collections.Hashtable properties = new System.Collections.Hashtable();
                 properties["port"] = 0;
-                properties["name"] = DateTime.UtcNow.ToString();
+                properties["name"] = Guid.NewGuid().ToString();
                 properties["machineName"] = "127.0.0.1";
+                properties["bindTo"] = "127.0.0.1";
                 System.Runtime.Remoting.Channels.ChannelServices.RegisterChannel(new System.Runtime.Remoting.Channels.Tcp.TcpChannel(properties, null, serverProvider), false);
             }
             catch (Exception e)
@@ -80,7 +81,7 @@ namespace CylaLia.ProcessForce.Gantt.Controls.Pert
         }
         void LoadData(Controls.Pert.Model.PertData[] data)
         {
-            if (data == null)
+            if (data == null || _wpfControl == null)
                 return;
             Logic.PertDataConverter converter = new Logic.PertDataConverter(data);
             converter.Convert();
