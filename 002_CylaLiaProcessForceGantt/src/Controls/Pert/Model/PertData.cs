@@ -14,7 +14,7 @@ namespace CylaLia.ProcessForce.Gantt.Controls.Pert.Model
     /// sends right-click events to the host.
     /// </summary>
     [Serializable()]
-    public class PertData
+    public class PertData : INotifyPropertyChanged
     {
         private string _id;
         private string _itemCode;
@@ -510,7 +510,7 @@ namespace CylaLia.ProcessForce.Gantt.Controls.Pert.Model
         }
 
         /// <summary>
-        /// The class does not declare INotifyPropertyChanged, so WPF bindings do not pick up this
+        /// The class declares INotifyPropertyChanged, so WPF bindings pick up this
         /// event through the interface.
         /// </summary>
         public event PropertyChangedEventHandler PropertyChanged;
