@@ -59,12 +59,13 @@ namespace CylaLia.ProcessForce.Gantt.Controls.Pert
 
                 var provider = new System.Runtime.Remoting.Channels.BinaryServerFormatterSinkProvider();
 
-                provider.TypeFilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Full;
+                provider.TypeFilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Low;
 
                 System.Collections.IDictionary props = new System.Collections.Hashtable();
                 props["port"] = 0; //set to 0  
-                props["name"] = DateTime.UtcNow.ToString();
+                props["name"] = Guid.NewGuid().ToString();
                 props["machineName"] = "127.0.0.1";
+                props["bindTo"] = "127.0.0.1";
 
                 System.Runtime.Remoting.Channels.ChannelServices.RegisterChannel(
                     new System.Runtime.Remoting.Channels.Tcp.TcpChannel(props, null, provider), false);
@@ -174,6 +175,12 @@ namespace CylaLia.ProcessForce.Gantt.Controls.Pert
                 if (CylaLia.Core.CoreConfiguration.Translations.TranslationPathInvoker == null)
                 {
                     CylaLia.Core.CoreConfiguration.Translations.TranslationPathInvoker = translationStreamDelegate;
+                }
+
+                if (_elementHost != null)
+                {
+                    Controls.Remove(_elementHost);
+                    _elementHost.Dispose();
                 }
 
                 _elementHost = new System.Windows.Forms.Integration.ElementHost();
