@@ -50,10 +50,10 @@ namespace CylaLia.ProcessForce.Gantt.Controls.Pert
 
                 AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(PF_AssemblyResolver.CurrentDomain_AssemblyResolve);
                 BinaryServerFormatterSinkProvider provider = new BinaryServerFormatterSinkProvider();
-                provider.TypeFilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Full;
+                provider.TypeFilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Low;
                 System.Collections.IDictionary props = new System.Collections.Hashtable();
                 props["port"] = 0;
-                props["name"] = DateTime.UtcNow.ToString();
+                props["name"] = Guid.NewGuid().ToString();
                 props["machineName"] = "127.0.0.1";
                 props["bindTo"] = "127.0.0.1";
 
@@ -94,7 +94,8 @@ namespace CylaLia.ProcessForce.Gantt.Controls.Pert
 
             this.BeginInvoke((Action)(() =>
             {
-                VisualizeMorRelationsHost_Load(null, new EventArgs());
+                if (_wpfControl == null)
+                    VisualizeMorRelationsHost_Load(null, new EventArgs());
                 LoadData(data.Data, data.Source);
             }));
         }
@@ -201,7 +202,8 @@ namespace CylaLia.ProcessForce.Gantt.Controls.Pert
             RegistryKey k = Registry.ClassesRoot.OpenSubKey(sb.ToString(), true);
             k.DeleteSubKey("Control", false);
             RegistryKey ctrl = k.OpenSubKey("InprocServer32", true);
-            k.DeleteSubKey("CodeBase", false);
+            ctrl?.DeleteValue("CodeBase", false);
+            ctrl?.Close();
             k.Close();
         }
 
