@@ -45,10 +45,10 @@ namespace CylaLia.ProcessForce.Gantt.Controls.Pert
                 InitializeComponent();
                 AppDomain.CurrentDomain.AssemblyResolve += PF_AssemblyResolver.CurrentDomain_AssemblyResolve;
                 BinaryServerFormatterSinkProvider provider = new BinaryServerFormatterSinkProvider();
-                provider.TypeFilterLevel = TypeFilterLevel.Full;
+                provider.TypeFilterLevel = TypeFilterLevel.Low;
                 Hashtable props = new Hashtable();
                 props["port"] = 0;
-                props["name"] = DateTime.UtcNow.ToString();
+                props["name"] = Guid.NewGuid().ToString();
                 props["machineName"] = "127.0.0.1";  // this ensures it listens on IPv4            
                 TcpChannel channel = new TcpChannel(
                     props,
@@ -148,6 +148,10 @@ namespace CylaLia.ProcessForce.Gantt.Controls.Pert
                 if (CylaLia.Core.CoreConfiguration.Translations.TranslationPathInvoker == null)
                 {
                     CylaLia.Core.CoreConfiguration.Translations.TranslationPathInvoker = tfn;
+                }
+                if (_elementHost != null)
+                {
+                    return;
                 }
                 _elementHost = new System.Windows.Forms.Integration.ElementHost();
                 _elementHost.Dock = System.Windows.Forms.DockStyle.Fill;
