@@ -162,8 +162,12 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls
         [Category("Appearance"), Bindable(true)]
         public Resource SelectedResource
         {
-            get { return (Resource)GetValue(ExtendedGantt.SelectedResourceProperty); }
-            set { SetValue(ExtendedGantt.SelectedResourceProperty, value); }
+            get
+            {
+                Resource[] resources = (Resource[])GetValue(ExtendedGantt.SelectedResourceProperty);
+                return resources != null && resources.Length > 0 ? resources[0] : null;
+            }
+            set { SetValue(ExtendedGantt.SelectedResourceProperty, value == null ? null : new Resource[] { value }); }
         }
         [Category("Appearance"), Bindable(true)]
         public double UnderAllocationPosition
@@ -204,8 +208,12 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls
         public static readonly DependencyProperty ToolTipBorderColorProperty = DependencyProperty.Register("ToolTipBorderColor", typeof(Brush), typeof(ExtendedGantt), new PropertyMetadata(Brushes.Gray));
         public Color ToolTipBorderColor
         {
-            get { return (Color)GetValue(ToolTipBorderColorProperty); }
-            set { SetValue(ToolTipBorderColorProperty, value); }
+            get
+            {
+                SolidColorBrush brush = GetValue(ToolTipBorderColorProperty) as SolidColorBrush;
+                return brush != null ? brush.Color : default(Color);
+            }
+            set { SetValue(ToolTipBorderColorProperty, new SolidColorBrush(value)); }
         }
 
         public static readonly DependencyProperty ToolTipHeaderBackgroundProperty = DependencyProperty.Register("ToolTipHeaderBackground", typeof(Brush), typeof(ExtendedGantt), new PropertyMetadata(Brushes.LightBlue));
