@@ -116,7 +116,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls
             // SelectionChanged is a routed event, so it also bubbles up from child selectors such
             // as the TimeScale ComboBox and the ListViews. Only events from tabControl1 itself
             // switch views.
-            if (senderTab.Name == "tabControl1")
+            if (senderTab.Name == "tabControl1" && e.OriginalSource == sender)
             {
                 var selectedItem = (sender as TabControl).SelectedItem as TabItem;
                 e.Handled = true;
@@ -162,7 +162,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls
                             // Back-reference so the main model can reach the planning board model,
                             // for example when this tab is re-entered.
                             planningModel.Model.RscPlanningModel = planningModel; 
-                            if (planningModel.Model.Tasks.Count > 0)
+                            if (planningModel.Model.Tasks != null && planningModel.Model.Tasks.Count > 0)
                             {
                                 try
                                 {
@@ -270,6 +270,16 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls
                     {
                         dataModel.ManOrdersGridColumnOrders.Add(index);
                     }
+                    var columns = new GridViewColumn[gridView.Columns.Count];
+                    for (int index = 0; index < gridView.Columns.Count; index++)
+                    {
+                        columns[index] = gridView.Columns[index];
+                    }
+                    gridView.Columns.Clear();
+                    for (int index = 0; index < columns.Length; index++)
+                    {
+                        gridView.Columns.Add(columns[dataModel.ManOrdersGridColumnOrders[index]]);
+                    }
                 }
                 else
                 {
@@ -341,6 +351,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls
             tabControl1.SelectionChanged -= tabControl1_SelectionChanged_1;
             TimeScale.SelectionChanged -= TimeScale_Selected_1;
             DependencyPropertyDescriptor.FromProperty(FrameworkElement.DataContextProperty, typeof(ProcessForceGant)).RemoveValueChanged(this, OnDataContestChange);
+            DependencyPropertyDescriptor.FromProperty(ExtendedResource.IsLoadingEntitiesProperty, typeof(ExtendedResource)).RemoveValueChanged(rscControl, LoadedEntitiesChaned);
             Resources["Model"] = null;
             Resources.Clear();
             Resources.MergedDictionaries.Clear();
