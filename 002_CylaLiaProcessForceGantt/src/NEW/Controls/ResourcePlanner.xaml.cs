@@ -228,6 +228,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls
                 var rowIndex = GetCurrentRowIndex(pos);
                 var index = rowIndex;
                 var model = DataContext as ResourcePlanningModel;
+                var targetAlternativeResource = currentAlternativeResource;
                 // This first branch covers a transfer dropped onto an empty task list or below the
                 // last row. The items are appended, and the method returns before the insert path
                 // further down.
@@ -259,13 +260,13 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls
                                         // Runs without being awaited. The detail refresh may
                                         // finish after the drop has returned and the order has
                                         // been saved.
-                                        Task.Run(() => item.UpdateAdditionalTaskDetails(currentAlternativeResource, model));
+                                        Task.Run(() => item.UpdateAdditionalTaskDetails(targetAlternativeResource, model));
                                     }
                                     else
                                     {
                                         SetTimesConfiguration(currentAlternativeResource, item.Item.ExchangeData as ManufacturingOrderResources);
                                         item.Item.ChangeAllocation(model.DlhResource, currentAlternativeResource);
-                                        Task.Run(() => item.UpdateAdditionalTaskDetails(currentAlternativeResource, model));
+                                        Task.Run(() => item.UpdateAdditionalTaskDetails(targetAlternativeResource, model));
                                     }
 
                                 }
@@ -366,12 +367,12 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls
                                 if (resource != null)
                                 {
                                     SetTimesConfiguration(resource, item.Item.ExchangeData as ManufacturingOrderResources);
-                                    Task.Run(() => item.UpdateAdditionalTaskDetails(currentAlternativeResource, model));
+                                    Task.Run(() => item.UpdateAdditionalTaskDetails(targetAlternativeResource, model));
                                 }
                                 else
                                 {
                                     SetTimesConfiguration(currentAlternativeResource, item.Item.ExchangeData as ManufacturingOrderResources);
-                                    Task.Run(() => item.UpdateAdditionalTaskDetails(currentAlternativeResource, model));
+                                    Task.Run(() => item.UpdateAdditionalTaskDetails(targetAlternativeResource, model));
                                 }
 
                                 // On this insert path the allocation is changed to the task's own
@@ -690,12 +691,13 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls
             }
         }
         /// <summary>
-        /// Each change to any of the three widths calls the setter of TaskTileMinWidth itself,
-        /// which triggers this callback again. Example: starting from 1200, 60 and 80, the value
-        /// grows by 140 on every pass.
+        /// Each change to ToolContentWidth or DateContentWidth adds the three widths into
+        /// TaskTileMinWidth. A change to TaskTileMinWidth itself does nothing here.
         /// </summary>
         private static void TileContentWidthChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
+            if (e.Property == TaskTileMinWidthProperty)
+                return;
             ResourcePlanner dataGrid = (ResourcePlanner)d;
             dataGrid.TaskTileMinWidth = dataGrid.TaskTileMinWidth + dataGrid.ToolContentWidth + dataGrid.DateContentWidth;
         }
