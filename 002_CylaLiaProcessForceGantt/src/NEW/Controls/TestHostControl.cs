@@ -36,7 +36,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls
             var properties = new System.Collections.Hashtable
             {
                 ["port"] = 0,
-                ["name"] = DateTime.UtcNow.ToString(),
+                ["name"] = Guid.NewGuid().ToString(),
                 ["machineName"] = "127.0.0.1",
                 ["bindTo"] = "127.0.0.1"
             };
@@ -83,14 +83,22 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls
             sb.Replace(@"HKEY_CLASSES_ROOT\", "");
             RegistryKey regKey = Registry.ClassesRoot.OpenSubKey(sb.ToString(), true);            
             regKey.DeleteSubKey("Control", false);
-            regKey.OpenSubKey("InprocServer32", true);
-            regKey.DeleteSubKey("CodeBase", false);
+            RegistryKey ctrl = regKey.OpenSubKey("InprocServer32", true);
+            ctrl.DeleteValue("CodeBase", false);
+            ctrl.Close();
             regKey.Close();
         }
 
         private void TestHostControl_MouseClick(object sender, MouseEventArgs e)
         {
-            this.Send();
+            try
+            {
+                this.Send();
+            }
+            catch (Exception)
+            {
+                // The click is ignored when the message cannot be sent.
+            }
         }
 
         private void Send()
@@ -99,22 +107,24 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls
             {
                 var reply = new Message();
                 reply.WaitForResponse = true;
-                var pipeStream = new NamedPipeClientStream(
+                using (var pipeStream = new NamedPipeClientStream(
                ".",
                this.serverName,
                PipeDirection.InOut,
                PipeOptions.None,
-               System.Security.Principal.TokenImpersonationLevel.Identification);
-                pipeStream.Connect(2000);
-                var welcomeMessage = new Message();
-                welcomeMessage.MessageText = this.Password;
-                welcomeMessage.Serialize(pipeStream);
-                pipeStream.WaitForPipeDrain();
+               System.Security.Principal.TokenImpersonationLevel.Identification))
+                {
+                    pipeStream.Connect(2000);
+                    var welcomeMessage = new Message();
+                    welcomeMessage.MessageText = this.Password;
+                    welcomeMessage.Serialize(pipeStream);
+                    pipeStream.WaitForPipeDrain();
 
-                reply.Serialize(pipeStream);
-                pipeStream.WaitForPipeDrain();
-                var result = Response.Deserialize(pipeStream);
-                pipeStream.Close();
+                    reply.Serialize(pipeStream);
+                    pipeStream.WaitForPipeDrain();
+                    var result = Response.Deserialize(pipeStream);
+                    pipeStream.Close();
+                }
             }
             catch (Exception ex)
             {
