@@ -209,7 +209,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls.Thumbs
                 // allocation check and size calculation are skipped.
                 if (resource == LastFoundResource && !string.IsNullOrEmpty(LastFoundResource))
                 {
-                    r.ComputedTemporaryRectangle = new Rect(position, CalculatedSize);
+                    r.ComputedTemporaryRectangle = new Rect(position, r.ComputedTemporaryRectangle.Size);
                     return;
                 }
 
