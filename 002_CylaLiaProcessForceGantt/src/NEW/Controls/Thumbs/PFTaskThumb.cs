@@ -246,9 +246,8 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls.Thumbs
                         else
                         {
                             minfo.First = false;
-                            // This compares the dragged task's start, not the current task's
-                            // start, with the previous finish.
-                            if (task.Start <= lastTaskStart)
+                            // This compares the current task's start with the previous finish.
+                            if (minfo.Task.Start <= lastTaskStart)
                                 minfo.Diference = TimeSpan.Zero;
                             else if (lastTaskStart <= minfo.Task.Start)
                                 minfo.Diference = minfo.DlhTask.Schedule.GetEffort(lastTaskStart, minfo.Task.Start);
@@ -622,7 +621,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls.Thumbs
                             DateTime finalStart = DateTime.MinValue;
                             try
                             {
-                                if (checkedStart > minfo.DlhTask.MinStart)
+                                if (minfo.DlhTask.MinStart == null || checkedStart > minfo.DlhTask.MinStart)
                                     finalStart = checkedStart;
                                 else
                                     finalStart = minfo.DlhTask.MinStart.Value;
@@ -640,9 +639,8 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls.Thumbs
                                 // value that was actually stored.
                                 finalStart = minfo.DlhTask.Start;
 
-                                // Updating linked tools and dependency lags runs on a separate
-                                // task, so these updates are not finished when the drag step
-                                // returns and may still run after the next step starts.
+                                // Updating linked tools and dependency lags runs synchronously,
+                                // so these updates are finished when the drag step returns.
                                 System.Threading.Tasks.Task thread = new System.Threading.Tasks.Task(
                                     () =>
                                 {
@@ -670,7 +668,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls.Thumbs
                                     }
                                 }
                                 );
-                                thread.Start();
+                                thread.RunSynchronously();
 
                                 // The chain continues from this task's new finish.
                                 return minfo.DlhTask.Finish;
@@ -720,6 +718,8 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls.Thumbs
                         else
                         {
                             minfo.DlhTask.Effort = minfo.Task.RunEffort;
+                            minfo.Task.SetupEffort = TimeSpan.Zero;
+                            minfo.Task.RunStartTime = minfo.DlhTask.Start;
 
                             if (minfo.Task.ToolManagmentAffected)
                             {
@@ -728,7 +728,8 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls.Thumbs
                                     if (task != minfo.Task)
                                     {
                                         task.Effort = minfo.Task.RunEffort;
-                                        task.Effort = minfo.Task.RunEffort;
+                                        task.SetupEffort = TimeSpan.Zero;
+                                        task.RunStartTime = minfo.DlhTask.Start;
                                     }
                                 }
                             }
@@ -775,7 +776,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls.Thumbs
                     {
                         // Stock time runs from the task finish to the dragged end, and the end is
                         // never placed before the finish. When the end is clamped to the finish,
-                        // StockDuration is left unchanged.
+                        // StockDuration is set to zero.
                         double xnew = ganttChartViewBase.GetPosition(minfo.Task.StockEndTime) + e.HorizontalChange;
                         DateTime newEnd = ganttChartViewBase.GetDateTime(xnew, false);
 
@@ -785,7 +786,10 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls.Thumbs
                             minfo.Task.StockDuration = (newEnd - minfo.DlhTask.Finish);
                         }
                         else
+                        {
                             minfo.Task.StockEndTime = minfo.DlhTask.Finish;
+                            minfo.Task.StockDuration = TimeSpan.Zero;
+                        }
 
                         System.Threading.Tasks.Task thread = new System.Threading.Tasks.Task(
                         () =>
