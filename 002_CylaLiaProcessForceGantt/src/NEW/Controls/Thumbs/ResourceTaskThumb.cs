@@ -229,8 +229,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls.Thumbs
                         // The allocation is changed before the order is saved, so the saved order
                         // of the new resource contains the moved item.
                         Item.Item.ChangeAllocation(PlanningModel.DlhResource, PlanningModel.AlternativeResources.FirstOrDefault(p => p.ResourceCode == PlanningModel.PFResource.ResourceCode));
-                        // OriginalResourcePlannedItem is never assigned in this class; when it is
-                        // null, this line throws and the exception handler below is hit.
+                        // The snapshot taken at drag start still holds the old resource's order.
                         OriginalResourcePlannedItem.Remove(Item);
                         OriginalResource.SetPlanningItemsOrder(OriginalResourcePlannedItem);
                     }
@@ -350,11 +349,17 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls.Thumbs
             {
 
                 bool shift = Keyboard.IsKeyDown(Key.LeftShift);
-                // This local shadows the itemsControl field, so the field is never set here.
+                // This local shadows the itemsControl field; the field is set to the resources list below.
                 ResourcePlanner itemsControl = (ResourcePlanner)UIHelpers.FindObject(this, typeof(ResourcePlanner));
+                this.itemsControl = UIHelpers.FindVisualChildren<ItemsControl>(itemsControl).FirstOrDefault(p => p.Name == "ResourcesItemsControl");
                 PlanningModel = itemsControl.DataContext as ResourcePlanningModel;
                 Item = (PlannedItem)DataContext;
                 SelectItem();
+                OriginalResource = PlanningModel.PFResource;
+                OriginalPosition = PlanningModel.Tasks.IndexOf(Item);
+                PreviousePosition = OriginalPosition;
+                originalLeft = Item.Left;
+                OriginalResourcePlannedItem = new ObservableCollection<PlannedItem>(PlanningModel.Tasks);
             }
             catch (Exception exception)
             {
