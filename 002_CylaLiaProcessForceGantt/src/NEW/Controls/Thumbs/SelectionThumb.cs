@@ -8,6 +8,8 @@ using CylaLia.ProcessForce.Gantt.UI.Helpers;
 using DlhSoft.Windows.Controls;
 using DlhSoft.Windows.Data;
 using Thickness = System.Windows.Thickness;
+using Brush = System.Windows.Media.Brush;
+using Brushes = System.Windows.Media.Brushes;
 
 namespace CylaLia.ProcessForce.Gantt.NEW.Controls.Thumbs
 {
@@ -136,6 +138,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls.Thumbs
                 {
                     // Dragging right keeps the left edge at the anchor, so the width is the change
                     // itself.
+                    SelectionMargin = new Thickness(this.originalleft, -1, 0, 0);
                     SelectionWidth = e.HorizontalChange;
                 }
 
