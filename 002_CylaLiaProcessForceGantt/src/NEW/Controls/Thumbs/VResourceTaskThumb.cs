@@ -160,8 +160,11 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls.Thumbs
                             PlanningModel.Mode = ResourcePlanningModel.Behaviour.Drag;
                             // The scroll offsets are kept before switching so that a later return
                             // to the original resource can restore the same view.
-                            OriginalVerticalOfset = ListView.VerticalOffset;
-                            OriginalHorizontalOfset = ListView.HorizontalOffset;
+                            if (IsOnOriginalResource())
+                            {
+                                OriginalVerticalOfset = ListView.VerticalOffset;
+                                OriginalHorizontalOfset = ListView.HorizontalOffset;
+                            }
                             PlanningModel.CSetResourceForDrag(PlanningModel.AllResources.First(p => p.ResourceCode == AltRes.ResourceCode));
                             ListView.SetVerticalOffset(0);
                             ListView.SetHorizontalOffset(0);
@@ -302,14 +305,18 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls.Thumbs
             finally
             {
                 // This cleanup also runs after the outside-drop return and after an early return,
-                // so the mode, drag flags, bar offsets and cursor are always reset.
+                // so the mode, drag flags and cursor are always reset; the bar offsets are reset
+                // only when a drag was started.
                 PlanningModel.Mode = ResourcePlanningModel.Behaviour.Normal;
                 Item.IsDragging = false;
                 IsDragging = false;
 
-                foreach (var s in PlanningModel.SelectedItems)
+                if (Dragging)
                 {
-                    s.Left = originalLeft;
+                    foreach (var s in PlanningModel.SelectedItems)
+                    {
+                        s.Left = originalLeft;
+                    }
                 }
                 Mouse.SetCursor(Cursors.Arrow);
                 Dragging = false;
