@@ -73,7 +73,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls
             DependencyProperty.Register("GhostWidth", typeof(double), typeof(TimeLineSlider), new PropertyMetadata(10.0, new PropertyChangedCallback(GhostWidthChanged)));
         private static void GhostWidthChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var sliderMin = (DateTime)d.GetValue(SliderMinValueProperty);
+            var sliderMin = (DateTime)d.GetValue(GhostStartDateProperty);
             var ratio = (decimal)d.GetValue(MinuteRatioProperty);
             var width = (double)e.NewValue;
 
@@ -216,7 +216,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls
 
         // Using a DependencyProperty as the backing store for SelectedDuration.  This enables animation, styling, binding, etc...
         public static readonly DependencyProperty SelectedDurationProperty =
-            DependencyProperty.Register("SelectedDuration", typeof(TimeSpan), typeof(TimeLineSlider), new PropertyMetadata(TimeSpan.FromDays(3), null, new CoerceValueCallback(CoerceSelectedDuration)));
+            DependencyProperty.Register("SelectedDuration", typeof(TimeSpan), typeof(TimeLineSlider), new PropertyMetadata(TimeSpan.FromDays(3), new PropertyChangedCallback(UpdateGhost), new CoerceValueCallback(CoerceSelectedDuration)));
         public static void UpdatePixelRatio(DependencyObject onbject)
         {
 
