@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Converters
                 // key is not defined.
                 brush = System.Windows.Application.Current.TryFindResource("FilterAppliedBackgroundBrush");
                 if (brush == null)
-                    return new System.Windows.Media.ImageBrush(new System.Windows.Media.Imaging.BitmapImage(new Uri("\\\\NEW\\Resources\\Images\\filterapplied.png", UriKind.Relative)));
+                    return new System.Windows.Media.ImageBrush(new System.Windows.Media.Imaging.BitmapImage(new Uri("/NEW/Resources/Images/filterapplied.png", UriKind.Relative)));
                 else
                     return brush;
             }
@@ -25,7 +25,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Converters
             {
                 brush = System.Windows.Application.Current.TryFindResource("FilterBackgroundBrush");
                 if (brush == null)
-                    return new System.Windows.Media.ImageBrush(new System.Windows.Media.Imaging.BitmapImage(new Uri("\\\\NEW\\Resources\\Images\\filter.png", UriKind.Relative)));
+                    return new System.Windows.Media.ImageBrush(new System.Windows.Media.Imaging.BitmapImage(new Uri("/NEW/Resources/Images/filter.png", UriKind.Relative)));
                 else
                     return brush;
             }
