@@ -32,7 +32,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Converters
                 {
                     // MinValue, MaxValue and the OLE zero date all mean no date and show as empty
                     // text.
-                    if (((DateTime)value).Date == DateTime.MinValue || ((DateTime)value).Date == DateTime.MaxValue || ((DateTime)value).Date == DateTime.FromOADate(0))
+                    if (((DateTime)value).Date == DateTime.MinValue || ((DateTime)value).Date == DateTime.MaxValue.Date || ((DateTime)value).Date == DateTime.FromOADate(0))
                         return "";
                     // Any non-empty parameter selects the variant with the last argument set to
                     // true.
@@ -73,7 +73,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Converters
             catch (Exception)
             {
 
-                return DateTime.MinValue;
+                return DependencyProperty.UnsetValue;
             }
 
         }
