@@ -22,7 +22,9 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Converters
             var finish = (DateTime)values[3];
             var effort = (TimeSpan)values[4];
             // Uses the schedule of the first assignment's resource; a task with no assignments
-            // throws here.
+            // gets no non-working intervals.
+            if (assigments.Count == 0)
+                return new TimeIntervalCollection();
             var workintervals = assigments[0].Resource.Schedule.GetNextWorkTimeIntervals(start, effort, false);
 
             return BuildNotWorkingDays(workintervals, start, finish);
