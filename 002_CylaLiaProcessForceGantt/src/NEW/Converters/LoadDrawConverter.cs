@@ -51,10 +51,10 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Converters
                     return BuildLine(new Task[0], standardLine, over, under, bandsCollection, TWorkStartTime, TWorkEndTime, item.InfiniteResource);
                 }
                 // Historical tasks are skipped. A task counts if its start or its finish falls
-                // inside the range, with milliseconds dropped on both sides and both ends
-                // inclusive.
+                // inside the range, or the range start falls inside the task, with milliseconds
+                // dropped on both sides and both ends inclusive.
                 var array = resource.Assignments.Select(k => k.ParentTask).Where(u => !(u.Item as Data.Gantt.Tasks.TaskItem).HistoricalData
-                    && (Between(u.Start, TWorkStartTime, TWorkEndTime) || Between(u.Finish, TWorkStartTime, TWorkEndTime))
+                    && (Between(u.Start, TWorkStartTime, TWorkEndTime) || Between(u.Finish, TWorkStartTime, TWorkEndTime) || Between(TWorkStartTime, u.Start, u.Finish))
                 ).OrderBy(p => p.Start).ToArray();
 
                 return BuildLine(array, standardLine, over, under, bandsCollection, TWorkStartTime, TWorkEndTime, item.InfiniteResource);
@@ -85,6 +85,10 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Converters
                 {
                     DateTime timeStart = RoundToMinutes(x.Start);
                     DateTime timeEnd = RoundToMinutes(x.Finish);
+                    if (timeEnd == timeStart)
+                    {
+                        continue;
+                    }
 
                     dates.Add(new Info { Date = timeStart, Finish = false });
                     dates.Add(new Info { Date = timeEnd, Finish = true });
@@ -272,11 +276,11 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Converters
                 int returnValue = Date.CompareTo(a.Date);
                 if (returnValue == 0)
                 {
-                    if (Finish)
+                    if (Finish && !a.Finish)
                     {
                         return -1;
                     }
-                    else if (a.Finish)
+                    else if (a.Finish && !Finish)
                     {
                         return 1;
                     }
