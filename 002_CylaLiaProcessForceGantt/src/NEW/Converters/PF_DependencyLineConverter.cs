@@ -202,7 +202,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Converters
                         var leftOffset = otherPositioning.ToFinishBottomDependencyLinePosition.X * Y1RowculcHalfHeigth;
                         if (leftOffset > Y1Width / 2)
                             leftOffset = Y1Width / 2;
-                        var topOffset = positioning.ToFinishBottomDependencyLinePosition.Y * (X1RowculcHalfHeigth);
+                        var topOffset = otherPositioning.ToFinishBottomDependencyLinePosition.Y * Y1RowculcHalfHeigth;
                         targetPoint = new Point(Y2 - leftOffset, rowCenter - topOffset);
                     }
                     else
@@ -210,7 +210,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Converters
                         var leftOffset = otherPositioning.ToFinishTopDependencyLinePosition.X * Y1RowculcHalfHeigth;
                         if (leftOffset > Y1Width / 2)
                             leftOffset = Y1Width / 2;
-                        var topOffset = positioning.ToFinishTopDependencyLinePosition.Y * (X1RowculcHalfHeigth);
+                        var topOffset = otherPositioning.ToFinishTopDependencyLinePosition.Y * Y1RowculcHalfHeigth;
                         targetPoint = new Point(Y2 - leftOffset, Y1TopLeft + topOffset);
                     }
                     break;
