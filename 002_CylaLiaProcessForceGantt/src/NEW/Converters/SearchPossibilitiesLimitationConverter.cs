@@ -34,51 +34,51 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Converters
                             {
                                 case "1":
                                     {
-                                        // A null info text throws here and ends the filtering with
-                                        // the items gathered so far.
-                                        if (!res.Info1.StartsWith("#"))
+                                        // A null info text does not start with '#', so the field
+                                        // is kept.
+                                        if (res.Info1 == null || !res.Info1.StartsWith("#"))
                                             returnList.Add(item);
                                         break;
                                     }
                                 case "2":
                                     {
-                                        if (!res.Info2.StartsWith("#"))
+                                        if (res.Info2 == null || !res.Info2.StartsWith("#"))
                                             returnList.Add(item);
                                         break;
                                     }
                                 case "3":
                                     {
-                                        if (!res.Info3.StartsWith("#"))
+                                        if (res.Info3 == null || !res.Info3.StartsWith("#"))
                                             returnList.Add(item);
                                         break;
                                     }
                                 case "4":
                                     {
-                                        if (!res.Info4.StartsWith("#"))
+                                        if (res.Info4 == null || !res.Info4.StartsWith("#"))
                                             returnList.Add(item);
                                         break;
                                     }
                                 case "5":
                                     {
-                                        if (!res.Info5.StartsWith("#"))
+                                        if (res.Info5 == null || !res.Info5.StartsWith("#"))
                                             returnList.Add(item);
                                         break;
                                     }
                                 case "6":
                                     {
-                                        if (!res.Info6.StartsWith("#"))
+                                        if (res.Info6 == null || !res.Info6.StartsWith("#"))
                                             returnList.Add(item);
                                         break;
                                     }
                                 case "7":
                                     {
-                                        if (!res.Info7.StartsWith("#"))
+                                        if (res.Info7 == null || !res.Info7.StartsWith("#"))
                                             returnList.Add(item);
                                         break;
                                     }
                                 case "8":
                                     {
-                                        if (!res.Info8.StartsWith("#"))
+                                        if (res.Info8 == null || !res.Info8.StartsWith("#"))
                                             returnList.Add(item);
                                         break;
                                     }
