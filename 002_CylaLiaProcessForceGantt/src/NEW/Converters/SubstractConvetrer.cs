@@ -7,13 +7,16 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Converters
     public class SubstractConvetrer : IMultiValueConverter
     {
         /// <summary>
-        /// Every value is cast straight to double without any check, so an unset binding value
-        /// throws.
+        /// Every value is expected to be a double; while any value is unset or of another type,
+        /// the binding target is left unset.
         /// </summary>
         public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             // In Expander mode the top offset is 0 while values[3] is nonzero, and finish minus 7
             // when it is 0; the left edge is values[0] plus half of values[1], minus 20.
+            if (Array.Exists(values, v => !(v is double)))
+                return DependencyProperty.UnsetValue;
+
             if ((string)parameter == "Expander")
             {
                 var finish = (double)values[2];
