@@ -11,9 +11,8 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Converters
     {
         public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // The cast runs before the values check, so a first value that is not a double throws
-            // here instead of falling back.
-            var previewValue = (double)values[0];
+            // A first value that is not a double yields UnsetValue, so the binding falls back.
+            var previewValue = values[0] is double ? values[0] : DependencyProperty.UnsetValue;
             if (!ConverterHelper.AreValuesSet(values)) return previewValue;
             try
             {
