@@ -24,7 +24,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Converters
                 {
                     new Point(0,0),
                     new Point(0,max),
-                    new Point(max,min-markerHeight),
+                    new Point(12,min-markerHeight),
                     new Point(12,min-markerHeight),
                     new Point(9,min),
                     new Point(6,min-markerHeight),
