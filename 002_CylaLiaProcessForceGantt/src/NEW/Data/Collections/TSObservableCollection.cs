@@ -25,7 +25,9 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Collections
         {
             // Snapshot the handlers so a subscriber that adds or removes handlers during
             // notification does not break the loop.
-            var handlers = this.collectionChangedHandlers.ToArray();
+            KeyValuePair<NotifyCollectionChangedEventHandler, CollectionChangedWrapperEventData>[] handlers;
+            lock (this.collectionChangedHandlers)
+                handlers = this.collectionChangedHandlers.ToArray();
             if (handlers.Length == 0) // Optimization for most common case.
                 return;
             foreach (var handler in handlers)
@@ -48,13 +50,15 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Collections
                 var handlerDispatcher = Dispatcher.FromThread(System.Threading.Thread.CurrentThread);
                 // Adding the same handler twice throws, because the dictionary is keyed by the
                 // handler.
-                this.collectionChangedHandlers.Add(value, new CollectionChangedWrapperEventData(handlerDispatcher, 
-                    args => value(this, args)));
+                lock (this.collectionChangedHandlers)
+                    this.collectionChangedHandlers.Add(value, new CollectionChangedWrapperEventData(handlerDispatcher, 
+                        args => value(this, args)));
             }
 
             remove
             {
-                this.collectionChangedHandlers.Remove(value);
+                lock (this.collectionChangedHandlers)
+                    this.collectionChangedHandlers.Remove(value);
             }
     }
 }
