@@ -299,9 +299,12 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
                     relatedResource.StockStartTime = resourceTask.RunEndTime;
                     relatedResource.HistoricalData = resourceTask.HistoricalData;
                     relatedResource.Quantity = resourceTask.QuantityPerResource;
-                    relatedResource.Created = (resourceTask.ExchangeData as ManufacturingOrderResources).Created;
-                    relatedResource.RelatedToolsGroup = (resourceTask.ExchangeData as ManufacturingOrderResources).RelatedToolsGroup;
-                    relatedResource.RelatedTooool = (resourceTask.ExchangeData as ManufacturingOrderResources).RelatedTooool;
+                    if (resourceTask.ExchangeData is ManufacturingOrderResources)
+                    {
+                        relatedResource.Created = (resourceTask.ExchangeData as ManufacturingOrderResources).Created;
+                        relatedResource.RelatedToolsGroup = (resourceTask.ExchangeData as ManufacturingOrderResources).RelatedToolsGroup;
+                        relatedResource.RelatedTooool = (resourceTask.ExchangeData as ManufacturingOrderResources).RelatedTooool;
+                    }
                     relatedResource.StockTime = resourceTask.StockDuration;
                     // For example, RunEnd 10:00 with a StockDuration of 2h gives a StockEnd of
                     // 12:00.
@@ -345,6 +348,8 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
                 item.Schedule = multiSchedule;
             }
             // The row is removed from Tasks only after the group has been rebuilt.
+            if (taskToRemove.Parent != null)
+                taskToRemove.Parent.Childs.Remove(taskToRemove);
             Tasks.Remove(taskToRemove);
         }
 
