@@ -95,7 +95,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
             contentSalesOrders.ContentType = PresSalesOrders;
             contentSalesOrders.ContentName = GetTranslation(GetPath(PresSalesOrders));
             contentSalesOrders.Header.Add(new PresentationHeaderItem() { ID = 1, Description = GetTranslation(GetPath("DocNumber")), ToolTipText = GetTranslation(GetPath("DocNumberTT")) });
-            contentSalesOrders.Header.Add(new PresentationHeaderItem() { ID = 1, Description = GetTranslation(GetPath("RefNr")), ToolTipText = GetTranslation(GetPath("RefNrTT")) });
+            contentSalesOrders.Header.Add(new PresentationHeaderItem() { ID = 2, Description = GetTranslation(GetPath("RefNr")), ToolTipText = GetTranslation(GetPath("RefNrTT")) });
             contentSalesOrders.Header.Add(new PresentationHeaderItem() { ID = 3, Description = GetTranslation(GetPath("CardCode")), ToolTipText = GetTranslation(GetPath("CardCodeTT")) });
             contentSalesOrders.Header.Add(new PresentationHeaderItem() { ID = 4, Description = GetTranslation(GetPath("CardName")), ToolTipText = GetTranslation(GetPath("CardNameTT")) });
             contentSalesOrders.Header.Add(new PresentationHeaderItem() { ID = 5, Description = GetTranslation(GetPath("Qty")), ToolTipText = GetTranslation(GetPath("QtyTT")) });
@@ -214,7 +214,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
             contentSalesOrders.ContentType = PresSalesOrders;
             contentSalesOrders.ContentName = GetTranslation(GetPath(PresSalesOrders));
             contentSalesOrders.Header.Add(new PresentationHeaderItem() { ID = 1, Description = GetTranslation(GetPath("DocNumber")), ToolTipText = GetTranslation(GetPath("DocNumberTT")) });
-            contentSalesOrders.Header.Add(new PresentationHeaderItem() { ID = 1, Description = GetTranslation(GetPath("RefNr")), ToolTipText = GetTranslation(GetPath("RefNrTT")) });
+            contentSalesOrders.Header.Add(new PresentationHeaderItem() { ID = 2, Description = GetTranslation(GetPath("RefNr")), ToolTipText = GetTranslation(GetPath("RefNrTT")) });
             contentSalesOrders.Header.Add(new PresentationHeaderItem() { ID = 3, Description = GetTranslation(GetPath("CardCode")), ToolTipText = GetTranslation(GetPath("CardCodeTT")) });
             contentSalesOrders.Header.Add(new PresentationHeaderItem() { ID = 4, Description = GetTranslation(GetPath("CardName")), ToolTipText = GetTranslation(GetPath("CardNameTT")) });
             contentSalesOrders.Header.Add(new PresentationHeaderItem() { ID = 5, Description = GetTranslation(GetPath("Qty")), ToolTipText = GetTranslation(GetPath("QtyTT")) });
