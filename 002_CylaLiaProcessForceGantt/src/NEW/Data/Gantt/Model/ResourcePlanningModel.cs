@@ -46,9 +46,9 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
             // scratch on every call.
             ColorPallete = new Dictionary<string, int>();
             var RscInDlhModel = Model.ResourceManager.Resources.FirstOrDefault(p => p.Item == inrsc) as Resource;
-            // When RscInDlhModel is null, the check reads DlhResource.Assignments, so DlhResource
-            // must then be set.
-            if (RscInDlhModel != null || !DlhResource.Assignments.Any())
+            // When RscInDlhModel is null, the check reads DlhResource.Assignments only if
+            // DlhResource is set.
+            if (RscInDlhModel != null || (DlhResource != null && !DlhResource.Assignments.Any()))
             {
                 PFResource = inrsc;
                 DlhResource = RscInDlhModel;
@@ -72,16 +72,16 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
                 }
                 if (PFResource.PlanningOrderApplied) //draging only task
                 {
-                    foreach (var item in PFResource.PlanningItems)
+                    foreach (var item in PFResource.PlanningItems.Where(p => p != onlytask))
                     {
                         PrepareColorPallete(item);
                         this.Tasks.Add(item);
                         // Each added item is followed by moving the dragged item to the end, so
                         // the item being dragged always stays last in Tasks. If onlytask is null
-                        // or not in the list, IndexOf gives -1 and Move throws.
+                        // or not in the list, IndexOf gives -1 and no move is made.
                         var indexFrom = this.Tasks.IndexOf(onlytask);
                         var indexTo = this.Tasks.Count - 1;
-                        this.Tasks.Move(indexFrom, indexTo);
+                        if (indexFrom >= 0) this.Tasks.Move(indexFrom, indexTo);
                     }
                 }
                 else
@@ -90,9 +90,9 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
                     var dlhTasks = GetTaskItems(RscInDlhModel);
                     if (dlhTasks == null) return;
                     // The first gap or task is placed below the height of the first item in Tasks,
-                    // which is the dragged one at this point. First() throws if Tasks is empty.
-                    var top = GetPlannedItemHeight(Tasks.First());
-                    foreach (var dlhTask in dlhTasks)
+                    // which is the dragged one at this point. If Tasks is empty, the layout starts at 0.
+                    var top = Tasks.Any() ? GetPlannedItemHeight(Tasks.First()) : 0;
+                    foreach (var dlhTask in dlhTasks.Where(p => onlytask == null || p != onlytask.Item))
                     {
                         if (previous != null)
                         {
@@ -137,7 +137,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
                         // applied-order branch above.
                         var indexFrom = this.Tasks.IndexOf(onlytask);
                         var indexTo = this.Tasks.Count - 1;
-                        this.Tasks.Move(indexFrom, indexTo);
+                        if (indexFrom >= 0) this.Tasks.Move(indexFrom, indexTo);
 
 
                         previous = dlhTask;
@@ -160,7 +160,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
                 DataLoading = true;
                 ColorPallete = new Dictionary<string, int>();
                 var RscInDlhModel = Model.ResourceManager.Resources.FirstOrDefault(p => p.Item == inrsc) as Resource;
-                if (RscInDlhModel != null || (DlhResource.Assignments != null && !DlhResource.Assignments.Any()))
+                if (RscInDlhModel != null || (DlhResource != null && DlhResource.Assignments != null && !DlhResource.Assignments.Any()))
                 {
                     PFResource = inrsc;
                     DlhResource = RscInDlhModel;
@@ -183,8 +183,8 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
 
                         // Only non-dragging children were removed, so the first remaining child is
                         // the dragged one if one exists. FirstOrDefault returns null on an empty
-                        // list, and reading Data then throws.
-                        onlytask = this.CTasks.FirstOrDefault().Data as PlannedItem;
+                        // list, and onlytask then stays null.
+                        onlytask = this.CTasks.FirstOrDefault()?.Data as PlannedItem;
                     }
                     if (PFResource.PlanningOrderApplied) //draging only task
                     {
@@ -205,12 +205,12 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
                         TaskItem previous = null; //at start
                         var dlhTasks = GetTaskItems(RscInDlhModel);
                         if (dlhTasks == null) return;
-                        // The layout starts below the dragged child's height, so that child must
-                        // be present in CTasks.
-                        var top = GetPlannedItemHeight(CTasks.First().Data as PlannedItem);
+                        // The layout starts below the dragged child's height, or at 0 when CTasks
+                        // is empty.
+                        var top = CTasks.Any() ? GetPlannedItemHeight(CTasks.First().Data as PlannedItem) : 0;
                         // The dragged task is left out here because it is already in CTasks. This
-                        // reads onlytask.Item, so onlytask must not be null at this point.
-                        foreach (var dlhTask in dlhTasks.Where(p => p != onlytask.Item))
+                        // reads onlytask.Item only when onlytask is set.
+                        foreach (var dlhTask in dlhTasks.Where(p => onlytask == null || p != onlytask.Item))
                         {
                             if (previous != null)
                             {
