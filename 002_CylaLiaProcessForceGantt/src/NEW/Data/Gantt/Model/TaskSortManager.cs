@@ -264,7 +264,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
 
             int result = 0;
 
-            foreach (var item in SortEntries.Where(p=>p.Enabled))
+            foreach (var item in SortEntries.Where(p=>p.Enabled && p.Property != null))
             {
                 if (item.UsePossibilities)
                 {
