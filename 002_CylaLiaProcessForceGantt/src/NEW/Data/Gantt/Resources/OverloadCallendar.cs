@@ -338,8 +338,8 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources
             }
         }
         /// <summary>
-        /// Backward counterpart. Working time is placed forward from the gap's end to find a
-        /// finish, then back from that finish to find the start. The placement fits only if that
+        /// Backward counterpart. Working time is placed back from the gap's end to find a
+        /// start, then forward from that start to find the finish. The placement fits only if that
         /// start stays inside the gap.
         /// </summary>
         public TimeInterval GetPreviouseFreeInterval(DateTime date, TimeSpan effort, Schedule taskschedule)
@@ -350,8 +350,8 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources
                 while (true)
                 {
                     var free = this.GetPreviouseFreeInterval(date, effort);
-                    var finish = taskschedule.GetFinish(free.Finish, effort);
-                    var start = taskschedule.GetStart(finish, effort);
+                    var start = taskschedule.GetStart(free.Finish, effort);
+                    var finish = taskschedule.GetFinish(start, effort);
                     if (start >= free.Start)
                     {
                         var res = new TimeInterval(start, finish);
