@@ -28,7 +28,6 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData {
         /// while deserializing.
         /// </summary>
         [XmlAttribute("Duration", DataType = "duration")]
-        [System.ComponentModel.DefaultValue("PT10M")]
         public string XmlDuration {
             get { return XmlConvert.ToString(Duration); }
             set { Duration = XmlConvert.ToTimeSpan(value); }
