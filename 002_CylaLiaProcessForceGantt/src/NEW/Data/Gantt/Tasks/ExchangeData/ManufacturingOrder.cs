@@ -62,7 +62,8 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData {
         public bool Freeze { get; set; }
         public int Priority { get; set; }
         [XmlIgnore]
-        internal IManufacturingOrderTask Predacessor { get { return null; } set { Predacessor = value; } }
+        internal IManufacturingOrderTask Predacessor { get { return null; } set { _predacessor = value; } }
+        private IManufacturingOrderTask _predacessor;
         public int DocNumber { get; set; }
 
         [XmlIgnore]
@@ -161,7 +162,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData {
                     foreach (var operation in Operations) {
                         operation.Clean(recurrentlyAll);
                     }
-                    foreach (var operation in _operations) {
+                    foreach (var operation in _operations ?? new List<IOperationTask>()) {
                         operation.Clean(recurrentlyAll);
                     }
                 }
