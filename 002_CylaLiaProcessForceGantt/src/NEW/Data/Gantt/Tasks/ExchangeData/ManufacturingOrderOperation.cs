@@ -81,7 +81,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData {
         /// </summary>
         public bool Clean(bool recurrentlyAll = false) {
             try {
-                if (recurrentlyAll) {
+                if (recurrentlyAll && Predacessors != null) {
                     foreach (var x in Predacessors) {
                         x.Clean(recurrentlyAll);
                     }
