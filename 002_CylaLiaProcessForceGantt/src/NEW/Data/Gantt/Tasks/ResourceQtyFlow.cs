@@ -72,8 +72,8 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks
             DateTime currentDate = DateTime.MinValue;
 
             int index = 0;
-            var interval = intervals[index];
-            while (true)
+            var interval = intervals.FirstOrDefault();
+            while (intervals.Count > 0)
             {
                 if (currentDate == DateTime.MinValue)
                     currentDate = interval.Start;
