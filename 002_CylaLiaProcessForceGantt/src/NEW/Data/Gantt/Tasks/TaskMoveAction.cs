@@ -123,8 +123,8 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks
 
                     var newFinish = ((DateTime)ValueFrom);
                     // Stock time begins at Finish. For example, a finish of 14:00 with a stock end
-                    // of 16:00 gives 2 h of stock. An end before Finish is clamped to Finish, and
-                    // StockDuration keeps its old value.
+                    // of 16:00 gives 2 h of stock. An end before Finish is clamped to Finish, giving
+                    // a zero-length stock.
                     if (newFinish >= TargerObject.Finish)
                     {
                         TargerObject.StockEndTime = newFinish;
@@ -133,6 +133,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks
                     else
                     {
                         TargerObject.StockEndTime = TargerObject.Finish;
+                        TargerObject.StockDuration = TimeSpan.Zero;
                     }
                     TargerObject.UpdateDependencyLag(TaskItem.ChangeType.Stock);
                     break;
@@ -226,6 +227,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks
                     else
                     {
                         TargerObject.StockEndTime = TargerObject.Finish;
+                        TargerObject.StockDuration = TimeSpan.Zero;
                     }
                     TargerObject.UpdateDependencyLag(TaskItem.ChangeType.Stock);
                     break;
