@@ -443,7 +443,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks
             else
             {
                 // EndStart uses the overlap-adjusted start from each predecessor and takes the
-                // earliest of them. Once some moves exist, the calculation is given the moves
+                // latest of them. Once some moves exist, the calculation is given the moves
                 // already calculated for that predecessor.
                 if (currentOperation.RelationType == RelationType.EndStart)
                 {
@@ -468,7 +468,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks
                         }
                         
                     }
-                    return finishTimes.Min();
+                    return finishTimes.Max();
                 }
                 else
                 {
@@ -572,10 +572,10 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks
                     item.GetOperatiponGantTaskByInfo(currentCalculations,item.AlternativeMorsDhlTasks), manager);
                 if (freezedTasks.Any(p => p.Predacessors.Contains(currentCalculations))) //Any operation that will be calculated after freezed takes oucome of predecessor
                 {
-                    // The comparison point is the latest End plus QueueDuration of the moved
-                    // children. For example, End 12:00 with a 30 min queue gives 12:30. A frozen
+                    // The comparison point is the latest End plus StockDuration of the moved
+                    // children. For example, End 12:00 with a 30 min stock gives 12:30. A frozen
                     // successor allowed to start at 12:15 then marks the path as overlapped.
-                    var scheduledOperationFinish = operationMove.Max(p=> p.End + p.item.QueueDuration);
+                    var scheduledOperationFinish = operationMove.Max(p=> p.End + p.item.StockDuration);
                     var freezedFinishes = new List<DateTime>();
                     foreach (var notProcessedOperation in
                         freezedTasks.Where(p => p.Predacessors.Contains(currentCalculations)))
