@@ -15,8 +15,8 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Model.Internals
 
         /// <summary>
         /// Two values made only of digits are compared as numbers, so "9" comes before "10".
-        /// Otherwise the comparison is case-insensitive text. Digit strings longer than int range
-        /// make Convert.ToInt32 throw an OverflowException.
+        /// Otherwise the comparison is case-insensitive text. Digit strings that do not parse
+        /// as an int are compared as text.
         /// </summary>
         public override int Comparer(TaskItem a, TaskItem b)
         {
@@ -24,9 +24,9 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Model.Internals
             var ob = this.GetValue(b);
             if (!String.IsNullOrEmpty(oa) && !String.IsNullOrEmpty(ob) && oa.All(char.IsDigit) && ob.All(char.IsDigit))
             {
-                var na = Convert.ToInt32(oa);
-                var nb = Convert.ToInt32(ob);
-                return na.CompareTo(nb);
+                int na, nb;
+                if (int.TryParse(oa, out na) && int.TryParse(ob, out nb))
+                    return na.CompareTo(nb);
             }
             return String.Compare(this.GetValue(a), this.GetValue(b), true);
         }
