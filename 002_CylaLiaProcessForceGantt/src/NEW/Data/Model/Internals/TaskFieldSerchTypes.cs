@@ -97,8 +97,8 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Model.Internals
 		}
 
 		/// <summary>
-		/// Gives 0 only for lists with the same distinct elements and the same count, e.g. [1,2]
-		/// and [2,1]; any other pair gives 1, so this is not an ordering.
+		/// Gives 0 for lists holding the same elements with the same count, e.g. [1,2]
+		/// and [2,1]; other pairs are ordered by count, then by their sorted elements.
 		/// </summary>
 		public override int Comparer(Data.Gantt.Tasks.TaskItem a, Data.Gantt.Tasks.TaskItem b)
 		{
@@ -110,7 +110,21 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Model.Internals
 			{
 				return 0;
 			}
-			return 1;
+			if (fromA.Count != fromB.Count)
+			{
+				return fromA.Count.CompareTo(fromB.Count);
+			}
+			var sortedA = fromA.OrderBy(x => x).ToList();
+			var sortedB = fromB.OrderBy(x => x).ToList();
+			for (int k = 0; k < sortedA.Count; k++)
+			{
+				int c = sortedA[k].CompareTo(sortedB[k]);
+				if (c != 0)
+				{
+					return c;
+				}
+			}
+			return 0;
 		}
 
 		/// <summary>
@@ -149,6 +163,11 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Model.Internals
 				return o.IsResource == this.IsResource && o.Code == this.Code;
 			}
 			return base.Equals(obj);
+		}
+
+		public override int GetHashCode()
+		{
+			return 14 * (Code == null ? 0 : Code.GetHashCode()) + IsResource.GetHashCode();
 		}
 
 		public bool Equals(ResourceChartSelectionItem x, ResourceChartSelectionItem y)
