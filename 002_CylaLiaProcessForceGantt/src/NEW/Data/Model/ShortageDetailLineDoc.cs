@@ -80,14 +80,15 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Model
         }
 
         /// <summary>
-        /// Each set applies the line's quantity again, even when the value is unchanged, so setting
-        /// the same value twice shifts the balances twice unless RefreshEnabled is false.
+        /// Each change of value applies the line's quantity unless RefreshEnabled is false; setting
+        /// the value it already holds does nothing.
         /// </summary>
         public bool IncludeInOpenBalance
         {
             get { return _includeInOpenBalance; }
             set
             {
+                if (_includeInOpenBalance == value) return;
                 _includeInOpenBalance = value; OnPropertyChanged("IncludeInOpenBalance");
                 RefreshParent();
             }
