@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -19,11 +20,13 @@ namespace CylaLia.ProcessForce.Gantt.NEW
     public class DataGridColumnsBehavior
     {
         /// <summary>
-        /// Static, so only one grid is tracked at a time; setting Resource on another grid makes
-        /// the lookups and checkbox search below act on that grid.
+        /// Static, holding the grid being worked on; the column-change handler points it at the
+        /// grid of the changed entry before the lookups and checkbox search below.
         /// </summary>
         private static DataGrid dataGrid;
         private static List<Tuple<int, string>> addedColumns;
+        private static readonly ConditionalWeakTable<DataGrid, List<Tuple<int, string>>> addedColumnsByGrid = new ConditionalWeakTable<DataGrid, List<Tuple<int, string>>>();
+        private static readonly ConditionalWeakTable<ResourceColumnElem, DataGrid> gridByColumnElem = new ConditionalWeakTable<ResourceColumnElem, DataGrid>();
         #region ResourceProperty
 
         public static readonly DependencyProperty ResourceProperty =
@@ -38,11 +41,10 @@ namespace CylaLia.ProcessForce.Gantt.NEW
         /// </summary>
         private static void ResourcePropertyChanged(DependencyObject source, DependencyPropertyChangedEventArgs e)
         {
-            if (addedColumns == null)
-            {
-                addedColumns = new List<Tuple<int, string>>();
-            }
             dataGrid = source as DataGrid;
+            addedColumns = dataGrid != null
+                ? addedColumnsByGrid.GetValue(dataGrid, g => new List<Tuple<int, string>>())
+                : new List<Tuple<int, string>>();
             Resource resource = e.NewValue as Resource;
             ResourceColumnElem resourceColumnElem = new ResourceColumnElem();
             // Columns are found by name, so when two added columns share a name only the first
@@ -59,7 +61,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW
             }
             // Cleared before the null check, so a null resource still leaves the grid without any
             // added columns.
-            addedColumns = new List<Tuple<int, string>>();
+            addedColumns.Clear();
             int i = 0;
             if (resource == null || resource.AdditionalData == null)
             {
@@ -176,6 +178,8 @@ namespace CylaLia.ProcessForce.Gantt.NEW
             {
                 column.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(Info_PropertyChanged);
                 column.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(Info_PropertyChanged);
+                gridByColumnElem.Remove(column);
+                gridByColumnElem.Add(column, dataGrid);
             }
         }
 
@@ -187,6 +191,11 @@ namespace CylaLia.ProcessForce.Gantt.NEW
             ResourceColumnElem resourceColumnElem = sender as ResourceColumnElem;
             if (resourceColumnElem != null)
             {
+                DataGrid ownerGrid;
+                if (gridByColumnElem.TryGetValue(resourceColumnElem, out ownerGrid))
+                {
+                    dataGrid = ownerGrid;
+                }
                 switch (e.PropertyName)
                 {
                     case "IsVisible":
