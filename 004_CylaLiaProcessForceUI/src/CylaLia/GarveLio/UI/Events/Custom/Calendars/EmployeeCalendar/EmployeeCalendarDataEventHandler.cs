@@ -91,6 +91,7 @@ namespace CylaLia.GarveLio.UI.Events.Custom.Calendars.EmployeeCalendar
             }
             catch (Exception e)
             {
+                tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_GarveLioForm_UpdateError", e.Message);
                 ExceptionHandler.RegisterError(e.Message, true, e);
                 SetBubbleEvent(false);
