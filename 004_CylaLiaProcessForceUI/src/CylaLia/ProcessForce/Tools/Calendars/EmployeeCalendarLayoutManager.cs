@@ -223,7 +223,7 @@ namespace CylaLia.ProcessForce.Tools.Calendars
             }
             var matrix = (SAPbouiCOM.Matrix)_form.Items.Item("Calendar").Specific;
             matrix.Columns.Item("Time").TitleObject.Caption = Translation.GetTranslatedMessage("DORBEFEN_EmployeeCalendarView_TimeColumn");
-            matrix.Columns.Item("Monday").TitleObject.Caption = String.Format("{0} - {1}", Translation.GetTranslatedMessage("DORBEFEN_EmployeeCalendarView_MondayColumn"), monday.ToString("dd MMM"));
+            matrix.Columns.Item("Monday").TitleObject.Caption = String.Format("{0} - {1}", Translation.GetTranslatedMessage("DORBEFEN_EmployeeCalendarView_MondayColumn"), monday.ToString("dd MMMM"));
             matrix.Columns.Item("Tuesday").TitleObject.Caption = String.Format("{0} - {1}", Translation.GetTranslatedMessage("DORBEFEN_EmployeeCalendarView_TuesdayColumn"), monday.AddDays(1).ToString("dd MMMM"));
             matrix.Columns.Item("Wednesday").TitleObject.Caption = String.Format("{0} - {1}", Translation.GetTranslatedMessage("DORBEFEN_EmployeeCalendarView_WednesdayColumn"), monday.AddDays(2).ToString("dd MMMM"));
             matrix.Columns.Item("Thursday").TitleObject.Caption = String.Format("{0} - {1}", Translation.GetTranslatedMessage("DORBEFEN_EmployeeCalendarView_ThursdayColumn"), monday.AddDays(3).ToString("dd MMMM"));
@@ -267,7 +267,7 @@ namespace CylaLia.ProcessForce.Tools.Calendars
             {
                 date = date.AddDays(-1);
             }
-            return date;
+            return date.Date;
         }
         public static bool InitializeForm(SAPbouiCOM.Form form)
         {

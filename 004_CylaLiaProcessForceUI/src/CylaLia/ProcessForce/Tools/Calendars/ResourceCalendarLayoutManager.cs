@@ -406,7 +406,7 @@ namespace CylaLia.ProcessForce.Tools.Calendars
             while (date.DayOfWeek != DayOfWeek.Monday)
                 date = date.AddDays(-1);
 
-            return date;
+            return date.Date;
         }
         #endregion
         #region Static methods
