@@ -217,10 +217,11 @@ namespace CylaLia.ProcessForce.Tools.ColumnConfiguration
             {
                 string columnId = EscapeSqlValue(column.Id);
                 string parentIdValue = EscapeSqlValue(parentId);
-                // The column id fills the first, second and fourth values, paired with the parent
-                // id in the third; the insert lists no column names, so it depends on the table's
-                // column order.
-                recordset.DoQuery($"INSERT INTO \"@DORBEFEN_OCLC\" VALUES ({nvarcharSymbol}'{columnId}', {nvarcharSymbol}'{columnId}', {nvarcharSymbol}'{parentIdValue}', {nvarcharSymbol}'{columnId}', {column.Width}, {nvarcharSymbol}'{(column.IsVisible ? "Y" : "N")}', {nvarcharSymbol}'{(column.IsEditable ? "Y" : "N")}')");
+                string rowKey = EscapeSqlValue(parentId + "_" + column.Id);
+                // The parent and column ids together fill the first and second values, the parent
+                // id the third and the column id the fourth; the insert lists no column names, so it
+                // depends on the table's column order.
+                recordset.DoQuery($"INSERT INTO \"@DORBEFEN_OCLC\" VALUES ({nvarcharSymbol}'{rowKey}', {nvarcharSymbol}'{rowKey}', {nvarcharSymbol}'{parentIdValue}', {nvarcharSymbol}'{columnId}', {column.Width}, {nvarcharSymbol}'{(column.IsVisible ? "Y" : "N")}', {nvarcharSymbol}'{(column.IsEditable ? "Y" : "N")}')");
             }
             finally
             {
