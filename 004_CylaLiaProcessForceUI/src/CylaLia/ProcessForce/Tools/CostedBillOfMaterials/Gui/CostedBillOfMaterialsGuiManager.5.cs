@@ -111,7 +111,15 @@ namespace CylaLia.ProcessForce.Tools.CostedBillOfMaterials.Gui
                 // The manager is registered under FormId only once every earlier step has
                 // succeeded. A failed load therefore leaves no entry behind.
                 Instances.Add(FormId, this);
-                UpdateForm(this.Form, GetRoutingCode(this.Form));
+                try
+                {
+                    UpdateForm(this.Form, GetRoutingCode(this.Form));
+                }
+                catch
+                {
+                    Instances.Remove(FormId);
+                    throw;
+                }
             }
             finally
             {
