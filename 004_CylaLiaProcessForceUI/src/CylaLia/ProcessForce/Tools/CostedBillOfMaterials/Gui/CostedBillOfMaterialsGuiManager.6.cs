@@ -130,9 +130,9 @@ namespace CylaLia.ProcessForce.Tools.CostedBillOfMaterials.Gui
                 matrix.LoadFromDataSourceEx(true);
                 if (columns.Count > 0)
                 {
-                    foreach (SAPbouiCOM.Column column in columns)
+                    for (int i = columns.Count - 1; i >= 0; i--)
                     {
-                        columns.Remove(column.UniqueID);
+                        columns.Remove(i);
                     }
                 }
             }
