@@ -224,6 +224,7 @@ namespace CylaLia.ProcessForce.Tools.CostedBillOfMaterials.Gui
             }
             finally
             {
+                Memory.ReleaseComObject(calcUds);
                 Memory.ReleaseComObject(uds);
                 Memory.ReleaseComObject(ds);
             }
