@@ -27,7 +27,7 @@ namespace CylaLia.ProcessForce.Tools.CostedBillOfMaterials.Gui
     public void Save(SAPbouiCOM.Form form)
     {
       
-          SAPbouiCOM.DataSource dataSources = form.DataSources;
+          SAPbouiCOM.DataSources dataSources = form.DataSources;
           UserDataSources userDataSources = dataSources.UserDataSources;
           UserDataSource uDRoutState = userDataSources.Item("RtgCode");
           UserDataSource uDCostingCat = userDataSources.Item("CstCatCode");
