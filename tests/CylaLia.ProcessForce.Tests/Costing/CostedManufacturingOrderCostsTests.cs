@@ -80,6 +80,8 @@ namespace CylaLia.ProcessForce.Tests.Costing
                 Assert.Equal("RT", resources.GetValue("RscTimeTp", 2));
                 Assert.Equal("2:00:00", resources.GetValue("PlnTime", 2));
                 Assert.Equal("3:00:00", resources.GetValue("ActTime", 2));
+                // An hour over plan is a negative variance, as its cost variance is.
+                Assert.Equal("-1:00:00.000", resources.GetValue("VarTime", 2));
                 Assert.Equal(90.0, (double)resources.GetValue("ActCst", 2), 6);
                 Assert.Equal(5, ((Gui.Matrix)form.Items.Item("RscMtx").Specific).RowCount);
                 Assert.Equal(2, ((Gui.Matrix)form.Items.Item("MatMtx").Specific).RowCount);

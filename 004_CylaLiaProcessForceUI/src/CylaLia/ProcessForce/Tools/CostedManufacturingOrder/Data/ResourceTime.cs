@@ -61,9 +61,9 @@ namespace CylaLia.ProcessForce.Tools.CostedManufacturingOrder.Data
                 // The input is a whole number of seconds, so this always comes to 0 and the field
                 // reads "000".
                 Decimal millisec = Math.Round( (sec - (hour * 60 * 60) - (minutes * 60) - seconds2) * 1000); //calculate the millisec
-                // With includeMinus, a positive input gets a leading "-" and a negative input
+                // With includeMinus, a negative input gets a leading "-" and a positive input
                 // prints unsigned. This mirrors VarianceTime, which is planned minus actual.
-                if (includeMinus && (Decimal)seconds > 0)
+                if (includeMinus && (Decimal)seconds < 0)
                     return string.Format("-{0}:{1:00.##}:{2:00.##}.{3:000.##}", hour, minutes, (seconds2), (millisec < 0 ? 0 : millisec)); //show the time in h:mm:ss.fff format
 
                 return string.Format("{0}:{1:00.##}:{2:00.##}.{3:000.##}", hour, minutes, (seconds2), (millisec<0?0:millisec)); //show the time in h:mm:ss.fff format
