@@ -61,10 +61,11 @@ namespace CylaLia.ProcessForce.Tools.DataTransferers
             if (form.TypeEx == "DORBEFEN_ItmPrpSct")
             {
                 string ignore = form.DataSources.UserDataSources.Item("Ignore").ValueEx;
-                // When the filter is ignored, only the description is refreshed. Any SQL stored
-                // earlier for this form is left in place.
+                // When the filter is ignored, the description is refreshed and any SQL stored
+                // earlier for this form is cleared.
                 if (!string.IsNullOrEmpty(ignore) && ignore == "Y")
                 {//INGORE!!!
+                    SqlQueries[form.UniqueID] = "";
                     var description = ExtractDescription(form);
                     if (Descriptions.ContainsKey(form.UniqueID))
                     {
@@ -162,7 +163,7 @@ namespace CylaLia.ProcessForce.Tools.DataTransferers
                         // With no checked rows the builder holds only ")" followed by " AND ...",
                         // so removing the first five characters drops ") AND" and leaves the
                         // unchecked conditions alone.
-                        sqlQuery.Remove(0, 5);
+                        sqlQuery.Remove(0, Math.Min(5, sqlQuery.Length));
                     }
                 }
                 else if (andOrChoice.Equals("AND"))//in AND condition
@@ -296,9 +297,9 @@ namespace CylaLia.ProcessForce.Tools.DataTransferers
             // The condition is wrapped in parentheses so an OR inside it cannot escape the WHERE
             // clause. Database types other than MSSQL and HANA return an empty string.
             if (ConnectionHolder.DbType == DatabaseType.MSSQL)
-                query = string.Format("SELECT * FROM OITM WHERE ({0})", SqlQueries[ipsUid]);
+                query = string.IsNullOrEmpty(SqlQueries[ipsUid]) ? "SELECT * FROM OITM" : string.Format("SELECT * FROM OITM WHERE ({0})", SqlQueries[ipsUid]);
             else if (ConnectionHolder.DbType == DatabaseType.HANA)
-                query = string.Format("SELECT * FROM \"OITM\" WHERE ({0})", SqlQueries[ipsUid]);
+                query = string.IsNullOrEmpty(SqlQueries[ipsUid]) ? "SELECT * FROM \"OITM\"" : string.Format("SELECT * FROM \"OITM\" WHERE ({0})", SqlQueries[ipsUid]);
 
             return query;
         }
