@@ -104,7 +104,7 @@ namespace CylaLia.ProcessForce.Tools.DataTransferers
 
                     var hasVendorAssigned = vendors.Count > 0;
                     // When every vendor share is zero, the whole quantity goes to the default
-                    // vendor and other vendors get zero.
+                    // vendor and other vendors get no row.
                     var itemHas0pc = vendors.Sum(x => x.Percentage) == 0;
 
                     var isVendorRelatedDocument = sourceRow.OrderType == OrderType.PurchaseOrder ||
@@ -119,9 +119,9 @@ namespace CylaLia.ProcessForce.Tools.DataTransferers
                         foreach (var vendor in vendors)
                         {
                             // A vendor with a zero share adds no row and only shows a message,
-                            // even when all shares are zero, so in that case no row is produced
-                            // for the item.
-                            if (vendor.Percentage == 0)
+                            // unless all shares are zero and it is the default vendor, which then
+                            // takes the whole quantity.
+                            if (vendor.Percentage == 0 && !(itemHas0pc && vendor.IsDefault))
                             {
                                 StatusBarTools.DisplayMessage("DORBEFEN_OrderRecommendation_ItemHas0PercentVendorAssignedMessage", new[] { sourceRow.ItemCode });
                             }
