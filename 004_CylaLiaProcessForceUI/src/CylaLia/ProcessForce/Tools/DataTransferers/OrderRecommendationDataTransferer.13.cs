@@ -10,7 +10,7 @@ using CylaLia.ProcessForce.Tools.Validators;
 
 namespace CylaLia.ProcessForce.Tools.DataTransferers
 {
-    class OrderRecommendationDataTransferer
+    partial class OrderRecommendationDataTransferer
     {
         SAPbouiCOM.DataTable destination;
         private static bool isDuplicatingEnabled;
