@@ -488,10 +488,10 @@ namespace CylaLia.ProcessForce.Tools.DataTransferers
             {
                 xml.Append(this.GetDataTableCellXml(MrpColumn.PriceAfterDiscount, row.PriceAfterDiscount.ToString("0.################################", CultureInfo.InvariantCulture)));
                 string currencyCode = "";
-                // The vendor currency is used whenever it differs from LocalCurrency, and
-                // row.CurrencyCode is used only when the two match. vendorCurrencyCode is empty
+                // The vendor currency is used when it is set and differs from LocalCurrency, and
+                // row.CurrencyCode is used otherwise. vendorCurrencyCode is empty
                 // unless the system-determined branch set it.
-                var result = StaticPriceCurrencyConverter.Convert(currencyCode, string.Format("{0} {1}", row.PriceAfterDiscount.ToString("0.################################", CultureInfo.InvariantCulture), (vendorCurrencyCode != LocalCurrency) ? vendorCurrencyCode : row.CurrencyCode));
+                var result = StaticPriceCurrencyConverter.Convert(currencyCode, string.Format("{0} {1}", row.PriceAfterDiscount.ToString("0.################################", CultureInfo.InvariantCulture), (!String.IsNullOrEmpty(vendorCurrencyCode) && vendorCurrencyCode != LocalCurrency) ? vendorCurrencyCode : row.CurrencyCode));
                 if (result.Success)
                 {
                     xml.Append(this.GetDataTableCellXml(MrpColumn.PriceAfterDiscountWithCurrency, result.ConvertedValue));
@@ -541,12 +541,13 @@ namespace CylaLia.ProcessForce.Tools.DataTransferers
             }
             else
             {
-                // If the vendor currency differs from local currency, the price is scaled by the
-                // rate for today and labelled with LocalCurrency. Otherwise it is passed without a
-                // currency suffix.
+                // If the vendor currency (or the row currency when none was set) differs from local
+                // currency, the price is scaled by the rate for today and labelled with
+                // LocalCurrency. Otherwise it is passed without a currency suffix.
+                if (String.IsNullOrEmpty(vendorCurrencyCode)) vendorCurrencyCode = row.CurrencyCode;
                 string pricingListCurrency = vendorCurrencyCode;
                 double ratio = 1;
-                if (vendorCurrencyCode != LocalCurrency)
+                if (!String.IsNullOrEmpty(vendorCurrencyCode) && vendorCurrencyCode != LocalCurrency)
                 {
                     pricingListCurrency = LocalCurrency;
                     ratio = GetCurrencyRatio(vendorCurrencyCode, DateTime.Today);
