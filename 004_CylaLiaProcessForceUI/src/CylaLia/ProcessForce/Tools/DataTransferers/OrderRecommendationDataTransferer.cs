@@ -4,6 +4,7 @@ namespace CylaLia.ProcessForce.Tools.DataTransferers
 
   using System;
   using System.Collections.Generic;
+  using System.Linq;
 
   using SAPbobsCOM;
 
@@ -71,10 +72,9 @@ namespace CylaLia.ProcessForce.Tools.DataTransferers
             itemUnitsData
           );
 
-        // Every cached item's UnitOfMeasureGroupId must exist in the groups dictionary; a missing
-        // key throws KeyNotFoundException, which the empty catch below swallows, leaving later
-        // items without their unit list.
-        foreach (KeyValuePair<string, ItemUnitsData> keyValuePair in ItemsUnitsOfMeasure)
+        // Items whose UnitOfMeasureGroupId is not in the groups dictionary are skipped, so the
+        // remaining items still receive their unit list.
+        foreach (KeyValuePair<string, ItemUnitsData> keyValuePair in ItemsUnitsOfMeasure.Where(kv => groups.ContainsKey(kv.Value.UnitOfMeasureGroupId)))
           foreach (UnitOfMeasure unitOfMeasure in groups[keyValuePair.Value.UnitOfMeasureGroupId].UnitOfMeasures)
           {
             // Each unit is copied into a new UnitOfMeasure, so changes to an item's units do not
@@ -89,7 +89,7 @@ namespace CylaLia.ProcessForce.Tools.DataTransferers
             keyValuePair.Value.UnitsOfMeasure.Add(unitOfMeasure1);
           }
       }
-      catch { }
+      catch { throw; }
     }
 
     internal static List<ItemUnitsData> GetItemsUnitData()
