@@ -22,6 +22,7 @@ namespace CylaLia.ProcessForce.Tools
                 return new List<Int32>();
             }
             List<Int32> rowsIndex = new List<Int32>();
+            Boolean anyRuleApplied = false;
             QueryManager queryManager = new QueryManager();
             queryManager.SimpleTableName = "GFL1";
             queryManager.SetSimpleResultFields("GridColumn", "FilterRule", "Value", "ValueTo");
@@ -54,10 +55,10 @@ namespace CylaLia.ProcessForce.Tools
 
                     for (Int32 row = 0; row < dataTable.Rows.Count; row++)
                     {
-                        // Only the first saved record scans every row. Every later record looks
+                        // Only the first applied record scans every row. Every later record looks
                         // only at rows already kept, so the result is the set of rows that meet
                         // all applied rules.
-                        if (!(i == 0 || rowsIndex.Contains(row))) continue;
+                        if (!(!anyRuleApplied || rowsIndex.Contains(row))) continue;
 
                         // GridColumn is stored 1-based, so subtracting 1 gives the zero-based
                         // DataTable column; a stored 3 reads column index 2.
@@ -78,6 +79,7 @@ namespace CylaLia.ProcessForce.Tools
                             rowsIndex.Remove(row);
                         }
                     }
+                    anyRuleApplied = true;
                     filterDetails.MoveNext();
                 }
             return rowsIndex;
