@@ -113,14 +113,13 @@ namespace CylaLia.ProcessForce.Tools
             }
             else if (filterRule == Convert.ToInt32(FilterCondition.co_IS_NULL))
             {
-                // Only a string dtValue binds here; a non-null value of another type throws at run
-                // time.
-                if (string.IsNullOrEmpty((dtValue)))
+                // dtValue is tested through its text form, so values of any type are accepted.
+                if (string.IsNullOrEmpty(Convert.ToString((object)dtValue)))
                     return true;
             }
             else if (filterRule == Convert.ToInt32(FilterCondition.co_NOT_NULL))
             {
-                if (!string.IsNullOrEmpty((dtValue)))
+                if (!string.IsNullOrEmpty(Convert.ToString((object)dtValue)))
                     return true;
             }
             // Any condition that was not met ends here.
