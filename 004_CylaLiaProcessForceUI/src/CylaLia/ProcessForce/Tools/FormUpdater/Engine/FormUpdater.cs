@@ -123,7 +123,7 @@ namespace CylaLia.ProcessForce.Tools.FormUpdater.Engine
                     form.Freeze(false);
             }
 
-            return true;
+            return freezed;
         }
         
         /// <summary>
@@ -163,7 +163,7 @@ namespace CylaLia.ProcessForce.Tools.FormUpdater.Engine
                 
             }
 
-            return true;
+            return freezed;
         }
 
         private static bool LoadXmlDefinitionEx(string formUid, string formTypeEx, string xmlPath, string orginalUID)
