@@ -48,19 +48,20 @@ namespace CylaLia.ProcessForce.Tools.HealthCheck.Tests
                     }
                     else
                     {
-                        // Rows where every matching credential is empty still count as a clash
-                        // here, but with an empty label, which makes the line end in " - ".
-                        returnedTuple = new Tuple<string, string, string>(firstEmplNameWithSurname, secondEmplNameWithSurname, string.Empty);
+                        // Rows where every matching credential is empty are not a clash and are
+                        // skipped.
+                        returnedTuple = null;
                     }
 
-                    list.Add(returnedTuple);
+                    if (returnedTuple != null)
+                        list.Add(returnedTuple);
                     // MoveNext must run on every pass, or the loop reads the same row RecordCount
                     // times.
                     recordSet.MoveNext();
                 }
             }
 
-            // Any row at all fails the test. The warning lists one line per pair as "first, second
+            // Any listed pair fails the test. The warning lists one line per pair as "first, second
             // - credential".
             if (list.Count > 0)
             {
