@@ -257,7 +257,7 @@ namespace CylaLia.ProcessForce.Tools.InventoryTransferSelectors
                         // a transfer onto itself.
                         foreach (String warehouseCode in lineData.Where(p => p.WhsCodeFrom != targetWarehouse).Select(p => p.WhsCodeFrom).Distinct().ToList())
                         {
-                            if (String.IsNullOrEmpty(firstWarehouse))
+                            if (String.IsNullOrEmpty(firstWarehouse) && lineData.Where(w => w.WhsCodeFrom == warehouseCode).Sum(w => w.QuantityToTransfer) != 0)
                                 firstWarehouse = warehouseCode;
                             if (String.IsNullOrEmpty(secondWarehouse))
                                 secondWarehouse = targetWarehouse;
@@ -317,7 +317,7 @@ namespace CylaLia.ProcessForce.Tools.InventoryTransferSelectors
                     case API.Documents.QualityControl.QualityControlTools.ManageType.Serial:
                         foreach (String warehouseCode in lineData.Where(p => p.WhsCodeFrom != targetWarehouse).Select(p => p.WhsCodeFrom).Distinct().ToList())
                         {
-                            if (String.IsNullOrEmpty(firstWarehouse))
+                            if (String.IsNullOrEmpty(firstWarehouse) && lineData.Where(w => w.WhsCodeFrom == warehouseCode).Sum(w => w.QuantityToTransfer) != 0)
                                 firstWarehouse = warehouseCode;
                             if (String.IsNullOrEmpty(secondWarehouse))
                                 secondWarehouse = targetWarehouse;
@@ -399,6 +399,7 @@ namespace CylaLia.ProcessForce.Tools.InventoryTransferSelectors
                 if (linesCount == 0)
                 {
                     ConnectionHolder.Application.StatusBar.SetText(Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_QCTest_NoItemsToTransfer"), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Warning);
+                    Memory.ReleaseComObject(draft);
                     return;
                 }
                 // The header warehouses are overwritten with the first source warehouse that
@@ -412,6 +413,7 @@ namespace CylaLia.ProcessForce.Tools.InventoryTransferSelectors
             catch (Exception ex)
             {
                 ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                Memory.ReleaseComObject(draft);
                 return;
             }
             // Only a successful add is opened for review. On failure the DI error text goes to the
@@ -447,6 +449,7 @@ namespace CylaLia.ProcessForce.Tools.InventoryTransferSelectors
                 var error = ConnectionHolder.Company.GetLastErrorDescription();
                 ConnectionHolder.Application.SetStatusBarMessage(error);
             }
+            Memory.ReleaseComObject(draft);
         }
 
         public void DoInventoryTransfer()
