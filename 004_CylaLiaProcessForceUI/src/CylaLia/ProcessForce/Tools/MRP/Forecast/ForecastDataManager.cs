@@ -92,11 +92,10 @@ namespace CylaLia.ProcessForce.Tools.MRP.Forecast
 
             foreach (Data.MRP.Row row in this.Data.Rows)
             {
-                // A row whose quantities sum to zero is still saved as one zero-quantity line at
+                // A row whose quantities are all zero is still saved as one zero-quantity line at
                 // the start date, so the item stays on the forecast. This requires item, revision
-                // and warehouse, so blank rows are skipped. A row whose values cancel out, such as
-                // 5 and -5, also takes this path.
-                if (this.GetSum(row.Quantites) == 0)
+                // and warehouse, so blank rows are skipped.
+                if (row.Quantites.Values.All(v => v == 0))
                 {
                     if (!string.IsNullOrEmpty(row.ItemCode) && !string.IsNullOrEmpty(row.RevisionCode) && !string.IsNullOrEmpty(row.WarehouseCode))
                     {
@@ -635,11 +634,10 @@ namespace CylaLia.ProcessForce.Tools.MRP.Forecast
                     string columnId = "";
                     foreach (string cell in rawCells)
                     {
-                        // A token counts as a column id only by its text. A cell value equal to
-                        // one of these names, or one starting with "D20", is taken as a column id
-                        // instead of a value.
-                        if (cell == "RowNo" || cell == "ItemCode" || cell == "ItemName" || cell == "ItemGroup" ||
-                            cell == "RevCode" || cell == "RevName" || cell == "BranchCode" || cell == "WhsCode" || cell == "SalesUoM" || cell.StartsWith("D20"))
+                        // A token counts as a column id by its text, and only when no column id is
+                        // still waiting for its value.
+                        if (string.IsNullOrEmpty(columnId) && (cell == "RowNo" || cell == "ItemCode" || cell == "ItemName" || cell == "ItemGroup" ||
+                            cell == "RevCode" || cell == "RevName" || cell == "BranchCode" || cell == "WhsCode" || cell == "SalesUoM" || cell.StartsWith("D20")))
                         {
                             columnId = cell;
                         }
@@ -708,6 +706,8 @@ namespace CylaLia.ProcessForce.Tools.MRP.Forecast
                                             break;
                                     }
                                 }
+
+                                columnId = "";
                             }
                         }
                     }
