@@ -613,10 +613,10 @@ namespace CylaLia.ProcessForce.Tools.MultipleTestResults
           dynamic dateObj = datatable.GetValue("Date", i);
 
           // Rows with no usable date are skipped. This includes DateTime.MinValue, MaxValue and
-          // the day 1899-12-30, which is checked through the first 10 characters of the value's
-          // string form. Skipped rows are neither saved nor averaged, and the untouched default
+          // the day 1899-12-30, which is checked through the value's invariant "yyyy-MM-dd"
+          // form. Skipped rows are neither saved nor averaged, and the untouched default
           // row is dropped this way.
-          if (!(dateObj == null || dateObj == DateTime.MinValue || dateObj == DateTime.MaxValue || dateObj.ToString().Substring(0, 10) == "1899-12-30"))
+          if (!(dateObj == null || dateObj == DateTime.MinValue || dateObj == DateTime.MaxValue || dateObj.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) == "1899-12-30"))
           {
             dynamic testedTimeStr = datatable.GetValue("Time", i).ToString();
             if (!string.IsNullOrEmpty(testedTimeStr))
@@ -993,10 +993,9 @@ namespace CylaLia.ProcessForce.Tools.MultipleTestResults
       {
         if(transferDataSource.ValueEx != "Y")
         {
-          // When transfer is not ticked, value tests return "0" and reference tests return "".
-          // SaveData treats "0" as non-empty, so for value tests it still writes 0 into the
-          // matching property line.
-          result = string.IsNullOrEmpty(ExchangeData.ReferenceCode) ? "0":"";
+          // When transfer is not ticked, both value tests and reference tests return "", so
+          // SaveData leaves the matching property line untouched.
+          result = "";
         }
         else if (!string.IsNullOrEmpty(ExchangeData.ReferenceCode))
         {
