@@ -399,7 +399,7 @@ namespace CylaLia.ProcessForce.Tools.OverheadCosts
                 {
                     // Forms.Item throws when the parent form is no longer open. That failure is
                     // reported as the item costing form being closed.
-                    Core.Connection.ConnectionHolder.Application.Forms.Item(parentFormId);
+                    Core.DI.Tools.Memory.ReleaseComObject(Core.Connection.ConnectionHolder.Application.Forms.Item(parentFormId));
                 }
                 catch
                 {
@@ -438,7 +438,14 @@ namespace CylaLia.ProcessForce.Tools.OverheadCosts
 
             var parentForm = Core.Connection.ConnectionHolder.Application.Forms.Item(parentFormId);
             var document = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.ItemCosting) as API.Documents.Costing.ItemCosting.IItemCosting;
-            ((UDOBase)document).LoadFromForm(parentForm);
+            try
+            {
+                ((UDOBase)document).LoadFromForm(parentForm);
+            }
+            finally
+            {
+                Core.DI.Tools.Memory.ReleaseComObject(parentForm);
+            }
 
             // The parent form may now show a different item costing than the one the edit form was
             // opened for. Writing back would then change the wrong document.
