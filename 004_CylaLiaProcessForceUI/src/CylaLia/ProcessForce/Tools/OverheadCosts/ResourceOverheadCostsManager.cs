@@ -434,6 +434,7 @@ namespace CylaLia.ProcessForce.Tools.OverheadCosts
         // Forms.Item throws when no open form has this id. That exception is what reports the
         // parent form as closed.
         Form _ = ConnectionHolder.Application.Forms.Item(resourceCostingFormId);
+        Memory.ReleaseComObject(_);
       }
       catch
       {
@@ -466,11 +467,18 @@ namespace CylaLia.ProcessForce.Tools.OverheadCosts
       // This rejects writing back when the parent form now shows a different resource costing
       // record than the one the editor was opened for.
       Form resourceCostingForm = ConnectionHolder.Application.Forms.Item(resourceCostingFormId);
-      IResourceCosting document = Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.ResourceCosting) as IResourceCosting;
-      ((UIUDOBean)document).LoadFromForm(resourceCostingForm);
-      if (document.Code != code)
+      try
       {
-        throw new Exception(Translation.GetTranslatedMessage("DORBEFEN_OverheadCosts_ResourceCostingDataOnTheFormIsDifferentError"));
+        IResourceCosting document = Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.ResourceCosting) as IResourceCosting;
+        ((UIUDOBean)document).LoadFromForm(resourceCostingForm);
+        if (document.Code != code)
+        {
+          throw new Exception(Translation.GetTranslatedMessage("DORBEFEN_OverheadCosts_ResourceCostingDataOnTheFormIsDifferentError"));
+        }
+      }
+      finally
+      {
+        Memory.ReleaseComObject(resourceCostingForm);
       }
     }
 
