@@ -102,10 +102,10 @@ namespace CylaLia.ProcessForce.Tools.Restoring
                 }
                 catch (Exception ex)
                 {
-                    ExceptionHandler.RegisterError(Translation.GetTranslatedMessage("DORBEFEN_DocumentSeriesSynchronization_SynchronizationError", ex.Message), true, ex);
+                    ExceptionHandler.RegisterErrorAndDisplay(Translation.GetTranslatedMessage("DORBEFEN_DocumentSeriesSynchronization_SynchronizationError", ex.Message), true, ex);
+                    return;
                 }
-                // Runs after the outer catch as well, so the success message also follows a logged
-                // failure.
+                // Reached only when the restore completed without an exception.
                 StatusBarTools.DisplayMessage("DORBEFEN_DocumentSeriesSynchronization_SynchronizationSuccess");
             }
         }
