@@ -97,9 +97,9 @@ namespace CylaLia.ProcessForce.Tools.Schedule
                 if (!standardCols.Keys.Contains(col))
                     dtRscLoad.Columns.Remove(col);
 
-            grdLoadTable.DataTable = dtRscLoad;
             foreach (var ti in timeIntervals)
                 dtRscLoad.Columns.Add(ti, SAPbouiCOM.BoFieldsType.ft_AlphaNumeric, 20);
+            grdLoadTable.DataTable = dtRscLoad;
 
             // The first two columns, Key and Resource Code, stay fixed while the interval columns
             // scroll.
@@ -119,7 +119,7 @@ namespace CylaLia.ProcessForce.Tools.Schedule
             switch (period)
             {
                 case RscLoadPeriod.Days:
-                    diff = (maxValue - minValue);
+                    diff = (maxValue.Date - minValue.Date);
                     // TimeSpan.Days counts only whole days. For example, minValue Jan 1 and
                     // maxValue Jan 3 give 2 + 1 = 3 day columns.
                     diffDays = Math.Ceiling((decimal)diff.Days + 1);
