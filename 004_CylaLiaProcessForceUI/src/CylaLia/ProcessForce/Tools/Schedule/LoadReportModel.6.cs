@@ -37,7 +37,7 @@ namespace CylaLia.ProcessForce.Tools.Schedule
                         if (resourcesFromSchedulingBoard.Where(x => x.ReservedSetupTimes.Count > 0).ToList().Count > 0)
                             startDate = resourcesFromSchedulingBoard.SelectMany(x => x.ReservedSetupTimes
                                                                                 .Select(q => q.FromDate).ToList())
-                                                                                .Where(x => x > DateTime.MinValue).Select(z => z).Min();
+                                                                                .Where(x => x > DateTime.MinValue).Select(z => z).DefaultIfEmpty(DateTime.MaxValue).Min();
 
                         // Stored schedules widen the range only when requested, when the stored
                         // start is after the OLE base date (FromOADate(0)) and when it is earlier
@@ -71,7 +71,7 @@ namespace CylaLia.ProcessForce.Tools.Schedule
                         if (resourcesFromSchedulingBoard.Where(x => x.ReservedSetupTimes.Count > 0).ToList().Count > 0)
                             startDateTmp = resourcesFromSchedulingBoard.SelectMany(x => x.ReservedSetupTimes
                                                                                  .Select(q => q.FromDate).ToList())
-                                                                                 .Where(x => x > DateTime.MinValue).Select(z => z).Min();
+                                                                                 .Where(x => x > DateTime.MinValue).Select(z => z).DefaultIfEmpty(DateTime.MaxValue).Min();
 
                         if (inputSettings.IncludeScheduled && startOfPeriodForDbResources > DateTime.FromOADate(0d)
                             && startOfPeriodForDbResources < startDateTmp)
@@ -109,7 +109,7 @@ namespace CylaLia.ProcessForce.Tools.Schedule
                         if (resourcesFromSchedulingBoard.Where(x => x.ReservedSetupTimes.Count > 0).ToList().Count > 0)
                             startDateTmp = resourcesFromSchedulingBoard.SelectMany(x => x.ReservedSetupTimes
                                                                                  .Select(q => q.FromDate).ToList())
-                                                                                 .Where(x => x > DateTime.MinValue).Select(z => z).Min();
+                                                                                 .Where(x => x > DateTime.MinValue).Select(z => z).DefaultIfEmpty(DateTime.MaxValue).Min();
 
                         if (inputSettings.IncludeScheduled && startOfPeriodForDbResources > DateTime.FromOADate(0d)
                             && startOfPeriodForDbResources < startDateTmp)
