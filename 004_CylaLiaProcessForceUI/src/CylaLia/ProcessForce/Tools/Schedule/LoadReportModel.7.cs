@@ -231,7 +231,7 @@ namespace CylaLia.ProcessForce.Tools.Schedule
                 // Exceptions are grouped by date, so one date can hold several intervals, each as
                 // time of day only.
                 this.Exceptions = calendar.WorkingHoursExceptions.GroupBy(x => x.U_Date).ToDictionary(q => q.Key,
-                    q => q.Select(s => new Tuple<TimeSpan, TimeSpan>(s.U_FromTime.TimeOfDay, s.U_ToTime.TimeOfDay)).ToList());
+                    q => q.Select(s => new Tuple<TimeSpan, TimeSpan>(s.U_FromTime.TimeOfDay, s.U_ToTime.TimeOfDay == midnight ? new TimeSpan(24, 0, 0) : s.U_ToTime.TimeOfDay)).ToList());
                 this.WorkingHours = new Dictionary<DayOfWeek, List<Tuple<TimeSpan, TimeSpan>>>();
                 // If no weekly row has both times set, the calendar is treated as unrestricted and
                 // every weekday gets a single 00:00–24:00 interval.
