@@ -60,9 +60,11 @@ namespace CylaLia.ProcessForce.Tools.Schedule
                                 endWeek = tmpTime.AddSeconds(-1);
                                 break;
 
-                            // For any other period the out values keep MaxValue and MinValue and
-                            // go to the load query as they are.
+                            // For any other period the out values take the found dates as they
+                            // are and go to the load query.
                             default:
+                                startWeek = start;
+                                endWeek = end;
                                 break;
                         }
                         var rscs = Query.SchedulingQueries.GetResourcesLoadFromDatabase(String.Empty
