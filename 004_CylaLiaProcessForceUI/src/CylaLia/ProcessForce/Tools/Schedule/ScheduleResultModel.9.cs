@@ -38,7 +38,7 @@ namespace CylaLia.ProcessForce.Tools.Schedule
 
             }
 
-            for (int i = 0; i < mor.SalesOrders.Count; i++)
+            for (int i = mor.SalesOrders.Count - 1; i >= 0; i--)
             {
                 mor.SalesOrders.DelRowAtPos(0);
             }
