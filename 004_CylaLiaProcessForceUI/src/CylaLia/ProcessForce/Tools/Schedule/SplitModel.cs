@@ -86,6 +86,7 @@ namespace CylaLia.ProcessForce.Tools.Schedule
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {
@@ -173,6 +174,7 @@ namespace CylaLia.ProcessForce.Tools.Schedule
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {
@@ -328,7 +330,7 @@ namespace CylaLia.ProcessForce.Tools.Schedule
                 {
                     childs
                     .AddRange(allMors
-                    .Where(l => (l as ManufacturingOrder).Parents.Contains(parentMor))
+                    .Where(l => (l as ManufacturingOrder).Parents.Contains(parentMor) && !childs.Any(c => c == l as ManufacturingOrder))
                     .ToList()
                     .ConvertAll(o => (ManufacturingOrder)o));
 
@@ -341,7 +343,7 @@ namespace CylaLia.ProcessForce.Tools.Schedule
                 {
                     child
                     .AddRange(allMors
-                    .Where(m => (m as ManufacturingOrder).Parents.Contains(parentMor) && !childs.Any(c => c == m as ManufacturingOrder))
+                    .Where(m => (m as ManufacturingOrder).Parents.Contains(parentMor) && !childs.Any(c => c == m as ManufacturingOrder) && !child.Any(c => c == m as ManufacturingOrder))
                     .ToList()
                     .ConvertAll(o => (ManufacturingOrder)o));
 
