@@ -100,6 +100,7 @@ namespace CylaLia.ProcessForce.Tools.Validators
             // Only orders that are both checked for creation and listed among the created row
             // numbers are written back; each order is handled independently so one failure does
             // not stop the rest.
+            var failures = new List<Exception>();
             foreach (var order in orders.Where(o => o.Create && createdRowNo.Contains(o.RowNo)))
             {
                 try
@@ -154,18 +155,23 @@ namespace CylaLia.ProcessForce.Tools.Validators
                     }
 
                 }
-                catch
+                catch (Exception ex)
                 {
+                    failures.Add(ex);
                 }
             }
+            if (failures.Count > 0)
+                throw new AggregateException(failures);
         }
         /// <summary>
         /// List form of the single-order update: applies each created order that has a
-        /// recommendation id, using the same closing rule. Failures are swallowed per order.
+        /// recommendation id, using the same closing rule. Failures are collected per order and
+        /// reported together once all orders have been processed.
         /// </summary>
         [Log]
         public static void UpdateNewMrpRecommendationData(List<OrderData> orders, List<int> createdRowNo)
         {
+            var failures = new List<Exception>();
             foreach (OrderData order in orders.Where(o => o.Create && createdRowNo.Contains(o.RowNo)).Where(o => !string.IsNullOrEmpty(o.RecommendationId)))
             {
                 try
@@ -187,14 +193,18 @@ namespace CylaLia.ProcessForce.Tools.Validators
                             objMrpRec.U_Opened = API.Enumerators.RecommendationStatus.Partially_Closed;
                         }
 
-                        objMrpRec.Update();
+                        if (objMrpRec.Update() != 0)
+                            throw new Exception("MRP recommendation updating failure.");
                     }
 
                 }
-                catch
+                catch (Exception ex)
                 {
+                    failures.Add(ex);
                 }
             }
+            if (failures.Count > 0)
+                throw new AggregateException(failures);
         }
               
         /// <summary>
