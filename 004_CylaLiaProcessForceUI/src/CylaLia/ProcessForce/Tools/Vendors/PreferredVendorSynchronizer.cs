@@ -168,9 +168,10 @@ namespace CylaLia.ProcessForce.Tools.Vendors
             {
                 return "";
             }
+            SAPbobsCOM.Items oItem = null;
             try
             {
-                SAPbobsCOM.Items oItem = (SAPbobsCOM.Items)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oItems);
+                oItem = (SAPbobsCOM.Items)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oItems);
                 if(!oItem.GetByKey(itemCode))
                 {
                     return Translation.GetTranslatedMessage("PreferredVendors_ItemDoestNotExists", itemCode);
@@ -198,6 +199,13 @@ namespace CylaLia.ProcessForce.Tools.Vendors
             catch (Exception ex)
             {
                 return Translation.GetTranslatedMessage("PreferredVendors_ExceptionOccured", ex.Message);
+            }
+            finally
+            {
+                if (oItem != null)
+                {
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(oItem);
+                }
             }
 
         }
