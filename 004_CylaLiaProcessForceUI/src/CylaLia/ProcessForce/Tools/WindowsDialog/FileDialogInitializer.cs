@@ -16,7 +16,7 @@ namespace CylaLia.ProcessForce.Tools.WindowsDialog
         private string initialDirectory;
         private string filter;
         private string processName;
-        private bool allowedToGet;
+        private volatile bool allowedToGet;
 
         /// <summary>
         /// The language argument is not read; the filter comes from the translation key instead.
@@ -60,9 +60,11 @@ namespace CylaLia.ProcessForce.Tools.WindowsDialog
 
         private void DisplayFileDialog()
         {
+            try
+            {
             OpenFileDialog dialog = new OpenFileDialog();
 
-            // No matching process means no dialog and allowedToGet stays false.
+            // No matching process means no dialog, and FilePath then returns null.
             var processes = Process.GetProcessesByName(processName);
             if (processes.Length > 0)
             {
@@ -84,6 +86,11 @@ namespace CylaLia.ProcessForce.Tools.WindowsDialog
                     allowedToGet = true;
                     Application.ExitThread();
                 }
+            }
+            }
+            finally
+            {
+                allowedToGet = true;
             }
         }
 
