@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.Tools.WindowsDialog
     {
         private string selectedPath;
         private string processName;
-        private bool allowedToGet;
+        private volatile bool allowedToGet;
         public FolderDialogInitializer()
         {
             processName = "SAP Business One";
@@ -54,10 +54,11 @@ namespace CylaLia.ProcessForce.Tools.WindowsDialog
         {
             try
             {
-                FolderBrowserDialog folderBrowserDialog = new FolderBrowserDialog();
+                using (FolderBrowserDialog folderBrowserDialog = new FolderBrowserDialog())
+                {
 
                 // Matches by process name without extension; with no matching process no dialog is
-                // shown and allowedToGet stays false.
+                // shown and SelectedPath returns null or the earlier selection.
                 Process[] processes = Process.GetProcessesByName(processName);
                 if (processes.Length > 0)
                 {
@@ -79,10 +80,15 @@ namespace CylaLia.ProcessForce.Tools.WindowsDialog
                         Application.ExitThread();
                     }
                 }
+                }
             }
             catch (Exception ex)
             {
                 throw new Exception("FolderBrowserDialog window could not be displayed.", ex);
+            }
+            finally
+            {
+                allowedToGet = true;
             }
         }
 
@@ -90,8 +96,7 @@ namespace CylaLia.ProcessForce.Tools.WindowsDialog
         {
             get
             {
-                // Spins until the dialog thread closes; it never returns when no dialog was shown
-                // or the dialog thread threw.
+                // Spins until the dialog thread finishes, whether or not a dialog was shown.
                 while (!allowedToGet) { }
                 return selectedPath;
             }
