@@ -44,6 +44,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AboutScreen
                 staThread.Start();
                 // Joining keeps the press handler waiting until the clipboard call has finished.
                 staThread.Join();
+                if (threadEx != null)
+                {
+                    System.Windows.Forms.MessageBox.Show(threadEx.Message);
+                }
             }
             else if(itemEvent.ItemUID == "btnFile" && itemEvent.ActionSuccess == true)
             {
@@ -67,9 +71,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AboutScreen
                         if(dialog == DialogResult.OK)
                         {
                             // An existing file of the chosen name is overwritten.
-                            using(StreamWriter file = new StreamWriter(dlg.FileName))
+                            try
                             {
-                                file.WriteLine(data);
+                                using(StreamWriter file = new StreamWriter(dlg.FileName))
+                                {
+                                    file.WriteLine(data);
+                                }
+                            }
+                            catch (Exception ex)
+                            {
+                                System.Windows.Forms.MessageBox.Show(ex.Message);
                             }
                         }
                     });
