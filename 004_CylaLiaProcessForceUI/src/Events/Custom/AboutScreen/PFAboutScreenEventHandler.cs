@@ -21,7 +21,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AboutScreen
         {           
             System.Threading.Thread thread = new System.Threading.Thread(() =>
             {
-                System.Windows.Forms.OpenFileDialog openFileDialog1 = new System.Windows.Forms.OpenFileDialog();              
+                using (System.Windows.Forms.OpenFileDialog openFileDialog1 = new System.Windows.Forms.OpenFileDialog())
+                using (System.Windows.Forms.Form owner = new System.Windows.Forms.Form { TopMost = true, WindowState = System.Windows.Forms.FormWindowState.Minimized })
+                {
                 openFileDialog1.FileName = "ProcessForceDiagSession.zip";
                 openFileDialog1.Filter = "Zip files (*.zip)| *.zip";
                 openFileDialog1.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
@@ -30,7 +32,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AboutScreen
                 openFileDialog1.Multiselect = false;
                 // A hidden, minimized, topmost form is passed as the owner so the dialog opens in
                 // front of the ERP client window rather than behind it.
-                if (openFileDialog1.ShowDialog(new System.Windows.Forms.Form { TopMost = true, WindowState = System.Windows.Forms.FormWindowState.Minimized }) == System.Windows.Forms.DialogResult.OK)
+                if (openFileDialog1.ShowDialog(owner) == System.Windows.Forms.DialogResult.OK)
                 {
                     try
                     {
@@ -44,6 +46,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AboutScreen
                     }
 
                 } 
+                }
             });
             // Windows Forms file dialogs need a single-threaded apartment, and the add-on's event
             // thread is not guaranteed to be one, so the dialog runs on its own STA thread.
@@ -91,6 +94,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AboutScreen
                     copyThread.SetApartmentState(System.Threading.ApartmentState.STA);
                     copyThread.Start();
                     copyThread.Join();
+                    if (threadEx != null)
+                        Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(threadEx.Message, showDialog: true, ex: threadEx);
                     
                     
                 }
@@ -100,23 +105,33 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AboutScreen
 
                     System.Threading.Thread thread = new System.Threading.Thread(() =>
                     {
-                        System.Windows.Forms.SaveFileDialog saveFileDialog1 = new System.Windows.Forms.SaveFileDialog();
+                        using (System.Windows.Forms.SaveFileDialog saveFileDialog1 = new System.Windows.Forms.SaveFileDialog())
+                        using (System.Windows.Forms.Form owner = new System.Windows.Forms.Form { TopMost = true, WindowState = System.Windows.Forms.FormWindowState.Minimized })
+                        {
 
                         saveFileDialog1.FileName = "ProcessForceInfo.txt";
                         saveFileDialog1.Filter = "Text files (*.txt)|*.txt|All files (*.*)|*.*";
                         saveFileDialog1.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
                         saveFileDialog1.RestoreDirectory = true;                        
-                        if (saveFileDialog1.ShowDialog(new System.Windows.Forms.Form { TopMost = true, WindowState = System.Windows.Forms.FormWindowState.Minimized }) == System.Windows.Forms.DialogResult.OK)
+                        if (saveFileDialog1.ShowDialog(owner) == System.Windows.Forms.DialogResult.OK)
                         {
 
                             // StreamWriter overwrites an existing file at the chosen path rather
                             // than appending to it.
+                            try
+                            {
                             using (StreamWriter outfile = new StreamWriter(saveFileDialog1.FileName))
                             {
                                 outfile.WriteLine(data);
                             }
+                            }
+                            catch (Exception ex)
+                            {
+                                Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(ex.Message, showDialog: true, ex: ex);
+                            }
 
 
+                        }
                         }
                     });
                     thread.SetApartmentState(System.Threading.ApartmentState.STA);
