@@ -68,8 +68,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
             // every entry; only one matches in practice because the UIDs differ.
             if (menuEvent.MenuUID == "CrtAct")
             {
-                // Any failure while loading the form or assigning the activity is swallowed, so a
-                // click never raises an error to the user.
+                // Any failure while loading the form or assigning the activity is caught and shown
+                // on the status bar, so a click never throws to the caller.
                 try
                 {
                     Form form = menuEvent.CurrentForm;
@@ -77,7 +77,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                     (document as UIUDOBean).LoadFromForm(form);
                     AcctivityAssigner.AssignActivity( "DORBEFEN_AdditonalBatch", document.U_DistNumber, document.Code, document.U_ItemCode, "");
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                }
             }
             if (menuEvent.MenuUID == "ActRpt")
             {
@@ -111,9 +114,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                         StatusBarTools.DisplayMessage("DORBEFEN_Complaint_ItemCode_Batch_Required_For_Pert");
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-
+                    ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                 }
                 finally
                 {
@@ -148,9 +151,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                         StatusBarTools.DisplayMessage("DORBEFEN_Complaint_ItemCode_Batch_Required_For_Pert");
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-
+                    ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                 }
                 finally
                 {
