@@ -110,9 +110,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                             CylaLia.Core.UI.Tools.StatusBarTools.DisplayMessage("DORBEFEN_Complaint_ItemCode_Batch_Required_For_Pert");
                         }
                     }
-                    catch
+                    catch (Exception ex)
                     {
-                        // ignored
+                        CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText(ex.Message, SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
                     }
                     finally
                     {
@@ -147,9 +147,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                             CylaLia.Core.UI.Tools.StatusBarTools.DisplayMessage("DORBEFEN_Complaint_ItemCode_Batch_Required_For_Pert");
                         }
                     }
-                    catch
+                    catch (Exception ex)
                     {
-                        // ignored
+                        CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText(ex.Message, SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
                     }
                     finally
                     {
