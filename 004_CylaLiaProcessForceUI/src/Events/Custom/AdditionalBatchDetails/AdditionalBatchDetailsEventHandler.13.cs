@@ -71,8 +71,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
             var result = new List<string>();
             // When no revision is given, the item's default revision (the first field of that
             // query) is used, so the retest templates still match a revision.
+            string revision = revCode;
+            if (string.IsNullOrEmpty(revCode))
+            {
+                using (var revRs = Query.ItemDetailsQueries.GetDefaultRevision(string.Empty, itemCode))
+                {
+                    revision = Convert.ToString(revRs.Fields.Item(0).Value);
+                }
+            }
             using (var rs = Query.QualityControlQueries.GetTestProtocolTemplatesCodesItemCodeForRetest("", ConnectionHolder.GetCompanyDate(""), itemCode,
-                string.IsNullOrEmpty(revCode) ? Query.ItemDetailsQueries.GetDefaultRevision(string.Empty, itemCode).Fields.Item(0).Value : revCode))
+                revision))
             {
                 while (!rs.EoF)
                 {
@@ -313,7 +321,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                                 }
                                 _doc.Properties.U_PrpCode = cfl.SelectedObjects.GetValue("U_PrpCode", i);
                                 (_doc.Properties as API.Documents.AdditionalBatchDetails.AdditionalBatchDetailsProperties).DS_PrpName = cfl.SelectedObjects.GetValue("U_PrpName", i);
-                                (_doc.Properties as API.Documents.AdditionalBatchDetails.AdditionalBatchDetailsProperties).DS_PrpUoM = cfl.SelectedObjects.GetValue(i == 0 ? "U_UoM" : "U_PrpUoM", i);
+                                (_doc.Properties as API.Documents.AdditionalBatchDetails.AdditionalBatchDetailsProperties).DS_PrpUoM = cfl.SelectedObjects.GetValue("U_UoM", i);
                                 (_doc.Properties as API.Documents.AdditionalBatchDetails.AdditionalBatchDetailsProperties).DS_PrpAddDate = cfl.SelectedObjects.GetValue("CreateDate", i) != null ? cfl.SelectedObjects.GetValue("CreateDate", i).ToString("yyyyMMdd") : "";
                                 (_doc.Properties as API.Documents.AdditionalBatchDetails.AdditionalBatchDetailsProperties).DS_PrpUpdateDate = cfl.SelectedObjects.GetValue("UpdateDate", i) != null ? cfl.SelectedObjects.GetValue("UpdateDate", i).ToString("yyyyMMdd") : "";
                                 (_doc.Properties as IUDOChildBean).Add();
@@ -607,14 +615,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                             case BoObjectTypes.oCorrectionPurchaseInvoiceReversal:
                                 break;
                             default:
-                                // Unknown types throw, and the catch below swallows that error, so
+                                // Unknown types throw, and the catch below shows that error, so
                                 // nothing opens.
                                 throw new Exception("Invalid document type.");
                         }
                     }
                     catch (System.Exception exc)
                     {
-                        string msg = exc.Message;
+                        ExceptionHandler.RegisterErrorAndDisplay(exc.Message, true, exc);
                     }
                     finally
                     {
@@ -645,7 +653,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                     }
                     catch (System.Exception exc)
                     {
-                        string msg = exc.Message;
+                        ExceptionHandler.RegisterErrorAndDisplay(exc.Message, true, exc);
                     }
                     finally
                     {
