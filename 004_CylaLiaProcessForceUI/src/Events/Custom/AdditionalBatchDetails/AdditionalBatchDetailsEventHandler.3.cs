@@ -112,7 +112,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
 
                                 AdditionalBatchDetails.Properties.U_PrpCode = cfl_event.SelectedObjects.GetValue("U_PrpCode", i).ToString();
                                 (AdditionalBatchDetails.Properties as AdditionalBatchDetailsProperties).DS_PrpName = cfl_event.SelectedObjects.GetValue("U_PrpName", i).ToString();
-                                (AdditionalBatchDetails.Properties as AdditionalBatchDetailsProperties).DS_PrpUoM = cfl_event.SelectedObjects.GetValue("U_PrpUoM", i).ToString();
+                                (AdditionalBatchDetails.Properties as AdditionalBatchDetailsProperties).DS_PrpUoM = cfl_event.SelectedObjects.GetValue("U_UoM", i).ToString();
                                 (AdditionalBatchDetails.Properties as AdditionalBatchDetailsProperties).DS_PrpAddDate = cfl_event.SelectedObjects.GetValue("CreateDate", i) != null ? cfl_event.SelectedObjects.GetValue("CreateDate", i).ToString("yyyyMMdd") : "";
                                 (AdditionalBatchDetails.Properties as AdditionalBatchDetailsProperties).DS_PrpUpdateDate = cfl_event.SelectedObjects.GetValue("UpdateDate", i) != null ? cfl_event.SelectedObjects.GetValue("UpdateDate", i).ToString("yyyyMMdd") : "";
                                 AdditionalBatchDetails.Properties.Add();
