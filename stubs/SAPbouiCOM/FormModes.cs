@@ -15,6 +15,13 @@ namespace SAPbouiCOM
                 item.ApplyAutoManaged(mode);
         }
 
+        /// <summary>Button 1 reads what it does in the form's mode, as the client labels it.</summary>
+        internal static void Relabel(Form form)
+        {
+            if (form.Items.Find("1")?.Specific is Button button)
+                button.Caption = form.Mode == BoFormMode.fm_ADD_MODE ? "Add" : form.Mode == BoFormMode.fm_UPDATE_MODE ? "Update" : form.Mode == BoFormMode.fm_FIND_MODE ? "Find" : "OK";
+        }
+
         /// <summary>Data > Duplicate: the shown record's values stay, in add mode, to be added as a new record.</summary>
         internal static void Duplicate(Form form)
         {

@@ -270,13 +270,17 @@ namespace SAPbouiCOM
             {
                 // Add mode set again (on a form already in it) clears the form to a new record, as the client does.
                 if (mode == value && value != BoFormMode.fm_ADD_MODE) return;
-                mode = value;
+                SetModeQuietly(value);
                 FormModes.OnModeSet(this, value);
             }
         }
 
-        /// <summary>Sets the mode without the client's own work for it (clearing, record loading).</summary>
-        internal void SetModeQuietly(BoFormMode value) => mode = value;
+        /// <summary>Sets the mode without the client's own work for it (clearing, record loading); button 1 takes the mode's caption.</summary>
+        internal void SetModeQuietly(BoFormMode value)
+        {
+            mode = value;
+            FormModes.Relabel(this);
+        }
 
         public void Freeze(bool freeze)
         {
