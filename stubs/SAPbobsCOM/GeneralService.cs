@@ -370,6 +370,8 @@ namespace SAPbobsCOM
                         throw new DiException(-2035, "This entry already exists in the following tables: " + udo.Code + " (@" + udo.Table + ") " + code);
                     }
                     key = code;
+                    // A record added without a Name takes its Code as its Name, as the DI API gives it.
+                    if (!header.TryGetValue("Name", out object name) || string.IsNullOrEmpty(name as string)) header["Name"] = code;
                     if (!cols.HasDefault("DocEntry"))
                     {
                         header["DocEntry"] = docEntry;
