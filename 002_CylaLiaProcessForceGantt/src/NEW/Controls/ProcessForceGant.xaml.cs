@@ -251,20 +251,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls
                         dataModel.ManOrdersGridColumnOrders.Add(index);
                     }
                 }
-                else if (dataModel.ManOrdersGridColumnOrders.Count == gridView.Columns.Count)
-                {
-                    var columns = new GridViewColumn[gridView.Columns.Count];
-                    for (int index = 0; index < gridView.Columns.Count; index++)
-                    {
-                        columns[index] = gridView.Columns[index];
-                    }
-                    gridView.Columns.Clear();
-                    for (int index = 0; index < columns.Length; index++)
-                    {
-                        gridView.Columns.Add(columns[dataModel.ManOrdersGridColumnOrders[index]]);
-                    }
-                }
-                else if (dataModel.ManOrdersGridColumnOrders.Count < gridView.Columns.Count)
+                else if (dataModel.ManOrdersGridColumnOrders.Count <= gridView.Columns.Count)
                 {
                     for (int index = dataModel.ManOrdersGridColumnOrders.Count; index < gridView.Columns.Count; index++)
                     {
