@@ -131,10 +131,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonNcmr
                 // Unfreezes on both the success and the failure path, since this method has no
                 // finally block.
                 this.tempForm.Freeze(false);
+                Memory.ReleaseComObject(this.tempForm);
             }
             catch (Exception ex)
             {
                 this.tempForm.Freeze(false);
+                Memory.ReleaseComObject(this.tempForm);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
