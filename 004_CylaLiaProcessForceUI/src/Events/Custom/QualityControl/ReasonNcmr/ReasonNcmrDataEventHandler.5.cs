@@ -122,8 +122,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonNcmr
         {
             try
             {
-                // The form is not frozen or released here; OnFormDataUpdateAfter unfreezes it and
-                // the reference must stay valid until then.
+                // The form is not frozen here and is released here only when the update is cancelled;
+                // OnFormDataUpdateAfter unfreezes and releases it, so the reference must stay valid until then.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = API.Core.Factory.UdoFactoryClass.CreateDocument(ObjectTypes.thrReasonNCMRs);
                 (tempUdo as API.Core.UIUDOBean).LoadFromForm(tempForm);
@@ -131,12 +131,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonNcmr
                 if (!(tempUdo as API.Core.UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     base.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", new object[] { tempUdo.ErrorDescription }));
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
                 }
             }
             catch (Exception e)
             {
                 base.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", new object[] { e.Message }));
                 ExceptionHandler.RegisterError(e.Message, true, e);
+                if (tempForm != null)
+                {
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
         }
 
@@ -160,6 +167,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonNcmr
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", new object[] { e.Message });
                 ExceptionHandler.RegisterError(e.Message, true, e);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
