@@ -69,12 +69,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonNcmr
         [Log]
         public override void OnValidateAfter(String FormUID, ref PItemEvent itemEvent)
         {
-            Form form = itemEvent.CurrentForm;
-
             // ItemChanged filters out validations where the value did not change, so an unchanged
             // field does not trigger a reload.
             if (itemEvent.ItemChanged && validatingControls.Contains(itemEvent.ItemUID))
             {
+                Form form = itemEvent.CurrentForm;
+
                 IReasonNcmr reasonResources = UdoFactoryClass.CreateDocument("", ObjectTypes.Quality_ReasonNcmr);
 
                 try
@@ -136,9 +136,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonNcmr
                                 (rsnDoc as UIUDOBean).LoadToForm(form);
 
                                 // Filling a lookup in an existing record must flag the form as
-                                // modified so it can be saved. Add mode is left alone so the new
-                                // record is not switched to update.
-                                if (form.Mode != BoFormMode.fm_ADD_MODE)
+                                // modified so it can be saved. Add and find modes are left alone so
+                                // a new record or a search is not switched to update.
+                                if (form.Mode != BoFormMode.fm_ADD_MODE && form.Mode != BoFormMode.fm_FIND_MODE)
                                 {
                                     form.Mode = BoFormMode.fm_UPDATE_MODE;
                                 }
