@@ -121,6 +121,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.SamplingTable
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                     ExceptionHandler.RegisterError(ex.Message, true, ex);
                 }
+                finally
+                {
+                    Memory.ReleaseComObject(tempForm);
+                }
             }
             catch (Exception)
             {
