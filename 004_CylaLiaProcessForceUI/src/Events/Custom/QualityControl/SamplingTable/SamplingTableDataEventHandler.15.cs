@@ -105,6 +105,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.SamplingTable
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                     ExceptionHandler.RegisterError(ex.Message, showPopUp: true, e: ex);
                 }
+                finally
+                {
+                    Memory.ReleaseComObject(tempForm);
+                }
         }
 
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
