@@ -128,6 +128,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.SamplingTable
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                     ExceptionHandler.RegisterError(ex.Message, true, ex);
                 }
+                finally
+                {
+                    Memory.ReleaseComObject(tempForm);
+                }
             }
             catch (System.Exception)
             {
