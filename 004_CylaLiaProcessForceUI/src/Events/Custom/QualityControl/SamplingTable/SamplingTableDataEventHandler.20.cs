@@ -137,6 +137,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.SamplingTable
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 ExceptionHandler.RegisterError(e.Message, threadSecurity: true, exception: e);
             }
+            finally
+            {
+                if (tempForm != null)
+                    Memory.ReleaseComObject(tempForm);
+                tempForm = null;
+            }
 
 
         }
