@@ -109,6 +109,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.SamplingTable
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 ExceptionHandler.RegisterError(e.Message, true, e);
             }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
+            }
         }
 
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
