@@ -18,7 +18,7 @@ using CylaLia.ProcessForce.UI.Events.Custom.CommonForm;
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.SamplingTable
 {
     [EnableEvent("DORBEFEN_SamplingTbl")]
-    class SamplingTableDataEventHandler : ApplicationDataEvent
+    partial class SamplingTableDataEventHandler : ApplicationDataEvent
     {
         public SamplingTableDataEventHandler()
             : base()
