@@ -86,10 +86,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.SamplingTable
                 // The form is unfrozen on both the success and error paths, since this handler has
                 // no finally block.
                 tempForm.Freeze(false);
+                tempForm.ReleaseComObject();
             }
             catch (Exception ex)
             {
                 tempForm.Freeze(false);
+                tempForm.ReleaseComObject();
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
