@@ -81,6 +81,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.SamplingTable {
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 ExceptionHandler.RegisterError(e.Message, true, e);
+            } finally {
+                Memory.ReleaseComObject(tempForm);
             }
         }
 
