@@ -11,7 +11,7 @@ using SAPbouiCOM;
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
 {
     [EnableEvent("DORBEFEN_TestPrp")]
-    internal class TestPropertyContextMenuInitializer : ApplicationRightClickEvent
+    internal partial class TestPropertyContextMenuInitializer : ApplicationRightClickEvent
     {
         public TestPropertyContextMenuInitializer()
         {
