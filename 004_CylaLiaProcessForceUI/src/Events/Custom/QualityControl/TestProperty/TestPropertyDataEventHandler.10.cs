@@ -104,7 +104,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty {
                 tempForm = businessObjectInfo.CurrentForm;
                 // No finally block unfreezes the form here. It stays frozen until
                 // OnFormDataUpdateAfter calls Freeze(false), so the form is not redrawn between
-                // the two events.
+                // the two events. When the update is cancelled here, it is unfrozen here.
                 tempForm.Freeze(true);
 
                 tempUdo = (ITestProperty)UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_StdTestPrp);
@@ -112,9 +112,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty {
 
                 if (!((UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm)) {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ((IUDOBean)tempUdo).ErrorDescription));
+                    tempForm.Freeze(false);
                 }
             } catch (Exception e) {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
+                tempForm?.Freeze(false);
                 ExceptionHandler.RegisterError(e.Message, true, e);
             }
 
