@@ -85,20 +85,25 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
             try
             {
                 // The form and business object are kept in fields rather than locals because
-                // OnFormDataUpdateAfter reuses them. The form stays frozen until that handler
-                // unfreezes it, and it is not released here for the same reason.
+                // OnFormDataUpdateAfter reuses them. Unless the update is cancelled, the form stays
+                // frozen until that handler unfreezes it, and it is not released here for the same reason.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempForm.Freeze(true);
 
                 tempUdo = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.Document_DORBEFEN_OTSTP);
                 (tempUdo as API.Core.UIUDOBean).LoadFromForm(tempForm, true);
-                // A false result cancels the update. The form then stays frozen, because no
+                // A false result cancels the update. The form is unfrozen here, because no
                 // update-after event follows to unfreeze it.
                 if (!(tempUdo as API.Core.UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                {
                     this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    tempForm.Freeze(false);
+                }
             }
             catch (Exception e)
             {
+                if (tempForm != null)
+                    tempForm.Freeze(false);
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
                 ExceptionHandler.RegisterError(e.Message, true, e);
             }
@@ -122,6 +127,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 ExceptionHandler.RegisterError(e.Message, true, e);
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
