@@ -21,7 +21,7 @@ using PostSharp.Patterns.Diagnostics;
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
 {
     [EnableEvent("DORBEFEN_TestPrp")]
-    class TestPropertyDataEventHandler : ApplicationDataEvent
+    partial class TestPropertyDataEventHandler : ApplicationDataEvent
     {
         public TestPropertyDataEventHandler() : base() { }
 
@@ -97,7 +97,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
         {
             try
             {
-                // The form stays frozen after this handler returns. OnFormDataUpdateAfter
+                // When the update goes ahead, the form stays frozen after this handler returns. OnFormDataUpdateAfter
                 // unfreezes it and fills it from the same tempUdo, so both are kept in fields
                 // rather than locals. That is also why tempForm is not released here.
                 tempForm = businessObjectInfo.CurrentForm;
@@ -105,12 +105,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
                 tempUdo = (ITestProperty)UdoFactoryClass.CreateDocument("", ObjectTypes.TestProperty);
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    tempForm.Freeze(false);
+                }
             }
             catch (Exception ex)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+                tempForm.Freeze(false);
             }
         }
         [Log]
