@@ -106,7 +106,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
         /// <summary>
         /// Update is split across two events: the form stays frozen from here until
         /// OnFormDataUpdateAfter, and tempForm/tempUdo are fields shared with that handler. If
-        /// validation fails or throws, the freeze set here is not released in this method.
+        /// validation fails or throws, the freeze set here is released in this method.
         /// </summary>
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
@@ -119,11 +119,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    tempForm.Freeze(false);
                 }
             }
             catch (Exception ex)
             {
                 SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+                if (tempForm != null)
+                {
+                    tempForm.Freeze(false);
+                }
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
         }
