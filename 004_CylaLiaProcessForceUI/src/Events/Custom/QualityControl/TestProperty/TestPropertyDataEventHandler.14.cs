@@ -95,8 +95,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
             try
             {
                 // The form and business object are kept in fields so the matching update-after
-                // event can reuse them; the form is left frozen here and only unfrozen in
-                // OnFormDataUpdateAfter, so the two handlers must stay paired.
+                // event can reuse them; the form is left frozen here and unfrozen in
+                // OnFormDataUpdateAfter, unless the update is cancelled here, so the two handlers must stay paired.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempForm.Freeze(true);
 
@@ -108,11 +108,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
 
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
+                    tempForm.Freeze(false);
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
                 }
             }
             catch (Exception ex)
             {
+                tempForm?.Freeze(false);
                 SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
