@@ -97,10 +97,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
                 {
                     // The form and object are kept in fields rather than locals because the
                     // update-after handler reloads the same object into the same form; the form is
-                    // not released here for that reason.
+                    // not released here for that reason unless the update is cancelled.
                     tempForm = businessObjectInfo.CurrentForm;
-                    // The freeze set here stays on when this method returns and is lifted only in
-                    // the update-after handler, so the two handlers must run as a pair.
+                    // Unless the update is cancelled here, the freeze set here stays on when this
+                    // method returns and is lifted in the update-after handler.
                     tempForm.Freeze(true);
                     tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.TestPropertyDocument);
                     (tempUdo as UIUDOBean).LoadFromForm(tempForm);
@@ -108,11 +108,20 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
                     if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                     {
                         base.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                        tempForm.Freeze(false);
+                        Memory.ReleaseComObject(tempForm);
+                        tempForm = null;
                     }
                 }
                 catch (Exception ex)
                 {
                     base.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+                    if (tempForm != null)
+                    {
+                        tempForm.Freeze(false);
+                        Memory.ReleaseComObject(tempForm);
+                        tempForm = null;
+                    }
                     ExceptionHandler.RegisterError(ex.Message, true, ex);
                 }
             }
@@ -133,8 +142,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
                 try
                 {
                     (tempUdo as UIUDOBean).LoadToForm(tempForm);
-                    // Unfrozen on both the success and failure paths, since this is the only place
-                    // that releases the freeze taken before the update.
+                    // Unfrozen on both the success and failure paths, since this is where a
+                    // completed update releases the freeze taken before it.
                     tempForm.Freeze(false);
                 }
                 catch (Exception ex)
@@ -144,6 +153,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                     ExceptionHandler.RegisterError(ex.Message, true, ex);
                 }
+                finally { Memory.ReleaseComObject(tempForm); tempForm = null; }
             }
             catch (Exception error)
             {
