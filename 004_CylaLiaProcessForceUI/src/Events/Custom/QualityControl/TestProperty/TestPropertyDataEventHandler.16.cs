@@ -90,8 +90,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
             try
             {
                 // The form and business object are kept in fields because OnFormDataUpdateAfter
-                // reuses them. The form stays frozen here and is unfrozen only in
-                // OnFormDataUpdateAfter, so this method has no finally block.
+                // reuses them. The form stays frozen here and is unfrozen in OnFormDataUpdateAfter
+                // when the update goes ahead, so this method has no finally block.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempForm.Freeze(true);
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.TestProperty);
@@ -99,12 +99,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    tempForm.Freeze(false);
+                    Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (Exception ex)
             {
                 SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+                if (tempForm != null)
+                {
+                    tempForm.Freeze(false);
+                    Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                }
             }
         }
 
@@ -126,6 +133,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                Core.DI.Tools.Memory.ReleaseComObject(tempForm);
             }
         }
 
