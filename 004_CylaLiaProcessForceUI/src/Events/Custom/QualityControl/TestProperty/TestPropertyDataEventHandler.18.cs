@@ -119,7 +119,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
         /// <summary>
         /// Update spans two events: this method freezes tempForm and builds tempUdo in fields that
         /// OnFormDataUpdateAfter reads, so the form stays frozen until the After event runs. If
-        /// this method throws after the freeze, only the catch runs and the form is not unfrozen
+        /// this method cancels the update, the After event does not run and the form is unfrozen
         /// here.
         /// </summary>
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
@@ -136,20 +136,24 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
                 if ((tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm) == false)
                 {
                     base.SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    tempForm.Freeze(false);
                 }
             }
             catch (Exception Ex)
             {
                 base.SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", Ex.Message));
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(Ex.Message, true, Ex);
+                if (tempForm != null)
+                {
+                    tempForm.Freeze(false);
+                }
             }
 
         }
         /// <summary>
         /// Relies on tempForm and tempUdo set by OnFormDataUpdateBefore; if that event failed
         /// before assigning them, the calls here fail and the catch unfreezes tempForm only if it
-        /// was set. The form is unfrozen on both paths but never released, unlike the other
-        /// handlers.
+        /// was set. The form is unfrozen and released on both paths, like the other handlers.
         /// </summary>
         public override void OnFormDataUpdateAfter(ref PBusinessObjectInfo businessObjectInfo)
         {
@@ -157,10 +161,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
             {
                 (tempUdo as UIUDOBean).LoadToForm(tempForm);
                 tempForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
             }
             catch (Exception Ex)
             {
                 tempForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", Ex.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(Ex.Message, true, Ex);
             }
