@@ -90,7 +90,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
             {
                 // The form and bean go into class fields rather than locals because
                 // OnFormDataUpdateAfter reuses them; the form stays frozen until that handler
-                // unfreezes it, so it is neither unfrozen nor released here.
+                // unfreezes it, unless the update is cancelled here, and it is not released here.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempForm.Freeze(true);
                
@@ -99,12 +99,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    tempForm.Freeze(false);
                 }
 
             }
             catch (Exception ex)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+                if (tempForm != null)
+                {
+                    tempForm.Freeze(false);
+                }
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
 
