@@ -92,8 +92,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
             try
             {
                 // The update pair shares state through tempForm and tempUdo: the form is frozen
-                // here and unfrozen only in OnFormDataUpdateAfter, so the two handlers must run as
-                // a pair on the same instance.
+                // here and unfrozen in OnFormDataUpdateAfter, or here when the update is cancelled,
+                // so the two handlers must run as a pair on the same instance.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempForm.Freeze(true);
                 tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.TestProperty);
@@ -101,12 +101,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    tempForm.Freeze(false);
                 }
             }
             catch (Exception e)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
                 ExceptionHandler.RegisterError(e.Message, true, e);
+                if (tempForm != null)
+                {
+                    tempForm.Freeze(false);
+                }
             }
         }
 
