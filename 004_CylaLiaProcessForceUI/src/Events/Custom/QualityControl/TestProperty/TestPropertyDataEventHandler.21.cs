@@ -86,9 +86,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
             try
             {
                 tempForm = businessObjectInfo.CurrentForm;
-                // The freeze set here is not released in this method. It stays on until
-                // OnFormDataUpdateAfter unfreezes the same form, so the form stays frozen while
-                // the update runs.
+                // When validation passes, the freeze set here is not released in this method. It
+                // stays on until OnFormDataUpdateAfter unfreezes the same form, so the form stays
+                // frozen while the update runs.
                 tempForm.Freeze(true);
                 ITestProperty TestProperty = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.HmTestProp);
                 // The object and form are kept in fields so OnFormDataUpdateAfter can write the
@@ -98,12 +98,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
                 // A false result cancels the update through the bubble event. The object's error
                 // description becomes the user message.
                 if (!(TestProperty as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeUpdate(tempForm))
-                { SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", TestProperty.ErrorDescription)); }
+                {
+                    tempForm.Freeze(false);
+                    SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", TestProperty.ErrorDescription));
+                }
             }
             catch (Exception ex)
             {
                 // Any exception also cancels the update, so a record that failed validation is
                 // never saved.
+                if (tempForm != null)
+                    tempForm.Freeze(false);
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
