@@ -96,18 +96,24 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
             {
                 this.tempForm = businessObjectInfo.CurrentForm;
                 // The form stays frozen on purpose until OnFormDataUpdateAfter unfreezes it; if
-                // the update is cancelled here, the after-event may not run to do so.
+                // the update is cancelled here, it is unfrozen at once because the after-event
+                // may not run to do so.
                 this.tempForm.Freeze(true);
                 tempUdo = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.TestProperty);
                 (tempUdo as API.Core.UIUDOBean).LoadFromForm(this.tempForm, true);
                 if (!(tempUdo as API.Core.UIUDOBean).LoadToFormBeforeUpdate(this.tempForm))
                 {
                     base.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    this.tempForm.Freeze(false);
                 }
             }
             catch (Exception ex)
             {
                 base.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+                if (this.tempForm != null)
+                {
+                    this.tempForm.Freeze(false);
+                }
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
         }
