@@ -116,18 +116,22 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
                 // tempForm and tempUdo are fields shared with OnFormDataUpdateAfter, which reuses
                 // them, so the update events must run in before/after order on one form at a time.
                 tempForm = businessObjectInfo.CurrentForm;
-                // The form stays frozen after this handler returns; only OnFormDataUpdateAfter
-                // unfreezes it, so a failed update that never reaches the after event leaves the
-                // form frozen.
+                // The form stays frozen after this handler returns when validation passes, and
+                // OnFormDataUpdateAfter unfreezes it; a cancelled update unfreezes it here.
                 tempForm.Freeze(true);
                 tempUdo = (ITestProperty)UdoFactoryClass.CreateDocument("", ObjectTypes.ObjTestProperty);
                 ((UIUDOBean)tempUdo).LoadFromForm(tempForm, true);
                 if (((UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm) == false)
+                {
+                    tempForm.Freeze(false);
                     SetBubbleEvent(false,
                         Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ((IUDOBean)tempUdo).ErrorDescription));
+                }
             }
             catch (Exception e)
             {
+                if (tempForm != null)
+                    tempForm.Freeze(false);
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
                 ExceptionHandler.RegisterError(e.Message, true, e);
             }
