@@ -92,11 +92,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
                 (tempUdo as API.Core.UIUDOBean).LoadFromForm(tempForm, true);
                 if (!(tempUdo as API.Core.UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
+                    tempForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
                 }
             }
             catch (Exception ex)
             {
+                if (tempForm != null) tempForm.Freeze(false);
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
@@ -123,6 +125,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
+            finally { Memory.ReleaseComObject(tempForm); tempForm = null; }
         }      
 
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
