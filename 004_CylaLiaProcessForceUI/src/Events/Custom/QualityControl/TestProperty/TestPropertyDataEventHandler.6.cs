@@ -109,27 +109,35 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
             }
         }
         /// <summary>
-        /// The form is frozen here and stays frozen until the matching update-after handler thaws
-        /// it; tempForm and tempUdo carry state between the two events, so they must not be
+        /// The form is frozen here and, unless the update is cancelled, stays frozen until the matching
+        /// update-after handler thaws it; tempForm and tempUdo carry state between the two events, so they must not be
         /// released or reset in between.
         /// </summary>
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
             try
             {
+                bool frozen = false;
                 try
                 {
                     tempForm = businessObjectInfo.CurrentForm;
                     tempForm.Freeze(true);
+                    frozen = true;
                     tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.TestProperty);
 
                     (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
 
                     if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                    {
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                        frozen = false;
+                        tempForm.Freeze(false);
+                    }
                 }
                 catch (Exception e)
                 {
+                    if (frozen)
+                        tempForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
                     Core.Exceptions.ExceptionHandler.RegisterError(e.Message, true, e);
                 }
