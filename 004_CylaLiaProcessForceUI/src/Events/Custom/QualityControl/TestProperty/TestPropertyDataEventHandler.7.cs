@@ -111,12 +111,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    tempForm.Freeze(false);
                 }
 
             }
             catch (System.Exception ex)
             {
                 this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+                if (tempForm != null)
+                    tempForm.Freeze(false);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, ex: ex);
             }
         }
@@ -137,6 +140,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
                 tempForm.Freeze(false);
                 CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, ex: ex);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
