@@ -124,8 +124,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
             try
             {
                 // Update-before and update-after share tempForm and tempUdo as fields of this
-                // partial class. Both are set here, and update-after reads them. The form stays
-                // frozen until update-after unfreezes it, so the form is not released here.
+                // partial class. Both are set here, and update-after reads them. When the update goes
+                // ahead, the form stays frozen until update-after unfreezes it, so the form is not
+                // released here.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempForm.Freeze(true);
                 tempUdo = (ITestProperty)UdoFactoryClass.CreateDocument("", ObjectTypes.ProcessForce_TestProperty);
@@ -133,12 +134,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
                 if (!((UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
                 {
                     this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ((IUDOBean)tempUdo).ErrorDescription));
+                    tempForm.Freeze(false);
                 }
             }
             catch (Exception e)
             {
                 this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
                 ExceptionHandler.RegisterError(e.Message, true, e);
+                if (tempForm != null)
+                    tempForm.Freeze(false);
             }
         }
 
