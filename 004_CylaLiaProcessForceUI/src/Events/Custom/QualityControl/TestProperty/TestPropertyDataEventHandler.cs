@@ -84,18 +84,24 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
             try
             {
                 // The form and document are kept in fields so the matching update-after handler
-                // can reuse them; the freeze set here is lifted there, not in a finally block.
+                // can reuse them; the freeze set here is lifted there, or here when the update is
+                // cancelled, not in a finally block.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempForm.Freeze(true);
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.PF_CS_TESTPROPERTY);
                 ((UIUDOBean)tempUdo).LoadFromForm(tempForm, true);
                 if (!((UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
+                {
                     base.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    tempForm.Freeze(false);
+                }
             }
             catch (Exception e1)
             {
                 base.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e1.Message));
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(e1.Message, true, e1);
+                if (tempForm != null)
+                    tempForm.Freeze(false);
             }
         }
 
@@ -116,11 +122,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
             }
             catch (Exception ee)
             {
-                // The form is also unfrozen on failure, since no finally block exists here and a
-                // frozen form would stay unresponsive.
+                // The form is also unfrozen on failure, since a frozen form would stay
+                // unresponsive.
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ee.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ee.Message, true, ee);
+            }
+            finally
+            {
+                Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
