@@ -171,6 +171,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
                     Memory.ReleaseComObject(SAPForm);
                 }
             }
+            else
+            {
+                Memory.ReleaseComObject(SAPForm);
+            }
 
         }
 
