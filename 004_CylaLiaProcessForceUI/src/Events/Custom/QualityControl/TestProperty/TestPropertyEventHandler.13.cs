@@ -174,6 +174,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
                         Core.DI.Tools.Memory.ReleaseComObject(form);
                     }
                 }
+                else
+                {
+                    Core.DI.Tools.Memory.ReleaseComObject(form);
+                }
             }
             catch 
             {
