@@ -185,6 +185,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
                         Memory.ReleaseComObject(form);
                     }
                 }
+                else
+                {
+                    Memory.ReleaseComObject(form);
+                }
 
             }
             catch (Exception ex)
