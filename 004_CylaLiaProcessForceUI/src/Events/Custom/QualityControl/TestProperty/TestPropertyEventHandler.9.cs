@@ -147,15 +147,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
                     finally
                     {
                         currentForm.Freeze(false);
-                        // The form is released only on the refresh path; when no refresh happens
-                        // it is not released here.
-                        Memory.ReleaseComObject(currentForm);
                     }
                 }
             }
             catch (Exception)
             {
                 throw;
+            }
+            finally
+            {
+                // The form is released whether or not a refresh happens.
+                Memory.ReleaseComObject(currentForm);
             }
         }
 
