@@ -128,8 +128,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
         public override void OnValidateAfter(string FormUID, ref PItemEvent itemEvent)
         {
             SAPbouiCOM.Form FormObject = null;
-            // This form is read before the change check, but it is released only inside the branch
-            // that runs.
+            // This form is read before the change check and is released on either path.
             FormObject = itemEvent.CurrentForm;
 
             // Only an actual change in one of the listed controls triggers the round trip, so
@@ -155,6 +154,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
                     FormObject.Freeze(false);
                     Memory.ReleaseComObject(FormObject);
                 }
+            }
+            else
+            {
+                Memory.ReleaseComObject(FormObject);
             }
         }
 
