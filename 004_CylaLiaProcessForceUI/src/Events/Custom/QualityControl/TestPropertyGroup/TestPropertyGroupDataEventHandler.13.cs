@@ -12,7 +12,7 @@ using CylaLia.Core.UI.Tools;
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestPropertyGroup
 {
     [EnableEvent("DORBEFEN_TestPrpGrp")]
-    class TestPropertyGroupDataEventHandler : ApplicationDataEvent
+    partial class TestPropertyGroupDataEventHandler : ApplicationDataEvent
     {
         ITestPropertyGroup tempUdo = null;
         SAPbouiCOM.Form tempForm = null;
