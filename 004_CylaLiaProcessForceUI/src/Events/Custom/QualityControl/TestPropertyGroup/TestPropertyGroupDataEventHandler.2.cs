@@ -16,7 +16,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestPropertyGroup
     /// from the form.
     /// </summary>
     [EnableEvent("DORBEFEN_TestPrpGrp")]
-    class TestPropertyGroupDataEventHandler : ApplicationDataEvent
+    partial class TestPropertyGroupDataEventHandler : ApplicationDataEvent
     {
         #region ApplicationEvent Handling
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
