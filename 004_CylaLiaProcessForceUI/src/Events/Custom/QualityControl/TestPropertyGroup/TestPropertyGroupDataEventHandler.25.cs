@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestPropertyGroup
     /// through a document loaded from the form.
     /// </summary>
     [EnableEvent("DORBEFEN_TestPrpGrp")]
-    class TestPropertyGroupDataEventHandler : ApplicationDataEvent
+    partial class TestPropertyGroupDataEventHandler : ApplicationDataEvent
     {
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
