@@ -22,7 +22,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestPropertyGroup
             try
             {
                 tempForm.Freeze(true);
-                ITestPropertyGroup tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.QualityControlProc);
+                ITestPropertyGroup tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.QualityControlTestPropertyGroup);
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                 // When the check fails, the add is cancelled and the document's own error text
                 // goes into the translated message.
@@ -57,7 +57,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestPropertyGroup
                 // Stored in members, not locals, because OnFormDataUpdateAfter reuses this form
                 // and document, so this handler must run first for each update.
                 tempForm = businessObjectInfo.CurrentForm;
-                tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.QualityControlProc);
+                tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.QualityControlTestPropertyGroup);
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
@@ -95,7 +95,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestPropertyGroup
             {
                 tempForm.Freeze(true);
 
-                ITestPropertyGroup tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.QualityControlProc);
+                ITestPropertyGroup tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.QualityControlTestPropertyGroup);
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                 // A group that fails CanDelete blocks the delete with a fixed message instead of
                 // the document's error text.
@@ -123,7 +123,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestPropertyGroup
             try
             {
                 tempForm.Freeze(true);
-                ITestPropertyGroup tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.QualityControlProc);
+                ITestPropertyGroup tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.QualityControlTestPropertyGroup);
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                 (tempUdo as UIUDOBean).LoadToFormAfterLoad(tempForm);
 
