@@ -14,7 +14,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestPropertyGroup
     /// Subscribes this handler to data events of this form type.
     /// </summary>
     [EnableEvent("DORBEFEN_TestPrpGrp")]
-    internal class TestPropertyGroupDataEventHandler : ApplicationDataEvent
+    internal partial class TestPropertyGroupDataEventHandler : ApplicationDataEvent
     {
         public TestPropertyGroupDataEventHandler() : base() { }
 
