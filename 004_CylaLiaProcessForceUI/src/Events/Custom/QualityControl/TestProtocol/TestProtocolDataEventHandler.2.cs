@@ -189,6 +189,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
             finally
             {
                 currentForm.Freeze(false);
+                Memory.ReleaseComObject(currentForm);
             }
         }
 
