@@ -179,8 +179,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
-            // The form is taken again from businessObjectInfo and, unlike the other handlers, is
-            // not released here.
+            // The form is taken again from businessObjectInfo and, like the stored form, is
+            // released once this handler is done with it.
             form = businessObjectInfo.CurrentForm;
             try
             {
@@ -208,6 +208,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
             finally
             {
                 form.Freeze(false);
+                Memory.ReleaseComObject(form);
+                Memory.ReleaseComObject(tempForm);
             }
         }
 
