@@ -174,7 +174,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
-            // CurrentForm is read again here, and this reference is never released.
+            // CurrentForm is read again here, and this reference is released in the finally block.
             var form = businessObjectInfo.CurrentForm;
 
             try
@@ -202,6 +202,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
             finally
             {
                 form.Freeze(false);
+                Memory.ReleaseComObject(form);
             }
         }
 
