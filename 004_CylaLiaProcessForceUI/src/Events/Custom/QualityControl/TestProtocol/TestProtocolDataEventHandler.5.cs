@@ -188,8 +188,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
 
                     // Item throws when the user data source does not exist yet, so the catch
                     // creates it as a short number of size 5 and sets the same value.
-                    try { oForm.DataSources.UserDataSources.Item("Load").Value = "8"; }
-                    catch { oForm.DataSources.UserDataSources.Add("Load", BoDataType.dt_SHORT_NUMBER, 5).Value = "8"; }
+                    var dataSources = oForm.DataSources;
+                    var userDataSources = dataSources.UserDataSources;
+                    UserDataSource loadDs;
+                    try { loadDs = userDataSources.Item("Load"); }
+                    catch { loadDs = userDataSources.Add("Load", BoDataType.dt_SHORT_NUMBER, 5); }
+                    loadDs.Value = "8";
+                    Memory.ReleaseComObject(loadDs);
+                    Memory.ReleaseComObject(userDataSources);
+                    Memory.ReleaseComObject(dataSources);
                 }
                 TestProtocolForm.SetControlsEnabled(oForm);
 
@@ -197,6 +204,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
             finally
             {
                 oForm.Freeze(false);
+                Memory.ReleaseComObject(oForm);
+                Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
