@@ -101,6 +101,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                 try
                 {
                     form.Freeze(true);
+                    // A failed add keeps the unsaved record on the form, with its lookup values.
+                    if (!businessObjectInfo.ActionSuccess)
+                        return;
 
                     TestProtocolForm.SetControlsEnabled(form);
 
@@ -224,18 +227,25 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                     {
                         form.Mode = BoFormMode.fm_OK_MODE;
 
+                        SAPbouiCOM.DataSource dataSource = form.DataSources;
+                        SAPbouiCOM.UserDataSources dataSources = dataSource.UserDataSources;
                         try
                         {
                             // Item throws when the "Load" user data source does not exist yet. The
                             // catch then creates it and sets the same value.
-                            form.DataSources.UserDataSources.Item("Load").Value = "7";
+                            dataSources.Item("Load").Value = "7";
                         }
                         catch
                         {
                             // Created as a short number of size 5 so the value set on the next
                             // line fits.
-                            form.DataSources.UserDataSources.Add("Load", BoDataType.dt_SHORT_NUMBER, 5);
-                            form.DataSources.UserDataSources.Item("Load").Value = "7";
+                            dataSources.Add("Load", BoDataType.dt_SHORT_NUMBER, 5);
+                            dataSources.Item("Load").Value = "7";
+                        }
+                        finally
+                        {
+                            Memory.ReleaseComObject(dataSources);
+                            Memory.ReleaseComObject(dataSource);
                         }
                     }
 
@@ -244,6 +254,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                 finally
                 {
                     form.Freeze(false);
+                    Memory.ReleaseComObject(form);
+                    Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (Exception ex)
