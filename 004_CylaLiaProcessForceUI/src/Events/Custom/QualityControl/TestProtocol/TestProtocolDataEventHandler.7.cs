@@ -197,14 +197,24 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                         // The "Load" user data source may not exist yet; reading it throws in that
                         // case, and the catch creates it as a short number of size 5 before
                         // writing the same value.
+                        SAPbouiCOM.DataSource ds = form.DataSources;
+                        SAPbouiCOM.UserDataSources uDs = ds.UserDataSources;
                         try
                         {
-                            form.DataSources.UserDataSources.Item("Load").Value = "8";
+                            try
+                            {
+                                uDs.Item("Load").Value = "8";
+                            }
+                            catch
+                            {
+                                uDs.Add("Load", SAPbouiCOM.BoDataType.dt_SHORT_NUMBER, 5);
+                                uDs.Item("Load").Value = "8";
+                            }
                         }
-                        catch
+                        finally
                         {
-                            form.DataSources.UserDataSources.Add("Load", SAPbouiCOM.BoDataType.dt_SHORT_NUMBER, 5);
-                            form.DataSources.UserDataSources.Item("Load").Value = "8";
+                            Memory.ReleaseComObject(uDs);
+                            Memory.ReleaseComObject(ds);
                         }
                     }
                     TestProtocolForm.SetControlsEnabled(form);
@@ -212,6 +222,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                 finally
                 {
                     form.Freeze(false);
+                    Memory.ReleaseComObject(form);
                 }
             }
             catch
