@@ -106,6 +106,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
             try
             {
                 form.Freeze(true);
+                if (!businessObjectInfo.ActionSuccess)
+                {
+                    return;
+                }
                 TestProtocolForm.SetControlsEnabled(form);
 
                 qualityGroupForm.ValueEx = "";
@@ -191,8 +195,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                 ExceptionHandler.RegisterError(er.Message, true, er);
             }
 
-            // This is a second reference to the current form and it is frozen separately. Unlike
-            // the other handlers it is never passed to Memory.ReleaseComObject.
+            // This is a second reference to the current form and it is frozen separately. Like
+            // the other handlers it is passed to Memory.ReleaseComObject at the end.
             formForUpdate = businessObjectInfo.CurrentForm;
             try
             {
@@ -224,6 +228,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
             finally
             {
                 formForUpdate.Freeze(false);
+                Memory.ReleaseComObject(formForUpdate);
             }
             
         }
