@@ -173,25 +173,42 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                     // Only a successful update returns the form to OK mode; after a failed one the
                     // mode is left unchanged.
                     form.Mode = SAPbouiCOM.BoFormMode.fm_OK_MODE;
+                    var dataSources = form.DataSources;
+                    var userDataSources = dataSources.UserDataSources;
+                    SAPbouiCOM.UserDataSource loadDs = null;
                     try
                     {
-                        // The "Load" user data source may not exist yet on this form; the catch
-                        // creates it as a short number of size 5 and then sets the same value.
-                        form.DataSources.UserDataSources.Item("Load").Value = "8";
+                        try
+                        {
+                            // The "Load" user data source may not exist yet on this form; the catch
+                            // creates it as a short number of size 5 and then sets the same value.
+                            loadDs = userDataSources.Item("Load");
+                            loadDs.Value = "8";
+                        }
+                        catch
+                        {
+                            loadDs = userDataSources.Add("Load", SAPbouiCOM.BoDataType.dt_SHORT_NUMBER, 5);
+                            loadDs.Value = "8";
+                        }
                     }
-                    catch
+                    finally
                     {
-                        form.DataSources.UserDataSources.Add("Load", SAPbouiCOM.BoDataType.dt_SHORT_NUMBER, 5);
-                        form.DataSources.UserDataSources.Item("Load").Value = "8";
+                        if (loadDs != null)
+                        {
+                            Memory.ReleaseComObject(loadDs);
+                        }
+                        Memory.ReleaseComObject(userDataSources);
+                        Memory.ReleaseComObject(dataSources);
                     }
                 }
                 TestProtocolForm.SetControlsEnabled(form);
             }
             finally
             {
-                // There is no ReleaseComObject here, unlike the other handlers; the form is still
-                // referenced through tempForm.
+                // Both the event's form and the form kept from the before event are released here.
                 form.Freeze(false);
+                Memory.ReleaseComObject(form);
+                Memory.ReleaseComObject(tempForm);
             }
         }
 
