@@ -190,6 +190,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
             finally
             {
                 form.Freeze(false);
+                Memory.ReleaseComObject(form);
+                Memory.ReleaseComObject(tempForm);
             }
         }
 
