@@ -131,11 +131,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
 								{
 									temp.Attachments.DelRowAtPos(selectedRow2 - 1);
 									((UIUDOBean) temp).LoadToForm(form);
+									// A saved document is marked as changed after a deletion.
+									if (form.Mode == BoFormMode.fm_OK_MODE)
+										form.Mode = BoFormMode.fm_UPDATE_MODE;
 								}
 							}
-							// Set even when nothing was deleted, so the form is always marked as
-							// changed after this button.
-							form.Mode = BoFormMode.fm_UPDATE_MODE;
 						}
 						finally
 						{
@@ -237,6 +237,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
 						ITestProtocol testProtocol = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.oTestProtocol);
 						((UIUDOBean) testProtocol).LoadFromForm(form);
 						// Row is 1-based, the attachment line 0-based.
+						if (itemEvent.Row < 1 || itemEvent.Row > testProtocol.Attachments.Count)
+							return;
 						testProtocol.Attachments.SetCurrentLine(itemEvent.Row - 1);
 
 
