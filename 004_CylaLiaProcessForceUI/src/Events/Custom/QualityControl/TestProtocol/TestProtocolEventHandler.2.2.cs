@@ -256,6 +256,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                         Form revisionForm = itemEvent.CurrentForm;
                         var document = UdoFactoryClass.CreateDocument(DocumentType.TestProtocol) as ITestProtocol;
                         (document as UIUDOBean).LoadFromForm(revisionForm);
+                        Memory.ReleaseComObject(revisionForm);
                         // The selector reads these static settings when it loads. They must all be
                         // set before LoadForm, and each call replaces them.
                         CylaLia.ProcessForce.UI.Forms.Custom.DataSelector.DataSelectorForm.FormUid = FormUID;
