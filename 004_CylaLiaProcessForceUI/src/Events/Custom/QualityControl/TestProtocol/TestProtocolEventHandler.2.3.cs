@@ -8,7 +8,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
 {
     [EnableEvent("DORBEFEN_TestPrcl")]
 
-    class TestProtocolEventHandler : ApplicationItemEvent
+    partial class TestProtocolEventHandler : ApplicationItemEvent
     {
         public override void OnFormResizeAfter(string FormUID, ref PItemEvent itemEvent)
         {
