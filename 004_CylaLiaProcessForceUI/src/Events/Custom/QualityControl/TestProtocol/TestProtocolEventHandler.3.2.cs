@@ -301,7 +301,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                                             var tmpPath = transaction.Attachments.U_FullPath;
                                             transaction.Attachments.U_FullPath = "";
                                             transaction.Attachments.U_FullPath = tmpPath;
-                                            form.Mode = BoFormMode.fm_UPDATE_MODE;
+                                            if (form.Mode == BoFormMode.fm_OK_MODE)
+                                            {
+                                                form.Mode = BoFormMode.fm_UPDATE_MODE;
+                                            }
                                         }
                                     }
                                     else
@@ -468,6 +471,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                 // This runs whether or not a message was raised. Derived acceptance or rejection
                 // numbers and clamped values are written back either way.
                 transaction.MapDataToForm(form);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
             }
         }
     }
