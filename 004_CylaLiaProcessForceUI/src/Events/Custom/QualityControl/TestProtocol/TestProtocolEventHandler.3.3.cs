@@ -218,11 +218,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                         // The update date is not read from the selection. It is queried from
                         // @DORBEFEN_OTPR by the property code just assigned, and the same 1899 and
                         // 10-character rules apply.
-                        string date1 = QueryManager.ExecuteSimpleQuery<DateTime>("", "@DORBEFEN_OTPR", "UpdateDate", "U_TestPrpCode", header.Properties.U_PrpCode).ToString();
+                        string date1 = QueryManager.ExecuteSimpleQuery<DateTime>("", "@DORBEFEN_OTPR", "UpdateDate", "U_TestPrpCode", header.Properties.U_PrpCode).ToShortDateString();
 
                         if (!String.IsNullOrEmpty(date1) && !date1.Contains("1899"))
                         {
-                            header.Properties.DS_UpdateDate = date1.Substring(0, 10);
+                            header.Properties.DS_UpdateDate = date1.Substring(0, Math.Min(10, date1.Length));
                         }
 
                         (header as UIUDOBean).LoadToForm(form);
