@@ -124,6 +124,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                 Memory.ReleaseComObject(b1);
                 Memory.ReleaseComObject(Reg);
                 Memory.ReleaseComObject(items);
+                Memory.ReleaseComObject(form);
             }
         }
     }
