@@ -29,7 +29,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
             {
                 // Acts only while a picker session is open and the form is a test protocol;
                 // otherwise the form handle is still released below.
-                if (!string.IsNullOrEmpty(DataSelectorHolder.FormUid) && ConnectionHolder.Application.Forms.Item(FormUid).TypeEx == "DORBEFEN_TestPrcl")
+                if (!string.IsNullOrEmpty(DataSelectorHolder.FormUid) && form.TypeEx == "DORBEFEN_TestPrcl")
                 {
                     try
                     {
