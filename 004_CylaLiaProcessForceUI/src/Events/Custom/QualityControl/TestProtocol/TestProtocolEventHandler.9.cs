@@ -15,7 +15,7 @@ using COMObject = CylaLia.Core.DI.Tools.Memory;
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
 {
     [EnableEvent("DORBEFEN_TestPrcl")]
-    internal class TestProtocolEventHandler : ApplicationItemEvent
+    internal partial class TestProtocolEventHandler : ApplicationItemEvent
     {
         public override void OnValidateAfter(string FormUID, ref PItemEvent itemEvent)
         {
@@ -137,6 +137,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                 COMObject.ReleaseComObject(element1Left);
                 COMObject.ReleaseComObject(remarksField);
                 COMObject.ReleaseComObject(items);
+                COMObject.ReleaseComObject(sapForm);
             }
         }
     }
