@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolGroup
     /// Registers this handler for the form type it also checks in HandleEvent.
     /// </summary>
     [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_TestPrclGrp")]
-    internal class TestProtocolGroupDataEventHandler : CylaLia.Core.UI.Events.ApplicationDataEvent
+    internal partial class TestProtocolGroupDataEventHandler : CylaLia.Core.UI.Events.ApplicationDataEvent
     {
         public TestProtocolGroupDataEventHandler()
         { }
