@@ -7,7 +7,7 @@ using System;
 namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolGroup
 {
     [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_TestPrclGrp")]
-    class TestProtocolGroupDataEventHandler : CylaLia.Core.UI.Events.ApplicationDataEvent
+    partial class TestProtocolGroupDataEventHandler : CylaLia.Core.UI.Events.ApplicationDataEvent
     {
         public override void OnFormDataAddBefore(ref CylaLia.Core.UI.Events.PBusinessObjectInfo businessObjectInfo)
         {
