@@ -16,7 +16,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolGroup
     [EnableEvent("DORBEFEN_TestPrclGrp")]
     internal partial class TestProtocolGroupDataEventHandler : ApplicationDataEvent
     {
-        public TestProtocolGroupDataEventHandler() { }
         /// <summary>
         /// FORM_DATA_ADD - BEFORE ACTION 
         /// </summary>
