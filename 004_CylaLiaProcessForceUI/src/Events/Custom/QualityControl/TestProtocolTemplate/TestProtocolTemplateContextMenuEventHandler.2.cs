@@ -85,6 +85,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
                 
             }
