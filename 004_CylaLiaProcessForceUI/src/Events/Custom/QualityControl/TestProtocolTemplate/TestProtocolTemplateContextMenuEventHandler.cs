@@ -75,8 +75,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                 }
                 else if (menuEvent.MenuUID == "_duplicate")
                 {
-                    // Any exception raised while duplicating stops here and does not reach the
-                    // outer handler.
+                    // Any exception raised while duplicating is passed on to the outer handler.
                     try
                     {
                         // The form is duplicated first so that the bean loaded next reads the
@@ -85,16 +84,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                         ITestProtocolTemplate testProtocolTemplate = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.oTestProtocolTemplate) as ITestProtocolTemplate;
                         (testProtocolTemplate as UIUDOBean).LoadFromForm(menuEvent.CurrentForm);
                         // Codes of 19 characters or fewer get an underscore appended ("ABC"
-                        // becomes "ABC_"). Longer codes have their last character replaced by the
-                        // underscore, so a 20-character code stays 20 characters long.
+                        // becomes "ABC_"). Longer codes have their last non-underscore character replaced
+                        // by an underscore, so a 20-character code stays 20 characters long.
                         if (testProtocolTemplate.U_TemplateCode.Length <= 19)
                             testProtocolTemplate.U_TemplateCode = string.Format("{0}{1}", testProtocolTemplate.U_TemplateCode, "_");
                         else
-                            testProtocolTemplate.U_TemplateCode = string.Format("{0}{1}", testProtocolTemplate.U_TemplateCode.Substring(0, testProtocolTemplate.U_TemplateCode.Length - 1), "_");
+                        {
+                            int lastIndex = testProtocolTemplate.U_TemplateCode.TrimEnd('_').Length - 1;
+                            if (lastIndex >= 0)
+                                testProtocolTemplate.U_TemplateCode = string.Format("{0}{1}{2}", testProtocolTemplate.U_TemplateCode.Substring(0, lastIndex), "_", testProtocolTemplate.U_TemplateCode.Substring(lastIndex + 1));
+                        }
                         (testProtocolTemplate as UIUDOBean).LoadToForm(menuEvent.CurrentForm);
                     }
                     catch (Exception)
                     {
+                        throw;
                     }
                 }
                 if (menuEvent.MenuUID == "1281"
