@@ -62,8 +62,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                 tempForm.Freeze(true);
                 // Clears the helper user data sources after a successful add. They are not part of
                 // the saved template, and errors here are deliberately ignored.
-                oUserDataSourceT.ValueEx = "";
-                oUserDataSourceU.ValueEx = "";
+                if (businessObjectInfo.ActionSuccess)
+                {
+                    oUserDataSourceT.ValueEx = "";
+                    oUserDataSourceU.ValueEx = "";
+                }
             }
             catch {}
             finally
