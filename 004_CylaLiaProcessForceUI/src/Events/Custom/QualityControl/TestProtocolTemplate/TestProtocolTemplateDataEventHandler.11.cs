@@ -144,6 +144,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                     ExceptionHandler.RegisterError(e.Message, true, e);
                 }
 
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+
                 Form form = businessObjectInfo.CurrentForm;
                 try
                 {
@@ -173,6 +175,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                 finally
                 {
                     form.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
                 }
             }
             catch
