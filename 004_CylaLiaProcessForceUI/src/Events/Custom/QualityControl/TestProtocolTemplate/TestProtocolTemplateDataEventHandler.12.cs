@@ -159,6 +159,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
             finally
             {
                 currentForm.Freeze(false);
+                Memory.ReleaseComObject(currentForm);
+                Memory.ReleaseComObject(tempForm);
             }
         }
 
