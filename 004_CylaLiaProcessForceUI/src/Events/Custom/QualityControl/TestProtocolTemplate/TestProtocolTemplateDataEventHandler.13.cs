@@ -159,6 +159,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
             {
                 ///Redraw
                 theForm.Freeze(false);
+                Memory.ReleaseComObject(theForm);
+                if (tempForm != null)
+                    Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
