@@ -124,6 +124,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
+            finally
+            {
+                Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
+                tempUdo = null;
+            }
             form = businessObjectInfo.CurrentForm;
             try
             {
@@ -150,6 +156,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
             finally
             {
                 form.Freeze(false);
+                Core.DI.Tools.Memory.ReleaseComObject(form);
             }
         }
 
