@@ -63,8 +63,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                 form.Freeze(true);
                 // The helper fields are cleared after a successful add so the next entry starts
                 // empty; errors here are ignored on purpose.
-                template.ValueEx = "";
-                usedTemplate.ValueEx = "";
+                if (businessObjectInfo.ActionSuccess)
+                {
+                    template.ValueEx = "";
+                    usedTemplate.ValueEx = "";
+                }
             }
             catch
             {
@@ -129,22 +132,35 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                 if (businessObjectInfo.ActionSuccess)
                 {
                     form.Mode = BoFormMode.fm_OK_MODE;                         
+                    SAPbouiCOM.DataSource dataSource = form.DataSources;
+                    SAPbouiCOM.UserDataSources userDataSources = dataSource.UserDataSources;
                     try
                     {
                         // The "Load" data source may not exist yet; if reading it throws, it is
                         // created as a short number and then set to "1".
-                        form.DataSources.UserDataSources.Item("Load").Value = "1";                        
+                        userDataSources.Item("Load").Value = "1";                        
                     }
                     catch
                     {
-                        form.DataSources.UserDataSources.Add("Load", SAPbouiCOM.BoDataType.dt_SHORT_NUMBER, 5);
-                        form.DataSources.UserDataSources.Item("Load").Value = "1";                        
+                        userDataSources.Add("Load", SAPbouiCOM.BoDataType.dt_SHORT_NUMBER, 5);
+                        userDataSources.Item("Load").Value = "1";                        
+                    }
+                    finally
+                    {
+                        Memory.ReleaseComObject(userDataSources);
+                        Memory.ReleaseComObject(dataSource);
                     }
                 }                
             }
             finally
             {
                 form.Freeze(false);
+                Memory.ReleaseComObject(form);
+                if (tempForm != null)
+                {
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
         }
 
