@@ -137,6 +137,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                     ExceptionHandler.RegisterError(ex.Message, true, ex);
                 }
+                finally
+                {
+                    Memory.ReleaseComObject(tempForm);
+                }
                 // A second reference to the current form is read from the event, separate from the
                 // tempForm field.
                 var Businessform = businessObjectInfo.CurrentForm;
@@ -163,6 +167,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                 finally
                 {
                     Businessform.Freeze(false);
+                    Memory.ReleaseComObject(Businessform);
                 }
             }
             catch (System.Exception)
