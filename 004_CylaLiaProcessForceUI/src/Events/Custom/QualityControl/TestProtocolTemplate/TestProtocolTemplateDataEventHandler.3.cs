@@ -106,20 +106,29 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                 if (businessObjectInfo.ActionSuccess == true)
                 {
                     form.Mode = BoFormMode.fm_OK_MODE;
+                    DataSource dataSource = form.DataSources;
+                    UserDataSources userDataSources = dataSource.UserDataSources;
                     try
                     {
                         // Item throws when the "Load" data source is missing, and the catch then
                         // creates it as a short number before setting it.
-                        form.DataSources.UserDataSources.Item("Load").Value = "1";
+                        userDataSources.Item("Load").Value = "1";
                     }
                     catch
                     {
-                        form.DataSources.UserDataSources.Add("Load", BoDataType.dt_SHORT_NUMBER, 5);
-                        form.DataSources.UserDataSources.Item("Load").Value = "1";
+                        userDataSources.Add("Load", BoDataType.dt_SHORT_NUMBER, 5);
+                        userDataSources.Item("Load").Value = "1";
+                    }
+                    finally
+                    {
+                        Memory.ReleaseComObject(userDataSources);
+                        Memory.ReleaseComObject(dataSource);
                     }
                 }
             } finally {
                 form.Freeze(false);
+                Memory.ReleaseComObject(form);
+                Memory.ReleaseComObject(tempForm);
             }
         }
 
