@@ -130,7 +130,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                 ExceptionHandler.RegisterError(e.Message, true, e);
             }
             // This is a fresh COM reference from the event info, separate from the tempForm field,
-            // and it is not released here.
+            // and it is released in the finally block below.
             Form form = businessObjectInfo.CurrentForm;
             try
             {
@@ -156,6 +156,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
             finally
             {
                 form.Freeze(false);
+                Memory.ReleaseComObject(form);
             }
         }
 
