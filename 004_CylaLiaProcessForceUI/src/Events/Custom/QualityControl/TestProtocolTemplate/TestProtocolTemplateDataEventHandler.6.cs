@@ -144,6 +144,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
 			finally
 			{
 				currentForm.Freeze(false);
+				CylaLia.Core.DI.Tools.Memory.ReleaseComObject(currentForm);
+				CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+				tempForm = null;
 			}
 		}
 
