@@ -89,7 +89,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
            
             // Stores the form in a field, not a local, so OnFormDataUpdateAfter can write the same
             // UDO back to the same form. The form is neither unfrozen nor released here; the After
-            // handler unfreezes it.
+            // handler unfreezes and releases it.
             tempForm = businessObjectInfo.CurrentForm;
             try
             {
@@ -127,8 +127,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message); 
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
-            // A second form reference is taken from the event info and is not released here,
-            // unlike in the other handlers.
+            // A second form reference is taken from the event info and is released in the
+            // finally below, together with the stored form.
             SAPbouiCOM.Form currentForm = businessObjectInfo.CurrentForm;
             try
             {
@@ -155,6 +155,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
             finally
             {
                 currentForm.Freeze(false);
+                Memory.ReleaseComObject(currentForm);
+                Memory.ReleaseComObject(tempForm);
             }
         }
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
