@@ -152,6 +152,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
             finally
             {
                 aForm.Freeze(false);
+                Memory.ReleaseComObject(tempForm);
+                Memory.ReleaseComObject(aForm);
             }
             return;
         }
