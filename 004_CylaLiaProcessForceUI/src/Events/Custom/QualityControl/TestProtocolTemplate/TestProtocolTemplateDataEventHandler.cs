@@ -151,6 +151,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
 		 finally
 		 {
 			 sapForm.Freeze(false);
+			 Memory.ReleaseComObject(sapForm);
+			 Memory.ReleaseComObject(tempForm);
 		 }
 		 }
 		public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
