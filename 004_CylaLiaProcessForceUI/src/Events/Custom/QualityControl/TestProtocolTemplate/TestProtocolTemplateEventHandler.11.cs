@@ -205,6 +205,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
 					Memory.ReleaseComObject(form);
 				}
 			}
+			else
+			{
+				Memory.ReleaseComObject(form);
+			}
 		}
 
 		public override void OnChooseFromListAfter(string FormUID, ref PItemEvent itemEvent)
@@ -376,6 +380,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
 				{
 					this.formresizer.Resize(ref form);
 				}
+				Memory.ReleaseComObject(form);
 			}
 		}
 
