@@ -201,6 +201,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                     CylaLia.Core.DI.Tools.Memory.ReleaseComObject((object)mForm);
                 }
             }
+            else
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject((object)mForm);
+            }
         }
 
         public override void OnChooseFromListAfter(string FormUID, ref PItemEvent itemEvent)
