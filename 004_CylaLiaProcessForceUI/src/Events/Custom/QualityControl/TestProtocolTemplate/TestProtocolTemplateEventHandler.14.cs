@@ -170,11 +170,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
 
 		public override void OnValidateAfter(string FormUID, ref PItemEvent itemEvent)
 		{
-			SAPbouiCOM.Form form = itemEvent.CurrentForm;
 			if (itemEvent.ItemChanged)
 			{
 				if (validatingControls.Contains(itemEvent.ItemUID))
 				{
+					SAPbouiCOM.Form form = itemEvent.CurrentForm;
 					ITestProtocolTemplate doc = UdoFactoryClass.CreateDocument(DocumentType.TestTemplate);
 					try
 					{
@@ -345,6 +345,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
 			{
 				formresizer.Resize(ref form);
 			}
+			Memory.ReleaseComObject(form);
 		}
 
 		public override void OnFormActivateAfter(string FormUID, ref PItemEvent itemEvent)
