@@ -182,6 +182,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                     CylaLia.Core.DI.Tools.Memory.ReleaseComObject(_form);
                 }
             }
+            else
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(_form);
+            }
         }
 
         public override void OnChooseFromListAfter(string FormUID, ref CylaLia.Core.UI.Events.PItemEvent itemEvent)
@@ -218,7 +222,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                             else if (chooseFromListEvent.ChooseFromListUID == "CFL_PropertyCode")
                             {
                                 var propertyRows = dt.Rows;
-                                for (int i = 0; i < dt.Rows.Count; i++)
+                                for (int i = 0; i < propertyRows.Count; i++)
                                 {
                                     var template = (CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocolTemplate.ITestProtocolTemplate)API.Core.Factory.UdoFactoryClass.CreateDocument(typeof(CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocolTemplate.ITestProtocolTemplate).GetItemCode(), CylaLia.ProcessForce.API.Core.ObjectTypes.TestProtocolTemplateObjectType);
                                     ((CylaLia.ProcessForce.API.Core.UIUDOBean)template).LoadFromForm(_form);
@@ -334,6 +338,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
             {
                 formresizer.Resize(ref _form);
             }
+            CylaLia.Core.DI.Tools.Memory.ReleaseComObject(_form);
         }
 
         public override void OnFormActivateAfter(string FormUID, ref CylaLia.Core.UI.Events.PItemEvent itemEvent)
