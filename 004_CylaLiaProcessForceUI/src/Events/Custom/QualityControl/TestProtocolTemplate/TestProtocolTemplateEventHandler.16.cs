@@ -185,11 +185,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
         }
         public override void OnValidateAfter(string FormUID, ref PItemEvent itemEvent)
         {
-            Form frm = itemEvent.CurrentForm;
             // Only a changed value in one of the registered controls triggers the round trip,
             // which avoids reloading the whole form on every focus change.
             if (itemEvent.ItemChanged && validatingControls.Contains(itemEvent.ItemUID))
             {                   
+                Form frm = itemEvent.CurrentForm;
                 ITestProtocolTemplate doc = (ITestProtocolTemplate)UdoFactoryClass.CreateDocument("", ObjectTypes.tQC_TemplateProtocol);
                 try
                 {
@@ -353,6 +353,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
             this.formRestoreAdjHelper.OnFormResize(frm, ref itemEvent);
             // A hidden form is not laid out; the resize is applied once it becomes visible.
             if (frm.Visible) { this.formresizer.Resize(ref frm); }
+            Memory.ReleaseComObject(frm);
         }
 
         public override void OnFormActivateAfter(string FormUID, ref PItemEvent itemEvent)
