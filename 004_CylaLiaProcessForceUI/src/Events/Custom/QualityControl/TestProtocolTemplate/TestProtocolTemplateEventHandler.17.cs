@@ -193,6 +193,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                     CylaLia.Core.DI.Tools.Memory.ReleaseComObject(f);
                 }
             }
+            else
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(f);
         }
         [DiagnosticsExtreeme]
         public override void OnChooseFromListAfter(string FormUID, ref PItemEvent itemEvent)
@@ -226,7 +228,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                             else if (cfl.ChooseFromListUID == "CFL_PropertyCode")
                             {
                                 DataRows drs = dt.Rows;
-                                for (int i = 0; i < dt.Rows.Count; i++)
+                                for (int i = 0; i < drs.Count; i++)
                                 {
                                     // The document is reloaded from the form on every pass, so the
                                     // next row sees the lines written by the previous one.
@@ -332,6 +334,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
             // The layout is only recalculated while the form is visible.
             if (f.Visible)
                 formresizer.Resize(ref f);
+            CylaLia.Core.DI.Tools.Memory.ReleaseComObject(f);
         }
         [DiagnosticsExtreeme]
         public override void OnFormActivateAfter(string FormUID, ref PItemEvent itemEvent)
