@@ -213,8 +213,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
             Form oForm = null;
             ITestProtocolTemplate testProtocolTemplate;
 
-            // The form is always taken from the event, but it is released only inside the branch
-            // below, when the item changed and is one of the validating controls.
+            // The form is always taken from the event and is released on both paths below,
+            // whether or not the item changed and is one of the validating controls.
             oForm = itemEvent.CurrentForm;
             if (itemEvent.ItemChanged && validatingControls.Contains(itemEvent.ItemUID))
             {
@@ -237,6 +237,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                     oForm.Freeze(false);
                     Memory.ReleaseComObject(oForm);
                 }
+            }
+            else
+            {
+                Memory.ReleaseComObject(oForm);
             }
         }
         public override void OnChooseFromListAfter(string FormUID, ref PItemEvent itemEvent)
@@ -287,7 +291,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                             // Several properties can be picked at once. The first fills the
                             // clicked row; each later one goes to the last line. This relies on
                             // LoadToForm leaving a new empty last line after each write.
-                            for (int i = 0; i < oDataTable.Rows.Count; i++)
+                            for (int i = 0; i < propRows.Count; i++)
                             {
                                 testProtocolTemplate = UdoFactoryClass.CreateDocument("", ObjectTypes.otTestProtocolTemplate);
                                 (testProtocolTemplate as UIUDOBean).LoadFromForm(oForm);
@@ -392,6 +396,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
             catch (Exception)
             {
                 throw;
+            }
+            finally
+            {
+                Memory.ReleaseComObject(oForm);
             }
         }
         public override void OnFormActivateAfter(string FormUID, ref PItemEvent itemEvent)
