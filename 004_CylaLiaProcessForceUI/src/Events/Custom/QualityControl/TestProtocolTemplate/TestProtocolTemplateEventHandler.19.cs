@@ -185,11 +185,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
 
         public override void OnValidateAfter(string FormUID, ref PItemEvent itemEvent)
         {
-            Form form = itemEvent.CurrentForm;
             // The form is refreshed only when the value really changed and the control is one of
             // the fields listed in the constructor.
             if (itemEvent.ItemChanged && validatingControls.Contains(itemEvent.ItemUID))
             {
+                Form form = itemEvent.CurrentForm;
                 ITestProtocolTemplate template = (ITestProtocolTemplate)UdoFactoryClass.CreateDocument("", ObjectTypes.PF_TestTemplate);
 
                 try
@@ -362,6 +362,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
             {
                 formresizer.Resize(ref form);
             }
+            Memory.ReleaseComObject(form);
         }
 
         /// <summary>
