@@ -219,6 +219,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                     Memory.ReleaseComObject(uiForm);
                 }
             }
+            else
+            {
+                Memory.ReleaseComObject(uiForm);
+            }
         }
 
         /// <summary>
@@ -265,7 +269,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                                 
 
                                 SAPbouiCOM.DataRows rowsTest = selectedData.Rows;
-                                for (int i = 0; i < selectedData.Rows.Count; i++)
+                                for (int i = 0; i < rowsTest.Count; i++)
                                 {
                                     API.Documents.QualityControl.TestProtocolTemplate.ITestProtocolTemplate testProtocolTemplate = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.TestProtocolTemplate) as API.Documents.QualityControl.TestProtocolTemplate.ITestProtocolTemplate;
                                     (testProtocolTemplate as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(uiForm);
