@@ -184,6 +184,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                     Memory.ReleaseComObject(form);
                 }
             }
+            else
+            {
+                Memory.ReleaseComObject(form);
+            }
         }
 
         public override void OnChooseFromListAfter(string FormUID, ref PItemEvent itemEvent)
@@ -339,6 +343,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
             {
                 formresizer.Resize(ref form);
             }
+            Memory.ReleaseComObject(form);
         }
 
         public override void OnFormActivateAfter(string FormUID, ref PItemEvent itemEvent)
