@@ -236,12 +236,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
             ITestProtocolTemplate TestProtocolTemplate;
             try
             {
-                form = itemEvent.CurrentForm;
-
                 // The form is reloaded only when the item's value actually changed and the item is
                 // in validatingControls. This keeps plain focus changes from reloading the form.
                 if ((itemEvent.ItemChanged && validatingControls.Contains(itemEvent.ItemUID)))
                 {
+                    form = itemEvent.CurrentForm;
                     // The document is created before the try, so a failure in CreateDocument skips
                     // the finally block and leaves the form neither unfrozen nor released.
                     TestProtocolTemplate = UdoFactoryClass.CreateDocument("", ObjectTypes.otDORBEFEN_TestTempl);
@@ -454,11 +453,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                 if (formRestoreAdjHelper.DisableEventAfterResize == false)
                 {
                     form = itemEvent.CurrentForm;
-                    formRestoreAdjHelper.OnFormResize(form, ref itemEvent);
-                    // Layout is recalculated only for a visible form.
-                    if (form.Visible)
+                    try
                     {
-                        formresizer.Resize(ref form);
+                        formRestoreAdjHelper.OnFormResize(form, ref itemEvent);
+                        // Layout is recalculated only for a visible form.
+                        if (form.Visible)
+                        {
+                            formresizer.Resize(ref form);
+                        }
+                    }
+                    finally
+                    {
+                        Memory.ReleaseComObject(form);
                     }
                 }
             }
