@@ -188,6 +188,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                     Memory.ReleaseComObject(form);
                 };
             }
+            else {
+                Memory.ReleaseComObject(form);
+            }
         }
 
         public override void OnChooseFromListAfter(string FormUID, ref PItemEvent itemEvent) {
@@ -222,7 +225,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                                 // rows sit at the end. The template is reloaded from the form on
                                 // each pass, so a line written by the previous pass is already in
                                 // the grid.
-                                for (int prpItem = 0; prpItem < dataTable.Rows.Count; prpItem++) {
+                                for (int prpItem = 0; prpItem < dsPrpItem.Count; prpItem++) {
                                     CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocolTemplate.ITestProtocolTemplate testProtocolTemplate = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.TestProtocolTemplate);
                                     (testProtocolTemplate as UIUDOBean).LoadFromForm(form, true);
                                     (testProtocolTemplate.Properties as CylaLia.ProcessForce.API.Core.IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
@@ -322,6 +325,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
             {
                 formresizer.Resize(ref form);
             }
+            Memory.ReleaseComObject(form);
         }
 
         public override void OnFormActivateAfter(string FormUID, ref PItemEvent itemEvent) {
