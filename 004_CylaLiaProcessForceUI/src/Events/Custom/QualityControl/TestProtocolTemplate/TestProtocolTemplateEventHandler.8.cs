@@ -209,11 +209,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
         {
             try
             {
-                SAPbouiCOM.Form form = itemEvent.CurrentForm;
                 // The form is refreshed only when the value really changed and the control is one
                 // of the validating controls.
                 if (itemEvent.ItemChanged && validatingControls.Contains(itemEvent.ItemUID))
                 {
+                    SAPbouiCOM.Form form = itemEvent.CurrentForm;
 
                     ITestProtocolTemplate testProtocol = UdoFactoryClass.CreateDocument("", ObjectTypes.otTestProtocolTemplate);
                     try
@@ -386,6 +386,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                 {
                     formresizer.Resize(ref form);
                 }
+                Memory.ReleaseComObject(form);
 
             }
             catch (Exception)
