@@ -217,6 +217,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                                 }
 
                 }
+                else
+                {
+                    Memory.ReleaseComObject(form);
+                }
             }
             catch (Exception ex) {throw;}
         }
@@ -259,7 +263,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                                     // the last line of the matrix rather than the clicked row. The
                                     // template is rebuilt from the form on every pass, so it sees
                                     // the lines written by the previous pass.
-                                    for (int i = 0; i < dataTable.Rows.Count; i++)
+                                    for (int i = 0; i < propertyRows.Count; i++)
                                     {
                                         ITestProtocolTemplate template = UdoFactoryClass.CreateDocument("", ObjectTypes.TestProtocolTemplate);
                                         (template as UIUDOBean).LoadFromForm(form);
