@@ -206,6 +206,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                         Memory.ReleaseComObject(form);
                     }
                 }
+                else
+                {
+                    Memory.ReleaseComObject(form);
+                }
             }
             catch { throw; }
         }
@@ -360,6 +364,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                 {
                     formresizer.Resize(ref form);
                 }
+                Memory.ReleaseComObject(form);
             }
             catch { throw; }
         }
