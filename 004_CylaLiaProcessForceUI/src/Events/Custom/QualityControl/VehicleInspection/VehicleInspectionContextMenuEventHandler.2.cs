@@ -55,9 +55,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             queryManager.SetSimpleWhereFields("DocNum");
             using (CTRecordset ctResult = queryManager.ExecuteSimpleParameters(token, docNumGRPO))
             {
-                // The count is read but never checked; the field is read whether or not a row
-                // matched.
+                // The field is read only when a row matched; otherwise an empty code is returned.
                 var count = ctResult.RecordCount;
+                if (count == 0)
+                    return string.Empty;
                 return ctResult.Fields.Item("CardCode").Value.ToString();
             }
         }
