@@ -14,7 +14,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
     /// the same form-type check.
     /// </summary>
     [EnableEvent("DORBEFEN_VehInsp")]
-    internal class VehicleInspectionContextMenuInitializer : ApplicationRightClickEvent {
+    internal partial class VehicleInspectionContextMenuInitializer : ApplicationRightClickEvent {
         static VehicleInspectionContextMenuInitializer() {
             Row = -1;
         }
