@@ -53,7 +53,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
         public override void OnChooseFromListAfter(string FormUID, ref PItemEvent itemEvent)
         {
             ChooseFromListEvent cflEvent;
-            Form form;
+            Form form = null;
             try
             {
                 cflEvent = itemEvent.CFL_Event;
@@ -81,9 +81,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                         }
 
                         ((API.Core.UIUDOBean)vehicleInspection).LoadToForm(form);                        
-                        // Any mode other than add becomes update, so that the changed reference
+                        // Any mode other than add or find becomes update, so that the changed reference
                         // gets saved.
-                        if (form.Mode != BoFormMode.fm_ADD_MODE)
+                        if (form.Mode != BoFormMode.fm_ADD_MODE && form.Mode != BoFormMode.fm_FIND_MODE)
                             form.Mode = BoFormMode.fm_UPDATE_MODE;
                     }
                 }
@@ -91,6 +91,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             catch (Exception E)
             {
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(E.Message, true, E);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(form);
             }
         }
 
@@ -190,10 +194,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                     API.Documents.QualityControl.VehicleInspections.VehicleInspection.IVehicleInspection vehicleInspection = UdoFactoryClass.CreateDocument("", ObjectTypes.ptVehicleInspection) as API.Documents.QualityControl.VehicleInspections.VehicleInspection.IVehicleInspection;
                         ((API.Core.UIUDOBean)vehicleInspection).LoadFromForm(form);
                     SetChooseFromListInspectedDocument(form, vehicleInspection.U_ObjType);
-                    form.Freeze(false);
                 }
-                catch { }
-                finally { CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form); }
+                catch (Exception E)
+                {
+                    CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(E.Message, true, E);
+                }
+                finally { form.Freeze(false); CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form); }
             }
         }
 
@@ -212,10 +218,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                     API.Documents.QualityControl.VehicleInspections.VehicleInspection.IVehicleInspection vehicleInspection = UdoFactoryClass.CreateDocument("", ObjectTypes.ptVehicleInspection) as API.Documents.QualityControl.VehicleInspections.VehicleInspection.IVehicleInspection;
                         ((API.Core.UIUDOBean)vehicleInspection).LoadFromForm(form);
                     SetLinkObjectTransactionDocument(form, vehicleInspection.U_ObjType);
-                    form.Freeze(false);
                 }
-                catch { }
-                finally { CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form); }
+                catch (Exception E)
+                {
+                    CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(E.Message, true, E);
+                }
+                finally { form.Freeze(false); CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form); }
             }
         }
 
@@ -243,11 +251,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                     groupReceipt = form.Items.Item("GRecTbx").Specific as EditText;
                     groupReceipt.Active = true;
                 }
-                form.Freeze(false);
             }
-            catch { }
+            catch (Exception E)
+            {
+                CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(E.Message, true, E);
+            }
             finally
             {
+                form.Freeze(false);
                 // groupReceipt is still null when the document type was already set, so the
                 // release has to accept null.
                 Memory.ReleaseComObject(groupReceipt);
@@ -270,7 +281,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                 if (itemEvent.FormTypeEx == "DORBEFEN_VehInsp")
                 {
                     // Fetches the form again by its UID, and this form is the one released in the
-                    // finally block. The reference from the event is not released.
+                    // finally block. The reference from the event is released first.
+                    Memory.ReleaseComObject(form);
                     form = application.Forms.Item(itemEvent.FormUID);
                     try
                     {
