@@ -75,7 +75,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                             // The form is written back first, then an existing record is moved to
                             // update mode so the new document link can be saved; add mode is kept
                             // as is so a new record can still be added.
-                            if (form.Mode != BoFormMode.fm_ADD_MODE)
+                            if (form.Mode != BoFormMode.fm_ADD_MODE && form.Mode != BoFormMode.fm_FIND_MODE)
                             {
                                 form.Mode = BoFormMode.fm_UPDATE_MODE;
                             }
@@ -195,15 +195,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
 
                     SetChooseFromListInspectedDocument(form, udo.U_ObjType);
 
-                    // Thawing sits inside try, so after an exception the form stays frozen; the
-                    // empty catch drops the error without telling the user.
-                    form.Freeze(false);
+                    // The form is thawed in finally, and any error is reported to the user.
                 }
-                catch {
-   
+                catch (Exception e)
+                {
+                    ExceptionHandler.RegisterError(e.Message, true, e);
                 }
                 finally
                 {
+                    form.Freeze(false);
                     Core.DI.Tools.Memory.ReleaseComObject(form);
                 }
 
@@ -226,14 +226,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                     (udo as API.Core.UIUDOBean).LoadFromForm(form);
 
                     SetLinkObjectTransactionDocument(form, udo.U_ObjType);
-
-                    form.Freeze(false);
                 }
-                catch {
-                    
+                catch (Exception e)
+                {
+                    ExceptionHandler.RegisterError(e.Message, true, e);
                 }
                 finally
                 {
+                    form.Freeze(false);
                     Core.DI.Tools.Memory.ReleaseComObject(form);
                 }
                 
@@ -270,13 +270,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                     grpCodeTbx = (EditText)form.Items.Item("GRecTbx").Specific;
                     grpCodeTbx.Active = true;
                 }
-                form.Freeze(false);
             }
-            catch {
-                
+            catch (Exception e)
+            {
+                ExceptionHandler.RegisterError(e.Message, true, e);
             }
             finally
             {
+                form.Freeze(false);
                 Core.DI.Tools.Memory.ReleaseComObject(grpCodeTbx);
                 Core.DI.Tools.Memory.ReleaseComObject(docTypCmb);
                 Core.DI.Tools.Memory.ReleaseComObject(seriesCmb);
