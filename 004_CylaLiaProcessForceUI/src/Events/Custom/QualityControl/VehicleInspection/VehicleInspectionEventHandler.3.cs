@@ -59,6 +59,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
         /// <param name="itemEvent"></param>
         public override void OnChooseFromListAfter(string FormUID, ref PItemEvent itemEvent)
         {
+            Form form = null;
             try
             {
                 ChooseFromListEvent oCFLEvent = (ChooseFromListEvent)itemEvent.CFL_Event;
@@ -68,7 +69,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                     if (oCFLEvent.ChooseFromListUID == "CFL_GRPDoc"
                     || oCFLEvent.ChooseFromListUID == "CFL_DlvDoc")
                     {
-                        Form form = itemEvent.CurrentForm;
+                        form = itemEvent.CurrentForm;
                         // Loads the current form values into a document object so the picked
                         // document's fields can be written back without losing the user's other
                         // edits.
@@ -95,8 +96,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
 
                         // Touching an existing inspection must move it to update mode or the
                         // changes would not be saved; add mode is kept so a new record is still
-                        // created.
-                        if (form.Mode != BoFormMode.fm_ADD_MODE)
+                        // created, and find mode is kept so the search is not lost.
+                        if (form.Mode != BoFormMode.fm_ADD_MODE && form.Mode != BoFormMode.fm_FIND_MODE)
                         {
                             form.Mode = BoFormMode.fm_UPDATE_MODE;
                         }
@@ -108,6 +109,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             catch (Exception oEx)
             {
                 ExceptionHandler.RegisterError(oEx.Message, true, oEx);
+            }
+            finally
+            {
+                if (form != null)
+                    Tools.Memory.ReleaseComObject(form);
             }
         }
 
@@ -343,8 +349,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                     // VehInsp
                     if (itemEvent.FormTypeEx == "DORBEFEN_VehInsp")
                     {
-                        // Fetches the form again by its ID; this overwrites the first reference
-                        // without releasing it, and only the second one is released below.
+                        // Releases the first reference and fetches the form again by its ID; the
+                        // second one is released below.
+                        Tools.Memory.ReleaseComObject(form);
                         form = this.application.Forms.Item(itemEvent.FormUID);
                         try
                         {
