@@ -72,7 +72,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                         ((UIUDOBean)document).LoadToForm(form);
                         // A form in add mode stays in add mode; only an existing record is
                         // switched to update so the copied values can be saved.
-                        if (form.Mode != BoFormMode.fm_ADD_MODE)
+                        if (form.Mode != BoFormMode.fm_ADD_MODE && form.Mode != BoFormMode.fm_FIND_MODE)
                         {
                             form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                         }
@@ -180,10 +180,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                     // type just before it opens, so switching the document type takes effect on
                     // the next lookup without reloading the form.
                     SetChooseFromListInspectedDocument(form, document.U_ObjType);
-                    form.Freeze(false);
                 }
-                catch { }
-                finally { CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form); }
+                catch (Exception ex)
+                {
+                    CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+                }
+                finally { form.Freeze(false); CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form); }
             }
         }
         public override void OnItemPressedBefore(string FormUID, ref PItemEvent itemEvent)
@@ -232,10 +234,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                     grecEditText = ((SAPbouiCOM.EditText)(form.Items.Item("GRecTbx").Specific));
                     grecEditText.Active = true;
                 }
-                form.Freeze(false);
             }
-            catch { }
-            finally { CylaLia.Core.DI.Tools.Memory.ReleaseComObject(grecEditText); CylaLia.Core.DI.Tools.Memory.ReleaseComObject(doctypCombobox); CylaLia.Core.DI.Tools.Memory.ReleaseComObject(seriesComboBox); CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form); }
+            catch (Exception ex)
+            {
+                CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally { form.Freeze(false); CylaLia.Core.DI.Tools.Memory.ReleaseComObject(grecEditText); CylaLia.Core.DI.Tools.Memory.ReleaseComObject(doctypCombobox); CylaLia.Core.DI.Tools.Memory.ReleaseComObject(seriesComboBox); CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form); }
         }
         public override void OnFormResizeAfter(string FormUID, ref PItemEvent itemEvent)
         {
