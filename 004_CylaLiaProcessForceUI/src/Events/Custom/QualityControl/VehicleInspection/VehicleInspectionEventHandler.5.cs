@@ -47,6 +47,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
         public override void OnChooseFromListAfter(string FormUID, ref PItemEvent itemEvent)
         {
             ChooseFromListEvent choosedEvent = itemEvent.CFL_Event;
+            SAPbouiCOM.Form form = null;
             try
             {
                 // An empty selection, such as a cancelled dialog, leaves the form unchanged.
@@ -56,7 +57,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                     // other choose-from-list on the form are ignored.
                     if (choosedEvent.ChooseFromListUID == "CFL_GRPDoc" || choosedEvent.ChooseFromListUID == "CFL_DlvDoc")
                     {
-                        SAPbouiCOM.Form form = itemEvent.CurrentForm;
+                        form = itemEvent.CurrentForm;
 
                         IVehicleInspection active = null;
 
@@ -82,9 +83,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                         }
                         ((API.Core.UIUDOBean)active).LoadToForm(form);
 
-                        // Add mode is kept as is; any other mode is switched to update so the form
+                        // Add and find modes are kept as is; any other mode is switched to update so the form
                         // registers the new source-document values as a change.
-                        if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
+                        if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE && form.Mode != SAPbouiCOM.BoFormMode.fm_FIND_MODE)
                             form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                     }
                 }
@@ -93,6 +94,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             catch (Exception ex)
             {
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(choosedEvent);
             }
 
 
@@ -219,16 +225,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                     // before the dialog opens, so it lists documents of the type currently
                     // selected on the form.
                     SetChooseFromListInspectedDocument(form, active.U_ObjType);
-                    // Freeze(false) is only reached on success; a failure in this block is
-                    // swallowed and leaves the form frozen.
-                    form.Freeze(false);
                 }
-                catch
+                catch (Exception ex)
                 {
+                    CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
                 }
                 finally
                 {
-
+                    // Freeze(false) is reached on every path, including when this block fails.
+                    form.Freeze(false);
                     CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
                 }
 
@@ -252,15 +257,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                     // The link target is set just before the press is processed, so the arrow
                     // opens the kind of document that matches the current object type.
                     SetLinkObjectTransactionDocument(form,active.U_ObjType);
-
-
-                    form.Freeze(false);
                 }
-                catch
-                { 
+                catch (Exception ex)
+                {
+                    CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
                 }
                 finally
                 {
+                    form.Freeze(false);
                     CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
                 }
 
@@ -298,14 +302,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                     grCodeTbx.Active = true;
                     
                 }
-                form.Freeze(false);
             }
-            catch
+            catch (Exception ex)
             {
-
+                CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
             finally
             {
+                form.Freeze(false);
                 // Controls that were never fetched stay null and are still passed here, so
                 // releasing must tolerate null.
                 CylaLia.Core.DI.Tools.Memory.ReleaseComObject(grCodeTbx);
