@@ -85,7 +85,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                         // Changing a loaded inspection must switch the form to update mode,
                         // otherwise the new receipt link would not be saved; add mode is kept so a
                         // new document is still created.
-                        if(frm.Mode != BoFormMode.fm_ADD_MODE)
+                        if(frm.Mode != BoFormMode.fm_ADD_MODE && frm.Mode != BoFormMode.fm_FIND_MODE)
                             frm.Mode = BoFormMode.fm_UPDATE_MODE;
                     }
                 }
@@ -198,15 +198,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                         // opens, so it always matches the document type currently on the form.
                         SetChooseFromListInspectedDocument(frm, inspection.U_ObjType);
                        
-                        // Unfreezing is done only in the try block; if loading fails, the empty
-                        // catch swallows the error and the form is left frozen.
-                        frm.Freeze(false);
+                        // Unfreezing is done in the finally block, so the form is unfrozen even
+                        // if loading fails.
                     }
-                    catch (Exception )
+                    catch (Exception ex)
                     {
+                        ExceptionHandler.RegisterError(ex.Message, true, ex);
                     }
                     finally
                     {
+                        frm.Freeze(false);
                         CylaLia.Core.DI.Tools.Memory.ReleaseComObject(frm);
                     }
                     
@@ -234,13 +235,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                         // the document type the inspection refers to.
                         SetLinkObjectTransactionDocument(frm, inspection.U_ObjType);
                        
-                        frm.Freeze(false);
                     }
-                    catch (Exception )
+                    catch (Exception ex)
                     {
+                        ExceptionHandler.RegisterError(ex.Message, true, ex);
                     }
                     finally
                     {
+                        frm.Freeze(false);
                         CylaLia.Core.DI.Tools.Memory.ReleaseComObject(frm);
                     }
                     
@@ -280,11 +282,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                         lpbtGRDoc.Active = true;
                     }
 
-                    frm.Freeze(false);
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    ExceptionHandler.RegisterError(ex.Message, true, ex);
+                }
                 finally
                 {
+                    frm.Freeze(false);
                     CylaLia.Core.DI.Tools.Memory.ReleaseComObject(lpbtGRDoc);
                     CylaLia.Core.DI.Tools.Memory.ReleaseComObject(docSeries);
                     CylaLia.Core.DI.Tools.Memory.ReleaseComObject(series);
