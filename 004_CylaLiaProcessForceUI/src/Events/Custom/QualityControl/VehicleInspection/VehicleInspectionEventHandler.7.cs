@@ -49,6 +49,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
         #region EventHandlers
         public override void OnChooseFromListAfter(string FormUID, ref PItemEvent itemEvent)
         {
+            SAPbouiCOM.Form form = null;
             try
             {
                 ChooseFromListEvent cFL_Event = itemEvent.CFL_Event;
@@ -57,7 +58,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                 {
                     if (cFL_Event.ChooseFromListUID == "CFL_GRPDoc" || cFL_Event.ChooseFromListUID == "CFL_DlvDoc")
                     {
-                        var form = itemEvent.CurrentForm;
+                        form = itemEvent.CurrentForm;
                         IVehicleInspection generalDocument = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.VehicleInspection) as IVehicleInspection;
                         (generalDocument as UIUDOBean).LoadFromForm(form);
                         // In find mode the chosen number is left as the search value. Outside find
@@ -78,7 +79,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                         // Filling the reference marks an existing record as changed. A form in add
                         // mode is left in add mode, because switching it to update would turn the
                         // new record into an edit.
-                        if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
+                        if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE && form.Mode != SAPbouiCOM.BoFormMode.fm_FIND_MODE)
                         {
                             form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                         }
@@ -88,6 +89,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             catch (Exception ex)
             {
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
             }
         }
 
@@ -196,13 +201,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                         // deliveries or goods receipts according to the document type already
                         // stored on the form.
                         SetChooseFromListInspectedDocument(form, generalDocument.U_ObjType);
-                        form.Freeze(false);
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        ExceptionHandler.RegisterError(ex.Message, true, ex);
                     }
                     finally
                     {
+                        form.Freeze(false);
                         CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
                     }
                 }
@@ -228,14 +234,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                         // opens the document type currently stored on the form rather than the one
                         // that was there at load.
                         SetLinkObjectTransactionDocument(form, generalDocument.U_ObjType);
-
-                        form.Freeze(false);
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        ExceptionHandler.RegisterError(ex.Message, true, ex);
                     }
                     finally
                     {
+                        form.Freeze(false);
                         CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
                     }
                 }
@@ -275,13 +281,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                         docNumEditText = (SAPbouiCOM.EditText)form.Items.Item("GRecTbx").Specific;
                         docNumEditText.Active = true;
                     }
-                    form.Freeze(false);
                 }
-                catch
+                catch (Exception ex)
                 {
+                    ExceptionHandler.RegisterError(ex.Message, true, ex);
                 }
                 finally
                 {
+                    form.Freeze(false);
                     // Each of these may still be null if an earlier step failed, and all four are
                     // released in the finally block whatever happens.
                     CylaLia.Core.DI.Tools.Memory.ReleaseComObject(docNumEditText);
@@ -309,6 +316,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                     {
                         // The form is fetched again by its UID, and that is the instance that gets
                         // resized.
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
                         form = application.Forms.Item(itemEvent.FormUID);
                         try
                         {
