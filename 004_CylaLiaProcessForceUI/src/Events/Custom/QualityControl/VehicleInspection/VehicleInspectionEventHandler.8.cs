@@ -68,10 +68,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                 (vehInspDoc as API.Core.UIUDOBean).LoadToForm(form);
                 // Writing values into a saved document marks it as changed; a new document stays
                 // in add mode so it is added rather than updated.
-                if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
+                if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE && form.Mode != SAPbouiCOM.BoFormMode.fm_FIND_MODE)
                 {
                     form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                 }
+                Core.DI.Tools.Memory.ReleaseComObject(form);
             }
             catch (Exception ex)
             {
@@ -190,13 +191,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                         var vehInspDoc = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.UDO_F_DORBEFEN_VehInsp_D) as IVehicleInspection;
                         (vehInspDoc as API.Core.UIUDOBean).LoadFromForm(form);
                         SetChooseFromListInspectedDocument(form, vehInspDoc.U_ObjType);
-                        // If an error occurs, this unfreeze is skipped and the empty catch leaves
-                        // the form frozen.
-                        form.Freeze(false);
+                        // The form is unfrozen in the finally block, even if an error occurs.
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+                    }
                     finally
                     {
+                        form.Freeze(false);
                         Core.DI.Tools.Memory.ReleaseComObject(form);
                     }
                 }
@@ -221,11 +224,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                         var vehInspDoc = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.UDO_F_DORBEFEN_VehInsp_D) as IVehicleInspection;
                         (vehInspDoc as API.Core.UIUDOBean).LoadFromForm(form);
                         SetLinkObjectTransactionDocument(form, vehInspDoc.U_ObjType);
-                        form.Freeze(false);
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+                    }
                     finally
                     {
+                        form.Freeze(false);
                         Core.DI.Tools.Memory.ReleaseComObject(form);
                     }
                 }
@@ -263,11 +269,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                         GRecTbx = form.Items.Item("GRecTbx").Specific;
                         GRecTbx.Active = true;
                     }
-                    form.Freeze(false);
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+                }
                 finally
                 {
+                    form.Freeze(false);
                     // The controls are released in reverse order of acquisition; any that were
                     // never reached are still null.
                     Core.DI.Tools.Memory.ReleaseComObject(GRecTbx);
