@@ -70,6 +70,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                     if (cflEvent.ChooseFromListUID == "CFL_GRPDoc" || cflEvent.ChooseFromListUID == "CFL_DlvDoc")
                     {
                         var form = itemEvent.CurrentForm;
+                        try
+                        {
                         var document = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.VehicleInspection) as CylaLia.ProcessForce.API.Documents.QualityControl.VehicleInspections.VehicleInspection.IVehicleInspection;
 
                         (document as UIUDOBean).LoadFromForm(form);
@@ -88,9 +90,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                         // Writing fields into a form that is showing an existing record does not
                         // mark it dirty, so update mode is forced to enable saving; add mode is
                         // kept so a new record is still added.
-                        if (form.Mode != BoFormMode.fm_ADD_MODE)
+                        if (form.Mode != BoFormMode.fm_ADD_MODE && form.Mode != BoFormMode.fm_FIND_MODE)
                         {
                             form.Mode = BoFormMode.fm_UPDATE_MODE;
+                        }
+                        }
+                        finally
+                        {
+                            Memory.ReleaseComObject(form);
                         }
                     }
                 }
@@ -201,12 +208,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                     var document = (CylaLia.ProcessForce.API.Documents.QualityControl.VehicleInspections.VehicleInspection.IVehicleInspection)CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.VehicleInspection);
                     (document as UIUDOBean).LoadFromForm(form);
                     SetChooseFromListInspectedDocument(form, document.U_ObjType);
-                    // Freeze(false) sits only on the success path; if loading or switching throws,
-                    // the empty catch swallows it and the form is released while still frozen.
-                    form.Freeze(false);
+                    // Freeze(false) runs in finally, so the form is unfrozen even if loading or
+                    // switching throws; the error is reported.
                 }
-                catch { }
-                finally { Memory.ReleaseComObject(form); }
+                catch (Exception ex) { ExceptionHandler.RegisterError(ex.Message, true, ex); }
+                finally { form.Freeze(false); Memory.ReleaseComObject(form); }
             }
         }
 
@@ -223,10 +229,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                     var document = (CylaLia.ProcessForce.API.Documents.QualityControl.VehicleInspections.VehicleInspection.IVehicleInspection)CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.VehicleInspection);
                     (document as UIUDOBean).LoadFromForm(form);
                     SetLinkObjectTransactionDocument(form, document.U_ObjType);
-                    form.Freeze(false);
                 }
-                catch { }
-                finally { Memory.ReleaseComObject(form); }
+                catch (Exception ex) { ExceptionHandler.RegisterError(ex.Message, true, ex); }
+                finally { form.Freeze(false); Memory.ReleaseComObject(form); }
             }
         }
 
@@ -257,11 +262,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                     docnum = (EditText)form.Items.Item("GRecTbx").Specific;
                     docnum.Active = true;
                 }
-                form.Freeze(false);
             }
-            catch { }
+            catch (Exception ex) { ExceptionHandler.RegisterError(ex.Message, true, ex); }
             finally
             {
+                form.Freeze(false);
                 // Each COM wrapper is released in finally, including on failure; docnum and cb may
                 // still be null here when their branch was not reached.
                 Memory.ReleaseComObject(docnum);
@@ -282,9 +287,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
 
                 if (itemEvent.FormTypeEx == "DORBEFEN_VehInsp")
                 {
-                    // The form is fetched again by UID from the application, and that object is
-                    // the one released in finally.
+                    // The form is fetched again by UID from the application; the first wrapper is
+                    // released here and the new one in finally.
+                    var original = form;
                     form = application.Forms.Item(itemEvent.FormUID);
+                    Memory.ReleaseComObject(original);
                     try
                     {
                         // Hidden forms are skipped because resizing an invisible form can fail;
