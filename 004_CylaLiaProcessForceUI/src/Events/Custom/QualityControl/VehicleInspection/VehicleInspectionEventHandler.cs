@@ -78,9 +78,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                 (documentProcess as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(
                     oForm);
 
-                // Any mode other than add is forced to update mode, which also moves an ok-mode
+                // Any mode other than add or find is forced to update mode, which also moves an ok-mode
                 // form to update so the new source reference can be saved.
-                if (oForm.Mode != BoFormMode.fm_ADD_MODE)
+                if (oForm.Mode != BoFormMode.fm_ADD_MODE && oForm.Mode != BoFormMode.fm_FIND_MODE)
                 {
                     oForm.Mode = BoFormMode.fm_UPDATE_MODE;
                 }
@@ -318,8 +318,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
 
                 oForm.Freeze(false);
             }
-            catch
+            catch (Exception ex)
             {
+                oForm.Freeze(false);
+                CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
             finally
             {
