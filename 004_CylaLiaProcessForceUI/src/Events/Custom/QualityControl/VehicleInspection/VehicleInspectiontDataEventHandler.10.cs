@@ -119,6 +119,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             finally
             {
                 oForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(oForm);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
             }
         }
 
