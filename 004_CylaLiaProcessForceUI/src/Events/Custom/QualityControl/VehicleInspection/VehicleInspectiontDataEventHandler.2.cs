@@ -106,6 +106,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             }
 
 
+            CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+
             // The form is read again from the event argument, so the refresh below still runs when
             // the reload above failed.
             Form TempForm = businessObjectInfo.CurrentForm;
@@ -138,6 +140,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             finally
             {
                 TempForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TempForm);
             }
             return;
         }
