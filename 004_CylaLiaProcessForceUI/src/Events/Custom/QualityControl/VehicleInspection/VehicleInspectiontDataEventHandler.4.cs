@@ -116,6 +116,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             finally
             {
                 form.Freeze(false);
+                Memory.ReleaseComObject(form);
+                if (tempForm != null)
+                {
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
         }
 
