@@ -112,6 +112,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
       finally
       {
         form.Freeze(false);
+        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
       }
     }
 
