@@ -23,8 +23,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                 try
                 {
                     // The result of the before-add step decides whether the add goes ahead. If it
-                    // throws, the error is shown on the status bar and SetBubbleEvent is not
-                    // called by this handler.
+                    // throws, the error is shown on the status bar and the add is cancelled.
                     SetBubbleEvent((documentObject as UIUDOBean).LoadToFormBeforeAdd(form));
                 }
                 catch (System.Exception ex)
@@ -32,6 +31,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                     ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message),
                                                                    BoMessageTime.bmt_Short,
                                                                    BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (System.Exception)
@@ -63,7 +63,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                 try
                 {
                     // Same rule as for add: the before-update result decides whether the update
-                    // goes ahead, and an exception is only reported on the status bar.
+                    // goes ahead, and an exception is reported on the status bar and cancels it.
                     SetBubbleEvent((documentObject as UIUDOBean).LoadToFormBeforeUpdate(form));
                 }
                 catch (System.Exception ex)
@@ -71,6 +71,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                     ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message),
                                                                    BoMessageTime.bmt_Short,
                                                                    BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (System.Exception)
