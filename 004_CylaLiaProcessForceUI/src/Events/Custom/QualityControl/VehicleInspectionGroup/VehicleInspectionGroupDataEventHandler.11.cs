@@ -27,13 +27,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             (document as UIUDOBean).LoadFromForm(form);
             try
             {
-                // The result decides whether the add goes on. If an exception is thrown, only a
-                // status bar error is shown and the bubble event is not set here.
+                // The result decides whether the add goes on. If an exception is thrown, a
+                // status bar error is shown and the add is cancelled.
                 SetBubbleEvent((document as UIUDOBean).LoadToFormBeforeAdd(form));
             }
             catch (System.Exception ex)
             {
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }       
         }
 
@@ -55,6 +56,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             catch (System.Exception ex)
             {
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
