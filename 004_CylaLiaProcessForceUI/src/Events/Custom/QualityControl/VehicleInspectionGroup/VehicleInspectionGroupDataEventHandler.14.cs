@@ -39,9 +39,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             }
             catch (Exception e)
             {
-                // An exception here only shows a status bar message and leaves the bubble flag as
-                // it was, so the add is not cancelled by the failure.
+                // An exception here shows a status bar message and cancels the add.
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), e.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                this.SetBubbleEvent(false);
             }            
         }
 
@@ -63,9 +63,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
 			}
 			catch (Exception e)
 			{
-				// As with add, a failure is only reported on the status bar and does not itself
-				// cancel the update.
+				// As with add, a failure is reported on the status bar and cancels the update.
 				ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), e.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+				this.SetBubbleEvent(false);
 			}
 		}
 
