@@ -40,9 +40,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             catch (Exception ex)
             {
 
-                // An exception only shows a status bar message and leaves the bubble flag as it
-                // was, so the add can still proceed.
+                // An exception shows a status bar message and cancels the add.
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}",  Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                this.SetBubbleEvent(false);
             }
         }
 
@@ -63,9 +63,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             catch (Exception ex)
             {
 
-                // As with adding, an exception here is only reported and does not itself cancel
-                // the update.
+                // As with adding, an exception here is reported and cancels the update.
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                this.SetBubbleEvent(false);
             }
         }
 
