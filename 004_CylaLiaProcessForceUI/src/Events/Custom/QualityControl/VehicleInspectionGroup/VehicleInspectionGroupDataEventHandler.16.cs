@@ -27,8 +27,8 @@ namespace  CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspectio
             }
             catch (System.Exception ex)
             { //error translation
-                // An exception only shows a message here and never calls SetBubbleEvent, so the
-                // add is not cancelled on this path.
+                // An exception shows a message here and cancels the add.
+                SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
             }
         }
@@ -49,8 +49,8 @@ namespace  CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspectio
             }
             catch (System.Exception ex)
             {
-                // As with add, an exception only reports to the status bar and leaves the bubble
-                // state unchanged.
+                // As with add, an exception reports to the status bar and cancels the update.
+                SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
             }
         }
