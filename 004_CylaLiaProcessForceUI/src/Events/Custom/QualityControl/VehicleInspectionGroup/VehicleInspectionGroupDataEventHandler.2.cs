@@ -34,9 +34,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             }
             catch (Exception e)
             {
-                // An exception here only shows the error in the status bar; the bubble event is
-                // not set to false.
+                // An exception here shows the error in the status bar and sets the bubble event
+                // to false.
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {e.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                this.SetBubbleEvent(false);
             }
         }
 
@@ -58,9 +59,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             }
             catch (Exception e)
             {
-                // Same as add: an exception is reported but does not set the bubble event to
+                // Same as add: an exception is reported and sets the bubble event to
                 // false.
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {e.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                this.SetBubbleEvent(false);
             }
         }
 
