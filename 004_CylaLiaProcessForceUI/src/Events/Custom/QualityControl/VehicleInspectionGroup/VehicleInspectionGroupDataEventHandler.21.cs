@@ -40,8 +40,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             }
             catch (System.Exception e)
             {
-                // On an exception SetBubbleEvent is never reached, so the error is only reported
-                // in the status bar.
+                // On an exception the add is cancelled and the error is reported in the status bar.
+                base.SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}",
                     Translation.GetTranslatedMessage("DORBEFEN_AddError"), e.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
             }
@@ -68,6 +68,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             }
             catch (System.Exception e)
             {
+                base.SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}",
                     Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), e.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
             }
