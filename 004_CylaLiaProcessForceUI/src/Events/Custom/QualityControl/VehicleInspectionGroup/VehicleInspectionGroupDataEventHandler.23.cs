@@ -49,9 +49,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             }
             catch (System.Exception ex)
             {
-                // An exception here is only reported on the status bar. SetBubbleEvent is not
-                // called on this path, so the add is not cancelled by it.
+                // An exception here is reported on the status bar and the add is cancelled.
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
 
         }
@@ -83,9 +83,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             }
             catch (System.Exception ex)
             {
-                // As in the add handler, an exception is only shown on the status bar and the
-                // update is not cancelled by this path.
+                // As in the add handler, an exception is shown on the status bar and the
+                // update is cancelled.
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
