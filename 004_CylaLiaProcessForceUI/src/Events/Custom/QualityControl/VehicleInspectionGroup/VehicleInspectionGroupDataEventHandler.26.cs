@@ -30,13 +30,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             try
             {
                 // The bean's result becomes the bubble event, so a false return cancels the add.
-                // If it throws, only the status bar message is shown and the bubble event is not
-                // set here.
+                // If it throws, the status bar message is shown and the add is cancelled.
                 SetBubbleEvent((vehicleInspection as UIUDOBean).LoadToFormBeforeAdd(form));
             }
             catch(Exception ex)
             {
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
@@ -53,13 +53,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             (vehicleInspection as UIUDOBean).LoadFromForm(form);
             try
             {
-                // Same rule as on add: a false result cancels the update, while an exception only
-                // reports the error.
+                // As on add, a false result cancels the update; an exception reports the error
+                // and also cancels the update.
                 SetBubbleEvent((vehicleInspection as UIUDOBean).LoadToFormBeforeUpdate(form));
             }
             catch (Exception ex)
             {
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
