@@ -29,8 +29,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             }
             catch (Exception ex)
             {
-                // On an exception the bubble event is not set, so the add goes ahead and the user
-                // only sees a short status bar error.
+                // On an exception the add is cancelled and the user sees a short status bar error.
+                this.SetBubbleEvent(false);
                 CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
             }
 
@@ -50,8 +50,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             }
             catch (Exception ex)
             {
-                // As with add, an exception only shows a status bar error and leaves the update
-                // going ahead.
+                // As with add, an exception cancels the update and shows a status bar error.
+                this.SetBubbleEvent(false);
                 CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
             }
 
