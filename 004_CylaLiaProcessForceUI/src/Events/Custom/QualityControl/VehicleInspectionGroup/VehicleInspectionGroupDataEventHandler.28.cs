@@ -31,13 +31,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             try
             {
                 // The result of LoadToFormBeforeAdd decides whether the add goes ahead; an
-                // exception only shows a status bar error and leaves the bubble flag unchanged.
+                // exception shows a status bar error and cancels the add.
                 SetBubbleEvent((bean as API.Core.UIUDOBean).LoadToFormBeforeAdd(form));
 
             }
             catch (Exception e)
             {
                 ConnectionHolder.Application.StatusBar.SetText($"{CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {e.Message}", SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
@@ -53,13 +54,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             try
             {
                 // Same pattern as for add: the bean's verdict gates the update, and an exception
-                // is only reported on the status bar.
+                // is reported on the status bar and cancels the update.
                 SetBubbleEvent((bean as API.Core.UIUDOBean).LoadToFormBeforeUpdate(form));
 
             }
             catch (Exception e)
             {
                 ConnectionHolder.Application.StatusBar.SetText($"{CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {e.Message}", SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
