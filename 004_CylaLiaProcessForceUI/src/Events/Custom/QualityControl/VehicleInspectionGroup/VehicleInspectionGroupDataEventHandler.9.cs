@@ -16,9 +16,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             try
             {
                 var form = businessObjectInfo.CurrentForm;
-                // The document is created with the GaugesGroup object type and cast with as, so a
+                // The document is created with the VehicleInspectionGroup object type and cast with as, so a
                 // failed cast leaves doc null.
-                API.Documents.QualityControl.VehicleInspections.VehicleInspectionGroup.IVehicleInspectionGroup doc = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.GaugesGroup) as API.Documents.QualityControl.VehicleInspections.VehicleInspectionGroup.IVehicleInspectionGroup;
+                API.Documents.QualityControl.VehicleInspections.VehicleInspectionGroup.IVehicleInspectionGroup doc = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.VehicleInspectionGroup) as API.Documents.QualityControl.VehicleInspections.VehicleInspectionGroup.IVehicleInspectionGroup;
                 ((API.Core.UIUDOBean)doc).LoadFromForm(form);
                 try
                 {
@@ -55,7 +55,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             try
             {
                 var form = businessObjectInfo.CurrentForm;
-                API.Documents.QualityControl.VehicleInspections.VehicleInspectionGroup.IVehicleInspectionGroup doc = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.GaugesGroup) as API.Documents.QualityControl.VehicleInspections.VehicleInspectionGroup.IVehicleInspectionGroup;
+                API.Documents.QualityControl.VehicleInspections.VehicleInspectionGroup.IVehicleInspectionGroup doc = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.VehicleInspectionGroup) as API.Documents.QualityControl.VehicleInspections.VehicleInspectionGroup.IVehicleInspectionGroup;
                 ((API.Core.UIUDOBean)doc).LoadFromForm(form);
                 try
                 {
@@ -94,7 +94,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                 // Delete takes the application's active form, not businessObjectInfo.CurrentForm
                 // as the other handlers do.
                 var form = CylaLia.Core.Connection.ConnectionHolder.Application.Forms.ActiveForm;
-                API.Documents.QualityControl.VehicleInspections.VehicleInspectionGroup.IVehicleInspectionGroup doc = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.GaugesGroup);
+                API.Documents.QualityControl.VehicleInspections.VehicleInspectionGroup.IVehicleInspectionGroup doc = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.VehicleInspectionGroup);
                 try
                 {
                     form.Freeze(true);
@@ -130,7 +130,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             try
             {
                 var form = businessObjectInfo.CurrentForm;
-                API.Documents.QualityControl.VehicleInspections.VehicleInspectionGroup.IVehicleInspectionGroup doc = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.GaugesGroup) as API.Documents.QualityControl.VehicleInspections.VehicleInspectionGroup.IVehicleInspectionGroup;
+                API.Documents.QualityControl.VehicleInspections.VehicleInspectionGroup.IVehicleInspectionGroup doc = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.VehicleInspectionGroup) as API.Documents.QualityControl.VehicleInspections.VehicleInspectionGroup.IVehicleInspectionGroup;
                 ((API.Core.UIUDOBean)doc).LoadFromForm(form);
                 ((API.Core.UIUDOBean)doc).LoadToFormAfterLoad(form);
 
