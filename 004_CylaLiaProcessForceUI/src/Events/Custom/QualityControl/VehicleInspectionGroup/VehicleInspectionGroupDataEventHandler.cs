@@ -29,8 +29,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             }
             catch (Exception ex)
             {
-                // If it throws, the error is only shown and the bubble flag is left as it was, so
-                // the add is not blocked by this catch.
+                // If it throws, the error is shown and the bubble flag is cleared, so
+                // the add is blocked by this catch.
+                SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar
                 .SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message),
                 BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
@@ -51,11 +52,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             try
             {
                 // The update goes ahead only if LoadToFormBeforeUpdate returns true; a throw shows
-                // the error without blocking.
+                // the error and blocks the update.
                 SetBubbleEvent((vig as UIUDOBean).LoadToFormBeforeUpdate(form));
             }
             catch (Exception ex)
             {
+                SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar
                 .SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message),
                 BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
