@@ -116,6 +116,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             {
                 try
                 {
+                    if (tempForm != null)
+                        Memory.ReleaseComObject(tempForm);
                     tempForm = businessObjectInfo.CurrentForm;
                     tempUdo = (IVehicleInspectionReason)UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_VehInspRsn);
                     ((UIUDOBean)tempUdo).LoadFromForm(tempForm, true);
@@ -137,8 +139,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
 
         /// <summary>
         /// Relies on OnFormDataUpdateBefore having set tempUdo and tempForm for this same update.
-        /// If the before event threw before the assignment, the fields still hold the previous
-        /// update's objects.
+        /// If the before event threw before the assignment, tempUdo still holds the previous
+        /// update's object and tempForm may be null. tempForm is released once this event ends.
         /// </summary>
         public override void OnFormDataUpdateAfter(ref PBusinessObjectInfo businessObjectInfo)
         {
@@ -157,6 +159,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                     tempForm.Freeze(false);
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                     ExceptionHandler.RegisterError(ex.Message, true, ex);
+                }
+                finally
+                {
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
                 }
             }
             catch (Exception)
