@@ -111,6 +111,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             {
                 // Kept in fields rather than released, because OnFormDataUpdateAfter needs the
                 // same form and object after the save.
+                if (tempForm != null)
+                    Memory.ReleaseComObject(tempForm);
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.Route);
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
