@@ -132,6 +132,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", exception.Message);
                 ExceptionHandler.RegisterError(exception.Message, readMore: true, innerException: exception);
             }
+            finally
+            {
+                if (tempForm != null)
+                {
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
+            }
         }
 
         /// <summary>
