@@ -155,6 +155,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
 
             }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
+            }
         }
 
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
