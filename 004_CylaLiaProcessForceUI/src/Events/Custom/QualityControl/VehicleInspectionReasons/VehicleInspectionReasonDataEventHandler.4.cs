@@ -111,7 +111,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             {
                 tempUdo.LoadToForm(tempForm);
                 // Unfreezes a form this class never froze; the shown update handlers call Freeze
-                // only with false, and tempForm is not released here.
+                // only with false, and tempForm is released in the finally below.
                 tempForm.Freeze(false);
             }
             catch (Exception e)
@@ -119,6 +119,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 ExceptionHandler.RegisterError(e.Message, true, e);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
             }
         }
 
