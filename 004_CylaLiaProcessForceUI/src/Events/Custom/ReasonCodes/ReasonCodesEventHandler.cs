@@ -1,3 +1,4 @@
+using CylaLia.Core.Exceptions;
 using CylaLia.Core.UI.Events;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.Core.UI.Attributes;
@@ -25,12 +26,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ReasonCodes
             try
             {
                 ChooseFromListEvent cflEvent = itemEvent.CFL_Event;
-                if (cflEvent == null) { frm.Freeze(false); throw new System.NullReferenceException(); }
+                // A list closed without a pick leaves the form as it is.
+                if (cflEvent == null || cflEvent.SelectedObjects == null) { return; }
                 DataTable objects = cflEvent.SelectedObjects;
                 // Only the first selected row is used, so a multi-selection keeps the first group
                 // code.
                 string code = (string)objects.GetValue("U_ReasonGrpCode", 0);
-                if (string.IsNullOrEmpty(code)) { throw new System.NullReferenceException(); }
+                if (string.IsNullOrEmpty(code)) { return; }
                 var rc = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.typeReasonCodes) as IReasonCode;
                 if (rc == null) { throw new System.NullReferenceException(); }
                 (rc as UIUDOBean).LoadFromForm(frm);
@@ -40,8 +42,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ReasonCodes
                 // moved to update mode to enable saving.
                 if (frm.Mode == BoFormMode.fm_OK_MODE) { frm.Mode = BoFormMode.fm_UPDATE_MODE; }
             }
-            catch (UDOException) { }
-            catch (System.Exception) { }
+            catch (System.Exception ex) { ExceptionHandler.RegisterError(ex.Message, true, ex); }
             finally { frm.Freeze(false); }
 
         }
