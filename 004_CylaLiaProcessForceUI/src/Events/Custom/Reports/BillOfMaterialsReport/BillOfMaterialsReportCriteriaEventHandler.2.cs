@@ -191,8 +191,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Reports.BillOfMaterialsReport
                         cbx.Select(0, BoSearchKey.psk_Index);
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                 }
                 finally
                 {
