@@ -84,7 +84,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Reports.BillOfMaterialsReport
                     FormDataHolder.SetResource(newForm.UniqueID, "parentForm", formUID);
                     // Set before the criteria are read so that, from here on, clicks,
                     // choose-from-list and close on this form are blocked and focus goes to the
-                    // result form. If a later step throws, the empty catch leaves this flag set.
+                    // result form. If a later step throws, the catch clears this flag again.
                     FormDataHolder.SetResource(formUID, "modalityGuard", true);
                     FormDataHolder.SetResource(formUID, "childFormUid", newForm.UniqueID);
 
@@ -155,11 +155,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Reports.BillOfMaterialsReport
                     }
 
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    if (FormDataHolder.GetResource(formUID, "modalityGuard") == true)
+                    {
+                        FormDataHolder.SetResource(formUID, "modalityGuard", false);
+                        ConnectionHolder.Application.Forms.Item(FormDataHolder.GetResource(formUID, "childFormUid") as String).Close();
+                    }
+                    ConnectionHolder.Application.StatusBar.SetText(ex.Message);
+                }
                 finally
                 {
                     // The form is unfrozen in finally, so it never stays frozen, even when the
-                    // query fails and the exception is swallowed.
+                    // query fails.
                     itemEvent.CurrentForm.Freeze(false);
                 }
             }
