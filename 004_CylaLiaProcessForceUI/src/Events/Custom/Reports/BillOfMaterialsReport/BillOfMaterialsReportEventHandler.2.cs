@@ -133,7 +133,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Reports.BillOfMaterialsReport
                 }
 
             }
-            else if (itemEvent.ItemUID == "DepthCbx")
+        }
+        public override void OnComboSelectAfter(string FormUID, ref PItemEvent itemEvent)
+        {
+            if (itemEvent.ItemUID == "DepthCbx")
             {
                 // Here goes document settings change event
                 DisplayDataBasedOnFormSettings(itemEvent);
