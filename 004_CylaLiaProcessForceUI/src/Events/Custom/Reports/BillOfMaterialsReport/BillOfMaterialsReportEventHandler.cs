@@ -113,6 +113,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Reports.BillOfMaterialsReport
 
 
                     DataTable dataTable = itemEvent.CurrentForm.DataSources.DataTables.Item("bindedData");
+                    if (itemEvent.Row < 1 || itemEvent.Row > dataTable.Rows.Count)
+                        return;
                     // Matrix rows are 1-based while the data table is 0-based, hence Row - 1.
                     var type = (string)dataTable.GetValue("Index", itemEvent.Row -1);
                     // The Index cell is padded with spaces and dots for indentation, so the
@@ -151,14 +153,26 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Reports.BillOfMaterialsReport
 
                     return;
                 }
-                else if(itemEvent.ItemUID == "DepthCbx")
-                {
-                    DisplayDataBasedOnFormSettings( itemEvent );
-                }
             }
             catch
             {
                 throw;
+            }
+        }
+        #endregion
+
+        /// <summary>
+        /// Method executed after processing event - OnComboSelect.
+        /// </summary>
+        /// <param name="FormUID">Unical number of form invoking event.</param>
+        /// <param name="itemEvent">ItemEvent reference object.</param>
+        #region OnComboSelectAfter
+        [Log]
+        public override void OnComboSelectAfter(string FormUID, ref PItemEvent itemEvent)
+        {
+            if (itemEvent.ItemUID == "DepthCbx")
+            {
+                DisplayDataBasedOnFormSettings( itemEvent );
             }
         }
         #endregion
