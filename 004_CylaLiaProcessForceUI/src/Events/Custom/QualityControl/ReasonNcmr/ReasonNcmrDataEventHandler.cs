@@ -130,6 +130,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonNcmr
                 StatusBarTools.DisplayErrorMessage(@"DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 ExceptionHandler.RegisterError(e.Message, true, e);
             }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
+            }
         }
 
         [Log]
