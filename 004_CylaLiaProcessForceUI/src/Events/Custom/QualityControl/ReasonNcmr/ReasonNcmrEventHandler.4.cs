@@ -74,14 +74,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonNcmr
 
          public override void OnValidateAfter(string FormUID, ref PItemEvent itemEvent)
          {
-             Form thisForm = itemEvent.CurrentForm;
-
              // Only edits that actually changed a value trigger the round trip, so tabbing through
              // fields does not reload the form.
              if (itemEvent.ItemChanged)
              {
                  if (validatingControls.Contains(itemEvent.ItemUID))
                  {
+                     Form thisForm = itemEvent.CurrentForm;
                      IReasonNcmr instance = UdoFactoryClass.CreateDocument("", ObjectTypes.ReasonNcmr);
                      try
                      {
@@ -139,10 +138,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonNcmr
                                          instance.DS_ReasonGroupTableCode = (dataTable.GetValue("Code", 0));
 
                                          instance.LoadToForm(thisForm);
-                                         // Add mode is kept as it is; switching it to update mode
-                                         // would turn a new record into an update of a record that
-                                         // does not exist yet.
-                                         if (thisForm.Mode != BoFormMode.fm_ADD_MODE)
+                                         // Add and find modes are kept as they are; switching them to
+                                         // update mode would turn a new record into an update of a
+                                         // record that does not exist yet, or a search into an update.
+                                         if (thisForm.Mode != BoFormMode.fm_ADD_MODE && thisForm.Mode != BoFormMode.fm_FIND_MODE)
                                          {
                                              thisForm.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                                          }
