@@ -1,7 +1,8 @@
 // The bill of materials report on a database of its own with the procedures the install makes: OK on its selection
-// criteria screen (DORBEFEN_BOMREPCR) opens the report (DORBEFEN_BOMREP) with the bills the filters keep, Expand lists
-// their trees (a component with a bill of its own at the next depth under it), and closing the report drops its table;
-// the procedure's filters keep the bills by item range, revision status and the item properties' condition.
+// criteria screen (DORBEFEN_BOMREPCR) opens the report (DORBEFEN_BOMREP) with the bills the filters keep, the depth
+// picked lists their trees down to that depth, Expand lists their whole trees (a component with a bill of its own at the
+// next depth under it), and closing the report drops its table; the procedure's filters keep the bills by item range,
+// revision status and the item properties' condition.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -51,6 +52,9 @@ namespace CylaLia.ProcessForce.Tests.Reports
             }
             Assert.Equal("DORBEFEN_BOMREP", report.TypeEx);
             Assert.Equal("00001 HR FG 2.000000, 00002 HR SA 1.000000", Tree());
+
+            user.Do("set", report.UniqueID, "DepthCbx", "2");
+            Assert.Equal("00001 HR FG 2.000000, 00001.00001 IT SA 4.000000, 00001.00002 IT RM1 6.000000, 00002 HR SA 1.000000, 00002.00001 IT RM2 3.000000", Tree());
 
             user.Do("press", report.UniqueID, "ExpanBtn");
             Assert.Equal("00001 HR FG 2.000000, 00001.00001 IT SA 4.000000, 00001.00001.00001 IT RM2 12.000000, 00001.00002 IT RM1 6.000000, " +
