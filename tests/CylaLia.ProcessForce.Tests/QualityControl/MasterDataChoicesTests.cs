@@ -1,6 +1,7 @@
 // Quality control master data screens: the group picked in a defect's or a (NCMR) reason's group list becomes
-// the record's group with the group's name shown beside it; the employee picked in an NCMR inspector's
-// employee list becomes the inspector's employee with the employee's names shown.
+// the record's group with the group's name shown beside it (in Find mode, the NCMR reason's group to search by);
+// the employee picked in an NCMR inspector's employee list becomes the inspector's employee with the employee's
+// names shown.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -76,6 +77,28 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
                     "DORBEFEN_5", "rsnGrCTbx", "1");
                 Assert.Equal("TRN", form.DataSources.DBDataSources.Item("@DORBEFEN_ORNN").GetValue("U_RsnGrpCode", 0).Trim());
                 Assert.Equal("Transport", form.DataSources.UserDataSources.Item("RnGrNamDs").ValueEx);
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void TheReasonGroupPickedInFindModeFindsTheNcmrReasonsOfThatGroup()
+        {
+            Company company = FreshDatabase.Make("sbo_test_qualitycontrol_rsnncmrfind", "QualityControl.ReasonNcmr", "QualityControl.ReasonGroup");
+            try
+            {
+                ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
+                    "INSERT INTO \"@DORBEFEN_ORSG\" (\"Code\", \"Name\", \"U_RsnGrpCode\", \"U_RsnGrpName\") VALUES ('1', '1', 'TRN', 'Transport'); " +
+                    "INSERT INTO \"@DORBEFEN_ORNN\" (\"Code\", \"Name\", \"U_RsnCode\", \"U_RsnGrpCode\") VALUES ('1', '1', 'LATE', 'TRN')");
+                var user = new ClientUser();
+                string form = user.Open("DORBEFEN_5");
+                user.Do("menu", "1281", form);
+                user.Do("choose", form, "rsnGrCTbx", "1");
+                user.Do("press", form, "1");
+                Assert.Equal("LATE", ((Gui.EditText)user.Application.Forms.Item(form).Items.Item("rsnCodTbx").Specific).Value);
             }
             finally
             {
