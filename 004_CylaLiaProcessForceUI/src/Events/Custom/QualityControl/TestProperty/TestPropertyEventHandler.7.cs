@@ -184,6 +184,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
                         Memory.ReleaseComObject(form);
                     }
                 }
+                else
+                {
+                    Memory.ReleaseComObject(form);
+                }
             }
             catch (Exception e)
             {
