@@ -132,8 +132,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                         }
 
                         // The mode is set to update even when nothing was deleted, so pressing the
-                        // delete button always marks the form as changed.
-                        form.Mode = BoFormMode.fm_UPDATE_MODE;
+                        // delete button always marks a saved form as changed; a new one stays in
+                        // add mode.
+                        if (form.Mode == BoFormMode.fm_OK_MODE)
+                            form.Mode = BoFormMode.fm_UPDATE_MODE;
                     }
                     finally
                     {
@@ -263,8 +265,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                             form.Freeze(true);
                             var testProtocol = UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.TestProtocol) as ITestProtocol;
                             (testProtocol as UIUDOBean).LoadFromForm(form);
-                            // Row is 1-based, so the attachment index is Row - 1. Double-clicking
-                            // the trailing empty row selects a line past the last attachment.
+                            // Row is 1-based, so the attachment index is Row - 1. The header and
+                            // rows past the last attachment hold no line.
+                            if (itemEvent.Row < 1 || itemEvent.Row > testProtocol.Attachments.Count)
+                                return;
                             testProtocol.Attachments.SetCurrentLine(itemEvent.Row - 1);
                             // A filled path reloads the form and leaves the dialog flag untouched.
                             // An empty path sets the flag so the file dialog is shown to pick a
