@@ -176,6 +176,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
 
                             ITestProtocol doc = (ITestProtocol)UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.TestProtocol);
                             doc.LoadFromForm(form);
+                            Memory.ReleaseComObject(form);
 
                             // The data selector reads these static fields when it loads, so they
                             // must all be set before Dispatch("DataSelector") below.

@@ -153,6 +153,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                 }
 
                 (frq as UIUDOBean).LoadToForm(form);
+                Memory.ReleaseComObject(form);
             }
         }
         #endregion
@@ -275,6 +276,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                 Memory.ReleaseComObject(saveAndQuitButton);
                 Memory.ReleaseComObject(row);
                 Memory.ReleaseComObject(items);
+                Memory.ReleaseComObject(form);
             }
         }
 
