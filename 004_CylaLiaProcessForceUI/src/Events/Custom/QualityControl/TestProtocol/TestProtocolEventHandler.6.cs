@@ -195,13 +195,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                                 // result carries no real date, and the 1899 check below filters
                                 // out such a value.
                                 DateTime dd = QueryManager.ExecuteSimpleQuery<DateTime>("", "@DORBEFEN_OTPR", "UpdateDate", "U_TestPrpCode", doc.Properties.U_PrpCode);
-                                var row = dd.ToString();
+                                var row = dd.ToShortDateString();
 
                                 // The same rule as the create date applies: an 1899 value means no
                                 // date, and otherwise only the first ten characters are kept.
                                 if (!string.IsNullOrEmpty(row) && !row.Contains("1899"))
                                 {
-                                    doc.Properties.DS_UpdateDate = row.Substring(0, 10);
+                                    doc.Properties.DS_UpdateDate = row.Substring(0, Math.Min(10, row.Length));
                                 }
 
                                 (doc as API.Core.UIUDOBean).LoadToForm(actualform);
