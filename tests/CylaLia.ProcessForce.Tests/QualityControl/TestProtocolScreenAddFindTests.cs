@@ -1,6 +1,7 @@
 // The test protocol screen (menu DORBEFEN_51) on a database of its own with 001's protocol object: a
 // protocol added there with a test property line is stored with its line (through its data handler, which
-// gives it its Code) and found again by its code.
+// gives it its Code) and found again by its code. A double click on the attachments' header of a found
+// protocol, where no attachment line is, leaves the screen without an error.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -54,6 +55,31 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
             Assert.DoesNotContain(messages, m => m.StartsWith("smt_Error"));
             Assert.Equal(Gui.BoFormMode.fm_OK_MODE, form.Mode);
             Assert.Equal("COLOUR", form.DataSources.DBDataSources.Item("@DORBEFEN_TCL2").GetValue("U_PrpCode", 0).Trim());
+        }
+
+        [Fact]
+        public void ADoubleClickOnTheAttachmentsHeaderOfAFoundProtocolShowsNoError()
+        {
+            SAPbobsCOM.Company company = FreshDatabase.Make("sbo_test_qualitycontrol_tpatt", "QualityControl.TestProtocol", "Configuration", "BillOfMaterials", "Operations");
+            try
+            {
+                ClientUser.Rows(company, @"INSERT INTO ""@DORBEFEN_OTCL"" (""Code"", ""Name"", ""U_TestPrclCode"") VALUES ('1', '1', 'PRC1');
+                    INSERT INTO ""@DORBEFEN_TCL5"" (""Code"", ""LineId"", ""U_FullPath"", ""U_FileName"") VALUES ('1', 1, '/tmp/a.txt', 'a.txt')");
+                var user = new ClientUser();
+                var messages = new List<string>();
+                user.Application.StatusBarEvent += (text, type) => messages.Add(type + " " + text);
+                string form = user.Open("DORBEFEN_51");
+                user.Do("menu", "1281", form);
+                user.Do("set", form, "tprCodTbx", "PRC1");
+                user.Do("press", form, "1");
+                user.Do("dclick", form, "tprAttMtx", "fpathCol", "0");
+
+                Assert.DoesNotContain(messages, m => m.StartsWith("smt_Error"));
+            }
+            finally
+            {
+                company.Disconnect();
+            }
         }
     }
 }
