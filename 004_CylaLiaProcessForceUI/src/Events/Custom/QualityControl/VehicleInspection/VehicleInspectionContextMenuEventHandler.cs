@@ -43,9 +43,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                 qm.SetSimpleResultFields(new string[] { "CardCode" });
                 qm.SetSimpleWhereFields(new string[] { "DocNum" });
                 // Only the first row of the result is read; if several receipts share the DocNum,
-                // the first one returned wins.
+                // the first one returned wins. Without a matching receipt the code is empty.
                 using (var rs = qm.ExecuteSimpleParameters(token, docNumGRPO))
                 {
+                    if (rs.RecordCount == 0)
+                        return string.Empty;
                     string cc = rs.Fields.Item("CardCode").Value.ToString();
                     return cc;
                 }
