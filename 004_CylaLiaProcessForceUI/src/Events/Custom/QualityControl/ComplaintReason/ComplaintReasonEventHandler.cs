@@ -74,8 +74,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
                                 (currentData as UIUDOBean).LoadToForm(formUID);
                                 // Moving the form to update mode lets the user save the new group.
                                 // In add mode the record does not exist yet, and changing the mode
-                                // would leave add mode, so add mode is left as it is.
-                                if (formUID.Mode != BoFormMode.fm_ADD_MODE)
+                                // would leave add mode, so add mode is left as it is, and so is find mode.
+                                if (formUID.Mode != BoFormMode.fm_ADD_MODE && formUID.Mode != BoFormMode.fm_FIND_MODE)
                                     formUID.Mode = BoFormMode.fm_UPDATE_MODE;
                             }
                         }

@@ -124,9 +124,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
                                 oDefect.DS_DefectGroupTableCode = objects.GetValue("Code", 0);
                                 (oDefect as API.Core.UIUDOBean).LoadToForm(oForm);
                                 // A record that already exists is flagged as changed so the user
-                                // can save the new group. Add mode is left as it is, because
-                                // switching it to update would break the insert.
-                                if (oForm.Mode != BoFormMode.fm_ADD_MODE)
+                                // can save the new group. Add and find modes are left as they are, because
+                                // switching them to update would break the insert or the search.
+                                if (oForm.Mode != BoFormMode.fm_ADD_MODE && oForm.Mode != BoFormMode.fm_FIND_MODE)
                                     oForm.Mode = BoFormMode.fm_UPDATE_MODE;
                             }
                         }

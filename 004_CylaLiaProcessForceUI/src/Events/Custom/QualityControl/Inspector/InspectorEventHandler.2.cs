@@ -132,9 +132,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
 
                                 (udoObject as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
 
-                                // A record being added stays in add mode; an existing record is
+                                // A record being added stays in add mode and a search in find mode; an existing record is
                                 // switched to update mode so the changes can be saved.
-                                if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
+                                if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE && form.Mode != SAPbouiCOM.BoFormMode.fm_FIND_MODE)
                                 {
                                     form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                                 }
@@ -154,7 +154,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
                                 insp4.DS_EmployeeLastName = cflDataTable.GetValue("lastName", 0);
 
                                 (udoObject as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
-                                if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
+                                if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE && form.Mode != SAPbouiCOM.BoFormMode.fm_FIND_MODE)
                                 {
                                     form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                                 }
@@ -169,7 +169,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
                                 insp2.DS_WarehouseName = cflDataTable.GetValue("WhsName", 0);
 
                                 (udoObject as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
-                                if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
+                                if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE && form.Mode != SAPbouiCOM.BoFormMode.fm_FIND_MODE)
                                 {
                                     form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                                 }

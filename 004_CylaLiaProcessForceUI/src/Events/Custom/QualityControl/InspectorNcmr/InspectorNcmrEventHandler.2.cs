@@ -128,8 +128,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorNcmr
                                 (header as UIUDOBean).LoadToForm(form);
                                 // Setting update mode marks the record as changed so it can be
                                 // saved; add mode is kept because switching it would turn a new
-                                // record into an update of one that does not exist yet.
-                                if (form.Mode != BoFormMode.fm_ADD_MODE)
+                                // record into an update of one that does not exist yet; find mode is kept for the search.
+                                if (form.Mode != BoFormMode.fm_ADD_MODE && form.Mode != BoFormMode.fm_FIND_MODE)
                                     form.Mode = BoFormMode.fm_UPDATE_MODE;
                             }
                             else if (cfle.ChooseFromListUID == "CFL_EmpId")
@@ -143,7 +143,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorNcmr
                                 header.DS_EmployeeSecondName = dStoreHeader.GetValue("middleName", 0);
                                 header.DS_EmployeeLastName = dStoreHeader.GetValue("lastName", 0);
                                 (header as UIUDOBean).LoadToForm(form);
-                                if (form.Mode != BoFormMode.fm_ADD_MODE)
+                                if (form.Mode != BoFormMode.fm_ADD_MODE && form.Mode != BoFormMode.fm_FIND_MODE)
                                     form.Mode = BoFormMode.fm_UPDATE_MODE;
                             }
                             else if (cfle.ChooseFromListUID == "CFL_WhsCode")
@@ -153,7 +153,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorNcmr
                                 header.U_WhsCode = dStoreHeader.GetValue("WhsCode", 0);
                                 header.DS_WarehouseName = dStoreHeader.GetValue("WhsName", 0);
                                 (header as UIUDOBean).LoadToForm(form);
-                                if (form.Mode != BoFormMode.fm_ADD_MODE)
+                                if (form.Mode != BoFormMode.fm_ADD_MODE && form.Mode != BoFormMode.fm_FIND_MODE)
                                     form.Mode = BoFormMode.fm_UPDATE_MODE;
                             }
                         }

@@ -150,8 +150,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
                             ((UIUDOBean)udo).LoadToForm(form);
 
                             // Flags an existing record as changed so the new group gets saved; a
-                            // form in add mode stays in add mode.
-                            if (form.Mode != BoFormMode.fm_ADD_MODE)
+                            // form in add or find mode stays in that mode.
+                            if (form.Mode != BoFormMode.fm_ADD_MODE && form.Mode != BoFormMode.fm_FIND_MODE)
                                 form.Mode = BoFormMode.fm_UPDATE_MODE;
                         }
                         }

@@ -84,9 +84,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                                 vehicleInspectionReason.DS_GroupTableCode = selectedObjects.GetValue("Code", 0);
                                 (vehicleInspectionReason as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(currentForm);
                                 // A changed group must mark an existing record as modified so that
-                                // it can be saved. Add mode is kept so a new record is not
+                                // it can be saved. Add and find modes are kept so a new record or a search is not
                                 // switched to update.
-                                if (currentForm.Mode != BoFormMode.fm_ADD_MODE)
+                                if (currentForm.Mode != BoFormMode.fm_ADD_MODE && currentForm.Mode != BoFormMode.fm_FIND_MODE)
                                 {
                                     currentForm.Mode = BoFormMode.fm_UPDATE_MODE;
                                 }
