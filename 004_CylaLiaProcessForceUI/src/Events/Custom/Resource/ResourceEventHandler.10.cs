@@ -120,28 +120,35 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
         public override void OnFormStatusChanged(ref PMenuEvent menuEvent)
         {
             SAPbouiCOM.Form oForm = menuEvent.CurrentForm;
-            // 1281 is the standard find-mode menu. These fields are disabled while searching.
-            if (menuEvent.MenuUID == "1281")
+            try
             {
-                oForm.Items.Item("grpNamBox").Enabled = false;
-                oForm.Items.Item("rscQuTBox").Enabled = false;
-                oForm.Items.Item("rscSeTBox").Enabled = false;
-                oForm.Items.Item("rscRuTBox").Enabled = false;
-                oForm.Items.Item("rscStTBox").Enabled = false;
-                oForm.Items.Item("rscRuRBox").Enabled = false;
-                oForm.Items.Item("rscPrpMtx").Enabled = false;
-                oForm.Items.Item("rscAttMtx").Enabled = false;
-            }
-            // 1282 is the standard add-record menu, which the form enters again after a record is
-            // added. The cycle flag and capacity are reset for the next record.
-            if(menuEvent.MenuUID == "1282")
-            {
-                try
+                // 1281 is the standard find-mode menu. These fields are disabled while searching.
+                if (menuEvent.MenuUID == "1281")
                 {
-                    (oForm.Items.Item("hasCyc").Specific as SAPbouiCOM.CheckBox).Checked = false;
-                    oForm.Items.Item("cyccap").Enabled = false;
+                    oForm.Items.Item("grpNamBox").Enabled = false;
+                    oForm.Items.Item("rscQuTBox").Enabled = false;
+                    oForm.Items.Item("rscSeTBox").Enabled = false;
+                    oForm.Items.Item("rscRuTBox").Enabled = false;
+                    oForm.Items.Item("rscStTBox").Enabled = false;
+                    oForm.Items.Item("rscRuRBox").Enabled = false;
+                    oForm.Items.Item("rscPrpMtx").Enabled = false;
+                    oForm.Items.Item("rscAttMtx").Enabled = false;
                 }
-                catch (Exception) { }
+                // 1282 is the standard add-record menu, which the form enters again after a record is
+                // added. The cycle flag and capacity are reset for the next record.
+                if(menuEvent.MenuUID == "1282")
+                {
+                    try
+                    {
+                        (oForm.Items.Item("hasCyc").Specific as SAPbouiCOM.CheckBox).Checked = false;
+                        oForm.Items.Item("cyccap").Enabled = false;
+                    }
+                    catch (Exception) { }
+                }
+            }
+            finally
+            {
+                Memory.ReleaseComObject(oForm);
             }
 
         }
@@ -171,6 +178,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                 }
                 catch { }
             }
+            Memory.ReleaseComObject(oForm);
 
         }
 
