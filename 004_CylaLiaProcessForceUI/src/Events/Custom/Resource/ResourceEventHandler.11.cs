@@ -81,6 +81,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
             catch (Exception ex)
             {
             }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
+            }
         }
 
         #endregion EVENTS
