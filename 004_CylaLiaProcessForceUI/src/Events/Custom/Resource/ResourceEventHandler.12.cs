@@ -322,6 +322,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                                 resource.LinkedTools.Add();
                             }
                         }
+                        Memory.ReleaseComObject(oldForm);
 
                     }
                     finally
@@ -333,6 +334,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                         if (form.Mode == BoFormMode.fm_OK_MODE)
                             form.Mode = BoFormMode.fm_UPDATE_MODE;
                         form.Freeze(false);
+                        Memory.ReleaseComObject(form);
                     }
                 }
                 else if (evargs.Type == "CFL_PlanningInfoField")
