@@ -132,6 +132,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                 {
                 }
             }
+            global::CylaLia.Core.DI.Tools.Memory.ReleaseComObject((object)form);
         }
 
         public override bool HandleEvent(ref PItemEvent itemEvent)
@@ -156,13 +157,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                             ClearComboBox(comboBox);
                             GetResourceAccounts(form, comboBox);
                         }
-                        catch
+                        catch (Exception ex)
                         {
-
+                            CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                         }
                         break;
                     }
             }
+            global::CylaLia.Core.DI.Tools.Memory.ReleaseComObject((object)form);
         }
         private void SwitchPanel(ref PItemEvent itemEvent)
         {
@@ -390,9 +392,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                     // searching by count.
                     resourceCountItem.SetAutoManagedAttribute(BoAutoManagedAttr.ama_Editable, 3, BoModeVisualBehavior.mvb_False);
                     // An outside resource is treated as a single unit, so the count is forced to 1
-                    // before the form is reloaded; the value reaches the form only when the
-                    // LoadToForm below runs.
+                    // before the form is reloaded; the value reaches the form through the
+                    // LoadToForm that follows when updateData is set.
                     sapObject.U_ResourceCount = 1;
+                    if (updateData)
+                        ((UIUDOBean)sapObject).LoadToForm(form);
                 }
                 else
                 {
