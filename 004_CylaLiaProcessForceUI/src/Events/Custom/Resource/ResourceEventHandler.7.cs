@@ -173,6 +173,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
 
                 }
             }
+            Memory.ReleaseComObject(form);
         }
         /// <summary>
         /// Shows the pane for the clicked tab. Matrix tabs enable form settings for their matrix,
