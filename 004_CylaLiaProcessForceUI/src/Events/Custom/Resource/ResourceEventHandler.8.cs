@@ -152,9 +152,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                 {
                     resCountItem.SetAutoManagedAttribute(SAPbouiCOM.BoAutoManagedAttr.ama_Editable, 3, SAPbouiCOM.BoModeVisualBehavior.mvb_False);
                     // A subcontracted resource is fixed to a count of 1 and the count field is
-                    // made read-only for it; this value reaches the form only if LoadToForm runs
-                    // later, which this method does only in the in-house branch.
+                    // made read-only for it; the value is loaded to the form when updateData is set.
                     resource.U_ResourceCount = 1;
+                    if (updateData) ((CylaLia.ProcessForce.API.Core.UIUDOBean)resource).LoadToForm(form);
                 }
                 else
                 {
