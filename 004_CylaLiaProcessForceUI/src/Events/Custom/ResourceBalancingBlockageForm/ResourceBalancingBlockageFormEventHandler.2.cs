@@ -10,7 +10,7 @@ using CylaLia.Core.DI.Database;
 namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceBalancingBlockageForm
 {
     /// <summary>
-    /// The attribute names "DORBEFEN_RSCBLCBLOCK", but HandleEvent accepts only "DORBEFEN_ResourceProp".
+    /// The attribute names "DORBEFEN_RSCBLCBLOCK", and HandleEvent accepts only that form type.
     /// </summary>
     [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_RSCBLCBLOCK")]
     class ResourceBalancingBlockageFormEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
@@ -33,7 +33,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceBalancingBlockageForm
 
         public override bool HandleEvent(ref PItemEvent itemEvent)
         {
-            return itemEvent.FormTypeEx == "DORBEFEN_ResourceProp";
+            return itemEvent.FormTypeEx == "DORBEFEN_RSCBLCBLOCK";
         }
 
         public override void OnMatrixLinkPressedBefore(string FormUID, ref PItemEvent itemEvent)
