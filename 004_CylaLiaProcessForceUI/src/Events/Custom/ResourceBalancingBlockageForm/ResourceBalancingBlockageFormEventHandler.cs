@@ -12,7 +12,7 @@ using NLog;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceBalancingBlockageForm
 {
-    [EnableEvent("DORBEFEN_RSCBLCBLOCK")]
+    [EnableEvent("DORBEFEN_RscBlcBlock")]
     class ResourceBalancingBlockageFormEventHandler : ApplicationItemEvent
     {
         public ResourceBalancingBlockageFormEventHandler()
@@ -29,9 +29,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceBalancingBlockageForm
         }
         public override bool HandleEvent(ref PItemEvent itemEvent)
         {
-            // The handler accepts events by form type DORBEFEN_ResourceProp, not by the type named in
-            // the attribute above.
-            bool val = (itemEvent.FormTypeEx == "DORBEFEN_ResourceProp");
+            // The handler accepts events by the form type named in the attribute above, the
+            // type the form's XML gives it.
+            bool val = (itemEvent.FormTypeEx == "DORBEFEN_RscBlcBlock");
             return val;
         }
         
