@@ -15,12 +15,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             try
             {
                 // The result of the check decides whether the add goes on. If the check throws,
-                // SetBubbleEvent is not called here and only the status bar message is shown.
+                // the status bar message is shown and the add is stopped.
                 this.SetBubbleEvent((resourceGroupEventHandler as API.Core.UIUDOBean).LoadToFormBeforeAdd(form));
             }
             catch (Exception ex)
             {
                 CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                this.SetBubbleEvent(false);
             }
         }
 
@@ -42,6 +43,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             catch (Exception ex)
             {
                 CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                this.SetBubbleEvent(false);
             }
         }
 
