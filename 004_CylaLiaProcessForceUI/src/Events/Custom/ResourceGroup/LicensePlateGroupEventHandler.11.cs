@@ -28,8 +28,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 }
                 catch (Exception e)
                 {
-                    // A thrown check is only reported in the status bar, and the bubble flag is
-                    // left as it was, so the add is not cancelled by this catch.
+                    // A thrown check is reported in the status bar, and the bubble flag is
+                    // cleared, so the add is cancelled by this catch.
+                    SetBubbleEvent(false);
                     CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError"), e.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                 }
             }
@@ -67,8 +68,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 }
                 catch (Exception e)
                 {
-                    // As on add, the exception is only reported and the update is not cancelled
+                    // As on add, the exception is reported and the update is cancelled
                     // here.
+                    SetBubbleEvent(false);
                     CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), e.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                 }
             }
