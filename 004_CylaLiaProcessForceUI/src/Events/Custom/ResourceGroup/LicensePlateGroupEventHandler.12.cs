@@ -39,9 +39,10 @@ public LicensePlateGroupEventHandler()
                 }
                 catch (Exception e)
                 {
-                    // A validation exception is reported in the status bar and not rethrown, so
-                    // the exception itself does not cancel the save through SetBubbleEvent here.
+                    // A validation exception is reported in the status bar and not rethrown, and
+                    // the save is cancelled through SetBubbleEvent here.
                     ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError"), e.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (Exception e)
@@ -77,6 +78,7 @@ public LicensePlateGroupEventHandler()
                 catch (Exception e)
                 {
                     ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), e.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (Exception e)
