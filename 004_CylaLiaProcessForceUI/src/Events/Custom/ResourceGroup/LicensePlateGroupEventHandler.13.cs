@@ -30,8 +30,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
           var licPlateGroup = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ueLicencePlateGroup)) as ILicencePlateGroup;
           (licPlateGroup as UIUDOBean)
             .LoadFromForm(currentForm);
-          // The inner catch turns a validation failure into a status bar error and does not call
-          // SetBubbleEvent, so the add is not passed a validated result.
+          // The inner catch turns a validation failure into a status bar error and cancels the add
+          // through SetBubbleEvent.
           try
           {
             // The bool from LoadToFormBeforeAdd decides through SetBubbleEvent whether the add
@@ -45,6 +45,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
               .SetText(
                        $"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}",
                        BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+            SetBubbleEvent(false);
           }
         }
         catch (Exception e)
@@ -85,6 +86,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
               .SetText(
                        $"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}",
                        BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+            SetBubbleEvent(false);
           }
         }
         catch (Exception e)
