@@ -37,8 +37,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             }
             catch (Exception ex)
             {
-                // If validation throws, the bubble flag is left as it was and the add may still
-                // proceed; only the status bar reports the error.
+                // If validation throws, the add is stopped and the status bar reports the error.
+                SetBubbleEvent(false);
                 CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
             }
         }
@@ -64,6 +64,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             }
             catch (Exception ex)
             {
+                SetBubbleEvent(false);
                 CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
             }
         }
