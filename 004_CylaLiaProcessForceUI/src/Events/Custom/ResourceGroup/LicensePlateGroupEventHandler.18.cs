@@ -34,9 +34,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 }
                 catch (Exception ex)
                 {
-                    // A failed check is reported in the status bar and the method returns without
-                    // setting the bubble flag, so the add is not explicitly blocked here.
+                    // A failed check is reported in the status bar and the bubble flag is cleared,
+                    // so the add is blocked here.
                     CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText($"{CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                     return;
                 }
             }
