@@ -25,12 +25,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             try
             {
                 // The result of LoadToFormBeforeAdd decides whether the add goes ahead. If it
-                // throws, SetBubbleEvent is never called, so the outcome is left to the base class
-                // and only the status bar shows the error.
+                // throws, the add is blocked and the status bar shows the error.
                 SetBubbleEvent((object_ as UIUDOBean).LoadToFormBeforeAdd(form));
             }
             catch (System.Exception exc)
             {
+                SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {exc.Message}", SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
             }
         }
@@ -52,6 +52,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             }
             catch (System.Exception exc)
             {
+                SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {exc.Message}", SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
             }
         }
