@@ -39,12 +39,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 try
                 {
                     // SetBubbleEvent gets the result of the checks on the form data; an exception
-                    // there is reported in the status bar and does not reach SetBubbleEvent.
+                    // there is reported in the status bar and cancels the add.
                     SetBubbleEvent((bean as UIUDOBean).LoadToFormBeforeAdd(form));
                 }
                 catch (Exception ex)
                 {
                     ConnectionHolder.Application.StatusBar.SetText(String.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
 
                 }
             }
@@ -85,6 +86,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 catch (Exception ex)
                 {
                     ConnectionHolder.Application.StatusBar.SetText(String.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
 
                 }
             }
