@@ -33,6 +33,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             {
                 CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText(
                   string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), e.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
         public override void OnFormDataAddAfter(ref PBusinessObjectInfo businessObjectInfo)
@@ -54,6 +55,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             {
                 CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText(
                   string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), e.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
         public override void OnFormDataLoadAfter(ref PBusinessObjectInfo businessObjectInfo)
