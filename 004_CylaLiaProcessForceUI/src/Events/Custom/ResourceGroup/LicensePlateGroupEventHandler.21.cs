@@ -29,11 +29,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             try
             {
                 // The validation result becomes the bubble flag, so false stops the add. If it
-                // throws, the flag is never set here and only the status bar message is shown.
+                // throws, the flag is set to false and the status bar message is shown.
                 SetBubbleEvent((doc as UIUDOBean).LoadToFormBeforeAdd(pForm));
             }
             catch (Exception e)
             {
+                SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError"), e.Message),
                     BoMessageTime.bmt_Short,
                     BoStatusBarMessageType.smt_Error);
