@@ -36,9 +36,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 catch (Exception ex)
                 {
                     // An exception from the check is only shown on the status bar and not
-                    // rethrown. Whether the add still goes ahead then depends on the bubble state,
-                    // which this path leaves unset.
+                    // rethrown. The bubble state is set to false so the add does not go ahead.
                     ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}", SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                    base.SetBubbleEvent(false);
 
                 }
             }
@@ -75,6 +75,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 catch (Exception ex)
                 {
                     ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}", SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                    base.SetBubbleEvent(false);
 
                 }
             }
