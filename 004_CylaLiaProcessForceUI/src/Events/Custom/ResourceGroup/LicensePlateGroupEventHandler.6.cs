@@ -31,11 +31,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
         try
         {
           // The result of LoadToFormBeforeAdd decides whether the add goes ahead. If it throws,
-          // SetBubbleEvent is never called and only the status bar error is shown.
+          // the status bar error is shown and the add is stopped.
           SetBubbleEvent((resourceGroup as UIUDOBean).LoadToFormBeforeAdd(form));
         }
         catch (Exception ex)
         {
+          SetBubbleEvent(false);
           ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
         }
       }
