@@ -26,13 +26,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             (LPG as UIUDOBean).LoadFromForm(form);
             try
             {
-                // If LoadToFormBeforeAdd throws, SetBubbleEvent is never called here, so the add
-                // proceeds unless it was blocked beforehand; only the status bar shows the
+                // If LoadToFormBeforeAdd throws, the add is blocked and the status bar shows the
                 // failure.
                 SetBubbleEvent((LPG as UIUDOBean).LoadToFormBeforeAdd(form));
             }
             catch (Exception Ex)
             {
+                SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {Ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
             }
         }
