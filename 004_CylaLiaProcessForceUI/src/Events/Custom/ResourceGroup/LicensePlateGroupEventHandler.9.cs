@@ -30,6 +30,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             }
             catch(Exception ex)
             {
+                this.SetBubbleEvent(false);
                 // The error text is the translated message followed by the exception message,
                 // shown briefly as an error in the status bar.
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}", 
