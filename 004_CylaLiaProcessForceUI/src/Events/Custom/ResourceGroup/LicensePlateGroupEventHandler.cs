@@ -32,9 +32,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             }
             catch (System.Exception ex)
             {
-                // An exception here only writes to the status bar; bubbling is left as it was, so
-                // the add may still go ahead.
+                // An exception here writes to the status bar and stops bubbling, so the add does
+                // not go ahead.
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}", SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
 
             }
         }
@@ -58,6 +59,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             catch (System.Exception ex)
             {
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}", SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
 
             }
         }
