@@ -31,7 +31,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                     SetBubbleEvent((resourceGroup as API.Core.UIUDOBean).LoadToFormBeforeAdd(form));
                 }
                 catch (Exception ex)
-                { ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex .Message), SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error); }
+                { SetBubbleEvent(false); ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex .Message), SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error); }
                 
             }
             catch (Exception)
@@ -58,7 +58,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                     SetBubbleEvent((resourceGroup as API.Core.UIUDOBean).LoadToFormBeforeUpdate(form));
                 }
                 catch (Exception ex)
-                { ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error); }
+                { SetBubbleEvent(false); ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error); }
                 
             }
             catch (Exception)
