@@ -30,8 +30,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
 
             var ResourceGroup = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ResourceGroup) as UDO.IResourceGroup;
             (ResourceGroup as API.Core.UIUDOBean).LoadFromForm(form);
-            // If validation throws, only a status bar message is shown and the bubble flag is left
-            // as it was; the add is not explicitly cancelled.
+            // If validation throws, a status bar message is shown and the add is cancelled.
             try
             {
                 base.SetBubbleEvent((ResourceGroup as API.Core.UIUDOBean).LoadToFormBeforeAdd(form));
@@ -39,6 +38,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             catch (Exception ex)
             {
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}", SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                base.SetBubbleEvent(false);
             }
         }
 
@@ -59,6 +59,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             catch (Exception ex)
             {
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}", SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                base.SetBubbleEvent(false);
             }
         }
 
