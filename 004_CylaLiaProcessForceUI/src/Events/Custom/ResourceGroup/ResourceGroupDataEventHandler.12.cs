@@ -25,12 +25,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             try
             {
                 // The result of the bean's validation decides whether the add goes ahead; if it
-                // throws, only a status bar error is shown and the bubble flag is left unset.
+                // throws, a status bar error is shown and the add is cancelled.
                 SetBubbleEvent((resourceGroup as API.Core.UIUDOBean).LoadToFormBeforeAdd(sForm));
             }
             catch (Exception ex)
             {
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
