@@ -35,8 +35,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             }
             catch (Exception exc)
             {
-                // An exception only writes a status bar message; the bubble result is not set
-                // here.
+                // An exception writes a status bar message and cancels the add.
+                SetBubbleEvent(false);
                 CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {exc.Message}", SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
             }
         }
