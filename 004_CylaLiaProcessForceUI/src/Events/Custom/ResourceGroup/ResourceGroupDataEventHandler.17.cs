@@ -33,12 +33,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 }
                 catch (Exception ex)
                 {
-                    // If that call throws, the error is only shown on the status bar and the
-                    // bubble flag is not set here.
+                    // If that call throws, the error is shown on the status bar and the
+                    // add is stopped.
                     ConnectionHolder.Application.StatusBar.SetText(
                         $"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}",
                         (BoMessageTime)BoMessageTime.bmt_Short,
                         BoStatusBarMessageType.smt_Error);
+                    this.SetBubbleEvent(false);
                 }
             }
             catch (Exception)
@@ -81,6 +82,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                         $"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}",
                         (BoMessageTime)BoMessageTime.bmt_Short,
                         BoStatusBarMessageType.smt_Error);
+                    this.SetBubbleEvent(false);
                 }
             }
             catch (Exception)
