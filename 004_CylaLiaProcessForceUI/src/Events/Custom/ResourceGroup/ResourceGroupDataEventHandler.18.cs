@@ -33,12 +33,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             try
             {
                 // The bean's result decides whether the add goes on. If it throws, the error is
-                // only shown and the bubble flag is not set here.
+                // shown and the add is stopped.
                 SetBubbleEvent((row as UIUDOBean).LoadToFormBeforeAdd(form));
             }
             catch (Exception ex)
             {
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
@@ -54,12 +55,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             try
             {
                 // Same rule as for add: the bean's result decides the update, and an exception
-                // only reaches the status bar.
+                // is shown and stops the update.
                 SetBubbleEvent((row as UIUDOBean).LoadToFormBeforeUpdate(form));
             }
             catch (Exception ex)
             {
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
