@@ -28,8 +28,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             }
             catch (System.Exception ex)
             {
-                // An exception only shows a status bar message and leaves the bubble event
-                // unchanged, so the add is not cancelled by this handler.
+                // An exception shows a status bar message and cancels the add.
+                SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
             }
         }
@@ -49,7 +49,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             }
             catch (System.Exception ex)
             {
-                // As with add, an exception here reports the error without cancelling the update.
+                // An exception here reports the error without cancelling the update.
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
             }
         }
