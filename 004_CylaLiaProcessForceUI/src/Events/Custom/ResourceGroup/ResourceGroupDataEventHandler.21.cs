@@ -30,8 +30,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 }
                 catch (System.Exception e)
                 {
-                    // A thrown validation error is only shown on the status bar and does not call
-                    // SetBubbleEvent, so the add is not cancelled by this path.
+                    // A thrown validation error is shown on the status bar and cancels the add.
+                    SetBubbleEvent(false);
                     CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError"), e.Message), SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
                     return;
                 }
@@ -67,8 +67,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 }
                 catch (System.Exception e)
                 {
-                    // As with add, an exception here only reports on the status bar and leaves the
-                    // update uncancelled.
+                    // As with add, an exception here reports on the status bar and cancels the
+                    // update.
+                    SetBubbleEvent(false);
                     CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), e.Message), SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
                     return;
                 }
