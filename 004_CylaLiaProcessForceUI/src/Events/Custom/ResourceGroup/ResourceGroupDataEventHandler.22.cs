@@ -31,9 +31,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             }
             catch (Exception ex)
             {
-                // An exception here is only reported on the status bar; the bubble event is not
-                // set, so the add is not vetoed by this path.
+                // An exception here is reported on the status bar and vetoes the add.
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
@@ -53,9 +53,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             }
             catch (Exception ex)
             {
-                // As with add, an exception only shows a status message and does not veto the
+                // As with add, an exception shows a status message and vetoes the
                 // update.
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
