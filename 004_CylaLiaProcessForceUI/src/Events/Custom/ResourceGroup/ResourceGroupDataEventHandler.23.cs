@@ -29,8 +29,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
 
             (group as UIUDOBean).LoadFromForm(form);
 
-            // If LoadToFormBeforeAdd throws, the bubble event is left as is and the error only
-            // goes to the status bar.
+            // If LoadToFormBeforeAdd throws, the add is cancelled and the error goes to the
+            // status bar.
             try
             {
                 // The bool from LoadToFormBeforeAdd decides whether the add goes ahead.
@@ -38,6 +38,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             }
             catch (Exception e)
             {
+                SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText(
                     string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"),
                         e.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
@@ -59,6 +60,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             }
             catch (Exception e)
             {
+                SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText(
                     string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"),
                         e.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
