@@ -34,10 +34,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 }
                 catch (Exception ex)
                 {
-                    // An exception while validating is only reported on the status bar; the bubble
-                    // flag is not set here, so the add is not cancelled by this path.
+                    // An exception while validating is reported on the status bar and cancels
+                    // the add.
                     ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), UDT.BoMessageTime.bmt_Short,
                         UDT.BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (Exception)
@@ -65,10 +66,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 }
                 catch (Exception ex)
                 {
-                    // As with add, an exception is only reported and does not by itself cancel the
-                    // update.
+                    // As with add, an exception is reported and cancels the update.
                     ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), UDT.BoMessageTime.bmt_Short,
                         UDT.BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (Exception)
