@@ -37,7 +37,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             try
             {
                 // The add goes on only if LoadToFormBeforeAdd returns true. If it throws, the
-                // error is only shown on the status bar and the bubble flag is not set here.
+                // error is shown on the status bar and the add is cancelled.
                 this.SetBubbleEvent((resourseGrp as UIUDOBean).LoadToFormBeforeAdd(form));
             }
             catch (Exception ex)
@@ -45,6 +45,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 Connect.Application.StatusBar.SetText(string.Format("{0}: {1}",
                     CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message),
                         BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                this.SetBubbleEvent(false);
             }
         }
 
@@ -58,8 +59,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             (resourseGrp as UIUDOBean).LoadFromForm(form);
             try
             {
-                // Same rule as the add path: the update is blocked only by a false return from
-                // LoadToFormBeforeUpdate, not by an exception.
+                // Same rule as the add path: the update is blocked by a false return from
+                // LoadToFormBeforeUpdate or by an exception.
                 this.SetBubbleEvent((resourseGrp as UIUDOBean).LoadToFormBeforeUpdate(form));
             }
             catch (Exception ex)
@@ -67,6 +68,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 Connect.Application.StatusBar.SetText(string.Format("{0}: {1}",
                     CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message),
                         BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                this.SetBubbleEvent(false);
             }
         }
 
