@@ -29,13 +29,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 try
                 {
                     // The boolean from LoadToFormBeforeAdd decides whether the add proceeds; if it
-                    // throws, the status bar shows the error and the bubble state is left as it
-                    // was.
+                    // throws, the status bar shows the error and the add is cancelled.
                     SetBubbleEvent((upo as UIUDOBean).LoadToFormBeforeAdd(oForm));
                 }
                 catch (Exception ex)
                 {
                     ConnectionHolder.Application.StatusBar.SetText($"{Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}", SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
 
 
@@ -75,6 +75,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 catch (Exception ex)
                 {
                     ConnectionHolder.Application.StatusBar.SetText($"{Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}", SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (Exception ex)
