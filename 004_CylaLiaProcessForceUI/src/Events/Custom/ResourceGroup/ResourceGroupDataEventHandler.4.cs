@@ -38,8 +38,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             }
             catch (Exception ex)
             {
-                // On an exception the bubble is left as it was, so only a status bar error is
-                // shown.
+                // On an exception the bubble is set to false, so the add is cancelled and a status
+                // bar error is shown.
+                base.SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError", ConnectionHolder.DIApplication), ex.Message), BoMessageTime.bmt_Short,
                 BoStatusBarMessageType.smt_Error);
                 return;
@@ -62,6 +63,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             }
             catch (Exception ex)
             {
+                base.SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError", ConnectionHolder.DIApplication), ex.Message), BoMessageTime.bmt_Short,
                 BoStatusBarMessageType.smt_Error);
                 return;
