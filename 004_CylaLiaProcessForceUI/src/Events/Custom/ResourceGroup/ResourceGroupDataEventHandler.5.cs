@@ -29,13 +29,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 try
                 {
                     // The bubble flag comes from LoadToFormBeforeAdd, so a false result cancels
-                    // the add. If that call throws, the error only goes to the status bar and the
-                    // bubble flag is not set here.
+                    // the add. If that call throws, the error goes to the status bar and the
+                    // add is cancelled as well.
                     SetBubbleEvent((doc as UIUDOBean).LoadToFormBeforeAdd(form));
                 }
                 catch (Exception exception)
                 {
                     ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), exception.Message), SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (Exception)
@@ -58,12 +59,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 try
                 {
                     // Same as the add path: a false result cancels the update, and an exception is
-                    // only shown on the status bar.
+                    // shown on the status bar and cancels the update too.
                     SetBubbleEvent((doc as UIUDOBean).LoadToFormBeforeUpdate(form));
                 }
                 catch (Exception exception)
                 {
                     ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), exception.Message), SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (Exception)
