@@ -51,9 +51,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 }
                 catch (Exception ex)
                 {
-                    // An exception here is only shown on the status bar; the bubble flag is left
-                    // as it was, so the add is not cancelled by this path.
+                    // An exception here is shown on the status bar and cancels the add.
                     ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}", SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch
@@ -88,8 +88,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 }
                 catch (Exception ex)
                 {
-                    // As with add, an exception is reported but does not itself cancel the update.
+                    // As with add, an exception is reported and cancels the update.
                     ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}", SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch
