@@ -30,9 +30,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 }
                 catch (Exception ex)
                 {
-                    // A throw inside the check only writes to the status bar, so the bubble flag
-                    // is left as it was before the call.
+                    // A throw inside the check writes to the status bar and cancels the add.
                     ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch(Exception ex)
@@ -61,6 +61,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 catch (Exception ex)
                 {
                     ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (Exception ex)
