@@ -37,7 +37,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
                 {
                     // The empty-key document is passed to the manager as the resource property row
                     // target; the cast yields null if the factory returns another type.
-                    MatrixContextMenuManager.AddRow(menuEvent, UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Document) as IResourceProperty);
+                    MatrixContextMenuManager.AddRow(menuEvent, UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ResourceProperty) as IResourceProperty);
 
                     // The context menu is disposed once a row has been added so it is built afresh
                     // on the next right-click.
@@ -45,7 +45,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
                 }
                 else if (MatrixContextMenuManager.GetContextMenuEventType(menuEvent) == MatrixContextMenuManager.ContextMenuEventType.Delete)
                 {
-                    MatrixContextMenuManager.DeleteRow(menuEvent, UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Document) as IResourceProperty);
+                    MatrixContextMenuManager.DeleteRow(menuEvent, UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ResourceProperty) as IResourceProperty);
 
                     MatrixContextMenuManager.DisposeContextMenu(menuEvent);
                 }
