@@ -26,8 +26,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
             try
             {
                 // The result of LoadToFormBeforeAdd decides whether the add goes on; an exception
-                // only writes the translated error to the status bar and leaves the bubble flag
-                // unset.
+                // writes the translated error to the status bar and cancels the add.
                 SetBubbleEvent(((UIUDOBean)doc).LoadToFormBeforeAdd(form));
             }
             catch (System.Exception ex)
@@ -39,6 +38,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
                         ex.Message),
                     BoMessageTime.bmt_Short,
                     BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
@@ -66,6 +66,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
                         ex.Message),
                     BoMessageTime.bmt_Short,
                     BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
