@@ -34,6 +34,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
                 catch (System.Exception ex)
                 {
                     CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (System.Exception ex)
@@ -72,6 +73,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
                 catch (System.Exception ex)
                 {
                     ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (System.Exception ex)
