@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
             (udo as UIUDOBean).LoadFromForm(form);
             // LoadToFormBeforeAdd decides whether the add goes on; if it throws, the error appears
             // on the status bar with a translated prefix.
-            try { SetBubbleEvent((udo as UIUDOBean).LoadToFormBeforeAdd(form)); } catch (Exception ex) { ConnectionHolder.Application.StatusBar.SetText(
+            try { SetBubbleEvent((udo as UIUDOBean).LoadToFormBeforeAdd(form)); } catch (Exception ex) { SetBubbleEvent(false); ConnectionHolder.Application.StatusBar.SetText(
                 string.Format("{0}: {1}", Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message),
                     SAP.BoMessageTime.bmt_Short, SAP.BoStatusBarMessageType.smt_Error); }
         }
