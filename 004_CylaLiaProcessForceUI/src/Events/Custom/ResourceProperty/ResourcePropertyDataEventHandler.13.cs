@@ -34,10 +34,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
             }
             catch (Exception ex)
             {
-                // An exception only reports to the status bar and leaves the bubble flag
-                // unchanged.
+                // An exception reports to the status bar and cancels the add.
                 ConnectionHolder.Application.StatusBar.SetText($"{Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}",
                                                                   SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
@@ -64,14 +64,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
                 ConnectionHolder.Application.StatusBar.SetText($"{Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}",
                                                                   SAPbouiCOM.BoMessageTime.bmt_Short,
                                                                   SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
         public override void OnFormDataUpdateAfter(ref PBusinessObjectInfo businessObjectInfo)
         {
-            // Uses the active form rather than businessObjectInfo.CurrentForm, and depends on
+            // Uses businessObjectInfo.CurrentForm, and depends on
             // resourcePropUdo having been set in OnFormDataUpdateBefore.
-            SAPbouiCOM.Form form = ConnectionHolder.Application.Forms.ActiveForm;
+            SAPbouiCOM.Form form = businessObjectInfo.CurrentForm;
             (resourcePropUdo as API.Core.UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
             (resourcePropUdo as API.Core.UIUDOBean).LoadToForm(form);
             // Item throws when the "Load" data source is not on the form yet, so the catch creates
@@ -89,7 +90,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
 
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
-            SAPbouiCOM.Form form = ConnectionHolder.Application.Forms.ActiveForm;
+            SAPbouiCOM.Form form = businessObjectInfo.CurrentForm;
             API.Documents.ResourceProperty.IResourceProperty resourceProp = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.otResourceProperty);
             try
             {
