@@ -25,8 +25,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
 
                 (resourcePropUdo as UIUDOBean).LoadFromForm(form);
 
-                // A failure here is only shown on the status bar and does not call SetBubbleEvent,
-                // so the add is not cancelled by this handler.
+                // A failure here is shown on the status bar and cancels the add.
                 try
                 {
                     SetBubbleEvent((resourcePropUdo as UIUDOBean).LoadToFormBeforeAdd(form));
@@ -34,6 +33,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
                 catch (Exception e)
                 {
                     ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), e.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (Exception e)
@@ -65,8 +65,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
 
                 (resourcePropUdo as UIUDOBean).LoadFromForm(form);
 
-                // As with adding, an exception is reported on the status bar without cancelling
-                // the update.
+                // An exception is reported on the status bar without cancelling the update.
                 try
                 {
                     SetBubbleEvent((resourcePropUdo as UIUDOBean).LoadToFormBeforeUpdate(form));
