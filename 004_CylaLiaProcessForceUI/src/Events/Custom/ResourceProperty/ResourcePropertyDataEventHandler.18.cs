@@ -15,7 +15,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
         
         /// <summary>
         /// A failed check returns false through SetBubbleEvent and cancels the add. An exception
-        /// only shows a status bar error and does not cancel the add.
+        /// shows a status bar error and also cancels the add.
         /// </summary>
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
@@ -29,6 +29,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
                 catch (System.Exception e)
                 {
                     ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}",Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError"), e.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
         }
 
@@ -53,6 +54,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
                 catch (System.Exception e)
                 {
                     ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}",Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), e.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
         }
 
