@@ -27,12 +27,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
             try
             {
                 // The result of the pre-add load decides whether the add goes ahead. If it throws,
-                // only a status bar error is shown and the bubble flag is not set here.
+                // a status bar error is shown and the add is cancelled.
                 SetBubbleEvent((resourcePropUdo as UIUDOBean).LoadToFormBeforeAdd(currentForm));
             }
             catch (Exception e)
             {
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"),e.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
@@ -50,12 +51,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
             try
             {
                 // The result of the pre-update load decides whether the update goes ahead. If it
-                // throws, only a status bar error is shown.
+                // throws, a status bar error is shown and the update is cancelled.
                 SetBubbleEvent((resourcePropUdo as UIUDOBean).LoadToFormBeforeUpdate(currentForm));
             }
             catch (Exception e)
             {
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), e.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
