@@ -33,14 +33,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
                 try
                 {
                     // The result of the pre-add check decides whether the add goes ahead. If the
-                    // check throws, the error goes to the status bar and the bubble value stays
-                    // unchanged.
+                    // check throws, the error goes to the status bar and the add is cancelled.
                     SetBubbleEvent(resourcePropUdo.LoadToFormBeforeAdd(form));
                 }
                 catch (Exception ex)
                 {
                     ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), SAPbouiCOM.BoMessageTime.bmt_Short,
                                                           SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (Exception)
@@ -74,13 +74,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
                 try
                 {
                     // Same rule as for add: the result of the pre-update check decides whether the
-                    // update proceeds, and an exception is only shown in the status bar.
+                    // update proceeds, and an exception is shown in the status bar and cancels it.
                     SetBubbleEvent(resourcePropUdo.LoadToFormBeforeUpdate(form));
                 }
                 catch (Exception ex)
                 {
                     ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), SAPbouiCOM.BoMessageTime.bmt_Short,
                                                           SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
 
             }
