@@ -28,7 +28,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
                 {
                     // The bubble result comes from preparing the form before add; false cancels
                     // the add. If preparation throws, the message goes to the status bar and the
-                    // bubble flag is left as it was.
+                    // add is cancelled.
                     this.SetBubbleEvent(((UIUDOBean)resourcePropUdo).LoadToFormBeforeAdd(form));
                 }
                 catch (Exception ex)
@@ -37,6 +37,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
                           string.Format("{0}: {1}", global::CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message),
                           global::SAPbouiCOM.BoMessageTime.bmt_Short,
                           global::SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                    this.SetBubbleEvent(false);
                 }
             }
             catch (Exception)
@@ -70,7 +71,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
                 try
                 {
                     // Same pattern as add: a false result from preparing the form cancels the
-                    // update, and an exception only shows a status bar message.
+                    // update, and an exception shows a status bar message and cancels it too.
                     this.SetBubbleEvent(((UIUDOBean)resourcePropUdo).LoadToFormBeforeUpdate(form));
                 }
                 catch (Exception ex)
@@ -79,6 +80,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
                           string.Format("{0}: {1}", global::CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message),
                           global::SAPbouiCOM.BoMessageTime.bmt_Short,
                           global::SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                    this.SetBubbleEvent(false);
                 }
             }
             catch (Exception)
