@@ -28,13 +28,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
                 try
                 {
                     // The result passed to SetBubbleEvent decides whether the add goes on. If this
-                    // call throws, the error goes to the status bar and SetBubbleEvent is never
-                    // called here.
+                    // call throws, the error goes to the status bar and the add is cancelled.
                     SetBubbleEvent((resourcePropUdo as UIUDOBean).LoadToFormBeforeAdd(form));
                 }
                 catch (Exception e)
                 {
                     ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), e.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch(Exception)
@@ -61,12 +61,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
                 try
                 {
                     // Same rule as for add: the result decides whether the update goes on, and an
-                    // exception is only shown in the status bar.
+                    // exception is shown in the status bar and cancels the update.
                     SetBubbleEvent((resourcePropUdo as UIUDOBean).LoadToFormBeforeUpdate(form));
                 }
                 catch (Exception e)
                 {
                     ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), e.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
 
             }
