@@ -49,8 +49,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
                 }
                 catch (Exception ex)
                 {
-                    // An exception here is only reported on the status bar; the bubble flag is not
+                    // An exception here is reported on the status bar and the bubble flag is
                     // set to false in this path.
+                    SetBubbleEvent(false);
                     ConnectionHolder.Application.StatusBar.SetText(String.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message),
                                                                  BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
 
@@ -103,8 +104,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
                 }
                 catch (Exception ex)
                 {
-                    // As with add, an exception here is only reported on the status bar and the
-                    // bubble flag is left unchanged.
+                    // As with add, an exception here is reported on the status bar and the
+                    // bubble flag is set to false.
+                    SetBubbleEvent(false);
                     ConnectionHolder.Application.StatusBar.SetText(String.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message),
                                                                     BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
 
