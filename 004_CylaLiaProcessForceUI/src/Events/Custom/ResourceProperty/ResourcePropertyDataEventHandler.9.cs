@@ -33,8 +33,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
                 }
                 catch (Exception ex)
                 {
-                    // The add is not explicitly cancelled here, so after an exception the bubble
-                    // flag keeps whatever value it had before.
+                    // The add is cancelled here, so an exception stops the record from being saved.
+                    SetBubbleEvent(false);
                     CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText($"{Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}", SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
                 }
             }
