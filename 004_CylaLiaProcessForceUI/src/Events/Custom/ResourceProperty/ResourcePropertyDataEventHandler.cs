@@ -32,9 +32,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
                 }
                 catch (Exception ex)
                 {
-                    // On an exception, the error is only shown in the status bar and the bubble
-                    // flag is left unchanged.
+                    // On an exception, the error is shown in the status bar and the add is
+                    // cancelled.
                     ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (Exception ex)
@@ -64,9 +65,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
                 }
                 catch (Exception ex)
                 {
-                    // On an exception, the error is only shown in the status bar and the bubble
-                    // flag is left unchanged.
+                    // On an exception, the error is shown in the status bar and the update is
+                    // cancelled.
                     ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (Exception ex)
