@@ -48,7 +48,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
             {
                 // Reloading the form from the bean after validation refreshes the form with the
                 // data that depends on the entered resource code.
-                var rscProperty = DocFactory.CreateDocument(string.Empty, ObjectTypes.LinkedDocument) as IResourceProperty;
+                var rscProperty = DocFactory.CreateDocument(string.Empty, ObjectTypes.ResourceProperty) as IResourceProperty;
                 (rscProperty as UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
                 (rscProperty as UIUDOBean).LoadToForm(itemEvent.CurrentForm);
             }
@@ -58,7 +58,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
         {
             if(itemEvent.ItemUID == "iprWrdMtx" && itemEvent.ColUID == "wrdCodCol")
             {
-                var rscProperty = DocFactory.CreateDocument(string.Empty, API.Core.ObjectTypes.LinkedDocument) as IResourceProperty;
+                var rscProperty = DocFactory.CreateDocument(string.Empty, API.Core.ObjectTypes.ResourceProperty) as IResourceProperty;
                 (rscProperty as UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
 
                 // Matrix rows are 1-based, bean lines 0-based.
@@ -85,7 +85,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
             ChooseFromListEvent oCFLE = itemEvent.CFL_Event;
             if (itemEvent.CFL_Event.ChooseFromListUID == "CFL_WordCode")
             {
-                var resourceProperty = DocFactory.CreateDocument(string.Empty, ObjectTypes.LinkedDocument) as IResourceProperty;
+                var resourceProperty = DocFactory.CreateDocument(string.Empty, ObjectTypes.ResourceProperty) as IResourceProperty;
                 (resourceProperty as UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
 
                 for (int i = 0; i < oCFLE.SelectedObjects.Rows.Count; i++)
