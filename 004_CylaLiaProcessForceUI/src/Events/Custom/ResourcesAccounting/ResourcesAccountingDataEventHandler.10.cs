@@ -80,9 +80,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourcesAccounting
                 var accountsCount = GetAccountsCount(accProps);
 
                 var dataTable = grid.DataTable;
-                // Rows.Add(n) appends n rows. The loop below writes titles from index 0, so this
-                // assumes the grid table was empty after the add. If it was not, the titles would
-                // land on the existing rows and the new rows would stay blank.
+                // Rows.Add(n) appends n rows. The loop below writes titles from index 0, so any
+                // existing rows are cleared first to keep the grid to one row per title.
+                dataTable.Rows.Clear();
                 dataTable.Rows.Add(accountsCount); //rows from 0
                 for (int i = 0; i < accountsCount; i++)
                     dataTable.SetValue("title", i, accTitles.GetTitle(i));
