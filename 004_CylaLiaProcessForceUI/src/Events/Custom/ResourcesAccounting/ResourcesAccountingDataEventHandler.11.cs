@@ -47,7 +47,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourcesAccounting
                         SetBubbleEvent(false);
 
                     }
-                } catch (InvalidOperationException) {
+                } catch (InvalidOperationException ex) {
+                  StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", ex.Message);
+                  Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
                   SetBubbleEvent(false);
                 } catch (Exception ex)
                 {
