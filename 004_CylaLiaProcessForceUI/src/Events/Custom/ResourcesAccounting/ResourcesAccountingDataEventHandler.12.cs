@@ -89,10 +89,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourcesAccounting
 
                     int accountsNumber = GetAccountsCount(accountsProps);
                     DataTable dt = grid.DataTable;
-                    // Adds one grid row per account column. The loop below fills rows 0 to
-                    // accountsNumber-1, which match these new rows only while the table starts out
-                    // empty.
-                    dt.Rows.Add(accountsNumber);
+                    // Adds grid rows up to one per account column. The loop below fills rows 0 to
+                    // accountsNumber-1, whether or not the table already held rows.
+                    if (dt.Rows.Count < accountsNumber)
+                    {
+                        dt.Rows.Add(accountsNumber - dt.Rows.Count);
+                    }
 
                     for(int i = 0;i< accountsNumber; i++)
                     {
