@@ -84,6 +84,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourcesAccounting
                 var count = GetAccountsCount(props);
 
                 SAPbouiCOM.DataTable dt = grid.DataTable;
+                dt.Rows.Clear();
                 dt.Rows.Add(count);
                 for (int i = 0; i < count; i++)
                     dt.SetValue("title", i, resourceAccountingTitles.GetTitle(i));
