@@ -71,8 +71,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourcesAccounting
                 // U_A, U_B, U_Title and U_LineNum give 2 rows.
                 var rowsCount = GetAccountsCount(accountsProps);
                 var dataTable = gridUI.DataTable;
-                // Rows are appended to whatever the data table already holds, but titles are
-                // written to indices 0 to rowsCount-1, so this assumes the table starts empty.
+                // The data table is emptied first so that titles written to indices 0 to
+                // rowsCount-1 match the added rows.
+                dataTable.Rows.Clear();
                 dataTable.Rows.Add(rowsCount);
                 for (int i = 0; i < rowsCount; i++)
                 {
