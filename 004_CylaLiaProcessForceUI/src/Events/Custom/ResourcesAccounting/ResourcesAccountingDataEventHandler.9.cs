@@ -84,8 +84,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourcesAccounting
 
                 var dtSource = grd.DataTable;
 
-                // Rows are appended, not replaced, so each successful add adds pCount more rows to
-                // whatever the DataTable already holds.
+                // Existing rows are cleared first, so the DataTable holds exactly pCount rows.
+                dtSource.Rows.Clear();
                 dtSource.Rows.Add(pCount);
                 for (int i = 0; i < pCount; i++)
                 {
