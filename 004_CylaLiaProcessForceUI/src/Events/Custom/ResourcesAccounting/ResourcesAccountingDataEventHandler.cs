@@ -71,8 +71,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourcesAccounting
                     PropertyInfo[] accountsProps = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.enum_ResourcesAccounting) as IResourcesAccounting).Accounts.GetType().GetProperties();
                     int accountsCount = GetAccountsCount(accountsProps);
                     DataTable dataTable = grid.DataTable;
-                    // Rows.Add(n) appends n rows, so titles land at indexes 0 to accountsCount - 1
-                    // only when the grid's DataTable starts empty.
+                    // Rows.Add(n) appends n rows, so the rows are cleared first and the titles land at
+                    // indexes 0 to accountsCount - 1.
+                    dataTable.Rows.Clear();
                     dataTable.Rows.Add(accountsCount);
                     for (int i = 0; i < accountsCount; i++)
                     {
