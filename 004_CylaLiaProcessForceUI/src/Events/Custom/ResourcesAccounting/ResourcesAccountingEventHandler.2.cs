@@ -139,6 +139,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourcesAccounting
                 try
                 {
                     var data = itemEvent.CFL_Event.SelectedObjects;
+                    if (data == null)
+                    {
+                        return;
+                    }
                     SAPbouiCOM.DataTable rscAcc = (form.Items.Item("rscAcct").Specific as SAPbouiCOM.Grid).DataTable;
                     // Only the first selected object is used, even if several are chosen.
                     string acctCode = (string)data.GetValue("AcctCode", 0);
@@ -162,9 +166,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourcesAccounting
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
                 finally{
-                    // Unfreezes even when an error is swallowed, so the form is never left frozen.
+                    // Unfreezes even when an error is thrown, so the form is never left frozen.
                     form.Freeze(false);
                 }
             }
