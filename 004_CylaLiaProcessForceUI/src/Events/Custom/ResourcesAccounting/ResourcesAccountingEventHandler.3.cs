@@ -52,11 +52,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourcesAccounting
                     // the counted account fields.
                     dataTable.SetValue("title", i, resourceAccountingTitles.GetTitle(i));
                 }
-                form.Freeze(false);
             }
             finally
             {
-                // Runs even when building the grid throws, so the form is always shown.
+                // Runs even when building the grid throws, so the form is always shown and unfrozen.
+                form.Freeze(false);
                 form.Visible = true;
             }
         }
@@ -114,9 +114,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourcesAccounting
                 var dataTable = (form.Items.Item("rscAcct").Specific as SAPbouiCOM.Grid).DataTable;
 
                 // Only the first selected account is used, even if the list allowed several.
-                string acctCode = sData.GetValue("AcctCode", 0);
-                string acctName = sData.GetValue("AcctName", 0);
-                string acctCode2 = sData.GetValue("FormatCode", 0);
+                string acctCode = sData.GetValue("AcctCode", 0).ToString();
+                string acctName = sData.GetValue("AcctName", 0).ToString();
+                string acctCode2 = sData.GetValue("FormatCode", 0).ToString();
 
                 dataTable.SetValue("acctCode", itemEvent.Row, acctCode);
                 dataTable.SetValue("acctName", itemEvent.Row, acctName);
