@@ -50,11 +50,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourcesAccounting
                             // indexes, not the order of the properties.
                             datatable.SetValue("title", i, titles.GetTitle(i));
                         }
-                        form.Freeze(false);
                     }
                     finally
                     {
                         // This runs even when filling fails, so the form is always shown.
+                        form.Freeze(false);
                         form.Visible = true;
                     }
                 }
@@ -142,7 +142,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourcesAccounting
             }
             catch (Exception e)
             {
-
+                throw;
             }
             finally
             {
