@@ -45,7 +45,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ReworkReasons
             }
             catch (System.Exception e)
             {
-                
+                CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(e.Message, true, e);
             }
         }
     }
