@@ -87,6 +87,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                             // The grids are written back to their DB data sources before deleting,
                             // so the reload does not drop grid edits.
                             RoutingEventHandler.SaveAllGridsToDBDataSource(menuEvent.CurrentForm, true);
+                            ParentObject = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Routing) as IRouting;
+                            (ParentObject as API.Core.UIUDOBean).LoadFromForm(menuEvent.CurrentForm);
                             // Row 0 or the trailing blank row is never deleted. For row 3 of 5,
                             // index 2 is removed.
                             if ((matrixRowNo - 1) >= 0 && matrixRowNo != ParentObject.Operations.Count)
@@ -129,21 +131,24 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
 
                                 // The new row is inserted at the position that was found, so it
                                 // lands next to the clicked property.
-                                ParentObject.OperationProperties.AddRowAtPos(propertyRowNo);
-                                ParentObject.OperationProperties.SetCurrentLine(propertyRowNo);
-
-                                // set referential columns
-                                ParentObject.OperationProperties.U_RtgOprCode = operationCode;
-                                ParentObject.OperationProperties.U_PrpConType = API.Enumerators.ConditionType.Optional;
-
-                                (ParentObject as API.Core.UIUDOBean).LoadToForm(menuEvent.CurrentForm);
-                                // The property grid shows only the selected operation's
-                                // properties. After a reload it is rebuilt from the operation row
-                                // that is still selected.
-                                RestoreOperationPropertiesWindow(menuEvent.CurrentForm);
-                                if (menuEvent.CurrentForm.Mode != BoFormMode.fm_ADD_MODE)
+                                if (propertyRowNo != -1)
                                 {
-                                    RoutingEventHandler.SetUpdateFormModeHelper(menuEvent.CurrentForm);
+                                    ParentObject.OperationProperties.AddRowAtPos(propertyRowNo);
+                                    ParentObject.OperationProperties.SetCurrentLine(propertyRowNo);
+
+                                    // set referential columns
+                                    ParentObject.OperationProperties.U_RtgOprCode = operationCode;
+                                    ParentObject.OperationProperties.U_PrpConType = API.Enumerators.ConditionType.Optional;
+
+                                    (ParentObject as API.Core.UIUDOBean).LoadToForm(menuEvent.CurrentForm);
+                                    // The property grid shows only the selected operation's
+                                    // properties. After a reload it is rebuilt from the operation row
+                                    // that is still selected.
+                                    RestoreOperationPropertiesWindow(menuEvent.CurrentForm);
+                                    if (menuEvent.CurrentForm.Mode != BoFormMode.fm_ADD_MODE)
+                                    {
+                                        RoutingEventHandler.SetUpdateFormModeHelper(menuEvent.CurrentForm);
+                                    }
                                 }
                             }
                         }
