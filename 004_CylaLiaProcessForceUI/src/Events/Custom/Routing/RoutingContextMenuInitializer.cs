@@ -9,7 +9,7 @@ using CylaLia.Core.UI.Attributes;
 namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
 {
     [EnableEvent("DORBEFEN_Routing")]
-    class RoutingContextMenuInitializer: ApplicationRightClickEvent
+    partial class RoutingContextMenuInitializer: ApplicationRightClickEvent
     {
         public RoutingContextMenuInitializer()
         {
