@@ -79,9 +79,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
 					form.Freeze(false);
 				}
 			}
-			catch
+			catch (Exception exc)
 			{
-				throw;
+				SetBubbleEvent(false, exc.Message);
+				businessObjectInfo.CurrentForm.Freeze(false);
 			}
 		}
 
@@ -185,9 +186,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
 					}
 				}
 			}
-			catch
+			catch (Exception exc)
 			{
-				throw;
+				SetBubbleEvent(false, exc.Message);
+				businessObjectInfo.CurrentForm.Freeze(false);
 			}
 		}
 
