@@ -206,9 +206,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
             Form tmpSAPForm = businessObjectInfo.CurrentForm;
-            // No cast is used here because CreateDocument is assigned to IRouting directly.
+            // The factory result is converted to IRouting as at the other call sites.
             // CanDelete decides whether the delete may go ahead.
-            IRouting tmpRtgUDO = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Documents.Routing);
+            IRouting tmpRtgUDO = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Documents.Routing) as IRouting;
             try
             {
                 tmpSAPForm.Freeze(true);
