@@ -210,7 +210,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
             var form = businessObjectInfo.CurrentForm;
-            IRouting udoDocument = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Routing);
+            IRouting udoDocument = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Routing) as IRouting;
             try
             {
                 form.Freeze(true);
