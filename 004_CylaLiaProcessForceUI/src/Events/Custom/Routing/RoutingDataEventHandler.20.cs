@@ -243,7 +243,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
             try
             {
                 Form form = businessObjectInfo.CurrentForm;
-                IRouting routing = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.diRouting);
+                IRouting routing = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.diRouting) as IRouting;
                 try
                 {
                     form.Freeze(true);
