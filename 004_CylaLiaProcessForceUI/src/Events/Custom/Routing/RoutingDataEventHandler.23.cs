@@ -172,6 +172,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                     {
                         SetBubbleEvent(false, tmpRtgUdo.ErrorDescription);
                     }
+                    else
+                    {
+                        SetBubbleEvent(true);
+                    }
                 }
                 catch (ResourceTimesNotValidException resourceTimesNotValidException)
                 {
@@ -248,7 +252,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
             try
             {
                 Form form = businessObjectInfo.CurrentForm;
-                IRouting udoRouting = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PF_RTG);
+                IRouting udoRouting = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PF_RTG) as IRouting;
                 try
                 {
                     form.Freeze(true);
