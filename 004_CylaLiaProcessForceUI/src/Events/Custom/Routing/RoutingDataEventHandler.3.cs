@@ -22,10 +22,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
         /// <param name="businessObjectInfo">Obiekt z informacjami dokumentu</param>
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
+            var frm = businessObjectInfo.CurrentForm;
+            frm.Freeze(true);
             try
             {
-                var frm = businessObjectInfo.CurrentForm;
-                frm.Freeze(true);
 
                 var UDO = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Routing) as IRouting;
 
@@ -86,6 +86,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
             }
             catch (System.Exception e)
             {
+                frm.Freeze(false);
                 throw;
             }
 
@@ -141,12 +142,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
         /// <param name="businessObjectInfo">Obiekt z informacjami dokumentu</param>
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
+            // The form and routing object are kept in fields because OnFormDataUpdateAfter
+            // reuses them; that handler assumes this method ran first for the same form.
+            tmpForm = businessObjectInfo.CurrentForm;
+            tmpForm.Freeze(true);
             try
             {
-                // The form and routing object are kept in fields because OnFormDataUpdateAfter
-                // reuses them; that handler assumes this method ran first for the same form.
-                tmpForm = businessObjectInfo.CurrentForm;
-                tmpForm.Freeze(true);
                 tmpRtgUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Routing) as IRouting;
 
                 DataTable oprs = tmpForm.DataSources.DataTables.Item("OprRPrDT");
@@ -202,6 +203,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
             }
             catch (System.Exception e)
             {
+                tmpForm.Freeze(false);
                 throw;
             }
         }
@@ -213,9 +215,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
         /// <param name="businessObjectInfo">Obiekt z informacjami dokumentu</param>
         public override void OnFormDataUpdateAfter(ref PBusinessObjectInfo businessObjectInfo)
         {
+            Form frm = businessObjectInfo.CurrentForm;
             try
             {
-                Form frm = businessObjectInfo.CurrentForm;
 
                 try
                 {
@@ -244,6 +246,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
             }
             catch (System.Exception e)
             {
+                frm.Freeze(false);
                 throw;
             }
         }
