@@ -239,8 +239,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
             try
             {
                 Form ot_PF_Routing = businessObjectInfo.CurrentForm;
-                // No "as IRouting" here, so the factory result must already be typed as IRouting.
-                IRouting tmpRtgDocument = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Routing);
+                // The factory result is converted with "as IRouting", as in the other handlers.
+                IRouting tmpRtgDocument = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Routing) as IRouting;
                 try
                 {
                     ot_PF_Routing.Freeze(true);
