@@ -107,6 +107,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
             }
             catch (Exception e)
             {
+                businessObjectInfo.CurrentForm.Freeze(false);
                 
                 throw;
             }
@@ -233,6 +234,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
             }
             catch (Exception e)
             {
+                businessObjectInfo.CurrentForm.Freeze(false);
 
                 throw;
             }
