@@ -32,9 +32,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                 // MoveNext.
                 for (var i = 0; i < recordSet.RecordCount; i++)
                 {
-                    // Keys are descriptions and values are codes, so two operations sharing a
-                    // description make Add throw rather than overwrite.
-                    oprCodeDictionary.Add(itemDescription.Value, itemCode.Value);
+                    // Keys are codes and values are descriptions, so operations may share a
+                    // description.
+                    oprCodeDictionary.Add(itemCode.Value, itemDescription.Value);
                     recordSet.MoveNext();
                 }
             }
