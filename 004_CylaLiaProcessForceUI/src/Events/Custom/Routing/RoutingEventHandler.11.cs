@@ -147,9 +147,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                 {
                     var form = itemEvent.CurrentForm;
                     var rprdt = form.DataSources.DataTables.Item("OprRPrDT");
-                    // cfl.Row is used as the data table index here with no grid mapping, so the
-                    // list follows the row the event reports.
-                    string prpCode = rprdt.GetValue("U_PrpCode", cfl.Row);
+                    // The grid row is mapped to its data table row before the property code is
+                    // read, so the list follows the row the event reports.
+                    Grid grid = form.Items.Item("rtgRPrGrd").Specific as Grid;
+                    string prpCode = rprdt.GetValue("U_PrpCode", grid.GetDataTableRowIndex(cfl.Row));
                     List<string> availableCodes = new List<string>();
                     using (var res = CylaLia.ProcessForce.API.Queries.Query.TechnologyQueries.GetResourcePropertyWordsCodes("", prpCode))
                     {
