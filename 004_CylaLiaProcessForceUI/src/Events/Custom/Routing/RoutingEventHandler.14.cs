@@ -86,6 +86,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
 
                             var selectedWords = oCFLEvento.SelectedObjects;
                             itemEvent.CurrentForm.Freeze(true);
+                            itemEvent.CurrentForm.Freeze(false);
 
                             string wordCode = selectedWords.GetValue("U_WordCode", 0).ToString();
                             string wordName = selectedWords.GetValue("U_WordName", 0).ToString();
@@ -135,6 +136,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
 
                             var valuesFromDocDT2 = oCFLEvento.SelectedObjects;
                             itemEvent.CurrentForm.Freeze(true);
+                            itemEvent.CurrentForm.Freeze(false);
 
                             string wordCode = valuesFromDocDT2.GetValue("U_WordCode", 0).ToString();
                             string wordName = valuesFromDocDT2.GetValue("U_WordName", 0).ToString();
