@@ -27,7 +27,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
     /// Binds this handler to events of the form type "DORBEFEN_Routing".
     /// </summary>
     [EnableEvent("DORBEFEN_Routing")]
-    internal class RoutingEventHandler : ApplicationItemEvent
+    internal partial class RoutingEventHandler : ApplicationItemEvent
     {
 
         public RoutingEventHandler()
