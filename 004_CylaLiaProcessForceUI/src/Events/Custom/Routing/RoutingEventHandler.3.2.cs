@@ -138,7 +138,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
 				if (itemEvent.ColUID == "U_PrpCode" || itemEvent.ColUID == "prpNamCol")
 				{
 
-					string prpCode = (itemEvent.CurrentForm.Items.Item("rtgOPrGrd").Specific as Grid).DataTable.GetValue("U_PrpCode", itemEvent.Row) as string;
+					string prpCode = (itemEvent.CurrentForm.Items.Item("rtgOPrGrd").Specific as Grid).DataTable.GetValue("U_PrpCode", (itemEvent.CurrentForm.Items.Item("rtgOPrGrd").Specific as Grid).GetDataTableRowIndex(itemEvent.Row)) as string;
 					if (!string.IsNullOrEmpty(prpCode))
 						FormOpener.OpenMasterDataForm("DORBEFEN_16", GetOperationPropertyCode(prpCode), ObjectTypes.OperationProperty, false).Items.Item("oprCodBox").Enabled = false;
 
@@ -161,7 +161,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
 			{
 				if (itemEvent.ColUID == "U_MachineCode")
 				{
-					string rscCode = (itemEvent.CurrentForm.Items.Item("rtgRscGrd").Specific as Grid).DataTable.GetValue("U_MachineCode", itemEvent.Row) as string;
+					string rscCode = (itemEvent.CurrentForm.Items.Item("rtgRscGrd").Specific as Grid).DataTable.GetValue("U_MachineCode", (itemEvent.CurrentForm.Items.Item("rtgRscGrd").Specific as Grid).GetDataTableRowIndex(itemEvent.Row)) as string;
 					if (!string.IsNullOrEmpty(rscCode))
 					{
 						FormOpener.OpenMasterDataForm("DORBEFEN_12", GetResourceCode(rscCode), ObjectTypes.Resource, false);
@@ -173,7 +173,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
 				if (itemEvent.ColUID == "U_RscCode" || itemEvent.ColUID == "rscNamCol")
 				{
 
-					string rscCode = (itemEvent.CurrentForm.Items.Item("rtgRscGrd").Specific as Grid).DataTable.GetValue("U_RscCode", itemEvent.Row) as string;
+					string rscCode = (itemEvent.CurrentForm.Items.Item("rtgRscGrd").Specific as Grid).DataTable.GetValue("U_RscCode", (itemEvent.CurrentForm.Items.Item("rtgRscGrd").Specific as Grid).GetDataTableRowIndex(itemEvent.Row)) as string;
 					if (!string.IsNullOrEmpty(rscCode))
 					{
 						FormOpener.OpenMasterDataForm("DORBEFEN_12", GetResourceCode(rscCode), ObjectTypes.Resource, false).Items.Item("rscCodBox").Enabled = false;
@@ -199,7 +199,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
 			{
 				if (itemEvent.ColUID == "U_PrpCode" || itemEvent.ColUID == "prpNamCol")
 				{
-					string prpCode = (itemEvent.CurrentForm.Items.Item("rtgRPrGrd").Specific as Grid).DataTable.GetValue("U_PrpCode", itemEvent.Row) as string;
+					string prpCode = (itemEvent.CurrentForm.Items.Item("rtgRPrGrd").Specific as Grid).DataTable.GetValue("U_PrpCode", (itemEvent.CurrentForm.Items.Item("rtgRPrGrd").Specific as Grid).GetDataTableRowIndex(itemEvent.Row)) as string;
 					if (!string.IsNullOrEmpty(prpCode))
 						FormOpener.OpenMasterDataForm("DORBEFEN_17", GetResourcePropertyCode(prpCode), ObjectTypes.ResourceProperty, false).Items.Item("rscCodBox").Enabled = false;
 					SetBubbleEvent(false);
