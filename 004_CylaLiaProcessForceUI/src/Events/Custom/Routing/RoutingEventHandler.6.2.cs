@@ -151,7 +151,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                 // The common setting counts rows from one while the event row is zero-based, hence
                 // row+1. The cycle capacity cell is editable only while the has-cycles box is
                 // checked.
-                grid.CommonSetting.SetCellEditable(row+1, GetGridColumnNumber(grid, "U_CycleCap"), CyclesChecked(coHasCicles.Cells.Item(row)));
+                grid.CommonSetting.SetCellEditable(row+1, GetGridColumnNumber(grid, "U_CycleCap"), CyclesChecked(coHasCicles.Cells.Item(grid.GetDataTableRowIndex(row))));
             }
             if (gridUids.Contains(itemEvent.ItemUID))
             {
