@@ -146,8 +146,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.RoutingOperationRelations.Manage
                 if (value)
                 {
                     // Turning on the starting flag removes every filled predecessor row for this
-                    // operation, so the user is asked first. If the user declines, the grid is
-                    // re-disabled and false is returned so the caller can reset the checkbox.
+                    // operation, so the user is asked first. If the user declines, the grid stays
+                    // enabled and false is returned so the caller can reset the checkbox.
                     if (Relations.Any(p => (p as ChildBeans).IsRowFilled() && p.U_BaseLine == Operation.U_LineNum))
                     {
                         if (ConnectionHolder.Application.MessageBox(Translation.GetTranslatedMessage("DORBEFEN_OperationsWillBeRemovedMessage"), 1, Translation.GetTranslatedMessage("Yes"), Translation.GetTranslatedMessage("No")) == 1)
@@ -171,7 +171,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.RoutingOperationRelations.Manage
                         }
                         else
                         {
-                            SetItemsEnability(frm, value);
+                            SetItemsEnability(frm, false);
                             return false;
                         }
                     }
@@ -416,7 +416,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.RoutingOperationRelations.Manage
                 if (relOpr.U_POprLine != 0)
                 {
                     var availblePredacessor = availblePredacessors.FirstOrDefault(p => (p as IUDOChildBean).U_LineNum == relOpr.U_POprLine);
-                    if (availblePredacessor != null && relOpr is IBillOfMaterialRoutingOperationRelations && string.IsNullOrEmpty((relOpr as IBillOfMaterialRoutingOperationRelations).U_PhantomItemCode))
+                    if (availblePredacessor != null && (!(relOpr is IBillOfMaterialRoutingOperationRelations) || string.IsNullOrEmpty((relOpr as IBillOfMaterialRoutingOperationRelations).U_PhantomItemCode)))
                     {
                         availblePredacessors.Remove(availblePredacessor);
                     }
