@@ -16,7 +16,7 @@ using System.Linq;
 namespace CylaLia.ProcessForce.UI.Events.Custom.RoutingOperationRelations
 {
     [EnableEvent("DORBEFEN_RtgOprRel")]
-    public class RoutingOperationRelationsEventHandler : ApplicationItemEvent
+    public partial class RoutingOperationRelationsEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Returns null when no manager was stored for this form under "RtgRelManager".
