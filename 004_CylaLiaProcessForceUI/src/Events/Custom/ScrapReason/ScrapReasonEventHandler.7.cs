@@ -35,7 +35,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ScrapReason
             // Only the first selected row is used, so a multi-row pick takes its first entry.
             var Code = itemEvent.CFL_Event.SelectedObjects.GetValue("Code", 0);
             var Name = itemEvent.CFL_Event.SelectedObjects.GetValue("Name", 0);
-            CylaLia.ProcessForce.API.Documents.IScrapReasons documentG = (CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.pfoScrapReasonGroupUDO) as CylaLia.ProcessForce.API.Documents.IScrapReasons);
+            CylaLia.ProcessForce.API.Documents.IScrapReasons documentG = (CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.pfoScrapReasonUDO) as CylaLia.ProcessForce.API.Documents.IScrapReasons);
             (documentG as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
             documentG.U_ReasonGroup = Code;
             documentG.GroupName = Name;
