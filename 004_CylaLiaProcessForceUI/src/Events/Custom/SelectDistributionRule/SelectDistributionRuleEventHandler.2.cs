@@ -282,6 +282,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SelectDistributionRule
                         U_OcrCode3.SetValue(child, TempOcrCodeList[2], null);
                         U_OcrCode4.SetValue(child, TempOcrCodeList[3], null);
                         U_OcrCode5.SetValue(child, TempOcrCodeList[4], null);
+                        OcrCodes.SetValue(child, fullOcrCodes, null);
                     }
                     // The edited bean is pushed back so the parent form shows the new codes.
                     d.LoadToForm(ParentForm);
@@ -487,6 +488,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SelectDistributionRule
                 U_OcrCode3.SetValue(child, "", null);
                 U_OcrCode4.SetValue(child, "", null);
                 U_OcrCode5.SetValue(child, "", null);
+                OcrCodes.SetValue(child, "", null);
             }
             d.LoadToForm(ParentForm);
         }
