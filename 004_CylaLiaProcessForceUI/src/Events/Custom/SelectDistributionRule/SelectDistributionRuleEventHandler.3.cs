@@ -422,9 +422,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SelectDistributionRule
             try
             {
                 FormDispatcher.Dispatch("DORBEFEN_SDRF").LoadForm();
-                // These values tell OnClickBefore which form and object to write back to.
+                // These values tell OnClickBefore which form, object and row to write back to.
                 ConnectionHolder.Application.Forms.ActiveForm.DataSources.UserDataSources.Item("BaseFormDS").ValueEx = formUniqueID;
                 ConnectionHolder.Application.Forms.ActiveForm.DataSources.UserDataSources.Item("BaseObjDS").ValueEx = distRuleBaseObj;
+                ConnectionHolder.Application.Forms.ActiveForm.DataSources.UserDataSources.Item("BaseRowDS").ValueEx = row.ToString();
                 Form oForm = ConnectionHolder.Application.Forms.ActiveForm;
                 ISelectDistributionRule SelectDistributionRule = new SelectDistributionRuleDocument(string.Empty);
                 UDOBean UDO = (UdoFactoryClass.CreateDocument("", udoType) as UDOBean);
@@ -466,6 +467,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SelectDistributionRule
             }
             catch (Exception ex)
             {
+                throw;
             }
         }
 
@@ -479,6 +481,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SelectDistributionRule
                 FormDispatcher.Dispatch("DORBEFEN_SDRF").LoadForm();
                 ConnectionHolder.Application.Forms.ActiveForm.DataSources.UserDataSources.Item("BaseFormDS").ValueEx = formUniqueID;
                 ConnectionHolder.Application.Forms.ActiveForm.DataSources.UserDataSources.Item("BaseObjDS").ValueEx = distRuleBaseObj;
+                ConnectionHolder.Application.Forms.ActiveForm.DataSources.UserDataSources.Item("BaseRowDS").ValueEx = row.ToString();
                 Form oForm = ConnectionHolder.Application.Forms.ActiveForm;
                 ISelectDistributionRule SelectDistributionRule = new SelectDistributionRuleDocument(string.Empty);
                 UDOBean UDO = (UdoFactoryClass.CreateDocument("", udoType) as UDOBean);
@@ -493,6 +496,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SelectDistributionRule
             }
             catch (Exception ex)
             {
+                throw;
             }
         }
 
