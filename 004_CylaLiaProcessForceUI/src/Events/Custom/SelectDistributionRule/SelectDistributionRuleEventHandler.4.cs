@@ -125,7 +125,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SelectDistributionRule
 
                 // The base form is switched to update mode so the user is asked to save the
                 // changed codes.
-                if (baseForm.Mode == BoFormMode.fm_OK_MODE)
+                if (this.oForm.Mode == BoFormMode.fm_UPDATE_MODE && baseForm.Mode == BoFormMode.fm_OK_MODE)
                 {
                     baseForm.Mode = BoFormMode.fm_UPDATE_MODE;
                 }
@@ -488,8 +488,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SelectDistributionRule
 
                 distributionRule.LoadToForm(ref matrixBase, "3");
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
             }
         }
 
