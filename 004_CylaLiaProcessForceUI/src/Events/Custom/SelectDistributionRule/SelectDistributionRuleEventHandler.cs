@@ -515,6 +515,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SelectDistributionRule
             }
             catch (Exception e)
             {
+                throw;
             }
         }
 
