@@ -29,7 +29,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SerialTemplate
                 // Freezing keeps the form from redrawing while it is read and written; every path
                 // unfreezes it in finally.
                 form.Freeze(true);
-                ISerialTemplate udo = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Estimations) as ISerialTemplate;
+                ISerialTemplate udo = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.SerialTemplate) as ISerialTemplate;
                 (udo as API.Core.UIUDOBean).LoadFromForm(form);
                 // A false result stops the add and shows the object's error description; any
                 // exception also stops it, with the exception message.
@@ -59,7 +59,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SerialTemplate
                 form.Freeze(true);
                 // Assigns the class-level udo rather than a local, because OnFormDataUpdateAfter
                 // reads that same instance after the update.
-                udo = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Estimations) as ISerialTemplate;
+                udo = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.SerialTemplate) as ISerialTemplate;
                 (udo as API.Core.UIUDOBean).LoadFromForm(form);
                 // Same rule as add: a failed check or an exception cancels the update.
                 if (!(udo as API.Core.UIUDOBean).LoadToFormBeforeUpdate(form))
@@ -114,7 +114,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SerialTemplate
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
             Form form = Core.Connection.ConnectionHolder.Application.Forms.ActiveForm;
-            ISerialTemplate udo = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Estimations) as ISerialTemplate;
+            ISerialTemplate udo = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.SerialTemplate) as ISerialTemplate;
             try
             {
                 form.Freeze(true);
@@ -144,7 +144,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SerialTemplate
             try
             {
                 form.Freeze(true);
-                ISerialTemplate udo = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Estimations) as ISerialTemplate;
+                ISerialTemplate udo = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.SerialTemplate) as ISerialTemplate;
                 ((udo as API.Core.UIUDOBean)).LoadFromForm(form);
                 
                 ((udo as API.Core.UIUDOBean)).LoadToForm(form);
