@@ -51,14 +51,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SerialTemplate
         void AppendString(SAPbouiCOM.Form frm, string fieldName, string word)
         {
             SAPbouiCOM.DBDataSource dbSource = frm.DataSources.DBDataSources.Item("@DORBEFEN_OSTM");
-            // Pane 1 is the distribution template, pane 2 the lot template and pane 3 the
-            // manufacturer template. With any other pane the field name stays empty.
+            // Pane 1 is the distribution template, pane 2 the manufacturer template and pane 3 the
+            // lot template. With any other pane the field name stays empty.
             if (string.IsNullOrEmpty(fieldName))
                 switch (frm.PaneLevel)
                 {
                     case 1: fieldName = "U_DistTempl"; break;
-                    case 2: fieldName = "U_LotTempl"; break;
-                    case 3: fieldName = "U_MnfTempl"; break;
+                    case 2: fieldName = "U_MnfTempl"; break;
+                    case 3: fieldName = "U_LotTempl"; break;
                 }
             // The stored value is trimmed before appending, so trailing spaces never sit between
             // the old text and the placeholder; "ABC " plus "%Date%" gives "ABC%Date%".
@@ -199,9 +199,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SerialTemplate
                 // This runs on every item press; SwitchPanel itself ignores items other than the
                 // three tab buttons.
                 SwitchPanel(ref itemEvent);
-                // After item 1 is pressed (add/OK), the defaults are written again so the next new
+                // After a successful add with item 1, the defaults are written again so the next new
                 // record starts from the same formats and zero counters as the add-mode menu sets.
-                if (itemEvent.ItemUID == "1")
+                if (itemEvent.ItemUID == "1" && itemEvent.ActionSuccess && itemEvent.CurrentForm.Mode == SAPbouiCOM.BoFormMode.fm_ADD_MODE)
                 {
                     var doctemplNo = itemEvent.CurrentForm.DataSources.DBDataSources.Item("@DORBEFEN_OSTM");
                     doctemplNo.SetValue("U_DistDtFr", 0, "yyyy-MM-dd");
@@ -302,7 +302,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SerialTemplate
                     {
                         oForm.Freeze(true);
                         // Dst shows pane 1, Man pane 2 and Lot pane 3. AppendString maps pane 2 to
-                        // the lot template and pane 3 to the manufacturer template.
+                        // the manufacturer template and pane 3 to the lot template.
                         switch (itemEvent.ItemUID)
                         {
                             case "Dst":
