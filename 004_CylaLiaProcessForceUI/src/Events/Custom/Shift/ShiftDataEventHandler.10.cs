@@ -32,12 +32,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
             try
             {
                 // The bool returned by LoadToFormBeforeAdd decides whether the add goes ahead; the
-                // exception path never calls SetBubbleEvent here.
+                // exception path cancels the add.
                 SetBubbleEvent((item as UIUDOBean).LoadToFormBeforeAdd(form));
             }
             catch (Exception ex)
             {
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
@@ -56,12 +57,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
             try
             {
                 // The result of LoadToFormBeforeUpdate decides whether the update proceeds; the
-                // catch below only reports the error.
+                // catch below reports the error and cancels the update.
                 SetBubbleEvent((item as UIUDOBean).LoadToFormBeforeUpdate(form));
             }
             catch (Exception ex)
             {
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
