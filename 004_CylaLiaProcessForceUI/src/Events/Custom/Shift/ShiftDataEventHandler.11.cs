@@ -30,8 +30,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
             }
             catch (Exception ex)
             {
-                // If the check throws, the bubble event keeps its prior value and the exception is
+                // If the check throws, the add is blocked and the exception is
                 // only reported on the status bar, not rethrown.
+                this.SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText(String.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"),ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
             }
         }
@@ -52,6 +53,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
             }
             catch (Exception ex)
             {
+                this.SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText(String.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
             }
         }
