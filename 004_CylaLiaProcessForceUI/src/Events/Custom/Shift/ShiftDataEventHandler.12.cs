@@ -28,7 +28,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
             try
             {
                 // The returned value decides whether the add proceeds. If an exception is thrown,
-                // SetBubbleEvent is never called here.
+                // the add is cancelled in the catch block.
                 SetBubbleEvent((shift as UIUDOBean).LoadToFormBeforeAdd(form));
             }
             catch (System.Exception ex)
@@ -36,6 +36,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
                 // Only the exception message reaches the user, prefixed by the translated add
                 // error text.
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
         [Log]
@@ -57,6 +58,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
             catch (System.Exception ex)
             {
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
         [Log]
