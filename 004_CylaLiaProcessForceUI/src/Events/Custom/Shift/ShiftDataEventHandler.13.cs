@@ -27,11 +27,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
             try
             {
                 // The result of LoadToFormBeforeAdd decides whether the add goes on; if it throws,
-                // SetBubbleEvent is never called, so the exception only reaches the status bar.
+                // the add is cancelled and the exception is shown on the status bar.
                 SetBubbleEvent((document as UIUDOBean).LoadToFormBeforeAdd(form));
             }
             catch (System.Exception nexc)
             {
+                SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), nexc.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
             }
         }
@@ -53,6 +54,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
             }
             catch (System.Exception nexc)
             {
+                SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), nexc.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
             }
         }
