@@ -36,8 +36,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
             }
             catch (System.Exception ex)
             {
-                // An exception is shown in the status bar but the bubble flag is not set here, so
-                // it keeps whatever value it already had.
+                // An exception is shown in the status bar and the bubble flag is set to false, so
+                // the add does not go through.
+                this.SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), SAPbouiCOM.BoMessageTime.bmt_Short,
                                                                  SAPbouiCOM.BoStatusBarMessageType.smt_Error);
             }
@@ -68,6 +69,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
             }
             catch (System.Exception ex)
             {
+                this.SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message),
                                                                  SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
             }
