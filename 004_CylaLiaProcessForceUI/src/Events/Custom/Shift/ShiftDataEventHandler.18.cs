@@ -32,8 +32,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
             }
             catch (Exception exBefore)
             {
-                // If validation throws, the bubble flag is not set here, so only the message
-                // appears on the status bar.
+                // If validation throws, the bubble flag is cleared so the add is cancelled, and the
+                // message appears on the status bar.
+                SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {exBefore.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
             }
         }
@@ -56,6 +57,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
             }
             catch (Exception exBefore)
             {
+                SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {exBefore.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
 
             }
