@@ -26,8 +26,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
                 try
                 {
                     // The bubble flag comes from the bean's before-add result, so that result
-                    // decides whether the add goes ahead. If that call throws, the flag is never
-                    // set here and only the status bar message is shown.
+                    // decides whether the add goes ahead. If that call throws, the add is
+                    // cancelled and the status bar message is shown.
                     SetBubbleEvent((bean as UIUDOBean).LoadToFormBeforeAdd(form));
                 }
                 catch (Exception ex)
@@ -35,6 +35,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
                     // The message is the translated "DORBEFEN_AddError" text followed by the
                     // exception text, shown briefly as an error.
                     Core.Connection.ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
 
                 }
             }
@@ -71,6 +72,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
                 catch (Exception ex)
                 {
                     Core.Connection.ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
 
                 }
             }
