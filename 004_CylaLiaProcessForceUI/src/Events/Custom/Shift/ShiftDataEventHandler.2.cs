@@ -29,13 +29,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
             try
             {
                 // The bool from LoadToFormBeforeAdd goes to SetBubbleEvent, so a false result
-                // cancels the add. If it throws, SetBubbleEvent is never called here and only the
-                // status bar message is shown.
+                // cancels the add. If it throws, the add is cancelled as well and the status bar
+                // message is shown.
                 SetBubbleEvent((shift as UIUDOBean).LoadToFormBeforeAdd(form));
             }
 
             catch (Exception ex)
             {
+                SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
             }
         }
@@ -65,6 +66,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
 
             catch (Exception ex)
             {
+                SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
             }
         }
