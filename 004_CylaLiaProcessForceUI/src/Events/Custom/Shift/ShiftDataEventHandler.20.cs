@@ -29,6 +29,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
                 CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText(
                     string.Format("{0}: {1}", CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError"), exception.Message),
                     BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
 
 
