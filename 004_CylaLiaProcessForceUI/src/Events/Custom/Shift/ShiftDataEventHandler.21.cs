@@ -37,8 +37,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
             }
             catch (System.Exception ex)
             {
-                // The bubble flag is not set on this path, so the add proceeds with its earlier
-                // value after a validation exception; only the message is shown.
+                // The bubble flag is cleared on this path, so the add is cancelled after a
+                // validation exception and the message is shown.
+                this.SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
             }
         }
