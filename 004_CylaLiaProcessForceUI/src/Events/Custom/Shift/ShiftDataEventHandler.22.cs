@@ -25,12 +25,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
                 try
                 {
                     // The bean's return value becomes the bubble flag, so returning false cancels
-                    // the add; if an exception is thrown the flag is never set here and the add is
-                    // not cancelled by this handler.
+                    // the add; if an exception is thrown the add is cancelled as well.
                     SetBubbleEvent((shift as UIUDOBean).LoadToFormBeforeAdd(form));
                 }
                 catch (Exception ex)
                 {
+                    SetBubbleEvent(false);
                     ConnectionHolder.Application.StatusBar.SetText(
                         $"{CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}",
                         BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
