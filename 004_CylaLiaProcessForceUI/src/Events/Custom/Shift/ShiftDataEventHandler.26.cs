@@ -6,7 +6,7 @@ using SAPbouiCOM;
 using System;
 using CylaLia.Core.Connection;
 using CylaLia.Core.Translations;
-using Application = CylaLia.Core.Connection.ConnectionHolder.Application;
+using ConnectionHolder = CylaLia.Core.Connection.ConnectionHolder;
 using CylaLia.ProcessForce.API.Documents.Shift;
 using CylaLia.ProcessForce.API.Core;
 using PostSharp.Patterns.Diagnostics;
@@ -35,7 +35,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
             }
             catch (Exception ex)
             {
-                Application.StatusBar.SetText(String.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                ConnectionHolder.Application.StatusBar.SetText(String.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
             }
         }
         public override void OnFormDataAddAfter(ref PBusinessObjectInfo businessObjectInfo)
@@ -52,7 +52,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
             }
             catch (Exception ex)
             {
-                Application.StatusBar.SetText(String.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                ConnectionHolder.Application.StatusBar.SetText(String.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
             }
         }
         public override void OnFormDataLoadAfter(ref PBusinessObjectInfo businessObjectInfo)
