@@ -25,12 +25,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
             try
             {
                 // The bubble flag takes the result of the before-add check, so a false result
-                // cancels the add. If the check throws, the flag is not set here and only the
+                // cancels the add. If the check throws, the flag is set to false and the
                 // error message is shown.
                 SetBubbleEvent((shift as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeAdd(form));
             }
             catch (System.Exception e)
             {
+                SetBubbleEvent(false);
                 CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText($@"{CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {e.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
             }
         }
@@ -48,6 +49,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
             }
             catch (System.Exception e)
             {
+                SetBubbleEvent(false);
                 CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText($@"{CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {e.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
             }
         }
