@@ -36,6 +36,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}",
                     Translation.GetTranslatedMessage("DORBEFEN_AddError"),
                     ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
@@ -60,6 +61,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}",
                    Translation.GetTranslatedMessage("DORBEFEN_UpdateError"),
                    ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
