@@ -24,12 +24,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
             try
             {
                 // The bubble flag comes from the shift's own check, so a false result cancels the
-                // add. If the check throws, the flag is left untouched and only the status bar
-                // message is shown.
+                // add. If the check throws, the add is cancelled and the status bar message is
+                // shown.
                 SetBubbleEvent(((shift as CylaLia.ProcessForce.API.Core.UIUDOBean)).LoadToFormBeforeAdd(form));
             }
             catch (Exception ex)
             {
+                SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
             }
         }
@@ -53,6 +54,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
             {
                 // The translated prefix comes first, followed by the exception text, for example
                 // "prefix: message".
+                SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
             }
         }
