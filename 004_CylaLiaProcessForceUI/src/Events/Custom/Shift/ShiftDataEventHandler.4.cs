@@ -33,6 +33,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift {
           SetBubbleEvent((shift as UIUDOBean).LoadToFormBeforeAdd(form));
 
         } catch (Exception ex) {
+          SetBubbleEvent(false);
           Connection.ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
         }
 
@@ -60,6 +61,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift {
           // The update is cancelled when LoadToFormBeforeUpdate returns false.
           SetBubbleEvent((shift as UIUDOBean).LoadToFormBeforeUpdate(form));
         } catch (Exception ex) {
+          SetBubbleEvent(false);
           Connection.ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
         }
 
