@@ -30,13 +30,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
 				try
 				{
 					// The returned flag becomes the bubble event, so a false result stops the add.
-					// If the check throws, the flag is not set, and only the status bar message is
-					// shown.
+					// If the check throws, the status bar message is shown and the add is
+					// stopped.
 					SetBubbleEvent((shift as UIUDOBean).LoadToFormBeforeAdd(form));
 				}
 				catch (Exception ex)
 				{
 					ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: { ex.Message}", SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+					SetBubbleEvent(false);
 				}            
             }
             catch (Exception)
@@ -64,12 +65,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
 				try
 				{
 					// The same rule applies to updates: a false result cancels the save, and an
-					// exception leaves the bubble event unchanged.
+					// exception cancels it as well.
 					SetBubbleEvent((shift as UIUDOBean).LoadToFormBeforeUpdate(form));
 				}
 				catch(Exception ex)
 				{
 					ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: { ex.Message}", SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+					SetBubbleEvent(false);
 				}
             }
             catch (Exception)
