@@ -36,13 +36,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
                 try
 				{
                     // The result of the validation decides whether SAP continues the add; if
-                    // validation throws, SetBubbleEvent is never called and only the status bar
-                    // message reports the error.
+                    // validation throws, the status bar message reports the error and the add
+                    // is stopped.
                     SetBubbleEvent((shift as UIUDOBean).LoadToFormBeforeAdd(form));
                 }
 				catch (Exception ex)
 				{
                     Connection.ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
 			}
 			catch (Exception)
@@ -75,12 +76,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
 				try
 				{
                     // Same pattern as the add path: the update proceeds or stops on the validation
-                    // result, and an exception only reaches the status bar.
+                    // result, and an exception is reported on the status bar and stops the update.
                     SetBubbleEvent((shift as UIUDOBean).LoadToFormBeforeUpdate(form));
 				}
 				catch (Exception ex)
 				{
                     Connection.ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
 			}
 			catch (Exception)
