@@ -31,13 +31,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
                 try
                 {
                     // The result of the before-add check becomes the bubble flag, so a false
-                    // result stops the add. If this call throws, the flag is left as it was and
-                    // only the status bar shows the error.
+                    // result stops the add. If this call throws, the status bar shows the error
+                    // and the add is stopped as well.
                     SetBubbleEvent((shift as UIUDOBean).LoadToFormBeforeAdd(form));
 
                 }
                 catch (Exception exc)
                 {
+                    SetBubbleEvent(false);
                     ConnectionHolder.Application.StatusBar.SetText(
                         string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), exc.Message),
                         BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
@@ -77,6 +78,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
                 }
                 catch (Exception exc)
                 {
+                    SetBubbleEvent(false);
                     ConnectionHolder.Application.StatusBar.SetText(
                         string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), exc.Message),
                         BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
