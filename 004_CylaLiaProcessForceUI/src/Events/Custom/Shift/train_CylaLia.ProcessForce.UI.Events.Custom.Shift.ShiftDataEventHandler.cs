@@ -42,12 +42,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
                 try 
                 {
                     // The value returned by LoadToFormBeforeAdd becomes the bubble flag, so a
-                    // false result cancels the add; if it throws, the flag is left unchanged and
-                    // only the status bar reports the error.
+                    // false result cancels the add; if it throws, the add is cancelled as well and
+                    // the status bar reports the error.
                     SetBubbleEvent(((_shift as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeAdd(_form)));
                 }
                 catch (Exception exc)
                 {
+                    SetBubbleEvent(false);
                     ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), exc.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                 }
             }
@@ -86,6 +87,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
                 }
                 catch (Exception exc)
                 {
+                    SetBubbleEvent(false);
                     ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), exc.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                 }
             }
