@@ -147,6 +147,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute.Data
             // The data table holds rows for one parent line and revision at a time, so row 0's
             // ParLineNo and ParRevCode identify the set currently shown; an empty table or line
             // "0" means nothing was loaded and nothing is written back.
+            if (rows.Count == 0)
+                return;
+
             string currentLineNo = dataTable.GetValue("ParLineNo", 0).ToString();
             string currentRevCode = dataTable.GetValue("ParRevCode", 0);
 
