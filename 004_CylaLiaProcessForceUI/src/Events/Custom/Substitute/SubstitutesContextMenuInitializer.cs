@@ -15,7 +15,7 @@ using System;
 namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
 {
     [EnableEvent("DORBEFEN_Substitute")]
-    class SubstitutesContextMenuInitializer : ApplicationRightClickEvent
+    partial class SubstitutesContextMenuInitializer : ApplicationRightClickEvent
     {
         private ContextMenuManager contextMenuManager;
         #region Variables
@@ -137,7 +137,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                 // An empty BomCode on the last row marks the blank entry row kept for new input,
                 // which has nothing to delete; an empty BomCode on any earlier row is still
                 // offered.
-                if (string.IsNullOrEmpty(datatable.GetValue("BomCode", row)) && row == datarows_count - 1) return false;
+                if (string.IsNullOrEmpty((string)datatable.GetValue("BomCode", row)) && row == datarows_count - 1) return false;
                 AddBomConfigurationRowToDelete(form.UniqueID, row);
                 return true;
             }
