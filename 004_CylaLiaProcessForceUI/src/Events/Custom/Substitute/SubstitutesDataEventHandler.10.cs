@@ -103,8 +103,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
             try
             {
                 // The form and the UDO are kept in fields so OnFormDataUpdateAfter can reuse them.
-                // The form stays frozen and unreleased here; the after-update handler unfreezes
-                // and releases it.
+                // Unless the update is cancelled, the form stays frozen and unreleased here; the
+                // after-update handler unfreezes and releases it.
                 temporaryForm = businessObjectInfo.CurrentForm;
                 temporaryForm.Freeze(true);
                 temporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_Substitute);
@@ -119,6 +119,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                     // update.
                     temporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteUpdateError", temporaryUdo.ErrorDescription));
+                    Memory.ReleaseComObject(temporaryForm);
                 }
             }
             catch (Exception e)
@@ -126,6 +127,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                 temporaryForm.Freeze(false);
                 ExceptionHandler.RegisterError(e.Message, true, e);
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteUpdateError", e.Message));
+                Memory.ReleaseComObject(temporaryForm);
             }
         }
 
@@ -198,7 +200,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
             // The form is kept for OnFormDataDeleteAfter, which unfreezes and releases it. This
-            // handler does not release it.
+            // handler releases it only when the delete is cancelled.
+            bool cancelled = false;
             temporaryForm = businessObjectInfo.CurrentForm;
 
             // The UDO is created outside the try block, so a failure here is not turned into a
@@ -214,7 +217,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                 // When CanDelete returns false, the delete is cancelled and the BOM configurations
                 // are left untouched.
                 if (!temporaryUdo.CanDelete())
+                {
+                    cancelled = true;
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteCannotDeleteThisEntry"));
+                }
 
                 else
                 {
@@ -230,11 +236,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
             catch (Exception e)
             {
                 ExceptionHandler.RegisterError(e.Message, true, e);
+                cancelled = true;
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteDeleteError", e.Message));
             }
             finally
             {
                 temporaryForm.Freeze(false);
+                if (cancelled)
+                    Memory.ReleaseComObject(temporaryForm);
             }
         }
 
