@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
     /// </summary>
     [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_Substitute")]
     [Log]
-    class SubstitutesDataEventHandler : CylaLia.Core.UI.Events.ApplicationDataEvent
+    partial class SubstitutesDataEventHandler : CylaLia.Core.UI.Events.ApplicationDataEvent
     {
         public override void OnFormDataAddBefore(ref Core.UI.Events.PBusinessObjectInfo businessObjectInfo)
         {
@@ -61,19 +61,22 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
             }
             // The "ItemName" user data source is cleared after an add. Any error here, including a
             // missing data source, is swallowed, so it never reports failure.
+            SAPbouiCOM.DataSources DataSources = null;
+            SAPbouiCOM.UserDataSources UserDataSources = null;
+            SAPbouiCOM.UserDataSource UserDataSource = null;
             try
             {
-                var DataSources = PForm.DataSources;
-                var UserDataSources = DataSources.UserDataSources;
-                var UserDataSource = UserDataSources.Item("ItemName");
+                DataSources = PForm.DataSources;
+                UserDataSources = DataSources.UserDataSources;
+                UserDataSource = UserDataSources.Item("ItemName");
                 UserDataSource.ValueEx = "";
-                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(UserDataSource);
-                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(UserDataSources);
-                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(DataSources);
             }
             catch{}
             finally
             {
+                if (UserDataSource != null) CylaLia.Core.DI.Tools.Memory.ReleaseComObject(UserDataSource);
+                if (UserDataSources != null) CylaLia.Core.DI.Tools.Memory.ReleaseComObject(UserDataSources);
+                if (DataSources != null) CylaLia.Core.DI.Tools.Memory.ReleaseComObject(DataSources);
                 CylaLia.Core.DI.Tools.Memory.ReleaseComObject(PForm);
             }
         }
@@ -97,6 +100,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                     // the update is vetoed.
                     temporaryForm.Freeze(false);
                     base.SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("SubstituteUpdateError",((IUDOBean)temporaryUdo).ErrorDescription));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
                 }
             }
             catch (Exception e)
@@ -104,6 +108,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                 temporaryForm.Freeze(false);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(e.Message, true, e);
                 base.SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("SubstituteUpdateError",e.Message));
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
             }
         }
 
@@ -157,12 +162,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
 
         /// <summary>
         /// The business object and form are kept in fields so that OnFormDataDeleteAfter can call
-        /// AfterDelete and release the form. The form stays unreleased until that handler runs.
+        /// AfterDelete and release the form. The form stays unreleased until that handler runs,
+        /// unless the delete is cancelled here, in which case it is released here.
         /// </summary>
         public override void OnFormDataDeleteBefore(ref Core.UI.Events.PBusinessObjectInfo businessObjectInfo)
         {
             temporaryForm = businessObjectInfo.CurrentForm;
             temporaryUdo = API.Core.Factory.UdoFactoryClass.CreateDocument(udoType: ObjectTypes.Substitute);
+            bool deleteCancelled = false;
             try
             {
                 temporaryForm.Freeze(true);
@@ -172,6 +179,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                 if  (!((CylaLia.ProcessForce.API.Core.IUDOBean)temporaryUdo).CanDelete())
                 {
 				 base.SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("SubstituteCannotDeleteThisEntry"));
+				 deleteCancelled = true;
                 }
 				else{
                     // Failing to clear BOM configurations is ignored here, so the delete still
@@ -185,10 +193,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
             {
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(e.Message, true, e);
                 base.SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("SubstituteDeleteError",e.Message));
+                deleteCancelled = true;
             }
             finally
             {
                 temporaryForm.Freeze(false);
+                if (deleteCancelled) CylaLia.Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
             }
         }
 
