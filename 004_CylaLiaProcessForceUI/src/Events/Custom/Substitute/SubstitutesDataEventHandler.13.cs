@@ -92,7 +92,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
             {
                 Form form = businessObjectInfo.CurrentForm;
                 // Stored in a field because the After handler has no other reference to this form,
-                // and only that handler releases it and lifts the freeze.
+                // and that handler releases it and lifts the freeze unless the update is cancelled here.
                 temporaryForm = form;
                 temporaryForm.Freeze(true);
                 temporaryUdo = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.doSubstitute);
@@ -107,13 +107,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                     // unfreeze the form may not follow a cancelled update.
                     temporaryForm.Freeze(false);
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("SubstituteUpdateError", temporaryUdo.ErrorDescription));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
                 }
             }
             catch (System.Exception ex)
             {
-                // If the exception is thrown before temporaryForm is assigned, this Freeze call
-                // acts on the form left by an earlier event.
+                // If the exception is thrown before temporaryForm is assigned, these calls
+                // act on the form left by an earlier event.
                 temporaryForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
                 SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("SubstituteUpdateError", ex.Message));
             }
@@ -132,16 +134,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                 {
                     var ds = temporaryForm.DataSources;
                     var dsUser = ds.UserDataSources;
-                    var item = dsUser.Item("Load");
+                    UserDataSource item = null;
                     try
                     {
+                        item = dsUser.Item("Load");
                         // Whatever reads "Load" after an update is not visible here; the value is
                         // set only on this path.
                         item.ValueEx = "2";
                     }
                     finally
                     {
-                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(item);
+                        if (item != null)
+                            CylaLia.Core.DI.Tools.Memory.ReleaseComObject(item);
                         CylaLia.Core.DI.Tools.Memory.ReleaseComObject(dsUser);
                         CylaLia.Core.DI.Tools.Memory.ReleaseComObject(ds);
                     }
@@ -188,6 +192,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
             // Created outside the try, so a failure in the factory escapes this handler without
             // cancelling the event.
             temporaryUdo = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.doSubstitute);
+            bool cancelled = false;
 
             try
             {
@@ -197,6 +202,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                 // configurations.
                 if (!temporaryUdo.CanDelete())
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("SubstituteCannotDeleteThisEntry"));
                 }
                 else
@@ -212,14 +218,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
             }
             catch (System.Exception ex)
             {
+                cancelled = true;
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
                 SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("SubstituteDeleteError", ex.Message));
             }
             finally
             {
-                // The form is unfrozen here, but only OnFormDataDeleteAfter releases
-                // temporaryForm.
+                // The form is unfrozen here; temporaryForm is released here when the delete is
+                // cancelled, otherwise by OnFormDataDeleteAfter.
                 temporaryForm.Freeze(false);
+                if (cancelled)
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
             }
         }
 
