@@ -99,7 +99,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
         }
         /// <summary>
         /// The form is kept in temporaryForm and stays frozen until OnFormDataUpdateAfter unfreezes
-        /// and releases it. It is only unfrozen here when the update is cancelled.
+        /// and releases it. It is only unfrozen and released here when the update is cancelled.
         /// </summary>
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
@@ -116,6 +116,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                 {
                     temporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteUpdateError", ((IUDOBean)temporaryUdo).ErrorDescription));
+                    Memory.ReleaseComObject(temporaryForm);
                 }
 
             }
@@ -124,6 +125,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                 temporaryForm.Freeze(false);
                 ExceptionHandler.RegisterError(e.Message, true, e);
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteUpdateError", e.Message));
+                Memory.ReleaseComObject(temporaryForm);
             }
         }
 
@@ -199,6 +201,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
         {
             temporaryForm = businessObjectInfo.CurrentForm;
             temporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.otSubstituteObjectType);
+            bool cancelled = false;
             try
             {
                 temporaryForm.Freeze(true);
@@ -208,6 +211,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                 if (!((IUDOBean)temporaryUdo).CanDelete())
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteCannotDeleteThisEntry"));
+                    cancelled = true;
                 }
                 else
                 {
@@ -224,12 +228,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
             {
                 ExceptionHandler.RegisterError(e.Message, true, e);
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteDeleteError", e.Message));
+                cancelled = true;
             }
             finally
             {
-                // The form is unfrozen but not released, because OnFormDataDeleteAfter still uses
-                // temporaryForm and releases it there.
+                // The form is unfrozen, and released only when the delete is cancelled, because
+                // otherwise OnFormDataDeleteAfter still uses temporaryForm and releases it there.
                 temporaryForm.Freeze(false);
+                if (cancelled)
+                    Memory.ReleaseComObject(temporaryForm);
             }
         }
         public override void OnFormDataDeleteAfter(ref PBusinessObjectInfo businessObjectInfo)
