@@ -101,7 +101,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
 
 		/// <summary>
 		/// The form and the object built here are kept in fields for OnFormDataUpdateAfter, which
-		/// reads them and is the only place in the update path that releases the form.
+		/// reads them and releases the form; when the update is cancelled here, the form is released here.
 		/// </summary>
 		public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
 		{
@@ -120,6 +120,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
 					// OnFormDataUpdateAfter unfreezes it.
 					temporaryForm.Freeze(false);
 					SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteUpdateError", temporaryUdo.ErrorDescription));
+					CylaLia.Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
 				}
 			}
 			catch (Exception e)
@@ -127,6 +128,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
 				temporaryForm.Freeze(false);
 				CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(e.Message, true, e);
 				SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteUpdateError", e.Message));
+				CylaLia.Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
 			}
 		}
 
@@ -199,6 +201,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
 		{
 			temporaryForm = businessObjectInfo.CurrentForm;
 			temporaryUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PFC_T_Substitutes) as ISubstitute;
+			bool deleteCancelled = false;
 			try
 			{
 				temporaryForm.Freeze(true);
@@ -207,6 +210,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
 				// configurations on the form stay as they are.
 				if (!temporaryUdo.CanDelete())
 				{
+					deleteCancelled = true;
 					SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteCannotDeleteThisEntry"));
 				}
 				else
@@ -224,13 +228,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
 			catch (Exception e)
 			{
 				CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(e.Message, true, e);
+				deleteCancelled = true;
 				SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteDeleteError", e.Message));
 			}
 			finally
 			{
-				// The form is only unfrozen here; OnFormDataDeleteAfter releases it, so it must
-				// not be released before that handler runs.
+				// The form is unfrozen here; OnFormDataDeleteAfter releases it, so it is released
+				// here only when the delete is cancelled and that handler will not run.
 				temporaryForm.Freeze(false);
+				if (deleteCancelled)
+					CylaLia.Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
 			}
 		}
 
