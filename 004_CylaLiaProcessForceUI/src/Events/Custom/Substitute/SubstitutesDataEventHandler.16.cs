@@ -75,8 +75,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
         {
             try
             {
-                // The form is kept in a field rather than released here, because
-                // OnFormDataUpdateAfter unfreezes and releases it.
+                // The form is kept in a field rather than released here when the update goes
+                // ahead, because OnFormDataUpdateAfter unfreezes and releases it.
                 temporaryForm = businessObjectInfo.CurrentForm;
                 temporaryForm.Freeze(true);
                 temporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.CustomObjectCode_Substitutes);
@@ -90,6 +90,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                     // for a cancelled update.
                     temporaryForm.Freeze(false);
                     SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("SubstituteUpdateError", temporaryUdo.ErrorDescription));
+                    Memory.ReleaseComObject(temporaryForm);
                 }
             }
             catch (Exception e)
@@ -100,6 +101,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                 Core.Exceptions.ExceptionHandler.RegisterError(e.Message, true, e);
 
                 SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("SubstituteUpdateError", e.Message));
+                Memory.ReleaseComObject(temporaryForm);
             }
             
         }
@@ -142,6 +144,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
             // temporaryForm.
             temporaryForm = businessObjectInfo.CurrentForm;
             temporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.CustomObjectCode_Substitutes);
+            bool cancelled = true;
             try
             {
                 temporaryForm.Freeze(true);
@@ -153,6 +156,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                     SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("SubstituteCannotDeleteThisEntry"));
                 else
                 {
+                    cancelled = false;
                     try
                     {
                         // A failure while clearing the settings is swallowed and does not cancel
@@ -170,8 +174,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
             }
             finally
             {
-                // The form is unfrozen but kept for OnFormDataDeleteAfter, which releases it.
+                // The form is unfrozen but kept for OnFormDataDeleteAfter, which releases it,
+                // unless the delete is cancelled here.
                 temporaryForm.Freeze(false);
+                if (cancelled)
+                    Memory.ReleaseComObject(temporaryForm);
             }
 
         }
