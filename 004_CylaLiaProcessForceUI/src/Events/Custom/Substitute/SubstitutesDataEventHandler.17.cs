@@ -98,6 +98,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                     // After handler that unfreezes it is not expected to run.
                     temporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteUpdateError", ((IUDOBean)temporaryUdo).ErrorDescription));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
                 }
             }
             catch (Exception e)
@@ -105,6 +106,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                 temporaryForm.Freeze(false);
                 ExceptionHandler.RegisterError(e.Message, fromBubbleEvent: true, e);
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteUpdateError", e.Message));
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
             }
         }
 
@@ -144,6 +146,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
             // CreateDocument is not caught here. The finally at 156 would then never run.
             temporaryForm = businessObjectInfo.CurrentForm;
             temporaryUdo = Pf.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.st_Substitute);
+            bool cancelled = false;
             try
             {
                 temporaryForm.Freeze(true);
@@ -152,7 +155,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                 // The BOM configurations are cleared only when deletion is allowed. A failure to
                 // clear them is ignored and does not block the delete.
                 if (!((IUDOBean)temporaryUdo).CanDelete())
+                {
+                    cancelled = true;
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteCannotDeleteThisEntry"));
+                }
                 else
                 {
                     try
@@ -165,13 +171,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
             catch (Exception e)
             {
                 ExceptionHandler.RegisterError(e.Message, fromBubbleEvent: true, e);
+                cancelled = true;
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteDeleteError", e.Message));
             }
             finally
             {
-                // The form is unfrozen here but not released; OnFormDataDeleteAfter releases the
-                // stored form.
+                // The form is unfrozen here and released only when the delete is cancelled;
+                // otherwise OnFormDataDeleteAfter releases the stored form.
                 temporaryForm.Freeze(false);
+                if (cancelled)
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
             }
 
         }
