@@ -127,6 +127,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                     // The bubble is cancelled, so the freeze is lifted here and not left for the
                     // After handler.
                     temporaryForm.Freeze(false);
+                    Memory.ReleaseComObject(temporaryForm);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage(@"SubstituteUpdateError", (temporaryUdo as IUDOBean).ErrorDescription));
                     return;
                 }
@@ -137,6 +138,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                 // temporaryForm is set before any other step in the try, so the freeze can be
                 // lifted even if later steps throw.
                 temporaryForm.Freeze(false);
+                Memory.ReleaseComObject(temporaryForm);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
                 SetBubbleEvent(false, Translation.GetTranslatedMessage(@"SubstituteUpdateError", ex.Message));
             }
