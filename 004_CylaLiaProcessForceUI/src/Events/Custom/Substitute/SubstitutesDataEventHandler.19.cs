@@ -119,6 +119,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                     // The form is unfrozen here only on failure. On success it stays frozen until
                     // OnFormDataUpdateAfter runs.
                     temporaryForm.Freeze(false);
+                    Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
                     SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("SubstituteUpdateError", temporaryUdo.ErrorDescription));
                 }
             }
@@ -206,6 +207,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
         {
             temporaryForm = businessObjectInfo.CurrentForm;
             temporaryUdo = API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.udoSubstitute);
+            bool deleteRefused = false;
 
             try
             {
@@ -217,6 +219,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                 // cannot block the delete.
                 if (!temporaryUdo.CanDelete())
                 {
+                    deleteRefused = true;
                     SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("SubstituteCannotDeleteThisEntry"));
                 }
                 else
@@ -235,9 +238,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
             }
             finally
             {
-                // The form is unfrozen but not released here. OnFormDataDeleteAfter releases
-                // temporaryForm.
+                // The form is unfrozen here, and released only when the record refuses the delete.
+                // Otherwise OnFormDataDeleteAfter releases temporaryForm.
                 temporaryForm.Freeze(false);
+                if (deleteRefused)
+                {
+                    Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
+                }
             }
         }
 
