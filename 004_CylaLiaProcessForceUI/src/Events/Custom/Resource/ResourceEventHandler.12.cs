@@ -70,6 +70,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                 }
             }
             catch { }
+            finally
+            {
+                Memory.ReleaseComObject(oForm);
+            }
         }
 
         /// <summary>
