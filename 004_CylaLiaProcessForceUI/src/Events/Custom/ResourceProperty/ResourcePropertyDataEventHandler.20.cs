@@ -95,7 +95,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
         {
             try
             {
-                var form = ConnectionHolder.Application.Forms.ActiveForm;
+                var form = businessObjectInfo.CurrentForm;
                 // The update result is passed on, so the object sees whether the update succeeded
                 // before its values are written back to the form.
                 resourcePropUdo.AfterUpdate(businessObjectInfo.ActionSuccess);
@@ -123,7 +123,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
         {
             try
             {
-                var form = ConnectionHolder.Application.Forms.ActiveForm;
+                var form = businessObjectInfo.CurrentForm;
                 IResourceProperty resourcePropUdo = Factory.UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.otResourceProperty);
                 try
                 {
