@@ -36,7 +36,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
             {
                 // Reading the form into the document and writing it back refreshes the screen for
                 // the validated resource code.
-                CylaLia.ProcessForce.API.Documents.ResourceProperty.IResourceProperty obj = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.Document) as CylaLia.ProcessForce.API.Documents.ResourceProperty.IResourceProperty;
+                CylaLia.ProcessForce.API.Documents.ResourceProperty.IResourceProperty obj = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.ResourceProperty) as CylaLia.ProcessForce.API.Documents.ResourceProperty.IResourceProperty;
                 (obj as UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
                 (obj as UIUDOBean).LoadToForm(itemEvent.CurrentForm);
             }
@@ -53,7 +53,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
         {
             if (itemEvent.ItemUID == "iprWrdMtx" && itemEvent.ColUID == "wrdCodCol")
             {
-                CylaLia.ProcessForce.API.Documents.ResourceProperty.IResourceProperty obj = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.Document) as CylaLia.ProcessForce.API.Documents.ResourceProperty.IResourceProperty;
+                CylaLia.ProcessForce.API.Documents.ResourceProperty.IResourceProperty obj = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.ResourceProperty) as CylaLia.ProcessForce.API.Documents.ResourceProperty.IResourceProperty;
                 (obj as UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
                 // Matrix rows in the event are 1-based while the Words lines are 0-based, so row 1
                 // maps to line 0.
@@ -78,7 +78,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
             if (itemEvent.CFL_Event.ChooseFromListUID == "CFL_WordCode")
             {
 
-                CylaLia.ProcessForce.API.Documents.ResourceProperty.IResourceProperty obj = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.Document) as CylaLia.ProcessForce.API.Documents.ResourceProperty.IResourceProperty;
+                CylaLia.ProcessForce.API.Documents.ResourceProperty.IResourceProperty obj = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.ResourceProperty) as CylaLia.ProcessForce.API.Documents.ResourceProperty.IResourceProperty;
                 (obj as UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
                 for (int i = 0; i < choose.SelectedObjects.Rows.Count; i++)
                 {

@@ -32,7 +32,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
             {
                 // Reads the form into a fresh bean and writes it back, so the form is refreshed
                 // after the code field is validated.
-                IResourceProperty document = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Document) as IResourceProperty;
+                IResourceProperty document = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ResourceProperty) as IResourceProperty;
                 (document as UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
                 (document as UIUDOBean).LoadToForm(itemEvent.CurrentForm);
             }
@@ -42,7 +42,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
         {
             if (itemEvent.ItemUID == "iprWrdMtx" && itemEvent.ColUID == "wrdCodCol")
             {
-                IResourceProperty document = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Document) as IResourceProperty;
+                IResourceProperty document = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ResourceProperty) as IResourceProperty;
                 (document as UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
                 ((IUDOChildBean)document.Words).SetCurrentLine(itemEvent.Row - 1);
                 string wordCode = document.Words.U_WordCode;
@@ -63,7 +63,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
 
             if (itemEvent.CFL_Event.ChooseFromListUID == "CFL_WordCode")
             {
-                IResourceProperty document = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Document) as IResourceProperty;
+                IResourceProperty document = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ResourceProperty) as IResourceProperty;
                 (document as UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
                 // The first chosen word overwrites the row the chooser was opened from; each
                 // further word is added as a new line.
