@@ -11,7 +11,8 @@ namespace CylaLia.ProcessForce.Tests.Resources
     /// The resource screen (menu DORBEFEN_12) on a database of its own with 001's resource objects:
     /// a resource added there through its data handler is found again by its code; the times and property
     /// lines that find mode locked are open again on the found resource, and their changes are saved; a property
-    /// line takes a condition type of its field's values and keeps it after a Find.
+    /// line takes a condition type of its field's values and keeps it after a Find; a subcontractor is added with a
+    /// count of 1.
     /// </summary>
     public class ResourceAddFindTests
     {
@@ -69,6 +70,28 @@ namespace CylaLia.ProcessForce.Tests.Resources
                 user.Do("set", form.UniqueID, "rscCodBox", "PRESS02");
                 user.Do("press", form.UniqueID, "1");
                 Assert.Equal("GT", form.DataSources.DBDataSources.Item("@DORBEFEN_RSC1").GetValue("U_PrpConType", 0).Trim());
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        // A subcontractor counts as one resource: picking the type sets the count the user typed back to 1.
+        [Fact]
+        public void ASubcontractorIsAddedWithACountOfOne()
+        {
+            Company company = FreshDatabase.Make("sbo_test_md_rsc_sub", "Resources", "Calendars.ResourceCalendar", "ResourcesAccounting", "ResourcesProperty");
+            var user = new ClientUser();
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_12").LoadForm();
+            try
+            {
+                user.Do("menu", "1282");
+                user.Do("set", form.UniqueID, "rscCodBox", "SUB01");
+                user.Do("set", form.UniqueID, "nbrres", "3");
+                user.Do("set", form.UniqueID, "RscTpCbx", "S");
+                user.Do("press", form.UniqueID, "1");
+                Assert.Equal("S 1", ClientUser.Rows(company, "SELECT \"U_RscType\", \"U_ResourceCount\"::int FROM \"@DORBEFEN_ORSC\""));
             }
             finally
             {
