@@ -41,10 +41,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
                 }
                 catch(System.Exception ex)
                 {
-                    // An exception from the check only writes a translated error to the status
-                    // bar. The bubble flag is not set to false here, so the add is not blocked by
-                    // this path.
+                    // An exception from the check writes a translated error to the status bar and
+                    // blocks the add.
                     ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    this.SetBubbleEvent(false);
                 }
 
 
@@ -87,13 +87,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
                 (oop as API.Core.UIUDOBean).LoadFromForm(form);
                 try
                 {
-                    // As with add, a false result from LoadToFormBeforeUpdate cancels the update,
-                    // while an exception only reports an error on the status bar.
+                    // As with add, a false result from LoadToFormBeforeUpdate or an exception
+                    // cancels the update.
                     this.SetBubbleEvent((oop as API.Core.UIUDOBean).LoadToFormBeforeUpdate(form));
                 }
                 catch (System.Exception ex)
                 {
                     ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    this.SetBubbleEvent(false);
                 }
                
             }
