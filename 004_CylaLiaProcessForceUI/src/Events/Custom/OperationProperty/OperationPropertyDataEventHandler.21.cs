@@ -30,10 +30,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
                 }
                 catch (Exception ex)
                 {
-                    // A validation exception is shown on the status bar but leaves the bubble flag
-                    // as it was, so the add is not cancelled here.
+                    // A validation exception is shown on the status bar and cancels the add.
                     Connection.ConnectionHolder.Application.StatusBar.SetText(String.Format("{0}: {1}", CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message),
                         BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    this.SetBubbleEvent(false);
                 }
             }
             catch (Exception ex)
@@ -71,6 +71,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
                 {
                     Connection.ConnectionHolder.Application.StatusBar.SetText(String.Format("{0}: {1}", Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message),
                         BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    this.SetBubbleEvent(false);
 
                 }
 
