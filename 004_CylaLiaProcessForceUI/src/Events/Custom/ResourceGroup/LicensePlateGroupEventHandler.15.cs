@@ -33,6 +33,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 catch (System.Exception ex)
                 {
                     Core.Connection.ConnectionHolder.Application.StatusBar.SetText($"{Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}", SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                    base.SetBubbleEvent(false);
                 }
             }
             catch (System.Exception)
@@ -70,6 +71,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 catch (System.Exception ex)
                 {
                     Core.Connection.ConnectionHolder.Application.StatusBar.SetText($"{Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}", SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                    base.SetBubbleEvent(false);
                 }
             }
             catch (System.Exception)

@@ -33,6 +33,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             {
                 // The translated prefix is shown with the exception text in the status bar.
                 ConnectionHolder.Application.StatusBar.SetText($@"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
 
         }
@@ -56,6 +57,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             catch (System.Exception ex)
             {
                 ConnectionHolder.Application.StatusBar.SetText($@"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
 
         }

@@ -39,6 +39,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 // translated add-error text.
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}",
                     BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                base.SetBubbleEvent(false);
             }
             
         }
@@ -64,6 +65,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             {
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}",
                    BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                base.SetBubbleEvent(false);
             }
            
         }

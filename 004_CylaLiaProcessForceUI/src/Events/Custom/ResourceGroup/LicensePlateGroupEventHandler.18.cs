@@ -68,9 +68,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 }
                 catch (Exception ex)
                 {
-                    // Same handling as the add path, but with the update error message; the bubble
-                    // flag is left unchanged.
+                    // Same handling as the add path, but with the update error message.
                     CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText($"{CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);                    
+                    SetBubbleEvent(false);
                     return;
                 }                
             }

@@ -63,6 +63,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), e.Message),
                     BoMessageTime.bmt_Short,
                     BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 

@@ -31,6 +31,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             catch (Exception e)
             {
                 SBOApp.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), e.Message), SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                this.SetBubbleEvent(false);
             }
 
         }
@@ -54,6 +55,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             catch (Exception e)
             {
                 SBOApp.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), e.Message), SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                this.SetBubbleEvent(false);
             }
         }
 

@@ -37,9 +37,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 }
                 catch (System.Exception ex)
                 {
-                    // A thrown check leaves the bubble flag untouched; the error only reaches the
-                    // user through the status bar, not as an exception.
+                    // A thrown check clears the bubble flag; the error reaches the user through
+                    // the status bar, not as an exception.
                     ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), SAPbouiCOM.BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch
@@ -80,6 +81,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 catch (System.Exception ex)
                 {
                     ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), SAPbouiCOM.BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch

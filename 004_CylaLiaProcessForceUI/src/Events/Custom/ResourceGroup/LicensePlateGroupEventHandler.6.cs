@@ -74,6 +74,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
         catch (Exception ex)
         {
           ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+          SetBubbleEvent(false);
         }
       }
       catch (Exception ex)

@@ -59,6 +59,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}",
                     SAPbouiCOM.BoMessageTime.bmt_Short,
                     SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                this.SetBubbleEvent(false);
             }
         }
         public override void OnFormDataLoadAfter(ref PBusinessObjectInfo businessObjectInfo)
