@@ -52,6 +52,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             catch (Exception ex)
             {
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 

@@ -29,12 +29,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             SAPbouiCOM.Form form = businessObjectInfo.CurrentForm;
             IResourceGroup resourceGroup = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.otResourceGroup) as IResourceGroup;
             (resourceGroup as UIUDOBean).LoadFromForm(form);
-            // SetBubbleEvent receives the validation result, but an exception skips it and only
-            // writes the error to the status bar, so the bubble flag is left as it was.
+            // SetBubbleEvent receives the validation result, and an exception writes the error to
+            // the status bar and cancels the add.
             try { this.SetBubbleEvent((resourceGroup as UIUDOBean).LoadToFormBeforeAdd(form)); }
             catch (Exception ex)
             {
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                this.SetBubbleEvent(false);
             }
         }
 
@@ -49,6 +50,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             catch (Exception ex)
             {
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                this.SetBubbleEvent(false);
             }
 
         }

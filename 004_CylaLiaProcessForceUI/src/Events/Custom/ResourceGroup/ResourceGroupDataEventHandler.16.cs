@@ -29,13 +29,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 try
                 {
                     // The result of the pre-add check decides whether the add goes ahead. If the
-                    // check throws, the error is only shown in the status bar and the bubble flag
-                    // is not set here.
+                    // check throws, the error is shown in the status bar and the add is cancelled.
                     SetBubbleEvent((UDOBean as UIUDOBean).LoadToFormBeforeAdd(form));
                 }
                 catch (System.Exception AddException)
                 {
                     ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {AddException.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
 
             }
@@ -68,12 +68,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 try
                 {
                     // Same rule as on add: the pre-update check decides the bubble flag, and an
-                    // exception is only reported.
+                    // exception is reported and cancels the update.
                     SetBubbleEvent((UDOBean as UIUDOBean).LoadToFormBeforeUpdate(form));
                 }
                 catch (System.Exception UpdateException)
                 {
                     ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {UpdateException.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch

@@ -24,12 +24,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             try
             {
                 // The result of the add check decides whether the add goes ahead. If it throws,
-                // only the status bar message is shown and the bubble flag is not set here.
+                // the status bar message is shown and the add is cancelled.
                 SetBubbleEvent(oUDO.LoadToFormBeforeAdd(oForm));
             }
             catch (System.Exception err)
             {
                 Connection.ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError"), err.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
@@ -48,13 +49,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             try
             {
                 // Same rule as for add: the check result allows or cancels the update, and an
-                // exception only shows an error.
+                // exception shows an error and cancels the update.
                 SetBubbleEvent(oUDO.LoadToFormBeforeUpdate(oForm));
 
             }
             catch (System.Exception err)
             {
                 Connection.ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), err.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 

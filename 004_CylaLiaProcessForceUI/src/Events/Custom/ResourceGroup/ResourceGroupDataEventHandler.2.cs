@@ -33,9 +33,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 }
                 catch (Exception ex)
                 {
-                    // An exception here is only shown in the status bar and SetBubbleEvent is
-                    // skipped, so the add is not cancelled by this handler.
+                    // An exception here is shown in the status bar and cancels the add.
                     CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (Exception ex)
@@ -73,9 +73,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 }
                 catch (Exception ex)
                 {
-                    // As with add, an exception is shown as a status bar error without cancelling
-                    // the update.
+                    // As with add, an exception is shown as a status bar error and cancels the
+                    // update.
                     CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (Exception ex)

@@ -49,8 +49,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             }
             catch (System.Exception ex)
             {
-                // An exception here reports the error without cancelling the update.
+                // An exception here reports the error and cancels the update.
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
         public override void OnFormDataUpdateAfter(ref PBusinessObjectInfo businessObjectInfo)

@@ -15,8 +15,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
         {
         }
         /// <summary>
-        /// A false result from LoadToFormBeforeAdd cancels the add; an exception only shows on the
-        /// status bar and the add goes ahead.
+        /// A false result from LoadToFormBeforeAdd cancels the add; an exception shows on the
+        /// status bar and cancels the add.
         /// </summary>
         public override void OnFormDataAddBefore(ref CylaLia.Core.UI.Events.PBusinessObjectInfo businessObjectInfo)
         {
@@ -30,6 +30,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             catch (Exception e)
             {
                 SBOApp.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), e.Message), SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                this.SetBubbleEvent(false);
             }
         }
 

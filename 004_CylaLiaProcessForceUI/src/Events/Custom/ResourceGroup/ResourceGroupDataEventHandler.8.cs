@@ -34,7 +34,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 try
                 {
                     // The value from LoadToFormBeforeAdd decides whether the add proceeds; when it
-                    // throws, only the status bar error is shown.
+                    // throws, the status bar error is shown and the add is cancelled.
                     SetBubbleEvent((resGroup as API.Core.UIUDOBean).LoadToFormBeforeAdd(form));
                 }
                 catch (Exception ex)
@@ -42,6 +42,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                     // Unlike the production order detail handler, the message key is looked up
                     // without a form type.
                     ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
 
             }
@@ -70,6 +71,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 catch (Exception ex)
                 {
                     ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (Exception)

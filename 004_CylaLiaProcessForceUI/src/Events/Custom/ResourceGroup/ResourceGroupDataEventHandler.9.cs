@@ -38,9 +38,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 }
                 catch (Exception error)
                 {
-                    // An exception from the check only shows a status bar message; the bubble
-                    // event is not set here.
+                    // An exception from the check shows a status bar message and cancels the add.
                     ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {error.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (Exception ex)
@@ -77,6 +77,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 catch (Exception error)
                 {
                     ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {error.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (Exception ex)

@@ -34,9 +34,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             }
             catch (Exception e)
             {
-                // On an exception the bubble state is left as it was, and the error only goes to
-                // the status bar.
+                // On an exception the add is cancelled and the error goes to the status bar.
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), e.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
@@ -62,6 +62,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             catch (Exception e)
             {
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), e.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
