@@ -50,12 +50,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourcesAccounting
                             {
                                 matrixDataTable.SetValue("title", rowIndex, titles.GetTitle(rowIndex));
                             }
-                            form.Freeze(false);
                         }
                         finally
                         {
-                            // The form is made visible even if building the rows throws, so it
-                            // cannot stay hidden.
+                            // The form is made visible and unfrozen even if building the rows
+                            // throws, so it cannot stay hidden or frozen.
+                            form.Freeze(false);
                             form.Visible = true;
                         }
                     }
