@@ -77,7 +77,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourcesAccounting
                 DataTable userDataSource = resAcctGrid.DataTable;
                 // One grid row is added per counted account property, and row i then gets the
                 // title for index i. For example, five counted properties give rows 0 to 4 with
-                // titles 0 to 4.
+                // titles 0 to 4. The rows are cleared first, so the grid keeps one row per title.
+                userDataSource.Rows.Clear();
                 userDataSource.Rows.Add(accountsCount);
                 for (int i = 0; i < accountsCount; i++)
                 {
