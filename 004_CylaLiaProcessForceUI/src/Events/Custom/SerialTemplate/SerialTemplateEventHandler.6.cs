@@ -216,9 +216,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SerialTemplate
       try
       {
         SwitchPanel(ref itemEvent);
-        // Pressing item "1" sets the same defaults as a new record, so after it the date formats
-        // and counters go back to "yyyy-MM-dd" and "0".
-        if(itemEvent.ItemUID == "1") {
+        // After a successful add with item "1" the next new record gets the same defaults, so the
+        // date formats and counters go back to "yyyy-MM-dd" and "0"; a found record keeps its own.
+        if(itemEvent.ItemUID == "1" && itemEvent.ActionSuccess && itemEvent.CurrentForm.Mode == BoFormMode.fm_ADD_MODE) {
             DBDataSource dataSource = itemEvent.CurrentForm.DataSources.DBDataSources.Item("@DORBEFEN_OSTM");
             dataSource.SetValue("U_DistDtFr", 0,"yyyy-MM-dd"); 
             dataSource.SetValue("U_MnfDtFr", 0,"yyyy-MM-dd"); 
