@@ -58,8 +58,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SerialTemplate
     private void AppendString(SAPbouiCOM.Form frm, string fieldName, string word)
     {
       SAPbouiCOM.DBDataSource currentDataSource = frm.DataSources.DBDataSources.Item("@DORBEFEN_OSTM");
-      // An empty field name means the placeholder goes into the template chosen by the current
-      // pane level. A pane level other than 1, 2 or 3 leaves the field name empty.
+      // An empty field name means the placeholder goes into the template of the current pane, as
+      // SwitchPanel sets it: 1 distribution, 2 manufacturer, 3 lot. Any other pane level leaves the
+      // field name empty.
       if (string.IsNullOrEmpty(fieldName))
         switch (frm.PaneLevel)
         {
@@ -67,10 +68,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SerialTemplate
             fieldName = "U_DistTempl";
             break;
           case 2:
-            fieldName = "U_LotTempl";
+            fieldName = "U_MnfTempl";
             break;
           case 3:
-            fieldName = "U_MnfTempl";
+            fieldName = "U_LotTempl";
             break;
         }
 
