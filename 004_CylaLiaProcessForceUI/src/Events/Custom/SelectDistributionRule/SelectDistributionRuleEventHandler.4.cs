@@ -532,8 +532,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SelectDistributionRule
 
                 distributionRule.LoadToForm(ref matrixBase, "3");
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
             }
         }
 
