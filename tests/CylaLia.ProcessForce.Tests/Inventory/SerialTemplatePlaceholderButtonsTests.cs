@@ -2,6 +2,7 @@
 // its template (item code and counter to the distribution number template, the date to the lot template),
 // and the template so built is saved with the record.
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
@@ -42,6 +43,42 @@ namespace CylaLia.ProcessForce.Tests.Inventory
                 rs.DoQuery("SELECT \"U_DistTempl\", \"U_LotTempl\" FROM \"@DORBEFEN_OSTM\" WHERE \"Code\" = 'SN02'");
                 Assert.Equal("%ItemCode%%Counter%", rs.Fields.Item(0).Value.ToString().Trim());
                 Assert.Equal("%Date%", rs.Fields.Item(1).Value.ToString().Trim());
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void AFoundTemplateKeepsItsCounterWhenUpdated()
+        {
+            Company company = FreshDatabase.Make("sbo_test_inventory_sertmpl_cntr", "SerialTemplate");
+            try
+            {
+                var api = new Gui.SboGuiApi();
+                api.Connect("0");
+                Gui.Application application = api.GetApplication();
+                ConnectionHolder.Application = application;
+                Assembly.Load("CylaLia.ProcessForce.UI");
+                EventRegisterHelper.Register();
+                ItemEventRegister.RegisterAllEvents();
+                MethodInfo run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_69").LoadForm();
+                application.ActivateMenuItem("1282");
+                foreach (string command in new[] { "set CodeEdt SN03", "set DstCntrEdt 5", "press 1", "1281", "set CodeEdt SN03", "press 1", "set TmpNamEdt Valves", "press 1" })
+                {
+                    string[] words = command.Split(' ');
+                    if (words.Length == 1)
+                        application.ActivateMenuItem(words[0]);
+                    else
+                        run.Invoke(null, new object[] { application, words[0], new List<string> { form.UniqueID }.Concat(words.Skip(1)).ToList() });
+                }
+
+                var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+                rs.DoQuery("SELECT \"U_TemplateName\", \"U_DistCntr\" FROM \"@DORBEFEN_OSTM\" WHERE \"Code\" = 'SN03'");
+                Assert.Equal("Valves 5", rs.Fields.Item(0).Value.ToString().Trim() + " " + rs.Fields.Item(1).Value);
             }
             finally
             {
