@@ -90,6 +90,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
             }
             catch (Exception)
             {
+                businessObjectInfo.CurrentForm.Freeze(false);
                 throw;
             }
         }
@@ -196,6 +197,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
             }
             catch (Exception)
             {
+                businessObjectInfo.CurrentForm.Freeze(false);
                 throw;
             }
         }
@@ -234,6 +236,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
             }
             catch (Exception)
             {
+                businessObjectInfo.CurrentForm.Freeze(false);
                 throw;
             }
         }
