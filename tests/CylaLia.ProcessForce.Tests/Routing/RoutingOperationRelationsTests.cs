@@ -59,6 +59,21 @@ namespace CylaLia.ProcessForce.Tests.Routing
                 relations => RightClick(relations, "oprGrd", "OprCode", "1", "DORBEFEN_RtgOprRel_Delete_Row|" + relations.UniqueID + "|1")));
         }
 
+        [Fact]
+        public void APredecessorAlreadyPickedIsNotOfferedAgain()
+        {
+            // PNT waits for CUT; its list offers DRL only, the one row the selector takes without asking.
+            Assert.Equal("PNT 1 Y LG | PNT 2 Y LG", EditRelationsOfPaint("sbo_test_routing_offer",
+                "INSERT INTO \"@DORBEFEN_RTG5\" (\"Code\", \"LineId\", \"U_BaseLine\", \"U_POprLine\", \"U_LineNum\") VALUES ('1', 1, 3, '1', 1); " +
+                "UPDATE \"@DORBEFEN_RTG1\" SET \"U_HasRelations\" = 'Y', \"U_RelationType\" = 'LG' WHERE \"LineId\" = 3",
+                relations =>
+                {
+                    Do("choose", relations.UniqueID, "oprGrd", "OprCode", "1", "x");
+                    Assert.Equal("DORBEFEN_RtgOprRel", application.Forms.ActiveForm.TypeEx);
+                    Assert.Equal("DRL", ((Gui.Grid)relations.Items.Item("oprGrd").Specific).DataTable.GetValue("OprCode", 1));
+                }));
+        }
+
         /// <summary>
         /// A routing with the operations CUT, DRL and PNT, added on its screen (then the given rows), found again; the user
         /// opens the relations of PNT, edits them, presses OK there and Update on the routing. Returns the stored relations:

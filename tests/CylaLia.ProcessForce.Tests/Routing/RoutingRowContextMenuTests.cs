@@ -50,6 +50,41 @@ namespace CylaLia.ProcessForce.Tests.Routing
             });
         }
 
+        /// <summary>A value typed in the resource grid of a found routing is kept when an operation line is deleted.</summary>
+        [Fact]
+        public void AResourceValueTypedBeforeAnOperationLineIsDeletedIsSaved()
+        {
+            Company company = FreshDatabase.Make("sbo_test_routing_delrowrsc", "Routings", "Operations", "Resources");
+            ClientUser.Rows(company, @"INSERT INTO ""@DORBEFEN_OOPR"" (""Code"", ""Name"", ""U_OprCode"", ""U_OprName"") VALUES ('1', '1', 'CUT', 'Cutting'), ('2', '2', 'DRL', 'Drilling');
+                INSERT INTO ""@DORBEFEN_ORSC"" (""Code"", ""Name"", ""U_RscCode"", ""U_RscName"", ""U_RscType"") VALUES ('1', '1', 'M1', 'Machine one', 'M')");
+            var user = new ClientUser();
+            string form = user.Open("DORBEFEN_13");
+            user.Do("menu", "1282", form);
+            user.Do("set", form, "rtgCodBox", "RTG1");
+            for (int row = 1; row <= 2; row++)
+            {
+                user.Do("rclick", form, "rtgOprMtx");
+                user.Do("menu", "1292", form);
+                user.Do("choose", form, "rtgOprMtx", "oprCodCol", row.ToString(), row.ToString());
+            }
+            user.Do("press", form, "1");
+            user.Do("menu", "1281", form);
+            user.Do("set", form, "rtgCodBox", "RTG1");
+            user.Do("press", form, "1");
+            user.Do("press", form, "rtgRscTab");
+            user.Do("set", form, "rtgOprCbx", "2");
+            user.Do("choose", form, "rtgRscGrd", "U_RscCode", "0", "1");
+            user.Do("cell", form, "rtgRscGrd", "U_QueueTime", "0", "7");
+            user.Do("rclick", form, "rtgOprMtx", "oprCodCol", "1");
+            user.Do("menu", "DORBEFEN_Routing|rtgOprMtx|del", form);
+            user.Do("press", form, "1");
+
+            Assert.Equal("DRL", ClientUser.Rows(company, @"SELECT ""U_OprCode"" FROM ""@DORBEFEN_RTG1"""));
+            Assert.Equal("M1 7", ClientUser.Rows(company, @"SELECT ""U_RscCode"", CAST(""U_QueueTime"" AS INT) FROM ""@DORBEFEN_RTG3"""));
+            user.Form("DORBEFEN_Routing").Close();
+            company.Disconnect();
+        }
+
         private static string Cell(Gui.Matrix matrix, int row)
         {
             return ((Gui.EditText)matrix.Columns.Item("oprCodCol").Cells.Item(row).Specific).Value.Trim();
