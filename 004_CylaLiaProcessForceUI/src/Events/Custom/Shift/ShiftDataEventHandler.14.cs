@@ -41,11 +41,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
                 {
                     // The bean's before-add result is passed to SetBubbleEvent, so a failed check
                     // stops the add. If the call throws, the status bar shows the error and the
-                    // bubble flag stays as set before.
+                    // add is cancelled.
                     SetBubbleEvent(((UIUDOBean)uilShift).LoadToFormBeforeAdd(currentForm));
                 }
                 catch (System.Exception ex)
                 {
+                    SetBubbleEvent(false);
                     // The exception is caught and shown rather than rethrown, so the user sees a
                     // translated add error with the exception message.
                     ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"),
@@ -87,6 +88,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
                 }
                 catch (System.Exception ex)
                 {
+                    SetBubbleEvent(false);
                     ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"),
                         ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                 }

@@ -42,8 +42,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
                 }
                 catch (Exception ex)
                 {
+                    base.SetBubbleEvent(false);
                     // An exception in the check is shown as an error on the status bar instead of
-                    // being rethrown, and the bubble result is left as it was.
+                    // being rethrown, and the add is cancelled.
                     ConnectionHolder.Application.StatusBar.SetText(
                     $"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}",
                         BoMessageTime.bmt_Short,
@@ -83,6 +84,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
                 }
                 catch (Exception ex)
                 {
+                    base.SetBubbleEvent(false);
                     ConnectionHolder.Application.StatusBar.SetText(
                     $"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}",
                         BoMessageTime.bmt_Short,

@@ -35,8 +35,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
             }
             catch (Exception ex)
             {
+                SetBubbleEvent(false);
                 // An exception is shown as a short error in the status bar and is not rethrown;
-                // SetBubbleEvent is not called on this path.
+                // the add is cancelled.
                 ConnectionHolder.Application.StatusBar.SetText(
                         string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message),
                         SAPbouiCOM.BoMessageTime.bmt_Short,
@@ -61,6 +62,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
             }
             catch (Exception ex)
             {
+                SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText(
                         string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message),
                         SAPbouiCOM.BoMessageTime.bmt_Short,

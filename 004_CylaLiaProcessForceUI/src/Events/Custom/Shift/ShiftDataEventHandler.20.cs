@@ -52,6 +52,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
 
             catch (Exception exception)
             {
+                SetBubbleEvent(false);
                 CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText(
                     string.Format("{0}: {1}", CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), exception.Message),
                     BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);

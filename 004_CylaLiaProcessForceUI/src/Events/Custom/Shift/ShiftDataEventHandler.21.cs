@@ -64,8 +64,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
             }
             catch (System.Exception ex)
             {
-                // As on add, an exception leaves the bubble flag untouched and only reports the
-                // translated error.
+                this.SetBubbleEvent(false);
+                // As on add, an exception cancels the update and reports the translated error.
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
             }
         }

@@ -57,6 +57,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
                 }
                 catch (Exception ex)
                 {
+                    SetBubbleEvent(false);
                     ConnectionHolder.Application.StatusBar.SetText(
                         $"{CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}",
                         BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);

@@ -55,6 +55,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
             }
             catch (Exception ex)
             {
+                SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
             }
 

@@ -33,12 +33,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
                 try
                 {
                     // A false result from the check cancels the add. If the check throws, the
-                    // error is shown in the status bar instead, and the bubble flag is left as it
-                    // was.
+                    // error is shown in the status bar instead, and the add is cancelled too.
                     this.SetBubbleEvent((bean as UIUDOBean).LoadToFormBeforeAdd(frm));
                 }
                 catch (Exception e)
                 {
+                    this.SetBubbleEvent(false);
                     ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), e.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                 }
             }
@@ -71,12 +71,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
                 (bean as UIUDOBean).LoadFromForm(frm);
                 try
                 {
-                    // A false result cancels the update. An exception from the check only shows
-                    // the translated update error and is not rethrown.
+                    // A false result cancels the update. An exception from the check shows the
+                    // translated update error, is not rethrown and cancels the update too.
                     this.SetBubbleEvent((bean as UIUDOBean).LoadToFormBeforeUpdate(frm));
                 }
                 catch (Exception e)
                 {
+                    this.SetBubbleEvent(false);
                     ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), e.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                 }
             }

@@ -28,13 +28,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
                 try
                 {
                     // The result of LoadToFormBeforeAdd decides whether the add goes ahead. If
-                    // that call throws, SetBubbleEvent is never reached, so the error shows in the
-                    // status bar and the save is not blocked by this handler.
+                    // that call throws, the error shows in the status bar and the add is
+                    // cancelled.
                     SetBubbleEvent((shift as API.Core.UIUDOBean).LoadToFormBeforeAdd(Form));
 
                 }
                 catch (Exception ex)
                 {
+                    this.SetBubbleEvent(false);
                     ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}", SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
                 }
             }
@@ -59,11 +60,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
                 try
                 {
                     // The update is allowed only when LoadToFormBeforeUpdate returns true. An
-                    // exception here skips SetBubbleEvent and reports to the status bar instead.
+                    // exception here cancels the update and reports to the status bar.
                     this.SetBubbleEvent((shift as API.Core.UIUDOBean).LoadToFormBeforeUpdate(Form));
                 }
                 catch (Exception ex)
                 {
+                    this.SetBubbleEvent(false);
                     ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}", SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
 
                 }

@@ -29,12 +29,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
             try
             {
                 // The bool returned by validation becomes the bubble flag, so false cancels the
-                // add. If validation throws, the flag is not set here and only the status bar
-                // message results.
+                // add. If validation throws, the add is cancelled and the status bar message
+                // results.
                 SetBubbleEvent((udo as UIUDOBean).LoadToFormBeforeAdd(form));
             }
             catch (Exception ex)
             {
+                SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText(String.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
             }
         }
@@ -52,6 +53,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
             }
             catch (Exception ex)
             {
+                SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText(String.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
             }
         }

@@ -40,8 +40,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
             }
             catch(Exception ex)
             {
-                // An exception leaves the bubble event unset, so the add is not explicitly
-                // cancelled here; the error only appears in the status bar.
+                SetBubbleEvent(false);
+                // An exception cancels the add; the error appears in the status bar.
                 ConnectionHolder.Application.StatusBar.SetText($"{CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
             }
 
@@ -65,6 +65,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
             }
             catch (Exception ex)
             {
+                SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText($"{CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
             }
         }

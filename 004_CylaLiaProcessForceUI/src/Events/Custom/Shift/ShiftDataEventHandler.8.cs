@@ -39,13 +39,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
             try
             {
                 // The bean's result decides whether the add proceeds; if LoadToFormBeforeAdd
-                // throws, SetBubbleEvent is never called, so the bubble flag keeps whatever value
-                // it had before.
+                // throws, the add is cancelled.
                 SetBubbleEvent((udoObject as UIUDOBean).LoadToFormBeforeAdd(form));
 
             }
             catch (Exception e)
             {
+                SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError"), e.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
 
             }
@@ -65,13 +65,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
             (udoObject as UIUDOBean).LoadFromForm(form);
             try
             {
-                // As with add, the check's result gates the update, and an exception skips
-                // SetBubbleEvent and only reports to the status bar.
+                // As with add, the check's result gates the update, and an exception cancels it
+                // and reports to the status bar.
                 SetBubbleEvent((udoObject as UIUDOBean).LoadToFormBeforeUpdate(form));  
 
             }
             catch (Exception e)
             {
+                SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), e.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
 
             }

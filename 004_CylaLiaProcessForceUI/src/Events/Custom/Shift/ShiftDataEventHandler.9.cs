@@ -50,8 +50,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
                 }
                 catch (System.Exception ex)
                 {
-                    // If the check itself throws, no bubble value is set here and the error is
-                    // shown on the status bar with the translated add-error prefix.
+                    SetBubbleEvent(false);
+                    // If the check itself throws, the add is cancelled and the error is shown on
+                    // the status bar with the translated add-error prefix.
                     ConnectionHolder.Application.StatusBar.SetText(String.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                 }
             }
@@ -88,6 +89,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
                 }
                 catch (System.Exception ex)
                 {
+                    SetBubbleEvent(false);
                     // Same handling as on add, but with the update-error prefix.
                     ConnectionHolder.Application.StatusBar.SetText(String.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                 }
