@@ -67,14 +67,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                     {
                         SAPbouiCOM.DataSource dt = form.DataSources;
                         SAPbouiCOM.UserDataSources uds = dt.UserDataSources;
-                        SAPbouiCOM.UserDataSource udsItem = uds.Item("ItemName");
+                        SAPbouiCOM.UserDataSource udsItem = null;
                         try
                         {
+                            udsItem = uds.Item("ItemName");
                             udsItem.ValueEx = "";
                         }
                         finally
                         {
-                            Core.DI.Tools.Memory.ReleaseComObject(udsItem);
+                            if (udsItem != null)
+                                Core.DI.Tools.Memory.ReleaseComObject(udsItem);
                             Core.DI.Tools.Memory.ReleaseComObject(uds);
                             Core.DI.Tools.Memory.ReleaseComObject(dt);
                         }
@@ -115,6 +117,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                         // run.
                         temporaryForm.Freeze(false);
                         this.SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("SubstituteUpdateError", (temporaryUdo.ErrorDescription)));
+                        Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
                     }
                 }
                 catch (System.Exception ex)
@@ -122,6 +125,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                     temporaryForm.Freeze(false);
                     Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
                     this.SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("SubstituteUpdateError", ex.Message));
+                    Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
                 }
             }
             catch (System.Exception ex)
@@ -149,14 +153,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                         //Case when Load UDS was already created      
                         SAPbouiCOM.DataSource Source = temporaryForm.DataSources;
                         SAPbouiCOM.UserDataSources UserSources = Source.UserDataSources;
-                        SAPbouiCOM.UserDataSource User = UserSources.Item("Load");
+                        SAPbouiCOM.UserDataSource User = null;
                         try
                         {
+                            User = UserSources.Item("Load");
                             User.ValueEx = "2";
                         }
                         finally
                         {
-                            Core.DI.Tools.Memory.ReleaseComObject(User);
+                            if (User != null)
+                                Core.DI.Tools.Memory.ReleaseComObject(User);
                             Core.DI.Tools.Memory.ReleaseComObject(UserSources);
                             Core.DI.Tools.Memory.ReleaseComObject(Source);
                         }
@@ -211,6 +217,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
             {
                 temporaryForm = businessObjectInfo.CurrentForm;
                 temporaryUdo = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.Substitute);
+                bool cancelled = true;
                 try
                 {
                     temporaryForm.Freeze(true);
@@ -222,6 +229,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                     }
                     else
                     {
+                        cancelled = false;
                         try
                         {
                             Data.SubstituteDataManager.ClearBomConfigurations(temporaryForm);
@@ -241,8 +249,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                 finally
                 {
                     // Only the freeze is lifted here; temporaryForm is kept for
-                    // OnFormDataDeleteAfter, which releases it.
+                    // OnFormDataDeleteAfter, which releases it, unless the delete is cancelled.
                     temporaryForm.Freeze(false);
+                    if (cancelled)
+                        Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
                 }
             }
             catch (System.Exception ex)
