@@ -2,7 +2,6 @@
 // its template (item code and counter to the distribution number template, the date to the lot template),
 // and the template so built is saved with the record.
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
@@ -56,29 +55,18 @@ namespace CylaLia.ProcessForce.Tests.Inventory
             Company company = FreshDatabase.Make("sbo_test_inventory_sertmpl_cntr", "SerialTemplate");
             try
             {
-                var api = new Gui.SboGuiApi();
-                api.Connect("0");
-                Gui.Application application = api.GetApplication();
-                ConnectionHolder.Application = application;
-                Assembly.Load("CylaLia.ProcessForce.UI");
-                EventRegisterHelper.Register();
-                ItemEventRegister.RegisterAllEvents();
-                MethodInfo run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
-
-                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_69").LoadForm();
-                application.ActivateMenuItem("1282");
-                foreach (string command in new[] { "set CodeEdt SN03", "set DstCntrEdt 5", "press 1", "1281", "set CodeEdt SN03", "press 1", "set TmpNamEdt Valves", "press 1" })
-                {
-                    string[] words = command.Split(' ');
-                    if (words.Length == 1)
-                        application.ActivateMenuItem(words[0]);
-                    else
-                        run.Invoke(null, new object[] { application, words[0], new List<string> { form.UniqueID }.Concat(words.Skip(1)).ToList() });
-                }
-
-                var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
-                rs.DoQuery("SELECT \"U_TemplateName\", \"U_DistCntr\" FROM \"@DORBEFEN_OSTM\" WHERE \"Code\" = 'SN03'");
-                Assert.Equal("Valves 5", rs.Fields.Item(0).Value.ToString().Trim() + " " + rs.Fields.Item(1).Value);
+                var user = new ClientUser();
+                string form = user.Open("DORBEFEN_69");
+                user.Do("menu", "1282");
+                user.Do("set", form, "CodeEdt", "SN03");
+                user.Do("set", form, "DstCntrEdt", "5");
+                user.Do("press", form, "1");
+                user.Do("menu", "1281");
+                user.Do("set", form, "CodeEdt", "SN03");
+                user.Do("press", form, "1");
+                user.Do("set", form, "TmpNamEdt", "Valves");
+                user.Do("press", form, "1");
+                Assert.Equal("Valves 5", ClientUser.Rows(company, "SELECT \"U_TemplateName\", \"U_DistCntr\" FROM \"@DORBEFEN_OSTM\" WHERE \"Code\" = 'SN03'"));
             }
             finally
             {
