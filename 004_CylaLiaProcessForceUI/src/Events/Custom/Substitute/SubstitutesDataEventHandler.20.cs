@@ -89,7 +89,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
             try
             {
                 // The form and the UDO are kept in fields because OnFormDataUpdateAfter reuses
-                // them; that handler unfreezes and releases the form, so it is not released here.
+                // them; that handler unfreezes and releases the form, so it is released here only
+                // when the update is cancelled.
                 temporaryForm = businessObjectInfo.CurrentForm;
                 temporaryForm.Freeze(true);
                 temporaryUdo = (ISubstitute)UdoFactoryClass.CreateDocument("", ObjectTypes.PF_Substitute_UDO);
@@ -102,12 +103,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                     // The freeze is undone at once when the update is cancelled, because no After
                     // handler is relied on to run for a cancelled action.
                     temporaryForm.Freeze(false);
+                    Tools.Memory.ReleaseComObject(temporaryForm);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteUpdateError", ((IUDOBean)temporaryUdo).ErrorDescription));
                 }
             }
             catch (Exception e)
             {
                 temporaryForm.Freeze(false);
+                Tools.Memory.ReleaseComObject(temporaryForm);
                 ExceptionHandler.RegisterError(e.Message, true, e);
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteUpdateError", e.Message));
             }
@@ -183,6 +186,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
 
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
+            var cancelled = false;
             temporaryForm = businessObjectInfo.CurrentForm;
             temporaryUdo = (ISubstitute)UdoFactoryClass.CreateDocument("", ObjectTypes.PF_Substitute_UDO);
             try
@@ -193,6 +197,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                 // settings untouched.
                 if (!((IUDOBean)temporaryUdo).CanDelete())
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteCannotDeleteThisEntry"));
                 }
                 else
@@ -210,9 +215,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
             catch (Exception e)
             {
                 ExceptionHandler.RegisterError(e.Message, true, e);
+                cancelled = true;
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteDeleteError", e.Message));
             }
-            finally { temporaryForm.Freeze(false); }
+            finally
+            {
+                temporaryForm.Freeze(false);
+                if (cancelled)
+                    Tools.Memory.ReleaseComObject(temporaryForm);
+            }
         }
 
         public override void OnFormDataDeleteAfter(ref PBusinessObjectInfo businessObjectInfo)
