@@ -145,7 +145,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                 {
                     // The form and the substitute object are kept in fields because
                     // OnFormDataUpdateAfter reuses both. That handler unfreezes and releases the
-                    // form, so it must not be released here.
+                    // form, so it is released here only when the update is refused or throws.
                     temporaryForm = businessObjectInfo.CurrentForm;
                     // On success the form stays frozen through the update and is unfrozen in
                     // OnFormDataUpdateAfter. It is unfrozen here only when the update is refused
@@ -161,12 +161,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                     if (!(temporaryUdo as UIUDOBean).LoadToFormBeforeUpdate(temporaryForm))
                     {
                         temporaryForm.Freeze(false);
+                        Memory.ReleaseComObject(temporaryForm);
                         SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("SubstituteUpdateError", temporaryUdo.ErrorDescription));
                     }
                 }
                 catch (Exception e)
                 {
                     temporaryForm.Freeze(false);
+                    Memory.ReleaseComObject(temporaryForm);
                     CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(e.Message, true, e);
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("SubstituteUpdateError", e.Message));
                 }
@@ -191,7 +193,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                         var uds = dss.UserDataSources;
                         // Item throws when the "Load" user data source does not exist yet, and the
                         // catch below then creates it.
-                        var x = uds.Item("Load");
+                        UserDataSource x;
+                        try
+                        {
+                            x = uds.Item("Load");
+                        }
+                        catch
+                        {
+                            Memory.ReleaseComObject(uds);
+                            Memory.ReleaseComObject(dss);
+                            throw;
+                        }
                         try
                         {
                             // "2" is written into "Load" after every update, whether the source
@@ -255,10 +267,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
         {
             try
             {
-                // The form is kept in a field without being released here; OnFormDataDeleteAfter
-                // releases it after using it.
+                // The form is kept in a field and released here only when the delete is cancelled;
+                // otherwise OnFormDataDeleteAfter releases it after using it.
                 temporaryForm = businessObjectInfo.CurrentForm;
                 temporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.Substitute);
+                bool cancelled = false;
                 try
                 {
                     temporaryForm.Freeze(true);
@@ -267,6 +280,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                     // being deleted.
                     if (!temporaryUdo.CanDelete())
                     {
+                        cancelled = true;
                         this.SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("SubstituteCannotDeleteThisEntry"));
                     }else
                     {
@@ -282,11 +296,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                 catch (Exception e)
                 {
                     CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(e.Message, true, e);
+                    cancelled = true;
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("SubstituteDeleteError", e.Message));
                 }
                 finally
                 {
                     temporaryForm.Freeze(false);
+                    if (cancelled)
+                    {
+                        Memory.ReleaseComObject(temporaryForm);
+                    }
                 }
             }
             catch (Exception e)
