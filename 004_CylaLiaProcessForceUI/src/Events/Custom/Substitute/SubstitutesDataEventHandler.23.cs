@@ -117,7 +117,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                 try
                 {
                     // Kept in a field because OnFormDataUpdateAfter reuses this form and releases
-                    // it, so the form is not released here.
+                    // it, so the form is released here only when the update is stopped.
                     temporaryForm = businessObjectInfo.CurrentForm;
                     // Stays frozen while the update runs and is unfrozen in OnFormDataUpdateAfter.
                     // It is unfrozen here only on the failure paths, where the action is stopped.
@@ -133,12 +133,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                     // shown translated.
                     if(!(temporaryUdo as UIUDOBean).LoadToFormBeforeUpdate(temporaryForm)){
                         temporaryForm.Freeze(false);
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
                     this.SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteUpdateError", temporaryUdo.ErrorDescription));
                     }
                 }
                 catch (Exception ex)
                 {
                     temporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
                     ExceptionHandler.RegisterError(ex.Message, true, ex);
                     this.SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteUpdateError", ex.Message));
                 }
