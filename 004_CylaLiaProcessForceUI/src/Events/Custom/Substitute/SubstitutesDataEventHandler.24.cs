@@ -85,7 +85,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
             try
             {
                 // The form goes into a field, not a local, because OnFormDataUpdateAfter unfreezes
-                // and releases this same form; it must not be released here.
+                // and releases this same form; it is released here only when the update is blocked.
                 temporaryForm = businessObjectInfo.CurrentForm;
                 temporaryForm.Freeze(true);
                 temporaryUdo = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.poSubstitute);
@@ -97,14 +97,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                 if (!(temporaryUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeUpdate(temporaryForm))
                 {
                     // When the update is blocked, the After handler is not reached to unfreeze the
-                    // form, so it is unfrozen here. The form is not released in that case.
+                    // form, so it is unfrozen here. The form is released here in that case.
                     temporaryForm.Freeze(false);
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("SubstituteUpdateError", temporaryUdo.ErrorDescription));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
                 }
             }
             catch (System.Exception ex)
             {
                 temporaryForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
                 SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("SubstituteUpdateError", ex.Message));
             }
