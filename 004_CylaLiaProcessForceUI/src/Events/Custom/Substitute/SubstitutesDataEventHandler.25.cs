@@ -97,7 +97,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
             try
             {
                 // Form and object are kept in fields because the matching update-after event must
-                // reuse this same form and object; the form is released only there.
+                // reuse this same form and object; the form is released there, or here when the
+                // update is cancelled.
                 temporaryForm = businessObjectInfo.CurrentForm;
                 temporaryForm.Freeze(true);
                 temporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.Substitute);
@@ -111,6 +112,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                     // Unfreeze here, since no finally does it in this method; on success the form
                     // stays frozen until update-after.
                     temporaryForm.Freeze(false);
+                    Memory.ReleaseComObject(temporaryForm);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteUpdateError", temporaryUdo.ErrorDescription));
                 }
             }
@@ -118,6 +120,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
             {
                 // If CurrentForm itself threw, temporaryForm may still point at an earlier form.
                 temporaryForm.Freeze(false);
+                Memory.ReleaseComObject(temporaryForm);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteUpdateError", ex.Message));
             }
@@ -135,17 +138,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                     source = temporaryForm.DataSources;
                     UserDataSources sources;
                     sources = source.UserDataSources;
-                    UserDataSource sourceLoad;
-                    sourceLoad = sources.Item("Load");
+                    UserDataSource sourceLoad = null;
                     try
                     {
+                        sourceLoad = sources.Item("Load");
                         // The helper "Load" field is set to "2" after each update. It is read
                         // outside this handler.
                         sourceLoad.ValueEx = "2";
                     }
                     finally
                     {
-                        Memory.ReleaseComObject(sourceLoad);
+                        if (sourceLoad != null)
+                            Memory.ReleaseComObject(sourceLoad);
                         Memory.ReleaseComObject(sources);
                         Memory.ReleaseComObject(source);
                     }
@@ -192,13 +196,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
         }
 
         /// <summary>
-        /// The created object is kept for delete-after. The form is only unfrozen here and is
-        /// released after the delete.
+        /// The created object is kept for delete-after. The form is unfrozen here and is
+        /// released after the delete, or here when the entry cannot be deleted.
         /// </summary>
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
             temporaryForm = businessObjectInfo.CurrentForm;
             temporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.Substitute);
+            bool cannotDelete = false;
             try
             {
                 temporaryForm.Freeze(true);
@@ -207,6 +212,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                 // only when deletion is allowed.
                 if (!temporaryUdo.CanDelete())
                 {
+                    cannotDelete = true;
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteCannotDeleteThisEntry"));
                 }
                 else
@@ -230,6 +236,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
             finally
             {
                 temporaryForm.Freeze(false);
+                if (cannotDelete)
+                    Memory.ReleaseComObject(temporaryForm);
             }
         }
 
