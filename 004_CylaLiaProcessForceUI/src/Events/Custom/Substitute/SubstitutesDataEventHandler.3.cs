@@ -113,11 +113,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                     if (!savedToForm){
                         temporaryForm.Freeze(false);
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteUpdateError", ((IUDOBean)temporaryUdo).ErrorDescription));
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
                     }
             }catch(Exception ex){
                 temporaryForm.Freeze(false);
                 ExceptionHandler.RegisterError(ex.Message, exceptionObj: ex);
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteUpdateError", ex.Message));
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
             }
         }
 
@@ -177,13 +179,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
             // UDO and release this form.
             temporaryForm = businessObjectInfo.CurrentForm;
             temporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.Substitute);
+            bool deleteCancelled = false;
             try{
                 temporaryForm.Freeze(true);
                 ((UIUDOBean)temporaryUdo).LoadFromForm(temporaryForm);
                 // A record that CanDelete rejects cancels the delete, and its BOM configurations
                 // are left in place.
                 if (!((IUDOBean)temporaryUdo).CanDelete())
+                {
+                    deleteCancelled = true;
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteCannotDeleteThisEntry"));
+                }
                 else
                 {
                     // A failure while clearing BOM configurations is ignored, so it does not stop
@@ -200,9 +206,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
             }
             catch (Exception ex){
                 ExceptionHandler.RegisterError(ex.Message, exceptionObj: ex);
+                deleteCancelled = true;
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteDeleteError", ex.Message));
             }finally{
                 temporaryForm.Freeze(false);
+                if (deleteCancelled)
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
             }
         }
 
