@@ -127,6 +127,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                     // On a failed check the form is unfrozen here, since the after-event may not
                     // run to do it.
                     temporaryForm.Freeze(false);
+                    Memory.ReleaseComObject(temporaryForm);
                     this.SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteUpdateError", temporaryUdo.ErrorDescription));
                     return;
                 }
@@ -136,6 +137,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                 // If this catch runs because reading CurrentForm failed, temporaryForm still holds
                 // the form from an earlier event.
                 temporaryForm.Freeze(false);
+                Memory.ReleaseComObject(temporaryForm);
                 ExceptionHandler.RegisterError(e.Message, true, e);
                 this.SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteUpdateError", e.Message));
             }
@@ -220,6 +222,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
             // AfterDelete and release the form.
             temporaryForm = businessObjectInfo.CurrentForm;
             this.temporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.Substitute);
+            bool cancelled = false;
 
             try
             {
@@ -231,6 +234,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                 // delete.
                 if (!temporaryUdo.CanDelete())
                 {
+                    cancelled = true;
                     this.SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteCannotDeleteThisEntry"));
                 }
                 else
@@ -248,12 +252,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
             catch (Exception e)
             {
                 ExceptionHandler.RegisterError(e.Message, true, e);
+                cancelled = true;
                 this.SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteDeleteError", e.Message));
             }
             finally
             {
-                // The form is unfrozen but not released here; OnFormDataDeleteAfter releases it.
+                // The form is unfrozen here; it is released here only when the delete is refused,
+                // otherwise OnFormDataDeleteAfter releases it.
                 temporaryForm.Freeze(false);
+                if (cancelled)
+                    Memory.ReleaseComObject(temporaryForm);
             }
 
         }
