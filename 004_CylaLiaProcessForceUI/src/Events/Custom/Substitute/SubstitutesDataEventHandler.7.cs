@@ -87,8 +87,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
         }
         /// <summary>
         /// The form is kept in a field rather than released here, because OnFormDataUpdateAfter
-        /// reloads it, unfreezes it and releases it. The freeze is lifted here only when the update
-        /// is cancelled.
+        /// reloads it, unfreezes it and releases it. The freeze is lifted and the form released
+        /// here only when the update is cancelled.
         /// </summary>
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
@@ -109,14 +109,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                     // The update is being refused, so unfreeze now. The form must not stay frozen
                     // if no after-event follows.
                     temporaryForm.Freeze(false);
+                    Memory.ReleaseComObject(temporaryForm);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteUpdateError", temporaryUdo.ErrorDescription));
                 }
             }
             catch (Exception ex)
             {
-                // The form is unfrozen on any exception, because this method has no finally block
-                // to do it.
+                // The form is unfrozen and released on any exception, because this method has no
+                // finally block to do it.
                 temporaryForm.Freeze(false);
+                Memory.ReleaseComObject(temporaryForm);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteUpdateError", ex.Message));
             }
@@ -145,12 +147,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
         }
         /// <summary>
         /// The form and UDO are stored in fields because OnFormDataDeleteAfter calls AfterDelete on
-        /// this UDO and releases this form. Only the freeze is undone here.
+        /// this UDO and releases this form. Here the freeze is undone, and the form is released
+        /// only when the delete is cancelled.
         /// </summary>
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
             temporaryForm = businessObjectInfo.CurrentForm;
             temporaryUdo = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.Substitute);
+            bool cancelled = false;
             try
             {
                 temporaryForm.Freeze(true);
@@ -159,6 +163,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                 // unfreezes the form.
                 if (!temporaryUdo.CanDelete())
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteCannotDeleteThisEntry"));
                     return;
                 }
@@ -170,9 +175,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
             catch (Exception ex)
             {
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+                cancelled = true;
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteDeleteError", ex.Message));
             }
-            finally { temporaryForm.Freeze(false); };
+            finally { temporaryForm.Freeze(false); if (cancelled) Memory.ReleaseComObject(temporaryForm); };
         }
         /// <summary>
         /// Relies on OnFormDataDeleteBefore having set temporaryUdo and temporaryForm.
