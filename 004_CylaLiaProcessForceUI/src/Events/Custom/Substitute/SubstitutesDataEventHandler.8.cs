@@ -112,6 +112,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                     // the form stays frozen until OnFormDataUpdateAfter.
                     temporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteUpdateError", temporaryUdo.ErrorDescription));
+                    Memory.ReleaseComObject(temporaryForm);
                 }
             }
             catch (System.Exception ex)
@@ -119,6 +120,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                 temporaryForm.Freeze(false);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteUpdateError", ex.Message));
+                Memory.ReleaseComObject(temporaryForm);
             }
         }
 
@@ -198,6 +200,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
         {
             temporaryForm = businessObjectInfo.CurrentForm;
             temporaryUdo = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.DORBEFEN_OSTT);
+            bool cancelled = false;
             try
             {
                 temporaryForm.Freeze(true);
@@ -205,6 +208,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                 // When CanDelete is false, the delete is cancelled with a translated message.
                 if (!temporaryUdo.CanDelete())
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteCannotDeleteThisEntry"));
                 }
                 else
@@ -221,11 +225,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
             catch (System.Exception ex)
             {
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+                cancelled = true;
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteDeleteError", ex.Message));
             }
             finally
             {
                 temporaryForm.Freeze(false);
+                if (cancelled)
+                {
+                    Memory.ReleaseComObject(temporaryForm);
+                }
             }
         }
 
