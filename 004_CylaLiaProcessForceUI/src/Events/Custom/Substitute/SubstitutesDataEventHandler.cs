@@ -99,6 +99,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                 if (!(temporaryUdo as UIUDOBean).LoadToFormBeforeUpdate(temporaryForm))
                 {
                     temporaryForm.Freeze(false);
+                    temporaryForm.ReleaseCOM();
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteUpdateError",
                         temporaryUdo.ErrorDescription));
                 }
@@ -153,8 +154,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
             // The form and the document stored here are used by the delete-after handler, which
-            // unfreezes and releases the form. For that reason this method does not release it.
+            // unfreezes and releases the form. For that reason this method releases it only when
+            // the delete is cancelled here.
             temporaryForm = businessObjectInfo.CurrentForm;
+            bool cancelled = false;
 
             temporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.Substitute);
             try
@@ -165,6 +168,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                 // unfreezes the form.
                 if (!temporaryUdo.CanDelete())
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteCannotDeleteThisEntry"));
                     return;
                 }
@@ -182,12 +186,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
             catch (Exception ex)
             {
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+                cancelled = true;
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteDeleteError",
                     ex.Message));
             }
             finally
             {
                 temporaryForm.Freeze(false);
+                if (cancelled)
+                {
+                    temporaryForm.ReleaseCOM();
+                }
             }
         }
 
