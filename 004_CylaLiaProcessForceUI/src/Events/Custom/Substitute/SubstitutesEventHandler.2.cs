@@ -199,7 +199,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                             }
                             finally
                             {
-                                form.Freeze(false); Memory.ReleaseComObject(form);
+                                form.Freeze(false);
                             }
                         }
                         break;
@@ -257,6 +257,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                                     Memory.ReleaseComObject(souceItemHeader); Memory.ReleaseComObject(dbs); Memory.ReleaseComObject(ds);
                                 }
 
+                                ((UIUDOBean)document).LoadFromForm(form);
                                 ((UIUDOBean)document).LoadToForm(form);
                             }
                         }
@@ -484,7 +485,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
 
         public override void OnDataSelectionAfter(string FormUid, SortedList<int, Dictionary<string, object>> data)
         {
-            OnDataSelectionAfter(FormUid, data);
+            base.OnDataSelectionAfter(FormUid, data);
         }
 
         public override void OnMatrixLinkPressedBefore(string FormUID, ref PItemEvent itemEvent) // pre-event
