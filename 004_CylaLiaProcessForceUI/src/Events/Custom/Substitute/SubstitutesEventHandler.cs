@@ -213,9 +213,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
             ChooseFromListEvent cflEvent = itemEvent.CFL_Event;
             DataTable cflDataTable = cflEvent.SelectedObjects;
             // An empty selection (the list closed without a pick) changes nothing, and the objects
-            // taken so far are not released on this path.
+            // taken so far are released on this path.
             if (cflDataTable == null || cflDataTable.Rows.Count == 0)
             {
+                if (cflDataTable != null)
+                {
+                    Memory.ReleaseComObject(cflDataTable);
+                }
+                Memory.ReleaseComObject(cflEvent);
+                Memory.ReleaseComObject(form);
                 return;
             }
             try
@@ -232,6 +238,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                             if (form.Mode != BoFormMode.fm_ADD_MODE) break;
                             ISubstitute formUDO = UdoFactoryClass.CreateDocument(Company, ObjectTypes.Substitute);
                             (formUDO as UIUDOBean).LoadFromForm(form);
+                            (formUDO as UIUDOBean).LoadToForm(form);
                             DataSource dataSource = form.DataSources;
                             DBDataSources dbDataSources = dataSource.DBDataSources;
                             DBDataSource dbDataSource = dbDataSources.Item("@DORBEFEN_OSIT");
@@ -240,8 +247,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                             try
                             {
                                 // Code and Name are written straight to the header data source at
-                                // offset 0, and the UDO loaded before this is written back
-                                // afterwards.
+                                // offset 0, after the UDO loaded before this is written back.
                                 dbDataSource.SetValue("Code", 0, cflDataTable.GetValue("ItemCode", 0));
                                 dbDataSource.SetValue("Name", 0, cflDataTable.GetValue("ItemName", 0));
                                 userDataSource.ValueEx = cflDataTable.GetValue("ItemName", 0);
@@ -250,7 +256,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                             {
                                 Memory.ReleaseComObject(new object[] { userDataSource, userDataSources, dbDataSource, dbDataSources, dataSource });
                             }
-                            (formUDO as UIUDOBean).LoadToForm(form);
                         }
                         break;
 
