@@ -192,7 +192,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
 		{
 			// The event fires only for forms whose FormTypeEx equals this string; every other form
 			// type is left to other handlers.
-			return businessObjectInfo.FormTypeEx == "DORBEFEN_OIOP_CODE";
+			return businessObjectInfo.FormTypeEx == "DORBEFEN_SupplierSC";
 		}
 	}
 }
