@@ -92,8 +92,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 ExceptionHandler.RegisterError(e.Message, showMessage: true, exception: e);
             }
-            // Unlike the other handlers, this form reference is never passed to
-            // Memory.ReleaseComObject.
+            // As in the other handlers, this form reference and the kept form are passed to
+            // Memory.ReleaseComObject once the update is finished.
             Form form = businessObjectInfo.CurrentForm;
             try
             {
@@ -120,6 +120,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
             finally
             {
                 form.Freeze(false);
+                Memory.ReleaseComObject(form);
+                if (tempForm != null)
+                {
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
         }
 
@@ -180,9 +186,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
 
         public override bool HandleEvent(ref PBusinessObjectInfo businessObjectInfo)
         {
-            // Only events whose form type is "DORBEFEN_OIOP_CODE" reach this handler, even though the
-            // class is registered for "DORBEFEN_SupplierSC".
-            return businessObjectInfo.FormTypeEx == "DORBEFEN_OIOP_CODE";
+            // Only events whose form type is "DORBEFEN_SupplierSC" reach this handler, matching the
+            // form the class is registered for.
+            return businessObjectInfo.FormTypeEx == "DORBEFEN_SupplierSC";
         }
     }
 }
