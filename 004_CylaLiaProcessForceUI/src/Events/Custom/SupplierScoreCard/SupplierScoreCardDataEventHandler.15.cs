@@ -14,7 +14,7 @@ using CylaLia.Core.Exceptions;
 namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
 {
     [EnableEvent("DORBEFEN_SupplierSC")]
-    class SupplierScoreCardDataEventHandler : ApplicationDataEvent
+    partial class SupplierScoreCardDataEventHandler : ApplicationDataEvent
     {
         private Form tempForm;
         private ISupplierScoreCard tempUdo;
