@@ -122,6 +122,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
             finally
             {
                 form.Freeze(false);
+                Memory.ReleaseComObject(form);
+                Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
