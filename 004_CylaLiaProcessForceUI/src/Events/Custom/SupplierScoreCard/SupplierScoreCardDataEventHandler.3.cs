@@ -148,7 +148,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
                         }
                     }
                 }
-                finally { form.Freeze(false); }
+                finally
+                {
+                    form.Freeze(false);
+                    Memory.ReleaseComObject(form);
+                    if (tempForm != null)
+                    {
+                        Memory.ReleaseComObject(tempForm);
+                        tempForm = null;
+                    }
+                }
 
             }
             catch (Exception ex)
