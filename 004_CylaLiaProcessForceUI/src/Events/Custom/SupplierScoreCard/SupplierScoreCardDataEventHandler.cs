@@ -112,6 +112,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
             finally
             {
                 form.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
             }
         }
 
