@@ -116,11 +116,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
                 {
                     var notes = form.Items.Item("NotesTbx");
 
-                    // Below a form height of 561 or a width of 861, the notes box stays at its
+                    // Up to a form height of 602 or a width of 872, the notes box stays at its
                     // minimum of 272 high and 760 wide. Above that it grows with the form, for
                     // example a form height of 700 gives a box height of 370.
-                    notes.Height = form.Height > 560 ? form.Height - 330 : 272;
-                    notes.Width = form.Width > 860 ? form.Width - 112 : 760;
+                    notes.Height = form.Height > 602 ? form.Height - 330 : 272;
+                    notes.Width = form.Width > 872 ? form.Width - 112 : 760;
                 }
 
                 try
@@ -172,27 +172,34 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
                 if (chooseFromListEvent.SelectedObjects != null && chooseFromListEvent.SelectedObjects.Rows.Count > 0 && chooseFromListEvent.ChooseFromListUID == "CFL_BpNamDs")
                 {
                     Form form = itemEvent.CurrentForm;
-                    ISupplierScoreCard supplierScoreCard = UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.ProcessForce_SupplierScorecard) as ISupplierScoreCard;
-
-                    (supplierScoreCard as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
-                    // In find mode the chosen partner is not written into the document, so the
-                    // find criteria stay as the user entered them.
-                    if (form.Mode != BoFormMode.fm_FIND_MODE)
+                    try
                     {
-                        supplierScoreCard.U_BpCode = chooseFromListEvent.SelectedObjects.GetValue("CardCode", 0).ToString();
-                        supplierScoreCard.DS_BpName = chooseFromListEvent.SelectedObjects.GetValue("CardName", 0).ToString();
-                    }
+                        ISupplierScoreCard supplierScoreCard = UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.ProcessForce_SupplierScorecard) as ISupplierScoreCard;
 
-                    (supplierScoreCard as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
-                    // An add-mode form keeps its mode. Any other mode changes to update, because
-                    // the partner may have changed.
-                    if (form.Mode != BoFormMode.fm_ADD_MODE)
+                        (supplierScoreCard as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                        // In find mode the chosen partner is not written into the document, so the
+                        // find criteria stay as the user entered them.
+                        if (form.Mode != BoFormMode.fm_FIND_MODE)
+                        {
+                            supplierScoreCard.U_BpCode = chooseFromListEvent.SelectedObjects.GetValue("CardCode", 0).ToString();
+                            supplierScoreCard.DS_BpName = chooseFromListEvent.SelectedObjects.GetValue("CardName", 0).ToString();
+                        }
+
+                        (supplierScoreCard as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                        // An add-mode form keeps its mode. Any other mode changes to update, because
+                        // the partner may have changed.
+                        if (form.Mode != BoFormMode.fm_ADD_MODE)
+                        {
+                            form.Mode = BoFormMode.fm_UPDATE_MODE;
+                        }
+
+                        // The score grids are refilled from the partner code now on the form.
+                        ExecuteSummaryAndDetailsQueries(form);
+                    }
+                    finally
                     {
-                        form.Mode = BoFormMode.fm_UPDATE_MODE;
+                        Memory.ReleaseComObject(form);
                     }
-
-                    // The score grids are refilled from the partner code now on the form.
-                    ExecuteSummaryAndDetailsQueries(form);
                 }
             }
             catch (Exception ex)
@@ -698,6 +705,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
                 }
             }
 
+            Memory.ReleaseComObject(matrix);
             return selectedRow;
         }
     }
