@@ -79,10 +79,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
                 SAPbouiCOM.Item item = oForm.Items.Item("NotesTbx");
                 // NotesTbx follows the form size above minimum values and stays fixed below them.
                 // For example, a form height of 700 gives a height of 370, and a width of 1000
-                // gives a width of 888. Heights of 560 or less give 272, and widths of 860 or less
-                // give 760.
-                item.Height = oForm.Height > 560 ? oForm.Height - 330 : 272;
-                item.Width = oForm.Width > 860 ? oForm.Width - 112 : 760;
+                // gives a width of 888. Smaller heights give 272, and smaller widths give 760.
+                item.Height = Math.Max(oForm.Height - 330, 272);
+                item.Width = Math.Max(oForm.Width - 112, 760);
             }
 
             try
@@ -325,11 +324,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
 
                     try
                     {
-                        // Attachments.Count is used as a 1-based matrix row, which targets the
-                        // last row. The double-click on column 5 is then handled by the
+                        // Attachments.Count + 1 is used as a 1-based matrix row, which targets the
+                        // empty trailing row. The double-click on column 5 is then handled by the
                         // double-click handlers for the path column.
-                        oMatrix.SetCellFocus(ssc.Attachments.Count, 5);
-                        oMatrix.Columns.Item(5).Cells.Item(ssc.Attachments.Count).Click(BoCellClickType.ct_Double);
+                        oMatrix.SetCellFocus(ssc.Attachments.Count + 1, 5);
+                        oMatrix.Columns.Item(5).Cells.Item(ssc.Attachments.Count + 1).Click(BoCellClickType.ct_Double);
                     }
                     finally
                     {
@@ -397,8 +396,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
                         }
                     }
 
-                    // Update mode is set even when nothing was deleted.
-                    oForm.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
+                    // Update mode is set even when nothing was deleted, unless the form is in add mode.
+                    if (oForm.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
+                        oForm.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                 }
                 finally
                 {
