@@ -69,8 +69,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
             if (!itemEvent.BeforeAction && !isInitResizing)
             {
                 SAPbouiCOM.Item notesTbx = form.Items.Item("NotesTbx");
-                notesTbx.Height = form.Height > 560 ? form.Height - 330 : 272;
-                notesTbx.Width = form.Width > 860 ? form.Width - 112 : 760;
+                notesTbx.Height = Math.Max(form.Height - 330, 272);
+                notesTbx.Width = Math.Max(form.Width - 112, 760);
             }
             try
             {
@@ -120,7 +120,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
                     (supplierScoreCard as UIUDOBean).LoadToForm(form);
                     // Picking a supplier marks an existing record as changed, while a new record
                     // stays in add mode.
-                    if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
+                    if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE && form.Mode != SAPbouiCOM.BoFormMode.fm_FIND_MODE)
                         form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
 
                     // The grids are refreshed on every accepted pick, so they always show the
