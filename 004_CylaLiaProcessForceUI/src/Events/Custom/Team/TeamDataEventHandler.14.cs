@@ -11,7 +11,7 @@ using PostSharp.Patterns.Diagnostics;
 namespace CylaLia.ProcessForce.UI.Events.Custom.Team
 {
     [EnableEvent("DORBEFEN_Team")]
-    internal class TeamDataEventHandler : ApplicationDataEvent
+    internal partial class TeamDataEventHandler : ApplicationDataEvent
     {
         public TeamDataEventHandler() { }
 
