@@ -173,7 +173,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Team
                     // The filter set before opening is removed so it does not carry over to the
                     // next use of this list.
                     form.ChooseFromLists.Item("CFL_CHH_FULLNAME").SetConditions(null);
-                    if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
+                    if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE && form.Mode != SAPbouiCOM.BoFormMode.fm_FIND_MODE)
                     {
                         form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                     }
@@ -207,7 +207,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Team
                     (team as API.Core.UIUDOBean).LoadToForm(form);
                     // A record in add mode stays in add mode. Only an existing record is switched
                     // to update so the change can be saved.
-                    if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
+                    if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE && form.Mode != SAPbouiCOM.BoFormMode.fm_FIND_MODE)
                     {
                         form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                     }
