@@ -48,6 +48,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Team
             if (itemEvent.ColUID == "fstNamCol" || itemEvent.ColUID == "lstNamCol")
             {
                 (itemEvent.CurrentForm.Items.Item("teamMemMtx").Specific as Matrix).Columns.Item("empIdCol").Cells.Item(itemEvent.Row).Click(SAPbouiCOM.BoCellClickType.ct_Linked);
+                SetBubbleEvent(false);
                 return;
             }
         }
