@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.UI.Tools;
 namespace CylaLia.ProcessForce.UI.Events.Custom.Wordbook
 {
     [EnableEvent("DORBEFEN_Wordbook")]
-    internal class WordbookContextEventHandler : ApplicationContextMenuEvent
+    internal partial class WordbookContextEventHandler : ApplicationContextMenuEvent
     {
         /// <summary>
         /// Stores the form before the menu action runs, so the after-handler can focus a field on
