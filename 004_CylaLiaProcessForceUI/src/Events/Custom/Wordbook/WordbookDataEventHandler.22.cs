@@ -5,7 +5,7 @@ using SAPbouiCOM;
 namespace CylaLia.ProcessForce.UI.Events.Custom.Wordbook
 {
     [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_Wordbook")]
-    class WordbookDataEventHandler : ApplicationDataEvent
+    partial class WordbookDataEventHandler : ApplicationDataEvent
     {
         public WordbookDataEventHandler() : base()
         {
