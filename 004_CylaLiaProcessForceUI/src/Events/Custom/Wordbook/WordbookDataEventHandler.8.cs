@@ -7,7 +7,7 @@ using CylaLia.ProcessForce.API.Documents.Wordbook;
 namespace CylaLia.ProcessForce.UI.Events.Custom.Wordbook
 {
     [EnableEvent("DORBEFEN_Wordbook")]
-    class WordbookDataEventHandler : ApplicationDataEvent
+    partial class WordbookDataEventHandler : ApplicationDataEvent
     {
         public WordbookDataEventHandler() : base() { }
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
