@@ -62,6 +62,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.WorkRegistration
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm);
                     if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                     {
+                        tempForm.Freeze(false);
                         StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", new object[] { tempUdo.ErrorDescription });
                         SetBubbleEvent(false);
                     }
