@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.WorkRegistration
 {
     [EnableEvent("DORBEFEN_WorkReg")]
 
-    class WorkRegistrationDataEventHandler : ApplicationDataEvent
+    partial class WorkRegistrationDataEventHandler : ApplicationDataEvent
     {
         public WorkRegistrationDataEventHandler() : base() { }
 
