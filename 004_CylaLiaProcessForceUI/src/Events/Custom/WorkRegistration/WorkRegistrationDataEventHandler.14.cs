@@ -59,13 +59,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.WorkRegistration
                 // OnFormDataUpdateAfter reuses both to refresh the form after the update.
                 tempForm = businessObjectInfo.CurrentForm;
                 // On success the form stays frozen here; OnFormDataUpdateAfter unfreezes it. Only
-                // the catch below unfreezes it early.
+                // a failed check or the catch below unfreezes it early.
                 tempForm.Freeze(true);
                 tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PFWorkRegistration) as IWorkRegistration;
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm);
 
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
+                    tempForm.Freeze(false);
                     CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription);
                     SetBubbleEvent(false);
                 }
