@@ -55,7 +55,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.WorkRegistration
             {
                 // tempForm and tempUdo are kept in fields so OnFormDataUpdateAfter can reuse them.
                 // The form stays frozen on success and is unfrozen only by the after-update
-                // handler or the catch below.
+                // handler, or below when the update is cancelled or fails.
                 tempForm = businessObjectInfo.CurrentForm;
 
                 tempForm.Freeze(true);
@@ -65,6 +65,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.WorkRegistration
                 // result cancels the update with the document's error text.
                 if (!((UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
                 {
+                    tempForm.Freeze(false);
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ((IUDOBean)tempUdo).ErrorDescription);
                     SetBubbleEvent(false);
                 }
