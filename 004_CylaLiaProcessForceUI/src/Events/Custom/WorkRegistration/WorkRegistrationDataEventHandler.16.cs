@@ -69,6 +69,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.WorkRegistration
 
                 if (!(tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
+                    tempForm.Freeze(false);
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription);
                     SetBubbleEvent(false);
                 }
