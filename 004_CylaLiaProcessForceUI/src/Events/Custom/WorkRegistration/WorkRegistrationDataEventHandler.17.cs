@@ -69,6 +69,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.WorkRegistration
                 (udo as UIUDOBean).LoadFromForm(form);
                 if (!(udo as UIUDOBean).LoadToFormBeforeUpdate(form))
                 {
+                    form.Freeze(false);
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", udo.ErrorDescription);
                     SetBubbleEvent(false);
                 }
