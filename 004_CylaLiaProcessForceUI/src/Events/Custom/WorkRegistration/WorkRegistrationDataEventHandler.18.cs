@@ -8,7 +8,7 @@ using Form = SAPbouiCOM.Form;
 namespace CylaLia.ProcessForce.UI.Events.Custom.WorkRegistration
 {
     [EnableEvent("DORBEFEN_WorkReg")]
-    class WorkRegistrationDataEventHandler : ApplicationDataEvent
+    partial class WorkRegistrationDataEventHandler : ApplicationDataEvent
     {
         public WorkRegistrationDataEventHandler() : base()
         {
@@ -52,13 +52,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.WorkRegistration
                 // Form and document are kept in fields because OnFormDataUpdateAfter reloads the
                 // same document into the same form after the update.
                 tempForm = businessObjectInfo.CurrentForm;
-                // The form stays frozen across the update; it is unfrozen only in the catch here
-                // or in OnFormDataUpdateAfter.
+                // The form stays frozen across the update; it is unfrozen here when the update is
+                // refused or fails, or in OnFormDataUpdateAfter.
                 tempForm.Freeze(true);
                 tempUdo = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.WORK_REG) as IWorkRegistration; 
                 (tempUdo as API.Core.UIUDOBean).LoadFromForm(tempForm);
                 if (!(tempUdo as API.Core.UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
+                    tempForm.Freeze(false);
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription);
                     SetBubbleEvent(false);
                 }
