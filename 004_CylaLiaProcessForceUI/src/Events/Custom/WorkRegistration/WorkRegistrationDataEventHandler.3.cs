@@ -68,6 +68,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.WorkRegistration
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm);
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
+                    tempForm.Freeze(false);
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription);
                     this.SetBubbleEvent(false);
                 }
