@@ -61,6 +61,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.WorkRegistration
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm);
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
+                    tempForm.Freeze(false);
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription);
                     SetBubbleEvent(false);
                 }
@@ -68,7 +69,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.WorkRegistration
             }
             catch (Exception ex)
             {
-                // Only the failure path unfreezes here; the after handler is not reached on a
+                // The failure path unfreezes here; the after handler is not reached on a
                 // blocked update.
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
