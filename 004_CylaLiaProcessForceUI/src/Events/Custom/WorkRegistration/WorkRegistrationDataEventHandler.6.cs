@@ -71,6 +71,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.WorkRegistration
  
                 if(!((tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm)))
                 {
+                    tempForm.Freeze(false);
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription);
                     SetBubbleEvent(false);
                     
