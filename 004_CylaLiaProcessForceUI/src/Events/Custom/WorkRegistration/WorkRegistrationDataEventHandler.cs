@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.WorkRegistration
   /// Registers the handler for the DORBEFEN_WorkReg form type, the same value HandleEvent checks.
   /// </summary>
   [EnableEvent("DORBEFEN_WorkReg")]
-  internal class WorkRegistrationDataEventHandler : ApplicationDataEvent
+  internal partial class WorkRegistrationDataEventHandler : ApplicationDataEvent
   {
     public WorkRegistrationDataEventHandler() { }
 
