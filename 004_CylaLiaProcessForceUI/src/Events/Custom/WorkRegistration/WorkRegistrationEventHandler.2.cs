@@ -144,9 +144,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.WorkRegistration
                         IWorkRegistration document = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.WorkRegistration) as IWorkRegistration;
                         (document as UIUDOBean).LoadFromForm(form);
 
-                        // The manufacturing-orders line is positioned here even though the
-                        // employees matrix was clicked; only a cell click on the same row follows.
-                        document.ManufacturingOrders.SetCurrentLine(itemEvent.Row - 1);
+                        // The employees line of the clicked row is positioned here; only a cell
+                        // click on the same row follows.
+                        document.Employees.SetCurrentLine(itemEvent.Row - 1);
 
                         switch (itemEvent.ColUID)
                         {
@@ -311,8 +311,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.WorkRegistration
                                 // branch follows the connected database type, bracket quoting for
                                 // MSSQL and double quotes otherwise.
                                 DataSelectorForm.DataTable = string.Format(CylaLia.Core.Connection.ConnectionHolder.DbType == CylaLia.Core.Connection.DatabaseType.MSSQL
-                                    ? "SELECT MorOpr.U_RtgOprCode, Opr.U_OprCode, Opr.U_OprName FROM [@DORBEFEN_MOR12] MorOpr INNER JOIN [@DORBEFEN_OOPR] Opr ON MorOpr.U_OprCode = Opr.U_OprCode WHERE MorOpr.DocEntry = 1 AND MorOpr.U_RtgCode = N'm1'"
-                                    : "SELECT MorOpr.\"U_RtgOprCode\", Opr.\"U_OprCode\", Opr.\"U_OprName\" FROM \"@DORBEFEN_MOR12\" MorOpr INNER JOIN \"@DORBEFEN_OOPR\" Opr ON MorOpr.\"U_OprCode\" = Opr.\"U_OprCode\" WHERE MorOpr.\"DocEntry\" = 1 AND MorOpr.\"U_RtgCode\" = n'm1'",
+                                    ? "SELECT MorOpr.U_RtgOprCode, Opr.U_OprCode, Opr.U_OprName FROM [@DORBEFEN_MOR12] MorOpr INNER JOIN [@DORBEFEN_OOPR] Opr ON MorOpr.U_OprCode = Opr.U_OprCode WHERE MorOpr.DocEntry = {0} AND MorOpr.U_RtgCode = N'{1}'"
+                                    : "SELECT MorOpr.\"U_RtgOprCode\", Opr.\"U_OprCode\", Opr.\"U_OprName\" FROM \"@DORBEFEN_MOR12\" MorOpr INNER JOIN \"@DORBEFEN_OOPR\" Opr ON MorOpr.\"U_OprCode\" = Opr.\"U_OprCode\" WHERE MorOpr.\"DocEntry\" = {0} AND MorOpr.\"U_RtgCode\" = n'{1}'",
                                     documentEntry, rtgCode);
                                 DataSelectorForm.GridCaptions = new string[]
                                 {
