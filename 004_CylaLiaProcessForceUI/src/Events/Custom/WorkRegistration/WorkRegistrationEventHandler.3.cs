@@ -146,7 +146,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.WorkRegistration
                         var mor = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.workRegistration) as IWorkRegistration;
                         ((mor as UIUDOBean)).LoadFromForm(form);
                         var rowNo = itemEvent.Row - 1;
-                        ((IUDOChildBean)mor.ManufacturingOrders).SetCurrentLine(rowNo);
+                        ((IUDOChildBean)mor.Employees).SetCurrentLine(rowNo);
 
                         switch (itemEvent.ColUID)
                         {
