@@ -150,7 +150,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.WorkRegistration
                         SAPbouiCOM.Form form = itemEvent.CurrentForm;
                         API.Documents.WorkRegistration.IWorkRegistration document = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.uWorkRegistration) as API.Documents.WorkRegistration.IWorkRegistration;
                         (document as UIUDOBean).LoadFromForm(form);
-                        document.ManufacturingOrders.SetCurrentLine(itemEvent.Row - 1);
+                        document.Employees.SetCurrentLine(itemEvent.Row - 1);
                         switch (itemEvent.ColUID)
                         {
                             case "empFNmCol":
