@@ -40,12 +40,24 @@ namespace CylaLia.ProcessForce.UI.Events
             AddAttributeFormEvents();
         }
 
+        private static Type[] GetLoadableTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException ex)
+            {
+                return Array.FindAll(ex.Types, t => t != null);
+            }
+        }
+
         private static void AddAttributeFormEvents()
         {
             var assemblies = AppDomain.CurrentDomain.GetAssemblies();
             foreach (Assembly assembly in assemblies)
             {
-                foreach (var definedType in assembly.GetTypes())
+                foreach (var definedType in GetLoadableTypes(assembly))
                 {
                     // Types with a null namespace are not skipped here; only types in a namespace
                     // outside CylaLia.ProcessForce are.
