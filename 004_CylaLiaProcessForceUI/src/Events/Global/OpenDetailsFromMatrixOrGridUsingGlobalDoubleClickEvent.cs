@@ -112,11 +112,12 @@ namespace CylaLia.ProcessForce.UI.Events.Global
                                     string UID = FormDispatcher.Dispatch("DORBEFEN_Details").LoadForm().UniqueID;
                                     FormDataHolder.SetResource(UID, "parentForm", itemEvent.FormUID);
                                     FormDataHolder.SetResource(UID, "itemUID", itemEvent.ItemUID);
-                                    FormDataHolder.SetResource(UID, "row", itemEvent.Row);
+                                    // The grid row index is mapped to the DataTable row index, so
+                                    // sorting or grouping the grid still reads and writes the right row.
+                                    int dataRow = grid.GetDataTableRowIndex(itemEvent.Row);
+                                    FormDataHolder.SetResource(UID, "row", dataRow);
                                     FormDataHolder.SetResource(UID, "columnUID", itemEvent.ColUID);
-                                    // The grid row index is passed straight to the DataTable, so
-                                    // the grid rows are assumed to match the table rows in order.
-                                    ConnectionHolder.Application.Forms.Item(UID).DataSources.UserDataSources.Item("RemUDS").Value = table.GetValue(itemEvent.ColUID, itemEvent.Row);
+                                    ConnectionHolder.Application.Forms.Item(UID).DataSources.UserDataSources.Item("RemUDS").Value = table.GetValue(itemEvent.ColUID, dataRow);
                                 }
                             }
                         }
