@@ -109,10 +109,9 @@ namespace CylaLia.ProcessForce.UI.Events.Global
                         for (int i = 0; i < form.Menu.Count; i++)
                         {
                             var menuItem = form.Menu.Item(i);
-                            // This is an assignment, not a comparison. Enabled is first set to
-                            // whether the uid is add/del, and those items are then disabled, so
-                            // every item ends up disabled.
-                            if (menuItem.Enabled = (menuItem.UID.StartsWith("add") || menuItem.UID.StartsWith("del")))
+                            // Items whose uid starts with add or del are disabled; other items
+                            // keep their current state.
+                            if (menuItem.UID.StartsWith("add") || menuItem.UID.StartsWith("del"))
                             {//disable menu item
                                 menuItem.Enabled = false;
                             }
