@@ -1,6 +1,7 @@
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.Translations;
+using System.Text.RegularExpressions;
 using CylaLia.ProcessForce.UI.Events.Helpers;
 using CylaLia.ProcessForce.Tools.HelpConfigHandler;
 using SAPbouiCOM;
@@ -44,9 +45,8 @@ namespace CylaLia.ProcessForce.UI.Events.Global
                                 // translation exists, so the word keeps its text.
                                 if (!translatedCFLMessage.StartsWith("Translation with id") && !string.IsNullOrEmpty(translatedCFLMessage))
                                 {
-                                    // Replace acts on the whole label, so every occurrence of the
-                                    // word changes, including inside longer words.
-                                    menuItem.String = menuItem.String.Replace(menuText, translatedCFLMessage);
+                                    // Only whole space-separated occurrences of the word change.
+                                    menuItem.String = Regex.Replace(menuItem.String, "(?<![^ ])" + Regex.Escape(menuText) + "(?![^ ])", m => translatedCFLMessage);
                                 }
                             }
                         }
@@ -105,9 +105,8 @@ namespace CylaLia.ProcessForce.UI.Events.Global
                         for (int i = 0; i < form.Menu.Count; i++)
                         {
                             MenuItem menuItem = form.Menu.Item(i);
-                            // This assignment first enables only "add" and "del" entries and
-                            // disables all others; the branch then disables those two as well.
-                            bool enabled = menuItem.Enabled = menuItem.UID.StartsWith("add") || menuItem.UID.StartsWith("del");
+                            // Only "add" and "del" entries are disabled; all others stay as they are.
+                            bool enabled = menuItem.UID.StartsWith("add") || menuItem.UID.StartsWith("del");
                             if (enabled)
                             {
                                 menuItem.Enabled = false;
