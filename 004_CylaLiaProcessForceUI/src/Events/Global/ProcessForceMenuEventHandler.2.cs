@@ -934,6 +934,7 @@ namespace CylaLia.ProcessForce.UI.Events.Global
                         ConnectionHolder.Application.StatusBar.SetText(Translation.GetTranslatedMessage("DORBEFEN_ChangeLogResorationProcessStarted"), BoMessageTime.bmt_Medium, BoStatusBarMessageType.smt_Success);
 
                         var listOfIds = new List<int>();
+                        var anyDocumentFailed = false;
 
                         foreach (var udoObject in udoObjects)
                         {
@@ -983,11 +984,13 @@ namespace CylaLia.ProcessForce.UI.Events.Global
                                     using (qm.Execute())
                                     { }
                                 }
-                                catch
+                                catch (Exception docEx)
                                 {
-                                    // A failing document is skipped and the loop goes on to the
+                                    // A failing document is recorded and the loop goes on to the
                                     // next document. The progress bar still advances once per
                                     // object.
+                                    anyDocumentFailed = true;
+                                    ExceptionHandler.RegisterErrorWithoutIncludeItIntoErrorsList(docEx.Message, docEx);
                                     continue;
                                 }
                             }
@@ -995,7 +998,15 @@ namespace CylaLia.ProcessForce.UI.Events.Global
                             pb.NextPosition();
                         }
 
-                        ConnectionHolder.Application.StatusBar.SetText(Translation.GetTranslatedMessage("DORBEFEN_RestoreChangeLogRogressBarFinished"), BoMessageTime.bmt_Medium, BoStatusBarMessageType.smt_Success);
+                        if (anyDocumentFailed)
+                        {
+                            ConnectionHolder.Application.MessageBox(Translation.GetTranslatedMessage("DORBEFEN_ChangeLogResorationProcessFailedMessage"), 1, "Ok", "", "");
+                            ConnectionHolder.Application.StatusBar.SetText(Translation.GetTranslatedMessage("DORBEFEN_ChangeLogResorationProcessFailedMessage"), BoMessageTime.bmt_Medium, BoStatusBarMessageType.smt_Error);
+                        }
+                        else
+                        {
+                            ConnectionHolder.Application.StatusBar.SetText(Translation.GetTranslatedMessage("DORBEFEN_RestoreChangeLogRogressBarFinished"), BoMessageTime.bmt_Medium, BoStatusBarMessageType.smt_Success);
+                        }
                     }
                     catch (Exception ex)
                     {
