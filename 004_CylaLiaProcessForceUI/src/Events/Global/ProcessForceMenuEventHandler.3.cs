@@ -113,9 +113,11 @@ namespace CylaLia.ProcessForce.UI.Events.Global
                     var fileName = CylaLia.ProcessForce.Tools.HelpConfigHandler.HelpConfigHandler.GetHelpFilePath();
                     if (!string.IsNullOrEmpty(fileName))
                     {
-                        System.Diagnostics.Process p = new System.Diagnostics.Process();
-                        p.StartInfo.FileName = fileName;
-                        p.Start();
+                        using (System.Diagnostics.Process p = new System.Diagnostics.Process())
+                        {
+                            p.StartInfo.FileName = fileName;
+                            p.Start();
+                        }
                     }
                     else
                     {
