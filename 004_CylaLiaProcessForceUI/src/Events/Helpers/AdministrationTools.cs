@@ -171,10 +171,10 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                 DateTime result;
                 try
                 {
-                    // The null provider means the current culture, so "MMMM" names and any
-                    // culture-specific format characters follow the thread culture, not the
-                    // database.
-                    result = DateTime.ParseExact(date, dateFormat, null);
+                    // The null provider means the current culture, so "MMMM" names follow the
+                    // thread culture, not the database. A slash separator is escaped so it is
+                    // matched literally.
+                    result = DateTime.ParseExact(date, dateFormat.Replace("/", "\\/"), null);
                 }
                 catch (Exception ex)
                 {
