@@ -91,9 +91,9 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                 var matrixItem = items.Item("35");
                 var matrix = matrixItem.Specific as Matrix;
 
-                // Starting the search from 0 returns the first row in selection order; when no row
+                // Starting the search from 0 returns the first row in row order; when no row
                 // is selected the matrix returns its not-found value, which callers must check.
-                var upperRow = matrix.GetNextSelectedRow(0, BoOrderType.ot_SelectionOrder);
+                var upperRow = matrix.GetNextSelectedRow(0, BoOrderType.ot_RowOrder);
 
                 System.Runtime.InteropServices.Marshal.ReleaseComObject(matrix);
                 System.Runtime.InteropServices.Marshal.ReleaseComObject(matrixItem);
