@@ -34,12 +34,12 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
 
         /// <summary>
         /// Keeps the date part of one value and only hour and minute of the other, so seconds in
-        /// either input are dropped. The text round-trip through DateTime.Parse follows the current
-        /// culture's parsing rules.
+        /// either input are dropped. The result is built directly from the Gregorian components,
+        /// independent of the current culture.
         /// </summary>
         private DateTime CombineDate(DateTime date, DateTime time)
         {
-            return DateTime.Parse($"{date.Year}-{date.Month}-{date.Day} {time.Hour}:{time.Minute}");
+            return new DateTime(date.Year, date.Month, date.Day, time.Hour, time.Minute, 0);
         }
 
         private SortedDictionary<DateTime, double> GetStartDates()
@@ -48,14 +48,12 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
             for (int i = 0; i < capacityCalendar.Periods.Count; ++i)
             {
                 capacityCalendar.Periods.SetCurrentLine(i);
-                // Rows with an unset start date are skipped. Two rows with the same combined start
-                // instant make Add throw, so start instants must be unique.
+                // Rows with an unset start date are skipped. Rows with the same combined start
+                // instant share a single key, so overlapping periods may start together.
                 if (capacityCalendar.Periods.U_StartDate != DateTime.MinValue)
                 {
-                    startDates.Add(
-                        CombineDate(capacityCalendar.Periods.U_StartDate, capacityCalendar.Periods.U_StartTime),
-                        Convert.ToDouble(capacityCalendar.Periods.U_Availability, CultureInfo.InvariantCulture)
-                    );
+                    startDates[CombineDate(capacityCalendar.Periods.U_StartDate, capacityCalendar.Periods.U_StartTime)] =
+                        Convert.ToDouble(capacityCalendar.Periods.U_Availability, CultureInfo.InvariantCulture);
                 }
             }
             return startDates;
@@ -66,14 +64,12 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
             for (int i = 0; i < capacityCalendar.Periods.Count; ++i)
             {
                 capacityCalendar.Periods.SetCurrentLine(i);
-                // Two rows with the same combined end instant make Add throw, so end instants must
-                // be unique too.
+                // Rows with the same combined end instant share a single key too, so overlapping
+                // periods may end together.
                 if (capacityCalendar.Periods.U_EndDate != DateTime.MinValue)
                 {
-                    endDates.Add(
-                        CombineDate(capacityCalendar.Periods.U_EndDate, capacityCalendar.Periods.U_EndTime),
-                        Convert.ToDouble(capacityCalendar.Periods.U_Availability, CultureInfo.InvariantCulture)
-                    );
+                    endDates[CombineDate(capacityCalendar.Periods.U_EndDate, capacityCalendar.Periods.U_EndTime)] =
+                        Convert.ToDouble(capacityCalendar.Periods.U_Availability, CultureInfo.InvariantCulture);
                 }
             }
             return endDates;
