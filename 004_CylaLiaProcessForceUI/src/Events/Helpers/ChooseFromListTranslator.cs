@@ -116,9 +116,8 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
 
                 // A single Update writes all 19 new columns in one call. Nothing is saved until
                 // this point, so an exception in any call above leaves the stored list unchanged.
-                chooseFromList.Update();
-                // Reports true once the columns are written. Update's return value is not checked.
-                result = true;
+                // Reports true only when Update returns 0, that is when the columns are written.
+                result = (chooseFromList.Update() == 0);
             }
             else
             {
@@ -450,11 +449,12 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                     switch (this.chooseFromListObjectName)
                     {
                         case "@DORBEFEN_OBOM": // Bill of materials.
-                            // Loads the stored list with this key. Its return value is not
-                            // checked, so the Count and FieldNo tests in the helper decide what
-                            // happens next.
-                            chooseFromList.GetByKey(this.chooseFromListObjectName);
-                            result = this.Translate_DORBEFEN_OBOM_ChooseFromListFields(chooseFromList, sboLanguage);
+                            // Loads the stored list with this key. When it is found, the Count
+                            // and FieldNo tests in the helper decide what happens next.
+                            if (chooseFromList.GetByKey(this.chooseFromListObjectName))
+                            {
+                                result = this.Translate_DORBEFEN_OBOM_ChooseFromListFields(chooseFromList, sboLanguage);
+                            }
                             break;
                         case "@DORBEFEN_OMOR": // Manufacturing order headers.
                             chooseFromList.GetByKey(this.chooseFromListObjectName);
