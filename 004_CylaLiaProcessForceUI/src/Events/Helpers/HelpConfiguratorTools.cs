@@ -234,7 +234,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
           {
             API.Documents.HelpConfig.IHelpConfig helpConfig = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ptHelpConfig) as API.Documents.HelpConfig.IHelpConfig;
             if (helpConfig.GetByKey(code) != 0)
-              throw new Exception(string.Format("HelpConfig UDO object could not be retrieved: {0}.", (object) helpConfig.Code));
+              throw new Exception(string.Format("HelpConfig UDO object could not be retrieved: {0}.", (object) code));
             if (helpConfig.Delete() != 0)
               throw new Exception(string.Format("HelpConfig UDO object could not be deleted: {0}.", (object) helpConfig.Code));
           }
@@ -344,9 +344,11 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
         }
         // The file name carries the time to the second, so two exports in the same second into one
         // folder write to the same name.
-        StreamWriter streamWriter = new StreamWriter(Path.Combine(path, string.Format("CSV_{0}.csv", (object) DateTime.Now.ToString("yyyy-MM-dd_HH.mm.ss"))));
-        streamWriter.Write(str.ToString());
-        streamWriter.Close();
+        using (StreamWriter streamWriter = new StreamWriter(Path.Combine(path, string.Format("CSV_{0}.csv", (object) DateTime.Now.ToString("yyyy-MM-dd_HH.mm.ss")))))
+        {
+          streamWriter.Write(str.ToString());
+          streamWriter.Close();
+        }
         return true;
       }
       catch (Exception ex)
