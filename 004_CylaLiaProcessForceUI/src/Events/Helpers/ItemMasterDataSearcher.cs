@@ -16,12 +16,18 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers {
         }
 
         public static bool IsItemMasterExist( string code, SAPbouiCOM.Application application ) {
+            SAPbobsCOM.Items item = null;
             try {
                 // Any failure, including a missing DI company, yields false, so false means either
                 // absent or not checkable.
-                return ( ( application.Company.GetDICompany() as SAPbobsCOM.Company ).GetBusinessObject( BoObjectTypes.oItems ) as SAPbobsCOM.Items ).GetByKey( code );
+                item = ( application.Company.GetDICompany() as SAPbobsCOM.Company ).GetBusinessObject( BoObjectTypes.oItems ) as SAPbobsCOM.Items;
+                return item.GetByKey( code );
             } catch ( Exception ) {
                 return false;
+            } finally {
+                if ( item != null ) {
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject( item );
+                }
             }
         }
     }
