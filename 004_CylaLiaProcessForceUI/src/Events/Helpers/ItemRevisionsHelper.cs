@@ -92,6 +92,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
             var formItems = form.Items;
             var matrixItem = formItems.Item(matrixUid);
             var matrix = matrixItem.Specific as Matrix;
+            var frozen = false;
 
             try
             {
@@ -103,8 +104,9 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                 }
 
                 // Freezing keeps the form from redrawing between the two cell writes. The outer
-                // finally always unfreezes the form.
+                // finally unfreezes the form once it has been frozen here.
                 form.Freeze(true);
+                frozen = true;
 
                 var matrixColumns = matrix.Columns;
                 var revisionColumn = matrixColumns.Item(revisionColumnUid);
@@ -154,7 +156,10 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
             }
             finally
             {
-                form.Freeze(false);
+                if (frozen)
+                {
+                    form.Freeze(false);
+                }
                 Memory.ReleaseComObject(matrix, matrixItem, formItems);
             }
         }
