@@ -104,6 +104,11 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                 return true;
             return false;
         }
+
+        public override int GetHashCode()
+        {
+            return (manufacturingOrderDocEntry * 397) ^ (operationCode?.GetHashCode() ?? 0);
+        }
     }
     #endregion
 }
