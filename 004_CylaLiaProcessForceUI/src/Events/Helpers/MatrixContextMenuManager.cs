@@ -235,7 +235,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                             menuCreationParams.Type = BoMenuType.mt_STRING;
                             menuCreationParams.UniqueID = contextMenuDelUids[contextMenuInfoControlType];
                             menuCreationParams.String = CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_MatrixContextMenuDel");
-                            menuCreationParams.Position = menuItem.SubMenus.Count + 2;
+                            menuCreationParams.Position = menuItem.SubMenus.Count + 1;
                             menuCreationParams.Enabled = true;
                             menuItem.SubMenus.AddEx(menuCreationParams);
 
@@ -776,7 +776,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                 {
                     // Matches every registered key ending with the given item UID, across all form
                     // types, and clears each one.
-                    IEnumerable<string> addUids = from element in contextMenuAddUids where element.Key.EndsWith(menuUid) select element.Value;
+                    IEnumerable<string> addUids = from element in contextMenuAddUids where element.Key.EndsWith("|" + menuUid) select element.Value;
 
                     if (addUids.Count() > 0)
                     {
@@ -793,7 +793,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                         }
                     }
 
-                    IEnumerable<string> delUids = from element in contextMenuDelUids where element.Key.EndsWith(menuUid) select element.Value;
+                    IEnumerable<string> delUids = from element in contextMenuDelUids where element.Key.EndsWith("|" + menuUid) select element.Value;
 
                     if (delUids.Count() > 0)
                     {
