@@ -38,10 +38,10 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
 
         // Equal numbers are not enough: a series whose next number has reached its last number has
         // no room left.
-        if (morNextNumber >= morLastNumber)
+        if (morLastNumber != 0 && morNextNumber >= morLastNumber)
           return false;
 
-        if (porNextNumber >= porLastNumber)
+        if (porLastNumber != 0 && porNextNumber >= porLastNumber)
           return false;
 
         return true;
