@@ -131,6 +131,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
                 finally
                 {
@@ -211,6 +212,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                             if (pOrderUdo.RequiredItems.SerialNumbers.SystemSerialNumber == sysNum)
                             {
                                 sysPositionsToRemove.Add(line);
+                                break;
                             }
                         }
                     }
