@@ -104,9 +104,13 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                         if (!string.IsNullOrEmpty(pickedLine.U_ItemCode) && !string.IsNullOrEmpty(pickedLine.U_BnDistNumber))
                         {
                             var binAllLineFromPickedLine = pOrder.BinAllocations.Where(b => b.U_SnAndBnLine == pickedLine.U_LineNum);
-                            // Add throws if two unissued picked lines share the same batch number,
-                            // because the batch number is the key.
-                            dicSelectedBins.Add(pickedLine.U_BnDistNumber, new List<Tuple<string, double, int>>(binAllLineFromPickedLine.Select(q => new Tuple<string, double, int>((q.U_BinAbsEntry).ToString(), q.U_Quantity, pickedLine.U_LineNum))));
+                            // Unissued picked lines sharing a batch number add their bins to one
+                            // entry, because the batch number is the key.
+                            var binTuples = binAllLineFromPickedLine.Select(q => new Tuple<string, double, int>((q.U_BinAbsEntry).ToString(), q.U_Quantity, pickedLine.U_LineNum));
+                            if (dicSelectedBins.ContainsKey(pickedLine.U_BnDistNumber))
+                                dicSelectedBins[pickedLine.U_BnDistNumber].AddRange(binTuples);
+                            else
+                                dicSelectedBins.Add(pickedLine.U_BnDistNumber, new List<Tuple<string, double, int>>(binTuples));
                         }
                     }
                     // Converts the bin entries in dicSelectedBins into bin codes for the selected
@@ -127,13 +131,13 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                     grdSelBtn.Columns.Item("BinCode").Visible = true;
                     grdSelBtn.Columns.Item("BinCode").Width = 134;
                     UITools.AddYellowArrowToGrid(grdSelBtn, "BinCode", "4");
-                    // Walks every picked line, not just those of this required line, because a
-                    // batch in a bin is shared. The key joins bin entry and batch; for example bin
-                    // 12 with batch "B1" gives "12|B1".
+                    // Walks every picked line of this item, not just those of this required line,
+                    // because a batch in a bin is shared. The key joins bin entry and batch; for
+                    // example bin 12 with batch "B1" gives "12|B1".
                     for (int i = 0; i < pOrder.PickedItems.Count; i++)
                     {
                         pOrder.PickedItems.SetCurrentLine(i);
-                        if (pOrder.PickedItems.U_Issued == "N")
+                        if (pOrder.PickedItems.U_Issued == "N" && string.Equals(pOrder.PickedItems.U_ItemCode, itemCode, StringComparison.OrdinalIgnoreCase))
                         {
                             foreach (var bla in pOrder.BinAllocations.Where(b => b.U_SnAndBnLine == pOrder.PickedItems.U_LineNum))
                             {
@@ -184,11 +188,17 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
 
                     foreach (var pickedLine in pickedList)
                     {
-                        // Add throws on a duplicate batch number, as in the bin branch. Each tuple
-                        // holds three values: the picked quantity for the batch on this required
-                        // line, the bin-allocated quantity of the picked line, and the picked line
-                        // number.
-                        if (!string.IsNullOrEmpty(pickedLine.U_ItemCode) && !string.IsNullOrEmpty(pickedLine.U_BnDistNumber))
+                        // One entry per batch number. Each tuple holds three values: the picked
+                        // quantity for the batch on this required line, the bin-allocated quantity
+                        // of its picked lines, and the first picked line number.
+                        if (!string.IsNullOrEmpty(pickedLine.U_ItemCode) && !string.IsNullOrEmpty(pickedLine.U_BnDistNumber) && dicSelectedBides.ContainsKey(pickedLine.U_BnDistNumber))
+                        {
+                            var prev = dicSelectedBides[pickedLine.U_BnDistNumber];
+                            dicSelectedBides[pickedLine.U_BnDistNumber] = new Tuple<double, double, int>(prev.Item1,
+                                    prev.Item2 + pOrder.BinAllocations.Where(x => x.U_SnAndBnLine == pickedLine.U_LineNum).Select(z => z.U_Quantity).Sum(),
+                                    prev.Item3);
+                        }
+                        else if (!string.IsNullOrEmpty(pickedLine.U_ItemCode) && !string.IsNullOrEmpty(pickedLine.U_BnDistNumber))
                             dicSelectedBides.Add(pickedLine.U_BnDistNumber, new Tuple<double, double, int>(pickedList.Where(x =>
                                     x.U_ReqItmLn == pickedLine.U_ReqItmLn
                                     && x.U_BnDistNumber == pickedLine.U_BnDistNumber
