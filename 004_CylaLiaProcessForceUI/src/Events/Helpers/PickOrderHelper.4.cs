@@ -210,24 +210,23 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                     {
                         // The grid row numbers passed to the font-colour calls start at 1, while
                         // the loop index starts at 0.
-                        grd.CommonSetting.SetRowFontColor(i + 1, gray);
+                        rowColors.Add(Tuple.Create<int, int>(i + 1, gray));
                     }
                     else if (isExpired)
                     {
-                        grd.CommonSetting.SetRowFontColor(i + 1, red);
+                        rowColors.Add(Tuple.Create<int, int>(i + 1, red));
                     }
                     else if (binNotAllocatedCorrectly)
                     {
-                        grd.CommonSetting.SetRowFontColor(i + 1, blue);
+                        rowColors.Add(Tuple.Create<int, int>(i + 1, blue));
                     }
                 }
-                // rowColors is never filled in this method, so this call sends a Rows element with
-                // no Row children.
+                // The collected row colours are applied in one UpdateFromXML call.
                 commonSetting.UpdateFromXML(BuildCommonSettingXml(rowColors, gridColumnsCount));
             }
             finally
             {
-                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(rows, commonSetting);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(columns, rows, commonSetting);
             }
         }
 
