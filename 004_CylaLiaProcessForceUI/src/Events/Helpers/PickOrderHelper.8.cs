@@ -102,13 +102,13 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                         bool addAll = false;
                         bool notToAll = false;
                         // The count and the row indexes are read from the grid's selection. Row
-                        // values come from the data table behind the grid, so both must refer to
-                        // the same row order.
+                        // values come from the data table behind the grid, so each grid row index
+                        // is mapped to its data table row.
                         for (int ind = 0; ind < grd.Rows.SelectedRows.Count; ind++)
                         {
                             try
                             {
-                                var rownum = grd.Rows.SelectedRows.Item(ind, BoOrderType.ot_RowOrder);
+                                var rownum = grd.GetDataTableRowIndex(grd.Rows.SelectedRows.Item(ind, BoOrderType.ot_RowOrder));
                                 // Rows with zero or negative selected quantity are not added, and
                                 // a status-bar error is shown for each one.
                                 var selectedQty = (double)dtAvItms.GetValue("SelBtnQty", rownum);
