@@ -75,12 +75,13 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
         private static bool DeleteByBatchId(int rowIdx, DataTable dtSerials, IPickReceipt pOrder, IPickReceiptPickedItems pickedItem)
         {
             string batchId = dtSerials.GetValue("BatchId", rowIdx);
-            if (!string.IsNullOrEmpty(batchId))
+            if (!string.IsNullOrEmpty(batchId) && pickedItem != null)
             {
+                int reqItmLn = pickedItem.U_ReqItmLn;
                 // Matches are listed by descending position so that each DelRowAtPos call leaves
                 // the positions still queued unchanged; with matches at 2 and 5, row 5 goes first,
                 // then row 2.
-                var lstIdxes = pOrder.PickedItems.Select((p, i) => new { p, i }).Where(t => t.p.U_SnLotNumber == batchId && pickedItem.Any(pi => pi.U_LineNum == t.p.U_LineNum)).OrderByDescending(t => t.i);
+                var lstIdxes = pOrder.PickedItems.Select((p, i) => new { p, i }).Where(t => t.p.U_SnLotNumber == batchId && t.p.U_ReqItmLn == reqItmLn).OrderByDescending(t => t.i);
                 if (lstIdxes.Count() > 0)
                 {
                     // ToList snapshots the positions before any row is deleted, so the query over
