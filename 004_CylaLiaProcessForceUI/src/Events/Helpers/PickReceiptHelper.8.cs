@@ -130,6 +130,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                             // The new line's number is written back to the grid so the next save
                             // takes the update branch instead of adding the batch a second time.
                             BatchDataTable.SetValue("LineNum", i, prodOrder.PickedItems.U_LineNum);
+                            createdQty += batchQuantity;
                             // Adding after filling leaves an empty trailing line, which the
                             // IsRowFilled check above picks up for the next new batch.
                             prodOrder.PickedItems.Add();
@@ -212,8 +213,8 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                                     catch { }
                                 }
                             
-                                // Only batch quantities of updated lines are summed here. For
-                                // example, two updated lines of 5 and 3 give 8.
+                                // Batch quantities of updated lines are summed here, as are those
+                                // of new lines above. For example, two lines of 5 and 3 give 8.
                                 createdQty += batchQuantity;
                             }
                         }
@@ -224,8 +225,8 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                 // duplicate with the same U_LineNum is ignored.
                 break;
             }
-            // The grid row receives the sum collected above, which is 0.0 when no existing line
-            // was updated or no required item matched.
+            // The grid row receives the sum collected above, which is 0.0 when no line was added
+            // or updated or no required item matched.
             GridDataTable.SetValue("CreatedQty", selectedRow,createdQty);
 
         }
