@@ -41,6 +41,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                 {
                     if (string.IsNullOrEmpty(reqItem.U_ItemCode))
                     {
+                        i++;
                         continue;
                     }
 
