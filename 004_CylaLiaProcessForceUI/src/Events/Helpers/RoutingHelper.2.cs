@@ -31,7 +31,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
         [Log]
         public static void FillOperationResourcesDataTable(string routingCode,int routingOperationCode,DBDataSource fromDbDataSource,DataTable toDataTable)
         {
-            // Any exception ends the copy silently, so the grid may hold only part of the
+            // Any exception ends the copy and is passed on to the caller; the grid may hold only part of the
             // operation's rows.
             try
             {
@@ -90,7 +90,9 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                 }
             }
             catch(Exception)
-            {}
+            {
+                throw;
+            }
         }
     }
 }
