@@ -67,7 +67,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
             }
             catch (Exception)
             {
-
+                throw;
             }
         }
     }
