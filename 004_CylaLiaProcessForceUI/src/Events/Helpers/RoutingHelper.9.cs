@@ -29,23 +29,25 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
         {
             try
             {
-                // Starting at 1 means an operation with no matching rows gets 2, not 1; e.g.
+                // Starting at 0 means an operation with no matching rows gets 1; e.g.
                 // existing numbers 3 and 5 give 6.
-                var maxValue = 1;
+                var maxValue = 0;
                 if (string.IsNullOrEmpty(rtgCode) || rtgOprCode <= 0)
-                    return maxValue;
+                    return maxValue + 1;
                 for (int i = 0; i < fromDbDataSource.Size; i++)
                 {
                     // Stored codes may carry trailing spaces, so they are trimmed before
                     // comparison.
                     dynamic currentRtgCode = fromDbDataSource.GetValue("U_RtgCode", i).TrimEnd(' ');
-                    dynamic currentRtgOprCode = Convert.ToInt32(fromDbDataSource.GetValue("U_RtgOprCode", i));
+                    int currentRtgOprCode;
+                    if (!int.TryParse(fromDbDataSource.GetValue("U_RtgOprCode", i), out currentRtgOprCode)) continue;
                     if
                         (rtgCode == currentRtgCode &&
                         rtgOprCode == currentRtgOprCode
                         )
                     {
-                        dynamic currentRtgOprRscCode = Convert.ToInt32(fromDbDataSource.GetValue("U_RtgOprRscCode", i));
+                        int currentRtgOprRscCode;
+                        if (!int.TryParse(fromDbDataSource.GetValue("U_RtgOprRscCode", i), out currentRtgOprRscCode)) continue;
                         if (currentRtgOprRscCode > maxValue) maxValue = currentRtgOprRscCode;
                     }
                 }
@@ -53,7 +55,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
             }
             catch (Exception)
             {
-                // Any failure, such as a non-numeric code value, falls back to 1.
+                // Any other failure falls back to 1.
                 return 1;
             }
         }
