@@ -74,7 +74,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
             }
             catch (Exception ex)
             {
-
+                throw;
             }
             finally
             {
@@ -129,7 +129,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
             }
             catch (Exception ex)
             {
-
+                throw;
             }
         }
     }
