@@ -46,7 +46,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
         {
             Int32 tmp = docEntry;
             if (salesOrders.Keys.Contains(formUid))
-                return salesOrders[formUid].Where(child => child.DocEntry == tmp).First();
+                return salesOrders[formUid].Where(child => child.DocEntry == tmp).FirstOrDefault();
             return null;
         }
 
