@@ -142,6 +142,11 @@ namespace CylaLia.ProcessForce.UI.Events
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                     ExceptionHandler.RegisterError(ex.Message, true, ex);
                 }
+                finally
+                {
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
 
             public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
