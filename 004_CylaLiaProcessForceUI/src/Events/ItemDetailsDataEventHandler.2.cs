@@ -24,7 +24,8 @@ namespace CylaLia.ProcessForce.UI.Events
                 var udo = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.ItemDetails) as CylaLia.ProcessForce.API.Documents.ItemDetails.IItemDetails;
 
                 (udo as API.Core.UIUDOBean).LoadFromForm(form, true);
-                (tempUdo.Origins as CylaLia.ProcessForce.API.Documents.ItemDetails.ItemDetailsOrigins).Validate();
+                tempUdo = udo;
+                (udo.Origins as CylaLia.ProcessForce.API.Documents.ItemDetails.ItemDetailsOrigins).Validate();
                 // The return value of LoadToFormBeforeAdd decides whether the add goes ahead;
                 // false cancels it.
                 this.SetBubbleEvent((udo as API.Core.UIUDOBean).LoadToFormBeforeAdd(form));
