@@ -32,7 +32,7 @@ namespace CylaLia.ProcessForce.UI.Events
                 form.Freeze(true);
                 try
                 {
-                    var tempUdo =
+                    tempUdo =
                         API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty,
                             API.Core.ObjectTypes.ItemDetails) as IItemDetails;
                     (tempUdo as API.Core.UIUDOBean).LoadFromForm(form, true);
@@ -451,8 +451,10 @@ namespace CylaLia.ProcessForce.UI.Events
                     SetCostingControls(form, tempUdo);
                     SetPlanningDataValues(form, tempUdo);
                 }
-                catch (Exception)
+                catch (Exception exception)
                 {
+                    CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(exception.Message, true, exception);
+                    CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage(exception.Message);
                 }
                 finally
                 {
@@ -499,6 +501,8 @@ namespace CylaLia.ProcessForce.UI.Events
             {
                 // The COM wrappers are released in the finally block so they are freed even when
                 // setting Enabled throws.
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(prLstCtEdt);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(prLstGlEdt);
                 CylaLia.Core.DI.Tools.Memory.ReleaseComObject(dcdPlIdCmbSpecific);
                 CylaLia.Core.DI.Tools.Memory.ReleaseComObject(dcdPlIdCmb);
                 CylaLia.Core.DI.Tools.Memory.ReleaseComObject(dcdTypeCmbSpecific);
