@@ -714,7 +714,7 @@ where t0.""DocEntry"" = {0}", Parameters.ParseParameter(porductionOrderDocentry)
                         string field = null;
                         string field2 = null;
 
-                        if (itemEvent.CFL_Event.ChooseFromListUID == "")
+                        if (itemEvent.CFL_Event.ChooseFromListUID == "DORBEFEN_AdditonalBatch2")
                             field = "Code";
                         else
                             field = "DocEntry";
