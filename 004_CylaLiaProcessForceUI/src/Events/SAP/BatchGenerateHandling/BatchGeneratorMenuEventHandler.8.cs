@@ -202,7 +202,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchGenerateHandling
                                 // Steps back over the post-increment to the index of the cell that
                                 // raised the error, and names that column as not active. This row
                                 // is not confirmed, and the loop goes on with the next line.
-                                var currColumnName = columns[listOfNeededColumns[--currCounter]];
+                                var currColumnName = columns[listOfNeededColumns[currCounter > 1 ? currCounter - 1 : currCounter]];
                                 ExceptionHandler.RegisterErrorAndDisplay(new Result { Errors = { new Error(string.Format(Translation.GetTranslatedMessage("DORBEFEN_BatchColumnNotActive"), currColumnName)) } });
                             }
                             else
