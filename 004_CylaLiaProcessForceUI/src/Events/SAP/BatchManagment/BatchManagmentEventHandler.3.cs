@@ -13,7 +13,7 @@ using SAPbouiCOM;
 namespace CylaLia.ProcessForce.UI.Events.SAP.BatchManagment
 {
     [EnableEvent("65271")]
-    public class BatchManagmentEventHandler : ApplicationItemEvent
+    public partial class BatchManagmentEventHandler : ApplicationItemEvent
     {
         public override void OnFormLoadAfter(string FormUID, ref PItemEvent itemEvent)
         {
@@ -97,6 +97,10 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchManagment
                 mtRight = tmpItems.Item("3").Specific;
 
                 int leftIndex = mtLeft.GetNextSelectedRow(0, BoOrderType.ot_SelectionOrder);
+                if (leftIndex == -1)
+                {
+                    return result;
+                }
 
                 // The left matrix's selected row supplies one value shared by every pair; all
                 // right-matrix rows are listed, not just selected ones.
