@@ -16,7 +16,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchManagment
     /// saves them.
     /// </summary>
     [CylaLia.Core.UI.Attributes.EnableEvent("65271")]
-    public class BatchManagmentEventHandler : ApplicationItemEvent
+    public partial class BatchManagmentEventHandler : ApplicationItemEvent
     {
 
         public override void OnFormLoadAfter(string FormUID, ref PItemEvent itemEvent)
