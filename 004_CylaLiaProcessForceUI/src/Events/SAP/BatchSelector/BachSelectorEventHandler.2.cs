@@ -37,8 +37,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchSelector
                 // and the child is brought forward instead.
                 if (!string.IsNullOrEmpty(ChildUID))
                 {
-                    SetBubbleEvent(false);
                     ConnectionHolder.Application.Forms.Item(ChildUID).Select();
+                    SetBubbleEvent(false);
                 }
             }
             catch
@@ -346,13 +346,13 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchSelector
                             Items items = itemEvent.CurrentForm.Items;
                             Item comboItem = items.Item("234000002");
                             ComboBox comboBox = comboItem.Specific;
+                            DataSource dataSource = itemEvent.CurrentForm.DataSources;
+                            DBDataSources dbDataSourcess = dataSource.DBDataSources;
+                            DBDataSource dbDataSource = dbDataSourcess.Item("SBDR");
+                            Item item = items.Item("35");
+                            Matrix matrix = item.Specific;
                             try
                             {
-                                DataSource dataSource = itemEvent.CurrentForm.DataSources;
-                                DBDataSources dbDataSourcess = dataSource.DBDataSources;
-                                DBDataSource dbDataSource = dbDataSourcess.Item("SBDR");
-                                Item item = items.Item("35");
-                                Matrix matrix = item.Specific;
                                 ParentFormUID = itemEvent.FormUID;
                                 ParentFormType = "41";
                                 int rowNrForSelected = matrix.GetNextSelectedRow(0, BoOrderType.ot_SelectionOrder);
@@ -371,7 +371,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchSelector
                             }
                             finally
                             {
-                                Memory.ReleaseComObject(comboBox, comboItem, items);
+                                Memory.ReleaseComObject(matrix, item, dbDataSource, dbDataSourcess, dataSource, comboBox, comboItem, items);
                             }
                             break;
 
