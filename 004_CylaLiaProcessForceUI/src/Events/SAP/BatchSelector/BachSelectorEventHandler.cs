@@ -49,8 +49,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchSelector
                 string childUid = itemEvent.CurrentForm.DataSources.UserDataSources.Item("ChildUID").Value;
                 if (!string.IsNullOrEmpty(childUid))
                 {
-                    base.SetBubbleEvent(false);
                     ConnectionHolder.Application.Forms.Item(childUid).Select();
+                    base.SetBubbleEvent(false);
                 }
             }
             catch
@@ -503,6 +503,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchSelector
                 // overwritten on a later validate.
                 if (!string.IsNullOrEmpty(statusAttribute.Value) && !string.IsNullOrEmpty(qcStatusAttribute.Value) && !string.IsNullOrEmpty(warningExpiryDateAttribute.Value) && !string.IsNullOrEmpty(expiryDateAttribute.Value) && !string.IsNullOrEmpty(warningConsumeDateAttribute.Value) && !string.IsNullOrEmpty(consumeDateAttribute.Value) && !string.IsNullOrEmpty(inspectionDateAttribute.Value) && !string.IsNullOrEmpty(lastInspectionDateAttribute.Value) && !string.IsNullOrEmpty(nextInspectionDateAttribute.Value) && !string.IsNullOrEmpty(originAttribute.Value) && !string.IsNullOrEmpty(bestBeforeDateAttribute.Value))
                 {
+                    Memory.ReleaseComObject(new object[] { bestBeforeDateAttribute, originAttribute, nextInspectionDateAttribute, lastInspectionDateAttribute, inspectionDateAttribute, consumeDateAttribute, warningConsumeDateAttribute, expiryDateAttribute, warningExpiryDateAttribute, qcStatusAttribute, statusAttribute, autoGenerateAttribute, matrix, item, items });
                     return;
                 }
 
