@@ -103,7 +103,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchSelector
 
         public override bool HandleEvent(ref PItemEvent itemEvent)
         {
-            var result = itemEvent.FormType == 0x29;
+            var result = itemEvent.FormType == 21;
 
         
 
@@ -201,9 +201,10 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchSelector
             var matrix = activeForm.Items.Item("43").Specific as Matrix;
 
             // GetNextSelectedRow is one-based and the data source is zero-based, so the row index
-            // is shifted down by one. If no row is selected, the lookup runs with the shifted
-            // index.
+            // is shifted down by one. If no row is selected, nothing opens.
             var rowIndex = matrix.GetNextSelectedRow() - 1;
+            if (rowIndex < 0)
+                return;
             var lineNum = Convert.ToInt32(dbSource.GetValue("LineNum", rowIndex).Trim());
             var itemCode = dbSource.GetValue("ItemCode", rowIndex).Trim();
             var whs = dbSource.GetValue("WhseCode", rowIndex).Trim();
