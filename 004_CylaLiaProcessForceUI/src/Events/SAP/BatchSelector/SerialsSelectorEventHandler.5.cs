@@ -29,8 +29,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchSelector
                     // Closing is cancelled while a generator form is linked, and focus moves to
                     // that child instead. Any failure, such as a missing form, is swallowed so the
                     // close goes ahead.
-                    SetBubbleEvent(false);
                     ConnectionHolder.Application.Forms.Item(childUid).Select();
+                    SetBubbleEvent(false);
                 }
             }
             catch { }
@@ -124,9 +124,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchSelector
         }
         public override bool HandleEvent(ref PItemEvent itemEvent)
         {
-            // Although the class is enabled for form type "21", only events from form type 41 are
+            // The class is enabled for form type "21", and only events from that form type are
             // handled.
-            var res = (itemEvent.FormType == 41);
+            var res = (itemEvent.FormType == 21);
             return (res);
         }
 
@@ -136,8 +136,12 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchSelector
             var matrix = itemEvent.CurrentForm.Items.Item("43").Specific as Matrix;
             var selectedRow = matrix.GetNextSelectedRow(0, BoOrderType.ot_SelectionOrder);
             // GetNextSelectedRow returns a 1-based matrix row, but the data source offset is
-            // 0-based, hence the minus one. With no row selected the result is -1, so the offset
-            // is -2 and the read fails.
+            // 0-based, hence the minus one. With no row selected the result is -1 and nothing
+            // opens.
+            if (selectedRow < 1)
+            {
+                return;
+            }
             var lineNum = Convert.ToInt32(doc.GetValue("LineNum", selectedRow - 1).Trim());
             var itemCode = doc.GetValue("ItemCode", selectedRow - 1).Trim();
             var whs = doc.GetValue("WhseCode", selectedRow - 1).Trim();
