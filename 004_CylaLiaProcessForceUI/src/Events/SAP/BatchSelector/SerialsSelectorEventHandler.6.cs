@@ -155,6 +155,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchSelector
             // GetNextSelectedRow is 1-based while the DB data source is 0-based, hence the -1 on
             // the GetValue calls and not on GetCellSpecific.
             int selectedRow = matrix.GetNextSelectedRow();
+            if (selectedRow < 1)
+                return;
             int lineNum = Convert.ToInt32(dbDocLine.GetValue("LineNum", selectedRow - 1).Trim());
             string itemCode = dbDocLine.GetValue("ItemCode", selectedRow - 1).Trim();
             string whsCode = dbDocLine.GetValue("WhseCode", selectedRow - 1).Trim();
