@@ -11,7 +11,7 @@ using CylaLia.ProcessForce.Tools.FormUpdater;
 namespace CylaLia.ProcessForce.UI.Events.SAP.BatchesSetup
 {
     [EnableEvent("41")]
-    class BatchDetailsEventHandler : ApplicationItemEvent
+    partial class BatchDetailsEventHandler : ApplicationItemEvent
     {
         #region Constructors
 
