@@ -203,8 +203,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchesSetup
             {
                 // GetNextSelectedRow returns a 1-based matrix row (or -1 when nothing is
                 // selected), while the data source offset is 0-based, so row 1 reads offset 0;
-                // with no selection the offset would be -2.
+                // with no selection the item last tracked by this handler is used.
                 int selectedMatrixRow = matrix.GetNextSelectedRow(0, BoOrderType.ot_SelectionOrder);
+                if (selectedMatrixRow < 1) return this._CurrItemCode;
                 return dbDataSource.GetValue("ItemCode", selectedMatrixRow - 1);
 
             }
