@@ -226,7 +226,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchesSetup
                 var rowIndex = matrix.GetNextSelectedRow(0, SAP.BoOrderType.ot_SelectionOrder);
                 // GetNextSelectedRow returns a 1-based matrix row while the data source is indexed
                 // from 0, so row 1 reads record 0; if no row is selected the result is -1 and the
-                // index becomes -2.
+                // item code held by the handler is used instead.
+                if (rowIndex < 1)
+                    return _CurrItemCode;
                 return dataSource.GetValue("ItemCode", rowIndex - 1);
             }
             finally
