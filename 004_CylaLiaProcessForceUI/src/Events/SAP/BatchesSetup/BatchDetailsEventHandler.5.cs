@@ -200,7 +200,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchesSetup
             {
                 int selectedRowItemCode = matrix.GetNextSelectedRow(0, BoOrderType.ot_SelectionOrder);
                 // GetNextSelectedRow returns a 1-based matrix row, while the data source is
-                // 0-based, hence the minus one; with no selection it returns -1, giving index -2.
+                // 0-based, hence the minus one; with no selection it returns -1 and the held item code is used.
+                if (selectedRowItemCode < 1)
+                    return _CurrItemCode;
                 return dbDataSource.GetValue("ItemCode", selectedRowItemCode -1);
             }
             finally
