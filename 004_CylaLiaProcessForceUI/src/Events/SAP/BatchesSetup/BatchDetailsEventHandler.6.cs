@@ -140,12 +140,16 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchesSetup
 
             SAPbouiCOM.Item itm = items.Item("35");
             SAPbouiCOM.Matrix matrix = itm.Specific as SAPbouiCOM.Matrix;
-            SAPbouiCOM.DataSource ds2 = form.DataSources;
+            SAPbouiCOM.DataSources ds2 = form.DataSources;
             SAPbouiCOM.DBDataSources dbDataSources = ds2.DBDataSources;
             SAPbouiCOM.DBDataSource ds = dbDataSources.Item(@"SBDR");
             try
             {
                 int selectedItemCode = matrix.GetNextSelectedRow(0, SAPbouiCOM.BoOrderType.ot_SelectionOrder);
+                if (selectedItemCode < 1)
+                {
+                    return _CurrItemCode;
+                }
 
                 // GetNextSelectedRow gives a 1-based matrix row, while DBDataSource offsets are
                 // 0-based, hence the minus one (selected row 3 reads offset 2).
