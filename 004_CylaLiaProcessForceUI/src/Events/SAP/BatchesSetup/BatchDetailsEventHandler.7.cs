@@ -207,7 +207,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchesSetup
                 var selectedRow = matrix.GetNextSelectedRow(0, BoOrderType.ot_SelectionOrder);
                 // GetNextSelectedRow gives a 1-based matrix row while the data source offset is
                 // 0-based, so row 1 reads offset 0. If no row is selected the call returns -1,
-                // giving offset -2.
+                // and the remembered item code is used instead.
+                if (selectedRow < 1) return _CurrItemCode;
                 return DBSource.GetValue("ItemCode", selectedRow - 1);
             }
             finally
