@@ -238,8 +238,10 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchesSetup
             {
                 var nextSelectedRow = grid.GetNextSelectedRow(0, BoOrderType.ot_SelectionOrder);
                 // GetNextSelectedRow returns a 1-based matrix row, while the data source offset is
-                // 0-based, so one is subtracted; with no selection the result is -1, giving an
-                // offset of -2.
+                // 0-based, so one is subtracted; with no selection the result is -1, and the item
+                // code held by the handler is used instead.
+                if (nextSelectedRow < 1)
+                    return _CurrItemCode;
                 return dbDataSource.GetValue("ItemCode", nextSelectedRow - 1);
             }
             finally
