@@ -150,6 +150,10 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchesSetup
                 // Selection order returns the first selected row, or -1 if none; the matrix row is
                 // 1-based while the data source offset is 0-based, so row 3 reads offset 2.
                 var selectedRow = matrix.GetNextSelectedRow(0, BoOrderType.ot_SelectionOrder);
+                if (selectedRow < 1)
+                {
+                    return _CurrItemCode;
+                }
                 return sbdrDatasource.GetValue("ItemCode", selectedRow - 1);
             }
             finally
