@@ -1,5 +1,5 @@
 using CylaLia.Core.Connection;
-using CylaLia.Core.DI.Queries.Query;
+using Query = CylaLia.Core.DI.Queries.Query;
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Events;
 
