@@ -33,7 +33,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BinLocationContentListSelection
                     FormOpener.HideSelection = false;
                     itemEvent.CurrentForm.Visible = false;
                     itemEvent.CurrentForm.DataSources.UserDataSources.Item("PF").Value = "Y";
-                    this.DisableBack = true;
+                    DisableBack = true;
                 }
                 else
                     itemEvent.CurrentForm.DataSources.UserDataSources.Item("PF").Value = "N";
