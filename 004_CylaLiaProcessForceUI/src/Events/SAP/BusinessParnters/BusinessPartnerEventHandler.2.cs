@@ -80,7 +80,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BusinessParnters
                             {
                                 // Choosing a value changes the record. Add mode must be kept, or a
                                 // new partner would become an update.
-                                if (form.Mode != BoFormMode.fm_ADD_MODE)
+                                if (form.Mode == BoFormMode.fm_OK_MODE)
                                     form.Mode = BoFormMode.fm_UPDATE_MODE;
                                 // Only the first selected row is used, even if the lookup returns
                                 // more than one.
@@ -261,7 +261,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BusinessParnters
                     finally
                     {
                         // Each branch releases only the COM objects it created. The form itself is
-                        // not released in this method.
+                        // released at the end of the method.
                         Memory.ReleaseComObject(item, edittext);
                     }
                     return;
@@ -290,15 +290,17 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BusinessParnters
                     return;
                 }
 
-                // The column validation always reads the cell in row 1, whatever row was edited,
-                // so only the first line of matrix 178 is checked.
+                // The column validation reads the cell in the row that was edited in matrix 178.
                 if (itemEvent.ItemUID == "178" && itemEvent.ColUID == "U_ILeadTime")
                 {
                     var item = form.Items.Item("178");
                     var matrix = item.Specific as Matrix;
-                    var column = matrix.Columns.Item("U_ILeadTime");
-                    // Row indexes in matrix cells start at 1, so Item(1) is the first row.
-                    var cell = column.Cells.Item(1).Specific as EditText;
+                    var columns = matrix.Columns;
+                    var column = columns.Item("U_ILeadTime");
+                    // Row indexes in matrix cells start at 1, as does itemEvent.Row.
+                    var cells = column.Cells;
+                    var cellItem = cells.Item(itemEvent.Row);
+                    var cell = cellItem.Specific as EditText;
                     try
                     {
                         if (!CylaLia.Core.UI.Tools.DateAndTimeConversionsToolClass.ValidateInternalLeadTime(cell.String))
@@ -313,7 +315,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BusinessParnters
                     }
                     finally
                     {
-                        Memory.ReleaseComObject(item, matrix, column, cell);
+                        Memory.ReleaseComObject(item, matrix, columns, column, cells, cellItem, cell);
                     }
                     return;
                 }
@@ -322,8 +324,11 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BusinessParnters
                 {
                     var item = form.Items.Item("178");
                     var matrix = item.Specific as Matrix;
-                    var column = matrix.Columns.Item("U_RLeadTime");
-                    var cell = column.Cells.Item(1).Specific as EditText;
+                    var columns = matrix.Columns;
+                    var column = columns.Item("U_RLeadTime");
+                    var cells = column.Cells;
+                    var cellItem = cells.Item(itemEvent.Row);
+                    var cell = cellItem.Specific as EditText;
                     try
                     {
                         if (!CylaLia.Core.UI.Tools.DateAndTimeConversionsToolClass.ValidateReceiveLeadTime(cell.String))
@@ -338,12 +343,16 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BusinessParnters
                     }
                     finally
                     {
-                        Memory.ReleaseComObject(item, matrix, column, cell);
+                        Memory.ReleaseComObject(item, matrix, columns, column, cells, cellItem, cell);
                     }
                     return;
                 }
             }
             catch { throw; }
+            finally
+            {
+                Memory.ReleaseComObject(form);
+            }
         }
 
         public override bool HandleEvent(ref PItemEvent itemEvent)
