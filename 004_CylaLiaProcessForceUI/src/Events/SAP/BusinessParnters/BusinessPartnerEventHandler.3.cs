@@ -265,9 +265,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BusinessParnters
                 var item = oForm.Items.Item("178");
                 var matrix = item.Specific as Matrix;
                 var matrixColumn = matrix.Columns.Item("U_ILeadTime");
-                // Only row 1 of the column is read, whichever row fired the validate event, so a
-                // lead time entered in any other address row is checked against row 1's value.
-                var cell = matrixColumn.Cells.Item(1).Specific as EditText;
+                // The cell read is the one in the row that fired the validate event.
+                var cell = matrixColumn.Cells.Item(itemEvent.Row).Specific as EditText;
                 try
                 {
                     if (!DateAndTimeConversionsToolClass.ValidateInternalLeadTime(cell.String))
@@ -291,7 +290,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BusinessParnters
                 var item = oForm.Items.Item("178");
                 var matrix = item.Specific as Matrix;
                 var matrixColumn = matrix.Columns.Item("U_RLeadTime");
-                var cell = matrixColumn.Cells.Item(1).Specific as EditText;
+                var cell = matrixColumn.Cells.Item(itemEvent.Row).Specific as EditText;
                 try
                 {
                     if (!DateAndTimeConversionsToolClass.ValidateReceiveLeadTime(cell.String))
@@ -309,6 +308,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BusinessParnters
                     Memory.ReleaseComObject(item, matrix, matrixColumn, cell);
                 }
             }
+
+            Memory.ReleaseComObject(oForm);
         }
 
         [Log]
