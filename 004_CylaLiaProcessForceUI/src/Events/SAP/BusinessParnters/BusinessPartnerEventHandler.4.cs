@@ -273,8 +273,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BusinessParnters
                 SAPbouiCOM.Item item = form.Items.Item("178");
                 SAPbouiCOM.Matrix mtx = item.Specific as SAPbouiCOM.Matrix;
                 SAPbouiCOM.Column column = mtx.Columns.Item("U_ILeadTime");
-                // Only the cell in row 1 is read, whatever row triggered the event.
-                SAPbouiCOM.EditText etControl = column.Cells.Item(1).Specific as SAPbouiCOM.EditText;
+                // Only the cell in the row that triggered the event is read.
+                SAPbouiCOM.EditText etControl = column.Cells.Item(itemEvent.Row).Specific as SAPbouiCOM.EditText;
                 try
                 {
                     if (!Core.UI.Tools.DateAndTimeConversionsToolClass.ValidateInternalLeadTime(etControl.String))
@@ -300,7 +300,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BusinessParnters
                 SAPbouiCOM.Item item = form.Items.Item("178");
                 SAPbouiCOM.Matrix mtx = item.Specific as SAPbouiCOM.Matrix;
                 SAPbouiCOM.Column column = mtx.Columns.Item("U_RLeadTime");
-                SAPbouiCOM.EditText etControl = column.Cells.Item(1).Specific as SAPbouiCOM.EditText;
+                SAPbouiCOM.EditText etControl = column.Cells.Item(itemEvent.Row).Specific as SAPbouiCOM.EditText;
                 try
                 {
                     if (!Core.UI.Tools.DateAndTimeConversionsToolClass.ValidateReceiveLeadTime(etControl.String))
