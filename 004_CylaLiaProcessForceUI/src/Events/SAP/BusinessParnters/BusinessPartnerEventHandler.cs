@@ -48,8 +48,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BusinessParnters
                             // choose-from-list result fills the text box.
                             qcqualitem.Value = dataTable.GetValue("Code", 0).ToString();
                         }
-                        catch
+                        catch (System.Exception ex)
                         {
+                            ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                         }
                         finally
                         {
@@ -176,8 +177,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BusinessParnters
                     // language instead of any text held in the form file.
                     stItem.Caption = CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_BusinessPartners_QCQualificationCode_LabelCaption");
                 }
-                catch
+                catch (System.Exception ex)
                 {
+                    ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                 }
                 finally
                 {
@@ -205,10 +207,11 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BusinessParnters
         public override void OnValidateBefore(string FormUID, ref PItemEvent itemEvent)
         {
             var form = itemEvent.CurrentForm;
+            var items = form.Items;
 
             if (itemEvent.ItemUID == "iLeadTimE")
             {
-                var item = form.Items.Item("iLeadTimE");
+                var item = items.Item("iLeadTimE");
                 var tbx = item.Specific as EditText;
                 try
                 {
@@ -231,7 +234,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BusinessParnters
             }
             else if (itemEvent.ItemUID == "rLeadTimE")
             {
-                var item = form.Items.Item("rLeadTimE");
+                var item = items.Item("rLeadTimE");
                 var tbx = item.Specific as EditText;
                 try
                 {
@@ -254,12 +257,11 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BusinessParnters
             }
             else if (itemEvent.ItemUID == "178" && itemEvent.ColUID == "U_ILeadTime")
             {
-                var item = form.Items.Item("178");
+                var item = items.Item("178");
                 var tbx = item.Specific as Matrix;
                 var col = tbx.Columns.Item("U_ILeadTime");
-                // The value is read from the first row of the column, not from the row being
-                // edited.
-                var text = col.Cells.Item(1).Specific as EditText;
+                // The value is read from the row being edited.
+                var text = col.Cells.Item(itemEvent.Row).Specific as EditText;
                 try
                 {
                     if (!CylaLia.Core.UI.Tools.DateAndTimeConversionsToolClass.ValidateInternalLeadTime(text.String))
@@ -279,10 +281,10 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BusinessParnters
             }
             else if (itemEvent.ItemUID == "178" && itemEvent.ColUID == "U_RLeadTime")
             {
-                var item = form.Items.Item("178");
+                var item = items.Item("178");
                 var tbx = item.Specific as Matrix;
                 var col = tbx.Columns.Item("U_RLeadTime");
-                var text = col.Cells.Item(1).Specific as EditText;
+                var text = col.Cells.Item(itemEvent.Row).Specific as EditText;
                 try
                 {
                     if (!CylaLia.Core.UI.Tools.DateAndTimeConversionsToolClass.ValidateReceiveLeadTime(text.String))
@@ -300,6 +302,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BusinessParnters
                     CylaLia.Core.DI.Tools.Memory.ReleaseComObject(item, tbx, col, text);
                 }
             }
+            CylaLia.Core.DI.Tools.Memory.ReleaseComObject(items, form);
         }
 
         /// <summary>
