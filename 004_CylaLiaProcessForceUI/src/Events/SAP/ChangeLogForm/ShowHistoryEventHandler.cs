@@ -49,10 +49,14 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ChangeLogForm
                 if (selectedRecordOffset > 0 && objectType.StartsWith("DORBEFEN"))
                 {
                     SAPbouiCOM.Cell cell = columns.Item("1").Cells.Item(selectedRecordOffset);
-                    instanceNumber = (cell.Specific as EditText).Value;
+                    EditText editText = cell.Specific as EditText;
+                    instanceNumber = editText.Value;
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(editText, cell);
 
                     SAPbouiCOM.Cell cell2 = columns.Item("2").Cells.Item(selectedRecordOffset);
-                    docEntry = (cell2.Specific as EditText).Value;
+                    EditText editText2 = cell2.Specific as EditText;
+                    docEntry = editText2.Value;
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(editText2, cell2);
 
                     initializers = FormDispatcher.GetFormInitializers(objectType);
                     if (initializers.Count == 1)
@@ -83,7 +87,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ChangeLogForm
             }
             finally
             {
-                // The cells read inside the try are not included in this release.
+                // The cells read inside the try are released there, right after they are read.
                 CylaLia.Core.DI.Tools.Memory.ReleaseComObject(columns, matrix, item, items, businessObject);
             }
         }
