@@ -6,7 +6,7 @@ using CylaLia.ProcessForce.UI.Events.Helpers.ContextMenu;
 namespace CylaLia.ProcessForce.UI.Events.SAP.Delivery
 {
     [EnableEvent("140")]
-    internal class DeliveryContextMenuInitializer : ApplicationRightClickEvent
+    internal partial class DeliveryContextMenuInitializer : ApplicationRightClickEvent
     {
         public DeliveryContextMenuInitializer()
         {
