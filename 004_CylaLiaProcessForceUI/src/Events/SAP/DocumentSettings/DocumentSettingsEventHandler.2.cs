@@ -120,7 +120,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.DocumentSettings
 
         private static void SetVisibilityOfLeadTimeItems(SAPbouiCOM.Items items)
         {
-            var typeCombo = items.Item("6").Specific as SAPbouiCOM.ComboBox;
+            SAPbouiCOM.Item typeItem = items.Item("6");
+            var typeCombo = typeItem.Specific as SAPbouiCOM.ComboBox;
             SAPbouiCOM.Item internalLeadTimeLabel = items.Item("iLeadTimL");
             SAPbouiCOM.Item receiveLeadTimeLabel = items.Item("rLeadTimL");
             SAPbouiCOM.Item internalLeadTimeEdit = items.Item("iLeadTimE");
@@ -153,6 +154,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.DocumentSettings
                 aprRdrMoItem.Visible = isSalesOrder;
                 matPhMoItem.Enabled = isSalesOrder;
                 matPhMoItem.Visible = isSalesOrder;
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(new object[] { matPhMoItem, aprRdrMoItem, valRevRdrItem, receiveLeadTimeEdit, internalLeadTimeEdit, receiveLeadTimeLabel, internalLeadTimeLabel, typeCombo, typeItem });
                 return;
             }
 
@@ -170,6 +172,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.DocumentSettings
             aprRdrMoItem.Visible = false;
             matPhMoItem.Enabled = false;
             matPhMoItem.Visible = false;
+            CylaLia.Core.DI.Tools.Memory.ReleaseComObject(new object[] { matPhMoItem, aprRdrMoItem, valRevRdrItem, receiveLeadTimeEdit, internalLeadTimeEdit, receiveLeadTimeLabel, internalLeadTimeLabel, typeCombo, typeItem });
         }
 
         public override void OnValidateBefore(string FormUID, ref CylaLia.Core.UI.Events.PItemEvent itemEvent)
