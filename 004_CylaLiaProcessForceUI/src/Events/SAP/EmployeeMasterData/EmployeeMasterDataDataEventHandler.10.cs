@@ -41,8 +41,13 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.EmployeeMasterData
             if (businessObjectInfo.ActionSuccess)
             {
 
-                // Runs only when the before-add handler read an ID from the form; otherwise the
-                // calendar cannot be linked and an error is shown instead.
+                // A new record may get its ID only on save, so it is read again here when the
+                // before-add handler found none; otherwise the calendar cannot be linked and an
+                // error is shown instead.
+                if (!(isRetrieved && employeeId > 0))
+                {
+                    this.RetrieveEmployeeId(businessObjectInfo.FormUID);
+                }
                 if (isRetrieved && employeeId > 0)
                 {
                     try
