@@ -36,7 +36,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.EmployeeMasterData
         {
             if (!businessObjectInfo.ActionSuccess)
                 return;
-            // The id is captured in the matching Before handler; without a captured positive id no
+            RetrieveEmployeeId(businessObjectInfo.FormUID);
+            // The id is read again here, once the add has assigned it; without a captured positive id no
             // calendar can be linked, so an error is shown instead.
             if (isRetrieved && employeeId > 0)
             {
