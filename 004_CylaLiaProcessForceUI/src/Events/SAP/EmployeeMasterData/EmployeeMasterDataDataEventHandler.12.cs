@@ -46,6 +46,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.EmployeeMasterData
             {
                 if (businessObjectInfo.ActionSuccess)
                 {
+                    RetrieveEmployeeId(businessObjectInfo.FormUID);
                     // After a successful add the key is expected to be filled in; if it was not
                     // read as a positive number, no calendar is made and an error is shown.
                     if (isRetrieved && employeeId > 0)
