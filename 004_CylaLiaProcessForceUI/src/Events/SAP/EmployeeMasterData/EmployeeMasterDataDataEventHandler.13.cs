@@ -10,6 +10,7 @@ using CylaLia.ProcessForce.API.Documents.Calendars.EmployeeCalendar;
 using SAPbouiCOM;
 using CylaLia.ProcessForce.API.Items.Employee;
 using PostSharp.Patterns.Diagnostics;
+using System.Xml;
 namespace CylaLia.ProcessForce.UI.Events.SAP.EmployeeMasterData
 {
     [EnableEvent("60100")]
@@ -42,9 +43,20 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.EmployeeMasterData
             {
                 if (businessObjectInfo.ActionSuccess)
                 {
-                    // The id is read before the add, when a new record may not have one yet; if it
-                    // is not positive, the else branch only shows the creation error and makes no
-                    // calendar.
+                    // The id is read before the add, when a new record may not have one yet, so it
+                    // is then taken from the key of the added record; if it is still not positive,
+                    // the else branch only shows the creation error and makes no calendar.
+                    if (this.employeeId <= 0 && !string.IsNullOrEmpty(businessObjectInfo.ObjectKey))
+                    {
+                        XmlDocument keyDocument = new XmlDocument();
+                        keyDocument.LoadXml(businessObjectInfo.ObjectKey);
+                        int addedId;
+                        if (int.TryParse(keyDocument.DocumentElement.InnerText, out addedId) && addedId > 0)
+                        {
+                            this.employeeId = addedId;
+                            this.isRetrieved = true;
+                        }
+                    }
                     if (this.isRetrieved && this.employeeId > 0)
                     {
                         try
