@@ -8,6 +8,7 @@ using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.Documents.Calendars.EmployeeCalendar;
 using SAPbouiCOM;
 using System;
+using System.Xml;
 
 namespace CylaLia.ProcessForce.UI.Events.SAP.EmployeeMasterData
 {
@@ -40,7 +41,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.EmployeeMasterData
             {
                 if (businessObjectInfo.ActionSuccess)
                 {
-                    // If the before-handler caught no positive ID, no calendar is made and only a
+                    this.RetrieveEmployeeIdFromKey(businessObjectInfo.ObjectKey);
+                    // If no positive ID is read from the saved record's key, no calendar is made and only a
                     // status bar error shows; the employee stays saved.
                     if (this.isRetrieved && this.employeeId > 0)
                     {
@@ -198,6 +200,22 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.EmployeeMasterData
                 // Any read or conversion failure leaves the ID at -1 with isRetrieved false rather
                 // than stopping the save.
                 this.employeeId = Convert.ToInt32(form.DataSources.DBDataSources.Item("OHEM").GetValue("empID", 0));
+                this.isRetrieved = true;
+            }
+            catch
+            {
+                this.employeeId = -1;
+                this.isRetrieved = false;
+            }
+        }
+
+        private void RetrieveEmployeeIdFromKey(string objectKey)
+        {
+            try
+            {
+                XmlDocument keyXml = new XmlDocument();
+                keyXml.LoadXml(objectKey);
+                this.employeeId = Convert.ToInt32(keyXml.DocumentElement.InnerText.Trim());
                 this.isRetrieved = true;
             }
             catch
