@@ -16,8 +16,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.EmployeeMasterData
     partial class EmployeeMasterDataDataEventHandler : ApplicationDataEvent
     {
         /// <summary>
-        /// Start with no employee captured so the After handlers skip calendar work until a Before
-        /// handler has read a key from the form.
+        /// Start with no employee captured so the After handlers skip calendar work until a key
+        /// has been read for the current event.
         /// </summary>
         public EmployeeMasterDataDataEventHandler() : base()
         {
@@ -46,9 +46,10 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.EmployeeMasterData
             {
                 if (businessObjectInfo.ActionSuccess)
                 {
-                    // Depends on OnFormDataAddBefore having stored the key; a key of zero or
-                    // below, or none read at all, reports a creation error and no calendar is
-                    // made.
+                    // The key of the new record is read from the event's object key; a key of
+                    // zero or below, or none read at all, reports a creation error and no
+                    // calendar is made.
+                    RetrieveAddedEmployeeId(businessObjectInfo.ObjectKey);
                     if (isRetrieved && employeeId > 0)
                     {
                         try
@@ -207,6 +208,22 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.EmployeeMasterData
                 // Reading the key fails when empID is blank or not numeric, as on a record not yet
                 // saved; the catch then leaves isRetrieved false instead of breaking the save.
                 employeeId = System.Convert.ToInt32(form.DataSources.DBDataSources.Item("OHEM").GetValue("empID", 0));
+                isRetrieved = true;
+            }
+            catch
+            {
+                employeeId = -1;
+                isRetrieved = false;
+            }
+        }
+
+        private void RetrieveAddedEmployeeId(string objectKey)
+        {
+            try
+            {
+                System.Xml.XmlDocument keyDocument = new System.Xml.XmlDocument();
+                keyDocument.LoadXml(objectKey);
+                employeeId = System.Convert.ToInt32(keyDocument.DocumentElement.InnerText.Trim());
                 isRetrieved = true;
             }
             catch
