@@ -45,8 +45,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.EmployeeMasterData
       {
         if (businessObjectInfo.ActionSuccess)
         {
-          // The calendar is created only when the id was read before the add and is positive;
-          // otherwise the user sees the creation error instead.
+          // The id is read again now that the add has assigned it; the calendar is created only
+          // when that id is positive, otherwise the user sees the creation error instead.
+          this.RetrieveEmployeeId(businessObjectInfo.FormUID);
           if (this.isRetrieved && this.employeeId > 0)
           {
             try
