@@ -53,8 +53,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.EmployeeMasterData
 			{
 				if (businessObjectInfo.ActionSuccess)
 				{
-					// employeeId and isRetrieved are set in the matching Before handler, so the
-					// calendar is only created when that handler read a positive empID.
+					// The empID is assigned by the add, so it is read again here; the calendar is
+					// only created when a positive empID was read.
+					RetrieveEmployeeId(businessObjectInfo.FormUID);
 					if (isRetrieved && employeeId > 0)
 					{
 						try
