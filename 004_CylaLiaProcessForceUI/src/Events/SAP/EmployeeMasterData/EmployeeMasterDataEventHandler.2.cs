@@ -60,7 +60,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.EmployeeMasterData
             (editTextItem.Specific as SAPbouiCOM.EditText).DataBind.SetBound(true, "OHEM", "U_PDC_SETTINGS");
 
             SAPbouiCOM.Item staticItemPDCSet = oItems.Add("pdcSetLbl", BoFormItemTypes.it_STATIC);
-            staticItemPDCSet.Top = firstnameItem.Top + staticItemPDCSet.Height + 1;
+            staticItemPDCSet.Top = firstnameItem.Top + firstnameItem.Height + 1;
             staticItemPDCSet.Left = idItem.Left;
             staticItemPDCSet.Width = idItem.Width;
             staticItemPDCSet.Height = idItem.Height;
@@ -303,8 +303,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.EmployeeMasterData
                                     (oForm.Items.Item("pdcSetEdt").Specific as SAPbouiCOM.EditText).Value = code;
 
                                 }
-                                catch (Exception)
+                                catch (Exception ex)
                                 {
+                                    ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                                 }
                                 finally
                                 {
@@ -319,8 +320,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.EmployeeMasterData
                                     (oForm.Items.Item("LabCodTxbB").Specific as SAPbouiCOM.EditText).Value = code;
 
                                 }
-                                catch (Exception)
+                                catch (Exception ex)
                                 {
+                                    ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                                 }
                                 finally
                                 {
