@@ -184,8 +184,13 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
                             }
                             catch (Exception)
                             {
-                                // The recordsets are released only when an exception occurs. The
-                                // exception is then swallowed and the click continues as normal.
+                                // Cancels the click so balancing stays off, then passes the error on.
+                                SetBubbleEvent(false);
+                                throw;
+                            }
+                            finally
+                            {
+                                // The recordsets are released on every path.
                                 Memory.ReleaseComObject(resourcesWithRunTimeZeroAtIndefinitePeriod);
                                 Memory.ReleaseComObject(resourcesWithRunTimeZeroAtDefinitePeriod);
                             }
