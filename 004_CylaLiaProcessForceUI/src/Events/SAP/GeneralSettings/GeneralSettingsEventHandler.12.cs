@@ -113,6 +113,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
                 Memory.ReleaseComObject(MrpDImTbx);
                 Memory.ReleaseComObject(MrpDImLnk);
                 Memory.ReleaseComObject(MrpDImLbl);
+                Memory.ReleaseComObject(items);
             }
         }
 
