@@ -468,11 +468,13 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
                 ProcessForceRect.Height = bottom;
                 ProcessForceRect.Width = right;
                 ProcessForceRect.Top = top;
+                Tools.Memory.ReleaseComObject(ProcessForceRect);
 
                 Item ProcessForceInt = items.Item("PFcIntRct");
                 ProcessForceInt.Height = pfUrlBottom;
                 ProcessForceInt.Width = pfUrlRight;
                 ProcessForceInt.Top = pfUrlTop;
+                Tools.Memory.ReleaseComObject(ProcessForceInt);
 
                 foreach (String item in top_tab1)
                 {
@@ -724,6 +726,15 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
                 // The exception is rethrown with the same message and the cause kept as the inner
                 // exception.
                 throw new Exception(ex.Message, ex);
+            }
+            finally
+            {
+                Tools.Memory.ReleaseComObject(ProcessForceSettings);
+                Tools.Memory.ReleaseComObject(ProcessForceInterface);
+                Tools.Memory.ReleaseComObject(DescriptionLabel);
+                Tools.Memory.ReleaseComObject(ConfigNameLabel);
+                Tools.Memory.ReleaseComObject(Name);
+                Tools.Memory.ReleaseComObject(items);
             }
         }
     }
