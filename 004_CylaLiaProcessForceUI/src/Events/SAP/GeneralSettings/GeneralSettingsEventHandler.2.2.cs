@@ -30,7 +30,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
         /// <summary>
         /// enabled ends up true only when the query returns a row whose first field is 0 or less.
         /// When there are no rows, or the value is positive, it stays false. In every case where a
-        /// row exists, the checkbox is made non-editable in all form modes (-1).
+        /// row exists, the checkbox is made editable in all form modes (-1) only when enabled is true.
         /// </summary>
         private void SetPostResourceConfirmationCheckBox(SAPbouiCOM.Form form, out bool enabled)
         {
@@ -56,7 +56,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
                     }
                     else
                     {
-                        postResourceConfirmation.SetAutoManagedAttribute(SAPbouiCOM.BoAutoManagedAttr.ama_Editable, -1, SAPbouiCOM.BoModeVisualBehavior.mvb_False);
+                        postResourceConfirmation.SetAutoManagedAttribute(SAPbouiCOM.BoAutoManagedAttr.ama_Editable, -1, SAPbouiCOM.BoModeVisualBehavior.mvb_True);
                         enabled = true;
                     }
                 }
@@ -500,6 +500,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
                     innerFrame.Height = innerHeight;
                     innerFrame.Width = innerWidth;
                     innerFrame.Top = innerTop;
+                    Memory.ReleaseComObject(frame);
+                    Memory.ReleaseComObject(innerFrame);
                     foreach (string itemId in tabIds)
                     {
                         items.Item(itemId).Top = tabTop;
@@ -728,6 +730,15 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
                     // The original exception is kept as the inner exception, so its stack trace
                     // survives the rethrow.
                     throw new Exception(ex.Message, ex);
+                }
+                finally
+                {
+                    Memory.ReleaseComObject(tabRefernece);
+                    Memory.ReleaseComObject(tabRefernece2);
+                    Memory.ReleaseComObject(tabRefernece3);
+                    Memory.ReleaseComObject(itemSeparator);
+                    Memory.ReleaseComObject(referenceField);
+                    Memory.ReleaseComObject(items);
                 }
             }
         }
