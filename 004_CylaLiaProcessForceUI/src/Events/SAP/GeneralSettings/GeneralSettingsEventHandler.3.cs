@@ -226,9 +226,13 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
                     switch (formValue)
                     {
                         // For "PL" and "PN" the label and the multiselect become editable again.
-                        // The price list combo itself is not touched in this branch.
+                        // The price list combo is made editable again as well.
                         case "PL":
                         case "PN":
+                            priceListItem.SetAutoManagedAttribute(
+                            BoAutoManagedAttr.ama_Editable,
+                            -1,
+                            BoModeVisualBehavior.mvb_True);
                             priceListLabel.SetAutoManagedAttribute(
                             BoAutoManagedAttr.ama_Editable,
                             -1,
@@ -266,10 +270,11 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
                 finally
                 {
                     form.Freeze(false);
-                    // Released one by one in finally after the form is unfrozen. priceListLabel
-                    // and cMultiselect are not part of this list.
+                    // Released one by one in finally after the form is unfrozen.
                     Memory.ReleaseComObject(priceList);
                     Memory.ReleaseComObject(priceListItem);
+                    Memory.ReleaseComObject(priceListLabel);
+                    Memory.ReleaseComObject(cMultiselect);
                     Memory.ReleaseComObject(items);
                     Memory.ReleaseComObject(statusTypeDS);
                     Memory.ReleaseComObject(userDS);
