@@ -233,7 +233,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
                 // Item "45" is selected after setup so the form opens on that tab.
                 var captionItem = formItemsCollection.Item("45");
                 var captionSpecific = captionItem.Specific as Folder;
-                var tabPFrPmSpecific = CreateItem(formItemsCollection, BoFormItemTypes.it_FOLDER, "PFrPmTab", 10 + 10 * pmfWidth, 30, pmfHeight, pmfWidth, 100001, 1000013, true, true).Specific as Folder;
+                var tabPFrPmItem = CreateItem(formItemsCollection, BoFormItemTypes.it_FOLDER, "PFrPmTab", 10 + 10 * pmfWidth, 30, pmfHeight, pmfWidth, 100001, 1000013, true, true);
+                var tabPFrPmSpecific = tabPFrPmItem.Specific as Folder;
                 var tabPFrPmDataBind = tabPFrPmSpecific.DataBind;
                 var tabShRepItem = CreateItem(formItemsCollection, BoFormItemTypes.it_FOLDER, "ShRepTab", 10 + 11 * pmfWidth, 30, pmfHeight, pmfWidth, 100001, 1000013, true, true);
                 var tabShRepSpecific = tabShRepItem.Specific as Folder;
@@ -298,6 +299,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
                     ReleaseComObject(tabAEItem);
                     ReleaseComObject(tabPFrPmDataBind);
                     ReleaseComObject(tabPFrPmSpecific);
+                    ReleaseComObject(tabPFrPmItem);
                     ReleaseComObject(tabScDataBind);
                     ReleaseComObject(tabScSpecific);
                     ReleaseComObject(tabScItem);
