@@ -388,6 +388,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
                 Memory.ReleaseComObject(ValidValues_refresh_rec);
                 Memory.ReleaseComObject(specific_refresh_rec);
                 Memory.ReleaseComObject(refresh_rec);
+                Memory.ReleaseComObject(items);
             }
         }
 
