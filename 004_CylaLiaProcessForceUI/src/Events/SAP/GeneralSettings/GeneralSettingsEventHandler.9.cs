@@ -27,10 +27,20 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
             // The company connection comes from the shared ConnectionHolder, so this only works
             // once the DI API session is connected.
             var oHeaderService = CylaLia.Core.Connection.ConnectionHolder.Company.GetCompanyService().GetGeneralService("DORBEFEN_Config");
-            GeneralDataParams generalDataParams = oHeaderService.GetDataInterface(SAPbobsCOM.GeneralServiceDataInterfaces.gsGeneralDataParams) as GeneralDataParams;
-            generalDataParams.SetProperty("Code", "1");
+            GeneralDataParams generalDataParams = null;
+            try
+            {
+                generalDataParams = oHeaderService.GetDataInterface(SAPbobsCOM.GeneralServiceDataInterfaces.gsGeneralDataParams) as GeneralDataParams;
+                generalDataParams.SetProperty("Code", "1");
 
-            return oHeaderService.GetByParams(generalDataParams);
+                return oHeaderService.GetByParams(generalDataParams);
+            }
+            finally
+            {
+                if (generalDataParams != null)
+                    Memory.ReleaseComObject(generalDataParams);
+                Memory.ReleaseComObject(oHeaderService);
+            }
         }
 
         /// <summary>
@@ -63,9 +73,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
                     }
                     else
                     {
-                        // This branch makes the checkbox non-editable in every mode as well. Only
-                        // the reported enabled value differs from the branch above.
-                        checkboxItem.SetAutoManagedAttribute(BoAutoManagedAttr.ama_Editable, -1, BoModeVisualBehavior.mvb_False);
+                        // This branch makes the checkbox editable in every mode and reports
+                        // enabled = true.
+                        checkboxItem.SetAutoManagedAttribute(BoAutoManagedAttr.ama_Editable, -1, BoModeVisualBehavior.mvb_True);
                         enabled = true;
                     }
                 }
@@ -546,6 +556,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
                 grd.Height = gridHeight;
                 grd.Width = gridWidth;
                 grd.Top = gridBottom;
+                Memory.ReleaseComObject(grd);
 
                 // The inner rectangle is aligned with panelTop so the row controls appear inside
                 // it.
@@ -553,6 +564,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
                 pnl.Height = panelHeight;
                 pnl.Width = panelWidth;
                 pnl.Top = panelTop;
+                Memory.ReleaseComObject(pnl);
 
                 foreach (var item in headerItems)
                 {
@@ -757,6 +769,13 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
                 // A new exception is raised with the same message and the original kept as
                 // InnerException. Callers see one exception type whichever item failed.
                 throw new Exception(e.Message, e);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(lblBasisOfAccGroups);
+                Memory.ReleaseComObject(grid);
+                Memory.ReleaseComObject(panel);
+                Memory.ReleaseComObject(items);
             }
         }
     }
