@@ -91,8 +91,18 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GoodsReceipt
 
             thisForm.DataSources.DBDataSources.Item("OIGN");
 
-            // int.Parse throws when the document entry is empty or not numeric.
-            int docEntry = int.Parse(dbGoodsReceiptPoRow.GetValue("DocEntry", 0).ToString());
+            // int.Parse throws when the document entry is empty or not numeric; the error is then
+            // shown and the menu action stops.
+            int docEntry;
+            try
+            {
+                docEntry = int.Parse(dbGoodsReceiptPoRow.GetValue("DocEntry", 0).ToString());
+            }
+            catch (FormatException ex)
+            {
+                CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
+                return;
+            }
 
             string formUid = thisForm.UniqueID;
 
