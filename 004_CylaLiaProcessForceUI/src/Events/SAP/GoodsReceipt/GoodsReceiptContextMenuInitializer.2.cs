@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GoodsReceipt
     /// Adds the quality control test entries to the goods receipt (form "721") context menu.
     /// </summary>
     [EnableEvent("721")]
-    internal class GoodsReceiptContextMenuInitializer : ApplicationRightClickEvent
+    internal partial class GoodsReceiptContextMenuInitializer : ApplicationRightClickEvent
     {
         public GoodsReceiptContextMenuInitializer()
         {
