@@ -145,13 +145,12 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GoodsReceipt {
               Memory.ReleaseComObject(dbs);
               Memory.ReleaseComObject(ds);
             }
+            // Runs before form is passed to ReleaseComObject in the finally block below.
+            _contextMenuManager.FinalInitializeMenu(form);
           }
           finally {
             Memory.ReleaseComObject(form);
           }
-
-          // Runs after form has been passed to ReleaseComObject in the finally block above.
-          _contextMenuManager.FinalInitializeMenu(form);
       }
     }
 
@@ -191,8 +190,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GoodsReceipt {
     /// leaves both lists unset.
     /// </summary>
     private object GetBatchSerialData(String itemCode, String mngType, int docEntry) {
+      CTRecordset rs = null;
       try {
-        CTRecordset rs;
         if (mngType == "B") {
           rs = new ItemDetailsBaseQuerties().GetBatchDataGoodsReceipt("", itemCode, docEntry);
         }
@@ -231,6 +230,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GoodsReceipt {
         // Wraps the error with the same message; the caller in OnRightClickBefore shows it to the
         // user.
         throw new Exception(e.Message, e);
+      }
+      finally {
+        if (rs != null) rs.Dispose();
       }
     }
 
