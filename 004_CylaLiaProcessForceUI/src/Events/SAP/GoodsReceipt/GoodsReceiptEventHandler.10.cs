@@ -71,8 +71,10 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GoodsReceipt
                             QualityControlTestTools.OpenQCTestOrPool(evargs);
                         }
                     }
-                    catch
-                    { }
+                    catch (Exception ex)
+                    {
+                        ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    }
                 }
             }
         }
