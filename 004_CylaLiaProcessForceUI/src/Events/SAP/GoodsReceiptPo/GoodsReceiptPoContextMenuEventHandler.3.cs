@@ -50,8 +50,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GoodsReceiptPo
 
         /// <summary>
         /// Stores the line's QC context under the form's UniqueID, then opens a selector listing
-        /// existing tests for the line's item on this receipt. Any exception is swallowed, so a
-        /// failure simply shows nothing.
+        /// existing tests for the line's item on this receipt. Any exception is logged and shown
+        /// to the user.
         /// </summary>
         private void OpenExistingQCT(ref PMenuEvent menuEvent, bool bubbleEvent)
         {
@@ -154,8 +154,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GoodsReceiptPo
                 DataSelectorForm.AutoCallWhenOneResult = false;
                 DataSelectorForm.OpenForm($"{ formUid }", menuEvent.CurrentForm.TypeEx, "DORBEFEN_OpenQCT", true, "", 0);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
             }
 
         }
@@ -299,7 +300,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GoodsReceiptPo
             }
             catch (Exception ex)
             {
-                // Unlike opening existing tests, errors here are logged and shown to the user.
+                // As when opening existing tests, errors here are logged and shown to the user.
                 ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
             }
 
