@@ -187,7 +187,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GoodsReceiptPo
 
                     UpdateDraftLines(draftDoc, docEntrys);
 
-                    draftDoc.Update();
+                    if (draftDoc.Update() != 0)
+                        throw new Exception(ConnectionHolder.Company.GetLastErrorDescription());
                     // Putting the form in OK mode before Close keeps the client from asking to
                     // save changes.
                     ConnectionHolder.Application.Forms.Item(FormUID).Mode = BoFormMode.fm_OK_MODE;
