@@ -177,15 +177,23 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GoodsReceiptPo
                 if (draftDocEntry > 0)
                 {
                     Documents doc = (Documents)ConnectionHolder.Company.GetBusinessObject(BoObjectTypes.oDrafts);
-                    doc.GetByKey(draftDocEntry);
-                    UpdateDraftLines(doc, docEntrys);
-                    doc.Update();
-                    // The form is put in OK mode before closing so it closes without a prompt
-                    // about unsaved changes. The saved draft is then reopened in its own form.
-                    ConnectionHolder.Application.Forms.Item(FormUID).Mode = BoFormMode.fm_OK_MODE;
-                    ConnectionHolder.Application.Forms.Item(FormUID).Close();
-                    ConnectionHolder.Application.OpenForm(BoFormObjectEnum.fo_Drafts, "", draftDocEntry.ToString());
-                    doc.Remove();
+                    try
+                    {
+                        doc.GetByKey(draftDocEntry);
+                        UpdateDraftLines(doc, docEntrys);
+                        if (doc.Update() != 0)
+                            throw new Exception(ConnectionHolder.Company.GetLastErrorDescription());
+                        // The form is put in OK mode before closing so it closes without a prompt
+                        // about unsaved changes. The saved draft is then reopened in its own form.
+                        ConnectionHolder.Application.Forms.Item(FormUID).Mode = BoFormMode.fm_OK_MODE;
+                        ConnectionHolder.Application.Forms.Item(FormUID).Close();
+                        ConnectionHolder.Application.OpenForm(BoFormObjectEnum.fo_Drafts, "", draftDocEntry.ToString());
+                        doc.Remove();
+                    }
+                    finally
+                    {
+                        Memory.ReleaseComObject(doc);
+                    }
                 }
 
             }
