@@ -42,6 +42,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.InventoryCounting
             }
             catch (Exception ex)
             {
+                System.Diagnostics.Trace.TraceError(ex.ToString());
             }
         }
 
