@@ -44,9 +44,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.InventoryDocument
                 oCreationPackage.UniqueID = InventoryDocumentContextMenuInitializer.InventoryGenEntryAdjustment;
                 oCreationPackage.String = Translation.GetTranslatedMessage("DORBEFEN_INVDOC_CONTEXT_MENU_RFP_ITEM");
                 oCreationPackage.Enabled = true;
-                // Count is read after each AddEx, so the second entry's "Count + 2" lands one slot
-                // further than the first's "Count + 1". For example, 5 existing entries put the
-                // first at 6 and the second at 8.
+                // Count is read after each AddEx, so each entry's "Count + 1" is the next free
+                // slot. For example, 5 existing entries put the first at 6 and the second at 7.
                 oCreationPackage.Position = oMenuItem.SubMenus.Count + 1;
                 oMenus.AddEx(oCreationPackage);
 
@@ -56,7 +55,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.InventoryDocument
                 oCreationPackage.UniqueID = InventoryDocumentContextMenuInitializer.InventoryGexExitAdjustment;
                 oCreationPackage.String = Translation.GetTranslatedMessage("DORBEFEN_INVDOC_CONTEXT_MENU_IIFP_ITEM");
                 oCreationPackage.Enabled = true;
-                oCreationPackage.Position = oMenuItem.SubMenus.Count + 2;
+                oCreationPackage.Position = oMenuItem.SubMenus.Count + 1;
                 oMenus.AddEx(oCreationPackage);
             }
             catch (Exception exception)
@@ -73,14 +72,17 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.InventoryDocument
 
             MenuItem oMenuItem = GetApplication().Menus.Item("1280");
             IEnumerator enumerator = oMenuItem.SubMenus.GetEnumerator();
+            List<string> toRemove = new List<string>();
             while (enumerator.MoveNext())
             {
                 MenuItem tmpMenuItem = (MenuItem) enumerator.Current;
                 if (tmpMenuItem.UID.Equals(InventoryDocumentContextMenuInitializer.InventoryGenEntryAdjustment))
-                    oMenuItem.SubMenus.RemoveEx(InventoryDocumentContextMenuInitializer.InventoryGenEntryAdjustment);
+                    toRemove.Add(InventoryDocumentContextMenuInitializer.InventoryGenEntryAdjustment);
                 if (tmpMenuItem.UID.Equals(InventoryDocumentContextMenuInitializer.InventoryGexExitAdjustment))
-                    oMenuItem.SubMenus.RemoveEx(InventoryDocumentContextMenuInitializer.InventoryGexExitAdjustment);
+                    toRemove.Add(InventoryDocumentContextMenuInitializer.InventoryGexExitAdjustment);
             }
+            foreach (string uid in toRemove)
+                oMenuItem.SubMenus.RemoveEx(uid);
             
 
         }
