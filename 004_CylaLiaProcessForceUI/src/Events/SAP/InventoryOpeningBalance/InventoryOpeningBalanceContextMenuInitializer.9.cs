@@ -42,6 +42,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.InventoryOpeningBalance
             }
             catch (Exception ex)
             {
+                throw;
             }
         }
 
