@@ -42,6 +42,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.InventoryPosting
             }
             catch (Exception ex)
             {
+                System.Diagnostics.Trace.TraceError("Inventory posting context menu initialization failed: " + ex);
             }
         }
 
