@@ -81,6 +81,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.InventoryRevaluation
             }
             catch (Exception ex)
             {
+                SetBubbleEvent(false);
+                ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
             }
         }
 
