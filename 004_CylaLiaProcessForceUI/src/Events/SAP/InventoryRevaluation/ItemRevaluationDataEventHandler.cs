@@ -44,6 +44,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.InventoryRevaluation
 
         public override void OnFormDataAddAfter(ref PBusinessObjectInfo businessObjectInfo)
         {
+            MaterialRevaluation materialRevaluation = null;
             try
             {
 
@@ -52,7 +53,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.InventoryRevaluation
                 if (status && ItemRevaluationDataExtractor.RevaluationData.ContainsKey(businessObjectInfo.FormUID))
                 {
                     string objectKey = businessObjectInfo.ObjectKey;
-                    MaterialRevaluation materialRevaluation = (MaterialRevaluation)ConnectionHolder.GetCompany().GetBusinessObject(BoObjectTypes.oMaterialRevaluation);
+                    materialRevaluation = (MaterialRevaluation)ConnectionHolder.GetCompany().GetBusinessObject(BoObjectTypes.oMaterialRevaluation);
 
                     // The document is loaded again through the DI API so its user field can be
                     // read; the UI event supplies only the key.
@@ -79,6 +80,10 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.InventoryRevaluation
                 // Resetting status means a later After event cannot reuse an earlier Before
                 // result.
                 status = false;
+                if (materialRevaluation != null)
+                {
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(materialRevaluation);
+                }
             }
         }
 
@@ -102,12 +107,13 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.InventoryRevaluation
 
         public override void OnFormDataUpdateAfter(ref PBusinessObjectInfo businessObjectInfo)
         {
+            MaterialRevaluation materialRevaluation = null;
             try
             {
                 if (status && ItemRevaluationDataExtractor.RevaluationData.ContainsKey(businessObjectInfo.FormUID))
                 {
                     string objectKey = businessObjectInfo.ObjectKey;
-                    MaterialRevaluation materialRevaluation = (MaterialRevaluation)ConnectionHolder.GetCompany().GetBusinessObject(BoObjectTypes.oMaterialRevaluation);
+                    materialRevaluation = (MaterialRevaluation)ConnectionHolder.GetCompany().GetBusinessObject(BoObjectTypes.oMaterialRevaluation);
 
                     materialRevaluation.GetByKey(GetInventoryRevaluationDocEntry(objectKey));
 
@@ -127,6 +133,10 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.InventoryRevaluation
             finally
             {
                 status = false;
+                if (materialRevaluation != null)
+                {
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(materialRevaluation);
+                }
             }
         }
 
