@@ -118,9 +118,15 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.InventoryStatus
                                     // click, then the original visibility is restored.
                                     cust.Visible = false;
                                     wlItem.Visible = true;
-                                    (wlItem.Specific as Matrix).Columns.Item("10000001").Cells.Item(itemEvent.Row).Click(BoCellClickType.ct_Linked, 0);
-                                    wlItem.Visible = false;
-                                    cust.Visible = true;
+                                    try
+                                    {
+                                        (wlItem.Specific as Matrix).Columns.Item("10000001").Cells.Item(itemEvent.Row).Click(BoCellClickType.ct_Linked, 0);
+                                    }
+                                    finally
+                                    {
+                                        wlItem.Visible = false;
+                                        cust.Visible = true;
+                                    }
                                 }
                                 else
                                 {
@@ -225,10 +231,25 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.InventoryStatus
                     else if (atp == null || atp == false)
                     {
                         var form = itemEvent.CurrentForm;
-                        var code = (form.Items.Item("5").Specific as EditText).Value;
-                        // The revision here is stored under this form's own UniqueID, not under
-                        // "139".
-                        dynamic rev = FormDataHolder.GetResource(form.UniqueID, "revision");
+                        var items = form.Items;
+                        var item5 = items.Item("5");
+                        var edit = item5.Specific as EditText;
+                        string code;
+                        dynamic rev;
+                        try
+                        {
+                            code = edit.Value;
+                            // The revision here is stored under this form's own UniqueID, not under
+                            // "139".
+                            rev = FormDataHolder.GetResource(form.UniqueID, "revision");
+                        }
+                        finally
+                        {
+                            Memory.ReleaseComObject(edit);
+                            Memory.ReleaseComObject(item5);
+                            Memory.ReleaseComObject(items);
+                            Memory.ReleaseComObject(form);
+                        }
                         if ((Technology.BillOfMaterialExists("", code, rev)))
                         {
                             FormOpener.OpenBillOfMaterials(code, rev);
