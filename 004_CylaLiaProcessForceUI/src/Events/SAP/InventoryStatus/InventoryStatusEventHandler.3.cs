@@ -121,9 +121,15 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.InventoryStatus
                                     var matrixItem = myItems.Item("CustomMtx");
                                     matrixItem.Visible = false;
                                     links.Visible = true;
-                                    ((links.Specific as Matrix).Columns.Item("10000001").Cells.Item(itemEvent.Row) as SAPbouiCOM.Cell).Click(SAPbouiCOM.BoCellClickType.ct_Linked);
-                                    links.Visible = false;
-                                    matrixItem.Visible = true;
+                                    try
+                                    {
+                                        ((links.Specific as Matrix).Columns.Item("10000001").Cells.Item(itemEvent.Row) as SAPbouiCOM.Cell).Click(SAPbouiCOM.BoCellClickType.ct_Linked);
+                                    }
+                                    finally
+                                    {
+                                        links.Visible = false;
+                                        matrixItem.Visible = true;
+                                    }
                                 }
                                 else
                                 {
@@ -137,8 +143,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.InventoryStatus
                                 }
 
                             }
-                            catch
+                            catch (Exception ex)
                             {
+                                ConnectionHolder.Application.StatusBar.SetText(ex.Message, SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
                             }
                         }
                         finally
@@ -179,8 +186,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.InventoryStatus
                                 }
 
                             }
-                            catch
+                            catch (Exception ex)
                             {
+                                ConnectionHolder.Application.StatusBar.SetText(ex.Message, SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
                             }
                         }
                         finally
@@ -242,25 +250,36 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.InventoryStatus
                     else if (atpObject == null || atpObject == false)
                     {
                         var form = itemEvent.CurrentForm;
-                        string itemCode = (form.Items.Item("5").Specific as SAPbouiCOM.EditText).Value;
-                        // The revision is keyed by this form's UniqueID, not by the type "139", so
-                        // it belongs to this specific instance.
-                        var bomRevision = FormDataHolder.GetResource(form.UniqueID, "revision");
-
-                        if (Technology.BillOfMaterialExists("", itemCode, bomRevision))
+                        var formItems = form.Items;
+                        var codeItem = formItems.Item("5");
+                        try
                         {
-                            string bomCode;
-                            if (string.IsNullOrEmpty(bomRevision))
-                            {
-                                bomCode = Technology.GetBomCode("", itemCode, ItemDetails.GetDefaultRevision("", itemCode).Code);
-                            }
-                            else
-                            {
-                                bomCode = Technology.GetBomCode("", itemCode, bomRevision);
-                            }
-                            FormOpener.OpenMasterDataForm("DORBEFEN_2", bomCode, ObjectTypes.ItemCode, false);
+                            string itemCode = (codeItem.Specific as SAPbouiCOM.EditText).Value;
+                            // The revision is keyed by this form's UniqueID, not by the type "139", so
+                            // it belongs to this specific instance.
+                            var bomRevision = FormDataHolder.GetResource(form.UniqueID, "revision");
 
-                            SetBubbleEvent(false);
+                            if (Technology.BillOfMaterialExists("", itemCode, bomRevision))
+                            {
+                                string bomCode;
+                                if (string.IsNullOrEmpty(bomRevision))
+                                {
+                                    bomCode = Technology.GetBomCode("", itemCode, ItemDetails.GetDefaultRevision("", itemCode).Code);
+                                }
+                                else
+                                {
+                                    bomCode = Technology.GetBomCode("", itemCode, bomRevision);
+                                }
+                                FormOpener.OpenMasterDataForm("DORBEFEN_2", bomCode, ObjectTypes.ItemCode, false);
+
+                                SetBubbleEvent(false);
+                            }
+                        }
+                        finally
+                        {
+                            Memory.ReleaseComObject(codeItem);
+                            Memory.ReleaseComObject(formItems);
+                            Memory.ReleaseComObject(form);
                         }
                     }
                     else if (atpObject == true)
