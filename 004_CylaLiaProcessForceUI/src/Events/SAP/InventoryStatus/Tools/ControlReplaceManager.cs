@@ -64,10 +64,23 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.InventoryStatus.Tools
                 form.Freeze(true);
                 Dictionary<int, Dictionary<string, string>> xmlData = XmlMatrixTools.GetMatrixRows(grid1);
 
-                // If the stock grid has no rows, nothing is built and the stock grid stays
-                // visible.
+                // If the stock grid has no rows, nothing is built; the stock grid is shown and a
+                // custom matrix from an earlier load is hidden.
                 if (xmlData.Count == 0)
                 {
+                    if (IsMatrixAlreadyCreated(formId))
+                    {
+                        Item customItem = items.Item("CustomMtx");
+                        try
+                        {
+                            grid.Visible = true;
+                            customItem.Visible = false;
+                        }
+                        finally
+                        {
+                            Memory.ReleaseComObject(customItem);
+                        }
+                    }
                     return;
                 }
 
@@ -87,6 +100,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.InventoryStatus.Tools
 
                 // The custom matrix copies the stock grid's bounds so it sits exactly over the
                 // hidden grid.
+                matrixItem.Visible = true;
                 matrixItem.Left = grid.Left;
                 matrixItem.Top = grid.Top;
                 matrixItem.Width = grid.Width;
