@@ -334,11 +334,11 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.IssueBatchSelector
             }
 
             cell = (mtx.GetCellSpecific(columnrepresentation["ExpDate"], rowNr + 1) as EditText).Value;
-            // An empty expiry date becomes DateTime.MinValue, which is always at or before the
-            // company date, so a batch with no expiry is shown red.
+            // An empty expiry date becomes DateTime.MaxValue, which is never at or before the
+            // company date, so a batch with no expiry is not shown red.
             var DateExp = (!string.IsNullOrEmpty(cell))
                 ? DateTime.ParseExact(cell, "yyyyMMdd", CultureInfo.InvariantCulture)
-                : DateTime.MinValue;
+                : DateTime.MaxValue;
 
 
             // Expired batches, including those expiring on the company date itself, are red.
