@@ -127,9 +127,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.IssueSerialSelector
                     if (rc.RecordCount > 0)
                     {
                         rc.MoveFirst();
-                        // The key is WhsCode as the database returns it, so a code differing only
-                        // in case from the cell value will miss the cache and be queried again.
-                        whsCodeAutoAllocValues.Add(rc.Fields.Item("WhsCode").Value, rc.Fields.Item("AutoIssMtd").Value);
+                        // The key is the warehouse code as read from the cell, so later rows with
+                        // the same cell text reuse the cached value.
+                        whsCodeAutoAllocValues.Add(whsCode, rc.Fields.Item("AutoIssMtd").Value);
                     }
                 }
             }
