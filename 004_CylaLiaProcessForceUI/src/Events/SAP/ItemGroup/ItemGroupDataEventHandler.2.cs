@@ -133,8 +133,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemGroup
 
             try
             {
-                var inheritGroupSettingsAsString = activeDbDataSource.GetValue("U_InhCstTpFromGenSet", 0).ToString();
-                var defaultCostTypeAsString = activeDbDataSource.GetValue("U_DfltCostType", 0).ToString();
+                var inheritGroupSettingsAsString = activeDbDataSource.GetValue("U_InhCstTpFromGenSet", 0).ToString().Trim();
+                var defaultCostTypeAsString = activeDbDataSource.GetValue("U_DfltCostType", 0).ToString().Trim();
 
                 // "Y" means the cost type comes from general settings, so the combo is locked.
                 costTypeItem.Enabled = (inheritGroupSettingsAsString != "Y");
