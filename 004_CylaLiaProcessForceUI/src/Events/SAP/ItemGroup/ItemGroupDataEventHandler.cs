@@ -126,11 +126,11 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemGroup
 
             try
             {
-                // GetValue is not trimmed here, unlike the validators, so padded values would not
+                // GetValue is trimmed here, as in the validators, so padded values still
                 // equal "Y", "PL" or "GL".
-                string inheritsValues = oitb_DataSource.GetValue("U_InhCstTpFromGenSet", 0).ToString();
-                string dfltCostType = oitb_DataSource.GetValue("U_DfltCostType", 0).ToString();
-                string DfltPrMod = oitb_DataSource.GetValue("U_DfltPrMod", 0).ToString();
+                string inheritsValues = oitb_DataSource.GetValue("U_InhCstTpFromGenSet", 0).ToString().Trim();
+                string dfltCostType = oitb_DataSource.GetValue("U_DfltCostType", 0).ToString().Trim();
+                string DfltPrMod = oitb_DataSource.GetValue("U_DfltPrMod", 0).ToString().Trim();
 
                 // Costing controls are editable only when the cost type is not inherited; the
                 // price-list fields also need cost type "PL" or "PN", and the price-list combo
@@ -148,6 +148,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemGroup
             {
                 CylaLia.Core.DI.Tools.Memory.ReleaseComObject(dcPrLstCmb_ComboBox);
                 CylaLia.Core.DI.Tools.Memory.ReleaseComObject(dcPrLstCmb_ItemUI);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(prGLLst_ItemUI);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(prCTLst_ItemUI);
                 CylaLia.Core.DI.Tools.Memory.ReleaseComObject(dcType_ComboBox);
                 CylaLia.Core.DI.Tools.Memory.ReleaseComObject(dcType_ItemUI);
                 CylaLia.Core.DI.Tools.Memory.ReleaseComObject(items);
