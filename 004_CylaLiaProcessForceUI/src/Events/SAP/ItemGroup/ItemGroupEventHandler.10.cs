@@ -31,6 +31,10 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemGroup
                 application.StatusBar.SetText(exception.Message, BoMessageTime.bmt_Long, BoStatusBarMessageType.smt_Error);
             }
         }
+        public override void OnClickAfter(string FormUID, ref PItemEvent itemEvent)
+        {
+            SwitchPanel(ref itemEvent);
+        }
         public override void OnRightClickAfter(string FormUID, ref PItemEvent itemEvent)
         {
             SwitchPanel(ref itemEvent);
