@@ -352,7 +352,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemGroup {
                     // An empty price list falls back to the entry at index 0. SetCostingControls
                     // always adds the "" entry first, so this is the "not selected" item.
                     if (!chk.Checked && string.IsNullOrEmpty(cmdPL.Value)) {
-                        cmdPL.Select("", BoSearchKey.psk_Index);
+                        cmdPL.Select(0, BoSearchKey.psk_Index);
                     }
                 } finally {
                     // Release runs from the innermost wrapper out to the form, and it runs whether
