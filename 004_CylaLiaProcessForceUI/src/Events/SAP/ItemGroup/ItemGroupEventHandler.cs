@@ -315,7 +315,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemGroup
                }
                // This reads Selected after the "AC" default may have been applied. Read before
                // that default, an empty combo would have no Selected entry.
-               string selectedDCDType = cbCDType.Selected.Value;
+               string selectedDCDType = cbCDType.Selected != null ? cbCDType.Selected.Value : string.Empty;
                prLstGL.SetAutoManagedAttribute(BoAutoManagedAttr.ama_Editable, -1, 
                   (cbInhDCDType.Checked == true || 
                   (selectedDCDType != "PL" && selectedDCDType != "PN")) 
