@@ -107,9 +107,10 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
                         {
                             substitute.Code = itemCode;
                             // Only reached when no row with this code exists. If Add fails, the
-                            // handler returns silently without opening anything.
+                            // handler shows an error and returns without opening anything.
                             if (substitute.Add() != 0)
                             {
+                                ConnectionHolder.Application.StatusBar.SetText(string.Format("Substitute record for item {0} could not be created.", itemCode), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                                 return;
                             }
                             if (substitute.GetByKey(itemCode) == 0)
