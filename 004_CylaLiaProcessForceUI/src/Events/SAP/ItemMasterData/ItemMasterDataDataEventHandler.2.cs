@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using CylaLia.Core;
 using CylaLia.Core.Connection;
 using CylaLia.Core.DI;
@@ -134,20 +135,19 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
                             int toleranceDaysInt = 0;
                             double minOrderQtyDouble = 0;
                             double maxOrderQtyDouble = 0;
-                            // Each planning field is copied only when it parses with the current
-                            // culture. A blank or non-numeric value leaves the revision's own
-                            // default in place.
+                            // Each planning field is copied only when it parses. A blank or
+                            // non-numeric value leaves the revision's own default in place.
                             if (int.TryParse(ds.GetValue("OrdrIntrvl", 0).Trim(), out intValue))
                                 itemDetails.Revisions.U_OrderInterval = intValue;
-                            if (double.TryParse(ds.GetValue("OrdrMulti", 0).Trim(), out doubleValue))
+                            if (double.TryParse(ds.GetValue("OrdrMulti", 0).Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out doubleValue))
                                 itemDetails.Revisions.U_OrderMultiple = doubleValue;
                             if (int.TryParse(ds.GetValue("LeadTime", 0).Trim(), out leadTimeInt))
                                 itemDetails.Revisions.U_LeadTime = leadTimeInt;
                             if (int.TryParse(ds.GetValue("ToleranDay", 0).Trim(), out toleranceDaysInt))
                                 itemDetails.Revisions.U_ToleranceDays = toleranceDaysInt;
-                            if (double.TryParse(ds.GetValue("MinOrdrQty", 0).Trim(), out minOrderQtyDouble))
+                            if (double.TryParse(ds.GetValue("MinOrdrQty", 0).Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out minOrderQtyDouble))
 								itemDetails.Revisions.U_MinOrderQty = minOrderQtyDouble;
-							if (double.TryParse(ds.GetValue("U_MaxOrdrQty", 0).Trim(), out maxOrderQtyDouble))
+							if (double.TryParse(ds.GetValue("U_MaxOrdrQty", 0).Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out maxOrderQtyDouble))
 								itemDetails.Revisions.U_MaxOrderQty = maxOrderQtyDouble;
                             // Inventory edits captured on the form before the item existed are
                             // applied here. The entry is then removed so they are not applied
@@ -421,6 +421,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
                             if (string.IsNullOrEmpty(prefId))
                             {
                                 IPreferredVendors prefVendorsDoc = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.PreferredVendors) as IPreferredVendors;
+                                prefVendorsDoc.U_ItemCode = currentItemCode;
                                 prefVendorsDoc.Rows.SetCurrentLine(prefVendorsDoc.Rows.Count -1);
                                 DateTime dt = CylaLia.Core.Connection.ConnectionHolder.GetCompanyDate("");
                                 // The new row is valid from the company date to 31 December of the
@@ -1008,10 +1009,13 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
         /// </summary>
         private bool DetectItemGroupCodeChange(string itemCode)
         {
-            int cnt = new API.Queries.ItemDetails.ItemDetailsBaseQuerties().DetectItemGroupChange(String.Empty, itemCode).RecordCount;
-            if (cnt == 0)
-                return false;
-            return true;
+            using (CTRecordset rs = new API.Queries.ItemDetails.ItemDetailsBaseQuerties().DetectItemGroupChange(String.Empty, itemCode))
+            {
+                int cnt = rs.RecordCount;
+                if (cnt == 0)
+                    return false;
+                return true;
+            }
         }
 
         /// <summary>
