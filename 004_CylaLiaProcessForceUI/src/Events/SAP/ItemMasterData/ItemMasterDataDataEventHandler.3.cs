@@ -318,6 +318,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
                         if (string.IsNullOrEmpty(prefferedVendorId))
                         {
                             var pVen = UdoFactoryClass.CreateDocument("", ObjectTypes.PreferredVendors) as CylaLia.ProcessForce.API.Documents.ItemDetails.PreferredVendors.IPreferredVendors;
+                            pVen.U_ItemCode = currentFormItemCode;
                             // SetCurrentLine uses Count - 1, the last row of the collection, which
                             // the following setters fill.
                             pVen.Rows.SetCurrentLine(pVen.Rows.Count - 1);
@@ -844,13 +845,20 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
         {
             var q = new API.Queries.ItemDetails.ItemDetailsBaseQuerties();
             var rs = q.DetectItemGroupChange("",itemCode);
-            if (rs.RecordCount == 0)
+            try
             {
-                return false;
+                if (rs.RecordCount == 0)
+                {
+                    return false;
+                }
+                else
+                {
+                    return true;
+                }
             }
-            else
+            finally
             {
-                return true;
+                rs.CleanMemory();
             }
         }
 
