@@ -206,9 +206,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.WorkRegistration
                         Form workRegForm = itemEvent.CurrentForm;
                         var workReg = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.WorkRegistration) as IWorkRegistration;
                         (workReg as UIUDOBean).LoadFromForm(workRegForm);
-                        // This positions the manufacturing order lines, not the employee lines;
-                        // the employee branch below reads the matrix cell directly.
-                        workReg.ManufacturingOrders.SetCurrentLine(itemEvent.Row - 1);
+                        workReg.Employees.SetCurrentLine(itemEvent.Row - 1);
 
                         switch (itemEvent.ColUID)
                         {

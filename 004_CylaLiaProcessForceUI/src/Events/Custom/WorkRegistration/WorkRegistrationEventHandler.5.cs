@@ -138,9 +138,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.WorkRegistration
                     IWorkRegistration document = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.WorkRegistration) as IWorkRegistration;
 
                     ((UIUDOBean)document).LoadFromForm(form);
-                    // The line pointer is moved on ManufacturingOrders, not Employees; the name
-                    // columns below read the matrix cell directly instead.
-                    document.ManufacturingOrders.SetCurrentLine(itemEvent.Row - 1);
+                    document.Employees.SetCurrentLine(itemEvent.Row - 1);
 
                     switch (itemEvent.ColUID)
                     {
