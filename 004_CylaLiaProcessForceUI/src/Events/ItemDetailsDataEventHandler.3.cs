@@ -322,8 +322,10 @@ namespace CylaLia.ProcessForce.UI.Events
                 SetInheritGenerateBatchesEditable(frm, udo);
                 SetCostingControls(frm, udo);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ExceptionHandler.RegisterError(ex.Message, true, ex);
+                StatusBarTools.DisplayErrorMessage(ex.Message);
             }
             finally
             {
