@@ -345,7 +345,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemGroup {
                         cmdType.Select("AC", BoSearchKey.psk_ByValue);
                     }
 
-                    var sel = cmdType.Selected.Value;
+                    var sel = cmdType.Selected != null ? cmdType.Selected.Value : string.Empty;
                     // The price list combo is editable only when not inheriting and the type is
                     // "PL" or "PN". Any other type, or inheritance, locks it.
                     ipl.SetAutoManagedAttribute(BoAutoManagedAttr.ama_Editable, -1, chk.Checked || (sel != "PL" && sel != "PN") ? BoModeVisualBehavior.mvb_False : BoModeVisualBehavior.mvb_True);
