@@ -112,10 +112,13 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
                             else
                             {
                                 substituteEntry.Code = itemCode;
-                                // A failed Add returns without a message and without opening any
+                                // A failed Add shows its error and returns without opening any
                                 // form; only a thrown exception reaches the fallback below.
                                 if (0 != substituteEntry.Add())
+                                {
+                                    StatusBarTools.DisplayErrorMessage(substituteEntry.ErrorDescription);
                                     return;
+                                }
                                 if (0 == substituteEntry.GetByKey(itemCode))
                                 {
                                     CylaLia.ProcessForce.API.UI.FormOpener.OpenMasterDataForm("DORBEFEN_Substitute", ItemMasterDataForm.ItemCodes[ItemMasterDataContextMenuInitializer.FormUid], UDO.Substitute, false);
