@@ -1148,11 +1148,10 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
         /// </summary>
         private bool DetectItemGroupCodeChange(string itemCode)
         {
-            if(new ItemDetailsBaseQuerties().DetectItemGroupChange(string.Empty, itemCode).RecordCount == 0)
+            using (var recordset = new ItemDetailsBaseQuerties().DetectItemGroupChange(string.Empty, itemCode))
             {
-                return false;
+                return recordset.RecordCount != 0;
             }
-            return true;
         }
 
         /// <summary>
