@@ -270,8 +270,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                 this.CreateChooseFromListFields(chooseFromList, 30, "16", "DORBEFEN_OMOR_STANDARD_DATA_SOURCE_FIELD", BoYesNoEnum.tNO, BoYesNoEnum.tYES, BoYesNoEnum.tYES, SAPbobsCOM.SortOrderEnum.soAscending, 30);
 
                 // The new columns are written in one Update only after all 31 have been added.
-                chooseFromList.Update();
-                result = true;
+                result = (chooseFromList.Update() == 0);
             }
             else
             {
@@ -457,8 +456,8 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                             }
                             break;
                         case "@DORBEFEN_OMOR": // Manufacturing order headers.
-                            chooseFromList.GetByKey(this.chooseFromListObjectName);
-                            result = this.Translate_DORBEFEN_OMOR_ChooseFromListFields(chooseFromList, sboLanguage);
+                            if (chooseFromList.GetByKey(this.chooseFromListObjectName))
+                                result = this.Translate_DORBEFEN_OMOR_ChooseFromListFields(chooseFromList, sboLanguage);
                             break;
                     }
                 }
