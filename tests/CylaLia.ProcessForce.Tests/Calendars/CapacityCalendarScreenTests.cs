@@ -109,5 +109,32 @@ namespace CylaLia.ProcessForce.Tests.Calendars
                 @"SELECT TO_CHAR(""U_StartDate"", 'YYYYMMDD'), ""U_StartTime"", TO_CHAR(""U_EndDate"", 'YYYYMMDD'), ""U_EndTime"" FROM ""@DORBEFEN_CAL2"""));
             company.Disconnect();
         }
+
+        [Fact]
+        public void TwoPeriodsStartingTogetherGiveContinuousPeriods()
+        {
+            SAPbobsCOM.Company company = FreshDatabase.Make("sbo_test_capacity_calendar_overlap", "CapacityCalendar");
+            var user = new ClientUser();
+            string form = user.Open("DORBEFEN_22");
+            user.Do("set", form, "cclCodBox", "CAL1");
+            foreach (string[] period in new[] { new[] { "1", "1600", "80" }, new[] { "2", "1200", "50" } })
+            {
+                user.Do("rclick", form, "cclPrdMtx");
+                user.Do("menu", "1292");
+                foreach (string[] cell in new[] { new[] { "StartDateCol", "20260105" }, new[] { "StartTimeCol", "0800" }, new[] { "EndDateCol", "20260105" },
+                    new[] { "EndTimeCol", period[1] }, new[] { "Availability", period[2] } })
+                    user.Do("cell", form, "cclPrdMtx", cell[0], period[0], cell[1]);
+            }
+            user.Do("press", form, "1");
+            user.Do("menu", "1281");
+            user.Do("set", form, "cclCodBox", "CAL1");
+            user.Do("press", form, "1");
+            user.Do("press", form, "cclConTab");
+
+            Gui.DataTable periods = user.Form("DORBEFEN_CapCalendar").DataSources.DataTables.Item("conDt");
+            Assert.Equal(2, periods.Rows.Count);
+            Assert.Equal("2026-01-05 12:00 2026-01-05 16:00 80", string.Join(" ", periods.GetValue("conSdtCol", 1), periods.GetValue("conEdtCol", 1), periods.GetValue("conAvlCol", 1)));
+            company.Disconnect();
+        }
     }
 }
