@@ -9,7 +9,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
     {
         /// <summary>
         /// Copies the property rows of one routing operation resource from the data source into the
-        /// editing table. Any exception ends the copy silently, and rows already added stay in the
+        /// editing table. Any exception ends the copy and is passed on, and rows already added stay in the
         /// table.
         /// </summary>
         public static void FillOperationResourcePropertiesDataTable(
@@ -64,13 +64,14 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
         /// <summary>
         /// Writes the edited conditions back onto data source rows that match on routing,
         /// operation, resource and property code. Table rows with no data source match are dropped,
-        /// and any exception ends the save silently.
+        /// and any exception ends the save and is passed on.
         /// </summary>
         public static void SaveOperationResourcePropertiesToDataSource(DataTable fromDataTable, DBDataSource toDbDataSource)
         {
@@ -112,6 +113,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
             }
             catch (Exception)
             {
+                throw;
             }
         }
     }
