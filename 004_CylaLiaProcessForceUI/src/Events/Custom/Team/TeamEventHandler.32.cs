@@ -168,9 +168,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Team
                 // Clears the filter set in OnChooseFromListBefore so the next opening starts from
                 // fresh conditions.
                 frm.ChooseFromLists.Item("CFL_CHH_FULLNAME").SetConditions(null);
-                // Add mode is kept; any other mode is switched to update so the change can be
-                // saved.
-                if (frm.Mode != BoFormMode.fm_ADD_MODE)
+                // Add and find mode are kept; any other mode is switched to update so the change
+                // can be saved.
+                if (frm.Mode != BoFormMode.fm_ADD_MODE && frm.Mode != BoFormMode.fm_FIND_MODE)
                     frm.Mode = BoFormMode.fm_UPDATE_MODE;
 
                 return;
@@ -199,7 +199,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Team
                     t.Members.U_EmpId = r;
                 }
                 (t as UIUDOBean).LoadToForm(frm);
-                if (frm.Mode != BoFormMode.fm_ADD_MODE)
+                if (frm.Mode != BoFormMode.fm_ADD_MODE && frm.Mode != BoFormMode.fm_FIND_MODE)
                     frm.Mode = BoFormMode.fm_UPDATE_MODE;
 
             }
