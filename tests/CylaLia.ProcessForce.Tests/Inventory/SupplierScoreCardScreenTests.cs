@@ -95,6 +95,30 @@ namespace CylaLia.ProcessForce.Tests.Inventory
             }
         }
         [Fact]
+        public void ASupplierPickedInFindModeFindsItsCard()
+        {
+            Company company = Database("sbo_test_inventory_sscfind");
+            try
+            {
+                Gui.Form form = Open(out Gui.Application application, out MethodInfo run);
+                application.ActivateMenuItem("1282");
+                run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "bpcEdt", "S1" } });
+                run.Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "latEdt", "15" } });
+                run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "1" } });
+
+                application.ActivateMenuItem("1281");
+                run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "bpcEdt", "S1" } });
+                form.Items.Item("1").Click();
+
+                Assert.Equal(Gui.BoFormMode.fm_OK_MODE, form.Mode);
+                Assert.Equal("15", form.DataSources.DBDataSources.Item("@DORBEFEN_OSSC").GetValue("U_NoOfDaysLate", 0).Trim());
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+        [Fact]
         public void DeleteRemovesTheSelectedAttachment()
         {
             Company company = Database("sbo_test_inventory_sscatt");

@@ -488,8 +488,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
                             (supplierScoreCard as UIUDOBean).LoadToForm(form);
                         }
                     }
-                    // The form goes into update mode whether or not a row was removed.
-                    form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
+                    // The form goes into update mode whether or not a row was removed, unless it is
+                    // in add mode.
+                    if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
+                        form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                 }
                 finally
                 {
