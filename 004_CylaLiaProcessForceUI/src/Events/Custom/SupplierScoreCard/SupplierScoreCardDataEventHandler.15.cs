@@ -116,6 +116,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
             finally
             {
                 currentForm.Freeze(false);
+                Memory.ReleaseComObject(currentForm);
+                Memory.ReleaseComObject(tempForm);
             }
         }
 
