@@ -525,7 +525,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
         }
         public override void OnDataSelectionAfter(string FormUid, SortedList<int, Dictionary<string, object>> data)
         {
-            OnDataSelectionAfter(FormUid, data);
+            base.OnDataSelectionAfter(FormUid, data);
         }
         public override void OnMatrixLinkPressedBefore(string FormUID, ref PItemEvent itemEvent)
         {
