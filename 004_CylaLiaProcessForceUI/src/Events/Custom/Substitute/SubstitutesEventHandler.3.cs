@@ -219,7 +219,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                         finally
                         {
                             SAPBusinessOneForm.Freeze(false);
-                            Memory.ReleaseComObject(SAPBusinessOneForm);
                         }
                         break;
                 }
