@@ -34,8 +34,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchSelector
                 result = itemEvent.CurrentForm.DataSources.UserDataSources.Item("ChildUID").Value;
                 if (!string.IsNullOrEmpty(result))
                 {
-                    SetBubbleEvent(false);
                     ConnectionHolder.Application.Forms.Item(result).Select();
+                    SetBubbleEvent(false);
                 }
             }
             catch
