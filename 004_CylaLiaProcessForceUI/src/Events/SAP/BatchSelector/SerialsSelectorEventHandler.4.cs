@@ -157,9 +157,11 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchSelector
             Matrix matrix = itemEvent.CurrentForm.Items.Item("43").Specific as Matrix;
 
             int selectedRow = matrix.GetNextSelectedRow();
+            if (selectedRow < 1)
+                return;
 
             // Matrix rows are 1-based while data source offsets are 0-based, hence selectedRow -
-            // 1; with no row selected GetNextSelectedRow gives -1 and the offset -2 fails.
+            // 1; with no row selected nothing opens.
             int lineNum = Convert.ToInt32(dbSource.GetValue("LineNum", selectedRow - 1).Trim());
             string itemCode = dbSource.GetValue("ItemCode", selectedRow - 1).Trim();
             string whs = dbSource.GetValue("WhseCode", selectedRow - 1).Trim();
