@@ -228,8 +228,11 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchesSetup
             try
             {
                 // GetNextSelectedRow returns a 1-based row while GetValue takes a 0-based offset;
-                // for example, row 3 reads offset 2.
+                // for example, row 3 reads offset 2. With no row selected the item code held by
+                // the handler is used.
                 var row = matrix.GetNextSelectedRow();
+                if (row < 1)
+                    return _CurrItemCode;
                 var itemCode = dbBatchesHeader.GetValue("ItemCode", row - 1);
                 return itemCode;
             }
