@@ -156,10 +156,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.IssueBatchSelector
                     if (rs.RecordCount > 0)
                     {
                         rs.MoveFirst();
-                        // The key is the WhsCode returned by the query; if it differs in case or
-                        // padding from the cell value, the lookup below misses and the default is
-                        // used.
-                        whsCodeAutoAllocValues.Add(rs.Fields.Item("WhsCode").Value, rs.Fields.Item("AutoIssMtd").Value);
+                        // The key is the warehouse code as read from the cell, so the lookup
+                        // below and later rows with the same cell text find it.
+                        whsCodeAutoAllocValues.Add(whsCode, rs.Fields.Item("AutoIssMtd").Value);
                     }
                 }
             }
