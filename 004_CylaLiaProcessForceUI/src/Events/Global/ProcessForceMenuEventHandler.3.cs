@@ -930,6 +930,7 @@ namespace CylaLia.ProcessForce.UI.Events.Global
                     {
                         ConnectionHolder.Application.StatusBar.SetText(Translation.GetTranslatedMessage("DORBEFEN_ChangeLogResorationProcessStarted"), BoMessageTime.bmt_Medium, BoStatusBarMessageType.smt_Success);
                         List<int> tempULineNumsDocEntriesToUpdate = new List<int>();
+                        bool anyDocumentFailed = false;
                         foreach (Tuple<string, string> objectCode in udoObjectsCodes)
                         {
                             tempULineNumsDocEntriesToUpdate.Clear();
@@ -953,8 +954,8 @@ namespace CylaLia.ProcessForce.UI.Events.Global
                             foreach (int tempDocEntry in tempULineNumsDocEntriesToUpdate)
                             {
                                 // Uses EXEC on SQL Server and CALL on any other database type.
-                                // Failures on individual documents are ignored so the rest still
-                                // get processed.
+                                // A failing document is recorded and the rest still get
+                                // processed.
                                 if (ConnectionHolder.DbType == DatabaseType.MSSQL)
                                 {
                                     updateQuery = string.Format("EXEC DORBEFEN_UpdateUDOChildLineId '{0}',{1}", escapedObjectCode, tempDocEntry);
@@ -970,11 +971,21 @@ namespace CylaLia.ProcessForce.UI.Events.Global
                                     {
                                     }
                                 }
-                                catch { }
+                                catch (Exception docEx)
+                                {
+                                    anyDocumentFailed = true;
+                                    ExceptionHandler.RegisterErrorWithoutIncludeItIntoErrorsList(docEx.Message, docEx);
+                                }
                             }
                             progressBarManager.NextPosition();
                         }
-                        ConnectionHolder.Application.StatusBar.SetText(Translation.GetTranslatedMessage("DORBEFEN_RestoreChangeLogRogressBarFinished"), BoMessageTime.bmt_Medium, BoStatusBarMessageType.smt_Success);
+                        if (anyDocumentFailed)
+                        {
+                            ConnectionHolder.Application.MessageBox(Translation.GetTranslatedMessage("DORBEFEN_ChangeLogResorationProcessFailedMessage"), 1, "Ok", "", "");
+                            ConnectionHolder.Application.StatusBar.SetText(Translation.GetTranslatedMessage("DORBEFEN_ChangeLogResorationProcessFailedMessage"), BoMessageTime.bmt_Medium, BoStatusBarMessageType.smt_Error);
+                        }
+                        else
+                            ConnectionHolder.Application.StatusBar.SetText(Translation.GetTranslatedMessage("DORBEFEN_RestoreChangeLogRogressBarFinished"), BoMessageTime.bmt_Medium, BoStatusBarMessageType.smt_Success);
                     }
                     catch (Exception ex)
                     {
