@@ -361,7 +361,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchSelector
                         }
                         finally
                         {
-                            Memory.ReleaseComObject(new object[] { combo, comboItem, items });
+                            Memory.ReleaseComObject(new object[] { batchesGrid, batchesGridItem, dataSource, combo, comboItem, items });
                         }
 
                         break;
