@@ -6,7 +6,8 @@
 // the availability check's bill of materials button ask for the add-on's manufacturing order or bill of materials
 // screen, whose licence check the stand-in licence server refuses; the filter table, opened from the document status
 // change wizard's filtering and closed unfiltered, gives the wizard its orders grid back; an activity is tied to a
-// manufacturing order, one of its operations and a resource through the lists of its buttons.
+// manufacturing order, one of its operations and a resource through the lists of its buttons, and to an additional
+// batch by the batch's code.
 using System.IO;
 using System.Reflection;
 using CylaLia.ProcessForce.Tests.API;
@@ -143,6 +144,22 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
 
             Assert.Equal("DORBEFEN_ManufacOrd 4 1004 CUT 1 SAW 2", ClientUser.Rows(company, "SELECT \"U_DocType\", \"U_DocKey\", \"U_DocNum\", " +
                 "\"U_OprCode\", \"U_OprLineNum\", \"U_RscCode\", \"U_RscLineNum\" FROM \"OCLG\""));
+            company.Disconnect();
+        }
+
+        [Fact]
+        public void AnActivityTiedToABatchKeepsTheBatchsCode()
+        {
+            Company company = FreshDatabase.MakeWithUserFields("sbo_test_clientscreens_activity_batch", new[] { "OCLG" }, "AdditionalBatchDetails");
+            ClientUser.Rows(company, "INSERT INTO \"@DORBEFEN_OABT\" (\"Code\", \"Name\", \"DocEntry\", \"U_DistNumber\") VALUES ('B7', 'B7', 3, 'LOT-7')");
+            var user = new ClientUser();
+
+            user.Do("menu", "2563");
+            user.Do("set", "651", "tbServCall", "DORBEFEN_AdditonalBatch");
+            user.Do("choose", "651", "clfDspBoat", "B7");
+            user.Do("press", "651", "1");
+
+            Assert.Equal("B7 LOT-7", ClientUser.Rows(company, "SELECT \"U_DocKey\", \"U_DocNum\" FROM \"OCLG\""));
             company.Disconnect();
         }
 
