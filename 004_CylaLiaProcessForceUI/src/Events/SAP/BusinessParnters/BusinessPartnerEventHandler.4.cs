@@ -49,9 +49,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BusinessParnters
                         try
                         {
                             // Setting the value programmatically may not flag the record as
-                            // changed, so update mode is forced; add mode is kept so a new partner
-                            // is still added rather than updated.
-                            if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
+                            // changed, so update mode is forced from OK mode; add and find mode are
+                            // kept so a new partner is still added and a search still searches.
+                            if (form.Mode == SAPbouiCOM.BoFormMode.fm_OK_MODE)
                             {
                                 form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                             }
