@@ -321,6 +321,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BusinessParnters
                     CylaLia.Core.DI.Tools.Memory.ReleaseComObject(etControl);
                 }
             }
+            CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
         }
 
         public override bool HandleEvent(ref PItemEvent itemEvent)
