@@ -58,7 +58,10 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BusinessParnters
                             // Only the first selected row is used, even if several are returned.
                             etControl.Value = dataTable.GetValue("Code", 0).ToString();
                         }
-                        catch { }
+                        catch (Exception ex)
+                        {
+                            CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
+                        }
                         finally
                         {
                             CylaLia.Core.DI.Tools.Memory.ReleaseComObject(etControl);
@@ -190,8 +193,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BusinessParnters
                     qcQualStaticText.Caption = CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_BusinessPartners_QCQualificationCode_LabelCaption");
                     return;
                 }
-                catch
+                catch (Exception ex)
                 {
+                    CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                 }
                 finally
                 {
