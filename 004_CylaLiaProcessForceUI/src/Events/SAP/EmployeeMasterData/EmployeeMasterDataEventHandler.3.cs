@@ -97,9 +97,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.EmployeeMasterData
 
             var textItem = items.Add("pdcSetLbl", BoFormItemTypes.it_STATIC);
 
-            // This uses the new label's own Height, which is still its default at this point. So
-            // the offset from item "22" does not depend on item "93".
-            textItem.Top = formItem.Top + textItem.Height + 1;
+            // Placed under item "22" by that item's height, as the edit field is placed under "57".
+            textItem.Top = formItem.Top + formItem.Height + 1;
             textItem.Left = poi2.Left;
             textItem.Width = poi2.Width;
             textItem.Height = poi2.Height;
