@@ -422,7 +422,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.EmployeeMasterData
                             ((EditText)(oForm.Items.Item("pdcSetEdt").Specific)).Value = val;
                             return;
                         }
-                        catch (Exception ex) { return; }
+                        catch (Exception ex) { ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex); return; }
                         finally
                         {
                             // Setting the value through code does not always change mode by
@@ -440,7 +440,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.EmployeeMasterData
                             ((EditText)(oForm.Items.Item("LabCodTxbB").Specific)).Value = val;
                             return;
                         }
-                        catch (Exception ex) { return; }
+                        catch (Exception ex) { ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex); return; }
                         finally
                         {
                             if (oForm.Mode == BoFormMode.fm_OK_MODE)
