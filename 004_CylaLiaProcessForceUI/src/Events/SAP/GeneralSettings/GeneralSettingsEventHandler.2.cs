@@ -109,6 +109,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
                 DI.Tools.Memory.ReleaseComObject(mrpDImTbx);
                 DI.Tools.Memory.ReleaseComObject(mrpDImLnk);
                 DI.Tools.Memory.ReleaseComObject(mrpDImLbl);
+                DI.Tools.Memory.ReleaseComObject(items);
             }
         }
 
