@@ -250,8 +250,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
                         }
                         catch (Exception)
                         {
-                            //do nothing
-                            return;
+                            // Cancels the click so balancing stays off, then passes the error on.
+                            SetBubbleEvent(false);
+                            throw;
                         }
                     }
                 }
