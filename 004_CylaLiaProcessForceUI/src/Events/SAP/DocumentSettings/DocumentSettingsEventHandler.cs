@@ -175,7 +175,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.DocumentSettings
 
         private static void SetVisibilityOfLeadTimeItems(Items items)
         {
-            var documentSubTypeComboBox = items.Item("6").Specific as ComboBox;
+            var documentSubTypeItem = items.Item("6");
+            var documentSubTypeComboBox = documentSubTypeItem.Specific as ComboBox;
 
 
             var leadTimeLabelEditTextBox = items.Item("iLeadTimL");
@@ -249,6 +250,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.DocumentSettings
                 materialPhantoms.Enabled = false;
                 materialPhantoms.Visible = false;
             }
+            Memory.ReleaseComObject(materialPhantoms, approveRoutingStagesOnMaterialRequirementPlanning, validityReportRoutingStages, receiveLeadTimeEditTextBox, internalLeadTimeEditTextBox, receiveLeadTimeLabelEditTextBox, leadTimeLabelEditTextBox, documentSubTypeComboBox, documentSubTypeItem);
         }
 
         public override void OnValidateBefore(string FormUID, ref PItemEvent itemEvent)
