@@ -17,6 +17,25 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
             string.Join(" ", items.Select(i => user.Form(type).Items.Item(i).Specific).Select(s => s is Gui.CheckBox c ? (c.Checked ? "Y" : "N") : (string)((dynamic)s).Value));
 
         [Fact]
+        public void AWrongLeadTimeOnTheSecondAddressRowIsRefused()
+        {
+            Company company = FreshDatabase.MakeWithUserFields("sbo_test_clientscreens_bprows", new[] { "OCRD", "CRD1" }, "Configuration");
+            var user = new ClientUser();
+
+            user.Do("menu", "2561");
+            user.Do("menu", "1282");
+            user.Do("set", "134", "5", "C1");
+            user.Do("rclick", "134", "178");
+            user.Do("menu", "1292");
+            user.Do("menu", "1292");
+            user.Do("cell", "134", "178", "U_ILeadTime", "1", "1:0:0");
+            user.Do("cell", "134", "178", "U_ILeadTime", "2", "xyz");
+            user.Do("press", "134", "1");
+            Assert.Equal("", ClientUser.Rows(company, "SELECT \"CardCode\" FROM \"OCRD\""));
+            company.Disconnect();
+        }
+
+        [Fact]
         public void TheAddOnsFieldsAreSavedAndFoundAgain()
         {
             Company company = FreshDatabase.MakeWithUserFields("sbo_test_clientscreens_addonfields", new[] { "OCRD", "OWHS", "OITM", "OITW", "OUSR", "OADP" }, "ItemDetails", "Configuration");
