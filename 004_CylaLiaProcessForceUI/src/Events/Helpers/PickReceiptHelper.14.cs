@@ -96,9 +96,10 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
         private static bool DeleteByIntSerial(int rowIdx, DataTable dtSerials, IPickReceipt pOrder, IPickReceiptPickedItems pickedItem)
         {
             string intSerial = dtSerials.GetValue("IntSerial", rowIdx);
-            if (!string.IsNullOrEmpty(intSerial))
+            if (!string.IsNullOrEmpty(intSerial) && pickedItem != null)
             {
-                var lstIdxes = pOrder.PickedItems.Select((p, i) => new { p, i }).Where(t => t.p.U_SnDistNumber == intSerial && pickedItem.Any(pi => pi.U_LineNum == t.p.U_LineNum)).OrderByDescending(t => t.i);
+                int reqItmLn = pickedItem.U_ReqItmLn;
+                var lstIdxes = pOrder.PickedItems.Select((p, i) => new { p, i }).Where(t => t.p.U_SnDistNumber == intSerial && t.p.U_ReqItmLn == reqItmLn).OrderByDescending(t => t.i);
                 if (lstIdxes.Count() > 0)
                 {
                     lstIdxes.Select(i => i.i).ToList().ForEach(i => pOrder.PickedItems.DelRowAtPos(i));
@@ -111,9 +112,10 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
         private static bool DeleteByManufacOrd(int rowIdx, DataTable dtSerials, IPickReceipt pOrder, IPickReceiptPickedItems pickedItem)
         {
             string manufacOrd = dtSerials.GetValue("ManSerial", rowIdx);
-            if (!string.IsNullOrEmpty(manufacOrd))
+            if (!string.IsNullOrEmpty(manufacOrd) && pickedItem != null)
             {
-                var lstIdxes = pOrder.PickedItems.Select((p, i) => new { p, i }).Where(t => t.p.U_SnMnfNumber == manufacOrd && pickedItem.Any(pi => pi.U_LineNum == t.p.U_LineNum)).OrderByDescending(t => t.i);
+                int reqItmLn = pickedItem.U_ReqItmLn;
+                var lstIdxes = pOrder.PickedItems.Select((p, i) => new { p, i }).Where(t => t.p.U_SnMnfNumber == manufacOrd && t.p.U_ReqItmLn == reqItmLn).OrderByDescending(t => t.i);
                 if (lstIdxes.Count() > 0)
                 {
                     lstIdxes.Select(i => i.i).ToList().ForEach(i => pOrder.PickedItems.DelRowAtPos(i));
