@@ -54,7 +54,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
 
                     for (int selectionNumber = 0; selectionNumber < serialToSearchCount; selectionNumber++)
                     {
-                        int serialPos = serialGrid.Rows.SelectedRows.Item(selectionNumber, ot);
+                        int serialPos = serialGrid.GetDataTableRowIndex(serialGrid.Rows.SelectedRows.Item(selectionNumber, ot));
                         string batchId = dataSerial.GetValue("BatchId", serialPos);
                         string intSerial = dataSerial.GetValue("IntSerial", serialPos);
                         string manSerial = dataSerial.GetValue("ManSerial", serialPos);
@@ -196,7 +196,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                     // grid positions.
                     for (int selectionNumber = 0; selectionNumber < serialToRemoveCount; selectionNumber++)
                     {
-                        int serialPos = batchSerialGrid.Rows.SelectedRows.Item(selectionNumber, SAPbouiCOM.BoOrderType.ot_RowOrder);
+                        int serialPos = batchSerialGrid.GetDataTableRowIndex(batchSerialGrid.Rows.SelectedRows.Item(selectionNumber, SAPbouiCOM.BoOrderType.ot_RowOrder));
                         int sysNum = selTable.GetValue("SysNum", serialPos);
                         sysNumbersToRemove.Add(sysNum);
                     }

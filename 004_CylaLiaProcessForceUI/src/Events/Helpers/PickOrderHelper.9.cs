@@ -64,7 +64,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                     // so this order does not affect which rows are removed.
                     for (int i = count - 1; i >= 0; i--)
                     {
-                        int pos = grid.Rows.SelectedRows.Item(i, BoOrderType.ot_RowOrder);
+                        int pos = grid.GetDataTableRowIndex(grid.Rows.SelectedRows.Item(i, BoOrderType.ot_RowOrder));
 
                         int pickLineNum = dt.GetValue("LineNum", pos);
                         int pickAbsEntry = dt.GetValue("BinAbs", pos);
