@@ -77,7 +77,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
             {
                 if (grd.Rows.SelectedRows.Count > 0)
                 {
-                    int sRow = grd.Rows.SelectedRows.Item(0, BoOrderType.ot_RowOrder);
+                    int sRow = grd.GetDataTableRowIndex(grd.Rows.SelectedRows.Item(0, BoOrderType.ot_RowOrder));
 
                     string ItemCode = dt.GetValue("ItemCode", sRow);
                     string whsCode = dt.GetValue("WhsCode", sRow);

@@ -21,7 +21,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
             {
                 // The target line comes from the first selected row of the item grid, while rowIdx
                 // points into the serial grid.
-                int idx = grdBatches.Rows.SelectedRows.Item(0, BoOrderType.ot_RowOrder);
+                int idx = grdBatches.GetDataTableRowIndex(grdBatches.Rows.SelectedRows.Item(0, BoOrderType.ot_RowOrder));
                 int itemLineNum = dtBatches.GetValue("LineNum", idx);
 
                 IPickReceipt pickReceipt = (IPickReceipt)FormDataHolder.GetResource(frm.UniqueID, "pOrderUdo");

@@ -78,7 +78,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
             {
                 // Only the first selected item row, in row order, decides the warehouse and
                 // therefore whether bins are enabled.
-                int itmSelectedRowIdx = grdItms.Rows.SelectedRows.Item(0, SAPbouiCOM.BoOrderType.ot_RowOrder);
+                int itmSelectedRowIdx = grdItms.GetDataTableRowIndex(grdItms.Rows.SelectedRows.Item(0, SAPbouiCOM.BoOrderType.ot_RowOrder));
                 string whsCode = dtItms.GetValue("WhsCode", itmSelectedRowIdx);
                 bool binEnabled = ItemUtils.CkeckBinEbabledWarehouse("", whsCode);
                 try
