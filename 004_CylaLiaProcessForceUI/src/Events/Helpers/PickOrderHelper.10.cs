@@ -71,10 +71,9 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                             else
                                 selectionedLineFound = true;
                         }
-                        // i advances for non-serial items too, because selectedLine indexes all
-                        // required items that have a code.
-                        i++;
                     }
+                    // i advances for every required item, because selectedLine indexes them all.
+                    i++;
 
                 }
                 // If no row matched, j equals the row count and nothing is clicked.

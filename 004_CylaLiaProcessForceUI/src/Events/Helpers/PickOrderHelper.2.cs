@@ -122,7 +122,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
         /// </summary>
         static void CopyPickItemsToBatchCreatorForm(SAPbouiCOM.Form frm, IPickOrder udo, int selectedLine, bool fromPickOrderForm = true)
         {
-            // c counts lines that have an item code, batch or not, and is compared with
+            // c counts every line, batch or not, and is compared with
             // selectedLine. r counts batch rows added before the match. For example, if line 0 is
             // serial, line 1 is batch, line 2 is batch and selectedLine is 2, then r is 1 and grid
             // row 1 is clicked.
@@ -140,7 +140,10 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                 foreach (var itm in udo.RequiredItems)
                 {
                     if (string.IsNullOrEmpty(itm.U_ItemCode))
+                    {
+                        c++;
                         continue;
+                    }
                     if (ItemUtils.GetItemManageType("", itm.U_ItemCode) != "B")
                     {
                         c++;

@@ -112,8 +112,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
 
                 dt.Rows.Clear();
 
-                // Here line counts only lines with an item code, because empty lines are skipped
-                // before it is incremented.
+                // Here line counts every required line, empty ones included, as selectedLine does.
                 var line = 0;
                 var realSelectedLine = 0;
                 var lineFound = false;
@@ -125,7 +124,10 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                 foreach (var udoReqItm in udo.RequiredItems)
                 {
                     if (string.IsNullOrEmpty(udoReqItm.U_ItemCode))
+                    {
+                        line++;
                         continue;
+                    }
                     var itemType = Core.DI.Tools.ItemUtils.GetItemManageType(string.Empty, udoReqItm.U_ItemCode);
 
                     mtx.RowHeaders.TitleObject.Caption = "#";
