@@ -26,9 +26,9 @@ namespace CylaLia.ProcessForce.Tests.Pick
     {
         const string Database = "sbo_test_pick_serial2";
 
-        static void Sql(string sql)
+        static void Sql(string sql, string database = Database)
         {
-            using (var connection = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=" + Database))
+            using (var connection = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=" + database))
             {
                 connection.Open();
                 using (var command = new NpgsqlCommand(sql, connection))
@@ -106,6 +106,46 @@ namespace CylaLia.ProcessForce.Tests.Pick
             Assert.Equal(new[] { "SN-23-1" }, shown);
             Assert.Equal(Gui.BoFormMode.fm_UPDATE_MODE, form.Mode);
             selector.Close();
+            form.Close();
+            company.Disconnect();
+        }
+
+        [Fact]
+        public void DeletingASerialRowKeepsTheSameSerialOfAnotherItem()
+        {
+            const string database = Database + "_del";
+            var company = FreshDatabase.MakeWithUserFields(database, new[] { "OITB" }, "PickReceipt", "ItemDetails", "Configuration", "ManufacturingOrder", "QualityControl.QualityControlTest");
+            Sql("INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\", \"ManSerNum\") VALUES ('PA', 'Serial A', 'Y'), ('PB', 'Serial B', 'Y')", database);
+            Sql("INSERT INTO \"OWHS\" (\"WhsCode\", \"WhsName\") VALUES ('W23', 'Receipts')", database);
+            Sql("INSERT INTO \"@DORBEFEN_OPRE\" (\"DocEntry\", \"DocNum\", \"Object\", \"Status\", \"Canceled\") VALUES (1, 1, 'DORBEFEN_53', 'O', 'N')", database);
+            Sql("INSERT INTO \"@DORBEFEN_PRE1\" (\"DocEntry\", \"LineId\", \"VisOrder\", \"Object\", \"U_DocType\", \"U_ItemCode\", \"U_PlannedQty\", \"U_PickedQty\", \"U_DstWhsCode\", \"U_LineNum\") VALUES " +
+                "(1, 1, 0, 'DORBEFEN_53', '59', 'PA', 1, 1, 'W23', 1), (1, 2, 1, 'DORBEFEN_53', '59', 'PB', 1, 1, 'W23', 2)", database);
+            Sql("INSERT INTO \"@DORBEFEN_PRE2\" (\"DocEntry\", \"LineId\", \"VisOrder\", \"Object\", \"U_ItemCode\", \"U_SnDistNumber\", \"U_Quantity\", \"U_Receipted\", \"U_ReqItmLn\") VALUES " +
+                "(1, 1, 0, 'DORBEFEN_53', 'PA', 'SN1', 1, 'N', 1), (1, 2, 1, 'DORBEFEN_53', 'PB', 'SN1', 1, 'N', 2)", database);
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_53").LoadForm();
+            application.ActivateMenuItem("1281");
+            ((Gui.EditText)form.Items.Item("porDNmBox").Specific).Value = "1";
+            form.Items.Item("1").Click();
+            MethodInfo run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+            run.Invoke(null, new object[] { application, "rclick", new List<string> { form.UniqueID, "preRqIMtx", "rqIItCCol", "1" } });
+            run.Invoke(null, new object[] { application, "menu", new List<string> { "DORBEFEN_PickReceiptSelector" + form.UniqueID + "|1", form.UniqueID } });
+            string selectorUid = form.DataSources.UserDataSources.Item("AssgForm").Value;
+
+            // PA's serial SN1 deleted through the serial grid's right click; PB's SN1 stays picked.
+            run.Invoke(null, new object[] { application, "press", new List<string> { selectorUid, "grdItms", "0" } });
+            run.Invoke(null, new object[] { application, "rclick", new List<string> { selectorUid, "grdSerials", "IntSerial", "0" } });
+            run.Invoke(null, new object[] { application, "menu", new List<string> { "DelRow", selectorUid } });
+            var held = (IPickReceipt)FormDataHolder.GetResource(selectorUid, "pOrderUdo");
+            Assert.Equal(new[] { "PB" }, held.PickedItems.Where(p => p.U_SnDistNumber == "SN1").Select(p => p.U_ItemCode));
+            application.Forms.Item(selectorUid).Close();
             form.Close();
             company.Disconnect();
         }
