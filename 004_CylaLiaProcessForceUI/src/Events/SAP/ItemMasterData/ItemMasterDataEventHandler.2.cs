@@ -1547,8 +1547,16 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
             Column column = warehouseMatrix.Columns.Item("22");
             Cells cells = column.Cells;
             Cell cell = cells.Item(itemEvent.Row);
+            SAPbouiCOM.EditText editText = cell.Specific as SAPbouiCOM.EditText;
 
-            return Convert.ToDouble((cell.Specific as SAPbouiCOM.EditText).Value, CultureInfo.InvariantCulture);
+            try
+            {
+                return Convert.ToDouble(editText.Value, CultureInfo.InvariantCulture);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(new object[] { editText, cell, cells, column, warehouseMatrix, warehouseMatrixItem, form });
+            }
         }
 
         /// <summary>
