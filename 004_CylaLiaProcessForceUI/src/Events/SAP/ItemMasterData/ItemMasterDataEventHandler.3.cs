@@ -1036,12 +1036,11 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
         #region Lead Time Management
         public override void OnValidateBefore(string FormUID, ref PItemEvent itemEvent)
         {
-            var form = itemEvent.CurrentForm;
-
             // An invalid internal lead time shows an error and stops bubbling, which rejects the
             // entry. Exceptions are logged and shown, but do not block.
             if (itemEvent.ItemUID == "iLeadTimE")
             {
+                var form = itemEvent.CurrentForm;
                 Item item = form.Items.Item("iLeadTimE");
                 EditText eb = item.Specific as EditText;
                 try
@@ -1060,6 +1059,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
                 finally
                 {
                     Core.DI.Tools.Memory.ReleaseComObject(item, eb);
+                    Core.DI.Tools.Memory.ReleaseComObject(form);
                 }
             }
         }
