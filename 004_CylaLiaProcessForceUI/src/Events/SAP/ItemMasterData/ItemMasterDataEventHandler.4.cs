@@ -953,10 +953,11 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
 
         public override void OnValidateBefore(string FormUID, ref PItemEvent itemEvent)
         {
-            var form = itemEvent.CurrentForm;
             if (itemEvent.ItemUID == "iLeadTimE")
             {
-                var item = form.Items.Item("iLeadTimE");
+                var form = itemEvent.CurrentForm;
+                var items = form.Items;
+                var item = items.Item("iLeadTimE");
                 var value = item.Specific as EditText;
                 try
                 {
@@ -978,7 +979,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
                 }
                 finally
                 {
-                    Memory.ReleaseComObject(item, value);
+                    Memory.ReleaseComObject(value, item, items, form);
                 }
             }
         }
