@@ -456,7 +456,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
                             if ((itemEvent.Row - 1) < itemWarehouseTable.Size)
                             {
                                 var whsCode = itemWarehouseTable.GetValue("WhsCode", itemEvent.Row - 1).TrimEnd();
-                                // These values are parsed with double.Parse in the current
+                                // These values are parsed with double.Parse in the invariant
                                 // culture. An empty or badly formatted value throws and is
                                 // rethrown.
                                 var minStock = itemWarehouseTable.GetValue("MinStock", itemEvent.Row - 1).TrimEnd();
@@ -467,16 +467,16 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
                                 // replaces the earlier one.
                                 if (status.WhsElems.TryGetValue(whsCode, out elem))
                                 {
-                                    elem.MinQty = double.Parse(minStock);
-                                    elem.MaxQty = double.Parse(maxStock);
-                                    elem.ReqQty = double.Parse(minOrder);
+                                    elem.MinQty = double.Parse(minStock, CultureInfo.InvariantCulture);
+                                    elem.MaxQty = double.Parse(maxStock, CultureInfo.InvariantCulture);
+                                    elem.ReqQty = double.Parse(minOrder, CultureInfo.InvariantCulture);
                                 }
                                 else
                                 {
                                     elem = new MinMaxReqElem();
-                                    elem.MinQty = double.Parse(minStock);
-                                    elem.MaxQty = double.Parse(maxStock);
-                                    elem.ReqQty = double.Parse(minOrder);
+                                    elem.MinQty = double.Parse(minStock, CultureInfo.InvariantCulture);
+                                    elem.MaxQty = double.Parse(maxStock, CultureInfo.InvariantCulture);
+                                    elem.ReqQty = double.Parse(minOrder, CultureInfo.InvariantCulture);
                                     status.WhsElems.Add(whsCode, elem);
                                 }
                             }
@@ -1143,7 +1143,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
                 var form = itemEvent.CurrentForm;
                 if (itemEvent.ItemUID == "iLeadTimE")
                 {
-                    var item = form.Items.Item("iLeadTimE");
+                    var items = form.Items;
+                    var item = items.Item("iLeadTimE");
                     var editTextObj = (item.Specific as EditText);
                     try
                     {
@@ -1166,8 +1167,10 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
                     {
                         Memory.ReleaseComObject(item);
                         Memory.ReleaseComObject(editTextObj);
+                        Memory.ReleaseComObject(items);
                     }
                 }
+                Memory.ReleaseComObject(form);
             }
             catch (Exception ex)
             {
@@ -1314,9 +1317,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
             {
                 var warehouse = warehouses.GetValue("WhsCode", i).TrimEnd();
                 double cost = 0;
-                // Unlike the other parsers here, this uses the current culture. A value that fails
+                // This uses the invariant culture. A value that fails
                 // to parse gives a cost of 0 instead of throwing.
-                double.TryParse(warehouses.GetValue("AvgPrice", i), out cost);
+                double.TryParse(warehouses.GetValue("AvgPrice", i), NumberStyles.Float, CultureInfo.InvariantCulture, out cost);
                 if (!string.IsNullOrEmpty(warehouse))
                 {
                     list.Add(new Tuple<string, double>(warehouse, cost));
