@@ -58,7 +58,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
             // "30" is passed as the operation type together with the transaction number. The empty
             // string is passed as the first argument.
             var drOP = dataRS.ExecuteSimpleParameters(string.Empty, "30", TransID);
-            if (drOP.RecordCount > 0)
+            bool foundOP = drOP.RecordCount > 0;
+            drOP.CleanMemory();
+            if (foundOP)
             {
                 return true;
             }
@@ -68,14 +70,18 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
             dataRS.SetSimpleWhereFields(new string[] { "U_TransId" });
             dataRS.SimpleTableName = "@DORBEFEN_OOTR";
             var drRoutingTransaction = dataRS.ExecuteSimpleParameters(string.Empty, TransID);
-            if (drRoutingTransaction.RecordCount > 0)
+            bool foundRouting = drRoutingTransaction.RecordCount > 0;
+            drRoutingTransaction.CleanMemory();
+            if (foundRouting)
             {
                 return true;
             }
 
             dataRS.SimpleTableName = "@DORBEFEN_OATR";
             var drAllocationTransaction = dataRS.ExecuteSimpleParameters(string.Empty, TransID);
-            if (drAllocationTransaction.RecordCount > 0)
+            bool foundAllocation = drAllocationTransaction.RecordCount > 0;
+            drAllocationTransaction.CleanMemory();
+            if (foundAllocation)
             {
                 return true;
             }
@@ -178,11 +184,10 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
                                 // removed leaves the after cursor past its end.
                                 for (int i = rsOnJDT1TableBefore.RecordCount, j = 0; j < i; j++)
                                 {
-                                    // The values are compared as objects, so this is a reference
-                                    // comparison, not a string comparison. The recorded value is
+                                    // The values are compared by value, not by reference. The recorded value is
                                     // the rule from before the save, keyed by Line_ID; a duplicate
                                     // Line_ID would make Add throw.
-                                    if (rsOnJDT1TableAfter.Fields.Item(distributionruleColumnName).Value != rsOnJDT1TableBefore.Fields.Item(distributionruleColumnName).Value)
+                                    if (!object.Equals(rsOnJDT1TableAfter.Fields.Item(distributionruleColumnName).Value, rsOnJDT1TableBefore.Fields.Item(distributionruleColumnName).Value))
                                     {
                                         differnces.Add((int)rsOnJDT1TableBefore.Fields.Item("Line_ID").Value, (string)rsOnJDT1TableBefore.Fields.Item(distributionruleColumnName).Value);
                                     }
