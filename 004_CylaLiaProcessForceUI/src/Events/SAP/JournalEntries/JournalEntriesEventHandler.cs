@@ -186,7 +186,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
         {
            
             QueryManager qm = new QueryManager();
-            qm.SimpleTableName = "DORBEFEN_MOR5";
+            qm.SimpleTableName = "@DORBEFEN_MOR5";
             qm.SetSimpleResultFields("DocEntry");
             qm.SetSimpleWhereFields("U_OperType", "U_OperEntry");
             var recordSet = qm.ExecuteSimpleParameters(string.Empty, "30", TransID);
