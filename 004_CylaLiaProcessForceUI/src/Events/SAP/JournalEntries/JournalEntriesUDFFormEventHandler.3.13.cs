@@ -49,7 +49,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
 
             // The edit is redirected to the navigation menu only when the source document was
             // being added or updated.
-            if ((oldEvent.FormMode == (int)BoFormMode.fm_UPDATE_MODE || oldEvent.FormMode == (int)BoFormMode.fm_ADD_MODE) && !itemEvent.BeforeAction)
+            if (oldEvent.FormMode == (int)BoFormMode.fm_UPDATE_MODE || oldEvent.FormMode == (int)BoFormMode.fm_ADD_MODE)
             {
                 NavigationMenuBuilder navigationMenuBuilder = new NavigationMenuBuilder();
                 var menu = navigationMenuBuilder.BuildWithoutModal(string.Format(navigationMenuBuilder.MenuUID, itemEvent.FormUID), false);
