@@ -32,6 +32,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
                 // Only the first row of the result is read, and it is matched on TransCode.
                 string monthString = rsQuery.Fields.Item(0).Value;
                 var opchMarker = rsQuery.Fields.Item(1).Value;
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(rsQuery);
                 // A marker of 1 selects the monthly field; otherwise a non-empty month string
                 // selects the returns field.
                 if ((opchMarker == 1 || monthString.Length > 0))
@@ -43,7 +44,6 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
                     // The trailing tab moves focus out of the cell so the typed value is taken.
                     sourceInterface.SendInput(monthString + "\t");
                     Application.ActivateMenuItem("519");
-                    CylaLia.ProcessForce.API.Core.Company.SboApplication.ActivateMenuItem("519");
                     if (opchMarker == 1)
                     {
                         CylaLia.Core.UI.UIFunctions.WithoutEvents(itemEvent.FormUID, () =>
