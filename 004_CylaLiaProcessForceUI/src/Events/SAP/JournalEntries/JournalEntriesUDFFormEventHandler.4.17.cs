@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
                 // Skips the locking for any event whose extended form type is not the side panel.
                 if (itemEvent.FormTypeEx == "-392")
                 {
-                    var form = itemEvent.CurrentForm;
+                    form = itemEvent.CurrentForm;
                     // Locking happens on every activation, not once at load, so the three fields
                     // stay read-only each time the panel regains focus. EnableDisableUDFFormItem
                     // is inherited; the false argument locks the field.
