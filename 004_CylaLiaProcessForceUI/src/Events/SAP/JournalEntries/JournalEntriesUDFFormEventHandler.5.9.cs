@@ -11,12 +11,17 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
     class JournalEntriesUDFFormEventHandler : ApplicationItemEvent
     {
         /// <summary>
-        /// Only removal happens here; this handler has no after-add step that registers the UDO
+        /// Only removal happens here; the after-add step registers the UDO
         /// again.
         /// </summary>
         public override void OnFormDataAddBefore(string FormUID, ref PItemEvent itemEvent)
         {
             UDFBO.RemoveUDO(FormUID);
+        }
+
+        public override void OnFormDataAddAfter(string FormUID, ref PItemEvent itemEvent)
+        {
+            UDFBO.AddUDO(FormUID);
         }
 
         public override void OnFormDataDeleteAfter(string FormUID, ref PItemEvent itemEvent)
