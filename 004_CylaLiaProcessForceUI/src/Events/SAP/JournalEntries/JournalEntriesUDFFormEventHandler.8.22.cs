@@ -16,14 +16,14 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.JournalEntries
     {
         public override void OnFormResizeAfter(string FormUID, ref PItemEvent itemEvent)
         {
-            // Form is looked up by UID plus FormTypeCount, identifying which open instance raised
+            // Form is looked up by UID, identifying which open instance raised
             // the event.
-            ToolsFormHelpers.OnFormResizeAfter(Application.Forms.GetForm(FormUID, itemEvent.FormTypeCount));
+            ToolsFormHelpers.OnFormResizeAfter(Application.Forms.Item(FormUID));
         }
 
         public override void OnFormResizeBefore(string FormUID, ref PItemEvent itemEvent)
         {
-            ToolsFormHelpers.OnFormResizeBefore(Application.Forms.GetForm(FormUID, itemEvent.FormTypeCount));
+            ToolsFormHelpers.OnFormResizeBefore(Application.Forms.Item(FormUID));
         }
 
         public override void OnFormUnLoadAfter(string FormUID, ref PItemEvent itemEvent)
