@@ -70,11 +70,13 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.MRP.OrderRecommendation
 
                     var userDataFields = transferer.GetUserDataFields();
 
-                    // When the transfer fails, the method returns straight to the finally block.
-                    // That block closes the standard form and leaves the new form open and
-                    // unfrozen, because fEventCanceled is still false.
+                    // When the transfer fails, the shared state is reset and the method returns
+                    // straight to the finally block, which closes both forms.
                     if (!transferer.TransferData())
                     {
+                        fEventCanceled = true;
+                        OrderRecommendationForm.OrderRecommendationDocNo.Clear();
+                        OrderRecommendationForm.IsExecutedFromMrpWizard = false;
                         return;
                     }
 
@@ -94,6 +96,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.MRP.OrderRecommendation
                     // The prefix goes up only for names that were truncated, so an id depends on
                     // how many long names came before it in userDataFields.
                     var columnPrefix = 0;
+                    var userDataFieldColumnIds = new List<string>();
 
                     foreach (UserDataField userField in userDataFields)
                     {
@@ -125,10 +128,11 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.MRP.OrderRecommendation
                         }
 
                         col.DataBind.Bind("OrdRecDT", dataBindPath);
+                        userDataFieldColumnIds.Add(columnId);
                     }
 
                     OrderRecommendationForm.UserDataFieldColumnIds.Clear();
-                    OrderRecommendationForm.UserDataFieldColumnIds = userDataFields.ConvertAll(x => ("U_" + x.Name));
+                    OrderRecommendationForm.UserDataFieldColumnIds = userDataFieldColumnIds;
 
                     // Any failure while applying the stored column configuration is ignored, so
                     // the screen still opens with the default layout.
