@@ -170,12 +170,15 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.MRP.OrderRecommendation
                     for (int i = 1; i <= pfMtx.RowCount; i++)
                     {
                         cell = columns.Item(alias).Cells.Item(i);
-                        editText = columns.Item(alias).Cells.Item(i).Specific as EditText;
+                        editText = cell.Specific as EditText;
                         if (editText != null && editText.PickerType == BoPickerType.pt_Search)
                         {
                             cell.Click();
                             editText.ClickPicker();
                         }
+                        Memory.ReleaseComObject(editText, cell);
+                        editText = null;
+                        cell = null;
                     }
                 }
             }
@@ -208,8 +211,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.MRP.OrderRecommendation
                 {
                     pfForm.Freeze(false);
                 }
-                // Only the COM objects from the last picker loop iteration are still held here.
-                // The others were overwritten.
+                // Each picker loop iteration releases its own COM objects. Only those of an
+                // interrupted iteration and the columns collection are still held here.
                 Memory.ReleaseComObject(editText, cell, columns);
             }
         }
