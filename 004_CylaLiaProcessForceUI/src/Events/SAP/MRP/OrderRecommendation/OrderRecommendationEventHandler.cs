@@ -52,11 +52,13 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.MRP.OrderRecommendation
                 pfMtx.CommonSetting.EnableArrowKey = true;
 
                 var dataTransferer = new OrderRecommendationDataTransferer(sapOrderRecommendationForm, pfOrderRecommendationForm);
-                // When the transfer reports failure the method returns early, but the finally
-                // block still closes the standard screen and unfreezes the add-on screen, leaving
-                // it open without bound columns, lists or defaults.
+                // When the transfer reports failure the method returns early, and the finally
+                // block closes the add-on screen as well as the standard screen.
                 if (!dataTransferer.TransferData())
+                {
+                    activateSapForm = true;
                     return;
+                }
 
                 var selectedSapDocumentData = sapOrderRecommendationForm.DataSources.DBDataSources.Item("ORCM").GetValue("ObjAbs", 0);
                 // The document numbers are resolved from the ObjAbs value in the first row of the
@@ -111,11 +113,6 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.MRP.OrderRecommendation
                 
                 SetSorting(pfMtx);
 
-                // The document number list and the wizard flag are static, so they are reset here
-                // to keep the next opening of the screen from seeing this run's state.
-                UI.Forms.Custom.MRP.OrderRecommendation.OrderRecommendationForm.OrderRecommendationDocNo.Clear();
-                UI.Forms.Custom.MRP.OrderRecommendation.OrderRecommendationForm.IsExecutedFromMrpWizard = false;
-                
                 // Cell editability is set only after the matrix is loaded, because it works on
                 // rows that exist at that point.
                 EnableDisableCells(pfOrderRecommendationForm);
@@ -153,6 +150,11 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.MRP.OrderRecommendation
                 // The matrix columns are released here in every case; if an exception came before
                 // they were captured, null is passed.
                 Memory.ReleaseComObject(pfOrderRecommendationCols);
+
+                // The document number list and the wizard flag are static, so they are reset here
+                // to keep the next opening of the screen from seeing this run's state.
+                UI.Forms.Custom.MRP.OrderRecommendation.OrderRecommendationForm.OrderRecommendationDocNo.Clear();
+                UI.Forms.Custom.MRP.OrderRecommendation.OrderRecommendationForm.IsExecutedFromMrpWizard = false;
             }
         }
         [Log(SkipArgumentsRecording = false)]
