@@ -144,7 +144,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.MRP.PeggingInformation
 
         /// <summary>
         /// Maps a production order DocNum to the manufacturing order DocEntry stored on OWOR. A
-        /// number of zero or less, no matching row, or a query failure all yield zero.
+        /// number of zero or less or no matching row yields zero. Query errors are rethrown
+        /// through ExceptionHandler.
         /// </summary>
         private Int32 GetMorDocEntry(Int32 docNo)
         {
@@ -165,8 +166,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.MRP.PeggingInformation
                     return rs.Fields.Item("U_MnfOrdDocEntry").Value;
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                ExceptionHandler.RegisterError(ex.Message, throwException: true, innerException: ex);
             }
             return 0;
         }
