@@ -176,7 +176,10 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.MRP.PeggingInformation
                     return rs.Fields.Item("U_MnfOrdDocEntry").Value;
                 }
             }
-            catch { }
+            catch (Exception e)
+            {
+                Core.Exceptions.ExceptionHandler.RegisterError(e.Message, true, e);
+            }
 
             return 0;
         }
