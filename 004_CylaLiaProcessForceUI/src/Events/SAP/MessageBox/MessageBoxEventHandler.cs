@@ -69,10 +69,10 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.MessageBox
                                 if (item.UniqueID == "edDate")
                                 {
                                     string date = (item.Specific as EditText).Value.ToString();
-                                    // An empty date ends the whole handler, so any items later in
-                                    // the loop are not read on this click.
+                                    // An empty date skips only this item, so any items later in
+                                    // the loop are still read on this click.
                                     if (string.IsNullOrEmpty(date))
-                                        return;
+                                        continue;
                                     // The value is parsed as yyyyMMdd, the format
                                     // SelectDefaultVaule writes. Characters 0-3 give the year, 4-5
                                     // the month and 6-7 the day, so "20240315" becomes year 2024,
@@ -87,7 +87,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.MessageBox
                                 {
                                     string date = (item.Specific as EditText).Value.ToString();
                                     if (string.IsNullOrEmpty(date))
-                                        return;
+                                        continue;
                                     // Same yyyyMMdd parsing as the document date. The result goes
                                     // to TaxDate.
                                     int year = Convert.ToInt32(date.Substring(0, 4));
@@ -176,16 +176,19 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.MessageBox
                                         // If seriesForDocuments is a dictionary, Add throws on a
                                         // key that is already present. It is cleared in
                                         // OnFormLoadAfter each time the series dialog opens. An
-                                        // empty combo value makes Convert.ToInt32 throw.
-                                        AdjustDocumentDetails.seriesForDocuments.Add("59", Convert.ToInt32((item.Specific as ComboBox).Value.ToString()));
+                                        // empty combo value adds no entry.
+                                        if (!string.IsNullOrEmpty((item.Specific as ComboBox).Value))
+                                            AdjustDocumentDetails.seriesForDocuments.Add("59", Convert.ToInt32((item.Specific as ComboBox).Value.ToString()));
                                     }
                                     else if (item.UniqueID == "cmbOIGE")
                                     {
-                                        AdjustDocumentDetails.seriesForDocuments.Add("60", Convert.ToInt32((item.Specific as ComboBox).Value.ToString()));
+                                        if (!string.IsNullOrEmpty((item.Specific as ComboBox).Value))
+                                            AdjustDocumentDetails.seriesForDocuments.Add("60", Convert.ToInt32((item.Specific as ComboBox).Value.ToString()));
                                     }
                                     else if (item.UniqueID == "cmbOJDT")
                                     {
-                                        AdjustDocumentDetails.seriesForDocuments.Add("30", Convert.ToInt32((item.Specific as ComboBox).Value.ToString()));
+                                        if (!string.IsNullOrEmpty((item.Specific as ComboBox).Value))
+                                            AdjustDocumentDetails.seriesForDocuments.Add("30", Convert.ToInt32((item.Specific as ComboBox).Value.ToString()));
                                     }
                                 }
                             }
