@@ -25,7 +25,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.PurchaseBlanketAgreement
                         var items = CurrentForm.Items;
                         var docNumItem = items.Item("1250000004");
                         var docNumEdit = docNumItem.Specific as SAPbouiCOM.EditText;
-                        var bpCodeEdit = items.Item("1250000006").Specific as SAPbouiCOM.EditText;
+                        var bpCodeItem = items.Item("1250000006");
+                        var bpCodeEdit = bpCodeItem.Specific as SAPbouiCOM.EditText;
                         var seriesItem = items.Item("1980000077");
                         var seriesCombo = seriesItem.Specific as SAPbouiCOM.ComboBox;
                         try
@@ -57,7 +58,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.PurchaseBlanketAgreement
                         {
                             // Releases the COM wrappers taken from the form so they are not held
                             // after the handler returns.
-                            Memory.ReleaseComObject(new object[] { seriesCombo, seriesItem, docNumEdit, docNumItem, items });
+                            Memory.ReleaseComObject(new object[] { seriesCombo, seriesItem, bpCodeEdit, bpCodeItem, docNumEdit, docNumItem, items });
                         }
                         break;
                 }
