@@ -299,7 +299,10 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.PurchaseGoodsReturn
 
                     UpdateDraftLines(draftDoc, docEntrys);
 
-                    draftDoc.Update();
+                    if (draftDoc.Update() != 0)
+                    {
+                        throw new Exception(ConnectionHolder.Company.GetLastErrorDescription());
+                    }
 
                     // The form is set to OK mode before closing so that closing does not ask to
                     // save the changes the user made.
