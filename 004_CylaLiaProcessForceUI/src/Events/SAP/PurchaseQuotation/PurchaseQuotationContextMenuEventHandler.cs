@@ -91,8 +91,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.PurchaseQuotation
             }
             catch
             {
-                // Any query failure is reported the same way as "not found", which is -1.
-                docEntry = -1;
+                // A query failure is passed on to the caller rather than reported as "not found".
+                throw;
             }
 
             return docEntry;
