@@ -209,15 +209,17 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.RevisionCodeOnSapDocuments
                 if ((tempRevisions != null)
                     && (itemCodeList.Count == tempRevisions.Count))
                 {
+                    int revisionIndex = 0;
                     for (int i = 1; i <= matrix.RowCount; i++)
                     {
                         if (!string.IsNullOrEmpty((matrix.GetCellSpecific(matrixItemCodeIndex, i) as EditText).Value))
                         {
-                            // Rows are matched to the saved list by position, so tempRevisions[i -
-                            // 1] belongs to matrix row i only while every row from 1 up to i has
-                            // an item code; the count check above is the only guard on that.
-                            matrix.SetCellWithoutValidation(i, "U_Revision", tempRevisions[i - 1].RevisionCode);
-                            matrix.SetCellWithoutValidation(i, "U_RevisionName", tempRevisions[i - 1].RevisionName);
+                            // Item rows are matched to the saved list in order, skipping rows
+                            // without an item code; the count check above is the only guard on
+                            // that.
+                            matrix.SetCellWithoutValidation(i, "U_Revision", tempRevisions[revisionIndex].RevisionCode);
+                            matrix.SetCellWithoutValidation(i, "U_RevisionName", tempRevisions[revisionIndex].RevisionName);
+                            revisionIndex++;
                         }
                     }
 
