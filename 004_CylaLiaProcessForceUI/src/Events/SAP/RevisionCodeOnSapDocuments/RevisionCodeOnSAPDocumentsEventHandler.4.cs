@@ -199,17 +199,17 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.RevisionCodeOnSapDocuments
                     // unrestored but kept, so a later template choice starts from a fresh list.
                     if (tempRevisions != null && existsItemCodesInMatrix.Count == tempRevisions.Count)
                     {
+                        int filledRow = 0;
                         for (int i = 1; i <= matrix.RowCount; i++)
                         {
                             var itemCode = ((EditText)matrix.GetCellSpecific(itemCodeIndex, i)).Value;
                             if (!string.IsNullOrEmpty(itemCode))
                             {
-                                // Copies revisions back by position: the row at matrix index i
-                                // gets the entry at list index i - 1. The counts were checked
-                                // equal just above, but a filled row standing after an empty one
-                                // would shift every later row off its own entry.
-                                matrix.SetCellWithoutValidation(i, "U_Revision", tempRevisions[i - 1].RevisionCode);
-                                matrix.SetCellWithoutValidation(i, "U_RevisionName", tempRevisions[i - 1].RevisionName);
+                                // Copies revisions back by position: the n-th filled row gets
+                                // the n-th entry of the list. The counts were checked equal just
+                                // above, so empty rows in between do not shift later rows.
+                                matrix.SetCellWithoutValidation(i, "U_Revision", tempRevisions[filledRow].RevisionCode);
+                                matrix.SetCellWithoutValidation(i, "U_RevisionName", tempRevisions[filledRow++].RevisionName);
                             }
                         }
                         tempRevisions.Clear();
