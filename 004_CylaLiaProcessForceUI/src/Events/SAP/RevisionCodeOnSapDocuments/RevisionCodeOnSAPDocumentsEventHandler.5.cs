@@ -746,8 +746,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.RevisionCodeOnSapDocuments
 
         public override bool HandleEvent(ref PItemEvent itemEvent)
         {
-            // Form type "182" appears twice in FormsWithRevision, which does not change the result
-            // of Contains.
+            // Only form types listed in FormsWithRevision are handled, matching the event
+            // filter.
             return FormsWithRevision.Contains(itemEvent.FormTypeEx);
         }
 
@@ -832,7 +832,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.RevisionCodeOnSapDocuments
         public static bool IsItemsCFLOpened = false;
         public static string SalesOrderFormId = string.Empty;
         public static string SalesOrderFormType = string.Empty;
-        public static string[] FormsWithRevision = new string[] { "139", "149", "140", "133", "179", "142", "143", "182", "182", "141", "1250000940", "940", "720", "721", "180", "60092", "1250000100", "1250000102", "1470000200" , "1474000006" , "1474000001" };
+        public static string[] FormsWithRevision = new string[] { "139", "149", "140", "133", "179", "142", "143", "182", "181", "141", "1250000940", "940", "720", "721", "180", "60092", "1250000100", "1250000102", "1470000200" , "1474000006" , "1474000001" };
         public static bool NeedsToChangeFocus = false;
 
     }
