@@ -167,7 +167,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.RevisionCodeOnSapDocuments
                         items = form.Items;
                         item = items.Item(GetMatrixUID(itemEvent.FormTypeEx));
                         mat = item.Specific as SAPbouiCOM.Matrix;
-                        for (int i = 1; i < mat.RowCount; i++)
+                        for (int i = 1; i <= mat.RowCount; i++)
                         {
                             var itemCodeIndex = GetMatrixItemCodeIndex(itemEvent.FormTypeEx);
                             var itemCode = (mat.GetCellSpecific(itemCodeIndex, i) as SAPbouiCOM.EditText).Value;
@@ -517,7 +517,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.RevisionCodeOnSapDocuments
         public static bool IsItemsCFLOpened = false;
         public static string SalesOrderFormId = string.Empty;
         public static string SalesOrderFormType = string.Empty;
-        public static string[] FormsWithRevision = new string[] { "139", "149", "140", "133", "179", "142", "143", "182", "182", "141", "1250000940", "940", "720", "721", "180", "60092", "1250000100", "1250000102", "1470000200", "1474000006", "1474000001" };
+        public static string[] FormsWithRevision = new string[] { "139", "149", "140", "133", "179", "142", "143", "182", "181", "141", "1250000940", "940", "720", "721", "180", "60092", "1250000100", "1250000102", "1470000200", "1474000006", "1474000001" };
 
         public static bool NeedsToChangeFocus = false;
 
