@@ -374,9 +374,10 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.RevisionCodeOnSapDocuments
                             {
                             }
 
-                            // The matrix is released here and again in the outer finally; the
-                            // outer call then receives the already released object.
+                            // The matrix is released here and the reference cleared, so later
+                            // code fetches it again and the outer finally does not release it twice.
                             Memory.ReleaseComObject(matrix);
+                            matrix = null;
 
                         }
                         catch
