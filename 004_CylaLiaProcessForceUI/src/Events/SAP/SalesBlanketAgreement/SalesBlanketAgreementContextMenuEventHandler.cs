@@ -70,8 +70,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesBlanketAgreement
                         }
                         finally
                         {
-                            // oBpCode is not in this release list.
-                            Memory.ReleaseComObject(oSeriesComboBox, oSeriesItem, oDocNumber, oDocNumItem, oItems);
+                            // oBpCode is in this release list.
+                            Memory.ReleaseComObject(oSeriesComboBox, oSeriesItem, oBpCode, oDocNumber, oDocNumItem, oItems);
                         }
                         break;
                 }
