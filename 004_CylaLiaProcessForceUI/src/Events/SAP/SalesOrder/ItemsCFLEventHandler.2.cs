@@ -49,8 +49,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
 
 
                         // Walks the rows from RowNo onward. It stops at the first row with an
-                        // empty item code or no default revision, which leaves the form frozen,
-                        // because Freeze(false) is never called.
+                        // empty item code or no default revision.
                         for (int i = 0; i < matrix.RowCount - rowNo; i++)
                         {
                             // Form type 1250000100 keeps its item code in column 1250000001, while
@@ -78,6 +77,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                 {
                     // The reset runs on every exit path, including the early returns, so a stale
                     // form ID never triggers a second fill.
+                    if (salesOrderForm != null)
+                        salesOrderForm.Freeze(false);
                     RevisionCodeOnSAPDocumentsEventHandler.IsItemsCFLOpened = false;
                     RevisionCodeOnSAPDocumentsEventHandler.SalesOrderFormId = "";
                     RevisionCodeOnSAPDocumentsEventHandler.NeedsToChangeFocus = true;
