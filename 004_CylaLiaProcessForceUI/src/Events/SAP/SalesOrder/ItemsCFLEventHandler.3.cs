@@ -20,6 +20,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
         {
             if (RevisionCodeOnSAPDocumentsEventHandler.IsItemsCFLOpened && !string.IsNullOrEmpty(RevisionCodeOnSAPDocumentsEventHandler.SalesOrderFormId) && RevisionCodeOnSAPDocumentsEventHandler.RowNo > 0)
             {
+                Form frozenForm = null;
                 try
                 {
                     var form = ConnectionHolder.Application.Forms.Item(RevisionCodeOnSAPDocumentsEventHandler.SalesOrderFormId);
@@ -29,6 +30,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                         // The position read here is not restored in the code shown.
                         position = matrix.GetCellFocus();
                         form.Freeze(true);
+                        frozenForm = form;
 
                         var rowNo = RevisionCodeOnSAPDocumentsEventHandler.RowNo;
                         // With RowCount 5 and RowNo 3, lines 3 and 4 are visited; the last row is
@@ -64,6 +66,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                     RevisionCodeOnSAPDocumentsEventHandler.IsItemsCFLOpened = false;
                     RevisionCodeOnSAPDocumentsEventHandler.SalesOrderFormId = "";
                     RevisionCodeOnSAPDocumentsEventHandler.NeedsToChangeFocus = true;
+                    frozenForm?.Freeze(false);
                 }
             }
         }
