@@ -39,6 +39,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                         position = matrix.GetCellFocus();
 
                         form.Freeze(true);
+                        try
+                        {
                             int rowNo = RevisionCodeOnSAPDocumentsEventHandler.RowNo;
                             // Rows from the stored row to the end of the matrix are treated as
                             // newly added, so the loop visits RowCount minus RowNo rows.
@@ -65,6 +67,11 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                                 matrix.SetCellWithoutValidation(RevisionCodeOnSAPDocumentsEventHandler.RowNo + i, "U_Revision", revision.Code);
                                 matrix.SetCellWithoutValidation(RevisionCodeOnSAPDocumentsEventHandler.RowNo + i, "U_RevisionName", revision.Name);
                             }
+                        }
+                        finally
+                        {
+                            form.Freeze(false);
+                        }
                     }
                 }
                 catch (Exception ex)
