@@ -109,7 +109,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                             {
                                 // The captured row is reset on every outcome, so a later delete
                                 // cannot reuse this row index.
-                                SalesOrderContextMenuInitializer.RowNo = 0;
+                                SalesOrderContextMenuInitializer.RowNo = -1;
                             }
                         }
                         // The standard delete is always cancelled on pane 5. The grid rows here
@@ -488,6 +488,10 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
             List<Forms.SAP.SalesOrder.RowData> lst = new List<Forms.SAP.SalesOrder.RowData>();
             var matrix = frm.Items.Item("38").Specific as SAPbouiCOM.Matrix;
             var rdrDBDataSource = frm.DataSources.DBDataSources.Item("RDR1");
+            int docNum = 0;
+            try
+            { docNum = System.Convert.ToInt32(frm.DataSources.DBDataSources.Item("ORDR").GetValue("DocNum", 0).Trim()); }
+            catch { }
             // Matrix rows are 1-based, and the loop stops before RowCount, so the last matrix row
             // is never read.
             for (int i = 1; i < matrix.RowCount; i++)
@@ -542,7 +546,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                     string projectCode = (matrix.GetCellSpecific("31", i) as SAPbouiCOM.EditText).Value.Trim();
 
                     if (!string.IsNullOrEmpty(itemCode))
-                        lst.Add(new Forms.SAP.SalesOrder.RowData(itemCode, invQty, whsCode, revision, shipDate, docEntry, lineNum, docEntry, projectCode, project, shipTime, receiptTime, internalLeadTime));
+                        lst.Add(new Forms.SAP.SalesOrder.RowData(itemCode, invQty, whsCode, revision, shipDate, docEntry, lineNum, docNum, projectCode, project, shipTime, receiptTime, internalLeadTime));
                 }
             }
             return lst;
