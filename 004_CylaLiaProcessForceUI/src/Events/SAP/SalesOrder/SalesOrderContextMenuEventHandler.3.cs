@@ -436,6 +436,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
 
                 var docEntry = 0;
                 var lineNum = 0;
+                var docNum = 0;
 
                 if (existsInDb)
                 {
@@ -449,6 +450,13 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                     try
                     {
                         lineNum = Convert.ToInt32(rDR1.GetValue("LineNum", i - 1));
+                    }
+                    catch (Exception ex)
+                    {
+                    }
+                    try
+                    {
+                        docNum = Convert.ToInt32(frm.DataSources.DBDataSources.Item("ORDR").GetValue("DocNum", 0));
                     }
                     catch (Exception ex)
                     {
@@ -485,7 +493,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                     var leadTime = Query.SchedulingQueries.GetValueOfInternalLeadTime("", cardCode, itemCode, revision, whsCode, deliveryDateTime, false);
                     var projectCode = (itemsMatrix.GetCellSpecific("31", i) as SAPbouiCOM.EditText).Value.Trim();
                     if (!String.IsNullOrEmpty(itemCode))
-                        rowDataList.Add(new RowData(itemCode, doubleQty, whsCode, revision, date, docEntry, lineNum, docEntry, projectCode, orderNo, deliveryDateTime, recDateTime, leadTime));
+                        rowDataList.Add(new RowData(itemCode, doubleQty, whsCode, revision, date, docEntry, lineNum, docNum, projectCode, orderNo, deliveryDateTime, recDateTime, leadTime));
                 }
             }
             return rowDataList;
