@@ -216,19 +216,18 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                 if ((eventInfo.ItemUID.Equals(ItemsMatrixUID) & eventInfo.Row > 0) == true)
                 {
                     SAPbouiCOM.Matrix actMatrix = matrix.Items.Item(ItemsMatrixUID).Specific as SAPbouiCOM.Matrix;
-                    // If the clicked row is beyond the current row count, the method returns here
-                    // and nothing below runs.
-                    if (actMatrix.RowCount < eventInfo.Row)
+                    // If the clicked row is beyond the current row count, no item or revision is
+                    // stored.
+                    if (actMatrix.RowCount >= eventInfo.Row)
                     {
-                        return;
-                    }
-                    // Column "1" holds the item code. Item and revision are stored per form type
-                    // "139" for later actions.
-                    string act_ItemCode = (actMatrix.Columns.Item("1").Cells.Item(eventInfo.Row).Specific as EditText).Value;
-                    string act_RevisionCode = (actMatrix.Columns.Item("U_Revision").Cells.Item(eventInfo.Row).Specific as EditText).Value;
+                        // Column "1" holds the item code. Item and revision are stored per form type
+                        // "139" for later actions.
+                        string act_ItemCode = (actMatrix.Columns.Item("1").Cells.Item(eventInfo.Row).Specific as EditText).Value;
+                        string act_RevisionCode = (actMatrix.Columns.Item("U_Revision").Cells.Item(eventInfo.Row).Specific as EditText).Value;
 
-                    FormDataHolder.SetResource("139", "itemCode", act_ItemCode);
-                    FormDataHolder.SetResource("139", "revisionCode", act_RevisionCode);
+                        FormDataHolder.SetResource("139", "itemCode", act_ItemCode);
+                        FormDataHolder.SetResource("139", "revisionCode", act_RevisionCode);
+                    }
                 }
                
                 // Removing every entry added in OnRightClickBefore keeps the next right-click from
