@@ -215,17 +215,15 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
 
                         // A row number past the last matrix row has no cells to read, so nothing
                         // is stored.
-                        if(matrix.RowCount<eventInfo.Row)
+                        if(matrix.RowCount>=eventInfo.Row)
                         {
-                            return;
+                            var itemCode = (matrix.Columns.Item("1").Cells.Item(eventInfo.Row).Specific as EditText).Value;
+                            var revisionCode = (matrix.Columns.Item("U_Revision").Cells.Item(eventInfo.Row).Specific as EditText).Value;
+                            // Item and revision of the clicked row are kept under form type "139" for
+                            // later handlers, whichever context menu entries were added.
+                            FormDataHolder.SetResource("139", "itemCode", itemCode);
+                            FormDataHolder.SetResource("139", "revisionCode", revisionCode);
                         }
-
-                        var itemCode = (matrix.Columns.Item("1").Cells.Item(eventInfo.Row).Specific as EditText).Value;
-                        var revisionCode = (matrix.Columns.Item("U_Revision").Cells.Item(eventInfo.Row).Specific as EditText).Value;
-                        // Item and revision of the clicked row are kept under form type "139" for
-                        // later handlers, whichever context menu entries were added.
-                        FormDataHolder.SetResource("139", "itemCode", itemCode);
-                        FormDataHolder.SetResource("139", "revisionCode", revisionCode);
                     }
 
                     // Every custom entry is removed after the menu closes. Exists guards each
