@@ -178,7 +178,11 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                                                                                  dlvTimeE_Item,
                                                                                  dlvTimeE,
                                                                                  dlvDateE_Item,
-                                                                                 dlvDateE});
+                                                                                 dlvDateE,
+                                                                                 recTimeE_Item,
+                                                                                 recTimeE,
+                                                                                 recDateE_Item,
+                                                                                 recDateE});
                     form.Freeze(false);
                 }
             }
