@@ -63,9 +63,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
 
         public override void OnFormCloseAfter(string FormUID, ref PItemEvent itemEvent)
         {
-            if (this.MatrixRows.ContainsKey(FormUID))
+            if (MatrixRows.ContainsKey(FormUID))
             {
-                this.MatrixRows.Remove(FormUID);
+                MatrixRows.Remove(FormUID);
             }
             // Resets the shared order data even when no rows were stored for this form.
             SalesOrderForm.Data = SalesOrderForm.Empty;
