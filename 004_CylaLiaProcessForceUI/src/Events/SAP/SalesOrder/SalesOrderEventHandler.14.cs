@@ -51,9 +51,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
 		{
 			try
 			{
-				if (this.MatrixRows.ContainsKey(FormUID))
+				if (MatrixRows.ContainsKey(FormUID))
 				{
-					this.MatrixRows.Remove(FormUID);
+					MatrixRows.Remove(FormUID);
 				}
 				// Resets the shared order data on every close, even when no rows were cached for
 				// this form.
