@@ -238,7 +238,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                     // 1.
                     using (CTRecordset Rs = qm.ExecuteSimpleParameters("", new object[] { id, itemEvent.Row - 1 }))
                     {
-                        for (int k = 0; k < Rs.RecordCount; k++)
+                        if (Rs.RecordCount > 0)
                         {
                             // When the configuration flag U_UCSOL is "Y", the change is blocked by
                             // sending TAB to move focus out of the cell; otherwise only a warning
