@@ -31,8 +31,10 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
 
                     Item itemMx = form.Items.Item("38");
                     Matrix mx = itemMx.Specific;
-                    ComboBox deliveryLeadTimeUnitCB = form.Items.Item("40").Specific;
-                    EditText deliveryLeadTimeValueTxt = form.Items.Item("4").Specific;
+                    Item deliveryLeadTimeUnitCBItem = form.Items.Item("40");
+                    ComboBox deliveryLeadTimeUnitCB = deliveryLeadTimeUnitCBItem.Specific;
+                    Item deliveryLeadTimeValueTxtItem = form.Items.Item("4");
+                    EditText deliveryLeadTimeValueTxt = deliveryLeadTimeValueTxtItem.Specific;
 
                     Item receiveDatetxtItem = form.Items.Item("recDateE");
                     EditText receiveDatetxt = receiveDatetxtItem.Specific;
@@ -191,12 +193,12 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                                                 dynamic txtDateValue = mx.GetCellSpecific("25", i).Value;
                                                 list_of_dates.Add(txtDateValue);
                                             }
-                                            bool difference = false;
-                                            for (int i = 0; i < list_of_dates.Count; i++)
+                                            bool difference = list_of_dates.Count != mem_list_of_dates.Count;
+                                            for (int i = 0; !difference && i < list_of_dates.Count; i++)
                                             {
-                                                // Assumes the stored list has at least as many
-                                                // entries as there are lines now; a shorter list
-                                                // throws and drops into the catch below.
+                                                // A stored list of another length than the current
+                                                // lines already counts as a difference, so the
+                                                // index stays within both lists.
                                                 if (list_of_dates[i] != mem_list_of_dates[i])
                                                 {
                                                     difference = true;
@@ -328,12 +330,11 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                                                 dynamic txtDateValue = mx.GetCellSpecific("25", i).Value;
                                                 list_of_dates.Add(txtDateValue);
                                             }
-                                            bool difference = false;
-                                            for (int i = 0; i < list_of_dates.Count; i++)
+                                            bool difference = list_of_dates.Count != mem_list_of_dates.Count;
+                                            for (int i = 0; !difference && i < list_of_dates.Count; i++)
                                             {
-                                                // As above, a stored list shorter than the current
-                                                // lines makes this index throw, and the error is
-                                                // swallowed by the catch.
+                                                // As above, a stored list of another length than
+                                                // the current lines counts as a difference.
                                                 if (list_of_dates[i] != mem_list_of_dates[i])
                                                 {
                                                     difference = true;
@@ -409,8 +410,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                         }
                     }
                     // Releases the COM wrappers taken at the top on every changed-item path. The
-                    // lead-time combo and text box are not in this list.
-                    Memory.ReleaseComObject(form, itemMx, mx, receiveDatetxtItem, receiveDatetxt, receiveTimetxtItem, receiveTimetxt, deliveryDatetxtItemHeader, deliveryDatetxtHeader, deliveryTimetxtItem, deliveryTimetxt);
+                    // lead-time combo and text box are in this list too.
+                    Memory.ReleaseComObject(form, itemMx, mx, deliveryLeadTimeUnitCBItem, deliveryLeadTimeUnitCB, deliveryLeadTimeValueTxtItem, deliveryLeadTimeValueTxt, receiveDatetxtItem, receiveDatetxt, receiveTimetxtItem, receiveTimetxt, deliveryDatetxtItemHeader, deliveryDatetxtHeader, deliveryTimetxtItem, deliveryTimetxt);
                 }
             }
             catch (Exception ex)
