@@ -33,13 +33,13 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
             Item matrixItem = null;
             Matrix mtx = null;
             Item delDateItem = null;
+            var paneLevel = form.PaneLevel;
             try
             {
                 // Freezing stops the form redrawing while it switches pane and writes cells; the
                 // finally block always unfreezes it, even when a step throws.
                 form.Freeze(true);
 
-                var paneLevel = form.PaneLevel;
                 // The header fields and the matrix are read on pane 1, so the pane is switched
                 // there first and the user's pane is put back afterwards.
                 form.PaneLevel = 1;
@@ -66,8 +66,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                     Memory.ReleaseComObject(delDateItem);
                 }
 
-                // If a step above throws, this line is skipped and the form stays on pane 1.
-                form.PaneLevel = paneLevel;
+                // The user's pane is put back in the finally block, even when a step above throws.
 
 
 
@@ -75,12 +74,13 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
             }
             catch (Exception ex)
             {
-                // Errors are swallowed, so a failure leaves any cells already written in place and
-                // the caller is not told.
+                // A failure leaves any cells already written in place and is reported to the user.
                 var msg = ex.Message;
+                ExceptionHandler.RegisterErrorAndDisplay(msg, true, ex);
             }
             finally
             {
+                form.PaneLevel = paneLevel;
                 form.Freeze(false);
                 // Every COM wrapper taken above is released here, including those still null when
                 // an early step failed.
