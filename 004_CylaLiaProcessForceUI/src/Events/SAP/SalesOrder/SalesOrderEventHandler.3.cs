@@ -10,7 +10,7 @@ using SAPbouiCOM;
 namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
 {
     [EnableEvent("139")]
-    class SalesOrderEventHandler : ApplicationItemEvent
+    partial class SalesOrderEventHandler : ApplicationItemEvent
     {
         public override void OnGotFocusAfter(string FormUID, ref PItemEvent itemEvent)
         {
