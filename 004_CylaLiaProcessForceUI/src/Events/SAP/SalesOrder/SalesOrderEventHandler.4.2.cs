@@ -54,6 +54,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                     catch (Exception ex)
                     {
                         var m = ex.Message;
+                        StatusBarTools.DisplayErrorMessage("DORBEFEN_SalesOrderAssigningError");
                     }
                 }
             }
@@ -153,6 +154,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                     // garbage collection.
                     Memory.ReleaseComObject(matrixItem, matrix);
                     this.SetGuardDeliveryAndReceiveDateTime(false);
+                    form.Freeze(false);
                 }
 
             }
