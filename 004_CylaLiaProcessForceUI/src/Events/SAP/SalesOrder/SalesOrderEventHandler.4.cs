@@ -94,9 +94,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                             }
                             catch (Exception e)
                             {
-                                // An error in this branch is swallowed here, so the finally block
-                                // still clears the guard and unfreezes the form.
-                                var es = e.Message;
+                                // An error in this branch is logged and not rethrown here, so the
+                                // finally block still clears the guard and unfreezes the form.
+                                ExceptionHandler.RegisterErrorWithoutIncludeItIntoErrorsList(e.Message, e);
                             }
                             finally
                             {
@@ -146,7 +146,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                             }
                             catch (Exception e)
                             {
-                                var es = e.Message;
+                                ExceptionHandler.RegisterErrorWithoutIncludeItIntoErrorsList(e.Message, e);
                             }
                             finally
                             {
@@ -209,7 +209,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                                                     // The loop walks currentList only, so it compares as
                                                     // many rows as the matrix has now against the stored
                                                     // list at the same index.
-                                                    if (currentList[i] != previousList[i])
+                                                    if (i >= previousList.Count || currentList[i] != previousList[i])
                                                     {
                                                         listChangedFlag = true;
                                                         break;
@@ -298,7 +298,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                             }
                             catch (Exception e)
                             {
-                                var es = e.Message;
+                                ExceptionHandler.RegisterErrorWithoutIncludeItIntoErrorsList(e.Message, e);
                             }
                             finally
                             {
@@ -356,7 +356,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                                             bool listChangedFlag = false;
                                             for (int i = 0; i < currentList.Count; i++)
                                             {
-                                                if (currentList[i] != previousList[i])
+                                                if (i >= previousList.Count || currentList[i] != previousList[i])
                                                 {
                                                     listChangedFlag = true;
                                                     break;
@@ -431,7 +431,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                             }
                             catch (Exception e)
                             {
-                                var es = e.Message;
+                                ExceptionHandler.RegisterErrorWithoutIncludeItIntoErrorsList(e.Message, e);
                             }
                             finally
                             {
@@ -442,8 +442,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                     }
 
                     // The COM wrappers are released explicitly. The combo box and warehouse field
-                    // taken above are not in this list.
-                    Memory.ReleaseComObject(form, itmMatrix, mtx, itmHeaderReceiveDate, etHeaderReceiveDate, itmHeaderReceiveTime, etHeaderReceiveTime, itmHeaderDelivery, etHeaderDelivery, itmHeaderDeliveryTime, etHeaderDeliveryTime);
+                    // taken above are in this list too.
+                    Memory.ReleaseComObject(form, itmMatrix, mtx, cbQuantity, etWhs1, itmHeaderReceiveDate, etHeaderReceiveDate, itmHeaderReceiveTime, etHeaderReceiveTime, itmHeaderDelivery, etHeaderDelivery, itmHeaderDeliveryTime, etHeaderDeliveryTime);
                 }
             }
             catch (Exception ex)
