@@ -37,6 +37,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
             EditText deliveryTimeE = deliveryTimeI.Specific as EditText;
             Item matrixI = form.Items.Item("38");
             Matrix mtx = matrixI.Specific as Matrix;
+            int currentPaneLevel = form.PaneLevel;
             try
             {
 
@@ -44,9 +45,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                 // cells are written; the finally block always unfreezes it.
                 form.Freeze(true);
 
-                int currentPaneLevel = form.PaneLevel;
                 // Matrix cells are written while pane 1 is active; the caller's pane is restored
-                // at the end of the try block, so after an exception the form stays on pane 1.
+                // in the finally block, also after an exception.
                 form.PaneLevel = 1;
 
                 // The receipt date goes in without validation, but the two time cells are set
@@ -70,12 +70,14 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
             }
             catch (Exception exc)
             {
-                // Errors are caught and dropped here, so a failed copy leaves the row partly
-                // filled and the caller is not told.
+                // Errors are passed on to the caller, so a failed copy that leaves the row partly
+                // filled is reported.
                 var msg = exc.Message;
+                throw;
             }
             finally
             {
+                form.PaneLevel = currentPaneLevel;
                 form.Freeze(false);
                 // Every COM wrapper fetched above is released, including when the write fails.
                 Memory.ReleaseComObject(recDateI, recDateE, recTimeI, recTimeE, deliveryTimeI, deliveryTimeE, matrixI, mtx);
