@@ -31,8 +31,10 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                 SAPbouiCOM.EditText delTimeE = delTimeItem.Specific as SAPbouiCOM.EditText;
                 SAPbouiCOM.Item recLeadTimeItem = Form.Items.Item("12");
                 SAPbouiCOM.EditText recLeadTime = recLeadTimeItem.Specific as SAPbouiCOM.EditText;
-                SAPbouiCOM.EditText recTimeE = Form.Items.Item("recTimeE").Specific as SAPbouiCOM.EditText;
-                SAPbouiCOM.EditText recDateE = Form.Items.Item("recDateE").Specific as SAPbouiCOM.EditText;
+                SAPbouiCOM.Item recTimeItem = Form.Items.Item("recTimeE");
+                SAPbouiCOM.EditText recTimeE = recTimeItem.Specific as SAPbouiCOM.EditText;
+                SAPbouiCOM.Item recDateItem = Form.Items.Item("recDateE");
+                SAPbouiCOM.EditText recDateE = recDateItem.Specific as SAPbouiCOM.EditText;
                 try
                 {
                     Form.Freeze(true);
@@ -135,7 +137,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                 {
                     // The COM objects are released and the form is unfrozen on every path. The
                     // Freeze(true) above must stay paired with this Freeze(false).
-                    Memory.ReleaseComObject(baseDataItem, baseMatrix, shippingItem, combo, shipTypeItem, shipType, delTimeItem, delTimeE, recLeadTimeItem, recLeadTime);
+                    Memory.ReleaseComObject(baseDataItem, baseMatrix, shippingItem, combo, shipTypeItem, shipType, delTimeItem, delTimeE, recLeadTimeItem, recLeadTime, recTimeItem, recTimeE, recDateItem, recDateE);
                     Form.Freeze(false);
                 }
             }
@@ -154,12 +156,12 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
             TimeSpan timeToChange = default;
             if (trueForPlus)
             {
-                timeToChange = new TimeSpan(hours, minutes, 0, 0);
+                timeToChange = new TimeSpan(hours, minutes, 0);
             }
             else
             {
                 // Both parts are negated, so subtracting reverses the addition exactly.
-                timeToChange = new TimeSpan(-hours, -minutes, 0, 0);
+                timeToChange = new TimeSpan(-hours, -minutes, 0);
             }
 
             return initialDateTime.Add(timeToChange);
