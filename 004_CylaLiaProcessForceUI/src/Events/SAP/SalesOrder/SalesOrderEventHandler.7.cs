@@ -41,6 +41,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder {
 						}
 						catch (Exception ex) {
 							string msg = ex.Message;
+							StatusBarTools.DisplayErrorMessage("DORBEFEN_SalesOrderAssigningError");
 						}
 					}
 				}
