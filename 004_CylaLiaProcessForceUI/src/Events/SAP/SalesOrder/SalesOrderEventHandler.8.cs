@@ -286,7 +286,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                 var cellItemDesc = (mtx.GetCellSpecific("3", matrixRow) as EditText).Value;
                 // The quantity is parsed with the invariant culture, so it must use a dot as
                 // decimal separator; any other text throws and is reported by the catch below.
-                var cellQty = Double.Parse((mtx.GetCellSpecific("11", matrixRow) as EditText).Value, System.Globalization.CultureInfo.InvariantCulture);
+                var cellQty = Double.Parse((mtx.GetCellSpecific("11", matrixRow) as EditText).Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
                 var cellWhs = (mtx.GetCellSpecific("24", matrixRow) as EditText).Value;
 
                 // The duplicate check runs over every selected manufacturing order before any of
@@ -330,7 +330,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesOrder
                     // Add is called after the fields are set, so every updated manufacturing order
                     // ends with an empty line that the next assignment will fill.
                     mor.SalesOrders.Add();
-                    mor.Update();
+                    if (mor.Update() != 0)
+                        return false;
                 }
             }
             catch (Exception exception)
