@@ -72,7 +72,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SerialNumberDetails {
 
                         SAPbouiCOM.Form form = itemEvent.CurrentForm;
 
-                        SAPbouiCOM.DataSource datasources = form.DataSources;
+                        SAPbouiCOM.DataSources datasources = form.DataSources;
                         SAPbouiCOM.DBDataSources dbds = datasources.DBDataSources;
                         SAPbouiCOM.DBDataSource ds_ItemBatch = dbds.Item("OSRN");
 
