@@ -15,7 +15,7 @@ using CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTest;
 namespace CylaLia.ProcessForce.UI.Events.SAP.StockTransfer
 {
     [EnableEvent("940")]
-    class StockTransferContextMenuInitializer : ApplicationRightClickEvent
+    partial class StockTransferContextMenuInitializer : ApplicationRightClickEvent
     {
         #region Cached data
         public static Dictionary<string, QualityControlTestTools.QcData> QualityControlData = new Dictionary<string, QualityControlTestTools.QcData>();
