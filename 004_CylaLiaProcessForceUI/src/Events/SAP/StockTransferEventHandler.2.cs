@@ -137,23 +137,23 @@ namespace CylaLia.ProcessForce.UI.Events.SAP
 
                 draftDoc.CardCode = cardCode;
 
-                // The draft's key is not read back from Add; the stored query that returns the
-                // last draft of this type is used instead, so a draft added by someone else in
-                // between would be the one loaded, filled and removed.
+                // The draft's key is read back from Add, so only the draft added here is loaded,
+                // filled and removed.
                 if (draftDoc.Add() == 0)
                 {
-                    var draftDocEntry = 0;
-
-                    using (var rs = qm.Execute(string.Empty))
-                    {
-                        draftDocEntry = rs.Fields.Item("DocEntry").Value;
-                    }
+                    var draftDocEntry = int.Parse(ConnectionHolder.Company.GetNewObjectKey());
 
                     draftDoc.GetByKey(draftDocEntry);
 
                     UpdateDraftLines(draftDoc, stockEntry);
 
-                    draftDoc.Update();
+                    if (draftDoc.Update() != 0)
+                    {
+                        var updateError = ConnectionHolder.Company.GetLastErrorDescription();
+                        draftDoc.Remove();
+                        CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage(updateError);
+                        return;
+                    }
 
                     ConnectionHolder.Application.OpenForm(BoFormObjectEnum.fo_Drafts, "", draftDocEntry.ToString());
                     // The draft is deleted right after the form is opened, so the database keeps
