@@ -175,17 +175,18 @@ namespace CylaLia.ProcessForce.UI.Events.SAP
                 draftDoc.CardCode = cardCode;
                 if (draftDoc.Add() == 0)
                 {
-                    // The new draft's key is not taken from Add; it is read back with the "last
-                    // draft" query for the chosen document type. If another draft of that type is
-                    // added in between, the lines would go onto that other draft.
+                    // The new draft's key is taken from the company right after Add.
                     var draftDocEntry = 0;
-                    using (var rst = qm.Execute())
-                    {
-                        draftDocEntry = rst.Fields.Item("DocEntry").Value;
-                    }
+                    draftDocEntry = int.Parse(Connection.ConnectionHolder.Company.GetNewObjectKey());
                     draftDoc.GetByKey(draftDocEntry);
                     UpdateDraftLines(draftDoc, stockEntry);
-                    draftDoc.Update();
+                    if (draftDoc.Update() != 0)
+                    {
+                        var error = Connection.ConnectionHolder.Company.GetLastErrorDescription();
+                        draftDoc.Remove();
+                        StatusBarTools.DisplayErrorMessage(error);
+                        return;
+                    }
                     Connection.ConnectionHolder.Application.OpenForm(BoFormObjectEnum.fo_Drafts, "",
                         draftDocEntry.ToString());
                     // Remove runs straight after OpenForm. The user keeps working on the opened
