@@ -39,15 +39,23 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.UserDefinedFieldsManagement
                         };
                         if (setup.IsUpdateRequired(true))
                         {
-                            // Automatic metadata refresh is off while fields are updated. A
-                            // failure in Update skips the line that turns it back on, because the
-                            // empty catch swallows the exception.
+                            // Automatic metadata refresh is off while fields are updated. It is
+                            // turned back on even if Update fails.
                             ConnectionHolder.Application.MetadataAutoRefresh = false;
-                            setup.Update();
-                            ConnectionHolder.Application.MetadataAutoRefresh = true;
+                            try
+                            {
+                                setup.Update();
+                            }
+                            finally
+                            {
+                                ConnectionHolder.Application.MetadataAutoRefresh = true;
+                            }
                         }
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    }
                 }
             }
             catch
