@@ -50,10 +50,16 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.UserDefinedFieldsManagement
                     if (setup.IsUpdateRequired(true))
                     {
                         // Metadata auto-refresh is switched off only for the duration of the
-                        // update; an exception thrown by Update skips line 51 and leaves it off.
+                        // update; it is switched back on even if Update throws.
                         ConnectionHolder.Application.MetadataAutoRefresh = false;
-                        setup.Update();
-                        ConnectionHolder.Application.MetadataAutoRefresh = true;
+                        try
+                        {
+                            setup.Update();
+                        }
+                        finally
+                        {
+                            ConnectionHolder.Application.MetadataAutoRefresh = true;
+                        }
                     }
                 }
                 catch
