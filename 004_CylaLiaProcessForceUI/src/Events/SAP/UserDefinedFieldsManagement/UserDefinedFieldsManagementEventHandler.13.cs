@@ -40,20 +40,26 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.UserDefinedFieldsManagement
                     };
 
                     // Metadata auto refresh is turned off only around the update and restored
-                    // after it; if Update throws, the empty catch swallows it and auto refresh
-                    // stays off.
+                    // after it, whether or not Update succeeds.
                     if (setup.IsUpdateRequired(true))
                     {
                         //wyłaczenie auto refresh metadanych
                         Core.Connection.ConnectionHolder.Application.MetadataAutoRefresh = false;
-                        setup.Update();
-
-                        //wlaczenie auto refresh metadanych
-                        Core.Connection.ConnectionHolder.Application.MetadataAutoRefresh = true;
+                        try
+                        {
+                            setup.Update();
+                        }
+                        finally
+                        {
+                            //wlaczenie auto refresh metadanych
+                            Core.Connection.ConnectionHolder.Application.MetadataAutoRefresh = true;
+                        }
                     }
                 }
-                catch
-                { }
+                catch (Exception ex)
+                {
+                    Core.Connection.ConnectionHolder.Application.MessageBox(ex.Message);
+                }
             }
         }
         public UserDefinedFieldsManagementEventHandler()
