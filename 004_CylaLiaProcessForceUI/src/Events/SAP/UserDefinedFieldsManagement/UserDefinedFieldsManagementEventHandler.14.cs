@@ -44,15 +44,23 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.UserDefinedFieldsManagement
                     ss.GetRequiredDbNumber = () => { return ProcessForceVersionSettings.DatabaseSetup.DatabaseVersion; };
                     if (ss.IsUpdateRequired(createLog: true))
                     {
-                        // Metadata auto refresh is off during the upgrade and back on afterwards;
-                        // if Update throws, the empty catch swallows the error and auto refresh
-                        // stays off.
+                        // Metadata auto refresh is off during the upgrade and back on afterwards,
+                        // also when Update throws; the error is then shown to the user.
                         CylaLia.Core.Connection.ConnectionHolder.Application.MetadataAutoRefresh = false;
-                        ss.Update();
-                        CylaLia.Core.Connection.ConnectionHolder.Application.MetadataAutoRefresh = true;
+                        try
+                        {
+                            ss.Update();
+                        }
+                        finally
+                        {
+                            CylaLia.Core.Connection.ConnectionHolder.Application.MetadataAutoRefresh = true;
+                        }
                     }
                 }
-                catch { }
+                catch (System.Exception ex)
+                {
+                    CylaLia.Core.Connection.ConnectionHolder.Application.MessageBox(ex.Message);
+                }
             }
         }
 
