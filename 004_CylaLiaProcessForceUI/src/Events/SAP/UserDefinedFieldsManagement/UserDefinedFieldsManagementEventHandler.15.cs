@@ -45,11 +45,17 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.UserDefinedFieldsManagement
 
                         if (Updater.IsUpdateRequired(true))
                         {
-                            // Metadata refresh is switched off only for the duration of Update; if
-                            // Update throws, the empty catch below skips restoring it.
+                            // Metadata refresh is switched off only for the duration of Update; the
+                            // finally block restores it even if Update throws.
                             Core.Connection.ConnectionHolder.Application.MetadataAutoRefresh = false;
-                            Updater.Update();
-                            Core.Connection.ConnectionHolder.Application.MetadataAutoRefresh = true;
+                            try
+                            {
+                                Updater.Update();
+                            }
+                            finally
+                            {
+                                Core.Connection.ConnectionHolder.Application.MetadataAutoRefresh = true;
+                            }
                         }
                     }
                     catch { }
