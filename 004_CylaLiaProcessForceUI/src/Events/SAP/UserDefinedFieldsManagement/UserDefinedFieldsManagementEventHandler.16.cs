@@ -33,10 +33,16 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.UserDefinedFieldsManagement
                     if (setup.IsUpdateRequired(true))
                     {
                         // Metadata auto-refresh is off while fields are updated and back on
-                        // afterwards; if Update throws, the empty catch leaves it off.
+                        // afterwards, even if Update throws.
                         ConnectionHolder.Application.MetadataAutoRefresh = false;
-                        setup.Update();
-                        ConnectionHolder.Application.MetadataAutoRefresh = true;
+                        try
+                        {
+                            setup.Update();
+                        }
+                        finally
+                        {
+                            ConnectionHolder.Application.MetadataAutoRefresh = true;
+                        }
                     }
                 }
                 catch (Exception) { }
