@@ -50,7 +50,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.UserDefinedFieldsManagement
                             }
                         }
                     }
-                    catch { }
+                    catch (Exception ex) { ConnectionHolder.Application.MessageBox("Database update failed: " + ex.Message); }
             }
             catch (Exception e)
             {
