@@ -40,11 +40,16 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.UserDefinedFieldsManagement
                         if (setup.IsUpdateRequired(true))
                         {
                             // Metadata auto refresh is switched off during the field update and on
-                            // again afterwards, but if Update throws, the empty catch below leaves
-                            // it off.
+                            // again afterwards, even if Update throws.
                             Core.Connection.ConnectionHolder.Application.MetadataAutoRefresh = false;
-                            setup.Update();
-                            Core.Connection.ConnectionHolder.Application.MetadataAutoRefresh = true;
+                            try
+                            {
+                                setup.Update();
+                            }
+                            finally
+                            {
+                                Core.Connection.ConnectionHolder.Application.MetadataAutoRefresh = true;
+                            }
                         }
                     }
                     catch
