@@ -44,8 +44,14 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.UserDefinedFieldsManagement
                         // Automatic metadata refresh is paused while the update creates fields,
                         // then switched back on.
                         CylaLia.Core.Connection.ConnectionHolder.Application.MetadataAutoRefresh = false;
-                        setup.Update();
-                        CylaLia.Core.Connection.ConnectionHolder.Application.MetadataAutoRefresh = true;
+                        try
+                        {
+                            setup.Update();
+                        }
+                        finally
+                        {
+                            CylaLia.Core.Connection.ConnectionHolder.Application.MetadataAutoRefresh = true;
+                        }
                     }
 
                 }
