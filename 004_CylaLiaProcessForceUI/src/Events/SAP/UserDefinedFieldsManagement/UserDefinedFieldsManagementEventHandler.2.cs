@@ -40,11 +40,16 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.UserDefinedFieldsManagement
                         if (setup.IsUpdateRequired(true))
                         {
                             // Metadata auto-refresh is switched off while the fields are updated
-                            // and switched back on afterwards. If Update throws, it stays off,
-                            // because the empty catch swallows the exception.
+                            // and switched back on afterwards, even if Update throws.
                             CylaLia.Core.Connection.ConnectionHolder.Application.MetadataAutoRefresh = false;
-                            setup.Update();
-                            CylaLia.Core.Connection.ConnectionHolder.Application.MetadataAutoRefresh = true;
+                            try
+                            {
+                                setup.Update();
+                            }
+                            finally
+                            {
+                                CylaLia.Core.Connection.ConnectionHolder.Application.MetadataAutoRefresh = true;
+                            }
                         }
                     }
                     catch { }
