@@ -45,11 +45,17 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.UserDefinedFieldsManagement
 
                         if (setup.IsUpdateRequired(true))
                         {
-                            // Metadata auto refresh stays off while fields change; an exception
-                            // from Update skips the line that turns it back on.
+                            // Metadata auto refresh stays off while fields change and is turned
+                            // back on even when Update throws.
                             CylaLia.Core.Connection.ConnectionHolder.Application.MetadataAutoRefresh = false;
-                            setup.Update();
-                            CylaLia.Core.Connection.ConnectionHolder.Application.MetadataAutoRefresh = true;
+                            try
+                            {
+                                setup.Update();
+                            }
+                            finally
+                            {
+                                CylaLia.Core.Connection.ConnectionHolder.Application.MetadataAutoRefresh = true;
+                            }
                         }
                     }
                     catch
