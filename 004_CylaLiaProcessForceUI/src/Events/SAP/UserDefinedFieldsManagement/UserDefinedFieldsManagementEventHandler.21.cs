@@ -36,17 +36,23 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.UserDefinedFieldsManagement
                         if (s.IsUpdateRequired(true))
                         {
                             // Auto refresh is switched off while fields are added, then on again;
-                            // if Update throws, the flag stays off.
+                            // if Update throws, the flag is still switched back on.
                             Core.Connection.ConnectionHolder.Application.MetadataAutoRefresh = false;
-                            s.Update();
-                            Core.Connection.ConnectionHolder.Application.MetadataAutoRefresh = true;
+                            try
+                            {
+                                s.Update();
+                            }
+                            finally
+                            {
+                                Core.Connection.ConnectionHolder.Application.MetadataAutoRefresh = true;
+                            }
                         }
 
 
                     }
                     catch (Exception ex)
                     {
-                        //ignore
+                        throw;
                     }
                 }
             }
