@@ -46,16 +46,22 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.UserDefinedFieldsManagement
                         };
                         if (data.IsUpdateRequired(true))
                         {
-                            // Auto-refresh is off while fields change and back on only after a
-                            // successful update; a failing Update leaves it off, as the empty
-                            // catch swallows the error.
+                            // Auto-refresh is off while fields change and is turned back on
+                            // whether or not the update succeeds.
                             ConnectionHolder.Application.MetadataAutoRefresh = false;
-                            data.Update();
-                            ConnectionHolder.Application.MetadataAutoRefresh = true;
+                            try
+                            {
+                                data.Update();
+                            }
+                            finally
+                            {
+                                ConnectionHolder.Application.MetadataAutoRefresh = true;
+                            }
                         }
                     }
                     catch
                     {
+                        throw;
                     }
                 }
             }
