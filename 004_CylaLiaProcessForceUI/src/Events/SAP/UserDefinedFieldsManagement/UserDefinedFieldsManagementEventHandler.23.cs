@@ -55,16 +55,22 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.UserDefinedFieldsManagement
 
                         if (setup.IsUpdateRequired(true))
                         {
-                            // Auto refresh is off during the update and is turned back on only
-                            // after Update returns; if Update throws, the empty catch below
-                            // swallows the error and auto refresh stays off.
+                            // Auto refresh is off during the update and is turned back on
+                            // whether or not Update succeeds.
                             ConnectionHolder.Application.MetadataAutoRefresh = false;
-                            setup.Update();
-                            ConnectionHolder.Application.MetadataAutoRefresh = true;
+                            try
+                            {
+                                setup.Update();
+                            }
+                            finally
+                            {
+                                ConnectionHolder.Application.MetadataAutoRefresh = true;
+                            }
                         }
                     }
                     catch
                     {
+                        throw;
                     }
                 }
 
