@@ -43,11 +43,17 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.UserDefinedFieldsManagement
 
                     if (setup.IsUpdateRequired(true))
                     {
-                        // Metadata auto-refresh is off during the update. If Update throws, it is
-                        // not switched back on, because the catch below swallows every exception.
+                        // Metadata auto-refresh is off during the update and is switched back on
+                        // whether or not Update succeeds.
                         ConnectionHolder.Application.MetadataAutoRefresh = false;
-                        setup.Update();
-                        ConnectionHolder.Application.MetadataAutoRefresh = true;
+                        try
+                        {
+                            setup.Update();
+                        }
+                        finally
+                        {
+                            ConnectionHolder.Application.MetadataAutoRefresh = true;
+                        }
                     }
                 }
                 catch
