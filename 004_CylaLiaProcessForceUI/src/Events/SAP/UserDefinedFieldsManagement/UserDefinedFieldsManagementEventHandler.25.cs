@@ -32,15 +32,20 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.UserDefinedFieldsManagement {
                         return requiredVersion;
                     };
                     if (setup.IsUpdateRequired(true)) {
-                        // Metadata auto refresh is off during the update and restored after it; if
-                        // Update throws, the empty catch leaves it off.
+                        // Metadata auto refresh is off during the update and restored after it,
+                        // even if Update throws.
                         CylaLia.Core.Connection.ConnectionHolder.Application.MetadataAutoRefresh = false;
-                        setup.Update();
-                        CylaLia.Core.Connection.ConnectionHolder.Application.MetadataAutoRefresh = true;
+                        try {
+                            setup.Update();
+                        }
+                        finally {
+                            CylaLia.Core.Connection.ConnectionHolder.Application.MetadataAutoRefresh = true;
+                        }
                     }
 
                 }
-                catch {
+                catch (System.Exception ex) {
+                    CylaLia.Core.Connection.ConnectionHolder.Application.MessageBox(ex.Message);
                 }
             }
 
