@@ -32,8 +32,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.UserDefinedFieldsManagement
                 if (itemEvent.ItemUID == "1")
                 {
 
-                    // Failures in the version check or update are silently ignored, so a failed
-                    // update never reaches the user.
+                    // Failures in the version check or update are shown to the user on the
+                    // status bar.
                     try
                     {
                         Setup setup = new Setup("", UDFInitializer.GetUDFs());
@@ -50,20 +50,25 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.UserDefinedFieldsManagement
                         if (setup.IsUpdateRequired(true))
                         {
                             // Metadata auto refresh is switched off during the field update and
-                            // back on after. If Update throws, the empty catch below swallows it
-                            // and the flag stays off.
+                            // back on after, even if Update throws.
                             ConnectionHolder.Application.MetadataAutoRefresh = false;
-                            setup.Update();
-                            ConnectionHolder.Application.MetadataAutoRefresh = true;
+                            try
+                            {
+                                setup.Update();
+                            }
+                            finally
+                            {
+                                ConnectionHolder.Application.MetadataAutoRefresh = true;
+                            }
 
                         }
 
 
 
                     }
-                    catch
+                    catch (System.Exception ex)
                     {
-
+                        ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                     }
 
 
