@@ -29,12 +29,17 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.UserDefinedFieldsManagement
                     // unreadable or missing U_DbVer parses as 0.
                     if (setup.IsUpdateRequired(true))
                     {
-                        // Automatic metadata refresh is paused while fields are updated. If Update
-                        // throws, the flag stays false, because the empty catch swallows the
-                        // error.
+                        // Automatic metadata refresh is paused while fields are updated and is
+                        // switched back on afterwards, even if Update throws.
                         ConnectionHolder.Application.MetadataAutoRefresh = false;
-                        setup.Update();
-                        ConnectionHolder.Application.MetadataAutoRefresh = true;
+                        try
+                        {
+                            setup.Update();
+                        }
+                        finally
+                        {
+                            ConnectionHolder.Application.MetadataAutoRefresh = true;
+                        }
                     }
                 }
                 catch { }
