@@ -41,11 +41,16 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.UserDefinedFieldsManagement
                     if (setup.IsUpdateRequired(true))
                     {
                         // Automatic metadata refresh is turned off while fields are updated and
-                        // turned back on afterward; if Update throws, the catch below swallows the
-                        // error and refresh stays off.
+                        // turned back on afterward, even if Update throws.
                         ConnectionHolder.Application.MetadataAutoRefresh = false;
-                        setup.Update();
-                        ConnectionHolder.Application.MetadataAutoRefresh = true;
+                        try
+                        {
+                            setup.Update();
+                        }
+                        finally
+                        {
+                            ConnectionHolder.Application.MetadataAutoRefresh = true;
+                        }
                     }
                 }
                 catch { }
