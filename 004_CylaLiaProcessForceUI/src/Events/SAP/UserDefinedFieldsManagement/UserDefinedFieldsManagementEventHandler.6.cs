@@ -34,11 +34,17 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.UserDefinedFieldsManagement
                         s.GetRequiredDbNumber = () => { return CylaLia.ProcessForce.API.ProcessForceVersionSettings.DatabaseSetup.DatabaseVersion; };
                         if (s.IsUpdateRequired(true))
                         {
-                            // Metadata auto-refresh is off only while Update runs; if Update
-                            // throws, the empty catch leaves it off.
+                            // Metadata auto-refresh is off only while Update runs; it is
+                            // switched back on even if Update throws.
                             CylaLia.Core.Connection.ConnectionHolder.Application.MetadataAutoRefresh = false;
-                            s.Update();
-                            CylaLia.Core.Connection.ConnectionHolder.Application.MetadataAutoRefresh = true;
+                            try
+                            {
+                                s.Update();
+                            }
+                            finally
+                            {
+                                CylaLia.Core.Connection.ConnectionHolder.Application.MetadataAutoRefresh = true;
+                            }
                         }
                     }
                     catch { }
