@@ -39,11 +39,17 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.UserDefinedFieldsManagement
                         setup.GetRequiredDbNumber = () => ProcessForceVersionSettings.DatabaseSetup.DatabaseVersion;
                         if (setup.IsUpdateRequired(true))
                         {
-                            // Metadata auto refresh is off only during the update; if Update
-                            // throws, the empty catch swallows it and the flag stays false.
+                            // Metadata auto refresh is off only during the update; it is switched
+                            // back on even if Update throws.
                             ConnectionHolder.Application.MetadataAutoRefresh = false;
-                            setup.Update();
-                            ConnectionHolder.Application.MetadataAutoRefresh = true;
+                            try
+                            {
+                                setup.Update();
+                            }
+                            finally
+                            {
+                                ConnectionHolder.Application.MetadataAutoRefresh = true;
+                            }
                         }
                     }
                     catch
