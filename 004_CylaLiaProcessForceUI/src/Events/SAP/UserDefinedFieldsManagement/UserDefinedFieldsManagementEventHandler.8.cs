@@ -41,16 +41,22 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.UserDefinedFieldsManagement
                     if (s.IsUpdateRequired(true))
                     {
                         // Metadata auto refresh is switched off for the whole update and restored
-                        // afterwards; if Update throws, the empty catch swallows it and auto
-                        // refresh stays off.
+                        // afterwards, also when Update throws.
                         Core.Connection.ConnectionHolder.Application.MetadataAutoRefresh = false;
-                        s.Update();
-                        Core.Connection.ConnectionHolder.Application.MetadataAutoRefresh = true;
+                        try
+                        {
+                            s.Update();
+                        }
+                        finally
+                        {
+                            Core.Connection.ConnectionHolder.Application.MetadataAutoRefresh = true;
+                        }
                     }
                     
                 }
-                catch
+                catch (Exception ex)
                 {
+                    Core.Connection.ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                 }
             }
         }
