@@ -37,11 +37,16 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.UserDefinedFieldsManagement
                         if (updater.IsUpdateRequired(true))
                         {
                             // Metadata auto-refresh is off only while fields are updated and is
-                            // switched back on afterwards. If Update throws, the empty catch below
-                            // swallows the error and refresh stays off.
+                            // switched back on afterwards, also when Update throws.
                             ConnectionHolder.Application.MetadataAutoRefresh = false;
-                            updater.Update();
-                            ConnectionHolder.Application.MetadataAutoRefresh = true;
+                            try
+                            {
+                                updater.Update();
+                            }
+                            finally
+                            {
+                                ConnectionHolder.Application.MetadataAutoRefresh = true;
+                            }
                         }
                     }
                     catch
