@@ -48,15 +48,21 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.UserDefinedFieldsManagement
                     if (setup.IsUpdateRequired(true))
                     {
                         // Metadata auto-refresh is switched off during the update and back on
-                        // afterwards; if Update throws, the catch below skips the re-enable line.
+                        // afterwards, also when Update throws.
                         ConnectionHolder.Application.MetadataAutoRefresh = false;
-                        setup.Update();
-                        ConnectionHolder.Application.MetadataAutoRefresh = true;
+                        try
+                        {
+                            setup.Update();
+                        }
+                        finally
+                        {
+                            ConnectionHolder.Application.MetadataAutoRefresh = true;
+                        }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-                 
+                    ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                 }
             }
         }
