@@ -42,7 +42,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.Users
             }
             catch (Exception ex)
             {
-
+                System.Diagnostics.Trace.TraceError("Users form layout update failed: " + ex);
             }
         }
 
