@@ -124,7 +124,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.Warehouses
         private bool IsBinLocationsActive(ref PBusinessObjectInfo businessObjectInfo)
         {
             SAPbouiCOM.Form form = businessObjectInfo.CurrentForm;
-            SAPbouiCOM.DataSource dataSource = form.DataSources;
+            SAPbouiCOM.DataSources dataSource = form.DataSources;
             DBDataSources dBDataSources = dataSource.DBDataSources;
             DBDataSource dBDataSource = dBDataSources.Item("OWHS");
             try
