@@ -49,12 +49,18 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.AboutScreen
                     // form has been shown; any failure here is swallowed.
                     Thread.Sleep(10);
                     form.Freeze(true);
-                    // Never shrinks the form below its designed size; a larger size the user
-                    // already has is kept, so only the smaller dimension is raised.
-                    int height = form.Height < originalXmlHeight ? originalXmlHeight : form.Height;
-                    int width = form.Width < originalXmlWidth ? originalXmlWidth : form.Width;
-                    form.Resize(width, height);
-                    form.Freeze(false);
+                    try
+                    {
+                        // Never shrinks the form below its designed size; a larger size the user
+                        // already has is kept, so only the smaller dimension is raised.
+                        int height = form.Height < originalXmlHeight ? originalXmlHeight : form.Height;
+                        int width = form.Width < originalXmlWidth ? originalXmlWidth : form.Width;
+                        form.Resize(width, height);
+                    }
+                    finally
+                    {
+                        form.Freeze(false);
+                    }
                 }
                 catch
                 {
