@@ -59,12 +59,18 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.AdditionalBatchDetails
                 {
                     Thread.Sleep(10);
                     form.Freeze(true);
-                    // Never shrinks below the size defined in the XML; for example a 500 high form
-                    // with an XML height of 600 is resized to 600.
-                    int height = form.Height < originalXmlHeight ? originalXmlHeight : form.Height;
-                    int width = form.Width < originalXmlWidth ? originalXmlWidth : form.Width;
-                    form.Resize(width, height);
-                    form.Freeze(false);
+                    try
+                    {
+                        // Never shrinks below the size defined in the XML; for example a 500 high form
+                        // with an XML height of 600 is resized to 600.
+                        int height = form.Height < originalXmlHeight ? originalXmlHeight : form.Height;
+                        int width = form.Width < originalXmlWidth ? originalXmlWidth : form.Width;
+                        form.Resize(width, height);
+                    }
+                    finally
+                    {
+                        form.Freeze(false);
+                    }
                 }
                 catch { }
             });
