@@ -367,12 +367,18 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.AdditionalBatchDetails
                 {
                     System.Threading.Thread.Sleep(10);
                     form.Freeze(true);
-                    // Each dimension is kept at least as large as in the XML layout. Example: an
-                    // 800 by 400 XML layout opened at 700 by 450 becomes 800 by 450.
-                    var h = form.Height < originalXmlHeight ? originalXmlHeight : form.Height;
-                    var w = form.Width < originalXmlWidth ? originalXmlWidth : form.Width;
-                    form.Resize(w, h);
-                    form.Freeze(false);
+                    try
+                    {
+                        // Each dimension is kept at least as large as in the XML layout. Example: an
+                        // 800 by 400 XML layout opened at 700 by 450 becomes 800 by 450.
+                        var h = form.Height < originalXmlHeight ? originalXmlHeight : form.Height;
+                        var w = form.Width < originalXmlWidth ? originalXmlWidth : form.Width;
+                        form.Resize(w, h);
+                    }
+                    finally
+                    {
+                        form.Freeze(false);
+                    }
                 }
                 catch
                 {
