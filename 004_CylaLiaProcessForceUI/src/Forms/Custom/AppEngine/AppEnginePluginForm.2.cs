@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.AppEngine
     /// the browser item.
     /// </summary>
     [LoadForm("CT_AEPlugin", "UI/Forms/Custom/AppEngine/CT_AppEnginePluginForm.xml", new[] { "CT_AEPlugin" }, RequiredLicenceType.AppEngine, RequiredLicenceType.Base)]
-    public class AppEnginePluginForm : AbstractFormInitializer
+    public partial class AppEnginePluginForm : AbstractFormInitializer
     {
         public AppEnginePluginForm(Application application) : base(application)
         {
