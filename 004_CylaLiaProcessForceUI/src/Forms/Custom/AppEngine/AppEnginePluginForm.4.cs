@@ -5,7 +5,7 @@ using RequiredLicenceType = CylaLia.ProcessForce.API.Core.RequiredLicenceType;
 namespace CylaLia.ProcessForce.UI.Forms.Custom.AppEngine
 {
     [LoadForm(FormPosition: "CT_AEPlugin", XmlFile: "UI/Forms/Custom/AppEngine/CT_AppEnginePluginForm.xml", Position_Object: new[] {"CT_AEPlugin"}, LicenceType: RequiredLicenceType.LicenseProduction, LicenceTypeB1: RequiredLicenceType.RDTProfessional)]
-    public class AppEnginePluginForm : AbstractFormInitializer
+    public partial class AppEnginePluginForm : AbstractFormInitializer
     {
         public AppEnginePluginForm(SAPbouiCOM.Application application) : base(application)
         {
