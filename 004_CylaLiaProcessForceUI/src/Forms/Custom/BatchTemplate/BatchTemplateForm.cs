@@ -18,7 +18,7 @@ using CylaLia.ProcessForce.UI.Forms.BatchTemplate.Tools;
 namespace CylaLia.ProcessForce.UI.Forms.Custom.BatchTemplate
 {
     [LoadForm("DORBEFEN_BatchTemplate", @"UI/Forms/Custom/BatchTemplate/DORBEFEN_BatchTemplateForm.xml", new string[] { "DORBEFEN_68" }, RequiredLicenceType.Cpp, RequiredLicenceType.MasterData)]
-    internal class BatchTemplateForm : AbstractFormInitializer
+    internal partial class BatchTemplateForm : AbstractFormInitializer
     {
         #region Constructors
 
@@ -71,7 +71,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.BatchTemplate
 
         #region Nested Classes
 
-        internal class Controls
+        internal partial class Controls
         {
             #region Constructors
 
@@ -82,7 +82,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.BatchTemplate
             #endregion Constructors
         }
 
-        internal class DataSources
+        internal partial class DataSources
         {
             #region Constructors
 
@@ -94,7 +94,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.BatchTemplate
 
             #region Nested Classes
 
-            internal class DataTables
+            internal partial class DataTables
             {
                 #region Constructors
 
@@ -105,7 +105,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.BatchTemplate
                 #endregion Constructors
             }
 
-            internal class DbDataSources
+            internal partial class DbDataSources
             {
                 #region Constructors
 
@@ -116,7 +116,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.BatchTemplate
                 #endregion Constructors
             }
 
-            internal class UserDataSources
+            internal partial class UserDataSources
             {
                 #region Constructors
 
@@ -130,7 +130,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.BatchTemplate
             #endregion Nested Classes
         }
 
-        internal class ChooseFromLists
+        internal partial class ChooseFromLists
         {
             #region Constructors
 
