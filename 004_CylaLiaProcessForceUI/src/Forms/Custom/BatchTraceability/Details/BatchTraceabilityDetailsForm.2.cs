@@ -178,6 +178,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.BatchTraceability.Details
                         recordSet.MoveNext();
                     }
                 }
+                global::CylaLia.Core.DI.Tools.Memory.ReleaseComObject(recordSet);
                 recordSet = sbobob.GetFieldValidValues("OJDT", "TransType");
                 if (recordSet.RecordCount > 0)
                 {
@@ -196,6 +197,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.BatchTraceability.Details
                         recordSet.MoveNext();
                     }
                 }
+                global::CylaLia.Core.DI.Tools.Memory.ReleaseComObject(recordSet);
                 recordSet = sbobob.GetFieldValidValues("AADP", "ObjList");
                 if (recordSet.RecordCount > 0)
                 {
@@ -210,6 +212,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.BatchTraceability.Details
                         recordSet.MoveNext();
                     }
                 }
+                global::CylaLia.Core.DI.Tools.Memory.ReleaseComObject(recordSet);
+                global::CylaLia.Core.DI.Tools.Memory.ReleaseComObject(sbobob);
                 // The quality-control entry does not come from any value list. It is added last
                 // with a fixed "QC" key and a translated description, and it is not checked
                 // against the list.
