@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using CylaLia.Core.DI.Tools;
 using CylaLia.Core.Exceptions;
 using CylaLia.Core.Translations;
 using SAPbobsCOM;
@@ -127,6 +128,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.BatchTraceability.Details
                     }
                 }
 
+                Memory.ReleaseComObject(recordset);
                 recordset = oBridge.GetFieldValidValues("OJDT", "TransType");
                 if (recordset.RecordCount > 0)
                 {
@@ -146,6 +148,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.BatchTraceability.Details
                     }
                 }
 
+                Memory.ReleaseComObject(recordset);
                 recordset = oBridge.GetFieldValidValues("AADP", "ObjList");
                 if (recordset.RecordCount > 0)
                 {
@@ -162,6 +165,9 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.BatchTraceability.Details
                     }
                 }
                 
+                Memory.ReleaseComObject(recordset);
+                Memory.ReleaseComObject(oBridge);
+
                 // "QC" is added unconditionally after the system lists, so it appears even when
                 // none of them returns any rows.
                 column.ValidValues.Add("QC", Translation.GetTranslatedMessage("DORBEFEN_BatchTraceabilityDetails_QualityControlTest"));
