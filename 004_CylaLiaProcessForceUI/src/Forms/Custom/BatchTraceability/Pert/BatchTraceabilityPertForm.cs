@@ -93,12 +93,20 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.BatchTraceability.Pert
             BatchTraceabilityHost host = (BatchTraceabilityHost)axctr.Object;
 
             // Authentication and data loading run on a background task, so this method returns
-            // before the chart has data. Nothing observes the task, so an exception thrown inside
-            // it is not reported here.
+            // before the chart has data. An exception thrown inside the task is caught there and
+            // registered as an error.
             Task tsk = new Task(() =>
             {
-                host.Authenticate(ConnectionHolder.EventServer.ServerName, ConnectionHolder.EventServer.ServerPassword);
-                host.SetData(folder, xml);
+                try
+                {
+                    host.Authenticate(ConnectionHolder.EventServer.ServerName, ConnectionHolder.EventServer.ServerPassword);
+                    host.SetData(folder, xml);
+                }
+                catch (Exception ex)
+                {
+                    StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_FormInitError", ex.Message);
+                    CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+                }
             });
             tsk.Start();
            
