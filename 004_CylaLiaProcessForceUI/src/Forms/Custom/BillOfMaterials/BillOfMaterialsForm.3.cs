@@ -96,12 +96,18 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.BillOfMaterials
                     {
                         System.Threading.Thread.Sleep(10);
                         form.Freeze(true);
-                        // Never shrinks below the size in the form XML, e.g. a 500x300 form whose
-                        // XML says 600x400 becomes 600x400, while a larger saved size is kept.
-                        int height = form.Height < originalXmlHeight ? originalXmlHeight : form.Height;
-                        int width = form.Width < originalXmlWidth ? originalXmlWidth : form.Width;
-                        form.Resize(width, height);
-                        form.Freeze(false);
+                        try
+                        {
+                            // Never shrinks below the size in the form XML, e.g. a 500x300 form whose
+                            // XML says 600x400 becomes 600x400, while a larger saved size is kept.
+                            int height = form.Height < originalXmlHeight ? originalXmlHeight : form.Height;
+                            int width = form.Width < originalXmlWidth ? originalXmlWidth : form.Width;
+                            form.Resize(width, height);
+                        }
+                        finally
+                        {
+                            form.Freeze(false);
+                        }
                     }
                     catch { }
                 });
