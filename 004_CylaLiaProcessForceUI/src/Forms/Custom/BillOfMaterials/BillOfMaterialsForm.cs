@@ -178,10 +178,16 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.BillOfMaterials
 
                         Thread.Sleep(10);
                         form.Freeze(true);
-                        var height = form.Height < originalXmlHeight ? originalXmlHeight : form.Height;
-                        var width = form.Width < originalXmlWidth ? originalXmlWidth : form.Width;
-                        form.Resize(width, height);
-                        form.Freeze(false);
+                        try
+                        {
+                            var height = form.Height < originalXmlHeight ? originalXmlHeight : form.Height;
+                            var width = form.Width < originalXmlWidth ? originalXmlWidth : form.Width;
+                            form.Resize(width, height);
+                        }
+                        finally
+                        {
+                            form.Freeze(false);
+                        }
                     }
                     catch
                     {
