@@ -117,7 +117,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.BusinessPartnerRelations
         {
             try
             {
-                DataSource ds=null;
+                DataSources ds=null;
                 UserDataSources uds=null;
                 UserDataSource udsChild=null;
                 try
