@@ -111,7 +111,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.BusinessPartnerRelations
 
         public static void OnParentFormActivate(PItemEvent itemEvent)
         {
-            SAPbouiCOM.DataSource dataSource = null;
+            SAPbouiCOM.DataSources dataSource = null;
             SAPbouiCOM.UserDataSources userDataSources = null;
             SAPbouiCOM.UserDataSource childFrmUid = null;
             try
