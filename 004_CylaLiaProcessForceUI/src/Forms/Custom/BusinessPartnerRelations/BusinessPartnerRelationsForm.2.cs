@@ -116,7 +116,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.BusinessPartnerRelations
 
         public static void OnParentFormActivate(PItemEvent itemEvent)
         {
-            DataSource dataSources = null;
+            DataSources dataSources = null;
             UserDataSources userDataSources = null;
             UserDataSource ds = null;
 
