@@ -134,7 +134,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.BusinessPartnerRelations
 
         public static void OnParentFormActivate(PItemEvent itemEvent)
         {
-            SAPbouiCOM.DataSource ds = null;
+            SAPbouiCOM.DataSources ds = null;
             SAPbouiCOM.UserDataSources ufds = null;
             SAPbouiCOM.UserDataSource csourceUdt = null;
             try
