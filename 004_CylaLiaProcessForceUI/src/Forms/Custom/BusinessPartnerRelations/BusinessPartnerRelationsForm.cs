@@ -60,7 +60,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.BusinessPartnerRelations
                 // "DORBEFEN_BusinessPartnerRel|139|iprBPRel|3"; DisposeContextMenu must build the
                 // same string to find it, and GetRowNumberMenuEvent reads the row from its last
                 // segment.
-                menuItem.AddNewMenu(string.Format("{0}|{1}|{2}", "DORBEFEN_BusinessPartnerRel", formTypeEx, row), "DORBEFEN_BusinessPartnerRelations", ContextMenuManagerCreation.MenuType.Popup);
+                menuItem.AddNewMenu(string.Format("{0}|{1}|{2}", "DORBEFEN_BusinessPartnerRel", formTypeEx, row), "DORBEFEN_BusinessPartnerRelations", ContextMenuManagerCreation.MenuType.String);
             }
             catch (Exception ex)
             {
