@@ -108,6 +108,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.CloseManufacturingOrders
             Form mainForm = form;
             ProgressBarManager pbm = null;
             var addProgresBar = false;
+            SAPRecordset rs = null;
             try
             {
                 IManufacturingOrder morUdo =
@@ -205,7 +206,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.CloseManufacturingOrders
                 // called TableName. The rows are then read from that table in a second query.
                 var tableName = CreateMorSelectorTable(query);
 
-                SAPRecordset rs = QueryManager.CreateSAPRecordset(string.Empty) as SAPRecordset;
+                rs = QueryManager.CreateSAPRecordset(string.Empty) as SAPRecordset;
                 // The table name is placed inside double quotes, so it is used exactly as
                 // returned, including its letter case.
                 rs.DoQuery($@"SELECT * FROM ""{tableName}""");
@@ -282,6 +283,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.CloseManufacturingOrders
             }
             finally
             {
+                (rs as CTRecordset)?.CleanMemory();
+
                 if (pbm != null)
                 {
                     pbm.Stop();
@@ -516,6 +519,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.CloseManufacturingOrders
                     SetCellEditable((i + 1), 6, false, gridCommonSetting);
                 }
             }
+
+            Memory.ReleaseComObject(rs);
         }
 
         private string GetManufacturingOrderStatus(string docEntryValue)
