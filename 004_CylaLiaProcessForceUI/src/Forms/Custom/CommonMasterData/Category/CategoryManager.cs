@@ -124,10 +124,10 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.CommonMasterData.Category
                 // and the reload below do not drop what the user typed.
                 matrix.FlushToDataSource();
                 var rowCount = rows.Count;
-                // A single row with an empty OrgCode is treated as the blank placeholder row and
-                // is reused rather than adding another. With 0 rows, rowCount != 1 is already
+                // A single row with an empty OrgCode and an empty Code is treated as the blank
+                // placeholder row and is reused rather than adding another. With 0 rows, rowCount != 1 is already
                 // true, so GetValue is never called with index -1.
-                if (rowCount != 1 || !string.IsNullOrEmpty(dataTable.GetValue("OrgCode", rowCount - 1)))
+                if (rowCount != 1 || !string.IsNullOrEmpty(dataTable.GetValue("OrgCode", rowCount - 1)) || !string.IsNullOrEmpty(dataTable.GetValue("Code", rowCount - 1)))
                 {
                     rows.Add();
                 }
