@@ -88,6 +88,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ContinuousPeriodsChart
 
 
 
+            if (periodsList.Count == 0)
+                return;
             (form.Items.Item("startLbl").Specific as StaticText).Caption = periodsList[0].StartDate.ToString();
             (form.Items.Item("endLbl").Specific as StaticText).Caption = periodsList[periodsList.Count-1].EndDate.ToString();
 
