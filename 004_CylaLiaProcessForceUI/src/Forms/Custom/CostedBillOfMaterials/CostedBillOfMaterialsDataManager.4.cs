@@ -29,47 +29,51 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.CostedBillOfMaterials
                     {
                         // Semi-finished parts take their costs from their own costing record for
                         // the same category, warehouse and revision, using the U_TC total fields.
-                        var rsCostingDb = GetSemiGoodCostingDb(item.U_ItemCode, costCategory, item.U_WhsCode, item.U_Revision);
-                        var Result = item.U_Result;
-                        var MaterialCosts = ItemUtils.GetDoublePrcesision(rsCostingDb.Fields.Item("U_TCTotal").Value);
-                        var FixOHCosts = ItemUtils.GetDoublePrcesision(rsCostingDb.Fields.Item("U_TCFixOH").Value);
-                        var VarOHCosts = ItemUtils.GetDoublePrcesision(rsCostingDb.Fields.Item("U_TCVarOH").Value);
-                        // Each total is unit cost times quantity, and the last figure sums the
-                        // three totals. For example, a quantity of 2.5 with material 4, fixed 1
-                        // and variable 0.4 gives totals of 10, 2.5 and 1, with a row total of
-                        // 13.5.
-                        child = CreateRecordElement(NodeType.RawMaterials.ToString(), item.U_ItemCode, itemName, whsCode, NodeType.SemiFinished.ToString(), item.U_Revision,
-                            FormatStringNumeric(Result, AccuracyType.QuantitiesAccuracy),
-                            itemUnitOfMeasure,
-                            FormatStringNumeric(MaterialCosts, AccuracyType.PriceAccuracy),
-                            FormatStringNumeric(MaterialCosts * Result, AccuracyType.TotalsAccuracy),
-                            FormatStringNumeric(FixOHCosts, AccuracyType.PriceAccuracy),
-                            FormatStringNumeric(FixOHCosts * Result, AccuracyType.TotalsAccuracy),
-                            FormatStringNumeric(VarOHCosts, AccuracyType.PriceAccuracy),
-                            FormatStringNumeric(VarOHCosts * Result, AccuracyType.TotalsAccuracy),
-                            FormatStringNumeric(MaterialCosts * Result + FixOHCosts * Result + VarOHCosts * Result, AccuracyType.TotalsAccuracy),
-                            string.Empty);
+                        using (var rsCostingDb = GetSemiGoodCostingDb(item.U_ItemCode, costCategory, item.U_WhsCode, item.U_Revision))
+                        {
+                            var Result = item.U_Result;
+                            var MaterialCosts = ItemUtils.GetDoublePrcesision(rsCostingDb.Fields.Item("U_TCTotal").Value);
+                            var FixOHCosts = ItemUtils.GetDoublePrcesision(rsCostingDb.Fields.Item("U_TCFixOH").Value);
+                            var VarOHCosts = ItemUtils.GetDoublePrcesision(rsCostingDb.Fields.Item("U_TCVarOH").Value);
+                            // Each total is unit cost times quantity, and the last figure sums the
+                            // three totals. For example, a quantity of 2.5 with material 4, fixed 1
+                            // and variable 0.4 gives totals of 10, 2.5 and 1, with a row total of
+                            // 13.5.
+                            child = CreateRecordElement(NodeType.RawMaterials.ToString(), item.U_ItemCode, itemName, whsCode, NodeType.SemiFinished.ToString(), item.U_Revision,
+                                FormatStringNumeric(Result, AccuracyType.QuantitiesAccuracy),
+                                itemUnitOfMeasure,
+                                FormatStringNumeric(MaterialCosts, AccuracyType.PriceAccuracy),
+                                FormatStringNumeric(MaterialCosts * Result, AccuracyType.TotalsAccuracy),
+                                FormatStringNumeric(FixOHCosts, AccuracyType.PriceAccuracy),
+                                FormatStringNumeric(FixOHCosts * Result, AccuracyType.TotalsAccuracy),
+                                FormatStringNumeric(VarOHCosts, AccuracyType.PriceAccuracy),
+                                FormatStringNumeric(VarOHCosts * Result, AccuracyType.TotalsAccuracy),
+                                FormatStringNumeric(MaterialCosts * Result + FixOHCosts * Result + VarOHCosts * Result, AccuracyType.TotalsAccuracy),
+                                string.Empty);
+                        }
                     }
                     else
                     {
                         // Purchased parts read the U_ATL fields from item costing, looked up by
                         // the same key as semi-finished parts.
-                        var itemDb = GetItemCostingDb(item.U_ItemCode, costCategory, item.U_WhsCode, item.U_Revision);
-                        var MaterialCosts = ItemUtils.GetDoublePrcesision(itemDb.Fields.Item("U_ATLMaterial").Value);
-                        var FixOHCosts = ItemUtils.GetDoublePrcesision(itemDb.Fields.Item("U_ATLFixOH").Value);
-                        var VarOHCosts = ItemUtils.GetDoublePrcesision(itemDb.Fields.Item("U_ATLVarOH").Value);
+                        using (var itemDb = GetItemCostingDb(item.U_ItemCode, costCategory, item.U_WhsCode, item.U_Revision))
+                        {
+                            var MaterialCosts = ItemUtils.GetDoublePrcesision(itemDb.Fields.Item("U_ATLMaterial").Value);
+                            var FixOHCosts = ItemUtils.GetDoublePrcesision(itemDb.Fields.Item("U_ATLFixOH").Value);
+                            var VarOHCosts = ItemUtils.GetDoublePrcesision(itemDb.Fields.Item("U_ATLVarOH").Value);
 
-                        child = CreateRecordElement(NodeType.RawMaterials.ToString(), item.U_ItemCode, itemName, whsCode, NodeType.RawMaterial.ToString(), item.U_Revision,
-                            FormatStringNumeric(item.U_Result, AccuracyType.QuantitiesAccuracy),
-                            itemUnitOfMeasure,
-                            FormatStringNumeric(MaterialCosts, AccuracyType.PriceAccuracy),
-                            FormatStringNumeric(MaterialCosts * item.U_Result, AccuracyType.TotalsAccuracy),
-                            FormatStringNumeric(FixOHCosts, AccuracyType.PriceAccuracy),
-                            FormatStringNumeric(FixOHCosts * item.U_Result, AccuracyType.TotalsAccuracy),
-                            FormatStringNumeric(VarOHCosts, AccuracyType.PriceAccuracy),
-                            FormatStringNumeric(VarOHCosts * item.U_Result, AccuracyType.TotalsAccuracy),
-                            FormatStringNumeric(MaterialCosts * item.U_Result + FixOHCosts * item.U_Result + VarOHCosts * item.U_Result, AccuracyType.TotalsAccuracy),
-                            string.Empty);
+                            child = CreateRecordElement(NodeType.RawMaterials.ToString(), item.U_ItemCode, itemName, whsCode, NodeType.RawMaterial.ToString(), item.U_Revision,
+                                FormatStringNumeric(item.U_Result, AccuracyType.QuantitiesAccuracy),
+                                itemUnitOfMeasure,
+                                FormatStringNumeric(MaterialCosts, AccuracyType.PriceAccuracy),
+                                FormatStringNumeric(MaterialCosts * item.U_Result, AccuracyType.TotalsAccuracy),
+                                FormatStringNumeric(FixOHCosts, AccuracyType.PriceAccuracy),
+                                FormatStringNumeric(FixOHCosts * item.U_Result, AccuracyType.TotalsAccuracy),
+                                FormatStringNumeric(VarOHCosts, AccuracyType.PriceAccuracy),
+                                FormatStringNumeric(VarOHCosts * item.U_Result, AccuracyType.TotalsAccuracy),
+                                FormatStringNumeric(MaterialCosts * item.U_Result + FixOHCosts * item.U_Result + VarOHCosts * item.U_Result, AccuracyType.TotalsAccuracy),
+                                string.Empty);
+                        }
                     }
 
                     // Each new row goes immediately after rowElement, ahead of rows added earlier
