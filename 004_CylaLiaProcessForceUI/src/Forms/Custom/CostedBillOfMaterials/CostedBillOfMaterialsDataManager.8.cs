@@ -36,6 +36,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.CostedBillOfMaterials
             {
                 // A COM failure from the query is wrapped in a plain Exception, and the original
                 // is kept as the inner exception.
+                recordset.Dispose();
                 throw new Exception(ex.Message, ex);
             }
         }
