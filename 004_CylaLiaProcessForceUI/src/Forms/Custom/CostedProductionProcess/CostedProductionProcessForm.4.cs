@@ -8,7 +8,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.CostedProductionProcess
 {
     [CylaLia.Core.UI.Attributes.LoadForm(@"UI\Forms\Custom\CostedProductionProcess\CostedProductionProcess.xml",
                           new string[] { "DORBEFEN_CostedProductionProcess" }, RequiredLicenceType.Standard, RequiredLicenceType.Any)]
-    public class CostedProductionProcessForm : AbstractFormInitializer
+    public partial class CostedProductionProcessForm : AbstractFormInitializer
     {
         public CostedProductionProcessForm(SAPbouiCOM.Application application) : base(application)
         {
