@@ -128,7 +128,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Costing.CostedBillOfMaterials
         // Always resets the calculation type to "D" when the form opens.
         private void SetCalculationType(SAPbouiCOM.Form form)
         {
-            DataSource dataSource = form.DataSources;
+            SAPbouiCOM.DataSources dataSource = form.DataSources;
             UserDataSources userDataSources = dataSource.UserDataSources;
             UserDataSource calculationTypeUDS = userDataSources.Item(DataSources.UserDataSources.Header.CalculationType);
             try
