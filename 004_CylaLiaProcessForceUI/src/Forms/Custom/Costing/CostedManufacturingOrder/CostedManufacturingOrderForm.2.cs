@@ -26,7 +26,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Costing.CostedManufacturingOrder
     /// Registered for the DORBEFEN_CostedMor form type and gated on the Costing licence alone.
     /// </summary>
     [LoadForm(@"UI/Forms/Custom/Costing/CostedManufacturingOrder/DORBEFEN_CostedManufacturingOrderForm.xml", new[] { "DORBEFEN_CostedMor" }, RequiredLicenceType.Costing, RequiredLicenceType.None)]
-    internal class CostedManufacturingOrderForm : AbstractFormInitializer
+    internal partial class CostedManufacturingOrderForm : AbstractFormInitializer
     {
         public CostedManufacturingOrderForm(SAPbouiCOM.Application application)
             : base(application)
@@ -79,61 +79,61 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Costing.CostedManufacturingOrder
             }
         }
 
-        internal class Controls
+        internal partial class Controls
         {
-            internal class Header
+            internal partial class Header
             {
             }
 
-            internal class Materials
+            internal partial class Materials
             {
-                internal class Columns
+                internal partial class Columns
                 {
                 }
             }
 
-            internal class Summary
+            internal partial class Summary
             {
-                internal class Columns
+                internal partial class Columns
                 {
                 }
             }
 
-            internal class Resources
+            internal partial class Resources
             {
-                internal class Columns
+                internal partial class Columns
                 {
                 }
             }
         }
 
-        internal class DataSources
+        internal partial class DataSources
         {
-            internal class DataTables
+            internal partial class DataTables
             {
-                internal class Materials
+                internal partial class Materials
                 {
-                    internal class Columns
+                    internal partial class Columns
                     {
                     }
                 }
 
-                internal class Summary
+                internal partial class Summary
                 {
-                    internal class Columns
+                    internal partial class Columns
                     {
                     }
                 }
 
-                internal class Resources
+                internal partial class Resources
                 {
-                    internal class Columns
+                    internal partial class Columns
                     {
                     }
                 }
             }
 
-            internal class UserDataSources
+            internal partial class UserDataSources
             {
             }
         }
