@@ -181,20 +181,27 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.DataSelector
                             // Every collection column is text of up to 254 characters, whatever
                             // the source values are.
                             dt.Columns.Add(column, BoFieldsType.ft_AlphaNumeric, 254);
-                            // Each value adds a new row, so two columns of three values give six
-                            // rows, with each column filled in only its own three.
+                            // The n-th value goes to row n; a row is added only when the table
+                            // has fewer rows than values, so the columns line up.
+                            int row = 0;
                             foreach (var value in dataCollection[column])
                             {
 
-                                dt.Rows.Add();
-                                dt.SetValue(column, dt.Rows.Count - 1, value);
+                                if (dt.Rows.Count <= row)
+                                    dt.Rows.Add();
+                                dt.SetValue(column, row, value);
+                                row++;
                             }
                         }
                         form.DataSources.DataTables.Item("dataTable").CopyFrom(dt);
                         //Workaround ... copying to new added columns does not properly work
                         var widths = GridWidths;
+                        var gridCaptions = GridCaptions;
+                        var gridVisibles = GridVisibles;
                         DataTable = form.DataSources.DataTables.Item("dataTable");
                         GridWidths = widths;
+                        GridCaptions = gridCaptions;
+                        GridVisibles = gridVisibles;
                     }
                     else if (dataTable != null)
                     {
@@ -262,9 +269,9 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.DataSelector
                                 break;
                         }
                     }
-                    // CollapseLevel is set back to 0 after any expand or collapse, even when
-                    // collapsing was allowed.
-                    grid.CollapseLevel = 0;
+                    // CollapseLevel is set to 0 only when collapsing is not allowed.
+                    else
+                        grid.CollapseLevel = 0;
                     RowHeaders headers = grid.RowHeaders;
                     headers.TitleObject.Caption = "#";
                     // Row headers show 1-based numbers, so grid row 0 is labelled "1".
@@ -548,9 +555,12 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.DataSelector
                 wid = i+1;
 
             }
-            // The greater of the two indices is used, so a column must pass both tests; visibles
-            // giving 1 and widths giving 2 yields 2.
-            return Math.Max(vis, wid);
+            // Starting from the greater of the two indices, the search moves on until a column
+            // passes both tests.
+            int index = Math.Max(vis, wid);
+            while ((visibles != null && index < visibles.Length && !visibles[index]) || (widths != null && index < widths.Length && widths[index] <= 0))
+                index++;
+            return index;
         }
         #endregion
         #region Private memebers
