@@ -212,47 +212,18 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.DataSelector
             DataSources.DataTables.DataTableColumns = new List<string>();
         }
 
-        // This returns the larger of two indexes: the first visible column and the first column
-        // with a positive width. For example, visibles {false,true,true} with widths {0,0,50}
-        // gives max(1,2) = 2. When all entries are false or zero, the result is the array length,
-        // which is one past the last column.
+        // This returns the first column that is both visible and has a positive width, or 0
+        // when there is none.
         private static int GetFirstVisibleIndex()
         {
-            int colIndex1 = 0;
-
-            if (visibles != null)
+            for (int i = 0; i < dataTable.Columns.Count; i++)
             {
-                for (int i = 0; i < visibles.Length; i++)
+                if ((visibles == null || i >= visibles.Length || visibles[i]) && (widths == null || i >= widths.Length || widths[i] > 0))
                 {
-                    colIndex1 = i;
-                    if (visibles[i] == true)
-                    {
-                        break;
-                    }
-                    else
-                    {
-                        colIndex1 = i + 1;
-                    }
+                    return i;
                 }
             }
-
-            int colIndex2 = 0;
-            if (widths != null)
-            {
-                for (int i = 0; i < widths.Length; i++)
-                {
-                    colIndex2 = i;
-                    if (widths[i] > 0)
-                    {
-                        break;
-                    }
-                    else
-                    {
-                        colIndex2 = i + 1;
-                    }
-                }
-            }
-            return Math.Max(colIndex1, colIndex2);
+            return 0;
         }
 
         // Every overload registers its event args under the new form's UniqueID before the
@@ -409,13 +380,17 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.DataSelector
 
                         form.DataSources.DataTables.Item("dataTable").CopyFrom(dt);
                         // Assigning DataTable calls ClearCollections, which nulls widths, captions
-                        // and visibles. Widths are saved and restored around the call, but
-                        // captions and visibles are lost on this path.
+                        // and visibles. Widths, captions and visibles are saved and restored
+                        // around the call.
                         int[] gridWidths = GridWidths;
+                        string[] gridCaptions = GridCaptions;
+                        bool[] gridVisibles = GridVisibles;
                         // This goes through the property setter, so GridColumns and
                         // DataTableColumns are rebuilt from the form's own table.
                         DataTable = form.DataSources.DataTables.Item("dataTable");
                         GridWidths = gridWidths;
+                        GridCaptions = gridCaptions;
+                        GridVisibles = gridVisibles;
                     }
                     else if (dataTable != null)
                     {
@@ -500,9 +475,11 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.DataSelector
                                 break;
                         }
                     }
-                    // The collapse level is always reset to 0 after the optional expand or
-                    // collapse, including when AllowCollapsed is true.
-                    grid.CollapseLevel = 0;
+                    // Without AllowCollapsed the collapse level is set to 0.
+                    else
+                    {
+                        grid.CollapseLevel = 0;
+                    }
                     SAPbouiCOM.RowHeaders Rhs = grid.RowHeaders;
                     Rhs.TitleObject.Caption = "#";
                     // Row headers are numbered from 1, so grid row 0 shows "#1".
