@@ -25,6 +25,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Document_Status_Change_Wizzard
             // Freezing stops the form redrawing while the combo boxes, grid and labels are filled;
             // every path to the end must reach the matching Freeze(false).
             form.Freeze(true);
+            try
+            {
             var itemGroupsComboBox = form.Items.Item("itemGrp").Specific as ComboBox;
             var itemGroups = this.GetItemGroups();
             this.FillItemWithItemGroups(itemGroupsComboBox, itemGroups);
@@ -67,8 +69,11 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Document_Status_Change_Wizzard
             sLbl3.BackColor = 16777215;
             // The pictures and label items are released here because they are not used again.
             Memory.ReleaseComObject(PB1, PB2, bLbl1, bLbl2, bLbl3, sLbl1, sLbl2, sLbl3);
-
-            form.Freeze(false);
+            }
+            finally
+            {
+                form.Freeze(false);
+            }
 
             // The form is resized on a separate thread after a short sleep so the resize runs once
             // initialization has returned; the size is only grown, never shrunk, to at least the
