@@ -60,11 +60,6 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.DownTime
                     SAPbouiCOM.DBDataSource dbDataSource = form.DataSources.DBDataSources.Item("@DORBEFEN_ODTM");
                     dbDataSource.SetValue("Series", 0, DefaultSeries.ToString());
                     dbDataSource.SetValue("DocNum", 0, DocNum.ToString());
-
-                    int DownTimeReasonsSeriesId = GetDefaultSeries();
-                    // This overwrites the Series value set a few lines above with the result of
-                    // GetDefaultSeries, which is -1 when no default exists.
-                    form.DataSources.DBDataSources.Item("@DORBEFEN_ODTM").SetValue("Series", 0, DownTimeReasonsSeriesId.ToString());
                     
 
                 }
