@@ -9,7 +9,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.DownTimeReasons
     /// Registers the downtime reason form type with its XML layout and licence types.
     /// </summary>
     [LoadForm(@"UI/Forms/Custom/DownTimeReasons/DORBEFEN_DownTimeReasonForm.xml", new string[] { "DORBEFEN_DTReason" }, RequiredLicenceType.Standard, RequiredLicenceType.IssueCost)]
-    public class DownTimeReasonForm : AbstractFormInitializer
+    public partial class DownTimeReasonForm : AbstractFormInitializer
     {
         public DownTimeReasonForm(Application application) : base(application)
         {
