@@ -220,6 +220,15 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GanttChart
             }
             catch (Exception)
             {
+                try
+                {
+                    pbManager.Stop();
+                    pbManager.Dispose();
+                }
+                catch
+                {
+                }
+                ClearTimeBookings();
                 throw;
             }
         }
