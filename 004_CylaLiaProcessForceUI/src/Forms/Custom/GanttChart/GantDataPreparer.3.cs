@@ -40,10 +40,10 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GanttChart
                         // spans skip validation.
                         if (sched.Duration > TimeSpan.Zero)
                             sched.Validate();
-                        // A zero-length schedule does not occupy the resource, so the row is
-                        // skipped, but the cursor must still advance or the next iteration would
-                        // read the same row.
-                        if (sched.FromDate == sched.ToDate)
+                        // A zero-length or inverted schedule does not occupy the resource, so the
+                        // row is skipped, but the cursor must still advance or the next iteration
+                        // would read the same row.
+                        if (sched.FromDate >= sched.ToDate)
                         {
                             rec.MoveNext();
                             continue;
