@@ -309,7 +309,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GanttChart
                 {
                     // A step with zero setup and run time would have no length on the chart, so it
                     // gets a one-second setup. Run start and end collapse onto the new setup end,
-                    // and stock start moves to that point plus the stock time.
+                    // and stock start moves to that point, with stock end the stock time after it.
                     if (resource.RunTime + resource.SetupEffort == TimeSpan.Zero)
                     {
                         resource.SetupEffort = TimeSpan.FromSeconds(1);
@@ -317,7 +317,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GanttChart
                         resource.RunStartTime = resource.SetupEndTime;
                         resource.RunEndTime = resource.SetupEndTime;
                         resource.StockStartTime = resource.SetupEndTime;
-                        resource.StockStartTime += resource.StockTime;
+                        resource.StockEndTime = resource.StockStartTime + resource.StockTime;
                     }
                 }
             }
