@@ -29,9 +29,9 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GanttChart
             // Orders without a routing code have no operations to chart and yield null instead of
             // an empty entry.
             if (String.IsNullOrEmpty(mor.U_RtgCode)) return null;
+            bool flag = false;
             try
             {
-                bool flag = false;
                 if (_bookedTimeList == null)
                 {
                     // When no batch of booked times was preloaded, only this order's bookings are
@@ -213,7 +213,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GanttChart
                 }
                 // Clears the bookings only when this call loaded them, so a list preloaded by the
                 // caller for several orders stays available for the next order.
-                if (flag) ClearTimeBookings();
+                if (flag) { ClearTimeBookings(); flag = false; }
                 // Validate runs on the finished order, so anything it throws is caught below and
                 // the order is skipped.
                 inst.Validate();
@@ -221,6 +221,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GanttChart
             }
             catch (Exception exc)
             {
+                if (flag) ClearTimeBookings();
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_GantLoadMORError", mor.DocNum, exc.Message);
                 ExceptionHandler.RegisterError(Translation.GetTranslatedMessage("DORBEFEN_GantLoadMORError", mor.DocNum, exc.Message), true, exc);
 
