@@ -120,6 +120,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GanttChart
             pbManager = new ProgressBarManager(ConnectionHolder.Application, TranslationHolder.GetTranslatedMessage("DORBEFEN_InitializingGantChart"), 10);
 
             SchedulingDataPackage Package = new SchedulingDataPackage();
+            try
+            {
 
             List<int> DocEntryList;
 
@@ -178,6 +180,9 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GanttChart
             // The used resource list starts empty after each refresh.
             usedResources = new List<string>();
             SetRefreshDateOnForm(FormUID);
+            }
+            finally
+            {
             // Closing the progress bar must not stop the package from being returned, so its
             // errors are ignored.
             try
@@ -187,6 +192,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GanttChart
             }
             catch
             { }
+            }
             // Runs after the package is built, since the order data is built from the booked times
             // loaded earlier.
             ClearTimeBookings();
