@@ -14,7 +14,7 @@ using System.Globalization;
 namespace CylaLia.ProcessForce.UI.Forms.Custom.GenerateSerials
 {
 	[LoadForm("UI/Forms/Custom/GenerateSerials/DORBEFEN_GenerateSerialsForm.xml", new[] { "DORBEFEN_SerGenSP" }, RequiredLicenceType.Enterprise, RequiredLicenceType.Basic)]
-	class GenerateSerialsForm : AbstractFormInitializer
+	partial class GenerateSerialsForm : AbstractFormInitializer
 	{
 		public GenerateSerialsForm(SAPbouiCOM.Application app) : base(app)
 		{
