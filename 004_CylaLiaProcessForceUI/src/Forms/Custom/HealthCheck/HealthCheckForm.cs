@@ -107,6 +107,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.HealthCheck
                         }
                         catch (Exception ex)
                         {
+                            if (t.Rows.Count > i)
+                                t.Rows.Remove(i);
                             CylaLia.Core.Exceptions.ExceptionHandler.ShowErrorInStatusBar($"Health Check Test exception ({test.GetType().Name}) :{ex.Message}");
                         }
 
