@@ -93,6 +93,11 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Ingredients.ItemIngredientData
             catch (Exception)
             {
             }
+            finally
+            {
+                if (freeze)
+                    frm.Freeze(false);
+            }
         }
 
         internal static void SaveCertificates(IItemIngredientData imd, Form frm, bool freeze = true)
