@@ -55,7 +55,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ItemDetailsQuestion
     /// </summary>
     [LoadForm("UI/Forms/Custom/ItemDetailsQuestion/DORBEFEN_ItemDetailsQuestionForm.xml", "1", RequiredLicenceType.Add2006SP2, RequiredLicenceType.ProcessForce)]
 
-    internal class ItemDetailsQuestionForm : AbstractFormInitializer
+    internal partial class ItemDetailsQuestionForm : AbstractFormInitializer
 
     {
 
