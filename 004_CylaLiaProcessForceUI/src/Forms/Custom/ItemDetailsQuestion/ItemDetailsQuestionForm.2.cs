@@ -24,7 +24,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ItemDetailsQuestion
     /// </summary>
     [LoadForm("DORBEFEN_IDQF", "UI/Forms/Custom/ItemDetailsQuestion/DORBEFEN_ItemDetailsQuestionForm.xml", new []{"1"}, CylaLia.Core.RequiredLicenceType.BasicData, CylaLia.Core.RequiredLicenceType.UPN)]
 
-    class ItemDetailsQuestionForm : AbstractFormInitializer
+    partial class ItemDetailsQuestionForm : AbstractFormInitializer
 
     {
 
