@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ItemDetailsQuestion
     /// available only under Premium or Developer licences.
     /// </summary>
     [LoadForm("DORBEFEN_IDQF", "UI/Forms/Custom/ItemDetailsQuestion/DORBEFEN_ItemDetailsQuestionForm.xml", "1", RequiredLicenceType.Premium, RequiredLicenceType.Developer)]
-    class ItemDetailsQuestionForm : AbstractFormInitializer 
+    partial class ItemDetailsQuestionForm : AbstractFormInitializer 
     {
         public ItemDetailsQuestionForm(Application application) : base(application) { }
 
