@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ItemGroup
   /// step with the layout XML.
   /// </summary>
   [LoadForm("DORBEFEN_OIGroup", "UI/Forms/Custom/ItemGroup/DORBEFEN_ItemGroupForm.xml", new string[] { "DORBEFEN_37" }, RequiredLicenceType.MRP, RequiredLicenceType.None)]
-  class ItemGroupForm : AbstractFormInitializer
+  partial class ItemGroupForm : AbstractFormInitializer
   {
     public ItemGroupForm(global::SAPbouiCOM.Application application) : base(application) { }
 
