@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ItemGroup
     /// SDKCore licences.
     /// </summary>
     [LoadForm("DORBEFEN_OIGroup", "UI/Forms/Custom/ItemGroup/DORBEFEN_ItemGroupForm.xml", new[] {"DORBEFEN_37"}, RequiredLicenceType.ProcessForce, RequiredLicenceType.SDKCore)]
-    class ItemGroupForm : Core.UI.Forms.AbstractFormInitializer
+    partial class ItemGroupForm : Core.UI.Forms.AbstractFormInitializer
     {
         public ItemGroupForm(Application application) : base(application) { }
 
