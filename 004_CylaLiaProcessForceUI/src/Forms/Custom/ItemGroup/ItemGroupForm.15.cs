@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ItemGroup
     /// must match the one declared in the layout file.
     /// </summary>
     [LoadForm("DORBEFEN_OIGroup", "UI/Forms/Custom/ItemGroup/DORBEFEN_ItemGroupForm.xml", new[] { "DORBEFEN_37" }, RequiredLicenceType.ProcessForce, RequiredLicenceType.Base)]
-    internal class ItemGroupForm : AbstractFormInitializer
+    internal partial class ItemGroupForm : AbstractFormInitializer
     {
         public ItemGroupForm(Application application)
         : base(application)
