@@ -22,8 +22,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ItemGroupGroup
         {
             // Freeze and unfreeze bracket setup so the form paints once, fully configured.
             form.Freeze(true);
-            // Restricts the form to find, add and OK modes.
-            form.SupportedModes = (int)BoFormMode.fm_FIND_MODE | (int)BoFormMode.fm_ADD_MODE | (int)BoFormMode.fm_OK_MODE;
+            // Restricts the form to find, add, OK and update modes.
+            form.SupportedModes = (int)BoAutoFormMode.afm_Find | (int)BoAutoFormMode.afm_Add | (int)BoAutoFormMode.afm_Ok | (int)BoAutoFormMode.afm_Update;
 
             form.Visible = true;
             form.Freeze(false);
