@@ -22,7 +22,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ItemMassReplace
     /// the form type DORBEFEN_ItemMassRep.
     /// </summary>
     [LoadForm("DORBEFEN_ItemMassRep", @"UI/Forms/Custom/ItemMassReplace/DORBEFEN_ItemMassReplaceForm.xml", new string[] { "DORBEFEN_3" }, RequiredLicenceType.Desktop, RequiredLicenceType.MasterData)]
-    class ItemMassReplaceForm : AbstractFormInitializer
+    partial class ItemMassReplaceForm : AbstractFormInitializer
     {
         #region Constructors
         public ItemMassReplaceForm(Application application)
@@ -145,7 +145,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ItemMassReplace
 
         #region Nested Classes
 
-        internal class Controls
+        internal partial class Controls
         {
             #region Constructors
 
@@ -157,7 +157,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ItemMassReplace
 
             #region Nested Classes
 
-            internal class BillOfMaterials
+            internal partial class BillOfMaterials
             {
                 #region Constructors
 
@@ -169,7 +169,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ItemMassReplace
 
                 #region Nested Classes
 
-                internal class Columns
+                internal partial class Columns
                 {
                     #region Constructors
 
@@ -186,7 +186,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ItemMassReplace
             #endregion Nested Classes
         }
 
-        internal class DataSources
+        internal partial class DataSources
         {
             #region Constructors
 
@@ -198,7 +198,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ItemMassReplace
 
             #region Nested Classes
 
-            internal class UserDataSources
+            internal partial class UserDataSources
             {
                 #region Constructors
 
@@ -209,7 +209,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ItemMassReplace
                 #endregion Constructors
             }
 
-            internal class DataTables
+            internal partial class DataTables
             {
                 #region Constructors
 
@@ -221,7 +221,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ItemMassReplace
 
                 #region Nested Classes
 
-                internal class BillOfMaterials
+                internal partial class BillOfMaterials
                 {
                     #region Constructors
 
@@ -233,7 +233,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ItemMassReplace
 
                     #region Nested Classes
 
-                    internal class Columns
+                    internal partial class Columns
                     {
                         #region Constructors
 
@@ -253,7 +253,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ItemMassReplace
             #endregion Nested Classes
         }
 
-        internal class ChooseFromLists
+        internal partial class ChooseFromLists
         {
             #region Constructors
 
