@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ItemPhrases
     /// licences it requires.
     /// </summary>
     [LoadForm("DORBEFEN_OIPhra", "UI/Forms/Custom/ItemPhrases/DORBEFEN_ItemPhrasesForm.xml", new [] { "DORBEFEN_35" }, RequiredLicenceType.Enterprise, RequiredLicenceType.Service)]
-    class ItemPhrasesForm : AbstractFormInitializer
+    partial class ItemPhrasesForm : AbstractFormInitializer
     {
         public ItemPhrasesForm(Application application) : base(application)
         {}
