@@ -21,7 +21,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ItemPhrases
         public override void InitializeForm(Form form)
         {
             form.Freeze(true);
-            form.SupportedModes = (int)BoFormMode.fm_FIND_MODE | (int)BoFormMode.fm_ADD_MODE | (int)BoFormMode.fm_OK_MODE;
+            form.SupportedModes = (int)BoAutoFormMode.afm_Find | (int)BoAutoFormMode.afm_Add | (int)BoAutoFormMode.afm_Ok | (int)BoAutoFormMode.afm_Update;
 
             // The phrase table is attached in code rather than in the XML, so it must be added
             // before anything reads or binds to it.
