@@ -14,7 +14,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ItemProperty
     /// listed.
     /// </summary>
     [LoadForm("UI/Forms/Custom/ItemProperty/DORBEFEN_ItemPropertyForm.xml", new string[] { "DORBEFEN_33" }, RequiredLicenceType.CrmComaptibility, RequiredLicenceType.ResourceScheduler)]
-    internal class ItemPropertyForm : AbstractFormInitializer
+    internal partial class ItemPropertyForm : AbstractFormInitializer
     {
         public ItemPropertyForm(SAPbouiCOM.Application application) : base(application)
         {
