@@ -234,9 +234,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.MORScheduleResults
             }
             finally
             {
-                // This runs even when the query throws, and if rs was never assigned the call
-                // itself fails on null.
-                rs.CleanMemory();
+                // This runs even when the query throws, so rs may not have been assigned.
+                if (rs != null) rs.CleanMemory();
 
             }
         }
