@@ -160,6 +160,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.MORSelector
                     Replace(@"<Recordset xmlns=""http://www.sap.com/SBO/SDK/DI"">",
                         "<Recordset>"));
 
+                recordSet.Dispose();
+
                 tVC.ConvertTimeValues();
 
                 using (StringReader sr = new StringReader(tVC.GetConverterString()))
