@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.MORSelectorSelectionCriteria
 	/// </summary>
 	[LoadForm("UI/Forms/Custom/MOR Selector Selection Criteria/MORSelectorSelectionCriteria.xml",
 			  new[] { "DORBEFEN_MORSched" }, RequiredLicenceType.Manufacturing, RequiredLicenceType.Standard)]
-	public class MORSelectorSelectionCriteriaForm : AbstractFormInitializer
+	public partial class MORSelectorSelectionCriteriaForm : AbstractFormInitializer
 	{
 		// Query templates exposed for the MOR selector form; the backing fields are declared in
 		// another part of this class.
@@ -187,7 +187,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.MORSelectorSelectionCriteria
 				return retList;
 
 			}
-			finally { groupsRS.CleanMemory(); }
+			finally { groupsRS?.CleanMemory(); }
 		}
 
 		/// <summary>
