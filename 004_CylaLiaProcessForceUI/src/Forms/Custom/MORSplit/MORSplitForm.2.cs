@@ -36,7 +36,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.MORSplit
         public override void InitializeForm(Form form)
         {
             // Runs on a background thread so the resize happens after the form finishes opening;
-            // any exception is swallowed and the form may stay frozen.
+            // any exception is swallowed and the form is unfrozen.
             new Thread(() =>
                 {
                     try
@@ -56,6 +56,13 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.MORSplit
                     }
                     catch (Exception e)
                     {
+                        try
+                        {
+                            form.Freeze(false);
+                        }
+                        catch (Exception)
+                        {
+                        }
                     }
                 })
                 .Start();
