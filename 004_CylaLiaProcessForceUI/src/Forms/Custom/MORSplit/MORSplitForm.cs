@@ -18,12 +18,14 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.MORSplit
 
             new Thread(() =>
             {
+                bool frozen = false;
                 try
                 {
                     // Runs after a short delay on a separate thread so InitializeForm can return
                     // and the form can finish loading first.
                     Thread.Sleep(10);
                     localForm.Freeze(true);
+                    frozen = true;
                     // Force a tiny redraw
                     int h = (localForm.Height < originalXmlHeight) ? originalXmlHeight : localForm.Height;
                     int w = (localForm.Width < originalXmlWidth) ? originalXmlWidth : localForm.Width;
@@ -34,8 +36,20 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.MORSplit
 
                     (Core.UI.UIInitializator.ItemEventRegister.GetProperEvent("DORBEFEN_MORSPLIT") as Core.UI.Events.ApplicationItemEvent).formresizer.UpdateFromOnLoad(localForm);
                     localForm.Freeze(false);
+                    frozen = false;
                 }
-                catch { }
+                catch (System.Exception ex)
+                {
+                    System.Diagnostics.Trace.TraceError(ex.ToString());
+                }
+                finally
+                {
+                    if (frozen)
+                    {
+                        try { localForm.Freeze(false); }
+                        catch (System.Exception ex) { System.Diagnostics.Trace.TraceError(ex.ToString()); }
+                    }
+                }
             }).Start();
                 
         }
