@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.MRP.OrderRecommendationErrors
     /// the attribute's arguments.
     /// </summary>
     [LoadForm("UI/Forms/Custom/MRP/OrderRecommendationErrors/OrderRecommendationErrorsForm.xml", new string[] { "DORBEFEN_OrdRecErrors" }, RequiredLicenceType.PLANNING, RequiredLicenceType.STANDARD)]
-    class OrderRecommendationErrorsForm : AbstractFormInitializer
+    partial class OrderRecommendationErrorsForm : AbstractFormInitializer
     {
         public OrderRecommendationErrorsForm(Application application) : base(application)
         {
