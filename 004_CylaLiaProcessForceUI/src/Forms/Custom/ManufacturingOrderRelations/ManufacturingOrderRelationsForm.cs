@@ -102,31 +102,32 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingOrderRelations
                         if (!relationModel.relationsToBeDeleted.Contains(recordSet.Fields.Item("Code").Value.ToString()))
                         {
                             resultDatatable.Rows.Add(1);
+                            int row = resultDatatable.Rows.Count - 1;
                             // Rows from the database are always marked with the translated
                             // "created" line type. Rows for unsaved links take their type from the
                             // stored model instead.
-                            resultDatatable.SetValue("TypeOfLine", i, Translation.GetTranslatedMessage("DORBEFEN_Created"));
-                            resultDatatable.SetValue("ChildEntry", i, recordSet.Fields.Item("ChildEntry").Value);
-                            resultDatatable.SetValue("ChildNumber", i, recordSet.Fields.Item("ChildNumber").Value);
-                            resultDatatable.SetValue("ChildItemCode", i, recordSet.Fields.Item("ChildItemCode").Value);
-                            resultDatatable.SetValue("ChildRevision", i, recordSet.Fields.Item("ChildRevision").Value);
-                            resultDatatable.SetValue("ChildQuantity", i, recordSet.Fields.Item("ChildQuantity").Value);
-                            resultDatatable.SetValue("ItemCode", i, recordSet.Fields.Item("ItemCode").Value);
-                            resultDatatable.SetValue("Revision", i, recordSet.Fields.Item("Revision").Value);
-                            resultDatatable.SetValue("ChildCompQuantity", i, recordSet.Fields.Item("ChildCompQuantity").Value);
-                            resultDatatable.SetValue("ChildLineNum", i, recordSet.Fields.Item("ChildLineNum").Value);
-                            resultDatatable.SetValue("ChildType", i, recordSet.Fields.Item("ChildType").Value);
-                            resultDatatable.SetValue("OnStock", i, recordSet.Fields.Item("OnStock").Value);
-                            resultDatatable.SetValue("Commited", i, recordSet.Fields.Item("Commited").Value);
-                            resultDatatable.SetValue("Ordered", i, recordSet.Fields.Item("Ordered").Value);
-                            resultDatatable.SetValue("AssignmentQuantity", i, recordSet.Fields.Item("AssignmentQuantity").Value);
-                            resultDatatable.SetValue("ParentEntry", i, recordSet.Fields.Item("ParentEntry").Value);
-                            resultDatatable.SetValue("ParentNumber", i, recordSet.Fields.Item("ParentNumber").Value);
-                            resultDatatable.SetValue("ParentItemCode", i, recordSet.Fields.Item("ParentItemCode").Value);
-                            resultDatatable.SetValue("ParentRevision", i, recordSet.Fields.Item("ParentRevision").Value);
-                            resultDatatable.SetValue("ParentQuantity", i, recordSet.Fields.Item("ParentQuantity").Value);
-                            resultDatatable.SetValue("ParentCompQuantity", i, recordSet.Fields.Item("ParentCompQuantity").Value);
-                            resultDatatable.SetValue("ParentLineNum", i, recordSet.Fields.Item("ParentLineNum").Value);
+                            resultDatatable.SetValue("TypeOfLine", row, Translation.GetTranslatedMessage("DORBEFEN_Created"));
+                            resultDatatable.SetValue("ChildEntry", row, recordSet.Fields.Item("ChildEntry").Value);
+                            resultDatatable.SetValue("ChildNumber", row, recordSet.Fields.Item("ChildNumber").Value);
+                            resultDatatable.SetValue("ChildItemCode", row, recordSet.Fields.Item("ChildItemCode").Value);
+                            resultDatatable.SetValue("ChildRevision", row, recordSet.Fields.Item("ChildRevision").Value);
+                            resultDatatable.SetValue("ChildQuantity", row, recordSet.Fields.Item("ChildQuantity").Value);
+                            resultDatatable.SetValue("ItemCode", row, recordSet.Fields.Item("ItemCode").Value);
+                            resultDatatable.SetValue("Revision", row, recordSet.Fields.Item("Revision").Value);
+                            resultDatatable.SetValue("ChildCompQuantity", row, recordSet.Fields.Item("ChildCompQuantity").Value);
+                            resultDatatable.SetValue("ChildLineNum", row, recordSet.Fields.Item("ChildLineNum").Value);
+                            resultDatatable.SetValue("ChildType", row, recordSet.Fields.Item("ChildType").Value);
+                            resultDatatable.SetValue("OnStock", row, recordSet.Fields.Item("OnStock").Value);
+                            resultDatatable.SetValue("Commited", row, recordSet.Fields.Item("Commited").Value);
+                            resultDatatable.SetValue("Ordered", row, recordSet.Fields.Item("Ordered").Value);
+                            resultDatatable.SetValue("AssignmentQuantity", row, recordSet.Fields.Item("AssignmentQuantity").Value);
+                            resultDatatable.SetValue("ParentEntry", row, recordSet.Fields.Item("ParentEntry").Value);
+                            resultDatatable.SetValue("ParentNumber", row, recordSet.Fields.Item("ParentNumber").Value);
+                            resultDatatable.SetValue("ParentItemCode", row, recordSet.Fields.Item("ParentItemCode").Value);
+                            resultDatatable.SetValue("ParentRevision", row, recordSet.Fields.Item("ParentRevision").Value);
+                            resultDatatable.SetValue("ParentQuantity", row, recordSet.Fields.Item("ParentQuantity").Value);
+                            resultDatatable.SetValue("ParentCompQuantity", row, recordSet.Fields.Item("ParentCompQuantity").Value);
+                            resultDatatable.SetValue("ParentLineNum", row, recordSet.Fields.Item("ParentLineNum").Value);
 
 
                             // A pending quantity change overrides the stored AssignmentQuantity
@@ -134,7 +135,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingOrderRelations
                             // the lookup.
                             if ((relationModel.relationsToBeUpdated != null) && relationModel.relationsToBeUpdated.ContainsKey(recordSet.Fields.Item("Code").Value.ToString()))
                             {
-                                resultDatatable.SetValue("AssignmentQuantity", i, relationModel.relationsToBeUpdated[recordSet.Fields.Item("Code").Value.ToString()]);
+                                resultDatatable.SetValue("AssignmentQuantity", row, relationModel.relationsToBeUpdated[recordSet.Fields.Item("Code").Value.ToString()]);
 
                             }
                             i++;
@@ -185,6 +186,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingOrderRelations
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {
