@@ -28,7 +28,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingTimeQuantityRegistra
     [LoadForm("DORBEFEN_QtyReg",
               "UI/Forms/Custom/ManufacturingTimeQuantityRegistration/ManufacturingTimeQuantityForm.xml",
               new[] { "DORBEFEN_TQR" }, RequiredLicenceType.Production | RequiredLicenceType.MDGeneralData | RequiredLicenceType.TimeRegistration, RequiredLicenceType.TimeRegistration)]
-    public class ManufacturingTimeQuantityRegistrationForm : AbstractFormInitializer
+    public partial class ManufacturingTimeQuantityRegistrationForm : AbstractFormInitializer
     {
         // Static context set by the caller before the registration form opens; it identifies the
         // document, line, operation and resource the registration is for.
