@@ -69,6 +69,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingTimeQuantityRegistra
                         {
                             PrepareManufacturingOrdersCFL(form.UniqueID);
                             DataSelectorForm.OpenForm("ALL_MOR_CFL", itemEvent, true);
+                            CylaLia.Core.DI.Tools.Memory.ReleaseComObject(QuantityH, Type, RscCode, OprCode, DocNum, distributionTableRows, distributionTable, dataTables, udds, dataSources, distributionMatrix, MatrixItem, FormItems);
                             return false;
                         }
                         else
@@ -83,6 +84,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingTimeQuantityRegistra
                             {
                                 PrepareOperationsCFL(form.UniqueID, BaseEntryI);
                                 DataSelectorForm.OpenForm("MOR_OPR_CFL", itemEvent, true);
+                                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(QuantityH, Type, RscCode, OprCode, DocNum, distributionTableRows, distributionTable, dataTables, udds, dataSources, distributionMatrix, MatrixItem, FormItems);
                                 return false;
                             }
                         }
@@ -93,6 +95,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingTimeQuantityRegistra
                             {
                                 PrepareResourcesCFL(form.UniqueID, BaseEntryI, OprCode.Value);
                                 DataSelectorForm.OpenForm("MOR_OPR_RSC_CFL", itemEvent, true);
+                                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(QuantityH, Type, RscCode, OprCode, DocNum, distributionTableRows, distributionTable, dataTables, udds, dataSources, distributionMatrix, MatrixItem, FormItems);
                                 return false;
                             }
                         }
@@ -105,7 +108,11 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingTimeQuantityRegistra
 
                 // Nothing is loaded without a positive base entry, for example when the order
                 // number did not resolve.
-                if (head.U_BaseEntry <= 0) { return false; }
+                if (head.U_BaseEntry <= 0)
+                {
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(QuantityH, Type, RscCode, OprCode, DocNum, distributionTableRows, distributionTable, dataTables, udds, dataSources, distributionMatrix, MatrixItem, FormItems);
+                    return false;
+                }
 
                 // The field names are swapped from the earlier lookup: this maps the document
                 // entry back to the order's document number for display.
