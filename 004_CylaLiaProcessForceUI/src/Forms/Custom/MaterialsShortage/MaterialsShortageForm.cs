@@ -400,18 +400,18 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.MaterialsShortage
 
             // Only the integer part is grouped, and only its last three digits are split off, so a
             // single thousands separator is inserted. For example, "12345.6" becomes "12" +
-            // separator + "345" + decimal separator + "6". A leading "-" counts toward the length
-            // of the integer part.
+            // separator + "345" + decimal separator + "6". A leading "-" does not count toward the
+            // length of the integer part.
             string[] str = value.Split(Convert.ToChar(decimalSeparator));
-            if (str[0].Length > 3)
+            if (str[0].TrimStart('-').Length > 3)
             {
                 var reverseHundred = str[0].Reverse().Take(3);
                 var reverseHundredLeft = str[0].Reverse().Skip(3);
                 // The sign is re-added in front of the grouped digits.
                 if(str[0].StartsWith("-"))
-                    return "-"+ reverseHundredLeft.Reverse().Select(x=>x.ToString()).Aggregate((x,y)=> x+y) + thousandSeparator + reverseHundred.Reverse().Select(x => x.ToString()).Aggregate((x, y) => x + y) + decimalSeparator + str[1];
+                    return "-"+ reverseHundredLeft.Reverse().Skip(1).Select(x=>x.ToString()).Aggregate((x,y)=> x+y) + thousandSeparator + reverseHundred.Reverse().Select(x => x.ToString()).Aggregate((x, y) => x + y) + (str.Length > 1 ? decimalSeparator + str[1] : string.Empty);
                 else
-                    return reverseHundredLeft.Reverse().Select(x => x.ToString()).Aggregate((x, y) => x + y) + thousandSeparator + reverseHundred.Reverse().Select(x => x.ToString()).Aggregate((x, y) => x + y) + decimalSeparator + str[1];
+                    return reverseHundredLeft.Reverse().Select(x => x.ToString()).Aggregate((x, y) => x + y) + thousandSeparator + reverseHundred.Reverse().Select(x => x.ToString()).Aggregate((x, y) => x + y) + (str.Length > 1 ? decimalSeparator + str[1] : string.Empty);
             }
             return value;
         }
