@@ -82,6 +82,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.MatrixConfigurationSelector
                         }
 
                         (form.Items.Item(firstUniqueId).Specific as OptionBtn).ValOn = firstUniqueId;
+                        form.DataSources.UserDataSources.Item("MtxUIdUds").ValueEx = firstUniqueId;
                     }
                     else
                     {
