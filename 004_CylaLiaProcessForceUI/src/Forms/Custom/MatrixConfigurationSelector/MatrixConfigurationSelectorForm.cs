@@ -10,7 +10,7 @@ using System;
 namespace CylaLia.ProcessForce.UI.Forms.Custom.MatrixConfigurationSelector
 {
     [LoadForm("DORBEFEN_MtxCfgSelect", @"UI/Forms/Custom/MatrixConfigurationSelector/DORBEFEN_MatrixConfigurationSelectorForm.xml", new[] { "MtxCfgSelect" }, RequiredLicenceType.FormSettings, RequiredLicenceType.ProcessForce)]
-    public class MatrixConfigurationSelectorForm : AbstractFormInitializer
+    public partial class MatrixConfigurationSelectorForm : AbstractFormInitializer
     {
         public class SourceForm
         {
