@@ -144,11 +144,10 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.MenuConfigurator
 
                 return true;
             }
-            catch
+            catch (Exception exc)
             {
-                // The original error is discarded here, so the form's warning shows no cause for a
-                // binding failure.
-                throw new Exception();
+                // The original error is kept as the inner exception of the rethrown one.
+                throw new Exception("The Menu Configurator Matrix columns could not be bound to the DataTable object.", exc);
             }
         }
 
