@@ -141,11 +141,10 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.MenuConfigurator
 
                 return true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // The original error is dropped here, so the caller receives a bare exception with
-                // no message.
-                throw new Exception();
+                // The original error is kept as the inner exception, so the caller sees the cause.
+                throw new Exception("The Menu Configurator Matrix columns could not be bound.", ex);
             }
         }
 
