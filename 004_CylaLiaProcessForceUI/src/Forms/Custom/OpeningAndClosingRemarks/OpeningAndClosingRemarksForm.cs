@@ -56,6 +56,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.OpeningAndClosingRemarks
                         // without it the resize can run too early and be undone.
                         Thread.Sleep(100);
                         form.Freeze(true);
+                        try
+                        {
 
                         // Each dimension is only ever raised to the designed size, never shrunk: a
                         // form opened 300 high against a designed 400 becomes 400, while one
@@ -64,8 +66,11 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.OpeningAndClosingRemarks
                         int w = form.Width < originalXmlWidth ? originalXmlWidth : form.Width;
 
                         form.Resize(w, h);
-
-                        form.Freeze(false);
+                        }
+                        finally
+                        {
+                            form.Freeze(false);
+                        }
                     }
                     catch
                     {
