@@ -81,10 +81,16 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Operation
                     {
                         Thread.Sleep(10);
                         form.Freeze(true);
-                        var heigth = form.Height < originalXmlHeight ? originalXmlHeight : form.Height;
-                        var with = form.Width < originalXmlWidth ? originalXmlWidth : form.Width;
-                        form.Resize(with, heigth);
-                        form.Freeze(false);
+                        try
+                        {
+                            var heigth = form.Height < originalXmlHeight ? originalXmlHeight : form.Height;
+                            var with = form.Width < originalXmlWidth ? originalXmlWidth : form.Width;
+                            form.Resize(with, heigth);
+                        }
+                        finally
+                        {
+                            form.Freeze(false);
+                        }
                     }
                     catch
                     {
