@@ -203,11 +203,18 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.OperationRelationPert
 
             // Authentication and data loading run off the UI thread so the form stays responsive;
             // authentication must finish before SetData, which the single task keeps in order.
-            // Exceptions thrown inside the task are not observed here.
+            // Exceptions thrown inside the task are registered there.
             Task task = new Task(() =>
             {
-                host.Authenticate(ConnectionHolder.EventServer.ServerName, ConnectionHolder.EventServer.ServerPassword);
-                host.SetData(folder, xml);
+                try
+                {
+                    host.Authenticate(ConnectionHolder.EventServer.ServerName, ConnectionHolder.EventServer.ServerPassword);
+                    host.SetData(folder, xml);
+                }
+                catch (Exception e)
+                {
+                    ExceptionHandler.RegisterError(e.Message, true, e);
+                }
             });
 
             task.Start();
@@ -277,8 +284,15 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.OperationRelationPert
 
             Task task = new Task(() =>
             {
-                host.Authenticate(ConnectionHolder.EventServer.ServerName, ConnectionHolder.EventServer.ServerPassword);
-                host.SetData(folder, xml);
+                try
+                {
+                    host.Authenticate(ConnectionHolder.EventServer.ServerName, ConnectionHolder.EventServer.ServerPassword);
+                    host.SetData(folder, xml);
+                }
+                catch (Exception e)
+                {
+                    ExceptionHandler.RegisterError(e.Message, true, e);
+                }
             });
             task.Start();
         }
