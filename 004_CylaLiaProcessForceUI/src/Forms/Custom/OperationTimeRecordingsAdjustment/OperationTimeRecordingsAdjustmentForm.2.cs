@@ -260,7 +260,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.OperationTimeRecordingsAdjustment
                 var oDocTypeParams =
                     oSeriesService.GetDataInterface(SeriesServiceDataInterfaces.ssdiDocumentTypeParams) as
                         DocumentTypeParams;
-                oDocTypeParams.Document = FormTypeEx;
+                oDocTypeParams.Document = "DORBEFEN_OperTRecAdj";
 
                 var handleDefaultSeries = oSeriesService.GetDefaultSeries(oDocTypeParams);
 
