@@ -114,6 +114,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickOrder
                     // The form is closed here, so the finally block must not show or unfreeze it.
                     // This flag is what suppresses that.
                     locked = true;
+                    return;
                 }
 
                 int currentUserSignature = ConnectionHolder.GetCompany().UserSignature;
