@@ -75,8 +75,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickOrderPickedItems
                     FillPickedItemsDataTable(form, pickOrder_UDO, lineNumbersList);
                     BindDataTableToMatrix(form);
                     // Resets the static flag after a successful load so the next opening shows one
-                    // required item unless a caller sets it again. When nothing was picked the
-                    // early return leaves it true.
+                    // required item unless a caller sets it again. The finally block also clears
+                    // it when nothing was picked or loading fails.
                     ShowAll = false;
                 }
                 ThreadStart ts = () =>
@@ -109,6 +109,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickOrderPickedItems
                 // Runs on every path, including the early returns and the exception handler, so
                 // the form is never left frozen.
                 form.Freeze(false);
+                ShowAll = false;
             }
         }
 
