@@ -77,6 +77,14 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickOrderSelector.BinAllocation
                     }
                     catch (Exception e)
                     {
+                        try
+                        {
+                            form.Freeze(false);
+                        }
+                        catch (Exception)
+                        {
+                        }
+                        ExceptionHandler.RegisterErrorAndDisplay(e.Message, true, e);
                     }
                 });
 
