@@ -30,8 +30,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.UserDefinedFieldsManagement
             // Only item "1", the confirm button, triggers the database version check.
             if (itemEvent.ItemUID == "1")
             {
-                // Every failure in the version check or upgrade is swallowed, so the confirm click
-                // never surfaces an error to the user.
+                // A failure in the version check or upgrade is shown on the status bar.
                 try
                 {
                     Setup setup = new Setup(string.Empty, UDFInitializer.GetUDFs());
@@ -62,8 +61,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.UserDefinedFieldsManagement
                         }
                     }
                 }
-                catch
+                catch (System.Exception ex)
                 {
+                    ConnectionHolder.Application.StatusBar.SetText(ex.Message, SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
                 }
             }
         }
