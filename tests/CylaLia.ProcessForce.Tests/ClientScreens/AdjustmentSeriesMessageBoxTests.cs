@@ -51,5 +51,34 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
             Assert.Equal(int.Parse(issueSeries.ValidValues.Item(0).Value), AdjustDocumentDetails.seriesForDocuments["60"]);
             Assert.Equal("Scrap correction", AdjustDocumentDetails.DocMemo);
         }
+
+        [Fact]
+        public void AClearedDateStillKeepsTheTypedMemo()
+        {
+            FreshDatabase.Make("sbo_test_clientscreens_adjmsgdate");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+            AdjustDocumentDetails.seriesForIssueForProduction = true;
+            AdjustDocumentDetails.seriesForReceiptFromProduction = false;
+            AdjustDocumentDetails.seriesForJournalEntries = false;
+            AdjustDocumentDetails.DocMemo = "Adjustment of order 8";
+            string xml = "<Application><forms><action type=\"add\"><form uid=\"ADJMSGD\" FormType=\"0\">" +
+                "<items><action type=\"add\"><item uid=\"1\" type=\"4\"/><item uid=\"2\" type=\"4\"/>" +
+                "<item uid=\"7\" type=\"8\"><specific caption=\"" + Translation.GetTranslatedMessage("DORBEFEN_CHOOSESERIESFORDOCUMNTS") + "\"/></item>" +
+                "</action></items></form></action></forms></Application>";
+            application.LoadBatchActions(ref xml);
+
+            var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+            run.Invoke(null, new object[] { application, "set", new List<string> { "ADJMSGD", "edDate", "" } });
+            run.Invoke(null, new object[] { application, "set", new List<string> { "ADJMSGD", "DocRef", "Scrap correction" } });
+            run.Invoke(null, new object[] { application, "press", new List<string> { "ADJMSGD", "1" } });
+
+            Assert.Equal("Scrap correction", AdjustDocumentDetails.DocMemo);
+        }
     }
 }
