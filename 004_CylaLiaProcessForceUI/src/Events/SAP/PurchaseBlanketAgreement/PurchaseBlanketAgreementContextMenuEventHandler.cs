@@ -71,8 +71,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.PurchaseBlanketAgreement
         }
 
         /// <summary>
-        /// Returns the AbsID of the matching OOAT row, or -1 when no row matches or the query
-        /// throws.
+        /// Returns the AbsID of the matching OOAT row, or -1 when no row matches; a query failure
+        /// is passed on to the caller.
         /// </summary>
         public int GetPurchaseBlanketAgreementAbsID(int docNum, int series, string bpCode)
         {
@@ -92,9 +92,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.PurchaseBlanketAgreement
             }
             catch
             {
-                // Any query failure is turned into -1, so the menu click does nothing instead of
-                // raising.
-                return -1;
+                // A query failure is passed on to the caller rather than reported as "not found".
+                throw;
             }
         }
     }
