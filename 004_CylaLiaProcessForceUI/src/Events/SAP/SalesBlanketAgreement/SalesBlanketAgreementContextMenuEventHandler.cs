@@ -104,9 +104,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SalesBlanketAgreement
             }
             catch
             {
-                // Any query failure is turned into -1, the same as no match, so the caller opens
-                // nothing.
-                return -1;
+                // A query failure is passed on to the caller rather than reported as "not found".
+                throw;
             }
         }
 
