@@ -62,5 +62,46 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
                 company.Disconnect();
             }
         }
+
+        /// <summary>A row deleted from the order's manufacturing orders tab leaves the other row's order linked when
+        /// Data > Delete Row is clicked again without a right click.</summary>
+        [Fact]
+        public void ASecondDeleteRowOnTheOrdersTabWithoutARightClickUnlinksNoOrder()
+        {
+            Company company = FreshDatabase.MakeWithUserFields("sbo_test_sapmrp_sormdel", new[] { "ORDR", "RDR1", "OADP", "OCRD" },
+                "ManufacturingOrder", "Configuration");
+            try
+            {
+                var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+                foreach (string sql in new[]
+                {
+                    "INSERT INTO \"OCRD\" (\"CardCode\", \"CardType\") VALUES ('C1', 'C')",
+                    "INSERT INTO \"ORDR\" (\"DocEntry\", \"DocNum\", \"Series\", \"CardCode\", \"DocDate\", \"DocDueDate\") " +
+                        "SELECT 1, 1, MIN(\"Series\"), 'C1', '2030-03-01', '2030-03-20' FROM \"NNM1\" WHERE \"ObjectCode\" = '17'",
+                    "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Description\", \"U_Status\", \"U_Quantity\", \"U_RequiredDate\") " +
+                        "VALUES (5, 105, 'FG1', 'Good', 'RL', 1, '2030-03-20'), (6, 106, 'FG2', 'Good', 'RL', 2, '2030-03-20')",
+                    "INSERT INTO \"@DORBEFEN_MOR6\" (\"DocEntry\", \"LineId\", \"U_DocEntry\", \"U_DocNo\", \"U_LineNo\", \"U_ItemCode\", \"U_IsViaMRP\") " +
+                        "VALUES (5, 1, 1, '1', 0, 'FG1', 'N'), (6, 1, 1, '1', 1, 'FG2', 'N')",
+                })
+                    rs.DoQuery(sql);
+                var user = new ClientUser();
+                user.Do("menu", "2050");
+                string order = user.Form("139").UniqueID;
+                user.Do("menu", "1281");
+                user.Do("set", order, "8", "1");
+                user.Do("press", order, "1");
+                user.Do("press", order, "asgMorTab");
+                user.Do("rclick", order, "asgMorMtx", "morDcNCol", "1");
+                user.Do("menu", "1293", order);
+                user.Do("menu", "1293", order);
+
+                Assert.Equal(1, user.Application.Forms.Item(order).DataSources.DataTables.Item("asgMorDt").Rows.Count);
+                Assert.Equal("5 1", ClientUser.Rows(company, "SELECT \"DocEntry\", \"U_DocEntry\" FROM \"@DORBEFEN_MOR6\" WHERE \"DocEntry\" = 5"));
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
     }
 }
