@@ -117,9 +117,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.RevisionCodeOnSapDocuments
                         item = items.Item(GetMatrixUID(itemEvent.FormTypeEx));
                         matrix = item.Specific as Matrix;
 
-                        // The strict "<" never reads the last matrix row. A saved entry is only
-                        // made for rows that have an item code.
-                        for (int i = 1; i < matrix.RowCount; i++)
+                        // A saved entry is only made for rows that have an item code.
+                        for (int i = 1; i <= matrix.RowCount; i++)
                         {
                             string codeUid = GetMatrixItemCodeIndex(itemEvent.FormTypeEx);
                             string itemCode = (matrix.GetCellSpecific(codeUid, i) as EditText).Value;
@@ -191,17 +190,16 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.RevisionCodeOnSapDocuments
                     }
 
                     // Saved revisions are restored only when the target's non-empty row count
-                    // equals the saved count. They are matched by position, using index i - 1.
+                    // equals the saved count. The n-th non-empty row gets the n-th entry.
                     if (tempRevisions != null && list.Count == tempRevisions.Count)
                     {
+                        int filledRow = 0;
                         for (int i = 1; i <= matrix.RowCount; i++)
                         {
-                            // Because entries are indexed by i - 1, this assumes the non-empty
-                            // rows are rows 1..Count with no blank rows in between.
                             if (!string.IsNullOrEmpty((matrix.GetCellSpecific(codeUid, i) as EditText).Value))
                             {
-                                matrix.SetCellWithoutValidation(i, "U_Revision", tempRevisions[i - 1].RevisionCode);
-                                matrix.SetCellWithoutValidation(i, "U_RevisionName", tempRevisions[i - 1].RevisionName);
+                                matrix.SetCellWithoutValidation(i, "U_Revision", tempRevisions[filledRow].RevisionCode);
+                                matrix.SetCellWithoutValidation(i, "U_RevisionName", tempRevisions[filledRow++].RevisionName);
                             }
                         }
                         tempRevisions.Clear();
