@@ -334,7 +334,10 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.PurchaseGoodsReturn
                     Documents draftDoc = (Documents)ConnectionHolder.Company.GetBusinessObject(BoObjectTypes.oDrafts);
                     draftDoc.GetByKey(LastDraftId);
                     UpdateDraftLines(draftDoc, docEntrys);
-                    draftDoc.Update();
+                    if (draftDoc.Update() != 0)
+                    {
+                        throw new Exception(ConnectionHolder.Company.GetLastErrorDescription());
+                    }
 
                     // The form is put into OK mode before it closes so closing does not prompt
                     // about unsaved changes. Its content already lives in the draft.
