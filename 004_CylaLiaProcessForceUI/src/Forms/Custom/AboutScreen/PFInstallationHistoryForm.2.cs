@@ -84,12 +84,18 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.AboutScreen
                 {
                     System.Threading.Thread.Sleep(10);
                     form.Freeze(true);
-                    // Never shrink below the size defined in the XML: a form 300 high against an
-                    // XML height of 400 is resized to 400, one 500 high stays 500.
-                    int currentHeight = form.Height < originalXmlHeight ? originalXmlHeight : form.Height;
-                    int currentWidth = form.Width < originalXmlWidth ? originalXmlWidth : form.Width;
-                    form.Resize(currentWidth, currentHeight);
-                    form.Freeze(false);
+                    try
+                    {
+                        // Never shrink below the size defined in the XML: a form 300 high against an
+                        // XML height of 400 is resized to 400, one 500 high stays 500.
+                        int currentHeight = form.Height < originalXmlHeight ? originalXmlHeight : form.Height;
+                        int currentWidth = form.Width < originalXmlWidth ? originalXmlWidth : form.Width;
+                        form.Resize(currentWidth, currentHeight);
+                    }
+                    finally
+                    {
+                        form.Freeze(false);
+                    }
                 }
                 catch (Exception)
                 {
