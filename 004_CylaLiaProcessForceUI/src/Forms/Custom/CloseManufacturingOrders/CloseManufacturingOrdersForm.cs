@@ -271,10 +271,16 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.CloseManufacturingOrders
                     {
                         Thread.Sleep(10);
                         mainForm.Freeze(true);
-                        int newHeigth = mainForm.Height < originalXmlHeight ? originalXmlHeight : mainForm.Height;
-                        int newWidth = mainForm.Width < originalXmlWidth ? originalXmlWidth : mainForm.Width;
-                        mainForm.Resize(newWidth, newHeigth);
-                        mainForm.Freeze(false);
+                        try
+                        {
+                            int newHeigth = mainForm.Height < originalXmlHeight ? originalXmlHeight : mainForm.Height;
+                            int newWidth = mainForm.Width < originalXmlWidth ? originalXmlWidth : mainForm.Width;
+                            mainForm.Resize(newWidth, newHeigth);
+                        }
+                        finally
+                        {
+                            mainForm.Freeze(false);
+                        }
                     }
                     catch
                     {
