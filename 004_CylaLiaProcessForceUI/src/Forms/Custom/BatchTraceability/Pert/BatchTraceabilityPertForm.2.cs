@@ -63,7 +63,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.BatchTraceability.Pert
         }
 
         // Serializes the retriever's data to XML on the UI thread, then passes it to the hosted
-        // chart on a background task. Errors inside the task are not observed here.
+        // chart on a background task. Errors inside the task are caught there and reported.
         public static void InitializePertChart(Form form, BatchTraceabilityDataRetriever retriever)
         {
             UserDataSources uds = form.DataSources.UserDataSources;
@@ -88,8 +88,16 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.BatchTraceability.Pert
             Task task = new Task(
                 () =>
                 {
-                    host.Authenticate(ConnectionHolder.EventServer.ServerName, ConnectionHolder.EventServer.ServerPassword);
-                    host.SetData(folder, xml);
+                    try
+                    {
+                        host.Authenticate(ConnectionHolder.EventServer.ServerName, ConnectionHolder.EventServer.ServerPassword);
+                        host.SetData(folder, xml);
+                    }
+                    catch (Exception ex)
+                    {
+                        StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_FormInitError", ex.Message);
+                        CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+                    }
                 });
 
             task.Start();
