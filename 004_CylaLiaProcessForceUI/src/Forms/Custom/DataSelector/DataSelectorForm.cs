@@ -357,9 +357,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.DataSelector
                     {
                         SAPbouiCOM.DataTable dt = form.DataSources.DataTables.Item("dataTable");
 
-                        // Every key becomes its own column, and its values are appended below the
-                        // rows already there. Two keys with three values each give six rows, and
-                        // each row has a value in only one column.
+                        // Every key becomes its own column, and its n-th value goes to row n, so the
+                        // columns line up.
                         foreach (String key in dataCollection.Keys)
                         {
                             if (!Controls.GridColumns.Contains(key))
@@ -371,10 +370,12 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.DataSelector
                             // source values have.
                             dt.Columns.Add(key, BoFieldsType.ft_AlphaNumeric, 254);
 
+                            int row = 0;
                             foreach (String val in dataCollection[key])
                             {
-                                dt.Rows.Add(1);
-                                dt.SetValue(key, dt.Rows.Count - 1, val);
+                                if (dt.Rows.Count <= row)
+                                    dt.Rows.Add(1);
+                                dt.SetValue(key, row++, val);
                             }
                         }
 
