@@ -192,10 +192,10 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GanttChart
             }
             catch
             { }
-            }
             // Runs after the package is built, since the order data is built from the booked times
             // loaded earlier.
             ClearTimeBookings();
+            }
             return Package;
         }
     }
