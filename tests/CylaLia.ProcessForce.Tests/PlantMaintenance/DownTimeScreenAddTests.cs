@@ -49,5 +49,28 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
             form.Items.Item("1").Click();
             Assert.Equal("MILL", ((Gui.EditText)form.Items.Item("rscCodBox").Specific).Value);
         }
+
+        [Fact]
+        public void ANewDownTimeShowsTheSeriesItsNumberComesFrom()
+        {
+            var company = FreshDatabase.Make("sbo_test_pm_downtime_series", "DownTime", "DownTimeReason");
+            // The user's own default series of down times is another one than the object's.
+            var rows = new CylaLia.Core.DI.Database.CTRecordset(string.Empty);
+            rows.DoQuery("INSERT INTO \"NNM1\" (\"Series\", \"SeriesName\", \"ObjectCode\", \"NextNumber\") VALUES (900, 'Second', 'DORBEFEN_DownTime', 500)");
+            rows.DoQuery("INSERT INTO \"NNM2\" (\"ObjectCode\", \"UserSign\", \"Series\") VALUES ('DORBEFEN_DownTime', @p0, 900)", company.UserSignature);
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            ConnectionHolder.Application = api.GetApplication();
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_DownTime").LoadForm();
+
+            Gui.DBDataSource header = form.DataSources.DBDataSources.Item("@DORBEFEN_ODTM");
+            rows.DoQuery("SELECT \"NextNumber\" FROM \"NNM1\" WHERE \"Series\" = @p0", int.Parse(header.GetValue("Series", 0).Trim()));
+            Assert.Equal(1, rows.RecordCount);
+            Assert.Equal(header.GetValue("DocNum", 0).Trim(), rows.Fields.Item("NextNumber").Value.ToString());
+        }
     }
 }
