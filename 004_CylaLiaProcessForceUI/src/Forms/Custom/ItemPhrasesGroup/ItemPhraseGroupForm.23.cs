@@ -25,8 +25,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ItemPhrasesGroup
         public override void InitializeForm(Form form)
         {
             form.Freeze(true);
-            // Allows find, add and OK modes only, as on the other master-data forms.
-            form.SupportedModes = (int)BoFormMode.fm_FIND_MODE | (int)BoFormMode.fm_ADD_MODE | (int)BoFormMode.fm_OK_MODE;
+            // Allows find, add, OK and update modes, as on the other master-data forms.
+            form.SupportedModes = (int)BoAutoFormMode.afm_Find | (int)BoAutoFormMode.afm_Add | (int)BoAutoFormMode.afm_Ok | (int)BoAutoFormMode.afm_Update;
 
             form.Visible = true;
             form.Freeze(false);
