@@ -28,7 +28,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ItemPropertyGroup
             form.Freeze(true);
             // Only find, add and OK (view/update) modes are allowed, so the form opens in one of
             // these three.
-            form.SupportedModes = (int)BoFormMode.fm_FIND_MODE | (int)BoFormMode.fm_ADD_MODE | (int)BoFormMode.fm_OK_MODE;
+            form.SupportedModes = (int)BoAutoFormMode.afm_Find | (int)BoAutoFormMode.afm_Add | (int)BoAutoFormMode.afm_Ok | (int)BoAutoFormMode.afm_Update;
 
             // Shown while still frozen, so the first paint happens once on unfreeze.
             form.Visible = true;
