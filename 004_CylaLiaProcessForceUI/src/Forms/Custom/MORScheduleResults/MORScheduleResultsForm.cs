@@ -325,7 +325,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.MORScheduleResults
             {
                 // rst is still null here if the query throws before ExecuteSimpleParameters
                 // returns.
-                rst.CleanMemory();
+                rst?.CleanMemory();
             }
         }
 
