@@ -79,6 +79,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.MatrixConfigurationSelector
                             groupWith = radioBtnItem.UniqueID;
                         }
                         (form.Items.Item(firstElementToBeChecked).Specific as SAPbouiCOM.OptionBtn).ValOn = firstElementToBeChecked;
+                        form.DataSources.UserDataSources.Item("MtxUIdUds").ValueEx = firstElementToBeChecked;
                     }
                     else
                     {
