@@ -29,5 +29,21 @@ namespace CylaLia.ProcessForce.Tests.Forms
             Assert.Equal("998", user.Application.Forms.ActiveForm.TypeEx);
             Assert.Equal("HolidsMtx", user.Application.Forms.Item(form).Settings.MatrixUID);
         }
+
+        [Fact]
+        public void OkOnTheSelectorAsOpenedTakesTheFirstMatrix()
+        {
+            FreshDatabase.Make("sbo_test_forms_settings_selector_first", "Calendars.CalendarTemplate");
+            var user = new ClientUser();
+            typeof(CylaLia.ProcessForce.UI.Events.SAP.Warehouses.WarehousesDataEventHandler).Assembly.GetType("CylaLia.ProcessForce.UI.Events.Helpers.FormSettingsHolder")
+                .GetProperty("IsContextMenuInitialized", BindingFlags.Static | BindingFlags.Public).SetValue(null, false);
+            string form = user.Open("DORBEFEN_CLTMP");
+            user.Do("menu", "5890", form);
+            var selector = user.Form("DORBEFEN_MtxCfgSelect");
+            user.Do("press", selector.UniqueID, "1");
+
+            Assert.Equal("998", user.Application.Forms.ActiveForm.TypeEx);
+            Assert.Equal("WrkHrsMtx", user.Application.Forms.Item(form).Settings.MatrixUID);
+        }
     }
 }
