@@ -226,12 +226,18 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.OperationRelationPert
                 var host = (OperationMapHost)asx.Object;
                 host.SetLanguage(ConnectionHolder.Application.Language.ToString());
                 // Authentication and SetData run on a thread-pool task, so this method returns before
-                // the chart has its data and any exception thrown inside the task is not observed
-                // here.
+                // the chart has its data; an exception thrown inside the task is registered there.
                 Task task = new Task(() =>
                 {
-                    host.Authenticate(ConnectionHolder.EventServer.ServerName, ConnectionHolder.EventServer.ServerPassword);
-                    host.SetData(folder, xml);
+                    try
+                    {
+                        host.Authenticate(ConnectionHolder.EventServer.ServerName, ConnectionHolder.EventServer.ServerPassword);
+                        host.SetData(folder, xml);
+                    }
+                    catch (Exception e)
+                    {
+                        CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(e.Message, true, e);
+                    }
                 });
                 task.Start();
             }
@@ -304,8 +310,15 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.OperationRelationPert
             host.SetLanguage(ConnectionHolder.Application.Language.ToString());
             Task task = new Task(() =>
             {
-                host.Authenticate(ConnectionHolder.EventServer.ServerName, ConnectionHolder.EventServer.ServerPassword);
-                host.SetData(folder, xml);
+                try
+                {
+                    host.Authenticate(ConnectionHolder.EventServer.ServerName, ConnectionHolder.EventServer.ServerPassword);
+                    host.SetData(folder, xml);
+                }
+                catch (Exception e)
+                {
+                    CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(e.Message, true, e);
+                }
             });
             task.Start();
         }
