@@ -129,6 +129,14 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickOrderSelector.Serials
                     }
                     catch (Exception e)
                     {
+                        try
+                        {
+                            form.Freeze(false);
+                        }
+                        catch (Exception)
+                        {
+                        }
+                        ExceptionHandler.RegisterErrorAndDisplay(e.Message, true, e);
                     }
                 });
 
