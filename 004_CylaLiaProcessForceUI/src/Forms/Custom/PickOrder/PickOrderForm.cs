@@ -178,13 +178,19 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickOrder
                         // thread.
                         System.Threading.Thread.Sleep(10);
                         form.Freeze(true);
-                        // Height and width are each raised to at least the designed XML size and
-                        // never shrunk. For example, a 300x500 form designed as 400x450 becomes
-                        // 400x500.
-                        var formHeight = form.Height < originalXmlHeight ? originalXmlHeight : form.Height;
-                        var formWidth = form.Width < originalXmlWidth ? originalXmlWidth : form.Width;
-                        form.Resize(formWidth, formHeight);
-                        form.Freeze(false);
+                        try
+                        {
+                            // Height and width are each raised to at least the designed XML size and
+                            // never shrunk. For example, a 300x500 form designed as 400x450 becomes
+                            // 400x500.
+                            var formHeight = form.Height < originalXmlHeight ? originalXmlHeight : form.Height;
+                            var formWidth = form.Width < originalXmlWidth ? originalXmlWidth : form.Width;
+                            form.Resize(formWidth, formHeight);
+                        }
+                        finally
+                        {
+                            form.Freeze(false);
+                        }
                     }
                     catch { }
                 }).Start();
