@@ -85,14 +85,20 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickOrderPickedItems
                     {
                         Thread.Sleep(10);
                         form.Freeze(true);
-                        // Waits briefly on a background thread, then grows the form back to at
-                        // least its XML size in each dimension. For example, a form shrunk to 400
-                        // wide against an XML width of 600 is resized to 600, while a height above
-                        // the XML height is kept.
-                        int h = form.Height < originalXmlHeight ? originalXmlHeight : form.Height;
-                        int w = form.Width < originalXmlWidth ? originalXmlWidth : form.Width;
-                        form.Resize(w, h);
-                        form.Freeze(false);
+                        try
+                        {
+                            // Waits briefly on a background thread, then grows the form back to at
+                            // least its XML size in each dimension. For example, a form shrunk to 400
+                            // wide against an XML width of 600 is resized to 600, while a height above
+                            // the XML height is kept.
+                            int h = form.Height < originalXmlHeight ? originalXmlHeight : form.Height;
+                            int w = form.Width < originalXmlWidth ? originalXmlWidth : form.Width;
+                            form.Resize(w, h);
+                        }
+                        finally
+                        {
+                            form.Freeze(false);
+                        }
                     }
                     catch { }
                 };
