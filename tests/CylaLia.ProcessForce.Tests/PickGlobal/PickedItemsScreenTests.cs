@@ -162,5 +162,54 @@ namespace CylaLia.ProcessForce.Tests.PickGlobal
             Assert.Equal("12", matrix.Columns.Item("lpItCdCol").Cells.Item(2).Value);
             Assert.Equal("2", matrix.Columns.Item("rowNoCol").Cells.Item(2).Value);
         }
+
+        [Fact]
+        public void AnOpeningForAllRequiredLinesThatFindsNothingPickedLeavesTheNextToOneLine()
+        {
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            ConnectionHolder.Application = api.GetApplication();
+            Assembly ui = Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            // A saved pick order with a line picked for each of its two required lines.
+            var pickOrder = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Document_PickOrder) as IPickOrder;
+            for (int line = 1; line <= 2; line++)
+            {
+                pickOrder.RequiredItems.Add();
+                pickOrder.RequiredItems.U_ItemCode = "R" + line;
+                pickOrder.PickedItems.Add();
+                pickOrder.PickedItems.U_ItemCode = "R" + line;
+                pickOrder.PickedItems.U_ReqItmLn = line;
+                pickOrder.PickedItems.U_Quantity = 1;
+                pickOrder.PickedItems.U_LicPlateItemCode = -100;
+                pickOrder.PickedItems.U_BnDistNumber = "B-R" + line;
+            }
+            Assert.True(pickOrder.Add() == 0, pickOrder.ErrorDescription);
+
+            // First all required lines of a pick order form that holds nothing picked.
+            Type screen = ui.GetType("CylaLia.ProcessForce.UI.Forms.Custom.PickOrderPickedItems.PickOrderPickedItemsForm");
+            string uid = Guid.NewGuid().ToString("N").Substring(0, 8);
+            string xml = string.Format(PickOrderFormXml, uid);
+            ConnectionHolder.Application.LoadBatchActions(ref xml);
+            screen.GetField("PickOrderFormUid").SetValue(null, "POR" + uid);
+            screen.GetField("ShowAll").SetValue(null, true);
+            FormDispatcher.Dispatch("PickOrderPickedItemsForm").LoadForm();
+
+            // Then the first required line of the saved one.
+            uid = Guid.NewGuid().ToString("N").Substring(0, 8);
+            xml = string.Format(PickOrderFormXml, uid);
+            ConnectionHolder.Application.LoadBatchActions(ref xml);
+            Gui.Form pickOrderForm = ConnectionHolder.Application.Forms.Item("POR" + uid);
+            (pickOrder as UIUDOBean).LoadToForm(pickOrderForm);
+            screen.GetField("PickOrderFormUid").SetValue(null, pickOrderForm.UniqueID);
+            screen.GetField("RequiredItemLineNo").SetValue(null, 1);
+            Gui.Form form = FormDispatcher.Dispatch("PickOrderPickedItemsForm").LoadForm();
+
+            var matrix = (Gui.Matrix)form.Items.Item("pitMtx").Specific;
+            Assert.Equal(1, matrix.RowCount);
+            Assert.Equal("B-R1", matrix.Columns.Item("srBtNoCol").Cells.Item(1).Value);
+        }
     }
 }
