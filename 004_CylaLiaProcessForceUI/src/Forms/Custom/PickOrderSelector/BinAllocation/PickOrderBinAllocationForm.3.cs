@@ -66,7 +66,11 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickOrderSelector.BinAllocation
                         form.Resize(newWidth, newHeight);
                         form.Freeze(false);
                     }
-                    catch (Exception) { }
+                    catch (Exception e2)
+                    {
+                        try { form.Freeze(false); } catch (Exception) { }
+                        CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(e2.Message, true, e2);
+                    }
 
                 });
                 form_resize_thread.Start();
