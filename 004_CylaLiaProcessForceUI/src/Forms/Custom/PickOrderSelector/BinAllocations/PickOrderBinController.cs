@@ -120,11 +120,16 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickOrderSelector.BinAllocations
                             committedOtherPO = onPick;
                             committedThisPO = commited;
                         }
+                        else if (commitedQtys.ContainsKey(binCode))
+                            commitedQtys[binCode] = new Tuple<double, double>(commitedQtys[binCode].Item1 + onPick, commitedQtys[binCode].Item2 + commited);
                         else
                             commitedQtys.Add(binCode, new Tuple<double, double>(onPick, commited));
                     }
                 }
-                catch (Exception) { }
+                catch (Exception e)
+                {
+                    ConnectionHolder.Application.StatusBar.SetText(e.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Warning);
+                }
 
                 binAllocationForm.DataSources.UserDataSources.Item("PrnNum").ValueEx = allocation.DocumentRows[allocation.CurrentPosition].Picked[allocation.PickedCurrentPosition].BatchSerialorDocNum;
                 binAllocationForm.DataSources.UserDataSources.Item("CurrRow").ValueEx = allocation.GetDisplayCurrentRow().ToString();
@@ -463,10 +468,15 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickOrderSelector.BinAllocations
                 var parentForm = ConnectionHolder.Application.Forms.Item(_parentFormsUids[binAllocationForm.UniqueID]);
                 if (currentAllocation.Mode == BinManageType.None)
                 {
-                    // Relies on CurrentPosition matching the index in RequiredItems; rows skipped
-                    // in GetBinAllocationFromPick (no item code or not bin-enabled) would shift
-                    // this.
-                    pickOrder.RequiredItems.SetCurrentLine(currentAllocation.CurrentPosition);
+                    // The required line is located by its line number, since rows skipped in
+                    // GetBinAllocationFromPick (no item code or not bin-enabled) shift indices.
+                    int reqLineNum = currentAllocation.DocumentRows[currentAllocation.CurrentPosition].LineNum;
+                    for (int r = 0; r < pickOrder.RequiredItems.Count; r++)
+                    {
+                        pickOrder.RequiredItems.SetCurrentLine(r);
+                        if (pickOrder.RequiredItems.U_LineNum == reqLineNum)
+                            break;
+                    }
                     ((PickOrderRequiredItems)pickOrder.RequiredItems).SetBinAllocations();
 
                     ((UIUDOBean)pickOrder).LoadToForm(parentForm);
