@@ -97,6 +97,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickOrderSelector.Serials
                 UITools.AddYellowArrowToGrid(grdaddedSerials, "BatchId", "4");
                 
                 Marshal.ReleaseComObject(grd);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(grdaddedSerials);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(btnCpyRght);
 
                 Marshal.ReleaseComObject(oItem1);
                 Marshal.ReleaseComObject(oItems);
