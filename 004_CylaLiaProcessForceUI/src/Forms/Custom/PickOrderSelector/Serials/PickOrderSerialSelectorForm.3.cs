@@ -14,7 +14,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickOrderSelector.Serials
     /// master data, adds serial user-defined fields as read-only columns, then lets a background
     /// thread restore the form size.
     /// </summary>
-    class PickOrderSerialSelectorForm : CylaLia.Core.UI.Forms.AbstractFormInitializer
+    partial class PickOrderSerialSelectorForm : CylaLia.Core.UI.Forms.AbstractFormInitializer
     {
         public PickOrderSerialSelectorForm(SAPb.Application application)
             : base(application)
