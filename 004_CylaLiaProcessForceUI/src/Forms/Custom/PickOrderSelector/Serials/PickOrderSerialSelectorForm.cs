@@ -170,10 +170,12 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickOrderSelector.Serials
                 // nothing.
                 new Thread(() =>
                 {
+                    bool frozen = false;
                     try
                     {
                         Thread.Sleep(10);
                         formX.Freeze(true);
+                        frozen = true;
 
                         // The size never shrinks below the XML layout. A form at 500×300 with an
                         // XML size of 600×400 becomes 600×400. A larger form keeps its own size.
@@ -182,9 +184,20 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickOrderSelector.Serials
 
                         formX.Resize(Width, Height);
                         formX.Freeze(false);
+                        frozen = false;
                     }
                     catch
                     {
+                        if (frozen)
+                        {
+                            try
+                            {
+                                formX.Freeze(false);
+                            }
+                            catch
+                            {
+                            }
+                        }
                     }
                 }
                 ).Start();
