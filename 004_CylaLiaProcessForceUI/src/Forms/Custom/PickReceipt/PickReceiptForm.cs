@@ -298,17 +298,31 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickReceipt
                 // the form as it was.
                 var newthread = new Thread(() =>
                 {
+                    bool frozen = false;
                     try
                     {
                         Thread.Sleep(10);
                         form.Freeze(true);
+                        frozen = true;
                         int height = (form.Height < originalXmlHeight) ? originalXmlHeight : form.Height;
                         int width = (form.Width < originalXmlWidth) ? originalXmlWidth : form.Width;
                         form.Resize(width, height);
-                        form.Freeze(false);
                     }
                     catch (Exception)
                     {
+                    }
+                    finally
+                    {
+                        if (frozen)
+                        {
+                            try
+                            {
+                                form.Freeze(false);
+                            }
+                            catch (Exception)
+                            {
+                            }
+                        }
                     }
                 });
                 newthread.Start();
