@@ -69,7 +69,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickReceiptSelectors.Batches
                 FormSettingsHolder.IsContextMenuInitialized = false;
                 ((ApplicationItemEvent)ItemEventRegister.GetProperEvent(FormTypeEx)).formresizer.UpdateFromOnLoad(form);
                 // The resize runs on a separate thread after a short pause, so it happens once
-                // this method has returned and the form is visible. Any failure there is ignored
+                // this method has returned and the form is visible. Any failure there is registered
                 // and the form keeps its size.
                 new Thread(() =>
                 {
@@ -82,10 +82,21 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickReceiptSelectors.Batches
                         var newHeight = form.Height < originalXmlHeight ? originalXmlHeight : form.Height;
                         var newWidth = form.Width < originalXmlWidth ? originalXmlWidth : form.Width;
                         form.Resize(newWidth, newHeight);
-                        form.Freeze(false);
                     }
-                    catch
+                    catch (Exception resizeEx)
                     {
+                        ExceptionHandler.RegisterError(resizeEx.Message, true, resizeEx);
+                    }
+                    finally
+                    {
+                        try
+                        {
+                            form.Freeze(false);
+                        }
+                        catch (Exception freezeEx)
+                        {
+                            ExceptionHandler.RegisterError(freezeEx.Message, true, freezeEx);
+                        }
                     }
                 }).Start();
             }
