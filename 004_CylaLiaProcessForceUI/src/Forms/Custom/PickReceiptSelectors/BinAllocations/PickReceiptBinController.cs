@@ -287,7 +287,9 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickReceiptSelectors.BinAllocatio
                                                 }
                                             }
                                         }
+                                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(itemGroupMst);
                                     }
+                                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(itemMst);
 
                                     if (bin == 0)
                                     {
