@@ -77,12 +77,18 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickReceiptSelectors.Serials
                     {
                         Thread.Sleep(10);
                         form.Freeze(true);
-                        // Grows each side to at least its designed size but never shrinks it, e.g.
-                        // height 300 with designed 420 becomes 420, while 500 stays 500.
-                        var newHeight = form.Height < originalXmlHeight ? originalXmlHeight : form.Height;
-                        var newWidth = form.Width < originalXmlWidth ? originalXmlWidth : form.Width;
-                        form.Resize(newWidth, newHeight);
-                        form.Freeze(false);
+                        try
+                        {
+                            // Grows each side to at least its designed size but never shrinks it, e.g.
+                            // height 300 with designed 420 becomes 420, while 500 stays 500.
+                            var newHeight = form.Height < originalXmlHeight ? originalXmlHeight : form.Height;
+                            var newWidth = form.Width < originalXmlWidth ? originalXmlWidth : form.Width;
+                            form.Resize(newWidth, newHeight);
+                        }
+                        finally
+                        {
+                            form.Freeze(false);
+                        }
                     }
                     catch
                     {
