@@ -58,6 +58,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlanningCostingOperationDetails
 
         public override void InitializeForm(Form form)
         {
+            CTRecordset recordSet = null;
             try
             {
                 // Freezing stops the screen redrawing while all three grids fill; the finally
@@ -72,7 +73,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlanningCostingOperationDetails
                 // first record.
                 int documentDocEntry = GetSourceDocumentNumber(manufacturingOrderUdo);
                 // Planning Costing Query
-                var recordSet = GetPlanningCostingData(documentDocEntry);
+                recordSet = GetPlanningCostingData(documentDocEntry);
                 
                 // Resource(Operation) Times Grid
                 Grid paRscTimeGrid = form.Items.Item("paRscTime").Specific as Grid;
@@ -120,6 +121,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlanningCostingOperationDetails
             {
                 form.Visible = true;
                 form.Freeze(false);
+                if (recordSet != null)
+                    recordSet.CleanMemory();
             }
         }
 
@@ -176,8 +179,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlanningCostingOperationDetails
             {
                 if (!string.IsNullOrEmpty(item.U_ItemCode))
                 {
-                    // itemsCount counts every item, including those without a code. itemsloopCount
-                    // only advances for items with a code.
+                    // itemsCount counts only items with a code. itemsloopCount also only advances
+                    // for items with a code.
                     if(itemsloopCount < itemsCount)
                         dt.Rows.Add();
                     dt.SetValue("seq", itemsCountWithCosts, item.U_Sequence);
@@ -739,10 +742,14 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlanningCostingOperationDetails
             }
         }
 
-        // This counts every child line, including those without an item code.
+        // This counts only the child lines that have an item code.
         private int GetItemsCount(IManufacturingOrderItems manufacturingOrderItems)
         {
-            return (manufacturingOrderItems as API.Core.ChildBeans).Count;
+            int count = 0;
+            foreach (IManufacturingOrderItems item in manufacturingOrderItems)
+                if (!string.IsNullOrEmpty(item.U_ItemCode))
+                    count++;
+            return count;
         }
         private int GetPriceDecimalPlaces()
         {
@@ -845,8 +852,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlanningCostingOperationDetails
             return Tuple.Create(resourceCode, resourceName);
         }        
         // operationChanged depends on state kept between calls. It is set on the first record and
-        // whenever the sequence differs from the stored one, but a stored sequence between 1 and 9
-        // never changes the flag after the first record.
+        // whenever the sequence differs from the stored one, and cleared otherwise.
         private Tuple<int, string, string, string, int> GetOperationsData(CTRecordset rs)
         {
             var sequence = rs.Fields.Item("U_OprSequence").Value;
@@ -855,7 +861,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlanningCostingOperationDetails
                 operationSequence = sequence;
                 operationChanged = true;
             }
-            else if(operationSequence >= 10)
+            else
             {
                 if(operationSequence != sequence)
                 {
@@ -921,9 +927,9 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlanningCostingOperationDetails
             while (!rs.EoF)
             {
                 var sequence = rs.Fields.Item("U_OprSequence").Value;
-                // An operation change adds two rows. It is only detected once a sequence of 10 or
-                // more has been stored.
-                if (lastElementIndex >= 10 && lastElementIndex != sequence)
+                // An operation change adds two rows. It is detected once any sequence has been
+                // stored.
+                if (lastElementIndex != 0 && lastElementIndex != sequence)
                 {
                     _rowCountOffset += 2;
                     lastElementIndex = sequence;
