@@ -16,7 +16,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.Inspection.Condi
     /// </summary>
     [Log]
     [LoadForm("DORBEFEN_InsCond", "UI/Forms/Custom/PlantMaintenance/Inspection/Condition/ConditionForm.xml", new[] { "DORBEFEN_InsCond" }, RequiredLicenceType.Standard, RequiredLicenceType.Project)]
-    class ConditionForm : AbstractFormInitializer
+    partial class ConditionForm : AbstractFormInitializer
     {
         public ConditionForm(SAPbouiCOM.Application application) : base(application) { }
 
