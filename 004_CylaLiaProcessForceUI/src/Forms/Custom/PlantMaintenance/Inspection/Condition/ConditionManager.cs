@@ -132,11 +132,12 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.Inspection.Condi
                 mtx.FlushToDataSource();
 
                 var count = rows.Count;
-                // A single row with an empty original code is treated as the blank row left on an
-                // empty grid, so it is reused instead of adding a second one. A single row that
-                // holds a loaded record, or any other count including zero, gets a new row
-                // appended.
-                if (count == 1 && !string.IsNullOrEmpty(dataTable.GetValue("OrgCode", count-1)))
+                // A single row with an empty original code and an empty code is treated as the
+                // blank row left on an empty grid, so it is reused instead of adding a second one.
+                // A single row that holds a loaded record or a typed code, or any other count
+                // including zero, gets a new row appended.
+                if (count == 1 && (!string.IsNullOrEmpty(dataTable.GetValue("OrgCode", count-1))
+                    || !string.IsNullOrEmpty(dataTable.GetValue("Code", count-1))))
                 {
                     rows.Add();    
                 } else if (count != 1) {
