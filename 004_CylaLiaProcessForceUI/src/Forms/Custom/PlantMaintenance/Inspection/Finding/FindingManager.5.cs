@@ -13,8 +13,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.Inspection.Findi
     internal partial class FindingManager
     {
         /// <summary>
-        /// Reports whether the last row of the "Classes" table has no ClassCode, meaning the grid
-        /// already ends in a blank row only when this returns true.
+        /// Reports whether the last row of the "Classes" table has a ClassCode or CtgCode, meaning
+        /// a new blank row is needed only when this returns true.
         /// </summary>
         public static bool IsClassEmptyRowNeeded(SAPbouiCOM.Form form)
         {
@@ -35,9 +35,9 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.Inspection.Findi
                 // Assumes at least one row exists; with zero rows the index is -1.
                 var classCode = classTable.GetValue("ClassCode", rowsCount - 1).ToString();
                 var classification = classTable.GetValue("CtgCode", rowsCount - 1).ToString();
-                if (!String.IsNullOrEmpty(classCode))
-                    return false;
-                return true;
+                if (!String.IsNullOrEmpty(classCode) || !String.IsNullOrEmpty(classification))
+                    return true;
+                return false;
             }
             finally
             {
