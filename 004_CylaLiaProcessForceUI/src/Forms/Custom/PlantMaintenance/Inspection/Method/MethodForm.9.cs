@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.Inspection.Metho
     /// licences are present.
     /// </summary>
     [LoadForm("UI/Forms/Custom/PlantMaintenance/Inspection/Method/MethodForm.xml", new string[] { "DORBEFEN_InsMethod" }, RequiredLicenceType.ProcessForce, RequiredLicenceType.PlantMaintenance)]
-    class MethodForm : AbstractFormInitializer
+    partial class MethodForm : AbstractFormInitializer
     {
         public MethodForm(Application application)
             : base(application)
