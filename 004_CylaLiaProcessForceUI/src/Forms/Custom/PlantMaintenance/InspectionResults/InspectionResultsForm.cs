@@ -314,10 +314,11 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.InspectionResult
                 // from the form's data sources.
                 InspectionResultsTools.LoadInspectionResults(form);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 // A failed preload leaves the form open with whatever values were already set; the
-                // error is not shown to the user.
+                // error is registered and shown to the user.
+                ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                 return;
             }
             finally
