@@ -69,6 +69,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintainableItem
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {
