@@ -56,7 +56,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintainableItem
             var uds = ds.UserDataSources;
             var miCodeUDS = uds.Item("MiCode");
             var miNameUDS = uds.Item("MiName");
-            // Any failure while preselecting the item is swallowed here, so the form still opens,
+            // Any failure while preselecting the item is reported here, so the form still opens,
             // just without the preselected structure.
             try
             {
@@ -64,9 +64,9 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintainableItem
                 miNameUDS.ValueEx = miName;
                 LoadMaintainableItemsStructureReport(form);
             }
-            catch (Exception)
+            catch (Exception e)
             {
-
+                ExceptionHandler.RegisterErrorAndDisplay(e.Message, true, e);
             }
             finally
             {
