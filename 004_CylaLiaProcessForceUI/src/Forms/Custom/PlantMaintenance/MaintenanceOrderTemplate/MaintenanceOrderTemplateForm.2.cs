@@ -227,10 +227,11 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintenanceOrder
                     validValues.Add(kvp.Key, kvp.Value);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 // If Add fails partway, for example on a key the combo rejects, the list keeps the
-                // values added so far. No error is reported.
+                // values added so far. The error is reported to the user.
+                ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                 return;
             }
             finally
@@ -269,10 +270,11 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintenanceOrder
                     columnValidValues.Add(kvp.Key, kvp.Value);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 // A failed load leaves the column with whatever values were added before the
                 // failure. The finally block still runs.
+                ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                 return;
             }
             finally
