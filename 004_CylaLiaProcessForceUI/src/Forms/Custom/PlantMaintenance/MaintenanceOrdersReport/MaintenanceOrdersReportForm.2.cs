@@ -96,10 +96,10 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintenanceOrder
                 pmScdCdUDS.ValueEx = pmScheduleCode;
                 pmScdLnCdUDS.ValueEx = pmScheduleLineCode;
                 pmScLnIdUDS.ValueEx = pmScheduleLineId;
-                // Any failure while prefilling or loading is swallowed here, so the form still
+                // Any failure while prefilling or loading is reported here, so the form still
                 // opens, though possibly with partial data.
                 LoadMaintenanceOrdersReport(form);
-            } catch (Exception) { } finally {
+            } catch (Exception e) { CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(e.Message, true, e); } finally {
                 Tools.Memory.ReleaseComObject(pmScLnIdUDS, pmScdLnCdUDS, pmScdCdUDS, miNmUDS, miCdUDS, uds, ds);
             }
         }
@@ -212,7 +212,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintenanceOrder
                 form.Freeze(false);
                 // Every COM object taken above is released here, whether or not the load
                 // succeeded.
-                Tools.Memory.ReleaseComObject(miName, miCode, rows, mosRepDt, dt, uds, ds, commonSetting, matrix, mtx, items);
+                Tools.Memory.ReleaseComObject(pmSchLineId, pmSchCode, miName, miCode, rows, mosRepDt, dt, uds, ds, commonSetting, matrix, mtx, items);
             }
         }
         internal class Controls {
