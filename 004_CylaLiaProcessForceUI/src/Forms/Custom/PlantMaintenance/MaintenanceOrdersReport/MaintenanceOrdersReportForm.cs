@@ -119,8 +119,10 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintenanceOrder
                 uiSchLnId.ValueEx = pmSchLnId;
                 LoadMaintenanceOrdersReport(form);
             }
-            catch (Exception)
-            { }
+            catch (Exception ex)
+            {
+                CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
+            }
             finally
             {
                 Memory.ReleaseComObject(new object[] { uiSchLnId, uiSchLnCod, uiSchCode, uiMiName, uiMiCode, userDataSources, dataSource });
@@ -257,7 +259,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintenanceOrder
                 // Unfreezing happens in finally, so the form is not left frozen when the query or
                 // a SetValue call throws.
                 form.Freeze(false);
-                Memory.ReleaseComObject(new object[] { uiMiName, uiMiCode, oDTRows, oDTable, dataTables, userDataSources, dataSources, oCommonSetting, oMtx, oItem, oItems });
+                Memory.ReleaseComObject(new object[] { uiLastMoId, uiSchCode, uiMiName, uiMiCode, oDTRows, oDTable, dataTables, userDataSources, dataSources, oCommonSetting, oMtx, oItem, oItems });
             }
 
         }
