@@ -93,7 +93,10 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.PMSchedulesRepor
                 managedItemNameUserDataSource.ValueEx = miName;
                 LoadPMSchedulesReport(form);
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
+            }
             finally
             {
                 SAP_DI.Tools.Memory.ReleaseComObject(managedItemNameUserDataSource, managedItemCodeUserDataSource, userDataSources, dataSources); ;
