@@ -124,6 +124,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.PMSchedulesRepor
             }
             catch
             {
+                throw;
             }
             finally
             {
