@@ -143,7 +143,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.Priority
                     int lastRowsCount = rows.Count;
                     // One row with no original code is already the blank entry row. Two or more
                     // rows, or one row loaded from the database, get a new blank row.
-                    if ((lastRowsCount == 1 && !string.IsNullOrEmpty(dt.GetValue("OrgCode", lastRowsCount - 1))) || lastRowsCount > 1)
+                    if (lastRowsCount == 0 || (lastRowsCount == 1 && !string.IsNullOrEmpty(dt.GetValue("OrgCode", lastRowsCount - 1))) || lastRowsCount > 1)
                     {
                         //A single row without an original code is already the empty row
                         rows.Add();
