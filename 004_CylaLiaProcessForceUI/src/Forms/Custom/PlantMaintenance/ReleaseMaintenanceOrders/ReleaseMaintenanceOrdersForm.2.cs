@@ -571,17 +571,33 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.ReleaseMaintenan
                 {
                     SchStFrom.ValueEx = schStFrom;
                 }
+                else
+                {
+                    SchStFrom.ValueEx = "";
+                }
                 if (!string.IsNullOrWhiteSpace(schStTo))
                 {
                     SchStTo.ValueEx = schStTo;
+                }
+                else
+                {
+                    SchStTo.ValueEx = "";
                 }
                 if (!string.IsNullOrWhiteSpace(crDateFrom))
                 {
                     CrDateFrom.ValueEx = crDateFrom;
                 }
+                else
+                {
+                    CrDateFrom.ValueEx = "";
+                }
                 if (!string.IsNullOrWhiteSpace(crDateTo))
                 {
                     CrDateTo.ValueEx = crDateTo;
+                }
+                else
+                {
+                    CrDateTo.ValueEx = "";
                 }
                 #endregion
                 // ShowEnt decides between two different resource queries: "Y" reads full rows into
