@@ -120,6 +120,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.TemplateCheckpoi
                 
                 comboBoxItem = items.Item(Controls.Header.EmEntryTypeCmbId);
                 comboBox = comboBoxItem.Specific as ComboBox;
+                validValues = comboBox.ValidValues;
                 try
                 {
                     comboBox.ExpandType = BoExpandType.et_DescriptionOnly;
