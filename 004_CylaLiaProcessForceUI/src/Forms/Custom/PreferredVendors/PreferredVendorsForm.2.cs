@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PreferredVendors
     /// Bound to form type "PreferredVendors" and gated on both MRP and base licences.
     /// </summary>
     [LoadForm("UI/Forms/Custom/PreferredVendors/PreferredVendorsForm.xml", new string[] { "PreferredVendors" }, RequiredLicenceType.ProductionManagementMRP, RequiredLicenceType.BaseProcessForce)]
-    internal class PreferredVendorsForm : AbstractFormInitializer
+    internal partial class PreferredVendorsForm : AbstractFormInitializer
     {
         public PreferredVendorsForm(SAPbouiCOM.Application application)
             : base(application)
@@ -47,30 +47,30 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PreferredVendors
         }
 
 
-        internal class Controls
+        internal partial class Controls
         {
-            internal class Header
+            internal partial class Header
             {
             }
 
-            internal class Rows
+            internal partial class Rows
             {
-                internal class Columns
+                internal partial class Columns
                 {
                 }
             }
         }
 
 
-        internal class DataSources
+        internal partial class DataSources
         {
-            internal class UserDataSources
+            internal partial class UserDataSources
             {
-                internal class Header
+                internal partial class Header
                 {
                 }
 
-                internal class Rows
+                internal partial class Rows
                 {
                 }
             }
