@@ -20,6 +20,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.Complaint
         public override void InitializeForm(Form form)
         {
             Form oForm = form;
+            System.Threading.Thread resizeThread = null;
             try
             {
                 // The form stays frozen while it is filled; the finally block unfreezes it on both
@@ -48,8 +49,10 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.Complaint
                 updateWindowsSizeEvent.formresizer.UpdateFromOnLoad(oForm);
                 // Growing the form by one pixel forces a resize pass so the resizer lays the items
                 // out; the thread below then restores the intended size.
+                int sizeBeforeGrowWidth = oForm.Width;
+                int sizeBeforeGrowHeight = oForm.Height;
                 oForm.Resize(oForm.Width + 1, oForm.Height + 1);
-                new System.Threading.Thread(() =>
+                resizeThread = new System.Threading.Thread(() =>
                 {
                     try
                     {
@@ -60,13 +63,13 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.Complaint
                         oForm.Freeze(true);
                         // The form is only ever enlarged back to its layout size, never shrunk: a
                         // user-sized form larger than the layout keeps its own height.
-                        int originalHeight = oForm.Height < originalXmlHeight ? originalXmlHeight : oForm.Height;
-                        int originalWidth = oForm.Width < originalXmlWidth ? originalXmlWidth : oForm.Width;
+                        int originalHeight = sizeBeforeGrowHeight < originalXmlHeight ? originalXmlHeight : sizeBeforeGrowHeight;
+                        int originalWidth = sizeBeforeGrowWidth < originalXmlWidth ? originalXmlWidth : sizeBeforeGrowWidth;
                         oForm.Resize(originalWidth, originalHeight);
                         oForm.Freeze(false);
                     }
                     catch { }
-                }).Start();
+                });
             }
             catch (System.Exception _Ex)
             {
@@ -90,6 +93,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.Complaint
                 dbDataSource.SetValue("Series", 0, series.ToString());
                 dbDataSource.SetValue("DocNum", 0, _initialValue.ToString());
                 oForm.Freeze(false);
+                resizeThread?.Start();
             }
         }
 
