@@ -241,8 +241,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.ItemsTestProtocols
                     AddWhereCondition(whereConditionList, "U_RevCode", revCodeDsc);
 
                     // Each name must be the UID of a checkbox item on the form. Otherwise Specific
-                    // or the "as CheckBox" cast fails, and the exception is swallowed by the catch
-                    // below.
+                    // or the "as CheckBox" cast fails, and the exception is passed on to the caller
+                    // by the catch below.
                     foreach (var checkBoxName in ItemsTestProtocolsForm.Controls.CheckBoxes.ToList())
                     {
                         var checkbox = form.Items.Item(checkBoxName).Specific as CheckBox;
@@ -280,14 +280,15 @@ whereConditionList.Count == 0 ? "" : $"where {string.Join(" and ", whereConditio
 
                     #region Setting Grid Items
                     var grid = (form.Items.Item("TstProtMtx").Specific as Grid);
-                    // Errors in reading, querying or grid setup are swallowed by the empty catch
-                    // below. The grid may then keep its previous content or be only partly set up.
+                    // Errors in reading, querying or grid setup are passed on to the caller by the
+                    // catch below.
                     SetGridState(grid);
                     SetGridColumnTranslation(grid);
                     #endregion
                 }
                 catch (Exception ex)
                 {
+                    throw;
                 }
                 finally
                 {
