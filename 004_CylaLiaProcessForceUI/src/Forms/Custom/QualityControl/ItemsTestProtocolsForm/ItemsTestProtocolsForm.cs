@@ -157,8 +157,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.ItemsTestProtocols
 
                 UserDataSources userDataSources = form.DataSources.UserDataSources;
 
-                // Any failure while querying or setting up the grid is swallowed, leaving the grid
-                // as it was; the finally block still releases the data sources and unfreezes the
+                // Any failure while querying or setting up the grid is passed on to the caller;
+                // the finally block still releases the data sources and unfreezes the
                 // form so it never stays frozen.
                 try
                 {
@@ -205,6 +205,7 @@ from ""@DORBEFEN_OTCL""
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
                 finally
                 {
