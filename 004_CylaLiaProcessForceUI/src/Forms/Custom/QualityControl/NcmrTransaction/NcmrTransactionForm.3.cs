@@ -134,22 +134,25 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.NcmrTransaction
                         ncmrTransaction.U_Status = "CR";
                         ncmrTransaction.U_Created = ConnectionHolder.GetCompanyDate();
                         (ncmrTransaction as UIUDOBean).LoadToForm(form);
+                        IsTriggeredByQualityControlTest = true;
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_FormInitError", ex.Message);
+                        Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+                    }
                     finally
                     {
                         // The values the test form handed over are cleared in finally, so a later
                         // report opened from the menu is not prefilled with them. This happens
-                        // even if prefilling failed, and any error there is swallowed.
+                        // even if prefilling failed; such an error is reported and logged.
                         CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.QualityControlTest.QualityControlTestForm.IsTriggeredFromQcTest = false;
                         CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.QualityControlTest.QualityControlTestForm.QcTestDocumentEntry = 0;
                         CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.QualityControlTest.QualityControlTestForm.Series = string.Empty;
                         CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.QualityControlTest.QualityControlTestForm.NcmrInspectorCode = string.Empty;
                         CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.QualityControlTest.QualityControlTestForm.FormUid = string.Empty;
                     }
-                    // This is set after the inner try/finally, so it becomes true even when
-                    // prefilling failed.
-                    IsTriggeredByQualityControlTest = true;
+                    // The flag is set only when prefilling succeeded.
                 }
 
 
