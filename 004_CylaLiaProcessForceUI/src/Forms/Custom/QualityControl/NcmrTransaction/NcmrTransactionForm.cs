@@ -147,10 +147,14 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.NcmrTransaction
                         ncmrTrans.U_Status = "CR";
                         ncmrTrans.U_Created = CylaLia.Core.Connection.ConnectionHolder.GetCompanyDate();
                         (ncmrTrans as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                        // This is set only when the test values were copied to the form.
+                        IsTriggeredByQualityControlTest = true;
 
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_FormInitError", ex.Message);
+                        CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
                     }
                     finally
                     {
@@ -162,9 +166,6 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.NcmrTransaction
                         CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.QualityControlTest.QualityControlTestForm.NcmrInspectorCode = string.Empty;
                         CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.QualityControlTest.QualityControlTestForm.FormUid = string.Empty;
                     }
-                    // This is set even if copying the test values threw, because the failure is
-                    // swallowed above.
-                    IsTriggeredByQualityControlTest = true;
 
                 }
                 InitializeComboBoxControls(form);
@@ -181,10 +182,12 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.NcmrTransaction
                 var thread = new System.Threading.Thread(() =>
                 {
 
+                    bool frozen = false;
                     try
                     {
                         System.Threading.Thread.Sleep(10);
                         form.Freeze(true);
+                        frozen = true;
                         // Each dimension is raised to at least its size in the form XML, and the
                         // larger current size is kept. For example, an XML height of 400 with a
                         // current height of 350 gives 400, while a current height of 500 stays
@@ -192,10 +195,19 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.NcmrTransaction
                         var newHeight = form.Height < originalXmlHeight ? originalXmlHeight : form.Height;
                         var newWidth = form.Width < originalXmlWidth ? originalXmlWidth : form.Width;
                         form.Resize(newWidth, newHeight);
-                        form.Freeze(false);
 
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+                    }
+                    finally
+                    {
+                        if (frozen)
+                        {
+                            try { form.Freeze(false); } catch { }
+                        }
+                    }
 
                 });
 
