@@ -43,7 +43,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.QualityControlTest
             }
         }
 
-        // Enables arrow-key navigation on the matrices taken from the "BatDataMtx" item.
+        // Enables arrow-key navigation on the batch ("BatDataMtx") and serial ("SerDataMtx") matrices.
         private void SetMatrixes(SAPbouiCOM.Form form)
         {
             SAPbouiCOM.Items items = form.Items;
@@ -52,9 +52,9 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.QualityControlTest
             SAPbouiCOM.Matrix matrix1 = item.Specific as Matrix;
             SAPbouiCOM.CommonSetting commonSetting = matrix1.CommonSetting;
 
-            SAPbouiCOM.Item item2 = items.Item("BatDataMtx");
-            SAPbouiCOM.Matrix matrix2 = item.Specific as Matrix;
-            SAPbouiCOM.CommonSetting commonSetting2 = matrix1.CommonSetting;
+            SAPbouiCOM.Item item2 = items.Item("SerDataMtx");
+            SAPbouiCOM.Matrix matrix2 = item2.Specific as Matrix;
+            SAPbouiCOM.CommonSetting commonSetting2 = matrix2.CommonSetting;
             try
             {
                 commonSetting.EnableArrowKey = true;
