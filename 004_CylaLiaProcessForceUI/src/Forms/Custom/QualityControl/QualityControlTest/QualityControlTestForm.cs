@@ -137,6 +137,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.QualityControlTest
                          {
                              System.Threading.Thread.Sleep(100);
                              form.Freeze(true);
+                             try
+                             {
                              // change form size to handle matrix content
                              int correctHeight = form.Height < originalXmlHeight ? originalXmlHeight : form.Height;
                              int correctWidth = form.Width < originalXmlWidth ? originalXmlWidth : form.Width;
@@ -148,10 +150,14 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.QualityControlTest
                                  form.Items.Item("QctBnMtx").Width = 170;
                                  form.Items.Item("QctSnMtx").Width = 170;
                              }
-                             // This unfreeze balances the freeze at the start of this thread. The
-                             // finally block of InitializeForm has already released the freeze
-                             // taken on the init path.
-                             form.Freeze(false);
+                             }
+                             finally
+                             {
+                                 // This unfreeze balances the freeze at the start of this thread. The
+                                 // finally block of InitializeForm has already released the freeze
+                                 // taken on the init path.
+                                 form.Freeze(false);
+                             }
                          }
                          catch { }
 
