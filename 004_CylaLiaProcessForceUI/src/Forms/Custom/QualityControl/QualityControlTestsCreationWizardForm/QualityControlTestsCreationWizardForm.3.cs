@@ -123,19 +123,32 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.QualityControlTest
             // example the form already closed, is swallowed so it cannot crash the add-on.
             new Thread(() =>
             {
+                var frozen = false;
                 try
                 {
                     Thread.Sleep(10);
                     form.Freeze(true);
+                    frozen = true;
                     // Only grows the form, never shrinks it: each dimension is the larger of the
                     // current size and the original one.
                     var newHeight = form.Height < originalXmlHeight ? originalXmlHeight : form.Height;
                     var newWidth = form.Width < originalXmlWidth ? originalXmlWidth : form.Width;
                     form.Resize(newWidth, newHeight);
                     form.Freeze(false);
+                    frozen = false;
                 }
                 catch
                 {
+                    if (frozen)
+                    {
+                        try
+                        {
+                            form.Freeze(false);
+                        }
+                        catch
+                        {
+                        }
+                    }
                 }
             }).Start();
         }
