@@ -247,15 +247,37 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.TestProtocol
                 }
                 // This sets the same expand type as the loops above on the operation and reference
                 // type combo boxes and both expected value columns, now through fresh COM
-                // references that are not released here.
-                ComboBox operationComboBox = form.Items.Item(qcTransactionsOperationComboBoxControlUid).Specific;
+                // references that are released once the value is set.
+                Items formItems = form.Items;
+                Item operationItem = formItems.Item(qcTransactionsOperationComboBoxControlUid);
+                ComboBox operationComboBox = operationItem.Specific;
                 operationComboBox.ExpandType = BoExpandType.et_DescriptionOnly;
-                ComboBox refTypeComboBox = form.Items.Item(frequencyTestTypeComboBoxItemUid).Specific;
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(operationComboBox);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(operationItem);
+                Item refTypeItem = formItems.Item(frequencyTestTypeComboBoxItemUid);
+                ComboBox refTypeComboBox = refTypeItem.Specific;
                 refTypeComboBox.ExpandType = BoExpandType.et_DescriptionOnly;
-                Matrix qcPropertiesMatrix = form.Items.Item(Controls.QcProperties.GridItemUid).Specific;
-                qcPropertiesMatrix.Columns.Item(Controls.QcProperties.Columns.ExpectedValueTypeCol).ExpandType = BoExpandType.et_DescriptionOnly;
-                Matrix itemPropertiesMatrix = form.Items.Item(Controls.ItemProperties.GridItemUid).Specific;
-                itemPropertiesMatrix.Columns.Item(Controls.ItemProperties.Columns.ExpectedValueTypeCol).ExpandType = BoExpandType.et_DescriptionOnly;
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(refTypeComboBox);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(refTypeItem);
+                Item qcPropertiesItem = formItems.Item(Controls.QcProperties.GridItemUid);
+                Matrix qcPropertiesMatrix = qcPropertiesItem.Specific;
+                Columns qcPropertiesColumns = qcPropertiesMatrix.Columns;
+                Column qcExpectedValueColumn = qcPropertiesColumns.Item(Controls.QcProperties.Columns.ExpectedValueTypeCol);
+                qcExpectedValueColumn.ExpandType = BoExpandType.et_DescriptionOnly;
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(qcExpectedValueColumn);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(qcPropertiesColumns);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(qcPropertiesMatrix);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(qcPropertiesItem);
+                Item itemPropertiesItem = formItems.Item(Controls.ItemProperties.GridItemUid);
+                Matrix itemPropertiesMatrix = itemPropertiesItem.Specific;
+                Columns itemPropertiesColumns = itemPropertiesMatrix.Columns;
+                Column itemExpectedValueColumn = itemPropertiesColumns.Item(Controls.ItemProperties.Columns.ExpectedValueTypeCol);
+                itemExpectedValueColumn.ExpandType = BoExpandType.et_DescriptionOnly;
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(itemExpectedValueColumn);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(itemPropertiesColumns);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(itemPropertiesMatrix);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(itemPropertiesItem);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(formItems);
             }
         }
 
