@@ -78,6 +78,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ReceiptShortage.ItemDetails
 			}
 			catch
 			{
+				form.Freeze(false);
 				throw;
 			}
 		}
