@@ -71,11 +71,16 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Reports.BillOfMaterials
 
                         reportForm.Freeze(true);
 
-                        var height = reportForm.Height < originalXmlHeight ? originalXmlHeight : reportForm.Height;
-                        var width = reportForm.Width < originalXmlWidth ? originalXmlWidth : reportForm.Width;
-                        reportForm.Resize(width, height);
-
-                        reportForm.Freeze(false);
+                        try
+                        {
+                            var height = reportForm.Height < originalXmlHeight ? originalXmlHeight : reportForm.Height;
+                            var width = reportForm.Width < originalXmlWidth ? originalXmlWidth : reportForm.Width;
+                            reportForm.Resize(width, height);
+                        }
+                        finally
+                        {
+                            reportForm.Freeze(false);
+                        }
                     }
                     catch
                     {
