@@ -130,11 +130,17 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Resource
                     {
                         System.Threading.Thread.Sleep(10);
                         form.Freeze(true);
-                        var height = form.Height < originalXmlHeight ? originalXmlHeight : form.Height;
-                        var width = form.Width < originalXmlWidth ? originalXmlWidth : form.Width;
+                        try
+                        {
+                            var height = form.Height < originalXmlHeight ? originalXmlHeight : form.Height;
+                            var width = form.Width < originalXmlWidth ? originalXmlWidth : form.Width;
 
-                        form.Resize(width, height);
-                        form.Freeze(false);
+                            form.Resize(width, height);
+                        }
+                        finally
+                        {
+                            form.Freeze(false);
+                        }
                     }
                     catch
                     {
