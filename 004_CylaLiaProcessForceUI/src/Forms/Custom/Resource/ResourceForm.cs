@@ -143,12 +143,12 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Resource
                 }
                 catch (Exception)
                 {
-
+                    throw;
                 }
                 finally
                 {
-                    // This runs even when setup fails partway, because the inner catch swallows
-                    // every exception. The form is therefore always shown, but possibly
+                    // This runs even when setup fails partway, before the inner catch passes the
+                    // exception on to the caller. The form is therefore always shown, but possibly
                     // half-initialised.
                     xmlForm.Visible = true;
                 }
