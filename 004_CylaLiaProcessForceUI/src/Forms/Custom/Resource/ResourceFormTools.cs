@@ -232,7 +232,9 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Resource
             }
 
             // If no cached translation exists and GetTranslatedForm returns empty, nothing is
-            // cached and Parse receives the empty string.
+            // cached and the captions are left as they are.
+            if (string.IsNullOrEmpty(xml))
+                return;
             XDocument doc = XDocument.Parse(xml);
             var nodes = doc.Descendants("item").Select(node => node);
             Dictionary<string, string> ManufacturingOrderDic = new Dictionary<string, string>(1);
