@@ -54,9 +54,9 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ResourceBalancingBlockageForm
         // Operation and Resource. Returns true only when rows were loaded without error.
         public static bool LoadDataToGrid(SAPbouiCOM.Form form, CTRecordset rs, CTRecordset rs2)
         {
-            // Both recordsets must hold at least one record; if either is null or empty nothing is
-            // loaded and false is returned, even when the other has rows.
-            if (form == null || rs == null || rs.RecordCount == 0 || rs2 == null || rs2.RecordCount == 0)
+            // At least one recordset must hold a record; if both are null or empty nothing is
+            // loaded and false is returned.
+            if (form == null || ((rs == null || rs.RecordCount == 0) && (rs2 == null || rs2.RecordCount == 0)))
                 return false;
 
             try
@@ -65,7 +65,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ResourceBalancingBlockageForm
 
                 var rows = new StringBuilder();
 
-                // These checks always pass after the guard above.
+                // These checks skip a recordset that is null or empty.
                 if (rs != null && rs.RecordCount > 0)
                 {
                     // Rewinds first because the caller may have already moved the cursor; without
