@@ -42,6 +42,11 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ResourceBalancingBlockageForm
             }
         }
 
+        private static string EscapeXml(object value)
+        {
+            return System.Security.SecurityElement.Escape(Convert.ToString(value));
+        }
+
         public static bool LoadDataToGrid(Form form, CTRecordset rs, CTRecordset rs2)
         {
             // Returns false without touching the form when it is null or when both recordsets are
@@ -73,11 +78,11 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ResourceBalancingBlockageForm
                         leadCell.Append(string.Format(CellTemplate, "Type",
                             CylaLia.Core.Translations.Translation.GetTranslatedMessage("mwi04")));
 
-                        leadCell.Append(string.Format(CellTemplate, "Key", rs.Fields.Item("Key").Value));
-                        leadCell.Append(string.Format(CellTemplate, "Revision", rs.Fields.Item("Revision").Value));
-                        leadCell.Append(string.Format(CellTemplate, "Routing", rs.Fields.Item("Routing").Value));
-                        leadCell.Append(string.Format(CellTemplate, "Operation", rs.Fields.Item("Operation").Value));
-                        leadCell.Append(string.Format(CellTemplate, "Resource", rs.Fields.Item("Resource").Value));
+                        leadCell.Append(string.Format(CellTemplate, "Key", EscapeXml(rs.Fields.Item("Key").Value)));
+                        leadCell.Append(string.Format(CellTemplate, "Revision", EscapeXml(rs.Fields.Item("Revision").Value)));
+                        leadCell.Append(string.Format(CellTemplate, "Routing", EscapeXml(rs.Fields.Item("Routing").Value)));
+                        leadCell.Append(string.Format(CellTemplate, "Operation", EscapeXml(rs.Fields.Item("Operation").Value)));
+                        leadCell.Append(string.Format(CellTemplate, "Resource", EscapeXml(rs.Fields.Item("Resource").Value)));
                         leadCell.Append("</Row>");
                         cells.Append(leadCell);
 
@@ -94,11 +99,11 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ResourceBalancingBlockageForm
                         leadCell.Append(string.Format(CellTemplate, "Type",
                             CylaLia.Core.Translations.Translation.GetTranslatedMessage("mwi02")));
 
-                        leadCell.Append(string.Format(CellTemplate, "Key", rs2.Fields.Item("Key").Value));
-                        leadCell.Append(string.Format(CellTemplate, "Revision", rs2.Fields.Item("Revision").Value));
-                        leadCell.Append(string.Format(CellTemplate, "Routing", rs2.Fields.Item("Routing").Value));
-                        leadCell.Append(string.Format(CellTemplate, "Operation", rs2.Fields.Item("Operation").Value));
-                        leadCell.Append(string.Format(CellTemplate, "Resource", rs2.Fields.Item("Resource").Value));
+                        leadCell.Append(string.Format(CellTemplate, "Key", EscapeXml(rs2.Fields.Item("Key").Value)));
+                        leadCell.Append(string.Format(CellTemplate, "Revision", EscapeXml(rs2.Fields.Item("Revision").Value)));
+                        leadCell.Append(string.Format(CellTemplate, "Routing", EscapeXml(rs2.Fields.Item("Routing").Value)));
+                        leadCell.Append(string.Format(CellTemplate, "Operation", EscapeXml(rs2.Fields.Item("Operation").Value)));
+                        leadCell.Append(string.Format(CellTemplate, "Resource", EscapeXml(rs2.Fields.Item("Resource").Value)));
                         leadCell.Append("</Row>");
                         cells.Append(leadCell);
 
@@ -112,7 +117,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ResourceBalancingBlockageForm
                 // fills with the built rows. If the table already held rows, the text would not
                 // match and no new rows would be inserted.
                 xmlString = xmlString.Replace("<Rows/>", "<Rows>\n {0} </Rows>");
-                // Field values go into the XML as they are, unescaped; the serialized table text
+                // Field values go into the XML escaped; the serialized table text
                 // also passes through string.Format, so any brace in it would make this call
                 // throw.
                 xmlString = string.Format(xmlString, cells.ToString());
