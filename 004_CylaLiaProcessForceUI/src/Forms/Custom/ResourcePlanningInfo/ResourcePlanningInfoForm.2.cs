@@ -51,6 +51,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ResourcePlanningInfo
                 specCombo.ExpandType = BoExpandType.et_DescriptionOnly;
                 CylaLia.Core.DI.Tools.Memory.ReleaseComObject(specCombo, combo);
             }
+            form.Freeze(false);
             form.Visible = true;
         }
 
