@@ -17,11 +17,13 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ResourcesAccounting
 
         public override void InitializeForm(Form form)
         {
+            bool frozen = false;
             
             try
             {
                 var titles = new ResourceAccountingTitles();
                 form.Freeze(true);
+                frozen = true;
 
                 var grid = form.Items.Item("rscAcct").Specific as Grid;
                 // Segmented accounts ("Y") show acctCode2; otherwise acctCode is shown, so exactly
@@ -55,6 +57,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ResourcesAccounting
                 grid.CommonSetting.EnableArrowKey = true;
                 // Unfrozen before the resize thread, which refreezes on its own.
                 form.Freeze(false);
+                frozen = false;
 
                 // After a short delay the form is enlarged to at least its XML height and XML
                 // width plus 30; e.g. XML width 600 gives a minimum of 630. Failures there are
@@ -75,8 +78,12 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ResourcesAccounting
             }
             finally
             {
-                // Only visibility is restored here; an exception before line 173 leaves the form
+                // Visibility is restored here, and the form is unfrozen if an exception left it
                 // frozen.
+                if (frozen)
+                {
+                    form.Freeze(false);
+                }
                 form.Visible = true;
             }
         }
