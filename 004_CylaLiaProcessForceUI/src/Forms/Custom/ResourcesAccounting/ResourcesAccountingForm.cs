@@ -21,10 +21,12 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ResourcesAccounting
 
         public override void InitializeForm(Form form)
         {
+            bool frozen = false;
             try
             {
                 ResourceAccountingTitles titles = new ResourceAccountingTitles();
                 form.Freeze(true);
+                frozen = true;
 
                 Grid grid = form.Items.Item("rscAcct").Specific as Grid;
 
@@ -57,6 +59,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ResourcesAccounting
 
                 grid.CommonSetting.EnableArrowKey = true;
                 form.Freeze(false);
+                frozen = false;
 
                 // The resize runs on its own thread after a short delay, so it happens after
                 // InitializeForm returns. Errors there are swallowed.
@@ -82,6 +85,10 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ResourcesAccounting
             finally
             {
                 // The form is shown even when setup throws.
+                if (frozen)
+                {
+                    form.Freeze(false);
+                }
                 form.Visible = true;
             }      
           
