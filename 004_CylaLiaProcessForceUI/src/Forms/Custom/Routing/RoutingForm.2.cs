@@ -106,9 +106,9 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Routing
                 resourcePropertiesPropertyName.LinkedObjectType = "4";
                 resourceMachineCol.LinkedObjectType = "4";
                 operationResourcescol.ChooseFromListAlias = "U_RscCode";
-                // This assignment replaces the alias set on the line above, so the
-                // choose-from-list ends up filtering on U_RscName.
-                operationResourcescol.ChooseFromListAlias = "U_RscName";
+                // This assignment repeats the alias set on the line above, so the
+                // choose-from-list writes U_RscCode into the column.
+                operationResourcescol.ChooseFromListAlias = "U_RscCode";
                 this.SelectDefaultFolder(form);
                 var _Routing = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_ORTG) as IRouting;
                 UDFInitializator.InitializeUserFields(_Routing, ref form);
@@ -150,6 +150,13 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Routing
                     }
                     catch (Exception)
                     {
+                        try
+                        {
+                            form.Freeze(false);
+                        }
+                        catch (Exception)
+                        {
+                        }
                     }
                 });
                 workerThread.Start();
