@@ -162,11 +162,12 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Routing
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {
-                // The form is made visible even if setup failed, because the catch block above
-                // swallows every exception.
+                // The form is made visible even if setup failed; the exception is passed on to
+                // the caller.
                 formSource.Visible = true;
                 formSource.Freeze(false);
             }
