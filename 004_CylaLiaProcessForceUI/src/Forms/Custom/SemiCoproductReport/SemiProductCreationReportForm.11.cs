@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.SemiCoproductReport
     /// licences are present.
     /// </summary>
     [LoadForm("DORBEFEN_SemiRpt", "UI/Forms/Custom/SemiCoproductReport/DORBEFEN_SemiCoproductCreationReport.xml", new string[] { "DORBEFEN_SEMI_CREA_RPT", "3" }, RequiredLicenceType.Reporting, RequiredLicenceType.Basic)]
-    internal class SemiProductCreationReportForm : AbstractFormInitializer
+    internal partial class SemiProductCreationReportForm : AbstractFormInitializer
     {
         public SemiProductCreationReportForm(Application application) : base(application)
         {
