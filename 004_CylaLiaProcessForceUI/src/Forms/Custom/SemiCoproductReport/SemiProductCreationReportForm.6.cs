@@ -7,7 +7,7 @@ using System.Collections.Generic;
 namespace CylaLia.ProcessForce.UI.Forms.Custom.SemiCoproductReport
 {
     [LoadForm("DORBEFEN_SemiRpt", "UI/Forms/Custom/SemiCoproductReport/DORBEFEN_SemiCoproductCreationReport.xml", new[] { "DORBEFEN_SEMI_CREA_RPT", "3" }, RequiredLicenceType.Development, RequiredLicenceType.BusinessOne)]
-    internal class SemiProductCreationReportForm : AbstractFormInitializer
+    internal partial class SemiProductCreationReportForm : AbstractFormInitializer
     {
         public SemiProductCreationReportForm(Application application) : base(application)
         {
