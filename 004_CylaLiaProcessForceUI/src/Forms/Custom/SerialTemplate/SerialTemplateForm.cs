@@ -8,7 +8,7 @@ using SAPbouiCOM;
 namespace CylaLia.ProcessForce.UI.Forms.Custom.SerialTemplate
 {
     [LoadForm("DORBEFEN_SerialTemplate", "UI/Forms/Custom/SerialTemplate/DORBEFEN_SerialTemplate.xml", new[] { "DORBEFEN_69" }, licenceType: RequiredLicenceType.PPEnterprise, relativeToAssemblyLocation: true)]
-    class SerialTemplateForm : AbstractFormInitializer
+    partial class SerialTemplateForm : AbstractFormInitializer
     {
         public SerialTemplateForm(Application application) : base(application)
         {
