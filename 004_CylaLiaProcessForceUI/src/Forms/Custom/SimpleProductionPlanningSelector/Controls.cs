@@ -5,7 +5,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.SimpleProductionPlanningSelector
         /// <summary>
         /// Nested holder for control identifiers used by the selector form.
         /// </summary>
-        internal class Controls
+        internal partial class Controls
         {
             internal class OperationsMatrixColumns
             {
