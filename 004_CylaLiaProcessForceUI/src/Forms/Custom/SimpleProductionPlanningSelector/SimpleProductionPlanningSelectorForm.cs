@@ -28,8 +28,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.SimpleProductionPlanningSelector
                     // data.
                     SimpleProductionPlanningDataTransferer.CurrentDataTable = null;
 
-                    // Rows.Count equals the source row count, so this is zero only when the source
-                    // had no rows.
+                    // Rows.Count equals the number of kept rows, so this is zero when no operation
+                    // qualifies.
                     if (dataTable.Rows.Count == 0) form.Items.Item("selectBtn").Enabled = false;
                 }
                 else form.Items.Item("selectBtn").Enabled = false;
@@ -68,6 +68,10 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.SimpleProductionPlanningSelector
                     counter++;
                 }
             }
+
+            // Rows beyond the kept ones stay unfilled, so they are removed.
+            for (int row = destDataTable.Rows.Count - 1; row >= counter; row--)
+                destDataTable.Rows.Remove(row);
 
             // Columns are bound after the table is filled; LoadFromDataSource then copies the
             // values into the matrix.
