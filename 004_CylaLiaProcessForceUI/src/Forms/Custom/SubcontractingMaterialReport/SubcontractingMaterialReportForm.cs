@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.SubcontractingMaterialReport
     /// initializer.
     /// </summary>
     [LoadForm(@"UI/Forms/Custom/SubcontractingMaterialReport/DORBEFEN_SubcontractingMaterialReport.xml", new[] { "DORBEFEN_SUBCMRpt", "3" })]
-    internal class SubcontractingMaterialReportForm : AbstractFormInitializer
+    internal partial class SubcontractingMaterialReportForm : AbstractFormInitializer
     {
         public SubcontractingMaterialReportForm(Application application) : base(application)
         {
