@@ -24,10 +24,10 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.SubcontractingProcurmentReport
             // Every branch must return the same 13 columns in the same order, because union all
             // requires it and the "Data" table is loaded from this column layout.
             query = "select t0.\"DocEntry\",t3.\"ObjType\",t3.\"CardCode\",t10.\"CardName\", t3.\"DocNum\",t0.\"ItemCode\" ,t6.\"ItemName\",t0.\"ShipDate\",t1.\"U_RscCode\" ,t4.\"U_RscName\",t2.\"U_OprCode\" ,t5.\"U_OprName\" ,t2.\"U_OprSequence\"" +
-                "\r\n from POR1 t0\r\ninner Join \"@DORBEFEN_MOR16\" t1 on T0.\"U_DocEntry\"=T1.\"DocEntry\" and t1.\"U_LineNum\"=T0.\"U_LineNum\" and T0.\"U_ItemType\"=\'RS\'\r\ninner join \"@DORBEFEN_MOR12\" t2 on t1.\"DocEntry\"=t2.\"DocEntry\" and t1.\"U_RtgCode\"=t2.\"U_RtgCode\" and t1.\"U_OprCode\"=t2.\"U_OprCode\" and t1.\"U_RtgOprCode\"=t1.\"U_RtgOprCode\"" +
+                "\r\n from POR1 t0\r\ninner Join \"@DORBEFEN_MOR16\" t1 on T0.\"U_DocEntry\"=T1.\"DocEntry\" and t1.\"U_LineNum\"=T0.\"U_LineNum\" and T0.\"U_ItemType\"=\'RS\'\r\ninner join \"@DORBEFEN_MOR12\" t2 on t1.\"DocEntry\"=t2.\"DocEntry\" and t1.\"U_RtgCode\"=t2.\"U_RtgCode\" and t1.\"U_OprCode\"=t2.\"U_OprCode\" and t1.\"U_RtgOprCode\"=t2.\"U_RtgOprCode\"" +
                 "\r\ninner join OPOR t3 on t0.\"DocEntry\"=t3.\"DocEntry\"\r\ninner join \"@DORBEFEN_ORSC\" t4 on t1.\"U_RscCode\"=t4.\"U_RscCode\"\r\ninner join \"@DORBEFEN_OOPR\" t5 on t2.\"U_OprCode\"=t5.\"U_OprCode\"\r\ninner join oitm t6 on t0.\"ItemCode\"=t6.\"ItemCode\"" +
                 "\r\ninner join ocrd t10 on t3.\"CardCode\"=t10.\"CardCode\"\r\nwhere t1.\"DocEntry\"=@DocEntry\r\n\r\nunion all\r\nselect t0.\"DocEntry\",t3.\"ObjType\",t10.\"CardCode\",t10.\"CardName\", t3.\"DocNum\",t0.\"ItemCode\" ,t6.\"ItemName\",t0.\"ShipDate\",t1.\"U_RscCode\" ,t4.\"U_RscName\",t2.\"U_OprCode\" ,t5.\"U_OprName\" ,t2.\"U_OprSequence\"" +
-                "\r\n from PRQ1 t0\r\ninner Join \"@DORBEFEN_MOR16\" t1 on T0.\"U_DocEntry\"=T1.\"DocEntry\" and t1.\"U_LineNum\"=T0.\"U_LineNum\" and T0.\"U_ItemType\"=\'RS\'\r\ninner join \"@DORBEFEN_MOR12\" t2 on t1.\"DocEntry\"=t2.\"DocEntry\" and t1.\"U_RtgCode\"=t2.\"U_RtgCode\" and t1.\"U_OprCode\"=t2.\"U_OprCode\" and t1.\"U_RtgOprCode\"=t1.\"U_RtgOprCode\"" +
+                "\r\n from PRQ1 t0\r\ninner Join \"@DORBEFEN_MOR16\" t1 on T0.\"U_DocEntry\"=T1.\"DocEntry\" and t1.\"U_LineNum\"=T0.\"U_LineNum\" and T0.\"U_ItemType\"=\'RS\'\r\ninner join \"@DORBEFEN_MOR12\" t2 on t1.\"DocEntry\"=t2.\"DocEntry\" and t1.\"U_RtgCode\"=t2.\"U_RtgCode\" and t1.\"U_OprCode\"=t2.\"U_OprCode\" and t1.\"U_RtgOprCode\"=t2.\"U_RtgOprCode\"" +
                 "\r\ninner join OPRQ t3 on t0.\"DocEntry\"=t3.\"DocEntry\"\r\ninner join \"@DORBEFEN_ORSC\" t4 on t1.\"U_RscCode\"=t4.\"U_RscCode\"\r\ninner join \"@DORBEFEN_OOPR\" t5 on t2.\"U_OprCode\"=t5.\"U_OprCode\"\r\ninner join ocrd t10 on t0.\"VendorNum\"=t10.\"CardCode\"" +
                 "\r\ninner join oitm t6 on t0.\"ItemCode\"=t6.\"ItemCode\"\r\nwhere t1.\"DocEntry\"=@DocEntry\r\nunion all\r\nselect t0.\"DocEntry\",t3.\"ObjType\",t3.\"CardCode\",t10.\"CardName\", t3.\"DocNum\",t0.\"ItemCode\" ,t6.\"ItemName\",t0.\"ShipDate\",\'\' ,\'\',\'\',\'\' ,0" +
                 "\r\n from POR1 t0\r\n inner join opor t3 on t0.\"DocEntry\"=t3.\"DocEntry\" " +
@@ -44,11 +44,12 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.SubcontractingProcurmentReport
         }
 
         public override void InitializeForm(Form form) {
+            SAPbouiCOM.DataTable dataTable = null;
             try {
                 // The returned value is not used.
                 API.Tools.ItemUtils.SubContracting.GetProcurmentDocumentType(string.Empty);
                 // A separate "Query" table holds the raw result, which is then copied into "Data".
-                var dataTable = form.DataSources.DataTables.Add("Query");
+                dataTable = form.DataSources.DataTables.Add("Query");
                 // DocEntry is passed as a QueryManager parameter instead of being joined into the
                 // SQL text.
                 var qm = new QueryManager { CommandText = query };
@@ -76,14 +77,17 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.SubcontractingProcurmentReport
                 var colSpe = (object)column as ComboBoxColumn;
                 // The ObjType combo shows descriptions instead of raw object type codes.
                 colSpe.DisplayType = BoComboDisplayType.cdt_Description;
-                // The COM wrappers are released only when the method gets this far, not on the
-                // early returns or when an exception is thrown.
-                Memory.ReleaseComObject(new object[] { colSpe, column, columns, specificItem, item, dataTable });
+                // The grid COM wrappers are released only when the method gets this far; the
+                // data table is released in finally.
+                Memory.ReleaseComObject(new object[] { colSpe, column, columns, specificItem, item });
             } finally {
                 // In finally, so the form is unfrozen and made visible whether loading succeeded,
                 // returned early or threw.
                 form.Freeze(false);
                 form.Visible = true;
+                if (dataTable != null) {
+                    Memory.ReleaseComObject(new object[] { dataTable });
+                }
             }
         }
     }
