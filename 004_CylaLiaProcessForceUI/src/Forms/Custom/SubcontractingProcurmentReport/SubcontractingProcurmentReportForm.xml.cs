@@ -24,7 +24,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.SubcontractingProcurmentReport
             query = @"select t0.""DocEntry"",t3.""ObjType"",t3.""CardCode"",t10.""CardName"", t3.""DocNum"",t0.""ItemCode"" ,t6.""ItemName"",t0.""ShipDate"",t1.""U_RscCode"" ,t4.""U_RscName"",t2.""U_OprCode"" ,t5.""U_OprName"" ,t2.""U_OprSequence""
  from POR1 t0
 inner Join ""@DORBEFEN_MOR16"" t1 on T0.""U_DocEntry""=T1.""DocEntry"" and t1.""U_LineNum""=T0.""U_LineNum"" and T0.""U_ItemType""='RS'
-inner join ""@DORBEFEN_MOR12"" t2 on t1.""DocEntry""=t2.""DocEntry"" and t1.""U_RtgCode""=t2.""U_RtgCode"" and t1.""U_OprCode""=t2.""U_OprCode"" and t1.""U_RtgOprCode""=t1.""U_RtgOprCode""
+inner join ""@DORBEFEN_MOR12"" t2 on t1.""DocEntry""=t2.""DocEntry"" and t1.""U_RtgCode""=t2.""U_RtgCode"" and t1.""U_OprCode""=t2.""U_OprCode"" and t1.""U_RtgOprCode""=t2.""U_RtgOprCode""
 inner join OPOR t3 on t0.""DocEntry""=t3.""DocEntry""
 inner join ""@DORBEFEN_ORSC"" t4 on t1.""U_RscCode""=t4.""U_RscCode""
 inner join ""@DORBEFEN_OOPR"" t5 on t2.""U_OprCode""=t5.""U_OprCode""
@@ -36,7 +36,7 @@ union all
 select t0.""DocEntry"",t3.""ObjType"",t10.""CardCode"",t10.""CardName"", t3.""DocNum"",t0.""ItemCode"" ,t6.""ItemName"",t0.""ShipDate"",t1.""U_RscCode"" ,t4.""U_RscName"",t2.""U_OprCode"" ,t5.""U_OprName"" ,t2.""U_OprSequence""
  from PRQ1 t0
 inner Join ""@DORBEFEN_MOR16"" t1 on T0.""U_DocEntry""=T1.""DocEntry"" and t1.""U_LineNum""=T0.""U_LineNum"" and T0.""U_ItemType""='RS'
-inner join ""@DORBEFEN_MOR12"" t2 on t1.""DocEntry""=t2.""DocEntry"" and t1.""U_RtgCode""=t2.""U_RtgCode"" and t1.""U_OprCode""=t2.""U_OprCode"" and t1.""U_RtgOprCode""=t1.""U_RtgOprCode""
+inner join ""@DORBEFEN_MOR12"" t2 on t1.""DocEntry""=t2.""DocEntry"" and t1.""U_RtgCode""=t2.""U_RtgCode"" and t1.""U_OprCode""=t2.""U_OprCode"" and t1.""U_RtgOprCode""=t2.""U_RtgOprCode""
 inner join OPRQ t3 on t0.""DocEntry""=t3.""DocEntry""
 inner join ""@DORBEFEN_ORSC"" t4 on t1.""U_RscCode""=t4.""U_RscCode""
 inner join ""@DORBEFEN_OOPR"" t5 on t2.""U_OprCode""=t5.""U_OprCode""
