@@ -162,8 +162,16 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.VisualizeMorRelations
             // loads data.
             new Task(() =>
             {
-                host.Authenticate(ConnectionHolder.EventServer.ServerName, ConnectionHolder.EventServer.ServerPassword);
-                host.SetData(folder, properties);
+                try
+                {
+                    host.Authenticate(ConnectionHolder.EventServer.ServerName, ConnectionHolder.EventServer.ServerPassword);
+                    host.SetData(folder, properties);
+                }
+                catch (Exception ex)
+                {
+                    StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_FormInitError", ex.Message);
+                    ExceptionHandler.RegisterError(ex.Message, true, ex);
+                }
             }).Start();
         }
 
