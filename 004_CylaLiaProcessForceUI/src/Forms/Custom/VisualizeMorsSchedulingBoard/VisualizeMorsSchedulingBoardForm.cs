@@ -148,13 +148,20 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.VisualizeMorsSchedulingBoard
             host.SetLanguage(CylaLia.Core.Connection.ConnectionHolder.Application.Language.ToString());
             // The control is signed in to the event server before the data is passed, and both
             // steps run on a background task, so this method returns before the chart is filled.
-            // An exception thrown inside the task is not observed here.
+            // An exception thrown inside the task is reported and registered there.
             Task task = new Task(() =>
             {
-                host.Authenticate(
-                    CylaLia.Core.Connection.ConnectionHolder.EventServer.ServerName,
-                    CylaLia.Core.Connection.ConnectionHolder.EventServer.ServerPassword);
-                host.SetData(folder, xml);
+                try
+                {
+                    host.Authenticate(
+                        CylaLia.Core.Connection.ConnectionHolder.EventServer.ServerName,
+                        CylaLia.Core.Connection.ConnectionHolder.EventServer.ServerPassword);
+                    host.SetData(folder, xml);
+                }
+                catch (System.Exception ex)
+                {
+                    CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+                }
             });
             task.Start();
         }
