@@ -34,22 +34,43 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.WorkRegistration
                 // to the form.
                 UDFInitializator.InitializeUserFields((CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.WorkRegistration) as CylaLia.ProcessForce.API.Documents.WorkRegistration.IWorkRegistration), ref form);
                 // Runs on a separate thread after a 10 ms pause, so it acts after this method has
-                // returned. Any error there is swallowed, because nothing would catch it off the
-                // UI thread.
+                // returned. Any error there is reported on the status bar and the form unfrozen,
+                // because nothing would catch it off the UI thread.
                 void quickFix()
                 {
+                    var frozen = false;
                     try
                     {
                         Thread.Sleep(10);
                         form.Freeze(true);
+                        frozen = true;
                         // Each side is clamped separately to its size in the XML. A form that
                         // opens at 600x400 against an 800x300 layout is resized to 800x400.
                         var h = form.Height < originalXmlHeight ? originalXmlHeight : form.Height;
                         var w = form.Width < originalXmlWidth ? originalXmlWidth : form.Width;
                         form.Resize(w, h);
                         form.Freeze(false);
+                        frozen = false;
                     }
-                    catch { }
+                    catch (System.Exception ex)
+                    {
+                        try
+                        {
+                            CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_FormInitError", ex.Message);
+                        }
+                        catch { }
+                    }
+                    finally
+                    {
+                        if (frozen)
+                        {
+                            try
+                            {
+                                form.Freeze(false);
+                            }
+                            catch { }
+                        }
+                    }
                 }
 
                 // The thread is not joined, so initialization never waits for the resize to
