@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using SAPbobsCOM;
 using SAPbouiCOM;
 using CylaLia.ProcessForce.API.Core;
@@ -204,10 +205,10 @@ namespace CylaLia.ProcessForce.UI.Forms.SAP.IssueFromProduction
         {
             double cellValue = 0;
 
-            // Swaps every "." for "," before parsing with the current culture, so "2.5" becomes
-            // "2,5"; this reads as 2.5 only where the comma is the decimal separator. An empty
+            // Swaps every "," for "." before parsing with the invariant culture, so "2,5" and
+            // "2.5" both read as 2.5 whatever the current culture is. An empty
             // cell or any other non-numeric text throws instead of returning 0.
-            cellValue = double.Parse(((oForm.Items.Item(_ing1MatrixUID).Specific as Matrix).GetCellSpecific(IGN1_QUANTITY_COLUMN_UID, row) as EditText).Value.Replace(".", ","));
+            cellValue = double.Parse(((oForm.Items.Item(_ing1MatrixUID).Specific as Matrix).GetCellSpecific(IGN1_QUANTITY_COLUMN_UID, row) as EditText).Value.Replace(",", "."), CultureInfo.InvariantCulture);
 
             return cellValue;
         }
