@@ -34,8 +34,8 @@ namespace CylaLia.ProcessForce.UI
                     }
                     catch (Exception e)
                     {
-                        // An exception from the check only shows a status-bar message;
-                        // SetBubbleEvent is not called on this path.
+                        // An exception from the check blocks the add and shows a status-bar message.
+                        SetBubbleEvent(false);
                         ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), e.Message),
                             SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
                     }
@@ -64,8 +64,9 @@ namespace CylaLia.ProcessForce.UI
                     }
                     catch (Exception e)
                     {
-                        // As with add, an exception here only reports to the status bar and does
-                        // not call SetBubbleEvent.
+                        // As with add, an exception here blocks the update and reports to the
+                        // status bar.
+                        SetBubbleEvent(false);
                         ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), e.Message), 
                             SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
                     }
