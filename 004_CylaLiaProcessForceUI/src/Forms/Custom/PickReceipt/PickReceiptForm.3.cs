@@ -210,6 +210,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickReceipt
                     }
                     catch (Exception ex)
                     {
+                        try { form.Freeze(false); } catch (Exception) { }
                     }
                 });
                 // start thread.
