@@ -255,7 +255,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickOrderSelector.Batches
                         formr.Resize(w, h);
                         formr.Freeze(false);
                     }
-                    catch { }
+                    catch { try { formr.Freeze(false); } catch { } }
                 })).Start();
             }
             catch (Exception ex)
