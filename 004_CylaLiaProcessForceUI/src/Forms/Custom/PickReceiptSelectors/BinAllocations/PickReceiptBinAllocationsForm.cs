@@ -61,6 +61,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickReceiptSelectors.BinAllocatio
                     }
                     catch
                     {
+                        try { form.Freeze(false); } catch { }
                     }
                 }).Start();
             }
