@@ -72,6 +72,54 @@ namespace CylaLia.ProcessForce.Tests.Pick
         }
 
         [Fact]
+        public void TheOrderLinesBinAllocationsCompleteTheLinkedLineBehindALineWithoutBins()
+        {
+            // The first line's warehouse has no bins, so the screen's first row is the second line: its OK
+            // puts what is left of the second line's picked quantity on its warehouse's default bin.
+            Company company = FreshDatabase.Make("sbo_test_pick_poline", "PickOrder", "Configuration");
+            Gui.Application application = Open(company);
+            var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+            rs.DoQuery("INSERT INTO \"OWHS\" (\"WhsCode\", \"WhsName\", \"BinActivat\") VALUES ('W28', 'Floor', 'N')");
+            rs.DoQuery("INSERT INTO \"OBIN\" (\"AbsEntry\", \"BinCode\", \"WhsCode\") VALUES (22, 'W27-B', 'W27')");
+            rs.DoQuery("UPDATE \"OWHS\" SET \"DftBinAbs\" = 22 WHERE \"WhsCode\" = 'W27'");
+            var order = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PickOrder) as IPickOrder;
+            order.RequiredItems.Add();
+            order.RequiredItems.U_ItemCode = "POP27";
+            order.RequiredItems.U_DocType = "60";
+            order.RequiredItems.U_SrcWhsCode = "W28";
+            order.RequiredItems.U_PlannedQty = 2;
+            order.RequiredItems.Add();
+            order.RequiredItems.U_ItemCode = "POP27";
+            order.RequiredItems.U_DocType = "60";
+            order.RequiredItems.U_SrcWhsCode = "W27";
+            order.RequiredItems.U_PlannedQty = 2;
+            order.RequiredItems.U_PickedQty = 2;
+            order.PickedItems.Add();
+            order.PickedItems.U_ItemCode = "POP27";
+            order.PickedItems.U_Quantity = 2;
+            order.PickedItems.U_Issued = "N";
+            order.PickedItems.U_ReqItmLn = 2;
+            Assert.True(order.Add() == 0, order.ErrorDescription);
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_24").LoadForm();
+            application.ActivateMenuItem("1281");
+            ((Gui.EditText)form.Items.Item("porDNmBox").Specific).Value = order.DocNum.ToString();
+            form.Items.Item("1").Click();
+            MethodInfo run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+            run.Invoke(null, new object[] { application, "link", new List<string> { form.UniqueID, "porRqIMtx", "rqBinAlloc", "2" } });
+            Gui.Form bins = application.Forms.Item(form.DataSources.UserDataSources.Item("AssgForm").Value);
+            Assert.Equal("W27-A", bins.DataSources.DataTables.Item("dtBinAlloc").GetValue("Bin", 0));
+            run.Invoke(null, new object[] { application, "cell", new List<string> { bins.UniqueID, "mtxBins", "Alloc", "1", "1" } });
+            run.Invoke(null, new object[] { application, "press", new List<string> { bins.UniqueID, "1" } });
+            run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "1" } });
+
+            rs.DoQuery("SELECT STRING_AGG(A.\"U_BinAbsEntry\" || '|' || CAST(A.\"U_Quantity\" AS integer), ' ' ORDER BY A.\"U_BinAbsEntry\") AS \"Bins\" FROM \"@DORBEFEN_POR5\" A WHERE A.\"U_BinAbsEntry\" <> 0");
+            Assert.Equal("21|1 22|1", rs.Fields.Item("Bins").Value);
+            form.Close();
+            company.Disconnect();
+        }
+
+        [Fact]
         public void TheReceiptLinesBinLinkOpensTheBinAllocationsOfAPlainItem()
         {
             Company company = FreshDatabase.MakeWithUserFields("sbo_test_pick_prbin", new[] { "OITB" }, "PickReceipt", "ItemDetails", "Configuration", "ManufacturingOrder", "QualityControl.QualityControlTest");
