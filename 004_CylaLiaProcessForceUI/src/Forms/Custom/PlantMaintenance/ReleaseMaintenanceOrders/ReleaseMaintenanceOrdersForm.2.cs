@@ -790,7 +790,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.ReleaseMaintenan
                 // counted or listed.
                 LoadMaintenanceOrders(form);
             }
-            catch (Exception ) { }
+            catch (Exception e) { ExceptionHandler.RegisterErrorAndDisplay(e.Message, true, e); }
             finally
             {
                 CylaLia.Core.DI.Tools.Memory.ReleaseComObject(new object[]{ showEnt,miCategoryUDS,miClassUDS,miCodeTo,miCodeFrom,userDataSources,dataSouces});
