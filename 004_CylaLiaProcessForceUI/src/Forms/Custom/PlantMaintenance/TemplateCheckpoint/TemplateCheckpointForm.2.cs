@@ -258,7 +258,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.TemplateCheckpoi
             }
             catch (Exception e)
             {
-                // ignored
+                ExceptionHandler.RegisterErrorAndDisplay(e.Message, true, e);
             }
             finally
             {
