@@ -39,20 +39,18 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.QualityControlTest
             }
         }
 
-        // Turns on arrow key navigation for the batch matrix.
+        // Turns on arrow key navigation for the batch and serial matrices.
         private void SetMatrixes(Form form)
         {
             SAPbouiCOM.Items items = form.Items;
 
-            // Both pairs of handles are taken from "BatDataMtx", and the second pair comes from
-            // item1 and mtx1, so both settings refer to the same matrix.
             SAPbouiCOM.Item item1 = items.Item("BatDataMtx");
             SAPbouiCOM.Matrix mtx1 = item1.Specific as SAPbouiCOM.Matrix;
             SAPbouiCOM.CommonSetting setting1 = mtx1.CommonSetting;
 
-            SAPbouiCOM.Item item2 = items.Item("BatDataMtx");
-            SAPbouiCOM.Matrix mtx2 = item1.Specific as SAPbouiCOM.Matrix;
-            SAPbouiCOM.CommonSetting setting2 = mtx1.CommonSetting;
+            SAPbouiCOM.Item item2 = items.Item("SerDataMtx");
+            SAPbouiCOM.Matrix mtx2 = item2.Specific as SAPbouiCOM.Matrix;
+            SAPbouiCOM.CommonSetting setting2 = mtx2.CommonSetting;
 
             // Settings are applied inside try so every wrapper below is released even when a
             // setter fails.
