@@ -88,18 +88,24 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.QualityControlTest
                     {
                         Thread.Sleep(100);
                         form.Freeze(true);
-                        // The form is never smaller than the size from its XML definition; for
-                        // example, a width of 600 against an XML width of 800 becomes 800.
-                        int height = form.Height < originalXmlHeight ? originalXmlHeight : form.Height;
-                        int width = form.Width < originalXmlWidth ? originalXmlWidth : form.Width;
-                        form.Resize(width, height);
-                        // When maximized, the batch and serial matrices are set to a width of 170.
-                        if (form.State == global::SAPbouiCOM.BoFormStateEnum.fs_Maximized)
+                        try
                         {
-                            form.Items.Item("QctBnMtx").Width = 170;
-                            form.Items.Item("QctSnMtx").Width = 170;
+                            // The form is never smaller than the size from its XML definition; for
+                            // example, a width of 600 against an XML width of 800 becomes 800.
+                            int height = form.Height < originalXmlHeight ? originalXmlHeight : form.Height;
+                            int width = form.Width < originalXmlWidth ? originalXmlWidth : form.Width;
+                            form.Resize(width, height);
+                            // When maximized, the batch and serial matrices are set to a width of 170.
+                            if (form.State == global::SAPbouiCOM.BoFormStateEnum.fs_Maximized)
+                            {
+                                form.Items.Item("QctBnMtx").Width = 170;
+                                form.Items.Item("QctSnMtx").Width = 170;
+                            }
                         }
-                        form.Freeze(false);
+                        finally
+                        {
+                            form.Freeze(false);
+                        }
                     }
                     catch
                     {
