@@ -106,14 +106,18 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.QualityControlTest
           {
             System.Threading.Thread.Sleep(10);
             form.Freeze(true);
-
-            // Grows the form back to at least the size loaded from the form XML, never shrinking
-            // it, so a form opened smaller than its designed size still shows the whole grid.
-            var height = form.Height < originalXmlHeight ? originalXmlHeight : form.Height;
-            var width = form.Width < originalXmlWidth ? originalXmlWidth : form.Width;
-            form.Resize(width, height);
-
-            form.Freeze(false);
+            try
+            {
+              // Grows the form back to at least the size loaded from the form XML, never shrinking
+              // it, so a form opened smaller than its designed size still shows the whole grid.
+              var height = form.Height < originalXmlHeight ? originalXmlHeight : form.Height;
+              var width = form.Width < originalXmlWidth ? originalXmlWidth : form.Width;
+              form.Resize(width, height);
+            }
+            finally
+            {
+              form.Freeze(false);
+            }
           }
           catch
           {
