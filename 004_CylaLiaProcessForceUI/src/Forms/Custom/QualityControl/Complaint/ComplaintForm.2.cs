@@ -57,6 +57,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.Complaint
         // default series and number in the finally block.
         public override void InitializeForm(Form form)
         {
+            Thread thread = null;
             try
             {
                 form.Freeze(true);
@@ -86,11 +87,13 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.Complaint
                 (UIInitializator.ItemEventRegister.GetProperEvent(FormTypeEx) as CylaLia.Core.UI.Events.ApplicationItemEvent).formresizer.UpdateFromOnLoad(form);
                 // Growing the form by one pixel in each direction makes it lay out again after the
                 // resizer update.
-                form.Resize(form.Width + 1, form.Height + 1);
+                int width = form.Width;
+                int height = form.Height;
+                form.Resize(width + 1, height + 1);
 
-                // Runs after a 10 ms pause on another thread so the final size is applied once the
-                // form is shown; errors there are ignored.
-                Thread thread = new Thread(() =>
+                // Runs after a 10 ms pause on another thread, started once the form is shown, so
+                // the final size is applied after it; errors there are ignored.
+                thread = new Thread(() =>
                 {
                     try
                     {
@@ -98,14 +101,11 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.Complaint
                         form.Freeze(true);
                         // Never smaller than the XML layout: a width of 400 with an original of
                         // 550 becomes 550.
-                        var height = form.Height < originalXmlHeight ? originalXmlHeight : form.Height;
-                        var width = form.Width < originalXmlWidth ? originalXmlWidth : form.Width;
-                        form.Resize(width, height);
+                        form.Resize(width < originalXmlWidth ? originalXmlWidth : width, height < originalXmlHeight ? originalXmlHeight : height);
                         form.Freeze(false);
                     }
                     catch { }
                 });
-                thread.Start();
             }
             catch (Exception ex)
             {
@@ -136,6 +136,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.Complaint
                 // Unfreezes only after the series values are written, so they appear with the
                 // first draw.
                 form.Freeze(false);
+                thread?.Start();
             }
         }
 
