@@ -124,18 +124,23 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Resource
                         try
                         {
                             System.Threading.Thread.Sleep(10);
-                            // Freeze is set before the resize and cleared after it. If Resize
-                            // throws, the form stays frozen, because the catch does not unfreeze
-                            // it.
+                            // Freeze is set before the resize and cleared after it, also when
+                            // Resize throws.
                             xmlForm.Freeze(true);
-                            // The form only ever grows: each side becomes the larger of its
-                            // current size and the designed size. For example, a loaded height of
-                            // 400 with a designed height of 520 becomes 520, while a loaded height
-                            // of 600 stays 600.
-                            var hize = xmlForm.Height < originalXmlHeight ? originalXmlHeight : xmlForm.Height;
-                            var newWidht = xmlForm.Width < originalXmlWidth ? originalXmlWidth : xmlForm.Width;
-                            xmlForm.Resize(newWidht, hize);
-                            xmlForm.Freeze(false);
+                            try
+                            {
+                                // The form only ever grows: each side becomes the larger of its
+                                // current size and the designed size. For example, a loaded height of
+                                // 400 with a designed height of 520 becomes 520, while a loaded height
+                                // of 600 stays 600.
+                                var hize = xmlForm.Height < originalXmlHeight ? originalXmlHeight : xmlForm.Height;
+                                var newWidht = xmlForm.Width < originalXmlWidth ? originalXmlWidth : xmlForm.Width;
+                                xmlForm.Resize(newWidht, hize);
+                            }
+                            finally
+                            {
+                                xmlForm.Freeze(false);
+                            }
 
                         }
                         catch { }
