@@ -69,11 +69,17 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ResourcesAccounting
                     {
                         Thread.Sleep(10);
                         form.Freeze(true);
-                        // Size only grows, never shrinks. A height of 300 against 400 becomes 400.
-                        int height = form.Height < originalXmlHeight ? originalXmlHeight : form.Height;
-                        int width = form.Width < originalXmlWidth ? originalXmlWidth : form.Width;
-                        form.Resize(width,height);
-                        form.Freeze(false);
+                        try
+                        {
+                            // Size only grows, never shrinks. A height of 300 against 400 becomes 400.
+                            int height = form.Height < originalXmlHeight ? originalXmlHeight : form.Height;
+                            int width = form.Width < originalXmlWidth ? originalXmlWidth : form.Width;
+                            form.Resize(width,height);
+                        }
+                        finally
+                        {
+                            form.Freeze(false);
+                        }
                     }
                     catch
                     {
