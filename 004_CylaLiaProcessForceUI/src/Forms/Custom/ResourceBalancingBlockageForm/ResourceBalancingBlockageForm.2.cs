@@ -81,27 +81,27 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ResourceBalancingBlockageForm
                         row.Append(string.Format(@"<Cell>
                                                 <ColumnUid>{0}</ColumnUid>
                                                 <Value>{1}</Value>
-                                            </Cell>", "Key", rs.Fields.Item("Key").Value));
+                                            </Cell>", "Key", System.Security.SecurityElement.Escape(Convert.ToString(rs.Fields.Item("Key").Value))));
 
                         row.Append(string.Format(@"<Cell>
                                                 <ColumnUid>{0}</ColumnUid>
                                                 <Value>{1}</Value>
-                                            </Cell>", "Revision", rs.Fields.Item("Revision").Value));
+                                            </Cell>", "Revision", System.Security.SecurityElement.Escape(Convert.ToString(rs.Fields.Item("Revision").Value))));
 
                         row.Append(string.Format(@"<Cell>
                                                 <ColumnUid>{0}</ColumnUid>
                                                 <Value>{1}</Value>
-                                            </Cell>", "Routing", rs.Fields.Item("Routing").Value));
+                                            </Cell>", "Routing", System.Security.SecurityElement.Escape(Convert.ToString(rs.Fields.Item("Routing").Value))));
 
                         row.Append(string.Format(@"<Cell>
                                                 <ColumnUid>{0}</ColumnUid>
                                                 <Value>{1}</Value>
-                                            </Cell>", "Operation", rs.Fields.Item("Operation").Value));
+                                            </Cell>", "Operation", System.Security.SecurityElement.Escape(Convert.ToString(rs.Fields.Item("Operation").Value))));
 
                         row.Append(string.Format(@"<Cell>
                                                 <ColumnUid>{0}</ColumnUid>
                                                 <Value>{1}</Value>
-                                            </Cell>", "Resource", rs.Fields.Item("Resource").Value));
+                                            </Cell>", "Resource", System.Security.SecurityElement.Escape(Convert.ToString(rs.Fields.Item("Resource").Value))));
 
                         row.Append("</Row>");
 
@@ -129,27 +129,27 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ResourceBalancingBlockageForm
                         row.Append(string.Format(@"<Cell>
                                                 <ColumnUid>{0}</ColumnUid>
                                                 <Value>{1}</Value>
-                                            </Cell>", "Key", rs2.Fields.Item("Key").Value));
+                                            </Cell>", "Key", System.Security.SecurityElement.Escape(Convert.ToString(rs2.Fields.Item("Key").Value))));
 
                         row.Append(string.Format(@"<Cell>
                                                 <ColumnUid>{0}</ColumnUid>
                                                 <Value>{1}</Value>
-                                            </Cell>", "Revision", rs2.Fields.Item("Revision").Value));
+                                            </Cell>", "Revision", System.Security.SecurityElement.Escape(Convert.ToString(rs2.Fields.Item("Revision").Value))));
 
                         row.Append(string.Format(@"<Cell>
                                                 <ColumnUid>{0}</ColumnUid>
                                                 <Value>{1}</Value>
-                                            </Cell>", "Routing", rs2.Fields.Item("Routing").Value));
+                                            </Cell>", "Routing", System.Security.SecurityElement.Escape(Convert.ToString(rs2.Fields.Item("Routing").Value))));
 
                         row.Append(string.Format(@"<Cell>
                                                 <ColumnUid>{0}</ColumnUid>
                                                 <Value>{1}</Value>
-                                            </Cell>", "Operation", rs2.Fields.Item("Operation").Value));
+                                            </Cell>", "Operation", System.Security.SecurityElement.Escape(Convert.ToString(rs2.Fields.Item("Operation").Value))));
 
                         row.Append(string.Format(@"<Cell>
                                                 <ColumnUid>{0}</ColumnUid>
                                                 <Value>{1}</Value>
-                                            </Cell>", "Resource", rs2.Fields.Item("Resource").Value));
+                                            </Cell>", "Resource", System.Security.SecurityElement.Escape(Convert.ToString(rs2.Fields.Item("Resource").Value))));
 
                         row.Append("</Row>");
 
@@ -167,8 +167,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ResourceBalancingBlockageForm
                 xml = xml.Replace("<Rows/>", "<Rows>\n {0} </Rows>");
 
                 // The whole serialized XML goes through string.Format, so any literal brace in it
-                // would throw FormatException here. Field values are pasted into the rows
-                // unescaped, so a value containing "<" or "&" makes LoadFromXML fail.
+                // would throw FormatException here. Field values are escaped before they go
+                // into the rows.
                 xml = string.Format(xml, rows.ToString());
 
                 dataTable.LoadFromXML(xml);
