@@ -163,6 +163,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Routing
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {
