@@ -41,6 +41,22 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
         }
 
         [Fact]
+        public void ResourceBalancingBlockageListsALineWhoseResourceCodeHoldsAnAmpersand()
+        {
+            Company company = FreshDatabase.Make("sbo_test_clientscreens_gs_amp", "Configuration", "BillOfMaterials", "ManufacturingOrder");
+            ClientUser.Rows(company, "INSERT INTO \"@DORBEFEN_BOM16\" (\"Code\", \"LineId\", \"U_BomCode\", \"U_RscCode\", \"U_RunTime\") VALUES ('B1', 1, 'B1', 'R&D', 0)");
+            var user = new ClientUser();
+
+            user.Do("menu", "8199");
+            user.Do("press", "138", "RscBlcCbx");
+
+            Gui.DataTable blockers = user.Form("DORBEFEN_RscBlcBlock").DataSources.DataTables.Item("Data");
+            Assert.Equal(1, blockers.Rows.Count);
+            Assert.Equal("B1 R&D", blockers.GetValue("Key", 0) + " " + blockers.GetValue("Resource", 0));
+            company.Disconnect();
+        }
+
+        [Fact]
         public void TheTemplatesItemAndWarehousePickedAreSaved()
         {
             Company company = FreshDatabase.Make("sbo_test_clientscreens_gs_picks", "Configuration", "BillOfMaterials", "ManufacturingOrder", "ExpiryDateEvalTemplate", "BatchTemplate", "SerialTemplate");
