@@ -140,13 +140,18 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.VisualizeMorsSchedulingBoard
             // The language is set on the UI thread before the task starts.
             host.SetLanguage(ConnectionHolder.Application.Language.ToString());
             // Authentication and loading run on a background task, so the form stays responsive;
-            // errors inside the task are not caught here.
+            // errors inside the task are registered there.
             var task = new System.Threading.Tasks.Task(() =>
         {
-
-            host.Authenticate(ConnectionHolder.EventServer.ServerName, ConnectionHolder.EventServer.ServerPassword);
-            host.SetData(folder, xml);
-
+            try
+            {
+                host.Authenticate(ConnectionHolder.EventServer.ServerName, ConnectionHolder.EventServer.ServerPassword);
+                host.SetData(folder, xml);
+            }
+            catch (Exception ex)
+            {
+                Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
         });
             task.Start();
         }
