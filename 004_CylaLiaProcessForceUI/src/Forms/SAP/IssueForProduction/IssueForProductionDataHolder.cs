@@ -129,14 +129,14 @@ namespace CylaLia.ProcessForce.UI.Forms.SAP.IssueForProduction
         }
 
         /// <summary>
-        /// The dot is swapped for a comma before parsing, so the result depends on a culture whose
-        /// decimal separator is a comma; "2.5" parses as 2.5 there. Throws if the cell is empty or
+        /// The comma is swapped for a dot before parsing with the invariant culture, so "2,5" and
+        /// "2.5" both read as 2.5 whatever the current culture is. Throws if the cell is empty or
         /// not numeric.
         /// </summary>
         public Double GetIGE1Quantity(SAPbouiCOM.Form oForm, int row)
         {
             // Row is the grid's own row index as passed to GetCellSpecific.
-            return Double.Parse(((oForm.Items.Item(_ing1MatrixUID).Specific as SAPbouiCOM.Matrix).GetCellSpecific(IGE1_QUANTITY_COLUMN_UID, row) as SAPbouiCOM.EditText).Value.Replace(".", ","));
+            return Double.Parse(((oForm.Items.Item(_ing1MatrixUID).Specific as SAPbouiCOM.Matrix).GetCellSpecific(IGE1_QUANTITY_COLUMN_UID, row) as SAPbouiCOM.EditText).Value.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>
