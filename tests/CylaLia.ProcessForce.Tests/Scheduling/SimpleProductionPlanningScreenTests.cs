@@ -78,5 +78,31 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
                 .Select(column => ((EditText)operations.Columns.Item(column).Cells.Item(1).Specific).Value)));
             Assert.True(selector.Items.Item("selectBtn").Enabled);
         }
+
+        // A planning whose operations are all assigned hands over no operation to select: the selector's
+        // matrix is empty and its select button disabled.
+        [Fact]
+        public void TheSelectorOffersNothingWhenEveryOperationIsAssigned()
+        {
+            var api = new SboGuiApi();
+            api.Connect("0");
+            Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+            Form planning = FormDispatcher.Dispatch("DORBEFEN_23").LoadForm();
+            DataTable status = planning.DataSources.DataTables.Item("statusDt");
+            status.Rows.Add(1);
+            status.SetValue("morDcECol", 0, 7);
+            status.SetValue("oprCodCol", 0, "CUT");
+            status.SetValue("oprAsgCol", 0, "Y");
+            Assembly.Load("CylaLia.ProcessForce.UI").GetType("CylaLia.ProcessForce.UI.Events.Helpers.SimpleProductionPlanningDataTransferer")
+                .GetField("CurrentDataTable").SetValue(null, status);
+
+            Form selector = FormDispatcher.Dispatch("sppSelFrm").LoadForm();
+            Assert.Equal(0, ((Matrix)selector.Items.Item("operMtx").Specific).RowCount);
+            Assert.False(selector.Items.Item("selectBtn").Enabled);
+        }
     }
 }
