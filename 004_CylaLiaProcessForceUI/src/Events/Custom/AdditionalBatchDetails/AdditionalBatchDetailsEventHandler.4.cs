@@ -44,8 +44,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
 
             if (itemEvent.ItemUID == "morOrdrs")
             {
-                var grid = ((Grid)itemEvent.CurrentForm.Items.Item(itemEvent.ItemUID).Specific);
+                var form = itemEvent.CurrentForm;
+                var items = form.Items;
+                var item = items.Item(itemEvent.ItemUID);
+                var grid = ((Grid)item.Specific);
                 var dataTable = grid.DataTable;
+                try
+                {
                 switch (itemEvent.ColUID)
                 {
                     case "DocNum":
@@ -79,6 +84,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                         Core.Connection.ConnectionHolder.Application.Menus.Item("1304").Activate();
                         SetBubbleEvent(false);
                         break;
+                }
+                }
+                finally
+                {
+                    dit.Memory.ReleaseComObject(dataTable);
+                    dit.Memory.ReleaseComObject(grid);
+                    dit.Memory.ReleaseComObject(item);
+                    dit.Memory.ReleaseComObject(items);
+                    dit.Memory.ReleaseComObject(form);
                 }
             }
 
@@ -223,8 +237,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                             throw new Exception("Invalid document type.");
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    this.application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                 }
                 finally
                 {
@@ -253,8 +268,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                     var itemCode = ItemDetails.GetItemDetailCode(string.Empty, Document.U_ItemCode);
                     API.UI.FormOpener.OpenMasterDataForm("DORBEFEN_1", itemCode, ObjectTypes.oItems);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    this.application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                 }
                 finally
                 {
