@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
     {
         private string GetComplaintRelatedValue(Form form, int rowNo, string columnId)
         {
-            SAPbouiCOM.DataSource ds = form.DataSources;
+            SAPbouiCOM.DataSources ds = form.DataSources;
             SAPbouiCOM.DataTables dt = ds.DataTables;
             SAPbouiCOM.DataTable table = dt.Item("CmplsData");
 
