@@ -198,6 +198,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
 
                         // Matrix rows are one-based and attachment lines zero-based, so row 1 maps
                         // to line 0.
+                        if (itemEvent.Row < 1 || itemEvent.Row - 1 >= batchDetails.Attachments.Count)
+                        {
+                            return;
+                        }
                         batchDetails.Attachments.SetCurrentLine(itemEvent.Row - 1);
                         // A row that already has a path is only reloaded into the form; the file
                         // dialog flag is set only for an empty path.
