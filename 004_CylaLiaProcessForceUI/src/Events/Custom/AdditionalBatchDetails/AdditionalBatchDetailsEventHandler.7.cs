@@ -45,7 +45,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                             batchRequest.Attachments.U_FullPath = path;
 
                             // Update mode marks the form as changed after the path is rewritten.
-                            form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
+                            if (form.Mode == SAPbouiCOM.BoFormMode.fm_OK_MODE)
+                                form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
 
                         }
 
