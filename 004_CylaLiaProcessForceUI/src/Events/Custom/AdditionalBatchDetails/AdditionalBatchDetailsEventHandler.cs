@@ -43,7 +43,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
             var result = new List<string>();
             // When no revision is on the form, the item's default revision is used, so protocols
             // still match by item. The QueryManager built above is not used by this call.
-            using (CTRecordset rs = API.Queries.Query.QualityControlQueries.GetTestProtocolTemplatesCodesItemCodeForRetest("", Core.Connection.ConnectionHolder.GetCompanyDate(), itemCode, string.IsNullOrEmpty(revCode) ? ItemDetailsQueries.GetDefaultRevision(string.Empty, itemCode).Fields.Item(0).Value : revCode))
+            string revision = revCode;
+            if (string.IsNullOrEmpty(revCode))
+            {
+                using (var defRs = ItemDetailsQueries.GetDefaultRevision(string.Empty, itemCode))
+                {
+                    revision = defRs.Fields.Item(0).Value;
+                }
+            }
+            using (CTRecordset rs = API.Queries.Query.QualityControlQueries.GetTestProtocolTemplatesCodesItemCodeForRetest("", Core.Connection.ConnectionHolder.GetCompanyDate(), itemCode, revision))
             {
                 while (!rs.EoF)
                 {
