@@ -11,7 +11,7 @@ using SAPbouiCOM;
 namespace CylaLia.ProcessForce.UI.Events.Custom.Allergen
 {
     [EnableEvent("DORBEFEN_Allergen")]
-    internal class AllergenDataEventHandler : ApplicationDataEvent
+    internal partial class AllergenDataEventHandler : ApplicationDataEvent
     {
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
