@@ -13,7 +13,7 @@ using CylaLia.ProcessForce.API;
 namespace CylaLia.ProcessForce.UI.Events.Custom.Allergen
 {
     [EnableEvent("DORBEFEN_Allergen")]
-    class AllergenDataEventHandler : ApplicationDataEvent
+    partial class AllergenDataEventHandler : ApplicationDataEvent
     {
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
