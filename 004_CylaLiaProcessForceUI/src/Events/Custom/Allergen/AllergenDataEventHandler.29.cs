@@ -11,7 +11,7 @@ using CylaLia.ProcessForce.API.Documents.Ingredients;
 namespace CylaLia.ProcessForce.UI.Events.Custom.Allergen
 {
     [EnableEvent("DORBEFEN_Allergen")]
-    internal class AllergenDataEventHandler : ApplicationDataEvent
+    internal partial class AllergenDataEventHandler : ApplicationDataEvent
     {
         public AllergenDataEventHandler()
         {
