@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Allergen
 {
     [EnableEvent("DORBEFEN_Allergen")]
     [Log]
-    internal class AllergenDataEventHandler : ApplicationDataEvent
+    internal partial class AllergenDataEventHandler : ApplicationDataEvent
     {
         public AllergenDataEventHandler()
         {
