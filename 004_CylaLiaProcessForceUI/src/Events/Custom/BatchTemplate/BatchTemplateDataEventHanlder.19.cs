@@ -10,7 +10,7 @@ using PostSharp.Patterns.Diagnostics;
 namespace CylaLia.ProcessForce.UI.Events.Custom.BatchTemplate
 {
     [EnableEvent("DORBEFEN_BatchTemplate")]
-    class BatchTemplateDataEventHanlder : ApplicationDataEvent
+    partial class BatchTemplateDataEventHanlder : ApplicationDataEvent
     {
         [Log(AttributeExclude = true)]
         public BatchTemplateDataEventHanlder()
