@@ -11,7 +11,7 @@ using SAPbouiCOM;
 namespace CylaLia.ProcessForce.UI.Events.Custom.BatchTemplate
 {
     [EnableEvent("DORBEFEN_BatchTemplate")]
-    class BatchTemplateDataEventHanlder : CylaLia.Core.UI.Events.ApplicationDataEvent
+    partial class BatchTemplateDataEventHanlder : CylaLia.Core.UI.Events.ApplicationDataEvent
     {
         /// <summary>
         /// Reads the form into a new batch template and blocks the add with its error text when
