@@ -11,7 +11,7 @@ using SAPbouiCOM;
 namespace CylaLia.ProcessForce.UI.Events.Custom.BatchTemplate
 {
     [EnableEvent("DORBEFEN_BatchTemplate")]
-    internal class BatchTemplateDataEventHanlder : ApplicationDataEvent
+    internal partial class BatchTemplateDataEventHanlder : ApplicationDataEvent
     {
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
@@ -84,6 +84,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BatchTemplate
             try
             {
                 form.Freeze(true);
+                (udo as UIUDOBean).LoadFromForm(form);
                 (udo as UIUDOBean).LoadToForm(form);
                 try
                 {
