@@ -169,11 +169,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BatchTemplate
 
 						var bt = batchTemplate as BatchTemplateDocument;
 
-						// The planning result is not checked; the success message depends only on
-						// the supplementary formula validating.
-						bt.ValidateFormula();
+						// The success message is shown only when both the planning and the
+						// supplementary formulas validate.
+						bool planningValid = bt.ValidateFormula();
 
-						if (bt.ValidateSuppFormula())
+						if (bt.ValidateSuppFormula() && planningValid)
 						{
 							ConnectionHolder.Application.StatusBar.SetText(Translation.GetTranslatedMessage(@"DORBEFEN_BatchTemplateValidationSucces"), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Warning);
 						}
