@@ -119,10 +119,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BatchTemplate
                     var frm = itemEvent.CurrentForm;
                     var template = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.BatchTemplate) as API.Documents.BatchTemplate.BatchTemplate;
                     template.LoadFromForm(frm);
-                    // Both formulas are checked, but only the supplier formula's result decides
-                    // whether the success message is shown.
-                    template.ValidateFormula();
-                    if (template.ValidateSuppFormula())
+                    // Both formulas are checked, and the success message is shown only when both
+                    // are valid.
+                    bool mainValid = template.ValidateFormula();
+                    if (template.ValidateSuppFormula() && mainValid)
                         Core.Connection.ConnectionHolder.Application.StatusBar.SetText(CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_BatchTemplateValidationSucces"), SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Warning);
                     break;
                 case "MORBtn":
