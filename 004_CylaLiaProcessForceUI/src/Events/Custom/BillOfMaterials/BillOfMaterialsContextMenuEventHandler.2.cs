@@ -320,10 +320,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                             }
                             else
                             {
-                                // The revision is written to the last revision line, and its
+                                // The revision is written to the last revision line, or to a new
+                                // line when that one is already filled, and its
                                 // U_LineNum is read first. That way the new configuration line
                                 // refers to exactly this revision line through U_ParentLineNo.
                                 substitute.Revisions.SetCurrentLine(substitute.Revisions.Count - 1);
+                                if (!string.IsNullOrEmpty(substitute.Revisions.U_Revision))
+                                {
+                                    substitute.Revisions.Add();
+                                }
                                 int lineNo = substitute.Revisions.U_LineNum;
                                 substitute.Revisions.U_Revision = itemRevCode;
                                 // An added revision is never marked as default and starts with
