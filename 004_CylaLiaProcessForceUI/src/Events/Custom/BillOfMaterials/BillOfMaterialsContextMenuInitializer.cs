@@ -125,9 +125,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
             // entry disabled.
             int selectedRowIdx = eventInfo.Row - 1;
 
-            // This bounds check uses the Items count for every matrix, so a row past the end of
-            // Items disables the entry even for CoProducts or Scraps.
-            if (selectedRowIdx < 0 || selectedRowIdx >= documentBean.Items.Count)
+            // The upper bound is checked per matrix in the switch below.
+            if (selectedRowIdx < 0)
                 return false;
 
             var itemCode = documentBean.U_ItemCode;
@@ -138,7 +137,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
             if (string.IsNullOrEmpty(itemCode) || string.IsNullOrEmpty(revision))
                 return false;
 
-            documentBean.Items.SetCurrentLine(selectedRowIdx);
+            if (selectedRowIdx < documentBean.Items.Count)
+                documentBean.Items.SetCurrentLine(selectedRowIdx);
 
             string childItemCode = "";
             string childRevision = "";
