@@ -99,6 +99,40 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
             company.Disconnect();
         }
 
+        // An update is refused while a scrap line issued by backflush (B) holds a batch managed item, the last line
+        // too and after a line whose item is not managed so.
+        [Fact]
+        public void AnUpdateIsRefusedForABackflushScrapLineOfABatchItem()
+        {
+            const string database = "sbo_test_bom_scrapissue";
+            var company = FreshDatabase.Make(database, "BillOfMaterials", "ItemDetails");
+            try
+            {
+                BillOfMaterialsTechnologyRoutingChoiceTests.Insert(database, @"INSERT INTO ""OITM"" (""ItemCode"", ""ManBtchNum"") VALUES ('CAKE', 'N'), ('PEEL', 'N'), ('SEED', 'Y');
+                    INSERT INTO ""@DORBEFEN_OBOM"" (""Code"", ""Name"", ""U_ItemCode"", ""U_Revision"", ""U_Quantity"") VALUES ('B1', 'B1', 'CAKE', 'R1', 1);
+                    INSERT INTO ""@DORBEFEN_BOM4"" (""Code"", ""LineId"", ""U_ItemCode"", ""U_IssueType"") VALUES ('B1', 1, 'PEEL', 'B'), ('B1', 2, 'SEED', 'B')");
+                Gui.Application application = BillOfMaterialsTechnologyRoutingChoiceTests.Start(out MethodInfo run);
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_2").LoadForm();
+                application.ActivateMenuItem("1281");
+                ((Gui.EditText)form.Items.Item("7").Specific).Value = "CAKE";
+                form.Items.Item("1").Click();
+                run.Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "Quantity", "2" } });
+                form.Items.Item("1").Click();
+
+                Assert.Equal(Gui.BoFormMode.fm_UPDATE_MODE, form.Mode);
+                using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=" + database))
+                {
+                    db.Open();
+                    using (var read = new NpgsqlCommand(@"SELECT ""U_Quantity""::float8 FROM ""@DORBEFEN_OBOM""", db))
+                        Assert.Equal(1.0, read.ExecuteScalar());
+                }
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+
         // Lines typed on the screen get their results for the bill's quantity (quantity x factor, a component plus its
         // scrap %; a formula's number, "(n)" being the result of the line of sequence n) and their batch results (for the
         // batch size per the bill's quantity), which the add saves; a formula that gives no number shows its error.

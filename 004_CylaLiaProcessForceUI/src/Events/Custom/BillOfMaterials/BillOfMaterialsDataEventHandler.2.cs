@@ -143,7 +143,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
         private string CheckIfInvalidIssueTypeAndReturnItemCode(IBillOfMaterial udo)
         {
             IBillOfMaterialScraps scraps = udo.Scraps;
-            for (Int32 i = 0; i < scraps.Count - 1; i++)
+            for (Int32 i = 0; i < scraps.Count; i++)
             {
                 // U_IssueType and U_ItemCode below read from the current line, so the cursor must
                 // be moved first.
@@ -159,7 +159,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                         return itemCode;
 
                     }
-                    return string.Empty;
+                    continue;
                 }
             }
             return string.Empty;
@@ -373,7 +373,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                 }
                 else
                 {
-                    matrix.SetCellFocus(ex.Row + 1, formulaColIndex - 1);
+                    matrix.SetCellFocus(ex.Row + 1, formulaColIndex);
 
                 }
             }
