@@ -157,7 +157,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
         {
             var scraps = udo.Scraps;
 
-            for (int i = 0; i < scraps.Count - 1; i++)
+            for (int i = 0; i < scraps.Count; i++)
             {
                 scraps.SetCurrentLine(i);
                 var issueType = udo.Scraps.U_IssueType;
@@ -376,7 +376,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                 }
                 else
                 {
-                    mtx.SetCellFocus(ex.Row + 1, formulaIndex - 1);
+                    mtx.SetCellFocus(ex.Row + 1, formulaIndex);
                 }
             }
             return ex.Message;
