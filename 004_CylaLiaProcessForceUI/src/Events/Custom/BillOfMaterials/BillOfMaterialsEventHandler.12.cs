@@ -35,6 +35,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
             if (selectedRows != null && currentForm.Mode != BoFormMode.fm_FIND_MODE)
             {
                 currentForm.Freeze(true);
+                try
+                {
 
                 // The first switch is keyed on the list ID and handles single-value picks: one
                 // field on the header or on one row. Only the first selected object is read.
@@ -510,11 +512,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                                     {
                                         int nLastRow = bomUDO.Items.Count();
                                         // The row the pick was made on counts as inside the filled
-                                        // grid only when it lies at least two rows above the end.
-                                        // Example: with 6 rows, a pick on row 4 gives 4 <= 4, so
-                                        // the rows after it are inserted in place; a pick on row 5
-                                        // or 6 appends them to the end instead.
-                                        bool boolFullGridIsOccupied = (itemEvent.Row <= nLastRow - 2);
+                                        // grid only when it lies above the last row.
+                                        // Example: with 6 rows, a pick on row 5 gives 5 <= 5, so
+                                        // the rows after it are inserted in place; a pick on row 6
+                                        // appends them to the end instead.
+                                        bool boolFullGridIsOccupied = (itemEvent.Row <= nLastRow - 1);
 
                                         if (boolFullGridIsOccupied)
                                         {
@@ -884,10 +886,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                         }
                         break;
                 }
-
+                }
+                finally
+                {
                 // This releases the freeze that was set before the switches. It covers the paths
                 // that never unfreeze on their own, such as the warehouse and resource picks.
                 currentForm.Freeze(false);
+                }
 
                 var mode = currentForm.Mode;
                 // Any pick on a form that is in OK mode marks it as changed, so the user is asked
