@@ -88,8 +88,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                                 (bom as UIUDOBean).LoadToForm(form);
                             }
                         }
-                        // Set even when nothing was deleted, so the form is flagged as changed.
-                        form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
+                        // Set in OK mode even when nothing was deleted, so the form is flagged as changed.
+                        if (form.Mode == SAPbouiCOM.BoFormMode.fm_OK_MODE)
+                            form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                     }
                     finally
                     {
