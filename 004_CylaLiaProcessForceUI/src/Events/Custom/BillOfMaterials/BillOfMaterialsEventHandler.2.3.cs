@@ -53,6 +53,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
             // The form stays frozen while the whole method runs and is unfrozen once at the end.
             // The inner try/finally blocks also unfreeze the form when a single field write fails.
             form.Freeze(true);
+            try
+            {
             switch (cflevent.ChooseFromListUID)
             {
                 case "CFLProjectH":
@@ -758,9 +760,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                 default:
                     break;
             }
+            }
+            finally
+            {
             // This unfreeze balances the freeze before the first switch and runs for every lookup
             // that reached it, whether it was handled or not.
             form.Freeze(false);
+            }
             // A form in OK mode is switched to update mode so that the values filled in here are
             // saved. Add and update modes are left as they are.
             if (form.Mode.Equals(BoFormMode.fm_OK_MODE))
