@@ -38,8 +38,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                     }
                 }
                 udo.CoProducts.SetCurrentLine(count - 1);
-                // The last line is left alone when it already holds the highest value.
-                if (udo.CoProducts.U_Sequence != seq)
+                // The last line is left alone when it already holds the highest value above zero.
+                if (udo.CoProducts.U_Sequence != seq || seq == 0)
                 {
                     udo.CoProducts.U_Sequence = seq + 10;
                     (udo as IUIBillOfMaterial).LoadToFormWithoutUIOperations(form, "header", "CoProducts");
