@@ -56,6 +56,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
             // its own freeze with an unfreeze in a finally block, so an exception inside a case
             // still unfreezes that level.
             oForm.Freeze(true);
+            try
+            {
             ChooseFromListEvent cfl_Event = itemEvent.CFL_Event;
             string chooseFromListUID = cfl_Event.ChooseFromListUID;
             switch (chooseFromListUID)
@@ -1054,8 +1056,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
 
                 #endregion
             }
+            }
+            finally
+            {
             // Ends the outer freeze taken before the first switch.
             oForm.Freeze(false);
+            }
             // Programmatic changes do not leave OK mode on their own. Switching to update mode
             // makes the picked values count as unsaved edits.
             if (oForm.Mode.Equals(BoFormMode.fm_OK_MODE))
