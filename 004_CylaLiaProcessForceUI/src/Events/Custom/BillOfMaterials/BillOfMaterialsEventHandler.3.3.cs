@@ -95,8 +95,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                             document.LoadToForm(form);
                         }
                     }
-                    // The form is switched to update mode even when no line was removed.
-                    form.Mode = BoFormMode.fm_UPDATE_MODE;
+                    // In OK mode, the form is switched to update mode even when no line was removed.
+                    if (form.Mode == BoFormMode.fm_OK_MODE)
+                        form.Mode = BoFormMode.fm_UPDATE_MODE;
                 }
                 finally
                 {
