@@ -153,7 +153,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
 
         public override void OnDoubleClickAfter(string FormUID, ref PItemEvent itemEvent)
         {
-            if (itemEvent.ItemUID == "Attachment" && itemEvent.ColUID == "fpathCol")
+            if (itemEvent.ItemUID == "Attachment" && itemEvent.ColUID == "fpathCol" && itemEvent.Row > 0)
             {
                 SAPbouiCOM.Form form = itemEvent.CurrentForm;
                 try
@@ -288,12 +288,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                     ConnectionHolder.Application.Menus.Item("3073").Activate();
                     SAPbouiCOM.Form createBomForm = ConnectionHolder.Application.Forms.ActiveForm;
                     createBomForm.Freeze(true);
+                    try
+                    {
                     createBomForm.Mode = SAPbouiCOM.BoFormMode.fm_FIND_MODE;
                     (createBomForm.Items.Item("5").Specific as SAPbouiCOM.EditText).Value = itemCode;
                     // Clicking item 1 while in find mode runs the search, so the form loads the
                     // BOM of the linked item.
                     createBomForm.Items.Item("1").Click(SAPbouiCOM.BoCellClickType.ct_Regular);
+                    }
+                    finally
+                    {
                     createBomForm.Freeze(false);
+                    }
                 }
             }
         }
