@@ -183,7 +183,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                 // other exception is rethrown wrapped.
                 if (ex.GetType() == typeof(UDOFormulaException))
                 {
-                    UDOFormulaException edoFormula = (ex.InnerException != null ? (UDOFormulaException)ex.InnerException : (UDOFormulaException)ex);
+                    UDOFormulaException edoFormula = (ex.InnerException as UDOFormulaException) ?? (UDOFormulaException)ex;
                     HandleEdoFormulaException(edoFormula, itemEvent.CurrentForm);
                 }
                 else if (ex.InnerException != null && ex.InnerException.GetType() == typeof(UDOFormulaException))
@@ -263,7 +263,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
 
                 }
                 else
-                    mtx.SetCellFocus(ex.Row + 1, formulaIdx - 1);
+                    mtx.SetCellFocus(ex.Row + 1, formulaIdx);
             }
         }
 
