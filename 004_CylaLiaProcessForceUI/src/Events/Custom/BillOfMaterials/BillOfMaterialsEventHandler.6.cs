@@ -151,7 +151,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                                 (UdoFactoryClass.CreateDocument(
                                         string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes
                                             .otManufacturingOrder) as IManufacturingOrder as
-                                    CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                                    CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(frmMO);
                                 CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText(e1.Message,
                                     BoMessageTime.bmt_Medium, BoStatusBarMessageType.smt_Error);
                             }
@@ -242,9 +242,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                         Memory.ReleaseComObject(form);
                     }
 
-                    // Returning here stops the later code-change and Items branches from running
-                    // for the same event.
-                    return;
+                    // Outside add mode, returning here stops the later code-change and Items
+                    // branches from running for the same event. In add mode the code-change
+                    // branch below still runs and then returns.
+                    if (itemEvent.CurrentForm.Mode != BoFormMode.fm_ADD_MODE)
+                    {
+                        return;
+                    }
                 }
 
                 if (itemEvent.ItemUID == "13")
