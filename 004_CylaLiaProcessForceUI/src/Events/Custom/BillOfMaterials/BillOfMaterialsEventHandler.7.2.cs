@@ -50,6 +50,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                 {
                     return; //means that form is not there anymore(add on closed)
                 }
+                bool keepMode = false;
                 try
                 {
                     form.Select();
@@ -76,6 +77,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                                     CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetSystemMessage(CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ThereIsNoRevisionForCFL"),
                                             BoMessageTime.bmt_Medium,
                                             BoStatusBarMessageType.smt_Warning);
+                                    keepMode = true;
                                     return;
                                 }
 
@@ -140,8 +142,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                         case "CFL_Bin":
 
                             // Any failure while loading the form, positioning the line or reading
-                            // the bin code is swallowed, so the form is left as it was with no
-                            // message.
+                            // the bin code is reported on the status bar, and the form mode is
+                            // left as it was.
                             try
                             {
                                 ((UIUDOBean)bomUDO).LoadFromForm(form);
@@ -150,8 +152,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
 
                                 ((UIUDOBean)bomUDO).LoadToForm(form);
                             }
-                            catch
+                            catch (Exception ex)
                             {
+                                keepMode = true;
+                                ConnectionHolder.Application.StatusBar.SetSystemMessage(ex.Message,
+                                        BoMessageTime.bmt_Medium,
+                                        BoStatusBarMessageType.smt_Error);
                             }
                             break;
                         default:
@@ -160,10 +166,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                 }
                 finally
                 {
-                    // Any pick that got past the opening checks, even one rejected for an empty
-                    // revision or a swallowed bin error, leaves a form in OK mode switched to
+                    // Any pick that got past the opening checks, except one rejected for an empty
+                    // revision or a failed bin lookup, leaves a form in OK mode switched to
                     // update mode, so the user must save or cancel before leaving.
-                    if (form.Mode == BoFormMode.fm_OK_MODE)
+                    if (!keepMode && form.Mode == BoFormMode.fm_OK_MODE)
                     {
                         form.Mode = BoFormMode.fm_UPDATE_MODE;
                     }
