@@ -156,10 +156,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
 								var instance = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Document) as IBillOfMaterial;
 
 								form.Freeze(true);
-								((UIUDOBean)instance).LoadFromForm(form);
-								instance.U_Revision = code;
-								((UIUDOBean)instance).LoadToForm(form);
-								form.Freeze(false);
+								try
+								{
+									((UIUDOBean)instance).LoadFromForm(form);
+									instance.U_Revision = code;
+									((UIUDOBean)instance).LoadToForm(form);
+								}
+								finally
+								{
+									form.Freeze(false);
+								}
 
 								// The selector and its holder are disposed only after a row was
 								// applied; an empty selection leaves both in place.
@@ -231,7 +237,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
 								&& !_col.Caption.Equals("SetupTime") 
 								&& !_col.Caption.Equals("RunTime") 
 								&& !_col.Caption.Equals("RunRate") 
-								&& itemEvent.Row == 0)
+								&& itemEvent.Row == -1)
 							{
 								_col.Sortable = true;
 								// Each header double-click flips the sort direction, starting with
