@@ -62,17 +62,22 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                         // steps.
                         ConnectionHolder.Application.Menus.Item("3073").Activate();
                         Form BOFRMform = ConnectionHolder.Application.Forms.ActiveForm;
-                        // Freezing hides the switch to find mode and the code entry. Since an
-                        // exception is rethrown before the unfreeze, the opened form can stay
-                        // frozen.
+                        // Freezing hides the switch to find mode and the code entry. The form is
+                        // always unfrozen afterwards, even when an exception is rethrown.
                         BOFRMform.Freeze(true);
-                        BOFRMform.Mode = BoFormMode.fm_FIND_MODE;
-                        // Item "5" takes the code to search for, and clicking item "1" in find
-                        // mode runs the search, so the value must be set before the click.
-                        EditText ItemCodeEdit = BOFRMform.Items.Item("5").Specific as EditText;
-                        ItemCodeEdit.Value = linkItemCode;
-                        BOFRMform.Items.Item("1").Click();
-                        BOFRMform.Freeze(false);
+                        try
+                        {
+                            BOFRMform.Mode = BoFormMode.fm_FIND_MODE;
+                            // Item "5" takes the code to search for, and clicking item "1" in find
+                            // mode runs the search, so the value must be set before the click.
+                            EditText ItemCodeEdit = BOFRMform.Items.Item("5").Specific as EditText;
+                            ItemCodeEdit.Value = linkItemCode;
+                            BOFRMform.Items.Item("1").Click();
+                        }
+                        finally
+                        {
+                            BOFRMform.Freeze(false);
+                        }
                     }
                 }
             }
