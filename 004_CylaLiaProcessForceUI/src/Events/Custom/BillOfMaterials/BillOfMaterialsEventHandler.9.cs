@@ -147,7 +147,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                 // inner exception. Both cases go to the status bar and the faulty cell.
                 if (ex.GetType() == typeof(UDOFormulaException))
                 {
-                    UDOFormulaException formulaException = ex.InnerException != null ? (UDOFormulaException)ex.InnerException : (UDOFormulaException)ex;
+                    UDOFormulaException formulaException = ex.InnerException is UDOFormulaException ? (UDOFormulaException)ex.InnerException : (UDOFormulaException)ex;
                     HandleEdoFormulaException(formulaException, itemEvent.CurrentForm);
                 }
                 else if (ex.InnerException != null && ex.InnerException.GetType() == typeof(UDOFormulaException))
@@ -213,7 +213,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
             if (matrixInfo != null)
             {
                 // If the matrix is on another pane, its pane button is clicked first so the matrix
-                // becomes visible. The column index passed to SetCellFocus differs between this
+                // becomes visible. The same column index is passed to SetCellFocus in this
                 // branch and the else branch.
                 if (frm.PaneLevel != matrixInfo.PaneLevel)
                 {
@@ -225,7 +225,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                 }
                 else
                 {
-                    itemMtx.SetCellFocus((ex.Row + 1), formulacolumn - 1);
+                    itemMtx.SetCellFocus((ex.Row + 1), formulacolumn);
                 }
             }
 
