@@ -312,10 +312,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                 {
                     udo.Items.SetCurrentLine(index);
 
-                    // Dictionary.Add throws on a repeated U_LineNum. The catch below swallows it,
-                    // so this section keeps only the rows before the repeat, and the later
-                    // sections stay empty.
-                    PreviousSequenceNumbers[formId]["Items"].Add(udo.Items.U_LineNum, udo.Items.U_Sequence);
+                    // A repeated U_LineNum overwrites the earlier entry, so the later row's
+                    // sequence is kept and the remaining rows and sections are still recorded.
+                    PreviousSequenceNumbers[formId]["Items"][udo.Items.U_LineNum] = udo.Items.U_Sequence;
                 }
 
                 count = udo.CoProducts.Count;
@@ -323,7 +322,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                 {
                     udo.CoProducts.SetCurrentLine(index);
 
-                    PreviousSequenceNumbers[formId]["CoProducts"].Add(udo.CoProducts.U_LineNum, udo.CoProducts.U_Sequence);
+                    PreviousSequenceNumbers[formId]["CoProducts"][udo.CoProducts.U_LineNum] = udo.CoProducts.U_Sequence;
                 }
 
                 count = udo.Scraps.Count;
@@ -331,7 +330,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                 {
                     udo.Scraps.SetCurrentLine(index);
 
-                    PreviousSequenceNumbers[formId]["Scraps"].Add(udo.Scraps.U_LineNum, udo.Scraps.U_Sequence);
+                    PreviousSequenceNumbers[formId]["Scraps"][udo.Scraps.U_LineNum] = udo.Scraps.U_Sequence;
                 }
 
                 count = udo.Phantoms.Count;
@@ -339,7 +338,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                 {
                     udo.Phantoms.SetCurrentLine(index);
 
-                    PreviousSequenceNumbers[formId]["Phantoms"].Add(udo.Phantoms.U_LineNum, udo.Phantoms.U_Sequence);
+                    PreviousSequenceNumbers[formId]["Phantoms"][udo.Phantoms.U_LineNum] = udo.Phantoms.U_Sequence;
                 }
             }
             catch { }
