@@ -66,8 +66,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
             _contextMenuManager.Add(
                 new ContextMenuItem(string.Empty, "DORBEFEN_DelRow", ContextMenuType.String, ContextMenuItemType.Dynamic, IsOperationPropertiesGrid, GetOperationPropertiesDelMenuItemUid)
             , 1);
-            // This is the only entry with a fixed base id; that id is what OnRightClickAfter looks
-            // for and removes.
+            // This is the only entry with a fixed base id; the id built from it for the clicked row
+            // is what OnRightClickAfter looks for and removes.
             _contextMenuManager.Add(
                 new ContextMenuItem("_MOBindAOFCR", "DORBEFEN_BOM_OpenAllOperationsForComponentReport", ContextMenuType.String, ContextMenuItemType.Dynamic, CanAllOperationsForComponentReportBeOpened, AllOperationsForComponentReportBeOpenedMenuItemUid), 3
             );
@@ -219,13 +219,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
             if (!formTypeEx.Equals("DORBEFEN_OBOMTech")) return;
             try
             {
-                // The report entry is added under menu "1280" with the fixed id "_MOBindAOFCR"; it
+                // The report entry is added under menu "1280" with the id built for the clicked row; it
                 // is removed after every right click so the next click starts without a stale
                 // entry. Failures are swallowed so the removal can never stop AfterRightClickEx
                 // below from running.
                 var menuItem = ConnectionHolder.Application.Menus.Item("1280");
-                if (menuItem.SubMenus.Exists("_MOBindAOFCR"))
-                    menuItem.SubMenus.RemoveEx("_MOBindAOFCR");
+                var reportMenuUid = AllOperationsForComponentReportBeOpenedMenuItemUid(eventInfo.CurrentForm, eventInfo);
+                if (menuItem.SubMenus.Exists(reportMenuUid))
+                    menuItem.SubMenus.RemoveEx(reportMenuUid);
             }
             catch
             { }
