@@ -33,7 +33,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
         /// <param name="businessObjectInfo">contains informations about event.</param>
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
-            var form = ConnectionHolder.Application.Forms.Item(businessObjectInfo);
+            var form = ConnectionHolder.Application.Forms.Item(businessObjectInfo.FormUID);
 
             try
             {
