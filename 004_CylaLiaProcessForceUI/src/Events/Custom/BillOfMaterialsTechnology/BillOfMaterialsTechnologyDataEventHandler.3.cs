@@ -40,7 +40,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
             SAPbouiCOM.Form frm;
             try
             {
-                frm = ConnectionHolder.Application.Forms.Item(businessObjectInfo);
+                frm = ConnectionHolder.Application.Forms.Item(businessObjectInfo.FormUID);
                 try
                 {
                     frm.Freeze(true);
