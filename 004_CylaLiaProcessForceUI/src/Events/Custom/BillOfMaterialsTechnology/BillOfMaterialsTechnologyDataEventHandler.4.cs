@@ -46,7 +46,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
         {
             try
             {
-                var oForm = ConnectionHolder.Application.Forms.Item(businessObjectInfo);
+                var oForm = ConnectionHolder.Application.Forms.Item(businessObjectInfo.FormUID);
 
                 try
                 {
