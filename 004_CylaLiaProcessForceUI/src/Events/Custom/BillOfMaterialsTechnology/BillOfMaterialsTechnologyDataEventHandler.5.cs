@@ -24,7 +24,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
         }
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
-            var form = ConnectionHolder.Application.Forms.Item(businessObjectInfo);
+            var form = ConnectionHolder.Application.Forms.Item(businessObjectInfo.FormUID);
 
             try
             {
