@@ -33,7 +33,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
-            var frm = ConnectionHolder.Application.Forms.Item(businessObjectInfo);
+            var frm = ConnectionHolder.Application.Forms.Item(businessObjectInfo.FormUID);
             try
             {
                 frm.Freeze(true);
