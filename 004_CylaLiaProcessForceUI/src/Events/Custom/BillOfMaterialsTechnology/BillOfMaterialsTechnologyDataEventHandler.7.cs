@@ -52,7 +52,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
         /// </summary>
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
-            Form form = ConnectionHolder.Application.Forms.Item(businessObjectInfo);
+            Form form = ConnectionHolder.Application.Forms.Item(businessObjectInfo.FormUID);
             try
             {
                 form.Freeze(true);
