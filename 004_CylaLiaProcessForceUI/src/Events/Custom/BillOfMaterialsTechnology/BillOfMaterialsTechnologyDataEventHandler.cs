@@ -58,7 +58,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
-            SAPbouiCOM.Form frm = ConnectionHolder.Application.Forms.Item(businessObjectInfo);
+            SAPbouiCOM.Form frm = ConnectionHolder.Application.Forms.Item(businessObjectInfo.FormUID);
             try
             {
                 frm.Freeze(true);
