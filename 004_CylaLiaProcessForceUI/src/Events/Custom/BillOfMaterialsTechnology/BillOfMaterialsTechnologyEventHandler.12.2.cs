@@ -246,8 +246,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                 // An empty stored value means no routing was ever remembered, so nothing is loaded
                 // and the grids stay empty.
                 if (string.IsNullOrEmpty(srtgUsrDS.Value)) return;
-                // A stored "-1" is not caught here and leads to reading row -2 below.
+                // A stored "-1" means the selection was cleared, so the grids stay empty.
                 selectedRow = Convert.ToInt32(srtgUsrDS.Value.Trim());
+                if (selectedRow == -1) return;
                 mtx.SelectRow(selectedRow, true, false);
             }
 
