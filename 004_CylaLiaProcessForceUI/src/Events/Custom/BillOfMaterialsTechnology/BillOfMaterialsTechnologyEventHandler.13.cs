@@ -51,7 +51,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                             // then loaded back into the form, so both copies stay in step.
                             var billOfMaterial = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BillOfMaterial) as IBillOfMaterial;
                             (billOfMaterial as UIUDOBean).LoadFromForm(form);
-                            itemEvent.CurrentForm.Freeze(true);
                             string wordCode = selectedObjects.GetValue("U_WordCode", 0).ToString();
                             string wordName = selectedObjects.GetValue("U_WordName", 0).ToString();
                             var dataTable = form.DataSources.DataTables.Item("ResPropDT");
@@ -79,7 +78,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                             // properties and the OperPrpDT table.
                             var billOfMaterial = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BillOfMaterial) as IBillOfMaterial;
                             (billOfMaterial as UIUDOBean).LoadFromForm(form);
-                            itemEvent.CurrentForm.Freeze(true);
                             string wordCode = selectedObjects.GetValue("U_WordCode", 0).ToString();
                             string wordName = selectedObjects.GetValue("U_WordName", 0).ToString();
                             var dataTable = form.DataSources.DataTables.Item("OperPrpDT");
@@ -100,7 +98,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                             // table.
                             var billOfMaterial = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BillOfMaterial) as IBillOfMaterial;
                             (billOfMaterial as UIUDOBean).LoadFromForm(form);
-                            itemEvent.CurrentForm.Freeze(true);
                             string wordCode = selectedObjects.GetValue("U_WordCode", 0).ToString();
                             string wordName = selectedObjects.GetValue("U_WordName", 0).ToString();
                             var dataTable = form.DataSources.DataTables.Item("OBPprpDT");
