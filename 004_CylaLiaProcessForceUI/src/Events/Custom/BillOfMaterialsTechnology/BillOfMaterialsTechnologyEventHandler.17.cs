@@ -91,7 +91,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
             {
                 if (j > 0)
                 {
-                    if (itemEvent.Row < document.Items.Count)
+                    if (itemEvent.Row < document.Routings.Count)
                     {
                         // Extra picked routings are inserted straight after the clicked row while
                         // it lies inside the list, and appended at the end otherwise.
