@@ -133,7 +133,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
             var currentRtgOpr = dbd.GetValue("U_RtgOprCode", 0);
             // Row 0 of the grid is compared with the stored selection. Editability is changed only
             // when the grid still shows that same routing operation.
-            if (rtgCode==currentRtg && currentRtgOpr.ToString() == rtgOprCode)
+            if (rtgCode==currentRtg.ToString() && currentRtgOpr.ToString() == rtgOprCode)
             {
                 int count = dbd.Rows.Count;
                 bool status = true;
@@ -143,7 +143,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                     // One row with issue type "B" makes the time-calculation column read-only on
                     // both grids. It becomes editable only when no row uses "B", and an empty grid
                     // leaves it editable.
-                    if (dbd.GetValue("U_IssueType", idx) == "B")
+                    if (dbd.GetValue("U_IssueType", idx).ToString() == "B")
                     {
                         status = false;
                         break;
