@@ -121,10 +121,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                                             rowIndexesToDeleteRelation.Add(i);
                                         }
                                     }
-                                    // These indexes are removed in ascending order with no
-                                    // reversal. Once one row is removed, later indexes in this
-                                    // list may no longer refer to the rows that matched the
-                                    // phantom item code.
+                                    // These indexes are removed from the highest down, so each
+                                    // removal leaves the indexes still to be removed pointing at
+                                    // the rows that matched the phantom item code.
+                                    rowIndexesToDeleteRelation.Reverse();
                                     foreach (var rIdx in rowIndexesToDeleteRelation)
                                     {
                                         BOM.RoutingsOperationRelation.DelRowAtPos(rIdx);
