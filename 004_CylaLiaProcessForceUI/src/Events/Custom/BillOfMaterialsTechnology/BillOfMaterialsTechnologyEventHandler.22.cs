@@ -28,13 +28,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 
         private void AddItemToSelectedItemsOUT(SAPbouiCOM.Form form)
         {
+            SAPbouiCOM.Items formItems = null;
+            SAPbouiCOM.Item selOutItem = null;
+            Grid selOut = null;
             try
             {
                 // Freezing stops the form redrawing during the many data source changes. The
                 // finally block always unfreezes it, including on the early returns below.
                 form.Freeze(true);
 
-                Grid selOut = form.Items.Item("OBOutGrd").Specific as Grid;
+                formItems = form.Items;
+                selOutItem = formItems.Item("OBOutGrd");
+                selOut = selOutItem.Specific as Grid;
                 UserDataSource d_RtgOprDS = form.DataSources.UserDataSources.Item("RtgOprDS");
 
                 // A routing and an operation must be chosen, and at least one output row selected,
@@ -195,6 +200,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
             finally
             {
                 form.Freeze(false);
+                if (selOut != null) CylaLia.Core.DI.Tools.Memory.ReleaseComObject(selOut);
+                if (selOutItem != null) CylaLia.Core.DI.Tools.Memory.ReleaseComObject(selOutItem);
+                if (formItems != null) CylaLia.Core.DI.Tools.Memory.ReleaseComObject(formItems);
             }
         }
 
