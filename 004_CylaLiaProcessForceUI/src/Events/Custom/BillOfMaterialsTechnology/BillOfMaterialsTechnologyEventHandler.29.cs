@@ -6,7 +6,7 @@ using SAPbouiCOM;
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 {
     [EnableEvent("DORBEFEN_OBOMTech")]
-    public class BillOfMaterialsTechnologyEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
+    public partial class BillOfMaterialsTechnologyEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
     {
         /// <summary>
         /// Returns false if any UI API call throws, for example when a named data source or the
