@@ -15,7 +15,7 @@ using SAPbouiCOM;
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 {
     [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_OBOMTech")]
-    public class BillOfMaterialsTechnologyEventHandler : ApplicationItemEvent
+    public partial class BillOfMaterialsTechnologyEventHandler : ApplicationItemEvent
     {
         public override void OnDoubleClickAfter(string FormUID, ref PItemEvent itemEvent)
         {
