@@ -13,7 +13,7 @@ using BoStatusBarMessageType = SAPbouiCOM.BoStatusBarMessageType;
 namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 {
     [EnableEvent("DORBEFEN_OBOMTech")]
-    public class BillOfMaterialsTechnologyEventHandler : ApplicationItemEvent
+    public partial class BillOfMaterialsTechnologyEventHandler : ApplicationItemEvent
     {
         public override void OnValidateAfter(string FormUID, ref PItemEvent itemEvent)
         {
