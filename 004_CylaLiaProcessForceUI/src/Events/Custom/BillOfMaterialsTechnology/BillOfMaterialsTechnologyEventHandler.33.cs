@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
         /// below run just for that form.
         /// </summary>
         [EnableEvent("DORBEFEN_OBOMTech")]
-        public class BillOfMaterialsTechnologyEventHandler : ApplicationItemEvent
+        public partial class BillOfMaterialsTechnologyEventHandler : ApplicationItemEvent
         {
             public override void OnValidateAfter(string FormUID, ref CF.PItemEvent itemEvent)
             {
