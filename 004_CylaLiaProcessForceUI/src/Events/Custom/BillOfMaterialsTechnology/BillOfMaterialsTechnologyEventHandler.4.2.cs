@@ -86,7 +86,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 
                 // The test procedure list is filtered by the operation on the row being picked and
                 // by the item in the form header.
-                var selectedOperation =(string)operationDataTable.GetValue("U_OprCode",cfLEvent.Row);
+                var selectedOperation =(string)operationDataTable.GetValue("U_OprCode",((Grid)oForm.Items.Item(itemEvent.ItemUID).Specific).GetDataTableRowIndex(cfLEvent.Row));
                 var itemCode          =headerDataSource.GetValue("U_ItemCode",0).Trim();
 
                 try
@@ -201,7 +201,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
             {
                 var oForm               =itemEvent.CurrentForm;
                 var headerDataTable     =oForm.DataSources.DataTables.Item("ResPropDT");
-                var resourcePropertyCode=(string)headerDataTable.GetValue("U_PrpCode",cflEvent.Row);
+                var resourcePropertyCode=(string)headerDataTable.GetValue("U_PrpCode",((Grid)oForm.Items.Item(cflEvent.ItemUID).Specific).GetDataTableRowIndex(cflEvent.Row));
                 
                 var allWorsCodes        =new List<string>();
 
