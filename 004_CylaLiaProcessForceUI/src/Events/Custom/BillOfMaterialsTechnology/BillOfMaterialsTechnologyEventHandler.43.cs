@@ -26,7 +26,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                     // The document is a fresh bean that holds nothing until filled from the form;
                     // loading it straight back writes its derived values onto the form in one
                     // pass.
-                    var bom = UdoFactoryClass.CreateDocument("", ObjectTypes.ProductionTechnology) as IBillOfMaterial;
+                    var bom = UdoFactoryClass.CreateDocument("", ObjectTypes.BillOfMaterials) as IBillOfMaterial;
                     (bom as UIUDOBean).LoadFromForm(form);
                     (bom as UIUDOBean).LoadToForm(form);
                 }
