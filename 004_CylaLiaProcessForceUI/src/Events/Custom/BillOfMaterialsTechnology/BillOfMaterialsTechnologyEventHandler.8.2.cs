@@ -89,7 +89,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
             // Compares the routing and operation stored in "RtgOprDS" with row 0 of "OprRscGrdDT".
             // The column values are only updated when that grid still shows the bound routing
             // operation.
-            if (productionOrderKey == currentRouting && currentOperation.ToString() == currentRoutingOperation)
+            if (productionOrderKey == currentRouting.ToString() && currentOperation.ToString() == currentRoutingOperation)
             {
                 var rowCount = OprRscGrdDT.Rows.Count;
                 // The "U_InTimeCalc" columns stay editable only while no resource row has issue
@@ -98,7 +98,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 
                 for (int i = 0; i < rowCount; i++)
                 {
-                    if (OprRscGrdDT.GetValue("U_IssueType", i) == "B")
+                    if (OprRscGrdDT.GetValue("U_IssueType", i).ToString() == "B")
                     {
                         isDifferentIssueType = false;
                         break;
