@@ -86,6 +86,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                         // afterwards; add mode is kept for documents not yet saved.
                         if (dbi.Mode != BoFormMode.fm_ADD_MODE)
                             dbi.Mode = BoFormMode.fm_UPDATE_MODE;
+                        itemEvent.CurrentForm.Freeze(false);
                         break;
                     case "OprPrpCflWordCode":
 
@@ -111,6 +112,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                         (resOperations as IUIBillOfMaterial).LoadToFormWithourRefreshingComboBoxes(dbi);
                         if (dbi.Mode != BoFormMode.fm_ADD_MODE)
                             dbi.Mode = BoFormMode.fm_UPDATE_MODE;
+                        itemEvent.CurrentForm.Freeze(false);
                         break;
                     case "IOPrpCflWrC":
 
@@ -134,6 +136,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                         (resIO as IUIBillOfMaterial).LoadToFormWithourRefreshingComboBoxes(dbi);
                         if (dbi.Mode != BoFormMode.fm_ADD_MODE)
                             dbi.Mode = BoFormMode.fm_UPDATE_MODE;
+                        itemEvent.CurrentForm.Freeze(false);
                         break;
                     case "CFL_Project":
                         {
@@ -300,7 +303,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
             {
                 // Runs on every exit path, including the early return when nothing was selected
                 // and any exception, so the form is never left frozen. The inner Freeze(true)
-                // calls in the cases are matched only by this one unfreeze.
+                // calls in the cases are matched by their own unfreeze at the end of each case.
                 dbi.Freeze(false);
             }
         }
