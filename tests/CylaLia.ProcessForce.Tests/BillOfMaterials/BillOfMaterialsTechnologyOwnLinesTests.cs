@@ -139,6 +139,36 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
             }
         }
 
+        [Fact]
+        public void AnotherRoutingSelectedShowsTheResourcesOfItsFirstOperation()
+        {
+            var company = FreshDatabase.Make("sbo_test_bomt_rtgsel", "BillOfMaterials", "ItemDetails", "Routings", "Operations", "Resources");
+            try
+            {
+                ClientUser.Rows(company, Bill + @"
+                    INSERT INTO ""@DORBEFEN_BOM11"" (""Code"", ""LineId"", ""U_RtgCode"") VALUES ('B1', 2, 'RT2');
+                    INSERT INTO ""@DORBEFEN_BOM12"" (""Code"", ""LineId"", ""U_RtgCode"", ""U_RtgOprCode"", ""U_OprCode"", ""U_OprSequence"", ""U_LineNum"") VALUES
+                        ('B1', 2, 'RT1', 2, 'OP2', 20, 2), ('B1', 3, 'RT2', 1, 'OP3', 10, 3);
+                    INSERT INTO ""@DORBEFEN_BOM16"" (""Code"", ""LineId"", ""U_RtgCode"", ""U_RtgOprCode"", ""U_RtgOprRscCode"", ""U_OprCode"", ""U_RscCode"", ""U_LineNum"") VALUES
+                        ('B1', 2, 'RT1', 2, 1, 'OP2', 'R2', 2), ('B1', 3, 'RT2', 1, 1, 'OP3', 'R3', 3)");
+                var user = new ClientUser();
+                string form = Find(user);
+                var resources = user.Application.Forms.Item(form).DataSources.DataTables.Item("OprRscGrdDT");
+                user.Do("press", form, "Routings", "1");
+                user.Do("press", form, "OprGrd", "1");
+                Assert.Equal("R2", resources.GetValue("U_RscCode", 0));
+
+                user.Do("press", form, "Routings", "2");
+
+                Assert.Equal(1, resources.Rows.Count);
+                Assert.Equal("R3", resources.GetValue("U_RscCode", 0));
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+
         // The technology screen opened and the bill of item BOMT-OWN found on it.
         private static string Find(ClientUser user)
         {

@@ -50,6 +50,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                             // operations, so the old routing's row index is not reused for the new
                             // routing.
                             udsOperation.Value = "-1";
+                            current = -1;
                             SaveCopyRoutingOperations(selectedRow, oldValue, frm);
                             // Passes 1 as the old value, so the operation branch still saves the
                             // current resource lines before reloading them.
