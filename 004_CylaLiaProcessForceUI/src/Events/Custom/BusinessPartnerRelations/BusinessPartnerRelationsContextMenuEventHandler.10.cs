@@ -29,7 +29,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BusinessPartnerRelations
 
             MatrixContextMenuManager.ContextMenuEventType eventType;
             eventType = MatrixContextMenuManager.GetContextMenuEventType(menuEvent);
-            if (eventType == MatrixContextMenuManager.ContextMenuEventType.None || eventType == MatrixContextMenuManager.ContextMenuEventType.Delete)
+            if (eventType == MatrixContextMenuManager.ContextMenuEventType.Add || eventType == MatrixContextMenuManager.ContextMenuEventType.Delete)
             {
                 // The model is registered under the parent form's id with the key "manager", so
                 // both forms share the same relation data.
