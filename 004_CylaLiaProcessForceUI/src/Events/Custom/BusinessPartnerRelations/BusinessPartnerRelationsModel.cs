@@ -104,11 +104,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BusinessPartnerRelations
             finally
             {
                 // This runs even after a failed load so the form is never left hidden or frozen.
-                _form.Visible = true;
-                _form.Freeze(false);
+                if (_form != null)
+                {
+                    _form.Visible = true;
+                    _form.Freeze(false);
+                }
             }
 
-            return _form.UniqueID;
+            return _form != null ? _form.UniqueID : null;
         }
 
         public void Update()
@@ -324,6 +327,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BusinessPartnerRelations
             {
                 StatusBarTools.DisplayErrorMessage(ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+                throw;
             }
             return 0;
         }
