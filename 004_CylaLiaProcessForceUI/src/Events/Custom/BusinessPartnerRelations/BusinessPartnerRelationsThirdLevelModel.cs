@@ -46,7 +46,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BusinessPartnerRelations
 
         protected override void BindDataTable()
         {
-            foreach (var row in (IEnumerable<IBusinessPartnerRelations>)((object)Lines.CurrentChild as IBusinessPartnerRelations))
+            foreach (var row in Lines.Cast<IBusinessPartnerRelations>())
             {
                 ((object)row as ChildBeans).FieldDictionary["CardName"].Value = MasterDataHelper.GetMasterDataSingleValue("", "OCRD", "CardName", "CardCode", row.U_CardCode);
             }
