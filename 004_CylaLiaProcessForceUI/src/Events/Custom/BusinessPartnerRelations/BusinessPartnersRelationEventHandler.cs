@@ -48,6 +48,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BusinessPartnerRelations
                         // The model is kept under the parent form's ID with the key "manager", not
                         // under this window's ID, so both windows share one model.
                         var model = CylaLia.Core.UI.Tools.FormDataHolder.GetResource(BusinessPartnerRelationsForm.GetParentFormId(itemEvent.CurrentForm), "manager") as IBusinessPartnerRelationsModel;
+                        if (model == null)
+                        {
+                            return;
+                        }
                         var values = new List<string>();
                         // Every selected row is collected, so a multi-select pick passes all its
                         // card codes to the model in one call together with the row that raised
