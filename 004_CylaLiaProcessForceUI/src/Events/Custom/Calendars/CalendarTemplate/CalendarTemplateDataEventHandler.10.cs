@@ -73,6 +73,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
                 CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(e.Message, true, e);
                 this.SetBubbleEvent(false);
+                tempForm.Freeze(false);
             }
         }
 
