@@ -102,6 +102,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 ExceptionHandler.RegisterError(e.Message, true, e);
                 SetBubbleEvent(false);
+                if (tempForm != null)
+                    tempForm.Freeze(false);
             }
         }
         /// <summary>
