@@ -68,8 +68,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
 				if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
 				{
 					StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription);
-					// The form is unfrozen here because this method has no finally block; a thrown
-					// exception leaves it frozen until OnFormDataUpdateAfter runs.
+					// The form is unfrozen here because this method has no finally block; the catch
+					// below unfreezes it when an exception is thrown.
 					tempForm.Freeze(false);
 					SetBubbleEvent(false);
 				}
@@ -80,6 +80,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
 				StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
 				Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
 				SetBubbleEvent(false);
+				if (tempForm != null)
+					tempForm.Freeze(false);
 			}
 
 		}
