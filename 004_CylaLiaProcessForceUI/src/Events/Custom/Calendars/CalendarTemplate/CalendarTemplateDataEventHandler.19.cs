@@ -11,7 +11,7 @@ using PostSharp.Patterns.Diagnostics;
 namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
 {
     [EnableEvent("DORBEFEN_CalTemplate")]
-    class CalendarTemplateDataEventHandler : ApplicationDataEvent
+    partial class CalendarTemplateDataEventHandler : ApplicationDataEvent
     {
         public CalendarTemplateDataEventHandler()
         {
@@ -78,6 +78,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
                 SetBubbleEvent(false);
+                if (tempForm != null)
+                    tempForm.Freeze(false);
             }
         }
 
