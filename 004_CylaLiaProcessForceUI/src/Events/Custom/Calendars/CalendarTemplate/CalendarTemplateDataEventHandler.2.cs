@@ -81,6 +81,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
                 // Cancels the update on any exception, which keeps the check mandatory.
                 SetBubbleEvent(false);
+                if (tempForm != null)
+                    tempForm.Freeze(false);
             }
             
         }
