@@ -77,8 +77,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
             {
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", new object[] { ex.Message });
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
-                // An exception skips the unfreeze, so the form may stay frozen after a failed
-                // update.
+                // An exception also releases the freeze, so the form does not stay frozen after a
+                // failed update.
+                tempForm?.Freeze(false);
                 SetBubbleEvent(false);
             }
         }
