@@ -81,6 +81,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", exeception.Message);
                 ExceptionHandler.RegisterError(exeception.Message, true, exeception);
                 SetBubbleEvent(false);
+                if (tempForm != null)
+                {
+                    tempForm.Freeze(false);
+                }
             }
         }
 
