@@ -68,6 +68,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
             }
             catch (Exception ex)
             {
+                if (tempForm != null)
+                    tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
                 SetBubbleEvent(false);
