@@ -79,9 +79,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
 
-                // Unlike add and delete there is no finally here, so after an exception the form
-                // stays frozen until OnFormDataUpdateAfter unfreezes it.
+                // Unlike add and delete there is no finally here, so the form is unfrozen here
+                // because OnFormDataUpdateAfter does not run once the update is cancelled.
                 SetBubbleEvent(false);
+                tempForm.Freeze(false);
             }
         }
         public override void OnFormDataUpdateAfter(ref PBusinessObjectInfo businessObjectInfo)
