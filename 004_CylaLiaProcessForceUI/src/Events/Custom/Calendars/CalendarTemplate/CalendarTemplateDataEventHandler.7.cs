@@ -27,7 +27,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
                 try
                 {
                     currentForm.Freeze(true);
-                    var udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.oProductionPlannerSetting) as ICalendarTemplate;
+                    var udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.oCalendarTemplate) as ICalendarTemplate;
                     (udo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(currentForm);
                     // A false result means the bean rejected the record. Clearing the bubble event
                     // cancels the add, and ErrorDescription carries the reason shown to the user.
@@ -72,14 +72,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
                     // are assigned, update-after works with stale or unassigned fields.
                     tempForm = businessObjectInfo.CurrentForm;
                     tempForm.Freeze(true);
-                    tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.oProductionPlannerSetting) as ICalendarTemplate;
+                    tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.oCalendarTemplate) as ICalendarTemplate;
                     (tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(tempForm);
                     if (!(tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                     {
                         StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription);
                         // Update-before has no finally block, so on the validation-failed path
-                        // this is its only unfreeze. If an exception is thrown, the form stays
-                        // frozen until update-after unfreezes it.
+                        // this is its only unfreeze. If an exception is thrown, the catch block
+                        // below unfreezes the form.
                         tempForm.Freeze(false);
                         SetBubbleEvent(false);
                     }
@@ -89,6 +89,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex1.Message);
                     ExceptionHandler.RegisterError(ex1.Message, true, ex1);
                     SetBubbleEvent(false);
+                    if (tempForm != null)
+                        tempForm.Freeze(false);
                 }
             }
             catch (Exception ex)
@@ -145,7 +147,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
                 try
                 {
                     currentForm.Freeze(true);
-                    var udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.oProductionPlannerSetting) as ICalendarTemplate;
+                    var udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.oCalendarTemplate) as ICalendarTemplate;
                     (udo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(currentForm);
                     // CanDelete runs on the bean freshly loaded from the form. A false result
                     // cancels the delete and shows the bean's ErrorDescription.
@@ -206,7 +208,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
                 try
                 {
                     currentForm.Freeze(true);
-                    var udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.oProductionPlannerSetting) as ICalendarTemplate;
+                    var udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.oCalendarTemplate) as ICalendarTemplate;
                     (udo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(currentForm);
                     (udo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(currentForm);
                     // After a load, any mode other than view is forced to OK mode, so loading a
