@@ -71,6 +71,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
 				StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", _ex_.Message);
 				ExceptionHandler.RegisterError(_ex_.Message, true, _ex_);
 				base.SetBubbleEvent(false);
+				if (tempForm != null)
+					tempForm.Freeze(false);
 			}
 		}
 
