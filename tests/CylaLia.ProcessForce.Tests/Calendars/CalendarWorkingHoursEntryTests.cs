@@ -1,6 +1,6 @@
 // The calendar template, employee calendar and resource calendar screens: a working hours line added from the
 // matrix's right-click entry and typed into its day, from and to columns is saved with the calendar and comes back
-// when the calendar is found.
+// when the calendar is found, and a found calendar template keeps showing its working hours after an update.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -46,6 +46,37 @@ namespace CylaLia.ProcessForce.Tests.Calendars
 
                 Gui.DBDataSource hours = form.DataSources.DBDataSources.Item(lines);
                 Assert.Equal("MON 800 1600", hours.GetValue("U_Day", 0).Trim() + " " + hours.GetValue("U_FromTime", 0).Trim() + " " + hours.GetValue("U_ToTime", 0).Trim());
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void AnUpdatedTemplateKeepsShowingItsWorkingHours()
+        {
+            Company company = FreshDatabase.Make("sbo_test_calendar_template_update", "Calendars.CalendarTemplate");
+            try
+            {
+                var user = new ClientUser();
+                string form = user.Open("DORBEFEN_CLTMP");
+                user.Do("menu", "1282");
+                user.Do("set", form, "CodeTbx", "T1");
+                user.Do("rclick", form, "WrkHrsMtx");
+                user.Do("menu", "1292");
+                user.Do("cell", form, "WrkHrsMtx", "FrmTimCol", "1", "0800");
+                user.Do("cell", form, "WrkHrsMtx", "ToTimCol", "1", "1600");
+                user.Do("press", form, "1");
+                user.Do("menu", "1281");
+                user.Do("set", form, "CodeTbx", "T1");
+                user.Do("press", form, "1");
+                user.Do("set", form, "NameTbx", "Day shift");
+                user.Do("press", form, "1");
+
+                Assert.Equal("T1 Day shift", ClientUser.Rows(company, @"SELECT ""U_TemplateCode"", ""U_TemplateName"" FROM ""@DORBEFEN_OCTL"""));
+                Gui.Matrix hours = (Gui.Matrix)user.Form("DORBEFEN_CalTemplate").Items.Item("WrkHrsMtx").Specific;
+                Assert.Equal(1, hours.RowCount);
             }
             finally
             {

@@ -63,7 +63,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
         /// </summary>
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
-            SAPbouiCOM.Form tempForm;
+            SAPbouiCOM.Form tempForm = null;
             API.Documents.Calendars.CalendarTemplate.ICalendarTemplate tempUdo;
             try
             {
@@ -83,6 +83,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
             }
             catch (System.Exception ex)
             {
+                if (tempForm != null)
+                    tempForm.Freeze(false);
                 CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
                 this.SetBubbleEvent(false);
@@ -110,6 +112,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
 
                 try
                 {
+                    (tempUdo as UIUDOBean).LoadFromForm(tempForm);
                     (tempUdo as UIUDOBean).LoadToForm(tempForm);
                     // Unfreezes here and in the catch because this method never freezes the form
                     // and has no finally; a freeze left from the update-before step is released
