@@ -87,6 +87,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.EmployeeCalendar
             }
             catch (System.Exception e)
             {
+                if (tempForm != null)
+                    tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 ExceptionHandler.RegisterError(e.Message, true, e);
                 SetBubbleEvent(false);
