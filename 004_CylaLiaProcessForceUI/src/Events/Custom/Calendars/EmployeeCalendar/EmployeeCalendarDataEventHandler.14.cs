@@ -76,6 +76,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.EmployeeCalendar
         }
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
+            bool frozen = false;
             try
             {
                 // The form and UDO are kept in fields because OnFormDataUpdateAfter reuses them;
@@ -83,6 +84,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.EmployeeCalendar
                 // paired.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempForm.Freeze(true);
+                frozen = true;
                 tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ProcessForce.API.Core.ObjectTypes.EmployeeCalendar) as IEmployeeCalendar;
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm);
                 // A failed check cancels the update, and the form is unfrozen here because
@@ -100,6 +102,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.EmployeeCalendar
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
                 // On an exception the update is cancelled too, so the form must not be left frozen
                 // by this path unless Freeze(true) failed.
+                if (frozen)
+                {
+                    tempForm.Freeze(false);
+                }
                 SetBubbleEvent(false);
             }
 
