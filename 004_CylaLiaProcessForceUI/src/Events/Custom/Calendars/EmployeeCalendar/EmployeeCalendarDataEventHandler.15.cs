@@ -109,6 +109,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.EmployeeCalendar
                 }
                 catch (Exception ex)
                 {
+                    userObjectForm.Freeze(false);
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                     ExceptionHandler.RegisterError(ex.Message, true, ex);
                     SetBubbleEvent(false);
