@@ -104,6 +104,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.EmployeeCalendar
             {
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", (object)ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+                if (tempForm != null)
+                    tempForm.Freeze(false);
                 SetBubbleEvent(false);
             }
         }
