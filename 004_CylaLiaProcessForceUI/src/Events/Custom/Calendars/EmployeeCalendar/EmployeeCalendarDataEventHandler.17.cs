@@ -82,6 +82,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.EmployeeCalendar
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
                 SetBubbleEvent(false);
+                if (tempForm != null)
+                    tempForm.Freeze(false);
 
             }
         }
