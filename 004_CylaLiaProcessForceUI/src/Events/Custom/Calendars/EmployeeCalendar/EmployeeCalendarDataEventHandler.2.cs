@@ -80,6 +80,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.EmployeeCalendar {
 			} catch (Exception ex) {
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
 				ExceptionHandler.RegisterError(ex.Message, true, ex);
+				if (tempForm != null) tempForm.Freeze(false);
 				SetBubbleEvent(false);
 			}
 		}
