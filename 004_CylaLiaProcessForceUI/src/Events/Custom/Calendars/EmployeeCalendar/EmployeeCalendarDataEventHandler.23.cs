@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.EmployeeCalendar
     /// </summary>
     [EnableEvent("DORBEFEN_EmpCalendar")]
     [Log]
-    internal class EmployeeCalendarDataEventHandler : ApplicationDataEvent
+    internal partial class EmployeeCalendarDataEventHandler : ApplicationDataEvent
     {
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
@@ -94,6 +94,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.EmployeeCalendar
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", Ex.Message);
                 ExceptionHandler.RegisterError(Ex.Message, true, Ex);
                 SetBubbleEvent(false);
+                tempForm?.Freeze(false);
             }
         }
 
