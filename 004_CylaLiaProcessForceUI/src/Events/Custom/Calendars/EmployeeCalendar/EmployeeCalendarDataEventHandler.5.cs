@@ -98,7 +98,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.EmployeeCalendar
                 {
                     // The form and object are kept in fields so OnFormDataUpdateAfter can reload
                     // the same object into the same form; the freeze set here is released only in
-                    // that handler or on a failed check, as there is no finally block.
+                    // that handler or on a failed check or exception, as there is no finally block.
                     tempForm = businessObjectInfo.CurrentForm;
 
                     tempForm.Freeze(true);
@@ -118,6 +118,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.EmployeeCalendar
                 }
                 catch (Exception exc)
                 {
+                    if (tempForm != null)
+                        tempForm.Freeze(false);
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", new object[] { exc.Message });
                     ExceptionHandler.RegisterError(exc.Message, true, exc);
                     SetBubbleEvent(false);
