@@ -92,6 +92,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.EmployeeCalendar
             }
             catch (Exception ex)
             {
+                if (tempForm != null)
+                {
+                    tempForm.Freeze(false);
+                }
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
                 base.SetBubbleEvent(false);
