@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.EmployeeCalendar
 {
     [EnableEvent("DORBEFEN_EmpCalendar")]
     [PostSharp.Patterns.Diagnostics.Log]
-    class EmployeeCalendarDataEventHandler : ApplicationDataEvent
+    partial class EmployeeCalendarDataEventHandler : ApplicationDataEvent
     {
 
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
@@ -96,6 +96,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.EmployeeCalendar
             {
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+                if (tempForm != null)
+                    tempForm.Freeze(false);
                 SetBubbleEvent(false);
             }
         }
