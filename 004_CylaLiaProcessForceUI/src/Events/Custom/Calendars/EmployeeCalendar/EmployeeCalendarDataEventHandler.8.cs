@@ -81,6 +81,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.EmployeeCalendar
             }
             catch (System.Exception ex)
             {
+                if (tempForm != null)
+                    tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
                 SetBubbleEvent(false);
