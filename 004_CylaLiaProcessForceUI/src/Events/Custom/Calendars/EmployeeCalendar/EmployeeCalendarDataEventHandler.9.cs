@@ -97,6 +97,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.EmployeeCalendar
             {
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+                businessObjectInfo.CurrentForm.Freeze(false);
                 SetBubbleEvent(false);
             }
         }
