@@ -89,6 +89,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.EmployeeCalendar
                 CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError",
                     ex.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+                if (tempForm != null)
+                    tempForm.Freeze(false);
                 SetBubbleEvent(false);
             }
         }
