@@ -104,6 +104,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
             }
             catch (Exception exc)
             {
+                if (tempForm != null)
+                {
+                    tempForm.Freeze(false);
+                }
+
                 Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", exc.Message);
 
                 Core.Exceptions.ExceptionHandler.RegisterError(exc.Message, true, exc);
