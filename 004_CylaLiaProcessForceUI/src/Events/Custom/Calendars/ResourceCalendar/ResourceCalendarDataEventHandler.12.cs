@@ -86,6 +86,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 ExceptionHandler.RegisterError(e.Message, true, e);
                 SetBubbleEvent(false);
+                if (tempForm != null)
+                    tempForm.Freeze(false);
             }
         }
 
