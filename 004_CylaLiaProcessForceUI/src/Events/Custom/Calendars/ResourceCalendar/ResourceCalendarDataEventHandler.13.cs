@@ -116,6 +116,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                     ExceptionHandler.RegisterError(ex.Message, true, ex);
                     SetBubbleEvent(false);
+                    if (tempForm != null)
+                        tempForm.Freeze(false);
                 }
             }
             catch (System.Exception e)
