@@ -80,6 +80,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
                 SetBubbleEvent(false);
+                if (tempForm != null)
+                {
+                    tempForm.Freeze(false);
+                }
             }
         }
 
