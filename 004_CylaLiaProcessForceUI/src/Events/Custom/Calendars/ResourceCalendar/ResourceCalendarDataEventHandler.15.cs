@@ -94,6 +94,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
                 SetBubbleEvent(false);
+                tempForm?.Freeze(false);
             }            
         }
 
