@@ -81,6 +81,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
             }
             catch (System.Exception ex)
             {
+                tempForm?.Freeze(false);
                 Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
                 SetBubbleEvent(false);
