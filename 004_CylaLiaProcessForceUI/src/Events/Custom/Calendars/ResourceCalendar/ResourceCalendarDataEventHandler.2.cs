@@ -90,8 +90,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
             }
             catch (System.Exception e)
             {
-                // An exception cancels the update; the form may stay frozen until
-                // OnFormDataUpdateAfter runs.
+                // An exception cancels the update, so the form is unfrozen here.
+                tempForm?.Freeze(false);
                 CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(e.Message, true, e);
                 SetBubbleEvent(false);
