@@ -94,6 +94,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
                 this.SetBubbleEvent(false);
+                if (tempForm != null)
+                    tempForm.Freeze(false);
             }
         }
 
