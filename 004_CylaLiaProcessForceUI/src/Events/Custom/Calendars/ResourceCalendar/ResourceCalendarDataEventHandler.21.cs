@@ -106,6 +106,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
 					StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
 					Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, showMessage: true, ex: ex);
 					this.SetBubbleEvent(false);
+					if (tempForm != null)
+						tempForm.Freeze(false);
 				}
 			}
 			catch (Exception)
