@@ -70,7 +70,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
                 // to reload the form and unfreeze it.
                 tempForm = businessObjectInfo.CurrentForm;
                 // There is no finally here. The form stays frozen on success and is unfrozen in
-                // OnFormDataUpdateAfter. If an exception is thrown, it also stays frozen.
+                // OnFormDataUpdateAfter. If an exception is thrown, it is unfrozen in the catch.
                 tempForm.Freeze(true);
                 tempUdo = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ResourceCalendar) as IResourceCalendar;
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
@@ -86,6 +86,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
             }
             catch (Exception ex)
             {
+                tempForm?.Freeze(false);
                 DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
                 SetBubbleEvent(false);
