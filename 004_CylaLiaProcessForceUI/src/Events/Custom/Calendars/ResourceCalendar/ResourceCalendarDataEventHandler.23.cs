@@ -83,6 +83,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
 			}
 			catch (System.Exception ex)
 			{
+				if (tempForm != null)
+				{
+					tempForm.Freeze(false);
+				}
 				Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", new object[] { ex.Message });
 				CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
 				SetBubbleEvent(false);
