@@ -95,7 +95,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
             {
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
-                // On an exception the form is not unfrozen here, and the update is cancelled.
+                // On an exception the form is unfrozen here, and the update is cancelled.
+                tempForm?.Freeze(false);
                 SetBubbleEvent(false);
             }
         }
