@@ -99,6 +99,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
             }
             catch (Exception er)
             {
+                tempForm?.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", er.Message);
                 Core.Exceptions.ExceptionHandler.RegisterError(er.Message, true, er);
                 this.SetBubbleEvent(false);
