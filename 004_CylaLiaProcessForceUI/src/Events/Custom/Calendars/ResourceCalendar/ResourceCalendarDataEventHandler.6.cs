@@ -105,6 +105,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
                 }
                 catch (System.Exception ex)
                 {
+                    if (tempForm != null) tempForm.Freeze(false);
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                     ExceptionHandler.RegisterError(ex.Message, true, ex);
                     SetBubbleEvent(false);
