@@ -91,6 +91,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", exc.Message);
                 ExceptionHandler.RegisterError(exc.Message, true, exc);
                 this.SetBubbleEvent(false);
+                if (tempForm != null)
+                    tempForm.Freeze(false);
             }
         }
 
