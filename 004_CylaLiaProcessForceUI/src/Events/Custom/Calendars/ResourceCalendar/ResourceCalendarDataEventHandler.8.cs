@@ -87,8 +87,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
                     // first for the current update.
                     tempForm = businessObjectInfo.CurrentForm;
                     // This method has no finally block, so the freeze stays on until
-                    // OnFormDataUpdateAfter releases it. The only exception is the
-                    // validation-failure branch below, which releases it here.
+                    // OnFormDataUpdateAfter releases it. The exceptions are the
+                    // validation-failure branch and the catch below, which release it here.
                     tempForm.Freeze(true);
                     tempUdo = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.otRscCalendarUDO) as IResourceCalendar;
                     (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
@@ -103,6 +103,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
                 }
                 catch (Exception exc)
                 {
+                    if (tempForm != null) tempForm.Freeze(false);
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", exc.Message);
                     ExceptionHandler.RegisterError(exc.Message, true, exc);
                     // An exception cancels the update instead of propagating, so nothing
