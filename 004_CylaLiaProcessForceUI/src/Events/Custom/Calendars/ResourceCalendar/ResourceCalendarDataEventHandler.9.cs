@@ -71,8 +71,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
             {
                 // tempForm and tempUdo are kept past this handler because OnFormDataUpdateAfter
                 // needs the same form and document. Unlike add and delete, no finally unfreezes
-                // the form here: it stays frozen until OnFormDataUpdateAfter, or until the
-                // explicit Freeze(false) when validation fails.
+                // the form here: it stays frozen until OnFormDataUpdateAfter, or until an
+                // explicit Freeze(false) when validation fails or an error occurs.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempForm.Freeze(true);
 
@@ -87,6 +87,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
             }
             catch (Exception ex)
             {
+                if (tempForm != null) tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
                 SetBubbleEvent(false);
