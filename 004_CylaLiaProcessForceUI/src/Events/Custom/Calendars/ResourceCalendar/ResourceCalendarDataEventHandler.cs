@@ -79,7 +79,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
             {
                 Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
-                // An exception can leave the form frozen, since this path does not unfreeze it.
+                // The update will not proceed and no after-event will release the freeze, so unfreeze here.
+                tempForm?.Freeze(false);
                 SetBubbleEvent(false);
             }
         }
