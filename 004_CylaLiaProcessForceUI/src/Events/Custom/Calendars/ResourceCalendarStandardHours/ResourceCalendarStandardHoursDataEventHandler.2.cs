@@ -37,6 +37,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendarStanda
                 if (!Validate(TemporaryUdo))
                 {
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     SetBubbleEvent(false, LastValidationError);
                     return;
                 }
