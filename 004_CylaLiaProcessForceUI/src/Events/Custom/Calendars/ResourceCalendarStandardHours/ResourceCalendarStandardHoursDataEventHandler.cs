@@ -36,6 +36,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendarStanda
                     if (!Validate(TemporaryUdo))
                     {
                         TemporaryForm.Freeze(false);
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                         // Cancelling the event stops the save, and the reason is shown to the
                         // user.
                         SetBubbleEvent(false, LastValidationError);
@@ -47,6 +48,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendarStanda
                 catch (Exception ex)
                 {
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     // Any failure while loading or validating also cancels the save rather than
                     // letting it go through.
                     SetBubbleEvent(false, ex.Message);
