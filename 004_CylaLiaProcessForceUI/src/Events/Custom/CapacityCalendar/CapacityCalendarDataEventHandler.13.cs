@@ -14,7 +14,7 @@ using SAPbouiCOM;
 namespace CylaLia.ProcessForce.UI.Events.Custom.CapacityCalendar
 {
     [EnableEvent("DORBEFEN_CapCalendar")]
-    class CapacityCalendarDataEventHandler : CylaLia.Core.UI.Events.ApplicationDataEvent
+    partial class CapacityCalendarDataEventHandler : CylaLia.Core.UI.Events.ApplicationDataEvent
     {
         public CapacityCalendarDataEventHandler()
         {
