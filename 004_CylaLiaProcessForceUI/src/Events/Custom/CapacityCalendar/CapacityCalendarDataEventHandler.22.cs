@@ -102,6 +102,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CapacityCalendar
                 catch (Exception)
                 {
                 }
+                (tempCapCalUdo as UIUDOBean).LoadFromForm(tempForm);
                 (tempCapCalUdo as UIUDOBean).LoadToForm(tempForm);
                 // Setting "2" after LoadToForm marks the next data refresh of the screen as a
                 // reload of saved data, not new data. LoadToForm runs before this, so it does not
