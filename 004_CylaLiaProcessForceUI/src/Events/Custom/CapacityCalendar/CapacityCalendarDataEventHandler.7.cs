@@ -11,7 +11,7 @@ using SAPbouiCOM;
 namespace CylaLia.ProcessForce.UI.Events.Custom.CapacityCalendar
 {
     [EnableEvent("DORBEFEN_CapCalendar")]
-    internal class CapacityCalendarDataEventHandler : ApplicationDataEvent
+    internal partial class CapacityCalendarDataEventHandler : ApplicationDataEvent
     {
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
