@@ -163,8 +163,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CapacityCalendar
 
                         SAPbouiCOM.Matrix mtx = form.Items.Item("cclConMtx").Specific as SAPbouiCOM.Matrix;
                         SAPbouiCOM.DataTable dt = form.DataSources.DataTables.Item("conDt");
-                        // The table is emptied whenever another tab is chosen in SwitchPanel, so
-                        // rows added here are expected to start from row 0.
+                        // The table is emptied here as well as when another tab is chosen in
+                        // SwitchPanel, so rows added here start from row 0.
+                        dt.Rows.Clear();
                         dt.Rows.Add(periods.Count);
 
                         for (int i = 0; i < periods.Count; i++)
@@ -228,7 +229,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CapacityCalendar
                             // The file name comes from the local time down to the second, so two
                             // exports within the same second go to the same path.
                             string path = Path.Combine(ConnectionHolder.Company.ExcelDocsPath, $"{DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss")}.csv");
-                            TextWriter tw = new StreamWriter(path);
+                            using (TextWriter tw = new StreamWriter(path))
+                            {
 
                             for (int i = 0; i < dt.Rows.Count; i++)
                             {
@@ -247,6 +249,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CapacityCalendar
                             }
 
                             tw.Close();
+                            }
                         }
                         catch (Exception ex)
                         {
@@ -681,6 +684,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CapacityCalendar
                             }
 
                             (cc as UIUDOBean).LoadToForm(form);
+
+                            if (form.Mode != BoFormMode.fm_ADD_MODE)
+                            {
+                                form.Mode = BoFormMode.fm_UPDATE_MODE;
+                            }
                         }
                         else
                         {
