@@ -145,6 +145,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CapacityCalendar {
 
                             // All rows are added in one call and then filled by index, so row i
                             // holds sorted period i with a 1-based row number.
+                            continuousPeriodsTable.Rows.Clear();
                             continuousPeriodsTable.Rows.Add(sortedPeriods.Count);
                             for (int i = 0; i < sortedPeriods.Count; i++) {
                                 continuousPeriodsTable.SetValue("rowNoCol", i, i + 1);
@@ -592,6 +593,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CapacityCalendar {
                                 }
                             }
                             (capacityCalendar as UIUDOBean).LoadToForm(form);
+                            if (form.Mode != BoFormMode.fm_ADD_MODE) {
+                                form.Mode = BoFormMode.fm_UPDATE_MODE;
+                            }
                         }
                         else {
                             ConnectionHolder.Application.StatusBar.SetText(Translations.Translation.GetTranslatedMessage("DORBEFEN_NoneDaysSelectedError"), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
