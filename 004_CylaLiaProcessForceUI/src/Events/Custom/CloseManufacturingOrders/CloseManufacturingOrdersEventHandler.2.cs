@@ -189,6 +189,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CloseManufacturingOrders
                                 }
                                 // Skips the finish branch. The outer catch does not run for close
                                 // errors because they are already handled above.
+                                progressBarManager.NextPosition();
                                 continue;
                             }
                             // Finish mor
@@ -653,16 +654,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CloseManufacturingOrders
             for (int numerator = 0; numerator < rowsCount; numerator++)
             {
                 int rowIdx = grid.GetDataTableRowIndex(numerator);
-                // Editability is checked by data row + 1. This matches how rows are locked in
-                // OnItemPressedBefore only when the grid is unsorted.
-                var editable = IsCellEditable(grid, rowIdx + 1, columnUidcolumnNumberDictionary[columnUid]);
+                // Editability is checked by visual row + 1. This matches how rows are locked in
+                // OnItemPressedBefore.
+                var editable = IsCellEditable(grid, numerator + 1, columnUidcolumnNumberDictionary[columnUid]);
                 if (editable)
                 {
                     if (columnUid.Equals("Close"))
                     {
                         // Selections are keyed by the visual index (numerator), matching the keys
                         // used by the click handling.
-                        if (value.Equals("n", StringComparison.OrdinalIgnoreCase)) itemsToProcess.Remove(numerator);
+                        if (value.Equals("n", StringComparison.OrdinalIgnoreCase)) { if (itemsToProcess.ContainsKey(numerator) && itemsToProcess[numerator].Item1 == 1) itemsToProcess.Remove(numerator); }
                         else if (value.Equals("y", StringComparison.OrdinalIgnoreCase))
                         {
                             // A row that is already selected keeps its current tuple, even if it
@@ -736,10 +737,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CloseManufacturingOrders
                     return;
                 }
                 var gridColumn = grid.Columns.Item(itemEvent.ColUID);
+                // Selections are held by data row during the sort and then keyed by their new
+                // visual rows.
+                var selectedByDataRow = itemsToProcess.ToDictionary(x => grid.GetDataTableRowIndex(x.Key), x => x.Value);
                 // One direction flag is shared across all columns. Switching to a new column
                 // continues the alternation rather than starting ascending.
                 gridSortType = (gridSortType == BoGridSortType.gst_Ascending) ? BoGridSortType.gst_Descending : BoGridSortType.gst_Ascending;
                 gridColumn.TitleObject.Sort(gridSortType);
+                itemsToProcess.Clear();
+                for (int v = 0; v < grid.Rows.Count; v++)
+                {
+                    int dataRow = grid.GetDataTableRowIndex(v);
+                    if (selectedByDataRow.ContainsKey(dataRow)) itemsToProcess.Add(v, selectedByDataRow[dataRow]);
+                }
             }
         }
 
