@@ -76,7 +76,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CloseManufacturingOrders
                     {
                         foreach (var i in keyList)
                         {
-                            formattedKeys.Add(datatable.GetValue("DocEntry", i).ToString());
+                            formattedKeys.Add(datatable.GetValue("DocEntry", gridSource.GetDataTableRowIndex(i)).ToString());
                         }
 
                         QueryManager qm = new QueryManager();
@@ -186,6 +186,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CloseManufacturingOrders
                                     resultsList.Add(Tuple.Create(manufacturingOrderDocument.DocNum, false, ex.Message));
                                 }
 
+                                pbar.NextPosition();
                                 continue;
                             }
 
@@ -638,15 +639,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CloseManufacturingOrders
                 // Only editable cells change, so rows already processed and locked are left alone.
                 // The dictionary is keyed by grid row i, while the cell is written at the data
                 // table row.
-                if (IsCellEditable(oGrid, dataTableRowNumber + 1,columnUidcolumnNumberDictionary[columnUid]))
+                if (IsCellEditable(oGrid, i + 1,columnUidcolumnNumberDictionary[columnUid]))
                 {
                     if(columnUid.Equals("Close"))
                     {
                         if(value.Equals("n",StringComparison.OrdinalIgnoreCase)) 
                         {
-                            // "N" removes the row whatever its flags are, so clearing one column
-                            // also drops a row that was marked in the other.
-                            itemsToProcess.Remove(i);
+                            // "N" removes only a row marked to close, so a row marked to finish
+                            // stays in the work list with its Finish box.
+                            if (itemsToProcess.ContainsKey(i) && itemsToProcess[i].Item1 == 1) itemsToProcess.Remove(i);
                         }
                         else if(value.Equals("y",StringComparison.OrdinalIgnoreCase)) 
                         {
@@ -713,8 +714,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CloseManufacturingOrders
                     // Double-clicking any column other than a checkbox column re-sorts the grid.
                     // One shared sort direction is flipped on each double-click, whichever column
                     // it is on.
+                    // Selections are held by data row during the sort and then keyed by their new
+                    // grid rows.
+                    var selectedByDataRow = itemsToProcess.ToDictionary(x => grid.GetDataTableRowIndex(x.Key), x => x.Value);
                     gridSortType = gridSortType==BoGridSortType.gst_Ascending?BoGridSortType.gst_Descending:BoGridSortType.gst_Ascending;
                     gridColumn.TitleObject.Sort(gridSortType);
+                    itemsToProcess.Clear();
+                    for (int v = 0; v < grid.Rows.Count; v++)
+                    {
+                        int dataRow = grid.GetDataTableRowIndex(v);
+                        if (selectedByDataRow.ContainsKey(dataRow)) itemsToProcess.Add(v, selectedByDataRow[dataRow]);
+                    }
 
                 }
             }
