@@ -173,7 +173,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CloseManufacturingOrdersSelectio
                 var fromDistRule = form.DataSources.UserDataSources.Item(validationPair.Item1).ValueEx;
                 var toDistRule = form.DataSources.UserDataSources.Item(validationPair.Item2).ValueEx;
                 // This pair is compared as text with the current culture, not numerically.
-                if (string.Compare(fromDistRule, toDistRule) > 0)
+                if (!string.IsNullOrEmpty(toDistRule) && string.Compare(fromDistRule, toDistRule) > 0)
                 {
                     validationErrorMessage = validationPair.Item3;
                     return false;
@@ -184,7 +184,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CloseManufacturingOrdersSelectio
             {
                 var fromProject = form.DataSources.UserDataSources.Item(validationPair.Item1).ValueEx;
                 var toProject = form.DataSources.UserDataSources.Item(validationPair.Item2).ValueEx;
-                if (string.Compare(fromProject, toProject) > 0)
+                if (!string.IsNullOrEmpty(toProject) && string.Compare(fromProject, toProject) > 0)
                 {
                     validationErrorMessage = validationPair.Item3;
                     return false;
@@ -212,7 +212,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CloseManufacturingOrdersSelectio
             {
                 var fromCustomer = form.DataSources.UserDataSources.Item(validationPair.Item1).ValueEx;
                 var toCustomer = form.DataSources.UserDataSources.Item(validationPair.Item2).ValueEx;
-                if (string.Compare(fromCustomer, toCustomer) > 0)
+                if (!string.IsNullOrEmpty(toCustomer) && string.Compare(fromCustomer, toCustomer) > 0)
                 {
                     validationErrorMessage = validationPair.Item3;
                     return false;
@@ -223,7 +223,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CloseManufacturingOrdersSelectio
             {
                 var fromItemCode = form.DataSources.UserDataSources.Item(validationPair.Item1).ValueEx;
                 var toItemCode = form.DataSources.UserDataSources.Item(validationPair.Item2).ValueEx;
-                if (string.Compare(fromItemCode, toItemCode) > 0)
+                if (!string.IsNullOrEmpty(toItemCode) && string.Compare(fromItemCode, toItemCode) > 0)
                 {
                     validationErrorMessage = validationPair.Item3;
                     return false;
