@@ -73,5 +73,34 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
             Assert.Equal("9 10 RL W1\rW2", string.Join(" ", new[] { "FromDocNum", "ToDocNum", "Statuses", "Warehouses" }
                 .Select(p => criteria.GetType().GetProperty(p).GetValue(criteria))));
         }
+
+        [Fact]
+        public void AnItemRangeWithAnEmptyToEndIsHandedOnAsOpen()
+        {
+            FreshDatabase.Make("sbo_test_sched_morcsc_open", "Resources");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            FormDataHolder.Clear("morSelector");
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_MORCSC").LoadForm();
+            form.DataSources.UserDataSources.Item("itemCode_f").ValueEx = "A";
+            form.DataSources.UserDataSources.Item("released").ValueEx = "Y";
+            try
+            {
+                form.Items.Item("ok").Click();
+            }
+            catch
+            {
+                // The screen it hands the criteria to (form type "ok") finds no order tables on this database.
+            }
+            object criteria = FormDataHolder.GetResource("morSelector", "morSelector");
+            Assert.NotNull(criteria);
+            Assert.Equal("A", criteria.GetType().GetProperty("ItemCodePart1From").GetValue(criteria));
+        }
     }
 }

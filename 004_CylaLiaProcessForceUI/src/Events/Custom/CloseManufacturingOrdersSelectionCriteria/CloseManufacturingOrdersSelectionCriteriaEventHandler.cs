@@ -168,8 +168,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CloseManufacturingOrdersSelectio
                 string toValue   = form.DataSources.UserDataSources.Item(validationPair.Item2).ValueEx;
 
                 // This is a culture-aware text comparison. An empty From sorts below any To and
-                // passes.
-                if (string.Compare(fromValue, toValue) > 0)
+                // passes, and an empty To leaves the range open.
+                if (!string.IsNullOrEmpty(toValue) && string.Compare(fromValue, toValue) > 0)
                 {
                     validationErrorMessage = validationPair.Item3;
                     return false;
@@ -180,7 +180,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CloseManufacturingOrdersSelectio
                 string fromValue = form.DataSources.UserDataSources.Item(validationPair.Item1).ValueEx;
                 string toValue   = form.DataSources.UserDataSources.Item(validationPair.Item2).ValueEx;
 
-                if (string.Compare(fromValue, toValue) > 0)
+                if (!string.IsNullOrEmpty(toValue) && string.Compare(fromValue, toValue) > 0)
                 {
                     validationErrorMessage = validationPair.Item3;
                     return false;
@@ -213,19 +213,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CloseManufacturingOrdersSelectio
                 string toValue   = form.DataSources.UserDataSources.Item(validationPair.Item2).ValueEx;
 
                 var comparison = string.Compare(fromValue, toValue);
-                if (comparison > 0)
+                if (!string.IsNullOrEmpty(toValue) && comparison > 0)
                 {
                     validationErrorMessage = validationPair.Item3;
                     return false;
                 }
             }
-            if (validationPair.Item1.Equals("itemCode_f"))
+            if (validationPair.Item1.Equals("itemCode_f") || validationPair.Item1.Equals("resource_f"))
             {
                 string fromValue = form.DataSources.UserDataSources.Item(validationPair.Item1).ValueEx;
                 string toValue   = form.DataSources.UserDataSources.Item(validationPair.Item2).ValueEx;
 
                 var comparison = string.Compare(fromValue, toValue);
-                if (comparison > 0)
+                if (!string.IsNullOrEmpty(toValue) && comparison > 0)
                 {
                     validationErrorMessage = validationPair.Item3;
                     return false;
