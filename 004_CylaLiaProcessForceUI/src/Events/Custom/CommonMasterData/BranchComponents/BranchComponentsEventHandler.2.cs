@@ -409,16 +409,38 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CommonMasterData.BranchComponent
                         bom.TreeType = SAPbobsCOM.BoItemTreeTypes.iProductionTree;
                         bom.TreeCode = item.FinalComponent;
                         bom.Quantity = 1;
-                        bom.Warehouse = QueryManager.ExecuteSimpleQuery<string>("", "OITM", "DfltWH").ToString();
+                        bom.Warehouse = GetItemDefaultWarehouseCode(item.FinalComponent);
                         if (!string.IsNullOrEmpty(item.Component))
                         {
                             bom.Items.ItemCode = item.Component;
                             bom.Items.Quantity = 1;
                         }
                         bom.Items.Add();
-                        bom.Add();
+                        if (bom.Add() != 0)
+                        {
+                            SetBubbleEvent(false);
+                            Core.Connection.ConnectionHolder.Application.StatusBar.SetText(Core.Connection.ConnectionHolder.GetCompany("").GetLastErrorDescription(), SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                        }
+                        Core.DI.Tools.Memory.ReleaseComObject(bom);
                     }
+                    Core.DI.Tools.Memory.ReleaseComObject(treeTypes);
                 }
+            }
+        }
+
+        private static string GetItemDefaultWarehouseCode(string itemCode)
+        {
+            var query = new QueryManager();
+            query.SimpleTableName = "OITM";
+            query.SetSimpleResultFields(new string[] { "DfltWH" });
+            query.SetSimpleWhereFields(new string[] { "ItemCode" });
+            using (var rs = query.ExecuteSimpleParameters("", new object[] { itemCode }))
+            {
+                if (rs.RecordCount == 0)
+                {
+                    return "";
+                }
+                return rs.Fields.Item("DfltWH").Value.ToString();
             }
         }
 
