@@ -116,10 +116,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CommonMasterData.BranchComponent
                             conditionInvtnItem.Operation = BoConditionOperation.co_EQUAL;
                             conditionInvtnItem.CondVal = "N";
                             conditionInvtnItem.BracketCloseNum = 1;
-                            // The flag conditions are chained with OR, and the last one closes the
+                            // The flag conditions are chained with AND, and the last one closes the
                             // chain with cr_NONE. ValidateDefaultComponent checks the chosen item
                             // again afterwards and rejects it if any of these flags is "Y".
-                            conditionInvtnItem.Relationship = filter == "AssetItem" ? BoConditionRelationship.cr_NONE : BoConditionRelationship.cr_OR;
+                            conditionInvtnItem.Relationship = filter == "AssetItem" ? BoConditionRelationship.cr_NONE : BoConditionRelationship.cr_AND;
                         }
                     }
                     else if (cflEvent.ChooseFromListUID == "CFL_FinalComponent")
@@ -144,7 +144,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CommonMasterData.BranchComponent
                             // Here InvntItem must be "Y" and the other flags "N". Phantom is last
                             // in the list, so it alone ends the chain; if the list is reordered,
                             // the cr_NONE test must move with it.
-                            conditionInvtnItem.Relationship = filter == "Phantom" ? BoConditionRelationship.cr_NONE : BoConditionRelationship.cr_OR;
+                            conditionInvtnItem.Relationship = filter == "Phantom" ? BoConditionRelationship.cr_NONE : BoConditionRelationship.cr_AND;
                         }
                     }
 
@@ -405,25 +405,49 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CommonMasterData.BranchComponent
                 if (!string.IsNullOrEmpty(item.FinalComponent))
                 {
                     var productTrees = (SAPbobsCOM.IProductTrees)ConnectionHolder.GetCompany("").GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductTrees);
-                    if (!productTrees.GetByKey(item.FinalComponent))
+                    try
                     {
-                        var productTree = (SAPbobsCOM.IProductTrees)ConnectionHolder.GetCompany("").GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductTrees);
-                        // The new tree is a production tree with quantity 1 and takes the final
-                        // component's code as its key. When a component is set, it becomes a
-                        // single line with quantity 1.
-                        productTree.TreeType = SAPbobsCOM.BoItemTreeTypes.iProductionTree;
-                        productTree.TreeCode = item.FinalComponent;
-                        productTree.Quantity = 1;
-                        // The warehouse comes from a simple query on OITM DfltWH with no item
-                        // filter, so its value depends on that helper.
-                        productTree.Warehouse = QueryManager.ExecuteSimpleQuery<string>("", "OITM", "DfltWH").ToString();
-                        if (!string.IsNullOrEmpty(item.Component))
+                        if (!productTrees.GetByKey(item.FinalComponent))
                         {
-                            productTree.Items.ItemCode = item.Component;
-                            productTree.Items.Quantity = 1;
+                            var productTree = (SAPbobsCOM.IProductTrees)ConnectionHolder.GetCompany("").GetBusinessObject(SAPbobsCOM.BoObjectTypes.oProductTrees);
+                            try
+                            {
+                                // The new tree is a production tree with quantity 1 and takes the final
+                                // component's code as its key. When a component is set, it becomes a
+                                // single line with quantity 1.
+                                productTree.TreeType = SAPbobsCOM.BoItemTreeTypes.iProductionTree;
+                                productTree.TreeCode = item.FinalComponent;
+                                productTree.Quantity = 1;
+                                // The warehouse is the default warehouse of the final component item.
+                                var warehouseQuery = new QueryManager();
+                                warehouseQuery.SimpleTableName = "OITM";
+                                warehouseQuery.SetSimpleResultFields("DfltWH");
+                                warehouseQuery.SetSimpleWhereFields("ItemCode");
+                                using (var warehouseRecordset = warehouseQuery.ExecuteSimpleParameters("", item.FinalComponent))
+                                {
+                                    if (warehouseRecordset.RecordCount > 0)
+                                        productTree.Warehouse = warehouseRecordset.Fields.Item("DfltWH").Value.ToString();
+                                }
+                                if (!string.IsNullOrEmpty(item.Component))
+                                {
+                                    productTree.Items.ItemCode = item.Component;
+                                    productTree.Items.Quantity = 1;
+                                }
+                                productTree.Items.Add();
+                                if (productTree.Add() != 0)
+                                {
+                                    ConnectionHolder.Application.StatusBar.SetText(ConnectionHolder.GetCompany("").GetLastErrorDescription(), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                                }
+                            }
+                            finally
+                            {
+                                Memory.ReleaseComObject(productTree);
+                            }
                         }
-                        productTree.Items.Add();
-                        productTree.Add();
+                    }
+                    finally
+                    {
+                        Memory.ReleaseComObject(productTrees);
                     }
                 }
             }
