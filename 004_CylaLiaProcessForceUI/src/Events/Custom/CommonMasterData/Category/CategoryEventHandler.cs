@@ -169,6 +169,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CommonMasterData.Category
                     SAPbouiCOM.ChooseFromListCollection cfls = form.ChooseFromLists;
                     SAPbouiCOM.ChooseFromList itemCFL = cfls.Item("CFL_ClassCodes");
                     SAPbouiCOM.Conditions conditions = null;
+                    SAPbouiCOM.Condition cond = null;
                     try
                     {
                         // The Conditions object is created from its COM class id rather than with
@@ -177,7 +178,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CommonMasterData.Category
                         conditions = (SAPbouiCOM.Conditions)System.Activator.CreateInstance(System.Runtime.InteropServices.Marshal.GetTypeFromCLSID(new System.Guid("2BF953B9-745C-4CFE-8337-094653DE508B")));
 
                         //Set Conditions
-                        SAPbouiCOM.Condition cond = conditions.Add();
+                        cond = conditions.Add();
                         // Opens two brackets so this condition and the entity condition form one
                         // group; the second condition closes the outer bracket with
                         // BracketCloseNum = 2.
@@ -187,6 +188,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CommonMasterData.Category
                         cond.CondVal = "Y";
                         cond.BracketCloseNum = 1;
                         cond.Relationship = BoConditionRelationship.cr_AND;
+                        Memory.ReleaseComObject(cond);
 
                         cond = conditions.Add();
                         cond.BracketOpenNum = 1;
@@ -204,6 +206,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CommonMasterData.Category
                     }
                     finally
                     {
+                        Memory.ReleaseComObject(cond);
+                        Memory.ReleaseComObject(conditions);
                         Memory.ReleaseComObject(itemCFL);
                         Memory.ReleaseComObject(cfls);
                     }
