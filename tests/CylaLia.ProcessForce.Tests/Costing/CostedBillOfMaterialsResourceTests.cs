@@ -102,5 +102,66 @@ namespace CylaLia.ProcessForce.Tests.Costing
                 company.Disconnect();
             }
         }
+
+        [Fact]
+        public void ARunTimeOfADayOrMoreIsCostedInFull()
+        {
+            Company company = FreshDatabase.Make("sbo_test_view_days", "Costing.ItemCosting", "Costing.CostCategory", "Costing.ResourceCosting",
+                "BillOfMaterials", "ItemDetails", "Operations", "Resources", "Routings");
+            try
+            {
+                new CreateCostedBomResourcesCostingView().Run();
+                var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+                foreach (string sql in new[]
+                {
+                    "INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\", \"InvntryUom\") VALUES ('CV-FG', 'Bread', 'pcs')",
+                    "INSERT INTO \"@DORBEFEN_OBOM\" (\"Code\", \"Name\", \"U_ItemCode\", \"U_Revision\", \"U_Quantity\", \"U_BatchSize\", \"U_WhsCode\") VALUES ('B1', 'B1', 'CV-FG', 'R1', 2, 4, 'W1')",
+                    "INSERT INTO \"@DORBEFEN_OITC\" (\"Code\", \"Name\", \"U_ItemCode\", \"U_RevCode\", \"U_CostCategoryCode\") VALUES ('1', '1', 'CV-FG', 'R1', '000')",
+                    "INSERT INTO \"@DORBEFEN_ITC1\" (\"Code\", \"LineId\", \"U_Use\", \"U_WhsCode\", \"U_Total\") VALUES ('1', 1, 'Y', 'W1', 0)",
+                    "INSERT INTO \"@DORBEFEN_ITC5\" (\"Code\", \"LineId\", \"U_Use\", \"U_WhsCode\", \"U_TCTotal\") VALUES ('1', 1, 'Y', 'W1', '0')",
+                    "INSERT INTO \"@DORBEFEN_BOM11\" (\"Code\", \"LineId\", \"U_RtgCode\", \"U_IsRollUpDefault\") VALUES ('B1', 1, 'RTG1', 'Y')",
+                    "INSERT INTO \"@DORBEFEN_BOM12\" (\"Code\", \"LineId\", \"U_RtgCode\", \"U_OprCode\", \"U_RtgOprCode\") VALUES ('B1', 1, 'RTG1', 'OP1', 1)",
+                    "INSERT INTO \"@DORBEFEN_BOM16\" (\"Code\", \"LineId\", \"U_RtgCode\", \"U_OprCode\", \"U_RtgOprCode\", \"U_RscCode\", \"U_IsDefault\", \"U_SetupRate\", \"U_SetupTime\", \"U_RunRate\", \"U_RunTime\", \"U_HasCycles\", \"U_CycleCap\", \"U_NrOfResources\") " +
+                        "VALUES ('B1', 1, 'RTG1', 'OP1', 1, 'M1', 'Y', 'FM', 30, 'FH', 25, 'N', 1, 1)",
+                    "INSERT INTO \"@DORBEFEN_ORSC\" (\"Code\", \"Name\", \"U_RscCode\", \"U_RscName\") VALUES ('M1', 'M1', 'M1', 'Oven')",
+                    "INSERT INTO \"@DORBEFEN_ORCT\" (\"Code\", \"Name\", \"U_RscCode\", \"U_CostCategoryCode\") VALUES ('C1', 'C1', 'M1', '000')",
+                    "INSERT INTO \"@DORBEFEN_RCT1\" (\"Code\", \"LineId\", \"U_CostType\", \"U_HourRate\", \"U_FixOH\", \"U_VarOH\", \"U_Total\") VALUES " +
+                        "('C1', 1, 'QT', 0, 0, 0, 0), ('C1', 2, 'ST', 20, 0, 0, 20), ('C1', 3, 'RT', 30, 6, 3, 39), ('C1', 4, 'TT', 0, 0, 0, 0)",
+                })
+                    rs.DoQuery(sql);
+
+                var api = new Gui.SboGuiApi();
+                api.Connect("0");
+                ConnectionHolder.Application = api.GetApplication();
+                Assembly.Load("CylaLia.ProcessForce.UI");
+                EventRegisterHelper.Register();
+                ItemEventRegister.RegisterAllEvents();
+
+                var bom = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BillOfMaterial) as IBillOfMaterial;
+                ((IUDOBean)bom).GetByKey("B1");
+                CostedBillOfMaterialsForm.billOfMaterialsUdo = bom;
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_CostedBOMForm").LoadForm();
+                Gui.DataTable rows = ((Gui.Grid)form.Items.Item("data").Specific).DataTable;
+                var raise = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.UserActions")
+                    .GetMethod("Raise", BindingFlags.Static | BindingFlags.NonPublic);
+                foreach (string code in new[] { "+ RTG1", "+   OP1", "+     M1" })
+                    for (int i = 0; i < rows.Rows.Count; i++)
+                        if (((string)rows.GetValue("itemCode", i)).Trim() == code)
+                        {
+                            raise.Invoke(null, new object[] { form, Gui.BoEventTypes.et_ITEM_PRESSED, false, "data", "itemCode", i, false, true, null });
+                            break;
+                        }
+                string Totals(double v) => v.ToString("F" + company.GetCompanyService().GetAdminInfo().TotalsAccuracy, CultureInfo.InvariantCulture);
+                // Run: 25 hours at 30 an hour, fixed and variable overheads 6 and 3 an hour, for a
+                // batch of 4.
+                Assert.Equal("ResourceTime", rows.GetValue("type", 8));
+                Assert.Equal(Totals(187.5), rows.GetValue("amount", 8));
+                Assert.Equal(Totals(243.75), rows.GetValue("total", 8));
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
     }
 }

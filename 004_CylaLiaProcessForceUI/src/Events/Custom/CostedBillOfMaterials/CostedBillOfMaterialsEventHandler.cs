@@ -360,7 +360,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CostedBillOfMaterials
                                 }
 
                                 var element = GetCodeElement(routingNode);
-                                element.Value = element.Value.Replace(_collapsed, _expanded);
+                                element.Value = Regex.Replace(element.Value, "^" + Regex.Escape(_collapsed.ToString()), _expanded.ToString());
                                 int count = GetRowCount(xml) - rowCount;
                                 if (count > 0)
                                 {
@@ -436,7 +436,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CostedBillOfMaterials
                                     .Where(x => x.Value == "itemCode")
                                     .First().Parent.Element("Value");
 
-                                element.Value = element.Value.Replace(_collapsed, _expanded);
+                                element.Value = Regex.Replace(element.Value, "^" + Regex.Escape(_collapsed.ToString()), _expanded.ToString());
                                 int count = GetRowCount(xml) - rowCount;
                                 if (count > 0)
                                 {
@@ -452,15 +452,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CostedBillOfMaterials
                                     code = code.Remove(0, 1).TrimStart(' ');
 
                                     var parent = GetElementByGuid(rows, guid);
-                                    // The children of an operation are the rows that follow it up
-                                    // to the next Operation row. ResourceTime rows are left out
+                                    // The children of an operation are the Resource and
+                                    // ResourceTime rows that directly follow it. ResourceTime rows are left out
                                     // here because RemoveResourcesTimes removes them per resource.
                                     var children = parent.NodesAfterSelf()
                                         .Select(x => x as XElement)
-                                        .TakeWhile(x => !x.Descendants("ColumnUid")
+                                        .TakeWhile(x => new[] { NodeType.Resource.ToString(), NodeType.ResourceTime.ToString() }
+                                            .Contains(x.Descendants("ColumnUid")
                                             .Where(y => y.Value == "type")
-                                            .Select(y => y.Parent).Elements("Value").First().Value
-                                            .Equals(NodeType.Operation.ToString()))
+                                            .Select(y => y.Parent).Elements("Value").First().Value))
                                         .Where(x => !x.Descendants("ColumnUid")
                                             .Where(y => y.Value == "type")
                                             .Select(y => y.Parent).Elements("Value").First().Value
@@ -514,7 +514,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CostedBillOfMaterials
                                     .Where(x => x.Value == "itemCode")
                                     .First().Parent.Element("Value");
 
-                                codeElement.Value = codeElement.Value.Replace(_collapsed, _expanded);
+                                codeElement.Value = Regex.Replace(codeElement.Value, "^" + Regex.Escape(_collapsed.ToString()), _expanded.ToString());
                                 int count = GetRowCount(xml) - rowCount;
                                 if (count > 0)
                                 {
@@ -734,8 +734,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CostedBillOfMaterials
                     // The old time rows are found by the resource code in parentCode among the
                     // rows after the resource. They are removed before the recalculated ones are
                     // inserted.
-                    resource.NodesAfterSelf().Where(x => GetParentCode(x as XElement) == resourceCode).Remove();
-                    AddResourceCosting(resourceCode, resource, newData, bom.U_Quantity, bom.U_BatchSize);
+                    var oldTimes = resource.NodesAfterSelf().Select(x => x as XElement).Where(x => GetParentCode(x) == resourceCode);
+                    var oldTimeIds = GetUniqueIds(oldTimes);
+                    oldTimes.Remove();
+                    RemoveFromDataSource(dt, oldTimeIds);
+                    var calcQuantity = bom.GetCalculationQuantity(routingOperationCodes.Item2, int.Parse(CostedBillOfMaterialsDataManager.GetAuxData(resource)));
+                    AddResourceCosting(resourceCode, resource, newData, calcQuantity, bom.U_BatchSize);
                 }
             }
 
@@ -991,17 +995,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CostedBillOfMaterials
                     time = TimeSpan.FromSeconds(time2 * 3600);
                 }
 
-                // The cost is built from the Hours, Minutes and Seconds parts of the span, with
-                // the hourly rate scaled for each part. For a rate of 30 and 1 h 30 min, that
-                // gives 30*1 + (30/60)*30 = 45.
-                costRate = (costRate2 * time.Hours) + (costRate2 / 60) * time.Minutes + (costRate2 / 3600) * time.Seconds;
+                // The cost is built from the whole hours (days included), Minutes and Seconds parts
+                // of the span, with the hourly rate scaled for each part. For a rate of 30 and
+                // 1 h 30 min, that gives 30*1 + (30/60)*30 = 45.
+                costRate = (costRate2 * (time.Days * 24 + time.Hours)) + (costRate2 / 60) * time.Minutes + (costRate2 / 3600) * time.Seconds;
                 if (fixOH2 > 0)
                 {
-                    fixOH = (fixOH2 * time.Hours) + (fixOH2 / 60) * time.Minutes + (fixOH2 / 3600) * time.Seconds;
+                    fixOH = (fixOH2 * (time.Days * 24 + time.Hours)) + (fixOH2 / 60) * time.Minutes + (fixOH2 / 3600) * time.Seconds;
                 }
                 if (varOH2 > 0)
                 {
-                    varOH = (varOH2 * time.Hours) + (varOH2 / 60) * time.Minutes + (varOH2 / 3600) * time.Seconds;
+                    varOH = (varOH2 * (time.Days * 24 + time.Hours)) + (varOH2 / 60) * time.Minutes + (varOH2 / 3600) * time.Seconds;
                 }
 
                 // Fixed-duration units (seconds, minutes, hours) describe one batch, so the cost
@@ -1126,14 +1130,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CostedBillOfMaterials
 
             }
 
-            costRate = (runHourRate * time.Hours) + (runHourRate / 60) * time.Minutes + (runHourRate / 3600) * time.Seconds;
+            costRate = (runHourRate * (time.Days * 24 + time.Hours)) + (runHourRate / 60) * time.Minutes + (runHourRate / 3600) * time.Seconds;
             if (runFixOH > 0)
             {
-                fixOH = (runFixOH * time.Hours) + (runFixOH / 60) * time.Minutes + (runFixOH / 3600) * time.Seconds;
+                fixOH = (runFixOH * (time.Days * 24 + time.Hours)) + (runFixOH / 60) * time.Minutes + (runFixOH / 3600) * time.Seconds;
             }
             if (runVarOH > 0)
             {
-                varOH = (runVarOH * time.Hours) + (runVarOH / 60) * time.Minutes + (runVarOH / 3600) * time.Seconds;
+                varOH = (runVarOH * (time.Days * 24 + time.Hours)) + (runVarOH / 60) * time.Minutes + (runVarOH / 3600) * time.Seconds;
             }
 
             // Only the fixed run units are spread over the batch. Per-piece and cycle-based times
