@@ -342,8 +342,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostRollOver
                                     {
                                         transactionChecker.EraseStatus();
                                     }
-                                    progressBar.Stop();
-                                    Memory.ReleaseComObject(progressBar);
+                                    if (progressBar != null)
+                                    {
+                                        progressBar.Stop();
+                                        Memory.ReleaseComObject(progressBar);
+                                    }
 
                                     Memory.ReleaseComObject(itmGrpCduds);
                                     Memory.ReleaseComObject(toItmuds);
