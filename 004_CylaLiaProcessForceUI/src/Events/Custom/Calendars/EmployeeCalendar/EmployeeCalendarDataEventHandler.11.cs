@@ -81,7 +81,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.EmployeeCalendar
             {
                 tempForm = businessObjectInfo.CurrentForm;
                 // Unlike add and delete, this method has no finally block. The freeze set here is
-                // released in OnFormDataUpdateAfter, or earlier on the failed-check path.
+                // released in OnFormDataUpdateAfter, or earlier on the failed-check and exception paths.
                 tempForm.Freeze(true);
 
                 tempUdo = Factory.UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.oEmployeeCalednar) as IEmployeeCalendar;

@@ -102,7 +102,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.EmployeeCalendar
                 // the same update.
                 tempForm = businessObjectInfo.CurrentForm;
                 // On success the form stays frozen until OnFormDataUpdateAfter unfreezes it after
-                // refreshing. It is unfrozen here only on a failed validation.
+                // refreshing. It is unfrozen here only on a failed validation or an exception.
                 tempForm.Freeze(true);
 
                 tempUdo = (IEmployeeCalendar)UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.dorbefen_EmpCalendar);

@@ -110,7 +110,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.EmployeeCalendar
                 {
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                     ExceptionHandler.RegisterError(ex.Message, true, ex);
-                    // The form stays frozen here until the after-update handler runs.
+                    tempForm?.Freeze(false);
                     SetBubbleEvent(false);
                 }
             }

@@ -127,7 +127,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.EmployeeCalendar
                 }
                 // Freeze is released on both the success and the failure branch, because the
                 // freeze taken in OnFormDataUpdateBefore is otherwise released only when that
-                // check fails.
+                // check fails or throws.
                 try
                 {
                     (tempUdo as UIUDOBean).LoadToForm(tempForm);

@@ -50,6 +50,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
                 }
                 catch (Exception ex)
                 {
+                    if (tempForm != null)
+                        tempForm.Freeze(false);
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                     
                     // Exceptions are logged and the update is cancelled, not rethrown, so a
