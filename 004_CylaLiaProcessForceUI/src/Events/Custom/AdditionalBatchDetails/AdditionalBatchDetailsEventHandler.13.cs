@@ -459,6 +459,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                 // GetDataTableRowIndex before reading the data table.
                 Grid grid = (itemEvent.CurrentForm.Items.Item(itemEvent.ItemUID).Specific);
                 DataTable dataTable = grid.DataTable;
+                try
+                {
                 switch (itemEvent.ColUID)
                 {
                     case "DocNum":
@@ -485,6 +487,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                         SetBubbleEvent(false);
                         break;
                             
+                }
+                }
+                finally
+                {
+                    Memory.ReleaseComObject(dataTable, grid);
                 }
             }
             if (itemEvent.ItemUID == "CmplsMtx")
@@ -867,6 +874,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                         _form.Freeze(true);
                         var _doc = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.AdditionalBatchDetails) as IAdditionalBatchDetails);
                         (_doc as UIUDOBean).LoadFromForm(_form);
+                        if (itemEvent.Row < 1 || itemEvent.Row - 1 >= _doc.Attachments.Count)
+                        {
+                            return;
+                        }
                         _doc.Attachments.SetCurrentLine(itemEvent.Row - 1);
                         // A row that already has a path shows its data without opening a file
                         // dialog. Otherwise the flag tells the After handler that a file dialog
@@ -897,6 +908,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                         _form.Freeze(true);
                         var _doc = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.AdditionalBatchDetails) as IAdditionalBatchDetails);
                         (_doc as UIUDOBean).LoadFromForm(_form);
+                        if (itemEvent.Row < 1 || itemEvent.Row - 1 >= _doc.Attachments.Count)
+                        {
+                            return;
+                        }
                         // The flag is reset before anything else, so a later double-click that
                         // opens no dialog is not taken as a file choice.
                         if (AddtitionalBatchDetailsForm.IsFileDialogDisplayed)
@@ -910,7 +925,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                                 string oldPath = _doc.Attachments.U_FullPath;
                                 _doc.Attachments.U_FullPath = "";
                                 _doc.Attachments.U_FullPath = oldPath;
-                                _form.Mode = BoFormMode.fm_UPDATE_MODE;
+                                if (_form.Mode == BoFormMode.fm_OK_MODE)
+                                    _form.Mode = BoFormMode.fm_UPDATE_MODE;
                             }
                         }
                         else
