@@ -216,10 +216,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BatchTemplate
                     var form = itemEvent.CurrentForm;
                     var tmp = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BatchTemplate) as CylaLia.ProcessForce.API.Documents.BatchTemplate.BatchTemplate;
                     tmp.LoadFromForm(form);
-                    // The main formula is checked first; the success message appears only when the
-                    // supplementary formula check returns true.
-                    tmp.ValidateFormula();
-                    if (tmp.ValidateSuppFormula())
+                    // The main formula is checked first; the success message appears only when both
+                    // formula checks return true.
+                    bool mainValid = tmp.ValidateFormula();
+                    if (tmp.ValidateSuppFormula() && mainValid)
                     {
                         CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText(CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_BatchTemplateValidationSucces"), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Warning);
                     }
