@@ -324,9 +324,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                             }
                             catch (CylaLia.ProcessForce.API.Documents._Production_Planing_._Manufacturing_Order_.ManufacturingOrder.Exception.RoutingNotActiveException e)
                             {
-                                ((CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.ManufacturingOrder) as IManufacturingOrder) as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(this.form);
+                                ((CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.ManufacturingOrder) as IManufacturingOrder) as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(CopyToMOR);
                                 // When routing is not active, a fresh manufacturing order is
-                                // loaded onto this handler's form and the error is shown.
+                                // loaded onto the new order form and the error is shown.
                                 ConnectionHolder.Application.StatusBar.SetText(e.Message, BoMessageTime.bmt_Medium, BoStatusBarMessageType.smt_Error);
                             }
                             finally
