@@ -85,7 +85,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 
                     // The operation code is read from the grid row that raised the event, so the
                     // list only offers test procedures tied to that operation.
-                    string operationCode = dt1.GetValue("U_OprCode", cflEv.Row);
+                    string operationCode = dt1.GetValue("U_OprCode", ((Grid)form.Items.Item(itemEvent.ItemUID).Specific).GetDataTableRowIndex(cflEv.Row));
                     // Header values come padded from the DB data source, so trimming keeps the
                     // equality condition from failing on trailing spaces.
                     var itemCode = headerDT.GetValue("U_ItemCode", 0).Trim();
@@ -194,10 +194,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                     var form = itemEvent.CurrentForm;
                     var dt = form.DataSources.DataTables.Item("ResPropDT");
 
-                    // Unlike the I/O property branch, the event row is used directly as the data
-                    // table row here, so this grid must not be sorted or filtered differently from
-                    // its table.
-                    string code = dt.GetValue("U_PrpCode", cflEvent.Row);
+                    // As in the I/O property branch, the grid row is translated to its data table
+                    // row, which can differ after sorting.
+                    string code = dt.GetValue("U_PrpCode", ((Grid)form.Items.Item(cflEvent.ItemUID).Specific).GetDataTableRowIndex(cflEvent.Row));
 
                     List<string> MachinePropertiesWords = new List<string>();
                     using (var propertiesCodes = TechnologyQueries.GetResourcePropertyWordsCodes(string.Empty, code))
