@@ -121,6 +121,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BusinessPartnerRelations
                 case "CFL_CardCode":
                     {
                         IBusinessPartnerRelationsModel model = (FormDataHolder.GetResource(BusinessPartnerRelationsForm.GetParentFormId(itemEvent.CurrentForm), "manager") as IBusinessPartnerRelationsModel);
+                        if (model == null)
+                        {
+                            return;
+                        }
                         List<string> businessPartnersRelations = new List<string>();
                         // Collects every selected card code, so picking several partners at once
                         // passes them all to the model for the clicked row.
