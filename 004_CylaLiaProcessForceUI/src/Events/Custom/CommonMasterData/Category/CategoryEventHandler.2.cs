@@ -207,6 +207,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CommonMasterData.Category
                         condition2.BracketCloseNum = 2;
                         condition2.Relationship = BoConditionRelationship.cr_NONE;
                         chooseFromList.SetConditions(conditions);
+                        Memory.ReleaseComObject(condition1, condition2, conditions);
                     }
                     finally
                     {
