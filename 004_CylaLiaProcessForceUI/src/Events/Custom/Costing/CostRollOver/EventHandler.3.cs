@@ -235,8 +235,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostRollOver
                         ProgressBar progressBar = null;
                         if (ConnectionHolder.ConType == ConnectionType.UI)
                         {
-                            // The bar is created only for a UI connection, yet the finally block
-                            // stops it unconditionally.
+                            // The bar is created only for a UI connection; the finally block stops
+                            // it only when it was created.
                             progressBar = ConnectionHolder.Application.StatusBar.CreateProgressBar("", 5000, false);
                             progressBar.Value = 0;
                         }
@@ -345,7 +345,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostRollOver
 
                             #endregion
 
-                            progressBar.Stop();
+                            progressBar?.Stop();
 
                             Memory.ReleaseComObject(progressBar);
                             Memory.ReleaseComObject(itemGroupSource);
