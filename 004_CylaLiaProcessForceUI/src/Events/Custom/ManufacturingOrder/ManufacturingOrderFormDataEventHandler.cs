@@ -486,10 +486,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                 }
                 else
                 {
-                    // When the matrix's pane is already showing, focus uses the column before the
-                    // one found for "formula". The row is still shifted by one, as in the
-                    // switched-pane branch.
-                    mtx.SetCellFocus(ex.Row + 1, indexFormula - 1);
+                    // When the matrix's pane is already showing, focus goes to the same "formula"
+                    // column. The row is still shifted by one, as in the switched-pane branch.
+                    mtx.SetCellFocus(ex.Row + 1, indexFormula);
                 }
             }
 
