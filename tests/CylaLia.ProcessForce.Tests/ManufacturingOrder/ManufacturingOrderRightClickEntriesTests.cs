@@ -1,6 +1,6 @@
 // The manufacturing order screen's right-click entries that its menu handler (ManufacturingOrderContextMenuEventHandler
 // .2) carries out before the click: the costed order opened for a saved order, its planned costs refreshed
-// from the item costings, a component line's substitute record made for the product, and the report of a
+// from the item costings, a component line's substitute record made or extended for the product, and the report of a
 // component line's substitutes.
 using System.Linq;
 using System.Reflection;
@@ -169,7 +169,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
                 {
                     db.Open();
                     using (var query = new Npgsql.NpgsqlCommand("SELECT T1.\"U_Revision\", T2.\"U_ParentRevCode\", T2.\"U_BomCode\", T2.\"U_BomRevCode\" FROM \"@DORBEFEN_SIT1\" T1 " +
-                        "JOIN \"@DORBEFEN_SIT2\" T2 ON T2.\"Code\" = T1.\"Code\" WHERE T1.\"Code\" = 'RM'", db))
+                        "JOIN \"@DORBEFEN_SIT2\" T2 ON T2.\"Code\" = T1.\"Code\" AND T2.\"U_ParentLineNo\" = CAST(T1.\"LineId\" AS VARCHAR(20)) WHERE T1.\"Code\" = 'RM'", db))
                     using (var reader = query.ExecuteReader())
                     {
                         Assert.True(reader.Read());
@@ -178,6 +178,34 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
                         Assert.Equal("FG", reader.GetString(2));
                         Assert.Equal("R1", reader.GetString(3));
                     }
+                }
+            }
+            finally
+            {
+                order.Close();
+            }
+        }
+
+        [Fact]
+        public void TheEditSubstitutesEntryAddsTheLinesRevisionBesideTheRecordsOwn()
+        {
+            Gui.Form order = OpenOrder("sbo_test_manufacturingorder_subadd", new[]
+            {
+                "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Revision\", \"U_Quantity\", \"U_Status\") VALUES (1, 1, 'FG', 'R1', 5, 'NS')",
+                "INSERT INTO \"@DORBEFEN_MOR3\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_Sequence\", \"U_ItemCode\", \"U_Revision\", \"U_WhsCode\") VALUES (1, 1, 1, 1, 'RM', 'R2', 'W1')",
+                "INSERT INTO \"@DORBEFEN_OSIT\" (\"Code\", \"Name\") VALUES ('RM', 'RM')",
+                "INSERT INTO \"@DORBEFEN_SIT1\" (\"Code\", \"LineId\", \"U_Revision\", \"U_SItemCode\", \"U_Ratio\") VALUES ('RM', 1, 'R1', 'SUB1', 1)",
+            }, out Gui.Application application);
+            try
+            {
+                RightClickAndPick(application, order, "DORBEFEN_BomSubMenu", "Items", "col_1", "1");
+
+                using (var db = new Npgsql.NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=sbo_test_manufacturingorder_subadd"))
+                {
+                    db.Open();
+                    using (var query = new Npgsql.NpgsqlCommand("SELECT string_agg(T1.\"LineId\" || ' ' || T1.\"U_Revision\" || ' ' || COALESCE(T2.\"U_BomCode\", '-'), ',' ORDER BY T1.\"LineId\") " +
+                        "FROM \"@DORBEFEN_SIT1\" T1 LEFT JOIN \"@DORBEFEN_SIT2\" T2 ON T2.\"Code\" = T1.\"Code\" AND T2.\"U_ParentLineNo\" = CAST(T1.\"LineId\" AS VARCHAR(20)) WHERE T1.\"Code\" = 'RM'", db))
+                        Assert.Equal("1 R1 -,2 R2 FG", query.ExecuteScalar());
                 }
             }
             finally

@@ -367,8 +367,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                         // Same steps as for an existing record. The revision goes into the last
                         // line, and its line number links the configuration line.
                         substitute.Revisions.SetCurrentLine(substitute.Revisions.Count - 1);
-                        int lineNo = substitute.Revisions.U_LineNum;
                         substitute.Revisions.U_Revision = itemRevCode;
+                        int lineNo = substitute.Revisions.U_LineNum;
                         substitute.Revisions.U_IsDefault = CylaLia.ProcessForce.API.Enumerators.YesNoType.yt_No;
                         substitute.Revisions.U_Ratio = 1;
 

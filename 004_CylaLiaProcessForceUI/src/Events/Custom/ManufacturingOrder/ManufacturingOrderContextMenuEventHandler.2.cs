@@ -429,6 +429,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                         {
                             // add revision and conf for it
                             substituteModel.Revisions.SetCurrentLine(substituteModel.Revisions.Count - 1);
+                            // A filled last line keeps its revision; the new one goes on a new line.
+                            if (!string.IsNullOrEmpty(substituteModel.Revisions.U_Revision))
+                            {
+                                substituteModel.Revisions.Add();
+                            }
                             // The line number is read before Add. Add moves the current line to
                             // the new blank row, and the configuration must point to the revision
                             // line being filled here.
@@ -472,8 +477,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 
                         substituteModel.Revisions.SetCurrentLine(substituteModel.Revisions.Count - 1);
 
-                        int newProductRevision = substituteModel.Revisions.U_LineNum;
                         substituteModel.Revisions.U_Revision = itemRevisionEditSubstitutesData;
+                        int newProductRevision = substituteModel.Revisions.U_LineNum;
                         substituteModel.Revisions.U_IsDefault = YesNoType.No;
                         substituteModel.Revisions.U_Ratio = 1;
                         substituteModel.Revisions.Add();

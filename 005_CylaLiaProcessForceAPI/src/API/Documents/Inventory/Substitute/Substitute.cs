@@ -5,7 +5,7 @@ using CylaLia.ProcessForce.API.Enumerators;
 
 namespace CylaLia.ProcessForce.API.Documents.Inventory.Substitute
 {
-    [UDOObject(ObjectTypes.Substitute)]
+    [UDOObject(ObjectTypes.Substitute, ObjectTypes.dOSIT)]
     public class Substitute : UDOBean, ISubstitute
     {
         private readonly SubstituteRevision revisions;
@@ -44,8 +44,9 @@ namespace CylaLia.ProcessForce.API.Documents.Inventory.Substitute
 
     public partial class SubstituteRevision : ChildBeans<ISubstituteRevision>, ISubstituteRevision
     {
-        // Not a column of its own: the line number is the line's LineId (kept out of the field list).
-        int ISubstituteRevision.U_LineNum { get { return Get<int>("LineId"); } }
+        // Not a column of its own: the line number is the line's LineId (kept out of the field list); a line not
+        // saved yet takes the next one, so the configuration lines added with it point to it.
+        int ISubstituteRevision.U_LineNum { get { return NumberedLineId(); } }
 
         public SubstituteRevision(UDOBean masterBean) : base(masterBean)
         {
