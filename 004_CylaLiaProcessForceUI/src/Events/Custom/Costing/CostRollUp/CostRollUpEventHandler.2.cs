@@ -193,6 +193,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostRollUp
                         var its = frm.Items;
                         var bt = its.Item("RunNewBtn");
                         var dtCosCtg = dt.Item("CostCtg");
+                        var dtWhs = dt.Item("Warehouses");
                         try
                         {
                             // The run button stays disabled while the calculation runs, so a
@@ -228,10 +229,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostRollUp
                                 }
                             }
 
-                            for (int r = 0; r < dtCosCtg.Rows.Count; r++)
+                            for (int r = 0; r < dtWhs.Rows.Count; r++)
                             {
-                                var checking = (dtCosCtg.GetValue("Choose", r) == "Y") ? 1 : 0;
-                                string code = dtCosCtg.GetValue("Code", r);
+                                var checking = (dtWhs.GetValue("Choose", r) == "Y") ? 1 : 0;
+                                string code = dtWhs.GetValue("Code", r);
 
                                 if (checking != 0 && !string.IsNullOrEmpty(code))
                                 {
@@ -308,7 +309,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostRollUp
 
                             // Releases the UI API COM objects fetched at the start of the task,
                             // once the button no longer needs them.
-                            CylaLia.Core.DI.Tools.Memory.ReleaseComObject(bt, its, dtCosCtg, dt, uds, ds);
+                            CylaLia.Core.DI.Tools.Memory.ReleaseComObject(bt, its, dtCosCtg, dtWhs, dt, uds, ds);
                         }
                     });
                 }
@@ -420,7 +421,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostRollUp
                     }
                     catch (Exception ex)
                     {
-
+                        Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+                        SetBubbleEvent(false);
                     }
                 }
             }
@@ -676,7 +678,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostRollUp
                 {
                     sb.Append($"{prefix}'{value.Replace("'", "''")}'");
                 }
-                sb.Append($", {prefix}'{value.Replace("'", "''")}'");
+                else
+                {
+                    sb.Append($", {prefix}'{value.Replace("'", "''")}'");
+                }
                 counter++;
 
                 // A chunk is flushed at each multiple of 1000 values and at the last value. For
