@@ -190,6 +190,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostRollUp
                     var transactionChecker = new TransactionChecker();
 
                     bool isManual = false;
+                    bool dcMgrDisposed = false;
 
                     try
                     {
@@ -331,6 +332,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostRollUp
                                 // The manager and the COM progress bar are released even when
                                 // Calculate or Save throws.
                                 dcMgr.Dispose();
+                                dcMgrDisposed = true;
                                 if (oProgressBar != null)
                                 {
                                     oProgressBar.Stop();
@@ -349,6 +351,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostRollUp
                         // items, categories or warehouses, so the marker is not left behind.
                         if (isManual)
                             transactionChecker.EraseStatus();
+                        if (!dcMgrDisposed)
+                            dcMgr.Dispose();
                     }
 
                 }
