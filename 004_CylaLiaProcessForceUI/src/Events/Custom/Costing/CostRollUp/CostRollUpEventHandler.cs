@@ -595,7 +595,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostRollUp
                 {
                     sb.Append(string.Format("{0}'{1}'", nString, value.Replace("'", "''")));
                 }
-                sb.Append(string.Format(", {0}'{1}'", nString, value.Replace("'", "''")));
+                else
+                    sb.Append(string.Format(", {0}'{1}'", nString, value.Replace("'", "''")));
                 i++;
                 if (i % delta == 0 || i == count)
                 {
