@@ -52,10 +52,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterials
                         form.Freeze(false);
                     }
                 }
-                catch { }
+                catch (System.Exception ex)
+                {
+                    CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+                }
                 finally
                 {
-                    // Releases the form's COM object even when an exception was swallowed above.
+                    // Releases the form's COM object even when an exception was caught above.
                     form.ReleaseComObject();
                 }
             }
@@ -95,7 +98,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterials
                         }
                     }
                 }
-                catch { }
+                catch (System.Exception ex)
+                {
+                    CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+                }
                 finally
                 {
                     // COM objects are released in reverse order of acquisition, each child before
