@@ -65,11 +65,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterials
                     }
                     catch
                     {
+                        throw;
                     }
                     finally
                     {
                         // The form reference is a COM object and is released whether or not the
-                        // column update succeeded; any failure is swallowed.
+                        // column update succeeded; any failure is passed on to the caller.
                         Core.DI.Tools.Memory.ReleaseComObject(currentForm);
                     }
                 }
@@ -113,6 +114,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterials
                     }
                     catch
                     {
+                        throw;
                     }
                     finally
                     {
