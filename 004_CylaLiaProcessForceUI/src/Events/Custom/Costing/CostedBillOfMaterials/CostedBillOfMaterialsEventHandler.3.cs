@@ -168,22 +168,22 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterials
                 else if (itemEvent.ItemUID == "ItmCodeLnk")
                 {
                     this.SetBubbleEvent(false);
-                    CostedBillOfMaterialsGuiManager cm = CostedBillOfMaterialsGuiManager.GetInstance(FormUID);
-                    if (cm != null)
+                    CostedBillOfMaterialsGuiManager bomForm = CostedBillOfMaterialsGuiManager.GetInstance(FormUID);
+                    if (bomForm != null)
                     {
                         // Both item and revision must be present, because the bill of materials
                         // code is looked up by the pair.
-                        if (string.IsNullOrEmpty(cm.ItemCode))
+                        if (string.IsNullOrEmpty(bomForm.ItemCode))
                         {
                             return;
                         }
 
-                        if (string.IsNullOrEmpty(cm.RevisionCode))
+                        if (string.IsNullOrEmpty(bomForm.RevisionCode))
                         {
                             return;
                         }
 
-                        string code = BillOfMaterialsExtractor.GetCode("", cm.ItemCode, cm.RevisionCode);
+                        string code = BillOfMaterialsExtractor.GetCode("", bomForm.ItemCode, bomForm.RevisionCode);
                         if (string.IsNullOrEmpty(code))
                         {
                             return;
