@@ -379,10 +379,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterials
             else
             {
                 
-                // Any dynamic calculation switches later expand, collapse and row clicks to the
-                // rolled-report path. OnComboSelectAfter clears this flag again before it
-                // recalculates.
-                TempIsNewCosting = true;
+                // A dynamic calculation switches later expand, collapse and row clicks to the
+                // rolled-report path once its result is stored. OnComboSelectAfter clears this flag
+                // again before it recalculates.
+                TempIsNewCosting = false;
 
 
                 var roll = new RollUpManager();
@@ -413,6 +413,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterials
                 // CostingData is stored only after a successful export and load. Expand, collapse
                 // and row clicks later re-export from this object instead of recalculating.
                 manager.CostingData = singleCostingResult;
+                TempIsNewCosting = true;
 
                 manager.ColorAndResizeMatrixNew(true, currentForm);
                 manager.LoadColumnSettings(currentForm);
@@ -568,9 +569,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterials
                     {
                         form2.Freeze(true);
                         CostedBillOfMaterialsGuiManager guiManager = CostedBillOfMaterialsGuiManager.GetInstance(FormUID);
-                        guiManager.InitializeRoutings(form2);
                         if (guiManager != null)
                         {
+                            guiManager.InitializeRoutings(form2);
                             // The data manager is reloaded and the routings refreshed for the new
                             // revision before recalculating. Afterwards the original batch size is
                             // refreshed once more.
@@ -597,7 +598,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterials
                         CostedBillOfMaterialsGuiManager.SetControls(form3, calculationType == CalculationType.Dynamic);
                         CostedBillOfMaterialsGuiManager guiManager;
                         guiManager = CostedBillOfMaterialsGuiManager.GetInstance(FormUID);
-                        guiManager.InitializeRoutings(form3);
                         if (guiManager != null)
                         {
                             guiManager.InitializeRoutings(form3);
