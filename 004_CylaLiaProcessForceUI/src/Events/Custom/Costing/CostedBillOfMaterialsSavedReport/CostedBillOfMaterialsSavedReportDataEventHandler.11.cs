@@ -32,6 +32,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterialsSav
                     // when the check fails.
                     temporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteUpdateError",temporaryUdo.ErrorDescription));
+                    temporaryForm.ReleaseComObject();
                 }
             }
             catch (Exception e)
@@ -41,6 +42,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterialsSav
                 temporaryForm.Freeze(false);
                 Core.Exceptions.ExceptionHandler.RegisterError(e.Message, true, e);
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteUpdateError",e.Message));
+                temporaryForm.ReleaseComObject();
             }
         }
 
