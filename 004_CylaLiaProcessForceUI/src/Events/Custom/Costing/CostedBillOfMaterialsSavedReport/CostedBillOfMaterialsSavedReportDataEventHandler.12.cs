@@ -42,11 +42,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterialsSav
                 {
                     temporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteUpdateError", temporaryUdo.ErrorDescription));
+                    temporaryForm.ReleaseComObject();
                 }
             }
             catch (Exception ex)
             {
                 temporaryForm.Freeze(false);
+                temporaryForm.ReleaseComObject();
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteUpdateError", ex.Message));
             }
@@ -109,6 +111,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterialsSav
         {
             temporaryForm = businessObjectInfo.CurrentForm;
             temporaryUdo = UdoFactoryClass.CreateDocument(documentType: ObjectTypes.CostedBillOfMaterials);
+            var cancelled = false;
             try
             {
                 temporaryForm.Freeze(true);
@@ -117,17 +120,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterialsSav
                 // instead of an error.
                 if (!temporaryUdo.CanDelete())
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteCannotDeleteThisEntry"));
                 }
             }
             catch (Exception ex)
             {
+                cancelled = true;
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteDeleteError", ex.Message));
             }
             finally
             {
                 temporaryForm.Freeze(false);
+                if (cancelled)
+                    temporaryForm.ReleaseComObject();
             }
         }
         public override void OnFormDataDeleteAfter(ref PBusinessObjectInfo businessObjectInfo)
