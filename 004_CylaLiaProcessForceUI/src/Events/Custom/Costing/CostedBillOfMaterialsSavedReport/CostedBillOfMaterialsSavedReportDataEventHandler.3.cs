@@ -15,7 +15,7 @@ using System;
 namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterialsSavedReport
 {
     [EnableEvent("DORBEFEN_CBMRep")]
-    internal class CostedBillOfMaterialsSavedReportDataEventHandler : ApplicationDataEvent
+    internal partial class CostedBillOfMaterialsSavedReportDataEventHandler : ApplicationDataEvent
     {
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
