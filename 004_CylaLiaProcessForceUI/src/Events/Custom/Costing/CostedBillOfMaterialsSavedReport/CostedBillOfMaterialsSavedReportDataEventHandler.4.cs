@@ -37,6 +37,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterialsSav
 				if (!(this.temporaryUdo as UIUDOBean).LoadToFormBeforeUpdate(this.temporaryForm))
 				{
 					this.temporaryForm.Freeze(false);
+					Memory.ReleaseComObject(this.temporaryForm);
 					this.SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteUpdateError", this.temporaryUdo.ErrorDescription));
 				}
 			}
@@ -45,6 +46,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterialsSav
 				// Freeze is undone on every failure path so the form does not stay frozen when the
 				// update is cancelled.
 				this.temporaryForm.Freeze(false);
+				Memory.ReleaseComObject(this.temporaryForm);
 				ExceptionHandler.RegisterError(e.Message, true, e);
 				this.SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteUpdateError", e.Message));
 			}
@@ -116,21 +118,28 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterialsSav
 			// always reach the form.
 			this.temporaryForm = businessObjectInfo.CurrentForm;
             this.temporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.CostedBillOfMaterials);
+            bool cancelled = false;
             try
 			{
 				this.temporaryForm.Freeze(true);
                 (this.temporaryUdo as UIUDOBean).LoadFromForm(this.temporaryForm);
                 // Cancelling the event stops the delete; the user sees the translated reason.
-                if (!this.temporaryUdo.CanDelete()) this.SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteCannotDeleteThisEntry"));
+                if (!this.temporaryUdo.CanDelete())
+                {
+                    cancelled = true;
+                    this.SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteCannotDeleteThisEntry"));
+                }
 			}
 			catch(Exception e)
 			{
+				cancelled = true;
 				ExceptionHandler.RegisterError(e.Message, true, e);
 				this.SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteDeleteError", e.Message));
 			}
 			finally
 			{
                 this.temporaryForm.Freeze(false);
+                if (cancelled) Memory.ReleaseComObject(this.temporaryForm);
             }
         }
 		public override void OnFormDataDeleteAfter(ref PBusinessObjectInfo businessObjectInfo)
