@@ -56,14 +56,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterialsSav
                 {
                     var dataSources = temporaryForm.DataSources;
                     var userDataSources = dataSources.UserDataSources;
-                    var userDataSource = userDataSources.Item("Load");
+                    SAPbouiCOM.UserDataSource userDataSource = null;
                     // The "Load" user data source may not exist yet on this form; Item throws in
                     // that case, and the outer catch then adds it and sets the same value.
                     try
                     {
+                        userDataSource = userDataSources.Item("Load");
                         userDataSource.ValueEx = "1";
                     }
-                    finally { Core.DI.Tools.Memory.ReleaseComObject(userDataSource); Core.DI.Tools.Memory.ReleaseComObject(userDataSources); Core.DI.Tools.Memory.ReleaseComObject(dataSources); }
+                    finally { if (userDataSource != null) Core.DI.Tools.Memory.ReleaseComObject(userDataSource); Core.DI.Tools.Memory.ReleaseComObject(userDataSources); Core.DI.Tools.Memory.ReleaseComObject(dataSources); }
                 }
                 catch
                 {
