@@ -45,6 +45,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterialsSav
                 if (!(temporaryUdo as UIUDOBean).LoadToFormBeforeUpdate(temporaryForm))
                 {
                     temporaryForm.Freeze(false);
+                    Memory.ReleaseComObject(temporaryForm);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteUpdateError", (temporaryUdo as IUDOBean).ErrorDescription));
                 }
             }
@@ -53,6 +54,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterialsSav
                 // On failure the form is unfrozen before the update is cancelled, so it does not
                 // stay frozen.
                 temporaryForm.Freeze(false);
+                Memory.ReleaseComObject(temporaryForm);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteUpdateError", ex.Message));
 
@@ -141,6 +143,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterialsSav
             // below; OnFormDataDeleteAfter depends on both fields.
             temporaryForm               = businessObjectInfo.CurrentForm;
             temporaryUdo                = UdoFactoryClass.CreateDocument("", ObjectTypes.CostedBillsOfMaterials);
+            bool deleteCancelled = false;
             try
             {
                 temporaryForm.Freeze(true);
@@ -149,20 +152,26 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterialsSav
                 // document error text.
                 if (!(temporaryUdo as IUDOBean).CanDelete())
                 {
+                    deleteCancelled = true;
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteCannotDeleteThisEntry"));
                 }
             }
             catch (Exception ex)
             {
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+                deleteCancelled = true;
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteDeleteError", ex.Message));
                 return;
             }
             finally
             {
-                // The form is unfrozen straight away, but it is released only in
-                // OnFormDataDeleteAfter.
+                // The form is unfrozen straight away; it is released here when the delete is
+                // cancelled, otherwise in OnFormDataDeleteAfter.
                 temporaryForm.Freeze(false);
+                if (deleteCancelled)
+                {
+                    Memory.ReleaseComObject(temporaryForm);
+                }
             }
         }
 
