@@ -135,8 +135,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterialsSel
                             try
                             {
                                 // An uninitialized layer shows the configuration messages and
-                                // returns without SetBubbleEvent(false), unlike the other failure
-                                // paths here.
+                                // cancels the press, like the other failure paths here.
                                 if (DataLayer.GetLayerState("") != DataLayerState.Initialized)
                                 {
                                     StatusBarTools.DisplayErrorMessage(
@@ -145,6 +144,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterialsSel
                                         "DORBEFEN_CostRollUp_NewCostingRequiresCylaLiaLicenseServerConfiguredError");
                                     StatusBarTools.DisplayErrorMessage(
                                         "DORBEFEN_DataLayerIsNotInitialized");
+                                    SetBubbleEvent(false);
                                     return;
                                 }
 
