@@ -119,8 +119,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterialsSel
                                 StatusBarTools.DisplayErrorMessage("DORBEFEN_CostRollUp_NewCostingHowToConfigureCylaLiaLicenseServerConnectionInfo");
                                 StatusBarTools.DisplayErrorMessage("DORBEFEN_CostRollUp_NewCostingRequiresCylaLiaLicenseServerConfiguredError");
                                 StatusBarTools.DisplayErrorMessage("DORBEFEN_DataLayerIsNotInitialized");
-                                // Unlike the other failure paths, this return does not cancel the
+                                // As with the other failure paths, this return cancels the
                                 // default action.
+                                SetBubbleEvent(false);
                                 return;
                             }
                             using (DbConnection conn = DataLayer.GetConnection())
