@@ -154,8 +154,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterialsSel
                                 StatusBarTools.DisplayErrorMessage("DORBEFEN_CostRollUp_NewCostingHowToConfigureCylaLiaLicenseServerConnectionInfo");
                                 StatusBarTools.DisplayErrorMessage("DORBEFEN_CostRollUp_NewCostingRequiresCylaLiaLicenseServerConfiguredError");
                                 StatusBarTools.DisplayErrorMessage("DORBEFEN_DataLayerIsNotInitialized");
-                                // This path returns without cancelling the bubble event, unlike
-                                // the other failure paths, so the default OK action still runs.
+                                // This path cancels the bubble event, like the other failure
+                                // paths, so the default OK action does not run.
+                                this.SetBubbleEvent(false);
                                 return;
                             }
                             // The connection is opened only to prove it can be obtained and is
