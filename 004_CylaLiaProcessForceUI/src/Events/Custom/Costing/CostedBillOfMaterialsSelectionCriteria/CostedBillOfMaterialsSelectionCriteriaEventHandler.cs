@@ -126,13 +126,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterialsSel
                     try
                     {
                         // Costing needs an initialized data layer, so the view is not opened
-                        // without it; this branch returns without cancelling the event, so the
-                        // press still goes on after the errors are shown.
+                        // without it; this branch cancels the event after the errors are shown.
                         if (DataLayer.GetLayerState("") != DataLayerState.Initialized)
                         {
                             StatusBarTools.DisplayErrorMessage("DORBEFEN_CostRollUp_NewCostingHowToConfigureCylaLiaLicenseServerConnectionInfo");
                             StatusBarTools.DisplayErrorMessage("DORBEFEN_CostRollUp_NewCostingRequiresCylaLiaLicenseServerConfiguredError");
                             StatusBarTools.DisplayErrorMessage("DORBEFEN_DataLayerIsNotInitialized");
+                            SetBubbleEvent(false);
                             return;
                         }
                         // The connection is opened only to prove it can be obtained, and it is
