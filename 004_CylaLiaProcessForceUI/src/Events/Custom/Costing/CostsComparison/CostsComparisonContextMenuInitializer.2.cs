@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
 {
     [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_CostsComp")]
     [Log]
-    internal class CostsComparisonContextMenuInitializer : ApplicationRightClickEvent
+    internal partial class CostsComparisonContextMenuInitializer : ApplicationRightClickEvent
     {
         /// <summary>
         /// Shared static state that the command reads. It holds values only from the last
@@ -46,9 +46,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                 else
                 {
                     int row = eventInfo.Row;
-                    // The row is 1-based. Row 0 and any row at or past Count disable the entry, so
-                    // with Count 5 only rows 1 to 4 can enable it.
-                    if (row <= 0 || row >= costsComparison.ExampleBatchSizes.Count)
+                    // The row is 1-based. Row 0 and any row past Count disable the entry, so
+                    // with Count 5 rows 1 to 5 can enable it.
+                    if (row <= 0 || row > costsComparison.ExampleBatchSizes.Count)
                     {
                         SetCostedBomMenu(form, false);
                     }
