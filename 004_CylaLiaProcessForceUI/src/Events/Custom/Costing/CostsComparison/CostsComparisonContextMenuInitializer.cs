@@ -42,9 +42,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                     return;
                 }
                 var rowPosition = eventInfo.Row;
-                // Only rows 1 to Count-1 are accepted. Row 0 and any row at or beyond Count
+                // Only rows 1 to Count are accepted. Row 0 and any row beyond Count
                 // disable the entry.
-                if (rowPosition <= 0 || rowPosition >= costsComparison.ExampleBatchSizes.Count)
+                if (rowPosition <= 0 || rowPosition > costsComparison.ExampleBatchSizes.Count)
                 {
                     SetCostedBomMenu(form, false);
                     return;
