@@ -95,10 +95,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                 TemporaryData = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.DORBEFEN_OCSTS) as ICostsComparison;
 
                 // The form is kept in TemporaryForm instead of a local variable.
-                // OnFormDataUpdateAfter reuses it and releases it, so this handler must not
-                // release it. Running the update-after handler without this one first would find
+                // OnFormDataUpdateAfter reuses it and releases it, so this handler releases it
+                // only when the update is cancelled. Running the update-after handler without this one first would find
                 // no form.
                 TemporaryForm = businessObjectInfo.CurrentForm;
+                bool cancelled = false;
                 try
                 {
                     TemporaryForm.Freeze(true);
@@ -106,16 +107,22 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                     // A false result cancels the update. TemporaryData is still kept for the
                     // update-after handler.
                     if (!(TemporaryData as UIUDOBean).LoadToFormBeforeUpdate(TemporaryForm))
+                    {
+                        cancelled = true;
                         SetBubbleEvent(false, TemporaryData.ErrorDescription);
+                    }
                 }
                 catch (Exception ex)
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, ex.Message);
                     ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                 }
                 finally
                 {
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception ex)
@@ -161,6 +168,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                           dt.ValueEx = "1";
                     }
                     catch { }
+                    finally { Memory.ReleaseComObject(dt); }
                 }
                 finally { Memory.ReleaseComObject(localsources); Memory.ReleaseComObject(localDataSource); Memory.ReleaseComObject(TemporaryForm);}
             }
@@ -337,7 +345,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                 {
                     // Walks the batch-size lines from the first one onward and stops at the first
                     // line marked as default.
-                    for(int i=udo.ExampleBatchSizes.Count - 1, j = 0;j< i;j++)
+                    for(int i=udo.ExampleBatchSizes.Count - 1, j = 0;j<= i;j++)
                     {
                         udo.ExampleBatchSizes.SetCurrentLine(j);
                         if (udo.ExampleBatchSizes.U_IsDefault == "Y")
