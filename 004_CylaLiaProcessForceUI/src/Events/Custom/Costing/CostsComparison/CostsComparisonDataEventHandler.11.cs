@@ -104,29 +104,33 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                 // The document built here stays in TemporaryData so that OnFormDataUpdateAfter can
                 // write it back into the form after the update.
                 TemporaryData = API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.otCostsComparison) as API.Documents.Costing.CostsComparison.ICostsComparison;
-                // The form is kept in TemporaryForm and not released here, because
-                // OnFormDataUpdateAfter reloads the document into this same form and releases it
-                // there. The update-after handler depends on this one having run first.
+                // The form is kept in TemporaryForm and not released here unless the update is
+                // cancelled, because OnFormDataUpdateAfter reloads the document into this same form
+                // and releases it there. The update-after handler depends on this one having run first.
                 TemporaryForm = businessObjectInfo.CurrentForm;
+                var cancelled = false;
                 try
                 {
                     TemporaryForm.Freeze(true);
                     (TemporaryData as UIUDOBean).LoadFromForm(TemporaryForm);
                     if ((!(TemporaryData as UIUDOBean).LoadToFormBeforeUpdate(TemporaryForm)))
                     {
+                        cancelled = true;
                         SetBubbleEvent(false, (TemporaryData).ErrorDescription);
                         return;
                     }
                 }
                 catch (Exception exception)
                 {
-                    
+                    cancelled = true;
                     SetBubbleEvent(false, exception.Message);
                     CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(exception.Message, true, exception);
                 }
                 finally
                 {
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
                
             }
@@ -181,6 +185,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                     }
                     catch (Exception ex)
                     {
+                    }
+                    finally
+                    {
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(load);
                     }
                 }
                 finally
@@ -391,9 +399,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                 var commonSettings = matrix.CommonSetting;
                 try
                 {
-                    // Lines 0 to Count-2 are scanned. Matrix rows are 1-based, so line x is row
+                    // Lines 0 to Count-1 are scanned. Matrix rows are 1-based, so line x is row
                     // x+1, and only the first line flagged "Y" has its columns 3 and 4 locked.
-                    for (int i = udo.ExampleBatchSizes.Count - 1, x = 0; x < i; x++)
+                    for (int i = udo.ExampleBatchSizes.Count - 1, x = 0; x <= i; x++)
                     {
                         udo.ExampleBatchSizes.SetCurrentLine(x);
                         if (udo.ExampleBatchSizes.U_IsDefault == "Y")
