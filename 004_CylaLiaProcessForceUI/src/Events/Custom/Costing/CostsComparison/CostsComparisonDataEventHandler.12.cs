@@ -107,9 +107,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
             {
                 this.TemporaryData = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.CostsComparison) as
                     CylaLia.ProcessForce.API.Documents.Costing.CostsComparison.ICostsComparison;
-                // The form is kept in a field rather than released because OnFormDataUpdateAfter
-                // reloads the document into this same form with the data captured here.
+                // Unless the update is cancelled, the form is kept in a field rather than released because
+                // OnFormDataUpdateAfter reloads the document into this same form with the data captured here.
                 this.TemporaryForm = businessObjectInfo.CurrentForm;
+                bool cancelled = false;
                 try
                 {
                     this.TemporaryForm.Freeze(true);
@@ -117,12 +118,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                     (this.TemporaryData as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(this.TemporaryForm);
                     // The update is cancelled when LoadToFormBeforeUpdate returns false.
                     if (!(this.TemporaryData as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeUpdate(this.TemporaryForm))
+                    {
+                        cancelled = true;
                         this.SetBubbleEvent(false, this.TemporaryData.ErrorDescription);
+                    }
 
                 }
                 catch (Exception ex)
                 {
                     // Any exception during the update check cancels the update.
+                    cancelled = true;
                     this.SetBubbleEvent(false, ex.Message);
                     CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                 }
@@ -130,6 +135,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                 {
                   
                     this.TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(this.TemporaryForm);
 
                 }
 
@@ -171,6 +178,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                     SAPbouiCOM.UserDataSource loadDs = userDataSources.Item("Load");
                     try { loadDs.ValueEx = "1"; }
                     catch { }
+                    finally { CylaLia.Core.DI.Tools.Memory.ReleaseComObject(loadDs); }
                 }
                 finally
                 {
@@ -388,9 +396,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
             SAPbouiCOM.CommonSetting oCommonSetting = mtx.CommonSetting;
             try
             {
-                // The loop runs over Count - 1 lines of ExampleBatchSizes. With a count of 4, for
-                // example, lines 0 to 2 are checked.
-                int count = udo.ExampleBatchSizes.Count - 1;
+                // The loop runs over all lines of ExampleBatchSizes. With a count of 4, for
+                // example, lines 0 to 3 are checked.
+                int count = udo.ExampleBatchSizes.Count;
                 for (int i = 0; i < count; i++)
                 {
                     udo.ExampleBatchSizes.SetCurrentLine(i);
