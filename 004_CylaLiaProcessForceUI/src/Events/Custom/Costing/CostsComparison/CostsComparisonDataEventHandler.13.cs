@@ -80,23 +80,28 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
         {
             TemporaryData = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.CostsComparison) as ICostsComparison;
             TemporaryForm = businessObjectInfo.CurrentForm;
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
                 (TemporaryData as API.Core.UIUDOBean).LoadFromForm(TemporaryForm);
                 if (!(TemporaryData as API.Core.UIUDOBean).LoadToFormBeforeUpdate(TemporaryForm))
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, TemporaryData.ErrorDescription);
                 }
             }
             catch (Exception E)
             {
+                cancelled = true;
                 SetBubbleEvent(false, E.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(E.Message, true, E);
             }
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
         /// <summary>
@@ -134,13 +139,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                     loadDS.ValueEx = "1";
                 }
                 catch { }
+                finally
+                {
+                    Memory.ReleaseComObject(loadDS);
+                }
             }
             finally
             {
                 Memory.ReleaseComObject(UDS);
                 Memory.ReleaseComObject(dataSource);
-                // TemporaryForm is released here, not in OnFormDataUpdateBefore, because both
-                // handlers of one update share it.
+                // TemporaryForm is released here, and in OnFormDataUpdateBefore only when the update
+                // is cancelled, because both handlers of one update share it.
                 Memory.ReleaseComObject(TemporaryForm);
             }
         }
@@ -282,10 +291,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
 
             try
             {
-                // Scans rows 0 to Count-2 only, so the last row is never checked; with 0 or 1 rows
-                // the loop body never runs. Only the first row marked "Y" is locked, then the loop
-                // stops.
-                for (int i = udo.ExampleBatchSizes.Count - 1, j = 0; j < i; j++)
+                // Scans rows 0 to Count-1; with no rows the loop body never runs. Only the first
+                // row marked "Y" is locked, then the loop stops.
+                for (int i = udo.ExampleBatchSizes.Count - 1, j = 0; j <= i; j++)
                 {
                     udo.ExampleBatchSizes.SetCurrentLine(j);
                     if (udo.ExampleBatchSizes.U_IsDefault == "Y")
