@@ -97,6 +97,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
         // The form is kept in TemporaryForm instead of being released here, because
         // OnFormDataUpdateAfter reuses the same COM object and releases it there.
         TemporaryForm = businessObjectInfo.CurrentForm;
+        var cancelled = false;
         try
         {
           TemporaryForm.Freeze(true);
@@ -104,16 +105,22 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                 // If validation fails, bubbling is cancelled with the document's error text, which
                 // stops the update.
                 if (!((UIUDOBean)TemporaryData).LoadToFormBeforeUpdate(TemporaryForm))
+                {
+                  cancelled = true;
                   SetBubbleEvent(false, ((IUDOBean)TemporaryData).ErrorDescription);
+                }
         }
         catch (Exception ex)
         {
+          cancelled = true;
           this.SetBubbleEvent(false, ex.Message);
           CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
         }
         finally
         {
           TemporaryForm.Freeze(false);
+          if (cancelled)
+            Memory.ReleaseComObject(TemporaryForm);
         }
       }
       catch (Exception ex)
@@ -136,7 +143,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
           // call below works either way.
           try
           {
-            userDatasources.Add("Load", BoDataType.dt_SHORT_NUMBER, 1);
+            Memory.ReleaseComObject(userDatasources.Add("Load", BoDataType.dt_SHORT_NUMBER, 1));
           }
           catch
           {
@@ -162,6 +169,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
           }
           catch
           {
+          }
+          finally
+          {
+            Memory.ReleaseComObject(loadDataSource);
           }
         }
         finally
@@ -346,7 +357,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
         {
           // Matrix rows are 1-based while child lines are 0-based, so line j maps to row j + 1.
           // Only the first line flagged as default is locked, and the loop then stops.
-          for (int i = ((IUDOChildBean)udo.ExampleBatchSizes).Count - 1, j = 0; j < i; j++)
+          for (int i = ((IUDOChildBean)udo.ExampleBatchSizes).Count - 1, j = 0; j <= i; j++)
           {
             ((IUDOChildBean)udo.ExampleBatchSizes).SetCurrentLine(j);
             if (udo.ExampleBatchSizes.U_IsDefault == "Y")
