@@ -79,23 +79,28 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
         {
             TemporaryData = Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.t_DORBEFEN_O_CostsComparison) as ICostsComparison;
             TemporaryForm = businessObjectInfo.CurrentForm;
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
                 ((UIUDOBean)TemporaryData).LoadFromForm(TemporaryForm);
                 if (!((UIUDOBean)TemporaryData).LoadToFormBeforeUpdate(TemporaryForm))
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, TemporaryData.ErrorDescription);
                 }
             }
             catch (Exception ex)
             {
+                cancelled = true;
                 SetBubbleEvent(false, ex.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
             }
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -136,6 +141,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
             }
             finally
             {
+                if (dsLoad != null)
+                {
+                    Memory.ReleaseComObject(dsLoad);
+                }
                 Memory.ReleaseComObject(oDataSources);
                 Memory.ReleaseComObject(oDataSource);
                 // Releases the form kept since OnFormDataUpdateBefore; no later handler may use
@@ -301,9 +310,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
             CommonSetting cs = oMatrix.CommonSetting;
             try
             {
-                // Loops only to Count - 2, so the last line is never checked; with 3 lines, i runs
-                // 0 and 1. Matrix rows are 1-based, hence i + 1.
-                for (int sLine = udo.ExampleBatchSizes.Count - 1, i = 0; i < sLine; i++)
+                // Loops to Count - 1, so with 3 lines, i runs 0 to 2. Matrix rows are 1-based,
+                // hence i + 1.
+                for (int sLine = udo.ExampleBatchSizes.Count - 1, i = 0; i <= sLine; i++)
                 {
                     udo.ExampleBatchSizes.SetCurrentLine(i);
                     if (udo.ExampleBatchSizes.U_IsDefault == "Y")
