@@ -104,5 +104,66 @@ namespace CylaLia.ProcessForce.Tests.Costing
                 company.Disconnect();
             }
         }
+
+        // A stored comparison of PARENT R1 in 001 whose one example batch size line (2) is the default one, found on the
+        // screen (menu DORBEFEN_OCMP).
+        private static SAPbouiCOM.Form FindStoredComparison(Company company, out MethodInfo run)
+        {
+            ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
+                "INSERT INTO \"@DORBEFEN_OCMP\" (\"Code\", \"Name\", \"U_ItemCode\", \"U_RevisionCode\", \"U_CostCategoryCode\") VALUES ('1', '1', 'PARENT', 'R1', '001');" +
+                "INSERT INTO \"@DORBEFEN_CMP1\" (\"Code\", \"LineId\", \"U_IsDefault\", \"U_BatchSize\") VALUES ('1', 1, 'Y', 2)");
+            var api = new SAPbouiCOM.SboGuiApi();
+            api.Connect("0");
+            SAPbouiCOM.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            CylaLia.Core.UI.Events.EventRegisterHelper.Register();
+            CylaLia.Core.UI.UIInitializator.ItemEventRegister.RegisterAllEvents();
+            run = typeof(SAPbouiCOM.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+
+            SAPbouiCOM.Form form = CylaLia.Core.UI.Forms.FormDispatcher.Dispatch("DORBEFEN_OCMP").LoadForm();
+            application.ActivateMenuItem("1281");
+            run.Invoke(null, new object[] { application, "set", new System.Collections.Generic.List<string> { form.UniqueID, "ItmCodeTbx", "PARENT" } });
+            run.Invoke(null, new object[] { application, "press", new System.Collections.Generic.List<string> { form.UniqueID, "1" } });
+            return form;
+        }
+
+        // The default line's batch size is locked when the comparison is found, as when its bill is picked, also when it is
+        // the last line.
+        [Fact]
+        public void AFoundComparisonsDefaultBatchSizeIsLocked()
+        {
+            Company company = FreshDatabase.Make("sbo_test_costing_cmpdef", "Costing.CostsComparison", "BillOfMaterials");
+            try
+            {
+                MethodInfo run;
+                SAPbouiCOM.Form form = FindStoredComparison(company, out run);
+                var matrix = (SAPbouiCOM.Matrix)form.Items.Item("DORBEFEN_CMP1").Specific;
+                Assert.Equal(1, matrix.RowCount);
+                Assert.False(matrix.CommonSetting.GetCellEditable(1, 3));
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+
+        // A right click on the last example batch size line, one with a batch size, offers its costed bill of materials.
+        [Fact]
+        public void TheLastBatchSizeLinesRightClickOffersItsCostedBillOfMaterials()
+        {
+            Company company = FreshDatabase.Make("sbo_test_costing_cmprc", "Costing.CostsComparison", "BillOfMaterials");
+            try
+            {
+                MethodInfo run;
+                SAPbouiCOM.Form form = FindStoredComparison(company, out run);
+                run.Invoke(null, new object[] { ConnectionHolder.Application, "rclick", new System.Collections.Generic.List<string> { form.UniqueID, "DORBEFEN_CMP1", "BatchSize", "1" } });
+                Assert.True(form.Menu.Item("RMBCostBom").Enabled);
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
     }
 }

@@ -106,9 +106,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
             {
                 TemporaryData = Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.CostsComparison) as ICostsComparison;
                 // The form is kept in TemporaryForm because OnFormDataUpdateAfter reuses it
-                // together with TemporaryData; that handler releases it, so it is not released
-                // here.
+                // together with TemporaryData; that handler releases it, so it is released here
+                // only when the update is cancelled.
                 TemporaryForm = businessObjectInfo.CurrentForm;
+                bool cancelled = false;
                 {
                     try
                     {
@@ -117,17 +118,23 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                         // LoadToFormBeforeUpdate returning false cancels the update and shows the
                         // document's error text.
                         if (!(TemporaryData as UIUDOBean).LoadToFormBeforeUpdate(TemporaryForm))
+                        {
+                            cancelled = true;
                             SetBubbleEvent(false, TemporaryData.ErrorDescription);
+                        }
                     }
                     catch (Exception ex)
                     {
                         // Any exception cancels the update as well.
+                        cancelled = true;
                         SetBubbleEvent(false, ex.Message);
                         ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                     }
                     finally
                     {
                         TemporaryForm.Freeze(false);
+                        if (cancelled)
+                            Memory.ReleaseComObject(TemporaryForm);
                     }
                 }
             }
@@ -181,6 +188,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                         udsLoadDataSource.ValueEx = "1";
                     }
                     catch { }
+                    finally
+                    {
+                        Memory.ReleaseComObject(udsLoadDataSource);
+                    }
                 }
                 finally
                 {
@@ -405,7 +416,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                     {
                         // Walks the example batch size lines by zero-based index; matrix rows are
                         // one-based, hence n + 1 below. For example, line 0 maps to matrix row 1.
-                        for (int i = udo.ExampleBatchSizes.Count - 1, n = 0; n < i; n++)
+                        for (int i = udo.ExampleBatchSizes.Count - 1, n = 0; n <= i; n++)
                         {
                             udo.ExampleBatchSizes.SetCurrentLine(n);
                             if (udo.ExampleBatchSizes.U_IsDefault == "Y")
