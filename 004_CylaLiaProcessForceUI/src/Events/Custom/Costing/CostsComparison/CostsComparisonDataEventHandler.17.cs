@@ -76,26 +76,31 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
             TemporaryData = UdoFactoryClass.CreateDocument("", ObjectTypes.PF_CostsComparison) as ICostsComparison;
-            // Stored on the handler, not released here, because the update-after handler reads and
-            // releases this same form.
+            // Stored on the handler, not released here unless the update is cancelled, because the
+            // update-after handler reads and releases this same form.
             TemporaryForm = businessObjectInfo.CurrentForm;
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
                 ((UIUDOBean)TemporaryData).LoadFromForm(TemporaryForm);
                 if (!((UIUDOBean)TemporaryData).LoadToFormBeforeUpdate(TemporaryForm))
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, ((IUDOBean)TemporaryData).ErrorDescription);
                 }
             }
             catch (System.Exception exception)
             {
+                cancelled = true;
                 SetBubbleEvent(false, exception.Message);
                 ExceptionHandler.RegisterErrorAndDisplay(exception.Message, true, exception);
             }
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -282,7 +287,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
             {
                 // Matrix rows are 1-based and the batch size lines are 0-based, so line i is
                 // matrix row i + 1.
-                for (int i = 0, count = udo.ExampleBatchSizes.Count - 1; i < count; i++)
+                for (int i = 0, count = udo.ExampleBatchSizes.Count; i < count; i++)
                 {
                     udo.ExampleBatchSizes.SetCurrentLine(i);
                     if (udo.ExampleBatchSizes.U_IsDefault == "Y")
