@@ -105,6 +105,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
 
                 TemporaryData = UdoFactoryClass.CreateDocument("", ObjectTypes.CostsComparison) as ICostsComparison;
                 TemporaryForm = businessObjectInfo.CurrentForm;
+                bool cancelled = false;
 
                 try
                 {
@@ -113,18 +114,24 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                     (TemporaryData as UIUDOBean).LoadFromForm(TemporaryForm);
 
                     if (!(TemporaryData as UIUDOBean).LoadToFormBeforeUpdate(TemporaryForm))
+                    {
+                        cancelled = true;
                         SetBubbleEvent(false, TemporaryData.ErrorDescription);
+                    }
                 }
                 catch (Exception ex)
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, ex.Message);
                     ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                 }
                 finally
                 {
-                    // TemporaryForm is deliberately not released here because
-                    // OnFormDataUpdateAfter still uses it.
+                    // TemporaryForm is released here only when the update is cancelled, because
+                    // otherwise OnFormDataUpdateAfter still uses it.
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        TemporaryForm.ReleaseComObject();
                 }
             }
             catch (Exception ex)
@@ -169,6 +176,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                         load.ValueEx = "1";
                     }
                     catch { }
+                    finally
+                    {
+                        load.ReleaseComObject();
+                    }
                 }
                 finally
                 {
@@ -365,10 +376,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                 CommonSetting commonSetting = matrix.CommonSetting;
                 try
                 {
-                    // Only the first Count - 1 rows are checked, so a default flag on the last row
-                    // of ExampleBatchSizes never locks its cells; with 4 rows, indexes 0 to 2 are
+                    // All rows of ExampleBatchSizes are checked; with 4 rows, indexes 0 to 3 are
                     // scanned.
-                    int size = udo.ExampleBatchSizes.Count - 1;
+                    int size = udo.ExampleBatchSizes.Count;
                     for (int i = 0; i < size; i++)
                     {
                         udo.ExampleBatchSizes.SetCurrentLine(i);
