@@ -93,9 +93,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
             TemporaryData = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PRC_CostsComparison) as ICostsComparison;
-            // The form is kept in TemporaryForm and is not released here, because
-            // OnFormDataUpdateAfter still needs it and releases it itself.
+            // When the update goes ahead, the form is kept in TemporaryForm and is not released here,
+            // because OnFormDataUpdateAfter still needs it and releases it itself.
             TemporaryForm = businessObjectInfo.CurrentForm;
+            var keepForm = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -105,6 +106,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                 if (!(TemporaryData as UIUDOBean).LoadToFormBeforeUpdate(TemporaryForm))
                 {
                     SetBubbleEvent(false, TemporaryData.ErrorDescription);
+                }
+                else
+                {
+                    keepForm = true;
                 }
             }
             catch (Exception ex)
@@ -116,6 +121,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (!keepForm)
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -163,6 +170,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                 {
 
                 }
+                Memory.ReleaseComObject(ds1);
 
             }
             finally
@@ -334,9 +342,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
             var cs = matrix.CommonSetting;
             try
             {
-                // Scans rows 0 to Count-2 only, so the last row is never checked, and it stops at
-                // the first row whose U_IsDefault is "Y". With 4 rows, rows 0, 1 and 2 are tested.
-                for (int i = udo.ExampleBatchSizes.Count - 1, j = 0; j < i; j++)
+                // Scans rows 0 to Count-1 and stops at the first row whose U_IsDefault is "Y".
+                // With 4 rows, rows 0 to 3 are tested.
+                for (int i = udo.ExampleBatchSizes.Count - 1, j = 0; j <= i; j++)
                 {
                     udo.ExampleBatchSizes.SetCurrentLine(j);
                     if (udo.ExampleBatchSizes.U_IsDefault == "Y")
