@@ -74,26 +74,33 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
             TemporaryData = Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.Document) as ICostsComparison;
-            // The form is kept in TemporaryForm rather than released here, because
+            // Unless the update is cancelled, the form is kept in TemporaryForm rather than released here, because
             // OnFormDataUpdateAfter reuses it together with TemporaryData and releases it there.
             // That handler therefore depends on this one having run first for the same form.
             TemporaryForm = businessObjectInfo.CurrentForm;
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
                 (TemporaryData as UIUDOBean).LoadFromForm(TemporaryForm);
 
                 if (!(TemporaryData as UIUDOBean).LoadToFormBeforeUpdate(TemporaryForm))
+                {
+                    cancelled = true;
                     SetBubbleEvent(false, TemporaryData.ErrorDescription);
+                }
             }
             catch (Exception ex)
             {
+                cancelled = true;
                 SetBubbleEvent(false, ex.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
             }
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -129,6 +136,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                 UserDataSource Load = cUserDataSources.Item("Load");
                 try { Load.ValueEx = "1"; }
                 catch { }
+                finally { CylaLia.Core.DI.Tools.Memory.ReleaseComObject(Load); }
             }
             finally
             {
@@ -279,9 +287,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
             try
             {
                 // With an empty collection, col is -1 and the loop does not run. The loop bound
-                // stops one line short of Count, so the last line is never checked.
+                // includes col, so every line up to the last one is checked.
                 int col = udo.ExampleBatchSizes.Count - 1;
-                for (int i = 0; i < col; i++)
+                for (int i = 0; i <= col; i++)
                 {
                     udo.ExampleBatchSizes.SetCurrentLine(i);
                     var isDefault = udo.ExampleBatchSizes.U_IsDefault;
