@@ -83,29 +83,37 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
 
         /// <summary>
         /// TemporaryData and TemporaryForm are kept on the handler because OnFormDataUpdateAfter
-        /// reuses them. The form is therefore not released here; OnFormDataUpdateAfter releases it.
+        /// reuses them. The form is released here only when the update is cancelled; otherwise
+        /// OnFormDataUpdateAfter releases it.
         /// </summary>
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
             TemporaryData = UdoFactoryClass.CreateDocument("", ObjectTypes.CostsComparison) as ICostsComparison;
             TemporaryForm = businessObjectInfo.CurrentForm;
+            var cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
                 (TemporaryData as UIUDOBean).LoadFromForm(TemporaryForm);
                 if (!(TemporaryData as UIUDOBean).LoadToFormBeforeUpdate(TemporaryForm))
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, TemporaryData.ErrorDescription);
                 }
             }
             catch (System.Exception ex)
             {
+                cancelled = true;
                 SetBubbleEvent(false, ex.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
             }
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                {
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
+                }
             }
         }
 
@@ -152,6 +160,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                 }
                 catch
                 {
+                }
+                finally
+                {
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(loadValue);
                 }
             }
             finally
@@ -321,7 +333,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
             {
                 // The loop stops at the first line whose U_IsDefault is "Y"; later lines are not
                 // examined.
-                for (int i = udo.ExampleBatchSizes.Count - 1, l = 0; l < i; l++)
+                for (int i = udo.ExampleBatchSizes.Count - 1, l = 0; l <= i; l++)
                 {
                     udo.ExampleBatchSizes.SetCurrentLine(l);
                     if (udo.ExampleBatchSizes.U_IsDefault == "Y")
