@@ -90,29 +90,36 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
             try
             {
                 TemporaryData = API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_CostsComp) as ICostsComparison;
-                // The form is kept in TemporaryForm and is not released here.
+                // The form is kept in TemporaryForm and is not released here unless the update is cancelled.
                 // OnFormDataUpdateAfter reuses it together with TemporaryData, and it is released
                 // there.
                 TemporaryForm = businessObjectInfo.CurrentForm;
+                var cancelled = false;
                 try
                 {
                     TemporaryForm.Freeze(true);
                     (TemporaryData as UIUDOBean).LoadFromForm(TemporaryForm);
                     if (!(TemporaryData as UIUDOBean).LoadToFormBeforeUpdate(TemporaryForm))
                     {
+                        cancelled = true;
                         SetBubbleEvent(retValue: false, errorMsg: TemporaryData.ErrorDescription);
                     }
                 }
                 catch (Exception ex)
                 {
+                    cancelled = true;
                     SetBubbleEvent(retValue: false, errorMsg: ex.Message);
                     ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                 }
                 finally
                 {
-                    // Only the freeze is undone here; see the note above about keeping the form
-                    // for the after-update event.
+                    // Only the freeze is undone here unless the update was cancelled; see the note
+                    // above about keeping the form for the after-update event.
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                    {
+                        Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
+                    }
                 }
             }
             catch (Exception Ex)
@@ -166,6 +173,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                     catch
                     {
                         //skip - error according to what form actually do
+                    }
+                    finally
+                    {
+                        Core.DI.Tools.Memory.ReleaseComObject(load);
                     }
                 }
                 finally
@@ -356,7 +367,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                 // Rows are read from the UDO's ExampleBatchSizes collection at 0-based index j,
                 // and matrix rows are 1-based, so row j maps to matrix row j + 1. Only the first
                 // row flagged as default is locked, because the loop breaks there.
-                for (int i = udo.ExampleBatchSizes.Count - 1, j = 0; j < i; j++)
+                for (int i = udo.ExampleBatchSizes.Count - 1, j = 0; j <= i; j++)
                 {
                     udo.ExampleBatchSizes.SetCurrentLine(j);
                     if (udo.ExampleBatchSizes.U_IsDefault == "Y")
