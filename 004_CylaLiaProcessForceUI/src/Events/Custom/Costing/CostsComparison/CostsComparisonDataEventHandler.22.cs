@@ -100,10 +100,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
             try
             {
                 TemporaryData = Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.CostsComparison) as ICostsComparison;
-                // The form is kept in TemporaryForm and is not released here.
+                // The form is kept in TemporaryForm and is released here only when the update is cancelled.
                 // OnFormDataUpdateAfter reuses it together with TemporaryData and releases it. The
                 // two handlers must run as a pair, and that order must be kept.
                 TemporaryForm = businessObjectInfo.CurrentForm;
+                var cancelled = false;
                 try
                 {
                     TemporaryForm.Freeze(true);
@@ -111,11 +112,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                     // If the check fails, bubbling is cancelled and the update never reaches the
                     // database.
                     if (!(TemporaryData as UIUDOBean).LoadToFormBeforeUpdate(TemporaryForm))
+                    {
+                        cancelled = true;
                         SetBubbleEvent(false, TemporaryData.ErrorDescription);
+                    }
 
                 }
                 catch (System.Exception ex)
                 {
+                    cancelled = true;
                     SetBubbleEvent(false,ex.Message);
 	                Exceptions.ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                 }
@@ -124,6 +129,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                     // Unfreezing in finally keeps the form usable even when loading or validation
                     // throws.
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch
@@ -169,6 +176,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                         load.ValueEx = "1";
                     }
                     catch { }
+                    finally
+                    {
+                        Tools.Memory.ReleaseComObject(load);
+                    }
                 }
                 catch
                 {
@@ -368,9 +379,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                 var settings = matrix.CommonSetting;
                 try
                 {
-                    // The scan starts at the first line and ends just before the line at index
-                    // Count - 1. With 4 lines, lines 0 to 2 are checked.
-                    for (int i = udo.ExampleBatchSizes.Count - 1, j = 0; j < i; j++)
+                    // The scan starts at the first line and ends at the line at index Count - 1.
+                    // With 4 lines, lines 0 to 3 are checked.
+                    for (int i = udo.ExampleBatchSizes.Count - 1, j = 0; j <= i; j++)
                     {
                         udo.ExampleBatchSizes.SetCurrentLine(j);
                         if (udo.ExampleBatchSizes.U_IsDefault == "Y")
