@@ -85,30 +85,37 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
         }
 
         /// <summary>
-        /// The form is stored in TemporaryForm and not released here, because OnFormDataUpdateAfter
-        /// reuses it.
+        /// The form is stored in TemporaryForm and not released here unless the update is cancelled,
+        /// because OnFormDataUpdateAfter reuses it.
         /// </summary>
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
             TemporaryData = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.CostsComparison) as ICostsComparison;
             TemporaryForm = businessObjectInfo.CurrentForm;
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
                 ((TemporaryData as UIUDOBean)).LoadFromForm(TemporaryForm);
 
                 if (!((TemporaryData as UIUDOBean)).LoadToFormBeforeUpdate(TemporaryForm))
+                {
+                    cancelled = true;
                     this.SetBubbleEvent(false, TemporaryData.ErrorDescription);
+                }
 
             }
             catch (Exception ex)
             {
+                cancelled = true;
                 this.SetBubbleEvent(false, ex.Message);
                 ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
             }
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -153,6 +160,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                 catch
                 {
 
+                }
+                finally
+                {
+                    Memory.ReleaseComObject(load);
                 }
             }
             finally
@@ -313,10 +324,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
             SAPbouiCOM.CommonSetting csMatrix = matrix.CommonSetting;
             try
             {
-                // Scans only rows 0 to Count-2, so the last batch size line is never checked; the
-                // matrix row index is j + 1 because matrix rows are 1-based while the UDO lines
-                // are 0-based.
-                for (int i = udo.ExampleBatchSizes.Count - 1, j = 0; j < i; j++)
+                // Scans rows 0 to Count-1; the matrix row index is j + 1 because matrix rows are
+                // 1-based while the UDO lines are 0-based.
+                for (int i = udo.ExampleBatchSizes.Count - 1, j = 0; j <= i; j++)
                 {
                     udo.ExampleBatchSizes.SetCurrentLine(j);
                     if (udo.ExampleBatchSizes.U_IsDefault == "Y")
