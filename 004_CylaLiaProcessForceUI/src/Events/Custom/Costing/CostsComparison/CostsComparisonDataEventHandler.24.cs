@@ -96,8 +96,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
            
             TemporaryData = API.Core.Factory.UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.CostsComparison) as API.Documents.Costing.CostsComparison.ICostsComparison;
             // Kept in a field because the update-after handler works on this same form; that
-            // handler releases it, so this handler must not.
+            // handler releases it, so this handler releases it only when the update is refused.
             TemporaryForm = businessObjectInfo.CurrentForm;
+            bool refused = false;
             
             try
             {
@@ -105,17 +106,23 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                 TemporaryData.LoadFromForm(TemporaryForm);
                 if (!TemporaryData.LoadToFormBeforeUpdate(TemporaryForm))
                 {
+                    refused = true;
                     SetBubbleEvent(false, TemporaryData.ErrorDescription);
                  }
             }
             catch (Exception ex)
             {
+                refused = true;
                 SetBubbleEvent(false, ex.Message);
                 ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
             }
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (refused)
+                {
+                    Memory.ReleaseComObject(TemporaryForm);
+                }
             }
         }
 
@@ -161,6 +168,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                 }
                 catch
                 {
+                }
+                finally
+                {
+                    Memory.ReleaseComObject(load);
                 }
             }
             finally
@@ -319,10 +330,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
             var commonSetting = matrix.CommonSetting;
             try
             {
-                // Scans only rows 0 to Count-2, so a default flag on the last row is never found;
-                // stops at the first default row. Matrix rows are 1-based, hence count + 1;
-                // columns 3 and 4 are the cost cells locked for that row.
-                for (int i = udo.ExampleBatchSizes.Count-1, count = 0; count < i; count++)
+                // Scans rows 0 to Count-1 and stops at the first default row. Matrix rows are
+                // 1-based, hence count + 1; columns 3 and 4 are the cost cells locked for that row.
+                for (int i = udo.ExampleBatchSizes.Count, count = 0; count < i; count++)
                 {
                     udo.ExampleBatchSizes.SetCurrentLine(count);
                     if (udo.ExampleBatchSizes.U_IsDefault == "Y")
