@@ -92,23 +92,30 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
         {
             TemporaryData = UdoFactoryClass.CreateDocument("", ObjectTypes.CostsComparison) as ICostsComparison;
             TemporaryForm = businessObjectInfo.CurrentForm;
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
                 (this.TemporaryData as UIUDOBean).LoadFromForm(TemporaryForm);
                 if (!(this.TemporaryData as UIUDOBean).LoadToFormBeforeUpdate(TemporaryForm))
                 {
+                    cancelled = true;
                     this.SetBubbleEvent(false, this.TemporaryData.ErrorDescription);
                 }
             }
             catch (Exception ex)
             {
+                cancelled = true;
                 this.SetBubbleEvent(false, ex.Message);
                 ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
             }
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                {
+                    Memory.ReleaseComObject(TemporaryForm);
+                }
             }
         }
 
@@ -153,6 +160,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                 }
                 catch
                 {
+                }
+                finally
+                {
+                    Memory.ReleaseComObject(loadFlag);
                 }
             }
             finally
@@ -318,10 +329,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
             
             try
             {
-                // Scans all but the last line of ExampleBatchSizes (count is Count - 1), so a
-                // default flag on the final line never locks cells; with 3 lines only indices 0
-                // and 1 are checked. Stops at the first line with U_IsDefault "Y".
-                for (int i = 0, count = udo.ExampleBatchSizes.Count - 1; i < count; i++)
+                // Scans every line of ExampleBatchSizes; with 3 lines indices 0 to 2 are
+                // checked. Stops at the first line with U_IsDefault "Y".
+                for (int i = 0, count = udo.ExampleBatchSizes.Count; i < count; i++)
                 {
                     udo.ExampleBatchSizes.SetCurrentLine(i);
                     if (udo.ExampleBatchSizes.U_IsDefault == "Y")
