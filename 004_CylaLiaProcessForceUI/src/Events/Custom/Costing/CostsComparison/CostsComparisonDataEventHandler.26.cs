@@ -136,6 +136,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                 // The form is kept in a field because OnFormDataUpdateAfter uses and releases it.
                 // That handler depends on this one having run first for the same update.
                 TemporaryForm = businessObjectInfo.CurrentForm;
+                var cancelled = false;
 
                 try
                 {
@@ -143,6 +144,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                     (TemporaryData as cs.UIUDOBean).LoadFromForm(TemporaryForm);
                     if (!(TemporaryData as cs.UIUDOBean).LoadToFormBeforeUpdate(TemporaryForm))
                     {
+                        cancelled = true;
                         SetBubbleEvent(false, TemporaryData.ErrorDescription);
                     }
 
@@ -151,14 +153,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                 }
                 catch (Exception err)
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, err.Message);
                     CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(err.Message, noExit: true, exc: err);
                 }
                 finally
                 {
-                    // Only unfreezes here. The form is released in OnFormDataUpdateAfter, not in
-                    // this handler.
+                    // Unfreezes here. When the update goes ahead, the form is released in
+                    // OnFormDataUpdateAfter; when it is cancelled, it is released here.
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                    {
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
+                    }
                 }
             }
             catch (Exception exp)
@@ -211,6 +218,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                         load.ValueEx = "1";
                     }
                     catch { }
+                    finally
+                    {
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(load);
+                    }
                 }
                 finally
                 {
@@ -438,10 +449,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                 var matrixCs = matrix.CommonSetting;
                 try
                 {
-                    // Checks lines from index 0 up to, but not including, Count - 1. With 3 lines,
-                    // lines 0 and 1 are checked. With 0 or 1 line the loop does not run and
-                    // nothing is locked.
-                    for (int i = udo.ExampleBatchSizes.Count - 1, cnt = 0; cnt < i; cnt++)
+                    // Checks lines from index 0 up to Count - 1. With 3 lines, lines 0 to 2 are
+                    // checked. With no line the loop does not run and nothing is locked.
+                    for (int i = udo.ExampleBatchSizes.Count - 1, cnt = 0; cnt <= i; cnt++)
                     {
                         udo.ExampleBatchSizes.SetCurrentLine(cnt);
                         if (udo.ExampleBatchSizes.U_IsDefault == "Y")
