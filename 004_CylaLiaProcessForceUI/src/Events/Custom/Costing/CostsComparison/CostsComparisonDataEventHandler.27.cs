@@ -70,9 +70,10 @@ public partial class CostsComparisonDataEventHandler : ApplicationDataEvent
     public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
     {
       this.TemporaryData = UdoFactoryClass.CreateDocument("", ObjectTypes.CostsComparison) as ICostsComparison;
-      // Kept in a field, not released here, because the update-after handler reads and releases
-      // it.
+      // Kept in a field, not released here unless the update is cancelled, because the
+      // update-after handler reads and releases it.
       this.TemporaryForm = businessObjectInfo.CurrentForm;
+      bool cancelled = false;
       try
       {
         this.TemporaryForm.Freeze(true);
@@ -81,16 +82,20 @@ public partial class CostsComparisonDataEventHandler : ApplicationDataEvent
         // the finally block still unfreezes the form.
         if ((this.TemporaryData as UIUDOBean).LoadToFormBeforeUpdate(this.TemporaryForm))
           return;
+        cancelled = true;
         this.SetBubbleEvent(false, this.TemporaryData.ErrorDescription);
       }
       catch (Exception ex)
       {
+        cancelled = true;
         this.SetBubbleEvent(false, ex.Message);
         ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
       }
       finally
       {
         this.TemporaryForm.Freeze(false);
+        if (cancelled)
+          Memory.ReleaseComObject(this.TemporaryForm);
       }
     }
 
@@ -130,6 +135,10 @@ public partial class CostsComparisonDataEventHandler : ApplicationDataEvent
         }
         catch
         {
+        }
+        finally
+        {
+          Memory.ReleaseComObject(dataSource);
         }
       }
       finally
@@ -285,10 +294,10 @@ public partial class CostsComparisonDataEventHandler : ApplicationDataEvent
       CommonSetting commonSetting = specific.CommonSetting;
       try
       {
-        // The last child line is never checked: the loop stops one short of Count, so with Count 3
-        // only lines 0 and 1 are visited, and with Count 0 or 1 nothing is locked.
+        // Every child line is checked: with Count 3 lines 0 to 2 are visited, and with Count 0
+        // nothing is locked.
         int lastLine = ((IUDOChildBean) udo.ExampleBatchSizes).Count - 1;
-        for (int line = 0; line < lastLine; ++line)
+        for (int line = 0; line <= lastLine; ++line)
         {
           ((IUDOChildBean) udo.ExampleBatchSizes).SetCurrentLine(line);
           if (udo.ExampleBatchSizes.U_IsDefault == "Y")
