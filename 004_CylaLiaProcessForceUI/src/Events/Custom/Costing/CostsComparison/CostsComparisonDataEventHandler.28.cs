@@ -79,6 +79,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                 .CreateDocument("", ObjectTypes.Costs_Comparison) as
                 ICostsComparison;
             TemporaryForm = businessObjectInfo.CurrentForm;
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -86,23 +87,29 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                 if (!(TemporaryData as UIUDOBean).LoadToFormBeforeUpdate(TemporaryForm))
                 {
                     SetBubbleEvent(false, TemporaryData.ErrorDescription);
+                    cancelled = true;
                 }
             }
             catch (Exception exc)
             {
                 SetBubbleEvent(false, exc.Message);
+                cancelled = true;
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(exc.Message, true, exc);
             }
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                {
+                    Memory.ReleaseComObject(TemporaryForm);
+                }
             }
         }
 
         /// <summary>
         /// Relies on TemporaryData and TemporaryForm set in OnFormDataUpdateBefore; the form was
-        /// left frozen there only on its own path, and it is released here, not in the before
-        /// handler.
+        /// left frozen there only on its own path, and it is released here, or in the before
+        /// handler when the update is cancelled.
         /// </summary>
         public override void OnFormDataUpdateAfter(ref PBusinessObjectInfo businessObjectInfo)
         {
@@ -131,6 +138,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                     udsBatchSizeCalulate.ValueEx = "1";
                 }
                 catch { }
+                finally
+                {
+                    Memory.ReleaseComObject(udsBatchSizeCalulate);
+                }
             }
             finally
             {
@@ -279,10 +290,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
             SAPbouiCOM.CommonSetting commonSetting = mtxBOM.CommonSetting;
             try
             {
-                // The loop starts at Count - 1 and stops before it, so the last line is never
-                // checked; with one line or none, nothing is locked. Only the first default line
-                // is locked.
-                for (int i = udo.ExampleBatchSizes.Count - 1,  j = 0; j < i; j++)
+                // The loop checks lines 0 to Count - 1; with no line, nothing is locked. Only the
+                // first default line is locked.
+                for (int i = udo.ExampleBatchSizes.Count - 1,  j = 0; j <= i; j++)
                 {
                     udo.ExampleBatchSizes.SetCurrentLine(j);
                     if (udo.ExampleBatchSizes.U_IsDefault == "Y")
