@@ -77,24 +77,31 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
             TemporaryData = UdoFactoryClass.CreateDocument("", ObjectTypes.BatchCostingReport_CostsComparison) as ICostsComparison;
-            // The form is kept in TemporaryForm and not released here, because
+            // The form is kept in TemporaryForm and not released here unless the update is cancelled, because
             // OnFormDataUpdateAfter uses it again and releases it there.
             TemporaryForm = businessObjectInfo.CurrentForm;
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
                 TemporaryData.LoadFromForm(TemporaryForm);
                 if (!TemporaryData.LoadToFormBeforeUpdate(TemporaryForm))
+                {
+                    cancelled = true;
                     SetBubbleEvent(false, TemporaryData.ErrorDescription);
+                }
             }
             catch (Exception ee)
             {
+                cancelled = true;
                 SetBubbleEvent(false, ee.Message);
                 Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(ee.Message, true, ee);
             }
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
         /// <summary>
@@ -141,6 +148,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                         userDataSource2.ValueEx = "1";
                     }
                     catch { }
+                    finally
+                    {
+                        Core.DI.Tools.Memory.ReleaseComObject(userDataSource2);
+                    }
                 }
                 finally
                 {
@@ -308,10 +319,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                 CommonSetting c = matrix.CommonSetting;
                 try
                 {
-                    // Starts j at 0 and stops before Count - 1, so the last line of
-                    // ExampleBatchSizes is never checked; a default on that line leaves every row
-                    // editable. With 4 lines, only lines 0 to 2 are examined.
-                    for (int i = udo.ExampleBatchSizes.Count - 1, j = 0; j < i; j++)
+                    // Starts j at 0 and stops at Count - 1, so every line of ExampleBatchSizes is
+                    // checked. With 4 lines, lines 0 to 3 are examined.
+                    for (int i = udo.ExampleBatchSizes.Count - 1, j = 0; j <= i; j++)
                     {
                         udo.ExampleBatchSizes.SetCurrentLine(j);
                         if (udo.ExampleBatchSizes.U_IsDefault == "Y")
