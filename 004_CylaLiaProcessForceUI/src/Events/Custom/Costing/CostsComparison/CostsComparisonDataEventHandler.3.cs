@@ -115,9 +115,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
             try
             {
                 TemporaryData = ApiFactory.UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.CostsComparison) as ICostsComparison;
-                // The form is kept in TemporaryForm, not released here, because
-                // OnFormDataUpdateAfter reloads this same form and releases it at its end.
+                // The form is kept in TemporaryForm, released here only when the update is cancelled,
+                // because OnFormDataUpdateAfter reloads this same form and releases it at its end.
                 TemporaryForm = businessObjectInfo.CurrentForm;
+                bool updateAccepted = false;
 
                 try
                 {
@@ -126,7 +127,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                     // The document validates the form data and writes any computed values back
                     // before the update is committed. If this returns false, the update is
                     // cancelled.
-                    if (!((UIUDOBean)TemporaryData).LoadToFormBeforeUpdate(TemporaryForm))
+                    updateAccepted = ((UIUDOBean)TemporaryData).LoadToFormBeforeUpdate(TemporaryForm);
+                    if (!updateAccepted)
                     {
                         SetBubbleEvent(false, ((IUDOBean)TemporaryData).ErrorDescription);
                     }
@@ -139,6 +141,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                 finally
                 {
                     TemporaryForm.Freeze(false);
+                    if (!updateAccepted) ToolsMemory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception)
@@ -186,6 +189,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                         loadUD.ValueEx = "1";
                     }
                     catch { }
+                    finally
+                    {
+                        ToolsMemory.ReleaseComObject(loadUD);
+                    }
                 }
 
                 finally
@@ -395,7 +402,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                 cs = matrix.CommonSetting;
                 try
                 {
-                    len = udo.ExampleBatchSizes.Count - 1;
+                    len = udo.ExampleBatchSizes.Count;
                     for (i = 0; i < len; i++)
                     {
                         udo.ExampleBatchSizes.SetCurrentLine(i);
