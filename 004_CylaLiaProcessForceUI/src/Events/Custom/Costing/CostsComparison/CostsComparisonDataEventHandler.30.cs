@@ -75,8 +75,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                 ICostsComparison;
 
             // Kept in a field because OnFormDataUpdateAfter reuses this form and these data and
-            // releases the form there. The Before handler does not release it.
+            // releases the form there. The Before handler releases it only when the update is cancelled.
             TemporaryForm = businessObjectInfo.CurrentForm;
+            var cancelled = false;
 
             try
             {
@@ -88,18 +89,22 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                         TemporaryForm
                         ))
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, TemporaryData.ErrorDescription);
                 }
             }
 
             catch (System.Exception ex)
             {
+                cancelled = true;
                 SetBubbleEvent(false, ex.Message);
                 Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
             }
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -150,6 +155,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                 catch (System.Exception)
                 {
                 }
+                Core.DI.Tools.Memory.ReleaseComObject(usd);
             }
             finally
             {
@@ -313,9 +319,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
             var commonSettings = matrix.CommonSetting;
             try
             {
-                // The last collection entry is not checked. Matrix rows are 1-based, hence i + 1.
+                // Every collection entry is checked. Matrix rows are 1-based, hence i + 1.
                 // With no default row, nothing is locked.
-                for (int i = 0, size = udo.ExampleBatchSizes.Count - 1; i < size; ++i)
+                for (int i = 0, size = udo.ExampleBatchSizes.Count; i < size; ++i)
                 {
                     udo.ExampleBatchSizes.SetCurrentLine(i);
                     if (udo.ExampleBatchSizes.U_IsDefault == "Y")
