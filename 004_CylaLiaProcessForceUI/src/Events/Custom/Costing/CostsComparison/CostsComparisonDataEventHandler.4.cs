@@ -78,27 +78,32 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
             TemporaryData = API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OCPC) as ICostsComparison;
-            // The form is kept in TemporaryForm and is not released here, because
+            // Unless the update is cancelled, the form is kept in TemporaryForm and is not released here, because
             // OnFormDataUpdateAfter reuses it together with TemporaryData and releases it itself.
             // Releasing it here would leave that handler with a dead COM reference.
             TemporaryForm = businessObjectInfo.CurrentForm;
+            var cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
                 (TemporaryData as UIUDOBean).LoadFromForm(TemporaryForm);
                 if (!(TemporaryData as UIUDOBean).LoadToFormBeforeUpdate(TemporaryForm))
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, TemporaryData.ErrorDescription);
                 }
             }
             catch (System.Exception ex)
             {
+                cancelled = true;
                 SetBubbleEvent(false, ex.Message);
                 ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
             }
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -144,6 +149,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                 catch
                 {
                 }
+                Memory.ReleaseComObject(load);
             }
             finally
             {
@@ -296,7 +302,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
             {
                 // Matrix rows are 1-based, so data line i maps to matrix row i + 1. Only the first
                 // line flagged as default is locked; the break stops the scan there.
-                for (var i = 0; i < udo.ExampleBatchSizes.Count - 1; i++)
+                for (var i = 0; i < udo.ExampleBatchSizes.Count; i++)
                 {
                     udo.ExampleBatchSizes.SetCurrentLine(i);
                     if (udo.ExampleBatchSizes.U_IsDefault == "Y")
