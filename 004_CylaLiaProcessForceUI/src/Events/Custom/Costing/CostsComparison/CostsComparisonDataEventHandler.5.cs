@@ -95,18 +95,23 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
             {
                 var temp = API.Core.Factory.UdoFactoryClass.CreateDocument(API.Core.ObjectTypes.ctCostsComparison) as ICostsComparison;
                 TemporaryData = temp;
-                // The form is kept in TemporaryForm rather than released here, because
-                // OnFormDataUpdateAfter reuses it.
+                // Unless the update is cancelled, the form is kept in TemporaryForm rather than
+                // released here, because OnFormDataUpdateAfter reuses it.
                 TemporaryForm = businessObjectInfo.CurrentForm;
+                var cancelled = false;
                 try
                 {
                     TemporaryForm.Freeze(true);
                     ((UIUDOBean)TemporaryData).LoadFromForm(TemporaryForm);
                     if (!((UIUDOBean)TemporaryData).LoadToFormBeforeUpdate(TemporaryForm))
+                    {
+                        cancelled = true;
                         SetBubbleEvent(false, TemporaryData?.ErrorDescription);
+                    }
                 }
                 catch (Exception e)
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, e.Message);
                     CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(e.Message, true, e);
                 }
@@ -115,6 +120,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                     // Only the error path unfreezes here; on success OnFormDataUpdateAfter also
                     // unfreezes after reloading the form.
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception)
@@ -164,6 +171,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                     }
                     catch
                     {
+                    }
+                    finally
+                    {
+                        Memory.ReleaseComObject(udsLoad);
                     }
                 }
                 finally
@@ -367,10 +378,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                 var CommonSetting = Matrix.CommonSetting;
                 try
                 {
-                    // Count excludes the last line of ExampleBatchSizes, so a default flag on the
-                    // final line is never found. With 4 lines, only indices 0 to 2 are checked.
-                    // Only the first line marked "Y" is locked.
-                    var Count = udo.ExampleBatchSizes.Count - 1;
+                    // Count covers every line of ExampleBatchSizes. With 4 lines, indices 0 to 3
+                    // are checked. Only the first line marked "Y" is locked.
+                    var Count = udo.ExampleBatchSizes.Count;
                     for (int i = 0; i < Count; i++)
                     {
                         udo.ExampleBatchSizes.SetCurrentLine(i);
