@@ -71,21 +71,28 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
         {
             TemporaryData = UdoFactoryClass.CreateDocument("", ObjectTypes.CostsComparison) as ICostsComparison;
             TemporaryForm = businessObjectInfo.CurrentForm;
+            var cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
                 TemporaryData.LoadFromForm(TemporaryForm);
                 if (!TemporaryData.LoadToFormBeforeUpdate(TemporaryForm))
+                {
+                    cancelled = true;
                     SetBubbleEvent(false, TemporaryData.ErrorDescription);
+                }
             }
             catch (System.Exception e)
             {
+                cancelled = true;
                 SetBubbleEvent(false, e.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(e.Message, true, e);
             }
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
         public override void OnFormDataUpdateAfter(ref PBusinessObjectInfo businessObjectInfo)
@@ -126,6 +133,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                     loadWhenEvents.ValueEx = "1";
                 }
                 catch { }
+                finally
+                {
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(loadWhenEvents);
+                }
             }
             finally
             {
@@ -264,9 +275,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
             var settings = matrix.CommonSetting;
             try
             {
-                // The loop visits lines 0 to Count-2. For example, with 4 batch size lines it
-                // checks lines 0, 1 and 2.
-                var count = udo.ExampleBatchSizes.Count - 1;
+                // The loop visits lines 0 to Count-1. For example, with 4 batch size lines it
+                // checks lines 0 to 3.
+                var count = udo.ExampleBatchSizes.Count;
                 for (int i = 0; i < count; i++)
                 {
                     udo.ExampleBatchSizes.SetCurrentLine(i);
