@@ -100,6 +100,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
             {
                 TemporaryData = UDO.CreateDocument("", ObjectTypes.CostsComparison) as ICostsComparison;
                 TemporaryForm = businessObjectInfo.CurrentForm;
+                bool cancelled = false;
 
                 
                 try
@@ -110,17 +111,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                     // TemporaryForm for the after-update event.
                     if (!(TemporaryData as UIUDOBean).LoadToFormBeforeUpdate(TemporaryForm))
                     {
+                        cancelled = true;
                         SetBubbleEvent(false, TemporaryData.ErrorDescription);
                     }
                 }
                 catch (Exception ex)
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, ex.Message);
                     CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                 }
                 finally
                 {
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception)
@@ -170,6 +175,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                     }
                     catch (Exception)
                     { }
+                    finally
+                    {
+                        Memory.ReleaseComObject(load);
+                    }
                 }
                 finally
                 {
@@ -389,7 +398,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
             CommonSetting matrixCommon = matrix.CommonSetting;
             try
             {
-                int count = udo.ExampleBatchSizes.Count - 1;
+                int count = udo.ExampleBatchSizes.Count;
                 for (int i = 0; i < count; i++)
                 {
                     udo.ExampleBatchSizes.SetCurrentLine(i);
