@@ -87,25 +87,30 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
         {
             TemporaryData = (UdoFactoryClass.CreateDocument("", UdoObjectTypes.CostsComparison) as ICostsComparison);
             TemporaryForm = businessObjectInfo.CurrentForm;
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
                 ((UIUDOBean)TemporaryData).LoadFromForm(TemporaryForm);
                 if (!((UIUDOBean) TemporaryData).LoadToFormBeforeUpdate(TemporaryForm))
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, TemporaryData.ErrorDescription);
                 }
             }
             catch ( Exception ex)
             {
+                cancelled = true;
                 SetBubbleEvent(false, ex.Message);
                 ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
             }
             finally
             {
-                // The form is unfrozen here, before the update is written, and is not released
-                // because the after-update handler still uses TemporaryForm.
+                // The form is unfrozen here, before the update is written, and is released only
+                // when the update is cancelled, because the after-update handler still uses TemporaryForm.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -151,6 +156,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                 }
                 catch
                 {
+                }
+                finally
+                {
+                    Memory.ReleaseComObject(loadds);
                 }
             }
             finally
@@ -316,9 +325,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
             var matr = matrix.CommonSetting;
             try
             {
-                // i is fixed at Count - 1, so the scan covers lines 0 to Count - 2. With 4 lines,
-                // j runs 0, 1 and 2.
-                for (int i = udo.ExampleBatchSizes.Count - 1, j = 0; j < i; j++)
+                // i is fixed at Count - 1, so the scan covers lines 0 to Count - 1. With 4 lines,
+                // j runs 0 to 3.
+                for (int i = udo.ExampleBatchSizes.Count - 1, j = 0; j <= i; j++)
                 {
                     udo.ExampleBatchSizes.SetCurrentLine(j);
                     if (udo.ExampleBatchSizes.U_IsDefault == "Y")
