@@ -89,26 +89,33 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
         {
             TemporaryData = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_oCOSTS_COMPARISON) as ICostsComparison;
             // The form is kept in TemporaryForm rather than released here, because
-            // OnFormDataUpdateAfter reuses it and releases it there. An update that never reaches
-            // the After event leaves it unreleased.
+            // OnFormDataUpdateAfter reuses it and releases it there. An update that is cancelled
+            // never reaches the After event, so it is released here then.
             TemporaryForm = businessObjectInfo.CurrentForm;
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
                 ((UIUDOBean)(ICostsComparison)TemporaryData).LoadFromForm(TemporaryForm);
                 if (!((UIUDOBean)(ICostsComparison)TemporaryData).LoadToFormBeforeUpdate(TemporaryForm))
                 {
+                    cancelled = true;
                     this.SetBubbleEvent(false, (TemporaryData as IUDOBean).ErrorDescription);
                 }
             }
             catch (Exception ex)
             {
+                cancelled = true;
                 this.SetBubbleEvent(false, ex.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
             }
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                {
+                    Memory.ReleaseComObject(TemporaryForm);
+                }
             }
         }
 
@@ -154,6 +161,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                     }
                     catch
                     {
+                    }
+                    finally
+                    {
+                        Memory.ReleaseComObject(uds);
                     }
                 }
                 finally
@@ -333,7 +344,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
             try
             {
                 int exampleBatchSizesCount = (udo.ExampleBatchSizes as IUDOChildBean).Count;
-                for (int i = 0; i < exampleBatchSizesCount - 1; i++)
+                for (int i = 0; i < exampleBatchSizesCount; i++)
                 {
                     (udo.ExampleBatchSizes as IUDOChildBean).SetCurrentLine(i);
                     if (udo.ExampleBatchSizes.U_IsDefault == "Y")
