@@ -96,9 +96,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
         {
             TemporaryData = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.PF_COSTS_COMPARISON) as ICostsComparison;
 
-            // The form is kept in TemporaryForm and not released here, because
-            // OnFormDataUpdateAfter still needs it.
+            // The form is kept in TemporaryForm and not released here unless the update is
+            // cancelled, because OnFormDataUpdateAfter still needs it.
             TemporaryForm = businessObjectInfo.CurrentForm;
+            bool cancelled = false;
 
             try
             {
@@ -108,17 +109,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
 
                 if (!(TemporaryData as UIUDOBean).LoadToFormBeforeUpdate(TemporaryForm))
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, TemporaryData.ErrorDescription);
                 }
             }
             catch (Exception e)
             {
+                cancelled = true;
                 SetBubbleEvent(false, e.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(e.Message, true, e);
             }
             finally
             {                
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -167,6 +172,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                     }
                     catch
                     {
+                    }
+                    finally
+                    {
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(userDS);
                     }
                 }
                 finally
@@ -347,11 +356,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
 
             try
             {
-                // The loop stops one short of the last line: with 4 example batch sizes it checks
-                // indexes 0 to 2, so a default on the last line is never locked; with 0 or 1 lines
-                // the loop does not run. Only the first line marked "Y" is locked, because of the
-                // break.
-                for (int i = udo.ExampleBatchSizes.Count - 1, _i = 0; _i < i; _i++)
+                // The loop checks every line: with 4 example batch sizes it checks indexes 0 to 3;
+                // with no lines the loop does not run. Only the first line marked "Y" is locked,
+                // because of the break.
+                for (int i = udo.ExampleBatchSizes.Count - 1, _i = 0; _i <= i; _i++)
                 {
                     udo.ExampleBatchSizes.SetCurrentLine(_i);
                     if (udo.ExampleBatchSizes.U_IsDefault == "Y")
