@@ -102,9 +102,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
             try
             {
                 TemporaryData = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.CostsComparison) as ICostsComparison;
-                // The form is kept in TemporaryForm for OnFormDataUpdateAfter, so it is not
-                // released here; OnFormDataUpdateAfter releases it.
+                // The form is kept in TemporaryForm for OnFormDataUpdateAfter, so it is released
+                // here only when the update is cancelled; otherwise OnFormDataUpdateAfter releases it.
                 TemporaryForm = businessObjectInfo.CurrentForm;
+                bool cancelled = false;
 
                 try
                 {
@@ -113,16 +114,22 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                     // A false result from LoadToFormBeforeUpdate cancels the update with the
                     // object's error text.
                     if (!(TemporaryData as UIUDOBean).LoadToFormBeforeUpdate(TemporaryForm))
+                    {
+                        cancelled = true;
                         SetBubbleEvent(false, TemporaryData.ErrorDescription);
+                    }
                 }
                 catch (Exception e2)
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, e2.Message);
                     CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(e2.Message, true, e2);
                 }
                 finally
                 {
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception e)
@@ -176,6 +183,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                     }
                     catch
                     {
+                    }
+                    finally
+                    {
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(load);
                     }
                 }
                 catch (Exception e)
@@ -383,9 +394,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                     CommonSetting cs = matrix.CommonSetting;
                     try
                     {
-                        // The loop stops one row short of Count, so a default row in the last line
-                        // of ExampleBatchSizes is never found or locked.
-                        for (int i = 0; i < udo.ExampleBatchSizes.Count - 1; ++i)
+                        // The loop checks every line of ExampleBatchSizes for the default row.
+                        for (int i = 0; i < udo.ExampleBatchSizes.Count; ++i)
                         {
                             udo.ExampleBatchSizes.SetCurrentLine(i);
                             if (udo.ExampleBatchSizes.U_IsDefault == "Y")
