@@ -139,6 +139,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
                     // The form is unfrozen only on failure, because update-after is then not
                     // relied on to release it.
                     tempForm.Freeze(false);
+                    tempForm.Dispose();
                     SetBubbleEvent(false);
                 }
             }
@@ -147,6 +148,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", x.Message);
                 ExceptionHandler.RegisterError(x.Message, true, x);
                 tempForm.Freeze(false);
+                tempForm.Dispose();
                 SetBubbleEvent(false);
             }
         }
