@@ -146,6 +146,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
                 {
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", new object[1] { tempUdo.ErrorDescription });
                     tempForm.Freeze(false);
+                    tempForm.Dispose();
                     SetBubbleEvent(false);
                 }
             }
@@ -156,6 +157,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
                 // tempForm is assigned first in the try, so if the event's form getter throws,
                 // this line throws too.
                 tempForm.Freeze(false);
+                tempForm.Dispose();
                 SetBubbleEvent(false);
             }
         }
