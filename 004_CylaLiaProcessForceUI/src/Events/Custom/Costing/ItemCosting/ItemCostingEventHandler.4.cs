@@ -906,9 +906,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
         {
             try
             {
-                var form = itemEvent.CurrentDisposableForm;
+                using (var form = itemEvent.CurrentDisposableForm)
+                {
                 if (form.TypeEx == "DORBEFEN_ItmCst")
                 {
+                    try
+                    {
                     if (itemEvent.ItemUID == "CstDtsTab") //HasDetails 
                     {
                         form.Freeze(true);
@@ -942,6 +945,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
                         form.Freeze(false);
 
                     }
+                    }
+                    catch
+                    {
+                        form.Freeze(false);
+                        throw;
+                    }
+                }
                 }
             }
             catch (Exception e)
