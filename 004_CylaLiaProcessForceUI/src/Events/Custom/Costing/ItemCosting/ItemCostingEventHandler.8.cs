@@ -391,6 +391,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
                                 }
                             }
                             itemCosting.RecalculateRolledCostsForWarehouse(whsCode);
+                            // The stored values for the warehouse follow the rebuilt line, so later
+                            // edits are measured from the new cost.
+                            if (ItemCostingForm.CostHolder.ContainsKey(FormUID))
+                            {
+                                Cost cost = ItemCostingForm.CostHolder[FormUID].Where(x => x.Warehouse == whsCode).FirstOrDefault();
+                                if (cost != null)
+                                {
+                                    itemCosting.CostingDetails.SetCurrentLine(itemEvent.Row - 1);
+                                    cost.ItemCost += itemCosting.CostingDetails.U_ItemCost - cost.ItemCost;
+                                    cost.FixedOhSubTotal += itemCosting.CostingDetails.U_FixOHSubTotal - cost.FixedOhSubTotal;
+                                    cost.VariableOhSubTotal += itemCosting.CostingDetails.U_VarOHSubTotal - cost.VariableOhSubTotal;
+                                }
+                            }
                         }
                         (itemCosting as UIUDOBean).LoadToForm(form);
 
@@ -896,42 +909,47 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
         {
             try
             {
-                DisposableForm form = itemEvent.CurrentDisposableForm;
-                // The type is checked again because this helper reads the form straight from the
-                // event.
-                if (form.TypeEx == "DORBEFEN_ItmCst")
+                using (DisposableForm form = itemEvent.CurrentDisposableForm)
                 {
-                    if (itemEvent.ItemUID == "CstDtsTab")
+                    // The type is checked again because this helper reads the form straight from the
+                    // event.
+                    if (form.TypeEx == "DORBEFEN_ItmCst")
                     {
-                        form.Freeze(true);
-                        form.Settings.Enabled = true;
-                        form.Settings.MatrixUID = "CstDtsMtx";
-                        form.PaneLevel = 1;
-                        form.Freeze(false);
-                    }
-                    else if (itemEvent.ItemUID == "CoprodTab")
-                    {
-                        form.Freeze(true);
-                        form.Settings.Enabled = true;
-                        form.Settings.MatrixUID = "CoprodMtx";
-                        form.PaneLevel = 2;
-                        form.Freeze(false);
-                    }
-                    else if (itemEvent.ItemUID == "ScrapTab")
-                    {
-                        form.Freeze(true);
-                        form.Settings.Enabled = true;
-                        form.Settings.MatrixUID = "ScrapMtx";
-                        form.PaneLevel = 3;
-                        form.Freeze(false);
-                    }
-                    else if (itemEvent.ItemUID == "RolCstTab")
-                    {
-                        form.Freeze(true);
-                        form.Settings.Enabled = true;
-                        form.Settings.MatrixUID = "RldCPrMtx";
-                        form.PaneLevel = 4;
-                        form.Freeze(false);
+                        try
+                        {
+                            if (itemEvent.ItemUID == "CstDtsTab")
+                            {
+                                form.Freeze(true);
+                                form.Settings.Enabled = true;
+                                form.Settings.MatrixUID = "CstDtsMtx";
+                                form.PaneLevel = 1;
+                            }
+                            else if (itemEvent.ItemUID == "CoprodTab")
+                            {
+                                form.Freeze(true);
+                                form.Settings.Enabled = true;
+                                form.Settings.MatrixUID = "CoprodMtx";
+                                form.PaneLevel = 2;
+                            }
+                            else if (itemEvent.ItemUID == "ScrapTab")
+                            {
+                                form.Freeze(true);
+                                form.Settings.Enabled = true;
+                                form.Settings.MatrixUID = "ScrapMtx";
+                                form.PaneLevel = 3;
+                            }
+                            else if (itemEvent.ItemUID == "RolCstTab")
+                            {
+                                form.Freeze(true);
+                                form.Settings.Enabled = true;
+                                form.Settings.MatrixUID = "RldCPrMtx";
+                                form.PaneLevel = 4;
+                            }
+                        }
+                        finally
+                        {
+                            form.Freeze(false);
+                        }
                     }
                 }
             }
