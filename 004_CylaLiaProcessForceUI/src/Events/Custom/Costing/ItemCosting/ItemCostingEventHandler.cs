@@ -151,6 +151,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
 
         private void HandleFolder(PItemEvent itemEvent)
         {
+            bool frozen = false;
             try
             {
                 Form form = itemEvent.CurrentForm;
@@ -163,6 +164,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
                         // 2, scrap 3, rolled-up cost 4. The matrix set here must match the pane's
                         // grid.
                         form.Freeze(true);
+                        frozen = true;
                         form.Settings.Enabled = true;
                         form.Settings.MatrixUID = "CstDtsMtx";
                         form.PaneLevel = 1;
@@ -172,6 +174,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
                     else if (itemEvent.ItemUID == "CoprodTab")
                     {
                         form.Freeze(true);
+                        frozen = true;
                         form.Settings.Enabled = true;
                         form.Settings.MatrixUID = "CoprodMtx";
                         form.PaneLevel = 2;
@@ -181,6 +184,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
                     else if (itemEvent.ItemUID == "ScrapTab")
                     {
                         form.Freeze(true);
+                        frozen = true;
                         form.Settings.Enabled = true;
                         form.Settings.MatrixUID = "ScrapMtx";
                         form.PaneLevel = 3;
@@ -190,6 +194,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
                     else if (itemEvent.ItemUID == "RolCstTab")
                     {
                         form.Freeze(true);
+                        frozen = true;
                         form.Settings.Enabled = true;
                         form.Settings.MatrixUID = "RldCPrMtx";
                         form.PaneLevel = 4;
@@ -201,7 +206,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
             catch (Exception ex)
             {
                 // Errors are reported rather than rethrown. If one occurs after Freeze(true), the
-                // form stays frozen because nothing unfreezes it here.
+                // form is unfrozen here so it keeps redrawing.
+                if (frozen)
+                {
+                    itemEvent.CurrentForm.Freeze(false);
+                }
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
         }
