@@ -655,13 +655,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
 
                 try
                 {
-                    // Any lookup failure is turned into 0.0, so a caller cannot tell a failed
-                    // lookup from a real zero price.
+                    // A lookup failure is rethrown, so a caller can tell a failed lookup from a
+                    // real zero price.
                     price = CylaLia.Core.DI.Tools.ItemUtils.GetPriceFormPriceList(string.Empty, itemCode, priceListId);
                 }
                 catch
                 {
-                    price = 0.0;
+                    throw;
                 }
 
                 return price;
