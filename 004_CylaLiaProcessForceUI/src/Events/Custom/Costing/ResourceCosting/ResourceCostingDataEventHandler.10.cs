@@ -103,6 +103,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                     if (!((UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
                     {
                         StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription);
+                        tempForm.Freeze(false);
                         SetBubbleEvent(false);
                     }
                 }
@@ -110,6 +111,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                 {
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                     ExceptionHandler.RegisterError(ex.Message, true, ex);
+                    tempForm?.Freeze(false);
                     SetBubbleEvent(false);
                 }
             }
