@@ -103,6 +103,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
                 SetBubbleEvent(false);
+                if (tempForm != null)
+                {
+                    tempForm.Freeze(false);
+                }
             }
         }
 
