@@ -91,6 +91,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
 
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
+                    tempForm.Freeze(false);
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription);
                     SetBubbleEvent(false);
                 }
@@ -98,6 +99,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
             }
             catch (Exception ex)
             {
+                tempForm?.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
                 SetBubbleEvent(false);
