@@ -86,11 +86,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                 if (result == false)
                 {
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", this.tempUdo.ErrorDescription);
+                    this.tempForm.Freeze(false);
                     SetBubbleEvent(false);
                 }
             }
             catch (Exception e)
             {
+                this.tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(e.Message, true, e);
                 SetBubbleEvent(false);
