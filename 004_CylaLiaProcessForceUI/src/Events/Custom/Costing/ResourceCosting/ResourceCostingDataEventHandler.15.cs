@@ -112,12 +112,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError",
                                                         tempUdo.ErrorDescription);
 
+                    tempForm.Freeze(false);
                     SetBubbleEvent(false);
                 }
 
             }
             catch (Exception ex)
             {
+                tempForm?.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
 
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
