@@ -120,16 +120,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                     if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                     {
                         StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription);
+                        tempForm.Freeze(false);
                         SetBubbleEvent(false);
                     }
                 }
                 catch (Exception ex)
                 {
-                    // Any exception also cancels the update. The form is not unfrozen on this
-                    // path; OnFormDataUpdateAfter is the place that releases the freeze.
+                    // Any exception also cancels the update. The form is unfrozen on this path,
+                    // because OnFormDataUpdateAfter does not run for a cancelled update.
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                     Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
                     SetBubbleEvent(false);
+                    tempForm.Freeze(false);
                 }
             }
             catch (Exception)
