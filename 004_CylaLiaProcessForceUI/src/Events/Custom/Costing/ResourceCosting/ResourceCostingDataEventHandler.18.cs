@@ -98,6 +98,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", new object[] { tempUdo.ErrorDescription });
+                    tempForm.Freeze(false);
                     SetBubbleEvent(false);
                 }
             }
@@ -105,6 +106,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
             {
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", new object[] { ex.Message });
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+                if (tempForm != null)
+                {
+                    tempForm.Freeze(false);
+                }
                 SetBubbleEvent(false);
             }
         }
