@@ -107,11 +107,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                     if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                     {
                         StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription);
+                        tempForm.Freeze(false);
                         SetBubbleEvent(false);
                     }
                 }
                 catch (System.Exception e)
                 {
+                    tempForm.Freeze(false);
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                     ExceptionHandler.RegisterError(e.Message, true, e);
                     SetBubbleEvent(false);
