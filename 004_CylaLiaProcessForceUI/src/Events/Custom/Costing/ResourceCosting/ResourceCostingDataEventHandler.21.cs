@@ -67,8 +67,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
             try
             {
                 // tempForm and tempUdo are fields, not locals, because OnFormDataUpdateAfter
-                // reuses them; the form is left frozen here and only unfrozen in the After
-                // handler, on cancel or on a caught error in the After handler.
+                // reuses them; the form is left frozen here and unfrozen in the After
+                // handler, or here whenever the update is cancelled.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempForm.Freeze(true);
                 tempUdo = Factory.UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.Releases) as
@@ -90,11 +90,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                 if (!(tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription);
+                    tempForm.Freeze(false);
                     SetBubbleEvent(false);
                 }
             }
             catch (System.Exception e)
             {
+                if (tempForm != null)
+                {
+                    tempForm.Freeze(false);
+                }
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(e.Message, true, e);
                 SetBubbleEvent(false);
