@@ -94,12 +94,23 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                     {
                         StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription);
 
+                        tempForm.Freeze(false);
+
                         this.SetBubbleEvent(false);
                     }
                 }
             }
             catch (Exception ex)
             {
+                try
+                {
+                    if (tempForm != null)
+                    {
+                        tempForm.Freeze(false);
+                    }
+                }
+                catch (Exception) { }
+
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
 
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
