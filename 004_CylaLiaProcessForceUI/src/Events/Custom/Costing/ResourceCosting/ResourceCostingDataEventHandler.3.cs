@@ -83,6 +83,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription);
+                    tempForm.Freeze(false);
                     SetBubbleEvent(false);
                 }
             }
@@ -90,6 +91,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
             {
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+                if (tempForm != null)
+                    tempForm.Freeze(false);
                 SetBubbleEvent(false);
             }
         }
