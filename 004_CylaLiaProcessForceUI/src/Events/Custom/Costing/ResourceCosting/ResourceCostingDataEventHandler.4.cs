@@ -86,6 +86,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription);
+                    tempForm.Freeze(false);
                     SetBubbleEvent(false);
                 }
             }
@@ -94,7 +95,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, showErrorInfo: true, ex: ex);
                 // After a failure or refusal the after-update event is not expected, so the form
-                // frozen above may stay frozen.
+                // frozen above is thawed here.
+                tempForm?.Freeze(false);
                 SetBubbleEvent(false);
             }
         }
