@@ -70,7 +70,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
         /// <summary>
         /// Stores the form and document in tempForm and tempUdo so the after-update handler can
         /// reload the same document. The form stays frozen across the two events and is unfrozen
-        /// there, or at the early return on cancel.
+        /// there, or here whenever the update is cancelled.
         /// </summary>
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
@@ -95,6 +95,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                 if (!((UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
                 {
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription);
+                    tempForm.Freeze(false);
                     SetBubbleEvent(false);
                 }
             }
@@ -102,6 +103,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
             {
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+                try
+                {
+                    tempForm?.Freeze(false);
+                }
+                catch (Exception) { }
                 SetBubbleEvent(false);
             }
         }
