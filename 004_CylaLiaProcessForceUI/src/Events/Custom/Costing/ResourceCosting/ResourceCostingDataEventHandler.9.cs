@@ -89,13 +89,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                 else if (!(this.tempUdo as API.Core.UIUDOBean).LoadToFormBeforeUpdate(this.tempForm))
                 {
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", this.tempUdo.ErrorDescription);
-                    // On this failure path the form stays frozen; only the catch below and
-                    // OnFormDataUpdateAfter call Freeze(false) for an update.
+                    // Unfrozen here because this path also cancels the update.
+                    this.tempForm.Freeze(false);
                     this.SetBubbleEvent(false);
                 }
             }
             catch (Exception ex)
             {
+                if (this.tempForm != null)
+                {
+                    this.tempForm.Freeze(false);
+                }
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
                 this.SetBubbleEvent(false);
