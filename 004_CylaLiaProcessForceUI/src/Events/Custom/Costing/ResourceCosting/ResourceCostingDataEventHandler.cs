@@ -118,9 +118,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                 {
                     Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                     ExceptionHandler.RegisterError(e.Message, true, e);
-                    // If an exception happens here, the freeze set above is not released in this
-                    // method.
+                    // If an exception happens here, the freeze set above is released in this
+                    // method because the update is vetoed.
                     SetBubbleEvent(false);
+                    tempForm?.Freeze(false);
                 }
             }
             catch (System.Exception e)
