@@ -212,7 +212,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                         (resourceCosting as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
                         resourceCosting.U_CostCategoryCode = cfl.SelectedObjects.GetValue("U_CostCode", 0);
                         (resourceCosting as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
-                        if (form.Mode != BoFormMode.fm_ADD_MODE)
+                        if (form.Mode != BoFormMode.fm_ADD_MODE && form.Mode != BoFormMode.fm_FIND_MODE)
                             form.Mode = BoFormMode.fm_UPDATE_MODE;
                     }
                 }
