@@ -309,7 +309,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                             // stored as the document's category code.
                             document.U_CostCategoryCode = chooseFromListEvent.SelectedObjects.GetValue("U_CostCode", 0);
                             (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
-                            if (form.Mode != BoFormMode.fm_ADD_MODE)
+                            if (form.Mode != BoFormMode.fm_ADD_MODE && form.Mode != BoFormMode.fm_FIND_MODE)
                             {
                                 form.Mode = BoFormMode.fm_UPDATE_MODE;
                             }
