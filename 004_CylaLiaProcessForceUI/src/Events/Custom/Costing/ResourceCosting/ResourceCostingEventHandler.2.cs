@@ -211,7 +211,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
 						(resourceCosting2 as UIUDOBean).LoadFromForm(currentForm2);
 						resourceCosting2.U_CostCategoryCode = cFL_Event.SelectedObjects.GetValue("U_CostCode", 0);
 						(resourceCosting2 as UIUDOBean).LoadToForm(currentForm2);
-						if (currentForm2.Mode != BoFormMode.fm_ADD_MODE)
+						if (currentForm2.Mode != BoFormMode.fm_ADD_MODE && currentForm2.Mode != BoFormMode.fm_FIND_MODE)
 						{
 							currentForm2.Mode = BoFormMode.fm_UPDATE_MODE;
 						}
