@@ -274,7 +274,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                         nextRow.U_CostCategoryCode = oCFLEvento.SelectedObjects.GetValue("U_CostCode", 0);
                         (nextRow as UIUDOBean).LoadToForm(form);
 
-                        if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
+                        if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE && form.Mode != SAPbouiCOM.BoFormMode.fm_FIND_MODE)
                             form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                     }
                 }
