@@ -244,7 +244,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                         x.U_CostCategoryCode = cfl.SelectedObjects.GetValue("U_CostCode", 0);
                         (CurrentRscCostParams as UIUDOBean).LoadToForm(form);
 
-                        if (form.Mode != BoFormMode.fm_ADD_MODE)
+                        if (form.Mode != BoFormMode.fm_ADD_MODE && form.Mode != BoFormMode.fm_FIND_MODE)
                             form.Mode = BoFormMode.fm_UPDATE_MODE;
 
                     }
