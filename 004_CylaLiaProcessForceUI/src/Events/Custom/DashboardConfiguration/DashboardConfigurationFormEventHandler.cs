@@ -83,7 +83,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DashboardConfiguration
                             || String.IsNullOrEmpty(cItem.SapForm)
                             || String.IsNullOrEmpty(cItem.SapLinkField))
                         {
-                            ConnectionHolder.Application.StatusBar.SetText($"Incomplete configuration at row: {cItem.ID}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                            ConnectionHolder.Application.StatusBar.SetText($"Incomplete configuration at row: {i + 1}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                             // Returning with the event cancelled stops the save at the first
                             // incomplete row. Nothing is written and the form stays in update
                             // mode. Earlier complete rows are not saved either.
