@@ -198,10 +198,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DataSelector
             try
             {
                 // A double-click picks exactly the clicked row, so the list always has one entry
-                // and the empty branch is not reached. The row is passed as the event gives it,
-                // without mapping to a data table row.
+                // and the empty branch is not reached. The grid row is mapped to its data table
+                // row so sorting or grouping does not change which values are returned.
                 List<int> selectedRowNumbers = new List<int>()
-                {itemEvent.Row};
+                {((Grid)itemEvent.CurrentForm.Items.Item("grid").Specific).GetDataTableRowIndex(itemEvent.Row)};
                 if (selectedRowNumbers.Count > 0)
                 {
                     if (DataSelectorHolder.Representations.ContainsKey(FormUID))
