@@ -88,7 +88,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DataSelector
                     // grid is sorted or grouped, so each one is mapped to its data table row
                     // before reading the value.
                     int ind = grid.GetDataTableRowIndex(i++);
-                    equal = Convert.ToString(dataTable.GetValue(searchByColumn, ind)).Equals(textToFind, StringComparison.InvariantCultureIgnoreCase);
+                    equal = ind >= 0 && Convert.ToString(dataTable.GetValue(searchByColumn, ind)).Equals(textToFind, StringComparison.InvariantCultureIgnoreCase);
                 }
                 while (!equal && i < cnt);
 
@@ -98,7 +98,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DataSelector
                     do
                     {
                         int ind = grid.GetDataTableRowIndex(i++);
-                        equal = Convert.ToString(dataTable.GetValue(searchByColumn, ind)).StartsWith(textToFind, StringComparison.InvariantCultureIgnoreCase);
+                        equal = ind >= 0 && Convert.ToString(dataTable.GetValue(searchByColumn, ind)).StartsWith(textToFind, StringComparison.InvariantCultureIgnoreCase);
                     }
                     while (!equal && i < cnt);
                 }
@@ -301,9 +301,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DataSelector
                     try
                     {
                         form = itemEvent.CurrentForm;
-                        // Row comes straight from the event and is not mapped through
-                        // GetDataTableRowIndex, unlike the button and Enter paths.
-                        rowNums = new List<int> { itemEvent.Row };
+                        // Row comes from the event as a visual row and is mapped through
+                        // GetDataTableRowIndex, like the button and Enter paths.
+                        Grid grid = form.Items.Item("grid").Specific;
+                        int ind = grid.GetDataTableRowIndex(itemEvent.Row);
+                        Memory.ReleaseComObject(grid);
+                        rowNums = ind >= 0 ? new List<int> { ind } : new List<int>();
                         if (rowNums.Count > 0)
                         {
                             if (DataSelectorHolder.Representations.ContainsKey(FormUID))
@@ -446,13 +449,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DataSelector
 
             Grid grid = form.Items.Item("grid").Specific;
 
-            for (int i = 0; i < grid.Rows.SelectedRows.Count; i++)
+            var rows = grid.Rows;
+            var selectedRows = rows.SelectedRows;
+            for (int i = 0; i < selectedRows.Count; i++)
             {
-                result.Add(grid.GetDataTableRowIndex(grid.Rows.SelectedRows.Item(i, BoOrderType.ot_SelectionOrder)));
+                result.Add(grid.GetDataTableRowIndex(selectedRows.Item(i, BoOrderType.ot_SelectionOrder)));
               
             }
 
           
+                Memory.ReleaseComObject(selectedRows);
+                Memory.ReleaseComObject(rows);
                 return result.Distinct().ToList();
         }
 
