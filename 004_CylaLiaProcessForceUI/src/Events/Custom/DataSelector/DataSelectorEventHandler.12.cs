@@ -251,10 +251,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DataSelector
                     {
 
                         var frm = itemEvent.CurrentForm;
-                        // Unlike the button and Enter paths, Row here is passed as is, without
+                        // Like the button and Enter paths, Row here is mapped with
                         // GetDataTableRowIndex. This list is never empty, so the else branch below
                         // cannot run.
-                        List<int> rowNumbers = new List<int>() { itemEvent.Row };
+                        List<int> rowNumbers = new List<int>() { ((SAPbouiCOM.Grid)frm.Items.Item("grid").Specific).GetDataTableRowIndex(itemEvent.Row) };
                         if (rowNumbers.Count > 0)
                         {
                             if (CylaLia.Core.UI.Tools.DataSelector.DataSelectorHolder.Representations.ContainsKey(FormUID))
