@@ -278,8 +278,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DataSelector
 
         /// <summary>
         /// Double-click returns only the row under the cursor, ignoring any other selected rows.
-        /// Note itemEvent.Row is passed as is, without the grid-to-data-table mapping the other
-        /// paths apply.
+        /// Note itemEvent.Row is mapped to its data table row, as the other paths do.
         /// </summary>
         public override void OnDoubleClickBefore(string FormUID, ref PItemEvent itemEvent)
         {
@@ -289,7 +288,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DataSelector
                 {
                     var fr = itemEvent.CurrentForm;
                     // The list always holds one entry, so the else branch below never runs.
-                    List<int> rowNumbers=new List<int>() { itemEvent.Row };
+                    List<int> rowNumbers=new List<int>() { ((Grid)fr.Items.Item("grid").Specific).GetDataTableRowIndex(itemEvent.Row) };
                     if (rowNumbers.Count > 0)
                     {
                         if (CylaLia.Core.UI.Tools.DataSelector.DataSelectorHolder.Representations.ContainsKey(FormUID))
