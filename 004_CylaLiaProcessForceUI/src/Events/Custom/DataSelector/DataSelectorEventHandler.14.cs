@@ -263,12 +263,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DataSelector
             try
             {
                global::SAPbouiCOM.Form form = itemEvent.CurrentForm;
-               // The row from the event is passed as it stands, without mapping it to a DataTable
-               // row, unlike the button and Enter paths. The list always holds one item, so the
-               // else branch is never reached.
+               // The row from the event is mapped to its DataTable row, like the button and Enter
+               // paths. The list always holds one item, so the else branch is never reached.
                List<int> rowNumbers = new List<int>()
                 {
-                  itemEvent.Row
+                  ((Grid)form.Items.Item("grid").Specific).GetDataTableRowIndex(itemEvent.Row)
                 };
                if (rowNumbers.Count > 0)
                {
