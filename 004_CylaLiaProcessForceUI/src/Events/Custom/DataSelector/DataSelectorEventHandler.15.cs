@@ -304,7 +304,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DataSelector
                     try
                     {
                         Form frm = itemEvent.CurrentForm;
-                        List<int> rowNumbers = new List<int> {itemEvent.Row};
+                        // A group row of a grouped grid has no data table row (-1) and gives no values.
+                        int dataRow = ((Grid) frm.Items.Item("grid").Specific).GetDataTableRowIndex(itemEvent.Row);
+                        List<int> rowNumbers = dataRow >= 0 ? new List<int> {dataRow} : new List<int>();
                         if (rowNumbers.Count > 0)
                         {
                             // A dialog registered under its form UID gets its own result slot;
