@@ -302,9 +302,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DataSelector
                         Form frm = itemEvent.CurrentForm;
 
                         // A double click returns only the row under the pointer, whatever else is
-                        // selected. The row is passed as the grid gives it, without
-                        // GetDataTableRowIndex, unlike the other selection paths.
-                        List<int> rowNumbers = new List<int>() { itemEvent.Row };
+                        // selected. The row is mapped through GetDataTableRowIndex, like the other
+                        // selection paths.
+                        List<int> rowNumbers = new List<int>() { ((Grid)frm.Items.Item("grid").Specific).GetDataTableRowIndex(itemEvent.Row) };
 
                         // The list always holds one item here, so the status bar message below is
                         // never reached.
