@@ -201,10 +201,22 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DataSelector
                 if (itemEvent.ItemUID == "grid")
                 {
                     Form form = itemEvent.CurrentForm;
-                    Grid grid = (Grid)form.Items.Item("grid").Specific;
-                    GridColumn rowsHeaderColumn = grid.Columns.Item("RowsHeader");
+                    Items items = form.Items;
+                    Grid grid = (Grid)items.Item("grid").Specific;
+                    GridColumns columns = grid.Columns;
+                    GridColumn rowsHeaderColumn = columns.Item("RowsHeader");
 
-                    rowsHeaderColumn.Click(itemEvent.Row);
+                    try
+                    {
+                        rowsHeaderColumn.Click(itemEvent.Row);
+                    }
+                    finally
+                    {
+                        Memory.ReleaseComObject(rowsHeaderColumn);
+                        Memory.ReleaseComObject(columns);
+                        Memory.ReleaseComObject(grid);
+                        Memory.ReleaseComObject(items);
+                    }
                 }
             }
         }
@@ -231,10 +243,23 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DataSelector
                 // are cancelled, so group rows cannot be selected.
                 if (itemEvent.Row >= 0 && itemEvent.ColUID == "RowsHeader")
                 {
-                    Grid grid = (Grid)ConnectionHolder.Application.Forms.Item(FormUID).Items.Item(itemEvent.ItemUID).Specific;
-                    if (!grid.Rows.IsLeaf(itemEvent.Row))
+                    Form form = ConnectionHolder.Application.Forms.Item(FormUID);
+                    Items items = form.Items;
+                    Grid grid = (Grid)items.Item(itemEvent.ItemUID).Specific;
+                    GridRows rows = grid.Rows;
+                    try
                     {
-                        SetBubbleEvent(false);
+                        if (!rows.IsLeaf(itemEvent.Row))
+                        {
+                            SetBubbleEvent(false);
+                        }
+                    }
+                    finally
+                    {
+                        Memory.ReleaseComObject(rows);
+                        Memory.ReleaseComObject(grid);
+                        Memory.ReleaseComObject(items);
+                        Memory.ReleaseComObject(form);
                     }
                 }
             }
@@ -250,9 +275,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DataSelector
                     {
                         Form form = itemEvent.CurrentForm;
                         // A double-click returns only the double-clicked row, whatever else is
-                        // selected; the row is passed as the grid reports it, without mapping to a
-                        // data table index.
-                        var items = new List<int>() { itemEvent.Row };
+                        // selected; the visual row is mapped to its data table index before it is
+                        // passed on.
+                        Grid grid = (Grid)form.Items.Item("grid").Specific;
+                        int dataRow = grid.GetDataTableRowIndex(itemEvent.Row);
+                        Memory.ReleaseComObject(grid);
+                        var items = new List<int>() { dataRow };
                         if (items.Count > 0)
                         {
                             if (DataSelectorHolder.Representations.ContainsKey(FormUID))
