@@ -220,9 +220,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DataSelector
         }
 
         /// <summary>
-        /// A double click returns just that row, whatever else is selected. itemEvent.Row is passed
-        /// to SetValues as it stands, without the visual-to-data-table mapping that
-        /// GetSelectedRowNumbers does.
+        /// A double click returns just that row, whatever else is selected. itemEvent.Row is mapped
+        /// to its data-table row before it is passed to SetValues, as GetSelectedRowNumbers does.
         /// </summary>
         public override void OnDoubleClickBefore(string FormUID, ref PItemEvent itemEvent)
         {
@@ -230,7 +229,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DataSelector
             {
                 try { 
                     SAP.Form form = itemEvent.CurrentForm;
-                    List<int> rowNumbers = new List<int>() { itemEvent.Row };
+                    List<int> rowNumbers = new List<int>() { (form.Items.Item("grid").Specific as SAP.Grid).GetDataTableRowIndex(itemEvent.Row) };
                     if (rowNumbers.Count > 0)
                     {
                         if (DataSelectorHolder.Representations.ContainsKey(FormUID))
@@ -322,9 +321,22 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DataSelector
         List<int> GetSelectedRowNumbers(SAP.Form form)
         {
             var gridRowNumbers = new List<int>();
-            var grid = form.Items.Item("grid").Specific as SAP.Grid;
-            for (var i = 0; i < grid.Rows.SelectedRows.Count; i++)
-                gridRowNumbers.Add(grid.GetDataTableRowIndex(grid.Rows.SelectedRows.Item(i, SAP.BoOrderType.ot_SelectionOrder)));
+            var items = form.Items;
+            var grid = items.Item("grid").Specific as SAP.Grid;
+            var rows = grid.Rows;
+            var selectedRows = rows.SelectedRows;
+            try
+            {
+                for (var i = 0; i < selectedRows.Count; i++)
+                    gridRowNumbers.Add(grid.GetDataTableRowIndex(selectedRows.Item(i, SAP.BoOrderType.ot_SelectionOrder)));
+            }
+            finally
+            {
+                Memory.ReleaseComObject(selectedRows);
+                Memory.ReleaseComObject(rows);
+                Memory.ReleaseComObject(grid);
+                Memory.ReleaseComObject(items);
+            }
             return gridRowNumbers.Distinct().ToList();
 
         }
