@@ -217,7 +217,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DataSelector
                     Form form = itemEvent.CurrentForm;
                     // A double-click picks exactly the clicked row, regardless of any existing
                     // selection.
-                    List<int> rows = new List<int> { itemEvent.Row };
+                    List<int> rows = new List<int> { ((Grid)form.Items.Item("grid").Specific).GetDataTableRowIndex(itemEvent.Row) };
                     if (rows.Count > 0)
                     {
                         if (DataSelectorHolder.Representations.ContainsKey(FormUID))
