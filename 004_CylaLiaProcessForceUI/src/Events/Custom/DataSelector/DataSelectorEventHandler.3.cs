@@ -252,14 +252,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DataSelector
         {
             try
             {
-                // A double-click confirms just the clicked row. itemEvent.Row is passed as it is,
-                // without mapping it through GetDataTableRowIndex.
+                // A double-click confirms just the clicked row. itemEvent.Row is mapped through
+                // GetDataTableRowIndex first.
                 if (itemEvent.ItemUID == "grid" && itemEvent.Row >= 0)
                 {
                     try
                     {
                         Form form = itemEvent.CurrentForm;
-                        List<int> selectedRows = new List<int> { itemEvent.Row };
+                        List<int> selectedRows = new List<int> { ((Grid)form.Items.Item("grid").Specific).GetDataTableRowIndex(itemEvent.Row) };
                         // The list always holds one element, so this branch is always taken.
                         if (selectedRows.Count > 0)
                         {
