@@ -261,7 +261,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DataSelector
                     // selected rows. The list always has one item, so the else branch never runs.
                     List<int> list = new List<int>()
           {
-            itemEvent.Row
+            ((Grid)currentForm.Items.Item("grid").Specific).GetDataTableRowIndex(itemEvent.Row)
           };
                     if (list.Count > 0)
                     {
