@@ -278,9 +278,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DataSelector
                     {
                         Form form = itemEvent.CurrentForm;
                         // A double-click picks exactly the row clicked, replacing any earlier
-                        // multi-selection. itemEvent.Row is passed as it stands, without mapping
-                        // through GetDataTableRowIndex as the other selection paths do.
-                        List<int> rowNumbers = new List<int>() {itemEvent.Row};
+                        // multi-selection. itemEvent.Row is mapped through GetDataTableRowIndex
+                        // as the other selection paths do.
+                        List<int> rowNumbers = new List<int>()
+                            {((Grid) form.Items.Item("grid").Specific).GetDataTableRowIndex(itemEvent.Row)};
                         if (rowNumbers.Count > 0)
                         {
                             if (DataSelectorHolder.Representations.ContainsKey(FormUID))
