@@ -437,11 +437,20 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DataSelector
         {
             var items = new List<int>();
             var grid = (Grid)form.Items.Item("grid").Specific;
+            var rows = grid.Rows;
+            var selectedRows = rows.SelectedRows;
 
-            // Rows are read in the order they were selected, so the returned list keeps that
-            // order.
-            for (var i = 0; i < grid.Rows.SelectedRows.Count; i++)
-                items.Add(grid.GetDataTableRowIndex(grid.Rows.SelectedRows.Item(i, BoOrderType.ot_SelectionOrder)));
+            try
+            {
+                // Rows are read in the order they were selected, so the returned list keeps that
+                // order.
+                for (var i = 0; i < selectedRows.Count; i++)
+                    items.Add(grid.GetDataTableRowIndex(selectedRows.Item(i, BoOrderType.ot_SelectionOrder)));
+            }
+            finally
+            {
+                Memory.ReleaseComObject(selectedRows, rows);
+            }
 
             // Duplicates are dropped, keeping the first occurrence; an empty list means nothing is
             // selected.
