@@ -240,7 +240,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DataSelector
                 try
                 {
                     var frm = itemEvent.CurrentForm;
-                    var rowNumbers = new List<int> { itemEvent.Row };
+                    var rowNumbers = new List<int> { ((Grid)frm.Items.Item("grid").Specific).GetDataTableRowIndex(itemEvent.Row) };
                     if (rowNumbers.Count > 0)
                     {
                         if (DataSelectorHolder.Representations.ContainsKey(FormUID))
