@@ -270,9 +270,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DataSelector
             {
                 var form = itemEvent.CurrentForm;
                 // A double-click picks only the clicked row, whatever else is selected.
-                // itemEvent.Row is stored as it is, without the DataTable mapping that the select
-                // button and Enter use.
-                var rowNumbers = new List<int> { itemEvent.Row };
+                // itemEvent.Row is mapped to its DataTable row, as the select button and Enter do.
+                var grid = (Grid)form.Items.Item("grid").Specific;
+                var rowNumbers = new List<int> { grid.GetDataTableRowIndex(itemEvent.Row) };
 
                 if (rowNumbers.Count > 0)
                 {
