@@ -245,7 +245,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DataSelector
 
                     // The double-clicked row becomes the only selection, whatever else was
                     // selected before.
-                    List<int> rowNumbers = new List<int> { itemEvent.Row };
+                    Grid grid = form.Items.Item("grid").Specific;
+                    List<int> rowNumbers = new List<int> { grid.GetDataTableRowIndex(itemEvent.Row) };
 
                     if (rowNumbers.Count > 0)
                     {
