@@ -27,7 +27,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DiagnosticSession
                 else
                 {
                     StartDebugCollecting(itemEvent.CurrentForm);
-                    button.Caption = "Stop";
+                    if (CylaLia.Core.Diagnostics.DiagnosticManager.IsDebugSessionActive())
+                        button.Caption = "Stop";
                 }
             }
         }
@@ -94,6 +95,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DiagnosticSession
             // The save dialog runs on its own STA thread because Windows Forms common dialogs
             // require a single-threaded apartment; Join blocks until the user closes it, so the
             // method returns only after the archive is copied or declined.
+            Exception copyException = null;
             Thread t_ = new Thread(delegate ()
             {
                 SaveFileDialog saveFile = new SaveFileDialog();
@@ -105,12 +107,23 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DiagnosticSession
                 // client window instead of behind it.
                 if (saveFile.ShowDialog(new Form() { TopMost = true, WindowState = FormWindowState.Minimized }) == DialogResult.OK)
                 {
-                    File.Copy(file, saveFile.FileName, true);
+                    try
+                    {
+                        File.Copy(file, saveFile.FileName, true);
+                    }
+                    catch (Exception ex)
+                    {
+                        // Kept for the calling thread: an exception left on this thread would end
+                        // the whole client.
+                        copyException = ex;
+                    }
                 }
             });
             t_.SetApartmentState(ApartmentState.STA);
             t_.Start();
             t_.Join();
+            if (copyException != null)
+                Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(copyException.Message, true, copyException);
             return true;
         }
         private string GetSelectedProfile(SAPbouiCOM.Form frm)
