@@ -548,9 +548,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DocumentStatusChangeWizard
                             nextBtn.Enabled = true;
                             nextBtnCaption.Caption = "Run";
                             // The configured default overrides the "Y" ticked by SetCellState for
-                            // every row, whenever it is not "Y".
-                            String option = QueryManager.ExecuteSimpleQuery<String>(String.Empty, "@DORBEFEN_CONFIG", "U_DflCbMor").ToString();
-                            if (option != null && option != "Y")
+                            // every row, whenever it is set and not "Y".
+                            String option = QueryManager.ExecuteSimpleQuery<String>(String.Empty, "@DORBEFEN_CONFIG", "U_DflCbMor")?.ToString();
+                            if (!String.IsNullOrEmpty(option) && option != "Y")
                             {
                                 form.Freeze(true);
                                 var morDT = form.DataSources.DataTables.Item("morDT");
@@ -561,7 +561,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DocumentStatusChangeWizard
                                 form.Freeze(false);
                             }
                             var req = (form.Items.Item("outStat").Specific as ComboBox);
-                            if (req.Selected.Value == Translation.GetTranslatedMessage("CT_ManufacturingOrderStatusCL"))
+                            if (req.Selected.Value == "Closed")
                             {
                                 (itemEvent.CurrentForm.Items.Item("morOrdrs").Specific as SAPbouiCOM.Grid).Columns.Item("U_CloseDate").Editable = true;
                                 var date = new DateTimeFormattingSapSettings();
@@ -574,8 +574,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DocumentStatusChangeWizard
                             }
 
                         }
-                        catch (Exception)
+                        catch (Exception exc)
                         {
+                            ExceptionHandler.RegisterErrorAndDisplay(exc.Message, true, exc);
                         }
                         finally
                         {
@@ -673,13 +674,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DocumentStatusChangeWizard
 
                             // A zero U_BaseEntry does not name a real order. It is removed so it
                             // does not appear in the warning text.
-                            if (mors2Fins.Contains(0)) {mors2Fins.Remove(0);}
+                            if (mors2Fins.Contains(0)) {mors2Fins.RemoveAll(d => d == 0);}
                             if (mors2Fins.Count > 0)
                             {
-                                // The message box has a single "Ok" button, which returns 1. Any
-                                // other return value, such as closing the box, cancels the whole
+                                // The first button, "Yes", returns 1. Any other return value,
+                                // such as "No" or closing the box, cancels the whole
                                 // run.
-                                if (ConnectionHolder.Application.MessageBox(Translation.GetTranslatedMessage("DORBEFEN_CheckIfThereArePDCTasksForMORs", new object[] { String.Join(", ", mors2Fins.Distinct().ToArray()), 1, Translation.GetTranslatedMessage("Yes"), Translation.GetTranslatedMessage("No") }), 1, "Ok", "", "") != 1)
+                                if (ConnectionHolder.Application.MessageBox(Translation.GetTranslatedMessage("DORBEFEN_CheckIfThereArePDCTasksForMORs", new object[] { String.Join(", ", mors2Fins.Distinct().ToArray()), 1, Translation.GetTranslatedMessage("Yes"), Translation.GetTranslatedMessage("No") }), 1, Translation.GetTranslatedMessage("Yes"), Translation.GetTranslatedMessage("No"), "") != 1)
                                 { shouldProceed = false; }
                             }
                         }
@@ -735,8 +736,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DocumentStatusChangeWizard
                             }
                         }
                     }
-                    catch (Exception)
+                    catch (Exception exc)
                     {
+                        ExceptionHandler.RegisterErrorAndDisplay(exc.Message, true, exc);
                     }
                     finally
                     {
@@ -1291,6 +1293,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DocumentStatusChangeWizard
         {
             var form = itemEvent.CurrentForm;
             ProgressBarManager pbManager = null;
+            SAPRecordset recordSet = null;
             Boolean empty = false;
             try
             {
@@ -1327,8 +1330,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DocumentStatusChangeWizard
                 pendingMOROrdersQueryManager.AddParameter("par6", moRsPreparedData.ToPlannedStartDate);
                 pendingMOROrdersQueryManager.AddParameter("par7", moRsPreparedData.FromPlannedEndDate);
                 pendingMOROrdersQueryManager.AddParameter("par8", moRsPreparedData.ToPlannedEndDate);
-                pendingMOROrdersQueryManager.AddParameter("par9", moRsPreparedData.DistributionRulesFrom);
-                pendingMOROrdersQueryManager.AddParameter("par10", moRsPreparedData.DistributionRulesTo);
+                pendingMOROrdersQueryManager.AddParameter("par9", moRsPreparedData.DistributionRules1From);
+                pendingMOROrdersQueryManager.AddParameter("par10", moRsPreparedData.DistributionRules1To);
                 pendingMOROrdersQueryManager.AddParameter("par11", moRsPreparedData.SalesOrderNumberFrom);
                 pendingMOROrdersQueryManager.AddParameter("par12", moRsPreparedData.SalesOrderNumberTo);
                 pendingMOROrdersQueryManager.AddParameter("par13", moRsPreparedData.CardCodeFrom);
@@ -1357,7 +1360,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DocumentStatusChangeWizard
                 // The prepared query creates a table and returns its name in a "TableName" field.
                 // The rows are then read back from that table.
                 string generatedTableName = CreateMorSelectorTable(prepSql    /*query*/);
-                SAPRecordset recordSet = new SAPRecordset(string.Empty);
+                recordSet = new SAPRecordset(string.Empty);
                 recordSet.DoQuery($@"SELECT * FROM ""{generatedTableName}""");
                 string setRows = string.Empty;
 
@@ -1451,6 +1454,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DocumentStatusChangeWizard
             }
             finally
             {
+                if (recordSet != null) recordSet.Dispose();
                 pbManager.Stop();
                 pbManager.Dispose();
                 // This runs even after an error, so the form is always shown and unfrozen. The "no
