@@ -57,6 +57,33 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             Assert.ThrowsAny<System.Exception>(() => application.Forms.Item(uid));
         }
 
+        [Fact]
+        public void AFinishedOrderListedToBeClosedTakesTheCompanyDateAsItsCloseDate()
+        {
+            // A company whose settings were never saved: no configuration row.
+            var company = FreshDatabase.Make("sbo_test_forms_docstawiz_cl", "ManufacturingOrder", "Resources", "Configuration");
+            ((SAPbobsCOM.Recordset)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset)).DoQuery("DELETE FROM \"@DORBEFEN_CONFIG\"");
+            AddOrder("DSCW-F", ManufacturingOrderStatus.Finished);
+
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            var application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+            var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_DocStaChaWiz").LoadForm();
+            run.Invoke(null, new object[] { application, "set", new List<string> { form.UniqueID, "finChck", "Y" } });
+            run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "NextBtn" } });
+
+            Assert.Equal("Closed", ((Gui.ComboBox)form.Items.Item("outStat").Specific).Selected.Value);
+            Assert.True(((Gui.Grid)form.Items.Item("morOrdrs").Specific).Columns.Item("U_CloseDate").Editable);
+            Gui.DataTable orders = form.DataSources.DataTables.Item("morDT");
+            Assert.Equal(ConnectionHolder.GetCompanyDateTime().Date, ((System.DateTime)orders.GetValue("U_CloseDate", 0)).Date);
+        }
+
         private static int AddOrder(string itemCode, ManufacturingOrderStatus status)
         {
             var order = (IManufacturingOrder)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ManufacturingOrder);

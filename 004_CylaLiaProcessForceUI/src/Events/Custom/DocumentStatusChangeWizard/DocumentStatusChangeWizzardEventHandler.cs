@@ -526,10 +526,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DocumentStatusChangeWizard
 
                             // The configuration value U_DflCbMor controls the default of the Close
                             // tick. The grid is loaded with every row ticked ("Y"), so any other
-                            // configured value is written over all rows.
+                            // configured value is written over all rows; none set keeps "Y".
                             var val = QueryManager.ExecuteSimpleQuery<string>("", "@DORBEFEN_CONFIG",
-                                "U_DflCbMor").ToString();
-                            if (val != null && val != "Y")
+                                "U_DflCbMor")?.ToString();
+                            if (!String.IsNullOrEmpty(val) && val != "Y")
                             {
                                 currentForm.Freeze(true);
                                 var morDataTable = currentForm.DataSources.DataTables.Item("morDT");
@@ -556,9 +556,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DocumentStatusChangeWizard
                                 }
                             }
                         }
-                        catch (Exception)
+                        catch (Exception exc)
                         {
-
+                            ExceptionHandler.RegisterErrorAndDisplay(exc.Message, true, exc);
                         }
                         finally
                         {
@@ -669,7 +669,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DocumentStatusChangeWizard
                             // A U_BaseEntry of 0 is dropped so that it is not reported to the user
                             // as an order.
                             if (documentsWithOpenPDC.Contains(0))
-                                documentsWithOpenPDC.Remove(0);
+                                documentsWithOpenPDC.RemoveAll(d => d == 0);
                             
                             if (documentsWithOpenPDC.Count > 0)
                             {
@@ -722,9 +722,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DocumentStatusChangeWizard
                             }
                         }
                     }
-                    catch (Exception)
+                    catch (Exception exc)
                     {
-
+                        ExceptionHandler.RegisterErrorAndDisplay(exc.Message, true, exc);
                     }
                     finally
                     {
@@ -1233,6 +1233,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DocumentStatusChangeWizard
             var form = itemEvent.CurrentForm;
             ProgressBarManager pbm = null;
             bool isEmpty = false;
+            SAPRecordset recordset = null;
             try
             {
                 var mor =
@@ -1270,8 +1271,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DocumentStatusChangeWizard
                 sqlQuery.AddParameter("par6", morSelectorArgs.ToPlannedStartDate);
                 sqlQuery.AddParameter("par7", morSelectorArgs.FromPlannedEndDate);
                 sqlQuery.AddParameter("par8", morSelectorArgs.ToPlannedEndDate);
-                sqlQuery.AddParameter("par9", morSelectorArgs.DistributionRulesFrom);
-                sqlQuery.AddParameter("par10", morSelectorArgs.DistributionRulesTo);
+                sqlQuery.AddParameter("par9", morSelectorArgs.DistributionRules1From);
+                sqlQuery.AddParameter("par10", morSelectorArgs.DistributionRules1To);
                 sqlQuery.AddParameter("par11", morSelectorArgs.SalesOrderNumberFrom);
                 sqlQuery.AddParameter("par12", morSelectorArgs.SalesOrderNumberTo);
                 sqlQuery.AddParameter("par13", morSelectorArgs.CardCodeFrom);
@@ -1298,7 +1299,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DocumentStatusChangeWizard
                 // The prepared query returns the name of a table that holds the result. The rows
                 // are then read from that table.
                 var tableName = CreateMorSelectorTable(preparedSql);
-                var recordset = new SAPRecordset(String.Empty);
+                recordset = new SAPRecordset(String.Empty);
                 recordset.DoQuery(String.Format(@"SELECT * FROM ""{0}""", tableName));
                 string output = string.Empty;
                 string morString = recordset.origRec.GetFixedXML(RecordsetXMLModeEnum.rxmData);
@@ -1409,6 +1410,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DocumentStatusChangeWizard
                     pbm.Stop();
                     pbm.Dispose();
                 }
+                recordset?.Dispose();
                 // The form is made visible and unfrozen even when loading failed.
                 form.Visible = true;
                 form.Freeze(false);
