@@ -27,6 +27,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
                 var form = businessObjectInfo.CurrentForm;
                 try
                 {
+                    tempForm = form;
                     // The document is kept in a field so the matching After handler can finish it
                     // and reload the form once SAP Business One has saved the record.
                     tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ptDownTime) as IDownTime;
