@@ -24,6 +24,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
             {
                 // The document is kept in the tempUdo field so that OnFormDataAddAfter works on
                 // the same instance that was validated here.
+                tempForm = CylaLia.Core.Connection.ConnectionHolder.Application.Forms.Item(businessObjectInfo.FormUID);
                 tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DownTimeDocument) as IDownTime;
                 (tempUdo as UIUDOBean).LoadFromForm(businessForm, true);
                 if (!((tempUdo as UIUDOBean).LoadToFormBeforeAdd(businessForm)))
