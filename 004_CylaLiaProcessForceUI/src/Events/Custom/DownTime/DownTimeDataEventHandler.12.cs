@@ -27,7 +27,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
             {
                 // The document built here is kept in tempUdo so the matching after-event can call
                 // AfterUpdate on it and write its state back to the form.
-                tempUdo = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Audit) as  API.Documents.DownTime.IDownTime;
+                tempUdo = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DownTime) as  API.Documents.DownTime.IDownTime;
                 (tempUdo as API.Core.UIUDOBean).LoadFromForm(form, true);
                 // A false result vetoes the add. SetBubbleEvent(false) stops the add from going
                 // ahead, and the document's error text is passed along with it.
@@ -56,6 +56,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
         {
             try
             {
+                tempForm = businessObjectInfo.CurrentForm;
                 var userDataSourcesCount = businessObjectInfo.CurrentForm.DataSources.UserDataSources.Count;
                 var userDataSource = businessObjectInfo.CurrentForm.DataSources.UserDataSources;
                 // Clears every user data source after the add, so helper values do not carry over
@@ -94,7 +95,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
                 // The form is looked up by its UID and kept in tempForm, because the after-event
                 // reloads and unfreezes this same form.
                 tempForm = CylaLia.Core.Connection.ConnectionHolder.Application.Forms.Item(businessObjectInfo.FormUID);
-                tempUdo = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Audit) as  API.Documents.DownTime.IDownTime;
+                tempUdo = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DownTime) as  API.Documents.DownTime.IDownTime;
                 (tempUdo as API.Core.UIUDOBean).LoadFromForm(tempForm, true);
                 // A false result vetoes the update in the same way as the add.
                 if (!(tempUdo as API.Core.UIUDOBean).LoadToFormBeforeUpdate(tempForm))
@@ -156,7 +157,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
             try
             {
                 form.Freeze(true);
-                API.Documents.DownTime.IDownTime document = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Audit) as API.Documents.DownTime.IDownTime;
+                API.Documents.DownTime.IDownTime document = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DownTime) as API.Documents.DownTime.IDownTime;
                 (document as API.Core.UIUDOBean).LoadFromForm(form);
                 // A false result from CanDelete cancels the delete and shows the document's
                 // reason.
@@ -186,7 +187,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
             try
             {
                 form.Freeze(true);
-                API.Documents.DownTime.IDownTime document = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Audit) as API.Documents.DownTime.IDownTime;
+                API.Documents.DownTime.IDownTime document = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DownTime) as API.Documents.DownTime.IDownTime;
                 (document as API.Core.UIUDOBean).LoadFromForm(form);
                 (document as API.Core.UIUDOBean).LoadToFormAfterLoad(form);
                 // View mode is left as it is. Any other mode is set back to OK after the loaded
