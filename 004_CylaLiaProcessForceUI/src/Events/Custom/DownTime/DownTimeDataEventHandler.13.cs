@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
     {
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
-            Form tempForm = businessObjectInfo.CurrentForm;
+            tempForm = businessObjectInfo.CurrentForm;
 
             try
             {
