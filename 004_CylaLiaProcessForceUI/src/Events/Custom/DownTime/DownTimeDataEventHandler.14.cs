@@ -22,6 +22,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
             var form = businessObjectInfo.CurrentForm;
             try
             {
+                tempForm = form;
                 // The object is kept in tempUdo so OnFormDataAddAfter can pass the add result to
                 // it.
                 tempUdo = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.otWorkstationDownTime) as IDownTime);
