@@ -29,6 +29,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
                 try {
                     // The document is kept in the tempUdo field so that OnFormDataAddAfter can
                     // reuse it, together with tempForm, after the add.
+                    tempForm = form;
                     tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DownTime) as IDownTime;
 
                     (tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
