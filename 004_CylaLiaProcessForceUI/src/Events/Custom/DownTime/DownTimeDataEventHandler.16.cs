@@ -72,6 +72,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
             // The collection is a COM object and is released explicitly rather than left to
             // garbage collection.
             Memory.ReleaseComObject(userDataSources);
+            tempForm = businessObjectInfo.CurrentForm;
             try
             {
                 (tempUdo as UDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
