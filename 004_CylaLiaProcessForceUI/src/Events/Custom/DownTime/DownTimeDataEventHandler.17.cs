@@ -24,6 +24,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
  {
                     // tempUdo is stored in a field because OnFormDataAddAfter calls AfterUpdate
                     // and LoadToForm on it after the add.
+                    tempForm = currentForm;
                     tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DownTime) as IDownTime;
                     (tempUdo as UIUDOBean).LoadFromForm(currentForm, true); 
                     // A false result from LoadToFormBeforeAdd cancels the add, and
