@@ -59,6 +59,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
                 userDataSources.Item((object)i).Value = "";
             // The UserDataSources COM wrapper is released before the business object runs.
             Memory.ReleaseComObject((object)userDataSources);
+            tempForm = ConnectionHolder.Application.Forms.Item(businessObjectInfo.FormUID);
             try
             {
                 (tempUdo as UDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
