@@ -13,6 +13,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime {
     class DownTimeDataEventHandler : ApplicationDataEvent {
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo) {
             Form hf = businessObjectInfo.CurrentForm;
+            tempForm = hf;
 
 
             // A failed check or any exception sets bubble to false, which stops the add and shows
