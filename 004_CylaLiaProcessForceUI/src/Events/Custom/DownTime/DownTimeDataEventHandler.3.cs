@@ -15,9 +15,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
     {
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
-            // This local shadows the tempForm field, so the field is not set during an add;
-            // OnFormDataAddAfter uses whatever form the field last held.
-            Form tempForm = businessObjectInfo.CurrentForm;
+            // The form is kept in the tempForm field so that OnFormDataAddAfter reloads the
+            // same form that was checked here.
+            tempForm = businessObjectInfo.CurrentForm;
 
             try
             {
@@ -90,7 +90,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
         {
             try
             {
-                // The field is set here, unlike in the add path, so OnFormDataUpdateAfter reloads
+                // The field is set here, as in the add path, so OnFormDataUpdateAfter reloads
                 // the same form that was checked.
                 tempForm = ConnectionHolder.Application.Forms.Item(businessObjectInfo.FormUID);
 
