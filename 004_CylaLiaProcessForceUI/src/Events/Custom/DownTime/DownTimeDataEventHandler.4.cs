@@ -17,12 +17,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
     {
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
-            // This local shadows the tempForm field, so the form captured here is never seen by
-            // OnFormDataAddAfter, which reads the field instead.
+            // This local shadows the tempForm field, so the form captured here is also copied to
+            // the field, which OnFormDataAddAfter reads.
             Form tempForm;
             try
             {
                 tempForm = businessObjectInfo.CurrentForm;
+                this.tempForm = tempForm;
                 try
                 {
                     // The document is kept in the tempUdo field so the matching After event can
