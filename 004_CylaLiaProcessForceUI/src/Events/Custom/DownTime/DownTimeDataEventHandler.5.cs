@@ -45,9 +45,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
             }
         }
         /// <summary>
-        /// Relies on tempUdo from OnFormDataAddBefore and on tempForm from the last
-        /// OnFormDataUpdateBefore; AddBefore never sets tempForm, so it is null unless an update
-        /// ran earlier.
+        /// Relies on tempUdo from OnFormDataAddBefore; tempForm is set here to the event's
+        /// current form before the record is reloaded into it.
         /// </summary>
         public override void OnFormDataAddAfter(ref PBusinessObjectInfo businessObjectInfo)
         {
@@ -59,14 +58,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
 
                 // Blanks every user data source after a successful add, so values entered for the
                 // new record do not carry over to the next one.
-                for (int i = 0; i < count; i++)
+                if (businessObjectInfo.ActionSuccess)
                 {
-                    udss.Item(i).Value = "";
+                    for (int i = 0; i < count; i++)
+                    {
+                        udss.Item(i).Value = "";
+                    }
                 }
 
                 // Releases the COM wrapper as soon as the loop is done rather than waiting for
                 // garbage collection.
                 CylaLia.Core.DI.Tools.Memory.ReleaseComObject(udss);
+
+                tempForm = businessObjectInfo.CurrentForm;
 
                 try
                 {
