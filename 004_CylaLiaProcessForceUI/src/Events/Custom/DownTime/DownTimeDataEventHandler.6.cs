@@ -23,6 +23,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
             {
                 try
                 {
+                    tempForm = CylaLia.Core.Connection.ConnectionHolder.Application.Forms.Item(businessObjectInfo.FormUID);
                     tempUdo =
                         UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DowntimeDocument) as IDownTime;
                     (tempUdo as UIUDOBean).LoadFromForm(form,true);
