@@ -31,6 +31,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
                 {
                     // Built from the form contents as they stand before the add, so the check sees
                     // exactly what the user is about to save.
+                    tempForm = form;
                     tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ptDownTimePoco) as IDownTime;
                     (tempUdo as UIUDOBean).LoadFromForm(form, true);
                     if (!(tempUdo as UIUDOBean).LoadToFormBeforeAdd(form))
