@@ -69,14 +69,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
             try
             {
                 ((tempUdo as UDOBean)).AfterUpdate(businessObjectInfo.ActionSuccess);
-                ((tempUdo as UIUDOBean)).LoadToForm(tempForm);
-                tempForm.Freeze(false);
+                ((tempUdo as UIUDOBean)).LoadToForm(f);
+                f.Freeze(false);
             }
             catch (Exception ex)
             {
                 // The form is unfrozen here as well, because an exception above skips the unfreeze
                 // in the try block.
-                tempForm.Freeze(false);
+                f.Freeze(false);
                 Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError",
                                                                      ex.Message);
                 Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
