@@ -55,9 +55,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
         }
 
         /// <summary>
-        /// Relies on tempUdo and tempForm set by earlier handlers. This method never assigns
-        /// tempForm, so an add that was not preceded by an update in the same handler leaves it as
-        /// whatever an earlier update stored.
+        /// Relies on tempUdo set by OnFormDataAddBefore. tempForm is taken from the current form of
+        /// this event before the form is reloaded.
         /// </summary>
         public override void OnFormDataAddAfter(ref PBusinessObjectInfo businessObjectInfo)
         {
@@ -75,6 +74,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
             // Releases only the collection wrapper obtained here; the form keeps its own data
             // sources.
             DiApi.Tools.Memory.ReleaseComObject(userDatasources);
+
+            tempForm = businessObjectInfo.CurrentForm;
 
             try
             {
