@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ExpiryDateEvalTemplate
     using SAPbouiCOM;
     using System;
     [EnableEvent("DORBEFEN_EvalTemplate")]
-    internal class ExpiryDateEvalTemplateDataEventHandler : ApplicationDataEvent
+    internal partial class ExpiryDateEvalTemplateDataEventHandler : ApplicationDataEvent
     {
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
