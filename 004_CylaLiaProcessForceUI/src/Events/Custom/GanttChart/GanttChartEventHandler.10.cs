@@ -27,9 +27,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
                     // Gives the form and chart layout a short head start, so the redraw runs
                     // against the control's new size rather than the old one.
                     System.Threading.Thread.Sleep(50);
-                    gantControl.Refresh();
+                    gantControl.BeginInvoke((Action)gantControl.Refresh);
                 });
-                // The redraw runs on a background task, so the resize handler returns at once.
+                // The wait runs on a background task and the redraw is posted to the control's thread, so the resize handler returns at once.
                 Task task = new Task(resizeAction);
                 task.Start();
             }
