@@ -71,18 +71,25 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
         {
             if (itemEvent.ItemUID == "1")
             {
-                // The handler runs on a separate thread so the form's COM item and the control are
-                // read from that thread; this event handler returns before the save finishes.
+                // The form's COM item and the control are read on this thread; only the save runs
+                // on a separate thread, so this event handler returns before the save finishes.
                 Form frm = itemEvent.CurrentForm;
+                Item item = frm.Items.Item("gantt");
+                ActiveX control = item.Specific;
+                GantXControl gantX = control.Object;
+                List<int> morsColumnsOrders = gantX.ManOrdersGantControl.GetManOrdersColumnOrder();
+                string rscGanttColumnsConfig = gantX.ManOrdersGantControl.GetRscColumnsConfiguration();
                 Thread thread = new Thread(delegate ()
                 {
-                    Item item = frm.Items.Item("gantt");
-                    ActiveX control = item.Specific;
-                    GantXControl gantX = control.Object;
-                    List<int> morsColumnsOrders = gantX.ManOrdersGantControl.GetManOrdersColumnOrder();
-                    SaveManOrdersColumnOrder(morsColumnsOrders);
-                    string rscGanttColumnsConfig = gantX.ManOrdersGantControl.GetRscColumnsConfiguration();
-                    SaveRscColumnsConfiguration(rscGanttColumnsConfig);
+                    try
+                    {
+                        SaveManOrdersColumnOrder(morsColumnsOrders);
+                        SaveRscColumnsConfiguration(rscGanttColumnsConfig);
+                    }
+                    catch (Exception ex)
+                    {
+                        CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
+                    }
                 });
                 thread.Start();
                 // Bubbling is cancelled for the confirm button, so the form's default handling of
