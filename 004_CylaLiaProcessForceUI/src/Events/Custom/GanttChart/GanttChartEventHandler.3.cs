@@ -49,9 +49,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
                 var t = new Task(() =>
                 {
                     // The short delay lets the activation finish before the chart repaints; the
-                    // refresh runs on a pool task so the event handler never waits for it.
+                    // wait runs on a pool task and the refresh is posted to the control's thread,
+                    // so the event handler never waits for it.
                     System.Threading.Thread.Sleep(100);
-                    gantt.Refresh();
+                    gantt.BeginInvoke((Action)gantt.Refresh);
                 });
                 t.Start();
             }
@@ -59,6 +60,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
             {
             }
         }
+        private static readonly object saveSync = new object();
         public GanttChartEventHandler()
         {
             InitializeFormResizeInfo();
@@ -92,14 +94,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
                                             GantXControl gantt = activeX.Object;
                                             // A save already in progress holds the lock, so a
                                             // second press exits without starting another save.
-                                            if (gantt.IsLocked()) { base.SetBubbleEvent(false); return; };
+                                            lock (saveSync)
+                                            {
+                                                if (gantt.IsLocked()) { base.SetBubbleEvent(false); return; };
+                                                gantt.SetLocked(true);
+                                            }
 
                                             try
                                             {
                                                 // The lock covers every save step and the finally
                                                 // below always releases it, even when a step throws,
                                                 // so a failed save leaves the chart usable.
-                                                gantt.SetLocked(true);
 
                                                 // save manufacturing orders column order
                                                 var morColumns = gantt.GetMORColumnsOrder();
@@ -123,6 +128,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
                                                     HighSpeedSaveManufacturingOrders(data, uid);
                                                 else
                                                     SaveManufacturingOrders(data, uid);
+                                            }
+                                            catch (Exception ex)
+                                            {
+                                                CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                                             }
                                             finally
                                             {
