@@ -62,18 +62,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
 
                 if (businessObjectInfo.FormMode == BoFormMode.fm_ADD_MODE)
                 {
-                    // In add mode, the first entries for this order in the shared machine,
-                    // resource and range lists are removed before the order's own values are added
-                    // again.
+                    // In add mode, this order's entries in the shared machine and resource lists
+                    // and its first entry in the range list are removed before the order's own
+                    // values are added again.
                     var curOpr = MORTransactionGantt.PlanningData.resceOp.FirstOrDefault(p => p.BaseEntry == docEntryToShow);
                     if (curOpr != null)
                     {
-                        MORTransactionGantt.PlanningData.resceOp.Remove(curOpr);
+                        MORTransactionGantt.PlanningData.resceOp.RemoveAll(p => p.BaseEntry == docEntryToShow);
                     }
                     var curRsc = MORTransactionGantt.PlanningData.resreasonsOp.FirstOrDefault(p => p.BaseEntry == docEntryToShow);
                     if (curRsc != null)
                     {
-                        MORTransactionGantt.PlanningData.resreasonsOp.Remove(curRsc);
+                        MORTransactionGantt.PlanningData.resreasonsOp.RemoveAll(p => p.BaseEntry == docEntryToShow);
                     }
                     var dateRange = MORTransactionGantt.PlanningData.planningRange.FirstOrDefault(p => p.DocEntry == docEntryToShow);
                     if (dateRange != null)
@@ -83,7 +83,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
 
 
                     // The order is loaded by key; if it is not found, no date range is added, and
-                    // the routing loop below then dereferences a null order.
+                    // the routing loop below is skipped.
                     var mor = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.GetByKey(Connection.ConnectionHolder.GetCompany(), ObjectTypes.DORBEFEN_OMOR.Value(), docEntryToShow, null) as IManufacturingOrder;
                     if (mor != null)
                     {
@@ -95,6 +95,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
 
                     }
 
+                    if (mor != null)
                     foreach (IManufacturingOrderRoutingOperations routOp in mor.RoutingOperations)
                     {
                         // Only filled machine rows are added, and any line already held for this
