@@ -174,7 +174,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
                                 if (!string.IsNullOrEmpty(rsc.MachineCode))
                                 {
                                     mrr.U_MachineCode = rsc.MachineCode;
-                                    mrr.U_MachineLineNum = currentResourceToolsGroup[rsc.RelatedToolsGroup];
+                                    mrr.U_MachineLineNum = string.IsNullOrEmpty(rsc.RelatedToolsGroup) ? rsc.MachineLineNum : currentResourceToolsGroup[rsc.RelatedToolsGroup];
                                 }
                                 mrr.U_Active = YesNoType.Yes;
                             }
@@ -212,7 +212,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
                                     }
                                     else
                                     {
-                                        mrr.U_MachineLineNum = currentResourceToolsGroup[rsc.RelatedToolsGroup];
+                                        int machineLineNum;
+                                        mrr.U_MachineLineNum = currentResourceToolsGroup.TryGetValue(rsc.RelatedToolsGroup, out machineLineNum) ? machineLineNum : rsc.MachineLineNum;
                                     }
                                 }
 
@@ -251,13 +252,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
                         }
 
                         //DEL UNUSED LINES
-                        foreach (int i in (from x in mo.RoutingOperationResources where !item.Resources.Any(y => y.LineNum == x.U_LineNum) select x.U_LineNum).OrderByDescending(k => k))
+                        foreach (int i in (from x in mo.RoutingOperationResources.Select((r, p) => new { r, p }) where !item.Resources.Any(y => y.LineNum == x.r.U_LineNum) select x.p).OrderByDescending(k => k))
                         {
                             ((IUDOChildBean)mo.RoutingOperationResources).DelRowAtPos(i);
                         }
                         //DEL REMOVED FROM GANTT
 
-                        foreach (var i in (from x in mo.RoutingOperationResources where item.Resources.Any(y => y.LineNum == x.U_LineNum && y.IsRemoved()) select x.U_LineNum).OrderByDescending(k => k))
+                        foreach (var i in (from x in mo.RoutingOperationResources.Select((r, p) => new { r, p }) where item.Resources.Any(y => y.LineNum == x.r.U_LineNum && y.IsRemoved()) select x.p).OrderByDescending(k => k))
                         {
                             ((IUDOChildBean)mo.RoutingOperationResources).DelRowAtPos(i);
                         }
