@@ -107,9 +107,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
                 progressBar.Stop();
                 ConnectionHolder.Application.StatusBar.SetText(Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_GanttMorSaved"), BoMessageTime.bmt_Medium, BoStatusBarMessageType.smt_Success);
             }
-            catch
+            catch (Exception ex)
             {
-
+                ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
             }
 
             finally
