@@ -40,10 +40,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
                 // Only normalization entries with Created set to false are taken, so entries that
                 // already exist are not passed on a second time.
                 var normalizations = package.NormalizationData.Where(p => p.Created == false).ToList();
+                int index = -1;
                 foreach (var item in package.ManufacturingOrders)
                 {
                     var dict = new Dictionary<string, int>();
-                    int index = 0;
+                    index++;
                     // Picks the not-yet-created normalization entries whose BaseEntry equals this
                     // order's DocEntry.
                     var thisMorNormalization = normalizations.Where(p => p.BaseEntry == item.DocEntry).ToList();
@@ -82,7 +83,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
                 progress.Stop();
                 ConnectionHolder.Application.StatusBar.SetText(Translation.GetTranslatedMessage("DORBEFEN_GanttMorSaved"), SAPbouiCOM.BoMessageTime.bmt_Medium, SAPbouiCOM.BoStatusBarMessageType.smt_Success);
             }
-            catch { return; }
+            catch (Exception ex) { ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex); }
             finally { progress?.Dispose(); }
         }
 
@@ -113,7 +114,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
                 // Places the cursor on the last row before deciding whether a blank row must be
                 // appended to write new exceptions into.
                 cal.WorkingHoursExceptions.SetCurrentLine(cal.WorkingHoursExceptions.Count - 1);
-                if (cal.WorkingHoursExceptions.U_Date != DateTime.MinValue || cal.WorkingHoursExceptions.U_Date != DateTime.MaxValue)
+                if (cal.WorkingHoursExceptions.U_Date != DateTime.MinValue && cal.WorkingHoursExceptions.U_Date != DateTime.MaxValue)
                     cal.WorkingHoursExceptions.Add();
                 foreach (DateTimeWithCalendarTimeIntervals exceptions in calendar.Exceptions)
                 {
