@@ -117,7 +117,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
 
             pQ.SetSimpleWhereFields(new[]
             {
-                "U_UserSign"
+                "U_UserSign",
+                "U_Settting"
             });
 
             SAPbobsCOM.CompanyService oCoS;
@@ -125,9 +126,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
 
             string docEntry;
 
-            // Looks up the row of the current user; an empty docEntry below means no settings row
-            // exists yet.
-            using (var r = pQ.ExecuteSimpleParameters(string.Empty, ConnectionHolder.Company.UserSignature))
+            // Looks up the resource width row of the current user; an empty docEntry below means
+            // no such settings row exists yet.
+            using (var r = pQ.ExecuteSimpleParameters(string.Empty, ConnectionHolder.Company.UserSignature, "ResHourWidth"))
             {
                 if (r.RecordCount == 0)
                 {
