@@ -230,10 +230,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
             }
             catch (Exception ex)
             {
-                // Any failure, including a bad date or a missing parameter, yields an empty
-                // package. Its Data, RscParameter, dates and DataType are left unset, and the
-                // caller cannot tell this apart from a real reply except by those empty fields.
-                return new AvalibilityDataPackage();
+                // Any failure, including a bad date or a missing parameter, is registered and
+                // yields an empty package with an empty Data list. Its RscParameter, dates and
+                // DataType are left unset, and the caller cannot tell this apart from a real reply
+                // except by those empty fields.
+                ExceptionHandler.RegisterErrorAndDisplay("Get Resource Availability Data Failed", true, ex);
+                return new AvalibilityDataPackage { Data = new List<AvalibilityData>() };
             }
         }
         private AvalibilityDataPackage GetPackageRsc(DateTime startdate, DateTime enddate , string erscgrp)
@@ -386,6 +388,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
                     // for the operation code alone. Such a fallback can return several rows.
                     if (rec.RecordCount == 0)
                     {
+                        rec.CleanMemory();
                         qm.SetSimpleWhereFields(new string[] { "U_OprCode" });
                         rec = qm.ExecuteSimpleParameters(string.Empty, U_OprCode);
                     }
@@ -451,11 +454,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
                             // so the caller still waits for the result. The result is passed back
                             // through the shared Response field, so concurrent calls on one
                             // instance would overwrite each other's result.
+                            Exception bgError = null;
                             Thread bgThread = new Thread(new ThreadStart(() => {
-                                Response = GetAlternativeResources(e.Parameters);
+                                try
+                                {
+                                    Response = GetAlternativeResources(e.Parameters);
+                                }
+                                catch (Exception bgEx)
+                                {
+                                    bgError = bgEx;
+                                }
                             }));
                             bgThread.Start();
                             bgThread.Join();
+                            if (bgError != null)
+                                throw new Exception(bgError.Message, bgError);
                             var package = new SchedulingDataPackage();
                             package.AlternativeResources = Response;
                             localResponse.ResponseObject = package.Serialize();
