@@ -134,6 +134,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GenerateBatches
             int counter = 0;
             foreach (var result in results)
             {
+                bool added = false;
                 try
                 {
                     // A batch number that is already picked, not yet receipted, on the same
@@ -163,6 +164,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GenerateBatches
                     // the case for a blank row on a new document. Otherwise a row is appended.
                     if (!string.IsNullOrEmpty(pOrder.PickedItems.U_ItemCode))
                         pOrder.PickedItems.Add();
+                    added = true;
                     pOrder.PickedItems.U_ItemCode = currentItem.U_ItemCode;
                     pOrder.PickedItems.U_Revision = currentItem.U_RevisionCode;
                     pOrder.PickedItems.U_BnMnfDate = result.ManufacturingDate;
@@ -190,11 +192,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GenerateBatches
                 {
                     // The counters are rolled back by the number of batches generated but not yet
                     // written. With 5 generated and a failure on the third, counter is 2 and the
-                    // rollback is ctrFormula - 2. The row that was just added is then removed and
-                    // the exception is rethrown.
+                    // rollback is ctrFormula - 2. The row this pass writes (appended, or the blank
+                    // row reused) is then removed and the exception is rethrown; a line that was
+                    // there before is kept.
                     if (ctrFormula > 0 || ctrSupFormula > 0)
                         BatchNumberGenerator.RollbackBatchCounters(string.Empty, itemCode, (ctrFormula - counter), (ctrSupFormula - counter));
-                    pOrder.PickedItems.DelRowAtPos(pOrder.PickedItems.Count - 1);
+                    if (added)
+                        pOrder.PickedItems.DelRowAtPos(pOrder.PickedItems.Count - 1);
                     throw;
                 }
             }
@@ -266,6 +270,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GenerateBatches
                     // empty for entry.
                     int row = mtx.VisualRowCount;
                     (mtx.Columns.Item("2").Cells.Item(row)).Click(BoCellClickType.ct_Regular, 0);
+                    string currentCol = "2";
                     try
                     {
                         var qtyPerBatch = i + 1 == batches.Count ? (double)(qty + lastAdd) : (double)(qty);
@@ -278,16 +283,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GenerateBatches
                         // receives an invariant decimal separator.
                         if (decimalSettings.Equals("0", StringComparison.InvariantCultureIgnoreCase))
                         {
+                            currentCol = "234000024";
                             ((EditText)mtx.GetCellSpecific("234000024", row)).Active = true;
                             ((EditText)mtx.GetCellSpecific("234000024", row)).Value = qtyPerBatch.ToString().Replace(",", ".");
                             j++;
                         }
                         else
                         {
+                            currentCol = "5";
                             ((EditText)mtx.GetCellSpecific("5", row)).Active = true;
                             ((EditText)mtx.GetCellSpecific("5", row)).Value = qtyPerBatch.ToString().Replace(",", ".");
                             j++;
                         }
+                        currentCol = null;
 
                         ((ComboBox)mtx.GetCellSpecific(cols[columns[j++]], row)).Active = true;
                         ((ComboBox)mtx.GetCellSpecific(cols[columns[j - 1]], row)).Select(batch.StatusStr, BoSearchKey.psk_ByValue);
@@ -325,30 +333,35 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GenerateBatches
 
                         if (admDate.HasValue)
                         {
+                            currentCol = "12";
                             ((EditText)mtx.GetCellSpecific("12", row)).Active = true;
                             ((EditText)mtx.GetCellSpecific("12", row)).Value = GetUIDateString(admDate.Value);
                         }
 
                         if (mnfDate.HasValue)
                         {
+                            currentCol = "11";
                             ((EditText)mtx.GetCellSpecific("11", row)).Active = true;
                             ((EditText)mtx.GetCellSpecific("11", row)).Value = GetUIDateString(mnfDate.Value);
                         }
 
                         if (location != null)
                         {
+                            currentCol = "20";
                             ((EditText)mtx.GetCellSpecific("20", row)).Active = true;
                             ((EditText)mtx.GetCellSpecific("20", row)).Value = location;
                         }
 
                         if (details != null)
                         {
+                            currentCol = "14";
                             ((EditText)mtx.GetCellSpecific("14", row)).Active = true;
                             ((EditText)mtx.GetCellSpecific("14", row)).Value = details;
                         }
 
                         foreach (var udf in udfs)
                         {
+                            currentCol = udf.Item1.Length > 20 ? udf.Item1.Substring(0, 20) : udf.Item1;
                             // UDF ids longer than 20 characters are cut to 20 to match the grid's
                             // column ids. These are written even when the value is empty or "0",
                             // unlike the shorter ones.
@@ -383,9 +396,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GenerateBatches
                         }
                         if (ex.Message.StartsWith("Valid Value - Value does not Exist") || ex.Message.StartsWith("Item - Form item is not editable"))
                         {
-                            // j has already moved past the column that failed, so stepping it back
-                            // once gives the column that raised the error.
-                            var colName = cols[columns[--j]];
+                            // For the indexed columns j has already moved past the column that failed,
+                            // so stepping it back once gives the column that raised the error.
+                            var colName = currentCol ?? cols[columns[--j]];
                             ExceptionHandler.RegisterErrorAndDisplay(new Result { Errors = { new Error(String.Format(Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_BatchColumnNotActive"), colName)) } }, true);
                         }
                         else
