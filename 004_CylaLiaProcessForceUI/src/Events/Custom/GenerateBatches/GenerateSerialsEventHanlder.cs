@@ -65,7 +65,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GenerateBatches
                         List<SerialInformation> items = SerialNumberGenerator.GenerateSerials(string.Empty, ParentItem.ItemCode, ParentItem.Classification, (int) (Requested - Floor), out success, out repeated, out fail, "","");
                         // The loop indexes items by the remainder, so it relies on the generator
                         // returning at least that many entries.
-                        for (int k = 0; k < Requested - Floor; k++)
+                        for (int k = 0; k < (int) (Requested - Floor); k++)
                         {
                             string ManufacturerSerialNumber = items[k].SerialNumber;
                             // Each value goes into the grid's last row, so every pass fills the
@@ -87,7 +87,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GenerateBatches
 
         public override bool HandleEvent(ref CylaLia.Core.UI.Events.PItemEvent itemEvent)
         {
-            return "DORBEFEN_GenBtch" == itemEvent.FormTypeEx;
+            return "DORBEFEN_GenSer" == itemEvent.FormTypeEx;
         }
     }
 }
