@@ -97,6 +97,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.IngredientClassificationType
 
                 try
                 {
+                    (tempUdo as UIUDOBean).LoadFromForm(tempForm);
                     (tempUdo as UIUDOBean).LoadToForm(tempForm);
                     // The form is never frozen in this handler, so this only releases a freeze
                     // left on by another handler; it is repeated in the catch so that an error in
