@@ -9,7 +9,7 @@ using System;
 namespace CylaLia.ProcessForce.UI.Events.Custom.IngredientClassificationType
 {
     [EnableEvent("DORBEFEN_IgdClTp")]
-    class IngredientClassificationFormDataEventHandler : ApplicationDataEvent
+    partial class IngredientClassificationFormDataEventHandler : ApplicationDataEvent
     {
         public IngredientClassificationFormDataEventHandler()
         { }
