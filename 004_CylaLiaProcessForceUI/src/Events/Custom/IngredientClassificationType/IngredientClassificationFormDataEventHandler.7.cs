@@ -11,7 +11,7 @@ using CylaLia.Core.Exceptions;
 namespace CylaLia.ProcessForce.UI.Events.Custom.IngredientClassificationType
 {
     [EnableEvent("DORBEFEN_IgdClTp")]
-    internal class IngredientClassificationFormDataEventHandler : ApplicationDataEvent  
+    internal partial class IngredientClassificationFormDataEventHandler : ApplicationDataEvent  
     {
         public IngredientClassificationFormDataEventHandler()
         {
