@@ -96,6 +96,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.IngredientClassificationType
             try
             {
                 tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.udo_IngredientClassificationType) as IngredientClasifficationTypeDocument;
+                (tempUdo as UIUDOBean).LoadFromForm(tempForm);
                 (tempUdo as UIUDOBean).LoadToForm(tempForm);                
                 // This method never freezes the form itself, yet it unfreezes on both the success
                 // and error paths. That way the form is never left frozen after an update.
