@@ -10,7 +10,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.UI.Events.Custom.IngredientClassificationType
 {
     [EnableEvent("DORBEFEN_IgdClTp")]
-    class IngredientClassificationFormDataEventHandler : ApplicationDataEvent
+    partial class IngredientClassificationFormDataEventHandler : ApplicationDataEvent
     {
         #region Add
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
