@@ -12,7 +12,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Daily_Value
 {
     [EnableEvent("DORBEFEN_IdgDV")]
     [LogException]
-    class IngredientDailyValueDataEvent : CT_UI.Events.ApplicationDataEvent
+    partial class IngredientDailyValueDataEvent : CT_UI.Events.ApplicationDataEvent
     {
         public IngredientDailyValueDataEvent() : base()
         {
