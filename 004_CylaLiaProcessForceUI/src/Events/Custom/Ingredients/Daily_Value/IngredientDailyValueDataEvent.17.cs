@@ -16,7 +16,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Daily_Value
     /// Wires this handler to data events from forms of type DORBEFEN_IdgDV.
     /// </summary>
     [EnableEvent("DORBEFEN_IdgDV")]
-    class IngredientDailyValueDataEvent : ApplicationDataEvent
+    partial class IngredientDailyValueDataEvent : ApplicationDataEvent
     {
         [Log(AttributeExclude = true)]
         public IngredientDailyValueDataEvent()
