@@ -14,7 +14,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Daily_Value
     /// </summary>
     [EnableEvent("DORBEFEN_IdgDV")]
     [Log]
-    internal class IngredientDailyValueDataEvent : ApplicationDataEvent
+    internal partial class IngredientDailyValueDataEvent : ApplicationDataEvent
     {
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
@@ -128,6 +128,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Daily_Value
                         IIngredientDailyValueMasterData;
                 try
                 {
+                    (tempUdo as UIUDOBean).LoadFromForm(tempForm);
                     (tempUdo as UIUDOBean).LoadToForm(tempForm);
                     // The form is thawed on both the success and the failure path, because no
                     // finally block covers this step.
