@@ -7,7 +7,7 @@ using CylaLia.Core.Exceptions;
 namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients
 {
     [EnableEvent("DORBEFEN_IdgCategory")]
-    internal class IngredientCategoryDateEventHandler : ApplicationDataEvent
+    internal partial class IngredientCategoryDateEventHandler : ApplicationDataEvent
     {
         #region Constructors
         public IngredientCategoryDateEventHandler()
