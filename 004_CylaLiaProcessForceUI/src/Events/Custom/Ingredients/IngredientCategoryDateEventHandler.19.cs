@@ -10,7 +10,7 @@ using CylaLia.ProcessForce.API.Documents.Ingredients;
 namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients
 {
     [EnableEvent("DORBEFEN_IdgCategory")]
-    internal class IngredientCategoryDateEventHandler : ApplicationDataEvent
+    internal partial class IngredientCategoryDateEventHandler : ApplicationDataEvent
     {
         /// <summary>
         /// Builds an ingredient category object from the form's current values and validates it
