@@ -95,6 +95,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients
             try
             {
                 IIngredientCategory udo = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Pf_IngredientCategory) as IIngredientCategory;
+                ((UIUDOBean)udo).LoadFromForm(form);
                 ((UIUDOBean)udo).LoadToForm(form);
                 // This method never calls Freeze(true), yet it unfreezes on both the success and
                 // error paths. This leaves the form unlocked after the refresh.
