@@ -17,7 +17,7 @@ using CylaLia.ProcessForce.API.Interfaces;
 namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients
 {
     [EnableEvent("DORBEFEN_IdgCategory")]
-    class IngredientCategoryDateEventHandler : ApplicationDataEvent
+    partial class IngredientCategoryDateEventHandler : ApplicationDataEvent
     {
         public IngredientCategoryDateEventHandler()
         {
