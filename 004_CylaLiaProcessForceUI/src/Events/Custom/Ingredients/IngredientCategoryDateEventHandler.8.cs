@@ -31,7 +31,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients
                 // Freezing stops the form redrawing while values are read. The finally block
                 // unfreezes it on every path, including failures.
                 tempForm.Freeze(true);
-                tempUdo = Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.DORBEFEN_PlanningOrder) as IIngredientCategory;
+                tempUdo = Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.DORBEFEN_IdgCategory) as IIngredientCategory;
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm);
                 // A false result means the check failed. The UDO's ErrorDescription holds the
                 // reason that is shown to the user.
@@ -61,7 +61,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients
                 // OnFormDataUpdateAfter reuses the same form and UDO. The after handler therefore
                 // depends on this method having run first for the same update.
                 tempForm = businessObjectInfo.CurrentForm;
-                tempUdo = Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.DORBEFEN_PlanningOrder) as IIngredientCategory;
+                tempUdo = Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.DORBEFEN_IdgCategory) as IIngredientCategory;
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm);
                 if(!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
@@ -120,7 +120,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients
             try
             {
                 tempForm.Freeze(true);
-                tempUdo = Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.DORBEFEN_PlanningOrder) as IIngredientCategory;
+                tempUdo = Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.DORBEFEN_IdgCategory) as IIngredientCategory;
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm);
                 // Deletion is allowed only when CanDelete passes. Otherwise the bubble event is
                 // cleared and the record remains.
@@ -150,7 +150,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients
             try
             {
                 tempForm.Freeze(true);
-                IIngredientCategory tempUdo = Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.DORBEFEN_PlanningOrder) as IIngredientCategory;
+                IIngredientCategory tempUdo = Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.DORBEFEN_IdgCategory) as IIngredientCategory;
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm);
                 (tempUdo as UIUDOBean).LoadToForm(tempForm);
                 // Writing values back could leave the form looking changed. Switching to OK mode
