@@ -34,6 +34,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients
         /// <param name="itemEvent">Basic Item Event Properties</param>
         public override void OnFormLoadAfter(string FormUID, ref PItemEvent itemEvent)
         {
+            base.OnFormLoadAfter(FormUID, ref itemEvent);
+
             // Any failure while reading the layout file falls back to the fixed size below, so
             // opening the form never fails because of a missing or unreadable layout file.
             try
