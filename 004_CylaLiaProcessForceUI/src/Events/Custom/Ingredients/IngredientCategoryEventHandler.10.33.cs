@@ -9,7 +9,7 @@ using System.Windows.Forms;
 namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients
 {
     [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_IdgCategory")]
-    class IngredientCategoryEventHandler : ApplicationItemEvent
+    partial class IngredientCategoryEventHandler : ApplicationItemEvent
     {
         public override void OnDataSourceLoadAfter(string FormUID, ref PItemEvent itemEvent)
         {
