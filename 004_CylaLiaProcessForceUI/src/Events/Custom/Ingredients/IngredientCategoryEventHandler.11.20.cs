@@ -25,8 +25,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients {
             if (WindowsManager.IsInCache(itemEvent.FormUID))
             {
                 // The cache check guards this lookup; a resize can reach a form not held in the
-                // window cache, and unlike the key, menu and print handlers this one skips it
-                // instead.
+                // window cache, and like the key, menu and print handlers this one skips it.
                 WindowsManager.Windows[itemEvent.FormUID].redrawGantt();
             }
             // End of OnFormResizeAfter.
@@ -34,19 +33,28 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients {
 
         public override void OnFormKeyDownAfter(string FormUID, ref PItemEvent itemEvent) {
             // Beginning of OnFormKeyDownAfter.
-            WindowsManager.Windows[itemEvent.FormUID].keyDown(itemEvent.KeyCode);
+            if (WindowsManager.IsInCache(itemEvent.FormUID))
+            {
+                WindowsManager.Windows[itemEvent.FormUID].keyDown(itemEvent.KeyCode);
+            }
             // End of OnFormKeyDownAfter.
         }
 
         public override void OnFormMenuHighLightAfter(string FormUID, ref PItemEvent itemEvent) {
             // Beginning of OnFormMenuHighLightAfter.
-            WindowsManager.Windows[itemEvent.FormUID].toggleButtons(false);
+            if (WindowsManager.IsInCache(itemEvent.FormUID))
+            {
+                WindowsManager.Windows[itemEvent.FormUID].toggleButtons(false);
+            }
             // End of OnFormMenuHighLightAfter.
         }
 
         public override void OnPrintAfter(string FormUID, ref PItemEvent itemEvent) {
             // Beginning of OnPrintAfter.
-            WindowsManager.Windows[itemEvent.FormUID].redrawGantt();
+            if (WindowsManager.IsInCache(itemEvent.FormUID))
+            {
+                WindowsManager.Windows[itemEvent.FormUID].redrawGantt();
+            }
             // End of OnPrintAfter.
         }
     }
