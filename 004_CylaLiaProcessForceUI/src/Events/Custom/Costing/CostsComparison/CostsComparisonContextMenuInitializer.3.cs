@@ -45,7 +45,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                     if (string.IsNullOrEmpty(bean.U_ItemCode) || string.IsNullOrEmpty(bean.U_RevisionCode) || string.IsNullOrEmpty(bean.U_CostCategoryCode)) { SetCostedBomMenu(form, false); return; }
 
                     var selectedRow = eventInfo.Row;
-                    if ((selectedRow <= 0) || (selectedRow >= bean.ExampleBatchSizes.Count)) { SetCostedBomMenu(form, false); return; }
+                    if ((selectedRow <= 0) || (selectedRow > bean.ExampleBatchSizes.Count)) { SetCostedBomMenu(form, false); return; }
                     // The grid row is 1-based and the lines are 0-based, so row 3 selects line 2.
                     bean.ExampleBatchSizes.SetCurrentLine(selectedRow-1);
                     // A zero or negative batch size cannot be costed, so the entry is disabled.

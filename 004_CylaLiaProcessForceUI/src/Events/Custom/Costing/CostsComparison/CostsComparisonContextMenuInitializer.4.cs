@@ -43,10 +43,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
                 }
 
                 int currentRow = eventInfo.Row;
-                // Event rows are 1-based. The bound excludes the last collection entry, so a
-                // collection of 3 accepts rows 1 and 2 only. Row 0 or less falls outside the
+                // Event rows are 1-based. The bound includes the last collection entry, so a
+                // collection of 3 accepts rows 1 to 3. Row 0 or less falls outside the
                 // matrix rows.
-                if (currentRow <= 0 || currentRow >= temporaryData.ExampleBatchSizes.Count)
+                if (currentRow <= 0 || currentRow > temporaryData.ExampleBatchSizes.Count)
                 {
                     SetCostedBomMenu(form, false);
                     return;
