@@ -18,7 +18,8 @@ namespace CylaLia.ProcessForce.Tests.Gantt
     /// The Gantt chart screen's OK (GanttChartEventHandler.3, .9, .8): the orders the chart hands back
     /// are written into the manufacturing orders: a moved allocation's times and totals into its
     /// resource line, a deleted allocation's line out, the status, and the operation's and order's
-    /// start and end from the lines.
+    /// start and end from the lines; a tool added to a stored machine; the resource width saved
+    /// beside the user's other settings.
     /// </summary>
     public class GanttChartSaveTests
     {
@@ -95,6 +96,81 @@ namespace CylaLia.ProcessForce.Tests.Gantt
             Assert.Equal(new DateTime(2027, 1, 4), Convert.ToDateTime(rs.Fields.Item(1).Value));
             Assert.Equal(800, Convert.ToInt32(rs.Fields.Item(2).Value));
             Assert.Equal(1100, Convert.ToInt32(rs.Fields.Item(3).Value));
+        }
+
+        [Fact]
+        public void AToolAddedOnTheChartToAStoredMachineIsSaved()
+        {
+            FreshDatabase.Make("sbo_test_gantt_tool", "ManufacturingOrder", "Resources", "Configuration", "BillOfMaterials");
+            var order = (IManufacturingOrder)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ManufacturingOrder);
+            order.U_ItemCode = "GANTT-2";
+            order.U_Quantity = 1;
+            order.RoutingOperations.U_RtgOprCode = 1;
+            order.RoutingOperations.U_OprSequence = 10;
+            var line = (ManufacturingOrderRoutingOperationResources)order.RoutingOperationResources;
+            line.U_RtgOprCode = 1;
+            line.U_RscCode = "PRESS";
+            line.U_RscType = ResourceType.Machine;
+            line.U_Active = YesNoType.Yes;
+            Assert.True(order.Add() == 0, ((UDOBean)order).ErrorDescription);
+
+            // the chart added the tool DIE to the stored press (line 1), with no tools group
+            DateTime at8 = new DateTime(2027, 1, 4, 8, 0, 0);
+            var chartOrder = new Exchange.ManufacturingOrder
+            {
+                DocEntry = order.DocEntry,
+                Status = Exchange.ManufacturingOrderStatus.Scheduled,
+                OperationsData = new List<Exchange.ManufacturingOrderOperation>
+                {
+                    new Exchange.ManufacturingOrderOperation { OperationID = 1, OperationStartTime = at8, OperationEndDate = at8.AddHours(1) }
+                },
+                Resources = new List<Exchange.ManufacturingOrderResources>
+                {
+                    new Exchange.ManufacturingOrderResources { LineNum = 1, OperationID = 1, ResourceCode = "PRESS", RscType = Exchange.ResourceType.Machine, Quantity = 1, NumberOfResources = 1 },
+                    new Exchange.ManufacturingOrderResources
+                    {
+                        OperationID = 1, ResourceCode = "DIE", RscType = Exchange.ResourceType.Tool, TaskState = TaskState.Inserted, Created = true,
+                        MachineCode = "PRESS", MachineLineNum = 1, Quantity = 1, NumberOfResources = 1,
+                    },
+                },
+            };
+            var package = new Exchange.SchedulingDataPackage
+            {
+                ManufacturingOrders = new List<Exchange.ManufacturingOrder> { chartOrder },
+                Callendars = new List<CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources.CalendarModel>(),
+                NormalizationData = new List<Exchange.PlanningNormalizatiionData>(),
+            };
+
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            ConnectionHolder.Application = api.GetApplication();
+            Type handlerType = Type.GetType("CylaLia.ProcessForce.UI.Events.Custom.GanttChart.GanttChartEventHandler, CylaLia.ProcessForce.UI", true);
+            object handler = Activator.CreateInstance(handlerType, true);
+            handlerType.GetMethod("SaveManufacturingOrders", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(handler, new object[] { package, "GanttForm" });
+
+            var rs = (SAPbobsCOM.Recordset)ConnectionHolder.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
+            rs.DoQuery("SELECT \"U_MachineCode\", \"U_MachineLineNum\" FROM \"@DORBEFEN_MOR16\" WHERE \"U_RscCode\" = 'DIE'");
+            Assert.Equal(1, rs.RecordCount);
+            Assert.Equal("PRESS 1", string.Format("{0} {1}", rs.Fields.Item(0).Value, rs.Fields.Item(1).Value));
+        }
+
+        [Fact]
+        public void TheResourceWidthKeepsTheUsersOtherSettings()
+        {
+            FreshDatabase.Make("sbo_test_gantt_width", "UserSetings");
+            var rs = (SAPbobsCOM.Recordset)ConnectionHolder.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
+            rs.DoQuery("INSERT INTO \"@DORBEFEN_OUST\" (\"Code\", \"Name\", \"U_UserSign\", \"U_Settting\", \"U_Value\") VALUES ('S1', 'S1', "
+                + ConnectionHolder.Company.UserSignature + ", 'GanttMORColumnOrders', '2,0,5')");
+
+            Type handlerType = Type.GetType("CylaLia.ProcessForce.UI.Events.Custom.GanttChart.GanttChartEventHandler, CylaLia.ProcessForce.UI", true);
+            object handler = Activator.CreateInstance(handlerType, true);
+            handlerType.GetMethod("SaveResourceWidth", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(handler, new object[] { 12.5 });
+
+            rs.DoQuery("SELECT \"U_Settting\", \"U_Value\" FROM \"@DORBEFEN_OUST\" ORDER BY \"U_Settting\"");
+            Assert.Equal(2, rs.RecordCount);
+            Assert.Equal("GanttMORColumnOrders 2,0,5", string.Format("{0} {1}", rs.Fields.Item(0).Value, rs.Fields.Item(1).Value));
+            rs.MoveNext();
+            Assert.Equal("ResHourWidth 12.5", string.Format("{0} {1}", rs.Fields.Item(0).Value, rs.Fields.Item(1).Value));
         }
     }
 }

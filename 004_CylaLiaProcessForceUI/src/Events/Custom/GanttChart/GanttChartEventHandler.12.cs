@@ -96,10 +96,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
             var qr = new QueryManager();
             qr.SimpleTableName = "@DORBEFEN_OUST";
             qr.SetSimpleResultFields("Code");
-            qr.SetSimpleWhereFields("U_UserSign");
+            qr.SetSimpleWhereFields("U_UserSign", "U_Settting");
             string code;
-            // One settings row per user signature; only the first matching Code is used.
-            using (var rs = qr.ExecuteSimpleParameters("", ConnectionHolder.Company.UserSignature))
+            // The user's resource width row; only the first matching Code is used.
+            using (var rs = qr.ExecuteSimpleParameters("", ConnectionHolder.Company.UserSignature, "ResHourWidth"))
             {
                 if (rs.RecordCount == 0)
                     code = string.Empty;
@@ -128,8 +128,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
                     prms.SetProperty("Code", code);
                     data = gs.GetByParams(prms);
                 }
-                // The setting name is written on both add and update, so an existing row is
-                // relabelled as this setting.
+                // The setting name is written on both add and update.
                 data.SetProperty("U_Settting", "ResHourWidth");
                 data.SetProperty("U_UserSign", ConnectionHolder.Company.UserSignature);
                 data.SetProperty("U_Value", sWidth);

@@ -140,9 +140,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
                     if (!string.IsNullOrEmpty(rsc.MachineCode))
                     {
                         rscLine.U_MachineCode = rsc.MachineCode;
-                        // The map lookup throws when MachineCode is set but the group is empty or
-                        // not yet added.
-                        rscLine.U_MachineLineNum = resoiurceRelatedTools[rsc.RelatedToolsGroup];
+                        // Without a related tools group the line keeps the machine line the chart
+                        // gives; otherwise it takes the machine line added in this save.
+                        rscLine.U_MachineLineNum = String.IsNullOrEmpty(rsc.RelatedToolsGroup) ? rsc.MachineLineNum : resoiurceRelatedTools[rsc.RelatedToolsGroup];
                     }
 
                     rscLine.U_Active = YesNoType.yntYes;
@@ -264,7 +264,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
                         }
                         else
                         {
-                            rscLine.U_MachineLineNum = resoiurceRelatedTools[rsc.RelatedToolsGroup];
+                            int machineLineNum;
+                            rscLine.U_MachineLineNum = resoiurceRelatedTools.TryGetValue(rsc.RelatedToolsGroup, out machineLineNum) ? machineLineNum : rsc.MachineLineNum;
                         }
                     }
                 }
