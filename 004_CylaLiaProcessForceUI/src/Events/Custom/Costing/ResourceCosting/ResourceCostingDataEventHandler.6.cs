@@ -90,11 +90,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting {
                 }
 
 
-                // A false result cancels the update, and the frozen form is not unfrozen in this
-                // method.
+                // A false result cancels the update, so the after event does not run and the
+                // frozen form is unfrozen here.
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", new object[] { tempUdo.ErrorDescription });
+                    tempForm.Freeze(false);
                     this.SetBubbleEvent(false);
                 }
 
@@ -103,6 +104,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting {
             {
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", new object[] { ex.Message });
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+                if (tempForm != null)
+                    tempForm.Freeze(false);
                 this.SetBubbleEvent(false);
             }
         }
