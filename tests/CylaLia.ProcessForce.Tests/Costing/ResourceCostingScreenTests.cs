@@ -67,6 +67,46 @@ namespace CylaLia.ProcessForce.Tests.Costing
             }
         }
 
+        [Fact]
+        public void CostCategoryPickedInFindModeKeepsFindModeAndFindsTheCosting()
+        {
+            Company company = FreshDatabase.Make("sbo_test_costing_rsccat", "Costing.ResourceCosting", "Costing.CostCategory", "Resources", "Configuration");
+            try
+            {
+                var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+                rs.DoQuery("INSERT INTO \"@DORBEFEN_ORSC\" (\"Code\", \"Name\", \"U_RscCode\", \"U_RscName\") VALUES ('7', '7', 'OVEN', 'Oven')");
+                rs.DoQuery("INSERT INTO \"@DORBEFEN_OCCT\" (\"Code\", \"Name\", \"U_CostCode\") VALUES ('2', '2', 'MAT')");
+
+                var api = new Gui.SboGuiApi();
+                api.Connect("0");
+                Gui.Application application = api.GetApplication();
+                ConnectionHolder.Application = application;
+                Assembly.Load("CylaLia.ProcessForce.UI");
+                EventRegisterHelper.Register();
+                ItemEventRegister.RegisterAllEvents();
+
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_CRCT").LoadForm();
+                Run(application, "set", form.UniqueID, "RscCodTbx", "OVEN");
+                Run(application, "set", form.UniqueID, "CstCatTbx", "MAT");
+                Run(application, "press", form.UniqueID, "1");
+
+                // In find mode the cost category picked from its list is a search value: the form stays
+                // in find mode and Find brings the costing of that category.
+                form.Mode = Gui.BoFormMode.fm_FIND_MODE;
+                Run(application, "choose", form.UniqueID, "CstCatTbx", "2");
+                Assert.Equal(Gui.BoFormMode.fm_FIND_MODE, form.Mode);
+                Run(application, "press", form.UniqueID, "1");
+
+                Assert.Equal(Gui.BoFormMode.fm_OK_MODE, form.Mode);
+                Assert.Equal("OVEN", ((Gui.EditText)form.Items.Item("RscCodTbx").Specific).Value);
+                Assert.Equal("MAT", ((Gui.EditText)form.Items.Item("CstCatTbx").Specific).Value);
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+
         static void Run(Gui.Application application, string command, params string[] args)
         {
             typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands")

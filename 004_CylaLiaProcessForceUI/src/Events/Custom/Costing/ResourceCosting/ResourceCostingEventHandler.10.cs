@@ -235,7 +235,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                         (iResourceCosting as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
                         iResourceCosting.U_CostCategoryCode = CFLE.SelectedObjects.GetValue("U_CostCode", 0);
                         (iResourceCosting as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
-                        if (form.Mode != BoFormMode.fm_ADD_MODE)
+                        if (form.Mode != BoFormMode.fm_ADD_MODE && form.Mode != BoFormMode.fm_FIND_MODE)
                         {
                             form.Mode = BoFormMode.fm_UPDATE_MODE;
                         }

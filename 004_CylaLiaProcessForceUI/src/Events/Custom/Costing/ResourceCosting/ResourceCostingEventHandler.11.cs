@@ -303,7 +303,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                             rscCostUdo.U_CostCategoryCode = Convert.ToString(oCFLEvento.SelectedObjects.GetValue("U_CostCode", 0));
                             (rscCostUdo as UIUDOBean).LoadToForm(form);
 
-                            if (form.Mode != BoFormMode.fm_ADD_MODE)
+                            if (form.Mode != BoFormMode.fm_ADD_MODE && form.Mode != BoFormMode.fm_FIND_MODE)
                             {
                                 form.Mode = BoFormMode.fm_UPDATE_MODE;
                             }

@@ -234,7 +234,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                         ((UIUDOBean)r).LoadFromForm(form);
                         r.U_CostCategoryCode = CostCatCode;
                         ((UIUDOBean)r).LoadToForm(form);
-                        if (form.Mode != BoFormMode.fm_ADD_MODE)
+                        if (form.Mode != BoFormMode.fm_ADD_MODE && form.Mode != BoFormMode.fm_FIND_MODE)
                             form.Mode = BoFormMode.fm_UPDATE_MODE;
                     }
                 }

@@ -282,7 +282,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                             selectedDoc.U_CostCategoryCode = cflarg.SelectedObjects.GetValue("U_CostCode", 0);
 
                             (doc as UIUDOBean).LoadToForm(form);
-                            if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
+                            if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE && form.Mode != SAPbouiCOM.BoFormMode.fm_FIND_MODE)
                             {
                                 form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                             }

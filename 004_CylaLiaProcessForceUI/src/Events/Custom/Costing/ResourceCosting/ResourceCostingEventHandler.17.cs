@@ -221,7 +221,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                         (udoBean as UIUDOBean).LoadFromForm(form);
                         (udoBean as IResourceCosting).U_CostCategoryCode = cfl_Event.SelectedObjects.GetValue("U_CostCode", 0);
                         (udoBean as UIUDOBean).LoadToForm(form);
-                        if (form.Mode != BoFormMode.fm_ADD_MODE)
+                        if (form.Mode != BoFormMode.fm_ADD_MODE && form.Mode != BoFormMode.fm_FIND_MODE)
                             form.Mode = BoFormMode.fm_UPDATE_MODE;
                     }
                 }

@@ -282,7 +282,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                         documentBean.U_CostCategoryCode = (string)chooseFromListEvent.SelectedObjects.GetValue("U_CostCode", 0);
 
                         (documentBean as UIUDOBean).LoadToForm(form);
-                        if (form.Mode != BoFormMode.fm_ADD_MODE) form.Mode = BoFormMode.fm_UPDATE_MODE;
+                        if (form.Mode != BoFormMode.fm_ADD_MODE && form.Mode != BoFormMode.fm_FIND_MODE) form.Mode = BoFormMode.fm_UPDATE_MODE;
                     }
                 }
             }

@@ -252,7 +252,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                         dt_Header.U_CostCategoryCode = (string)chooseFromListEvent.SelectedObjects.GetValue("U_CostCode", 0);
                         (doc as UIUDOBean).LoadToForm(form);
 
-                        if (form.Mode != BoFormMode.fm_ADD_MODE)
+                        if (form.Mode != BoFormMode.fm_ADD_MODE && form.Mode != BoFormMode.fm_FIND_MODE)
                         {
                             form.Mode = BoFormMode.fm_UPDATE_MODE;
                         }

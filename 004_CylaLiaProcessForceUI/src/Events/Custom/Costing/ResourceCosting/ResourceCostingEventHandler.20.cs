@@ -237,7 +237,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                         resourceCosting.U_CostCategoryCode = CFL_Event.SelectedObjects.GetValue("U_CostCode", 0);
                         (resourceCosting as ProcessForce.API.Core.UIUDOBean).LoadToForm(resourceCostingForm);
 
-                        if (resourceCostingForm.Mode != BoFormMode.fm_ADD_MODE)
+                        if (resourceCostingForm.Mode != BoFormMode.fm_ADD_MODE && resourceCostingForm.Mode != BoFormMode.fm_FIND_MODE)
                         {
                             resourceCostingForm.Mode = BoFormMode.fm_UPDATE_MODE;
                         }

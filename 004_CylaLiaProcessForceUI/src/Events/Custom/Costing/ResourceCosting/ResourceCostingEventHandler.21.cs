@@ -216,7 +216,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                         (ResCostDoc as UIUDOBean).LoadFromForm(currentform);
                         ResCostDoc.U_CostCategoryCode = cfl.SelectedObjects.GetValue("U_CostCode", 0);
                         (ResCostDoc as UIUDOBean).LoadToForm(currentform);
-                        if (currentform.Mode != BoFormMode.fm_ADD_MODE)
+                        if (currentform.Mode != BoFormMode.fm_ADD_MODE && currentform.Mode != BoFormMode.fm_FIND_MODE)
                             currentform.Mode = BoFormMode.fm_UPDATE_MODE;
                     }
                 }

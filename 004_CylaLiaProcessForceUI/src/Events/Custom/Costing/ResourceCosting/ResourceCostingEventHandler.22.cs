@@ -262,7 +262,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
 							// and that value is stored as the record's U_CostCategoryCode.
 							resourceCosting.U_CostCategoryCode = cflEvent.SelectedObjects.GetValue("U_CostCode", 0);
 							(resourceCosting as UIUDOBean).LoadToForm(form);
-							if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
+							if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE && form.Mode != SAPbouiCOM.BoFormMode.fm_FIND_MODE)
 							{
 								form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
 							}

@@ -235,7 +235,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
 
                         (resourceCosting as UIUDOBean).LoadToForm(form);
 
-                        if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
+                        if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE && form.Mode != SAPbouiCOM.BoFormMode.fm_FIND_MODE)
                         {
                             form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                         }

@@ -299,7 +299,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                             udoObject.U_CostCategoryCode = cfl.SelectedObjects.GetValue("U_CostCode", 0);
                             (udoObject as UIUDOBean).LoadToForm(oForm);
 
-                            if (oForm.Mode != BoFormMode.fm_ADD_MODE)
+                            if (oForm.Mode != BoFormMode.fm_ADD_MODE && oForm.Mode != BoFormMode.fm_FIND_MODE)
                             {
                                 oForm.Mode = BoFormMode.fm_UPDATE_MODE;
                             }

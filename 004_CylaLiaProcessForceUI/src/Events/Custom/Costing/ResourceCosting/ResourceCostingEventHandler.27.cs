@@ -234,7 +234,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                         (RctCost as UIUDOBean).LoadFromForm(form);
                         RctCost.U_CostCategoryCode = cfl.SelectedObjects.GetValue("U_CostCode", 0);
                         (RctCost as UIUDOBean).LoadToForm(form);
-                        if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
+                        if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE && form.Mode != SAPbouiCOM.BoFormMode.fm_FIND_MODE)
                         {
                             form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                         }

@@ -223,7 +223,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                         // document stores the value as U_CostCategoryCode.
                         resourceCosting.U_CostCategoryCode = CFL_Event.SelectedObjects.GetValue("U_CostCode", 0);
                         (document as UIUDOBean).LoadToForm(form);
-                        if (form.Mode != BoFormMode.fm_ADD_MODE)
+                        if (form.Mode != BoFormMode.fm_ADD_MODE && form.Mode != BoFormMode.fm_FIND_MODE)
                             form.Mode = BoFormMode.fm_UPDATE_MODE;
                     }
                 }

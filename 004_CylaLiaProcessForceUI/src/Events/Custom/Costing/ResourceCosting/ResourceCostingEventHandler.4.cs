@@ -225,7 +225,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                         // stored into U_CostCategoryCode.
                         ResourceData.U_CostCategoryCode = oCFLEvento.SelectedObjects.GetValue("U_CostCode", 0);
                         (ResourceData as UIUDOBean).LoadToForm(form);
-                        if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
+                        if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE && form.Mode != SAPbouiCOM.BoFormMode.fm_FIND_MODE)
                         {
                             form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                         }

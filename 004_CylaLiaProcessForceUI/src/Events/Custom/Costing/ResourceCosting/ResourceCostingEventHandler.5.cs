@@ -226,7 +226,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                         (costing as API.Core.UIUDOBean).LoadFromForm(form);
                         costing.U_CostCategoryCode = cfl.SelectedObjects.GetValue("U_CostCode", 0);
                         (costing as API.Core.UIUDOBean).LoadToForm(form);
-                        if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
+                        if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE && form.Mode != SAPbouiCOM.BoFormMode.fm_FIND_MODE)
                         {
                             form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                         }

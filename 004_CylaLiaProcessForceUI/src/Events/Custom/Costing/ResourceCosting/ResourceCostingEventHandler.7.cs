@@ -215,7 +215,7 @@ namespace  CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
             (document as UIUDOBean).LoadFromForm(form);
             document.U_CostCategoryCode = chosen.SelectedObjects.GetValue("U_CostCode", 0);
             (document as UIUDOBean).LoadToForm(form);
-            if (form.Mode != BoFormMode.fm_ADD_MODE)
+            if (form.Mode != BoFormMode.fm_ADD_MODE && form.Mode != BoFormMode.fm_FIND_MODE)
             {
               form.Mode = BoFormMode.fm_UPDATE_MODE;
             }

@@ -281,7 +281,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                             igr.U_CostCategoryCode = cfl.SelectedObjects.GetValue("U_CostCode", 0);
                             (igr as UIUDOBean).LoadToForm(form);
 
-                            if (form.Mode != BoFormMode.fm_ADD_MODE)
+                            if (form.Mode != BoFormMode.fm_ADD_MODE && form.Mode != BoFormMode.fm_FIND_MODE)
                             {
                                 form.Mode = BoFormMode.fm_UPDATE_MODE;
                             }

@@ -250,7 +250,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                         (costing as UIUDOBean).LoadFromForm(form);
                         costing.U_CostCategoryCode = cflEvent.SelectedObjects.GetValue("U_CostCode", 0);
                         (costing as UIUDOBean).LoadToForm(form);
-                        if (form.Mode != BoFormMode.fm_ADD_MODE)
+                        if (form.Mode != BoFormMode.fm_ADD_MODE && form.Mode != BoFormMode.fm_FIND_MODE)
                             form.Mode = BoFormMode.fm_UPDATE_MODE;
                     }
                 }
