@@ -36,6 +36,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
                     // The document is kept in a field rather than a local so that the matching
                     // After handler can run AfterUpdate and LoadToForm on the same instance that
                     // was validated here.
+                    tempForm = sapForm;
                     tempUdo = UdoFactoryClass.CreateDocument(objectTypes: ObjectTypes.ProductionOpearationDownTime) as IDownTime;
                     (tempUdo as UIUDOBean).LoadFromForm(sapForm, true);
                     if (!(tempUdo as UIUDOBean).LoadToFormBeforeAdd(sapForm))
