@@ -74,5 +74,50 @@ namespace CylaLia.ProcessForce.Tests.Costing
                 company.Disconnect();
             }
         }
+
+        // With the new costing on and costs kept per warehouse, a run first saves its settings in the configuration;
+        // the chosen warehouse W'1 is kept there as a quoted list element.
+        [Fact]
+        public void TheSavedRollOverSettingsKeepAWarehouseCodeWithAQuote()
+        {
+            Company company = FreshDatabase.Make("sbo_test_costing_rovwhs", "Costing.ItemCosting", "Costing.CostCategory", "ItemDetails", "Configuration");
+            try
+            {
+                var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+                rs.DoQuery(@"UPDATE ""OADM"" SET ""PriceSys"" = 'Y';
+                    UPDATE ""@DORBEFEN_CONFIG"" SET ""U_EnableNewCosting"" = 'Y';
+                    INSERT INTO ""OWHS"" (""WhsCode"", ""DropShip"") VALUES ('W''1', 'N');
+                    INSERT INTO ""OITM"" (""ItemCode"", ""ItemName"", ""EvalSystem"") VALUES ('BUY1', 'Bought item', 'S');
+                    INSERT INTO ""@DORBEFEN_OIDT"" (""Code"", ""Name"", ""U_ItemCode"") VALUES ('D1', 'D1', 'BUY1');
+                    INSERT INTO ""@DORBEFEN_IDT1"" (""Code"", ""LineId"", ""U_Code"", ""U_Default"") VALUES ('D1', 1, 'R1', 'Y');
+                    INSERT INTO ""@DORBEFEN_OCCT"" (""Code"", ""Name"", ""U_CostCode"", ""U_CostName"", ""U_Active"") VALUES ('N1', 'N1', '001', 'Next year', 'Y')");
+
+                var api = new Gui.SboGuiApi();
+                api.Connect("0");
+                Gui.Application application = api.GetApplication();
+                ConnectionHolder.Application = application;
+                Assembly.Load("CylaLia.ProcessForce.UI");
+                EventRegisterHelper.Register();
+                ItemEventRegister.RegisterAllEvents();
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_CROV").LoadForm();
+                MethodInfo run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+                foreach (string[] command in new[]
+                {
+                    new[] { "set", form.UniqueID, "FrItmTbx", "BUY1" },
+                    new[] { "set", form.UniqueID, "ToItmTbx", "BUY1" },
+                    new[] { "set", form.UniqueID, "FrCatCmb", "000" },
+                    new[] { "set", form.UniqueID, "ToCatCmb", "001" },
+                    new[] { "press", form.UniqueID, "RunBtn" },
+                })
+                    run.Invoke(null, new object[] { application, command[0], new List<string>(command).GetRange(1, command.Length - 1) });
+
+                rs.DoQuery("SELECT \"U_ROWarehouses\" FROM \"@DORBEFEN_CONFIG\" WHERE \"Code\" = '1'");
+                Assert.Equal("N'W''1'", rs.Fields.Item("U_ROWarehouses").Value.ToString());
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
     }
 }

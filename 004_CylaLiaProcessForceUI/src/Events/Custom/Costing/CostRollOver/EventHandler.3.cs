@@ -489,12 +489,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostRollOver
                 {
                     if (isFirst)
                     {
-                        statement.Append(string.Format("{0}''{1}''", isHana, warehouse));
+                        statement.Append(string.Format("{0}''{1}''", isHana, EscapeSqlValue(EscapeSqlValue(warehouse))));
                         isFirst = false;
                     }
                     else
                     {
-                        statement.Append(string.Format(", {0}''{1}''", isHana, warehouse));
+                        statement.Append(string.Format(", {0}''{1}''", isHana, EscapeSqlValue(EscapeSqlValue(warehouse))));
                     }
                 }
             }
