@@ -166,8 +166,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.CloseManufacturingOrders
                 qm.AddParameter("par7", morCriteria.FromPlannedEndDate);
                 qm.AddParameter("par8", morCriteria.ToPlannedEndDate);
 
-                qm.AddParameter("par9", morCriteria.DistributionRulesFrom);
-                qm.AddParameter("par10", morCriteria.DistributionRulesTo);
+                qm.AddParameter("par9", morCriteria.DistributionRules1From);
+                qm.AddParameter("par10", morCriteria.DistributionRules1To);
 
                 qm.AddParameter("par11", morCriteria.SalesOrderNumberFrom);
                 qm.AddParameter("par12", morCriteria.SalesOrderNumberTo);

@@ -147,7 +147,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.MORScheduleResults
                 catch (Exception) { }
             }
 
-            var defCB = QueryManager.ExecuteSimpleQuery<string>(string.Empty, "@DORBEFEN_CONFIG", "U_DflCbMor").ToString();
+            var defCB = QueryManager.ExecuteSimpleQuery<string>(string.Empty, "@DORBEFEN_CONFIG", "U_DflCbMor")?.ToString();
             // With "Y" the rows keep the Create state from the model; any other configured value
             // is written into every row's Create cell.
             if (defCB != null && defCB != "Y")

@@ -97,8 +97,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.MORSelector
                 queryManager.AddParameter("par6", currentArg.ToPlannedStartDate);
                 queryManager.AddParameter("par7", currentArg.FromPlannedEndDate);
                 queryManager.AddParameter("par8", currentArg.ToPlannedEndDate);
-                queryManager.AddParameter("par9", currentArg.DistributionRulesFrom);
-                queryManager.AddParameter("par10", currentArg.DistributionRulesTo);
+                queryManager.AddParameter("par9", currentArg.DistributionRules1From);
+                queryManager.AddParameter("par10", currentArg.DistributionRules1To);
                 queryManager.AddParameter("par11", currentArg.SalesOrderNumberFrom);
                 queryManager.AddParameter("par12", currentArg.SalesOrderNumberTo);
                 queryManager.AddParameter("par13", currentArg.CardCodeFrom);
@@ -212,7 +212,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.MORSelector
 
                 SetGridColumnTranslation(whsGrid);
 
-                var defValue = QueryManager.ExecuteSimpleQuery<string>("", "@DORBEFEN_CONFIG", "U_DflCbMor").ToString();
+                var defValue = QueryManager.ExecuteSimpleQuery<string>("", "@DORBEFEN_CONFIG", "U_DflCbMor")?.ToString();
 
                 // SetCellState has already ticked every Close cell with "Y"; a configured default
                 // other than "Y" overwrites that for every row, while a "Y" default leaves the
