@@ -41,9 +41,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients
             base.OnFormKeyDownAfter(FormUID, ref itemEvent);
 
             IngridientCategorySBO mySbo = (IngridientCategorySBO)SBOBase.SBOFactory.GetBaseObject<IngridientCategorySBO>(FormUID);
-            // Runs only on a new row, before the key is handled, in the FGCode column, when Tab
+            // Runs only on a new row, after the key is handled, in the FGCode column, when Tab
             // (9) or Enter (13) is pressed, so that the finished-good code is being confirmed.
-            if (mySbo.IsAddRow() && itemEvent.BeforeAction == true && itemEvent.ColUID == "FGCode" && (itemEvent.CharPressed == 9 || itemEvent.CharPressed == 13))
+            if (mySbo.IsAddRow() && itemEvent.BeforeAction == false && itemEvent.ColUID == "FGCode" && (itemEvent.CharPressed == 9 || itemEvent.CharPressed == 13))
             {
                 Matrix mtx = null;
                 EditText tmpET = null;
@@ -100,8 +100,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients
 
                         tmpEntryItem.SetEntryValue(tmpForm, tmpET.DataBind.TableName, IngredientCategory.ConstantForMinimumOnHand, cats[0].ConstantForMinimumOnHand);
 
-                        // Set only after the copy succeeds, so the key press is consumed. If
-                        // nothing matched or an exception was thrown, it passes through as normal.
+                        // Set only after the copy succeeds. The key press has already been
+                        // handled at this point, so this does not consume it.
                         itemEvent.BubbleEvent = false;
                     }
                 }
