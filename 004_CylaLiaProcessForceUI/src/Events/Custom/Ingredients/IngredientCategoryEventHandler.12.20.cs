@@ -44,11 +44,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients
         public override void OnPickerClickedAfter(string FormUID,ref PItemEvent itemEvent)
         {
             // Returns unless this is the after-phase of a top-level event whose item value
-            // changed. An event reported as successful also returns here, so the recount below
-            // runs only when ActionSuccess is false.
+            // changed. An event not reported as successful also returns here, so the recount below
+            // runs only when ActionSuccess is true.
             if (itemEvent.BeforeAction ||
                 !itemEvent.ItemChanged ||
-                itemEvent.ActionSuccess ||
+                !itemEvent.ActionSuccess ||
                 itemEvent.InnerEvent
                 )
                 return;
