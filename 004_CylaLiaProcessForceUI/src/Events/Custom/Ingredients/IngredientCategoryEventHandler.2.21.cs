@@ -64,16 +64,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients
         {
             SAPbouiCOM.Form form = Application.SBO_Application.Forms.Item(itemEvent.FormUID);
             var matrix = (SAPbouiCOM.Matrix)form.Items.Item("10000096").Specific;
-            if (itemEvent.ColUID == "DORBEFEN_Act" || itemEvent.ColUID == "DORBEFEN_ActTr")
+            if (itemEvent.Row > 0 && (itemEvent.ColUID == "DORBEFEN_Act" || itemEvent.ColUID == "DORBEFEN_ActTr"))
             {
                 // The column's valid values are the source, and the clicked cell's combo box is
                 // refreshed from them before it opens.
                 var matrixColumn = (SAPbouiCOM.Column)matrix.Columns.Item(itemEvent.ColUID);
                 var matrixCell = matrix.GetCellSpecific(itemEvent.ColUID, itemEvent.Row);
                 var combobox = (SAPbouiCOM.ComboBox)matrixCell;
-                foreach (SAPbouiCOM.ValidValue item in combobox.ValidValues)
+                for (var j = combobox.ValidValues.Count - 1; j >= 0; j--)
                 {
-                    combobox.ValidValues.Remove(item.Value);
+                    combobox.ValidValues.Remove(j, SAPbouiCOM.BoSearchKey.psk_Index);
                 }
 
                 var validValues = matrixColumn.ValidValues;
@@ -96,7 +96,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients
         {
             SAPbouiCOM.Form form = Application.SBO_Application.Forms.Item(itemEvent.FormUID);
             var matrix = (SAPbouiCOM.Matrix)form.Items.Item("10000096").Specific;
-            if (itemEvent.ColUID == "DORBEFEN_Transfer")
+            if (itemEvent.ColUID == "DORBEFEN_Transfer" && itemEvent.Row > 0)
             {
                 // Both keys are read from the double-clicked row and passed to the manager
                 // together with the calling form.
