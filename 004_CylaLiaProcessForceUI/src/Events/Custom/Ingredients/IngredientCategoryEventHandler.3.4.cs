@@ -13,25 +13,25 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients
     {
         public override void OnMatrixCollapsePressedBefore(string FormUID, ref PItemEvent itemEvent)
         {
-            // Setting BubbleEvent to false cancels the event before default handling runs; each
+            // Setting BubbleEvent to true lets the event continue to default handling; each
             // override below does the same for its event.
-            BubbleEvent = false;
+            BubbleEvent = true;
         }
         public override void OnValidateBefore(string FormUID, ref PItemEvent itemEvent)
         {
-            BubbleEvent = false;
+            BubbleEvent = true;
         }
         public override void OnMatrixLoadBefore(string FormUID, ref PItemEvent itemEvent)
         {
-            BubbleEvent = false;
+            BubbleEvent = true;
         }
         public override void OnDataSourceLoadBefore(string FormUID, ref PItemEvent itemEvent)
         {
-            BubbleEvent = false;
+            BubbleEvent = true;
         }
         public override void OnFormLoadBefore(string FormUID, ref PItemEvent itemEvent)
         {
-            BubbleEvent = false;
+            BubbleEvent = true;
         }
     }
 }
