@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients
     {
         public override void OnChooseFromListBefore(string FormUID, ref PItemEvent itemEvent)
         {
-            base.OnRightClickBefore(FormUID, ref itemEvent);
+            base.OnChooseFromListBefore(FormUID, ref itemEvent);
         }
         public override void OnRightClickBefore(string FormUID, ref PItemEvent itemEvent)
         {
