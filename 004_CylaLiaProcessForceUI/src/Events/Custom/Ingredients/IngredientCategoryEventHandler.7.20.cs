@@ -23,6 +23,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients
                 if (!Database.IngredientsCategories.AbleToDelete(ingCategory.Code))
                 {
                     Messages.WriteError("You cannot delete this category");
+                    itemEvent.BubbleEvent = false;
                     // SendWait blocks until the Backspace keystroke reaches the active window.
                     System.Windows.Forms.SendKeys.SendWait("{BACKSPACE}");
                 }
