@@ -16,7 +16,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.IngredientClassifica
     using SAPbouiCOM;
 
     [EnableEvent("DORBEFEN_IgdClass")]
-    internal class IngredientClassificationDataEventHandler : ApplicationDataEvent
+    internal partial class IngredientClassificationDataEventHandler : ApplicationDataEvent
     {
         public IngredientClassificationDataEventHandler()
             : base()
