@@ -16,7 +16,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.IngredientClassifica
     /// Registers the handler for data events of the form type given here.
     /// </summary>
     [EnableEvent("DORBEFEN_IgdClass")]
-    internal class IngredientClassificationDataEventHandler : ApplicationDataEvent
+    internal partial class IngredientClassificationDataEventHandler : ApplicationDataEvent
     {
         public IngredientClassificationDataEventHandler()
         {
