@@ -21,7 +21,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.IngredientClassifica
             try
             {
                 form.Freeze(true);
-                doc = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IngredientAuthorizationDocument) as IIngredientClassification;
+                doc = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IngredientClassification) as IIngredientClassification;
                 ((UIUDOBean)doc).LoadFromForm(form);
                 // If validation fails, SetBubbleEvent(false) cancels the add, and the data is not
                 // saved.
@@ -56,7 +56,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.IngredientClassifica
                 // tempForm and tempUdo are kept on the instance so that OnFormDataUpdateAfter can
                 // write the same document back to the same form once the update has gone through.
                 tempForm = ConnectionHolder.Application.Forms.Item(businessObjectInfo.FormUID);
-                tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IngredientAuthorizationDocument) as IIngredientClassification;
+                tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IngredientClassification) as IIngredientClassification;
                 ((UIUDOBean)tempUdo).LoadFromForm(tempForm);
                 if (!((UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
                 {
@@ -117,7 +117,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.IngredientClassifica
             try
             {
                 form.Freeze(true);
-                doc = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IngredientAuthorizationDocument) as IIngredientClassification;
+                doc = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IngredientClassification) as IIngredientClassification;
                 ((UIUDOBean)doc).LoadFromForm(form);
                 // The document decides whether the record may be removed. If it may not, the
                 // delete is cancelled and its reason is shown.
@@ -145,7 +145,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.IngredientClassifica
             try
             {
                 form.Freeze(true);
-                IIngredientClassification doc = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IngredientAuthorizationDocument) as IIngredientClassification;
+                IIngredientClassification doc = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IngredientClassification) as IIngredientClassification;
                 ((UIUDOBean)doc).LoadFromForm(form);
                 ((UIUDOBean)doc).LoadToForm(form);
                 // Writing the loaded data back to the form marks it as changed, so the mode is
