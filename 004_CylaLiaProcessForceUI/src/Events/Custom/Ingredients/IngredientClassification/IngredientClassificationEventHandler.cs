@@ -57,7 +57,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.IngredientClassifica
                     // values.
                     string clsTpeCode = MasterDataHelper.GetMasterDataCode(string.Empty, "@DORBEFEN_OICT", "U_Code", classType.Trim());
 
-                    FormOpener.OpenMasterDataForm("DORBEFEN_IDTCTE", clsTpeCode, ObjectTypes.IngredientClassificationClass, false);
+                    FormOpener.OpenMasterDataForm("DORBEFEN_IDTCTE", clsTpeCode, ObjectTypes.IngredientClassificationType, false);
                 }
             }
         }
