@@ -111,6 +111,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                 tempForm.Freeze(false);
                 CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
 				CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+				return;
 			}
             try
             {
