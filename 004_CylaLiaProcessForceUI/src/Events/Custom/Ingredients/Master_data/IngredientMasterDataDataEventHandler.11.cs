@@ -13,7 +13,7 @@ using System;
 namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Master_data
 {
     [EnableEvent(UI.UID.Forms.IngredientMasterData)]
-    class IngredientMasterDataDataEventHandler : ApplicationDataEvent
+    partial class IngredientMasterDataDataEventHandler : ApplicationDataEvent
     {
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
