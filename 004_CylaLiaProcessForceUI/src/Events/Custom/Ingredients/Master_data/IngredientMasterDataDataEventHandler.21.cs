@@ -10,7 +10,7 @@ using CylaLia.ProcessForce.API.Documents.Ingredients;
 namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Master_data
 {
     [EnableEvent("DORBEFEN_IgdMasterData")]
-    internal class IngredientMasterDataDataEventHandler : ApplicationDataEvent
+    internal partial class IngredientMasterDataDataEventHandler : ApplicationDataEvent
     {
         #region Data Events
 
