@@ -15,7 +15,7 @@ using SAPbobsCOM;
 namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Master_data
 {
     [EnableEvent("DORBEFEN_IgdMasterData")]
-    internal class IngredientMasterDataDataEventHandler : ApplicationDataEvent
+    internal partial class IngredientMasterDataDataEventHandler : ApplicationDataEvent
     {
         /// <summary>
         /// The update-before step sets this field, and the update-after step reads it. Both must
