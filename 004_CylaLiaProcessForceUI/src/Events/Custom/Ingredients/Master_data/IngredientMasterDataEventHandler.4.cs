@@ -352,7 +352,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Master_data
                                 continue;
                             }
 
-                            if (!string.IsNullOrEmpty(IgdMasterData.Classifications.U_ClassCode))
+                            if (i > 0 && !string.IsNullOrEmpty(IgdMasterData.Classifications.U_ClassCode))
                                 ((API.Core.IUDOChildBean)IgdMasterData.Classifications).Add();
                             IgdMasterData.Classifications.U_ClassCode = clsCode;
                         }
