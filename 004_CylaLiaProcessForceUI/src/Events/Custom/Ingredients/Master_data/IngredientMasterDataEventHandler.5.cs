@@ -92,6 +92,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Master_data
                     // first resolved to that record.
                     allergen.GetByAlgCode(ingredient.Allergens.U_AlgCode);
                     FormOpener.OpenMasterDataForm("DORBEFEN_IDTALG", allergen.Code, API.Core.ObjectTypes.UIUDOIngredientMasterDataAllergen, false);
+                    SetBubbleEvent(false);
                 }
             }
             if (itemEvent.ItemUID == "mtxClass")
