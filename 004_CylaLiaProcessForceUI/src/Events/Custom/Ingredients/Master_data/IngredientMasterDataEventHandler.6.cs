@@ -334,7 +334,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Master_data
                                 StatusBarTools.DisplayErrorMessage("DORBEFEN_IgdMstData_Class_Already_Added", clsCode);
                                 continue;
                             }
-                            if (!string.IsNullOrEmpty(ingredientMasterData.Classifications.U_ClassCode))
+                            if (i > 0 && !string.IsNullOrEmpty(ingredientMasterData.Classifications.U_ClassCode))
                             {
                                 (ingredientMasterData.Classifications as IUDOChildBean).Add();
                             }
