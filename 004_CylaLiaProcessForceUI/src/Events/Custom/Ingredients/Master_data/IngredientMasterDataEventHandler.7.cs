@@ -412,8 +412,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Master_data
                     {
                         var fileName = Path.GetFileName(path);
                         var newPath = Path.Combine(attPath, fileName);
-                        // Files with the same name overwrite each other in the shared attachment
-                        // folder, because the copy is called with overwrite set to true. The
+                        int copyIndex = 1;
+                        while (File.Exists(newPath))
+                            newPath = Path.Combine(attPath, Path.GetFileNameWithoutExtension(fileName) + "_" + copyIndex++ + Path.GetExtension(fileName));
+                        // A file with the same name already in the shared attachment folder is
+                        // kept; the copy gets a numbered name instead. The
                         // certificate then stores the copied path, not the path the user picked.
                         File.Copy(path, newPath, true);
                         IngredientMasterDataFormHelper.SetCertificateAttachmentPath(itemEvent.CurrentForm, itemEvent.Row, newPath);
