@@ -409,11 +409,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Master_data
                     var selectedFilePath = FileDialog.ShowFileDialog();
                     if (!string.IsNullOrEmpty(selectedFilePath))
                     {
-                        // The file is copied under its own name into the company attachment folder
-                        // and overwrites any existing file with that name. The stored path points
-                        // to the copy, not to the source.
+                        // The file is copied under its own name into the company attachment folder.
+                        // If a file with that name already exists, a numbered suffix is added. The
+                        // stored path points to the copy, not to the source.
                         var newPath = Path.Combine(attachmentPath, Path.GetFileName(selectedFilePath));
-                        File.Copy(selectedFilePath, newPath, true);
+                        int copyIndex = 1;
+                        while (File.Exists(newPath))
+                            newPath = Path.Combine(attachmentPath, Path.GetFileNameWithoutExtension(selectedFilePath) + "_" + copyIndex++ + Path.GetExtension(selectedFilePath));
+                        File.Copy(selectedFilePath, newPath, false);
                         IngredientMasterDataFormHelper.SetCertificateAttachmentPath(itemEvent.CurrentForm, itemEvent.Row, newPath);
                     }
                 }
