@@ -12,7 +12,7 @@ using CylaLia.Core.Exceptions;
 namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Nutrient
 {
     [EnableEvent("DORBEFEN_Nutrient")]
-    class NutrientDataEventHandler : ApplicationDataEvent
+    partial class NutrientDataEventHandler : ApplicationDataEvent
     {
         public NutrientDataEventHandler() : base()
         {
