@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Nutrient
 {
 
     [EnableEvent("DORBEFEN_Nutrient")]
-    class NutrientDataEventHandler : ApplicationDataEvent
+    partial class NutrientDataEventHandler : ApplicationDataEvent
     {
         public NutrientDataEventHandler()
         {
