@@ -11,7 +11,7 @@ using CylaLia.ProcessForce.API.Documents.Ingredients;
 namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Nutrient
 {
     [EnableEvent("DORBEFEN_Nutrient")]
-    class NutrientDataEventHandler : ApplicationDataEvent
+    partial class NutrientDataEventHandler : ApplicationDataEvent
     {
         public NutrientDataEventHandler() : base() { }
 
