@@ -25,7 +25,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
             try
             {
                 // The form stays frozen on success and is thawed in OnFormDataAddAfter; on failure
-                // the catch block thaws it here instead.
+                // it is thawed here instead.
                 tempForm.Freeze(true);
                 IIngredientTemplate udo = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OUIGDTMP) as IIngredientTemplate;
 
@@ -37,6 +37,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
                     // Setting bubble to false cancels the add, so the UI API never writes the
                     // template.
                     SetBubbleEvent(false);
+                    tempForm.Freeze(false);
                 }
             }
             catch (Exception e)
