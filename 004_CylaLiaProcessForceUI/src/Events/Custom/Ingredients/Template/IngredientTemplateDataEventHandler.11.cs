@@ -8,7 +8,7 @@ using SAPbouiCOM;
 namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
 {
     [EnableEvent("DORBEFEN_IgdTmpl")]
-    class IngredientTemplateDataEventHandler : ApplicationDataEvent
+    partial class IngredientTemplateDataEventHandler : ApplicationDataEvent
     {
         public IngredientTemplateDataEventHandler()
         {
