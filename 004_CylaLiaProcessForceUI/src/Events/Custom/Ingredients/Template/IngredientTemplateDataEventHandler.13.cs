@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
     /// value.
     /// </summary>
     [EnableEvent("DORBEFEN_IgdTmpl")]
-    internal class IngredientTemplateDataEventHandler : ApplicationDataEvent
+    internal partial class IngredientTemplateDataEventHandler : ApplicationDataEvent
     {
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
