@@ -94,6 +94,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
             API.Documents.Ingredients.IIngredientTemplate tempUdo = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IngredientTemplate) as API.Documents.Ingredients.IIngredientTemplate;
             try
             {
+                (tempUdo as UIUDOBean).LoadFromForm(tempForm);
                 (tempUdo as UIUDOBean).LoadToForm(tempForm);
                 // Freeze is released on both the success and the failure path, even though this
                 // handler never froze the form itself.
