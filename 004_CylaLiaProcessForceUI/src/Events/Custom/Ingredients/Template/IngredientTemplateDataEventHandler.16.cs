@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
         /// <summary>
         /// Before add: rebuilds the template from the form and cancels the add with a status-bar
         /// message when LoadToFormBeforeAdd reports failure. The form is frozen here and unfrozen
-        /// in OnFormDataAddAfter, or in the catch below if anything throws.
+        /// in OnFormDataAddAfter, when the check fails, or in the catch below if anything throws.
         /// </summary>
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
@@ -29,8 +29,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
                 tempForm = businessObjectInfo.CurrentForm;
                 try
                 {
-                    // No finally here, so a failed check that returns false leaves the form frozen
-                    // while the add is cancelled.
+                    // No finally here; a failed check that returns false unfreezes the form
+                    // before the add is cancelled.
                     tempForm.Freeze(true);
                     var udo = UdoFactory.CreateDocument(string.Empty,ObjectTypes.otIngredientTemplate) as IIngredientTemplate;
                     
@@ -39,6 +39,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
                     if (!(udo as UIUDOBean).LoadToFormBeforeAdd(tempForm))
                     {
                         StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", udo.ErrorDescription);
+                        tempForm.Freeze(false);
                         // Setting bubble to false stops the client from running the add.
                         SetBubbleEvent(false);
                     }
