@@ -22,8 +22,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
         /// </summary>
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
-            // Freezing here is lifted only in the catch below or in OnFormDataAddAfter, so on a
-            // successful add the form stays frozen until the add completes.
+            // Freezing here is lifted when validation fails, in the catch below or in
+            // OnFormDataAddAfter, so on a successful add the form stays frozen until the add completes.
             this.tempForm = businessObjectInfo.CurrentForm;
             try
             {
@@ -37,6 +37,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
                     Tools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", (object)((IUDOBean)instance).ErrorDescription);
                     // Returning false to the client cancels the add, so no record is written.
                     SetBubbleEvent(false);
+                    this.tempForm.Freeze(false);
                 }
             }
             catch (Exception ex)
