@@ -26,6 +26,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
                 {
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", udo.ErrorDescription);
                     SetBubbleEvent(false);
+                    tempForm.Freeze(false);
                 }
             }
             catch (Exception e)
@@ -38,8 +39,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
         }
 
         /// <summary>
-        /// Unfreezes the form left frozen by OnFormDataAddBefore, which only thaws it on an
-        /// exception, so a successful add stays frozen until this runs.
+        /// Unfreezes the form left frozen by OnFormDataAddBefore, which only thaws it when the
+        /// add is cancelled, so a successful add stays frozen until this runs.
         /// </summary>
         public override void OnFormDataAddAfter(ref PBusinessObjectInfo businessObjectInfo)
         {
