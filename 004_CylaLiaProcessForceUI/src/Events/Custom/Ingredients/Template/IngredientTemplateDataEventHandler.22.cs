@@ -33,6 +33,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
                     {
                         CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", udo.ErrorDescription);
                         SetBubbleEvent(false);
+                        tempForm.Freeze(false);
                     }
                 }
                 catch (System.Exception exp)
