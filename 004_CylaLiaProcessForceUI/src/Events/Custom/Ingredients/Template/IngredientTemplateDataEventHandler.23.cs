@@ -20,9 +20,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
             tempForm = businessObjectInfo.CurrentForm;
             try
             {
-                // The form stays frozen past this method when validation passes. Only the catch
-                // block unfreezes it, so a failed validation without an exception leaves the form
-                // frozen.
+                // The form stays frozen past this method when validation passes. A failed
+                // validation or an exception unfreezes it here.
                 tempForm.Freeze(true);
                 var udo = (Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.oIngredientTemplate) as IIngredientTemplate);
                 (udo as UIUDOBean).LoadFromForm(tempForm);
@@ -32,6 +31,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
                     // Clearing the bubble flag cancels the add, so the record is not written when
                     // validation fails.
                     SetBubbleEvent(false);
+                    tempForm.Freeze(false);
                 }
             }
             catch (System.Exception ex)
