@@ -34,6 +34,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
                 {
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", Template.ErrorDescription);
                     SetBubbleEvent(false);
+                    tempForm.Freeze(false);
                 }
             }
             catch (Exception ex)
@@ -41,8 +42,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", ex.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
                 SetBubbleEvent(false);
-                // Unfreezes here only on an exception; a failed check returns with the form still
-                // frozen.
+                // Unfreezes here on an exception; a failed check unfreezes the form in its own
+                // branch.
                 tempForm.Freeze(false);
             }
         }
