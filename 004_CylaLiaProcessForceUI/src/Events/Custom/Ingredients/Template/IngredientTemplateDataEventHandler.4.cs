@@ -28,6 +28,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
                     // Setting bubble to false stops the platform from going on with the add. The
                     // status bar shows the reason the document gave.
                     this.SetBubbleEvent(false);
+                    tempForm.Freeze(false);
                 }
             }
             catch (System.Exception e)
