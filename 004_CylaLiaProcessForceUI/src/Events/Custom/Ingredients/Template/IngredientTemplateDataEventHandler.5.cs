@@ -39,7 +39,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError",
                         ((IUDOBean)template).ErrorDescription);
                     SetBubbleEvent(false);
-
+                    tempForm.Freeze(false);
                 }
 
             }
@@ -49,7 +49,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
                 Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
                 SetBubbleEvent(false);
 
-                // The form is only thawed here on an exception; on a failed check it stays frozen.
+                // The form is thawed here on an exception, as it is on a failed check above.
                 tempForm.Freeze(false);
 
             }
