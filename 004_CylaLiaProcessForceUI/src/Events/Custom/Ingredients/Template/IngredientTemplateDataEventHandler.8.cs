@@ -23,7 +23,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
             try
             {
                 // The form stays frozen on success and is released only in the add-after handler;
-                // a failure unfreezes it in the catch, because no add-after event follows a
+                // a failure unfreezes it where the add is cancelled, because no add-after event follows a
                 // cancelled add.
                 tempForm.Freeze(true);
                 var tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IngredientTemplate) as IIngredientTemplate;
@@ -34,6 +34,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
                     // Returning false cancels the add, so nothing reaches the database when
                     // validation fails.
                     SetBubbleEvent(false);
+                    tempForm.Freeze(false);
                 }
             }
             catch (Exception ex)
