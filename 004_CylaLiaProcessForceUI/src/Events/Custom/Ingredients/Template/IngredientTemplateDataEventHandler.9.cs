@@ -16,9 +16,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
 
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
-            // The form is frozen here but unfrozen only in the catch or later in
-            // OnFormDataAddAfter, so a cancelled add that throws no exception leaves the form
-            // frozen.
+            // The form is frozen here and unfrozen when the add is cancelled here, or later in
+            // OnFormDataAddAfter.
             tempForm = businessObjectInfo.CurrentForm;
             try
             {
@@ -34,6 +33,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
                 {
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", udo.ErrorDescription);
                     this.SetBubbleEvent(false);
+                    tempForm.Freeze(false);
                 }
 
             }
