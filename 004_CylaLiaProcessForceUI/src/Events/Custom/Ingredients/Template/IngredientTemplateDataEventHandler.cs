@@ -15,8 +15,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
 
         /// <summary>
         /// Validates the template before the add reaches the database. The form stays frozen on
-        /// success and is unfrozen in OnFormDataAddAfter; only the exception path unfreezes it
-        /// here.
+        /// success and is unfrozen in OnFormDataAddAfter; the failed-check and exception paths
+        /// unfreeze it here.
         /// </summary>
         public override void OnFormDataAddBefore ( ref PBusinessObjectInfo businessObjectInfo )
         {
@@ -34,6 +34,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
                 {
                     CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", tempUdo.ErrorDescription);
                     SetBubbleEvent(false);
+                    tempForm.Freeze(false);
                 }
             }
             catch(System.Exception ex)
