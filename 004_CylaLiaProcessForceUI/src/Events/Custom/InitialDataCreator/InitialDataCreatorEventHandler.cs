@@ -208,6 +208,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.InitialDataCreator
                             // Add returns 0 on success. Anything else stops the whole run at this
                             // item, and items already added in this loop stay created.
                             int i = item.Add();
+                            CylaLia.Core.DI.Tools.Memory.ReleaseComObject(item);
                             if (i == 0)
                             {
                                 // The item details record is only created after the item master
@@ -310,6 +311,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.InitialDataCreator
             if (form.TypeEx == "DORBEFEN_IDCF")
             {
                 ChooseFromListEvent choosenItemCode = (ChooseFromListEvent)itemEvent.CFL_Event;
+                if (choosenItemCode.SelectedObjects == null)
+                {
+                    return;
+                }
                 // Only the first selected object is used; its ItemCode is written into the data
                 // source bound to the BOM code box.
                 var selectedObject = choosenItemCode.SelectedObjects.GetValue("ItemCode", 0);
