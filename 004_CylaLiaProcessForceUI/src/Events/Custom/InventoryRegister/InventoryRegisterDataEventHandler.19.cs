@@ -7,7 +7,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.InventoryRegister
 {
 
     [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_InvReg")]
-    class InventoryRegisterDataEventHandler : CylaLia.Core.UI.Events.ApplicationDataEvent
+    partial class InventoryRegisterDataEventHandler : CylaLia.Core.UI.Events.ApplicationDataEvent
     {
         public InventoryRegisterDataEventHandler() : base()
         {
