@@ -142,8 +142,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.InventoryRegister
         API.Documents.InventoryRegister.IInventoryRegister udo = UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.InventoryRegister) as IInventoryRegister;
         (udo as UIUDOBean).LoadFromForm(currentForm);
         (udo as UIUDOBean).LoadToForm(currentForm);
-        // A Draft register opens in view mode, any other status in OK mode.
-        if (udo.U_Status == InventoryRegisterStatus.Draft)
+        // A Draft register opens in OK mode, any other status in view mode.
+        if (udo.U_Status != InventoryRegisterStatus.Draft)
           currentForm.Mode = SAPbouiCOM.BoFormMode.fm_VIEW_MODE;
         else
           currentForm.Mode = SAPbouiCOM.BoFormMode.fm_OK_MODE;
