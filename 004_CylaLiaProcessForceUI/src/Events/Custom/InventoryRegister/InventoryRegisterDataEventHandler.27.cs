@@ -13,7 +13,7 @@ using System;
 namespace CylaLia.ProcessForce.UI.Events.Custom.InventoryRegister
 {
     [EnableEvent("DORBEFEN_InvReg")]
-    class InventoryRegisterDataEventHandler : ApplicationDataEvent
+    partial class InventoryRegisterDataEventHandler : ApplicationDataEvent
     {
         #region Public Methods
 
