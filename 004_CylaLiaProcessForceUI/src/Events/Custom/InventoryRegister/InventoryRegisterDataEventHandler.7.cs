@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.InventoryRegister
     /// Handles data events only for forms of type DORBEFEN_InvReg; HandleEvent repeats the same check.
     /// </summary>
     [EnableEvent("DORBEFEN_InvReg")]
-    internal class InventoryRegisterDataEventHandler : ApplicationDataEvent
+    internal partial class InventoryRegisterDataEventHandler : ApplicationDataEvent
     {
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
