@@ -172,9 +172,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.InventoryRegister
                 (udo as UIUDOBean).LoadFromForm(form);
                 (udo as UIUDOBean).LoadToForm(form);
 
-                // Released registers open in view mode so they cannot be edited, and all other
+                // Released and closed registers open in view mode so they cannot be edited, and all other
                 // statuses open in OK mode.
-                if (udo.U_Status == CylaLia.ProcessForce.API.Documents.InventoryRegister.InventoryRegisterStatus.InventoryRegisterReleased)
+                if (udo.U_Status == CylaLia.ProcessForce.API.Documents.InventoryRegister.InventoryRegisterStatus.InventoryRegisterReleased
+                    || udo.U_Status == CylaLia.ProcessForce.API.Documents.InventoryRegister.InventoryRegisterStatus.InventoryRegisterClosed)
                 {
                     form.Mode = BoFormMode.fm_VIEW_MODE;
                 }
