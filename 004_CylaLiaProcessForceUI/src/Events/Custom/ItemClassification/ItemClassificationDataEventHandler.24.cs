@@ -128,7 +128,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemClassification
             try
             {
                 RiskAssessmentForm.Freeze(true);
-                ((Factory.UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.ItemClassification) as IItemClassification) as UIUDOBean).LoadToForm(RiskAssessmentForm);
+                IItemClassification RiskAssessmentDocument = Factory.UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.ItemClassification) as IItemClassification;
+                (RiskAssessmentDocument as UIUDOBean).LoadFromForm(RiskAssessmentForm);
+                (RiskAssessmentDocument as UIUDOBean).LoadToForm(RiskAssessmentForm);
 
                 try
                 {
