@@ -267,7 +267,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemClassification
                 if (chooseFromListUID == "CFL_1")
                 {
                     var form = itemEvent.CurrentForm;
-                    IItemClassification itemClassificationDocument = Factory.UdoFactoryClass.CreateDocument(String.Empty, API.Core.ObjectTypes.DORBEFEN_TItemClassification);
+                    IItemClassification itemClassificationDocument = Factory.UdoFactoryClass.CreateDocument(String.Empty, API.Core.ObjectTypes.DORBEFEN_TItemClassification) as IItemClassification;
                     ((itemClassificationDocument as UIUDOBean)).LoadFromForm(form);
                     itemClassificationDocument.U_GrpCode = eventInfo.SelectedObjects.GetValue("U_GrpCode", 0);
 
