@@ -159,7 +159,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemClassification
             if (cflEvent.ChooseFromListUID == "CFL_1")
             {
                 SAPbouiCOM.Form uiForm =  itemEvent.CurrentForm;
-                IItemClassification bean = Factory.UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.cddItemClassification);
+                IItemClassification bean = Factory.UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.cddItemClassification) as IItemClassification;
                 ((UIUDOBean)bean).LoadFromForm(uiForm);
                 // Takes the group code from the first selected row only.
                 bean.U_GrpCode = cflEvent.SelectedObjects.GetValue("U_GrpCode", 0);
