@@ -199,7 +199,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemClassification
                 {
                     case "CFL_1":
                         var form = itemEvent.CurrentForm;
-                        IItemClassification grp = Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OIGE);
+                        IItemClassification grp = Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OIGE) as IItemClassification;
                         (grp as UIUDOBean).LoadFromForm(form);
                         grp.U_GrpCode = IDataEvents.SelectedObjects.GetValue("U_GrpCode", 0);
                         (grp as UIUDOBean).LoadToForm(form);
