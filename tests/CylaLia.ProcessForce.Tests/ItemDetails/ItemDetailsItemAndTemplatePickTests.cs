@@ -1,7 +1,8 @@
 // The item details screen (menu DORBEFEN_1, form DORBEFEN_ItemDetails): the item details picked in the
 // item code box's list (CFL_ItemCode) are shown whole, in OK mode, the revisions' costing default open
 // only for an item valued by standard price; the evaluation template picked in its box's list
-// (CFL_EvalTemplate on ExpETmp) becomes the record's U_ExpTmpl (ItemDetailsEventHandler.10).
+// (CFL_EvalTemplate on ExpETmp) becomes the record's U_ExpTmpl; a planner picked for a new record's revision
+// leaves it in add mode (ItemDetailsEventHandler.10).
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -58,6 +59,35 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
             finally
             {
                 form.Close();
+                company.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void APlannerPickedOnANewRecordLeavesItInAddMode()
+        {
+            Company company = FreshDatabase.Make("sbo_test_itemdetails_idtplnr", "ItemDetails");
+            try
+            {
+                var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+                rs.DoQuery("INSERT INTO \"OHEM\" (\"empID\", \"firstName\", \"lastName\") VALUES (7, 'Ann', 'Lee')");
+                var user = new ClientUser();
+                Gui.Form form = user.Application.Forms.Item(user.Open("DORBEFEN_1"));
+                Gui.DBDataSource revisions = form.DataSources.DBDataSources.Item("@DORBEFEN_IDT1");
+                revisions.Clear();
+                revisions.InsertRecord(0);
+                revisions.SetValue("U_Code", 0, "R1");
+                ((Gui.Matrix)form.Items.Item("idtRevMtx").Specific).LoadFromDataSource();
+                ((Gui.ComboBox)form.Items.Item("pldevcbx").Specific).ValidValues.Add("R1", "R1");
+                user.Do("set", form.UniqueID, "pldevcbx", "R1");
+
+                user.Do("choose", form.UniqueID, "pldPlITxt", "7");
+
+                Assert.Equal("7", revisions.GetValue("U_PlanerI", 0).Trim());
+                Assert.Equal(Gui.BoFormMode.fm_ADD_MODE, form.Mode);
+            }
+            finally
+            {
                 company.Disconnect();
             }
         }

@@ -68,7 +68,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
                         {
                             // The document is rebuilt from the form, edited, then pushed back to
                             // the form, so the form and user data sources reflect the added lines.
-                            IItemDetails itemDetails = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ItemDetails);
+                            using (IItemDetails itemDetails = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ItemDetails))
+                            {
                             ((API.Core.UIUDOBean)itemDetails).LoadFromForm(itemEvent.CurrentForm);
                             for (int i = 0; i < oCFLEvent.SelectedObjects.Rows.Count; i++)
                             {
@@ -87,6 +88,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
                             ((API.Core.UIUDOBean)itemDetails).LoadToForm(itemEvent.CurrentForm);
                             if (itemEvent.CurrentForm.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
                                 itemEvent.CurrentForm.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
+                            }
                             break;
                         }
                     case "CFL_5":
@@ -266,16 +268,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
                         }
                     case "DORBEFEN_DefCountryCode":
                         {
-                            // The country is written directly to the header data source between
-                            // loading from the form and loading back to it, so the reload carries
-                            // the new value onto the form.
+                            // The country is written directly to the header data source before
+                            // loading from the form, so the reload carries the new value onto the
+                            // form.
                             IItemDetails itemDetails = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ItemDetails);
                             try
                             {
-                                ((API.Core.UIUDOBean)itemDetails).LoadFromForm(itemEvent.CurrentForm);
                                 string selCountryCode = oCFLEvent.SelectedObjects.GetValue("Code", 0);
 
                                 itemEvent.CurrentForm.DataSources.DBDataSources.Item("@DORBEFEN_OIDT").SetValue("U_DftOrigin", 0, selCountryCode);
+                                ((API.Core.UIUDOBean)itemDetails).LoadFromForm(itemEvent.CurrentForm);
 
                                 ((API.Core.UDOBean)itemDetails).FillAllUserDataSource(itemEvent.CurrentForm);
                                 ((API.Core.UIUDOBean)itemDetails).LoadToForm(itemEvent.CurrentForm);
@@ -376,10 +378,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
                                 // The matrix is reloaded because SetValue changes only the data
                                 // source and not the cells already shown.
                                 matrixRevision.LoadFromDataSourceEx(true);
-                                // Unlike the other cases, this one also switches from add mode to
-                                // update mode, because the comparison is against update mode
-                                // rather than add mode.
-                                if (itemEvent.CurrentForm.Mode != SAPbouiCOM.BoFormMode.fm_UPDATE_MODE)
+                                // As in the other cases, add mode is kept so that a new record is
+                                // still added rather than updated.
+                                if (itemEvent.CurrentForm.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
                                     itemEvent.CurrentForm.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                             }
                             finally
@@ -397,6 +398,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
                                 Memory.ReleaseComObject(selobjectsRows);
                                 Memory.ReleaseComObject(selobjects);
                                 Memory.ReleaseComObject(items);
+                                if (itemDetails != null)
+                                    itemDetails.Dispose();
                             }
                             break;
                         }
