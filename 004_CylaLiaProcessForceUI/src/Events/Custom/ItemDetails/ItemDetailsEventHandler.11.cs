@@ -252,13 +252,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
                 else if (itemEvent.ItemUID == "idtInvTab")
                 {
                     form.Freeze(true);
-                    // Inventory data is loaded before the pane is shown, so the warehouse matrix
-                    // is filled when it appears.
-                    ItemDetaisGUITools.SetInventoryData(itemEvent.CurrentForm, false);
-                    form.Settings.Enabled = true;
-                    form.Settings.MatrixUID = "invWhsMtx";
-                    form.PaneLevel = 10;
-                    form.Freeze(false);
+                    try
+                    {
+                        // Inventory data is loaded before the pane is shown, so the warehouse matrix
+                        // is filled when it appears.
+                        ItemDetaisGUITools.SetInventoryData(itemEvent.CurrentForm, false);
+                        form.Settings.Enabled = true;
+                        form.Settings.MatrixUID = "invWhsMtx";
+                        form.PaneLevel = 10;
+                    }
+                    finally
+                    {
+                        form.Freeze(false);
+                    }
                 }
                 else if (itemEvent.ItemUID == "idtPldTab")
                 {
