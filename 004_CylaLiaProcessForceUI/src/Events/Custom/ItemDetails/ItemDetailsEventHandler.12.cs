@@ -62,11 +62,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
                 var itemDetails = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ItemDetail) as IItemDetails;
                 (itemDetails as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(itemDetailsForm);
                 string itemCode = itemDetails.U_ItemCode;
-                // Single() throws unless exactly one revision is flagged as default, so a form
-                // with zero or several default revisions stops the link press here.
+                // The first revision flagged as default is taken; with none flagged the revision
+                // is null and the link press still goes on.
                 string defaultRevision = itemDetails.Revisions
                                                     .Where(_revision => _revision.U_Default == API.Enumerators.YesNoType.yAsYES)
-                                                    .Single().U_Code;
+                                                    .Select(_revision => _revision.U_Code).FirstOrDefault();
                 // Items with a bill of materials open it at the default revision; other items open
                 // the item master through menu 3073, get the code typed into field 5, and item 1
                 // is pressed to run the search.
@@ -161,7 +161,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
 
                 // Focus and double-click the cell one past the loaded attachments, the blank row
                 // at the end of the matrix, so the browse opens on a new line. With 3 attachments
-                // that is row 3 of the 1-based matrix, the fourth line.
+                // and the blank row that is row 4 of the 1-based matrix, the fourth line.
                 attMAtrix.SetCellFocus(itemDetails.Attachments.Count, 5);
                 attMAtrix.Columns.Item(5).Cells.Item(itemDetails.Attachments.Count).Click(BoCellClickType.ct_Double);
             }
