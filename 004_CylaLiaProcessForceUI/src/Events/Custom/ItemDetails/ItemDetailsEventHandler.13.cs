@@ -76,9 +76,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
                 IItemDetails item = UdoFactoryClass.CreateDocument(string.Empty, UdoObjectType.poItemDetails) as IItemDetails;
                 (item as UIUDOBean).LoadFromForm(form);
                 string itemCode = item.U_ItemCode;
-                // Exactly one revision must be flagged as default; Single throws if there are none
-                // or several.
-                string revCode = item.Revisions.Where(_revision => _revision.U_Default == YesNoType.Yes).Single().U_Code;
+                // The first revision flagged as default is taken; with none flagged the revision
+                // is null and the link press still goes on.
+                string revCode = item.Revisions.Where(_revision => _revision.U_Default == YesNoType.Yes).Select(_revision => _revision.U_Code).FirstOrDefault();
                 // A code that already has a bill of materials opens it at the default revision;
                 // any other code goes through the menu path below.
                 if (IsItemBillOfMaterials(itemCode))
@@ -254,7 +254,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
 
         public override void OnDoubleClickBefore(string FormUID, ref PItemEvent itemEvent)
         {
-            if (itemEvent.ItemUID == "idtAttMtx" && itemEvent.ColUID == "fpathCol")
+            if (itemEvent.Row > 0 && itemEvent.ItemUID == "idtAttMtx" && itemEvent.ColUID == "fpathCol")
             {
                 Form form = itemEvent.CurrentForm;
                 try
