@@ -146,6 +146,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
                         ds.ReleaseComObject();
                         interactiveWarehouse.ReleaseComObject();
                         cehckBoxItem.ReleaseComObject();
+                        reqPurEdit.ReleaseComObject();
+                        minEdit.ReleaseComObject();
+                        maxEdit.ReleaseComObject();
+                        reqPurItem.ReleaseComObject();
+                        minItem.ReleaseComObject();
+                        maxEditItem.ReleaseComObject();
                         revCodeCombo.ReleaseComObject();
                         revesionCodeComboItem.ReleaseComObject();
                         revisionNameTextBox.ReleaseComObject();
