@@ -10,7 +10,7 @@ using CylaLia.Core.Connection;
 namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
 {
     [EnableEvent("DORBEFEN_ItemDetails")]
-    class ItemDetailsEventHandler : ApplicationItemEvent
+    partial class ItemDetailsEventHandler : ApplicationItemEvent
     {
         public override void OnValidateBefore(string FormUID, ref PItemEvent itemEvent)
         {
