@@ -1,7 +1,7 @@
 // The item details screen's classification, group, phrase and text matrices (DORBEFEN_IDT3/5/6/7):
 // a classification picked from the code column's list fills its line and opens the next, is saved
-// with the record and shown when it is found; a ticked flag stamps the group line's update date; the
-// right-click delete removes a phrase line; the text code's link asks for the item text screen.
+// with the record and shown when it is found; a ticked flag stamps the group line's update date, on that
+// line only; the right-click delete removes a phrase line; the text code's link asks for the item text screen.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -88,6 +88,20 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
             Run("cell", form.UniqueID, "idtGrpMtx", "MSDSCol", "1", "Y");
             Assert.Equal(ConnectionHolder.GetCompanyDate("").ToString("yyyyMMdd"), lines.GetValue("U_UpdateDate", 0).Trim());
             Assert.Equal("Y", lines.GetValue("U_MSDS", 0).Trim());
+        }
+
+        [Fact]
+        public void ATickedFlagOnTheSecondGroupLineLeavesTheFirstLineAsItWas()
+        {
+            Gui.Form form = Open("grp2");
+            form.Mode = Gui.BoFormMode.fm_ADD_MODE;
+            Gui.DBDataSource lines = Line(form, "@DORBEFEN_IDT5", "idtGrpMtx", "U_GrpCode", "G1");
+            lines.InsertRecord(1);
+            lines.SetValue("U_GrpCode", 1, "G2");
+            ((Gui.Matrix)form.Items.Item("idtGrpMtx").Specific).LoadFromDataSource();
+            Run("cell", form.UniqueID, "idtGrpMtx", "MSDSCol", "2", "Y");
+            Assert.Equal("G1", lines.GetValue("U_GrpCode", 0).Trim());
+            Assert.Equal("Y", lines.GetValue("U_MSDS", 1).Trim());
         }
 
         [Fact]

@@ -1,6 +1,6 @@
 // The item details screen (DORBEFEN_ItemDetails): with inventory managed by warehouse, a press on
 // the warehouse grid totals its lines' minimum, maximum and required stock into the inventory
-// fields (ItemDetailsEventHandler.3.2).
+// fields and into the chosen revision's line (ItemDetailsEventHandler.3.2).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -61,6 +61,32 @@ namespace CylaLia.ProcessForce.Tests.ItemDetails
             Assert.Equal(12.0, double.Parse(form.DataSources.UserDataSources.Item("MinstoUds").Value, CultureInfo.InvariantCulture));
             Assert.Equal(50.0, double.Parse(form.DataSources.UserDataSources.Item("MaxstoUds").Value, CultureInfo.InvariantCulture));
             Assert.Equal(17.0, double.Parse(form.DataSources.UserDataSources.Item("ReqstoUds").Value, CultureInfo.InvariantCulture));
+        }
+
+        [Fact]
+        public void APressOnTheWarehouseGridGivesTheChosenRevisionItsTotals()
+        {
+            FreshDatabase.Make("sbo_test_itemdetails_idtinvrev", "ItemDetails");
+            var user = new ClientUser();
+            Gui.Form form = user.Application.Forms.Item(user.Open("DORBEFEN_1"));
+            Gui.DBDataSource revisions = form.DataSources.DBDataSources.Item("@DORBEFEN_IDT1");
+            revisions.Clear();
+            revisions.InsertRecord(0);
+            revisions.SetValue("U_Code", 0, "R1");
+            ((Gui.Matrix)form.Items.Item("idtRevMtx").Specific).LoadFromDataSource();
+            var revision = (Gui.ComboBox)form.Items.Item("inrevcbx").Specific;
+            revision.ValidValues.Add("R1", "R1");
+            revision.Select("R1", Gui.BoSearchKey.psk_ByValue);
+            form.DataSources.UserDataSources.Item("MgbWhsUds").Value = "Y";
+            Gui.DataTable lines = form.DataSources.DataTables.Item("InvDatDT");
+            lines.Rows.Add(1);
+            lines.SetValue("U_RevisionCode", 0, "R1");
+            lines.SetValue("U_WhsCode", 0, "01");
+            lines.SetValue("U_MinStock", 0, 5.0);
+
+            user.Do("press", form.UniqueID, "invWhsMtx");
+
+            Assert.Equal(5.0, double.Parse(revisions.GetValue("U_MinStock", 0), CultureInfo.InvariantCulture));
         }
     }
 }

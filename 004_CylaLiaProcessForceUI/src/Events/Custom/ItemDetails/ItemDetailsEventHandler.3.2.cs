@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using CylaLia.Core.UI.Attributes;
 using CylaLia.Core.UI.Events;
 using CylaLia.Core.UI.Tools;
@@ -74,6 +75,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
                     // alias, so the form keeps the name of the row that was last toggled.
                     ConnectionHolder.Application.Forms.Item(itemEvent.FormUID).DataSources.UserDataSources.Item(Id.DataBind.Alias).Value = objProp;
                     DBDataSource ds = ConnectionHolder.Application.Forms.Item(itemEvent.FormUID).DataSources.DBDataSources.Item(tableName);
+                    ds.Offset = itemEvent.Row - 1;
                     eventMatrix.GetLineData(itemEvent.Row);
                     // The matrix row is 1-based and the data source row is 0-based, so clicked row
                     // 3 is data source row 2. GetLineData first pulls the row's on-screen edits
@@ -257,7 +259,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
                         DataTableDbDataSourceTools.CopyDataTableToDBDataSource(invDatDt, invDatUds, colNamesToCopy);
 
                         var header = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DefaultItemDetails) as IItemDetails;
-                        (header as UIUDOBean).LoadFromForm(form, "header", "invWhsMtx");
+                        (header as UIUDOBean).LoadFromForm(form, "header", "invWhsMtx", "idtRevMtx");
                         var invMinStock = 0.0;
                         var invMaxStock = 0.0;
                         var invReqStock = 0.0;
@@ -269,11 +271,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
                             invMaxStock += hc.U_MaxStock;
                             invReqStock += hc.U_ReqStock;
                         }
-                        // The totals are written through double.ToString, so they use the current
+                        // The totals are written through double.ToString with the invariant
                         // culture's number format.
-                        form.DataSources.UserDataSources.Item("MinstoUds").Value = invMinStock.ToString();
-                        form.DataSources.UserDataSources.Item("MaxstoUds").Value = invMaxStock.ToString();
-                        form.DataSources.UserDataSources.Item("ReqstoUds").Value = invReqStock.ToString();
+                        form.DataSources.UserDataSources.Item("MinstoUds").Value = invMinStock.ToString(CultureInfo.InvariantCulture);
+                        form.DataSources.UserDataSources.Item("MaxstoUds").Value = invMaxStock.ToString(CultureInfo.InvariantCulture);
+                        form.DataSources.UserDataSources.Item("ReqstoUds").Value = invReqStock.ToString(CultureInfo.InvariantCulture);
 
                         // lineNum counts positions in header.Revisions and is used as the revision
                         // data source row. This relies on both keeping the same row order.
@@ -284,9 +286,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
                             // totals. Other revisions keep their own values.
                             if (rev.U_Code == revisionCombobox.Value)
                             {
-                                revisionDs.SetValue("U_ReqStock", lineNum, invReqStock.ToString());
-                                revisionDs.SetValue("U_MinStock", lineNum, invMinStock.ToString());
-                                revisionDs.SetValue("U_MaxStock", lineNum, invMaxStock.ToString());
+                                revisionDs.SetValue("U_ReqStock", lineNum, invReqStock.ToString(CultureInfo.InvariantCulture));
+                                revisionDs.SetValue("U_MinStock", lineNum, invMinStock.ToString(CultureInfo.InvariantCulture));
+                                revisionDs.SetValue("U_MaxStock", lineNum, invMaxStock.ToString(CultureInfo.InvariantCulture));
                             }
                             lineNum++;
                         }
@@ -299,6 +301,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
                     // The references are released in finally, so an exception in the totals still
                     // frees the COM objects.
                     Memory.ReleaseComObject(revisionDs);
+                    Memory.ReleaseComObject(revisionMatrix);
+                    Memory.ReleaseComObject(revisionCombobox);
                     Memory.ReleaseComObject(dbds);
                     Memory.ReleaseComObject(datasources);
                     Memory.ReleaseComObject(invDatUds);
@@ -401,7 +405,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
                         // Selected.Value below depends on a selection existing.
                         DCDTypeCombo.Select("AC", BoSearchKey.psk_ByValue);
                     }
-                    var sel = DCDTypeCombo.Selected.Value;
+                    var sel = DCDTypeCombo.Selected?.Value;
                     // The list field is editable only for types PL and PN, and only when the type
                     // is not inherited.
                     DCDPLIdItem.SetAutoManagedAttribute(BoAutoManagedAttr.ama_Editable, -1, !InhDCDTypeCheckbox.Checked && (sel == "PL" || sel == "PN") ? BoModeVisualBehavior.mvb_True : BoModeVisualBehavior.mvb_False);
