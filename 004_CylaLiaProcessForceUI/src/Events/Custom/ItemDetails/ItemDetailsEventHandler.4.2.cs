@@ -100,6 +100,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
                 // Releases the COM wrappers taken above so the UI API objects are not held until
                 // garbage collection.
                 Memory.ReleaseComObject(
+                    pldOrM, pldOrMTxt, pldMiQ, pldMiQTxt, pldMaQ, pldMaQTxt,
                     pldUiP, pldUiPChx,
                     pldFpDCh, pldFpDChx,
                     idtRevMtxMtx, idtRevMtx,
