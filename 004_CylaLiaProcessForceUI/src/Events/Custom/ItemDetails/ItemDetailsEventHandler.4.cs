@@ -66,6 +66,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
                     // Pulls the row's current cell values into the data source first, so the
                     // edited check box value is in the data source before the date is stamped and
                     // the row is written back.
+                    dbDataSource.Offset = itemEvent.Row - 1;
                     specific1.GetLineData(itemEvent.Row);
                     DBDataSource dataSource = dbDataSource;
                     string valueColumn = "U_UpdateDate";
@@ -331,14 +332,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
                     item1.SetAutoManagedAttribute(BoAutoManagedAttr.ama_Editable, -1, specificCheckBox.Checked ? BoModeVisualBehavior.mvb_False : BoModeVisualBehavior.mvb_True);
                     if (!specificCheckBox.Checked && string.IsNullOrEmpty(comboBoxItem1.Value))
                         comboBoxItem1.Select("AC", BoSearchKey.psk_ByValue);
-                    string str = comboBoxItem1.Selected.Value;
+                    string str = comboBoxItem1.Value;
                     // Both price list mode options are open only when not inheriting and the cost
                     // type is PL or PN.
                     item3.SetAutoManagedAttribute(BoAutoManagedAttr.ama_Editable, -1, specificCheckBox.Checked || str != "PL" && str != "PN" ? BoModeVisualBehavior.mvb_False : BoModeVisualBehavior.mvb_True);
                     item4.SetAutoManagedAttribute(BoAutoManagedAttr.ama_Editable, -1, specificCheckBox.Checked || str != "PL" && str != "PN" ? BoModeVisualBehavior.mvb_False : BoModeVisualBehavior.mvb_True);
-                    // Uses the saved-form snapshot instead of the check box, so it reflects the
-                    // state loaded above.
-                    item2.Enabled = itemDetails.U_InhCstTpFromItmGrp == YesNoType.Yes && (itemDetails.U_DfltCostType == "PL" || itemDetails.U_DfltCostType == "PN") && itemDetails.U_DfltPrMod == "GL";
+                    // Follows the check box and the cost type chosen above, with the price mode
+                    // taken from the form state loaded above.
+                    item2.Enabled = !specificCheckBox.Checked && (str == "PL" || str == "PN") && itemDetails.U_DfltPrMod == "GL";
                     // A blank price list choice defaults to PP when not inheriting.
                     if (!specificCheckBox.Checked && string.IsNullOrEmpty(specific.Value))
                         specific.Select("PP", BoSearchKey.psk_ByValue);
