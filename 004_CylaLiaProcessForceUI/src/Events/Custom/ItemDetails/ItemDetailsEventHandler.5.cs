@@ -80,9 +80,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
             finally
             {
                 form.Freeze(false);
-                // This releases the COM wrappers for the UI objects used here. The edit texts and
-                // the form itself are not passed in.
-                Tools.Memory.ReleaseComObject(pldUsePerchk, pldUiPch, pldForcePchk, pldFpDCh, revMatrix, revMatrixItem, revCodeCombobox, revCodeItem, DBDataSourceLine, DBDataSources, dataSources, items);
+                // This releases the COM wrappers for the UI objects used here. The form itself is
+                // not passed in.
+                Tools.Memory.ReleaseComObject(pldMaxOrdQtyTxt, pldMinOrdQtyTxt, pazOrdMltpTxt, pldMaxOrdQty, pldMinOrdQty, pldOrdMltp, pldUsePerchk, pldUiPch, pldForcePchk, pldFpDCh, revMatrix, revMatrixItem, revCodeCombobox, revCodeItem, DBDataSourceLine, DBDataSources, dataSources, items);
             }
 
         }
