@@ -241,12 +241,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
                         case "DORBEFEN_DefCountryCode":
                             using (var doc = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IDT) as IItemDetails)
                             {
-                                (doc as UIUDOBean).LoadFromForm(form);
                                 // Only the first selected country is used. The value goes straight
                                 // into the header data source, so the write-back that follows has
                                 // to keep what was set here.
                                 var countryCode = cflEvent.SelectedObjects.GetValue("Code", 0);
                                 form.DataSources.DBDataSources.Item("@DORBEFEN_OIDT").SetValue("U_DftOrigin", 0, countryCode);
+                                (doc as UIUDOBean).LoadFromForm(form);
                                 (doc as UDOBean).FillAllUserDataSource(form);
                                 (doc as UIUDOBean).LoadToForm(form);
                             }
@@ -331,9 +331,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
                                 // were written to @DORBEFEN_IDT1 directly and not through the
                                 // document.
                                 matrix.LoadFromDataSourceEx(true);
-                                // Unlike the other cases, add mode is also turned into update mode
-                                // here.
-                                if (form.Mode != BoFormMode.fm_UPDATE_MODE)
+                                // As in the other cases, add mode is left as it is.
+                                if (form.Mode != BoFormMode.fm_ADD_MODE)
                                     form.Mode = BoFormMode.fm_UPDATE_MODE;
                                 return;
                             }
@@ -352,6 +351,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
                                 Memory.ReleaseComObject(rows);
                                 Memory.ReleaseComObject(SelectedObject);
                                 Memory.ReleaseComObject(items);
+                                if (itemDetails != null)
+                                    itemDetails.Dispose();
                             }
 
                     }
