@@ -8,6 +8,7 @@ using CylaLia.ProcessForce.API.Documents.ItemDetails;
 using SAPbouiCOM;
 
 using System;
+using System.Globalization;
 using System.Linq;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails {
@@ -151,21 +152,24 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails {
                             reqSum += lines.U_ReqStock;
                         }
 
-                        // ToString uses the current culture, so the decimal separator follows the
-                        // client's regional settings.
-                        form.DataSources.UserDataSources.Item("MinstoUds").Value = minSum.ToString();
-                        form.DataSources.UserDataSources.Item("MaxstoUds").Value = maxSum.ToString();
-                        form.DataSources.UserDataSources.Item("ReqstoUds").Value = reqSum.ToString();
+                        // ToString uses the invariant culture, so the decimal separator is always a
+                        // point whatever the client's regional settings.
+                        form.DataSources.UserDataSources.Item("MinstoUds").Value = minSum.ToString(CultureInfo.InvariantCulture);
+                        form.DataSources.UserDataSources.Item("MaxstoUds").Value = maxSum.ToString(CultureInfo.InvariantCulture);
+                        form.DataSources.UserDataSources.Item("ReqstoUds").Value = reqSum.ToString(CultureInfo.InvariantCulture);
 
                         var index = 0;
 
+                        IItemDetails revisionBean = UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.ItemDetails);
+                        ((CylaLia.ProcessForce.API.Core.UIUDOBean)revisionBean).LoadFromForm(form, "header", "idtRevMtx");
+
                         // Same positional mapping as above: the totals replace the header values
                         // on the selected revision's row.
-                        foreach (IItemDetailsRevisions revision in bean.Revisions) {
+                        foreach (IItemDetailsRevisions revision in revisionBean.Revisions) {
                             if (revision.U_Code == revisionComboSpecific.Value) {
-                                idtDBDs.SetValue("U_ReqStock", index, reqSum.ToString());
-                                idtDBDs.SetValue("U_MinStock", index, minSum.ToString());
-                                idtDBDs.SetValue("U_MaxStock", index, maxSum.ToString());
+                                idtDBDs.SetValue("U_ReqStock", index, reqSum.ToString(CultureInfo.InvariantCulture));
+                                idtDBDs.SetValue("U_MinStock", index, minSum.ToString(CultureInfo.InvariantCulture));
+                                idtDBDs.SetValue("U_MaxStock", index, maxSum.ToString(CultureInfo.InvariantCulture));
                             }
 
                             index++;
@@ -175,7 +179,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails {
                     }
                 } finally {
                     Memory.ReleaseComObject(idtDBDs, idtDBDss, dss, matrixDBs, matrixDataTable, maxText, minText, reqText,
-                                            maxControl, minControl, reqControl, copyDataControl, copyDataSpecific, items);
+                                            maxControl, minControl, reqControl, copyDataControl, copyDataSpecific,
+                                            revisionIDTMatrix, revisionIDTItem, revisionComboSpecific, revisionCombo, items);
                 }
             }
         }
