@@ -222,7 +222,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemGroup
                                 // Setting the code through the UDO and loading it back keeps the
                                 // form consistent with the bean; the name goes to a user data
                                 // source.
-                                IItemGroup udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemGroup);
+                                IItemGroup udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemGroup) as IItemGroup;
                                 ((UIUDOBean)udo).LoadFromForm(sapControl);
                                 udo.U_GGrpCode = code;
                                 ((UIUDOBean)udo).LoadToForm(sapControl);
