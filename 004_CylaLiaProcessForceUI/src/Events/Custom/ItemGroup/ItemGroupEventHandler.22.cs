@@ -6,7 +6,7 @@ using System.Windows.Forms;
 namespace CylaLia.ProcessForce.UI.Events.Custom.ItemGroup
 {
     [Core.UI.Attributes.EnableEvent("DORBEFEN_OIGroup")]
-    internal class ItemGroupEventHandler : Core.UI.Events.ApplicationItemEvent
+    internal partial class ItemGroupEventHandler : Core.UI.Events.ApplicationItemEvent
     {
 
         public ItemGroupEventHandler()
