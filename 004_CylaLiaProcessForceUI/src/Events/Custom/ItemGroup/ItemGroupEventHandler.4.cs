@@ -199,7 +199,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemGroup
                         string Name = cflEvenet.SelectedObjects.GetValue("U_GrpName", 0);
                         // The document is reloaded from the form before the new code is set, so
                         // other edited fields are written back unchanged by LoadToForm.
-                        IItemGroup group = Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.udoItemGroup);
+                        IItemGroup group = Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.udoItemGroup) as IItemGroup;
                         (group as UIUDOBean).LoadFromForm(form);
                         group.U_GGrpCode = Code;
                         (group as UIUDOBean).LoadToForm(form);
