@@ -102,6 +102,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemGroupGroup
             {
                 form.Freeze(true);
                 var sObj = UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.ItemGroupGroup) as IItemGroupGroup;
+                (sObj as UIUDOBean).LoadFromForm(form);
                 (sObj as UIUDOBean).LoadToForm(form);
                 try
                 {
