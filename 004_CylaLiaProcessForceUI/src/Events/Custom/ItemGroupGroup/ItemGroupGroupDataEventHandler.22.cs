@@ -94,7 +94,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemGroupGroup
             try
             {
                 form.Freeze(true);
-                (UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_ItemGrpGrp) as IItemGroupGroup as UIUDOBean).LoadToForm(form);
+                IItemGroupGroup ItemGroupGroup = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_ItemGrpGrp) as IItemGroupGroup;
+                (ItemGroupGroup as UIUDOBean).LoadFromForm(form);
+                (ItemGroupGroup as UIUDOBean).LoadToForm(form);
                 try
                 {
                     // Assigning to a "Load" data source that does not exist yet throws, and the
