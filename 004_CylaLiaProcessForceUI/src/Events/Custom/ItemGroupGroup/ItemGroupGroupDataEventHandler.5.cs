@@ -115,6 +115,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemGroupGroup
                 {
                     form.Freeze(true);
                     IItemGroupGroup Document = Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ItemGroupGroup) as IItemGroupGroup;
+                    ((UIUDOBean)Document).LoadFromForm(form);
                     ((UIUDOBean)Document).LoadToForm(form);
                     try
                     {
