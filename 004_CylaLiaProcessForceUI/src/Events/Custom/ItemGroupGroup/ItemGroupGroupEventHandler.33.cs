@@ -10,7 +10,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.UI.Events.Custom.ItemGroupGroup
 {
     [CylaLia.Core.UI.Attributes.EnableEvent("DORBEFEN_ItemGrpGrp")]
-    class ItemGroupGroupEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
+    partial class ItemGroupGroupEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
     {
         public ItemGroupGroupEventHandler()
         {
