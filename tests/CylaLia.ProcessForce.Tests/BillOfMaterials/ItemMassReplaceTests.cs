@@ -84,5 +84,27 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
                 company.Disconnect();
             }
         }
+
+        [Fact]
+        public void ABillRemovedAfterItWasListedIsReportedOnce()
+        {
+            Gui.Form form = OpenWithOriginalPicked("sbo_test_billofmaterials_gone", out Gui.Application application, out Company company, out MethodInfo run);
+            try
+            {
+                ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
+                    "INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\", \"DfltWH\") VALUES ('MR-NEW', 'New part', '01'); " +
+                    "DELETE FROM \"@DORBEFEN_BOM1\" WHERE \"Code\" = 'B1'; DELETE FROM \"@DORBEFEN_OBOM\" WHERE \"Code\" = 'B1'");
+                run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "NewItmTbx", "MR-NEW" } });
+                run.Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "1" } });
+
+                Gui.Form summary = application.Forms.ActiveForm;
+                Assert.Equal("DORBEFEN_IMSS", summary.TypeEx);
+                Assert.Equal(1, summary.DataSources.DataTables.Item("summary").Rows.Count);
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
     }
 }

@@ -275,15 +275,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemMassReplace
                         scrapUDFNames = udo.Scraps.UDFItems.getUDFNames();
                     
 
-                    // A failed load is recorded as an error, but processing of this element goes
-                    // on. The line search and Update still run, so the same element can also get a
-                    // second result entry.
+                    // A failed load is recorded as an error and this element is skipped, so the
+                    // line search and Update do not run for it.
                     if (udo.GetByKey(element.Code) != 0)
                     {
                         int udoErrorCode;
                         string udoErrorMessage;
                         ConnectionHolder.Company.GetLastError(out udoErrorCode, out udoErrorMessage);
                         retVal.Add(new Tuple<string, string, bool, string>(element.ItemCode, element.RevisionCode, false, udoErrorMessage));
+                        continue;
                     }
                     // These stay empty and 0 when no line matches element.LineNo; the Update still
                     // runs and the error message then lacks the item and sequence.
