@@ -61,7 +61,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemMassReplace
 
                         // Nothing is updated unless the user picks the first button ("Yes"), which
                         // the message box reports as 1.
-                        if (ConnectionHolder.Application.MessageBox(Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ItemMassRep_ReplacementInfo"),
+                        if (ConnectionHolder.Application.MessageBox(GetBomInfo(originalItemCode, newItemCode, boms),
                                 1,
                                 Core.Translations.Translation.GetTranslatedMessage("Yes"),
                                 Core.Translations.Translation.GetTranslatedMessage("No")) == 1)
@@ -145,10 +145,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemMassReplace
             {
                 try
                 {
-                    // From here on, form refers to the linked form, and the check-box branches
-                    // below operate on it.
-                    form = ConnectionHolder.Application.Forms.Item(msFormUid);
-                    form.Select();
+                    // The linked form is only brought to the front; the check-box branches below
+                    // still operate on this form.
+                    ConnectionHolder.Application.Forms.Item(msFormUid).Select();
                     SetBubbleEvent(false);
                 }
                 catch (Exception)
