@@ -62,7 +62,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemMassReplace
                             bool chkScrpInitChecked = form.DataSources.UserDataSources.Item("chkScrUds").Value.Trim() == "Y";
 
 
-                            var text = CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ItemMassRep_ReplacementInfo");
+                            var text = GetBomInfo(originalItemCode, newItemCode, boms);
                             var yes = CylaLia.Core.Translations.Translation.GetTranslatedMessage("Yes");
                             var no = CylaLia.Core.Translations.Translation.GetTranslatedMessage("No");
                             // MessageBox returns the 1-based index of the pressed button, so 1
@@ -158,11 +158,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemMassReplace
                         // Forms.Item throws when no form with that UID is open. The catch then
                         // clears the stored UID so the lookup is not tried again on the next
                         // press.
-                        form = CylaLia.Core.Connection.ConnectionHolder.Application.Forms.Item(formUid);
-                        form.Select();
-
-                        // After this point, form refers to the form that was just selected, not
-                        // the event's own form.
+                        // The linked form is only brought to the front; the check-box branches
+                        // below still operate on this form.
+                        CylaLia.Core.Connection.ConnectionHolder.Application.Forms.Item(formUid).Select();
                         SetBubbleEvent(false);
                     }
                     catch (Exception)
