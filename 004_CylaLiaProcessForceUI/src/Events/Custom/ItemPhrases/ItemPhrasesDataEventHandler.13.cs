@@ -51,7 +51,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPhrases
         {
             // Clears "GroupName" after a successful add so the value does not carry over to the
             // next entry.
-            ConnectionHolder.Application.Forms.ActiveForm.DataSources.UserDataSources.Item("GroupName").Value = "";
+            if (!businessObjectInfo.ActionSuccess)
+            {
+                return;
+            }
+            GetApplication().Forms.Item(businessObjectInfo.FormUID).DataSources.UserDataSources.Item("GroupName").Value = "";
         }
 
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
