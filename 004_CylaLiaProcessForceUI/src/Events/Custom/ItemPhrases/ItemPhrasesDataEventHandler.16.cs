@@ -121,6 +121,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPhrases
                 {
                     form.Freeze(true);
                     IItemPhrase oItemPhrase = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.OItemPhrase) as IItemPhrase;
+                    (oItemPhrase as API.Core.UIUDOBean).LoadFromForm(form);
                     (oItemPhrase as API.Core.UIUDOBean).LoadToForm(form);
                     try
                     {
