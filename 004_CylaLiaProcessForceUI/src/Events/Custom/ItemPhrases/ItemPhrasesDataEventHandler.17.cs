@@ -32,7 +32,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPhrases
             try
             {
                 frm.Freeze(true);
-                var documentObj = Factory.UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.OrderRoutingTimesTemplate) as IItemPhrase;
+                var documentObj = Factory.UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.ItemPhrase) as IItemPhrase;
                 (documentObj as UIUDOBean).LoadFromForm(frm);
                 // If LoadToFormBeforeAdd returns false, the add is cancelled and the document's
                 // ErrorDescription is passed with it; any exception also cancels the add and
@@ -64,7 +64,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPhrases
             try
             {
                 frm.Freeze(true);
-                var documentObj = Factory.UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.OrderRoutingTimesTemplate) as IItemPhrase;
+                var documentObj = Factory.UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.ItemPhrase) as IItemPhrase;
                 (documentObj as UIUDOBean).LoadFromForm(frm);
                 // If LoadToFormBeforeUpdate returns false, the update is cancelled with the
                 // document's ErrorDescription.
@@ -91,7 +91,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPhrases
             try
             {
                 frm.Freeze(true);
-                (Factory.UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.OrderRoutingTimesTemplate) as IItemPhrase as UIUDOBean).LoadToForm(frm);
+                (Factory.UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.ItemPhrase) as IItemPhrase as UIUDOBean).LoadToForm(frm);
                 // If the "Load" user data source is missing, Item throws, so the catch adds it
                 // with a size of 5 and then sets the value.
                 try {
@@ -113,7 +113,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPhrases
             Form frm = ConnectionHolder.Application.Forms.ActiveForm;
             // The document is created outside the try, so an exception from CreateDocument is not
             // turned into a cancelled event.
-            IItemPhrase documentObj = Factory.UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.OrderRoutingTimesTemplate) as IItemPhrase;
+            IItemPhrase documentObj = Factory.UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.ItemPhrase) as IItemPhrase;
             try
             {
                 frm.Freeze(true);
@@ -144,7 +144,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPhrases
                 frm.Freeze(true);
                 // Values are read from the form and then written back, so the form is refreshed
                 // from the loaded record.
-                var documentObj = Factory.UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.OrderRoutingTimesTemplate) as IItemPhrase;
+                var documentObj = Factory.UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.ItemPhrase) as IItemPhrase;
                 (documentObj as UIUDOBean).LoadFromForm(frm);
                 (documentObj as UIUDOBean).LoadToForm(frm);
             }
