@@ -24,7 +24,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPhrases
         {
             try
             {
-                Form oForm = ConnectionHolder.Application.Forms.ActiveForm;
+                Form oForm = itemEvent.CurrentForm;
                 try
                 {
                     // The "Load" user data source is a countdown: while it is above zero, each
