@@ -33,9 +33,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPhrases
         /// </summary>
         public override void OnMatrixLoadBefore(string FormUID, ref PItemEvent itemEvent)
         {
-            // Reads the active form instead of FormUID, so the counter that is checked belongs to
-            // whichever form is on top.
-            var form = ConnectionHolder.Application.Forms.ActiveForm;
+            // Reads the form that raised the event, so the counter that is checked belongs to
+            // that form.
+            var form = itemEvent.CurrentForm;
             try
             {
                 var p = Convert.ToInt32(form.DataSources.UserDataSources.Item("Load").Value);
