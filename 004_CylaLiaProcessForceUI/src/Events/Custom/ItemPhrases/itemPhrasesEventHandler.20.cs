@@ -145,7 +145,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPhrases
                     // Only the first selected row is used.
                     string NewValue = oCFLEvento.SelectedObjects.GetValue("U_GrpCode", 0);
 
-                    IItemPhrase grpGroup = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemPhrase);
+                    IItemPhrase grpGroup = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemPhrase) as IItemPhrase;
                     (grpGroup as UIUDOBean).LoadFromForm(oForm);
                     grpGroup.U_GrpCode = NewValue;
 
