@@ -107,6 +107,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPhrasesGroup
             {
                 form.Freeze(true);
                 IItemPhraseGroup doc = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ProcessPhraseGroup) as IItemPhraseGroup;
+                (doc as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
                 (doc as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
                 try
                 {
