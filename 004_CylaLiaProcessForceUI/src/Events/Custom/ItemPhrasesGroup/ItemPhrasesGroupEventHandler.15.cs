@@ -56,7 +56,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPhrasesGroup
 
                     // The document is built empty, filled from the form and written back, so the
                     // form is reloaded from its own current values after a watched field changes.
-                    var ip = Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ItemPhraseGroup) as IItemPhraseGroup;
+                    var ip = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ItemPhraseGroup) as IItemPhraseGroup;
 
                     (ip as API.Core.UIUDOBean).LoadFromForm(oForm);
                     (ip as  API.Core.UIUDOBean).LoadToForm(oForm);
