@@ -46,14 +46,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPropertiesSelector
                             ItemPropertiesFormData.Save(form, newForm.TypeEx, false);
                         }
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                     }
                 }
 
 
                 // The selector closes after OK even when no calling form was found or the
-                // write-back failed, since those errors are swallowed.
+                // write-back failed; a failed write-back is reported on the status bar.
                 form.Close();
             }
             else if (itemEvent.ItemUID == "2")
@@ -78,8 +79,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPropertiesSelector
                             ItemPropertiesFormData.Save(form, newForm.TypeEx, true);
                         }
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                     }
                 }
             }
