@@ -78,6 +78,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPropertyGroup
             catch (Exception)
             {
             }
+            (tempUdo as UIUDOBean).LoadFromForm(tempForm);
             (tempUdo as UIUDOBean).LoadToForm(tempForm);
             // The "Load" data source is set to "1" only after LoadToForm has filled the form, so
             // anything reading it sees the refreshed data, not the state before the update.
