@@ -12,7 +12,7 @@ using PostSharp.Patterns.Diagnostics;
 namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPropertyGroup
 {
     [EnableEvent("DORBEFEN_ItemPrpGrp")]
-    class ItemPropertyGroupDataEventHandler : ApplicationDataEvent
+    partial class ItemPropertyGroupDataEventHandler : ApplicationDataEvent
     {
         /// <summary>
         /// Do not remove (framework use)
