@@ -61,6 +61,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPropertyGroup
                 tempForm.DataSources.UserDataSources.Add("Load",BoDataType.dt_SHORT_NUMBER,1);
             }
             catch(Exception ex){}
+            (tempUdo as UIUDOBean).LoadFromForm(tempForm);
             (tempUdo as UIUDOBean).LoadToForm(tempForm);
             // The flag is set to "1" only after LoadToForm has refreshed the form, so it marks
             // that the post-update reload has run.
