@@ -15,7 +15,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPropertyGroup
     /// so the two must change together.
     /// </summary>
     [EnableEvent("DORBEFEN_ItemPrpGrp")]
-    class ItemPropertyGroupDataEventHandler : ApplicationDataEvent
+    partial class ItemPropertyGroupDataEventHandler : ApplicationDataEvent
     {
         public ItemPropertyGroupDataEventHandler()
         { }
