@@ -15,7 +15,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPropertyGroup
     [Log]
     [EnableCompileTimeDebugLogging]
     [EnableEvent("DORBEFEN_ItemPrpGrp")]
-    class ItemPropertyGroupDataEventHandler : ApplicationDataEvent
+    partial class ItemPropertyGroupDataEventHandler : ApplicationDataEvent
     {
         public ItemPropertyGroupDataEventHandler()
             : base()
@@ -57,6 +57,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPropertyGroup
         {
             var tempForm = businessObjectInfo.CurrentForm;
             IItemPropertyGroup tempUdo = (IItemPropertyGroup)Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.ptItemPropertyGroup);
+            ((API.Core.UIUDOBean)tempUdo).LoadFromForm(tempForm);
             try
             {
                 // Adding a user data source that already exists throws, so the empty catch lets
