@@ -123,7 +123,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemText
                 {
                     formRef.Freeze(true);
 
-                    (CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.ItemText) as API.Documents.ItemText.IItemText as API.Core.UIUDOBean).LoadToForm(formRef);
+                    var itemText = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.ItemText) as API.Documents.ItemText.IItemText;
+                    (itemText as API.Core.UIUDOBean).LoadFromForm(formRef);
+                    (itemText as API.Core.UIUDOBean).LoadToForm(formRef);
 
                     try
                     {
