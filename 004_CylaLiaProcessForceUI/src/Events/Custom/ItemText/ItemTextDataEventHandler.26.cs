@@ -132,7 +132,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemText
                 {
                     form.Freeze(true);
 
-                    (Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OItemText) as IItemText as UIUDOBean).LoadToForm(form);
+                    IItemText itemText = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OItemText) as IItemText;
+                    (itemText as UIUDOBean).LoadFromForm(form);
+                    (itemText as UIUDOBean).LoadToForm(form);
                     try
                     {
                         // Marks the form as reloaded after an update; if the "Load" user data
