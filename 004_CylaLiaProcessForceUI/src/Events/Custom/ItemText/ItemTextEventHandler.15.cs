@@ -49,9 +49,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemText
         {
             try
             {
-                // This reads the active form rather than the form from the event, so it assumes
-                // the item text form has focus when its matrix loads.
-                SAPbouiCOM.Form sapForm = ConnectionHolder.Application.Forms.ActiveForm;
+                // This reads the form from the event, so the counter belongs to the form whose
+                // matrix loads, whichever form has focus.
+                SAPbouiCOM.Form sapForm = itemEvent.CurrentForm;
                 try
                 {
                     // The "Load" user data source acts as a countdown of matrix loads to skip.
