@@ -54,7 +54,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemText
 
         public override void OnMatrixLoadBefore(string FormUID, ref PItemEvent itemEvent)
         {
-            SAPbouiCOM.Form currentForm = ConnectionHolder.Application.Forms.ActiveForm;
+            SAPbouiCOM.Form currentForm = itemEvent.CurrentForm;
             try
             {
                 var column = Convert.ToInt32(currentForm.DataSources.UserDataSources.Item("Load").Value);
