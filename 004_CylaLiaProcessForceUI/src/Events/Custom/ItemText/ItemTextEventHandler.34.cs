@@ -50,7 +50,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemText
 
         public override void OnMatrixLoadBefore(string FormUID, ref CylaLia.Core.UI.Events.PItemEvent itemEvent)
         {
-            var form = ConnectionHolder.Application.Forms.ActiveForm;
+            var form = itemEvent.CurrentForm;
             try
             {
                 // "Load" counts how many upcoming matrix loads to suppress. Each suppressed load
