@@ -75,9 +75,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemText
         {
             try
             {
-                // The form comes from the application's active form, not from the event, so the
-                // countdown read is the one on whichever form has focus.
-                SAPbouiCOM.Form oForm = ConnectionHolder.Application.Forms.ActiveForm;
+                // The form comes from the event, so the countdown read is the one on the form
+                // that raised the load.
+                SAPbouiCOM.Form oForm = itemEvent.CurrentForm;
                 try
                 {
                     // "Load" holds a countdown of matrix loads to suppress: while it is above zero
