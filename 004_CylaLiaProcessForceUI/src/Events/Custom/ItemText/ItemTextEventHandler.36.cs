@@ -64,7 +64,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemText
         /// </summary>
         public override void OnMatrixLoadBefore(string FormUID, ref PItemEvent itemEvent)
         {
-            Form form = ConnectionHolder.Application.Forms.ActiveForm;
+            Form form = itemEvent.CurrentForm;
             try
             {
                 Int32 loads = Convert.ToInt32(form.DataSources.UserDataSources.Item("Load").Value);
