@@ -52,7 +52,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemText
         public override void OnMatrixLoadBefore(string FormUID, ref PItemEvent itemEvent)
         {
             try{
-				 var form=ConnectionHolder.Application.Forms.ActiveForm;				 
+				 var form=itemEvent.CurrentForm;				 
                 try { var load = Convert.ToInt32(form.DataSources.UserDataSources.Item("Load").Value); if (load > 0) { SetBubbleEvent(false); form.DataSources.UserDataSources.Item("Load").Value = (load - 1).ToString(); } } catch { }
             }
              catch (Exception ex)
