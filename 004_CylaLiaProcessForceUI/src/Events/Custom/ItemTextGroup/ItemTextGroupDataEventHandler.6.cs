@@ -133,7 +133,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemTextGroup
                 try
                 {
                     form.Freeze(true);
-                    (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemTextGroup) as IItemTextGroup as UIUDOBean).LoadToForm(form);
+                    IItemTextGroup document = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemTextGroup) as IItemTextGroup;
+                    (document as UIUDOBean).LoadFromForm(form);
+                    (document as UIUDOBean).LoadToForm(form);
 
                     try
                     {
