@@ -10,7 +10,7 @@ using CylaLia.ProcessForce.API.Documents.Label;
 namespace CylaLia.ProcessForce.UI.Events.Custom.Label
 {
     [EnableEvent("DORBEFEN_Label")]
-    internal class LabelDataEventHandler : ApplicationDataEvent
+    internal partial class LabelDataEventHandler : ApplicationDataEvent
 
     {
         public LabelDataEventHandler() : base()
