@@ -133,10 +133,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Label
                 {
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_DeleteError", ((IUDOBean) udo).ErrorDescription);
                     SetBubbleEvent(false);
+                    return;
                 }
 
-                // Runs even when deletion was refused, so the chosen file name is cleared in both
-                // cases.
+                // Runs only when the delete was allowed; a refused delete keeps the file name.
                 sapForm.DataSources.UserDataSources.Item("FileNameDs").ValueEx = string.Empty;
             }
             catch (Exception ex)
