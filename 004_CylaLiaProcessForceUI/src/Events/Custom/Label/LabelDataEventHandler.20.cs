@@ -9,7 +9,7 @@ using CylaLia.ProcessForce.API.Core;
 namespace CylaLia.ProcessForce.UI.Events.Custom.Label
 {
     [EnableEvent("DORBEFEN_Label")]
-    class LabelDataEventHandler : ApplicationDataEvent
+    partial class LabelDataEventHandler : ApplicationDataEvent
     {
         public LabelDataEventHandler()
         {
