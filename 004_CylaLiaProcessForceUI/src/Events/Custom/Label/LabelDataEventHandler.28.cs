@@ -10,7 +10,7 @@ using SAPbouiCOM;
 namespace CylaLia.ProcessForce.UI.Events.Custom.Label
 {
     [EnableEvent("DORBEFEN_Label")]
-    internal class LabelDataEventHandler : ApplicationDataEvent
+    internal partial class LabelDataEventHandler : ApplicationDataEvent
     {
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
