@@ -10,7 +10,7 @@ using System;
 namespace CylaLia.ProcessForce.UI.Events.Custom.Label
 {
     [EnableEvent("DORBEFEN_Label")]
-    internal class LabelDataEventHandler : ApplicationDataEvent
+    internal partial class LabelDataEventHandler : ApplicationDataEvent
     {
 
         #region Add Section
