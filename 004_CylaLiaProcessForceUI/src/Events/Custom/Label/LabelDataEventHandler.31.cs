@@ -112,14 +112,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Label
 
                 var currentObject = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(String.Empty, API.Core.ObjectTypes.Label) as ILabel;
                 (currentObject as API.Core.UIUDOBean).LoadFromForm(currentForm);
-                // When deletion is refused the bubble is stopped, but the file name is still
-                // cleared below.
+                // When deletion is refused the bubble is stopped and the file name is kept.
                 if (!currentObject.CanDelete())
                 {
                     StatusBarTools.DisplayErrorMessage(@"DORBEFEN_ProcessForceForm_DeleteError", currentObject.ErrorDescription);
                     SetBubbleEvent(false);
+                    return;
                 }
-                // Runs whether or not the delete was allowed.
+                // Runs only when the delete was allowed.
                 currentForm.DataSources.UserDataSources.Item("FileNameDs").ValueEx = String.Empty;
             }
             catch (Exception ex)
