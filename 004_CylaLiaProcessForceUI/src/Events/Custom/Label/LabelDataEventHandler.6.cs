@@ -115,11 +115,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Label
                 sapForm.Freeze(true);
                 var lab = UdoFactoryClass.CreateDocument("", ObjectTypes.Label) as ILabel;
                 (lab as UIUDOBean).LoadFromForm(sapForm);
-                // A failed check cancels the delete, yet the file name below is still cleared.
+                // A failed check cancels the delete and keeps the file name below.
                 if (!lab.CanDelete())
                 {
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_DeleteError", lab.ErrorDescription);
                     SetBubbleEvent(false);
+                    return;
                 }
                 sapForm.DataSources.UserDataSources.Item("FileNameDs").ValueEx = string.Empty;
             }
