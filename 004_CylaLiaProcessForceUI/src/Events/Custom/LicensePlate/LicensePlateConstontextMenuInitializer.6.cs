@@ -22,9 +22,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.LicensePlate
             // Only handles right-clicks whose event reports exactly two form types; any other
             // count returns before the menu is touched.
             if (eventInfo.FormTypeCount != 2) return;
-            // Convert.ToInt32 throws on a non-numeric FormTypeEx, so this relies on the second
-            // check only running for numeric form types.
-            if (System.Convert.ToInt32(eventInfo.FormTypeEx) != CustomForms.PPL.TradingActivity.Production) return;
+            // A non-numeric FormTypeEx cannot be the production form type, so it returns here too.
+            int formTypeNumber;
+            if (!int.TryParse(eventInfo.FormTypeEx, out formTypeNumber) || formTypeNumber != CustomForms.PPL.TradingActivity.Production) return;
 
             Dictionary<string, IMenuItem> toAdd;
 
