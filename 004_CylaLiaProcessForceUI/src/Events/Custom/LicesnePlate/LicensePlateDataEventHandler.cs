@@ -35,7 +35,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.LicesnePlate
             }
             catch (UDOException ex)
             {
-                (licplateobject as UIUDOBean).LoadFromForm(activeform);
+                (licplateobject as UIUDOBean).AfterAdd(false);
                 // A UDOException cancels the add and shows its message to the user.
                 SetBubbleEvent(false, ex.Message);
             }
