@@ -35,7 +35,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
 			for (int i = 0; i < (rowsCount - 1); i++)
 			{
 				var value = dt.GetValue("ReqDate", i);
-				if ((value == null) || string.IsNullOrEmpty(value.ToString("yyyyMMdd")))
+				if ((value == null) || value == DateTime.MinValue || value == new DateTime(1899, 12, 30))
 				{
 					allRowsFilled = false;
 					firstNotFilledIndex = i;
