@@ -13,7 +13,7 @@ using System.Linq;
 namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
 {
     [EnableEvent("DORBEFEN_ADDMORROWS")]
-    class AddRowsEventHandler : ApplicationItemEvent
+    partial class AddRowsEventHandler : ApplicationItemEvent
     {
         #region Events
 
