@@ -92,8 +92,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                 if (itemEvent.CFL_Event.ChooseFromListUID == "RtgCodeCFL")
                 {
                     var dt = itemEvent.CurrentForm.DataSources.DataTables.Item("Data");
-                    string itemCode = dt.GetValue("ItemCode", itemEvent.Row);
-                    string revision = dt.GetValue("Revision", itemEvent.Row);
+                    var grid = (Grid)itemEvent.CurrentForm.Items.Item(itemEvent.ItemUID).Specific;
+                    int dtRow = grid.GetDataTableRowIndex(itemEvent.Row);
+                    string itemCode = dt.GetValue("ItemCode", dtRow);
+                    string revision = dt.GetValue("Revision", dtRow);
 
                     var routings= GetAvalibleRouting(itemCode, revision);
                     if (routings.Count == 0)
