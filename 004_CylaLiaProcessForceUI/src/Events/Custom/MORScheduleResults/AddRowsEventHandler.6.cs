@@ -39,9 +39,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
 				// created.
 				for (int i = 0; i < rowCount-1; i++)
 				{
-					// A row passes only when ReqDate is non-null and formats to a non-empty
-					// yyyyMMdd string; the first failing row is kept so it can be focused below.
-					if (dataTbl.GetValue("ReqDate", i) != null && !string.IsNullOrEmpty(dataTbl.GetValue("ReqDate", i).ToString("yyyyMMdd")))
+					// A row passes only when ReqDate is non-null and not the empty date; the first
+					// failing row is kept so it can be focused below.
+					if (dataTbl.GetValue("ReqDate", i) != null && dataTbl.GetValue("ReqDate", i) != DateTime.MinValue && dataTbl.GetValue("ReqDate", i) != new DateTime(1899, 12, 30))
 						continue;
 					isReqDateEmpty = false;
 					firstErrorRow = i;
@@ -84,6 +84,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
 					}
 
 					var progressManager = new ProgressBarManager(ConnectionHolder.Application, "Saving", rowCount);
+					try
+					{
 					for (int i = 0; i < rowCount; i++)
 					{
 						progressManager.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_Processing")}{i + 1}/{rowCount}");
@@ -195,8 +197,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
 					scheduleResult.LoadToForm(parentForm);
 
 					itemEvent.CurrentForm.Close();
+					}
+					finally
+					{
 					progressManager.Stop();
 					progressManager.Dispose();
+					}
 				}
 				else
 				{
