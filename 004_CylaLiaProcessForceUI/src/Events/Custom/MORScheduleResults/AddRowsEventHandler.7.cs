@@ -41,8 +41,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                 {
                     DataTable dataTable = itemEvent.CurrentForm.DataSources.DataTables.Item("Data");
                     // A multi-row pick fills consecutive rows starting at the clicked row: picking
-                    // 3 items on row 2 writes rows 2, 3 and 4. Each pass adds a row so the next
-                    // index already exists.
+                    // 3 items on row 2 writes rows 2, 3 and 4. A pass that fills the last row adds
+                    // one, so the next index already exists.
                     dataTable.SetValue("ItemCode", itemEvent.Row + i, selectedValue.GetValue("U_ItemCode", i));
                     dataTable.SetValue("ItemName", itemEvent.Row + i, selectedValue.GetValue("U_Description", i));
                     dataTable.SetValue("Revision", itemEvent.Row + i, selectedValue.GetValue("U_Revision", i));
@@ -62,7 +62,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                     // New rows start at quantity 1. Rows with quantity 0 or less are skipped when
                     // the orders are built.
                     dataTable.SetValue("Quantity", itemEvent.Row + i, 1);
-                    dataTable.Rows.Add(1);
+                    if (dataTable.Rows.Count <= itemEvent.Row + i + 1)
+                        dataTable.Rows.Add(1);
                 }
             }
             else if (itemEvent.CFL_Event.ChooseFromListUID == "ItmNameCFL")
@@ -87,7 +88,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                     dataTable.SetValue("Routing", itemEvent.Row + i, value);
 
                     dataTable.SetValue("Quantity", itemEvent.Row + i, 1);
-                    dataTable.Rows.Add(1);
+                    if (dataTable.Rows.Count <= itemEvent.Row + i + 1)
+                        dataTable.Rows.Add(1);
                 }
             }
             else if (itemEvent.CFL_Event.ChooseFromListUID == "RtgCodeCFL")
@@ -96,7 +98,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                 if (selectedValue == null)
                     return;
                 DataTable dataTable = itemEvent.CurrentForm.DataSources.DataTables.Item("Data");
-                dataTable.SetValue("Routing", itemEvent.Row, selectedValue.GetValue("U_RtgCode", 0));
+                int dataTableRowIndex = (itemEvent.CurrentForm.Items.Item("AddRowGrd").Specific as Grid).GetDataTableRowIndex(itemEvent.Row);
+                dataTable.SetValue("Routing", dataTableRowIndex, selectedValue.GetValue("U_RtgCode", 0));
             }
 
             DataTable dataSource = itemEvent.CurrentForm.DataSources.DataTables.Item("Data");
@@ -148,9 +151,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                     // unfreezes the form, even if the write fails.
                     callingForm.Freeze(true);
                     // The selector allows single selection only, so the first value is the chosen
-                    // revision. It is written to the row the selector was opened from.
+                    // revision. It is written to the data-table row of the grid row the selector
+                    // was opened from.
                     string bomRevision = evargs.Values.First().Value["U_Code"].ToString();
-                    callingForm.DataSources.DataTables.Item("Data").SetValue("Revision", evargs.Row, bomRevision);
+                    int dataTableRowIndex = (callingForm.Items.Item("AddRowGrd").Specific as Grid).GetDataTableRowIndex(evargs.Row);
+                    callingForm.DataSources.DataTables.Item("Data").SetValue("Revision", dataTableRowIndex, bomRevision);
                 }
                 finally
                 {
@@ -164,8 +169,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
             if (itemEvent.CFL_Event.ChooseFromListUID == "RtgCodeCFL")
             {
                 DataTable dataTable = itemEvent.CurrentForm.DataSources.DataTables.Item("Data");
-                string itemCode = dataTable.GetValue("ItemCode", itemEvent.Row);
-                string revision = dataTable.GetValue("Revision", itemEvent.Row);
+                int dataTableRowIndex = (itemEvent.CurrentForm.Items.Item("AddRowGrd").Specific as Grid).GetDataTableRowIndex(itemEvent.Row);
+                string itemCode = dataTable.GetValue("ItemCode", dataTableRowIndex);
+                string revision = dataTable.GetValue("Revision", dataTableRowIndex);
                 List<string> avaliableRouting = GetAvalibleRouting(itemCode, revision);
                 // With no routings available for the item and revision, the list is not opened.
                 if (avaliableRouting.Count == 0)
@@ -184,7 +190,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                 DataSelectorForm.Title = Translation.GetTranslatedMessage("DORBEFEN_BOMREVISIONLIST");
                 // Lists only the item-detail revisions that have a BOM for the row's item.
                 string executableQuery = "select \"@DORBEFEN_IDT1\".\"U_Code\", \"@DORBEFEN_IDT1\".\"U_Description\" from \"@DORBEFEN_OBOM\" inner join \"@DORBEFEN_IDT1\" on \"@DORBEFEN_OBOM\".\"U_ItemCode\" = \"@DORBEFEN_IDT1\".\"U_ParentItemCode\" where \"@DORBEFEN_OBOM\".\"U_ItemCode\" = '{0}' and \"@DORBEFEN_OBOM\".\"U_Revision\" = \"@DORBEFEN_IDT1\".\"U_Code\"";
-                var itemString = dataTable.GetValue("ItemCode", itemEvent.Row);
+                var itemString = dataTable.GetValue("ItemCode", (itemEvent.CurrentForm.Items.Item("AddRowGrd").Specific as Grid).GetDataTableRowIndex(itemEvent.Row));
                 // Doubles single quotes so the item code stays inside the SQL string literal.
                 DataSelectorForm.DataTable = string.Format(executableQuery, (itemString + "").Replace("'", "''"));
                 DataSelectorForm.MultipleSelection = false;
@@ -215,7 +221,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                 for (int i = 0; i < count - 1; i++)
                 {
                     var work = dataTable.GetValue("ReqDate", i);
-                    if (work == null || string.IsNullOrEmpty(work.ToString("yyyyMMdd")))
+                    if (work == null || work == DateTime.MinValue || work == new DateTime(1899, 12, 30))
                     {
                         complete = false;
                         wrongWarehouseRow = i;
@@ -266,6 +272,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                     // ones.
                     ProgressBarManager progressBar = new ProgressBarManager(ConnectionHolder.Application, "Saving", count);
 
+                    try
+                    {
                     for (int i = 0; i < count; i++)
                     {
                         progressBar.SetText(Translation.GetTranslatedMessage("DORBEFEN_Processing") + (i + 1).ToString() + "/" + count.ToString());
@@ -281,9 +289,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                         {
                             mor.ReferenceDictionary = bomCodeTupleDictionary;
                             Tuple<string, string> key = new Tuple<string, string>(itemCode, revision);
-                            // When no BOM code was cached for the pair, the order is given item
+                            // When no BOM code was found for the pair, the order is given item
                             // and revision directly instead of a BOM code.
-                            if (bomTupleDictionary.ContainsKey(key))
+                            if (bomTupleDictionary.ContainsKey(key) && !string.IsNullOrEmpty(bomTupleDictionary[key]))
                                 mor.U_BOMCode = bomTupleDictionary[key];
                             else
                             {
@@ -378,8 +386,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                     // processed. The dialog closes before the progress bar is stopped.
                     schedule.LoadToForm(form);
                     itemEvent.CurrentForm.Close();
-                    progressBar.Stop();
-                    progressBar.Dispose();
+                    }
+                    finally
+                    {
+                        progressBar.Stop();
+                        progressBar.Dispose();
+                    }
                 }
                 else
                 {
