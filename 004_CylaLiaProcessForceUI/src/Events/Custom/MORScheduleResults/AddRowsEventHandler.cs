@@ -63,9 +63,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                               , itemEvent.Row + i, name);
                             SourceDT.SetValue("Quantity", itemEvent.Row + i, 1);
 
-                            // Appends a row after each filled one so the next selection index
-                            // always has a row to write into.
-                            SourceDT.Rows.Add();
+                            // Appends a row when the filled one is the last, so the next selection
+                            // index always has a row to write into.
+                            if (SourceDT.Rows.Count <= itemEvent.Row + i + 1)
+                                SourceDT.Rows.Add();
                         }
 
                     }
