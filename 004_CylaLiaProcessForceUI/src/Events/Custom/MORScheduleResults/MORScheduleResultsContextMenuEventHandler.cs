@@ -149,7 +149,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                     // The name is inverted: true means none of the root orders collected so far is
                     // an ancestor of this row. A row is dropped when its ancestor was selected
                     // earlier, because copying the ancestor already brings along its sub-orders.
-                    // Only ancestors that come before it in selection order are checked.
+                    // Ancestors selected later are handled by the filter after this loop.
                     bool hasParents = true;
 
                     foreach (var p in rootMORs)
@@ -165,6 +165,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                         rootMORs.Add(mor);
                     }
                 }
+                rootMORs = rootMORs.Where(m => !GetParents(m).Any(p => rootMORs.Contains(p))).ToList();
 
                 foreach (ManufacturingOrder originalMor in rootMORs)
                 {
@@ -294,8 +295,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                     return;
 
                 ScheduleResultModel model = FormDataHolder.GetResource(menuEvent.CurrentForm.UniqueID, "Model");
-                // The model is not reloaded from the form here, so rowNo indexes the list as it
-                // was when last stored.
+                // The model is reloaded from the form here, so rowNo indexes the list as it is
+                // shown on the form.
+                model.LoadFromForm(menuEvent.CurrentForm);
                 ManufacturingOrder modelOrder = model.Results.Results[rowNo] as ManufacturingOrder;
                 int indexOfOrderInCollection = model.Results.Results.IndexOf(modelOrder);
                 // Level has to be read before the removal, because afterwards the same index
