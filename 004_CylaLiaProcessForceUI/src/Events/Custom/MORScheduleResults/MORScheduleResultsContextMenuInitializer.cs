@@ -205,6 +205,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
 				else if (hasReleased && !hasPlaning && hasSched_Confirmed && hasNot_Started && hasStarted){
 					possibleStatusses.AddRange(new List<string>(new string[] {"FI"})); 
 				}
+				if (hasClosed)
+					possibleStatusses.Clear();
 				// The menu handler reads the allowed targets, the selected row indexes and the
 				// parent form from these resources, so they are stored on every check, even when
 				// the list is empty.
