@@ -75,8 +75,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                     // is released first; the grid stays disabled until that work ends.
                     new Task(OpenFiltering).Start();
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                 }
                 finally
                 {
@@ -95,8 +96,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                     // form opened it; this relies on LoadForm making the new form active.
                     FormDataHolder.SetResource(ConnectionHolder.Application.Forms.ActiveForm.UniqueID, "parentForm", parent);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                 }
                 finally
                 {
