@@ -112,23 +112,29 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                 ScheduleResultModel model = CylaLia.Core.UI.Tools.FormDataHolder.GetResource(itemEvent.CurrentForm.UniqueID, "Model");
                 if (model.loadReportModel != null)
                 {
-                    // Unlike the other branches, there is no try/finally here. If the reload
-                    // throws, the form stays frozen.
+                    // As in the other branches, the finally block unfreezes the form even if the
+                    // reload throws.
                     itemEvent.CurrentForm.Freeze(true);
-                    if (!model.loadReportModel.inputSettings.LoadFromForm(itemEvent.CurrentForm))
+                    try
                     {
-                        // When the period settings fail to load, the bubble flag is set, but the
-                        // reload below still runs.
-                        this.SetBubbleEvent(true);
-                    }
-                    // Resources from the scheduling results are loaded first, then resources from
-                    // the database for the same DocEntries. The database call also sets the start
-                    // and end of the period used in the report.
-                    model.loadReportModel.LoadResourcesFromSchedulingModel(model.Results.Results);
-                    model.loadReportModel.GetResourcesFromDb(model.Results.Results.Select(x => x.DocEntry).ToList(), out model.loadReportModel.startOfPeriodForDbResources, out model.loadReportModel.endOfPeriodForDbResources);
+                        if (!model.loadReportModel.inputSettings.LoadFromForm(itemEvent.CurrentForm))
+                        {
+                            // When the period settings fail to load, the bubble flag is set, but the
+                            // reload below still runs.
+                            this.SetBubbleEvent(true);
+                        }
+                        // Resources from the scheduling results are loaded first, then resources from
+                        // the database for the same DocEntries. The database call also sets the start
+                        // and end of the period used in the report.
+                        model.loadReportModel.LoadResourcesFromSchedulingModel(model.Results.Results);
+                        model.loadReportModel.GetResourcesFromDb(model.Results.Results.Select(x => x.DocEntry).ToList(), out model.loadReportModel.startOfPeriodForDbResources, out model.loadReportModel.endOfPeriodForDbResources);
 
-                    model.loadReportModel.LoadDataToForm(itemEvent.CurrentForm);
-                    itemEvent.CurrentForm.Freeze(false);
+                        model.loadReportModel.LoadDataToForm(itemEvent.CurrentForm);
+                    }
+                    finally
+                    {
+                        itemEvent.CurrentForm.Freeze(false);
+                    }
                 }
             }
             else if (itemEvent.ItemUID == "9" && itemEvent.ColUID == "Priority" && itemEvent.ItemChanged)
@@ -215,10 +221,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                     else
                     {
                         // An order that is not yet saved may only be NS, SC or RL. CL, FI and ST
-                        // only show a warning. The cell keeps the picked value, and the model is
-                        // left as it was.
+                        // show a warning. The cell goes back to the status held in the model, and
+                        // the model is left as it was.
                         if (Status == "CL" || Status == "FI" || Status == "ST")
                         {
+                            ScheduleResultModel model = CylaLia.Core.UI.Tools.FormDataHolder.GetResource(FormUID, "Model");
+                            var mo = model.Results.Results[dataTableIndex];
+                            string previousStatus = mo.U_Status == API.Enumerators.ManufacturingOrderStatus.Scheduled ? "SC"
+                                : mo.U_Status == API.Enumerators.ManufacturingOrderStatus.Released ? "RL" : "NS";
+                            data.SetValue("Status", dataTableIndex, previousStatus);
                             ConnectionHolder.Application.StatusBar.SetText(Translation.GetTranslatedMessage("DORBEFEN_MORStatusNewMorsRestriction")
                                     , SAPbouiCOM.BoMessageTime.bmt_Medium, SAPbouiCOM.BoStatusBarMessageType.smt_Warning);
 
