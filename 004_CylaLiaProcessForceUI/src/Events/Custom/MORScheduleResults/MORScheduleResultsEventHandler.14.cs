@@ -43,12 +43,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
             var document = XDocument.Parse(dt.SerializeAsXML(BoDataTableXmlSelect.dxs_DataOnly));
 
             foreach (var element in document.Descendants()
-               .Where(element => element.Name == "Cells")
-               .Where(element => element.Element("Uid").Value == columnUID))
+               .Where(element => element.Name == "Cell")
+               .Where(element => (string)element.Element("ColumnUid") == columnUID))
             {
-                // The matched "Cells" element is the column header, so its parent is the cell;
+                // The matched "Cell" element belongs to the chosen column;
                 // setting "Value" there changes that row's value for the chosen column.
-                element.Parent.SetElementValue("Value", value);
+                element.SetElementValue("Value", value);
             }
             var boundXml = document.ToString();
             dt.LoadSerializedXML(BoDataTableXmlSelect.dxs_DataOnly, boundXml);
