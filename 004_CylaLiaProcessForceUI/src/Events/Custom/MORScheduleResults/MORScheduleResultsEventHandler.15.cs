@@ -76,22 +76,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                     var rowNr = itemEvent.Row;
 
                     // Row is negative for a header click, and those clicks are ignored here. The
-                    // model row is read at rowNr directly, with no grid-to-datatable mapping as in
-                    // the Create branch.
+                    // grid row is mapped to its data-table row, as in the Create branch.
                     if (rowNr >= 0)
                     {
                         var model = (ScheduleResultModel)FormDataHolder.GetResource(currentFormUID, "Model");
 
-                        var mor = model.Results.Results[rowNr];
+                        var mor = model.Results.Results[grid.GetDataTableRowIndex(rowNr)];
 
                         var listOfParentsRows = new List<int>();
 
                         foreach (var item in ((ManufacturingOrder)mor).Parents)
                         {
-                            // IndexOf returns -1 for a parent not in the results, which gives grid
-                            // row 0. Otherwise the +1 maps a list index to a grid row. For
+                            // A parent not in the results is skipped. Otherwise the +1 maps a
+                            // list index to a grid row. For
                             // example, a parent at index 2 is painted on grid row 3.
-                            listOfParentsRows.Add(model.Results.Results.IndexOf(item)+1);
+                            if (model.Results.Results.IndexOf(item) >= 0) listOfParentsRows.Add(model.Results.Results.IndexOf(item)+1);
                         }
 
                         var color = Color.FromArgb(200, 200, 200);
@@ -126,10 +125,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                             grid.CommonSetting.SetRowBackColor(item, rgb7);
                         }
 
-                    // Remembers the painted rows so they can be reset later. new
-                    // List<int>(itemEvent.Row) uses the row as a capacity, so the list is empty
-                    // and the clicked row itself is not added.
-                    highLightedRows = listOfParentsRows.Concat((listOfChildRows).ToList()).ToList().Concat(new List<int>(itemEvent.Row)).ToList();
+                    // Remembers the painted rows and the clicked row, 1-based as the grid's
+                    // settings count them, so they can be reset later.
+                    highLightedRows = listOfParentsRows.Concat((listOfChildRows).ToList()).ToList().Concat(new List<int> { itemEvent.Row + 1 }).ToList();
 
                 }
             }
@@ -163,10 +161,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
 
                                                 // The grid row is mapped to its data-table row,
                                                 // which is also the index into Results. The Create
-                                                // value itself is still read using the grid row.
+                                                // value is read at that data-table row.
                                                 var row = (itemEvent.CurrentForm.Items.Item("9").Specific as SAPbouiCOM.Grid).GetDataTableRowIndex(itemEvent.Row);
 
-                                                ((ManufacturingOrder)model.Results.Results[row]).Create = dt.GetValue("Create", itemEvent.Row) == "Y";
+                                                ((ManufacturingOrder)model.Results.Results[row]).Create = Convert.ToString(dt.GetValue("Create", row)) == "Y";
 
                                                 // The form values are pulled in before
                                                 // ChangeCreatedAtPos, so the change at this position
@@ -336,6 +334,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                             this.SetBubbleEvent(true);
                         }
 
+                        try
+                        {
                         model.loadReportModel.LoadResourcesFromSchedulingModel(model.Results.Results);
                         // Resources come from both the scheduled orders and the database. The
                         // period bounds from the database are written back into the report model.
@@ -343,9 +343,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
 
                         model.loadReportModel.LoadDataToForm(itemEvent.CurrentForm);
 
-                        // This unfreeze is not in a finally block, so an exception above leaves
-                        // the form frozen.
+                        }
+                        finally
+                        {
+                        // This unfreeze is in a finally block, so an exception above does not
+                        // leave the form frozen.
                         itemEvent.CurrentForm.Freeze(false);
+                        }
                     }
 
                 }
