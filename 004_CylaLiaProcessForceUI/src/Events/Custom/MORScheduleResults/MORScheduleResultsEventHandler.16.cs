@@ -127,8 +127,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                             DateTime startDate = ReqDate.Date + ReqTime.TimeOfDay;
                             DateTime deliveryDate = startDate + SchLeadTime;
                             DateTimeFormattingSapSettings settings = DateTimeFormattingSapSettings.InitializeFromUIConnection();
-                            LocalTable.SetValue("DelDate", itemEvent.Row, deliveryDate.ToString("yyyyMMdd"));
-                            LocalTable.SetValue("DelTime", itemEvent.Row, deliveryDate.ToString("hh:mmtt"));
+                            LocalTable.SetValue("DelDate", currentRow, deliveryDate.ToString("yyyyMMdd"));
+                            LocalTable.SetValue("DelTime", currentRow, deliveryDate.ToString(settings.h24 ? "HH:mm" : "hh:mmtt"));
 
                             var direction = LocalTable.GetValue("Direction", currentRow);
                             ScheduleResultModel model = CylaLia.Core.UI.Tools.FormDataHolder.GetResource(FormUID, "Model");
@@ -143,8 +143,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                             // and delivery dates are stored.
                             if (direction == "B")
                             {
-                                LocalTable.SetValue("SchDate", itemEvent.Row, ReqDate.ToString("yyyyMMdd"));
-                                LocalTable.SetValue("SchTime", itemEvent.Row, ReqTime.ToString(settings.h24 ? "HH:mm" : "hh:mmtt"));
+                                LocalTable.SetValue("SchDate", currentRow, ReqDate.ToString("yyyyMMdd"));
+                                LocalTable.SetValue("SchTime", currentRow, ReqTime.ToString(settings.h24 ? "HH:mm" : "hh:mmtt"));
                                 var SchDate = LocalTable.GetValue("SchDate", currentRow) == null ? DateTime.MinValue.ToString("yyyyMMdd") : LocalTable.GetValue("SchDate", currentRow).ToString("yyyyMMdd");
                                 var SchTime = LocalTable.GetValue("SchTime", currentRow);
 
@@ -166,7 +166,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                             dateSAPformat = dateSAPformat.Replace("-", settings.dateSeparator);
                             // The row font is green when the end date is on or before the new
                             // start, and red otherwise.
-                            if ((DateTime)DateTime.ParseExact(LocalTable.GetValue("EndDate", itemEvent.Row), dateSAPformat, null) <= startDate)
+                            if ((DateTime)DateTime.ParseExact(LocalTable.GetValue("EndDate", currentRow), dateSAPformat, null) <= startDate)
                             {
                                 System.Drawing.Color color = System.Drawing.Color.FromArgb(127, 182, 123);
                                 // SAP B1 expects the colour as one int in BGR order. For
@@ -197,8 +197,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                             // The delivery date is rebuilt as text in the "dd.MM.yy " + time form
                             // so it can be compared with the original delivery text. Any
                             // difference in that text marks the cell red.
-                            var d = LocalTable.GetValue("DelDate", itemEvent.Row).ToString("dd.MM.yy ") + LocalTable.GetValue("DelTime", itemEvent.Row).ToString();
-                            var orgDelDate = LocalTable.GetValue("OrgDelDaT", itemEvent.Row).ToString();
+                            var d = LocalTable.GetValue("DelDate", currentRow).ToString("dd.MM.yy ") + LocalTable.GetValue("DelTime", currentRow).ToString();
+                            var orgDelDate = LocalTable.GetValue("OrgDelDaT", currentRow).ToString();
                             // Nothing is marked when either value is empty. In that case the mark
                             // is cleared instead.
                             if (!string.IsNullOrEmpty(d) && !string.IsNullOrEmpty(orgDelDate)
@@ -213,7 +213,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                         }
                         catch (Exception)
                         {
-
+                            throw;
                         }
                         finally
                         {
@@ -251,8 +251,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
 
                             DateTimeFormattingSapSettings settings = DateTimeFormattingSapSettings.InitializeFromUIConnection();
 
-                            LocalTable.SetValue("ReqDate", itemEvent.Row, startDateTime.ToString("yyyyMMdd"));
-                            LocalTable.SetValue("ReqTime", itemEvent.Row, startDateTime.ToString("hh:mmtt"));
+                            LocalTable.SetValue("ReqDate", currentRow, startDateTime.ToString("yyyyMMdd"));
+                            LocalTable.SetValue("ReqTime", currentRow, startDateTime.ToString(settings.h24 ? "HH:mm" : "hh:mmtt"));
 
                             var direction = LocalTable.GetValue("Direction", currentRow);
 
@@ -267,8 +267,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                             // required start, and the schedule is updated from it.
                             if (direction == "B")
                             {
-                                LocalTable.SetValue("SchDate", itemEvent.Row, startDateTime.ToString("yyyyMMdd"));
-                                LocalTable.SetValue("SchTime", itemEvent.Row, startDateTime.ToString(settings.h24 ? "HH:mm" : "hh:mmtt"));
+                                LocalTable.SetValue("SchDate", currentRow, startDateTime.ToString("yyyyMMdd"));
+                                LocalTable.SetValue("SchTime", currentRow, startDateTime.ToString(settings.h24 ? "HH:mm" : "hh:mmtt"));
 
                                 var SchDate = LocalTable.GetValue("SchDate", currentRow) == null ? DateTime.MinValue.ToString("yyyyMMdd") : LocalTable.GetValue("SchDate", currentRow).ToString("yyyyMMdd");
                                 var SchTime = LocalTable.GetValue("SchTime", currentRow);
@@ -290,7 +290,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                             formatString = formatString.Replace("-", settings.dateSeparator);
                             // Same colouring rule as for required dates: green when EndDate is on
                             // or before the calculated start.
-                            if ((DateTime)DateTime.ParseExact(LocalTable.GetValue("EndDate", itemEvent.Row), formatString, null) <= startDateTime)
+                            if ((DateTime)DateTime.ParseExact(LocalTable.GetValue("EndDate", currentRow), formatString, null) <= startDateTime)
                             {
 
                                 System.Drawing.Color color = System.Drawing.Color.FromArgb(127, 182, 123);
@@ -320,8 +320,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
 
                             // The delivery text is compared in the same shape as the original
                             // delivery column.
-                            var d = LocalTable.GetValue("DelDate", itemEvent.Row).ToString("dd.MM.yy ") + LocalTable.GetValue("DelTime", itemEvent.Row).ToString();
-                            var orgDelDate = LocalTable.GetValue("OrgDelDaT", itemEvent.Row).ToString();
+                            var d = LocalTable.GetValue("DelDate", currentRow).ToString("dd.MM.yy ") + LocalTable.GetValue("DelTime", currentRow).ToString();
+                            var orgDelDate = LocalTable.GetValue("OrgDelDaT", currentRow).ToString();
                             if (!string.IsNullOrEmpty(d) && !string.IsNullOrEmpty(orgDelDate)
                                 && d != orgDelDate)
                             {
@@ -334,7 +334,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                         }
                         catch (Exception)
                         {
-
+                            throw;
                         }
                         finally
                         {
