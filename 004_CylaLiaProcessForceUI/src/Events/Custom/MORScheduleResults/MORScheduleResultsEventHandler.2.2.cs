@@ -119,8 +119,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                             DateTime delDate = d1 + ph;
                             DateTimeFormattingSapSettings sdname = new DateTimeFormattingSapSettings();
 
-                            dt.SetValue("DelDate", itemEvent.Row, delDate.ToString("yyyyMMdd"));
-                            dt.SetValue("DelTime", itemEvent.Row, delDate.ToString("hh:mmtt"));
+                            dt.SetValue("DelDate", idx, delDate.ToString("yyyyMMdd"));
+                            dt.SetValue("DelTime", idx, delDate.ToString(sdname.h24 ? "HH:mm" : "hh:mmtt"));
 
                             var direction = dt.GetValue("Direction", idx);
                             ScheduleResultModel model = FormDataHolder.GetResource(FormUID, "Model");
@@ -135,8 +135,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                             // had typed it.
                             if (direction == "B")
                             {
-                                dt.SetValue("SchDate", itemEvent.Row, d1.ToString("yyyyMMdd"));
-                                dt.SetValue("SchTime", itemEvent.Row, d1.ToString(sdname.h24 ? "HH:mm" : "hh:mmtt"));
+                                dt.SetValue("SchDate", idx, d1.ToString("yyyyMMdd"));
+                                dt.SetValue("SchTime", idx, d1.ToString(sdname.h24 ? "HH:mm" : "hh:mmtt"));
                                 var newValue = (dt.GetValue("SchDate", idx) != null ? dt.GetValue("SchDate", idx).ToString("yyyyMMdd") : DateTime.MinValue.ToString("yyyyMMdd"));
                                 var time = dt.GetValue("SchTime", idx);
                                 var date = newValue == DateTime.MinValue.ToString("yyyyMMdd") ? DateTime.MinValue : model.GetDate(newValue, time);
@@ -156,7 +156,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                             // catch below takes over.
                             string format = sdname.dateFormat + (sdname.h24 ? " HH:mm" : " hh:mmtt");
                             format = format.Replace("-", sdname.dateSeparator);
-                            if (DateTime.ParseExact(dt.GetValue("EndDate", itemEvent.Row), format, null) <= d1)
+                            if (DateTime.ParseExact(dt.GetValue("EndDate", idx), format, null) <= d1)
                             {
                                 System.Drawing.Color myColor = System.Drawing.Color.FromArgb(127, 182, 123);
                                 // The UI API takes colours as one integer with red in the low
@@ -189,9 +189,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                             // The new delivery value is built as "dd.MM.yy " plus the time text,
                             // so it can be compared as a string with the stored original in
                             // "OrgDelDaT".
-                            var newDelDate = dt.GetValue("DelDate", itemEvent.Row).ToString("dd.MM.yy ") + dt.GetValue("DelTime", itemEvent.Row).ToString();
+                            var newDelDate = dt.GetValue("DelDate", idx).ToString("dd.MM.yy ") + dt.GetValue("DelTime", idx).ToString();
 
-                            var orgNewDelDate = dt.GetValue("OrgDelDaT", itemEvent.Row).ToString();
+                            var orgNewDelDate = dt.GetValue("OrgDelDaT", idx).ToString();
 
                             // The original is flagged only when both strings are non-empty and
                             // they differ. In every other case any earlier mark is removed.
@@ -206,7 +206,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                         }
                         catch (Exception err)
                         {
-                            ;
+                            throw;
                         }
                         finally { itemEvent.CurrentForm.Freeze(false); }
                     }
@@ -235,8 +235,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                             DateTime reqDate = d1 - ph;
                             DateTimeFormattingSapSettings sdname = new DateTimeFormattingSapSettings();
 
-                            dt.SetValue("ReqDate", itemEvent.Row, reqDate.ToString("yyyyMMdd"));
-                            dt.SetValue("ReqTime", itemEvent.Row, reqDate.ToString("hh:mmtt"));
+                            dt.SetValue("ReqDate", idx, reqDate.ToString("yyyyMMdd"));
+                            dt.SetValue("ReqTime", idx, reqDate.ToString(sdname.h24 ? "HH:mm" : "hh:mmtt"));
                             var direction = dt.GetValue("Direction", idx);
                             ScheduleResultModel model = FormDataHolder.GetResource(FormUID, "Model");
 
@@ -248,8 +248,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                             // derived required date-time, and the model is updated to match.
                             if (direction == "B")
                             {
-                                dt.SetValue("SchDate", itemEvent.Row, reqDate.ToString("yyyyMMdd"));
-                                dt.SetValue("SchTime", itemEvent.Row, reqDate.ToString(sdname.h24 ? "HH:mm" : "hh:mmtt"));
+                                dt.SetValue("SchDate", idx, reqDate.ToString("yyyyMMdd"));
+                                dt.SetValue("SchTime", idx, reqDate.ToString(sdname.h24 ? "HH:mm" : "hh:mmtt"));
 
                                 var newValue = (dt.GetValue("SchDate", idx) != null ? dt.GetValue("SchDate", idx).ToString("yyyyMMdd") : DateTime.MinValue.ToString("yyyyMMdd"));
                                 var time = dt.GetValue("SchTime", idx);
@@ -265,7 +265,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
 
                             string format = sdname.dateFormat + (sdname.h24 ? " HH:mm" : " hh:mmtt");
                             format = format.Replace("-", sdname.dateSeparator);
-                            if (DateTime.ParseExact(dt.GetValue("EndDate", itemEvent.Row), format, null) <= reqDate)
+                            if (DateTime.ParseExact(dt.GetValue("EndDate", idx), format, null) <= reqDate)
                             {
                                 System.Drawing.Color myColor = System.Drawing.Color.FromArgb(127, 182, 123);
                                 int myIntField = (myColor.R | myColor.G << 8) | myColor.B << 16;
@@ -287,9 +287,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                                 }
                             }
 
-                            var newDelDate = dt.GetValue("DelDate", itemEvent.Row).ToString("dd.MM.yy ") + dt.GetValue("DelTime", itemEvent.Row).ToString();
+                            var newDelDate = dt.GetValue("DelDate", idx).ToString("dd.MM.yy ") + dt.GetValue("DelTime", idx).ToString();
 
-                            var orgNewDelDate = dt.GetValue("OrgDelDaT", itemEvent.Row).ToString();
+                            var orgNewDelDate = dt.GetValue("OrgDelDaT", idx).ToString();
 
                             if (!string.IsNullOrEmpty(newDelDate) && !string.IsNullOrEmpty(orgNewDelDate) && newDelDate != orgNewDelDate)
                             {
@@ -302,7 +302,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                         }
                         catch (Exception err)
                         {
-                            ;
+                            throw;
                         }
                         finally { itemEvent.CurrentForm.Freeze(false); }
                     }
