@@ -94,7 +94,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
             {
                 // An empty pick leaves the range field unchanged; only the first selected row is
                 // used.
-                if (itemEvent.CFL_Event.SelectedObjects.Rows.Count > 0)
+                if (itemEvent.CFL_Event.SelectedObjects != null && itemEvent.CFL_Event.SelectedObjects.Rows.Count > 0)
                 {
                     int morId = itemEvent.CFL_Event.SelectedObjects.GetValue("DocNum", 0);
                     itemEvent.CurrentForm.DataSources.UserDataSources.Item("morNo_f").Value = morId.ToString();
@@ -102,7 +102,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
             }
             else if (itemEvent.CFL_Event.ChooseFromListUID == ("DORBEFEN_ManufacOrd_To"))
             {
-                if (itemEvent.CFL_Event.SelectedObjects.Rows.Count > 0)
+                if (itemEvent.CFL_Event.SelectedObjects != null && itemEvent.CFL_Event.SelectedObjects.Rows.Count > 0)
                 {
                     int morId = itemEvent.CFL_Event.SelectedObjects.GetValue("DocNum", 0);
                     itemEvent.CurrentForm.DataSources.UserDataSources.Item("morNo_t").Value = morId.ToString();
@@ -110,7 +110,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
             }
             else if (itemEvent.CFL_Event.ChooseFromListUID == ("DORBEFEN_ItemCode_From"))
             {
-                if (itemEvent.CFL_Event.SelectedObjects.Rows.Count > 0)
+                if (itemEvent.CFL_Event.SelectedObjects != null && itemEvent.CFL_Event.SelectedObjects.Rows.Count > 0)
                 {
                     string itemCode = itemEvent.CFL_Event.SelectedObjects.GetValue("ItemCode", 0);
                     itemEvent.CurrentForm.DataSources.UserDataSources.Item("item_f").Value = itemCode;
@@ -118,7 +118,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
             }
             else if (itemEvent.CFL_Event.ChooseFromListUID == ("DORBEFEN_ItemCode_To"))
             {
-                if (itemEvent.CFL_Event.SelectedObjects.Rows.Count > 0)
+                if (itemEvent.CFL_Event.SelectedObjects != null && itemEvent.CFL_Event.SelectedObjects.Rows.Count > 0)
                 {
                     string itemCode = itemEvent.CFL_Event.SelectedObjects.GetValue("ItemCode", 0);
                     itemEvent.CurrentForm.DataSources.UserDataSources.Item("item_t").Value = itemCode;
@@ -126,7 +126,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
             }
             else if (itemEvent.CFL_Event.ChooseFromListUID == ("DORBEFEN_ResourceCode_From"))
             {
-                if (itemEvent.CFL_Event.SelectedObjects.Rows.Count > 0)
+                if (itemEvent.CFL_Event.SelectedObjects != null && itemEvent.CFL_Event.SelectedObjects.Rows.Count > 0)
                 {
                     string rscCode = itemEvent.CFL_Event.SelectedObjects.GetValue("U_RscCode", 0);
                     itemEvent.CurrentForm.DataSources.UserDataSources.Item("rscNo_f").Value = rscCode;
@@ -134,7 +134,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
             }
             else if (itemEvent.CFL_Event.ChooseFromListUID == ("DORBEFEN_ResourceCode_To"))
             {
-                if (itemEvent.CFL_Event.SelectedObjects.Rows.Count > 0)
+                if (itemEvent.CFL_Event.SelectedObjects != null && itemEvent.CFL_Event.SelectedObjects.Rows.Count > 0)
                 {
                     string rscCode = itemEvent.CFL_Event.SelectedObjects.GetValue("U_RscCode", 0);
                     itemEvent.CurrentForm.DataSources.UserDataSources.Item("rscNo_t").Value = rscCode;
