@@ -62,9 +62,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                     int row = (itemEvent.CurrentForm.Items.Item("9").Specific as Grid).GetDataTableRowIndex(itemEvent.Row);
                     IManufacturingOrder order = scheduleResultModel.Results.Results[row];
                     order.U_RtgCode = selectedRow.GetValue("U_RtgCode", 0);
-                    // The grid is written at the visible row itself, not the mapped index, so both
+                    // The grid's data table is written at the same mapped index, so both
                     // the model order and the grid cell are updated to keep them in step.
-                    gridDataTable.SetValue("Routing", itemEvent.Row, selectedRow.GetValue("U_RtgCode", 0));
+                    gridDataTable.SetValue("Routing", row, selectedRow.GetValue("U_RtgCode", 0));
                 }
             }
             else if (itemEvent.CFL_Event.ChooseFromListUID == "WarehouseCFL")
@@ -77,14 +77,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                     int row = (itemEvent.CurrentForm.Items.Item("9").Specific as Grid).GetDataTableRowIndex(itemEvent.Row);
                     IManufacturingOrder order = scheduleResultModel.Results.Results[row];
                     order.U_Warehouse = selectedRow.GetValue("WhsCode", 0);
-                    gridDataTable.SetValue("Warehouse", itemEvent.Row, selectedRow.GetValue("WhsCode", 0));
+                    gridDataTable.SetValue("Warehouse", row, selectedRow.GetValue("WhsCode", 0));
                 }
             }
             else if (itemEvent.CFL_Event.ChooseFromListUID == "DORBEFEN_ManufacOrd_From")
             {
                 // Only the first selected row is used; with no rows the filter keeps its previous
                 // value.
-                if (itemEvent.CFL_Event.SelectedObjects.Rows.Count > 0)
+                if (itemEvent.CFL_Event.SelectedObjects != null && itemEvent.CFL_Event.SelectedObjects.Rows.Count > 0)
                 {
                     // The order's DocNum is read as an int and stored as text in the user data
                     // source that feeds the "from" filter.
@@ -95,7 +95,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
             }
             else if (itemEvent.CFL_Event.ChooseFromListUID == "DORBEFEN_ManufacOrd_To")
             {
-                if (itemEvent.CFL_Event.SelectedObjects.Rows.Count > 0)
+                if (itemEvent.CFL_Event.SelectedObjects != null && itemEvent.CFL_Event.SelectedObjects.Rows.Count > 0)
                 {
                     int morNumber = itemEvent.CFL_Event.SelectedObjects.GetValue("DocNum", 0);
 
@@ -104,7 +104,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
             }
             else if (itemEvent.CFL_Event.ChooseFromListUID == "DORBEFEN_ItemCode_From")
             {
-                if (itemEvent.CFL_Event.SelectedObjects.Rows.Count > 0)
+                if (itemEvent.CFL_Event.SelectedObjects != null && itemEvent.CFL_Event.SelectedObjects.Rows.Count > 0)
                 {
                     string itemCode = itemEvent.CFL_Event.SelectedObjects.GetValue("ItemCode", 0);
 
@@ -113,7 +113,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
             }
             else if (itemEvent.CFL_Event.ChooseFromListUID == "DORBEFEN_ItemCode_To")
             {
-                if (itemEvent.CFL_Event.SelectedObjects.Rows.Count > 0)
+                if (itemEvent.CFL_Event.SelectedObjects != null && itemEvent.CFL_Event.SelectedObjects.Rows.Count > 0)
                 {
                     string itemCode = itemEvent.CFL_Event.SelectedObjects.GetValue("ItemCode", 0);
 
@@ -122,7 +122,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
             }
             else if(itemEvent.CFL_Event.ChooseFromListUID == "DORBEFEN_ResourceCode_From")
             {
-                if (itemEvent.CFL_Event.SelectedObjects.Rows.Count > 0)
+                if (itemEvent.CFL_Event.SelectedObjects != null && itemEvent.CFL_Event.SelectedObjects.Rows.Count > 0)
                 {
                     string rescode = itemEvent.CFL_Event.SelectedObjects.GetValue("U_RscCode", 0);
 
@@ -131,7 +131,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
             }
             else if (itemEvent.CFL_Event.ChooseFromListUID == "DORBEFEN_ResourceCode_To")
             {
-                if (itemEvent.CFL_Event.SelectedObjects.Rows.Count > 0)
+                if (itemEvent.CFL_Event.SelectedObjects != null && itemEvent.CFL_Event.SelectedObjects.Rows.Count > 0)
                 {
                     string rescode = itemEvent.CFL_Event.SelectedObjects.GetValue("U_RscCode", 0);
 
