@@ -93,15 +93,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                 if (rowPosition >= 0)
                 {
                     ScheduleResultModel model = FormDataHolder.GetResource(FormUID, "Model");
-                    // The grid row is used directly as an index into the results list, so this
-                    // relies on the grid showing results in list order.
-                    var morId = model.Results.Results[rowPosition];
+                    // The grid row is mapped to its data-table row, which is also the index into
+                    // the results list.
+                    var morId = model.Results.Results[grid.GetDataTableRowIndex(rowPosition)];
                     var parentRows = new List<int>();
                     foreach (var parent in ((morId as ManufacturingOrder)).Parents)
                     {
-                        // IndexOf returns -1 for a parent not in the results, which gives row 0
-                        // here; found parents are shifted by one before colouring.
-                        parentRows.Add(model.Results.Results.IndexOf(parent) + 1);
+                        // A parent not in the results is skipped; found parents are shifted by
+                        // one before colouring.
+                        if (model.Results.Results.IndexOf(parent) >= 0) parentRows.Add(model.Results.Results.IndexOf(parent) + 1);
                     }
                     var parentColor = System.Drawing.Color.FromArgb(200, 200, 200);
                     // The UI API takes colours as R + G·256 + B·65536, so 200,200,200 becomes
@@ -127,8 +127,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                     {
                         grid.CommonSetting.SetRowBackColor(row, intChildColor);
                     }
-                    // Remembers which rows were coloured so the highlight can be cleared later.
-                    highLightedRows = parentRows.Concat(childRows).ToList().Concat(new List<int>(itemEvent.Row)).ToList();
+                    // Remembers which rows were coloured, and the clicked row, in the grid
+                    // settings' 1-based rows so the highlight can be cleared later.
+                    highLightedRows = parentRows.Concat(childRows).ToList().Concat(new List<int> { itemEvent.Row + 1 }).ToList();
                 }
             }
 
@@ -153,7 +154,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                         // sorted or grouped, so the model is indexed by the data-table row.
                         var gridRow = (itemEvent.CurrentForm.Items.Item("9").Specific as Grid).GetDataTableRowIndex(itemEvent.Row);
 
-                        bool create = dt.GetValue("Create", itemEvent.Row) == "Y" ? true : false;
+                        bool create = dt.GetValue("Create", gridRow) == "Y" ? true : false;
                         (model.Results.Results[gridRow] as ManufacturingOrder).Create = create;
 
                         // The model is refreshed without reloading the grid, so the checkbox the
@@ -283,15 +284,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                     if (model.loadReportModel != null)
                     {
                         itemEvent.CurrentForm.Freeze(true);
-                        // If the filter settings cannot be read from the form, the event is left
-                        // to bubble.
-                        if (!model.loadReportModel.inputSettings.LoadFromForm(itemEvent.CurrentForm)) SetBubbleEvent(true);
-                        model.loadReportModel.LoadResourcesFromSchedulingModel(model.Results.Results);
-                        // Resource load already stored in the database is added for the period,
-                        // leaving out the orders in this schedule, which come from the model.
-                        model.loadReportModel.GetResourcesFromDb(model.Results.Results.Select(x => x.DocEntry).ToList(), out model.loadReportModel.startOfPeriodForDbResources, out model.loadReportModel.endOfPeriodForDbResources);
-                        model.loadReportModel.LoadDataToForm(itemEvent.CurrentForm);
-                        itemEvent.CurrentForm.Freeze(false);
+                        try
+                        {
+                            // If the filter settings cannot be read from the form, the event is left
+                            // to bubble.
+                            if (!model.loadReportModel.inputSettings.LoadFromForm(itemEvent.CurrentForm)) SetBubbleEvent(true);
+                            model.loadReportModel.LoadResourcesFromSchedulingModel(model.Results.Results);
+                            // Resource load already stored in the database is added for the period,
+                            // leaving out the orders in this schedule, which come from the model.
+                            model.loadReportModel.GetResourcesFromDb(model.Results.Results.Select(x => x.DocEntry).ToList(), out model.loadReportModel.startOfPeriodForDbResources, out model.loadReportModel.endOfPeriodForDbResources);
+                            model.loadReportModel.LoadDataToForm(itemEvent.CurrentForm);
+                        }
+                        finally
+                        {
+                            itemEvent.CurrentForm.Freeze(false);
+                        }
                     }
                 }
                 // Switching between per-resource and per-group views reuses the data already
@@ -302,9 +309,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                     if (model.loadReportModel != null)
                     {
                         itemEvent.CurrentForm.Freeze(true);
-                        if (!model.loadReportModel.inputSettings.LoadFromForm(itemEvent.CurrentForm)) SetBubbleEvent(true);
-                        model.loadReportModel.LoadDataToForm(itemEvent.CurrentForm);
-                        itemEvent.CurrentForm.Freeze(false);
+                        try
+                        {
+                            if (!model.loadReportModel.inputSettings.LoadFromForm(itemEvent.CurrentForm)) SetBubbleEvent(true);
+                            model.loadReportModel.LoadDataToForm(itemEvent.CurrentForm);
+                        }
+                        finally
+                        {
+                            itemEvent.CurrentForm.Freeze(false);
+                        }
                     }
                 }
                 // Runs for every item press; it acts only when a tab was clicked.
@@ -329,22 +342,27 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                 if (itemEvent.ItemUID == "rscLoadTab")
                 {
                     form.Freeze(true);
-                    form.PaneLevel = 2;
-                    ScheduleResultModel model = FormDataHolder.GetResource(itemEvent.CurrentForm.UniqueID, "Model");
-                    // The load report is created lazily on the first visit to the tab and kept in
-                    // the model afterwards.
-                    if (model.loadReportModel == null) model.loadReportModel = new LoadReportModel();
-                    // The report is rebuilt from the current results on each visit, so changes
-                    // made on the schedule tab are shown.
-                    model.loadReportModel.LoadResourcesFromSchedulingModel(model.Results.Results);
-                    model.loadReportModel.LoadDataToForm(itemEvent.CurrentForm);
-                    form.Freeze(false);
+                    try
+                    {
+                        form.PaneLevel = 2;
+                        ScheduleResultModel model = FormDataHolder.GetResource(itemEvent.CurrentForm.UniqueID, "Model");
+                        // The load report is created lazily on the first visit to the tab and kept in
+                        // the model afterwards.
+                        if (model.loadReportModel == null) model.loadReportModel = new LoadReportModel();
+                        // The report is rebuilt from the current results on each visit, so changes
+                        // made on the schedule tab are shown.
+                        model.loadReportModel.LoadResourcesFromSchedulingModel(model.Results.Results);
+                        model.loadReportModel.LoadDataToForm(itemEvent.CurrentForm);
+                    }
+                    finally
+                    {
+                        form.Freeze(false);
+                    }
                 }
             }
             catch (System.Exception ex)
             {
-                // On an error the form may still be frozen, because Freeze(false) is skipped when
-                // an exception is thrown.
+                // On an error the message is shown in the status bar.
                 application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Long, BoStatusBarMessageType.smt_Error);
             }
             finally
