@@ -78,6 +78,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                 }
                 catch (Exception e)
                 {
+                    ConnectionHolder.Application.StatusBar.SetText(e.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                     return;
                 }
                 finally
@@ -99,6 +100,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                 }
                 catch(Exception e)
                 {
+                    ConnectionHolder.Application.StatusBar.SetText(e.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                     return;
                 }
                 finally 
@@ -153,7 +155,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
             }
             // Only reached when all 50 attempts failed: the grid is re-enabled and the caption
             // flipped back to undo the toggle made in OnClickAfter.
-            if (timeoutCount > 49)
+            if (inUse)
             {
                 currentForm.Items.Item("emptyCfl").Click(BoCellClickType.ct_Regular);
                 mainItem.Enabled = true;
