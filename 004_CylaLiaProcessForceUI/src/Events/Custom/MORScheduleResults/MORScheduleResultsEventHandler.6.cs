@@ -106,14 +106,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                 if (selectedRow >= 0)
                 {
                     var model = (ScheduleResultModel)FormDataHolder.GetResource(SortedFormUID, "Model");
-                    var mor = model.Results.Results[selectedRow];
+                    var mor = model.Results.Results[grid.GetDataTableRowIndex(selectedRow)];
                     var children = new List<int>();
                     // Despite its name, the children list collects the grid rows of the selected
                     // order's Parents. IndexOf is zero-based, so adding 1 gives the grid's row
-                    // number. An order missing from Results gives IndexOf -1, which becomes 0.
+                    // number. An order missing from Results is skipped.
                     foreach (var parent in ((ManufacturingOrder)mor).Parents)
                     {
-                        children.Add(model.Results.Results.IndexOf(parent) + 1);
+                        if (model.Results.Results.IndexOf(parent) >= 0)
+                            children.Add(model.Results.Results.IndexOf(parent) + 1);
                     }
 
                     // SetRowBackColor takes a packed integer with red in the low byte, then green,
@@ -143,7 +144,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                         grid.CommonSetting.SetRowBackColor(item, childrenColor);
 
                     highLightedRows = children.Concat(parents).ToList()
-                        .Concat(new List<int>(itemEvent.Row)).ToList();
+                        .Concat(new List<int> { itemEvent.Row + 1 }).ToList();
                 }
             }
 
@@ -170,7 +171,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                         // The clicked grid row is mapped to its data table index before the
                         // model's order list is indexed.
                         int selectedRow = grid.GetDataTableRowIndex(itemEvent.Row);
-                        var isCreated = dataTable.GetValue("Create", itemEvent.Row) == "Y";
+                        var isCreated = dataTable.GetValue("Create", selectedRow) == "Y";
                         ((ManufacturingOrder)model.Results.Results[selectedRow]).Create = isCreated;
                         // This step pulls the other edited values from the form without reloading
                         // data, and only then propagates the Create change.
