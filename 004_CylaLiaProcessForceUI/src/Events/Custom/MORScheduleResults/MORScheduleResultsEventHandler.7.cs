@@ -58,13 +58,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                     // this tab is chosen, reusing the model object kept on the form.
                     scheduleResultModel.loadReportModel.LoadResourcesFromSchedulingModel(scheduleResultModel.Results.Results);
                     scheduleResultModel.loadReportModel.LoadDataToForm(itemEvent.CurrentForm);
-                    // Skipped when a step above throws, so the form can stay frozen after the
-                    // error is shown.
+                    // Skipped when a step above throws; the catch below then unfreezes the form.
                     form.Freeze(false);
                 }
             }
             catch (Exception ex)
             {
+                form.Freeze(false);
                 application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Long, BoStatusBarMessageType.smt_Error);
             }
             finally
