@@ -81,6 +81,42 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
             Assert.Equal("R2", board.DataSources.DataTables.Item("Data").GetValue("Routing", 0));
         }
 
+        /// <summary>A row picked in the board's Add Rows dialog without a required date adds no order.</summary>
+        [Fact]
+        public void ARowWithoutARequiredDateIsNotAddedToTheBoard()
+        {
+            FreshDatabase.Make("sbo_test_scheduling_addrows", "ManufacturingOrder", "Resources", "Configuration", "OperationTimeRecordings", "BillOfMaterials", "ItemDetails");
+            var rs = (SAPbobsCOM.Recordset)ConnectionHolder.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
+            rs.DoQuery("INSERT INTO \"@DORBEFEN_OBOM\" (\"Code\", \"Name\", \"U_ItemCode\", \"U_Revision\") VALUES ('B1', 'B1', 'ADD-1', 'code00')");
+            AddOrder("TOP-3", 0);
+            Gui.Form board = OpenBoard(1);
+            Call(board, "Press", board.Items.Item("AddRows"), Gui.BoCellClickType.ct_Regular);
+            Gui.Form dialog = ConnectionHolder.Application.Forms.Cast<Gui.Form>().Last(f => f.TypeEx == "DORBEFEN_ADDMORROWS");
+            Type choosing = typeof(Gui.SboGuiApi).Assembly.GetType("SAPbouiCOM.Choosing", true);
+            choosing.GetMethod("Choose", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { dialog, dialog.Items.Item("AddRowGrd"), "ItemCode", 0, "B1" });
+            Assert.Equal("ADD-1", dialog.DataSources.DataTables.Item("Data").GetValue("ItemCode", 0));
+
+            Call(dialog, "Press", dialog.Items.Item("AddRows"), Gui.BoCellClickType.ct_Regular);
+
+            Assert.Equal(1, board.DataSources.DataTables.Item("Data").Rows.Count);
+        }
+
+        /// <summary>A click on the board's Create column title unticks every row (the first click clears them).</summary>
+        [Fact]
+        public void TheCreateColumnTitleUnticksEveryRow()
+        {
+            FreshDatabase.Make("sbo_test_scheduling_create", "ManufacturingOrder", "Resources", "Configuration", "OperationTimeRecordings");
+            AddOrder("ALL-1", 0);
+            AddOrder("ALL-2", 0);
+            Gui.Form board = OpenBoard(2);
+            Gui.DataTable rows = board.DataSources.DataTables.Item("Data");
+            Assert.Equal("Y Y", rows.GetValue("Create", 0) + " " + rows.GetValue("Create", 1));
+
+            Call(board, "Raise", Gui.BoEventTypes.et_ITEM_PRESSED, false, "9", "Create", -1, false, true, null);
+
+            Assert.Equal("N N", rows.GetValue("Create", 0) + " " + rows.GetValue("Create", 1));
+        }
+
         private static int AddOrder(string itemCode, int parent)
         {
             var order = (IManufacturingOrder)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ManufacturingOrder);

@@ -53,9 +53,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
             // setting each cell through the COM grid.
             var xml = System.Xml.Linq.XDocument.Parse(dt.SerializeAsXML(SAPbouiCOM.BoDataTableXmlSelect.dxs_DataOnly));
 
-            // Each cell element carrying the column Uid sits beside a Value element under the same
-            // parent, so setting the parent's Value changes that row's cell.
-            foreach (var row in xml.Descendants().Where(d => d.Attribute("Uid") != null && d.Attribute("Uid").Value == checkColumn))
+            // Each ColumnUid element naming the column sits beside a Value element under the same
+            // Cell, so setting the parent's Value changes that row's cell.
+            foreach (var row in xml.Descendants("ColumnUid").Where(d => d.Value == checkColumn))
             {
                 (row.Parent).SetElementValue("Value", value);
             }
@@ -151,7 +151,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                 btnaddRow.Enabled = true;
                 enableFilt.Enabled = true;
                 btnSearch.Enabled = true;
-                Core.DI.Tools.Memory.ReleaseComObject(new object[] { btnSearch, enableFilt, btnaddRow, visual, btnCancel, btnOk, TransactC, Link, LockQty, rscLoadTab, schTab, items });
+                Core.DI.Tools.Memory.ReleaseComObject(new object[] { btnSearch, enableFilt, btnaddRow, visual, btnCancel, btnOk, TransactC, Link, LockQty, rscLoadTab, schTab, items, form });
             }
         }
 
