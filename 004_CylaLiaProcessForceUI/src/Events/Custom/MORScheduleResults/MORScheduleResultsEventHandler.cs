@@ -31,7 +31,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                     var DocEntry = dataTable.GetValue("DocEntry", iRow).ToString();
                     // The DocNum link opens the document keyed by DocEntry from the same row, not
                     // by the number shown.
-                    FormOpener.OpenDocumentForm("DORBEFEN_6", DocEntry, ObjectTypes.BillOfMaterials);
+                    FormOpener.OpenDocumentForm("DORBEFEN_6", DocEntry, ObjectTypes.ManufacturingOrder);
                 }
                 if (itemEvent.ColUID == "ItemCode")
                 {
