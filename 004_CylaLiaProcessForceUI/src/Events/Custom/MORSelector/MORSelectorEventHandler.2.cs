@@ -71,7 +71,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSelector
                 // The parent form is selected before this form closes, so focus returns to the
                 // form that opened it.
                 string parentUID = form.DataSources.UserDataSources.Item("parentUid").ValueEx;
-                ConnectionHolder.Application.Forms.Item(parentUID).Select();
+                try
+                {
+                    ConnectionHolder.Application.Forms.Item(parentUID).Select();
+                }
+                catch (Exception)
+                {
+                    // The parent form may already be closed; this form still closes.
+                }
                 form.Close();
             }
 
@@ -90,8 +97,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSelector
                 {
                     var rowindex = grid.GetDataTableRowIndex(i);
                     dynamic sel = dt.GetValue("Close", rowindex);
-                    // This path does not filter DocEntry 0, unlike the scheduling-board path.
-                    if (sel == "Y") listOfMors.Add(dt.GetValue("DocEntry", rowindex));
+                    int DocEntry = dt.GetValue("DocEntry", rowindex);
+                    // Rows with DocEntry 0 are skipped, as on the scheduling-board path.
+                    if (sel == "Y" && DocEntry != 0) listOfMors.Add(DocEntry);
                 }
 
                 // The Gantt chart needs at least one ticked order. With none, an error is shown
