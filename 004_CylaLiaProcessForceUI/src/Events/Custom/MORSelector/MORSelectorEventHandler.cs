@@ -85,7 +85,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSelector
                 string parentUid = actForm.DataSources.UserDataSources.Item("parentUid").ValueEx;
                 // The parent form is brought forward before this one closes so focus returns to
                 // the screen that opened it.
-                ConnectionHolder.Application.Forms.Item(parentUid).Select();
+                try
+                {
+                    ConnectionHolder.Application.Forms.Item(parentUid).Select();
+                }
+                catch (Exception)
+                {
+                    // The parent form may already be closed; this form still closes.
+                }
                 actForm.Close();
             }
 
@@ -106,9 +113,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSelector
                 {
                     int realRow = grid.GetDataTableRowIndex(index);
                     dynamic close = dtt.GetValue("Close", realRow);
-                    if (close == "Y")
+                    int docEntry = dtt.GetValue("DocEntry", realRow);
+                    if (close == "Y" && docEntry != 0)
                     {
-                        ListOfMors.Add(dtt.GetValue("DocEntry", realRow));
+                        ListOfMors.Add(docEntry);
                     }
                 }
                 // The limit comes from the configuration table. Example: with a limit of 50 and 60
@@ -204,7 +212,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSelector
                 }
                 // The board is built off the UI thread; the progress bar and form dispatch are
                 // driven from that task.
-                Task.Run(() => { OpenSchedulingBoard(ListOfMors, frm); });
+                Task.Run(() =>
+                {
+                    try
+                    {
+                        OpenSchedulingBoard(ListOfMors, frm);
+                    }
+                    catch (Exception ex)
+                    {
+                        ConnectionHolder.Application.StatusBar.SetSystemMessage(ex.Message, BoMessageTime.bmt_Medium, BoStatusBarMessageType.smt_Error, "", "", "", 0);
+                    }
+                });
             }
 
         }
@@ -311,6 +329,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSelector
                 pbManager.NextPosition();
                 Thread.Sleep(500);
             }
+            task.GetAwaiter().GetResult();
 
             // The list is only read after the task has finished, so the assignment made inside the
             // task is already done.
