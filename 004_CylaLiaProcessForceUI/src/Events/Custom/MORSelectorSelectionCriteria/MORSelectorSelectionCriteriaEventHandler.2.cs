@@ -132,6 +132,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSelectorSelectionCriteria
                 var distrRuleTo = form.DataSources.UserDataSources.Item(validationPair.Item2).ValueEx;
                 // This is a culture-sensitive string comparison, not a numeric one, so "10" sorts
                 // before "9".
+                if (string.IsNullOrEmpty(distrRuleFrom) || string.IsNullOrEmpty(distrRuleTo))
+                    return true;
                 if (string.Compare(distrRuleFrom, distrRuleTo) > 0)
                 {
                     validationErrorMessage = validationPair.Item3;
@@ -143,6 +145,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSelectorSelectionCriteria
                 var projectFrom = form.DataSources.UserDataSources.Item(validationPair.Item1).ValueEx;
                 var projectTo = form.DataSources.UserDataSources.Item(validationPair.Item2).ValueEx;
 
+                if (string.IsNullOrEmpty(projectFrom) || string.IsNullOrEmpty(projectTo))
+                    return true;
                 if (string.Compare(projectFrom, projectTo) > 0)
                 {
                     validationErrorMessage = validationPair.Item3;
@@ -163,11 +167,26 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSelectorSelectionCriteria
                     return false;
                 }
             }
+            if (validationPair.Item1.Equals("resource_f"))
+            {
+                var resourceFrom = form.DataSources.UserDataSources.Item(validationPair.Item1).ValueEx;
+                var resourceTo = form.DataSources.UserDataSources.Item(validationPair.Item2).ValueEx;
+
+                if (string.IsNullOrEmpty(resourceFrom) || string.IsNullOrEmpty(resourceTo))
+                    return true;
+                if (string.Compare(resourceFrom, resourceTo) > 0)
+                {
+                    validationErrorMessage = validationPair.Item3;
+                    return false;
+                }
+            }
             if (validationPair.Item1.Equals("customer_f"))
             {
                 var customerFrom = form.DataSources.UserDataSources.Item(validationPair.Item1).ValueEx;
                 var customerTo = form.DataSources.UserDataSources.Item(validationPair.Item2).ValueEx;
 
+                if (string.IsNullOrEmpty(customerFrom) || string.IsNullOrEmpty(customerTo))
+                    return true;
                 if (string.Compare(customerFrom, customerTo) > 0)
                 {
                     validationErrorMessage = validationPair.Item3;
@@ -179,6 +198,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSelectorSelectionCriteria
                 var itemCodeFrom = form.DataSources.UserDataSources.Item(validationPair.Item1).ValueEx;
                 var itemCodeTo = form.DataSources.UserDataSources.Item(validationPair.Item2).ValueEx;
 
+                if (string.IsNullOrEmpty(itemCodeFrom) || string.IsNullOrEmpty(itemCodeTo))
+                    return true;
                 if (string.Compare(itemCodeFrom, itemCodeTo) > 0)
                 {
                     validationErrorMessage = validationPair.Item3;
