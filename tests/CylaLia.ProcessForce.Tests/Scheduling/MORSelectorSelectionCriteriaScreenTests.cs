@@ -73,5 +73,27 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
             Assert.Equal("9 10 ST W1\rW2", string.Join(" ", new[] { "FromDocNum", "ToDocNum", "Statuses", "Warehouses" }
                 .Select(p => criteria.GetType().GetProperty(p).GetValue(criteria))));
         }
+
+        /// <summary>A range given by its from end only (the item code) is open upwards: OK hands it on.</summary>
+        [Fact]
+        public void ARangeWithOnlyItsFromEndIsHandedOn()
+        {
+            FreshDatabase.Make("sbo_test_sched_morssc_open", "Resources");
+            new ClientUser();
+            FormDataHolder.Clear("morSelector");
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_MORSched").LoadForm();
+            form.DataSources.UserDataSources.Item("itemCode_f").ValueEx = "A1";
+            try
+            {
+                form.Items.Item("ok").Click();
+            }
+            catch
+            {
+                // The selector screen finds no order tables on this database.
+            }
+            object criteria = FormDataHolder.GetResource("morSelector", "morSelector");
+            Assert.NotNull(criteria);
+            Assert.Equal("A1", criteria.GetType().GetProperty("ItemCodePart1From").GetValue(criteria));
+        }
     }
 }

@@ -132,9 +132,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSelectorSelectionCriteria
         }
 
         /// <summary>
-        /// Order numbers and sales orders are compared as integers, and an empty end skips their
-        /// check. The other ranges are compared as culture-aware strings. Pairs that match none of
-        /// the listed UIDs pass.
+        /// Order numbers and sales orders are compared as integers, the other ranges as
+        /// culture-aware strings; an empty end skips the check. Pairs that match none of the
+        /// listed UIDs pass.
         /// </summary>
         private bool ValidateValues(Tuple<string, string, string> validationPair)
         {
@@ -166,6 +166,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSelectorSelectionCriteria
                 var valueTo = activeForm.DataSources.UserDataSources.Item(validationPair.Item2).ValueEx;
                 string.CompareOrdinal(valueFrom, valueTo);
 
+                if (string.IsNullOrEmpty(valueFrom) || string.IsNullOrEmpty(valueTo))
+                {
+                    return true;
+                }
+
                 if (string.Compare(valueFrom, valueTo) > 0)
                 {
                     validationErrorMessage = validationPair.Item3;
@@ -177,6 +182,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSelectorSelectionCriteria
             {
                 var valueFrom = activeForm.DataSources.UserDataSources.Item(validationPair.Item1).ValueEx;
                 var valueTo = activeForm.DataSources.UserDataSources.Item(validationPair.Item2).ValueEx;
+                if (string.IsNullOrEmpty(valueFrom) || string.IsNullOrEmpty(valueTo))
+                {
+                    return true;
+                }
                 if (string.Compare(valueFrom, valueTo) > 0)
                 {
                     validationErrorMessage = validationPair.Item3;
@@ -201,10 +210,31 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSelectorSelectionCriteria
                 }
             }
 
+            if (validationPair.Item1.Equals("resource_f"))
+            {
+                var valueFrom = activeForm.DataSources.UserDataSources.Item(validationPair.Item1).ValueEx;
+                var valueTo = activeForm.DataSources.UserDataSources.Item(validationPair.Item2).ValueEx;
+
+                if (string.IsNullOrEmpty(valueFrom) || string.IsNullOrEmpty(valueTo))
+                {
+                    return true;
+                }
+
+                if (string.Compare(valueFrom, valueTo) > 0)
+                {
+                    validationErrorMessage = validationPair.Item3;
+                    return false;
+                }
+            }
+
             if (validationPair.Item1.Equals("customer_f"))
             {
                 var valueFrom = activeForm.DataSources.UserDataSources.Item(validationPair.Item1).ValueEx;
                 var valueTo = activeForm.DataSources.UserDataSources.Item(validationPair.Item2).ValueEx;
+                if (string.IsNullOrEmpty(valueFrom) || string.IsNullOrEmpty(valueTo))
+                {
+                    return true;
+                }
                 if (string.Compare(valueFrom, valueTo) > 0)
                 {
                     validationErrorMessage = validationPair.Item3;
@@ -216,6 +246,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSelectorSelectionCriteria
             {
                 var valueFrom = activeForm.DataSources.UserDataSources.Item(validationPair.Item1).ValueEx;
                 var valueTo = activeForm.DataSources.UserDataSources.Item(validationPair.Item2).ValueEx;
+                if (string.IsNullOrEmpty(valueFrom) || string.IsNullOrEmpty(valueTo))
+                {
+                    return true;
+                }
                 if (string.Compare(valueFrom, valueTo) > 0)
                 {
                     validationErrorMessage = validationPair.Item3;
