@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSelectorSelectionCriteria.Ser
 {
     [EnableEvent("DORBEFEN_MORSSCSC")]
 
-    class SeriesChooserEventHandler : ApplicationItemEvent
+    partial class SeriesChooserEventHandler : ApplicationItemEvent
     {
         private DataTable _dataTable;
         private Form _parentForm;
