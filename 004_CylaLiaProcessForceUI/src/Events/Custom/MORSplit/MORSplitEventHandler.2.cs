@@ -88,7 +88,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSplit
                         var updateChildFlag = false;
                         var DataSourceTableName = itemEvent.ItemUID.Equals("prGrd", StringComparison.InvariantCultureIgnoreCase) ? "ParentData" : "ChildData";
                         var dt = itemEvent.CurrentForm.DataSources.DataTables.Item(DataSourceTableName);
-                        var key = dt.GetValue("Key", itemEvent.Row);
+                        var row = (itemEvent.CurrentForm.Items.Item(itemEvent.ItemUID).Specific as Grid).GetDataTableRowIndex(itemEvent.Row);
+                        var key = dt.GetValue("Key", row);
                         ManufacturingOrder mor = null;
                         if (DataSourceTableName.Equals("ParentData", StringComparison.InvariantCultureIgnoreCase))
                             mor = model.ParentMORs.Where(p => p.Key == key).FirstOrDefault();
@@ -101,13 +102,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSplit
                         {
                             case "NoOfMors":
                                 {
-                                    int newNoMors = dt.GetValue("NoOfMors", itemEvent.Row);
+                                    int newNoMors = dt.GetValue("NoOfMors", row);
                                     // Nothing is recalculated when the value matches the model's
                                     // stored split, so re-validating an unchanged cell is a no-op.
                                     if (newNoMors != mor.SplitNrOfMors)
                                     {
                                         var manageType = ItemUtils.GetItemManageType(string.Empty, mor.U_ItemCode);
-                                        double newQty = dt.GetValue("Quantity", itemEvent.Row);
+                                        double newQty = dt.GetValue("Quantity", row);
                                         var nrOfDecimal = SplitModel.GetQtyDecimalPlaces();
                                         // A count of zero or less is rejected, which also keeps
                                         // the divisions below from dividing by zero.
@@ -136,23 +137,23 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSplit
                                                 // decimals: 10 / 3 = 3.333 becomes 3.33, and the
                                                 // residue is 10 - 9.99 = 0.01.
                                                 newMorQty = Math.Round(Math.Floor((newQty / newNoMors) * (Math.Pow(10, nrOfDecimal))) / (Math.Pow(10, nrOfDecimal)), nrOfDecimal);
-                                                dt.SetValue("MorQty", itemEvent.Row, newMorQty);
+                                                dt.SetValue("MorQty", row, newMorQty);
                                                 newResidueQty = Math.Round(newQty - (newMorQty * newNoMors), nrOfDecimal);
-                                                dt.SetValue("ResidueQty", itemEvent.Row, newResidueQty);
+                                                dt.SetValue("ResidueQty", row, newResidueQty);
                                             }
                                             else
                                             {
                                                 newMorQty = Math.Floor(newQty / newNoMors);
-                                                dt.SetValue("MorQty", itemEvent.Row, newMorQty);
+                                                dt.SetValue("MorQty", row, newMorQty);
                                                 // For serial-managed items the quantity per order is
                                                 // a whole number. Example: 10 / 3 gives 3 per order
                                                 // and a residue of 10 % 9 = 1. newMorQty is at least
                                                 // 1 here, because a quotient below 1 was rejected
                                                 // above.
                                                 newResidueQty = Math.Floor(newQty % (newMorQty * newNoMors));
-                                                dt.SetValue("ResidueQty", itemEvent.Row, newResidueQty);
+                                                dt.SetValue("ResidueQty", row, newResidueQty);
                                             }
-                                            dt.SetValue("NoOfMors", itemEvent.Row, newNoMors);
+                                            dt.SetValue("NoOfMors", row, newNoMors);
 
                                             // Only edits on the parent grid push the new split
                                             // mode down to the child orders.
@@ -168,12 +169,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSplit
                                 break;
                             case "MorQty":
                                 {
-                                    double newMorQty = dt.GetValue("MorQty", itemEvent.Row);
+                                    double newMorQty = dt.GetValue("MorQty", row);
                                     if (newMorQty != mor.SplitMORQty)
                                     {
-                                        double newQty = dt.GetValue("Quantity", itemEvent.Row);
+                                        double newQty = dt.GetValue("Quantity", row);
                                         var manageType = ItemUtils.GetItemManageType(string.Empty, mor.U_ItemCode);
                                         var nrOfDecimal = SplitModel.GetQtyDecimalPlaces();
+                                        if (manageType.Equals("S", StringComparison.InvariantCultureIgnoreCase))
+                                        {
+                                            newMorQty = Math.Floor(newMorQty);
+                                        }
                                         if (newMorQty <= 0)
                                         {
                                             ConnectionHolder.Application.StatusBar.SetText(Translation.GetTranslatedMessage("DORBEFEN_AllocQnGreat0"), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
@@ -195,8 +200,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSplit
                                                 // leftover quantity.
                                                 int newNrOfMors = Convert.ToInt32(Math.Floor(newQty / newMorQty));
                                                 double residueQty = Math.Round(newQty - (newMorQty * (double)newNrOfMors), nrOfDecimal);
-                                                dt.SetValue("ResidueQty", itemEvent.Row, residueQty);
-                                                dt.SetValue("NoOfMors", itemEvent.Row, newNrOfMors);
+                                                dt.SetValue("ResidueQty", row, residueQty);
+                                                dt.SetValue("NoOfMors", row, newNrOfMors);
                                             }
                                             else
                                             {
@@ -207,9 +212,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSplit
                                                 newQty = Math.Floor(newQty);
                                                 int newNrOfMors = Convert.ToInt32(Math.Floor(newQty / newMorQty));
                                                 double residueQty = Math.Floor(newQty % (newMorQty * (double)newNrOfMors));
-                                                dt.SetValue("ResidueQty", itemEvent.Row, residueQty);
-                                                dt.SetValue("NoOfMors", itemEvent.Row, newNrOfMors);
-                                                dt.SetValue("Quantity", itemEvent.Row, newQty);
+                                                dt.SetValue("ResidueQty", row, residueQty);
+                                                dt.SetValue("NoOfMors", row, newNrOfMors);
+                                                dt.SetValue("Quantity", row, newQty);
+                                                dt.SetValue("MorQty", row, newMorQty);
                                             }
 
                                             if (itemEvent.ItemUID.Equals("prGrd", StringComparison.InvariantCultureIgnoreCase))
@@ -248,7 +254,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSplit
 
                     // This targets the schedule results form, and nothing is applied if that form
                     // is not open; the split form still closes.
-                    var form = ConnectionHolder.Application.Forms.GetForm("DORBEFEN_MORSEMRESH", 1);
+                    Form form = null;
+                    try
+                    {
+                        form = ConnectionHolder.Application.Forms.GetForm("DORBEFEN_MORSEMRESH", 1);
+                    }
+                    catch (System.Runtime.InteropServices.COMException)
+                    {
+                        form = null;
+                    }
 
                     if (form != null)
                     {
@@ -471,11 +485,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSplit
 
         private void UpdateChilsReferences(IManufacturingOrder originalChild, List<IManufacturingOrder> childsList, Dictionary<string, List<IManufacturingOrder>> parentDictionary)
         {
-            // Only the first parent is used. The link is made only if that parent was split in
-            // this run.
-            if (parentDictionary != null && (originalChild as ManufacturingOrder).Parents != null && (originalChild as ManufacturingOrder).Parents.Count > 0 && parentDictionary.ContainsKey((((originalChild as ManufacturingOrder).Parents[0] as ManufacturingOrder).Key)))
+            // Only the first parent is used. The copies go to that parent's new orders when it was
+            // split in this run, else to the single existing parent.
+            if (parentDictionary != null && (originalChild as ManufacturingOrder).Parents != null && (originalChild as ManufacturingOrder).Parents.Count > 0)
             {
-                var morNo = parentDictionary[(((originalChild as ManufacturingOrder).Parents[0] as ManufacturingOrder).Key)];
+                List<IManufacturingOrder> morNo;
+                parentDictionary.TryGetValue((((originalChild as ManufacturingOrder).Parents[0] as ManufacturingOrder).Key), out morNo);
                 if (morNo != null && morNo.Count > 0)
                 {
                     var newMorIndex = 0;
@@ -527,8 +542,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSplit
             if (cloneSalesReference)
             {
                 // One sales-order line is added for each filled line of the source. The quantity
-                // is the source order's full quantity, and the line number comes from the source
-                // collection's current line, not from "so".
+                // is the source order's full quantity, and the line number comes from that source
+                // line.
                 foreach (var so in baseMOR.SalesOrders.Where(l => l.IsRowFilled()))
                 {
                     updateMOR.SalesOrders.U_DocEntry = so.U_DocEntry;
@@ -536,7 +551,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSplit
                     updateMOR.SalesOrders.U_ItemCode = updateMOR.U_ItemCode;
                     updateMOR.SalesOrders.U_ItemName = updateMOR.U_Description;
                     updateMOR.SalesOrders.U_Quantity = baseMOR.U_Quantity;
-                    updateMOR.SalesOrders.U_LineNo = baseMOR.SalesOrders.U_LineNo;
+                    updateMOR.SalesOrders.U_LineNo = so.U_LineNo;
                     updateMOR.SalesOrders.Add();
                 }
                 // After Add the cursor is on the new empty row, so it is moved back to the last
@@ -567,7 +582,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSplit
                 List<ManufacturingOrder> childsByParent = new List<ManufacturingOrder>();
                 foreach (var child in childs)
                 {
-                    childsByParent.AddRange(childMORs.Where(c => c.Parents.Contains(child) && !childs.Any(p => p == c)));
+                    childsByParent.AddRange(childMORs.Where(c => c.Parents.Contains(child) && !childs.Any(p => p == c) && !childsByParent.Any(p => p == c)));
                 }
                 childs.AddRange(childsByParent);
             }
