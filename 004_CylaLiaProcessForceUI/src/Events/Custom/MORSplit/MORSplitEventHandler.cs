@@ -93,7 +93,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSplit
                         bool updateChilds = false;
                         string dataSource = itemEvent.ItemUID.Equals("prGrd", StringComparison.InvariantCultureIgnoreCase) ? "ParentData" : "ChildData";
                         var dataTable = itemEvent.CurrentForm.DataSources.DataTables.Item(dataSource);
-                        var key = dataTable.GetValue("Key", itemEvent.Row);
+                        int row = (itemEvent.CurrentForm.Items.Item(itemEvent.ItemUID).Specific as SAPbouiCOM.Grid).GetDataTableRowIndex(itemEvent.Row);
+                        var key = dataTable.GetValue("Key", row);
                         ManufacturingOrder editedMor = null;
                         if (dataSource.Equals("ParentData", StringComparison.InvariantCultureIgnoreCase))
                             editedMor = model.ParentMORs.Where(p => p.Key == key).FirstOrDefault();
@@ -105,12 +106,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSplit
                         switch (itemEvent.ColUID)
                         {
                             case "NoOfMors":
-                                int newNoOfMors = dataTable.GetValue("NoOfMors", itemEvent.Row);
+                                int newNoOfMors = dataTable.GetValue("NoOfMors", row);
                                 // Nothing is recalculated when the value did not change.
                                 if (newNoOfMors != editedMor.SplitNrOfMors)
                                 {
                                     string itemManageType = CylaLia.Core.DI.Tools.ItemUtils.GetItemManageType(string.Empty, editedMor.U_ItemCode);
-                                    double sourceQty = dataTable.GetValue("Quantity", itemEvent.Row);
+                                    double sourceQty = dataTable.GetValue("Quantity", row);
                                     int qtyDecimalPlaces = SplitModel.GetQtyDecimalPlaces();
                                     // Zero or negative counts are rejected before any division by
                                     // newNoOfMors.
@@ -145,27 +146,27 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSplit
                                         // into 3 orders with 2 decimal places gives floor(333.33)
                                         // / 100 = 3.33 per order.
                                         newMORQty = Math.Round(Math.Floor((sourceQty / newNoOfMors) * Math.Pow(10, qtyDecimalPlaces)) / Math.Pow(10, qtyDecimalPlaces), qtyDecimalPlaces);
-                                        dataTable.SetValue("MorQty", itemEvent.Row, newMORQty);
+                                        dataTable.SetValue("MorQty", row, newMORQty);
                                         // The remainder is what flooring leaves over. For the 10 /
                                         // 3 case it is 10 - 3.33 * 3 = 0.01, rounded to the same
                                         // places to drop floating-point noise.
                                         residueQty = Math.Round(sourceQty - (newMORQty * newNoOfMors), qtyDecimalPlaces);
-                                        dataTable.SetValue("ResidueQty", itemEvent.Row, residueQty);
+                                        dataTable.SetValue("ResidueQty", row, residueQty);
                                     }
                                     else
                                     {
                                         // For serial-managed ("S") items only whole units are
                                         // allowed. For example, 10 / 3 gives 3 per order.
                                         newMORQty = Math.Floor(sourceQty / newNoOfMors);
-                                        dataTable.SetValue("MorQty", itemEvent.Row, newMORQty);
+                                        dataTable.SetValue("MorQty", row, newMORQty);
                                         // Whole-unit remainder: 10 % (3 * 3) = 1. newMORQty is at
                                         // least 1 here because of the check above, so the divisor
                                         // is never zero.
                                         residueQty = Math.Floor(sourceQty % (newMORQty * newNoOfMors));
-                                        dataTable.SetValue("ResidueQty", itemEvent.Row, residueQty);
+                                        dataTable.SetValue("ResidueQty", row, residueQty);
                                     }
 
-                                    dataTable.SetValue("NoOfMors", itemEvent.Row, newNoOfMors);
+                                    dataTable.SetValue("NoOfMors", row, newNoOfMors);
 
                                     // Editing the order count on a parent sets Qty mode: the
                                     // remainder is later added to the last new order. Children are
@@ -179,12 +180,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSplit
                                 break;
 
                             case "MorQty":
-                                double newMorQty = dataTable.GetValue("MorQty", itemEvent.Row);
+                                double newMorQty = dataTable.GetValue("MorQty", row);
                                 // Nothing is recalculated when the value did not change.
                                 if (newMorQty != editedMor.SplitMORQty)
                                 {
-                                    double qtyToAlloc = dataTable.GetValue("Quantity", itemEvent.Row);
+                                    double qtyToAlloc = dataTable.GetValue("Quantity", row);
                                     string itemManageType = CylaLia.Core.DI.Tools.ItemUtils.GetItemManageType(string.Empty, editedMor.U_ItemCode);
+                                    // Serial-managed items take only whole units per order.
+                                    if (itemManageType.Equals("S", StringComparison.InvariantCultureIgnoreCase))
+                                        newMorQty = Math.Floor(newMorQty);
                                     int qtyDecimalPlaces = SplitModel.GetQtyDecimalPlaces();
                                     if (newMorQty <= 0)
                                     {
@@ -207,8 +211,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSplit
                                             // 3 orders and a remainder of 10 - 9 = 1.
                                             int numOfMors = Convert.ToInt32(Math.Floor(qtyToAlloc / newMorQty));
                                             double residueQty = Math.Round(qtyToAlloc - newMorQty * numOfMors, qtyDecimalPlaces);
-                                            dataTable.SetValue("ResidueQty", itemEvent.Row, residueQty);
-                                            dataTable.SetValue("NoOfMors", itemEvent.Row, numOfMors);
+                                            dataTable.SetValue("ResidueQty", row, residueQty);
+                                            dataTable.SetValue("NoOfMors", row, numOfMors);
                                         }
                                         else
                                         {
@@ -221,9 +225,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSplit
                                             // 3) = 1. numOfMors is at least 1 because newMorQty is
                                             // not above qtyToAlloc.
                                             double residueQty = Math.Floor(qtyToAlloc % (newMorQty * numOfMors));
-                                            dataTable.SetValue("ResidueQty", itemEvent.Row, residueQty);
-                                            dataTable.SetValue("NoOfMors", itemEvent.Row, numOfMors);
-                                            dataTable.SetValue("Quantity", itemEvent.Row, qtyToAlloc);
+                                            dataTable.SetValue("ResidueQty", row, residueQty);
+                                            dataTable.SetValue("NoOfMors", row, numOfMors);
+                                            dataTable.SetValue("Quantity", row, qtyToAlloc);
+                                            dataTable.SetValue("MorQty", row, newMorQty);
                                         }
 
                                         // Editing the per-order quantity on a parent sets NoOfMors
@@ -281,10 +286,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSplit
         /// </summary>
         private void UpdateChilsReferences(IManufacturingOrder originalChild, List<IManufacturingOrder> childsList, Dictionary<string, List<IManufacturingOrder>> parentDictionary)
         {
-            if (parentDictionary != null && (originalChild as ManufacturingOrder).Parents != null && (originalChild as ManufacturingOrder).Parents.Count > 0 &&
-                parentDictionary.ContainsKey(((originalChild as ManufacturingOrder).Parents[0] as ManufacturingOrder).Key))
+            if (parentDictionary != null && (originalChild as ManufacturingOrder).Parents != null && (originalChild as ManufacturingOrder).Parents.Count > 0)
             {
-                var newParents = parentDictionary[((originalChild as ManufacturingOrder).Parents[0] as ManufacturingOrder).Key];
+                List<IManufacturingOrder> newParents;
+                parentDictionary.TryGetValue(((originalChild as ManufacturingOrder).Parents[0] as ManufacturingOrder).Key, out newParents);
                 if (newParents != null && newParents.Count > 0)
                 {
                     int i = 0;
@@ -345,7 +350,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSplit
                     updateMOR.SalesOrders.U_ItemCode = updateMOR.U_ItemCode;
                     updateMOR.SalesOrders.U_ItemName = updateMOR.U_Description;
                     updateMOR.SalesOrders.U_Quantity = baseMOR.U_Quantity;
-                    updateMOR.SalesOrders.U_LineNo = baseMOR.SalesOrders.U_LineNo;
+                    updateMOR.SalesOrders.U_LineNo = so.U_LineNo;
                     updateMOR.SalesOrders.Add();
                 }
                 // After Add the current line is a new empty one. This moves back to the last
@@ -373,7 +378,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSplit
                 List<ManufacturingOrder> gcChilds = new List<ManufacturingOrder>();
                 foreach (var child in childs)
                 {
-                    gcChilds.AddRange(childMORs.Where(c => c.Parents.Contains(child) && !childs.Any(p => p == c)));
+                    gcChilds.AddRange(childMORs.Where(c => c.Parents.Contains(child) && !childs.Any(p => p == c) && !gcChilds.Any(p => p == c)));
                 }
                 childs.AddRange(gcChilds);
             }
@@ -399,7 +404,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORSplit
                 case "Ok":
                     // Gets the first open schedule results form by type. Without it the split is
                     // discarded and this form still closes.
-                    var srcForm2 = Core.Connection.ConnectionHolder.Application.Forms.GetForm("DORBEFEN_MORSEMRESH", 1);
+                    SAPbouiCOM.Form srcForm2 = null;
+                    try
+                    {
+                        srcForm2 = Core.Connection.ConnectionHolder.Application.Forms.GetForm("DORBEFEN_MORSEMRESH", 1);
+                    }
+                    catch (System.Runtime.InteropServices.COMException)
+                    {
+                    }
                     if (srcForm2 != null)
                     {
                         ScheduleResultModel model2 = FormDataHolder.GetResource(srcForm2.UniqueID, "Model");
