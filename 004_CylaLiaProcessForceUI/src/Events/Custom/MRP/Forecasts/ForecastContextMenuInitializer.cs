@@ -39,14 +39,24 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                         // The entry is added here before the menu opens; OnRightClickAfter removes
                         // it again, so it exists only while this form's menu is shown.
                         var sys_mrp = ConnectionHolder.Application.Menus.Item("1280");
+                        var sys_mrp_subs = sys_mrp.SubMenus;
                         var rls_map_menu = ConnectionHolder.Application.CreateObject(BoCreatableObjectType.cot_MenuCreationParams) as MenuCreationParams;
-                        rls_map_menu.UniqueID = ShowMRPRelationMap;
-                        // Count + 1 places the entry after every existing submenu of 1280.
-                        rls_map_menu.Position = sys_mrp.SubMenus.Count + 1;
-                        rls_map_menu.Type = BoMenuType.mt_STRING;
-                        rls_map_menu.String = Translation.GetTranslatedMessage("DORBEFEN_ShowMRPRelationMap");
-                        rls_map_menu.Enabled = true;
-                        sys_mrp.SubMenus.AddEx(rls_map_menu);
+                        try
+                        {
+                            rls_map_menu.UniqueID = ShowMRPRelationMap;
+                            // Count + 1 places the entry after every existing submenu of 1280.
+                            rls_map_menu.Position = sys_mrp_subs.Count + 1;
+                            rls_map_menu.Type = BoMenuType.mt_STRING;
+                            rls_map_menu.String = Translation.GetTranslatedMessage("DORBEFEN_ShowMRPRelationMap");
+                            rls_map_menu.Enabled = true;
+                            sys_mrp_subs.AddEx(rls_map_menu);
+                        }
+                        finally
+                        {
+                            Memory.ReleaseComObject(rls_map_menu);
+                            Memory.ReleaseComObject(sys_mrp_subs);
+                            Memory.ReleaseComObject(sys_mrp);
+                        }
                     }
                     if (eventInfo.ItemUID != "RowsMtx")
                     {
@@ -105,15 +115,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                 if (formTypeEx == "DORBEFEN_Forecast")
                 {
                     var sys_mrp = ConnectionHolder.Application.Menus.Item("1280");
+                    var sys_mrp_subs = sys_mrp.SubMenus;
                     try
                     {
                         // The Exists check covers clicks made outside OK mode, where no entry was
                         // added.
-                        if (sys_mrp.SubMenus.Exists(ShowMRPRelationMap))
-                            sys_mrp.SubMenus.RemoveEx(ShowMRPRelationMap);
+                        if (sys_mrp_subs.Exists(ShowMRPRelationMap))
+                            sys_mrp_subs.RemoveEx(ShowMRPRelationMap);
                     }
                     catch (Exception ex)
                     { throw ex; }
+                    finally
+                    {
+                        Memory.ReleaseComObject(sys_mrp_subs);
+                        Memory.ReleaseComObject(sys_mrp);
+                    }
                 }
             }
             catch
