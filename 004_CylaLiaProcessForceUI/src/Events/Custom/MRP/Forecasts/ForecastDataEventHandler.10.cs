@@ -40,18 +40,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                     return;
                 }
                 // Three values count as "no start date": DateTime.MinValue, DateTime.MaxValue, and
-                // any value whose default ToString() begins with "1899-12-30". The last test
-                // depends on the current culture printing year-month-day first; under another
-                // format the first ten characters never match and only the Min/Max tests apply.
-                if (TemporaryUdo.U_StartDate == System.DateTime.MinValue || TemporaryUdo.U_StartDate == System.DateTime.MaxValue || TemporaryUdo.U_StartDate.ToString().Substring(0, 10) == "1899-12-30")
+                // any value whose date part is 1899-12-30. The last test compares the date value
+                // itself, so it does not depend on the current culture's formatting.
+                if (TemporaryUdo.U_StartDate == System.DateTime.MinValue || TemporaryUdo.U_StartDate == System.DateTime.MaxValue || TemporaryUdo.U_StartDate.Date == new System.DateTime(1899, 12, 30))
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_Forecast_StartDateIsNotDefined"));
                     return;
                 }
-                // Same three-way empty-date test as the start date, with the same dependence on
-                // culture formatting.
-                if (TemporaryUdo.U_EndDate == System.DateTime.MinValue || TemporaryUdo.U_EndDate == System.DateTime.MaxValue || TemporaryUdo.U_EndDate.ToString().Substring(0, 10) == "1899-12-30")
+                // Same three-way empty-date test as the start date.
+                if (TemporaryUdo.U_EndDate == System.DateTime.MinValue || TemporaryUdo.U_EndDate == System.DateTime.MaxValue || TemporaryUdo.U_EndDate.Date == new System.DateTime(1899, 12, 30))
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_Forecast_EndDateIsNotDefined"));
@@ -150,13 +148,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                     SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_Forecast_ForecastNameIsNotDefined"));
                     return;
                 }
-                if (TemporaryUdo.U_StartDate == System.DateTime.MinValue || TemporaryUdo.U_StartDate == System.DateTime.MaxValue || TemporaryUdo.U_StartDate.ToString().Substring(0, 10) == "1899-12-30")
+                if (TemporaryUdo.U_StartDate == System.DateTime.MinValue || TemporaryUdo.U_StartDate == System.DateTime.MaxValue || TemporaryUdo.U_StartDate.Date == new System.DateTime(1899, 12, 30))
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_Forecast_StartDateIsNotDefined"));
                     return;
                 }
-                if (TemporaryUdo.U_EndDate == System.DateTime.MinValue || TemporaryUdo.U_EndDate == System.DateTime.MaxValue || TemporaryUdo.U_EndDate.ToString().Substring(0, 10) == "1899-12-30")
+                if (TemporaryUdo.U_EndDate == System.DateTime.MinValue || TemporaryUdo.U_EndDate == System.DateTime.MaxValue || TemporaryUdo.U_EndDate.Date == new System.DateTime(1899, 12, 30))
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_Forecast_EndDateIsNotDefined"));
