@@ -33,6 +33,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
             
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.boyp_Forecast);
+                bool accepted = false;
                 try
                 {
                     TemporaryForm.Freeze(true);
@@ -50,7 +51,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                         TemporaryForm.Freeze(false);
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_ForecastNameIsNotDefined"));
                     }
-                    else if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.ToString().Substring(0, 10) == "1899-12-30") {
+                    else if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.Date == new DateTime(1899, 12, 30)) {
                         TemporaryForm.Freeze(false);
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_StartDateIsNotDefined"));
                     }
@@ -103,6 +104,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                         // the client goes on to perform.
                         manager.SaveData(TemporaryUdo);
                         (TemporaryUdo as UIUDOBean).LoadToFormBeforeAdd(TemporaryForm);
+                        accepted = true;
                     }
                 }
                 catch (Exception e)
@@ -111,6 +113,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                     // without translation.
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, e.Message);
+                }
+                finally
+                {
+                    if (!accepted)
+                        Memory.ReleaseComObject(TemporaryForm);
                 }
         }
 
@@ -152,6 +159,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
 
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.boyp_Forecast);
+            bool accepted = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -215,12 +223,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
 
                     manager.SaveData(TemporaryUdo);
                     (TemporaryUdo as UIUDOBean).LoadToFormBeforeUpdate(TemporaryForm);                    
+                    accepted = true;
                 }
             }
             catch (Exception e)
             {
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, e.Message);
+            }
+            finally
+            {
+                if (!accepted)
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -291,13 +305,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
 
         /// <summary>
         /// Cancels the delete when CanDelete refuses it. Otherwise it clears Percentage on a
-        /// best-effort basis. The form is unfrozen in every path, but it is not released here; the
-        /// After handler releases it.
+        /// best-effort basis. The form is unfrozen in every path; it is released here only when the
+        /// delete is refused, and otherwise the After handler releases it.
         /// </summary>
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.boyp_Forecast);
+            bool refused = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -305,6 +320,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                 // Unlike add and update, LoadFromForm is called here without the second argument.
                 if (!TemporaryUdo.CanDelete())
                 {
+                    refused = true;
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_CannotDeleteThisEntry"));
                 }
                 else
@@ -313,10 +329,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                     {
                         DataSource d = TemporaryForm.DataSources;
                         UserDataSources s = d.UserDataSources;
-                        UserDataSource usd = s.Item("Percentage");
                         try
-                        { usd.ValueEx = "0"; }
-                        finally { Memory.ReleaseComObject(usd); Memory.ReleaseComObject(s); Memory.ReleaseComObject(d); }
+                        {
+                            UserDataSource usd = s.Item("Percentage");
+                            try
+                            { usd.ValueEx = "0"; }
+                            finally { Memory.ReleaseComObject(usd); }
+                        }
+                        finally { Memory.ReleaseComObject(s); Memory.ReleaseComObject(d); }
                     }
                     catch { }
                 }
@@ -327,6 +347,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (refused)
+                    Memory.ReleaseComObject(TemporaryForm);
             }
             
         }
