@@ -19,14 +19,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
 				// OnFormDataAddAfter, which unfreezes and releases the form.
 				TemporaryForm = businessObjectInfo.CurrentForm;
 				TemporaryUdo = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.PFForecast);
+				bool addAccepted = false;
 				try
 				{
 					TemporaryForm.Freeze(true);
 					(TemporaryUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(TemporaryForm, true);
 					if (string.IsNullOrEmpty(TemporaryUdo.U_ForecastCode))
 					{
-						// Each early return must unfreeze the form itself, because this handler
-						// has no finally block and the After handler does not run when the event
+						// Each early return must unfreeze the form itself, because the finally
+						// block only releases it and the After handler does not run when the event
 						// is cancelled.
 						TemporaryForm.Freeze(false);
 						SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_Forecast_ForecastCodeIsNotDefined"));
@@ -38,16 +39,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
 						SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_Forecast_ForecastNameIsNotDefined"));
 						return;
 					}
-					// A date counts as unset when it is MinValue, MaxValue or its text starts with
-					// 1899-12-30; that text test only matches when the current culture formats
-					// dates year first.
-					if ((TemporaryUdo.U_StartDate == DateTime.MinValue) || (TemporaryUdo.U_StartDate == DateTime.MaxValue) || (TemporaryUdo.U_StartDate.ToString().Substring(0, 10) == "1899-12-30"))
+					// A date counts as unset when it is MinValue, MaxValue or falls on
+					// 1899-12-30.
+					if ((TemporaryUdo.U_StartDate == DateTime.MinValue) || (TemporaryUdo.U_StartDate == DateTime.MaxValue) || (TemporaryUdo.U_StartDate.Date == new DateTime(1899, 12, 30)))
 					{
 						TemporaryForm.Freeze(false);
 						SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_Forecast_StartDateIsNotDefined"));
 						return;
 					}
-					if ((TemporaryUdo.U_EndDate == DateTime.MinValue) || (TemporaryUdo.U_EndDate == DateTime.MaxValue) || (TemporaryUdo.U_EndDate.ToString().Substring(0, 10) == "1899-12-30"))
+					if ((TemporaryUdo.U_EndDate == DateTime.MinValue) || (TemporaryUdo.U_EndDate == DateTime.MaxValue) || (TemporaryUdo.U_EndDate.Date == new DateTime(1899, 12, 30)))
 					{
 						TemporaryForm.Freeze(false);
 						SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_Forecast_EndDateIsNotDefined"));
@@ -95,6 +95,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
 					// later failure of the add can leave the lines already written.
 					ForecastDataManager.SaveData(TemporaryUdo);
 					(TemporaryUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeAdd(TemporaryForm);
+					addAccepted = true;
 				}
 				catch (Exception ex)
 				{
@@ -102,6 +103,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
 					// exception text, and unfreezes the form.
 					TemporaryForm.Freeze(false);
 					SetBubbleEvent(false, ex.Message);
+				}
+				finally
+				{
+					if (!addAccepted)
+						CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
 				}
 			}
 			catch (Exception)
@@ -148,6 +154,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
 			{
 				TemporaryForm = businessObjectInfo.CurrentForm;
 				TemporaryUdo = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.PFForecast);
+				bool updateAccepted = false;
 				try
 				{
 					TemporaryForm.Freeze(true);
@@ -164,13 +171,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
 						SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_Forecast_ForecastNameIsNotDefined"));
 						return;
 					}
-					if ((TemporaryUdo.U_StartDate == DateTime.MinValue) || (TemporaryUdo.U_StartDate == DateTime.MaxValue) || (TemporaryUdo.U_StartDate.ToString().Substring(0, 10) == "1899-12-30"))
+					if ((TemporaryUdo.U_StartDate == DateTime.MinValue) || (TemporaryUdo.U_StartDate == DateTime.MaxValue) || (TemporaryUdo.U_StartDate.Date == new DateTime(1899, 12, 30)))
 					{
 						TemporaryForm.Freeze(false);
 						SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_Forecast_StartDateIsNotDefined"));
 						return;
 					}
-					if ((TemporaryUdo.U_EndDate == DateTime.MinValue) || (TemporaryUdo.U_EndDate == DateTime.MaxValue) || (TemporaryUdo.U_EndDate.ToString().Substring(0, 10) == "1899-12-30"))
+					if ((TemporaryUdo.U_EndDate == DateTime.MinValue) || (TemporaryUdo.U_EndDate == DateTime.MaxValue) || (TemporaryUdo.U_EndDate.Date == new DateTime(1899, 12, 30)))
 					{
 						TemporaryForm.Freeze(false);
 						SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_Forecast_EndDateIsNotDefined"));
@@ -209,11 +216,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
 					}
 					ForecastDataManager.SaveData(TemporaryUdo);
 					(TemporaryUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeUpdate(TemporaryForm);
+					updateAccepted = true;
 				}
 				catch (Exception ex)
 				{
 					TemporaryForm.Freeze(false);
 					SetBubbleEvent(false, ex.Message);
+				}
+				finally
+				{
+					if (!updateAccepted)
+						CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
 				}
 			}
 			catch (Exception)
@@ -318,6 +331,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
 			{
 				TemporaryForm = businessObjectInfo.CurrentForm;
 				TemporaryUdo = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.PFForecast);
+				bool deleteAllowed = false;
 				try
 				{
 					TemporaryForm.Freeze(true);
@@ -330,6 +344,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
 					}
 					else
 					{
+						deleteAllowed = true;
 						// On an allowed delete the Percentage value is reset to 0; a missing data
 						// source is ignored.
 						try
@@ -358,8 +373,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
 				}
 				finally
 				{
-					// The form is unfrozen here but released only in OnFormDataDeleteAfter.
+					// The form is unfrozen here; it is released here when the delete is
+					// cancelled, otherwise in OnFormDataDeleteAfter.
 					TemporaryForm.Freeze(false);
+					if (!deleteAllowed)
+						CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
 				}
 			}
 			catch (Exception)
