@@ -36,11 +36,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
             // null objects from an earlier event.
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_ForecastType);
+            bool passed = false;
             try
             {
                 // The form stays frozen when this handler succeeds. OnFormDataAddAfter is what
                 // unfreezes it and releases the COM object. Every early return below therefore
-                // unfreezes the form itself, because this method has no finally.
+                // unfreezes the form itself; the finally only releases the form when the add is cancelled.
                 TemporaryForm.Freeze(true);
                 ((UIUDOBean)TemporaryUdo).LoadFromForm(TemporaryForm, true);
                 #region Validation
@@ -57,20 +58,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_ForecastNameIsNotDefined"));
                     return;
                 }
-                // A date counts as unset when it is DateTime.MinValue or MaxValue, or when its
-                // text starts with 1899-12-30. The text comparison depends on the current culture:
-                // it only matches when ToString writes the date year first with dashes. If the
-                // text is shorter than 10 characters, Substring throws, and the outer catch
-                // cancels the add with that exception's message.
+                // A date counts as unset when it is DateTime.MinValue or MaxValue, or when it
+                // falls on 1899-12-30.
                 if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue
-                    || TemporaryUdo.U_StartDate.ToString().Substring(0, 10) == "1899-12-30")
+                    || TemporaryUdo.U_StartDate.Date == new DateTime(1899, 12, 30))
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_StartDateIsNotDefined"));
                     return;
                 }
                 if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue
-                    || TemporaryUdo.U_EndDate.ToString().Substring(0, 10) == "1899-12-30")
+                    || TemporaryUdo.U_EndDate.Date == new DateTime(1899, 12, 30))
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_EndDateIsNotDefined"));
@@ -121,6 +119,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                 manager.SaveData(TemporaryUdo);
 
                 ((UIUDOBean)TemporaryUdo).LoadToFormBeforeAdd(TemporaryForm);
+                passed = true;
             }
             catch (Exception ex)
             {
@@ -128,6 +127,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                 // An exception cancels the add and shows its message to the user as the reason.
                 SetBubbleEvent(false, ex.Message);
                 return;
+            }
+            finally
+            {
+                if (!passed)
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -156,6 +160,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
             // Update repeats the add path step for step, but finishes with LoadToFormBeforeUpdate.
             // Any change to the validation rules must be made in both handlers.
             TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_ForecastType);
+            bool passed = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -176,14 +181,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                     return;
                 }
                 if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue
-                    || TemporaryUdo.U_StartDate.ToString().Substring(0, 10) == "1899-12-30")
+                    || TemporaryUdo.U_StartDate.Date == new DateTime(1899, 12, 30))
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_StartDateIsNotDefined"));
                     return;
                 }
                 if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue
-                    || TemporaryUdo.U_EndDate.ToString().Substring(0, 10) == "1899-12-30")
+                    || TemporaryUdo.U_EndDate.Date == new DateTime(1899, 12, 30))
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_EndDateIsNotDefined"));
@@ -226,12 +231,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                 manager.SaveData(TemporaryUdo);
 
                 ((UIUDOBean)TemporaryUdo).LoadToFormBeforeUpdate(TemporaryForm);                
+                passed = true;
             }
             catch (Exception ex)
             {
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, ex.Message);
                 return;
+            }
+            finally
+            {
+                if (!passed)
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -327,6 +338,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_ForecastType);
+            bool passed = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -347,19 +359,22 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                         // catch swallows the lookup failure.
                         DataSource dt = TemporaryForm.DataSources;
                         UserDataSources uDT = dt.UserDataSources;
-                        UserDataSource pDT = uDT.Item("Percentage");
+                        UserDataSource pDT = null;
                         try
                         {
+                            pDT = uDT.Item("Percentage");
                             pDT.ValueEx = "0";
                         }
                         finally
                         {
-                            Memory.ReleaseComObject(pDT);
+                            if (pDT != null)
+                                Memory.ReleaseComObject(pDT);
                             Memory.ReleaseComObject(uDT);
                             Memory.ReleaseComObject(dt);
                         }
                     }
                     catch { }
+                    passed = true;
                 }
                 #endregion
             }
@@ -370,8 +385,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
             finally
             {
                 // Unlike add and update, delete unfreezes the form here in all cases. The form
-                // object itself is only released in OnFormDataDeleteAfter.
+                // object itself is released here when the delete is cancelled, otherwise in OnFormDataDeleteAfter.
                 TemporaryForm.Freeze(false);
+                if (!passed)
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
