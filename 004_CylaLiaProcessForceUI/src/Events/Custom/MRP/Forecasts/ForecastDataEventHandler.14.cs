@@ -53,14 +53,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
 
 				// A start date counts as not set when it is DateTime.MinValue, DateTime.MaxValue,
 				// or its text starts with "1899-12-30".
-				if(TemporaryUdo.U_StartDate==DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.ToString().Substring(0, 10) == "1899-12-30")
+				if(TemporaryUdo.U_StartDate==DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture) == "1899-12-30")
                 {
 					TemporaryForm.Freeze(false);
 					SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_StartDateIsNotDefined"));
 					return;
 				}
 
-				if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue || TemporaryUdo.U_EndDate.ToString().Substring(0, 10) == "1899-12-30")
+				if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue || TemporaryUdo.U_EndDate.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture) == "1899-12-30")
 				{
 					TemporaryForm.Freeze(false);
 					SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_EndDateIsNotDefined"));
@@ -167,14 +167,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
 					return;
 				}
 
-				if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.ToString().Substring(0, 10) == "1899-12-30")
+				if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture) == "1899-12-30")
 				{
 					TemporaryForm.Freeze(false);
 					SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_StartDateIsNotDefined"));
 					return;
 				}
 
-				if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue || TemporaryUdo.U_EndDate.ToString().Substring(0, 10) == "1899-12-30")
+				if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue || TemporaryUdo.U_EndDate.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture) == "1899-12-30")
 				{
 					TemporaryForm.Freeze(false);
 					SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_EndDateIsNotDefined"));
