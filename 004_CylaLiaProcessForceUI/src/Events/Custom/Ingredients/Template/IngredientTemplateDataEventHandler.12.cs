@@ -29,6 +29,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
                     // Cancelling the bubble stops the add, so the document is not saved while
                     // validation fails.
                     SetBubbleEvent(false);
+                    businessObjectInfo.CurrentForm.Freeze(false);
                 }
             }
             catch (Exception ex)

@@ -31,6 +31,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
                         // Returning false through the bubble event cancels the add, so a template
                         // that fails validation is never written.
                         SetBubbleEvent(false);
+                        tempForm.Freeze(false);
                     }
                 }
                 catch (System.Exception ex)
