@@ -48,6 +48,41 @@ namespace CylaLia.ProcessForce.Tests.Ingredients
             }
         }
 
+        // A classification picked from the code column's list (CFL_ClassCode) on a line that holds one replaces that line's code.
+        [Fact]
+        public void AClassPickedOnAFilledLineReplacesItsCode()
+        {
+            Company company = FreshDatabase.Make("sbo_test_ingredients_imdclsrep", "Ingredients", "IngredientClassification");
+            try
+            {
+                ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
+                    "INSERT INTO \"@DORBEFEN_OICS\" (\"Code\", \"Name\", \"U_Code\") VALUES ('CLS1', 'CLS1', 'CLS1'), ('CLS2', 'CLS2', 'CLS2')");
+                var api = new Gui.SboGuiApi();
+                api.Connect("0");
+                Gui.Application application = api.GetApplication();
+                ConnectionHolder.Application = application;
+                Assembly.Load("CylaLia.ProcessForce.UI");
+                EventRegisterHelper.Register();
+                ItemEventRegister.RegisterAllEvents();
+
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_IgdMasterData").LoadForm();
+                Gui.DBDataSource lines = form.DataSources.DBDataSources.Item("@DORBEFEN_IMD2");
+                lines.Clear();
+                lines.InsertRecord(0);
+                lines.SetValue("U_ClassCode", 0, "CLS1");
+                ((Gui.Matrix)form.Items.Item("mtxClass").Specific).LoadFromDataSource();
+                typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
+                    .Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "mtxClass", "U_ClassCode", "1", "CLS2" } });
+
+                Assert.Equal("CLS2", lines.GetValue("U_ClassCode", 0).Trim());
+                Assert.Equal(1, lines.Size);
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+
         // The category box's list (CFL_IgdCategory, over 001's categories object) makes the picked category the ingredient's.
         [Fact]
         public void APickedCategoryBecomesTheIngredientsCategory()

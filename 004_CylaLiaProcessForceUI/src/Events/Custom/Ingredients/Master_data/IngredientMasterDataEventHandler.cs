@@ -357,7 +357,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Master_data
                             }
                             else
                             {
-                                if(!string.IsNullOrEmpty(masterData.Classifications.U_ClassCode))
+                                if(row > 0 && !string.IsNullOrEmpty(masterData.Classifications.U_ClassCode))
                                     masterData.Classifications.Add();
                                 masterData.Classifications.U_ClassCode = clsCode;
                             }
@@ -425,9 +425,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Master_data
                     if (!string.IsNullOrEmpty(certFile))
                     {
                         string destinationFile = System.IO.Path.Combine(path, System.IO.Path.GetFileName(certFile));
-                        // Copy overwrites an existing file of the same name in the attachment
-                        // folder, so two certificates with the same file name end up sharing one
+                        // A file of the same name already in the attachment folder is kept; the
+                        // copy gets a numbered name instead, so each certificate keeps its own
                         // file.
+                        int copyIndex = 1;
+                        while (System.IO.File.Exists(destinationFile))
+                            destinationFile = System.IO.Path.Combine(path, System.IO.Path.GetFileNameWithoutExtension(certFile) + "_" + copyIndex++ + System.IO.Path.GetExtension(certFile));
                         System.IO.File.Copy(certFile, destinationFile, true);
                         IngredientMasterDataFormHelper.SetCertificateAttachmentPath(itemEvent.CurrentForm, itemEvent.Row, destinationFile);
                     }
