@@ -650,8 +650,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                         {
                             // Only the file name is kept, so the copy lands directly in the
                             // company attachment folder; a file with the same name there is
-                            // overwritten.
+                            // kept and the copy gets a numbered name instead.
                             var destFileName = Path.Combine(attachmentPath, Path.GetFileName(fileName));
+                            int copyIndex = 1;
+                            while (File.Exists(destFileName))
+                                destFileName = Path.Combine(attachmentPath, Path.GetFileNameWithoutExtension(fileName) + "_" + copyIndex++ + Path.GetExtension(fileName));
                             File.Copy(fileName, destFileName, true);
                             // The stored path is the copy in the attachment folder, not the file
                             // the user picked.
