@@ -136,6 +136,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, ex.Message);
                 }
+                finally
+                {
+                    // A cancelled add raises no After event, so the form is released here.
+                    if (!GetBubbleEvent())
+                        Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
+                }
             }
             catch (Exception ex)
             {
@@ -284,6 +290,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, ex.Message);
                 }
+                finally
+                {
+                    // A cancelled update raises no After event, so the form is released here.
+                    if (!GetBubbleEvent())
+                        Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
+                }
             }
             catch (Exception ex)
             {
@@ -415,8 +427,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                 finally
                 {
                     // Unlike add and update, this handler unfreezes the form itself on every path.
-                    // The form is released later, in OnFormDataDeleteAfter.
+                    // A refused delete raises no After event, so the form is released here;
+                    // otherwise it is released later, in OnFormDataDeleteAfter.
                     TemporaryForm.Freeze(false);
+                    if (!GetBubbleEvent())
+                        Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception ex)
