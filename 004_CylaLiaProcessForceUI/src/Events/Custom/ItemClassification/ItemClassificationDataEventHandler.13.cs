@@ -134,7 +134,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemClassification
                     // paired with Freeze(false) in finally.
                     form.Freeze(true);
 
-                    ((Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemClassification) as IItemClassification) as UIUDOBean).LoadToForm(form);
+                    IItemClassification reportVariantSettings = (Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemClassification) as IItemClassification);
+                    (reportVariantSettings as UIUDOBean).LoadFromForm(form);
+                    (reportVariantSettings as UIUDOBean).LoadToForm(form);
 
                     try
                     {

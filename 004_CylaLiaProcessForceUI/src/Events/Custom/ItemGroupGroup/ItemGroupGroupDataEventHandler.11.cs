@@ -118,7 +118,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemGroupGroup
                 {
                     oForm.Freeze(true);
 
-                    (API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ItemGroupGroup) as API.Documents.ItemGroupGroup.IItemGroupGroup as API.Core.UIUDOBean).LoadToForm(oForm);
+                    API.Documents.ItemGroupGroup.IItemGroupGroup oItemGroupGroup = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ItemGroupGroup) as API.Documents.ItemGroupGroup.IItemGroupGroup;
+                    (oItemGroupGroup as API.Core.UIUDOBean).LoadFromForm(oForm);
+                    (oItemGroupGroup as API.Core.UIUDOBean).LoadToForm(oForm);
 
                     try
                     {

@@ -109,6 +109,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPhrasesGroup
                 {
                     form.Freeze(true);
                     CylaLia.ProcessForce.API.Documents.ItemPhraseGroup.IItemPhraseGroup document = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.ItemPhraseGroup) as CylaLia.ProcessForce.API.Documents.ItemPhraseGroup.IItemPhraseGroup;
+                    (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
                     (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
                     try
                     {
