@@ -72,7 +72,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPhrases
             {
                 // Clears the GroupName user field after a successful add, so it does not carry
                 // over to the next record.
-                ConnectionHolder.Application.Forms.ActiveForm.DataSources.UserDataSources.Item("GroupName").Value = "";
+                if (!businessObjectInfo.ActionSuccess)
+                {
+                    return;
+                }
+                GetApplication().Forms.Item(businessObjectInfo.FormUID).DataSources.UserDataSources.Item("GroupName").Value = "";
             }
             catch (Exception Ex)
             {
@@ -130,6 +134,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPhrases
                 {
                     form.Freeze(true);
                     IItemPhrase newDocument = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.otItemPhrase) as IItemPhrase;
+                    (newDocument as UIUDOBean).LoadFromForm(form);
                     (newDocument as UIUDOBean).LoadToForm(form);
 
 

@@ -32,7 +32,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPhrases
             base.OnMatrixLoadBefore(FormUID, ref itemEvent);
             try
             {
-                Form form = ConnectionHolder.Application.Forms.ActiveForm;
+                Form form = itemEvent.CurrentForm;
                 int loadCounter = 0;
                 try
                 {
