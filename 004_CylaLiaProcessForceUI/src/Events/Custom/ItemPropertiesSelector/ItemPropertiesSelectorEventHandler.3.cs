@@ -47,8 +47,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPropertiesSelector
                             ItemPropertiesFormData.Save(form, targetForm.TypeEx, false);
                         }
                     }
-                    catch
+                    catch (System.Exception ex)
                     {
+                        ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                     }
                 }
                 form.Close();
@@ -71,8 +72,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPropertiesSelector
                             ItemPropertiesFormData.Save(form, targetForm.TypeEx, true);
                         }
                     }
-                    catch
+                    catch (System.Exception ex)
                     {
+                        ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                     }
                 }
             }
