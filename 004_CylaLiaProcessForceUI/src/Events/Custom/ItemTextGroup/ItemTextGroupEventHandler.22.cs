@@ -34,7 +34,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemTextGroup
         {
             try
             {
-                var oForm = ConnectionHolder.Application.Forms.ActiveForm;
+                var oForm = itemEvent.CurrentForm;
                 try
                 {
                     int load = Convert.ToInt32(oForm.DataSources.UserDataSources.Item("Load").Value);
