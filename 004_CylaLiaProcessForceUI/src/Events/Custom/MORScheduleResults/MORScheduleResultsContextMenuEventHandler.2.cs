@@ -179,8 +179,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                     bool addMor = true;
 
                     // An order is skipped when one of its ancestors was already chosen, because
-                    // copying that ancestor regenerates its sub-orders anyway. This only works
-                    // when the ancestor was selected before the child.
+                    // copying that ancestor regenerates its sub-orders anyway. Ancestors selected
+                    // after the child are handled by the filter after this loop.
                     foreach (API.Documents.ManufacturingOrder.ManufacturingOrder mor in selectedMors)
                     {
                         if (parents.Contains(mor)) addMor = false;
@@ -191,6 +191,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                         selectedMors.Add(selectedMOR);
                     }
                 }
+                selectedMors = selectedMors.Where(m => !GetParents(m).Any(p => selectedMors.Contains(p))).ToList();
 
                 foreach (API.Documents.ManufacturingOrder.ManufacturingOrder selectedMOR in selectedMors)
                 {
@@ -338,9 +339,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                 Int32.TryParse(menuEvent.MenuUID.Substring(menuEvent.MenuUID.LastIndexOf('|') + 1), out selectedRowId);
                 if (selectedRowId != -1)
                 {
-                    // Unlike the copy branches, deletion works on the stored model without reading
-                    // the form back first.
+                    // As in the copy branches, the model is read back from the form first, so the
+                    // reload below keeps the user's edits.
                     ScheduleResultModel model = FormDataHolder.GetResource(menuEvent.CurrentForm.UniqueID, "Model");
+                    model.LoadFromForm(menuEvent.CurrentForm);
 
                     var selectedMOR = model.Results.Results[selectedRowId] as API.Documents.ManufacturingOrder.ManufacturingOrder;
                     var rowInd = model.Results.Results.IndexOf(selectedMOR);
