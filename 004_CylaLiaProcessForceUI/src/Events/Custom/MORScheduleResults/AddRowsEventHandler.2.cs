@@ -61,8 +61,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
 
                     case ("RtgCodeCFL"):
                         {
-                            string itemCode = dummyTable.GetValue("ItemCode", itemEvent.Row);
-                            string revisionCode = dummyTable.GetValue("Revision", itemEvent.Row);
+                            int dataTableRow = (form.Items.Item(itemEvent.ItemUID).Specific as Grid).GetDataTableRowIndex(itemEvent.Row);
+                            string itemCode = dummyTable.GetValue("ItemCode", dataTableRow);
+                            string revisionCode = dummyTable.GetValue("Revision", dataTableRow);
                             var list = GetAvalibleRouting(itemCode, revisionCode);
 
                             // With no routing for this item and revision, the standard list is
