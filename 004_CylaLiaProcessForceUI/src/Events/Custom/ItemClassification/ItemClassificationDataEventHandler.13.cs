@@ -74,8 +74,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemClassification
         {
             try
             {
-                // Clears the group name field once the add has completed.
-                Core.Connection.ConnectionHolder.Application.Forms.ActiveForm.DataSources.UserDataSources.Item(GROUP_NAME).Value = "";
+                // Clears the group name field once the add has succeeded.
+                if (!businessObjectInfo.ActionSuccess)
+                {
+                    return;
+                }
+                GetApplication().Forms.Item(businessObjectInfo.FormUID).DataSources.UserDataSources.Item(GROUP_NAME).Value = "";
             }
             catch (Exception e)
             {

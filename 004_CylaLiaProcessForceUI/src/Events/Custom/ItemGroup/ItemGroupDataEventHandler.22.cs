@@ -65,7 +65,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemGroup
         {
             // The GroupName user data source is emptied after a successful add, so the next entry
             // starts without the previous name.
-            CylaLia.Core.Connection.ConnectionHolder.Application.Forms.ActiveForm.DataSources.UserDataSources.Item("GroupName").Value = "";
+            if (!businessObjectInfo.ActionSuccess)
+            {
+                return;
+            }
+            GetApplication().Forms.Item(businessObjectInfo.FormUID).DataSources.UserDataSources.Item("GroupName").Value = "";
         }
 
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)

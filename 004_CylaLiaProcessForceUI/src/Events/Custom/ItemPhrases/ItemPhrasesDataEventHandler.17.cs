@@ -55,7 +55,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPhrases
         public override void OnFormDataAddAfter(ref PBusinessObjectInfo businessObjectInfo)
         {
             // After a successful add, "GroupName" is cleared so the next entry starts empty.
-            ConnectionHolder.Application.Forms.ActiveForm.DataSources.UserDataSources.Item("GroupName").Value = "";
+            if (!businessObjectInfo.ActionSuccess)
+            {
+                return;
+            }
+            GetApplication().Forms.Item(businessObjectInfo.FormUID).DataSources.UserDataSources.Item("GroupName").Value = "";
         }
 
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
