@@ -49,17 +49,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                     return;
                 }
                 // U_StartDate counts as unset when it is DateTime.MinValue, DateTime.MaxValue, or
-                // its ToString() begins with "1899-12-30". That text check only matches when the
-                // current culture formats dates year-first, and Substring(0, 10) throws if the
-                // string is shorter than 10 characters; the outer catch then cancels the add with
-                // the exception message.
-                if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.ToString().Substring(0, 10) == "1899-12-30")
+                // falls on 1899-12-30, whatever the current culture's date format.
+                if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.Date == new DateTime(1899, 12, 30))
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_StartDateIsNotDefined"));
                     return;
                 }
-                if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue || TemporaryUdo.U_EndDate.ToString().Substring(0, 10) == "1899-12-30")
+                if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue || TemporaryUdo.U_EndDate.Date == new DateTime(1899, 12, 30))
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_EndDateIsNotDefined"));
@@ -118,6 +115,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, ex.Message);
             }
+            finally
+            {
+                if (!GetBubbleEvent())
+                    Memory.ReleaseComObject(TemporaryForm);
+            }
         }
 
         public override void OnFormDataAddAfter(ref PBusinessObjectInfo businessObjectInfo)
@@ -161,13 +163,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_ForecastNameIsNotDefined"));
                     return;
                 }
-                if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.ToString().Substring(0, 10) == "1899-12-30")
+                if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.Date == new DateTime(1899, 12, 30))
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_StartDateIsNotDefined"));
                     return;
                 }
-                if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue || TemporaryUdo.U_EndDate.ToString().Substring(0, 10) == "1899-12-30")
+                if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue || TemporaryUdo.U_EndDate.Date == new DateTime(1899, 12, 30))
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_EndDateIsNotDefined"));
@@ -213,6 +215,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
             {
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, ex.Message);
+            }
+            finally
+            {
+                if (!GetBubbleEvent())
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -307,8 +314,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
             {
                 TemporaryForm.Freeze(true);
                 (TemporaryUdo as UIUDOBean).LoadFromForm(TemporaryForm);
-                // When CanDelete is false the delete is cancelled. The form is still unfrozen by
-                // the finally, but it is not released here.
+                // When CanDelete is false the delete is cancelled. The form is unfrozen and
+                // released by the finally.
                 if (!TemporaryUdo.CanDelete())
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_CannotDeleteThisEntry"));
@@ -343,6 +350,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -359,7 +368,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
             finally
             {
                 // This releases the form captured in OnFormDataDeleteBefore, which that handler
-                // left unreleased.
+                // left unreleased for an allowed delete.
                 TemporaryForm.Freeze(false);
                 Memory.ReleaseComObject(TemporaryForm);
             }
