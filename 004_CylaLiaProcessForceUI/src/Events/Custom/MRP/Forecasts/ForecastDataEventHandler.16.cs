@@ -24,6 +24,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
             // TemporaryForm and TemporaryUdo are kept on the handler so OnFormDataAddAfter can
             // finish the same add and release the form there.
             TemporaryUdo = (IForecast)UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.oForecast);
+            bool passedToAdd = false;
 
             try
             {
@@ -42,12 +43,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_ForecastNameIsNotDefined"));
                 }
-                else if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.ToString().Substring(0, 10) == "1899-12-30")
+                else if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.Date == new DateTime(1899, 12, 30))
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_StartDateIsNotDefined"));
                 }
-                else if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue || TemporaryUdo.U_EndDate.ToString().Substring(0, 10) == "1899-12-30")
+                else if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue || TemporaryUdo.U_EndDate.Date == new DateTime(1899, 12, 30))
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_EndDateIsNotDefined"));
@@ -91,6 +92,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                     // writes the UDO back to the form so the add uses what was validated.
                     _dataManager.SaveData(TemporaryUdo);
                     (TemporaryUdo as UIUDOBean).LoadToFormBeforeAdd(TemporaryForm);
+                    passedToAdd = true;
                 }
             }
             catch (Exception ex)
@@ -98,6 +100,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                 TemporaryForm.Freeze(false);
                 // Any exception vetoes the add and shows the exception message to the user.
                 SetBubbleEvent(false, ex.Message);
+            }
+            finally
+            {
+                if (!passedToAdd)
+                {
+                    Memory.ReleaseComObject(TemporaryForm);
+                }
             }
         }
 
@@ -138,12 +147,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_ForecastNameIsNotDefined"));
                 }
-                else if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.ToString().Substring(0, 10) == "1899-12-30")
+                else if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.Date == new DateTime(1899, 12, 30))
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_StartDateIsNotDefined"));
                 }
-                else if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue || TemporaryUdo.U_EndDate.ToString().Substring(0, 10) == "1899-12-30")
+                else if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue || TemporaryUdo.U_EndDate.Date == new DateTime(1899, 12, 30))
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_EndDateIsNotDefined"));
@@ -187,6 +196,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
             {
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, ex.Message);
+            }
+            finally
+            {
+                if (!GetBubbleEvent())
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -290,9 +304,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
             }
             finally
             {
-                // The form is unfrozen in all cases but is not released here;
-                // OnFormDataDeleteAfter releases it.
+                // The form is unfrozen in all cases but is released here only for a refused
+                // delete; otherwise OnFormDataDeleteAfter releases it.
                 TemporaryForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
