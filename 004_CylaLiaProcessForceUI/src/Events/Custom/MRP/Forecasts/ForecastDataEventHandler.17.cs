@@ -8,6 +8,7 @@ using CylaLia.ProcessForce.API.Documents.MRP.Forecast;
 using CylaLia.ProcessForce.Tools.MRP.Forecast;
 using SAPbouiCOM;
 using System;
+using System.Globalization;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
 {
@@ -23,8 +24,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
             this.TemporaryForm = businessObjectInfo.CurrentForm;
             this.TemporaryUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Forecast);
 
-            // Nothing here releases the form on an early return. Each failing check unfreezes it
-            // before cancelling, so the form is not left frozen when the add is refused.
+            // When the add is refused the finally block releases the form, since the After handler
+            // does not run then. Each failing check unfreezes it before cancelling, so the form is
+            // not left frozen when the add is refused.
+            bool accepted = false;
             try
             {
                 this.TemporaryForm.Freeze(true);
@@ -48,16 +51,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
 
                 // A start date equal to DateTime.MinValue, DateTime.MaxValue or one whose text
                 // begins with "1899-12-30" counts as not defined. The text test compares the first
-                // ten characters of ToString(), so it depends on the current culture's date
-                // format.
-                if (this.TemporaryUdo.U_StartDate == DateTime.MinValue || this.TemporaryUdo.U_StartDate == DateTime.MaxValue || this.TemporaryUdo.U_StartDate.ToString().Substring(0, 10) == "1899-12-30")
+                // ten characters of the date formatted as year-month-day in the invariant
+                // culture.
+                if (this.TemporaryUdo.U_StartDate == DateTime.MinValue || this.TemporaryUdo.U_StartDate == DateTime.MaxValue || this.TemporaryUdo.U_StartDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture).Substring(0, 10) == "1899-12-30")
                 {
                     this.TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_Forecast_StartDateIsNotDefined"));
                     return;
                 }
 
-                if (this.TemporaryUdo.U_EndDate == DateTime.MinValue || this.TemporaryUdo.U_EndDate == DateTime.MaxValue || this.TemporaryUdo.U_EndDate.ToString().Substring(0, 10) == "1899-12-30")
+                if (this.TemporaryUdo.U_EndDate == DateTime.MinValue || this.TemporaryUdo.U_EndDate == DateTime.MaxValue || this.TemporaryUdo.U_EndDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture).Substring(0, 10) == "1899-12-30")
                 {
                     this.TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_Forecast_EndDateIsNotDefined"));
@@ -109,12 +112,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                 // to the form. That way the add persists what was validated.
                 forecastDataManager.SaveData(this.TemporaryUdo);
                 (this.TemporaryUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeAdd(this.TemporaryForm);
+                accepted = true;
             }
             catch (Exception ex)
             {
                 // Any exception cancels the add and shows its message to the user.
                 this.TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, ex.Message);
+            }
+            finally
+            {
+                if (!accepted)
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(this.TemporaryForm);
             }
         }
         public override void OnFormDataAddAfter(ref PBusinessObjectInfo businessObjectInfo)
@@ -142,6 +151,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
         {
             // Stores the form and UDO for OnFormDataUpdateAfter, which reads them without setting
             // them again.
+            bool accepted = false;
             this.TemporaryForm = businessObjectInfo.CurrentForm;
             this.TemporaryUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Forecast);
 
@@ -166,14 +176,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
 
                 // Same date rule as on add: MinValue, MaxValue or text starting with "1899-12-30"
                 // means the start date is not set.
-                if (this.TemporaryUdo.U_StartDate == DateTime.MinValue || this.TemporaryUdo.U_StartDate == DateTime.MaxValue || this.TemporaryUdo.U_StartDate.ToString().Substring(0, 10) == "1899-12-30")
+                if (this.TemporaryUdo.U_StartDate == DateTime.MinValue || this.TemporaryUdo.U_StartDate == DateTime.MaxValue || this.TemporaryUdo.U_StartDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture).Substring(0, 10) == "1899-12-30")
                 {
                     this.TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_Forecast_StartDateIsNotDefined"));
                     return;
                 }
 
-                if (this.TemporaryUdo.U_EndDate == DateTime.MinValue || this.TemporaryUdo.U_EndDate == DateTime.MaxValue || this.TemporaryUdo.U_EndDate.ToString().Substring(0, 10) == "1899-12-30")
+                if (this.TemporaryUdo.U_EndDate == DateTime.MinValue || this.TemporaryUdo.U_EndDate == DateTime.MaxValue || this.TemporaryUdo.U_EndDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture).Substring(0, 10) == "1899-12-30")
                 {
                     this.TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_Forecast_EndDateIsNotDefined"));
@@ -216,11 +226,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
 
                 forecastDataManager.SaveData(this.TemporaryUdo);
                 (this.TemporaryUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeUpdate(this.TemporaryForm);
+                accepted = true;
             }
             catch (Exception ex)
             {
                 this.TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, ex.Message);
+            }
+            finally
+            {
+                if (!accepted)
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(this.TemporaryForm);
             }
         }
         public override void OnFormDataUpdateAfter(ref PBusinessObjectInfo businessObjectInfo)
@@ -310,8 +326,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
         #region Deletes
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
-            // Stores the form and UDO for OnFormDataDeleteAfter. This method only unfreezes the
-            // form; releasing the COM form is left to the After handler.
+            // Stores the form and UDO for OnFormDataDeleteAfter. This method unfreezes the form;
+            // releasing the COM form is left to the After handler unless the delete is refused.
+            bool accepted = false;
             this.TemporaryForm = businessObjectInfo.CurrentForm;
             this.TemporaryUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Forecast);
 
@@ -334,19 +351,26 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                 {
                     DataSource dataSources = this.TemporaryForm.DataSources;
                     UserDataSources userDataSources = dataSources.UserDataSources;
-                    UserDataSource dataSource = userDataSources.Item("Percentage");
                     try
                     {
-                        dataSource.ValueEx = "0";
+                        UserDataSource dataSource = userDataSources.Item("Percentage");
+                        try
+                        {
+                            dataSource.ValueEx = "0";
+                        }
+                        finally
+                        {
+                            CylaLia.Core.DI.Tools.Memory.ReleaseComObject(dataSource);
+                        }
                     }
                     finally
                     {
-                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(dataSource);
                         CylaLia.Core.DI.Tools.Memory.ReleaseComObject(userDataSources);
                         CylaLia.Core.DI.Tools.Memory.ReleaseComObject(dataSources);
                     }
                 }
                 catch { }
+                accepted = true;
             }
             catch (Exception ex)
             {
@@ -356,6 +380,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
             finally
             {
                 this.TemporaryForm.Freeze(false);
+                if (!accepted)
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(this.TemporaryForm);
             }
         }
         public override void OnFormDataDeleteAfter(ref PBusinessObjectInfo businessObjectInfo)
