@@ -29,14 +29,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
             // TemporaryForm and TemporaryUdo are kept in fields so the matching after-event can
             // finish with the same objects.
             TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.ForecastObjectType);
+            bool passed = false;
             try
             {
                 TemporaryForm.Freeze(true);
                 TemporaryUdo.LoadFromForm(TemporaryForm, true);
                 if(string.IsNullOrEmpty(TemporaryUdo.U_ForecastCode))
                 {
-                    // Each early return unfreezes the form first. This method has no finally, and
-                    // a cancelled add fires no after-event to release it.
+                    // Each early return unfreezes the form first. A cancelled add fires no
+                    // after-event, so the finally below releases the form.
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_ForecastCodeIsNotDefined"));
                     return;
@@ -103,11 +104,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                 // SaveData lands in the catch and cancels the add.
                 manager.SaveData(TemporaryUdo);
                 TemporaryUdo.LoadToFormBeforeAdd(TemporaryForm);
+                passed = true;
             }
             catch (System.Exception e)
             {
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, e.Message);
+            }
+            finally
+            {
+                if (!passed)
+                {
+                    Memory.ReleaseComObject(TemporaryForm);
+                }
             }
         }
 
@@ -139,6 +148,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.ForecastObjectType);
+            bool passed = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -199,11 +209,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                 }
                 manager.SaveData(TemporaryUdo);
                 TemporaryUdo.LoadToFormBeforeUpdate(TemporaryForm);
+                passed = true;
             }
             catch (System.Exception e)
             {
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, e.Message);
+            }
+            finally
+            {
+                if (!passed)
+                {
+                    Memory.ReleaseComObject(TemporaryForm);
+                }
             }
         }
 
@@ -337,11 +355,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
         /// <summary>
-        /// The form is released here, not in DeleteBefore, so it must stay valid until this event
+        /// The form of an allowed delete is released here, not in DeleteBefore, so it must stay valid until this event
         /// runs.
         /// </summary>
         public override void OnFormDataDeleteAfter(ref PBusinessObjectInfo businessObjectInfo)
