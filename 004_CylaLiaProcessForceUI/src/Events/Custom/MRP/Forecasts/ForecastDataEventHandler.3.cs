@@ -61,10 +61,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                     return;
                 }
 
-                // A date counts as missing when it is MinValue, MaxValue, or when the first ten
-                // characters of its culture-formatted string read "1899-12-30"; that string test
-                // only matches when the current culture formats dates year-first with dashes.
-                if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.ToString().Substring(0, 10) == "1899-12-30")
+                // A date counts as missing when it is MinValue, MaxValue, or when its date part
+                // is 30 December 1899, whatever the current culture.
+                if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.Date == new DateTime(1899, 12, 30))
                 {
 
                     TemporaryForm.Freeze(false);
@@ -73,7 +72,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                 }
 
 
-                if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue || TemporaryUdo.U_EndDate.ToString().Substring(0, 10) == "1899-12-30")
+                if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue || TemporaryUdo.U_EndDate.Date == new DateTime(1899, 12, 30))
                 {
                     TemporaryForm.Freeze(false);
                     this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_EndDateIsNotDefined"));
@@ -137,6 +136,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                 TemporaryForm.Freeze(false);
                 this.SetBubbleEvent(false, e.Message);
             }
+            finally
+            {
+                if (!GetBubbleEvent())
+                    Memory.ReleaseComObject(TemporaryForm);
+            }
         }
 
         /// <summary>
@@ -187,7 +191,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                     return;
                 }
 
-                if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.ToString().Substring(0, 10) == "1899-12-30")
+                if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.Date == new DateTime(1899, 12, 30))
                 {
 
                     TemporaryForm.Freeze(false);
@@ -196,7 +200,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                 }
 
 
-                if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue || TemporaryUdo.U_EndDate.ToString().Substring(0, 10) == "1899-12-30")
+                if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue || TemporaryUdo.U_EndDate.Date == new DateTime(1899, 12, 30))
                 {
                     TemporaryForm.Freeze(false);
                     this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_EndDateIsNotDefined"));
@@ -249,6 +253,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
             {
                 TemporaryForm.Freeze(false);
                 this.SetBubbleEvent(false, e.Message);
+            }
+            finally
+            {
+                if (!GetBubbleEvent())
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -383,6 +392,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
