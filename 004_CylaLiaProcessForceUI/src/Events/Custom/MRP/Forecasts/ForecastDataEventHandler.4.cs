@@ -51,11 +51,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_ForecastNameIsNotDefined"));
                     return;
                 }
-                // A start date equal to the minimum or maximum DateTime, or one whose text starts
-                // with 1899-12-30, counts as not entered.
+                // A start date equal to the minimum or maximum DateTime, or one falling on
+                // 1899-12-30, counts as not entered.
                 if (TemporaryUdo.U_StartDate == DateTime.MinValue
                     || TemporaryUdo.U_StartDate == DateTime.MaxValue 
-                    || TemporaryUdo.U_StartDate.ToString().Substring(0,10) == "1899-12-30")
+                    || TemporaryUdo.U_StartDate.Date == new DateTime(1899, 12, 30))
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_StartDateIsNotDefined"));
@@ -63,7 +63,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                 }
                 if (TemporaryUdo.U_EndDate == DateTime.MinValue 
                     || TemporaryUdo.U_EndDate == DateTime.MaxValue
-                    || TemporaryUdo.U_EndDate.ToString().Substring(0, 10) == "1899-12-30" )
+                    || TemporaryUdo.U_EndDate.Date == new DateTime(1899, 12, 30) )
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_EndDateIsNotDefined"));
@@ -119,6 +119,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, ex.Message);
             }
+            finally
+            {
+                if (!GetBubbleEvent())
+                    Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
+            }
         }
 
         /// <summary>
@@ -172,7 +177,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                 }
                 if (TemporaryUdo.U_StartDate == DateTime.MinValue
                     || TemporaryUdo.U_StartDate == DateTime.MaxValue
-                    || TemporaryUdo.U_StartDate.ToString().Substring(0, 10) == "1899-12-30")
+                    || TemporaryUdo.U_StartDate.Date == new DateTime(1899, 12, 30))
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_StartDateIsNotDefined"));
@@ -180,7 +185,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                 }
                 if (TemporaryUdo.U_EndDate == DateTime.MinValue
                     || TemporaryUdo.U_EndDate == DateTime.MaxValue
-                    || TemporaryUdo.U_EndDate.ToString().Substring(0, 10) == "1899-12-30")
+                    || TemporaryUdo.U_EndDate.Date == new DateTime(1899, 12, 30))
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_EndDateIsNotDefined"));
@@ -225,6 +230,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
             {
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, ex.Message);
+            }
+            finally
+            {
+                if (!GetBubbleEvent())
+                    Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -366,6 +376,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                 // Unlike add and update, this method unfreezes in its own finally, so the form is
                 // never left frozen by a veto.
                 TemporaryForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
