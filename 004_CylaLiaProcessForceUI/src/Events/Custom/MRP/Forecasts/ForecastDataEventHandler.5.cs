@@ -45,16 +45,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                     return;
                 }
                 // A date counts as unset when it is DateTime.MinValue, DateTime.MaxValue, or its
-                // string form begins with "1899-12-30"; that last test depends on the current
-                // culture formatting dates year-first, since Substring(0, 10) compares only the
-                // first ten characters.
-                if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.ToString().Substring(0, 10) == "1899-12-30")
+                // date part is 30 December 1899, whatever the current culture.
+                if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.Date == new DateTime(1899, 12, 30))
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_StartDateIsNotDefined"));
                     return;
                 }
-                if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue || TemporaryUdo.U_EndDate.ToString().Substring(0, 10) == "1899-12-30")
+                if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue || TemporaryUdo.U_EndDate.Date == new DateTime(1899, 12, 30))
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_EndDateIsNotDefined"));
@@ -107,6 +105,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, Ex.Message);
             }
+            finally
+            {
+                if (!GetBubbleEvent())
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
+            }
         }
 
         /// <summary>
@@ -156,13 +159,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_ForecastNameIsNotDefined"));
                     return;
                 }
-                if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.ToString().Substring(0,10) == "1899-12-30")
+                if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.Date == new DateTime(1899, 12, 30))
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_StartDateIsNotDefined"));
                     return;
                 }
-                if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue || TemporaryUdo.U_EndDate.ToString().Substring(0, 10) == "1899-12-30")
+                if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue || TemporaryUdo.U_EndDate.Date == new DateTime(1899, 12, 30))
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_EndDateIsNotDefined"));
@@ -206,6 +209,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
             {
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, Ex.Message);
+            }
+            finally
+            {
+                if (!GetBubbleEvent())
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -312,14 +320,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                     {
                         var dataSources = TemporaryForm.DataSources;
                         var userDataSources = dataSources.UserDataSources;
-                        var Percentage = userDataSources.Item("Percentage");
+                        SAPbouiCOM.UserDataSource Percentage = null;
                         try
                         {
+                            Percentage = userDataSources.Item("Percentage");
                             Percentage.ValueEx = "0";
                         }
                         finally
                         {
-                            CylaLia.Core.DI.Tools.Memory.ReleaseComObject(Percentage);
+                            if (Percentage != null) CylaLia.Core.DI.Tools.Memory.ReleaseComObject(Percentage);
                             CylaLia.Core.DI.Tools.Memory.ReleaseComObject(userDataSources);
                             CylaLia.Core.DI.Tools.Memory.ReleaseComObject(dataSources);
                         }
@@ -336,6 +345,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                 // Unlike add and update, this method unfreezes in finally on every path, so
                 // OnFormDataDeleteAfter unfreezes a form that is already unfrozen.
                 TemporaryForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
