@@ -43,31 +43,37 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                     {
                         TemporaryForm.Freeze(false);
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_ForecastCodeIsNotDefined"));
+                        Memory.ReleaseComObject(TemporaryForm);
                     }
                     else if (string.IsNullOrEmpty(TemporaryUdo.U_ForecastName))
                     {
                         TemporaryForm.Freeze(false);
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_ForecastNameIsNotDefined"));
+                        Memory.ReleaseComObject(TemporaryForm);
                     }
-                    else if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.ToString().Substring(0, 10) == "1899-12-30")
+                    else if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.Date == new DateTime(1899, 12, 30))
                     {
                         TemporaryForm.Freeze(false);
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_StartDateIsNotDefined"));
+                        Memory.ReleaseComObject(TemporaryForm);
                     }
-                    else if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue || TemporaryUdo.U_EndDate.ToString().Substring(0, 10) == "1899-12-30")
+                    else if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue || TemporaryUdo.U_EndDate.Date == new DateTime(1899, 12, 30))
                     {
                         TemporaryForm.Freeze(false);
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_EndDateIsNotDefined"));
+                        Memory.ReleaseComObject(TemporaryForm);
                     }
                     else if (TemporaryUdo.U_StartDate > TemporaryUdo.U_EndDate)
                     {
                         TemporaryForm.Freeze(false);
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_StartDateIsInvalid"));
+                        Memory.ReleaseComObject(TemporaryForm);
                     }
                     else if (string.IsNullOrEmpty(TemporaryUdo.U_OwnerCode))
                     {
                         TemporaryForm.Freeze(false);
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_ForecastOwnerCodeIsNotDefined"));
+                        Memory.ReleaseComObject(TemporaryForm);
                     }
                     else
                     {
@@ -88,6 +94,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                         {
                             TemporaryForm.Freeze(false);
                             SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_ForecastRevisionForRowIsNotDefined", pos));
+                            Memory.ReleaseComObject(TemporaryForm);
                         }
                         else
                         {
@@ -98,6 +105,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                             {
                                 TemporaryForm.Freeze(false);
                                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_ForecastWarehouseForRowIsNotDefined", pos));
+                                Memory.ReleaseComObject(TemporaryForm);
                             }
                             else
                             {
@@ -114,6 +122,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                     // instead of letting the error escape the event.
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, exc.Message);
+                    Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception e)
@@ -164,31 +173,37 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                     {
                         TemporaryForm.Freeze(false);
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_ForecastCodeIsNotDefined"));
+                        Memory.ReleaseComObject(TemporaryForm);
                     }
                     else if (string.IsNullOrEmpty(TemporaryUdo.U_ForecastName))
                     {
                         TemporaryForm.Freeze(false);
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_ForecastNameIsNotDefined"));
+                        Memory.ReleaseComObject(TemporaryForm);
                     }
-                    else if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.ToString().Substring(0, 10) == "1899-12-30")
+                    else if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.Date == new DateTime(1899, 12, 30))
                     {
                         TemporaryForm.Freeze(false);
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_StartDateIsNotDefined"));
+                        Memory.ReleaseComObject(TemporaryForm);
                     }
-                    else if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue || TemporaryUdo.U_EndDate.ToString().Substring(0, 10) == "1899-12-30")
+                    else if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue || TemporaryUdo.U_EndDate.Date == new DateTime(1899, 12, 30))
                     {
                         TemporaryForm.Freeze(false);
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_EndDateIsNotDefined"));
+                        Memory.ReleaseComObject(TemporaryForm);
                     }
                     else if (TemporaryUdo.U_StartDate > TemporaryUdo.U_EndDate)
                     {
                         TemporaryForm.Freeze(false);
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_StartDateIsInvalid"));
+                        Memory.ReleaseComObject(TemporaryForm);
                     }
                     else if (string.IsNullOrEmpty(TemporaryUdo.U_OwnerCode))
                     {
                         TemporaryForm.Freeze(false);
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_ForecastOwnerCodeIsNotDefined"));
+                        Memory.ReleaseComObject(TemporaryForm);
                     }
                     else
                     {
@@ -202,6 +217,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                         {
                             TemporaryForm.Freeze(false);
                             SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_ForecastRevisionForRowIsNotDefined", pos));
+                            Memory.ReleaseComObject(TemporaryForm);
                         }
                         else
                         {
@@ -210,6 +226,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                             {
                                 TemporaryForm.Freeze(false);
                                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_ForecastWarehouseForRowIsNotDefined", pos));
+                                Memory.ReleaseComObject(TemporaryForm);
                             }
                             else
                             {
@@ -224,6 +241,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, exc.Message);
+                    Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception e)
@@ -326,6 +344,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
         {
             try
             {
+                bool refused = false;
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Forecast);
                 try
@@ -335,7 +354,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                     // CanDelete alone decides whether the delete goes ahead; when it is refused
                     // nothing else on the form changes.
                     if (!TemporaryUdo.CanDelete())
+                    {
+                        refused = true;
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_CannotDeleteThisEntry"));
+                    }
                     else
                     {
                         // Resetting "Percentage" is best effort; any error here is ignored and the
@@ -365,6 +387,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                 }
                 catch (Exception exc)
                 {
+                    refused = true;
                     SetBubbleEvent(false, exc.Message);
                 }
                 finally
@@ -372,6 +395,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                     // Unlike the add and update handlers, the form is unfrozen here in a finally,
                     // so every path leaves it unfrozen.
                     TemporaryForm.Freeze(false);
+                    if (refused)
+                        Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception e)
