@@ -29,9 +29,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
 
-            // The form is frozen and kept on the instance; OnFormDataAddAfter unfreezes and
-            // releases it. Each early return below unfreezes first so a refused save does not
-            // leave the form frozen.
+            // The form is frozen and kept on the instance; once the checks pass,
+            // OnFormDataAddAfter unfreezes and releases it. Each early return below unfreezes first
+            // so a refused save does not leave the form frozen.
+            bool passed = false;
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = (IForecast)UdoFactoryClass.CreateDocument(API.Core.ObjectTypes.ForecastUdo);
 
@@ -55,10 +56,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                 }
 
                 // Rejects an unset start date: default MinValue, MaxValue, or the day-zero value
-                // 1899-12-30 that the form can hand back for an empty date field. The text test
-                // assumes ToString begins with a yyyy-MM-dd date, so under another culture format
-                // only the MinValue and MaxValue tests take effect.
-                if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.ToString().Substring(0, 10) == "1899-12-30")
+                // 1899-12-30 that the form can hand back for an empty date field. The day-zero
+                // test compares the date part, so it holds under any culture format.
+                if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.Date == new DateTime(1899, 12, 30))
                 {
                     TemporaryForm.Freeze(false);
                     this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_StartDateIsNotDefined"));
@@ -66,7 +66,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                 }
 
                 // Same unset-date rule as the start date, applied to the end date.
-                if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue || TemporaryUdo.U_EndDate.ToString().Substring(0, 10) == "1899-12-30")
+                if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue || TemporaryUdo.U_EndDate.Date == new DateTime(1899, 12, 30))
                 {
                     TemporaryForm.Freeze(false);
                     this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_EndDateIsNotDefined"));
@@ -115,6 +115,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                 // Runs only after all checks pass, so a refused save writes no forecast data.
                 manager.SaveData(TemporaryUdo);
                 (TemporaryUdo as API.Core.UIUDOBean).LoadToFormBeforeAdd(TemporaryForm);
+                passed = true;
             }
             catch (System.Exception e)
             {
@@ -123,6 +124,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                 TemporaryForm.Freeze(false);
                 this.SetBubbleEvent(false, e.Message);
                 return;
+            }
+            finally
+            {
+                if (!passed)
+                    Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -156,6 +162,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
 
+            bool passed = false;
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = (IForecast)UdoFactoryClass.CreateDocument(API.Core.ObjectTypes.ForecastUdo);
 
@@ -178,14 +185,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                     return;
                 }
 
-                if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.ToString().Substring(0, 10) == "1899-12-30")
+                if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.Date == new DateTime(1899, 12, 30))
                 {
                     TemporaryForm.Freeze(false);
                     this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_StartDateIsNotDefined"));
                     return;
                 }
 
-                if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue || TemporaryUdo.U_EndDate.ToString().Substring(0, 10) == "1899-12-30")
+                if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue || TemporaryUdo.U_EndDate.Date == new DateTime(1899, 12, 30))
                 {
                     TemporaryForm.Freeze(false);
                     this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_EndDateIsNotDefined"));
@@ -230,12 +237,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
 
                 manager.SaveData(TemporaryUdo);
                 (TemporaryUdo as API.Core.UIUDOBean).LoadToFormBeforeUpdate(TemporaryForm);
+                passed = true;
             }
             catch (System.Exception e)
             {
                 TemporaryForm.Freeze(false);
                 this.SetBubbleEvent(false, e.Message);
                 return;
+            }
+            finally
+            {
+                if (!passed)
+                    Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -326,12 +339,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
         }
 
         /// <summary>
-        /// Unlike the add and update paths, the form is not released here; OnFormDataDeleteAfter
+        /// When the delete is allowed, the form is not released here; OnFormDataDeleteAfter
         /// releases it.
         /// </summary>
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
 
+            bool allowed = false;
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = (IForecast)UdoFactoryClass.CreateDocument(API.Core.ObjectTypes.ForecastUdo);
 
@@ -347,6 +361,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                 }
                 else
                 {
+                    allowed = true;
                     // Failures while clearing Percentage are swallowed so they never block an
                     // allowed delete.
                     try
@@ -379,6 +394,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
             {
                 // Unfreezes on every path, including a refused delete.
                 TemporaryForm.Freeze(false);
+                if (!allowed)
+                    Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
