@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using CylaLia.Core.Exceptions;
 using CylaLia.Core.Translations;
 using CylaLia.Core.UI.Attributes;
@@ -44,13 +45,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                     base.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_ForecastNameIsNotDefined"));
                     return;
                 }
-                else if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.ToString().Substring(0, 10) == "1899-12-30")
+                else if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) == "1899-12-30")
                 {
                     TemporaryForm.Freeze(false);
                     base.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_StartDateIsNotDefined"));
                     return;
                 }
-                else if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue || TemporaryUdo.U_EndDate.ToString().Substring(0, 10) == "1899-12-30")
+                else if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue || TemporaryUdo.U_EndDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) == "1899-12-30")
                 {
                     TemporaryForm.Freeze(false);
                     base.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_EndDateIsNotDefined"));
@@ -104,6 +105,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                 TemporaryForm.Freeze(false);
                 base.SetBubbleEvent(false, e.Message);
             }
+            finally
+            {
+                if (!GetBubbleEvent())
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
+            }
         }
 
         /// <summary>
@@ -152,13 +158,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                     base.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_ForecastNameIsNotDefined"));
                     return;
                 }
-                else if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.ToString().Substring(0, 10) == "1899-12-30")
+                else if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) == "1899-12-30")
                 {
                     TemporaryForm.Freeze(false);
                     base.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_StartDateIsNotDefined"));
                     return;
                 }
-                else if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue || TemporaryUdo.U_EndDate.ToString().Substring(0, 10) == "1899-12-30")
+                else if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue || TemporaryUdo.U_EndDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) == "1899-12-30")
                 {
                     TemporaryForm.Freeze(false);
                     base.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_EndDateIsNotDefined"));
@@ -205,6 +211,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
             {
                 TemporaryForm.Freeze(false);
                 base.SetBubbleEvent(false, e.Message);
+            }
+            finally
+            {
+                if (!GetBubbleEvent())
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -342,6 +353,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
