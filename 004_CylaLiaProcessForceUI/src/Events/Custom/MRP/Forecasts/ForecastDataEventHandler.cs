@@ -53,10 +53,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                     }
 
                     // A start date is treated as missing if it is DateTime.MinValue,
-                    // DateTime.MaxValue, or if its string form begins with "1899-12-30". The
-                    // string test depends on the current culture's date format putting the year
-                    // first.
-                    if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.ToString().Substring(0, 10) == "1899-12-30")
+                    // DateTime.MaxValue, or if its date part is 1899-12-30. The
+                    // date test ignores the time of day and does not depend on the current
+                    // culture.
+                    if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.Date == new DateTime(1899, 12, 30))
                     {
                         TemporaryForm.Freeze(false);
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_StartDateIsNotDefined"));
@@ -65,7 +65,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
 
                     // The end date counts as missing under the same three tests used for the start
                     // date.
-                    if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue || TemporaryUdo.U_EndDate.ToString().Substring(0, 10) == "1899-12-30")
+                    if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue || TemporaryUdo.U_EndDate.Date == new DateTime(1899, 12, 30))
                     {
                         TemporaryForm.Freeze(false);
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_EndDateIsNotDefined"));
@@ -129,6 +129,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, e.Message);
                 }
+                finally
+                {
+                    if (!GetBubbleEvent())
+                        Memory.ReleaseComObject(TemporaryForm);
+                }
             }
             catch (Exception)
             {
@@ -191,14 +196,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                         return;
                     }
 
-                    if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.ToString().Substring(0, 10) == "1899-12-30")
+                    if (TemporaryUdo.U_StartDate == DateTime.MinValue || TemporaryUdo.U_StartDate == DateTime.MaxValue || TemporaryUdo.U_StartDate.Date == new DateTime(1899, 12, 30))
                     {
                         TemporaryForm.Freeze(false);
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_StartDateIsNotDefined"));
                         return;
                     }
 
-                    if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue || TemporaryUdo.U_EndDate.ToString().Substring(0, 10) == "1899-12-30")
+                    if (TemporaryUdo.U_EndDate == DateTime.MinValue || TemporaryUdo.U_EndDate == DateTime.MaxValue || TemporaryUdo.U_EndDate.Date == new DateTime(1899, 12, 30))
                     {
                         TemporaryForm.Freeze(false);
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Forecast_EndDateIsNotDefined"));
@@ -249,6 +254,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, e.Message);
+                }
+                finally
+                {
+                    if (!GetBubbleEvent())
+                        Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception)
@@ -392,9 +402,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                 finally
                 {
                     // Unlike add and update, this path unfreezes the form in a finally block. The
-                    // form is not released here, because OnFormDataDeleteAfter releases
-                    // TemporaryForm.
+                    // form is released here only when the delete is refused; otherwise
+                    // OnFormDataDeleteAfter releases TemporaryForm.
                     TemporaryForm.Freeze(false);
+                    if (!GetBubbleEvent())
+                        Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception)
