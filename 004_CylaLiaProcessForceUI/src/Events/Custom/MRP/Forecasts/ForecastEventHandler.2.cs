@@ -641,6 +641,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                     // The form is unfrozen before the COM objects are released, in reverse order
                     // of acquiring them.
                     form.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(ownerCodeItem);
                     CylaLia.Core.DI.Tools.Memory.ReleaseComObject(minusPicItem);
                     CylaLia.Core.DI.Tools.Memory.ReleaseComObject(percentageLabelItem);
                     CylaLia.Core.DI.Tools.Memory.ReleaseComObject(percentageItem);
