@@ -572,6 +572,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                 finally
                 {
                     form.Freeze(false);
+                    Memory.ReleaseComObject(code);
                     Memory.ReleaseComObject(minusPic);
                     Memory.ReleaseComObject(percLabel);
                     Memory.ReleaseComObject(percValue);
