@@ -334,6 +334,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.GenerateForecasts
                 {
                     Memory.ReleaseComObject(dataTable);
                     Memory.ReleaseComObject(cflEvent);
+                    Memory.ReleaseComObject(form);
                 }
             }
             catch (Exception ex)
