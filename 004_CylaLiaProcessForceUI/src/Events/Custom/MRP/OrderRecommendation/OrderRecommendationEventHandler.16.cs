@@ -73,9 +73,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
                     dataTable.SetValue("AftDisCur", rowNo, afterDiscountConv.ConvertedValue);
                 }
 
-                // Unlike the other branches, the total column here receives the unit net price
-                // converted, not multiplied by quantity.
-                var conv = StaticPriceCurrencyConverter.Convert("", baseValue.ToString());
+                // As in the other branches, the total column here receives the net price
+                // multiplied by quantity, converted.
+                var conv = StaticPriceCurrencyConverter.Convert("", (baseValue * quantity).ToString());
                 if (conv.Success)
                 {
                     dataTable.SetValue("16", rowNo, conv.ConvertedValue);
