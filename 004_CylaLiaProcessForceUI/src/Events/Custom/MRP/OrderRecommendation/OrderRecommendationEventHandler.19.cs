@@ -44,6 +44,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
             // line, and one to open the board. In grouped mode fewer lines may advance, so the bar
             // need not reach its end.
             var pbm = new ProgressBarManager(ConnectionHolder.Application, "DORBEFEN_CreateSchedulingReport", lst.Count + 2);
+            var pbmClosed = false;
             var dataProvider = new ManufacturingOrderProductionDataLoadingProvider(string.Empty);
 
             try
@@ -60,7 +61,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
                 pbm.SetText($"{1}/{lst.Count + 2}");
                 pbm.NextPosition();
 
-                var counter = 0;
+                var counter = 1;
 
                 if (config[OrderRecommendationDocuments.ManufacturingOrder])
                 {
@@ -204,15 +205,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
                 // "B" corresponds to the Backward method set on every order above.
                 MORScheduleResultsForm.ScheduleMode = "B"; //Backwards
 
-                // The progress bar is closed before the board form opens. On an exception it is
-                // not stopped here.
+                // The progress bar is closed before the board form opens. On an earlier exception
+                // it is closed by the handler below.
                 pbm.Stop();
                 pbm.Dispose();
+                pbmClosed = true;
                 Core.UI.Forms.FormDispatcher.Dispatch("DORBEFEN_MORSEMRESH").LoadForm(null);
                 #endregion
             }
             catch (Exception ex)
             {
+                if (!pbmClosed)
+                {
+                    pbm.Stop();
+                    pbm.Dispose();
+                }
                 // Any failure is shown to the user, and no board is opened.
                 Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_MRPScheduligBoardOpeningFailed"), true, ex);
                 return;
