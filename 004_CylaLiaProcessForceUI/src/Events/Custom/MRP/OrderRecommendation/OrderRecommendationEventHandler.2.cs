@@ -38,18 +38,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
 {
     [EnableEvent("DORBEFEN_OrdRec")]
     [PostSharp.Patterns.Diagnostics.Log]
-    class OrderRecommendationEventHandler : ApplicationItemEvent
+    partial class OrderRecommendationEventHandler : ApplicationItemEvent
     {
 
         public void OpenSchedulingBoard(List<OrderData> lst, string parentOrderRecomendataionForm,
             Dictionary<OrderRecommendationDocuments, bool> config, int series)
         {
+            ProgressBarManager progress = null;
             try
             {
                 var parameters = new MultiScheduleParameters(String.Empty) {FromMRP = true};
                 // The bar has lst.Count + 2 steps: one for BOM loading, one per list entry, and
                 // one for scheduling; with 10 items the text runs from 1/12 to 11/12.
-                var progress = new ProgressBarManager(ConnectionHolder.Application,
+                progress = new ProgressBarManager(ConnectionHolder.Application,
                     "DORBEFEN_CreateSchedulingReport", lst.Count + 2);
 
                 var provider = new ManufacturingOrderProductionDataLoadingProvider(String.Empty);
@@ -64,7 +65,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
 
                 progress.SetText($"{1}/{lst.Count + 2 }");
                 progress.NextPosition();
-                int counter = 0;
+                int counter = 1;
                 var systemSettings = DateTimeFormattingSapSettings.InitializeFromUIConnection();
                 var orders = new List<Tuple<ManufacturingOrder, string, string>>();
                 if (config[OrderRecommendationDocuments.ManufacturingOrder])
@@ -165,7 +166,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
                 foreach (var item in orders)
                 {
                     // Orders join the schedule input in the order they were built; the counter
-                    // restarts at 1 here although step 1 was already shown for BOM loading.
+                    // continues from step 1, which was already shown for BOM loading.
                     parameters.InputList.Add(item.Item1);
                     progress.NextPosition();
                     progress.SetText($"{++counter}/{lst.Count + 2 }");
@@ -191,15 +192,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
                 MORScheduleResultsForm.ScheduleMode = "B";
 
                 // The progress bar is stopped and disposed before the form opens; if anything
-                // above throws, it is not disposed here.
+                // above throws, it is stopped and disposed in the catch block.
                 progress.Stop();
                 progress.Dispose();
+                progress = null;
                 FormDispatcher.Dispatch("DORBEFEN_MORSEMRESH").LoadForm(null);
             }
             catch (Exception ex)
             {
                 // Any failure while building, scheduling or opening is reported as a single
                 // translated message with the exception attached, and no board is opened.
+                progress?.Stop();
+                progress?.Dispose();
                 ExceptionHandler.RegisterErrorAndDisplay(Translation.GetTranslatedMessage("DORBEFEN_MRPScheduligBoardOpeningFailed"),
                    true, ex);
             }
