@@ -116,8 +116,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
                             }
                         }
 
-                        // A failure while updating recommendation records is swallowed so the
-                        // documents already created are still removed from the grid and reported.
+                        // A failure while updating recommendation records is shown and registered,
+                        // and the documents already created are still removed from the grid and reported.
                         try
                         {
                             if(isNewMrpBool)
@@ -130,7 +130,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
                                 OrderRecommendationValidator.UpdateRecommendationData(orders, idList);
                             }
                         }
-                        catch { }
+                        catch (Exception exc)
+                        {
+                            ConnectionHolder.Application.StatusBar.SetText(exc.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                            ExceptionHandler.RegisterError(exc.Message, true, exc);
+                        }
 
                         // Passing false changes how the created rows are disposed compared with
                         // the full-success call below; the message box appears only when at least
@@ -176,7 +180,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
                                 OrderRecommendationValidator.UpdateRecommendationData(orders);
                             }
                         }
-                        catch { }
+                        catch (Exception exc)
+                        {
+                            ConnectionHolder.Application.StatusBar.SetText(exc.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                            ExceptionHandler.RegisterError(exc.Message, true, exc);
+                        }
 
                         if (DisposeCreatedOrders(dataTable) > 0)
                         {
@@ -212,6 +220,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
                 { 
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_OrderRecommendation_ValidationException", exc.Message);
                     ExceptionHandler.RegisterError(exc.Message, true, exc); 
+                    SetBubbleEvent(false);
                 }
 
             }
