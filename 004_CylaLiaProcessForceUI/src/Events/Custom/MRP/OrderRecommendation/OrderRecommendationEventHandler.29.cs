@@ -72,6 +72,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
                     DataTable.SetValue("6", itemEvent.Row - 1, itemName);
                     DataTable.SetValue("RevCodeCol", itemEvent.Row - 1, revison);
                     DataTable.SetValue("RevNameCol", itemEvent.Row - 1, revName);
+                    DataTable.SetValue("DefUnitGrp", itemEvent.Row - 1, cflSelected.GetValue("UgpEntry", 0).ToString());
 
                     SetUnitPriceForProductionOrder(DataTable, itemEvent.Row - 1);
                     SetUnitPriceForPurchaseDocuments(DataTable, itemEvent.Row - 1);
