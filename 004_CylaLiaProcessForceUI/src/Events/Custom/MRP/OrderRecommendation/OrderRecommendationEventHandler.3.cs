@@ -188,6 +188,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
                 {
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_OrderRecommendation_ValidationException", exc.Message);
                     ExceptionHandler.RegisterError(exc.Message, true, exc);
+                    SetBubbleEvent(false);
                 }
             }
             else if (itemEvent.ItemUID == "1" && form.Mode == BoFormMode.fm_OK_MODE)
@@ -335,7 +336,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
 		/// <summary>
 		/// After a combo pick, this either refreshes the warehouse and prices for the changed row,
 		/// or opens the scheduling board for the manufacturing orders picked in "yca". Any
-		/// exception is swallowed. The form is always unfrozen and released.
+		/// exception is shown on the status bar. The form is always unfrozen and released.
 		/// </summary>
 		public override void OnComboSelectAfter(string FormUID, ref PItemEvent itemEvent)
 		{
@@ -396,8 +397,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
                         DataRows Rows = DT.Rows;
                         List<OrderData> Orders = OrderRecommendationDataTransferer.GetOrders(DT);
                         // int.Parse throws if the series field is empty or not numeric. The outer
-                        // catch then swallows the error and no board opens.
+                        // catch then shows the error and no board opens.
                         int series = int.Parse(UDSs.Item("ManOrdSrs").Value.Trim());
+                        Memory.ReleaseComObject(Rows);
+                        Memory.ReleaseComObject(DT);
+                        Memory.ReleaseComObject(UDSs);
+                        Memory.ReleaseComObject(DataSources);
 
                         List<OrderData> Orders2 = new List<OrderData>();
 
@@ -433,8 +438,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
 
 					
             }
-			catch (Exception)
+			catch (Exception e)
 			{
+				ConnectionHolder.Application.StatusBar.SetText(e.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
 			}
 			finally
 			{
@@ -466,7 +472,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
                 var referenceDict = new System.Collections.Concurrent.ConcurrentDictionary<string, CylaLia.ProcessForce.API.Documents.BillOfMaterials.IBillOfMaterial>();
 				progressBar.SetText($"{1}/{lst.Count + 2}");
 				progressBar.NextPosition();
-				int counter = 0;
+				int counter = 1;
 
 				if(config[OrderRecommendationDocuments.ManufacturingOrder])
                 {
@@ -590,14 +596,20 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
 				MORScheduleResultsForm.FromMRP = true;
 				MORScheduleResultsForm.MRPData = lst;
 				MORScheduleResultsForm.ScheduleMode = "B";
-				// The bar is stopped before the board opens, and only on this path. If an
-				// exception is thrown, it is not stopped here.
+				// The bar is stopped before the board opens; if an exception is thrown, the
+				// catch below stops it.
 				progressBar.Stop();
 				progressBar.Dispose();
                 FormDispatcher.Dispatch("DORBEFEN_MORSEMRESH").LoadForm();
 			}
 			catch (Exception e)
 			{
+				try
+				{
+					progressBar.Stop();
+					progressBar.Dispose();
+				}
+				catch { }
 				ExceptionHandler.RegisterErrorAndDisplay(Translation.GetTranslatedMessage("DORBEFEN_MRPScheduligBoardOpeningFailed"), true, e);
 			}
 		}
