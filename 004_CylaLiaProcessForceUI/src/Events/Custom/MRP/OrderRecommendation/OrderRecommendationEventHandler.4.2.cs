@@ -28,7 +28,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
         public override void OnValidateAfter(string FormUID, ref PItemEvent itemEvent)
         {
             var oForm = itemEvent.CurrentForm;
-            if(itemEvent.ItemUID == "3"  && itemEvent.ItemChanged)
+            if(itemEvent.ItemUID == "3" && itemEvent.ColUID != "18" && itemEvent.ItemChanged)
             {
                 if(itemEvent.ColUID == "5" || itemEvent.ColUID == "3") {
                     if (OrderRecommendationDataTransferer.UseSapDeterminedPrice())
@@ -49,13 +49,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
                             specific.FlushToDataSource();
                             string state = dataTable.GetValue("8", col);
                             // Only rows in state R, Q or P are offered the system-determined
-                            // price. For any other state nothing is written, and the return below
-                            // still skips the manual recalculation.
+                            // price. For any other state, or when the prompt is declined, nothing
+                            // is written here and the manual recalculation below runs.
                             if(state == "R" || state == "Q" || state == "P")
                                 if(ConnectionHolder.Application.MessageBox(Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_OrderRecommendation_DoYouWantToUpdateThePriceMessage"), 1, Core.Translations.Translation.GetTranslatedMessage("Yes"), Core.Translations.Translation.GetTranslatedMessage("No"), "") == 1) {
                                     string doc = dataTable.GetValue("12", col);
                                     string vendor = dataTable.GetValue("7", col);
                                     double quantity = dataTable.GetValue("5", col);
+                                    dataTable.SetValue("BaseUomQty", col, quantity * (double)dataTable.GetValue("18", col));
                                     DateTime reqDate = dataTable.GetValue("3", col);
                                     int warehouse = dataTable.GetValue("1470002018", col);
                                     var convertedPriceDatas = OrderRecommendationDataTransferer.GetSapDeterminedPrice(doc, vendor,
@@ -112,11 +113,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
                                         dataTable.SetValue("16", col, doConvert.ConvertedValue);
 
                                     specific.LoadFromDataSourceEx(false);
+                                    // This return, and the one in the catch, mean the recalculation
+                                    // block below is skipped only when the system-determined price was applied.
+                                    return;
                                 }
 
-                            // This return, and the one in the catch, mean the recalculation block
-                            // below runs only when the system-determined price is not used.
-                            return;
                         }
                         catch (Exception ex)
                         {
@@ -287,8 +288,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
                     double qty = dataTable.GetValue("BaseUomQty", itemEvent.Row - 1);
                     double uomBaseQty = dataTable.GetValue("18", itemEvent.Row - 1);
                     // This inverts the base-quantity rule, e.g. 60 base units with factor 12 give
-                    // quantity 5.
-                    var newQuantity = qty / uomBaseQty;
+                    // quantity 5; a factor of 0 keeps the current quantity.
+                    double newQuantity = uomBaseQty != 0 ? qty / uomBaseQty : dataTable.GetValue("5", itemEvent.Row - 1);
                     dataTable.SetValue("5", itemEvent.Row - 1, newQuantity);
                     dynamic price = dataTable.GetValue("UnitPrice", itemEvent.Row - 1).ToString();
                     var convertPriceCurrency = new PriceCurrencyConverter("", price);
