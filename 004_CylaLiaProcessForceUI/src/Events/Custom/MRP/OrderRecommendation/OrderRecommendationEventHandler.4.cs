@@ -43,6 +43,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
                     if (string.IsNullOrEmpty(ItemCode))
                     {
                         SetBubbleEvent(false);
+                        return;
                     }
 
                     CFL.SetConditions(GetRevisionCodeConditions(ItemCode));
