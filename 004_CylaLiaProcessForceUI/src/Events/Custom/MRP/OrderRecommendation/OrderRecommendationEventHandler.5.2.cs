@@ -15,7 +15,7 @@ using CylaLia.ProcessForce.Tools.DataTransferers;
 namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
 {
     [EnableEvent("DORBEFEN_OrdRec")]
-    class OrderRecommendationEventHandler : ApplicationItemEvent
+    partial class OrderRecommendationEventHandler : ApplicationItemEvent
     {
         public override void OnFormLoadAfter(string FormUID, ref PItemEvent itemEvent) {
       
