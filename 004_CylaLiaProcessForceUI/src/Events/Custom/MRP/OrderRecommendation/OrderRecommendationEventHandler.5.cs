@@ -76,14 +76,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
             SAPbouiCOM.Form form = itemEvent.CurrentForm;
             if (itemEvent.ItemUID == "3" && itemEvent.ColUID == "2")
             {
-                var mtx = form.Items.Item("3").Specific as SAPbouiCOM.Matrix;
+                Items mtxItems = form.Items;
+                Item mtxItem = mtxItems.Item("3");
+                var mtx = mtxItem.Specific as SAPbouiCOM.Matrix;
                 mtx.FlushToDataSource();
+                Memory.ReleaseComObject(mtx);
+                Memory.ReleaseComObject(mtxItem);
+                Memory.ReleaseComObject(mtxItems);
             }
             if (itemEvent.ItemUID == "3" && itemEvent.ColUID == "2")
             {
                 DataSource dataSources = form.DataSources;
                 DataTables dataTables = dataSources.DataTables;
-                DataTable dataTable = form.DataSources.DataTables.Item("OrdRecDT");
+                DataTable dataTable = dataTables.Item("OrdRecDT");
                 DataRows dataRows = dataTable.Rows;
                 int rowsCount = dataRows.Count;
                 Items items = form.Items;
@@ -137,6 +142,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
                     Memory.ReleaseComObject(dataSources);
                 }
             }
+            Memory.ReleaseComObject(form);
         }
     }
 }
