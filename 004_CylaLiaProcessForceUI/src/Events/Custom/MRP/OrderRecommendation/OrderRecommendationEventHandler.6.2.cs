@@ -35,7 +35,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
     /// adds no behaviour of its own for that form.
     /// </summary>
     [EnableEvent("DORBEFEN_OrdRec")]
-    class OrderRecommendationEventHandler : ApplicationItemEvent
+    partial class OrderRecommendationEventHandler : ApplicationItemEvent
     {
     }
 }
