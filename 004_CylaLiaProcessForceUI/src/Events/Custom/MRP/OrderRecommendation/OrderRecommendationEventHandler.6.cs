@@ -54,6 +54,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
                 catch (Exception ex)
                 {
                     var e = ex.Message;
+                    SetBubbleEvent(false);
+                    throw;
                 }
                 finally
                 {
