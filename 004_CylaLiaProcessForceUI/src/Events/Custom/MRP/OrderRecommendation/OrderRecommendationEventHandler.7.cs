@@ -39,6 +39,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
                     // When the system-determined price is enabled, a change to quantity or date
                     // may replace the whole price. Otherwise the totals are recalculated from the
                     // price already on the row.
+                    var sapPriceApplied = false;
                     if (OrderRecommendationDataTransferer.UseSapDeterminedPrice())
                     {
                         var items = frm.Items;
@@ -55,13 +56,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
                             // The edited cell value reaches the data table only after this flush;
                             // reading before it would return the value from before the edit.
                             matrix.FlushToDataSource();
+                            double conversionRate = dataTable.GetValue("18", selectedRow);
+                            double enteredQuantity = dataTable.GetValue("5", selectedRow);
+                            dataTable.SetValue("BaseUomQty", selectedRow, enteredQuantity * conversionRate);
                             string orderType = dataTable.GetValue("8", selectedRow);
                             // The price is offered only for order types R, Q and P. Other types
-                            // leave the row unchanged, and the user is not asked.
+                            // get the totals recalculated below, and the user is not asked.
                             if (orderType == "R" || orderType == "Q" || orderType == "P")
                             {
                                 // The price is refetched only when the user picks the first
-                                // button, "Yes"; any other answer leaves the row as it is.
+                                // button, "Yes"; any other answer keeps the row's price and
+                                // recalculates the totals below.
                                 if (CylaLia.Core.Connection.ConnectionHolder.Application.MessageBox(Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_OrderRecommendation_DoYouWantToUpdateThePriceMessage"), 1, CylaLia.Core.Translations.Translation.GetTranslatedMessage("Yes"), CylaLia.Core.Translations.Translation.GetTranslatedMessage("No")) == 1)
                                 {
                                     string itemCode = dataTable.GetValue("12", selectedRow);
@@ -129,6 +134,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
                                     // until this reload; it runs only after every column has been
                                     // set.
                                     matrix.LoadFromDataSourceEx();
+                                    sapPriceApplied = true;
                                 }
                             }
                         }
@@ -150,7 +156,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
                             Memory.ReleaseComObject(items);
                         }
                     }
-                    else
+                    if (!sapPriceApplied)
                     {
                         var items = frm.Items;
                         var matrixItem = items.Item("3");
@@ -287,8 +293,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
                         Double baseqty = dataTable.GetValue("BaseUomQty", itemEvent.Row - 1);
                         Double pr = dataTable.GetValue("18", itemEvent.Row - 1);
                         // Example: base quantity 120 with rate 12 gives quantity 10. A rate of 0
-                        // divides by zero here.
-                        Double calqty = baseqty / pr;
+                        // keeps the current quantity.
+                        Double calqty = pr != 0 ? baseqty / pr : dataTable.GetValue("5", itemEvent.Row - 1);
                         dataTable.SetValue("5", itemEvent.Row - 1, calqty);
                         var unitPrice = dataTable.GetValue("UnitPrice", itemEvent.Row - 1);
                         var priceCurrency = new PriceCurrencyConverter("", $"{unitPrice}");
