@@ -51,7 +51,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
             try
             {
                 // The form stays frozen for all updates; the finally block always unfreezes it,
-                // even when an exception is swallowed.
+                // even when an exception is shown.
                 oForm.Freeze(true);
                 if (itemEvent.ItemUID == "3" && itemEvent.ColUID == "8") // From Warehouse
                 {
@@ -106,9 +106,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
                     SAPbouiCOM.Rows Rows = dtOrderRec.Rows;
                     List<OrderData> orderDataList = OrderRecommendationDataTransferer.GetOrders(dtOrderRec);
 
-                    // Throws on an empty or non-numeric series value; the empty catch below then
-                    // swallows it, so the scheduling board is not opened.
+                    // Throws on an empty or non-numeric series value; the catch below then
+                    // shows it, so the scheduling board is not opened.
                     var clientSeries = Int32.Parse(userDataSources.Item("ManOrdSrs").Value.Trim());
+                    Memory.ReleaseComObject(Rows);
+                    Memory.ReleaseComObject(dtOrderRec);
+                    Memory.ReleaseComObject(dataTables);
+                    Memory.ReleaseComObject(userDataSources);
+                    Memory.ReleaseComObject(dataSource);
                     List<OrderData> selectedOrderDataList = new List<OrderData>();
 
                     switch (copyTo.Trim())
@@ -134,8 +139,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
                     this.OpenSchedulingBoard(selectedOrderDataList, itemEvent.FormUID, consolidationSettings, clientSeries);
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText(e.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
             }
             finally
             {
