@@ -37,9 +37,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
         {
             DataSelectorForm.MultipleSelection = true;
             // Lists operations not yet finished on the given orders that have at least one
-            // coproduct or scrap line with manual issue type. The last column reports "finished"
+            // coproduct or scrap line with manual issue type. The last column reports {7}
             // when result minus actual quantity is zero or less, otherwise whether any receipt
-            // line exists for that operation's coproducts or scrap. The status column reuses {4}
+            // line exists for that operation's coproducts or scrap. The status column uses {4}
             // for any status other than ST, NS or HO.
             string query = @"select t1.""DocNum"",t0.""DocEntry"",t0.""U_LineNum"", t0.""U_OprCode"",t2.""U_OprName"",
 
@@ -51,7 +51,7 @@ else '{4}' end
 ,t0.""U_OprSequence"" ,
 case 
  
-when (sum(isnull(t4.""U_Result"",0))+sum(isnull(t5.""U_Result"",0))  )-(sum(isnull(t4.""U_ActualQty"",0))+sum(isnull(t5.""U_ActualQty"",0)))<=0 then '{4}' else 
+when (sum(isnull(t4.""U_Result"",0))+sum(isnull(t5.""U_Result"",0))  )-(sum(isnull(t4.""U_ActualQty"",0))+sum(isnull(t5.""U_ActualQty"",0)))<=0 then '{7}' else 
 case 
 sum(case isnull(t7.""DocEntry"",0)  when 0 then 0 else 1 end)  + sum(case isnull(t6.""DocEntry"",0)  when 0 then 0 else 1 end) when 0 then '{5}'else '{6}' end
 end 
@@ -72,10 +72,9 @@ group by t1.""DocNum"",t0.""DocEntry"",t0.""U_LineNum"", t0.""U_OprCode"",t2.""U
             if (ConnectionHolder.DbType == DatabaseType.MySQL)
                 query = query.Replace("isnull", "ifnull");
             DataSelectorForm.FormUid = itemevent.CurrentForm.UniqueID;
-            // Placeholder {0} takes the generated IN list of order entries; {1} to {6} take the
+            // Placeholder {0} takes the generated IN list of order entries; {1} to {7} take the
             // translated texts, quoted by EscapeSqlText because they are pasted inside
-            // single-quoted SQL literals. The last argument has no placeholder in the text and is
-            // never shown.
+            // single-quoted SQL literals.
             DataSelectorForm.DataTable = String.Format(query
                 , API.Tools.SqlQueryManager.GenerateSqlInStatment(docentrys)
                 , EscapeSqlText(Translation.GetTranslatedMessage("DORBEFEN_MOR_OprStatusST"))
@@ -165,7 +164,7 @@ group by t1.""DocNum"",t0.""DocEntry"",t0.""U_LineNum"", t0.""U_OprCode"",t2.""U
                     tr.Lines.U_RelatedType = "-1";
                     tr.Lines.Add();
                 }
-                if (row.U_RunTotal > TimeSpan.Zero)
+                if (row.U_RunTotal > TimeSpan.Zero && row.ReceiptedQuantity <= row.U_Qty)
                 {
                     tr.Lines.U_BaseDocNum = mor.DocNum.ToString();
                     tr.Lines.U_BaseEntry = mor.DocEntry;
@@ -194,9 +193,7 @@ group by t1.""DocNum"",t0.""DocEntry"",t0.""U_LineNum"", t0.""U_OprCode"",t2.""U
                         // receipted, run time is calculated for 60 units and 60 is recorded as the
                         // receipted quantity.
                         var time = row.CalculateResourceRunTime(row.U_Qty - row.ReceiptedQuantity);
-                        // A receipt above the planned quantity gives a negative remainder; the
-                        // time is clamped to zero, but the quantity is written as the negative
-                        // value.
+                        // A negative calculated time is clamped to zero.
                         if (time < TimeSpan.Zero)
                             time = TimeSpan.Zero;
                         tr.Lines.U_Effort = time;
