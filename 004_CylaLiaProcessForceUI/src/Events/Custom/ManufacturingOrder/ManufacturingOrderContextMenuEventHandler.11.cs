@@ -82,7 +82,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                     OTR.Lines.U_RelatedType = "-1";
                     OTR.Lines.Add();
                 }
-                if (line.U_RunTotal > TimeSpan.Zero)
+                if (line.U_RunTotal > TimeSpan.Zero && ((API.Documents.ManufacturingOrder.ManufacturingOrderRoutingOperationResources)line).ReceiptedQuantity <= line.U_Qty)
                 {
                     OTR.Lines.U_BaseDocNum = MOR.DocNum.ToString();
                     OTR.Lines.U_BaseEntry = MOR.DocEntry;
