@@ -149,8 +149,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 
         private void OpenOperationRecorderValues(PMenuEvent menuevent)
         {
-            // Any failure while reading the form or opening the report is swallowed, so the menu
-            // click silently does nothing.
+            // Any failure while reading the form or opening the report is shown on the status
+            // bar and no report is opened.
             try
             {
                 Form mordform = menuevent.CurrentForm;
@@ -181,9 +181,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Medium, BoStatusBarMessageType.smt_Error);
             }
         }
 
@@ -231,15 +231,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
             int RtgRsr = dt.GetValue("U_RtgOprRscCode",row);
 
             // Here DocEntry is converted without an empty check, so an unsaved order throws and
-            // the catch below swallows it, leaving no report open.
+            // the catch below shows it on the status bar, leaving no report open.
             MORResourceRecordedValueReport.DocEntry =Convert.ToInt32(dbmor.GetValue("DocEntry",0));
             MORResourceRecordedValueReport.RtgOprCode = RtgOprCode;
             MORResourceRecordedValueReport.RtgOprRsc = RtgRsr;
             CylaLia.Core.UI.Forms.FormDispatcher.Dispatch("DORBEFEN_MORRsRecRep").LoadForm(null);
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Medium, BoStatusBarMessageType.smt_Error);
             }
 
 
