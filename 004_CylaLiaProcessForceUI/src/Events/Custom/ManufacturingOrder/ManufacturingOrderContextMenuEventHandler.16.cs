@@ -161,8 +161,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
             // Works on the first queued document number; GetByKey leaves the object unloaded when
             // the key is not found.
             var documentNumber = documentNumbers.FirstOrDefault();
-            inventoryDocument.GetByKey(documentNumber);
-            if (inventoryDocument != null)
+            if (inventoryDocument != null && inventoryDocument.GetByKey(documentNumber))
             {
                 oRecordSet.MoveFirst();
                 var lineCount = inventoryDocument.Lines.Count;
@@ -170,6 +169,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                 int prevItemLine = -1;
                 for (int i = 0; i < lineCount; i++)
                 {
+                    if (oRecordSet.EoF)
+                        break;
                     // Skips recordset rows whose operation type does not match this document's
                     // object code. The i-- keeps the same document line, so that line is paired
                     // with the next matching row rather than being skipped.
