@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
     /// unchanged.
     /// </summary>
     [EnableEvent("DORBEFEN_ManufacOrd")]
-    class ManufacturingOrderContextMenuEventHandler : ApplicationContextMenuEvent
+    partial class ManufacturingOrderContextMenuEventHandler : ApplicationContextMenuEvent
     {
     }
 }
