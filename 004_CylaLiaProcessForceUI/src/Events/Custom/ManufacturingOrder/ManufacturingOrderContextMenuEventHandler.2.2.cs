@@ -11,8 +11,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
         private void UpdateWithMain(SAPbobsCOM.Documents inventoryDocument, SAPbobsCOM.Recordset oRecordSet)
         {
             int documentEntry = documentNumbers.FirstOrDefault();
-            inventoryDocument.GetByKey(documentEntry);
-            if (inventoryDocument != null)
+            bool loaded = inventoryDocument.GetByKey(documentEntry);
+            if (inventoryDocument != null && loaded)
             {
                 oRecordSet.MoveFirst();
                 var documentNumber = inventoryDocument.DocNum;
@@ -21,6 +21,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                 int lastItemLine = -1;
                 for (int i = 0; i < lineCount; i++)
                 {
+                    if (oRecordSet.EoF)
+                        break;
 
                     itemLine = oRecordSet.Fields.Item("U_ItemLine").Value;
 
@@ -29,8 +31,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                         oRecordSet.MoveNext();
                         // Decrementing i keeps the same document line while the recordset moves
                         // past rows whose operation type maps to a different object code; if no
-                        // matching row is left, the loop has nothing to stop it at the recordset
-                        // end.
+                        // matching row is left, the loop stops at the recordset end.
                         i--;
                         continue;
                     }
@@ -39,7 +40,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                     AddManufacturingOrderDocumentsLine();
 
                     inventoryDocument.Lines.SetCurrentLine(i);
-                    var manufacturingOrder = (API.Documents.ManufacturingOrder.ManufacturingOrderDocuments)(object)manufacturingOrderUdo;
+                    var manufacturingOrder = (API.Documents.ManufacturingOrder.ManufacturingOrderDocuments)(object)manufacturingOrderUdo.Documents;
                     manufacturingOrder.U_OperEntry = documentEntry;
                     manufacturingOrder.U_OperType = SetOperationType(oRecordSet.Fields.Item("U_OperType").Value);
                     manufacturingOrder.U_OperDocNum = SetOperationDocNum(oRecordSet.Fields.Item("U_OperType").Value, documentEntry);
