@@ -111,7 +111,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 						var items = PertForm.DataSources.UserDataSources;
 						Forms.Custom.OperationRelationPert.OperationRelationPertForm.InitializePertChartOperations(PertForm, manufacturingOrderUdo);
 					}
-					catch (Exception) { }
+					catch (Exception ex) { Core.Exceptions.ExceptionHandler.DisplayException(ex.Message, ex, false); }
 					finally { form.Freeze(false); }
 				}
 
@@ -456,9 +456,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 				else if (menuEvent.MenuUID == "del|DORBEFEN_ManufacOrd|SalesOrd|@DORBEFEN_MOR6")
 				{
 					Matrix SalesOrderMatrix = menuEvent.CurrentForm.Items.Item("SalesOrd").Specific as Matrix;
-					for (int i = 0; i < SalesOrderMatrix.RowCount; i++)
+					// Selected rows are taken first and removed from the last one up, so earlier positions stay valid.
+					foreach (int i in Enumerable.Range(0, SalesOrderMatrix.RowCount).Where(r => SalesOrderMatrix.IsRowSelected(r + 1)).Reverse().ToList())
 					{
-						if (SalesOrderMatrix.IsRowSelected(i + 1))
 						{
 							var manufacturingOrderUdo = API.Core.Factory.UdoFactoryClass.CreateDocument(ObjectTypes.ManufacturingOrder) as IManufacturingOrder;
 							(manufacturingOrderUdo as UIUDOBean).LoadFromForm(menuEvent.CurrentForm);
@@ -478,6 +478,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 				if (menuEvent.MenuUID == "morCopyMn")
 				{
 					menuEvent.CurrentForm.Freeze(true);
+					try
+					{
 					IManufacturingOrder manufacturingOrderUdo = API.Core.Factory.UdoFactoryClass.CreateDocument(ObjectTypes.ManufacturingOrder) as IManufacturingOrder;
 					// Data tables are saved to the form before LoadFromForm, so the clone includes
 					// their rows.
@@ -514,9 +516,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 						Core.DI.Tools.Memory.ReleaseComObject(oitm);
 						Core.DI.Tools.Memory.ReleaseComObject(oitms);
 					}
-					// The unfreeze runs only when no exception occurs. An exception in the series
-					// step leaves the form frozen.
-					menuEvent.CurrentForm.Freeze(false);
+					}
+					finally
+					{
+						// The unfreeze runs on every path, including when an exception occurs.
+						menuEvent.CurrentForm.Freeze(false);
+					}
 				}
 				if (menuEvent.MenuUID == "DORBEFEN_M_TIMEREC")
 				{
