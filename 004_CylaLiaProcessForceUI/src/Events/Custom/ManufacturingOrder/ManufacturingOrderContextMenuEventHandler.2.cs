@@ -70,6 +70,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                 finally
                 {
                     oForm.Freeze(false);
+                    Memory.ReleaseComObject(oForm);
                 }
             }
 
@@ -215,6 +216,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                             this.SetSeriesFlagForAdjustment("30");
                         }
 
+                        rs.CleanMemory();
                         rs = this.GetJournalData_OperTypes(documentRow);
                         if (rs.RecordCount > 0)
                         {
@@ -240,7 +242,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                         }
 
                         // The recordset released here is the one from the second query. The first
-                        // recordset's reference was overwritten above.
+                        // recordset was released above.
                         rs.CleanMemory();
 
                         AdjustDocumentDetails.JrnlMemo = Translation.GetTranslatedMessage("DORBEFEN_AdjJournalMemo", manufacturingOrderUdo.DocNum);
