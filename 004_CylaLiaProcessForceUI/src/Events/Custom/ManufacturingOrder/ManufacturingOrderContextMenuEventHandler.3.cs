@@ -276,6 +276,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                     ConnectionHolder.Application.SetStatusBarMessage(errMsg, BoMessageTime.bmt_Medium, true);
 
                 }
+
+                Memory.ReleaseComObject(lines);
+                Memory.ReleaseComObject(transfer);
             }
             else
             {
