@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Tools;
@@ -121,7 +122,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                 // Operation relations
                 if (menuEvent.MenuUID == "DORBEFEN_OpOperRel")
                 {
-                    // Any exception while building the PERT chart is swallowed. The finally still
+                    // Any exception while building the PERT chart is displayed. The finally still
                     // unfreezes the main form.
                     form.Freeze(true);
                     try
@@ -135,9 +136,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                         var userDataSources = pertChartForm.DataSources.UserDataSources;
                         OperationRelationPertForm.InitializePertChartOperations(pertChartForm, udo);
                     }
-                    catch (Exception)
+                    catch (Exception e)
                     {
-
+                        ExceptionHandler.DisplayException(e.Message, e, false);
                     }
                     finally
                     {
@@ -568,9 +569,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                 if (menuEvent.MenuUID == "del|DORBEFEN_ManufacOrd|SalesOrd|@DORBEFEN_MOR6")
                 {
                     var matrix = menuEvent.CurrentForm.Items.Item("SalesOrd").Specific as Matrix;
-                    for (int i = 0; i < matrix.RowCount; i++)
+                    var selectedRows = new List<int>();
+                    for (int r = 0; r < matrix.RowCount; r++)
                     {
-                        if (matrix.IsRowSelected(i + 1))
+                        if (matrix.IsRowSelected(r + 1))
+                        {
+                            selectedRows.Add(r);
+                        }
+                    }
+                    for (int k = selectedRows.Count - 1; k >= 0; k--)
+                    {
+                        int i = selectedRows[k];
                         {
                             IManufacturingOrder udo =
                                 Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ManufacturingOrder) as IManufacturingOrder;
@@ -582,8 +591,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                             {
                                 udo.SalesOrders.Add();
                             }
-                            // Each loop pass reloads the order from the form as already changed,
-                            // so later indexes refer to the shortened list.
+                            // Each loop pass reloads the order from the form as already changed;
+                            // rows are removed from the last selected down, so earlier indexes stay valid.
                             udo.SalesOrders.DelRowAtPos(i);
                             (udo as UIUDOBean).LoadToForm(menuEvent.CurrentForm);
                             // Rows are changed without user typing, so OK mode is switched to
@@ -608,6 +617,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                 {
 
                     menuEvent.CurrentForm.Freeze(true);
+                    try
+                    {
                     IManufacturingOrder manufacturingOrder = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ManufacturingOrder) as IManufacturingOrder;
 
                     ManufacturingOrderEventHandler.SaveAllDataTables(menuEvent.CurrentForm, true);
@@ -644,9 +655,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                         Memory.ReleaseComObject(dbDataSource, dbDataSources, dataSources, combo, item, items);
 
                     }
-                    // There is no finally here, so an exception before this line leaves the form
-                    // frozen.
-                    menuEvent.CurrentForm.Freeze(false);
+                    }
+                    finally
+                    {
+                        menuEvent.CurrentForm.Freeze(false);
+                    }
 
                 }
                 #endregion
