@@ -69,6 +69,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                 finally
                 {
                     form.Freeze(false);
+                    Memory.ReleaseComObject(form);
                 }
             }
             else if (menuEvent.MenuUID.Equals("DORBEFEN_M_OPER_PLCOPERDTLS"))
@@ -190,6 +191,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                             // the series for type "30" is asked for.
                             SetSeriesFlagForAdjustment("30");
                         }
+                        rs.CleanMemory();
                         rs = GetJournalData_OperTypes();
                         if (rs.RecordCount > 0)
                         {
