@@ -116,6 +116,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {
@@ -162,6 +163,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                         // gets that line's operation keys so it belongs to the same operation. If
                         // nothing matches, no row is added, but the form is still reloaded.
                         mo.RoutingOperationProperties.AddRowAtPos(i);
+                        mo.RoutingOperationProperties.U_RtgCode = _rtgCode;
                         mo.RoutingOperationProperties.U_RtgOprCode = _rtgOprCode;
                         mo.RoutingOperationProperties.U_OprCode = _OprCode;
                         break;
