@@ -52,9 +52,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                         && (mo.RoutingOperationResourceProperties.U_RtOpRscCode == rtgOprRscCode))
                     {
                         // The new line is inserted at the position of the matching property,
-                        // directly above it. It inherits only the operation, resource and
+                        // directly above it. It inherits only the routing, operation, resource and
                         // operation codes, so property fields stay empty for the user to fill.
                         mo.RoutingOperationResourceProperties.AddRowAtPos(i);
+                        mo.RoutingOperationResourceProperties.U_RtgCode = rtgCode;
                         mo.RoutingOperationResourceProperties.U_RtgOprCode = rtgOprCode;
                         mo.RoutingOperationResourceProperties.U_RtOpRscCode = rtgOprRscCode;
                         mo.RoutingOperationResourceProperties.U_OprCode = opr;
@@ -160,10 +161,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 
                 bool reschecduled = false;
 
-                // The reschedule prompt is offered only when the status is ClosedAction or
+                // The reschedule prompt is offered only when the status is neither ClosedAction nor
                 // ClosedManually, and only if a required date is set. A MinValue date skips the
                 // message box entirely.
-                if (mo.U_Status == ManufacturingOrderStatus.ClosedAction || mo.U_Status == ManufacturingOrderStatus.ClosedManually)
+                if (mo.U_Status != ManufacturingOrderStatus.ClosedAction && mo.U_Status != ManufacturingOrderStatus.ClosedManually)
                 {
                     if (mo.U_RequiredDate != DateTime.MinValue &&
                         Core.Connection.ConnectionHolder.Application.MessageBox(
@@ -229,6 +230,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                     if (mo.RoutingOperationResources.U_LineNum == lineNum)
                     {
                         mo.RoutingOperationResources.AddRowAtPos(i);
+                        mo.RoutingOperationResources.U_RtgCode = rtgCode;
                         mo.RoutingOperationResources.U_RtgOprCode = rtgOprCode;
                         mo.RoutingOperationResources.U_OprCode = opr;
                         break;
@@ -289,7 +291,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 
                 bool reschecduled = false;
 
-                if (mo.U_Status == ManufacturingOrderStatus.ClosedAction || mo.U_Status == ManufacturingOrderStatus.ClosedManually)
+                if (mo.U_Status != ManufacturingOrderStatus.ClosedAction && mo.U_Status != ManufacturingOrderStatus.ClosedManually)
                 {
                     if (mo.U_RequiredDate != DateTime.MinValue &&
                         Core.Connection.ConnectionHolder.Application.MessageBox(
