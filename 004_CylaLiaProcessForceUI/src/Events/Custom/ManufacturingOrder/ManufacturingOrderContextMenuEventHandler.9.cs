@@ -305,7 +305,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
             DataSelectorForm.MultipleSelection = true;
 
                 // Lists unfinished operations whose input lines are items with manual issue type.
-                // The last column uses the default status label when the summed U_Result minus
+                // The last column uses {7} when the summed U_Result minus
                 // U_ActualQty is zero or less. Otherwise it uses {5} when no row of @DORBEFEN_POR1
                 // refers to those lines and {6} when at least one does.
                 string str = @"select t1.""DocNum"",t0.""DocEntry"",t0.""U_LineNum"", t0.""U_OprCode"",t2.""U_OprName"",
@@ -319,7 +319,7 @@ t0.""U_OprSequence"" ,
 
 case 
  
-when sum(t4.""U_Result"") -sum(t4.""U_ActualQty"")<=0 then '{4}' else 
+when sum(t4.""U_Result"") -sum(t4.""U_ActualQty"")<=0 then '{7}' else 
 case 
 sum(case isnull(t5.""DocEntry"",0) when  0 then 0 else 1 end ) when 0 then '{5}'else '{6}' end
 end 
@@ -337,7 +337,7 @@ group by t1.""DocNum"",t0.""DocEntry"",t0.""U_LineNum"", t0.""U_OprCode"",t2.""U
                 str = str.Replace("isnull", "ifnull");
             DataSelectorForm.FormUid = itemevent.CurrentForm.UniqueID;
             // Placeholder order must match the query: {0} is the IN list of DocEntry values,
-            // {1}–{4} are the status labels for ST, NS, HO and the default, {5} and {6} are the
+            // {1}–{4} are the status labels for ST, NS, HO and the default, {5}–{7} are the
             // issue labels. Single quotes are doubled because each label is placed inside a SQL
             // string literal.
             DataSelectorForm.DataTable =
