@@ -530,9 +530,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                         (morUdo as UIUDOBean).LoadFromForm(form);
                         udo = morUdo;
                     }
-                    // A row past the matrix count, such as the new empty row, has no document line
+                    // A row past the line count, such as the new empty row, has no document line
                     // behind it and would fail in SetCurrentLine.
-                    if (eventInfo.Row > UITools.GetMatrixColCount(eventInfo.CurrentForm, "Items"))
+                    if (eventInfo.Row > morUdo.Items.Count)
                         return false;
                     morUdo.Items.SetCurrentLine(eventInfo.Row - 1);
                     return morUdo.Items.CanExplode();
