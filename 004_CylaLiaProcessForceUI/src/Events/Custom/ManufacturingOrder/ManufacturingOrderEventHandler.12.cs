@@ -60,7 +60,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
     {
 
       var grid = frm.Items.Item("OprRscGrd").Specific as Grid;
-      grid.Columns.Item("U_IssueType").Editable = true;
+      grid.Columns.Item("U_IssueType").Editable = enable;
 
     }
 
