@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
     /// again below, because data selection events also arrive for other forms.
     /// </summary>
     [EnableEvent("DORBEFEN_ManufacOrd")]
-    internal class ManufacturingOrderEventHandler : ApplicationItemEvent
+    internal partial class ManufacturingOrderEventHandler : ApplicationItemEvent
     {
         #region "Item Events"
 
@@ -105,7 +105,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                 // Rows are passed 1-based, so data table row 0 is cell row 1.
                 grd.CommonSetting.SetCellEditable(i + 1, iMachine, isTask);
                 foreach (int c in itemsToDisable)
-                    grd.CommonSetting.SetCellEditable(i + 1, c, !isTask);
+                    grd.CommonSetting.SetCellEditable(i + 1, c + 1, !isTask);
             }
         }
 
