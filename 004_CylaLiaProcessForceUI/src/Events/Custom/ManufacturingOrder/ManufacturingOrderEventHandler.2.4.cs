@@ -35,8 +35,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
             {
                 try
                 {
-                    form = ConnectionHolder.Application.Forms.Item(UDSuid);
-                    form.Select();
+                    var linkedForm = ConnectionHolder.Application.Forms.Item(UDSuid);
+                    linkedForm.Select();
                     SetBubbleEvent(false);
                 }
                 catch (Exception)
@@ -73,6 +73,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                 form.Freeze(true);
                 try
                 {
+                    bool orderUpdateHandled = false;
                     if (dbDataSource_pf_omor.GetValue("U_Status", 0).Trim() == "CL")
                     {
                         var DocEntry = Convert.ToInt32(dbDataSource_pf_omor.GetValue("DocEntry", 0).Trim());
@@ -83,6 +84,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                         if (status != "CL")
                         {
                             SetBubbleEvent(false);
+                            orderUpdateHandled = true;
                             // The default save is cancelled here; the document object saves the
                             // form data inside its own transaction instead.
                             var mOrder = UdoFactoryClass.CreateDocument<IManufacturingOrder>() as IManufacturingOrder;
@@ -132,7 +134,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                     {
                         relationModel = new ManufacturingAdvancedRelationsModel();
                     }
-                    if (relationModel.IsSomethingToBeUpdated())
+                    if (!orderUpdateHandled && relationModel.IsSomethingToBeUpdated())
                     {
                         SetBubbleEvent(false);
                         var mOrder = UdoFactoryClass.CreateDocument<IManufacturingOrder>() as IManufacturingOrder;
