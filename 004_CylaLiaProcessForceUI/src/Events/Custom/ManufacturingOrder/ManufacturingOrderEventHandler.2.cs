@@ -154,6 +154,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                 var Documento = CylaLia.ProcessForce.API.Core.Factory
                     .UdoFactoryClass.CreateDocument(String.Empty, global::CylaLia.ProcessForce.API.Core.ObjectTypes.ManufacturingOrder) as IManufacturingOrder;
                 string currentBomCode = String.Empty;
+                IManufacturingOrder previousDocument = null;
+                bool formChanged = false;
                 try
                 {
 
@@ -169,6 +171,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                     if (bomCode == currentBomCode)
                         return;
                     (Documento as UIUDOBean).LoadFromForm(this.form);
+                    previousDocument = CylaLia.ProcessForce.API.Core.Factory
+                        .UdoFactoryClass.CreateDocument(String.Empty, global::CylaLia.ProcessForce.API.Core.ObjectTypes.ManufacturingOrder) as IManufacturingOrder;
+                    (previousDocument as UIUDOBean).LoadFromForm(this.form);
                     // Status and quantity are captured before the recipe code is set, as the
                     // assignment may change them.
                     var wasReleased = Documento.U_Status == ManufacturingOrderStatus.Released;
@@ -181,6 +186,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                     {
                         Documento.U_Quantity = quantity;
                         Documento.RecalcFormulasNew();
+                        formChanged = true;
                         (Documento as global::CylaLia.ProcessForce.API.Documents.ManufacturingOrder.ManufacturingOrder).LoadToFormWithoutUIOperations(this.form, new string[] { "header", "Items", "CoProducts", "Scraps", "Phantoms" });
                     }
                     // Only an order that was released before the swap is rescheduled; other
@@ -199,6 +205,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                         }                            
                     }
 
+                    formChanged = true;
                     (Documento as UIUDOBean).LoadToForm(this.form);
                     // Quantity is set again after the reload, so the document object ends with the
                     // quantity read from the form.
@@ -209,6 +216,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                     // Cancels the combo change, so the version shown stays in step with the recipe
                     // on the form.
                     this.SetBubbleEvent(false);
+                    if (formChanged && previousDocument != null)
+                    {
+                        (previousDocument as UIUDOBean).LoadToForm(this.form);
+                    }
                     global::CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText(e.Message, SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
                 }
             }
