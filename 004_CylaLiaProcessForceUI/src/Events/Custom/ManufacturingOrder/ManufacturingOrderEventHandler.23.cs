@@ -12,7 +12,7 @@ using System.Collections.Generic;
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
     [EnableEvent("DORBEFEN_ManufacOrd")]
-    internal class ManufacturingOrderEventHandler : ApplicationItemEvent
+    internal partial class ManufacturingOrderEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Creates a pick order that issues materials for the given lines of one manufacturing
