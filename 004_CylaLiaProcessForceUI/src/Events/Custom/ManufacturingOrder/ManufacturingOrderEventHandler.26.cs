@@ -114,7 +114,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                         // Both exclusion lists become chained NOT_EQUAL conditions joined with
                         // AND. For example, phantom codes {A, B} give "Code <> A AND Code <> B".
                         var bomPhantomsChFL = ChooseFromListConditionTools.AddConditions(bomPhantomsCodes.ToArray(), "Code", SAPbouiCOM.BoConditionOperation.co_NOT_EQUAL, SAPbouiCOM.BoConditionRelationship.cr_AND);
-                        var bomObligatoryChFL = ChooseFromListConditionTools.AddConditions(obligatoryBoms.ToArray(), "Code", SAPbouiCOM.BoConditionOperation.co_NOT_EQUAL, SAPbouiCOM.BoConditionRelationship.cr_AND);
+                        var bomObligatoryChFL = ChooseFromListConditionTools.AddConditions(bomPhantomsCodes.Concat(obligatoryBoms.ToArray()).ToArray(), "Code", SAPbouiCOM.BoConditionOperation.co_NOT_EQUAL, SAPbouiCOM.BoConditionRelationship.cr_AND);
 
                         var oCFL = form.ChooseFromLists.Item(oCFLE.ChooseFromListUID);
 
@@ -164,6 +164,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                         // subtracted. With no row selected, the row returned is -1, which gives an
                         // index of -2.
                         int rowIndex = (form.Items.Item("Operation").Specific as SAPbouiCOM.Matrix).GetNextSelectedRow(0, SAPbouiCOM.BoOrderType.ot_SelectionOrder) - 1;
+                        if (rowIndex < 0)
+                        {
+                            this.SetBubbleEvent(false);
+                            break;
+                        }
                         SAPbouiCOM.DBDataSource rec = form.DataSources.DBDataSources.Item("@DORBEFEN_MOR12");
                         var baseRtgCode = rec.GetValue("U_BaseRtgCode", rowIndex).Trim();
                         var oprCode = rec.GetValue("U_OprCode", rowIndex).Trim();
