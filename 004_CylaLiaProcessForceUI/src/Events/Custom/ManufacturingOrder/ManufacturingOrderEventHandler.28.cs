@@ -28,7 +28,7 @@ using CylaLia.Core.DI.Documents;
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
     [EnableEvent("DORBEFEN_ManufacOrd")]
-    internal class ManufacturingOrderEventHandler : ApplicationItemEvent
+    internal partial class ManufacturingOrderEventHandler : ApplicationItemEvent
 
     {
         private static void RefreshFormFromMenu()
