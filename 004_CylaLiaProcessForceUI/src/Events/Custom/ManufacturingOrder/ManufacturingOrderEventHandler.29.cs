@@ -123,9 +123,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                             (manufacturingOrder as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
                         }
                     }
-                    // Update mode is set even when nothing was deleted, which leaves the form
-                    // marked as changed.
-                    form.Mode = BoFormMode.fm_UPDATE_MODE;
+                    // Outside add mode, update mode is set even when nothing was deleted, which
+                    // leaves the form marked as changed.
+                    if (form.Mode != BoFormMode.fm_ADD_MODE)
+                        form.Mode = BoFormMode.fm_UPDATE_MODE;
                     return;
                 }
                 finally
