@@ -96,6 +96,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                 var query = $@"SELECT ORDR.""DocEntry"", ORDR.""DocNum"", RDR1.""LineNum"", RDR1.""VisOrder""+1 as ""VisOrder"", RDR1.""Dscription"", RDR1.""InvQty"" ""Quantity"", RDR1.""WhsCode"" FROM ORDR INNER JOIN RDR1 ON ORDR.""DocEntry"" = RDR1.""DocEntry"" WHERE RDR1.""ItemCode"" = N'{itemCode.Replace("'", "''")}' AND ORDR.""DocEntry"" IN ({string.Join(", ", docentries)}) order by ORDR.""DocEntry"", RDR1.""VisOrder""";
                 rs.DoQuery(query);
                 var fields = rs.Fields;
+                var written = 0;
                 for (int i = 0; i < rs.RecordCount; i++)
                 {
                     int docEntry = fields.Item("DocEntry").Value;
@@ -109,9 +110,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                     }
                     else
                     {
-                        // Skipped lines still advance i, so each skip leaves its target row
-                        // unwritten.
-                        var row = visOrder + i;
+                        // Only written lines advance the target row, so skipped lines leave no
+                        // gap.
+                        var row = visOrder + written++;
                         udo.SalesOrders.SetCurrentLine(row);
                         udo.SalesOrders.U_DocEntry = docEntry;
                         udo.SalesOrders.U_DocNo = docNo;
