@@ -123,8 +123,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
             else if (Cfl.ChooseFromListUID == "RscCflC" || Cfl.ChooseFromListUID == "RscCflN")
             {
                 // GetNextSelectedRow is 1-based while the DB data source is 0-based, hence the
-                // minus one; with no row selected the index ends up negative.
+                // minus one; with no operation row selected the list is not opened.
                 int _row = ((Matrix)form.Items.Item("Operation").Specific).GetNextSelectedRow() - 1;
+                if (_row < 0)
+                {
+                    SetBubbleEvent(false);
+                    return;
+                }
                 DBDataSource dbds = form.DataSources.DBDataSources.Item("@DORBEFEN_MOR12");
 
 
