@@ -40,8 +40,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
             {
                 try
                 {
-                    form = ConnectionHolder.Application.Forms.Item(msFormUid);
-                    form.Select();
+                    var childForm = ConnectionHolder.Application.Forms.Item(msFormUid);
+                    childForm.Select();
                     this.SetBubbleEvent(false);
                 }
                 catch (Exception)
@@ -192,7 +192,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                 }
                 var dbMOR = form.DataSources.DBDataSources.Item("@DORBEFEN_OMOR");
                 var matrix = form.Items.Item(itemEvent.ItemUID).Specific as Matrix;
-                if (dbMOR.GetValue("U_Status", 0).Trim() == "Closed")
+                if (dbMOR.GetValue("U_Status", 0).Trim() == "CL")
                 {
                     this.SetBubbleEvent(false);
                 }
