@@ -315,7 +315,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                                         FormOpener.OpenMasterDataForm(CT_MasterDataForms.OperationTestProtocol, code, ObjectTypes.TestProtocol, false);
                                     SetBubbleEvent(false);
                                 }
-                                catch { }
+                                catch (Exception ex)
+                                {
+                                    ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                                }
 
                                 break;
                             }
@@ -331,7 +334,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                                         FormOpener.OpenDocumentForm(CT_UserDocumentForms.TestExecution, docNo, ObjectTypes.QualityControl);
                                     SetBubbleEvent(false);
                                 }
-                                catch { }
+                                catch (Exception ex)
+                                {
+                                    ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                                }
                                 break;
                             }
                     }
@@ -540,7 +546,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                         if (docEntry > 0)
                             ConnectionHolder.Application.OpenForm(BoFormObjectEnum.fo_Order, "", docEntry.ToString());
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    }
                     finally { SetBubbleEvent(false); }
                 }
             }
