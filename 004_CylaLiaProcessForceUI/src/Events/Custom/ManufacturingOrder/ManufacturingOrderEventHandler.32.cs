@@ -115,8 +115,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                 {
                     {
                         // GetNextSelectedRow is 1-based while the data source offset is 0-based.
-                        // With no row selected the offset would be negative.
+                        // With no operation row selected the list is not opened.
                         var selectedRow = ((Matrix)form.Items.Item("Operation").Specific).GetNextSelectedRow() - 1;
+                        if (selectedRow < 0)
+                        {
+                            SetBubbleEvent(false);
+                            return;
+                        }
                         var dataSources = form.DataSources.DBDataSources.Item("@DORBEFEN_MOR12");
                         string rtgCode = dataSources.GetValue("U_BaseRtgCode", selectedRow).Trim();
                         string oprCode = dataSources.GetValue("U_OprCode", selectedRow).Trim();
