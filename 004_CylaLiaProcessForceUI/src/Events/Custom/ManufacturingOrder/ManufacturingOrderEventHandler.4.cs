@@ -22,7 +22,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
             {
                 // The helper decides both outcomes: formToOpen is kept on the form as a static
                 // flag, and a true bubbleEvent here means the default double-click is cancelled.
-                Helpers.Attachments.AttachmentsMatrixOnDoubleClickBefore(itemEvent.ItemUID, "fpathCol", new List<string> { "pathCol", "fileCol", "dateCol" }, ObjectTypes.Specification, itemEvent, out bool formToOpen, out bool bubbleEvent);
+                Helpers.Attachments.AttachmentsMatrixOnDoubleClickBefore(itemEvent.ItemUID, "fpathCol", new List<string> { "pathCol", "fileCol", "dateCol" }, ObjectTypes.ManufacturingOrder, itemEvent, out bool formToOpen, out bool bubbleEvent);
                 ManufacturingOrderForm.IsFileDialogDisplayed = formToOpen;
                 if (bubbleEvent)
                 {
