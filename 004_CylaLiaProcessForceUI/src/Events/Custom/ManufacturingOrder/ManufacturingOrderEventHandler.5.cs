@@ -310,8 +310,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                             break;
 
                         case "OprProtCol":
-                            // Lookup failures are swallowed, and bubbling is then left on, so the
-                            // client's default link action still runs.
+                            // Lookup failures are passed on to the event framework, and bubbling
+                            // is then left on.
                             try
                             {
                                 string protocolCode = form.DataSources.DBDataSources.Item("@DORBEFEN_MOR12").GetValue("U_TestProtocolNo", itemEvent.Row - 1).Trim();
@@ -324,7 +324,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                                 }
                                 SetBubbleEvent(false);
                             }
-                            catch { }
+                            catch { throw; }
                             break;
                         case "OprQCTest":
                         case "OprQCStat":
@@ -495,7 +495,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                         if (bean1.SalesOrders.U_DocEntry > 0)
                             ConnectionHolder.Application.OpenForm(BoFormObjectEnum.fo_Order, "", bean1.SalesOrders.U_DocEntry.ToString());
                     }
-                    catch { }
+                    catch { throw; }
                     finally
                     {
                         SetBubbleEvent(false);
