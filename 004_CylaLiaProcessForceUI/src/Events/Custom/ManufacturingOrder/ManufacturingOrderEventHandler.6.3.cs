@@ -531,7 +531,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                 grd.CommonSetting.SetCellEditable(i + 1, machine, isMachine);
                 foreach (var item in runTime)
                 {
-                    grd.CommonSetting.SetCellEditable(i + 1, item, !isMachine);
+                    grd.CommonSetting.SetCellEditable(i + 1, item + 1, !isMachine);
                 }
 
             }
