@@ -326,7 +326,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
             DateTime activationDate = ConnectionHolder.GetCompanyDate("");
             // When no revision is given, the first field of the item's default revision query is
             // used in its place.
-            dynamic revision = string.IsNullOrEmpty(revCode) ? Query.ItemDetailsQueries.GetDefaultRevision(string.Empty, itemCode).Fields.Item(0).Value : revCode;
+            dynamic revision = revCode;
+            if (string.IsNullOrEmpty(revCode))
+            {
+                using (var defaultRevision = Query.ItemDetailsQueries.GetDefaultRevision(string.Empty, itemCode))
+                {
+                    revision = defaultRevision.Fields.Item(0).Value;
+                }
+            }
             using (CTRecordset recordset = Query.QualityControlQueries.GetTestProtocolTemplatesCodesItemCodeForRetestForMOROperation("", activationDate, itemCode, revision, operationCode))
             {
                 // This loop runs until EoF instead of using RecordCount, so an empty recordset
