@@ -155,7 +155,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
         /// </summary>
         private string CheckIfInvalidIssueTypeAndReturnItemCode(IManufacturingOrder mor)
         {
-            for (int i = 0; i < udo.Scraps.Count - 1; i++)
+            for (int i = 0; i < udo.Scraps.Count; i++)
             {
                 // Scraps is read through a current-line cursor, so each line must be selected
                 // before its fields are read.
@@ -430,9 +430,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                 }
                 else
                 {
-                    // On the current pane the column index used is one less than the index found
-                    // above.
-                    mtx.SetCellFocus(ex.Row + 1, formula - 1);
+                    // On the current pane the column index found above is used directly.
+                    mtx.SetCellFocus(ex.Row + 1, formula);
                 }
             }
 
@@ -743,7 +742,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 
         /// <summary>
         /// Rebuilds the business object from the loaded form, resets the grid tables and flags, and
-        /// sets the form state by status. All errors inside the inner block are ignored.
+        /// sets the form state by status. Errors inside the inner block are logged and shown in the
+        /// status bar.
         /// </summary>
         public override void OnFormDataLoadAfter(ref PBusinessObjectInfo businessObjectInfo)
         {
@@ -841,6 +841,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                 }
                 catch (Exception ex)
                 {
+                    Logging.extreeme.Log(ex);
+                    ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                 }
                 finally
                 {
