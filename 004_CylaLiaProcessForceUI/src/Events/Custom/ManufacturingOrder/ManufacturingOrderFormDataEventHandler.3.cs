@@ -143,7 +143,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
             // Walks the scrap lines by moving the current line cursor of udo.Scraps and reading
             // its fields. Returns the item code of the first line that qualifies, so the error
             // message names only one item even when several scrap lines qualify.
-            for (int i = 0; i < sc.Count - 1; i++)
+            for (int i = 0; i < sc.Count; i++)
             {
                 udo.Scraps.SetCurrentLine(i);
                 var issueType = udo.Scraps.U_IssueType;
@@ -405,8 +405,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
             if (info != null)
             {
                 // If the matrix sits on a pane other than the current one, the tab is clicked and
-                // the pane is switched before focus is set. Otherwise focus is set with column -
-                // 1.
+                // the pane is switched before focus is set. Otherwise focus is set on the same
+                // column.
                 if (frm.PaneLevel != info.PaneLevel)
                 {
                     frm.Items.Item(info.ButtonUID).Click();
@@ -417,7 +417,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                 }
                 else
                 {
-                    mtx.SetCellFocus(ex.Row + 1, column - 1);
+                    mtx.SetCellFocus(ex.Row + 1, column);
                 }
             }
 
@@ -636,7 +636,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
         {
             // The form is looked up from the event info. The freeze and unfreeze in finally wrap
             // both the load and the CanDelete check.
-            Form form = ConnectionHolder.Application.Forms.Item(businessObjectInfo);
+            Form form = businessObjectInfo.CurrentForm;
             try
             {
                 form.Freeze(true);
