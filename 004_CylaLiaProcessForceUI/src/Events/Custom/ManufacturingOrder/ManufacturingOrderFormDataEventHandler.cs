@@ -216,7 +216,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 
         private string CheckIfInvalidIssueTypeAndReturnItemCode(IManufacturingOrder mor)
         {
-            for (int i = 0; i < udo.Scraps.Count - 1; i++)
+            for (int i = 0; i < udo.Scraps.Count; i++)
             {
                 udo.Scraps.SetCurrentLine(i);
                 // Only scrap lines with issue type "B" or "F" are checked. The first such line
@@ -862,7 +862,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
         {
             try
             {
-                SAPbouiCOM.Form frm = CylaLia.Core.Connection.ConnectionHolder.Application.Forms.Item(businessObjectInfo);
+                SAPbouiCOM.Form frm = businessObjectInfo.CurrentForm;
 
                 try
                 {
@@ -1053,7 +1053,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                 }
                 catch (System.Exception ex)
                 {
-
+                    ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                 }
                 finally
                 {
