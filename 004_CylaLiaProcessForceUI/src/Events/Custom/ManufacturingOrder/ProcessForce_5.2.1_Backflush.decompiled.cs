@@ -16,8 +16,7 @@ internal partial class ManufacturingOrderContextMenuEventHandler : ApplicationCo
 	private void UpdateWithBackFlush(Documents inventoryDocument, Recordset oRecordSet)
 	{
 		int documentNumber = documentNumbers.FirstOrDefault();
-		inventoryDocument.GetByKey(documentNumber);
-		if (inventoryDocument == null)
+		if (inventoryDocument == null || !inventoryDocument.GetByKey(documentNumber))
 		{
 			return;
 		}
@@ -27,6 +26,10 @@ internal partial class ManufacturingOrderContextMenuEventHandler : ApplicationCo
 		int previousItemLine = -1;
 		for (int i = 0; i <= lastLine; i++)
 		{
+			if (oRecordSet.EoF)
+			{
+				break;
+			}
 			itemLine = oRecordSet.Fields.Item("U_ItemLine").Value;
 			if (inventoryDocument.DocObjectCode != GetObjectType(SetOperationType(oRecordSet.Fields.Item("U_OperType").Value)))
 			{
