@@ -333,7 +333,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
 
                // The property code is read from the data table row that the list was opened from,
                // which decides which word codes are allowed.
-               string prpCode = dt.GetValue("U_PrpCode", oCFLEvento.Row);
+               Grid g = form.Items.Item("OBPprpGrp").Specific as Grid;
+               string prpCode = dt.GetValue("U_PrpCode", g.GetDataTableRowIndex(oCFLEvento.Row));
                 using (var codes = Query.TechnologyQueries.GetOperationIOPropertyWordsCodes(string.Empty, prpCode))
                 {
                        for (int i = 0; i < codes.RecordCount; i++)
