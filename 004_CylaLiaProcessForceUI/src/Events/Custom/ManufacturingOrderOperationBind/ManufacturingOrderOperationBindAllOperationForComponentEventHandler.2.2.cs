@@ -45,19 +45,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                                 && ((itemEvent.ColUID == "Quantity" && currentLine.U_Quantity != chosenLineNewValue)
                                     || (itemEvent.ColUID == "Ratio" && currentLine.U_Ratio != chosenLineNewValue)))
                                 itemEvent.CurrentForm.Mode = BoFormMode.fm_UPDATE_MODE;
-
-                            // The edited value is written to the line before the range checks run,
-                            // so a value that is rejected below has already reached the line
-                            // object.
-                            if (itemEvent.ColUID == "Quantity")
-                            {
-                                currentLine.U_Quantity = chosenLineNewValue;
-                            }
-                            else
-                            {
-                                currentLine.U_Ratio = chosenLineNewValue;
-                            }
-
                         }
 
                         double TotalQty = -1;
@@ -107,10 +94,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                             if (itemEvent.ColUID == "Quantity")
                             {
                                 // The ratio is the quantity's share of the total, e.g. 50 of 200
-                                // gives 0.25. A total of zero passes the check above, so the
-                                // division then yields infinity or NaN.
-                                var calculatedRatio = chosenLineNewValue / TotalQty;
-                                currentLine.U_Ratio = calculatedRatio;
+                                // gives 0.25. A total of zero gives a ratio of zero.
+                                var calculatedRatio = TotalQty > 0 ? chosenLineNewValue / TotalQty : 0;
+                                if (currentLine != null)
+                                    currentLine.U_Ratio = calculatedRatio;
                                 tbl.SetValue("Ratio", rowInDBT, calculatedRatio);
                             }
                             else
@@ -118,8 +105,22 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                                 // The quantity is derived back from the share, e.g. a ratio of
                                 // 0.25 with a total of 200 gives 50.
                                 var calculateQty = chosenLineNewValue * TotalQty;
-                                currentLine.U_Quantity = calculateQty;
+                                if (currentLine != null)
+                                    currentLine.U_Quantity = calculateQty;
                                 tbl.SetValue("Quantity", rowInDBT, calculateQty);
+                            }
+                        }
+
+                        // The edited value reaches the line only once the range checks have passed.
+                        if (currentLine != null)
+                        {
+                            if (itemEvent.ColUID == "Quantity")
+                            {
+                                currentLine.U_Quantity = chosenLineNewValue;
+                            }
+                            else
+                            {
+                                currentLine.U_Ratio = chosenLineNewValue;
                             }
                         }
 
