@@ -12,7 +12,7 @@ using SAPbouiCOM;
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
 {
     [EnableEvent("DORBEFEN_MOOBREP")]
-    internal class ManufacturingOrderOperationBindAllOperationForComponentEventHandler : ApplicationItemEvent
+    internal partial class ManufacturingOrderOperationBindAllOperationForComponentEventHandler : ApplicationItemEvent
     {
 
         private void HandleAlreadyDisplayedValue(IBillOfMaterial udo, Form parentForm, string currentFormUid)
