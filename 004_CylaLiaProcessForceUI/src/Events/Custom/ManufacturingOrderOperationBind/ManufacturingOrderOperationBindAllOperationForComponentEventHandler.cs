@@ -113,10 +113,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                     }
                     else
                     {
-                        // The ratio test runs first, so a sum that is not exactly 1 is reported as
-                        // a ratio problem even when it lies inside the tolerance and only the
-                        // quantity failed.
-                        if (sumRatio != 1)
+                        // The ratio test runs first, so a sum outside the ratio tolerance is
+                        // reported as a ratio problem; otherwise only the quantity failed and
+                        // that is reported instead.
+                        if (sumRatio <= minSumRatio || sumRatio >= maxSumRatio)
                             CylaLia.Core.Connection.ConnectionHolder.Application.SetStatusBarMessage(Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_OperationBindAllOperationForComponent_SumIsNotEqual"), SAPbouiCOM.BoMessageTime.bmt_Medium, true);
                         else
                             CylaLia.Core.Connection.ConnectionHolder.Application.SetStatusBarMessage(Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_OperationBindAllOperationForComponent_QtyIsNotEqual"), SAPbouiCOM.BoMessageTime.bmt_Medium, true);
