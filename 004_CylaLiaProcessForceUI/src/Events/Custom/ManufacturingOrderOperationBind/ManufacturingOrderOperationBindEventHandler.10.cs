@@ -46,8 +46,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
 
             // Only the edited field is stored here. The paired field is recalculated further down,
             // once the full quantity is known.
+            double previousQuantity = 0, previousRatio = 0;
             if (routingOperationInputOutput != null)
             {
+                previousQuantity = routingOperationInputOutput.U_Quantity;
+                previousRatio = routingOperationInputOutput.U_Ratio;
                 if (itemEvent.ColUID == "U_Quantity")
                     routingOperationInputOutput.U_Quantity = (double)value;
                 else
@@ -67,6 +70,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                 if (FullQuantity != decimal.Zero)
                 {
                     var minQuantityValue = ItemUtils.GetMinQuantityValue("");
+                    bool rejected = false;
                     if (itemEvent.ColUID == "U_Ratio")
                     {
                         // The tolerance widens the allowed range, so a ratio slightly above 1 or
@@ -76,14 +80,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                             ConnectionHolder.Application.StatusBar.SetText(Translation.GetTranslatedMessage("DORBEFEN_OperationBindAllOperationForComponent_RatioOverOne"),
                             BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                             // Cancels the cell change so the grid keeps its previous value. The
-                            // recalculation below still runs in the same pass.
+                            // recalculation below is then skipped.
                             base.SetBubbleEvent(false);
+                            rejected = true;
                         }
                         else if (value < (-minQuantityValue))
                         {
                             ConnectionHolder.Application.StatusBar.SetText(Translation.GetTranslatedMessage("DORBEFEN_OperationBindAllOperationForComponent_RatioBelowZero"),
                                 BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                             base.SetBubbleEvent(false);
+                            rejected = true;
                         }
                     }
                     else if (itemEvent.ColUID == "U_Quantity")
@@ -95,13 +101,24 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                             ConnectionHolder.Application.StatusBar.SetText(Translation.GetTranslatedMessage("DORBEFEN_OperationBindAllOperationForComponent_QuantityOverFullQuantity"),
                                 BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                             base.SetBubbleEvent(false);
+                            rejected = true;
                         }
                         else if (value < (-minQuantityValue))
                         {
                             ConnectionHolder.Application.StatusBar.SetText(Translation.GetTranslatedMessage("DORBEFEN_OperationBindAllOperationForComponent_QuantityBelowZero"),
                                 BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                             base.SetBubbleEvent(false);
+                            rejected = true;
                         }
+                    }
+                    if (rejected)
+                    {
+                        if (routingOperationInputOutput != null)
+                        {
+                            routingOperationInputOutput.U_Quantity = previousQuantity;
+                            routingOperationInputOutput.U_Ratio = previousRatio;
+                        }
+                        return;
                     }
                     if (itemEvent.ColUID == "U_Quantity")
                     {
@@ -109,15 +126,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                         // component quantity, e.g. 25 of a full 100 gives a ratio of 0.25.
                         // FullQuantity is non-zero here, so the division cannot fail.
                         var ratio = value / FullQuantity;
-                        routingOperationInputOutput.U_Ratio = (double)ratio;
-                        dataTable.SetValue("U_Ratio", row, routingOperationInputOutput.U_Ratio);
+                        if (routingOperationInputOutput != null)
+                            routingOperationInputOutput.U_Ratio = (double)ratio;
+                        dataTable.SetValue("U_Ratio", row, (double)ratio);
                     }
                     else
                     {
                         // Ratio was edited, so the quantity is rebuilt from it, e.g. a ratio of
                         // 0.4 on a full 100 gives 40.
                         var qqq = value * FullQuantity;
-                        routingOperationInputOutput.U_Quantity = (double)qqq;
+                        if (routingOperationInputOutput != null)
+                            routingOperationInputOutput.U_Quantity = (double)qqq;
                         dataTable.SetValue("U_Quantity", row, qqq);
                     }
                 }
@@ -145,7 +164,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                 {
                     // The first button is "Yes", so a return value of 1 means the user agreed to
                     // open the report.
-                    if (ConnectionHolder.Application.MessageBox(Translation.GetTranslatedMessage("DORBEFEN_DoYouWantOpenAllBindedOperationForThisItem"),
+                    if (routingOperationInputOutput != null && ConnectionHolder.Application.MessageBox(Translation.GetTranslatedMessage("DORBEFEN_DoYouWantOpenAllBindedOperationForThisItem"),
                         2,
                         Translation.GetTranslatedMessage("DORBEFEN_ButtonYesCaption"),
                         Translation.GetTranslatedMessage("DORBEFEN_ButtonNoCaption")) == 1)
