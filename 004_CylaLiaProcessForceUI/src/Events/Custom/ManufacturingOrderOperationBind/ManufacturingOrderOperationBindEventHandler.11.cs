@@ -17,7 +17,7 @@ using System.Linq;
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
 {
     [EnableEvent("DORBEFEN_MOROpBind")]
-    internal class ManufacturingOrderOperationBindEventHandler : ApplicationItemEvent
+    internal partial class ManufacturingOrderOperationBindEventHandler : ApplicationItemEvent
     {
         /// <summary>
         /// Opens the report of every operation that uses one component. Any exception is only
