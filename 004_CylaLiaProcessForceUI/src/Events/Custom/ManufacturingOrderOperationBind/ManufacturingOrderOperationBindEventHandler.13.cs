@@ -229,9 +229,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                 List<int> ListOprCode = new List<int>();
                 for (int i = 0; i < grid.Rows.SelectedRows.Count; i++)
                 {
-                    // Each pass reads the same first selected row, so the list only holds that
-                    // row's code however many rows are selected.
-                    int tmpOprCode = dataTableSelectedItems.GetValue("U_IOOprCode", Selectedrow);
+                    // Each pass reads the next selected row, mapped to its data table row, so the
+                    // list holds the code of every selected row.
+                    int tmpOprCode = dataTableSelectedItems.GetValue("U_IOOprCode", grid.GetDataTableRowIndex(grid.Rows.SelectedRows.Item(i, SAPbouiCOM.BoOrderType.ot_SelectionOrder)));
                     ListOprCode.Add(tmpOprCode);
                 }
 
@@ -330,7 +330,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                 List<int> ListOprCode = new List<int>();
                 for (int i = 0; i < grid.Rows.SelectedRows.Count; i++)
                 {
-                    int tmpOprCode = dataTableSelectedItems.GetValue("U_IOOprCode", Selectedrow);
+                    int tmpOprCode = dataTableSelectedItems.GetValue("U_IOOprCode", GridRead.GetDataTableRowIndex(grid.Rows.SelectedRows.Item(i, SAPbouiCOM.BoOrderType.ot_SelectionOrder)));
                     ListOprCode.Add(tmpOprCode);
                 }
 
