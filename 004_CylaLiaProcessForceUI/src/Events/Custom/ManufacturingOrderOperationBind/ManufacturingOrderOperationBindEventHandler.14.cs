@@ -161,7 +161,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
 
                 var dtOpGrd = opGrid.DataTable;
                 // Only the first selected operation is used, even if several are selected.
-                var rtgSelIndex = opGrid.Rows.SelectedRows.Item(0, SAPbouiCOM.BoOrderType.ot_SelectionOrder);
+                var rtgSelIndex = opGrid.GetDataTableRowIndex(opGrid.Rows.SelectedRows.Item(0, SAPbouiCOM.BoOrderType.ot_SelectionOrder));
                 string oprCode = dtOpGrd.GetValue("U_OprCode", rtgSelIndex);
                 int rtgOprCode = dtOpGrd.GetValue("U_RtgOprCode", rtgSelIndex);
 
