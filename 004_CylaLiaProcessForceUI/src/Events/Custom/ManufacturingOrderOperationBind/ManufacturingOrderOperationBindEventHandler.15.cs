@@ -60,7 +60,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                 var operationSourceDataTable = operationGrid.DataTable;
                 var operationRows = operationGrid.Rows;
                 // Only the first selected operation is used, even if several rows are selected.
-                var selectedOperationRowId = operationRows.SelectedRows.Item(0, BoOrderType.ot_SelectionOrder);
+                var selectedOperationRowId = operationGrid.GetDataTableRowIndex(operationRows.SelectedRows.Item(0, BoOrderType.ot_SelectionOrder));
                 string selectedOperationCode = operationSourceDataTable.GetValue("U_OprCode", selectedOperationRowId);
                 int selectedRoutingOperationCode = operationSourceDataTable.GetValue("U_RtgOprCode", selectedOperationRowId);
 
