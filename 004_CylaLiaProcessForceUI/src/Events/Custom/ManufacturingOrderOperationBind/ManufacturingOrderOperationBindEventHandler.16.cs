@@ -44,7 +44,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
             // this operation.
             var itemsAlreadySelectedForThisOperation = mook.U_Resources.Select(x => string.Format("{0}{1}", ManufacturingComponentType.mcrtInput.ToString(), x.U_OrderColumnId.ToString()));
 
-            if (mor.Scraps.Where(x => !string.IsNullOrEmpty(x.U_ItemCode)).Where(x => !(itemsAlreadySelectedForThisOperation.Contains(string.Format("{0}{1}", ManufacturingComponentType.mcrtScrap.ToString(), x.U_LineNum.ToString())))).Any())
+            if (mor.Scraps.Where(x => !string.IsNullOrEmpty(x.U_ItemCode)).Where(x => !(itemsAlreadySelectedForThisOperation.Contains(string.Format("{0}{1}", ManufacturingComponentType.mcrtInput.ToString(), x.U_LineNum.ToString())))).Any())
             {
                 IEnumerable<DataTableRow> scr = null;
                 // Without a stock table, the list of selectable rows stays null.
@@ -52,7 +52,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                 {
                     scr = mor.Scraps
                     .Where(x => !string.IsNullOrEmpty(x.U_ItemCode))
-                    .Where(x => !(itemsAlreadySelectedForThisOperation.Contains(string.Format("{0}{1}", ManufacturingComponentType.mcrtScrap.ToString(), x.U_LineNum.ToString()))))
+                    .Where(x => !(itemsAlreadySelectedForThisOperation.Contains(string.Format("{0}{1}", ManufacturingComponentType.mcrtInput.ToString(), x.U_LineNum.ToString()))))
                     .OrderBy(p => p.U_LineNum)
                     .Select(p => stockDataTable.NewRow(p.BaseLine,  1, 0, mor.DocEntry, p.DocEntry, p.U_ItemCode, p.U_Description, p.U_PlannedQty, p.U_ReceiptedQty, p.U_AvailableQty, p.U_PlanningWhsCode, p.U_Batch, p.U_SerialNo));
                 }
@@ -95,14 +95,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                 }
             }
 
-            if (mor.Coproducts.Where(x => !string.IsNullOrEmpty(x.U_ItemCode)).Where(x => !(itemsAlreadySelectedForThisOperation.Contains(string.Format("{0}{1}", ManufacturingComponentType.mcrtCoproduct.ToString(), x.U_LineNum.ToString())))).Any())
+            if (mor.Coproducts.Where(x => !string.IsNullOrEmpty(x.U_ItemCode)).Where(x => !(itemsAlreadySelectedForThisOperation.Contains(string.Format("{0}{1}", ManufacturingComponentType.mcrtInput.ToString(), x.U_LineNum.ToString())))).Any())
             {
                 IEnumerable<DataTableRow> copr = null;
                 if (stockDataTable != null)
                 {
                      copr = mor.Coproducts
                     .Where(x => !string.IsNullOrEmpty(x.U_ItemCode))
-                    .Where(x => !(itemsAlreadySelectedForThisOperation.Contains(string.Format("{0}{1}", ManufacturingComponentType.mcrtCoproduct.ToString(), x.U_LineNum.ToString()))))
+                    .Where(x => !(itemsAlreadySelectedForThisOperation.Contains(string.Format("{0}{1}", ManufacturingComponentType.mcrtInput.ToString(), x.U_LineNum.ToString()))))
                     .OrderBy(p => p.U_LineNum)
                     .Select(p => stockDataTable.NewRow(p.BaseLine,  2, 0, mor.DocEntry, p.DocEntry, p.U_ItemCode, "", (double)p.U_PlannedQty, (double)p.U_ReceiptedQty, (double)p.U_AvailableQty,  mor.U_TargetWhsCode, p.U_Batch, p.U_SerialNo));
                 }
@@ -110,7 +110,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                     .Coproducts
 
                     .Where(x => !string.IsNullOrEmpty(x.U_ItemCode))
-                    .Where(x => (itemsAlreadySelectedForThisOperation.Contains(string.Format("{0}{1}", ManufacturingComponentType.mcrtCoproduct.ToString(), x.U_LineNum.ToString())))).OrderBy(p => p.U_LineNum)
+                    .Where(x => (itemsAlreadySelectedForThisOperation.Contains(string.Format("{0}{1}", ManufacturingComponentType.mcrtInput.ToString(), x.U_LineNum.ToString())))).OrderBy(p => p.U_LineNum)
                     .Select(p => new DataTableRow(p.BaseLine, 2, 0, mor.DocEntry, p.DocEntry, p.U_ItemCode, "", (double)p.U_PlannedQty, (double)p.U_ReceiptedQty, (double)p.U_AvailableQty, mor.U_TargetWhsCode, p.U_Batch, p.U_SerialNo)), stockDataTable, true))
                 {
                     frm.LoadForm();
