@@ -11,7 +11,7 @@ using SAPbouiCOM;
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
 {
     [EnableEvent("DORBEFEN_MOROpBind")]
-    class ManufacturingOrderOperationBindEventHandler : ApplicationItemEvent
+    partial class ManufacturingOrderOperationBindEventHandler : ApplicationItemEvent
     {
         public override void OnMatrixLinkPressedBefore(string FormUID, ref PItemEvent itemEvent)
         {
@@ -59,7 +59,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
             if (uid == "MOR_OPR_BND_PRP_WRD_CODE_CFL")
             {
                 DataTable dt = form.DataSources.DataTables.Item("OBPprpDT");
-                string prpCode = dt.GetValue("U_PrpCode", args.Row);
+                SAPbouiCOM.Grid grid = form.Items.Item("OBPprpGrp").Specific as SAPbouiCOM.Grid;
+                string prpCode = dt.GetValue("U_PrpCode", grid.GetDataTableRowIndex(args.Row));
                 List<string> conditions = new List<string>();
                 using (var rs = Query.TechnologyQueries.GetOperationIOPropertyWordsCodes("", prpCode))
                 {
