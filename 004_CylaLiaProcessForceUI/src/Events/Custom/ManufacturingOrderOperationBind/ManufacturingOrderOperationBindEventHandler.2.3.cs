@@ -43,8 +43,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
             {
                 string strRtgCode = dt.GetValue("U_RtgCode", i);
                 string strOprCode = dt.GetValue("U_OprCode", i);
-                // Several columns are read but not written back; U_Remarks in particular is not
-                // copied to the order line.
+                // Several columns are read but not written back.
                 int intRtgOprCode = dt.GetValue("U_RtgOprCode", i);
                 int intIOOprCode = dt.GetValue("U_IOOprCode", i);
                 string strPrpCode = dt.GetValue("U_PrpCode", i);
@@ -70,6 +69,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                     tmp.U_PrpConValueTo = dblPrpConValueTo;
                     tmp.U_UnitOfMeasure = strUnitOfMeasure;
                     tmp.U_WordCode = strWordCode;
+                    tmp.U_Remarks = strRemarks;
                 }
             }
         }
