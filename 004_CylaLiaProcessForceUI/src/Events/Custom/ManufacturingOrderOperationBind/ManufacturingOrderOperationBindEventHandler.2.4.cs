@@ -295,9 +295,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                     mo.RoutingOperationInputOutput.DelRowAtPos(i);
                 }
                 (mo as ManufacturingOrder).LoadInOutItems(form);
-                // Unlike the other handlers, the table is not cleared before FillSelectedItems is
+                // As in the other handlers, the table is cleared before FillSelectedItems is
                 // called.
                 var output = form.DataSources.DataTables.Item("OBSelIN");
+                output.Rows.Clear();
                 var tmp = new Dictionary<string, string>();
                 tmp.Add("U_OprCode", cItemCode);
                 tmp.Add("U_RtgOprCode", cRtgOprCode.ToString());
