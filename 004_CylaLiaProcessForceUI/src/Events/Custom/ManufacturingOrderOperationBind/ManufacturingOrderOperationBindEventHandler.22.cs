@@ -6,7 +6,7 @@ using System;
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
 {
     [EnableEvent("DORBEFEN_MOROpBind")]
-    class ManufacturingOrderOperationBindEventHandler : ApplicationItemEvent
+    partial class ManufacturingOrderOperationBindEventHandler : ApplicationItemEvent
     {
         public ManufacturingOrderOperationBindEventHandler()
         {
