@@ -13,7 +13,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
     /// never reach these overrides.
     /// </summary>
     [EnableEvent("DORBEFEN_MOROpBind")]
-    internal class ManufacturingOrderOperationBindEventHandler : ApplicationItemEvent
+    internal partial class ManufacturingOrderOperationBindEventHandler : ApplicationItemEvent
     {
         public ManufacturingOrderOperationBindEventHandler()
         {
