@@ -9,7 +9,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
     /// This handler only gets events for forms of type DORBEFEN_MOROpBind.
     /// </summary>
     [EnableEvent("DORBEFEN_MOROpBind")]
-    class ManufacturingOrderOperationBindEventHandler : ApplicationItemEvent
+    partial class ManufacturingOrderOperationBindEventHandler : ApplicationItemEvent
     {
         public ManufacturingOrderOperationBindEventHandler() : base()
         {
