@@ -146,7 +146,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                 DataTable refTable = refOpGrid.DataTable;
                 // Only the first operation in selection order is used, even if several are
                 // selected.
-                int selectedRow = refOpGrid.Rows.SelectedRows.Item(0, SAPbouiCOM.BoOrderType.ot_SelectionOrder);
+                int selectedRow = refOpGrid.GetDataTableRowIndex(refOpGrid.Rows.SelectedRows.Item(0, SAPbouiCOM.BoOrderType.ot_SelectionOrder));
                 string operationCode = refTable.GetValue("U_OprCode", selectedRow);
                 int RtgOprCode = refTable.GetValue("U_RtgOprCode", selectedRow);
                 // Moves to the last line of the collection; if it already holds data a new blank
