@@ -87,8 +87,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                 if (oCFLE.ChooseFromListUID == "MOR_OPR_BND_PRP_WRD_CODE_CFL") //Word Code for Property 
                 {
                     var dt = form.DataSources.DataTables.Item("OBPprpDT");
-                    // The lookup's row number is used directly as the OBPprpDT row index.
-                    string PrpCode = dt.GetValue("U_PrpCode", oCFLE.Row);
+                    // The lookup's row number is a grid view position, so convert it to the
+                    // OBPprpDT row index.
+                    var prpGrid = form.Items.Item("OBPprpGrp").Specific as SAPbouiCOM.Grid;
+                    string PrpCode = dt.GetValue("U_PrpCode", prpGrid.GetDataTableRowIndex(oCFLE.Row));
                     List<string> fields = new List<string>();
                     using (var rs = CylaLia.ProcessForce.API.Queries.Query.TechnologyQueries.GetOperationIOPropertyWordsCodes("", PrpCode))
                     {
