@@ -30,6 +30,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
             || (itemEvent.ItemUID != @"OBSelInGrd" && itemEvent.ItemUID != @"OBSelOutGr")) return;
 
             double fullMOQuantity = 0;
+            double previousValue = 0;
+            bool rejected = false;
             var grid = (Grid)itemEvent.CurrentForm.Items.Item(itemEvent.ItemUID).Specific;
             var dataTable = grid.DataTable;
             // The grid may be sorted or collapsed, so the visual row is mapped to its data table
@@ -54,17 +56,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                     && p.U_Direction == GetItemDirectionFormString(direction)
                     && p.U_IOOprCode.ToString().Equals(itemCode));
 
-            // When no matching document line exists, the grid is still recalculated below, but the
-            // dereference in the recalculation branch then has nothing to write to.
+            // When no matching document line exists, the grid is still recalculated below, and only
+            // the document write in the recalculation branch is skipped.
             if (manufacturingOrderRoutingOperationInputOutput != null)
             {
 
                 if (itemEvent.ColUID == "U_Quantity")
                 {
+                    previousValue = manufacturingOrderRoutingOperationInputOutput.U_Quantity;
                     manufacturingOrderRoutingOperationInputOutput.U_Quantity = changedValue;
                 }
                 else
                 {
+                    previousValue = manufacturingOrderRoutingOperationInputOutput.U_Ratio;
                     manufacturingOrderRoutingOperationInputOutput.U_Ratio = changedValue;
                 }
             }
@@ -95,9 +99,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                             ConnectionHolder.Application.StatusBar.SetText(
                                 Translation.GetTranslatedMessage("DORBEFEN_OperationBindAllOperationForComponent_RatioOverOne"),
                                 BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
-                            // Blocking the event keeps the user in the cell. The paired value
-                            // below is still recalculated from the rejected entry.
+                            // Blocking the event keeps the user in the cell. The rejected entry
+                            // is neither kept in the document nor used below.
                             SetBubbleEvent(false);
+                            rejected = true;
                         }
                         else if (changedValue < -0.01)
                         {
@@ -106,6 +111,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                                     "DORBEFEN_OperationBindAllOperationForComponent_RatioBelowZero"),
                                 BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                             SetBubbleEvent(false);
+                            rejected = true;
                         }
                     }
                     else if (itemEvent.ColUID == "U_Quantity")
@@ -119,6 +125,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                                     "DORBEFEN_OperationBindAllOperationForComponent_QuantityOverFullQuantity"),
                                 BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                             SetBubbleEvent(false);
+                            rejected = true;
                         }
                         else if (changedValue < -0.01)
                         {
@@ -127,21 +134,43 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                                     "DORBEFEN_OperationBindAllOperationForComponent_QuantityBelowZero"),
                                 BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                             SetBubbleEvent(false);
+                            rejected = true;
                         }
+                    }
+
+                    if (rejected)
+                    {
+                        if (manufacturingOrderRoutingOperationInputOutput != null)
+                        {
+                            if (itemEvent.ColUID == "U_Quantity")
+                            {
+                                manufacturingOrderRoutingOperationInputOutput.U_Quantity = previousValue;
+                            }
+                            else
+                            {
+                                manufacturingOrderRoutingOperationInputOutput.U_Ratio = previousValue;
+                            }
+                        }
+                        return;
                     }
 
                     if (itemEvent.ColUID == "U_Quantity")
                     {
                         // With a full quantity of 200, an entry of 50 gives a ratio of 0.25.
                         double newRatio = changedValue / fullMOQuantity;
-                        manufacturingOrderRoutingOperationInputOutput.U_Ratio = newRatio;
-                        dataTable.SetValue("U_Ratio", dataTableRowIndex, manufacturingOrderRoutingOperationInputOutput.U_Ratio);
+                        if (manufacturingOrderRoutingOperationInputOutput != null)
+                        {
+                            manufacturingOrderRoutingOperationInputOutput.U_Ratio = newRatio;
+                            newRatio = manufacturingOrderRoutingOperationInputOutput.U_Ratio;
+                        }
+                        dataTable.SetValue("U_Ratio", dataTableRowIndex, newRatio);
                     }
                     else
                     {
                         // With a full quantity of 200, a ratio of 0.25 gives 50.
                         double newQuantity = changedValue * fullMOQuantity;
-                        manufacturingOrderRoutingOperationInputOutput.U_Quantity = newQuantity;
+                        if (manufacturingOrderRoutingOperationInputOutput != null)
+                            manufacturingOrderRoutingOperationInputOutput.U_Quantity = newQuantity;
                         dataTable.SetValue("U_Quantity", dataTableRowIndex, newQuantity);
                     }
                 }
