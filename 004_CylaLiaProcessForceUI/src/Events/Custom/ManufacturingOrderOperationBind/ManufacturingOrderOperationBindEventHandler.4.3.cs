@@ -53,6 +53,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                 // Only the first selected operation is used; every selected input item is bound to
                 // it.
                 int rowOP = gridOP.Rows.SelectedRows.Item(0, SAPbouiCOM.BoOrderType.ot_SelectionOrder);
+                rowOP = gridOP.GetDataTableRowIndex(rowOP);
 
                 string opCode = dtO.GetValue("U_OprCode", rowOP);
                 int opNum = dtO.GetValue("U_RtgOprCode", rowOP);
