@@ -62,7 +62,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                                 // below lets it through.
                                 var prp = db.First();
 
-                                prp.U_WordCode = cfl_event.SelectedObjects.GetValue("U_WordCode", 0);
+                                prp.U_WordCode = cfl_event.SelectedObjects.GetValue("U_WordCode", i);
                                 db.Count();
                             }
 
@@ -110,7 +110,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                                 var db = udo.RoutingOperationInputOutputProperties.Where(p => p.U_RtgOprCode == rtgoprcode && p.U_IOOprCode == iooprcode && p.U_PrpCode == customProperty);
                                 var prp = db.First();
 
-                                prp.U_PrpCode = cfl_event.SelectedObjects.GetValue("U_PrpCode", 0);
+                                prp.U_PrpCode = cfl_event.SelectedObjects.GetValue("U_PrpCode", i);
                                 db.Count();
                             }
 
