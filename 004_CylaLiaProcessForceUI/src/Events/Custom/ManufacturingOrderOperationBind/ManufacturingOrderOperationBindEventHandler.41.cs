@@ -63,9 +63,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                             // the UDOException handler does not catch, so each extra selection
                             // needs an empty property row for this operation.
                             IManufacturingOrderRoutingOperationInputOutputProperties prop = prps.First();
-                            // Only the first selected object's value is read, so every matched row
-                            // gets the same word code.
-                            prop.U_WordCode = cfl.SelectedObjects.GetValue("U_WordCode", 0);
+                            // Each selected object's value goes to its own matched row.
+                            prop.U_WordCode = cfl.SelectedObjects.GetValue("U_WordCode", i);
                             int index1 = prps.Count();
 
                         }
@@ -115,10 +114,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                         {
                             string comp = i == 0 ? prpcode : string.Empty;
                             IEnumerable<IManufacturingOrderRoutingOperationInputOutputProperties> prps = manufacturingOrder.RoutingOperationInputOutputProperties.Where(p => p.U_RtgOprCode == rtgoprcode && p.U_IOOprCode == iooprcode && p.U_PrpCode == comp);
+                            if (!prps.Any())
+                                (manufacturingOrder as CylaLia.ProcessForce.API.Documents.ManufacturingOrder.ManufacturingOrder).AddEmptyRowToIOProperties();
                             IManufacturingOrderRoutingOperationInputOutputProperties prop = prps.First();
-                            // Only the first selected object's value is read, so every matched row
-                            // gets the same property code.
-                            prop.U_PrpCode = cfl.SelectedObjects.GetValue("U_PrpCode", 0);
+                            // Each selected object's value goes to its own matched row.
+                            prop.U_PrpCode = cfl.SelectedObjects.GetValue("U_PrpCode", i);
                             int index1 = prps.Count();
                         }
                         var where = new Dictionary<string, string>();
