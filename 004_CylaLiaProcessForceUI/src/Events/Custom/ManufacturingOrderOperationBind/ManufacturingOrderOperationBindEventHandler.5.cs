@@ -14,7 +14,7 @@ using System.Linq;
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
 {
 	[EnableEvent("DORBEFEN_MOROpBind")]
-	internal class ManufacturingOrderOperationBindEventHandler : ApplicationItemEvent
+	internal partial class ManufacturingOrderOperationBindEventHandler : ApplicationItemEvent
 	{
 		private void SetValuesToDataTable(DataTable dt, string FormUID, string IO, string ioopr)
 		{
@@ -87,6 +87,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
 					resolvedProperty.U_PrpConValueTo = U_PrpConValueTo;
 					resolvedProperty.U_UnitOfMeasure = U_UnitOfMeasure;
 					resolvedProperty.U_WordCode = U_WordCode;
+					resolvedProperty.U_Remarks = U_Remarks;
 				}
 			}
 		}
