@@ -80,7 +80,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
         {
             // Case-insensitive: "I", "in" and "IN" all map to In. Any other text, including empty,
             // maps to Out; a null type throws before the switch.
-            switch (type.ToLower())
+            switch (type.ToLowerInvariant())
             {
                 case "i":
                 case "in":
