@@ -45,6 +45,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderRelations
                     var row = Convert.ToInt32(args[2]);
                     SAPbouiCOM.Form relationsForm = ConnectionHolder.Application.Forms.Item(chosenFormId);
                     SAPbouiCOM.DataTable data = relationsForm.DataSources.DataTables.Item("Data");
+                    SAPbouiCOM.Grid grid = relationsForm.Items.Item("DataGrid").Specific;
+                    // The data table expects its own row index, which can differ from the grid row
+                    // shown, for example when the grid is sorted.
+                    row = (int)grid.GetDataTableRowIndex(row);
 
                     // The parent manufacturing order is stored against the form that raised the
                     // menu; its DocEntry keys the shared relation model.
@@ -91,11 +95,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderRelations
                                     // when the form is saved.
                                     advancedRelationsModel.relationsToBeDeleted.Add(recordSet.Fields.Item("Code").Value
                                         .ToString());
+                                    if (advancedRelationsModel.relationsToBeUpdated.ContainsKey(recordSet.Fields
+                                        .Item("Code").Value.ToString()))
+                                        advancedRelationsModel.relationsToBeUpdated.Remove(recordSet.Fields.Item("Code")
+                                            .Value.ToString());
                                 }
-                                if (advancedRelationsModel.relationsToBeUpdated.ContainsKey(recordSet.Fields
-                                    .Item("Code").Value.ToString()))
-                                    advancedRelationsModel.relationsToBeUpdated.Remove(recordSet.Fields.Item("Code")
-                                        .Value.ToString());
 
                                 recordSet.MoveNext();
                             }
@@ -119,11 +123,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderRelations
                     // Written back so that a model created just above is kept for later menu
                     // clicks and for the save.
                     FormDataHolder.SetResource("MOR" + orderEntry, "relationModel", advancedRelationsModel);
-                    SAPbouiCOM.Grid grid = relationsForm.Items.Item("DataGrid").Specific;
-                    // Rows.Remove expects a data table index, which can differ from the grid row
-                    // shown, for example when the grid is sorted.
-                    int gridRow = (int)grid.GetDataTableRowIndex(row);
-                    data.Rows.Remove(gridRow);
+                    // Rows.Remove takes the data table index worked out above.
+                    data.Rows.Remove(row);
                     // Moving to update mode marks the form as having unsaved changes; other modes
                     // are left as they are.
                     if (relationsForm.Mode == SAPbouiCOM.BoFormMode.fm_OK_MODE)
@@ -136,8 +137,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderRelations
 
                     ((SAPbouiCOM.Button)updateButtonItem.Specific).Caption = "Update";
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    ConnectionHolder.Application.StatusBar.SetText(ex.Message,
+                        SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
                 }
             }
         }
