@@ -41,6 +41,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderRelations
 
                     var form = CylaLia.Core.Connection.ConnectionHolder.Application.Forms.Item(delId);
                     var data = form.DataSources.DataTables.Item("Data");
+                    row = ((Grid)form.Items.Item("DataGrid").Specific).GetDataTableRowIndex(row);
                     // The parent order is read from the form that raised the event, and its
                     // DocEntry keys the shared relation model as "MOR" plus the number, for
                     // example MOR1234.
@@ -108,14 +109,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderRelations
                                 if (changeableCounter == 7)
                                 {
                                     relationModel.relationsToBeDeleted.Add(recordSet.Fields.Item("Code").Value.ToString());
-                                }
 
-                                // A pending update is dropped for every Code in the recordset, not
-                                // only the matching one, because the check sits outside the match
-                                // test.
-                                if (relationModel.relationsToBeUpdated.ContainsKey(recordSet.Fields.Item("Code").Value.ToString()))
-                                {
-                                    relationModel.relationsToBeUpdated.Remove(recordSet.Fields.Item("Code").Value.ToString());
+                                    // A pending update is dropped only for the matching Code.
+                                    if (relationModel.relationsToBeUpdated.ContainsKey(recordSet.Fields.Item("Code").Value.ToString()))
+                                    {
+                                        relationModel.relationsToBeUpdated.Remove(recordSet.Fields.Item("Code").Value.ToString());
+                                    }
                                 }
                                 recordSet.MoveNext();
                             }
@@ -152,7 +151,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderRelations
                     FormDataHolder.SetResource($"MOR{id}", "relationModel", relationModel);
 
                     // Remove row
-                    data.Rows.Remove(((Grid)form.Items.Item("DataGrid").Specific).GetDataTableRowIndex(row));
+                    data.Rows.Remove(row);
 
                     // Only OK mode is switched, so a form already in add or update mode keeps its
                     // mode while the Update button is still enabled for saving.
