@@ -29,11 +29,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderRelations
             Func<ManufacturingAdvancedRelationsModel.RelationPackage, bool> matchesRelation = package =>
                 package.relation.U_ChildDocEntry == data.GetValue("ChildEntry", row) &&
                 package.relation.U_ChildLineNum == data.GetValue("ChildLineNum", row) &&
-                package.relation.U_ChildType == data.GetValue("ChildType", row) &&
-                package.relation.U_ParentDocEntry == data.GetValue("ParentEntry", row) &&
-                package.relation.U_ParentLineNum == data.GetValue("ParentLineNum", row) &&
-                package.relation.U_ItemCode == data.GetValue("ItemCode", row) &&
-                package.relation.U_Revision == data.GetValue("Revision", row);
+                object.Equals(package.relation.U_ChildType, data.GetValue("ChildType", row)) &&
+                object.Equals(package.relation.U_ParentDocEntry, data.GetValue("ParentEntry", row)) &&
+                object.Equals(package.relation.U_ParentLineNum, data.GetValue("ParentLineNum", row)) &&
+                object.Equals(package.relation.U_ItemCode, data.GetValue("ItemCode", row)) &&
+                object.Equals(package.relation.U_Revision, data.GetValue("Revision", row));
 
             return matchesRelation(relationPackage);
         }
