@@ -659,7 +659,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingTimeQuantityRegistr
             }
             finally
             {
-                Memory.ReleaseComObject(oprLineNum, rscLineNum, resourceCodeDataSource, operationCodeDataSource, userDataSources, dataSources, mtx, item, items);
+                Memory.ReleaseComObject(oprLineNum, rscLineNum, resourceCodeDataSource, operationCodeDataSource, morDataSource, userDataSources, dataSources, mtx, item, items);
                 frm.Freeze(false);
             }
         }
@@ -742,7 +742,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingTimeQuantityRegistr
             }
             finally
             {
-                Memory.ReleaseComObject(rows, oTable, dataTables, resourceCodeDataSource, operationCodeDataSource, userDataSources, dataSources, mtx, item, items);
+                Memory.ReleaseComObject(rows, oTable, dataTables, typeDataSource, resourceCodeDataSource, operationCodeDataSource, userDataSources, dataSources, mtx, item, items);
             }
         }
         public override void OnChooseFromListAfter(string FormUID, ref PItemEvent itemEvent)
