@@ -659,8 +659,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingTimeQuantityRegistr
                 }
             }
             finally{
-                // DocNumParam is not in this release list.
-                Memory.ReleaseComObject(new Object[] {OprLine, RscLine, RscCode, OprCode, uds, ds, mtrx, oItem, oItems });
+                // DocNumParam is released together with the other data sources.
+                Memory.ReleaseComObject(new Object[] {OprLine, RscLine, RscCode, OprCode, DocNumParam, uds, ds, mtrx, oItem, oItems });
                 frm.Freeze(false);
             }
         }
@@ -738,7 +738,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingTimeQuantityRegistr
                 mtrx.LoadFromDataSourceEx();
             }
             finally{
-                Memory.ReleaseComObject(new Object[] { dtrs, QtyTable, dbts, RscCode, OprCode, uds, ds, mtrx, oItem, oItems });
+                Memory.ReleaseComObject(new Object[] { dtrs, QtyTable, dbts, type, RscCode, OprCode, uds, ds, mtrx, oItem, oItems });
             }
         }
 
