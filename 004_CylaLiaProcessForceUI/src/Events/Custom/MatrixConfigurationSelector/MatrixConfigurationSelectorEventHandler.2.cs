@@ -36,20 +36,23 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MatrixConfigurationSelector
                 // the closed-source message is shown instead.
                 if (!string.IsNullOrEmpty(MatrixConfigurationSelectorForm.SourceForm.FormUniqueId))
                 {
+                    var gridChosen = true;
                     try
                     {
                         var selectorForm = itemEvent.CurrentForm;
-                        // The selector is hidden before the grid check, so it stays hidden even
-                        // when no grid is chosen and the event is cancelled.
-                        selectorForm.Visible = false;
 
                         if (string.IsNullOrEmpty(selectorForm.DataSources.UserDataSources.Item("MtxUIdUds").ValueEx))
                         {
                             // Cancelling the bubble keeps the selector from completing its OK
                             // action when no grid id was chosen.
+                            gridChosen = false;
                             base.SetBubbleEvent(false);
                             return;
                         }
+
+                        // The selector is hidden only after the grid check, so it stays visible
+                        // when no grid is chosen and the event is cancelled.
+                        selectorForm.Visible = false;
 
                         var sourceForm = ConnectionHolder.Application.Forms.Item(MatrixConfigurationSelectorForm.SourceForm.FormUniqueId);
                         if (sourceForm != null)
@@ -81,10 +84,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MatrixConfigurationSelector
                     }
                     finally
                     {
-                        // Runs on every path after an id was found, including the early return, so
-                        // a later press never reuses a stale source form.
+                        // Runs on every path after an id was found; the source form is kept only when
+                        // no grid was chosen, so a later press never reuses a stale source form.
                         MatrixConfigurationSelectorForm.SourceForm.IsFormSettingsButtonClicked = false;
-                        MatrixConfigurationSelectorForm.SourceForm.FormUniqueId = "";
+                        if (gridChosen)
+                            MatrixConfigurationSelectorForm.SourceForm.FormUniqueId = "";
                     }
                 }
                 else
