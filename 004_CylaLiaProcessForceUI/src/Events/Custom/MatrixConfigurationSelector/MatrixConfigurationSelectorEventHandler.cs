@@ -28,19 +28,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MatrixConfigurationSelector
                 // settings form is not opened.
                 if (!string.IsNullOrEmpty(MatrixConfigurationSelectorForm.SourceForm.FormUniqueId))
                 {
+                    // With no grid id chosen, bubbling is stopped so the OK press does not go
+                    // on to its default handling, and the selector stays open and visible.
+                    if (string.IsNullOrEmpty(itemEvent.CurrentForm.DataSources.UserDataSources.Item("MtxUIdUds").ValueEx))
+                    {
+                        this.SetBubbleEvent(false);
+                        return;
+                    }
                     try
                     {
                         var sourceForm = itemEvent.CurrentForm;
-                        // The selector is hidden before anything else, so it stays hidden even
-                        // when no grid was chosen and the press is cancelled.
+                        // The selector is hidden once a grid has been chosen.
                         sourceForm.Visible = false;
-                        // With no grid id chosen, bubbling is stopped so the OK press does not go
-                        // on to its default handling.
-                        if (string.IsNullOrEmpty(sourceForm.DataSources.UserDataSources.Item("MtxUIdUds").ValueEx))
-                        {
-                            this.SetBubbleEvent(false);
-                            return;
-                        }
 
                         var formSettings = ConnectionHolder.Application.Forms.Item(MatrixConfigurationSelectorForm.SourceForm.FormUniqueId);
                         if (formSettings != null)
