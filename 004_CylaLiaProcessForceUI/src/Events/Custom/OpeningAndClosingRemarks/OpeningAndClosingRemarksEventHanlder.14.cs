@@ -74,6 +74,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OpeningAndClosingRemarks
                         }
                         catch
                         {
+                            throw;
                         }
                         finally
                         {
@@ -85,8 +86,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OpeningAndClosingRemarks
                             Memory.ReleaseComObject(udsForm);
                         }
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                        return;
                     }
                     finally
                     {
