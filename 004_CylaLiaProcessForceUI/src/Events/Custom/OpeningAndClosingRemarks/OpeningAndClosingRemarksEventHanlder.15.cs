@@ -34,6 +34,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OpeningAndClosingRemarks
             Form form = itemEvent.CurrentForm;
             if (itemEvent.ItemUID == "18")
             {
+                bool remarksCopied = true;
                 // The remarks are copied back only in update mode, which UpdateOkButton treats as
                 // the state where the user has edited the dialog.
                 if (form.Mode == BoFormMode.fm_UPDATE_MODE)
@@ -41,7 +42,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OpeningAndClosingRemarks
                     UserDataSources userDataSources = itemEvent.CurrentForm.DataSources.UserDataSources;
 
                     // ParentUID is trimmed before lookup; an unknown or empty UID makes Forms.Item
-                    // throw, and the outer catch swallows that.
+                    // throw, and the outer catch reports that and keeps the dialog open.
                     string parentFormUID = userDataSources.Item("ParentUID").Value.Trim();
 
                     try
@@ -66,7 +67,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OpeningAndClosingRemarks
                             // copied remarks are saved when the parent form is confirmed.
                             parentForm.Mode = BoFormMode.fm_UPDATE_MODE;
                         }
-                        catch { }
+                        catch (Exception ex)
+                        {
+                            remarksCopied = false;
+                            ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                        }
                         finally
                         {
                             Tools.Memory.ReleaseComObject(openingEditTexBox);
@@ -77,15 +82,20 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OpeningAndClosingRemarks
                             Tools.Memory.ReleaseComObject(sourceUserDataSources);
                         }
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        remarksCopied = false;
+                        ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    }
                     finally
                     {
                         Tools.Memory.ReleaseComObject(userDataSources);
                     }
                 }
-                // Runs whether or not the copy above succeeded, so confirming in any other mode
+                // Skipped only when the copy above failed, so confirming in any other mode
                 // closes the dialog without touching the parent form.
-                form.Close();
+                if (remarksCopied)
+                    form.Close();
             }
         }
         public override void OnKeyDownAfter(string FormUID, ref PItemEvent itemEvent)
