@@ -44,11 +44,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OpeningAndClosingRemarks
         public override void OnClickAfter(string FormUID, ref PItemEvent itemEvent)
         {
             var form = itemEvent.CurrentForm;
-            // Item "18" is this form's confirm button; it always closes the form, but remarks are
+            // Item "18" is this form's confirm button; it closes the form unless writing the remarks
+            // to the parent fails, and remarks are
             // copied to the parent only when the form is in update mode, so an unedited confirm
             // discards nothing and changes nothing.
             if (itemEvent.ItemUID == "18")
             {
+                bool copyFailed = false;
                 if (form.Mode == BoFormMode.fm_UPDATE_MODE)
                 {
                     var uds = itemEvent.CurrentForm.DataSources.UserDataSources;
@@ -68,8 +70,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OpeningAndClosingRemarks
                         SAPbouiCOM.EditText ofooter = footerItem.Specific;
                         try
                         {
-                            // Any failure while writing the parent's fields is swallowed, so the
-                            // dialog still closes and the finally block still releases every COM
+                            // Any failure while writing the parent's fields is reported and keeps the
+                            // dialog open, and the finally block still releases every COM
                             // object fetched above.
                             try
                             {
@@ -80,8 +82,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OpeningAndClosingRemarks
                                 // lost when it closes.
                                 _parentForm.Mode = BoFormMode.fm_UPDATE_MODE;
                             }
-                            catch
+                            catch (Exception ex)
                             {
+                                copyFailed = true;
+                                CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                             }
                         }
                         finally
@@ -102,8 +106,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OpeningAndClosingRemarks
                         Memory.ReleaseComObject(uds);
                     }
                 }
-                //close form after - no matter what
-                form.Close();
+                //close form after, unless writing the remarks to the parent failed
+                if (!copyFailed)
+                    form.Close();
             }
         }
 
