@@ -64,7 +64,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OpeningAndClosingRemarks
                             parentFooterTextBox.Value = closingRemark;
                             parent.Mode = BoFormMode.fm_UPDATE_MODE;
                         }
-                        catch { }
+                        catch (Exception ex)
+                        {
+                            ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                            return;
+                        }
                         finally
                         {
                             // Each COM wrapper fetched above is released here, even if a write
@@ -84,7 +88,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OpeningAndClosingRemarks
                     }
                 }
                 // The dialog closes on every click of item "18", whether or not anything was
-                // edited; remarks are copied back only in update mode.
+                // edited, unless writing the remarks back fails; remarks are copied back only in update mode.
                 form.Close();
             }
         }
