@@ -48,6 +48,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Operation
                 var RowId = Convert.ToInt32(item[2]);
                 SAPbouiCOM.Form Form = ConnectionHolder.Application.Forms.Item(FormUID);
 
+                if (Form.Mode == BoFormMode.fm_OK_MODE)
+                {
+                    Form.Mode = BoFormMode.fm_UPDATE_MODE;
+                }
                 var Dt = Form.DataSources.DataTables.Item("PerRes");
                 SAPbouiCOM.Grid Grid = Form.Items.Item("respeopGrd").Specific;
                 Dt.Rows.Add();
