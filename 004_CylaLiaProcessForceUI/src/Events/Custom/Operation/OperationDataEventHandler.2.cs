@@ -162,18 +162,24 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Operation
             catch
             { }
             frm.Freeze(true);
-            var resCbx = frm.Items.Item("resCbx").Specific as ComboBox;
-            // The selected resource is read before LoadToForm rewrites the form, so it can be
-            // selected again afterwards. An empty value means nothing was selected, and the
-            // selection is skipped.
-            var selected = resCbx.Selected == null ? "" : resCbx.Selected.Value;
-            (udo as UIUDOBean).LoadToForm(frm);
-            // "Load" is set to "2" once the form has been reloaded after an update.
-            // OnFormDataLoadBefore resets it to "0".
-            frm.DataSources.UserDataSources.Item("Load").Value = "2";
-            if (!string.IsNullOrEmpty(selected))
-                resCbx.Select(selected, BoSearchKey.psk_ByValue);
-            frm.Freeze(false);
+            try
+            {
+                var resCbx = frm.Items.Item("resCbx").Specific as ComboBox;
+                // The selected resource is read before LoadToForm rewrites the form, so it can be
+                // selected again afterwards. An empty value means nothing was selected, and the
+                // selection is skipped.
+                var selected = resCbx.Selected == null ? "" : resCbx.Selected.Value;
+                (udo as UIUDOBean).LoadToForm(frm);
+                // "Load" is set to "2" once the form has been reloaded after an update.
+                // OnFormDataLoadBefore resets it to "0".
+                frm.DataSources.UserDataSources.Item("Load").Value = "2";
+                if (!string.IsNullOrEmpty(selected))
+                    resCbx.Select(selected, BoSearchKey.psk_ByValue);
+            }
+            finally
+            {
+                frm.Freeze(false);
+            }
         }
 
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
