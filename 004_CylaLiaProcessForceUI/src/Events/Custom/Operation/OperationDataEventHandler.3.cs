@@ -201,6 +201,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Operation
                 catch { }
 
                 frm.Freeze(true);
+                try
+                {
                 ComboBox resourcesComboBox = frm.Items.Item("resCbx").Specific as ComboBox;
                 // The selected resource is read before LoadToForm refreshes the form and is
                 // reselected afterwards; an empty or missing selection is not restored.
@@ -211,7 +213,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Operation
                 frm.DataSources.UserDataSources.Item("Load").Value = "2";
                 if (!string.IsNullOrEmpty(selected))
                     resourcesComboBox.Select(selected, BoSearchKey.psk_ByValue);
-                frm.Freeze(false);
+                }
+                finally
+                {
+                    frm.Freeze(false);
+                }
             }
             catch (Exception exc)
             {
