@@ -173,18 +173,28 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Operation
       // either way.
       try { frm.DataSources.UserDataSources.Add("Load", BoDataType.dt_SHORT_NUMBER, 1); } catch { }
       frm.Freeze(true);
-      ComboBox cbRes = frm.Items.Item("resCbx").Specific as ComboBox;
-      // The combo selection is captured before LoadToForm resets it and restored afterwards if one
-      // was set.
-      var Lastval = cbRes.Selected == null ? "" : cbRes.Selected.Value;
-      (udo as UIUDOBean).LoadToForm(frm);
-      // "Load" is "0" while a record loads and "2" after an update reload.
-      frm.DataSources.UserDataSources.Item("Load").Value = "2";
-      if (!string.IsNullOrEmpty(Lastval))
+      try
       {
-        cbRes.Select(Lastval, BoSearchKey.psk_ByValue);
+        ComboBox cbRes = frm.Items.Item("resCbx").Specific as ComboBox;
+        // The combo selection is captured before LoadToForm resets it and restored afterwards if one
+        // was set.
+        var Lastval = cbRes.Selected == null ? "" : cbRes.Selected.Value;
+        (udo as UIUDOBean).LoadToForm(frm);
+        // "Load" is "0" while a record loads and "2" after an update reload.
+        frm.DataSources.UserDataSources.Item("Load").Value = "2";
+        if (!string.IsNullOrEmpty(Lastval))
+        {
+          cbRes.Select(Lastval, BoSearchKey.psk_ByValue);
+        }
       }
-      frm.Freeze(false);
+      catch (System.Exception ex)
+      {
+        ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+      }
+      finally
+      {
+        frm.Freeze(false);
+      }
     }
 
     public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
