@@ -184,6 +184,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Operation
 
             }
             frm.Freeze(true);
+            try
+            {
             ComboBox resourcCmb = frm.Items.Item("resCbx").Specific as ComboBox;
             // The selected resource is captured before LoadToForm repopulates the combo box, then
             // selected again by value afterwards; an empty selection is not restored.
@@ -196,7 +198,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Operation
             {
                 resourcCmb.Select(oldValue, BoSearchKey.psk_ByValue);
             }
-            frm.Freeze(false);
+            }
+            finally
+            {
+                frm.Freeze(false);
+            }
 
         }
 
@@ -204,7 +210,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Operation
         {
             var app = ConnectionHolder.Application;
             var form = app.Forms.ActiveForm;
-            IOperation udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Operation);
+            IOperation udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Operation) as IOperation;
 
             try
             {
