@@ -77,10 +77,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Operation
                             string wordName = wordCodeDT.GetValue("U_WordName", 0).ToString();
                             DataTable resourceDataTable = frm.DataSources.DataTables.Item("PerRes");
 
-                            // cfl.Row is used here as a 0-based index into "PerRes", unlike the
-                            // "Row - 1" used for the matrices. The grid's line number, not its
-                            // position, ties the row to the bean line.
-                            int lineNumForInsert = resourceDataTable.GetValue("U_LineNum", cfl.Row);
+                            // cfl.Row is a grid row, unlike the "Row - 1" used for the matrices,
+                            // so it is mapped to the "PerRes" row first. The grid's line number,
+                            // not its position, ties the row to the bean line.
+                            var resourceGrid = frm.Items.Item("respeopGrd").Specific as Grid;
+                            int resourceDataTableRow = resourceGrid.GetDataTableRowIndex(cfl.Row);
+                            int lineNumForInsert = resourceDataTable.GetValue("U_LineNum", resourceDataTableRow);
                             IOperationResourceProperties operationResourceProperties = operation.OperationResourceProperties.FirstOrDefault(p =>
                                p.U_LineNum == lineNumForInsert);
                             // A grid row with no matching bean line still shows the new code,
@@ -90,8 +92,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Operation
                                 operationResourceProperties.U_WordCode = wordCode;
                             }
 
-                            resourceDataTable.SetValue("U_WordCode", cfl.Row, wordCode);
-                            resourceDataTable.SetValue("U_WordName", cfl.Row, wordName);
+                            resourceDataTable.SetValue("U_WordCode", resourceDataTableRow, wordCode);
+                            resourceDataTable.SetValue("U_WordName", resourceDataTableRow, wordName);
 
                             (operation as UIUDOBean).LoadToForm(frm);
                             if (frm.Mode != BoFormMode.fm_ADD_MODE)
@@ -166,8 +168,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Operation
                                 }
                                 operation.OperationResources.U_RscCode = rscCode;
                             }
-                            catch
+                            catch (Exception ex)
                             {
+                                ConnectionHolder.Application.StatusBar.SetText(ex.Message,
+                                    BoMessageTime.bmt_Short,
+                                    BoStatusBarMessageType.smt_Error);
                                 operation.OperationResources.U_RscCode = "";
                             }
                         }
