@@ -245,7 +245,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Operation
                 case "CFL_ResourcePropertiesWordCode":
                     {
                         var dt = frm.DataSources.DataTables.Item("PerRes");
-                        string resProp = dt.GetValue("U_PrpCode", cfl.Row);
+                        string resProp = dt.GetValue("U_PrpCode", (frm.Items.Item("respeopGrd").Specific as Grid).GetDataTableRowIndex(cfl.Row));
 
 
                         var conditions = new List<string>();
@@ -834,17 +834,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Operation
                             string value = cflres.GetValue("U_WordCode", 0).ToString();
                             string valueName = cflres.GetValue("U_WordName", 0).ToString();
                             var dt3 = frm.DataSources.DataTables.Item("PerRes");
-                            // The grid row is matched to its object line through U_LineNum,
-                            // because grid and object order can differ. The name goes only into
-                            // the grid, as a display value.
-                            int lineNumForInsert = dt3.GetValue("U_LineNum", cfl.Row);
+                            // The grid row is mapped to its data table row, then matched to its
+                            // object line through U_LineNum, because grid and object order can
+                            // differ. The name goes only into the grid, as a display value.
+                            int dtRow = (frm.Items.Item("respeopGrd").Specific as Grid).GetDataTableRowIndex(cfl.Row);
+                            int lineNumForInsert = dt3.GetValue("U_LineNum", dtRow);
                             var prop = obj.OperationResourceProperties.FirstOrDefault(p => p.U_LineNum == lineNumForInsert);
                             if (prop != null)
                             {
                                 prop.U_WordCode = value;
                             }
-                            dt3.SetValue("U_WordCode", cfl.Row, value);
-                            dt3.SetValue("U_WordName", cfl.Row, valueName);
+                            dt3.SetValue("U_WordCode", dtRow, value);
+                            dt3.SetValue("U_WordName", dtRow, valueName);
                             (obj as UIUDOBean).LoadToForm(frm);
                             if (frm.Mode != BoFormMode.fm_ADD_MODE)
                             {
@@ -927,8 +928,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Operation
                                     // code instead of aborting the rest of the selection.
                                     obj.OperationResources.U_RscCode = code1;
                                 }
-                                catch
+                                catch (Exception ex)
                                 {
+                                    ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                                     obj.OperationResources.U_RscCode = string.Empty;
                                 }
                             }
@@ -1014,6 +1016,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Operation
                                 obj.OperationResourceProperties.U_OprRscCode = perRes.OprRscCode;
                                 obj.OperationResourceProperties.U_PrpCode = code1;
                                 obj.OperationResourceProperties.Add();
+                                obj.OperationResourceProperties.U_OprRscCode = perRes.OprRscCode;
                             }
                         }
 
