@@ -26,9 +26,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Operation
                 for (int a = 0; a < dbdatas.Size; a++)
                 {
                     string prpCodeFromDbDs = dbdatas.GetValue("U_PrpCode", a).Trim();
-                    // Convert.ToInt32 throws on a blank or non-numeric cell, which aborts the
-                    // whole write-back.
-                    int oprCodeFromDbDs = Convert.ToInt32(dbdatas.GetValue("U_OprRscCode", a));
+                    // A blank or non-numeric cell cannot match any table row, so it is skipped.
+                    int oprCodeFromDbDs;
+                    if (!int.TryParse(dbdatas.GetValue("U_OprRscCode", a), out oprCodeFromDbDs))
+                        continue;
                     if (prpcode == prpCodeFromDbDs && oprcode == oprCodeFromDbDs)
                     {
                         dbdatas.SetValue("U_PrpConType", a, datat.GetValue("PrpConType", i).Trim());
