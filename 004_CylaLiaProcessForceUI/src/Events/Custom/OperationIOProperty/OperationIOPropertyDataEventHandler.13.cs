@@ -31,10 +31,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
                 }
                 catch (System.Exception ex)
                 {
-                    // An exception from the pre-add check is only shown in the status bar;
-                    // SetBubbleEvent is not called on this path, so whether the add goes ahead is
-                    // left to the base event state.
+                    // An exception from the pre-add check is shown in the status bar and the add
+                    // is cancelled.
                     CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText($"{CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (System.Exception)
@@ -71,6 +71,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
                 catch (System.Exception ex)
                 {
                     CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText($"{CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (System.Exception)
