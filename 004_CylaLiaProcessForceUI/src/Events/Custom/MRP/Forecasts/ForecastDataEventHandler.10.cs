@@ -103,6 +103,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, ex.Message);
             }
+            finally
+            {
+                if (!GetBubbleEvent())
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
+            }
         }
 
         public override void OnFormDataAddAfter(ref PBusinessObjectInfo businessObjectInfo)
@@ -197,6 +202,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
             {
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, ex.Message);
+            }
+            finally
+            {
+                if (!GetBubbleEvent())
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -324,9 +334,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
             }
             finally
             {
-                // Unlike add and update, delete unfreezes in finally. The form is still released
-                // later, in OnFormDataDeleteAfter.
+                // Unlike add and update, delete unfreezes in finally. Unless the delete is refused,
+                // the form is released later, in OnFormDataDeleteAfter.
                 TemporaryForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 

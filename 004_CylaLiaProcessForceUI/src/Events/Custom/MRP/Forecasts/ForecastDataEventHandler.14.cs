@@ -117,9 +117,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
 			catch (Exception ex)
 			{
 				// Any exception cancels the add and shows its message, and the form is unfrozen
-				// here since finally is not used.
+				// here since the finally does not unfreeze it.
 				TemporaryForm.Freeze(false);
 				SetBubbleEvent(false, ex.Message);
+			}
+			finally
+			{
+				if (!GetBubbleEvent())
+					Memory.ReleaseComObject(TemporaryForm);
 			}
 		}
 
@@ -224,6 +229,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
 				TemporaryForm.Freeze(false);
 				SetBubbleEvent(false, ex.Message);
 			}
+			finally
+			{
+				if (!GetBubbleEvent())
+					Memory.ReleaseComObject(TemporaryForm);
+			}
 		}
 
 		public override void OnFormDataUpdateAfter(ref PBusinessObjectInfo businessObjectInfo)
@@ -306,7 +316,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
 
 		public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
 		{
-			// The form is not released here. OnFormDataDeleteAfter still uses it and releases it.
+			// Unless the delete is refused, the form is not released here. OnFormDataDeleteAfter still uses it and releases it.
 			TemporaryForm = businessObjectInfo.CurrentForm;
 			TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.MRP_Forecast);
 
@@ -352,6 +362,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
 			{
 				// Unfreezes the form on every path, including when the delete is cancelled.
 				TemporaryForm.Freeze(false);
+				if (!GetBubbleEvent())
+					Memory.ReleaseComObject(TemporaryForm);
 			}
 		}
 		public override void OnFormDataDeleteAfter(ref PBusinessObjectInfo businessObjectInfo)
