@@ -85,12 +85,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                             {
                                 Form.Mode = BoFormMode.fm_UPDATE_MODE;
                             }
-                            // The line is written before the range checks, so a rejected value is
-                            // still stored on this line object.
-                            if (itemEvent.ColUID == "Quantity")
-                                line.U_Quantity = (double)newValue;
-                            else
-                                line.U_Ratio = (double)newValue;
                         }
 
 
@@ -143,15 +137,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                             int roundingValue = ItemUtils.GetQuantity_Precision("");
                             if (itemEvent.ColUID == "Quantity")
                             {
-                                // When the operation total is zero, this division throws and the
-                                // rest of the handler is skipped. Flooring keeps the derived value
-                                // from rounding up past the entered one: 7 of 30 gives 0.2333 at
-                                // four decimals, not 0.2334.
-                                var calcRatio = ItemUtils.FloorValueToPrecision(newValue / operationQty, roundingValue);
-                                // If no line was found earlier, line is null here and the dynamic
-                                // call fails at run time.
-                                line.U_Ratio = (double)calcRatio;
-                                dataTable.SetValue("Ratio", row, line.U_Ratio);
+                                // An operation total of zero gives a ratio of zero. Flooring keeps
+                                // the derived value from rounding up past the entered one: 7 of 30
+                                // gives 0.2333 at four decimals, not 0.2334.
+                                var calcRatio = operationQty > 0 ? ItemUtils.FloorValueToPrecision(newValue / operationQty, roundingValue) : 0;
+                                if (line != null)
+                                    line.U_Ratio = (double)calcRatio;
+                                dataTable.SetValue("Ratio", row, (double)calcRatio);
 
                             }
                             else
@@ -159,9 +151,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                                 // A ratio of 0.25 on a total of 30 stores a quantity of 7.5,
                                 // floored to the quantity precision.
                                 var calcQty = ItemUtils.FloorValueToPrecision(newValue * operationQty, roundingValue);
-                                line.U_Quantity = (double)calcQty;
-                                dataTable.SetValue("Quantity", row, line.U_Quantity);
+                                if (line != null)
+                                    line.U_Quantity = (double)calcQty;
+                                dataTable.SetValue("Quantity", row, (double)calcQty);
                             }
+                        }
+
+                        // The edited value reaches the line only once the range checks have passed.
+                        if (line != null)
+                        {
+                            if (itemEvent.ColUID == "Quantity")
+                                line.U_Quantity = (double)newValue;
+                            else
+                                line.U_Ratio = (double)newValue;
                         }
 
                         // This runs even when the total is negative and no checks or recalculation
