@@ -285,7 +285,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
         {
             // The type must not be null. The comparison ignores case, and anything other than "i"
             // or "in" counts as Out.
-            var s = type.ToLower();
+            var s = type.ToLowerInvariant();
             if (s == "i" || s == "in")
                 return ItemDirection.In;
             return ItemDirection.Out;
