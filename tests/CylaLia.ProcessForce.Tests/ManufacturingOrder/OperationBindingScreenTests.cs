@@ -144,5 +144,120 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             Assert.Equal(Gui.BoFormMode.fm_UPDATE_MODE, binding.Mode);
             binding.Close();
         }
+
+        [Fact]
+        public void EveryInputSelectedIsRemovedFromTheOperation()
+        {
+            FreshDatabase.Make("sbo_test_mo_opbind", "Configuration");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            ConnectionHolder.Application = api.GetApplication();
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            // Flour and salt both bound to OP10 as inputs.
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_MorOperDet").LoadForm();
+            System.Threading.Thread.Sleep(300);
+            form.DataSources.UserDataSources.Item("FatherUID").Value = form.UniqueID;
+            var order = (IManufacturingOrder)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ManufacturingOrder);
+            order.Items.U_LineNum = 1;
+            order.Items.U_ItemCode = "MOB-A";
+            order.Items.U_Result = 8;
+            order.Items.Add();
+            order.Items.U_LineNum = 2;
+            order.Items.U_ItemCode = "MOB-B";
+            order.Items.U_Result = 0.5;
+            foreach (var (item, line) in new[] { ("MOB-A", 1), ("MOB-B", 2) })
+            {
+                if (line > 1)
+                {
+                    order.RoutingOperationInputOutput.Add();
+                }
+                var io = order.RoutingOperationInputOutput;
+                io.U_RtgCode = "R1";
+                io.U_OprCode = "OP10";
+                io.U_RtgOprCode = 1;
+                io.U_IOOprCode = line;
+                io.U_ItemCode = item;
+                io.U_Direction = ItemDirection.Input;
+                io.U_ItemType = ManufacturingComponentType.Item;
+                io.U_BaseLine = line;
+                io.U_Ratio = 1;
+            }
+            FormDataHolder.SetResource(form.UniqueID, "udo", order);
+            Gui.DataTable operations = form.DataSources.DataTables.Item("OBOpDT");
+            operations.Rows.Add(1);
+            operations.SetValue("U_RtgOprCode", 0, 1);
+            operations.SetValue("U_OprCode", 0, "OP10");
+            ((Gui.Grid)form.Items.Item("OBOpGrd").Specific).Rows.SelectedRows.Add(0);
+            object handler = ItemEventRegister.GetProperEvent("DORBEFEN_MOROpBind");
+            handler.GetType().GetMethod("LoadSelectedInOutItems").Invoke(null, new object[] { form, order, 0 });
+            Gui.DataTable inputs = form.DataSources.DataTables.Item("OBSelIN");
+            Assert.Equal(2, inputs.Rows.Count);
+
+            var selected = ((Gui.Grid)form.Items.Item("OBSelInGrd").Specific).Rows.SelectedRows;
+            selected.Add(0);
+            selected.Add(1);
+            form.Items.Item("DelInBtn").Click();
+
+            Assert.Empty(order.RoutingOperationInputOutput.Where(l => !string.IsNullOrEmpty(l.U_ItemCode)));
+            Assert.Equal(0, inputs.Rows.Count);
+            form.Close();
+        }
+
+        [Fact]
+        public void ARatioOverOneIsRefusedAndTheOrderKeepsItsSplit()
+        {
+            FreshDatabase.Make("sbo_test_mo_opbind", "Configuration");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            // Flour (10 in all) bound half and half to OP10 and OP20.
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_MorOperDet").LoadForm();
+            System.Threading.Thread.Sleep(300);
+            var order = (IManufacturingOrder)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ManufacturingOrder);
+            order.Items.U_LineNum = 1;
+            order.Items.U_ItemCode = "MOB-A";
+            order.Items.U_Result = 10;
+            foreach (var (opr, line) in new[] { ("OP10", 1), ("OP20", 2) })
+            {
+                if (line > 1)
+                {
+                    order.RoutingOperationInputOutput.Add();
+                }
+                var io = order.RoutingOperationInputOutput;
+                io.U_RtgCode = "R1";
+                io.U_OprCode = opr;
+                io.U_RtgOprCode = line;
+                io.U_IOOprCode = line;
+                io.U_ItemCode = "MOB-A";
+                io.U_Direction = ItemDirection.Input;
+                io.U_ItemType = ManufacturingComponentType.Item;
+                io.U_BaseLine = 1;
+                io.U_Ratio = 0.5;
+                io.U_Quantity = 5;
+            }
+            FormDataHolder.SetResource(form.UniqueID, "udo", order);
+            Gui.DataTable operations = form.DataSources.DataTables.Item("OBOpDT");
+            operations.Rows.Add(1);
+            operations.SetValue("U_RtgOprCode", 0, 1);
+            operations.SetValue("U_OprCode", 0, "OP10");
+            ((Gui.Grid)form.Items.Item("OBOpGrd").Specific).Rows.SelectedRows.Add(0);
+            object handler = ItemEventRegister.GetProperEvent("DORBEFEN_MOROpBind");
+            handler.GetType().GetMethod("LoadSelectedInOutItems").Invoke(null, new object[] { form, order, 0 });
+
+            var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+            run.Invoke(null, new object[] { application, "cell", new System.Collections.Generic.List<string> { form.UniqueID, "OBSelInGrd", "U_Ratio", "0", "5" } });
+
+            Assert.Equal(new[] { "OP10 0.5 5", "OP20 0.5 5" }, order.RoutingOperationInputOutput.Where(l => l.IsRowFilled())
+                .Select(l => $"{l.U_OprCode} {l.U_Ratio.ToString(System.Globalization.CultureInfo.InvariantCulture)} {l.U_Quantity.ToString(System.Globalization.CultureInfo.InvariantCulture)}").ToArray());
+            form.Close();
+        }
     }
 }
