@@ -25,18 +25,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MatrixConfigurationSelector
             {
                 if (!string.IsNullOrEmpty(MatrixConfigurationSelectorForm.SourceForm.FormUniqueId))
                 {
+                    // With no matrix UID chosen the press is cancelled; the popup stays visible
+                    // and keeps its source form for the next press.
+                    if (string.IsNullOrEmpty(itemEvent.CurrentForm.DataSources.UserDataSources.Item("MtxUIdUds").ValueEx))
+                    {
+                        SetBubbleEvent(false);
+                        return;
+                    }
                     try
                     {
                         IForm popupForm = itemEvent.CurrentForm;
                         popupForm.Visible = false;
 
-                        // With no matrix UID chosen the press is cancelled, but the source form
-                        // state is still cleared in the finally block.
-                        if (string.IsNullOrEmpty(popupForm.DataSources.UserDataSources.Item("MtxUIdUds").ValueEx))
-                        {
-                            SetBubbleEvent(false);
-                        }
-                        else
                         {
                             Form sourceForm = ConnectionHolder.Application.Forms.Item(MatrixConfigurationSelectorForm
                                                                                           .SourceForm.FormUniqueId);

@@ -29,19 +29,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MatrixConfigurationSelector
                 // apply the settings to.
                 if (!String.IsNullOrEmpty(MatrixConfigurationSelectorForm.SourceForm.FormUniqueId))
                 {
+                    // "Ok" button must not proceed when no configuration is chosen; the dialog
+                    // stays visible and keeps its source form.
+                    if (String.IsNullOrEmpty(itemEvent.CurrentForm.DataSources.UserDataSources.Item("MtxUIdUds").ValueEx))
+                    {
+                        this.SetBubbleEvent(false);
+                        return;
+                    }
                     try
                     {
                         SAPbouiCOM.Form myForm = itemEvent.CurrentForm;
-
-                        // "Ok" button must not proceed when no configuration is chosen
                         myForm.Visible = false;
-                        // The dialog was hidden just above; with no matrix chosen the press is
-                        // cancelled and it stays hidden.
-                        if (String.IsNullOrEmpty(myForm.DataSources.UserDataSources.Item("MtxUIdUds").ValueEx))
-                        {
-                            this.SetBubbleEvent(false);
-                            return;
-                        }
 
                         // Forms.Item is looked up by the unique ID stored when the selector was
                         // opened.
