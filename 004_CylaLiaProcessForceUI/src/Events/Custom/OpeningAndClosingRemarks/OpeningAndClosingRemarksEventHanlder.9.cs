@@ -70,8 +70,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OpeningAndClosingRemarks
                         var userDataSources = itemEvent.CurrentForm.DataSources.UserDataSources;
 
                         string parentUID = userDataSources.Item("ParentUID").Value.Trim();
-                        // If the caller with ParentUID can no longer be found, nothing is copied
-                        // and the dialog still closes below.
+                        // If the caller with ParentUID can no longer be found, nothing is copied,
+                        // the error is shown and the dialog stays open.
                         try
                         {
                             var dataSources = form.DataSources.UserDataSources;
@@ -85,8 +85,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OpeningAndClosingRemarks
                             var clsRemField = (EditText)footerItem.Specific;
 
                             // Any failure while writing into the caller, such as a missing field
-                            // or a closed caller, is swallowed so the dialog still closes; the COM
-                            // handles are released either way.
+                            // or a closed caller, is passed on to be shown; the COM handles are
+                            // released either way.
                             try
                             {
                                 opnRemField.Value = opnRem;
@@ -98,6 +98,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OpeningAndClosingRemarks
                             }
                             catch
                             {
+                                throw;
                             }
                             finally
                             {
@@ -109,7 +110,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OpeningAndClosingRemarks
                                 Memory.ReleaseComObject(dataSources);
                             }
                         }
-                        catch { }
+                        catch (Exception ex)
+                        {
+                            ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                            return;
+                        }
                         finally
                         {
                             Memory.ReleaseComObject(userDataSources);
@@ -117,8 +122,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OpeningAndClosingRemarks
                     }
 
 
-                    // Reached in every mode, so outside update mode the OK button only closes the
-                    // dialog without touching the caller.
+                    // Reached in every mode unless the copy failed, so outside update mode the
+                    // OK button only closes the dialog without touching the caller.
                     form.Close();
                 }
             }
