@@ -49,6 +49,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Operation
         int row = Convert.ToInt32(menuParams[2]);
 
         Form frmBOM = ConnectionHolder.Application.Forms.Item(FormUID);
+        if (frmBOM.Mode == BoFormMode.fm_OK_MODE)
+          frmBOM.Mode = BoFormMode.fm_UPDATE_MODE;
         DataTable dt = frmBOM.DataSources.DataTables.Item("PerRes");
         Grid grid = (Grid)frmBOM.Items.Item("respeopGrd").Specific;
         // Appends one empty row at the end of the data table; the clicked row is parsed but not
