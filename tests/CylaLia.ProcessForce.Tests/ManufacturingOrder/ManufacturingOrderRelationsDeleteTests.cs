@@ -73,5 +73,56 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
                 form.Close();
             }
         }
+
+        [Fact]
+        public void DeletingARelationKeepsThePendingUpdateOfAnother()
+        {
+            Company company = FreshDatabase.Make("sbo_test_manufacturingorder_reldelupd", "ManufacturingOrder", "ManufacturingRelations");
+            var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+            rs.DoQuery(@"INSERT INTO ""@DORBEFEN_OMOR"" (""DocEntry"", ""DocNum"", ""U_ItemCode"", ""U_Quantity"") VALUES (501, 501, 'REL-P', 10), (502, 502, 'REL-B', 20), (503, 503, 'REL-C', 30)");
+            rs.DoQuery(@"INSERT INTO ""@DORBEFEN_OMAR"" (""Code"", ""Name"", ""U_ItemCode"", ""U_Quantity"", ""U_ParentDocEntry"", ""U_ParentLineNum"", ""U_ChildDocEntry"", ""U_ChildLineNum"", ""U_ChildType"")
+                VALUES ('REL1', 'REL1', 'REL-B', 4, 501, 1, 502, 0, 'HR'), ('REL2', 'REL2', 'REL-C', 6, 501, 2, 503, 0, 'HR')");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_OMAR").LoadForm();
+            var order = (IManufacturingOrder)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ManufacturingOrder);
+            order.DocEntry = 501;
+            FormDataHolder.SetResource(form.UniqueID, "parentMor", order);
+            Assembly.Load("CylaLia.ProcessForce.UI").GetType("CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingOrderRelations.ManufacturingOrderRelationsForm")
+                .GetMethod("LoadRelations").Invoke(null, new object[] { form });
+            form.Mode = Gui.BoFormMode.fm_OK_MODE;
+            // REL-B's quantity was changed to 5 and waits for the save.
+            var model = new ManufacturingAdvancedRelationsModel();
+            model.relationsToBeUpdated["REL1"] = 5;
+            FormDataHolder.SetResource("MOR501", "relationModel", model);
+
+            // The user deletes the second row (REL-C).
+            Gui.RightClickEventHandler click = (ref Gui.ContextMenuInfo info, out bool bubble) =>
+            {
+                bubble = true;
+                if (info.BeforeAction && info.FormUID == form.UniqueID) application.ActivateMenuItem("MorRelDel|" + form.UniqueID + "|1");
+            };
+            application.RightClickEvent += click;
+            typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { application, "rclick", new[] { form.UniqueID, "DataGrid", "ItemCode", "1" }.ToList() });
+            application.RightClickEvent -= click;
+            try
+            {
+                var pending = (ManufacturingAdvancedRelationsModel)FormDataHolder.GetResource("MOR501", "relationModel");
+                Assert.Equal(new[] { "REL2" }, pending.relationsToBeDeleted.ToArray());
+                Assert.Equal(new[] { "REL1" }, pending.relationsToBeUpdated.Keys.ToArray());
+            }
+            finally
+            {
+                FormDataHolder.Clear("MOR501");
+                form.Close();
+            }
+        }
     }
 }
