@@ -115,7 +115,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                         otr.Lines.U_RelatedType = "-1";
                         otr.Lines.Add();
                     }
-                    if (rsc.U_RunTotal > TimeSpan.Zero)
+                    if (rsc.U_RunTotal > TimeSpan.Zero && ((CylaLia.ProcessForce.API.Documents.ManufacturingOrder.ManufacturingOrderRoutingOperationResources)rsc).ReceiptedQuantity <= rsc.U_Qty)
                     {
                         otr.Lines.U_BaseDocNum = Mor.DocNum.ToString();
                         otr.Lines.U_BaseEntry = Mor.DocEntry;
