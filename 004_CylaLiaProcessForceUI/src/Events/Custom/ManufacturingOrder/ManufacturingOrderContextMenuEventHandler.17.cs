@@ -30,8 +30,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
             // Only the first pending document number is handled per call. It is removed from
             // documentNumbers after the update, so each call moves on to the next one.
             int goodsReceiptOrIssueId = documentNumbers.FirstOrDefault();
-            inventoryDocument.GetByKey(goodsReceiptOrIssueId);
-            if (inventoryDocument != null)
+            if (inventoryDocument != null && inventoryDocument.GetByKey(goodsReceiptOrIssueId))
             {
                 oRecordSet.MoveFirst();
                 int _docEntry = inventoryDocument.DocNum;
@@ -41,6 +40,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 
                 for (int line = 0; line < inventoryLinesCount; line++)
                 {
+                    if (oRecordSet.EoF)
+                        break;
                     // Rows whose operation type, swapped by SetOperationType and mapped by
                     // GetObjectType, does not match this document's object code are skipped.
                     // Decrementing line keeps the same document line for the next row, so document
