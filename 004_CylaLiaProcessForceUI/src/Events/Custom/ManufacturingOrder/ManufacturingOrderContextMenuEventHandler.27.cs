@@ -156,7 +156,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                         try
                         {
                         // A licence failure is reported on the status bar. Any other exception in
-                        // this branch is swallowed, and the form is still unfrozen.
+                        // this branch is shown as a warning, and the form is still unfrozen.
                         var manufacturingOrder = UdoFactoryClass.CreateDocument(string.Empty,ObjectTypes.ManufacturingOrder) as IManufacturingOrder;
                         (manufacturingOrder as UIUDOBean).LoadFromForm(menuEvent.CurrentForm);
                         var targetForm = FormDispatcher.Dispatch("DORBEFEN_OpRlPrt").LoadForm(null);
@@ -170,8 +170,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                         {
                             ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
+                            CylaLia.Core.Exceptions.ExceptionHandler.DisplayException(ex.Message, ex, false);
                         }
                         finally
                         {
@@ -591,8 +592,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                             .Item("SalesOrd").Specific as Matrix;
                         // Matrix rows are one-based and collection positions are zero-based, so
                         // row i + 1 on screen matches position i in SalesOrders.
-                        for (int i = 0; i < salesOrdersDataTable.RowCount; i++)
-                            if (salesOrdersDataTable.IsRowSelected(i + 1))
+                        // The selected rows are taken before any delete and removed from the
+                        // last one up, so earlier positions stay valid.
+                        foreach (int i in Enumerable.Range(0, salesOrdersDataTable.RowCount).Where(r => salesOrdersDataTable.IsRowSelected(r + 1)).Reverse().ToList())
                             {
                                 // The order is reloaded from the form for every selected row, so
                                 // each delete starts from what the form currently shows, including
@@ -617,7 +619,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                         break;
                     case "morCopyMn":
                         menuEvent.CurrentForm.Freeze(true);
-
+                        try
+                        {
                         IManufacturingOrder mor = UdoFactoryClass.CreateDocument(string.Empty,
                             ObjectTypes.ManufacturingOrder) as IManufacturingOrder;
 
@@ -661,7 +664,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                             // released, including when LoadSeries or SetValue throws.
                             Memory.ReleaseComObject(dbDataSouce1, dbDataSources, dataSources, comboBox, item1, items);
                         }
-                        menuEvent.CurrentForm.Freeze(false);
+                        }
+                        finally
+                        {
+                            menuEvent.CurrentForm.Freeze(false);
+                        }
 
 
                         break;
