@@ -95,6 +95,62 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         }
 
         [Fact]
+        public void TheOperationsTimeRecordingLeavesOutTheRunOfAResourceReceiptedBeyondItsQuantity()
+        {
+            Gui.Form order = OpenOrder("sbo_test_manufacturingorder_otr_over", new[]
+            {
+                "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Quantity\", \"U_Status\") VALUES (1, 1, 'FG', 10, 'RL')",
+                "INSERT INTO \"@DORBEFEN_MOR12\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_RtgCode\", \"U_RtgOprCode\", \"U_OprCode\") VALUES (1, 1, 1, 'RT', 1, 'OP10')",
+                "INSERT INTO \"@DORBEFEN_MOR16\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_RtgCode\", \"U_RtgOprCode\", \"U_OprCode\", \"U_RscCode\", \"U_RscType\", \"U_IssueType\", \"U_Active\", " +
+                    "\"U_SetupTotal\", \"U_RunTotal\", \"U_Qty\", \"U_NrOfResources\") VALUES (1, 1, 1, 'RT', 1, 'OP10', 'PRESS', 'M', 'M', 'Y', 1800, 3600, 10, 1)",
+                "INSERT INTO \"@DORBEFEN_OTR1\" (\"DocEntry\", \"LineId\", \"U_BaseEntry\", \"U_BaseLineNum\", \"U_RscCode\", \"U_ReceiptedQty\") VALUES (1, 1, 1, 1, 'PRESS', 12)",
+            }, out Gui.Application application, out _);
+            ((Gui.Matrix)order.Items.Item("Operation").Specific).SelectRow(1, true, false);
+
+            Gui.Form recording = RightClickAndPick(application, order, "DORBEFEN_M_TR_OPR", "DORBEFEN_OperTimeRec", "Operation", "noCol", "1");
+            try
+            {
+                Gui.DBDataSource lines = recording.DataSources.DBDataSources.Item("@DORBEFEN_OTR1");
+                var filled = Enumerable.Range(0, lines.Size).Where(i => lines.GetValue("U_RscCode", i).Trim() != "")
+                    .Select(i => $"{lines.GetValue("U_RscCode", i).Trim()} {lines.GetValue("U_TimeType", i).Trim()}")
+                    .ToArray();
+                Assert.Equal(new[] { "PRESS S" }, filled);
+            }
+            finally
+            {
+                recording.Close();
+                order.Close();
+            }
+        }
+
+        [Fact]
+        public void TheOperationPropertiesAddRowEntryShowsTheNewLineAboveTheClickedProperty()
+        {
+            Gui.Form order = OpenOrder("sbo_test_manufacturingorder_oprprp", new[]
+            {
+                "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Quantity\", \"U_Status\") VALUES (1, 1, 'FG', 10, 'NS')",
+                "INSERT INTO \"@DORBEFEN_MOR13\" (\"DocEntry\", \"LineId\", \"U_RtgCode\", \"U_OprCode\", \"U_RtgOprCode\", \"U_PrpCode\") VALUES (1, 1, 'RT', 'OP10', 1, 'TEMP')",
+            }, out Gui.Application application, out _);
+            Gui.DataTable shown = order.DataSources.DataTables.Item("OperPrpDT");
+            shown.Rows.Add(1);
+            shown.SetValue("U_PrpCode", 0, "TEMP");
+            shown.SetValue("U_RtgCode", 0, "RT");
+            shown.SetValue("U_OprCode", 0, "OP10");
+            shown.SetValue("U_RtgOprCode", 0, 1);
+            try
+            {
+                RightClickAndPick(application, order, "_MOOperPrpAdd0", null, "OperPrpGrd", "U_PrpCode", "0");
+
+                Assert.Equal(new[] { " RT OP10 1", "TEMP RT OP10 1" }, Enumerable.Range(0, shown.Rows.Count)
+                    .Select(i => $"{shown.GetValue("U_PrpCode", i)} {shown.GetValue("U_RtgCode", i)} {shown.GetValue("U_OprCode", i)} {shown.GetValue("U_RtgOprCode", i)}").ToArray());
+            }
+            finally
+            {
+                order.Close();
+            }
+        }
+
+        [Fact]
         public void TheIssueAndReceiptEntriesMakeThePickOrderOfTheManualComponentsAndThePickReceiptOfTheProduct()
         {
             Gui.Form order = OpenOrder("sbo_test_manufacturingorder_pick", new[]
@@ -150,7 +206,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
                 Gui.DBDataSource lines = order.DataSources.DBDataSources.Item("@DORBEFEN_MOR17");
                 Assert.Equal(new[] { " OP10 1 1", "TEMP OP10 1 1", "TEMP OP10 1 2" }, Enumerable.Range(0, lines.Size)
                     .Select(i => $"{lines.GetValue("U_PrpCode", i).Trim()} {lines.GetValue("U_OprCode", i).Trim()} {lines.GetValue("U_RtgOprCode", i).Trim()} {lines.GetValue("U_RtOpRscCode", i).Trim()}").ToArray());
-                Assert.Equal("TEMP Temperature", $"{shown.GetValue("U_PrpCode", 0)} {shown.GetValue("PrpName", 0)}");
+                Assert.Equal(new[] { " ", "TEMP Temperature" }, Enumerable.Range(0, shown.Rows.Count).Select(i => $"{shown.GetValue("U_PrpCode", i)} {shown.GetValue("PrpName", i)}").ToArray());
             }
             finally
             {
