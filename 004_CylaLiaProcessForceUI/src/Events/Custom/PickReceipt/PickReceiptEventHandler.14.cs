@@ -1813,7 +1813,7 @@ else '{4}' end
 ,t0.""U_OprSequence"" ,
 case 
  
-when (sum(isnull(t4.""U_Result"",0))+sum(isnull(t5.""U_Result"",0))  )-(sum(isnull(t4.""U_ActualQty"",0))+sum(isnull(t5.""U_ActualQty"",0)))<=0 then '{4}' else 
+when (sum(isnull(t4.""U_Result"",0))+sum(isnull(t5.""U_Result"",0))  )-(sum(isnull(t4.""U_ActualQty"",0))+sum(isnull(t5.""U_ActualQty"",0)))<=0 then '{7}' else 
 case 
 sum(case isnull(t7.""DocEntry"",0)  when 0 then 0 else 1 end)  + sum(case isnull(t6.""DocEntry"",0)  when 0 then 0 else 1 end) when 0 then '{5}'else '{6}' end
 end 
