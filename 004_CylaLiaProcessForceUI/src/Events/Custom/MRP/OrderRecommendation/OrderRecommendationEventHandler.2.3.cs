@@ -39,10 +39,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
                     // reads table row 0.
                     string VendorCode = _OrdRecDT.GetValue("7", itemEvent.Row - 1);
 
-                    // Cancelling here does not stop the method: conditions are still set below,
-                    // built from the empty code.
+                    // An empty code cancels the list, and no conditions are set.
                     if(String.IsNullOrEmpty(VendorCode))
+                    {
                         SetBubbleEvent(false);
+                        return;
+                    }
 
                     _ChooseFromList.SetConditions(GetRevisionCodeConditions(VendorCode));
 
@@ -214,14 +216,23 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
             Form oForm0 = itemEvent.CurrentForm;
             if (itemEvent.ItemUID == "3" && itemEvent.ColUID == "2")
             {
-                ((oForm0.Items.Item("3").Specific) as Matrix).FlushToDataSource();
+                Items _Items3 = oForm0.Items;
+                Item _Item3 = _Items3.Item("3");
+                Matrix _Matrix3 = _Item3.Specific as Matrix;
+                _Matrix3.FlushToDataSource();
+                Memory.ReleaseComObject(_Matrix3);
+                Memory.ReleaseComObject(_Item3);
+                Memory.ReleaseComObject(_Items3);
             }
             // This repeats the check above; the flush has already run, so the data table now holds
             // the clicked checkbox state.
             if (itemEvent.ItemUID == "3" && itemEvent.ColUID == "2")
             {
-                DataTable _OrdRecDT3 = oForm0.DataSources.DataTables.Item("OrdRecDT");
-                int _RowsCount3 = _OrdRecDT3.Rows.Count;
+                DataSource _DataSources3 = oForm0.DataSources;
+                DataTables _DataTables3 = _DataSources3.DataTables;
+                DataTable _OrdRecDT3 = _DataTables3.Item("OrdRecDT");
+                DataRows _Rows3 = _OrdRecDT3.Rows;
+                int _RowsCount3 = _Rows3.Count;
                 Matrix _Matrix4 = oForm0.Items.Item("3").Specific as Matrix;
                 try
                 {
@@ -258,9 +269,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
                 {
                     oForm0.Freeze(false);
                     Memory.ReleaseComObject(_Matrix4);
+                    Memory.ReleaseComObject(_Rows3);
                     Memory.ReleaseComObject(_OrdRecDT3);
+                    Memory.ReleaseComObject(_DataTables3);
+                    Memory.ReleaseComObject(_DataSources3);
                 }
             }
+            Memory.ReleaseComObject(oForm0);
         }
     }
 }
