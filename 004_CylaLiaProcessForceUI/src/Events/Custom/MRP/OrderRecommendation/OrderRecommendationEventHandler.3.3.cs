@@ -58,7 +58,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
                 }
                 catch (Exception)
                 {
-                    return;
+                    SetBubbleEvent(false);
+                    throw;
                 }
                 finally
                 {
