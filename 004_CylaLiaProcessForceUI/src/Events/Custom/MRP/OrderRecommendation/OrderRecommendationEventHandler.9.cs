@@ -79,6 +79,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
 
                     dataTable.SetValue("RevCodeCol", (itemEvent.Row - 1), defRevCode);
                     dataTable.SetValue("RevNameCol", (itemEvent.Row - 1), defRevDescription);
+                    dataTable.SetValue("DefUnitGrp", itemEvent.Row - 1, dataObject.GetValue("UgpEntry", 0).ToString());
 
                     SetUnitPriceForProductionOrder(dataTable, itemEvent.Row - 1);
                     SetUnitPriceForPurchaseDocuments(dataTable, itemEvent.Row - 1);
