@@ -26,7 +26,8 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
             "<Column Uid=\"8\" Type=\"1\" MaxLength=\"1\"/><Column Uid=\"7\" Type=\"1\" MaxLength=\"50\"/><Column Uid=\"6\" Type=\"1\" MaxLength=\"100\"/>" +
             "<Column Uid=\"RevCodeCol\" Type=\"1\" MaxLength=\"50\"/><Column Uid=\"RevNameCol\" Type=\"1\" MaxLength=\"100\"/><Column Uid=\"DefUnitGrp\" Type=\"1\" MaxLength=\"11\"/>" +
             "</Columns></DataTable></DataTables></datasources>" +
-            "<ChooseFromListCollection><action type=\"add\"><ChooseFromList UniqueID=\"CFL_ItemCodes\" ObjectType=\"4\" MultiSelection=\"0\"/></action></ChooseFromListCollection>" +
+            "<ChooseFromListCollection><action type=\"add\"><ChooseFromList UniqueID=\"CFL_ItemCodes\" ObjectType=\"4\" MultiSelection=\"0\"/>" +
+            "<ChooseFromList UniqueID=\"3\" ObjectType=\"4\" MultiSelection=\"0\"/></action></ChooseFromListCollection>" +
             "<items><action type=\"add\">" +
             "<item uid=\"3\" type=\"127\" left=\"5\" top=\"10\" width=\"500\" height=\"100\"><specific><columns><action type=\"add\">" +
             Column("8") + Column("7", " ChooseFromListUID=\"CFL_ItemCodes\" ChooseFromListAlias=\"ItemCode\"") + Column("6") + Column("RevCodeCol") + Column("RevNameCol") +
@@ -70,6 +71,47 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
                 Assert.Equal("Second", data.GetValue("RevNameCol", 0));
                 Assert.Equal("3", data.GetValue("DefUnitGrp", 0));
                 Assert.Equal(Gui.BoFormMode.fm_UPDATE_MODE, form.Mode);
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void AnItemPickedInAProductionRowGivesItTheItemsUnitGroup()
+        {
+            Company company = FreshDatabase.Make("sbo_test_sapmrp_itempickw", "BillOfMaterials", "ItemDetails");
+            try
+            {
+                var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+                rs.DoQuery("INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\", \"UgpEntry\") VALUES ('OR-FG', 'Made item', 3)");
+                rs.DoQuery("INSERT INTO \"@DORBEFEN_OBOM\" (\"Code\", \"Name\", \"U_ItemCode\", \"U_Revision\") VALUES ('B1', 'B1', 'OR-FG', 'R1')");
+                var api = new Gui.SboGuiApi();
+                api.Connect("0");
+                Gui.Application application = api.GetApplication();
+                ConnectionHolder.Application = application;
+                Assembly.Load("CylaLia.ProcessForce.UI");
+                EventRegisterHelper.Register();
+                ItemEventRegister.RegisterAllEvents();
+
+                // The production row's item column lists the bills' items (list "3"); the row held another item's group.
+                string xml = GridXml.Replace("ChooseFromListUID=\"CFL_ItemCodes\"", "ChooseFromListUID=\"3\"").Replace("uid=\"ORDPICK\"", "uid=\"ORDPICKW\"");
+                application.LoadBatchActions(ref xml);
+                Gui.Form form = application.Forms.Item("ORDPICKW");
+                Gui.DataTable data = form.DataSources.DataTables.Item("OrdRecDT");
+                data.Rows.Add(1);
+                data.SetValue("8", 0, "W");
+                data.SetValue("DefUnitGrp", 0, "1");
+                ((Gui.Matrix)form.Items.Item("3").Specific).LoadFromDataSourceEx();
+
+                typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands")
+                    .GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
+                    .Invoke(null, new object[] { application, "choose", new List<string> { "ORDPICKW", "3", "7", "1", "OR-FG" } });
+
+                Assert.Equal("OR-FG", data.GetValue("7", 0));
+                Assert.Equal("3", data.GetValue("DefUnitGrp", 0));
+                form.Close();
             }
             finally
             {

@@ -94,5 +94,37 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
             Assert.Equal("40.00 USD", data.GetValue("AftDisCur", 0));
             Assert.Equal("400.00 USD", data.GetValue("16", 0));
         }
+
+        [Fact]
+        public void AZeroUnitRateKeepsTheRowsQuantity()
+        {
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            string xml = GridXml.Replace("uid=\"ORD1\"", "uid=\"ORD0\"");
+            application.LoadBatchActions(ref xml);
+            Gui.Form form = application.Forms.Item("ORD0");
+            Gui.DataTable data = form.DataSources.DataTables.Item("OrdRecDT");
+            data.Rows.Add(1);
+            data.SetValue("5", 0, 5.0);
+            data.SetValue("18", 0, 24.0);
+            data.SetValue("BaseUomQty", 0, 120.0);
+            data.SetValue("UnitPrice", 0, "50");
+            data.SetValue("10000025", 0, 20.0);
+            ((Gui.Matrix)form.Items.Item("3").Specific).LoadFromDataSourceEx();
+
+            typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands")
+                .GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { application, "cell", new List<string> { "ORD0", "3", "18", "1", "0" } });
+
+            Assert.Equal(5.0, (double)data.GetValue("5", 0));
+            Assert.Equal("200.00 USD", data.GetValue("16", 0));
+            form.Close();
+        }
     }
 }
