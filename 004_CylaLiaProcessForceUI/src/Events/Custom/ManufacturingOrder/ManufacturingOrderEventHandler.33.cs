@@ -194,8 +194,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                             (UDO as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
                         }
                     }
-                    // The form is put into update mode even when no row was removed.
-                    form.Mode = BoFormMode.fm_UPDATE_MODE;
+                    // Outside add mode the form is put into update mode even when no row was
+                    // removed.
+                    if (form.Mode != BoFormMode.fm_ADD_MODE)
+                        form.Mode = BoFormMode.fm_UPDATE_MODE;
                 }
                 finally { form.Freeze(false); }
             }
