@@ -335,6 +335,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                    CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText(
                        Translation.GetTranslatedMessage("DORBEFEN_SalesOrderSelector_EntryIsAlreadyAssignedError") +
                        " DocNum " + soDocNum, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Warning);
+                   i++;
                    continue;
                }
 
