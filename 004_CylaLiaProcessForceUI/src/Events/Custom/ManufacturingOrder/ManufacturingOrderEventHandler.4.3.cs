@@ -336,7 +336,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
             // query always receives a revision.
             if (string.IsNullOrEmpty(revCode))
             {
-                revCode = ItemDetailsQueries.GetDefaultRevision(string.Empty,itemCode).Fields.Item(0).Value;
+                using (var revDr = ItemDetailsQueries.GetDefaultRevision(string.Empty,itemCode))
+                {
+                    revCode = revDr.Fields.Item(0).Value;
+                }
             }
             using (var dr = QualityControlQueries.GetTestProtocolTemplatesCodesItemCodeForRetestForMOR(string.Empty, CompanyDate, itemCode, revCode))
             {
