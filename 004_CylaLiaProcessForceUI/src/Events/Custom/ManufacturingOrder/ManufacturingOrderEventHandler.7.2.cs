@@ -396,6 +396,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
             if (itemEvent.Row <= 0)
                 return;
             form.Freeze(true);
+            try
+            {
             var comboBox = (ComboBox)(form.Items.Item("Operation").Specific as Matrix).GetCellSpecific("U_Status", itemEvent.Row);
             ClearComboBox(comboBox);
             // In add mode nothing is stored yet, so every operation status is allowed.
@@ -468,6 +470,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                     comboBox.ValidValues.Add("HO", Translation.GetTranslatedMessage("DORBEFEN_MOR_OprStatusHO"));
                     comboBox.ValidValues.Add("FI", Translation.GetTranslatedMessage("DORBEFEN_MOR_OprStatusFI"));
                     break;
+            }
+            }
+            finally
+            {
+                form.Freeze(false);
             }
         }
     }
