@@ -1,7 +1,7 @@
 // The manufacturing order screen's data handler (ManufacturingOrderFormDataEventHandler): an order added with a
 // phantom among its items asks to explode it, and Yes replaces the phantom by its bill's components (scaled to the
 // line's quantity) and keeps the phantom in the order's phantoms; an order found lists its item's revisions; an order whose bill of materials does not belong to
-// its item and revision is not updated; an order updated keeps the lines of the children its form holds no data source for.
+// its item and revision is not updated, nor one whose last scrap line backflushes a batch item; an order updated keeps the lines of the children its form holds no data source for.
 using System.Globalization;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -87,6 +87,45 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
                 form.Mode = Gui.BoFormMode.fm_UPDATE_MODE;
                 form.Items.Item("1").Click();
                 Assert.Equal("1", Read("SELECT \"U_Quantity\"::float8 FROM \"@DORBEFEN_OMOR\""));
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void AnUpdateWhoseLastScrapLineIsABatchItemBackflushedIsRefused()
+        {
+            Company company = FreshDatabase.MakeWithUserFields("sbo_test_manufacturingorder_fscrap", new[] { "IGE1", "JDT1" }, "ManufacturingOrder", "BillOfMaterials", "ItemDetails", "ManufacturingRelations");
+            var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+            foreach (string sql in new[]
+            {
+                "INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\", \"ManBtchNum\") VALUES ('FG', 'Cake', 'N'), ('SC', 'Crumbs', 'Y')",
+                "INSERT INTO \"@DORBEFEN_OBOM\" (\"Code\", \"Name\", \"U_ItemCode\", \"U_Revision\", \"U_Quantity\") VALUES ('B-FG', 'B-FG', 'FG', 'R1', 1)",
+                "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Revision\", \"U_BOMCode\", \"U_Quantity\", \"U_Remarks\") VALUES (1, 1, 'FG', 'R1', 'B-FG', 1, 'First')",
+                "INSERT INTO \"@DORBEFEN_MOR4\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_ItemCode\", \"U_IssueType\") VALUES (1, 1, 1, 'SC', 'B')",
+            })
+                rs.DoQuery(sql);
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_6").LoadForm();
+            try
+            {
+                application.ActivateMenuItem("1281");
+                ((Gui.EditText)form.Items.Item("docEntry").Specific).Value = "1";
+                form.Items.Item("1").Click();
+                form.DataSources.DBDataSources.Item("@DORBEFEN_OMOR").SetValue("U_Remarks", 0, "Second");
+                form.Mode = Gui.BoFormMode.fm_UPDATE_MODE;
+                form.Items.Item("1").Click();
+
+                Assert.Equal("First", ClientUser.Rows(company, "SELECT \"U_Remarks\" FROM \"@DORBEFEN_OMOR\""));
             }
             finally
             {

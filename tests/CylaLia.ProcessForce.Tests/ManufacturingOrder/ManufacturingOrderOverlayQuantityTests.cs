@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         [Fact]
         public void ANegativeOverlayQuantityIsRefused()
         {
-            Company company = FreshDatabase.Make("sbo_test_manufacturingorder_movl", "ManufacturingOrder", "Resources", "ManufacturingRelations");
+            Company company = FreshDatabase.MakeWithUserFields("sbo_test_manufacturingorder_movl", new[] { "IGE1", "IGN1", "JDT1" }, "ManufacturingOrder", "Resources", "ManufacturingRelations", "ItemDetails");
             ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
                 "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Quantity\", \"U_Status\") VALUES (1, 1, 'FG', 5, 'RL'); " +
                 "INSERT INTO \"@DORBEFEN_MOR12\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_RtgCode\", \"U_RtgOprCode\", \"U_OprCode\", \"U_OprSequence\", \"U_Status\") VALUES (1, 1, 1, 'RTG', 1, 'CUT', 10, 'NS')");

@@ -3,7 +3,7 @@
 // is granted; an order typed into its boxes (item, quantity, warehouse, required date, bill of materials) with a line
 // (added through the lines' right-click entry, its item and quantity typed) and added there (its click handler saves
 // the grids into the order first) is found again in find mode. An item picked on a line gives the line what it gives a
-// bill's line; a line's revision is one of its item's, until the order is released.
+// bill's line; a line's revision is one of its item's, until the order is released. The attachments' delete button leaves a new order to be added.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -95,6 +95,29 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
 
                 foreach (string table in new[] { "MOR3", "MOR1", "MOR4" })
                     Assert.Equal("RM1 Flour code00 02 B", ClientUser.Rows(company, @"SELECT ""U_ItemCode"", ""U_Description"", ""U_Revision"", ""U_WhsCode"", ""U_IssueType"" FROM ""@DORBEFEN_" + table + @""""));
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void ANewOrderIsStillAddedAfterTheAttachmentsDeleteButtonIsPressed()
+        {
+            SAPbobsCOM.Company company = FreshDatabase.Make("sbo_test_mo_screen_attdel", "ManufacturingOrder");
+            try
+            {
+                var user = new ClientUser();
+                string form = user.Open("DORBEFEN_6");
+                user.Do("set", form, "11", "MO-BREAD");
+                user.Do("set", form, "Quantity", "12");
+                user.Do("press", form, "tab_88");
+                user.Do("press", form, "AttDelBtn");
+                Assert.Equal(Gui.BoFormMode.fm_ADD_MODE, user.Application.Forms.Item(form).Mode);
+                user.Do("press", form, "1");
+
+                Assert.Equal("MO-BREAD 12", ClientUser.Rows(company, @"SELECT ""U_ItemCode"", CAST(""U_Quantity"" AS INT) FROM ""@DORBEFEN_OMOR"""));
             }
             finally
             {
