@@ -36,8 +36,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
             }
             catch (Exception e)
             {
-                // On an exception the bubble-event result is left unset here, and only the
-                // translated add-error message is shown.
+                // On an exception the add is cancelled, and the translated add-error message is
+                // shown.
+                SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {e.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
             }
         }
@@ -68,8 +69,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
             }
             catch (Exception e)
             {
-                // As with add, this only reports the error in the status bar and does not set the
-                // bubble-event result itself.
+                // As with add, this cancels the update and reports the error in the status bar.
+                SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {e.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
             }
         }
