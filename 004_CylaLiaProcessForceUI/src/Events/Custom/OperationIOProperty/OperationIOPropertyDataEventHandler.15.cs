@@ -24,12 +24,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
             try
             {
                 // The result of the add check decides whether the add proceeds. If the check
-                // throws, only a status bar error is shown and the bubble event is not set here.
+                // throws, a status bar error is shown and the add is cancelled.
                 SetBubbleEvent((oDoc as UIUDOBean).LoadToFormBeforeAdd(form));
             }
             catch (System.Exception e)
             {
                 Connection.ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), e.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
@@ -44,12 +45,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
             (oDoc as UIUDOBean).LoadFromForm(form);
             try
             {
-                // The same rule applies to update: a thrown check only reports on the status bar.
+                // The same rule applies to update: a thrown check reports on the status bar and cancels the update.
                 SetBubbleEvent((oDoc as UIUDOBean).LoadToFormBeforeUpdate(form));
             }
             catch (System.Exception e)
             {
                 Connection.ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), e.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
