@@ -20,7 +20,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
             try
             {
                 // The bubble flag takes the result of the pre-add check, so a false result cancels
-                // the add. If the check throws, the flag is left untouched and the error only goes
+                // the add. If the check throws, the add is also cancelled and the error goes
                 // to the status bar.
                 SetBubbleEvent((oper as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeAdd(form));
             }
@@ -29,6 +29,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
                 ConnectionHolder.Application.StatusBar.SetText(
                     $"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}",
                     BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
@@ -44,7 +45,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
             try
             {
                 // This works the same way as the add check: a false result cancels the update, and
-                // an exception is only reported.
+                // an exception is reported and also cancels the update.
                 SetBubbleEvent((oper as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeUpdate(form));
             }
             catch (System.Exception ex)
@@ -52,6 +53,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
                 ConnectionHolder.Application.StatusBar.SetText(
                     $"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}",
                     BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
