@@ -25,13 +25,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
             ((UIUDOBean)obj).LoadFromForm(form);
             try
             {
-                // The bean's check result decides whether the add goes on. An exception only shows
-                // a status bar error and does not call SetBubbleEvent.
+                // The bean's check result decides whether the add goes on. An exception shows
+                // a status bar error and stops the add.
                 base.SetBubbleEvent(((UIUDOBean)obj).LoadToFormBeforeAdd(form));
             }
             catch (Exception ex)
             {
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                base.SetBubbleEvent(false);
             }
         }
 
@@ -46,13 +47,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
             ((UIUDOBean)obj).LoadFromForm(form);
             try
             {
-                // Same rule as for add: the check result drives bubbling, and an exception only
-                // reports an error.
+                // Same rule as for add: the check result drives bubbling, and an exception
+                // reports an error and stops the update.
                 base.SetBubbleEvent(((UIUDOBean)obj).LoadToFormBeforeUpdate(form));
             }
             catch (Exception ex)
             {
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                base.SetBubbleEvent(false);
             }
         }
 
