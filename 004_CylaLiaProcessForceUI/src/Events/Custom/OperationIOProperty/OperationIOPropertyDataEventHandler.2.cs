@@ -32,12 +32,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
                     try
                     {
                         // The bean decides whether the add proceeds. If it throws, the error is
-                        // only shown on the status bar and the bubble flag is left unchanged.
+                        // shown on the status bar and the add is cancelled.
                         SetBubbleEvent((oip as UIUDOBean).LoadToFormBeforeAdd(formRef));
                     }
                     catch (Exception ex)
                     {
                         ConnectionHolder.Application.StatusBar.SetText(String.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                        SetBubbleEvent(false);
                     }
 
         }
@@ -59,6 +60,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
                     catch (Exception ex)
                     {
                         ConnectionHolder.Application.StatusBar.SetText(String.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                        SetBubbleEvent(false);
                     }
 
         }
