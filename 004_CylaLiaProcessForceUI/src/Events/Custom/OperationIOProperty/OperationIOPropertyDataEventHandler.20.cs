@@ -38,9 +38,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
             }
             catch (Exception ex)
             {
-                // An exception only posts a status bar error and leaves the bubble flag as it was,
-                // so whether the add goes on rests on that flag's prior value.
+                // An exception posts a status bar error and stops the add.
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                this.SetBubbleEvent(false);
                 return;
             }
         }
@@ -61,6 +61,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
             catch (Exception ex)
             {
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                this.SetBubbleEvent(false);
                 return;
             }
         }
