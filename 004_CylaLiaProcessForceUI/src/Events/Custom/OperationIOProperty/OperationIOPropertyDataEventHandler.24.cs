@@ -32,9 +32,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
                 }
                 catch (Exception ex)
                 {
-                    // A failure here is only reported in the status bar; the bubble flag is not
-                    // changed, so the add is not cancelled by this path.
+                    // A failure here is reported in the status bar and cancels the add.
                     ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (Exception)
@@ -60,8 +60,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
                 }
                 catch (Exception ex)
                 {
-                    // As with adding, a failure is shown but does not by itself cancel the update.
+                    // As with adding, a failure is shown and cancels the update.
                     ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (Exception)
