@@ -32,11 +32,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
         try
         {
           // The result of LoadToFormBeforeAdd decides whether the add goes ahead; an exception
-          // here only shows a status bar error and does not change the bubble flag.
+          // here shows a status bar error and cancels the add.
           this.SetBubbleEvent((doc as UIUDOBean).LoadToFormBeforeAdd(form));
         }
         catch (Exception exc)
         {
+          this.SetBubbleEvent(false);
           ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), exc.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
         }
       }
@@ -70,6 +71,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
         }
         catch (Exception exc)
         {
+          this.SetBubbleEvent(false);
           ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), exc.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
         }
       }
