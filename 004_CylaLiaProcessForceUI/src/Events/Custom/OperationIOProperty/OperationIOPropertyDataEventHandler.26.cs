@@ -44,8 +44,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
             catch (Exception ex)
             {
 
-                // On an exception the bubble event is left as it was, not set to false, and only a
+                // On an exception the bubble event is set to false, cancelling the add, and a
                 // status bar error is shown.
+                SetBubbleEvent(false);
                 Connection.ConnectionHolder.Application.StatusBar.SetText(String.Format("{0}: {1}",
                     Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
 
@@ -75,6 +76,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
             }
             catch (Exception ex)
             {
+                SetBubbleEvent(false);
                 Connection.ConnectionHolder.Application.StatusBar.SetText(String.Format("{0}: {1}",
                     Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
 
