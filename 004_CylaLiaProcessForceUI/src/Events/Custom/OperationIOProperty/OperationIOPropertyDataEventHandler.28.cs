@@ -32,10 +32,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
                 }
                 catch (Exception ex)
                 {
-                    // An exception here is only shown on the status bar and SetBubbleEvent is
-                    // never reached, so the add goes ahead unless the base class already cancels
-                    // it.
+                    // An exception here is shown on the status bar and cancels the add.
                     ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (Exception)
@@ -66,9 +65,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
                 }
                 catch (Exception ex)
                 {
-                    // As with add, an exception is only reported here and does not itself set the
-                    // bubble flag, so the update is not blocked by this path.
+                    // As with add, an exception is reported here and cancels the update.
                     ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (Exception)
