@@ -36,13 +36,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
                 try
                 {
                     // The bubble result from LoadToFormBeforeAdd decides whether the add goes
-                    // ahead; an exception here is only reported on the status bar and leaves the
-                    // bubble flag unchanged.
+                    // ahead; an exception here is reported on the status bar and cancels the add.
                     SetBubbleEvent((currentBean as ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeAdd(form));
                 }
                 catch (Exception ex)
                 {
                     ConnectionHolder.Application.StatusBar.SetText(String.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (Exception e)
@@ -71,12 +71,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
                 try
                 {
                     // Same as for add: the returned flag allows or cancels the update, and an
-                    // exception is only reported.
+                    // exception is reported and cancels it.
                     SetBubbleEvent((currentBean as ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeUpdate(form));
                 }
                 catch (Exception ex)
                 {
                     ConnectionHolder.Application.StatusBar.SetText(String.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (Exception e)
