@@ -33,9 +33,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
                 }
                 catch (Exception exc)
                 {
-                    // An exception here only shows a status bar error and does not call
-                    // SetBubbleEvent, so the add is not cancelled by this handler.
+                    // An exception here shows a status bar error and cancels the add.
                     ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError"), exc.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (Exception)
@@ -62,9 +62,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
                 }
                 catch (Exception exc)
                 {
-                    // As with add, an exception only reports to the status bar and leaves the
-                    // update uncancelled.
+                    // As with add, an exception reports to the status bar and cancels the
+                    // update.
                     ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), exc.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (Exception)
