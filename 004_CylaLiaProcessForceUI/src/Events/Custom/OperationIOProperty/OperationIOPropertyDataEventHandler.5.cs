@@ -23,7 +23,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
             try
             {
                 // The bubble result comes from the add check, so a failed check stops the add. An
-                // exception goes only to the status bar and leaves the bubble state unchanged.
+                // exception is shown on the status bar and also stops the add.
                 SetBubbleEvent((operationIOProperty as UIUDOBean).LoadToFormBeforeAdd(currentForm));
             }
             catch (Exception ex)
@@ -31,6 +31,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
                 Connection.ConnectionHolder.Application.StatusBar.SetText(
                     string.Format("{0}: {1}", Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), BoMessageTime.bmt_Short,
                     BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
 
         }
@@ -47,7 +48,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
             try
             {
                 // Works like the add path: the update check decides the bubble result, and an
-                // exception is shown to the user without cancelling the update here.
+                // exception is shown to the user and cancels the update here.
                 SetBubbleEvent((operationIOProperty as UIUDOBean).LoadToFormBeforeUpdate(currentForm));
             }
             catch (Exception ex)
@@ -55,6 +56,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
                 Connection.ConnectionHolder.Application.StatusBar.SetText(
                     string.Format("{0}: {1}", Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), BoMessageTime.bmt_Short,
                     BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
 
         }
