@@ -34,9 +34,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
 
 
                 // The add goes ahead only if the pre-add step returns true. If that step throws,
-                // the error goes to the status bar and this call does not set the bubble flag.
+                // the error goes to the status bar and the add is cancelled.
                 try { SetBubbleEvent((doc as UIUDOBean).LoadToFormBeforeAdd(oForm)); }
-                catch (Exception ex) { ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error); }
+                catch (Exception ex) { ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error); SetBubbleEvent(false); }
             }
             catch (Exception ex)
             {
@@ -61,9 +61,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
                 var doc = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.OPERATIONIOPROPERTY) as IOperationInOutProperty;
                 (doc as UIUDOBean).LoadFromForm(oForm);
                 // Same rule as add: the update's outcome follows the pre-update result, and
-                // exceptions are only shown on the status bar.
+                // exceptions are shown on the status bar and cancel the update.
                 try { SetBubbleEvent((doc as UIUDOBean).LoadToFormBeforeUpdate(oForm)); }
-                catch (Exception ex) { ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error); }
+                catch (Exception ex) { ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error); SetBubbleEvent(false); }
             }
             catch (Exception ex)
             {
