@@ -26,13 +26,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
                 (p as UIUDOBean).LoadFromForm(form);
                 try
                 {
-                    // The bean's result decides whether the add goes ahead. If it throws, only a
-                    // status bar error is shown and SetBubbleEvent is not called here.
+                    // The bean's result decides whether the add goes ahead. If it throws, a
+                    // status bar error is shown and the add is cancelled.
                     base.SetBubbleEvent((p as UIUDOBean).LoadToFormBeforeAdd(form));
                 }
                 catch (Exception e)
                 {
                     ConnectionHolder.Application.StatusBar.SetText($"{CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {e.Message}", BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                    base.SetBubbleEvent(false);
                 }
             }
             catch
@@ -61,13 +62,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
                 (p as UIUDOBean).LoadFromForm(form);
                 try
                 {
-                    // The bean's result decides whether the update goes ahead. If it throws, only
-                    // a status bar error is shown and SetBubbleEvent is not called here.
+                    // The bean's result decides whether the update goes ahead. If it throws, a
+                    // status bar error is shown and the update is cancelled.
                     base.SetBubbleEvent((p as UIUDOBean).LoadToFormBeforeUpdate(form));
                 }
                 catch (Exception e)
                 {
                     ConnectionHolder.Application.StatusBar.SetText($"{CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {e.Message}", BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                    base.SetBubbleEvent(false);
                 }
             }
             catch
