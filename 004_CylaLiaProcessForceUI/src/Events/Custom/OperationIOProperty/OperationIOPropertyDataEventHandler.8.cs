@@ -18,13 +18,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
             try
             {
                 // The bubble flag comes from the bean's pre-add result; if that call throws, the
-                // error only goes to the status bar and SetBubbleEvent is never reached here.
+                // error goes to the status bar and the add is cancelled.
                 this.SetBubbleEvent((ioProperty as API.Core.UIUDOBean).LoadToFormBeforeAdd(form));
             }
             catch (System.Exception e)
             {
 
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), e.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                this.SetBubbleEvent(false);
 
             }
         }
@@ -41,13 +42,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
             try
             {
                 // Same pattern as add: a thrown exception is shown in the status bar and the
-                // bubble flag is left unset by this handler.
+                // update is cancelled.
                 this.SetBubbleEvent((ioProperty as API.Core.UIUDOBean).LoadToFormBeforeUpdate(form));
             }
             catch (System.Exception e)
             {
 
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), e.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                this.SetBubbleEvent(false);
 
             }
         }
