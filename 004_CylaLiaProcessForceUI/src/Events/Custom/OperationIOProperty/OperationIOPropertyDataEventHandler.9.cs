@@ -21,13 +21,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
             var data = UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.OperationIOProperty) as IOperationInOutProperty;
             (data as UIUDOBean).LoadFromForm(businessObject);
             // Only the validation call is guarded; a failure shows the error in the status bar and
-            // never calls SetBubbleEvent.
+            // blocks the add.
             try
             {
                 SetBubbleEvent((data as UIUDOBean).LoadToFormBeforeAdd(businessObject));
             }
             catch (System.Exception ex)
             {
+                SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText($"{CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
             }
         }
@@ -49,6 +50,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
             }
             catch (System.Exception ex)
             {
+                SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText($"{CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
             }
         }
