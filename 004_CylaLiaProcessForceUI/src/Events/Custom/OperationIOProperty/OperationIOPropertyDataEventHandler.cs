@@ -25,12 +25,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
             try
             {
                 // The bubble result from validation decides whether the add proceeds; on an
-                // exception only the status bar message is set.
+                // exception the status bar message is set and the add is cancelled.
                 this.SetBubbleEvent((document as UIUDOBean).LoadToFormBeforeAdd(form));
             }
             catch (Exception ex)
             {
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                this.SetBubbleEvent(false);
             }
         }
 
@@ -51,6 +52,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
             catch (Exception ex)
             {
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                this.SetBubbleEvent(false);
             }
         }
 
