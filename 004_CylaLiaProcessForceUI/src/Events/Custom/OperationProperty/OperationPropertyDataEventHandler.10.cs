@@ -32,9 +32,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
             }
             catch (Exception e)
             {
-                // On an exception the bubble state is not set here, so whether the add continues
-                // depends on the state before the call; the user only sees the status bar error.
+                // On an exception the add is cancelled and the user sees the status bar error.
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {e.Message}", SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
@@ -54,6 +54,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
             catch (Exception e)
             {
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {e.Message}", SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
