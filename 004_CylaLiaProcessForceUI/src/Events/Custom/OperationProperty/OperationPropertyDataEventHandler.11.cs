@@ -28,11 +28,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
             try
             {
                 // The result of the pre-add load decides whether the add goes ahead; if it throws,
-                // the error only goes to the status bar and the bubble flag is not set here.
+                // the error goes to the status bar and the add is blocked.
                 SetBubbleEvent((oprDocument as API.Core.UIUDOBean).LoadToFormBeforeAdd(form));
             }
             catch (System.Exception exc)
             {
+                SetBubbleEvent(false);
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {exc.Message}",
                     SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
             }
@@ -57,6 +58,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
             {
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {exc.Message}",
                     SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
