@@ -30,12 +30,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
             try
             {
                 // The bubble result comes from LoadToFormBeforeAdd, so a false return cancels the
-                // add. An exception skips SetBubbleEvent and only shows a status bar error.
+                // add. An exception also cancels the add and shows a status bar error.
                 SetBubbleEvent(((UIUDOBean)data).LoadToFormBeforeAdd(userForm));
             }
             catch (Exception ex)
             {
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
@@ -51,14 +52,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
             ((UIUDOBean)data).LoadFromForm(userForm);
             try
             {
-                // A false return cancels the update; as with add, an exception only reports to the
-                // status bar.
+                // A false return cancels the update; as with add, an exception also cancels it and
+                // reports to the status bar.
                 SetBubbleEvent(((UIUDOBean)data).LoadToFormBeforeUpdate(userForm));
             }
             catch (Exception ex)
             {
 
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
