@@ -27,9 +27,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
             catch (System.Exception ex)
             {
 
-                // An exception here is only reported; the bubble result is left as it was, so the
-                // add is not cancelled by it.
+                // An exception here is reported and cancels the add.
                 ConnectionHolder.Application.StatusBar.SetText($"{CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}", SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
@@ -51,6 +51,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
             {
 
                 ConnectionHolder.Application.StatusBar.SetText($"{CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}", SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
