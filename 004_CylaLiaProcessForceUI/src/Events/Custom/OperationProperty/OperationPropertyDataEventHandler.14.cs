@@ -31,11 +31,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
                 try
                 {
                     // The add proceeds only if the bean returns true. An exception here shows a
-                    // status bar message and leaves the bubble flag unchanged.
+                    // status bar message and cancels the add.
                     SetBubbleEvent((uniPropDoc as UIUDOBean).LoadToFormBeforeAdd(form));
                 }
                 catch (Exception ex)
                 {
+                    SetBubbleEvent(false);
                     ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message),
                         BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                 }
@@ -66,12 +67,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
                 (uniPropDoc as UIUDOBean).LoadFromForm(form);
                 try
                 {
-                    // Same rule as for add: only the bean's result decides whether the update goes
-                    // ahead, and errors appear in the status bar.
+                    // Same rule as for add: the update goes ahead only if the bean returns true,
+                    // and errors appear in the status bar and cancel the update.
                     SetBubbleEvent((uniPropDoc as UIUDOBean).LoadToFormBeforeUpdate(form));
                 }
                 catch (Exception ex)
                 {
+                    SetBubbleEvent(false);
                     ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message),
                         BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                 }
