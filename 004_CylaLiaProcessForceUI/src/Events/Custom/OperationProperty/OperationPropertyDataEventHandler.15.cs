@@ -27,13 +27,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
                 try
                 {
                     // The result of LoadToFormBeforeAdd decides whether the add goes ahead. If it
-                    // throws, the error goes to the status bar and SetBubbleEvent is not called
-                    // for that event.
+                    // throws, the error goes to the status bar and the add is blocked.
                     SetBubbleEvent((_UDOBean as UIUDOBean).LoadToFormBeforeAdd(_form));
                 }
                 catch (System.Exception ex)
                 {
                     CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText($"{CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (System.Exception ex)
@@ -63,12 +63,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
                 try
                 { 
                     // Same rule as the add path: the bean's result decides the update, and an
-                    // exception is shown on the status bar without calling SetBubbleEvent.
+                    // exception is shown on the status bar and blocks the update.
                     SetBubbleEvent((_UDOBean as UIUDOBean).LoadToFormBeforeUpdate(_form));
                 }
                 catch (System.Exception ex)
                 {
                     CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText($"{CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (System.Exception ex)
