@@ -24,12 +24,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
             {
                 // The bubble flag comes from the pre-add validation result, so a false result
                 // cancels the add. If it throws, the error goes to the status bar and
-                // SetBubbleEvent is never called.
+                // the add is cancelled.
                 SetBubbleEvent((documentObject as UIUDOBean).LoadToFormBeforeAdd(form));
             }
             catch (System.Exception exc)
             {
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), exc.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
@@ -52,6 +53,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
             catch (System.Exception exc)
             {
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), exc.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
