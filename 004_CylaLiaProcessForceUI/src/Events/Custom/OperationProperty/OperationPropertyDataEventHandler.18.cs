@@ -30,10 +30,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
             }
             catch (Exception ex)
             {
-                // On an exception the bubble event is left as it was, so only the status bar
-                // reports the error.
+                // On an exception the status bar reports the error and the add is cancelled.
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message),
                     SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
 
         }
@@ -56,6 +56,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
             {
                 ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message),
                     SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
