@@ -31,13 +31,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
                 try
                 {
                     // The result of the before-add check decides whether the add goes ahead. If
-                    // the check throws, only a status-bar error is shown and the bubble flag is
-                    // not set here.
+                    // the check throws, a status-bar error is shown and the bubble flag is set
+                    // to false.
                     SetBubbleEvent((opr as API.Core.UIUDOBean).LoadToFormBeforeAdd(form));
                 }
                 catch (Exception ex)
                 {
                     ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (Exception ex )
@@ -70,13 +71,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
                 (opr as API.Core.UIUDOBean).LoadFromForm(form);
                 try
                 {
-                    // Same rule as for add. An exception during the update check is reported but
-                    // does not itself set the bubble flag to false.
+                    // Same rule as for add. An exception during the update check is reported and
+                    // sets the bubble flag to false.
                     SetBubbleEvent((opr as API.Core.UIUDOBean).LoadToFormBeforeUpdate(form));
                 }
                 catch (Exception ex)
                 {
                     ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (Exception ex)
