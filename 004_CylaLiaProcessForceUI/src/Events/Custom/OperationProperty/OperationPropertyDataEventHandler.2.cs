@@ -24,12 +24,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
             try
             {
                 // The bean's result decides whether the add goes ahead. If it throws, the error is
-                // only shown in the status bar and the bubble flag stays as it was.
+                // shown in the status bar and the add is stopped.
                 SetBubbleEvent((op as API.Core.UIUDOBean).LoadToFormBeforeAdd(form));
             }
             catch (Exception exception)
             {
                 ConnectionHolder.Application.StatusBar.SetText($"{Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {exception.Message}", SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
@@ -45,12 +46,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
             try
             {
                 // As with add, the update proceeds or stops on the bean's result, and an exception
-                // only produces a status-bar message.
+                // produces a status-bar message and stops the update.
                 SetBubbleEvent((op as API.Core.UIUDOBean).LoadToFormBeforeUpdate(form));
             }
             catch (Exception exception)
             {
                 ConnectionHolder.Application.StatusBar.SetText($"{Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {exception.Message}", SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
