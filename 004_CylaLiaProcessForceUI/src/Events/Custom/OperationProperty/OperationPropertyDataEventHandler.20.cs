@@ -27,12 +27,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
             try
             {
                 // The result of the bean's own checks decides whether the add goes ahead. If they
-                // throw, only a status bar message appears and the bubble result is not set here.
+                // throw, a status bar message appears and the add is cancelled.
                 SetBubbleEvent((o as API.Core.UIUDOBean).LoadToFormBeforeAdd(form));
             }
             catch (Exception e)
             {
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {e.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
@@ -56,6 +57,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
             catch (Exception e)
             {
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {e.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
