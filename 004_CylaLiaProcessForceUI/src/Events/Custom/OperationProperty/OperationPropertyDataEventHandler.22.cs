@@ -32,7 +32,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
 				try
 				{
 					// The result of the pre-add check decides whether the add goes ahead; an
-					// exception is only shown in the status bar and does not set the bubble flag.
+					// exception is shown in the status bar and cancels the add.
 					SetBubbleEvent((operationProperty as UIUDOBean).LoadToFormBeforeAdd(participationsForm));
 				}
 				catch (System.Exception ex)
@@ -41,6 +41,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
 						Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message),
 						BoMessageTime.bmt_Short,
 						BoStatusBarMessageType.smt_Error);
+					SetBubbleEvent(false);
 				}
 			}
 			catch(System.Exception){
@@ -77,6 +78,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
 						Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message),
 						BoMessageTime.bmt_Short,
 						BoStatusBarMessageType.smt_Error);
+					SetBubbleEvent(false);
 				}
 			}
 			catch(System.Exception){
