@@ -41,9 +41,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
             }
             catch (Exception ex)
             {
-                // When validation throws, only a status bar message is shown and the bubble flag
-                // is left as it was, so the add is not explicitly cancelled here.
+                // When validation throws, a status bar message is shown and the add is cancelled.
                 ConnectionHolder.Application.StatusBar.SetText($"{CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                this.SetBubbleEvent(false);
             }
         }
 
@@ -71,9 +71,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
             }
             catch (Exception ex)
             {
-                // As with add, an exception only reports the error and does not itself cancel the
-                // update.
+                // As with add, an exception reports the error and cancels the update.
                 ConnectionHolder.Application.StatusBar.SetText($"{CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                this.SetBubbleEvent(false);
             }
         }
 
