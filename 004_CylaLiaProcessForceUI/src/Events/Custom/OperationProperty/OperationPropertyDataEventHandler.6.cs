@@ -28,12 +28,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
             try
             {
                 // The result of the pre-add step decides whether the add goes on; if it throws,
-                // the error only goes to the status bar and the bubble flag is left unchanged.
+                // the error goes to the status bar and the add is cancelled.
                 SetBubbleEvent((uo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeAdd(form));
             }
             catch (Exception e)
             {
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {e.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
@@ -53,6 +54,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
             catch (Exception e)
             {
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {e.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
