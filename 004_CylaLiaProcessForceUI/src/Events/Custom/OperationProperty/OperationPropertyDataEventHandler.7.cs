@@ -32,9 +32,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
             }
             catch (System.Exception ex)
             {
-                // On exception SetBubbleEvent is never called, so the add is not cancelled here;
-                // only a status-bar error is shown.
+                // On exception the add is cancelled and a status-bar error is shown.
                 ConnectionHolder.Application.StatusBar.SetText($"{CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}", SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
@@ -59,6 +59,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
             catch (System.Exception ex)
             {
                 ConnectionHolder.Application.StatusBar.SetText($"{CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}", SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
