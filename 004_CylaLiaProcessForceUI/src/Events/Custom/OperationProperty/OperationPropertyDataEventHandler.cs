@@ -31,13 +31,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
             try
             {
                 // The bubble flag takes the validation result, so a false result cancels the add;
-                // an exception only writes to the status bar and leaves the flag untouched.
+                // an exception writes to the status bar and also cancels the add.
                 this.SetBubbleEvent((bean as UIUDOBean).LoadToFormBeforeAdd(form));
             }
             catch (System.Exception ex)
             {
                 var message = string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message);
                 ConnectionHolder.Application.StatusBar.SetText(message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                this.SetBubbleEvent(false);
             }
         }
 
@@ -55,14 +56,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
 
             try
             {
-                // Same rule as for add: a false result cancels the update, and an exception only
-                // reports to the status bar.
+                // Same rule as for add: a false result cancels the update, and an exception
+                // reports to the status bar and cancels it too.
                 this.SetBubbleEvent((bean as UIUDOBean).LoadToFormBeforeUpdate(form));
             }
             catch (System.Exception ex)
             {
                 var message = string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message);
                 ConnectionHolder.Application.StatusBar.SetText(message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                this.SetBubbleEvent(false);
             }
         }
 
