@@ -34,11 +34,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationRelationPert
                 var mapHost = (OperationMapHost)((ActiveX)frm.Items.Item("PertChrt").Specific).Object;
                 var t = new Task(() =>
                 {
-                    // The redraw runs on a pool thread after a short pause so this event handler
+                    // The redraw is posted to the control's thread after a short pause on a pool thread so this event handler
                     // returns first; the Task is never awaited, so an exception inside it is not
                     // caught by the surrounding try.
                     Thread.Sleep(100);
-                    ((System.Windows.Forms.Control)mapHost).Refresh();
+                    var ctl = (System.Windows.Forms.Control)mapHost;
+                    ctl.BeginInvoke((Action)ctl.Refresh);
                 });
                 t.Start();
             }
@@ -59,7 +60,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationRelationPert
                 var t = new Task(() =>
                 {
                     Thread.Sleep(50);
-                    ((System.Windows.Forms.Control)mapHost).Refresh();
+                    var ctl = (System.Windows.Forms.Control)mapHost;
+                    ctl.BeginInvoke((Action)ctl.Refresh);
                 });
                 t.Start();
             }
