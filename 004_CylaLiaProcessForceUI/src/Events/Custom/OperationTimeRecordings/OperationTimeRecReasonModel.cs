@@ -79,7 +79,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                     row.U_Remarks = tbl.GetValue("U_Remarks", index);
                     foreach (string nm in row.UDFItems.getUDFNames())
                     {
-                        row.UDFItems.Item(nm).Value = tbl.GetValue(nm, index).Value;
+                        row.UDFItems.Item(nm).Value = tbl.GetValue(nm, index);
                     }
                 }
             }
