@@ -51,6 +51,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                     menuEvent.CurrentForm.Freeze(true);
                     IOperationTimeRecording tempObject = (IOperationTimeRecording)UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.OperationTimeRecording);
                     ((UIUDOBean)tempObject).LoadFromForm(menuEvent.CurrentForm);
+                    IOperationTimeRecording sourceObject = (IOperationTimeRecording)UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.OperationTimeRecording);
+                    ((UIUDOBean)sourceObject).LoadFromForm(menuEvent.CurrentForm);
                     SAPbouiCOM.Matrix matrix = (SAPbouiCOM.Matrix)menuEvent.CurrentForm.Items.Item("lines").Specific;
                     int currentRow = 0;
                     // GetNextSelectedRow returns a value below 1 when no further row is selected.
@@ -61,13 +63,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                     while (currentRow > 0)
                     {
                         // Matrix rows are 1-based and the document's lines are 0-based, so row N
-                        // maps to line N-1. The line is captured in tempLine before the cursor
-                        // moves to the copy target.
-                        tempObject.Lines.SetCurrentLine(currentRow - 1);
-                        // tempLine takes whatever Lines returns after the cursor is set to the
-                        // source row. The copies below read from it after the cursor has been
-                        // moved to the target line.
-                        var tempLine = tempObject.Lines;
+                        // maps to line N-1.
+                        sourceObject.Lines.SetCurrentLine(currentRow - 1);
+                        // tempLine is the line cursor of a second copy of the form's document, so
+                        // it stays on the source row while tempObject's cursor moves to the target.
+                        var tempLine = sourceObject.Lines;
                         if (firstLine)
                         {
                             firstLine = false;
