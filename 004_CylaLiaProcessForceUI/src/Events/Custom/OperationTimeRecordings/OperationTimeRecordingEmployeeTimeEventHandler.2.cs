@@ -152,14 +152,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                     // so base line 3 selects index 2.
                     parentUdo.Lines.SetCurrentLine(cntBaseLine - 1);
 
-                    parentUdo.Lines.U_StartDate = first.WorkStart;
-                    parentUdo.Lines.U_StartTime = first.WorkStart;
-                    parentUdo.Lines.U_EndDate = last.WorkEnd;
-                    parentUdo.Lines.U_EndTime = last.WorkEnd;
+                    if (first != null && last != null)
+                    {
+                        parentUdo.Lines.U_StartDate = first.WorkStart;
+                        parentUdo.Lines.U_StartTime = first.WorkStart;
+                        parentUdo.Lines.U_EndDate = last.WorkEnd;
+                        parentUdo.Lines.U_EndTime = last.WorkEnd;
 
-                    // Working hours come from the helper, not from end minus start, so the line
-                    // total can differ from the span written above.
-                    parentUdo.Lines.U_WorkingHours = OperationTimeRecordingHelper.CalcTotalWorkTime(currentUdo);
+                        // Working hours come from the helper, not from end minus start, so the line
+                        // total can differ from the span written above.
+                        parentUdo.Lines.U_WorkingHours = OperationTimeRecordingHelper.CalcTotalWorkTime(currentUdo);
+                    }
                 }
 
                 var formUid = form.DataSources.UserDataSources.Item("udsOwnFrm").ValueEx;
