@@ -136,10 +136,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                     // employees; together they span the whole reported time.
                     var min = childUdo.EmployeeTimeRecords.Where(em => em.U_EmplID > 0).OrderBy(emp => emp.WorkStart).FirstOrDefault();
                     var max = childUdo.EmployeeTimeRecords.Where(em => em.U_EmplID > 0).OrderByDescending(emp => emp.WorkEnd).FirstOrDefault();
-                    if (min != null && max != null)
+                    if (min != null && max != null && (min.WorkStart != DateTime.MinValue) && (max.WorkEnd != DateTime.MinValue))
                     {
-                        // Times are copied only when SveResTme is "Y" and at least one employee
-                        // row exists; otherwise the operation line keeps its own dates.
+                        // Times are copied only when SveResTme is "Y", at least one employee row
+                        // exists and the dates are filled; otherwise the operation line keeps its own dates.
                         udo.Lines.SetCurrentLine(baseLine - 1);
                         udo.Lines.U_StartDate = min.WorkStart;
                         // The same DateTime feeds both the date and the time field, each field
