@@ -144,24 +144,27 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
 
                 if (!string.IsNullOrEmpty(sveHeader) && sveHeader == "Y")
                 {
-                    // When no row has an employee, emplFrom and emplTo are null and the
-                    // assignments below throw.
                     var emplFrom = udoSource.EmployeeTimeRecords.Where(em => em.U_EmplID > 0).OrderBy(emp => emp.WorkStart).FirstOrDefault();
                     var emplTo = udoSource.EmployeeTimeRecords.Where(em => em.U_EmplID > 0).OrderByDescending(emp => emp.WorkEnd).FirstOrDefault();
 
-                    // BaseLine is 1-based while SetCurrentLine is 0-based, so line 3 on the parent
-                    // becomes index 2.
-                    udoTarget.Lines.SetCurrentLine(parentBaseLine - 1);
+                    // As in CalcHeaderTimes, the times are copied only when some row has an
+                    // employee and both extremes are entered; otherwise the line keeps its own.
+                    if (emplFrom != null && emplTo != null && emplFrom.WorkStart != DateTime.MinValue && emplTo.WorkEnd != DateTime.MinValue)
+                    {
+                        // BaseLine is 1-based while SetCurrentLine is 0-based, so line 3 on the parent
+                        // becomes index 2.
+                        udoTarget.Lines.SetCurrentLine(parentBaseLine - 1);
 
-                    udoTarget.Lines.U_StartDate = emplFrom.WorkStart;
-                    udoTarget.Lines.U_StartTime = emplFrom.WorkStart;
+                        udoTarget.Lines.U_StartDate = emplFrom.WorkStart;
+                        udoTarget.Lines.U_StartTime = emplFrom.WorkStart;
 
-                    udoTarget.Lines.U_EndDate = emplTo.WorkEnd;
-                    udoTarget.Lines.U_EndTime = emplTo.WorkEnd;
+                        udoTarget.Lines.U_EndDate = emplTo.WorkEnd;
+                        udoTarget.Lines.U_EndTime = emplTo.WorkEnd;
 
-                    // Working hours come from the helper on the source rows, not from the end
-                    // minus start span.
-                    udoTarget.Lines.U_WorkingHours = OperationTimeRecordingHelper.CalcTotalWorkTime(udoSource);
+                        // Working hours come from the helper on the source rows, not from the end
+                        // minus start span.
+                        udoTarget.Lines.U_WorkingHours = OperationTimeRecordingHelper.CalcTotalWorkTime(udoSource);
+                    }
                 }
 
                 // The parent form is found by the UID stored in udsOwnFrm; it is refreshed from
@@ -351,9 +354,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                         form.DataSources.UserDataSources.Item("udsTeamCde").ValueEx = team.U_TeamCode;
 
                         udo.EmployeeTimeRecords.SetCurrentLine(udo.EmployeeTimeRecords.Count - 1);
-                        // Compared after positioning on the last row; true only when the team was
-                        // chosen on the trailing row.
-                        var addNewRow = itemEvent.Row == udo.EmployeeTimeRecords.Count;
+                        // The chargehand fills the trailing row, so a new placeholder is always
+                        // added after it.
+                        var addNewRow = true;
                         SetEmployeeData(udo, team.U_TeamChargehandId, parentBaseLine, team.U_TeamCode, addNewRow);
 
                         for (var i = 0; i < team.Members.Count; i++)
