@@ -472,8 +472,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
             {
                 try
                 {
-                    frm = ConnectionHolder.Application.Forms.Item(chldFrmId);
-                    frm.Select();
+                    var chldFrm = ConnectionHolder.Application.Forms.Item(chldFrmId);
+                    chldFrm.Select();
                     this.SetBubbleEvent(false);
                 }
                 catch
@@ -736,7 +736,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
 
                     // The line filter uses the order DocEntry and the operation's line number
                     // list. The status found is reused for all new lines of this operation.
-                    var op = bean.Lines.FirstOrDefault(p => p.U_BaseEntry == (int)item.Value["DocEntry"] && references.Contains( (int)item.Value["U_LineNum"]));
+                    var op = bean.Lines.FirstOrDefault(p => p.U_BaseEntry == (int)item.Value["DocEntry"] && references.Contains(p.U_BaseLineNum));
                     var status = string.Empty;
                     if (op != null) status = op.OperationStatus;
                     var dic = this.UpdateTimesForOperationRow((int)item.Value["DocEntry"], (int)item.Value["U_LineNum"]);
@@ -824,7 +824,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                             bean.Lines.U_BaseLineNum = (int)item.Value["U_LineNum"];
                             bean.Lines.U_OprCode = (string)item.Value["U_OprCode"];
                             bean.Lines.U_RscCode = (string)item.Value["U_RscCode"];
-                            bean.Lines.U_TimeType = RecordingTimeType.Run;
+                            type = RecordingTimeType.Run;
+                            eff = TimeSpan.FromSeconds((int)item.Value["U_RunTotal"]);
+                            bean.Lines.U_TimeType = type;
                             if (type == RecordingTimeType.Run)
                             {
                                 bean.Lines.U_NrOfResources = (int)item.Value["U_NrOfResources"];
@@ -1058,7 +1060,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                         if (!string.IsNullOrEmpty(v))
                         {
                             ConnectionHolder.Application.OpenForm(SAPbouiCOM.BoFormObjectEnum.fo_ProjectCodes, "",
-                                "");
+                                v);
                             this.SetBubbleEvent(false);
                         }
                         break;
