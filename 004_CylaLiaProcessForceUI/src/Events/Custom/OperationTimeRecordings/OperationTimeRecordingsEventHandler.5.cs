@@ -44,7 +44,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                     (operationTimeRecording as UIUDOBean).LoadToForm(activeForm);
 
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                }
                 finally
                 {
                     ((Form)activeForm).Freeze(false);
@@ -103,8 +106,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
 
                     (operationTimeRecording as UIUDOBean).LoadToForm(form);
                 }
-                catch
+                catch (Exception ex)
                 {
+                    application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                 }
                 finally
                 {
