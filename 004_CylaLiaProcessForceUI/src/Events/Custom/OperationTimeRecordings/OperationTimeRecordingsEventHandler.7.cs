@@ -63,7 +63,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                     // base entry. Every new line for this operation copies it, or gets an empty
                     // status when no such line exists.
                     IOperationTimeRecordingLines firstLines =
-                        operationTimeRecording.Lines.FirstOrDefault(p => p.U_BaseEntry == (int)pair.Value["DocEntry"] && lineNums.Contains((int)pair.Value["U_LineNum"]));
+                        operationTimeRecording.Lines.FirstOrDefault(p => p.U_BaseEntry == (int)pair.Value["DocEntry"] && lineNums.Contains(p.U_BaseLineNum));
 
                     var status = string.Empty;
                     if (firstLines != null)
@@ -166,7 +166,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                             operationTimeRecording.Lines.U_BaseLineNum = (int)pair.Value["U_LineNum"];
                             operationTimeRecording.Lines.U_OprCode = (string)pair.Value["U_OprCode"];
                             operationTimeRecording.Lines.U_RscCode = (string)pair.Value["U_RscCode"];
-                            operationTimeRecording.Lines.U_TimeType = RecordingTimeType.Run;
+                            timeType = RecordingTimeType.Run;
+                            effort = TimeSpan.FromSeconds((int)pair.Value["U_RunTotal"]);
+                            operationTimeRecording.Lines.U_TimeType = timeType;
                             if (timeType == RecordingTimeType.Run)
                             {
                                 operationTimeRecording.Lines.U_NrOfResources = (int)pair.Value["U_NrOfResources"];
