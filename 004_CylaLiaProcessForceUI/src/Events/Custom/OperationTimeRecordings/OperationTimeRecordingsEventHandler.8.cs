@@ -83,12 +83,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
 
                     case "Project":
 
-                        // The project form is opened without a key, so it doesn't go to the line's
-                        // project. When the line has no project the event is left to bubble and
-                        // default handling applies.
+                        // The project form is opened with the line's project as its key. When the
+                        // line has no project the event is left to bubble and default handling
+                        // applies.
                         if (!string.IsNullOrEmpty(ds.GetValue("U_Project", itemEvent.Row - 1).Trim()))
                         {
-                            Connection.ConnectionHolder.Application.OpenForm(BoFormObjectEnum.fo_ProjectCodes, "", "");
+                            Connection.ConnectionHolder.Application.OpenForm(BoFormObjectEnum.fo_ProjectCodes, "", ds.GetValue("U_Project", itemEvent.Row - 1).Trim());
                             SetBubbleEvent(false);
 
                         }
