@@ -133,16 +133,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
                     // gaps.
                     var first_employee = udo.EmployeeTimeRecords.Where(em => em.U_EmplID > 0).OrderBy(emp => emp.WorkStart).FirstOrDefault();
                     var last_employee = udo.EmployeeTimeRecords.Where(em => em.U_EmplID > 0).OrderByDescending(emp => emp.WorkEnd).FirstOrDefault();
-                    // Lines are addressed by zero-based position while BaseLine is one-based,
-                    // hence the minus one.
-                    parentEmployeeRecording.Lines.SetCurrentLine(parentBaseLine - 1);
-                    // WorkStart carries both date and time, so the same value feeds the date field
-                    // and the time field.
-                    parentEmployeeRecording.Lines.U_StartDate = first_employee.WorkStart;
-                    parentEmployeeRecording.Lines.U_StartTime = first_employee.WorkStart;
-                    parentEmployeeRecording.Lines.U_EndDate = last_employee.WorkEnd;
-                    parentEmployeeRecording.Lines.U_EndTime = last_employee.WorkEnd;
-                    parentEmployeeRecording.Lines.U_WorkingHours = OperationTimeRecordingAdjustmentHelper.CalcTotalWorkTime(udo);
+                    if (first_employee != null && last_employee != null && first_employee.WorkStart != DateTime.MinValue && last_employee.WorkEnd != DateTime.MinValue)
+                    {
+                        // Lines are addressed by zero-based position while BaseLine is one-based,
+                        // hence the minus one.
+                        parentEmployeeRecording.Lines.SetCurrentLine(parentBaseLine - 1);
+                        // WorkStart carries both date and time, so the same value feeds the date field
+                        // and the time field.
+                        parentEmployeeRecording.Lines.U_StartDate = first_employee.WorkStart;
+                        parentEmployeeRecording.Lines.U_StartTime = first_employee.WorkStart;
+                        parentEmployeeRecording.Lines.U_EndDate = last_employee.WorkEnd;
+                        parentEmployeeRecording.Lines.U_EndTime = last_employee.WorkEnd;
+                        parentEmployeeRecording.Lines.U_WorkingHours = OperationTimeRecordingAdjustmentHelper.CalcTotalWorkTime(udo);
+                    }
 
                 }
 
