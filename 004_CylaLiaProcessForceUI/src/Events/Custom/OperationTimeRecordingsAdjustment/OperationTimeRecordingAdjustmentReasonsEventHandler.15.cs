@@ -85,8 +85,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
             if (itemEvent.ItemUID == "lnkResCode")
             {
                 var shortCode = ProcessForce.API.Tools.ItemUtils.Technology.GetResourceCode("", itemEvent.CurrentForm.DataSources.UserDataSources.Item("ResCode").ValueEx.Trim());
-                CylaLia.ProcessForce.API.UI.FormOpener.OpenMasterDataForm("DORBEFEN_12", shortCode, CylaLia.ProcessForce.API.Core.ObjectTypes.ResourceGroup);
-                // Stops the default link action after the resource group form is opened.
+                CylaLia.ProcessForce.API.UI.FormOpener.OpenMasterDataForm("DORBEFEN_12", shortCode, CylaLia.ProcessForce.API.Core.ObjectTypes.Resource);
+                // Stops the default link action after the resource form is opened.
                 this.SetBubbleEvent(false);
 
             }
