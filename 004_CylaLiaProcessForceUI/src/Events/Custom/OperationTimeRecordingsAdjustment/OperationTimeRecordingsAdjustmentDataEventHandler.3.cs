@@ -53,7 +53,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
                 try
                 {
                     form.Freeze(true);
-                    IOperationTimeRecordingAdjustment operationTimeRecordingAdjustment = UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.ConfirmOperations);
+                    IOperationTimeRecordingAdjustment operationTimeRecordingAdjustment = UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.OperationTimeRecordingAdjustment);
                     (operationTimeRecordingAdjustment as UIUDOBean).LoadFromForm(form);
                     // The update goes ahead only when the bean accepts the form's values;
                     // otherwise the event is stopped with the bean's ErrorDescription shown to the
@@ -95,7 +95,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
                     form.Freeze(true);
                     // The bean is rebuilt from the form, told whether the update succeeded, and
                     // written back, so the form shows the state after the update.
-                    IOperationTimeRecordingAdjustment operationTimeRecordingAdjustment = UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.ConfirmOperations) as IOperationTimeRecordingAdjustment;
+                    IOperationTimeRecordingAdjustment operationTimeRecordingAdjustment = UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.OperationTimeRecordingAdjustment) as IOperationTimeRecordingAdjustment;
                     (operationTimeRecordingAdjustment as UDOBean).LoadFromForm(form);
                     (operationTimeRecordingAdjustment as UDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
                     (operationTimeRecordingAdjustment as UIUDOBean).LoadToForm(form);
@@ -136,7 +136,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
                 var form = businessObjectInfo.CurrentForm;
                 // The bean is created before the freeze, so a failure here reaches the outer catch
                 // and is rethrown instead of cancelling the delete.
-                IOperationTimeRecordingAdjustment operationTimeRecordingAdjustment = UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.ConfirmOperations);
+                IOperationTimeRecordingAdjustment operationTimeRecordingAdjustment = UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.OperationTimeRecordingAdjustment);
                 try
                 {
                     form.Freeze(true);
@@ -174,7 +174,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
                     form.Freeze(true);
                     // After a record loads, its values pass through the bean and back to the form
                     // so the form shows what the bean computes from them.
-                    IOperationTimeRecordingAdjustment operationTimeRecordingAdjustment = UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.ConfirmOperations);
+                    IOperationTimeRecordingAdjustment operationTimeRecordingAdjustment = UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.OperationTimeRecordingAdjustment);
                     (operationTimeRecordingAdjustment as UIUDOBean).LoadFromForm(form);
                     (operationTimeRecordingAdjustment as UIUDOBean).LoadToForm(form);
                 }
