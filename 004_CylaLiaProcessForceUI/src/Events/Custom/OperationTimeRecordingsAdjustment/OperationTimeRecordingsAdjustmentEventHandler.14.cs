@@ -198,7 +198,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
                         (newAdjustment as API.Core.UIUDOBean).LoadToForm(frm);
                         return;
                     }
-                    catch { return; }
+                    catch (Exception ex)
+                    {
+                        ConnectionHolder.Application.StatusBar.SetText(ex.Message, SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                        return;
+                    }
                 }
                 finally
                 {
@@ -622,9 +626,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
             }
             finally
             {
-                // If the form lookup fails, form is still null and this call throws a
-                // NullReferenceException over the original error.
-                form.Freeze(false);
+                // If the form lookup fails, form is still null and unfreezing is skipped so the
+                // original error propagates.
+                if (form != null)
+                    form.Freeze(false);
             }
 
         }
@@ -707,7 +712,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
                     }
                     else
                     {
-                        ConnectionHolder.Application.OpenForm(SAPbouiCOM.BoFormObjectEnum.fo_ProjectCodes, string.Empty, string.Empty);
+                        ConnectionHolder.Application.OpenForm(SAPbouiCOM.BoFormObjectEnum.fo_ProjectCodes, string.Empty, prCode);
                         SetBubbleEvent(false);
                         break;
                     }
