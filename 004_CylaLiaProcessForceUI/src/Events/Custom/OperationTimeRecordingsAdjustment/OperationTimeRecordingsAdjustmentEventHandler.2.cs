@@ -133,13 +133,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
                     }
                     catch
                     {
-                        // ignored
+                        throw;
                     }
                     finally
                     {
                         // The COM wrappers fetched above are released here on both the success and
                         // the failure path.
-                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(new object[] { rscudsel, uds, ds });
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(new object[] { rscudsel, blockRscudsel, uds, ds });
 
                         form.Freeze(false);
                     }
