@@ -109,9 +109,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
                     {
                         var op = UdoFactoryClass.CreateDocument("",ObjectTypes.DORBEFEN_OperationTimeRecordingAdjustment) as IOperationTimeRecordingAdjustment;
                         (op as UIUDOBean).LoadFromForm(f);
-                        // "Y" (any case) in the user data source means durations follow the
-                        // resource calendar; any other value uses plain duration calculation.
-                        if (uda.Value.Equals("Y", System.StringComparison.InvariantCultureIgnoreCase))
+                        // The value is read before the press toggles it: any value other than "Y"
+                        // (any case) means the box is being ticked and durations follow the
+                        // resource calendar; "Y" uses plain duration calculation.
+                        if (!uda.Value.Equals("Y", System.StringComparison.InvariantCultureIgnoreCase))
                         {
                             foreach (var item in op.Lines)
                             {
