@@ -1,12 +1,13 @@
 using CylaLia.Core.UI.Attributes;
 using CylaLia.ProcessForce.API.Core.Factory;
-using Events = CylaLia.Core.UI.Events;
 using CylaLia.ProcessForce.API.Documents.OrderlessProductionDocument;
 using SAPbouiCOM;
 using CylaLia.Core.Translations;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.OrderlessProductionDocument
 {
+    using Events = global::CylaLia.Core.UI.Events;
+
     /// <summary>
     /// Data events for the orderless production document form; HandleEvent limits it to that form
     /// type.
