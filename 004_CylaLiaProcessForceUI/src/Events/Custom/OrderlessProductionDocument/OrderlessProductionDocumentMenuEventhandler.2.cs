@@ -42,7 +42,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OrderlessProductionDocument
                     // to the form.
                     if (menuEvent.MenuUID == "1282")
                     {
-                        var orderlessPrdoductionDocument = (UIUDOBean)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.otProductionOrder);
+                        var orderlessPrdoductionDocument = (UIUDOBean)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.otOrderlessProdcutionDocument);
                         orderlessPrdoductionDocument.LoadFromForm(menuEvent.CurrentForm);
                         Form form = menuEvent.CurrentForm;                        
                         (form.Items.Item("Series").Specific as ComboBox).ValidValues.LoadSeries("DORBEFEN_OlProd", BoSeriesMode.sf_Add);
@@ -61,13 +61,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OrderlessProductionDocument
                 // fresh document instance; the temporary context menu is disposed afterwards.
                 if (MatrixContextMenuManager.GetContextMenuEventType(menuEvent) == MatrixContextMenuManager.ContextMenuEventType.InsertRow)
                 {
-                    IOrderlessProductionDocument orderlessProductionDocument = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.otProductionOrder) as IOrderlessProductionDocument;
+                    IOrderlessProductionDocument orderlessProductionDocument = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.otOrderlessProdcutionDocument) as IOrderlessProductionDocument;
                     MatrixContextMenuManager.AddRow(menuEvent, orderlessProductionDocument);
                     MatrixContextMenuManager.DisposeContextMenu(menuEvent);
                 }
                 else if (MatrixContextMenuManager.GetContextMenuEventType(menuEvent) == MatrixContextMenuManager.ContextMenuEventType.Delete)
                 {
-                    MatrixContextMenuManager.DeleteRow(menuEvent, UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.otProductionOrder) as IOrderlessProductionDocument);
+                    MatrixContextMenuManager.DeleteRow(menuEvent, UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.otOrderlessProdcutionDocument) as IOrderlessProductionDocument);
                     MatrixContextMenuManager.DisposeContextMenu(menuEvent);
                 }
             }
