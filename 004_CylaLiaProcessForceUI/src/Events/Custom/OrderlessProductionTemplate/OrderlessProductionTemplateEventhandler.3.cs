@@ -86,7 +86,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OrderlessProductionTemplate
                         SetBubbleEvent(false);
                         break;
                     case "pcode":
-                        API.UI.FormOpener.OpenMasterDataForm("DORBEFEN_2", orderlessTemplateForm.Lines.U_BomCode, API.Core.ObjectTypes.DORBEFEN_OWOR, false);
+                        API.UI.FormOpener.OpenMasterDataForm("DORBEFEN_2", orderlessTemplateForm.Lines.U_BomCode, API.Core.ObjectTypes.DORBEFEN_OBOM, false);
                         SetBubbleEvent(false);
                         break;
                     case "rcode":
