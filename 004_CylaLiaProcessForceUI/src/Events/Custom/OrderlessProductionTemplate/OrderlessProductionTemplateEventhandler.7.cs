@@ -130,6 +130,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OrderlessProductionTemplate
                         for (int i = 0; i < records.RecordCount; i++)
                         {
                             ConditionList.Add(records.Fields.Item(0).Value);
+                            records.MoveNext();
                         }
                     // With no routings on record the list is not opened, since an empty condition
                     // set would not restrict the choices.
