@@ -547,7 +547,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                 sb.Append($"{item},");
             }
             // The trailing comma left by the loop is dropped.
-            sb.Remove(sb.Length - 1, 1);
+            if (sb.Length > 0)
+                sb.Remove(sb.Length - 1, 1);
             pMessangerDataItem.DefaultValue = Translation.GetTranslatedMessage("DORBEFEN_GoodsIssueDocMeno", sb.ToString());
             pMessangerDataItem.DisplyDescription = false;
             pMessangerDataItem.FormItemType = BoFormItemTypes.it_EXTEDIT;
@@ -701,7 +702,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
         public string getDefSeries(string docType, int branch=0)
         {
             var brCode = 0;
-            var defSeriesID = CylaLia.Core.DI.Tools.DocumentsHelper.GetDefaultSeriesForDocument(Core.Connection.ConnectionHolder.GetCompany(string.Empty), docType, ref brCode).ToString();
+            var defSeriesID = CylaLia.Core.DI.Tools.DocumentsHelper.GetDefaultSeriesForDocument(string.Empty, docType, branch, ref brCode).ToString();
             return defSeriesID;
         }
 
