@@ -500,7 +500,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                 docsStr += i + ",";
             }
             // Removes the trailing comma left by the loop, so "12,15," becomes "12,15".
-            docsStr = docsStr.Substring(0, docsStr.Length - 1);
+            docsStr = docsStr.TrimEnd(',');
 
             lineupItem.DefaultValue = Translation.GetTranslatedMessage("DORBEFEN_GoodsIssueDocMeno", docsStr);
             lineupItem.DisplyDescription = false;
