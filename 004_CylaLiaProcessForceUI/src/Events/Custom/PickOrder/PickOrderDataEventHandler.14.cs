@@ -35,7 +35,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                 (tempUdo as UIUDOBean).LoadFromForm(form, loadSubAsObject: true);
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeAdd(form))
                 {
-                    SetBubbleEvent(false, udo.ErrorDescription);
+                    SetBubbleEvent(false, tempUdo.ErrorDescription);
                 }
             }
             catch (SerialNumberQuantityMissMatchException ex)
@@ -184,9 +184,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                 (tempUdo as UIUDOBean).LoadFromForm(form);
                 // Deletion is cancelled with the document's error text when CanDelete returns
                 // false.
-                if (udo.CanDelete() == false)
+                if (tempUdo.CanDelete() == false)
                 {
-                    SetBubbleEvent(false, udo.ErrorDescription);
+                    SetBubbleEvent(false, tempUdo.ErrorDescription);
                 }
             }
             catch (System.Exception ex)
