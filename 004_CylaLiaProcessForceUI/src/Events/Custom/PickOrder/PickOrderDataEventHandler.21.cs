@@ -37,10 +37,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                     ObjectTypes.DORBEFEN_UDO_PickOrder) as IPickOrder;
                 ((UIUDOBean)(IPickOrder)this.tempUdo).LoadFromForm(form, true);
                 // A false result cancels the add and shows the reason. The message comes from
-                // this.udo, not from tempUdo.
+                // tempUdo.
                 if (!((UIUDOBean)(IPickOrder)this.tempUdo).LoadToFormBeforeAdd(form))
                 {
-                    this.SetBubbleEvent(false, ((IUDOBean)this.udo).ErrorDescription);
+                    this.SetBubbleEvent(false, ((IUDOBean)this.tempUdo).ErrorDescription);
                     return;
                 }
             }
@@ -184,11 +184,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
             {
                 form.Freeze(true);
                 ((UIUDOBean)(IPickOrder)this.tempUdo).LoadFromForm(form);
-                // The delete check reads this.udo, while the form was loaded into tempUdo just
+                // The delete check reads tempUdo, into which the form was loaded just
                 // above.
-                if (!((IUDOBean)this.udo).CanDelete())
+                if (!((IUDOBean)this.tempUdo).CanDelete())
                 {
-                    this.SetBubbleEvent(false, ((IUDOBean)this.udo).ErrorDescription);
+                    this.SetBubbleEvent(false, ((IUDOBean)this.tempUdo).ErrorDescription);
                     return;
                 }
             }
