@@ -32,7 +32,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                 {
                     // The form stays frozen while the document is read from and written back to
                     // it; the finally block always unfreezes it, even when an exception is
-                    // swallowed.
+                    // raised.
                     form.Freeze(true);
                     (pickOrder as UIUDOBean).LoadFromForm(form);
                     if (itemEvent.ColUID == "rqIPiQCol")
@@ -61,9 +61,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                     }
                     (pickOrder as UIUDOBean).LoadToForm(form);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-
+                    application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                 }
                 finally
                 {
