@@ -65,6 +65,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                     }
                     catch (Exception ex)
                     {
+                        throw;
                     }
                     finally
                     {
