@@ -19,9 +19,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
             if (itemEvent.ItemChanged && itemsToValidate.Contains(itemEvent.ItemUID))
             {
                 var form = itemEvent.CurrentForm;
-                // In add mode nothing is recalculated, and the form is left exactly as the user
+                // In find mode nothing is recalculated, and the form is left exactly as the user
                 // entered it.
-                if (form.Mode == BoFormMode.fm_ADD_MODE)
+                if (form.Mode == BoFormMode.fm_FIND_MODE)
                 {
                     return;
                 }
@@ -33,7 +33,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                 {
                     // The form stays frozen while the document is loaded, changed and written
                     // back, and the finally block always unfreezes it, even when an exception is
-                    // swallowed.
+                    // raised.
                     form.Freeze(true);
                     (document as UIUDOBean).LoadFromForm(form);
                     if (itemEvent.ColUID == "rqIPiQCol")
@@ -64,9 +64,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
 
                     (document as UIUDOBean).LoadToForm(form);
                 }
-                catch (System.Exception)
+                catch (System.Exception ex)
                 {
-                    // ignore error
+                    application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                 }
                 finally
                 {
