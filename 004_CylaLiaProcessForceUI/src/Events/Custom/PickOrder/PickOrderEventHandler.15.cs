@@ -73,6 +73,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                     }
                     catch (Exception)
                     {
+                        throw;
                     }
                     finally
                     {
