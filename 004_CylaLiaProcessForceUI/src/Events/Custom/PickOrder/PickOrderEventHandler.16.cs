@@ -68,7 +68,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
 
                     (pickOrder as UIUDOBean).LoadToForm(form);
                 }
-                catch (System.Exception) { }
+                catch (System.Exception) { throw; }
                 finally
                 {
                     form.Freeze(false);
