@@ -69,7 +69,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                             }
                             (document as UIUDOBean).LoadToForm(form);
                         }
-                        catch (Exception) { }
+                        catch (Exception)
+                        {
+                            throw;
+                        }
                         finally
                         {
                             form.Freeze(false);
