@@ -30,8 +30,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                     if (form.Mode == BoFormMode.fm_FIND_MODE)
                         return;
                     // Any exception from here on, including a failed cast leaving obj null, is
-                    // swallowed by the inner catch, so a failed recalculation leaves the form as
-                    // it was without an error shown.
+                    // caught by the inner catch, so a failed recalculation leaves the form as
+                    // it was and the error is shown on the status bar.
                     var obj = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.PickOrder) as IPickOrder;
                     try
                     {
@@ -66,8 +66,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                         // document back to the form.
                         obj.LoadToForm(form);
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                     }
                     finally
                     {
