@@ -47,7 +47,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                     {
                         // Freezing keeps the form from redrawing while the bean is loaded and
                         // written back; the finally block always unfreezes it, even when an
-                        // exception is swallowed.
+                        // exception is thrown.
                         form.Freeze(true);
                         (pickOrder as UIUDOBean).LoadFromForm(form);
                         if (itemEvent.ColUID == "rqIPiQCol")
@@ -84,6 +84,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                     }
                     catch (Exception)
                     {
+                        throw;
                     }
                     finally
                     {
