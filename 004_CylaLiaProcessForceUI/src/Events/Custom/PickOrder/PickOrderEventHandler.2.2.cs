@@ -16,7 +16,7 @@ using SAPbouiCOM;
 namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
 {
     [EnableEvent("DORBEFEN_PickOrder")]
-    class PickOrderEventHandler : ApplicationItemEvent
+    partial class PickOrderEventHandler : ApplicationItemEvent
     {
         public override void OnValidateAfter(string FormUID, ref PItemEvent itemEvent)
         {
@@ -26,7 +26,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                 {
                     Form form = itemEvent.CurrentForm;
                     // View mode cannot be edited, so no recalculation is done there.
-                    if (form.Mode == BoFormMode.fm_VIEW_MODE)
+                    if (form.Mode == BoFormMode.fm_VIEW_MODE || form.Mode == BoFormMode.fm_FIND_MODE)
                         return;
 
                     var pickOrder = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.DORBEFEN_OOPR) as IPickOrder;
@@ -59,10 +59,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
 
                         (pickOrder as API.Core.UIUDOBean).LoadToForm(form);
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
-                        // Any failure during recalculation ends validation silently, leaving the
-                        // form as the user edited it.
+                        // Any failure during recalculation ends validation with the error shown,
+                        // leaving the form as the user edited it.
+                        application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                         return;
                     }
                     finally
