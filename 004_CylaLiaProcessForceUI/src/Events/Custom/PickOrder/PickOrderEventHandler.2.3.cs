@@ -78,9 +78,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                         }
                         (iudoForm as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
-
+                        application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                     }
                     finally
                     {
