@@ -313,8 +313,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
             }
             finally
             {
