@@ -34,7 +34,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                 {
                     // The form is frozen while the document is loaded, changed and written back,
                     // so it repaints once; the finally block always unfreezes it, even when an
-                    // exception is swallowed.
+                    // exception is thrown.
                     currentForm.Freeze(true);
                     (filler as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(currentForm);
                     if (itemEvent.ColUID == "rqIPiQCol")
@@ -62,7 +62,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                     }
                     (filler as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(currentForm);
                 }
-                catch (Exception) { }
+                catch (Exception ex)
+                {
+                    application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                }
                 finally
                 {
                     currentForm.Freeze(false);
