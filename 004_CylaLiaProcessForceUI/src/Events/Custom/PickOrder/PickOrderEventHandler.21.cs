@@ -52,6 +52,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                             if (pickOrder is API.Core.UIUDOBean uiUdoBean1)
                                 uiUdoBean1.LoadToForm(form);
                         }
+                        Memory.ReleaseComObject(form);
                         break;
                     }
                 case "MORItm":
@@ -88,6 +89,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                         UpdateSeries(pickOrder,form);
                         if (pickOrder is API.Core.UIUDOBean uiUdoBean1)
                             uiUdoBean1.LoadToForm(form);
+                        Memory.ReleaseComObject(form);
                         break;
                     }
                 case "CFL_Item_Code":
@@ -285,6 +287,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                         UpdateSeries(pickOrder, form);
                         if (pickOrder is API.Core.UIUDOBean uiUdoBean1)
                             uiUdoBean1.LoadToForm(form);
+                        Memory.ReleaseComObject(form);
                         break;
                     }
 
@@ -317,6 +320,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                         UpdateSeries(pickOrder, form);
                         if (pickOrder is API.Core.UIUDOBean uiUdoBean1)
                             uiUdoBean1.LoadToForm(form);
+                        Memory.ReleaseComObject(form);
                         break;
                     }
             }
