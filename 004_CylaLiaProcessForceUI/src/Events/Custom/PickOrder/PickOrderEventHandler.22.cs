@@ -30,7 +30,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                     try
                     {
                         // Freezing stops the form redrawing while the bean reads and writes it;
-                        // the finally block always unfreezes, even when an error is swallowed.
+                        // the finally block always unfreezes, even when an error is reported.
                         form.Freeze(true);
 
                         ((UIUDOBean)doc).LoadFromForm(form);
@@ -58,8 +58,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                         }
                         ((UIUDOBean)doc).LoadToForm(form);
                     }
-                    catch (System.Exception)
-                    { }
+                    catch (System.Exception ex)
+                    {
+                        this.application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    }
                     finally
                     {
                         form.Freeze(false);
