@@ -65,8 +65,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                     }
                     (pickOrder as UIUDOBean).LoadToForm(FormItem);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                 }
                 finally
                 {
