@@ -21,7 +21,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
     /// anything its own body raises.
     /// </summary>
     [EnableEvent("DORBEFEN_PickOrder")]
-    class PickOrderEventHandler : ApplicationItemEvent
+    partial class PickOrderEventHandler : ApplicationItemEvent
     {
         public override void OnValidateAfter(string FormUID, ref PItemEvent itemEvent)
         {
@@ -41,8 +41,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                     // A fresh document is filled from the form, changed, and written back, so the
                     // form stays the source of truth.
                     pickOrder = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.udoPickOrder) as IPickOrder;
-                    // Errors while recalculating are swallowed, so a failed change leaves the form
-                    // as it was and raises nothing.
+                    // Errors while recalculating are shown on the status bar, and a failed change
+                    // leaves the form as it was.
                     try
                     {
                         // Freezing stops the form from redrawing while it is loaded and written
@@ -76,7 +76,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
 
                         (pickOrder as UIUDOBean).LoadToForm(form);
                     }
-                    catch (Exception) { }
+                    catch (Exception ex)
+                    {
+                        application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    }
                     finally
                     {
                         form.Freeze(false);
