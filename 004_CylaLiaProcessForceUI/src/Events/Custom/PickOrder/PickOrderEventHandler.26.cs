@@ -62,8 +62,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
 						}
 						(document as UIUDOBean).LoadToForm(form);
 					}
-					catch (Exception)
+					catch (Exception ex)
 					{
+						application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
 					}
 					finally
 					{
