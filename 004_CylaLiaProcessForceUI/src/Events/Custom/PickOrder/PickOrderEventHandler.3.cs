@@ -141,7 +141,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                                         }
                                         catch { }
                                     }
-                                    ConnectionHolder.Application.StatusBar.SetText(Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AutoReceiptCreated"), BoMessageTime.bmt_Medium, BoStatusBarMessageType.smt_Success);
+                                    ConnectionHolder.Application.StatusBar.SetText(Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AutoIssueCreated"), BoMessageTime.bmt_Medium, BoStatusBarMessageType.smt_Success);
                                 }
                                 ConnectionHolder.InTransaction("");
                                 SetBubbleEvent(false);
