@@ -52,6 +52,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                     }
                     catch (Exception)
                     {
+                        throw;
                     }
                     finally
                     {
