@@ -60,13 +60,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
 
                     (pickOrder as UIUDOBean).LoadToForm(f);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    this.application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                 }
                 finally
                 {
                     // The form is frozen before loading, so it is unfrozen here on every path,
-                    // including when an exception is swallowed.
+                    // including when an exception is caught and reported.
                     f.Freeze(false);
                 }
 
