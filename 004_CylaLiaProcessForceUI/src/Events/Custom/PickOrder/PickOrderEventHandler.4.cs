@@ -102,6 +102,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                     }
                     catch (Exception ex)
                     {
+                        ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                     }
                     finally
                     {
@@ -186,6 +187,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
 						}
 						catch (Exception ex)
 						{
+							ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
 						}
 						finally
 						{
