@@ -54,6 +54,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                 }
                 catch (Exception ex)
                 {
+                    ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                 }
                 finally
                 {
@@ -123,6 +124,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                     }
                     catch (Exception ex)
                     {
+                        ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                     }
                     finally
                     {
@@ -135,6 +137,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
             }
             catch (Exception ex)
             {
+                ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
             }
         }
 
