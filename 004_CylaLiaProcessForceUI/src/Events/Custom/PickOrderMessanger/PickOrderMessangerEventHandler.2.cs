@@ -114,7 +114,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderMessanger
                             }
                             catch (AprovalProceduresEnabledException aprExcep)
                             {
-                                ConnectionHolder.Application.StatusBar.SetText(Translation.GetTranslatedMessage("DORBEFEN_AprovalException" + aprExcep.Message), SAPbouiCOM.BoMessageTime.bmt_Medium, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                                ConnectionHolder.Application.StatusBar.SetText(Translation.GetTranslatedMessage("DORBEFEN_AprovalException") + aprExcep.Message, SAPbouiCOM.BoMessageTime.bmt_Medium, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
                             }
                             catch (SettlementAccountEnabledButNotFullyConfiguredException SAE_exception)
                             {
@@ -183,7 +183,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderMessanger
                             }
                             catch (AprovalProceduresEnabledException aprExcep)
                             {
-                                ConnectionHolder.Application.StatusBar.SetText(Translation.GetTranslatedMessage("DORBEFEN_AprovalException" + aprExcep.Message), SAPbouiCOM.BoMessageTime.bmt_Medium, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                                ConnectionHolder.Application.StatusBar.SetText(Translation.GetTranslatedMessage("DORBEFEN_AprovalException") + aprExcep.Message, SAPbouiCOM.BoMessageTime.bmt_Medium, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
                             }
                             catch (SettlementAccountEnabledButNotFullyConfiguredException SAE_exception)
                             {
@@ -251,7 +251,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderMessanger
                             }
                             catch (AprovalProceduresEnabledException aprExcep)
                             {
-                                ConnectionHolder.Application.StatusBar.SetText(Translation.GetTranslatedMessage("DORBEFEN_AprovalException" + aprExcep.Message), SAPbouiCOM.BoMessageTime.bmt_Medium, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                                ConnectionHolder.Application.StatusBar.SetText(Translation.GetTranslatedMessage("DORBEFEN_AprovalException") + aprExcep.Message, SAPbouiCOM.BoMessageTime.bmt_Medium, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
                             }
                             catch (Exception exception)
                             {
