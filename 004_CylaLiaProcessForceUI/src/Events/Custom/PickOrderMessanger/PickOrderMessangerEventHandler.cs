@@ -59,11 +59,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderMessanger
                             var backflushEntrySeies = form.DataSources.UserDataSources.Item("BFEnt");
                             var goodsIssueSeries = form.DataSources.UserDataSources.Item("DSerDS");
                             var foodIssueSeries = form.DataSources.UserDataSources.Item("jSerDS");
-                            // Convert.ToInt32 parses the current jSerDS value before it is
-                            // overwritten below. An empty or non-numeric value throws
-                            // FormatException here, and then none of the series in this branch are
-                            // refreshed.
-                            var sourceDocumentKeyNum = Convert.ToInt32(foodIssueSeries.Value.Trim());
+                            // int.TryParse reads the current jSerDS value before it is
+                            // overwritten below. An empty or non-numeric value leaves it at zero,
+                            // and the series in this branch are still refreshed.
+                            int sourceDocumentKeyNum;
+                            int.TryParse(foodIssueSeries.Value.Trim(), out sourceDocumentKeyNum);
                             // ValueEx holds the date as a yyyyMMdd string, for example "20240131"
                             // for 31 January 2024. An empty or differently shaped value makes
                             // ParseExact throw, and no series gets updated.
@@ -216,7 +216,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderMessanger
                             {
                                 ConnectionHolder.Application.StatusBar.SetText
                                   (
-                                  Translation.GetTranslatedMessage("DORBEFEN_AprovalException" + ex.Message)
+                                  Translation.GetTranslatedMessage("DORBEFEN_AprovalException") + ex.Message
                                   , SAPbouiCOM.BoMessageTime.bmt_Medium, SAPbouiCOM.BoStatusBarMessageType.smt_Error
                                   );
 
@@ -299,7 +299,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderMessanger
                             {
                                 ConnectionHolder.Application.StatusBar.SetText
                                   (
-                                  Translation.GetTranslatedMessage("DORBEFEN_AprovalException" + ex.Message)
+                                  Translation.GetTranslatedMessage("DORBEFEN_AprovalException") + ex.Message
                                   , SAPbouiCOM.BoMessageTime.bmt_Medium, SAPbouiCOM.BoStatusBarMessageType.smt_Error
                                   );
 
@@ -397,7 +397,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderMessanger
                             {
                                 ConnectionHolder.Application.StatusBar.SetText
                                   (
-                                  Translation.GetTranslatedMessage("DORBEFEN_AprovalException" + ex.Message)
+                                  Translation.GetTranslatedMessage("DORBEFEN_AprovalException") + ex.Message
                                   , SAPbouiCOM.BoMessageTime.bmt_Medium, SAPbouiCOM.BoStatusBarMessageType.smt_Error
                                   );
                             }
