@@ -57,7 +57,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Batches
             {
                 // The active cell in the batch grid is remembered on click, before the press
                 // handlers run SelectBatchForPick in OnItemPressedAfter.
-                if (itemEvent.ItemUID == "btnCpyRght")
+                if (itemEvent.ItemUID == "btnCpyRght" && _lastItemsSelectedRowids.ContainsKey(itemEvent.FormUID))
                 {
                     PickOrderHelper.RememberActiveCellForBatchForPick(itemEvent.CurrentForm,
                         _lastItemsSelectedRowids[itemEvent.FormUID]);
@@ -88,7 +88,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Batches
 
                         // "All" is the only value ReloadAutoSelectButton adds. The button is reset
                         // after any selection so the same choice can be made again.
-                        if (btn.Selected.Value.Trim() == "All")
+                        if (btn.Selected.Value.Trim() == "All" && _lastItemsSelectedRowids.ContainsKey(itemEvent.FormUID))
                             PickOrderHelper.AutoSelectAllgatches(itemEvent.CurrentForm,
                                 _lastItemsSelectedRowids[itemEvent.FormUID]);
 
@@ -139,8 +139,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Batches
                 {
                     (itemEvent.CurrentForm.Items.Item(itemEvent.ItemUID).Specific as PictureBox).Picture =
                         Path.Combine(Environment.CurrentDirectory, @"UI\Images\left2.bmp");
-                    PickOrderHelper.RemoveSelectedBatchFromPick(itemEvent.CurrentForm,
-                        _lastItemsSelectedRowids[itemEvent.FormUID]);
+                    if (_lastItemsSelectedRowids.ContainsKey(itemEvent.FormUID))
+                        PickOrderHelper.RemoveSelectedBatchFromPick(itemEvent.CurrentForm,
+                            _lastItemsSelectedRowids[itemEvent.FormUID]);
                 }
 
                 if (itemEvent.ItemUID == "btnCpyRght")
@@ -163,8 +164,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Batches
                         itemEvent.Row);
                     PickOrderHelper.LoadBatchesForSelectedLine(itemEvent.CurrentForm, itemEvent.Row, true);
                     // This is the only place a form's entry is written. Every handler that reads
-                    // _lastItemsSelectedRowids[FormUID] throws KeyNotFoundException until a row in
-                    // grdItms has been pressed on that form.
+                    // _lastItemsSelectedRowids[FormUID] does nothing until a row in grdItms has
+                    // been pressed on that form.
                     _lastItemsSelectedRowids[itemEvent.FormUID] = itemEvent.Row;
                 }
 
@@ -256,11 +257,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Batches
                 {
                     (itemEvent.CurrentForm.Items.Item(itemEvent.ItemUID).Specific as PictureBox).Picture =
                         Path.Combine(Environment.CurrentDirectory, @"UI\Images\right.bmp");
-                    PickOrderHelper.SelectBatchForPick(itemEvent.CurrentForm,
-                        _lastItemsSelectedRowids[itemEvent.FormUID]);
+                    if (_lastItemsSelectedRowids.ContainsKey(itemEvent.FormUID))
+                        PickOrderHelper.SelectBatchForPick(itemEvent.CurrentForm,
+                            _lastItemsSelectedRowids[itemEvent.FormUID]);
                 }
 
-                if (itemEvent.ItemUID == "AutoSelect")
+                if (itemEvent.ItemUID == "AutoSelect" && _lastItemsSelectedRowids.ContainsKey(itemEvent.FormUID))
                     PickOrderHelper.AutoSelectBatchForPick(itemEvent.CurrentForm,
                         _lastItemsSelectedRowids[itemEvent.FormUID]);
             }
@@ -294,7 +296,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Batches
                 // Either way, only the OnPor column on grdBatches or grdBtch opens the report.
                 // Header rows (Row < 0) are ignored.
                 if (itemEvent.ItemUID == "grdBatches" || (itemEvent.ItemUID == "grdBtch" && itemEvent.ColUID == "OnPor"))
-                    if (itemEvent.ColUID == "OnPor" && itemEvent.Row >= 0)
+                    if (itemEvent.ColUID == "OnPor" && itemEvent.Row >= 0 && _lastItemsSelectedRowids.ContainsKey(itemEvent.FormUID))
                         OpenAllocatedOnPickOrder(itemEvent.ItemUID, itemEvent.CurrentForm, itemEvent.Row);
             }
             catch
@@ -344,7 +346,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Batches
                     if (PickOrderHelper.OpenBom(itemEvent.CurrentForm, itemEvent.Row))
                         SetBubbleEvent(false);
 
-                if (itemEvent.ItemUID == "grdBatches" && itemEvent.ColUID == "Batch")
+                if (itemEvent.ItemUID == "grdBatches" && itemEvent.ColUID == "Batch" && _lastItemsSelectedRowids.ContainsKey(itemEvent.FormUID))
                 {
                     var form = itemEvent.CurrentForm;
                     var parentDt = form.DataSources.DataTables.Item("dtBatches");
@@ -357,7 +359,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Batches
                         SetBubbleEvent(false);
                 }
 
-                if (itemEvent.ItemUID == "grdBatches" && itemEvent.ColUID == "SysNum")
+                if (itemEvent.ItemUID == "grdBatches" && itemEvent.ColUID == "SysNum" && _lastItemsSelectedRowids.ContainsKey(itemEvent.FormUID))
                 {
                     var form = itemEvent.CurrentForm;
                     var parentDt = form.DataSources.DataTables.Item("dtBatches");
@@ -368,7 +370,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Batches
                         SetBubbleEvent(false);
                 }
 
-                if (itemEvent.ItemUID == "grdBtch" && itemEvent.ColUID == "Batch")
+                if (itemEvent.ItemUID == "grdBtch" && itemEvent.ColUID == "Batch" && _lastItemsSelectedRowids.ContainsKey(itemEvent.FormUID))
                 {
                     var form = itemEvent.CurrentForm;
                     var parentDt = form.DataSources.DataTables.Item("dtBinBat");
@@ -379,7 +381,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Batches
                         SetBubbleEvent(false);
                 }
 
-                if (itemEvent.ItemUID == "grdBtch" && itemEvent.ColUID == "SysNum")
+                if (itemEvent.ItemUID == "grdBtch" && itemEvent.ColUID == "SysNum" && _lastItemsSelectedRowids.ContainsKey(itemEvent.FormUID))
                 {
                     var form = itemEvent.CurrentForm;
                     var parentDt = form.DataSources.DataTables.Item("dtBinBat");
@@ -398,7 +400,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Batches
                     if (BinTools.OpenBinMasterData(binCode))
                         SetBubbleEvent(false);
                 }
-                if (itemEvent.ItemUID == "grdSelBtn" && itemEvent.ColUID == "Batch")
+                if (itemEvent.ItemUID == "grdSelBtn" && itemEvent.ColUID == "Batch" && _lastItemsSelectedRowids.ContainsKey(itemEvent.FormUID))
                 {
                     var form = itemEvent.CurrentForm;
                     var dt = form.DataSources.DataTables.Item("dtSelBtn");
@@ -420,8 +422,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Batches
 
                 // Any grid column named BinAlloc opens the bin allocation form for the row that
                 // was pressed, against the pick line last selected in grdItms. Bubbling is always
-                // suppressed.
-                if (itemEvent.ColUID == "BinAlloc")
+                // suppressed once a pick line has been selected.
+                if (itemEvent.ColUID == "BinAlloc" && _lastItemsSelectedRowids.ContainsKey(itemEvent.FormUID))
                 {
                     API.Documents.PickOrder.IPickOrder pOrderUdo =
                         FormDataHolder.GetResource(itemEvent.CurrentForm.UniqueID, "pOrderUdo");
