@@ -38,8 +38,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Batches
         public PickOrderBatchSelectorEventHandler()
         {
             // Maps each form's UniqueID to the item-line row last pressed in grdItms. Only that
-            // press writes an entry, so every handler that reads it needs an item line to have
-            // been selected first on that form; otherwise the dictionary indexer throws.
+            // press writes an entry, so every handler that reads it does nothing on a form where
+            // no item line has been pressed yet.
             this._lastItemsSelectedRowids = new Dictionary<string, int>();
             this.InitializeFormResizeInfo();
         }
@@ -55,7 +55,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Batches
             {
                 // Runs on click, ahead of the press events, so the active batch cell is stored
                 // before SelectBatchForPick in OnItemPressedAfter reads the selection.
-                PickOrderHelper.RememberActiveCellForBatchForPick(itemEvent.CurrentForm, _lastItemsSelectedRowids[itemEvent.FormUID]);
+                if (_lastItemsSelectedRowids.ContainsKey(itemEvent.FormUID))
+                    PickOrderHelper.RememberActiveCellForBatchForPick(itemEvent.CurrentForm, _lastItemsSelectedRowids[itemEvent.FormUID]);
             }
         }
         public override void OnComboSelectAfter(string FormUID, ref PItemEvent itemEvent)
@@ -72,7 +73,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Batches
                     SAPbouiCOM.ButtonCombo AutoSelect = (SAPbouiCOM.ButtonCombo)Form.Items.Item("AutoSelect").Specific;
                     // Only the "All" entry starts an action. Any other value just rebuilds the
                     // combo.
-                    if (AutoSelect.Selected.Value.Trim() == "All")
+                    if (AutoSelect.Selected.Value.Trim() == "All" && _lastItemsSelectedRowids.ContainsKey(itemEvent.FormUID))
                     {
                         PickOrderHelper.AutoSelectAllgatches(itemEvent.CurrentForm, _lastItemsSelectedRowids[itemEvent.FormUID]);
                     }
@@ -122,7 +123,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Batches
                 ((SAPbouiCOM.PictureBox)itemEvent.CurrentForm.Items.Item(itemEvent.ItemUID).Specific).Picture = System.IO.Path.Combine(Environment.CurrentDirectory, "UI\\Images\\left2.bmp");
                 // Batches are removed before the press completes, while the right button moves
                 // batches into the pick only after the press (OnItemPressedAfter).
-                PickOrderHelper.RemoveSelectedBatchFromPick(itemEvent.CurrentForm, _lastItemsSelectedRowids[itemEvent.FormUID]);
+                if (_lastItemsSelectedRowids.ContainsKey(itemEvent.FormUID))
+                    PickOrderHelper.RemoveSelectedBatchFromPick(itemEvent.CurrentForm, _lastItemsSelectedRowids[itemEvent.FormUID]);
             }
             if (itemEvent.ItemUID == "btnCpyRght")
             {
@@ -199,9 +201,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Batches
             if (itemEvent.ItemUID == "btnCpyRght")
             {
                 ((SAPbouiCOM.PictureBox)itemEvent.CurrentForm.Items.Item(itemEvent.ItemUID).Specific).Picture = System.IO.Path.Combine(Environment.CurrentDirectory, "UI\\Images\\right.bmp");
-                PickOrderHelper.SelectBatchForPick(itemEvent.CurrentForm, _lastItemsSelectedRowids[itemEvent.FormUID]);
+                if (_lastItemsSelectedRowids.ContainsKey(itemEvent.FormUID))
+                    PickOrderHelper.SelectBatchForPick(itemEvent.CurrentForm, _lastItemsSelectedRowids[itemEvent.FormUID]);
             }
-            if (itemEvent.ItemUID == "AutoSelect")
+            if (itemEvent.ItemUID == "AutoSelect" && _lastItemsSelectedRowids.ContainsKey(itemEvent.FormUID))
             {
                 PickOrderHelper.AutoSelectBatchForPick(itemEvent.CurrentForm, _lastItemsSelectedRowids[itemEvent.FormUID]);
             }
@@ -225,7 +228,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Batches
             // to data rows.
             if (itemEvent.ItemUID == "grdBatches" || itemEvent.ItemUID == "grdBtch" && (itemEvent.ColUID == "OnPor"))
             {
-                if ((itemEvent.ColUID == "OnPor") && itemEvent.Row >= 0)
+                if ((itemEvent.ColUID == "OnPor") && itemEvent.Row >= 0 && _lastItemsSelectedRowids.ContainsKey(itemEvent.FormUID))
                 {
                     OpenAllocatedOnPickOrder(itemEvent.ItemUID, itemEvent.CurrentForm, itemEvent.Row);
                 }
@@ -274,7 +277,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Batches
                 // The DataTable COM wrapper is released right after the value is read, before
                 // another form opens.
                 System.Runtime.InteropServices.Marshal.ReleaseComObject(tableBat);
-                if (PickOrderHelper.OpenAdditionalBatchForm(Form, sBatch, _lastItemsSelectedRowids[itemEvent.FormUID]))
+                if (_lastItemsSelectedRowids.ContainsKey(itemEvent.FormUID) && PickOrderHelper.OpenAdditionalBatchForm(Form, sBatch, _lastItemsSelectedRowids[itemEvent.FormUID]))
                     SetBubbleEvent(false);
             }
             if (itemEvent.ItemUID == "grdBatches" && itemEvent.ColUID == "SysNum")
@@ -284,7 +287,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Batches
 
                 string sBatch = tableBat.GetValue("Batch", itemEvent.Row);
                 System.Runtime.InteropServices.Marshal.ReleaseComObject(tableBat);
-                if (PickOrderHelper.OpenSapBatchDetailForm(Form, sBatch, _lastItemsSelectedRowids[itemEvent.FormUID]))
+                if (_lastItemsSelectedRowids.ContainsKey(itemEvent.FormUID) && PickOrderHelper.OpenSapBatchDetailForm(Form, sBatch, _lastItemsSelectedRowids[itemEvent.FormUID]))
                     SetBubbleEvent(false);
             }
             if (itemEvent.ItemUID == "grdBtch" && itemEvent.ColUID == "Batch")
@@ -294,7 +297,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Batches
 
                 string sBatch = tableSelBtn.GetValue("Batch", itemEvent.Row);
                 System.Runtime.InteropServices.Marshal.ReleaseComObject(tableSelBtn);
-                if (PickOrderHelper.OpenAdditionalBatchForm(Form, sBatch, _lastItemsSelectedRowids[itemEvent.FormUID]))
+                if (_lastItemsSelectedRowids.ContainsKey(itemEvent.FormUID) && PickOrderHelper.OpenAdditionalBatchForm(Form, sBatch, _lastItemsSelectedRowids[itemEvent.FormUID]))
                     SetBubbleEvent(false);
             }
             if (itemEvent.ItemUID == "grdBtch" && itemEvent.ColUID == "SysNum")
@@ -304,7 +307,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Batches
 
                 string sBatch = tableBatSel.GetValue("Batch", itemEvent.Row);
                 System.Runtime.InteropServices.Marshal.ReleaseComObject(tableBatSel);
-                if (PickOrderHelper.OpenSapBatchDetailForm(Form, sBatch, _lastItemsSelectedRowids[itemEvent.FormUID]))
+                if (_lastItemsSelectedRowids.ContainsKey(itemEvent.FormUID) && PickOrderHelper.OpenSapBatchDetailForm(Form, sBatch, _lastItemsSelectedRowids[itemEvent.FormUID]))
                     SetBubbleEvent(false);
             }
             if (itemEvent.ItemUID == "grdBtch" && itemEvent.ColUID == "BinCode")
@@ -328,7 +331,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Batches
 
                 string sBatch = tableSelBtn.GetValue("Batch", itemEvent.Row);
                 System.Runtime.InteropServices.Marshal.ReleaseComObject(tableSelBtn);
-                if (PickOrderHelper.OpenAdditionalBatchForm(Form, sBatch, _lastItemsSelectedRowids[itemEvent.FormUID]))
+                if (_lastItemsSelectedRowids.ContainsKey(itemEvent.FormUID) && PickOrderHelper.OpenAdditionalBatchForm(Form, sBatch, _lastItemsSelectedRowids[itemEvent.FormUID]))
                     SetBubbleEvent(false);
             }
             if (itemEvent.ItemUID == "grdSelBtn" && itemEvent.ColUID == "BinCode")
@@ -345,7 +348,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Batches
 
             // This check looks only at the column, so a BinAlloc link in any grid of this form
             // opens the allocation window.
-            if (itemEvent.ColUID == ("BinAlloc"))
+            if (itemEvent.ColUID == ("BinAlloc") && _lastItemsSelectedRowids.ContainsKey(itemEvent.FormUID))
             {
                 IPickOrder Doc = FormDataHolder.GetResource(itemEvent.CurrentForm.UniqueID, "pOrderUdo");
                 PickOrderBinAllocationForm binAlocFrm = new PickOrderBinAllocationForm(ConnectionHolder.Application);
@@ -377,8 +380,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Batches
         }
 
         /// <summary>
-        /// Last clicked row of the item grid, stored per form UID. Handlers that read it throw
-        /// KeyNotFoundException until a row of "grdItms" has been clicked in that form.
+        /// Last clicked row of the item grid, stored per form UID. Handlers that read it do nothing
+        /// until a row of "grdItms" has been clicked in that form.
         /// </summary>
         private Dictionary<string, int> _lastItemsSelectedRowids;
     }
