@@ -38,7 +38,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Batches {
         /// batch into the pick.
         /// </summary>
         public override void OnClickBefore(string FormUID, ref PItemEvent itemEvent) {
-            if (itemEvent.ItemUID == "btnCpyRght") {
+            if (itemEvent.ItemUID == "btnCpyRght" && _lastItemsSelectedRowids.ContainsKey(itemEvent.FormUID)) {
                 PickOrderHelper.RememberActiveCellForBatchForPick(itemEvent.CurrentForm,
                     _lastItemsSelectedRowids[itemEvent.FormUID]);
             }
@@ -98,8 +98,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Batches {
                     Path.Combine(Environment.CurrentDirectory, @"UI\Images\left2.bmp");
                 // Removing from the pick happens before the press. Adding to the pick (btnCpyRght)
                 // happens after it.
-                PickOrderHelper.RemoveSelectedBatchFromPick(itemEvent.CurrentForm,
-                    _lastItemsSelectedRowids[itemEvent.FormUID]);
+                if (_lastItemsSelectedRowids.ContainsKey(itemEvent.FormUID))
+                    PickOrderHelper.RemoveSelectedBatchFromPick(itemEvent.CurrentForm,
+                        _lastItemsSelectedRowids[itemEvent.FormUID]);
             }
             if (itemEvent.ItemUID == "btnCpyRght") {
                 ((PictureBox)(itemEvent.CurrentForm.Items.Item(itemEvent.ItemUID).Specific)).Picture =
@@ -182,9 +183,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Batches {
             if (itemEvent.ItemUID == "btnCpyRght") {
                 ((PictureBox)(itemEvent.CurrentForm.Items.Item(itemEvent.ItemUID).Specific)).Picture =
                     Path.Combine(Environment.CurrentDirectory, @"UI\Images\right.bmp");
-                PickOrderHelper.SelectBatchForPick(itemEvent.CurrentForm, _lastItemsSelectedRowids[itemEvent.FormUID]);
+                if (_lastItemsSelectedRowids.ContainsKey(itemEvent.FormUID))
+                    PickOrderHelper.SelectBatchForPick(itemEvent.CurrentForm, _lastItemsSelectedRowids[itemEvent.FormUID]);
             }
-            if (itemEvent.ItemUID == "AutoSelect") {
+            if (itemEvent.ItemUID == "AutoSelect" && _lastItemsSelectedRowids.ContainsKey(itemEvent.FormUID)) {
                 PickOrderHelper.AutoSelectBatchForPick(itemEvent.CurrentForm, _lastItemsSelectedRowids[itemEvent.FormUID]);
             }
         }
