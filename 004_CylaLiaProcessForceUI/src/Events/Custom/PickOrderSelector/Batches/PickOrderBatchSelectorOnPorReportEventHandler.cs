@@ -80,7 +80,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Batches
                         "DocEntry", "DocNum", docNum);
                     string id = docEntry.ToString();
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(dataTable);
-                    FormOpener.OpenDocumentForm("DORBEFEN_6", id, ObjectTypes.MaterialReceiptOrder);
+                    FormOpener.OpenDocumentForm("DORBEFEN_6", id, ObjectTypes.ManufacturingOrder);
                     SetBubbleEvent(false);
                 }
             }
