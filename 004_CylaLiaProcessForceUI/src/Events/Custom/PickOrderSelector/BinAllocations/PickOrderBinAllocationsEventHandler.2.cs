@@ -243,16 +243,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.BinAllocations
                     }
                 }
 
-                // Both checks below can apply to the same bin. With a single bin whose InWarehouse
-                // equals Quantity, the bin first gets its allocation here and then has Available
-                // added again in the second block.
+                // Only one of the two checks below applies, the single bin case taking
+                // precedence.
                 if (auto.Equals("SingleChoice"))
                 {
                     if (allocationType.DocumentRows[allocationType.CurrentPosition].Picked[allocationType.PickedCurrentPosition].BinAllocations.Count == 1)
                     {
-                        // Example: with Quantity 10 and Available 6, Allocated grows by 6. With
-                        // Available 15, Allocated is set to 10. The first case adds to the
-                        // existing value, while the second overwrites it.
+                        // The bin's allocation is reset first, so choosing this rule again does
+                        // not pile up quantities. Example: with Quantity 10 and Available 6,
+                        // Allocated is set to 6. With Available 15, Allocated is set to 10.
+                        allocationType.DocumentRows[allocationType.CurrentPosition].Picked[allocationType.PickedCurrentPosition].BinAllocations.ForEach(b =>
+                        {
+                            b.Allocated = 0;
+                        });
                         if (allocationType.DocumentRows[allocationType.CurrentPosition].Picked[allocationType.PickedCurrentPosition].BinAllocations[0].Available < allocationType.DocumentRows[allocationType.CurrentPosition].Picked[allocationType.PickedCurrentPosition].Quantity)
                         {
                             allocationType.DocumentRows[allocationType.CurrentPosition].Picked[allocationType.PickedCurrentPosition].BinAllocations[0].Allocated += allocationType.DocumentRows[allocationType.CurrentPosition].Picked[allocationType.PickedCurrentPosition].BinAllocations[0].Available;
@@ -261,9 +264,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.BinAllocations
                             allocationType.DocumentRows[allocationType.CurrentPosition].Picked[allocationType.PickedCurrentPosition].BinAllocations[0].Allocated = allocationType.DocumentRows[allocationType.CurrentPosition].Picked[allocationType.PickedCurrentPosition].Quantity;
                     }
 
-                    // Runs only when the stock across all listed bins exactly matches the picked
-                    // quantity. In that case every bin adds its whole Available.
-                    if (allocationType.DocumentRows[allocationType.CurrentPosition].Picked[allocationType.PickedCurrentPosition].BinAllocations.Sum(b => b.InWarehouse) == allocationType.DocumentRows[allocationType.CurrentPosition].Picked[allocationType.PickedCurrentPosition].Quantity)
+                    // Runs only when there is more than one bin and the stock across all listed
+                    // bins exactly matches the picked quantity. In that case every bin adds its
+                    // whole Available.
+                    else if (allocationType.DocumentRows[allocationType.CurrentPosition].Picked[allocationType.PickedCurrentPosition].BinAllocations.Sum(b => b.InWarehouse) == allocationType.DocumentRows[allocationType.CurrentPosition].Picked[allocationType.PickedCurrentPosition].Quantity)
                     {
                         foreach (var r in allocationType.DocumentRows[allocationType.CurrentPosition].Picked[allocationType.PickedCurrentPosition].BinAllocations)
                         {
