@@ -229,10 +229,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.BinAllocations
                 if (value.Equals("SingleChoice"))
                 {
                     // With exactly one bin, that bin receives the picked quantity, capped by its
-                    // Available. Example: quantity 5 and Available 3 adds 3; quantity 5 and
-                    // Available 7 sets 5.
+                    // Available once its allocation is reset. Example: quantity 5 and Available 3
+                    // sets 3; quantity 5 and Available 7 sets 5.
                     if (allocation.DocumentRows[allocation.CurrentPosition].Picked[allocation.PickedCurrentPosition].BinAllocations.Count == 1)
                     {
+                        allocation.DocumentRows[allocation.CurrentPosition].Picked[allocation.PickedCurrentPosition].BinAllocations.ForEach(b => b.Allocated = 0);
                         if (allocation.DocumentRows[allocation.CurrentPosition].Picked[allocation.PickedCurrentPosition].BinAllocations[0].Available < allocation.DocumentRows[allocation.CurrentPosition].Picked[allocation.PickedCurrentPosition].Quantity)
                         {
                             allocation.DocumentRows[allocation.CurrentPosition].Picked[allocation.PickedCurrentPosition].BinAllocations[0].Allocated += allocation.DocumentRows[allocation.CurrentPosition].Picked[allocation.PickedCurrentPosition].BinAllocations[0].Available;
@@ -243,9 +244,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.BinAllocations
                         }
                     }
                     // When total bin stock equals the picked quantity, every bin takes its whole
-                    // Available. This runs after the single-bin branch and can add to a bin it
-                    // already filled.
-                    if (allocation.DocumentRows[allocation.CurrentPosition].Picked[allocation.PickedCurrentPosition].BinAllocations.Sum(b => b.InWarehouse)
+                    // Available. This runs only when the single-bin branch did not apply.
+                    else if (allocation.DocumentRows[allocation.CurrentPosition].Picked[allocation.PickedCurrentPosition].BinAllocations.Sum(b => b.InWarehouse)
                         == allocation.DocumentRows[allocation.CurrentPosition].Picked[allocation.PickedCurrentPosition].Quantity)
                     {
                         foreach (var bin in allocation.DocumentRows[allocation.CurrentPosition].Picked[allocation.PickedCurrentPosition].BinAllocations)
