@@ -166,9 +166,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Serials
 
             // A plain press on AutoSelect auto-selects serials for the current item line only. The
             // "All" entry in the combo covers every line.
-            if(itemEvent.ItemUID == "AutoSelect")
+            int currentRow;
+            if(itemEvent.ItemUID == "AutoSelect" && _lastItemsSelectedRowids.TryGetValue(itemEvent.FormUID, out currentRow))
             {
-                PickOrderHelper.AutoSelectSerialsForPick(itemEvent.CurrentForm, _lastItemsSelectedRowids[itemEvent.FormUID], true);
+                PickOrderHelper.AutoSelectSerialsForPick(itemEvent.CurrentForm, currentRow, true);
             }
         }
 
