@@ -23,14 +23,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
         {
             if (itemEvent.FormTypeEx == "DORBEFEN_311")
             {
-                // Item "15" appears in this first group, so the "15" key-down check in the else-if
-                // branch below can never be reached.
+                // Item "15" appears in both groups, so the "15" key-down check in the second
+                // branch below is reached as well.
                 if (itemEvent.ItemUID == "5" || itemEvent.ItemUID == "7" ||
                     itemEvent.ItemUID == "9" || itemEvent.ItemUID == "15")
                 {
                     SubstituteEnabler(itemEvent);
                 }
-                else if (itemEvent.ItemUID == "81" ||
+                if (itemEvent.ItemUID == "81" ||
+                        itemEvent.ItemUID == "15" ||
                         itemEvent.ItemUID == "1000001" ||
                         itemEvent.ItemUID == "1000003" ||
                         itemEvent.ItemUID == "2" ||
@@ -52,8 +53,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
 
         /// <summary>
         /// Validates the chosen row and fills a new row form with the open quantity, warehouse and
-        /// batch/serial flags before the OK press goes on. Any exception is swallowed, so a failing
-        /// query leaves the press to bubble unchanged.
+        /// batch/serial flags before the OK press goes on. Any exception cancels the press, so a
+        /// failing query does not let it bubble.
         /// </summary>
         public override void OnItemPressedBefore(string FormUID, ref PItemEvent itemEvent)
         {
@@ -82,7 +83,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
 
                         // Matches item code and revision case-insensitively. If no required item
                         // matches, item is null and the first member access throws, which the
-                        // empty catch absorbs.
+                        // catch turns into a cancelled press.
                         IPickReceiptRequiredItems item = selectedDocumentRow.RequiredItems.Find(p => p.U_ItemCode.Equals(substituteCode, StringComparison.InvariantCultureIgnoreCase) && p.U_RevisionCode.Equals(revisionCode, StringComparison.InvariantCultureIgnoreCase));
 
                         string socalledCoplanned = "";
@@ -113,7 +114,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                         {
                             PForm pf = PForm.NewInstance(FormUID, (SourceForm)itemEvent.CurrentForm.TypeEx);
                             IForm f = pf.GetForm(SAPbouiCOM.BoFormMode.fm_ADD_MODE, -1);
-                            f.Close();//close Pick Receipt
+                            iform.Close();//close Pick Receipt
                             this.SetBubbleEvent(false);
                             return;
                         }
@@ -255,7 +256,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                                 {
                                     // With no substitute-used row, the open quantity is the
                                     // printed substitute quantity minus the printed ingredient
-                                    // quantity plus TempQuantity. That value is then adjusted by
+                                    // quantity. That value is then adjusted by
                                     // the processing order quantity.
                                     if (dt.RecordCount == 0)
                                     {
@@ -265,7 +266,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
 
                                         ReceiptHelper.GetPickAndReceiptQuantity(substituteCode, pickListDocEntry, item.U_ItemCode, out sQuantity, out pQuantity);
 
-                                        openPickQuantity = Convert.ToDouble(sQuantity) - Convert.ToDouble(pQuantity) + TempQuantity;//wydrukowana ilosc do podstawienia - wydrukowana ilosc skladnika - ilosci niedodane/edytowane ( aktualna ilosc - ilosc w DS )
+                                        openPickQuantity = Convert.ToDouble(sQuantity) - Convert.ToDouble(pQuantity);//wydrukowana ilosc do podstawienia - wydrukowana ilosc skladnika - ilosci niedodane/edytowane ( aktualna ilosc - ilosc w DS )
 
                                         openPickQuantity =  ReceiptHelper.GetQuantityWithProcessingOrderQtyAdd(item.U_ItemCode, openPickQuantity, dt, pickListDocEntry);
                                     }
@@ -281,8 +282,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                                     }
                                 }
 
-                                // TempQuantity is subtracted after it was added back in the no-row
-                                // case, so the two cancel out there.
+                                // TempQuantity is subtracted from the open quantity worked out
+                                // above.
                                 if (TempQuantity > 0)
                                     openPickQuantity -= TempQuantity;
 
@@ -311,6 +312,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
             }
             catch
             {
+                this.SetBubbleEvent(false);
             }
         }
 
