@@ -238,6 +238,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                             finally
                             {
                                 parentForm.Freeze(false);
+                                Core.DI.Tools.Memory.ReleaseComObject(parentForm);
                             }
                             break;
                         }
