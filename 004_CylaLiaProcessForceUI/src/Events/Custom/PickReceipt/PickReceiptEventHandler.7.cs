@@ -79,10 +79,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                             {
                                 if (mx.Columns.Item(cf.ColumnIndex).UniqueID == "rqIPiQCol")
                                 {
-                                    // Moving the cell focus to the last row and back makes the
+                                    // Moving the cell focus to another row (the last row, or the
+                                    // one before it when the last row is edited) and back makes the
                                     // grid commit the picked quantity being edited, so
                                     // LoadFromForm reads the typed value and not the old one.
-                                    mx.SetCellFocus(mx.RowCount - 1, cf.ColumnIndex);
+                                    var otherRow = cf.rowIndex == mx.RowCount && mx.RowCount > 1 ? mx.RowCount - 1 : mx.RowCount;
+                                    mx.SetCellFocus(otherRow, cf.ColumnIndex);
                                     mx.SetCellFocus(cf.rowIndex, cf.ColumnIndex);
                                 }
                             }
