@@ -43,6 +43,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptBatchSelector
         {
             if (itemEvent.CFL_Event.ChooseFromListUID == "DORBEFEN_CountryCode")
             {
+                if (itemEvent.CFL_Event.SelectedObjects == null) return;
                 SAPbouiCOM.DataTable dtPickItms = ((SAPbouiCOM.Grid)itemEvent.CurrentForm.Items.Item("grdBatches").Specific).DataTable;
                 dtPickItms.SetValue("Origin", itemEvent.Row, itemEvent.CFL_Event.SelectedObjects.GetValue("Code", 0));
                 itemEvent.CurrentForm.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
@@ -76,9 +77,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptBatchSelector
 
                 BatchGeneratorMenuEventHandler.BatchGenerateItem batchGenObj = new BatchGeneratorMenuEventHandler.BatchGenerateItem();
                 var dtPickItms = itemEvent.CurrentForm.DataSources.DataTables.Item("dtPickItms");
-                // Throws KeyNotFoundException if no pick line has been clicked on this form
-                // instance yet, because only the grid click in OnItemPressedBefore fills this
+                // Nothing is generated until a pick line has been clicked on this form instance,
+                // because only the grid click in OnItemPressedBefore fills this
                 // entry.
+                if (!_lastSelectedRows.ContainsKey(itemEvent.FormUID))
+                {
+                    return;
+                }
                 var selectedRow = _lastSelectedRows[itemEvent.FormUID];
                 int lineNum = dtPickItms.GetValue("LineNum", selectedRow);
 
@@ -223,6 +228,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptBatchSelector
             if (itemEvent.CurrentForm.Mode == BoFormMode.fm_OK_MODE && itemEvent.ItemUID == "1")
             {
                 FormDataHolder.Clear(itemEvent.CurrentForm.UniqueID);
+                _lastSelectedRows.Remove(itemEvent.CurrentForm.UniqueID);
                 string parentUID = itemEvent.CurrentForm.DataSources.UserDataSources.Item("udsFather").Value;
                 var parentForm = ConnectionHolder.Application.Forms.Item(parentUID);
                 parentForm.DataSources.UserDataSources.Item("AssgForm").ValueEx = "";
@@ -235,8 +241,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptBatchSelector
             int lineNum = dtPickItms.GetValue("LineNum", _lastSelectedRows[currentForm.UniqueID]);
 
             // Only compares the selected line and only posts a status message; it doesn't block
-            // the save. FirstOrDefault returning null here would throw.
-            if (pr.RequiredItems.FirstOrDefault(x => x.U_LineNum == lineNum).U_PickedQty != pr.PickedItems.Where(x => x.U_ReqItmLn == lineNum).Sum(x => x.U_Quantity))
+            // the save. Without a required line of that number the check is skipped.
+            var requiredItem = pr.RequiredItems.FirstOrDefault(x => x.U_LineNum == lineNum);
+            if (requiredItem != null && requiredItem.U_PickedQty != pr.PickedItems.Where(x => x.U_ReqItmLn == lineNum).Sum(x => x.U_Quantity))
             {
                 ConnectionHolder.Application.SetStatusBarMessage(Translation.GetTranslatedMessage("DORBEFEN_RequiredPickedQtyIsNotEqualToSumOfPickedItemsQuantities"), BoMessageTime.bmt_Medium, false);
             }
@@ -365,11 +372,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptBatchSelector
 
             if (itemEvent.ColUID == "BinQty")
             {
-                // Without a remembered pick line, the save is skipped. The later lookup for the
-                // line number still indexes the dictionary and throws if the entry is missing.
+                // Without a remembered pick line, the link is cancelled and no bin allocation
+                // form is opened.
                 if (_lastSelectedRows.ContainsKey(itemEvent.FormUID))
                 {
                     PickReceiptHelper.SaveBatchesForSelectedRow(itemEvent.CurrentForm, _lastSelectedRows[itemEvent.FormUID]);
+                }
+                else
+                {
+                    ConnectionHolder.Application.SetStatusBarMessage(Translation.GetTranslatedMessage("ReopenForm"), BoMessageTime.bmt_Medium);
+                    SetBubbleEvent(false);
+                    return;
                 }
 
                 // Cancels the default link action, because the bin allocation dialog opens
