@@ -32,8 +32,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptBatchSelector
     {
         /// <summary>
         /// Holds the last clicked row of the pick items grid for each open selector form, keyed by
-        /// form UID. It is static so every form of this type shares it. Entries are added but never
-        /// removed here, so a reopened form with a reused UID starts from the row stored before.
+        /// form UID. It is static so every form of this type shares it. A form's entry is removed
+        /// when it is closed with OK in OK mode.
         /// </summary>
         internal static Dictionary<string, int> _lastSelectedRows = new Dictionary<string, int>();
 
@@ -100,6 +100,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptBatchSelector
             {
                 if (itemEvent.CFL_Event.ChooseFromListUID == "DORBEFEN_CountryCode")
                 {
+                    if (itemEvent.CFL_Event.SelectedObjects == null) return;
                     (itemEvent.CurrentForm.Items.Item("grdBatches").Specific as SAPbouiCOM.Grid).DataTable.SetValue("Origin", itemEvent.Row, itemEvent.CFL_Event.SelectedObjects.GetValue("Code", 0));
                     itemEvent.CurrentForm.Mode = BoFormMode.fm_UPDATE_MODE;
                 }
@@ -193,10 +194,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptBatchSelector
                     var batchData = new BatchGeneratorMenuEventHandler.BatchGenerateItem();
 
                     var dtPickItms = itemEvent.CurrentForm.DataSources.DataTables.Item("dtPickItms");
-                    // Throws KeyNotFoundException when the generate button is pressed before any
+                    // Nothing is generated when the generate button is pressed before any
                     // items row was clicked on this form, because the entry is only created in
                     // OnItemPressedBefore.
-                    var lastSelectedRow = _lastSelectedRows[itemEvent.FormUID];
+                    if (!_lastSelectedRows.TryGetValue(itemEvent.FormUID, out var lastSelectedRow)) return;
                     int lineNum = dtPickItms.GetValue("LineNum", lastSelectedRow);
                     var pickReceipt = (IPickReceipt)CylaLia.Core.UI.Tools.FormDataHolder.GetResource(itemEvent.CurrentForm.UniqueID, "pOrderUdo");
                     var reqLine = pickReceipt.RequiredItems.FirstOrDefault(p => p.U_LineNum == lineNum);
@@ -355,6 +356,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptBatchSelector
                     // Closing in OK mode drops the held document for this form and clears the
                     // parent's AssgForm value.
                     CylaLia.Core.UI.Tools.FormDataHolder.Clear(itemEvent.CurrentForm.UniqueID);
+                    _lastSelectedRows.Remove(itemEvent.CurrentForm.UniqueID);
                     var parentFormUID = itemEvent.CurrentForm.DataSources.UserDataSources.Item("udsFather").Value;
                     CylaLia.Core.Connection.ConnectionHolder.Application.Forms.Item(parentFormUID).DataSources.UserDataSources.Item("AssgForm").ValueEx = "";
                 }
@@ -372,9 +374,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptBatchSelector
             int lineNum = dtPickItms.GetValue("LineNum", lastSelectedRow);
 
             // FirstOrDefault can return null here when no required line has this line number, and
-            // the property access would then throw. A mismatch between the quantities only shows a
+            // the check is then skipped. A mismatch between the quantities only shows a
             // status bar warning and does not block the save.
-            if (pr.RequiredItems.FirstOrDefault(x => x.U_LineNum == lineNum).U_PickedQty != pr.PickedItems.Where(x => x.U_ReqItmLn == lineNum).Sum(x => x.U_Quantity))
+            var requiredItem = pr.RequiredItems.FirstOrDefault(x => x.U_LineNum == lineNum);
+            if (requiredItem != null && requiredItem.U_PickedQty != pr.PickedItems.Where(x => x.U_ReqItmLn == lineNum).Sum(x => x.U_Quantity))
             {
                 ConnectionHolder.Application.SetStatusBarMessage(Translation.GetTranslatedMessage("DORBEFEN_RequiredPickedQtyIsNotEqualToSumOfPickedItemsQuantities"), BoMessageTime.bmt_Medium, false);
             }
@@ -524,6 +527,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptBatchSelector
                         // Batches are saved first so the bin allocation form works on the current
                         // quantities.
                         PickReceiptHelper.SaveBatchesForSelectedRow(itemEvent.CurrentForm, _lastSelectedRows[itemEvent.FormUID]);
+                    }
+                    else
+                    {
+                        ConnectionHolder.Application.SetStatusBarMessage((CylaLia.Core.Translations.Translation.GetTranslatedMessage("ReopenForm")), SAPbouiCOM.BoMessageTime.bmt_Medium, true);
+                        SetBubbleEvent(false);
+                        return;
                     }
                     SetBubbleEvent(false);
                     var pr = (IPickReceipt)CylaLia.Core.UI.Tools.FormDataHolder.GetResource(itemEvent.CurrentForm.UniqueID, "pOrderUdo");
