@@ -141,8 +141,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptSelectors.BinAllocati
 
 							form.DataSources.DataTables.Item("dtBinAlloc").SetValue(1, 0, (String)data[data.Keys[0]]["BinCode"]);
 							(form.Items.Item("mtxBins").Specific as Matrix).LoadFromDataSourceEx();
+							if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
+								form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
 						}
-						form.Mode = SAPbouiCOM.BoFormMode.fm_OK_MODE;
 					}
 					catch (Exception ex)
 					{
