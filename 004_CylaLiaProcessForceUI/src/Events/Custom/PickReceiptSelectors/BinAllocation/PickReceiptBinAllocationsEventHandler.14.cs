@@ -137,9 +137,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptSelectors.BinAllocati
                         {
                             form.DataSources.DataTables.Item("dtBinAlloc").SetValue(1, 0, (string)data[data.Keys[0]]["BinCode"]);
                             ((form.Items.Item("mtxBins").Specific) as Matrix).LoadFromDataSourceEx(false);
+                            // Add mode is kept. Any other mode is switched to update mode, so the
+                            // change is saved on confirm.
+                            if (form.Mode != BoFormMode.fm_ADD_MODE) form.Mode = BoFormMode.fm_UPDATE_MODE;
                         }
-                        // Ok mode is set even when no data was selected.
-                        form.Mode = BoFormMode.fm_OK_MODE;
                     }
                     catch (Exception ex)
                     {
