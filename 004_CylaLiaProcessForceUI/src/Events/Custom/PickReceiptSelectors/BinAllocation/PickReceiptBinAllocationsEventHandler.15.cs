@@ -195,9 +195,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptSelectors.BinAllocati
                             {
                                 frm.DataSources.DataTables.Item("dtBinAlloc").SetValue(1, 0, (string)data[data.Keys[0]]["BinCode"]);
                                 (frm.Items.Item("mtxBins").Specific as SAPbouiCOM.Matrix).LoadFromDataSourceEx();
+                                // Add mode stays as it is; any other mode is marked as changed.
+                                if (frm.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
+                                    frm.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                             }
-                            // Mode is set to OK even when no data came back.
-                            frm.Mode = SAPbouiCOM.BoFormMode.fm_OK_MODE;
                         }
                         catch (Exception exc)
                         {
