@@ -243,11 +243,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptSelectors.BinAllocati
                                 // then reloads the matrix to show it.
                                 parentForm.DataSources.DataTables.Item("dtBinAlloc").SetValue(1, 0, (string)data[data.Keys[0]]["BinCode"]);
                                 (((Matrix)parentForm.Items.Item("mtxBins").Specific) as IMatrix).LoadFromDataSourceEx(false);
-                            }
 
-                            // OK mode marks the form as unchanged after the selection has been
-                            // loaded.
-                            parentForm.Mode = BoFormMode.fm_OK_MODE;
+                                // A form in add mode stays in add mode. Any other mode becomes
+                                // update mode so the selected bin code is saved.
+                                if (parentForm.Mode != BoFormMode.fm_ADD_MODE)
+                                {
+                                    parentForm.Mode = BoFormMode.fm_UPDATE_MODE;
+                                }
+                            }
                         }
                         catch (Exception exc)
                         {
