@@ -191,10 +191,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptSelectors.BinAllocati
                                 form.DataSources.DataTables.Item(Dtbins).SetValue(ColBinCode, 0, (string)data[data.Keys[0]][BinCode]);
 
                                 (form.Items.Item(BinsMatrixUID).Specific as Matrix).LoadFromDataSourceEx(false);
-                            }
 
-                            // Mode is forced to OK even when nothing was selected.
-                            form.Mode = BoFormMode.fm_OK_MODE;
+                                // Add mode is kept as is; any other mode is raised to update so
+                                // the OK button will persist the selected bin.
+                                if (form.Mode != BoFormMode.fm_ADD_MODE)
+                                {
+                                    form.Mode = BoFormMode.fm_UPDATE_MODE;
+                                }
+                            }
                         }
                         catch (Exception ex)
                         {
