@@ -134,6 +134,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptSelectors.BinAllocati
                     try
                     {
                         drawingStandardForm.Freeze(true);
+                        bool binWritten = false;
                         // Only the bin code of the first selected entry is written into the table,
                         // and nothing is written when the selection is empty.
                         if (data.Count > 0)
@@ -141,9 +142,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptSelectors.BinAllocati
                             {
                                 drawingStandardForm.DataSources.DataTables.Item("dtBinAlloc").SetValue(1, 0, (string)data[data.Keys[0]]["BinCode"]);
                                 (drawingStandardForm.Items.Item("mtxBins").Specific as SAPbouiCOM.Matrix).LoadFromDataSourceEx(false);
+                                binWritten = true;
                             }
-                        // The form goes back to OK mode even when a bin code was written.
-                        drawingStandardForm.Mode = BoFormMode.fm_OK_MODE;
+                        // The form goes back to OK mode when nothing was written; a written bin code
+                        // switches it to update mode (add mode is left alone) so the change is saved.
+                        if (!binWritten)
+                            drawingStandardForm.Mode = BoFormMode.fm_OK_MODE;
+                        else if (drawingStandardForm.Mode != BoFormMode.fm_ADD_MODE)
+                            drawingStandardForm.Mode = BoFormMode.fm_UPDATE_MODE;
                     }
                     catch (Exception ex) { ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex); }
                     finally
