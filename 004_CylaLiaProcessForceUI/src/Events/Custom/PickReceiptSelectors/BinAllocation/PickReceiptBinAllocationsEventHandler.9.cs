@@ -149,10 +149,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptSelectors.BinAllocati
                         {
                             form.DataSources.DataTables.Item("dtBinAlloc").SetValue(1, 0, data[data.Keys[0]]["BinCode"]);
                             (form.Items.Item("mtxBins").Specific as SAPbouiCOM.Matrix).LoadFromDataSourceEx();
+                            // The form is set to update mode so the chosen bin is saved on confirm.
+                            form.Mode = BoFormMode.fm_UPDATE_MODE;
                         }
-                        // The form is put back into OK mode even when no data came back, so this
-                        // path never saves changes by itself.
-                        form.Mode = BoFormMode.fm_OK_MODE;
+                        else
+                            // The form is put back into OK mode when no data came back.
+                            form.Mode = BoFormMode.fm_OK_MODE;
                     }
                     catch (Exception ex)
                     {
