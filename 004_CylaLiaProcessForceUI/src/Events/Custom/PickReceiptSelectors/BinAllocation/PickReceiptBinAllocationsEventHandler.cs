@@ -179,9 +179,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptSelectors.BinAllocati
                             // afterwards because the data table change does not show on its own.
                             form.DataSources.DataTables.Item("dtBinAlloc").SetValue(1, 0, (string)data[data.Keys[0]]["BinCode"]);
                             (form.Items.Item("mtxBins").Specific as SAPbouiCOM.Matrix).LoadFromDataSourceEx();
+                            // Add mode is kept as it is. Any other mode becomes update mode, so the
+                            // change is saved when the form is confirmed.
+                            if (form.Mode != BoFormMode.fm_ADD_MODE)
+                                form.Mode = BoFormMode.fm_UPDATE_MODE;
                         }
-                        // The form is set to OK mode even when nothing was written.
-                        form.Mode = BoFormMode.fm_OK_MODE;
                     }
                     catch(Exception e)
                     {
