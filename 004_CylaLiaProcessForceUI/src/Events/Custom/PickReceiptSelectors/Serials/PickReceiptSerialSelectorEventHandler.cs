@@ -58,8 +58,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptSelectors.Serials {
                     var alreadyUpdated = false;
                     try {
                         PrForm.Freeze(true);
-                        // Throws KeyNotFoundException if no line in grdItms was ever pressed on
-                        // this form, because _lastSelectedRows only gets an entry there.
+                        // If no line in grdItms was ever pressed on this form, the selected grid row
+                        // (or the first row) is loaded and used, because _lastSelectedRows only gets an
+                        // entry there.
+                        if (!_lastSelectedRows.ContainsKey(itemEvent.FormUID)) {
+                            var grdSelRows = (itemEvent.CurrentForm.Items.Item("grdItms").Specific as Grid).Rows.SelectedRows;
+                            _lastSelectedRows[itemEvent.FormUID] = grdSelRows.Count > 0 ? grdSelRows.Item(0, BoOrderType.ot_RowOrder) : 0;
+                            PickReceiptHelper.LoadSerialsForSelectedLine(itemEvent.CurrentForm, _lastSelectedRows[itemEvent.FormUID]);
+                        }
                         alreadyUpdated = ValidationsForLines(itemEvent.CurrentForm, _lastSelectedRows[itemEvent.FormUID]);
                         if (alreadyUpdated) {
                             SetBubbleEvent(false);
@@ -90,10 +96,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptSelectors.Serials {
                         }
 
                         var rowIndex = 0;
-                        // Assumes picked rows line up with dtSerials rows by position. A field
-                        // missing from the data table is skipped silently, so only UDFs present as
-                        // columns are copied.
-                        foreach (var picked in pr.PickedItems) {
+                        // Assumes the current line's picked rows line up with dtSerials rows by
+                        // position. A field missing from the data table is skipped silently, so only
+                        // UDFs present as columns are copied.
+                        int currentLineNum = itemEvent.CurrentForm.DataSources.DataTables.Item("dtPickItms").GetValue("LineNum", _lastSelectedRows[itemEvent.FormUID]);
+                        foreach (var picked in pr.PickedItems.Where(x => x.U_ReqItmLn == currentLineNum)) {
                             foreach (var fieldName in pr.PickedItems.UDFItems.getUDFNames()) {
                                 try {
                                     picked.UDFItems.Item(fieldName).Value = dtSerials.GetValue(fieldName, rowIndex);
@@ -323,7 +330,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptSelectors.Serials {
             int lineNum = dtItems.GetValue("LineNum", _lastSelectedRows[currentForm.UniqueID]);
             // This compares against the sum of U_Quantity. The picked quantity was set as a row
             // count above, so any picked row with a quantity other than 1 makes the two differ.
-            if(pr.RequiredItems.FirstOrDefault(x => x.U_LineNum == lineNum).U_PickedQty != pr.PickedItems.Where(x => x.U_ReqItmLn == lineNum).Sum(x => x.U_Quantity)) {
+            if(pr.RequiredItems.FirstOrDefault(x => x.U_LineNum == lineNum).U_PickedQty != pr.PickedItems.Where(x => x.U_ReqItmLn == lineNum && x.U_Receipted != "Y").Sum(x => x.U_Quantity)) {
                 Core.Connection.ConnectionHolder.Application.SetStatusBarMessage(Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_RequiredPickedQtyIsNotEqualToSumOfPickedItemsQuantities"), BoMessageTime.bmt_Medium, false);
             }
         }
