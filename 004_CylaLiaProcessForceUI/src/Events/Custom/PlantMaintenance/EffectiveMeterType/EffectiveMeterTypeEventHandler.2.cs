@@ -141,9 +141,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.EffectiveMeterT
                     }
                 }
             }
-            catch
+            catch (Exception e)
             {
-                return;
+                ConnectionHolder.Application.StatusBar.SetText(e.Message, BoMessageTime.bmt_Short,
+                    BoStatusBarMessageType.smt_Error);
             }
             finally
             {
