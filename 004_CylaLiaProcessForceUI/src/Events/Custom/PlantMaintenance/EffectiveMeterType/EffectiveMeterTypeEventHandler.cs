@@ -137,8 +137,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.EffectiveMeterT
                         }
                     }
                 }
-                catch
+                catch (Exception e)
                 {
+                    CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText(e.Message, SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
                 }
                 finally
                 {
