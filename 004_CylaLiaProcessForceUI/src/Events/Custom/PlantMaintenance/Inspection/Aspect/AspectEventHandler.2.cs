@@ -255,8 +255,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Inspection.Aspe
         }
         /// <summary>
         /// After a unit is chosen in the MeterUnit column, fills MtUnitName on the same row with
-        /// that unit's name. Any exception here is swallowed, so a failed lookup leaves the row
-        /// unchanged without a message.
+        /// that unit's name. Any exception here is reported on the status bar, so a failed lookup
+        /// does not go unnoticed.
         /// </summary>
         public override void OnComboSelectAfter(string FormUID, ref PItemEvent itemEvent)
         {
@@ -295,9 +295,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Inspection.Aspe
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-
+                ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
             }
             finally
             {
