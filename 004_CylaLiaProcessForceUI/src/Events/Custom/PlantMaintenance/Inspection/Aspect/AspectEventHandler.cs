@@ -232,7 +232,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Inspection.Aspe
                     }
                 }
             }
-            catch {
+            catch (System.Exception exc) {
+                Core.Connection.ConnectionHolder.Application.StatusBar.SetText(exc.Message, SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
             }
             finally { CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form); }
         }
