@@ -40,11 +40,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Inspection.Find
                     Column rowNoColumn = columns.Item("RowNo");
                     Cells cells = rowNoColumn.Cells;
                     // Clicking the first row number moves focus off any blank row the user has
-                    // just added. The click may throw when the matrix has no rows, so the error is
-                    // ignored and the save still runs.
-                    Cell cell = cells.Item(1);
+                    // just added. The lookup and click may throw when the matrix has no rows, so
+                    // the error is ignored and the save still runs.
+                    Cell cell = null;
                     try
                     {
+                        cell = cells.Item(1);
                         cell.Click(BoCellClickType.ct_Regular, 0);
                     }
                     catch
@@ -54,7 +55,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Inspection.Find
                     {
                         // Each COM wrapper is released in reverse order of how it was obtained,
                         // whether or not the click succeeded.
-                        Memory.ReleaseComObject(cell);
+                        if (cell != null)
+                        {
+                            Memory.ReleaseComObject(cell);
+                        }
                         Memory.ReleaseComObject(cells);
                         Memory.ReleaseComObject(rowNoColumn);
                         Memory.ReleaseComObject(columns);
