@@ -67,7 +67,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Inspection.MESI
                     return;
                 }
 
-                DataSource dataSources = form.DataSources;
+                DataSources dataSources = form.DataSources;
                 UserDataSources dataSourceTools = dataSources.UserDataSources;
 
                 UserDataSource MICodeDS = dataSourceTools.Item("MICodeDS");
