@@ -174,6 +174,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Inspection.MESI
     public override void OnValidateAfter(string FormUID, ref PItemEvent itemEvent)
     {
       var form = itemEvent.CurrentForm;
+      CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
     }
 
     /// <inheritdoc/>
