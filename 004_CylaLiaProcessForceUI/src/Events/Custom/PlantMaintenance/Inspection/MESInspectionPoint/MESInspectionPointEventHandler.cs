@@ -197,6 +197,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Inspection.MESI
         public override void OnValidateAfter(string FormUID, ref Core.UI.Events.PItemEvent itemEvent)
         {
             SAPbouiCOM.Form form = itemEvent.CurrentForm;
+            Core.DI.Tools.Memory.ReleaseComObject(form);
         }
 
         public override bool HandleEvent(ref Core.UI.Events.PItemEvent itemEvent)
