@@ -184,7 +184,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Inspection.Poin
                     {
                         matrix.FlushToDataSource();
                         // Read after the flush so a code typed but not yet saved still counts.
-                        var classCode = dataTable.GetValue("ClassCode", itemEvent.Row - 1);
+                        var classCode = Convert.ToString(dataTable.GetValue("ClassCode", itemEvent.Row - 1));
                         if (!string.IsNullOrEmpty(classCode))
                         {
                             FormDispatcher.Dispatch("DORBEFEN_Class").LoadForm();
