@@ -178,6 +178,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             {
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.InspectionReading);
+                bool cancelled = false;
                 try
                 {
                     // Here the freeze is undone in finally. Unlike add and update, the form is
@@ -189,15 +190,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                     if(!TemporaryUdo.CanDelete())
                     {
                         SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
+                        cancelled = true;
                     }                 
                 }
                 catch(Exception ex)
                 {
                     SetBubbleEvent(false, ex.Message);
+                    cancelled = true;
                 }
                 finally
                 {
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                    {
+                        Memory.ReleaseComObject(TemporaryForm);
+                    }
                 }
             }
             catch
