@@ -90,7 +90,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             {
                 TemporaryUdo.AfterUpdate(businessObjectInfo.ActionSuccess);
                 TemporaryUdo.LoadToForm(TemporaryForm);
-                SAPbouiCOM.DataSource DataSource = TemporaryForm.DataSources;
+                SAPbouiCOM.DataSources DataSource = TemporaryForm.DataSources;
                 SAPbouiCOM.UserDataSources UserDataSources = DataSource.UserDataSources;
 
                 try
