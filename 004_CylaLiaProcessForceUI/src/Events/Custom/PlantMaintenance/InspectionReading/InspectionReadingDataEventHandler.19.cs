@@ -50,6 +50,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                     // On failure the add is cancelled and the After event may not follow, so the
                     // form is unfrozen here rather than left frozen.
                     TemporaryForm.Freeze(false);
+                    Memory.ReleaseComObject(TemporaryForm);
                     // Returning false through the bubble event stops the add and shows the
                     // exception message to the user.
                     SetBubbleEvent(false, ex.Message);
