@@ -31,6 +31,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 {
                     // Unfreezes here because a cancelled add leaves the form frozen otherwise.
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     // Cancels the add and shows the exception message, so the After handler's work
                     // does not take place for this action.
                     SetBubbleEvent(false, ex.Message);
@@ -149,6 +150,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             {
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.oInspectionReading);
+                bool deleteRefused = false;
                 try
                 {
                     TemporaryForm.Freeze(true);
@@ -156,7 +158,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                     // CanDelete failing cancels the delete with the document's own error text
                     // rather than throwing.
                     if (!((API.Core.IUDOBean)TemporaryUdo).CanDelete())
+                    {
+                        deleteRefused = true;
                         SetBubbleEvent(false, ((API.Core.IUDOBean)TemporaryUdo).ErrorDescription);
+                    }
                 }
                 catch (System.Exception ex)
                 {
@@ -167,6 +172,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                     // Unlike add and update, the form is unfrozen here in every case, before the
                     // delete runs.
                     TemporaryForm.Freeze(false);
+                    if (deleteRefused)
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (System.Exception)
