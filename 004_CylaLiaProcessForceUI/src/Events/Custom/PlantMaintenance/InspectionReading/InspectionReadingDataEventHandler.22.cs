@@ -43,6 +43,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                     // Cancels the add and shows the message, so SAP does not save a document that
                     // failed to load or validate.
                     SetBubbleEvent(false, ex.Message);
+                    Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception error)
@@ -86,6 +87,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, ex.Message);
+                    Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception error)
