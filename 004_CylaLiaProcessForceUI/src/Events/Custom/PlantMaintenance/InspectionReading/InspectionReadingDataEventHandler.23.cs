@@ -118,9 +118,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
 
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
-            // The form is not released in this handler, since OnFormDataDeleteAfter still uses it.
+            // The form is not released in this handler unless the document refuses the delete,
+            // since OnFormDataDeleteAfter still uses it.
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_INSPREAD);
+            var deleteRefused = false;
             try
             {
                 // Unlike add and update, delete unfreezes in its own finally, so the After
@@ -131,6 +133,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 // than an exception message.
                 if (!TemporaryUdo.CanDelete())
                 {
+                    deleteRefused = true;
                     SetBubbleEvent(false, TemporaryUdo.ErrorDescription);                        
                 }
             }
@@ -142,6 +145,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (deleteRefused)
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
