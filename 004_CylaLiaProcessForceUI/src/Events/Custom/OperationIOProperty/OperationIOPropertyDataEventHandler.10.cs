@@ -28,13 +28,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
                 try
                 {
                     // The result of the pre-add check decides whether the add goes ahead; an
-                    // exception here is only reported on the status bar, so the bubble flag stays
-                    // as it was before.
+                    // exception here is reported on the status bar and cancels the add.
                     SetBubbleEvent((udo as API.Core.UIUDOBean).LoadToFormBeforeAdd(form));
                 }
                 catch (Exception ex)
                 {
                     ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), SAPbouiCOM.BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (Exception ex)
@@ -66,12 +66,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
                 try
                 {
                     // Same pattern as add: the pre-update check sets the bubble flag, and a
-                    // failure only shows a translated status-bar error.
+                    // failure shows a translated status-bar error and cancels the update.
                     SetBubbleEvent((udo as API.Core.UIUDOBean).LoadToFormBeforeUpdate(form));
                 }
                 catch (Exception ex)
                 {
                     ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), SAPbouiCOM.BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (Exception ex)

@@ -29,8 +29,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
             }
             catch (Exception ex)
             {
-                // An exception only writes to the status bar; the bubble result is not set here.
+                // An exception writes to the status bar and cancels the add.
                 ConnectionHolder.Application.StatusBar.SetText(String.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
@@ -50,6 +51,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
             catch (Exception ex)
             {
                 ConnectionHolder.Application.StatusBar.SetText(String.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 

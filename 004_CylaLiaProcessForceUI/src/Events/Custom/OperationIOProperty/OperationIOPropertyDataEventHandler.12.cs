@@ -28,9 +28,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
             }
             catch (Exception ex)
             {
-                // On an exception the error is only shown; SetBubbleEvent is not called here, so
-                // the add is not cancelled by this handler.
+                // On an exception the error is shown and the add is cancelled.
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}", SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
 
             }
         }
@@ -50,8 +50,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
             }
             catch (Exception ex)
             {
-                // As with add, an exception here is only shown on the status bar.
+                // As with add, an exception here is shown on the status bar and cancels the update.
                 ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}", SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 

@@ -27,12 +27,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
             try
             {
                 // The result of the before-add check decides whether the add goes ahead; false
-                // cancels it.
+                // or an exception cancels it.
                 SetBubbleEvent((document as UIUDOBean).LoadToFormBeforeAdd(form));
             }
             catch (Exception ex)
             {
                 ConnectionHolder.Application.StatusBar.SetText(String.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
@@ -53,6 +54,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
             catch (Exception ex)
             {
                 ConnectionHolder.Application.StatusBar.SetText(String.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 

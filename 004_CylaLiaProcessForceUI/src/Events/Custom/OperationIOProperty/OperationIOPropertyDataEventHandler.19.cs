@@ -30,10 +30,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
                 }
                 catch (Exception e)
                 {
-                    // An exception here only reports to the status bar and does not cancel the
-                    // add.
+                    // An exception here reports to the status bar and cancels the add.
                     ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {e.Message}", BoMessageTime.bmt_Short,
                         BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
         }
         public override void OnFormDataAddAfter(ref PBusinessObjectInfo businessObjectInfo)
@@ -50,10 +50,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
                 }
                 catch (Exception e)
                 {
-                    // As with add, an exception is reported but leaves the update uncancelled.
+                    // As with add, an exception is reported and cancels the update.
                     ConnectionHolder.Application.StatusBar.SetText($"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {e.Message}",
                         BoMessageTime.bmt_Short,
                         BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
            
         }

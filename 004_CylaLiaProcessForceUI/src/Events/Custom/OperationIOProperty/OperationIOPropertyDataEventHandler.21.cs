@@ -23,13 +23,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
             var frm = businessObjectInfo.CurrentForm;
             var bean = UdoFactoryClass.CreateDocument("", ObjectTypes.OperationInOutProperty) as IOperationInOutProperty;
             (bean as UIUDOBean).LoadFromForm(frm);
-            // A failed check returns false and cancels the add. An exception only shows a status
-            // bar error and leaves the bubble flag unset.
+            // A failed check returns false and cancels the add. An exception shows a status
+            // bar error and also cancels the add.
             try { SetBubbleEvent((bean as UIUDOBean).LoadToFormBeforeAdd(frm)); }
             catch (Exception ex)
             {
                 CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}",
 CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
@@ -47,6 +48,7 @@ CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError"),
             {
                 CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}",
 CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 

@@ -38,9 +38,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
       }
       catch (System.Exception ex)
       {
-        // An exception only shows a status bar error and leaves the bubble setting unchanged, so
-        // the add is not cancelled here.
+        // An exception shows a status bar error and cancels the add.
         CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText (string.Format ("{0}: {1}", CylaLia.Core.Translations.Translation.GetTranslatedMessage ("DORBEFEN_AddError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+        SetBubbleEvent (false);
       }
     }
 
@@ -67,6 +67,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
       catch (System.Exception ex)
       {
         CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText (string.Format ("{0}: {1}", CylaLia.Core.Translations.Translation.GetTranslatedMessage ("DORBEFEN_UpdateError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+        SetBubbleEvent (false);
       }
     }
 

@@ -21,11 +21,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
         IOperationInOutProperty editor = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.OperationInOutProperty) as IOperationInOutProperty;
         (editor as UIUDOBean).LoadFromForm(formUIDAfter);
         // Whatever the bean returns decides whether the add goes ahead. If it throws, the error
-        // only goes to the status bar and the bubble flag is not changed here.
+        // goes to the status bar and the add is cancelled.
         try { SetBubbleEvent((editor as UIUDOBean).LoadToFormBeforeAdd(formUIDAfter)); }
         catch (Exception exc)
         {
           ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), exc.Message), SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+          SetBubbleEvent(false);
         }
       }
       catch (Exception)
@@ -46,11 +47,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
         IOperationInOutProperty editor = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.OperationInOutProperty) as IOperationInOutProperty;
         (editor as UIUDOBean).LoadFromForm(formUIDAfter);
         // Whatever the bean returns decides whether the update goes ahead. If it throws, the error
-        // only goes to the status bar and the bubble flag is left as it was.
+        // goes to the status bar and the update is cancelled.
         try { SetBubbleEvent((editor as UIUDOBean).LoadToFormBeforeUpdate(formUIDAfter)); }
         catch (Exception exc)
         {
           ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), exc.Message), SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+          SetBubbleEvent(false);
         }
       }
       catch (Exception)

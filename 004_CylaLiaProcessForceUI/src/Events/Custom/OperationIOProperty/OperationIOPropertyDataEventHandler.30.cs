@@ -33,13 +33,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
 
             try
             {
-                // A false result stops the add; an exception is only reported on the status bar
-                // and does not by itself stop it.
+                // A false result stops the add; an exception is reported on the status bar and
+                // stops it too.
                 this.SetBubbleEvent((operationInOutPropertyDocument as UIUDOBean).LoadToFormBeforeAdd(form));
             }
             catch (Exception e)
             {
                 CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), e.Message), SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                this.SetBubbleEvent(false);
             }
         }
 
@@ -62,6 +63,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
             catch (Exception e)
             {
                 CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), e.Message), SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                this.SetBubbleEvent(false);
             }
         }
 

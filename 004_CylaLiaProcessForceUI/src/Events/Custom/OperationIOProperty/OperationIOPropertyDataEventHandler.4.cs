@@ -34,7 +34,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
                 try
                 {
                     // The bool from LoadToFormBeforeAdd decides whether the add goes ahead. An
-                    // exception here is only shown on the status bar and is not rethrown.
+                    // exception here is shown on the status bar and cancels the add.
                     base.SetBubbleEvent((oprt as UIUDOBean).LoadToFormBeforeAdd(form));
                 }
                 catch (Exception e)
@@ -43,6 +43,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
                         $"{Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {e.Message}",
                         BoMessageTime.bmt_Short,
                         BoStatusBarMessageType.smt_Error);
+                    base.SetBubbleEvent(false);
                 }
             }
             catch
@@ -80,6 +81,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
                         $"{Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {e.Message}",
                         BoMessageTime.bmt_Short,
                         BoStatusBarMessageType.smt_Error);
+                    base.SetBubbleEvent(false);
                 }
             }
             catch
