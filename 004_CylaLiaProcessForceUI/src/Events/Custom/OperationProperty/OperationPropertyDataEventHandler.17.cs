@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
     {
       /// <summary>
       /// Validation failure cancels the add through SetBubbleEvent; an exception during validation
-      /// is only shown on the status bar and does not cancel it.
+      /// is shown on the status bar and cancels it too.
       /// </summary>
       public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
       {
@@ -38,6 +38,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
           catch (System.Exception ex)
           {
             ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", (object) CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError"), (object) ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+            this.SetBubbleEvent(false);
           }
         }
         catch (System.Exception ex)
@@ -73,6 +74,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
                 catch (System.Exception ex)
                 {
                     ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", (object)CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), (object)ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    this.SetBubbleEvent(false);
                 }
             }
             catch (System.Exception ex)

@@ -29,13 +29,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
             try
             {
                 // The bubble flag comes from the bean's pre-add check, so a false result stops the
-                // add. If the check throws, the flag is not set here and only a translated error
-                // is shown.
+                // add. If the check throws, a translated error is shown and the add is
+                // cancelled.
                 SetBubbleEvent((operationProperty as UIUDOBean).LoadToFormBeforeAdd(form));
             }
             catch (Exception ex)
             {
                 Core.Connection.ConnectionHolder.Application.StatusBar.SetText($"{Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
@@ -54,12 +55,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
             try
             {
                 // Same rule as the add: the bean decides whether the update goes on, and an
-                // exception only reports a translated error.
+                // exception reports a translated error and cancels the update.
                 SetBubbleEvent((operationProperty as UIUDOBean).LoadToFormBeforeUpdate(form));
             }
             catch (Exception ex)
             {
                 Core.Connection.ConnectionHolder.Application.StatusBar.SetText($"{Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {ex.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 

@@ -35,13 +35,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
             try
             {
                 // The result of the pre-add pass decides whether the add goes ahead; when it
-                // throws, the error is shown on the status bar and the bubble flag is left as it
-                // was.
+                // throws, the error is shown on the status bar and the add is cancelled.
                 this.SetBubbleEvent((operationPropertyDocument as UIUDOBean).LoadToFormBeforeAdd(form));
             }
             catch (Exception e)
             {
                 CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), e.Message), SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                this.SetBubbleEvent(false);
             }
         }
 
@@ -64,6 +64,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
             catch (Exception e)
             {
                 CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), e.Message), SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
+                this.SetBubbleEvent(false);
             }
         }
 

@@ -25,8 +25,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
                 try
                 {
                     // The bean's result decides whether the add goes ahead. If LoadToFormBeforeAdd
-                    // throws, the error only goes to the status bar and SetBubbleEvent is not
-                    // called by this handler.
+                    // throws, the error goes to the status bar and the add is cancelled.
                     SetBubbleEvent((ouUDO as API.Core.UIUDOBean).LoadToFormBeforeAdd(form));
                 }
                 catch (System.Exception ex)
@@ -34,6 +33,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
                     // Status text is the translated "DORBEFEN_AddError" message, then a colon and the
                     // exception text.
                     Core.Connection.ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (System.Exception)
@@ -63,12 +63,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
                 try
                 {
                     // Same rule as the add check: the bean's result gates the update, and an
-                    // exception here only reaches the status bar.
+                    // exception here reaches the status bar and cancels the update.
                     SetBubbleEvent((ouUDO as API.Core.UIUDOBean).LoadToFormBeforeUpdate(form));
                 }
                 catch (System.Exception ex)
                 {
                     Core.Connection.ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (System.Exception)

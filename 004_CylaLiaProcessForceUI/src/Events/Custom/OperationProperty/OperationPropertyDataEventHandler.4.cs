@@ -34,13 +34,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
                 try
                 {
                     // The bean's result becomes the bubble flag, so a false return cancels the
-                    // add. If this throws, the error only goes to the status bar and the bubble
-                    // flag is left unset here.
+                    // add. If this throws, the error goes to the status bar and the add is
+                    // cancelled.
                     SetBubbleEvent((iOperationProperty as UIUDOBean).LoadToFormBeforeAdd(form));
                 }
                 catch (System.Exception exc)
                 {
                     Connection.ConnectionHolder.Application.StatusBar.SetText( string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError"), exc.Message),BoMessageTime.bmt_Short,BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
                   
               
@@ -80,6 +81,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
                 catch (System.Exception exc)
                 {
                     Connection.ConnectionHolder.Application.StatusBar.SetText( string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError"), exc.Message),BoMessageTime.bmt_Short,BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }           }
             catch (System.Exception exc)
             {

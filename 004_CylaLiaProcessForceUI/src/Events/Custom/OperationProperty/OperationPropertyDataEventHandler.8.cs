@@ -19,12 +19,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
             try
             {
                 // The validation result decides whether the add goes ahead. If it throws, the
-                // error is only shown in the status bar and the bubble flag is not set here.
+                // error is shown in the status bar and the add is cancelled.
                 SetBubbleEvent((udo as API.Core.UIUDOBean).LoadToFormBeforeAdd(form));
             }
             catch (Exception e)
             {
                 CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}",  CylaLia.Core.Translations.Translation.GetTranslatedMessage( "DORBEFEN_AddError"), e.Message),BoMessageTime.bmt_Short,BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
@@ -44,6 +45,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
             catch (Exception e)
             {
                 CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError"),e.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 

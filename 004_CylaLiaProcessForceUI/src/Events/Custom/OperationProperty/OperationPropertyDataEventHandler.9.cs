@@ -21,13 +21,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
             try
             {
                 // The bean's result decides whether the add goes ahead; when it throws, the error
-                // only reaches the status bar and the bubble flag is not set here.
+                // reaches the status bar and the add is cancelled.
                 SetBubbleEvent((operationProp as API.Core.UIUDOBean).LoadToFormBeforeAdd(form));
             }
             catch (System.Exception e)
             {
                 ConnectionHolder.Application.StatusBar.SetText(
                     $"{CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_AddError")}: {e.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
@@ -44,13 +45,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
             try
             {
                 // Same rule as for add: the validation result controls the update, and an
-                // exception is only reported on the status bar.
+                // exception is reported on the status bar and cancels the update.
                 SetBubbleEvent((operationProp as API.Core.UIUDOBean).LoadToFormBeforeUpdate(form));
             }
             catch (System.Exception e)
             {
                 ConnectionHolder.Application.StatusBar.SetText(
                     $"{CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_UpdateError")}: {e.Message}", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                SetBubbleEvent(false);
             }
         }
 
