@@ -44,11 +44,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationRelationPert
                 
 
 
-                // The redraw runs on a background task after a short pause so the form finishes
-                // its own activation before the chart repaints.
+                // The redraw is posted to the chart's thread after a short pause on a background
+                // task so the form finishes its own activation before the chart repaints.
                 var task = new Task(() => {
                     System.Threading.Thread.Sleep(100);
-                    control.Refresh();
+                    control.BeginInvoke(new Action(control.Refresh));
                 });
 
                 task.Start();
@@ -81,10 +81,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationRelationPert
                 OperationMapHost control = activeX.Object;
 
                 // The shorter pause here gives the resized item time to settle before the chart is
-                // redrawn off the UI thread.
+                // redrawn on its own thread.
                 var task = new Task(() => {
                                     System.Threading.Thread.Sleep(50);
-                                    control.Refresh();
+                                    control.BeginInvoke(new Action(control.Refresh));
                 });
 
                 task.Start();
