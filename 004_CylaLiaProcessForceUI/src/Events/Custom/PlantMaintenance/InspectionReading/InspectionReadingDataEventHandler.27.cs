@@ -29,7 +29,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             try
             {
                 // The form stays frozen from here until the matching After handler unfreezes it,
-                // unless loading fails, in which case it is unfrozen straight away.
+                // unless loading fails, in which case it is unfrozen and released straight away.
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.PFBInspectionReading);
                 try
@@ -41,6 +41,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 catch (Exception ex)
                 {
                     TemporaryForm.Freeze(false);
+                    Memory.ReleaseComObject(TemporaryForm);
                     // Cancelling the bubble stops the add, and the exception message is what the
                     // user sees.
                     SetBubbleEvent(false, ex.Message);
@@ -93,6 +94,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 catch (Exception ex)
                 {
                     TemporaryForm.Freeze(false);
+                    Memory.ReleaseComObject(TemporaryForm);
                     SetBubbleEvent(false, ex.Message);
                 }
             }
@@ -174,6 +176,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             {
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.PFBInspectionReading);
+                bool cancelled = false;
                 try
                 {
                     TemporaryForm.Freeze(true);
@@ -183,6 +186,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                     if (!TemporaryUdo.CanDelete())
                     {
                         SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
+                        cancelled = true;
                     }
 
 
@@ -190,12 +194,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 catch (Exception ex)
                 {
                     SetBubbleEvent(false, ex.Message);
+                    cancelled = true;
                 }
                 finally
                 {
                     // Unlike add and update, this handler always unfreezes the form itself, so the
-                    // delete After handler unfreezes a form that is already unfrozen.
+                    // delete After handler unfreezes a form that is already unfrozen. A cancelled
+                    // delete has no After handler, so the form is released here.
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                    {
+                        Memory.ReleaseComObject(TemporaryForm);
+                    }
                 }
             }
             catch (Exception e)
