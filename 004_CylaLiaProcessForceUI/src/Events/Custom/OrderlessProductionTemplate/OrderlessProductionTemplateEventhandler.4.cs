@@ -98,7 +98,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OrderlessProductionTemplate
                         return;
                     case "pcode":
                         // The production link opens by the line's bill code.
-                        FormOpener.OpenMasterDataForm("DORBEFEN_2", OrderlessProductionTemplate.Lines.U_BomCode, ObjectTypes.ProductionOrder, false);
+                        FormOpener.OpenMasterDataForm("DORBEFEN_2", OrderlessProductionTemplate.Lines.U_BomCode, ObjectTypes.BillOfMaterial, false);
                         SetBubbleEvent(false);
                         return;
 
