@@ -184,7 +184,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Serials
                 }
                 // Pressing the button part of AutoSelect selects serials for the current item line
                 // only; choosing "All" from its list is handled in OnComboSelectAfter.
-                if (itemEvent.ItemUID == "AutoSelect")
+                if (itemEvent.ItemUID == "AutoSelect" && _lastItemsSelectedRowids.ContainsKey(itemEvent.FormUID))
                 {
 
                     PickOrderHelper.AutoSelectSerialsForPick(itemEvent.CurrentForm, _lastItemsSelectedRowids[itemEvent.FormUID]);
