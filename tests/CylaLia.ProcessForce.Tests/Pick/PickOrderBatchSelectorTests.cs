@@ -114,5 +114,49 @@ namespace CylaLia.ProcessForce.Tests.Pick
             form.Close();
             company.Disconnect();
         }
+
+        [Fact]
+        public void AutoSelectBeforeAnyLineIsPressedPicksNothingAndShowsNoError()
+        {
+            var company = FreshDatabase.Make("sbo_test_pick_batch_unpressed", "PickOrder", "Configuration", "AdditionalBatchDetails");
+            ClientUser.Rows(company, "INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\", \"ManBtchNum\") VALUES ('POB24', 'Batch item', 'Y')");
+            ClientUser.Rows(company, "INSERT INTO \"OWHS\" (\"WhsCode\", \"WhsName\") VALUES ('W24', 'Stores')");
+            ClientUser.Rows(company, "INSERT INTO \"OBTN\" (\"AbsEntry\", \"ItemCode\", \"SysNumber\", \"DistNumber\", \"ExpDate\", \"InDate\") VALUES (1, 'POB24', 1, 'B-ONE', '2027-03-01', '2026-01-01')");
+            ClientUser.Rows(company, "INSERT INTO \"OBTQ\" (\"AbsEntry\", \"ItemCode\", \"SysNumber\", \"WhsCode\", \"Quantity\", \"MdAbsEntry\") VALUES (1, 'POB24', 1, 'W24', 10, 1)");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            var order = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PickOrder) as IPickOrder;
+            order.RequiredItems.Add();
+            order.RequiredItems.U_ItemCode = "POB24";
+            order.RequiredItems.U_DocType = "60";
+            order.RequiredItems.U_SrcWhsCode = "W24";
+            order.RequiredItems.U_PlannedQty = 5;
+            order.RequiredItems.U_PickedQty = 5;
+            Assert.True(order.Add() == 0, order.ErrorDescription);
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_24").LoadForm();
+            application.ActivateMenuItem("1281");
+            ((Gui.EditText)form.Items.Item("porDNmBox").Specific).Value = order.DocNum.ToString();
+            form.Items.Item("1").Click();
+
+            MethodInfo run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+            run.Invoke(null, new object[] { application, "key", new List<string> { form.UniqueID, "porRqIMtx", "rqIPiQCol", "1", "9", "ctrl" } });
+            string selectorUid = form.DataSources.UserDataSources.Item("AssgForm").Value;
+            // Auto Select pressed on the selector as it opens, before a row of its items grid is pressed.
+            var messages = new List<string>();
+            application.StatusBarEvent += (text, type) => messages.Add(type + " " + text);
+            run.Invoke(null, new object[] { application, "press", new List<string> { selectorUid, "AutoSelect" } });
+            Assert.DoesNotContain(messages, m => m.StartsWith("smt_Error"));
+            var held = (IPickOrder)FormDataHolder.GetResource(selectorUid, "pOrderUdo");
+            Assert.Empty(held.PickedItems.Where(p => !string.IsNullOrEmpty(p.U_BnDistNumber)));
+            form.Close();
+            company.Disconnect();
+        }
     }
 }

@@ -119,5 +119,61 @@ namespace CylaLia.ProcessForce.Tests.Pick
             form.Close();
             company.Disconnect();
         }
+
+        [Fact]
+        public void SingleChoiceOnABinHoldingMoreThanTheBatchPickedAllocatesThePickedQuantity()
+        {
+            var company = FreshDatabase.Make("sbo_test_pick_bins_single", "PickOrder", "Configuration", "AdditionalBatchDetails");
+            ClientUser.Rows(company, "INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\", \"ManBtchNum\") VALUES ('POB24', 'Batch item', 'Y')");
+            ClientUser.Rows(company, "INSERT INTO \"OWHS\" (\"WhsCode\", \"WhsName\", \"BinActivat\") VALUES ('W24', 'Stores', 'Y')");
+            ClientUser.Rows(company, "INSERT INTO \"OBIN\" (\"AbsEntry\", \"BinCode\", \"WhsCode\") VALUES (11, 'W24-A', 'W24')");
+            ClientUser.Rows(company, "INSERT INTO \"OBTN\" (\"AbsEntry\", \"ItemCode\", \"SysNumber\", \"DistNumber\") VALUES (1, 'POB24', 1, 'B-ONE')");
+            ClientUser.Rows(company, "INSERT INTO \"OBTQ\" (\"AbsEntry\", \"ItemCode\", \"SysNumber\", \"WhsCode\", \"Quantity\", \"MdAbsEntry\") VALUES (1, 'POB24', 1, 'W24', 6, 1)");
+            ClientUser.Rows(company, "INSERT INTO \"OBBQ\" (\"AbsEntry\", \"ItemCode\", \"SnBMDAbs\", \"BinAbs\", \"OnHandQty\", \"WhsCode\") VALUES (1, 'POB24', 1, 11, 6, 'W24')");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            var order = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PickOrder) as IPickOrder;
+            order.RequiredItems.Add();
+            order.RequiredItems.U_ItemCode = "POB24";
+            order.RequiredItems.U_DocType = "60";
+            order.RequiredItems.U_SrcWhsCode = "W24";
+            order.RequiredItems.U_PlannedQty = 4;
+            order.RequiredItems.U_PickedQty = 4;
+            Assert.True(order.Add() == 0, order.ErrorDescription);
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_24").LoadForm();
+            application.ActivateMenuItem("1281");
+            ((Gui.EditText)form.Items.Item("porDNmBox").Specific).Value = order.DocNum.ToString();
+            form.Items.Item("1").Click();
+
+            MethodInfo run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+            run.Invoke(null, new object[] { application, "key", new List<string> { form.UniqueID, "porRqIMtx", "rqIPiQCol", "1", "9", "ctrl" } });
+            string selectorUid = form.DataSources.UserDataSources.Item("AssgForm").Value;
+            Gui.Form selector = application.Forms.Item(selectorUid);
+            var press = (Gui.ItemEvent)typeof(Gui.ItemEvent).GetMethod("For", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { selector, Gui.BoEventTypes.et_ITEM_PRESSED, true, "grdItms", "ItemCode", 0 });
+            var handler = ItemEventRegister.GetProperEvent("DORBEFEN_POrdBtchSel");
+            handler.GetType().GetMethod("OnItemPressedBefore").Invoke(handler, new object[] { selectorUid, new PItemEvent(selectorUid, press) });
+            run.Invoke(null, new object[] { application, "press", new List<string> { selectorUid, "AutoSelect" } });
+            handler.GetType().GetMethod("OnItemPressedBefore").Invoke(handler, new object[] { selectorUid, new PItemEvent(selectorUid, press) });
+            run.Invoke(null, new object[] { application, "link", new List<string> { selectorUid, "grdSelBtn", "BinAlloc", "0" } });
+            Gui.Form bins = application.Forms.Item(selector.DataSources.UserDataSources.Item("udsChild").Value);
+            Gui.DataTable binLines = bins.DataSources.DataTables.Item("dtBinAlloc");
+            Assert.Equal(new[] { "W24-A|4" }, Enumerable.Range(0, binLines.Rows.Count).Select(r => binLines.GetValue("Bin", r) + "|" + binLines.GetValue("Alloc", r)));
+
+            // Single choice on the one bin, which holds 6 of the batch, allocates the 4 picked, not more.
+            run.Invoke(null, new object[] { application, "set", new List<string> { bins.UniqueID, "btnAlloc", "SingleChoice" } });
+            binLines = bins.DataSources.DataTables.Item("dtBinAlloc");
+            Assert.Equal(new[] { "W24-A|4" }, Enumerable.Range(0, binLines.Rows.Count).Select(r => binLines.GetValue("Bin", r) + "|" + binLines.GetValue("Alloc", r)));
+            bins.Close();
+            form.Close();
+            company.Disconnect();
+        }
     }
 }
