@@ -570,13 +570,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
         }
 
         /// <summary>
-        /// The branch argument is accepted but not passed on, so the default series is the same for
-        /// every branch.
+        /// The default series of the document type for the branch; a branch of 0 takes the default
+        /// series of any branch.
         /// </summary>
         public string getDefSeries(string docType, int branch = 0)
         {
             int pom = 0;
-            var def = CylaLia.Core.DI.Tools.DocumentsHelper.GetDefaultSeriesForDocument(ConnectionHolder.GetCompany(string.Empty), docType, ref pom);
+            var def = CylaLia.Core.DI.Tools.DocumentsHelper.GetDefaultSeriesForDocument(string.Empty, docType, branch, ref pom);
             return def.ToString();
         }
 
