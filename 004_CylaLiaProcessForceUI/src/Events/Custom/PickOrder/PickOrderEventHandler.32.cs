@@ -361,10 +361,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                         {
                         }
 
-                        // On the add path the success message uses the DORBEFEN_AutoReceiptCreated
-                        // key, not DORBEFEN_AutoIssueCreated.
                         ConnectionHolder.Application.StatusBar.SetText(
-                            Translation.GetTranslatedMessage("DORBEFEN_AutoReceiptCreated"),
+                            Translation.GetTranslatedMessage("DORBEFEN_AutoIssueCreated"),
                             BoMessageTime.bmt_Medium, BoStatusBarMessageType.smt_Success);
                     }
 
@@ -510,7 +508,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                         var docEBox = frm.Items.Item("porDcEBox").Specific as EditText;
                         // The document number is taken from the series' NextNumber in NNM1.
                         // int.Parse throws on a non-numeric series value, and the outer catch
-                        // swallows it.
+                        // shows it.
                         var next = QueryManager.ExecuteSimpleQuery<int>(string.Empty, "NNM1", "NextNumber", "Series",
                             int.Parse(combo.Selected.Value));
                         numBox.Value = next.ToString();
@@ -524,6 +522,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                 }
                 catch (global::System.Exception ex)
                 {
+                    ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                 }
                 finally
                 {
@@ -600,6 +599,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                 }
                 catch (global::System.Exception ex)
                 {
+                    ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                 }
                 finally
                 {
@@ -799,6 +799,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                     }
                     catch (System.Exception ex)
                     {
+                        ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                     }
                     finally
                     {
@@ -807,8 +808,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                     }
                 }
             }
-            catch
+            catch (System.Exception ex)
             {
+                ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
             }
         }
 
@@ -1088,6 +1090,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
             }
             catch (Exception ex)
             {
+                ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
             }
             finally
             {
@@ -1265,6 +1268,7 @@ group by t1.""DocNum"",t0.""DocEntry"",t0.""U_LineNum"", t0.""U_OprCode"",t2.""U
                 udo.RequiredItems.U_Revision = revCode;
 
                 (udo as UIUDOBean).LoadToForm(frm);
+                Core.DI.Tools.Memory.ReleaseComObject(frm);
             }
 
             if (evargs.Type == "MORItm")
@@ -1302,6 +1306,7 @@ group by t1.""DocNum"",t0.""DocEntry"",t0.""U_LineNum"", t0.""U_OprCode"",t2.""U
                 UpdateSeries(udo, frm);
 
                 (udo as UIUDOBean).LoadToForm(frm);
+                Core.DI.Tools.Memory.ReleaseComObject(frm);
             }
 
             if (evargs.Type == "MOROpr")
@@ -1354,6 +1359,7 @@ group by t1.""DocNum"",t0.""DocEntry"",t0.""U_LineNum"", t0.""U_OprCode"",t2.""U
                 UpdateSeries(udo, frm);
                 
                 (udo as UIUDOBean).LoadToForm(frm);
+                Core.DI.Tools.Memory.ReleaseComObject(frm);
             }
 
             if (evargs.Type == "CFL_Item_Code")
@@ -1569,6 +1575,7 @@ group by t1.""DocNum"",t0.""DocEntry"",t0.""U_LineNum"", t0.""U_OprCode"",t2.""U
                 }
                 catch (global::System.Exception ex)
                 {
+                    ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                 }
                 finally
                 {

@@ -54,6 +54,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                         string revisionCode = firstValue.Value["U_Code"].ToString();
                         pickOrder.RequiredItems.U_Revision = revisionCode;
                         (pickOrder as UIUDOBean).LoadToForm(form);
+                        Memory.ReleaseComObject(form);
                         break;
                     }
                 #endregion
@@ -91,6 +92,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                         // the document built here.
                         UpdateSeries(pickOrder, form);
                         (pickOrder as UIUDOBean).LoadToForm(form);
+                        Memory.ReleaseComObject(form);
                         break;
                     }
                 case "MOROpr":
@@ -130,6 +132,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                         (pickOrder as CylaLia.ProcessForce.API.Documents.PickOrder.PickOrder).FillAllUserDataSource(form);
                         UpdateSeries(pickOrder, form);
                         (pickOrder as UIUDOBean).LoadToForm(form);
+                        Memory.ReleaseComObject(form);
                         break;
                     }
                 case "PMMOMat":
@@ -157,6 +160,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                         (pickOrder as CylaLia.ProcessForce.API.Documents.PickOrder.PickOrder).FillAllUserDataSource(form);
                         UpdateSeries(pickOrder, form);
                         (pickOrder as UIUDOBean).LoadToForm(form);
+                        Memory.ReleaseComObject(form);
                         break;
                     }
                 #endregion
