@@ -120,8 +120,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
             {
                 try
                 {
-                    frm = ConnectionHolder.Application.Forms.Item(ChildFrmID);
-                    frm.Select();
+                    ConnectionHolder.Application.Forms.Item(ChildFrmID).Select();
                     SetBubbleEvent(false);
                 }
                 catch
