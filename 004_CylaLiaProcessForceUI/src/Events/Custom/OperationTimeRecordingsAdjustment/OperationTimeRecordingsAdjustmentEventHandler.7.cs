@@ -77,9 +77,8 @@ using CylaLia.ProcessForce.Core.ModelStructureMatrix;
                     if (string.IsNullOrEmpty(projectCode))
                         break;
 
-                    // The project codes form opens without a key, so it does not position on the
-                    // line's project.
-                    ConnectionHolder.Application.OpenForm(global::SAPbouiCOM.BoFormObjectEnum.fo_ProjectCodes, "", "");
+                    // The project codes form opens with the line's project as its key.
+                    ConnectionHolder.Application.OpenForm(global::SAPbouiCOM.BoFormObjectEnum.fo_ProjectCodes, "", projectCode);
                     SetBubbleEvent(false);
                     break;
                 case "Dim1":

@@ -166,8 +166,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
                     }
                 }
                 // Toggling the resource-calendar checkbox recalculates every line's duration,
-                // either from the resource calendar when the value is "Y" or plainly otherwise;
-                // this happens only in add mode.
+                // only in add mode. The value is read before the press toggles it: any value other
+                // than "Y" means the box is being ticked and durations follow the resource calendar.
                 if (itemEvent.ItemUID == ("useRscCbx"))
                 {
                     var dataSources = form.DataSources;
@@ -179,7 +179,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
                         {
                             var doc = Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OTRAdjust) as API.Documents.OperationTimeRecordingAdjustment.IOperationTimeRecordingAdjustment;
                             (doc as UIUDOBean).LoadFromForm(form);
-                            if (useRsc.Value.Equals("Y", StringComparison.InvariantCultureIgnoreCase))
+                            if (!useRsc.Value.Equals("Y", StringComparison.InvariantCultureIgnoreCase))
                             {
                                 foreach (var line in doc.Lines)
                                 {
