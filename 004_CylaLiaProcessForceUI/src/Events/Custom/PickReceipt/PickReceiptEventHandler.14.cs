@@ -848,6 +848,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                         finally
                         {
                             CurrentForm.Freeze(false);
+                            Memory.ReleaseComObject(CurrentForm);
                         }
                         return;
 
@@ -1353,11 +1354,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                             CellPosition cp = matrix.GetCellFocus();
                             try
                             {
-                                // Moving cell focus away from the picked quantity cell and back
-                                // commits its value.
+                                // Moving cell focus away from the picked quantity cell (to the
+                                // last row, or the one before it when the last row is edited) and
+                                // back commits its value.
                                 if (matrix.Columns.Item(cp.ColumnIndex).UniqueID == "rqIPiQCol")
                                 {
-                                    matrix.SetCellFocus(matrix.RowCount - 1, cp.ColumnIndex);
+                                    var otherRow = cp.rowIndex == matrix.RowCount && matrix.RowCount > 1 ? matrix.RowCount - 1 : matrix.RowCount;
+                                    matrix.SetCellFocus(otherRow, cp.ColumnIndex);
                                     matrix.SetCellFocus(cp.rowIndex, cp.ColumnIndex);
                                 }
                             }

@@ -40,7 +40,7 @@ else '{4}' end
 ,t0.""U_OprSequence"" ,
 case 
  
-when (sum(isnull(t4.""U_Result"",0))+sum(isnull(t5.""U_Result"",0))  )-(sum(isnull(t4.""U_ActualQty"",0))+sum(isnull(t5.""U_ActualQty"",0)))<=0 then '{4}' else 
+when (sum(isnull(t4.""U_Result"",0))+sum(isnull(t5.""U_Result"",0))  )-(sum(isnull(t4.""U_ActualQty"",0))+sum(isnull(t5.""U_ActualQty"",0)))<=0 then '{7}' else 
 case 
 sum(case isnull(t7.""DocEntry"",0)  when 0 then 0 else 1 end)  + sum(case isnull(t6.""DocEntry"",0)  when 0 then 0 else 1 end) when 0 then '{5}'else '{6}' end
 end 
@@ -63,9 +63,9 @@ group by t1.""DocNum"",t0.""DocEntry"",t0.""U_LineNum"", t0.""U_OprCode"",t2.""U
             DataSelectorForm.FormUid = itemevent.FormUID;
             // The placeholders follow this argument order. {0} is the in-list of document entries.
             // {1} to {3} are the started, not-started and on-hold labels. {4} is the finished
-            // label, used both as the fallback status and for operations with nothing left to
-            // pick. {5} and {6} are the issue-status labels chosen by whether any pick-receipt
-            // line exists.
+            // label, used as the fallback status. {5} and {6} are the issue-status labels chosen by
+            // whether any pick-receipt line exists, {7} the completed label for operations with
+            // nothing left to pick.
             DataSelectorForm.DataTable = string.Format(sql, SqlQueryManager.GenerateSqlInStatment(docentrys), SqlLiteral(Translation.GetTranslatedMessage("DORBEFEN_MOR_OprStatusST")), SqlLiteral(Translation.GetTranslatedMessage("DORBEFEN_MOR_OprStatusNS"))
                 , SqlLiteral(Translation.GetTranslatedMessage("DORBEFEN_MOR_OprStatusHO")), SqlLiteral(Translation.GetTranslatedMessage("DORBEFEN_MOR_OprStatusFI"))
                 , SqlLiteral(Translation.GetTranslatedMessage("DORBEFEN_MOR_OprIssStatNP")), SqlLiteral(Translation.GetTranslatedMessage("DORBEFEN_MOR_OprIssStatP")), SqlLiteral(Translation.GetTranslatedMessage("DORBEFEN_MOR_OprIssStatC")));
