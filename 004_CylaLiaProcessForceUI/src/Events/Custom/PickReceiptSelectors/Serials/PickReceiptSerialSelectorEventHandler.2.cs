@@ -66,6 +66,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptSelectors.Serials
                 try
                 {
                     parentForm.Freeze(true);
+                    // Without a pressed line in grdItms, the selected grid row (or the first row) is
+                    // loaded and used.
+                    if (!_lastSelectedRows.ContainsKey(itemEvent.FormUID))
+                    {
+                        var grdSelRows = (itemEvent.CurrentForm.Items.Item("grdItms").Specific as Grid).Rows.SelectedRows;
+                        _lastSelectedRows[itemEvent.FormUID] = grdSelRows.Count > 0 ? grdSelRows.Item(0, BoOrderType.ot_RowOrder) : 0;
+                        PickReceiptHelper.LoadSerialsForSelectedLine(itemEvent.CurrentForm, _lastSelectedRows[itemEvent.FormUID]);
+                    }
                     // ValidationsForLines returns true when saving must be blocked (duplicate
                     // serials, or a serial already in stock in the warehouse), so a true result
                     // cancels the OK press instead of meaning success.
