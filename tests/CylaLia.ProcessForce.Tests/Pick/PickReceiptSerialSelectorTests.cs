@@ -111,6 +111,99 @@ namespace CylaLia.ProcessForce.Tests.Pick
         }
 
         [Fact]
+        public void OkWithoutALinePressedKeepsTheLinesSerials()
+        {
+            const string database = Database + "_nopress";
+            var company = FreshDatabase.MakeWithUserFields(database, new[] { "OITB" }, "PickReceipt", "ItemDetails", "Configuration", "ManufacturingOrder", "QualityControl.QualityControlTest");
+            Sql("INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\", \"ManSerNum\") VALUES ('PA', 'Serial A', 'Y')", database);
+            Sql("INSERT INTO \"OWHS\" (\"WhsCode\", \"WhsName\") VALUES ('W23', 'Receipts')", database);
+            Sql("INSERT INTO \"@DORBEFEN_OPRE\" (\"DocEntry\", \"DocNum\", \"Object\", \"Status\", \"Canceled\") VALUES (1, 1, 'DORBEFEN_53', 'O', 'N')", database);
+            Sql("INSERT INTO \"@DORBEFEN_PRE1\" (\"DocEntry\", \"LineId\", \"VisOrder\", \"Object\", \"U_DocType\", \"U_ItemCode\", \"U_PlannedQty\", \"U_PickedQty\", \"U_DstWhsCode\", \"U_LineNum\") VALUES " +
+                "(1, 1, 0, 'DORBEFEN_53', '59', 'PA', 1, 1, 'W23', 1)", database);
+            Sql("INSERT INTO \"@DORBEFEN_PRE2\" (\"DocEntry\", \"LineId\", \"VisOrder\", \"Object\", \"U_ItemCode\", \"U_SnDistNumber\", \"U_Quantity\", \"U_Receipted\", \"U_ReqItmLn\") VALUES " +
+                "(1, 1, 0, 'DORBEFEN_53', 'PA', 'SN1', 1, 'N', 1)", database);
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_53").LoadForm();
+            application.ActivateMenuItem("1281");
+            ((Gui.EditText)form.Items.Item("porDNmBox").Specific).Value = "1";
+            form.Items.Item("1").Click();
+            MethodInfo run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+            run.Invoke(null, new object[] { application, "rclick", new List<string> { form.UniqueID, "preRqIMtx", "rqIItCCol", "1" } });
+            run.Invoke(null, new object[] { application, "menu", new List<string> { "DORBEFEN_PickReceiptSelector" + form.UniqueID + "|1", form.UniqueID } });
+            string selectorUid = form.DataSources.UserDataSources.Item("AssgForm").Value;
+            Gui.Form selector = application.Forms.Item(selectorUid);
+
+            // No line pressed on the items grid, OK pressed: the line's serial stays on the receipt screen.
+            var handler = ItemEventRegister.GetProperEvent("DORBEFEN_PReceiptSerSel");
+            selector.Mode = Gui.BoFormMode.fm_UPDATE_MODE;
+            var press = (Gui.ItemEvent)typeof(Gui.ItemEvent).GetMethod("For", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { selector, Gui.BoEventTypes.et_ITEM_PRESSED, true, "1", "", -1 });
+            handler.GetType().GetMethod("OnItemPressedBefore").Invoke(handler, new object[] { selectorUid, new PItemEvent(selectorUid, press) });
+            Gui.DBDataSource pickedLines = form.DataSources.DBDataSources.Item("@DORBEFEN_PRE2");
+            var shown = Enumerable.Range(0, pickedLines.Size).Select(r => pickedLines.GetValue("U_SnDistNumber", r).Trim()).Where(s => s.Length > 0);
+            Assert.Equal(new[] { "SN1" }, shown);
+            Assert.Equal(Gui.BoFormMode.fm_UPDATE_MODE, form.Mode);
+            selector.Close();
+            form.Close();
+            company.Disconnect();
+        }
+
+        [Fact]
+        public void OkOnALineWithAReceiptedSerialGivesNoQuantityMismatchWarning()
+        {
+            const string database = Database + "_rcpt";
+            var company = FreshDatabase.MakeWithUserFields(database, new[] { "OITB" }, "PickReceipt", "ItemDetails", "Configuration", "ManufacturingOrder", "QualityControl.QualityControlTest");
+            Sql("INSERT INTO \"OITM\" (\"ItemCode\", \"ItemName\", \"ManSerNum\") VALUES ('PA', 'Serial A', 'Y')", database);
+            Sql("INSERT INTO \"OWHS\" (\"WhsCode\", \"WhsName\") VALUES ('W23', 'Receipts')", database);
+            Sql("INSERT INTO \"@DORBEFEN_OPRE\" (\"DocEntry\", \"DocNum\", \"Object\", \"Status\", \"Canceled\") VALUES (1, 1, 'DORBEFEN_53', 'O', 'N')", database);
+            Sql("INSERT INTO \"@DORBEFEN_PRE1\" (\"DocEntry\", \"LineId\", \"VisOrder\", \"Object\", \"U_DocType\", \"U_ItemCode\", \"U_PlannedQty\", \"U_PickedQty\", \"U_DstWhsCode\", \"U_LineNum\") VALUES " +
+                "(1, 1, 0, 'DORBEFEN_53', '59', 'PA', 2, 1, 'W23', 1)", database);
+            Sql("INSERT INTO \"@DORBEFEN_PRE2\" (\"DocEntry\", \"LineId\", \"VisOrder\", \"Object\", \"U_ItemCode\", \"U_SnDistNumber\", \"U_Quantity\", \"U_Receipted\", \"U_ReqItmLn\") VALUES " +
+                "(1, 1, 0, 'DORBEFEN_53', 'PA', 'SN0', 1, 'Y', 1), (1, 2, 1, 'DORBEFEN_53', 'PA', 'SN1', 1, 'N', 1)", database);
+            var messages = new List<string>();
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+            application.StatusBarEvent += (text, type) => messages.Add(text);
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_53").LoadForm();
+            application.ActivateMenuItem("1281");
+            ((Gui.EditText)form.Items.Item("porDNmBox").Specific).Value = "1";
+            form.Items.Item("1").Click();
+            MethodInfo run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+            run.Invoke(null, new object[] { application, "rclick", new List<string> { form.UniqueID, "preRqIMtx", "rqIItCCol", "1" } });
+            run.Invoke(null, new object[] { application, "menu", new List<string> { "DORBEFEN_PickReceiptSelector" + form.UniqueID + "|1", form.UniqueID } });
+            string selectorUid = form.DataSources.UserDataSources.Item("AssgForm").Value;
+            Gui.Form selector = application.Forms.Item(selectorUid);
+
+            // The line pressed and OK pressed: one open serial on a line picking 1, beside one already receipted.
+            run.Invoke(null, new object[] { application, "press", new List<string> { selectorUid, "grdItms", "0" } });
+            var handler = ItemEventRegister.GetProperEvent("DORBEFEN_PReceiptSerSel");
+            selector.Mode = Gui.BoFormMode.fm_UPDATE_MODE;
+            messages.Clear();
+            var press = (Gui.ItemEvent)typeof(Gui.ItemEvent).GetMethod("For", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { selector, Gui.BoEventTypes.et_ITEM_PRESSED, true, "1", "", -1 });
+            handler.GetType().GetMethod("OnItemPressedBefore").Invoke(handler, new object[] { selectorUid, new PItemEvent(selectorUid, press) });
+            Assert.DoesNotContain(messages, m => m.Contains("DORBEFEN_RequiredPickedQtyIsNotEqualToSumOfPickedItemsQuantities"));
+            var held = (IPickReceipt)FormDataHolder.GetResource(selectorUid, "pOrderUdo");
+            Assert.Equal(1d, held.RequiredItems.First(r => r.U_LineNum == 1).U_PickedQty);
+            selector.Close();
+            form.Close();
+            company.Disconnect();
+        }
+
+        [Fact]
         public void DeletingASerialRowKeepsTheSameSerialOfAnotherItem()
         {
             const string database = Database + "_del";
