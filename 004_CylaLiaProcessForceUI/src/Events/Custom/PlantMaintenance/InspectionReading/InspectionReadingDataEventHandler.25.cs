@@ -36,9 +36,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             }
             catch (Exception e)
             {
-                // On failure the form is unfrozen here, because the after handler may not run once
-                // the event is cancelled.
+                // On failure the form is unfrozen and released here, because the after handler may
+                // not run once the event is cancelled.
                 TemporaryForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, e.Message);
             }
         }
@@ -79,6 +80,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             catch (Exception e)
             {
                 TemporaryForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, e.Message);
             }
         }
@@ -136,6 +138,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = (API.Documents.PlantMaintenance.InspectionReading.IInspectionReading)UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.INSPECTION_READING);
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -143,15 +146,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 if (!TemporaryUdo.CanDelete())
                 {
                     SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
+                    cancelled = true;
                 }
             }
             catch (Exception e)
             {
                 SetBubbleEvent(false, e.Message);
+                cancelled = true;
             }
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
