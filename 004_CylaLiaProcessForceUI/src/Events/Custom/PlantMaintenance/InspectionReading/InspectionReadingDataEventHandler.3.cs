@@ -42,6 +42,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                     // Returning false on the bubble event stops the add, so the matching After
                     // handler may not run for this attempt.
                     SetBubbleEvent(false, ex.Message);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception ex)
@@ -91,6 +92,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, ex.Message);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception ex)
@@ -171,6 +173,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             {
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = (dynamic)UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.ptPlantInspectionReadings);
+                bool cancelled = false;
                 try
                 {
                     TemporaryForm.Freeze(true);
@@ -178,15 +181,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                     if (!TemporaryUdo.CanDelete())
                     {
                         SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
+                        cancelled = true;
                     }
                 }
                 catch (Exception ex)
                 {
                     SetBubbleEvent(false, ex.Message);
+                    cancelled = true;
                 }
                 finally
                 {
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception ex)
