@@ -34,6 +34,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 // unfrozen here and the add is cancelled with the error message.
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, Ex.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -70,6 +71,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             {
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, Ex.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -131,6 +133,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.otInspectionReading);
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -140,17 +143,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 if (!TemporaryUdo.CanDelete())
                 {
                     SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
+                    cancelled = true;
                 }
             }
             catch (System.Exception Ex)
             {
                 SetBubbleEvent(false, Ex.Message);
+                cancelled = true;
             }
             finally
             {
                 // Unlike add and update, the freeze is released here whatever happens, so the
                 // delete confirmation can be shown to the user.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
