@@ -35,6 +35,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             catch (Exception ex)
             {
                 TemporaryForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 // Cancels the add and shows the message, so the After handler is not expected to
                 // run for this attempt.
                 SetBubbleEvent(false, ex.Message);
@@ -75,6 +76,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             catch (Exception ex)
             {
                 TemporaryForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, ex.Message);
             }
         }
@@ -140,6 +142,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = (IInspectionReading)UdoFactoryClass.CreateDocument("", ObjectTypes.udoInspectionReading);
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -148,18 +151,22 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 // is shown as the reason.
                 if (!((IUDOBean)TemporaryUdo).CanDelete())
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, ((IUDOBean)TemporaryUdo).ErrorDescription);
                 }
             }
             catch (Exception ex)
             {
+                cancelled = true;
                 SetBubbleEvent(false, ex.Message);
             }
             finally
             {
-                // Delete unfreezes here, unlike add and update, but the form is still released
-                // only in OnFormDataDeleteAfter.
+                // Delete unfreezes here, unlike add and update; the form is released here when the
+                // delete is cancelled, otherwise in OnFormDataDeleteAfter.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
         
