@@ -36,6 +36,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             catch (System.Exception ex)
             {
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 // Setting the bubble event to false cancels the add and shows the exception
                 // message to the user.
                 SetBubbleEvent(false, ex.Message);
@@ -78,6 +79,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             catch (System.Exception ex)
             {
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, ex.Message);
             }
         }
@@ -144,6 +146,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.InspectionReading);
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -152,17 +155,23 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 if (!TemporaryUdo.CanDelete())
                 {
                     SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
+                    cancelled = true;
                 }
             }
             catch (System.Exception ex)
             {
                 SetBubbleEvent(false, ex.Message);
+                cancelled = true;
             }
             finally
             {
                 // Unlike add and update, delete unfreezes here in every case, so the form is not
                 // frozen while the delete runs.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                {
+                    Memory.ReleaseComObject(TemporaryForm);
+                }
             }
         }
 
