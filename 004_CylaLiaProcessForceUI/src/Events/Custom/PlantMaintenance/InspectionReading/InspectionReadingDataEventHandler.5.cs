@@ -36,6 +36,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 catch (Exception e)
                 {
                     TemporaryForm.Freeze(false);
+                    Memory.ReleaseComObject(TemporaryForm);
                     SetBubbleEvent(false, e.Message);
                 }
             }
@@ -92,6 +93,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 catch (Exception e)
                 {
                     TemporaryForm.Freeze(false);
+                    Memory.ReleaseComObject(TemporaryForm);
                     SetBubbleEvent(false, e.Message);
                 }
             }
@@ -173,20 +175,27 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             {
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.InspectionReading);
+                bool cancelled = false;
                 try
                 {
                     TemporaryForm.Freeze(true);
                     TemporaryUdo.LoadFromForm(TemporaryForm);
                     if (!TemporaryUdo.CanDelete())
+                    {
                         SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
+                        cancelled = true;
+                    }
                 }
                 catch (Exception e)
                 {
                     SetBubbleEvent(false, e.Message);
+                    cancelled = true;
                 }
                 finally
                 {
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception e)
