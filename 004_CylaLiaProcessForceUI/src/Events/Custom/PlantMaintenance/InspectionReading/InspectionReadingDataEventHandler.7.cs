@@ -41,6 +41,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 // On failure the Before handler thaws the form itself, because cancelling the
                 // bubble means the After handler may not run to do it.
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 // Cancelling the bubble blocks the add and shows the exception message to the
                 // user.
                 SetBubbleEvent(false, e.Message);
@@ -81,6 +82,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             catch (Exception e)
             {
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, e.Message);
                 return;
             }
@@ -147,6 +149,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.InspectionReading);
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -155,18 +158,25 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 // so that text becomes the message that blocks the delete.
                 if (!((IUDOBean)TemporaryUdo).CanDelete())
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, ((IUDOBean)TemporaryUdo).ErrorDescription);
                 }
             }
             catch (Exception e)
             {
+                cancelled = true;
                 SetBubbleEvent(false, e.Message);
             }
             finally
             {
                 // Unlike add and update, delete thaws the form straight away, but the form
-                // reference is kept in TemporaryForm for OnFormDataDeleteAfter to release.
+                // reference is kept in TemporaryForm for OnFormDataDeleteAfter to release,
+                // unless the delete is cancelled here.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                {
+                    Memory.ReleaseComObject(TemporaryForm);
+                }
             }
         }
 
