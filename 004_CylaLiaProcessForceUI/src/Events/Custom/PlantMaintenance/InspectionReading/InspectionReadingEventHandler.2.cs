@@ -55,10 +55,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                             {
                                 SetBubbleEvent(false);
                                 StatusBarTools.DisplayMessage("DORBEFEN_MeterReading_ThereAreNoMiCodesAvailable");
+                                Memory.ReleaseComObject(cfl);
                                 break;
                             }
 
                             cfl.SetConditions(PlantMaintenanceTools.GetConditions(miCodes, "Code"));
+                            Memory.ReleaseComObject(cfl);
                             break;
                         }
 
@@ -571,6 +573,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                     default:
                         break;
                 }
+                Memory.ReleaseComObject(form);
             }
             catch (Exception ex)
             {
@@ -727,6 +730,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                         form.Freeze(false);
                         Memory.ReleaseComObject(form);
                     }
+                else
+                    Memory.ReleaseComObject(form);
             }
             catch (Exception ex)
             {
