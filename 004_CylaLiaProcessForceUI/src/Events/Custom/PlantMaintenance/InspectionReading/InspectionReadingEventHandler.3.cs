@@ -58,6 +58,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
 						{
 							DataSelectorType = cfl_Event.ChooseFromListUID;
 							ChooseFromList cflGanttLegendType = choosefromlistcol.Item(cfl_Event.ChooseFromListUID);
+							try
+							{
 
 							List<string> result = PlantMaintenanceTools.GetData(InspectionReadingResources.GetMiCodesNotInterhited, true);
 							// With no codes left the list would be empty, so it is not opened and
@@ -71,6 +73,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
 							// The list is limited to the returned codes by building one condition
 							// per code on the Code field.
 							cflGanttLegendType.SetConditions(PlantMaintenanceTools.GetConditions(result, "Code"));
+							}
+							finally { Memory.ReleaseComObject(cflGanttLegendType); }
 							break;
 						}
 					case "CFLMainOrders":
@@ -251,7 +255,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
 									udo.U_CheckCode = checkCode;
 									udo.U_CheckScope = checkScope;
 									udo.U_RequiredEntry = requiredEntry == "Y" ? YesNoType.Yes : YesNoType.No;
-									udo.U_Done = done = YesNoType.No;
+									udo.U_Done = done == "Y" ? YesNoType.Yes : YesNoType.No;
 									udo.U_MICode = miCode;
 									udo.U_FollowUp = followUp == "Y" ? YesNoType.Yes : YesNoType.No;
 									udo.U_TemplateMainOrder = templateMainOrder;
@@ -486,6 +490,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
 					FillFindingsComboBox(form);
 					break;
 			}
+			Memory.ReleaseComObject(form);
 		}
 
 		public override void OnComboSelectAfter(string FormUID, ref PItemEvent itemEvent)
@@ -619,6 +624,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
 					form.Freeze(false);
 					Memory.ReleaseComObject(form);
 				}
+			}
+			else
+			{
+				Memory.ReleaseComObject(form);
 			}
 		}
 
