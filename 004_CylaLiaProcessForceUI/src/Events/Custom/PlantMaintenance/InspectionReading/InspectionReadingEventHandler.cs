@@ -75,11 +75,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                         {
                             SetBubbleEvent(false);
                             StatusBarTools.DisplayMessage("DORBEFEN_MeterReading_ThereAreNoMiCodesAvailable");
+                            Memory.ReleaseComObject(MiCodescfl);
                             break;
                         }
                         // Conditions are built on the Code column, so the returned values must be
                         // MI codes.
                         MiCodescfl.SetConditions(PlantMaintenanceTools.GetConditions(miCodes, "Code"));
+                        Memory.ReleaseComObject(MiCodescfl);
                         break;
 
                     case "CFLMainOrders":
@@ -486,6 +488,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                     else
                         UnfreezeForm(FormUID);
                 }
+                Memory.ReleaseComObject(form);
             }
         }
 
@@ -530,6 +533,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                     InspectionReadingForm.FillFindingsComboBox(form);
                     break;
             }
+            Memory.ReleaseComObject(form);
         }
 
         [Log]
@@ -654,6 +658,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                     form.Freeze(false);
                     Memory.ReleaseComObject(form);
                 }
+            }
+            else
+            {
+                Memory.ReleaseComObject(form);
             }
         }
 
