@@ -648,7 +648,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionResul
 					case "CFL_AspectsFrom":
 					case "CFL_AspectsTo":
 						DataSelectorType = cFL_Event.ChooseFromListUID;
-						var userDataSource2 = form.DataSources.UserDataSources.Item("MiCode");
+						var dataSources4 = form.DataSources;
+						var userDataSources4 = dataSources4.UserDataSources;
+						var userDataSource2 = userDataSources4.Item("MiCode");
 						try {
 							if (string.IsNullOrWhiteSpace(userDataSource2.ValueEx)) {
 								StatusBarTools.DisplayMessage("DORBEFEN_MeterReading_FirstYouNeedToSelectMICode");
@@ -680,6 +682,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionResul
 							};
 							FormDispatcher.Dispatch("DataSelector").LoadForm();
 						} finally {
+							Memory.ReleaseComObject(
+								userDataSource2,
+								userDataSources4,
+								dataSources4
+							);
 							SetBubbleEvent(false);
 						}
 					break;
@@ -783,7 +790,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionResul
 			// Only a real change to a listed column marks the row, so simply tabbing through cells
 			// does not flag rows for saving.
 			if (itemEvent.ItemChanged && ColumnsToValidate.Contains(itemEvent.ColUID)) {
-				InspectionResultsTools.SetModifiedRow(itemEvent.CurrentForm, itemEvent.Row);
+				var form = itemEvent.CurrentForm;
+				try {
+					InspectionResultsTools.SetModifiedRow(form, itemEvent.Row);
+				} finally {
+					Memory.ReleaseComObject(form);
+				}
 			}
 		}
 
@@ -859,8 +871,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionResul
 			}
 		}
 		/// <summary>
-		/// Fills in the default Ok rating on a row that is not yet completed when its completed box
-		/// is pressed.
+		/// Fills in the default Ok rating on a row whose completed box has just been ticked when
+		/// its completed box is pressed.
 		/// </summary>
 		private void SetRowAsCompleted(Form form, int itemEventRow) {
 			form.Freeze(true);
@@ -877,7 +889,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionResul
 				if (rowId < 0) return;
 				matrix.FlushToDataSource();
 
-				if (dataTable.GetValue("Completed", rowId).ToString() != "Y") {
+				if (dataTable.GetValue("Completed", rowId).ToString() == "Y") {
 					bool isConfRatingNull = string.IsNullOrWhiteSpace(dataTable.GetValue("ConfidenceRating", rowId).ToString());
 					if (isConfRatingNull) {
 						dataTable.SetValue("ConfidenceRating", rowId, API.Documents.PlantMaintenance.Common.ConfidenceRatingConverter.Convert(API.Documents.PlantMaintenance.Common.ConfidenceRating.Ok));
@@ -949,9 +961,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionResul
 							// their open Maintenance Order forms refreshed below.
 							if (maintenanceOrder.Update() == 0) {
 								updatedDocuments.Add(documentNumber);
+							} else {
+								ExceptionHandler.RegisterError(maintenanceOrder.ErrorDescription, true);
 							}
+						} else {
+							ExceptionHandler.RegisterError(maintenanceOrder.ErrorDescription, true);
 						}
-					} catch (Exception) {
+					} catch (Exception ex) {
+						ExceptionHandler.RegisterError(ex.Message, true, ex);
 					}
 				}
 				// Open order forms are refreshed only on an SBO connection outside a transaction.
