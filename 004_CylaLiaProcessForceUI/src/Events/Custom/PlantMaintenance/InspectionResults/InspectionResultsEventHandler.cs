@@ -680,7 +680,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionResul
                     case "CFL_AspectsTo":
                         {
                             DataSelectorType = cfl.ChooseFromListUID;
-                            var uds = form.DataSources.UserDataSources;
+                            var dataSources = form.DataSources;
+                            var uds = dataSources.UserDataSources;
                             var maintItemCode = uds.Item("MiCode");
                             try
                             {
@@ -716,6 +717,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionResul
                             }
                             finally
                             {
+                                Memory.ReleaseComObject(new object[] { maintItemCode, uds, dataSources });
                                 SetBubbleEvent(false);
                             }
                             break;
@@ -824,7 +826,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionResul
             {
                 if (ColumnsToValidate.Contains(itemEvent.ColUID))
                 {
-                    InspectionResultsTools.SetModifiedRow(itemEvent.CurrentForm, itemEvent.Row);
+                    Form form = itemEvent.CurrentForm;
+                    try
+                    {
+                        InspectionResultsTools.SetModifiedRow(form, itemEvent.Row);
+                    }
+                    finally
+                    {
+                        Memory.ReleaseComObject(form);
+                    }
                 }
             }
         }
@@ -1005,12 +1015,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionResul
                             }
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
-                        // Any exception for one order is swallowed so the remaining orders are
-                        // still processed; the failed order is simply not added to the refreshed
+                        // Any exception for one order is shown to the user and the remaining orders
+                        // are still processed; the failed order is simply not added to the refreshed
                         // list.
-                        ;
+                        CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
                     }
                 }
         
