@@ -391,7 +391,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionResul
             finally
             {
                 form.Freeze(false);
-                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(aspectPointToDataSource, aspectPointFrDataSource, pointTypeToDataSource, pointTypeFrDataSource, aspectToDataSource, aspectFrDataSource, statusDataSource, confRatingDataSource, checkTypeDataSource, miNamedataSource, miCodeDataSource, dataRows, dataTable, dataTables, userDataSources, dataSource, dateToEditText, dateToItem, dateFrEditText, dateFrItem, matrix, item, items);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(noOfEntriesDataSource, showEntriesDataSource, dateToDataSource, dateFrDataSource, aspectPointToDataSource, aspectPointFrDataSource, pointTypeToDataSource, pointTypeFrDataSource, aspectToDataSource, aspectFrDataSource, statusDataSource, confRatingDataSource, checkTypeDataSource, miNamedataSource, miCodeDataSource, dataRows, dataTable, dataTables, userDataSources, dataSource, dateToEditText, dateToItem, dateFrEditText, dateFrItem, matrix, item, items);
             }
         }
     }
