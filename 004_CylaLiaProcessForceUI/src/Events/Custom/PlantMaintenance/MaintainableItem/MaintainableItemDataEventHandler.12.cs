@@ -42,6 +42,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 // The save is cancelled, so the After handler never runs to unfreeze the form; it
                 // has to be released here.
                 TemporaryForm.Freeze(false);
+                TemporaryForm.ReleaseComObject();
                 SetBubbleEvent(false, ex.Message);
             }
         }
@@ -85,6 +86,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             catch (Exception ex)
             {
                 TemporaryForm.Freeze(false);
+                TemporaryForm.ReleaseComObject();
                 SetBubbleEvent(false, ex.Message);
             }
         }
@@ -152,6 +154,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.Pf_MaintainableItem);
+            bool cancelled = false;
 
             try
             {
@@ -161,18 +164,24 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 // the translated message with its code.
                 if (!TemporaryUdo.CanDelete())
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_CannotDeleteThisEntry", TemporaryUdo.Code));
                 }
             }
             catch (Exception ex)
             {
+                cancelled = true;
                 SetBubbleEvent(false, ex.Message);
             }
             finally
             {
-                // Unlike add and update, delete unfreezes here in every case, but the form is
-                // still released only after the delete.
+                // Unlike add and update, delete unfreezes here in every case; the form is
+                // released here when the delete is cancelled, otherwise only after the delete.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                {
+                    TemporaryForm.ReleaseComObject();
+                }
             }
         }
 
