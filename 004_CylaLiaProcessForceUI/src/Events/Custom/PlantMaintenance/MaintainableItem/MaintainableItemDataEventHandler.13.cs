@@ -43,8 +43,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 catch (Exception ex)
                 {
                     // Cancelling the add means the After handler may not run, so the form is
-                    // unfrozen here instead.
+                    // unfrozen and released here instead.
                     TemporaryForm.Freeze(false);
+                    Memory.ReleaseComObject(TemporaryForm);
                     SetBubbleEvent(false, ex.Message);
                 }
             }
@@ -103,6 +104,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                     catch (Exception ex)
                     {
                         TemporaryForm.Freeze(false);
+                        Memory.ReleaseComObject(TemporaryForm);
                         SetBubbleEvent(false, ex.Message);
                     }
                 }
@@ -194,6 +196,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 {
                     TemporaryForm = businessObjectInfo.CurrentForm;
                     TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OMainItem);
+                    bool cancelled = false;
 
                     try
                     {
@@ -202,17 +205,23 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                         TemporaryUdo.LoadFromForm(TemporaryForm);
 
                         if (!((IUDOBean)TemporaryUdo).CanDelete())
+                        {
+                            cancelled = true;
                             SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_CannotDeleteThisEntry", TemporaryUdo.Code));
+                        }
                     }
                     catch (Exception ex)
                     {
+                        cancelled = true;
                         SetBubbleEvent(false, ex.Message);
                     }
                     finally
                     {
-                        // Unfreezes on every path, but the form is not released, because
-                        // OnFormDataDeleteAfter still uses it.
+                        // Unfreezes on every path; the form is released only when the delete is
+                        // cancelled, because otherwise OnFormDataDeleteAfter still uses it.
                         TemporaryForm.Freeze(false);
+                        if (cancelled)
+                            Memory.ReleaseComObject(TemporaryForm);
                     }
                 }
             }
