@@ -48,6 +48,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                     // Unfreeze only on failure, because the after-handler will not do it when the
                     // add is cancelled.
                     TemporaryForm.Freeze(false);
+                    Memory.ReleaseComObject(TemporaryForm);
                     // A false bubble cancels the add and shows the message instead of throwing to
                     // the client.
                     this.SetBubbleEvent(false, ex.Message);
@@ -110,6 +111,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 catch (Exception ex)
                 {
                     TemporaryForm.Freeze(false);
+                    Memory.ReleaseComObject(TemporaryForm);
                     this.SetBubbleEvent(false, ex.Message);
                 }
             }
@@ -199,6 +201,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 this.TemporaryForm = businessObjectInfo.CurrentForm;
 
                 this.TemporaryUdo = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.MaintainableItem);
+                bool cancelled = false;
 
                 try
                 {
@@ -210,6 +213,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                     // translated message that includes the entry code.
                     if (TemporaryUdo.CanDelete() == false)
                     {
+                        cancelled = true;
                         this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_CannotDeleteThisEntry", this.TemporaryUdo.Code));
                     }
                 }
@@ -217,13 +221,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 {
                     // Any load or check failure also cancels the delete rather than letting it go
                     // ahead.
+                    cancelled = true;
                     this.SetBubbleEvent(false, ex.Message);
                 }
                 finally
                 {
-                    // Unlike add and update, delete-before unfreezes in every case, but the form
-                    // reference is still kept for OnFormDataDeleteAfter to release.
+                    // Unlike add and update, delete-before unfreezes in every case; the form
+                    // reference is kept for OnFormDataDeleteAfter to release, or released here
+                    // when the delete is cancelled.
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception)
