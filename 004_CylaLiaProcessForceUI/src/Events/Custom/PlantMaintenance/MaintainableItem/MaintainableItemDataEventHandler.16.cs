@@ -38,6 +38,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
 					// Cancels the add and shows the exception message instead of letting the error
 					// escape.
 					SetBubbleEvent(false, ex.Message);
+					Memory.ReleaseComObject(TemporaryForm);
 				}
 			}
 			catch (Exception ex)
@@ -95,6 +96,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
 				{
 					TemporaryForm.Freeze(false);
 					SetBubbleEvent(false, ex.Message);
+					Memory.ReleaseComObject(TemporaryForm);
 				}
 
 			}
@@ -178,10 +180,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
 		{
 			try
 			{
-				// Unlike add and update, delete unfreezes in its own finally, but TemporaryForm is
-				// released only in OnFormDataDeleteAfter.
+				// Unlike add and update, delete unfreezes in its own finally; TemporaryForm is
+				// released here when the delete is cancelled, otherwise in OnFormDataDeleteAfter.
 				TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
+                bool cancelled = false;
                 try
                 {
                     TemporaryForm.Freeze(true);
@@ -189,15 +192,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                     // Deletion is blocked with a translated message naming the entry code when the
                     // document refuses it.
                     if (!TemporaryUdo.CanDelete())
+                    {
 						this.SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_CannotDeleteThisEntry", this.TemporaryUdo.Code));
+                        cancelled = true;
+                    }
                 }
                 catch (Exception ex)
                 {
                     SetBubbleEvent(false,ex.Message);
+                    cancelled = true;
                 }
                 finally
                 {
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        Memory.ReleaseComObject(TemporaryForm);
                 }
 			}
 			catch (Exception ex)
