@@ -45,6 +45,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                     // Cancelling the bubble event stops the add and shows the exception message to
                     // the user.
                     SetBubbleEvent(false, ex.Message);
+                    Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception error)
@@ -91,6 +92,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 catch (Exception ex)
                 {
                     TemporaryForm.Freeze(false);
+                    Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     SetBubbleEvent(false, ex.Message);
 
                 }
@@ -169,6 +171,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
 
                 TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
 
+                bool cancelled = false;
                 try
                 {
                     // Unlike add and update, delete always unfreezes in its own finally block, so
@@ -182,16 +185,22 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                     if (!TemporaryUdo.CanDelete())
                     {
                         SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_CannotDeleteThisEntry", TemporaryUdo.Code));
+                        cancelled = true;
                     }
 
                 }
                 catch (Exception ex)
                 {
                     SetBubbleEvent(false, ex.Message);
+                    cancelled = true;
                 }
                 finally
                 {
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                    {
+                        Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
+                    }
                 }
             }
             catch (Exception error)
