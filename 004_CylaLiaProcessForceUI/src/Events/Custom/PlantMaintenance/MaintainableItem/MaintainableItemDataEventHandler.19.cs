@@ -39,6 +39,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 // form is unfrozen here because no after-handler with its finally block will run
                 // to do it.
                 TemporaryForm.Freeze(false);
+                Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 this.SetBubbleEvent(false, ex.Message);
             }
 
@@ -90,6 +91,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             catch (Exception ex)
             {
                 TemporaryForm.Freeze(false);
+                Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 this.SetBubbleEvent(false, ex.Message);
             }
 
@@ -162,6 +164,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             TemporaryForm = businessObjectInfo.CurrentForm;
 
             TemporaryUdo = (IMaintainableItem)UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_MainItem);
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -170,18 +173,22 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 // that includes the record's Code.
                 if (!((IUDOBean)TemporaryUdo).CanDelete())
                 {
+                    cancelled = true;
                     this.SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_CannotDeleteThisEntry", TemporaryUdo.Code));
                 }
             }
             catch (Exception ex)
             {
+                cancelled = true;
                 this.SetBubbleEvent(false, ex.Message);
             }
             finally
             {
                 // Unlike add and update, the delete before-handler always unfreezes. The form is
-                // still not released, because the after-handler uses it.
+                // released only when the delete is cancelled, because the after-handler uses it.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
 
             #endregion Standard code - do not change
