@@ -39,8 +39,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             catch (Exception e)
             {
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 // Cancels the add and shows the message; the After event does not follow a
-                // cancelled action, so the form is unfrozen here.
+                // cancelled action, so the form is unfrozen and released here.
                 SetBubbleEvent(false, e.Message);
             }
         }
@@ -83,6 +84,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             catch (Exception e)
             {
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, e.Message);
             }
         }
@@ -140,6 +142,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = (IMaintainableItem)UdoFactoryClass.CreateDocument("", ObjectTypes.udoMaintainableItem);
 
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -148,6 +151,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 // item code.
                 if (!TemporaryUdo.CanDelete())
                 {
+                    cancelled = true;
                     SetBubbleEvent(false,
                         Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_CannotDeleteThisEntry",
                             TemporaryUdo.Code));
@@ -155,6 +159,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             }
             catch (Exception e)
             {
+                cancelled = true;
                 SetBubbleEvent(false, e.Message);
             }
             finally
@@ -162,6 +167,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 // Unlike add and update, the form is unfrozen here in all cases, so the delete
                 // dialog is not shown over a frozen form.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                {
+                    Memory.ReleaseComObject(TemporaryForm);
+                }
             }
         }
 
