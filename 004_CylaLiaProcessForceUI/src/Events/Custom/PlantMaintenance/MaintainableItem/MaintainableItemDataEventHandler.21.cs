@@ -52,6 +52,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                     // When loading fails the form is unfrozen at once, because the add is
                     // cancelled and the After handler may not come to unfreeze it.
                     TemporaryForm.Freeze(false);
+                    Memory.ReleaseComObject(TemporaryForm);
                     // Setting the bubble event to false cancels the add and shows the exception
                     // message to the user.
                     SetBubbleEvent(false, exc.Message);
@@ -117,6 +118,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 catch (Exception exc)
                 {
                     TemporaryForm.Freeze(false);
+                    Memory.ReleaseComObject(TemporaryForm);
                     SetBubbleEvent(false, exc.Message);
                 }
 
@@ -213,6 +215,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             {
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
+                bool cancelled = false;
 
                 try
                 {
@@ -225,11 +228,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                     // names the entry by its Code.
                     if (!TemporaryUdo.CanDelete())
                     {
+                        cancelled = true;
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_CannotDeleteThisEntry", TemporaryUdo.Code));
                     }
                 }
                 catch (Exception exc)
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, exc.Message);
                 }
                 finally
@@ -237,6 +242,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                     // The delete handler unfreezes in its own finally, so the form is never left
                     // frozen when the delete is refused or fails.
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                    {
+                        Memory.ReleaseComObject(TemporaryForm);
+                    }
                 }
 
             }
