@@ -41,6 +41,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             catch (Exception ex1)
             {
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 // Cancelling the bubble stops the add, and the exception text is shown as the
                 // reason.
                 base.SetBubbleEvent(false, ex1.Message);
@@ -81,6 +82,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             catch (Exception ex1)
             {
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 base.SetBubbleEvent(false, ex1.Message);
             }
 
@@ -150,6 +152,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_MainItem);
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -158,18 +161,22 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 // message naming its Code, and the delete never runs.
                 if (!TemporaryUdo.CanDelete())
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_CannotDeleteThisEntry", TemporaryUdo.Code));
                 }
             }
             catch (Exception ex)
             {
+                cancelled = true;
                 SetBubbleEvent(false, ex.Message);
             }
             finally 
             {
-                // Unlike add and update, this always unfreezes, even on success. The form is not
-                // released here but in OnFormDataDeleteAfter.
+                // Unlike add and update, this always unfreezes, even on success. The form is
+                // released here when the delete is cancelled, else in OnFormDataDeleteAfter.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    Memory.ReleaseComObject(TemporaryForm);
             }
 
         }
