@@ -51,6 +51,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 // On failure the after-handler may not run, so the freeze is lifted here before
                 // the add is cancelled with the error message.
                 this.TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(this.TemporaryForm);
                 this.SetBubbleEvent(false, ex2.Message);
             }
         }
@@ -104,6 +105,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             catch (Exception ex2)
             {
                 this.TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(this.TemporaryForm);
                 this.SetBubbleEvent(false, ex2.Message);
             }
         }
@@ -181,8 +183,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
         public override void OnFormDataDeleteBefore(ref Core.UI.Events.PBusinessObjectInfo businessObjectInfo)
         {
             base.OnFormDataDeleteBefore(ref businessObjectInfo);
-            // The form is not released here but left frozen-free in the field, because
-            // OnFormDataDeleteAfter still uses and releases it.
+            // The form is left frozen-free in the field, because OnFormDataDeleteAfter still uses
+            // and releases it; a refused delete releases it here.
+            bool deleteRefused = false;
             this.TemporaryForm = businessObjectInfo.CurrentForm;
             this.TemporaryUdo = UdoFactoryClass.CreateDocument("", (ObjectTypes)Convert.ToInt32("201"));
             try
@@ -193,6 +196,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 // code in the translated message.
                 if (!this.TemporaryUdo.CanDelete())
                 {
+                    deleteRefused = true;
                     this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_CannotDeleteThisEntry", new object[]
                     {
                         this.TemporaryUdo.Code
@@ -201,6 +205,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             }
             catch (Exception ex2)
             {
+                deleteRefused = true;
                 this.SetBubbleEvent(false, ex2.Message);
             }
             finally
@@ -208,6 +213,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 // Unlike add and update, delete always unfreezes here, so the form is never left
                 // frozen if the after-handler does not run.
                 this.TemporaryForm.Freeze(false);
+                if (deleteRefused)
+                {
+                    Memory.ReleaseComObject(this.TemporaryForm);
+                }
             }
         }
 
