@@ -44,6 +44,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 // On failure the action is cancelled and no After call is relied on to unfreeze,
                 // so the freeze is lifted here.
                 TemporaryForm.Freeze(false);
+                Tools.Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, ex.Message);
             }
         }
@@ -87,6 +88,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             catch (Exception ex)
             {
                 TemporaryForm.Freeze(false);
+                Tools.Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, ex.Message);
             }
         }
@@ -158,6 +160,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = (IMaintainableItem)UdoFactoryClass.CreateDocument("", ObjectTypes.MainItemMasterDataType);
 
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -168,6 +171,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 // record's code.
                 if (!TemporaryUdo.CanDelete())
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_CannotDeleteThisEntry",TemporaryUdo.Code));
                 }
             }
@@ -175,6 +179,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             {
                 // Any failure while checking the record also cancels the deletion, so a record
                 // that cannot be read is never deleted.
+                cancelled = true;
                 SetBubbleEvent(false, ex.Message);
             }
             finally
@@ -182,6 +187,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 // Unlike add and update, delete unfreezes in its own finally block, so the form is
                 // never left frozen for the After handler.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
