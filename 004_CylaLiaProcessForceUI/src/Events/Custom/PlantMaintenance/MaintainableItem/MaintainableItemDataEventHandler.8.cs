@@ -43,6 +43,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             catch (Exception ex)
             {
                  TemporaryForm.Freeze(false);
+                 Memory.ReleaseComObject(TemporaryForm);
                // Setting bubble to false cancels the add and shows the exception message to the
                // user.
                base.SetBubbleEvent(false, ex.Message);
@@ -68,8 +69,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 // Unfreezing and releasing always happen, even when AfterAdd fails, so the form is
                 // never left frozen.
                 TemporaryForm.Freeze(false);
-                // The form reference taken in the Before handler is released only here, so it must
-                // not be used after this handler returns.
+                // The form reference taken in the Before handler is released here, or in the Before
+                // handler when the add is cancelled, so it must not be used after this handler returns.
                 Memory.ReleaseComObject(TemporaryForm);
             }
         }
@@ -90,6 +91,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 // The update is cancelled here, so the form is unfrozen now instead of waiting for
                 // the After handler.
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 base.SetBubbleEvent(false, ex.Message);
             }
         }
@@ -161,6 +163,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
 
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
+            bool cancelled = false;
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
 
@@ -173,20 +176,24 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 // code, without throwing.
                 if (!((API.Core.IUDOBean)this.TemporaryUdo).CanDelete())
                 {
+                    cancelled = true;
                     this.SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_CannotDeleteThisEntry", TemporaryUdo.Code));
                 }
 
             }
             catch (Exception ex)
             {
+                cancelled = true;
                 base.SetBubbleEvent(false, ex.Message);
              
             }
             finally
             {
                 // Unlike add and update, the form is unfrozen in the Before handler; the form
-                // reference itself is still released in the After handler.
+                // reference itself is released in the After handler unless the delete is cancelled.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    Memory.ReleaseComObject(TemporaryForm);
 
             }
         }
