@@ -217,7 +217,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             docEx.EffectiveMeters.SetCurrentLine(rowNumber);
 
             DataSelectorForm.FormUid = form.UniqueID;
-            DataSelectorForm.DataTable = string.Format(MaintainableItemQueries.GetPhysicalMICodes, docEx.EffectiveMeters.U_EMType);
+            DataSelectorForm.DataTable = string.Format(MaintainableItemQueries.GetPhysicalMICodes, docEx.EffectiveMeters.U_EMType?.Replace("'", "''"));
             DataSelectorForm.Title = Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelectorTitle");
             DataSelectorForm.GridCaptions = new string[] { Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_CodeColumn"),
                                                            Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_NameColumn"),
