@@ -21,7 +21,7 @@ using CylaLia.Core.UI.Events.PFHelperEvents;
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableItem
 {
     [EnableEvent("DORBEFEN_MainItem")]
-    class MaintainableItemEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
+    partial class MaintainableItemEventHandler : CylaLia.Core.UI.Events.ApplicationItemEvent
     {
         public MaintainableItemEventHandler()
         {
@@ -76,7 +76,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             try
             {
                 SAPbouiCOM.Form oform = itemEvent.CurrentForm;
-                SAPbouiCOM.DataSource dataSources = oform.DataSources;
+                SAPbouiCOM.DataSources dataSources = oform.DataSources;
                 SAPbouiCOM.UserDataSources userDataSources = dataSources.UserDataSources;
                 SAPbouiCOM.UserDataSource loadCounter = userDataSources.Item("Load");
                 try
