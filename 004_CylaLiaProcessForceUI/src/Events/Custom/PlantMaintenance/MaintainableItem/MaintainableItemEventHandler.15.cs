@@ -26,7 +26,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             {
                 // The same event handler can receive selections for other forms, so only the
                 // maintainable-item screen type is handled here.
-                if (CylaLia.Core.Connection.ConnectionHolder.Application.Forms.Item(FormUid).TypeEx == "DORBEFEN_MainItem")
+                Form typeForm = CylaLia.Core.Connection.ConnectionHolder.Application.Forms.Item(FormUid);
+                string typeEx = typeForm.TypeEx;
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(typeForm);
+                if (typeEx == "DORBEFEN_MainItem")
                 {
                     Form form = CylaLia.Core.Connection.ConnectionHolder.Application.Forms.Item(FormUid);
                     try
@@ -39,6 +42,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                         // record back, then switch an unchanged record to update mode. Writing the
                         // record back replaces every form value, so the read must come first or
                         // edits not yet saved would be lost.
+                        if (data.Count > 0)
                         switch (DataSelectorType)
                         {
                             case "CFLParentMICodes":
@@ -133,8 +137,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
 
                             case "CFLPointLinkedMICodes":
                                 // This case and the ones like it check only for an empty Code.
-                                // There is no row-count or row -1 guard, so they rely on at least
-                                // one row being returned and on a line being selected.
+                                // An empty selection is skipped before the switch. There is no
+                                // row -1 guard, so they rely on a line being selected.
                                 var pointLinkedMACode = (string)data[data.Keys[0]]["Code"];
                                 if (!string.IsNullOrEmpty(pointLinkedMACode))
                                 {
