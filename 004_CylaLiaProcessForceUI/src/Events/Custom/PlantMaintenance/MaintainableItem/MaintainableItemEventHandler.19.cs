@@ -66,7 +66,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             try
             {
                 SAPbouiCOM.Form MaintainableItemForm = itemEvent.CurrentForm;
-                SAPbouiCOM.DataSource dataSource = MaintainableItemForm.DataSources;
+                SAPbouiCOM.DataSources dataSource = MaintainableItemForm.DataSources;
                 SAPbouiCOM.UserDataSources userDataSources = dataSource.UserDataSources;
                 SAPbouiCOM.UserDataSource Load = userDataSources.Item("Load");
                 // A value that cannot be parsed as a number is swallowed by the empty catch, so
