@@ -711,10 +711,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                             try
                             {
                                 DataSelectorForm.FormUid = FormUID;
-                                // extraConditions is appended to the format string before
-                                // string.Format runs. Any brace in a point id would then be read
-                                // as a placeholder and make Format throw.
-                                DataSelectorForm.DataTable = string.Format(ML.GetMIPoints + extraConditions, EscapeSqlText(miCode));
+                                // extraConditions is appended after string.Format runs, so a
+                                // brace in a point id stays plain text and is not read as a
+                                // placeholder.
+                                DataSelectorForm.DataTable = string.Format(ML.GetMIPoints, EscapeSqlText(miCode)) + extraConditions;
                                 DataSelectorForm.Title = Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_Points_Title");
                                 DataSelectorForm.GridCaptions = new[] { Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_Points_PointColumn"),
                                                                         Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_DataSelector_Points_PointDescriptionColumn"),
