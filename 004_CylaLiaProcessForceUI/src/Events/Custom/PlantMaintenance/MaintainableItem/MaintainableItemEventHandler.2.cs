@@ -212,11 +212,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 break;
                             }
                             List<string> assignedResources = GetAssignedResources(miResource.Code);
-                            // When nothing is assigned, the code leaves before touching the list.
-                            // The list keeps whatever conditions it already has, and the standard
-                            // lookup opens.
+                            // When nothing is assigned, the list's conditions are cleared and the
+                            // standard lookup opens unfiltered.
                             if (assignedResources.Count == 0)
+                            {
+                                var emptyChoose = form.ChooseFromLists;
+                                var emptyChooseFromList = emptyChoose.Item(cfl.ChooseFromListUID);
+                                try { emptyChooseFromList.SetConditions(new SAPbouiCOM.Conditions()); }
+                                finally { Memory.ReleaseComObject(emptyChooseFromList); Memory.ReleaseComObject(emptyChoose); }
                                 break;
+                            }
                             var choose = form.ChooseFromLists;
                             var chooseFromList = choose.Item(cfl.ChooseFromListUID);
                             try
