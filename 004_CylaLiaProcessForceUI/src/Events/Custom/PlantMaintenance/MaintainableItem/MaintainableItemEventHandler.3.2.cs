@@ -24,16 +24,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
         /// </summary>
         public override void OnDataSelectionAfter(string FormUid, SortedList<int, Dictionary<string, object>> data)
         {
-            // The || short-circuits, so Forms.Item is only called when a selector is active. The
+            // Forms.Item is only called when a selector is active. The
             // test reads DataSelectorHolder.FormUid, not the FormUid argument. It then confirms
             // that the receiving form is a maintainable-item form, because this handler ignores
             // selections meant for other forms.
-            if (string.IsNullOrEmpty(DataSelectorHolder.FormUid) || ConnectionHolder.Application.Forms.Item(FormUid).TypeEx != "DORBEFEN_MainItem")
+            if (string.IsNullOrEmpty(DataSelectorHolder.FormUid))
             {
                 return;
             }
 
             var form = ConnectionHolder.Application.Forms.Item(FormUid);
+            if (form.TypeEx != "DORBEFEN_MainItem")
+            {
+                Memory.ReleaseComObject(form);
+                return;
+            }
             try
             {
                 // The form is frozen while LoadToForm rewrites it, so the user does not see it
@@ -42,6 +47,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 form.Freeze(true);
                 // A selector type with no matching case changes nothing on the form, but the
                 // cleanup in finally still runs.
+                if (data.Count > 0)
                 switch (DataSelectorType)
                 {
                     case "CFLParentMICodes":
