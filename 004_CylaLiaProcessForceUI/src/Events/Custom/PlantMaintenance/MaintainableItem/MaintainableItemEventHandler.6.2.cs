@@ -156,6 +156,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 finally
                 {
                     form.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
                 }
             }
         }
@@ -247,12 +248,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
 
                         // SAP Business One stores an empty date as 1899-12-30, so that value, like
                         // MinValue and MaxValue, is treated as unset and replaced with today. The
-                        // Substring(0, 10) check only matches when the current culture formats
-                        // dates year-first, and Substring throws if ToString yields fewer than 10
-                        // characters.
+                        // date itself is compared, so the check does not depend on the current
+                        // culture.
                         if (maintainableItem.U_CommissionDate == DateTime.MinValue ||
                             maintainableItem.U_CommissionDate == DateTime.MaxValue ||
-                            maintainableItem.U_CommissionDate.ToString().Substring(0, 10) == "1899-12-30")
+                            maintainableItem.U_CommissionDate.Date == new DateTime(1899, 12, 30))
 
                             maintainableItem.U_CommissionDate = System.DateTime.Today;
 
