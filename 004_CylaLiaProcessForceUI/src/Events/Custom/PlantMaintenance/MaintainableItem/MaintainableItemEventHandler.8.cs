@@ -19,7 +19,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
     /// Binds this handler to the forms of the DORBEFEN_MainItem table.
     /// </summary>
     [EnableEvent(TableName: "DORBEFEN_MainItem")]
-    class MaintainableItemEventHandler : ApplicationItemEvent
+    partial class MaintainableItemEventHandler : ApplicationItemEvent
     {
         public override void OnComboSelectAfter(string FormUID, ref PItemEvent itemEvent)
         {
