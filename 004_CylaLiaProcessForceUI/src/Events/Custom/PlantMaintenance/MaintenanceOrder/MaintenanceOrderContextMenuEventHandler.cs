@@ -184,7 +184,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                             MaintenanceOrderEventHandler.ClearMaterialListDataSourcess(newForm);
                             MaintenanceOrderEventHandler.ClearCurrentTablesAndMatrixes(newForm);
                             MaintenanceOrderEventHandler.LoadMaterialTemplatesComboValues(newForm, mordData);
-                            MaintenanceOrderUITools.SetRouteMaterialListAccess(form);
+                            MaintenanceOrderUITools.SetRouteMaterialListAccess(newForm);
                             // The source form is closed, so only the new add-mode duplicate stays
                             // open.
                             form.Close();
@@ -193,6 +193,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                         finally
                         {
                             newForm.Freeze(false);
+                            Memory.ReleaseComObject(newForm);
                         }
                         break;
                     case "DORBEFEN_MaintenanceOrderIssueToMaintenance":
@@ -1072,35 +1073,47 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 // Any FIFO layer returned for the selected document line requires a journal entry
                 // series.
                 CTRecordset costsByTypeJE = this.GetJournalData_CostsByTypeJE(maintenanceOrder);
-                if (costsByTypeJE.RecordCount > 0)
+                try
                 {
-                    this.SetSeriesFlagForAdjustment("30");
+                    if (costsByTypeJE.RecordCount > 0)
+                    {
+                        this.SetSeriesFlagForAdjustment("30");
+                    }
+                }
+                finally
+                {
+                    costsByTypeJE.CleanMemory();
                 }
                 #endregion
 
                 #region TypesOfFifoLayerByOperationType
                 CTRecordset dataJournal = this.GetJournalData_OperTypes(maintenanceOrder);
-                if (dataJournal.RecordCount > 0)
+                try
                 {
-                    dataJournal.MoveFirst();
-                    while (!dataJournal.EoF)
+                    if (dataJournal.RecordCount > 0)
                     {
-                        string operType = Convert.ToString(dataJournal.Fields.Item("U_OperType").Value);
-
-                        // A backflushed issue also produces a journal entry, so the journal series
-                        // flag is set in addition to the flags for the operation type.
-                        if (HasBackflush(documentsRow, operType, docCollection))
+                        dataJournal.MoveFirst();
+                        while (!dataJournal.EoF)
                         {
-                            this.SetSeriesFlagForAdjustment("30");
-                        }
+                            string operType = Convert.ToString(dataJournal.Fields.Item("U_OperType").Value);
 
-                        this.SetSeriesFlagForAdjustment(operType);
-                        dataJournal.MoveNext();
+                            // A backflushed issue also produces a journal entry, so the journal series
+                            // flag is set in addition to the flags for the operation type.
+                            if (HasBackflush(documentsRow, operType, docCollection))
+                            {
+                                this.SetSeriesFlagForAdjustment("30");
+                            }
+
+                            this.SetSeriesFlagForAdjustment(operType);
+                            dataJournal.MoveNext();
+                        }
                     }
                 }
+                finally
+                {
+                    dataJournal.CleanMemory();
+                }
                 #endregion
-
-                dataJournal.CleanMemory();
 
                 #region set description and memo
                 AdjustDocumentDetails.JrnlMemo = Translation.GetTranslatedMessage("DORBEFEN_AdjMaintenanceOrderJournalMemo", maintenanceOrder.DocNum);
