@@ -416,6 +416,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                                     finally
                                     {
                                         CylaLia.Core.DI.Tools.Memory.ReleaseComObject(documentForm);
+                                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(pickEntryEditText);
+                                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(pickTypeComboBox);
                                         CylaLia.Core.DI.Tools.Memory.ReleaseComObject(matrix);
                                         CylaLia.Core.DI.Tools.Memory.ReleaseComObject(matrixItem);
                                         CylaLia.Core.DI.Tools.Memory.ReleaseComObject(items);
