@@ -557,9 +557,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                                        finally
                                        {
                                            // Only the objects taken in this branch are released.
-                                           // The cells read from the matrix are not released in
-                                           // this block.
+                                           // The cells read from the matrix are released in this
+                                           // block as well.
                                            Memory.ReleaseComObject(args);
+                                           Memory.ReleaseComObject(pickEntryCell);
+                                           Memory.ReleaseComObject(pickTpCell);
                                            Memory.ReleaseComObject(matrix);
                                            Memory.ReleaseComObject(item);
                                            Memory.ReleaseComObject(items);
