@@ -124,9 +124,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 // Flushing moves the just-edited cell into the data table. Without it, GetValue
                 // would read the value from before the edit.
                 matrix.FlushToDataSource();
-                // When rowNo is not below the row count, nothing is recalculated. The finally
+                // When rowNo is above the row count, nothing is recalculated. The finally
                 // block still releases every COM object.
-                if (rowNo >= dataRows.Count) return;
+                if (rowNo > dataRows.Count) return;
                 // Data table rows are 0-based, so matrix row rowNo maps to rowNo - 1.
                 double hours = dataTable.GetValue("Hours", rowNo - 1);
                 double quantity = dataTable.GetValue("Quantity", rowNo - 1);
@@ -160,7 +160,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 // This works the same way as the materials method, but on the CurrTools matrix and
                 // data table.
                 matrix.FlushToDataSource();
-                if (rowNo >= dataRows.Count) return;
+                if (rowNo > dataRows.Count) return;
                 double hours = dataTable.GetValue("Hours", rowNo - 1);
                 double quantity = dataTable.GetValue("Quantity", rowNo - 1);
                 dataTable.SetValue("TotalHours", rowNo - 1, hours * quantity);
