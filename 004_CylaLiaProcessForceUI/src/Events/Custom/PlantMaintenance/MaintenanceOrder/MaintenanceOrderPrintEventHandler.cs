@@ -75,10 +75,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     eventInfo.LayoutKey = _Doc.DocEntry.ToString();
 
                 }
-                catch
+                catch (Exception LoadEx)
                 {
                     // Any failure to read the form cancels the print instead of raising an error
                     // to the UI.
+                    System.Diagnostics.Trace.TraceError(LoadEx.ToString());
                     this.BubbleEvent = false;
                 }
 
