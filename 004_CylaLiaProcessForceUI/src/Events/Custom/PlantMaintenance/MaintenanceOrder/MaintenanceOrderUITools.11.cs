@@ -298,7 +298,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                                 if (((ChildBeans)targetMaitenanceOrder.RouteTasks).IsRowFilled())
                                     targetMaitenanceOrder.RouteTasks.Add();
 
-                                targetMaitenanceOrder.RouteTasks.U_MainOrderLineNo = moRoute.U_LineNum;
+                                targetMaitenanceOrder.RouteTasks.U_MainOrderLineNo = targetMaitenanceOrder.RouteMaintenanceOrders.U_LineNum;
 
                                 FieldDictionary targetChildFields1 = ((ChildBeans)targetMaitenanceOrder.RouteTasks).FieldDictionary;
                                 targetChildFields1["U_Sequence"].SetValueWithoutValidation(moTask.U_Sequence);
@@ -352,7 +352,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                                 if (((ChildBeans)targetMaitenanceOrder.RouteMaterials).IsRowFilled())
                                     targetMaitenanceOrder.RouteMaterials.Add();
 
-                                targetMaitenanceOrder.RouteMaterials.U_MainOrderLineNo = moRoute.U_LineNum;
+                                targetMaitenanceOrder.RouteMaterials.U_MainOrderLineNo = targetMaitenanceOrder.RouteMaintenanceOrders.U_LineNum;
 
                                 FieldDictionary targetChildFields1 = ((ChildBeans)targetMaitenanceOrder.RouteMaterials).FieldDictionary;
                                 // Material list code, description and class come from the template
@@ -378,7 +378,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                                 if (((ChildBeans)targetMaitenanceOrder.RouteTools).IsRowFilled())
                                     targetMaitenanceOrder.RouteTools.Add();
 
-                                targetMaitenanceOrder.RouteTools.U_MainOrderLineNo = moRoute.U_LineNum;
+                                targetMaitenanceOrder.RouteTools.U_MainOrderLineNo = targetMaitenanceOrder.RouteMaintenanceOrders.U_LineNum;
 
                                 FieldDictionary targetChildFields1 = ((ChildBeans)targetMaitenanceOrder.RouteTools).FieldDictionary;
                                 targetChildFields1["U_ItemCode"].SetValueWithoutValidation(moTool.U_ItemCode);
@@ -409,6 +409,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     // instead of throwing, unlike the plain indexers used for checklists.
                     if (routeMoLineNumDictioArray.ContainsKey(routetTask.U_MainOrderLineNo))
                     {
+                        if (((ChildBeans)targetMaitenanceOrder.RouteTasks).IsRowFilled())
+                            targetMaitenanceOrder.RouteTasks.Add();
                         targetMaitenanceOrder.RouteTasks.U_MainOrderLineNo = routeMoLineNumDictioArray[routetTask.U_MainOrderLineNo];
 
                         FieldDictionary targetChildFields = ((ChildBeans)targetMaitenanceOrder.RouteTasks).FieldDictionary;
@@ -431,15 +433,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
             {
                 // Route checklists link to a route task line, not to a route order line. The
                 // mapping therefore goes through the route task map.
-                if (routetChecklist.U_RouteTaskLineNum > 0 && !string.IsNullOrEmpty(routetChecklist.U_CheckCode))
+                if (routetChecklist.U_RouteTaskLineNum > 0 && !string.IsNullOrEmpty(routetChecklist.U_CheckCode) && routeTaskLineNumDictioArray.ContainsKey(routetChecklist.U_RouteTaskLineNum))
                 {
                     targetMaitenanceOrder.RouteChecklists.SetCurrentLine(targetMaitenanceOrder.RouteChecklists.Count - 1);
 
                     FieldDictionary targetChildFields = ((ChildBeans)targetMaitenanceOrder.RouteChecklists).FieldDictionary;
                     // The route task map is filled by the route task loop above, so that loop has
-                    // to run first. The indexer throws when a route checklist refers to a route
-                    // task that was skipped, either for its code or for a parent missing from the
-                    // route map.
+                    // to run first. A route checklist that refers to a route task that was
+                    // skipped, either for its code or for a parent missing from the route map, is
+                    // not copied.
                     targetChildFields["U_RouteTaskLineNum"].SetValueWithoutValidation(routeTaskLineNumDictioArray[routetChecklist.U_RouteTaskLineNum]);
                     targetChildFields["U_Sequence"].SetValueWithoutValidation(routetChecklist.U_Sequence);
                     targetChildFields["U_CheckCode"].SetValueWithoutValidation(routetChecklist.U_CheckCode);
@@ -474,6 +476,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     targetMaitenanceOrder.RouteMaterials.SetCurrentLine(targetMaitenanceOrder.RouteMaterials.Count - 1);
                     if (routeMoLineNumDictioArray.ContainsKey(routetMaterial.U_MainOrderLineNo))
                     {
+                        if (((ChildBeans)targetMaitenanceOrder.RouteMaterials).IsRowFilled())
+                            targetMaitenanceOrder.RouteMaterials.Add();
                         targetMaitenanceOrder.RouteMaterials.U_MainOrderLineNo = routeMoLineNumDictioArray[routetMaterial.U_MainOrderLineNo];
 
                         FieldDictionary targetChildFields = ((ChildBeans)targetMaitenanceOrder.RouteMaterials).FieldDictionary;
@@ -500,6 +504,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     targetMaitenanceOrder.RouteTools.SetCurrentLine(targetMaitenanceOrder.RouteTools.Count - 1);
                     if (routeMoLineNumDictioArray.ContainsKey(routetTool.U_MainOrderLineNo))
                     {
+                        if (((ChildBeans)targetMaitenanceOrder.RouteTools).IsRowFilled())
+                            targetMaitenanceOrder.RouteTools.Add();
                         targetMaitenanceOrder.RouteTools.U_MainOrderLineNo = routeMoLineNumDictioArray[routetTool.U_MainOrderLineNo];
 
                         FieldDictionary targetChildFields = ((ChildBeans)targetMaitenanceOrder.RouteTools).FieldDictionary;
