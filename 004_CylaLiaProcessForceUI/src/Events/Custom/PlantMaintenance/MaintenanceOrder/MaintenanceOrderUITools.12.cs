@@ -107,6 +107,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 case API.Documents.PlantMaintenance.Common.MaintenanceOrderStatus.Closed:
                     // Done and Closed orders lock every controlled column the other statuses can
                     // lock, plus the definition columns such as Sequence, Type and CheckCode.
+                    cellsWithAccessDependency.Add("Done");
                     cellsWithAccessDependency.Add("Sequence");
                     cellsWithAccessDependency.Add("Type");
                     cellsWithAccessDependency.Add("CheckCode");
