@@ -130,6 +130,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.otMaintenanceOrderTemplate);
+            var cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -138,11 +139,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 {
                     // Cancelling here stops the delete while the template is still in use; the
                     // message names the template code.
+                    cancelled = true;
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_MaintenanceOrderTemplate_CannotDeleteThisEntry", TemporaryUdo.Code));
                 }
             }
             catch (Exception ex)
             {
+                cancelled = true;
                 SetBubbleEvent(false, ex.Message);
             }
             finally
@@ -150,6 +153,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 // Delete always unfreezes here, whatever the outcome, so the After handler's
                 // second unfreeze comes on top of this one.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                {
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
+                }
             }
         }
 
