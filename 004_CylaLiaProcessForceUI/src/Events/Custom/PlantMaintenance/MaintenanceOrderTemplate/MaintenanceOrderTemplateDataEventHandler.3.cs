@@ -63,6 +63,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 // the matching After handler unfreezes and releases it, so Before and After must
                 // stay paired.
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 // Returning false from the bubble event cancels the add and shows the exception
                 // message to the user.
                 SetBubbleEvent(false, ex.Message);
@@ -181,6 +182,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.PF_MaintenanceOrderTemplate);
+            bool cancelled = false;
 
             try
             {
@@ -191,6 +193,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 if (!TemporaryUdo.CanDelete())
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_MaintenanceOrderTemplate_CannotDeleteThisEntry", TemporaryUdo.Code));
+                    cancelled = true;
                 }
             }
             catch (Exception ex)
@@ -202,6 +205,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 // Unlike add and update, delete unfreezes in Before on every path. The After
                 // handler unfreezes again, which is harmless.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                {
+                    Memory.ReleaseComObject(TemporaryForm);
+                }
             }
         }
 
