@@ -52,6 +52,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 TemporaryForm.Freeze(false);
                 // Cancelling the event stops the add and shows the exception message to the user.
                 SetBubbleEvent(false, Exc.Message);
+                Memory.ReleaseComObject(TemporaryForm);
             }
 
         }
@@ -169,6 +170,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrderTemplate);
+            bool cancelled = false;
             try
             {
                 // Unlike add and update, delete unfreezes in its own finally block, so the form is
@@ -181,15 +183,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 if (!TemporaryUdo.CanDelete())
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_MaintenanceOrderTemplate_CannotDeleteThisEntry", TemporaryUdo.Code));
+                    cancelled = true;
                 }
             }
             catch (Exception Exc)
             {
                 SetBubbleEvent(false, Exc.Message);
+                cancelled = true;
             }
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                {
+                    Memory.ReleaseComObject(TemporaryForm);
+                }
             }
         }
 
