@@ -50,6 +50,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     // SetBubbleEvent(false) means the save does not go ahead.
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, ex.Message);
+                    Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception ex)
@@ -101,6 +102,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, ex.Message);
+                    Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception ex)
@@ -175,22 +177,30 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
             {
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrderTemplate);
+                bool cancelled = false;
                 try
                 {
                     TemporaryForm.Freeze(true);
                     (TemporaryUdo as UIUDOBean).LoadFromForm(TemporaryForm);
                     if (!TemporaryUdo.CanDelete())
+                    {
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_MaintenanceOrderTemplate_CannotDeleteThisEntry", TemporaryUdo.Code));
+                        cancelled = true;
+                    }
                 }
                 catch (Exception ex)
                 {
                     SetBubbleEvent(false, ex.Message);
+                    cancelled = true;
                 }
                 finally
                 {
                     // Unlike add and update, the form is unfrozen here in every case.
-                    // OnFormDataDeleteAfter still unfreezes and releases TemporaryForm.
+                    // When the deletion is cancelled TemporaryForm is released here; otherwise
+                    // OnFormDataDeleteAfter still unfreezes and releases it.
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception ex)
