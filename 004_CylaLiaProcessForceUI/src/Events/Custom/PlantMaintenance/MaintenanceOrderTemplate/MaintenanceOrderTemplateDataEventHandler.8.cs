@@ -170,6 +170,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument(T03090, CylaLia.ProcessForce.API.Core.ObjectTypes.DORBEFEN_MainOrdTmp);
 
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(activate: true);
@@ -179,11 +180,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 // the template code.
                 if (!((IUDOBean)TemporaryUdo).CanDelete())
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_MaintenanceOrderTemplate_CannotDeleteThisEntry", TemporaryUdo.Code));
                 }
             }
             catch (Exception ex)
             {
+                cancelled = true;
                 SetBubbleEvent(false, ex.Message);
             }
             finally
@@ -191,6 +194,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 // Delete unfreezes in its own finally, so the Freeze(false) in the After handler
                 // is a second unfreeze.
                 TemporaryForm.Freeze(activate: false);
+                if (cancelled)
+                {
+                    Tools.Memory.ReleaseComObject(TemporaryForm);
+                }
             }
         }
 
