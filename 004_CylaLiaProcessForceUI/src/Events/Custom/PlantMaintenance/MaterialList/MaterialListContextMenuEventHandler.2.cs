@@ -78,8 +78,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                         // The original form is closed only after its data has been read and
                         // written into the new form, so nothing is read from a closed form.
                         activeForm.Close();
-
-                        Memory.ReleaseComObject(activeForm);
                     }
                     finally
                     {
