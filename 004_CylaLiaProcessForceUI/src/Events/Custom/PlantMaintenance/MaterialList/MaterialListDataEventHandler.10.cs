@@ -35,8 +35,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
             catch (Exception ex)
             {
                 // On failure the add is cancelled through SetBubbleEvent, so the form is unfrozen
-                // here rather than left for the After handler.
+                // and released here rather than left for the After handler.
                 TemporaryForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, ex.Message);
             }
         }
@@ -71,8 +72,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
             }
             catch (Exception ex)
             {
-                // The update is cancelled, so the form is unfrozen here.
+                // The update is cancelled, so the form is unfrozen and released here.
                 TemporaryForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, ex.Message);
             }
         }
@@ -135,6 +137,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.otMaterialList);
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -142,17 +145,23 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 // A failed CanDelete cancels the delete with a translated message that names the
                 // entry's code.
                 if (!TemporaryUdo.CanDelete())
+                {
+                    cancelled = true;
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_MaterialList_CannotDeleteThisEntry", TemporaryUdo.Code));
+                }
             }
             catch (Exception ex)
             {
+                cancelled = true;
                 SetBubbleEvent(false, ex.Message);
             }
             finally
             {
                 // Unlike add and update, the delete path always unfreezes here; the form itself is
-                // released only in OnFormDataDeleteAfter.
+                // released here when the delete is cancelled, otherwise in OnFormDataDeleteAfter.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
