@@ -44,6 +44,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 // On failure the After event may not run, so the form is unfrozen here before the
                 // add is cancelled.
                 TemporaryForm.Freeze(false);
+                Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, ex.Message);
                 return;
             }
@@ -88,6 +89,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
             {
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, ex.Message);
+                Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 return;
             }
         }
@@ -159,6 +161,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.MaterialListDocument);
 
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -167,10 +170,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 // A failed CanDelete only cancels the event. There is no return, so the finally
                 // still unfreezes the form and TemporaryUdo stays set for the After handler.
                 if (!((IUDOBean)TemporaryUdo).CanDelete())
+                {
+                    cancelled = true;
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_MaterialList_CannotDeleteThisEntry", TemporaryUdo.Code));
+                }
             }
             catch (Exception ex)
             {
+                cancelled = true;
                 SetBubbleEvent(false, ex.Message);
                 return;
             }
@@ -179,6 +186,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 // The delete path unfreezes in Before, unlike add and update, so the form is not
                 // frozen while the deletion is confirmed and carried out.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
