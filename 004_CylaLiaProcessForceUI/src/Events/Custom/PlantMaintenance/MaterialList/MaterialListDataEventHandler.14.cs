@@ -42,6 +42,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 // Setting bubble to false cancels the add and shows the exception message to the
                 // user.
                 SetBubbleEvent(false, exc.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }   
         }
         /// <summary>
@@ -83,6 +84,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
             {
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, exc.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -150,6 +152,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.MaterialList);
 
+            bool cannotDelete = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -158,10 +161,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 // A record that is still in use stops the delete with a translated message that
                 // names its code.
                 if (TemporaryUdo.CanDelete() == false)
+                {
+                    cannotDelete = true;
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_MaterialList_CannotDeleteThisEntry", new object[] { TemporaryUdo.Code }));
+                }
             }
             catch (Exception exc)
             {                
+                cannotDelete = true;
                 SetBubbleEvent(false, exc.Message);
 
             }
@@ -169,6 +176,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
             {
                 // Unlike add and update, delete unfreezes here in every case.
                 TemporaryForm.Freeze(false);
+                if (cannotDelete)
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
 
             }
                 
