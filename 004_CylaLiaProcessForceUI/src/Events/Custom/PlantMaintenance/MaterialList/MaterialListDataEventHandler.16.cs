@@ -46,6 +46,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                     // Passing false with the message stops the add from bubbling on and shows the
                     // error text.
                     this.SetBubbleEvent(false, e.Message);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
 
                 #endregion
@@ -117,6 +118,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 {
                     TemporaryForm.Freeze(false);
                     this.SetBubbleEvent(false, e.Message);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
                 #endregion
             }
@@ -213,6 +215,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 TemporaryUdo =
                     UdoFactoryClass.CreateDocument("", ObjectTypes.mtPlantMaintenanceMaterialList);
 
+                bool cannotDelete = false;
                 try
                 {
                     TemporaryForm.Freeze(true);
@@ -221,6 +224,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                     // names its Code.
                     if (!TemporaryUdo.CanDelete())
                     {
+                        cannotDelete = true;
                         this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_MaterialList_CannotDeleteThisEntry",
                                                                                     TemporaryUdo.Code));
                     }
@@ -228,6 +232,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 }
                 catch (Exception e) 
                 {
+                    cannotDelete = true;
                     this.SetBubbleEvent(false, e.Message);
                 }
                 finally
@@ -235,6 +240,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                     // Unlike add and update, delete unfreezes here as well, so
                     // OnFormDataDeleteAfter unfreezes an already unfrozen form.
                     TemporaryForm.Freeze(false);
+                    if (cannotDelete)
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
 
                 #endregion
