@@ -46,6 +46,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                     // SetBubbleEvent, because the After step may never run for a cancelled action.
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, e.Message);
+                    TemporaryForm.ReleaseComObject();
                 }
             }
             catch (Exception e) { throw; }
@@ -95,6 +96,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                     // update.
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, e.Message);
+                    TemporaryForm.ReleaseComObject();
                 }
             }
             catch (Exception e) { throw; }
@@ -166,6 +168,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.IPlantMaintenance_MatList);
 
+                bool cancelled = false;
                 try
                 {
                     // Here the form is unfrozen in this method's own finally block, unlike add and
@@ -176,16 +179,22 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                     // that names the entry's Code.
                     if (!TemporaryUdo.CanDelete())
                     {
+                        cancelled = true;
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_MaterialList_CannotDeleteThisEntry", TemporaryUdo.Code));
                     }
                 }
                 catch (Exception e)
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, e.Message);
                 }
                 finally
                 {
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                    {
+                        TemporaryForm.ReleaseComObject();
+                    }
                 }
             }
             catch (Exception e) { throw; }
