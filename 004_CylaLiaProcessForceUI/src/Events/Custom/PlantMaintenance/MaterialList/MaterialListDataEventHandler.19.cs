@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
             // The form and business object are kept in fields so the matching After handler can
-            // finish the same add; the form is only released there.
+            // finish the same add; the form is released there, or here if the add is cancelled.
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", SAPO.ObjectTypes.DORBEFEN_MatList);
             try
@@ -32,6 +32,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 // The form is unfrozen here only on failure; on success it stays frozen until
                 // OnFormDataAddAfter unfreezes and releases it.
                 TemporaryForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 // Setting the bubble flag to false cancels the add and shows the exception message
                 // to the user.
                 SetBubbleEvent(false, ex.Message);
@@ -73,6 +74,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 // OnFormDataUpdateAfter unfreezes and releases it.
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, ex.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -136,6 +138,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", SAPO.ObjectTypes.DORBEFEN_MatList);
+            bool deleteCancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -145,17 +148,23 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 if (!TemporaryUdo.CanDelete())
                 {
                     SetBubbleEvent(false,Translation.GetTranslatedMessage("DORBEFEN_MaterialList_CannotDeleteThisEntry", TemporaryUdo.Code));
+                    deleteCancelled = true;
                 }
             }
             catch (System.Exception ex)
             {
                 SetBubbleEvent(false,ex.Message);
+                deleteCancelled = true;
             }
             finally
             {
-                // Unlike add and update, the form is unfrozen here on every path, but it is still
-                // released only in OnFormDataDeleteAfter.
+                // Unlike add and update, the form is unfrozen here on every path; it is released
+                // here when the entry cannot be deleted, otherwise in OnFormDataDeleteAfter.
                 TemporaryForm.Freeze(false);
+                if (deleteCancelled)
+                {
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
+                }
             }
         }
 
