@@ -40,9 +40,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 }
                 catch (Exception ex)
                 {
-                    // Unfreezes here because vetoing the event may mean the After handler, which
-                    // normally unfreezes, does not run.
+                    // Unfreezes and releases here because vetoing the event may mean the After
+                    // handler, which normally unfreezes and releases, does not run.
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     // Returning false through the bubble event cancels the add and shows the
                     // exception message to the user.
                     SetBubbleEvent(false, ex.Message);
@@ -94,6 +95,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, ex.Message);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception E)
@@ -165,6 +167,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
 
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
+            bool cancelled = false;
             try
             {
                 TemporaryForm = businessObjectInfo.CurrentForm;
@@ -180,6 +183,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                     // code.
                     if (!TemporaryUdo.CanDelete())
                     {
+                        cancelled = true;
                         SetBubbleEvent(false,
                             Translation.GetTranslatedMessage("DORBEFEN_MaterialList_CannotDeleteThisEntry",
                                 TemporaryUdo.Code));
@@ -187,6 +191,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 }
                 catch (Exception ex)
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, ex.Message);
                 }
                 finally
@@ -194,6 +199,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                     // Unlike add and update, delete unfreezes here in every case, so the After
                     // handler's unfreeze is an extra safeguard.
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception E)
