@@ -37,6 +37,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 // On failure, the form is unfrozen here and the add is cancelled. The After
                 // handler runs only when the add goes ahead.
                 TemporaryForm.Freeze(false);
+                Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, ex.Message);
             }
         }
@@ -76,6 +77,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 // Same rule as the add path: unfreeze and cancel the update here, because the
                 // After handler will not unfreeze the form.
                 TemporaryForm.Freeze(false);
+                Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, ex.Message);
             }
         }
@@ -143,6 +145,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
             TemporaryForm = businessObjectInfo.CurrentForm;
 
             TemporaryUdo = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.PF_MatList);
+            bool cancelled = false;
             try
             {
                 // Unlike add and update, delete unfreezes in its own finally, even when the check
@@ -152,16 +155,22 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 // Cancels the delete with a translated message naming the entry's code when the
                 // document refuses deletion. The record stays in place.
                 if (!TemporaryUdo.CanDelete())
+                {
+                    cancelled = true;
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_MaterialList_CannotDeleteThisEntry", TemporaryUdo.Code));
+                }
             }
             catch (Exception ex)
             {
 
+                cancelled = true;
                 SetBubbleEvent(false, ex.Message);
             }
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
