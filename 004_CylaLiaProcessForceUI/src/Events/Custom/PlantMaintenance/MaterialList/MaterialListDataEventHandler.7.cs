@@ -39,6 +39,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 TemporaryForm.Freeze(false);
                 // Passing false cancels the add and shows the exception text to the user.
                 SetBubbleEvent(false, ex.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -79,6 +80,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 // The update is being cancelled, so the form is unfrozen here.
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, ex.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -144,6 +146,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.MaterialLists);
+            bool deleteCancelled = false;
             try
             {
                 // Unlike add and update, delete unfreezes in its own finally block, so the form
@@ -156,15 +159,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                     // Cancels the delete and shows a translated message that includes the entry's
                     // code.
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_MaterialList_CannotDeleteThisEntry", TemporaryUdo.Code));
+                    deleteCancelled = true;
                 }
             }
             catch (Exception ex)
             {
                 SetBubbleEvent(false, ex.Message);
+                deleteCancelled = true;
             }
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (deleteCancelled)
+                {
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
+                }
             }
         }
 
