@@ -45,6 +45,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 // Returning false cancels the add, so the After handler will not release the form;
                 // the freeze is undone here instead.
                 SetBubbleEvent(false, ex.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(this.TemporaryForm);
             }
         }
 
@@ -82,6 +83,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
             {
                 this.TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, ex.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(this.TemporaryForm);
             }
         }
 
@@ -160,6 +162,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
         public override void OnFormDataDeleteBefore(ref Core.UI.Events.PBusinessObjectInfo businessObjectInfo)
         {
             this.TemporaryForm = businessObjectInfo.CurrentForm;
+            bool deleteRefused = false;
 
             this.TemporaryUdo = (IMaterialList)UdoFactoryClass.CreateDocument(Constants.ModuleCode);
             try
@@ -173,17 +176,23 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                     // Stops the delete while the entry is still in use; the message names the
                     // entry by its code.
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_MaterialList_CannotDeleteThisEntry", this.TemporaryUdo.Code));
+                    deleteRefused = true;
                 }
             }
             catch (Exception ex)
             {
                 SetBubbleEvent(false, ex.Message);
+                deleteRefused = true;
             }
             finally
             {
                 // Unlike add and update, delete always unfreezes here, so the form is never left
                 // frozen whether or not deletion goes ahead.
                 this.TemporaryForm.Freeze(false);
+                if (deleteRefused)
+                {
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(this.TemporaryForm);
+                }
             }
         }
 
