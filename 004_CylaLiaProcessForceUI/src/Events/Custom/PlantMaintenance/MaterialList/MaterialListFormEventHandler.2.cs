@@ -125,6 +125,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                     case "CFLWhsCodes":
                         var conditions = form.ChooseFromLists;
                         var cflItemCodes = conditions.Item(cfl.ChooseFromListUID);
+                        try
+                        {
                         IMaterialList docv = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OMatList) as IMaterialList;
                         ((UIUDOBean)docv).LoadFromForm(form);
                         ((IUDOChildBean)docv.Items).SetCurrentLine(itemEvent.Row - 1);
@@ -135,8 +137,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                             SetBubbleEvent(false);
                             return;
                         }
-                        try
-                        {
                             // The conditions are replaced on every opening, so the list always
                             // matches the current line's item rather than an earlier one.
                             cflItemCodes.SetConditions(PlantMaintenanceTools.GetWarehousesChooseFromListConditions(docv.Items.U_ItemCode));
@@ -290,7 +290,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
             // since the selection event can arrive for other form types.
             if (!string.IsNullOrEmpty(DataSelectorHolder.FormUid))
             {
-                if (ConnectionHolder.Application.Forms.Item(FormUid).TypeEx == "DORBEFEN_MatList")
+                var typeForm = ConnectionHolder.Application.Forms.Item(FormUid);
+                var formType = typeForm.TypeEx;
+                Memory.ReleaseComObject(typeForm);
+                if (formType == "DORBEFEN_MatList")
                 {
                     var form = ConnectionHolder.Application.Forms.Item(FormUid);
                     try
