@@ -120,6 +120,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                     case "CFLWhsCodes":
                         var cfls = form.ChooseFromLists;
                         var WhsCfl = cfls.Item(cfl_event.ChooseFromListUID);
+                        try
+                        {
 
                         IMaterialList maintenanceListBean1 = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaterialList);
                         (maintenanceListBean1 as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
@@ -131,8 +133,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                             SetBubbleEvent(false);
                             return;
                         }
-                        try
-                        {
                             // Narrows the warehouse list to those allowed for the line's item; the
                             // conditions are set before the list opens, which is why this runs in
                             // the Before event.
@@ -327,6 +327,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                         Memory.ReleaseComObject(form);
                     }
                 }//if (form.TypeEx == "DORBEFEN_MatList")
+                else
+                    Memory.ReleaseComObject(form);
             }//if (!string.IsNullOrEmpty(CylaLia.Core.UI.Tools.DataSelector.DataSelectorHolder.FormUid))
         }//OnDataSelectionAfter
 
