@@ -32,6 +32,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     // cancelled add; returning false from SetBubbleEvent stops the add with the
                     // error text.
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     SetBubbleEvent(false, e.Message);
                 }
             }
@@ -81,6 +82,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     // Unfreezing here matters because a cancelled update is not followed by the
                     // After handler that would unfreeze it.
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     SetBubbleEvent(false, e.Message);
                 }
             }
@@ -155,6 +157,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
             {
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.MeterReading);
+                bool cancelled = false;
                 try
                 {
                     TemporaryForm.Freeze(true);
@@ -162,17 +165,23 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     // When CanDelete() returns false, the delete is cancelled and the document's
                     // ErrorDescription is shown to the user.
                     if (!TemporaryUdo.CanDelete())
+                    {
                         SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
+                        cancelled = true;
+                    }
                 }
                 catch (Exception e)
                 {
                     SetBubbleEvent(false, e.Message);
+                    cancelled = true;
                 }
                 finally
                 {
-                    // The delete path unfreezes in its Before handler on every outcome, but the
-                    // form is still released only in OnFormDataDeleteAfter.
+                    // The delete path unfreezes in its Before handler on every outcome; the form
+                    // is released here when the delete is cancelled, else in OnFormDataDeleteAfter.
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception)
