@@ -35,6 +35,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 catch (System.Exception ex)
                 {
                     TemporaryForm.Freeze(false);
+                    Memory.ReleaseComObject(TemporaryForm);
                     // Cancels the add, so the matching After handler is not expected to run; the
                     // freeze is undone above for that reason.
                     SetBubbleEvent(false, ex.Message);
@@ -95,6 +96,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 catch (System.Exception ex)
                 {
                     TemporaryForm.Freeze(false);
+                    Memory.ReleaseComObject(TemporaryForm);
                     SetBubbleEvent(false, ex.Message);
                     return;
                 }
@@ -184,6 +186,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
             {
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = (IMeterReading)UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.htMeterReading);
+                bool cancelled = false;
                 try
                 {
                     TemporaryForm.Freeze(true);
@@ -192,18 +195,25 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     // A refused delete cancels the event with the document's own error text, and
                     // the form is left open.
                     if (!(baseBean.CanDelete()))
+                    {
+                        cancelled = true;
                         SetBubbleEvent(false, baseBean.ErrorDescription);
+                    }
                 }
                 catch (System.Exception ex)
                 {
                     // Any failure while checking also cancels the delete.
+                    cancelled = true;
                     SetBubbleEvent(false, ex.Message);
                 }
                 finally
                 {
-                    // Unlike add and update, the form is unfrozen here on every path and is not
-                    // released, because the After handler still needs TemporaryForm.
+                    // Unlike add and update, the form is unfrozen here on every path and is
+                    // released only when the delete is cancelled, because otherwise the After
+                    // handler still needs TemporaryForm.
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (System.Exception error)
