@@ -40,6 +40,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     // Cancels the add and shows the exception message, so a failed load or
                     // validation never reaches the database.
                     SetBubbleEvent(false, exception.Message);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
 
             }
@@ -90,6 +91,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, exception.Message);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
 
             }
@@ -167,6 +169,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
             {
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.MeterReading);
+                bool cancelled = false;
                 try
                 {
                     TemporaryForm.Freeze(true);
@@ -175,6 +178,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     TemporaryUdo.LoadFromForm(TemporaryForm);
                     if (!TemporaryUdo.CanDelete())
                     {
+                        cancelled = true;
                         // Blocks the delete with the document's own reason when CanDelete refuses
                         // it.
                         SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
@@ -183,6 +187,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 }
                 catch (Exception exception)
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, exception.Message);
                 }
                 finally
@@ -190,6 +195,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     // Delete unfreezes in every case here, unlike add and update, which keep the
                     // form frozen until the After event.
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
 
             }
