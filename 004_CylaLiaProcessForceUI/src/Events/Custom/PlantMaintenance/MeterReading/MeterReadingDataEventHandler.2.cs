@@ -39,6 +39,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 // Unfreezes here because cancelling the event stops the Add from going ahead; the
                 // form stays frozen on success until the After handler runs.
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 // Cancels the Add and shows the exception message to the user.
                 SetBubbleEvent(false, ex.Message);
             }
@@ -80,6 +81,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
             catch (Exception ex)
             {
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, ex.Message);
             }
         }
@@ -147,27 +149,33 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", (ObjectTypes) Enums.ObjectType.DORBEFEN_ODDT_MERE);
+            bool cancelled = false;
             try
             {
                 // Unlike Add and Update, this handler unfreezes in its own finally, and
-                // TemporaryForm is released only in OnFormDataDeleteAfter.
+                // TemporaryForm is released here when deletion is refused, otherwise in OnFormDataDeleteAfter.
                 TemporaryForm.Freeze(true);
                 (TemporaryUdo as UIUDOBean).LoadFromForm(TemporaryForm);
                 // When deletion is not allowed, the event is cancelled and the document's
                 // ErrorDescription is shown as the reason.
                 if (!TemporaryUdo.CanDelete())
                 {
-
+                    cancelled = true;
                     SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
                 }
             }
             catch (Exception ex)
             {
+                cancelled = true;
                 SetBubbleEvent(false, ex.Message);
             }
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                {
+                    Memory.ReleaseComObject(TemporaryForm);
+                }
             }
         }
 
