@@ -53,6 +53,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     // Unfreeze here because the add is cancelled below and the form must not be
                     // left frozen.
                     TemporaryForm.Freeze(false);
+                    Memory.ReleaseComObject(TemporaryForm);
                     // Cancelling the bubble event stops the add and shows the exception message to
                     // the user.
                     SetBubbleEvent(false, exc.Message);
@@ -109,6 +110,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
 
             } catch (Exception exc) {
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, exc.Message);
             }
 
@@ -195,6 +197,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
 
                 TemporaryUdo = (IMeterReading)UdoFactoryClass.CreateDocument("", ObjectTypes.MeterReading);
 
+                bool deleteCancelled = false;
                 try
                 {
                     TemporaryForm.Freeze(true);
@@ -204,11 +207,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     // deleted and the business object's own error text is shown.
                     if (!((IUDOBean)TemporaryUdo).CanDelete())
                     {
+                        deleteCancelled = true;
                         SetBubbleEvent(false, ((IUDOBean)TemporaryUdo).ErrorDescription);
                     }
                 }
                 catch (Exception exc)
                 {
+                    deleteCancelled = true;
                     SetBubbleEvent(false, exc.Message);
                 }
                 finally
@@ -216,6 +221,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     // Delete unfreezes in its own finally, so the After handler's unfreeze is not
                     // the only release here.
                     TemporaryForm.Freeze(false);
+                    if (deleteCancelled)
+                    {
+                        Memory.ReleaseComObject(TemporaryForm);
+                    }
                 }
             }
             catch (Exception)
