@@ -35,6 +35,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     // On failure the add is cancelled and OnFormDataAddAfter may not run, so the
                     // freeze is lifted here instead.
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
 
                     SetBubbleEvent(false, e.Message);
                 }
@@ -90,6 +91,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     // On failure the update is cancelled, so the freeze is lifted here rather than
                     // in the after handler.
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
 
                     SetBubbleEvent(false, e.Message);
                 }
@@ -167,6 +169,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 TemporaryForm                       = businessObjectInfo.CurrentForm;
                 TemporaryUdo                        = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OMeterR);
 
+                bool deleteRefused                  = false;
                 try
                 {
                     TemporaryForm.Freeze(true);
@@ -176,17 +179,23 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     // Cancelling the event stops the delete and shows the document's own reason to
                     // the user.
                     if (!TemporaryUdo.CanDelete())
+                    {
                         SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
+                        deleteRefused = true;
+                    }
                 }
                 catch (Exception e)
                 {
                     SetBubbleEvent(false, e.Message);
+                    deleteRefused = true;
                 }
                 finally
                 {
                     // Unlike add and update, the freeze is always lifted here because the delete
                     // must not run with a frozen form.
                     TemporaryForm.Freeze(false);
+                    if (deleteRefused)
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception)
