@@ -45,6 +45,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
             catch (Exception ex)
             {
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 // Setting the bubble flag to false stops the add, so the message is the only error
                 // the user sees.
                 SetBubbleEvent(false, ex.Message);
@@ -83,6 +84,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
             catch (Exception ex)
             {
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, ex.Message);
             }
         }
@@ -144,6 +146,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", (ObjectTypes)MeterReadObjectType);
+            bool cancelled = false;
             try
             {
                 // Unlike add and update, delete unfreezes in its finally block, so the form is not
@@ -154,16 +157,20 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 // text.
                 if (!((IUDOBean)TemporaryUdo).CanDelete())
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, ((IUDOBean)TemporaryUdo).ErrorDescription);
                 }
             }
             catch (Exception ex)
             {
+                cancelled = true;
                 SetBubbleEvent(false, ex.Message);
             }
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
