@@ -33,6 +33,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 // On failure the add is cancelled, so no After event may follow; unfreeze here or
                 // the form stays frozen.
                 TemporaryForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, e.Message);
             }
         }
@@ -78,6 +79,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
             catch (Exception e)
             {
                 TemporaryForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, e.Message);
             }
         }
@@ -153,23 +155,30 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.MeterReading);
+            bool cancelled = false;
 
             try
             {
                 TemporaryForm.Freeze(true);
                 TemporaryUdo.LoadFromForm(TemporaryForm);
                 if (!TemporaryUdo.CanDelete())
+                {
+                    cancelled = true;
                     SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
+                }
             }
             catch (Exception e)
             {
+                cancelled = true;
                 SetBubbleEvent(false, e.Message);
             }
             finally
             {
                 // Unlike add and update, the form is unfrozen here already, while TemporaryForm
-                // stays unreleased until OnFormDataDeleteAfter.
+                // stays unreleased until OnFormDataDeleteAfter unless the delete is cancelled.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
