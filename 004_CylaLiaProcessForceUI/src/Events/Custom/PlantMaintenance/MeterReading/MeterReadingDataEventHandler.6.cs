@@ -40,6 +40,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
             catch (Exception ex)
             {
                 this.TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 // Cancelling the bubble event stops the add and shows the exception message to the
                 // user.
                 base.SetBubbleEvent(false, ex.Message);
@@ -81,6 +82,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
             catch (Exception ex)
             {
                 this.TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 base.SetBubbleEvent(false, ex.Message);
             }
         }
@@ -96,7 +98,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
             {
                 (TemporaryUdo as UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
                 (TemporaryUdo as UIUDOBean).LoadToForm(TemporaryForm);
-                SAPbouiCOM.DataSource dataSources = this.TemporaryForm.DataSources;                
+                SAPbouiCOM.DataSources dataSources = this.TemporaryForm.DataSources;                
                 SAPbouiCOM.UserDataSources userDataSources = dataSources.UserDataSources;
                 try
                 {
@@ -152,24 +154,29 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
         {
             this.TemporaryForm = (businessObjectInfo.CurrentForm);
             this.TemporaryUdo = (IMeterReading)(UdoFactoryClass.CreateDocument("", ObjectTypes.MeterReading));
+            bool cancelled = false;
             try
             {
                 this.TemporaryForm.Freeze(true);
                 (TemporaryUdo as UIUDOBean).LoadFromForm(TemporaryForm);
                 if(!TemporaryUdo.CanDelete())
                 {
+                    cancelled = true;
                     base.SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
                 }
             }
             catch (Exception ex)
             {
+                cancelled = true;
                 base.SetBubbleEvent(false, ex.Message);
             }
             finally
             {
-                // The form is always unfrozen here. The form reference is still kept, because
-                // OnFormDataDeleteAfter releases it.
+                // The form is always unfrozen here. The form reference is kept unless the delete
+                // is cancelled, because OnFormDataDeleteAfter releases it.
                 this.TemporaryForm.Freeze(false);
+                if (cancelled)
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
