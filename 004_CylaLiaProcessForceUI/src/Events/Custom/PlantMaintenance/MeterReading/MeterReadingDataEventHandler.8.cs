@@ -40,6 +40,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 catch (Exception e)
                 {
                     this.TemporaryForm.Freeze(false);
+                    Memory.ReleaseComObject(this.TemporaryForm);
                     SetBubbleEvent(false, e.Message);
                 }
             }
@@ -83,6 +84,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 catch (Exception e)
                 {
                     this.TemporaryForm.Freeze(false);
+                    Memory.ReleaseComObject(this.TemporaryForm);
                     SetBubbleEvent(false, e.Message);
                 }
             }
@@ -151,13 +153,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
         /// <summary>
         /// Unlike add and update, this unfreezes in finally, so the form is not frozen across the
         /// delete itself. The form reference is still kept for the After handler, which releases
-        /// it.
+        /// it; when the delete is cancelled here, the form is released here instead.
         /// </summary>
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
             {
                 this.TemporaryForm = businessObjectInfo.CurrentForm;
                 this.TemporaryUdo = UdoFactoryClass.CreateDocument(ObjectTypes.DORBEFEN_MeterReading);
+                bool cancelled = false;
                 try
                 {
                     this.TemporaryForm.Freeze(true);
@@ -166,16 +169,22 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     // rather than an exception message.
                     if (!this.TemporaryUdo.CanDelete())
                     {
+                        cancelled = true;
                         this.SetBubbleEvent(false, this.TemporaryUdo.ErrorDescription);
                     }
                 }
                 catch (Exception e)
                 {
+                    cancelled = true;
                     this.SetBubbleEvent(false, e.Message);
                 }
                 finally
                 {
                     this.TemporaryForm.Freeze(false);
+                    if (cancelled)
+                    {
+                        Memory.ReleaseComObject(this.TemporaryForm);
+                    }
                 }
             }
         }
