@@ -45,6 +45,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 // The add is cancelled, so no After handler will unfreeze the form; it is done
                 // here instead.
                 TemporaryForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, e.Message);
             }
         }
@@ -88,6 +89,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
             {
                 // Unfreezes only on failure, since a cancelled update gets no After call.
                 TemporaryForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 this.SetBubbleEvent(false, e.Message);
             }
         }
@@ -161,6 +163,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
             TemporaryForm = businessObjectInfo.CurrentForm;
 
             TemporaryUdo = (IMeterReading)UdoFactoryClass.CreateDocument("", ObjectTypes.MeterReading);
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -169,16 +172,20 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 // block unfreeze the form.
                 if (!((CylaLia.ProcessForce.API.Core.IUDOBean)TemporaryUdo).CanDelete())
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, ((CylaLia.ProcessForce.API.Core.IUDOBean)TemporaryUdo).ErrorDescription);
                 }
             }
             catch (System.Exception e)
             {
+                cancelled = true;
                 SetBubbleEvent(false, e.Message);
             }
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
