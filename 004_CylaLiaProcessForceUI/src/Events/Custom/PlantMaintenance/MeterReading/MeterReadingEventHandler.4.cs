@@ -88,6 +88,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
         public override void OnClickBefore(string FormUID, ref PItemEvent itemEvent)
         {
             Form form = itemEvent.CurrentForm;
+            try
+            {
             switch (itemEvent.ItemUID)
             {
                 case "FindingCmb":
@@ -110,6 +112,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 case "CancelBtn":
                     CancelDocument(form);
                     break;
+            }
+            }
+            finally
+            {
+                DI.Tools.Memory.ReleaseComObject(form);
             }
         }
     }
