@@ -96,6 +96,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
         public override void OnItemPressedAfter(string FormUID, ref PItemEvent itemEvent)
         {
             Form form = itemEvent.CurrentForm;
+            try
+            {
             switch (itemEvent.ItemUID)
             {
                 case "CalcBtn":
@@ -134,6 +136,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
 
                     break;
 
+            }
+            }
+            finally
+            {
+                Memory.ReleaseComObject(form);
             }
         }
 
