@@ -55,6 +55,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                         // source.
                         DataSelectorType = cflEvent.ChooseFromListUID;
                         var cFLMICodes = cflCollection.Item(cflEvent.ChooseFromListUID);
+                        try
+                        {
                         // With a physical item already chosen, only MI codes tied to it are
                         // offered. Otherwise only MI codes that are not inherited are offered.
                         if (!String.IsNullOrEmpty(document.U_PhysicalMICode))
@@ -80,6 +82,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                                 break;
                             }
                             cFLMICodes.SetConditions(PlantMaintenanceTools.GetConditions(conditions, "Code"));
+                        }
+                        }
+                        finally
+                        {
+                            Memory.ReleaseComObject(cFLMICodes);
                         }
                         break;
 
@@ -641,6 +648,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
         public override void OnClickBefore(string FormUID, ref PItemEvent itemEvent)
         {
             Form form = itemEvent.CurrentForm;
+            try
+            {
             switch (itemEvent.ItemUID)
             {
                 case "FindingCmb"://FindingCMB
@@ -673,6 +682,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                         CancelDocument(form);
                     }
                     break;
+            }
+            }
+            finally
+            {
+                Memory.ReleaseComObject(form);
             }
         }
 
@@ -1045,6 +1059,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
         public override void OnItemPressedAfter(string FormUID, ref PItemEvent itemEvent)
         {
             Form form = itemEvent.CurrentForm;
+            try
+            {
             switch (itemEvent.ItemUID)
             {
                 case "CalcBtn":
@@ -1077,6 +1093,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                         }
                     }
                     break;
+            }
+            }
+            finally
+            {
+                Memory.ReleaseComObject(form);
             }
         }
 
