@@ -45,6 +45,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                             // DataSelectorType.
                             DataSelectorType = cflEvent.ChooseFromListUID;
                             var miCodesSelector = chooseFromLists.Item(cflEvent.ChooseFromListUID);
+                            try
+                            {
                             // With a physical instrument entered, only meters linked to it are
                             // offered; otherwise the list falls back to the meters returned by the
                             // general query.
@@ -78,6 +80,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                             }
                             miCodesSelector.SetConditions(PlantMaintenanceTools.GetConditions(miCodes, "Code"));
                             break;
+                            }
+                            finally
+                            {
+                                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(miCodesSelector);
+                            }
                         }
                     case "CFLMeterTypes":
                         {
