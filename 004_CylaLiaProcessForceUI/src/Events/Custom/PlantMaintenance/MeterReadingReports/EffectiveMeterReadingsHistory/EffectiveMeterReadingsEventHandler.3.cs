@@ -303,13 +303,20 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReadingRep
 
         public override void OnClickAfter(String FormUID, ref PItemEvent itemEvent)
         {
-            // This method never releases the form object, unlike the other handlers.
+            // This method releases the form object, like the other handlers.
             var form = itemEvent.CurrentForm;
-            switch (itemEvent.ItemUID)
+            try
             {
-                case "ClosBtn":
-                    form.Close();
-                    break;
+                switch (itemEvent.ItemUID)
+                {
+                    case "ClosBtn":
+                        form.Close();
+                        break;
+                }
+            }
+            finally
+            {
+                Memory.ReleaseComObject(form);
             }
         }
 
