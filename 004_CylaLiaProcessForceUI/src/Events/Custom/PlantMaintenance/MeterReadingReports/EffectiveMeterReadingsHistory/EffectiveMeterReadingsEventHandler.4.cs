@@ -353,11 +353,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReadingRep
         {
             Form form = itemEvent.CurrentForm;
 
-            switch (itemEvent.ItemUID)
+            try
             {
-                case "ClosBtn":
-                    form.Close();
-                    break;
+                switch (itemEvent.ItemUID)
+                {
+                    case "ClosBtn":
+                        form.Close();
+                        break;
+                }
+            }
+            finally
+            {
+                Memory.ReleaseComObject(form);
             }
         }
 
