@@ -396,10 +396,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReadingRep
             try
             {
                 Form form = itemEvent.CurrentForm;
-                if (itemEvent.ItemUID == "ClosBtn")
+                try
                 {
-                    // Only the close button is handled here; a click on any other item is ignored.
-                    form.Close();
+                    if (itemEvent.ItemUID == "ClosBtn")
+                    {
+                        // Only the close button is handled here; a click on any other item is ignored.
+                        form.Close();
+                    }
+                }
+                finally
+                {
+                    Memory.ReleaseComObject(form);
                 }
             }
             catch (Exception)
