@@ -386,12 +386,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReadingRep
         {
             Form form = itemEvent.CurrentForm;
 
-            switch (itemEvent.ItemUID)
+            try
             {
-                case "ClosBtn":
-                    // Closes the screen when the close button is clicked.
-                    form.Close();
-                    break;
+                switch (itemEvent.ItemUID)
+                {
+                    case "ClosBtn":
+                        // Closes the screen when the close button is clicked.
+                        form.Close();
+                        break;
+                }
+            }
+            finally
+            {
+                Memory.ReleaseComObject(form);
             }
         }
 
