@@ -392,13 +392,20 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReadingRep
         public override void OnClickAfter(string FormUID, ref PItemEvent itemEvent)
         {
             Form oForm = itemEvent.CurrentForm;
-            switch (itemEvent.ItemUID)
+            try
             {
-                case "ClosBtn":
-                    {
-                        oForm.Close();
-                    }
-                    break;
+                switch (itemEvent.ItemUID)
+                {
+                    case "ClosBtn":
+                        {
+                            oForm.Close();
+                        }
+                        break;
+                }
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(oForm);
             }
         }
 
