@@ -155,7 +155,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.PMSchedulesRepo
                                     // place.
                                     if (string.IsNullOrEmpty(attribute))
                                         return;
-                                    FormOpener.OpenMasterDataForm("DORBEFEN_OPMS", attribute, ObjectTypes.PF_PMScheduleRow);
+                                    FormOpener.OpenMasterDataForm("DORBEFEN_OPMS", attribute);
                                     // The schedule form has already been opened here, so the
                                     // default link handling is cancelled to avoid a second
                                     // navigation.
