@@ -40,10 +40,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance
                 bool isFollowUpYes = inspectionReading.U_FollowUp == YesNoType.Yes;
 
                 // Both flags depend on FollowUp being Yes, which is checked first.
-                // isMtoNoneOrGeneral is true only when the follow-up source is None, despite its
-                // name. isMemoAllowed is true when there is no follow-up, or when the source is
+                // isMtoNoneOrGeneral is true when the follow-up source is None or General.
+                // isMemoAllowed is true when there is no follow-up, or when the source is
                 // None or General.
-                bool isMtoNoneOrGeneral = isFollowUpYes && inspectionReading.U_SourceFollowUp == API.Documents.PlantMaintenance.Common.FollowUpSource.None;
+                bool isMtoNoneOrGeneral = isFollowUpYes && (inspectionReading.U_SourceFollowUp == API.Documents.PlantMaintenance.Common.FollowUpSource.None || inspectionReading.U_SourceFollowUp == API.Documents.PlantMaintenance.Common.FollowUpSource.General);
                 bool isMemoAllowed = !isFollowUpYes || inspectionReading.U_SourceFollowUp == API.Documents.PlantMaintenance.Common.FollowUpSource.None || inspectionReading.U_SourceFollowUp == API.Documents.PlantMaintenance.Common.FollowUpSource.General;
 
                 inspectionReading.U_Memo = isMemoAllowed ? inspectionReadingData.MemoFollowUp : "";
