@@ -69,6 +69,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.ReleaseMaintena
                 CylaLia.Core.DI.Tools.Memory.ReleaseComObject(MOFromEditText);
                 CylaLia.Core.DI.Tools.Memory.ReleaseComObject(MOFromEditTextItem);
                 CylaLia.Core.DI.Tools.Memory.ReleaseComObject(items);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
             }
         }
         /// <summary>
@@ -323,6 +324,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.ReleaseMaintena
                 default:
                     break;
             }
+            CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
         }
         /// <summary>
         /// Each link column maps to a hidden column in MOrdersDt that holds the key to open, such
