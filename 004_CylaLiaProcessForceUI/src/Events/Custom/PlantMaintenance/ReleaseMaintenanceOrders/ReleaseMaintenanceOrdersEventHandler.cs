@@ -60,8 +60,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.ReleaseMaintena
             finally
             {
                 // COM wrappers are released in the reverse order of acquisition, child objects
-                // before the collections that produced them. The form itself is not released in
-                // this method.
+                // before the collections that produced them. The form itself is released last.
                 CylaLia.Core.DI.Tools.Memory.ReleaseComObject(_udsMoTDocNum);
                 CylaLia.Core.DI.Tools.Memory.ReleaseComObject(_udsMoFDocNum);
                 CylaLia.Core.DI.Tools.Memory.ReleaseComObject(_udsMoTDocEnt);
@@ -73,6 +72,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.ReleaseMaintena
                 CylaLia.Core.DI.Tools.Memory.ReleaseComObject(_etMoFr);
                 CylaLia.Core.DI.Tools.Memory.ReleaseComObject(_itemMoFr);
                 CylaLia.Core.DI.Tools.Memory.ReleaseComObject(_itemsRelMO);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(_formRelMO);
             }
         }
 
@@ -289,6 +289,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.ReleaseMaintena
             base.OnItemPressedAfter(FormUID, ref itemEvent);
             Form _formRelMO = itemEvent.CurrentForm;
 
+            try
+            {
             switch (itemEvent.ItemUID)
             {
                 #region SelectBtn
@@ -338,6 +340,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.ReleaseMaintena
                     ReleaseMaintenanceOrdersForm.LoadMaintenanceOrders(_formRelMO);
                     break;
                     #endregion
+            }
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(_formRelMO);
             }
         }
 
