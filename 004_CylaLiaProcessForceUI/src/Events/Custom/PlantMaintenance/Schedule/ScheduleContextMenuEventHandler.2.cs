@@ -213,7 +213,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
 				// loops look up revTempLines.
 				foreach (IScheduleRouteTemplates row in data.RouteTemplates)
 				{
-					if (row.U_Sequence <= 0 || string.IsNullOrEmpty(row.U_TemplateCode) || string.IsNullOrEmpty(row.U_MICode))
+					if (row.U_Sequence <= 0 || string.IsNullOrEmpty(row.U_TemplateCode))
                         continue;
 					newData.RouteTemplates.SetCurrentLine(newData.RouteTemplates.Count - 1);
 					newData.RouteTemplates.U_Sequence = row.U_Sequence;
