@@ -157,7 +157,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                 TemporaryForm.Freeze(true);
                 TemporaryUdo.LoadFromForm(TemporaryForm);
                 if (!TemporaryUdo.CanDelete())
+                {
+                    TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
+                    DI.Tools.Memory.ReleaseComObject(TemporaryForm);
+                }
             }
             catch (Exception ex)
             {
