@@ -141,9 +141,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                 TemporaryForm.Freeze(true);
                 (TemporaryUdo as UIUDOBean).LoadFromForm(TemporaryForm);
                 // A schedule that may not be deleted cancels the delete with the UDO's own error
-                // text. The form stays frozen until OnFormDataDeleteAfter runs.
+                // text and unfreezes the form. Otherwise the form stays frozen until
+                // OnFormDataDeleteAfter runs.
                 if (!TemporaryUdo.CanDelete())
+                {
+                    TemporaryForm.Freeze(false);
                     base.SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
+                }
             }
             catch (Exception ex)
             {
