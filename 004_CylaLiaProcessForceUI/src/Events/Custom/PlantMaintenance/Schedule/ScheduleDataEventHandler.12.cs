@@ -193,7 +193,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                     // CanDelete decides whether deletion may go ahead. When it fails, its
                     // ErrorDescription becomes the message and the delete is cancelled.
                     if (!((CylaLia.ProcessForce.API.Core.IUDOBean)TemporaryUdo).CanDelete())
+                    {
+                        TemporaryForm.Freeze(false);
                         SetBubbleEvent(false, ((CylaLia.ProcessForce.API.Core.IUDOBean)TemporaryUdo).ErrorDescription);
+                    }
                 }
                 catch (Exception ex)
                 {
