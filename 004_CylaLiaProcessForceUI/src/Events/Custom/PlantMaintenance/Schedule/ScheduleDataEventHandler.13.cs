@@ -191,9 +191,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                     TemporaryForm.Freeze(true);
                     (TemporaryUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(TemporaryForm);
                     // A document that may not be deleted cancels the delete with the document's
-                    // own error text and leaves the form frozen until the After handler.
+                    // own error text and unfreezes the form, since the After handler does not run.
                     if (!TemporaryUdo.CanDelete())
+                    {
+                        TemporaryForm.Freeze(false);
                         SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
+                    }
                 }
                 catch (Exception Ex)
                 {
