@@ -164,9 +164,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                 TemporaryForm.Freeze(true);
                 (TemporaryUdo as UIUDOBean).LoadFromForm(TemporaryForm);
                 // When CanDelete returns false, the delete is cancelled with the document's own
-                // error text, but the form stays frozen until the After handler runs.
+                // error text, and the freeze is undone here since the After handler may not run.
                 if (!(TemporaryUdo as ISchedule).CanDelete())
                 {
+                    TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, (TemporaryUdo as ISchedule).ErrorDescription);
                 }
             }
