@@ -152,9 +152,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                 TemporaryForm.Freeze(true);
                 ((API.Core.UIUDOBean)TemporaryUdo).LoadFromForm(TemporaryForm);
                 // When CanDelete is false, the delete is cancelled with the UDO's own error text.
-                // The form stays frozen until the After handler runs.
+                // The form is unfrozen here because a cancelled delete may not reach the After handler.
                 if (!((API.Core.IUDOBean)TemporaryUdo).CanDelete())
                 {
+                    TemporaryForm.Freeze(false);
                     this.SetBubbleEvent(false, ((API.Core.IUDOBean)TemporaryUdo).ErrorDescription);
                 }
             }
