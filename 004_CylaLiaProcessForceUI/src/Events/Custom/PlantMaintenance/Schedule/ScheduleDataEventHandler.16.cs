@@ -163,6 +163,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                 // Deletion is cancelled with the UDO's own error text when CanDelete refuses it.
                 if (!(TemporaryUdo).CanDelete())
                 {
+                    TemporaryForm.Freeze(false);
+                    DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     SetBubbleEvent(false, (TemporaryUdo).ErrorDescription);
                 }
             }
