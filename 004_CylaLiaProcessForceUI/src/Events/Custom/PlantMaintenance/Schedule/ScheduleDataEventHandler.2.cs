@@ -42,6 +42,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                 // Setting bubble to false cancels the add and shows the exception message to the
                 // user.
                 this.SetBubbleEvent(false, ex.Message);
+                Memory.ReleaseComObject(this.TemporaryForm);
             }
         }
 
@@ -85,6 +86,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
             {
                 this.TemporaryForm.Freeze(false);
                 this.SetBubbleEvent(false, ex.Message);
+                Memory.ReleaseComObject(this.TemporaryForm);
             }
         }
 
@@ -162,6 +164,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                     // normally unfreezes it, is not relied on once the delete is stopped.
                     this.TemporaryForm.Freeze(false);
                     this.SetBubbleEvent(false, ((IUDOBean)this.TemporaryUdo).ErrorDescription);
+                    Memory.ReleaseComObject(this.TemporaryForm);
                 }
             }
             catch (Exception ex)
