@@ -222,7 +222,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                     // When CanDelete is false, the delete is blocked and the object's
                     // ErrorDescription is shown.
                     if (!((API.Core.IUDOBean)TemporaryUdo).CanDelete())
+                    {
+                        TemporaryForm.Freeze(false);
                         SetBubbleEvent(false, ((API.Core.IUDOBean)TemporaryUdo).ErrorDescription);
+                    }
                 }
                 catch (Exception exception)
                 {
