@@ -183,9 +183,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
 
                 TemporaryForm.Freeze(true);
                 (this.TemporaryUdo as UIUDOBean).LoadFromForm(this.TemporaryForm);
-                // A failed CanDelete cancels the delete through the bubble event, but the form
-                // stays frozen until OnFormDataDeleteAfter runs.
-                if (!TemporaryUdo.CanDelete()) SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
+                // A failed CanDelete cancels the delete through the bubble event, and the form is
+                // unfrozen here because a cancelled delete has no After step to do it.
+                if (!TemporaryUdo.CanDelete())
+                {
+                    TemporaryForm.Freeze(false);
+                    SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
+                }
 
                 #endregion
             }
