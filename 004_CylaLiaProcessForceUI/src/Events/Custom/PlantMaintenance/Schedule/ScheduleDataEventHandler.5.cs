@@ -155,7 +155,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                 // A failed CanDelete check cancels the delete and shows the document's own error
                 // text.
                 if (!TemporaryUdo.CanDelete())
+                {
+                    TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
+                    Memory.ReleaseComObject(TemporaryForm);
+                }
             }
             catch (System.Exception ex)
             {
