@@ -157,13 +157,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                 // message that cancels the delete.
                 if (!((IUDOBean)TemporaryUdo).CanDelete())
                 {
+                    TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, ((IUDOBean)TemporaryUdo).ErrorDescription);
                 }
             }
             catch (Exception ex)
             {
-                // Only an exception unfreezes here. When CanDelete refuses, the form stays frozen,
-                // as set above.
+                // An exception cancels the delete, so the form is unfreezed here, as it is above
+                // when CanDelete refuses.
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, ex.Message);
             }
