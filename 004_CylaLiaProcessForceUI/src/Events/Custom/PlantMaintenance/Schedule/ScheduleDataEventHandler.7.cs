@@ -167,10 +167,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
             {
                 TemporaryForm.Freeze(true);
                 ((UIUDOBean)TemporaryUdo).LoadFromForm(TemporaryForm);
-                // A failed CanDelete only cancels the event; the form stays frozen until
-                // OnFormDataDeleteAfter runs or the event ends some other way.
+                // A failed CanDelete cancels the event, so no After step runs; the form is
+                // thawed and released here.
                 if (!((IUDOBean)TemporaryUdo).CanDelete())
+                {
+                    TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, ((IUDOBean)TemporaryUdo).ErrorDescription);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
+                }
 
             }
             catch (Exception ex)
