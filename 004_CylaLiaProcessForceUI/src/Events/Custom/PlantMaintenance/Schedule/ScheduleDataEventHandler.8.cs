@@ -146,7 +146,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
         /// <summary>
         /// Only LoadFromForm is called here, without the second argument the add and update paths
         /// pass. If CanDelete refuses, the event is cancelled with the document's own error text,
-        /// but the form stays frozen until the after event runs.
+        /// and the form is unfrozen and released here, as no after event follows.
         /// </summary>
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
@@ -158,7 +158,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                 TemporaryForm.Freeze(true);
                 ((TemporaryUdo as UIUDOBean)).LoadFromForm(TemporaryForm);
                 if (!((IUDOBean)TemporaryUdo).CanDelete())
+                {
                     SetBubbleEvent(false, ((IUDOBean)TemporaryUdo).ErrorDescription);
+                    TemporaryForm.Freeze(false);
+                    Memory.ReleaseComObject(TemporaryForm);
+                }
             }
             catch (Exception e) { TemporaryForm.Freeze(false); SetBubbleEvent(false, e.Message); }
         }
