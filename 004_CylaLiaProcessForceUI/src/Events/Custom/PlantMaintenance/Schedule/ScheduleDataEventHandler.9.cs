@@ -158,9 +158,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                 TemporaryForm.Freeze(true);
                 ((UIUDOBean)TemporaryUdo).LoadFromForm(TemporaryForm);
                 // If CanDelete is false, the delete is cancelled with the document's error text.
-                // The form stays frozen until the After handler.
+                // The form is unfrozen here, as no After handler follows.
                 if (!((IUDOBean)TemporaryUdo).CanDelete())
+                {
+                    TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, ((IUDOBean)TemporaryUdo).ErrorDescription);
+                }
             }
             catch (Exception e)
             {
