@@ -185,7 +185,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                 // rather than throwing.
                 if (!TemporaryUdo.CanDelete())
                 {
+                    TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, (TemporaryUdo as UIUDOBean).ErrorDescription);
+                    Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception ex)
