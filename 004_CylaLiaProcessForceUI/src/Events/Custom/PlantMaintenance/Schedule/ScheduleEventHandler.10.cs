@@ -77,10 +77,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                 SetBubbleEvent(false);
                             }
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
                             // Any failure while loading or writing the document rejects the edit
-                            // without showing a message.
+                            // and shows the error in the status bar.
+                            ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                             SetBubbleEvent(false);
                         }
                         finally
@@ -131,8 +132,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                 SetBubbleEvent(false);
                             }
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
+                            ConnectionHolder.Application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                             SetBubbleEvent(false);
                         }
                         finally
