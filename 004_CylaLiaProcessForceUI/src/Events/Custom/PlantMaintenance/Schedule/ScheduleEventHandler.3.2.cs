@@ -331,7 +331,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                         doc.ServicedMIs.U_MeterUnit = UnitCode;
                                         // This filters on the line's own class, category and meter
                                         // type, not on the header's.
-                                        if (!MaintenanceOrderTools.GetMaintainableItems(includeInactive: false, miClass: doc.ServicedMIs.U_MIClassCode, miCategory: doc.ServicedMIs.U_MICategoryCode, meterType: doc.ServicedMIs.U_EMType).Contains(doc.ServicedMIs.U_MICode))
+                                        if (!String.IsNullOrEmpty(doc.ServicedMIs.U_MICode) && !MaintenanceOrderTools.GetMaintainableItems(includeInactive: false, miClass: doc.ServicedMIs.U_MIClassCode, miCategory: doc.ServicedMIs.U_MICategoryCode, meterType: doc.ServicedMIs.U_EMType).Contains(doc.ServicedMIs.U_MICode))
                                         {
                                             doc.ServicedMIs.U_MICategoryCode = "";
                                             doc.ServicedMIs.U_MIClassCode = "";
