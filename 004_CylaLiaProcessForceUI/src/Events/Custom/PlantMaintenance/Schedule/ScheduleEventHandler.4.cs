@@ -281,12 +281,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                     rUDOEntity.ServicedMIs.U_MeterUnit = meterUnit;
                                     // The line's item is checked against the items allowed for the
                                     // line's new meter type, class and category.
-                                    if (!MaintenanceOrderTools.GetMaintainableItems("", false, rUDOEntity.ServicedMIs.U_MIClassCode, rUDOEntity.ServicedMIs.U_MICategoryCode, rUDOEntity.ServicedMIs.U_EMType, "").Contains(rUDOEntity.ServicedMIs.U_MICode))
+                                    if (!string.IsNullOrEmpty(rUDOEntity.ServicedMIs.U_MICode) && !MaintenanceOrderTools.GetMaintainableItems("", false, rUDOEntity.ServicedMIs.U_MIClassCode, rUDOEntity.ServicedMIs.U_MICategoryCode, rUDOEntity.ServicedMIs.U_EMType, "").Contains(rUDOEntity.ServicedMIs.U_MICode))
                                     {
-                                        rUDOEntity.U_MICategoryCode = "";
-                                        rUDOEntity.U_MIClassCode = "";
-                                        rUDOEntity.U_MICode = "";
-                                        rUDOEntity.U_MIName = "";
+                                        rUDOEntity.ServicedMIs.U_MICategoryCode = "";
+                                        rUDOEntity.ServicedMIs.U_MIClassCode = "";
+                                        rUDOEntity.ServicedMIs.U_MICode = "";
+                                        rUDOEntity.ServicedMIs.U_Description = "";
                                     }
                                     (rUDOEntity as UIUDOBean).LoadToForm(form);
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
