@@ -177,7 +177,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                             // A disabled button still raises this event, so generation is stopped
                             // here.
                             if (!item.Enabled)
+                            {
+                                Core.DI.Tools.Memory.ReleaseComObject(form);
                                 return; 
+                            }
                             // In update mode the screen has unsaved edits, and generation uses the
                             // saved schedule code, so the user is asked to save first. Any other
                             // mode except OK, such as add or find, returns without a message.
@@ -185,15 +188,20 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                 Core.Connection.ConnectionHolder.Application.StatusBar.SetText(
                                        Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_PMSchedule_SaveData"),
                                         BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Warning);
+                                Core.DI.Tools.Memory.ReleaseComObject(form);
                                 return;
                             } else
                                 if (form.Mode != BoFormMode.fm_OK_MODE)
+                                {
+                                    Core.DI.Tools.Memory.ReleaseComObject(form);
                                     return;
+                                }
                         }
                         finally
                         {
                             // The item and items objects are released here; the form is still
-                            // needed and is released in the later finally block.
+                            // needed and is released before each early return or in the later
+                            // finally block.
                             Core.DI.Tools.Memory.ReleaseComObject(item, items);
                         }
 
@@ -272,6 +280,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                 finally
                 {
                     form.Freeze(false);
+                    Core.DI.Tools.Memory.ReleaseComObject(form);
                 }
             }
 
