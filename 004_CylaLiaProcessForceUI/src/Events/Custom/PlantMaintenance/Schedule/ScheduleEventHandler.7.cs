@@ -383,7 +383,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
 
                         var rvCode = PlantMaintenanceTools.GetItemDetailsId(itemCode);
 
-                        FormOpener.OpenMasterDataForm("DORBEFEN_1", rvCode, ObjectTypes.ItemDetails, false);
+                        if (!string.IsNullOrEmpty(rvCode))
+                            FormOpener.OpenMasterDataForm("DORBEFEN_1", rvCode, ObjectTypes.ItemDetails, false);
                         break;
 
                     case "CurrTools":
