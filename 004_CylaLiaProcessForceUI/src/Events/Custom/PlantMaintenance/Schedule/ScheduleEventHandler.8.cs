@@ -174,8 +174,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                     var item = items.Item(itemEvent.ItemUID);
                     try
                     {
-                        // A disabled Run button does nothing. Here the button item is released by
-                        // the outer finally, while the form itself is not released.
+                        // A disabled Run button does nothing. Here the button item and the form are
+                        // released by the outer finally.
                         if (!item.Enabled)
                             return;
                         switch (form.Mode)
@@ -189,7 +189,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                     BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Warning);
                                 return;
                             // Only OK mode generates orders. Any other mode falls through without
-                            // action, and then the form is not released here.
+                            // action, and the form is released by the outer finally.
                             case BoFormMode.fm_OK_MODE:
                                 try
                                 {
@@ -200,7 +200,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                     var manualTrigger = schedule.U_ManualTrigger == YesNoType.Yes;
                                     // Orders are generated on demand only for schedules flagged as
                                     // manually triggered. Other schedules return early, and the
-                                    // inner finally still unfreezes and releases the form.
+                                    // inner finally still unfreezes the form.
                                     if (!manualTrigger)
                                         return;
                                     
@@ -236,7 +236,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                 finally
                                 {
                                     form.Freeze(false);
-                                    Memory.ReleaseComObject(form);
                                 }
 
                                 break;
@@ -244,7 +243,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                     }
                     finally
                     {
-                        Memory.ReleaseComObject(new object[] { item, items });
+                        Memory.ReleaseComObject(new object[] { item, items, form });
                     }
 
                     break;
