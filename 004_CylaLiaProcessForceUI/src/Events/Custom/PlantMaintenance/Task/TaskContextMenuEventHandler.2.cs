@@ -56,12 +56,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task {
                         aNewTask.U_Instructions = aOldTask.U_Instructions;
                         aNewTask.U_Remarks = aOldTask.U_Remarks;
                         // Each old checklist row is written into the last line of the new
-                        // collection, and only when IsRowFilled reports true. Add then appends a
-                        // fresh line, so the next pass writes there.
+                        // collection. When that line is already filled, Add first appends a
+                        // fresh line, so the write goes there.
                         foreach (IChecklist aOldChecklist in aOldTask.Checklists) {
                             Checklist aNewChecklist = aNewTask.Checklists as Checklist;
                             
                             if (aNewChecklist.IsRowFilled()) {
+                                aNewTask.Checklists.Add();
+                            }
+                            {
                                 // The write target is always the last line (Count - 1). This
                                 // relies on Add leaving the new row at the end.
                                 aNewChecklist.SetCurrentLine(aNewTask.Checklists.Count - 1);
@@ -87,7 +90,6 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task {
                                 aNewChecklist.U_MainOrderPriority      = aOldChecklist.U_MainOrderPriority;
                                 aNewChecklist.U_UpdatedBy              = aOldChecklist.U_UpdatedBy;
                                 aNewChecklist.U_UpdateDate             = aOldChecklist.U_UpdateDate;
-                                aNewTask.Checklists.Add(); 
         
                             }
                         }
