@@ -40,6 +40,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 catch (Exception e)
                 {
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     // Cancels the add and shows the exception message. The exception is not
                     // rethrown.
                     SetBubbleEvent(false, e.Message);
@@ -95,6 +96,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 catch (Exception e)
                 {
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     SetBubbleEvent(false, e.Message);
                 }
             }
@@ -178,6 +180,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
             {
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OTASK);
+                bool vetoed = false;
                 try
                 {
                     TemporaryForm.Freeze(true);
@@ -185,18 +188,24 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                     // CanDelete returning false vetoes the delete with a translated message that
                     // includes the task code. Exceptions from loading also veto it.
                     if (!TemporaryUdo.CanDelete())
+                    {
+                        vetoed = true;
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Task_CannotDeleteThisEntry", TemporaryUdo.Code));
+                    }
                 }
                 catch (Exception ex)
                 {
+                    vetoed = true;
                     SetBubbleEvent(false, ex.Message);
                 }
                 finally
                 {
                     // Unlike add and update, the form is always unfrozen here because the delete
-                    // may be cancelled. The form itself is released only in OnFormDataDeleteAfter.
+                    // may be cancelled. The form itself is released below on a veto, otherwise in OnFormDataDeleteAfter.
                     TemporaryForm.Freeze(false);
                 }
+                if (vetoed)
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
             catch (Exception ex)
             {
