@@ -22,7 +22,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
             // The form and document are kept in fields so the matching After handler can finish
             // the same operation; that handler unfreezes and releases this form.
             TemporaryForm = businessObjectInfo.CurrentForm;
-            TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.SR_Checkpoint);
+            TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.SR_Task);
             try
             {
                 // The form stays frozen from here until the After handler, so it is not redrawn
@@ -38,6 +38,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 // exception message.
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, ex.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -66,7 +67,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
-            TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.SR_Checkpoint);
+            TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.SR_Task);
             try
             {
                 TemporaryForm.Freeze(true);
@@ -81,6 +82,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 // shown.
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, ex.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -148,7 +150,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
-            TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.SR_Checkpoint);
+            TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.SR_Task);
             try
             {
                 TemporaryForm.Freeze(true);
@@ -170,6 +172,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 // Unlike add and update, the delete path unfreezes here, because no change is made
                 // to the form while the delete runs.
                 TemporaryForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -197,7 +201,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
         public override void OnFormDataLoadAfter(ref PBusinessObjectInfo businessObjectInfo)
         {
             SAPbouiCOM.Form form = businessObjectInfo.CurrentForm;
-            ITask task = UdoFactoryClass.CreateDocument("", ObjectTypes.SR_Checkpoint);
+            ITask task = UdoFactoryClass.CreateDocument("", ObjectTypes.SR_Task);
             try
             {
                 form.Freeze(true);
