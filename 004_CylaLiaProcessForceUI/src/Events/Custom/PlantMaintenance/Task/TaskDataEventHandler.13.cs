@@ -39,6 +39,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                     // Cancelling the bubble stops the add, so no After event follows; the form is
                     // unfrozen here because nothing else would do it.
                     SetBubbleEvent(false, e.Message);
+                    TemporaryForm.ReleaseCom();
                 }
             }
             catch (Exception e)
@@ -93,6 +94,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                     // Cancelling here aborts the update, and the form is unfrozen here since no
                     // After handler will run.
                     SetBubbleEvent(false, e.Message);
+                    TemporaryForm.ReleaseCom();
                 }
             }
             catch (Exception e)
@@ -174,6 +176,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
             {
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.Task);
+                var Cancelled = false;
                 try
                 {
                     TemporaryForm.Freeze(true);
@@ -181,19 +184,26 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                     // A record that cannot be deleted cancels the delete with a translated message
                     // naming its code.
                     if (!TemporaryUdo.CanDelete())
+                    {
                         SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_Task_CannotDeleteThisEntry", TemporaryUdo.Code));
+                        Cancelled = true;
+                    }
 
                 }
                 catch (Exception e)
                 {
                     SetBubbleEvent(false, e.Message);
+                    Cancelled = true;
                 }
                 finally
                 {
 
-                    // Unlike add and update, the form is unfrozen right away and is not released
-                    // here; the After handler unfreezes it again and releases it.
+                    // Unlike add and update, the form is unfrozen right away and is released here
+                    // only when the delete is cancelled; otherwise the After handler unfreezes it
+                    // again and releases it.
                     TemporaryForm.Freeze(false);
+                    if (Cancelled)
+                        TemporaryForm.ReleaseCom();
                 }
 
             }
