@@ -32,6 +32,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 TemporaryForm.Freeze(false);
                 // Cancelling the bubble stops the add and shows the exception message to the user.
                 SetBubbleEvent(false, exc.Message);
+                Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -68,6 +69,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
             {
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, exc.Message);
+                Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -136,6 +138,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.TASK);
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -145,17 +148,23 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 if (TemporaryUdo.CanDelete() == false)
                 {
                     SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_Task_CannotDeleteThisEntry", TemporaryUdo.Code));
+                    cancelled = true;
                 }
             }
             catch (System.Exception exc)
             {
                 SetBubbleEvent(false, exc.Message);
+                cancelled = true;
             }
             finally
             {
                 // Unlike add and update, delete always unfreezes here, since a cancelled delete
                 // has no After step.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                {
+                    Memory.ReleaseComObject(TemporaryForm);
+                }
             }
         }
 
