@@ -35,6 +35,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 catch (Exception exception)
                 {
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     // Returning false for the bubble event cancels the add and shows the exception
                     // message.
                     SetBubbleEvent(false, exception.Message);
@@ -87,6 +88,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 catch (Exception exception)
                 {
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     SetBubbleEvent(false, exception.Message);
                 }
             }
@@ -166,6 +168,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             {
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.udoMaintainableItem);
+                bool cancelled = false;
                 try
                 {
                     TemporaryForm.Freeze(true);
@@ -175,10 +178,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                     // If CanDelete returns false, the delete is cancelled and the item code is
                     // shown in a translated message.
                     if (!TemporaryUdo.CanDelete())
+                    {
+                        cancelled = true;
                         SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_CannotDeleteThisEntry", TemporaryUdo.Code));
+                    }
                 }
                 catch (Exception exception)
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, exception.Message);
                 }
                 finally
@@ -186,6 +193,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                     // Unlike add and update, the form is unfrozen here as well as in the After
                     // handler.
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception) { throw; }

@@ -41,6 +41,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                     // On failure the add is cancelled and no After event can be relied on to
                     // unfreeze, so it is done here.
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     // Cancelling the event stops the add and shows the message to the user.
                     SetBubbleEvent(false, ex.Message);
                 }
@@ -95,6 +96,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 catch (System.Exception ex)
                 {
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     SetBubbleEvent(false, ex.Message);
                 }
             }
@@ -174,6 +176,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             {
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = UdoFactoryClass.CreateDocument(string.Empty, ProcessForce.API.Core.ObjectTypes._Maintainable_Item);
+                bool cancelled = false;
                 try
                 {
                     // Unlike add and update, the freeze is always released in the finally below.
@@ -184,16 +187,20 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                     // that was blocked.
                     if (!TemporaryUdo.CanDelete())
                     {
+                        cancelled = true;
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_CannotDeleteThisEntry", TemporaryUdo.Code)) ;
                     }
                 }
                 catch (System.Exception ex)
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, ex.Message);
                 }
                 finally
                 {
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
 
             }

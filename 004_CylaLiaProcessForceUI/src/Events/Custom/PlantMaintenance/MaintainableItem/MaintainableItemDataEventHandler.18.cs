@@ -61,6 +61,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 // Unfreeze here only on failure, since cancelling the add means no After handler
                 // will unfreeze it.
                 TemporaryForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 // Cancels the add and shows the exception message to the user.
                 SetBubbleEvent(false, ex.Message);
             }
@@ -106,6 +107,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 // Only a failed update is unfrozen here, because the update is cancelled and no
                 // After handler follows.
                 TemporaryForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, ex.Message);
             }
         }
@@ -177,6 +179,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             // frozen between Before and After.
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -186,6 +189,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 // by its Code.
                 if (!TemporaryUdo.CanDelete())
                 {
+                    cancelled = true;
                     base.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_CannotDeleteThisEntry", TemporaryUdo.Code));
                 }
             }
@@ -193,11 +197,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             {
                 // Any failure during the check also blocks the delete, so a record is never
                 // deleted when the check cannot be completed.
+                cancelled = true;
                 base.SetBubbleEvent(false, ex.Message);
             }
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
         public override void OnFormDataDeleteAfter(ref PBusinessObjectInfo businessObjectInfo)

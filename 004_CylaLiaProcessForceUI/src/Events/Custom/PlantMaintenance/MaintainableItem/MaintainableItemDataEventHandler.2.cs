@@ -32,6 +32,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             catch (System.Exception e)
             {
                 this.TemporaryForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(this.TemporaryForm);
                 // Cancelling the bubble stops the add and shows the exception message to the user.
                 this.SetBubbleEvent(false, e.Message);
             }
@@ -72,6 +73,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             catch (System.Exception e)
             {
                 this.TemporaryForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(this.TemporaryForm);
                 this.SetBubbleEvent(false, e.Message);
             }
         }
@@ -141,6 +143,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
         {
             this.TemporaryForm = businessObjectInfo.CurrentForm;
             this.TemporaryUdo = ((CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem.IMaintainableItem)(UdoFactoryClass.CreateDocument("", ObjectTypes.at_MaintainableItem)));
+            bool cancelled = false;
             try
             {
                 this.TemporaryForm.Freeze(true);
@@ -149,12 +152,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 // cancelled with a translated message that names the item code.
                 if ((((CylaLia.ProcessForce.API.Core.IUDOBean)(TemporaryUdo)).CanDelete() == false))
                 {
+                    cancelled = true;
                     this.SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_CannotDeleteThisEntry", new object[] {
                                 TemporaryUdo.Code}));
                 }
             }
             catch (System.Exception e)
             {
+                cancelled = true;
                 this.SetBubbleEvent(false, e.Message);
             }
             finally
@@ -162,6 +167,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 // Unlike add and update, delete thaws the form here in every case, so the After
                 // handler's thaw acts on a form that is already unfrozen.
                 this.TemporaryForm.Freeze(false);
+                if (cancelled)
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(this.TemporaryForm);
             }
         }
         

@@ -33,6 +33,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 // Freeze is only undone here on failure; on success the form stays frozen until
                 // the After handler unfreezes it.
                 TemporaryForm.Freeze(false);
+                Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 // Cancelling the bubble stops the add and shows the exception message to the user.
                 this.SetBubbleEvent(false, ex.Message);
             }
@@ -74,6 +75,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             catch (Exception ex)
             {
                 TemporaryForm.Freeze(false);
+                Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 this.SetBubbleEvent(false, ex.Message);
             }
         }
@@ -142,6 +144,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.BO_MaintainableItem);
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -150,11 +153,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 // sees the translated message with the entry's code.
                 if (!(TemporaryUdo as IMaintainableItem).CanDelete())
                 {
+                    cancelled = true;
                     SetBubbleEvent(false,Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_CannotDeleteThisEntry",this.TemporaryUdo.Code));
                 }
             }
             catch (Exception ex)
             {
+                cancelled = true;
                 SetBubbleEvent(false, ex.Message);
             }
             finally
@@ -162,6 +167,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 // Unlike add and update, the form is unfrozen right away here; the After handler
                 // unfreezes it again, which it must tolerate.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
         public override void OnFormDataDeleteAfter(ref PBusinessObjectInfo businessObjectInfo)

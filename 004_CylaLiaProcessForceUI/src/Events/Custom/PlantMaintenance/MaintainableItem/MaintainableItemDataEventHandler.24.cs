@@ -33,6 +33,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 // On failure the After handler may never run, so unfreeze here. On success the
                 // form stays frozen until the matching After handler unfreezes it.
                 TemporaryForm.Freeze(false);
+                Tools.Memory.ReleaseComObject(TemporaryForm);
                 // A false bubble value cancels the add, and the exception message is shown to the
                 // user.
                 SetBubbleEvent(false, e.Message);
@@ -77,6 +78,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             catch (System.Exception e)
             {
                 TemporaryForm.Freeze(false);
+                Tools.Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, e.Message);
             }
         }
@@ -149,6 +151,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = (IMaintainableItem)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_MMaintainableItem);
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -157,10 +160,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 // Cancel the delete when the record is still in use. The message shows the
                 // record's code.
                 if (!((CylaLia.ProcessForce.API.Core.IUDOBean)TemporaryUdo).CanDelete())
+                {
+                    cancelled = true;
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_CannotDeleteThisEntry", TemporaryUdo.Code));
+                }
             }
             catch (System.Exception e)
             {
+                cancelled = true;
                 SetBubbleEvent(false, e.Message);
             }
             finally
@@ -168,6 +175,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 // Delete unfreezes in both paths because it changes nothing on the form before the
                 // delete is carried out.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 

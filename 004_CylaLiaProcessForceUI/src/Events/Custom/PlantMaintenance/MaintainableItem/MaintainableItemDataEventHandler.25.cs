@@ -40,6 +40,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 // On failure the After handler is not relied on, so the freeze is lifted here
                 // before the add is cancelled.
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 // Cancelling the event stops the add, and the exception message is shown to the
                 // user.
                 SetBubbleEvent(false, ex.Message);
@@ -82,6 +83,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             catch (Exception ex)
             {
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, ex.Message);
             }
         }
@@ -156,6 +158,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("",ObjectTypes.oMainItem);
+            bool cancelled = false;
             try
             {
                 
@@ -167,17 +170,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 // that names the record code.
                 if( !TemporaryUdo.CanDelete() )
             {
+                    cancelled = true;
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_CannotDeleteThisEntry", TemporaryUdo.Code));
                 }
             }
             catch (Exception ex)
             {
+                cancelled = true;
                 SetBubbleEvent(false, ex.Message);
             }
             finally
             {
                 
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
 

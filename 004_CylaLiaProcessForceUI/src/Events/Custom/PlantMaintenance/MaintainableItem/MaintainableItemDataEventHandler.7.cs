@@ -48,6 +48,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
 					// On failure no After event follows, so the freeze is undone here rather than
 					// left to the After handler.
 					TemporaryForm.Freeze(false);
+					Memory.ReleaseComObject(TemporaryForm);
 					SetBubbleEvent(false, ex.Message);
 				}
 			}
@@ -99,6 +100,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
 				catch (Exception ex)
 				{
 					TemporaryForm.Freeze(false);
+					Memory.ReleaseComObject(TemporaryForm);
 					SetBubbleEvent(false, ex.Message);
 				}
 			}
@@ -166,6 +168,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
 			{
 				TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.otMaintainableItem) as PFApiDocuments.PlantMaintenance.MaintainableItem.IMaintainableItem;
+				bool cancelled = false;
 				try
 				{
 					TemporaryForm.Freeze(true);
@@ -173,10 +176,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                     // Refusing the bubble cancels the delete; the message names the entry code so
                     // the user sees which item is still in use.
                     if (!TemporaryUdo.CanDelete())
+                    {
+                        cancelled = true;
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_CannotDeleteThisEntry", TemporaryUdo.Code));
+                    }
                 }
 				catch (Exception ex)
 				{
+					cancelled = true;
 					SetBubbleEvent(false, ex.Message);
 				}
 				finally
@@ -184,6 +191,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
 					// Unlike add and update, delete unfreezes right away because the After handler
 					// cannot be relied on to run when the delete is cancelled.
 					TemporaryForm.Freeze(false);
+					if (cancelled)
+						Memory.ReleaseComObject(TemporaryForm);
 				}
 			}
 			catch (Exception)

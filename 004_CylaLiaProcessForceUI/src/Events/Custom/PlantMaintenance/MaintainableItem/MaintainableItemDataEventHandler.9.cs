@@ -31,6 +31,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 // The form stays frozen on success until OnFormDataAddAfter unfreezes it, so only
                 // the failure path thaws it here.
                 TemporaryForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 // Cancelling the event stops the add, so the After handler never runs for this
                 // failed attempt.
                 SetBubbleEvent(false, ex.Message);
@@ -70,6 +71,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             catch (Exception ex)
             {
                 TemporaryForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, ex.Message);
             }
         }
@@ -140,6 +142,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument(ObjectTypes.MainteinanceItem);
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -150,6 +153,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 // code; the form is still thawed by the finally block.
                 if (!TemporaryUdo.CanDelete())
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_CannotDeleteThisEntry", TemporaryUdo.Code));
                     return;
                 }
@@ -158,6 +162,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             {
                 // Any load failure also cancels the delete rather than letting it proceed
                 // unchecked.
+                cancelled = true;
                 SetBubbleEvent(false, ex.Message);
             }
             finally
@@ -165,6 +170,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 // Unlike add and update, the form is thawed here on every path, so
                 // OnFormDataDeleteAfter's unfreeze has no further effect.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
 
         }

@@ -41,6 +41,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 // The form is unfrozen here only on failure, because a refused add never reaches
                 // the After handler; on success it stays frozen until OnFormDataAddAfter.
                 TemporaryForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 // Returning false cancels the add and shows the exception text to the user.
                 SetBubbleEvent(false, exc.Message);
             }
@@ -85,6 +86,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 // As with add, the freeze is lifted here only when the update is refused;
                 // otherwise OnFormDataUpdateAfter lifts it.
                 TemporaryForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, exc.Message);
             }
         #endregion
@@ -155,6 +157,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
         #region internaldeletebefore
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.omtMaintainableItem);
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -163,11 +166,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 // includes the entry code.
                 if (!TemporaryUdo.CanDelete())
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_MaintainableItem_CannotDeleteThisEntry", TemporaryUdo.Code));
                 }
             }
             catch (Exception exc)
             {
+                cancelled = true;
                 SetBubbleEvent(false, exc.Message);
             }
             finally
@@ -175,6 +180,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 // Unlike add and update, the freeze is always lifted here, and the After handler
                 // unfreezing again is harmless.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         #endregion
         }
