@@ -34,7 +34,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             // Returns without doing anything unless a lookup is still registered and the event
             // belongs to a maintainable-item form. Because of this, the cleanup in the finally
             // block only runs for picks this handler owns.
-            if (!string.IsNullOrEmpty(DataSelectorHolder.FormUid) && ConnectionHolder.Application.Forms.Item(FormUid).TypeEx == "DORBEFEN_MainItem")
+            if (string.IsNullOrEmpty(DataSelectorHolder.FormUid)) return;
+            Form typeForm = ConnectionHolder.Application.Forms.Item(FormUid);
+            string typeEx = typeForm.TypeEx;
+            CylaLia.Core.DI.Tools.Memory.ReleaseComObject(typeForm);
+            if (typeEx == "DORBEFEN_MainItem")
             {
                 // This form object is released in the finally block. Do not keep any reference to
                 // it after this method returns.
@@ -48,6 +52,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                     // The case names must match the type strings set when each lookup is opened. A
                     // type with no matching case skips every branch and still gets the cleanup
                     // below.
+                    if (data.Count > 0)
                     switch (DataSelectorType)
                     {
                         // The parent item is a header field, so this branch never calls

@@ -38,7 +38,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
         {
             // Acts only while a selector is still registered in DataSelectorHolder and the target
             // form is a maintainable item; otherwise nothing is read, frozen or disposed.
-            if (!string.IsNullOrEmpty(DataSelectorHolder.FormUid) && ConnectionHolder.Application.Forms.Item(FormUid).TypeEx == "DORBEFEN_MainItem")
+            if (string.IsNullOrEmpty(DataSelectorHolder.FormUid)) return;
+            Form typeForm = ConnectionHolder.Application.Forms.Item(FormUid);
+            string typeEx = typeForm.TypeEx;
+            Memory.ReleaseComObject(typeForm);
+            if (typeEx == "DORBEFEN_MainItem")
             {
                 // This form reference is released in the finally block, so it must not be used
                 // after the method returns.
@@ -52,6 +56,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                     // Each case names the lookup that was opened and decides which line collection
                     // and which field receive the picked value. An unknown type does nothing
                     // except the cleanup in finally.
+                    if (data.Count > 0)
                     switch (DataSelectorType)
                     {
                         // Parent item lookup writes a header field, so it does not use
