@@ -113,6 +113,31 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
         }
 
         [Fact]
+        public void APointListOpensWhenAnotherRowsPointOfTheAspectHoldsABrace()
+        {
+            Company company = Make("sbo_test_plantmaintenance_pointbrace");
+            try
+            {
+                ClientUser.Rows(company, "UPDATE \"@DORBEFEN_MIT4\" SET \"U_PointId\" = 'P{1}' WHERE \"LineId\" = 1");
+                ClientUser.Rows(company, "UPDATE \"@DORBEFEN_MIT6\" SET \"U_PointId\" = 'P{1}' WHERE \"LineId\" = 1");
+                var user = new ClientUser();
+                string form = user.Open("DORBEFEN_MainItem");
+                user.Do("menu", "1281");
+                user.Do("set", form, "MiCodeTbx", "MI1");
+                user.Do("press", form, "1");
+
+                // The second aspect point row's list leaves out P{1}, which the first row pairs with the same aspect.
+                user.Do("choose", form, "DORBEFEN_MIT6", "PointId", "2", "P2");
+                Gui.DataTable offered = user.Form("DORBEFEN_DataSelector").DataSources.DataTables.Item("dataTable");
+                Assert.Equal("1 P2", offered.Rows.Count + " " + offered.GetValue("U_PointId", 0));
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+
+        [Fact]
         public void APointTypeAnMESPointAndALinkedItemArePickedOntoThePointsRow()
         {
             Company company = Make("sbo_test_plantmaintenance_points");
