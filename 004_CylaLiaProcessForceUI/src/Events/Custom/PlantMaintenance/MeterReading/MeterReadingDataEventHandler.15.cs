@@ -30,6 +30,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 // A failed check cancels the add, so the after-add handler may not run; the freeze
                 // is undone here instead of being left on.
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 // Cancelling the event stops the add and shows the exception message to the user.
                 SetBubbleEvent(false, e.Message);
             }
@@ -69,6 +70,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
             catch (Exception e)
             {
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, e.Message);
             }
         }
@@ -135,6 +137,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.MeterReading);
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -144,15 +147,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 // A refusal from CanDelete cancels the delete and shows the document's own error
                 // text.
                 if (!TemporaryUdo.CanDelete())
+                {
+                    cancelled = true;
                     SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
+                }
             }
             catch (Exception e)
             {
+                cancelled = true;
                 SetBubbleEvent(false, e.Message);
             }
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
 

@@ -46,6 +46,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 catch (Exception ex)
                 {
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     // Passing false cancels the add, so the data is not saved and the message is
                     // shown to the user.
                     base.SetBubbleEvent(false, ex.Message);
@@ -96,6 +97,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 catch (Exception ex)
                 {
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     base.SetBubbleEvent(false, ex.Message);
                 }
             }
@@ -170,6 +172,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 TemporaryUdo =
                     UdoFactoryClass.CreateDocument("", ObjectTypes.MeterReading);
 
+                bool cancelled = false;
                 try
                 {
                     TemporaryForm.Freeze(true);
@@ -179,11 +182,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     // ErrorDescription instead of an exception message.
                     if (!((IUDOBean)TemporaryUdo).CanDelete())
                     {
+                        cancelled = true;
                         base.SetBubbleEvent(false, ((IUDOBean)TemporaryUdo).ErrorDescription);
                     }
                 }
                 catch (Exception ex)
                 {
+                    cancelled = true;
                     base.SetBubbleEvent(false, ex.Message);
                 }
                 finally
@@ -191,6 +196,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     // Unlike add and update, the form is unfrozen here already, so the delete does
                     // not leave it frozen between the two events.
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch

@@ -31,6 +31,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
             catch (Exception e)
             {
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 // Returning false from bubbling cancels the add and shows the exception message.
                 SetBubbleEvent(false, e.Message);
             }
@@ -71,6 +72,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
             catch (Exception e)
             {
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, e.Message);
             }
 
@@ -137,6 +139,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
             TemporaryForm = businessObjectInfo.CurrentForm;
 
             TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.Document_MeterReading);
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -144,10 +147,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 // A failed CanDelete check cancels the delete and reports the document's own error
                 // description.
                 if (!TemporaryUdo.CanDelete())
+                {
+                    cancelled = true;
                    SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
+                }
             }
             catch (Exception e)
             {
+                cancelled = true;
                 SetBubbleEvent(false, e.Message);
             }
             finally
@@ -155,6 +162,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 // Unlike add and update, the form is unfrozen here in all cases, so it is not left
                 // frozen when the delete is cancelled.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
 

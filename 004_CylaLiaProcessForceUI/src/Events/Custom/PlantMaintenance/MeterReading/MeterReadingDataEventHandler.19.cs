@@ -40,6 +40,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 // On failure the form is unfrozen here, because the add is cancelled and the After
                 // handler may not run to unfreeze it.
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 // Returning false cancels the add and shows the exception message to the user.
                 SetBubbleEvent(false, exception.Message);
             }
@@ -77,6 +78,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
             catch (Exception exception)
             {
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, exception.Message);
             }
         }
@@ -141,6 +143,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument(UDO.NameTag);
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -149,11 +152,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 // shown and the delete is cancelled.
                 if (!TemporaryUdo.CanDelete())
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
                 }
             }
             catch (Exception exception)
             {
+                cancelled = true;
                 SetBubbleEvent(false, exception.Message);
             }
             finally
@@ -161,6 +166,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 // Unlike add and update, the form is unfrozen on every path here, so the delete
                 // handler is not the one that keeps it frozen.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
 

@@ -42,6 +42,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 catch (Exception ex)
                 {
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     // Passing false to SetBubbleEvent cancels the add and shows the message; the
                     // form is unfrozen first because OnFormDataAddAfter, which normally unfreezes
                     // it, may not follow a cancelled add.
@@ -119,6 +120,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 catch (Exception ex)
                 {
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     SetBubbleEvent(false, ex.Message);
                 }
 
@@ -210,6 +212,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MeterReading);
                 
+                bool cancelled = false;
                 try
                 {
                     //UDO Object Init
@@ -221,12 +224,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     // message shown when the delete is cancelled.
                     if (!TemporaryUdo.CanDelete())
                     {
+                        cancelled = true;
                         SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
 
                     }
                 }
                 catch (Exception ex)
                 {
+                cancelled = true;
                 SetBubbleEvent(false, ex.Message);
                 }
                 finally
@@ -234,6 +239,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     // Unlike the add and update paths, the form is always unfrozen here, so
                     // OnFormDataDeleteAfter unfreezing it again is harmless.
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
 
             }

@@ -45,6 +45,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
 					// On a failed load or validation the freeze is lifted here. On success the
 					// form stays frozen until OnFormDataAddAfter unfreezes and releases it.
 					this.TemporaryForm.Freeze(false);
+					Memory.ReleaseComObject(TemporaryForm);
 
 					// Returning false for the bubble event cancels the add and shows the exception
 					// message to the user.
@@ -94,6 +95,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
 				catch (Exception ex)
 				{
 					this.TemporaryForm.Freeze(false);
+					Memory.ReleaseComObject(TemporaryForm);
 
 					SetBubbleEvent(false, ex.Message);
 				}
@@ -185,6 +187,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
 				this.TemporaryForm = businessObjectInfo.CurrentForm;
 				this.TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.MeterReading);
 
+				bool cancelled = false;
 				try
 				{
 					this.TemporaryForm.Freeze(true);
@@ -194,11 +197,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
 					// ErrorDescription is shown to the user.
 					if (!this.TemporaryUdo.CanDelete())
 					{
+						cancelled = true;
 						SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
 					}
 				}
 				catch (Exception ex)
 				{
+					cancelled = true;
 					SetBubbleEvent(false, ex.Message);
 				}
 				finally
@@ -206,6 +211,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
 					// Unlike add and update, the delete path unfreezes right away, even though
 					// OnFormDataDeleteAfter unfreezes again later.
 					this.TemporaryForm.Freeze(false);
+					if (cancelled)
+						Memory.ReleaseComObject(TemporaryForm);
 				}
 			}
 			catch (Exception)

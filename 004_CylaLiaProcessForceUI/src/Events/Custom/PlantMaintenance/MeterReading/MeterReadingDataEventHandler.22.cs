@@ -29,6 +29,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 catch (Exception ex)
                 {
                     TemporaryForm.Freeze(false);
+                    Memory.ReleaseComObject(TemporaryForm);
                     SetBubbleEvent(false, ex.Message);
                 }
             }
@@ -63,6 +64,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 catch (Exception ex)
                 {
                     TemporaryForm.Freeze(false);
+                    Memory.ReleaseComObject(TemporaryForm);
                     SetBubbleEvent(false, ex.Message);
                 }
             }
@@ -108,15 +110,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
             {
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.pfPM_MeterRead);
+                bool cancelled = false;
                 try
                 {
                     TemporaryForm.Freeze(true);
                     (TemporaryUdo as UIUDOBean).LoadFromForm(TemporaryForm);
                     if (!TemporaryUdo.CanDelete())
-                        SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
+                    { cancelled = true; SetBubbleEvent(false, TemporaryUdo.ErrorDescription); }
                 }
-                catch (Exception ex){ SetBubbleEvent(false, ex.Message); }
-                finally{ TemporaryForm.Freeze(false); }
+                catch (Exception ex){ cancelled = true; SetBubbleEvent(false, ex.Message); }
+                finally{ TemporaryForm.Freeze(false); if (cancelled) Memory.ReleaseComObject(TemporaryForm); }
             }
             catch (Exception ex){ throw; }
         }

@@ -43,6 +43,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 // normally unfreezes it; SetBubbleEvent(false) then cancels the add with the error
                 // text.
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, e.Message);
             }
         }
@@ -81,6 +82,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
             catch (Exception e)
             {
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, e.Message);
             }
         }
@@ -145,6 +147,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
             TemporaryForm = businessObjectInfo.CurrentForm;
 
             TemporaryUdo = (IMeterReading)UdoFactoryClass.CreateDocument("", ObjectTypes.MeterReading);
+            bool cancelled = false;
 
             try
             {
@@ -152,10 +155,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 (TemporaryUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(TemporaryForm);
                 // A failed CanDelete cancels the delete and shows the document's own
                 // ErrorDescription.
-                if (!TemporaryUdo.CanDelete()) SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
+                if (!TemporaryUdo.CanDelete())
+                {
+                    cancelled = true;
+                    SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
+                }
             }
             catch (Exception e)
             {
+                cancelled = true;
                 SetBubbleEvent(false, e.Message);
             }
             finally
@@ -163,6 +171,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 // Unlike add and update, the delete check always unfreezes here, because CanDelete
                 // only reads and nothing is written to the form.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
 

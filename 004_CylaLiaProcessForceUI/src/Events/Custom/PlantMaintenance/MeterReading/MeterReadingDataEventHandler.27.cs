@@ -52,6 +52,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
         // On failure the After handler may not run, so the freeze is undone here before the action
         // is cancelled.
         TemporaryForm.Freeze(false);
+        Memory.ReleaseComObject(TemporaryForm);
         // Cancels the add and shows the exception message to the user.
         SetBubbleEvent(false, ex.Message);
       }
@@ -87,6 +88,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
       catch (Exception ex)
       {
         TemporaryForm.Freeze(false);
+        Memory.ReleaseComObject(TemporaryForm);
         SetBubbleEvent(false, ex.Message);
       }
     }
@@ -148,6 +150,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
     {
       TemporaryForm = businessObjectInfo.CurrentForm;
       TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.MeterReadingDocument);
+      bool cancelled = false;
       try
       {
         TemporaryForm.Freeze(true);
@@ -156,11 +159,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
         // description.
         if (!(TemporaryUdo as IUDOBean).CanDelete())
         {
+          cancelled = true;
           SetBubbleEvent(false, (TemporaryUdo as IUDOBean).ErrorDescription);
         }
       }
       catch (Exception ex)
       {
+        cancelled = true;
         SetBubbleEvent(false, ex.Message);
       }
       finally
@@ -168,6 +173,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
         // Unlike Add and Update, the form is unfrozen here on every path, so the delete runs on an
         // unfrozen form.
         TemporaryForm.Freeze(false);
+        if (cancelled)
+          Memory.ReleaseComObject(TemporaryForm);
       }
     }
     public override void OnFormDataDeleteAfter(ref PBusinessObjectInfo businessObjectInfo)

@@ -33,6 +33,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
             catch (Exception ex)
             {
                 this.TemporaryForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(this.TemporaryForm);
                 // Returning false cancels the add, and the exception message is shown to the user.
                 SetBubbleEvent(false, ex.Message);
             }
@@ -87,6 +88,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
             catch (Exception ex)
             {
                 this.TemporaryForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(this.TemporaryForm);
                 SetBubbleEvent(false, ex.Message);
             }
 
@@ -168,6 +170,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
             #endregion
 
             #region User code
+            bool cancelled = false;
             try
             {
                 // Unlike the add and update paths, delete unfreezes in its own finally block.
@@ -178,15 +181,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 // If CanDelete fails, the deletion is cancelled and the document's
                 // ErrorDescription is shown as the reason.
                 if (!((IUDOBean)this.TemporaryUdo).CanDelete())
+                {
+                    cancelled = true;
                     SetBubbleEvent(false, ((IUDOBean)this.TemporaryUdo).ErrorDescription);
+                }
             }
             catch (Exception ex)
             {
+                cancelled = true;
                 SetBubbleEvent(false, ex.Message);
             }
             finally
             {               
                 this.TemporaryForm.Freeze(false);
+                if (cancelled)
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(this.TemporaryForm);
             }
             #endregion
         }

@@ -37,6 +37,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 catch (System.Exception e)
                 {
                     TemporaryForm.Freeze(false);
+                    Memory.ReleaseComObject(TemporaryForm);
                     // Cancels the add and shows the message; the form must be unfrozen first
                     // because no After handler follows a cancelled action.
                     SetBubbleEvent(false, e.Message);
@@ -95,6 +96,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 catch (System.Exception e)
                 {
                     TemporaryForm.Freeze(false);
+                    Memory.ReleaseComObject(TemporaryForm);
                     // A failed load or validation cancels the update and unfreezes the form, since
                     // the After handler will not run.
                     SetBubbleEvent(false, e.Message);
@@ -163,6 +165,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
             {
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = (IMeterReading)CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(UDO, CylaLia.ProcessForce.API.Core.ObjectTypes.MeterReading);
+                bool cancelled = false;
                 try
                 {
                     TemporaryForm.Freeze(true);
@@ -171,11 +174,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     // shown when the delete is cancelled.
                     if (!TemporaryUdo.CanDelete())
                     {
+                        cancelled = true;
                         SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
                     }
                 }
                 catch (System.Exception e)
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, e.Message);
                 }
                 finally
@@ -183,6 +188,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     // Unlike add and update, delete unfreezes in every case; OnFormDataDeleteAfter
                     // unfreezing again is harmless.
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (System.Exception)

@@ -41,6 +41,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     // On failure the form is unfrozen here because the After handler will not run
                     // once the event is cancelled.
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     // Passing false cancels the add in the client and shows the message to the
                     // user.
                     SetBubbleEvent(false, except.Message);
@@ -84,6 +85,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 catch (Exception except)
                 {
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     SetBubbleEvent(false, except.Message);
                 }
             }
@@ -158,6 +160,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
             {
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.HIST_METERREADING);
+                bool cancelled = false;
                 try
                 {
                     TemporaryForm.Freeze(true);
@@ -166,16 +169,20 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     // record's own error text; no exception is thrown.
                     if (!TemporaryUdo.CanDelete())
                     {
+                        cancelled = true;
                         SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
                     }
                 }
                 catch (Exception e)
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, e.Message);
                 }
                 finally
                 {
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             finally

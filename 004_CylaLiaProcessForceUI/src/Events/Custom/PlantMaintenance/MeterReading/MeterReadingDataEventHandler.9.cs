@@ -40,6 +40,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     // On failure the add is cancelled and no After event is relied on to unfreeze,
                     // so the form is unfrozen here.
                     TemporaryForm.Freeze(false);
+                    Memory.ReleaseComObject(TemporaryForm);
 
                     SetBubbleEvent(false, e.Message);
                 }
@@ -90,6 +91,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 catch (Exception e)
                 {
                     TemporaryForm.Freeze(false);
+                    Memory.ReleaseComObject(TemporaryForm);
 
                     SetBubbleEvent(false, e.Message);
                 }
@@ -165,6 +167,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.udo_meterReading);
 
+                bool cancelled = false;
                 try
                 {
                     // Delete checks only, so the form is unfrozen in the finally block rather than
@@ -177,11 +180,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     // error text.
                     if (!TemporaryUdo.CanDelete())
                     {
+                        cancelled = true;
                         SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
                     }
                 }
                 catch (Exception e)
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, e.Message);
                 }
                 finally
@@ -189,6 +194,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     // OnFormDataDeleteAfter also unfreezes the form; calling Freeze(false) twice
                     // leaves it unfrozen.
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception e)
