@@ -354,12 +354,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReadingRep
         public override void OnClickAfter(string FormUID, ref PItemEvent itemEvent)
         {
             var form = itemEvent.CurrentForm;
-            switch (itemEvent.ItemUID)
+            try
             {
-                case "ClosBtn":
-                    // The form wrapper is not released here, because the form is closed.
-                    form.Close();
-                    break;
+                switch (itemEvent.ItemUID)
+                {
+                    case "ClosBtn":
+                        form.Close();
+                        break;
+                }
+            }
+            finally
+            {
+                Memory.ReleaseComObject(form);
             }
         }
 
