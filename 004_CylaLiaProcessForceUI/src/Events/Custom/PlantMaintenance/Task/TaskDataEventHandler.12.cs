@@ -42,6 +42,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 // Cancelling the bubble stops the add, and the exception message is shown as the
                 // reason.
                 SetBubbleEvent(false, ex.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -77,6 +78,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
             {
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, ex.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -163,8 +165,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
             finally
             {
                 // Unlike add and update, delete always unfreezes here, but the form is released
-                // only in OnFormDataDeleteAfter.
+                // here when the delete is cancelled, else in OnFormDataDeleteAfter.
                 TemporaryForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 

@@ -40,6 +40,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 this.TemporaryForm.Freeze(false);
                 // Cancelling the bubble stops the add and shows the exception message.
                 this.SetBubbleEvent(false, ex.Message);
+                Memory.ReleaseComObject((object)this.TemporaryForm);
             }
         }
 
@@ -79,6 +80,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 // frozen until OnFormDataUpdateAfter.
                 this.TemporaryForm.Freeze(false);
                 this.SetBubbleEvent(false, ex.Message);
+                Memory.ReleaseComObject((object)this.TemporaryForm);
             }
         }
 
@@ -162,6 +164,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 // Unlike add and update, delete unfreezes here every time. OnFormDataDeleteAfter
                 // also unfreezes and releases the form.
                 this.TemporaryForm.Freeze(false);
+                if (!this.GetBubbleEvent())
+                    Memory.ReleaseComObject((object)this.TemporaryForm);
             }
         }
 

@@ -38,6 +38,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                     // fails, so the add is cancelled with the exception text as its message.
                     TemporaryForm.Freeze(false);
                     base.SetBubbleEvent(bubbleAllow: false, ex.Message);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (System.Exception ex)
@@ -96,6 +97,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 {
                     TemporaryForm.Freeze(false);
                     base.SetBubbleEvent(bubbleAllow: false, ex.Message);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (System.Exception ex)
@@ -204,6 +206,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 finally
                 {
                     TemporaryForm.Freeze(false);
+                    if (!GetBubbleEvent())
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (System.Exception ex)

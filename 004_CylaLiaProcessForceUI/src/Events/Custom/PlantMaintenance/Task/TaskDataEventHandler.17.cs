@@ -48,6 +48,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                     // form; unfreeze it here.
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, e.Message);
+                    Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception)
@@ -109,6 +110,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, e.Message);
+                    Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception)
@@ -219,8 +221,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 finally
                 {
                     // Unlike the add and update paths, the form is unfrozen here on every outcome.
-                    // It is still released only in OnFormDataDeleteAfter.
+                    // It is released here when the delete is cancelled, else in OnFormDataDeleteAfter.
                     TemporaryForm.Freeze(false);
+                    if (!GetBubbleEvent())
+                        Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception)

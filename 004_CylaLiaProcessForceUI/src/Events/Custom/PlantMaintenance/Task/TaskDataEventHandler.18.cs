@@ -35,6 +35,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 TemporaryForm.Freeze(false);
                 // Cancels the add and shows the exception text to the user.
                 SetBubbleEvent(false, e.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -72,6 +73,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
             {
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, e.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -157,6 +159,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 // Unlike add and update, delete unfreezes here and again in OnFormDataDeleteAfter,
                 // so the form is never left frozen between the two steps.
                 TemporaryForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 

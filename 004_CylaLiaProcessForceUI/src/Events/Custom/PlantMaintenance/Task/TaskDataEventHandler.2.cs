@@ -50,6 +50,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, e.Message);
+                Memory.ReleaseComObject(TemporaryForm);
             }
           
 
@@ -99,6 +100,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
             {
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, e.Message);
+                Memory.ReleaseComObject(TemporaryForm);
             }
             
         }
@@ -194,6 +196,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
 

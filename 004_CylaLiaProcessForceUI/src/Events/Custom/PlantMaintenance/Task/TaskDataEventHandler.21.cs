@@ -51,6 +51,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                     // A false bubble event stops the add and shows the exception message to the
                     // user.
                     SetBubbleEvent(false, exception.Message);
+                    Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception e)
@@ -112,6 +113,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, exception.Message);
+                    Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception e)
@@ -216,6 +218,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                     // whatever the outcome; OnFormDataDeleteAfter still calls Freeze(false) and
                     // releases it.
                     TemporaryForm.Freeze(false);
+                    if (!GetBubbleEvent())
+                        Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception e)

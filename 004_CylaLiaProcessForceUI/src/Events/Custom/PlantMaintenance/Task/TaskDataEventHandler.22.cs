@@ -32,6 +32,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 TemporaryForm.Freeze(false);
                 // Cancelling the bubble stops the add and shows the exception message to the user.
                 this.SetBubbleEvent(false, ex.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -74,6 +75,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
             {
                 TemporaryForm.Freeze(false);
                 this.SetBubbleEvent(false, ex.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -166,6 +168,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 

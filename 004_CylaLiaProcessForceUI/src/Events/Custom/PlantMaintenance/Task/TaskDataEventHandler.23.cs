@@ -75,6 +75,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                     TemporaryForm.Freeze(false);
                     // Setting bubble to false stops the add, and ex.Message is shown to the user.
                     SetBubbleEvent(false, ex.Message);
+                    Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch
@@ -124,6 +125,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                     // handler is not relied on to do it.
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, ex.Message);
+                    Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch
@@ -225,6 +227,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                     // Unlike add and update, the form is unfrozen here on every path. The
                     // Freeze(false) in the After handler then has no further effect.
                     TemporaryForm.Freeze(false);
+                    if (!GetBubbleEvent())
+                        Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch

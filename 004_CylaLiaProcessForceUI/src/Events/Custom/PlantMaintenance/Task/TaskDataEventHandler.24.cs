@@ -35,6 +35,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                     // Cancelling the bubble stops SAP from adding the record and shows the
                     // exception message to the user.
                     SetBubbleEvent(false, e.Message);
+                    Memory.ReleaseComObject(TemporaryForm);
                 }
             }
         }
@@ -75,6 +76,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, e.Message);
+                    Memory.ReleaseComObject(TemporaryForm);
                 }
             }
         }
@@ -155,6 +157,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                     SetBubbleEvent(false, e.Message);
                 }
                 finally { TemporaryForm.Freeze(false); }
+                if (!GetBubbleEvent())
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
 

@@ -40,6 +40,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 // is lifted here.
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, ex.Message);
+                Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -76,6 +77,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
             {
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, ex.Message);
+                Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -170,6 +172,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
 

@@ -40,6 +40,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 TemporaryForm.Freeze(false);
                 // Cancels the add and shows the exception message to the user.
                 SetBubbleEvent(false, ex.Message);
+                Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -78,6 +79,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 // here.
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, ex.Message);
+                Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -168,6 +170,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 // Unlike add and update, the form is unfrozen whether or not the delete goes
                 // ahead.
                 TemporaryForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
 

@@ -33,6 +33,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
 				// the event is cancelled.
 				TemporaryForm.Freeze(false);
 				SetBubbleEvent(false, e.Message);
+				CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
 			}
 		}
 
@@ -69,6 +70,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
 			{
 				TemporaryForm.Freeze(false);
 				SetBubbleEvent(false, e.Message);
+				CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
 			}
 		}
 
@@ -152,6 +154,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
 				// The form is unfrozen here as well as in the After handler, because a cancelled
 				// delete never reaches OnFormDataDeleteAfter.
 				TemporaryForm.Freeze(false);
+				if (!GetBubbleEvent())
+					CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
 			}
 		}
 

@@ -43,6 +43,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                     // until the matching After handler runs its finally block.
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, e.Message);
+                    Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception e)
@@ -89,6 +90,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, e.Message);
+                    Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception e)
@@ -180,8 +182,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 finally
                 {
                     // Unlike add and update, delete unfreezes the form here in every case. The
-                    // form reference itself is only released in OnFormDataDeleteAfter.
+                    // form reference is released here when the delete is cancelled, else in OnFormDataDeleteAfter.
                     TemporaryForm.Freeze(false);
+                    if (!GetBubbleEvent())
+                        Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception e)

@@ -41,6 +41,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 TemporaryForm.Freeze(false);
                 // Cancelling the bubble stops the add and shows the exception message to the user.
                 SetBubbleEvent(false, Ex.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -83,6 +84,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
             {
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, Ex.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -170,8 +172,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
             finally
             {
                 // Unlike add and update, delete unfreezes already in the Before handler, and the
-                // form is released only in OnFormDataDeleteAfter.
+                // form is released here when the delete is cancelled, else in OnFormDataDeleteAfter.
                 TemporaryForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 

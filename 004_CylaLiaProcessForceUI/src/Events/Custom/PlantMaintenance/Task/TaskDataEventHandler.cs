@@ -37,6 +37,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 // Cancelling the bubble event stops the add and passes the exception message on as
                 // the reason.
                 base.SetBubbleEvent(false, ex.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -74,6 +75,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
             {
                 TemporaryForm.Freeze(false);
                 base.SetBubbleEvent(false, ex.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -161,6 +163,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 // Delete is the only Before handler that unfreezes in finally, so the form is
                 // unfrozen even when the delete goes ahead.
                 TemporaryForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
