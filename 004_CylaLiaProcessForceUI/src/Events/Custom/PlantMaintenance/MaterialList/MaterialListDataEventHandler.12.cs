@@ -43,6 +43,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 // SetBubbleEvent(false) cancels the add with the exception text.
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, e.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -85,6 +86,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
             {
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, e.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
         /// <summary>
@@ -138,6 +140,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = (IMaterialList)UdoFactoryClass.CreateDocument("", ObjectTypes.oMaterialList);
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -145,17 +148,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 if (!TemporaryUdo.CanDelete())
                 {
                     // The return still passes through finally, so the form is unfrozen.
+                    cancelled = true;
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_MaterialList_CannotDeleteThisEntry", TemporaryUdo.Code));
                     return;
                 }
             }
             catch (Exception e)
             {
+                cancelled = true;
                 SetBubbleEvent(false, e.Message);
             }
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 

@@ -39,6 +39,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
 				TemporaryForm.Freeze(false);
 				// Returning false cancels the add, and the exception message is shown to the user.
 				SetBubbleEvent(false, ex.Message);
+				CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
 			}
 			
 		}
@@ -78,6 +79,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
 			{
 				TemporaryForm.Freeze(false);
 				SetBubbleEvent(false, ex.Message);
+				CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
 			}
 			
 		}
@@ -144,6 +146,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
 		{
 			TemporaryForm = businessObjectInfo.CurrentForm;
 			TemporaryUdo = UdoFactoryClass.CreateDocument(ObjectTypes.DORBEFEN_MatList);
+			bool cancelled = false;
 			try
 			{
 				TemporaryForm.Freeze(true);
@@ -152,11 +155,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
 				// keeps the record.
 				if(!TemporaryUdo.CanDelete())
 				{
+					cancelled = true;
 					SetBubbleEvent(false,Translation.GetTranslatedMessage("DORBEFEN_MaterialList_CannotDeleteThisEntry",TemporaryUdo.Code));
 				}
 			}
 			catch(System.Exception ex)
 			{
+				cancelled = true;
 				SetBubbleEvent(false, ex.Message);
 			}
 			finally
@@ -164,6 +169,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
 				// The form is always unfrozen here; TemporaryForm is still released later by
 				// OnFormDataDeleteAfter.
 				TemporaryForm.Freeze(false);
+				if (cancelled)
+					CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
 			}
 		}
 		

@@ -41,6 +41,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 TemporaryForm.Freeze(false);
                 // Passing false cancels the add and shows the exception message to the user.
                 SetBubbleEvent(false, ex.Message);
+                TemporaryForm.ReleaseComObject();
             }
         }
 
@@ -79,6 +80,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
             {
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, ex.Message);
+                TemporaryForm.ReleaseComObject();
             }
         }
 
@@ -119,6 +121,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PF_MatList);
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -126,10 +129,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 // A record that CanDelete rejects cancels the delete with a translated message
                 // naming its code.
                 if (TemporaryUdo.CanDelete() == false)
+                {
+                    cancelled = true;
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_MaterialList_CannotDeleteThisEntry", TemporaryUdo.Code));
+                }
             }
             catch (Exception ex)
             {
+                cancelled = true;
                 SetBubbleEvent(false, ex.Message);
             }
             finally
@@ -137,6 +144,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 // Unlike add and update, delete unfreezes here, since no form changes have to wait
                 // for the After handler.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    TemporaryForm.ReleaseComObject();
             }
         }
 

@@ -39,6 +39,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 // cancels the add and shows the message.
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, err.Message);
+                Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -81,6 +82,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
             {
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, err.Message);
+                Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -134,6 +136,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
             TemporaryForm = businessObjectInfo.CurrentForm;
 
             TemporaryUdo = (IMaterialList)UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_MatList);
+            bool cancelled = false;
             try
             {
                 // Unlike add and update, the freeze here ends in this method's finally, and the
@@ -143,15 +146,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 // Entries still in use cancel the delete with a translated message naming the
                 // code.
                 if (!TemporaryUdo.CanDelete())
+                {
+                    cancelled = true;
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_MaterialList_CannotDeleteThisEntry", TemporaryUdo.Code));
+                }
             }
             catch (Exception err)
             {
+                cancelled = true;
                 SetBubbleEvent(false, err.Message);
             }
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
 

@@ -45,6 +45,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                     // Cancelling the bubble stops the add and shows the exception message to the
                     // user.
                     SetBubbleEvent(false, ex.Message);
+                    Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception)
@@ -104,6 +105,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, ex.Message);
+                    Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception)
@@ -185,6 +187,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
         [ExtremelyVerbose]
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
+            bool cancelled = false;
             try
             {
                 TemporaryForm = businessObjectInfo.CurrentForm;
@@ -199,15 +202,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                     // A refused delete cancels the event with a translated message that includes
                     // the entry's code.
                     if (!TemporaryUdo.CanDelete())
+                    {
+                        cancelled = true;
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_MaterialList_CannotDeleteThisEntry", TemporaryUdo.Code));
+                    }
                 }
                 catch (Exception ex)
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, ex.Message);
                 }
                 finally
                 {
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception)

@@ -46,6 +46,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 TemporaryForm.Freeze(false);
                 // Cancels the add and shows the exception message to the user.
                 SetBubbleEvent(false, e.Message);
+                Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -89,6 +90,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 // releases the form.
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, e.Message);
+                Memory.ReleaseComObject(TemporaryForm);
             }
         }
         [LogAspect.WriteLog]
@@ -163,6 +165,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
             // document.
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.MaterialList);
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -171,6 +174,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 // A refused delete is cancelled with a translated message naming the entry code.
                 if (!TemporaryUdo.CanDelete())
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, Translation.GetTranslatedMessage(
                         "DORBEFEN_MaterialList_CannotDeleteThisEntry",
                         TemporaryUdo.Code));
@@ -178,6 +182,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
             }
             catch (Exception e)
             {
+                cancelled = true;
                 SetBubbleEvent(false, e.Message);
             }
             finally
@@ -185,6 +190,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 // Unlike add and update, the form is unfrozen here in every case, and is released
                 // only in OnFormDataDeleteAfter.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
         [LogAspect.WriteLog]

@@ -43,6 +43,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 // Setting the bubble event to false cancels the add and shows the exception
                 // message.
                 SetBubbleEvent(false, ex.Message);
+                Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -79,6 +80,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
             {
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, ex.Message);
+                Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -136,6 +138,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
             TemporaryForm = businessObjectInfo.CurrentForm;
 
             TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.idMaterialListDocument);
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -147,11 +150,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 {
                     // If the delete is cancelled here, OnFormDataDeleteAfter only releases the
                     // form when the platform still raises the After event.
+                    cancelled = true;
                     SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_MaterialList_CannotDeleteThisEntry", TemporaryUdo.Code));
                 }
             }
             catch (Exception ex)
             {
+                cancelled = true;
                 SetBubbleEvent(false, ex.Message);
             }
             finally
@@ -159,6 +164,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 // Unlike add and update, delete unfreezes the form here rather than in the After
                 // handler. OnFormDataDeleteAfter unfreezes it again and releases it.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
