@@ -32,10 +32,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     eventInfo.LayoutKey = form.DocEntry.ToString();
 
                 }
-                catch
+                catch (System.Exception LoadEx)
                 {
                     // A form that cannot be read cancels printing instead of passing on an
                     // exception.
+                    System.Diagnostics.Trace.TraceError(LoadEx.ToString());
                     BubbleEvent = false;
                 }
             }
