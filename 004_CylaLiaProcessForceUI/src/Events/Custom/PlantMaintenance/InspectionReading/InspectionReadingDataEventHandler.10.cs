@@ -47,6 +47,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 catch (Exception e)
                 {
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     // Cancelling the add stops it from reaching the database, and the form is
                     // unfrozen here because the freeze above is not undone on this path.
                     this.SetBubbleEvent(false, e.Message);
@@ -100,6 +101,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 catch (Exception e)
                 {
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     // The freeze is undone only when validation fails; on success the form stays
                     // frozen until OnFormDataUpdateAfter.
                     this.SetBubbleEvent(false, e.Message);
@@ -181,6 +183,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             {
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.udoInspectionReading);
+                bool cancelled = false;
                 try
                 {
                     TemporaryForm.Freeze(true);
@@ -190,13 +193,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                     if (!TemporaryUdo.CanDelete())
                     {
                         SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
+                        cancelled = true;
                     }
                 }
                 catch (Exception e)
                 {
                     SetBubbleEvent(false, e.Message);
+                    cancelled = true;
                 }
-                finally { TemporaryForm.Freeze(false); }
+                finally { TemporaryForm.Freeze(false); if (cancelled) CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm); }
             }
             catch
             {

@@ -78,6 +78,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             catch (Exception e)
             {
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 this.SetBubbleEvent(false, e.Message);
             }
         }
@@ -141,6 +142,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.otInspectionReading);
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -148,17 +150,23 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 // A document that fails its delete check cancels the delete with its own error
                 // description and no exception.
                 if (TemporaryUdo.CanDelete() == false)
+                {
                     this.SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
+                    cancelled = true;
+                }
             }
             catch (Exception e)
             {
                 this.SetBubbleEvent(false, e.Message);
+                cancelled = true;
             }
             finally
             {
                 // Unlike add and update, delete unfreezes here on every path, so the After
                 // handler's unfreeze repeats it.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
         public override void OnFormDataDeleteAfter(ref PBusinessObjectInfo businessObjectInfo)

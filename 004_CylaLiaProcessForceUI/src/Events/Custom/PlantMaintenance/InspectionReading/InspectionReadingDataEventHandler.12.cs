@@ -37,6 +37,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 // Unfreeze here because cancelling the add may keep the After handler from running
                 // and leave the form frozen.
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 // A false bubble cancels the add and shows the exception text to the user.
                 SetBubbleEvent(false, ex.Message);
             }
@@ -73,6 +74,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             catch (Exception ex)
             {
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, ex.Message);
             }
         }
@@ -140,6 +142,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_InspectionReading);
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -147,17 +150,23 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 // Deletion is cancelled with the document's own error text when CanDelete refuses
                 // it.
                 if (!TemporaryUdo.CanDelete())
+                {
                     SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
+                    cancelled = true;
+                }
             }
             catch (Exception ex)
             {
                 SetBubbleEvent(false, ex.Message);
+                cancelled = true;
             }
             finally
             {
                 // Delete unfreezes here on every path; OnFormDataDeleteAfter unfreezes again
                 // before releasing the form.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
 

@@ -33,6 +33,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 catch (Exception ex)
                 {
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     // Setting the bubble event to false cancels the add and shows the exception
                     // message to the user.
                     base.SetBubbleEvent(false, ex.Message);
@@ -88,6 +89,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 catch (Exception ex)
                 {
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     base.SetBubbleEvent(false, ex.Message);
                 }
                 
@@ -169,6 +171,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
 
                 this.TemporaryUdo = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.ctRPInspectionReading);
 
+                bool cancelled = false;
                 try
                 {
                     TemporaryForm.Freeze(true);
@@ -179,17 +182,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                     if (!((API.Core.IUDOBean)TemporaryUdo).CanDelete())
                     {
                         base.SetBubbleEvent(false, ((API.Core.IUDOBean)TemporaryUdo).ErrorDescription);
+                        cancelled = true;
                     }
                 }
                 catch (Exception ex)
                 {
                     base.SetBubbleEvent(false, ex.Message);
+                    cancelled = true;
                 }
                 finally
                 {
                     // Unlike add and update, the delete path unfreezes the form right away,
                     // whether or not the delete goes ahead.
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception ex)

@@ -38,6 +38,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
         // Freeze is undone only on failure; on success the form stays frozen until
         // OnFormDataAddAfter unfreezes and releases it.
         TemporaryForm.Freeze(false);
+        Memory.ReleaseComObject(TemporaryForm);
         // Cancelling the bubble stops the add and shows the message to the user.
         this.SetBubbleEvent(false, ex.Message);
       }
@@ -78,6 +79,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
       catch (Exception ex)
       {
         TemporaryForm.Freeze(false);
+        Memory.ReleaseComObject(TemporaryForm);
         this.SetBubbleEvent(false, ex.Message);
       }
     }
@@ -149,6 +151,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
     {
       TemporaryForm = businessObjectInfo.CurrentForm;
       TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.udo_InspRead);
+      bool cancelled = false;
       try
       {
         TemporaryForm.Freeze(true);
@@ -156,17 +159,23 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
         // A failed CanDelete cancels the delete with the document's own error text and raises no
         // exception.
         if (!TemporaryUdo.CanDelete())
+        {
           this.SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
+          cancelled = true;
+        }
       }
       catch (Exception ex)
       {
         this.SetBubbleEvent(false, ex.Message);
+        cancelled = true;
       }
       finally
       {
         // Delete unfreezes here whatever happens, but releases the form only in
         // OnFormDataDeleteAfter.
         TemporaryForm.Freeze(false);
+        if (cancelled)
+          Memory.ReleaseComObject(TemporaryForm);
       }
     }
 

@@ -39,6 +39,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 catch (Exception ex)
                 {
                     this.TemporaryForm.Freeze(false);
+                    Memory.ReleaseComObject(TemporaryForm);
                     // Setting bubble to false cancels the add and shows the message, so the After
                     // handler is not expected to follow with this form.
                     SetBubbleEvent(false, ex.Message);
@@ -94,6 +95,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 catch (Exception ex)
                 {
                     TemporaryForm.Freeze(false);
+                    Memory.ReleaseComObject(TemporaryForm);
                     SetBubbleEvent(false, ex.Message);
                 }
             }

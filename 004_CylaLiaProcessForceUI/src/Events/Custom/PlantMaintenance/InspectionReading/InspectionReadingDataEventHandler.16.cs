@@ -31,6 +31,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             catch (Exception e)
             {
                 TemporaryForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 // Cancelling the bubble stops the add and shows the message, so the After handler
                 // does not run for this action.
                 SetBubbleEvent(false, e.Message);
@@ -76,6 +77,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             catch (Exception e)
             {
                 TemporaryForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, e.Message);
                 return;
             }
@@ -144,6 +146,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.Inspection_Reading);
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -154,11 +157,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                     // Cancels the delete with the document's own reason; the form stays unfrozen
                     // via finally.
                     SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
+                    cancelled = true;
                 }
             }
             catch (Exception e)
             {
                 SetBubbleEvent(false, e.Message);
+                cancelled = true;
                 return;
             }
             finally
@@ -166,6 +171,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 // Unlike add and update, the freeze is lifted here already, yet the form is still
                 // kept for OnFormDataDeleteAfter to release.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 

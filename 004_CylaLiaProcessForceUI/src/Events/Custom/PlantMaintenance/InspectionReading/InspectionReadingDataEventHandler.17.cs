@@ -47,6 +47,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 catch (Exception ex)
                 {
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     // Cancels the add and shows the message, so the document is not saved with
                     // data that failed to load or prepare.
                     SetBubbleEvent(false, ex.Message);
@@ -97,6 +98,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 catch (Exception ex)
                 {
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     SetBubbleEvent(false, ex.Message);
                 }
             }
@@ -171,6 +173,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             {
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.OT50000000_4) as IInspectionReading;
+                bool cancelled = false;
                 try
                 {
                     // Unlike add and update, the freeze here is always lifted in the finally
@@ -182,15 +185,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                     if (!TemporaryUdo.CanDelete())
                     {
                         SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
+                        cancelled = true;
                     }
                 }
                 catch (Exception ex)
                 {
                     SetBubbleEvent(false, ex.Message);
+                    cancelled = true;
                 }
                 finally
                 {
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception ex)

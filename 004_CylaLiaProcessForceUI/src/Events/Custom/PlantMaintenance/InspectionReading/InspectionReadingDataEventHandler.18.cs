@@ -48,6 +48,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                     // On failure the After event may not follow, so the freeze is lifted here
                     // rather than left for it.
                     TemporaryForm.Freeze(false);
+                    Memory.ReleaseComObject(TemporaryForm);
                     // Setting bubble to false cancels the add and shows the exception message to
                     // the user.
                     SetBubbleEvent(false, ex.Message);
@@ -101,6 +102,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 catch (System.Exception ex)
                 {
                     TemporaryForm.Freeze(false);
+                    Memory.ReleaseComObject(TemporaryForm);
                     SetBubbleEvent(false, ex.Message);
                 }
             }
@@ -180,6 +182,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             {
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.CylaLiaProcessForce_InspectionReading);
+                bool cancelled = false;
                 try
                 {
                     // Unlike add and update, delete unfreezes in its own finally block, so
@@ -189,15 +192,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                     // When CanDelete returns false the delete is cancelled with the document's own
                     // ErrorDescription as the message.
                     if (!TemporaryUdo.CanDelete())
+                    {
                         SetBubbleEvent(false, (TemporaryUdo).ErrorDescription);
+                        cancelled = true;
+                    }
                 }
                 catch (System.Exception ex)
                 {
                     SetBubbleEvent(false, ex.Message);
+                    cancelled = true;
                 }
                 finally
                 {
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception ex)

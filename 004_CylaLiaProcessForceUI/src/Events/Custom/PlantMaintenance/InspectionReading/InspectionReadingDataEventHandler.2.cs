@@ -28,6 +28,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                     // unfreezes it; on failure the after event may not follow, so the form is
                     // unfrozen here before the add is cancelled.
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     // Cancelling the event stops the add and shows the exception message instead
                     // of writing the document.
                     SetBubbleEvent(false, e.Message);
@@ -69,6 +70,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
 
                 } catch (Exception e) {
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     SetBubbleEvent(false, e.Message);
                 }
 
@@ -135,20 +137,27 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             try {
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = (API.Documents.PlantMaintenance.InspectionReading.IInspectionReading)UdoFactoryClass.CreateDocument(DI.Database.UDO.UDO_T_PF_InspRead);
+                bool cancelled = false;
                 try {
                     TemporaryForm.Freeze(true);
                     (TemporaryUdo as UIUDOBean).LoadFromForm(TemporaryForm);
                     // A failed CanDelete cancels the delete with the document's own error text
                     // instead of throwing, so the user sees why deletion was refused.
-                    if (!TemporaryUdo.CanDelete()) SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
+                    if (!TemporaryUdo.CanDelete()) {
+                        SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
+                        cancelled = true;
+                    }
                 }
                 catch (Exception e) {
                     SetBubbleEvent(false, e.Message);
+                    cancelled = true;
                 }
                 finally {
                     // Unlike add and update, the form is unfrozen here already, so it is not left
                     // frozen while the delete runs.
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception) {

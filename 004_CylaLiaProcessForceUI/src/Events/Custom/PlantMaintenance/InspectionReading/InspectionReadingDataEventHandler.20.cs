@@ -87,6 +87,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 catch (System.Exception ex)
                 {
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     // Blocks the update when loading or validating the document throws.
                     SetBubbleEvent(false, ex.Message);
                 }

@@ -31,6 +31,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             catch (Exception ex)
             {
                 TemporaryForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 // Cancelling the bubble stops the add. The after-step may not run then, so the
                 // form is unfrozen here.
                 SetBubbleEvent(false, ex.Message);
@@ -72,6 +73,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             catch (Exception ex)
             {
                 TemporaryForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, ex.Message);
             }
         }
@@ -139,6 +141,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
+            bool cancelled = false;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.ptInspectionReading) as IInspectionReading; try
             {
                 TemporaryForm.Freeze(true);
@@ -148,6 +151,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 if (!TemporaryUdo.CanDelete())
                 {
                     SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
+                    cancelled = true;
                     return;
                 }
                 return;
@@ -155,10 +159,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             catch (Exception ex)
             {
                 SetBubbleEvent(false, ex.Message);
+                cancelled = true;
             }
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 

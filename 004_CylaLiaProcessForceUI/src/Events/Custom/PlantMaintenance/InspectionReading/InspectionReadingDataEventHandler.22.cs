@@ -161,6 +161,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = (UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.Inspection_Reading));
 
+                bool cancelled = false;
                 try
                 {
                     // Delete is frozen and unfrozen within this handler; the form reference itself
@@ -170,17 +171,23 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                     // ErrorDescription carries the reason CanDelete refused, and it is shown to
                     // the user when the delete is cancelled.
                     if (!TemporaryUdo.CanDelete())
+                    {
                         SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
+                        cancelled = true;
+                    }
                 }
                 catch (Exception ex)
                 {
                     // Any failure while checking blocks the delete rather than letting it go
                     // ahead.
                     SetBubbleEvent(false, ex.Message);
+                    cancelled = true;
                 }
                 finally
                 {
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception error)

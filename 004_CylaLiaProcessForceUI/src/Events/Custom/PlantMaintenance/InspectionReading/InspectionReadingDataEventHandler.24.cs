@@ -37,6 +37,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                     // The add is cancelled, so no After event is certain to unfreeze the form; it
                     // is unfrozen here instead.
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     // Cancelling the event stops the add and shows the message to the user.
                     SetBubbleEvent(false, e.Message);
                 }
@@ -88,6 +89,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 catch (Exception e)
                 {
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     SetBubbleEvent(false, e.Message);
                 }
             }
@@ -167,6 +169,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             {
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.InspectionReading);
+                bool cancelled = false;
                 try
                 {
                     TemporaryForm.Freeze(true);
@@ -174,11 +177,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                     if (!TemporaryUdo.CanDelete())
                     {
                         SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
+                        cancelled = true;
                     }
                 }
                 catch (Exception e)
                 {
                     SetBubbleEvent(false, e.Message);
+                    cancelled = true;
                 }
                 finally
                 {
@@ -186,6 +191,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                     // frozen form afterwards; TemporaryForm is still released in
                     // OnFormDataDeleteAfter.
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception)

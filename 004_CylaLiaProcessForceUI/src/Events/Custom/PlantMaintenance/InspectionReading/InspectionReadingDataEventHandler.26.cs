@@ -38,6 +38,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                     // On failure the After handler may not run, so the freeze set above is undone
                     // here before the event is cancelled.
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     // Cancelling the bubble stops the add and shows the message to the user.
                     SetBubbleEvent(false, ex.Message);
                 }
@@ -95,6 +96,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 catch (System.Exception ex)
                 {
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     SetBubbleEvent(false, ex.Message);
                 }
             }
@@ -179,23 +181,30 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             {
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = (IInspectionReading)UdoFactoryClass.CreateDocument("", ObjectTypes.ud_InspectionReading);
+                bool cancelled = false;
                 try
                 {
                     TemporaryForm.Freeze(true);
                     (TemporaryUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(TemporaryForm);
                     // A failed CanDelete cancels the delete with the document's own error text.
                     if (!TemporaryUdo.CanDelete())
+                    {
                         SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
+                        cancelled = true;
+                    }
                 }
                 catch (System.Exception ex)
                 {
                     SetBubbleEvent(false, ex.Message);
+                    cancelled = true;
                 }
                 finally
                 {
                     // Unlike Add and Update, the form is thawed here on every path, so the After
                     // handler only repeats the thaw.
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (System.Exception)

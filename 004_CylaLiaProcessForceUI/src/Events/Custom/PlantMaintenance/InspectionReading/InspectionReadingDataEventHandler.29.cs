@@ -32,6 +32,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 catch (Exception e)
                 {
                     TemporaryForm.Freeze(false);
+                    Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     // Cancels the add and shows the message. The After handler is then not
                     // expected to release the form.
                     SetBubbleEvent(false, e.Message);
@@ -83,6 +84,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 catch (Exception e)
                 {
                     TemporaryForm.Freeze(false);
+                    Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     SetBubbleEvent(false, e.Message);
                 }
             }
@@ -163,6 +165,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             {
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.FormInspectionReading);
+                bool cancelled = false;
                 try
                 {
                     TemporaryForm.Freeze(true);
@@ -171,16 +174,22 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                     // A failed CanDelete cancels the delete and shows the document's own error
                     // text.
                     if (!TemporaryUdo.CanDelete())
+                    {
                         SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
+                        cancelled = true;
+                    }
 
                 }
                 catch (Exception e)
                 {
                     SetBubbleEvent(false, e.Message);
+                    cancelled = true;
                 }
                 finally
                 {
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
 
                 }
 

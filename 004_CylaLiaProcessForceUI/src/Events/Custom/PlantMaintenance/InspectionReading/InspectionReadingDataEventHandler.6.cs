@@ -39,6 +39,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 catch (Exception exc)
                 {
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     // Cancels the add and shows the message, so the After handler is not expected
                     // to finish the action.
                     SetBubbleEvent(false, exc.Message);                    
@@ -98,6 +99,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 catch (Exception exc)
                 {
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     // Cancels the update and shows the message.
                     SetBubbleEvent(false, exc.Message);
                 }
@@ -188,6 +190,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 TemporaryForm = businessObjectInfo.CurrentForm;                
                 TemporaryUdo = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.PlantInspectionReading);
                 
+                bool cancelled = false;
                 try
                 {
                     // Unlike add and update, the form is unfrozen in the finally below, so the
@@ -199,16 +202,20 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                     if (!TemporaryUdo.CanDelete())
                     {
                         SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
+                        cancelled = true;
                     }
 
                 }
                 catch (Exception exc)                
                 {
                     SetBubbleEvent(false, exc.Message);
+                    cancelled = true;
                 }
                 finally
                 {
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }                
             }
             catch (Exception)

@@ -36,6 +36,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             catch (Exception ex)
             {
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 // Setting bubble to false cancels the add and shows the exception message to the
                 // user.
                 SetBubbleEvent(false, ex.Message);
@@ -72,6 +73,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             catch (Exception ex)
             {
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, ex.Message);
             }
         }
@@ -136,6 +138,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("",API.Core.ObjectTypes.DORBEFEN_OINR);
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -145,14 +148,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 if (!TemporaryUdo.CanDelete())
                 {
                     SetBubbleEvent(false, TemporaryUdo.ErrorDescription);
+                    cancelled = true;
                 }
             }
             catch (Exception ex)
             {
                 SetBubbleEvent(false, ex.Message);
+                cancelled = true;
             }
             finally
-            { TemporaryForm.Freeze(false); }
+            { TemporaryForm.Freeze(false); if (cancelled) Memory.ReleaseComObject(TemporaryForm); }
         }
         public override void OnFormDataDeleteAfter(ref PBusinessObjectInfo businessObjectInfo)
         {

@@ -39,6 +39,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 // The freeze is undone here only on failure, because a cancelled add raises no
                 // after-event to unfreeze the form.
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 // Cancels the add and shows the exception message to the user.
                 SetBubbleEvent(false, e.Message);
             }
@@ -84,6 +85,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             catch (System.Exception e)
             {
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, e.Message);
             }
         }
@@ -156,6 +158,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = (IInspectionReading)UdoFactoryClass.CreateDocument(PF_UDO_Objects.DORBEFEN_InspRead, ObjectTypes.InspectionReading);
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -165,15 +168,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 if (!((IUDOBean)TemporaryUdo).CanDelete())
                 {
                     SetBubbleEvent(false, ((IUDOBean)TemporaryUdo).ErrorDescription);
+                    cancelled = true;
                 }
             }
             catch (System.Exception e)
             {
                 SetBubbleEvent(false, e.Message);
+                cancelled = true;
             }
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
