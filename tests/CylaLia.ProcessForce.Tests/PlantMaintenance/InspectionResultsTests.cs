@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
@@ -78,6 +79,35 @@ INSERT INTO ""@DORBEFEN_MIT6"" (""Code"", ""LineId"", ""U_AspectPointId"", ""U_A
                     rows.GetValue("Aspect", 0), rows.GetValue("PointDecription", 0), rows.GetValue("ConfidenceRating", 0),
                     Convert.ToDouble(rows.GetValue("Value", 0)).ToString(System.Globalization.CultureInfo.InvariantCulture),
                     rows.GetValue("InspDocument", 0), rows.GetValue("MoDocEntry", 0), rows.GetValue("MoDocNum", 0)));
+        }
+
+        [Fact]
+        public void TickingCompletedOnARowWithoutRatingGivesItTheOkRating()
+        {
+            using (var db = new NpgsqlConnection(Connection))
+            {
+                db.Open();
+                using (var clear = new NpgsqlCommand(@"UPDATE ""@DORBEFEN_MTR2"" SET ""U_ConfidenceRating"" = '' WHERE ""LineId"" = 1", db))
+                    clear.ExecuteNonQuery();
+            }
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly ui = Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+            var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_InspResults").LoadForm();
+            form.DataSources.UserDataSources.Item("MiCode").ValueEx = "PUMP";
+            form.DataSources.UserDataSources.Item("ShowEnt").ValueEx = "Y";
+            ui.GetType("CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionResults.InspectionResultsTools")
+                .GetMethod("LoadInspectionResults").Invoke(null, new object[] { form });
+            run.Invoke(null, new object[] { application, "cell", new List<string> { form.UniqueID, "InspResMtx", "Completed", "1", "Y" } });
+
+            Gui.DataTable rows = form.DataSources.DataTables.Item("InspResDt");
+            Assert.Equal("Y|V", rows.GetValue("Completed", 0) + "|" + rows.GetValue("ConfidenceRating", 0));
         }
     }
 }
