@@ -67,10 +67,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                         Schedule.ServicedMIs.U_MODuration = timeSpan.Value;
                                         (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
                                     }
-                                    catch (Exception)
+                                    catch (Exception exception)
                                     {
                                         // Any failure while loading or writing the document
-                                        // rejects the edit without a message.
+                                        // rejects the edit and shows the error in the status bar.
+                                        CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText(exception.Message, SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
                                         SetBubbleEvent(false);
                                     }
                                     finally
@@ -115,8 +116,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                             SetBubbleEvent(false);
                                         }
                                     }
-                                    catch (Exception)
+                                    catch (Exception exception1)
                                     {
+                                        CylaLia.Core.Connection.ConnectionHolder.Application.StatusBar.SetText(exception1.Message, SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
                                         SetBubbleEvent(false);
                                     }
                                     finally
