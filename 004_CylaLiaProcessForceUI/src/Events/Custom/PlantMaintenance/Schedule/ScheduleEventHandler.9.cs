@@ -48,6 +48,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                     finally
                     {
                         form.Freeze(false);
+                        Memory.ReleaseComObject(form);
                     }
 
                 }
