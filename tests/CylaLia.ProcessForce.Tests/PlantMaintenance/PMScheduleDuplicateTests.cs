@@ -49,5 +49,42 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
             Assert.Contains(Enumerable.Range(0, copyTasks.Size), i => copyTasks.GetValue("U_TaskCode", i).Trim() == "OILCHK"
                 && copyTasks.GetValue("U_TaskName", i).Trim() == "Check the oil");
         }
+
+        [Fact]
+        public void DuplicateCopiesTheRouteTasksOfARouteTemplateWithoutAnItem()
+        {
+            FreshDatabase.Make("sbo_test_plantmaintenance_pmsdupr", "PlantMaintenance", "CommonMasterData");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+            string menus = "<Application><Menus><action type=\"add\"><Menu UniqueID=\"Duplicate\" FatherUID=\"1280\" String=\"Duplicate\"/></action></Menus></Application>";
+            application.LoadBatchActions(ref menus);
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_OPMS").LoadForm();
+            string first = form.UniqueID;
+            Gui.DBDataSource routeLines = form.DataSources.DBDataSources.Item("@DORBEFEN_PMS4");
+            routeLines.Clear();
+            routeLines.InsertRecord(0);
+            routeLines.SetValue("LineId", 0, "1");
+            routeLines.SetValue("U_Sequence", 0, "10");
+            routeLines.SetValue("U_TemplateCode", 0, "SEAL");
+            Gui.DBDataSource routeTasks = form.DataSources.DBDataSources.Item("@DORBEFEN_PMS5");
+            routeTasks.Clear();
+            routeTasks.InsertRecord(0);
+            routeTasks.SetValue("U_TemplateLineNo", 0, "1");
+            routeTasks.SetValue("U_TaskCode", 0, "DRAIN");
+            form.Select();
+
+            application.ActivateMenuItem("Duplicate");
+
+            Gui.Form copy = application.Forms.ActiveForm;
+            Assert.NotEqual(first, copy.UniqueID);
+            Gui.DBDataSource copyRouteTasks = copy.DataSources.DBDataSources.Item("@DORBEFEN_PMS5");
+            Assert.Contains(Enumerable.Range(0, copyRouteTasks.Size), i => copyRouteTasks.GetValue("U_TaskCode", i).Trim() == "DRAIN");
+        }
     }
 }

@@ -1,6 +1,7 @@
 // The PM schedule screen: a maintainable item picked in the header's list becomes the schedule's item,
 // with its description, class and category; one picked on a serviced item line fills the line, which
-// starts the next day; a task picked on a task line fills the line and brings the task's checklist.
+// starts the next day; a meter type picked on a line with no item keeps the line's class and category;
+// a task picked on a task line fills the line and brings the task's checklist.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -67,6 +68,36 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
             Assert.Equal("Exhaust fan", lines.GetValue("U_Description", 0).Trim());
             Assert.Equal("FANS", lines.GetValue("U_MIClassCode", 0).Trim());
             Assert.Equal(ConnectionHolder.GetCompanyDate().AddDays(1).ToString("yyyyMMdd"), lines.GetValue("U_StartingDate", 0).Trim());
+        }
+
+        [Fact]
+        public void TheMeterTypePickedOnAServicedLineWithoutAnItemKeepsTheLinesClassAndCategory()
+        {
+            Company company = FreshDatabase.Make("sbo_test_plantmaintenance_pmsemt", "PlantMaintenance", "CommonMasterData");
+            ((Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
+                "INSERT INTO \"@DORBEFEN_OEMT\" (\"Code\", \"Name\", \"U_MeterUnit\") VALUES ('HOURS', 'HOURS', 'H'); " +
+                "INSERT INTO \"@DORBEFEN_OMIT\" (\"Code\", \"Name\", \"U_MIClass\", \"U_MICategory\") VALUES ('PUMP1', 'PUMP1', 'PUMPS', 'CENTRIF'); " +
+                "INSERT INTO \"@DORBEFEN_MIT1\" (\"Code\", \"LineId\", \"U_EMType\") VALUES ('PUMP1', 1, 'HOURS')");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_OPMS").LoadForm();
+            Gui.DBDataSource lines = form.DataSources.DBDataSources.Item("@DORBEFEN_PMS1");
+            if (lines.Size == 0) lines.InsertRecord(0);
+            lines.SetValue("U_MIClassCode", 0, "PUMPS");
+            lines.SetValue("U_MICategoryCode", 0, "CENTRIF");
+            ((Gui.Matrix)form.Items.Item("DORBEFEN_PMS1").Specific).LoadFromDataSource();
+            var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+            run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "DORBEFEN_PMS1", "EMType", "1", "HOURS" } });
+
+            Assert.Equal("HOURS", lines.GetValue("U_EMType", 0).Trim());
+            Assert.Equal("PUMPS", lines.GetValue("U_MIClassCode", 0).Trim());
+            Assert.Equal("CENTRIF", lines.GetValue("U_MICategoryCode", 0).Trim());
         }
 
         [Fact]
