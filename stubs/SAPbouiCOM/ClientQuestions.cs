@@ -40,7 +40,7 @@ namespace SAPbouiCOM
             }
             var s = ClientScreens.All.FirstOrDefault(c => c.FormType == form.TypeEx && c.ObjectType == null && c.Header != null);
             var m = form.Items.All.Select(i => i.Specific).OfType<Matrix>().FirstOrDefault();
-            var key = m?.Columns.All.FirstOrDefault(c => c.DataBind.TableName == s?.Header);
+            var key = m?.Columns.All.FirstOrDefault(c => s != null && c.DataBind.TableName == s.Header);
             if (key == null) return false;
             int row = m.FocusRow;
             if (row < 1 || row > m.RowCount) return true;

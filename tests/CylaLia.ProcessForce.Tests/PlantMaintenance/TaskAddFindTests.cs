@@ -12,14 +12,14 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
 {
     /// <summary>
     /// The maintenance task screen (menu DORBEFEN_Task) on a database of its own with 001's task object:
-    /// a task added there through its data handler is found again by its code.
+    /// a task added there through its data handler is found again by its code, and Remove takes it away.
     /// </summary>
     public class TaskAddFindTests
     {
         [Fact]
-        public void ATaskAddedOnItsScreenIsFoundAgain()
+        public void ATaskAddedOnItsScreenIsFoundAgainAndRemoved()
         {
-            FreshDatabase.Make("sbo_test_md_task", "PlantMaintenance.Task", "PlantMaintenance.MaintainableItem", "PlantMaintenance.Priority");
+            SAPbobsCOM.Company company = FreshDatabase.Make("sbo_test_md_task", "PlantMaintenance.Task", "PlantMaintenance.MaintainableItem", "PlantMaintenance.Priority");
             var api = new Gui.SboGuiApi();
             api.Connect("0");
             Gui.Application application = api.GetApplication();
@@ -42,6 +42,12 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
             Assert.DoesNotContain(messages, m => m.StartsWith("smt_Error"));
             Assert.Equal(Gui.BoFormMode.fm_OK_MODE, form.Mode);
             Assert.Equal("Lubricate the bearings", form.DataSources.DBDataSources.Item("@DORBEFEN_OTSK").GetValue("U_Description", 0).Trim());
+
+            application.ActivateMenuItem("1283");
+            Assert.Equal(Gui.BoFormMode.fm_FIND_MODE, form.Mode);
+            var tasks = (SAPbobsCOM.Recordset)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
+            tasks.DoQuery("SELECT COUNT(*) FROM \"@DORBEFEN_OTSK\"");
+            Assert.Equal("0", tasks.Fields.Item(0).Value.ToString());
         }
     }
 }
