@@ -131,13 +131,15 @@ namespace SAPbouiCOM
         }
 
         /// <summary>Presses an item: click and item-pressed events before and after, with the client's own action between
-        /// (a folder shows its pane, a check box toggles, button 1 adds/updates/finds, button 2 closes).</summary>
+        /// (a folder shows its pane, a check box toggles, button 1 adds/updates/finds, button 2 closes); no item-pressed
+        /// event follows a click that closes the form.</summary>
         internal static void Press(Form form, Item item, BoCellClickType clickType)
         {
             if (!Usable(item)) return;
             string uid = item.UniqueID;
             if (!Raise(form, BoEventTypes.et_CLICK, true, uid)) return;
             Raise(form, BoEventTypes.et_CLICK, false, uid);
+            if (form.Closed) return;
             if (clickType == BoCellClickType.ct_Double)
             {
                 if (Raise(form, BoEventTypes.et_DOUBLE_CLICK, true, uid))
