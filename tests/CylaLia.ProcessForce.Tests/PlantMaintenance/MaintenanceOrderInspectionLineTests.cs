@@ -1,7 +1,8 @@
 // The maintenance order screen (form DORBEFEN_MainOrd): the checklist of the selected task shows an inspection line's
 // (type IN) aspect point, method and condition (MaintenanceOrderUITools.LoadChecklist; the callers'
-// CheckpointType.AspectInspection is IN).
+// CheckpointType.AspectInspection is IN), its aspect point locked on a closed order.
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using CylaLia.Core.Connection;
 using CylaLia.Core.UI.Events;
@@ -45,6 +46,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
                 line.SetValue("U_AspectPointId", 0, "AP1");
                 line.SetValue("U_MethodCode", 0, "SENSE");
                 line.SetValue("U_Condition", 0, "WORN");
+                form.DataSources.DBDataSources.Item("@DORBEFEN_OMTR").SetValue("U_MOStatus", 0, "CL");
                 // The task picked on the task grid (TskSelRow holds its row), then a press on the checklist.
                 form.DataSources.UserDataSources.Item("TskSelRow").ValueEx = "0";
                 var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
@@ -55,6 +57,10 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
                 Assert.Equal("IN", table.GetValue("Type", 0));
                 Assert.Equal(new object[] { "AP1", "SENSE", "WORN" },
                     new[] { table.GetValue("AspectPointId", 0), table.GetValue("MethodCode", 0), table.GetValue("Condition", 0) });
+                // A closed order locks the line's aspect point (MaintenanceOrderUITools.GetChecklistPropertiesCells).
+                var checklist = (Gui.Matrix)form.Items.Item("CheckMtx").Specific;
+                int aspectPoint = Enumerable.Range(0, checklist.Columns.Count).First(i => checklist.Columns.Item(i).UniqueID == "AspctPoint");
+                Assert.False(checklist.CommonSetting.GetCellEditable(1, aspectPoint));
             }
             finally
             {

@@ -24,7 +24,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintenanceOrder
                         internal const string CheckScope = "CheckScope";
                         internal const string RequiredEntry = "ReqEntry";
                         internal const string MeterType = "MeterType";
-                        internal const string AspectPoint = "AspPoint";
+                        internal const string AspectPoint = "AspctPoint";
                         internal const string MethodCode = "MethodCode";
                         internal const string Condition = "Condition";
                         internal const string Findings = "Findings";
@@ -60,7 +60,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintenanceOrder
                             internal const string MeterType = "MeterType";
                             internal const string Aspect = "Aspect";
                             internal const string PointType = "PointType";
-                            internal const string AspectPoint = "AspPoint";
+                            internal const string AspectPoint = "AspctPoint";
                             internal const string Findings = "Findings";
                             internal const string MiCode = "MICode";
                             internal const string FollowUp = "FollowUp";
