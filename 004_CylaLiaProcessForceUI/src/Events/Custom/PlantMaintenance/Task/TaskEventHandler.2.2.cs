@@ -64,6 +64,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 finally
                 {
                     form.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
                 }
             }
         }
