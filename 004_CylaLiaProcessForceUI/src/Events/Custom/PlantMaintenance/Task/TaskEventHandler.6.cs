@@ -211,7 +211,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
         public override void OnDataSelectionAfter(string FormUid, SortedList<int, Dictionary<string, object>> data)
         {
             // Acts only while a selector result is pending and the target form is a task form.
-            if ((!string.IsNullOrEmpty(DataSelectorHolder.FormUid)) && (ConnectionHolder.Application.Forms.Item(FormUid).TypeEx == "DORBEFEN_Task"))
+            if ((!string.IsNullOrEmpty(DataSelectorHolder.FormUid)) && IsTaskForm(FormUid))
             {
                 SAPbouiCOM.Form form = ConnectionHolder.Application.Forms.Item(FormUid);
                 try
@@ -745,6 +745,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 finally
                 {
                     form.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
                 }
             }
         }
@@ -842,6 +843,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                                 // parsing or reloading fails.
                                 CylaLia.Core.DI.Tools.Memory.ReleaseComObject(editText, item, items);
                                 form.Freeze(false);
+                                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
                             }
                         }
                         break;
@@ -903,6 +905,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
             finally
             {
                 form.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
             }
         }
 
@@ -912,6 +915,22 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
         public override bool HandleEvent(ref PItemEvent itemEvent) => itemEvent.FormTypeEx == "DORBEFEN_Task";
 
         #region OpePrivate
+
+        /// <summary>
+        /// Tells whether the form is a task form; the form fetched for the check is released.
+        /// </summary>
+        private static bool IsTaskForm(string formUid)
+        {
+            SAPbouiCOM.Form form = ConnectionHolder.Application.Forms.Item(formUid);
+            try
+            {
+                return form.TypeEx == "DORBEFEN_Task";
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
+            }
+        }
 
         /// <summary>
         /// Doubles single quotes for use inside an SQL string literal. Null stays null.
