@@ -284,7 +284,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
         {
             // React only when a data selector is active and the callback targets a task form;
             // other forms share this override.
-            if (!string.IsNullOrEmpty(DataSelectorHolder.FormUid) && ConnectionHolder.Application.Forms.Item(FormUid).TypeEx == "DORBEFEN_Task")
+            if (!string.IsNullOrEmpty(DataSelectorHolder.FormUid) && IsTaskForm(FormUid))
             {
                 Form oForm = ConnectionHolder.Application.Forms.Item(FormUid);
                 try
@@ -777,6 +777,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                     {
                         DI.Tools.Memory.ReleaseComObject(oEditText, oItemCode, oItems);
                         oForm.Freeze(false);
+                        DI.Tools.Memory.ReleaseComObject(oForm);
                     }
                 }
             }
@@ -859,7 +860,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 finally
                 {
                     oForm.Freeze(false);
+                    DI.Tools.Memory.ReleaseComObject(oForm);
                 }
+            }
+        }
+
+        private static bool IsTaskForm(string formUid)
+        {
+            Form oForm = ConnectionHolder.Application.Forms.Item(formUid);
+            try
+            {
+                return oForm.TypeEx == "DORBEFEN_Task";
+            }
+            finally
+            {
+                DI.Tools.Memory.ReleaseComObject(oForm);
             }
         }
 
