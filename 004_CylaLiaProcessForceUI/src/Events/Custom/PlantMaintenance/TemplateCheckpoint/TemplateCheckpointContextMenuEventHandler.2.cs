@@ -86,6 +86,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                     finally
                     {
                         newForm.Freeze(false);
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(newForm);
                     }
                 }
                 // Add and delete row run after the duplicate check, not in an else branch, so each
