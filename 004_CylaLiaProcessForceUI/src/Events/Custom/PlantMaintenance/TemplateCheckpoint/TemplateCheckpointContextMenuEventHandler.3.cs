@@ -82,6 +82,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                     finally
                     {
                         newForm.Freeze(false);
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(newForm);
                     }
                 }
 
