@@ -40,8 +40,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 catch (Exception ex)
                 {
                     // A cancelled add may not be followed by the After event, so the form is
-                    // unfrozen here to avoid leaving it frozen.
+                    // unfrozen and released here to avoid leaving it frozen.
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     // Passing false cancels the add and shows the exception message to the user.
                     SetBubbleEvent(false, ex.Message);
                 }
@@ -99,6 +100,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 catch (Exception ex)
                 {
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     SetBubbleEvent(false, ex.Message);
                 }
             }
@@ -169,7 +171,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
             try
             {
                 // The document stored here is the one OnFormDataDeleteAfter calls AfterDelete on.
-                // The form is released only in that After handler.
+                // The form is released in that After handler, or here when the delete is cancelled.
+                bool cancelled = false;
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.TemplateCheckpoint);
                 try
@@ -180,19 +183,23 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                     // message that includes the entry's Code.
                     if (!TemporaryUdo.CanDelete())
                     {
+                        cancelled = true;
                         SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_TemplateCheckpoint_CannotDeleteThisEntry", TemporaryUdo.Code));
                     }
                 }
                 catch (Exception ex)
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, ex.Message);
                 }
                 finally
                 {
                     // Unlike add and update, the form is unfrozen here whether the delete goes
-                    // ahead or not. OnFormDataDeleteAfter then unfreezes again and releases the
-                    // form.
+                    // ahead or not. When it goes ahead, OnFormDataDeleteAfter then unfreezes again
+                    // and releases the form.
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception ex)
