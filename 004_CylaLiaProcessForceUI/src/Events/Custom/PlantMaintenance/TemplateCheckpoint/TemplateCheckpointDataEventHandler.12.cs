@@ -48,6 +48,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 // Passing false cancels the add, so the After handler does not get to unfreeze the
                 // form. That is why the form is unfrozen just above.
                 SetBubbleEvent(false, Exc.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
         #endregion
@@ -94,6 +95,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
             catch (Exception Exc)
             {
                 TemporaryForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, Exc.Message);
             }
         }
@@ -169,6 +171,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OTemplateCheckpoint);
+            bool Cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -180,17 +183,23 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                     // Cancelling the delete shows a translated message that names the record's
                     // code.
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_TemplateCheckpoint_CannotDeleteThisEntry", TemporaryUdo.Code));
+                    Cancelled = true;
                 }
             }
             catch (Exception Exc)
             {
                 SetBubbleEvent(false, Exc.Message);
+                Cancelled = true;
             }
             finally
             {
                 // Nothing is changed before a delete, so the form is unfrozen right away rather
                 // than held until OnFormDataDeleteAfter.
                 TemporaryForm.Freeze(false);
+                if (Cancelled)
+                {
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
+                }
             }
 
         }
