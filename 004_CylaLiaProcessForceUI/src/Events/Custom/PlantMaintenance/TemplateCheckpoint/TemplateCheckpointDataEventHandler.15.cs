@@ -38,6 +38,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 // cancelled here that handler may not run, so the form is unfrozen now to keep it
                 // from staying locked.
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 // Cancelling the bubble stops the add and shows the exception message to the user.
                 SetBubbleEvent(false, ex.Message);
             }
@@ -59,8 +60,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 // Pairs with the Freeze(true) in OnFormDataAddBefore; the form stays frozen across
                 // the whole add so controls do not redraw mid-save.
                 TemporaryForm.Freeze(false);
-                // The form taken from businessObjectInfo in the Before handler is released only
-                // here, after the After handler is done with it.
+                // When the add goes ahead, the form taken from businessObjectInfo in the Before
+                // handler is released here, after the After handler is done with it.
                 Memory.ReleaseComObject(TemporaryForm);
             }
         }
@@ -80,6 +81,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
             catch (System.Exception ex)
             {
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, ex.Message);
             }
         }
@@ -148,6 +150,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
            
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.TemplateCheckpoint);
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -156,11 +159,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 // names the entry by its code so the user can see which one is referenced.
                 if (!TemporaryUdo.CanDelete())
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_TemplateCheckpoint_CannotDeleteThisEntry", TemporaryUdo.Code));
                 }
             }
             catch (System.Exception ex)
             {
+                cancelled = true;
                 SetBubbleEvent(false, ex.Message);
             }
             finally
@@ -168,6 +173,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 // Unlike add and update, the form is unfrozen here for both outcomes, so
                 // OnFormDataDeleteAfter unfreezes a form that is already unfrozen.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
         public override void OnFormDataDeleteAfter(ref PBusinessObjectInfo businessObjectInfo)
@@ -183,8 +190,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
             }
             finally
             {
-                // Releases the form stored in OnFormDataDeleteBefore; the Before handler does not
-                // release it.
+                // Releases the form stored in OnFormDataDeleteBefore; the Before handler releases
+                // it only when it cancels the delete.
                 TemporaryForm.Freeze(false);
                 Memory.ReleaseComObject(TemporaryForm);
 
