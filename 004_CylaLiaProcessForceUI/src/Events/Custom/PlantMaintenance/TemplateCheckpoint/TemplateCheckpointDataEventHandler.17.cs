@@ -24,8 +24,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
             try
             {
                 // The form and business object are kept in fields because the matching After
-                // handler runs as a separate event and must reuse them; a failed Before leaves
-                // them set for the next event.
+                // handler runs as a separate event and must reuse them; a failed Before releases
+                // the form itself, since its After handler does not run.
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = (ITemplateCheckpoint)UdoFactoryClass.CreateDocument("", ObjectTypes.TemplateCheckpoint);
                 try
@@ -44,6 +44,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                     // lifted here only on failure, otherwise it stays on until the After handler
                     // lifts it.
                     SetBubbleEvent(false, exception.Message);
+                    Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception ex) { throw; }
@@ -88,6 +89,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 catch (Exception exception)
                 {
                     TemporaryForm.Freeze(false);
+                    Memory.ReleaseComObject(TemporaryForm);
                     SetBubbleEvent(false, exception.Message);
                 }
             }
@@ -164,6 +166,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
             {
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = (ITemplateCheckpoint)UdoFactoryClass.CreateDocument("", ObjectTypes.TemplateCheckpoint);
+                bool cancelled = false;
                 try
                 {
                     TemporaryForm.Freeze(true);
@@ -174,17 +177,23 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                     if (!((IUDOBean)TemporaryUdo).CanDelete())
                     {
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_TemplateCheckpoint_CannotDeleteThisEntry", TemporaryUdo.Code));
+                        cancelled = true;
                     }
                 }
                 catch (Exception exception)
                 {
                     SetBubbleEvent(false, exception.Message);
+                    cancelled = true;
                 }
                 finally
                 {
-                    // Unlike add and update, the form is unfrozen here on every path, and it is
-                    // not released until OnFormDataDeleteAfter runs.
+                    // Unlike add and update, the form is unfrozen here on every path; it is
+                    // released here when the delete is cancelled, otherwise in OnFormDataDeleteAfter.
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                    {
+                        Memory.ReleaseComObject(TemporaryForm);
+                    }
                 }
             }
             catch (Exception ex) { throw; }
