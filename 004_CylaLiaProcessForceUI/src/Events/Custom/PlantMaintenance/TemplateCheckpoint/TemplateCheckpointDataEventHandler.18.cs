@@ -37,6 +37,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 // No after event follows a cancelled add, so the form is thawed here. Otherwise it
                 // would stay frozen.
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(objectsToRelease: TemporaryForm);
                 // Cancels the add and shows the exception text to the user.
                 SetBubbleEvent(false, ex.Message);
             }
@@ -79,6 +80,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 // Same as in the add handler: a cancelled update gets no after event, so the form
                 // is thawed here.
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(objectsToRelease: TemporaryForm);
                 SetBubbleEvent(false, ex.Message);
             }
         }
@@ -148,6 +150,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.TemplateCheckpoint);
+            var cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -155,10 +158,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 // Deletion is blocked while the entry is still in use. The message names the
                 // entry's Code.
                 if (!TemporaryUdo.CanDelete())
+                {
+                    cancelled = true;
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_TemplateCheckpoint_CannotDeleteThisEntry", TemporaryUdo.Code));
+                }
             }
             catch (Exception ex)
             {
+                cancelled = true;
                 SetBubbleEvent(false, ex.Message);
             }
             finally
@@ -166,6 +173,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 // Unlike add and update, delete thaws the form in its own finally block, so the
                 // form is never left frozen waiting for the after event.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    Memory.ReleaseComObject(objectsToRelease: TemporaryForm);
             }
         }
 
