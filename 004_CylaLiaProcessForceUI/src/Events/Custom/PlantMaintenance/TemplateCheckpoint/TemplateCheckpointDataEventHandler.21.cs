@@ -41,6 +41,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 // Before-events leave the form frozen for the matching after-event to unfreeze; on
                 // failure no after-event work is expected, so the freeze is undone here.
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, e.Message);
             }
         }
@@ -57,8 +58,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
             }
             finally
             {
-                // The form was frozen in the before-event and is only thawed and released here, so
-                // this must run even when AfterAdd throws.
+                // The form was frozen in the before-event and, when the add goes ahead, is thawed and
+                // released here, so this must run even when AfterAdd throws.
                 TemporaryForm.Freeze(false);
                 Memory.ReleaseComObject(TemporaryForm);
             }
@@ -77,6 +78,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
             catch (System.Exception e)
             {
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, e.Message);
             }
         }
@@ -140,6 +142,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OTmpl);
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -147,10 +150,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 // Returning false on the bubble event cancels the delete and shows the translated
                 // message with the template code, which keeps a template still in use.
                 if (!(TemporaryUdo as IUDOBean).CanDelete())
+                {
+                    cancelled = true;
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_TemplateCheckpoint_CannotDeleteThisEntry", TemporaryUdo.Code));
+                }
             }
             catch (System.Exception e)
             {
+                cancelled = true;
                 SetBubbleEvent(false, e.Message);
             }
             finally
@@ -158,6 +165,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 // Unlike add and update, delete unfreezes here in every case, so the after-event's
                 // second unfreeze has no frozen state left to undo.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
