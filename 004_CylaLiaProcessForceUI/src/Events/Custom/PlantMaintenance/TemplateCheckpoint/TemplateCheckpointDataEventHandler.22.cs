@@ -34,8 +34,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
       catch (System.Exception ex)
       {
         // On failure the add is cancelled and no After event will unfreeze the form, so it is
-        // unfrozen here.
+        // unfrozen and released here.
         TemporaryForm.Freeze(false);
+        Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
         SetBubbleEvent(false, ex.Message);
       }
     }
@@ -73,6 +74,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
       catch (System.Exception ex)
       {
         TemporaryForm.Freeze(false);
+        Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
         SetBubbleEvent(false, ex.Message);
       }
     }
@@ -140,6 +142,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
     {
       TemporaryForm = businessObjectInfo.CurrentForm;
       TemporaryUdo = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.uPMTemplateCheckpoint);
+      bool cancelled = false;
       try
       {
         TemporaryForm.Freeze(true);
@@ -147,18 +150,24 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
         // A template that is still in use blocks the delete, and the user sees its code in the
         // translated message.
         if (!TemporaryUdo.CanDelete())
+        {
+          cancelled = true;
           SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_TemplateCheckpoint_CannotDeleteThisEntry", TemporaryUdo.Code));
+        }
       }
       catch (System.Exception ex)
       {
+        cancelled = true;
         SetBubbleEvent(false, ex.Message);
       }
 
       finally
       {
-        // Unlike add and update, delete unfreezes right away. The form is still released in
-        // OnFormDataDeleteAfter.
+        // Unlike add and update, delete unfreezes right away. When the delete goes ahead, the form
+        // is released in OnFormDataDeleteAfter; when it is cancelled, it is released here.
         TemporaryForm.Freeze(false);
+        if (cancelled)
+          Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
       }
     }
 
