@@ -41,6 +41,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 // On failure the add is cancelled by SetBubbleEvent(false), so no After event may
                 // follow and the form is unfrozen here.
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, ex.Message);
             }
         }
@@ -79,6 +80,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
             catch (Exception ex)
             {
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, ex.Message);
             }
         }
@@ -143,6 +145,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.tmCheckPointTemplate);
+            bool deleteCancelled = false;
 
             try
             {
@@ -154,10 +157,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 if (TemporaryUdo.CanDelete() == false)
                 {
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_TemplateCheckpoint_CannotDeleteThisEntry", TemporaryUdo.Code));
+                    deleteCancelled = true;
                 }
             }
             catch (Exception ex)
             {
+                deleteCancelled = true;
                 SetBubbleEvent(false, ex.Message);
             }
             finally
@@ -165,6 +170,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 // Unlike add and update, the delete handler unfreezes at once, whether or not the
                 // delete goes on.
                 TemporaryForm.Freeze(false);
+                if (deleteCancelled)
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
