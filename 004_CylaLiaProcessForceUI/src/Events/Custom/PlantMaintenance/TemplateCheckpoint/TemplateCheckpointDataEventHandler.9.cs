@@ -53,6 +53,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                     // On failure the After handler may never run, so the form is unfrozen here.
                     // The add is then cancelled with the error text.
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     SetBubbleEvent(false, ex.Message);
                 }
 
@@ -117,6 +118,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 catch (Exception ex)
                 {
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     SetBubbleEvent(false, ex.Message);
                 }
 
@@ -208,6 +210,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.ppTemplateCheckpoint);
 
+                bool cancelled = false;
                 try
                 {
                     TemporaryForm.Freeze(true);
@@ -216,12 +219,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                     // record's Code. The operation does not go ahead.
                     if (!TemporaryUdo.CanDelete())
                     {
+                        cancelled = true;
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_TemplateCheckpoint_CannotDeleteThisEntry", TemporaryUdo.Code));
                     }
                 }
                 catch (Exception ex)
                 {
                     // Any error while checking also cancels the delete.
+                    cancelled = true;
                     SetBubbleEvent(false, ex.Message);
                 }
                 finally
@@ -229,6 +234,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                     // Unlike add and update, this handler unfreezes whether or not the check
                     // passed.
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
 
             }
