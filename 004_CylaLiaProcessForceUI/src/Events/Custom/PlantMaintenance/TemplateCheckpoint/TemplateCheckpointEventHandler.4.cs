@@ -138,7 +138,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 for (int iter = 0; iter < recordCount; iter++)
                 {
                     var code = recordSet.Fields.Item("Code").Value;
-                    if (string.IsNullOrWhiteSpace(code)) continue;
+                    if (string.IsNullOrWhiteSpace(code)) { recordSet.MoveNext(); continue; }
 
                     try
                     {
