@@ -747,7 +747,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                     dynamic code = rs.Fields.Item("Code").Value;
                     // Rows with an empty code are skipped.
                     if (string.IsNullOrWhiteSpace(code))
+                    {
+                        rs.MoveNext();
                         continue;
+                    }
                     try
                     {
                         dynamic description = rs.Fields.Item("U_Description").Value;
