@@ -78,6 +78,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                     finally
                     {
                         duplicateForm.Freeze(false);
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(duplicateForm);
                     }
 
 
