@@ -21,7 +21,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
             // The form and document are kept in fields because the matching After handler reuses
-            // them; a Before failure still leaves them assigned for that handler.
+            // them; a Before failure releases the form, since that handler then does not run.
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("",(ObjectTypes)Api.Documents.DocumentTypes.PlantMaintenance.Trade.Trade.TypeID);
             try
@@ -38,6 +38,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 // Cancels the add and shows the message, so the record is not saved with
                 // half-prepared values.
                 SetBubbleEvent(false, Ex.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -73,6 +74,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
             {
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, Ex.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -81,6 +83,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
             try
             {
                 ((TemporaryUdo as UIUDOBean)).AfterUpdate(businessObjectInfo.ActionSuccess);
+                if (!businessObjectInfo.ActionSuccess)
+                    return;
                 ((TemporaryUdo as UIUDOBean)).LoadToForm(TemporaryForm);
                 
                 SAPbouiCOM.DataSources dataSources = TemporaryForm.DataSources;
@@ -137,6 +141,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", (ObjectTypes)Api.Documents.DocumentTypes.PlantMaintenance.Trade.Trade.TypeID);
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -147,6 +152,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                     SetBubbleEvent(false,
                        CylaLia.Core.Translations.Translation.GetTranslatedMessage(
                                    "DORBEFEN_Trade_CannotDeleteThisEntry", TemporaryUdo.Code));
+                    cancelled = true;
                 }
             }
             catch (Exception Ex)
@@ -154,12 +160,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 // Any failure while checking also cancels the delete rather than letting it
                 // proceed unchecked.
                 SetBubbleEvent(false, Ex.Message);
+                cancelled = true;
             }
             finally
             {
                 // Unlike add and update, the form is unfrozen right here, before the delete runs;
                 // the After handler unfreezes again.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                {
+                    Memory.ReleaseComObject(TemporaryForm);
+                }
             }
         }
 
