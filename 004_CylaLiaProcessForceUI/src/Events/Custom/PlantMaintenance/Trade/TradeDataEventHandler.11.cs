@@ -38,6 +38,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 this.TemporaryForm.Freeze(false);
                 // Cancels the add and shows the exception message to the user.
                 this.SetBubbleEvent(false, ex.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(this.TemporaryForm);
             }
         }
 
@@ -77,6 +78,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
             {
                 this.TemporaryForm.Freeze(false);
                 this.SetBubbleEvent(false, ex.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(this.TemporaryForm);
             }
         }
 
@@ -85,6 +87,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
             try
             {
                 (this.TemporaryUdo as UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
+                if (!businessObjectInfo.ActionSuccess)
+                    return;
                 (this.TemporaryUdo as UIUDOBean).LoadToForm(this.TemporaryForm);
 
                 var dataSources = this.TemporaryForm.DataSources;
@@ -163,6 +167,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 // Unlike add and update, delete unfreezes here because the refresh after deletion
                 // needs no frozen form.
                 this.TemporaryForm.Freeze(false);
+                if (!this.GetBubbleEvent())
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(this.TemporaryForm);
             }
         }
 
