@@ -36,6 +36,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 // On failure no After handler is expected to run, so the freeze is undone here
                 // before the event is cancelled.
                 TemporaryForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 // Cancelling the bubble event stops the add, and the exception text is shown as
                 // the reason.
                 SetBubbleEvent(false, ex.Message);
@@ -76,6 +77,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
             catch (Exception ex)
             {
                 TemporaryForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, ex.Message);
             }
         }
@@ -86,6 +88,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
             try
             {
                 (TemporaryUdo as UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
+                if (!businessObjectInfo.ActionSuccess)
+                    return;
                 (TemporaryUdo as UIUDOBean).LoadToForm(TemporaryForm);
                 var dataSources = TemporaryForm.DataSources;
                 var userDataSources = dataSources.UserDataSources;
@@ -145,6 +149,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.bom_Trade);
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -152,10 +157,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 // A record that is still in use is not deleted. The translated message receives
                 // the record's Code as its single argument.
                 if (!((IUDOBean)TemporaryUdo).CanDelete())
+                {
+                    cancelled = true;
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Trade_CannotDeleteThisEntry", new object[] { TemporaryUdo.Code }));
+                }
             }
             catch (Exception ex)
             {
+                cancelled = true;
                 SetBubbleEvent(false, ex.Message);
             }
             finally
@@ -163,6 +172,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 // Unlike add and update, the delete check always unfreezes here, and the After
                 // handler unfreezes again.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -180,8 +191,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
             finally
             {
                 TemporaryForm.Freeze(false);
-                // The form captured in OnFormDataDeleteBefore is released only here, after the
-                // delete has finished.
+                // The form captured in OnFormDataDeleteBefore is released here, after the delete
+                // has finished (there, when the delete is cancelled).
                 CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
