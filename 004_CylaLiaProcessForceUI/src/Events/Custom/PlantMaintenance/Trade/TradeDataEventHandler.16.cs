@@ -45,6 +45,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 // expected to run for this failure.
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, ex.Message);
+                Memory.ReleaseComObject(TemporaryForm);
                 return;
             }
 
@@ -97,6 +98,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
             {
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, ex.Message);
+                Memory.ReleaseComObject(TemporaryForm);
                 return;
             }
 
@@ -113,6 +115,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
             try
             {
                 (TemporaryUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
+                if (!businessObjectInfo.ActionSuccess)
+                    return;
 
                 (TemporaryUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(TemporaryForm);
 
@@ -197,6 +201,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 // Delete unfreezes in finally, unlike add and update. The After step therefore
                 // calls Freeze(false) on a form that is already unfrozen.
                 TemporaryForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    Memory.ReleaseComObject(TemporaryForm);
 
             }
             #endregion
