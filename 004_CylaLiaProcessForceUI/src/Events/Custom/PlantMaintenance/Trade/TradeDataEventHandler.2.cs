@@ -45,6 +45,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                     // Unfreeze here because cancelling the event means no After handler will run
                     // for this action.
                     TemporaryForm.Freeze(false);
+                    Memory.ReleaseComObject(TemporaryForm);
                     // A false bubble cancels the add and shows the message; the entry is not
                     // saved.
                     SetBubbleEvent(false, er.Message);
@@ -108,6 +109,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, er.Message);
+                    Memory.ReleaseComObject(TemporaryForm);
                     return;
                 }
             }
@@ -129,6 +131,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 try
                 {
                     TemporaryUdo.AfterUpdate(businessObjectInfo.ActionSuccess);
+                    if (!businessObjectInfo.ActionSuccess)
+                        return;
                     TemporaryUdo.LoadToForm(TemporaryForm);
                     SAPbouiCOM.DataSource _dt = TemporaryForm.DataSources;
                     SAPbouiCOM.UserDataSources _uds = _dt.UserDataSources;
@@ -139,8 +143,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                     {
                         SAPbouiCOM.UserDataSource _udsSc;
                         _udsSc = _uds.Item("Load");
-                        // Sets "Load" to 2 after every update, including a failed one; the form's
-                        // other handlers read this flag, so keep the value in step with them.
+                        // Sets "Load" to 2 after a successful update; the form's other handlers
+                        // read this flag, so keep the value in step with them.
                         try { _udsSc.ValueEx = "2"; }
                         finally
                         {
@@ -211,6 +215,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 finally
                 {
                     TemporaryForm.Freeze(false);
+                    if (!GetBubbleEvent())
+                        Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception er)
