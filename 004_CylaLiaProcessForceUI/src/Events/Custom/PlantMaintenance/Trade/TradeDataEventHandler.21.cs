@@ -41,6 +41,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                     // On failure the form is thawed at once, because it would otherwise stay
                     // frozen. SetBubbleEvent(false) cancels the add and shows the message.
                     TemporaryForm.Freeze(false);
+                    Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     SetBubbleEvent(false, e.Message);
                 }
             }
@@ -95,6 +96,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, e.Message);
+                    Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (System.Exception)
@@ -112,6 +114,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
             try
             {
                 ((CylaLia.ProcessForce.API.Core.UIUDOBean)TemporaryUdo).AfterUpdate(businessObjectInfo.ActionSuccess);
+                if (!businessObjectInfo.ActionSuccess)
+                    return;
                 ((CylaLia.ProcessForce.API.Core.UIUDOBean)TemporaryUdo).LoadToForm(TemporaryForm);
                 // Refreshes the form from the stored entry, then marks the "Load" user data source
                 // with "2". Both steps need the TemporaryForm that the before-update handler set.
@@ -196,6 +200,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 finally
                 {
                     TemporaryForm.Freeze(false);
+                    if (!GetBubbleEvent())
+                        Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (System.Exception)
