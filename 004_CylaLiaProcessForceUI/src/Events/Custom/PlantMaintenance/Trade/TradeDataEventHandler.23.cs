@@ -41,6 +41,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 // the text shown.
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, ex.Message);
+                Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -78,6 +79,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
             {
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, ex.Message);
+                Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -86,6 +88,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
             try
             {
                 (TemporaryUdo as UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
+                if (!businessObjectInfo.ActionSuccess)
+                    return;
                 (TemporaryUdo as UIUDOBean).LoadToForm(TemporaryForm);
 
                 DataSource dataSource = TemporaryForm.DataSources;
@@ -141,6 +145,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.Trade);
+            bool cancelled = false;
 
             try
             {
@@ -150,6 +155,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 // that includes the record's code.
                 if (!TemporaryUdo.CanDelete())
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Trade_CannotDeleteThisEntry", new object[] { TemporaryUdo.Code }));
                 }
             }
@@ -157,13 +163,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
             {
                 // Any failure while checking also cancels the delete rather than letting it go
                 // through.
+                cancelled = true;
                 SetBubbleEvent(false, ex.Message);
             }
             finally
             {
-                // Unlike add and update, delete always unfreezes here. The form is released only
-                // in OnFormDataDeleteAfter.
+                // Unlike add and update, delete always unfreezes here. The form is released here
+                // when the delete is cancelled, otherwise in OnFormDataDeleteAfter.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                {
+                    Memory.ReleaseComObject(TemporaryForm);
+                }
             }
         }
 
