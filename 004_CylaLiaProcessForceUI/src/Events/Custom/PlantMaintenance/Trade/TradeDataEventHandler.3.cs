@@ -27,8 +27,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
         {
             try
             {
-                // The form captured here is unfrozen and released only by the matching After
-                // handler, so Before and After must run in pairs on this instance.
+                // The form captured here is unfrozen and released by the matching After handler
+                // (here when the add is cancelled), so Before and After must run in pairs on this
+                // instance.
                 TemporaryForm = businessObjectInfo.CurrentForm;
 
                 this.TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.Trade);
@@ -43,6 +44,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                     // The After handler may not run once the event is cancelled, so the form is
                     // unfrozen here instead of being left frozen.
                     TemporaryForm.Freeze(false);
+                    DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     // Cancelling the bubble stops the add and shows the message; the exception is
                     // not rethrown.
                     SetBubbleEvent(false, ex.Message);
@@ -108,6 +110,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                     // The After handler may not run once the event is cancelled, so the form is
                     // unfrozen here instead of being left frozen.
                     TemporaryForm.Freeze(false);
+                    DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     SetBubbleEvent(false, ex.Message);
                 }
                 finally
@@ -130,6 +133,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 try
                 {
                     (TemporaryUdo as UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
+                    if (!businessObjectInfo.ActionSuccess)
+                        return;
                     (TemporaryUdo as UIUDOBean).LoadToForm(TemporaryForm);
 
                     var dataSources = TemporaryForm.DataSources;
@@ -199,6 +204,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 TemporaryForm = businessObjectInfo.CurrentForm;
 
                 this.TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.Trade);
+                bool cancelled = false;
                 try
                 {
                     TemporaryForm.Freeze(true);
@@ -206,11 +212,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                     // Entries still referenced elsewhere are refused, and the entry's code is put
                     // into the translated message.
                     if (!TemporaryUdo.CanDelete())
+                    {
+                        cancelled = true;
                         SetBubbleEvent(false,
                             Translation.GetTranslatedMessage("DORBEFEN_Trade_CannotDeleteThisEntry", TemporaryUdo.Code));
+                    }
                 }
                 catch (Exception ex)
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, ex.Message);
                 }
                 finally
@@ -218,6 +228,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                     // Unlike add and update, delete unfreezes in finally at once; AfterDelete
                     // unfreezes again, which is harmless on an unfrozen form.
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception exc)
