@@ -23,7 +23,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
-            TemporaryUdo = (ITrade)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PlantServiceJournal);
+            TemporaryUdo = (ITrade)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Trade);
             try
             {
                 TemporaryForm.Freeze(true);
@@ -37,6 +37,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 TemporaryForm.Freeze(false);
                 // Vetoes the add and shows the exception message to the user.
                 SetBubbleEvent(false, ex.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -65,7 +66,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
-            TemporaryUdo = (ITrade)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PlantServiceJournal);
+            TemporaryUdo = (ITrade)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Trade);
             try
             {
                 TemporaryForm.Freeze(true);
@@ -76,6 +77,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
             {
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, ex.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -84,6 +86,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
             try
             {
                 (TemporaryUdo as UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
+                if (!businessObjectInfo.ActionSuccess)
+                    return;
                 (TemporaryUdo as UIUDOBean).LoadToForm(TemporaryForm);
                 // Each COM wrapper fetched here is released in the finally blocks below. Child
                 // objects are released before their parent.
@@ -144,7 +148,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
-            TemporaryUdo = (ITrade)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PlantServiceJournal);
+            TemporaryUdo = (ITrade)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Trade);
             try
             {
                 TemporaryForm.Freeze(true);
@@ -161,6 +165,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -188,7 +194,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
         public override void OnFormDataLoadAfter(ref PBusinessObjectInfo businessObjectInfo)
         {
             var form = businessObjectInfo.CurrentForm;
-            ITrade StartForm = (ITrade)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PlantServiceJournal);
+            ITrade StartForm = (ITrade)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Trade);
             try
             {
                 form.Freeze(true);
