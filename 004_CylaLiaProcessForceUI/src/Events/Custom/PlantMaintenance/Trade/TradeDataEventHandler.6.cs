@@ -34,6 +34,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 // Cancelling the event stops the add; the form is unfrozen first because the After
                 // handler, which normally unfreezes it, may not run.
                 SetBubbleEvent(false, error.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
         public override void OnFormDataAddAfter(ref PBusinessObjectInfo businessObjectInfo)
@@ -73,6 +74,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
             {
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, error.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
         public override void OnFormDataUpdateAfter(ref PBusinessObjectInfo businessObjectInfo)
@@ -80,6 +82,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
             try
             {
                 (TemporaryUdo as UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
+                if (!businessObjectInfo.ActionSuccess)
+                    return;
                 (TemporaryUdo as UIUDOBean).LoadToForm(TemporaryForm);
 
                 var ds = TemporaryForm.DataSources;
@@ -141,6 +145,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument(ObjectTypes.PlantMaintenanceTrade);
+            var cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -149,11 +154,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 // entry's Code.
                 if (!TemporaryUdo.CanDelete())
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_Trade_CannotDeleteThisEntry", TemporaryUdo.Code));
                 }
             }
             catch (System.Exception error)
             {
+                cancelled = true;
                 SetBubbleEvent(false, error.Message);
             }
             finally
@@ -161,6 +168,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 // Unlike add and update, the delete path unfreezes in finally, so the form is
                 // never left frozen while the user sees the delete outcome.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                {
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
+                }
             }
         }
         public override void OnFormDataDeleteAfter(ref PBusinessObjectInfo businessObjectInfo)
