@@ -251,7 +251,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                             ((UIUDOBean)trade).LoadFromForm(Form);
                             trade.Qualifications.SetCurrentLine(itemEvent.Row - 1);
 
-                            if (!string.IsNullOrEmpty(trade.Qualifications.U_QualificationCode))
+                            if (!string.IsNullOrEmpty(trade.Qualifications.U_Class))
                             {
                                 var form = FormDispatcher.Dispatch("DORBEFEN_Class");
                                 form.LoadForm();
