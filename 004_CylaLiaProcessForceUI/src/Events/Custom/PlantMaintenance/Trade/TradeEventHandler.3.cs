@@ -234,7 +234,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
 
                             Trd.Qualifications.SetCurrentLine(itemEvent.Row - 1);
 
-                            if (string.IsNullOrEmpty(Trd.Qualifications.U_QualificationCode))
+                            if (string.IsNullOrEmpty(Trd.Qualifications.U_Class))
                                 return;
 
                             FormDispatcher.Dispatch("DORBEFEN_Class").LoadForm();
