@@ -247,9 +247,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
 
                         trade.Qualifications.SetCurrentLine(itemEvent.Row - 1);
 
-                        // This test reads the qualification code rather than the class, so the
-                        // class form opens only for rows that have a qualification.
-                        if (!string.IsNullOrEmpty(trade.Qualifications.U_QualificationCode))
+                        // The class form opens only for rows that have a class set.
+                        if (!string.IsNullOrEmpty(trade.Qualifications.U_Class))
                             FormDispatcher.Dispatch("DORBEFEN_Class").LoadForm();
                     }
                     finally
