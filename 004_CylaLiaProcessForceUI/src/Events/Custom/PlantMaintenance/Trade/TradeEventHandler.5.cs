@@ -244,7 +244,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                             var saveBean = UdoFactoryClass.CreateDocument("", ObjectTypes.Trade) as ITrade;
                             (saveBean as UIUDOBean).LoadFromForm(form);
                             saveBean.Qualifications.SetCurrentLine(itemEvent.Row - 1);
-                            if (string.IsNullOrEmpty(saveBean.Qualifications.U_QualificationCode)) return;
+                            if (string.IsNullOrEmpty(saveBean.Qualifications.U_Class)) return;
                             CylaLia.Core.UI.Forms.FormDispatcher.Dispatch("DORBEFEN_Class").LoadForm();
 
                             return;
