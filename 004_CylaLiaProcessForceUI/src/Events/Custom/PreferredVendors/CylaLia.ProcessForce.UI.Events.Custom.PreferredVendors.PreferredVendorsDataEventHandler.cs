@@ -44,7 +44,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                 {
                     // Forms.Item throws when no open form has this id, so the exception is the
                     // only signal that the item form was closed after this form was opened.
-                    ConnectionHolder.Application.Forms.Item(parentFormId);
+                    Core.DI.Tools.Memory.ReleaseComObject(ConnectionHolder.Application.Forms.Item(parentFormId));
                 }
                 catch (Exception)
                 {
@@ -113,8 +113,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         form.Mode = BoFormMode.fm_OK_MODE;
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                 }
                 finally
                 {
@@ -141,23 +142,31 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         }
                         if (parentForm != null)
                         {
-                            ((API.Core.UIUDOBean)udo).AfterUpdate(businessObjectInfo.ActionSuccess);
-                            parentForm.Select();
-                            // Menu "1304" is activated only after the parent form is selected,
-                            // because a menu activation acts on the active form; selecting the
-                            // parent first makes it refresh the item form and not this one.
-                            ConnectionHolder.Application.Menus.Item("1304").Activate();
-                            // Focus goes back to this form so the user stays on the
-                            // preferred-vendors form after the parent refresh.
-                            form.Select();
-                            // Cancelling bubbling here keeps default handling from running after
-                            // the form focus has been changed by hand.
-                            SetBubbleEvent(false);
+                            try
+                            {
+                                ((API.Core.UIUDOBean)udo).AfterUpdate(businessObjectInfo.ActionSuccess);
+                                parentForm.Select();
+                                // Menu "1304" is activated only after the parent form is selected,
+                                // because a menu activation acts on the active form; selecting the
+                                // parent first makes it refresh the item form and not this one.
+                                ConnectionHolder.Application.Menus.Item("1304").Activate();
+                                // Focus goes back to this form so the user stays on the
+                                // preferred-vendors form after the parent refresh.
+                                form.Select();
+                                // Cancelling bubbling here keeps default handling from running after
+                                // the form focus has been changed by hand.
+                                SetBubbleEvent(false);
+                            }
+                            finally
+                            {
+                                Core.DI.Tools.Memory.ReleaseComObject(parentForm);
+                            }
                         }
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                 }
             }
             finally 
@@ -235,8 +244,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                 ((API.Core.UIUDOBean)udo).LoadFromForm(form, true);
                 ((API.Core.UIUDOBean)udo).LoadToFormAfterLoad(form);
             }
-            catch (Exception)
+            catch (Exception exc)
             {
+                ExceptionHandler.RegisterErrorAndDisplay(exc.Message, true, exc);
             }
             finally
             {
@@ -247,6 +257,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                     form.Mode = BoFormMode.fm_OK_MODE;
                 }
                 form.Freeze(false);
+                Core.DI.Tools.Memory.ReleaseComObject(form);
             }
         }
 
