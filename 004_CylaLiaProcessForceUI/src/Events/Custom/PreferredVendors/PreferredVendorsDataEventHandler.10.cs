@@ -44,7 +44,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                     }
                     // Forms.Item throws when no open form has this id, so an exception here means
                     // the parent was closed and the save is cancelled.
-                    try { ConnectionHolder.Application.Forms.Item(parentFormId); }
+                    try { Memory.ReleaseComObject(ConnectionHolder.Application.Forms.Item(parentFormId)); }
                     catch
                     {
                         StatusBarTools.DisplayMessage("DORBEFEN_PreferredVendors_Form_CannotUpdateDataItemMasterDataFormClosedError");
@@ -130,7 +130,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         }
 
                     }
-                    catch { }
+                    catch (Exception e)
+                    {
+                        CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(e.Message, true, e);
+                    }
                     finally
                     {
 
@@ -163,12 +166,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         // Menu "1304" runs on whichever form is active, so the parent is selected
                         // first and this form is selected again after the menu has run.
                         parentForm.Select();
+                        Memory.ReleaseComObject(parentForm);
                         ConnectionHolder.Application.Menus.Item("1304").Activate();
                         form.Select();
                         SetBubbleEvent(false);
 
                     }
-                    catch { }
+                    catch (Exception e)
+                    {
+                        CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(e.Message, true, e);
+                    }
                 }
                 finally
                 {
@@ -261,13 +268,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                     (tempUdo as UIUDOBean).LoadFromForm(form, true);
                     (tempUdo as UIUDOBean).LoadToFormAfterLoad(form);
                 }
-                catch (Exception) { }
+                catch (Exception e)
+                {
+                    CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(e.Message, true, e);
+                }
                 finally
                 {
                     // Loading the data can switch the form into update mode; it is moved back to
                     // OK mode so that a freshly loaded record is not treated as changed.
                     if (form.Mode == SAPbouiCOM.BoFormMode.fm_UPDATE_MODE) form.Mode = SAPbouiCOM.BoFormMode.fm_OK_MODE;
                     form.Freeze(false);
+                    Memory.ReleaseComObject(form);
                 }
             }
             catch (Exception)
