@@ -41,7 +41,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         // The parent ID can still be stored after that window was closed;
                         // Forms.Item throws for a form that no longer exists, which blocks the
                         // update with the same message as a missing ID.
-                        CylaLia.Core.Connection.ConnectionHolder.Application.Forms.Item(itemMasterDataFormId);
+                        Memory.ReleaseComObject(CylaLia.Core.Connection.ConnectionHolder.Application.Forms.Item(itemMasterDataFormId));
                     }
                     catch
                     {
@@ -126,8 +126,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                             form.Mode = SAPbouiCOM.BoFormMode.fm_OK_MODE;
                         }
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                     }
                     finally
                     {
@@ -157,17 +158,25 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         if (itemMasterDataForm == null)
                             return;
 
-                        SetDefaultVendor(itemMasterDataForm, copy.GetDefaultVendorCode());
+                        try
+                        {
+                            SetDefaultVendor(itemMasterDataForm, copy.GetDefaultVendorCode());
+                        }
+                        finally
+                        {
+                            Memory.ReleaseComObject(itemMasterDataForm);
+                        }
 
                         (copy as UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
 
                         // Bubbling is stopped after the default vendor has been copied to the
-                        // parent item form and AfterUpdate has run; every failure in this block is
-                        // swallowed, so the save itself is never reported as failed here.
+                        // parent item form and AfterUpdate has run; a failure in this block is
+                        // reported, and the save itself stays done.
                         this.SetBubbleEvent(false);
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                     }
                 }
                 finally
@@ -251,6 +260,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                 }
                 catch (Exception ex)
                 {
+                    ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                 }
                 finally
                 {
@@ -260,6 +270,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                     if (form.Mode == SAPbouiCOM.BoFormMode.fm_UPDATE_MODE)
                         form.Mode = SAPbouiCOM.BoFormMode.fm_OK_MODE;
                     form.Freeze(false);
+                    Memory.ReleaseComObject(form);
                 }
             }
             catch (Exception ex)
