@@ -45,7 +45,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
         // window.
         try
         {
-          ConnectionHolder.Application.Forms.Item(parentFormID);
+          Memory.ReleaseComObject(ConnectionHolder.Application.Forms.Item(parentFormID));
         }
         catch
         {
@@ -114,8 +114,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
             form.Mode = SAPbouiCOM.BoFormMode.fm_OK_MODE;
           }
         }
-        catch
-        {}
+        catch (Exception ex)
+        {
+          ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
+        }
         finally
         {
           form.Freeze(false);
@@ -143,6 +145,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
             if (parentForm != null)
             {
               SetDefaultVendor(parentForm, tempUdo.GetDefaultVendorCode());
+              Memory.ReleaseComObject(parentForm);
 
               (tempUdo as UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
               // Stops further handling of this event only when the default supplier was pushed to
@@ -151,8 +154,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
             }
           }
         }
-        catch
-        { }
+        catch (Exception e)
+        {
+          ExceptionHandler.RegisterErrorAndDisplay(e.Message, true, e);
+        }
       }
       finally
       {
@@ -203,8 +208,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
         (tempUdo as UIUDOBean).LoadFromForm(form, true);
         (tempUdo as UIUDOBean).LoadToFormAfterLoad(form);
       }
-      catch (Exception)
-      {}
+      catch (Exception ex)
+      {
+        ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
+      }
       finally
       {
         // Loading may leave the window in update mode after values are written into it; resetting
@@ -214,6 +221,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
           form.Mode = SAPbouiCOM.BoFormMode.fm_OK_MODE;
         }
         form.Freeze(false);
+        Memory.ReleaseComObject(form);
       }
     }
 
