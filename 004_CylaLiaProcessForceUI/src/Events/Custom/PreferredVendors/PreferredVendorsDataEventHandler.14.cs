@@ -64,7 +64,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         // Forms.Item throws when no open form has this UID, so reaching the catch
                         // means the item master window was closed after this screen opened; the
                         // save is cancelled rather than written with no window to update.
-                        ConnectionHolder.Application.Forms.Item(parentFormUID);
+                        Memory.ReleaseComObject(ConnectionHolder.Application.Forms.Item(parentFormUID));
                     }
                     catch
                     {
@@ -154,9 +154,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                             form.Mode = BoFormMode.fm_OK_MODE;
                         }
                     }
-                    catch
+                    catch (Exception ex)
                     {
-                        // ignored
+                        ExceptionHandler.RegisterErrorAndDisplay(ex.Message, expected: true, ex: ex);
                     }
                     finally
                     {
@@ -193,15 +193,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         // The default vendor code is written into item "16" of the item master
                         // window.
                         SetDefaultVendor(parentForm, document.GetDefaultVendorCode());
+                        Memory.ReleaseComObject(parentForm);
                         
                         ((UIUDOBean)document).AfterUpdate(businessObjectInfo.ActionSuccess);
                         // Setting the bubble flag to false here happens only after the parent
-                        // window has been updated; every error in this block is ignored.
+                        // window has been updated; an error in this block is reported.
                         SetBubbleEvent(false);
                     }
-                    catch
+                    catch (Exception ex)
                     {
-                        // ignored
+                        ExceptionHandler.RegisterErrorAndDisplay(ex.Message, expected: true, ex: ex);
                     }
                 }
                 finally
@@ -295,9 +296,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
 
                     ((UIUDOBean)t).LoadToFormAfterLoad(form);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-                    // ignored
+                    ExceptionHandler.RegisterErrorAndDisplay(ex.Message, expected: true, ex: ex);
                 }
                 finally
                 {
@@ -306,6 +307,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                     if (form.Mode == BoFormMode.fm_UPDATE_MODE)
                         form.Mode = BoFormMode.fm_OK_MODE;
                     form.Freeze(false);
+                    Memory.ReleaseComObject(form);
                 }
             }
             catch (Exception)
