@@ -49,6 +49,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                     // Forms.Item throws when no open form has this id. The catch turns a closed
                     // parent screen into the same blocked save.
                     var parentForm = ConnectionHolder.Application.Forms.Item(parentFormId);
+                    Memory.ReleaseComObject(parentForm);
                 }
                 catch
                 {
@@ -95,7 +96,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                 try
                 {
                     // Everything in this block is skipped after a failed save, apart from
-                    // unfreezing. An exception here is swallowed, so the parent refresh below
+                    // unfreezing. An exception here is reported, and the parent refresh below
                     // still runs.
                     form.Freeze(true);
 
@@ -134,8 +135,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         form.Mode = BoFormMode.fm_OK_MODE;
                     }
                 }
-                catch (Exception)
+                catch (Exception error)
                 {
+                    ExceptionHandler.RegisterErrorAndDisplay(error.Message, true, error);
                 }
                 finally
                 {
@@ -168,6 +170,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         {
                             // Ustaw default vendor w formularzu Item Master Data
                             SetDefaultVendor(parentForm, preferredVendorDoc.GetDefaultVendorCode());
+                            Memory.ReleaseComObject(parentForm);
 
                             (preferredVendorDoc as UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
 
@@ -176,9 +179,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         }
                     }
                 }
-                catch
+                catch (Exception error)
                 {
                     // W przypadku błędu, kontynuuj bez odświeżania elementów
+                    ExceptionHandler.RegisterErrorAndDisplay(error.Message, true, error);
                 }
             }
             finally
@@ -285,9 +289,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                 (preferredVendorDoc as UIUDOBean).LoadFromForm(form, true);
                 (preferredVendorDoc as UIUDOBean).LoadToFormAfterLoad(form);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // Ignoruj błędy
+                ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
             }
             finally
             {
@@ -298,6 +302,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                 }
 
                 form.Freeze(false);
+                Memory.ReleaseComObject(form);
             }
         }
 
