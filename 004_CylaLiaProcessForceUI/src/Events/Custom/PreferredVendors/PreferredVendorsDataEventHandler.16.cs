@@ -43,7 +43,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                     }
                     try
                     {
-                        ConnectionHolder.Application.Forms.Item(parentFormId);
+                        Memory.ReleaseComObject(ConnectionHolder.Application.Forms.Item(parentFormId));
                     }
                     catch
                     {
@@ -123,7 +123,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                             form.Mode = BoFormMode.fm_OK_MODE;
                         }
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
+                    }
                     finally
                     {
                         form.Freeze(false);
@@ -153,13 +156,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                                 // The default supplier is written into the item window before
                                 // AfterUpdate runs, and then the event is stopped from bubbling.
                                 SetDefaultVendor(parentForm, newTempUdo.GetDefaultVendorCode());
+                                Memory.ReleaseComObject(parentForm);
                                 (newTempUdo as UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
                                 SetBubbleEvent(false);
                             }
                         }
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                     }
                 }
                 finally
@@ -243,8 +248,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                     (tmpUdo as UIUDOBean).LoadFromForm(form, true);
                     (tmpUdo as UIUDOBean).LoadToFormAfterLoad(form);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                 }
                 finally
                 {
@@ -256,6 +262,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         form.Mode = BoFormMode.fm_OK_MODE;
                     }
                     form.Freeze(false);
+                    Memory.ReleaseComObject(form);
                 }
             }
             catch (Exception ex)
