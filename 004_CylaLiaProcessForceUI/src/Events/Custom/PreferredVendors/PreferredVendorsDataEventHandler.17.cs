@@ -31,6 +31,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                 try
                 {
                     var parentForm = CylaLia.Core.Connection.ConnectionHolder.Application.Forms.Item(parentFormUID);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(parentForm);
                 }
                 catch
                 {
@@ -96,8 +97,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                     form.Mode = SAPbouiCOM.BoFormMode.fm_OK_MODE;
                 }
             }
-            catch
+            catch (System.Exception ex)
             {
+                CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
             }
             finally
             {
@@ -128,15 +130,23 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                     return;
 
 
-                SetDefaultVendor(parentForm, tempUdo.GetDefaultVendorCode());
+                try
+                {
+                    SetDefaultVendor(parentForm, tempUdo.GetDefaultVendorCode());
+                }
+                finally
+                {
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(parentForm);
+                }
                 (tempUdo as UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
 
                 // The event is always stopped from bubbling further once the default vendor has
                 // been copied.
                 SetBubbleEvent(false);
             }
-            catch
+            catch (System.Exception ex)
             {
+                CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
             }
             finally
             {
@@ -186,8 +196,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                 (tempUdo as UIUDOBean).LoadFromForm(form, input: true);
                 (tempUdo as UIUDOBean).LoadToFormAfterLoad(form);
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
+                CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
             }
             finally
             {
@@ -197,6 +208,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                     form.Mode = SAPbouiCOM.BoFormMode.fm_OK_MODE;
 
                 form.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
             }
         }
         /// <summary>
