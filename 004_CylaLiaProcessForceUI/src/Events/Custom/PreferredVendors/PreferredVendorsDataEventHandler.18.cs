@@ -48,7 +48,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         // Forms.Item throws when the UID no longer matches an open form, so the
                         // exception itself is the check that the item master window has been
                         // closed; the save is then cancelled with the same message.
-                        ConnectionHolder.Application.Forms.Item(parentFormId);
+                        Memory.ReleaseComObject(ConnectionHolder.Application.Forms.Item(parentFormId));
                     }
                     catch
                     {
@@ -126,16 +126,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                             form.Mode = BoFormMode.fm_OK_MODE;
                         }
                     }
-                    catch
-                    { }
+                    catch (Exception ex)
+                    {
+                        ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
+                    }
                     finally
                     {
                         form.Freeze(false);
                     }
 
 
-                    // This step runs whether or not the save succeeded, and every failure in it is
-                    // swallowed, so it can never turn a completed save into an error.
+                    // This step runs whether or not the save succeeded; a failure in it is reported
+                    // and does not undo the completed save.
                     try
                     {
                         // A fresh bean is read from the form as it stands after the save, so the
@@ -164,12 +166,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         // The default supplier is written into the parent window before
                         // AfterUpdate runs, so a failure in AfterUpdate does not undo the
                         // write-back.
-                        SetDefaultVendor(parentForm, preferredVendors.GetDefaultVendorCode());
-                        (preferredVendors as API.Core.UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
-                        SetBubbleEvent(false);
+                        try
+                        {
+                            SetDefaultVendor(parentForm, preferredVendors.GetDefaultVendorCode());
+                            (preferredVendors as API.Core.UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
+                            SetBubbleEvent(false);
+                        }
+                        finally
+                        {
+                            Memory.ReleaseComObject(parentForm);
+                        }
                     }
-                    catch
-                    { }
+                    catch (Exception ex)
+                    {
+                        ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
+                    }
                 }
                 finally
                 {
@@ -250,7 +261,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                 }
                 catch (Exception exc)
                 {
-
+                    ExceptionHandler.RegisterErrorAndDisplay(exc.Message, true, exc);
                 }
                 finally
                 {
@@ -262,6 +273,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         form.Mode = BoFormMode.fm_OK_MODE;
                     }
                     form.Freeze(false);
+                    Memory.ReleaseComObject(form);
                 }
             }
             catch (Exception exc)
