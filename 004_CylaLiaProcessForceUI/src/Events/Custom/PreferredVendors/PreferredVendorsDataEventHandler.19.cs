@@ -40,7 +40,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                     // Forms.Item throws when no open form has the given id, so the catch below is
                     // the actual check that the item window is still open. The returned form is
                     // not kept.
-                    ConnectionHolder.Application.Forms.Item(parentFormId); 
+                    Memory.ReleaseComObject(ConnectionHolder.Application.Forms.Item(parentFormId));
                 }
                 catch
                 {
@@ -83,8 +83,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                 {
                     form.Freeze(true);
                     // The form is refreshed and set back to OK mode only when the save succeeded.
-                    // Any failure while refreshing is swallowed so that the write-back step below
-                    // still runs.
+                    // A failure while refreshing is reported, and the write-back step below still
+                    // runs.
                     if (businessObjectInfo.ActionSuccess)
                     {
                         ((UIUDOBean)tempUdo).LoadToForm(form);
@@ -110,7 +110,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         form.Mode = SAPbouiCOM.BoFormMode.fm_OK_MODE;
                     }
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
+                }
                 finally
                 {
                     form.Freeze(false);
@@ -144,13 +147,23 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                     }
                         
                     // The default vendor code is copied into the item window's "16" edit field.
-                    SetDefaultVendor(parentForm, preferredVendors.GetDefaultVendorCode());
+                    try
+                    {
+                        SetDefaultVendor(parentForm, preferredVendors.GetDefaultVendorCode());
+                    }
+                    finally
+                    {
+                        Memory.ReleaseComObject(parentForm);
+                    }
                     
                     ((UIUDOBean)preferredVendors).AfterUpdate(businessObjectInfo.ActionSuccess);
                     
                     SetBubbleEvent(false);
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
+                }
             }
             finally
             {
@@ -202,7 +215,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
 
             try
             {
-                // Load errors are swallowed, so a failed refresh still unfreezes the form and
+                // Load errors are reported, and a failed refresh still unfreezes the form and
                 // resets its mode.
                 try
                 {
@@ -211,7 +224,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                     ((UIUDOBean)preferredVendors).LoadFromForm(form, true);
                     ((UIUDOBean)preferredVendors).LoadToFormAfterLoad(form);
                 }
-                catch (Exception) { }
+                catch (Exception ex)
+                {
+                    ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
+                }
                 finally
                 {
                     // Loading can leave the form in update mode. It is set back to OK mode so that
