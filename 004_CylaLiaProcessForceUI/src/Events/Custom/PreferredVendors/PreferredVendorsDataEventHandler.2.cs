@@ -44,7 +44,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         // Forms.Item throws when no open form has this id. The catch treats that
                         // as the item window having been closed, so the save is cancelled instead
                         // of writing data the parent can no longer show.
-                        ConnectionHolder.Application.Forms.Item(parentFormId);
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(ConnectionHolder.Application.Forms.Item(parentFormId));
                     }
                     catch
                     {
@@ -116,16 +116,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                             form.Mode = SAPbouiCOM.BoFormMode.fm_OK_MODE;
                         }
                     }
-                    catch
+                    catch (System.Exception ex)
                     {
+                        ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                     }
                     finally
                     {
                         form.Freeze(false);
                     }
 
-                    // Errors in the parent refresh are ignored, so a saved record is never
-                    // reported as failed because of it.
+                    // Errors in the parent refresh are reported; the record stays saved.
                     try
                     {
                         CylaLia.ProcessForce.API.Documents.ItemDetails.PreferredVendors.IPreferredVendors parentUdo =
@@ -150,6 +150,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                                 // menu "1304" is activated, so the menu acts on the parent rather
                                 // than this form. Focus then returns to this form.
                                 parentForm.Select();
+                                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(parentForm);
                                 ConnectionHolder.Application.Menus.Item("1304").Activate();
                                 form.Select();
                                 // Bubbling is stopped only after the parent refresh has been done.
@@ -157,8 +158,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                             }
                         }
                     }
-                    catch
+                    catch (System.Exception ex)
                     {
+                        ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                     }
                 }
                 finally
@@ -247,7 +249,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                     (udo as UIUDOBean).LoadFromForm(form, true);
                     (udo as UIUDOBean).LoadToFormAfterLoad(form);
                 }
-                catch (System.Exception) { }
+                catch (System.Exception ex)
+                {
+                    ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
+                }
                 finally
                 {
                     // This runs in finally, so the form returns to OK mode even if loading failed.
@@ -257,6 +262,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         form.Mode = SAPbouiCOM.BoFormMode.fm_OK_MODE;
                     }
                     form.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
                 }
             }
             catch (System.Exception)
