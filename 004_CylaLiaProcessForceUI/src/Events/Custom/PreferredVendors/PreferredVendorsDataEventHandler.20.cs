@@ -39,7 +39,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
 
                     try
                     {
-                        ConnectionHolder.Application.Forms.Item(parentFormId);
+                        Memory.ReleaseComObject(ConnectionHolder.Application.Forms.Item(parentFormId));
                     }
                     catch
                     {
@@ -112,7 +112,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                             form.Mode = BoFormMode.fm_OK_MODE;
                         }
                     }
-                    catch { }
+                    catch (Exception exception)
+                    {
+                        ExceptionHandler.RegisterErrorAndDisplay(exception.Message, true, exception);
+                    }
                     finally
                     {
                         form.Freeze(false);
@@ -138,13 +141,23 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
 
                         if (parentForm == null) return;
 
-                        SetDefaultVendor(parentForm, vendors.GetDefaultVendorCode());
+                        try
+                        {
+                            SetDefaultVendor(parentForm, vendors.GetDefaultVendorCode());
+                        }
+                        finally
+                        {
+                            Memory.ReleaseComObject(parentForm);
+                        }
 
                         (vendors as UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
 
                         SetBubbleEvent(false);
                     }
-                    catch { }
+                    catch (Exception exception)
+                    {
+                        ExceptionHandler.RegisterErrorAndDisplay(exception.Message, true, exception);
+                    }
                 }
                 finally
                 {
@@ -216,9 +229,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                     (vendors as UIUDOBean).LoadFromForm(form, true);
                     (vendors as UIUDOBean).LoadToFormAfterLoad(form);
                 }
-                catch (Exception)
+                catch (Exception exception)
                 {
-
+                    ExceptionHandler.RegisterErrorAndDisplay(exception.Message, true, exception);
                 }
                 finally
                 {
@@ -228,6 +241,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                     }
 
                     form.Freeze(false);
+                    Memory.ReleaseComObject(form);
                 }
             }
             catch (Exception)
