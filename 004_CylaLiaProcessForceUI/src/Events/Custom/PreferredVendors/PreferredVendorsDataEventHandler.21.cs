@@ -46,7 +46,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         // Only called for its exception: Forms.Item throws when no open form has
                         // this id, which means the item screen was closed after this screen
                         // opened.
-                        SAP.ConnectionHolder.Application.Forms.Item(parentFormId);
+                        Memory.ReleaseComObject(SAP.ConnectionHolder.Application.Forms.Item(parentFormId));
                     }
                     catch
                     {
@@ -136,7 +136,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                             form.Mode = BoFormMode.fm_OK_MODE;
                         }
                     }
-                    catch { }
+                    catch (System.Exception ex)
+                    {
+                        ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
+                    }
                     finally
                     {
                         form.Freeze(false);
@@ -165,12 +168,22 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         if (parentForm == null)
                             return;
 
-                        // Errors while copying are swallowed; the saved data stays as it is even
+                        // Errors while copying are reported; the saved data stays as it is even
                         // if the item screen cannot be updated.
-                        this.SetDefaultVendor(parentForm, tempUdo.GetDefaultVendorCode());
+                        try
+                        {
+                            this.SetDefaultVendor(parentForm, tempUdo.GetDefaultVendorCode());
+                        }
+                        finally
+                        {
+                            Memory.ReleaseComObject(parentForm);
+                        }
 
                     }
-                    catch { }
+                    catch (System.Exception ex)
+                    {
+                        ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
+                    }
                 }
                 finally
                 {
