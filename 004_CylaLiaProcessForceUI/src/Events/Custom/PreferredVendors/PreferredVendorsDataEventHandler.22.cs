@@ -53,6 +53,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                     // The result is not used. The lookup only checks that the parent form is still
                     // open, because Forms.Item throws when no form has that ID.
                     var parentForm = ConnectionHolder.Application.Forms.Item(parentFormId);
+                    Memory.ReleaseComObject(parentForm);
                 }
                 catch
                 {
@@ -86,8 +87,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
         }
 
         /// <summary>
-        /// Runs after the update attempt. This handler never cancels anything, and every failure in
-        /// it is swallowed.
+        /// Runs after the update attempt. This handler never cancels anything, and a failure in it
+        /// is reported.
         /// </summary>
         public override void OnFormDataUpdateAfter(ref PBusinessObjectInfo businessObjectInfo)
         {
@@ -127,8 +128,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         form.Mode = BoFormMode.fm_OK_MODE;
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                 }
                 finally
                 {
@@ -161,12 +163,20 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
 
                         if (parentForm != null)
                         {
-                            SetDefaultVendor(parentForm, document.GetDefaultVendorCode());
+                            try
+                            {
+                                SetDefaultVendor(parentForm, document.GetDefaultVendorCode());
+                            }
+                            finally
+                            {
+                                Memory.ReleaseComObject(parentForm);
+                            }
                         }
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                 }
             }
             finally
