@@ -42,7 +42,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         // Forms.Item throws when no open form has this unique ID, so the throw is
                         // how a closed item master screen is detected; an empty ID is rejected
                         // before this call.
-                        CylaLia.Core.Connection.ConnectionHolder.Application.Forms.Item(parentId);
+                        Form parentForm = CylaLia.Core.Connection.ConnectionHolder.Application.Forms.Item(parentId);
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(parentForm);
                     }
                     catch
                     {
@@ -124,7 +125,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                             form.Mode = BoFormMode.fm_OK_MODE;
                         }
                     }
-                    catch { }
+                    catch (Exception e)
+                    {
+                        CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(e.Message, true, e);
+                    }
                     finally
                     {
                         form.Freeze(false);
@@ -149,10 +153,22 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                             }
                             catch { }
                             if (parentForm != null)
-                                this.SetDefaultVendor(parentForm, preferredVendors.GetDefaultVendorCode());
+                            {
+                                try
+                                {
+                                    this.SetDefaultVendor(parentForm, preferredVendors.GetDefaultVendorCode());
+                                }
+                                finally
+                                {
+                                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(parentForm);
+                                }
+                            }
                         }
                     }
-                    catch { }
+                    catch (Exception e)
+                    {
+                        CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(e.Message, true, e);
+                    }
                 }
                 finally
                 {
