@@ -42,7 +42,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
 				{
 					// This call is only a check that the parent form is still open. It throws when
 					// the form has closed, and the update is then cancelled.
-					ConnectionHolder.Application.Forms.Item(parentFormId);
+					CylaLia.Core.DI.Tools.Memory.ReleaseComObject(ConnectionHolder.Application.Forms.Item(parentFormId));
 				}
 				catch
 				{
@@ -110,9 +110,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         form.Mode = BoFormMode.fm_OK_MODE;
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
-
+                    CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                 }
                 finally
                 {
@@ -141,13 +141,20 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                     }
                     if (parentForm == null)
                         return;
-                    // This copies the default vendor code back to the item form. Any failure is
-                    // swallowed so the completed save is not reported as an error.
-                    SetDefaultVendor(parentForm, tempUdo.GetDefaultVendorCode());
+                    // This copies the default vendor code back to the item form. A failure is
+                    // reported; the completed save stays.
+                    try
+                    {
+                        SetDefaultVendor(parentForm, tempUdo.GetDefaultVendorCode());
+                    }
+                    finally
+                    {
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(parentForm);
+                    }
                 }
-                catch
+                catch (Exception ex)
                 {
-
+                    CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                 }
             }
             finally
