@@ -49,7 +49,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                 // written without a window to refresh.
                 try
                 {
-                    ConnectionHolder.Application.Forms.Item(parentFormId);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(ConnectionHolder.Application.Forms.Item(parentFormId));
                 }
                 catch
                 {
@@ -128,8 +128,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         form.Mode = BoFormMode.fm_OK_MODE;
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                 }
                 finally
                 {
@@ -176,15 +177,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                     // Selecting the parent first makes menu 1304 act on the item master window;
                     // focus then returns to this form.
                     parentForm.Select();
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(parentForm);
                     ConnectionHolder.Application.Menus.Item("1304").Activate();
                     form.Select();
 
-                    // Every exception in this refresh block is swallowed so the committed save is
-                    // never reported as failed.
+                    // An exception in this refresh block is reported; the committed save stays.
                     SetBubbleEvent(false);
                 }
-                catch
+                catch (Exception ex)
                 {
+                    ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                 }
             }
             finally
@@ -242,8 +244,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                     (udo as UIUDOBean).LoadFromForm(form, true);
                     (udo as UIUDOBean).LoadToFormAfterLoad(form);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                 }
                 finally
                 {
