@@ -50,6 +50,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         // id, which means the item screen was closed after this form was opened.
                         // The result itself is never used.
                         var parentForm = ConnectionHolder.Application.Forms.Item(formParentId);
+                        Memory.ReleaseComObject(parentForm);
                     }
                     catch
                     {
@@ -127,7 +128,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                             form.Mode = BoFormMode.fm_OK_MODE;
                         }
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
+                    }
                     finally
                     {
                         form.Freeze(false);
@@ -150,6 +154,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                             return;
                         (obj as UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
                         parentForm.Select();
+                        Memory.ReleaseComObject(parentForm);
                         // Menu 1304 is the Refresh command in the Business One client; parentForm
                         // is selected first so the refresh applies to the item screen and not to
                         // this form. Focus then goes back to this form.
@@ -160,7 +165,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         SetBubbleEvent(false);
                         return;
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
+                    }
                 }
                 finally
                 {
@@ -245,7 +253,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                     (obj as UIUDOBean).LoadFromForm(form,true);
                     (obj as UIUDOBean).LoadToFormAfterLoad(form);
                 }
-                catch (Exception ex) { }
+                catch (Exception ex) { ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex); }
                 finally
                 {
                     // Preparing the screen after a load can change fields and switch the form to
@@ -254,6 +262,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                     if (form.Mode == BoFormMode.fm_UPDATE_MODE)
                         form.Mode = BoFormMode.fm_OK_MODE;
                     form.Freeze(false);
+                    Memory.ReleaseComObject(form);
                 }
             }
             catch(Exception e) { throw; }
