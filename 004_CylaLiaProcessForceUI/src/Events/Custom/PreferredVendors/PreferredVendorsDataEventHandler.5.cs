@@ -50,7 +50,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         // Forms.Item throws when no open form has this id, so the exception is the
                         // only signal that the parent item window was closed; the update is then
                         // cancelled.
-                        ConnectionHolder.Application.Forms.Item(parentFormId);
+                        Memory.ReleaseComObject(ConnectionHolder.Application.Forms.Item(parentFormId));
                     }
                     catch
                     {
@@ -133,9 +133,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         form.Mode = BoFormMode.fm_OK_MODE;
                     }
                 }
-                catch
+                catch (System.Exception ex)
                 {
-
+                    ExceptionHandler.RegisterErrorAndDisplay(ex.Message, showUser: true, ex: ex);
                 }
                 finally
                 {
@@ -174,6 +174,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                     (udoPvForm as UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
 
                     parentFrom.Select();
+                    Memory.ReleaseComObject(parentFrom);
                     // Activating menu "1304" while the parent form is selected runs that menu
                     // against the parent, so the parent item window reloads; the preferred vendors
                     // form is selected again afterwards so focus returns to it.
@@ -183,9 +184,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                     // restored.
                     SetBubbleEvent(false);
                 }
-                catch
+                catch (System.Exception ex)
                 {
-
+                    ExceptionHandler.RegisterErrorAndDisplay(ex.Message, showUser: true, ex: ex);
                 }
                 finally
                 {
@@ -269,8 +270,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                 }
                 catch (System.Exception ex)
                 {
-
-
+                    ExceptionHandler.RegisterErrorAndDisplay(ex.Message, showUser: true, ex: ex);
                 }
                 finally
                 {
@@ -281,6 +281,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         form.Mode = BoFormMode.fm_OK_MODE;
 
                     form.Freeze(false);
+                    Memory.ReleaseComObject(form);
                 }
             }
             catch (System.Exception ex)
