@@ -45,6 +45,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         // Forms.Item throws when no open form has this id, so the catch is what
                         // detects a parent window closed after this one was opened.
                         var checkForm = CylaLia.Core.Connection.ConnectionHolder.Application.Forms.Item(docEntry);
+                        Memory.ReleaseComObject(checkForm);
                     }
                     catch
                     {
@@ -128,8 +129,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                             form.Mode = BoFormMode.fm_OK_MODE;
                         }
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                     }
                     finally
                     {
@@ -163,19 +165,27 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
 
                         if (parentFormObject == null)
                             return;
-                        (udo as UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
+                        try
+                        {
+                            (udo as UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
 
-                        parentFormObject.Select();
-                        // Activated while the parent window is selected, so the menu acts on the
-                        // parent; focus then goes back to this form.
-                        CylaLia.Core.Connection.ConnectionHolder.Application.Menus.Item("1304").Activate();
-                        form.Select();
-                        // Set on every successful pass through the refresh, after the parent has
-                        // been refreshed.
-                        SetBubbleEvent(false);
+                            parentFormObject.Select();
+                            // Activated while the parent window is selected, so the menu acts on the
+                            // parent; focus then goes back to this form.
+                            CylaLia.Core.Connection.ConnectionHolder.Application.Menus.Item("1304").Activate();
+                            form.Select();
+                            // Set on every successful pass through the refresh, after the parent has
+                            // been refreshed.
+                            SetBubbleEvent(false);
+                        }
+                        finally
+                        {
+                            Memory.ReleaseComObject(parentFormObject);
+                        }
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                     }
                 }
                 finally
@@ -249,8 +259,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                     (udo as UIUDOBean).LoadFromForm(systemForm, true);
                     (udo as UIUDOBean).LoadToFormAfterLoad(systemForm);
                 }
-                catch
+                catch (Exception ex)
                 {
+                    CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                 }
                 finally
                 {
@@ -262,6 +273,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         systemForm.Mode = BoFormMode.fm_OK_MODE;
                     }
                     systemForm.Freeze(false);
+                    Memory.ReleaseComObject(systemForm);
                 }
             }
             catch
