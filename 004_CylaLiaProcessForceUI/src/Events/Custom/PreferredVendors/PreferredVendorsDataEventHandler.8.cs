@@ -43,7 +43,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                 // to mean the parent screen was closed.
                 try
                 {
-                    ConnectionHolder.Application.Forms.Item(parentFormId);
+                    Memory.ReleaseComObject(ConnectionHolder.Application.Forms.Item(parentFormId));
                 }
                 catch
                 {
@@ -113,8 +113,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         form.Mode = BoFormMode.fm_OK_MODE;
                     }
                 }
-                catch
+                catch (System.Exception ex)
                 {
+                    ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                 }
                 finally
                 {
@@ -141,16 +142,24 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                     { }
                     if (parentForm == null)
                         return;
-                    (document as UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
-                    // The parent screen is made active before menu "1304" is run, so the menu acts
-                    // on the parent. Focus then goes back to this form.
-                    parentForm.Select();
-                    ConnectionHolder.Application.Menus.Item("1304").Activate();
-                    form.Select();
-                    SetBubbleEvent(false);
+                    try
+                    {
+                        (document as UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
+                        // The parent screen is made active before menu "1304" is run, so the menu acts
+                        // on the parent. Focus then goes back to this form.
+                        parentForm.Select();
+                        ConnectionHolder.Application.Menus.Item("1304").Activate();
+                        form.Select();
+                        SetBubbleEvent(false);
+                    }
+                    finally
+                    {
+                        Memory.ReleaseComObject(parentForm);
+                    }
                 }
-                catch
+                catch (System.Exception ex)
                 {
+                    ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                 }
             }
             finally
@@ -197,7 +206,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
         }
 
         /// <summary>
-        /// Any error while preparing loaded data is ignored, so the record still opens.
+        /// An error while preparing loaded data is reported, and the record still opens.
         /// </summary>
         public override void OnFormDataLoadAfter(ref PBusinessObjectInfo businessObjectInfo)
         {
@@ -209,8 +218,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                 (document as UIUDOBean).LoadFromForm(form, true);
                 (document as UIUDOBean).LoadToFormAfterLoad(form);
             }
-            catch (System.Exception )
+            catch (System.Exception ex)
             {
+                ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
             }
             finally
             {
@@ -221,6 +231,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                     form.Mode = BoFormMode.fm_OK_MODE;
                 }
                 form.Freeze(false);
+                Memory.ReleaseComObject(form);
             }
         }
 
