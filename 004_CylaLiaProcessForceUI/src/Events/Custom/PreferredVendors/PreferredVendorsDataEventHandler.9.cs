@@ -42,7 +42,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                 {
                     // Forms.Item throws when no open form has this id. The throw is the only sign
                     // that the item form was closed after this form was opened.
-                    ConnectionHolder.Application.Forms.Item(s);
+                    Memory.ReleaseComObject(ConnectionHolder.Application.Forms.Item(s));
                 }
                 catch
                 {
@@ -116,9 +116,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         form.Mode = BoFormMode.fm_OK_MODE;
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
-                    // ignored
+                    ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                 }
                 finally
                 {
@@ -156,6 +156,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                     // Menu 1304 is activated while the parent form is selected, so the command
                     // acts on the parent rather than on this form.
                     parentForm.Select();
+                    Memory.ReleaseComObject(parentForm);
                     ConnectionHolder.Application.Menus.Item("1304").Activate();
 
                     // Focus goes back to this form after the parent has been handled. The event is
@@ -163,9 +164,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                     form.Select();
                     SetBubbleEvent(false);
                 }
-                catch
+                catch (Exception ex)
                 {
-                    // ignored
+                    ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                 }
             }
             finally
@@ -223,9 +224,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                 ((UIUDOBean)doc).LoadFromForm(form, true);
                 ((UIUDOBean)doc).LoadToFormAfterLoad(form);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // ignored
+                ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
             }
             finally
             {
@@ -234,6 +235,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                 if (form.Mode == BoFormMode.fm_UPDATE_MODE)
                     form.Mode = BoFormMode.fm_OK_MODE;
                 form.Freeze(false);
+                Memory.ReleaseComObject(form);
             }
         }
 
