@@ -38,7 +38,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                     {
                         // Forms.Item throws when no open form has this id. The catch below treats
                         // that as the parent form having been closed.
-                        CylaLia.Core.Connection.ConnectionHolder.Application.Forms.Item(parent);
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(CylaLia.Core.Connection.ConnectionHolder.Application.Forms.Item(parent));
                     }
                     catch
                     {
@@ -103,8 +103,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         form.Mode = SAPbouiCOM.BoFormMode.fm_OK_MODE;
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                 }
                 finally
                 {
@@ -135,6 +136,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         return;
                     (udo as API.Core.UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
                     mainForm.Select();
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(mainForm);
                     // Menu 1304 is activated while the parent form is selected, so the command
                     // applies to the parent form and not to this one.
                     CylaLia.Core.Connection.ConnectionHolder.Application.Menus.Item("1304").Activate();
@@ -144,9 +146,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
 
                     base.SetBubbleEvent(false);
                 }
-                catch
+                catch (Exception ex)
                 {
-                    return;
+                    CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                 }
             }
             finally
@@ -203,11 +205,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
 
                 (udo as API.Core.UIUDOBean).LoadToFormAfterLoad(form);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // A failed load-time refresh is dropped silently. The finally block still fixes
-                // the mode and unfreezes the form.
-                return;
+                // A failed load-time refresh is reported. The finally block still fixes the mode
+                // and unfreezes the form.
+                CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
             }
             finally
             {
@@ -216,6 +218,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                 if (form.Mode == SAPbouiCOM.BoFormMode.fm_UPDATE_MODE)
                     form.Mode = SAPbouiCOM.BoFormMode.fm_OK_MODE;
                 form.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
             }
         }
 
