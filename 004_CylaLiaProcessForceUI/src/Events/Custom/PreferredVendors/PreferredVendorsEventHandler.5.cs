@@ -88,7 +88,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                                 }
                                 IPreferredVendors.Rows.U_ItemCode = IPreferredVendors.U_ItemCode;
                                 IPreferredVendors.Rows.U_VendorCode = dataTable.GetValue("CardCode", rowIndex);
-                                IPreferredVendors.Rows.U_IsDefault = YesNoType.Yes;
+                                IPreferredVendors.Rows.U_IsDefault = ((IUDOChildBean)IPreferredVendors.Rows).Count == 1 ? YesNoType.Yes : YesNoType.No;
 
                                 if (((IUDOChildBean)IPreferredVendors.Rows).Count == 1)
                                 {
