@@ -92,9 +92,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         {
                             for (int i = 0; i < rowsCount; i++)
                             {
-                                // This targets the last line, which is assumed to be the empty
-                                // line that Add() follows with a new one.
+                                // This targets the last line. If it already holds a vendor, a new
+                                // empty line is added first; Add() then follows it with a new one.
                                 preferConfigUDO.Rows.SetCurrentLine(preferConfigUDO.Rows.Count - 1);
+                                if (!string.IsNullOrEmpty(Convert.ToString(preferConfigUDO.Rows.U_VendorCode)))
+                                {
+                                    preferConfigUDO.Rows.Add();
+                                    preferConfigUDO.Rows.SetCurrentLine(preferConfigUDO.Rows.Count - 1);
+                                }
 
                                 // Always ItemCode based on udoHeader
                                 preferConfigUDO.Rows.U_ItemCode = preferConfigUDO.U_ItemCode;
