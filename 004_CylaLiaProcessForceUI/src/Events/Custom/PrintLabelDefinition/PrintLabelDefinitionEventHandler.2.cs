@@ -36,7 +36,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintLabelDefinition
                 return "";
             // Looks up the record code whose U_LabelCode matches; the caller opens nothing when
             // this comes back empty.
-            return QueryManager.ExecuteSimpleQuery<string>("", "@DORBEFEN_OLAB", "COde", "U_LabelCode", lblCode);
+            return QueryManager.ExecuteSimpleQuery<string>("", "@DORBEFEN_OLAB", "Code", "U_LabelCode", lblCode);
         }
 
         /// <summary>
