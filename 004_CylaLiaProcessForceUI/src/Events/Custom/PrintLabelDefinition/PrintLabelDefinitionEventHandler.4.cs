@@ -41,7 +41,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintLabelDefinition
             }
             // The stored label code is resolved to the record key that the label master form opens
             // by. The result is empty when the input is empty.
-            return QueryManager.ExecuteSimpleQuery<string>("", "@DORBEFEN_OLAB", "COde", "U_LabelCode", lblCode);
+            return QueryManager.ExecuteSimpleQuery<string>("", "@DORBEFEN_OLAB", "Code", "U_LabelCode", lblCode);
         }
         private string GetPrinterCode(string prtCode)
         {
