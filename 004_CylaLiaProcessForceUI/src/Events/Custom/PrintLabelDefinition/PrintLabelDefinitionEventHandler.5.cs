@@ -41,7 +41,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintLabelDefinition
                 return "";
             }
             return
-                QueryManager.ExecuteSimpleQuery<string>("", "@DORBEFEN_OLAB", "COde", "U_LabelCode", lblCode);
+                QueryManager.ExecuteSimpleQuery<string>("", "@DORBEFEN_OLAB", "Code", "U_LabelCode", lblCode);
         }
         
         private string GetPrinterCode(string prtCode)
