@@ -39,7 +39,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintLabelDefinition
         {
             if (string.IsNullOrEmpty(lblCode)) return "";
 
-            return QueryManager.ExecuteSimpleQuery<string>("", @"@DORBEFEN_OLAB", "COde", "U_LabelCode", lblCode);
+            return QueryManager.ExecuteSimpleQuery<string>("", @"@DORBEFEN_OLAB", "Code", "U_LabelCode", lblCode);
         }
 
         private string GetPrinterCode(string prtCode)
