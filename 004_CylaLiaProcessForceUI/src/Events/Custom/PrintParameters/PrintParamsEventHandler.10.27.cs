@@ -8,7 +8,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintParameters
     /// The Log aspect weaves tracing into public members only, so each override below still emits
     /// call entries even though its body is empty.
     /// </summary>
-    [Log(AttributeTargetTypeAttributes = MulticastAttributes.Public)]
+    [Log(AttributeTargetMemberAttributes = MulticastAttributes.Public)]
 	internal class PrintParamsEventHandler : ApplicationItemEvent
 	{
 		/// <summary>
