@@ -29,8 +29,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintParameters
             if (itemEvent.ItemUID == "txtcPPPLnCn")
             {
                 // Prefixing "0" lets an empty field parse as 0 instead of throwing, so a blank
-                // count is raised to 1. A non-numeric entry still makes Convert.ToInt32 throw.
-                if (Convert.ToInt32("0" + AppInstance.MainFormController.SBOForm.Item(itemEvent.ItemUID).Specific.Value) < 1)
+                // count is raised to 1. A non-numeric entry is also reset to 1.
+                string countText = "0" + AppInstance.MainFormController.SBOForm.Item(itemEvent.ItemUID).Specific.Value;
+                int lineCount;
+                if (!int.TryParse(countText, out lineCount) || lineCount < 1)
                 {
                     // Runs before the key is processed, so the typed key is not yet in the value
                     // checked here.
