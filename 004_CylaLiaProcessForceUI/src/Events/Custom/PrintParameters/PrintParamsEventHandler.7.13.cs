@@ -23,9 +23,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintParameters
             {
                 var dt = "dtPrintParams";
                 var dataTable = itemEvent.CurrentForm.DataSources.DataTables.Item(dt);
-                // Only an empty table is caught here; one or two rows still reach the fixed-row
-                // reads below.
-                if (dataTable.Rows.Count == 0)
+                // A table with fewer than three rows cannot supply the fixed-row reads below.
+                if (dataTable.Rows.Count < 3)
                 {
                     Core.UI.Tools.StatusBarTools.DisplayErrorMessage("Incorrect Parameters");
                     return;
@@ -46,8 +45,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintParameters
                     parameters.Add(dataTable.GetValue("colParamValue", i).ToString());
                 }
 
-                // The template row must hold an integer string, or int.Parse throws.
-                Printing.PrintLabel(string.Empty, printer, formCode, int.Parse(template), parameters.ToArray());
+                // The template row must hold a whole number, else the print stops with an error.
+                int copies;
+                if (!int.TryParse(template, out copies))
+                {
+                    Core.UI.Tools.StatusBarTools.DisplayErrorMessage("Incorrect Parameters");
+                    return;
+                }
+                Printing.PrintLabel(string.Empty, printer, formCode, copies, parameters.ToArray());
             }
         }
 
