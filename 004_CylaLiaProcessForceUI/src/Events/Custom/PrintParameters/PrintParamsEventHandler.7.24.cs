@@ -30,13 +30,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintParameters
 
             DataTable dt = itemEvent.CurrentForm.DataSources.DataTables.Item("dtPrintParams");
 
-            if (dt.Rows.Count == 0)
+            if (dt.Rows.Count < 3)
             {
                 CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("Incorrect Parameters");
                 return;
             }
             // Rows 0, 1 and 2 are read by position as printer, template and copy count, so the
-            // table must keep that order; a table with one or two rows fails here.
+            // table must keep that order; a table with fewer than three rows is rejected above.
             string printerName = dt.GetValue("colParamValue", 0);
             string printTemplate = dt.GetValue("colParamValue", 1);
             string quantity = dt.GetValue("colParamValue", 2);
@@ -46,8 +46,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintParameters
             {
                 parameters.Add(dt.GetValue("colParamValue", i).ToString());
             }
-            // A copy count that is not an integer makes int.Parse throw before any print is sent.
-            Printing.PrintLabel(string.Empty, printerName, printTemplate, int.Parse(quantity), parameters.ToArray());
+            // A copy count that is not an integer stops the print with an error message.
+            int copies;
+            if (!int.TryParse(quantity, out copies))
+            {
+                CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("Incorrect Parameters");
+                return;
+            }
+            Printing.PrintLabel(string.Empty, printerName, printTemplate, copies, parameters.ToArray());
         }
 
         public override void OnKeyDownAfter(string FormUID, ref PItemEvent itemEvent)
