@@ -30,9 +30,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintParameters
             if (itemEvent.ItemUID != "btnPrint")
                 return;
             var prtParams = itemEvent.CurrentForm.DataSources.DataTables.Item("dtPrintParams");
-            // The guard only rules out an empty table; rows 0 to 2 are read by fixed position
-            // below, so a table with one or two rows still fails on the reads or the count parse.
-            if (prtParams.Rows.Count == 0)
+            // Rows 0 to 2 are read by fixed position below, so the table must hold at least
+            // three rows.
+            if (prtParams.Rows.Count < 3)
             {
                 StatusBarTools.DisplayErrorMessage("Incorrect Parameters");
                 return;
@@ -46,9 +46,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintParameters
             for (int i = 3; i < prtParams.Rows.Count; i++)
                 ParamValues.Add(prtParams.GetValue("colParamValue", i).ToString());
 
-            // Int32.Parse throws when the copy count cell is blank or not a whole number, and
-            // nothing here catches it.
-            Printing.PrintLabel(string.Empty, reportPath, printerName, Int32.Parse(ParamPrintCount), ParamValues.ToArray());
+            // The copy count cell must hold a whole number before printing starts.
+            int printCount;
+            if (!Int32.TryParse(ParamPrintCount, out printCount))
+            {
+                StatusBarTools.DisplayErrorMessage("Incorrect Parameters");
+                return;
+            }
+            Printing.PrintLabel(string.Empty, reportPath, printerName, printCount, ParamValues.ToArray());
         }
 
         public override void OnKeyDownAfter(string FormUID, ref PItemEvent itemEvent)
