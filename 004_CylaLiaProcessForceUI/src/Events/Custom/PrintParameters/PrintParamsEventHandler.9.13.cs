@@ -52,16 +52,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintParameters {
         }
         private int GetMatrixPondingSelectedRowIndex(Matrix matrix) {
 
-            // This counts the selected rows that come before the row returned by
-            // GetNextSelectedRow, and stays 0 when the loop never runs.
+            // This counts the rows that come before the row returned by
+            // GetNextSelectedRow, and stays 0 when no row is selected.
             var result = 0;
-            for (int i = 1; i <= matrix.GetNextSelectedRow() - 1; i++)
-            {
-                if (!matrix.IsRowSelected(i))
-                    continue;
-                result++;
-
-            }
+            var selectedRow = matrix.GetNextSelectedRow();
+            if (selectedRow > 0)
+                result = selectedRow - 1;
             return result;
         }
 
