@@ -15,13 +15,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintParameters
     {
         public override void OnFormResizeAfter(String FormUID, ref PItemEvent itemEvent)
         {
-            // The form is loaded from the resource XML only to learn its TypeEx on every resize.
+            // The form is loaded from the resource XML on every resize.
             var form = Forms.LoadFromXml(Properties.Resources.PrintParameters);
 
-            // Looks up the first open form of that type (count 0), not necessarily the one
-            // identified by FormUID, so with several print-parameter forms open only the first is
-            // relabelled.
-            var oForm = ProcessForce.API.Application.SBO_Application.Forms.GetFormByTypeAndCount(form.TypeEx, 0);
+            // Looks up the resized form identified by FormUID, so each open print-parameter form
+            // is relabelled on its own resize.
+            var oForm = ProcessForce.API.Application.SBO_Application.Forms.Item(FormUID);
             var btnSave = oForm.Items.Item("btGenerate").Specific as SAPbouiCOM.Button;
             btnSave.Caption = API.Localization.TextsFile.EventHandlers.PrintParameters.CreateReport;
         }
