@@ -67,9 +67,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintParameters
                                     (form.Items.Item("cfl_4").Specific as SAPbouiCOM.LinkedButton).Item =
                                         form.DataSources.GetMatrix("matrix").GetCellSpecific(itemEvent.ColUID, itemEvent.Row).UniqueID;
                                 }
-                                catch (Exception)
+                                catch (Exception ex)
                                 {
-
+                                    Application.SBO_Application.StatusBar.SetText(ex.Message, SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
                                 }
                             }
                         }
@@ -132,8 +132,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintParameters
 
                                         cfl11.LinkedFormItem = form.DataSources.GetMatrix("matrix").GetCellSpecific(itemEvent.ColUID, itemEvent.Row).UniqueID;
                                     }
-                                    catch (Exception)
+                                    catch (Exception ex)
                                     {
+                                        Application.SBO_Application.StatusBar.SetText(ex.Message, SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);
                                     }
 
                                 }
