@@ -12,11 +12,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintParameters
     [Log(AttributeTargetMemberAttributes = MulticastAttributes.Public)]
     internal class PrintParamsEventHandler : ApplicationItemEvent
     {
+        private bool tabSent;
+
         public override void OnFormResizeAfter(string FormUID, ref PItemEvent itemEvent)
         {
             var form = PrintParametersForm.Items.GetForm(FormUID);
-            // The form instance is looked up by its UID on each event; the handler holds no state
-            // of its own.
+            // The form instance is looked up by its UID on each event; the handler holds no form
+            // state of its own.
             PrintParametersForm.GetInstance(FormUID).OnFormResize();
         }
 
@@ -25,6 +27,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintParameters
             var form = PrintParametersForm.Items.GetForm(FormUID);
             // Every key press on this form is followed by a simulated Tab keystroke, so focus
             // moves on to the next field.
+            if (tabSent)
+            {
+                tabSent = false;
+                return;
+            }
+            tabSent = true;
             ApplicationBase.Application.SendKeys("{TAB}");
         }
 
