@@ -21,17 +21,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintParameters
         public override void OnMatrixLinkPressedAfter(string FormUID, ref PItemEvent itemEvent)
         {
             var controller = ControllerBase.ControllerCollection.GetController<PrintParamsController>(FormUID);
-            controller.HandleMatrixLinkPress(ref itemEvent);
+            if (controller != null) controller.HandleMatrixLinkPress(ref itemEvent);
         }
         public override void OnMatrixCollapsePressedAfter(string FormUID, ref PItemEvent itemEvent)
         {
             var controller = ControllerBase.ControllerCollection.GetController<PrintParamsController>(FormUID);
-            controller.HandleMatrixCollapsePressed(ref itemEvent);
+            if (controller != null) controller.HandleMatrixCollapsePressed(ref itemEvent);
         }
         public override void OnValidateAfter(string FormUID, ref PItemEvent itemEvent)
         {
             var controller = ControllerBase.ControllerCollection.GetController<PrintParamsController>(FormUID);
-            controller.HandleValidateAfter(ref itemEvent);
+            if (controller != null) controller.HandleValidateAfter(ref itemEvent);
         }
 
         public override void OnMatrixLoadAfter(string FormUID, ref PItemEvent itemEvent)
@@ -45,7 +45,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintParameters
                 controller.UserDataSource.Add(null);
 }
 
-                                (controller.View as CylaLia.ProcessForce.UI.Window.Windows.IPrintParameters).Matrix.LoadFrientlyName();
+                                if (controller != null) (controller.View as CylaLia.ProcessForce.UI.Window.Windows.IPrintParameters).Matrix.LoadFrientlyName();
         }
                 /// <summary>
                 /// Same steps as the grid load, so friendly names are refreshed whichever of the
@@ -58,7 +58,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintParameters
             {
                 controller.UserDataSource.Add(null);
             }
-            (controller.View as CylaLia.ProcessForce.UI.Window.Windows.IPrintParameters).Matrix.LoadFrientlyName();
+            if (controller != null) (controller.View as CylaLia.ProcessForce.UI.Window.Windows.IPrintParameters).Matrix.LoadFrientlyName();
         }
             }
     }
