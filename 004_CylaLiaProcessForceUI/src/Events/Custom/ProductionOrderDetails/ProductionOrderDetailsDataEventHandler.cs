@@ -34,7 +34,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ProductionOrderDetails
                 try
                 {
                     // The result of LoadToFormBeforeAdd decides whether the add goes ahead; if it
-                    // throws, SetBubbleEvent is never called and only a status bar error is shown.
+                    // throws, a status bar error is shown and the add is cancelled.
                     SetBubbleEvent((productionOrderDetail as API.Core.UIUDOBean).LoadToFormBeforeAdd(form));
                 }
                 catch (Exception ex)
@@ -42,6 +42,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ProductionOrderDetails
                     // The message key is looked up with the form type, so each form type can carry
                     // its own wording.
                     ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_AddError", form.TypeEx), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
 
             }
@@ -72,6 +73,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ProductionOrderDetails
                 catch (Exception ex)
                 {
                     ConnectionHolder.Application.StatusBar.SetText(string.Format("{0}: {1}", Translation.GetTranslatedMessage("DORBEFEN_UpdateError", form.TypeEx), ex.Message), BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SetBubbleEvent(false);
                 }
             }
             catch (Exception)
