@@ -75,7 +75,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                     // OnFormDataUpdateAfter can write the same object back to the same form; this
                     // form is not released here because the after-update handler still uses it.
                     tempForm = businessObjectInfo.CurrentForm;
-                    tempUdo = UdoFactoryClass.CreateDocument("", (ObjectTypes)138) as IAcceptanceQualityLimit;
+                    tempUdo = UdoFactoryClass.CreateDocument("", (ObjectTypes)139) as IAcceptanceQualityLimit;
                     (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                     if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
@@ -110,6 +110,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                     tempForm.Freeze(false);
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                     CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, showMessageBox: true, exception: ex);
+                }
+                finally
+                {
+                    Memory.ReleaseComObject(tempForm);
                 }
             }
             finally
