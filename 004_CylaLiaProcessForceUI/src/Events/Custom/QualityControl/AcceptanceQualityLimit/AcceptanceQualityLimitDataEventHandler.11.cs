@@ -68,7 +68,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
             try
             {
                 tempForm = businessObjectInfo.CurrentForm;
-                tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.SamplingPlan) as API.Documents.QualityControl.AcceptanceQualityLimit.IAcceptanceQualityLimit;
+                tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.AcceptanceQualityLimit) as API.Documents.QualityControl.AcceptanceQualityLimit.IAcceptanceQualityLimit;
                 (tempUdo as
                     API.Core.UIUDOBean).LoadFromForm(tempForm, true);
                 // A false result cancels the update and shows the object's own error text inside
@@ -103,6 +103,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 ExceptionHandler.RegisterError(e.Message, true, e);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
             }
         }
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
