@@ -71,7 +71,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                 // because After still uses it.
                 tempForm = businessObjectInfo.CurrentForm;
 
-                tempUdo = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.CT_QCTAQS) as IAcceptanceQualityLimit;
+                tempUdo = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.CT_QCTAQL) as IAcceptanceQualityLimit;
 
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
@@ -101,6 +101,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
             }
         }
 
