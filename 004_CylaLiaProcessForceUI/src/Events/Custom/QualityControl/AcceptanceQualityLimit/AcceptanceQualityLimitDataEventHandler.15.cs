@@ -82,10 +82,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                 // Unfreezing happens on both the success and the error path, since there is no
                 // finally block here.
                 tempForm.Freeze(false);
+                Memory.ReleaseComObject(tempForm);
             }
             catch (System.Exception ex)
             {
                 tempForm.Freeze(false);
+                Memory.ReleaseComObject(tempForm);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
