@@ -84,7 +84,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                     // OnFormDataUpdateAfter can write the saved state back into the same form
                     // after the update.
                     tempForm = businessObjectInfo.CurrentForm;
-                    tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.SampleSize) as IAcceptanceQualityLimit;
+                    tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.AcceptanceQualityLimit) as IAcceptanceQualityLimit;
                     (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                     if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
 
@@ -118,6 +118,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                     tempForm.Freeze(false);
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                     ExceptionHandler.RegisterError(e.Message, true, e);
+                }
+                finally
+                {
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (Exception e)
