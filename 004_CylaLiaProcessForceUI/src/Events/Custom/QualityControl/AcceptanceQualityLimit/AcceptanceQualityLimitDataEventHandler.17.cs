@@ -51,7 +51,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                 // The form and object are kept in fields because OnFormDataUpdateAfter reuses them
                 // to write the saved values back. For that reason the form is not released here.
                 tempForm = businessObjectInfo.CurrentForm;
-                tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_SampleSize) as IAcceptanceQualityLimit;
+                tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_AccQualLmt) as IAcceptanceQualityLimit;
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
@@ -79,6 +79,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                 // the status bar.
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
             }
         }
 
