@@ -77,10 +77,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                 // Thaw the form on both the success path and the error path, so it does not stay
                 // frozen after an update.
                 tempForm.Freeze(false);
+                Memory.ReleaseComObject(tempForm);
             }
             catch (System.Exception ex)
             {
                 tempForm.Freeze(false);
+                Memory.ReleaseComObject(tempForm);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
