@@ -58,7 +58,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                 // The form and the object are kept in fields so that OnFormDataUpdateAfter can
                 // write back into the same form. For that reason this form is not released here.
                 tempForm = businessObjectInfo.CurrentForm;
-                tempUdo = UdoFactoryClass.CreateDocument(objectType: ObjectTypes.U_PFInspAql) as IAcceptanceQualityLimit;
+                tempUdo = UdoFactoryClass.CreateDocument(objectType: ObjectTypes.AcceptanceQualityLimit) as IAcceptanceQualityLimit;
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
@@ -88,6 +88,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                 tempForm.Freeze(false);
                 Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                Core.DI.Tools.Memory.ReleaseComObject(tempForm);
             }
         }
 
