@@ -65,7 +65,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
             {
                 // This form is kept in a field for UpdateAfter, so it is not released here.
                 tempForm = businessObjectInfo.CurrentForm;
-                tempUdo = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.QUALITY_CHECK) as API.Documents.QualityControl.AcceptanceQualityLimit.IAcceptanceQualityLimit;
+                tempUdo = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.DEFECT_GROUP) as API.Documents.QualityControl.AcceptanceQualityLimit.IAcceptanceQualityLimit;
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                 // A false result cancels the update, and the object's ErrorDescription is shown to
                 // the user.
@@ -95,6 +95,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                 tempForm.Freeze(false);
                 Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
             }
         }
 
