@@ -62,7 +62,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
             try
             {
                 var form = businessObjectInfo.CurrentForm;
-                var document = UdoFactoryClass.CreateDocument("", ObjectTypes.otSamplingPlan) as IAcceptanceQualityLimit;
+                var document = UdoFactoryClass.CreateDocument("", ObjectTypes.otAcceptanceQualityLimit) as IAcceptanceQualityLimit;
 
                 // The form and document are kept so the update-after handler can write the same
                 // document back to the form.
@@ -101,6 +101,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", new object[] { e.Message });
                 ExceptionHandler.RegisterError(e.Message, true, e);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
             }
         }
 
