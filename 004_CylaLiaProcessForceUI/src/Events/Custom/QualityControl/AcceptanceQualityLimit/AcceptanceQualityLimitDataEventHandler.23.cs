@@ -59,10 +59,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
             try
             {
                 this.tempForm = businessObjectInfo.CurrentForm;
-                // The document is created from ObjectTypes.InspectionLevel and cast with 'as'. If
-                // the type does not match, tempUdo is null and the exception is caught below,
-                // which cancels the update.
-                this.tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.InspectionLevel) as IAcceptanceQualityLimit;
+                // The document is created from ObjectTypes.AcceptanceQualityLimit and cast with
+                // 'as'. If the type does not match, tempUdo is null and the exception is caught
+                // below, which cancels the update.
+                this.tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.AcceptanceQualityLimit) as IAcceptanceQualityLimit;
                 ((tempUdo as UIUDOBean)).LoadFromForm(tempForm, true);
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
@@ -94,6 +94,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                 tempForm.Freeze(false);
                 Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
             }
         }
 
