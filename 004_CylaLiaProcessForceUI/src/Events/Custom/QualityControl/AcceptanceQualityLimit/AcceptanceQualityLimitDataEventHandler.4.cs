@@ -57,7 +57,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                 // The form and object are kept in fields because the matching after-update handler
                 // reads them, so this handler must run before that one for the same update.
                 this.tempForm = businessObjectInfo.CurrentForm;
-                this.tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.AcceptanceQualityLimitSampling) as IAcceptanceQualityLimit;
+                this.tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.AcceptanceQualityLimit) as IAcceptanceQualityLimit;
                 (this.tempUdo as UIUDOBean).LoadFromForm(this.tempForm, true);
                 if (!(this.tempUdo as UIUDOBean).LoadToFormBeforeUpdate(this.tempForm))
                 {
@@ -76,8 +76,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
             try
             {
                 (this.tempUdo as UIUDOBean).LoadToForm(this.tempForm);
-                // The form is unfrozen on both the success and the error path, since this handler
-                // has no finally block.
+                // The form is unfrozen on both the success and the error path, since the finally
+                // block only releases it.
                 this.tempForm.Freeze(false);
             }
             catch (System.Exception e)
@@ -85,6 +85,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                 this.tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 ExceptionHandler.RegisterError(e.Message, true, e);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(this.tempForm);
             }
         }
 
