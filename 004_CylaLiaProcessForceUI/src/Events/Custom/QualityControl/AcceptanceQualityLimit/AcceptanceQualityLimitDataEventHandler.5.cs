@@ -97,7 +97,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                     // after-update handler reloads the screen from them; the form is therefore not
                     // released here.
                     tempForm = businessObjectInfo.CurrentForm;
-                    tempUdo = API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.QualityStandard) as IAcceptanceQualityLimit;
+                    tempUdo = API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.AcceptanceQualityLimit) as IAcceptanceQualityLimit;
                     (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                     if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                     {
@@ -136,6 +136,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                     tempForm.Freeze(false);
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                     CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+                }
+                finally
+                {
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (Exception ex)
