@@ -75,7 +75,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                 // The form and document kept here are read again by OnFormDataUpdateAfter, so this
                 // method has to run first for the same update.
                 tempForm = businessObjectInfo.CurrentForm;
-                tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.SamplingGroup) as IAcceptanceQualityLimit;
+                tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.AcceptanceQualityLimit) as IAcceptanceQualityLimit;
 
                 ((tempUdo as UIUDOBean)).LoadFromForm(tempForm, true);
 
@@ -106,6 +106,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
 
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
             }
         }
 
