@@ -100,7 +100,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
             {
                 (tempUdo as UIUDOBean).LoadToForm(tempForm);
                 // The form is unfrozen here and in the catch so that a failing LoadToForm still
-                // leaves the form usable; no finally is used, so both paths must keep this call.
+                // leaves the form usable; the finally only releases the form, so both paths must
+                // keep this call.
                 tempForm.Freeze(false);
             }
             catch (Exception ex)
@@ -108,6 +109,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                 tempForm.Freeze(false);
 				CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
             }
 		}
 		
