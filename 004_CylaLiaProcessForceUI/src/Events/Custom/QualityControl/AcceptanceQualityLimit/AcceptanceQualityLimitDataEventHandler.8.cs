@@ -74,9 +74,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
             try
             {
                 tempForm = businessObjectInfo.CurrentForm;
-                // The object is built with the details type but is used through the
-                // IAcceptanceQualityLimit interface.
-                tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.AcceptanceQualityLimitDetails) as IAcceptanceQualityLimit;
+                // The object is built with the acceptance quality limit type and is used through
+                // the IAcceptanceQualityLimit interface.
+                tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.AcceptanceQualityLimit) as IAcceptanceQualityLimit;
                 (tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(tempForm, true);
                 if (!(tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
@@ -108,6 +108,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", exception.Message);
                 ExceptionHandler.RegisterError(exception.Message, true, exception);
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
             }
         }
 
