@@ -115,6 +115,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
 					});
 				ExceptionHandler.RegisterError(ex.Message, true, ex);
 			}
+			finally
+			{
+				Memory.ReleaseComObject(tempForm);
+			}
 		}
 
 		public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
