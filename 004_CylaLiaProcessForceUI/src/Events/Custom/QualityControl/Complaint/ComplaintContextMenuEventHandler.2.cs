@@ -123,7 +123,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         // The context-menu row is 1-based, so zero means no batch row was
                         // right-clicked, and line Row - 1 is the batch line (Row 3 selects index
                         // 2).
-                        if (ComplaintContextMenuInitializer.Row < complaint.Batches.Count &&
+                        if (ComplaintContextMenuInitializer.Row <= complaint.Batches.Count &&
                             ComplaintContextMenuInitializer.Row != 0)
                         {
                             complaint.Batches.SetCurrentLine(ComplaintContextMenuInitializer.Row - 1);
@@ -150,11 +150,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                     }
                     catch (Exception e)
                     {
+                        ExceptionHandler.RegisterErrorAndDisplay(e.Message, true, e);
                     }
                     finally
                     {
                         // The batch entry is removed from menu 1280 whether the form opened, a
-                        // message was shown or an exception was swallowed, so the next right-click
+                        // message was shown or an exception was reported, so the next right-click
                         // starts without it.
                         SAPbouiCOM.MenuItem oMenuItem = ConnectionHolder.Application.Menus.Item("1280");
                         if (oMenuItem.SubMenus.Exists("Cmpl_BtTr"))
@@ -171,7 +172,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         // The context-menu row is 1-based, so zero means no batch row was
                         // right-clicked, and line Row - 1 is the batch line (Row 3 selects index
                         // 2).
-                        if (ComplaintContextMenuInitializer.Row < complaint.Batches.Count &&
+                        if (ComplaintContextMenuInitializer.Row <= complaint.Batches.Count &&
                             ComplaintContextMenuInitializer.Row != 0)
                         {
                             complaint.Batches.SetCurrentLine(ComplaintContextMenuInitializer.Row - 1);
@@ -199,11 +200,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                     }
                     catch (Exception e)
                     {
+                        ExceptionHandler.RegisterErrorAndDisplay(e.Message, true, e);
                     }
                     finally
                     {
                         // The batch entry is removed from menu 1280 whether the form opened, a
-                        // message was shown or an exception was swallowed, so the next right-click
+                        // message was shown or an exception was reported, so the next right-click
                         // starts without it.
                         SAPbouiCOM.MenuItem oMenuItem = ConnectionHolder.Application.Menus.Item("1280");
                         if (oMenuItem.SubMenus.Exists("Cmpl_BtTr360"))
