@@ -121,9 +121,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         var udoComplaint = (IComplaint)udoDocument;
                         ((UIUDOBean)udoComplaint).LoadFromForm(form);
                         // Row is treated as 1-based and 0 means no row was picked; it must also be
-                        // below Batches.Count, so a click on the last row does nothing. With three
-                        // batch lines, Row 1 or 2 passes, while Row 0 or 3 is skipped.
-                        if (ComplaintContextMenuInitializer.Row < udoComplaint.Batches.Count && ComplaintContextMenuInitializer.Row != 0)
+                        // at most Batches.Count, so the last row can be traced. With three
+                        // batch lines, Row 1, 2 or 3 passes, while Row 0 or 4 is skipped.
+                        if (ComplaintContextMenuInitializer.Row <= udoComplaint.Batches.Count && ComplaintContextMenuInitializer.Row != 0)
                         {
                             // Row is 1-based, so it is shifted down by one to index the zero-based
                             // batch lines. Row 2 selects the second line, index 1.
@@ -152,13 +152,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                             }
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        ExceptionHandler.RegisterErrorAndDisplay(ex.Message, logSAP: true, ex: ex);
                     }
                     finally
                     {
                         // The finally block always removes the temporary submenu from menu 1280,
-                        // whether or not the form opened or an exception was swallowed. This keeps
+                        // whether or not the form opened or an exception was raised. This keeps
                         // the entry from staying in the right-click menu for the next click.
                         var menu = ConnectionHolder.Application.Menus.Item("1280");
                         if (menu.SubMenus.Exists("Cmpl_BtTr"))
@@ -176,8 +177,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         var udoComplaint = (IComplaint)udoDocument;
                         ((UIUDOBean)udoComplaint).LoadFromForm(form);
                         // Same row rule as the traceability entry above: Row is 1-based, and 0 or
-                        // a value at or past Batches.Count is ignored.
-                        if (ComplaintContextMenuInitializer.Row < udoComplaint.Batches.Count && ComplaintContextMenuInitializer.Row != 0)
+                        // a value past Batches.Count is ignored.
+                        if (ComplaintContextMenuInitializer.Row <= udoComplaint.Batches.Count && ComplaintContextMenuInitializer.Row != 0)
                         {
                             udoComplaint.Batches.SetCurrentLine(ComplaintContextMenuInitializer.Row - 1);
                             string batch = udoComplaint.Batches.U_Batch;
@@ -194,8 +195,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                             }
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        ExceptionHandler.RegisterErrorAndDisplay(ex.Message, logSAP: true, ex: ex);
                     }
                     finally
                     {
