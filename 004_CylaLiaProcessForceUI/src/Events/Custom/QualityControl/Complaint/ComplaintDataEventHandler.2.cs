@@ -177,6 +177,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", Exc.Message);
                 ExceptionHandler.RegisterError(Exc.Message, true, Exc);
             }
+            Tools.Memory.ReleaseComObject(tempForm);
 
             Form activeForm = businessObjectInfo.CurrentForm;
             try
@@ -198,16 +199,25 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                     {
                         // If reading or setting "Load" throws, the handler assumes the data source
                         // does not exist yet. It adds it as a short number of size 5 and sets "4"
-                        // again. An error from UpdateAutoManagedAttribute also lands here and only
-                        // leads to the same re-add.
-                        activeForm.DataSources.UserDataSources.Add("Load", BoDataType.dt_SHORT_NUMBER, 5);
-                        activeForm.DataSources.UserDataSources.Item("Load").Value = "4";// if not set navigation is forbidden                        
+                        // again. An error from UpdateAutoManagedAttribute also lands here; when
+                        // "Load" already exists, that error is logged instead.
+                        try
+                        {
+                            activeForm.DataSources.UserDataSources.Item("Load").Value = "4";
+                            ExceptionHandler.RegisterError(Exc.Message, true, Exc);
+                        }
+                        catch
+                        {
+                            activeForm.DataSources.UserDataSources.Add("Load", BoDataType.dt_SHORT_NUMBER, 5);
+                            activeForm.DataSources.UserDataSources.Item("Load").Value = "4";// if not set navigation is forbidden                        
+                        }
                     }
                 }
             }
             finally
             {
                 activeForm.Freeze(false);
+                Tools.Memory.ReleaseComObject(activeForm);
             }
         }
         
@@ -332,6 +342,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
             finally
             {
                 activeForm.Freeze(false);
+                Tools.Memory.ReleaseComObject(activeForm);
             }
             // Runs outside the try block, so an exception here is not caught by this handler and
             // goes to the caller.
@@ -441,7 +452,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
             {
                 ExceptionHandler.RegisterError(Exc.Message, true, Exc);
             }
-
+            Tools.Memory.ReleaseComObject(form);
         }
     }
 }
