@@ -157,8 +157,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
 
         /// <summary>
         /// The form was never frozen in OnFormDataUpdateBefore, yet Freeze(false) is called here on
-        /// the stored form in both the success and the error path. The stored form is not released
-        /// here, unlike the form in the other handlers.
+        /// the stored form in both the success and the error path. The stored form is released
+        /// here, like the form in the other handlers.
         /// </summary>
         public override void OnFormDataUpdateAfter(ref PBusinessObjectInfo businessObjectInfo)
         {
@@ -175,6 +175,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
             }
             
 
+            Memory.ReleaseComObject(tempForm);
             // A second form reference is taken from the event args, separate from tempForm; this
             // one drives the mode and the Load flag.
             Form form = businessObjectInfo.CurrentForm;
@@ -187,28 +188,33 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                 {
                     form.Mode = BoFormMode.fm_OK_MODE;
 
+                    bool loadSet = false;
                     try
                     {
                         // Item throws if the "Load" user data source does not yet exist. The catch
                         // then creates it as a short number of size 5 and sets it to "4".
                         form.DataSources.UserDataSources.Item("Load").Value = "4";
-                        // If Item succeeds but this call throws, the catch still tries to Add
-                        // "Load", which already exists at that point, so that Add can throw out of
-                        // this handler.
+                        loadSet = true;
+                        // If Item succeeds but this call throws, the catch leaves the existing
+                        // "Load" as it is.
                         CylaLia.ProcessForce.API.Documents.QualityControl.Complaint.Complaint.UpdateAutoManagedAttribute(businessObjectInfo.CurrentForm, false);
                     }
                     catch
                     {
                         // Only this catch covers the Load flag; an exception from Add or Item here
                         // escapes the handler, with the outer finally still unfreezing the form.
-                        form.DataSources.UserDataSources.Add("Load", BoDataType.dt_SHORT_NUMBER, 5);
-                        form.DataSources.UserDataSources.Item("Load").Value = "4";
+                        if (!loadSet)
+                        {
+                            form.DataSources.UserDataSources.Add("Load", BoDataType.dt_SHORT_NUMBER, 5);
+                            form.DataSources.UserDataSources.Item("Load").Value = "4";
+                        }
                     }
                 }
             }
             finally
             {
                 form.Freeze(false);
+                Memory.ReleaseComObject(form);
             }
             
             
@@ -331,6 +337,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
             finally
             {
                 form.Freeze(false);
+                Memory.ReleaseComObject(form);
             }
             // Runs after the form is unfrozen and even when loading failed, since it lies outside
             // the try.
@@ -449,6 +456,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
             {
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
+            Memory.ReleaseComObject(form);
         }
     }
 }
