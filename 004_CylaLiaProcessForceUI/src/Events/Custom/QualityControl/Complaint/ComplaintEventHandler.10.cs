@@ -217,10 +217,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
 
         private List<int> GetDocumentNo(string transType, string bpCode, string itemCode)
         {
-            // Manufacturing order type "MN" needs no business partner, but every type needs an
-            // item code. Type "MO" still needs a partner here, although its query uses only the
-            // item.
-            if ((transType != "MN" && string.IsNullOrEmpty(bpCode)) || string.IsNullOrEmpty(itemCode))
+            // Manufacturing order types "MN" and "MO" need no business partner, but every type
+            // needs an item code.
+            if ((transType != "MN" && transType != "MO" && string.IsNullOrEmpty(bpCode)) || string.IsNullOrEmpty(itemCode))
             {
                 return new List<int>();
             }
