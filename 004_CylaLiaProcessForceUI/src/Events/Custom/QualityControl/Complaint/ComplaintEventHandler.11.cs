@@ -137,6 +137,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                             }
                             finally
                             {
+                                isDisplayAttachment = false;
                                 Memory.ReleaseComObject(matrixAttachments);
                             }
                         }
@@ -282,8 +283,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                     {
                         // U_TransType picks the form that shows the source document. Unknown codes
                         // open nothing, yet the default link action is still cancelled below. "PR"
-                        // and "SR" both open the goods-return form. "MN" and "MO" both open the
-                        // manufacturing-order form.
+                        // opens the goods-return form, "SR" the returns form. "MN" and "MO" both
+                        // open the manufacturing-order form.
                         switch (document.U_TransType)
                         {
                             case "PG":
@@ -315,7 +316,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                                     "", document.U_DocNo);
                                 break;
                             case "SR":
-                                ConnectionHolder.Application.OpenForm(BoFormObjectEnum.fo_GoodsReturns,
+                                ConnectionHolder.Application.OpenForm(BoFormObjectEnum.fo_DeliveryNotesReturns,
                                     "", document.U_DocNo);
                                 break;
                             case "MN":
@@ -739,9 +740,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         .Find(s => string.IsNullOrEmpty(s)) != null)
                     {
                         StatusBarTools.DisplayErrorMessage("DORBEFEN_ComplaintCflReqFieldsMissing");
-                        // Only the event is cancelled here. The rest of the block still runs and
-                        // resets the list conditions.
                         SetBubbleEvent(false);
+                        return;
                     }
 
                     var editTextDocNo =
@@ -1403,8 +1403,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                             ((dynamic) cflEvent.SelectedObjects).GetValue("ItemCode", 0);
                         complaintDocument.DS_ItemName =
                             ((dynamic) cflEvent.SelectedObjects).GetValue("ItemName", 0);
-                        // A new item clears the displayed source-document number, because that
-                        // document was chosen for the old item.
+                        // A new item clears the source-document entry and its displayed number,
+                        // because that document was chosen for the old item.
+                        complaintDocument.U_DocNo = "";
                         itemEvent.CurrentForm.DataSources.UserDataSources.Item("DocNumDs").Value = "";
                         ((UIUDOBean) complaintDocument).LoadToForm(form);
 
@@ -1644,7 +1645,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                 try
                 {
                     itemRsnMtx.Left = itemItmCodeLbl.Left;
-                    itemRsnMtx.Width = itemItmCodeTbx.Left + itemItmCodeTbx.Width + Core.UI.Tools.FormTools.UpdateByFontSize(70, 10);
+                    itemRsnMtx.Width = itemItmCodeTbx.Left + itemItmCodeTbx.Width + Core.UI.Tools.FormTools.UpdateByFontSize(70, 10) - itemRsnMtx.Left;
 
                     // The gap between the item-code and item-name rows becomes the row spacing
                     // below. For example, code at top 15, name at top 30 and height 14 give a gap
@@ -1697,8 +1698,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                     Memory.ReleaseComObject(itemDocNoTbx);
                     Memory.ReleaseComObject(itemItmNamTbx);
                     Memory.ReleaseComObject(itemRsnMtx);
+                    Memory.ReleaseComObject(itemReqDatTbx);
+                    Memory.ReleaseComObject(itemDelDatTbx);
+                    Memory.ReleaseComObject(itemReqDatLbl);
+                    Memory.ReleaseComObject(itemDelDatLbl);
                     Memory.ReleaseComObject(formItemsCollection);
-                    Memory.ReleaseComObject(form);
                 }
             }
             finally
