@@ -203,6 +203,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                     {
                         StatusBarTools.DisplayErrorMessage("DORBEFEN_ComplaintCflReqFieldsMissing");
                         SetBubbleEvent(false);
+                        return;
                     }
 
                     EditText documentTbx = form.Items.Item("DocNoTbx").Specific as EditText;
