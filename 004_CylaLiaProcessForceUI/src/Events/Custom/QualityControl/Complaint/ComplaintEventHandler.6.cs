@@ -87,8 +87,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         myDocument.U_ItemCode = oCFLEvento.SelectedObjects.GetValue("ItemCode", 0);
                         myDocument.DS_ItemName = oCFLEvento.SelectedObjects.GetValue("ItemName", 0);
                         // Picking a new item clears the displayed source document number. U_DocNo
-                        // itself is not reset here.
+                        // itself is reset here as well.
                         itemEvent.CurrentForm.DataSources.UserDataSources.Item("DocNumDs").Value = "";
+                        myDocument.U_DocNo = "";
                         (myDocument as UIUDOBean).LoadToForm(form);
                         if (form.Mode != BoFormMode.fm_ADD_MODE) { form.Mode = BoFormMode.fm_UPDATE_MODE; }
                     }
