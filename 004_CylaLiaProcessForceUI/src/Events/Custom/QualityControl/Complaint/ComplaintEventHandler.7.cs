@@ -74,7 +74,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
 					reasonMatrix.Left = itemCodeLabel.Left;
 					// The matrix reaches the right edge of the item code box plus a margin of 70
 					// scaled by font size.
-					reasonMatrix.Width = itemCodeTextBox.Left + itemCodeTextBox.Width + FormTools.UpdateByFontSize(70, 10);
+					reasonMatrix.Width = itemCodeTextBox.Left + itemCodeTextBox.Width + FormTools.UpdateByFontSize(70, 10) - reasonMatrix.Left;
 					// The vertical gap between two rows, e.g. name top 30, code top 15, height 14
 					// gives 1. Every stacked row below reuses it.
 					int spacing = itemNameTextBox.Top - itemCodeTextBox.Top - itemNameTextBox.Height;
@@ -116,8 +116,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
 					Memory.ReleaseComObject(documentNumberTextBox);
 					Memory.ReleaseComObject(itemNameTextBox);
 					Memory.ReleaseComObject(reasonMatrix);
+					Memory.ReleaseComObject(requestDateTextBox);
+					Memory.ReleaseComObject(deliveryDateTextBox);
+					Memory.ReleaseComObject(requestDateLabel);
+					Memory.ReleaseComObject(deliveryDateLabel);
 					Memory.ReleaseComObject(items);
-					Memory.ReleaseComObject(form);
 				}
 			}
 			finally
