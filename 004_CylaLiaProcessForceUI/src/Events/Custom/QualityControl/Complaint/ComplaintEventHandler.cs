@@ -187,8 +187,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                     // released.
                     if (!string.IsNullOrEmpty(complaint.U_DocNo) && Convert.ToInt32(complaint.U_DocNo) > 0)
                     {
-                        // The transaction type selects which document form opens. "PR" and "SR"
-                        // both open the goods returns form, and "MN" and "MO" both open the
+                        // The transaction type selects which document form opens. "PR" opens the
+                        // goods returns form, "SR" the returns form, and "MN" and "MO" both open the
                         // production order form. An unlisted code opens nothing, yet bubbling is
                         // still cancelled below.
                         switch (complaint.U_TransType)
@@ -215,7 +215,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                                 ConnectionHolder.Application.OpenForm(BoFormObjectEnum.fo_Invoice, "", complaint.U_DocNo);
                                 break;
                             case "SR":
-                                ConnectionHolder.Application.OpenForm(BoFormObjectEnum.fo_GoodsReturns, "", complaint.U_DocNo);
+                                ConnectionHolder.Application.OpenForm(BoFormObjectEnum.fo_DeliveryNotesReturns, "", complaint.U_DocNo);
                                 break;
                             case "MN":
                             case "MO":
