@@ -114,7 +114,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
             try
             {
                 (tempUdo as API.Core.UIUDOBean).LoadToForm(tempForm);
-                // Unfreezes explicitly because this pair of handlers has no finally block.
+                // Unfreezes explicitly here and in the catch block; the finally block only releases the form.
                 tempForm.Freeze(false);
             }
             catch (Exception Er)
@@ -122,6 +122,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", Er.Message);
                 ExceptionHandler.RegisterError(Er.Message, true, Er);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
             }
         }
 
