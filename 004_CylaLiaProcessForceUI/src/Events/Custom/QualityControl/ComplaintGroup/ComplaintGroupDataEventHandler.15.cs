@@ -102,6 +102,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 ExceptionHandler.RegisterError(e.Message, true, e);
             }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(this.tempForm);
+            }
         }
 
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
