@@ -115,6 +115,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
                 Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+            }
         }
 
         /// <summary>
