@@ -105,6 +105,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
                 CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
+            CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
 
         }
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
