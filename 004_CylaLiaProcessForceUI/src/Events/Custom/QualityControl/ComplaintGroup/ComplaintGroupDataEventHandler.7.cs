@@ -74,19 +74,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
             {
                 // The form and the object read from it are kept in fields so that
                 // OnFormDataUpdateAfter can write back the same object; that handler depends on
-                // this one having run first on the same instance, and neither reference is
-                // released here.
+                // this one having run first on the same instance, so the form is released here
+                // only when the update is cancelled and that handler does not run.
                 this.tempForm = businessObjectInfo.CurrentForm;
                 this.tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.ComplaintGroup);
                 (this.tempUdo as UIUDOBean).LoadFromForm(this.tempForm, true);
                 if (!(this.tempUdo as UIUDOBean).LoadToFormBeforeUpdate(this.tempForm))
                 {
                     this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(this.tempForm);
                 }
             }
             catch (Exception e)
             {
                 this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
+                Memory.ReleaseComObject(this.tempForm);
                 ExceptionHandler.RegisterError(e.Message, true, e);
             }
         }
@@ -107,6 +109,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
                 this.tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 ExceptionHandler.RegisterError(e.Message, true, e);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(this.tempForm);
             }
         }
 
