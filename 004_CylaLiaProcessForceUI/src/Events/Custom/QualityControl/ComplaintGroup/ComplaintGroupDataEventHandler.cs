@@ -24,7 +24,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
                 currentForm.Freeze(true);
                 // The object is filled from the current form values before validation, so the
                 // check sees the values the user entered and not the stored ones.
-                IComplaintGroup udo = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint);
+                IComplaintGroup udo = UdoFactoryClass.CreateDocument("", ObjectTypes.ComplaintGroup);
                 (udo as UIUDOBean).LoadFromForm(currentForm, true);
                 // A false result cancels the add, and the object's error description is passed
                 // into the translated message.
@@ -85,7 +85,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
             try
             {
                 tempForm = businessObjectInfo.CurrentForm;
-                tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint);
+                tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.ComplaintGroup);
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
@@ -117,6 +117,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 ExceptionHandler.RegisterError(e.Message,true,e);
             }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
+            }
         }
         #endregion
 
@@ -127,7 +131,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
             try
             {
                 currentForm.Freeze(true);
-                IComplaintGroup udo = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint);
+                IComplaintGroup udo = UdoFactoryClass.CreateDocument("", ObjectTypes.ComplaintGroup);
                 (udo as UIUDOBean).LoadFromForm(currentForm, true);
                 // When deletion is not allowed, the event is cancelled with a general message and
                 // no detail from the object.
@@ -161,7 +165,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
             {
                 currentForm.Freeze(true);
 
-                IComplaintGroup udo = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint);
+                IComplaintGroup udo = UdoFactoryClass.CreateDocument("", ObjectTypes.ComplaintGroup);
                 (udo as UIUDOBean).LoadFromForm(currentForm, true);
                 (udo as UIUDOBean).LoadToFormAfterLoad(currentForm);
                 // A record opened in view mode stays read-only. Any other mode is set to OK so
