@@ -102,6 +102,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
                 // tempForm and tempUdo are class fields shared with OnFormDataUpdateAfter, which
                 // reuses them, so this handler must run first for each update. A second update
                 // that starts before the first one's after-event would overwrite them.
+                if (tempForm != null)
+                {
+                    Memory.ReleaseComObject(tempForm);
+                }
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.ComplaintReason);
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
