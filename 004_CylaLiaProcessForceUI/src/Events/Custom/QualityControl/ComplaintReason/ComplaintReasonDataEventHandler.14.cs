@@ -101,8 +101,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
 
         /// <summary>
         /// The update pair shares state through the tempForm and tempUdo fields, not local
-        /// variables. This method fills them, and OnFormDataUpdateAfter reads them back. Neither
-        /// the form nor the object is released here, because the after-handler still needs both.
+        /// variables. This method fills them, and OnFormDataUpdateAfter reads them back. The form
+        /// is released here only when the update is cancelled, as the after-handler then does not run.
         /// </summary>
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
@@ -114,11 +114,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
                 if (!((API.Core.UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
                 {
                     base.SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ((API.Core.UIUDOBean)tempUdo).ErrorDescription));
+                    Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (System.Exception e)
             {
                 base.SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
+                Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 Core.Exceptions.ExceptionHandler.RegisterError(e.Message, true, e);
             }
         }
@@ -141,6 +143,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
                 tempForm.Freeze(false);
                 Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 Core.Exceptions.ExceptionHandler.RegisterError(e.Message, true, e);
+            }
+            finally
+            {
+                Core.DI.Tools.Memory.ReleaseComObject(tempForm);
             }
         }
         /// <summary>
