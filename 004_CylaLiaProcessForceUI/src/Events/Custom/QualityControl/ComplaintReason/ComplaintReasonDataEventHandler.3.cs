@@ -143,6 +143,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
         Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
         Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
       }
+      finally
+      {
+        Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+      }
     }
 
     public override void OnFormDataDeleteBefore(ref Core.UI.Events.PBusinessObjectInfo businessObjectInfo)
