@@ -111,6 +111,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason {
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            } finally {
+                Memory.ReleaseComObject(tempForm);
             }
         }
 
