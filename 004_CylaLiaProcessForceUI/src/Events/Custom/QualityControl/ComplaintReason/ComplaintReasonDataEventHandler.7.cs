@@ -95,18 +95,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
             try
             {
                 // Held in a field rather than a local so OnFormDataUpdateAfter can reload the same
-                // UDO back into the same form; the form is not released here for that reason.
+                // UDO back into the same form; the form is released here only when the update is
+                // cancelled, as that handler then does not run.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = (IComplaintReason)UdoFactoryClass.CreateDocument(Constants.ComplaintReason.UDO.SimpleName);
                 tempUdo.LoadFromForm(tempForm);
                 if (!tempUdo.LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (Exception e)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
+                Memory.ReleaseComObject(tempForm);
                 ExceptionHandler.RegisterError(e.Message, true, e);
             }
         }
@@ -130,6 +133,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 ExceptionHandler.RegisterError(e.Message, true, e);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
             }
         }
 
