@@ -129,11 +129,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (Exception ex)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+                if (tempForm != null)
+                {
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                }
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
         }
@@ -144,8 +149,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
             try
             {
                 (tempUdo as UIUDOBean).LoadToForm(tempForm);
-                // This unfreeze has no matching Freeze(true) in either update handler, and the
-                // form is not released here, unlike in the other handlers.
+                // This unfreeze has no matching Freeze(true) in either update handler.
                 tempForm.Freeze(false);
             }
             catch (Exception ex)
@@ -157,6 +161,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
                 // status bar and SetBubbleEvent is not used.
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
             }
         }
 
