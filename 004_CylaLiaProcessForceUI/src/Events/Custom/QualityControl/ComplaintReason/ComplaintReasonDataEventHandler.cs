@@ -144,8 +144,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
         }
         /// <summary>
         /// This relies on tempForm and tempUdo set by OnFormDataUpdateBefore for the same update.
-        /// The form is unfrozen on both the success and the error path, and it is not released
-        /// here.
+        /// The form is unfrozen on both the success and the error path, and it is released here
+        /// once the update is done.
         /// </summary>
         public override void OnFormDataUpdateAfter(ref PBusinessObjectInfo businessObjectInfo)
         {
@@ -161,6 +161,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
                     tempForm.Freeze(false);
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                     ExceptionHandler.RegisterError(ex.Message, showMsgBox: true, ex);
+                }
+                finally
+                {
+                    Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (Exception)
