@@ -153,6 +153,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
                 CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
+            }
         }
   
         /// <summary>
