@@ -21,7 +21,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
     {
         /// <summary>
         /// Used after a record loads. If more than one flag is "Y", Customer wins over Supplier and
-        /// Supplier over Internal. If none is "Y", every box keeps its current enabled state.
+        /// Supplier over Internal. If none is "Y", every box is enabled.
         /// </summary>
         internal static void SetCheckBoxes(string FormUID, IComplaintReason udo)
         {
@@ -47,6 +47,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
                 {
                     form.Items.Item("CustCbx").Enabled = false;
                     form.Items.Item("SuppCbx").Enabled = false;
+                    form.Items.Item("IntCbx").Enabled = true;
+                }
+                else
+                {
+                    form.Items.Item("CustCbx").Enabled = true;
+                    form.Items.Item("SuppCbx").Enabled = true;
                     form.Items.Item("IntCbx").Enabled = true;
                 }
             }
