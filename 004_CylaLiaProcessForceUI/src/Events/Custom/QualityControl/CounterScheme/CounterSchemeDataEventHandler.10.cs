@@ -80,8 +80,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
             try
             {
                 // The form and the UDO are kept in fields because OnFormDataUpdateAfter reads
-                // both; that method unfreezes and releases the form, so this handler does not
-                // release it.
+                // both; that method unfreezes and releases the form, so this handler releases it
+                // only when it cancels the update.
                 temporaryForm = businessObjectInfo.CurrentForm;
                 temporaryForm.Freeze(true);
                
@@ -91,15 +91,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                 ((API.Core.UIUDOBean)temporaryUdo).LoadFromForm(temporaryForm, true);
                 if(!((API.Core.UIUDOBean)temporaryUdo).LoadToFormBeforeUpdate(temporaryForm))
                 {
-                    // Unfrozen here as well as in the catch, since this method has no finally and
-                    // a cancelled update would skip OnFormDataUpdateAfter.
+                    // Unfrozen and released here as well as in the catch, since this method has no
+                    // finally and a cancelled update would skip OnFormDataUpdateAfter.
                     temporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("UdoObjectUpdateError", ((API.Core.UIUDOBean)temporaryUdo).ErrorDescription));
                 }
             }
             catch (Exception ex)
             {
                 temporaryForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("UdoObjectUpdateError", ex.Message));
             }
@@ -122,7 +124,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                     // Reading the "Load" user data source throws when the form does not have it
                     // yet; the catch below then adds it and sets the same value, so either path
                     // ends with Load set to "1".
-                    var us = uss.Item("Load");
+                    UserDataSource us;
+                    try
+                    {
+                        us = uss.Item("Load");
+                    }
+                    catch
+                    {
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(uss);
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(s);
+                        throw;
+                    }
                     try
                     {
                         us.ValueEx = "1";     
@@ -192,9 +204,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("UdoObjectDeleteError", ex.Message));
             }
             finally{
-                // The form is unfrozen but not released here, because OnFormDataDeleteAfter still
-                // uses temporaryForm.
+                // The form is unfrozen here; it is released here only when the delete is
+                // cancelled, because otherwise OnFormDataDeleteAfter still uses temporaryForm.
                 temporaryForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
             }
         }
 
