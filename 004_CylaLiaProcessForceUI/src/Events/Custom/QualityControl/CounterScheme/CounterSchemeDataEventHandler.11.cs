@@ -108,6 +108,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                         // expected to do it.
                         temporaryForm.Freeze(false);
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("UdoObjectUpdateError", temporaryUdo.ErrorDescription));
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
                     }
                 }
                 catch (Exception ex)
@@ -115,6 +116,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                     temporaryForm.Freeze(false);
                     ExceptionHandler.RegisterError(ex.Message, true, ex);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("UdoObjectUpdateError", ex.Message));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
                 }
             }
             catch (Exception ex)
@@ -134,7 +136,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                     UserDataSources userDataSources = dataSources.UserDataSources;
                     // Item throws when the "Load" data source is absent. The catch below then
                     // creates it, so the flag is set in both cases.
-                    UserDataSource userDataSource = userDataSources.Item("Load");
+                    UserDataSource userDataSource;
+                    try
+                    {
+                        userDataSource = userDataSources.Item("Load");
+                    }
+                    catch
+                    {
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(userDataSources);
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(dataSources);
+                        throw;
+                    }
                     try
                     {
                         userDataSource.ValueEx = "1";
@@ -191,9 +203,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
             try
             {
                 // The form and document are kept in fields for OnFormDataDeleteAfter, which
-                // releases the form.
+                // releases the form unless the delete is cancelled here.
                 temporaryForm = businessObjectInfo.CurrentForm;
                 temporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.CounterScheme);
+                bool deleteCancelled = false;
                 try
                 {
                     temporaryForm.Freeze(true);
@@ -201,16 +214,22 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                     // The delete is cancelled when the document reports that this entry cannot be
                     // deleted.
                     if (!temporaryUdo.CanDelete())
+                    {
+                        deleteCancelled = true;
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("UdoObjectCannotDeleteThisEntry"));
+                    }
                 }
                 catch (Exception ex)
                 {
+                    deleteCancelled = true;
                     ExceptionHandler.RegisterError(ex.Message, true, ex);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("UdoObjectDeleteError", ex.Message));
                 }
                 finally
                 {
                     temporaryForm.Freeze(false);
+                    if (deleteCancelled)
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
                 }
             }
             catch (Exception ex)
