@@ -65,7 +65,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                 // them, so the after-handler depends on this method having run first for the same
                 // form.
                 this.tempForm = businessObjectInfo.CurrentForm;
-                this.tempUdo = (UdoFactoryClass.CreateDocument("", ObjectTypes.AcceptanceQualityLimitDocument) as IAcceptanceQualityLimit);
+                this.tempUdo = (UdoFactoryClass.CreateDocument("", ObjectTypes.AcceptanceQualityLimit) as IAcceptanceQualityLimit);
                 ((UIUDOBean)this.tempUdo).LoadFromForm(this.tempForm, true);
                 // A false result from the before-update check cancels the update.
                 if (!((UIUDOBean)this.tempUdo).LoadToFormBeforeUpdate(this.tempForm))
@@ -95,6 +95,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                 this.tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 ExceptionHandler.RegisterError(e.Message, true, e);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(this.tempForm);
             }
         }
 

@@ -62,9 +62,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                 // form after saving; the after handler depends on this before handler having run
                 // first for the same update.
                 tempForm = businessObjectInfo.CurrentForm;
-                // The document is created with a different object type than the add, delete and
-                // load handlers use.
-                tempUdo = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.DORBEFEN_AccQualLmtDef) as IAcceptanceQualityLimit;
+                tempUdo = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.DORBEFEN_AccQualLmt) as IAcceptanceQualityLimit;
 
                 (tempUdo as API.Core.UIUDOBean).LoadFromForm(tempForm, true);
 
@@ -85,8 +83,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
             try
             {
                 (tempUdo as API.Core.UIUDOBean).LoadToForm(tempForm);
-                // The update-after handler unfreezes the form but never froze it, and the form
-                // kept in the field is not released here.
+                // The update-after handler unfreezes the form but never froze it; the form kept
+                // in the field is released in the finally block.
                 tempForm.Freeze(false);
             }
             catch (Exception ex)
@@ -94,6 +92,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                DI.Tools.Memory.ReleaseComObject(tempForm);
             }
         }
 

@@ -78,8 +78,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
             {
                 (tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(tempForm);
                 // The update pair shares tempForm and tempUdo across the Before and After events.
-                // The form is neither frozen here nor released, so this Freeze(false) only matters
-                // if other code froze it, and it must also run on the error path.
+                // The form is not frozen here, so this Freeze(false) only matters if other code
+                // froze it, and it must also run on the error path.
                 tempForm.Freeze(false);
             }
             catch (System.Exception e)
@@ -87,6 +87,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                 tempForm.Freeze(false);
                 Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 Core.Exceptions.ExceptionHandler.RegisterError(e.Message, true, e);
+            }
+            finally
+            {
+                Core.DI.Tools.Memory.ReleaseComObject(tempForm);
             }
         }
 

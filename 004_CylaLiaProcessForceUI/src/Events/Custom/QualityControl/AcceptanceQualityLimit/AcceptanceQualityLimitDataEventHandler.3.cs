@@ -95,6 +95,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
+            }
         }
 
         [Log]
