@@ -10,7 +10,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintParameters
     /// inherited from instance constructors, so every handler below is traced even with an empty
     /// body.
     /// </summary>
-    [Log(AttributeTargetTypeAttributes = MulticastAttributes.Public | MulticastAttributes.Instance | MulticastAttributes.InheritedFromInstanceConstructor)]
+    [Log(AttributeTargetMemberAttributes = MulticastAttributes.Public | MulticastAttributes.Instance | MulticastAttributes.InheritedFromInstanceConstructor)]
     class PrintParamsEventHandler : ApplicationItemEvent
     {
         public override void OnEditReportAfter(string FormUID, ref PItemEvent itemEvent)

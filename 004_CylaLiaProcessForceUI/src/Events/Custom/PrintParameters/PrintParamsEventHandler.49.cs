@@ -69,9 +69,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintParameters
                 // path, row 2 the copy count, and rows 3 and up are extra report parameters in
                 // order.
                 DataTable dtPrintParameters = itemEvent.CurrentForm.DataSources.DataTables.Item("dtPrintParams");
-                // This check only rejects an empty table. A table with one or two rows still
-                // reaches the fixed reads of rows 1 and 2 below.
-                if (dtPrintParameters.Rows.Count == 0)
+                // Rows 0 to 2 are read by fixed position below, so the table must hold at least
+                // three rows.
+                if (dtPrintParameters.Rows.Count < 3)
                 {
                     StatusBarTools.DisplayErrorMessage("Incorrect Parameters");
                     return;
@@ -90,9 +90,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintParameters
                 {
                     reportParams.Add(dtPrintParameters.GetValue("colParamValue", i).ToString());
                 }
-                // int.Parse throws if the copies value is blank or not a whole number, and nothing
-                // here catches it. The first argument is always an empty string.
-                Printing.PrintLabel(string.Empty, docEntry, reportPath, int.Parse(copies), reportParams.ToArray());
+                // A copies value that is blank or not a whole number stops the print with an
+                // error. The first argument is always an empty string.
+                int copyCount;
+                if (!int.TryParse(copies, out copyCount))
+                {
+                    StatusBarTools.DisplayErrorMessage("Incorrect Parameters");
+                    return;
+                }
+                Printing.PrintLabel(string.Empty, docEntry, reportPath, copyCount, reportParams.ToArray());
             }
         }
 
