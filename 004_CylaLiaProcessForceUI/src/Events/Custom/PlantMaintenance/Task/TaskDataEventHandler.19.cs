@@ -52,6 +52,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 TemporaryForm.Freeze(false);
                 // Returning false cancels the add and shows the message to the user.
                 SetBubbleEvent(false, ex.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
 
         }
@@ -87,6 +88,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
             {
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, ex.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -158,7 +160,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
             {
                 SetBubbleEvent(false, ex.Message);
             }
-            finally { TemporaryForm.Freeze(false); }
+            finally
+            {
+                TemporaryForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
+            }
         }
         
         public override void OnFormDataDeleteAfter(ref PBusinessObjectInfo businessObjectInfo)

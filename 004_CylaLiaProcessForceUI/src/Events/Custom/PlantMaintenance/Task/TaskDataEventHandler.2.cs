@@ -170,8 +170,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
         }
         /// <summary>
         /// Runs before a delete. CanDelete returning false cancels the delete with a translated
-        /// message that includes the task code. This path does not release the form, because
-        /// OnFormDataDeleteAfter still uses it.
+        /// message that includes the task code. When the delete goes ahead, this path does not
+        /// release the form, because OnFormDataDeleteAfter still uses it.
         /// </summary>
         [Log]
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)

@@ -79,8 +79,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 finally
                 {
                     TemporaryForm.Freeze(false);
-                    // The form COM object is released here and not in OnFormDataAddBefore, because
-                    // it must stay alive between the two events.
+                    // When the add goes ahead, the form COM object is released here and not in
+                    // OnFormDataAddBefore, because it must stay alive between the two events.
                     Memory.ReleaseComObject(TemporaryForm);
                 }
             }
@@ -215,8 +215,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 finally
                 {
                     // Delete unfreezes in its own Before step, so the form is never left frozen
-                    // whatever the outcome; OnFormDataDeleteAfter still calls Freeze(false) and
-                    // releases it.
+                    // whatever the outcome; when the delete goes ahead, OnFormDataDeleteAfter
+                    // still calls Freeze(false) and releases it.
                     TemporaryForm.Freeze(false);
                     if (!GetBubbleEvent())
                         Memory.ReleaseComObject(TemporaryForm);

@@ -169,8 +169,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
             }
             finally
             {
-                // Unlike add and update, delete unfreezes the form straight away, yet
-                // OnFormDataDeleteAfter still releases the stored form.
+                // Unlike add and update, delete unfreezes the form straight away; a cancelled
+                // event releases the stored form here, otherwise OnFormDataDeleteAfter releases it.
                 TemporaryForm.Freeze(false);
                 if (!GetBubbleEvent())
                     CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);

@@ -69,6 +69,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                         {
                             Memory.ReleaseComObject(textBox, item, items);
                             currentForm.Freeze(false);
+                            Memory.ReleaseComObject(currentForm);
                         }
                     }
                 }
@@ -149,6 +150,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 finally
                 {
                     form.Freeze(false);
+                    Memory.ReleaseComObject(form);
                 }
             }
             catch (Exception)
