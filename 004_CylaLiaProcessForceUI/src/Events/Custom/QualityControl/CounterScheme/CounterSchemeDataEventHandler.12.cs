@@ -84,6 +84,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                 {
                     temporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("UdoObjectUpdateError", temporaryUdo.ErrorDescription));
+                    temporaryForm.ReleaseComObject();
                 }
             }
             catch (System.Exception ex)
@@ -93,6 +94,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                 temporaryForm.Freeze(false);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("UdoObjectUpdateError", ex.Message));
+                temporaryForm.ReleaseComObject();
             }
         }
 
@@ -114,7 +116,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                 {
                     var dataSources = temporaryForm.DataSources;
                     var userDataSources = dataSources.UserDataSources;
-                    var loadSource = userDataSources.Item("Load");
+                    SAPbouiCOM.UserDataSource loadSource;
+                    try
+                    {
+                        loadSource = userDataSources.Item("Load");
+                    }
+                    catch
+                    {
+                        userDataSources.ReleaseComObject();
+                        dataSources.ReleaseComObject();
+                        throw;
+                    }
                     try
                     {
                         loadSource.ValueEx = "1";
@@ -168,7 +180,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
             // temporaryForm is kept for OnFormDataDeleteAfter, which unfreezes and releases it; it
-            // is not released here.
+            // is released here only when the delete is cancelled.
             temporaryForm = businessObjectInfo.CurrentForm;
             temporaryUdo = API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.PF_CT_CTS);
             try
@@ -188,6 +200,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
             finally
             {
                 temporaryForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    temporaryForm.ReleaseComObject();
             }
         }
 

@@ -88,6 +88,7 @@ Memory.ReleaseComObject(textForm);
           // is the only place that would otherwise unfreeze.
           temporaryForm.Freeze(false);
           SetBubbleEvent(false, Translation.GetTranslatedMessage("UdoObjectUpdateError", temporaryUdo.ErrorDescription));
+          Memory.ReleaseComObject(temporaryForm);
         }
       }
       catch (Exception ex)
@@ -97,6 +98,7 @@ Memory.ReleaseComObject(textForm);
         temporaryForm.Freeze(false);
         ExceptionHandler.RegisterError(ex.Message, true, ex);
         SetBubbleEvent(false, Translation.GetTranslatedMessage("UdoObjectUpdateError", ex.Message));
+        Memory.ReleaseComObject(temporaryForm);
       }
     }
 
@@ -112,7 +114,17 @@ Memory.ReleaseComObject(textForm);
                         {
                             var dataSources = temporaryForm.DataSources;
                             var userDataSources = dataSources.UserDataSources;
-                            var loadSource = userDataSources.Item("Load");
+                            SAPbouiCOM.UserDataSource loadSource;
+                            try
+                            {
+                                loadSource = userDataSources.Item("Load");
+                            }
+                            catch
+                            {
+                                Memory.ReleaseComObject(userDataSources);
+                                Memory.ReleaseComObject(dataSources);
+                                throw;
+                            }
                             try { loadSource.ValueEx = "1"; }
                             finally
                             {
@@ -182,6 +194,8 @@ Memory.ReleaseComObject(temporaryForm);
         finally
         {
           temporaryForm.Freeze(false);
+          if (!GetBubbleEvent())
+            Memory.ReleaseComObject(temporaryForm);
         }
       }
       catch (Exception ex)

@@ -108,6 +108,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                     // The form is unfrozen here only when the update is blocked.
                     temporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("UdoObjectUpdateError", (temporaryUdo as IUDOBean).ErrorDescription));
+                    Memory.ReleaseComObject(temporaryForm);
                 }
             }
             catch (Exception ex)
@@ -115,6 +116,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                 temporaryForm.Freeze(false);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("UdoObjectUpdateError", ex.Message));
+                Memory.ReleaseComObject(temporaryForm);
             }
 
         }
@@ -147,6 +149,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                     }
                     catch
                     {
+                        Memory.ReleaseComObject(udss);
+                        Memory.ReleaseComObject(sources);
                         sources = temporaryForm.DataSources;
                         udss = sources.UserDataSources;
                         // Creates the source as a short number of size 5 and sets it to "1", so
@@ -213,6 +217,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                 finally
                 {
                     temporaryForm.Freeze(false);
+                    if (!GetBubbleEvent())
+                        Memory.ReleaseComObject(temporaryForm);
                 }
             }
             catch (Exception E)

@@ -75,6 +75,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
 					// would otherwise unfreeze the form, may not arrive.
 					temporaryForm.Freeze(false);
 					this.SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("UdoObjectUpdateError", temporaryUdo.ErrorDescription));
+					CylaLia.Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
 				}
 			}
 			catch (System.Exception ex)
@@ -82,6 +83,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
 				temporaryForm.Freeze(false);
 				CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
 				SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("UdoObjectUpdateError", ex.Message));
+				CylaLia.Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
 			}
 		}
 
@@ -98,7 +100,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
 					// Looking up the "Load" user data source throws when the form has none, which
 					// sends control to the catch below that creates it; either way it ends up
 					// holding "1" after an update.
-					SAPbouiCOM.UserDataSource loadSource = userDataSources.Item("Load");
+					SAPbouiCOM.UserDataSource loadSource;
+					try
+					{
+						loadSource = userDataSources.Item("Load");
+					}
+					catch
+					{
+						CylaLia.Core.DI.Tools.Memory.ReleaseComObject(userDataSources);
+						CylaLia.Core.DI.Tools.Memory.ReleaseComObject(dataSources);
+						throw;
+					}
 					try
 					{
 						loadSource.ValueEx = "1";
@@ -172,9 +184,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
 			}
 			finally
 			{
-				// The form is not released here because OnFormDataDeleteAfter still uses it and
-				// releases it.
+				// The form is released here only on a cancel, because otherwise
+				// OnFormDataDeleteAfter still uses it and releases it.
 				temporaryForm.Freeze(false);
+				if (!GetBubbleEvent())
+					CylaLia.Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
 			}
 		}
 

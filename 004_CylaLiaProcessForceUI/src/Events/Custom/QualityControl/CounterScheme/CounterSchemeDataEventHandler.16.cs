@@ -77,7 +77,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
             try
             {
                 // The form is kept in a field rather than a local because the matching
-                // after-update handler unfreezes and releases it; it is not released here.
+                // after-update handler unfreezes and releases it; it is released here only when
+                // the update is cancelled.
                 temporaryForm = businessObjectInfo.CurrentForm;
                 temporaryForm.Freeze(true);
                 temporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.CounterScheme);
@@ -89,6 +90,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                     // unfreezes, may not run when the update is blocked.
                     temporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("UdoObjectUpdateError", temporaryUdo.ErrorDescription));
+                    temporaryForm.ReleaseComObject();
                 }
 
             }
@@ -97,6 +99,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                 temporaryForm.Freeze(false);
                 ExceptionHandler.RegisterError(e.Message, true, e);
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("UdoObjectUpdateError", e.Message));
+                temporaryForm.ReleaseComObject();
             }
         }
         /// <summary>
@@ -116,7 +119,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                     // nothing is left referenced if setting the value fails.
                     var d = temporaryForm.DataSources;
                     var uds = d.UserDataSources;
-                    var dsLoad = uds.Item("Load");
+                    SAPbouiCOM.UserDataSource dsLoad;
+                    try
+                    {
+                        dsLoad = uds.Item("Load");
+                    }
+                    catch
+                    {
+                        uds.ReleaseComObject();
+                        d.ReleaseComObject();
+                        throw;
+                    }
                     try
                     {
                         dsLoad.ValueEx = "1";
@@ -188,6 +201,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
             finally
             {
                 temporaryForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    temporaryForm.ReleaseComObject();
             }
         }
 

@@ -88,6 +88,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                     // reaches the after handler that would thaw the form.
                     temporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("UdoObjectUpdateError", ((IUDOBean)temporaryUdo).ErrorDescription));
+                    Memory.ReleaseComObject(temporaryForm);
                 }
             }
 
@@ -96,6 +97,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                 temporaryForm.Freeze(false);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("UdoObjectUpdateError", ex.Message));
+                Memory.ReleaseComObject(temporaryForm);
             }
         }
 
@@ -115,7 +117,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                 {
                     DataSource dataSource = temporaryForm.DataSources;
                     UserDataSources userDataSources = dataSource.UserDataSources;
-                    UserDataSource userDataSource = userDataSources.Item("Load");
+                    UserDataSource userDataSource;
+                    try
+                    {
+                        userDataSource = userDataSources.Item("Load");
+                    }
+                    catch
+                    {
+                        Memory.ReleaseComObject(userDataSources);
+                        Memory.ReleaseComObject(dataSource);
+                        throw;
+                    }
                     try
                     {
                         // Setting "Load" to 1 marks the form as reloaded after a successful update
@@ -188,9 +200,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
             }
             finally
             {
-                // Only the freeze is undone here; the COM reference stays in temporaryForm for
-                // OnFormDataDeleteAfter to release.
+                // The freeze is undone here; unless the delete is cancelled, the COM reference
+                // stays in temporaryForm for OnFormDataDeleteAfter to release.
                 temporaryForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    Memory.ReleaseComObject(temporaryForm);
             }
         }
 

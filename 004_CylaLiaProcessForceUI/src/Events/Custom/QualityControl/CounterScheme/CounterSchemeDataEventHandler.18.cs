@@ -87,6 +87,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                     // OnFormDataUpdateAfter releases it.
                     temporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("UdoObjectUpdateError", temporaryUdo.ErrorDescription));
+                    Memory.ReleaseComObject(temporaryForm);
                 }
             }
             catch (System.Exception ex)
@@ -96,6 +97,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                 temporaryForm.Freeze(false);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("UdoObjectUpdateError", ex.Message));
+                Memory.ReleaseComObject(temporaryForm);
             }
         }
 
@@ -116,7 +118,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                 {
                     DataSource dataSources = temporaryForm.DataSources;
                     UserDataSources userDataSources = dataSources.UserDataSources;
-                    UserDataSource userDataSource = userDataSources.Item("Load");
+                    UserDataSource userDataSource;
+                    try
+                    {
+                        userDataSource = userDataSources.Item("Load");
+                    }
+                    catch
+                    {
+                        Memory.ReleaseComObject(userDataSources);
+                        Memory.ReleaseComObject(dataSources);
+                        throw;
+                    }
                     try
                     {
                         userDataSource.ValueEx = "1";
@@ -194,9 +206,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
             }
             finally
             {
-                // The form is unfrozen here but not released, because OnFormDataDeleteAfter still
-                // uses it.
+                // The form is unfrozen here, and released only when the delete is cancelled,
+                // because otherwise OnFormDataDeleteAfter still uses it.
                 temporaryForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    Memory.ReleaseComObject(temporaryForm);
             }
         }
 

@@ -103,6 +103,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                         // the form is thawed here before the event is cancelled.
                         temporaryForm.Freeze(false);
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("UdoObjectUpdateError", temporaryUdo.ErrorDescription));
+                        Memory.ReleaseComObject(temporaryForm);
                     }
                 }
                 catch (Exception ex)
@@ -112,6 +113,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                     temporaryForm.Freeze(false);
                     ExceptionHandler.RegisterError(ex.Message, true, ex);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("UdoObjectUpdateError", ex.Message));
+                    Memory.ReleaseComObject(temporaryForm);
                 }
                 }
                 catch(Exception)
@@ -137,7 +139,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                     {
                         DataSource dataSources = temporaryForm.DataSources;
                         UserDataSources userDataSources = dataSources.UserDataSources;
-                        UserDataSource loadDataSource = userDataSources.Item("Load");
+                        UserDataSource loadDataSource;
+                        try
+                        {
+                            loadDataSource = userDataSources.Item("Load");
+                        }
+                        catch
+                        {
+                            Memory.ReleaseComObject(userDataSources);
+                            Memory.ReleaseComObject(dataSources);
+                            throw;
+                        }
                         try
                         {
                             loadDataSource.ValueEx = "1";
@@ -225,6 +237,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                finally
                {
                     temporaryForm.Freeze(false);
+                    if (!GetBubbleEvent())
+                        Memory.ReleaseComObject(temporaryForm);
                 }
             }
             catch (Exception)

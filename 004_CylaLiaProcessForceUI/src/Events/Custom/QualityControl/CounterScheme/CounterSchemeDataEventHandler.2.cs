@@ -82,7 +82,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
             try
             {
                 // Stored in a field because the paired after-update handler reuses this form,
-                // unfreezes it and releases it; the before step never releases it.
+                // unfreezes it and releases it; the before step releases it only on a cancel.
                 temporaryForm = businessObjectInfo.CurrentForm;
                 temporaryForm.Freeze(true);
 
@@ -96,6 +96,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                     // would otherwise unfreeze it, may not run to do so.
                     temporaryForm.Freeze(false);
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("UdoObjectUpdateError", temporaryUdo.ErrorDescription));
+                    Memory.ReleaseComObject(temporaryForm);
                 }
             }
             catch (Exception e)
@@ -105,6 +106,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                 temporaryForm.Freeze(false);
                 ExceptionHandler.RegisterError(e.Message, true, e);
                 SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("UdoObjectUpdateError", e.Message));
+                Memory.ReleaseComObject(temporaryForm);
             }
         }
 
@@ -126,7 +128,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                 {
                     var ds = temporaryForm.DataSources;
                     var userDataSources = ds.UserDataSources;
-                    var userDataSourceForLoadDetails = userDataSources.Item("Load");
+                    SAPbouiCOM.UserDataSource userDataSourceForLoadDetails;
+                    try
+                    {
+                        userDataSourceForLoadDetails = userDataSources.Item("Load");
+                    }
+                    catch
+                    {
+                        Memory.ReleaseComObject(userDataSources);
+                        Memory.ReleaseComObject(ds);
+                        throw;
+                    }
                     try
                     {
                         // Setting the flag to 1 makes the screen reload its details after the
@@ -210,8 +222,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
             }
             finally
             {
-                // The form is not released here; the after-delete handler releases it.
+                // The form is released here only on a cancel; else the after-delete handler does.
                 temporaryForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    Memory.ReleaseComObject(temporaryForm);
             }
         }
 

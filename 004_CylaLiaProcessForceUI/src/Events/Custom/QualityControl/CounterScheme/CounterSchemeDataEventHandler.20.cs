@@ -90,6 +90,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                     // OnFormDataUpdateAfter unfreezes it.
                     temporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("UdoObjectUpdateError", temporaryUdo.ErrorDescription));
+                    Memory.ReleaseComObject(temporaryForm);
                 }       
             }
             catch (Exception ex)
@@ -100,6 +101,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                 temporaryForm.Freeze(false);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("UdoObjectUpdateError", ex.Message));
+                Memory.ReleaseComObject(temporaryForm);
             }
         }
 
@@ -121,7 +123,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                 {
                     DataSource dataSources = temporaryForm.DataSources;
                     UserDataSources userDataSources = dataSources.UserDataSources;
-                    UserDataSource loadSource = userDataSources.Item("Load");
+                    UserDataSource loadSource;
+                    try
+                    {
+                        loadSource = userDataSources.Item("Load");
+                    }
+                    catch
+                    {
+                        Memory.ReleaseComObject(userDataSources);
+                        Memory.ReleaseComObject(dataSources);
+                        throw;
+                    }
                     try
                     {
                         loadSource.ValueEx = "1";
@@ -198,6 +210,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
             finally
             {
                 temporaryForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    Memory.ReleaseComObject(temporaryForm);
             }
         }
 

@@ -82,6 +82,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                     // cancelled update.
                     temporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("UdoObjectUpdateError", temporaryUdo.ErrorDescription));
+                    Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
                 }
             }
             catch (Exception ex)
@@ -89,6 +90,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                 temporaryForm.Freeze(false);
                 Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("UdoObjectUpdateError", ex.Message));
+                Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
             }
         }
 
@@ -108,7 +110,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                 {
                     SAPbouiCOM.DataSource ds = temporaryForm.DataSources;
                     SAPbouiCOM.UserDataSources userDataSources = ds.UserDataSources;
-                    SAPbouiCOM.UserDataSource userLoad = userDataSources.Item("Load");
+                    SAPbouiCOM.UserDataSource userLoad;
+                    try
+                    {
+                        userLoad = userDataSources.Item("Load");
+                    }
+                    catch
+                    {
+                        Core.DI.Tools.Memory.ReleaseComObject(userDataSources);
+                        Core.DI.Tools.Memory.ReleaseComObject(ds);
+                        throw;
+                    }
                     try
                     {
                         userLoad.ValueEx = "1";
@@ -184,6 +196,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
             finally
             {
                 temporaryForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
             }
         }
 

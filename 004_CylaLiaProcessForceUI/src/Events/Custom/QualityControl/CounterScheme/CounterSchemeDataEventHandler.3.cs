@@ -80,6 +80,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                     // stays frozen until OnFormDataUpdateAfter unfreezes it.
                     temporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("UdoObjectUpdateError", temporaryUdo.ErrorDescription));
+                    Memory.ReleaseComObject(temporaryForm);
                 }
             }
             catch (Exception ex)
@@ -89,6 +90,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                 temporaryForm.Freeze(false);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("UdoObjectUpdateError", ex.Message));
+                Memory.ReleaseComObject(temporaryForm);
             }
 
         }
@@ -146,9 +148,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
             }
             finally
             {
-                // Only unfreezes. The form is released later in OnFormDataDeleteAfter, which still
-                // uses temporaryForm.
+                // A cancelled delete releases the form here; otherwise it is released later in
+                // OnFormDataDeleteAfter, which still uses temporaryForm.
                 temporaryForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    Memory.ReleaseComObject(temporaryForm);
             }
 
         }

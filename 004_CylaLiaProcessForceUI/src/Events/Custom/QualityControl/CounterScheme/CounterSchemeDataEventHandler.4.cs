@@ -78,6 +78,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                     // path, otherwise it would stay frozen when the update is cancelled.
                     temporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translations.Translation.GetTranslatedMessage("UdoObjectUpdateError", temporaryUdo.ErrorDescription));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
                     return;
                 }
             }
@@ -88,6 +89,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                 temporaryForm.Freeze(false);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
                 SetBubbleEvent(false, Translations.Translation.GetTranslatedMessage("UdoObjectUpdateError", ex.Message));
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
             }
         }
 
@@ -123,8 +125,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
 
         public override void OnFormDataDeleteBefore(ref CylaLia.Core.UI.Events.PBusinessObjectInfo businessObjectInfo)
         {
-            // The form is taken before the try so the finally block can always thaw it; it is not
-            // released here because OnFormDataDeleteAfter still uses it.
+            // The form is taken before the try so the finally block can always thaw it; it is
+            // released there only when the delete is cancelled, else OnFormDataDeleteAfter uses it.
             temporaryForm = businessObjectInfo.CurrentForm;
             temporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.PF_CT_SCHEME);
             try
@@ -146,6 +148,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
             finally
             {
                 temporaryForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
             }
         }
         public override void OnFormDataDeleteAfter(ref CylaLia.Core.UI.Events.PBusinessObjectInfo businessObjectInfo)

@@ -81,6 +81,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
 					// that would otherwise unfreeze the form.
 					temporaryForm.Freeze(false);
 					SetBubbleEvent(false, Translation.GetTranslatedMessage("UdoObjectUpdateError", ((IUDOBean)temporaryUdo).ErrorDescription));
+					Memory.ReleaseComObject(temporaryForm);
 				}
 			}
 			catch (Exception exception)
@@ -88,6 +89,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
 				temporaryForm.Freeze(false);
 				ExceptionHandler.RegisterError(exception.Message, true, exception);
 				SetBubbleEvent(false, Translation.GetTranslatedMessage("UdoObjectUpdateError", exception.Message));
+				Memory.ReleaseComObject(temporaryForm);
 			}
 		}
 		public override void OnFormDataUpdateAfter(ref PBusinessObjectInfo businessObjectInfo)
@@ -133,8 +135,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
 		public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
 		{
 			// These fields are created outside the try, so a failure here is not caught and the
-			// action is not cancelled. The form is released in OnFormDataDeleteAfter, not in this
-			// handler's finally block.
+			// action is not cancelled. The form is released in OnFormDataDeleteAfter, and in this
+			// handler's finally block only when the delete is cancelled.
 			temporaryForm = businessObjectInfo.CurrentForm;
 			temporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.CounterScheme);
 			try
@@ -155,6 +157,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
 			finally
 			{
 				temporaryForm.Freeze(false);
+				if (!GetBubbleEvent())
+					Memory.ReleaseComObject(temporaryForm);
 			}
 		}
 

@@ -76,7 +76,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
             {
                 // The form is kept in a field rather than a local because OnFormDataUpdateAfter
                 // reuses it. That handler reloads the record, unfreezes the form and releases it,
-                // so this method must not release it.
+                // so this method releases it only when it cancels the update.
                 temporaryForm = businessObjectInfo.CurrentForm;
                 temporaryForm.Freeze(true);
                 temporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.CounterScheme);
@@ -87,6 +87,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                     // This call only thaws it when the update is being blocked.
                     temporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("UdoObjectUpdateError", temporaryUdo.ErrorDescription));
+                    Memory.ReleaseComObject(temporaryForm);
                 }
             }
             catch (Exception exc)
@@ -94,6 +95,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                 temporaryForm.Freeze(false);
                 ExceptionHandler.RegisterError(exc.Message, true, exc);
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("UdoObjectUpdateError", exc.Message));
+                Memory.ReleaseComObject(temporaryForm);
             }
         }
 
@@ -112,7 +114,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                     // can be released in reverse order.
                     var dataSources = temporaryForm.DataSources;
                     var userDataSources = dataSources.UserDataSources;
-                    var loadDataSource = userDataSources.Item("Load");
+                    SAPbouiCOM.UserDataSource loadDataSource;
+                    try
+                    {
+                        loadDataSource = userDataSources.Item("Load");
+                    }
+                    catch
+                    {
+                        Memory.ReleaseComObject(userDataSources);
+                        Memory.ReleaseComObject(dataSources);
+                        throw;
+                    }
                     try
                     {
                         loadDataSource.ValueEx = "1";
@@ -185,6 +197,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
             finally
             {
                 temporaryForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    Memory.ReleaseComObject(temporaryForm);
             }
         }
 

@@ -92,6 +92,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                     // after-event may not unfreeze it.
                     temporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("UdoObjectUpdateError", ((IUDOBean)temporaryUdo).ErrorDescription));
+                    Memory.ReleaseComObject(temporaryForm);
                 }
             }
             catch (System.Exception e)
@@ -101,6 +102,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                 temporaryForm.Freeze(false);
                 ExceptionHandler.RegisterError(e.Message, true, e);
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("UdoObjectUpdateError", e.Message));
+                Memory.ReleaseComObject(temporaryForm);
             }
         }
 
@@ -117,7 +119,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                 {
                     var dataSources = temporaryForm.DataSources;
                     var UserDataSources = dataSources.UserDataSources;
-                    var userDataSource = UserDataSources.Item("Load");
+                    SAPbouiCOM.UserDataSource userDataSource;
+                    try
+                    {
+                        userDataSource = UserDataSources.Item("Load");
+                    }
+                    catch
+                    {
+                        Memory.ReleaseComObject(UserDataSources);
+                        Memory.ReleaseComObject(dataSources);
+                        throw;
+                    }
                     try
                     {
                         // The value "1" is written to the "Load" data source only once the object
@@ -195,8 +207,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
             }
             finally
             {
-                // The form is only unfrozen here, not released; OnFormDataDeleteAfter releases it.
+                // The form is released here only on a cancel; else OnFormDataDeleteAfter does.
                 temporaryForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    Memory.ReleaseComObject(temporaryForm);
             }
         }
 

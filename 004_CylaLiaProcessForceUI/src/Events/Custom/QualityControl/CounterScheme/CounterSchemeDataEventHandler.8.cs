@@ -86,6 +86,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
 					// a cancelled update.
 					temporaryForm.Freeze(false);
 					SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("UdoObjectUpdateError", ((IUDOBean)temporaryUdo).ErrorDescription));
+					CylaLia.Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
 				}
 			}
 			catch (Exception ex)
@@ -93,6 +94,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
 				temporaryForm.Freeze(false);
 				ExceptionHandler.RegisterError(ex.Message, true, ex);
 				SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("UdoObjectUpdateError", ex.Message));
+				CylaLia.Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
 			}
 		}
 		public override void OnFormDataUpdateAfter(ref PBusinessObjectInfo businessObjectInfo)
@@ -107,7 +109,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
 				{
 					var dataSources = temporaryForm.DataSources;
 					var userDataSources = dataSources.UserDataSources;
-					var dataSource = userDataSources.Item("Load");
+					SAPbouiCOM.UserDataSource dataSource;
+					try
+					{
+						dataSource = userDataSources.Item("Load");
+					}
+					catch
+					{
+						CylaLia.Core.DI.Tools.Memory.ReleaseComObject(userDataSources);
+						CylaLia.Core.DI.Tools.Memory.ReleaseComObject(dataSources);
+						throw;
+					}
 					try
 					{
 						dataSource.ValueEx = "1";
@@ -160,7 +172,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
 		public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
 		{
 			// The field is set before the try block, so the catch and finally can use the current
-			// form. It is released only in OnFormDataDeleteAfter.
+			// form. It is released in OnFormDataDeleteAfter, or here when the delete is cancelled.
 			temporaryForm = businessObjectInfo.CurrentForm;
 			temporaryUdo = (CylaLia.ProcessForce.API.Documents.QualityControl.CounterScheme.ICounterScheme)UdoFactoryClass.CreateDocument("", ObjectTypes.CounterScheme);
 			try
@@ -180,6 +192,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
 			finally
 			{
 				temporaryForm.Freeze(false);
+				if (!GetBubbleEvent())
+					CylaLia.Core.DI.Tools.Memory.ReleaseComObject(temporaryForm);
 			}
 		}
 		public override void OnFormDataDeleteAfter(ref PBusinessObjectInfo businessObjectInfo)

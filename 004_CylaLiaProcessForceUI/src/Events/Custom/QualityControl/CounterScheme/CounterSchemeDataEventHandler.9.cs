@@ -115,6 +115,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                         // follow a cancelled update.
                         temporaryForm.Freeze(false);
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("UdoObjectUpdateError", ((IUDOBean)temporaryUdo).ErrorDescription));
+                        Memory.ReleaseComObject(temporaryForm);
                     }
                 }
                 catch (Exception ex)
@@ -122,6 +123,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                     temporaryForm.Freeze(false);
                     CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("UdoObjectUpdateError", ex.Message));
+                    Memory.ReleaseComObject(temporaryForm);
                 }
             }
             catch (Exception ex)
@@ -148,7 +150,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                         var uds = ds.UserDataSources;
                         // Item throws when the form has no "Load" user data source yet. The catch
                         // below then creates it and sets the same value.
-                        var loadDs = uds.Item("Load");
+                        SAPbouiCOM.UserDataSource loadDs;
+                        try
+                        {
+                            loadDs = uds.Item("Load");
+                        }
+                        catch
+                        {
+                            Memory.ReleaseComObject(uds);
+                            Memory.ReleaseComObject(ds);
+                            throw;
+                        }
                         try
                         {
                             loadDs.ValueEx = "1";
@@ -233,6 +245,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                 finally
                 {
                     temporaryForm.Freeze(false);
+                    if (!GetBubbleEvent())
+                        Memory.ReleaseComObject(temporaryForm);
                 }
             }
             catch (Exception ex)

@@ -89,6 +89,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                 {
                     temporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("UdoObjectUpdateError", temporaryUdo.ErrorDescription));
+                    Memory.ReleaseComObject(temporaryForm);
                 }
             }
             catch (Exception exc)
@@ -98,6 +99,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                 temporaryForm.Freeze(false);
                 ExceptionHandler.RegisterError(exc.Message, true, exc);
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("UdoObjectUpdateError", exc.Message));
+                Memory.ReleaseComObject(temporaryForm);
             }
         }
 
@@ -121,7 +123,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
                 {
                     DataSources dataSources = temporaryForm.DataSources;
                     UserDataSources userDataSources = dataSources.UserDataSources;
-                    UserDataSource loadDataSource = userDataSources.Item("Load");
+                    UserDataSource loadDataSource;
+                    try
+                    {
+                        loadDataSource = userDataSources.Item("Load");
+                    }
+                    catch
+                    {
+                        Memory.ReleaseComObject(userDataSources);
+                        Memory.ReleaseComObject(dataSources);
+                        throw;
+                    }
                     try
                     {
                         // Setting "Load" to "1" marks the form as reloaded after a successful
@@ -201,8 +213,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.CounterScheme
             finally
             {
                 // Unlike the update path, the form is thawed here in every case. The form object
-                // itself is released only in OnFormDataDeleteAfter.
+                // itself is released here when the delete is cancelled, else in OnFormDataDeleteAfter.
                 temporaryForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    Memory.ReleaseComObject(temporaryForm);
             }
         }
 
