@@ -110,8 +110,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
             {
                 (tempUdo as API.Core.UIUDOBean).LoadToForm(tempForm);
 
-                // Unfreezing happens on both the success and the error path, because this handler
-                // has no finally block.
+                // Unfreezing happens on both the success and the error path, because the finally
+                // block only releases the form.
                 tempForm.Freeze(false);
             }
             catch (Exception ex)
@@ -120,6 +120,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
                 return;
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
             }
         }
         /// <summary>

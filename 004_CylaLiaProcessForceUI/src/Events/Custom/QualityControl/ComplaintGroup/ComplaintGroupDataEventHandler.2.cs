@@ -80,11 +80,13 @@ using CylaLia.ProcessForce.API.Core;
 						(tempUdo as UIUDOBean).LoadToForm(tempForm);
 				    tempForm.Freeze(false);						
          } catch(Exception ex){ 
-           // Unfreezes on failure too, because this handler has no finally block.
+           // Unfreezes on failure too, because the finally block only releases the form.
            tempForm.Freeze(false);
            StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
            ExceptionHandler.RegisterError(ex.Message, true, ex);
-         } 
+         } finally {
+           tempForm.ReleaseComObject();
+         }
      }
      
      public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)

@@ -124,6 +124,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
+            }
         }
 
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)

@@ -92,8 +92,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
             try
             {
                 (tempUdo as UIUDOBean).LoadToForm(tempForm);
-                // Unfreezing happens on both the success and the error path because this handler
-                // has no finally block.
+                // Unfreezing happens on both the success and the error path because the finally
+                // block only releases the form.
                 tempForm.Freeze(false);
             }
             catch (System.Exception ex)
@@ -101,6 +101,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
             }
         }
         [Log]

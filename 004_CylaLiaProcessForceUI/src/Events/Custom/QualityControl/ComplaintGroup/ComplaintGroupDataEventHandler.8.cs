@@ -83,8 +83,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
         /// <summary>
         /// Continues the update begun in OnFormDataUpdateBefore, using the form and object it
         /// stored in tempForm and tempUdo, so it relies on that handler having run first for the
-        /// same form. The freeze is only released here, never set, and neither tempUdo nor tempForm
-        /// is released.
+        /// same form. The freeze is only released here, never set, and tempForm is released once
+        /// the update is done.
         /// </summary>
         public override void OnFormDataUpdateAfter(ref PBusinessObjectInfo businessObjectInfo)
         {
@@ -101,6 +101,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
                 tempForm.Freeze(false);
                 CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(e.Message, showDialog: true, ex: e);
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
             }
         }
 
