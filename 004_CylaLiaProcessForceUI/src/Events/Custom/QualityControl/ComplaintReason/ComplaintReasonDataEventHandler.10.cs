@@ -157,6 +157,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
                 StatusBarTools.DisplayErrorMessage(Messages.DORBEFEN_ProcessForceForm_UpdateError, ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+            }
 
         }
 

@@ -109,14 +109,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
                 if ((tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm) == false)
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 }
             }
-            catch (Exception exc) { SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", exc.Message)); Core.Exceptions.ExceptionHandler.RegisterError(exc.Message, true, exc); }
+            catch (Exception exc) { SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", exc.Message)); Core.DI.Tools.Memory.ReleaseComObject(tempForm); Core.Exceptions.ExceptionHandler.RegisterError(exc.Message, true, exc); }
         }
 
         /// <summary>
-        /// This handler only unfreezes the form and never freezes it, and it releases neither the
-        /// form nor the stored object.
+        /// This handler only unfreezes the form and never freezes it, and releases the form once
+        /// the update is done.
         /// </summary>
         public override void OnFormDataUpdateAfter(ref PBusinessObjectInfo businessObjectInfo)
         {
@@ -130,6 +131,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", exc.Message);
                 Core.Exceptions.ExceptionHandler.RegisterError(exc.Message, true, exc);
+            }
+            finally
+            {
+                Core.DI.Tools.Memory.ReleaseComObject(tempForm);
             }
         }
 

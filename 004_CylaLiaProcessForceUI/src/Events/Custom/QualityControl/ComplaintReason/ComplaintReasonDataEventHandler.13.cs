@@ -125,11 +125,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
             }
             catch (System.Exception ex)
             {
-                // Unfreezing is repeated in the catch because there is no finally block; without
-                // it a failed reload would leave the form frozen.
+                // Unfreezing is repeated in the catch because the finally block only releases the
+                // form; without it a failed reload would leave the form frozen.
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
             }
         }
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)

@@ -123,8 +123,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
         {
 
 
-            // Unlike the other handlers, this method does not release tempForm and does not freeze
-            // it first; the unfreeze below runs on both the success and error paths.
+            // This method does not freeze tempForm first; the unfreeze below runs on both the
+            // success and error paths, and the finally block releases it.
             try
             {
                 (tempUdo as UIUDOBean).LoadToForm(tempForm);
@@ -135,6 +135,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
             }
         }
 

@@ -128,8 +128,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
             try
             {
                 (tempUdo as UIUDOBean).LoadToForm(tempForm);
-                // Unfreezes on success and again in the catch, since there is no finally here to
-                // do it.
+                // Unfreezes on success and again in the catch, since the finally here only
+                // releases the form.
                 tempForm.Freeze(false);
             }
             catch (Exception ex)
@@ -137,6 +137,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
             }
         }
 

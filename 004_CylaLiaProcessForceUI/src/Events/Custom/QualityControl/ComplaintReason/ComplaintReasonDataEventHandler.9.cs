@@ -114,8 +114,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
 
         /// <summary>
         /// This relies on OnFormDataUpdateBefore having set tempForm and tempUdo first; nothing
-        /// here creates them. The form is unfrozen in both branches and is never released with
-        /// Memory.ReleaseComObject here.
+        /// here creates them. The form is unfrozen in both branches and released once the update
+        /// is done.
         /// </summary>
         public override void OnFormDataUpdateAfter(ref PBusinessObjectInfo businessObjectInfo)
         {
@@ -131,6 +131,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
             }
         }
 
