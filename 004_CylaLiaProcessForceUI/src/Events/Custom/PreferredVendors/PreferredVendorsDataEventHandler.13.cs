@@ -42,7 +42,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                     {
                         // Forms.Item throws when no open form has this id, so the exception is the
                         // signal that the parent item window has been closed.
-                        ConnectionHolder.Application.Forms.Item(parenFormId);
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(ConnectionHolder.Application.Forms.Item(parenFormId));
                     }
                     catch
                     {
@@ -126,7 +126,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         }
 
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
+                    }
                     finally
                     {
                         // Unfreezing happens before the parent-window step, so the form is redrawn
@@ -160,21 +163,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         }
                         // Writes into the parent item window, not into this form.
                         SetDefaultVendor(parentForm, obj.GetDefaultVendorCode());
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(parentForm);
                         (obj as UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
 
                         SetBubbleEvent(false);
                     }
-                    catch
+                    catch (Exception ex)
                     {
-
+                        ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                     }
                 }
 
 
                 finally
                 {
-                    // Only the current form is released here. parentForm is not released in this
-                    // method.
+                    // Only the current form is released here; parentForm is released after its use.
                     CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
                 }
                     }
@@ -262,9 +265,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                     (obj as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
                     (obj as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormAfterLoad(form);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-
+                    ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
                 }
                 finally
                 {
@@ -275,6 +278,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         form.Mode = SAPbouiCOM.BoFormMode.fm_OK_MODE;
                     }
                     form.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
                 }
             }
 

@@ -44,7 +44,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                 {
                     // Used only to test that the parent form is still open; the lookup throws when
                     // no open form has that id, so the catch treats it as closed.
-                    ConnectionHolder.Application.Forms.Item(parentForm);
+                    Memory.ReleaseComObject(ConnectionHolder.Application.Forms.Item(parentForm));
                 }
                 catch
                 {
@@ -115,8 +115,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                     form.Mode = SAPbouiCOM.BoFormMode.fm_OK_MODE;
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
             }
             finally
             {
@@ -154,14 +155,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                 // The parent form has to be active when menu "1304" is triggered so that the menu
                 // acts on it; focus then goes back to this form.
                 parent.Select();
+                Memory.ReleaseComObject(parent);
                 ConnectionHolder.Application.Menus.Item("1304").Activate();
                 form.Select();
 
                 // Returns false to stop the event from bubbling.
                 this.SetBubbleEvent(false);
             }
-            catch
+            catch (Exception ex)
             {
+                ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
             }
             finally
             {
@@ -221,8 +224,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
 
                 (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormAfterLoad(form);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
             }
             finally
             {
@@ -233,6 +237,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                     form.Mode = SAPbouiCOM.BoFormMode.fm_OK_MODE;
 
                 form.Freeze(false);
+                Memory.ReleaseComObject(form);
             }
         }
 

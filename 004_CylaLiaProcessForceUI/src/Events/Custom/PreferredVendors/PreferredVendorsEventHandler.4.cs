@@ -107,10 +107,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                             {
                                 for (int i = 0; i < rowsCount; i++)
                                 {
-                                    // Each picked supplier is written into the current last line,
-                                    // and Add then appends a new line. A set of N picks therefore
-                                    // grows the rows by N.
+                                    // Each picked supplier is written into the last line, after a
+                                    // new one is added when the last line already holds a vendor,
+                                    // and Add then appends a new line.
                                     document.Rows.SetCurrentLine(document.Rows.Count - 1);
+                                    if (!string.IsNullOrEmpty(document.Rows.U_VendorCode))
+                                    {
+                                        document.Rows.Add();
+                                        document.Rows.SetCurrentLine(document.Rows.Count - 1);
+                                    }
                                     document.Rows.U_ItemCode = document.U_ItemCode;
                                     document.Rows.U_VendorCode = oDataTable.GetValue("CardCode", i);
                                     document.Rows.U_IsDefault = YesNoType.no;
