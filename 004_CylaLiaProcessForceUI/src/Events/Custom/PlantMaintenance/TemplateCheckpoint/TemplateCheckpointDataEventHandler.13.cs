@@ -35,6 +35,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 catch (Exception ee)
                 {
                     TemporaryForm.Freeze(false);
+                    Memory.ReleaseComObject(TemporaryForm);
                     SetBubbleEvent(false, ee.Message);
                 }
 
@@ -88,6 +89,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 catch (Exception ee)
                 {
                     TemporaryForm.Freeze(false);
+                    Memory.ReleaseComObject(TemporaryForm);
                     SetBubbleEvent(false, ee.Message);
                 }
 
@@ -169,6 +171,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
             {
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = UdoFactoryClass.CreateDocument(String.Empty, API.Core.ObjectTypes.ctTemplateCheckpointAssociation);
+                bool cancelled = false;
                 try
                 {
                     TemporaryForm.Freeze(true);
@@ -178,11 +181,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                     // names its code so the user can find the entry.
                     if (!TemporaryUdo.CanDelete())
                     {
+                        cancelled = true;
                         SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_TemplateCheckpoint_CannotDeleteThisEntry", new object[] { TemporaryUdo.Code }));
                     }
                 }
                 catch (Exception ee)
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, ee.Message);
                 }
                 finally
@@ -191,6 +196,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                     // frozen while the delete runs. The second Freeze(false) in the After handler
                     // repeats it with no effect.
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception)

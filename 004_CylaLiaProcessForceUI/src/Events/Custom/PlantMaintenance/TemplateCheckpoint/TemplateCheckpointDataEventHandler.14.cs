@@ -38,6 +38,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
           // Unfreezes only on failure; when the add goes ahead the form stays frozen until the
           // After handler runs.
           this.TemporaryForm.Freeze(false);
+          Memory.ReleaseComObject((object) this.TemporaryForm);
           // Cancelling the bubble stops the add and shows the exception message to the user.
           this.SetBubbleEvent(false, ex.Message);
         }
@@ -78,6 +79,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
         catch (System.Exception ex)
         {
           this.TemporaryForm.Freeze(false);
+          Memory.ReleaseComObject((object) this.TemporaryForm);
           this.SetBubbleEvent(false, ex.Message);
         }
       }
@@ -142,6 +144,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
       {
         this.TemporaryForm = businessObjectInfo.CurrentForm;
         this.TemporaryUdo = UdoFactoryClass.CreateDocument("", (ObjectTypes) 206);
+        bool cancelled = false;
         try
         {
           this.TemporaryForm.Freeze(true);
@@ -149,12 +152,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 // A checkpoint that is still in use cannot be deleted; cancelling the bubble
                 // blocks the delete and shows its code in a translated message.
                 if (!this.TemporaryUdo.CanDelete())
-            this.SetBubbleEvent(false, global::CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_TemplateCheckpoint_CannotDeleteThisEntry",(object) this.TemporaryUdo.Code));
+                {
+                  cancelled = true;
+                  this.SetBubbleEvent(false, global::CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_TemplateCheckpoint_CannotDeleteThisEntry",(object) this.TemporaryUdo.Code));
+                }
         }
         catch (System.Exception ex)
         {
           // Any failure while loading or checking also blocks the delete, so a record is never
           // deleted unchecked.
+          cancelled = true;
           this.SetBubbleEvent(false, ex.Message);
         }
         finally
@@ -162,6 +169,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
           // Unlike add and update, the form is unfrozen here in every case, so the After handler's
           // unfreeze has no effect.
           this.TemporaryForm.Freeze(false);
+          if (cancelled)
+            Memory.ReleaseComObject((object) this.TemporaryForm);
         }
       }
 

@@ -21,6 +21,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                     // The freeze is lifted only on failure; on success the form stays frozen until
                     // the matching After handler unfreezes it.
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     // Cancelling the bubble event stops the add, and the exception message is
                     // shown instead.
                     this.SetBubbleEvent(false, ex.Message);
@@ -56,6 +57,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                     TemporaryUdo.LoadToFormBeforeUpdate(TemporaryForm);
                 } catch (System.Exception ex) {
                     TemporaryForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                     this.SetBubbleEvent(false, ex.Message);
                 }
             } catch (System.Exception) {
@@ -112,20 +114,25 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
             try {
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.DORBEFEN_TempCheck);
+                bool cancelled = false;
                 try {
                     TemporaryForm.Freeze(true);
                     TemporaryUdo.LoadFromForm(TemporaryForm);
                     // When CanDelete returns false, the delete is cancelled with a translated
                     // message that includes the entry's code.
                     if (!TemporaryUdo.CanDelete()) {
+                        cancelled = true;
                         this.SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_TemplateCheckpoint_CannotDeleteThisEntry", TemporaryUdo.Code));
                     }
                 } catch (System.Exception e) {
+                    cancelled = true;
                     this.SetBubbleEvent(false, e.Message);
                 } finally {
-                    // Unlike add and update, the form is unfrozen here in every case, but it is
-                    // released later by OnFormDataDeleteAfter.
+                    // Unlike add and update, the form is unfrozen here in every case; it is released
+                    // here when the delete is cancelled, otherwise by OnFormDataDeleteAfter.
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
             } catch (System.Exception) {
                 throw;

@@ -41,6 +41,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 // On failure the add is cancelled and no After event follows to unfreeze, so it is
                 // done here; on success the form stays frozen until OnFormDataAddAfter.
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, ex.Message);
             }
         }
@@ -79,6 +80,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 // Same as in the add path: unfreeze only when the update is cancelled, otherwise
                 // OnFormDataUpdateAfter unfreezes.
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, ex.Message);
             }
         }
@@ -143,6 +145,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = (ITemplateCheckpoint)UdoFactoryClass.CreateDocument("",ObjectTypes.configMd_TemplateCheckpoint);
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -150,10 +153,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 // A refused delete cancels the event with a translated message naming the record
                 // code.
                 if (!TemporaryUdo.CanDelete())
+                {
+                    cancelled = true;
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_TemplateCheckpoint_CannotDeleteThisEntry", TemporaryUdo.Code));
+                }
             }
             catch (Exception ex)
             {
+                cancelled = true;
                 SetBubbleEvent(false, ex.Message);
             }
             finally
@@ -161,6 +168,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 // Unlike add and update, delete always unfreezes here, so the Freeze(false) in
                 // OnFormDataDeleteAfter runs on a form that is already unfrozen.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
 

@@ -36,6 +36,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
         // On failure the After handler is not guaranteed to run, so the form is unfrozen here
         // before the add is cancelled.
         this.TemporaryForm.Freeze(false);
+        Memory.ReleaseComObject((object) this.TemporaryForm);
         this.SetBubbleEvent(false, ex.Message);
       }
     }
@@ -52,8 +53,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
       }
       finally
       {
-        // The form was frozen in the matching Before handler and is only released here, so the
-        // freeze spans the whole add round trip.
+        // The form was frozen in the matching Before handler and, when the add goes ahead, is
+        // released here, so the freeze spans the whole add round trip.
         this.TemporaryForm.Freeze(false);
         Memory.ReleaseComObject((object) this.TemporaryForm);
       }
@@ -72,6 +73,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
       catch (Exception ex)
       {
         this.TemporaryForm.Freeze(false);
+        Memory.ReleaseComObject((object) this.TemporaryForm);
         this.SetBubbleEvent(false, ex.Message);
       }
     }
@@ -131,6 +133,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
     {
       this.TemporaryForm = businessObjectInfo.CurrentForm;
       this.TemporaryUdo = (ITemplateCheckpoint) UdoFactoryClass.CreateDocument("", ObjectTypes.ctTemplatesCheckpoint);
+      bool cancelled = false;
       try
       {
         this.TemporaryForm.Freeze(true);
@@ -139,16 +142,20 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
         // cancelled with a translated message naming the code.
         if (this.TemporaryUdo.CanDelete())
           return;
+        cancelled = true;
         this.SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_TemplateCheckpoint_CannotDeleteThisEntry", new object[] {this.TemporaryUdo.Code}));
       }
       catch (Exception ex)
       {
+        cancelled = true;
         this.SetBubbleEvent(false, ex.Message);
       }
       finally
       {
         // Unlike add and update, the delete path unfreezes here, before the After handler runs.
         this.TemporaryForm.Freeze(false);
+        if (cancelled)
+          Memory.ReleaseComObject((object) this.TemporaryForm);
       }
     }
 

@@ -40,6 +40,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                     // Unfreeze only on failure: on success the form stays frozen until the
                     // matching After handler runs.
                     TemporaryForm.Freeze(false);
+                    TemporaryForm.ReleaseComObject();
                     // Setting the bubble event to false cancels the add and shows the exception
                     // message to the user.
                     SetBubbleEvent(false, exc.Message);
@@ -93,6 +94,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 catch (System.Exception exc)
                 {
                     TemporaryForm.Freeze(false);
+                    TemporaryForm.ReleaseComObject();
                     SetBubbleEvent(false, exc.Message);
                 }
             }
@@ -172,6 +174,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
             {
                 TemporaryForm = businessObjectInfo.CurrentForm;
                 TemporaryUdo = (ITemplateCheckpoint)UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.ptTemplateCheckpoint);
+                bool cancelled = false;
                 try
                 {
                     TemporaryForm.Freeze(true);
@@ -180,11 +183,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                     // message names the code of the blocked entry.
                     if (!TemporaryUdo.CanDelete())
                     {
+                        cancelled = true;
                         SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_TemplateCheckpoint_CannotDeleteThisEntry", TemporaryUdo.Code));
                     }
                 }
                 catch (System.Exception exc)
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, exc.Message);
                 }
                 finally
@@ -192,6 +197,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                     // Unlike add and update, delete always unfreezes here, since a cancelled
                     // delete may never reach the After handler.
                     TemporaryForm.Freeze(false);
+                    if (cancelled)
+                        TemporaryForm.ReleaseComObject();
                 }
             }
             catch (System.Exception exc)

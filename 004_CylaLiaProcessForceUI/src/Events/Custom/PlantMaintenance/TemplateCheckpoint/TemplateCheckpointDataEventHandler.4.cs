@@ -45,6 +45,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
 			catch (Exception exc)
 			{
 				TemporaryForm.Freeze(false);
+				CylaLia.Core.DI.Tools.Memory.ReleaseComObject(this.TemporaryForm);
 				// Passing false cancels the add, and the exception text is shown as the reason.
 				this.SetBubbleEvent(false,exc.Message);
 			}
@@ -93,6 +94,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
 			catch (Exception exc)
 			{
 				TemporaryForm.Freeze(false);
+				CylaLia.Core.DI.Tools.Memory.ReleaseComObject(this.TemporaryForm);
 				// Passing false cancels the update, and the exception text is shown as the reason.
 				this.SetBubbleEvent(false,exc.Message);
 			}
@@ -170,6 +172,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
             this.TemporaryUdo =
                 ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty,
                     global::CylaLia.ProcessForce.API.Core.ObjectTypes.CT_TemplateCheckpoint);
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -178,6 +181,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 // translated message that includes its Code.
                 if (!((IUDOBean)TemporaryUdo).CanDelete())
                 {
+                    cancelled = true;
                     this.SetBubbleEvent(false,
                     CylaLia.Core.Translations.Translation.GetTranslatedMessage(
                         "DORBEFEN_TemplateCheckpoint_CannotDeleteThisEntry", TemporaryUdo.Code));
@@ -187,13 +191,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
             {
                 // Any failure while loading or checking also cancels the delete, so a record is
                 // never deleted without a completed check.
+                cancelled = true;
                 this.SetBubbleEvent(false, exc.Message);
             }
             finally
             {
-                // Unlike add and update, the delete path unfreezes here already, and the form is
-                // released only in OnFormDataDeleteAfter.
+                // Unlike add and update, the delete path unfreezes here already; the form is
+                // released here when the delete is cancelled, otherwise in OnFormDataDeleteAfter.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(this.TemporaryForm);
             }
             #endregion
         }

@@ -50,6 +50,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 // The Freeze(true) above is undone here only on failure. On success the form stays
                 // frozen until OnFormDataAddAfter thaws and releases it, so that handler must run.
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 // Returning a false bubble event cancels the add, and the user sees the exception
                 // message.
                 SetBubbleEvent(false, e.Message);
@@ -89,6 +90,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 // As with add, the form is thawed here only on failure. OnFormDataUpdateAfter
                 // thaws it on the success path.
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, e.Message);
             }
         }
@@ -158,6 +160,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.PLANT_MAINTENANCE_TEMPLATE_CHECKPOINT);
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -165,20 +168,26 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 // The delete is vetoed through the bubble event when the record may not be
                 // deleted. The translated message receives the record's Code.
                 if (!((IUDOBean)TemporaryUdo).CanDelete())
+                {
+                    cancelled = true;
                     SetBubbleEvent(false,
                         Translation.GetTranslatedMessage(
                             "DORBEFEN_TemplateCheckpoint_CannotDeleteThisEntry", new object[] { TemporaryUdo.Code }));
+                }
             }
             catch (Exception e)
             {
+                cancelled = true;
                 SetBubbleEvent(false, e.Message);
             }
             finally
             {
                 // Unlike add and update, delete always thaws here, because the After handler may
-                // not run once the delete is vetoed. The form is released only in
-                // OnFormDataDeleteAfter.
+                // not run once the delete is vetoed. The form is released here when the delete is
+                // vetoed, otherwise in OnFormDataDeleteAfter.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
 

@@ -58,6 +58,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 // On failure no After handler will unfreeze the form, so it is unfrozen here
                 // before the add is cancelled.
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 // Cancels the add and shows the exception message to the user.
                 SetBubbleEvent(false, ex.Message);
             }   
@@ -103,6 +104,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
             catch (Exception ex)
             {
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, ex.Message);
             }
         }
@@ -152,13 +154,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
             }
         }
         /// <summary>
-        /// Unlike add and update, the freeze ends in finally here, but the form is released only in
-        /// OnFormDataDeleteAfter.
+        /// Unlike add and update, the freeze ends in finally here; the form is released here when
+        /// the delete is cancelled, otherwise in OnFormDataDeleteAfter.
         /// </summary>
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
         {         
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.PF_TemplateCheckpointUdoObjectTypeId);
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
@@ -166,16 +169,22 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 // A refused delete is cancelled with a translated message that includes the entry
                 // code.
                 if (!TemporaryUdo.CanDelete())
+                {
+                    cancelled = true;
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_TemplateCheckpoint_CannotDeleteThisEntry", TemporaryUdo.Code));
+                }
             }
             catch (Exception ex)
             {
                 // Any error while checking also cancels the delete.
+                cancelled = true;
                 SetBubbleEvent(false, ex.Message);
             }
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
         /// <summary>

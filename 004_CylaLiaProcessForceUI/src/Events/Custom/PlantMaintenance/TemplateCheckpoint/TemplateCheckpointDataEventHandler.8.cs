@@ -42,6 +42,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 // The After handler may not run once the add is cancelled, so the form is unfrozen
                 // here before the error is reported.
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 // Returning false cancels the add and shows the exception message to the user.
                 SetBubbleEvent(false, exception.Message);
             }
@@ -83,6 +84,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
             catch (Exception exception)
             {
                 TemporaryForm.Freeze(false);
+                Memory.ReleaseComObject(TemporaryForm);
                 SetBubbleEvent(false, exception.Message);
             }
         }
@@ -154,12 +156,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
             TemporaryUdo = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.UDO_F_DORBEFEN_OTEMPCHEK);
+            bool cancelled = false;
             try
             {
                 TemporaryForm.Freeze(true);
                 (TemporaryUdo as UIUDOBean).LoadFromForm(TemporaryForm);
                 if (!TemporaryUdo.CanDelete())
                 {
+                    cancelled = true;
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_TemplateCheckpoint_CannotDeleteThisEntry", TemporaryUdo.Code));
                 }
             }
@@ -167,13 +171,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
             {
                 // Any failure while checking also cancels the delete, so an entry is never removed
                 // without a completed check.
+                cancelled = true;
                 SetBubbleEvent(false, exception.Message);
             }
             finally
             {
-                // Unlike add and update, the form is unfrozen here in every case, and the form is
-                // released only in OnFormDataDeleteAfter.
+                // Unlike add and update, the form is unfrozen here in every case; it is released
+                // here when the delete is cancelled, otherwise in OnFormDataDeleteAfter.
                 TemporaryForm.Freeze(false);
+                if (cancelled)
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
 

@@ -195,8 +195,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                                 );
                         }
                         catch { }
-                        rs.MoveNext();
                     }
+                    rs.MoveNext();
                 }
             }
             return result;
