@@ -163,6 +163,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
         StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
         ExceptionHandler.RegisterError(ex.Message, showMessageToUser: true, ex);
       }
+      Tools.Memory.ReleaseComObject(tempForm);
 
       var form = businessObjectInfo.CurrentForm;
       try
@@ -173,26 +174,32 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
         if (businessObjectInfo.ActionSuccess)
         {
           form.Mode = BoFormMode.fm_OK_MODE;
+          bool loadSet = false;
           try
           {
             // The value 4 is written to the "Load" data source after a successful update. If that
             // data source does not exist yet, Item throws, so the catch creates it and writes the
             // value again.
             form.DataSources.UserDataSources.Item("Load").Value = "4";
+            loadSet = true;
             CylaLia.ProcessForce.API.Documents.QualityControl.Complaint.Complaint.UpdateAutoManagedAttribute(businessObjectInfo.CurrentForm, false);
           }
           catch
           {
             // The catch also covers a failure in UpdateAutoManagedAttribute, so when the catch
-            // runs, that call is not repeated here.
-            form.DataSources.UserDataSources.Add("Load", BoDataType.dt_SHORT_NUMBER, 5);
-            form.DataSources.UserDataSources.Item("Load").Value = "4";
+            // runs, that call is not repeated here, and a "Load" already set is left as it is.
+            if (!loadSet)
+            {
+              form.DataSources.UserDataSources.Add("Load", BoDataType.dt_SHORT_NUMBER, 5);
+              form.DataSources.UserDataSources.Item("Load").Value = "4";
+            }
           }
         }
       }
       finally
       {
         form.Freeze(false);
+        Tools.Memory.ReleaseComObject(form);
       }
     }
 
@@ -320,6 +327,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
       finally
       {
         tempForm.Freeze(false);
+        Tools.Memory.ReleaseComObject(tempForm);
       }
       // This runs after the finally block, outside the try. Any exception from it reaches the
       // caller instead of being reported to the status bar.
@@ -406,6 +414,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
         }
       }
       catch (Exception ex) { ExceptionHandler.RegisterError(ex.Message, showMessageToUser: true, ex); }
+      Tools.Memory.ReleaseComObject(form);
     }
   }
 }
