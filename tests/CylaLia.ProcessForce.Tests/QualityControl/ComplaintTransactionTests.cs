@@ -1,8 +1,9 @@
 // The complaint screen's transaction and attachments tabs: the source document's list offers the documents of
 // the transaction type with the partner and item, the batch and serial lists the numbers that document moved
-// (a serial's link arrow opens its details), the attachments' Delete button drops the selected line, and the
-// right click's "create QC test" lists the item's test protocols for complaints and opens a new test of the
-// one picked.
+// (a serial's link arrow opens its details), a sales return's link arrow opens the return and another item
+// drops the source document, a batch line's right click opens its traceability (the last line too), the
+// attachments' Delete button drops the selected line, and the right click's "create QC test" lists the item's
+// test protocols for complaints and opens a new test of the one picked.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -97,6 +98,50 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
                 // The serial's link arrow opens the client's serial number details screen.
                 Run("link", form.UniqueID, "cplSnMtx", "sysNumCol", "1");
                 Assert.Equal("65051", application.Forms.ActiveForm.TypeEx);
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void ASalesReturnsLinkOpensTheReturnAndAnotherItemDropsTheDocument()
+        {
+            Gui.Form form = Open("sbo_test_qualitycontrol_srdoc",
+                "INSERT INTO \"ORDN\" (\"DocEntry\", \"DocNum\", \"CardCode\") VALUES (1, 1, 'C1'); INSERT INTO \"OITM\" (\"ItemCode\") VALUES ('CP-2')",
+                "U_BpCode", "C1", "U_ItemCode", "CP-1", "U_TransType", "SR", "U_DocNo", "1");
+            try
+            {
+                form.Items.Item("DocNoLnk").Click();
+                Assert.Equal("180", application.Forms.ActiveForm.TypeEx);
+                Run("choose", form.UniqueID, "ItmCodTbx", "CP-2");
+                Assert.Equal("", form.DataSources.DBDataSources.Item("@DORBEFEN_OCPL").GetValue("U_DocNo", 0).Trim());
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void TheLastBatchLinesTraceabilityOpens()
+        {
+            Gui.Form form = Open("sbo_test_qualitycontrol_bttr", "SELECT 1", "U_ItemCode", "CP-B");
+            try
+            {
+                Gui.DBDataSource batches = form.DataSources.DBDataSources.Item("@DORBEFEN_CPL2");
+                batches.InsertRecord(0);
+                batches.SetValue("U_Batch", 0, "B-001");
+                ((Gui.Matrix)form.Items.Item("cplBnMtx").Specific).LoadFromDataSource();
+                application.RightClickEvent += (ref Gui.ContextMenuInfo info, out bool bubble) =>
+                {
+                    bubble = true;
+                    if (info.BeforeAction && info.FormUID == form.UniqueID)
+                        Run("menu", "Cmpl_BtTr", form.UniqueID);
+                };
+                Run("rclick", form.UniqueID, "cplBnMtx", "batchCol", "1");
+                Assert.Equal("DORBEFEN_BTCr", application.Forms.ActiveForm.TypeEx);
             }
             finally
             {
