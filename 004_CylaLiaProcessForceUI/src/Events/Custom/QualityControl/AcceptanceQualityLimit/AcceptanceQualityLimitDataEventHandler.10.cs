@@ -73,16 +73,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                 {
                     // The form and the bean are kept in fields rather than locals so that
                     // OnFormDataUpdateAfter can write the same object back to the same form; this
-                    // form is not released here because the after-update handler still uses it.
+                    // form is released here only when the update is cancelled, because the
+                    // after-update handler then does not run.
                     tempForm = businessObjectInfo.CurrentForm;
                     tempUdo = UdoFactoryClass.CreateDocument("", (ObjectTypes)139) as IAcceptanceQualityLimit;
                     (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                     if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                    {
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                        Memory.ReleaseComObject(tempForm);
+                    }
                 }
                 catch (Exception ex)
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+                    Memory.ReleaseComObject(tempForm);
                     CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, showMessageBox: true, exception: ex);
                 }
             }

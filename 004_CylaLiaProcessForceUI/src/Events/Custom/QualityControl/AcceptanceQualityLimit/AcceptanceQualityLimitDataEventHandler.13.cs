@@ -71,6 +71,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                 if (!((UIUDOBean)this.tempUdo).LoadToFormBeforeUpdate(this.tempForm))
                 {
                     base.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ((IUDOBean)this.tempUdo).ErrorDescription));
+                    Memory.ReleaseComObject(this.tempForm);
                 }
             }
             catch (Exception e)
@@ -79,6 +80,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                 {
                     e.Message
                 }));
+                Memory.ReleaseComObject(this.tempForm);
                 ExceptionHandler.RegisterError(e.Message, true, e);
             }
         }

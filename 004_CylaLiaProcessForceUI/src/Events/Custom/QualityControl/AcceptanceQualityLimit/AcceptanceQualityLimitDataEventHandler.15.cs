@@ -56,17 +56,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
             try
             {
                 // The form and document are kept in fields, not locals, so the after-update
-                // handler can reuse them; this form is neither frozen nor released here, because
-                // the after-update step still needs it.
+                // handler can reuse them; this form is not frozen here, and is released here only
+                // when the update is cancelled, because the after-update step then does not run.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_AccQualLmt) as IAcceptanceQualityLimit;
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm);
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
+                }
             }
             catch (System.Exception ex)
             {
                 this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+                Memory.ReleaseComObject(tempForm);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
         }

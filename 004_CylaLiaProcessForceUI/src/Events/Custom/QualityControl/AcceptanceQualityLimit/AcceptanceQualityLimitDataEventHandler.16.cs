@@ -87,12 +87,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                     tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.AcceptanceQualityLimit) as IAcceptanceQualityLimit;
                     (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                     if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                    {
 
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                    }
                 }
                 catch (Exception e)
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                     ExceptionHandler.RegisterError(e.Message, true, e);
                 }
             }

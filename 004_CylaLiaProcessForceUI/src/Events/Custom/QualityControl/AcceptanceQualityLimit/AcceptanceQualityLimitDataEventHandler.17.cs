@@ -49,17 +49,22 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
             try
             {
                 // The form and object are kept in fields because OnFormDataUpdateAfter reuses them
-                // to write the saved values back. For that reason the form is not released here.
+                // to write the saved values back. For that reason the form is released here only
+                // when the update is cancelled and that handler does not run.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_AccQualLmt) as IAcceptanceQualityLimit;
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                {
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                }
 
             }
             catch (System.Exception ex)
             {
                 SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
         }

@@ -50,17 +50,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
             try
             {
                 // Unlike the other handlers, this one stores the form and document in fields
-                // instead of locals. OnFormDataUpdateAfter reads them back, so the form is not
-                // released here.
+                // instead of locals. OnFormDataUpdateAfter reads them back, so the form is released
+                // here only when the update is cancelled and that handler does not run.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.UDO_AcceptanceQualityLimit) as IAcceptanceQualityLimit;
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                {
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
+                }
             }
             catch (System.Exception ex)
             {
                 SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+                Memory.ReleaseComObject(tempForm);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
         }

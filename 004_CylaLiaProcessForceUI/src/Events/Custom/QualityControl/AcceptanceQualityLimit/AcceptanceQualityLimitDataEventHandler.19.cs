@@ -56,18 +56,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
             try
             {
                 // The form and the object are kept in fields so that OnFormDataUpdateAfter can
-                // write back into the same form. For that reason this form is not released here.
+                // write back into the same form. For that reason this form is released here only
+                // when the update is cancelled and that handler does not run.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument(objectType: ObjectTypes.AcceptanceQualityLimit) as IAcceptanceQualityLimit;
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (System.Exception ex)
             {
                 SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+                Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
         }

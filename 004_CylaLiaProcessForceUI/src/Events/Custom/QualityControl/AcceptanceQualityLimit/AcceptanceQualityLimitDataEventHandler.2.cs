@@ -69,11 +69,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                 if (!(tempUdo as API.Core.UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    DI.Tools.Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (Exception ex)
             {
                 SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+                DI.Tools.Memory.ReleaseComObject(tempForm);
                 Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
         }

@@ -63,7 +63,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
         {
             try
             {
-                // This form is kept in a field for UpdateAfter, so it is not released here.
+                // This form is kept in a field for UpdateAfter, so it is released here only when the
+                // update is cancelled and UpdateAfter does not run.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.DEFECT_GROUP) as API.Documents.QualityControl.AcceptanceQualityLimit.IAcceptanceQualityLimit;
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
@@ -72,11 +73,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     this.SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 };
             }
             catch (Exception ex)
             {
                 this.SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
         }

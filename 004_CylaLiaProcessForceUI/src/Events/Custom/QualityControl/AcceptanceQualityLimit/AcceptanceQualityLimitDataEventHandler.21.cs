@@ -74,11 +74,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                 if (!((document as UIUDOBean)).LoadToFormBeforeUpdate(form))
                 {
                     this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", new object[] { document.ErrorDescription }));
+                    Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (System.Exception e)
             {
                 this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", new object[] { e.Message }));
+                Memory.ReleaseComObject(tempForm);
                 ExceptionHandler.RegisterError(e.Message, true, e);
             }
         }

@@ -55,7 +55,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
             try
             {
                 // This form is kept in a field rather than released in a finally block, because
-                // OnFormDataUpdateAfter still needs it to write the loaded values back.
+                // OnFormDataUpdateAfter still needs it to write the loaded values back; it is
+                // released here only when the update is cancelled and that handler does not run.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OAQL) as IAcceptanceQualityLimit;
                 (tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(tempForm, true);
@@ -63,11 +64,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                 if (!(tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (System.Exception e)
             {
                 SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
+                Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 Core.Exceptions.ExceptionHandler.RegisterError(e.Message, true, e);
             }
         }

@@ -62,11 +62,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                 if (!(this.tempUdo as UIUDOBean).LoadToFormBeforeUpdate(this.tempForm))
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", this.tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(this.tempForm);
                 }
             }
             catch (System.Exception e)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
+                Memory.ReleaseComObject(this.tempForm);
                 ExceptionHandler.RegisterError(e.Message, true, e);
             }
         }

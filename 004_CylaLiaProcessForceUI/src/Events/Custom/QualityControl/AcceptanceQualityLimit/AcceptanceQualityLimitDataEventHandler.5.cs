@@ -94,19 +94,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                 try
                 {
                     // Form and object are kept in fields rather than locals because the
-                    // after-update handler reloads the screen from them; the form is therefore not
-                    // released here.
+                    // after-update handler reloads the screen from them; the form is therefore
+                    // released here only when the update is cancelled and that handler does not run.
                     tempForm = businessObjectInfo.CurrentForm;
                     tempUdo = API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.AcceptanceQualityLimit) as IAcceptanceQualityLimit;
                     (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                     if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                     {
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                     }
                 }
                 catch (Exception ex)
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                     CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
                 }
             }

@@ -76,8 +76,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
 			
 			try
             {
-				// The form is not released here, unlike the other handlers, because
-				// OnFormDataUpdateAfter still needs it.
+				// The form is released here only when the update is cancelled, unlike the other
+				// handlers, because otherwise OnFormDataUpdateAfter still needs it.
 				tempForm = businessObjectInfo.CurrentForm;
 
                 tempUdo = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.oAcceptanceQualityLimit) as IAcceptanceQualityLimit;
@@ -85,11 +85,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
 					SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+					CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (Exception ex)
             {
 				SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+				CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
 		}

@@ -67,7 +67,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
 
         /// <summary>
         /// The form and object are kept in fields rather than locals because OnFormDataUpdateAfter
-        /// reuses this same instance. For that reason the form is not released here.
+        /// reuses this same instance. For that reason the form is released here only when the
+        /// update is cancelled and that handler does not run.
         /// </summary>
         public override void OnFormDataUpdateBefore(ref CylaLia.Core.UI.Events.PBusinessObjectInfo businessObjectInfo)
         {
@@ -82,12 +83,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
                 {
                     this.SetBubbleEvent(false,
                         Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (Exception exception)
             {
                 this.SetBubbleEvent(false,
                     Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", exception.Message));
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 ExceptionHandler.RegisterError(exception.Message, true, exception);
             }
         }

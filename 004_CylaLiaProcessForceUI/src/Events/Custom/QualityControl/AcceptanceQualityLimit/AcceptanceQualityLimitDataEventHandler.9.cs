@@ -84,6 +84,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
 							{
 								((IUDOBean)tempUdo).ErrorDescription
 							}));
+					Memory.ReleaseComObject(tempForm);
 				}
 			}
 			catch (Exception ex)
@@ -92,6 +93,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
 						{
 							ex.Message
 						}));
+				Memory.ReleaseComObject(tempForm);
 				ExceptionHandler.RegisterError(ex.Message, true, ex);
 			}
 		}

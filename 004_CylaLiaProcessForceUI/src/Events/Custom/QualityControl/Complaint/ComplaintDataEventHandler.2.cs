@@ -150,11 +150,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                 tempUdo = (IComplaint)UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_Complaint);
                 ((UIUDOBean)tempUdo).LoadFromForm(tempForm);
                 if (!((UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
+                {
                     base.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Tools.Memory.ReleaseComObject(tempForm);
+                }
             }
             catch (Exception Exc)
             {
                 base.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", Exc.Message));
+                Tools.Memory.ReleaseComObject(tempForm);
                 ExceptionHandler.RegisterError(Exc.Message, true, Exc);
             }
         }

@@ -141,11 +141,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
         if (!((UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
         {
           base.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+          Tools.Memory.ReleaseComObject(tempForm);
         }
       }
       catch (Exception ex)
       {
         base.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+        Tools.Memory.ReleaseComObject(tempForm);
         ExceptionHandler.RegisterError(ex.Message, showMessageToUser: true, ex);
       }
     }

@@ -87,8 +87,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
             {
                 // The form and document are kept in fields, not locals, because
                 // OnFormDataUpdateAfter reloads the same document into the same form. The form is
-                // not frozen or released here; it must stay live until the after-update handler
-                // runs.
+                // not frozen here, and is released here only when the update is cancelled; otherwise
+                // it must stay live until the after-update handler runs.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.ComplaintGroup);  // Tworzenie nowego dokumentu
 
@@ -96,11 +96,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
                 (tempUdo as API.Core.UIUDOBean).LoadFromForm(tempForm, true);
                 // Aktualizacja UDO
                 if (!(tempUdo as API.Core.UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
+                }
             }
             catch (Exception Er)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", Er.Message));
+                Memory.ReleaseComObject(tempForm);
                 ExceptionHandler.RegisterError(Er.Message, true, Er);
             }
         }

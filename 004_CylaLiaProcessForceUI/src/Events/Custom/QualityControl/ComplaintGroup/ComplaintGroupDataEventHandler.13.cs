@@ -91,13 +91,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
                 {
                     tempForm = businessObjectInfo.CurrentForm;
                     // The form and bean are kept in fields because OnFormDataUpdateAfter reuses
-                    // them; this handler does not freeze or release the form, so it stays live
-                    // until the after event.
+                    // them; this handler does not freeze the form and releases it only when the update
+                    // is cancelled, so otherwise it stays live until the after event.
                     tempUdo = (CylaLia.ProcessForce.API.Documents.QualityControl.ComplaintGroup.IComplaintGroup)CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.PF_QLCP);
                     (tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(tempForm, true);
                     if (!(tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                     {
                         SetBubbleEvent((false), CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                     }
 
                 }
@@ -105,6 +106,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
             catch (Exception e)
             {
                 SetBubbleEvent((false), CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 ExceptionHandler.RegisterError((e.Message), true, e);
             }
         }

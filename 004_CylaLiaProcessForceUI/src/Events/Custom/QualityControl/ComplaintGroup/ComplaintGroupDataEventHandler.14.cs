@@ -85,11 +85,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
 				if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
 				{
 					SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", (tempUdo as IUDOBean).ErrorDescription));
+					Memory.ReleaseComObject(tempForm);
 				}
 			}
 			catch (Exception ex)
 			{
 				SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+				Memory.ReleaseComObject(tempForm);
 				ExceptionHandler.RegisterError(ex.Message, true, ex);
 			}
 		}

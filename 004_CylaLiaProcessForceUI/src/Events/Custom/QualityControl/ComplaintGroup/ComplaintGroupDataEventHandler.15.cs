@@ -73,11 +73,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
                 if (!(this.tempUdo as UIUDOBean).LoadToFormBeforeUpdate(this.tempForm))
                 {
                     SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", this.tempUdo.ErrorDescription));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(this.tempForm);
                 }
             }
             catch (Exception e)
             {
                 SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(this.tempForm);
                 ExceptionHandler.RegisterError(e.Message, true, e);
             }
         }

@@ -78,13 +78,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
         {
             try
             {
-                // This form is not released here, because the after handler still needs it.
+                // This form is released here only when the update is cancelled, because otherwise
+                // the after handler still needs it.
                 this.tempForm = businessObjectInfo.CurrentForm;
                 this.tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.ComplaintGroup);
                 ((tempUdo as UIUDOBean)).LoadFromForm(tempForm, true);
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                     return;
                 }
 
@@ -93,6 +95,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
             catch (System.Exception ex)
             {
                 SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
         }

@@ -59,15 +59,16 @@ using CylaLia.ProcessForce.API.Core;
      public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
      {
          // Unlike the other handlers, the form and UDO are kept in fields so OnFormDataUpdateAfter
-         // can reuse them; the form is not frozen or released here, so the after handler must run
-         // for the same form.
+         // can reuse them; the form is not frozen here and is released here only when the update is
+         // cancelled, so otherwise the after handler must run for the same form.
          try{
 					tempForm = businessObjectInfo.CurrentForm;
 					tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.ComplaintGroup);
 					(tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
-					if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm)) SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+					if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm)) { SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription)); tempForm.ReleaseComObject(); }
          } catch(Exception ex) {
            SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+           tempForm.ReleaseComObject();
            ExceptionHandler.RegisterError(ex.Message, true, ex);
          } 
      }

@@ -80,7 +80,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
         /// <summary>
         /// Before an update the form and the document built from it are kept in the tempForm and
         /// tempUdo fields rather than locals, because OnFormDataUpdateAfter reuses both, so the
-        /// form is not released here.
+        /// form is released here only when the update is cancelled and that handler does not run.
         /// </summary>
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
@@ -96,11 +96,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
                 else
                 {
                     this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (System.Exception ex)
             {
                 this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+                Memory.ReleaseComObject(tempForm);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
         }

@@ -68,8 +68,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
             try
             {
                 // The form and document are kept in fields so OnFormDataUpdateAfter can write the
-                // checked values back; this form is not released here because the after-event
-                // still uses it.
+                // checked values back; this form is released here only when the update is
+                // cancelled, because otherwise the after-event still uses it.
                 tempForm = businessObjectInfo.CurrentForm;
 
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.ComplaintGroup);
@@ -78,11 +78,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
                 if ((tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm) == false)
                 {
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (System.Exception ex)
             {
                 SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
 

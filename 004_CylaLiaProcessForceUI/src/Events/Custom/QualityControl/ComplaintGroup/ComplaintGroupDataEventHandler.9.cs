@@ -81,11 +81,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
                 tempUdo = (IComplaintGroup)UdoFactoryClass.CreateDocument("", ObjectTypes.ComplaintGroup);
                 ((UIUDOBean)tempUdo).LoadFromForm(tempForm, true);
                 if (!((UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
+                {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError",tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
+                }
             }
             catch (Exception ex)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+                Memory.ReleaseComObject(tempForm);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
         }

@@ -80,8 +80,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
         {
             try
             {
-                // This method never freezes or releases the form; tempForm must stay usable until
-                // OnFormDataUpdateAfter, which unfreezes it on both success and failure.
+                // This method never freezes the form and releases it only when the update is
+                // cancelled; otherwise tempForm must stay usable until OnFormDataUpdateAfter,
+                // which unfreezes it on both success and failure.
                 tempForm = businessObjectInfo.CurrentForm;
 
                 // The bean is kept in a field because OnFormDataUpdateAfter reloads it into
@@ -91,12 +92,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
                 (tempUdo as API.Core.UIUDOBean).LoadFromForm(tempForm, true);
 
                 if (!(tempUdo as API.Core.UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                {
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                }
 
             }
             catch (Exception er)
             {
                 SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", er.Message));
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 ExceptionHandler.RegisterError(er.Message, true, er);
             }
         }

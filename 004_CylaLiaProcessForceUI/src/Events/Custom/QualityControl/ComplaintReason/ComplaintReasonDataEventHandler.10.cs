@@ -133,11 +133,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
                 if (!((tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm)))
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage(Messages.DORBEFEN_ProcessForceForm_UpdateError, tempUdo.ErrorDescription));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (Exception ex)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage(Messages.DORBEFEN_ProcessForceForm_UpdateError, ex.Message));
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
         }

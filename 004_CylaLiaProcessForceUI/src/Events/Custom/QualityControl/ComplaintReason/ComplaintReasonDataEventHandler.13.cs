@@ -93,21 +93,25 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
             try
             {
                 // The form and UDO are kept in fields so that OnFormDataUpdateAfter can reload the
-                // same instance; this handler neither freezes nor releases the form, and the
-                // after-handler only unfreezes it.
+                // same instance; this handler does not freeze the form and releases it only when
+                // the update is cancelled, and the after-handler only unfreezes it.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.ComplaintReason);
                 (tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean)
                     .LoadFromForm(form: tempForm);
                 if (!(tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                {
                     this.SetBubbleEvent(false, CylaLia.Core.Translations.Translation
                         .GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                }
             }
             catch (System.Exception ex)
             {
                 this.SetBubbleEvent(false,
                     CylaLia.Core.Translations.Translation
                     .GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
         }

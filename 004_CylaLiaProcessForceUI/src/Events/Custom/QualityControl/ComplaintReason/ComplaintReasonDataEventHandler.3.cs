@@ -117,12 +117,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
         if (!((UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
         {
           SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+          Core.DI.Tools.Memory.ReleaseComObject(tempForm);
         }
       }
       catch (Exception ex)
       {
         // A failure while checking cancels the update, as in the add handler.
         SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+        Core.DI.Tools.Memory.ReleaseComObject(tempForm);
         Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
       }
     }

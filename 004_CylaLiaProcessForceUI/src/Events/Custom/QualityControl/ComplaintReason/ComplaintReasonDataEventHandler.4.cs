@@ -105,19 +105,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
             try
             {
                 // The form and UDO are kept in fields because OnFormDataUpdateAfter reloads from
-                // this same pair; this handler neither freezes the form nor releases it, so the
-                // pair outlives the event.
+                // this same pair; this handler does not freeze the form and releases it only when
+                // the update is cancelled, so otherwise the pair outlives the event.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.ComplaintReason);
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm)) 
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
                 } 
             }
             catch (Exception ex)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+                Memory.ReleaseComObject(tempForm);
                 Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
         }

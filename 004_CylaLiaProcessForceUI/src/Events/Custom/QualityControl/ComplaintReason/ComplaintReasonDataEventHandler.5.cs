@@ -88,16 +88,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason {
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo) {
             try {
                 // Kept in class fields rather than locals so OnFormDataUpdateAfter can reuse the
-                // same form and bean; for the same reason the form is not released here.
+                // same form and bean; for the same reason the form is released here only when the
+                // update is cancelled.
                 tempForm = businessObjectInfo.CurrentForm;
 
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.ComplaintReason);
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm)) {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
                 }
             } catch (Exception ex) {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+                Memory.ReleaseComObject(tempForm);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
         }

@@ -129,11 +129,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
                     if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                     {
                         SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", (tempUdo as IComplaintReason).ErrorDescription));
+                        Memory.ReleaseComObject(tempForm);
                     }
                 }
                 catch (Exception ex)
                 {
                     SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+                    Memory.ReleaseComObject(tempForm);
                     ExceptionHandler.RegisterError(ex.Message, showMsgBox: true, ex);
                 }
             }
