@@ -44,5 +44,28 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
             Assert.Equal("Q1 Weld cert", ClientUser.Rows(company, "SELECT \"U_QualificationCode\", \"U_Description\" FROM \"@DORBEFEN_TRD2\""));
             user.Form("DORBEFEN_Trade").Close();
         }
+
+        [Fact]
+        public void AnUpdateThatFailsLeavesTheNextFoundTradeItsRates()
+        {
+            Company company = FreshDatabase.Make("sbo_test_pm_trade_failed_update", "PlantMaintenance.Trade");
+            ClientUser.Rows(company, "INSERT INTO \"@DORBEFEN_OTRD\" (\"Code\", \"Name\") VALUES ('TA', 'TA'), ('TB', 'TB');" +
+                "INSERT INTO \"@DORBEFEN_TRD1\" (\"Code\", \"LineId\", \"U_HourlyRate\") VALUES ('TB', 1, 22)");
+            var user = new ClientUser();
+            string form = user.Open("DORBEFEN_Trade");
+            user.Do("menu", "1281");
+            user.Do("set", form, "CodeTbx", "TA");
+            user.Do("press", form, "1");
+            user.Do("set", form, "DescTbx", "Changed");
+            // Another user removes the trade meanwhile, so the update fails.
+            ClientUser.Rows(company, "DELETE FROM \"@DORBEFEN_OTRD\" WHERE \"Code\" = 'TA'");
+            user.Do("press", form, "1");
+            user.Do("menu", "1281");
+            user.Do("set", form, "CodeTbx", "TB");
+            user.Do("press", form, "1");
+
+            Assert.Equal(1, ((SAPbouiCOM.Matrix)user.Form("DORBEFEN_Trade").Items.Item("DORBEFEN_TRD1").Specific).RowCount);
+            user.Form("DORBEFEN_Trade").Close();
+        }
     }
 }

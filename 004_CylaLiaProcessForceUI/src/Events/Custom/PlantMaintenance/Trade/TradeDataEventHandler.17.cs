@@ -38,6 +38,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
             {
                 this.TemporaryForm.Freeze(false);
                 this.SetBubbleEvent(false, e.Message);
+                Memory.ReleaseComObject(this.TemporaryForm);
             }
         }
 
@@ -76,6 +77,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
             {
                 this.TemporaryForm.Freeze(false);
                 this.SetBubbleEvent(false, e.Message);
+                Memory.ReleaseComObject(this.TemporaryForm);
             }
         }
 
@@ -89,6 +91,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
             try
             {
                 (this.TemporaryUdo as UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
+                if (!businessObjectInfo.ActionSuccess)
+                {
+                    return;
+                }
                 (this.TemporaryUdo as UIUDOBean).LoadToForm(this.TemporaryForm);
                 
                 var dataSources = this.TemporaryForm.DataSources;
@@ -143,6 +149,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
         {
             this.TemporaryForm = businessObjectInfo.CurrentForm;
             this.TemporaryUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.TradeID);
+            bool cancelled = false;
             try
             {
                 this.TemporaryForm.Freeze(true);
@@ -152,19 +159,25 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 // cancels the delete and shows the translated message with the record's code.
                 if(!((IUDOBean)this.TemporaryUdo).CanDelete())
                 {
+                    cancelled = true;
                     this.SetBubbleEvent(false,Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_Trade_CannotDeleteThisEntry",this.TemporaryUdo.Code));
                 }
                 
             }
             catch (Exception e)
             {
+                cancelled = true;
                 this.SetBubbleEvent(false, e.Message);
             }
             finally
             {
-                // Unlike add and update, delete unfreezes here on every path, and the form is
-                // released only in the After handler.
+                // Unlike add and update, delete unfreezes here on every path; the form is
+                // released here when the delete is cancelled, else in the After handler.
                 this.TemporaryForm.Freeze(false);
+                if (cancelled)
+                {
+                    Memory.ReleaseComObject(this.TemporaryForm);
+                }
             }
         }
 
