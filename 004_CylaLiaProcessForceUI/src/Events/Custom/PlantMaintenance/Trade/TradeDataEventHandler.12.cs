@@ -36,6 +36,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 TemporaryForm.Freeze(false);
                 // Cancelling the bubble stops the add and shows the exception text to the user.
                 this.SetBubbleEvent(false, exc.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -77,6 +78,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
             {
                 TemporaryForm.Freeze(false);
                 this.SetBubbleEvent(false, exc.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -85,6 +87,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
             try
             {
                 (TemporaryUdo as UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
+                if (!businessObjectInfo.ActionSuccess)
+                    return;
                 (TemporaryUdo as UIUDOBean).LoadToForm(TemporaryForm);
                 var dataSources = TemporaryForm.DataSources;
                 UserDataSources userSources = dataSources.UserDataSources;
@@ -160,6 +164,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 // Delete unfreezes in finally, unlike add and update, so the form is never left
                 // frozen while the delete waits.
                 TemporaryForm.Freeze(false);
+                if (!this.GetBubbleEvent())
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
 

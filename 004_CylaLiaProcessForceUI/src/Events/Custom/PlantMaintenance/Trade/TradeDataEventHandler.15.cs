@@ -38,6 +38,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 TemporaryForm.Freeze(false);
                 // Returning false cancels the add and shows the exception message to the user.
                 SetBubbleEvent(false, ex.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject((object)TemporaryForm);
             }
         }
 
@@ -80,6 +81,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
             {
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, ex.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject((object)TemporaryForm);
             }
         }
 
@@ -90,6 +92,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
             try
             {
                 (TemporaryUdo as API.Core.UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
+                if (!businessObjectInfo.ActionSuccess)
+                    return;
                 (TemporaryUdo as API.Core.UIUDOBean).LoadToForm(TemporaryForm);
                 var dataSources = TemporaryForm.DataSources;
                 var userDataSources = dataSources.UserDataSources;
@@ -175,6 +179,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 // Unlike add and update, the form is unfrozen here on every path, so the
                 // after-delete event unfreezes a form that is already unfrozen.
                 TemporaryForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject((object)TemporaryForm);
             }
         }
 

@@ -37,6 +37,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 // Cancelling the bubble stops the add, and the exception text is shown as the
                 // reason.
                 SetBubbleEvent(false, e.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
         public override void OnFormDataAddAfter(ref PBusinessObjectInfo businessObjectInfo)
@@ -73,6 +74,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 // As in add, the freeze is released here only when the update is cancelled.
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, e.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
         public override void OnFormDataUpdateAfter(ref PBusinessObjectInfo businessObjectInfo)
@@ -80,6 +82,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
             try
             {
                 (TemporaryUdo as UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
+                if (!businessObjectInfo.ActionSuccess)
+                    return;
                 (TemporaryUdo as UIUDOBean).LoadToForm(TemporaryForm);
 
                 // The DataSources and UserDataSources COM wrappers are released in the inner
@@ -150,9 +154,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
             }
             finally
             {
-                // Delete unfreezes here in every case, but the form itself is released only in
-                // OnFormDataDeleteAfter.
+                // Delete unfreezes here in every case; the form itself is released here when the
+                // delete is cancelled, else in OnFormDataDeleteAfter.
                 TemporaryForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
         public override void OnFormDataDeleteAfter(ref PBusinessObjectInfo businessObjectInfo)

@@ -28,6 +28,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 // Cancelling the bubble aborts the add and shows the message, so a load failure
                 // never reaches the database.
                 SetBubbleEvent(false, ex.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
         public override void OnFormDataAddAfter(ref PBusinessObjectInfo businessObjectInfo)
@@ -62,6 +63,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
             {
                 TemporaryForm.Freeze(false);
                 SetBubbleEvent(false, ex.Message);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
         public override void OnFormDataUpdateAfter(ref PBusinessObjectInfo businessObjectInfo)
@@ -69,6 +71,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
             try
             {
                 (TemporaryUdo as UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
+                if (!businessObjectInfo.ActionSuccess)
+                    return;
                 (TemporaryUdo as UIUDOBean).LoadToForm(TemporaryForm);
                 var dataSources = TemporaryForm.DataSources;
                 var dataSourceParams = dataSources.UserDataSources;
@@ -139,6 +143,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
             finally
             {
                 TemporaryForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
             }
         }
         public override void OnFormDataDeleteAfter(ref PBusinessObjectInfo businessObjectInfo)

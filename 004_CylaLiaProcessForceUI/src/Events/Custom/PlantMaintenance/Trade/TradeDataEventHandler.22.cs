@@ -41,6 +41,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                     // The form is only unfrozen here on failure; on success it stays frozen until
                     // OnFormDataAddAfter unfreezes and releases it.
                     SetBubbleEvent(false, ex.Message);
+                    Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception ex)
@@ -93,6 +94,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                     // Stops the update when reading from the form or writing back to it fails. On
                     // success the form stays frozen until OnFormDataUpdateAfter unfreezes it.
                     SetBubbleEvent(false,ex.Message);
+                    Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception ex)
@@ -108,6 +110,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 try
                 {
                     (TemporaryUdo as UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
+                    if (!businessObjectInfo.ActionSuccess)
+                        return;
                     (TemporaryUdo as UIUDOBean).LoadToForm(TemporaryForm);
                     var ds = TemporaryForm.DataSources;
                     var uds = ds.UserDataSources;
@@ -116,9 +120,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                         var dsItem = uds.Item("Load");
                         try
                         {
-                            // Sets the "Load" user data source to "2" after every update, so that
-                            // code reading the flag can tell a load caused by an update apart from
-                            // other loads.
+                            // Sets the "Load" user data source to "2" after a successful update, so
+                            // that code reading the flag can tell a load caused by an update apart
+                            // from other loads.
                             dsItem.ValueEx = "2";
                         }
                         finally
@@ -192,6 +196,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                     // delete goes ahead. TemporaryForm is not released here; OnFormDataDeleteAfter
                     // releases it.
                     TemporaryForm.Freeze(false);
+                    if (!GetBubbleEvent())
+                        Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception ex)

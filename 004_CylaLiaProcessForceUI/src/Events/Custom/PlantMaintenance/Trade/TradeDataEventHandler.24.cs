@@ -44,6 +44,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 // Cancelling the bubble stops the add, and the exception message is shown to the
                 // user.
                 base.SetBubbleEvent(false, exception.Message);
+                Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -78,6 +79,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
             {
                 TemporaryForm.Freeze(false);
                 base.SetBubbleEvent(false, exception.Message);
+                Memory.ReleaseComObject(TemporaryForm);
             }
         }
 
@@ -86,6 +88,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
             try
             {
                 (TemporaryUdo as UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
+                if (!businessObjectInfo.ActionSuccess)
+                    return;
                 (TemporaryUdo as UIUDOBean).LoadToForm(TemporaryForm);
                 DataSource dataSource = TemporaryForm.DataSources;
                 UserDataSources userDataSources = dataSource.UserDataSources;
@@ -158,6 +162,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 // Unlike add and update, delete unfreezes here, so the form is not kept frozen
                 // until the After event.
                 TemporaryForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    Memory.ReleaseComObject(TemporaryForm);
             }
         }
 

@@ -40,6 +40,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
 					// Cancels the add and shows the error text, so the record is not saved with
 					// data that failed to load.
 					SetBubbleEvent(false, e.Message);
+					Memory.ReleaseComObject(TemporaryForm);
 					return;
 				}
 			}
@@ -89,6 +90,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
 				{
 					TemporaryForm.Freeze(false);
 					SetBubbleEvent(false, e.Message);
+					Memory.ReleaseComObject(TemporaryForm);
 					return;
 				}
 			}
@@ -104,6 +106,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
 				try
 				{
 					(TemporaryUdo as UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
+					if (!businessObjectInfo.ActionSuccess)
+						return;
 					(TemporaryUdo as UIUDOBean).LoadToForm(TemporaryForm);
 					var ds = TemporaryForm.DataSources;
 					var userDS = ds.UserDataSources;
@@ -115,8 +119,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
 							try
 							{
 								// The "Load" user data source holds the form's load state; value 2
-								// is written after every update, whatever the outcome of the
-								// update.
+								// is written after a successful update.
 								dbs.ValueEx = "2";
 							}
 							finally
@@ -185,6 +188,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
 				finally
 				{
 					TemporaryForm.Freeze(false);
+					if (!GetBubbleEvent())
+						Memory.ReleaseComObject(TemporaryForm);
 				}
 			}
 			catch (Exception ex)

@@ -47,6 +47,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
 					// Setting the bubble flag to false cancels the add and shows the exception
 					// text to the user.
 					this.SetBubbleEvent(false, ex.Message);
+					Memory.ReleaseComObject(TemporaryForm);
 				}
 			}
 			catch (System.Exception)
@@ -90,6 +91,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
 				{
 					TemporaryForm.Freeze(false);
 					this.SetBubbleEvent(false, ex.Message);
+					Memory.ReleaseComObject(TemporaryForm);
 				}
 			}
 			catch (System.Exception)
@@ -103,6 +105,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
 			try
 			{
 				(TemporaryUdo as API.Core.UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
+				if (!businessObjectInfo.ActionSuccess)
+					return;
 				(TemporaryUdo as API.Core.UIUDOBean).LoadToForm(TemporaryForm);
 				// Update reuses the shared form and record from the before-update step, so both
 				// steps must run as a pair on the same handler instance.
@@ -183,6 +187,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
 				{
 					// Delete unfreezes in every case, and the after-event unfreezes again.
 					TemporaryForm.Freeze(false);
+					if (!this.GetBubbleEvent())
+						Memory.ReleaseComObject(TemporaryForm);
 				}
 			}
 			catch (System.Exception)

@@ -41,6 +41,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                     // shown as the reason.
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, ex.Message);
+                    Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception ex)
@@ -97,6 +98,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 {
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, ex.Message);
+                    Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception ex)
@@ -112,6 +114,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 try
                 {
                     TemporaryUdo.AfterUpdate(businessObjectInfo.ActionSuccess);
+                    if (!businessObjectInfo.ActionSuccess)
+                        return;
                     // The finished record is loaded back so the form shows any values changed by
                     // AfterUpdate.
                     TemporaryUdo.LoadToForm(TemporaryForm);
@@ -200,6 +204,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                     // Unlike add and update, the form is unfrozen here because the delete needs no
                     // redraw while it runs. The Delete-after handler still releases the form.
                     TemporaryForm.Freeze(false);
+                    if (!GetBubbleEvent())
+                        Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception ex)

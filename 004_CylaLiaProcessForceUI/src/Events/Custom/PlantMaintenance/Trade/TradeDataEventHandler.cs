@@ -47,6 +47,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                     // unfrozen here rather than left frozen.
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, e.Message);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception E)
@@ -98,6 +99,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                     // The update is cancelled, so the freeze taken above is undone here.
                     TemporaryForm.Freeze(false);
                     SetBubbleEvent(false, e.Message);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception E)
@@ -113,6 +115,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 try
                 {
                     (TemporaryUdo as UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
+                    if (!businessObjectInfo.ActionSuccess)
+                        return;
                     (TemporaryUdo as UIUDOBean).LoadToForm(form: TemporaryForm);
                     {
                         // Each COM collection is held in its own variable so the finally block
@@ -209,6 +213,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 finally
                 {
                     TemporaryForm.Freeze(false);
+                    if (!GetBubbleEvent())
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(TemporaryForm);
                 }
             }
             catch (Exception E)

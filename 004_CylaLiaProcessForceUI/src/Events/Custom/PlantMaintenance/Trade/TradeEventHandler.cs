@@ -183,8 +183,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                         SetBubbleEvent(false);
                     }
                 };
-                // The Class column is checked for a qualification code on the same line, not for a
-                // class value, before the class screen opens.
+                // The class screen opens only for a line that has a class.
                 if (itemEvent.ItemUID == "DORBEFEN_TRD2" && itemEvent.ColUID == "Class")
                 {
                     try
@@ -192,7 +191,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                         var inputDoc = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.frmTrade) as ITrade;
                         (inputDoc as UIUDOBean).LoadFromForm(form);
                         inputDoc.Qualifications.SetCurrentLine(itemEvent.Row - 1);
-                        if (!string.IsNullOrEmpty(inputDoc.Qualifications.U_QualificationCode))
+                        if (!string.IsNullOrEmpty(inputDoc.Qualifications.U_Class))
                             FormDispatcher.Dispatch("DORBEFEN_Class").LoadForm();
                     }
                     finally
