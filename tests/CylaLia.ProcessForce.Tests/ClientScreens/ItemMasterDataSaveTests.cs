@@ -45,7 +45,7 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
             user.Do("menu", "3073");
             user.Do("set", "150", "5", "JAM");
             user.Do("press", "150", "1");
-            user.Do("set", "150", "30", "V2");
+            user.Do("set", "150", "16", "V2");
             user.Do("press", "150", "1");
 
             Assert.Equal("V1 N 100 | V2 Y 0", ClientUser.Rows(company, "SELECT \"U_VendorCode\", \"U_IsDefault\", CAST(\"U_Percentage\" AS integer) FROM \"@DORBEFEN_PVR1\" ORDER BY \"LineId\""));

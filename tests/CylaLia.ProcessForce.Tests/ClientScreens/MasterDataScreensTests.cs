@@ -29,7 +29,7 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
             user.Do("menu", "1281");
             user.Do("set", "150", "5", "CAKE");
             user.Do("press", "150", "1");
-            user.Do("set", "150", "30", "V1");
+            user.Do("set", "150", "16", "V1");
             user.Do("press", "150", "1");
             Assert.Equal("CAKE V1 | V1 Y", ClientUser.Rows(company, "SELECT \"ItemCode\", \"CardCode\" FROM \"OITM\"") + " | " +
                 ClientUser.Rows(company, "SELECT \"U_VendorCode\", \"U_IsDefault\" FROM \"@DORBEFEN_PVR1\""));
