@@ -97,6 +97,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (Exception exc)
@@ -104,6 +105,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
                 // Any exception cancels the update, in the same way as a failed check.
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", exc.Message));
                 ExceptionHandler.RegisterError(exc.Message, true, exc);
+                Memory.ReleaseComObject(tempForm);
             }
         }
         [Log]
@@ -121,6 +123,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", exc.Message);
                 ExceptionHandler.RegisterError(exc.Message, true, exc);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
             }
         }
         [Log]
