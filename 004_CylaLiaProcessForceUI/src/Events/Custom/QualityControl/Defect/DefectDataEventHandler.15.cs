@@ -119,6 +119,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
         {
             try
             {
+                tempForm.Freeze(true);
                 (tempUdo as UIUDOBean).LoadToForm(tempForm);
                 // Unfreeze is repeated in the catch instead of a finally, so each path unfreezes
                 // exactly once.
