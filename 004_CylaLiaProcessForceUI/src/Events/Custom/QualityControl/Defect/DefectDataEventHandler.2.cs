@@ -93,8 +93,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
             try
             {
                 // Unlike the other handlers, the form and document are kept in fields so
-                // OnFormDataUpdateAfter can reuse them. The form is neither frozen here nor
-                // released, because the after-update handler still uses it.
+                // OnFormDataUpdateAfter can reuse them. The form is not frozen here, and is
+                // released here only when the update is cancelled; otherwise the after-update
+                // handler still uses it.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.ProcessForceDefectType);
 
@@ -102,12 +103,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (Exception ex)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+                Memory.ReleaseComObject(tempForm);
             }
         }
 
@@ -122,8 +125,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
             try
             {
                 (tempUdo as UIUDOBean).LoadToForm(tempForm);
-                // Unfreezes the form in both the success and error paths; no finally block is
-                // used, so both branches must keep this call.
+                // Unfreezes the form in both the success and error paths; the finally block only
+                // releases the form, so both branches must keep this call.
                 tempForm.Freeze(false);
             }
             catch (Exception ex)
@@ -131,6 +134,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
             }
         }
 
