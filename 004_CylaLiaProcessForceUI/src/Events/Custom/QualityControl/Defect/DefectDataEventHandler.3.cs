@@ -92,17 +92,22 @@ internal partial class DefectDataEventHandler : ApplicationDataEvent
         {
             // tempForm and tempUdo carry state from this handler to OnFormDataUpdateAfter, so the
             // two must run in pairs on the same form. This handler never freezes the form and
-            // never releases tempForm; the After handler only unfreezes it.
+            // releases tempForm only when it cancels the update; the After handler unfreezes and
+            // releases it.
             tempForm = businessObjectInfo.CurrentForm;
             tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.Defect);
             (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
             if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+            {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                Memory.ReleaseComObject(tempForm);
+            }
         }
         catch (Exception exception)
         {
             SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", exception.Message));
             ExceptionHandler.RegisterError(exception.Message, true, exception);
+            Memory.ReleaseComObject(tempForm);
         }
     }
 
@@ -125,6 +130,11 @@ internal partial class DefectDataEventHandler : ApplicationDataEvent
             tempForm.Freeze(false);
             StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", exception.Message);
             ExceptionHandler.RegisterError(exception.Message, true, exception);
+        }
+        finally
+        {
+            Memory.ReleaseComObject(tempForm);
+            tempForm = null;
         }
     }
 
