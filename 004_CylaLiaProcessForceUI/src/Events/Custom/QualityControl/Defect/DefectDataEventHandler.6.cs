@@ -109,7 +109,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
             try
             {
                 // Stored in fields rather than locals because OnFormDataUpdateAfter reuses this
-                // form and bean; for that reason the form is not released here.
+                // form and bean; for that reason the form is released here only when the update
+                // is cancelled.
                 tempForm = businessObjectInfo.CurrentForm;
                 
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.udoDefect);
@@ -118,12 +119,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
                 // A false result cancels the update and shows the bean's own ErrorDescription to
                 // the user.
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
+                }
             }
             catch (Exception ex)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+                Memory.ReleaseComObject(tempForm);
             }
         }
         #endregion
@@ -150,6 +155,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
         #endregion
