@@ -115,6 +115,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
     {
       try
       {
+        if (tempForm != null)
+          Memory.ReleaseComObject(tempForm);
         tempForm = businessObjectInfo.CurrentForm;
          // The form and the business object are kept in fields so that OnFormDataUpdateAfter can
          // write back from the same object that was validated here.
