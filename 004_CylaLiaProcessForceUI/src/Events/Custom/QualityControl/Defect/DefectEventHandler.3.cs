@@ -89,11 +89,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
                 finally
                 {
                     oForm.Freeze(false);
-                    // The form is released only inside this branch, so it is only released when a
-                    // refresh ran.
+                    // The form is released here after a refresh, and in the else branch when skipped.
                     Memory.ReleaseComObject(oForm);
 
                 }
+            }
+            else
+            {
+                Memory.ReleaseComObject(oForm);
             }
         }
 
