@@ -51,7 +51,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.DefectGroup
             try
             {
                 // The form and document are kept in fields rather than locals because
-                // OnFormDataUpdateAfter reuses them, so the form is not released here.
+                // OnFormDataUpdateAfter reuses them, so the form is released here only when the
+                // update is cancelled.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.DefectGroup) as IDefectGroup;
                 tempUdo.LoadFromForm(tempForm, true);
@@ -59,12 +60,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.DefectGroup
                 if (!tempUdo.LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (Exception ex0)
             {
                 SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex0.Message));
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex0.Message, true, ex0);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
             }
         }
 
@@ -85,6 +88,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.DefectGroup
                 tempForm.Freeze(false);
                 CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex0.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex0.Message, true, ex0);
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
             }
         }
 
