@@ -75,17 +75,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.DefectGroup
             {
                 // Unlike the other handlers, this stores the form and bean in fields so that
                 // OnFormDataUpdateAfter can write the saved data back to the same form. The form
-                // is not released here for that reason.
+                // is released here only when the update is cancelled.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.IDefectGroup) as IDefectGroup;
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm);
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                {
                     this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
+                }
             }
             catch (Exception ex)
             {
                 this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+                Memory.ReleaseComObject(tempForm);
 
             }
         }
@@ -107,6 +111,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.DefectGroup
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
             }
         }
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
