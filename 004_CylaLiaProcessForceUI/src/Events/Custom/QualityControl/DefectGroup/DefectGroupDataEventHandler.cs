@@ -61,18 +61,22 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.DefectGroup
             {
                 // The form and bean go into shared fields because OnFormDataUpdateAfter reuses
                 // them to refresh the form; unlike the add and delete handlers, the form is
-                // neither frozen nor released here.
+                // not frozen here and is released here only when the update is refused.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.idPF_DefectGrp) as IDefectGroup;
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
 
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                {
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                }
             }
             catch (Exception ex)
             {
                 SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
             }
         }
 
@@ -87,10 +91,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.DefectGroup
                 (tempUdo as UIUDOBean).LoadToForm(tempForm);
                 // Unfreezing happens on both paths, since this method has no finally block.
                 tempForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
             }
             catch (Exception ex)
             {
                 tempForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 // The after-update event can no longer be cancelled, so errors only go to the
                 // status bar.
                 CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
