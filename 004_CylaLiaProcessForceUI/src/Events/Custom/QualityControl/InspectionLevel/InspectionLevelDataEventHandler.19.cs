@@ -84,11 +84,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
                     (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
 
                     if ((tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm) == false)
+                    {
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                        Memory.ReleaseComObject(tempForm);
+                    }
                 }
                 catch (Exception exc)
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", exc.Message));
+                    Memory.ReleaseComObject(tempForm);
                     ExceptionHandler.RegisterError(exc.Message, true, exc);
                 }
             }
@@ -120,6 +124,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
                     // in the status bar and nothing is cancelled.
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", exc.Message);
                     ExceptionHandler.RegisterError(exc.Message, true, exc);
+                }
+                finally
+                {
+                    Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (Exception Error)
