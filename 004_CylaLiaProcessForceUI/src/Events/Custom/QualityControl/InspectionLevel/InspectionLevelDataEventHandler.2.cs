@@ -62,7 +62,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
             try
             {
                 // The form and object are kept in fields so that OnFormDataUpdateAfter can reuse
-                // them; the form is not released here, since the after-event still uses it.
+                // them; the form is released here only when the update is cancelled, since the
+                // after-event still uses it otherwise.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.InspectionLevel) as IInspectionLevel;
                 ((UIUDOBean)tempUdo).LoadFromForm(tempForm, true);
@@ -71,11 +72,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
                 if (!((UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ((IUDOBean)tempUdo).ErrorDescription));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (Exception ex)
             {
                 SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
         }
@@ -94,6 +97,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
                 tempForm.Freeze(false);
                 CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
             }
         }
 
