@@ -87,7 +87,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
         {
             try
             {
-                // This form is not released here, because UpdateAfter still needs it.
+                // This form is released here only when the update is refused (UpdateAfter does
+                // not run then); otherwise UpdateAfter still needs it.
                 tempForm = businessObjectInfo.CurrentForm as Form;
 
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.InspectionLevel) as IInspectionLevel;
@@ -95,11 +96,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (Exception ex)
             {
                 this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+                Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
         }
@@ -114,11 +117,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
             {
                 (tempUdo as UIUDOBean).LoadToForm(tempForm);
                 tempForm.Freeze(false);
+                Core.DI.Tools.Memory.ReleaseComObject(tempForm);
             }
             catch (Exception ex)
             {
                 // The form is unfrozen on both paths, because this method has no finally block.
                 tempForm.Freeze(false);
+                Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
