@@ -89,7 +89,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
                 {
                     // The form and document are kept in fields rather than locals because
                     // OnFormDataUpdateAfter reuses them. This handler must run first, and the form
-                    // is not released here so that it stays usable there.
+                    // is released here only when the update is cancelled, so that it stays usable
+                    // there.
                     tempForm = businessObjectInfo.CurrentForm;
 
                     tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.InspectionLevel) as IInspectionLevel;
@@ -97,12 +98,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
                     if (!(tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                     {
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
-
+                        Memory.ReleaseComObject(tempForm);
                     }
                 }
                 catch (Exception ex)
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+                    Memory.ReleaseComObject(tempForm);
                     ExceptionHandler.RegisterError(ex.Message, true, ex);
 
                 }
@@ -135,6 +137,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
                     tempForm.Freeze(false);
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                     ExceptionHandler.RegisterError(ex.Message, true, ex);
+                }
+                finally
+                {
+                    Memory.ReleaseComObject(tempForm);
                 }
 
 
