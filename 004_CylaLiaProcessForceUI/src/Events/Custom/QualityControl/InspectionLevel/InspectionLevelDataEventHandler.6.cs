@@ -61,7 +61,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
             {
                 // The form and document are kept in fields rather than locals because
                 // OnFormDataUpdateAfter reuses them after the save. For the same reason the form
-                // is not released here, unlike the add, delete and load handlers.
+                // is released here only when the update is cancelled, unlike the add, delete and
+                // load handlers.
                 tempForm = businessObjectInfo.CurrentForm;
 
                 tempUdo = (UdoFactoryClass.CreateDocument("", ObjectTypes.QualityControl_InspectionLvl) as IInspectionLevel);
@@ -69,11 +70,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 { 
                     SetBubbleEvent( false, Translation.GetTranslatedMessage( "DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription ));
+                    Memory.ReleaseComObject( tempForm);
                 }
             }
             catch (System.Exception ex)
             {
                 SetBubbleEvent( false, Translation.GetTranslatedMessage( "DORBEFEN_ProcessForceForm_UpdateError", ex.Message ));
+                Memory.ReleaseComObject( tempForm);
                 ExceptionHandler.RegisterError( ex.Message, true, ex);
             }
         }
@@ -91,6 +94,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError( ex.Message, true, ex);
+            }
+            finally
+            {
+                Memory.ReleaseComObject( tempForm);
             }
         }
 
