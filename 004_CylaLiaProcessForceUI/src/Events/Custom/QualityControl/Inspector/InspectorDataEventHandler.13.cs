@@ -97,12 +97,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
                 tempUdo = (IInspector)UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.DORBEFEN_OInspector);
                 ((API.Core.UIUDOBean)tempUdo).LoadFromForm(tempForm, true);
                 if (((API.Core.UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm) == false)
+                {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ((API.Core.IUDOBean)tempUdo).ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
             catch (System.Exception ex)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+                if (tempForm != null)
+                {
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
         }
 
@@ -114,15 +123,20 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
         {
             try
             {
+                tempForm.Freeze(true);
                 ((API.Core.UIUDOBean)tempUdo).LoadToForm(tempForm);
-                // The form is unfrozen on both the success and error paths because this method has
-                // no finally block.
+                // The form is unfrozen and released on both the success and error paths because
+                // this method has no finally block.
                 tempForm.Freeze(false);
+                Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
             catch (System.Exception ex)
             {
                 // This is repeated here so the form does not stay frozen when LoadToForm throws.
                 tempForm.Freeze(false);
+                Memory.ReleaseComObject(tempForm);
+                tempForm = null;
                 CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", new object[] { ex.Message });
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
