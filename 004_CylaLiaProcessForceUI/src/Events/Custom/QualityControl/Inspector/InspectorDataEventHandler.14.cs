@@ -93,25 +93,35 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
             {
                 // The form and business object are kept in fields so that OnFormDataUpdateAfter
                 // can write back to the same form with the object that was checked here. Because
-                // of this, the form is not released in this method.
+                // of this, the form is released in this method only when the update is cancelled.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = (IInspector)UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OQCI);
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                {
                     this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError",
                         ((IUDOBean)tempUdo).ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
             catch (Exception ex)
             {
                 // Any failure while checking cancels the update, just as a failed check would.
                 this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+                if (tempForm != null)
+                {
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
         }
         public override void OnFormDataUpdateAfter(ref PBusinessObjectInfo businessObjectInfo)
         {
             try
             {
+                tempForm.Freeze(true);
                 (tempUdo as UIUDOBean).LoadToForm(tempForm);
                 // Unfreezing here and in the catch block ensures the form ends up unfrozen
                 // whichever path is taken.
@@ -122,6 +132,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                if (tempForm != null)
+                {
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
         }
 
