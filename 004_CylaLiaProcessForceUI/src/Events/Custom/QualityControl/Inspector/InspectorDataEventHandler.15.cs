@@ -150,8 +150,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
                 {
                     // tempForm and tempUdo are kept in fields, not locals, because
                     // OnFormDataUpdateAfter reuses them to write the saved data back to the form.
-                    // Neither is released here, since the after-update handler still needs the
-                    // form.
+                    // Neither is released here unless the update is cancelled, since the
+                    // after-update handler still needs the form.
                     tempForm = businessObjectInfo.CurrentForm;
 					tempUdo = (IInspector)UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.Inspector);
 					(tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
@@ -159,12 +159,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
 					// the update does not reach the database. The message then carries the
 					// object's ErrorDescription.
 					if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+					{
 						SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+						Memory.ReleaseComObject(tempForm);
+						tempForm = null;
+					}
                 }
                 catch (Exception exception)
                 {
 					SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", exception.Message));
 					ExceptionHandler.RegisterError(exception.Message, true, exception);
+					if (tempForm != null)
+					{
+						Memory.ReleaseComObject(tempForm);
+						tempForm = null;
+					}
 				}
             }
             catch (Exception ex)
@@ -180,11 +189,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
             {
 				try
 				{
+					tempForm.Freeze(true);
 					(tempUdo as UIUDOBean).LoadToForm(tempForm);
 					// Freeze is lifted only after LoadToForm has written the data back, so the
 					// user never sees the form half-refreshed. If LoadToForm throws, the catch
-					// lifts the freeze instead. This handler never sets a freeze itself, so the
-					// call must stay on both paths.
+					// lifts the freeze instead. The freeze is set at the start of this handler, so
+					// the call must stay on both paths.
 					tempForm.Freeze(false);
 				}
 				catch (Exception exception)
@@ -192,6 +202,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
 					tempForm.Freeze(false);
 					StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", exception.Message);
 					ExceptionHandler.RegisterError(exception.Message, true, exception);
+				}
+				finally
+				{
+					Memory.ReleaseComObject(tempForm);
+					tempForm = null;
 				}
 			}
             catch (Exception ex)
