@@ -99,8 +99,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
             try
             {
                 // The form and the inspector object are kept in tempForm and tempUdo because
-                // OnFormDataUpdateAfter reads both. That is why this handler does not release the
-                // form the way the add, delete and load handlers do.
+                // OnFormDataUpdateAfter reads both. That is why this handler releases the form only
+                // when the update is cancelled, unlike the add, delete and load handlers.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.ctInspector) as IInspector;
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
@@ -110,12 +110,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage(@"DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Tools.Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
                 }
             }
             catch (Exception ex)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage(@"DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                 ExceptionHandler.RegisterError(ex.Message);
+                if (tempForm != null)
+                {
+                    Tools.Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
         }
 
@@ -126,6 +133,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
             // come from an earlier event or are null.
             try
             {
+                tempForm.Freeze(true);
                 (tempUdo as UIUDOBean).LoadToForm(tempForm);
                 tempForm.Freeze(false);
             }
@@ -136,6 +144,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
                 tempForm.Freeze(false);
                 Tools.StatusBarTools.DisplayErrorMessage(@"DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message);
+            }
+            finally
+            {
+                Tools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
