@@ -97,6 +97,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
         {
             try
             {
+                if (tempForm != null) Memory.ReleaseComObject(tempForm);
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.Inspector);
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
@@ -105,6 +106,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
                 }
 
             }
@@ -112,6 +115,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+                if (tempForm != null) Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
@@ -119,10 +124,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
         {
             try
             {
+                tempForm.Freeze(true);
                 (tempUdo as UIUDOBean).LoadToForm(tempForm);
-                // Unlike the add, delete and load handlers, this method never freezes the form, so
-                // this unfreeze is its only form call besides LoadToForm; the form reference is
-                // kept and not released here.
+                // Like the add, delete and load handlers, this method freezes the form while it
+                // writes to it and releases the form kept by the update-before handler at the end.
                 tempForm.Freeze(false);
             }
             catch (Exception ex)
@@ -130,6 +135,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                if (tempForm != null) Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
