@@ -93,12 +93,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
                     if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                     {
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                        Memory.ReleaseComObject(tempForm);
+                        tempForm = null;
                     }
                 }
                 catch (Exception ee)
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ee.Message));
                     ExceptionHandler.RegisterError(ee.Message, true, ee);
+                    if (tempForm != null)
+                    {
+                        Memory.ReleaseComObject(tempForm);
+                        tempForm = null;
+                    }
                 }
             }
         }
@@ -110,6 +117,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
                 // catch.
                 try
                 {
+                    tempForm.Freeze(true);
                     (tempUdo as UIUDOBean).LoadToForm(tempForm);
                     // Freeze(false) runs on both the success and the error path, so the form is
                     // unfrozen whichever way the load goes.
@@ -120,6 +128,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
                     tempForm.Freeze(false);
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ee.Message);
                     ExceptionHandler.RegisterError(ee.Message, true, ee);
+                }
+                finally
+                {
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
                 }
             }
         }
