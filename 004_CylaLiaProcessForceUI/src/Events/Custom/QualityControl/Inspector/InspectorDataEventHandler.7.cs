@@ -102,12 +102,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
             {
                 // These are class-level fields rather than locals, so that OnFormDataUpdateAfter
                 // can write the same UDO back to the same form.
+                if (tempForm != null)
+                    Memory.ReleaseComObject(tempForm);
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.Inspector);
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     base.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
                     return;
                 }
             }
@@ -115,6 +119,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
             {
                 base.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+                if (tempForm != null)
+                    Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
@@ -127,6 +134,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
         {
             try
             {
+                tempForm.Freeze(true);
                 (tempUdo as UIUDOBean).LoadToForm(tempForm);
                 // Unfreezes on both the success and the error path, so the form is not left frozen
                 // whichever way the write-back ends.
@@ -137,6 +145,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                if (tempForm != null)
+                    Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
