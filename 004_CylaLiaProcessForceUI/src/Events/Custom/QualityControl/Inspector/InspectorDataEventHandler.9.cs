@@ -92,8 +92,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
         /// <summary>
         /// These fields carry the form and the object from OnFormDataUpdateBefore to
         /// OnFormDataUpdateAfter, so the after-handler depends on the before-handler having run
-        /// first for the same update. The form is not released in the before-handler because the
-        /// after-handler still uses it.
+        /// first for the same update. The form is released in the before-handler only when the update
+        /// is cancelled, because the after-handler still uses it.
         /// </summary>
         IInspector tempUdo;
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
@@ -106,9 +106,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
                 tempUdo.LoadFromForm(tempForm, true);
 
                 if (!tempUdo.LoadToFormBeforeUpdate(tempForm))
+                {
                     SetBubbleEvent(false,
                         Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError",
                             tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
             catch (System.Exception ex)
             {
@@ -116,6 +120,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
                     Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError",
                         ex.Message));
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+                if (tempForm != null)
+                {
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
         }
 
@@ -125,6 +134,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
             {
                 // This writes back the state captured before the update, which is held in the
                 // field rather than rebuilt from the form.
+                tempForm.Freeze(true);
                 tempUdo.LoadToForm(tempForm);
                 tempForm.Freeze(false);
             }
@@ -135,6 +145,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
