@@ -82,8 +82,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
         
         /// <summary>
         /// Keeps the form and document in fields rather than locals, so OnFormDataUpdateAfter can
-        /// push the validated document back onto the same form; neither is released here for that
-        /// reason.
+        /// push the validated document back onto the same form; for that reason the form is released
+        /// here only when the update is cancelled.
         /// </summary>
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
@@ -95,12 +95,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
                 // A false result cancels the update through SetBubbleEvent(false), and the
                 // document's ErrorDescription becomes the user message.
                 if(!(tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
             catch (System.Exception ex)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+                if (tempForm != null)
+                {
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
         }
 
@@ -113,10 +122,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
         {
             try
             {
+                tempForm.Freeze(true);
                 (tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(tempForm);
-                // Freeze(false) is issued here even though OnFormDataUpdateBefore never freezes
-                // the form; the catch repeats it so a failed LoadToForm still leaves the form
-                // unfrozen.
+                // Freeze(false) lifts the freeze set above; the catch repeats it so a failed
+                // LoadToForm still leaves the form unfrozen.
                 tempForm.Freeze(false);
             }
             catch (System.Exception ex)
@@ -124,6 +133,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
