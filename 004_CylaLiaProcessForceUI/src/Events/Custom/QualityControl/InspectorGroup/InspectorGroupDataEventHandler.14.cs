@@ -64,8 +64,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorGroup
 
         /// <summary>
         /// Keeps this form and document in tempForm and tempUdo because the after-update handler
-        /// reuses both. The form is not released or unfrozen here, since it is still used after the
-        /// update.
+        /// reuses both. The form is not unfrozen here, and released only when the update is
+        /// cancelled, since it is still used after the update.
         /// </summary>
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
@@ -77,12 +77,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorGroup
                     tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.InspectorGroup);
                     (tempUdo as UIUDOBean).LoadFromForm(form, true);
                     if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(form))
+                    {
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                        Memory.ReleaseComObject(form);
+                        tempForm = null;
+                    }
                 }
                 catch (Exception ex)
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                     ExceptionHandler.RegisterError(ex.Message, showMessageBox: true, exception: ex);
+                    Memory.ReleaseComObject(form);
+                    tempForm = null;
                 }
             }
             catch (Exception)
@@ -112,6 +118,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorGroup
                     tempForm.Freeze(false);
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                     ExceptionHandler.RegisterError(ex.Message, showMessageBox: true, exception: ex);
+                }
+                finally
+                {
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
                 }
             }
             catch (Exception)
