@@ -72,7 +72,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorGroup
             try
             {
                 // The form and UDO go into fields, not locals, because OnFormDataUpdateAfter
-                // reuses both, so the form is not released here.
+                // reuses both, so the form is released here only when the update is cancelled.
                 tempForm = businessObjectInfo.CurrentForm;
                 // loading information to udo
                 tempUdo = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.InspectorGrp);
@@ -80,7 +80,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorGroup
                 // Returning false from the before-update load cancels the save through
                 // SetBubbleEvent(false), with the UDO's own error text.
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                {
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
             catch (Exception ex)
             {
@@ -88,6 +92,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorGroup
                 // written.
                 SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+                if (tempForm != null)
+                {
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
         }
 
@@ -113,6 +122,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorGroup
                 tempForm.Freeze(false);
                 CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
