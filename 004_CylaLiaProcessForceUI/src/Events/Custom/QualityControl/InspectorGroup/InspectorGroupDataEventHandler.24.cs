@@ -87,7 +87,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorGroup
         {
             try
             {
-                // This form is not released here, because UpdateAfter still needs it.
+                // The form is released here only when the update is cancelled, because UpdateAfter
+                // still needs it; one kept by an update that never reached UpdateAfter goes first.
+                if (tempForm != null)
+                    Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 tempForm = businessObjectInfo.CurrentForm as Form;
 
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.InspectorGroup);
@@ -95,12 +98,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorGroup
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
                 }
             }
             catch (Exception ex)
             {
                 this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+                if (tempForm != null)
+                    Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
@@ -118,10 +126,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorGroup
             }
             catch (Exception ex)
             {
-                // The form is unfrozen on both paths, because this method has no finally block.
+                // The form is unfrozen on both paths, so a failed reload never leaves it frozen.
                 tempForm.Freeze(false);
                 CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                if (tempForm != null)
+                    Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
