@@ -62,19 +62,26 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorGroup
             {
                 // The form and UDO are kept in fields, not locals, because OnFormDataUpdateAfter
                 // reloads the same instance; that handler relies on this one having run first, and
-                // the form is not released here.
+                // the form is released here only when the update is cancelled.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = (IInspectorGroup)UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OInspectorGroup);
                 ((UIUDOBean)tempUdo).LoadFromForm(tempForm, true);
                 if (!((UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ((IUDOBean)tempUdo).ErrorDescription));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
                 }
             }
             catch (Exception e)
             {
                 SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(e.Message, true, e);
+                if (tempForm != null)
+                {
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
         }
 
@@ -93,6 +100,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorGroup
                 tempForm.Freeze(false);
                 CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(e.Message, true, e);
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
