@@ -49,7 +49,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorGroup
             {
                 // The form and object are kept in fields so that OnFormDataUpdateAfter can reuse
                 // them. The after handler therefore depends on this handler having run first for
-                // the same update.
+                // the same update, and the form is released here only when the update is cancelled.
                 tempForm = businessObjectInfo.CurrentForm;
 
                 tempUdo = API.Core.Factory.UdoFactoryClass.CreateDocument(CylaLia.ProcessForce.API.CodeStrings.TABLE_NAME, CylaLia.ProcessForce.API.Core.ObjectTypes.oInspectorGroup);
@@ -58,12 +58,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorGroup
                 // Returning false from the check cancels the update and shows the object's own
                 // error description.
                 if (!((UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
+                {
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ((IUDOBean)tempUdo).ErrorDescription));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
             catch (System.Exception Ex)
             {
                 SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", Ex.Message));
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(Ex.Message, true, Ex);
+                if (tempForm != null)
+                {
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
         }
 
@@ -80,6 +89,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorGroup
                 tempForm.Freeze(false);
                 CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", Ex.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(Ex.Message, true, Ex);
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
