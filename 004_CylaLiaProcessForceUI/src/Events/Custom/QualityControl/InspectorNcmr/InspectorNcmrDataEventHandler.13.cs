@@ -106,14 +106,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorNcmr
                 // A false result cancels the update; the document's own error description is
                 // shown.
                 if (!((UdoBean.UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
+                {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError",
                                                                               tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
             catch (Exception exc)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError",
                                                                           exc.Message));
                 ExceptionHandler.RegisterError(exc.Message, true, exc);
+                if (tempForm != null)
+                    Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
@@ -126,8 +133,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorNcmr
             try
             {
                 ((UdoBean.UIUDOBean)tempUdo).LoadToForm(tempForm);
-                // Freeze(false) appears in both branches because no finally block is used here.
-                // tempForm is not released, since the field keeps the reference.
+                // Freeze(false) appears in both branches; the finally block releases tempForm.
                 tempForm.Freeze(false);
             }
             catch (Exception exc)
@@ -135,6 +141,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorNcmr
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", exc.Message);
                 ExceptionHandler.RegisterError(exc.Message, true, exc);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
@@ -234,9 +245,14 @@ SELECT b.""DocEntry""
                     rs.DoQuery(subsql);
                     // With no match the quantity reference on that row is left as it was. With
                     // several matches only the first row's DocEntry is used.
-                    if (rs.RecordCount <= 0) continue;
+                    if (rs.RecordCount <= 0)
+                    {
+                        Memory.ReleaseComObject(rs);
+                        continue;
+                    }
 
                     var operSubLineId = rs.Fields.Item("DocEntry").Value.ToString();
+                    Memory.ReleaseComObject(rs);
 
                     // get inspectorNCMRQuantityId
                     (matrix.Columns.Item("InIQtIdCl").Cells.Item(i).Specific as SAPbouiCOM.EditText).Value = operSubLineId;
@@ -246,8 +262,8 @@ SELECT b.""DocEntry""
                 // Writing the cells does not persist by itself. The form is switched to update
                 // mode and saved, then set back to OK, so the load does not leave the form marked
                 // as changed. This is skipped when nothing changed or the form is already in
-                // update mode.
-                if (update && tempForm.Mode != BoFormMode.fm_UPDATE_MODE)
+                // update or view mode.
+                if (update && tempForm.Mode != BoFormMode.fm_UPDATE_MODE && tempForm.Mode != BoFormMode.fm_VIEW_MODE)
                 {
                     tempForm.Mode = BoFormMode.fm_UPDATE_MODE;
                     tempForm.Update();
