@@ -136,7 +136,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorNcmr
             try
             {
                 // These are stored in fields instead of locals so that OnFormDataUpdateAfter can
-                // reuse the same form and document. For that reason the form is not released here.
+                // reuse the same form and document. For that reason the form is released here only
+                // when the update is cancelled.
                 tempForm =
                     businessObjectInfo.CurrentForm;
                 tempUdo =
@@ -151,12 +152,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorNcmr
                     !(
                         (API.Core.UIUDOBean) tempUdo)
                     .LoadToFormBeforeUpdate(tempForm))
+                {
                     SetBubbleEvent(false,
                                    Translation.
                                        GetTranslatedMessage(
                                                             "DORBEFEN_ProcessForceForm_UpdateError",
                                                             tempUdo.
                                                                 ErrorDescription));
+                    Memory.
+                        ReleaseComObject(
+                                         tempForm);
+                    tempForm = null;
+                }
             }
             catch (Exception ex)
             {
@@ -172,6 +179,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorNcmr
                     RegisterError(ex.
                                       Message,
                                   true, ex);
+                if (tempForm != null)
+                    Memory.
+                        ReleaseComObject(
+                                         tempForm);
+                tempForm = null;
             }
         }
 
@@ -201,6 +213,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorNcmr
                     RegisterError(ex.
                                       Message,
                                   true, ex);
+            }
+            finally
+            {
+                Memory.
+                    ReleaseComObject(
+                                     tempForm);
+                tempForm = null;
             }
         }
 
