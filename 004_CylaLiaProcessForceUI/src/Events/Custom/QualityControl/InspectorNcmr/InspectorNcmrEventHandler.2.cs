@@ -49,7 +49,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorNcmr
                     // opened here appears; the cancel stays in force even if the query or the
                     // opener throws.
                     SetBubbleEvent(false);
-                    var insGroup = QueryManager.ExecuteSimpleQuery<string>("SELECT Code FROM [@DORBEFEN_OING] where Code=@Code", "@DORBEFEN_OING", "Code", "U_InsGrpCode", header.U_InsGrpCode);
+                    var insGroup = QueryManager.ExecuteSimpleQuery<string>("SELECT Code FROM [@DORBEFEN_OING] where U_InsGrpCode=@Code", "@DORBEFEN_OING", "Code", "U_InsGrpCode", header.U_InsGrpCode);
                     // An empty result means the group code on the form has no row in the inspector
                     // group table, so nothing is opened.
                     if (!string.IsNullOrEmpty(insGroup))
@@ -91,6 +91,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorNcmr
                 }
                 finally { form.Freeze(false); }
             }
+            Memory.ReleaseComObject(form);
         }
 
         /// <summary>
