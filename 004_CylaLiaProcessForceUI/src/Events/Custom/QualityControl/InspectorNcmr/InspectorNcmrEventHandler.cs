@@ -98,6 +98,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorNcmr
                     form.Freeze(false);
                 }
             }
+            Memory.ReleaseComObject(form);
         }
 
         public override void OnChooseFromListAfter(string FormUID, ref PItemEvent itemEvent)
