@@ -42,9 +42,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ItemsTestProtocol
                     // swallowed, and the picker then opens with whatever conditions it already
                     // had.
                     form.Freeze(true);
-                    form.ChooseFromLists.Item(oCFLEvento.ChooseFromListUID)
-                        .SetConditions(GetItemsWithTestProtocols());
-                    form.Freeze(false);
+                    try
+                    {
+                        form.ChooseFromLists.Item(oCFLEvento.ChooseFromListUID)
+                            .SetConditions(GetItemsWithTestProtocols());
+                    }
+                    finally
+                    {
+                        form.Freeze(false);
+                    }
                 }
             }
             catch (Exception)
