@@ -124,7 +124,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                 {
                     // The test is linked only when the add succeeded and the screen was opened
                     // from a quality control test. Otherwise the static flag and form map are just
-                    // reset in the finally below.
+                    // reset in the finally below once the add has succeeded.
                     if (businessObjectInfo.ActionSuccess && NcmrTransactionForm.IsTriggeredByQualityControlTest)
                     {
                         BusinessObject ncmrTransactionUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.NcmrTransaction);
@@ -172,6 +172,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                                 {
 
                                 }
+                                finally
+                                {
+                                    if (qcTestForm != null)
+                                        Memory.ReleaseComObject(qcTestForm);
+                                }
                             }
                         }
                     }
@@ -182,11 +187,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                 }
                 finally
                 {
-                    // The static flag and the map entry are cleared whether or not the link
-                    // worked. This stops a later add from another report form from being taken as
-                    // test-triggered.
-                    NcmrTransactionForm.IsTriggeredByQualityControlTest = false;
-                    if (NcmrTransactionForm.QcTestFormUniqueIds.ContainsKey(businessObjectInfo.FormUID))
+                    // After a successful add, the static flag and the map entry are cleared whether
+                    // or not the link worked. This stops a later add from another report form from
+                    // being taken as test-triggered.
+                    if (businessObjectInfo.ActionSuccess)
+                        NcmrTransactionForm.IsTriggeredByQualityControlTest = false;
+                    if (businessObjectInfo.ActionSuccess && NcmrTransactionForm.QcTestFormUniqueIds.ContainsKey(businessObjectInfo.FormUID))
                     {
                         NcmrTransactionForm.QcTestFormUniqueIds.Remove(businessObjectInfo.FormUID);
                     }
@@ -211,7 +217,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
 
         /// <summary>
         /// The update pair shares state through fields: this sets tempUdo and tempForm and leaves
-        /// tempForm frozen, and OnFormDataUpdateAfter unfreezes it. Both events must run in that
+        /// tempForm frozen when the update goes ahead, and OnFormDataUpdateAfter unfreezes it. A
+        /// cancelled update unfreezes and releases it here. Both events must run in that
         /// order. Another update starting in between would overwrite the fields.
         /// </summary>
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
@@ -227,12 +234,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    tempForm.Freeze(false);
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
                 }
             }
             catch (Exception ex)
             {
                 SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+                if (tempForm != null)
+                {
+                    tempForm.Freeze(false);
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
         }
 
@@ -280,6 +296,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
             finally
             {
                 form.Freeze(false);
+                Memory.ReleaseComObject(form);
+                Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
