@@ -115,8 +115,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                 try
                 {
                     // Linking only happens when the add succeeded and the form was opened from a
-                    // quality test; otherwise the finally block below just resets the trigger
-                    // state.
+                    // quality test; otherwise the finally block below resets the trigger state
+                    // once the add has succeeded.
                     if (businessObjectInfo.ActionSuccess)
                         if (NcmrTransactionForm.IsTriggeredByQualityControlTest == true)
                         {
@@ -166,6 +166,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                                             }
                                             catch
                                             { }
+                                            finally
+                                            {
+                                                if (qcTestForm != null)
+                                                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(qcTestForm);
+                                            }
                                         }
                                     }
                                 }
@@ -178,11 +183,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                 }
                 finally
                 {
-                    // Runs whether the add succeeded, failed or threw, so the trigger flag and the
-                    // form-UID mapping from the test never carry over to a later add on this or
-                    // another NCMR form.
-                    NcmrTransactionForm.IsTriggeredByQualityControlTest = false;
-                    if (NcmrTransactionForm.QcTestFormUniqueIds.ContainsKey(businessObjectInfo.FormUID))
+                    // After a successful add, whether the link worked or threw, the trigger flag
+                    // and the form-UID mapping from the test are cleared so they never carry over
+                    // to a later add; a failed add keeps them for the user's next try.
+                    if (businessObjectInfo.ActionSuccess)
+                        NcmrTransactionForm.IsTriggeredByQualityControlTest = false;
+                    if (businessObjectInfo.ActionSuccess && NcmrTransactionForm.QcTestFormUniqueIds.ContainsKey(businessObjectInfo.FormUID))
                         NcmrTransactionForm.QcTestFormUniqueIds.Remove(businessObjectInfo.FormUID);
                 }
             }
@@ -208,8 +214,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
             try
             {
                 // The form stays frozen from here until OnFormDataUpdateAfter unfreezes it, and
-                // tempForm and tempUdo carry the state between the two events; a failed or
-                // cancelled update that never raises the after event leaves the form frozen.
+                // tempForm and tempUdo carry the state between the two events; an update cancelled
+                // here never raises the after event, so it unfreezes and releases the form here.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempForm.Freeze(true);
                 tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_NcmrTrans);
@@ -217,12 +223,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                 if (!(tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    tempForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
                 }
             }
             catch (System.Exception ex)
             {
                 SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+                if (tempForm != null)
+                {
+                    tempForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
         }
 
@@ -268,6 +283,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
             finally
             {
                 form.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
