@@ -155,8 +155,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                         mtx.SetCellFocus(oDocument.Attachments.Count, 5);
                         (mtx.Columns.Item(5).Cells.Item(oDocument.Attachments.Count) as Cell).Click(BoCellClickType.ct_Double);
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        ExceptionHandler.RegisterError(ex.Message, true, ex);
                         return;
                     }
                     return;
@@ -187,8 +188,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                             }
                         }
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        ExceptionHandler.RegisterError(ex.Message, true, ex);
                         return;
                     }
                     return;
@@ -217,11 +219,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                                 // rebuilds the matrix from the document so the rows stay in step.
                                 oDocument.Attachments.DelRowAtPos(row - 1);
                                 (oDocument as UIUDOBean).LoadToForm(oForm);
+
+                                // The form is switched to update mode only when a row was removed;
+                                // add mode is kept so that a new document is still added.
+                                if (oForm.Mode != BoFormMode.fm_ADD_MODE)
+                                    oForm.Mode = BoFormMode.fm_UPDATE_MODE;
                             }
                         }
-
-                        // The form is switched to update mode even when no row was removed.
-                        oForm.Mode = BoFormMode.fm_UPDATE_MODE;
                     }
                     finally
                     {
@@ -504,6 +508,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
         public override void OnValidateAfter(string FormUID, ref PItemEvent itemEvent)
         {
             Form oForm = itemEvent.CurrentForm;
+            try
+            {
 
             // Changes to the listed controls trigger a refresh only when ItemChanged is set.
             // Creator, status and series refresh on every validate.
@@ -544,6 +550,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                         oForm.Freeze(false);
                     }
                 }
+            }
+            }
+            finally
+            {
+                Memory.ReleaseComObject(oForm);
             }
         }
 
