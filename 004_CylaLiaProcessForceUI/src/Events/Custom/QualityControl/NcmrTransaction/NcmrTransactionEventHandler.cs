@@ -387,6 +387,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
         public override void OnValidateAfter(string FormUID, ref PItemEvent itemEvent)
         {
             Form form = itemEvent.CurrentForm;
+            try
+            {
             // Changed items in validatingControls trigger a refresh, and the creator, status and
             // series controls trigger one even when ItemChanged is false. Find mode is skipped so
             // defaults are never written into search criteria.
@@ -426,6 +428,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                         form.Freeze(false);
                     }
                 }
+            }
+            }
+            finally
+            {
+                Memory.ReleaseComObject(form);
             }
         } //END OF OnValidateAfter
 
