@@ -101,9 +101,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlRep
             {
                 Matrix prpMatrix = (currentForm.Items.Item("ItPropMtx").Specific as Matrix);
                 DataTable dtDataSourceProp = itemEvent.CurrentForm.DataSources.DataTables.Item("itemPrpDT");
-                // The data table is cleared only when the matrix shows more than one row. New rows
+                if (itemEvent.CFL_Event.SelectedObjects == null)
+                {
+                    return;
+                }
+                // The data table is cleared whenever it holds rows. New rows
                 // are then written from index 0, one row per selected property.
-                if (prpMatrix.RowCount > 1)
+                if (dtDataSourceProp.Rows.Count > 0)
                 {
                     dtDataSourceProp.Rows.Clear();
                 }
@@ -125,9 +129,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlRep
             {
                 Matrix prpMatrix = (currentForm.Items.Item("TsPropMtx").Specific as Matrix);
                 DataTable dtDataSourceProp = itemEvent.CurrentForm.DataSources.DataTables.Item("testPrpDT");
-                // Same rule as the item property list: the table is cleared only when the matrix
-                // has more than one row, and rows are filled from index 0.
-                if (prpMatrix.RowCount > 1)
+                if (itemEvent.CFL_Event.SelectedObjects == null)
+                {
+                    return;
+                }
+                // Same rule as the item property list: the table is cleared whenever it
+                // holds rows, and rows are filled from index 0.
+                if (dtDataSourceProp.Rows.Count > 0)
                 {
                     dtDataSourceProp.Rows.Clear();
                 }
