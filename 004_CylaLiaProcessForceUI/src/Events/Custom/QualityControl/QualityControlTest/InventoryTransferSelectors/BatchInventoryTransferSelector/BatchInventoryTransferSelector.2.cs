@@ -219,7 +219,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     // The clamped value is written back to the data table and the matrix reloaded
                     // from it, so the cell shows the capped amount; an empty entry leaves the row
                     // untouched.
-                    batchTable.SetValue("QtyToTransfer", itemEvent.Row - 1, transferQtyValue.ToString());
+                    batchTable.SetValue("QtyToTransfer", itemEvent.Row - 1, transferQtyValue);
                     matrix.LoadFromDataSourceEx(false);
                 }
             }
@@ -235,6 +235,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 Memory.ReleaseComObject(batchTable);
                 Memory.ReleaseComObject(dataTables);
                 Memory.ReleaseComObject(dataSource);
+                Memory.ReleaseComObject(form);
             }
         }
 
@@ -273,6 +274,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
             }
             catch (Exception)
             {
+                retVal = false;
             }
             finally
             {
@@ -314,7 +316,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 {
                     // A checked serial moves its whole available quantity; an unchecked or
                     // unparsable row is set to 0, so unticking clears the selection.
-                    double.TryParse(availQtyCell.Value, out transferQtyValue);
+                    double.TryParse(availQtyCell.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out transferQtyValue);
                 }
 
                 // Matrix rows are 1-based while data table rows are 0-based, hence Row - 1.
@@ -333,6 +335,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 Memory.ReleaseComObject(contactTable);
                 Memory.ReleaseComObject(dataTables);
                 Memory.ReleaseComObject(dataSource);
+                Memory.ReleaseComObject(form);
             }
         }
 
