@@ -254,7 +254,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     // available stores 8. An empty entry is left unchanged and not written back.
                     if (inVal > maxVal)
                         inVal = maxVal;
-                    dtBatch.SetValue("QtyToTransfer", itemEvent.Row - 1, inVal.ToString());
+                    dtBatch.SetValue("QtyToTransfer", itemEvent.Row - 1, inVal);
                     // The grid is reloaded so the capped value replaces the typed one on screen.
                     batchGrid.LoadFromDataSourceEx(false);
                 }
@@ -274,12 +274,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 DI.Tools.Memory.ReleaseComObject(dtBatch);
                 DI.Tools.Memory.ReleaseComObject(dataTables);
                 DI.Tools.Memory.ReleaseComObject(dataSource);
+                DI.Tools.Memory.ReleaseComObject(form);
             }
         }
 
         private bool CalculateTransferQuantity(Form form, bool forBatch)
         {
-            // Any failure is swallowed, so this always returns true.
+            // Any failure is swallowed and reported by returning false.
             bool result = true;
             string dataTableId = forBatch ? "BatchDtTb" : "SerialDtTb";
             string quantityToTransferColumnId = forBatch ? "QtyToTransfer" : "QtyToTransfer";
@@ -311,6 +312,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
             }
             catch (Exception)
             {
+                result = false;
             }
             finally
             {
@@ -355,7 +357,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 // the parse fails, transferValue stays 0.
                 if (selectCell.Checked)
                 {
-                    double.TryParse(qtyToTransfer.Value, out transferValue);
+                    double.TryParse(qtyToTransfer.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out transferValue);
                 }
 
                 dtSerial.SetValue("QtyToTransfer", itemEvent.Row - 1,
@@ -375,6 +377,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 DI.Tools.Memory.ReleaseComObject(dtSerial);
                 DI.Tools.Memory.ReleaseComObject(dataTables);
                 DI.Tools.Memory.ReleaseComObject(dataSource);
+                DI.Tools.Memory.ReleaseComObject(form);
             }
         }
 
