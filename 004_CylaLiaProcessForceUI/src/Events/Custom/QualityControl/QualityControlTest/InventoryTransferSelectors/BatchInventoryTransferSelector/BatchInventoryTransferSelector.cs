@@ -190,7 +190,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                         qtyToTransferDouble = availableQtyDouble;
 
                     // Matrix rows are 1-based and data table rows are 0-based, hence Row - 1.
-                    batchDataTable.SetValue("QtyToTransfer", itemEvent.Row - 1, qtyToTransferDouble.ToString());
+                    batchDataTable.SetValue("QtyToTransfer", itemEvent.Row - 1, qtyToTransferDouble.ToString(System.Globalization.CultureInfo.InvariantCulture));
                     // Reloading the matrix makes the capped value visible in the grid.
                     batchDataGridMatrix.LoadFromDataSourceEx(false);
                 }
@@ -209,6 +209,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 Tools.Memory.ReleaseComObject(batchDataTable);
                 Tools.Memory.ReleaseComObject(dataTables);
                 Tools.Memory.ReleaseComObject(formDataSources);
+                Tools.Memory.ReleaseComObject(form);
             }
         }
 
@@ -249,6 +250,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
             }
             catch (Exception)
             {
+                retValue = false;
             }
             finally
             {
@@ -287,7 +289,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 // An unchecked serial gets 0. A checked one gets its available quantity, and stays
                 // at 0 if that value does not parse.
                 if (selectedCkBox.Checked)
-                    double.TryParse(availableQtyEditText.Value, out qtyToTransfer);
+                    double.TryParse(availableQtyEditText.Value, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out qtyToTransfer);
 
                 // The value is written to the data table and not to the cell, so the following
                 // LoadFromDataSourceEx shows it.
@@ -306,6 +308,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 Tools.Memory.ReleaseComObject(batchDataTable);
                 Tools.Memory.ReleaseComObject(dataTables);
                 Tools.Memory.ReleaseComObject(formDataSources);
+                Tools.Memory.ReleaseComObject(form);
             }
         }
 
