@@ -61,13 +61,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 }
                             }
                         }
-                        catch
+                        catch (Exception ex)
                         {
+                            Core.Connection.ConnectionHolder.Application.MessageBox(ex.Message, 1, "OK", "", "");
                         }
                         finally
                         {
                             // Always unfreezes and releases every COM object, including when the
-                            // user answers No or an exception is swallowed.
+                            // user answers No or an exception is reported.
                             form.Freeze(false);
                             Core.DI.Tools.Memory.ReleaseComObject(commonSettings);
                             Core.DI.Tools.Memory.ReleaseComObject(dataMatrix);
