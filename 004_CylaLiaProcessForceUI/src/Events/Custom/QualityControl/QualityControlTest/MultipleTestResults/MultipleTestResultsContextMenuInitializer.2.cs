@@ -66,7 +66,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                             RowNo = -1;
                         }
                     }
-                    catch { }
+                    catch
+                    {
+                        RowNo = -1;
+                        delRow.Enabled = false;
+                    }
                     finally
                     {
                         Memory.ReleaseComObject(dataMatrix);
