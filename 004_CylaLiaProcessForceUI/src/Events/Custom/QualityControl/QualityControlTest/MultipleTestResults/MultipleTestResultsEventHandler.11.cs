@@ -116,6 +116,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
             }
             catch
             {
+                throw;
             }
             finally
             {
