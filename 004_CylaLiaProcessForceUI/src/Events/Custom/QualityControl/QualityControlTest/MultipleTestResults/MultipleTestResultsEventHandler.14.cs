@@ -95,7 +95,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     }
                 }
             }
-            catch { }
+            catch
+            {
+                throw;
+            }
             finally
             {
                 // Bubbling is always cancelled, so the grid's own link handling never runs, even
