@@ -132,10 +132,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 }
                 catch
                 {
+                    throw;
                 }
                 finally
                 {
-                    // Bubbling is turned off on every path, including after a swallowed error, so
+                    // Bubbling is turned off on every path, including after an error, so
                     // the matrix's default link action never runs and only the forms opened here
                     // appear.
                     SetBubbleEvent(false);
