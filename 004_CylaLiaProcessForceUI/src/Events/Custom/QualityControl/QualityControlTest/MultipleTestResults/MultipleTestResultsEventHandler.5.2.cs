@@ -155,8 +155,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
         }
 
         /// <summary>
-        /// Any failure during the query or the read yields an empty list, so the caller builds
-        /// empty conditions instead of raising an error.
+        /// A failure during the query or the read is passed on to the caller, so it is not
+        /// mistaken for a property with no reference codes.
         /// </summary>
         internal static List<string> GetTestPropertyReferenceCodes(string prpCode)
         {
@@ -185,7 +185,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
             }
             catch
             {
-                return new List<string>(1);
+                throw;
             }
         }
 
@@ -241,7 +241,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
 
         /// <summary>
         /// Works like GetTestPropertyReferenceCodes but runs GetReferenceCodes. Failures likewise
-        /// return an empty list.
+        /// reach the caller.
         /// </summary>
         internal static List<string> GetItemPropertiesReferenceCodes(string prpCode)
         {
@@ -269,7 +269,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
             }
             catch
             {
-                return new List<string>();
+                throw;
             }
         }
     }
