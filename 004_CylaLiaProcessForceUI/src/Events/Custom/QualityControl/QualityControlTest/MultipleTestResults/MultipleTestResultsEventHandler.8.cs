@@ -13,7 +13,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
         //EvTestPropertyList
         internal static List<string> GetTestPropertyReferenceCodes(string prpCode)
         {
-            // Any failure, including a query error, yields an empty list instead of an exception.
+            // A query error is passed on to the caller, so it is not mistaken for a property with
+            // no reference codes.
             try
             {
                 // The record set is disposed when the block ends, including on the early return.
@@ -38,7 +39,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
             }
             catch
             {
-                return new List<string>(1);
+                throw;
             }
         }
         #region EvItemPropertyList
@@ -115,7 +116,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
         /// <returns>List of item properties reference codes</returns>
         internal static List<string> GetItemPropertiesReferenceCodes(string prpCode)
         {
-            // Errors are swallowed here too, so callers cannot tell a failed query from a property
+            // Errors are passed on to the caller, so a failed query is not mistaken for a property
             // with no reference codes.
             try
             {
@@ -139,7 +140,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
             }
             catch
             {
-                return new List<string>();
+                throw;
             }
         }
 
