@@ -138,7 +138,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     Memory.ReleaseComObject(form);
                 }
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", ex.Message);
+                ExceptionHandler.RegisterError(ex.Message);
+            }
         }
 
         [return: Log(AttributeExclude = true)]
@@ -219,12 +223,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                         tempUdo.LoadToForm(tempForm);
                         if (tempUdo.U_Status == QCDocumentStatus.Closed)
                         {
-                            // Setting OK mode just below runs after this line, so for a closed
-                            // test the form ends up in OK mode, not view mode.
+                            // A closed test is left in view mode; OK mode below is set only for
+                            // tests that are not closed.
                             businessObjectInfo.CurrentForm.Mode = BoFormMode.fm_VIEW_MODE;
                         }
 
-                        form.Mode = BoFormMode.fm_OK_MODE;
+                        else form.Mode = BoFormMode.fm_OK_MODE;
                         try
                         {
                             // Marks the form with the value 8 after a successful update; if the
@@ -244,6 +248,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 finally
                 {
                     form.Freeze(false);
+                    Memory.ReleaseComObject(form);
                 }
             }
             catch (Exception ex)
