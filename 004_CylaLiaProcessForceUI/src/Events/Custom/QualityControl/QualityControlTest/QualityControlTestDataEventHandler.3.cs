@@ -208,11 +208,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                         // edited.
                         if (tempUdo.U_Status == "CL")
                         {
-                            businessObjectInfo.CurrentForm.Mode = BoFormMode.fm_VIEW_MODE;
+                            form.Mode = BoFormMode.fm_VIEW_MODE;
                         }
-
-                        // Sets the form mode to OK after the view-mode switch above.
-                        form.Mode = BoFormMode.fm_OK_MODE;
+                        else
+                        {
+                            // Otherwise sets the form mode to OK.
+                            form.Mode = BoFormMode.fm_OK_MODE;
+                        }
                         // The "Load" user data source may not exist on this form yet; when reading
                         // it throws, it is created as a short number of size 5 and then set.
                         try
@@ -229,6 +231,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 finally
                 {
                     form.Freeze(false);
+                    Memory.ReleaseComObject(form);
                 }
             }
             catch (Exception ex)
