@@ -127,9 +127,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
                 }
             }
-            catch (Exception)
+            catch (Exception exc)
             {
-
+                StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", exc.Message);
+                ExceptionHandler.RegisterError(exc.Message, true, exc);
             }
         }
 
@@ -220,13 +221,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     if (businessObjectInfo.ActionSuccess)
                     {
                         ((UIUDOBean)tempUdo).LoadToForm(tempForm);
-                        // A closed test is shown in view mode so it cannot be edited further. form
-                        // then gets OK mode, which marks the data as saved.
+                        // form first gets OK mode, which marks the data as saved. A closed test is
+                        // then shown in view mode so it cannot be edited further.
+                        form.Mode = BoFormMode.fm_OK_MODE;
                         if (tempUdo.U_Status == "CL")
                         {
                             businessObjectInfo.CurrentForm.Mode = BoFormMode.fm_VIEW_MODE;
                         }
-                        form.Mode = BoFormMode.fm_OK_MODE;
                         // The "Load" user data source may not exist yet. If Item throws, it is
                         // created as a short number of size 5 and then set.
                         try
@@ -243,6 +244,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 finally
                 {
                     form.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
                 }
             }
             catch (Exception exc)
