@@ -107,8 +107,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", new object[] { e.Message });
+                CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(e.Message, true, e);
             }
         }
 
@@ -193,11 +195,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     if (businessObjectInfo.ActionSuccess)
                     {
                         (tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(tempForm);
+                        form.Mode = BoFormMode.fm_OK_MODE;
                         if (tempUdo.U_Status == QCDocumentStatus.qcdsCompleted)
                         {
                             businessObjectInfo.CurrentForm.Mode = BoFormMode.fm_VIEW_MODE;
                         }
-                        form.Mode = BoFormMode.fm_OK_MODE;
 
                         // The "Load" user data source may not exist on the form yet. When reading
                         // it throws, it is created as a short number of size 5 and then set.
@@ -217,6 +219,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     // The form is unfrozen even when reloading throws, so the user is not left
                     // with a frozen screen.
                     form.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
                 }
             }
             catch (Exception e)
