@@ -42,7 +42,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                         {
                             // The path is rebuilt from the folder and file name, such as "C:\docs"
                             // plus "a.pdf" giving "C:\docs\a.pdf", then written back to the form.
-                            udo.Attachments.U_Path = System.IO.Path.Combine(udo.Attachments.U_Path, udo.Attachments.U_FileName);
+                            udo.Attachments.U_FullPath = System.IO.Path.Combine(udo.Attachments.U_Path, udo.Attachments.U_FileName);
                             (udo as API.Core.UIUDOBean).LoadToForm(form);
                         }
                         else
