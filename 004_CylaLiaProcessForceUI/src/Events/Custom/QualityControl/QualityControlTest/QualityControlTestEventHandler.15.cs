@@ -46,9 +46,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                         if (!string.IsNullOrEmpty(qualityControlTest.Attachments.U_FullPath))
                         {
                             // An attachment that already has a full path gets its folder and file
-                            // name joined into U_Path, and the form is reloaded from the bean.
+                            // name joined into U_FullPath, and the form is reloaded from the bean.
                             // Only a blank full path falls through to the file dialog.
-                            qualityControlTest.Attachments.U_Path = Path.Combine(qualityControlTest.Attachments.U_Path, qualityControlTest.Attachments.U_FileName);
+                            qualityControlTest.Attachments.U_FullPath = Path.Combine(qualityControlTest.Attachments.U_Path, qualityControlTest.Attachments.U_FileName);
                             (qualityControlTest as UIUDOBean).LoadToForm(sapform);
                         }
                         else
