@@ -129,8 +129,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 // out of the stored full path. For example, C:\docs\a.pdf gives
                                 // the directory C:\docs and the file a.pdf.
                                 qcTest.Attachments.SetCurrentLine(itemEvent.Row - 1);
-                                qcTest.Attachments.U_Path = System.IO.Path.GetDirectoryName(qcTest.Attachments.U_FullPath);
-                                qcTest.Attachments.U_FileName = System.IO.Path.GetFileName(qcTest.Attachments.U_FullPath);
+                                if (!string.IsNullOrEmpty(qcTest.Attachments.U_FullPath))
+                                {
+                                    qcTest.Attachments.U_Path = System.IO.Path.GetDirectoryName(qcTest.Attachments.U_FullPath);
+                                    qcTest.Attachments.U_FileName = System.IO.Path.GetFileName(qcTest.Attachments.U_FullPath);
+                                }
                             }
 
                             ((CylaLia.ProcessForce.API.Core.UIUDOBean)qcTest).LoadToForm(form);
@@ -510,6 +513,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 Core.DI.Tools.Memory.ReleaseComObject(sampleSizeLabel);
                 Core.DI.Tools.Memory.ReleaseComObject(sampleSizeTextBox);
                 Core.DI.Tools.Memory.ReleaseComObject(defectsMatrix);
+                Core.DI.Tools.Memory.ReleaseComObject(uomLabel);
+                Core.DI.Tools.Memory.ReleaseComObject(uomTextBox);
                 Core.DI.Tools.Memory.ReleaseComObject(itemMtxBatch);
                 Core.DI.Tools.Memory.ReleaseComObject(itemMtxSerial);
             }
