@@ -147,8 +147,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
             // Field values are copied into a list before the recordset is released.
             queryResult.CleanMemory();
 
-            foreach (var t in itemCodeList)
+            for (var idx = 0; idx < itemCodeList.Count; idx++)
             {
+                var t = itemCodeList[idx];
                 var patch = result.Add();
                 patch.BracketOpenNum = 1;
                 patch.Alias = "ItemCode";
@@ -156,10 +157,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 patch.CondVal = t;
                 patch.BracketCloseNum = 1;
 
-                // Items are compared by value, so a code equal to the last code also gets no OR.
-                // With duplicates, e.g. A, B, A, the first A is left without a relationship. An
+                // Only the last entry gets no OR, even when its code repeats an earlier one. An
                 // empty protocol gives no conditions, which places no limit on the list.
-                if (t != itemCodeList[itemCodeList.Count - 1])
+                if (idx != itemCodeList.Count - 1)
                 {
                     patch.Relationship = BoConditionRelationship.cr_OR;
                 }
