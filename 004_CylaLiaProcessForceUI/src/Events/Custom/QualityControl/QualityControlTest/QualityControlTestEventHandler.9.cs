@@ -317,6 +317,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     Memory.ReleaseComObject(item7);
                     Memory.ReleaseComObject(item8);
                     Memory.ReleaseComObject(item11);
+                    Memory.ReleaseComObject(item9);
+                    Memory.ReleaseComObject(item10);
 
 
                     Memory.ReleaseComObject(item5);
