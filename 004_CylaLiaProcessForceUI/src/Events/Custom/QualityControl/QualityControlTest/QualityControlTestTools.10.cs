@@ -262,7 +262,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
             }
             catch (Exception)
             {
-
+                throw;
             }
         }
     }
