@@ -26,7 +26,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
         form.Freeze(true);
         oQualityControlTest = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.QualityControlTest) as IQualityControlTest2;
         (oQualityControlTest as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
-        if (rowNumber >= 0 && rowNumber <= oQualityControlTest.TestResults.Count)
+        if (rowNumber >= 1 && rowNumber <= oQualityControlTest.TestResults.Count)
         {
           // The grid row number is one-based and the document lines are zero-based, so row 1 maps
           // to line 0.
@@ -52,7 +52,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
         form.Freeze(true);
         oQualityControlTest = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.QualityControlTest) as IQualityControlTest2;
         (oQualityControlTest as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
-        if (rowNumber >= 0 && rowNumber <= oQualityControlTest.ItemProperties.Count)
+        if (rowNumber >= 1 && rowNumber <= oQualityControlTest.ItemProperties.Count)
         {
           oQualityControlTest.ItemProperties.SetCurrentLine((rowNumber - 1));
           (oQualityControlTest.ItemProperties as QualityControlTest2ItemProperties).SetResultStatus();
