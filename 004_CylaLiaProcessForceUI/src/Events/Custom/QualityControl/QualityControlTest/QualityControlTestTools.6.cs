@@ -122,9 +122,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     return codes;
                 }
             }
-            catch
+            catch (Exception error)
             {
-                return new List<string>();
+                throw new Exception(String.Format("An unexpected error occurred while the list of Reference Codes was generated: {0}", error.Message), error);
             }
         }
     }
