@@ -94,16 +94,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     Memory.ReleaseComObject(form);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", ex.Message);
+                ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
         }
 
         public override void OnFormDataUpdateBefore(ref CylaLia.Core.UI.Events.PBusinessObjectInfo businessObjectInfo)
         {
             // The form is kept in a field instead of a local because OnFormDataUpdateAfter reuses
-            // it to unfreeze and reload. It is therefore not released here, unlike the other
-            // handlers.
+            // it to unfreeze and reload. It is therefore released here only when the update is
+            // cancelled.
             tempForm = businessObjectInfo.CurrentForm;
             try
             {
@@ -163,6 +165,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
             finally
             {
                 tempForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    Memory.ReleaseComObject(tempForm);
             }
         }
 
@@ -182,14 +186,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     {
                         (tempUdo as UIUDOBean).LoadToForm(tempForm);
                         // A closed pool is put into view mode so it can no longer be edited.
-                        // Setting OK mode right after applies to the same form object the event
+                        // Other pools are set to OK mode on the same form object the event
                         // refers to.
                         if (tempUdo.U_Status == "CL")
                         {
-                            businessObjectInfo.CurrentForm.Mode = SAPbouiCOM.BoFormMode.fm_VIEW_MODE;
+                            form.Mode = SAPbouiCOM.BoFormMode.fm_VIEW_MODE;
 
                         }
-                        form.Mode = SAPbouiCOM.BoFormMode.fm_OK_MODE;
+                        else
+                        {
+                            form.Mode = SAPbouiCOM.BoFormMode.fm_OK_MODE;
+                        }
                         try
                         {
                             // The "Load" user data source may not exist on the form yet. If
@@ -207,6 +214,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 finally
                 {
                     form.Freeze(false);
+                    Memory.ReleaseComObject(form);
                 }
             }
             catch (Exception ex)
@@ -214,6 +222,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
             }
         }
 
