@@ -97,7 +97,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
             }
             catch (Exception ex)
             {
-
+                StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", ex.Message);
+                ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
         }
 
@@ -106,8 +107,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
             try
             {
                 // The form is kept in a field rather than a local because OnFormDataUpdateAfter
-                // reuses it to unfreeze and reload the form; it is not released here for the same
-                // reason.
+                // reuses it to unfreeze and reload the form; it is released here only when the
+                // update is cancelled.
                 tempForm = businessObjectInfo.CurrentForm;
                 try
                 {
@@ -187,6 +188,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 finally
                 {
                     tempForm.Freeze(false);
+                    if (!GetBubbleEvent())
+                        Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (Exception e)
@@ -211,13 +214,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     if (businessObjectInfo.ActionSuccess)
                     {
                         (tempUdo as UIUDOBean).LoadToForm(tempForm);
-                        // A closed pool is shown in view mode; the next line still sets OK mode on
-                        // the same form.
+                        // A closed pool is shown in view mode; any other status is set to OK mode.
                         if (tempUdo.U_Status == QualityControlTestPoolStatus.CL.ToString())
                         {
-                            businessObjectInfo.CurrentForm.Mode = SAPbouiCOM.BoFormMode.fm_VIEW_MODE;
+                            form.Mode = SAPbouiCOM.BoFormMode.fm_VIEW_MODE;
                         }
-                        form.Mode = SAPbouiCOM.BoFormMode.fm_OK_MODE;
+                        else
+                        {
+                            form.Mode = SAPbouiCOM.BoFormMode.fm_OK_MODE;
+                        }
                         // The "Load" user data source may not exist yet; if reading it throws, it
                         // is created as a short number of size 5 and then set.
                         try
@@ -234,6 +239,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 finally
                 {
                     form.Freeze(false);
+                    Memory.ReleaseComObject(form);
                 }
 
             }
@@ -244,6 +250,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 ExceptionHandler.RegisterError(e.Message, true, e);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
             }
         }
 
