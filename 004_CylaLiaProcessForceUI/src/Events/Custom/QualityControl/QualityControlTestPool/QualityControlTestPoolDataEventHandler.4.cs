@@ -103,8 +103,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     Memory.ReleaseComObject(form);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", ex.Message);
+                ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
         }
 
@@ -180,6 +182,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 finally
                 {
                     tempForm.Freeze(false);
+                    if (!GetBubbleEvent())
+                        Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (Exception)
@@ -209,9 +213,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
 
                         if (tempUdo.U_Status == "CL")
                         {
-                            businessObjectInfo.CurrentForm.Mode = SAPbouiCOM.BoFormMode.fm_VIEW_MODE;
+                            form.Mode = SAPbouiCOM.BoFormMode.fm_VIEW_MODE;
                         }
-                        form.Mode = SAPbouiCOM.BoFormMode.fm_OK_MODE;
+                        else
+                        {
+                            form.Mode = SAPbouiCOM.BoFormMode.fm_OK_MODE;
+                        }
                         // The "Load" user data source may not exist on this form yet. If reading
                         // it throws, it is created as a short number of length 5 and then set.
                         try
@@ -228,6 +235,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 finally
                 {
                     form.Freeze(false);
+                    Memory.ReleaseComObject(form);
                 }
             }
             catch (Exception ex)
@@ -235,6 +243,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
             }
         }
 
