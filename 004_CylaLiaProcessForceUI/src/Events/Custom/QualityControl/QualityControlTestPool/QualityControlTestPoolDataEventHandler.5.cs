@@ -99,10 +99,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 }
                 return;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // Any failure in the after-add step is swallowed. The record has already been
-                // written at this point, so nothing here can cancel the add.
+                // The record has already been written at this point, so a failure in the
+                // after-add step cannot cancel the add; it is shown and logged.
+                StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", ex.Message);
+                ExceptionHandler.RegisterError(ex.Message, true, ex);
                 return;
             }
         }
@@ -110,8 +112,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
             // The form is kept in a field rather than a local because OnFormDataUpdateAfter
-            // reloads the bean into this same form. For that reason it is not released here,
-            // unlike the other handlers.
+            // reloads the bean into this same form. For that reason it is released here only
+            // when the update is cancelled.
             tempForm = businessObjectInfo.CurrentForm;
             try
             {
@@ -164,9 +166,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
             }
             finally
             {
-                // Only the freeze is undone here. The form reference must stay valid for the
-                // matching after-update event.
+                // The freeze is undone here. The form reference must stay valid for the matching
+                // after-update event, so it is released only when the update is cancelled.
                 tempForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    Memory.ReleaseComObject(tempForm);
             }
         }
 
@@ -185,13 +189,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     if (businessObjectInfo.ActionSuccess)
                     {
                         (tempUdo as UIUDOBean).LoadToForm(tempForm);
-                        // A closed pool is switched to view mode. The next line then sets OK mode
-                        // on the same form, so the later assignment is the one that remains.
+                        // A closed pool is switched to view mode. Any other pool is set to OK mode
+                        // on the same form.
                         if (tempUdo.U_Status == "CL")
                         {
-                            businessObjectInfo.CurrentForm.Mode = BoFormMode.fm_VIEW_MODE;
+                            form.Mode = BoFormMode.fm_VIEW_MODE;
                         }
-                        form.Mode = BoFormMode.fm_OK_MODE;
+                        else
+                        {
+                            form.Mode = BoFormMode.fm_OK_MODE;
+                        }
                         try
                         {
                             // The "Load" user data source may not exist on this form. If setting
@@ -209,6 +216,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 finally
                 {
                     form.Freeze(false);
+                    Memory.ReleaseComObject(form);
                 }
             }
             catch (Exception Exc)
@@ -216,6 +224,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", Exc.Message);
                 ExceptionHandler.RegisterError(Exc.Message, true, Exc);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
             }
         }
 
