@@ -105,6 +105,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 }
                 catch (Exception ex)
                 {
+                    StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", ex.Message);
+                    ExceptionHandler.RegisterError(ex.Message, true, ex);
                 }
             }
             catch (Exception ex)
@@ -183,9 +185,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 }
                 finally
                 {
-                    // The form is only unfrozen here, not released, because OnFormDataUpdateAfter
-                    // still uses tempForm.
+                    // The form is released here only when the update is cancelled, else
+                    // OnFormDataUpdateAfter still uses tempForm and releases it.
                     tempForm.Freeze(false);
+                    if (!GetBubbleEvent())
+                        Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (Exception ex)
@@ -213,14 +217,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                         if (businessObjectInfo.ActionSuccess)
                         {
                             (tempUdo as UIUDOBean).LoadToForm(tempForm);
+                            form.Mode = SAPbouiCOM.BoFormMode.fm_OK_MODE;
                             if (tempUdo.U_Status == "CL")
                             {
-                                // A closed pool is switched to view mode first, but the next line
-                                // sets OK mode on the same form, so the form always ends in OK
-                                // mode.
-                                businessObjectInfo.CurrentForm.Mode = SAPbouiCOM.BoFormMode.fm_VIEW_MODE;
+                                // A closed pool is switched to view mode after OK mode is set,
+                                // so the form ends read-only.
+                                form.Mode = SAPbouiCOM.BoFormMode.fm_VIEW_MODE;
                             }
-                            form.Mode = SAPbouiCOM.BoFormMode.fm_OK_MODE;
 
                             // Item throws when the user data source does not exist yet, so the
                             // catch creates it as a short number of size 5 and then sets the
@@ -241,6 +244,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     finally
                     {
                         form.Freeze(false);
+                        Memory.ReleaseComObject(form);
                     }                   
                 }
                 catch (Exception ex)
@@ -250,6 +254,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     // status bar and logged.
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                     ExceptionHandler.RegisterError(ex.Message, true, ex);
+                }
+                finally
+                {
+                    Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (Exception ex)
