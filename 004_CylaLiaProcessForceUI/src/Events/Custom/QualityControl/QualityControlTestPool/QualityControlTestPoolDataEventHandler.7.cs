@@ -115,8 +115,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     Core.DI.Tools.Memory.ReleaseComObject(form);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", ex.Message);
+                ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
         }
         /// <summary>
@@ -191,6 +193,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
             finally
             {
                 tempForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    Core.DI.Tools.Memory.ReleaseComObject(tempForm);
             }
         }
         /// <summary>
@@ -215,11 +219,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                         (tempUdo as UIUDOBean).LoadToForm(tempForm);
                         if (tempUdo.U_Status == "CL")
                         {
-                            // A closed pool is set to view mode first, then the next line sets OK
-                            // mode, so OK mode is the one that remains.
-                            businessObjectInfo.CurrentForm.Mode = BoFormMode.fm_VIEW_MODE;
+                            // A closed pool is set to view mode; other pools are set to OK mode.
+                            form.Mode = BoFormMode.fm_VIEW_MODE;
                         }
-                        form.Mode = BoFormMode.fm_OK_MODE;
+                        else
+                        {
+                            form.Mode = BoFormMode.fm_OK_MODE;
+                        }
                         try
                         {
                             // Sets "Load" to "8" on the form; if the source does not exist yet it
@@ -237,6 +243,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 finally
                 {
                     form.Freeze(false);
+                    Core.DI.Tools.Memory.ReleaseComObject(form);
                 }
             }
             catch (Exception ex)
@@ -244,6 +251,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                Core.DI.Tools.Memory.ReleaseComObject(tempForm);
             }
         }
         /// <summary>
