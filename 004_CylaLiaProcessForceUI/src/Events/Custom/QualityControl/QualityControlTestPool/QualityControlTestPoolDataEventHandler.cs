@@ -106,14 +106,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     Memory.ReleaseComObject(tempForm);
                 }
             }
-            catch (System.Exception)
-            { }
+            catch (System.Exception ex)
+            {
+                StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", ex.Message);
+                ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
         }
 
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
-            // This sets the class field rather than a local, and the form is not released in this
-            // method. OnFormDataUpdateAfter unfreezes and reloads this same form object.
+            // This sets the class field rather than a local, and the form is released in this
+            // method only when the update is cancelled. OnFormDataUpdateAfter unfreezes and
+            // reloads this same form object.
             tempForm = businessObjectInfo.CurrentForm;
             try
             {
@@ -184,6 +188,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
             finally
             {
                 tempForm.Freeze(false);
+                if (!GetBubbleEvent())
+                    Memory.ReleaseComObject(tempForm);
             }
         }
 
@@ -207,9 +213,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                         (tempUdo as UdoBeans).LoadToForm(tempForm);
                         if (tempUdo.U_Status == "CL")
                         {
-                            businessObjectInfo.CurrentForm.Mode = BoFormMode.fm_VIEW_MODE;
+                            form.Mode = BoFormMode.fm_VIEW_MODE;
                         }
-                        form.Mode = BoFormMode.fm_OK_MODE;
+                        else
+                        {
+                            form.Mode = BoFormMode.fm_OK_MODE;
+                        }
 
                         try
                         {
@@ -228,6 +237,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 finally
                 {
                     form.Freeze(false);
+                    Memory.ReleaseComObject(form);
                 }
             }
             catch (System.Exception ex)
@@ -237,6 +247,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
             }
         }
 
