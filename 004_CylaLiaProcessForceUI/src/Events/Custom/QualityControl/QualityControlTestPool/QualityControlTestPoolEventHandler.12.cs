@@ -253,7 +253,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 dynamic testProtocolNoValue = _DataTable.GetValue(_ColumnUID, _DataTableRowIndex);
 
                                 // testProtocolNoValue is dynamic, so this call binds at run time.
-                                // A non-string cell value throws, and the empty catch below hides
+                                // A non-string cell value throws, and the catch below registers
                                 // it.
                                 if (!String.IsNullOrEmpty(testProtocolNoValue))
                                 {
@@ -264,7 +264,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                     }
                                 }
                             }
-                            catch (Exception) { }
+                            catch (Exception ex)
+                            {
+                                ExceptionHandler.RegisterError(ex.Message, true, ex);
+                            }
                             finally
                             {
                                 SetBubbleEvent(false);
@@ -316,7 +319,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                     ConnectionHolder.Application.StatusBar.SetText(Translation.GetTranslatedMessage("DORBEFEN_QCPoolLackOfQCSamples"), BoMessageTime.bmt_Medium, BoStatusBarMessageType.smt_Warning);
                                 }
                             }
-                            catch (Exception) { }
+                            catch (Exception ex)
+                            {
+                                ExceptionHandler.RegisterError(ex.Message, true, ex);
+                            }
                             finally
                             {
                                 SetBubbleEvent(false);
