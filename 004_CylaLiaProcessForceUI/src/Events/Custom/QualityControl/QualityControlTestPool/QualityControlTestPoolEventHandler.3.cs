@@ -64,14 +64,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                     }
                                 }
                             }
-                            catch (Exception)
+                            catch (Exception ex)
                             {
+                                ConnectionHolder.Application.StatusBar.SetText(ex.Message,
+                                                                               BoMessageTime.bmt_Medium,
+                                                                               BoStatusBarMessageType.smt_Error);
                             }
                             finally
                             {
-                                // Runs on every path, including early exits and swallowed errors,
-                                // so the default link action never runs and only this handler
-                                // opens a form.
+                                // Runs on every path, including early exits and errors, so the
+                                // default link action never runs and only this handler opens a
+                                // form.
                                 SetBubbleEvent(false);
                                 // Releases the COM wrappers obtained above, from the grid back to
                                 // the form, to free the UI API objects.
@@ -133,9 +136,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                                                                    BoMessageTime.bmt_Medium,
                                                                                    BoStatusBarMessageType.smt_Warning);
                             }
-                            catch (Exception)
+                            catch (Exception ex)
                             {
-
+                                ConnectionHolder.Application.StatusBar.SetText(ex.Message,
+                                                                               BoMessageTime.bmt_Medium,
+                                                                               BoStatusBarMessageType.smt_Error);
                             }
                             finally
                             {
