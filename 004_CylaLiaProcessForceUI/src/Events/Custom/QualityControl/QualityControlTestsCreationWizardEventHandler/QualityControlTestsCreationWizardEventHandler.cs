@@ -463,9 +463,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
         progressBarManager = new ProgressBarManager(ConnectionHolder.Application, string.Empty, 4);
         progressBarManager.SetValue(1);
         form.Freeze(true);
-        // Today's date stays the fallback for both ends when a date field is empty or not in
-        // yyyyMMdd format. The parse error is swallowed, so an unreadable range quietly becomes a
-        // single day, today.
+        // Today's date stays the fallback for each end whose date field is empty or not in
+        // yyyyMMdd format. The parse errors are swallowed, so an unreadable end quietly becomes
+        // today.
         DateTime postingDateFrom = DateTime.Now.Date;
         DateTime postingDateTo = DateTime.Now.Date;
 
@@ -478,7 +478,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
           var labelValueTo = "";
           var labelValueFrom = reqDateFromUserDataSource.ValueEx;
           labelValueTo = reqDateToUserDataSource.ValueEx;
-          postingDateFrom = DateTime.ParseExact(labelValueFrom, "yyyyMMdd", null);
+          try { postingDateFrom = DateTime.ParseExact(labelValueFrom, "yyyyMMdd", null); } catch (Exception) { }
           postingDateTo = DateTime.ParseExact(labelValueTo, "yyyyMMdd", null);
         }
         catch (Exception ) { }
@@ -518,8 +518,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
       }
       finally
       {
-        progressBarManager.Stop();
-        progressBarManager.Dispose();
+        progressBarManager?.Stop();
+        progressBarManager?.Dispose();
         form.Visible = true;
         form.Freeze(false);
 
