@@ -134,6 +134,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
             // The form is read again from the event info and frozen a second time, so it is
             // unfrozen in the finally even if the block above failed.
             var form = businessObjectInfo.CurrentForm;
+            DataSources dataSources = null;
+            UserDataSources userSources = null;
             try
             {
                 form.Freeze(true);
@@ -142,23 +144,30 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                 if (businessObjectInfo.ActionSuccess)
                 {
                     form.Mode = BoFormMode.fm_OK_MODE;
+                    dataSources = form.DataSources;
+                    userSources = dataSources.UserDataSources;
 
                     // Item throws when the "Load" user data source does not exist yet, so the
                     // catch creates it on first use and then sets the flag.
                     try
                     {
-                        form.DataSources.UserDataSources.Item("Load").Value = "1";
+                        userSources.Item("Load").Value = "1";
                     }
                     catch
                     {
-                        form.DataSources.UserDataSources.Add("Load", BoDataType.dt_SHORT_NUMBER, 5);
-                        form.DataSources.UserDataSources.Item("Load").Value = "1";
+                        userSources.Add("Load", BoDataType.dt_SHORT_NUMBER, 5);
+                        userSources.Item("Load").Value = "1";
                     }
                 }
             }
             finally
             {
                 form.Freeze(false);
+                if (userSources != null)
+                    Memory.ReleaseComObject(userSources);
+                if (dataSources != null)
+                    Memory.ReleaseComObject(dataSources);
+                Memory.ReleaseComObject(form);
             }
         }
 
