@@ -125,8 +125,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
             try
             {
                 // Stored in fields, not locals, because OnFormDataUpdateAfter pushes this same
-                // object back to this form. The form stays frozen on success and is unfrozen only
-                // in the After handler, and it is not released here.
+                // object back to this form. The form stays frozen on success and is unfrozen and
+                // released only in the After handler.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempForm.Freeze(true);
                 tempUdo = UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.oQualityPlan);
@@ -138,6 +138,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                     // which would otherwise unfreeze the form, is not expected to run for a
                     // blocked update.
                     tempForm.Freeze(false);
+                    Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (Exception e)
@@ -145,6 +146,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(e.Message, true, e);
                 tempForm.Freeze(false);
+                Memory.ReleaseComObject(tempForm);
             }
         }
 
@@ -166,8 +168,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(e.Message, true, e);
             }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
+                tempForm = null;
+            }
 
             var form = businessObjectInfo.CurrentForm;
+            var dataSources = form.DataSources;
+            var userDataSources = dataSources.UserDataSources;
             try
             {
                 form.Freeze(true);
@@ -181,20 +190,23 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                     {
                         // Setting the "Load" user data source to "1" signals a reload so the
                         // form's queries reconnect.
-                        form.DataSources.UserDataSources.Item("Load").Value = "1";
+                        userDataSources.Item("Load").Value = "1";
                     }
                     catch
                     {
                         // Item throws when "Load" does not exist yet. On the first update it is
                         // created as a short number of size 5 and then set.
-                        form.DataSources.UserDataSources.Add("Load", BoDataType.dt_SHORT_NUMBER, 5);
-                        form.DataSources.UserDataSources.Item("Load").Value = "1";
+                        userDataSources.Add("Load", BoDataType.dt_SHORT_NUMBER, 5);
+                        userDataSources.Item("Load").Value = "1";
                     }
                 }
             }
             finally
             {
                 form.Freeze(false);
+                Memory.ReleaseComObject(userDataSources);
+                Memory.ReleaseComObject(dataSources);
+                Memory.ReleaseComObject(form);
             }
         }
 
