@@ -116,6 +116,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                     // The update stops here and the after handler will not run, so the form has to
                     // be unfrozen now or it would stay frozen.
                     tempForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (Exception ex)
@@ -125,6 +126,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                 // Same as the refusal path: with the update stopped, nothing else would unfreeze
                 // the form.
                 tempForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
             }
 
         }
@@ -166,7 +168,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                         }
                     }
                 }
-                finally { activeForm.Freeze(false); }
+                finally
+                {
+                    activeForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(activeForm);
+                    if (tempForm != null)
+                    {
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                        tempForm = null;
+                    }
+                }
             }
 
         }
