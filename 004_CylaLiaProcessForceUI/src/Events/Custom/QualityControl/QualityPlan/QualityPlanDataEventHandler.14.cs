@@ -99,6 +99,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                     // The form is thawed here only when the update is refused, because
                     // OnFormDataUpdateAfter will not run to thaw it.
                     tempForm.Freeze(false);
+                    Memory.ReleaseComObject(tempForm);
                 }
 
             }
@@ -107,6 +108,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
                 ExceptionHandler.RegisterError(e.Message, true, e);
                 tempForm.Freeze(false);
+                Memory.ReleaseComObject(tempForm);
             }
         }
 
@@ -152,6 +154,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
             finally
             {
                 form.Freeze(false);
+                Memory.ReleaseComObject(form);
+                Memory.ReleaseComObject(tempForm);
             }
         }
 
