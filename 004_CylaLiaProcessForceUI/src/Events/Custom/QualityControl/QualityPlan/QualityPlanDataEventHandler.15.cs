@@ -89,6 +89,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                     // A rejected update produces no after event that would unfreeze the form, so
                     // it is unfrozen here.
                     tempForm.Freeze(false);
+                    tempForm.ReleaseComObject();
                 }
 
             }
@@ -99,6 +100,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                 // This also runs when CurrentForm or Freeze threw. In that case tempForm may still
                 // hold an earlier form or null.
                 tempForm.Freeze(false);
+                tempForm.ReleaseComObject();
             }
         }
 
@@ -118,6 +120,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                tempForm.ReleaseComObject();
             }
             var form = businessObjectInfo.CurrentForm;
             try
@@ -147,6 +153,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
             finally
             {
                 form.Freeze(false);
+                form.ReleaseComObject();
             }
         }
 
