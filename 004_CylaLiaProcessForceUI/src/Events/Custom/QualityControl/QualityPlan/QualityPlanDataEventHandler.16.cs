@@ -95,12 +95,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.UD_QualityPlan);
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
 
-                // On failure the form is unfrozen here because the after event may not follow a
-                // cancelled update.
+                // On failure the form is unfrozen and released here because the after event may
+                // not follow a cancelled update.
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
                     tempForm.Freeze(false);
+                    Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (System.Exception exception)
@@ -108,6 +109,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", exception.Message));
                 ExceptionHandler.RegisterError(exception.Message, true, exception);
                 tempForm.Freeze(false);
+                Memory.ReleaseComObject(tempForm);
             }
         }
 
@@ -154,6 +156,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
             finally
             {
                 form.Freeze(false);
+                Memory.ReleaseComObject(form);
+                Memory.ReleaseComObject(tempForm);
             }
         }
         #endregion
