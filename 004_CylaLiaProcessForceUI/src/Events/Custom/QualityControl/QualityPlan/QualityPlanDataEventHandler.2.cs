@@ -80,6 +80,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
                     tempForm.Freeze(false);
+                    Memory.ReleaseComObject(tempForm);
                 }
                 
             }
@@ -88,6 +89,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                 SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
                 tempForm.Freeze(false);
+                Memory.ReleaseComObject(tempForm);
             }
         }
 
@@ -104,6 +106,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                 CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
+            Memory.ReleaseComObject(tempForm);
             // The shared form is thawed by now, so the refresh below freezes it again and thaws it
             // on its own.
             Form _form = businessObjectInfo.CurrentForm;
@@ -131,7 +134,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                 }        
             
             }
-            finally { _form.Freeze(false); }
+            finally { _form.Freeze(false); Memory.ReleaseComObject(_form); }
         }
 
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
