@@ -116,6 +116,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError",
                                 ((IUDOBean)tempUdo).ErrorDescription));
                         tempForm.Freeze(false);
+                        Memory.ReleaseComObject(tempForm);
                     }
                 }
                 catch (Exception ex)
@@ -123,6 +124,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                     ExceptionHandler.RegisterError(ex.Message, true, ex);
                     tempForm.Freeze(false);
+                    Memory.ReleaseComObject(tempForm);
                 }
             }
             catch
@@ -179,6 +181,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                 finally
                 {
                     form.Freeze(false);
+                    Memory.ReleaseComObject(form);
+                    Memory.ReleaseComObject(tempForm);
                 }
             }
             catch
