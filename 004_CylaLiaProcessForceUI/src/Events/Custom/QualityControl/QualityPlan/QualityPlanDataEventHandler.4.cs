@@ -144,6 +144,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
             finally
             {
                 form.Freeze(false);
+                Memory.ReleaseComObject(form);
             }
         }
 
