@@ -96,6 +96,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ((API.Core.IUDOBean)tempUdo).ErrorDescription));
                     tempForm.Freeze(false);
+                    Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (Exception ex)
@@ -105,6 +106,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                 // If the exception came from the first line, tempForm may still hold the form from
                 // an earlier update, or be null.
                 tempForm.Freeze(false);
+                Memory.ReleaseComObject(tempForm);
             }
         }
 
@@ -121,6 +123,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
             }
 
             form = businessObjectInfo.CurrentForm;
@@ -151,6 +157,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
             finally
             {
                 form.Freeze(false);
+                Memory.ReleaseComObject(form);
             }
         }
 
