@@ -83,6 +83,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                 {
                     this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
                     tempForm.Freeze(false);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (Exception e)
@@ -92,6 +93,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                 this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
                  ExceptionHandler.RegisterError(e.Message, true, e);
                 tempForm.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
             }
         }
 
@@ -138,6 +140,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
             finally
             {
                 form.Freeze(false);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
             }
 
         }
