@@ -106,6 +106,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                             SetBubbleEvent(false,
                                 Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ((IUDOBean)tempUdo).ErrorDescription));
                             tempForm.Freeze(false);
+                            Memory.ReleaseComObject(tempForm);
                         }
             }
             catch (Exception ex)
@@ -113,6 +114,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
                 tempForm.Freeze(false);
+                Memory.ReleaseComObject(tempForm);
             }
 
         }
@@ -161,6 +163,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
             finally
             {
                 tempFormLocal.Freeze(false);
+                Memory.ReleaseComObject(tempFormLocal);
+                Memory.ReleaseComObject(tempForm);
             }
         }
 
