@@ -133,6 +133,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                 Memory.ReleaseComObject(btnOk);
                 Memory.ReleaseComObject(rectangle);
                 Memory.ReleaseComObject(items);
+                Memory.ReleaseComObject(form);
             }
 
         }
@@ -162,6 +163,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                             // existing record is marked changed so the pick can be saved.
                             if (form.Mode != BoFormMode.fm_ADD_MODE)
                                 form.Mode = BoFormMode.fm_UPDATE_MODE;
+                            Memory.ReleaseComObject(form);
                             break;
 
                         case "CFL_InspectionLevel":
@@ -174,6 +176,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                             (udo1 as UIUDOBean).LoadToForm(form1);
                             if (form1.Mode != BoFormMode.fm_ADD_MODE)
                                 form1.Mode = BoFormMode.fm_UPDATE_MODE;
+                            Memory.ReleaseComObject(form1);
                             break;
 
                         case "CFL_AcceptanceQualityLimit":
@@ -186,6 +189,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                             (udo2 as UIUDOBean).LoadToForm(form2);
                             if (form2.Mode != BoFormMode.fm_ADD_MODE)
                                 form2.Mode = BoFormMode.fm_UPDATE_MODE;
+                            Memory.ReleaseComObject(form2);
                             break;
                     }
                 }
@@ -216,6 +220,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
             }
             catch
             { }
+            finally
+            {
+                Memory.ReleaseComObject(form);
+            }
         }
 
         public override bool HandleEvent(ref PItemEvent itemEvent)
@@ -228,7 +236,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
         /// </summary>
         public void InitializeFormResizeInfo()
         {
-            this.formresizer = new FormResizeInfo(System.Environment.CurrentDirectory + @"\UI\Forms\Custom\QualityControl\TestProtocol\DORBEFEN_TestProtocolForm.xml");
+            this.formresizer = new FormResizeInfo(System.Environment.CurrentDirectory + @"\UI\Forms\Custom\QualityControl\QualityPlan\DORBEFEN_QualityPlanForm.xml");
         }
     }
 }
