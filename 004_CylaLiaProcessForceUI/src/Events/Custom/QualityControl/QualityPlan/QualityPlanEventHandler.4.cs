@@ -132,12 +132,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
             catch { }
             finally
             {
-                // The COM wrappers are released in reverse order of acquisition. The form itself
-                // is not released here.
+                // The COM wrappers are released in reverse order of acquisition, the form last.
                 Memory.ReleaseComObject(tl2);
                 Memory.ReleaseComObject(tl1);
                 Memory.ReleaseComObject(rectangle);
                 Memory.ReleaseComObject(items);
+                Memory.ReleaseComObject(form);
             }
         }
 
@@ -167,6 +167,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                                 // becomes update mode so the change can be saved.
                                 if (form.Mode != BoFormMode.fm_ADD_MODE)
                                     form.Mode = BoFormMode.fm_UPDATE_MODE;
+                                Memory.ReleaseComObject(form);
 
                                 break;
                             }
@@ -180,6 +181,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                                 (QualityPlan as UIUDOBean).LoadToForm(form);
                                 if (form.Mode != BoFormMode.fm_ADD_MODE)
                                     form.Mode = BoFormMode.fm_UPDATE_MODE;
+                                Memory.ReleaseComObject(form);
 
                                 break;
                             }
@@ -193,6 +195,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                                 (QualityPlan as UIUDOBean).LoadToForm(form);
                                 if (form.Mode != BoFormMode.fm_ADD_MODE)
                                     form.Mode = BoFormMode.fm_UPDATE_MODE;
+                                Memory.ReleaseComObject(form);
 
                                 break;
                             }
@@ -222,6 +225,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                 }
             }
             catch { }
+            finally
+            {
+                Memory.ReleaseComObject(form);
+            }
         }
 
         #region Validate
@@ -238,7 +245,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
         public void InitializeFormResizeInfo()
         {
             // The layout file is resolved against the process's current working directory.
-            this.formresizer = new CylaLia.Core.UI.Tools.FormResizeInfo("" + System.Environment.CurrentDirectory + "\\UI\\Forms\\Custom\\QualityControl\\TestProtocol\\DORBEFEN_TestProtocolForm.xml");
+            this.formresizer = new CylaLia.Core.UI.Tools.FormResizeInfo("" + System.Environment.CurrentDirectory + "\\UI\\Forms\\Custom\\QualityControl\\QualityPlan\\DORBEFEN_QualityPlanForm.xml");
         }
 
         #endregion
