@@ -126,12 +126,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
             }
             finally
             {
-                // The COM objects are released in reverse order of acquisition, the items
-                // collection last.
+                // The COM objects are released in reverse order of acquisition, the form
+                // last.
                 Memory.ReleaseComObject(ITSection2);
                 Memory.ReleaseComObject(ITSection1);
                 Memory.ReleaseComObject(ITRectangle);
                 Memory.ReleaseComObject(items);
+                Memory.ReleaseComObject(Form);
             }
         }
 
@@ -159,6 +160,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                                 // changed so it can be saved.
                                 if (oForm.Mode != BoFormMode.fm_ADD_MODE)
                                     oForm.Mode = BoFormMode.fm_UPDATE_MODE;
+                                Memory.ReleaseComObject(oForm);
 
                                 break;
                             }
@@ -173,6 +175,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
 
                                 if (oForm1.Mode != BoFormMode.fm_ADD_MODE)
                                     oForm1.Mode = BoFormMode.fm_UPDATE_MODE;
+                                Memory.ReleaseComObject(oForm1);
 
                                 break;
                             }
@@ -187,6 +190,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
 
                                 if (oForm2.Mode != BoFormMode.fm_ADD_MODE)
                                     oForm2.Mode = BoFormMode.fm_UPDATE_MODE;
+                                Memory.ReleaseComObject(oForm2);
 
                                 break;
                             }
@@ -222,6 +226,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
             catch
             {
             }
+            finally
+            {
+                Memory.ReleaseComObject(Form);
+            }
         }
 
         public override bool HandleEvent(ref PItemEvent itemEvent)
@@ -232,10 +240,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
 
         public void InitializeFormResizeInfo()
         {
-            // The resize layout is read from the test protocol form definition, and the path is
+            // The resize layout is read from the quality plan form definition, and the path is
             // built from the current working directory, so it depends on where the process is
             // started.
-            formresizer = new FormResizeInfo(Environment.CurrentDirectory + @"\UI\Forms\Custom\QualityControl\TestProtocol\DORBEFEN_TestProtocolForm.xml");
+            formresizer = new FormResizeInfo(Environment.CurrentDirectory + @"\UI\Forms\Custom\QualityControl\QualityPlan\DORBEFEN_QualityPlanForm.xml");
         }
     }
 }
