@@ -141,12 +141,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
             }
             finally
             {
-                // The item wrappers are released in reverse order of retrieval, and the Items
-                // collection is released last.
+                // The item wrappers are released in reverse order of retrieval, then the Items
+                // collection and the form.
                 CylaLia.Core.DI.Tools.Memory.ReleaseComObject(docs_rr);
                 CylaLia.Core.DI.Tools.Memory.ReleaseComObject(docs_rl);
                 CylaLia.Core.DI.Tools.Memory.ReleaseComObject(rectangle);
                 CylaLia.Core.DI.Tools.Memory.ReleaseComObject(items);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
             }
         }
 
@@ -179,6 +180,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                                 {
                                     form.Mode = BoFormMode.fm_UPDATE_MODE;
                                 }
+                                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
                             }
                             break;
 
@@ -196,6 +198,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                                 {
                                     form.Mode = BoFormMode.fm_UPDATE_MODE;
                                 }
+                                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
                             }
                             break;
 
@@ -213,6 +216,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                                 {
                                     form.Mode = BoFormMode.fm_UPDATE_MODE;
                                 }
+                                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
                             }
                             break;
                     }
@@ -243,6 +247,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
             }
             catch
             { }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
+            }
         }
 
         public override bool HandleEvent(ref PItemEvent itemEvent)
@@ -257,7 +265,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
             // directory.
             formresizer = new CylaLia.Core.UI.Tools.FormResizeInfo(
                    System.Environment.CurrentDirectory +
-                        "\\UI\\Forms\\Custom\\QualityControl\\TestProtocol\\DORBEFEN_TestProtocolForm.xml"
+                        "\\UI\\Forms\\Custom\\QualityControl\\QualityPlan\\DORBEFEN_QualityPlanForm.xml"
                );
         }
     }
