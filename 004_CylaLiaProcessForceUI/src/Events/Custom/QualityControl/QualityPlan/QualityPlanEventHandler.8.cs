@@ -143,6 +143,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                     Memory.ReleaseComObject(item21);
                     Memory.ReleaseComObject(item1);
                     Memory.ReleaseComObject(items);
+                    Memory.ReleaseComObject(form);
                 }
             }
             catch (Exception)
@@ -180,6 +181,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                                     // new-record state.
                                     if (form.Mode != BoFormMode.fm_ADD_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
+                                    Memory.ReleaseComObject(form);
                                 }
                                 break;
 
@@ -192,6 +194,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                                     (qualityPlan as UIUDOBean).LoadToForm(form);
                                     if (form.Mode != BoFormMode.fm_ADD_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
+                                    Memory.ReleaseComObject(form);
                                 }
                                 break;
 
@@ -204,6 +207,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                                     (qualityPlan as UIUDOBean).LoadToForm(form);
                                     if (form.Mode != BoFormMode.fm_ADD_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
+                                    Memory.ReleaseComObject(form);
                                 }
                                 break;
                         }
@@ -243,6 +247,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                     }
                 }
                 catch { }
+                finally
+                {
+                    Memory.ReleaseComObject(form);
+                }
             }
             catch (Exception)
             {
@@ -279,7 +287,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                 this.formresizer =
                     new Core.UI.Tools.FormResizeInfo(
                         System.Environment.CurrentDirectory
-                        + @"\UI\Forms\Custom\QualityControl\TestProtocol\DORBEFEN_TestProtocolForm.xml");
+                        + @"\UI\Forms\Custom\QualityControl\QualityPlan\DORBEFEN_QualityPlanForm.xml");
             }
             catch (Exception ex)
             {
