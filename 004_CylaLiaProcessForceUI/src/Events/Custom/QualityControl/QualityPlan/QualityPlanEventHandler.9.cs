@@ -115,6 +115,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                     Memory.ReleaseComObject(item1);
                     Memory.ReleaseComObject(rectangleItem);
                     Memory.ReleaseComObject(itemsCollect);
+                    Memory.ReleaseComObject(form);
                 }
             }
             catch(Exception)
@@ -142,6 +143,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                             // A record being added stays in add mode. Otherwise the form moves to
                             // update mode so the new choice can be saved.
                             if (form.Mode != BoFormMode.fm_ADD_MODE) { form.Mode = BoFormMode.fm_UPDATE_MODE; }
+                            Memory.ReleaseComObject(form);
                             break;
                         case "CFL_InspectionLevel":
                             Form form1 = itemEvent.CurrentForm;
@@ -150,6 +152,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                             qualityPlan1.U_InspectionLevel = (string)cflEvent.SelectedObjects.GetValue("U_Code", 0);
                             ((UIUDOBean)qualityPlan1).LoadToForm(form1);
                             if (form1.Mode != BoFormMode.fm_ADD_MODE) { form1.Mode = BoFormMode.fm_UPDATE_MODE; }
+                            Memory.ReleaseComObject(form1);
                             break;
                         case "CFL_AcceptanceQualityLimit":
                             Form form2 = itemEvent.CurrentForm;
@@ -158,6 +161,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                             qualityPlan2.U_AcceptanceQualityLimit = (string)cflEvent.SelectedObjects.GetValue("U_Code", 0);
                             ((UIUDOBean)qualityPlan2).LoadToForm(form2);
                             if (form2.Mode != BoFormMode.fm_ADD_MODE) { form2.Mode = BoFormMode.fm_UPDATE_MODE; }
+                            Memory.ReleaseComObject(form2);
                             break;
                     }
                 }
@@ -184,6 +188,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                 }
             }
             catch { }
+            finally
+            {
+                Memory.ReleaseComObject(form);
+            }
         }
         public override bool HandleEvent(ref PItemEvent itemEvent)
         {
@@ -194,7 +202,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
         }
         public void InitializeFormResizeInfo()
         {
-            this.formresizer = new CylaLia.Core.UI.Tools.FormResizeInfo(System.Environment.CurrentDirectory + @"\UI\Forms\Custom\QualityControl\TestProtocol\DORBEFEN_TestProtocolForm.xml");
+            this.formresizer = new CylaLia.Core.UI.Tools.FormResizeInfo(System.Environment.CurrentDirectory + @"\UI\Forms\Custom\QualityControl\QualityPlan\DORBEFEN_QualityPlanForm.xml");
         }
     }
 }
