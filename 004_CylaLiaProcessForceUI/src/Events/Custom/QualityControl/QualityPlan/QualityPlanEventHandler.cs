@@ -134,6 +134,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                 Memory.ReleaseComObject(button1);
                 Memory.ReleaseComObject(rectangle);
                 Memory.ReleaseComObject(items);
+                Memory.ReleaseComObject(form);
             }
         }
 
@@ -160,6 +161,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                                 // record act like an existing one.
                                 if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
                                     form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
+                                Memory.ReleaseComObject(form);
                             }
                             break;
                         case "CFL_InspectionLevel":
@@ -171,6 +173,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                                 (qualityPlan as UIUDOBean).LoadToForm(form);
                                 if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
                                     form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
+                                Memory.ReleaseComObject(form);
                             }
                             break;
                         case "CFL_AcceptanceQualityLimit":
@@ -182,6 +185,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                                 (qualityPlan as UIUDOBean).LoadToForm(form);
                                 if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
                                     form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
+                                Memory.ReleaseComObject(form);
                             }
                             break;
                     }
@@ -216,6 +220,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
 				}
 			}
 			catch { }
+			finally
+			{
+				Memory.ReleaseComObject(form);
+			}
 		}
 
         /// <summary>
@@ -231,7 +239,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
         /// </summary>
         public void InitializeFormResizeInfo()
         {
-            formresizer = new CylaLia.Core.UI.Tools.FormResizeInfo(System.Environment.CurrentDirectory + "\\UI\\Forms\\Custom\\QualityControl\\TestProtocol\\DORBEFEN_TestProtocolForm.xml");
+            formresizer = new CylaLia.Core.UI.Tools.FormResizeInfo(System.Environment.CurrentDirectory + "\\UI\\Forms\\Custom\\QualityControl\\QualityPlan\\DORBEFEN_QualityPlanForm.xml");
         }
     }
 }
