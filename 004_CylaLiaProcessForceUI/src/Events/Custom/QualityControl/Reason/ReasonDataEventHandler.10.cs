@@ -90,20 +90,28 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
             try
             {
                 // The form and bean are kept in fields, not locals, so OnFormDataUpdateAfter can
-                // write the bean back to this form. For that reason the form is not released here.
+                // write the bean back to this form. For that reason the form is not released here,
+                // unless the update is cancelled.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = (IReason) UdoFactoryClass.CreateDocument("", ObjectTypes.Reason);
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                 // SetBubbleEvent(false, ...) cancels the update and shows the translated error. A
                 // false result from the bean vetoes the save, just as an exception does.
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                {
                     SetBubbleEvent(false,
                         Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
             catch (Exception exc)
             {
                 SetBubbleEvent(false,
                     Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", exc.Message));
+                if (tempForm != null)
+                    Memory.ReleaseComObject(tempForm);
+                tempForm = null;
                 ExceptionHandler.RegisterError(exc.Message, true, exc);
             }
         }
@@ -127,6 +135,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", exc.Message);
                 ExceptionHandler.RegisterError(exc.Message, true, exc);
+            }
+            finally
+            {
+                if (tempForm != null)
+                    Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
