@@ -89,17 +89,29 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
                 // tempForm and tempUdo are fields shared with OnFormDataUpdateAfter, which reuses
                 // them to write the saved record back, so the update-before step must run first
                 // and assign them.
+                if (tempForm != null)
+                {
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.Reason);
                 ((UIUDOBean)tempUdo).LoadFromForm((Form)tempForm, true);
                 if (!((UIUDOBean)tempUdo).LoadToFormBeforeUpdate((Form)tempForm))
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
                 }
             }
             catch (Exception e)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
+                if (tempForm != null)
+                {
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
                 ExceptionHandler.RegisterError(e.Message, true, e);
             }
         }
@@ -113,8 +125,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
             try
             {
                 ((UIUDOBean)tempUdo).LoadToForm((Form)tempForm);
-                // Unfreezes the form without a matching Freeze(true) in this pair of handlers, and
-                // tempForm is not released here, unlike the add, delete and load handlers.
+                // Unfreezes the form without a matching Freeze(true) in this pair of handlers;
+                // tempForm is released in the finally block below.
                 tempForm.Freeze(false);
             }
             catch (Exception e)
@@ -122,6 +134,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 ExceptionHandler.RegisterError(e.Message, true, e);
+            }
+            finally
+            {
+                if (tempForm != null)
+                {
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
         }
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
