@@ -109,14 +109,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
                     tempUdo = (IReason)UdoFactoryClass.CreateDocument("", ObjectTypes.formProcessForceReason);
                     ((UIUDOBean)tempUdo).LoadFromForm(tempForm, true);
                     if (!((UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
+                    {
                         SetBubbleEvent(false,
                             Translation.GetTranslatedMessage(
                                 "DORBEFEN_ProcessForceForm_UpdateError",
                                 tempUdo.ErrorDescription));
+                        Memory.ReleaseComObject(tempForm);
+                        tempForm = null;
+                    }
                 }
                 catch (Exception e)
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
+                    if (tempForm != null)
+                        Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
                     ExceptionHandler.RegisterError(e.Message, true, e);
                 }
             }
@@ -135,8 +142,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
                 try
                 {
                     ((UIUDOBean)tempUdo).LoadToForm(tempForm);
-                    // Unfreezes on both the success and the error path, because there is no
-                    // finally block here.
+                    // Unfreezes on both the success and the error path.
                     tempForm.Freeze(false);
                 }
                 catch (Exception e)
@@ -144,6 +150,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
                     tempForm.Freeze(false);
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                     ExceptionHandler.RegisterError(e.Message, true, e);
+                }
+                finally
+                {
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
                 }
             }
             catch (Exception e)
