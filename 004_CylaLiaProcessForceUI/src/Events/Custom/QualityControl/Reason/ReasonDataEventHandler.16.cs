@@ -95,8 +95,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
         }
 
         /// <summary>
-        /// The form is kept in a field rather than released, because the update-after step needs
-        /// the same form and UDO to write the validated data back after saving.
+        /// The form is kept in a field rather than released (unless the update is cancelled), because
+        /// the update-after step needs the same form and UDO to write the validated data back after saving.
         /// </summary>
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
@@ -108,11 +108,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
                 }
             }
             catch (Exception ex)
             {
                 this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError",ex.Message));
+                if (tempForm != null)
+                {
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
         }
@@ -142,6 +149,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
