@@ -102,6 +102,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
         {
             try
             {
+                if (tempForm != null)
+                {
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
                 tempForm = businessObjectInfo.CurrentForm;
 
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.doReason);
@@ -109,8 +114,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
                 // A false result cancels the update and shows the document's own error
                 // description.
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError",
                         tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
 
 
             }
@@ -119,6 +128,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
             {
 
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
+                if (tempForm != null)
+                    Memory.ReleaseComObject(tempForm);
+                tempForm = null;
                 ExceptionHandler.RegisterError(e.Message, threadSecurity: true, exception: e);
             }
 
@@ -138,6 +150,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
 
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 ExceptionHandler.RegisterError(e.Message, threadSecurity: true, exception: e);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
 
 
