@@ -107,8 +107,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
 
         /// <summary>
         /// These fields carry the object and form from OnFormDataUpdateBefore to
-        /// OnFormDataUpdateAfter. The form is not released in the before handler because the after
-        /// handler still uses it.
+        /// OnFormDataUpdateAfter. The form is not released in the before handler, unless the update
+        /// is cancelled, because the after handler still uses it.
         /// </summary>
         IReason tempUdo;
         SAPbouiCOM.Form tempForm;
@@ -134,12 +134,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
                 }
             }
             catch (Exception ex)
             {
 
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+                if (tempForm != null)
+                {
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
         }
@@ -162,6 +169,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
                 StatusBarTools.DisplayErrorMessage(
                     "DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
