@@ -95,7 +95,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
         /// <summary>
         /// The update pair shares state through tempForm and tempUdo: this handler stores the form
         /// and bean here so OnFormDataUpdateAfter can reload the same bean into the same form, so
-        /// the form is not released here as it is in the other handlers.
+        /// the form is released here only when the update is cancelled.
         /// </summary>
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
@@ -110,11 +110,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
                     if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                     {
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                        Memory.ReleaseComObject(tempForm);
+                        tempForm = null;
                     }
                 }
                 catch (Exception e)
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
+                    if (tempForm != null)
+                    {
+                        Memory.ReleaseComObject(tempForm);
+                        tempForm = null;
+                    }
                     Core.Exceptions.ExceptionHandler.RegisterError(e.Message, true, e);
                 }
             }
@@ -140,6 +147,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
                     tempForm.Freeze(false);
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                     Core.Exceptions.ExceptionHandler.RegisterError(e.Message, true, e);
+                }
+                finally
+                {
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
                 }
             }
         }
