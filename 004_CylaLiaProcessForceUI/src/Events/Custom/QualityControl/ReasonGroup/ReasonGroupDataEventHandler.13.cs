@@ -59,18 +59,26 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonGroup
 			try
 			{
 				// The form and bean are kept in fields rather than locals because
-				// OnFormDataUpdateAfter reuses them, so this form is not released here.
+				// OnFormDataUpdateAfter reuses them, so this form is released here only when the
+				// update is cancelled.
 				tempForm = businessObjectInfo.CurrentForm;
 				tempUdo = ((IReasonGroup)UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.ReasonGroup));
 				((UIUDOBean)tempUdo).LoadFromForm(tempForm, true);
 				if (!((UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
 				{
 					SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ((IUDOBean)tempUdo).ErrorDescription));
+					Memory.ReleaseComObject(tempForm);
+					tempForm = null;
 				}
 			}
 			catch (Exception ex)
 			{
 				SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+				if (tempForm != null)
+				{
+					Memory.ReleaseComObject(tempForm);
+					tempForm = null;
+				}
 				ExceptionHandler.RegisterError(ex.Message, true, ex);
 			}
 		}
@@ -89,6 +97,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonGroup
 				tempForm.Freeze(false);
 				StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
 				ExceptionHandler.RegisterError(ex.Message, true, ex);
+			}
+			finally
+			{
+				Memory.ReleaseComObject(tempForm);
+				tempForm = null;
 			}
 		}
 		[Log]
