@@ -54,11 +54,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonGroup
                 // Returning false from the before-update check cancels the update and shows the
                 // object's error description.
                 if (!(tempUdo as API.Core.UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                {
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
             catch (System.Exception ex)
             {
                 SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+                if (tempForm != null)
+                    Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
                 Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, showDialog: true, exception: ex);
             }
         }
@@ -66,8 +73,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonGroup
         /// <include file='PostSharp.xml' path='doc/logging' />
         public override void OnFormDataUpdateAfter(ref PBusinessObjectInfo businessObjectInfo)
         {
-            // The form is never frozen or released in the update-before path, yet it is unfrozen
-            // here on both the success and the error path.
+            // The form is never frozen in the update-before path (and released there only when the
+            // update is cancelled), yet it is unfrozen here on both the success and the error path.
             try
             {
                 (tempUdo as API.Core.UIUDOBean).LoadToForm(tempForm);
@@ -80,6 +87,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonGroup
                 tempForm.Freeze(false);
                 Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, showDialog: true, exception: ex);
+            }
+            finally
+            {
+                Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
         /// <include file='PostSharp.xml' path='doc/logging' />
