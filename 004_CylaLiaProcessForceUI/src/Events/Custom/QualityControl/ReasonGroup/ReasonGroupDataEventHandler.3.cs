@@ -73,13 +73,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonGroup
             {
                 // The form and document are kept in fields because OnFormDataUpdateAfter reloads
                 // this same document into this same form. For that reason the form is not released
-                // here, unlike in the add, delete and load handlers.
+                // here unless the update is cancelled, unlike in the add, delete and load handlers.
+                if (this.tempForm != null)
+                {
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(this.tempForm);
+                    this.tempForm = null;
+                }
                 this.tempForm = businessObjectInfo.CurrentForm;
                 this.tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.OT_REASON_GROUP);
                 (this.tempUdo as UIUDOBean).LoadFromForm(this.tempForm, true);
                 // A false result cancels the update, and the document's ErrorDescription becomes
                 // the message the user sees.
                 if (!(this.tempUdo as UIUDOBean).LoadToFormBeforeUpdate(this.tempForm))
+                {
                     this.SetBubbleEvent(false,
                                         Translation.GetTranslatedMessage(
                                                                          "DORBEFEN_ProcessForceForm_UpdateError",
@@ -88,6 +94,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonGroup
                                                                                  this.tempUdo
                                                                                      .ErrorDescription
                                                                              }));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(this.tempForm);
+                    this.tempForm = null;
+                }
             }
             catch (Exception ex)
             {
@@ -100,13 +109,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonGroup
                                                                          {
                                                                              ex.Message
                                                                          }));
+                if (this.tempForm != null)
+                {
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(this.tempForm);
+                    this.tempForm = null;
+                }
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
         }
 
         /// <summary>
         /// This relies on OnFormDataUpdateBefore having set tempUdo and tempForm for the same
-        /// update. Both fields stay set after this call.
+        /// update. The form reference is released and tempForm cleared after this call.
         /// </summary>
         public override void OnFormDataUpdateAfter(ref PBusinessObjectInfo businessObjectInfo)
         {
@@ -126,6 +140,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonGroup
                                                                           "DORBEFEN_ProcessForceForm_UpdateError",
                                                                           new object[] { ex.Message });
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(this.tempForm);
+                this.tempForm = null;
             }
         }
 
