@@ -68,17 +68,27 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonGroup
                 // Update work is split across two events: tempForm and tempUdo are kept as fields
                 // so OnFormDataUpdateAfter can reuse the same form and object. Both fields must be
                 // set here before the after event runs.
+                if (tempForm != null)
+                {
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.ReasonGroup);
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
                 }
             }
             catch (Exception ex)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+                if (tempForm != null)
+                    Memory.ReleaseComObject(tempForm);
+                tempForm = null;
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
         }
@@ -91,8 +101,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonGroup
             try
             {
                 (tempUdo as UIUDOBean).LoadToForm(tempForm);
-                // Freeze(false) runs on both paths because there is no finally block here, and
-                // tempForm is not released, since it stays in the field.
+                // Freeze(false) runs on both paths; tempForm is released afterwards in finally.
                 tempForm.Freeze(false);
             }
             catch (Exception ex)
@@ -100,6 +109,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonGroup
                 tempForm.Freeze(false);
                 CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", new object[1] { ex.Message });
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                if (tempForm != null)
+                    Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
