@@ -83,11 +83,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonGroup
 				if (!((UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
 				{
 					SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ((IUDOBean)tempUdo).ErrorDescription));
+					Memory.ReleaseComObject(tempForm);
+					tempForm = null;
 				}
 			}
 			catch (Exception ex)
 			{
 				SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+				if (tempForm != null)
+				{
+					Memory.ReleaseComObject(tempForm);
+					tempForm = null;
+				}
 				ExceptionHandler.RegisterError(ex.Message, true, ex);
 			}
 		}
@@ -107,6 +114,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonGroup
 				tempForm.Freeze(false);
 				StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
 				ExceptionHandler.RegisterError(ex.Message, true, ex);
+			}
+			finally
+			{
+				Memory.ReleaseComObject(tempForm);
+				tempForm = null;
 			}
 		}
 
