@@ -72,11 +72,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonGroup
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
                 }
             }
             catch (Exception ex)
             {
                 SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+                if (tempForm != null)
+                {
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, showMessage: true, exception: ex);
             }
         }
@@ -92,8 +99,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonGroup
             {
                 (tempUdo as UIUDOBean).LoadToForm(tempForm);
                 // The form is never frozen in the update handlers, so this Freeze(false) pairs
-                // with no Freeze(true) shown here. The form also stays unreleased, unlike the add,
-                // delete and load handlers.
+                // with no Freeze(true) shown here. The form is released in the finally block, as in
+                // the add, delete and load handlers.
                 tempForm.Freeze(false);
             }
 
@@ -102,6 +109,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonGroup
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, showMessage: true, exception: ex);
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
