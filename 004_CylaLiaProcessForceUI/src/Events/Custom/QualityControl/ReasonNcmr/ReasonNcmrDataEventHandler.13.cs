@@ -114,7 +114,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonNcmr
             try
             {
                 // Unlike the add, delete and load handlers, this handler neither freezes nor
-                // releases the form, because OnFormDataUpdateAfter still needs tempForm.
+                // releases the form, because OnFormDataUpdateAfter still needs tempForm; only a
+                // cancelled update releases it here.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.L_ReasonNcmrCode);
                 ((UIUDOBean)tempUdo).LoadFromForm(tempForm, true);
@@ -124,18 +125,26 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonNcmr
                     // add and delete, and the translated message carries the object's
                     // ErrorDescription.
                     SetBubbleEvent(cancelBubbleEvent: false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ((IUDOBean)tempUdo).ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
                 }
             }
             catch (Exception ex)
             {
                 SetBubbleEvent(cancelBubbleEvent: false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                 ExceptionHandler.RegisterError(ex.Message, displayError: true, ex);
+                if (tempForm != null)
+                {
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
         }
 
         /// <summary>
-        /// If OnFormDataUpdateBefore threw before tempForm or tempUdo were assigned, they hold
-        /// whatever an earlier update left, and the catch block's Freeze call can itself throw.
+        /// If OnFormDataUpdateBefore threw before tempForm or tempUdo were assigned, tempForm is
+        /// null and tempUdo holds what an earlier update left, and the catch block's Freeze call
+        /// can itself throw.
         /// </summary>
         public override void OnFormDataUpdateAfter(ref PBusinessObjectInfo businessObjectInfo)
         {
@@ -143,7 +152,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonNcmr
             {
                 ((UIUDOBean)tempUdo).LoadToForm(tempForm);
                 // Freeze(false) is called on both the success and the error path, and tempForm is
-                // never released here.
+                // released in finally.
                 tempForm.Freeze(enable: false);
             }
             catch (Exception ex)
@@ -151,6 +160,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonNcmr
                 tempForm.Freeze(enable: false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, displayError: true, ex);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
