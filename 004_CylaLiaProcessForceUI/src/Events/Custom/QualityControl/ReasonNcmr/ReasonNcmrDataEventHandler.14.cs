@@ -79,18 +79,24 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonNcmr {
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo) {
             try {
                 // Kept in fields rather than locals because OnFormDataUpdateAfter reuses the same
-                // form and business object; the form is deliberately not released here for that
-                // reason.
+                // form and business object; the form is released here only when the update is
+                // cancelled.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = (IReasonNcmr)UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_ReasonNcmr);
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                 // A false result cancels the update through SetBubbleEvent, showing the business
                 // object's ErrorDescription to the user.
-                if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm)) {
                     this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             } catch (Exception ee) {
                 this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ee.Message));
                 ExceptionHandler.RegisterError(ee.Message, true, ee);
+                if (tempForm != null)
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
@@ -108,6 +114,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonNcmr {
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ee.Message);
                 ExceptionHandler.RegisterError(ee.Message, true, ee);
+            } finally {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
