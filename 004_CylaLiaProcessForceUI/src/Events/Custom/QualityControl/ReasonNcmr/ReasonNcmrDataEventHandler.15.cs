@@ -89,12 +89,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonNcmr
             try
             {
                 // The form and object are kept in fields so the after-update handler can write the
-                // same object back once the save succeeds.
+                // same object back once the save succeeds; a cancelled update releases the form here.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = (IReasonNcmr)UdoFactoryClass.CreateDocument("", ObjectTypes.ReasonNcmr);
                 ((UIUDOBean)tempUdo).LoadFromForm(tempForm,true);
                 if (!((UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
+                {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
 
                
                 
@@ -103,6 +107,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonNcmr
             {
                SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
                 ExceptionHandler.RegisterError(e.Message, true, e);
+                if (tempForm != null)
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
 
                return ;
             }
@@ -123,6 +130,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonNcmr
                 ExceptionHandler.RegisterError(e.Message, true, e);
 
                return ;
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
