@@ -48,5 +48,36 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
                 company.Disconnect();
             }
         }
+
+        [Fact]
+        public void ASecondPickReplacesTheOnePropertyPickedBefore()
+        {
+            Company company = FreshDatabase.Make("sbo_test_qualitycontrol_qctrepnext", "ItemProperty", "QualityControl.TestProperty");
+            try
+            {
+                var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+                rs.DoQuery("INSERT INTO \"@DORBEFEN_OIPR\" (\"Code\", \"Name\", \"U_PrpCode\", \"U_PrpName\") VALUES ('1', '1', 'COLOUR', 'Colour'), ('2', '2', 'SIZE', 'Size')");
+                var api = new Gui.SboGuiApi();
+                api.Connect("0");
+                Gui.Application application = api.GetApplication();
+                ConnectionHolder.Application = application;
+                Assembly.Load("CylaLia.ProcessForce.UI");
+                EventRegisterHelper.Register();
+                ItemEventRegister.RegisterAllEvents();
+
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_QCTREP").LoadForm();
+                var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+                run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "ItPropMtx", "itmCodCol", "1", "1" } });
+                run.Invoke(null, new object[] { application, "choose", new List<string> { form.UniqueID, "ItPropMtx", "itmCodCol", "1", "2" } });
+
+                Gui.DataTable items = form.DataSources.DataTables.Item("itemPrpDT");
+                Assert.Equal(1, items.Rows.Count);
+                Assert.Equal("SIZE", items.GetValue("itmCodCol", 0));
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
     }
 }
