@@ -138,12 +138,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                     }
                     finally
                     {
-                        // All four COM references are released even when repositioning fails. They
+                        // All five COM references are released even when repositioning fails. They
                         // are released in the reverse order of acquisition.
                         CylaLia.Core.DI.Tools.Memory.ReleaseComObject(grid);
                         CylaLia.Core.DI.Tools.Memory.ReleaseComObject(lbl);
                         CylaLia.Core.DI.Tools.Memory.ReleaseComObject(rect);
                         CylaLia.Core.DI.Tools.Memory.ReleaseComObject(items);
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(instance);
                     }
                 }
             }
@@ -177,6 +178,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                                     // created rather than updated.
                                     if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
                                         form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
+                                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
 
                                 }
                                 break;
@@ -189,6 +191,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                                     ((CylaLia.ProcessForce.API.Core.UIUDOBean)doc).LoadToForm(form);
                                     if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
                                         form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
+                                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
                                 }
                                 break;
                             case "CFL_AcceptanceQualityLimit":
@@ -200,6 +203,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                                     ((CylaLia.ProcessForce.API.Core.UIUDOBean)doc).LoadToForm(form);
                                     if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
                                         form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
+                                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
                                 }
                                 break;
                             default:
@@ -239,6 +243,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                 catch
                 {
                 }
+                finally
+                {
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(instance);
+                }
         }
 
         #region Handle event
@@ -254,14 +262,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
 
         #region FormResize additional info
         /// <summary>
-        /// UI\\Forms\\Custom\\QualityControl\\TestProtocol\\DORBEFEN_TestProtocolForm.xml
+        /// UI\\Forms\\Custom\\QualityControl\\QualityPlan\\DORBEFEN_QualityPlanForm.xml
         /// </summary>
         public void InitializeFormResizeInfo()
         {
             // The layout file path is resolved against the process's current directory, not the
             // assembly's location.
             this.formresizer = new Core.UI.Tools.FormResizeInfo(
-            string.Concat(Environment.CurrentDirectory, "\\UI\\Forms\\Custom\\QualityControl\\TestProtocol\\DORBEFEN_TestProtocolForm.xml"));
+            string.Concat(Environment.CurrentDirectory, "\\UI\\Forms\\Custom\\QualityControl\\QualityPlan\\DORBEFEN_QualityPlanForm.xml"));
         }
         #endregion
     }
