@@ -201,7 +201,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
         {
             // The layout description is read from a path relative to the process working
             // directory, so a different current directory changes which file is read.
-            formresizer = new FormResizeInfo(System.Environment.CurrentDirectory + "\\UI\\Forms\\Custom\\QualityControl\\TestProtocol\\DORBEFEN_TestProtocolForm.xml");
+            formresizer = new FormResizeInfo(System.Environment.CurrentDirectory + "\\UI\\Forms\\Custom\\QualityControl\\QualityPlan\\DORBEFEN_QualityPlanForm.xml");
         }
 
     }

@@ -254,7 +254,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
             {
                 // The layout file path is built from the process's current directory, so it
                 // resolves against wherever the add-on was started.
-                formresizer = new FormResizeInfo(System.Environment.CurrentDirectory + "\\UI\\Forms\\Custom\\QualityControl\\TestProtocol\\DORBEFEN_TestProtocolForm.xml");
+                formresizer = new FormResizeInfo(System.Environment.CurrentDirectory + "\\UI\\Forms\\Custom\\QualityControl\\QualityPlan\\DORBEFEN_QualityPlanForm.xml");
             }
             catch (Exception ex)
             {

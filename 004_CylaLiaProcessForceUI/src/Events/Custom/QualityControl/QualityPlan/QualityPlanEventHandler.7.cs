@@ -243,10 +243,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
         {
             try
             {
-                // The resize layout is read from the test protocol form XML under the working
+                // The resize layout is read from the quality plan form XML under the working
                 // directory, so the process must start from the add-on folder or the file will not
                 // be found.
-                formresizer = new Core.UI.Tools.FormResizeInfo(System.Environment.CurrentDirectory + "\\UI\\Forms\\Custom\\QualityControl\\TestProtocol\\DORBEFEN_TestProtocolForm.xml");
+                formresizer = new Core.UI.Tools.FormResizeInfo(System.Environment.CurrentDirectory + "\\UI\\Forms\\Custom\\QualityControl\\QualityPlan\\DORBEFEN_QualityPlanForm.xml");
             }
             catch (System.Exception)
             {
