@@ -35,8 +35,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ItemsTestProtocol
                     form.Freeze(true);
                     // The conditions are rebuilt on every opening of the list, so protocols added
                     // since the last opening are reflected.
-                    form.ChooseFromLists.Item(cflEvent.ChooseFromListUID).SetConditions(GetItemsWithTestProtocols());
-                    form.Freeze(false);
+                    try
+                    {
+                        form.ChooseFromLists.Item(cflEvent.ChooseFromListUID).SetConditions(GetItemsWithTestProtocols());
+                    }
+                    finally
+                    {
+                        form.Freeze(false);
+                    }
                 }
             }
             catch (Exception ex)
