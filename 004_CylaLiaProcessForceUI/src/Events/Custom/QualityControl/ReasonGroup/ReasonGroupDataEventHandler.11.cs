@@ -23,8 +23,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonGroup
     class ReasonGroupDataEventHandler : ApplicationDataEvent
     {
         /// <summary>
-        /// Set only in OnFormDataUpdateBefore and read in OnFormDataUpdateAfter; the form is not
-        /// released through Memory.ReleaseComObject like the forms in the other handlers.
+        /// Set only in OnFormDataUpdateBefore and read in OnFormDataUpdateAfter, which releases the
+        /// form; OnFormDataUpdateBefore releases it itself when it cancels the update.
         /// </summary>
         private SAPbouiCOM.Form tempForm;
         private IReasonGroup tempUdo;
@@ -88,11 +88,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonGroup
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
                 }
             }
             catch (Exception e)
             {
                 SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
+                if (tempForm != null)
+                {
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
                 ExceptionHandler.RegisterError(e.Message, true, e);
             }
         }
@@ -111,6 +118,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonGroup
                 tempForm.Freeze(false);
                 CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 ExceptionHandler.RegisterError(e.Message, true, e);
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
