@@ -66,6 +66,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                         }
                         catch
                         {
+                            deleteRowMenu.Enabled = false;
+                            RowNo = -1;
                         }
                         finally
                         {

@@ -102,7 +102,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     }
                 }
             }
-            catch { }
+            catch
+            {
+                throw;
+            }
             finally
             {
                 // The default link action is always cancelled, even when lookup fails or the
