@@ -77,11 +77,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ((IUDOBean)tempUdo).ErrorDescription));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (Exception e)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 ExceptionHandler.RegisterError(e.Message, true, e);
             }
         }
@@ -102,6 +104,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 ExceptionHandler.RegisterError(e.Message, true, e);
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
             }
         }
 

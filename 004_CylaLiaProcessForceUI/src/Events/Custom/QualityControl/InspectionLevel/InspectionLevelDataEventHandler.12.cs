@@ -75,7 +75,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
         }
         /// <summary>
         /// Keeps the form and the bean in fields tempForm and tempUdo so that OnFormDataUpdateAfter
-        /// can reuse them. Nothing here freezes the form or releases it.
+        /// can reuse them. Nothing here freezes the form, or releases it unless the update is
+        /// refused.
         /// </summary>
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
@@ -90,11 +91,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
                     if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                     {
                         SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                     }
                 }
                 catch (Exception ex)
                 {
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                     CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
                 }
             }
@@ -123,6 +126,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
                     tempForm.Freeze(false);
                     CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                     CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+                }
+                finally
+                {
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (Exception)

@@ -76,11 +76,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
           tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.InspectionLevel) as IInspectionLevel;
           ((UIUDOBean) tempUdo).LoadFromForm(tempForm, true);
           if (!((UIUDOBean) tempUdo).LoadToFormBeforeUpdate(tempForm))
+          {
             SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ((IUDOBean) tempUdo).ErrorDescription));
+            Memory.ReleaseComObject((object) tempForm);
+          }
         }
         catch (System.Exception ex)
         {
           SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+          Memory.ReleaseComObject((object) tempForm);
           ExceptionHandler.RegisterError(ex.Message, true, ex);
         }
       }
@@ -102,7 +106,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
         {
           ((UIUDOBean) tempUdo).LoadToForm(tempForm);
           // Unfreezes the form frozen elsewhere; the update-before step never calls Freeze itself,
-          // and the form is not released here.
+          // and the form is released below.
           tempForm.Freeze(false);
         }
         catch (System.Exception ex)
@@ -110,6 +114,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
           tempForm.Freeze(false);
           StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", (object) ex.Message);
           ExceptionHandler.RegisterError(ex.Message, true, ex);
+        }
+        finally
+        {
+          Memory.ReleaseComObject((object) tempForm);
         }
       }
       catch (System.Exception)

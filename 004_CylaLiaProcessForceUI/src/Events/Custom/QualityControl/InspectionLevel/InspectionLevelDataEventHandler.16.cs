@@ -64,10 +64,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
                 // A false result cancels the update and shows the business object's
                 // ErrorDescription inside the translated update error.
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                {
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", new object[1]
                     {
               (object) tempUdo.ErrorDescription
                     }));
+                    Memory.ReleaseComObject((object)tempForm);
+                }
             }
             catch (Exception ex)
             {
@@ -77,6 +80,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
                 {
             (object) ex.Message
                 }));
+                Memory.ReleaseComObject((object)tempForm);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, (Exception)ex);
             }
         }
@@ -101,6 +105,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
             ex.Message
                 });
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, (Exception)ex);
+            }
+            finally
+            {
+                Memory.ReleaseComObject((object)tempForm);
             }
         }
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)

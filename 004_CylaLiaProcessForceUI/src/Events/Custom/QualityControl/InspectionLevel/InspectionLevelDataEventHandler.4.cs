@@ -63,8 +63,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
         }
 
         /// <summary>
-        /// Unlike add and delete, this handler neither freezes nor releases the form, and it keeps
-        /// the form and document in tempForm and tempUdo so OnFormDataUpdateAfter can reuse them.
+        /// Unlike add and delete, this handler neither freezes nor (unless the update is refused)
+        /// releases the form, and it keeps the form and document in tempForm and tempUdo so
+        /// OnFormDataUpdateAfter can reuse them.
         /// </summary>
         public override void OnFormDataUpdateBefore(ref CylaLia.Core.UI.Events.PBusinessObjectInfo businessObjectInfo)
         {
@@ -76,11 +77,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
                 if(!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (Exception exc)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", exc.Message));
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 ExceptionHandler.RegisterError(exc.Message, true, exc);
             }
         }
@@ -104,6 +107,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
                 // only shown on the status bar rather than passed to SetBubbleEvent.
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError",exc.Message);
                 ExceptionHandler.RegisterError(exc.Message, true, exc);
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
             }
         }
         public override void OnFormDataDeleteBefore(ref CylaLia.Core.UI.Events.PBusinessObjectInfo businessObjectInfo)
