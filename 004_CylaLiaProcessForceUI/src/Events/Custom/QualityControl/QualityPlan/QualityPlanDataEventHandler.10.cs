@@ -93,8 +93,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
             try
             {
                 // tempForm and tempUdo are fields, not locals, so the form and document captured
-                // here are reused by OnFormDataUpdateAfter; the form is not released here for that
-                // reason.
+                // here are reused by OnFormDataUpdateAfter; the form is released here only if the
+                // update is refused.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempForm.Freeze(true);
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_O_QualPlan);
@@ -107,6 +107,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                     // Unfreeze only when the update is cancelled; on success the form stays frozen
                     // until OnFormDataUpdateAfter calls Freeze(false).
                     tempForm.Freeze(false);
+                    Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (System.Exception exc)
@@ -114,6 +115,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", exc.Message));
                 ExceptionHandler.RegisterError(exc.Message, true, exc);
                 tempForm.Freeze(false);
+                Memory.ReleaseComObject(tempForm);
             }
         }
 
@@ -129,6 +131,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", exc.Message);
                 ExceptionHandler.RegisterError(exc.Message, true, exc);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
             }
 
             // The form is read again from the event info and frozen a second time, so it is

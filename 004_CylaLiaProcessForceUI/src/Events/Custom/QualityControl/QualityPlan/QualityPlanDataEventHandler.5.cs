@@ -125,6 +125,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                     {
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
                         tempForm.Freeze(false);
+                        Memory.ReleaseComObject(tempForm);
                     }
 
 
@@ -134,6 +135,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                     ExceptionHandler.RegisterError(ex.Message, true, ex);
                     tempForm.Freeze(false);
+                    Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (Exception)
@@ -159,6 +161,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                     tempForm.Freeze(false);
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                     ExceptionHandler.RegisterError(ex.Message, true, ex);
+                }
+                finally
+                {
+                    Memory.ReleaseComObject(tempForm);
                 }
 
                 Form form = businessObjectInfo.CurrentForm;
