@@ -107,8 +107,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
                 try
                 {
                     // Stored in fields rather than locals so OnFormDataUpdateAfter can write the
-                    // same business object back to the same form; the form is not released here
-                    // for that reason.
+                    // same business object back to the same form; the form is released here only
+                    // when the update is cancelled.
                     tempForm = businessObjectInfo.CurrentForm;
                     tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.Reason);
                     tempUdo.LoadFromForm(tempForm, true);
@@ -117,11 +117,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
                     if (!tempUdo.LoadToFormBeforeUpdate(tempForm))
                     {
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                        Memory.ReleaseComObject(tempForm);
+                        tempForm = null;
                     }
                 }
                 catch (Exception e)
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
+                    if (tempForm != null)
+                        Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
                     ExceptionHandler.RegisterError(e.Message, true, e);
                 }
 
@@ -152,6 +157,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                     ExceptionHandler.RegisterError(e.Message, true, e);
 
+                }
+                finally
+                {
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
                 }
             }
             catch (Exception e)

@@ -89,16 +89,24 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
                 // is null.
                 tempForm = businessObjectInfo.CurrentForm;
 
-                // Unlike add, delete and load, this handler neither freezes nor releases the form,
-                // because OnFormDataUpdateAfter still needs the same form object after the update.
+                // Unlike add, delete and load, this handler neither freezes nor releases the form
+                // (unless the update is cancelled), because OnFormDataUpdateAfter still needs the
+                // same form object after the update.
                 tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ReasonType);
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
             catch (Exception error)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", error.Message));
+                if (tempForm != null)
+                    Memory.ReleaseComObject(tempForm);
+                tempForm = null;
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(error.Message, true, error);
             }
         }
@@ -116,6 +124,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", error.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(error.Message, true, error);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }           
         public override void OnFormDataDeleteBefore(ref CylaLia.Core.UI.Events.PBusinessObjectInfo businessObjectInfo)

@@ -90,8 +90,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
             try
             {
                 // tempForm and tempUdo are kept in fields so OnFormDataUpdateAfter can write the
-                // validated object back to the same form. They hold the last update's values until
-                // the next update replaces them.
+                // validated object back to the same form. tempForm is released after that (or when
+                // the update is cancelled); tempUdo is kept until the next update replaces it.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.DORBEFEN_ReasonType);
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
@@ -101,12 +101,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ((tempUdo as IUDOBean).ErrorDescription)));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
                 }
                 #endregion
             }
             catch (Exception ex)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+                if (tempForm != null)
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
         }
@@ -132,6 +137,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
                 tempForm.Freeze(false);
                 CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 

@@ -101,7 +101,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
             {
 
                 // Stored in a field rather than a local because OnFormDataUpdateAfter reads the
-                // same form and object. For that reason the form is not released in this method.
+                // same form and object. For that reason the form is released here only on a cancel.
                 tempForm = businessObjectInfo.CurrentForm;
 
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.Reason);
@@ -112,11 +112,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
                 }
             }
             catch (Exception exc)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", exc.Message));
+                if (tempForm != null)
+                    Memory.ReleaseComObject(tempForm);
+                tempForm = null;
                 ExceptionHandler.RegisterError(exc.Message, HaveToShowMessageBox: true, exception: exc);
             }
 
@@ -124,15 +129,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
 
         /// <summary>
         /// Reuses the form and business object that OnFormDataUpdateBefore stored in fields, so it
-        /// depends on that handler having run first for the same update. Nothing is released here.
+        /// depends on that handler having run first for the same update. The form is released here.
         /// </summary>
         public override void OnFormDataUpdateAfter(ref PBusinessObjectInfo businessObjectInfo)
         {
             try
             {
                 (tempUdo as UIUDOBean).LoadToForm(tempForm);
-                // The form is unfrozen on both the success and the failure path, because there is
-                // no finally block here.
+                // The form is unfrozen on both the success and the failure path.
                 tempForm.Freeze(false);
 
             }
@@ -141,6 +145,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", exc.Message);
                 ExceptionHandler.RegisterError(exc.Message, HaveToShowMessageBox: true, exception: exc);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
 
         }

@@ -91,11 +91,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm);
 
                 if (!((UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
+                {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    tempForm.Release();
+                    tempForm = null;
+                }
             }
             catch (Exception e)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
+                if (tempForm != null)
+                    tempForm.Release();
+                tempForm = null;
                 ExceptionHandler.RegisterError(e.Message, true, e);
             }
         }
@@ -114,6 +121,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 ExceptionHandler.RegisterError(e.Message, true, e);
+            }
+            finally
+            {
+                tempForm.Release();
+                tempForm = null;
             }
         }
 

@@ -105,8 +105,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
         {
             try
             {
-                // The fields are set before validation, so a cancelled or failed update still
-                // leaves them pointing at this form.
+                // The fields are set before validation; a cancelled or failed update releases the
+                // form and clears tempForm.
                 tempForm = businessObjectInfo.CurrentForm;
                 IReason reason = UdoFactoryClass.CreateDocument("", ObjectTypes.Reason);
                 tempUdo = reason;
@@ -114,11 +114,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ((IUDOBean)tempUdo).ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
                 }
             }
             catch (Exception e)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
+                if (tempForm != null)
+                    Memory.ReleaseComObject(tempForm);
+                tempForm = null;
                 ExceptionHandler.RegisterError(e.Message, true, e);
             }
         }
@@ -132,8 +137,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
             try
             {
                 (tempUdo as UIUDOBean).LoadToForm(tempForm);
-                // The form is unfrozen on both the success and the error path, but it is not
-                // released here.
+                // The form is unfrozen on both the success and the error path, and released in
+                // the finally block.
                 tempForm.Freeze(false);
             }
             catch (Exception e)
@@ -141,6 +146,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 ExceptionHandler.RegisterError(e.Message, true, e);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
         /// <summary>

@@ -81,11 +81,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonGroup
                 if (!tempUdo.LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
                 }
             }
             catch (Exception ex)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+                if (tempForm != null)
+                    Memory.ReleaseComObject(tempForm);
+                tempForm = null;
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
 
             }
@@ -107,6 +112,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonGroup
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
 
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 

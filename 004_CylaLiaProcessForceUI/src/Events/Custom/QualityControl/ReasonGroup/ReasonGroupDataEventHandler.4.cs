@@ -64,17 +64,24 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonGroup
         {
             try
             {
-                // Unlike add and delete, this form is not frozen or released here, because
-                // OnFormDataUpdateAfter keeps using it; the form is only unfrozen there.
+                // Unlike add and delete, this form is not frozen here, or released unless cancelled,
+                // because OnFormDataUpdateAfter keeps using it; the form is only unfrozen there.
                 tempForm = businessObjectInfo.FormUID.Form();
                 tempUdo = ((IReasonGroup)UdoFactoryClass.CreateDocument(type: ObjectTypes.QualityControlReasonGroup));
                 ((UIUDOBean)(object)tempUdo).LoadFromForm(tempForm);
                 if (!((UIUDOBean)(object)tempUdo).LoadToFormBeforeUpdate(tempForm))
+                {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ((IUDOBean)(object)tempUdo).ErrorDescription));
+                    tempForm.ReleaseComObject();
+                    tempForm = null;
+                }
             }
             catch (Exception e)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
+                if (tempForm != null)
+                    tempForm.ReleaseComObject();
+                tempForm = null;
                 ExceptionHandler.RegisterError(e.Message, throwException: true, exception: e);
             }
         }
@@ -95,6 +102,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonGroup
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 ExceptionHandler.RegisterError(e.Message, throwException: true, exception: e);
+            }
+            finally
+            {
+                tempForm.ReleaseComObject();
+                tempForm = null;
             }
         }
 

@@ -58,19 +58,24 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonGroup
             try
             {
                 // The form and UDO are kept in fields so OnFormDataUpdateAfter can reload the same
-                // instance; this handler never freezes or releases the form here, and update-after
-                // unfreezes the stored form.
+                // instance; this handler never freezes the form here and releases it only on a
+                // cancel, and update-after unfreezes the stored form.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_ReasonGrp);
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm);
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Tools.Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
                 }
             }
             catch (System.Exception e)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
+                if (tempForm != null)
+                    Tools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
                 ExceptionHandler.RegisterError(e.Message, true, e);
             }
         }
@@ -89,10 +94,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonGroup
             }
             catch (System.Exception e)
             {
-                // The form is unfrozen on both paths because no finally block exists here.
+                // The form is unfrozen on both paths; the finally block releases it.
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 ExceptionHandler.RegisterError(e.Message, true, e);
+            }
+            finally
+            {
+                Tools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 

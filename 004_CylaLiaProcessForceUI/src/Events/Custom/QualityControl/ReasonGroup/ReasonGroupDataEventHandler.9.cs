@@ -68,11 +68,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonGroup
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
 
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
             catch (System.Exception ex)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+                if (tempForm != null)
+                    Memory.ReleaseComObject(tempForm);
+                tempForm = null;
 
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
@@ -94,6 +101,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonGroup
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
