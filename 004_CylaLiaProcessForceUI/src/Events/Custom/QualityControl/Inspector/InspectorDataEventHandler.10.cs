@@ -89,7 +89,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
             try
             {
                 // The form and UDO go into fields instead of locals because OnFormDataUpdateAfter
-                // reuses them, so the form is not released here.
+                // reuses them, so the form is released here only when the update is cancelled.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Inspector);
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
@@ -97,12 +97,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))                   
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
                 }
             }
             catch (Exception ex)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+                if (tempForm != null)
+                {
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
         }
 
@@ -116,7 +123,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
             try
             {
                 (tempUdo as UIUDOBean).LoadToForm(tempForm);
-                // Freeze(false) runs in both branches because this handler has no finally block.
+                // Freeze(false) runs in both branches.
                 tempForm.Freeze(false);
             }
             catch (Exception ex)
@@ -124,6 +131,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
 
         }

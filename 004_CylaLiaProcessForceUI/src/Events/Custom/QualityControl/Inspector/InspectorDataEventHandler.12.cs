@@ -107,6 +107,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
                 if (((UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm) == false)
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
 
                     return;
                 }
@@ -115,6 +117,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+                if (tempForm != null)
+                {
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
 
                 return;
             }
@@ -128,7 +135,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
                 ((UIUDOBean)tempUdo).LoadToForm(tempForm);
 
                 // Freeze(false) is called on both the success path and the failure path, so the
-                // form is unfrozen whichever way the write-back ends. This method does not release
+                // form is unfrozen whichever way the write-back ends. The finally releases
                 // tempForm.
                 tempForm.Freeze(false);
             }
@@ -138,6 +145,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
 
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 

@@ -121,15 +121,25 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
 
                 ((UIUDOBean)tempUdo).LoadFromForm(tempForm, true);
 
-                // A false result cancels the update. Neither tempForm nor tempUdo is released
-                // here, since the after-update handler still needs them.
+                // A false result cancels the update and releases tempForm. Otherwise neither
+                // tempForm nor tempUdo is released here, since the after-update handler still
+                // needs them.
                 if (!((UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
+                {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ((API.Core.IUDOBean)tempUdo).ErrorDescription));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
             catch (Exception e)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(e.Message, true, e);
+                if (tempForm != null)
+                {
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
         }
 
@@ -153,6 +163,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
                 tempForm.Freeze(false);
                 CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(e.Message, true, e);
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 

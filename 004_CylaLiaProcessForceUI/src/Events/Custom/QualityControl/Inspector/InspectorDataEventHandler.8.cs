@@ -90,19 +90,28 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
 
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
             catch (Exception e)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
                 ExceptionHandler.RegisterError(e.Message, true, e);
+                if (tempForm != null)
+                {
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
         }
 
         /// <summary>
         /// Depends on tempForm and tempUdo from OnFormDataUpdateBefore. Nothing in either update
-        /// handler calls Freeze(true), but both paths here unfreeze the form, and neither releases
-        /// tempForm.
+        /// handler calls Freeze(true), but both paths here unfreeze the form, and the finally
+        /// releases tempForm.
         /// </summary>
         public override void OnFormDataUpdateAfter(ref PBusinessObjectInfo businessObjectInfo)
         {
@@ -116,6 +125,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 ExceptionHandler.RegisterError(e.Message, true, e);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)

@@ -65,6 +65,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorGroup
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation
                                                                       .GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError",
                                                                                             new object[] { tempUdo.ErrorDescription }));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
                 }
             }
             catch (Exception exc)
@@ -75,6 +77,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorGroup
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(exc.Message,
                                                                         true,
                                                                         exc);
+                if (tempForm != null)
+                {
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
         }
         public override void OnFormDataUpdateAfter(ref PBusinessObjectInfo businessObjectInfo)
@@ -82,8 +89,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorGroup
             try
             {
                 (tempUdo as UIUDOBean).LoadToForm(tempForm);
-                // Freeze(false) is called on both paths because this handler has no finally; it is
-                // the only unfreeze in the update pair.
+                // Freeze(false) is called on both paths; it is the only unfreeze in the update
+                // pair.
                 tempForm.Freeze(false);
             }
             catch (Exception exc)
@@ -91,6 +98,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorGroup
                 tempForm.Freeze(false);
                 CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", new object[] { exc.Message });
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(exc.Message, true, exc);
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)

@@ -71,12 +71,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorGroup
                 if (!((UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ((IUDOBean)tempUdo).ErrorDescription));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
                 }
             }
             catch (Exception e)
             {
                 SetBubbleEvent(false, Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(e.Message, true, e);
+                if (tempForm != null)
+                {
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
         }
 
@@ -86,9 +93,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorGroup
             try
             {
                 ((UIUDOBean)tempUdo).LoadToForm(tempForm);
-                // Unlike add and delete, this path never sets Freeze(true) or releases the form
-                // COM object; it relies on the instance fields staying alive between the two
-                // update events.
+                // Unlike add and delete, this path never sets Freeze(true), and it releases the
+                // form COM object only in the finally; it relies on the instance fields staying
+                // alive between the two update events.
                 tempForm.Freeze(false);
             }
             catch (Exception e)
@@ -98,6 +105,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorGroup
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(e.Message, true, e);
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 

@@ -61,18 +61,27 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorGroup
 			{
 				// The form and document are kept in fields rather than locals because
 				// OnFormDataUpdateAfter reuses this same form and document to refresh the screen,
-				// so this handler does not release the form.
+				// so this handler releases the form only when the update is cancelled.
 				tempForm = businessObjectInfo.CurrentForm;
 				tempUdo = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.Document_QualityCtrlInspectorGroup);
 				(tempUdo as UIUDOBean).LoadFromForm(tempForm);
 
 				if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+				{
 					SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+					CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+					tempForm = null;
+				}
 			}
 			catch (System.Exception ex)
 			{
 				SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
 				ExceptionHandler.RegisterError(ex.Message, true, ex);
+				if (tempForm != null)
+				{
+					CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+					tempForm = null;
+				}
 			}
 		}
 
@@ -89,6 +98,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorGroup
 				tempForm.Freeze(false);
 				StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
 				ExceptionHandler.RegisterError(ex.Message, true, ex);
+			}
+			finally
+			{
+				CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+				tempForm = null;
 			}
 		}
 

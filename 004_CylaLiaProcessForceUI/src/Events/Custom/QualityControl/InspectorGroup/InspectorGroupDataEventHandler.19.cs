@@ -55,20 +55,27 @@ partial class InspectorGroupDataEventHandler : ApplicationDataEvent
         {
             // The update pair shares state through tempForm and tempUdo, so the After handler
             // depends on this Before handler having run first for the same form. Unlike add and
-            // delete, this handler neither freezes the form nor releases it, because the After
-            // handler still uses it.
+            // delete, this handler neither freezes the form nor releases it unless the update is
+            // cancelled, because the After handler still uses it.
             tempForm = businessObjectInfo.CurrentForm;
             tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.InspectorGroup);
             ((UIUDOBean)tempUdo).LoadFromForm(tempForm);
             if (!((UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
             {
                 SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
         catch (Exception ex)
         {
             SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
             CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+            if (tempForm != null)
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
+            }
         }
     }
 
@@ -86,6 +93,11 @@ partial class InspectorGroupDataEventHandler : ApplicationDataEvent
             tempForm.Freeze(false);
             CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
             CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+        }
+        finally
+        {
+            CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+            tempForm = null;
         }
 
     }

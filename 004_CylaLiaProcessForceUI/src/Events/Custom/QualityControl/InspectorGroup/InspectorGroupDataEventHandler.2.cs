@@ -61,16 +61,23 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorGroup {
             try {
                 // The form and UDO are kept in fields rather than released, because
                 // OnFormDataUpdateAfter reuses both to write the saved values back; this handler
-                // neither freezes nor releases the form here.
+                // neither freezes the form nor releases it unless the update is cancelled.
                 this.tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.InspectorGroup);
                 ((UIUDOBean)this.tempUdo).LoadFromForm(this.tempForm, true);
-                if (!((UIUDOBean)this.tempUdo).LoadToFormBeforeUpdate(this.tempForm))
+                if (!((UIUDOBean)this.tempUdo).LoadToFormBeforeUpdate(this.tempForm)) {
                     this.SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", this.tempUdo.ErrorDescription));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(this.tempForm);
+                    this.tempForm = null;
+                }
             }
             catch (Exception ex) {
                 SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                 Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+                if (this.tempForm != null) {
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(this.tempForm);
+                    this.tempForm = null;
+                }
             }
         }
 
@@ -87,6 +94,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorGroup {
                 this.tempForm.Freeze(false);
                 CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(this.tempForm);
+                this.tempForm = null;
             }
         }
 

@@ -75,6 +75,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorGroup
                 if (!((UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
                 {
                     this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
                     return;
                 }
             }
@@ -82,6 +84,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorGroup
             {
                 this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+                if (tempForm != null)
+                {
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
         }
 
@@ -91,8 +98,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorGroup
             try
             {
                 ((UIUDOBean)tempUdo).LoadToForm(tempForm);
-                // Freeze(false) is repeated in the catch so the form is unfrozen on both paths;
-                // there is no finally block here.
+                // Freeze(false) is repeated in the catch so the form is unfrozen on both paths.
                 tempForm.Freeze(false);
             }
             catch (System.Exception ex)
@@ -100,6 +106,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorGroup
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
