@@ -94,8 +94,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
 
         /// <summary>
         /// The update Before and After events share these fields, so each update's After step
-        /// relies on the state its own Before step left here; the form is not released in either
-        /// update handler.
+        /// relies on the state its own Before step left here; the After step releases the form,
+        /// or the Before step when it cancels the update.
         /// </summary>
         Form tempForm;
         IDefect tempUdo;
@@ -104,7 +104,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
             // Kept in a field rather than released, because OnFormDataUpdateAfter needs the same
-            // form to push the prepared record back onto it.
+            // form to push the prepared record back onto it; a cancelled update releases it here.
             tempForm = businessObjectInfo.CurrentForm;
             try
             {
@@ -114,12 +114,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
                 if (!(tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (System.Exception ex)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+                Memory.ReleaseComObject(tempForm);
             }
         }
 
@@ -128,10 +130,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
         {
             try
             {
+                tempForm.Freeze(true);
                 (tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(tempForm);
-                // Unfreezing here matches the Freeze(true) expected to have been applied during
-                // the update Before step; both paths unfreeze so a failed refresh never leaves the
-                // form frozen.
+                // Unfreezing here matches the Freeze(true) above; both paths unfreeze so a failed
+                // refresh never leaves the form frozen.
                 tempForm.Freeze(false);
             }
             catch (System.Exception ex)
@@ -139,6 +141,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
             }
         }
 

@@ -95,6 +95,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
                     Memory.ReleaseComObject(oForm);
                 }
             }
+            else
+            {
+                Memory.ReleaseComObject(oForm);
+            }
         }
 
         public override void OnChooseFromListAfter(string FormUID, ref PItemEvent itemEvent)
