@@ -91,12 +91,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.DefectGroup
 				if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
 				{
 					SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+					Memory.ReleaseComObject(tempForm);
 				}
             }
             catch (Exception ex)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+                Memory.ReleaseComObject(tempForm);
             }
         }
 
@@ -107,8 +109,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.DefectGroup
             try
 			{
 				(tempUdo as UIUDOBean).LoadToForm(tempForm);
-				// Unfreezes on both the success and the error path, because no finally block
-				// covers this handler.
+				// Unfreezes on both the success and the error path; the finally block only
+				// releases the form.
 				tempForm.Freeze(false);
             }
             catch (Exception ex)
@@ -116,6 +118,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.DefectGroup
 				tempForm.Freeze(false);
 				StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
             }
         }
 

@@ -56,19 +56,22 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.DefectGroup
             try
             {
                 // The form and the record are kept in fields rather than locals because the
-                // after-update handler reads this same pair, so the form is not released here.
+                // after-update handler reads this same pair, so the form is released here only
+                // when the update is refused.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.BTDefectGroup) as IDefectGroup;
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (Exception ex)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                 ExceptionHandler.RegisterError(ex.Message, showDialog: true, exception: ex);
+                Memory.ReleaseComObject(tempForm);
             }
         }
 
@@ -89,6 +92,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.DefectGroup
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, showDialog: true, exception: ex);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
             }
         }
 

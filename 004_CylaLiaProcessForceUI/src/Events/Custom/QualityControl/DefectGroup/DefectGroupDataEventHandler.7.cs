@@ -70,12 +70,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.DefectGroup
                 if (!((UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (Exception ex)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+                Memory.ReleaseComObject(tempForm);
             }
 
 
@@ -104,6 +106,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.DefectGroup
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
             }
         }
 

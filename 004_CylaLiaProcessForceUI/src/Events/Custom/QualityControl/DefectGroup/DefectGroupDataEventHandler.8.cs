@@ -95,12 +95,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.DefectGroup
                     if (!isOK)
                     {
                         this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                     }
                 }
                 catch (Exception e)
                 {
                     this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
                     ExceptionHandler.RegisterError(e.Message, true, e);
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (Exception ex)
@@ -131,6 +133,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.DefectGroup
                     // on the status bar and cannot cancel the action.
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                     ExceptionHandler.RegisterError(e.Message, true, e);
+                }
+                finally
+                {
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (Exception ex)
