@@ -95,8 +95,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
 
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
-            // Unlike the other handlers, the form is neither frozen nor released here because the
-            // same COM object is still needed in the after-update event.
+            // Unlike the other handlers, the form is not frozen here and released only on a refused
+            // update, because the same COM object is still needed in the after-update event.
             try
             {
                 // tempForm and tempUdo are kept on the instance so OnFormDataUpdateAfter can reuse
@@ -107,12 +107,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (System.Exception exception)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", exception.Message));
                 ExceptionHandler.RegisterError(exception.Message, showMessageBox: true, exception);
+                Memory.ReleaseComObject(tempForm);
             }
         }
 
@@ -136,6 +138,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", exception.Message);
                 ExceptionHandler.RegisterError(exception.Message, showMessageBox: true, exception);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
             }
         }
 

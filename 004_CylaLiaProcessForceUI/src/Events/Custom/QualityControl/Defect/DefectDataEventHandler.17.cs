@@ -100,7 +100,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
         {
             try
             {
-                // The form is not released here, since the after-handler still needs it.
+                // The form is released here only on refusal; otherwise the after-handler needs it.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.BO_Defects) as IDefect;
                 ((tempUdo as UIUDOBean)).LoadFromForm(tempForm, true);
@@ -108,12 +108,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
                 {
                     // A false result blocks the update and shows the object's error description.
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ((IUDOBean)tempUdo).ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (Exception ex)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+                Memory.ReleaseComObject(tempForm);
             }
 
         }
@@ -127,7 +129,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
             try
             {
                 (tempUdo as UIUDOBean).LoadToForm(tempForm);
-                // The form is only unfrozen here; it is never released in this handler.
+                // The form is unfrozen here and released in the finally.
                 tempForm.Freeze(false);
             }
             catch (Exception ex)
@@ -136,6 +138,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
             }
         }
 

@@ -101,12 +101,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
                     if (!((UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
                     {
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ((IUDOBean)tempUdo).ErrorDescription));
+                        Memory.ReleaseComObject(tempForm);
                     }
                 }
                 catch (Exception ex)
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                     ExceptionHandler.RegisterError(ex.Message, true, ex);
+                    Memory.ReleaseComObject(tempForm);
                 }
 
             } catch (Exception ex)
@@ -129,6 +131,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
                     tempForm.Freeze(false);
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                     ExceptionHandler.RegisterError(ex.Message, true, ex);
+                }
+                finally
+                {
+                    Memory.ReleaseComObject(tempForm);
                 }
 
             } catch (Exception ex)

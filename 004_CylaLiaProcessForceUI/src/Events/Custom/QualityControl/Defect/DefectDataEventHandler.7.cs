@@ -92,7 +92,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
             {
                 try
                 {
-                    // The form and object are kept in fields, not released, because
+                    // The form and object are kept in fields, released only on refusal, because
                     // OnFormDataUpdateAfter reloads the form from this same object; the After
                     // handler relies on this Before handler having run first.
                     tempForm = businessObjectInfo.CurrentForm;
@@ -103,6 +103,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
                     if (!((UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
                     {
                         base.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                        Memory.ReleaseComObject(tempForm);
                     }
                     return;
 
@@ -111,6 +112,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
                 {
                     base.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", exc.Message));
                     ExceptionHandler.RegisterError(exc.Message, true, exc);
+                    Memory.ReleaseComObject(tempForm);
                 }
                 return;
             }
@@ -125,7 +127,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
             try
             {
                 ((UIUDOBean)tempUdo).LoadToForm(tempForm);
-                // Freeze(false) appears in both branches because there is no finally block here;
+                // Freeze(false) appears in both branches because the finally does not unfreeze;
                 // an exception thrown by LoadToForm must still unfreeze the form.
                 tempForm.Freeze(false);
             }
@@ -134,6 +136,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", exc.Message);
                 ExceptionHandler.RegisterError(exc.Message, true, exc);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
             }
         }
 

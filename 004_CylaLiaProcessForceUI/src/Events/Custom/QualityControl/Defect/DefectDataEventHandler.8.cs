@@ -126,12 +126,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
         // A false result cancels the update and shows ErrorDescription in the translated
         // update-error message.
         if ((tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm) != true)
+        {
           SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+          Memory.ReleaseComObject(tempForm);
+          tempForm = null;
+        }
       }
       catch (Exception ex)
       {
         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
         ExceptionHandler.RegisterError(ex.Message, true, ex);
+        Memory.ReleaseComObject(tempForm);
+        tempForm = null;
       }
     }
 
@@ -149,6 +155,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
         tempForm.Freeze(false);
         StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
         ExceptionHandler.RegisterError(ex.Message, true, ex);
+      }
+      finally
+      {
+        Memory.ReleaseComObject(tempForm);
+        tempForm = null;
       }
     }
 

@@ -62,12 +62,14 @@ internal partial class DefectGroupDataEventHandler : ApplicationDataEvent
 			if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
 			{
 				SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", new object[1] { ((IUDOBean)tempUdo).ErrorDescription }));
+				Memory.ReleaseComObject(tempForm);
 			}
 		}
 		catch (Exception ex)
 		{
 			SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", new object[1] { ex.Message }));
 			ExceptionHandler.RegisterError(ex.Message, true, ex);
+			Memory.ReleaseComObject(tempForm);
 		}
 	}
 
@@ -83,6 +85,10 @@ internal partial class DefectGroupDataEventHandler : ApplicationDataEvent
 			tempForm.Freeze(false);
 			StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", new object[1] { ex.Message });
 			ExceptionHandler.RegisterError(ex.Message, true, ex);
+		}
+		finally
+		{
+			Memory.ReleaseComObject(tempForm);
 		}
 	}
 

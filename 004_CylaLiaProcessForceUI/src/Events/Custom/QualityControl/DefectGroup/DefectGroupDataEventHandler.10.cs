@@ -55,20 +55,22 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.DefectGroup
             try
             {
                 // The form and UDO are kept in fields rather than locals, so OnFormDataUpdateAfter
-                // can push the same object back onto the form. For that reason the form is neither
-                // frozen nor released here.
+                // can push the same object back onto the form. For that reason the form is not
+                // frozen here, and released only when the update is refused.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.ptDefectGroup) as IDefectGroup;
                 ((ProcessForce.API.Core.UIUDOBean)tempUdo).LoadFromForm(tempForm, true);
                 if (!((ProcessForce.API.Core.UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ((IUDOBean)tempUdo).ErrorDescription));
+                    Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 }
             }
             catch (Exception ex)
             {
                 SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                 Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
+                Core.DI.Tools.Memory.ReleaseComObject(tempForm);
             }
         }
 
@@ -76,8 +78,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.DefectGroup
         /// <summary>
         /// Completes the update begun in OnFormDataUpdateBefore by reusing tempForm and tempUdo, so
         /// it depends on that handler having run first for the same form. Unlike the other
-        /// handlers, this one never freezes the form itself and does not release the COM form
-        /// object.
+        /// handlers, this one never freezes the form itself.
         /// </summary>
         public override void OnFormDataUpdateAfter(ref PBusinessObjectInfo businessObjectInfo)
         {
@@ -93,6 +94,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.DefectGroup
                 // shown in the status bar and logged.
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                Core.DI.Tools.Memory.ReleaseComObject(tempForm);
             }
         }
 

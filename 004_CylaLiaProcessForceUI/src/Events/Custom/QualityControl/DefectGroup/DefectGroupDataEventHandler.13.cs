@@ -79,19 +79,23 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.DefectGroup
             try
             {
                 // tempForm and tempUdo are fields, not locals, so OnFormDataUpdateAfter can reuse
-                // the form and the bean loaded here; the form is neither frozen nor released in
-                // this method.
+                // the form and the bean loaded here; the form is not frozen in this method, and
+                // released only when the update is refused.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.DefectGroup) as IDefectGroup;
                 ((API.Core.UIUDOBean)tempUdo).LoadFromForm(tempForm, true);
 
                 if (!((API.Core.UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
+                {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ((API.Core.IUDOBean)tempUdo).ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
+                }
             }
             catch (System.Exception ex)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+                Memory.ReleaseComObject(tempForm);
             }
         }
 
@@ -101,8 +105,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.DefectGroup
             try
             {
                 ((API.Core.UIUDOBean)tempUdo).LoadToForm(tempForm);
-                // Freeze(false) is called in both branches; the form is not released here because
-                // the fields still refer to it.
+                // Freeze(false) is called in both branches; the form is released in the finally.
                 tempForm.Freeze(false);
 
             }
@@ -111,6 +114,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.DefectGroup
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
             }
 
         }
