@@ -1,5 +1,6 @@
 // The NCMR transaction screen (menu DORBEFEN_ONTR): Display clicks the selected attachment's full path, the
-// attachments matrix's column 5 (its sixth, as on the complaint screen).
+// attachments matrix's column 5 (its sixth, as on the complaint screen); Delete with nothing to delete leaves a
+// new NCMR in add mode.
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;
@@ -52,6 +53,32 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
                 application.ItemEvent -= record;
 
                 Assert.Equal("fpathCol 2", clicked);
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void DeleteWithNoAttachmentKeepsANewNcmrInAddMode()
+        {
+            Company company = FreshDatabase.Make("sbo_test_qualitycontrol_ntrattdel", "QualityControl.NcmrTransaction");
+            try
+            {
+                var api = new Gui.SboGuiApi();
+                api.Connect("0");
+                Gui.Application application = api.GetApplication();
+                ConnectionHolder.Application = application;
+                Assembly.Load("CylaLia.ProcessForce.UI");
+                EventRegisterHelper.Register();
+                ItemEventRegister.RegisterAllEvents();
+
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_ONTR").LoadForm();
+                typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
+                    .Invoke(null, new object[] { application, "press", new List<string> { form.UniqueID, "AttDelBtn" } });
+
+                Assert.Equal(Gui.BoFormMode.fm_ADD_MODE, form.Mode);
             }
             finally
             {

@@ -141,9 +141,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                         matrix.SetCellFocus(ncmr.Attachments.Count, 5);
                         matrix.Columns.Item(5).Cells.Item(ncmr.Attachments.Count).Click(BoCellClickType.ct_Double, 0);
                     }
-                    catch
+                    catch (Exception ex)
                     {
-
+                        ExceptionHandler.RegisterError(ex.Message, true, ex);
                     }
                 }
                 else if (itemEvent.ItemUID == "AttDspBtn")
@@ -173,9 +173,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                             }
                         }
                     }
-                    catch
+                    catch (Exception ex)
                     {
-
+                        ExceptionHandler.RegisterError(ex.Message, true, ex);
                     }
                 }
                 else if (itemEvent.ItemUID == "AttDelBtn")
@@ -200,13 +200,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                                 {
                                     ncmr.Attachments.DelRowAtPos(row - 1);
                                     (ncmr as API.Core.UIUDOBean).LoadToForm(form);
+
+                                    // Only a removed row switches the form to update mode; add
+                                    // mode is kept so that a new document is still added.
+                                    if (form.Mode != BoFormMode.fm_ADD_MODE)
+                                        form.Mode = BoFormMode.fm_UPDATE_MODE;
                                 }
                             }
                         }
-
-                        // Set even when nothing was deleted, so the form always leaves this
-                        // handler in update mode after the button is pressed.
-                        form.Mode = BoFormMode.fm_UPDATE_MODE;
                     }
                     finally
                     {
@@ -492,6 +493,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
         public override void OnValidateAfter(string FormUID, ref PItemEvent itemEvent)
         {
             Form form = itemEvent.CurrentForm;
+            try
+            {
 
             // "NcCrtrTbx", "StatusCmb" and "SeriesCmb" refresh defaults even when unchanged, while
             // the matrices in validatingControls refresh only when edited.
@@ -533,6 +536,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                         form.Freeze(false);
                     }
                 }
+            }
+            }
+            finally
+            {
+                Memory.ReleaseComObject(form);
             }
         }
 
