@@ -98,17 +98,27 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonNcmr
             try
             {
                 // tempForm and tempUdo are fields so that OnFormDataUpdateAfter can reuse the form
-                // and the bean filled here; this handler must run first for the same update.
+                // and the bean filled here; this handler must run first for the same update, and
+                // releases the form only when it cancels the update.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.ReasonNcmr);//Create instance of reasonNcmr class
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);//Load all data from Form to instance of reasonNcmr class
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))//By analogy - load data form instance of reasonNcmr class to Active UI Form (if something was changed in instance of reasonNcmr class)
+                {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
             catch (Exception e)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
                 ExceptionHandler.RegisterError(e.Message, true, e);
+                if (tempForm != null)
+                {
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
         }
 
@@ -133,6 +143,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonNcmr
             finally
             {
                 Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
