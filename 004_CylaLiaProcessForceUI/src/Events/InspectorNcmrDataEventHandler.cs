@@ -102,17 +102,23 @@ namespace CylaLia.ProcessForce.UI.Events
                 try
                 {
                     // Assigned to the fields rather than locals so the after-update handler can
-                    // reuse the same form and document. Neither COM object is released here, since
-                    // OnFormDataUpdateAfter still needs them.
+                    // reuse the same form and document. The form is released here only when the
+                    // update is cancelled, since OnFormDataUpdateAfter then does not run.
                     tempForm = businessObjectInfo.CurrentForm;
                     tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OI23);
                     (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                     if ((tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm) == false)
+                    {
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", (tempUdo as IUDOBean).ErrorDescription));
+                        Memory.ReleaseComObject(tempForm);
+                        tempForm = null;
+                    }
                 }
                 catch (Exception ex)
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
                     ExceptionHandler.RegisterError(ex.Message, true, ex);
                 }
                 return;
