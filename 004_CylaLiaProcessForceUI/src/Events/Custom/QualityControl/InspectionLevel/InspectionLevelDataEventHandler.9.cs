@@ -62,17 +62,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
             try
             {
                 // The update pair shares state through tempForm and tempUdo so the after-update
-                // step can reuse the same form and object; this form is not released here because
-                // OnFormDataUpdateAfter still needs it.
+                // step can reuse the same form and object; this form is released here only when the
+                // update is refused, because OnFormDataUpdateAfter otherwise still needs it.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ptProcessType_InspectionLvl) as API.Documents.QualityControl.InspectionLevel.IInspectionLevel);
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                 if ((tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm) == false)
+                {
                     base.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                }
             }
             catch (Exception ex)
             {
                 base.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
             }
 
@@ -88,8 +92,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
             try
             {
                 (tempUdo as UIUDOBean).LoadToForm(tempForm);
-                // Unfreezes the form, and the catch does the same, since this handler has no
-                // finally block and the form would otherwise stay frozen after an error.
+                // Unfreezes the form, and the catch does the same, since the finally block only
+                // releases it and the form would otherwise stay frozen after an error.
                 tempForm.Freeze(false);
             }
             catch (Exception ex)
@@ -98,6 +102,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
                 SapTools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(ex.Message, true, ex);
 
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
             }
         }
 

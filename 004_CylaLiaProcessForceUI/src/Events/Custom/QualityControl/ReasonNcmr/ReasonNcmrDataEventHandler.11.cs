@@ -92,7 +92,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonNcmr
 
                 ((UIUDOBean)tempUdo).LoadFromForm(tempForm, true);
                 if (!((UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
+                {
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ((IUDOBean)tempUdo).ErrorDescription));
+                    ComTools.Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
             catch (System.Exception x)
             {
@@ -100,6 +104,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonNcmr
                 // data.
                 SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", x.Message));
                 ExceptionHandler.RegisterError(x.Message, true, x);
+                if (tempForm != null)
+                    ComTools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
@@ -121,6 +128,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonNcmr
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", x.Message);
                 ExceptionHandler.RegisterError(x.Message, true, x);
+            }
+            finally
+            {
+                ComTools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 

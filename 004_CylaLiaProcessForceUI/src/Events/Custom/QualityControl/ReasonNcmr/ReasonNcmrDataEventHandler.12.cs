@@ -103,12 +103,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonNcmr
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ((CylaLia.ProcessForce.API.Core.IUDOBean)tempUdo).ErrorDescription));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
                 }
             }
             catch (Exception ex)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError",ex.Message));
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+                if (tempForm != null)
+                {
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
         }
 
@@ -118,7 +125,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonNcmr
             {
                 (tempUdo as UIUDOBean).LoadToForm(tempForm);
                 // Unlike the other handlers, the update pair never freezes the form here, so this
-                // call and the one in the catch only unfreeze; neither releases tempForm.
+                // call and the one in the catch only unfreeze; finally releases tempForm.
                 tempForm.Freeze(false);
             }
             catch (Exception ex)
@@ -126,6 +133,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonNcmr
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError",ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 

@@ -86,17 +86,25 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonNcmr
             try
             {
                 // Kept in fields rather than locals so OnFormDataUpdateAfter can write the same
-                // object back into the form; for that reason this form is not released here.
+                // object back into the form; for that reason this form is released here only when
+                // the update is refused.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = (IReasonNcmr)UdoFactoryClass.CreateDocument("", BaseLayer.ObjectTypes.DORBEFEN_ReasonNcmr);
                 (tempUdo as BaseLayer.UIUDOBean).LoadFromForm(tempForm, true);
                 if (!(tempUdo as BaseLayer.UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                {
                     SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ((BaseLayer.IUDOBean)tempUdo).ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
             catch (Exception exception)
             {
                 SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", exception.Message));
                 ExceptionHandler.RegisterError(exception.Message, true, exception);
+                if (tempForm != null)
+                    Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
@@ -119,6 +127,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonNcmr
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", exception.Message);
                 ExceptionHandler.RegisterError(exception.Message, true, exception);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
