@@ -89,20 +89,28 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorNcmr
         {
             try
             {
-                // Kept in fields rather than released, because OnFormDataUpdateAfter reloads this
-                // same object back into this same form once the update is done.
+                // Kept in fields and released only if the update is refused, because
+                // OnFormDataUpdateAfter reloads this same object back into this same form once the
+                // update is done.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.otInspectorNcmrDoc);
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm);
                 // Returning false vetoes the update, and the translated message carries the
                 // object's own error description.
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
             catch (Exception e)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
                 ExceptionHandler.RegisterError(e.Message, true, e);
+                if (tempForm != null)
+                    Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
@@ -117,8 +125,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorNcmr
                 (tempUdo as UIUDOBean).LoadToForm(tempForm);
 
                 // The update path never freezes the form itself, so unfreezing here only balances
-                // a freeze made elsewhere; it is repeated in the catch because there is no
-                // finally.
+                // a freeze made elsewhere; it is repeated in the catch because the finally only
+                // releases the form.
                 tempForm.Freeze(false);
             }
             catch (Exception e)
@@ -126,6 +134,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorNcmr
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 ExceptionHandler.RegisterError(e.Message, true, e);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 

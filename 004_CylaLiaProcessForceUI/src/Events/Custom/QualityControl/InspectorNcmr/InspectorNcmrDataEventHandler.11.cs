@@ -92,7 +92,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorNcmr
             try
             {
                 // The form and document are kept in fields because OnFormDataUpdateAfter reuses
-                // this same instance. For that reason the form is not released here.
+                // this same instance. For that reason the form is released here only when the
+                // update is refused.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UFC.CreateDocument("", ObjectTypes.InspectorNcmr);
 
@@ -101,12 +102,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorNcmr
                 // A false result means the document rejected the data, and its ErrorDescription
                 // becomes the message shown to the user.
                 if (!(tempUdo as UIUDO).LoadToFormBeforeUpdate(tempForm))
+                {
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", (tempUdo as IInspectorNcmr).ErrorDescription));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
             catch (Exception e)
             {
                 SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(e.Message, true, e);
+                if (tempForm != null)
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
@@ -128,6 +136,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorNcmr
                 tempForm.Freeze(false);
                 CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(e.Message, true, e);
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 

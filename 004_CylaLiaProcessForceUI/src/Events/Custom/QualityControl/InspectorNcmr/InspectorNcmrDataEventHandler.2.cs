@@ -96,12 +96,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorNcmr
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
 
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ((IUDOBean)tempUdo).ErrorDescription));
+                    Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
             catch (System.Exception ex)
             {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+                if (tempForm != null)
+                    Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
@@ -113,8 +120,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorNcmr
             try
             {
                 (tempUdo as UIUDOBean).LoadToForm(tempForm);
-                // Unfreezing is repeated in the catch because there is no finally block; removing
-                // either call can leave the form frozen on that path.
+                // Unfreezing is repeated in the catch because the finally block only releases the
+                // form; removing either call can leave the form frozen on that path.
                 tempForm.Freeze(false);
             }
             catch (System.Exception ex)
@@ -123,6 +130,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorNcmr
 
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 ExceptionHandler.RegisterError(ex.Message, true, ex);
+            }
+            finally
+            {
+                Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 

@@ -79,8 +79,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorNcmr
             try
             {
                 // The form and document are kept in fields so OnFormDataUpdateAfter can reuse
-                // them; the form is not frozen or released here, so the after-update handler owns
-                // releasing the freeze.
+                // them; the form is not frozen here, nor released unless the update is refused, so
+                // the after-update handler owns releasing the freeze.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = ((IInspectorNcmr)UdoFactoryClass.CreateDocument("", ProcessForce.API.Core.ObjectTypes.Inspector));
                 tempUdo.LoadFromForm(tempForm);
@@ -88,12 +88,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorNcmr
                 if (!tempUdo.LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
                 }
             }
             catch (Exception e)
             {
                 SetBubbleEvent(false, Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
                 Core.Exceptions.ExceptionHandler.RegisterError(e.Message, true, e);
+                if (tempForm != null)
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 
@@ -114,6 +119,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorNcmr
                 tempForm.Freeze(false);
                 Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 Core.Exceptions.ExceptionHandler.RegisterError(e.Message, true, e);
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
         }
 

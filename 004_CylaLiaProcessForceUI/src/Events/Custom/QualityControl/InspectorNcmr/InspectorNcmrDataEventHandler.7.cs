@@ -127,12 +127,20 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorNcmr
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                 // A false result from LoadToFormBeforeUpdate cancels the update with the
                 // document's error description.
-                if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm)) SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                {
+                    SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                    tempForm = null;
+                }
             }
             catch (Exception e)
             {
 				SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
                 ExceptionHandler.RegisterError(e.Message, showMessageBox: true, ex: e);
+                if (tempForm != null)
+                    CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
 		}
 
@@ -151,6 +159,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorNcmr
                 tempForm.Freeze(false);
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message);
                 ExceptionHandler.RegisterError(e.Message, showMessageBox: true, ex: e);
+            }
+            finally
+            {
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
+                tempForm = null;
             }
 		}
 
