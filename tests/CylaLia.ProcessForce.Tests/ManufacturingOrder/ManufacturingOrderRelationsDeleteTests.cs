@@ -50,16 +50,10 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             Gui.DataTable data = form.DataSources.DataTables.Item("Data");
             Assert.Equal(2, data.Rows.Count);
 
-            // The user right-clicks the second row (REL-C) and clicks the delete entry while the menu is shown.
-            Gui.RightClickEventHandler click = (ref Gui.ContextMenuInfo info, out bool bubble) =>
-            {
-                bubble = true;
-                if (info.BeforeAction && info.FormUID == form.UniqueID) application.ActivateMenuItem("MorRelDel|" + form.UniqueID + "|1");
-            };
-            application.RightClickEvent += click;
-            typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
-                .Invoke(null, new object[] { application, "rclick", new[] { form.UniqueID, "DataGrid", "ItemCode", "1" }.ToList() });
-            application.RightClickEvent -= click;
+            // The user right-clicks the second row (REL-C) and picks the delete entry from the menu shown.
+            var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+            run.Invoke(null, new object[] { application, "rclick", new[] { form.UniqueID, "DataGrid", "ItemCode", "1" }.ToList() });
+            run.Invoke(null, new object[] { application, "menu", new[] { "MorRelDel|" + form.UniqueID + "|1" }.ToList() });
             try
             {
                 Assert.Equal(new[] { "REL-B" }, Enumerable.Range(0, data.Rows.Count).Select(i => (string)data.GetValue("ItemCode", i)).ToArray());
@@ -103,15 +97,9 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             FormDataHolder.SetResource("MOR501", "relationModel", model);
 
             // The user deletes the second row (REL-C).
-            Gui.RightClickEventHandler click = (ref Gui.ContextMenuInfo info, out bool bubble) =>
-            {
-                bubble = true;
-                if (info.BeforeAction && info.FormUID == form.UniqueID) application.ActivateMenuItem("MorRelDel|" + form.UniqueID + "|1");
-            };
-            application.RightClickEvent += click;
-            typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
-                .Invoke(null, new object[] { application, "rclick", new[] { form.UniqueID, "DataGrid", "ItemCode", "1" }.ToList() });
-            application.RightClickEvent -= click;
+            var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+            run.Invoke(null, new object[] { application, "rclick", new[] { form.UniqueID, "DataGrid", "ItemCode", "1" }.ToList() });
+            run.Invoke(null, new object[] { application, "menu", new[] { "MorRelDel|" + form.UniqueID + "|1" }.ToList() });
             try
             {
                 var pending = (ManufacturingAdvancedRelationsModel)FormDataHolder.GetResource("MOR501", "relationModel");
