@@ -160,7 +160,7 @@ having sum( case t1.U_Default when 'Y' then 1 else 0 end) <>1";
                         gdpUpdate.SetProperty("Code", recordset.Fields.Item(0).Value);
                         var parentCode = recordset.Fields.Item(1).Value;
 
-                        GeneralData gdRevision = (GeneralData)itemService.GetByParams(gdpUpdate);
+                        GeneralData gdRevision = itemService.GetByParams(gdpUpdate);
                         try
                         {
                             string xmlStringRevision = gdRevision.ToXMLString();
@@ -237,7 +237,7 @@ having sum( case t1.U_Default when 'Y' then 1 else 0 end) <>1";
                         }
                         gdpUpdate.SetProperty("Code", recordset.Fields.Item(0).Value);
                         var parentCode = recordset.Fields.Item(1).Value;
-                        GeneralData gdRevision = (GeneralData)itemService.GetByParams(gdpUpdate);
+                        GeneralData gdRevision = itemService.GetByParams(gdpUpdate);
                         try
                         {
                             // The cursor is advanced before any edit. A failing row therefore
@@ -366,7 +366,7 @@ having sum( case t1.U_Default when 'Y' then 1 else 0 end) <>1";
                             pbar.SetText(string.Format(text, i, recordset.RecordCount));
                         }
                         gdpUpdate.SetProperty("Code", recordset.Fields.Item(0).Value);
-                        GeneralData gdRevision = (GeneralData)billOfMaterialsService.GetByParams(gdpUpdate);
+                        GeneralData gdRevision = billOfMaterialsService.GetByParams(gdpUpdate);
                         try
                         {
                             var xDocBillOfMaterial = System.Xml.Linq.XDocument.Parse(gdRevision.ToXMLString());
@@ -498,7 +498,7 @@ having sum( case t1.U_Default when 'Y' then 1 else 0 end) <>1";
                             pbar.SetText(string.Format(text, i, recordset.RecordCount));
                         }
                         gdpUpdate.SetProperty("DocEntry", recordset.Fields.Item(0).Value);
-                        GeneralData gdRevision = (GeneralData)manufacturingOrderService.GetByParams(gdpUpdate);
+                        GeneralData gdRevision = manufacturingOrderService.GetByParams(gdpUpdate);
                         try
                         {
                             var xDocManufacturingOrder = System.Xml.Linq.XDocument.Parse(gdRevision.ToXMLString());

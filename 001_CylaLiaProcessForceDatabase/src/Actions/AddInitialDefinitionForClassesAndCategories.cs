@@ -39,7 +39,7 @@ namespace CylaLia.ProcessForce.Database.Actions
                     classDefinition.U_OutOfService = "N";
                     // Nonzero results are collected in messages, but messages is not put into the
                     // returned Result.
-                    int classResult = ((IUDOBean)classDefinition).Add();
+                    int classResult = classDefinition.Add();
                     if (classResult != 0)
                         messages.Add(string.Format("Class {0} result: {1}", classDefinition.Code, classResult));
                 }
@@ -58,7 +58,7 @@ namespace CylaLia.ProcessForce.Database.Actions
                     // "Class".
                     category.U_ClassCode = entity.Key + "Class";
                     category.U_OutOfService = "N";
-                    int categoryResult = ((IUDOBean)category).Add();
+                    int categoryResult = category.Add();
                     if (categoryResult != 0)
                         messages.Add(string.Format("Category {0} result: {1}", category.Code, categoryResult));
                 }

@@ -523,7 +523,7 @@ END;";
                 // A count of zero means there is no legacy table, so there is nothing to migrate
                 // and the action reports success without running any query. The value is cast to
                 // dynamic because the record set field is returned as object.
-                if ((dynamic)recordSet.Fields.Item("CNT").Value == 0) return result;
+                if (recordSet.Fields.Item("CNT").Value == 0) return result;
             }
 
             // The order matters. The backup must exist before anything is changed. The new fields

@@ -141,7 +141,7 @@ namespace CylaLia.ProcessForce.Database.Tables.BPLeadTime
             // three values fails. Changing this array changes which rows count as duplicates.
             UDOTableKey iudoTableKey = new UDOTableKey("Index", HEADER_TABLE_NAME, new string[3] { "CardCode", "TrnspCode", "Address" });
             iudoTableKey.Unique = BoYesNoEnum.tYES;
-            iudoTableKeyList.Add((IUDOTableKey)iudoTableKey);
+            iudoTableKeyList.Add(iudoTableKey);
             return iudoTableKeyList;
         }
 

@@ -212,7 +212,7 @@ namespace CylaLia.ProcessForce.Database.Tables.BulkChangeScenario
             // Defaults to "Y", so item properties are ignored in filtering unless a scenario turns
             // this off.
             UDOTableField1.DefaultValue = "Y";
-            UDOTableFieldList.Add((IUDOField)UDOTableField1);
+            UDOTableFieldList.Add(UDOTableField1);
 
             UDOTableField UDOTableField2 = new UDOTableField();
             UDOTableField2.SetName("FPropExactlyMatch");
@@ -220,7 +220,7 @@ namespace CylaLia.ProcessForce.Database.Tables.BulkChangeScenario
             UDOTableField2.SetType(BoFieldTypes.db_Alpha);
             UDOTableField2.SetEditSize(1);
             UDOTableField2.DefaultValue = "N";
-            UDOTableFieldList.Add((IUDOField)UDOTableField2);
+            UDOTableFieldList.Add(UDOTableField2);
 
             UDOTableField field2 = new UDOTableField();
             field2.SetName("FPropLinkAnd");
@@ -232,7 +232,7 @@ namespace CylaLia.ProcessForce.Database.Tables.BulkChangeScenario
             // FPropLinkAnd defaults to "Y", while the routing and operation "And" flags below
             // default to "N".
             field2.DefaultValue = "Y";
-            UDOTableFieldList.Add((IUDOField)field2);
+            UDOTableFieldList.Add(field2);
 
             UDOTableField UDOTableField3 = new UDOTableField();
             UDOTableField3.SetName("FTPPRtgAnd");
@@ -240,7 +240,7 @@ namespace CylaLia.ProcessForce.Database.Tables.BulkChangeScenario
             UDOTableField3.SetType(BoFieldTypes.db_Alpha);
             UDOTableField3.SetEditSize(1);
             UDOTableField3.DefaultValue = "N";
-            UDOTableFieldList.Add((IUDOField)UDOTableField3);
+            UDOTableFieldList.Add(UDOTableField3);
 
             UDOTableField UDOTableField4 = new UDOTableField();
             UDOTableField4.SetName("FTPPOprAnd");
@@ -248,7 +248,7 @@ namespace CylaLia.ProcessForce.Database.Tables.BulkChangeScenario
             UDOTableField4.SetType(BoFieldTypes.db_Alpha);
             UDOTableField4.SetEditSize(1);
             UDOTableField4.DefaultValue = "N";
-            UDOTableFieldList.Add((IUDOField)UDOTableField4);
+            UDOTableFieldList.Add(UDOTableField4);
 
             field = new UDOTableField();
             field.SetName("FTItmRevStatus");
@@ -280,7 +280,7 @@ namespace CylaLia.ProcessForce.Database.Tables.BulkChangeScenario
             UDOTableField5.SetType(BoFieldTypes.db_Alpha);
             UDOTableField5.SetEditSize(1);
             UDOTableField5.DefaultValue = "N";
-            UDOTableFieldList.Add((IUDOField)UDOTableField5);
+            UDOTableFieldList.Add(UDOTableField5);
 
             UDOTableField UDOTableField6 = new UDOTableField();
             UDOTableField6.SetName("FTCoproductsAnd");
@@ -288,7 +288,7 @@ namespace CylaLia.ProcessForce.Database.Tables.BulkChangeScenario
             UDOTableField6.SetType(BoFieldTypes.db_Alpha);
             UDOTableField6.SetEditSize(1);
             UDOTableField6.DefaultValue = "N";
-            UDOTableFieldList.Add((IUDOField)UDOTableField6);
+            UDOTableFieldList.Add(UDOTableField6);
 
             UDOTableField UDOTableField7 = new UDOTableField();
             UDOTableField7.SetName("FTItemsProdProcesAnd");
@@ -297,7 +297,7 @@ namespace CylaLia.ProcessForce.Database.Tables.BulkChangeScenario
             UDOTableField7.SetEditSize(1);
             // Unlike the other "And" flags in this group, FTItemsProdProcesAnd defaults to "Y".
             UDOTableField7.DefaultValue = "Y";
-            UDOTableFieldList.Add((IUDOField)UDOTableField7);
+            UDOTableFieldList.Add(UDOTableField7);
 
             field = new UDOTableField();
             field.SetName("Result");

@@ -151,7 +151,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Routings
             // inserting a duplicate fails at the database.
             var ordersOutKey = new UDOTableKey("Index", TableName, new string[] { "RtgCode" });
             ordersOutKey.Unique = BoYesNoEnum.tYES;
-            keysCollection.Add((IUDOTableKey)ordersOutKey);
+            keysCollection.Add(ordersOutKey);
             return keysCollection;
         }
 

@@ -663,13 +663,13 @@ namespace CylaLia.ProcessForce.Database.Tables.Scenario
             udoTableField.SetDescription("Last Run Id");
             udoTableField.SetType(BoFieldTypes.db_Alpha);
             udoTableField.SetEditSize(50);
-            output.Add((IUDOField)udoTableField);
+            output.Add(udoTableField);
             UDOTableField udoTableField2 = new UDOTableField();
             udoTableField2.SetName("LastSvRcmRunId");
             udoTableField2.SetDescription("Last Saved Run Id");
             udoTableField2.SetType(BoFieldTypes.db_Alpha);
             udoTableField2.SetEditSize(50);
-            output.Add((IUDOField)udoTableField2);
+            output.Add(udoTableField2);
             field = new UDOTableField();
             field.SetName("LastErrorMsg");
             field.SetDescription("Last Error Message");
@@ -698,7 +698,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Scenario
             udoTableField3.SetDescription("Processing Method");
             udoTableField3.SetType(BoFieldTypes.db_Alpha);
             udoTableField3.SetEditSize(10);
-            output.Add((IUDOField)udoTableField3);
+            output.Add(udoTableField3);
             return output;
 
         }

@@ -108,7 +108,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.AcceptanceQualityL
             // on the system Code column.
             UDOTableKey udoTableKey = new UDOTableKey("Index", TableName, new string[] { "Code" });
             udoTableKey.Unique = BoYesNoEnum.tYES;
-            udoTableKeyList.Add((IUDOTableKey)udoTableKey);
+            udoTableKeyList.Add(udoTableKey);
 
 
             return udoTableKeyList;

@@ -147,7 +147,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.ComplaintGroup
             // from complaint reasons unambiguous.
             UDOTableKey udoTableKey = new UDOTableKey("Index", TableName, new string[] { "GrpCode" });
             udoTableKey.Unique = BoYesNoEnum.tYES;
-            udoTableKeyList.Add((IUDOTableKey)udoTableKey);
+            udoTableKeyList.Add(udoTableKey);
 
             return udoTableKeyList;
         }

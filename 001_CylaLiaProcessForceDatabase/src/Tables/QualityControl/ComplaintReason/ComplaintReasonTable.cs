@@ -165,7 +165,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.ComplaintReason
             // from the system Code.
             UDOTableKey udoTableKey = new UDOTableKey("Index", TableName, new string[] { "RsnCode" });
             udoTableKey.Unique = BoYesNoEnum.tYES;
-            udoTableKeyList.Add((IUDOTableKey)udoTableKey);
+            udoTableKeyList.Add(udoTableKey);
 
 
             return udoTableKeyList;

@@ -312,7 +312,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.TestProtocol
             field31.SetDescription("Use Frequency Rules");
             field31.SetType(BoFieldTypes.db_Alpha);
             field31.SetEditSize(1);
-            list.Add((IUDOField)field31);
+            list.Add(field31);
             IUDOField field32 = new UDOTableField();
             field32.SetName("TrsPurGdsRcptPo");
             field32.SetDescription("Trans. Goods Receipt PO");
@@ -476,15 +476,15 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.TestProtocol
             UDOFindColumn findColumn11 = new UDOFindColumn();
             findColumn11.SetColumnAlias("U_UseFreqRules");
             findColumn11.SetColumnDescription("Use Frequency Rules");
-            list.Add((IUDOFindColumn)findColumn11);
+            list.Add(findColumn11);
             UDOFindColumn findColumn12 = new UDOFindColumn();
             findColumn12.SetColumnAlias("U_FrqParamsFromQPlan");
             findColumn12.SetColumnDescription("Frequency Params From Quality Plan");
-            list.Add((IUDOFindColumn)findColumn12);
+            list.Add(findColumn12);
             UDOFindColumn findColumn13 = new UDOFindColumn();
             findColumn13.SetColumnAlias("U_TrsLinkSNsBatchesAuto");
             findColumn13.SetColumnDescription("Link Serial Nos or Batches Automatically");
-            list.Add((IUDOFindColumn)findColumn13);
+            list.Add(findColumn13);
             return list;
         }
 
@@ -499,7 +499,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.TestProtocol
             // its "U_" prefix.
             UDOTableKey udoTableKey0 = new UDOTableKey("Index", TableName, "TestPrclCode");
             udoTableKey0.Unique = BoYesNoEnum.tYES;
-            list.Add((IUDOTableKey)udoTableKey0);
+            list.Add(udoTableKey0);
             return list;
         }
     }
