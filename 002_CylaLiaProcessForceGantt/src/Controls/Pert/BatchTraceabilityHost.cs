@@ -73,11 +73,11 @@ namespace CylaLia.ProcessForce.Gantt.Controls.Pert
             PF_AssemblyResolver.DllPath = dll;
             PF_AssemblyResolver.InitTranslations();
             var pertDataCollection = Model.PertDataCollection.Deserialize(xml);
-            this.BeginInvoke((Action)(() =>
+            this.BeginInvoke(() =>
             {
                 BatchTraceabilityHost_Load(null, new EventArgs());
                 LoadData(pertDataCollection.Data);
-            }));
+            });
         }
         void LoadData(Controls.Pert.Model.PertData[] data)
         {

@@ -92,12 +92,12 @@ namespace CylaLia.ProcessForce.Gantt.Controls.Pert
 
             var data = PertMorRelationDataCollection.Deserialize(xml);
 
-            this.BeginInvoke((Action)(() =>
+            this.BeginInvoke(() =>
             {
                 if (_wpfControl == null)
                     VisualizeMorRelationsHost_Load(null, new EventArgs());
                 LoadData(data.Data, data.Source);
-            }));
+            });
         }
 
         void LoadData(MORRelationData[] data, string source)

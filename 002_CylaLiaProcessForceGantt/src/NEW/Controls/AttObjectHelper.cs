@@ -11,7 +11,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls
 
         public static object GetHoldedObject(DependencyObject obj)
         {
-            return (object)obj.GetValue(HoldedObjectProperty);
+            return obj.GetValue(HoldedObjectProperty);
         }
 
         public static void SetHoldedObject(DependencyObject obj, object value)

@@ -25,10 +25,10 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Converters
                     var rscCode = values[1] as string;
                     // Every resource in the list is cast; an item that is not a Gantt resource
                     // throws and yields "0".
-                    var res = model.ResourceManager.Resources.FirstOrDefault(p => (((p as Resource).Item as Data.Gantt.Resources.Resource).ResourceCode == rscCode));
+                    var res = model.ResourceManager.Resources.FirstOrDefault(p => ((p.Item as Data.Gantt.Resources.Resource).ResourceCode == rscCode));
                     if (res != null)
                     {
-                        var r = (Resource)res;
+                        var r = res;
                         if (r.Assignments != null)
                         {
                             var result = r.Assignments.Count;

@@ -28,7 +28,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Converters
                 if (values[0].GetType() == typeof(Assignment))
                 {
                     Assignment assignment = (Assignment)values[0];
-                    TaskItem resource = ((Entity)assignment.ParentTask).Item as TaskItem;
+                    TaskItem resource = assignment.ParentTask.Item as TaskItem;
 
                     GantModel model = (GantModel)values[1];
                     string extraFiled = model.MachineExtraFieldType;

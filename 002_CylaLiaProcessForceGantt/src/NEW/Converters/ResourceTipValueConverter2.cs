@@ -24,12 +24,12 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Converters
                 if (values[0].GetType() == typeof(Assignment))
                 {
                     Assignment ass = (Assignment)values[0];
-                    res = ((Entity)ass.ParentTask).Item as TaskItem; 
+                    res = ass.ParentTask.Item as TaskItem; 
                 }
                 else
                 {
                     Task task = (Task)values[0];
-                    res = (TaskItem)((Entity)task).Item;
+                    res = (TaskItem)task.Item;
                 }
                 var gantModel = (CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model.GantModel)values[1];
                 var selectetTip = gantModel.MachineExtraFieldType;

@@ -44,7 +44,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Converters
             {
                 var currentEntity = (Entity)enumerator.Current;
                 // Compares references, so an equal but distinct entity never stops the scan.
-                if ((object)entity != (object)currentEntity)
+                if (entity != currentEntity)
                 {
                     if (currentEntity.IsVisible)
                         position += gant.ItemHeight;
@@ -66,7 +66,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Converters
             while (enumerator.MoveNext())
             {
                 var currentEntity = (Entity)enumerator.Current;
-                if ((object)entity != (object)currentEntity)
+                if (entity != currentEntity)
                 {
                     // A task item that is not an IPFTaskItem makes this throw, and Convert then
                     // returns the preview value.

@@ -98,7 +98,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls.Thumbs
                 // even when no reassignment happens.
                 r.ComputedTemporaryRectangle = default(Rect);
 
-                var model = ((FrameworkElement)r).DataContext as GantModel;
+                var model = r.DataContext as GantModel;
 
                 var position = new Point();
                 var resource = GetCurrentResourceAtPosition(out position);
@@ -196,7 +196,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls.Thumbs
 
                 EnsureAutoScroll(this.ganttChartViewBase);
 
-                var model = ((FrameworkElement)r).DataContext as GantModel;
+                var model = r.DataContext as GantModel;
                 var position = new Point();
                 var conatinerResource = GetCurrentResourceAtPosition(out position);
                 // The preview keeps the bar's original X and follows the cursor only vertically,
@@ -218,7 +218,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls.Thumbs
                 if (r.AlternativeResources != null &&
                     r.AlternativeResources.Any(p => p.ResourceCode == resource) && conatinerResource.IsVisible)
                 {
-                    TaskItem pfTask = ((DlhSoft.Windows.Data.Entity)((DlhSoft.Windows.Data.Assignment)DataContext).ParentTask).Item as TaskItem;
+                    TaskItem pfTask = ((DlhSoft.Windows.Data.Assignment)DataContext).ParentTask.Item as TaskItem;
 
                     var resourceTo = GetCurrentResourceAtPosition(out var xx);
 
@@ -268,7 +268,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls.Thumbs
 
             var task = ((this.DataContext as DlhSoft.Windows.Data.Assignment).ParentEntity as DlhSoft.Windows.Data.Task);
 
-            TaskItem pfTask = (TaskItem)((DlhSoft.Windows.Data.Entity)task).Item;
+            TaskItem pfTask = (TaskItem)task.Item;
 
             var start = pfTask.Start;
             var setupTime = TaskItem.ComputeTimeSpan(resource.SetupRateType, resource.SetupValue);
@@ -286,9 +286,9 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls.Thumbs
             // longer than setupTime plus runtiem alone.
             var computedFinish = res.Schedule.GetFinish(start, timeSpan);
 
-            var finishPossition = ((GanttChartViewBase)ganttChartViewBase).GetPosition(computedFinish, true);
+            var finishPossition = ganttChartViewBase.GetPosition(computedFinish, true);
 
-            var startPosiiton = ((GanttChartViewBase)ganttChartViewBase).GetPosition(start, false);
+            var startPosiiton = ganttChartViewBase.GetPosition(start, false);
 
 
             // The height stays the bar's original height; only the width reflects the new
@@ -334,7 +334,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls.Thumbs
                 {
                     var task = ((this.DataContext as DlhSoft.Windows.Data.Assignment).ParentEntity as DlhSoft.Windows.Data.Task);
 
-                    TaskItem pfTask = (TaskItem)((DlhSoft.Windows.Data.Entity)task).Item;
+                    TaskItem pfTask = (TaskItem)task.Item;
 
                     // A task that cannot move its start gets no alternative lookup and no preview,
                     // but Dragging is still set below.
@@ -342,7 +342,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls.Thumbs
 
                     var r = (ExtendedResource)this.FindObject(typeof(ExtendedResource));
 
-                    var model = ((FrameworkElement)r).DataContext as GantModel;
+                    var model = r.DataContext as GantModel;
                     // Cleared first so a drop before the background task ends finds no
                     // alternatives and changes nothing.
                     model.AlternativeResources = null;

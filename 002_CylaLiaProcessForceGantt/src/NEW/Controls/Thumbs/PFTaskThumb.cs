@@ -427,7 +427,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls.Thumbs
                 switch (Role)
                 {
                     case ProcessForceDragRole.UpdateStart:
-                        minfo.ValueTo = (minfo.Task as ITaskItem).Start;
+                        minfo.ValueTo = minfo.Task.Start;
                         break;
 
                     case ProcessForceDragRole.UpdateSetup:
@@ -474,7 +474,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls.Thumbs
                 var dlhTask = GetTask();
                 var mainTask = dlhTask.Item as IPFTaskItem;
                 var rs = dlhTask.ParentManager.AssignableResourceManager.Resources.First(p => (p.Item as Resource).ResourceCode == (dlhTask.Item as TaskItem).ResourceCode);
-                var ls = (rs as DlhSoft.Windows.Data.Resource).Assignments.Where(p => p.ParentTask != dlhTask);
+                var ls = rs.Assignments.Where(p => p.ParentTask != dlhTask);
 
                 List<TimeInterval> intervals = new List<TimeInterval>();
 

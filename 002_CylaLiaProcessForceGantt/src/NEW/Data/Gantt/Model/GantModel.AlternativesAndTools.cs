@@ -142,7 +142,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
             paramDict.Add("U_OprCode", parentOperation.OperationCode);
             paramDict.Add("U_RscCode", item.ResourceCode);
             paramDict.Add("TakeTools", false);
-            var scheduleTypehelper = ((ITaskItem)item).Assignments.First().ResourceItem as CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources.Resource;
+            var scheduleTypehelper = item.Assignments.First().ResourceItem as CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources.Resource;
             // Only machines send "M"; every other resource type is sent as "T".
             string type = scheduleTypehelper.RscType == ResourceType.Machine ? "M" : "T";
             paramDict.Add("U_RscType", type);
@@ -167,7 +167,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
         {
             CylaLia.Core.UI.PipeEvents.Message message = new CylaLia.Core.UI.PipeEvents.Message();
             message.Parameters = parameters;
-            ((Dictionary<string, object>)message.Parameters).Add("FormUID", FormUID);
+            message.Parameters.Add("FormUID", FormUID);
             message.EventSender = GantActiveXSouceType;
             message.EventType = "altResMulti";
             CylaLia.Core.UI.PipeEvents.Client.EventClient.SendMessage(ServerName, Password, message);
@@ -186,24 +186,24 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
                 message.Parameters = new Dictionary<string, object>();
                 var data = (ManufacturingOrderResources)item.ExchangeData;
 
-                ((Dictionary<string, object>)message.Parameters).Add("U_BomCode", mop.BaseMorCode);
-                ((Dictionary<string, object>)message.Parameters).Add("U_RevCode", mop.BaseRevCode);
-                ((Dictionary<string, object>)message.Parameters).Add("U_RtgOprCode", mop.BaseRtgOprCode);
-                ((Dictionary<string, object>)message.Parameters).Add("U_RtgCode", mop.BaseRtgCode);
-                ((Dictionary<string, object>)message.Parameters).Add("U_OprCode", mop.OperationCode);
-                ((Dictionary<string, object>)message.Parameters).Add("U_RscCode", item.ResourceCode);
-                ((Dictionary<string, object>)message.Parameters).Add("TakeTools", TakeToolsToo);
-                var scheduleTypehelper = ((ITaskItem)item).Assignments.First().ResourceItem as CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources.Resource;
+                message.Parameters.Add("U_BomCode", mop.BaseMorCode);
+                message.Parameters.Add("U_RevCode", mop.BaseRevCode);
+                message.Parameters.Add("U_RtgOprCode", mop.BaseRtgOprCode);
+                message.Parameters.Add("U_RtgCode", mop.BaseRtgCode);
+                message.Parameters.Add("U_OprCode", mop.OperationCode);
+                message.Parameters.Add("U_RscCode", item.ResourceCode);
+                message.Parameters.Add("TakeTools", TakeToolsToo);
+                var scheduleTypehelper = item.Assignments.First().ResourceItem as CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources.Resource;
                 string type = scheduleTypehelper.RscType == ResourceType.Machine ? "M" : "T";
-                ((Dictionary<string, object>)message.Parameters).Add("U_RscType", type);
-                ((Dictionary<string, object>)message.Parameters).Add("FormUID", FormUID);
+                message.Parameters.Add("U_RscType", type);
+                message.Parameters.Add("FormUID", FormUID);
                 int i = 0;
                 // Group members are excluded as alternatives only when tools are not requested as
                 // well.
                 if (item.RelatedTools != null && TakeToolsToo == false)
                     foreach (var task in item.RelatedTools)
                     {
-                        ((Dictionary<string, object>)message.Parameters).Add("notAlt" + i.ToString(), task.ResourceCode);
+                        message.Parameters.Add("notAlt" + i.ToString(), task.ResourceCode);
                         i++;
                     }
 
@@ -446,10 +446,10 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
             var multiSchedule = new Schedule("Multi", groupedCallendar.DayProvider);
             foreach (IPFTaskItem item in newtask.RelatedTools)
             {
-                ((ITaskItem)item).Schedule = multiSchedule;
+                item.Schedule = multiSchedule;
                 if (item.ResourceType == ResourceType.Tool)
                 {
-                    ((ITaskItem)item).Effort = ((ITaskItem)item).Effort;
+                    item.Effort = item.Effort;
                 }
             }
 

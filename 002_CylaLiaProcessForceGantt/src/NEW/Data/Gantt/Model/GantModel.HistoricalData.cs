@@ -103,13 +103,13 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
                     // so the loop does not walk Tasks while links are being set.
                     foreach (var item in Tasks.Where(p => ((TaskItem)p).Type == TaskType.ManufacturingOrder || ((TaskItem)p).Type == TaskType.ManufacturingOrderFake || p.Type == TaskType.Order).ToList())
                     {
-                        foreach (var relation in SchedulingPackage.AdvancedMorRelations.Where(p => p.parent.ToString() == ((IPFTaskItem)item).ID.ToString()).ToList())
+                        foreach (var relation in SchedulingPackage.AdvancedMorRelations.Where(p => p.parent.ToString() == item.ID.ToString()).ToList())
                         {
                             // A relation is linked only when its predecessor is loaded as a plain
                             // manufacturing order; fake manufacturing orders and order rows are
                             // never taken as predecessors, and relations to orders not in Tasks
                             // are skipped.
-                            if (!Tasks.Any(p => ((IPFTaskItem)p).ID.ToString() == relation.child.ToString() && ((IPFTaskItem)p).Type == TaskType.ManufacturingOrder))
+                            if (!Tasks.Any(p => p.ID.ToString() == relation.child.ToString() && p.Type == TaskType.ManufacturingOrder))
                                 continue;
                             // Predecessors are copied into a new list and assigned back, so the
                             // chart sees a new collection instead of an edit in place; a null list
@@ -118,7 +118,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
                             // The predecessor is looked up again by the same ID and type test as
                             // above, so First() cannot throw here; with duplicate IDs only the
                             // first match is linked.
-                            predList.Add(new PredecessorsItem() { TaskItem = Tasks.Where(p => ((IPFTaskItem)p).ID.ToString() == relation.child.ToString() && ((IPFTaskItem)p).Type == TaskType.ManufacturingOrder).First(), Lag = TimeSpan.Zero, DependencyType = DependencyType.FinishStart });
+                            predList.Add(new PredecessorsItem() { TaskItem = Tasks.Where(p => p.ID.ToString() == relation.child.ToString() && p.Type == TaskType.ManufacturingOrder).First(), Lag = TimeSpan.Zero, DependencyType = DependencyType.FinishStart });
                             item.Predecessors = predList;
                             ((IManufacturingOrderTask)item.ExchangeData).Predacessor = predList.Select(p => (IManufacturingOrderTask)((IPFTaskItem)p.TaskItem).ExchangeData).ToList();
                             // Every predecessor in the list, including ones linked on earlier
@@ -127,9 +127,9 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
                             // successors.
                             foreach (var sucessor in ((IManufacturingOrderTask)item.ExchangeData).Predacessor)
                             {
-                                if (((IManufacturingOrderTask)sucessor).Sucessors == null)
-                                    ((IManufacturingOrderTask)sucessor).Sucessors = new List<IManufacturingOrderTask>();
-                                ((IManufacturingOrderTask)sucessor).Sucessors.Add((IManufacturingOrderTask)item.ExchangeData);
+                                if (sucessor.Sucessors == null)
+                                    sucessor.Sucessors = new List<IManufacturingOrderTask>();
+                                sucessor.Sucessors.Add((IManufacturingOrderTask)item.ExchangeData);
                             }
                         }
                     }
@@ -305,19 +305,19 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
                         // Relations still come from the originally loaded SchedulingPackage, not
                         // from the update package, so relations that arrive only with an update
                         // are not linked.
-                        foreach (var relation in SchedulingPackage.AdvancedMorRelations.Where(p => p.parent.ToString() == ((IPFTaskItem)item).ID.ToString()).ToList())
+                        foreach (var relation in SchedulingPackage.AdvancedMorRelations.Where(p => p.parent.ToString() == item.ID.ToString()).ToList())
                         {
-                            if (!Tasks.Any(p => ((IPFTaskItem)p).ID.ToString() == relation.child.ToString() && ((IPFTaskItem)p).Type == TaskType.ManufacturingOrder))
+                            if (!Tasks.Any(p => p.ID.ToString() == relation.child.ToString() && p.Type == TaskType.ManufacturingOrder))
                                 continue;
                             var predList = item.Predecessors == null ? new List<IPredecessorItem>() : item.Predecessors.ToList();
-                            predList.Add(new PredecessorsItem() { TaskItem = Tasks.Where(p => ((IPFTaskItem)p).ID.ToString() == relation.child.ToString() && ((IPFTaskItem)p).Type == TaskType.ManufacturingOrder).First(), Lag = TimeSpan.Zero, DependencyType = DependencyType.FinishStart });
+                            predList.Add(new PredecessorsItem() { TaskItem = Tasks.Where(p => p.ID.ToString() == relation.child.ToString() && p.Type == TaskType.ManufacturingOrder).First(), Lag = TimeSpan.Zero, DependencyType = DependencyType.FinishStart });
                             item.Predecessors = predList;
                             ((IManufacturingOrderTask)item.ExchangeData).Predacessor = predList.Select(p => (IManufacturingOrderTask)((IPFTaskItem)p.TaskItem).ExchangeData).ToList();
                             foreach (var sucessor in ((IManufacturingOrderTask)item.ExchangeData).Predacessor)
                             {
-                                if (((IManufacturingOrderTask)sucessor).Sucessors == null)
-                                    ((IManufacturingOrderTask)sucessor).Sucessors = new List<IManufacturingOrderTask>();
-                                ((IManufacturingOrderTask)sucessor).Sucessors.Add((IManufacturingOrderTask)item.ExchangeData);
+                                if (sucessor.Sucessors == null)
+                                    sucessor.Sucessors = new List<IManufacturingOrderTask>();
+                                sucessor.Sucessors.Add((IManufacturingOrderTask)item.ExchangeData);
                             }
                         }
                     }
@@ -338,7 +338,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
                 // Every chart resource has to wrap a Resource from this model; any other item
                 // leaves resIte null and the call below throws.
                 var resIte = item.Item as Resource;
-                resIte.SortManager.ResourceEntity = item as DlhSoft.Windows.Data.Resource;
+                resIte.SortManager.ResourceEntity = item;
                 resIte.SortManager.RefreschPossibilities();
             }
         }

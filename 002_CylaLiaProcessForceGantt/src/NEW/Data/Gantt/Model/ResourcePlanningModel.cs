@@ -45,7 +45,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
             // The colour palette is rebuilt for each resource, so colours are given again from
             // scratch on every call.
             ColorPallete = new Dictionary<string, int>();
-            var RscInDlhModel = Model.ResourceManager.Resources.FirstOrDefault(p => p.Item == inrsc) as Resource;
+            var RscInDlhModel = Model.ResourceManager.Resources.FirstOrDefault(p => p.Item == inrsc);
             // When RscInDlhModel is null, the check reads DlhResource.Assignments only if
             // DlhResource is set.
             if (RscInDlhModel != null || (DlhResource != null && !DlhResource.Assignments.Any()))
@@ -121,7 +121,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
                         var item = new ResourcePlanning.PlannedItem()
                         {
                             Item = dlhTask,
-                            Task = GetTask(RscInDlhModel, dlhTask) as DlhSoft.Windows.Data.Task,
+                            Task = GetTask(RscInDlhModel, dlhTask),
                             Position = this.Tasks.Count,
                             ItemType = ResourcePlanning.PlannedItemType.Task,
                             IsDragging = false
@@ -159,7 +159,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
                 // after the early returns.
                 DataLoading = true;
                 ColorPallete = new Dictionary<string, int>();
-                var RscInDlhModel = Model.ResourceManager.Resources.FirstOrDefault(p => p.Item == inrsc) as Resource;
+                var RscInDlhModel = Model.ResourceManager.Resources.FirstOrDefault(p => p.Item == inrsc);
                 if (RscInDlhModel != null || (DlhResource != null && DlhResource.Assignments != null && !DlhResource.Assignments.Any()))
                 {
                     PFResource = inrsc;
@@ -231,7 +231,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
                             var item = new ResourcePlanning.PlannedItem()
                             {
                                 Item = dlhTask,
-                                Task = GetTask(RscInDlhModel, dlhTask) as DlhSoft.Windows.Data.Task,
+                                Task = GetTask(RscInDlhModel, dlhTask),
                                 Position = CTasks.Count,
                                 ItemType = ResourcePlanning.PlannedItemType.Task,
                                 IsDragging = false

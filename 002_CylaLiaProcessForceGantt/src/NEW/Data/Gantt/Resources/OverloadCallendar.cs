@@ -62,14 +62,14 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources
         {
             get
             {
-                return (this.Resource as Entity).Item as CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources.Resource;
+                return this.Resource.Item as CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources.Resource;
             }
         }
         public IEnumerable<CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources.Resource> PFResources
         {
             get
             {
-                return this.Resources.Select(p => (p as Entity).Item as CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources.Resource);
+                return this.Resources.Select(p => p.Item as CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources.Resource);
             }
         }
         public string ResoruceCode
@@ -151,14 +151,14 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources
         public TimeIntervalCollection GetSingleAssignemtns()
         {
 
-            if (((this.Resource as Entity).Item as CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources.Resource).InfiniteResource)
+            if ((this.Resource.Item as CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources.Resource).InfiniteResource)
                 return new TimeIntervalCollection();
             TimeIntervalCollection collection = new TimeIntervalCollection();
             foreach (var resource_assignment in this.Resource.Assignments)
             {
              
                 var dhltask = resource_assignment.ParentTask;
-                var task = (dhltask as Entity).Item as CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.TaskItem;
+                var task = dhltask.Item as CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.TaskItem;
                 string ponumber = task.ManufacturingOrderDocNumber;
                 if ((task.ExchangeData as ManufacturingOrderResources).Status == TaskStatus.Closed ||
                     (task.ExchangeData as ManufacturingOrderResources).Status == TaskStatus.Canceled)
@@ -198,13 +198,13 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources
            
             foreach (var realResource in this.Resources)
             {
-                if (((realResource as Entity).Item as CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources.Resource).InfiniteResource)
+                if ((realResource.Item as CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources.Resource).InfiniteResource)
                     continue;
                 foreach (var resource_assignment in realResource.Assignments)
                 {
                  
                     var dhltask = resource_assignment.ParentTask;
-                    var task = (dhltask as Entity).Item as CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.TaskItem;
+                    var task = dhltask.Item as CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.TaskItem;
                     string ponumber = task.ManufacturingOrderDocNumber;
                     if ((task.ExchangeData as ManufacturingOrderResources).Status == TaskStatus.Closed ||
                         (task.ExchangeData as ManufacturingOrderResources).Status == TaskStatus.Canceled)
@@ -219,7 +219,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources
 
                 }
 
-                var currResource = (realResource as Entity).Item as CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources.Resource;
+                var currResource = realResource.Item as CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources.Resource;
                 
                 collection.AddRange((currResource).TemporaryAssignedItems);
                 

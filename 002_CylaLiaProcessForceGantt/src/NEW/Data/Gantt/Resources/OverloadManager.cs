@@ -45,7 +45,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources
                 var res = this.ResourceManager.Resources.FirstOrDefault(p => (p.Item as Resource).ResourceCode == resourceCode);
                 if (res == null)
                     throw new Exception($"Resource {resourceCode} not found");
-                var calendar = new OverloadCallendar(res as DlhSoft.Windows.Data.Resource);
+                var calendar = new OverloadCallendar(res);
 
                 CallendarDictionary.Add(resourceCode, calendar);
 
@@ -95,7 +95,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources
         /// </summary>
         public OverloadCallendar GetOverloadCallendar(string[] resourceCodes)
         {
-            var realResources = this.ResourceManager.Resources.Where(p => resourceCodes.Contains((p.Item as Resource).ResourceCode)).Select(p => p as DlhSoft.Windows.Data.Resource).ToArray();
+            var realResources = this.ResourceManager.Resources.Where(p => resourceCodes.Contains((p.Item as Resource).ResourceCode)).Select(p => p).ToArray();
             if (realResources.Any() == false)
             {
                 throw new Exception($"Resourcs not found");

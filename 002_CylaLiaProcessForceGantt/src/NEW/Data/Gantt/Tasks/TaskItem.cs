@@ -656,7 +656,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks
                 {
                     if (tool == this)
                     {
-                        callendars.Add((newResource as Resource).ResourceCallendar);
+                        callendars.Add(newResource.ResourceCallendar);
                     }
                     else
                     {
@@ -762,7 +762,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks
                 {
                     if (tool == this)
                     {
-                        callendars.Add((newResource as Resource).ResourceCallendar);
+                        callendars.Add(newResource.ResourceCallendar);
                     }
                     else
                     {
@@ -2273,7 +2273,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks
                         foreach (var predecessor in Predecessors)
                         {
                             var predecessorOperation = predecessor.TaskItem as TaskItem;
-                            if (earliest.Predacessor == predecessor && predecessorOperation.Childs.Any() && earliest.Date != (DateTime)Date.MinValue)
+                            if (earliest.Predacessor == predecessor && predecessorOperation.Childs.Any() && earliest.Date != Date.MinValue)
                             {
                                 lags.Add(Tuple.Create(predecessor, earliest.Date - predecessorOperation.Childs.Min(p => p.Start), DependencyType.StartStart));
                             }

@@ -41,7 +41,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks
                 get
                 {
                     var docEntries =
-                        AlternativeMorsDhlTasks.Select(p => ((p as Task).Item as TaskItem).ExchangeData as ManufacturingOrder)
+                        AlternativeMorsDhlTasks.Select(p => (p.Item as TaskItem).ExchangeData as ManufacturingOrder)
                             .Select(p => p.DocNum).Distinct();
                     StringBuilder stb = new StringBuilder();
                     foreach (var de in docEntries)

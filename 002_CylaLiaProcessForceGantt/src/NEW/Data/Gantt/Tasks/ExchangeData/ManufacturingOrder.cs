@@ -110,7 +110,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData {
 
         private void InitializeOperations() {
             foreach (var oper in Operations) {
-                (oper as IBaseTask).Parent = this;
+                oper.Parent = this;
                 var operation = oper as ManufacturingOrderOperation;
                 // Replacing Childs here drops any children from an earlier call, so calling
                 // Initialize twice does not add resources twice.

@@ -294,7 +294,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData
         }
         public ITimes GetInfoClass()
         {
-            return new BaseTimes(this as ITimes);
+            return new BaseTimes(this);
         }
 
         public void CopyTo(ITimesBase to)
