@@ -84,7 +84,7 @@ namespace CylaLia.ProcessForce.Tools
                 return;
 
             var udoObject = UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.BillOfMaterials) as IBillOfMaterial;
-            (udoObject as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+            udoObject.LoadFromForm(form);
 
             string itemCode = udoObject.U_ItemCode;
             string revision = udoObject.U_Revision;

@@ -32,7 +32,7 @@ namespace CylaLia.ProcessForce.Tools.DataTransferers
       {
         "Code"
       });
-      using (CTRecordset ctRecordset = queryManager.ExecuteSimpleParameters(token, (object) "1"))
+      using (CTRecordset ctRecordset = queryManager.ExecuteSimpleParameters(token, "1"))
       {
         bool flag;
         if (ctRecordset.RecordCount == 0)
@@ -97,7 +97,7 @@ namespace CylaLia.ProcessForce.Tools.DataTransferers
             {
               // Only reached when a default vendor code was found earlier, so the entry from the
               // default-vendor query gets this row's share instead of a second entry being added.
-              VendorData vendorData = ((IEnumerable<VendorData>) vendorDataList).Where<VendorData>((Func<VendorData, bool>) (x => x.Code == defaultVendorCode)).FirstOrDefault<VendorData>();
+              VendorData vendorData = vendorDataList.Where<VendorData>(x => x.Code == defaultVendorCode).FirstOrDefault<VendorData>();
               if (vendorData != null)
                 vendorData.Percentage = obj2;
             }
@@ -131,7 +131,7 @@ namespace CylaLia.ProcessForce.Tools.DataTransferers
       {
         "CardCode"
       });
-      using (CTRecordset ctRecordset = queryManager.ExecuteSimpleParameters(token, (object) vendorCode))
+      using (CTRecordset ctRecordset = queryManager.ExecuteSimpleParameters(token, vendorCode))
       {
         // An unknown vendor code gives an empty name, not an exception.
         if (ctRecordset.RecordCount == 0)
@@ -147,10 +147,10 @@ namespace CylaLia.ProcessForce.Tools.DataTransferers
       // Row keys count up from 1 in the order rows appear in the XML.
       int num = 1;
       Dictionary<int, Dictionary<MrpColumn, string>> dictionary = new Dictionary<int, Dictionary<MrpColumn, string>>(1);
-      foreach (XElement xelement1 in data.Descendants((XName) "Row").Select<XElement, XElement>((Func<XElement, XElement>) (node => node)).ToList<XElement>())
+      foreach (XElement xelement1 in data.Descendants((XName) "Row").Select<XElement, XElement>(node => node).ToList<XElement>())
       {
         dictionary.Add(num, new Dictionary<MrpColumn, string>(1));
-        foreach (XElement element in xelement1.Descendants((XName) "Column").Select<XElement, XElement>((Func<XElement, XElement>) (node => node)))
+        foreach (XElement element in xelement1.Descendants((XName) "Column").Select<XElement, XElement>(node => node))
         {
           // Columns whose ID starts with "U_" are skipped, so user-defined fields never reach the
           // row records.
@@ -178,7 +178,7 @@ namespace CylaLia.ProcessForce.Tools.DataTransferers
         }
         ++num;
       }
-      IEnumerable<int> ints = (IEnumerable<int>) dictionary.Keys;
+      IEnumerable<int> ints = dictionary.Keys;
       List<MrpRow> mrpRowList = new List<MrpRow>(1);
       foreach (int key in ints)
         mrpRowList.Add(new MrpRow(dictionary[key], true, true));

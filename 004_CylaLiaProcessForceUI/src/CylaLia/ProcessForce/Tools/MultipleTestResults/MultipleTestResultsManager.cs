@@ -325,7 +325,7 @@ namespace CylaLia.ProcessForce.Tools.MultipleTestResults
         {
           IQualityControlTest2 qualityControlTest = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.QualityControlTest) as IQualityControlTest2;
 
-          (qualityControlTest as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(parentForm);
+          qualityControlTest.LoadFromForm(parentForm);
 
           // Lines are walked backwards so that deleting a row does not shift the indexes still to
           // be visited. Only results for this test line and test type are replaced; results for
@@ -444,7 +444,7 @@ namespace CylaLia.ProcessForce.Tools.MultipleTestResults
             }
           }
 
-          (qualityControlTest as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(parentForm);
+          qualityControlTest.LoadToForm(parentForm);
 
           if (!string.IsNullOrEmpty(transferCode))
           {

@@ -52,7 +52,7 @@ namespace CylaLia.ProcessForce.Tools.OverheadCosts
             queryManager.SimpleTableName = "@DORBEFEN_OOHT";
             queryManager.SetSimpleResultFields("Code", "Name", "U_Type");
 
-            using (var data = (Core.DI.Database.CTRecordset)queryManager.ExecuteSimpleParameters(""))
+            using (var data = queryManager.ExecuteSimpleParameters(""))
             {
                 int count = data.RecordCount;
 
@@ -97,7 +97,7 @@ namespace CylaLia.ProcessForce.Tools.OverheadCosts
             try
             {
                 API.Documents.Costing.ItemCosting.IItemCosting document = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.ItemCosting) as API.Documents.Costing.ItemCosting.IItemCosting;
-                ((UDOBase)document).LoadFromForm(form);
+                document.LoadFromForm(form);
 
                 int count = document.OverheadCosts.Count;
 
@@ -440,7 +440,7 @@ namespace CylaLia.ProcessForce.Tools.OverheadCosts
             var document = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.ItemCosting) as API.Documents.Costing.ItemCosting.IItemCosting;
             try
             {
-                ((UDOBase)document).LoadFromForm(parentForm);
+                document.LoadFromForm(parentForm);
             }
             finally
             {
@@ -495,7 +495,7 @@ namespace CylaLia.ProcessForce.Tools.OverheadCosts
                         string warehouse;
 
                         var document = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.ItemCosting) as API.Documents.Costing.ItemCosting.IItemCosting;
-                        ((UDOBase)document).LoadFromForm(parentForm);
+                        document.LoadFromForm(parentForm);
 
                         warehouse = GetWarehouseCode(form);
 
@@ -657,7 +657,7 @@ namespace CylaLia.ProcessForce.Tools.OverheadCosts
 
                         }
 
-                        ((UDOBase)document).LoadToForm(parentForm);
+                        document.LoadToForm(parentForm);
 
                         // The costing counts as changed. Add mode is kept so that a new document
                         // is still added rather than updated.

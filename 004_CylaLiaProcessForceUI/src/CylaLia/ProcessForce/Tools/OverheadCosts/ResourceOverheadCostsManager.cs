@@ -82,7 +82,7 @@ namespace CylaLia.ProcessForce.Tools.OverheadCosts
       try
       {
         IResourceCosting document = Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.ResourceCosting) as IResourceCosting;
-        ((UIUDOBean)document).LoadFromForm(resourceCostingForm);
+        document.LoadFromForm(resourceCostingForm);
         // The count is taken once before the loop. Lines that are not filled are skipped, and only
         // lines matching this editor's time type, type and subtype are collected.
         for (int i = document.OverheadCosts.Count, j = 0; j < i; j++)
@@ -470,7 +470,7 @@ namespace CylaLia.ProcessForce.Tools.OverheadCosts
       try
       {
         IResourceCosting document = Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.ResourceCosting) as IResourceCosting;
-        ((UIUDOBean)document).LoadFromForm(resourceCostingForm);
+        document.LoadFromForm(resourceCostingForm);
         if (document.Code != code)
         {
           throw new Exception(Translation.GetTranslatedMessage("DORBEFEN_OverheadCosts_ResourceCostingDataOnTheFormIsDifferentError"));
@@ -506,7 +506,7 @@ namespace CylaLia.ProcessForce.Tools.OverheadCosts
       try
       {
         IResourceCosting document = Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.ResourceCosting) as IResourceCosting;
-        ((UIUDOBean)document).LoadFromForm(resourceCostingForm);
+        document.LoadFromForm(resourceCostingForm);
         ResourceTimeType resourceTimeType = GetResourceTimeType(form);
         // Moves to the last line and adds a line so that a blank line sits at the end. Each new
         // cost below is written into that blank line, and Add is called again so a blank line
@@ -591,7 +591,7 @@ namespace CylaLia.ProcessForce.Tools.OverheadCosts
         // Freezing prevents repainting while the whole document is loaded back into the form. The
         // finally block unfreezes the form even if loading throws.
         resourceCostingForm.Freeze(true);
-        ((UIUDOBean)document).LoadToForm(resourceCostingForm);
+        document.LoadToForm(resourceCostingForm);
         // An unsaved document must stay in add mode. Switching it to update mode would treat it as
         // an existing record.
         if (resourceCostingForm.Mode != BoFormMode.fm_ADD_MODE)

@@ -63,7 +63,7 @@ namespace CylaLia.ProcessForce.Tools.Schedule
                         {
                             // Only a parent that has already been saved, with both DocEntry and
                             // DocNum non-zero, can be linked. The first such parent wins.
-                            if (((mor as ManufacturingOrder).Parents as IEnumerable<IManufacturingOrder>).Any(
+                            if ((mor as ManufacturingOrder).Parents.Any(
                                 x => x.DocEntry != 0 && x.DocNum != 0))
                             {
                                 mor.U_ParentMorDocEntry = (mor as ManufacturingOrder).Parents

@@ -91,7 +91,7 @@ namespace CylaLia.ProcessForce.Tools.Schedule
 
                 // The grid flag is read again because the user may have cleared it; only rows
                 // still showing "Y" need their parents created.
-                if ((bool)(v as string == "Y"))
+                if (v as string == "Y")
                 {
                     // Parent indexes already checked for an earlier order are skipped, so each row
                     // is tested at most once.

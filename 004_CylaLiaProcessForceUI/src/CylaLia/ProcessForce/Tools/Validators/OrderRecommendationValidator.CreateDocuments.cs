@@ -382,7 +382,7 @@ namespace CylaLia.ProcessForce.Tools.Validators
                                         // Scheduling runs before Add, so the order is stored with
                                         // its scheduled dates.
                                         new ScheduleManager().Schedule(mo, true, true);
-                                        addResult = ((IUDOBean)mo).Add();
+                                        addResult = mo.Add();
                                     }
                                     catch (Exception err)
                                     {

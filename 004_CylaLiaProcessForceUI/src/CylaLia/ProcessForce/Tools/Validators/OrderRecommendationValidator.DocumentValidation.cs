@@ -208,7 +208,7 @@ namespace CylaLia.ProcessForce.Tools.Validators
                 manufacturingOrder.U_PlannedStartDate = data.ReleaseDate;
                 manufacturingOrder.U_PlannedEndDate = data.ReleaseDate;
                 manufacturingOrder.U_Warehouse = data.WarehouseCode;
-                ((CylaLia.ProcessForce.API.Documents.ManufacturingOrder.ManufacturingOrder)(manufacturingOrder as CylaLia.ProcessForce.API.Documents.ManufacturingOrder.ManufacturingOrder))
+                (manufacturingOrder as CylaLia.ProcessForce.API.Documents.ManufacturingOrder.ManufacturingOrder)
                     .ProductionOrderOriginType = BoProductionOrderOriginEnum.bopooMRP;
 
                 // Co-product production orders are created before the manufacturing order itself

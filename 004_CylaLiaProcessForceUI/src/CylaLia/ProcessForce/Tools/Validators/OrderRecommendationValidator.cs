@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tools.Validators
             qm.SetSimpleResultFields("AbsID");
             qm.SetSimpleWhereFields("Number");
 
-            CTRecordset rs = (CTRecordset)qm.ExecuteSimpleParameters("", docNo);
+            CTRecordset rs = qm.ExecuteSimpleParameters("", docNo);
             using (rs)
             {
                 if (rs.RecordCount == 0)
@@ -107,7 +107,7 @@ namespace CylaLia.ProcessForce.Tools.Validators
                 qm.SimpleTableName = "@DORBEFEN_ORCM";
                 qm.SetSimpleResultFields("U_OrdRcmDocNo", "U_CardCode");
 
-                CTRecordset rs = (CTRecordset)qm.ExecuteSimpleParameters("");
+                CTRecordset rs = qm.ExecuteSimpleParameters("");
                 using (rs)
                 {
                     if (rs.RecordCount == 0)

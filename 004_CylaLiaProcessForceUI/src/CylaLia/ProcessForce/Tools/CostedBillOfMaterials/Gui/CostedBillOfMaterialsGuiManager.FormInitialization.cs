@@ -57,7 +57,7 @@ namespace CylaLia.ProcessForce.Tools.CostedBillOfMaterials.Gui
                     // the run it must be updated, otherwise the roll-up results on it are not
                     // saved.
                     IItemCosting costing = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(Token, CylaLia.ProcessForce.API.Core.ObjectTypes.pf_ItemCosting);
-                    (costing as CylaLia.ProcessForce.API.Core.IUDOBean).GetByKey(costingCode);
+                    costing.GetByKey(costingCode);
 
                     var rollUpManager = new CylaLia.ProcessForce.API.Costing.New.RollUpManager(Token);
                     // The options below are fixed (own co-product cost, own scrap cost and FG
@@ -83,7 +83,7 @@ namespace CylaLia.ProcessForce.Tools.CostedBillOfMaterials.Gui
                     rollUpManager.WithExport<API.Costing.New.Export.CostedBomLinesExporter>();
                     rollUpManager.Run();
 
-                    (costing as CylaLia.ProcessForce.API.Core.IUDOBean).Update();
+                    costing.Update();
                 }
 
                 // The batch size of 1 matches the "1" that SetControls wrote to the BatchSize

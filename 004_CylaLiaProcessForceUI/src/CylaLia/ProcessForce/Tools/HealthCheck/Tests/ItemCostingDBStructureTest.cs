@@ -33,7 +33,7 @@ namespace CylaLia.ProcessForce.Tools.HealthCheck.Tests
             var query = new QueryManager();
             query.CommandText = HealthCheckTestTools.BuildSQLQuery(udos);
 
-            using (var rec = (CTRecordset)query.Execute(string.Empty))
+            using (var rec = query.Execute(string.Empty))
             {
                 List<Tuple<string, string, string, string>> udoToCheck = new List<Tuple<string, string, string, string>>();
                 // Rows are read by index and MoveNext, so every row returned by the query is

@@ -85,9 +85,9 @@ namespace CylaLia.ProcessForce.Tools.MRP.Forecast
         {
             // All child rows are removed from the end down before rewriting, so the document holds
             // exactly what is in memory.
-            for (int i = ((IUDOChildBean)udo.Rows).Count - 1; i >= 0; i--)
+            for (int i = udo.Rows.Count - 1; i >= 0; i--)
             {
-                ((IUDOChildBean)udo.Rows).DelRowAtPos(i);
+                udo.Rows.DelRowAtPos(i);
             }
 
             foreach (Data.MRP.Row row in this.Data.Rows)
@@ -99,7 +99,7 @@ namespace CylaLia.ProcessForce.Tools.MRP.Forecast
                 {
                     if (!string.IsNullOrEmpty(row.ItemCode) && !string.IsNullOrEmpty(row.RevisionCode) && !string.IsNullOrEmpty(row.WarehouseCode))
                     {
-                        ((IUDOChildBean)udo.Rows).SetCurrentLine(((IUDOChildBean)udo.Rows).Count - 1);
+                        udo.Rows.SetCurrentLine(udo.Rows.Count - 1);
 
                         udo.Rows.U_ItemCode = row.ItemCode;
                         udo.Rows.U_RevCode = row.RevisionCode;
@@ -108,7 +108,7 @@ namespace CylaLia.ProcessForce.Tools.MRP.Forecast
                         udo.Rows.U_Date = this.Data.StartDate;
                         udo.Rows.U_Quantity = 0;
 
-                        ((IUDOChildBean)udo.Rows).Add();
+                        udo.Rows.Add();
                     }
                 }
                 else
@@ -118,7 +118,7 @@ namespace CylaLia.ProcessForce.Tools.MRP.Forecast
                         // Only non-zero periods become lines, one per date.
                         if (q.Value != 0)
                         {
-                            ((IUDOChildBean)udo.Rows).SetCurrentLine(((IUDOChildBean)udo.Rows).Count - 1);
+                            udo.Rows.SetCurrentLine(udo.Rows.Count - 1);
 
                             udo.Rows.U_ItemCode = row.ItemCode;
                             udo.Rows.U_RevCode = row.RevisionCode;
@@ -127,7 +127,7 @@ namespace CylaLia.ProcessForce.Tools.MRP.Forecast
                             udo.Rows.U_Date = q.Key;
                             udo.Rows.U_Quantity = q.Value;
 
-                            ((IUDOChildBean)udo.Rows).Add();
+                            udo.Rows.Add();
                         }
                     }
                 }
