@@ -38,10 +38,10 @@ namespace CylaLia.ProcessForce.UI.Events
                 {
                     tempForm.Freeze(true);
                     IInspectorNcmr tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OI23);
-                    (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
+                    tempUdo.LoadFromForm(tempForm, true);
                     // A false result cancels the add through SetBubbleEvent, and the translated
                     // message carries the document's own error description.
-                    if ((tempUdo as UIUDOBean).LoadToFormBeforeAdd(tempForm) == false)
+                    if (tempUdo.LoadToFormBeforeAdd(tempForm) == false)
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_AddError", tempUdo.ErrorDescription));
 
                 }
@@ -106,10 +106,10 @@ namespace CylaLia.ProcessForce.UI.Events
                     // update is cancelled, since OnFormDataUpdateAfter then does not run.
                     tempForm = businessObjectInfo.CurrentForm;
                     tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OI23);
-                    (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
-                    if ((tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm) == false)
+                    tempUdo.LoadFromForm(tempForm, true);
+                    if (tempUdo.LoadToFormBeforeUpdate(tempForm) == false)
                     {
-                        SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", (tempUdo as IUDOBean).ErrorDescription));
+                        SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
                         Memory.ReleaseComObject(tempForm);
                         tempForm = null;
                     }
@@ -139,7 +139,7 @@ namespace CylaLia.ProcessForce.UI.Events
             {
                 try
                 {
-                    (tempUdo as UIUDOBean).LoadToForm(tempForm);
+                    tempUdo.LoadToForm(tempForm);
                     tempForm.Freeze(false);
                 }
                 catch (Exception ex)
@@ -165,7 +165,7 @@ namespace CylaLia.ProcessForce.UI.Events
                 {
                     tempForm.Freeze(true);
                     IInspectorNcmr tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OI23);
-                    (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
+                    tempUdo.LoadFromForm(tempForm, true);
                     // When the document refuses deletion, the helper fields are left as they are
                     // and the delete is cancelled.
                     if (tempUdo.CanDelete() == false)
@@ -219,9 +219,9 @@ namespace CylaLia.ProcessForce.UI.Events
                 {
                     tempForm.Freeze(true);
                     IInspectorNcmr tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OI23);
-                    (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
+                    tempUdo.LoadFromForm(tempForm, true);
 
-                    (tempUdo as UIUDOBean).LoadToFormAfterLoad(tempForm);
+                    tempUdo.LoadToFormAfterLoad(tempForm);
 
 
                     // After a load, the form is put into OK mode so it does not count as changed,

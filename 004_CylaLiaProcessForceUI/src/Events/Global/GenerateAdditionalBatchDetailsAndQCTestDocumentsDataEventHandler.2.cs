@@ -100,7 +100,7 @@ namespace CylaLia.ProcessForce.UI.Events.Global
                                 {
                                     businessObject = businessObjectInfo.CurrentForm;
                                     var doc = (IPickReceipt)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PickReceipt);
-                                    ((UIUDOBean)doc).LoadFromForm(businessObject);
+                                    doc.LoadFromForm(businessObject);
                                     docEntry = doc.DocEntry;
                                 }
                                 catch { docEntry = -1; }

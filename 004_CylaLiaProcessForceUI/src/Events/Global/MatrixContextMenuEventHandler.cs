@@ -28,12 +28,12 @@ namespace CylaLia.ProcessForce.UI.Events.Global
                     if (splitted[1] == "DORBEFEN_OBOMCode")
                     {
                         IBillOfMaterial o = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.btBillOfMaterials) as API.Documents.BillOfMaterials.IBillOfMaterial;
-                        (o as UIUDOBean).LoadFromForm(form, new string[] { splitted[2] });
+                        o.LoadFromForm(form, new string[] { splitted[2] });
                         // SelRow must hold an integer; a blank or non-numeric value makes
                         // int.Parse throw, and the row is then neither added nor removed.
                         var selRow = int.Parse(form.DataSources.UserDataSources.Item("SelRow").Value);
                         (o as IUIBillOfMaterial).AddRowInChild(splitted[2], selRow);
-                        (o as UIUDOBean).LoadToForm(form, new string[] { splitted[2] });
+                        o.LoadToForm(form, new string[] { splitted[2] });
                     }
                     else if (splitted[1] == "DORBEFEN_ManufacOrd")
                     {
@@ -49,10 +49,10 @@ namespace CylaLia.ProcessForce.UI.Events.Global
                     if (splitted[1] == "DORBEFEN_OBOMCode")
                     {
                         IBillOfMaterial o = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.btBillOfMaterials) as API.Documents.BillOfMaterials.IBillOfMaterial;
-                        (o as UIUDOBean).LoadFromForm(form, new string[] { splitted[2] });
+                        o.LoadFromForm(form, new string[] { splitted[2] });
                         var selRow = int.Parse(form.DataSources.UserDataSources.Item("SelRow").Value);
                         (o as IUIBillOfMaterial).DeleteRowInChild(splitted[2], selRow);
-                        (o as UIUDOBean).LoadToForm(form, new string[] { splitted[2] });
+                        o.LoadToForm(form, new string[] { splitted[2] });
                         // Only the bill of materials is put into update mode after a deletion, so
                         // the form treats the removed row as a change to save; the manufacturing
                         // order branch leaves the mode unchanged.

@@ -1130,7 +1130,7 @@ namespace CylaLia.ProcessForce.UI.Events.Global
             {
                 if (isAddButtonPressedOnLicensePlate)
                 {
-                    ((UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.LicencePlate) as CylaLia.ProcessForce.API.Documents.LicencePlate.ILicencePlate) as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(menuEvent.CurrentForm, new string[] { "header" });
+                    (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.LicencePlate) as CylaLia.ProcessForce.API.Documents.LicencePlate.ILicencePlate).LoadToForm(menuEvent.CurrentForm, new string[] { "header" });
                     isAddButtonPressedOnLicensePlate = false;
                 }
                 else if (menuEvent.CurrentForm.TypeEx == "DORBEFEN_ORAC")

@@ -248,12 +248,12 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
 			{
 				form.Freeze(true);
 				IBillOfMaterial billOfMaterials = UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.OBillOfMaterials) as IBillOfMaterial;
-				(billOfMaterials as UIUDOBean).LoadFromForm(form, full: true);
+				billOfMaterials.LoadFromForm(form, full: true);
 				form.Mode = SAPbouiCOM.BoFormMode.fm_ADD_MODE;
 				// The revision is cleared so the copied bill of materials does not reuse the
 				// source record's revision.
 				billOfMaterials.U_Revision = String.Empty;
-				(billOfMaterials as UIUDOBean).LoadToFormWithDuplicate(form);
+				billOfMaterials.LoadToFormWithDuplicate(form);
 			}
 			catch (System.Exception ex)
 			{
@@ -290,9 +290,9 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
 			try
 			{
 				ITeam team = UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.Team) as ITeam;
-				(team as UIUDOBean).LoadFromForm(form);
+				team.LoadFromForm(form);
 				form.Mode = SAPbouiCOM.BoFormMode.fm_ADD_MODE;
-				(team as UIUDOBean).LoadToFormBeforeAdd(form);
+				team.LoadToFormBeforeAdd(form);
 			}
 			catch (System.Exception ex)
 			{
@@ -306,9 +306,9 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
 			try
 			{
 				IVehicleInspection vehicleInspection = UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.VehicleInspection) as IVehicleInspection;
-				(vehicleInspection as UIUDOBean).LoadFromForm(form, full: true);
+				vehicleInspection.LoadFromForm(form, full: true);
 				form.Mode = SAPbouiCOM.BoFormMode.fm_ADD_MODE;
-				(vehicleInspection as UIUDOBean).LoadToFormWithDuplicate(form);
+				vehicleInspection.LoadToFormWithDuplicate(form);
 			}
 			catch (System.Exception ex)
 			{
@@ -322,9 +322,9 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
 			try
 			{
 				ITestProtocolTemplate testProtocolTemplate = UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.FrmTestProtocolTemplate) as ITestProtocolTemplate;
-				(testProtocolTemplate as UIUDOBean).LoadFromForm(form, full: true);
+				testProtocolTemplate.LoadFromForm(form, full: true);
 				form.Mode = SAPbouiCOM.BoFormMode.fm_ADD_MODE;
-				(testProtocolTemplate as UIUDOBean).LoadToFormWithDuplicate(form);
+				testProtocolTemplate.LoadToFormWithDuplicate(form);
 			}
 			catch (System.Exception ex)
 			{
@@ -338,9 +338,9 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
 			try
 			{
 				IQualityPlan qualityPlan = UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.FrmQualityPlan) as IQualityPlan;
-				(qualityPlan as UIUDOBean).LoadFromForm(form, full: true);
+				qualityPlan.LoadFromForm(form, full: true);
 				form.Mode = SAPbouiCOM.BoFormMode.fm_ADD_MODE;
-				(qualityPlan as UIUDOBean).LoadToFormWithDuplicate(form);
+				qualityPlan.LoadToFormWithDuplicate(form);
 			}
 			catch (System.Exception ex)
 			{
@@ -354,9 +354,9 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
 			try
 			{
 				ITestProtocol testProtocol = UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.TestProtocol) as ITestProtocol;
-				(testProtocol as UIUDOBean).LoadFromForm(form, full: true);
+				testProtocol.LoadFromForm(form, full: true);
 				form.Mode = SAPbouiCOM.BoFormMode.fm_ADD_MODE;
-				(testProtocol as UIUDOBean).LoadToFormWithDuplicate(form);
+				testProtocol.LoadToFormWithDuplicate(form);
 			}
 			catch (System.Exception ex)
 			{

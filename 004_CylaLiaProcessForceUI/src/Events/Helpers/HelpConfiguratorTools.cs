@@ -31,7 +31,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
           List<string> stringList = new List<string>();
           for (int index = 0; index < recordCount; ++index)
           {
-            stringList.Add(simpleParameters.Fields.Item((object) "Code").Value);
+            stringList.Add(simpleParameters.Fields.Item("Code").Value);
             simpleParameters.MoveNext();
           }
           List<string> codes = stringList;
@@ -52,10 +52,10 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
           return false;
         // Each matrix column is bound to the column of the same name in the "helpCfgDt" data
         // source, so the column IDs must match on both sides.
-        matrix.Columns.Item((object) "rowNoCol").DataBind.Bind("helpCfgDt", "rowNoCol");
-        matrix.Columns.Item((object) "frmTypCol").DataBind.Bind("helpCfgDt", "frmTypCol");
-        matrix.Columns.Item((object) "itmUIdCol").DataBind.Bind("helpCfgDt", "itmUIdCol");
-        matrix.Columns.Item((object) "hlpFPhCol").DataBind.Bind("helpCfgDt", "hlpFPhCol");
+        matrix.Columns.Item("rowNoCol").DataBind.Bind("helpCfgDt", "rowNoCol");
+        matrix.Columns.Item("frmTypCol").DataBind.Bind("helpCfgDt", "frmTypCol");
+        matrix.Columns.Item("itmUIdCol").DataBind.Bind("helpCfgDt", "itmUIdCol");
+        matrix.Columns.Item("hlpFPhCol").DataBind.Bind("helpCfgDt", "hlpFPhCol");
         return true;
       }
       catch (Exception ex)
@@ -79,7 +79,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
         // Values are removed from the last index down so the remaining indexes stay valid while
         // the list shrinks.
         for (int index = column.ValidValues.Count - 1; index >= 0; --index)
-          column.ValidValues.Remove((object) index, BoSearchKey.psk_Index);
+          column.ValidValues.Remove(index, BoSearchKey.psk_Index);
         foreach (string lowerInvariant in definitionExtractor1.AttributeValues.Keys)
         {
           foreach (string key in definitionExtractor1.AttributeValues[lowerInvariant])
@@ -121,10 +121,10 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
         // The new row is the last one, and row numbers shown are 1-based, so the index 0 row shows
         // 1.
         int num = dataTable.Rows.Count - 1;
-        dataTable.SetValue("rowNoCol", num, (object) (num + 1));
-        dataTable.SetValue("frmTypCol", num, (object) helpConfig.U_FormType);
-        dataTable.SetValue("itmUIdCol", num, (object) helpConfig.U_ItemUniqueId);
-        dataTable.SetValue("hlpFPhCol", num, (object) helpConfig.U_HelpFilePath);
+        dataTable.SetValue("rowNoCol", num, num + 1);
+        dataTable.SetValue("frmTypCol", num, helpConfig.U_FormType);
+        dataTable.SetValue("itmUIdCol", num, helpConfig.U_ItemUniqueId);
+        dataTable.SetValue("hlpFPhCol", num, helpConfig.U_HelpFilePath);
         return true;
       }
       catch (Exception ex)
@@ -142,7 +142,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
         queryManager.SetSimpleResultFields(new string[] { "Code" });
         // A record matches only when both form type and item ID are equal.
         queryManager.SetSimpleWhereFields(new string[] { "U_FormType", "U_ItemUniqueId" });
-        using (CTRecordset simpleParameters = queryManager.ExecuteSimpleParameters("", new object[2]{ (object) formType, (object) itemUniqueId }))
+        using (CTRecordset simpleParameters = queryManager.ExecuteSimpleParameters("", new object[2]{ formType, itemUniqueId }))
           return simpleParameters.RecordCount != 0;
       }
       catch (Exception ex)
@@ -163,7 +163,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
         // One blank row is appended for new entries; its row number is the new row count, e.g. 3
         // stored records give a blank row numbered 4.
         dataTable.Rows.Add(1);
-        dataTable.SetValue("rowNoCol", dataTable.Rows.Count - 1, (object) dataTable.Rows.Count);
+        dataTable.SetValue("rowNoCol", dataTable.Rows.Count - 1, dataTable.Rows.Count);
         return true;
       }
       catch (Exception ex)
@@ -186,7 +186,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
           if (helpConfig.GetByKey(code) == 0)
             sortDataList.Add(new HelpConfiguratorTools.SortData(code, helpConfig.U_FormType));
           else
-            throw new Exception(string.Format("Data could not be retrieved: {0}.", (object) code));
+            throw new Exception(string.Format("Data could not be retrieved: {0}.", code));
           ++num;
         }
         // Order is by form type only; List.Sort is not stable, so records sharing a form type may
@@ -234,9 +234,9 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
           {
             API.Documents.HelpConfig.IHelpConfig helpConfig = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ptHelpConfig) as API.Documents.HelpConfig.IHelpConfig;
             if (helpConfig.GetByKey(code) != 0)
-              throw new Exception(string.Format("HelpConfig UDO object could not be retrieved: {0}.", (object) code));
+              throw new Exception(string.Format("HelpConfig UDO object could not be retrieved: {0}.", code));
             if (helpConfig.Delete() != 0)
-              throw new Exception(string.Format("HelpConfig UDO object could not be deleted: {0}.", (object) helpConfig.Code));
+              throw new Exception(string.Format("HelpConfig UDO object could not be deleted: {0}.", helpConfig.Code));
           }
         }
         return true;
@@ -279,7 +279,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
               {
                 helpConfig.U_HelpFilePath = helpConfigData.HelpFilePath;
                 if (helpConfig.Update() != 0)
-                  throw new Exception(string.Format("HelpConfig UDO object could not be updated: {0}.", (object) helpConfig.Code));
+                  throw new Exception(string.Format("HelpConfig UDO object could not be updated: {0}.", helpConfig.Code));
               }
             }
             else
@@ -288,7 +288,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
               helpConfig.U_ItemUniqueId = helpConfigData.ItemUniqueId;
               helpConfig.U_HelpFilePath = helpConfigData.HelpFilePath;
               if (helpConfig.Add() != 0)
-                throw new Exception(string.Format("HelpConfig UDO object could not be added: {0}.", (object) helpConfig.Code));
+                throw new Exception(string.Format("HelpConfig UDO object could not be added: {0}.", helpConfig.Code));
             }
           }
         }
@@ -312,7 +312,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
         // unchanged and give false.
         if (form.TypeEx != "DORBEFEN_HelpConfig")
           return false;
-        (form.Items.Item((object) "infoLbl").Specific as StaticText).Caption = Translation.GetTranslatedMessage("DORBEFEN_HelpConfig_InfoMessage");
+        (form.Items.Item("infoLbl").Specific as StaticText).Caption = Translation.GetTranslatedMessage("DORBEFEN_HelpConfig_InfoMessage");
         return true;
       }
       catch (Exception ex)
@@ -344,7 +344,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
         }
         // The file name carries the time to the second, so two exports in the same second into one
         // folder write to the same name.
-        using (StreamWriter streamWriter = new StreamWriter(Path.Combine(path, string.Format("CSV_{0}.csv", (object) DateTime.Now.ToString("yyyy-MM-dd_HH.mm.ss")))))
+        using (StreamWriter streamWriter = new StreamWriter(Path.Combine(path, string.Format("CSV_{0}.csv", DateTime.Now.ToString("yyyy-MM-dd_HH.mm.ss")))))
         {
           streamWriter.Write(str.ToString());
           streamWriter.Close();
@@ -365,7 +365,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
         if (string.IsNullOrEmpty(filePath) || !File.Exists(filePath))
           throw new Exception("Invalid file path.");
         string str = string.Empty;
-        string[] strArray = (string[]) null;
+        string[] strArray = null;
         using (TextReader textReader = (TextReader) new StreamReader(filePath))
         {
           while ((str = textReader.ReadLine()) != null)
@@ -402,10 +402,10 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
         foreach (HelpConfiguratorTools.HelpConfig helpConfig in configList)
         {
           dataTable.Rows.Add(1);
-          dataTable.SetValue("rowNoCol", num, (object) (num + 1));
-          dataTable.SetValue("frmTypCol", num, (object) helpConfig.FormType);
-          dataTable.SetValue("itmUIdCol", num, (object) helpConfig.ItemUniqueId);
-          dataTable.SetValue("hlpFPhCol", num, (object) helpConfig.HelpFilePath);
+          dataTable.SetValue("rowNoCol", num, num + 1);
+          dataTable.SetValue("frmTypCol", num, helpConfig.FormType);
+          dataTable.SetValue("itmUIdCol", num, helpConfig.ItemUniqueId);
+          dataTable.SetValue("hlpFPhCol", num, helpConfig.HelpFilePath);
           ++num;
         }
         // A blank row is kept at the end for new entries, as after loading.
@@ -431,7 +431,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
         if (string.IsNullOrEmpty(filePath))
           return values;
         // Only item elements that carry a uid attribute are listed, in document order.
-        foreach (string str in System.Xml.Linq.XDocument.Load(filePath).Descendants((System.Xml.Linq.XName)"item").Where<System.Xml.Linq.XElement>((Func<System.Xml.Linq.XElement, bool>) (item => item.Attribute((System.Xml.Linq.XName)"uid") != null)).Select<System.Xml.Linq.XElement, string>((Func<System.Xml.Linq.XElement, string>) (item => item.Attribute((System.Xml.Linq.XName)"uid").Value)))
+        foreach (string str in System.Xml.Linq.XDocument.Load(filePath).Descendants((System.Xml.Linq.XName)"item").Where<System.Xml.Linq.XElement>(item => item.Attribute((System.Xml.Linq.XName)"uid") != null).Select<System.Xml.Linq.XElement, string>(item => item.Attribute((System.Xml.Linq.XName)"uid").Value))
           values.Add(str);
         return values;
       }

@@ -70,11 +70,11 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                 // U_Qty is copied here, but the save in SaveAllDataTablesToDbDataSource does not
                 // copy it.
                 List<string> lplHeaderBatchNeededFields = new List<string>() { "U_LplCode", "U_LplItmsCode", "U_LplBatchNumCode", "U_BatchNum", "U_Qty" };
-                CylaLia.Core.UI.Tools.DataTableDbDataSourceTools.CopyDataTableToDBDataSource((SAPbouiCOM.DataTable)batchDataTable,
+                CylaLia.Core.UI.Tools.DataTableDbDataSourceTools.CopyDataTableToDBDataSource(batchDataTable,
                                                                              batchNumbersDBDs, lplHeaderBatchNeededFields);
 
                 List<string> lplHeaderSerialNeededFields = new List<string>() { "U_LplCode", "U_LplItmsCode", "U_LplSerialNumCode", "U_SysSerial" };
-                CylaLia.Core.UI.Tools.DataTableDbDataSourceTools.CopyDataTableToDBDataSource((SAPbouiCOM.DataTable)serialDataTable,
+                CylaLia.Core.UI.Tools.DataTableDbDataSourceTools.CopyDataTableToDBDataSource(serialDataTable,
                                                                               serialNumbersDBDs, lplHeaderSerialNeededFields);
             }
 
@@ -108,7 +108,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
             SAPbouiCOM.DBDataSource dBDataSource = form.DataSources.DBDataSources.Item("@DORBEFEN_LPL2");
 
             List<string> lplHeaderBatchNeededFields = new List<string>() { "U_LplCode", "U_LplItmsCode", "U_LplBatchNumCode", "U_BatchNum" };
-            CylaLia.Core.UI.Tools.DataTableDbDataSourceTools.CopyDataTableToDBDataSource((SAPbouiCOM.DataTable)dataTable,
+            CylaLia.Core.UI.Tools.DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dataTable,
                                                                          dBDataSource, lplHeaderBatchNeededFields);
 
             if (clearDataTables==true)
@@ -121,7 +121,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
             SAPbouiCOM.DBDataSource serialDBDataSource = form.DataSources.DBDataSources.Item("@DORBEFEN_LPL3");
 
             List<string> lplHeaderSerialNeededFields = new List<string>() { "U_LplCode", "U_LplItmsCode", "U_LplSerialNumCode", "U_SysSerial" };
-            CylaLia.Core.UI.Tools.DataTableDbDataSourceTools.CopyDataTableToDBDataSource((SAPbouiCOM.DataTable)serialDataTable,
+            CylaLia.Core.UI.Tools.DataTableDbDataSourceTools.CopyDataTableToDBDataSource(serialDataTable,
                                                                           serialDBDataSource, lplHeaderSerialNeededFields);
 
             if (clearDataTables == true)

@@ -26,7 +26,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
         public static void RemoveSelectedBatchFromPick(Form frm, int pickItemPos)
         {
             var grid = frm.Items.Item("grdSelBtn").Specific as Grid;
-            var pickItemLineNums = (DataTable)frm.DataSources.DataTables.Item("dtPickItms");
+            var pickItemLineNums = frm.DataSources.DataTables.Item("dtPickItms");
 
             if (grid.Rows.SelectedRows.Count > 0)
             {
@@ -37,7 +37,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
 
                 try
                 {
-                    var dt = (DataTable)frm.DataSources.DataTables.Item("dtSelBtn");
+                    var dt = frm.DataSources.DataTables.Item("dtSelBtn");
                     var pOrderUDO = (IPickOrder)FormDataHolder.GetResource(frm.UniqueID, "pOrderUdo");
                     // Moves the required-item cursor to the line shown at pickItemPos. If no line
                     // matches, the cursor stays on the last line and the removal works against
@@ -151,7 +151,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
         {
             var grid = frm.Items.Item("grdBatches").Specific as Grid;
             var pOrderUDO = (IPickOrder)FormDataHolder.GetResource(frm.UniqueID, "pOrderUdo");
-            var pickItemLineNums = (DataTable)frm.DataSources.DataTables.Item("dtPickItms");
+            var pickItemLineNums = frm.DataSources.DataTables.Item("dtPickItms");
             int pickRequiredItemLineNum = pickItemLineNums.GetValue("LineNum", pickItemRowNum);
             System.Runtime.InteropServices.Marshal.ReleaseComObject(pickItemLineNums);
 
@@ -192,7 +192,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
         {
             var grid = frm.Items.Item("grdBatches").Specific as Grid;
             var pOrderUDO = (IPickOrder)FormDataHolder.GetResource(frm.UniqueID, "pOrderUdo");
-            var pickItemLineNums = (DataTable)frm.DataSources.DataTables.Item("dtPickItms");
+            var pickItemLineNums = frm.DataSources.DataTables.Item("dtPickItms");
             int pickRequiredItemLineNum = pickItemLineNums.GetValue("LineNum", pickItemRowNum);
             System.Runtime.InteropServices.Marshal.ReleaseComObject(pickItemLineNums);
 

@@ -131,7 +131,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
         {
             // Valid values are fetched anew per call. An unknown code gives an empty string.
             SAPbobsCOM.SBObob obBridge = (CylaLia.Core.Connection.ConnectionHolder.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoBridge) as SAPbobsCOM.SBObob);
-            SAPbobsCOM.Recordset statuses = (SAPbobsCOM.Recordset)obBridge.GetFieldValidValues("OBTN", "Status");
+            SAPbobsCOM.Recordset statuses = obBridge.GetFieldValidValues("OBTN", "Status");
 
             while (!statuses.EoF)
             {

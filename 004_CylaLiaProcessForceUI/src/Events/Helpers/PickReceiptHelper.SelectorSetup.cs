@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
             // The picker opens only when pick items were generated. The loaded form must reflect
             // those lines before the selector reads them.
             if(GeneratePickItemsForAllLines(parentForm, pick, false))
-                ((UIUDOBean)pick).LoadToForm(parentForm);
+                pick.LoadToForm(parentForm);
             else
                 return;
 
@@ -107,7 +107,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
             frm.Freeze(true);
             try
             {
-                var dt = (DataTable) frm.DataSources.DataTables.Item("dtPickItms");
+                var dt = frm.DataSources.DataTables.Item("dtPickItms");
                 var mtx = (SAPbouiCOM.Grid) frm.Items.Item("grdItms").Specific;
 
                 dt.Rows.Clear();
@@ -179,7 +179,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                 // The range check stops a click when no batch row matched the selected line, or
                 // when the table is empty.
                 if (realSelectedLine > -1 && realSelectedLine < dt.Rows.Count)
-                    ((SAPbouiCOM.GridColumn) mtx.Columns.Item(0)).Click(realSelectedLine);
+                    mtx.Columns.Item(0).Click(realSelectedLine);
             }
             finally 
             {

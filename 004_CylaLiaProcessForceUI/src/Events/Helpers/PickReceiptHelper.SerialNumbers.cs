@@ -183,9 +183,9 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                     break;
                 }
 
-            dtPickedItems.SetValue("CreatedQty", selectedRow, (object)count);
-            Memory.ReleaseComObject((object)dtSerials);
-            Memory.ReleaseComObject((object)dtPickedItems);
+            dtPickedItems.SetValue("CreatedQty", selectedRow, count);
+            Memory.ReleaseComObject(dtSerials);
+            Memory.ReleaseComObject(dtPickedItems);
         }
     }
 }

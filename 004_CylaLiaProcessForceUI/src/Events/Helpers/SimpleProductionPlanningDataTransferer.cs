@@ -241,7 +241,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                 // The document is rebuilt from the form's current contents so that unsaved lines
                 // are kept when the new line is appended and written back.
                 ISimpleProductionPlanning sppData = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PF_SimpleProdPlan) as ISimpleProductionPlanning;
-                (sppData as UIUDOBean).LoadFromForm(sppForm);
+                sppData.LoadFromForm(sppForm);
 
                 // The values go into the current operation line before Add(), which commits that
                 // line to the collection.
@@ -249,7 +249,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                 sppData.Operations.U_OprCode = SelectedOperationCode;
                 sppData.Operations.Add();
 
-                (sppData as UIUDOBean).LoadToForm(sppForm);
+                sppData.LoadToForm(sppForm);
 
                 SAPbouiCOM.DataTable dataTable = sppForm.DataSources.DataTables.Item("statusDt");
 

@@ -333,7 +333,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.Activity
             try
             {
 
-                if ((evargs.Values != null) && (((System.Collections.Generic.SortedList<int, System.Collections.Generic.Dictionary<string, object>>)evargs.Values).Count > 0))
+                if ((evargs.Values != null) && (evargs.Values.Count > 0))
                 {
                     Form f = ConnectionHolder.Application.Forms.Item(FormUID);
                     f.Freeze(true);
@@ -360,12 +360,12 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.Activity
                         {
 
                             case "Opr":
-                                var valuesO = ((System.Collections.Generic.SortedList<int, System.Collections.Generic.Dictionary<string, object>>)evargs.Values).First();
+                                var valuesO = evargs.Values.First();
                                 // The casts expect U_LineNum to be a boxed int and the code to be
                                 // a string. Any other type throws here.
                                 int lineNumO = (int)valuesO.Value["U_LineNum"];
 
-                                valuesO = ((System.Collections.Generic.SortedList<int, System.Collections.Generic.Dictionary<string, object>>)evargs.Values).First();
+                                valuesO = evargs.Values.First();
                                 var operationCode = valuesO.Value["U_OprCode"] as string;
 
                                 // Hidden and disabled fields are made visible and enabled before
@@ -401,10 +401,10 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.Activity
                                 break;
 
                             case "Rsc":
-                                var valuesR = ((System.Collections.Generic.SortedList<int, System.Collections.Generic.Dictionary<string, object>>)evargs.Values).First();
+                                var valuesR = evargs.Values.First();
                                 int lineNumR = (int)valuesR.Value["U_LineNum"];
 
-                                valuesR = ((System.Collections.Generic.SortedList<int, System.Collections.Generic.Dictionary<string, object>>)evargs.Values).First();
+                                valuesR = evargs.Values.First();
                                 var resourceCode = valuesR.Value["U_RscCode"] as string;
 
                                 // A resource pick leaves the operation fields unchanged and writes

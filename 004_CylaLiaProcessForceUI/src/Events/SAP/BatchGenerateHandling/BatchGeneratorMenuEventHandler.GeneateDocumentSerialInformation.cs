@@ -22,24 +22,24 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchGenerateHandling {
             for (var i = 0; i < m.RowCount; i++)
             {
                 var itemCode = m.GetCellSpecific(BatchGeneratorContextNenuInitializer.FormInformation[frm.TypeEx].Item3, i + 1);
-                string code = ((dynamic)itemCode).Value.Trim();
+                string code = itemCode.Value.Trim();
                 // On form type 141, a row is skipped when column 44 holds a value and column 43
                 // reads "20".
                 if (frm.TypeEx == "141")
                 {
                     var wareHouse = m.GetCellSpecific("44", i + 1);
                     var batch = m.GetCellSpecific("43", i + 1);
-                    var batchCode = ((dynamic)batch).Value.Trim();
-                    string itemManaged = ((dynamic)wareHouse).Value.Trim();
+                    var batchCode = batch.Value.Trim();
+                    string itemManaged = wareHouse.Value.Trim();
                     if (!string.IsNullOrEmpty(itemManaged) && batchCode == "20")
                         continue;
                 }
                 if (!string.IsNullOrEmpty(code) && ItemUtils.GetItemManageType(string.Empty, code) == "S")
                 {
                     var quantity = m.GetCellSpecific(BatchGeneratorContextNenuInitializer.FormInformation[frm.TypeEx].Item4, i + 1);
-                    var qty = (double)DoubleConverter.Converter.Convert(((dynamic)quantity).Value.Trim());
+                    var qty = (double)DoubleConverter.Converter.Convert(quantity.Value.Trim());
                     var Classification = m.GetCellSpecific("U_Classification", i + 1);
-                    string classificationCode = ((dynamic)Classification).Value.Trim();
+                    string classificationCode = Classification.Value.Trim();
                     // DocLine keeps the zero-based index, so row 1 of the grid is stored as 0.
                     int docLine = i;
                     var batchItem = new BatchGenerateItem();

@@ -104,11 +104,11 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchManagment
 
                 // The left matrix's selected row supplies one value shared by every pair; all
                 // right-matrix rows are listed, not just selected ones.
-                dynamic slobs = (mtLeft.GetCellSpecific(5,leftIndex) as dynamic).Value.Trim();
+                dynamic slobs = mtLeft.GetCellSpecific(5,leftIndex).Value.Trim();
                 // Matrix rows are 1-based, so an empty matrix yields an empty list.
                 for (int rowIndex = 1; rowIndex <= mtRight.RowCount; rowIndex++)
                 {
-                    dynamic scode = (mtRight.GetCellSpecific(2, rowIndex) as dynamic).Value;
+                    dynamic scode = mtRight.GetCellSpecific(2, rowIndex).Value;
                     result.Add(new Tuple<string, string>(slobs, scode));
                 }
                 return result;

@@ -73,12 +73,12 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BusinessParnters
                             // The model is first filled from the new form so that assigning code
                             // and name keeps the form's other defaults when written back.
                             var sscModel = (ISupplierScoreCard)UdoFactoryClass.CreateDocument("", ObjectTypes.extNone_SupplierScoreCard);
-                            (sscModel as UIUDOBean).LoadFromForm(sscFormCreateNew);
+                            sscModel.LoadFromForm(sscFormCreateNew);
 
                             sscModel.U_BpCode = BpCode;
                             sscModel.DS_BpName = BpName;
 
-                            (sscModel as UIUDOBean).LoadToForm(sscFormCreateNew);
+                            sscModel.LoadToForm(sscFormCreateNew);
                         }
 
 

@@ -65,7 +65,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.Delivery
 			// The bean is loaded from the new form first so its defaults stay; only the delivery
 			// fields are set over them.
 			var vehicleInspection = (IVehicleInspection) API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.VehicleInspection);
-			((UIUDOBean) vehicleInspection).LoadFromForm(vehicleInspectionForm);
+			vehicleInspection.LoadFromForm(vehicleInspectionForm);
 			vehicleInspection.U_GRCode = activeGR;
 			// "15" is the delivery object type, stored next to U_GRCode.
 			vehicleInspection.U_ObjType = "15";
@@ -73,7 +73,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.Delivery
             // DocDate throws FormatException.
             vehicleInspection.U_Created = DateTime.ParseExact(grDateValue, "yyyyMMdd", null);
             vehicleInspection.SetDefaultSeries();
-			((UIUDOBean) vehicleInspection).LoadToForm(vehicleInspectionForm);
+			vehicleInspection.LoadToForm(vehicleInspectionForm);
 		}
     }
 }

@@ -233,7 +233,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.EmployeeMasterData
             else
                 query = String.Format(@"SELECT ""empID"" FROM ""OHEM"" WHERE UPPER(""{0}"") = UPPER('{1}')", ohemField, escapedValue);
             queryManager.CommandText = query;
-            using (CTRecordset recordset = queryManager.Execute(string.Empty) as CTRecordset)
+            using (CTRecordset recordset = queryManager.Execute(string.Empty))
             {
                 if (recordset.RecordCount > 0)
                     return false;

@@ -408,7 +408,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.EmployeeMasterData
             Form oForm = null;
             ChooseFromListEvent oCFLEvent = null;
             oForm = itemEvent.CurrentForm;
-            oCFLEvent = (ChooseFromListEvent)itemEvent.CFL_Event;
+            oCFLEvent = itemEvent.CFL_Event;
             if (!(oCFLEvent.SelectedObjects == null))
             {
                 switch (oCFLEvent.ChooseFromListUID)

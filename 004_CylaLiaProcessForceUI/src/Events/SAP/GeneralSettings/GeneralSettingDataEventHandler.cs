@@ -526,7 +526,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
             CompanyService oCmpSrv;
             GeneralService oGeneralService;
             oCmpSrv = ConnectionHolder.Company.GetCompanyService();
-            oGeneralService = (GeneralService)oCmpSrv.GetGeneralService("DORBEFEN_Config");
+            oGeneralService = oCmpSrv.GetGeneralService("DORBEFEN_Config");
             return oGeneralService;
         }
 

@@ -72,7 +72,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GoodsReceipt {
             // block.
             _sapForm.Freeze(true);
             IQualityControlTest2 _QualityControl = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.QualityControlTest) as IQualityControlTest2;
-            (_QualityControl as API.Core.UIUDOBean).LoadFromForm(_sapForm);
+            _QualityControl.LoadFromForm(_sapForm);
             _QualityControl.U_TestProtocolNo = protocolNo;
             _QualityControl.U_TransType = "GR";
             _QualityControl.U_BpCode = qcData.BpCode;
@@ -106,7 +106,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GoodsReceipt {
               }
             }
 
-            (_QualityControl as API.Core.UIUDOBean).LoadToFormAfterLoad(_sapForm);
+            _QualityControl.LoadToFormAfterLoad(_sapForm);
 
           }
           catch (Exception e) {

@@ -52,7 +52,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.InventoryRevaluation
                         {
                             #region Prepare Item Details Form
 
-                            var form = ConnectionHolder.Application.OpenForm(BoFormObjectEnum.fo_Items, "", "") as Form;
+                            var form = ConnectionHolder.Application.OpenForm(BoFormObjectEnum.fo_Items, "", "");
                             try
                             {
                                 // Freezing stops the form from repainting while the mode and

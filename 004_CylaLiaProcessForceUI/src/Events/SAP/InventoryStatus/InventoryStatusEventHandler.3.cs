@@ -123,7 +123,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.InventoryStatus
                                     links.Visible = true;
                                     try
                                     {
-                                        ((links.Specific as Matrix).Columns.Item("10000001").Cells.Item(itemEvent.Row) as SAPbouiCOM.Cell).Click(SAPbouiCOM.BoCellClickType.ct_Linked);
+                                        (links.Specific as Matrix).Columns.Item("10000001").Cells.Item(itemEvent.Row).Click(SAPbouiCOM.BoCellClickType.ct_Linked);
                                     }
                                     finally
                                     {

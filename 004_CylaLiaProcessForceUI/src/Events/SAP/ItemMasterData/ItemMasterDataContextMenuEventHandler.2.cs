@@ -139,9 +139,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
                             {
                                 substituteEntryForm.Mode = BoFormMode.fm_ADD_MODE;
                                 ISubstitute substituteUIEntry = UdoFactoryClass.CreateDocument(string.Empty, UDO.Substitute);
-                                (substituteUIEntry as UIUDOBean).LoadFromForm(substituteEntryForm);
+                                substituteUIEntry.LoadFromForm(substituteEntryForm);
                                 substituteUIEntry.Code = itemCode;
-                                (substituteUIEntry as UIUDOBean).LoadToFormAfterLoad(substituteEntryForm);
+                                substituteUIEntry.LoadToFormAfterLoad(substituteEntryForm);
                             }
                             finally
                             {
@@ -303,7 +303,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
             queryManager.SetSimpleResultFields(new[] { "Code" });
             queryManager.SetSimpleWhereFields(new[] { "Code" });
 
-            using (CTRecordset rs = (CTRecordset)queryManager.ExecuteSimpleParameters(string.Empty, itemCode))
+            using (CTRecordset rs = queryManager.ExecuteSimpleParameters(string.Empty, itemCode))
             {
                 if (0 == rs.RecordCount)
                     return false;
@@ -326,7 +326,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
             queryManager.SetSimpleWhereFields(new string[] { "U_ItemCode" });
             try
             {
-                using (CTRecordset rs = (CTRecordset)queryManager.ExecuteSimpleParameters(string.Empty, itemCode))
+                using (CTRecordset rs = queryManager.ExecuteSimpleParameters(string.Empty, itemCode))
                 {
                     // An empty string means no bill of materials was found; only the first row's
                     // Code is returned.
@@ -356,7 +356,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
                 queryManager.SimpleTableName = "@DORBEFEN_OBOM";
                 queryManager.SetSimpleResultFields(new string[] { "Code" });
                 queryManager.SetSimpleWhereFields(new string[] { "U_ItemCode" });
-                using (CTRecordset rs = (CTRecordset)queryManager.ExecuteSimpleParameters(string.Empty, itemCode))
+                using (CTRecordset rs = queryManager.ExecuteSimpleParameters(string.Empty, itemCode))
                 {
                     // RecordCount counts every bill of materials row whose U_ItemCode matches, so
                     // 0 means none.

@@ -88,7 +88,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
                     qManager.SimpleTableName = "OITM";
                     qManager.SetSimpleResultFields("EvalSystem", "ManBtchNum", "ManSerNum");
                     qManager.SetSimpleWhereFields("ItemCode");
-                    using (CTRecordset result = (CTRecordset)qManager.ExecuteSimpleParameters(string.Empty, CCtemCode))
+                    using (CTRecordset result = qManager.ExecuteSimpleParameters(string.Empty, CCtemCode))
                     {
                         currentEvalSystem = result.Fields.Item("EvalSystem").Value;
                         currentManBtchNum = result.Fields.Item("ManBtchNum").Value;
@@ -119,7 +119,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
                         // revision.
                         qManager.SimpleTableName = "@DORBEFEN_CONFIG";
                         qManager.SetSimpleResultFields("U_RevCode", "U_RevName");
-                        using (CTRecordset result = (CTRecordset)qManager.ExecuteSimpleParameters(string.Empty))
+                        using (CTRecordset result = qManager.ExecuteSimpleParameters(string.Empty))
                         {
                             itemDetails.U_ItemCode = newItemCode;
                             itemDetails.Revisions.U_Code = result.Fields.Item("U_RevCode").Value;
@@ -254,7 +254,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
                             var qManager = new QueryManager();
                             qManager.SimpleTableName = "@DORBEFEN_CONFIG";
                             qManager.SetSimpleResultFields("U_RevCode", "U_RevName");
-                            using (CTRecordset result = (CTRecordset)qManager.ExecuteSimpleParameters(string.Empty))
+                            using (CTRecordset result = qManager.ExecuteSimpleParameters(string.Empty))
                             {
                                 itemDetails.U_ItemCode = newItemCode;
                                 itemDetails.Revisions.U_Code = result.Fields.Item("U_RevCode").Value;
@@ -387,7 +387,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
                                                             "U_RevCode",
                                                             "U_CostCategoryCode"});
 
-                using (CTRecordset result1 = (CTRecordset)qManager.ExecuteSimpleParameters(string.Empty, itemCode, revCode, costCategory))
+                using (CTRecordset result1 = qManager.ExecuteSimpleParameters(string.Empty, itemCode, revCode, costCategory))
                 {
                     if (result1.RecordCount == 0)
                     {
@@ -628,7 +628,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
             qManager.SetSimpleResultFields("Code");
             qManager.SetSimpleWhereFields("U_ItemCode");
 
-            using (CTRecordset result1 = (CTRecordset)qManager.ExecuteSimpleParameters(string.Empty, itemCode))
+            using (CTRecordset result1 = qManager.ExecuteSimpleParameters(string.Empty, itemCode))
             {
                 if (result1.RecordCount == 0)
                 {
@@ -1068,7 +1068,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
             qManager.SetSimpleResultFields("BPLName");
             qManager.SetSimpleWhereFields("U_DefaultComp");
 
-            using (CTRecordset result1 = (CTRecordset)qManager.ExecuteSimpleParameters(string.Empty, itemCode))
+            using (CTRecordset result1 = qManager.ExecuteSimpleParameters(string.Empty, itemCode))
             {
                 if (result1.RecordCount == 0)
                 {
@@ -1242,7 +1242,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
             qManager.SetSimpleResultFields("Code");
             qManager.SetSimpleWhereFields("U_ItemCode");
 
-            using (CTRecordset rset = (CTRecordset)qManager.ExecuteSimpleParameters(string.Empty, itemCode))
+            using (CTRecordset rset = qManager.ExecuteSimpleParameters(string.Empty, itemCode))
             {
                 int length = rset.RecordCount;
 
@@ -1265,7 +1265,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
             qManager.SetSimpleResultFields("Code");
             qManager.SetSimpleWhereFields("U_ItemCode");
 
-            using (CTRecordset rset = (CTRecordset)qManager.ExecuteSimpleParameters(string.Empty, itemCode))
+            using (CTRecordset rset = qManager.ExecuteSimpleParameters(string.Empty, itemCode))
             {
                 int length = rset.RecordCount;
 
@@ -1354,7 +1354,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
                 qManager.SimpleTableName = "OBPL";
                 qManager.SetSimpleResultFields("U_DefaultComp");
 
-                using (CTRecordset result1 = (CTRecordset)qManager.ExecuteSimpleParameters(string.Empty))
+                using (CTRecordset result1 = qManager.ExecuteSimpleParameters(string.Empty))
                 {
                     var c = result1.RecordCount;
                     if(c == 0)

@@ -120,8 +120,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
                                     // shows.
                                     var newManager = Factory.UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.DORBEFEN_OPVR) as API.Documents.ItemDetails.PreferredVendors.IPreferredVendors;
 
-                                    ((newManager as UIUDOBean)).LoadFromForm(newForm);
-                                    ((newManager as UIUDOBean)).LoadToForm(newForm);
+                                    newManager.LoadFromForm(newForm);
+                                    newManager.LoadToForm(newForm);
                                     return;
                                 }
 
@@ -130,8 +130,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
 
                                 var existingManager = Factory.UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.DORBEFEN_OPVR) as API.Documents.ItemDetails.PreferredVendors.IPreferredVendors;
 
-                                ((existingManager as UIUDOBean)).LoadFromForm(existingForm);
-                                ((existingManager as UIUDOBean)).LoadToForm(existingForm);
+                                existingManager.LoadFromForm(existingForm);
+                                existingManager.LoadToForm(existingForm);
                             }
                             finally
                             {
@@ -819,7 +819,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.ItemMasterData
                                 Form itemCostingForm = API.UI.FormOpener.OpenMasterDataForm("DORBEFEN_CITC", itemCostingCode, ObjectTypes.DORBEFEN_OITC, true);
 
                                 var itemCostingManager = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OITC) as IItemCosting;
-                                ((IItemCosting)itemCostingManager as UIUDOBean).LoadFromForm(itemCostingForm);
+                                itemCostingManager.LoadFromForm(itemCostingForm);
 
                                 // Only the "000" cost category gets its total cost holder
                                 // initialised when the form opens.

@@ -29,15 +29,15 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.PurchaseBlanketAgreement
                 // mode.
                 if (eventInfo.ItemUID == ItemsMatrixUID && RowNo > 0)
                 {
-                    var menu = ConnectionHolder.Application.Menus.Item("1280") as SAPbouiCOM.MenuItem;
+                    var menu = ConnectionHolder.Application.Menus.Item("1280");
                     var oMenuPackage = ConnectionHolder.Application.CreateObject(SAPbouiCOM.BoCreatableObjectType.cot_MenuCreationParams) as SAPbouiCOM.MenuCreationParams;
                     oMenuPackage.UniqueID = ShowMRPRelationMap;
                     // Count + 1 places the new entry after every existing submenu.
-                    oMenuPackage.Position = (menu as SAPbouiCOM.MenuItem).SubMenus.Count + 1;
+                    oMenuPackage.Position = menu.SubMenus.Count + 1;
                     oMenuPackage.Type = SAPbouiCOM.BoMenuType.mt_STRING;
                     oMenuPackage.String = Translation.GetTranslatedMessage("DORBEFEN_ShowMRPRelationMap");
                     oMenuPackage.Enabled = true;
-                    (menu as SAPbouiCOM.MenuItem).SubMenus.AddEx(oMenuPackage);
+                    menu.SubMenus.AddEx(oMenuPackage);
                 }
             }
         }
@@ -46,13 +46,13 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.PurchaseBlanketAgreement
             if (formTypeEx == FormType)
             {
                 var currentForm = eventInfo.CurrentForm;
-                var menu = ConnectionHolder.Application.Menus.Item("1280") as SAPbouiCOM.MenuItem;
+                var menu = ConnectionHolder.Application.Menus.Item("1280");
                 try
                 {
                     // The entry is removed after each right-click so it is not added twice on the
                     // next one; Exists guards the case where it was never added.
-                    if ((menu as SAPbouiCOM.MenuItem).SubMenus.Exists(ShowMRPRelationMap))
-                        (menu as SAPbouiCOM.MenuItem).SubMenus.RemoveEx(ShowMRPRelationMap);
+                    if (menu.SubMenus.Exists(ShowMRPRelationMap))
+                        menu.SubMenus.RemoveEx(ShowMRPRelationMap);
                 }
                 catch (Exception ex)
                 {

@@ -480,7 +480,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.PurchaseGoodsReturn
             oCondition.Operation = SAPbouiCOM.BoConditionOperation.co_EQUAL;
             // The TrimEnd strips trailing padding from the data-source value, which would
             // otherwise break the equality test.
-            oCondition.CondVal = ((string)form.DataSources.DBDataSources.Item("ORPD").GetValue("CardCode", 0)).TrimEnd();
+            oCondition.CondVal = form.DataSources.DBDataSources.Item("ORPD").GetValue("CardCode", 0).TrimEnd();
             oCondition.BracketCloseNum = 1;
             oCondition.Relationship = SAPbouiCOM.BoConditionRelationship.cr_AND;
 

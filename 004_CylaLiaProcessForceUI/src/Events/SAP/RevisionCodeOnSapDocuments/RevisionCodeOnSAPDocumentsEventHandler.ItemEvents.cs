@@ -716,7 +716,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.RevisionCodeOnSapDocuments
         {
             if (FormsWithRevision.Contains(evargs.MasterFormTypeEx) && evargs.Values != null && evargs.Type == Revision_CFL)
             {
-                var values = (SortedList<int, Dictionary<string, object>>)evargs.Values;
+                var values = evargs.Values;
                 if (values.Count == 0)
                     return;
                 SAPbouiCOM.Form form = null;
